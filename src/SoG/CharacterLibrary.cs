@@ -1,0 +1,9 @@
+namespace SoG
+{
+    /// <summary>
+    /// Contains no members.
+    /// </summary>
+    public class CharacterLibrary
+    {
+    }
+}

@@ -1,0 +1,5 @@
+using Microsoft.Xna.Framework;
+namespace SoG{public class _EnemySpells_DadTwistingIceSpiral : ISpellInstance{public Vector2 v2CurDir;public float fMoveSpeed;public float fRotationSpeed;public float fRotationAcceleration = 1f;public AttackPhase xAP;private int iClientDelayToCover;public override
+void Init(InMessage msg, params float[] p_afInitFloats){}public override void ClientUpdate(){Update();if (iClientDelayToCover > 0){iClientDelayToCover--;Update();}}public override void Update(){if (!bToBeDestroyed){xTransform.v2Pos += v2CurDir * fMoveSpeed;v2CurDir
+= Utility.RotateDirectionVector(v2CurDir, fRotationSpeed);fRotationSpeed *= fRotationAcceleration;}}public override void UpdatePosition(){if (Program.game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client){xTransform.DoPush(1f);}}public override
+void OnAttackHit(AttackCollisionData xAtColData, BaseStats xBaseStats){if (xBaseStats != null){bDidHitMonster = true;}}public override void OnDestroy(){base.OnDestroy();}}}

@@ -1,0 +1,284 @@
+namespace SoG
+{
+	/// <summary>
+	/// Equipment data for one item: its type, description, stat changes and special effects. Base
+	/// class for weapons.
+	/// </summary>
+	public class EquipmentInfo
+	{
+		public ItemCodex.ItemTypes enItemType;
+		public ItemDescription xItemDescription;
+		public string sResourceName = "";
+		/// <summary>
+		/// Stats absent from this map count as zero; GetStatChange relies on that.
+		/// </summary>
+		public System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> deniStatChanges = new System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int>();
+		public System.Collections.Generic.List<EquipmentInfo.SpecialEffect> lenSpecialEffects = new System.Collections.Generic.List<EquipmentInfo.SpecialEffect>();
+		public EquipmentInfo()
+		{
+		}
+		public EquipmentInfo(string p_sResourceName, ItemCodex.ItemTypes p_enItemType)
+		{
+			this.sResourceName = p_sResourceName;
+			this.enItemType = p_enItemType;
+			// The description is looked up from the item type, so the type must already be
+			// registered in ItemCodex.
+			this.xItemDescription = ItemCodex.GetItemDescription(p_enItemType);
+		}
+		/// <summary>
+		/// Only two effects have text here; every other effect gives an empty string.
+		/// </summary>
+		public static string GetSpecialEffectString(EquipmentInfo.SpecialEffect enEffect)
+		{
+			string result = "";
+			if (enEffect == EquipmentInfo.SpecialEffect._Unique_StingerBonuses)
+			{
+				result = "Piercing Dash Charge Speed";
+			}
+			else if (enEffect == EquipmentInfo.SpecialEffect._Unique_ArcherApple)
+			{
+				result = "Mosmossa";
+			}
+			return result;
+		}
+		/// <summary>
+		/// Each stat is checked in turn and the last match wins. Stats with no case keep the
+		/// placeholder "Stat".
+		/// </summary>
+		public static string StatEnumAsString(EquipmentInfo.StatEnum en)
+		{
+			string result = "Stat";
+			if (en == EquipmentInfo.StatEnum.ASPD)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ASPD");
+			}
+			if (en == EquipmentInfo.StatEnum.ATK)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
+			}
+			if (en == EquipmentInfo.StatEnum.Crit)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit");
+			}
+			if (en == EquipmentInfo.StatEnum.CON)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CON");
+			}
+			if (en == EquipmentInfo.StatEnum.CSPD)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CSPD");
+			}
+			if (en == EquipmentInfo.StatEnum.DEF)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_DEF");
+			}
+			if (en == EquipmentInfo.StatEnum.EP)
+			{
+				// EP and HP use the max-value labels, not current-value ones.
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxEP");
+			}
+			if (en == EquipmentInfo.StatEnum.HP)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxHP");
+			}
+			if (en == EquipmentInfo.StatEnum.MATK)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MATK");
+			}
+			if (en == EquipmentInfo.StatEnum.ShldHP)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ShldHP");
+			}
+			if (en == EquipmentInfo.StatEnum.EPRegen)
+			{
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_EPRegenCooldownReduction");
+			}
+			if (en == EquipmentInfo.StatEnum.CritDMG)
+			{
+				// Crit damage has no label of its own, so it joins the Crit and DMG texts.
+				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit") + CAS.GetLibraryText("Menus", "InGameMenu_Stats_DMG");
+			}
+			return result;
+		}
+		public int GetStatChange(EquipmentInfo.StatEnum p_enStatToGet)
+		{
+			int result;
+			if (this.deniStatChanges.ContainsKey(p_enStatToGet))
+			{
+				result = this.deniStatChanges[p_enStatToGet];
+			}
+			else
+			{
+				result = 0;
+			}
+			return result;
+		}
+		/// <summary>
+		/// Works out the stat change from swapping xFrom for xTo, as a map from stat to delta.
+		/// Either side may be null. Example: ATK 5 to ATK 8 gives ATK +3.
+		/// </summary>
+		public static System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> GetItemComparison(EquipmentInfo xFrom, EquipmentInfo xTo)
+		{
+			System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> dictionary = new System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int>();
+			if (xFrom != null)
+			{
+				foreach (System.Collections.Generic.KeyValuePair<EquipmentInfo.StatEnum, int> current in xFrom.deniStatChanges)
+				{
+					// The old item's stats go in first as negatives, so the new item's values can
+					// be added on top.
+					dictionary[current.Key] = -current.Value;
+				}
+			}
+			if (xTo != null)
+			{
+				// When both items have the same type, the new side is skipped, so all that remains
+				// is the negated old stats.
+				if (xFrom == null || xTo.enItemType != xFrom.enItemType)
+				{
+					foreach (System.Collections.Generic.KeyValuePair<EquipmentInfo.StatEnum, int> current2 in xTo.deniStatChanges)
+					{
+						if (dictionary.ContainsKey(current2.Key))
+						{
+							System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> dictionary2;
+							EquipmentInfo.StatEnum key;
+							(dictionary2 = dictionary)[key = current2.Key] = dictionary2[key] + current2.Value;
+						}
+						else
+						{
+							dictionary[current2.Key] = current2.Value;
+						}
+					}
+					// The per-card ATK bonus is not in deniStatChanges, so it is added here from
+					// the number of cards in the album. Example: 10 cards at 2 per card gives +20
+					// ATK.
+					if (xTo != null && xTo.lenSpecialEffects.Contains(EquipmentInfo.SpecialEffect._Unique_ExtraDamagePerCard))
+					{
+						int num = (int)(CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count * SpellVariable.Get(SpellVariable.Handle.Equipment_AngelsThirst_ATKPerCard));
+						System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> dictionary2;
+						EquipmentInfo.StatEnum key;
+						(dictionary2 = dictionary)[key = EquipmentInfo.StatEnum.ATK] = dictionary2[key] + num;
+					}
+				}
+			}
+			// This mirrors the per-card bonus on the old item. It runs even when both types are
+			// the same, so the bonus is removed with nothing added back.
+			if (xFrom != null && xFrom.lenSpecialEffects.Contains(EquipmentInfo.SpecialEffect._Unique_ExtraDamagePerCard))
+			{
+				int num2 = (int)(CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count * SpellVariable.Get(SpellVariable.Handle.Equipment_AngelsThirst_ATKPerCard));
+				// The ATK read throws unless ATK has already been put in the map.
+				dictionary[EquipmentInfo.StatEnum.ATK] = dictionary[EquipmentInfo.StatEnum.ATK] - num2;
+			}
+			return dictionary;
+		}
+		/// <summary>
+		/// Removes the stats of a second item (xFrom) from an existing comparison, in place.
+		/// Missing keys start at 0, so no read throws.
+		/// </summary>
+		public static void AddFacegearToComparison(System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> xPangya, EquipmentInfo xFrom)
+		{
+			if (xFrom != null)
+			{
+				foreach (System.Collections.Generic.KeyValuePair<EquipmentInfo.StatEnum, int> current in xFrom.deniStatChanges)
+				{
+					if (!xPangya.ContainsKey(current.Key))
+					{
+						xPangya[current.Key] = 0;
+					}
+					System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> dictionary2;
+					EquipmentInfo.StatEnum key;
+					(dictionary2 = xPangya)[key = current.Key] = dictionary2[key] + -current.Value;
+				}
+			}
+		}
+		/// <summary>
+		/// Stored as ushort; the explicit values let the numbers stay fixed when entries are added.
+		/// </summary>
+		public enum SpecialEffect : ushort
+		{
+			_Unique_StingerBonuses = 0,
+			_Unique_ArcherApple = 1,
+			_Unique_WispShield_BetterProjectileReflect = 2,
+			_Unique_CrystalShield_PGDamageReduce01 = 3,
+			_Unique_CrystalShield_PGDamageReduce02 = 4,
+			_Unique_MissileControlUnit = 5,
+			_Unique_GoblinShoes_LessSlippery = 6,
+			_Unique_WinterShield_ColdGuard = 7,
+			_Unique_RedFlowerWhip_LongerPlantDurations = 8,
+			_Unique_RollerBlades_FasterChargeMovement = 9,
+			_Unique_IcePendant_StrongerIceSpells = 10,
+			_Unique_MushroomShield_SpawnShrooms = 11,
+			_Unique_GiantIcicle_ChillingTouch = 12,
+			_Unique_Pickaxe_InstantBreakEnvironment = 13,
+			_Unique_LightningGlove_StaticTouch = 14,
+			_Unique_CrystalPumps_MoveSlowWhileChargingMagic = 15,
+			_Unique_GasMask_PoisonResistance = 16,
+			_Unique_ExtraDamagePerCard = 17,
+			_Unique_Shiidu = 18,
+			_Unique_BladeOfEchoes_Cursed = 19,
+			_Unique_ThornWorm_ReturnDamage = 20,
+			_Unique_SailorHat_FasterChargeMovement = 21,
+			_Unique_AncientPendant_IncreasedChargeSpeed = 22,
+			_Unique_BarrelHat_BarrelShieldSynergy = 23,
+			_Unique_MagicBattery_EPRegOnCrit = 24,
+			_Unique_CameraShield_StunOnPG = 25,
+			_Unique_CameraLens_CritIncreaseOnPG = 26,
+			_Unique_SolemShield_LaserBlast = 27,
+			_Unique_LuckySeven_GuaranteedCrits = 28,
+			_Unique_CactusClub_SpawnThorns = 29,
+			_Unique_RecipeBook_LoosePages = 30,
+			_Unique_Pan_PotionRechargeIncrease = 31,
+			_Unique_GoldenEarrings_IncreasedGoldDrops = 32,
+			_Unique_SpectralBlindfold_TradeHPForEP = 33,
+			_Unique_CaptainBonesHead_Summon = 34,
+			_Unique_EmptyBottle_QuickerPotionRecharge = 35,
+			_Unique_RestlessSpirit_RandomMovementWhenIdle = 36,
+			_Unique_BugNet_BugCatcher = 37,
+			_Unique_SmashLight_BurningTouch = 38,
+			_Unique_BootsOfBloodthirst_HPDrainASPDBuff = 39,
+			_Unique_KobesTag_SummonCollar = 40,
+			_Unique_MysteryCube_RandomEffectOnBasicAttackHit = 41,
+			_Unique_MushroomSlippers_EPRegWhileBlinded = 42,
+			_Unique_SlimeFriend = 43,
+			_Unique_EvilEye_EyeLaser = 44,
+			_Unique_ThornMane_ThornWormTrail = 45,
+			_Unique_CogShield_EPRegenOnGuard = 46,
+			_Unique_SunShield_SpinningSun = 47,
+			_Unique_PlantBlade_IncreasedSeedDrops = 48
+		}
+		/// <summary>
+		/// Stored as a byte, so there is room for at most 256 stats.
+		/// </summary>
+		public enum StatEnum : byte
+		{
+			HP = 0,
+			MaxHP = 1,
+			EP = 2,
+			MaxEP = 3,
+			ATK = 4,
+			MATK = 5,
+			DEF = 6,
+			SDEF = 7,
+			ASPD = 8,
+			CSPD = 9,
+			Crit = 10,
+			CritDMG = 11,
+			CON = 12,
+			FireResist = 13,
+			IceResist = 14,
+			ElectricResist = 15,
+			DarkResist = 16,
+			EPRegen = 17,
+			ShldHP = 18,
+			CritVulnerabilityFlat = 19,
+			CritVulnerabilityMultiplier = 20,
+			DamageResistance = 21,
+			ATKMultiplier = 22,
+			DEFMultiplier = 23,
+			MATKMultiplier = 24,
+			ShldRegen = 25,
+			PLACEBO = 26,
+			FlatMoveSpeed = 27,
+			KnockbackResistance = 28
+		}
+	}
+}

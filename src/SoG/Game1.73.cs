@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Net.NetworkInformation;
+using System.Net.Sockets;
+using Lidgren.Network;
+using Steam = Steamworks.SteamAPI;
+using Steamworks;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace SoG
+{
+    public partial class Game1 : Microsoft.Xna.Framework.Game
+    {
+        /// <summary>
+        /// Picks a greeting from HP fraction and a random A/B/C variant, then opens the shop UI in
+        /// nurse-heal mode with the selection starting at current HP.
+        /// </summary>
+        public void _NPCInteraction_NurseMenu()
+        {
+            // Placeholder only; always overwritten by the text lookup below.
+            string Dialogue = "Lalala I am a nurse and I heal people for moneeeey~!";
+
+            // Casts to float so the division is not integer division; an iMaxHP of zero gives
+            // infinity or NaN here.
+            float HPFraction = (float)xLocalPlayer.xEntity.xBaseStats.iHP / (float)xLocalPlayer.xEntity.xBaseStats.iMaxHP;
+
+            // Next(3) yields 0, 1 or 2, mapped to variants A, B, C.
+            int RandomDialogue = CAS.RandomInVisual.Next(3);
+
+            string DialogueCode = "Dialogue";
+            string SubDialogue = "A";
+
+            if (RandomDialogue == 1)
+                SubDialogue = "B";
+
+            if (RandomDialogue == 2)
+                SubDialogue = "C";
+
+            // Above 90% HP uses the healthy line; from 30% to 90% keeps plain "Dialogue".
+            if (HPFraction > 0.9f)
+                    DialogueCode = "DialogueHealthy";
+
+            else if (HPFraction < 0.3f)
+            {
+                // Treated as poor when the affordable heal target is under 10 HP above current HP.
+                if (ShopMenu.NurseMenu.GetMaxHeal(xLocalPlayer.xInventory.GetMoney(), xGameSessionData.xRogueLikeSession.iHealedFromNurse, xLocalPlayer.xEntity.xBaseStats.iHP, xLocalPlayer.xEntity.xBaseStats.iMaxHP) - xLocalPlayer.xEntity.xBaseStats.iHP < 10)
+                    DialogueCode = "DialogueWoundedPoor";
+                else
+                    DialogueCode = "DialogueWounded";
+            }
+
+            // Key is built as Shop_ElmevoHealthcare_ + code + variant, e.g.
+            // "Shop_ElmevoHealthcare_DialogueWoundedB".
+            Dialogue = MiscTextLibrary_GetText("NoticesAndTips", "Shop_ElmevoHealthcare_" + DialogueCode + SubDialogue);
+
+            bool bFakedDialogue = false;
+
+            // The flag is set only when the looked-up key exists, and it is passed to OpenShop.
+            if(CAS.TranslationExists("NoticesAndTips", "Shop_ElmevoHealthcare_" + DialogueCode + SubDialogue))
+            {
+                bFakedDialogue = true;
+            }
+
+            this.xShopMenu.OpenShop(new List<ItemDescription>(), new List<Crafting.CraftSystem.DisplayRecipe>(), false, 
+                NPCCodex.NPCTypes.Halloween_Bishop, "Nurse", "Neutral", Dialogue, "Carpenter_ClientCheer", "shoptitle_perks", bFakedDialogue);
+            // These state flags are set after OpenShop, so they override anything it set.
+            this.xShopMenu.bInMenu = true;
+            this.xShopMenu.bInContentWindow = true;
+            this.xShopMenu.enCurrentMenu = ShopMenu.ShopType.NurseHeal;
+            this.xShopMenu.xNurseMenu.iSelectedHP = xLocalPlayer.xEntity.xBaseStats.iHP;
+        }
+
+        /// <summary>
+        /// Bets not listed below start no dialogue.
+        /// </summary>
+        public void _NPCInteraction_EnterBetmanDialogue()
+        {
+            if (xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet == RogueLikeMode.RoomBaseBets.SlowPlayers)
+            {
+                _Dialogue_EnterWorldDialogue("AMBet_SlowPlayers", false, "");
+            }
+            else if (xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet == RogueLikeMode.RoomBaseBets.ThirtySecClear)
+            {
+                _Dialogue_EnterWorldDialogue("AMBet_30secClear", false, "");
+            }
+            else if (xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet == RogueLikeMode.RoomBaseBets.NoDamageClear)
+            {
+                _Dialogue_EnterWorldDialogue("AMBet_NoDamageClear", false, "");
+            }
+            else if (xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet == RogueLikeMode.RoomBaseBets.MonstersRegenerate)
+            {
+                _Dialogue_EnterWorldDialogue("AMBet_MonstersRegenerate", false, "");
+            }
+            else if (xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet == RogueLikeMode.RoomBaseBets.DoubleMonsters)
+            {
+                _Dialogue_EnterWorldDialogue("AMBet_DoubleMonsters", false, "");
+            }
+            else if (xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet == RogueLikeMode.RoomBaseBets.DoubleDamage)
+            {
+                _Dialogue_EnterWorldDialogue("AMBet_MonsterDoubleDamage", false, "");
+            }
+        }
+    }
+}

@@ -1,0 +1,276 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SoG
+{
+	public partial class Game1 : Game
+	{
+		/// <summary>
+		/// Draws the multiplayer root box. At the Root level it shows Host, Join and Back. At the
+		/// HostEnterPass level it shows the password field with Start and Back. Any other level
+		/// draws only the empty content box.
+		/// </summary>
+		public void _Menu_MultiplayerRoot_Render(SpriteBatch spriteBatch)
+		{
+			float fCurrentMenuAlpha = xGlobalData.xMainMenuData.fCurrentMenuAlpha;
+			_Menu_RenderContentBox(spriteBatch, fCurrentMenuAlpha, new Rectangle(235, 189, 173, 138));
+			Color color = Color.Gray * 0.8f;
+			// Selection index 0 is Host, 1 is Join and 2 is Back. The selected entry is drawn
+			// white and the others are drawn in the dimmed gray.
+			if (xGlobalData.xMainMenuData.enMultiplayerLevel == GlobalData.MainMenu.MultiplayerLevel.Root)
+			{
+				if (xGlobalData.xMainMenuData.iMultiplayerRootSelection == 0)
+				{
+					spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_HostGame, new Vector2(274f, 217f) + new Vector2(48f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_HostGame), 1f, SpriteEffects.None, 0f);
+				}
+				else
+				{
+					spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_HostGame, new Vector2(274f, 217f) + new Vector2(48f, 7f), null, color * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_HostGame), 1f, SpriteEffects.None, 0f);
+				}
+				if (xGlobalData.xMainMenuData.iMultiplayerRootSelection == 1)
+				{
+					spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_JoinGame, new Vector2(276f, 242f) + new Vector2(45f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_JoinGame), 1f, SpriteEffects.None, 0f);
+				}
+				else
+				{
+					spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_JoinGame, new Vector2(276f, 242f) + new Vector2(45f, 7f), null, color * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_JoinGame), 1f, SpriteEffects.None, 0f);
+				}
+				if (xGlobalData.xMainMenuData.iMultiplayerRootSelection == 2)
+				{
+					_Menu_RenderButton(spriteBatch, new Vector2(291f, 274f) + new Vector2(30f, 14f), Color.White * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
+					// Both branches return, so the host-password branch below is reached only when
+					// the level is not Root.
+					return;
+				}
+				_Menu_RenderButton(spriteBatch, new Vector2(291f, 274f) + new Vector2(30f, 14f), color * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
+				return;
+			}
+			else if (xGlobalData.xMainMenuData.enMultiplayerLevel == GlobalData.MainMenu.MultiplayerLevel.HostEnterPass)
+			{
+				spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_SetPassword, new Vector2(260f, 211f) + new Vector2(60f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_SetPassword), 1f, SpriteEffects.None, 0f);
+				SpriteFont fontBase = this.fontBase;
+				string sInput = xTextInputMaster.lxActiveInputs["HostPassword"].sInput;
+				Vector2 value = new Vector2(323f, 252f);
+				// Selection 0 is the password field, 1 is Start and 2 is Back. The marker and the
+				// Enter notice are drawn only while the field is selected.
+				if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 0)
+				{
+					// This is the marker position: the left-top corner of the centred text,
+					// snapped to whole pixels so it lines up with the drawn string.
+					Vector2 value2 = value - Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f);
+					if (sInput == "")
+					{
+						// An empty string measures zero high, so without this the marker would sit
+						// at the text centre. Moving it up by half the height of "I" keeps it
+						// level with where typed text will appear.
+						value2.Y -= (float)((int)(fontBase.MeasureString("I").Y / 2f));
+					}
+					spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_PasswordBox, new Vector2(250f, 243f), null, Color.White * fCurrentMenuAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+					spriteBatch.DrawString(fontBase, sInput, value, Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f), 1f, SpriteEffects.None, 0f);
+					xTextInputMaster.lxActiveInputs["HostPassword"].RenderMarker(spriteBatch, value2, fontBase, Color.White * fCurrentMenuAlpha, 30U);
+					if (xInput_Menu.IgnoreMovementDuringTextInput)
+					{
+						string text = MiscTextLibrary_GetText("Menus", "MainMenu_PressEnter");
+						SpriteFont spriteFont = FontManager.Bold8Spacing1;
+						// The category font is used only when a translation exists. Otherwise the
+						// fixed Bold8Spacing1 font is kept.
+						if (CAS.TranslationExists("Menus", "MainMenu_PressEnter"))
+						{
+							spriteFont = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
+						}
+						// The notice text is trimmed to 200 pixels wide before it is measured, so
+						// the notice box never grows wider than that plus padding.
+						text = Utility.String_CutToSize(text, 200, spriteFont);
+						Vector2 vector = spriteFont.MeasureString(text);
+						// The notice is centred vertically on y = 248, beside the password box.
+						// For example, a 12 px tall text gives a box from y = 242 to 257.
+						_Menu_RenderNotice(spriteBatch, 1f, new Rectangle(424, 248 - (int)vector.Y / 2, (int)vector.X + 10, (int)vector.Y + 3), true);
+						_RenderMaster_RenderTextWithOutline(spriteFont, text, new Vector2(429f, (float)(251 - (int)vector.Y / 2)), Vector2.Zero, 1f, Color.White * fCurrentMenuAlpha, GlobalData.MainMenu.MainMenuOutlineBlue * 0.8f, false);
+					}
+				}
+				else
+				{
+					spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_PasswordBox, new Vector2(250f, 243f), null, color * fCurrentMenuAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+					spriteBatch.DrawString(fontBase, sInput, value, color * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f), 1f, SpriteEffects.None, 0f);
+				}
+				Color color2 = Color.White;
+				Texture2D texture2D = (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back;
+				Texture2D texture2D2 = (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start;
+				// These widths include 16 px of padding. They place Start left of x = 320 and Back
+				// right of it, with a 4 px extra gap on each side.
+				int num = texture2D.Width + 16;
+				int num2 = texture2D2.Width + 16;
+				if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 1)
+				{
+					color2 = Color.White;
+				}
+				else
+				{
+					color2 = color;
+				}
+				_Menu_RenderButton(spriteBatch, new Vector2((float)(320 - num2 / 2 - 4), 288f), color2 * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start);
+				if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 2)
+				{
+					color2 = Color.White;
+				}
+				else
+				{
+					color2 = color;
+				}
+				_Menu_RenderButton(spriteBatch, new Vector2((float)(320 + num / 2 + 4), 288f), color2 * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
+			}
+		}
+
+		/// <summary>
+		/// Draws the client join box, which holds the address or password field, the list of saved
+		/// LAN servers, Start and Back, and the connection message.
+		/// </summary>
+		public void _Menu_MultiplayerClientEnterIP_Render(SpriteBatch spriteBatch)
+		{
+			float fCurrentMenuAlpha = xGlobalData.xMainMenuData.fCurrentMenuAlpha;
+			int num = 134;
+			if (enNetworkType == NetworkType.LAN && xGlobalData.lxSavedIPs.Count > 0)
+			{
+				// The box grows by 38 px for the list header plus 15 px per saved server. For
+				// example, 2 servers give 134 + 38 + 30 = 202, so the box spans y = 79 to 281 and
+				// stays centred on y = 180.
+				num += 38 + 15 * xGlobalData.lxSavedIPs.Count;
+			}
+			Rectangle rectangle = new Rectangle(235, 180 - num / 2, 174, num);
+			_Menu_RenderContentBox(spriteBatch, fCurrentMenuAlpha, rectangle);
+			// The anchor is measured from the box bottom, so the field and buttons keep their
+			// place. The server list grows upward through the negative offsets below.
+			Vector2 value = new Vector2((float)(rectangle.Left + 10), (float)(rectangle.Bottom - 157));
+			Color color = Color.Gray * 0.8f;
+			if (xGlobalData.xMainMenuData.enClientJoinLevel == GlobalData.MainMenu.ClientJoinLevel.EnterIP)
+			{
+				spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_EnterIP, value + new Vector2(39f, 42f) + new Vector2(36f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_EnterIP), 1f, SpriteEffects.None, 0f);
+			}
+			else
+			{
+				spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_EnterPassword, value + new Vector2(7f, 42f) + new Vector2(70f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_EnterPassword), 1f, SpriteEffects.None, 0f);
+			}
+			if (enNetworkType == NetworkType.LAN)
+			{
+				if (xGlobalData.lxSavedIPs.Count > 0)
+				{
+					// The header rises 15 px for each saved server so that it stays just above the
+					// topmost entry.
+					spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_PreviousServers, value + new Vector2(2f, (float)(10 - 15 * xGlobalData.lxSavedIPs.Count)) + new Vector2(74f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_PreviousServers), 1f, SpriteEffects.None, 0f);
+				}
+				SpriteFont fontItemSorting = InGameMenu.fontItemSorting;
+				for (int i = 0; i < xGlobalData.lxSavedIPs.Count; i++)
+				{
+					// Saved servers use selection indices 3 and up, after the field (0), Start (1)
+					// and Back (2). Entry i is drawn 15 px higher than entry i - 1.
+					if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 3 + i)
+					{
+						// A shadow copy is drawn first at 35% alpha, one pixel right and down, and
+						// the crisp text is drawn over it.
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, value + new Vector2(81f, (float)(-15 * i + 25 + 1)), Color.White * fCurrentMenuAlpha * 0.35f, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, value + new Vector2(80f, (float)(-15 * i + 25)), Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+					}
+					else
+					{
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, value + new Vector2(81f, (float)(-15 * i + 25 + 1)), color * fCurrentMenuAlpha * 0.35f, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, value + new Vector2(80f, (float)(-15 * i + 25)), color * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+					}
+				}
+			}
+			SpriteFont fontBase = this.fontBase;
+			string sInput = xTextInputMaster.lxActiveInputs["ClientInput"].sInput;
+			Vector2 vector = value + new Vector2(5f, 73f);
+			Vector2 value2 = vector + new Vector2(73f, 9f);
+			if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 0)
+			{
+				Vector2 value3 = value2 - Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f);
+				if (sInput == "")
+				{
+					value3.Y -= (float)((int)(fontBase.MeasureString("I").Y / 2f));
+				}
+				spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_PasswordBox, vector, null, Color.White * fCurrentMenuAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+				spriteBatch.DrawString(fontBase, sInput, value2, Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f), 1f, SpriteEffects.None, 0f);
+				xTextInputMaster.lxActiveInputs["ClientInput"].RenderMarker(spriteBatch, value3, fontBase, Color.White * fCurrentMenuAlpha, 30U);
+			}
+			else
+			{
+				spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_PasswordBox, vector, null, color * fCurrentMenuAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+				spriteBatch.DrawString(fontBase, sInput, value2, color * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f), 1f, SpriteEffects.None, 0f);
+			}
+			Color color2 = Color.White;
+			Texture2D texture2D = (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back;
+			Texture2D texture2D2 = (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start;
+			int num2 = texture2D.Width + 16;
+			int num3 = texture2D2.Width + 16;
+			// With no saved list, the buttons sit at y = 208. With a list, they keep the same
+			// distance from the box bottom because the 38 px header part is taken back out.
+			float num4 = (float)(74 + num);
+			if (enNetworkType == NetworkType.LAN && xGlobalData.lxSavedIPs.Count > 0)
+			{
+				num4 -= 38f;
+			}
+			if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 1)
+			{
+				color2 = Color.White;
+			}
+			else
+			{
+				color2 = color;
+			}
+			_Menu_RenderButton(spriteBatch, new Vector2((float)(322 - num3 / 2 - 4), num4), color2 * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start);
+			if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 2)
+			{
+				color2 = Color.White;
+			}
+			else
+			{
+				color2 = color;
+			}
+			_Menu_RenderButton(spriteBatch, new Vector2((float)(322 + num2 / 2 + 4), num4), color2 * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
+			// An empty message draws no notice at all.
+			if (xGlobalData.xMainMenuData.sClientConnectMessage != "")
+			{
+				Vector2 value4 = value + new Vector2(170f, 82f);
+				// Level 0 shows the message as a text notice and level 1 shows a spinner with the
+				// message. Other values draw nothing.
+				if (xGlobalData.xMainMenuData.iClientConnectLevel == 0)
+				{
+					string text = xGlobalData.xMainMenuData.sClientConnectMessage;
+					text = Utility.String_CutToSize(text, 200, fontBase);
+					int num5 = (int)fontBase.MeasureString(text).Y + 10;
+					int num6 = (int)fontBase.MeasureString(text).X + 16;
+					// While text input is active, the press-Enter notice is drawn in place of the
+					// connect message, and the method returns early.
+					if (xInput_Menu.IgnoreMovementDuringTextInput)
+					{
+						string text2 = MiscTextLibrary_GetText("Menus", "MainMenu_PressEnter");
+						SpriteFont spriteFont = FontManager.Bold8Spacing1;
+						if (CAS.TranslationExists("Menus", "MainMenu_PressEnter"))
+						{
+							spriteFont = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
+						}
+						text2 = Utility.String_CutToSize(text2, 200, spriteFont);
+						Vector2 vector2 = spriteFont.MeasureString(text2);
+						_Menu_RenderNotice(spriteBatch, 1f, new Rectangle(424, (int)value4.Y - (int)vector2.Y / 2, (int)vector2.X + 10, (int)vector2.Y + 3), true);
+						_RenderMaster_RenderTextWithOutline(spriteFont, text2, new Vector2(429f, (float)((int)value4.Y + 3 - (int)vector2.Y / 2)), Vector2.Zero, 1f, Color.White * fCurrentMenuAlpha, GlobalData.MainMenu.MainMenuOutlineBlue * 0.8f, false);
+						return;
+					}
+					_Menu_RenderNotice(spriteBatch, fCurrentMenuAlpha, new Rectangle((int)value4.X, (int)value4.Y - num5 / 2, num6, num5), true);
+					spriteBatch.DrawString(fontBase, text, value4 + new Vector2(8f, 0f), Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(new Vector2(0f, fontBase.MeasureString(text).Y / 2f)), 1f, SpriteEffects.None, 0f);
+					return;
+				}
+				else if (xGlobalData.xMainMenuData.iClientConnectLevel == 1)
+				{
+					int num7 = 50;
+					int num8 = 100;
+					_Menu_RenderNotice(spriteBatch, fCurrentMenuAlpha, new Rectangle((int)value4.X, (int)value4.Y - num7 / 2, num8, num7), true);
+					// The spinner makes one full turn every 60 update ticks. For example, tick 75
+					// gives 15/60 of a turn, which is π/2. It pivots at (20, 20).
+					spriteBatch.Draw(xGlobalData.xMainMenuData.txLoadingCircle, value4 + new Vector2(53f, -8f), null, color * fCurrentMenuAlpha, (float)(StateMaster.iGlobalUpdateTicks % 60U) / 60f * 2f * 3.14159274f, new Vector2(20f, 20f), 1f, SpriteEffects.None, 0f);
+					spriteBatch.DrawString(fontBase, xGlobalData.xMainMenuData.sClientConnectMessage, value4 + new Vector2(53f, 16f), Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(xGlobalData.xMainMenuData.sClientConnectMessage) / 2f), 1f, SpriteEffects.None, 0f);
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace SoG
+{
+    /// <summary>
+    /// Has no members.
+    /// </summary>
+    public class ItemContainer
+    {
+    }
+}

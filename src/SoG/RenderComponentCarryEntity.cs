@@ -1,0 +1,9 @@
+using Lidgren.Network;
+
+namespace SoG
+{
+	public class RenderComponentCarryEntity : IEntity
+	{
+		public RenderComponent xRenderComponent;
+	}
+}

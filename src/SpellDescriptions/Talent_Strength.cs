@@ -1,0 +1,71 @@
+using System.Linq;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SpellDescriptions
+{
+    /// <summary>
+    /// Talent entry for Strength. It is capped at 5 and previews an ATK bonus as a percentage.
+    /// </summary>
+    public class Talent_Strength : SoG.SpellDescription
+    {
+        public Talent_Strength() 
+        {
+            // Here the name and flavor use literal keys. They must stay equal to the handles
+            // assigned below, which repeat the same strings.
+            sFullName = SoG.Program.game.MiscTextLibrary_GetText("Spells", "Talent_Strength_Name");
+            sDescription = SoG.Program.game.MiscTextLibrary_GetText("Spells", "Talent_Strength_Flavor");
+            txSmallIcon = SoG.Program.GetTheGame().Content.Load<Texture2D>("GUI/InGameMenu/Skills/Talents/Icons/melee_strength");
+            enSpellType = SoG.SpellCodex.SpellTypes._Talent_Strength;
+            // The detailed description uses a shared text key, not one specific to this talent.
+            sDetailedDescription = SoG.Program.game.MiscTextLibrary_GetText("Spells", "PiercingDashBasic");
+
+            bEquippable = false;
+            bImplemented = true;
+
+            sNameLibraryHandle = "Talent_Strength_Name";
+            sFlavorLibraryHandle = "Talent_Strength_Flavor";
+
+            // With a span of 5, levels 1 to 4 preview the next level and level 5 shows only the
+            // current total.
+            abyTierSpans = new byte[] { 5 };
+        }
+
+        public override string GetSkillupPreview(SoG.PlayerView xPlayer, int iLevel) {
+
+            SoG.SpellVariable.Handle sh = SoG.SpellVariable.Handle.Talent_Strength_ATKIncrease;
+            // The label is the ATK text followed by the bonus word, joined with a space in every
+            // branch.
+            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
+            string text2 = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
+            if (iLevel == 0)
+            {
+                // Level 0 shows a step from "0 %" to one level's bonus.
+                return text + " " + text2 + "\n  0 % > " + SoG.SpellVariable.Get(sh) + " %";
+            }
+            // With 3 per level and iLevel 4, this prints "12 % > 15 %".
+            if (iLevel < abyTierSpans[0])
+            {
+                return string.Concat(new object[]
+                {
+                    text,
+                    " ",
+                    text2,
+                    "\n  ",
+                    (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                    " % > ",
+                    (float)SoG.SpellVariable.Get(sh) * (float)(iLevel + 1),
+                    " %"
+                });
+            }
+            return string.Concat(new object[]
+            {
+                text,
+                " ",
+                text2,
+                "\n  ",
+                (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                " %"
+            });
+        }
+    }
+}
