@@ -719,7 +719,7 @@ namespace Bagmen
                 (xReturn.xBehaviour as Behaviours.BunnyAI).bAggro = true;
                 (xReturn.xBehaviour as Behaviours.BunnyAI).fFurthestAllowedDistance = 500;
             }
-            else if (en == SoG.EnemyCodex.EnemyTypes.Slime)
+            else if (en == SoG.EnemyCodex.EnemyTypes.GreenSlime)
                 (xReturn.xBehaviour as Behaviours.SlimeAI).fFurthestAllowedDistance = 500;
             else if (en == SoG.EnemyCodex.EnemyTypes.Bee)
                 (xReturn.xBehaviour as Behaviours.BeeAI).fAggroDistance = 500;

@@ -774,7 +774,7 @@ namespace Bagmen
                 (xLol.xBehaviour as Behaviours.BunnyAI).bAggro = true;
                 (xLol.xBehaviour as Behaviours.BunnyAI).fFurthestAllowedDistance = 500f;
             }
-            else if (en == EnemyCodex.EnemyTypes.Slime)
+            else if (en == EnemyCodex.EnemyTypes.GreenSlime)
             {
                 (xLol.xBehaviour as Behaviours.SlimeAI).fFurthestAllowedDistance = 500f;
             }

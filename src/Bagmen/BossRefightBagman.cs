@@ -195,7 +195,7 @@ namespace Bagmen
             }
 
             int iSourceLevel = xEnemy.xBaseStats.iLevel;
-            if (xEnemy.xEnemyDescription.enCategory == EnemyDescription.EnemyCategory.Monster)
+            if (xEnemy.xEnemyDescription.enCategory == EnemyDescription.Category.Normal)
             {
                 if (iSourceLevel < 10) iSourceLevel += (10 - iSourceLevel) / 2;
 

@@ -208,7 +208,7 @@ namespace Bagmen
                 this.bCheckedCards = true;
                 int num = 0;
                 int count = SoG.CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count;
-                if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Offline)
+                if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.LocalOnly)
                 {
                     num = count;
                 }

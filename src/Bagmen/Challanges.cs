@@ -43,7 +43,7 @@ namespace Bagmen
 
             KillEnemies();
 
-            RogueLikeZone rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             // Counted before the network message, so both server and clients that run Victory
             // increment their own local stats.
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
@@ -187,7 +187,7 @@ namespace Bagmen
             if (bOpened)
                 return;
 
-            RogueLikeZone rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
 
             Vector2 v2 = v2SpawnItemAt;
@@ -320,7 +320,7 @@ namespace Bagmen
                 return;
             // The grade argument is ignored; every clear here scores as S.
             enGrade = GameSessionData.ArcadeGrade.S;
-            RogueLikeZone rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++; 
             
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
@@ -456,7 +456,7 @@ namespace Bagmen
 
             enGrade = GameSessionData.ArcadeGrade.S;
 
-            RogueLikeZone rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
@@ -592,7 +592,7 @@ namespace Bagmen
                 SendNetworkInstruction(0);
             }
 
-            RogueLikeZone rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room rZoneData = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
 
             Vector2 v2 = v2SpawnItemAt;

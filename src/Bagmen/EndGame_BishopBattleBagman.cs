@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Bagmen.Behaviours;
-using Bagmen.Watchers;
+using Behaviours;
+using Watchers;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;

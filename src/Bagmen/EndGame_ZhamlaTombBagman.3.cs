@@ -5,16 +5,10 @@ namespace Bagmen{
 	{
         #region Good Ending Variables
 
-        class CatalystVisuals{
+        partial class CatalystVisuals{
             public SoG.SortedAnimated xAnim;
             public int iIndex;
             public bool bDestroyed = false;
-
-            public CatalystVisuals(SoG.SortedAnimated xAnim, int iIndex, bool bDestroyed=false){
-                this.xAnim = xAnim;
-                this.iIndex = iIndex;
-                this.bDestroyed = bDestroyed;
-            }
         }
 
         #endregion

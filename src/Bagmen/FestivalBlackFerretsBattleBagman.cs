@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using Bagmen.Behaviours;
+using Behaviours;
 using SoG;
 
 namespace Bagmen

@@ -736,7 +736,7 @@ namespace Bagmen
         {
             // Only the striking player records and broadcasts the result, and only when a network
             // session is active. Observers and offline play go straight to the strike animation.
-            if (bIsObserver == false && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.None)
+            if (bIsObserver == false && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
             {
                 
                 if (iCurrentPlayerTry == 0)

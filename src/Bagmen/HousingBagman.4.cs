@@ -479,7 +479,7 @@ namespace Bagmen
             List<HousingItem> lxFurniture = xThisHouse.dixLoadedHousingItems.Values.ToList<HousingItem>();
             for (int x = 0; x < lxFurniture.Count; x++)
             {
-                if (lxFurniture[x].enItemCategory != ItemCodex.ItemTypes.FurnitureNormal)
+                if (lxFurniture[x].enItemCategory != HousingItem.Category.Furniture)
                 {
                     lxFurniture.RemoveAt(x--);
                 }

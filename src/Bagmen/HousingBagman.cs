@@ -67,25 +67,8 @@ namespace Bagmen
         private int iHouseHeightSettings;
 
 
-        enum MenuLevel
-        {
-            Top,
-            Content
-        }
         private MenuLevel enMenuLevel;
 
-        public enum MenuCategory
-        {
-            Settings,
-            Carpets,
-            Chairs,
-            Decorations,
-            Bigstuff,
-            Floors,
-            Surfaces,
-            WallDecorations,
-            WallPapers
-        }
         private MenuCategory enMenuCategory;
 
         private HousingItem.Category enSelectorMode;

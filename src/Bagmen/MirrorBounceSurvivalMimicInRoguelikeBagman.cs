@@ -12,7 +12,6 @@ using SoG.Lighting;
 using Microsoft.Xna.Framework.Net; 
 using Microsoft.Xna.Framework.GamerServices;
 using Color = Microsoft.Xna.Framework.Color;
-using StoryTime;
 using Rectangle = Microsoft.Xna.Framework.Rectangle;
 using String = System.String;
 #endregion

@@ -295,7 +295,7 @@ namespace Bagmen
                     // In single player the bird NPC is spawned only when both the chicken is above
                     // y 675 and the local player is above y 465. The xBirdie null check limits
                     // this to one spawn.
-                    if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.None)
+                    if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         if (xBirdie == null && xChicken.xTransform.v2Pos.Y < 675 && SoG.CAS.LocalPlayer.xEntity.xTransform.v2Pos.Y < 465)
                         {

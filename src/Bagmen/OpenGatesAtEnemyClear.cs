@@ -199,7 +199,7 @@ namespace Bagmen
                     // cleared here.
                     Program.game.xGameSessionData.xRogueLikeSession.xCurrentRunMetaData.byMemoryEditSuspected |= Program.game._RogueLike_CheckForMemEd();
                     Program.game.xGameSessionData.xRogueLikeSession.xCurrentRunMetaData.byMemoryEditSuspectedPart2 |= Program.game._RogueLike_CheckForMemEd2();
-                    if (CAS.RogueLikeSession.xCurrentRunMetaData.byMemoryEditSuspected != 0 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.NotNetworking)
+                    if (CAS.RogueLikeSession.xCurrentRunMetaData.byMemoryEditSuspected != 0 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                         {

@@ -39,7 +39,7 @@ namespace Bagmen {
             this.bHasSeenVictoryOrDefeat = true;
             enGrade = SoG.GameSessionData.ArcadeGrade.S;
 
-            SoG.RogueLikeMap.RogueLikeRoomBlueprint rogueLikeRoomBlueprint = SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            SoG.RogueLikeMode.Room rogueLikeRoomBlueprint = SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
 
             SoG.Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
 

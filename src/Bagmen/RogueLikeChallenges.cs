@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SoG;
 using Microsoft.Xna.Framework;
-using Bagmen.Watchers;
+using Watchers;
 using Bagmen.Effects;
 using Bagmen;
 
@@ -39,7 +39,7 @@ namespace Bagmen
             enGrade = GameSessionData.ArcadeGrade.S;
 
             ///spawning stuff
-            RogueLikeMap.FloorRoom xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
 
 
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
@@ -336,7 +336,7 @@ namespace Bagmen
             enGrade = GameSessionData.ArcadeGrade.S;
 
             ///spawning stuff
-            RogueLikeMap.FloorRoom xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
 
 
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
@@ -568,7 +568,7 @@ namespace Bagmen
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
 
             ///spawning stuff
-            RogueLikeMap.FloorRoom xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
 
 
 
@@ -731,7 +731,7 @@ namespace Bagmen
             Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
 
             ///spawning stuff
-            RogueLikeMap.FloorRoom xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            RogueLikeMode.Room xRoom = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
 
 
 

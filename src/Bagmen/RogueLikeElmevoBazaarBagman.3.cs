@@ -6,30 +6,9 @@ using SoG;
 namespace Bagmen
 {
 
-		public class RogueLikeElmevoBazaarBagman : Bagman
+		public partial class RogueLikeElmevoBazaarBagman : Bagman
 		{
 
-			public StaticEnvironment xElevator;
-			public Vector2 v2BazaarOffset;
-
-
-			public int iElevatorState;
-			public int iElevatorCounter;
-
-			public int iCloudCounter;
-			public int iCloudState;
-
-			public int iElmevoCutsceneState;
-			public int iElmevoCutsceneCounter;
-			public int iElmevoCutsceneVersion;
-			private List<_Effect_MovingAnimated> lxElmevoPieces;
-			private SortedAnimated xElmevoEndHand;
-			private OutlineTextRenderComponent xTextRC_AndHisNameShallBe;
-			private OutlineTextRenderComponent xTextRC_ZhamlaMeer;
-			/// <summary>
-			/// cached
-			/// </summary>
-			public List<StaticRenderComponent> lxClouds;
 
 			private class StateAndCount
 			{
@@ -47,10 +26,6 @@ namespace Bagmen
 
 			}
 
-			private Dictionary<string, StateAndCount> dsxArbitraryCounters;
-			public Dictionary<string, float> dsfArbitraryValues;
-
-			private RectangleRenderComponent rcDarkness;
 
 			public void CreateElmevoOverlayFingers()
 			{

@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using SoG;
 using SoG.Watchers;
+using Watchers;
 
 using Color = Microsoft.Xna.Framework.Color;
 using SoundEffect = Microsoft.Xna.Framework.Audio.SoundEffect;

@@ -114,11 +114,11 @@ namespace Bagmen
             xStatue = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(555, 312), 0, denxAnims));
             xStatue.bDestroyAtEnd = false;
 
-            if (CAS.Flags.Contains(FlagCodex._Event_SlimeAltar_GoneToBloomIsland))
+            if (CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_GoneToBloomIsland))
             {
                 xStatue.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 
-                if (!CAS.Flags.Contains(FlagCodex._Event_SlimeAltar_BlobIslandStarted))
+                if (!CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_BlobIslandStarted))
                 {
                     denxAnims = new Dictionary<ushort, Animation>();
 
@@ -142,9 +142,9 @@ namespace Bagmen
             CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/Green");
             CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/Orange");
 
-            if (!CAS.Flags.Contains(FlagCodex._Event_SlimeAltar_GoneToBloomIsland))
+            if (!CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_GoneToBloomIsland))
             {
-                if (CAS.Flags.Contains(FlagCodex._Event_SlimeAltar_PutGreenGoo))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_PutGreenGoo))
                 {
                     PlaceGoo(Color.Green, true);
                 }
@@ -159,7 +159,7 @@ namespace Bagmen
                     xExamineTrigGreen.MakeIconSorted();
                 }
 
-                if (CAS.Flags.Contains(FlagCodex._Event_SlimeAltar_PutBlueGoo))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_PutBlueGoo))
                 {
                     PlaceGoo(Color.Blue, true);
                 }
@@ -177,7 +177,7 @@ namespace Bagmen
                     xExamineTrigBlue.MakeIconSorted();
                 }
 
-                if (CAS.Flags.Contains(FlagCodex._Event_SlimeAltar_PutRedGoo))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_PutRedGoo))
                 {
                     PlaceGoo(Color.Red, true);
                 }
@@ -191,7 +191,7 @@ namespace Bagmen
                     
                     xExamineTrigRed.MakeIconSorted();
                 }
-                if (CAS.Flags.Contains(FlagCodex._Event_SlimeAltar_PutOrangeGoo))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_PutOrangeGoo))
                 {
                     PlaceGoo(Color.Orange, true);
                 }
@@ -235,7 +235,7 @@ namespace Bagmen
                 {
                     fFinaliseFunc = new Utility.BaseFunction(PlaceGreenGoo);
                     v2Pos = new Vector2(516, 318);
-                    CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutGreenGoo);
+                    CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutGreenGoo);
                     // The examine icon and the dialogue trigger are switched off by clearing their
                     // collision layers, so the filled slot stops prompting. These fields are set
                     // only when OnAdd found the slot empty. A colour whose flag was already set at
@@ -248,7 +248,7 @@ namespace Bagmen
                 {
                     fFinaliseFunc = new Utility.BaseFunction(PlaceBlueGoo);
                     v2Pos = new Vector2(531, 333);
-                    CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutBlueGoo);
+                    CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutBlueGoo);
 
                     xExamineTrigBlue.Cancel();
                     xExamineTrigBlue.colHitbox.ibitLayers = 0;
@@ -261,7 +261,7 @@ namespace Bagmen
                     fFacing = 3;
                     fFinaliseFunc = new Utility.BaseFunction(PlaceRedGoo);
                     v2Pos = new Vector2(582, 333);
-                    CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutRedGoo);
+                    CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutRedGoo);
 
                     xExamineTrigRed.Cancel();
                     xExamineTrigRed.colHitbox.ibitLayers = 0;
@@ -272,7 +272,7 @@ namespace Bagmen
                     fFinaliseFunc = new Utility.BaseFunction(PlaceOrangeGoo);
                     v2Pos = new Vector2(595, 315);
                     fFacing = 3;
-                    CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutOrangeGoo);
+                    CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutOrangeGoo);
 
                     xExamineTrigOrange.Cancel();
                     xExamineTrigOrange.colHitbox.ibitLayers = 0;
@@ -322,7 +322,7 @@ namespace Bagmen
             {
                 Boolean bComplete = true;
 
-                List<FlagCodex.FlagID> lsIDs = new List<FlagCodex.FlagID>() { FlagCodex._Event_SlimeAltar_PutBlueGoo, FlagCodex._Event_SlimeAltar_PutOrangeGoo, FlagCodex._Event_SlimeAltar_PutRedGoo, FlagCodex._Event_SlimeAltar_PutGreenGoo };
+                List<FlagCodex.FlagID> lsIDs = new List<FlagCodex.FlagID>() { FlagCodex.FlagID._Event_SlimeAltar_PutBlueGoo, FlagCodex.FlagID._Event_SlimeAltar_PutOrangeGoo, FlagCodex.FlagID._Event_SlimeAltar_PutRedGoo, FlagCodex.FlagID._Event_SlimeAltar_PutGreenGoo };
                 foreach (FlagCodex.FlagID fidCheck in lsIDs)
                 {
                     if (!CAS.Flags.Contains(fidCheck))
@@ -451,7 +451,7 @@ namespace Bagmen
             xFinishEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
 
             FlagInteractionTrigger fit = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._Misc_BigQuestion_Map15_Red, Vector2.Zero) as FlagInteractionTrigger;
-            fit.SetInfo(new BoxCollider(new Rectangle(545, 306, 21, 18)), 0, FlagCodex._Event_SlimeAltar_WeaponTaken);
+            fit.SetInfo(new BoxCollider(new Rectangle(545, 306, 21, 18)), 0, FlagCodex.FlagID._Event_SlimeAltar_WeaponTaken);
             fit.bIsPlate = false;
             fit.bEnforceDirection = false;
             // Clients only forward the take interaction and do not act on it locally. The trigger
@@ -489,7 +489,7 @@ namespace Bagmen
 
             // This flag makes the next OnAdd skip the slots and show the finished statue. Whether
             // the staff is offered again depends only on _Event_SlimeAltar_BlobIslandStarted.
-            CAS.Flags.Add(FlagCodex._Event_SlimeAltar_GoneToBloomIsland);
+            CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_GoneToBloomIsland);
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
                 SendNetworkInstruction(1);
@@ -499,22 +499,22 @@ namespace Bagmen
         public void PlaceRedGoo()
         {
             PlaceGoo(Color.Red);
-            CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutRedGoo);
+            CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutRedGoo);
         }
         public void PlaceBlueGoo()
         {
             PlaceGoo(Color.Blue);
-            CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutBlueGoo);
+            CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutBlueGoo);
         }
         public void PlaceGreenGoo()
         {
             PlaceGoo(Color.Green);
-            CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutGreenGoo);
+            CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutGreenGoo);
         }
         public void PlaceOrangeGoo()
         {
             PlaceGoo(Color.Orange);
-            CAS.Flags.Add(FlagCodex._Event_SlimeAltar_PutOrangeGoo);
+            CAS.Flags.Add(FlagCodex.FlagID._Event_SlimeAltar_PutOrangeGoo);
         }
     }
 }

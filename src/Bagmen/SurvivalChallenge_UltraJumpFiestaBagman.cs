@@ -46,7 +46,7 @@ namespace Bagmen
             this.rand = new Random( iRandSeed );
             this.bActive = true;
 
-            SoG.Room xCurRoom = SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            SoG.RogueLikeMode.Room xCurRoom = SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             Vector2 v2Pos = new Vector2( 320, 150 );
 
             xOwner = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated(

@@ -4,7 +4,7 @@ using System.Linq;
 using SoG;
 using Watchers;
 using Microsoft.Xna.Framework.Graphics;
-using SoG.Level;
+using static SoG.Level;
 using Bagmen;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;

@@ -8,16 +8,8 @@ namespace Bagmen
     /// six steps, 1 fades it out, 3 holds the bottle, 4 waits before resuming the cutscene, and 2
     /// waits for the animation to reach frame 0.
     /// </summary>
-    public class TaiMing_Zone02 : Bagman
+    public partial class TaiMing_Zone02 : Bagman
     {
-        public SoG.NPC xGhostBranDi;
-
-        public int iGhostBranDiState;
-
-        public int iGhostBranDiCounter;
-
-        public SoG.SortedAnimated xFloatingRumBottle;
-
         /// <summary>
         /// Shifts every named NPC by the same large offset, so the hand-placed layout keeps its
         /// shape but sits away from the normal scene.

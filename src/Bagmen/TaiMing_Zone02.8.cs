@@ -8,7 +8,7 @@ namespace Bagmen
     /// Holds the scenery lists for this area; no behaviour is defined here, so other code fills and
     /// reads these lists.
     /// </summary>
-    public class TaiMing_Zone02 : Bagman
+    public partial class TaiMing_Zone02 : Bagman
     {
         public List<RenderComponent> lrcGroundToHide = new List<RenderComponent>();
         public List<SortedAnimated> lxWormBattleSpearFence = new List<SortedAnimated>();

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SoG;
-using SoG.Level;
-using Bagmen.Behaviours;
-using Bagmen.Watchers;
+using static SoG.Level;
+using Behaviours;
+using Watchers;
 using Microsoft.Xna.Framework;
 
 namespace Bagmen

@@ -608,15 +608,15 @@ namespace Behaviours
             this.OnUpdate();
             // The dr flag stops the extra OnUpdate from starting yet another catch-up step inside
             // itself, so each client update runs at most two steps.
-            if (iClientDelayToCover > 0 && this.dr == false)
+            if (iClientDelayToCover > 0 && this.dp == false)
             {
-                this.dr = true;
+                this.dp = true;
 
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
 
                 iClientDelayToCover--;
-                this.dr = false;
+                this.dp = false;
             }
         }
         public void CreateChatBubble(string sText)

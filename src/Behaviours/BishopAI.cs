@@ -274,7 +274,7 @@ namespace Behaviours
             xTargetIndicator.xRenderComponent.fVirtualHeight = 100;
 
             // The indicator is removed from rendering when there is no network role.
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Null)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                 xTargetIndicator.xRenderComponent.Unregister();
 
             float fJavelinHeight = 16;

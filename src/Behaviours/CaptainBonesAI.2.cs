@@ -61,7 +61,7 @@ namespace Behaviours
             xTargetIndicator.xRenderComponent.fVirtualHeight = 100f;
             // In a game with no network connection the marker's render component is unregistered,
             // so it never draws there. This is what limits the marker to network games.
-            if (CAS.NetworkRole == NetworkRole.DISCONNECTED) { xTargetIndicator.xRenderComponent.Unregister(); }
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client) { xTargetIndicator.xRenderComponent.Unregister(); }
 
 
             // A new dictionary is needed here so that the head's animations are not written into

@@ -11,32 +11,6 @@ namespace Behaviours
 {
 	public partial class CaptainBonesAI : EnemyBehaviour
 	{
-		public enum Action
-		{
-			WAIT,
-			RUN_CROSS,
-			RUN_FIRE_SKULL,
-			TELESTOMP,
-			SMASH,
-			PINWHEEL_FIRE,
-			GHOST_SPAWN,
-			SEPARATE_HEAD,
-			MID_ATTACK,
-			DASH_ATTACK,
-			TORNADO,
-			SUMMON_CHAIN,
-			BALL_EXPLOSION,
-			VX_SPIN,
-			ATK_IMMEDIATE,
-			SWORD_SWAP,
-			FIRE_BREATH,
-			NormalAttack,
-			TELESTOMP_WITH_ATTACK,
-			SMASH_WITH_ATTACK,
-			GHOST_BAR_SHAPE,
-			NONE
-		}
-
 		public int iCounter;
 		public int iTimeInBattle;
         /// <summary>

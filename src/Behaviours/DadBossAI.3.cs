@@ -41,7 +41,7 @@ namespace Behaviours
         /// <param name="iDelay">The delay threshold reached.</param>
         public void SetWorstClientDelay(int iDelay)
         {
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Offline)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
             {
                 return;
             }

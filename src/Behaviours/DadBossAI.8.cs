@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using SoG.NetworkHelperInterface;
+using static SoG.NetworkHelperInterface;
 
 namespace Behaviours
 {
@@ -272,7 +272,7 @@ namespace Behaviours
 		{
 			// Only the host creates mega bullets; clients get them through the spell's own network
 			// update.
-			if (CAS.NetworkRole == NetworkRole.Client)
+			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
 			{
 				return;
 			}
@@ -319,7 +319,7 @@ namespace Behaviours
 		/// </summary>
 		public void FireDelayedHomingBullet(PlayerView xTarget, Vector2 v2Origin, Vector2 v2Dir, float fStartVelocity, float fAfterAimVelocity, ushort iID = ushort.MaxValue)
 		{
-			if (CAS.NetworkRole == NetworkRole.Client && iID == ushort.MaxValue)
+			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client && iID == ushort.MaxValue)
 			{
 				return;
 			}
@@ -333,7 +333,7 @@ namespace Behaviours
 			}
 			// The message fields follow a fixed order: type 2, player, id, origin, direction,
 			// start velocity, after-aim velocity. The reader must use the same order.
-			if (CAS.NetworkRole == NetworkRole.Server)
+			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
 			{
 				OutMessage outMessage = CreateMessage(reliably: false);
 				outMessage.Write((byte)2);
@@ -385,7 +385,7 @@ namespace Behaviours
 
 		public void FireWispProjectile(float fDir)
 		{
-			if (CAS.NetworkRole == NetworkRole.Client || xPlayerLockedOnto == null)
+			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client || xPlayerLockedOnto == null)
 			{
 				return;
 			}
@@ -444,7 +444,7 @@ namespace Behaviours
 			obj.xSpellOwner = xOwner;
 			obj.fVelocity = num;
 			obj.iDelayBeforeGo = num2;
-			if (CAS.NetworkRole == NetworkRole.Client)
+			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
 			{
 				obj.iDelayBeforeGo -= Math.Min(CAS.ClientDelayInFrames, 8);
 			}

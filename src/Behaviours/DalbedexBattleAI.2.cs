@@ -8,54 +8,8 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Behaviours
 {
-	public class DalbedexBattleAI : EnemyBehaviour
+	public partial class DalbedexBattleAI : EnemyBehaviour
 	{
-		public int iCounter;
-		public bool bPlayedFastRunBerserkSound;
-
-		#region MASTER_VARIABLES
-		public int iActionLoopCounter; // Action loop counters
-		public DalbedexBattleAI.Action enFromAction; // Last action
-		public DalbedexBattleAI.Action enCurrentAction;	//Current actions
-		public DalbedexBattleAI.Action enQueuedAction;	// Next action to be executed, normally combined with RunFast
-		#endregion
-
-		#region ATTACK_SPECIFIC
-		// SPIN -- Attack A,C
-		public Vector2 v2SpinTarget;
-		public bool bSpinSlowingDown;	// To add a delay at the very end before Dalbedex stops spinning				// To add a delay at the very end before Dalbedex stops spinning
-		public Vector2 v2PatternSpinSource; // Maximum movement in each direction
-		public Vector2 v2PatternSpinTarget; // Maximum movement in each direction
-		public int iPatternSpinCounter;	// 0 = dirUp, 1 = dirDown
-
-		// OVERHEAD -- Attack D,E,F,G,H,I POSSIBLY ALSO []
-		public System.Random randSmash; // OVERHEAD_SMASHBALL and OVERHEAD_LINE
-		public ushort iRandSmashSeed; // For an impromptu overhead smash, we'll throw the whole random crap in there too
-		public ushort iSmashBallIDStart; // For an impromptu overhead smash, we'll throw the whole random crap in there too
-		private int iOverheadJumpProgress;	// The current progression of the jump.... Egcept you'd better know what you're doing before trying that
-		private int iOverheadJumpEnd;
-		private Vector2 v2OverheadStart;	// Where the jump was initiated. WARNING: Setting iOverheadJumpProgress to 0 but NOT this is going to have you screaming at the game
-		private Vector2 v2RunTarget;	// For a friendly reminder of where we're heading
-
-		// WEAPON THROW -- Attack J (note: when this is true, Dalbedex only does the 'considering' animation and jumps into attack ending stance
-		public Vector2 v2TargetForWeaponThrow;
-		public DalbedexWeaponThrow_Straight xThrownWeapon; // Access Dalbedex's weapon throw from everywhere as this Behaviour's mind will stop Dalbedex from doing other attacks
-		public int iThrownWeaponRandSeed;
-		// STANDARD STUFF
-		public float fForceActionAtDistance;
-		public bool bAddCooldownToCurrentAttack;
-		public bool bBerserkActivated;
-		public bool bRunHasLocked;
-
-		private Vector2 v2RandMoveDir;	// Generic struct used by some moves to be able to start move at random directions
-
-		public string sSubAction;
-
-		// useful only on clients:
-		public Vector2 v2ClientGhostMovement_SourceOffset; // added and slowly cancelled out to do a smooth 'teleportation look'
-		#endregion
-
-		public byte byAttackDirectionLock;	// Seriously why do I think I need this variable BLEH
 
 		/// <summary>
 		/// Applies one host instruction; afParams layout depends on the ID, and a missing parameter

@@ -233,7 +233,7 @@ namespace Behaviours {
         {
             // This does nothing offline. The delay is not stored, no instruction is sent and the
             // animations stay unchanged.
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.NoNet) return;
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly) return;
 
             // The delay is capped at 10, so a very slow client can stretch the crashdown freeze by
             // no more than 10. For example, a reported 25 becomes 10.

@@ -39,13 +39,13 @@ namespace Behaviours {
             OnUpdate();
             // The dr flag keeps a nested catch-up update from starting another one. Only one extra
             // update runs per call, so pending delay is paid off one tick at a time.
-            if (iClientDelayToCover > 0 && !dr) 
+            if (iClientDelayToCover > 0 && !dp) 
             {
-                dr = true;
+                dp = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dr = false;
+                dp = false;
             }
         }
     }

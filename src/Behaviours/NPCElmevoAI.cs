@@ -424,13 +424,13 @@ namespace Behaviours
         {
             OnUpdate();
 
-            if (iClientDelayToCover > 0 && !dr)
+            if (iClientDelayToCover > 0 && !dp)
             {
-                dr = true;
+                dp = true;
                 this.xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dr = false;
+                dp = false;
             }
         }
 

@@ -4,10 +4,11 @@ using SoG;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG.PathFindingSystem;
+using static SoG.PathFindingSystem;
 
 
 namespace Behaviours {
-    public class PetBeeAI : SoG.PetAI {
+    public class PetBeeAI : PetAI {
         public PetBeeAI(Enemy xEnemy) {
             this.xOwner = xEnemy;
 

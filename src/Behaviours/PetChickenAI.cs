@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SoG;
 using Microsoft.Xna.Framework;
 using SoG.PathFindingSystem;
+using static SoG.PathFindingSystem;
 
 namespace Behaviours
 {

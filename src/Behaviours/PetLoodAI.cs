@@ -4,6 +4,7 @@ using Microsoft.Xna.Framework;
 using SoG;
 using SoG.PathFindingSystem;
 using Microsoft.Xna.Framework.Graphics;
+using static SoG.PathFindingSystem;
 
 namespace Behaviours
 {

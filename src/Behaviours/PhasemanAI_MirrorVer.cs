@@ -252,13 +252,13 @@ namespace Behaviours
 
 			// Runs one extra update per frame while client delay remains, so the client catches up
 			// with the host; dr keeps the nested OnUpdate from repeating this.
-			if ( this.iClientDelayToCover > 0 && !dr )
+			if ( this.iClientDelayToCover > 0 && !dp )
 			{
-				dr = true;
+				dp = true;
 				this.xOwner.xRenderComponent.Update();
 				this.OnUpdate();
 				this.iClientDelayToCover--;
-				this.dr = false;
+				this.dp = false;
 			}
 		}
 

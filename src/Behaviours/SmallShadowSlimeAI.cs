@@ -511,13 +511,13 @@ namespace Behaviours
             this.OnUpdate();
             // When a client is behind, this runs one extra render and logic step per frame. The dr
             // flag stops the nested OnUpdate call from starting another catch-up step.
-            if (this.iClientDelayToCover > 0 && !this.dr)
+            if (this.iClientDelayToCover > 0 && !this.dp)
             {
-                this.dr = true;
+                this.dp = true;
                 this.xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 this.iClientDelayToCover--;
-                this.dr = false;
+                this.dp = false;
             }    
         }
 

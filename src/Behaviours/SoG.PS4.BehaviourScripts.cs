@@ -3,7 +3,7 @@ using System.Collections.Generic; //Required for Dictionaries.
 using Microsoft.Xna.Framework; //Required for basic vectors.
 using Microsoft.Xna.Framework.Graphics; //Required for textures.
 namespace Behaviours {
-    public partial class ElmevoAI : SoG.EnemyBehaviour {
+    public partial class ElmevoAI : EnemyBehaviour {
         public partial class SwordSpawningDalbedexWaves {
             /// <summary>
             /// Positions the ground sword and its target and sets the tick at which it activates.
@@ -217,6 +217,26 @@ namespace Behaviours {
                 Meta_Giant_DiceToss_Random = 218,  Meta_Giant_DiceToss_Fire = 219,
                 Meta_Giant_GoToPhase3_FlyIntoSpace = 220,
              Meta_Giant_Last = 221,
+             Small_Perform = 222,
+             Small_Leaping = 223,
+             Small_LaughAndSwipe_Intro = 224,
+             Small_LaughAndSwipe_IntroChange = 225,
+             Small_to_Big = 226,
+             Small_ToBigPart2 = 227,
+             Small_ToGiant = 228,
+             WaitSmall = 229,
+             Big_ReadyForBig = 230,
+             Big_ToGiant = 231,
+             Tell_Big7 = 232,
+             Giant_Perform = 233,
+             Giant_ReadyForSpecialMove = 234,
+             Giant_LavaDung = 235,
+             Giant_ToSmall = 236,
+             Tell_Giant_Dark5 = 237,
+             WaitGiant = 238,
+             Meta_SpawnEnemy_SpawnGreenSlime = 239,
+             SpawnEmphasis = 240,
+             RenderMoreIntenseLighting = 241,
         }
 
         /// <summary>

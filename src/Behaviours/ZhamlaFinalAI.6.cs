@@ -227,15 +227,15 @@ namespace Behaviours
 
             // The dr flag stops the nested OnUpdate from running catch-up again, so each client
             // update covers at most one frame of the remaining delay.
-            if (iClientDelayToCover > 0 && !dr)
+            if (iClientDelayToCover > 0 && !dp)
             {
-                dr = true;
+                dp = true;
 
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
 
                 iClientDelayToCover--;
-                dr = false;
+                dp = false;
             }
         }
     }

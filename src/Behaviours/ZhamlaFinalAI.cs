@@ -388,7 +388,7 @@ namespace Behaviours
             this.xTargetIndicator.xRenderComponent.fVirtualHeight = 100f;
             // A client-only session stops drawing the indicator, but the object still exists. Code
             // that moves or fades it still runs on clients.
-            if (CAS.NetworkRole == NetworkRoles.OnlyClient) { this.xTargetIndicator.xRenderComponent.Unregister(); }
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client) { this.xTargetIndicator.xRenderComponent.Unregister(); }
 
             // The action groups and pools are filled before anything else can choose an action.
             FillActionGroups();

@@ -1192,13 +1192,13 @@ namespace Behaviours
                 // dr keeps the extra OnUpdate from starting another catch-up pass inside itself.
                 // Each frame therefore runs at most one extra step and iClientDelayToCover drops
                 // by exactly one.
-                if (!dr)
+                if (!dp)
                 {
-                    dr = true;
+                    dp = true;
                     this.xOwner.xRenderComponent.Update();
                     OnUpdate();
                     iClientDelayToCover--;
-                    dr = false;
+                    dp = false;
                 }
             }
         }

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using SoG;
 using Microsoft.Xna.Framework.Graphics;
-using SoG.NPCCodex;
+using static SoG.NPCCodex;
 
 namespace CutsceneEvents
 {

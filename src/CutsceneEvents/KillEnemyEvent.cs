@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using SoG;
-using SoG.NPCCodex;
+using static SoG.NPCCodex;
 
 namespace CutsceneEvents
 {

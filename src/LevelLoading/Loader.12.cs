@@ -5,11 +5,8 @@ using SoG;
 
 namespace LevelLoading
 {
-    public class Loader
+    public partial class Loader
     {
-        public static List<Collider> lxCurrentSC;
-        public static float[] afCurrentHeightLayers;
-        private static Vector2 v2CurrentColliderOffset;
 
         #region EVERGRIND SOUTH
 

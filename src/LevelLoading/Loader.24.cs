@@ -8,13 +8,8 @@ using System.Collections.Generic;
 
 namespace LevelLoading
 {
-    public class Loader
+    public partial class Loader
     {
-        public static List<Collider> lxCurrentSC; //  all colliders of the current zone being loaded, used to load extra colliders
-
-        public static float[] afCurrentHeightLayers; // all the height layers of the current zone being loaded
-
-        private static Vector2 v2CurrentColliderOffset; // used when Loading colliders from another file
 
         public static LevelBlueprint GetZone_MountBloom_CardRoom() {
             // Reset the per-zone statics first so a height-layer array or collider offset left

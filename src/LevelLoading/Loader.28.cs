@@ -12,19 +12,8 @@ using SoG;
 
 namespace LevelLoading
 {
-	public class Loader
+	public partial class Loader
 	{
-		/// <summary>
-		/// This static field holds the collider list of the zone currently being built. Each
-		/// GetZone method replaces it, so it only refers to the most recent zone.
-		/// </summary>
-		public static List<Collider> lxCurrentSC;
-		/// <summary>
-		/// Float copy of the current zone's layer heights. Each builder clears it first, then sets
-		/// it again once the heights are known.
-		/// </summary>
-		public static float[] afCurrentHeightLayers;
-		private static Vector2 v2CurrentColliderOffset;
 		public static LevelBlueprint GetZone_Desert_MidBot()
 		{
 			//Reset static variables (in case of having generated other levels during this same session)

@@ -157,6 +157,10 @@ namespace Quests
             _TalkTo_Katarina_MuseumClosed = 133,
             _DoStuff_FindSteve = 134,
             _TalkTo_Job = 135,
+            _DoStuff_AscendTheTower = 136,
+            _DoStuff_SolveTheLeftPuzzle = 137,
+            _DoStuff_SolveTheRightPuzzle = 138,
+            _DoStuff_SolveTheTopPuzzle = 139,
         }
 
 

@@ -60,6 +60,8 @@ namespace Quests
             _MainQuest_Desert_AFarePrice = 0017,
             _MainQuest_GhostShip_AGhastlyGathering = 0018,
             _MainQuest_EndGame_AscentIntoMadness = 0019,
+            _MainLogLevel0_EnterTheGorge = 0020,
+            _MainLogLevel0_TreasureMap10 = 0021,
 
             //SIDE QUESTS: 10000-19999
             _SideQuest_Knark = 10000,
@@ -105,6 +107,12 @@ namespace Quests
             _SideQuest_LeafingHome = 10036,
             _SideQuest_CareerChange = 10037,
             _SideQuest_TheSpectralBall_MK3 = 10038,
+            _SideQuest_AmalgamatedHypnotisQuest = 10039,
+            _SideQuest_DeadlyToxin = 10040,
+            _SideQuest_Loremaster = 10041,
+            _SideQuest_MrsNorth_HisLetter = 10042,
+            _SideQuest_NPC_OrbForDrBoris = 10043,
+            _SideQuest_RecipesForEveryone = 10044,
 
 
             //ROGUE-LIKE MODE QUESTS: 20000-29999
@@ -133,6 +141,22 @@ namespace Quests
             _RogueLikeQuest_ASmashingPhoto = 20022,
             _RogueLikeQuest_PumpkinMixer = 20023,
             _RogueLikeQuest_BoringTheElder = 20024,
+            _RogueLikeQuest_ArcadeMode = 20025,
+            _RogueLikeQuest_BigLovesHuts = 20026,
+            _RogueLikeQuest_ConfrontMayorInBunker = 20027,
+            _RogueLikeQuest_DanceOffTunic = 20028,
+            _RogueLikeQuest_FirstPlantBlackWidow = 20029,
+            _RogueLikeQuest_FirstThaiChar = 20030,
+            _RogueLikeQuest_GetYumaNecklace = 20031,
+            _RogueLikeQuest_GlassMainDossier = 20032,
+            _RogueLikeQuest_KakamoraKabal = 20033,
+            _RogueLikeQuest_LastMinuteParty = 20034,
+            _RogueLikeQuest_ParrotInWishingWell = 20035,
+            _RogueLikeQuest_RockYourBody = 20036,
+            _RogueLikeQuest_SolOP = 20037,
+            ChessGames_TestByChrono = 20038,
+            ChessGames_TestByMusic = 20039,
+            _005_Fish = 20040,
             /// <summary>
             /// Sentinel outside every quest range. GetQuestDescription has no case for it, so it
             /// yields null.

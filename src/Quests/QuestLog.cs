@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using SoG;
-using SoG.NetworkHelperInterface;
+using static SoG.NetworkHelperInterface;
 
 namespace Quests
 {
@@ -37,7 +37,7 @@ namespace Quests
             this.CheckForCompleteSet(xQuest);
 
             //Request data for quest objectives
-            if (CAS.NetworkRole == NetworkRole.Client)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 for (int j = 0; j < xQuest.lxObjectives.Count; j++)
                 {
@@ -159,7 +159,7 @@ namespace Quests
 
                             // Only the host sends the new kill count. Clients apply it from
                             // message 80 and do not count kills of their own.
-                            if (CAS.NetworkRole == NetworkRole.Server)
+                            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                             {
                                 Game1 theGame = Program.GetTheGame();
                                 OutMessage xMessage = theGame._Network_CreateMessage();
@@ -219,7 +219,7 @@ namespace Quests
                     bool bFinished = false; //Since it could fail to update if we don't do this
                     // FindItems counts pickups only on the host or a single player. Clients
                     // receive the count in message 80.
-                    if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkRole.Client) //FindItems only for non-Client Roles
+                    if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client) //FindItems only for non-Client Roles
                     {
                         for (int j = this.lxActiveQuests[i].GetStartOfCurrentGroup(); j < iIterateOverObjectives; j++)
                         {
@@ -271,7 +271,7 @@ namespace Quests
                                     // A client cannot total the party's items. It sends its own
                                     // inventory count to the host and waits for the host's
                                     // recount.
-                                    if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkRole.Client)
+                                    if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
                                     {
                                         this.UpdateCheck_ItemCountChanged_Client(enType, this.lxActiveQuests[i].enQuestID, (byte)j);
                                         //Handle this in Client specific code
@@ -325,7 +325,7 @@ namespace Quests
                             // The returned amount is not used here. The count is read again in the
                             // branches below.
                             SoG.Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(enType);
-                            if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkRole.Client)
+                            if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
                             {
                                 this.UpdateCheck_ItemCountChanged_Client(enType, this.lxActiveQuests[i].enQuestID, (byte)j);
                                 //Handle this in Client specific code
@@ -351,7 +351,7 @@ namespace Quests
         {
             Game1 theGame = Program.GetTheGame();
 
-            if (theGame.xNetworkInfo.enCurrentRole != NetworkRole.Client)
+            if (theGame.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
             {
                 return;
             }
@@ -388,7 +388,7 @@ namespace Quests
         {
             Game1 theGame = Program.GetTheGame();
 
-            if (theGame.xNetworkInfo.enCurrentRole != NetworkRole.Server)
+            if (theGame.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server)
             {
                 return;
             }
@@ -427,7 +427,7 @@ namespace Quests
         {
             Game1 theGame = Program.GetTheGame();
 
-            if (theGame.xNetworkInfo.enCurrentRole != NetworkRole.Server)
+            if (theGame.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server)
             {
                 return;
             }
@@ -512,7 +512,7 @@ namespace Quests
             //Send to Client
             {
                 SoG.Game1 theGame = SoG.Program.GetTheGame();
-                if (theGame.xNetworkInfo.enCurrentRole == NetworkRole.Server)
+                if (theGame.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     this.UpdateCheck_ItemCountChanged_Server(xObjective, enQuestID, byObjectiveID);
                 }
@@ -669,7 +669,7 @@ namespace Quests
 
             // Only the host or a single player removes handed-in items. A client would otherwise
             // remove the same items a second time.
-            if (theGame.xNetworkInfo.enCurrentRole != NetworkRole.Client) //The client will not do this.
+            if (theGame.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client) //The client will not do this.
             {
                 for (int i = xQuest.GetStartOfCurrentGroup(); i < iIterateOverObjectives; i++)
                 {
@@ -762,7 +762,7 @@ namespace Quests
 
                 // A client in RogueLike mode records the quest as completed remotely the first
                 // time, so later completions count as repeats.
-                if (!bQuestPreviouslyCompleted && CAS.GameMode == StateMaster.GameModes.RogueLike && CAS.NetworkRole == NetworkRole.Client)
+                if (!bQuestPreviouslyCompleted && CAS.GameMode == StateMaster.GameModes.RogueLike && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 {
                     Program.game.xGlobalData.xLocalRoguelikeData.lenRemoteCompletedQuests.Add(xQuest.enQuestID);
                 }
@@ -836,7 +836,7 @@ namespace Quests
 
             }
 
-            if (!bQuestPreviouslyCompleted && CAS.GameMode == StateMaster.GameModes.RogueLike && CAS.NetworkRole == NetworkRole.Client)
+            if (!bQuestPreviouslyCompleted && CAS.GameMode == StateMaster.GameModes.RogueLike && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 Program.game.xGlobalData.xLocalRoguelikeData.lenRemoteCompletedQuests.Add(xQuest.enQuestID);
             }
@@ -864,7 +864,7 @@ namespace Quests
             theGame.xLocalPlayer.xGUIStuff.SetQuestCompleted(xQuest);
             theGame.xLocalPlayer.xGUIStuff.bAlreadyCompleted = bQuestPreviouslyCompleted;
 
-            if (theGame.xNetworkInfo.enCurrentRole != NetworkRole.Client) //The client will not do this.
+            if (theGame.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client) //The client will not do this.
             {
                 // Goes through every objective, not just the current stage, because the quest is
                 // being finished in one step.

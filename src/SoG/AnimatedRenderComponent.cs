@@ -644,6 +644,13 @@ namespace SoG
                 if (ins.xEvent.afAlterableValues.Length > 1 && ins.xEvent.afAlterableValues[1] == 1)
                     Program.GetTheGame().xSoundSystem.RegisterAsPausable(xPlayed);
             }
+            else if (ins.xEvent.enEventType == AnimInsEvent.EventType.PlayCue)
+            {
+                if (bSilent || !Program.game.xLevelMaster.bLevelLoaded)
+                    return;
+
+                Program.GetTheGame().xSoundSystem.PlayCue(ins.xEvent.sCustomScript, xTransform.v2Pos);
+            }
             else if (ins.xEvent.enEventType == AnimInsEvent.EventType.SetAlpha)
             {
                 fAlpha = ins.xEvent.afAlterableValues[0];

@@ -16,8 +16,32 @@ namespace SoG
     /// </summary>
     public class Animation
     {
-        public enum LoopSettings { Looping = 0, Clamp = 1, PingPong = 2, ReturnToIdle = 3 }
-        public enum CancelOptions { UseAnimationDefault, RestartIfPlaying, IgnoreIfPlaying }
+        public enum LoopSettings
+        {
+            Looping = 0, Clamp = 1, PingPong = 2, ReturnToIdle = 3,
+
+            Loop = Looping, LoopAll = Looping, LoopForever = Looping, Continue = Looping, Normal = Looping, Reset = Looping,
+            OneTime = Clamp, OneShot = Clamp, Playonce = Clamp, PlayOnceThenStop = Clamp, NoLoop = Clamp, HoldLastFrame = Clamp,
+            ContinueLastLoop = Clamp, PauseOne = Clamp, Deactivate = Clamp, Linear = Clamp, Reverse = Clamp,
+        }
+        public enum CancelOptions
+        {
+            UseAnimationDefault, RestartIfPlaying, IgnoreIfPlaying,
+            UseCurrentAnimation,    //Uses the cancel options of the animation playing now.
+
+            UseDefault = UseCurrentAnimation,
+            CancelIfAlreadyPlayingThis = RestartIfPlaying, CanInterrupt = RestartIfPlaying, Cancellable = RestartIfPlaying, CancelImmediately = RestartIfPlaying,
+            CancelIfDifferentAndNotAlreadyPlaying = IgnoreIfPlaying, CantCancel = IgnoreIfPlaying, NoCancel = IgnoreIfPlaying, Queue = IgnoreIfPlaying,
+        }
+        /// <summary>
+        /// The facing directions; NumberCommonDirections counts them and stands for "none".
+        /// </summary>
+        public enum CommonAnimationDirection : byte { Up = AnimationDirection.Up, Right = AnimationDirection.Right, Down = AnimationDirection.Down, Left = AnimationDirection.Left, NumberCommonDirections }
+        public const byte DIRECTION_UP = AnimationDirection.Up;
+        public const byte DIRECTION_RIGHT = AnimationDirection.Right;
+        public const byte DIRECTION_DOWN = AnimationDirection.Down;
+        public const byte DIRECTION_LEFT = AnimationDirection.Left;
+
         public ushort iID;
         public int iTicksPerFrame;
         public int iEndFrame;
@@ -105,6 +129,16 @@ namespace SoG
             bDisableAnimationMovement = false;
             ResetInstructions();
         }
+        /// <summary>
+        /// A copy with its own playback state and its own instructions.
+        /// </summary>
+        public Animation Clone()
+        {
+            Animation xCopy = (Animation)MemberwiseClone();
+            xCopy.lxAnimationInstructions = lxAnimationInstructions.ConvertAll(xIns => xIns.Clone());
+            return xCopy;
+        }
+
         public void SetRotationOverride(float fRot)
         {
             bOverrideRotation = true;
@@ -198,6 +232,18 @@ namespace SoG
 
             bIsSpellCancellable = p_bIsSpellCancellable;
             byAnimationDirection = p_byAnimationDirection;
+        }
+
+        /// <summary>
+        /// The short form: offsets default to 0, all frames in one row, playing once, and
+        /// cancellable by moving and by spells.
+        /// </summary>
+        public Animation(ushort p_iID, byte p_byAnimationDirection, Texture2D p_txTexture, Vector2 p_v2PositionOffset, int p_iTicksPerFrame, int p_iEndFrame, int p_iCellWidth,
+            int p_iCellHeight, int p_iOffsetX = 0, int p_iOffsetY = 0, int p_iFramesPerRow = 0,
+            LoopSettings p_enLoopSettings = LoopSettings.Clamp, CancelOptions p_enDefaultCancelOptions = CancelOptions.IgnoreIfPlaying, bool p_bIsMoveCancellable = true)
+            : this(p_iID, p_byAnimationDirection, p_txTexture, p_v2PositionOffset, p_iTicksPerFrame, p_iEndFrame, p_iCellWidth, p_iCellHeight, p_iOffsetX, p_iOffsetY,
+                  p_iFramesPerRow == 0 ? p_iEndFrame : p_iFramesPerRow, p_enLoopSettings, p_enDefaultCancelOptions, p_bIsMoveCancellable, true)
+        {
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Lidgren.Network;
-using SoG.RogueLikeMode;
+using static SoG.RogueLikeMode;
 
 namespace SoG
 {

@@ -8,9 +8,10 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;
 
-using NetworkHelperInterface;
+using static SoG.NetworkHelperInterface;
 
 using SoG.Watchers;
+using Watchers;
 
 namespace SoG
 {
@@ -474,7 +475,7 @@ namespace SoG
                 return;
             }
 
-            if (CAS.NetworkRole == NetworkRole.Client)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 // The snapshot is taken before the cost is added, so the check above can tell when
                 // the server's EP drop has landed.

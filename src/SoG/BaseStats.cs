@@ -48,6 +48,7 @@ namespace SoG
             Badge_StrongerWhileFocused_ATK, Badge_StrongerWhileFocused_MATK, Badge_FasterWhileFocused_ASPD, Badge_FasterWhileFocused_CSPD,
             //
             Equipment_MushroomSlippersEPRegIncrease,
+            PoisonGas, OnFire, _MiscSource_MimicBeam, Quickness, Tied, Entrapped, Petrification, BerserkModeATK, Ichor, IchorCritIncrease, PetManaRegen, PetDefense, PetSpeedAS, PetSpeedCS, PetDamageATK, PetDamageMATK, BuffShrine_ColdAttack, BuffShrine_FireAttack, BuffShrine_ShockAttack, BuffShrine_SpawnMummy, BuffShrine_SpawnSantassassin, BuffShrine_RestartCooldowns, PlaceboChicken, GrindstoneBonusOnMorethanHalf, AssistedBuff_ASPD, AssistedBuff_CSPD, DC57_PG_RaiseATKAndMien, DC58_PG_RaiseATKAndMien, SynchronousChilled, SynchronousUnseen, Equipment, ChillRecolor, DoT, Slow, StatusEffect_Slow, StatusEffect_ControlledByAcid, BerserkMode, NewPotion_DAMAGE_ATTACK, NewPotion_DAMAGE_MAGIC_ATTACK,
         }
         public class SpellCast
         {
@@ -154,7 +155,7 @@ namespace SoG
                         xMessage.Write( (byte)PacketType.C_SPBLOCKCHANGE );
                         xMessage.Write( ( xOwner as PlayerEntity ).Owner.iConnectionIdentifier );
                         xMessage.Write( iValue );
-                        TheGame._Network_SendMessage( xMessage, xPlayer, InMessageType.GameEvent, NetDeliveryMethod.ReliableOrdered );
+                        TheGame._Network_SendMessage( xMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered );
                     }
                 }
             }
@@ -275,6 +276,10 @@ namespace SoG
         public int iDefense { get { return (int)(iBaseDEF * fBaseDEFMultiplier); } }
         public int iBaseATK;
         public float fBaseATKMultiplier = 1;
+        public void SetATKMultiplierByFloat( float fMultiplier )
+        {
+            fBaseATKMultiplier = fMultiplier;
+        }
         public float fMATKToATKConversionInPCT;
         /// <summary>
         /// Part of MATK is converted into ATK. For example, base 100 at ×1.1 plus MATK 50 at 20%
@@ -332,7 +337,7 @@ namespace SoG
                     xMessage.Write( ( xOwner as PlayerEntity ).byPlayerNumberOnServer );
                     xMessage.Write( (ushort)enType );
                     xMessage.Write( (ushort)denxActiveEffects[enType].GetLongestDuration() );
-                    TheGame._Network_SendMessage( xMessage, InMessageType.GameEvent, NetDeliveryMethod.ReliableOrdered );
+                    TheGame._Network_SendMessage( xMessage, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered );
                 }
             }
         }
@@ -700,7 +705,7 @@ namespace SoG
                         xMessage.Write( (byte)PacketType.C_SYNCPLEASEHELPME );
                         xMessage.Write( ( xOwner as PlayerEntity ).Owner.iConnectionIdentifier );
                         xMessage.Write( (short)iManaToAdd );
-                        TheGame._Network_SendMessage( xMessage, xPlayer, InMessageType.GameEvent, NetDeliveryMethod.ReliableOrdered );
+                        TheGame._Network_SendMessage( xMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered );
                     }
                 }
             }
@@ -746,7 +751,7 @@ namespace SoG
                         xMessage.Write( (byte)PacketType.C_SYNCPLEASEHELPME );
                         xMessage.Write( ( xOwner as PlayerEntity ).Owner.iConnectionIdentifier );
                         xMessage.Write( (short)(-iManaToRemove) );
-                        TheGame._Network_SendMessage( xMessage, xPlayer, InMessageType.GameEvent, NetDeliveryMethod.ReliableOrdered );
+                        TheGame._Network_SendMessage( xMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered );
                     }
                 }
             }
@@ -1161,7 +1166,7 @@ namespace SoG
                         xMessage.Write( byType );
                         xMessage.Write( fChange );
                     }
-                    TheGame._Network_SendMessage( xMessage, xPlayer, InMessageType.GameEvent, NetDeliveryMethod.ReliableOrdered );
+                    TheGame._Network_SendMessage( xMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered );
                 }
             }
         }
@@ -1279,7 +1284,7 @@ namespace SoG
                         xMessage.Write( (ushort)enStatusEffect );
                         xMessage.Write( bApply );
                     }
-                    TheGame._Network_SendMessage( xMessage, xPlayer, InMessageType.GameEvent, NetDeliveryMethod.ReliableOrdered );
+                    TheGame._Network_SendMessage( xMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered );
                 }
             }
         }
@@ -1307,7 +1312,7 @@ namespace SoG
                         xMessage.Write( (byte)enStat );
                         xMessage.Write( fChange );
                     }
-                    TheGame._Network_SendMessage( xMessage, xPlayer, InMessageType.GameEvent, NetDeliveryMethod.ReliableOrdered );
+                    TheGame._Network_SendMessage( xMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered );
                 }
             }
         }

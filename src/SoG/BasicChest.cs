@@ -187,7 +187,7 @@ namespace SoG
 				this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 				this.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
 				Program.GetTheGame().xSoundSystem.PlayCue("Chest_open", this.xTransform.v2Pos);
-				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Offline)
+				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
 				{
 					// A client sends only its own opening to the host; openings echoed from the
 					// network are not sent back.

@@ -6,10 +6,10 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-namespace SoG
+using SoG;
+
+namespace Behaviours
 {
-    namespace Behaviours
-    {
         public class BasicStatueAI : EnemyBehaviour, CanBePickedUp
         {
             public enum Action
@@ -1221,4 +1221,3 @@ namespace SoG
             }
         }
     }
-}

@@ -6,10 +6,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 #endregion
 
-namespace SoG
+using SoG;
+
+namespace Behaviours
 {
-    public static partial class Behaviours
-    {
         public class SeasonHydraAI : EnemyBehaviour
         {
             #region Variables
@@ -17,7 +17,7 @@ namespace SoG
             private int iCounter, iExistCounter, iNextHardUpdate;
             private bool bGonnaDie;
             private Vector2 v2RandMoveDir = Vector2.Zero;
-            public Behaviours.Bagmen.SeasonHydraBagman xHydraBagman;
+            public Bagmen.SeasonHydraBagman xHydraBagman;
             public Action enCurrentAction;
             public string sSubAction = "";
             public int iTurning, iTurnCounter;
@@ -1604,4 +1604,3 @@ namespace SoG
             #endregion StructsAndClasses
         }
     }
-}

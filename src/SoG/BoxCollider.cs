@@ -45,8 +45,8 @@ namespace SoG
         /// </summary>
         public BoxCollider(int p_iWidth, int p_iHeight, float p_fRotation,
             Vector2 p_v2LocalPosition,
-            TransformComponent p_xMount, float p_fWeight,
-            IEntity p_xOwner)
+            TransformComponent p_xMount, float p_fWeight = 10f,
+            IEntity p_xOwner = null)
         {
             this.enColliderType = Collider.ColliderType.Box;
             this.fRotation = p_fRotation;

@@ -8,6 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 
 using SoG.Watchers;
+using Watchers;
 
 namespace SoG
 {

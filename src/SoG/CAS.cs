@@ -11,7 +11,7 @@ using System.Linq;
 namespace SoG
 {
      // Contains all the application specific syntactic sugar to get access to lots of stuff. 
-public class CAS
+public partial class CAS
 {
     /// <summary>
     /// Debug switches live in one static set shared by the whole process, so a flag stays on until

@@ -217,17 +217,17 @@ namespace SoG
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                     {
                         OutMessage xMessage = Program.game._Network_CreateMessage();
-                        xMessage.Write((byte)NetMessageType.ReceiveCard);
+                        xMessage.Write(NetworkMessage.MessageTypes.CardMessages);
                         xMessage.Write((int)enEnemyType);
-                        Program.game._Network_SendMessage(xMessage, SendDataType.CardData, NetDeliveryMethod.ReliableOrdered);
+                        Program.game._Network_SendMessage(xMessage, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
                     }
                     else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                     {
                         OutMessage xMessage = Program.game._Network_CreateMessage();
-                        xMessage.Write((byte)NetMessageType.ReceiveCard);
+                        xMessage.Write(NetworkMessage.MessageTypes.CardMessages);
                         xMessage.Write(xTargetEntity.Owner.iConnectionIdentifier);
                         xMessage.Write((int)enEnemyType);
-                        Program.game._Network_SendMessage(xMessage, SendDataType.CardData, NetDeliveryMethod.ReliableOrdered);
+                        Program.game._Network_SendMessage(xMessage, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
                     }
                 }
             }

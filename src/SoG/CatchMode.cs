@@ -294,7 +294,7 @@ namespace SoG
 
             string szItemName = "GoldenCarrot";
 
-            if(xBehaviour.xOwner.enType == EnemyCodex.EnemyTypes.Slime)
+            if(xBehaviour.xOwner.enType == EnemyCodex.EnemyTypes.GreenSlime)
                 szItemName = "GreenApple";
             else if (xBehaviour.xOwner.enType == EnemyCodex.EnemyTypes.Pumpkin)
                 szItemName = "Polka";
@@ -644,7 +644,7 @@ namespace SoG
                 // iPossibleFractions the previous game left, and use this fMaxSpeed.
                 float fMaxSpeed = 2f;
 
-                if (enTypeOfEnemy == EnemyCodex.EnemyTypes.Slime)
+                if (enTypeOfEnemy == EnemyCodex.EnemyTypes.GreenSlime)
                 {
                     fSpeed = 1.4f; fMaxSpeed = 1.7f;
                     iPossibleFractions = 2;

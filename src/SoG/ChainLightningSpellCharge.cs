@@ -355,7 +355,7 @@ namespace SoG
                 xOutMessage1.Write(UserMessageType.PlayerCasts);
                 xOutMessage1.Write(xOwnerView.iConnectionIdentifier);
                 xOutMessage1.Write(xOwnerView.xEntity.byAnimationDirection);
-                Program.game._Network_SendMessage(xOutMessage1, (ushort)Channel.MajorEffect, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
+                Program.game._Network_SendMessage(xOutMessage1, SequenceChannel.SpawnedEffects_9, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             }
             // The directions get different render offsets and animations for the cast effect.
             // Directions 1 to 3 are drawn 3 units higher, and any other direction 2 lower.

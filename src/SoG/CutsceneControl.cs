@@ -363,7 +363,7 @@ namespace SoG
 			{
 				pv.xGUIStuff.iDisplayScreenName = 0;
 			}
-			if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.None)
+			if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
 			{
 				game.xNetworkInfo.xMessageFilter.SetAllowedMessages(new byte[] { 8, 33, 20, 21, 23, 26, 47, 109, 25, 24, 56, 66, 73, 85, 12, 44, 71, 253, 129 });
 			}
@@ -418,7 +418,7 @@ namespace SoG
 			{
 				Program.GetTheGame()._Item_PickUp(en, Program.GetTheGame().xLocalPlayer, true);
 			}
-			if (game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.None || !xActiveCutscene.bWaitAtEnd)
+			if (game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.LocalOnly || !xActiveCutscene.bWaitAtEnd)
 			{
 				OnRelease();
 				if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)

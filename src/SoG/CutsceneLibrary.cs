@@ -597,6 +597,20 @@ namespace SoG
 
             #endregion Miscellaneous Cutscenes
 
+            #region End Game Tower
+
+            _MainStory_EndGame_Tower_TouchMirror,
+            _MainStory_EndGame_Tower_StartPuzzlePause,
+            _MainStory_EndGame_Tower_LeavePuzzlePause,
+            _MainStory_EndGame_Tower_Puzzle_DestroyLeftDoor,
+            _MainStory_EndGame_Tower_Puzzle_DestroyRightDoor,
+            _MainStory_EndGame_Tower_Puzzle_DestroyTopDoor,
+            _MainStory_EndGame_Tower_SummonDalbedex,
+            _MainStory_EndGame_Tower_SummonLastBattle,
+            _MainStory_EndGame_Tower_DefeatDad,
+
+            #endregion End Game Tower
+
             #endregion Side Quests
 
             #endregion Main Story

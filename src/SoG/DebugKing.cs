@@ -6,7 +6,7 @@ using System.IO;
 using System.Diagnostics;
 using SoG.Provider;
 using EntityInfoFramework;
-using RogueLikeMode;
+using static SoG.RogueLikeMode;
 
 namespace SoG
 {

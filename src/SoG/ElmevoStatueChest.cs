@@ -309,7 +309,7 @@ namespace SoG
 				this.iOpenDelayLol++;
 				this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 				this.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
-				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Offline)
+				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
 				{
 					// A client sends only its own opening; the host relays to everyone but itself
 					// and the opener.

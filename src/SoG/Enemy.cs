@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SoG.Watchers;
+using Watchers;
 using Microsoft.Xna.Framework.Content;
-using SoG.Behaviours;
+using Behaviours;
 
 
 using static SoG.SpellVariable;
@@ -187,6 +187,11 @@ namespace SoG
         public int iDeathCountdown = -1;
         public HitEffectType enHitEffectType = HitEffectType.Normal;
         public int iHitEffect = 0;
+        /// <summary>
+        /// Frames of the normal hit flash (its strength is iHitEffect / kfHitEffectTimer).
+        /// </summary>
+        public const float kfHitEffectTimer = 12f;
+        public Color cColOnHit = Color.Red;
         public int iFrameUpdates = 0;
         public bool bOverrideHitEffect = false; // used for arrow hits
         public bool bHitSoundRestartOnHit = false;
@@ -380,7 +385,7 @@ namespace SoG
                             xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], 6);
                             if (!xBaseStats.bUltimateGuard)
                             {
-                                xRenderComponent.cColor = Color.Red;
+                                xRenderComponent.cColor = cColOnHit;
                             }
                             else
                             {
@@ -934,6 +939,25 @@ namespace SoG
             Normal = 0,
             Electro = 1
         }
+        /// <summary>
+        /// Animation ids shared by enemies: blocks of four directions (Up, Down, Left, Right) with
+        /// idle at 0, walking at 4, getting hit at 8 and attacking at 12; death is 16.
+        /// </summary>
+        public enum AnimationCatalogue : ushort
+        {
+            Shroom_WalkDown_BlownUp = 4,
+            Shroom_WalkLeft = 6,
+            Shroom_WalkRight = 7,
+            Shroom_SwitchToAttack = 12,
+            Shroom_SwitchToDeathAnim = 16
+        }
+        public enum EnemyDirectionAnimations : ushort
+        {
+            Ice_Enemy_Attack_Up = 12,
+            Ice_Enemy_Attack_Down = 13,
+            Ice_Enemy_Attack_Left = 14,
+            Ice_Enemy_Attack_Right = 15
+        }
         public virtual void OnRemoval()
         {
             // Statuses are cleared first so no timed effect lingers after removal. The HP display
@@ -954,7 +978,46 @@ namespace SoG
             None = 1,
             HorizontalFold = 2,
             VerticalFold = 3,
-            FadeIn = 4
+            FadeIn = 4,
+            FadeOut,
+            Enwall,
+            Flash,
+            MysticEffect,
+            FromFuture,
+            NoEffect,
+            Dig,
+            Awesome,
+            Poof,
+            Zoom,
+            Immediate,
+            Random,
+            Teleport,
+            Regular,
+            Instant,
+            _EnemySelfRndr_SpawnTeleport,
+            Trap,
+            LightningBolt,
+            Blink,
+            Default,
+            TimeCrumble,
+            Absorb,
+            Large,
+            Wind_Puff,
+            Quick,
+            LeapOut,
+            Emerge,
+            RunParam,
+            ToBattleMap,
+            Burrow,
+            RecallEffect,
+            Standard,
+            SummonFromRecallCrystal,
+            SpinningEdges,
+            Digging,
+            Flicker,
+            ClientSpawner,
+            VeteranBorder,
+            MagicPurple
         }
         public class EnemyPart : WorldActor
         {

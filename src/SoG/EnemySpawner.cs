@@ -10,7 +10,7 @@ namespace SoG
     /// Fills its spawn rectangles with weighted random enemies up to a cap, with caps and intervals
     /// chosen by party size. Only the host spawns.
     /// </summary>
-    public class EnemySpawner : Bagmen.Bagman
+    public class EnemySpawner : global::Bagmen.Bagman
     {
         public bool bActive = true;
 

@@ -31,6 +31,9 @@ namespace SoG
         public float fCurDir;
         public bool bHomeInOnReflect;
         public int iDontSpawnEffectsFor;
+        public SortedAnimated.SortedAnimatedEffects enEffectToSpawn = SortedAnimated.SortedAnimatedEffects._EnemyEffects_LivingPuzzleBlock_ShockwaveBlast;
+        public bool bRandomizeEffectStartFrame;
+        public Random randVisualOffset;
         private bool bInClientCompensation;
         public int iClientCompensationFrames;
 
@@ -66,7 +69,12 @@ namespace SoG
         {
             if (iExistTimer >= iDontSpawnEffectsFor)
             {
-            Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, SortedAnimated.SortedAnimatedEffects._EnemyEffects_LivingPuzzleBlock_ShockwaveBlast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, enEffectToSpawn, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            if (bRandomizeEffectStartFrame)
+            {
+                Animation xAnim = xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation();
+                xEffect.xRenderComponent.AsAnimated().fPassedTicks = (randVisualOffset ?? CAS.RandomInVisual).Next(xAnim.iTicksPerFrame * xAnim.iEndFrame);
+            }
             }
         }
 
@@ -275,6 +283,7 @@ namespace SoG
         public List<Vector2> lv2ImpactLocations = new List<Vector2>();
         public int iNumberOfMeteors;
         public Rectangle recAllowedRectangle;
+        public bool bDamageDynamicEnvironment;
 
         public override void Init(InMessage msg, params float[] p_afInitFloats)
         {
@@ -329,6 +338,10 @@ namespace SoG
             xMeteorInstance.v2Direction = (CAS.RandomInVisual.Next(2) == 0) ? new Vector2(1f, 0) : new Vector2(-1f, 0);
             xMeteorInstance.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = 1;
             xMeteorInstance.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+            if (bDamageDynamicEnvironment)
+            {
+                xMeteorInstance.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
+            }
             xMeteorInstance.xAttackPhasePlayer.xStats.fKnockBack = 34;
             xMeteorInstance.xAttackPhasePlayer.xStats.iBaseDamage = iTempVar;
             xMeteorInstance.xAttackPhasePlayer.xStats.fArmorPenetration = 0.5f;

@@ -529,11 +529,11 @@ namespace SoG
                     {
                         // The 10-frame effect is renewed each frame of contact, so it runs out
                         // about 10 frames after leaving the surface.
-                        xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.SlipperySurface, new BaseStats.EBuffFloat(10, 0.0f, EquipmentInfo.StatEnum.ATK, true));
+                        xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Slipping, new BaseStats.EBuffFloat(10, 0.0f, EquipmentInfo.StatEnum.ATK, true));
                     }
                     else
                     {
-                        xView.xEntity.xBaseStats.denxClientBuffTracker[BaseStats.StatusEffectSource.SlipperySurface] = new HudRenderComponent.Cint(10);
+                        xView.xEntity.xBaseStats.denxClientBuffTracker[BaseStats.StatusEffectSource.Slipping] = new HudRenderComponent.Cint(10);
                     }
                 }
         }

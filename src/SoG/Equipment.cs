@@ -475,6 +475,24 @@ namespace SoG
         }
 
         /// <summary>
+        /// Guesses whether this gear leans on ATK or MATK by summing both over everything worn.
+        /// </summary>
+        public EquipmentInfo.StatEnum EstimatePreferredStat()
+        {
+            int iATK = 0;
+            int iMATK = 0;
+            foreach (EquipmentInfo xInfo in new EquipmentInfo[] { xBufferWeapon, xHat, xShield, xArmor, xShoes, xAccessoryA, xAccessoryB, xFacegear })
+            {
+                if (xInfo != null)
+                {
+                    iATK += xInfo.GetStatChange(EquipmentInfo.StatEnum.ATK);
+                    iMATK += xInfo.GetStatChange(EquipmentInfo.StatEnum.MATK);
+                }
+            }
+            return iMATK > iATK ? EquipmentInfo.StatEnum.MATK : EquipmentInfo.StatEnum.ATK;
+        }
+
+        /// <summary>
         /// Searches slots 1 to 10 in order and returns the first empty one. EquipSlot.Auto means
         /// all ten are full.
         /// </summary>
@@ -619,6 +637,7 @@ namespace SoG
                 Item,
                 Spell,
                 Null,
+                ItemSlot = Item,
             }
             public Type enType;
             public QuickSlot()
@@ -781,6 +800,39 @@ namespace SoG
 
             WeaponStyle = 32,
             ShieldStyle = 33,
+
+            GlovedLeft = 34,
+            GlovedRight = 35,
+            LeftShoulderSlot = 36,
+            RightShoulderSlot = 37,
+            Shoulderguards = 38,
+            Soulstones = 39,
+
+            None = Auto,
+            Null = Auto,
+            WeaponHanded = Weapon,
+            OffHanded = Shield,
+            Head = Hat,
+            AlphaHat = Hat,
+            Face = Facegear,
+            FaceStyle = FacegearStyle,
+            Body = Armor,
+            ChestGear = Armor,
+            Outfit = Armor,
+            Accessory1 = AccessoryA,
+            Accessory2 = AccessoryB,
+            Ring1 = AccessoryA,
+            Ring2 = AccessoryB,
+            Bracelet1 = AccessoryA,
+            Bracelet2 = AccessoryB,
+            SubA = AccessoryA,
+            SubB = AccessoryB,
+            XBox5 = AccessoryA,
+            XBox6 = AccessoryB,
+            Accessories = AccessoryA,
+            DestAccessory = AccessoryA,
+            Quickslot01 = QuickSlot1,
+            Quickslot02 = QuickSlot2,
         }
 
         #endregion

@@ -5,12 +5,12 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.Diagnostics;
 using System.Xml.Serialization;
-using SoG.Watchers;
+using Watchers;
 
-namespace SoG
+using SoG;
+
+namespace Behaviours
 {
-    namespace Behaviours
-    {
         public class EvilEyeAI : EnemyBehaviour
         {
             public static Color GreenLaserColor = new Color(105, 231, 55); //I call this the Mutant Hunger Green color
@@ -1150,7 +1150,7 @@ namespace SoG
                     foreach (SortedAnimated eye in this.xBagman.lxLaserEyes)
                     {
                         eye.xRenderComponent.fAlpha = 1f;
-                        ((SortedAnimatedRenderComponent)eye.xRenderComponent).SwitchAnimation((ushort)Bagmen.Ghostship_F3_EyeBossBagman.AnimationKeys.Normal, Animation.CancelOptions.RestartIfPlaying);
+                        ((AnimatedRenderComponent)eye.xRenderComponent).SwitchAnimation((ushort)Bagmen.Ghostship_F3_EyeBossBagman.AnimationKeys.Normal, Animation.CancelOptions.RestartIfPlaying);
                         this.xBagman.xWallOfEyes.BlockEyes(0,
                                                                this.xDummyToDestroyAtColorLaserEnd,
                                                                new SphereCollider(16f, eye.xTransform.v2Pos + new Vector2(33f, 23f), 0f),
@@ -1162,7 +1162,7 @@ namespace SoG
                         foreach (SortedAnimated eye in this.xBagman.lxLaserEyesSide)
                         {
                             eye.xRenderComponent.fAlpha = 1f;
-                            ((SortedAnimatedRenderComponent)eye.xRenderComponent).SwitchAnimation((ushort)Bagmen.Ghostship_F3_EyeBossBagman.AnimationKeys.Normal, Animation.CancelOptions.RestartIfPlaying);
+                            ((AnimatedRenderComponent)eye.xRenderComponent).SwitchAnimation((ushort)Bagmen.Ghostship_F3_EyeBossBagman.AnimationKeys.Normal, Animation.CancelOptions.RestartIfPlaying);
                         }
                     }
                     #endregion
@@ -1352,7 +1352,7 @@ namespace SoG
                 else if (xIns.xEvent.afAlterableValues[0] == (float)ExternalAnimationCallbacks.EyeBlinkTowardsCloseThenOpen)
                 {
                     rcEye.fAlpha = 1f;
-                    ((SortedAnimatedRenderComponent)xOwner.xRenderComponent).SwitchAnimation((ushort)AnimationsKey.Idle_Closed);
+                    ((AnimatedRenderComponent)xOwner.xRenderComponent).SwitchAnimation((ushort)AnimationsKey.Idle_Closed);
                 }
             }
 
@@ -3430,4 +3430,3 @@ namespace SoG
             #endregion
         }
     }
-}

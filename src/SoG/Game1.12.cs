@@ -58,7 +58,7 @@ namespace SoG
 
             if (CAS.GameMode != StateMaster.GameModes.RogueLike)
             {
-                if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Offline)
+                if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                 {
                     xGameSessionData.iTrySpellRecastIn = 20; // Short recast timer, for recasting Song of the forest if we're going back to the Heartwoods Entrance.
                 }
@@ -137,7 +137,7 @@ namespace SoG
                     if (Player != xLocalPlayer)
                     {
                         OutMessage outmsg = _Network_CreateMessage();
-                        outmsg.Write((Byte)PacketTypes.GameOverCommand);
+                        outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
                         outmsg.Write((byte)1); // RESPAWN
                         outmsg.Write((int)Level.ZoneEnum.RogueLike_NewArcadia);
                         outmsg.Write((byte)0);
@@ -171,7 +171,7 @@ namespace SoG
                     if (Player != xLocalPlayer)
                     {
                         OutMessage outmsg = _Network_CreateMessage();
-                        outmsg.Write((Byte)PacketTypes.GameOverCommand);
+                        outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
                         outmsg.Write((byte)1); // RESPAWN
                         outmsg.Write((int)enZone);
                         outmsg.Write((byte)bySpawnPoint);
@@ -192,7 +192,7 @@ namespace SoG
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 OutMessage outmsg = _Network_CreateMessage();
-                outmsg.Write((byte)PacketTypes.GameOverCommand);
+                outmsg.Write((byte)NetworkMessage.MessageTypes.GameOverControl);
                 outmsg.Write((byte)1); // NEW SELECTION
                 outmsg.Write((byte)xStateMaster.xGameOverControl.iSelection);
                 _Network_SendMessage(outmsg, 4, NetDeliveryMethod.ReliableOrdered);
@@ -200,7 +200,7 @@ namespace SoG
             else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
                 OutMessage outmsg = _Network_CreateMessage();
-                outmsg.Write((Byte)PacketTypes.GameOverCommand);
+                outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
                 outmsg.Write((byte)4); // SEND NEW SELECTIONS
                 outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                 outmsg.Write((byte)xStateMaster.xGameOverControl.iSelection);
@@ -602,7 +602,7 @@ namespace SoG
                                 // The client records its id locally, then sends subcommand 2 so
                                 // the host can withdraw its acceptance.
                                 xStateMaster.xGameOverControl.liPlayersHasPressed.Add(xLocalPlayer.iConnectionIdentifier);
-                                Byte packetHeader = (Byte)PacketTypes.GameOverCommand;
+                                Byte packetHeader = (Byte)NetworkMessage.MessageTypes.GameOverControl;
                                 OutMessage newOutMSg = _Network_CreateMessage();
                                 newOutMSg.Write(packetHeader);
                                 newOutMSg.Write((byte)2); // HAS NOT ACCEPTED - CANCEL
@@ -622,7 +622,7 @@ namespace SoG
                                 if (Player != xLocalPlayer && !bAllAccept)
                                 {
                                     OutMessage outmsg = _Network_CreateMessage();
-                                    outmsg.Write((Byte)PacketTypes.GameOverCommand);
+                                    outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
                                     outmsg.Write((byte)5); // HAS _NOT ACCEPTED THE DECISION
                                     outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                                     _Network_SendMessage(outmsg, Player, 4, NetDeliveryMethod.ReliableOrdered);
@@ -640,7 +640,7 @@ namespace SoG
                 {
                     if (xStateMaster.xGameOverControl.iSelection == 0)
                     {
-                        if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Offline)
+                        if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                         {
                             // An offline game waits until no screen fade is running; the delay
                             // stays at 30, so this is tried again every frame.
@@ -655,7 +655,7 @@ namespace SoG
                             if (!xStateMaster.xGameOverControl.bHasPressed)
                             {
                                 xStateMaster.xGameOverControl.liPlayersHasPressed.Add(xLocalPlayer.iConnectionIdentifier);
-                                Byte packetHeader = (Byte)PacketTypes.GameOverCommand;
+                                Byte packetHeader = (Byte)NetworkMessage.MessageTypes.GameOverControl;
                                 OutMessage newOutMSg = _Network_CreateMessage();
                                 newOutMSg.Write(packetHeader);
                                 newOutMSg.Write((byte)0); // HAS ACCEPTED - RESPAWN
@@ -674,7 +674,7 @@ namespace SoG
                                 if (Player != xLocalPlayer && !bAllAccept)
                                 {
                                     OutMessage outmsg = _Network_CreateMessage();
-                                    outmsg.Write((Byte)PacketTypes.GameOverCommand);
+                                    outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
                                     outmsg.Write((byte)2); // ACCEPTS THE DECISION
                                     outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                                     _Network_SendMessage(outmsg, Player, 4, NetDeliveryMethod.ReliableOrdered);
@@ -705,7 +705,7 @@ namespace SoG
                 // to respawn.
                 if (xInput_Menu.Action.bPressed || xInput_Menu.MenuButton.bPressed)
                 {
-                    if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Offline)
+                    if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         if (xRenderMaster.xCurrentScreenFade == null)
                         {
@@ -718,7 +718,7 @@ namespace SoG
                         if (!xStateMaster.xGameOverControl.bHasPressed)
                         {
                             xStateMaster.xGameOverControl.liPlayersHasPressed.Add(xLocalPlayer.iConnectionIdentifier);
-                            Byte packetHeader = (Byte)PacketTypes.GameOverCommand;
+                            Byte packetHeader = (Byte)NetworkMessage.MessageTypes.GameOverControl;
                             OutMessage newOutMSg = _Network_CreateMessage();
                             newOutMSg.Write(packetHeader);
                             newOutMSg.Write((byte)0); // HAS ACCEPTED - RESPAWN
@@ -734,7 +734,7 @@ namespace SoG
                             if (Player != xLocalPlayer && !bAllAccept)
                             {
                                 OutMessage outmsg = _Network_CreateMessage();
-                                outmsg.Write((Byte)PacketTypes.GameOverCommand);
+                                outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
                                 outmsg.Write((byte)2); // ACCEPTS THE DECISION
                                 outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                                 _Network_SendMessage(outmsg, Player, 4, NetDeliveryMethod.ReliableOrdered);
@@ -769,7 +769,7 @@ namespace SoG
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage newMessage = _Network_CreateMessage();
-                    newMessage.Write((byte)PacketTypes.PartyRoguelike);
+                    newMessage.Write((byte)PacketType.PartyRoguelike);
                     newMessage.Write((byte)0); // Give item
                     newMessage.Write((int)enReward);
                     _Network_SendMessage(newMessage, 4, NetDeliveryMethod.ReliableOrdered);

@@ -10,13 +10,8 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 namespace SoG
 {
-    public class Game1 : Microsoft.Xna.Framework.Game
+    public partial class Game1 : Microsoft.Xna.Framework.Game
     {
-        SpriteBatch spriteBatch;
-        public PlayerView xLocalPlayer;
-		public InGameMenu xInGameMenu;
-        public int iTrueFrameUpdates;
-        public LocalInputHelper xInput_Game;		
 		public void _InGameMenu_RenderTopStuff()
 		{
 			// Tab row starts here. Each tab advances 52 px right, plus 7 px more in roguelike mode

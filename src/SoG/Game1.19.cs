@@ -14,11 +14,10 @@ namespace SoG
     /// <summary>
     /// This is the main type for your game
     /// </summary>
-    public class Game1 : Microsoft.Xna.Framework.Game
+    public partial class Game1 : Microsoft.Xna.Framework.Game
     {
         private SpriteBatch spriteBatch;
 
-        public int iTrueFrameUpdates;
 
         public void _InGameMenu_RenderMap_RenderArrow(float fScale, float fAlpha, Vector2 v2BlipPosition)
         {

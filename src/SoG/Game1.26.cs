@@ -13,10 +13,7 @@ namespace SoG
 {
     public partial class Game1 : Game
     {
-        private SpriteBatch spriteBatch;
-        public PlayerView xLocalPlayer;
         public InGameMenu xInGameMenu;
-        public Dictionary<string, SpriteEffectWrapper> dsxEffects;
         /// <summary>
         /// The box is centred horizontally around x=437-94+94, with its vertical middle at y=202.
         /// It is built from a top cap, a stretched middle and a bottom cap. The middle and bottom

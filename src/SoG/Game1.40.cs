@@ -393,7 +393,7 @@ namespace SoG
                             xSpell.StartupAndRefresh();
                         }
 
-                        if (xView == CAS.LocalPlayer && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Offline)
+                        if (xView == CAS.LocalPlayer && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                         {
                             xInGameMenu.Exit();
                             xInput_Game.Action.iMenuExitLock = 10;
@@ -433,7 +433,7 @@ namespace SoG
                             xSpell.iExistTimer = 50;
                         }
 
-                        if (xView == CAS.LocalPlayer && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Offline)
+                        if (xView == CAS.LocalPlayer && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                         {
                             xInGameMenu.Exit();
                             xInput_Game.Action.iMenuExitLock = 10;
@@ -464,7 +464,7 @@ namespace SoG
                             xSpell.iExistTimer = 50;
                         }
 
-                        if (xView == CAS.LocalPlayer && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Offline)
+                        if (xView == CAS.LocalPlayer && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                         {
                             xInGameMenu.Exit();
                             xInput_Game.Action.iMenuExitLock = 10;

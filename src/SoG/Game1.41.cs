@@ -20,17 +20,13 @@ namespace SoG
         #region Variables
         #region ClassLinks
 
-        public PlayerView xLocalPlayer;
 
-        public NetworkHelperInterface xNetworkInfo;
 
         public LocalInputHelper xInput_Game;
 
         // ############ 
         // Enemy
-        public Dictionary<UInt16, Enemy> dixEnemyList;
 
-        public EntityMaster xEntityMaster;
 
         public GlobalData xGlobalData;
 
@@ -311,7 +307,7 @@ namespace SoG
                     OutMessage xOutMessage = _Network_CreateMessage();
                     xOutMessage.Write(_flag);
                     xOutMessage.Write((UInt16)enType);
-                    _Network_SendMessage(xOutMessage, _channel: NetworkHelperInterface.ClientBase.NetChannel.MainData,
+                    _Network_SendMessage(xOutMessage, _channel: SequenceChannel.Spells_14,
                         _enmethod: NetDeliveryMethod.ReliableOrdered);
                 }
             }
@@ -470,7 +466,7 @@ namespace SoG
                 OutMessage xOutMessage = _Network_CreateMessage();
                 xOutMessage.Write(_flag);
                 xOutMessage.Write((UInt16)enType);
-                _Network_SendMessage(xOutMessage, _channel: NetworkHelperInterface.ClientBase.NetChannel.MainData,
+                _Network_SendMessage(xOutMessage, _channel: SequenceChannel.Spells_14,
                     _enmethod: NetDeliveryMethod.ReliableOrdered);
             }
 

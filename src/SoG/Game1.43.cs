@@ -22,21 +22,10 @@ namespace SoG
     public partial class Game1 : Microsoft.Xna.Framework.Game
     {
         System.Exception exceptionFatalError = null;
-        public PlayerView xLocalPlayer;
 
-        public CutsceneControl xCutsceneMaster;
         public HudRenderComponent xHUD;
-        public NetworkHelperInterface xNetworkInfo;
-        public RenderMaster xRenderMaster;
         public System.Random randomInVisual;
         public System.Random randomInLogic { get; set; }
-        public Dictionary<long, PlayerView> dixPlayers;
-        public Dictionary<ushort, NPC> dixNPCList;
-        public Dictionary<ushort, Enemy> dixEnemyList;
-        public Dictionary<ushort, Item> dixItemList;
-        public Dictionary<ushort, Item> dixLocalItemList;
-        public EntityMaster xEntityMaster;
-        public CollisionMaster xCollisionMaster;
 
         #region Updates
 
@@ -781,7 +770,7 @@ namespace SoG
                         if (p != xLocalPlayer)
                         {
                             OutMessage m = this._Network_CreateMessage();
-                            m.Write((byte)NetworkHelperInterface.CellType.AddItem);
+                            m.Write((byte)9);
                             // The ID is written as a short. Values above 32767 are sent as
                             // negative numbers.
                             m.Write((short)iItemID);
@@ -792,7 +781,7 @@ namespace SoG
                             m.Write(xItem.v2TravelDir.Y);
                             m.Write(xItem.xRenderComponent.fVirtualHeight);
                             m.Write(xItem.xCollisionComponent.ibitCurrentColliderLayer);
-                            this._Network_SendMessage(m, p, (byte)NetworkHelperInterface.PacketChannel.SpecialOccurences, NetDeliveryMethod.ReliableOrdered);
+                            this._Network_SendMessage(m, p, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered);
                         }
                     }
             }

@@ -36,7 +36,7 @@ namespace SoG
 
                 // Curse effects are spawned by the authority only and then replicated to clients,
                 // so clients must not roll them too.
-                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xLevelMaster.xCurrentLevel.enZone != Level.ZoneEnum.RogueLike_NewArcadia && xEnemy.xEnemyDescription.enCategory == EnemyCodex.EnemyCategory.Monster)
+                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xLevelMaster.xCurrentLevel.enZone != Level.ZoneEnum.RogueLike_NewArcadia && xEnemy.xEnemyDescription.enCategory == EnemyDescription.Category.Normal)
                 {
                     if (xGlobalData.WorldRelevantData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Curse_DefeatedEnemiesLeaveShit))
                     {

@@ -10,12 +10,8 @@ using Microsoft.Xna.Framework.Media;
 
 namespace SoG
 {
-	public class Game1 : Microsoft.Xna.Framework.Game
+	public partial class Game1 : Microsoft.Xna.Framework.Game
 	{
-        SpriteBatch spriteBatch;
-        public PlayerView xLocalPlayer;
-        public Dictionary<String, SpriteEffectWrapper> dsxEffects;
-        public ShopMenu xShopMenu;
         public void _ShopMenu_Render_BulletinBoard_Trophies(float fScale, float fAlpha)
         {
             spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_BulletinBoard_TrophyBg, new Vector2(321, 184), null, Color.White * fAlpha, 0, Utility.PointToVector2(RogueLikeUniqueResources.txRogueLike_BulletinBoard_TrophyBg), fScale, SpriteEffects.None, 0);

@@ -6,11 +6,7 @@ namespace SoG
 {
     public partial class Game1 : Microsoft.Xna.Framework.Game
     {
-        SpriteBatch spriteBatch;
-        public PlayerView xLocalPlayer = null;
         public int iTrueFrameUpdates = 0;
-        public ShopMenu xShopMenu;
-        public GlobalData xGlobalData;
         public TextInputMaster xTextInputMaster;
         public void _ShopMenu_Render_ReNamePet(float fScale, float fAlpha)
         {

@@ -13,13 +13,9 @@ namespace SoG
     public partial class Game1 : Microsoft.Xna.Framework.Game
     {
         #region Variables
-        SpriteBatch spriteBatch;
-        public PlayerView xLocalPlayer;
-        public NetworkHelperInterface xNetworkInfo;
 
         public Dictionary<string, SpriteEffectWrapper> dsxEffects = null;
 
-        public EntityMaster xEntityMaster;
 
         public ShopMenu xShopMenu;
         #endregion

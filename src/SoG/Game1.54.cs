@@ -193,7 +193,7 @@ namespace SoG
                         if (enSendZone == Level.ZoneEnum.None)
                             enSendZone = xLevelMaster.xLevelToLoad.enZone;
 
-                        xMessageSelf.Write((byte)OutMessage.MessageTypes.General_SwitchingLevel);
+                        xMessageSelf.Write((byte)NetworkMessage.MessageTypes.General_SwitchingLevel);
                         xMessageSelf.Write((int)enSendZone);
                         xMessageSelf.Write((byte)iEntryPoint);
                         xMessageSelf.Write(bySpecial);
@@ -236,7 +236,7 @@ namespace SoG
             {
                 if (xNetworkInfo.xClientHelper.AllSynched())    //Everyone's done loading
                 {
-                    byte byNextStep = (byte)OutMessage.ZoningProgress._05_LoadingFinished;
+                    byte byNextStep = (byte)NetworkMessage.MessageTypes.PlayerConnect;
                     OutMessage xZoningProgress = _Network_CreateMessage();
                     xZoningProgress.Write(byNextStep);
                     _Network_SendMessage(xZoningProgress);
@@ -267,7 +267,7 @@ namespace SoG
                             {
                                 if (xPlayerLoop != xLocalPlayer)
                                 {
-                                    byte byNextStepMessage = (byte)OutMessage.MessageTypes.General_ZoningProgress;
+                                    byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
                                     OutMessage xZoningProgress = _Network_CreateMessage();
                                     xZoningProgress.Write(byNextStepMessage);
                                     xZoningProgress.Write((byte)0);
@@ -295,7 +295,7 @@ namespace SoG
                             xLevelMaster.xZoningHelper.iZoningStateProgress = 4;
                             xLocalPlayer.bInitializedToServer = true;
 
-                            byte byNextStepMessage = (byte)OutMessage.MessageTypes.General_ZoningProgress;
+                            byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
                             OutMessage xZoningProgress = _Network_CreateMessage();
                             xZoningProgress.Write(byNextStepMessage);
                             // This writes an int 0, not a byte, unlike the server's (byte)0
@@ -339,7 +339,7 @@ namespace SoG
                         {
                             if (xPlayerLoop != xLocalPlayer)
                             {
-                                byte byNextStepMessage = (byte)OutMessage.MessageTypes.General_ZoningProgress;
+                                byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
                                 OutMessage xZoningProgress = _Network_CreateMessage();
                                 xZoningProgress.Write(byNextStepMessage);
                                 xZoningProgress.Write((byte)1);
@@ -360,7 +360,7 @@ namespace SoG
                 xLevelMaster.xZoningHelper.ReportLoadInPlayer(xLocalPlayer.iConnectionIdentifier, xLevelMaster.xZoningHelper.iReportedLoadProgress);
                 if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
                 {
-                    byte byProgress = (byte)OutMessage.MessageTypes.General_ZoningProgress;
+                    byte byProgress = (byte)NetworkMessage.MessageTypes.TransitionState;
                     OutMessage xMessageLoadProgress = _Network_CreateMessage();
                     xMessageLoadProgress.Write(byProgress);
                     xMessageLoadProgress.Write((byte)1);
@@ -373,7 +373,7 @@ namespace SoG
                     {
                         if (xPlayerLoop != xLocalPlayer)
                         {
-                            byte byNextStepMessage = (byte)OutMessage.MessageTypes.General_ZoningProgress;
+                            byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
                             OutMessage xMessageLoadProgress = _Network_CreateMessage();
                             xMessageLoadProgress.Write(byNextStepMessage);
                             xMessageLoadProgress.Write((byte)0);
@@ -412,7 +412,7 @@ namespace SoG
                     xNetworkInfo.lxMessageBuffer.RemoveAt(i--);
                 }
                 
-                byte byNextStepMessage = (byte)OutMessage.MessageTypes.General_ZoningProgress;
+                byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
                 OutMessage xZoningProgress = _Network_CreateMessage();
                 xZoningProgress.Write(byNextStepMessage);
                 // Sub-step 2 is written as an int here as well.
@@ -474,8 +474,8 @@ namespace SoG
                     if (xPlayerLoop != xLocalPlayer)
                     {
                         OutMessage xMessage = _Network_CreateMessage();
-                        xMessage.Write((byte)OutMessage.MessageTypes.Message300);
-                        xMessage.Write((byte)OutMessage.M300.HP);
+                        xMessage.Write(NetworkHelperInterface.CUTSCENEIMMUNE);
+                        xMessage.Write((byte)116);
                         xMessage.Write((ushort)xPlayerLoop.xEntity.xBaseStats.iHP);
                         _Network_SendMessage(xMessage, xPlayerLoop, SequenceChannel.PlayerStuff_7);
                     }

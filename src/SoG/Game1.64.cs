@@ -13,7 +13,7 @@ using System.IO.Compression;
 using Lidgren.Network;
 using Steamworks;
 using SoG;
-using SoG.NetworkHelperInterface;
+using static SoG.NetworkHelperInterface;
 
 namespace SoG
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using Steamworks;
 using SoG.Watchers;
 using Lidgren.Network;
-using SoG.Bagmen;
+using Bagmen;
 
 
 namespace SoG

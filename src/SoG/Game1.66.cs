@@ -217,7 +217,7 @@ namespace SoG
                         xMessage.Write(p_ibitCollisionLayer);
                         // Sent ReliableOrdered on StubbornEvent, so later events for this ID that
                         // share the channel cannot arrive before the creation.
-                        _Network_SendMessage(xMessage, xPlayer, (int)ConnectionChannel.StubbornEvent, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
+                        _Network_SendMessage(xMessage, xPlayer, SequenceChannel.SignificantEvents_5, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                     }
                 }
             }
@@ -292,7 +292,7 @@ namespace SoG
                     {
                         xOutMessage.Write(p_af[i]);
                     }
-                    _Network_SendMessage(xOutMessage, xPlayer, (int)ConnectionChannel.StubbornEvent, NetDeliveryMethod.ReliableOrdered);
+                    _Network_SendMessage(xOutMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered);
                 }
             }
         }
@@ -307,7 +307,7 @@ namespace SoG
                     OutMessage xOutMessage = _Network_CreateMessage();
                     xOutMessage.Write((byte)PacketType.DynamicEnvironmentOnHitCommand);
                     xOutMessage.Write(iID);
-                    _Network_SendMessage(xOutMessage, xPlayer, (int)ConnectionChannel.StubbornEvent, NetDeliveryMethod.ReliableOrdered);
+                    _Network_SendMessage(xOutMessage, xPlayer, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered);
                 }
             }
         }

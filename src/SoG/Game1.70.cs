@@ -25,7 +25,7 @@ namespace SoG
                 byte iSubHead = (byte)LilMessageEnum.CutsceneEnded;
                 OutMessage xMessage = _Network_CreateMessage();
                 xMessage.Write(iSubHead);
-                _Network_SendMessage(xMessage, kvp, (byte)NetChannel.GeneralMessages, NetDeliveryMethod.ReliableOrdered);
+                _Network_SendMessage(xMessage, kvp, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
             }
         }
         /// <summary>
@@ -42,7 +42,7 @@ namespace SoG
                 OutMessage xMessage = _Network_CreateMessage();
                 xMessage.Write(iSubHead);
                 xMessage.Write((int)enID);
-                _Network_SendMessage(xMessage, kvp, (byte)NetChannel.GeneralMessages, NetDeliveryMethod.ReliableOrdered);
+                _Network_SendMessage(xMessage, kvp, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
             }
         }
         /// <summary>

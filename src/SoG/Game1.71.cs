@@ -54,7 +54,7 @@ namespace SoG
                     if (xCurPlayer != xLocalPlayer)
                     {
                         OutMessage xMsg = _Network_CreateMessage();
-                        xMsg.Write(Convert.ToByte(Networking.PacketType.PuzzleSolved));
+                        xMsg.Write(Convert.ToByte(PacketType.PuzzleSolved));
                         // The flag ID is written as a UInt16, so flag values above 65535 would
                         // make Convert throw.
                         xMsg.Write(Convert.ToUInt16(enFlag));

@@ -40,7 +40,7 @@ namespace SoG
                         {
                             Vector2 v2Pos = Utility.Vector2_ToInts(pvCurr.xEntity.xTransform.v2Pos - xCamera.v2TopLeft + new Vector2(0, 5));
                             string sPingMessage;
-                            if (enNetworkType == NetworkType.CLIENT_SERVER_TRADITION)
+                            if (enNetworkType == NetworkType.Lidgren)
                             {
                                 // AverageRoundtripTime is in seconds, so it is scaled to whole
                                 // milliseconds.

@@ -24,11 +24,9 @@ namespace SoG
     /// <summary>
     /// The game singleton class which encapsulates most aspects of the game
     /// </summary>
-    public class Game1 : Microsoft.Xna.Framework.Game
+    public partial class Game1 : Microsoft.Xna.Framework.Game
     {
-        public PlayerView xLocalPlayer;
         public SpellAssetLibrary xSpellAssetLibrary;
-        public GameSessionData xGameSessionData;
 
         /// <summary>
 		/// This is called whenever the local player casts a spell or triggers a skill (Called from SpellAssetLibrary.InstantiateSpell)

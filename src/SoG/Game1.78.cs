@@ -62,7 +62,7 @@ namespace SoG
                 //Effect 3 is never rolled
                 lstPool.Remove(3);
                 //Effect 6 hits hard if the enemy is massive, removing if not
-                if (xEnemy.xEnemyDescription.enCategory != EnemyCodex.EnemyCategories.Massive)
+                if (xEnemy.xEnemyDescription.enCategory != EnemyDescription.Category.Boss)
                 {
                     // Effect 6 deals 999 flat damage, so it is kept only for enemies in the
                     // Massive category.

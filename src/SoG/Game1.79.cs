@@ -17,9 +17,6 @@ namespace SoG
 
 
       #region Declarations
-      public PlayerView xLocalPlayer;
-      public InGameMenu xInGameMenu;
-      public SoundSystem xSoundSystem;
       #endregion
 
       public void _Player_GrantEXPToPlayer(
@@ -72,7 +69,7 @@ namespace SoG
             xOutMessage.Write(byMessageType);
             xOutMessage.Write(iLevelOfEnemy);
             xOutMessage.Write((byte)enEnemyCategory);
-            this._Network_SendMessage(xOutMessage, xView, (int)Network.SequenceChannel.PlayerStuff_7);
+            this._Network_SendMessage(xOutMessage, xView, (int)SequenceChannel.PlayerStuff_7);
             return;
          }
 
@@ -298,7 +295,7 @@ namespace SoG
                      xOutMessage.Write(byMessageType);
                      xOutMessage.Write(xLocalPlayer.iConnectionIdentifier);
 
-                     this._Network_SendMessage(xOutMessage, xOtherPlayerView, (int)Network.SequenceChannel.PlayerStuff_7);
+                     this._Network_SendMessage(xOutMessage, xOtherPlayerView, (int)SequenceChannel.PlayerStuff_7);
                   }
                }
             }
@@ -310,7 +307,7 @@ namespace SoG
                xOutMessage.Write(byMessageType);
                //No conenction identifier on client side.
 
-               this._Network_SendMessage(xOutMessage, (int)Network.SequenceChannel.PlayerStuff_7);
+               this._Network_SendMessage(xOutMessage, (int)SequenceChannel.PlayerStuff_7);
             }
 
          }
@@ -323,7 +320,7 @@ namespace SoG
          // Base max HP grows by 3 + 2 * min(level, 25), using the level before the increment. For
          // example, leveling from 4 gives 3 + 8 = 11, and from level 25 onward each level gives
          // 53.
-         xView.xEntity.xBaseStats.iBaseMaxHP += 3 + Math.Min(25, xView.xViewStats.iLevel) * 2;
+         xView.xEntity.xBaseStats.iBaseMaxHP += 3 + Math.Min(25, (int)xView.xViewStats.iLevel) * 2;
          xView.xEntity.xBaseStats.iBaseATK += 4;
          // Each check field moves by twice its stat's increase, so the two must always be changed
          // together.
@@ -367,7 +364,7 @@ namespace SoG
          xOutMessage.Write((byte)Network.MessageTypesToServer.SC_EnoughTimePassed);
          xOutMessage.Write(bEnter);
 
-         this._Network_SendMessage(xOutMessage, (int)Network.SequenceChannel.PlayerStuff_7);
+         this._Network_SendMessage(xOutMessage, (int)SequenceChannel.PlayerStuff_7);
       }
 
       public void _Player_EquipPet(PlayerView xView, PetInfo xInfo, bool bSendInNetwork)
@@ -483,7 +480,7 @@ namespace SoG
                 xMsg.Write((byte)Network.MessageTypesToServer.ForceAnimation);
                 xMsg.Write((byte)7);
                 xMsg.Write((byte)0);
-                this._Network_SendMessage(xMsg, (int)Network.SequenceChannel.PlayerStuff_7);
+                this._Network_SendMessage(xMsg, (int)SequenceChannel.PlayerStuff_7);
             }
          }
       }
@@ -613,7 +610,7 @@ namespace SoG
                OutMessage xMessage = this._Network_CreateMessage();
                xMessage.Write((byte)Network.MessageTypesToServer.RequestPotionFromInventory);
                xMessage.Write((int)enType);
-               this._Network_SendMessage(xMessage, (int)Network.SequenceChannel.PlayerStuff_7);
+               this._Network_SendMessage(xMessage, (int)SequenceChannel.PlayerStuff_7);
             }
          }
       }

@@ -240,9 +240,9 @@ namespace SoG
                     // The speed buff is split over two status sources so that attack speed and
                     // cast speed can each hold their own entry. The float is truncated to int, so
                     // a bonus below 1 becomes 0.
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Speed1,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.SpeedPotionASPD,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, (int)fBuffValue, EquipmentInfo.StatEnum.ASPD));
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Speed2,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.SpeedPotionCSPD,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, (int)fBuffValue, EquipmentInfo.StatEnum.CSPD));
                 }
 
@@ -295,10 +295,10 @@ namespace SoG
 
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Damage1,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.DamagePotionATK,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, (int)(xView.xEntity.xBaseStats.iATK * fBuffValue),
                                                  EquipmentInfo.StatEnum.ATK));
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Damage2,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.DamagePotionMATK,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, (int)(xView.xEntity.xBaseStats.iMATK * fBuffValue),
                                                  EquipmentInfo.StatEnum.MATK));
                 }
@@ -416,7 +416,7 @@ namespace SoG
 
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Critical,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.CritPotion,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, (int)fBuffValue, EquipmentInfo.StatEnum.Crit));
                 }
 
@@ -472,7 +472,7 @@ namespace SoG
                 {
                     // Wealth, Loot and Chicken add a PLACEBO stat buff of 5. The stat itself does
                     // nothing; the buff marks that the effect is active and tracks its time.
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Wealth,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.WealthPotion,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, 5, EquipmentInfo.StatEnum.PLACEBO));
                 }
 
@@ -504,7 +504,7 @@ namespace SoG
 
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Loot,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.LootPotion,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, 5, EquipmentInfo.StatEnum.PLACEBO));
                 }
 
@@ -547,7 +547,7 @@ namespace SoG
 
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
-                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Potion_Chicken,
+                    xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ChickenPotion,
                         new BaseStats.EBuffFloat(iBuffTimeLimit, 5, EquipmentInfo.StatEnum.PLACEBO));
                 }
 

@@ -145,7 +145,7 @@ namespace SoG
                         // The bonus is a fraction of ATK and MATK at the time of activation,
                         // truncated. ATK 57 at 0.2 gives 11. It does not follow later stat
                         // changes.
-                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineATKPhysicalBuff, new BaseStats.EBuffFloat(iLength, (int)(pView.xEntity.xBaseStats.iATK * multi), EquipmentInfo.StatEnum.ATK));
+                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffATK_ATK, new BaseStats.EBuffFloat(iLength, (int)(pView.xEntity.xBaseStats.iATK * multi), EquipmentInfo.StatEnum.ATK));
                         pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffATK_MATK, new BaseStats.EBuffFloat(iLength, (int)(pView.xEntity.xBaseStats.iMATK * multi), EquipmentInfo.StatEnum.MATK));
                     }
 
@@ -189,7 +189,7 @@ namespace SoG
 
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
-                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffEP, new BaseStats.EBuffFloat(iLength, multi, EquipmentInfo.StatEnum.EPRegen));
+                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffEPReg, new BaseStats.EBuffFloat(iLength, multi, EquipmentInfo.StatEnum.EPRegen));
                     }
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
@@ -209,7 +209,7 @@ namespace SoG
 
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
-                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffMS, new BaseStats.EBuffFloat(iLength, multi, EquipmentInfo.StatEnum.FlatMoveSpeed));
+                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffMSPD, new BaseStats.EBuffFloat(iLength, multi, EquipmentInfo.StatEnum.FlatMoveSpeed));
                     }
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
@@ -249,7 +249,7 @@ namespace SoG
 
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
-                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffKnockbackRes, new BaseStats.EBuffFloat(iLength, multi, EquipmentInfo.StatEnum.KnockbackResistance));
+                        pView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.ShrineBuffKnockback, new BaseStats.EBuffFloat(iLength, multi, EquipmentInfo.StatEnum.KnockbackResistance));
                     }
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)

@@ -130,7 +130,7 @@ namespace SoG
 		{
 			float fCurrentMenuAlpha = xGlobalData.xMainMenuData.fCurrentMenuAlpha;
 			int num = 134;
-			if (enNetworkType == NetworkType.LAN && xGlobalData.lxSavedIPs.Count > 0)
+			if (enNetworkType == NetworkType.Lidgren && xGlobalData.lxSavedIPs.Count > 0)
 			{
 				// The box grows by 38 px for the list header plus 15 px per saved server. For
 				// example, 2 servers give 134 + 38 + 30 = 202, so the box spans y = 79 to 281 and
@@ -151,7 +151,7 @@ namespace SoG
 			{
 				spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_EnterPassword, value + new Vector2(7f, 42f) + new Vector2(70f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_EnterPassword), 1f, SpriteEffects.None, 0f);
 			}
-			if (enNetworkType == NetworkType.LAN)
+			if (enNetworkType == NetworkType.Lidgren)
 			{
 				if (xGlobalData.lxSavedIPs.Count > 0)
 				{
@@ -206,7 +206,7 @@ namespace SoG
 			// With no saved list, the buttons sit at y = 208. With a list, they keep the same
 			// distance from the box bottom because the 38 px header part is taken back out.
 			float num4 = (float)(74 + num);
-			if (enNetworkType == NetworkType.LAN && xGlobalData.lxSavedIPs.Count > 0)
+			if (enNetworkType == NetworkType.Lidgren && xGlobalData.lxSavedIPs.Count > 0)
 			{
 				num4 -= 38f;
 			}

@@ -33,7 +33,7 @@ namespace SoG
             _Menu_RenderContentBox(spriteBatch, menuColor, new Rectangle(464, 12, 162, 294));
             spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_LobbyChatBox, new Vector2(193, 45), null, Color.White * menuColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
 
-            if (enNetworkType == NetworkType.Local)
+            if (enNetworkType == NetworkType.Lidgren)
             {
                 spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_Notice, new Vector2(193, 284), null, Color.White * menuColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
             }
@@ -42,7 +42,7 @@ namespace SoG
 
             // The IP line is shown only to a host on a local network. F5 toggles it, and an empty
             // retrieved string means the lookup has not finished yet.
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && enNetworkType == NetworkType.Local)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && enNetworkType == NetworkType.Lidgren)
             {
                 if (!xOptions.bShowIpAsHost)
                 {
@@ -127,7 +127,7 @@ namespace SoG
                 {
                     if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                     {
-                        if (CAS.NetworkType == NetworkType.Local)
+                        if (CAS.NetworkType == NetworkType.Lidgren)
                         {
                             // A host on a local network measures ping directly from the Lidgren
                             // connection. AverageRoundtripTime is in seconds, so it is multiplied

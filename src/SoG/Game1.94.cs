@@ -12,7 +12,6 @@ public partial class Game1 : Microsoft.Xna.Framework.Game
 	public delegate void PlayerDamageRecall(PlayerView xView, int iInDamage, byte byType);
 	public delegate void EnemyDamageRecall(Enemy x, int iInDamage, byte byType);
 	public delegate void GenericEnemyEvent(Enemy x);
-	public delegate void GenericEmptyEvent();
 
 	#region AutoBackupLoader
 

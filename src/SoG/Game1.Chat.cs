@@ -211,17 +211,17 @@ namespace SoG
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 {
                     OutMessage outmsg = _Network_CreateMessage();
-                    outmsg.Write((byte)NetworkMessages.PlayerEmote);
+                    outmsg.Write((byte)NetworkMessage.MessageTypes.PlayerUsesEmote);
                     outmsg.Write((byte)enEmote);
-                    _Network_SendMessage(outmsg, (int)NetworkGlobalSendChannels.ChatMessageChannel, NetDeliveryMethod.ReliableOrdered);
+                    _Network_SendMessage(outmsg, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
                 }
                 else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage outmsg = _Network_CreateMessage();
-                    outmsg.Write((byte)NetworkMessages.PlayerEmote);
+                    outmsg.Write((byte)NetworkMessage.MessageTypes.PlayerUsesEmote);
                     outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                     outmsg.Write((byte)enEmote);
-                    _Network_SendMessage(outmsg, (int)NetworkGlobalSendChannels.ChatMessageChannel, NetDeliveryMethod.ReliableOrdered);
+                    _Network_SendMessage(outmsg, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
                 }
             }
         }
@@ -259,7 +259,7 @@ namespace SoG
             /// Use trued-up role
             /// Just in case we change something on the client and it goes through
             /// This takes all the guesswork out of it
-            if (CAS.PlayingReplay != null && xNetworkInfo.enReplayOverride_TrueRole != NetworkHelperInterface.NetworkRole.Disconnected)
+            if (CAS.PlayingReplay != null && xNetworkInfo.enReplayOverride_TrueRole != NetworkHelperInterface.NetworkRole.LocalOnly)
             {
                 // During replay the role and player list saved at recording time replace the live
                 // ones, so relaying and name lookup behave as they did when recorded.
@@ -323,12 +323,12 @@ namespace SoG
                     if (xView != xLocalPlayer && xView.iConnectionIdentifier != iConnection)
                     {
                         OutMessage msg = _Network_CreateMessage();
-                        msg.Write((byte)SoG.NetworkMessages.ChatMessageDistribution);
+                        msg.Write((byte)NetworkMessage.MessageTypes._TextMessage);
                         msg.Write(sMessage);
                         // Field order is message type, text, then author id; the reader must take
                         // them in the same order.
                         msg.Write(iConnection);
-                        _Network_SendMessage(msg, xView, (int)NetworkGlobalSendChannels.ChatMessageChannel, NetDeliveryMethod.ReliableOrdered);
+                        _Network_SendMessage(msg, xView, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
                     }
                 }
             }
@@ -339,10 +339,10 @@ namespace SoG
                 // A client forwards only its own messages. Messages relayed by the host are shown
                 // but not sent back, which stops a loop.
                 OutMessage msg = _Network_CreateMessage();
-                msg.Write((byte)SoG.NetworkMessages.ChatMessageDistribution);
+                msg.Write((byte)NetworkMessage.MessageTypes._TextMessage);
                 msg.Write(sMessage);
                 msg.Write(iConnection);
-                _Network_SendMessage(msg, (int)NetworkGlobalSendChannels.ChatMessageChannel, NetDeliveryMethod.ReliableOrdered);
+                _Network_SendMessage(msg, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
             }
         }
 
@@ -387,10 +387,10 @@ namespace SoG
                     if (xView != xLocalPlayer)
                     {
                         OutMessage msg = _Network_CreateMessage();
-                        msg.Write((byte)NetworkMessages.ChatSystemMessage);
+                        msg.Write((byte)NetworkMessage.MessageTypes.ChatSystemMessage);
                         msg.Write(byCol);
                         msg.Write(sMessage);
-                        _Network_SendMessage(msg, xView, (int)NetworkGlobalSendChannels.ChatMessageChannel, NetDeliveryMethod.ReliableOrdered);
+                        _Network_SendMessage(msg, xView, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
                     }
                 }
             }

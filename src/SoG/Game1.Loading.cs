@@ -723,7 +723,7 @@ namespace SoG
         public void _Cutscene_ClientReportEnd()
         {
             OutMessage oMessage = this._Network_CreateMessage();
-            oMessage.Write((Byte)MessageType.ClientReportingCutsceneOver);
+            oMessage.Write((Byte)NetworkMessage.MessageTypes.CutsceneResponse);
             // The ID is always written as Int32, so the message layout is the same whether or not
             // a cutscene is active.
             if (xCutsceneMaster.xActiveCutscene != null)

@@ -828,7 +828,7 @@ namespace SoG
                         ++iTrueFrameUpdates;
 
                         // Done last, just as a precaution
-                        if (enNetworkType == NetworkType.Steam && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Offline)
+                        if (enNetworkType == NetworkType.Steam && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                         {
                             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                                 _Network_SteamServerHeartbeat();

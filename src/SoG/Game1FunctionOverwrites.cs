@@ -228,14 +228,12 @@ namespace SoG
 
 		
 		#region EnemySpells
-		public delegate void GenericEnemyEvent(EnemyCodex.EnemyTypes enType, Enemy xEnemy);
 		public event GenericEnemyEvent OnEnemyKilledEvent
 		{
 			add { n += value; }
 			remove { n -= value; }
 		}
 
-		public delegate void EnemyDamageRecall(int iRealDamageDone, Enemy xEnemy);
 		public event EnemyDamageRecall OnEnemyDamagedEvent
 		{
 			add { q += value; }

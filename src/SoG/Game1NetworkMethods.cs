@@ -435,7 +435,7 @@ namespace SoG
                     var dixRelevantPlayers = dixPlayers;
                     // During a replay with a role override, player lookups use the saved replay
                     // roster instead of the live one.
-                    if (CAS.PlayingReplay != null && xNetworkInfo.enReplayOverride_TrueRole != NetworkHelperInterface.NetworkRole.Undefined)
+                    if (CAS.PlayingReplay != null && xNetworkInfo.enReplayOverride_TrueRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         dixRelevantPlayers = xNetworkInfo.dixReplayOverride_SavedPlayers;
                     }
@@ -453,7 +453,7 @@ namespace SoG
                     {
                         // During cutscenes, non-normal enemies (bosses and the like) ignore kill
                         // messages, because the cutscene controls them.
-                        if(xCutsceneMaster.bInCutscene && dixEnemyList[iEnemyID].xEnemyDescription.enCategory != EnemyDescription.Category._1Normal)
+                        if(xCutsceneMaster.bInCutscene && dixEnemyList[iEnemyID].xEnemyDescription.enCategory != EnemyDescription.Category.Normal)
                         {
                             return true;
                         }
@@ -771,7 +771,7 @@ namespace SoG
                     }
                     else if(iCode == 3)
                     {
-                        if (this.enNetworkType == NetworkType.Kwickplay)
+                        if (this.enNetworkType == NetworkType.Lidgren)
                         {
                             if (xGlobalData.xMainMenuData.enClientJoinLevel == GlobalData.MainMenu.ClientJoinLevel.ClientEnterIP)
                             {
@@ -824,7 +824,7 @@ namespace SoG
                         if (bIsDemo)
                             sCode += "d";
                         om.Write(sCode);
-                        if (enNetworkType == NetworkType.Kwickplay)
+                        if (enNetworkType == NetworkType.Lidgren)
                         {
                             om.Write((byte)xStateMaster.enGameMode);
                         }

@@ -683,7 +683,7 @@ namespace SoG
                         this.xSoundSystem.PlayInterfaceCue("Menu_Changed");
                         // Raw networking joins by typed address, while Steam networking joins from
                         // the list of online games.
-                        if (CAS.NetworkType == NetworkType.Raw)
+                        if (CAS.NetworkType == NetworkType.Lidgren)
                         {
                             xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.ClientEnterIP);
                             xGlobalData.xMainMenuData.enClientJoinLevel = GlobalData.MainMenu.ClientJoinLevel.ClientEnterIP;
@@ -753,7 +753,7 @@ namespace SoG
                     }
 
                     //Start looking for the ip.
-                    if (enNetworkType == NetworkType.Raw && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && xNetworkInfo.xServerHelper.sIpRetrieved == "")
+                    if (enNetworkType == NetworkType.Lidgren && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && xNetworkInfo.xServerHelper.sIpRetrieved == "")
                     {
                         // bInNetSearch keeps the external address lookup from being queued more
                         // than once. The lookup runs on a pool thread so the menu keeps updating.
@@ -821,7 +821,7 @@ namespace SoG
                                 xGlobalData.xMainMenuData.enMenuLevel = GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom;
                             }
 
-                            if (enNetworkType == NetworkType.Raw && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && xNetworkInfo.xServerHelper.sIpRetrieved == "")
+                            if (enNetworkType == NetworkType.Lidgren && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && xNetworkInfo.xServerHelper.sIpRetrieved == "")
                             {
                                 if (!bInNetSearch) //HACK!
                                 {

@@ -783,7 +783,7 @@ namespace SoG
                 if (CAS.LocalRogueLikeData.byPetSizeLevel == 2) _Dialogue_EnterWorldDialogue("Oak_BuyPetMaxSizeIncrease_Bought01", false, "");
                 else _Dialogue_EnterWorldDialogue("Oak_BuyPetMaxSizeIncrease_Bought02", false, "");
 
-                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Offline)
+                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                 {
                     OutMessage creator = this._Network_CreateMessage(NetworkMessageType.ExtendedMessage, true);
                     creator.Write((byte)39);
@@ -1648,7 +1648,7 @@ namespace SoG
                 }
                 else if (sCommand == "BuyMedicine?")
                 {
-                    if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Offline)
+                    if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         Int32 successfulLoans = 0;
                         foreach (PlayerView player in this.dixPlayers.Values)

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using SoG.Bagmen;
+using Bagmen;
 using Microsoft.Xna.Framework.Media;
 
 using GameMessage = System.Collections.Generic.Dictionary<SoG.Network.SyncCodex.Syncs, object>;

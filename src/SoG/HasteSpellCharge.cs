@@ -366,7 +366,7 @@ namespace SoG
                     {
                         xMessage.Write(xOtherView.iConnectionIdentifier);
                     }
-                    Program.game._Network_SendMessage(xMessage, xView, (byte)ServerMessage.LowLevelTraffic, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
+                    Program.game._Network_SendMessage(xMessage, xView, SequenceChannel.Spellcharges_18, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                 }
             }
 

@@ -184,7 +184,7 @@ namespace SoG
         /// </summary>
         public void CreateAndSendMessage(byte byMain, int iSub)
         {
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.None)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                 return;
 
             OutMessage msg = CreateMessage();

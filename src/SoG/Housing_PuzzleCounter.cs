@@ -26,7 +26,7 @@ namespace SoG
             if (lxNumberEffects.Count == 0)
             {
                 // Waits 8 ticks on a local client and 30 on a networked one.
-                iCreateCatIn = (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalClient ? 8 : 30);
+                iCreateCatIn = (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly ? 8 : 30);
             }
         }
 

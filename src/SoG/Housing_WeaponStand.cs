@@ -71,7 +71,7 @@ namespace SoG
         /// </summary>
         public void CreateAndSendMessage(byte byMain, int iSub)
         {
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.OffLine)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                 return;
             OutMessage om = CreateMessage();
             om.Write(byMain);

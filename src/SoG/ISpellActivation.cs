@@ -27,7 +27,8 @@ namespace SoG
 			NotEnoughMana,
 			Eligible,
 			InvalidState,
-			OnCooldown
+			OnCooldown,
+			NotEligible_NeedTwoHands = NotEligible_NeedTwoHand
 		}
 
 		#region Boost System

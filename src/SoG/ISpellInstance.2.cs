@@ -1,4 +1,4 @@
-using NetworkHelperInterface;
+using static SoG.NetworkHelperInterface;
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -180,7 +180,7 @@ using Microsoft.Xna.Framework.Graphics;
         /// unchanged.
         /// </summary>
         public override void UpdatePosition() {
-            if ((Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkRole.Client)) {
+            if ((Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)) {
                 return;
             }
             this.xTransform.DoPush(1f);
@@ -305,7 +305,7 @@ using Microsoft.Xna.Framework.Graphics;
         }
         
         public override void UpdatePosition() {
-            if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkRole.Client) {
+            if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client) {
                 return;
             }
             xTransform.DoPush(1f);

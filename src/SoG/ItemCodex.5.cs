@@ -24,6 +24,8 @@ namespace SoG
         {
             //invalid
             Null = -1,
+            None = Null,
+            _NoArmor = Null,
 
             // Consumables                  ID's 0 - 299.
             Apple = 0,
@@ -62,6 +64,8 @@ namespace SoG
 
             _Usable_SpiderCharm = 20,
             _Usable_ButterflyPheromones = 21,
+            _Wood_Sardine = 22,
+            _Sardine_3 = 23,
 
             //potions
             _PotionType_Health = 250,
@@ -622,6 +626,8 @@ namespace SoG
             _Furniture_BigStuff_CannonBallPile = 5327,
             _Furniture_BigStuff_HauntedBookcase = 5328,
             _Furniture_BigStuff_HauntedGhostBag = 5329,
+            _Furniture_BigStuff_Bed_DesertReg = 5330,
+            _Furniture_BigStuff_Bed_DesertBou = 5331,
             /// <summary>
             /// Wall types run from 7000 to 7199 and floor types from 7200 to 7399. The numbers
             /// after the prefixes are indexes within each block, for example FloorType05 is 7205.
@@ -737,6 +743,9 @@ namespace SoG
             _Coin_BigSilver = 19001,
             _Coin_SmallGold = 19002,
             _Coin_BigGold = 19003,
+            _Coin_Copper = _Coin_SmallSilver,
+            __ValueCoins_First = _Coin_SmallSilver,
+            __ValueCoins_Last = 19004,
             /// <summary>
             /// 19100 starts an orb group inside the 19000 block, apart from the coins at 19000 to
             /// 19003.
@@ -966,6 +975,7 @@ namespace SoG
             _TwoHanded_RedSlimeHammer = 60023,
             _TwoHanded_PromoLocked = 60024,
             _TwoHanded_SlimeStaff = 60025,
+            _TwoHanded_WoodenSword = _OneHanded_WoodenSword,
 
             //PROJETILE WEAPON ID's  70000-70199
             _Bow_WoodenBow = 70000,
@@ -1066,6 +1076,14 @@ namespace SoG
             _Shoes_BootsOfBloodthirst = 100014,
             _Shoes_MushroomSlippers = 100015,
 
+            //CLOTHING ID's 110000 - 119999
+            Jacket_PC_Green = 110000,
+            Shorts_Camo = 110001,
+            Shirt_PC_Green = 110002,
+            ShortSleeve_White = 110003,
+            RetroJacket_Orange = 110004,
+            RetroSnapback_Blue = 110005,
+
 
             //HAIR ID's: 160000 - 169999
             _Hairdo_Gay = 160000,
@@ -1080,6 +1098,7 @@ namespace SoG
             _Hairdo_Long01 = 160009,
             _Hairdo_Mohawk = 160010,
             _Hairdo_Baldie = 160011,
+            _Hair_Male_Intro_Starter = _Hairdo_Gay,
 
             /// <summary>
             /// Hairstyles are split into two sub-blocks of 500: 160000 onward and 160500 onward.
@@ -1097,6 +1116,7 @@ namespace SoG
             _Hairdo_Buns02Single = 160509,
             _Hairdo_Short03 = 160510,
             _Hairdo_BaldieFem = 160511,
+            _Hair_Female_Intro_Starter = _Hairdo_Sephina,
 
 
             //SPECIAL ID's 170000 - 179999
@@ -1147,6 +1167,10 @@ namespace SoG
             _Special_SpawnPin = 170044,
             _Special_RedSlimeCubeToken = 170045,
             _Special_SlimeStaffDisplay = 170046,
+            _Special_EssenceInFinalChest = 170047,
+            _Special_GoodWeaponCasinoDisplay = 170048,
+            _Special_GoodArmorCasinoDisplay = 170049,
+            _Special_GoodAccessoryCasinoDisplay = 170050,
 
 
 
@@ -1182,6 +1206,7 @@ namespace SoG
             /// inside these bounds, so keep other items out of it.
             /// </summary>
             _ChaosModeUpgrade_SpellStart = 173000,
+            _ChaosModeUpgrade_Spell = _ChaosModeUpgrade_SpellStart,
             /// <summary>
             /// This is the upper bound of the spell block that opens at
             /// _ChaosModeUpgrade_SpellStart. It sits below 180000, where the key items begin, so
@@ -1323,6 +1348,7 @@ namespace SoG
             _KeyItem_PennWryteFinale_Love = 180088,
             _KeyItem_PennWryteFinale_Power = 180089,
             _KeyItem_PennWryteFinale_Duty = 180090,
+            _KeyItem_CasinoChestKey = 180091,
 
             //eggs  ID's 181000-181999
             _Egg_Chicken = 181000,
@@ -1344,6 +1370,7 @@ namespace SoG
 
             //maps, ID's 200000 onwards
             _TreasureMap_Special_TrialPlayer01 = 200000,
+            Map_RedCrownsMineSummit = _TreasureMap_Special_TrialPlayer01,
             _TreasureMap_TaiMing_TessensMap = 200001,
 
             _TreasureMap_001 = 201000,

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace SoG
 {
-    public class ItemCodex
+    public partial class ItemCodex
     {
         /// <summary>
         /// Builds, or returns from the cache, the catalogue entry for special, key, event, egg,

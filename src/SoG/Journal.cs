@@ -14,6 +14,7 @@ using SoG;
 
 using InGameMenu;
 using Quests;
+using static SoG.InGameMenu;
 
 namespace SoG
 {

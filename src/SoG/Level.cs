@@ -285,6 +285,11 @@ namespace SoG
                 GhostShip_ENDOFREGION = 699,
 
                 Endgame_BishopBattleArena = 700,
+                Endgame_Tower_Base,
+                Endgame_Tower_Transfer,
+                Endgame_Tower_PuzzleA,
+                Endgame_Tower_PuzzleB,
+                Endgame_Tower_PuzzleC,
 
                 Endgame_ENDOFREGION = 799,
 
@@ -316,6 +321,8 @@ namespace SoG
                 RogueLike_MidPathTaiMingToTaiMing,
                 RogueLike_MidPathTaiMingToDesert,
                 RogueLike_MidPathFinalToFinal,
+                RogueLike_BishopBattleArena,
+                RogueLike_ElmevoBattleArena,
         }
 
         public byte byUsedEntryPoint;
@@ -365,7 +372,8 @@ namespace SoG
             EvergrindSouth,
             EvergrindWest,
             Desert,
-            GhostShip
+            GhostShip,
+            Ascension
         }
 
         #region darkness and lighting

@@ -240,7 +240,7 @@ namespace SoG
                 xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
                 this.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
 
-                if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.None)
+                if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                 {
                     // A client opening the chest for its own local player stops here. The opened
                     // state and the delay counter are already set.

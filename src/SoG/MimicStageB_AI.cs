@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-namespace SoG
+using SoG;
+
+namespace Behaviours
 {
-    namespace Behaviours
-    {
         /// <summary>
         /// Boss AI for the mimic's second stage. The server drives decisions and mirrors them to
         /// clients through SendAction, SendClientInstruction and advanced messages; clients replay
@@ -2282,4 +2282,3 @@ namespace SoG
             }
         }
     }
-}

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SoG.Bagmen;
+using Bagmen;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SoG.Quests;
+using Quests;
 
 namespace SoG
 {

@@ -69,7 +69,7 @@ namespace SoG
             // Types not listed leave sName unchanged, which may still be null on a fresh PetInfo;
             // WriteTo would then throw when writing the name.
             if (enEnemyType == EnemyCodex.EnemyTypes.Rabbi) { this.sName = "Rabby"; }
-            else if (enEnemyType == EnemyCodex.EnemyTypes.Slime) { this.sName = "Slimy"; }
+            else if (enEnemyType == EnemyCodex.EnemyTypes.GreenSlime) { this.sName = "Slimy"; }
             else if (enEnemyType == EnemyCodex.EnemyTypes.Pumpkin) { this.sName = "Jumpkin"; }
             else if (enEnemyType == EnemyCodex.EnemyTypes.GiftBoxMelee) { this.sName = "Gift Box"; }
             else if (enEnemyType == EnemyCodex.EnemyTypes.Bee) { this.sName = "Mrs. Bee"; }

@@ -127,6 +127,29 @@ namespace SoG
             StaticEnvironment,
             //Special layers
             HeighDifferenceIntercept,
+            BlockFlying,
+            BlockPlayerEnemyProjectile,
+            DamageDealers,
+            DynamicEnvironmentGhosts,
+            EnemyCombat,
+            Entrances,
+            FakeObjects,
+            IgnoreProvisoryEnemies,
+            LargeLevelUnpassables,
+            Layer_Impassable,
+            PlayersPlayerAttacks,
+            Twilight,
+            UnpassableEnvironment,
+            Player = Players,
+        }
+
+        /// <summary>
+        /// Whole masks for ibitLayers. BoxArea holds every layer bit, like an object loaded with no
+        /// single layer.
+        /// </summary>
+        public enum BitMasks
+        {
+            BoxArea = int.MaxValue,
         }
 
         public enum SpecialLayer : ushort
@@ -143,6 +166,9 @@ namespace SoG
             Height09,            
             ProjectileOrProjectileWard,
             StaticOutlineCollider,
+            StopMovement,
+            BossFlyingZone,
+            TimeTemplePuzzleTarget,
         }
 
         public virtual Collider EmptyInit(TransformComponent p_xMount, IEntity p_xOwner)
@@ -454,7 +480,7 @@ namespace SoG
         /// This constructor leaves the default mount at zero, so local position equals world
         /// position.
         /// </summary>
-        public SphereCollider(float p_fRadius, Vector2 p_v2Position, float p_fWeight, IEntity p_xOwner)
+        public SphereCollider(float p_fRadius, Vector2 p_v2Position = default, float p_fWeight = 10f, IEntity p_xOwner = null)
         {
             enColliderType = ColliderType.Sphere;
             fRadius = p_fRadius;
@@ -473,7 +499,7 @@ namespace SoG
             bUseWarp = true;
         }
 
-        public SphereCollider(float p_fRadius, Vector2 p_v2LocalPosition, TransformComponent p_xMount, float p_fWeight, IEntity p_xOwner)
+        public SphereCollider(float p_fRadius, Vector2 p_v2LocalPosition, TransformComponent p_xMount, float p_fWeight = 10f, IEntity p_xOwner = null)
         {
             enColliderType = ColliderType.Sphere;
             fRadius = p_fRadius;

@@ -133,6 +133,15 @@ namespace SoG
             VoodooDoll                                             = 108,
             ThreeRedSmashBallsAutoSpawn                            = 109,
             ExtraCloud                                             = 110,
+            MagicSack                                              = 111,
+            WarriorBelt                                            = 112,
+            NovusCubeCenter                                        = 113,
+
+            Null = EmptySlot,
+            No_Pin = EmptySlot,
+            DeactivateToRetainCharges = BasicAttacksAddArcheryCharges,
+            FireWillEmpowerNextAADamage = FiringArrowIncreasesNextBasicAttackDamage,
+            Sleipnir = BasicAttacksAddSwiftChargesActivatedByMobilitySkills,
 
             /// <summary>
             /// SLASK_START and the entries after it lie outside 82..90, so GainPowerIn_DISPLAY

@@ -26,7 +26,7 @@ namespace SoG
             {
                 // Up is ignored while facing down unless strafe is locked, so a held opposite key
                 // does not walk backwards; the same rule applies to left while facing right.
-                if (xInput.bMoveUp == true && !(byInputDirection == AnimationDirection2D.Down && xInput.bLockStrafe == false))
+                if (xInput.bMoveUp == true && !(byInputDirection == AnimationDirection.Down && xInput.bLockStrafe == false))
                 {
                     v2Dir -= new Vector2(0.0f, 1.0f);
                 }
@@ -34,7 +34,7 @@ namespace SoG
                 {
                     v2Dir += new Vector2(0.0f, 1.0f);
                 }
-                if (xInput.bMoveLeft == true && !(byInputDirection == AnimationDirection2D.Right && xInput.bLockStrafe == false))
+                if (xInput.bMoveLeft == true && !(byInputDirection == AnimationDirection.Right && xInput.bLockStrafe == false))
                 {
                     v2Dir -= new Vector2(1.0f, 0.0f);
                 }
@@ -226,7 +226,7 @@ namespace SoG
                 {
                     OutMessage xOutMessage = Program.game._Network_CreateMessage();				//Create a message using the protocol
 
-                    xOutMessage.Write((byte)CAS.MessageType.PlayerLocationUpdate2_FullyTrusted);
+                    xOutMessage.Write(NetworkMessage.MessageTypes.PlayerAnnouncesPosition);
                     xOutMessage.Write(byPlayerNumberOnServer);
                     xOutMessage.Write(xTransform.v2Pos.X);
                     xOutMessage.Write(xTransform.v2Pos.Y);
@@ -268,7 +268,7 @@ namespace SoG
 
                 if (bMoveCancelable == true)
                 {
-                    if (xInput.bMoveUp == true && !(byInputDirection == AnimationDirection2D.Down && xInput.bLockStrafe == false))
+                    if (xInput.bMoveUp == true && !(byInputDirection == AnimationDirection.Down && xInput.bLockStrafe == false))
                     {
                         v2Dir -= new Vector2(0.0f, 1.0f);
                     }
@@ -276,7 +276,7 @@ namespace SoG
                     {
                         v2Dir += new Vector2(0.0f, 1.0f);
                     }
-                    if (xInput.bMoveLeft == true && !(byInputDirection == AnimationDirection2D.Right && xInput.bLockStrafe == false))
+                    if (xInput.bMoveLeft == true && !(byInputDirection == AnimationDirection.Right && xInput.bLockStrafe == false))
                     {
                         v2Dir -= new Vector2(1.0f, 0.0f);
                     }
@@ -432,7 +432,7 @@ namespace SoG
                     {
                         OutMessage xOutMessage = Program.game._Network_CreateMessage();				//Create a message using the protocol
 
-                        xOutMessage.Write((byte)CAS.MessageType.PlayerLocationUpdate2_FullyTrusted);
+                        xOutMessage.Write(NetworkMessage.MessageTypes.PlayerAnnouncesPosition);
                         xOutMessage.Write(byPlayerNumberOnServer);
                         xOutMessage.Write(xTransform.v2Pos.X);
                         xOutMessage.Write(xTransform.v2Pos.Y);
@@ -470,19 +470,19 @@ namespace SoG
                 v2Start = this.xTransform.v2Pos + (Utility.AnimationDirectionToVector2(byAnimationDirection) * 15);
                 v2End = this.xTransform.v2Pos + (Utility.AnimationDirectionToVector2(byAnimationDirection) * 130);
 
-                if (byAnimationDirection == AnimationDirection2D.Up)
+                if (byAnimationDirection == AnimationDirection.Up)
                 {
                     v2Origin += new Vector2(0.0f, -9.0f);
                 }
-                else if (byAnimationDirection == AnimationDirection2D.Right)
+                else if (byAnimationDirection == AnimationDirection.Right)
                 {
                     v2Origin += new Vector2(10.0f, -4.0f);
                 }
-                else if (byAnimationDirection == AnimationDirection2D.Down)
+                else if (byAnimationDirection == AnimationDirection.Down)
                 {
                     v2Origin += new Vector2(4.0f, 1.0f);
                 }
-                else if (byAnimationDirection == AnimationDirection2D.Left)
+                else if (byAnimationDirection == AnimationDirection.Left)
                 {
                     v2Origin += new Vector2(-10.0f, -4.0f);
                 }
@@ -513,7 +513,7 @@ namespace SoG
 
                 // Facing up, the beam is sorted with the world at its origin so the player can
                 // draw over it. Otherwise it is drawn above sorted objects.
-                if (byAnimationDirection != AnimationDirection2D.Up)
+                if (byAnimationDirection != AnimationDirection.Up)
                 {
                     Program.game.xRenderMaster.RegisterAboveSorted(xSpellInstance.delRender);
                 }

@@ -73,7 +73,7 @@ namespace SoG
 							// The duration is converted from seconds to ticks at 60 per second.
 							// The DEF bonus is a percent per talent level: 5 per level at level 2
 							// gives a multiplier bonus of 0.1.
-							xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Talent_Brawler, new BaseStats.EBuffFloat((int)(SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_EffectDurationInSeconds) * 60f), SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_DEFIncrease) * (float)Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) / 100f, EquipmentInfo.StatEnum.DEFMultiplier, debugDisplayLog: false));
+							xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Talent_Brawler, new BaseStats.EBuffFloat((int)(SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_EffectDurationInSeconds) * 60f), SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_DEFIncrease) * (float)Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) / 100f, EquipmentInfo.StatEnum.DEFMultiplier, debugDisplayLog: false));
 						}
 						if (xAttackPhase.xStats.sAttackHandle == "1HBasic" || xAttackPhase.xStats.sAttackHandle == "2HBasic" || xAttackPhase.xStats.sAttackHandle == "ShadowCloneX")
 						{

@@ -11,7 +11,7 @@ namespace SoG
     /// <summary>
     /// The main class.
     /// </summary>
-    static class Program
+    static partial class Program
     {
         public static Game1 game;
 

@@ -648,7 +648,7 @@ namespace SoG
                     }
 
                     // Message byte 0 carries the up-sort state; it is sent in any networked game.
-                    if ((int)CAS.NetworkRole != (int)NetworkHelperInterface.NetworkRole.NoClient)
+                    if ((int)CAS.NetworkRole != (int)NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         OutMessage om = this.CreateMessage();
                         om.Write((byte)0);

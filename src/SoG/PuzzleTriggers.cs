@@ -31,7 +31,7 @@ namespace SoG
             this.bGatherFriends = bGatherFriends;
             // The gather popup is created only in multiplayer and only when the whole group is
             // required, so xGatherPopup stays null in single-player.
-            if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Singleplay)
+            if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
             {
                 if (bGatherFriends)
                 {
@@ -209,6 +209,7 @@ namespace SoG
     {
         public int ibitColliderLayers;
         public Collider colHitbox;
+        public bool bIgnoreEnemies;
         public ColliderLayerSwitchTrigger(int p_ibitColliderLayers, Collider p_colHitbox)
         {
             this.ibitColliderLayers = p_ibitColliderLayers;
@@ -230,7 +231,7 @@ namespace SoG
         public override void Update()
         {
             List<Collider> lxCheckAgainst;
-            if (Program.GetTheGame().xCollisionMaster.dexHitboxColliders.ContainsKey(Collider.ColliderLayers.Enemies))
+            if (!bIgnoreEnemies && Program.GetTheGame().xCollisionMaster.dexHitboxColliders.ContainsKey(Collider.ColliderLayers.Enemies))
             { lxCheckAgainst = Program.GetTheGame().xCollisionMaster.dexHitboxColliders[Collider.ColliderLayers.Enemies]; }
             else
             { lxCheckAgainst = new List<Collider>(); }

@@ -132,7 +132,7 @@ namespace SoG
 				this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 				this.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
 				Program.GetTheGame().xSoundSystem.PlayCue("Chest_open", this.xTransform.v2Pos);
-				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Offline)
+				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
 				{
 					if (game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client && game.xLocalPlayer == xThisView)
 					{

@@ -12,7 +12,7 @@ namespace SoG
         /// Renders into a preallocated list of targets, one per shot, and can write them all to
         /// disk as numbered images.
         /// </summary>
-        public class OutputScreenshotSequence
+        public partial class OutputScreenshotSequence
         {
             public List<RenderTarget2D> lxParallellTargets = new List<RenderTarget2D>();
             public int iPassedShots = 0;

@@ -17,8 +17,6 @@ namespace SoG
 
         public partial class OutputScreenshotSequence
         {
-            public int iPassedShots = 0;
-            public bool bSave;
             public int iTargetScreenShots;
             public int iScreenShotCounter = 0;
             public int iScreenShotDelay;

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using SoG.Bagmen;
+using Bagmen;
 using System.IO;
-using SoG.Quests;
+using Quests;
 
 namespace SoG
 {

@@ -260,10 +260,32 @@ namespace SoG
             //Roguelike Bets
             public bool bBetHasBeenProposed = false;
             public RoomBaseBets enActiveBet = RoomBaseBets.None;
+            public FloorBaseBets enActiveFloorBet = FloorBaseBets.None;
             public RoomBaseBets enProposedBet = RoomBaseBets.None;
 
             public int iHeadDir;
             #endregion PUBLIC VARS
+
+            /// <summary>
+            /// The boss encounters a floor of the given region can draw from.
+            /// </summary>
+            public static List<Room.BossEncounters> GetPossibleBossesOfRegion(Level.WorldRegion enRegion)
+            {
+                switch (enRegion)
+                {
+                    case Level.WorldRegion.PillarMountains: return new List<Room.BossEncounters> { Room.BossEncounters.BeeHive, Room.BossEncounters.Halloweed, Room.BossEncounters.VilyaSolo };
+                    case Level.WorldRegion.EverelmeVost: return new List<Room.BossEncounters> { Room.BossEncounters.VilyaElite, Room.BossEncounters.RegularGigaSlime, Room.BossEncounters.WhiteRabbyAndFriends };
+                    case Level.WorldRegion.HalloweenForest: return new List<Room.BossEncounters> { Room.BossEncounters.TerrorWeed, Room.BossEncounters.PumpKing };
+                    case Level.WorldRegion.FlyingFortress: return new List<Room.BossEncounters> { Room.BossEncounters.CrystalChallenge, Room.BossEncounters.Phaseman, Room.BossEncounters.Gund4m };
+                    case Level.WorldRegion.Winterland: return new List<Room.BossEncounters> { Room.BossEncounters.FrostlingYeti, Room.BossEncounters.Marino, Room.BossEncounters.ToyMachine };
+                    case Level.WorldRegion.SeasonTemple: return new List<Room.BossEncounters> { Room.BossEncounters.SummerAndAutumn, Room.BossEncounters.SeasonHydras, Room.BossEncounters.WinterElder };
+                    case Level.WorldRegion.MtBloom: return new List<Room.BossEncounters> { Room.BossEncounters.QueenBee, Room.BossEncounters.BlackFerrets, Room.BossEncounters.PowerFlower };
+                    case Level.WorldRegion.TimeTemple: return new List<Room.BossEncounters> { Room.BossEncounters.CursedPriestess, Room.BossEncounters.GiantThornWorm, Room.BossEncounters.AncientMimic };
+                    case Level.WorldRegion.Desert: return new List<Room.BossEncounters> { Room.BossEncounters.MarinoV2, Room.BossEncounters.SolGem, Room.BossEncounters.Remedi };
+                    case Level.WorldRegion.GhostShip: return new List<Room.BossEncounters> { Room.BossEncounters.CptBones, Room.BossEncounters.EvilEye, Room.BossEncounters.Dalbedex };
+                }
+                return new List<Room.BossEncounters>();
+            }
 
             public Floor()
             {
@@ -2778,6 +2800,12 @@ namespace SoG
                 CptBones = 29,
                 EvilEye = 30,
                 Dalbedex = 31,
+                ElmevoP2 = 32,
+                ElmevoP3 = 33,
+
+                NONE = None,
+                Monkey_Priestess = CursedPriestess,
+                Monkey_GiantWorms = GiantThornWorm,
             }
             /// <summary>
             /// The ranges group challenge kinds, and the Last* values mark their ends.
@@ -2883,6 +2911,58 @@ namespace SoG
                 MK2_SimonSaysGame = 1700,
 
                 MK2_ArcheryGame = 1800,
+
+                Pillar_OfferingGuardians = 2000,
+                Pillar_SmashTime = 2001,
+                EscapeSeq = 2002,
+                Julius_AndMoreJulius = 2003,
+                Julius_AndJulius = 2004,
+                Julius = 2005,
+                Julius_Scram = 2006,
+                Julius_Prisoner = 2007,
+                Evergrind_Lava = 2008,
+                Evergrind_SlimeJail = 2009,
+                Chicken_Dinner = 2010,
+                Chicken_Hop = 2011,
+                MotherBrainBrigade = 2012,
+                ShieldBro = 2013,
+                Evergrind_DoubleTrouble = 2014,
+                KeyToverGuardians = 2015,
+                ForestQuest = 2016,
+                BoringBossSequence = 2017,
+                BoricTrials = 2018,
+                BoringVsBobbery = 2019,
+                CarmenSan = 2020,
+                Chicken_Interrogation = 2021,
+                Chicken_Kitchen = 2022,
+                BogLand = 2023,
+                SharpAndNasty = 2024,
+                MithosisForYou = 2025,
+                HoarfrostFactory = 2026,
+                MantisTower = 2027,
+                Chicken_Wood = 2028,
+                Chicken_Whoop = 2029,
+                SnailTrail = 2030,
+                SnailOnASlide = 2031,
+                EnclavesNest = 2032,
+                Alpha = 2033,
+                Gus = 2034,
+                Chicken_McAwful = 2035,
+                Chicken_Somehow = 2036,
+                Gallery = 2037,
+                Temple_MegaSeziureGoblin = 2038,
+                GulanikaWins = 2039,
+                PathologicalKnight = 2040,
+                BigBallsToKick = 2041,
+                LunaticCore = 2042,
+                Lich_Capteran = 2043,
+                RogersRats = 2044,
+                ResonantCore = 2045,
+                Taiming_Alghazanth = 2046,
+                BoringBalls = 2047,
+                JovianCore = 2048,
+                ResonantCascade = 2049,
+                Chicken_Trio = 2050,
             }
             public enum EventTypes : ushort
             {
@@ -2947,7 +3027,10 @@ namespace SoG
                 Shop =4,
                 StartingRoom =5,
                 Nurse =6,
-                EventRoom =7
+                EventRoom =7,
+
+                OverWorld = Normal,
+                OpenGatesAtEnemyClear = Normal,
             }
         }
 
@@ -3369,6 +3452,11 @@ namespace SoG
 
             ApprenticeRod = 13,
             PetWhisperer = 14,
+            Restocker = 15,
+            Sand = 16,
+
+            ArrowDrops = MoreArrowDrops,
+            _MaxArrows = MoreMaxArrows,
 
             PerkSlot02 = 1000,
             PerkSlot03 = 1001,
@@ -3390,6 +3478,32 @@ namespace SoG
             DoubleMonsters = 4,
             DoubleDamage = 5,
             MonstersRegenerate = 6,
+
+            Null = None,
+            Nothing = None,
+        }
+
+        public enum FloorBaseBets : ushort
+        {
+            None = 0,
+
+            OneExtraEliteEveryRoom = 1,
+            EnemiesHaveMoreLife = 2,
+            ExtraEnemiesFromAboveFloor = 3,
+            TemporaryCatalystIncrease = 4,
+        }
+
+        public enum HostCommands : byte
+        {
+            _NewFishForAquarium = 0,
+        }
+
+        /// <summary>
+        /// Special zoning codes carried in a byte alongside a zone change.
+        /// </summary>
+        public static class RogueLikeZoningSpecial
+        {
+            public const byte TicketConsumeArenaPractice = 1;
         }
         #endregion
 
@@ -3406,6 +3520,12 @@ namespace SoG
             Treat_MoreLoods,
 
             Treat_CheaperStores,
+            Condiment,
+            Snack,
+            Pizza,
+            Candy,
+            DailyTreat,
+            SupportEssence,
             //===PLAYER DEBUFF
             Curse_MoreElites = 200,
             Curse_NoHealthOrbs,
@@ -3416,7 +3536,18 @@ namespace SoG
             Curse_RandomMushroomPatches,
             Curse_EnemiesFromHigherFloors,
             Curse_TakeDoubleDamage,
-            Curse_Hard //Always choose this difficulty
+            Curse_Hard, //Always choose this difficulty
+            Dirty,
+            Broken,
+            Cost,
+            Sneaky,
+            Sticky,
+            Faulty,
+            Exhausted,
+            Shop,
+            Special,
+
+            UNDEFINED = None,
         }
         #endregion
         #endregion BETS

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
 using Watchers;
-using SoG.Bagmen;
+using Bagmen;
 
 namespace SoG 
 {

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using CoDE.Networking;
-using SoG.Bagmen;
+using Bagmen;
 
 namespace SoG
 {

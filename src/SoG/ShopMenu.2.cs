@@ -9,49 +9,8 @@ namespace SoG
     /// Static holder for the shop and service screen textures; every field stays null until Init
     /// has run, so nothing may draw these menus before then.
     /// </summary>
-    public class ShopMenu
+    public partial class ShopMenu
     {
-        #region InGame menu
-
-        public static Texture2D txPreMenuTop, txPreMenuMid, txPreMenuBot, txPreMenuSellMisc_GoldIcon, txPreMenuSellMisc_ItemIcon;
-        public static Texture2D txShopMenuBkg, txShopMenuGoldBox, txShopMenuPeng, txShopMenuPreviewArrow, txShopMenuCategoryTop, txShopMenuPreviewTop_NoText,
-            txShopMenuPreviewTop, txShopMenuPreviewMid, txShopMenuPreviewBot, txShopMenuPreviewTop_Transparent, txShopMenuPreviewMid_Transparent, txShopMenuPreviewBot_Transparent,
-            txShopMenuBuyTitle, txShopMenuSellTitle, txShopMenuCraftTitle, txShopMenuScrollBkg, txShopMenuHowManyPopup;
-
-        public static Texture2D txStylistMenuHaircutContent, txStylistMenuColorSwapContent, txStylistHaircutTitle, txStylistColorSwapTitle, txStylistFacebox,
-            txStylistFaceboxSelected, txStylistColorPick, txStylistColorPickSelected, txStylistPreviewBox;
-
-        public static Texture2D txPetSelect_Portrait, txPetSelect_Bkg, txPetSelect_EntryNotSelected, txPetSelect_EntrySelected, txPetTitle,
-            txPetLevel, txPetItemList, txPetItemList_Scroll, txPetNameBar, txPetNewName, txPetFeed_Crit, txPetFeed_Damage, txPetFeed_Health, txPetFeed_Mana,
-            txPetFeed_Speed;
-
-        public static Texture2D txPotionAssign_Main, txPotionAssign_Top, txPotionAssign_Title, txPotionAssign_Lock, txPotionAssign_ArrowUp, txPotionAssign_ArrowLeft,
-            txPotionAssign_ArrowRight, txPotionIcon_Health, txPotionIcon_Spirit, txPotionIcon_Arrow, txPotionIcon_Crit, txPotionIcon_Speed, txPotionIcon_Damage,
-            txPotionIcon_Chicken, txPotionIcon_Gold, txPotionIcon_Loot, txPotionIcon_Lightning;
-
-        #endregion
-        #region Roguelike
-        public static Texture2D txBishopChallenges_Bkg, txBishopChallenges_Challenge_NoLevels, txBishopChallenges_Challenge_AllElites, txBishopChallenges_Challenge_NoLevelsAllElites,
-            txBishopChallenges_Challenge_Blind, txBishopChallenges_Challenge_SRankOrDie;
-
-
-        public static Texture2D txShieldTraining_Bkg, txShieldTraining_Entry, txShieldTraining_Lock, txShieldTraining_Star, txShieldTraining_Challenge_PillarMountains,
-            txShieldTraining_Challenge_DoubleBee, txShieldTraining_Challenge_Evergrind, txShieldTraining_Challenge_Halloween, txShieldTraining_Challenge_Jacks,
-            txShieldTraining_Challenge_FlyingFortress, txShieldTraining_Challenge_Seasonne, txShieldTraining_Challenge_Marino,
-            txShieldTraining_Challenge_SmashieBashie, txShieldTraining_Challenge_SeasonTemple, txShieldTraining_Challenge_MtBloom, txShieldTraining_Challenge_TaiMing;
-
-        public static Texture2D txFarmBuySwapPetLure_Bkg, txFarmBuySwapPetLure_Entry, txFarmSetAmount_Entry, txFarmSetAmount_Bkg;
-
-        public static Texture2D txLumberMainWindow, txLumberOwnedWindow;
-
-        public static Texture2D txOK, txBack, txQuickLevelBox;
-
-        #endregion
-        #region Extra Menus
-        public static Texture2D txTransmute_Bkg, txTransmute_BlueSkillPoint, txTransmute_TalentPoint, txTransmute_Arrow, txSeeds_Bkg, txSeeds_Gold, txSeeds_Entry;
-
-        public static Texture2D txPins_Info;
-        #endregion
         #region Init
         /// <summary>
         /// Loads every texture in this class from the given ContentManager in one pass.

@@ -862,8 +862,8 @@ namespace SoG
                     if (xGame.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
                     {
                         OutMessage xOutMessage = xGame._Network_CreateMessage();
-                        xOutMessage.Write((byte)NetworkHelperInterface.NetworkMessageType.PlayerAction);
-                        xOutMessage.Write((byte)PlayerAction.ChangedClothing); //packetID
+                        xOutMessage.Write(NetworkMessage.MessageTypes.PlayerChangesHair);
+                        xOutMessage.Write((byte)1); //packetID
                         xOutMessage.Write((byte)xGame.xLocalPlayer.xEquipment.xClothingSet.enHairColor);
                         xOutMessage.Write((byte)xGame.xLocalPlayer.xEquipment.xClothingSet.enSkinColor);
                         xOutMessage.Write((byte)xGame.xLocalPlayer.xEquipment.xClothingSet.enPonchoColor);
@@ -874,8 +874,8 @@ namespace SoG
                     else if (xGame.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                     {
                         OutMessage xOutMessage = xGame._Network_CreateMessage();
-                        xOutMessage.Write((byte)NetworkHelperInterface.NetworkMessageType.PlayerAction);
-                        xOutMessage.Write((byte)PlayerAction.ChangedClothing); //packetID
+                        xOutMessage.Write(NetworkMessage.MessageTypes.PlayerChangesHair);
+                        xOutMessage.Write((byte)1); //packetID
                         xOutMessage.Write((byte)xGame.xLocalPlayer.xEquipment.xClothingSet.enHairColor);
                         xOutMessage.Write((byte)xGame.xLocalPlayer.xEquipment.xClothingSet.enSkinColor);
                         xOutMessage.Write((byte)xGame.xLocalPlayer.xEquipment.xClothingSet.enPonchoColor);

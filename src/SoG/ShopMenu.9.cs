@@ -581,7 +581,7 @@ namespace SoG
 				this.ChangeSelectedItem(this.lxCurrentDisplay[0]);
 				return;
 			}
-			this.ChangeSelectedItem(null);
+			this.ChangeSelectedItem((Inventory.DisplayItem)null);
 		}
 	}
 }

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-namespace SoG
+using SoG;
+
+namespace Behaviours
 {
-    namespace Behaviours
-    {
         public class ShroomAI : EnemyBehaviour
         {
             public enum Action
@@ -972,4 +972,3 @@ namespace SoG
             }
         }
     }
-}

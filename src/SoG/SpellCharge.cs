@@ -171,7 +171,7 @@ namespace SoG
                     // The Turtle DEF buff is reapplied with a 10-frame duration every frame. It
                     // lasts only while Update keeps running, and it is applied only on the host or
                     // offline.
-                    xOwnerView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Talent_Turtle, new BaseStats.EBuffFloat(10, buff, EquipmentInfo.StatEnum.DEFMultiplier, false),true);
+                    xOwnerView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Turtle, new BaseStats.EBuffFloat(10, buff, EquipmentInfo.StatEnum.DEFMultiplier, false),true);
                 }
             }
 

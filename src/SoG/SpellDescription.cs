@@ -58,6 +58,16 @@ namespace SoG
             Control
         }
 
+        /// <summary>
+        /// Skill levels where the tiers start: Std is not yet learned, and from Final on the next
+        /// upgrade is in the gold tier.
+        /// </summary>
+        public enum SkillLevel
+        {
+            Std = 0,
+            Final = 5
+        }
+
         public SpellCodex.SpellTypes enSpellType = SpellCodex.SpellTypes._Basic_HealthBoost;
         public string sNameLibraryHandle = "";
         public string sFlavorLibraryHandle = "";

@@ -155,7 +155,7 @@ namespace SoG
 
                         if (iNumberOfSpikes >= 1)
                         {
-                            if (byDir == (byte)AnimationDirectionEnum.Up)
+                            if (byDir == (byte)AnimationDirection.Up)
                             {
                                 int ay = rand.Next(3);
 
@@ -256,7 +256,7 @@ namespace SoG
                                     Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(2, -8), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 }
                             }
-                            if (byDir == (byte)AnimationDirectionEnum.Right)
+                            if (byDir == (byte)AnimationDirection.Right)
                             {
                                 if (bIsBar == false)
                                 {
@@ -369,7 +369,7 @@ namespace SoG
                                     Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-8, 6), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 }
                             }
-                            if (byDir == (byte)AnimationDirectionEnum.Down)
+                            if (byDir == (byte)AnimationDirection.Down)
                             {
                                 int ay = rand.Next(3);
 
@@ -451,7 +451,7 @@ namespace SoG
                                     Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(2, 8), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 }
                             }
-                            if (byDir == (byte)AnimationDirectionEnum.Left)
+                            if (byDir == (byte)AnimationDirection.Left)
                             {
                                 if (bIsBar == false)
                                 {
@@ -565,7 +565,7 @@ namespace SoG
                             // without it.
                             if (bSpawnEndSpike)
                             {
-                                if (byDir == (byte)AnimationDirectionEnum.Up)
+                                if (byDir == (byte)AnimationDirection.Up)
                                 {
                                     ushort swag = 1;
                                     if (iCreatedSpikes % 2 == 0)
@@ -588,7 +588,7 @@ namespace SoG
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
 
                                 }
-                                if (byDir == (byte)AnimationDirectionEnum.Right)
+                                if (byDir == (byte)AnimationDirection.Right)
                                 {
                                     SortedAnimated.SortedAnimatedEffects TypeLol = SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeF;
 
@@ -614,7 +614,7 @@ namespace SoG
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
 
                                 }
-                                if (byDir == (byte)AnimationDirectionEnum.Down)
+                                if (byDir == (byte)AnimationDirection.Down)
                                 {
                                     ushort swag = 1;
                                     if (iCreatedSpikes % 2 == 0)
@@ -635,7 +635,7 @@ namespace SoG
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
 
                                 }
-                                if (byDir == (byte)AnimationDirectionEnum.Left)
+                                if (byDir == (byte)AnimationDirection.Left)
                                 {
                                     SortedAnimated.SortedAnimatedEffects TypeLol = SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeF;
 
@@ -687,7 +687,7 @@ namespace SoG
                 ar = SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathA;
             }
 
-            if (byDir == (byte)AnimationDirectionEnum.Up)
+            if (byDir == (byte)AnimationDirection.Up)
             {
                 // The trail sits 8 px from the strike along the travel axis, and the sign of that
                 // offset flips between the Up and Down strikes and between the Left and Right
@@ -698,19 +698,19 @@ namespace SoG
                 // placed per call.
                 return;
             }
-            if (byDir == (byte)AnimationDirectionEnum.Right)
+            if (byDir == (byte)AnimationDirection.Right)
             {
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-8, (iSpikeLolThingy * 2 + Kaktus.Next(3))),
                 ar, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 return;
             }
-            if (byDir == (byte)AnimationDirectionEnum.Down)
+            if (byDir == (byte)AnimationDirection.Down)
             {
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3 + iSpikeLolThingy * 2 + Kaktus.Next(3), -8),
                 ar, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 return;
             }
-            if (byDir == (byte)AnimationDirectionEnum.Left)
+            if (byDir == (byte)AnimationDirection.Left)
             {
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(8, (iSpikeLolThingy * 2 + Kaktus.Next(3))),
                 ar, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));

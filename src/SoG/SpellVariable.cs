@@ -1106,6 +1106,12 @@ namespace SoG
 
             Misc_ArcadeMode_BuffShrines_SRankHealOfMaxHP,
 
+            Misc_ArcadeMode_ShadierMerchantSaleDiscount,
+
+            Misc_HealthOrbHealingBase_Roguelike,
+
+            Misc_HealthOrbHealingFlatPCTIncrease_Treat,
+
             Misc_ArcadiaHouseCost_PlayerHouse,
 
             Misc_ArcadiaHouseCost_Tavern,
@@ -2468,6 +2474,9 @@ namespace SoG
             denfVariables[SpellVariable.Handle.Misc_ArcadeMode_BuffShrines_ATKIncrease] = 0.2f;
 
             denfVariables[SpellVariable.Handle.Misc_ArcadeMode_BuffShrines_SRankHealOfMaxHP] = 0.03f;
+            denfVariables[SpellVariable.Handle.Misc_ArcadeMode_ShadierMerchantSaleDiscount] = 0.5f;
+            denfVariables[SpellVariable.Handle.Misc_HealthOrbHealingBase_Roguelike] = 0.1f;
+            denfVariables[SpellVariable.Handle.Misc_HealthOrbHealingFlatPCTIncrease_Treat] = 0.05f;
 
             ////////////////////////PINS/////////////////////////////////////
 

@@ -13,7 +13,7 @@ namespace SoG
     {
         public Dictionary<RenderMaster.PlayfieldRenderPass, Texture2D> dentxAlternateTextures = new Dictionary<RenderMaster.PlayfieldRenderPass, Texture2D>();        public Texture2D txTexture;
         public string sTextureAsset;
-        Texture2D txToUse;                                      /* Texture to use for rendering on this passthrough */
+        protected Texture2D txToUse;                                      /* Texture to use for rendering on this passthrough */
         public Texture2D txTwilightRender;
         public Vector2 v2Offset;
 

@@ -146,7 +146,7 @@ namespace SoG
                 {
                     //Accept response
                     int iOldFadeTimer = Program.game.xNetworkInfo.xClientHelper.iSteamClientConnectingViaInvite_FadeTimer;
-                    if (Program.game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.None)
+                    if (Program.game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         Program.game._Network_ShutDown();
                     }

@@ -20,7 +20,7 @@ using Reflexive.Memory;
 
 using Reflexive.Xml;
 
-using SoG.FlagCodex;
+using FlagID = SoG.FlagCodex.FlagID;
 
 namespace SoG
 {

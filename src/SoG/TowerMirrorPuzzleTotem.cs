@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using SoG.Bagmen;
+using Bagmen;
 using CoDE.Networking;
 using Lidgren.Network;
 using Microsoft.Xna.Framework.Graphics;
@@ -381,12 +381,12 @@ namespace SoG
                 OutMessage outmsg = Program.game._Network_CreateMessage();
                 // Tells clients which player is trapped. Clients read the connection identifier as
                 // the int64 in OnAdvancedNetworkMessage, type 0.
-                outmsg.Write((byte)DynamicEnvironment.NetworkMessageType.CreateWithParent);
+                outmsg.Write((byte)NetworkMessageType.CreateWithParent);
                 outmsg.Write(this.iID);
                 outmsg.Write(xEntity.Owner.iConnectionIdentifier);
                 outmsg.Write((UInt16)this.enType);
 
-                Program.game._Network_SendMessage(outmsg, (byte)Game1.Channel.Logic, NetDeliveryMethod.ReliableOrdered);
+                Program.game._Network_SendMessage(outmsg, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
             }
         }
         public override void Update()
@@ -414,7 +414,7 @@ namespace SoG
                         OutMessage omsg = Program.game._Network_CreateMessage();
                         omsg.Write((byte)Game1.MultiplayerMessages.PlayerCutsceneAnimationChange);
                         omsg.Write((UInt16)2);
-                        xGame._Network_SendMessage(omsg, xStuckPlayer.Owner, (byte)Game1.Channel.Logic, NetDeliveryMethod.ReliableOrdered);
+                        xGame._Network_SendMessage(omsg, xStuckPlayer.Owner, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
                     }
                 }
             }
@@ -437,7 +437,7 @@ namespace SoG
                     omsg.Write((byte)Game1.NetMessageTypes.DemonForbidden);
                     omsg.Write((byte)Game1.MultiplayerMessages.PlayerCutsceneAnimationChange);
                     omsg.Write((UInt16)2);
-                    xGame._Network_SendMessage(omsg, xStuckPlayer.Owner, (byte)Game1.Channel.Logic, NetDeliveryMethod.ReliableOrdered);
+                    xGame._Network_SendMessage(omsg, xStuckPlayer.Owner, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
                 }
             }
         }

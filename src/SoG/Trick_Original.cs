@@ -2,10 +2,10 @@ using Microsoft.Xna.Framework;
 using System;
 using System.Collections.Generic;
 
-namespace SoG
+using SoG;
+
+namespace Behaviours
 {
-    namespace Behaviours
-    {
         public class Trick_Original : EnemyBehaviour
         {
             /// <summary>
@@ -773,4 +773,3 @@ namespace SoG
             }
         }
     }
-}

@@ -69,13 +69,17 @@ namespace SoG
 		{
 			OneHanded,
 			TwoHanded,
-			Bow
+			Bow,
+			Melee,
+			Unarmed,
+			Undefined
 		}
 		public enum AutoAttackSpell
 		{
 			None,
 			Generic1H,
-			Generic2H
+			Generic2H,
+			NONE = None
 		}
 	}
 }

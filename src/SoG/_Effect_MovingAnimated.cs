@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -10,7 +11,7 @@ namespace SoG
     /// </summary>
     public class _Effect_MovingAnimated : SortedAnimated
     {
-        protected Vector2 v2TravelDirSpeed;
+        public Vector2 v2TravelDirSpeed;
 
         public int iFadeBeforeEnd;
         protected int iSurviveTime;
@@ -55,6 +56,41 @@ namespace SoG
             return recallEffect;
         }
 
+        public static _Effect_MovingAnimated CreateChameleon(Vector2 v2Position, Animation xAnimation, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime)
+        {
+            return CreateChameleon(v2Position, xAnimation, p_v2TravelDirSpeed, p_iSurviveTime, 0, Vector2.One);
+        }
+
+        /// <summary>
+        /// Plays copies of the given animations, starting with iStartAnimation. With no survive
+        /// time it moves until something else ends it.
+        /// </summary>
+        public static _Effect_MovingAnimated CreateChameleon(Vector2 v2Position, ushort iStartAnimation, Dictionary<ushort, Animation> dixAnimations, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime = int.MaxValue)
+        {
+            _Effect_MovingAnimated xEffect = new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects.Chameleon, p_v2TravelDirSpeed, p_iSurviveTime, 0, Vector2.One);
+            AnimatedRenderComponent xRC = (AnimatedRenderComponent)xEffect.xRenderComponent;
+            foreach (KeyValuePair<ushort, Animation> kvp in dixAnimations)
+            {
+                xRC.dixAnimations[kvp.Key] = kvp.Value.Clone();
+            }
+            xRC.SwitchAnimation(iStartAnimation, Animation.CancelOptions.RestartIfPlaying);
+            return xEffect;
+        }
+
+        /// <summary>
+        /// With no survive time the effect moves until its animation has played once.
+        /// </summary>
+        public _Effect_MovingAnimated(Vector2 v2Position, SortedAnimated.SortedAnimatedEffects enEffect, Vector2 p_v2TravelDirSpeed)
+            : this(v2Position, enEffect, p_v2TravelDirSpeed, int.MaxValue)
+        {
+            ((AnimatedRenderComponent)xRenderComponent).GetCurrentAnimation().enLoopSettings = Animation.LoopSettings.Clamp;
+        }
+
+        public _Effect_MovingAnimated(Vector2 v2Position, SortedAnimated.SortedAnimatedEffects enEffect, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime, int p_iFadeBeforeEnd)
+            : this(v2Position, enEffect, p_v2TravelDirSpeed, p_iSurviveTime, p_iFadeBeforeEnd, Vector2.One)
+        {
+        }
+
         public _Effect_MovingAnimated(Vector2 v2Position, SortedAnimated.SortedAnimatedEffects enEffect, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime, int p_iFadeBeforeEnd, Vector2 p_v2SpeedMod, RenderMaster.SubRenderLayer enOverrideLayer = RenderMaster.SubRenderLayer.Unregistered)
             : base(v2Position, enEffect, enOverrideLayer, Level.WorldRegion.NotLoaded)
         {
@@ -97,6 +133,15 @@ namespace SoG
             iFadeBeforeEnd = p_iFadeBeforeEnd;
 
             v2SpeedMod = p_v2SpeedMod;
+        }
+
+        /// <summary>
+        /// From now on the effect only ends when something else ends it.
+        /// </summary>
+        public void MakeImmortal()
+        {
+            iSurviveTime = int.MaxValue;
+            bDestroyAtEnd = false;
         }
 
         public void SetFadeIn(int iFadeIn)

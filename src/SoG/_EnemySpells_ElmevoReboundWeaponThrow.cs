@@ -1,6 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using SoG.Watchers;
+using Watchers;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace SoG

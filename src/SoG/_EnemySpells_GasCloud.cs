@@ -280,7 +280,7 @@ namespace SoG
                     {
                         float fRegen = SpellVariable.Get(SpellVariable.Handle.Equipment_MushroomSlippers_EpRegBoost);
 
-                        xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Equipment_MushroomSlippers, new BaseStats.EBuffFloat(10, fRegen, EquipmentInfo.StatEnum.EPRegen), true); 
+                        xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Equipment_MushroomSlippersEPRegIncrease, new BaseStats.EBuffFloat(10, fRegen, EquipmentInfo.StatEnum.EPRegen), true); 
                     }
 
                     // For Blind, the two cloud parameters go to PlayerBlinded as ushorts. For Acid
@@ -313,7 +313,7 @@ namespace SoG
                 else if (enType == SpellCodex.SpellTypes._EnemySkill_GasCloud_Poison)
                 {
                     PlayerEntity xPlayer = xBaseStats.xOwner as PlayerEntity;
-                    xPlayer.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Poisoned, 30);
+                    xPlayer.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Poison, 30);
                 }
                 else if (enType == SpellCodex.SpellTypes._EnemySkill_GasCloud_Acid)
                 {

@@ -450,7 +450,7 @@ namespace SoG
             #endregion Chill
             else if (xParentWorm.iHitEffect > 0)//Hit effect
             {
-                if (xParentWorm.enHitEffectType == Enemy.HitEffectType.Regular)
+                if (xParentWorm.enHitEffectType == Enemy.HitEffectType.Normal)
                 {
                     if (this.xRenderComponent.xEffectWrapper == null)
                     {

@@ -783,7 +783,7 @@ namespace SoG
             }
             else if (this.xParentWorm.iHitEffect > 0)
             {
-                if (this.xParentWorm.enHitEffectType == Enemy.HitEffectType.Attack)
+                if (this.xParentWorm.enHitEffectType == Enemy.HitEffectType.Normal)
                 {
                     if (this.xRenderComponent.xEffectWrapper == null)
                     {

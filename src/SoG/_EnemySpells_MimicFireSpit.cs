@@ -42,6 +42,8 @@ namespace SoG
 
         public List<SortedAnimated> lxAddEffectsToThisList;
 
+        public _EnemySpells_ZhamlaMeteorInstance.Dependencies xDependencyDeclaration;
+
         public override void Init(InMessage msg, params float[] p_afInitFloats)
         {
         }
@@ -97,9 +99,17 @@ namespace SoG
                 xLava.afCloudParameters = new float[] { iBurnDamage / 4, 120 };
                 xLava.v2Direction = Utility.RandomizeVector2Direction(CAS.RandomInLogic);
                 xLava.Setup();
+                if (xDependencyDeclaration != null)
+                {
+                    xDependencyDeclaration.xCloud = xLava;
+                }
             }
 
             CreateBurningGroundEffect(v2Pos, fRadius + 7, iDuration);
+            if (xDependencyDeclaration != null)
+            {
+                xDependencyDeclaration.Run();
+            }
         }
 
         public void CreateBurningGroundEffect(Vector2 v2Pos, float fRadius, int iExistTime)
@@ -173,6 +183,10 @@ namespace SoG
                     if (lxAddEffectsToThisList != null)
                     {
                         lxAddEffectsToThisList.Add(xAnim);
+                    }
+                    if (xDependencyDeclaration != null)
+                    {
+                        xDependencyDeclaration.lxEffects.Add(xAnim);
                     }
 
                     if (bLowEffect)

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using SoG.Behaviours;
+using Behaviours;
 
 namespace SoG {
    public class _EnemySpells_MossClumpSporeVine : ISpellInstance {

@@ -150,9 +150,9 @@ namespace SoG
                 IEntity xTrue = xSpellOwner.GetTrueOwner();
                 if (xTrue.enEntityType == IEntity.EntityType.Enemy)
                 {
-                    if ((xTrue as Enemy).xBehaviour is SoG.Behaviours.RoguePhasemanAI)
+                    if ((xTrue as Enemy).xBehaviour is Behaviours.RoguePhasemanAI)
                     {
-                        ((xTrue as Enemy).xBehaviour as SoG.Behaviours.RoguePhasemanAI).BulletShieldedNotPG();
+                        ((xTrue as Enemy).xBehaviour as Behaviours.RoguePhasemanAI).BulletShieldedNotPG();
                     }
                 }
                 bToBeDestroyed = true;

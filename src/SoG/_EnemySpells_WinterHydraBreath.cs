@@ -142,7 +142,7 @@ namespace SoG
                 // the player is slow-immune.
                 float fDuration = 60 * 5;
                 float fSlowPercent = 0.7f;
-                xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.StatusEffect_Freeze, (int)fDuration);
+                xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Freeze_PLAYERONLY, (int)fDuration);
                 xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.StatusEffect_Slow, (int)fDuration);
                 if (!xBaseStats.bSlowImmunity)
                 {

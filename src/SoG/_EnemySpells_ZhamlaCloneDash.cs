@@ -163,7 +163,7 @@ namespace SoG
                     for (int k = 0; k < 10; k++)
                     {
                         v2ClientIn = Vector2.Lerp(v2ClientOldPos, this.xTransform.v2Pos, k / 10f);
-                        ((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2ClientIn + new Vector2(0f, 3f) + Utility.RandomizeVector2Direction(this.CAS.RandomInVisual) * (float)this.CAS.RandomInVisual.NextDouble() * 6f, SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))).xRenderComponent.fVirtualHeight = -20;
+                        ((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2ClientIn + new Vector2(0f, 3f) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 6f, SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))).xRenderComponent.fVirtualHeight = -20;
                     }
 
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
@@ -26,6 +27,34 @@ namespace SoG
 
 		public int iDelayBeforeGo = 0;
 		public int iDelayToCover = 0;
+
+		public Dependencies xDependencyDeclaration;
+
+		/// <summary>
+		/// Ties a fire left by a meteor or fire spit to whoever tracks it: the damaging cloud (host
+		/// only), the flame effects, and a method run once the fire has appeared, during which
+		/// CurrentCaller is this declaration.
+		/// </summary>
+		public class Dependencies
+		{
+			public static Dependencies CurrentCaller;
+
+			public _EnemySpells_GasCloud xCloud;
+
+			public List<SortedAnimated> lxEffects = new List<SortedAnimated>();
+
+			public Action delMethodToRun;
+
+			public void Run()
+			{
+				CurrentCaller = this;
+				if (delMethodToRun != null)
+				{
+					delMethodToRun();
+				}
+				CurrentCaller = null;
+			}
+		}
 
         bool bInDelayUpdate = false;
 
@@ -97,9 +126,17 @@ namespace SoG
                 cloud.afCloudParameters = new float[] { iBurnDamage / 4, 120f };
                 cloud.v2Direction = Utility.RandomizeVector2Direction(CAS.RandomInLogic);
                 cloud.Setup();
+                if (xDependencyDeclaration != null)
+                {
+                    xDependencyDeclaration.xCloud = cloud;
+                }
             }
 
 			CreateBurningGroundEffect(fRange);
+            if (xDependencyDeclaration != null)
+            {
+                xDependencyDeclaration.Run();
+            }
 		}
 
 		public void CreateBurningGroundEffect(float fRadius)
@@ -133,6 +170,10 @@ namespace SoG
 						15, iBurnExistTime - iParentRainCounter, burn, 1.0f, 0));
 
 				burn.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
+				if (xDependencyDeclaration != null)
+				{
+					xDependencyDeclaration.lxEffects.Add(burn);
+				}
 			}
 		}
 

@@ -3,6 +3,7 @@ using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Linq;
 using SoG.Watchers;
+using Watchers;
 
 namespace SoG
 {

@@ -259,7 +259,7 @@ namespace SoG
             {
                 flag = false;
             }
-            if (((this.CAS.GameMode == StateMaster.GameModes.RogueLike) && (Program.game.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia)) && xTarget.xBaseStats.bUltimateGuard)
+            if (((CAS.GameMode == StateMaster.GameModes.RogueLike) && (Program.game.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia)) && xTarget.xBaseStats.bUltimateGuard)
             {
                 flag = false;
             }
@@ -270,7 +270,7 @@ namespace SoG
         {
             // Random pick; invalid targets are removed and redrawn until one is valid or the list
             // is empty, which ends the spell.
-            WorldActor target = this.lxTargetsHit[this.CAS.RandomInLogic.Next(this.lxTargetsHit.Count)];
+            WorldActor target = this.lxTargetsHit[CAS.RandomInLogic.Next(this.lxTargetsHit.Count)];
             while (!this.CanSlash(target))
             {
                 this.lxTargetsHit.Remove(target);
@@ -279,7 +279,7 @@ namespace SoG
                     this.bToBeDestroyed = true;
                     return false;
                 }
-                target = this.lxTargetsHit[this.CAS.RandomInLogic.Next(this.lxTargetsHit.Count)];
+                target = this.lxTargetsHit[CAS.RandomInLogic.Next(this.lxTargetsHit.Count)];
             }
             int level = 1;
             // The final slash uses visual level 2 at power 3 or level 3 at power 4; level 3 deals
@@ -324,7 +324,7 @@ namespace SoG
                         iCritChance += num5;
                     }
                     // Next(100) gives 0 to 99, so a chance of 100 or more always crits.
-                    if (this.CAS.RandomInLogic.Next(100) < (iCritChance * (1f + this.xAttackPhase.xStats.fBonusCritMultiplier)))
+                    if (CAS.RandomInLogic.Next(100) < (iCritChance * (1f + this.xAttackPhase.xStats.fBonusCritMultiplier)))
                     {
                         flag2 = true;
                     }
@@ -345,9 +345,9 @@ namespace SoG
                     }
                     // Up to 10% random extra damage is added before defence; e.g. 50 gives 50 to
                     // 55.
-                    int iDamage = Program.game._AttackStats_CalculateDefenseReduction(iBaseDMG + this.CAS.RandomInLogic.Next(1 + (iBaseDMG / 10)), enemy.xBaseStats, this.xAttackPhase.xStats.fArmorPenetration + num2, false, false);
+                    int iDamage = Program.game._AttackStats_CalculateDefenseReduction(iBaseDMG + CAS.RandomInLogic.Next(1 + (iBaseDMG / 10)), enemy.xBaseStats, this.xAttackPhase.xStats.fArmorPenetration + num2, false, false);
                     Program.game._Enemy_TakeArbitraryDamage(enemy, iDamage, (byte) (flag2 ? 5 : 0), this.xAttackPhase, target.xTransform.v2Pos);
-                    if (enemy.bDisplayNameOnHit && (enemy.xEnemyDescription.enCategory == EnemyCodex.EnemyDescription.EnemyCategory.Normal))
+                    if (enemy.bDisplayNameOnHit && (enemy.xEnemyDescription.enCategory == EnemyDescription.Category.Normal))
                     {
                         if (enemy.sOverrideName == "")
                         {
@@ -370,7 +370,7 @@ namespace SoG
                 this.xTargetForExplosion = target;
                 Program.game.xEntityMaster.lxToRecall.Add(this);
             }
-            Vector2 direction = Utility.RandomizeVector2Direction(this.CAS.RandomInVisual);
+            Vector2 direction = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
             // A random direction that maps to facing 0 is flipped vertically.
             if (Utility.ConvertV2DirectionToClosestAnimationDirection(direction) == 0)
             {

@@ -241,7 +241,7 @@ namespace SoG
                     }
                     // On a client, a remote player's cast gets 10 frames of grace so its animation
                     // can arrive before the check below ends the instance.
-                    if ((this.CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) || ((this.xSpellOwner == this.CAS.LocalPlayer.xEntity) || (this.iExistTimer >= 10)))
+                    if ((CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) || ((this.xSpellOwner == CAS.LocalPlayer.xEntity) || (this.iExistTimer >= 10)))
                     {
                         if (!Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x7c, 0x7f) && (!Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x88, 0x8b) && !Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x90, 0x93)))
                         {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using SoG.Bagmen;
+using Bagmen;
 using SoG.Watchers;
 using static SoG.Animation;
 using static SoG.SpellCodex;

@@ -58,7 +58,7 @@ namespace SoG
             if (xBurningActor is Enemy && (xBurningActor as Enemy).bInStasis) return;
 
             if (iExistTimer == 0)
-                xBurningActor.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Burn, 40);
+                xBurningActor.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Burning, 40);
 
             // Every 10 frames a flame particle appears at a random spot within the enemy's
             // approximate bounds, or within a fixed box around a player; none is shown if the
@@ -119,7 +119,7 @@ namespace SoG
                     Program.game._Player_TakeDamage((xBurningActor as PlayerEntity).Owner, iDamage, (ushort)5);
                 }
 
-                xBurningActor.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource._Burn, 40);
+                xBurningActor.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Burning, 40);
             }
 
             // With the default iDestroyAt of 1000, the burn lasts at most 1000 frames, about 33

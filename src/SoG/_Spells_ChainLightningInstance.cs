@@ -295,7 +295,7 @@ namespace SoG
                                                         // Non-regular enemies get a small 10-unit edge on
                                                         // the opening shot, but only over targets at similar
                                                         // range.
-                                                        if (((Enemy)xTarget).xEnemyDescription.enCategory != EnemyDescription.Category.Regular)
+                                                        if (((Enemy)xTarget).xEnemyDescription.enCategory != EnemyDescription.Category.Normal)
                                                         {
                                                             fDistance -= 10;
                                                         }
@@ -388,7 +388,7 @@ namespace SoG
                     // fFastestDistance is not read after this point.
                     if (dxiHitEntities.ContainsKey(fastestEntity))
                     {
-                        if (!(fastestEntity is Enemy) || ((Enemy)fastestEntity).xEnemyDescription.enCategory == EnemyDescription.Category.Regular)
+                        if (!(fastestEntity is Enemy) || ((Enemy)fastestEntity).xEnemyDescription.enCategory == EnemyDescription.Category.Normal)
                         {
                             fFastestDistance -= 50;
                         }
@@ -436,7 +436,7 @@ namespace SoG
                             xFirstHit = fastestEntity;
                         }
                         float fReductionMultiplier = 0.1f;
-                        if (((Enemy)fastestEntity).xEnemyDescription.enCategory != EnemyDescription.Category.Regular)
+                        if (((Enemy)fastestEntity).xEnemyDescription.enCategory != EnemyDescription.Category.Normal)
                         {
                             fReductionMultiplier = 0.05f;
                         }

@@ -137,7 +137,7 @@ public class _Spells_DeathMarkInstance : ISpellInstance
         // 22 rows.
         float fMeter = Math.Min(fAccumulatedDamage / iMaxAmount, 1);
         float fExecutionDamage;
-        if (xEnemy.xEnemyDescription.enCategory == EnemyCodex.EnemyCategory.Normal)
+        if (xEnemy.xEnemyDescription.enCategory == EnemyDescription.Category.Normal)
         {
             fExecutionDamage = fAccumulatedDamage * (SpellVariable.Get(SpellVariable.Handle.Spells_Utility_DeathMarkDamageModifierIfExecution_InPCT) / 100.0f);
         }
@@ -196,7 +196,7 @@ public class _Spells_DeathMarkInstance : ISpellInstance
         }
         iRenderAsRed = 0;
         float fExecutionDamage;
-        if (xEnemy.xEnemyDescription.enCategory == EnemyCodex.EnemyCategory.Normal)
+        if (xEnemy.xEnemyDescription.enCategory == EnemyDescription.Category.Normal)
         {
             fExecutionDamage = fAccumulatedDamage * (SpellVariable.Get(SpellVariable.Handle.Spells_Utility_DeathMarkDamageModifierIfExecution_InPCT) / 100.0f);
         }
@@ -659,7 +659,7 @@ public class _Spells_DeathMarkInstance : ISpellInstance
             }
         }
         float fExecutionDamage;
-        if (xEnemy.xEnemyDescription.enCategory == EnemyCodex.EnemyCategory.Normal)
+        if (xEnemy.xEnemyDescription.enCategory == EnemyDescription.Category.Normal)
         {
             fExecutionDamage = fAccumulatedDamage * (SpellVariable.Get(SpellVariable.Handle.Spells_Utility_DeathMarkDamageModifierIfExecution_InPCT) / 100.0f);
         }

@@ -51,7 +51,7 @@ namespace SoG
             switch (Program.GetTheGame().xNetworkInfo.enCurrentRole)
             {
                 case NetworkHelperInterface.NetworkRole.Server:
-                case NetworkHelperInterface.NetworkRole.SinglePlayer:
+                case NetworkHelperInterface.NetworkRole.LocalOnly:
                     return;
                 case NetworkHelperInterface.NetworkRole.Client:
                     break;

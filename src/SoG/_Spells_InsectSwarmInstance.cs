@@ -590,7 +590,7 @@ namespace SoG {
                                         xTaredE.OnHitByAttack(new AttackCollisionData(false, xTransform.v2Pos, (int)fDamage,
                                             false), xAttackPhaseEnemy);
 
-                                        if (xTaredE.bDisplayNameOnHit && xTaredE.xEnemyDescription.enCategory == EnemyDescription.Category.Monster) {
+                                        if (xTaredE.bDisplayNameOnHit && xTaredE.xEnemyDescription.enCategory == EnemyDescription.Category.Normal) {
                                             if (xTaredE.sOverrideName == "")
                                                 (xSpellOwner as PlayerEntity).Owner.xGUIStuff.xLastMonsterHit.Set(xTaredE.xEnemyDescription.sFullName, xTaredE);
                                             else

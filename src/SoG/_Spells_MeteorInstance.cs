@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using NetworkHelperInterface;
+using static SoG.NetworkHelperInterface;
 
 namespace SoG
 {
@@ -62,7 +62,7 @@ namespace SoG
             // rules, while both host and clients spawn the fire visuals.
             _Spells_MeteorBurnedGround xBurnedGround = (_Spells_MeteorBurnedGround)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Spells_MeteorBurnedGround, xSpellOwner, xTransform.v2Pos, false);
 
-            if(CAS.NetworkRole != NetworkRole.Client)
+            if(CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
                 // The ground copies the collider layers of the meteor's enemy hitbox, so it hits
                 // the same kinds of targets.
@@ -227,7 +227,7 @@ namespace SoG
                 if(iChargeLevel == 4)
                     Program.game.xEntityMaster.lxToRecall.Add(this);
 
-                if(CAS.NetworkRole != NetworkRole.Client)
+                if(CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
                     xAttackPhaseEnemy.RegisterCurrent();
                     xAttackPhaseEnvironment.RegisterCurrent();
@@ -370,7 +370,7 @@ namespace SoG
             xAttackPhaseEpicenter.UnregisterCurrent();
 
             #region Client-side Meteor Fallout
-            if(CAS.NetworkRole == NetworkRole.Client)
+            if(CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 // Covers a client whose instance is destroyed before it reached the impact frame
                 // itself: the meteor is still alive. After 25 frames, it plays the impact effects

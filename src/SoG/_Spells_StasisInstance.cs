@@ -43,7 +43,7 @@ namespace SoG
 				// per level gives 120 + 3 * 60 = 300 frames at level 3, before the boss or elite
 				// factor and the per-enemy modifier.
 				float fResult = (SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisBaseDurationInSeconds) * 60) + ((float)iPowerLevel * SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisPerLevelDurationInSeconds) * 60);
-				if (xEnemy.xEnemyDescription.enCategory != EnemyCodex.EnemyCategories.Normal)
+				if (xEnemy.xEnemyDescription.enCategory != EnemyDescription.Category.Normal)
 				{
 					fResult *= SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisDurationModifier_VersusBosses);
 				}

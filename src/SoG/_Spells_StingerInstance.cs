@@ -58,7 +58,7 @@ namespace SoG
                         xOutMsg.Write((byte)SpellCodex.SpellBits.SpellAnimationInstruction);
                         xOutMsg.Write(xPlayer.iConnectionIdentifier); //Unique connection identifier (not connection deprecated)
                         xOutMsg.Write((ushort)(116 + xPlayer.xEntity.byAnimationDirection));
-                        xGame._Network_SendMessage(xOutMsg, xView, (byte)Game1.E_PACKETTYPE.SPELL_MESSAGE, NetDeliveryMethod.ReliableOrdered);
+                        xGame._Network_SendMessage(xOutMsg, xView, SequenceChannel.Spells_14, NetDeliveryMethod.ReliableOrdered);
                     }
                 }
             }

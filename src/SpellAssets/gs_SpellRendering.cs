@@ -23,6 +23,11 @@ namespace SpellAssets
         public static bool StopUnloadUntilZone = false;
 
         /// <summary>
+        /// While set, spell textures are loaded from this manager instead of the spell's own.
+        /// </summary>
+        public static ContentManager OverrideContentManager;
+
+        /// <summary>
         /// Forcefully keep these textures loaded, maybe for a debug test or a test within a controlled environment.
         /// </summary>
         public static HashSet<SpellCodex.SpellTypes> henOverrideLoading = new HashSet<SpellCodex.SpellTypes>();
@@ -66,6 +71,9 @@ namespace SpellAssets
         }
         public Texture2D GetTexture2DByString(SpellCodex.SpellTypes en, string sAssetToLoad)
         {
+            if (OverrideContentManager != null)
+                return OverrideContentManager.Load<Texture2D>(sAssetToLoad);
+
             if (LevelMaster.NeverUnloadNeverSurrender)
                 return CAS.GlobalContent.Load<Texture2D>(sAssetToLoad);
 

@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using SoG.InGameMenu.SkillView;
+using static SoG.InGameMenu.SkillView;
 
 namespace SpellDescriptions
 {

@@ -18,6 +18,7 @@ namespace Watchers
 		public Vector2 v2Origin;
 		public Vector2 v2Target;
 		public string sPlaySoundOnFire = "";
+		public string sPlayImpactSound = "Explode2a";
 		public bool bSoundIsInterface = true;
 		public string sPlayLoopSound = "";
 		public bool bLoopSoundIsInterface = true;
@@ -484,7 +485,10 @@ namespace Watchers
 						Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Target, enEffectAtLaserEnd,
 							( bAboveSorted ? RenderMaster.SubRenderLayer.AboveSorted : RenderMaster.SubRenderLayer.Sorted ) ) );
 					}
-					Program.game.xSoundSystem.PlayCue( "Explode2a", v2Target );
+					if ( sPlayImpactSound != "" )
+					{
+						Program.game.xSoundSystem.PlayCue( sPlayImpactSound, v2Target );
+					}
 					if ( iCameraShake > 0 )
 					{
 						CAS.Camera.SetShake( iCameraShake );

@@ -204,7 +204,7 @@ namespace Watchers
                             OutMessage xMessage = Program.game._Network_CreateMessage();
                             // The field order is byte message type, byte owner type, ushort ID,
                             // int layer. The reading side must use the same order and sizes.
-                            xMessage.Write((byte)NetworkHelperInterface.NetworkMessageType.EntityColliderLayerChange);
+                            xMessage.Write((byte)NetworkMessageType.EntityColliderLayerChange);
                             xMessage.Write((byte)iType);
                             xMessage.Write((ushort)iID);
                             xMessage.Write((int)ibitLayer);

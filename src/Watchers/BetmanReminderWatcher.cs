@@ -25,9 +25,9 @@ namespace Watchers
 
             // A room bet takes priority over a floor bet, so the floor bet is only shown when the
             // room has no bet.
-            if ((ushort)SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enActiveRoomBet != (ushort)SoG.RogueLikeMode.RoomBaseBets.Nothing)
+            if ((ushort)SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enActiveBet != (ushort)SoG.RogueLikeMode.RoomBaseBets.Nothing)
             {
-                switch (SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enActiveRoomBet)
+                switch (SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enActiveBet)
                 {
                     case SoG.RogueLikeMode.RoomBaseBets.DoubleDamage: sBetDBEntry = "ArcadeMode_BetmanReminder_DoubleDamage"; break;
                     case SoG.RogueLikeMode.RoomBaseBets.DoubleMonsters: sBetDBEntry = "ArcadeMode_BetmanReminder_MoreEnemies"; break;

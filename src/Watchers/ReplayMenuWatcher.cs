@@ -85,7 +85,7 @@ namespace Watchers
 			// A player who has already voted does not vote again.
 			if (CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Contains(CAS.LocalPlayer.xEntity.byPlayerNumberOnServer) == true)
 				return;
-			Program program = Program.game;
+			Game1 program = Program.game;
 			NetworkHelperInterface.NetworkRole enRole = program.xNetworkInfo.enReplayOverride_TrueRole;
 			if (enRole == NetworkHelperInterface.NetworkRole.Server)
 			{
@@ -165,7 +165,7 @@ namespace Watchers
 			{
 				if (CAS.RogueLikeSession.bDisconnectedDuringReplay == true)
 				{
-					Program program = Program.game;
+					Game1 program = Program.game;
 					program.xStolenInput = null;
 					program._RogueLike_Replays_RestoreSessionFromReplay();
 					program._Network_ShutDown();
@@ -174,7 +174,7 @@ namespace Watchers
 				}
 				else
 				{
-					Program program = Program.game;
+					Game1 program = Program.game;
 					NetworkHelperInterface.NetworkRole enRole = program.xNetworkInfo.enReplayOverride_TrueRole;
 					if (enRole == NetworkHelperInterface.NetworkRole.Server)
 					{
@@ -203,7 +203,7 @@ namespace Watchers
 			{
 				if (CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Contains(CAS.LocalPlayer.xEntity.byPlayerNumberOnServer) == true)
 				{
-					Program program = Program.game;
+					Game1 program = Program.game;
 					NetworkHelperInterface.NetworkRole enRole = program.xNetworkInfo.enReplayOverride_TrueRole;
 					if (enRole == NetworkHelperInterface.NetworkRole.Server)
 					{

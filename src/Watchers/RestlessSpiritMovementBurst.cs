@@ -24,11 +24,11 @@ namespace Watchers
         public void SendViaNetwork()
         {
             // Offline play needs no message.
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Offline) return;
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly) return;
 
             OutMessage outMsg = Program.game._Network_CreateMessage();
-            outMsg.Write((byte)NetMessageType.NestedMessage);
-            outMsg.Write((byte)NetMessageType.RestlessSpiritMovementBurst);
+            outMsg.Write(NetworkMessage.MessageTypes.CoopCode);
+            outMsg.Write(NetworkMessage.AltCoopCode.PlayerWatcherMassMovementBurst);
 
             // Only the server prefixes the player number; the field order must match the reader on
             // the other side.

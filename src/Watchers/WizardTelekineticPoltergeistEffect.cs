@@ -151,7 +151,7 @@ namespace Watchers
                     if (bOutOfWater)
                     {
                         xItem.xRenderComponent.fAlpha = 1f;
-                        xItem.xRenderComponent.SwitchAnimation((ushort)TelekineticThing.TelekineticThingStates.Weightless);
+                        xItem.xRenderComponent.SwitchAnimation((ushort)TelekineticThing.States.Weightless);
                         xItem.xShadow.fAlpha = 1f;
 
                         Program.game._EffectMaster_AddEffect(new SortedAnimated(xItem.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_QuestMasterSplash, RenderMaster.SubRenderLayer.Unregistered));

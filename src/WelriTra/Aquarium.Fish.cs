@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 
-namespace WelriTra
+namespace SoG
 {
     public partial class Aquarium : DynamicEnvironment
     {

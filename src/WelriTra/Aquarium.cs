@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using System.Xml.Serialization;
 
-namespace WelriTra
+namespace SoG
 {
     public partial class Aquarium : DynamicEnvironment
     {

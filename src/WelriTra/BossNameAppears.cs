@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 
-namespace WelriTra
+namespace SoG
 {
     public class BossNameAppears
     {
@@ -466,7 +466,7 @@ namespace WelriTra
                 v2PortraitOffset = new Vector2(195, -235);
                 bJustPortrait = true; bFreezeFrame = false;
             }
-            else if (enType == EnemyCodex.EnemyTypes.None)
+            else if (enType == EnemyCodex.EnemyTypes.Null)
             {
                 // With no boss, the counter starts at the Fight frame, so only the banner, its cue
                 // and the optional heal play. bNoPortrait keeps the empty portrait textures from
@@ -479,7 +479,7 @@ namespace WelriTra
 
             if (bJustPortrait)
                 Program.GetTheGame().xSoundSystem.PlayInterfaceCue(@"BossIntroduction_Portraitonly");
-            else if(enType != EnemyCodex.EnemyTypes.None)
+            else if(enType != EnemyCodex.EnemyTypes.Null)
                 Program.GetTheGame().xSoundSystem.PlayInterfaceCue(@"BossIntroduction");
             else
                 Program.GetTheGame().xSoundSystem.PlayInterfaceCue(@"BossIntroduction_Fight");

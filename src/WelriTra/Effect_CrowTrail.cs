@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Birds follow a recorded path: each bird registered with delay d is placed at the position

@@ -4,10 +4,9 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Stuff;
 
 
-namespace WelriTra
+namespace SoG
 {
     public class Effect_SeasonChangeParticleCircle : IEffect
     {

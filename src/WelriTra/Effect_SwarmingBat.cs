@@ -3,7 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// A single bat that circles on startup, then repeatedly picks a random point within 50 units
@@ -15,7 +15,7 @@ namespace WelriTra
         public int iTailHurtboxDelay = 6;
 
         private Random randMos;
-        private SortedAnimated xAnimasa;
+        public SortedAnimated xAnimasa;
 
         public Vector2 v2Origin = Vector2.Zero;
         public Vector2 v2Direction = Vector2.Zero;
@@ -53,6 +53,11 @@ namespace WelriTra
         public float fCurDir;
 
         public int iInAttackFlight;
+
+        /// <summary>
+        /// Makes the sprite switch to the animation of the direction the bat is heading.
+        /// </summary>
+        public bool bChangeAnimationOnTurn;
 
         private int iExistTimer;
 
@@ -238,6 +243,11 @@ namespace WelriTra
                     v2Direction = v2;
                     enState = State.FlyingToTarget;
                 }
+            }
+
+            if (bChangeAnimationOnTurn)
+            {
+                xAnimasa.xRenderComponent.AsAnimated().SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction));
             }
         }
 

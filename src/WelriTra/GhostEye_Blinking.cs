@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 
-namespace WelriTra
+namespace SoG
 {
 	/// <summary>
 	/// Blink cycle: open for 120 frames, with sparkles from frame 80, 40 frames of shaking, 60

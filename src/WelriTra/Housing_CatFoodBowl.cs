@@ -4,9 +4,9 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
-using WelriTra;
 
-namespace WelriTra
+
+namespace SoG
 {
     public class Housing_CatFoodBowl : DynamicEnvironment
     {

@@ -1,5 +1,5 @@
 using Microsoft.Xna.Framework.Graphics;
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Class that contains textures for a player animation.

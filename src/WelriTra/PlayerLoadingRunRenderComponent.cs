@@ -1,4 +1,3 @@
-using WelriTra.Lobby;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -6,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Lidgren.Network;
 
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Draws a copy of the owner's run animation into a 150x150 render target, then shows it

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// A spell charge for the whirlslash (Spin) spell.

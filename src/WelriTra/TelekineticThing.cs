@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace WelriTra
+namespace SoG
 {
 	/// <summary>
 	/// Thrown object driven by iState: 1 lifts, 2 hovers and drifts back, 25 winds up, 3 flies, 4
@@ -686,6 +686,18 @@ namespace WelriTra
 		public float fVelocity;
 
 		public int iState;
+
+		public enum States
+		{
+			Landed = -1,
+			Inert = 0,
+			Weightless = 1,
+			Hovering = 2,
+			Flying = 3,
+			Bouncing = 4,
+			Settling = 5,
+			WindingUp = 25
+		}
 
 		public float fYVelocity;
 

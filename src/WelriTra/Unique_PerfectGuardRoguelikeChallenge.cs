@@ -4,7 +4,7 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace WelriTra
+namespace SoG
 {
     public class Unique_PerfectGuardRoguelikeChallenge : DynamicEnvironment
     {

@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 
-namespace WelriTra
+namespace SoG
 {
     // Effect that is generic in a sense that it moves in one direction, and eventually just stops, for example: a broken rock
     // or something and this can be reused for many other instances without making it more specific.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Vine slam spell driven by animation callbacks: the first value of each callback event

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
-using Stuff;
 
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Charm giving its owner four tiny spiders that follow them, and snaps any spider left over

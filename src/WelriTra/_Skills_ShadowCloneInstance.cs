@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// One-handed shadow clone. Each one-handed swing is copied and replayed 6 ticks later on track

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Defense buff spell: checks mana, then always casts with one target, count 1 and power 1.
@@ -51,7 +51,7 @@ namespace WelriTra
 
         public override void AnimationActivationCallback(string leString)
         {
-            Program.NetworkRole leRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
+            NetworkHelperInterface.NetworkRole leRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
 
             
         }

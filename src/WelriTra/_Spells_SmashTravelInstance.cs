@@ -1,4 +1,4 @@
-namespace WelriTra
+namespace SoG
 {
     using Microsoft.Xna.Framework;
     using System;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Spin attack state kept alongside the player's own attack phase. It raises damage on each

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-namespace WelriTra
+namespace SoG
 {
     /// <summary>
     /// Static Touch spell: checks mana before casting, and when cast puts a charge on the owner.
@@ -62,7 +62,7 @@ namespace WelriTra
 
         public override void AnimationActivationCallback(string leString)
         {
-            Program.NetworkRole leRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
+            NetworkHelperInterface.NetworkRole leRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
 
             
         }

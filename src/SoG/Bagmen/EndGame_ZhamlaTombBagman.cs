@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 
-namespace SoG.Bagmen
+namespace Bagmen
 {
     public partial class EndGame_ZhamlaTombBagman : Bagman
     {

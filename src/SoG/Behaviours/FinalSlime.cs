@@ -5,7 +5,9 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 
-namespace SoG.Behaviours
+using SoG;
+
+namespace Behaviours
 {
     public class FinalSlime : EnemyBehaviour
     {

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SoG
+{
+    public partial class Game1 : Microsoft.Xna.Framework.Game
+    {
+        public GraphicsDeviceManager graphics;
+        public ContentManager contInitialLoad;
+        public StateMaster.InitialLoad xInitLoad = new StateMaster.InitialLoad();
+        public string sAppData;
+
+        public LocalInputHelper xInput_Menu;
+        public Options xOptions;
+        public Camera xCamera;
+        public DialogueSystem xDialogueSystem;
+        public ICanHazInput xStolenInput;
+        public GenericMenu xGenericMenu;
+        public Watchers.ReplayMenuWatcher xReplayMenu;
+        public ThreadManager xThreadManager = new ThreadManager();
+        public WeaponAssets.WeaponAssetLibrary xWeaponAssetLibrary;
+
+        public MiscTextGod xMiscTextGod_Default;
+        public MiscTextGod xMiscTextGod_Override;
+        public DialogueGod xDialogueGod_Override;
+
+        public SpriteFont fontBase;
+        public Texture2D txMainMenuPointer;
+        public RenderTarget2D rt2dShadowMap;
+        public RenderTarget2D rt2dStencilOperations;
+
+        public string sVersion = "";
+        public string sVersionNumberOnly = "";
+        public const int iSaveFileIteration = 68;
+        public string sSaveAndLoadErrorMessage = "";
+        public string sErrorOutputAddon = "";
+
+        public bool bEffectsOn = true;
+        public bool _bLowEffects = false;
+        public bool LowEffects { get { return _bLowEffects; } set { _bLowEffects = value; } }
+        public float fHUDRenderAlpha = 1f;
+        public int iFrameRate = 60;
+        public bool bIsDemo = false;
+        public bool bExpoMode = false;
+        public bool bShowSpawnInMenu = false;
+
+        public GameTime time;
+        public Stopwatch globalTimer = new Stopwatch();
+        public Stopwatch frameUpdateTimer = new Stopwatch();
+        public TimeSpan remainingFrameUpdateTime = TimeSpan.Zero;
+        public TimeSpan elapsedTime = TimeSpan.Zero;
+        public bool bStopWatchTimed = false;
+        public bool bUpdateRan = false;
+        public int iNestedUpdates = 0;
+        public int frameCounter = 0;
+        public int frameRate = 0;
+        public int frameCounterX = 0;
+        public int frameRateX = 0;
+        public int iFPSDifTracker = 0;
+        public int iCleanFrames = 0;
+        public int iCrashReportCooldown = 0;
+
+        public List<string> lsDebugMafosoMaster = new List<string>();
+        public Dictionary<string, int> dsiDebugInts = new Dictionary<string, int>();
+
+        /// <summary>The player with the given number on the server, or null.</summary>
+        public PlayerView _Player_GetPlayerViewByNumber(byte byNumber, bool bNullAllowed = false)
+        {
+            foreach (PlayerView xView in dixPlayers.Values)
+                if (xView.xEntity != null && xView.xEntity.byPlayerNumberOnServer == byNumber)
+                    return xView;
+            return null;
+        }
+
+        /// <summary>The players in order of their number on the server.</summary>
+        public List<PlayerView> _Players_GetPlayersSortedByNumber()
+        {
+            return dixPlayers.Values.OrderBy(xView => xView.xEntity.byPlayerNumberOnServer).ToList();
+        }
+
+        public PlayerView _Players_GetRandomPlayer(Random rand)
+        {
+            List<PlayerView> lxPlayers = _Players_GetPlayersSortedByNumber();
+            return lxPlayers[rand.Next(lxPlayers.Count)];
+        }
+    }
+}

@@ -1,0 +1,664 @@
+using System;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+
+namespace SoG
+{
+    public partial class SpellCodex
+    {
+        /// <summary>
+        /// While set, spell creations sent to clients are marked as happening during a cutscene.
+        /// </summary>
+        public static bool CreateSpellsThroughCutscenes;
+
+        public enum SpellBits : byte
+        {
+            SpellAnimationInstruction = 133,
+        }
+
+        private static readonly SpellTypes[] aenMeleeAndMagicSkills = new SpellTypes[]
+        {
+            SpellTypes._Magic_Ice_IceSpikes, SpellTypes._Magic_Ice_IceNova, SpellTypes._Magic_Ice_FrostyFriend,
+            SpellTypes._Magic_Fire_Fireball, SpellTypes._Magic_Fire_Meteor, SpellTypes._Magic_Fire_Flamethrower,
+            SpellTypes._Magic_Earth_EarthSpike, SpellTypes._Magic_Earth_SummonPlant, SpellTypes._Magic_Earth_InsectSwarm,
+            SpellTypes._Magic_Wind_SummonCloud, SpellTypes._Magic_Wind_ChainLightning, SpellTypes._Magic_Wind_StaticTouch, SpellTypes._Magic_Wind_WindSlice,
+            SpellTypes._Skill_TwoHanded_Overhead, SpellTypes._Skill_TwoHanded_Spin, SpellTypes._Skill_TwoHanded_Throw, SpellTypes._Skill_TwoHanded_Smash, SpellTypes._Skill_TwoHanded_BerserkMode,
+            SpellTypes._Skill_OneHanded_Stinger, SpellTypes._Skill_OneHanded_MillionStabs, SpellTypes._Skill_OneHanded_SpiritSlash, SpellTypes._Skill_OneHanded_QuickCounter, SpellTypes._Skill_OneHanded_ShadowClone,
+        };
+
+        /// <summary>
+        /// Ice, fire, earth and wind spells, 100 to 499.
+        /// </summary>
+        public static bool IsMagicSkill(SpellTypes enType)
+        {
+            return enType >= SpellTypes._Magic_Ice_IceSpikes && (ushort)enType < 500;
+        }
+
+        /// <summary>
+        /// Two-handed and one-handed weapon skills, 1000 to 1299.
+        /// </summary>
+        public static bool IsMeleeSkill(SpellTypes enType)
+        {
+            return enType >= SpellTypes._Skill_TwoHanded_Overhead && enType < SpellTypes._Skill_CombatPassive1;
+        }
+
+        /// <summary>
+        /// The learnable light and support spells, from Heal to Taunt.
+        /// </summary>
+        public static bool IsUtilitySkill(SpellTypes enType)
+        {
+            return enType >= SpellTypes._Magic_Light_Heal && enType <= SpellTypes._Magic_Support_Taunt;
+        }
+
+        public static bool IsOffensive(SpellTypes enType)
+        {
+            return IsMagicSkill(enType) || IsMeleeSkill(enType);
+        }
+
+        public static bool DoesCostEP(SpellTypes enType)
+        {
+            return IsMagicSkill(enType) || IsMeleeSkill(enType) || IsUtilitySkill(enType);
+        }
+
+        public static bool IsTalent(SpellTypes enType)
+        {
+            return enType >= SpellTypes._Talent_QuickReflexes && enType <= SpellTypes._Talent_Last;
+        }
+
+        public static bool IsHidden(SpellTypes enType)
+        {
+            return enType >= SpellTypes._Hidden_MaxHPPenalty1 && enType <= SpellTypes._Hidden_Last;
+        }
+
+        /// <summary>
+        /// Each magic school has its own block of a hundred values.
+        /// </summary>
+        public static bool IsSameElement(SpellTypes enA, SpellTypes enB)
+        {
+            return (ushort)enA / 100 == (ushort)enB / 100;
+        }
+
+        public static SpellTypes GetRandomMeleeOrMagicSpell(Random rand)
+        {
+            return aenMeleeAndMagicSkills[rand.Next(aenMeleeAndMagicSkills.Length)];
+        }
+
+        public static SpellTypes GetRandomUtilitySpell(Random rand)
+        {
+            return (SpellTypes)rand.Next((int)SpellTypes._Magic_Light_Heal, (int)SpellTypes._Magic_Support_Taunt + 1);
+        }
+
+        public static void PreLoadMany(params SpellTypes[] aenTypes)
+        {
+            foreach (SpellTypes enType in aenTypes)
+            {
+                GetSpellInstance(enType, 1, CAS.CurrentRegion);
+            }
+        }
+
+        public static ISpellInstance GetSpellInstance(SpellTypes enType)
+        {
+            return GetSpellInstance(enType, 1, CAS.CurrentRegion);
+        }
+
+        /// <summary>
+        /// Creates the spell class of a type, with a blank placeholder animation for each of the
+        /// four directions and, for every attack phase field the class leaves empty, a phase with
+        /// a small hitbox on the spell that targets players (enemy spells) or enemies.
+        /// </summary>
+        public static ISpellInstance GetSpellInstance(SpellTypes enType, int iPowerLevel, Level.WorldRegion enOverrideRegion)
+        {
+            ISpellInstance xSpell = CreateSpellObject(enType);
+            xSpell.enType = enType;
+            xSpell.iPowerLevel = iPowerLevel;
+            if (xSpell.xRenderComponent == null)
+            {
+                xSpell.xRenderComponent = new AnimatedRenderComponent(xSpell);
+                xSpell.xRenderComponent.xTransform = xSpell.xTransform;
+                for (ushort i = 0; i < 4; i++)
+                {
+                    xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)i, RenderMaster.txNullTex, Vector2.Zero, 4, 1, 1, 1, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                }
+            }
+            bool bEnemySpell = xSpell.GetType().Name.StartsWith("_EnemySpells_");
+            foreach (FieldInfo xField in xSpell.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (xField.FieldType != typeof(AttackPhase) || xField.GetValue(xSpell) != null)
+                {
+                    continue;
+                }
+                AttackPhase xPhase = new AttackPhase(xSpell);
+                xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
+                if (xField.Name.Contains("Environment") || xField.Name.Contains("Static"))
+                {
+                    xPhase.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
+                }
+                else if (xField.Name.Contains("Player") || (bEnemySpell && !xField.Name.Contains("Enemy")))
+                {
+                    xPhase.lenLayers.Add(Collider.ColliderLayers.Players);
+                }
+                else
+                {
+                    xPhase.lenLayers.Add(Collider.ColliderLayers.Enemies);
+                }
+                xField.SetValue(xSpell, xPhase);
+            }
+            return xSpell;
+        }
+
+        /// <summary>
+        /// Types without a class of their own (talents, passives, hidden penalties) give a plain
+        /// instance. _EnemySkill_OrbitBullet_Fat, _EnemySkill_AutumnMageProjectile and
+        /// _EnemySkill_CacuteProjectile are created by number in the behaviours as an explosion, a
+        /// shockwave and a fire spit.
+        /// </summary>
+        private static ISpellInstance CreateSpellObject(SpellTypes enType)
+        {
+            switch (enType)
+            {
+                case SpellTypes._Skill_Bow_ShootArrow:
+                case SpellTypes._Arrow:
+                case SpellTypes._BaseArrow:
+                case SpellTypes.MachineBow:
+                case SpellTypes._Magic_Air_Arrow:
+                    return new _Spells_ArrowInstance();
+                case SpellTypes._Skill_Bow_SplittingArrow:
+                    return new _Skills_SplittingArrowInstance();
+                case SpellTypes._Skill_Bow_MachineBow:
+                case SpellTypes.Skills_MachineBow:
+                    return new _Skills_MachineBowInstance();
+                case SpellTypes._Magic_Ice_IceSpikes:
+                    return new _Spells_IcespikeInstance();
+                case SpellTypes._Magic_Ice_IceNova:
+                    return new _Spells_IceNovaInstance();
+                case SpellTypes._Magic_Ice_FrostyFriend:
+                    return new _Spells_FrostyFriendInstance();
+                case SpellTypes._Magic_Ice_FreezeControlInstance:
+                case SpellTypes._Special_Ice:
+                    return new _Spells_FreezeInstance();
+                case SpellTypes._Magic_Fire_Fireball:
+                    return new _Spells_FireballInstance();
+                case SpellTypes._Magic_Fire_Meteor:
+                    return new _Spells_MeteorInstance();
+                case SpellTypes._Magic_Fire_Flamethrower:
+                    return new _Spells_FlamethrowerInstance();
+                case SpellTypes._Magic_Fire_BurnControlInstance:
+                    return new _Spells_BurnInstance();
+                case SpellTypes._Magic_Fire_Fireball_PhoenixTrail:
+                    return new _Spells_FireballPhoenixTrailInstance();
+                case SpellTypes._Magic_Fire_MeteorBurningGround:
+                case SpellTypes._Spells_MeteorBurnedGround:
+                    return new _Spells_MeteorBurnedGround();
+                case SpellTypes._Magic_Earth_EarthSpike:
+                case SpellTypes._Spells_EarthSpikeInstance:
+                    return new _Spells_EarthSpikeInstance();
+                case SpellTypes._Magic_Earth_SummonPlant:
+                case SpellTypes._Magic_Earth_Plant:
+                    return new _Spells_PlantInstance();
+                case SpellTypes._Magic_Earth_InsectSwarm:
+                    return new _Spells_InsectSwarmInstance();
+                case SpellTypes._Magic_Earth_SummonPlant_NutShot:
+                case SpellTypes._Magic_Earth_SummonPlant_SeedShot:
+                    return new _Spells_PlantInstance_SeedShot();
+                case SpellTypes._Magic_Wind_SummonCloud:
+                case SpellTypes.Cloud:
+                case SpellTypes._TEMP_Cloud:
+                case SpellTypes._Magic_Wind_WindCloud:
+                    return new _Spells_CloudInstance();
+                case SpellTypes._Magic_Wind_ChainLightning:
+                    return new _Spells_ChainLightningInstance();
+                case SpellTypes._Magic_Wind_StaticTouch:
+                    return new _Spells_StaticTouchInstance();
+                case SpellTypes._Magic_Wind_WindSlice:
+                    return new _Spells_WindSliceInstance();
+                case SpellTypes._Magic_Wind_StaticTouchProjectile:
+                    return new _Spells_StaticTouchDamage();
+                case SpellTypes._Magic_Light_Heal:
+                case SpellTypes._Magic_White_Heal:
+                case SpellTypes._Magic_Light_HealRegen:
+                    return new _Spells_HealInstance();
+                case SpellTypes._Magic_Support_BuffATK:
+                case SpellTypes._Utility_BuffATKsBuff:
+                    return new _Spells_BuffATKInstance();
+                case SpellTypes._Magic_Support_BuffSPD:
+                case SpellTypes._Buff_SPD:
+                case SpellTypes._Tactics_3_BuffSPD:
+                    return new _Spells_BuffSPDInstance();
+                case SpellTypes._Magic_Support_BuffDEF:
+                case SpellTypes._Buff_DEF:
+                case SpellTypes.Bluff_Spells_BuffDEF:
+                    return new _Spells_BuffDEFInstance();
+                case SpellTypes._Magic_Support_Barrier:
+                    return new _Spells_BarrierInstance();
+                case SpellTypes._Magic_Support_DeathMark:
+                case SpellTypes._Utility_DeathMark:
+                case SpellTypes._Spells_SpecialCast_DeathMark:
+                    return new _Spells_DeathMarkInstance();
+                case SpellTypes._Magic_Support_Stasis:
+                case SpellTypes._Utility_Stasis:
+                case SpellTypes._Special_StasisBlade:
+                case SpellTypes.SPECIAL_GENIE_STASIS:
+                    return new _Spells_StasisInstance();
+                case SpellTypes._Magic_Support_Taunt:
+                case SpellTypes._Buff_Taunt:
+                case SpellTypes._GreyMistTaunt:
+                    return new _Spells_TauntInstance();
+                case SpellTypes._Magic_OneHandProjectile_Basic:
+                    return new _Spells_Wand_OneHandBasicInstance();
+                case SpellTypes._Magic_TwoHandProjectile_Basic:
+                    return new _Spells_Wand_TwoHandBasicInstance();
+                case SpellTypes._Skill_TwoHanded_Overhead:
+                case SpellTypes._Spells_Overhead:
+                    return new _Spells_OverheadInstance();
+                case SpellTypes._Skill_TwoHanded_Spin:
+                    return new _Spells_SpinInstance();
+                case SpellTypes._Skill_TwoHanded_Throw:
+                case SpellTypes._Skill_Toss:
+                    return new _Spells_ThrowInstance();
+                case SpellTypes._Skill_TwoHanded_Smash:
+                case SpellTypes._Skill_Smash:
+                case SpellTypes._Spells_SmashInstance:
+                    return new _Spells_SmashInstance();
+                case SpellTypes._Skill_TwoHanded_BerserkMode:
+                case SpellTypes._Skill_Berserk:
+                    return new _Skills_BerserkInstance();
+                case SpellTypes._Skill_TwoHanded_Smash_TravelInstance:
+                case SpellTypes._Spells_SmashTravel:
+                    return new _Spells_SmashTravelInstance();
+                case SpellTypes._Skill_OneHanded_Stinger:
+                case SpellTypes._Skill_OneHanded_StingerInstance:
+                case SpellTypes.ShortSwing:
+                    return new _Spells_StingerInstance();
+                case SpellTypes._Skill_OneHanded_MillionStabs:
+                    return new _Skills_StabInstance();
+                case SpellTypes._Skill_OneHanded_SpiritSlash:
+                case SpellTypes._Skills_SpiritSlash:
+                case SpellTypes._Skills_SpiritSlashInstance:
+                case SpellTypes._TestSpell2:
+                    return new _Skills_SpiritSlashInstance();
+                case SpellTypes._Skill_OneHanded_QuickCounter:
+                case SpellTypes._Skill_OneHanded_Shortswing:
+                    return new _Spells_ShortswingInstance();
+                case SpellTypes._Skill_OneHanded_ShadowClone:
+                case SpellTypes._Skill_ShadowClone:
+                    return new _Skills_ShadowCloneInstance();
+                case SpellTypes._Skill_OneHanded_StingerPostDamage:
+                case SpellTypes._Spells_StingerPostDamage:
+                    return new _Spells_StingerPostDamage();
+                case SpellTypes._Misc_PotionBuffControl:
+                    return new _Spells_PotionBuffInstance();
+                case SpellTypes._Misc_SolemShieldBeam:
+                case SpellTypes._Spells_SolemShieldBeam:
+                case SpellTypes._SolemShield_Beam:
+                    return new _Spells_SolemShieldBeam();
+                case SpellTypes._Misc_PlayerCacuteProjectile:
+                    return new _Spells_PlayerCactusProjectile();
+                case SpellTypes._Misc_BonesSummonProjectile:
+                case SpellTypes._Spells_BonesSummonProjectile:
+                case SpellTypes._GhostShip_BonesSpell:
+                    return new _Spells_BonesSummonProjectile();
+                case SpellTypes._Misc_BadgeShadowClone:
+                    return new _Skills_BadgeShadowCloneInstance();
+                case SpellTypes._Misc_BadgeLightningConduit:
+                case SpellTypes.BadgeLightning_Conduit:
+                    return new _Spells_BadgeLightningConduit();
+                case SpellTypes._Misc_BadgeCritDMGOnBasicAttackHit:
+                    return new _Spells_BadgeCritDMGOnBasicAttack();
+                case SpellTypes._Misc_BadgeASPDOnBasicAttackHit:
+                    return new _Spells_BadgeASPDOnBasicAttack();
+                case SpellTypes._Misc_BadgeSpinningFan:
+                case SpellTypes.Badges_SpinningFan:
+                    return new _Spells_BadgeSpinningFan();
+                case SpellTypes._Misc_BadgeQuickBomb:
+                    return new _Spells_BadgeArbitraryBomb();
+                case SpellTypes._Misc_BadgeFireTrail:
+                    return new _Spells_BadgeFireTrail();
+                case SpellTypes._Misc_BadgeCloud:
+                    return new _Spells_BadgeCloudInstance();
+                case SpellTypes._Misc_BadgeNova:
+                    return new _Spells_BadgeNovaInstance();
+                case SpellTypes._Misc_SunShieldSun:
+                case SpellTypes._Spell_SunShieldSun:
+                    return new _Spells_SunShieldSun();
+                case SpellTypes._Ridiculon_ButterflySwarm:
+                    return new _Ridiculon_ButterflySwarmInstance();
+                case SpellTypes._Ridiculon_SnowCharm:
+                    return new _Ridiculon_SnowCharm();
+                case SpellTypes._Ridiculon_SpringFlowerCharm:
+                    return new _Ridiculon_SpringFlowerCharm();
+                case SpellTypes._Ridiculon_GhostThingy:
+                    return new _Ridiculon_GhostEffect();
+                case SpellTypes._Ridiculon_FaeTrinket:
+                    return new _Ridiculon_FaeCharm();
+                case SpellTypes._Ridiculon_SpiderTrinket:
+                    return new _Ridiculon_SpiderCharm();
+                case SpellTypes._Ridiculon_ButterflyPheromones:
+                    return new _Ridiculon_ButterflyPheromones();
+                case SpellTypes._EnemySkill_JackLantern_Flame:
+                    return new _EnemySpells_JackLanternProjectile();
+                case SpellTypes._EnemySkill_Halloweed_Root:
+                case SpellTypes.EnemySpells_HalloweedRoot:
+                case SpellTypes._EnemySpells_HalloweedRoot:
+                case SpellTypes._Enemy_Halloweed_Root:
+                    return new _EnemySpells_HalloweedRoot();
+                case SpellTypes._EnemySkill_BallSpark_HomingSpark:
+                case SpellTypes.BallSparkFireball:
+                case SpellTypes._EnemySpells_BallSpark:
+                    return new _EnemySpells_BallSparkSpark();
+                case SpellTypes._EnemySkill_Pumpking_CrowSwarm:
+                case SpellTypes._EnemySpells_CrowSwarm:
+                    return new _EnemySpells_CrowSwarm();
+                case SpellTypes._EnemySkill_Crystal_ShieldProjectile:
+                case SpellTypes._EnemySpells_CrystalShieldProjectile:
+                    return new _EnemySpells_CrystalShieldProjectile();
+                case SpellTypes._EnemySkill_PGTest_GuardableProjectile:
+                case SpellTypes._EnemySpells_PGTestGuardableProjectile:
+                    return new _EnemySpells_PGTestGuardableProjectile();
+                case SpellTypes._EnemySkill_PGTest_RoguelikeGuardableProjectile:
+                case SpellTypes.PGTestGuardableProjectileRoguelike:
+                    return new _EnemySpells_PGTestGuardableProjectileRoguelike();
+                case SpellTypes._EnemySkill_BulletHellKnockbackBullet:
+                case SpellTypes._EnemySkill_PhasemanRedBullet:
+                case SpellTypes._EnemySkill_SteamPipeSteam:
+                case SpellTypes._EnemySkill_SmallWaterProjectile:
+                case SpellTypes.CannonShotNeutral:
+                case SpellTypes.Phaseman_GenericBullet:
+                case SpellTypes.Skeleton_SplittingBubbleRing:
+                case SpellTypes._EnemySkill_StraightBullet:
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_LinearBullet:
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_LinearBullet_StopDown:
+                case SpellTypes._EnemySpells_GenericBullet:
+                case SpellTypes._EnemySpells_GenericStraightBullet:
+                case SpellTypes._EnemySpells_MonkBoss_GenericStraightBullet:
+                case SpellTypes._EnemySpells_RedSquare:
+                case SpellTypes._EnemySpells_StraightBullet:
+                case SpellTypes._Enemy_GenericStraightBullet:
+                case SpellTypes._Special_PlayerBasicVulcan:
+                case SpellTypes._GhostShipEye_BlueShotA:
+                    return new _EnemySpells_GenericStraightBullet();
+                case SpellTypes._EnemySkill_BulletSpawningOtherBullets:
+                case SpellTypes._GhostShipEye_BlueShotB:
+                    return new _EnemySpells_StraightBulletWithCardinalDirectionShots();
+                case SpellTypes._EnemySkill_PhasemanSpecial:
+                case SpellTypes.Phaseman_SpecialBullet:
+                case SpellTypes._EnemySpells_PhasemanSpecialProjectile:
+                    return new _EnemySpells_PhasemanSpecialProjectile();
+                case SpellTypes._EnemySkill_PhasemanMegaBullet:
+                case SpellTypes.Phaseman_Megabullet:
+                case SpellTypes._EnemySkill_Elmevo_MegaBullet:
+                case SpellTypes._EnemySpell_ZhamlaMegabullet:
+                case SpellTypes._EnemySpells_PhasemanMegaBullet:
+                case SpellTypes._EnemySpells_PhasemanMegabullet:
+                case SpellTypes._Enemy_Pheasant_BigShotMegabullet:
+                    return new _EnemySpells_PhasemanMegabullet();
+                case SpellTypes._EnemySkill_GundamRocket:
+                case SpellTypes.EnemyBoss_GundamRocket:
+                case SpellTypes._EnemySpells_Gund4mRocket:
+                case SpellTypes._EnemySpells_Rocket:
+                    return new _EnemySpells_Rocket();
+                case SpellTypes._EnemySkill_ArbitraryCircularDamage:
+                case SpellTypes._EnemySkill_OrbitBullet_Fat:
+                case SpellTypes.GiantWormBossGroundExplosion:
+                case SpellTypes.TME_SlashForward:
+                case SpellTypes._Attack_WarCryExplosion:
+                case SpellTypes._EnemySkill_ArbitraryCircularExplosion:
+                case SpellTypes._EnemySkill_ArbitraryCircularExplosionTemplate:
+                case SpellTypes._EnemySkill_ArbitraryCircularExplosion_100RadiusImpact:
+                case SpellTypes._EnemySkill_Dad_DyingWinter:
+                case SpellTypes._EnemySpell_ArbitraryCircularExplosion:
+                case SpellTypes._EnemySpells_ArbitraryCircularExplosion:
+                case SpellTypes._EnemySpells_HiveEvolved_VineSlamHole:
+                case SpellTypes._Monsters_ForestGoddess_Roar:
+                case SpellTypes._EnemySpellBlank_Make_Circular_AoE:
+                    return new _EnemySpells_ArbitraryCircularExplosion();
+                case SpellTypes._EnemySkill_OrbitBullet:
+                case SpellTypes.EnemyBoss_GundamBulletA:
+                case SpellTypes._EnemySkill_GoblinBlueBomb:
+                case SpellTypes._EnemySkill_ZhamlaTaiming_GenericOrbitBullet:
+                case SpellTypes._EnemySpells_GenericOrbitBullet:
+                case SpellTypes._EnemySpells_GenericOrbit:
+                    return new _EnemySpells_GenericOrbitBullet();
+                case SpellTypes._EnemySkill_DelayedHomingBullet:
+                case SpellTypes.EnemyBoss_GundamBulletC:
+                case SpellTypes._EnemySkill_Elmevo_DelayedHomingBullet:
+                case SpellTypes._EnemySkill_MageDelayBullet:
+                case SpellTypes._EnemySpells_DelayedHomingBullet:
+                    return new _EnemySpells_DelayedHomingBullet();
+                case SpellTypes._EnemySkill_GundamMegaBullet:
+                case SpellTypes.EnemyBoss_GundamBulletD:
+                case SpellTypes._EnemySkill_GundamMegabullet:
+                case SpellTypes._EnemySpells_GundamMegabullet:
+                    return new _EnemySpells_GundamMegabullet();
+                case SpellTypes._EnemySkill_GundamMegaBullet_SpawnsHoming:
+                case SpellTypes._EnemySkill_GundamMegabullet_SpawnsHoming:
+                case SpellTypes._EnemySpell_ZhamlaMegabullet_SpawnsHoming:
+                    return new _EnemySpells_GundamMegabullet_SpawnsHoming();
+                case SpellTypes._EnemySkill_ScoundrelSnowBall_Small:
+                case SpellTypes.Enemy_ProjectileSmallSnowBall:
+                case SpellTypes._EnemySpells_SmallSnowBall:
+                    return new _EnemySpells_SmallSnowBall();
+                case SpellTypes._EnemySkill_ScoundrelSnowBall_Big:
+                case SpellTypes.SPELL_BIG_SNOWBALL:
+                case SpellTypes.Enemy_ProjectileBigSnowBall:
+                case SpellTypes._EnemySpells_BigSnowBall:
+                    return new _EnemySpells_BigSnowBall();
+                case SpellTypes._EnemySkill_Tornado:
+                case SpellTypes._EnemySpell_Tornado:
+                case SpellTypes._EnemySpells_Tornado:
+                    return new _EnemySpells_Tornado();
+                case SpellTypes._EnemySkill_SummerElder_Root:
+                case SpellTypes.SummerElderRoot:
+                    return new _EnemySpells_SummerElderRoot();
+                case SpellTypes._EnemySkill_LinearShockwave:
+                case SpellTypes._EnemySkill_AutumnMageProjectile:
+                case SpellTypes.EnemyLinearShockwave:
+                case SpellTypes.Enemy_LinearShockWave:
+                case SpellTypes.LinearShockwave:
+                case SpellTypes._EnemySkill_PrimordialIkar_ExpandingShockwave:
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_LinearShockwave:
+                case SpellTypes._EnemySkill_Zhamla_GigaEarthSpike_LinearShockwave:
+                case SpellTypes._EnemySpell_LinearShockwave:
+                case SpellTypes._EnemySpell_MimicLinearShockwave:
+                case SpellTypes._EnemySpells_LinearShockwave:
+                    return new _EnemySpells_LinearShockwave();
+                case SpellTypes._EnemySkill_SpinningShieldThing:
+                    return new _EnemySpells_SpinningShieldThings();
+                case SpellTypes._EnemySkill_WinterMageProjectile:
+                case SpellTypes._EnemySkill_SummerMageProjectile:
+                case SpellTypes._EnemySkill_SeasonMage_Projectile:
+                case SpellTypes._EnemySpell_SeasonMageProjectile:
+                    return new _EnemySpells_SeasonMageProjectile();
+                case SpellTypes._EnemySkill_SummerHydraFire:
+                case SpellTypes._EnemySpells_SummerHydraFire:
+                case SpellTypes._EnemySpells_SummerHydraFireProjectile:
+                    return new _EnemySpells_SummerHydraFire();
+                case SpellTypes._EnemySkill_WinterHydraFrost:
+                case SpellTypes._EnemySpells_WinterHydraBreath:
+                case SpellTypes._EnemySpells_WinterHydraFrostBreath:
+                    return new _EnemySpells_WinterHydraBreath();
+                case SpellTypes._EnemySkill_AutumnHydraShot:
+                case SpellTypes._EnemySkill_AutumnHydraShot_Poison:
+                case SpellTypes._EnemySkill_AutumnHydraShot_Slowing:
+                case SpellTypes._EnemySkill_AutumnHydraShot_InstaBlind:
+                case SpellTypes._EnemySpells_AutumnHydraHomingShot:
+                case SpellTypes._EnemySpells_AutumnHydraLofLeafProjectile:
+                    return new _EnemySpells_AutumnHydraHomingShot();
+                case SpellTypes._EnemySkill_WinterElder_IceSpike:
+                case SpellTypes.WinterBoss_IceSpike:
+                case SpellTypes._AE_Winter_ElderIceBlast:
+                case SpellTypes._EnemySkill_Winter_Elder_IceSpikes:
+                    return new _EnemySpells_WinterElderIceSpike();
+                case SpellTypes._EnemySkill_WinterElder_Tremor:
+                case SpellTypes.WinterBoss_IceTremor:
+                case SpellTypes._WinterElderIceTremor:
+                    return new _EnemySpells_WinterElderIceTremor();
+                case SpellTypes._EnemySkill_WinterElder_Wind:
+                case SpellTypes.WinterBoss_IceWind:
+                case SpellTypes._EnemySpell_WinterElderIceWind:
+                case SpellTypes._EnemySpells_WinterElderBossIceWind:
+                    return new _EnemySpells_WinterElderIceWind();
+                case SpellTypes._EnemySkill_GasCloud_Blind:
+                case SpellTypes._EnemySkill_GasCloud_Burn:
+                case SpellTypes._EnemySkill_GasCloud_Poison:
+                case SpellTypes._EnemySkill_GasCloud_Acid:
+                case SpellTypes.AutumnHydra_BlindCloud:
+                case SpellTypes.AutumnHydra_PoisonCloud:
+                case SpellTypes.Enemy_GasCloud:
+                case SpellTypes.GasCloud:
+                case SpellTypes.IndieLC_Puzzle_MaskFlesh_Flame:
+                case SpellTypes.MonsOttogalm_GasCloud:
+                case SpellTypes._EnemySkill_GasCloud:
+                case SpellTypes._EnemySkill_GasCloudA_NoAnim:
+                case SpellTypes._EnemySpell_GasCloud:
+                case SpellTypes._EnemySpells_GasCloud:
+                case SpellTypes._EnemySpells_GasCloudAcid:
+                case SpellTypes._EnemySpells_GasCloudBlind:
+                case SpellTypes._EnemySpells_GasCloudPoison:
+                case SpellTypes._EnemySpells_MeteorShower_GasCloud:
+                case SpellTypes._EnemySpells_Plant_Infestation:
+                case SpellTypes._Enemy_Cloud:
+                case SpellTypes._Enemy_GasCloud:
+                    return new _EnemySpells_GasCloud();
+                case SpellTypes._EnemySkill_QueenBee_Stinger:
+                case SpellTypes.QueenBeeStinger:
+                    return new _EnemySpells_QueenBeeStinger();
+                case SpellTypes._EnemySkill_TeddyFreddy_Throw:
+                    return new TeddyFreddyWeaponThrow();
+                case SpellTypes._EnemySkill_BossFlower_StraightShotSeed:
+                    return new _EnemySpells_SeedBullet();
+                case SpellTypes._EnemySkill_AcidControlInstance:
+                    return new _Spells_AcidInstance();
+                case SpellTypes._EnemySkill_TempleGuardian_MainOrbitFan:
+                    return new _EnemySpells_OrbitFans();
+                case SpellTypes._EnemySkill_TempleGuardian_SideFan:
+                case SpellTypes._EnemySkill_Elmevo_SpawningSideFan:
+                case SpellTypes._EnemySkill_SidePassingFans:
+                    return new _EnemySpells_SideFans();
+                case SpellTypes._EnemySkill_TempleGuardian_LightspeedFan:
+                    return new _EnemySpells_LightSpeedFans();
+                case SpellTypes._EnemySkill_TempleGuardian_HomingFan:
+                    return new _EnemySpells_HomingFans();
+                case SpellTypes._EnemySkill_TempleGuardian_BendingFan:
+                case SpellTypes._EnemySkill_Elmevo_SpawningOmoriFan:
+                    return new _EnemySpells_BendingSideFans();
+                case SpellTypes._EnemySkill_MossClumpSporeAndVine:
+                case SpellTypes._EnemySkill_MossClumpSporeVine:
+                case SpellTypes._MossClumpSporeVine:
+                    return new _EnemySpells_MossClumpSporeVine();
+                case SpellTypes._EnemySkill_GiantWormOstkrok:
+                case SpellTypes._EnemySkill_GiantWormOstkrok_Recolor:
+                    return new _EnemySpells_GiantWormOstkrok();
+                case SpellTypes._EnemySkill_GiantWormTail:
+                case SpellTypes._EnemySkill_GiantWormTail_Recolor:
+                    return new _EnemySpells_GiantWormTail();
+                case SpellTypes._EnemySkill_Statue_CrackAndExplode:
+                case SpellTypes._EnemySpells_CrackAndExplode:
+                    return new _EnemySpells_CrackAndExplode();
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_MeteorRain:
+                case SpellTypes._Boss_Zhamla_Spells_MeteorRain:
+                    return new _EnemySpells_ZhamlaMeteorRainController();
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_Meteor:
+                case SpellTypes._EnemySpells_ZhamlaMeteor:
+                case SpellTypes._EnemySpells_ZhamlaMeteorInstance:
+                    return new _EnemySpells_ZhamlaMeteorInstance();
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_MeteorBurnedGround:
+                    return new _EnemySpells_ZhamlaMeteorBurnedGround();
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_DelayedLightningBolt:
+                case SpellTypes._Boss_Zhamla_Spells_Fistbolt:
+                    return new _EnemySpells_ZhamlaDelayedLightningBolt();
+                case SpellTypes._EnemySkill_ZhamlaTaiMing_SwordThrow:
+                    return new _EnemySpells_ZhamlaSwordThrow();
+                case SpellTypes._EnemySkill_Mimic_Coin_Regular:
+                case SpellTypes._EnemySpell_MimicCoin:
+                    return new _EnemySpells_MimicCoin();
+                case SpellTypes._EnemySkill_Mimic_FireSpit:
+                case SpellTypes._EnemySkill_CacuteProjectile:
+                case SpellTypes.EnemySpells_MimicFireSpit:
+                case SpellTypes.GhostShip_OilLampMolotovSpit:
+                case SpellTypes._EnemySkill_MimicFireSpit:
+                case SpellTypes._EnemySpell_MimicFireSpit:
+                case SpellTypes._EnemySpell_MimicSpitFire:
+                case SpellTypes._EnemySpells_MimicFireSpit:
+                    return new _EnemySpells_MimicFireSpit();
+                case SpellTypes._EnemySkill_Echo_CurseOfTheBlade:
+                    return new _EnemySpells_SummonedEcho();
+                case SpellTypes._EnemySpells_CacuteProjectile:
+                    return new _EnemySpells_CacuteProjectile();
+                case SpellTypes._EnemySkill_BirdSwarm:
+                case SpellTypes._EnemySpells_BirdSwarm:
+                    return new _EnemySpells_BirdSwarm();
+                case SpellTypes._EnemySkill_HomingTwilightSpark:
+                    return new _EnemySpells_HomingTwilightSpark();
+                case SpellTypes._EnemySkill_DashingTwilightMask:
+                    return new _EnemySpells_DashingTwilightMask();
+                case SpellTypes._EnemySkill_MarinoShadowDash:
+                    return new _EnemySpells_MarinoShadowDash();
+                case SpellTypes._EnemySkill_TwilightDeathSkull:
+                case SpellTypes.TwilightGhostSkull:
+                case SpellTypes._EnemySpells_TwilightGhostSkull:
+                    return new _EnemySpells_TwilightGhostSkull();
+                case SpellTypes._EnemySkill_TwilightMiniSkull:
+                    return new _EnemySpells_MiniGhostSkull();
+                case SpellTypes._EnemySkill_HauntieEctoplasmDrop:
+                case SpellTypes.Slime_Hauntie:
+                    return new _EnemySpells_HauntieEctoplasmDrop();
+                case SpellTypes._EnemySkill_EliteProjectile:
+                case SpellTypes.EliteProjectile:
+                    return new _EnemySpells_EliteProjectile();
+                case SpellTypes._EnemySkill_CaptainBonesSword:
+                    return new _EnemySpells_CaptainBonesSword();
+                case SpellTypes._EnemySkill_KitchenBullet_Knife:
+                    return new _EnemySpells_KitchenSpellKnife();
+                case SpellTypes._EnemySkill_KitchenBullet_ExplodingPlate:
+                    return new _EnemySpells_ExplodingPlate();
+                case SpellTypes._EnemySkill_KitchenBullet_HomingThing:
+                    return new _EnemySpells_KitchenHomingCup();
+                case SpellTypes._EnemySkill_DalbedexSmashBall:
+                case SpellTypes._EnemySpells_DalbedexSmashBall:
+                    return new _EnemySpells_DalbedexSmashBall();
+                case SpellTypes._EnemySkill_DalbedexWeaponThrow_Straight:
+                    return new DalbedexWeaponThrow_Straight();
+                case SpellTypes._EnemySkill_DalbedexWeaponThrow_Path:
+                    return new DalbedexWeaponThrow_Path();
+                case SpellTypes._EnemySkill_TrollMushroomSpawningSpore:
+                case SpellTypes._EnemySkill_TrollMushroomSpawningSpore_Red:
+                    return new _EnemySpells_MushroomSpawnSpore();
+                case SpellTypes._EnemySkill_ReplicatingThornSpawningSpore:
+                case SpellTypes._EnemySpell_BossGrowRandomThorn:
+                    return new _EnemySpells_ReplicatingThornSpore();
+                case SpellTypes._EnemySkill_BishopWeaponThrow_Straight:
+                    return new BishopWeaponThrow_Straight();
+                case SpellTypes._EnemySkill_BishopJavelinToss:
+                    return new BishopJavelinToss();
+                case SpellTypes._EnemySkill_Elmevo_ReboundWeaponThrow:
+                    return new _EnemySpells_ElmevoReboundWeaponThrow();
+                case SpellTypes._EnemySkill_Dad_Fireball:
+                    return new _EnemySpells_DadFireball();
+                case SpellTypes._EnemySkill_Dad_Lightning:
+                    return new _EnemySpells_DadLightning();
+                case SpellTypes._Boss_ZhamlaClone_CloneDash:
+                    return new _EnemySpells_ZhamlaCloneDash();
+                case SpellTypes._EnemySkill_Zhamla_FireBloom:
+                    return new _EnemySpells_ZhamlaFireBloom();
+                case SpellTypes._EnemySkill_Zhamla_FrostySlam_Weapon:
+                case SpellTypes._EnemySpell_ZhamlaFrostySummon:
+                    return new _EnemySpells_ZhamlaFrostySlam();
+                case SpellTypes._EnemySkill_Zhamla_InfernoWind:
+                    return new _EnemySpells_ZhamlaInfernoWind();
+                case SpellTypes._EnemySkill_Zhamla_ShadowHealthPotionBreak:
+                    return new _EnemySpells_ZhamlaCloneHealthPotSmash();
+                case SpellTypes._EnemySkill_Zhamla_GigaEarthSpike_FlyingRock:
+                    return new _EnemySpells_GenericObjectFlyingInArc();
+                case SpellTypes._EnemySpell_GigaEarthSpike:
+                    return new _EnemySpells_GigaEarthSpike();
+                case SpellTypes._EnemySpell_Zhamla_Cloud:
+                    return new _EnemySpells_ZhamlaCloud();
+                case SpellTypes._EnemySkill_ZhamlaFinal_VineSlam:
+                case SpellTypes._EnemySpells_GiantVineSlam:
+                    return new _EnemySpells_GiantVineSlam();
+                default:
+                    return new ISpellInstance();
+            }
+        }
+    }
+}

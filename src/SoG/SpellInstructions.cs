@@ -1,0 +1,32 @@
+namespace SoG
+{
+    /// <summary>
+    /// Instruction numbers shared by the spell charges: 1 and 2 go from the server to clients,
+    /// 100 and 101 are requests from a client to the server.
+    /// </summary>
+    public static class GenericSpellInstruction
+    {
+        public const byte RELEASE = 1;
+        public const byte ENTER_NEW_LEVEL = 2;
+        public const byte REQUEST_IGNITE = 100;
+        public const byte REQUEST_RELEASE = 101;
+    }
+
+    /// <summary>
+    /// Requests a client sends for a targeted spell charge.
+    /// </summary>
+    public enum SpellInstructionsFromClient : byte
+    {
+        TargetChosen = 100,
+        NotCasted = 101
+    }
+
+    /// <summary>
+    /// Instructions spell instances send from the server to clients.
+    /// </summary>
+    public enum SpellEventTypes : byte
+    {
+        ELITE_PROJECTILE__BECOME_ELITE,
+        HAUNTIE_ECTOPLASM__SPAWN_SLIME
+    }
+}
