@@ -12,6 +12,30 @@ namespace Bagmen
 {
     public class Ghostship_F3_EyeBossBagman : Bagman
     {
+        /// <summary>
+        /// Animations of the laser eyes.
+        /// </summary>
+        public enum AnimationKeys : ushort
+        {
+            Normal,
+            Preparing,
+            Closed,
+            Blink,
+            Cleanup,
+            Confused,
+            LightningStrike,
+            ShockStrike,
+            Reset
+        }
+        /// <summary>
+        /// Instruction numbers handled by OnInstruction.
+        /// </summary>
+        public enum InstructionTypes : byte
+        {
+            NotifyWallBounceStop = 13,
+            NotifyDeath = 20
+        }
+
         public List<CrateArchetype> lxColoredChargingEyeballs = new List<CrateArchetype>();        // The evil orb things you see that you blow up
         public List<Color> lcolListOfChosenColors = new List<Color>();        // The four colors that the player get to chose from, shuffled, what is shown.
 

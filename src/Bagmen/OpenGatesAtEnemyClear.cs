@@ -1000,7 +1000,7 @@ namespace Bagmen
             public EnemyCodex.EnemyTypes enType;
             public bool bSpawnAsElite;
 
-            public GauntletSpawn(EnemyCodex.EnemyTypes enType, bool bSpawnAsElite)
+            public GauntletSpawn(EnemyCodex.EnemyTypes enType, bool bSpawnAsElite = false)
             {
                 this.enType = enType;
                 this.bSpawnAsElite = bSpawnAsElite;

@@ -138,7 +138,7 @@ namespace Behaviours
                 iDowned--;
 
                 ushort ushWalkAnim = 12;
-                if (xOwner.byAnimationDirection == (byte)SoG.BaseAnimation.AnimationDirections.Left)
+                if (xOwner.byAnimationDirection == (byte)SoG.Utility.AnimationDirection.Left)
                     ushWalkAnim = 13;
 
                 // Stun ends on the tick the count reaches zero: walk animation, clients told to
@@ -160,7 +160,7 @@ namespace Behaviours
                 {
 
                     iCountDownThenAttack = 130;
-                    if(xOwner.byAnimationDirection != (byte)SoG.BaseAnimation.AnimationDirections.Left)
+                    if(xOwner.byAnimationDirection != (byte)SoG.Utility.AnimationDirection.Left)
                         SoG.Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 4);
 
                     else
@@ -453,7 +453,7 @@ namespace Behaviours
             {
                 ushort ushAnimNew = 0;
 
-                if(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection == (byte)SoG.BaseAnimation.AnimationDirections.Left)
+                if(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection == (byte)SoG.Utility.AnimationDirection.Left)
                     ushAnimNew = 1;
 
 

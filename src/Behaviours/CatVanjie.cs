@@ -16,6 +16,17 @@ namespace Behaviours
     /// </summary>
     public class CatVanjie : EnemyBehaviour
     {
+        public static class CommonMoves
+        {
+            /// <summary>
+            /// Collider layer masks of the kinds of actors.
+            /// </summary>
+            public enum ActorType
+            {
+                Player = 1
+            }
+        }
+
         Vector2 v2RandMoveDir = Vector2.Zero;
         Vector2 v2TargetPos = Vector2.Zero;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using SoG;
 
 namespace Behaviours
 {
@@ -233,7 +234,7 @@ namespace Behaviours
 
                         byte byNewAnim = 0;
 
-                        if (xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection == (byte)SoG.BaseAnimation.AnimationDirections.Left)
+                        if (xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection == (byte)SoG.Utility.AnimationDirection.Left)
                             byNewAnim = 1;
 
                         xOwner.xRenderComponent.SwitchAnimation(byNewAnim, SoG.Animation.CancelOptions.UseAnimationDefault);

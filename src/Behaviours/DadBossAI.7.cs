@@ -12,6 +12,27 @@ namespace Behaviours
 
 	public partial class DadBossAI : EnemyBehaviour
 	{
+		/// <summary>
+		/// Animation ids of the gauntlet artifact.
+		/// </summary>
+		public enum GauntletMovements_Frames : ushort
+		{
+		    GauntletAttackHold = 1,
+		    GauntletOpeningRelease = 2,
+		    GauntletMeteor_Quake = 3,
+		    GauntletMeteor_FireReleaseIdle = 4,
+		    GauntletIceBarrage_OutFront = 5
+		}
+		/// <summary>
+		/// Animation ids of the dad for the gauntlet moves.
+		/// </summary>
+		public enum FrameCodeDad : ushort
+		{
+		    GauntletOpeningRelease = 30,
+		    GauntletMeteor_Quake = 31,
+		    GauntletMeteor_FireReleaseIdle = 32
+		}
+
 		public void UpdateGauntlet()
 		{
 			// On a client, each tick with iClientDelayToCover_Gauntlet above zero runs one extra

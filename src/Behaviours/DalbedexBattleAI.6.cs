@@ -14,6 +14,18 @@ namespace Behaviours
     public partial class DalbedexBattleAI : EnemyBehaviour
     {
         /// <summary>
+        /// Instruction numbers handled by InstructionsFromServer.
+        /// </summary>
+        public enum DalbedexBattleClientInstruction : byte
+        {
+            PreWhirlslashQuickSmall = 21,
+            LightningStrike = 31,
+            WeaponThrow = 32,
+            RunToWeaponCallback = 33,
+            Berserk = 34
+        }
+
+        /// <summary>
         /// Runs once per frame. Order matters: attack-phase timers, then the early exit when
         /// inactive, target setup, passive lightning, then the early exits for bGonnaDie and
         /// waiting, then the state machine, and finally Run movement, which goes last so it acts on

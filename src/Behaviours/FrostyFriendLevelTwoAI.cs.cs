@@ -9,6 +9,26 @@ namespace Behaviours
     [Serializable]
     public class FrostyFriendLevelTwoAI : FrostyFriendBaseAI
     {
+        /// <summary>
+        /// Animation ids of the caster: blocks of four directions start at Cast and DeadIdle.
+        /// </summary>
+        public enum DirectionalCastIndexes : ushort
+        {
+            DeadIdle = 20,
+            Cast = 24,
+            CastFlipped = 27,
+            Death = 28,
+            DeathFlipped = 29,
+            RoarLight = 30
+        }
+        public enum DirectionalSlashIndexes : ushort
+        {
+            Up = 12,
+            Down = 13,
+            Left = 14,
+            Right = 15
+        }
+
         #region Flags
         public enum FrostyFriendAction
         {

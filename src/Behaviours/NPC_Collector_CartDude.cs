@@ -81,8 +81,8 @@ namespace Behaviours
                 {
                     iState = -1;
                     iCounter = 0;
-                    Program.game._EntityMaster_AddWatcher(new Behaviours.Watchers.FadeOutRenderComponent(((RenderComponent)xOwner.xRenderComponent), 20, 1f, 0), true);
-                    Program.game._EntityMaster_AddWatcher(new Behaviours.Watchers.FadeOutRenderComponent((xExtraRCYo), 20, 1f, 0), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(((RenderComponent)xOwner.xRenderComponent), 20, 1f, 0), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent((xExtraRCYo), 20, 1f, 0), true);
 
                     if (xCue != null)
                     {
@@ -97,8 +97,8 @@ namespace Behaviours
                 {
                     iState = -1;
                     iCounter = 0;
-                    Program.game._EntityMaster_AddWatcher(new Behaviours.Watchers.FadeOutRenderComponent(((RenderComponent)xOwner.xRenderComponent), 20, 1f, 0), true);
-                    Program.game._EntityMaster_AddWatcher(new Behaviours.Watchers.FadeOutRenderComponent((xExtraRCYo), 20, 1f, 0), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(((RenderComponent)xOwner.xRenderComponent), 20, 1f, 0), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent((xExtraRCYo), 20, 1f, 0), true);
 
                     if (xCue != null)
                     {
@@ -158,8 +158,8 @@ namespace Behaviours
             xExtraRCYo.txTexture = ltxCartItems[CAS.RandomInVisual.Next(ltxCartItems.Count)];
             xExtraRCYo.v2Offset = SoG.Utility.PointToVector2(xExtraRCYo.txTexture);
 
-            Program.game._EntityMaster_AddWatcher(new Behaviours.Watchers.FadeInRenderComponent(xOwner.xRenderComponent, 20, 1f, 0, 0), true);
-            Program.game._EntityMaster_AddWatcher(new Behaviours.Watchers.FadeInRenderComponent((xExtraRCYo), 20, 1f, 0, 0), true);
+            Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xOwner.xRenderComponent, 20, 1f, 0, 0), true);
+            Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent((xExtraRCYo), 20, 1f, 0, 0), true);
 
             xOwner.xTransform.v2ServerPos = xOwner.xTransform.v2Pos;
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SoG;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SoG.PathFindingSystem;
 using static SoG.PathFindingSystem;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SoG;
 using Microsoft.Xna.Framework;
-using SoG.PathFindingSystem;
 using static SoG.PathFindingSystem;
 
 namespace Behaviours

@@ -1,7 +1,7 @@
 using System;
 using SoG;
 using Microsoft.Xna.Framework;
-using SoG.PathFindingSystem;
+using static SoG.PathFindingSystem;
 
 namespace Behaviours
 {

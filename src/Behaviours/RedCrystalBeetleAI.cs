@@ -7,6 +7,17 @@ namespace Behaviours
 {
 	public class RedCrystalBeetleAI : EnemyBehaviour
 	{
+        public enum Instructions : byte
+        {
+            Action,
+            Chase,
+            Die,
+            EnterSpinningMode,
+            HardResetMovement,
+            PauseSpinMode,
+            SetMovementNoCounterReset
+        }
+
         public enum Action
         {
             Chillin = 0,

@@ -914,7 +914,7 @@ namespace Behaviours
         {
             Random xRandom = SoG.Program.GetTheGame().randomInVisual;
 
-            if(byDir==(byte)SoG.Direction2D.Down)
+            if(byDir==(byte)SoG.Utility.AnimationDirection.Down)
             {
                 Vector2 v2TopLeft = -new Vector2(48, 87);
                 Vector2 v2TopRight = new Vector2(48, 83);
@@ -924,7 +924,7 @@ namespace Behaviours
                 if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole != SoG.NetworkHelperInterface.NetworkRole.Client)
                     SoG.Program.GetTheGame()._EntityMaster_AddDynamicEnvironment(SoG.DynamicEnvironmentCodex.ObjectTypes._AttackDeco_RedSlimeHammerDown, xOwner.xTransform.v2Pos + v2TopLeft + v2TopRight);
             }
-            else if(byDir==(byte)SoG.Direction2D.Right)
+            else if(byDir==(byte)SoG.Utility.AnimationDirection.Right)
             {
                 Vector2 v2TopLeft = -new Vector2(85, 105);
                 Vector2 v2TopRight = new Vector2(150, 109);
@@ -954,7 +954,7 @@ namespace Behaviours
                 if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole != SoG.NetworkHelperInterface.NetworkRole.Client)
                     SoG.Program.GetTheGame()._EntityMaster_AddDynamicEnvironment(SoG.DynamicEnvironmentCodex.ObjectTypes._AttackDeco_RedSlimeHammerDown, xOwner.xTransform.v2Pos + v2TopLeft + v2TopRight);
             }
-            else if(byDir==(byte)SoG.Direction2D.Up)
+            else if(byDir==(byte)SoG.Utility.AnimationDirection.Up)
             {
                 Vector2 v2TopLeft = -new Vector2(49, 102);
                 Vector2 v2TopRight = new Vector2(50, 120);
@@ -980,7 +980,7 @@ namespace Behaviours
                 if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole != SoG.NetworkHelperInterface.NetworkRole.Client)
                     SoG.Program.GetTheGame()._EntityMaster_AddDynamicEnvironment(SoG.DynamicEnvironmentCodex.ObjectTypes._AttackDeco_RedSlimeHammerDown, xOwner.xTransform.v2Pos + v2TopLeft + v2TopRight);
             }
-            else if(byDir==(byte)SoG.Direction2D.Left)
+            else if(byDir==(byte)SoG.Utility.AnimationDirection.Left)
             {
                 Vector2 v2TopLeft = -new Vector2(86, 105);
                 Vector2 v2TopRight = new Vector2(25, 109);

@@ -8,6 +8,28 @@ namespace Behaviours
 {
     public class RogueRedPapaSlime : EnemyBehaviour
     {
+        /// <summary>
+        /// Animation ids of the big slimes (same as RedPapaSlime's).
+        /// </summary>
+        public static class Slime
+        {
+            public enum AnimationType : ushort
+            {
+                Idle = 0,
+                BigSlimeJumpWarning = 1,
+                BigSlimeJumpGo = 2,
+                BigSlimeBeforeSlam = 3,
+                BigSlimeHammerUp = 4,
+                BigSlimeButtSlam = 8,
+                BigSlimeSpin = 9,
+                BigSlimeSpinSpin = 10,
+                BossJumpShowOff = 11,
+                BossMegaLeap = 12,
+                BossIdle = 14,
+                BossDead = 15
+            }
+        }
+
         int iCounter;
         int iNextHardUpdate; // If countdown reaches 0, change behaviour
         int iMeriGoRoundLogic; // 0 = Run Choice, 1 = Spawn Jump Shadow, 2 = Jump In Arc, 3 = Decide When To Next Attack

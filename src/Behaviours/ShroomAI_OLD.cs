@@ -9,6 +9,15 @@ namespace Behaviours
 {
     public class ShroomAI_OLD : EnemyBehaviour
     {
+        public enum InstCatalogue : byte
+        {
+            Shroom_HitEffect,
+            Shroom_SwitchToDeath,
+            Shroom_SwitchToQuick,
+            Shroom_SwitchToSlow,
+            Shroom_UpdateServerPositions
+        }
+
         int iCounter = 0;
         int iNextHardUpdate = 0;
         int iMeriGoRound = 0;

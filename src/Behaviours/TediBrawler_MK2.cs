@@ -332,7 +332,7 @@ namespace Behaviours
 
             this.xSuperSpinIndicator.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.RestartIfPlaying);
 
-		    SoG.Program.game._EntityMaster_AddWatcher(new Behaviours.Watchers.FadeOutRenderComponent(xSuperSpinIndicator.xRenderComponent, iFadeTime, 1.0f, 0.0f), true);
+		    SoG.Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xSuperSpinIndicator.xRenderComponent, iFadeTime, 1.0f, 0.0f), true);
 
             this.xOwner.xBaseStats.bStasisImmune = true;
 	    }

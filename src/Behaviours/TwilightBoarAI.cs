@@ -7,6 +7,17 @@ namespace Behaviours
 {
     public class TwilightBoarAI : EnemyBehaviour
     {
+        public enum InstructionIDs : byte
+        {
+            Die,
+            EmitStop,
+            InitiateCharge,
+            InstantStop,
+            UpdateAnimationSync,
+            UpdateMovementSpeed,
+            UpdatePositionAndBounceBack
+        }
+
         public enum BoarAction
         {
             Chillin,

@@ -9,6 +9,37 @@ namespace Behaviours
     public partial class ZhamlaFinalAI : EnemyBehaviour
     {
         /// <summary>
+        /// Instruction numbers handled by InstructionsFromServer.
+        /// </summary>
+        public enum Instruction : byte
+        {
+            FlyingJump_LandingSpotMarker = 1,
+            SwordThrow_Throw = 11,
+            SwordThrow_TargetMarker = 12,
+            TeleportRandomly = 14,
+            Summon_EndBulletPattern = 26,
+            ZhamlaCloneAttack_Teleported = 29,
+            FlyingJump_Land = 35,
+            AttackMove_OnPerform = 37,
+            SideAirDash_TurnInvisibleAnimationForIceJump = 39,
+            ZhamlaFrostySummon = 44,
+            TopOrBottomInferno_End = 52,
+            FlyingJump_Crashdown = 54,
+            StealBarrier_Failed = 69
+        }
+        /// <summary>
+        /// Instruction numbers of the client orders sent from the action code (and the battle bag's storm).
+        /// </summary>
+        public enum WatcherDefinitions : byte
+        {
+            Zhambag_ActivateStorm = 0,
+            JumpToSwordStart = 1,
+            ThornSpawnData = 24,
+            FireWindDirection = 34,
+            FireBloomDirSeed = 61
+        }
+
+        /// <summary>
         /// Steps of the final boss fight. The numeric value is a byte, so the enum must stay within
         /// 256 members. Entries are grouped by move, with a Meta_ entry ahead of the phase steps it
         /// drives.

@@ -894,5 +894,18 @@ namespace SoG
             xRC.dixAnimations[0] = xAnim;
             xRC.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
         }
+
+        /// <summary>
+        /// An animated component showing the texture of a static one, at the same place and
+        /// height, so it can be given animations later.
+        /// </summary>
+        public static AnimatedRenderComponent FromStatic(StaticRenderComponent xStatic)
+        {
+            AnimatedRenderComponent xRC = new AnimatedRenderComponent(null);
+            xRC.xTransform = xStatic.xTransform;
+            xRC.fVirtualHeight = xStatic.fVirtualHeight;
+            SetAndSwitch(xRC, new Animation(0, 0, xStatic.txTexture, xStatic.v2Offset));
+            return xRC;
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace SoG
             UseCurrentAnimation,    //Uses the cancel options of the animation playing now.
 
             UseDefault = UseCurrentAnimation,
-            CancelIfAlreadyPlayingThis = RestartIfPlaying, CanInterrupt = RestartIfPlaying, Cancellable = RestartIfPlaying, CancelImmediately = RestartIfPlaying,
+            CancelIfAlreadyPlayingThis = RestartIfPlaying, Anything = RestartIfPlaying, CanInterrupt = RestartIfPlaying, Cancellable = RestartIfPlaying, CancelImmediately = RestartIfPlaying,
             CancelIfDifferentAndNotAlreadyPlaying = IgnoreIfPlaying, CantCancel = IgnoreIfPlaying, NoCancel = IgnoreIfPlaying, Queue = IgnoreIfPlaying,
         }
         /// <summary>
@@ -243,6 +243,13 @@ namespace SoG
             LoopSettings p_enLoopSettings = LoopSettings.Clamp, CancelOptions p_enDefaultCancelOptions = CancelOptions.IgnoreIfPlaying, bool p_bIsMoveCancellable = true)
             : this(p_iID, p_byAnimationDirection, p_txTexture, p_v2PositionOffset, p_iTicksPerFrame, p_iEndFrame, p_iCellWidth, p_iCellHeight, p_iOffsetX, p_iOffsetY,
                   p_iFramesPerRow == 0 ? p_iEndFrame : p_iFramesPerRow, p_enLoopSettings, p_enDefaultCancelOptions, p_bIsMoveCancellable, true)
+        {
+        }
+
+        public Animation(ushort p_iID, byte p_byAnimationDirection, Texture2D p_txTexture, Vector2 p_v2PositionOffset, int p_iTicksPerFrame, int p_iEndFrame, int p_iCellWidth,
+            int p_iCellHeight, int p_iOffsetX, int p_iOffsetY, int p_iFramesPerRow, LoopSettings p_enLoopSettings, params AnimationInstruction[] p_axAnimationInstructions)
+            : this(p_iID, p_byAnimationDirection, p_txTexture, p_v2PositionOffset, p_iTicksPerFrame, p_iEndFrame, p_iCellWidth, p_iCellHeight, p_iOffsetX, p_iOffsetY,
+                  p_iFramesPerRow, p_enLoopSettings, CancelOptions.IgnoreIfPlaying, true, true, p_axAnimationInstructions)
         {
         }
 

@@ -290,6 +290,7 @@ namespace SoG
             SoundThatMustBePlayedOftenForGame = PlayCue,
             PlayInterfaceSound = PlayCue,
             FireArbitrarySoundEffect = PlayCue,
+            PlaySoundEffect = PlayCue,
         }
 
         public IEffect xEffect;

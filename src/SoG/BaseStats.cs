@@ -996,7 +996,7 @@ namespace SoG
         { 
             public EquipmentInfo.StatEnum enAffectedStat;
             public bool bDeBuff;
-            public EBuffFloat( int iDuration, float fBuffFactor, EquipmentInfo.StatEnum enAffectedStat, bool bDeBuff )
+            public EBuffFloat( int iDuration, float fBuffFactor, EquipmentInfo.StatEnum enAffectedStat, bool bDeBuff = false )
                 : base( iDuration, fBuffFactor )
             {
                 this.enAffectedStat = enAffectedStat;

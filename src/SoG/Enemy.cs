@@ -522,7 +522,7 @@ namespace SoG
                 // Long, heavy combos use large digits. Against bosses they do so only when the
                 // shown number exceeds half of max HP, so routine boss combos stay small. This
                 // branch reads xCurrentDamageNumber and expects it to be set.
-                if (iCurrentComboNumber >= 10 && iCurrentComboAccumulatedBreakingPower >= 10 && (xEnemyDescription.enCategory != EnemyDescription.EnemyCategories.Boss || xCurrentDamageNumber.iNumber > xBaseStats.iMaxHP / 2))
+                if (iCurrentComboNumber >= 10 && iCurrentComboAccumulatedBreakingPower >= 10 && (xEnemyDescription.enCategory != EnemyDescription.Category.Boss || xCurrentDamageNumber.iNumber > xBaseStats.iMaxHP / 2))
                 {
                     enTileSizeToUse = NoticeNumbers.NumberTileset.GrayNumbersLarge;
                 }

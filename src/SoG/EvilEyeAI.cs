@@ -13,6 +13,34 @@ namespace Behaviours
 {
         public class EvilEyeAI : EnemyBehaviour
         {
+            public enum AnimationsKey : ushort
+            {
+                Idle_Open = 0,
+                Idle_Closed = 1,
+                Jump_Open = 2,
+                Jump_Closed = 3,
+                Spawn_Open = 4,
+                Eye_Split_Quadruple_Start = 5,
+                Eye_Split_QuadrupleLight_Pulse = 6,
+                Eye_Split_Quadruple_LastMoment = 7
+            }
+            /// <summary>
+            /// Values carried in afAlterableValues[0] of animation callbacks.
+            /// </summary>
+            public enum ExternalAnimationCallbacks
+            {
+                StopFightCutscene,
+                BounceJumpLand,
+                DisplayQuadrupleOrbSplit,
+                DisplayQuadrupleOrbLastMoment,
+                QuadrupleOrbSplitPositionChange,
+                QuadrupleOrbSplitRemove,
+                DisplayEndCutsceneJumpAnimation,
+                JumpingOutEnd_TurnVisibleGoForJump,
+                DisableGhostiness,
+                EyeBlinkTowardsCloseThenOpen
+            }
+
             public static Color GreenLaserColor = new Color(105, 231, 55); //I call this the Mutant Hunger Green color
 
             public enum Action { Null, Jumpin, JumpinIntoSocket, MidSpinBulletHell_Prepare, MidSpinBulletHell_Shooting, MidSpinLaserHell_Prepare, MidSpinLaserHell_Shooting, MidSpinLaserHell_Recover,

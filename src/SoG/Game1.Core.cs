@@ -65,6 +65,21 @@ namespace SoG
         public int iCleanFrames = 0;
         public int iCrashReportCooldown = 0;
 
+        public DialogueGod xDialogueGod_Default;
+        public ChallengeDataHolder xChallengeData;
+        public float fUniversalScale = 1f;
+        public bool bForcePause = false;
+        public bool bUseDampLevel = false;
+        public byte byRoundRobinTurn = 0;
+
+        public bool bRenderHitboxesInDebug = false;
+        public Color cDebugTextColor = Color.White;
+        public List<PathFindingSystem.PFNode> lxDebugNodes;
+        public TransformComponent xTranformToFollow;
+        public Vector2 v2PathFindStart = Vector2.Zero;
+        public Vector2 v2PathFindEnd = Vector2.Zero;
+        public Vector2 v2DebufV2lolo = Vector2.Zero;
+
         public List<string> lsDebugMafosoMaster = new List<string>();
         public Dictionary<string, int> dsiDebugInts = new Dictionary<string, int>();
 

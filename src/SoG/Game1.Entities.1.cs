@@ -203,8 +203,8 @@ namespace SoG
             int ibitLayer, 
             float fVirtualHeight, 
             Enemy.SpawnEffectType enSpawnEffect, 
-            bool bAsElite, 
-            bool bDropsLoot, 
+            bool bAsElite = false, 
+            bool bDropsLoot = true, 
             params float[] afBehaviourVariables)
         {
             Enemy xEnemy = EnemyCodex.GetEnemyInstance(enEnemyType, Level.WorldRegion.NotLoaded);

@@ -8,6 +8,16 @@ namespace SoG
 	/// </summary>
 	public class GlowParameters
 	{
+		/// <summary>
+		/// The glow widths of the three charge levels of a pulsating spell glow.
+		/// </summary>
+		public enum GlowEffectType
+		{
+			PulsatingPenta = 1,
+			PulsatingOctoot = 2,
+			PulsatingHexadeca = 3,
+		}
+
 		public bool bIsActive;
 		public Vector2[] av2SampleOffsets;
 		public float fIntensity;

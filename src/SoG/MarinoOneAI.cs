@@ -11,6 +11,10 @@ namespace Behaviours
     public class MarinoOneAI : EnemyBehaviour
     {
         public List<Enemy> lxLivingShadowClones = new List<Enemy>();
+        /// <summary>
+        /// In the dojo the rival spars with the player it was given and never looks for another.
+        /// </summary>
+        public bool bDojoTrainingVersion;
         private int iNextHardUpdate;
         private Vector2 v2MoveDir = Vector2.Zero;
 
@@ -31,7 +35,14 @@ namespace Behaviours
             {
                 iNextHardUpdate = 30;
                 float fDistance;
-                xPlayerLockedOnto = FindTarget(TargetSearchParameters.Closest, 1000f, out fDistance);
+                if (bDojoTrainingVersion && xPlayerLockedOnto != null)
+                {
+                    fDistance = Vector2.Distance(xPlayerLockedOnto.xTransform.v2Pos, xOwner.xTransform.v2Pos);
+                }
+                else
+                {
+                    xPlayerLockedOnto = FindTarget(TargetSearchParameters.Closest, 1000f, out fDistance);
+                }
                 v2MoveDir = xPlayerLockedOnto == null || fDistance < 20f ? Vector2.Zero : (xPlayerLockedOnto.GetBelievedPosition() - xOwner.xTransform.v2Pos).SafeNormalized();
                 xOwner.xRenderComponent.SwitchAnimation((ushort)(v2MoveDir == Vector2.Zero ? 0 : 4));
             }

@@ -483,7 +483,7 @@ namespace Behaviours
                                     // Each burn patch fades in over 15 frames and lasts about the
                                     // cloud's 300 frames plus up to 19 more, so the patches do not
                                     // all vanish together.
-                                    Program.game._EntityMaster_AddWatcher(new SoG.Watchers.FadeOutRenderComponent(xAnimFX.xRenderComponent, 15, iSmokeCloudLife + CAS.RandomInVisual.Next(20), xAnimFX, 1f, 0f), false);
+                                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xAnimFX.xRenderComponent, 15, iSmokeCloudLife + CAS.RandomInVisual.Next(20), xAnimFX, 1f, 0f), false);
                                     xAnimFX.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                                 }
                             }
@@ -658,7 +658,7 @@ namespace Behaviours
                             Vector2 v2Pos = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fRadius;
 
                             SortedAnimated xAnimFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimFX, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
-                            Program.game._EntityMaster_AddWatcher(new SoG.Watchers.FadeOutRenderComponent(xAnimFX.xRenderComponent, 15, iSmokeCloudLife + CAS.RandomInVisual.Next(20), xAnimFX, 1f, 0f), false);
+                            Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xAnimFX.xRenderComponent, 15, iSmokeCloudLife + CAS.RandomInVisual.Next(20), xAnimFX, 1f, 0f), false);
                             xAnimFX.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                         }
                     }

@@ -1275,7 +1275,7 @@ namespace SoG
         {
             AnimatedRenderComponent xRC = xRenderComponent as AnimatedRenderComponent;
             xRC.Update();
-            if (bDestroyAtEnd && xRC.GetCurrentAnimation() != null && xRC.GetCurrentAnimation().bAtEnd)
+            if (bDestroyAtEnd && xRC.GetCurrentAnimation().bAtEnd)
             {
                 bToBeDestroyed = true;
             }

@@ -26,6 +26,7 @@ namespace SoG
             _BaseArrow,
             MachineBow,
             Skills_MachineBow,
+            Archer_Spell,
 
             /// <summary>
             /// The basics and bow skills before this block run only from 1 to 9, so nine more

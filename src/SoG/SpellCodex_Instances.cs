@@ -161,6 +161,7 @@ namespace SoG
                 case SpellTypes._BaseArrow:
                 case SpellTypes.MachineBow:
                 case SpellTypes._Magic_Air_Arrow:
+                case SpellTypes.Archer_Spell:
                     return new _Spells_ArrowInstance();
                 case SpellTypes._Skill_Bow_SplittingArrow:
                     return new _Skills_SplittingArrowInstance();

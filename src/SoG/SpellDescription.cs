@@ -209,7 +209,8 @@ namespace SoG
         /// </summary>
         public virtual int GetCostToLevel(int iLevel) { return 0; }
 
-        public virtual string GetSkillupPreview(PlayerView xPlayer, int iLevel) { return ""; }
+        public virtual string GetSkillupPreview(PlayerView xPlayer, int iLevel) { return GetSkillupPreview(iLevel); }
+        public virtual string GetSkillupPreview(int iLevel) { return ""; }
 
         /// <summary>
         /// Returns the ISpellActivation using this description, or null if there is none.

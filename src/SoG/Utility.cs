@@ -503,16 +503,16 @@ namespace SoG
         }
 
         /// <summary>Frames at 60 per second as "m:ss.hh".</summary>
-        public static string GetMinutesSecondsHundredsFromFrames(int iFrames)
+        public static string GetMinutesSecondsHundredsFromFrames(long iFrames)
         {
-            int iHundreds = iFrames * 100 / 60;
+            long iHundreds = iFrames * 100 / 60;
             return (iHundreds / 6000) + ":" + (iHundreds / 100 % 60).ToString("00") + "." + (iHundreds % 100).ToString("00");
         }
 
         /// <summary>Frames at 60 per second as "h:mm:ss".</summary>
-        public static string GetHoursMinutesSecondsFromFrames(int iFrames)
+        public static string GetHoursMinutesSecondsFromFrames(long iFrames)
         {
-            int iSeconds = iFrames / 60;
+            long iSeconds = iFrames / 60;
             return (iSeconds / 3600) + ":" + (iSeconds / 60 % 60).ToString("00") + ":" + (iSeconds % 60).ToString("00");
         }
 

@@ -67,7 +67,12 @@ namespace SoG
         /// </summary>
         public static _Effect_MovingAnimated CreateChameleon(Vector2 v2Position, ushort iStartAnimation, Dictionary<ushort, Animation> dixAnimations, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime = int.MaxValue)
         {
-            _Effect_MovingAnimated xEffect = new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects.Chameleon, p_v2TravelDirSpeed, p_iSurviveTime, 0, Vector2.One);
+            return CreateChameleon(v2Position, iStartAnimation, dixAnimations, p_v2TravelDirSpeed, p_iSurviveTime, 0, Vector2.One);
+        }
+
+        public static _Effect_MovingAnimated CreateChameleon(Vector2 v2Position, ushort iStartAnimation, Dictionary<ushort, Animation> dixAnimations, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime, int p_iFadeBeforeEnd, Vector2 p_v2SpeedMod, RenderMaster.SubRenderLayer enOverrideLayer = RenderMaster.SubRenderLayer.Unregistered)
+        {
+            _Effect_MovingAnimated xEffect = new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects.Chameleon, p_v2TravelDirSpeed, p_iSurviveTime, p_iFadeBeforeEnd, p_v2SpeedMod, enOverrideLayer);
             AnimatedRenderComponent xRC = (AnimatedRenderComponent)xEffect.xRenderComponent;
             foreach (KeyValuePair<ushort, Animation> kvp in dixAnimations)
             {

@@ -36,6 +36,7 @@ namespace SoG
         public int iDelayToCover;
         private bool bInDelayUpdate;
         public bool bRunRegularUpdateOnClient;
+        public float fStopWhenOverY = float.MaxValue;
 
         public _EnemySpells_GenericStraightBullet()
         {
@@ -53,6 +54,7 @@ namespace SoG
             v2Direction = new Vector2(p_afInitFloats[2], p_afInitFloats[3]);
             if (p_afInitFloats.Length > 4) iDestroyAt = (int)p_afInitFloats[4];
             if (p_afInitFloats.Length > 5 && p_afInitFloats[5] > 0) bRunRegularUpdateOnClient = true;
+            if (p_afInitFloats.Length > 6) fStopWhenOverY = p_afInitFloats[6];
 
             CompensateClientDelay();
         }
@@ -119,6 +121,7 @@ namespace SoG
 			fVelocity *= fAcceleration;
             // Once decelerating shots fall below 0.2 they stop completely rather than creeping.
             if (fVelocity < 0.2f) fVelocity = 0f;
+            if (xTransform.v2Pos.Y > fStopWhenOverY) fVelocity = 0f;
 
 			xTransform.v2Pos += v2Direction * fVelocity;
             xTransform.v2ServerPos = xTransform.v2Pos;

@@ -34,6 +34,11 @@ namespace SoG
         public bool bRunRegularUpdateOnClient = false;
 
         public int iDelayToCover = 0;
+
+        /// <summary>
+        /// A value of 0 or more replaces the difficulty-based damage of the spawned bullets.
+        /// </summary>
+        public int iDamageOfSpawnedBullets = -1;
         private bool bInDelayUpdate = false;
 
         // Optional
@@ -317,7 +322,7 @@ namespace SoG
 
                     xBullet.xAttackPhasePlayer.xStats.fKnockBack = 10f;
                     // Damage grows by 8 for each difficulty step. A modifier of 2 gives 56.
-                    xBullet.xAttackPhasePlayer.xStats.iBaseDamage = 40 + (Program.game._Enemy_GetDifficultyModifier() * 8);
+                    xBullet.xAttackPhasePlayer.xStats.iBaseDamage = iDamageOfSpawnedBullets >= 0 ? iDamageOfSpawnedBullets : 40 + (Program.game._Enemy_GetDifficultyModifier() * 8);
                     xBullet.xAttackPhasePlayer.xStats.enShieldCrush = AttackStats.ShieldCrush.AllButPerfectGuard;
                     xBullet.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
                     xBullet.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Xna.Framework;
-using static SoG.Boss.BBoss_XanTheDark;
 using SoG.Renderer;
 
 namespace SoG

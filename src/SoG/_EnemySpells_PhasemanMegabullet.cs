@@ -44,6 +44,14 @@ namespace SoG
 
         public Rectangle recOnlyActivateWithin = Rectangle.Empty;
 
+        /// <summary>
+        /// A value of 0 or more replaces the session difficulty when the burst size is chosen.
+        /// </summary>
+        public int iOverrideDifficulty = -1;
+        public int iDamageOfSpawnedBullets = 80;
+        public bool bInheritShieldProperties;
+        public bool bSpawnedBulletsDoNotColliderWithEnvironment;
+
         public _EnemySpells_PhasemanMegabullet()
         {
         }
@@ -337,7 +345,7 @@ namespace SoG
             float fAmount = 16;
             float fSpeed = 2f;
             // Difficulty level 3 doubles the ring to 32 bullets.
-            if (GameSessionData.iBaseDifficulty == 3)
+            if ((iOverrideDifficulty >= 0 ? iOverrideDifficulty : GameSessionData.iBaseDifficulty) == 3)
                 fAmount = 32;
             SendClientInstruction(0, xTransform.v2Pos.X, xTransform.v2Pos.Y, fSpeed, fAmount, ISpellInstance.iIDPool);
             float fDeltaAngle = MathHelper.TwoPi / fAmount;
@@ -366,7 +374,16 @@ namespace SoG
                 xHead.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 xHead.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
                 xHead.xAttackPhasePlayer.xStats.fKnockBack = 20;
-                xHead.xAttackPhasePlayer.xStats.iBaseDamage = 80;
+                xHead.xAttackPhasePlayer.xStats.iBaseDamage = iDamageOfSpawnedBullets;
+                if (bInheritShieldProperties)
+                {
+                    xHead.xAttackPhasePlayer.xStats.enShieldCrush = xAttackPhasePlayer.xStats.enShieldCrush;
+                }
+                if (bSpawnedBulletsDoNotColliderWithEnvironment)
+                {
+                    xHead.bHitDynamic = false;
+                    xHead.iRegisterAgainstStaticAt = -1;
+                }
                 xHead.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
                 xHead.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
                 xHead.iDestroyAt = 200;

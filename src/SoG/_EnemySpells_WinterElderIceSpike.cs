@@ -27,6 +27,10 @@ namespace SoG
         public int iCounter, iDelay, iLockFor;
         public WorldActor xLockOn;
 
+        public int ibitColliderLayer = Utility.CreateIntMask(new int[] { (int)Collider.ColliderLayers.Players });
+
+        public bool bInvisible;
+
         /// <summary>
         /// DisableNetwork keeps this instance from being synced; every peer must build and advance
         /// it on its own.
@@ -52,6 +56,11 @@ namespace SoG
         /// </summary>
         public void Setup(Vector2 v2EffectOrigin, float fStartHeight)
         {
+            if (bInvisible)
+            {
+                xRenderComponent.fAlpha = 0f;
+                return;
+            }
             SortedAnimated xTargetEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             (xTargetEffect.xRenderComponent.AsAnimated().GetCurrentAnimation()).fInnateTimeWarp = 72f / iDelay;
 
@@ -100,6 +109,7 @@ namespace SoG
                 // from iDelay+6 to iDelay+60.
                 colMoveCollider = new SphereCollider(14f, xTransform.v2Pos, 1000f, this);
                 colMoveCollider.bIsLarge = true;
+                colMoveCollider.ibitLayers = ibitColliderLayer;
                 Program.game.xCollisionMaster.RegisterStaticCollider(colMoveCollider);
             }
             if (iCounter == iDelay + 60)

@@ -28,6 +28,11 @@ namespace SoG
         public AttackPhase xAttackPhase;
 
         public DelegateRenderComponent delRender;
+
+        /// <summary>
+        /// Run once when the wind is destroyed.
+        /// </summary>
+        public Action delRunOnEnd;
         #endregion
 
         /// <summary>
@@ -339,6 +344,12 @@ namespace SoG
 
             if (delRender != null)
                 delRender.Unregister();
+
+            if (delRunOnEnd != null)
+            {
+                delRunOnEnd();
+                delRunOnEnd = null;
+            }
 
             // The shared loop cue only stops when no other live ice wind remains.
             foreach (ISpellInstance xInst in Program.game.xEntityMaster.dixActiveSpellInstances.Values)

@@ -47,6 +47,10 @@ namespace SoG
 
         public bool bDisabled = false;
         public bool bDying = false;
+        /// <summary>
+        /// While set, the cloud stops copying its owner's alpha, so a fade can run on it.
+        /// </summary>
+        public bool bBlockAlphaChanges = false;
 
         public ushort iAnimPlus = 0;
 
@@ -153,7 +157,7 @@ namespace SoG
 
         public override void ClientUpdate()
         {
-            if (this.xSpellOwner != null)
+            if (this.xSpellOwner != null && !this.bBlockAlphaChanges)
             {
                 this.xRenderComponent.fAlpha = (this.xSpellOwner as PlayerEntity).xRenderComponent.fAlpha;
             }
@@ -190,7 +194,8 @@ namespace SoG
 
             if (this.xSpellOwner != null)
             {
-                this.xRenderComponent.fAlpha = (this.xSpellOwner as PlayerEntity).xRenderComponent.fAlpha;
+                if (!this.bBlockAlphaChanges)
+                    this.xRenderComponent.fAlpha = (this.xSpellOwner as PlayerEntity).xRenderComponent.fAlpha;
                 this.xRenderComponent.fVirtualHeight = (this.xSpellOwner as PlayerEntity).xRenderComponent.fVirtualHeight;
                 this.xShadowComponent.fAlpha = this.xRenderComponent.fAlpha * 0.4f;
             }
@@ -198,8 +203,11 @@ namespace SoG
             // ends it jumps to the owner instead of flying across.
             if ((this.xSpellOwner as PlayerEntity).bInTeleportMode == true)
             {
-                this.xRenderComponent.fAlpha = 0f;
-                this.xShadowComponent.fAlpha = this.xRenderComponent.fAlpha * 0.4f;
+                if (!this.bBlockAlphaChanges)
+                {
+                    this.xRenderComponent.fAlpha = 0f;
+                    this.xShadowComponent.fAlpha = this.xRenderComponent.fAlpha * 0.4f;
+                }
                 this.bOwnerPhaseShifting = true;
             }
             else if (this.bOwnerPhaseShifting == true)

@@ -19,6 +19,18 @@ namespace Watchers
 		public Vector2 v2Target;
 		public string sPlaySoundOnFire = "";
 		public string sPlayImpactSound = "Explode2a";
+		/// <summary>
+		/// Frames between two impact sounds while firing.
+		/// </summary>
+		public int iImpactSoundCooldown = 4;
+		/// <summary>
+		/// Frame of the firing phase at which the hitbox is removed; -1 keeps it until the fade.
+		/// </summary>
+		public int iUnregisterAttackPhaseAfter = -1;
+		/// <summary>
+		/// The hitbox is this fraction of the firing core width.
+		/// </summary>
+		public float fHitboxWidthScaling = 1f;
 		public bool bSoundIsInterface = true;
 		public string sPlayLoopSound = "";
 		public bool bLoopSoundIsInterface = true;
@@ -461,7 +473,7 @@ namespace Watchers
 						Vector2 v2HitboxCenter = ( v2UsedOrigin + v2UsedTarget ) / 2f;
 						xLaserAP.lxCurrentColliders[0].xMountTransform.v2Pos = v2HitboxCenter;
 						((BoxCollider)xLaserAP.lxCurrentColliders[0]).iWidth = (int)fDistToTarget+1;
-						((BoxCollider)xLaserAP.lxCurrentColliders[0]).iHeight = xFiringLaserStyle.iCenterWidth;
+						((BoxCollider)xLaserAP.lxCurrentColliders[0]).iHeight = (int)( xFiringLaserStyle.iCenterWidth * fHitboxWidthScaling );
 						((BoxCollider)xLaserAP.lxCurrentColliders[0]).fRotation = Utility.Vector2ToRadiansReverse( v2UsedDir );
 						xLaserAP.lxCurrentColliders[0].ibitLayers = ibitColliderLayerForAttackPhase;
 
@@ -485,14 +497,19 @@ namespace Watchers
 						Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Target, enEffectAtLaserEnd,
 							( bAboveSorted ? RenderMaster.SubRenderLayer.AboveSorted : RenderMaster.SubRenderLayer.Sorted ) ) );
 					}
-					if ( sPlayImpactSound != "" )
-					{
-						Program.game.xSoundSystem.PlayCue( sPlayImpactSound, v2Target );
-					}
 					if ( iCameraShake > 0 )
 					{
 						CAS.Camera.SetShake( iCameraShake );
 					}
+				}
+				if ( sPlayImpactSound != "" && iCounter % iImpactSoundCooldown == 0 )
+				{
+					Program.game.xSoundSystem.PlayCue( sPlayImpactSound, v2Target );
+				}
+				if ( iCounter == iUnregisterAttackPhaseAfter && xLaserAP != null )
+				{
+					xLaserAP.UnregisterCurrent();
+					xLaserAP = null;
 				}
 
 				// Assumes a looping end effect was created on entering state 2. enEffectAtLaserEnd
@@ -560,7 +577,7 @@ namespace Watchers
 				Vector2 v2HitboxCenter = ( v2UsedOrigin + v2UsedTarget ) / 2f;
 				xLaserAP.lxCurrentColliders[0].xMountTransform.v2Pos = v2HitboxCenter;
 				((BoxCollider)xLaserAP.lxCurrentColliders[0]).iWidth = (int)fDistToTarget + 1;
-				((BoxCollider)xLaserAP.lxCurrentColliders[0]).iHeight = xFiringLaserStyle.iCenterWidth;
+				((BoxCollider)xLaserAP.lxCurrentColliders[0]).iHeight = (int)( xFiringLaserStyle.iCenterWidth * fHitboxWidthScaling );
 				((BoxCollider)xLaserAP.lxCurrentColliders[0]).fRotation = Utility.Vector2ToRadiansReverse( v2UsedDir );
 				xLaserAP.lxCurrentColliders[0].ibitLayers = ibitColliderLayerForAttackPhase;
 

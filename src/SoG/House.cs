@@ -1,0 +1,13 @@
+namespace SoG
+{
+    public class House
+    {
+        public class DoorWay
+        {
+        }
+
+        public class HousingSlot
+        {
+        }
+    }
+}

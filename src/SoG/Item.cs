@@ -1,0 +1,12 @@
+namespace SoG
+{
+    public class Item : IEntity
+    {
+        public enum ItemInstanceType
+        {
+            Interactable,
+            Coin,
+            Orb,
+        }
+    }
+}

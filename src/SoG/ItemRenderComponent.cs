@@ -1,0 +1,6 @@
+namespace SoG
+{
+    public class ItemRenderComponent : StaticRenderComponent
+    {
+    }
+}
