@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using SoG.CAS;
+using static SoG.CAS;
 
 namespace Bagmen
 {

@@ -12,7 +12,7 @@ using System.Xml.Linq;
 using Quests;
 using Steamworks;
 using SoG;
-using SoG.SoundSystem;
+using static SoG.SoundSystem;
 
 namespace Bagmen
 {

@@ -28,6 +28,18 @@ namespace Bagmen
         bool bNextIsBee = false;
         public int iComboShakeBake = 0;
 
+        public enum InsBowIns : byte
+        {
+            StartGame,
+            WantToStart,
+            CreateTarget,
+            UpdateScore,
+            RemoveCombo,
+            RemoveArrow,
+            TargetHit,
+            EndGame
+        }
+
         public void StartGame()
         {
             iStartAppear = 76;

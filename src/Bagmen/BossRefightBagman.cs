@@ -68,10 +68,10 @@ namespace Bagmen
             xTele.xDistortedRC.fVirtualHeight = fTeleportVirtualHeight;
 
             // stop music
-            ZALDETOR.SoundSystem.StopSong(true);
+            CAS.SoundSystem.StopSong(true);
 
             // networking
-            if (ZALDETOR.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
                 // Only the server broadcasts. Clients reach Finish through OnInstruction, which
                 // stops them from sending it again.
@@ -92,7 +92,7 @@ namespace Bagmen
             if (bFinished) return;
 
             // server-side only do logic
-            if (ZALDETOR.NetworkRole == NetworkHelperInterface.NetworkRole.Client) return;
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client) return;
 
             if (!bAllowFinish) return;
 
@@ -107,7 +107,7 @@ namespace Bagmen
             {
                 // A local player within 80 units of A gets the teleporter at B, so it doesn't
                 // appear on top of them.
-                if (Vector2.Distance(v2TeleportLocA, ZALDETOR.LocalPlayer.xEntity.xTransform.v2Pos) < 80)
+                if (Vector2.Distance(v2TeleportLocA, CAS.LocalPlayer.xEntity.xTransform.v2Pos) < 80)
                 {
                     this.Finish(1);
                 }
@@ -143,7 +143,7 @@ namespace Bagmen
         {
             // Throws if the ArenaScaling value is missing. Mode 0 means no scaling, and mode 2
             // targets five levels above the player and doubles the ATK bonus.
-            int iArenaScaling = (int)ZALDETOR.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"];
+            int iArenaScaling = (int)CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"];
             int iCurrentBias = Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel;
             if (iArenaScaling == 0) return iInput;
 
@@ -170,7 +170,7 @@ namespace Bagmen
         
         public static void ScaleEnemy(Enemy xEnemy)
         {
-            int iScaling = (int)ZALDETOR.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"];
+            int iScaling = (int)CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"];
             ScaleEnemy(xEnemy, iScaling);
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SoG;
-using SoG.Watchers;
+using Watchers;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 
 namespace Bagmen

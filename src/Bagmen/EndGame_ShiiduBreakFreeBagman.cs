@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
 using Watchers;
-using SoG.Utility;
+using static SoG.Utility;
 
 namespace Bagmen
 {

@@ -211,7 +211,7 @@ namespace Bagmen
                 new float[] { 0 })
                 .xBehaviour as SkeletonAI;
                 xAI.fAggroDistance = 1000;
-                this.lxEnemies.Add(xAI.xEnemy);   
+                this.lxEnemies.Add(xAI.xOwner);   
             }
             else if (enType == EnemyCodex.EnemyTypes.GhostShip_Wizard)
             {
@@ -219,10 +219,10 @@ namespace Bagmen
                     EnemyCodex.EnemyTypes.GhostShip_Wizard,
                     Utility.RandomizePositionInsideRectangle(recFightBounds, CAS.RandomInLogic),
                 1, 0, false, Enemy.SpawnEffectType.None, new float[] { 0 }).xBehaviour as WizardAI;
-                xAI.xEnemy.xBehaviour.recHomeRectangle = new Rectangle(185, 149, 270, 130);
+                xAI.xOwner.xBehaviour.recHomeRectangle = new Rectangle(185, 149, 270, 130);
                 xAI.fAggroDistance = 1000;
 
-                this.lxEnemies.Add(xAI.xEnemy);
+                this.lxEnemies.Add(xAI.xOwner);
             }
             else
             {

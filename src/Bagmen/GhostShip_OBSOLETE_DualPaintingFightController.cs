@@ -223,7 +223,7 @@ namespace Bagmen
                 new float[] { 0 })
                 .xBehaviour as SkeletonAI;
                 xAI.fAggroDistance = 1000;
-                this.lxEnemies.Add(xAI.xEnemy);   
+                this.lxEnemies.Add(xAI.xOwner);   
             }
             else if (enType == EnemyCodex.EnemyTypes.GhostShip_Wizard)
             {
@@ -233,10 +233,10 @@ namespace Bagmen
                 1, 0, false, Enemy.SpawnEffectType.None, new float[] { 0 }).xBehaviour as WizardAI;
                 // Wizards get a wider home rectangle than recFightBounds. Other types are kept to
                 // the fight bounds.
-                xAI.xEnemy.xBehaviour.recHomeRectangle = new Rectangle(166, 237, 310, 330);
+                xAI.xOwner.xBehaviour.recHomeRectangle = new Rectangle(166, 237, 310, 330);
                 xAI.fAggroDistance = 1000;
 
-                this.lxEnemies.Add(xAI.xEnemy);
+                this.lxEnemies.Add(xAI.xOwner);
             }
             else
             {

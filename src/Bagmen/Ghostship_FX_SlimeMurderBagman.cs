@@ -364,7 +364,7 @@ namespace Bagmen
                         // The entity ID is 10000 plus the spawn count, so it is unique per spawn
                         // and the same on every peer. Clients create their own slimes from this
                         // spawner.
-                        var d = (PapaSlimeRain)Program.GetTheGame()._EntityMaster_AddDynamicEnvironment((UInt16)(10000 + iSlimesSpawned), (ushort)DynamicEnvironmentCodex.ObjectTypes.GhostUltimateSlimeSpawnerA, v2TargetPos, 0, 1);
+                        var d = (PapaSlimeRain)Program.GetTheGame()._EntityMaster_AddDynamicEnvironment((UInt16)(10000 + iSlimesSpawned), DynamicEnvironmentCodex.ObjectTypes.GhostUltimateSlimeSpawnerA, v2TargetPos, 0, 1);
                         d.bClientSpawnThemselves = true;
                         d.iEnemyID = Enemy.iIDPool++;
                     }
@@ -791,7 +791,7 @@ namespace Bagmen
                     if (iCounter == 20 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
                         DynamicEnvironmentCodex.bClientCreationEnabled = false;
-                        TriggerCrateArchetype trigger = (TriggerCrateArchetype)Program.game._EntityMaster_AddDynamicEnvironment(30100, (UInt16)DynamicEnvironmentCodex.ObjectTypes.TheCrownTriggerCrate, xOrvar.xTransform.v2Pos, 0, 1);
+                        TriggerCrateArchetype trigger = (TriggerCrateArchetype)Program.game._EntityMaster_AddDynamicEnvironment(30100, DynamicEnvironmentCodex.ObjectTypes.TheCrownTriggerCrate, xOrvar.xTransform.v2Pos, 0, 1);
                         DynamicEnvironmentCodex.bClientCreationEnabled = true;
 
                         trigger.xRenderComponent.Unregister();

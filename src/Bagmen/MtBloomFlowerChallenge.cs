@@ -424,7 +424,7 @@ namespace Bagmen
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                     return;
 
-                if (this.xBossAI.enCurrentAction != Behaviours.PoisonFlowerAI.Action.NONE)
+                if (this.xBossAI.enCurrentAction != Behaviours.PoisonFlowerAI.Action.Chillin)
                     this.iEncounterState = 1;
                 else if (this.iEncounterState > 0)
                     this.iEncounterState = 0;

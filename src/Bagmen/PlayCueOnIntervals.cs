@@ -3,7 +3,7 @@ namespace Bagmen
 	/// <summary>
 	/// Plays a sound cue again and again, waiting a random number of frames between each play.
 	/// </summary>
-	public class PlayCueOnIntervals : SoG.Bagman
+	public class PlayCueOnIntervals : Bagman
 	{
 		private int iCounter;
 

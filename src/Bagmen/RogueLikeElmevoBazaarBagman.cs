@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using SoG;
-using SoG.Watchers;
 using Watchers;
 
 using Color = Microsoft.Xna.Framework.Color;

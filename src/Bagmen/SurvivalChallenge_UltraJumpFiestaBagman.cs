@@ -119,7 +119,7 @@ namespace Bagmen
                     afParams[2 + i * 2] = this.lv2SuperJumpTargets[i].X;
                     afParams[3 + i * 2] = this.lv2SuperJumpTargets[i].Y;
                 }
-                this.SendNetworkInstruction( bResend: true, byInstructionID: 3, afParams: afParams );
+                this.SendNetworkInstruction( bThroughCutscene: true, byInstructionID: 3, afParams: afParams );
             }
         }
 

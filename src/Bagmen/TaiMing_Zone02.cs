@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using SoG;
-using SoG.SoundSystem;
+using static SoG.SoundSystem;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Bagmen

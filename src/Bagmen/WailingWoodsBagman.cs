@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Audio;   // XACT, .NET 4.0
 using Microsoft.Xna.Framework.Graphics;// For Texture2D
 
 using SoG;
-using SoG.SoundSystem;
+using static SoG.SoundSystem;
 
 #endregion
 

@@ -14,7 +14,7 @@ using Game = Microsoft.Xna.Framework.Game;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
 using Path = System.IO.Path;
 using SoG;
-using SoG.SoundSystem;
+using static SoG.SoundSystem;
 using System.IO;
 using Watchers;
 

@@ -200,7 +200,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
             this.fAggroDistance = 500f;
-            if (this.enCurrentAction == Action.Idle)
+            if (this.enCurrentAction == Action.Chillin)
             {
                 // During Idle, several quick hits count as one. Each counted hit starts a cooldown
                 // of 20 ticks.

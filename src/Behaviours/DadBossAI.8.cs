@@ -36,7 +36,8 @@ namespace Behaviours
 			SwordSpinContinuousEnd,
 			Defeated_Sequence,
 			Defeated_Idle,
-			GameOver_Chill
+			GameOver_Chill,
+			Empty
 		}
 
 		public void CreateSpellCastEffect(int iPart)

@@ -8,6 +8,18 @@ namespace Behaviours
 {
     public partial class DadBossAI
     {
+        /// <summary>
+        /// Animation ids of the dad's amulet attacks.
+        /// </summary>
+        public static class Dad
+        {
+            public static class DadAnim
+            {
+                public const ushort attack_forward_h = 33;
+                public const ushort attack_backward_h = 34;
+            }
+        }
+
         public void UpdateAmalet()
         {
             // A client that fell behind runs extra nested updates, one per call, until

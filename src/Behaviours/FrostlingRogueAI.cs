@@ -411,7 +411,7 @@ namespace Behaviours
                     if (fCurDist > fDesired)
                     {
                         Vector2 v2CurDistVect = Utility.Normalize(xPlayerLockedOnto.GetBelievedPosition() - xOwner.xTransform.v2Pos);
-                        Enemy.EnemyAnimationDirectionLocalConstants animLocalConst = Utility.ConvertV2DirectionToClosestAnimationDirection(v2CurDistVect);
+                        byte animLocalConst = Utility.ConvertV2DirectionToClosestAnimationDirection(v2CurDistVect);
                         // Line-of-sight checks and pathfinding run only every 20 frames to limit
                         // cost. With a clear line the path is dropped.
                         if (iCounter % 20 == 0)

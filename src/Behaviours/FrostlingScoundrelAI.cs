@@ -7,6 +7,18 @@ namespace Behaviours
 {
     public class FrostlingScoundrelAI : EnemyBehaviour
     {
+        /// <summary>
+        /// Animation ids of the frostling attendants.
+        /// </summary>
+        public static class Attendant
+        {
+            public enum Animations : ushort
+            {
+                Death_Left = 16,
+                Death_Right = 17
+            }
+        }
+
         public enum Action
         {
             Chillin = 0,

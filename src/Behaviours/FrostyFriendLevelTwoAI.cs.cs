@@ -21,6 +21,10 @@ namespace Behaviours
             DeathFlipped = 29,
             RoarLight = 30
         }
+        public enum DirectionalWalkIndexes : byte
+        {
+            North = 4
+        }
         public enum DirectionalSlashIndexes : ushort
         {
             Up = 12,

@@ -12,6 +12,15 @@ namespace Behaviours
     /// </summary>
     public class WhiteBunnyAI : EnemyBehaviour
     {
+        /// <summary>
+        /// Animation ids shared by the walking NPC-like critters.
+        /// </summary>
+        public enum NPCStandardAnimations : byte
+        {
+            Crouch_Left = 20,
+            Crouch_Right = 21
+        }
+
         #region Variables
         int iCounter = 0;
         /// <summary>

@@ -1080,7 +1080,7 @@ namespace Behaviours
             Program.GetTheGame().xSoundSystem.PlayCue("IceSpikesCast", this.xOwner.xTransform.v2Pos);
 
             //freezy surface time
-            SlipperySurface xIceDoor = (SlipperySurface)Program.game._EntityMaster_AddDynamicEnvironment(iFrozenFloorID++, (ushort)396, v2VisualCenter, 0, 1);
+            SlipperySurface xIceDoor = (SlipperySurface)Program.game._EntityMaster_AddDynamicEnvironment(iFrozenFloorID++, (DynamicEnvironmentCodex.ObjectTypes)396, v2VisualCenter, 0, 1);
             xIceDoor.colDebuffCollider = new SphereCollider(75, xOwner.xTransform.v2Pos, 0, xIceDoor);
             xIceDoor.colDebuffCollider.xOwnerObject = xOwner;
             xIceDoor.colDebuffCollider.ibitLayers = 1;

@@ -129,84 +129,84 @@ namespace LevelLoading
                 // Each box is a Rectangle plus a rotation in degrees converted to radians. Every
                 // collider in this group uses layer mask 1 and is marked as no obstacle.
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(210, 209, 266, 76), MathHelper.ToRadians(-23f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(210, 209, 266, 76), MathHelper.ToRadians(-23f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(365, 189, 127, 56), MathHelper.ToRadians(0f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(365, 189, 127, 56), MathHelper.ToRadians(0f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(540, 189, 127, 56), MathHelper.ToRadians(0f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(540, 189, 127, 56), MathHelper.ToRadians(0f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(465, 171, 94, 59), MathHelper.ToRadians(0f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(465, 171, 94, 59), MathHelper.ToRadians(0f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(210, 248, 64, 129), MathHelper.ToRadians(44f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(210, 248, 64, 129), MathHelper.ToRadians(44f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(98, 363, 179, 70), MathHelper.ToRadians(-65f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(98, 363, 179, 70), MathHelper.ToRadians(-65f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(114, 383, 100, 195), MathHelper.ToRadians(0f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(114, 383, 100, 195), MathHelper.ToRadians(0f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(194, 525, 67, 191), MathHelper.ToRadians(-38f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(194, 525, 67, 191), MathHelper.ToRadians(-38f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(287, 537, 55, 273), MathHelper.ToRadians(-60f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(287, 537, 55, 273), MathHelper.ToRadians(-60f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(337, 680, 355, 84), MathHelper.ToRadians(0f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(337, 680, 355, 84), MathHelper.ToRadians(0f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(561, 634, 354, 84), MathHelper.ToRadians(-25f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(561, 634, 354, 84), MathHelper.ToRadians(-25f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(788, 458, 91, 256), MathHelper.ToRadians(36f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(788, 458, 91, 256), MathHelper.ToRadians(36f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(818, 317, 82, 237), MathHelper.ToRadians(0f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(818, 317, 82, 237), MathHelper.ToRadians(0f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(777, 228, 76, 229), MathHelper.ToRadians(-29f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(777, 228, 76, 229), MathHelper.ToRadians(-29f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(506, 211, 421, 85), MathHelper.ToRadians(22f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(506, 211, 421, 85), MathHelper.ToRadians(22f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(721, 263, 148, 82), MathHelper.ToRadians(45f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(721, 263, 148, 82), MathHelper.ToRadians(45f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
                 
                 #endregion
 
@@ -391,739 +391,739 @@ namespace LevelLoading
 
                 // This box starts at y -15, so it sits just above the top edge of the level.
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1921, -15, 81, 15)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1921, -15, 81, 15)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1836, 0, 92, 118)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1836, 0, 92, 118)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1845, 130, 93, 55)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1845, 130, 93, 55)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1991, 0, 91, 48)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1991, 0, 91, 48)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1988, 110, 189, 74)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1988, 110, 189, 74)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1637, 107, 213, 73)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1637, 107, 213, 73)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1719, 168, 43, 28)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1719, 168, 43, 28)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1462, 51, 91, 60)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1462, 51, 91, 60)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1414, 54, 74, 50)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1414, 54, 74, 50)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1369, 42, 65, 72)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1369, 42, 65, 72)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1314, 225, 41, 66)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1314, 225, 41, 66)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1514, 650, 311, 64)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1514, 650, 311, 64)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1249, 672, 135, 53)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1249, 672, 135, 53)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1886, 107, 43, 43), MathHelper.ToRadians(45f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1886, 107, 43, 43), MathHelper.ToRadians(45f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1987, 30, 34, 35), MathHelper.ToRadians(45f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1987, 30, 34, 35), MathHelper.ToRadians(45f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1987, 42, 48, 93), MathHelper.ToRadians(-10f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1987, 42, 48, 93), MathHelper.ToRadians(-10f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1526, 89, 137, 59), MathHelper.ToRadians(31f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1526, 89, 137, 59), MathHelper.ToRadians(31f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1272, 125, 126, 53), MathHelper.ToRadians(-64f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1272, 125, 126, 53), MathHelper.ToRadians(-64f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1277, 274, 64, 80), MathHelper.ToRadians(55f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1277, 274, 64, 80), MathHelper.ToRadians(55f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1151, 327, 143, 49), MathHelper.ToRadians(-12f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1151, 327, 143, 49), MathHelper.ToRadians(-12f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1110, 367, 97, 49), MathHelper.ToRadians(-42f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1110, 367, 97, 49), MathHelper.ToRadians(-42f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1126, 412, 45, 73), MathHelper.ToRadians(-21f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1126, 412, 45, 73), MathHelper.ToRadians(-21f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1027, 455, 111, 50), MathHelper.ToRadians(-14f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1027, 455, 111, 50), MathHelper.ToRadians(-14f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(2128, 181, 64, 32), MathHelper.ToRadians(70f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(2128, 181, 64, 32), MathHelper.ToRadians(70f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(2094, 237, 98, 41), MathHelper.ToRadians(-37f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(2094, 237, 98, 41), MathHelper.ToRadians(-37f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(2098, 267, 59, 108), MathHelper.ToRadians(-5f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(2098, 267, 59, 108), MathHelper.ToRadians(-5f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(2038, 387, 71, 31), MathHelper.ToRadians(-29f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(2038, 387, 71, 31), MathHelper.ToRadians(-29f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(2034, 418, 47, 61), MathHelper.ToRadians(17f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(2034, 418, 47, 61), MathHelper.ToRadians(17f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1935, 532, 76, 33), MathHelper.ToRadians(-32f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1935, 532, 76, 33), MathHelper.ToRadians(-32f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1783, 613, 197, 42), MathHelper.ToRadians(-30f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1783, 613, 197, 42), MathHelper.ToRadians(-30f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1458, 643, 96, 38), MathHelper.ToRadians(7f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1458, 643, 96, 38), MathHelper.ToRadians(7f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1427, 640, 38, 44), MathHelper.ToRadians(-5f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1427, 640, 38, 44), MathHelper.ToRadians(-5f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1354, 658, 89, 53), MathHelper.ToRadians(-28f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1354, 658, 89, 53), MathHelper.ToRadians(-28f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1199, 651, 82, 26), MathHelper.ToRadians(+34f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1199, 651, 82, 26), MathHelper.ToRadians(+34f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1161, 599, 83, 28), MathHelper.ToRadians(+37f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1161, 599, 83, 28), MathHelper.ToRadians(+37f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1133, 541, 62, 74), MathHelper.ToRadians(-19f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1133, 541, 62, 74), MathHelper.ToRadians(-19f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1033, 565, 101, 37), MathHelper.ToRadians(-16f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1033, 565, 101, 37), MathHelper.ToRadians(-16f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(956, 567, 109, 30), MathHelper.ToRadians(4f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(956, 567, 109, 30), MathHelper.ToRadians(4f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(932, 493, 108, 16), MathHelper.ToRadians(8f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(932, 493, 108, 16), MathHelper.ToRadians(8f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 // Spheres are made with CreateShell from a center and a radius. Here the center is
                 // (1795, 139) and the radius is 72.
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1795, 139), 72),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1795, 139), 72),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1346, 215), 23),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1346, 215), 23),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1343, 302), 25),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1343, 302), 25),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(2146, 232), 16),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(2146, 232), 16),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(2097, 374), 22),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(2097, 374), 22),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(2028, 494), 37),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(2028, 494), 37),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1999, 522), 23),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1999, 522), 23),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1606, 656), 23),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1606, 656), 23),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(954, 572), 10),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(954, 572), 10),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(988, 474), 23),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(988, 474), 23),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(808, 1194, 59, 30)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(808, 1194, 59, 30)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(729, 1198, 82, 37)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(729, 1198, 82, 37)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(480, 1222, 250, 52)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(480, 1222, 250, 52)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(390, 1361, 101, 20)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(390, 1361, 101, 20)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(345, 1224, 69, 150)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(345, 1224, 69, 150)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(302, 912, 46, 97)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(302, 912, 46, 97)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(398, 799, 18, 31)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(398, 799, 18, 31)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(298, 536, 35, 124)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(298, 536, 35, 124)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(430, 345, 32, 21)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(430, 345, 32, 21)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(457, 348, 70, 30)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(457, 348, 70, 30)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(512, 297, 435, 84)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(512, 297, 435, 84)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(928, 173, 32, 172)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(928, 173, 32, 172)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(954, 180, 18, 105)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(954, 180, 18, 105)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 // This box has the same rectangle as the one before it. The only difference is
                 // that this one is an obstacle and the earlier one is not.
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(954, 180, 18, 105)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(954, 180, 18, 105)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(921, 560, 55, 15), MathHelper.ToRadians(21f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(921, 560, 55, 15), MathHelper.ToRadians(21f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(959, 581, 36, 147), MathHelper.ToRadians(-2f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(959, 581, 36, 147), MathHelper.ToRadians(-2f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(928, 687, 84, 43), MathHelper.ToRadians(-60f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(928, 687, 84, 43), MathHelper.ToRadians(-60f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(929, 735, 74, 108), MathHelper.ToRadians(2f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(929, 735, 74, 108), MathHelper.ToRadians(2f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(872, 851, 82, 44), MathHelper.ToRadians(-35f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(872, 851, 82, 44), MathHelper.ToRadians(-35f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(852, 898, 59, 34), MathHelper.ToRadians(-37f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(852, 898, 59, 34), MathHelper.ToRadians(-37f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(898, 909, 91, 177), MathHelper.ToRadians(-40f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(898, 909, 91, 177), MathHelper.ToRadians(-40f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(936, 1056, 77, 101), MathHelper.ToRadians(6f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(936, 1056, 77, 101), MathHelper.ToRadians(6f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(836, 1170, 128, 38), MathHelper.ToRadians(-34f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(836, 1170, 128, 38), MathHelper.ToRadians(-34f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(678, 1218, 72, 36), MathHelper.ToRadians(-37f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(678, 1218, 72, 36), MathHelper.ToRadians(-37f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(469, 1278, 59, 78), MathHelper.ToRadians(-4f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(469, 1278, 59, 78), MathHelper.ToRadians(-4f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(331, 1176, 56, 91), MathHelper.ToRadians(-54f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(331, 1176, 56, 91), MathHelper.ToRadians(-54f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(322, 1148, 43, 65), MathHelper.ToRadians(-53f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(322, 1148, 43, 65), MathHelper.ToRadians(-53f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(275, 1069, 56, 103), MathHelper.ToRadians(-18f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(275, 1069, 56, 103), MathHelper.ToRadians(-18f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                   collider: new BoxCollider(new Rectangle(289, 993, 44, 88), MathHelper.ToRadians(25f)),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   new BoxCollider(new Rectangle(289, 993, 44, 88), MathHelper.ToRadians(25f)),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: new BoxCollider(new Rectangle(328, 807, 55, 162), MathHelper.ToRadians(26f)),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   new BoxCollider(new Rectangle(328, 807, 55, 162), MathHelper.ToRadians(26f)),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(323, 641, 40, 100), MathHelper.ToRadians(-55f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(323, 641, 40, 100), MathHelper.ToRadians(-55f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(321, 498, 24, 78), MathHelper.ToRadians(22f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(321, 498, 24, 78), MathHelper.ToRadians(22f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(320, 493, 62, 29), MathHelper.ToRadians(-48f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(320, 493, 62, 29), MathHelper.ToRadians(-48f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(322, 402, 153, 33), MathHelper.ToRadians(-65f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(322, 402, 153, 33), MathHelper.ToRadians(-65f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1186, 532), 8),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1186, 532), 8),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(930, 842), 18),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(930, 842), 18),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(876, 937), 33),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(876, 937), 33),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(919, 1018), 24),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(919, 1018), 24),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(938, 1138), 19),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(938, 1138), 19),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(740, 1190), 16),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(740, 1190), 16),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(478, 1277), 15),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(478, 1277), 15),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(373, 774), 57),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(373, 774), 57),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(334, 665), 18),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(334, 665), 18),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1719, 295, 61, 36)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1719, 295, 61, 36)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1800, 329, 41, 16)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1800, 329, 41, 16)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1692, 354, 93, 38)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1692, 354, 93, 38)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1768, 345, 75, 37), MathHelper.ToRadians(-23f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1768, 345, 75, 37), MathHelper.ToRadians(-23f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1654, 354, 50, 29), MathHelper.ToRadians(+23f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1654, 354, 50, 29), MathHelper.ToRadians(+23f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1547, 313, 109, 25), MathHelper.ToRadians(+21f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1547, 313, 109, 25), MathHelper.ToRadians(+21f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1626, 258, 72, 26), MathHelper.ToRadians(-01f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1626, 258, 72, 26), MathHelper.ToRadians(-01f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1585, 264, 46, 21), MathHelper.ToRadians(-13f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1585, 264, 46, 21), MathHelper.ToRadians(-13f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(1549, 278, 43, 21), MathHelper.ToRadians(-28f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(1549, 278, 43, 21), MathHelper.ToRadians(-28f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1788, 323), 30),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1788, 323), 30),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1694, 293), 36),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1694, 293), 36),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 // This shell repeats the one before it with the same center, radius and flags.
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1694, 293), 36),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1694, 293), 36),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1838, 348), 19),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1838, 348), 19),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1649, 343), 34),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1649, 343), 34),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: SphereCollider.CreateShell(new Vector2(1559, 305), 18),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    SphereCollider.CreateShell(new Vector2(1559, 305), 18),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(677, 440, 14, 68)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(677, 440, 14, 68)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(726, 440, 14, 68)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: false, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(726, 440, 14, 68)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    false, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(436, 430, 42, 69)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(436, 430, 42, 69)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(554, 394, 67, 44)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(554, 394, 67, 44)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(650, 417, 31, 76)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(650, 417, 31, 76)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(669, 424, 77, 29)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(669, 424, 77, 29)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(873, 372, 28, 62)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(873, 372, 28, 62)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(924, 356, 56, 25)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(924, 356, 56, 25)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(413, 468, 53, 24), MathHelper.ToRadians(-44f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(413, 468, 53, 24), MathHelper.ToRadians(-44f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(452, 388, 101, 27), MathHelper.ToRadians(-17f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(452, 388, 101, 27), MathHelper.ToRadians(-17f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(408, 515, 35, 28), MathHelper.ToRadians(+37f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(408, 515, 35, 28), MathHelper.ToRadians(+37f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(431, 531, 32, 23), MathHelper.ToRadians(9f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(431, 531, 32, 23), MathHelper.ToRadians(9f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(450, 521, 52, 22), MathHelper.ToRadians(-35f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(450, 521, 52, 22), MathHelper.ToRadians(-35f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(473, 491, 48, 20), MathHelper.ToRadians(-80f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(473, 491, 48, 20), MathHelper.ToRadians(-80f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(489, 481, 38, 21), MathHelper.ToRadians(-25f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(489, 481, 38, 21), MathHelper.ToRadians(-25f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(494, 440, 66, 33), MathHelper.ToRadians(-68f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(494, 440, 66, 33), MathHelper.ToRadians(-68f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(531, 413, 76, 27), MathHelper.ToRadians(-28f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(531, 413, 76, 27), MathHelper.ToRadians(-28f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(593, 427, 75, 35), MathHelper.ToRadians(50f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(593, 427, 75, 35), MathHelper.ToRadians(50f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(731, 458, 139, 24), MathHelper.ToRadians(-11f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(731, 458, 139, 24), MathHelper.ToRadians(-11f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(846, 418, 48, 40), MathHelper.ToRadians(-50f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(846, 418, 48, 40), MathHelper.ToRadians(-50f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                    collider: new BoxCollider(new Rectangle(963, 332, 70, 131), MathHelper.ToRadians(-23f)),
-                    layermask: Utility.CreateIntMask(new int[] { 1 }),
-                    obstacle: true, moving: true, owner: null);
+                    new BoxCollider(new Rectangle(963, 332, 70, 131), MathHelper.ToRadians(-23f)),
+                    Utility.CreateIntMask(new int[] { 1 }),
+                    true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(423, 508), 29),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(423, 508), 29),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(465, 429), 29),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(465, 429), 29),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(654, 472), 17),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(654, 472), 17),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(496, 1165), 6),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(496, 1165), 6),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(837, 1144), 6),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(837, 1144), 6),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(865, 1137), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(865, 1137), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(682, 745), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(682, 745), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(929, 645), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(929, 645), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(900, 652), 6),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(900, 652), 6),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(585, 615), 6),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(585, 615), 6),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(904, 462), 6),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(904, 462), 6),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(1297, 494), 6),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(1297, 494), 6),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(1272, 629), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(1272, 629), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(1599, 345), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(1599, 345), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(1766, 613), 6),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(1766, 613), 6),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(1793, 604), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(1793, 604), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(1956, 481), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(1956, 481), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 AddAdvancedCollider(
-                   collider: SphereCollider.CreateShell(new Vector2(2079, 239), 5),
-                   layermask: Utility.CreateIntMask(new int[] { 1 }),
-                   obstacle: true, moving: true, owner: null);
+                   SphereCollider.CreateShell(new Vector2(2079, 239), 5),
+                   Utility.CreateIntMask(new int[] { 1 }),
+                   true, true, null);
 
                 #endregion
 

@@ -64,7 +64,7 @@ namespace LevelLoading
 
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(bp.recLevelBounds,
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
 
                 //Shrine3 entrance
@@ -148,7 +148,7 @@ namespace LevelLoading
 
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(bp.recLevelBounds,
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
 
                 //Shrine4 entrance
@@ -244,24 +244,24 @@ namespace LevelLoading
 
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(bp.recLevelBounds,
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
                 // This partition sits under the sprite at (0,10000) and is the only one here that
                 // sets colVertexColor. Each partition's rectangle must match its sprite offset
                 // plus the 640x646 room size.
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(new Rectangle(0, 10000, 640, 646),
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal,
-                                              colVertexColor: Color.White
+                                              cOverlayColor: Color.White
                                               ));
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(new Rectangle(0, 14000, 640, 646),
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(new Rectangle(0, 18000, 640, 646),
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
 
 
@@ -402,15 +402,15 @@ namespace LevelLoading
 
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(bp.recLevelBounds,
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(new Rectangle(0, 5000, 640, 360),
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
                 bp.lxLevelPartitions.Add(
                     new Level.LevelPartition(new Rectangle(0, 10000, 640, 360),
-                                              bRenderOutside: false,
+                                              bLowMusicVolume: false,
                                               enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
 
 
@@ -540,24 +540,24 @@ namespace LevelLoading
 
             bp.lxLevelPartitions.Add(
                 new Level.LevelPartition(bp.recLevelBounds,
-                                          bRenderOutside: false,
+                                          bLowMusicVolume: false,
                                           enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
             // This partition is 550 tall instead of 360 so that it also covers the canyon beyond
             // the first cave room.
             bp.lxLevelPartitions.Add(
                 new Level.LevelPartition(new Rectangle(3000, 3000,
                 640, 550), //include canyon till first VP.
-                                          bRenderOutside: false,
+                                          bLowMusicVolume: false,
                                           enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
             bp.lxLevelPartitions.Add(
                 new Level.LevelPartition(new Rectangle(4000, 4000,
                 640, 360),
-                                          bRenderOutside: false,
+                                          bLowMusicVolume: false,
                                           enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
             bp.lxLevelPartitions.Add(
                 new Level.LevelPartition(new Rectangle(5000, 5000,
                 640, 360),
-                                          bRenderOutside: false,
+                                          bLowMusicVolume: false,
                                           enReverbSetting: Level.LevelPartition.ReverbSetting.Normal));
 
             //the little nook where the pinwheels are

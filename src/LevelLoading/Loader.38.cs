@@ -207,7 +207,7 @@ namespace LevelLoading
         /// v2Offset. Returns false when the file does not exist, and adds nothing in that case. A
         /// layer value above 0 overrides the layer bits stored for each collider.
         /// </summary>
-        public static bool LoadCollidersFromFile(String sFileName, List<Collider> lxSC, Vector2 v2Offset, int iForceColliderLayer = 0)
+        public static bool LoadCollidersFromFile(String sFileName, List<Collider> lxSC, Vector2 v2Offset = default(Vector2), int iForceColliderLayer = 0)
         {
             sFileName = Directory.GetCurrentDirectory() + "/Content/" + sFileName;
             if (!File.Exists(sFileName)) return false;

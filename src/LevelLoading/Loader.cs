@@ -17,7 +17,7 @@ namespace LevelLoading
         /// <summary>
         /// Adds a collider and performs all of its setup for both layers, outlines etc...
         /// </summary>
-        private static void AddAdvancedCollider(Collider knarky, int iBitLayers, bool bIsFlat, bool bIsOutline = true, List<Collider> lxList = null)
+        private static void AddAdvancedCollider(Collider knarky, int iBitLayers, bool bIsFlat = false, bool bIsOutline = true, List<Collider> lxList = null)
         {
             // This mutates the collider passed in, so the same instance must not go through here
             // twice or it is shifted twice. Callers set v2CurrentColliderOffset first, e.g. an

@@ -524,7 +524,7 @@ namespace Quests
         /// stage, even when bUpdateInQuest is false. Callers can use it just to ask whether the
         /// condition is awaited.
         /// </summary>
-        public bool UpdateCheck_SpecialCondition(Objective_SpecialObjective.UniqueID enUniqueID, bool bUpdateInQuest)
+        public bool UpdateCheck_SpecialCondition(Objective_SpecialObjective.UniqueID enUniqueID, bool bUpdateInQuest = true)
         {
             for (int i = 0; i < this.lxActiveQuests.Count; i++)
             {
@@ -590,7 +590,7 @@ namespace Quests
         /// Changes the counter of GenericCounting objectives in one quest. Index 2 of
         /// liAlterableValues holds the counter ID matched against byID.
         /// </summary>
-        public void UpdateCheck_GenericCounting(QuestCodex.QuestID enQuestID, byte byID, Int16 iChange)
+        public void UpdateCheck_GenericCounting(QuestCodex.QuestID enQuestID, byte byID, Int16 iChange = 1)
         {
             for (int i = 0; i < this.lxActiveQuests.Count; i++)
             {

@@ -276,4 +276,15 @@ namespace SoG
             xBox.fRotation = this.fRotation;
         }
     }
+
+    /// <summary>
+    /// A box given in absolute world coordinates, from its top-left corner and size.
+    /// </summary>
+    public class MapIndependantBoxCollider : BoxCollider
+    {
+        public MapIndependantBoxCollider(int iX, int iY, int iWidth, int iHeight)
+            : base(iX, iY, iWidth, iHeight)
+        {
+        }
+    }
 }

@@ -16,6 +16,13 @@ namespace SoG
         public int iFlashDir = 1;
         public Color cFlashCol = Color.PaleGoldenrod;
 
+        /// <summary>
+        /// A charge held at one power level, used to read the costs of a summon already out.
+        /// </summary>
+        public CloudSpellCharge(int iPowerLevel) : this(iPowerLevel, iPowerLevel, 1f)
+        {
+        }
+
         public CloudSpellCharge(int iStartLevel, int iMaxChargeLevel, float fChargeSpeedModifier)
             : base(iStartLevel, iMaxChargeLevel, fChargeSpeedModifier)
         {

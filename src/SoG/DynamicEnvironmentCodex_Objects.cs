@@ -7,7 +7,7 @@ namespace SoG
         /// <summary>When false, the server does not announce newly created objects to its clients.</summary>
         public static bool bClientCreationEnabled = true;
 
-        public enum ObjectTypes : ushort
+        public enum ObjectTypes
         {
             Null = 0,
             Bush = 1,
@@ -373,11 +373,11 @@ namespace SoG
             WaterLeaf03 = 389,
             Watermelon = 390,
             Zhamla_EarthThorn = 391,
-            Zhamla_SlipperySurface = 392,
+            Zhamla_SlipperySurface = 396,
             _000340_Chest_Main = 393,
             _AmbientFish = 394,
             FlagInteractionTrigger = 395,
-            _AttackDeco_PapaSlimeBossBladeSpin = 396,
+            _AttackDeco_PapaSlimeBossBladeSpin = 392,
             DialogueInteractionTrigger = 397,
             _AttackDeco_RedSlimeHammerDown = 398,
             TeleportField = 399,
@@ -584,7 +584,7 @@ namespace SoG
                     xDE = new BigButterfly();
                     break;
                 case ObjectTypes.BowgameTarget: case ObjectTypes._BowgameTargetShort:
-                    xDE = new DE_BowgameTarget();
+                    xDE = new Bagmen.DE_BowgameTarget();
                     break;
                 case ObjectTypes.BrinicleSliding: case ObjectTypes.CloudEffect_Ice: case ObjectTypes.FrostPatch: case ObjectTypes.IceDebuffArea:
                 case ObjectTypes.Level_WaterSlippery: case ObjectTypes.Puddle: case ObjectTypes.SlipperyArea: case ObjectTypes.SlipperySurface:

@@ -413,10 +413,13 @@ namespace SoG
         }
 
         /// <summary>
-        /// Fills the description dictionary and the sorted journal and card lists.
+        /// Fills (or refills, e.g. after a language change) the description dictionary and the
+        /// sorted journal and card lists.
         /// </summary>
         public static void Init()
         {
+            lxSortedDescriptions.Clear();
+            lxSortedCardEntries.Clear();
             foreach (KeyValuePair<EnemyTypes, EnemyEntry> kv in denxEntries)
             {
                 EnemyEntry xEntry = kv.Value;
@@ -442,7 +445,7 @@ namespace SoG
                 {
                     xDesc.iCardDropChance = 100;
                 }
-                denxDescriptionDict.Add(kv.Key, xDesc);
+                denxDescriptionDict[kv.Key] = xDesc;
             }
             foreach (EnemyDescription xDesc in denxDescriptionDict.Values.OrderBy(x => x.iLevel))
             {

@@ -1112,7 +1112,7 @@ namespace Behaviours
 
                         if (bSpawnGhostSpawnerEyeOnLand)
                         {
-                            GhostSpawningCrateArchetype eyeSpawner = (GhostSpawningCrateArchetype)Program.game._EntityMaster_AddDynamicEnvironment((ushort)DynamicEnvironmentCodex.ObjectTypes.GhostSpawningCrateArchetype, xOwner.xTransform.v2Pos);
+                            GhostSpawningCrateArchetype eyeSpawner = (GhostSpawningCrateArchetype)Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.GhostSpawningCrateArchetype, xOwner.xTransform.v2Pos);
                             eyeSpawner.v2StartPos = new Vector2(127f, 110f);
                             eyeSpawner.iMaxRandomWidthInSkulls = 17;
                             eyeSpawner.iSpawnGhostEvery = 90;

@@ -13,6 +13,13 @@ namespace SoG
         public int iFlashDir = 1;
         public Color cFlashCol = Color.Azure;
 
+        /// <summary>
+        /// A charge held at one power level, used to read the costs of a summon already out.
+        /// </summary>
+        public FrostyFriendSpellCharge(int iPowerLevel) : this(iPowerLevel, iPowerLevel, 1f)
+        {
+        }
+
         public FrostyFriendSpellCharge(int iStartLevel, int iMaxChargeLevel, float fChargeSpeedModifier) : base(iStartLevel, iMaxChargeLevel, fChargeSpeedModifier)
         {
             // Index i is the EP cost of going from level i to i+1. The trailing 0 lets the cast

@@ -25,7 +25,7 @@ namespace SoG
 
         public HudRenderComponent xHUD;
         public System.Random randomInVisual;
-        public System.Random randomInLogic { get; set; }
+        public System.Random randomInLogic { get { return _randomInLogic; } set { _randomInLogic = value; } }
 
         #region Updates
 

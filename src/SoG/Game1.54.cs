@@ -91,7 +91,7 @@ namespace SoG
             xLevelMaster.bUnloadingLevel = false;   //binarytime    160326
         }
 
-        public void _Level_PrepareSwitchAuto(LevelBlueprint xBP, int iEntryPoint, Level.ZoneEnum enSpecificEnum = Level.ZoneEnum.None)
+        public void _Level_PrepareSwitchAuto(LevelBlueprint xBP, int iEntryPoint = 0, Level.ZoneEnum enSpecificEnum = Level.ZoneEnum.None)
         {
             // In the demo, a flagged bad spawn is replaced once by entry point 0, and the flag is
             // then cleared.
@@ -109,7 +109,7 @@ namespace SoG
         /// fade-out, queues music, closes menus and, on the server, tells each client which zone,
         /// entry point, special byte and fade time to use.
         /// </summary>
-        public void _Level_PrepareSwitch(LevelBlueprint xBP, int iEntryPoint, byte bySpecial, int iCustomFadeTime = -1, Level.ZoneEnum enSpecificEnum = Level.ZoneEnum.None, bool bReplaySafe = false)     //First thing that happens when a level load is requested.
+        public void _Level_PrepareSwitch(LevelBlueprint xBP, int iEntryPoint, byte bySpecial = 0, int iCustomFadeTime = -1, Level.ZoneEnum enSpecificEnum = Level.ZoneEnum.None, bool bReplaySafe = false)     //First thing that happens when a level load is requested.
         {
             // During replay playback only calls marked bReplaySafe may zone, since the replay
             // itself drives zoning. While recording, the zone is logged with the entry point

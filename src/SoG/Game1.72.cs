@@ -142,7 +142,7 @@ namespace SoG
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_FirstVillage_GearUp;
 								}
 							}
-							else if (!this.CAS.Flags.Contains((FlagCodex.FlagID)803) && this.CAS.Flags.Contains((FlagCodex.FlagID)509))
+							else if (!CAS.Flags.Contains((FlagCodex.FlagID)803) && CAS.Flags.Contains((FlagCodex.FlagID)509))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_CareerChange;
 							}
@@ -176,7 +176,7 @@ namespace SoG
 							}
 							else
 							{
-								Quests.Quest instance = this.CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors);
+								Quests.Quest instance = CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors);
 								Quests.Quest quest = instance;
                                 // byCurrentObjectiveGroup is compared against fixed stage numbers
                                 // in many places here. The marker follows how far the quest has
@@ -319,7 +319,7 @@ namespace SoG
 							// The offset moves the marker for this NPC only. Other branches leave
 							// v2QuestIndicatorOffset as it was, because it is not reset at the
 							// start of the pass.
-							if (this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && !this.CAS.Flags.Contains((FlagCodex.FlagID)8186))
+							if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && !CAS.Flags.Contains((FlagCodex.FlagID)8186))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
 								npc.v2QuestIndicatorOffset = new Vector2(1f, -2f);
@@ -365,9 +365,9 @@ namespace SoG
 							// Remedy is offered only after AlchemistsApprentice is completed and
 							// Remedy itself is not. The Apprentice branch below handles the time
 							// before that.
-							if (this.xGameSessionData.hsActiveStringFlags.Contains(":3D") && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)513) && !this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheAlchemistsApprentice))
+							if (this.xGameSessionData.hsActiveStringFlags.Contains(":3D") && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)513) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheAlchemistsApprentice))
 							{
-								if (!this.CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_TheRemedy))
+								if (!CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_TheRemedy))
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
 									// Unlike the other animation change, this call has no cancel
@@ -420,7 +420,7 @@ namespace SoG
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
-							else if (this.xGameSessionData.hsActiveStringFlags.Contains(":3)") && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)20219) && this.CAS.Flags.Contains((FlagCodex.FlagID)38) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) == null)
+							else if (this.xGameSessionData.hsActiveStringFlags.Contains(":3)") && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)20219) && CAS.Flags.Contains((FlagCodex.FlagID)38) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) == null)
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection;
 							}
@@ -437,7 +437,7 @@ namespace SoG
 							// The && binds tighter than ||, so the flag 38 pair, the flag 168 pair
 							// and the flag 435 pair are three alternatives, and the zone check
 							// applies to all three.
-							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && (this.CAS.Flags.Contains((FlagCodex.FlagID)38) && !this.CAS.Flags.Contains((FlagCodex.FlagID)20284) || (this.CAS.Flags.Contains((FlagCodex.FlagID)168) && !this.CAS.Flags.Contains((FlagCodex.FlagID)20285)) || (this.CAS.Flags.Contains((FlagCodex.FlagID)435) && !this.CAS.Flags.Contains((FlagCodex.FlagID)20286))))
+							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && (CAS.Flags.Contains((FlagCodex.FlagID)38) && !CAS.Flags.Contains((FlagCodex.FlagID)20284) || (CAS.Flags.Contains((FlagCodex.FlagID)168) && !CAS.Flags.Contains((FlagCodex.FlagID)20285)) || (CAS.Flags.Contains((FlagCodex.FlagID)435) && !CAS.Flags.Contains((FlagCodex.FlagID)20286))))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_OBSOLETE;
 							}
@@ -528,7 +528,7 @@ namespace SoG
 						{
 							// This goes through CAS.LocalPlayer instead of xLocalPlayer, like
 							// several other branches.
-							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.CollectorsHQ_MainHall && !this.CAS.LocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._Misc_SlimeCube))
+							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.CollectorsHQ_MainHall && !CAS.LocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._Misc_SlimeCube))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_BeatsByWyl;
 							}
@@ -562,7 +562,7 @@ namespace SoG
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_Butterflown;
 								}
 							}
-							else if (!this.CAS.Flags.Contains((FlagCodex.FlagID)8164))
+							else if (!CAS.Flags.Contains((FlagCodex.FlagID)8164))
 							{
 								// This starts true and is cleared by any missing flag, so the
 								// result is true only if every flag in the list passes.
@@ -583,7 +583,7 @@ namespace SoG
 									// The check uses the enum value one above each listed flag,
 									// not the listed flag itself. For example, if a listed flag is
 									// 500, the flag tested is 500 + 1 = 501.
-									if (!this.CAS.Flags.Contains(list[i] + 1))
+									if (!CAS.Flags.Contains(list[i] + 1))
 									{
 										bFlutterisBuilt = false;
 									}
@@ -599,7 +599,7 @@ namespace SoG
 							// The string flag "marsl0" suppresses this marker once set. Its
 							// absence, together with flag 435 and the quest not being active or
 							// completed, is what shows it.
-							if (!this.CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)435) && !this.xGameSessionData.hsActiveStringFlags.Contains("marsl0"))
+							if (!CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)435) && !this.xGameSessionData.hsActiveStringFlags.Contains("marsl0"))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors;
 							}
@@ -680,7 +680,7 @@ namespace SoG
 						{
 							// IsQuestActive gates the lookup, and the null check guards against
 							// the two sources disagreeing.
-							if (this.CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
+							if (CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
 							{
 								Quests.Quest brawlQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl);
 								if (brawlQuest != null)
@@ -698,7 +698,7 @@ namespace SoG
 									}
 								}
 							}
-							else if (this.CAS.Flags.Contains((FlagCodex.FlagID)167) && !this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
+							else if (CAS.Flags.Contains((FlagCodex.FlagID)167) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl;
 							}
@@ -722,22 +722,22 @@ namespace SoG
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
-							else if (this.xLocalPlayer.xEntity.BowLevel == 2 && this.CAS.Flags.Contains((FlagCodex.FlagID)167))
+							else if (this.xLocalPlayer.xEntity.BowLevel == 2 && CAS.Flags.Contains((FlagCodex.FlagID)167))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
-							else if (this.xLocalPlayer.xEntity.BowLevel == 3 && this.CAS.Flags.Contains((FlagCodex.FlagID)435))
+							else if (this.xLocalPlayer.xEntity.BowLevel == 3 && CAS.Flags.Contains((FlagCodex.FlagID)435))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
 						}
-						if (npc.enType == NPCCodex.NPCTypes.Fields_PetManager && this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && !this.CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
+						if (npc.enType == NPCCodex.NPCTypes.Fields_PetManager && this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && !CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl;
 						}
 						if (npc.enType == NPCCodex.NPCTypes.Winterland_Ent_Bark)
 						{
-							Quests.Quest remedyQuest = this.CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_TheRemedy);
+							Quests.Quest remedyQuest = CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_TheRemedy);
 							if (remedyQuest != null && !remedyQuest.lxObjectives[0].bFinished)
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
@@ -748,13 +748,13 @@ namespace SoG
 						// "update".
 						if (npc.enType == NPCCodex.NPCTypes.MarinoMansion_Maid01_Mimi)
 						{
-							if (!this.CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_OneMeaslySlime) && !this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_OneMeaslySlime))
+							if (!CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_OneMeaslySlime) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_OneMeaslySlime))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_OneMeaslySlime;
 							}
 							else
 							{
-								Quests.Quest instance = this.CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_OneMeaslySlime);
+								Quests.Quest instance = CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_OneMeaslySlime);
 								Quests.Quest quest = instance;
                                 if (instance != null && quest.lxObjectives[0].bFinished)
 								{
@@ -762,14 +762,14 @@ namespace SoG
 								}
 							}
 						}
-						if (npc.enType == NPCCodex.NPCTypes.MarinoMansion_Mladimir && this.CAS.Flags.Contains((FlagCodex.FlagID)435) && !this.CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors))
+						if (npc.enType == NPCCodex.NPCTypes.MarinoMansion_Mladimir && CAS.Flags.Contains((FlagCodex.FlagID)435) && !CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors))
 						{
 							npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors;
 						}
 						// This uses CAS.CurrentZone instead of xLevelMaster.xCurrentLevel.enZone.
-						if (npc.enType == NPCCodex.NPCTypes.MarinoMansion_MissBiz && this.CAS.CurrentZone == Level.ZoneEnum.EvergrindArenaWaitingRoom)
+						if (npc.enType == NPCCodex.NPCTypes.MarinoMansion_MissBiz && CAS.CurrentZone == Level.ZoneEnum.EvergrindArenaWaitingRoom)
 						{
-							Quests.Quest sponsorQuest = this.CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors);
+							Quests.Quest sponsorQuest = CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors);
 							if (sponsorQuest != null && (!sponsorQuest.lxObjectives[0].bFinished || (sponsorQuest.lxObjectives[1].bFinished && !sponsorQuest.lxObjectives[2].bFinished)))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors;
@@ -1145,16 +1145,16 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Farmer_Master)
 						{
-							Quests.Quest remedyQuest = this.CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_TheRemedy);
+							Quests.Quest remedyQuest = CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_TheRemedy);
 							// This requires the NPC's own X position to be below 4000, so only a
 							// copy of this NPC placed left of that line shows the marker.
-							if (remedyQuest != null && this.CAS.Flags.Contains((FlagCodex.FlagID)8061) && npc.xTransform.v2Pos.X < 4000f && remedyQuest.byCurrentObjectiveGroup == 0 && !remedyQuest.lxObjectives[2].bFinished)
+							if (remedyQuest != null && CAS.Flags.Contains((FlagCodex.FlagID)8061) && npc.xTransform.v2Pos.X < 4000f && remedyQuest.byCurrentObjectiveGroup == 0 && !remedyQuest.lxObjectives[2].bFinished)
 							{
-								if (!this.CAS.Flags.Contains((FlagCodex.FlagID)8180))
+								if (!CAS.Flags.Contains((FlagCodex.FlagID)8180))
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
 								}
-								else if (this.CAS.Flags.Contains((FlagCodex.FlagID)8182) || this.CAS.Flags.Contains((FlagCodex.FlagID)8183) || this.CAS.Flags.Contains((FlagCodex.FlagID)8184))
+								else if (CAS.Flags.Contains((FlagCodex.FlagID)8182) || CAS.Flags.Contains((FlagCodex.FlagID)8183) || CAS.Flags.Contains((FlagCodex.FlagID)8184))
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
 								}
@@ -1164,7 +1164,7 @@ namespace SoG
 						{
 							// These quest-log lookups go through CAS.LocalPlayer, while the else
 							// branch uses xLocalPlayer.
-							if (this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GoneWithTheWind) == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GoneWithTheWind) == null)
+							if (CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GoneWithTheWind) == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GoneWithTheWind) == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_GoneWithTheWind;
 							}
@@ -1184,7 +1184,7 @@ namespace SoG
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_Desert_WhatFloatsYourBoat;
 							}
-							else if (!this.CAS.Flags.Contains(FlagCodex.FlagID.Sparking_Fishing_Conversation) && this.CAS.Flags.Contains(FlagCodex.FlagID.AHK_Zone_Three_Entered))
+							else if (!CAS.Flags.Contains(FlagCodex.FlagID.Sparking_Fishing_Conversation) && CAS.Flags.Contains(FlagCodex.FlagID.AHK_Zone_Three_Entered))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_Desert_WhatFloatsYourBoat;
 							}
@@ -1195,29 +1195,29 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.RogueLike_MayorRich)
 						{
-							if (this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_CrystalClear) && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheMuseumIsClosed) == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheMuseumIsClosed) == null)
+							if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_CrystalClear) && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheMuseumIsClosed) == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheMuseumIsClosed) == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_TheMuseumIsClosed;
 							}
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.PortTown_Carpenter)
 						{
-							Quests.Quest iceCreamQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_IceCreamRun);
-							if (this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_IceCreamRun) == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_IceCreamRun) == null)
+							Quests.Quest iceCreamQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_IceCreamRun);
+							if (CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_IceCreamRun) == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_IceCreamRun) == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_IceCreamRun;
 							}
-							else if (iceCreamQuest != null && iceCreamQuest.lxObjectives[0].bFinished && !this.CAS.Flags.Contains((FlagCodex.FlagID)8076))
+							else if (iceCreamQuest != null && iceCreamQuest.lxObjectives[0].bFinished && !CAS.Flags.Contains((FlagCodex.FlagID)8076))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_IceCreamRun;
 							}
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Saloon_Drinker)
 						{
-							if (this.CAS.Flags.Contains(FlagCodex.FlagID.AHK_Zone_Three_Entered))
+							if (CAS.Flags.Contains(FlagCodex.FlagID.AHK_Zone_Three_Entered))
 							{
-								Quests.Quest catPicQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheLostCatPic);
-								if (catPicQuest == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheLostCatPic) == null)
+								Quests.Quest catPicQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheLostCatPic);
+								if (catPicQuest == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheLostCatPic) == null)
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_TheLostCatPic;
 								}
@@ -1231,8 +1231,8 @@ namespace SoG
 						{
 							if (this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GoneWithTheWind) != null)
 							{
-								Quests.Quest vanjieQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_Vanjie);
-								if (vanjieQuest == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_Vanjie) == null)
+								Quests.Quest vanjieQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_Vanjie);
+								if (vanjieQuest == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_Vanjie) == null)
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_Vanjie;
 								}
@@ -1244,7 +1244,7 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.PortTown_ShroomRecruiter_Job)
 						{
-							if (this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_CareerChange) == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_CareerChange) == null)
+							if (CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_CareerChange) == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_CareerChange) == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_CareerChange;
 							}
@@ -1260,11 +1260,11 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Evergrind_Photographer)
 						{
-							Quests.Quest exposureQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForExposure);
+							Quests.Quest exposureQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForExposure);
 							// The three exposure quests are handled one after another. A quest
 							// that is completed and not active falls through to the next one in
 							// the series.
-							if (exposureQuest == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForExposure) == null)
+							if (exposureQuest == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForExposure) == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_ForExposure;
 							}
@@ -1275,7 +1275,7 @@ namespace SoG
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ForExposure;
 								}
 							}
-							else if ((exposureQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMoreExposure)) == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMoreExposure) == null)
+							else if ((exposureQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMoreExposure)) == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMoreExposure) == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_ForMoreExposure;
 							}
@@ -1286,7 +1286,7 @@ namespace SoG
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ForMoreExposure;
 								}
 							}
-							else if ((exposureQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMostExposure)) == null && this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMostExposure) == null)
+							else if ((exposureQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMostExposure)) == null && CAS.LocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_ForMostExposure) == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_ForMostExposure;
 							}
@@ -1297,10 +1297,10 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Archeologist_Map)
 						{
-							Quests.Quest finderQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_FinderKeepsHers);
-							if (!this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_FinderKeepsHers))
+							Quests.Quest finderQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_FinderKeepsHers);
+							if (!CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_FinderKeepsHers))
 							{
-								if (finderQuest == null && this.CAS.Flags.Contains(FlagCodex.FlagID.AHK_Zone_Three_Entered))
+								if (finderQuest == null && CAS.Flags.Contains(FlagCodex.FlagID.AHK_Zone_Three_Entered))
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_FinderKeepsHers;
 								}
@@ -1312,21 +1312,21 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.PortTown_Author_PennWryte)
 						{
-							Quests.Quest groceryQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GroceryRun);
+							Quests.Quest groceryQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GroceryRun);
 							// While flag 8053 is missing, the Knark marker takes priority over the
 							// grocery quest.
-							if (!this.CAS.Flags.Contains((FlagCodex.FlagID)8053))
+							if (!CAS.Flags.Contains((FlagCodex.FlagID)8053))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_Knark;
 							}
-							else if (this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_GroceryRun))
+							else if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_GroceryRun))
 							{
-								if (!this.CAS.Flags.Contains((FlagCodex.FlagID)20280))
+								if (!CAS.Flags.Contains((FlagCodex.FlagID)20280))
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_Knark;
 								}
 							}
-							else if (!this.xGameSessionData.hsActiveStringFlags.Contains("juGoAut") && groceryQuest == null && this.CAS.Flags.Contains((FlagCodex.FlagID)8061) && this.CAS.Flags.Contains((FlagCodex.FlagID)8053))
+							else if (!this.xGameSessionData.hsActiveStringFlags.Contains("juGoAut") && groceryQuest == null && CAS.Flags.Contains((FlagCodex.FlagID)8061) && CAS.Flags.Contains((FlagCodex.FlagID)8053))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_GroceryRun;
 							}
@@ -1379,7 +1379,7 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.GhostShip_BartenderMixe)
 						{
-							Quests.Quest ghostQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering);
+							Quests.Quest ghostQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering);
 							if (ghostQuest != null)
 							{
 								if (ghostQuest.byCurrentObjectiveGroup == 1)
@@ -1387,21 +1387,21 @@ namespace SoG
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering;
 								}
 							}
-							else if ((ghostQuest = this.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3)) != null)
+							else if ((ghostQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3)) != null)
 							{
 								if (ghostQuest.byCurrentObjectiveGroup == 1 || ghostQuest.byCurrentObjectiveGroup == 3 || ghostQuest.byCurrentObjectiveGroup == 5 || ghostQuest.byCurrentObjectiveGroup == 7)
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3;
 								}
 							}
-							else if (this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering) && this.CAS.Flags.Contains((FlagCodex.FlagID)688))
+							else if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering) && CAS.Flags.Contains((FlagCodex.FlagID)688))
 							{
-								if (!this.CAS.Flags.Contains((FlagCodex.FlagID)677))
+								if (!CAS.Flags.Contains((FlagCodex.FlagID)677))
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3;
 								}
 							}
-							else if (this.CAS.Flags.Contains((FlagCodex.FlagID)676) && !this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering))
+							else if (CAS.Flags.Contains((FlagCodex.FlagID)676) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering;
 							}
@@ -1481,7 +1481,7 @@ namespace SoG
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._RogueLikeQuest_HalloweedPollenForGardener;
 							}
 						}
-						else if (!this.xGlobalData.WorldRelevantData.lenCompletedQuests.Contains(Quests.QuestCodex.QuestID._RogueLikeQuest_ButterflyCatcher) && !this.CAS.WorldRogueLikeData.denbyFlagRoomCountdown.ContainsKey((FlagCodex.FlagID)22045))
+						else if (!this.xGlobalData.WorldRelevantData.lenCompletedQuests.Contains(Quests.QuestCodex.QuestID._RogueLikeQuest_ButterflyCatcher) && !CAS.WorldRogueLikeData.denbyFlagRoomCountdown.ContainsKey((FlagCodex.FlagID)22045))
 						{
 							if (this.xGlobalData.WorldRelevantData.enActiveQuest == Quests.QuestCodex.QuestID._RogueLikeQuest_ButterflyCatcher)
 							{
@@ -1506,11 +1506,11 @@ namespace SoG
 					}
 					if (npc.enType == NPCCodex.NPCTypes.Halloween_Bishop && this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia)
 					{
-						if (this.CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.Got_Red_Haddock_Fish) && !this.CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.Second_Threshold_Red_Chef_Quest_Completed))
+						if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.Got_Red_Haddock_Fish) && !CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.Second_Threshold_Red_Chef_Quest_Completed))
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._RogueLikeQuest_HaddockRedFishQuest;
 						}
-						else if (!this.CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.Second_Threshold_Talked_To_Ocir_And_Ir) && this.CAS.LocalRogueLikeData.iEssence > 0)
+						else if (!CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.Second_Threshold_Talked_To_Ocir_And_Ir) && CAS.LocalRogueLikeData.iEssence > 0)
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._RogueLikeQuest_HaddockRedFishQuest;
 						}
@@ -1634,7 +1634,7 @@ namespace SoG
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._RogueLikeQuest_HaddockRedFishQuest;
 						}
-						else if (!this.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID.Owned_Five_Pets_Quest_Completed) && this.CAS.LocalRogueLikeData.IsOwnedPetsAtMaximum)
+						else if (!this.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID.Owned_Five_Pets_Quest_Completed) && CAS.LocalRogueLikeData.IsOwnedPetsAtMaximum)
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._RogueLikeQuest_HaddockRedFishQuest;
 						}
@@ -1693,7 +1693,7 @@ namespace SoG
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_MtBloom_SecondRequest;
 							}
-							else if (this.CAS.LocalRogueLikeData.xStats.iTotalGoldEarned >= 250000u && !this.xGlobalData.xLocalRoguelikeData.henActiveFlags.Contains(FlagCodex.FlagID.The_Thousand_Year_Ale_Quest))
+							else if (CAS.LocalRogueLikeData.xStats.iTotalGoldEarned >= 250000u && !this.xGlobalData.xLocalRoguelikeData.henActiveFlags.Contains(FlagCodex.FlagID.The_Thousand_Year_Ale_Quest))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_TaiMing_TreasureForAKing;
 							}

@@ -80,6 +80,47 @@ namespace SoG
         public Vector2 v2PathFindEnd = Vector2.Zero;
         public Vector2 v2DebufV2lolo = Vector2.Zero;
 
+        public System.Random _randomInLogic;
+        public delegate void PlayerDamageRecall(PlayerView xView, int iInDamage, byte byType);
+        public List<PlayerDamageRecall> lxCallOnPlayerDamage = new List<PlayerDamageRecall>();
+        public bool bDontRenderGUI = false;
+        public bool bExitingFromCrash = false;
+        public bool bLoadedWorldDebug = false;
+        public bool bLoadedCharDebug = false;
+        public int iMusicHasBeenRestarted = 0;
+
+        public int iFPS { get { return frameRate; } }
+        public bool InitLoadComplete { get { return xInitLoad.iPreLoadState >= 100; } }
+
+        public bool IsPaused()
+        {
+            return !_State_ShouldUpdateLogic();
+        }
+
+        /// <summary>Appends an error text to the file sFileName in sAppData.</summary>
+        public void OutputError(string sFileName, string sError)
+        {
+            try
+            {
+                if (!System.IO.Directory.Exists(sAppData))
+                    System.IO.Directory.CreateDirectory(sAppData);
+                System.IO.File.AppendAllText(sAppData + sFileName, DateTime.Now + " (" + sVersion + ") " + sErrorOutputAddon + Environment.NewLine + sError + Environment.NewLine + Environment.NewLine);
+            }
+            catch (System.IO.IOException) { }
+        }
+
+        public void OutputError(string sFileName, Exception e)
+        {
+            OutputError(sFileName, e.ToString());
+        }
+
+        /// <summary>Whether the drive holding sPath has at least iBytes free.</summary>
+        public bool _Saving_HasEnoughSpace(string sPath, long iBytes)
+        {
+            System.IO.DriveInfo xDrive = new System.IO.DriveInfo(System.IO.Path.GetPathRoot(System.IO.Path.GetFullPath(sPath)));
+            return xDrive.AvailableFreeSpace >= iBytes;
+        }
+
         public List<string> lsDebugMafosoMaster = new List<string>();
         public Dictionary<string, int> dsiDebugInts = new Dictionary<string, int>();
 

@@ -668,7 +668,7 @@ namespace SoG
             }
 
             //Bad End: Death
-            if (this.xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen && this.CAS.GameMode == StateMaster.GameModes.Story)
+            if (this.xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen && CAS.GameMode == StateMaster.GameModes.Story)
             {
                 this.xSoundSystem.StopSong(30);
                 this.xStateMaster.enPlayingState = StateMaster.GameplayStates.Playing;

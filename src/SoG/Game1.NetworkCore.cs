@@ -313,6 +313,7 @@ namespace SoG
         #region Update
         public void _Network_Update()
         {
+            __Network_AutoConnectAtStartup();
             if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
             {
                 _Network_UpdateServerNetworkView();
@@ -321,6 +322,25 @@ namespace SoG
             {
                 __Network_UpdateClientNetworkView();
             }
+        }
+
+        /// <summary>
+        /// With -connect, the top menu opens the join-by-address page with that address filled in;
+        /// the page connects to it as if Enter were pressed.
+        /// </summary>
+        private void __Network_AutoConnectAtStartup()
+        {
+            GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
+            if (xNetworkInfo.xClientHelper.sAutoConnectAtStartup == "" || xStateMaster.enGameState != StateMaster.GameStates.MainMenu
+                || xMenu.enMenuLevel != GlobalData.MainMenu.MenuLevel.TopMenu || xMenu.enTargetMenuLevel != GlobalData.MainMenu.MenuLevel.Null)
+            {
+                return;
+            }
+            xMenu.Transition(GlobalData.MainMenu.MenuLevel.ClientEnterIP);
+            xMenu.enClientJoinLevel = GlobalData.MainMenu.ClientJoinLevel.ClientEnterIP;
+            xTextInputMaster.lxActiveInputs["ClientInput"] = new TextInput(20);
+            xTextInputMaster.lxActiveInputs["ClientInput"].sInput = xNetworkInfo.xClientHelper.sAutoConnectAtStartup;
+            xMenu.iMultiplayerSetPasswordSelection = 0;
         }
 
         /// <summary>

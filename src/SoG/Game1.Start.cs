@@ -76,13 +76,7 @@ namespace SoG
             if (iCrashReportCooldown > 0)
                 return;
             iCrashReportCooldown = 300;
-            try
-            {
-                if (!Directory.Exists(sAppData))
-                    Directory.CreateDirectory(sAppData);
-                File.AppendAllText(sAppData + "errorlog.txt", DateTime.Now + " (" + sVersion + ") " + sErrorOutputAddon + Environment.NewLine + exceptionFatalError + Environment.NewLine + Environment.NewLine);
-            }
-            catch (IOException) { }
+            OutputError("ErrorLog.txt", exceptionFatalError.ToString());
         }
 
         void graphics_DeviceReset(object sender, EventArgs e)

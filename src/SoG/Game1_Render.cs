@@ -24,7 +24,7 @@ namespace SoG
             // order left, up, right maps to inventory indices 1, 0, 2. The detail panel below uses
             // the same mapping, so the two must change together.
             Color color = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 0) ? white : gray;
-            Inventory.EquippedPotion lepPotion = this.CAS.LocalPlayer.xInventory.lxEquippedPotions[1];
+            Inventory.EquippedPotion lepPotion = CAS.LocalPlayer.xInventory.lxEquippedPotions[1];
             Texture2D iconPotionSmall;
             int num = 40;
             // Pulse strength for the selected slot's arrow over a 40-update cycle. The value rises
@@ -42,7 +42,7 @@ namespace SoG
             this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowLeft, new Vector2(245f, 95f), null, color * fAlpha);
             // The left slot needs at least two unlocked potion slots. That matches its inventory
             // index 1, just as the up slot needs one and the right slot needs three.
-            if (this.CAS.LocalPlayer.xInventory.iMaxPotions < 2)
+            if (CAS.LocalPlayer.xInventory.iMaxPotions < 2)
             {
                 texture = ShopMenu.txPotionAssign_Lock;
             }
@@ -78,9 +78,9 @@ namespace SoG
                 this.spriteBatch.Draw(iconPotionSmall, new Vector2(278f, 110f) + new Vector2(12f, 10f), null, color * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
             }
             color = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 1) ? white : gray;
-            lepPotion = this.CAS.LocalPlayer.xInventory.lxEquippedPotions[0];
+            lepPotion = CAS.LocalPlayer.xInventory.lxEquippedPotions[0];
             this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowUp, new Vector2(314f, 81f), null, color * fAlpha);
-            if (this.CAS.LocalPlayer.xInventory.iMaxPotions < 1)
+            if (CAS.LocalPlayer.xInventory.iMaxPotions < 1)
             {
                 texture = ShopMenu.txPotionAssign_Lock;
             }
@@ -107,9 +107,9 @@ namespace SoG
                 this.spriteBatch.Draw(iconPotionSmall, new Vector2(330f, 110f) + new Vector2(12f, 10f), null, color * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
             }
             color = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 2) ? white : gray;
-            lepPotion = this.CAS.LocalPlayer.xInventory.lxEquippedPotions[2];
+            lepPotion = CAS.LocalPlayer.xInventory.lxEquippedPotions[2];
             this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowRight, new Vector2(369f, 95f), null, color * fAlpha);
-            if (this.CAS.LocalPlayer.xInventory.iMaxPotions < 3)
+            if (CAS.LocalPlayer.xInventory.iMaxPotions < 3)
             {
                 texture = ShopMenu.txPotionAssign_Lock;
             }
@@ -180,11 +180,11 @@ namespace SoG
             // order matters, because the lock test guards the slot as locked before the equipped
             // lookup is reached. With focus on the grid, the panel describes the potion under the
             // cursor.
-            if (!this.xShopMenu.bInContentWindow && (index >= this.CAS.LocalPlayer.xInventory.iMaxPotions))
+            if (!this.xShopMenu.bInContentWindow && (index >= CAS.LocalPlayer.xInventory.iMaxPotions))
             {
                 this._InGameMenu_RenderItemDetails(fScale, fAlpha, Color.White, ItemCodex.ItemTypes._PotionType_LOCKED, -new Vector2(85f, 11f), true, false);
             }
-            else if (!this.xShopMenu.bInContentWindow && (this.CAS.LocalPlayer.xInventory.lxEquippedPotions[index].enType == ItemCodex.ItemTypes.Null))
+            else if (!this.xShopMenu.bInContentWindow && (CAS.LocalPlayer.xInventory.lxEquippedPotions[index].enType == ItemCodex.ItemTypes.Null))
             {
                 this._InGameMenu_RenderItemDetails(fScale, fAlpha, Color.White, ItemCodex.ItemTypes._PotionType_EMPTY, -new Vector2(85f, 11f), true, false);
             }

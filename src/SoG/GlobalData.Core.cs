@@ -133,7 +133,11 @@ namespace SoG
             {
                 public class PatchNotes
                 {
-                    public string sPatchName;
+                    public string sPatchName = "";
+                    public string sShortDescription = "";
+                    public List<string> lsAdditions = new List<string>();
+                    public List<string> lsChanges = new List<string>();
+                    public List<string> lsBugFixes = new List<string>();
                 }
 
                 public static List<PatchNotes> lxNotes = new List<PatchNotes>();
@@ -221,6 +225,7 @@ namespace SoG
             {
                 public List<RogueLikePersistentData.HighScoreEntry> lxEntries;
                 public int iFirstRank;
+                public int iEntries { get { return lxEntries.Count; } }
 
                 public HighScorePage(List<RogueLikePersistentData.HighScoreEntry> lxEntries)
                 {
@@ -511,7 +516,7 @@ namespace SoG
         public class RogueLikePersistentData
         {
             /// <summary>Totals over all arcade runs.</summary>
-            public class RogueLikeStats
+            public class Stats
             {
                 public int iRoundsPlayed;
                 public int iFloorsCleared;
@@ -573,13 +578,41 @@ namespace SoG
                 }
             }
 
-            /// <summary>One line of the local high score list.</summary>
+            /// <summary>Facts about a run kept next to its score, used to judge whether the score is believable.</summary>
+            public class HighScoreMetaData
+            {
+                public int chk_scoreChecksum;
+                public byte byMemoryEditSuspected;
+                public byte byMemoryEditSuspectedPart2;
+                public byte byAllocatedSkillpoints;
+                public byte byFloorSRanks;
+                public byte byRoomSRanks;
+                public ushort ui16EnemiesKilled;
+                public ushort ui16ScoreTriggers;
+                public ushort ui16ShortenedSeed;
+                public uint ui32TimePlayed;
+                public int iArrowsFiredTemp;
+                public int iArrowsPickedUp;
+                public bool bMultiplayerCheatMessageReceived;
+            }
+
+            /// <summary>One line of a high score list.</summary>
             public class HighScoreEntry
             {
                 public string sCharacterName;
                 public int iScore;
                 public int iFloorProgress;
+                public int iPlacement;
+                /// <summary>0 for an entry of the global list; other values mark friends' and the local player's entries.</summary>
+                public byte byFriendOrLocal;
+                public ulong iSteamUGC;
+                public SpellCodex.SpellTypes enMainSpell;
+                public SpellCodex.SpellTypes enSecondarySpell;
+                public HighScoreMetaData xMetaData = new HighScoreMetaData();
                 public MainMenu.CharacterDisplay xDisplay;
+                public Texture2D txName;
+                public Texture2D txScore;
+                public Texture2D txFloor;
 
                 public HighScoreEntry(string sCharacterName, int iScore, int iFloorProgress)
                 {
@@ -601,7 +634,7 @@ namespace SoG
                 }
             }
 
-            public RogueLikeStats xStats = new RogueLikeStats();
+            public Stats xStats = new Stats();
             public List<HighScoreEntry> lxHighScoreEntries = new List<HighScoreEntry>();
             public MainMenu.CharacterDisplay xSavedDisplay;
             public Quests.Quest xSavedQuestInstance;

@@ -1,5 +1,13 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+
 namespace SoG
 {
+    /// <summary>
+    /// An item lying in the world (drops, coins, orbs). It flies in an arc along v2TravelDir when
+    /// spawned, lands, and can then be picked up; with xForcedGravityToPlayer set it is pulled to
+    /// that player.
+    /// </summary>
     public class Item : IEntity
     {
         public enum ItemInstanceType
@@ -7,6 +15,84 @@ namespace SoG
             Interactable,
             Coin,
             Orb,
+        }
+
+        public static ushort iIDPool;
+
+        /// <summary>Frames an item spends in the air after it is spawned.</summary>
+        public const int iFlightFrames = 30;
+
+        public ushort iID;
+        public ItemCodex.ItemTypes enType;
+        public ItemInstanceType enInstanceType = ItemInstanceType.Interactable;
+        public string sFullName = "";
+
+        public ItemRenderComponent xRenderComponent;
+        public AnimatedRenderComponent xAnimatedRenderComponent;
+        public StaticRenderComponent xShadowComponent;
+        public CollisionComponent xCollisionComponent = new CollisionComponent();
+        public IEffect xRareEffectBack;
+        public IEffect xRareEffectFront;
+        public IEffect xRareEffectGround;
+
+        public Vector2 v2TravelDir;
+        public float fTargetYOffset;
+        public float fRotationSpeed;
+        public int iFrameCount;
+
+        public bool bTakeAble;
+        public bool bGiveToServer;
+        public bool bItemWasDropped;
+        public bool bReducedPickupRange;
+        public bool bMakeCoinSound;
+        public int iDenyGravity;
+        public int iDenyPickup;
+        public PlayerView xForcedGravityToPlayer;
+        public List<PlayerView> lxCantPickUp = new List<PlayerView>();
+        public int iClearCantPickUpListIn;
+
+        public Item()
+        {
+            this.enEntityType = EntityType.Item;
+            this.xRenderComponent = new ItemRenderComponent(this.xTransform);
+        }
+
+        /// <summary>Advances the flight arc, the timers and the pull towards a forced player by one frame.</summary>
+        public void UpdatePosition()
+        {
+            if (iDenyPickup > 0)
+                iDenyPickup--;
+            if (iClearCantPickUpListIn > 0 && --iClearCantPickUpListIn == 0)
+                lxCantPickUp.Clear();
+            if (iDenyGravity > 0)
+                iDenyGravity--;
+
+            if (iFrameCount < iFlightFrames)
+            {
+                iFrameCount++;
+                xTransform.v2Pos += v2TravelDir;
+                float fProgress = iFrameCount / (float)iFlightFrames;
+                float fLift = 4f * fTargetYOffset * fProgress * (1f - fProgress);
+                xRenderComponent.v2OffsetRenderPos.Y = -fLift;
+                xRenderComponent.fRotation += fRotationSpeed;
+                if (iFrameCount == iFlightFrames)
+                {
+                    xRenderComponent.v2OffsetRenderPos.Y = 0f;
+                    xRenderComponent.fRotation = 0f;
+                    v2TravelDir = Vector2.Zero;
+                    bTakeAble = true;
+                }
+            }
+            else if (xForcedGravityToPlayer != null && iDenyGravity == 0 && xForcedGravityToPlayer.xEntity != null)
+            {
+                Vector2 v2Diff = xForcedGravityToPlayer.xEntity.xTransform.v2Pos - xTransform.v2Pos;
+                float fDist = v2Diff.Length();
+                if (fDist > 0f)
+                    xTransform.v2Pos += v2Diff / fDist * System.Math.Min(fDist, 6f);
+            }
+
+            if (xAnimatedRenderComponent != null)
+                xAnimatedRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
         }
     }
 }

@@ -41,7 +41,7 @@ namespace SoG
             public ReverbSetting enReverbSetting;
             public Color cOverlayColor = Color.White;
 
-            public LevelPartition(Rectangle recPhysicalArea, bool bLowMusicVolume, ReverbSetting enReverbSetting)
+            public LevelPartition(Rectangle recPhysicalArea, bool bLowMusicVolume = false, ReverbSetting enReverbSetting = ReverbSetting.Normal)
             {
                 this.recPhysicalArea = recPhysicalArea;
                 this.bLowMusicVolume = bLowMusicVolume;

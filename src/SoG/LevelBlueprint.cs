@@ -411,7 +411,7 @@ namespace SoG
 			/// </summary>
 			public int iColliderLayers; // what collider layers this object should spawn with
 
-			public LevelObjectBlueprint(StaticObject p_enObject, Vector2 p_v2Position, bool p_bCreateCollider)
+			public LevelObjectBlueprint(StaticObject p_enObject, Vector2 p_v2Position, bool p_bCreateCollider = true)
 			{
 				this.enObject = p_enObject;
 				this.v2Position = p_v2Position;

@@ -251,7 +251,7 @@ namespace SoG
         {
             // The skill needs a one-handed weapon in the buffer slot. Without one, the charge
             // aborts before any effect is created.
-            if (xOwnerView.xEquipment.xBufferWeapon != null && xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory == ItemCodex.WeaponCategory.OneHanded)
+            if (xOwnerView.xEquipment.xBufferWeapon != null && xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory == WeaponInfo.WeaponCategory.OneHanded)
             {
                 Program.GetTheGame().xWeaponAssetLibrary.SetPRCWeapon(xOwnerView.xEntity.xRenderComponent, xOwnerView.xEquipment.DisplayWeapon.enItemType);
                 xOwnerView.xEquipment.xWeapon = xOwnerView.xEquipment.xBufferWeapon;

@@ -233,7 +233,7 @@ namespace SoG
             // The charge needs a one-handed weapon buffered. Otherwise it aborts before any effect
             // or animation is created.
             if (xOwnerView.xEquipment.xBufferWeapon == null ||
-                xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.WeaponCategory.OneHanded) //aborting cast
+                xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded) //aborting cast
             {
                 Abort(); return;
             }

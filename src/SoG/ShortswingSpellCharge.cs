@@ -465,7 +465,7 @@ namespace SoG
             {
                 // The skill needs a one-handed weapon in the buffer slot. Otherwise the host or
                 // server aborts before any animation or effect is set up.
-                if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.WeaponCategory.OneHand)
+                if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
                 {
                     this.Abort(); return;
                 }

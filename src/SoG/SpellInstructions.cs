@@ -13,6 +13,16 @@ namespace SoG
     }
 
     /// <summary>
+    /// Instructions the server sends to the clients of a spell charge: release it, or take the
+    /// charge level in the first parameter.
+    /// </summary>
+    public enum SpellInstructionsFromServer : byte
+    {
+        Execute = 1,
+        Level = 2
+    }
+
+    /// <summary>
     /// Requests a client sends for a targeted spell charge.
     /// </summary>
     public enum SpellInstructionsFromClient : byte

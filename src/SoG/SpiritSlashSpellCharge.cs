@@ -217,7 +217,7 @@ namespace SoG
         public override void Enter(PlayerView xOwnerView)
         {
             // Charging without a one-handed weapon aborts before any effects are created.
-            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.WeaponCategory.OneHandedMele)
+            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 Abort();
                 return;

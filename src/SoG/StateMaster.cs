@@ -75,6 +75,9 @@ namespace SoG
         /// </summary>
         public uint iInGameFrameUpdates;
 
+        /// <summary>Frames left of a hit-stop pause, during which game logic is held.</summary>
+        public int iPauseFor;
+
         /// <summary>
         /// These are static, so their values are shared by every StateMaster instance.
         /// </summary>

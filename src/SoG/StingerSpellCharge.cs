@@ -290,7 +290,7 @@ namespace SoG
 
         if( xOwnerView.xEquipment.xBufferWeapon == null
               || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory !=
-                 Item.WeaponCategory.OneHandedWeapon )
+                 WeaponInfo.WeaponCategory.OneHanded )
         {
           Abort();
           return;

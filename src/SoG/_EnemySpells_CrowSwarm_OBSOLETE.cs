@@ -104,7 +104,7 @@ namespace SoG
         /// Float layout: [0],[1] centre point, [2] start rotation in radians, [3] random seed, [4]
         /// startup ticks. Seeding from the message keeps re-aim targets identical on every peer.
         /// </summary>
-        public override void Init(NetIncomingMessage msg, params float[] p_afInitFloats)
+        public override void Init(InMessage msg, params float[] p_afInitFloats)
         {
             fStartRotation = p_afInitFloats[2];
             localRand = new Random((int)p_afInitFloats[3]);

@@ -112,7 +112,7 @@ namespace SoG
                 byte byDir = this.xRenderComponent.GetCurrentAnimation().byAnimationDirection;
                 Vector2 v2Treshold = new Vector2(50, 68); //Treshold
                 Vector2 v2EffectOffsets = new Vector2(-2, -30); //Effect Owner Offset
-                if (byDir == (byte)Direction.Up)
+                if (byDir == (byte)FacingDirection.Up)
                 {
                     lv2SmokePositions = new List<Vector2>()
                     {
@@ -135,7 +135,7 @@ namespace SoG
                         new Vector2(70, 57)
                     };
                 }
-                else if (byDir == (byte)Direction.Right)
+                else if (byDir == (byte)FacingDirection.Right)
                 {
                     v2EffectOffsets = new Vector2(50, 2); //Effect Owner Offset
                     lv2SmokePositions = new List<Vector2>()
@@ -161,7 +161,7 @@ namespace SoG
                         new Vector2(63, 73)
                     };
                 }
-                else if (byDir == (byte)Direction.Down)
+                else if (byDir == (byte)FacingDirection.Down)
                 {
                     v2EffectOffsets = new Vector2(-3, 30); //Effect Owner Offset
                     lv2SmokePositions = new List<Vector2>()
@@ -185,7 +185,7 @@ namespace SoG
                         new Vector2(64, 78)
                     };
                 }
-                else if (byDir == (byte)Direction.Left)
+                else if (byDir == (byte)FacingDirection.Left)
                 {
                     v2EffectOffsets = new Vector2(-50, 2); //Effect Owner Offset
                     lv2SmokePositions = new List<Vector2>()
@@ -277,7 +277,7 @@ namespace SoG
                 SortedAnimated xEffectC = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos,
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailHole));
                 // The hole effect has a mirrored animation at index 1 for the left-facing tail.
-                if (this.xRenderComponent.GetCurrentAnimation().byAnimationDirection == (byte)Direction.Left)
+                if (this.xRenderComponent.GetCurrentAnimation().byAnimationDirection == (byte)FacingDirection.Left)
                 {
                     xEffectC.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
                 }
@@ -428,9 +428,9 @@ namespace SoG
             Vector2 v2PositionOffset;
             // Horizontal sweeps use a wide 75 by 28 box offset 40 sideways; vertical ones use 31
             // by 50 offset 25 up or down.
-            if (byChosenDir == (byte)Direction.Right || byChosenDir == (byte)Direction.Left)
+            if (byChosenDir == (byte)FacingDirection.Right || byChosenDir == (byte)FacingDirection.Left)
             {
-                if (byChosenDir == (byte)Direction.Right)
+                if (byChosenDir == (byte)FacingDirection.Right)
                 {
                     v2PositionOffset = new Vector2(40, 4 * -1); //Vertical and horizontal
                 }
@@ -442,7 +442,7 @@ namespace SoG
             }
             else
             {
-                if (byChosenDir == (byte)Direction.Up)
+                if (byChosenDir == (byte)FacingDirection.Up)
                 {
                     v2PositionOffset = new Vector2(0, -25); //Vertical and horizontal
                 }
@@ -591,18 +591,18 @@ namespace SoG
                 Vector2 v2ColliderPosiiton = this.xAttackPhasePlayer.lxCurrentColliders[0].WorldPosition; //Good approx. for circle room, will still hit the end before treshold really
                 byte byDir = this.xRenderComponent.GetCurrentAnimation().byAnimationDirection;
                 Vector2 v2Treshold = new Vector2(50, 68); //Treshold
-                if (byDir == (byte)Direction.Left)
+                if (byDir == (byte)FacingDirection.Left)
                 {
                     v2Treshold.X = v2Treshold.X * -1;
                 }
                 // Base coordinate where the sweep begins per direction; counter 1 plus 54 first
                 // reaches the Right offset at X 55.
                 int iB = 54;
-                if (byDir == (byte)Direction.Up)
+                if (byDir == (byte)FacingDirection.Up)
                 {
                     iB = 60;
                 }
-                else if (byDir == (byte)Direction.Down)
+                else if (byDir == (byte)FacingDirection.Down)
                 {
                     iB = 80;
                 }
@@ -612,23 +612,23 @@ namespace SoG
                     foreach (Vector2 v2SmokeIndexOffset in this.lv2SavedSmokePositions)
                     {
                         bool bSmokeNow = false;
-                        if (byDir == (byte)Direction.Right && v2SmokeIndexOffset.X == this.iSmokeSpawnCounter + iB)
+                        if (byDir == (byte)FacingDirection.Right && v2SmokeIndexOffset.X == this.iSmokeSpawnCounter + iB)
                         {
                             bSmokeNow = true;
                         }
                         // Left offsets were stored mirrored, so negating X matches them with the
                         // same positive sweep as Right.
-                        if (byDir == (byte)Direction.Left && -v2SmokeIndexOffset.X == this.iSmokeSpawnCounter + iB)
+                        if (byDir == (byte)FacingDirection.Left && -v2SmokeIndexOffset.X == this.iSmokeSpawnCounter + iB)
                         {
                             bSmokeNow = true;
                         }
                         // Upward tails sweep Y downward from 60, since their offsets run from Y 57
                         // toward 17.
-                        if (byDir == (byte)Direction.Up && v2SmokeIndexOffset.Y == iB - this.iSmokeSpawnCounter)
+                        if (byDir == (byte)FacingDirection.Up && v2SmokeIndexOffset.Y == iB - this.iSmokeSpawnCounter)
                         {
                             bSmokeNow = true;
                         }
-                        if (byDir == (byte)Direction.Down && v2SmokeIndexOffset.Y == this.iSmokeSpawnCounter + iB)
+                        if (byDir == (byte)FacingDirection.Down && v2SmokeIndexOffset.Y == this.iSmokeSpawnCounter + iB)
                         {
                             bSmokeNow = true;
                         }
@@ -648,7 +648,7 @@ namespace SoG
                             Vector2 v2Mod2 = Utility.Normalize(v2EffectPos - v2ColliderPosiiton);
 
                             int iVerticalPush = 4;
-                            if (byDir == (byte)Direction.Up) //Fix intersection
+                            if (byDir == (byte)FacingDirection.Up) //Fix intersection
                             {
                                 iVerticalPush = 2;
                             }
@@ -660,7 +660,7 @@ namespace SoG
                             SortedAnimated secondEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, 
                                 SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailWhipSplash));
 
-                            if (byDir == (byte)Direction.Left || byDir == (byte)Direction.Right)
+                            if (byDir == (byte)FacingDirection.Left || byDir == (byte)FacingDirection.Right)
                             {
                                 // Splashes above the tail's position are tinted grey on horizontal
                                 // sweeps.

@@ -16,7 +16,7 @@ namespace SoG
             iSPCost = (int)(xSpellCharge.liSPCosts[0] * xSpellCharge.GetCostMod(xView));
             // The weapon check comes before the mana check, so a player without a one-handed
             // weapon is told that first, not about low SP.
-            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.WeaponCategory.OneHandedMele)
+            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 return PrereqConditionsMet.NotEligible_NeedOneHand;
             }
@@ -29,7 +29,7 @@ namespace SoG
 
         public override PrereqConditionsMet TryActivate()
         {
-            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.WeaponCategory.OneHandedMele)
+            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 return PrereqConditionsMet.NotEligible_NeedOneHand;
             }

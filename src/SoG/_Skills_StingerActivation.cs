@@ -20,7 +20,7 @@ namespace SoG
             stingerCostChaser.AdjustBaseCosts(xView);
             iSPCost = (int)((float)stingerCostChaser.liSPCosts[0] * stingerCostChaser.GetCostMod(xView));
 
-            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.ItemCategory.OneHanded)
+            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 return ISpellActivation.PrereqConditionsMet.NotEligible_NeedOneHand;
             }
@@ -33,7 +33,7 @@ namespace SoG
 
         public override ISpellActivation.PrereqConditionsMet TryActivate()
         {
-            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.ItemCategory.OneHanded)
+            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 return ISpellActivation.PrereqConditionsMet.NotEligible_NeedOneHand;
             }

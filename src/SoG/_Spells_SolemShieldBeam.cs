@@ -103,7 +103,7 @@ namespace SoG
             {
                 for (int j = 0; j < 10; j++)
                 {
-                    _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(ZALDETOR.RandomInVisual) * 0.2f, 12)));
+                    _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.2f, 12)));
 
                     // Rendering
                     if (xSpellOwner != null)
@@ -155,7 +155,7 @@ namespace SoG
             // end.
             if (iCounter % 1 == 0 && iCounter < iLaserBlastTime - 8)
             {
-                _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(ZALDETOR.RandomInVisual) * 0.2f, 12)));
+                _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.2f, 12)));
 
                 // Rendering
                 if (xSpellOwner != null)
@@ -166,7 +166,7 @@ namespace SoG
 
             // The hit phase is registered on frame 1 and never on clients, so damage is decided
             // only by the server or host.
-            if (iCounter == 1 && ZALDETOR.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
+            if (iCounter == 1 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
                 xAttackPhaseEnemy.RegisterCurrent();
             }
@@ -182,21 +182,21 @@ namespace SoG
         
         public void CreateLaserEndExplosion(Vector2 v2Pos)
         {
-            Animation xAnim = new Animation(0, 1, ZALDETOR.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Laser/Impact"), new Vector2(11, 39), 4, 4, 23, 40, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-            xAnim.fInnateTimeWarp = 1.05f - (float)(ZALDETOR.RandomInVisual.NextDouble() * 0.4f);
+            Animation xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Laser/Impact"), new Vector2(11, 39), 4, 4, 23, 40, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
+            xAnim.fInnateTimeWarp = 1.05f - (float)(CAS.RandomInVisual.NextDouble() * 0.4f);
             SortedAnimated xAnimEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
             xAnimEffect.xRenderComponent.fVirtualHeight = delRender.fVirtualHeight;
 
             // Camera shake depends only on distance to the local player: under 75 units gives
             // strength 20, under 125 gives 15, and beyond that there is no shake.
-            if (Vector2.Distance(ZALDETOR.LocalPlayer.xEntity.xTransform.v2Pos, v2Pos) < 75)
+            if (Vector2.Distance(CAS.LocalPlayer.xEntity.xTransform.v2Pos, v2Pos) < 75)
             {
-                ZALDETOR.Camera.SetShake(20);
+                CAS.Camera.SetShake(20);
             }
 
-            else if (Vector2.Distance(ZALDETOR.LocalPlayer.xEntity.xTransform.v2Pos, v2Pos) < 125)
+            else if (Vector2.Distance(CAS.LocalPlayer.xEntity.xTransform.v2Pos, v2Pos) < 125)
             {
-                ZALDETOR.Camera.SetShake(15);
+                CAS.Camera.SetShake(15);
             }
         }
 

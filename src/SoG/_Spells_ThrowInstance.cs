@@ -9,6 +9,25 @@ namespace SoG
 {
     public class _Spells_ThrowInstance : ISpellInstance
     {
+        /// <summary>
+        /// Instructions between server and clients for a thrown weapon.
+        /// </summary>
+        public enum InstructionSet : byte
+        {
+            SendThrowThisFarNoMore,
+            RequestPickUp,
+            RequestTo_EnterReturnCharge,
+            WillEnterReturnCharge,
+            RequestTo_ExitReturnCharge,
+            WillExitReturnCharge,
+            ThrowPickedUpRemotely,
+            ReturnDone,
+            InterruptThrow,
+            MultiUsage_CharacterOnlyEffects,
+            MultiUsage_CharacterOnlyEffects2,
+            MultiUsage_CharacterOnlyEffects3,
+        }
+
         public AttackPhase xAttackPhaseEnemy;
         public AttackPhase xAttackPhaseEnvironment;
         public SortedAnimated xThrowMidAir;

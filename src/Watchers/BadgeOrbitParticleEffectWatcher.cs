@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SoG.Targetables;
-using SoG.Watchers;
+using Watchers;
 using SoG.StatusEffects;
 using SoG.EnemyNodes;
 using SoG.Extensions;

@@ -3,7 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
 using System.Collections.Generic;
-using SoG.Trophies;
+using static SoG.Trophies;
 namespace Watchers
 {
 /// <summary>

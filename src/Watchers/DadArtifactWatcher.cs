@@ -18,7 +18,7 @@ namespace Watchers
         public StaticRenderComponent rcShadow;
         public float fShadowBaseSize;
 
-        public NPC xDad;
+        public Enemy xDad;
 
         public int iCounter;
 
@@ -28,7 +28,32 @@ namespace Watchers
 
         public float fBaseYTarget;
 
-        public DadArtifactWatcher(NPC xDad, AnimatedRenderComponent xArtifactRC, float fBaseYTarget, List<int> liTargetYs, StaticRenderComponent rcShadow = null, float fShadowBaseSize = 1f)
+        public Vector2 v2DefaultOffset;
+
+        public float fSpeedFactor = 0.05f;
+
+        public bool bBobbing = true;
+
+        public bool bAutoCreateTrails = true;
+
+        public bool bMatchDadMovementsPerfectly;
+
+        public Vector2 v2ShakeAdd;
+
+        public int iFreezeFor;
+
+        public Vector2 MovementDirection;
+
+        private Vector2 v2LastShake;
+
+        private Vector2 v2LastDadPos;
+
+        public Vector2 RenderedPosition
+        {
+            get { return this.xArc.xTransform.v2Pos + this.xArc.v2OffsetRenderPos; }
+        }
+
+        public DadArtifactWatcher(Enemy xDad, AnimatedRenderComponent xArtifactRC, float fBaseYTarget, List<int> liTargetYs, StaticRenderComponent rcShadow = null, float fShadowBaseSize = 1f)
         {
             this.xDad = xDad;
             this.xArc = xArtifactRC;
@@ -36,10 +61,16 @@ namespace Watchers
             this.rcShadow = rcShadow;
             this.fShadowBaseSize = fShadowBaseSize;
             this.fBaseYTarget = fBaseYTarget;
+            this.v2LastDadPos = xDad.xTransform.v2Pos;
         }
 
         public override void Update()
         {
+            if (this.iFreezeFor > 0)
+            {
+                this.iFreezeFor--;
+                return;
+            }
             this.iCounter += 1;
             // Each target height is held for four frames; an empty list would divide by zero.
             int iFrame = (this.iCounter / 4) % this.liTargetYs.Count;
@@ -51,7 +82,7 @@ namespace Watchers
             if (this.fOverrideYTarget != 0) fYTarget = this.fOverrideYTarget;
 
             // Moves 5% of the remaining distance each frame, easing in rather than snapping.
-            this.xArc.v2OffsetRenderPos.Y = MathHelper.Lerp(this.xArc.v2OffsetRenderPos.Y, fYTarget, 0.05f);
+            if (this.bBobbing) this.xArc.v2OffsetRenderPos.Y = MathHelper.Lerp(this.xArc.v2OffsetRenderPos.Y, fYTarget, 0.05f);
 
             if (this.rcShadow != null)
             {
@@ -63,10 +94,16 @@ namespace Watchers
 
             // Ghost images are spawned every third frame while the artifact lags over 30 pixels
             // behind.
-            if (Vector2.Distance(this.xArc.xTransform.v2Pos, this.xDad.xTransform.v2Pos + v2CurrentOffsetFromDad) > 30 && this.iCounter % 3 == 0)
+            if (Vector2.Distance(this.xArc.xTransform.v2Pos, this.xDad.xTransform.v2Pos + v2CurrentOffsetFromDad) > 30 && this.iCounter % 3 == 0 && this.bAutoCreateTrails)
                 Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xArc.xTransform.v2Pos, this.xArc));
 
-            this.xArc.xTransform.v2Pos = Vector2.Lerp(this.xArc.xTransform.v2Pos, xDad.xTransform.v2Pos + this.v2CurrentOffsetFromDad, 0.05f);
+            Vector2 v2Pos = this.xArc.xTransform.v2Pos - this.v2LastShake;
+            if (this.bMatchDadMovementsPerfectly) v2Pos += xDad.xTransform.v2Pos - this.v2LastDadPos;
+            Vector2 v2NewPos = Vector2.Lerp(v2Pos, xDad.xTransform.v2Pos + this.v2CurrentOffsetFromDad, this.fSpeedFactor);
+            if (v2NewPos != v2Pos) this.MovementDirection = Vector2.Normalize(v2NewPos - v2Pos);
+            this.xArc.xTransform.v2Pos = v2NewPos + this.v2ShakeAdd;
+            this.v2LastShake = this.v2ShakeAdd;
+            this.v2LastDadPos = xDad.xTransform.v2Pos;
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SoG;
 using Microsoft.Xna.Framework;
-using SoG.SoundSystem;
+using static SoG.SoundSystem;
 
 namespace Watchers
 {

@@ -1,0 +1,37 @@
+using System;
+
+namespace SoG
+{
+    public partial class CutsceneLibrary
+    {
+        /// <summary>
+        /// Hands the ID to the region builder that holds its scene: Desert scenes to the Desert
+        /// builder, end-game scenes to the end-game builder. An ID no builder holds throws, as the
+        /// builders themselves do.
+        /// </summary>
+        public static Cutscene GetCutscene(CutsceneID enID)
+        {
+            string sName = enID.ToString();
+            if (sName.Contains("_Desert_"))
+                return Program.game._CutsceneMaster_GetCutsceneOfRegion_Desert(enID);
+            if (sName.Contains("_EndGame_"))
+                return Program.game._CutsceneMaster_GetCutsceneOfRegion_EndGame(enID);
+            throw new Exception("No cutscene is built for " + sName);
+        }
+
+        /// <summary>
+        /// A scene that does nothing but finish the special objective on release and then enter
+        /// the given world dialogue.
+        /// </summary>
+        public static Cutscene GetQuestObjectiveCutscene(Quests.Objective_SpecialObjective.UniqueID enObjective, string sDialogue)
+        {
+            Cutscene cs = new Cutscene();
+            cs.iEndFrame = 1;
+            cs.bRemoveAllMonsters = false;
+            cs.sEnterDialogueOnEnd = sDialogue;
+            cs.AddReleaseEvent(new CutsceneEvents.QuestSpecialObjective(enObjective));
+            cs.AddReleaseEvent(new CutsceneEvents.CheckForQuestsEvent());
+            return cs;
+        }
+    }
+}

@@ -1,0 +1,153 @@
+using System;
+using Microsoft.Xna.Framework;
+
+namespace SoG
+{
+    public partial class Game1 : Microsoft.Xna.Framework.Game
+    {
+        /// <summary>Called once when the startup loading is done: the game opens on the main menu.</summary>
+        public void _State_OnStartup()
+        {
+            xStateMaster.enGameState = StateMaster.GameStates.MainMenu;
+            xGlobalData.xMainMenuData.enMenuLevel = GlobalData.MainMenu.MenuLevel.PreMenu;
+            xGlobalData.xMainMenuData.iPreMenuCounter = 0;
+        }
+
+        /// <summary>
+        /// Game logic is held while a hit-stop pause counts down, and while a menu that pauses the
+        /// game is open in a game without other players.
+        /// </summary>
+        public bool _State_ShouldUpdateLogic()
+        {
+            if (xStateMaster.iPauseFor > 0)
+                return false;
+            if (dixPlayers.Count <= 1)
+            {
+                if (xGenericMenu != null && xGenericMenu.bInMenu && xGenericMenu.bPauseIfPossible)
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>Per-frame upkeep of the in-game state.</summary>
+        public void _State_Update()
+        {
+            if (xStateMaster.iPauseFor > 0)
+                xStateMaster.iPauseFor--;
+        }
+
+        /// <summary>
+        /// Reads this frame's input and hands it to whatever holds it: something that has taken
+        /// the input (xStolenInput), an open generic menu, or else the local player's controls.
+        /// </summary>
+        public void _IngameInput_Handling()
+        {
+            xInput_Game.Update();
+            xInput_Menu.Update();
+            if (xStolenInput != null)
+            {
+                xStolenInput.ProcessInput(xInput_Game, xInput_Menu);
+                return;
+            }
+            if (xGenericMenu != null && xGenericMenu.bInMenu)
+            {
+                xGenericMenu.Interface(xInput_Menu);
+                return;
+            }
+            if (xLocalPlayer != null && dixPlayers.ContainsKey(xLocalPlayer.iConnectionIdentifier))
+                _IngameInput_HandleInput(xLocalPlayer.iConnectionIdentifier, xInput_Game);
+        }
+
+        /// <summary>Leaves the open generic menu, if any, and opens xMenu.</summary>
+        public void _State_EnterNewGenericMenu(GenericMenu xMenu)
+        {
+            if (xGenericMenu != null && xGenericMenu != xMenu)
+                xGenericMenu.OnTrueExit();
+            xGenericMenu = xMenu;
+            xMenu.bInMenu = true;
+            xMenu.EnterMenu();
+        }
+
+        /// <summary>
+        /// The main menu's frame: reads the menu input, fades between pages (see
+        /// GlobalData.MainMenu.Transition) and lets the current page handle the input.
+        /// </summary>
+        public void _Menu_Update()
+        {
+            GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
+            xInput_Menu.Update();
+
+            if (xMenu.enTargetMenuLevel != GlobalData.MainMenu.MenuLevel.Null)
+            {
+                xMenu.fCurrentMenuAlpha -= 0.1f;
+                if (xMenu.fCurrentMenuAlpha <= 0f)
+                {
+                    xMenu.fCurrentMenuAlpha = 0f;
+                    xMenu.enMenuLevel = xMenu.enTargetMenuLevel;
+                    xMenu.enTargetMenuLevel = GlobalData.MainMenu.MenuLevel.Null;
+                }
+                return;
+            }
+            if (xMenu.fCurrentMenuAlpha < 1f)
+                xMenu.fCurrentMenuAlpha = Math.Min(1f, xMenu.fCurrentMenuAlpha + 0.1f);
+
+            switch (xMenu.enMenuLevel)
+            {
+                case GlobalData.MainMenu.MenuLevel.PreMenu:
+                    xMenu.iPreMenuCounter++;
+                    if (xInput_Menu.Action.bPressed || xInput_Menu.SpecialAcceptButton.bPressed || xMenu.bAutoStart)
+                        xMenu.Transition(GlobalData.MainMenu.MenuLevel.TopMenu);
+                    break;
+                case GlobalData.MainMenu.MenuLevel.TopMenu:
+                    _Menu_TopMenu_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle:
+                    _Menu_SelectMultiOrSingle_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.CharacterSelect:
+                    _Menu_CharacterSelect_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.EnterName:
+                    _Menu_EnterName_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.SelectDifficulty:
+                    _Menu_SelectDifficulty();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.Highscore:
+                    _Menu_Highscore_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.Multiplayer:
+                    _Menu_Multiplayer_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.FindSteamGameToJoin:
+                    _Menu_Multiplayer_JoinSteamGameInterface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.ClientEnterIP:
+                    _Menu_Multiplayer_ClientEnterIP();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.Lobby:
+                    _Menu_Lobby_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.OptionsTop:
+                    _Menu_Options_Top();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.BrowseTranslations:
+                    _Menu_LanguageBrowser_Interface();
+                    break;
+            }
+        }
+
+        /// <summary>
+        /// Fills the patch note list. Index 0 is the running version, named after the assembly
+        /// version ("1.0" for 1.0.0.0).
+        /// </summary>
+        public void _Menu_FillPatchNotes()
+        {
+            GlobalData.MainMenu.PatchNoteMenu.lxNotes.Clear();
+            Version xVersion = typeof(Game1).Assembly.GetName().Version;
+            GlobalData.MainMenu.PatchNoteMenu.PatchNotes xCurrent = new GlobalData.MainMenu.PatchNoteMenu.PatchNotes();
+            xCurrent.sPatchName = xVersion.Major + "." + xVersion.Minor;
+            GlobalData.MainMenu.PatchNoteMenu.lxNotes.Add(xCurrent);
+        }
+    }
+}
