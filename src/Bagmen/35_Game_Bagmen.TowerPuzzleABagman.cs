@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using static SoG.CAS;
 
 namespace Bagmen
 {
@@ -280,9 +279,9 @@ namespace Bagmen
 
                     // The first call takes -1 as its duration and sets the start point 180 below
                     // the current top edge; the second then pans to Y 395 with duration 2.
-                    Camera.OverrideViewPort(new Vector2(Camera.v2ViewPort.X, Camera.v2TopLeft.Y + 180), -1f);
+                    CAS.Camera.OverrideViewPort(new Vector2(CAS.Camera.v2ViewPort.X, CAS.Camera.v2TopLeft.Y + 180), -1f);
 
-                    Camera.OverrideViewPort(new Vector2(Camera.v2ViewPort.X, 395), 2f);
+                    CAS.Camera.OverrideViewPort(new Vector2(CAS.Camera.v2ViewPort.X, 395), 2f);
                 }
             }
             else if (iCameraMoveState == 2)
@@ -292,7 +291,7 @@ namespace Bagmen
                 int iDoneFrames = iWaitFrames + 160;
                 if (iCameraMoveCounter == iWaitFrames)
                 {
-                    SoundSystem.PlayInterfaceCue("puzzle_solved_fanfare");
+                    CAS.SoundSystem.PlayInterfaceCue("puzzle_solved_fanfare");
                 }
 
                 if (iCameraMoveCounter == iDoneFrames)

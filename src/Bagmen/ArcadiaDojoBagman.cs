@@ -36,7 +36,23 @@ namespace Bagmen
             SmashieBashie = 10,
             SeasonChange = 11,
             MtBloom = 12,
-            TaiMing = 13
+            TaiMing = 13,
+
+            Identification = 14,
+            EnhancedValues = 15,
+            DungeonSlime = 16,
+            Blackout = 17,
+            ConservePotions = 18,
+            RockSnake = 19,
+            SkyAssault = 20,
+            NoPerksOrCurses = 21,
+            MoltenGateway = 22,
+            TreeSpirit = 23,
+            WinterGeneral = 24,
+            ThreatLevelTwo = 25,
+            GoblinKing = 26,
+
+            UNDEFINED = 255
         }
 
         public ArcadiaDojoBagman()
@@ -353,7 +369,7 @@ namespace Bagmen
                     // every player's arena.
                     pvCurrentPlayer.xEntity.xTransform.SetBoth(new Vector2(9000, 9000) + new Vector2(320, 180));
                     pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
-                    ((Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent as RenderComponentNPC).SwitchAnimation(2);
+                    ((Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent as NPCRenderComponent).SwitchAnimation(2);
                     // The partition has to be re-entered after teleporting. Otherwise the level
                     // bounds stay set to the arena the player just left.
                     foreach (Level.LevelPartition llp in Program.game.xLevelMaster.xCurrentLevel.lxLevelPartitions)

@@ -104,13 +104,13 @@ namespace Bagmen
             // Home area for the worm AI. The smaller override rectangle is given the same value so
             // the worm stays in the arena bounds in both modes.
             xThornWormA.xBehaviour.recHomeRectangle = new Rectangle(242, 296, 538, 338);
-            ((xThornWormA.xBehaviour as Behaviours.GiantThornWormAI).recOverrideSmallHomeRec = new Rectangle(242, 296, 538, 338));
+            (xThornWormA.xBehaviour as Behaviours.GiantThornWormAI).recOverrideSmallHomeRec = new Rectangle(242, 296, 538, 338);
             xThornWormA.xRenderComponent.SwitchAnimation((ushort)2);
             xThornWormB = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_GiantWorm_Recolor, new Vector2(-300, -305), 1, 0, false, 0);
             xThornWormB.xBehaviour.bActive = false;
             xThornWormB.bDisplayNameOnHit = true;
             xThornWormB.xBehaviour.recHomeRectangle = new Rectangle(242, 296, 538, 338);
-            ((xThornWormB.xBehaviour as Behaviours.GiantThornWormAI).recOverrideSmallHomeRec = new Rectangle(242, 296, 538, 338));
+            (xThornWormB.xBehaviour as Behaviours.GiantThornWormAI).recOverrideSmallHomeRec = new Rectangle(242, 296, 538, 338);
             xThornWormB.xRenderComponent.SwitchAnimation((ushort)2);
 
             xStatueA = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_Statue, new Vector2(352, 425), 1, 0, false, 0);

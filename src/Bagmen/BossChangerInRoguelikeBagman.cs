@@ -28,10 +28,10 @@ namespace Bagmen
             // NewMethodology.
             this.xDisplayGoblet_Left = (EnemyDisplayGoblet)Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.EnemyDisplayGoblet, v2LeftPos);
             // Both goblets show the current boss; the left one is mirrored to face the other.
-            this.xDisplayGoblet_Left.Init(RogueLikeMode.BossRoomToEnemyType(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
+            this.xDisplayGoblet_Left.Init(ArcadeModeArenaMenu.GetTypeFromBossEncounter(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
             this.xDisplayGoblet_Left.Flip();
             this.xDisplayGoblet_Right = (EnemyDisplayGoblet)Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.EnemyDisplayGoblet, v2RightPos);
-            this.xDisplayGoblet_Right.Init(RogueLikeMode.BossRoomToEnemyType(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
+            this.xDisplayGoblet_Right.Init(ArcadeModeArenaMenu.GetTypeFromBossEncounter(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
         }
 
         // Logical methods.
@@ -93,8 +93,8 @@ namespace Bagmen
                 Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter = lenAvailableChoices[RogueLikeMode.randLevelLoadStuff.Next(lenAvailableChoices.Count)];
 
                 // New method.
-                this.xDisplayGoblet_Left.ChangeDisplayedEnemy(RogueLikeMode.BossRoomToEnemyType(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
-                this.xDisplayGoblet_Right.ChangeDisplayedEnemy(RogueLikeMode.BossRoomToEnemyType(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
+                this.xDisplayGoblet_Left.ChangeDisplayedEnemy(ArcadeModeArenaMenu.GetTypeFromBossEncounter(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
+                this.xDisplayGoblet_Right.ChangeDisplayedEnemy(ArcadeModeArenaMenu.GetTypeFromBossEncounter(Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.xBossRoom.enBossEncounter));
 
                 if (CAS.RecordingReplay != null)
                 {

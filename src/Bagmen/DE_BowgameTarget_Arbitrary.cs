@@ -18,6 +18,8 @@ namespace Bagmen
         public int iToDestroy;
         public Bagman xOwnerBagman;
         public bool bImmortal;
+        public int iHP = 1;
+        public int iMaxHP = 1;
 
         public int iDirectionChangeCounter;
         public int iChangeDirectionEvery;

@@ -296,7 +296,7 @@ namespace Bagmen
                     CAS.Camera.SetShake(50);
                     this.xBoulder.xRenderComponent.AsAnimated().SwitchAnimation(0);
                     //Trigger arch collapse
-                    VisualEffect pFX = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xBoulder.xTransform.v2Pos + new Vector2(0f, 1f), this.xBoulder.xRenderComponent, 0.04f, 0.95f, 0.008f));
+                    IEffect pFX = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xBoulder.xTransform.v2Pos + new Vector2(0f, 1f), this.xBoulder.xRenderComponent, 0.04f, 0.95f, 0.008f));
                     pFX.xRenderComponent.fVirtualHeight = 2f;
                     Animation sandAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Grab/SandEffectAppear"), new Vector2(48f, 60f), 4, 16, 99, 80, 0, 0, 8, Animation.LoopSettings.Clamp);
                     SortedAnimated sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(262f, 857f), sandAnim)) as SortedAnimated;

@@ -93,7 +93,7 @@ namespace Bagmen
 		/// in Update, which compare these exact English keys. Indices outside 0 to 9 give an empty
 		/// string.
 		/// </summary>
-		public string FlavorNumberToString(int iFlavor)
+		public static string FlavorNumberToString(int iFlavor)
 		{
 			string sName = "";
 			if (iFlavor == 0) { sName = "Apple"; }

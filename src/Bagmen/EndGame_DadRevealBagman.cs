@@ -417,7 +417,7 @@ namespace Bagmen
                     {
                         iState = 0;
 
-                        CutsceneMaster cmaster = Program.GetTheGame().xCutsceneMaster;
+                        CutsceneControl cmaster = Program.GetTheGame().xCutsceneMaster;
                         // Clearing bBreak presumably lets the cutscene master continue past a
                         // point where it was waiting for this state.
                         cmaster.bBreak = false;

@@ -345,7 +345,7 @@ namespace Bagmen
                 xPhaseManB.xBaseStats.iBaseATK = 105 + CAS.DifficultySetting * 25;
                 xPhaseManB.bInstantiateInNetwork = false;
 
-                ((xPhaseManA.xBehaviour as Behaviours.PhasemanAI_MirrorVer).PairPhasemen(xPhaseManB.xBehaviour as Behaviours.PhasemanAI_MirrorVer, true));
+                (xPhaseManA.xBehaviour as Behaviours.PhasemanAI_MirrorVer).PairPhasemen(xPhaseManB.xBehaviour as Behaviours.PhasemanAI_MirrorVer, true);
 
 
                 // Phaseman B's left- and down-facing animations are flipped horizontally so that
@@ -487,18 +487,18 @@ namespace Bagmen
                 rightTrashHand.xBaseStats.xDealDamageToThisInstead = (leftTrashHand.xBaseStats.xDealDamageToThisInstead = goRightHand.xBaseStats);
 
                 //Set left hand thing to get hits from right function as well
-                rightTrashHand.lxOnHitByAttackDelegates.Add(new DelegateEntity.OnHitByAttackDelegate(goRightHand.xBehaviour.OnHitByAttack)); //lul
+                rightTrashHand.lxOnHitByAttackDelegates.Add(new DeligateEntity.OnHitByAttackDelegate(goRightHand.xBehaviour.OnHitByAttack)); //lul
                 // Both trash hands also forward their hit events to the right hand behaviour.
-                leftTrashHand.lxOnHitByAttackDelegates.Add(new DelegateEntity.OnHitByAttackDelegate(goRightHand.xBehaviour.OnHitByAttack));
+                leftTrashHand.lxOnHitByAttackDelegates.Add(new DeligateEntity.OnHitByAttackDelegate(goRightHand.xBehaviour.OnHitByAttack));
 
 
                 //Lul more pain
-                DynamicEnvironment denvHelperLeft = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.PhasePlate, Vector2.Zero + this.FirstBattlesOffset + new Vector2(252, 49));
+                DynamicEnvironment denvHelperLeft = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.PhasePlate, Vector2.Zero + FirstBattlesOffset + new Vector2(252, 49));
                 // These helper plates play animation 4 at zero alpha, so they act but are not
                 // seen.
                 denvHelperLeft.xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
                 denvHelperLeft.xRenderComponent.fAlpha = 0;
-                DynamicEnvironment denvHelperRight = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.PhasePlate, Vector2.Zero + this.FirstBattlesOffset + new Vector2(393, 49));
+                DynamicEnvironment denvHelperRight = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.PhasePlate, Vector2.Zero + FirstBattlesOffset + new Vector2(393, 49));
                 denvHelperRight.xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
                 denvHelperRight.xRenderComponent.fAlpha = 0;
 

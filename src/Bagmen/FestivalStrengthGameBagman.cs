@@ -648,7 +648,7 @@ namespace Bagmen
                         if (pv != null)
                         {
                             
-                            if (pv.xEquipment.xBufferWeapon.enWeaponCategory == WeaponCategory.OneHanded)
+                            if (pv.xEquipment.xBufferWeapon.enWeaponCategory == WeaponInfo.WeaponCategory.OneHanded)
                             {
                                 pv.xEntity.xRenderComponent.SwitchAnimation(579, Animation.CancelOptions.IgnoreIfPlaying);//rollOneHanded
                                 bCurrentUserIsOneHanded = true;

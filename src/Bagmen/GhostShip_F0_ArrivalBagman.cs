@@ -199,14 +199,14 @@ namespace Bagmen
                 _Effect_MovingAnimated xWaveA = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(902, 563, 698, 140), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveSmall, new Vector2(0, 0), 100));
                 xWaveA.xRenderComponent.fVirtualHeight = -100f;
                 xWaveA.xRenderComponent.fAlpha = 0.75f;
-                ((Animated)xWaveA.xRenderComponent).fAnimationTimeWarp = 0.9f + 0.2f*(float)(CAS.RandomInVisual.NextDouble());
+                ((AnimatedRenderComponent)xWaveA.xRenderComponent).fAnimationTimeWarp = 0.9f + 0.2f*(float)(CAS.RandomInVisual.NextDouble());
             }
             if (iCounter % 180 == 24)
             {
                 _Effect_MovingAnimated xWaveA = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(902, 563, 698, 140), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveBig, new Vector2(0, 0), 100));
                 xWaveA.xRenderComponent.fVirtualHeight = -100f;
                 xWaveA.xRenderComponent.fAlpha = 0.75f;
-                ((Animated)xWaveA.xRenderComponent).fAnimationTimeWarp = 0.9f + 0.2f * (float)(CAS.RandomInVisual.NextDouble());
+                ((AnimatedRenderComponent)xWaveA.xRenderComponent).fAnimationTimeWarp = 0.9f + 0.2f * (float)(CAS.RandomInVisual.NextDouble());
             }
 
             if (iState == -1 && iCounter == 2)

@@ -308,7 +308,7 @@ namespace Bagmen
             if (byInstructionID == 1)
             {
                 // Fades the black cover back in over 60 frames.
-                var anim = Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(rcBlackness, 60, fEnd: 1f, fStart: 0), true);
+                var anim = Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(rcBlackness, 60, fTargetOpacity: 1f, fStartOpacity: 0), true);
             }
             if (byInstructionID == 3)
             {

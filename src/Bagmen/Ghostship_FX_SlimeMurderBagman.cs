@@ -374,7 +374,7 @@ namespace Bagmen
                         // The slow grows with the number of slimes defeated, meaning spawned minus
                         // still active, up to 65%. Example: 60 of 120 defeated gives a speed
                         // factor of 0.675. It is applied every frame of stage 1.
-                        pv.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat((int)BaseStats.BuffOrigins.StaffMonoSlowBuff, 1f - (0.65f * ((iSlimesSpawned - Program.game.xEntityMaster.lxActiveEnemies.Count) / (float)iSpawnEnd))));
+                        pv.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat((int)BaseStats.BuffOrDebuffID.StaffMonoSlowBuff, 1f - (0.65f * ((iSlimesSpawned - Program.game.xEntityMaster.lxActiveEnemies.Count) / (float)iSpawnEnd))));
                     }
 
                     // Only the host or a single player decides the rain is over. Clients follow

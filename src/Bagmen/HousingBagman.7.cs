@@ -267,7 +267,7 @@ namespace Bagmen
                         xHouse.Update();
                     }
 
-                    if (enMenuLevel == MenuLevel.NotInMenu)
+                    if (enMenuLevel == MenuLevel.None)
                     {
                         if (bInHouse)
                         {
@@ -999,7 +999,7 @@ namespace Bagmen
                         }
                     }
 
-                    if (enMenuLevel != MenuLevel.NotInMenu)
+                    if (enMenuLevel != MenuLevel.None)
                     {
                         Camera cam = Program.game.xCamera;
 

@@ -3071,7 +3071,7 @@ namespace Bagmen
                                 Program.game.xSoundSystem.PlayInterfaceCue("EquipGear");
                                 ClearActiveHouse();
 
-                                EffectMaster._EffectMasterItem xDeletionFlash = new HousingRoomFlashEffect(Color.White, 30, cDarknessColor, xActiveHouse);
+                                IEffect xDeletionFlash = new HousingRoomFlashEffect(Color.White, 30, cDarknessColor, xActiveHouse);
                                 Program.game._EffectMaster_AddEffect(xDeletionFlash);
                                 lxHousesDeletedThisFrame.Clear();
                             }

@@ -26,6 +26,11 @@ namespace Bagmen
             WaitingFinalBash = 8,
             Finish = 9
         }
+        public enum Instruction : byte
+        {
+            ACTIVATE = 0,
+            DEACTIVATE = 1,
+        }
         public bool bActive;
         public int iCounter;
         public Random rand;

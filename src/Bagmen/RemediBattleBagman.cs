@@ -30,7 +30,7 @@ namespace Bagmen
             // The potion is created off-screen at -100,-100 and stays hidden until the defeat
             // cutscene moves it.
             this.xFlyingPotion = SortedAnimated.CreateChameleon(new Vector2(-100f, -100f), 0, dixFrames);
-            Program.game._EffectMaster_AddEffect((Entity)this.xFlyingPotion);
+            Program.game._EffectMaster_AddEffect((IEffect)this.xFlyingPotion);
         }
 
         public void CreateEntranceTrigger()
@@ -151,7 +151,7 @@ namespace Bagmen
                 // which marks the landing; until then it keeps spinning.
                 if (this.xFlyingPotion.xRenderComponent.AsAnimated().iActiveAnimation != 0)
                 {
-                    Program.game.xSoundSystem.PlayCue("PottPotionBreak", (ITransform)this.xFlyingPotion.xTransform);
+                    Program.game.xSoundSystem.PlayCue("PottPotionBreak", (TransformComponent)this.xFlyingPotion.xTransform);
                     this.xFlyingPotion.xRenderComponent.fRotation = 0f;
                     this.iDefeatCutsceneStage = 3;
                     this.iDefeatCutsceneCounter = 0;
@@ -192,7 +192,7 @@ namespace Bagmen
                     Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xRemedi.xTransform.v2Pos, (RenderComponent)this.xRemedi.xRenderComponent, new Color(190, 113, 241), 0.1f, 1f, 0.0f)).xRenderComponent.fVirtualHeight = 10f;
                 }
                 if (this.iDefeatCutsceneCounter == 56)
-                    Program.game.xSoundSystem.PlayCue("RemediTransform", (ITransform)this.xRemedi.xTransform);
+                    Program.game.xSoundSystem.PlayCue("RemediTransform", (TransformComponent)this.xRemedi.xTransform);
                 if (this.iDefeatCutsceneCounter == 60)
                 {
                     this.xRemedi.xRenderComponent.SwitchAnimation((ushort)(this.xRemedi.byAnimationDirection == 1 ? 60 : 61));

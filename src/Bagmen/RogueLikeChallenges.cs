@@ -4,7 +4,6 @@ using System.Linq;
 using SoG;
 using Microsoft.Xna.Framework;
 using Watchers;
-using Bagmen.Effects;
 using Bagmen;
 
 namespace Bagmen

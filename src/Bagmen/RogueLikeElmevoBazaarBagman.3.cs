@@ -171,7 +171,7 @@ namespace Bagmen
 
 					}
 
-					((CAS.GetNamedEntity(NPCCodex.NPCTypes.EndGame_Elmevo) as Enemy).xRenderComponent.SwitchAnimation(1000));
+					(CAS.GetNamedEntity(NPCCodex.NPCTypes.EndGame_Elmevo) as Enemy).xRenderComponent.SwitchAnimation(1000);
 
 
 

@@ -288,7 +288,7 @@ namespace Bagmen
 
             if (bInTrap)
             {
-                ((SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] as SoG._Effect_GlowTrailAfterglow).Reverse());
+                (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] as SoG._Effect_GlowTrailAfterglow).Reverse();
             }
 
             for (int i = 0; i < lxLaserFence.Count; i++)
@@ -328,7 +328,7 @@ namespace Bagmen
             {
                 bInTrap = false;
                 SoG.Program.game.xSoundSystem.QueueSong("FlyingFortress");
-                ((SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] as SoG._Effect_GlowTrailAfterglow).Reverse());
+                (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] as SoG._Effect_GlowTrailAfterglow).Reverse();
                 for (int i = 0; i < lxLaserFence.Count; i++)
                 {
                     ((lxLaserFence[i].xRenderComponent as SoG.AnimatedRenderComponent)).SwitchAnimation(3);
@@ -352,7 +352,7 @@ namespace Bagmen
                 }
                 else
                 {
-                    ((SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] as SoG._Effect_GlowTrailAfterglow).Reverse());
+                    (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] as SoG._Effect_GlowTrailAfterglow).Reverse();
                 }
             }
             else if (byInstructionID == (byte)SoG.EnemyCodex.EnemyInstructionTypes.RoguelikeCrystalTrap_FreeUs)

@@ -23,6 +23,7 @@ namespace Bagmen
         public Behaviours.SeasonHydraAI xSummerHead;
         public Behaviours.SeasonHydraAI xFallHead;
         public Behaviours.SeasonHydraAI xWinterHead;
+        public Behaviours.SeasonHydraAI xSpringHead;
         public SeasonChangeBagman xSeasonChangeBagman;
         Vector2 v2LootPos = Vector2.Zero;
 
@@ -38,7 +39,7 @@ namespace Bagmen
         /// The numbers are the order steps run in: -1 then -2 then 0 then 2. State 3 is set 180
         /// frames after 2 and runs only the shared per-frame logic.
         /// </summary>
-        int iState = 0; //-2: Right wall needs to be closed. -1: Walls need to get out. 0: Battle. 2: The blocking walls go away.
+        public int iState = 0; //-2: Right wall needs to be closed. -1: Walls need to get out. 0: Battle. 2: The blocking walls go away.
 
         List<SortedAnimated> lxFencesLeft = new List<SortedAnimated>();
         List<SortedAnimated> lxFencesRight = new List<SortedAnimated>();
@@ -78,6 +79,12 @@ namespace Bagmen
             this.xSummerHead.xHydraBagman = this;
             this.xFallHead.xHydraBagman = this;
             this.xWinterHead.xHydraBagman = this;
+        }
+
+        public void AddSpringHead(Behaviours.EnemyBehaviour xSpringHead)
+        {
+            this.xSpringHead = (Behaviours.SeasonHydraAI)xSpringHead;
+            this.xSpringHead.xHydraBagman = this;
         }
         /// <summary>
         /// A head's final blow turns off whichever orb is showing that head's season. Once all

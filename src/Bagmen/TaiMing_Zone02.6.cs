@@ -962,7 +962,7 @@ namespace Bagmen
                 );
 
                 sa.xRenderComponent.fVirtualHeight = -1;
-                sa.xRenderComponent.AsAnimated().SwitchAnimation(CAS.RandomInVisual.Next(3) * 2);
+                sa.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(CAS.RandomInVisual.Next(3) * 2));
 
                 rectSourceArea = new Rectangle(284, 10632, 37, 13);
                 v2LeftTo = Utility.RandomizePositionInsideRectangle(rectSourceArea, CAS.RandomInVisual);
@@ -974,7 +974,7 @@ namespace Bagmen
 
                 sa.xRenderComponent.fVirtualHeight = -1;
                 // The left sprinkler uses even animations and the right one odd animations.
-                sa.xRenderComponent.AsAnimated().SwitchAnimation(CAS.RandomInVisual.Next(3) * 2 + 1);
+                sa.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(CAS.RandomInVisual.Next(3) * 2 + 1));
             }
 
             // With the water low, stones are hidden. A player standing on a box's 29x26 area sinks

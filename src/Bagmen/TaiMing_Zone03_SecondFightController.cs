@@ -449,11 +449,11 @@ namespace Bagmen
             // alternate.
             if (iTimesStepOnShiidu % 2 == 1)
             {
-                Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(new Vector2(16f * 12.75f, 179f), "TaiMing_Shiidu_SteppedOn01", true, 120, -1, bFlippedV: false, bFlippedH: false, eTileSet: ChatbubbleRendercomponent.ChatTileSet.Regular, szDialogueFile: "DialogueSnippets"), true);
+                Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(new Vector2(16f * 12.75f, 179f), "TaiMing_Shiidu_SteppedOn01", true, 120, -1, false, false, ChatbubbleRendercomponent.ChatTileSet.Regular, "DialogueSnippets"), true);
             }
             else
             {
-                Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(new Vector2(16f * 12.75f, 179f), "TaiMing_Shiidu_SteppedOn02", true, 120, -1, bFlippedV: false, bFlippedH: false, eTileSet: ChatbubbleRendercomponent.ChatTileSet.Regular, szDialogueFile: "DialogueSnippets"), true);
+                Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(new Vector2(16f * 12.75f, 179f), "TaiMing_Shiidu_SteppedOn02", true, 120, -1, false, false, ChatbubbleRendercomponent.ChatTileSet.Regular, "DialogueSnippets"), true);
 
             }
             // Clients replay the stomp through instruction 5, so only the server sends it. The

@@ -57,7 +57,7 @@ namespace Behaviours
                     xSwordAP.xStats.fKnockBack = 25;
                     xSwordAP.xStats.fKnockBackOnPerfectGuard = 10;
                     xSwordAP.xStats.bKnockbackShieldRedistribution = false;
-                    xSwordAP.xStats.v2AttackDirectionOverride = (xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos)).Normalize();
+                    xSwordAP.xStats.v2AttackDirectionOverride = Utility.Normalize(xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos));
                     Program.GetTheGame()._EntityMaster_AddWatcher(new RemoveHitEntitiesIndividuallyFromAPAfterDelay(xSwordAP, 30));
                     xSwordAP.lenLayers.Add(Collider.ColliderLayers.Players);
                     xSwordAP.lenLayers.Add(Collider.ColliderLayers.Neutrals);
@@ -86,7 +86,7 @@ namespace Behaviours
                 }
 
                 AttackPhase xSwordAP = (AttackPhase)dsoVariables["SwordAP"];
-                xSwordAP.xStats.v2AttackDirectionOverride = (xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos)).Normalize();
+                xSwordAP.xStats.v2AttackDirectionOverride = Utility.Normalize(xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos));
 
                 //Lock onto player
                 if (iSwordSpinState == 2)
@@ -122,8 +122,8 @@ namespace Behaviours
                 {
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
-                        Vector2 v2Desired = (xPlayerLockedOnto.xTransform.v2Pos - xBrandFlyW.RenderedPosition).Normalize();
-                        Vector2 v2Current = (xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos)).Normalize();
+                        Vector2 v2Desired = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xBrandFlyW.RenderedPosition);
+                        Vector2 v2Current = Utility.Normalize(xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos));
                         // Both vectors are unit length, so a distance of 0.1 means the blade's
                         // outward direction is within roughly 6 degrees of the line to the player.
                         // The 120-tick limit stops the blade orbiting forever if it never lines
@@ -148,7 +148,7 @@ namespace Behaviours
             }
             else if (iSwordSpinState == 4)
             {
-                Vector2 v2Dir = (xPlayerLockedOnto.xTransform.v2Pos - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos)).Normalize();
+                Vector2 v2Dir = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos));
                 AttackPhase xSwordAP = (AttackPhase)dsoVariables["SwordAP"];
                 xSwordAP.xStats.v2AttackDirectionOverride = v2Dir;
 
@@ -168,7 +168,7 @@ namespace Behaviours
                         // After a time-out the blade never re-aimed, so the throw direction is
                         // taken from the blade itself rather than from the owner.
                         if (dsoVariables.ContainsKey("SwordTargetingTimedOut"))
-                        { v2Dir = (xPlayerLockedOnto.xTransform.v2Pos - xBrandFlyW.RenderedPosition).Normalize(); }
+                        { v2Dir = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xBrandFlyW.RenderedPosition); }
                         dsoVariables["SwordLockOnDir"] = v2Dir;
 
                         CreateThrowIndicatorEffect(xBrandFlyW.RenderedPosition, v2Dir);
@@ -217,7 +217,7 @@ namespace Behaviours
                     xBrandFlyW.v2CurrentOffsetFromDad = (xArtifact_Sword.xTransform.v2Pos - xOwner.xTransform.v2Pos);
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
-                        Vector2 v2Dir2 = (xPlayerLockedOnto.xTransform.v2Pos - xBrandFlyW.RenderedPosition).Normalize();
+                        Vector2 v2Dir2 = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xBrandFlyW.RenderedPosition);
                         // Two candidate points are built, one on the owner's vertical line and one
                         // on the owner's horizontal line. The one nearer the owner becomes the
                         // passive target.
@@ -499,7 +499,7 @@ namespace Behaviours
                         {
                             const float fAngleLeniency = 0.1f;
                             bool bMustFollow = false;
-                            Vector2 v2DirToPlayer = (xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos).Normalize();
+                            Vector2 v2DirToPlayer = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos);
                             // This flags when the player is more than 0.1 off to the side the
                             // swing is leaving behind. Each facing checks its own axis and sign,
                             // and a flagged case forces a follow-up teleport.
@@ -633,7 +633,7 @@ namespace Behaviours
                     xSwordAP.xStats.fKnockBack = 25;
                     xSwordAP.xStats.fKnockBackOnPerfectGuard = 10;
                     xSwordAP.xStats.bKnockbackShieldRedistribution = false;
-                    xSwordAP.xStats.v2AttackDirectionOverride = (xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos)).Normalize();
+                    xSwordAP.xStats.v2AttackDirectionOverride = Utility.Normalize(xBrandFlyW.RenderedPosition - (xOwner.xTransform.v2Pos + xBrandFlyW.xArc.v2OffsetRenderPos));
                     Program.GetTheGame()._EntityMaster_AddWatcher(new RemoveHitEntitiesIndividuallyFromAPAfterDelay(xSwordAP, 30));
                     xSwordAP.lenLayers.Add(Collider.ColliderLayers.Players);
                     xSwordAP.lenLayers.Add(Collider.ColliderLayers.Neutrals);
@@ -1211,7 +1211,7 @@ namespace Behaviours
                             v2Dest = xPlayerLockedOnto.xTransform.v2Pos;
 
                             //Create the shot
-                            Vector2 v2DirLocked = (v2Dest - v2Start).Normalize();
+                            Vector2 v2DirLocked = Utility.Normalize(v2Dest - v2Start);
                             float fDist = 250;
                             float fActual = Vector2.Distance(v2Start, v2Dest);
                             // A target closer than 250 is pushed out along the throw line to 250

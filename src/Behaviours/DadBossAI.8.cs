@@ -103,7 +103,7 @@ namespace Behaviours
 			int num = 600;
 			// The cloud is spawned off-map and its lifetime is set to 600 frames. Its collider is
 			// then swapped for the given rectangle.
-			_EnemySpells_GasCloud obj = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_GasCloud, xOwner, new Vector2(-100f, -100f), doNetworkUpdate: true, new float[1] { num });
+			_EnemySpells_GasCloud obj = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_GasCloud, xOwner, new Vector2(-100f, -100f), true, new float[1] { num });
 			obj.DisableNetwork();
 			obj.fVelocity = fVelocity;
 			obj.fVelocityMultiplier = velocityMultiplier;
@@ -277,7 +277,7 @@ namespace Behaviours
 			{
 				return;
 			}
-			_EnemySpells_PhasemanMegabullet obj = (_EnemySpells_PhasemanMegabullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_PhasemanMegaBullet, xOwner, v2Origin, doNetworkUpdate: true, new float[6]
+			_EnemySpells_PhasemanMegabullet obj = (_EnemySpells_PhasemanMegabullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_PhasemanMegaBullet, xOwner, v2Origin, true, new float[6]
 			{
 				fVelocity,
 				fAcceleration,
@@ -356,7 +356,7 @@ namespace Behaviours
 		public void FireDelayedHomingBullet(Vector2 v2Origin, Vector2 v2Dir, float fMaxVelocity, float fAfterAimVelocity, TransformComponent xAimTowards, ushort iID)
 		{
 			Vector2 v2Pos = v2Origin;
-			_EnemySpells_DelayedHomingBullet obj = (_EnemySpells_DelayedHomingBullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_DelayedHomingBullet, xOwner, v2Pos, doNetworkUpdate: false);
+			_EnemySpells_DelayedHomingBullet obj = (_EnemySpells_DelayedHomingBullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_DelayedHomingBullet, xOwner, v2Pos, false);
 			obj.xSpellOwner = xOwner;
 			obj.fVelocityAfterAim = fAfterAimVelocity;
 			obj.fVelocityAtStart = fMaxVelocity;
@@ -398,7 +398,7 @@ namespace Behaviours
 			int iMaximumExtraDelay = (int)Math.Min(10f, (float)CAS.FrameDelayOfWorstClient * 0.8f);
 			// Retargets rise with difficulty from 2 and are capped at 4.
 			int num = Math.Min(2 + CAS.DifficultySetting, 4);
-			_EnemySpells_BallSparkSpark obj = (_EnemySpells_BallSparkSpark)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_BallSpark, xOwner, xAmaletFlyW.RenderedPosition, doNetworkUpdate: true, new float[6] { fMaxVelocity, fTargetDistance, fDir, iMaximumExtraDelay, num, 100f });
+			_EnemySpells_BallSparkSpark obj = (_EnemySpells_BallSparkSpark)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_BallSpark, xOwner, xAmaletFlyW.RenderedPosition, true, new float[6] { fMaxVelocity, fTargetDistance, fDir, iMaximumExtraDelay, num, 100f });
 			obj.xSpellOwner = xOwner;
 			obj.fMaxVelocity = fMaxVelocity;
 			obj.fCurrentVelocity = fMaxVelocity;
@@ -434,7 +434,7 @@ namespace Behaviours
 			// -1 means the meteor belongs to the current gauntlet counter and is not part of a
 			// numbered rain.
 			int num3 = ((pRainCounter == -1) ? iGauntletCounter : pRainCounter);
-			_EnemySpells_ZhamlaMeteorInstance obj = (_EnemySpells_ZhamlaMeteorInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_ZhamlaMeteorInstance, xOwner, v2LoLOPos, doNetworkUpdate: false, new float[4]
+			_EnemySpells_ZhamlaMeteorInstance obj = (_EnemySpells_ZhamlaMeteorInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_ZhamlaMeteorInstance, xOwner, v2LoLOPos, false, new float[4]
 			{
 				num,
 				0f,
@@ -552,7 +552,7 @@ namespace Behaviours
 
 		public void SpawnVine(ushort iID, Vector2 v2Spot, byte byDir)
 		{
-			_EnemySpells_GiantVineSlam obj = (_EnemySpells_GiantVineSlam)Program.game._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_GiantVineSlam, xOwner, v2Spot, doNetworkUpdate: false);
+			_EnemySpells_GiantVineSlam obj = (_EnemySpells_GiantVineSlam)Program.game._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_GiantVineSlam, xOwner, v2Spot, false);
 			obj.SetInfo(xOwner.xBaseStats.iATK / 2, byDir, new Vector2(0.5f));
 			obj.iBitColliderLayer = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
 			obj.xPriorityTarget = xPlayerLockedOnto;

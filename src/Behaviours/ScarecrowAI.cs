@@ -113,7 +113,7 @@ namespace Behaviours
                 // Being hit widens aggro to 600. This also replaces a 1000 range set by
                 // MakeAgressive or rogue-like mode.
                 this.fAggroDistance = 600.0f;
-                SoG.Network.NetworkInfo.Role role = Program.GetTheGame().xNetworkInfo.enCurrentRole;
+                NetworkHelperInterface.NetworkRole role = Program.GetTheGame().xNetworkInfo.enCurrentRole;
             }
             public override void OnAnimationCallback(AnimationInstruction xIns)
             {

@@ -1080,7 +1080,7 @@ namespace LevelLoading
 
       // The assignment sets aiLayerDefaultHeight to {0, 60} and sizes afCurrentHeightLayers to its
       // length, 2. The loop then copies the values over as floats.
-      afCurrentHeightLayers = new float[lb.aiLayerDefaultHeight = new int[] { 0, 60 }.Length];
+      afCurrentHeightLayers = new float[(lb.aiLayerDefaultHeight = new int[] { 0, 60 }).Length];
 
       for (int i = 0; i < lb.aiLayerDefaultHeight.Length; i++)
         afCurrentHeightLayers[i] = lb.aiLayerDefaultHeight[i];

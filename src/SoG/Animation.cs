@@ -33,6 +33,12 @@ namespace SoG
             CancelIfAlreadyPlayingThis = RestartIfPlaying, Anything = RestartIfPlaying, CanInterrupt = RestartIfPlaying, Cancellable = RestartIfPlaying, CancelImmediately = RestartIfPlaying,
             CancelIfDifferentAndNotAlreadyPlaying = IgnoreIfPlaying, CantCancel = IgnoreIfPlaying, NoCancel = IgnoreIfPlaying, Queue = IgnoreIfPlaying,
         }
+        /// <summary>Animation keys shared by simple animated objects.</summary>
+        public enum AnimationType : ushort
+        {
+            Idle,
+            Spawn,
+        }
         /// <summary>
         /// The facing directions; NumberCommonDirections counts them and stands for "none".
         /// </summary>

@@ -465,7 +465,7 @@ namespace SoG
         /// Maps an encounter to the enemy whose icon and name stand for it in this menu. Any
         /// encounter not listed falls back to BlueSlime.
         /// </summary>
-        public EnemyCodex.EnemyTypes GetTypeFromBossEncounter(Room.BossEncounters enBoss)
+        public static EnemyCodex.EnemyTypes GetTypeFromBossEncounter(Room.BossEncounters enBoss)
         {
             EnemyCodex.EnemyTypes enEnemyType = EnemyCodex.EnemyTypes.BlueSlime;
 

@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Media;
 
 using static SoG.NetworkHelperInterface;
 
-using SoG.Watchers;
+using Watchers;
 using Watchers;
 
 namespace SoG
@@ -102,7 +102,7 @@ namespace SoG
                         // While the menu is open, or for a remote owner, the use animation is
                         // restarted after frame 4 so the caster keeps the pose.
                         if ((xTargetMenu != null && !xTargetMenu.Closing) || xOwnerView != CAS.LocalPlayer)
-                            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((byte)AnimationDefinitions.Player_Use + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
 
@@ -379,7 +379,7 @@ namespace SoG
 
             // Animation speed rises as the charge modifier falls. A modifier of 0.8 gives 1 + 0.2
             // = 1.2.
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((byte)AnimationDefinitions.Player_Use + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
 
             // Add effect
             xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(
@@ -430,7 +430,7 @@ namespace SoG
 
         public void CastBuff()
         {
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((byte)AnimationDefinitions.Player_Defend + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(904 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 
             xOwnerView.xEntity.bAttackCancelable = true;
             xOwnerView.xEntity.bSpellCancelable = true;

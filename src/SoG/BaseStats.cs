@@ -978,6 +978,27 @@ namespace SoG
             }
 		}
         #region BuffStuff
+        /// <summary>
+        /// Buffs re-applied every frame while their source lasts; the value is the duration in
+        /// frames, so each lapses one frame after the source stops.
+        /// </summary>
+        public enum BuffOrDebuffID
+        {
+            HoneySlow = 2,
+            GhostEyeFrozenMS = 2,
+            StaffMonoSlowBuff = 2,
+        }
+        /// <summary>
+        /// Damage types of _Enemy_TakeDamage: True (also Piercing) ignores a non-fatal attack and
+        /// shows no number; Crit shows a critical number.
+        /// </summary>
+        public enum DamageType : byte
+        {
+            Normal = 0,
+            True = 4,
+            Piercing = True,
+            Crit = 5,
+        }
         public class BuffFloat
         {
             public int iDurationLeft;
@@ -986,6 +1007,9 @@ namespace SoG
             {
                 this.iDurationLeft = iDuration;
                 this.fBuffFactor = fBuffFactor; 
+            }
+            public BuffFloat( BuffOrDebuffID enID, float fBuffFactor ) : this( (int)enID, fBuffFactor )
+            {
             }
             public void CancelNextFrame()
             {

@@ -48,9 +48,9 @@ namespace SoG
             // In twilight mode the probe also collides with the NPC projectile layer; otherwise
             // that flag is removed every frame.
             if (xOwnerView.xEntity.bInTwilightMode)
-                colCheckCollider.ibitLayers = Utility.AddIntFlag(colCheckCollider.ibitLayers, (int)CollisionCodex.CollisionLayer.NPCProjectile);
+                colCheckCollider.ibitLayers = Utility.AddIntFlag(colCheckCollider.ibitLayers, (int)Collider.ColliderLayers.NPCProjectile);
             else
-                colCheckCollider.ibitLayers = Utility.RemoveIntFlag(colCheckCollider.ibitLayers, (int)CollisionCodex.CollisionLayer.NPCProjectile);
+                colCheckCollider.ibitLayers = Utility.RemoveIntFlag(colCheckCollider.ibitLayers, (int)Collider.ColliderLayers.NPCProjectile);
 
             if (bReleaseHammer)
             {

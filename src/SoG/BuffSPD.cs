@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 
-using SoG.Watchers;
+using Watchers;
 using Watchers;
 
 namespace SoG
@@ -91,7 +91,7 @@ namespace SoG
                     {
                         if ((this.xTargetMenu != null && !this.xTargetMenu.Closing) || this.xOwnerView != CAS.LocalPlayer)
                         {
-                            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Microsoft.Xna.Framework.Graphics.Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                 }
@@ -328,7 +328,7 @@ namespace SoG
 
             // Animation speed rises as the charge modifier falls, e.g. a modifier of 0.8 plays at
             // 1.2.
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Microsoft.Xna.Framework.Graphics.Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - this.fChargeSpeedModifier));
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - this.fChargeSpeedModifier));
             this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(
                 new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))
                 as SortedAnimated;
@@ -355,7 +355,7 @@ namespace SoG
             
             if (Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 520, 523))
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)xOwnerView.xEntity.byAnimationDirection, Microsoft.Xna.Framework.Graphics.Animation.CancelOptions.IgnoreIfPlaying);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
             }
 
             this.SendServerRequest(GenericSpellInstruction.REQUEST_RELEASE, SequenceChannel.Input_2);
@@ -377,7 +377,7 @@ namespace SoG
         public void CastBuff()
         {
             //fix the animation
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(904 + xOwnerView.xEntity.byAnimationDirection), Microsoft.Xna.Framework.Graphics.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(904 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
             xOwnerView.xEntity.bAttackCancelable = true;
             xOwnerView.xEntity.bSpellCancelable = true;
             xOwnerView.xEntity.bFlashCancelable = true;

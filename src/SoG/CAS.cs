@@ -135,7 +135,7 @@ public partial class CAS
         get
         {
             Level.WorldRegion enRegion = Level.WorldRegion.NotLoaded;
-            if (GameMode == StateMaster.GameModes.Normal)
+            if (GameMode == StateMaster.GameModes.Story)
             {
                 if (Program.game.xLevelMaster.xCurrentLevel != null)
                 {
@@ -213,7 +213,7 @@ public partial class CAS
         Program.game.xGameSessionData.dsfArbitraryPersistentValues[sKey] = fValue;
     }
     
-    public static bool DebugAssert(bool bStatement)
+    public static bool DebugAssert(bool bStatement = true)
     {
         return false;
     }

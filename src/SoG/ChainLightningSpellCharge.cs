@@ -351,7 +351,7 @@ namespace SoG
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
                 xOutMessage1 = Program.game._Network_CreateMessage();
-                xOutMessage1.Write(NetMessageType.UserMessage);
+                xOutMessage1.Write(NetworkMessage.MessageTypes.CoopCode);
                 xOutMessage1.Write(UserMessageType.PlayerCasts);
                 xOutMessage1.Write(xOwnerView.iConnectionIdentifier);
                 xOutMessage1.Write(xOwnerView.xEntity.byAnimationDirection);

@@ -40,7 +40,7 @@ namespace SoG
         };
 
 
-        public PlayerPalette.ClothingSet xClothingSet = PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.Null);
+        public PlayerPalette.ClothingSet xClothingSet = PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.TypeA);
         public char chBodyType = 'B';
 
 

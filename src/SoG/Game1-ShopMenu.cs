@@ -277,7 +277,7 @@ namespace SoG
             {
                 Vector2 positionStart = Utility.Vector2_ToInts(new Vector2(OptionsLocation.X - offset2 / 2 + iMemoryHolder, OptionsLocation.Y - 7));
 
-                if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.KeyboardMouse)
+                if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
                 {
                     float length = FontManager.Reg7.MeasureString(xInGameMenu.axEntriesBot[i].sKeyString).X;
                     this.spriteBatch.Draw(InGameMenu.txWindow_HelpBarBot_KeyLeft, positionStart + new Vector2(0, 1), null, Color.White * fAlpha, 0, Vector2.Zero, fScale, SpriteEffects.None, 0);

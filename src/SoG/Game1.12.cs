@@ -544,7 +544,7 @@ namespace SoG
             }
 
             #region REGULAR ARCADE
-            if (xStateMaster.enGameMode == StateMaster.GameModes.Arcade)
+            if (xStateMaster.enGameMode == StateMaster.GameModes.RogueLike)
             {
                 // Post press delay??
                 if (xStateMaster.xGameOverControl.iPostPressDelay > 0 && xStateMaster.xGameOverControl.iPostPressDelay < 31)

@@ -60,7 +60,7 @@ namespace SoG
                             txIcon = InGameMenu.txCategoryIcon_Trunk;
 						break;
 					case (int)InGameMenu.BaseView.Crafting:
-                        if (CAS.GameMode == StateMaster.GameModes.Campaign)
+                        if (CAS.GameMode == StateMaster.GameModes.Story)
                             txIcon = InGameMenu.txCategoryIcon_Crafting;
                         else if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.PinsKnown))
                             txIcon = InGameMenu.txCategoryIcon_Pins;

@@ -37,7 +37,7 @@ namespace SoG
             {
                 Vector2 v2Draw = Utility.Vector2_ToInts(new Vector2(v2Center.X - fTotalWidth / 2.0f + fAtDepth, v2Center.Y - 7.0f));
                 //Render it.
-                if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard_Mouse)
+                if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
                 {
                     //Try to get the key designation first.
                     Texture2D txSpecialKey = Utility.GetTextureFromKeyboardKey(axEntriesBot[i].xButton.Key);
@@ -113,7 +113,7 @@ namespace SoG
             {
                 Vector2 v2Draw = Utility.Vector2_ToInts(v2Center + new Vector2(0.0f, fAtDepth));
                 //Render it.
-                if (xInput_Menu.enControlMode == LocalInputHelper.ControlMode.Keyboard_Mouse)
+                if (xInput_Menu.enControlMode == LocalInputHelper.ControlMode.Keyboard)
                 {
                     //Try to get the key designation first.
                     Texture2D txSpecialKey = Utility.GetTextureFromKeyboardKey(axEntriesBot[i].xButton.Key);

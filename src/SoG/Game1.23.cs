@@ -332,7 +332,7 @@ namespace SoG
 			// The quick slot layout depends on the control mode. Mouse and keyboard use a 5×2 grid
 			// labelled with the bound keys. The 360 gamepad uses three clusters of four, laid out
 			// like the face buttons. Any other mode draws no slots.
-			if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.MouseKB)
+			if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
 			{
 				// Maps grid index to quick slot. Empty slots are left out, so those cells fall
 				// through to drawing a default QuickSlot.
@@ -955,7 +955,7 @@ namespace SoG
 				Vector2 vector11 = Vector2.Zero;
 				// The popup anchor depends on the menu input mode. The option list depends on the
 				// game input mode, and Rebind is offered only for mouse and keyboard.
-				if (xInput_Menu.enControlMode == LocalInputHelper.ControlMode.MouseKB)
+				if (xInput_Menu.enControlMode == LocalInputHelper.ControlMode.Keyboard)
 				{
 					if (Game1.xInGameMenu.xEquipmentView.iCursorPosition < 4)
 					{
@@ -990,7 +990,7 @@ namespace SoG
 						vector11.X -= 140f;
 					}
 				}
-				if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.MouseKB)
+				if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
 				{
 					this._InGameMenu_RenderPopupA(vector11, fScale, fAlpha, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupFade, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipSkill, InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Move, InGameMenu.PopupA.Options.Rebind, InGameMenu.PopupA.Options.Remove });
 				}

@@ -87,7 +87,7 @@ namespace SoG
                                 {
                                     var xNetMessage = _Network_CreateMessage();
 
-                                    xNetMessage.Write((Byte)NetMessageType.EntityMaster);
+                                    xNetMessage.Write(NetworkMessage.MessageTypes.CoopCode);
                                     xNetMessage.Write((Byte)XNA_NetMessages.RogueLike_CreateItem);
 
                                     xNetMessage.Write(xSlime.iID);
@@ -227,7 +227,7 @@ namespace SoG
                                 {
                                     var xNetMessage = _Network_CreateMessage();
 
-                                    xNetMessage.Write((Byte)NetMessageType.EntityMaster);
+                                    xNetMessage.Write(NetworkMessage.MessageTypes.CoopCode);
                                     xNetMessage.Write((Byte)XNA_NetMessages.RogueLike_IceCirclePuddle_CreateDebuff);
                                     xNetMessage.Write(xEnemy.xTransform.v2Pos);
 
@@ -965,7 +965,7 @@ namespace SoG
                     // a boss bet is proposed on the floor.
                     if (CAS.CurrentRoom.bLoodSpawned ||
                         xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet !=
-                        RogueLikeMode.Bosses.Null)
+                        RogueLikeMode.RoomBaseBets.None)
                     {
                         bCard = false;
                     }
@@ -1050,7 +1050,7 @@ namespace SoG
                                         // Card spawn
                                         msgOut = _Network_CreateMessage();
 
-                                        msgOut.Write((Byte)XNA_NetMessages.SV_Spawn_Card);
+                                        msgOut.Write(NetworkMessage.MessageTypes.CardMessages);
 
                                         msgOut.Write(xRightPlayer.iConnectionIdentifier);
 

@@ -24,7 +24,7 @@ namespace SoG
             RogueLikeMode.Room _xRoom = xGameSessionData.xRogueLikeSession.xCurrentRoom;
             // Boss rooms get no start-room barrier. The return happens before any collider or
             // effect is registered, so nothing is left half placed.
-            if (_xRoom.enBossEncounter != RogueLikeMode.BossEncounter.None)
+            if (_xRoom.enBossEncounter != RogueLikeMode.Room.BossEncounters.None)
                 return;
 
             // Folds any variant into 0 to 4, so callers can pass a random or running number. A

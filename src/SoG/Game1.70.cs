@@ -22,7 +22,7 @@ namespace SoG
             {
                 if (kvp == xLocalPlayer)
                     continue;
-                byte iSubHead = (byte)LilMessageEnum.CutsceneEnded;
+                byte iSubHead = NetworkMessage.MessageTypes.CutsceneResponse;
                 OutMessage xMessage = _Network_CreateMessage();
                 xMessage.Write(iSubHead);
                 _Network_SendMessage(xMessage, kvp, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
@@ -38,7 +38,7 @@ namespace SoG
             {
                 if (kvp == xLocalPlayer)
                     continue;
-                byte iSubHead = (byte)LilMessageEnum.InCutscene;
+                byte iSubHead = NetworkMessage.MessageTypes.InCutscene;
                 OutMessage xMessage = _Network_CreateMessage();
                 xMessage.Write(iSubHead);
                 xMessage.Write((int)enID);

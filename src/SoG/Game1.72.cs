@@ -33,7 +33,7 @@ namespace SoG
 				npc.enQuestAvailable = Quests.QuestCodex.QuestID.None;
 				// Only Campaign and RogueLike have rules. In any other mode every NPC keeps the
 				// cleared markers.
-				if (this.xStateMaster.enGameMode == StateMaster.GameModes.Campaign)
+				if (this.xStateMaster.enGameMode == StateMaster.GameModes.Story)
 				{
 					// In the festival zone only the festival rules below run. The per-NPC rules in
 					// the else branch are skipped there, even for NPC types that have campaign

@@ -8,7 +8,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using Utility;
+using static SoG.Utility;
 using SpellAssets;
 using System.Collections.Concurrent;
 using Lidgren.Network;
@@ -17,7 +17,6 @@ using Rogue;
 using GameMaster;
 using DialogSpecial;
 using PlayerStates;
-using PlayerView;
 
 namespace SoG
 {

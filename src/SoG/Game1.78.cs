@@ -717,7 +717,7 @@ namespace SoG
                     foreach (ItemCodex.ItemTypes it in xGlobalData.xLocalRoguelikeData.lenAquiredTransferrableItems)
                     {
                         //Exception to add bee to pets
-                        if (!(it == ItemCodex.ItemTypes._KeyItem_BeeTamingFlower && CAS.GameMode == StateMaster.GameModes.StoryMode && p_xView.xJournalInfo.denxOwnedPets.ContainsKey(NPCCodex.NPCTypes.Pet_Bee)))
+                        if (!(it == ItemCodex.ItemTypes._KeyItem_BeeTamingFlower && CAS.GameMode == StateMaster.GameModes.Story && p_xView.xJournalInfo.denxOwnedPets.ContainsKey(NPCCodex.NPCTypes.Pet_Bee)))
                         {
                             // Items the player already has are never overwritten, and only newly
                             // added items are shown in the notice.

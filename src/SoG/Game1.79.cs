@@ -61,7 +61,7 @@ namespace SoG
          // category to that player's client, which calls this method itself.
          if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server && ((Object)xView != (Object)xLocalPlayer))  //Server Game 
          {
-            byMessageType = (byte)Network.MessageTypesToPlayer.GainEXP;
+            byMessageType = NetworkMessage.MessageTypes.GainEXP;
             xOutMessage = this._Network_CreateMessage();
             // The leading byte 253 comes before the message type in this message only. Receivers
             // must read it in this order.
@@ -289,7 +289,7 @@ namespace SoG
                {
                   if (xOtherPlayerView != xLocalPlayer)
                   {
-                     byMessageType = (byte)Network.MessageTypesToPlayer.FullHeal;
+                     byMessageType = NetworkMessage.MessageTypes.PlayerLevelUp;
 
                      xOutMessage = this._Network_CreateMessage();
                      xOutMessage.Write(byMessageType);
@@ -301,7 +301,7 @@ namespace SoG
             }
             else if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
             {
-               byMessageType = (byte)Network.MessageTypesToPlayer.FullHeal;
+               byMessageType = NetworkMessage.MessageTypes.PlayerLevelUp;
 
                xOutMessage = this._Network_CreateMessage();
                xOutMessage.Write(byMessageType);
@@ -361,7 +361,7 @@ namespace SoG
             return;
 
          OutMessage xOutMessage = this._Network_CreateMessage();
-         xOutMessage.Write((byte)Network.MessageTypesToServer.SC_EnoughTimePassed);
+         xOutMessage.Write(NetworkMessage.MessageTypes.LockingState);
          xOutMessage.Write(bEnter);
 
          this._Network_SendMessage(xOutMessage, (int)SequenceChannel.PlayerStuff_7);
@@ -477,7 +477,7 @@ namespace SoG
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 OutMessage xMsg = this._Network_CreateMessage();
-                xMsg.Write((byte)Network.MessageTypesToServer.ForceAnimation);
+                xMsg.Write((byte)252);
                 xMsg.Write((byte)7);
                 xMsg.Write((byte)0);
                 this._Network_SendMessage(xMsg, (int)SequenceChannel.PlayerStuff_7);
@@ -608,7 +608,7 @@ namespace SoG
             else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                OutMessage xMessage = this._Network_CreateMessage();
-               xMessage.Write((byte)Network.MessageTypesToServer.RequestPotionFromInventory);
+               xMessage.Write(NetworkMessage.MessageTypes.PlayerUsesMedicine);
                xMessage.Write((int)enType);
                this._Network_SendMessage(xMessage, (int)SequenceChannel.PlayerStuff_7);
             }

@@ -115,7 +115,7 @@ namespace SoG
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage omMessage = _Network_CreateMessage(NetworkMessageType.SoGWorldSpecific);
-                    omMessage.Write((byte)Network.WorldMessageTypes.RemoteBuffEnded);
+                    omMessage.Write(NetworkMessage.AltCoopCode.RemoteBuffEnded);
                     // The source is sent as ushort, so the enum values must fit in 16 bits.
                     omMessage.Write((ushort)enType);
                     // Reliable ordered delivery makes sure the end notice arrives, and arrives
@@ -441,7 +441,7 @@ namespace SoG
                 xAS.iBaseDamage = pEntity.xBaseStats.iATK + iFlatCC;
                 // The default weapon category is taken as one-handed; every other category uses
                 // the two-handed ratio.
-                if (pEntity.Owner.xEquipment.xBufferWeapon.enWeaponCategory == default(EquipmentInfo.WeaponCategory))
+                if (pEntity.Owner.xEquipment.xBufferWeapon.enWeaponCategory == default(WeaponInfo.WeaponCategory))
                 {
                     xAS.fDamageModifier *= SpellVariable.Get(SpellVariable.Handle.PlayerStats_1HMeleeATKDamageRatio);
                 }
@@ -453,7 +453,7 @@ namespace SoG
             else
             {
                 xAS.iBaseDamage = pEntity.xBaseStats.iMATK + pEntity.xBaseStats.iATK + iFlatCC;
-                if (pEntity.Owner.xEquipment.xBufferWeapon.enWeaponCategory == default(EquipmentInfo.WeaponCategory))
+                if (pEntity.Owner.xEquipment.xBufferWeapon.enWeaponCategory == default(WeaponInfo.WeaponCategory))
                 {
                     xAS.fDamageModifier *= SpellVariable.Get(SpellVariable.Handle.PlayerStats_1HWandMATKDamageRatio);
                 }

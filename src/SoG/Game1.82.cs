@@ -177,7 +177,7 @@ public partial class Game1 : Microsoft.Xna.Framework.Game {
                 for (int i = 0; i < xInGameMenu.axEntriesBot.Length; i++) {
                     // Rounded to whole pixels so text and key caps line up on the pixel grid.
                     Vector2 v2DrawAt = Utility.Vector2_ToInts(new Vector2(331, 335) - new Vector2(fWidth / 2, 0) + new Vector2(fWidthOffset, 0));
-                    if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.KeyboardAndMouse) {
+                    if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard) {
                         // The key cap is built from three pieces around the key text: left edge at
                         // 0, middle stretched to the text width plus 2 at x = 4, right edge at 6
                         // plus the text width. The action label starts at 13 plus the text width.

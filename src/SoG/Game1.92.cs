@@ -582,7 +582,7 @@ namespace SoG
             // Marks the buttons as already held, so the press that opened the dialogue is not
             // taken again as an advance or an attack.
             this.xInput_Game.Action.bDown = true;
-            if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.MouseKeyBoard)
+            if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
             {
                 this.xInput_Game.Attack.bDown = true;
             }
@@ -615,7 +615,7 @@ namespace SoG
             }
 
             this.xInput_Game.Action.bDown = true;
-            if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.MouseKeyBoard)
+            if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
             {
                 this.xInput_Game.Attack.bDown = true;
             }
@@ -661,7 +661,7 @@ namespace SoG
             NPC.GlobalNPCInteractionCooldown = 10;
             this.xInput_Game.RecheckAll();
             this.xInput_Game.Action.bDown = true;
-            if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.MouseKeyBoard)
+            if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
             {
                 this.xInput_Game.Attack.bDown = true;
             }

@@ -36,7 +36,7 @@ namespace SoG
                 iGold = 10000;
             System.String sGoldText = iGold.ToString();
             // In a networked session the text is a fixed "10 000" whatever the local gold is.
-            if (CAS.NetworkRole != CAS.NetRole.Standalone)
+            if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                 sGoldText = "10 000";
             str = str.Replace("[GOLD1]", sGoldText);
             str = str.Replace("[FERTILIZER]", this.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_Fertilizer).ToString());

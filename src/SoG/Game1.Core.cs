@@ -81,7 +81,6 @@ namespace SoG
         public Vector2 v2DebufV2lolo = Vector2.Zero;
 
         public System.Random _randomInLogic;
-        public delegate void PlayerDamageRecall(PlayerView xView, int iInDamage, byte byType);
         public List<PlayerDamageRecall> lxCallOnPlayerDamage = new List<PlayerDamageRecall>();
         public bool bDontRenderGUI = false;
         public bool bExitingFromCrash = false;

@@ -659,7 +659,7 @@ namespace SoG
                     }
                 }
 
-                if (xInput.enControlMode == LocalInputHelper.ControlMode.KeyboardMouse)
+                if (xInput.enControlMode == LocalInputHelper.ControlMode.Keyboard)
                 {
                     // A buffered attack is sent with the second argument set to true, which marks
                     // that the attack was not pressed this frame.

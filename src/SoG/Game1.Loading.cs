@@ -736,7 +736,7 @@ namespace SoG
         {
             OutMessage oMsg = this._Network_CreateMessage();
             oMsg.Write((Byte)252);
-            oMsg.Write((Byte)StateMaster.GameplayStates.Cutscene);
+            oMsg.Write((Byte)StateMaster.StateInterruptReason.Cutscene);
             this._Network_SendMessage(oMsg, 4, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
         }
         /// <summary>

@@ -32,6 +32,19 @@ namespace SoG
             return iSelection;
         }
 
+        /// <summary>
+        /// Makes one badge target per save slot for the character select page (three badges per
+        /// page, 90 pixels apart); _Menu_CharacterSelect_PreRenderCharacterBadge draws into them.
+        /// </summary>
+        public void _MainMenu_PopulateCharacterSelect()
+        {
+            foreach (RenderTarget2D rt in xGlobalData.xMainMenuData.lxCharacterBadges)
+                rt.Dispose();
+            xGlobalData.xMainMenuData.lxCharacterBadges.Clear();
+            for (int i = 0; i < xGlobalData.lxCharacterSaves.Count; i++)
+                xGlobalData.xMainMenuData.lxCharacterBadges.Add(new RenderTarget2D(GraphicsDevice, 250, 90));
+        }
+
         public void _Menu_Render_TopMenu(SpriteBatch spriteBatch, float fAlpha)
         {
             RenderMaster.LocalizedTextures xTex = RenderMaster.xLocalizedTextures;

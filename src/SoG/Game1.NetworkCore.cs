@@ -13,6 +13,10 @@ namespace SoG
     {
         public NetworkType enNetworkType = NetworkType.Lidgren;
         public string sNetworkAdressOverride = "";
+        /// <summary>
+        /// True while _Network_GetExternalIP runs on the thread pool.
+        /// </summary>
+        public bool bInNetSearch;
 
         /// <summary>
         /// Type bytes of dynamic environment messages from the host.
@@ -488,10 +492,12 @@ namespace SoG
                 if (xAddress.AddressFamily == AddressFamily.InterNetwork && !IPAddress.IsLoopback(xAddress))
                 {
                     xNetworkInfo.xServerHelper.sIpRetrieved = xAddress.ToString();
+                    bInNetSearch = false;
                     return;
                 }
             }
             xNetworkInfo.xServerHelper.sIpRetrieved = IPAddress.Loopback.ToString();
+            bInNetSearch = false;
         }
         #endregion
     }

@@ -79,6 +79,19 @@ namespace SoG
             OutputError("ErrorLog.txt", exceptionFatalError.ToString());
         }
 
+        /// <summary>Borderless window covering the whole display; bApplyNow applies it at once.</summary>
+        public void _Options_EnterWindowFullscreen(bool bApplyNow)
+        {
+            DisplayMode xMode = GraphicsAdapter.DefaultAdapter.CurrentDisplayMode;
+            graphics.IsFullScreen = false;
+            Window.IsBorderless = true;
+            Window.Position = Point.Zero;
+            graphics.PreferredBackBufferWidth = xMode.Width;
+            graphics.PreferredBackBufferHeight = xMode.Height;
+            if (bApplyNow)
+                graphics.ApplyChanges();
+        }
+
         void graphics_DeviceReset(object sender, EventArgs e)
         {
             foreach (DerivedTexture dxTex in xRenderMaster.lxRemakeOnAdapterReset)

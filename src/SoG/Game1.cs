@@ -6,10 +6,10 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using Maps;
-using PathFindingSystem;
+using static SoG.PathFindingSystem;
 
 using Behaviours;
-using LevelItem;
+using static SoG.LevelItem;
 using LevelLoading;
 
 namespace SoG

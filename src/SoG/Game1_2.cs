@@ -39,7 +39,7 @@ namespace SoG
                 bool flag4 = xGlobalData.xMainMenuData.xTranslationMenu.enCurrentGroup == GlobalData.MainMenu.TranslationsMenu.CurrentGroup.OnSearchBar;
                 if (flag4)
                 {
-                    bool flag5 = xInput_Menu.enControlMode == LocalInputHelper.ControlMethod.Keyboard;
+                    bool flag5 = xInput_Menu.enControlMode == LocalInputHelper.ControlMode.Keyboard;
                     if (flag5)
                     {
                         // With keyboard control, MenuButton is shown as back and there is no Write
@@ -478,7 +478,7 @@ namespace SoG
                 {
                     // Only controllers use these buttons on the search bar. MenuButton submits the
                     // search, MenuBack leaves to Options and Action opens the gamepad keyboard.
-                    bool flag49 = xInput_Menu.enControlMode != LocalInputHelper.ControlMethod.Keyboard;
+                    bool flag49 = xInput_Menu.enControlMode != LocalInputHelper.ControlMode.Keyboard;
                     if (flag49)
                     {
                         bool bPressed9 = xInput_Menu.MenuButton.bPressed;
@@ -554,7 +554,7 @@ namespace SoG
                             // from.
                             xGlobalData.xMainMenuData.xTranslationMenu.sSearchInputLastFrame = xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].sInput;
                             xGlobalData.xMainMenuData.xTranslationMenu.lsCurrentSearchSuggestions.Clear();
-                            bool flag55 = xInput_Menu.enControlMode != LocalInputHelper.ControlMethod.Keyboard;
+                            bool flag55 = xInput_Menu.enControlMode != LocalInputHelper.ControlMode.Keyboard;
                             if (flag55)
                             {
                                 // Only controller input needs the guard. On keyboard, Action does

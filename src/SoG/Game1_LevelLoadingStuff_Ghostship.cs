@@ -1,7 +1,7 @@
 using System;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using CAS;
+using static SoG.CAS;
 
 namespace SoG
 {

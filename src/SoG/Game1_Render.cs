@@ -214,7 +214,7 @@ namespace SoG
                 // Rounds the position to whole pixels so the point-sampled text and key caps do
                 // not blur.
                 Vector2 this_vector1 = Utility.Vector2_ToInts(new Vector2((this_vectorhelp.X - (num6 / 2f)) + num7, this_vectorhelp.Y - 7f));
-                if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.KeyBoard)
+                if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
                 {
                     // Builds a key cap from a left edge, a middle part stretched to the key text
                     // width plus 2, and a right edge. The action label then sits 13 px past the

@@ -331,7 +331,7 @@ namespace SoG
                 dsxEffects["ColorReplace_ElmevoVer"] = new SpriteEffectWrapper(Content.Load<Effect>("Shaders/ColorReplace_ElmevoVer"), SpriteEffectWrapper.RenderSpan.Whole);
 
                 // Set up the color replace effect with first color set, because first animation loaded is a npc
-                RenderMaster.ChangeClothingSetInShader(dsxEffects["ColorReplace"].xEffect, PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.Basic1));
+                RenderMaster.ChangeClothingSetInShader(dsxEffects["ColorReplace"].xEffect, PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.TypeA));
 
 
 

@@ -45,7 +45,7 @@ namespace SoG
             {
                 //send dat info
                 OutMessage xMessage = Program.game._Network_CreateMessage();
-                xMessage.Write((byte)Messages.AdvancedOO);
+                xMessage.Write((byte)NetworkMessageType.CreateWithParent);
                 xMessage.Write((ushort)iID);
                 // Clients use this connection ID to find the trapped player in
                 // OnAdvancedNetworkMessage.
@@ -81,7 +81,7 @@ namespace SoG
                         if (xStuckPlayer != xGame.xLocalPlayer.xEntity)
                         {
                             OutMessage xMessage = Program.game._Network_CreateMessage();
-                            xMessage.Write((byte)Messages.SimpleAction);
+                            xMessage.Write(NetworkMessage.MessageTypes.PlayerCutsceneAnimationChange);
                             xMessage.Write((ushort)SimpleMessageAction.PlayerImpulse);
                             xGame._Network_SendMessage(xMessage, xStuckPlayer.Owner, 13, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                         }
@@ -110,8 +110,8 @@ namespace SoG
                     if (xStuckPlayer != xGame.xLocalPlayer.xEntity)
                     {
                         OutMessage xMessage = xGame._Network_CreateMessage();
-                        xMessage.Write((byte)MessageOverrideCommand.OutroCommand);
-                        xMessage.Write((byte)Messages.SimpleAction);
+                        xMessage.Write(NetworkHelperInterface.CUTSCENEIMMUNE);
+                        xMessage.Write(NetworkMessage.MessageTypes.PlayerCutsceneAnimationChange);
                         xMessage.Write((ushort)SimpleMessageAction.PlayerImpulse);
                         xGame._Network_SendMessage(xMessage, xStuckPlayer.Owner, 13, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                     }
@@ -317,7 +317,7 @@ namespace SoG
             {
                 //send dat info
                 OutMessage xMessage = Program.game._Network_CreateMessage();
-                xMessage.Write((byte)Messages.AdvancedOO);
+                xMessage.Write((byte)NetworkMessageType.CreateWithParent);
                 xMessage.Write((ushort)iID);
                 xMessage.Write((long)xEntity.Owner.iConnectionIdentifier);
                 xMessage.Write((ushort)enType);
@@ -348,7 +348,7 @@ namespace SoG
                         if (xStuckPlayer != xGame.xLocalPlayer.xEntity)
                         {
                             OutMessage xMessage = Program.game._Network_CreateMessage();
-                            xMessage.Write((byte)Messages.SimpleAction);
+                            xMessage.Write(NetworkMessage.MessageTypes.PlayerCutsceneAnimationChange);
                             xMessage.Write((ushort)SimpleMessageAction.PlayerImpulse);
                             xGame._Network_SendMessage(xMessage, xStuckPlayer.Owner, 13, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                         }
@@ -373,8 +373,8 @@ namespace SoG
                     if (xStuckPlayer != xGame.xLocalPlayer.xEntity)
                     {
                         OutMessage xMessage = xGame._Network_CreateMessage();
-                        xMessage.Write((byte)MessageOverrideCommand.OutroCommand);
-                        xMessage.Write((byte)Messages.SimpleAction);
+                        xMessage.Write(NetworkHelperInterface.CUTSCENEIMMUNE);
+                        xMessage.Write(NetworkMessage.MessageTypes.PlayerCutsceneAnimationChange);
                         xMessage.Write((ushort)SimpleMessageAction.PlayerImpulse);
                         xGame._Network_SendMessage(xMessage, xStuckPlayer.Owner, 13, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                     }

@@ -547,7 +547,7 @@ namespace SoG
 							xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation( 2 );
 						}
 						
-						xPlayer.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff( new BaseStats.BuffFloat( BaseStats.BuffNameFloat.GhostEyeFrozenMS, 0.0f ), false );
+						xPlayer.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff( new BaseStats.BuffFloat( BaseStats.BuffOrDebuffID.GhostEyeFrozenMS, 0.0f ), false );
 						
 						// iFramesBehind counts the frames spent held. The blink starts at 34, and
 						// the teleport happens at 40, once the blink has covered the screen.

@@ -165,7 +165,7 @@ namespace SoG
                 public HairdoInfo xHairdo;
                 public HatInfo xHat;
                 public FacegearInfo xFacegear;
-                public PlayerPalette.ClothingSet xClothingSet = PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.Null);
+                public PlayerPalette.ClothingSet xClothingSet = PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.TypeA);
                 public Vector4[] av4ShaderFeed;
                 public Vector4[] av4ShaderHairColorFeed;
                 public Texture2D[] txBaseMaleTextures = new Texture2D[4];
@@ -528,6 +528,7 @@ namespace SoG
                 public int iMoneyFound;
                 public int iTotalGoldEarned;
                 public int iCardsFound;
+                public int iItemsFound;
                 public int iTimePlayed;
                 public int iSRoomClears;
                 public int iARoomClears;
@@ -542,7 +543,7 @@ namespace SoG
 
                 int[] GetCounters()
                 {
-                    return new int[] { iRoundsPlayed, iFloorsCleared, iRoomsCleared, iChallengesCleared, iMonstersSlain, iLoodsDefeated, iNurseHealed, iMoneyFound, iTotalGoldEarned, iCardsFound, iTimePlayed,
+                    return new int[] { iRoundsPlayed, iFloorsCleared, iRoomsCleared, iChallengesCleared, iMonstersSlain, iLoodsDefeated, iNurseHealed, iMoneyFound, iTotalGoldEarned, iCardsFound, iItemsFound, iTimePlayed,
                         iSRoomClears, iARoomClears, iBRoomClears, iCRoomClears, iSFloorClears, iAFloorClears, iBFloorClears, iCFloorClears };
                 }
 
@@ -564,9 +565,9 @@ namespace SoG
                     for (int i = 0; i < ai.Length; i++)
                         ai[i] = br.ReadInt32();
                     iRoundsPlayed = ai[0]; iFloorsCleared = ai[1]; iRoomsCleared = ai[2]; iChallengesCleared = ai[3]; iMonstersSlain = ai[4];
-                    iLoodsDefeated = ai[5]; iNurseHealed = ai[6]; iMoneyFound = ai[7]; iTotalGoldEarned = ai[8]; iCardsFound = ai[9]; iTimePlayed = ai[10];
-                    iSRoomClears = ai[11]; iARoomClears = ai[12]; iBRoomClears = ai[13]; iCRoomClears = ai[14];
-                    iSFloorClears = ai[15]; iAFloorClears = ai[16]; iBFloorClears = ai[17]; iCFloorClears = ai[18];
+                    iLoodsDefeated = ai[5]; iNurseHealed = ai[6]; iMoneyFound = ai[7]; iTotalGoldEarned = ai[8]; iCardsFound = ai[9]; iItemsFound = ai[10]; iTimePlayed = ai[11];
+                    iSRoomClears = ai[12]; iARoomClears = ai[13]; iBRoomClears = ai[14]; iCRoomClears = ai[15];
+                    iSFloorClears = ai[16]; iAFloorClears = ai[17]; iBFloorClears = ai[18]; iCFloorClears = ai[19];
                     lenChallengesCleared.Clear();
                     int iCount = br.ReadUInt16();
                     for (int i = 0; i < iCount; i++)

@@ -13,13 +13,13 @@ namespace SoG {
 
         public bool bDisregardFlagOnClients;
 
-        public GroundFlagTrigger(FlagCodex.FlagID p_enFlagToTrigger, byte p_byFlagSubTrigger, Collider p_colHitbox, List<Collider> p_lcolCollidersToCheckAgainst, bool p_bBroadcast)
+        public GroundFlagTrigger(FlagCodex.FlagID p_enFlagToTrigger, byte p_byFlagSubTrigger, Collider p_colHitbox, List<Collider> p_lcolCollidersToCheckAgainst = null, bool p_bBroadcast = false)
             : base(p_colHitbox, p_lcolCollidersToCheckAgainst, p_bBroadcast) {
             this.enFlagToTrigger = p_enFlagToTrigger;
             this.byFlagSubTrigger = p_byFlagSubTrigger;
         }
 
-        public GroundFlagTrigger(FlagCodex.FlagID p_enFlagToTrigger, Collider p_colHitbox, List<Collider> p_lcolCollidersToCheckAgainst, bool p_bBroadcast)
+        public GroundFlagTrigger(FlagCodex.FlagID p_enFlagToTrigger, Collider p_colHitbox, List<Collider> p_lcolCollidersToCheckAgainst = null, bool p_bBroadcast = false)
             : base(p_colHitbox, p_lcolCollidersToCheckAgainst, p_bBroadcast) {
             this.enFlagToTrigger = p_enFlagToTrigger;
         }

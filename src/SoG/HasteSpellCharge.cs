@@ -43,7 +43,7 @@ namespace SoG
             {
                 // Animate and skip to the next steps
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)Entity.xAnimations.SpellcastChargeIdle + xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 xOwnerView.xEntity.xRenderComponent.fAnimationTimeWarp = 0.7f;
                 // The power-ball tick count is saved and put back after switching its animation,
                 // so the new stage continues from the same frame and the loop does not restart.
@@ -54,7 +54,7 @@ namespace SoG
             else if (iLevel == 3)
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)Entity.xAnimations.SpellcastChargeIdle + xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 
                 float fBackup = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
@@ -71,7 +71,7 @@ namespace SoG
             else if (iLevel == 4)
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)Entity.xAnimations.SpellcastChargeIdle + xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 
                 GlowParameters xGlowParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, 2, new float[] { 1f, 0.5f, 0.25f });
                 xGlowParams.SetExtraInfo(1f, 30, 20, 0.2f, 0.5f, 105);
@@ -231,7 +231,7 @@ namespace SoG
             base.Enter(xOwnerView);
             // A smaller charge-speed modifier makes the start animation play faster; for example,
             // 0.8 gives a speed of 1.2.
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)Entity.xAnimations.SpellcastChargeStart + xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying, 1.0f + (1.0f - this.fChargeSpeedModifier));
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1.0f + (1.0f - this.fChargeSpeedModifier));
             xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect
             (
                 new SortedAnimated
@@ -256,7 +256,7 @@ namespace SoG
             base.Release();
 
             SendClientInstruction(1);
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)Entity.xAnimations.SpellcastChargeEnd + xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(900 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
             Abort();
         }
 

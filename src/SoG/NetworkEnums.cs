@@ -33,36 +33,37 @@ namespace SoG
     }
 
     /// <summary>
-    /// Type bytes for messages created through Game1._Network_CreateMessage with a type.
+    /// Type bytes for messages created through Game1._Network_CreateMessage with a type; several
+    /// names stand for the same type byte.
     /// </summary>
     public enum NetworkMessageType : byte
     {
-        PlayerAction = 170,
-        SomeEntityEffectFlags,
-        ExtendedMessage,
-        Custom,
-        SetEnemyToLockedState,
-        MiscellaneousObjectiveMessage,
-        Client_Message,
-        ClientGeneralMessage,
-        BHouseConfiguration,
-        AssistantMessage,
-        _System,
-        YouDied,
-        Unreliable,
-        TargetedSend,
-        TYPE_RequestPlayerEffect_ToClient,
-        SpawnedEffect,
-        SoGWorldSpecific,
-        SV_MULTI_MESSAGE,
-        RoguelikeAuxMessage,
-        RemoteRequest,
-        PlayerInformation,
-        NotCommandOwner,
-        InGame,
-        EntityInformation,
-        EntityColliderLayerChange,
-        CreateWithParent,
+        PlayerAction = 255,
+        SomeEntityEffectFlags = 129,
+        ExtendedMessage = 255,
+        Custom = 255,
+        SetEnemyToLockedState = 89,
+        MiscellaneousObjectiveMessage = 252,
+        Client_Message = 129,
+        ClientGeneralMessage = 129,
+        BHouseConfiguration = 117,
+        AssistantMessage = 252,
+        _System = 180,
+        YouDied = 55,
+        Unreliable = 182,
+        TargetedSend = 252,
+        TYPE_RequestPlayerEffect_ToClient = 252,
+        SpawnedEffect = 252,
+        SoGWorldSpecific = 255,
+        SV_MULTI_MESSAGE = 252,
+        RoguelikeAuxMessage = 255,
+        RemoteRequest = 252,
+        PlayerInformation = 190,
+        NotCommandOwner = 255,
+        InGame = 192,
+        EntityInformation = 193,
+        EntityColliderLayerChange = 104,
+        CreateWithParent = 105,
         ChatMessage_252 = 252,
         SpecialTactics = 255,
         SENDSPECIAL = SpecialTactics,
@@ -128,12 +129,12 @@ namespace SoG
 {
     /// <summary>
     /// Sub-types of the special tactics message (type 255); the host's parser ignores sub-types it
-    /// has no branch for.
+    /// has no branch for. PHASE_SHIFT_CHANGE is the crash sub-action of PlayerPhaseshiftActions.
     /// </summary>
     public enum NetworkSpecialMessageType : byte
     {
         REVERT_PLAYER_CHICKEN = 29,
-        PHASE_SHIFT_CHANGE = 200,
+        PHASE_SHIFT_CHANGE = 2,
     }
 
     public enum NetQuickMessageType : byte
@@ -154,6 +155,57 @@ namespace SoG
 
     public enum SpecialMessageType : byte
     {
-        ARCADE_NEW_ENEMY_APPEAR_BORDER = 201,
+        ARCADE_NEW_ENEMY_APPEAR_BORDER = 50,
     }
+
+    /// <summary>
+    /// Sub-types of the special tactics message (type 255) that the host's world code sends.
+    /// </summary>
+    public enum XNA_NetMessages : byte
+    {
+        RogueLike_CreateItem = 36,
+        RogueLike_IceCirclePuddle_CreateDebuff = 37,
+    }
+
+    public static class UserMessageType
+    {
+        public const byte PlayerCasts = 11;
+    }
+
+    /// <summary>
+    /// Sub-actions of the client misc message (type 252), as the host's parser reads them.
+    /// </summary>
+    public enum MiscObjectiveMessageType : byte
+    {
+        HousesGUIAction = 13,
+    }
+
+    public enum RequestType : byte
+    {
+        ButterflyMatriarch = 17,
+    }
+
+    /// <summary>
+    /// Sub-actions of the badge (pin) message, type 129.
+    /// </summary>
+    public enum ClientMessage : byte
+    {
+        PlayerEquipmentUpdate = 0,
+    }
+
+    /// <summary>
+    /// Animations sent to a trapped player with type 49.
+    /// </summary>
+    public enum SimpleMessageAction : ushort
+    {
+        PlayerImpulse = 2,
+    }
+}
+
+namespace SoG.Network.Messages
+{
+}
+
+namespace SoG.Networking
+{
 }

@@ -18,7 +18,10 @@ namespace SoG
             public const byte ServerSendsInitStuff2 = 26;
             public const byte EquipStuffMessage = 32;
             public const byte CutsceneResponse = 33;
+            public const byte GainEXP = 39;
             public const byte PlayerLevelUp = 40;
+            public const byte PlayerCutsceneAnimationChange = 49;
+            public const byte InCutscene = 53;
             public const byte GameOverControl = 57;
             public const byte PlayerEquippedSpell = 59;
             public const byte TransitionState = 61;
@@ -36,10 +39,12 @@ namespace SoG
             public const byte PlayerChangesHeadgearVisibility = 100;
             public const byte ChatSystemMessage = 102;
             public const byte PlayerUsesEmote = 111;
+            public const byte PlayerSendsHouse = 117;
             public const byte PlayerMovesToTwilight = 125;
             public const byte PlayerMovesFromTwilight = 126;
             public const byte PlayerDashToPosition = 127;
             public const byte PlayerAnnouncesPosition = 128;
+            public const byte PlayerPerformsPinActions = 129;
             public const byte PlayerMovementMessage = 133;
             public const byte PlayerConnect = 134;
             public const byte PlayerUpdateTimer = 135;
@@ -60,10 +65,8 @@ namespace SoG
             public const byte PlayerGetsItem = 151;
             public const byte PlayerDeLevelUpMessage = 152;
             public const byte PlayerPickupNoSpawn = 153;
-            public const byte PlayerSendsHouse = 154;
             public const byte PlayerWantsToBlink = 155;
             public const byte PlayerUsesMedicine = 156;
-            public const byte PlayerPerformsPinActions = 157;
             public const byte MessageChecksumControl = 253;
             public const byte MetaByteMessage = 254;
             public const byte CoopCode = 255;
@@ -93,6 +96,7 @@ namespace SoG
 
         public static class AltCoopCode
         {
+            public const byte RemoteBuffEnded = 30;
             public const byte GetPetRequest = 39;
             public const byte NewFish = 41;
             public const byte ArenaReplayedFinishedPressedMessage = 43;

@@ -142,13 +142,13 @@ namespace SoG {
         private void LocalPlayerInBarrel(){
 			if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server ){
 				OutMessage msg = Program.game._Network_CreateMessage();
-				msg.Write( (byte) _NetworkMessageTypes.Advanced);
+				msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                 msg.Write( (byte) 4 );
                 msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                 Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
             }else if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client ){
 				OutMessage msg = Program.game._Network_CreateMessage();
-				msg.Write( (byte) _NetworkMessageTypes.Advanced);
+				msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                 msg.Write( (byte) 4 );
                 Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
             }
@@ -330,13 +330,13 @@ namespace SoG {
                         CAS.LocalPlayer.xEntity.PhaseShiftCrash();
 				        if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server ){
 				            OutMessage msg = Program.game._Network_CreateMessage();
-				            msg.Write( (byte) _NetworkMessageTypes.Advanced);
+				            msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             msg.Write( (byte) 5 );
                             msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                             Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                         }else if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client ){
 				            OutMessage msg = Program.game._Network_CreateMessage();
-				            msg.Write( (byte) _NetworkMessageTypes.Advanced);
+				            msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             msg.Write( (byte) 5 );
                             Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                         }
@@ -344,7 +344,7 @@ namespace SoG {
                         // through CAS. Both send on Input_2, right after the type-5 message.
                         if( Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server ){
 					        OutMessage msg = Program.game._Network_CreateMessage();
-					        msg.Write( (byte) _NetworkMessageTypes.Advanced );
+					        msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions );
                             msg.Write( (byte) 2 );
                             msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                             msg.Write( xTransform.v2Pos.X );
@@ -352,7 +352,7 @@ namespace SoG {
 					        Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                         }else if( Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client ){
 					        OutMessage msg = Program.game._Network_CreateMessage();
-					        msg.Write((byte) _NetworkMessageTypes.Advanced );
+					        msg.Write((byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions );
                             msg.Write( (byte) 2 );
                             msg.Write( xTransform.v2Pos.X );
                             msg.Write( xTransform.v2Pos.Y );
@@ -864,13 +864,13 @@ namespace SoG {
                 BarrelFire( xBarrelInfo.byFireDir, CAS.LocalPlayer.xEntity.byPlayerNumberOnServer );
 				if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server ){
 				    OutMessage msg = Program.game._Network_CreateMessage();
-				    msg.Write( (byte) _NetworkMessageTypes.Advanced);
+				    msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     msg.Write( (byte) 5 );
                     msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                     Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                 }else if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client ){
 				    OutMessage msg = Program.game._Network_CreateMessage();
-				    msg.Write( (byte) _NetworkMessageTypes.Advanced);
+				    msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     msg.Write( (byte) 5 );
                     Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                 }

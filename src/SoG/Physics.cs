@@ -140,6 +140,8 @@ namespace SoG
             PlayersPlayerAttacks,
             Twilight,
             UnpassableEnvironment,
+            NPCProjectile,
+            Magic_Spells,
             Player = Players,
         }
 

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using Steamworks;
 using Lidgren.Network;
 
-using NetworkHelperInterface = Network.NetworkHelperInterface;
+using NetworkHelperInterface = SoG.NetworkHelperInterface;
 
 namespace SoG
 {
@@ -43,7 +43,7 @@ namespace SoG
                         if(Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                         {
                             OutMessage xOut = Program.game._Network_CreateMessage();
-                            xOut.Write((Byte)NetworkMessageType.SENDSPECIAL);
+                            xOut.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             xOut.Write((Byte)NetworkSpecialMessageType.PHASE_SHIFT_CHANGE);                            
                             // Write order is the wire format: type, special type, owner id, X, Y.
                             // The reader must consume the fields in the same order.
@@ -55,7 +55,7 @@ namespace SoG
                         else if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
                         {
                             OutMessage xOut = Program.game._Network_CreateMessage();
-                            xOut.Write((Byte)NetworkMessageType.SENDSPECIAL);
+                            xOut.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             xOut.Write((Byte)NetworkSpecialMessageType.PHASE_SHIFT_CHANGE);
                             xOut.Write(base.xTransform.v2Pos.X);
                             xOut.Write(base.xTransform.v2Pos.Y);

@@ -108,7 +108,7 @@ namespace SoG
 										int iBaseDamage = (int)((float)xBaseStats.iATK * 0.6f);
 										// The slash is launched from the player's current position
 										// and facing, not from the point of impact.
-										_Skills_SpiritSlashInstance spiritSlashInstance = (_Skills_SpiritSlashInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skills_SpiritSlash, this, Vector2.Zero, alreadyExecuteOnSpawn: true);
+										_Skills_SpiritSlashInstance spiritSlashInstance = (_Skills_SpiritSlashInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skills_SpiritSlash, this, Vector2.Zero, true);
 										spiritSlashInstance.v2OverrideOrigin = xTransform.v2Pos;
 										spiritSlashInstance.xPlayer = Owner;
 										spiritSlashInstance.v2Dir = Utility.AnimationDirectionToVector2(byAnimationDirection);

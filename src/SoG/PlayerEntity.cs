@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using SharedRenaTypes;
-using CAS;
-using CAS.NetworkPackageTypes;
 using Cue = Microsoft.Xna.Framework.Audio.Cue;
 
 namespace SoG {

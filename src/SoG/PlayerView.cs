@@ -17,6 +17,15 @@ namespace SoG
     /// </summary>
     public class PlayerView
     {
+        /// <summary>The kind of hit a player took, as passed to Game1.lxCallOnPlayerDamage.</summary>
+        public enum HurtType : byte
+        {
+            Regular,
+            Frost,
+            Spirit,
+            Knockout,
+        }
+
         public long iConnectionIdentifier;
         public CSteamID SteamID;
         public NetConnection netConnection;

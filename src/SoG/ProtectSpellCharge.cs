@@ -36,7 +36,7 @@ namespace SoG
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
                 {
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((ushort)PlayerEntity.EntityAnimations.Stand_Barehanded_Cast_Up + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 xOwnerView.xEntity.xRenderComponent.fAnimationTimeWarp = 0.7f;
@@ -52,7 +52,7 @@ namespace SoG
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
                 {
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((ushort)PlayerEntity.EntityAnimations.Stand_Barehanded_Cast_Up + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 
                 float fCurrentChargeTicks = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
@@ -72,7 +72,7 @@ namespace SoG
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
                 {
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((ushort)PlayerEntity.EntityAnimations.Stand_Barehanded_Cast_Up + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 GlowParameters xGlow = new GlowParameters(Color.White, new Vector2(0.0066666666666666671f, 0.0066666666666666671f),
                     0f, 2, new float[] { 1f, 0.5f, 0.25f });
@@ -247,7 +247,7 @@ namespace SoG
 
             // A smaller fChargeSpeedModifier makes the hold animation play faster. For example,
             // 0.8 gives a speed of 1.2.
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((ushort)PlayerEntity.EntityAnimations.Stand_HoldRight_Up + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
             xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -268,7 +268,7 @@ namespace SoG
             SendClientInstruction(1);
 
             //change animation to release
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)((ushort)PlayerEntity.EntityAnimations.Stand_HoldRight_Down + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(900 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 
             Abort();
         }

@@ -1267,7 +1267,7 @@ namespace SoG
                     else if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLikeMk2_GetDragonia) && !CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLikeMk2_BuyDragonPet) && xSession.iCurrentFloor == 7)
                     {
                         int iChance = 4;
-                        if (CAS.NetworkRole == Network.Role.Null)
+                        if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.LocalOnly)
                         {
                             // In single-player, a player who can afford the dragon egg gets the
                             // Chix event at 1 in 2, otherwise 1 in 6. Networked games use a fixed

@@ -45,7 +45,7 @@ namespace SoG
                     // Only pull the caster back to idle when the current move can be cancelled, so
                     // a charge step never interrupts a committed action.
                     if (xOwnerView.xEntity.bMoveCancelable)
-                        xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(AnimationKey.Idle + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 // Slows the caster's animation at level 2; Update then raises it by 0.005 per
                 // frame up to 1.1, so it speeds back up over roughly 80 frames.
@@ -62,7 +62,7 @@ namespace SoG
                 if (bLocalOrServer)
                 {
                     if (xOwnerView.xEntity.bMoveCancelable)
-                        xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(AnimationKey.Idle + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 float fOldTick = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
@@ -81,7 +81,7 @@ namespace SoG
                 if (bLocalOrServer)
                 {
                     if (xOwnerView.xEntity.bMoveCancelable)
-                        xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(AnimationKey.Idle + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 GlowParameters xGlowParam = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0f, 2, new float[] { 1f, 0.5f, 0.25f });
@@ -242,7 +242,7 @@ namespace SoG
 
             // The wind-up animation speed scales with charge speed: a modifier of 0.8 plays it at
             // 1.2.
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(AnimationKey.Top + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
 
             xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -262,7 +262,7 @@ namespace SoG
             // Tells clients to release their copy of this charge as well.
             SendClientInstruction(1);
 
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(AnimationKey.Bottom + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, xOwnerView.xEntity.xBaseStats.fCastSPDFactor);
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(900 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, xOwnerView.xEntity.xBaseStats.fCastSPDFactor);
             Abort();
         }
 
@@ -274,10 +274,10 @@ namespace SoG
                 xOwnerView.xEntity.SetWhateverFlash(10, 5);
                 xOwnerView.xEntity.xRenderComponent.cColor = Color.White;
 
-                Particle xEffB = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Back, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                IEffect xEffB = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Back, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xEffB.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
-                Particle xEff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Front, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                IEffect xEff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Front, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xEff.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             }
         }

@@ -27,7 +27,7 @@ namespace SoG
 
 		public bool bIsMale = true;
 
-		public PlayerPalette.ClothingSet xClothingSet = PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.Wanderer);
+		public PlayerPalette.ClothingSet xClothingSet = PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.TypeA);
 
 		public ItemCodex.ItemTypes enHat = ItemCodex.ItemTypes.Null;
 

@@ -125,7 +125,7 @@ namespace SoG
                     // Field order is part of the protocol: shop request, sub-instruction, pet NPC
                     // type as int, then slot byte. The receiver reads in that same order.
                     OutMessage xMessage = Program.game._Network_CreateMessage(NetworkMessageType.NotCommandOwner, true);
-                    xMessage.Write((byte)Message.OtherShopRequest);
+                    xMessage.Write(NetworkMessage.AltCoopCode.GetPetRequest);
                     xMessage.Write((byte)Bagmen.ArcadiaBagman.SubInstruction.PlacePetEgg);
                     xMessage.Write((int)PetCodex.ItemTypeToNPC(xArcadiaHatcheryMenu.lenOwnedEggs[this.iShopPosition]));
                     xMessage.Write(xArcadiaHatcheryMenu.byEggSlot);
@@ -741,7 +741,7 @@ namespace SoG
                     else
                     {
                         OutMessage xMessage = Program.game._Network_CreateMessage();
-                        xMessage.Write((byte)StateMaster.NetworkChunks.Sho_NurseHeal);
+                        xMessage.Write(NetworkMessage.MessageTypes.HealMeMessage);
                         xMessage.Write(iHealAmount);
                         Program.game._Network_SendMessage(xMessage, 17, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                     }

@@ -651,7 +651,7 @@ namespace SoG
 
                         if (xAttackPhaseEnemy.xStats.bNonFatal && xBaseStats.bSurvivedNonFatal)
                             Program.game._Enemy_TakeDamage((Enemy)xBaseStats.xOwner, 1,
-                                DamageType.Piercing, xAttackPhaseEnemy);
+                                (byte)BaseStats.DamageType.Piercing, xAttackPhaseEnemy);
                     }
                     else if (iChargeLevel == 4 && xBaseStats.xOwner is Enemy)
                     {

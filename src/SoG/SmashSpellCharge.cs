@@ -65,7 +65,7 @@ namespace SoG
                         // Compares the chord length between two unit vectors against 108 degrees
                         // given in radians (about 1.885). This skips a ball within 42 units that
                         // lies roughly in the facing direction.
-                        if (Microsoft.Xna.Framework.Vector2.Distance(Utility.AnimationDirectionToVector2(this.xOwnerView.xEntity.byAnimationDirection), fromPlayerToBallV2) < 108.0f.DegreesToRadians())
+                        if (Microsoft.Xna.Framework.Vector2.Distance(Utility.AnimationDirectionToVector2(this.xOwnerView.xEntity.byAnimationDirection), fromPlayerToBallV2) < Microsoft.Xna.Framework.MathHelper.ToRadians(108.0f))
                         {
                             skip = true;
                         }       
@@ -497,7 +497,7 @@ namespace SoG
                     float depth = 1f;
                     // Balls facing away from the player (a chord over 90 degrees given in radians)
                     // are drawn at 25% opacity.
-                    if (Microsoft.Xna.Framework.Vector2.Distance(Utility.AnimationDirectionToVector2(this.xOwnerView.xEntity.byAnimationDirection), fromPlayerToBallV2) > 90f.DegreesToRadians())
+                    if (Microsoft.Xna.Framework.Vector2.Distance(Utility.AnimationDirectionToVector2(this.xOwnerView.xEntity.byAnimationDirection), fromPlayerToBallV2) > Microsoft.Xna.Framework.MathHelper.ToRadians(90f))
                     {
                         depth = 0.25f;
                     }

@@ -544,7 +544,7 @@ namespace SoG
             xAmbient.Play();
             return xAmbient;
         }
-        public CueWrapper PlayCue(string sCueName, IEntity xEntity, bool bIsVoice, bool bAlwaysReplaceCurrent = false)
+        public CueWrapper PlayCue(string sCueName, IEntity xEntity, bool bIsVoice = false, bool bAlwaysReplaceCurrent = false)
         {
             if (!bSystemActive)
                 return null;

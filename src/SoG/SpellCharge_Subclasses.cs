@@ -67,7 +67,7 @@ namespace SoG
 
         public override void AnimationActivationCallback(string leString)
         {
-            Game xGame = Program.GetTheGame();
+            Game1 xGame = Program.GetTheGame();
             _ = xGame.xNetworkInfo.enCurrentRole;
         }
     }
@@ -127,7 +127,7 @@ namespace SoG
 
         public override void AnimationActivationCallback(string leString)
         {
-            Game xGame = Program.GetTheGame();
+            Game1 xGame = Program.GetTheGame();
             _ = xGame.xNetworkInfo.enCurrentRole;
         }
     }

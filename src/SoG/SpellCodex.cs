@@ -29,7 +29,7 @@ namespace SoG
             Archer_Spell,
 
             /// <summary>
-            /// The basics and bow skills before this block run only from 1 to 9, so nine more
+            /// The basics and bow skills before this block run only from 1 to 14, so 85 more
             /// members fit before they would collide with the ice block.
             /// </summary>
             _Magic_Ice_IceSpikes = 100,
@@ -64,7 +64,7 @@ namespace SoG
             _TEMP_Cloud,
             /// <summary>
             /// Support spells continue from the light block without a new base value. This block
-            /// runs from 500 to 517, and a member inserted here shifts all of them.
+            /// runs from 500 to 539, and a member inserted here shifts all of them.
             /// </summary>
             _Magic_Light_Heal = 500,
             _Magic_Light_Protect,
@@ -108,7 +108,7 @@ namespace SoG
             SPECIAL_GENIE_STASIS,
 
             /// <summary>
-            /// The magic blocks end at 517, so values up to 999 are free before this block.
+            /// The magic blocks end at 539, so values up to 999 are free before this block.
             /// </summary>
             _Skill_TwoHanded_Overhead = 1000,
             _Skill_TwoHanded_Spin,
@@ -138,7 +138,7 @@ namespace SoG
             _TestSpell2,
             _Skill_ShadowClone,
             /// <summary>
-            /// The one-handed block runs from 1200 to 1205 and must stay below 1300.
+            /// The one-handed block runs from 1200 to 1213 and must stay below 1300.
             /// </summary>
             _Skill_CombatPassive1 = 1300,
             _Skill_CombatPassive2,
@@ -627,6 +627,8 @@ namespace SoG
                 case SpellTypes._Talent_General_SteadyDefense: return new SpellDescriptions.Talent_SteadyDefense();
                 case SpellTypes._Hidden_MaxHPPenalty1: return new SpellDescriptions.Hidden_Remove1MaxHP();
                 case SpellTypes._Hidden_MaxHPPenalty10: return new SpellDescriptions.Hidden_Remove10MaxHP();
+                case SpellTypes._Hidden_MaxEPPenalty1: return new SpellDescriptions.Hidden_Remove1MaxEP();
+                case SpellTypes._Hidden_MaxEPPenalty10: return new SpellDescriptions.Hidden_Remove10MaxEP();
                 // Returns a placeholder object for the "none" value, so callers can tell it apart
                 // from an ability that has no description, which gets null.
                 case SpellCodex.SpellTypes.NULL: return new SpellDescriptions.NonImplementedDescription();

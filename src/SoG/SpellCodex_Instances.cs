@@ -92,19 +92,20 @@ namespace SoG
         {
             foreach (SpellTypes enType in aenTypes)
             {
-                GetSpellInstance(enType, 1, CAS.CurrentRegion);
+                GetSpellInstance(enType, 1, Level.WorldRegion.NotLoaded);
             }
         }
 
         public static ISpellInstance GetSpellInstance(SpellTypes enType)
         {
-            return GetSpellInstance(enType, 1, CAS.CurrentRegion);
+            return GetSpellInstance(enType, 1, Level.WorldRegion.NotLoaded);
         }
 
         /// <summary>
         /// Creates the spell class of a type, with a blank placeholder animation for each of the
-        /// four directions and, for every attack phase field the class leaves empty, a phase with
-        /// a small hitbox on the spell that targets players (enemy spells) or enemies.
+        /// four directions and, for every xAttackPhase... or xDummyPhase field the class leaves
+        /// empty, a phase with a small hitbox on the spell that targets players (enemy spells) or
+        /// enemies.
         /// </summary>
         public static ISpellInstance GetSpellInstance(SpellTypes enType, int iPowerLevel, Level.WorldRegion enOverrideRegion)
         {
@@ -119,11 +120,12 @@ namespace SoG
                 {
                     xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)i, RenderMaster.txNullTex, Vector2.Zero, 4, 1, 1, 1, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                 }
+                xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
             bool bEnemySpell = xSpell.GetType().Name.StartsWith("_EnemySpells_");
             foreach (FieldInfo xField in xSpell.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
-                if (xField.FieldType != typeof(AttackPhase) || xField.GetValue(xSpell) != null)
+                if (xField.FieldType != typeof(AttackPhase) || !(xField.Name.StartsWith("xAttackPhase") || xField.Name == "xDummyPhase") || xField.GetValue(xSpell) != null)
                 {
                     continue;
                 }

@@ -13,6 +13,16 @@ namespace SoG
     }
 
     /// <summary>
+    /// Instructions the server sends to the clients of a lasting spell instance: take the owner
+    /// and values in the parameters, or end.
+    /// </summary>
+    public static class GenericInterfaceInstructions
+    {
+        public const byte SET_ASSIGNED_ENTITY = 0;
+        public const byte REQUEST_ABORT = 1;
+    }
+
+    /// <summary>
     /// Instructions the server sends to the clients of a spell charge: release it, or take the
     /// charge level in the first parameter.
     /// </summary>

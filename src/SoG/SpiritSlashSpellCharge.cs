@@ -1,4 +1,3 @@
-using SoG.Effects;
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
 
@@ -38,7 +37,7 @@ namespace SoG
             if (iLevel == 2)
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(EntityCodex.EntityAnimations._Male_Weapon_SpiritSlash_Cast_RUp + xOwnerView.xEntity.byAnimationDirection));
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(558 + xOwnerView.xEntity.byAnimationDirection));
                 xOwnerView.xEntity.xRenderComponent.fAnimationTimeWarp = 0.7f;
 
                 // The power-ball animation switches to the next stage but keeps its elapsed ticks,
@@ -50,7 +49,7 @@ namespace SoG
             else if (iLevel == 3)
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(EntityCodex.EntityAnimations._Male_Weapon_SpiritSlash_Cast_RUp + xOwnerView.xEntity.byAnimationDirection));
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(558 + xOwnerView.xEntity.byAnimationDirection));
 
                 float fpTIcks = ((xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2);
@@ -64,7 +63,7 @@ namespace SoG
             else if (iLevel == 4)
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(EntityCodex.EntityAnimations._Male_Weapon_SpiritSlash_Cast_RUp + xOwnerView.xEntity.byAnimationDirection));
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(558 + xOwnerView.xEntity.byAnimationDirection));
 
                 GlowParameters xP = new GlowParameters(Color.White, new Vector2(0.15f / 22.5f, 0.15f / 22.5f), 0, 2, new float[] { 1, 0.5f, 0.25f });
                 xP.SetExtraInfo(1, 30, 20, 0.2f, 0.5f, 105);
@@ -83,7 +82,7 @@ namespace SoG
             else if (iLevel == 5)
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable)
-                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(EntityCodex.EntityAnimations._Male_Weapon_SpiritSlash_Cast_RUp + xOwnerView.xEntity.byAnimationDirection));
+                    xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(558 + xOwnerView.xEntity.byAnimationDirection));
 
                 GlowParameters xP = new GlowParameters(Color.White, new Vector2(0.15f / 22.5f, 0.15f / 22.5f), 0, 3, new float[] { 1, 0.5f, 0.25f });
                 xP.SetExtraInfo(1, 30, 30, 0.3f, 0.6f, 80);
@@ -234,7 +233,7 @@ namespace SoG
                 xRangeIndicator.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             }
 
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(EntityCodex.EntityAnimations._Male_Weapon_SpiritSlash_Dash_RDown + xOwnerView.xEntity.byAnimationDirection)
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(550 + xOwnerView.xEntity.byAnimationDirection)
                 , Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
 
             xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon)) as SortedAnimated;
@@ -262,14 +261,14 @@ namespace SoG
 
             base.Release();
             SendClientInstruction(1);
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(EntityCodex.EntityAnimations._Male_Weapon_OffensiveIdle_RDown + xOwnerView.xEntity.byAnimationDirection)
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(562 + xOwnerView.xEntity.byAnimationDirection)
                 , Animation.CancelOptions.IgnoreIfPlaying, xOwnerView.xEntity.xBaseStats.fAttackSPDFactor);
             Abort();
         }
 
         public void ClientStab()
         {
-            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(EntityCodex.EntityAnimations._Male_Weapon_OffensiveIdle_RDown + xOwnerView.xEntity.byAnimationDirection)
+            xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(562 + xOwnerView.xEntity.byAnimationDirection)
                 , Animation.CancelOptions.IgnoreIfPlaying, xOwnerView.xEntity.xBaseStats.fAttackSPDFactor);
         }
 

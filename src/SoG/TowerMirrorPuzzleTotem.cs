@@ -412,7 +412,7 @@ namespace SoG
                         && xStuckPlayer != xGame.xLocalPlayer.xEntity)
                     {
                         OutMessage omsg = Program.game._Network_CreateMessage();
-                        omsg.Write((byte)Game1.MultiplayerMessages.PlayerCutsceneAnimationChange);
+                        omsg.Write(NetworkMessage.MessageTypes.PlayerCutsceneAnimationChange);
                         omsg.Write((UInt16)2);
                         xGame._Network_SendMessage(omsg, xStuckPlayer.Owner, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
                     }
@@ -434,8 +434,8 @@ namespace SoG
                     && xStuckPlayer != xGame.xLocalPlayer.xEntity)
                 {
                     OutMessage omsg = Program.game._Network_CreateMessage();
-                    omsg.Write((byte)Game1.NetMessageTypes.DemonForbidden);
-                    omsg.Write((byte)Game1.MultiplayerMessages.PlayerCutsceneAnimationChange);
+                    omsg.Write(NetworkHelperInterface.CUTSCENEIMMUNE);
+                    omsg.Write(NetworkMessage.MessageTypes.PlayerCutsceneAnimationChange);
                     omsg.Write((UInt16)2);
                     xGame._Network_SendMessage(omsg, xStuckPlayer.Owner, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
                 }

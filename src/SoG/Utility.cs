@@ -450,8 +450,14 @@ namespace SoG
             return c.ToString();
         }
 
-        /// <summary>Breaks the text into lines no wider than iWidth pixels in the given font.</summary>
-        public static string String_CutToSize(string sText, int iWidth, SpriteFont font)
+        /// <summary>Breaks the text into lines no wider than iWidth pixels in the given font; "{...}" tags take no width.</summary>
+        public static string String_CutToSize(this string sText, int iWidth, SpriteFont font)
+        {
+            return String_CutToSize(sText, iWidth, font, true);
+        }
+
+        /// <summary>Breaks the text into lines no wider than iWidth pixels; bIgnoreTags leaves "{...}" tags out of the measured width.</summary>
+        public static string String_CutToSize(string sText, int iWidth, SpriteFont font, bool bIgnoreTags)
         {
             if (sText == null)
                 return null;
@@ -465,7 +471,8 @@ namespace SoG
                 foreach (string sWord in asLines[l].Split(' '))
                 {
                     string sTry = sLine == "" ? sWord : sLine + " " + sWord;
-                    if (sLine != "" && font.MeasureString(sTry).X > iWidth)
+                    string sMeasured = bIgnoreTags ? System.Text.RegularExpressions.Regex.Replace(sTry, "\\{[^}]*\\}", "") : sTry;
+                    if (sLine != "" && font.MeasureString(sMeasured).X > iWidth)
                     {
                         sb.Append(sLine).Append('\n');
                         sLine = sWord;

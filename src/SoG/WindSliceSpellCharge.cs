@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using SoG.Watchers;
+using Watchers;
 
 namespace SoG;
 
@@ -376,7 +376,7 @@ public class WindSliceSpellCharge : SpellCharge
         Vector2 v2Direction = Utility.RadiansToVector2(fRotation);
         // The instance is spawned 10 units ahead of the caster, raised 7 units to match the slice
         // visuals.
-        _Spells_WindSliceInstance xInstance = Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Magic_Wind_WindSlice, xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos + v2Direction * 10f + v2Offset, bInitializeNow: true, fVelocity, xOwnerView.xEntity.xRenderComponent.fVirtualHeight, v2Direction.X, v2Direction.Y, iChargeLevel, fRotation) as _Spells_WindSliceInstance;
+        _Spells_WindSliceInstance xInstance = Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Magic_Wind_WindSlice, xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos + v2Direction * 10f + v2Offset, true, fVelocity, xOwnerView.xEntity.xRenderComponent.fVirtualHeight, v2Direction.X, v2Direction.Y, iChargeLevel, fRotation) as _Spells_WindSliceInstance;
         xInstance.fVelocity = fVelocity;
         xInstance.v2Direction = v2Direction;
         xInstance.xRenderComponent.fRotation = fRotation + (float)Math.PI;

@@ -23,7 +23,7 @@ namespace SoG
 
         protected int iCounter;
 
-        public _Effect_SnowFlakeAnimated(Vector2 v2Position, SortedAnimated.SortedAnimatedEffects enEffect, float fStartHeight, float fVerticalSpeed, int p_iSurviveTime, float fZigZagGrade, int iCycleTime)
+        public _Effect_SnowFlakeAnimated(Vector2 v2Position, SortedAnimated.SortedAnimatedEffects enEffect, float fStartHeight, float fVerticalSpeed, int p_iSurviveTime, float fZigZagGrade, int iCycleTime = 30)
             : base(v2Position, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)
         {
             this.fVerticalSpeed = fVerticalSpeed;

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
-using SoG.Watchers;
+using Watchers;
 using Watchers;
 using Microsoft.Xna.Framework.Graphics;
 

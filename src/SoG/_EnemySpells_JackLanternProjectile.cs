@@ -93,7 +93,7 @@ namespace SoG
 
         public override void UpdatePosition()
         {
-            Game1.NetworkInfo.NetworkRole enNetworkRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
+            NetworkHelperInterface.NetworkRole enNetworkRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
         }
 
         private void Reflect(Vector2 v2NewDir)

@@ -2,9 +2,6 @@ using System;
 using Microsoft.Xna.Framework.Graphics;
 
 using Microsoft.Xna.Framework;
-using CProj2;
-using Globals;
-using CProj2.Gameplay;
 
 namespace SoG
 {

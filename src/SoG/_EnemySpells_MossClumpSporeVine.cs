@@ -7,6 +7,19 @@ using Behaviours;
 
 namespace SoG {
    public class _EnemySpells_MossClumpSporeVine : ISpellInstance {
+        /// <summary>
+        /// Animation ids of the vine. The lashes follow the facing order, 1 right and 3 left.
+        /// </summary>
+        public enum SporeVineAnimations : ushort
+        {
+            AttackRight = 1,
+            Die = 2,
+            AttackLeft = 3,
+            Frozen = 4,
+            Glow = 5,
+            Carnivore = 6,
+        }
+
         public enum State { Spore, PreVine, Vine, Exploding }
         public State enState = State.Vine;
         public int iCounter;

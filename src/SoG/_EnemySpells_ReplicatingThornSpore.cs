@@ -27,7 +27,7 @@ namespace SoG
         public Vector2 v2DirSpeed;
 
         public float fVirtualHeightOverride = -18477f;
-        public int iBitLayers = (int)CollisionCodex.CollisionLayer.Magic_Spells;
+        public int iBitLayers = (int)Collider.ColliderLayers.Magic_Spells;
         public AttackPhase xAttackPhasePlayer;
 
         public StaticRenderComponent rcShadow;

@@ -166,7 +166,7 @@ namespace SoG
                     // Spawn points spread across the lane width: the offset runs from -width/2 to
                     // +width/2 along the perpendicular.
                     Vector2 v2SpawnPoint = v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod) + fWidth * ((float)CAS.RandomInVisual.NextDouble())));
-                    if (CAS.GameMode == GameModes.GameMode_Story)
+                    if (CAS.GameMode == StateMaster.GameModes.Story)
                         Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer4, v2Direction * fLongSpeedMod, 60, 10, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
                     else
                         Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer4, v2Direction * fLongSpeedMod, 60, 10, 0.98f, RenderMaster.SubRenderLayer.AboveSorted));

@@ -10,6 +10,17 @@ namespace SoG
 {
     public class _EnemySpells_ZhamlaCloneDash : ISpellInstance
     {
+        /// <summary>
+        /// Animation ids of the clone, right and left facings of its dash and ground attack.
+        /// </summary>
+        private enum ZhamlaSprites : ushort
+        {
+            DashRight = 1,
+            DashLeft = 3,
+            AttackGroundRight = 5,
+            AttackGroundLeft = 7,
+        }
+
         public AttackPhase xAttackPhasePlayer;
         public Vector2 v2DashDir;
         public int iCounter;
@@ -48,16 +59,16 @@ namespace SoG
             xShadowPuff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xShadowPuff.xRenderComponent.fVirtualHeight = 1f;
 
-            this.xRenderComponent.SwitchAnimation((ushort)SpriteCodex.ZhamlaSprites.DashRight);
+            this.xRenderComponent.SwitchAnimation((ushort)ZhamlaSprites.DashRight);
             // The DashRight switch above is overridden here, so the facing depends only on the
             // sign of the dash X.
             if (this.v2DashDir.X > 0f)
             {
-                this.xRenderComponent.SwitchAnimation((ushort)SpriteCodex.ZhamlaSprites.DashRight);
+                this.xRenderComponent.SwitchAnimation((ushort)ZhamlaSprites.DashRight);
             }
             else
             {
-                this.xRenderComponent.SwitchAnimation((ushort)SpriteCodex.ZhamlaSprites.DashLeft);
+                this.xRenderComponent.SwitchAnimation((ushort)ZhamlaSprites.DashLeft);
             }
 
             this.v2Spawn = this.xTransform.v2Pos;
@@ -121,11 +132,11 @@ namespace SoG
 
                     if (this.v2DashDir.X > 0f)
                     {
-                        this.xRenderComponent.SwitchAnimation((ushort)SpriteCodex.ZhamlaSprites.AttackGroundRight);
+                        this.xRenderComponent.SwitchAnimation((ushort)ZhamlaSprites.AttackGroundRight);
                     }
                     else
                     {
-                        this.xRenderComponent.SwitchAnimation((ushort)SpriteCodex.ZhamlaSprites.AttackGroundLeft);
+                        this.xRenderComponent.SwitchAnimation((ushort)ZhamlaSprites.AttackGroundLeft);
                     }
                 }
 

@@ -2,7 +2,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System;
 using System.Linq;
-using SoG.Watchers;
+using Watchers;
 using Watchers;
 
 namespace SoG

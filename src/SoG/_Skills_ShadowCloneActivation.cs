@@ -41,7 +41,7 @@ namespace SoG
                 }
                 return ISpellActivation.PrereqConditionsMet.Eligible;
             }
-            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != EquipmentInfo.WeaponCategory.OneHanded)
+            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
                 return ISpellActivation.PrereqConditionsMet.NotEligible_NeedOneHand;
             return ISpellActivation.PrereqConditionsMet.Eligible;
         }

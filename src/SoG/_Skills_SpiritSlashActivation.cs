@@ -19,7 +19,7 @@ namespace SoG
 
             // A one-handed weapon is required; with no weapon, or any other category, the skill is
             // refused.
-            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != AttackStats.WeaponCategory.OneHanded)
+            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 return PrereqConditionsMet.NotEligible_NeedOneHand;
             }
@@ -35,7 +35,7 @@ namespace SoG
         {
             // The weapon is checked again at activation, since the equipment may have changed
             // since the prerequisite check.
-            if ( xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != AttackStats.WeaponCategory.OneHanded)
+            if ( xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 return PrereqConditionsMet.NotEligible_NeedOneHand;
             }

@@ -6,10 +6,8 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
-using SoG.Network.Messages;
 using Lidgren.Network;
 
-using InputClass = KeyboardMaster;
 
 namespace SoG
 {

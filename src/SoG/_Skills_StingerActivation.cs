@@ -79,7 +79,7 @@ namespace SoG
             {
                 Program.GetTheGame()._Item_Equipped(enSwitchToWeapon, xOwnerView, bQuietChange: false);
             }
-            _Spells_StingerInstance xStinger = (_Spells_StingerInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_OneHanded_StingerInstance, xOwnerView.xEntity, Vector2.Zero, bSecondary: false, new float[0]);
+            _Spells_StingerInstance xStinger = (_Spells_StingerInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_OneHanded_StingerInstance, xOwnerView.xEntity, Vector2.Zero, false, new float[0]);
             xStinger.xPlayer = xOwnerView;
             xStinger.v2Dir = Utility.AnimationDirectionToVector2(xOwnerView.xEntity.byAnimationDirection);
             // The animation and attack phase IDs are 112 plus the facing direction, one for each

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Bagmen;
-using SoG.Watchers;
+using Watchers;
 using static SoG.Animation;
 using static SoG.SpellCodex;
 

@@ -37,7 +37,7 @@ namespace SoG
 
 			byte byMovementAnimation = 1;
 			float fChargeAmount = 1;
-			Program program = Program.GetTheGame();
+			Game1 program = Program.GetTheGame();
 
 			// The barrier is always entered at power level 1 with movement animation 1 and full
 			// charge.

@@ -39,7 +39,7 @@ namespace SoG
             int iSkillLevel = xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Support_Blink);
             byte byMaxLevel = 1;
             float fCostMod = 1f;
-            SoGGame theGame = Program.GetTheGame();
+            Game1 theGame = Program.GetTheGame();
             var view = xOwnerView;
             xOwnerView.xEntity.xCurrentSpellCharge = new BlinkSpellCharge(byLevel, byMaxLevel, fCostMod);
             // Stores the unmodified cost in slot 0. The cast callback treats a zero here as a free

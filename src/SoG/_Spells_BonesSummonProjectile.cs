@@ -99,7 +99,7 @@ namespace SoG
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
                         Program.game._Enemy_TakeArbitraryDamage(xTargetedEnemy, iDamageToDeal,
-                            (byte)Player.WeaponType.Blunt, new AttackPhase(xOwningPlayer.xEntity), xTransform.v2Pos);
+                            (byte)BaseStats.DamageType.Normal, new AttackPhase(xOwningPlayer.xEntity), xTransform.v2Pos);
                     }
                 }
             }

@@ -629,8 +629,9 @@ namespace SoG
         /// <summary>
         /// Static copy of CreateEffect for callers with no instance. It adds virtual height and a
         /// sprite choice, and if networked sends its own message id 0x14 with the sound flag.
+        /// Returns the bolt segments it drew.
         /// </summary>
-        public static void SimulateEffect(Vector2 v2Origin, Vector2 v2Target, bool bWithSound,
+        public static List<SortedAnimated> SimulateEffect(Vector2 v2Origin, Vector2 v2Target, bool bWithSound,
             bool bUseNetwork = true, float fVirtualHeight = 0, SortedAnimated.SortedAnimatedEffects enType = SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent)
         {
             float fDistance = Vector2.Distance(v2Origin, v2Target);
@@ -640,9 +641,11 @@ namespace SoG
                 Program.GetTheGame().xSoundSystem.PlayCue("chain_lighting_zap", v2Target);
             float fRotation = Utility.Vector2ToRadiansReverse(v2Diff);
             float fCounter = 0;
+            List<SortedAnimated> lxSegments = new List<SortedAnimated>();
             while (fDistance > 0)
             {
                 SortedAnimated x = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2Diff * fCounter, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                lxSegments.Add(x);
                 x.xRenderComponent.fRotation = fRotation;
                 x.xRenderComponent.fVirtualHeight = fVirtualHeight;
                 if (fDistance < 24)
@@ -679,6 +682,7 @@ namespace SoG
                 xMessage.Write(bWithSound);
                 Program.game._Network_SendMessage(xMessage, SequenceChannel.Spells_14, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             }
+            return lxSegments;
         }
         public override void ClientUpdate()
         {

@@ -273,7 +273,7 @@ namespace SoG
 
             bool bDoAgro;
             if (this.bPassive == false && !Program.game.xCutsceneMaster.bInCutscene && 
-                (this.xSpellOwner.enEntityType != IEntity.EntityType.Player || (this.xSpellOwner as PlayerEntity).enTargetable == PlayerEntity.Targetable.Targetable))
+                (this.xSpellOwner.enEntityType != IEntity.EntityType.Player || (this.xSpellOwner as PlayerEntity).enTargetable == PlayerEntity.Targetable.Full))
             {
                 bDoAgro = this.xSpellOwner.enEntityType == IEntity.EntityType.Player 
                     && (this.xSpellOwner as PlayerEntity).iFramesWithoutInput > 3000;

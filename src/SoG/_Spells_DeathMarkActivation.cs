@@ -42,7 +42,7 @@ namespace SoG
             byte byImpactsAddStack = 1;
             float fBonusDamageRatio = 1f;
 
-            Program program = Program.GetTheGame();
+            Game1 program = Program.GetTheGame();
             PlayerView xView = xOwnerView;
             // Casting replaces any charge already held with a new Death Mark charge using fixed
             // parameters. The skill level is read but not used here.
@@ -51,7 +51,7 @@ namespace SoG
         }
         public override void AnimationActivationCallback(string leString)
         {
-            IClient.Role enNetworkRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
+            NetworkHelperInterface.NetworkRole enNetworkRole = Program.GetTheGame().xNetworkInfo.enCurrentRole;
         }
     }
 }

@@ -453,7 +453,7 @@ namespace SoG {
 
                 #region attacking stuffs
 
-                Program xGame = Program.GetTheGame();
+                Game1 xGame = Program.GetTheGame();
 
                 // Attacks are held for the first 30 frames, and while the owner player is not
                 // fully targetable.

@@ -106,7 +106,7 @@ namespace SoG
                     // change the live attack phase.
                     at.xStats.fKnockBack = 20;
                     if (lxShouldHaveDied[i] is Enemy)
-                        Program.game._Enemy_TakeDamage(lxShouldHaveDied[i] as Enemy, 1, DirectionEnum.East, at);
+                        Program.game._Enemy_TakeDamage(lxShouldHaveDied[i] as Enemy, 1, (byte)BaseStats.DamageType.Normal, at);
                     lxShouldHaveDied.RemoveAt(i--);
                 }
             }

@@ -322,7 +322,7 @@ namespace SoG
 
         public void UpdateBronze()
         {
-            Program xGame = Program.GetTheGame();
+            Game1 xGame = Program.GetTheGame();
 
             if (iRemoveAPCountDown > 0)
             {
@@ -392,7 +392,7 @@ namespace SoG
 
         public void UpdateSilver()
         {
-            Program xGame = Program.GetTheGame();
+            Game1 xGame = Program.GetTheGame();
 
             if (v2TeleportWhenAble != Vector2.Zero && xRenderComponent.GetCurrentAnimation().bIsMoveCancellable)
             {

@@ -31,6 +31,7 @@ namespace Watchers
         public Color cBgColor = Color.White;
         public float fAlpha = 1f;
         public TransformComponent xAttachToThis;
+        public int iAdditionalDisplayTime;
         int iDelayFor;
 
         #region Constructors
@@ -118,6 +119,7 @@ namespace Watchers
                 if (enTileSet == ChatbubbleRendercomponent.ChatTileSet.Trunk)
                     xChatRC.xBubble.iPopupTimer = 80 + sText.Length * (bTranslated && FontManager.dsxCategoryFonts.ContainsKey("InMenuDescription") ? 8 : 3);
             }
+            xChatRC.xBubble.iPopupTimer += iAdditionalDisplayTime;
 
 
 

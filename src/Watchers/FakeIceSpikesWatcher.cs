@@ -26,6 +26,15 @@ namespace Watchers
         }
 
         /// <summary>
+        /// Mounts the collider on the head of the spike line, so it follows the spikes.
+        /// </summary>
+        public void SetCollider(Collider xCollider)
+        {
+            this.xTransform.v2Pos = v2Position;
+            xCollider.xMountTransform = this.xTransform;
+        }
+
+        /// <summary>
         /// Order matters: the spike spawns at the current position before the move, so the first
         /// spike sits exactly at the constructor position.
         /// </summary>
@@ -34,6 +43,7 @@ namespace Watchers
             iCounter++;
             GetRandomSpike();
             v2Position += v2DirectionSpeed;
+            this.xTransform.v2Pos = v2Position;
             // Checked after spawning, so at least one spike always appears, even when iSurviveTime
             // is zero or negative. For iSurviveTime >= 1 exactly iSurviveTime spikes are made.
             if (iCounter >= iSurviveTime)

@@ -98,7 +98,7 @@ namespace Watchers
 
 				// Egg rolls one of ten flavors and applies that one instead. Its own text stays
 				// empty, so only the rolled flavor's text is shown.
-				AddEffect(Bagmen.IceCreamRoomBagman.FlavorNumberToString(SoG.RogueLikeMode.randLevelLoadStuff.Next(10)), true);
+				AddEffect(Bagmen.DesertPortTownBagman.FlavorNumberToString(SoG.RogueLikeMode.randLevelLoadStuff.Next(10)), true);
 			}
 			else if (s == "Mushroom")
 			{

@@ -25,6 +25,7 @@ namespace Watchers
 
         private int iCounter;
         public float fAdd;
+        public bool bMoveOffset = true;
 
         public RenderComponentAirFloatBasedOnFrame(AnimatedRenderComponent xArc, List<ushort> liRelevantAnimations, List<int> liOffsets, StaticRenderComponent rcShadow = null, float fShadowBaseSize = 1f)
         {
@@ -47,7 +48,7 @@ namespace Watchers
 
                 // With relevant animations set, the offset follows the rendered frame; frames
                 // beyond the list leave the offset unchanged.
-                if (this.liOffsets.Count > iFrame) this.xArc.v2OffsetRenderPos.Y = -this.liOffsets[iFrame];
+                if (this.liOffsets.Count > iFrame && this.bMoveOffset) this.xArc.v2OffsetRenderPos.Y = -this.liOffsets[iFrame];
             }
             else
             {
@@ -55,7 +56,7 @@ namespace Watchers
                 // Without them, each offset is held for four frames and the list cycles; an empty
                 // list would divide by zero.
                 iFrame = (this.iCounter / 4) % this.liOffsets.Count;
-                this.xArc.v2OffsetRenderPos.Y = -this.liOffsets[iFrame] + this.fAdd;
+                if (this.bMoveOffset) this.xArc.v2OffsetRenderPos.Y = -this.liOffsets[iFrame] + this.fAdd;
             }
 
             if (this.rcShadow != null)

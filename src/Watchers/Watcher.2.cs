@@ -875,20 +875,40 @@ namespace Watchers
         public int iFadeInEnd;
         public RenderComponent rc;
 
+        public int iDelay;
+
         public WhiteFadeInWatcher(RenderComponent rcComponent, int iFadeInEnd)
         {
             this.iFadeInEnd = iFadeInEnd;
             this.rc = rcComponent;
         }
 
+        /// <summary>
+        /// Waits iDelay frames, then shows the component and fades it in from white.
+        /// </summary>
+        public WhiteFadeInWatcher(RenderComponent rcComponent, int iFadeInEnd, int iDelay) : this(rcComponent, iFadeInEnd)
+        {
+            this.iDelay = iDelay;
+        }
+
         public override void OnAdd()
         {
+            if (iDelay > 0) return;
             rc.SetEffect(Program.game.dsxEffects["FlashWhite"], 10);
             rc.dsfFloatShaderParameters["WhiteGrade"] = 1f;
         }
 
         public override void Update()
         {
+            if (iDelay > 0)
+            {
+                if (--iDelay == 0)
+                {
+                    rc.fAlpha = 1f;
+                    OnAdd();
+                }
+                return;
+            }
             iCounter++;
 
             // Grade reaches 0 on the last frame; e.g. end 4 gives 0.75, 0.5, 0.25, 0.

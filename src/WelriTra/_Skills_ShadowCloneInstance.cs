@@ -178,7 +178,7 @@ namespace SoG
 
             // Holding anything other than a one-handed weapon ends the skill at once. xPlayer is
             // used here without a null check.
-            if (xPlayer.xEquipment.xBufferWeapon == null || xPlayer.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.ItemWeaponCategory.At1H)
+            if (xPlayer.xEquipment.xBufferWeapon == null || xPlayer.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
                 bToBeDestroyed = true;
                 return;

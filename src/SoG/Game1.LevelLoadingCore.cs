@@ -1,0 +1,237 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SoG
+{
+    /// <summary>
+    /// Level loading state and helpers of Game1: the per-object load fields, asset folder lookup,
+    /// loading tips and the start of the asset preloading thread.
+    /// </summary>
+    public partial class Game1 : Microsoft.Xna.Framework.Game
+    {
+        public int __iColliderLayerInObjectLoad = int.MaxValue;
+        public float __iHeightModInObjectLoad = 0f;
+
+        /// <summary>
+        /// Asset names (Content-relative, without extension) of the .xnb files in a Content subfolder.
+        /// </summary>
+        public List<string> __LevelLoading_FindAssetsInSubfolder(string sSubfolder)
+        {
+            List<string> lsPaths = new List<string>();
+            string sDir = Path.Combine(Directory.GetCurrentDirectory(), Content.RootDirectory, sSubfolder);
+            if (!Directory.Exists(sDir))
+                return lsPaths;
+
+            foreach (string sFile in Directory.GetFiles(sDir, "*.xnb"))
+                lsPaths.Add(sSubfolder.TrimEnd('/') + "/" + Path.GetFileNameWithoutExtension(sFile));
+            return lsPaths;
+        }
+
+        /// <summary>
+        /// Picks a random loading tip from the text library and splits it into the lines shown on
+        /// the loading screen.
+        /// </summary>
+        public void __LevelLoading_GetRandomStringTip()
+        {
+            LevelMaster.ZoningHelper xHelper = xLevelMaster.xZoningHelper;
+            xHelper.lsLoadingTips.Clear();
+            xHelper.bCurrentLoadingTipTranslated = false;
+            if (xMiscTextGod_Default == null || !xMiscTextGod_Default.dsxTextCollections.ContainsKey("NoticesAndTips"))
+                return;
+
+            List<string> lsIDs = xMiscTextGod_Default.dsxTextCollections["NoticesAndTips"].dsxTexts.Keys.Where(s => s.StartsWith("LoadingTip")).ToList();
+            if (lsIDs.Count == 0)
+                return;
+
+            string sID = lsIDs[randomInVisual.Next(lsIDs.Count)];
+            xHelper.lsLoadingTips.AddRange(MiscTextLibrary_GetText("NoticesAndTips", sID).Split('\n'));
+            xHelper.bCurrentLoadingTipTranslated = CAS.TranslationExists("NoticesAndTips", sID);
+        }
+
+        /// <summary>
+        /// Starts preloading the assets of a zone and region on the preloader thread.
+        /// </summary>
+        public void _LevelLoading_PrePreLoadAssets(Level.ZoneEnum enZone, Level.WorldRegion enRegion)
+        {
+            xLevelMaster.enRegionPreloading = enRegion;
+            xLevelMaster.bPleaseExitPreContentLoading = false;
+            xThreadManager.CreateNewThread("PreLoad", () => __LevelLoading_StartPrePreAssetLoading_Thread(enZone, enRegion)).Start();
+        }
+
+        /// <summary>
+        /// Preloads the assets of the level about to be loaded, unless a preload is already running.
+        /// </summary>
+        public void _LevelLoading_PreLoadAssets(Level.WorldRegion enRegion)
+        {
+            if (!xLevelMaster.bInPreContentLoad)
+                _LevelLoading_PrePreLoadAssets(xLevelMaster.xLevelToLoad.enZone, enRegion);
+        }
+
+        /// <summary>
+        /// Builds the current level from a blueprint on the level load thread: geometry, backgrounds,
+        /// level objects, map files, puzzles and zone set-up, then places the players.
+        /// </summary>
+        public void _Level_Load(LevelBlueprint xBP, bool bStaticOnly = false)
+        {
+            xLevelMaster.bInContentLoad = true;
+
+            Level xLevel = new Level(xBP.recLevelBounds, xBP.enZone);
+            xLevel.enRegion = xBP.enRegion;
+            xLevel.av2SpawnPoint = xBP.av2SpawnPoint;
+            xLevel.aiLayerDefaultHeight = xBP.aiLayerDefaultHeight;
+            xLevel.lxLevelPartitions = xBP.lxLevelPartitions;
+            xLevel.lxZoningFields = xBP.lxZoningFields;
+            xLevel.lxPhasingFields = xBP.lxPhasingFields;
+            xLevel.lrecBattleBoxes = xBP.lrecBattleBoxes;
+            xLevel.bUseDarknessMaps = xBP.bUseDarknessMaps;
+            xLevel.lxDarknessMaps = new List<Level.BackgroundSprites>();
+            xLevel.byUsedEntryPoint = (byte)xLevelMaster.xZoningHelper.iEntryPoint;
+            xLevel.byUsedSpecial = xLevelMaster.xZoningHelper.bySpecial;
+            xLevelMaster.xCurrentLevel = xLevel;
+            xCamera.xCurLevel = xLevel;
+
+            ContentManager contRegion = xLevelMaster.contRegionContent;
+
+            foreach (Collider xWall in xBP.lxInvisibleWalls)
+                xCollisionMaster.RegisterStaticCollider(xWall);
+
+            if (xBP.lxBackgroundSprites != null)
+            {
+                foreach (LevelBlueprint.BackgroundSpriteBP xSprite in xBP.lxBackgroundSprites)
+                {
+                    ParallaxRenderComponent xRC = new ParallaxRenderComponent(contRegion.Load<Texture2D>(xSprite.sAssetToLoad), xSprite.v2Pos, xSprite.v2Parallax);
+                    if (xSprite.v2Parallax == Vector2.One)
+                        xRenderMaster.RegisterBackground(xRC);
+                    else
+                        xRenderMaster.RegisterParallax(xRC);
+                    xLevel.lxBackgroundRenderComponents.Add(xRC);
+                }
+            }
+            foreach (LevelBlueprint.BackgroundSpriteBP xSprite in xBP.lxDarknessMaps)
+                xLevel.lxDarknessMaps.Add(new Level.BackgroundSprites(contRegion.Load<Texture2D>(xSprite.sAssetToLoad), xSprite.v2Pos, xSprite.v2Parallax));
+
+            foreach (LevelBlueprint.LevelObjectBlueprint xObject in xBP.lxStaticLevelObjects)
+                _LevelLoading_LoadObject(xObject);
+            if (!bStaticOnly)
+            {
+                foreach (LevelBlueprint.LevelObjectBlueprint xObject in xBP.lxDynamicLevelObjects)
+                    _LevelLoading_LoadObject(xObject);
+            }
+            xLevelMaster.xZoningHelper.iInThreadLoadProgress = 75;
+
+            int iAddDynamic;
+            foreach (KeyValuePair<string, Vector2> kvFile in xBP.dsv2ElmevoSpriteFiles)
+                _LevelLoading_LoadElmevoSpriteFile(kvFile.Key, bStaticOnly, kvFile.Value, out iAddDynamic);
+            foreach (KeyValuePair<string, Vector2> kvFile in xBP.dsv2ElmevoWaypointFiles)
+                _LevelLoading_LoadElmevoWaypointFile(kvFile.Key, kvFile.Value);
+            foreach (IPuzzle.PuzzleID enPuzzle in xBP.lenPuzzles)
+                _LevelLoading_LoadPuzzle(enPuzzle, bStaticOnly);
+
+            _LevelLoading_DoStuff_Arcadia(xBP.enZone, bStaticOnly);
+            _LevelLoading_DoStuff_EndGame(xBP.enZone, bStaticOnly);
+            _LevelLoading_DoStuff_MarinoMansion(xBP.enZone, bStaticOnly);
+            _LevelLoading_DoStuff_Winterland(xBP.enZone, bStaticOnly);
+            if (xBP.enZone == Level.ZoneEnum.ArenaBossRefightBaseLevel)
+                _LevelLoading_DoStuff_BossRefight(bStaticOnly);
+
+            int iEntry = xLevel.byUsedEntryPoint;
+            int iLayer = xBP.aiSpawnColliderLayer != null ? xBP.aiSpawnColliderLayer[iEntry] : 1;
+            foreach (PlayerView xView in dixPlayers.Values)
+            {
+                Vector2 v2Spawn = xLevel.av2SpawnPoint[iEntry] + xView.xEntity.v2ZoningOffset;
+                if (xView == xLocalPlayer && xLevelMaster.v2ForceLocalSpawnPosition != Vector2.Zero)
+                    v2Spawn = xLevelMaster.v2ForceLocalSpawnPosition;
+                xView.xEntity.xTransform.v2Pos = v2Spawn;
+                xView.xEntity.v2ZoningOffset = Vector2.Zero;
+                xView.xEntity.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(iLayer));
+                if (xLevel.aiLayerDefaultHeight != null)
+                    xView.xEntity.xRenderComponent.fVirtualHeight = xLevel.aiLayerDefaultHeight[iLayer - 1];
+            }
+
+            Vector2 v2Local = xLocalPlayer.xEntity.xTransform.v2Pos;
+            foreach (Level.LevelPartition xPart in xLevel.lxLevelPartitions)
+            {
+                if (xPart.recPhysicalArea.Contains((int)v2Local.X, (int)v2Local.Y))
+                {
+                    xLevel.recCurrentBounds = xPart.recPhysicalArea;
+                    _Level_EnterPartition(xPart);
+                    break;
+                }
+            }
+            xCamera.SnapToMount();
+
+            xLevelMaster.xZoningHelper.iInThreadLoadProgress = 100;
+            xLevelMaster.bInContentLoad = false;
+        }
+
+        /// <summary>
+        /// Runs the phasing checks, then (off the client) zones when the whole party stands in an
+        /// active zoning field and at least one player is in its leader area; until then the
+        /// field shows how many are waiting.
+        /// </summary>
+        public void _Level_CheckZoningAndPhasing()
+        {
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
+            {
+                _Level_CheckLocalPhasing();
+                return;
+            }
+            _Level_CheckServerPhasing();
+
+            if (xLevelMaster.xZoningHelper.IsZoning || xLevelMaster.xZoningHelper.bDisallowZoning || xCutsceneMaster.bInCutscene)
+                return;
+
+            foreach (Level.ZoningField xField in xLevelMaster.xCurrentLevel.lxZoningFields)
+            {
+                if (!xField.bActive)
+                    continue;
+
+                bool bLeaderIn = false;
+                int iPlayersIn = 0;
+                PlayerView xShowman = null;
+                foreach (PlayerView xView in dixPlayers.Values)
+                {
+                    Point pPos = new Point((int)xView.xEntity.xTransform.v2Pos.X, (int)xView.xEntity.xTransform.v2Pos.Y);
+                    if (xField.recAreaLeaderBounds.Contains(pPos))
+                        bLeaderIn = true;
+                    if (xField.recAreaTeamBounds.Contains(pPos))
+                    {
+                        iPlayersIn++;
+                        if (xShowman == null || xView == xLocalPlayer)
+                            xShowman = xView;
+                    }
+                }
+
+                if (!bLeaderIn)
+                {
+                    xField.SetNewShowman(null, 0);
+                    continue;
+                }
+                if (iPlayersIn == dixPlayers.Count)
+                {
+                    xField.SetNewShowman(null, 0);
+                    _Level_PrepareSwitch(LevelBlueprint.GetBlueprint(xField.enZoneToLoad), xField.iTargetSpawnPoint, xField.bySpecial);
+                    return;
+                }
+                xField.SetNewShowman(xShowman, iPlayersIn);
+            }
+        }
+
+        /// <summary>
+        /// Adds an examine icon at v2IconPos that shows while the local player stands in the area
+        /// on the given collider layer.
+        /// </summary>
+        public void _SpecialConditions_AddExamineIcon(Vector2 v2IconPos, Rectangle recArea, int iLayer)
+        {
+            BoxCollider colArea = new BoxCollider(recArea);
+            colArea.ibitLayers = Utility.CreateIntMask(iLayer);
+            xLevelMaster.lxSceneTriggers.Add(new ShowExamineIconTrigger(v2IconPos, colArea));
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+
+namespace SoG
+{
+    public partial class NPCCodex
+    {
+        public static Dictionary<NPCTypes, NPCDescription> denxDescriptionDict = new Dictionary<NPCTypes, NPCDescription>();
+
+        /// <summary>Animation keys shared by NPC render components.</summary>
+        public enum AnimationType : ushort
+        {
+            Talk_Left,
+            Sit_Up,
+        }
+
+        /// <summary>Frame marks inside First Village NPC animations.</summary>
+        public enum FirstVillage_NPCAnimFrames
+        {
+            NananaSitUp_MusicSpit_Start,
+            NananaSitUp_MusicSpit_End,
+        }
+
+        /// <summary>Frame marks inside Evergrind NPC animations.</summary>
+        public enum Evergrind_NPCAnimFrames
+        {
+            LeftTalk_ToLoad_Start,
+            LeftTalk_ToLoad_End,
+        }
+
+        /// <summary>
+        /// Builds an NPC of the given type with its default animation set (loaded through the
+        /// region content), a movement collider and a standing behaviour.
+        /// </summary>
+        public static NPC GetNPCInstance(NPCTypes enType, Level.WorldRegion enRegion)
+        {
+            NPC xNPC = new NPC();
+            xNPC.enType = enType;
+            AnimatedRenderComponent xDefault = GetNPCDefaultAnimation(enType, CAS.RegionContent);
+            foreach (KeyValuePair<ushort, Animation> kvp in xDefault.dixAnimations)
+                xNPC.xRenderComponent.dixAnimations[kvp.Key] = kvp.Value;
+            if (xNPC.xRenderComponent.dixAnimations.ContainsKey(0))
+                xNPC.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
+            xNPC.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xNPC.xTransform, 10f, xNPC);
+            xNPC.bIsInteractable = true;
+            xNPC.bLookAtPlayerAtInteraction = true;
+            xNPC.xBehaviour = new Behaviours.StaticBehaviour();
+            xNPC.xBehaviour.xOwner = xNPC;
+            return xNPC;
+        }
+    }
+}
