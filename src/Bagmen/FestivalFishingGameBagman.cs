@@ -617,8 +617,8 @@ namespace Bagmen
 					// Vector2.Zero (hidden) and a count of 0.
 					this.dxxFishingStates[playerView.xEntity] = new StateAndCounter();
 				}
-				this.dxxFishingStates[Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Polarn]] = new StateAndCounter();
-				this.dxxFishingStates[Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival]] = new StateAndCounter();
+				this.dxxFishingStates[(WorldActor)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Polarn]] = new StateAndCounter();
+				this.dxxFishingStates[(WorldActor)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival]] = new StateAndCounter();
 				foreach (WorldActor worldActor in this.dxxFishingStates.Keys)
 				{
 					this.dxxFishingStates[worldActor].ChangeState(1, true);

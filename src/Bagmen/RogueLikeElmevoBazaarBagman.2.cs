@@ -953,7 +953,7 @@ namespace Bagmen
                         if (iElmevoCutsceneCounter == iT[iT.Length - 1] + 120)
                         {
                             foreach (PlayerView xPlayer in Program.game.dixPlayers.Values)
-                            { xPlayer.xEntity.xRenderComponent.SwitchAnimation(xPlayer.xEntity.byAnimationDirection + 73, Animation.CancelOptions.IgnoreIfPlaying); }
+                            { xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(xPlayer.xEntity.byAnimationDirection + 73), Animation.CancelOptions.IgnoreIfPlaying); }
                             // Player colliders are switched off so nothing stops the fall through
                             // where the platform was.
                             foreach (PlayerView xPlayer in Program.game.dixPlayers.Values)

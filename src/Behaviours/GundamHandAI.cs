@@ -24,6 +24,7 @@ namespace Behaviours
             Smash_Lift,
             Smash_AirShake,
             Smash_End,
+            ReturnToStartPos,
         }
 
         private ushort HandAnimAdd
@@ -56,6 +57,13 @@ namespace Behaviours
         private PhaseShiftPlate xThisPlate;
         public ushort iPhasePlateReservedDynamicID = 0;
         public GundamHeadAI xHead;
+        /// <summary>
+        /// The mirror version fights elsewhere: its phase plate stands at v2PhaseShiftPlatePos and
+        /// its smash debris is shifted along with it.
+        /// </summary>
+        public bool bIsMirrorVersion = false;
+        public Vector2 v2PhaseShiftPlatePos;
+        public float fStopHandAtY = 310;
 
         public GundamHandAction enCurrentAction = GundamHandAction.Chillin;
 
@@ -554,6 +562,11 @@ namespace Behaviours
         {
             // Centermost block
             Vector2 v2Origin = new Vector2(393, 324);
+            Vector2 v2MirrorShift = Vector2.Zero;
+            if (this.bIsMirrorVersion)
+            {
+                v2MirrorShift = this.v2PhaseShiftPlatePos - (this.bIsRightHand ? new Vector2(391, 294) : new Vector2(250, 295));
+            }
 
             // Modifier
             Vector2 v2Out = Vector2.Zero;
@@ -627,6 +640,8 @@ namespace Behaviours
             v2Out = new Vector2(v2Out.X / 2, v2Out.Y / 2);
 
             v2Out.Y += 70;
+            v2Out += v2MirrorShift;
+            v2Origin += v2MirrorShift;
             // Each rock flies outward from the hand's side origin. Mostly downward directions have
             // 0.25 taken off Y, which flattens their arc. Speed is 3.5 to 4.5.
             Vector2 v2Dir = v2Out - v2Origin;
@@ -684,13 +699,13 @@ namespace Behaviours
                 {
                     (this.xOwner as Boss).EnterBattle();
 
-                    this.xThisPlate = Program.game._EntityMaster_AddDynamicEnvironment(this.iPhasePlateReservedDynamicID, DynamicEnvironmentCodex.ObjectTypes._PhaseShiftPlate_GundamHand, new Vector2(391, 294)) as PhaseShiftPlate;
+                    this.xThisPlate = Program.game._EntityMaster_AddDynamicEnvironment(this.iPhasePlateReservedDynamicID, DynamicEnvironmentCodex.ObjectTypes._PhaseShiftPlate_GundamHand, this.bIsMirrorVersion ? this.v2PhaseShiftPlatePos : new Vector2(391, 294)) as PhaseShiftPlate;
                     this.xThisPlate.xRenderComponent.fAlpha = 0;
                     this.xThisPlate.xRenderComponent.SwitchAnimation((ushort)(4), Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
-                    this.xThisPlate = Program.game._EntityMaster_AddDynamicEnvironment(this.iPhasePlateReservedDynamicID, DynamicEnvironmentCodex.ObjectTypes._PhaseShiftPlate_GundamHand, new Vector2(250, 295)) as PhaseShiftPlate;
+                    this.xThisPlate = Program.game._EntityMaster_AddDynamicEnvironment(this.iPhasePlateReservedDynamicID, DynamicEnvironmentCodex.ObjectTypes._PhaseShiftPlate_GundamHand, this.bIsMirrorVersion ? this.v2PhaseShiftPlatePos : new Vector2(250, 295)) as PhaseShiftPlate;
                     this.xThisPlate.xRenderComponent.fAlpha = 0;
                     this.xThisPlate.xRenderComponent.SwitchAnimation((ushort)(4), Animation.CancelOptions.IgnoreIfPlaying);
                 }
@@ -949,13 +964,13 @@ namespace Behaviours
             }
             else if (this.enCurrentAction == GundamHandAction.Smash_Slam)
             {
-                // The hand drops 16 px per frame and is clamped at ground line 310.
-                if (this.xOwner.xTransform.v2Pos.Y < 310)
+                // The hand drops 16 px per frame and is clamped at ground line fStopHandAtY.
+                if (this.xOwner.xTransform.v2Pos.Y < this.fStopHandAtY)
                 {
                     this.xOwner.xTransform.v2Pos.Y += 16;
-                    if (this.xOwner.xTransform.v2Pos.Y > 310)
+                    if (this.xOwner.xTransform.v2Pos.Y > this.fStopHandAtY)
                     {
-                        this.xOwner.xTransform.v2Pos.Y = 310;
+                        this.xOwner.xTransform.v2Pos.Y = this.fStopHandAtY;
                     }
                 }
             }
@@ -1079,7 +1094,7 @@ namespace Behaviours
                     }
                 }
             }
-            else if (this.enCurrentAction == GundamHandAction.Smash_End)
+            else if (this.enCurrentAction == GundamHandAction.Smash_End || this.enCurrentAction == GundamHandAction.ReturnToStartPos)
             {
                 Vector2 v2ToEnd = Vector2.Normalize(v2StartPos - this.xOwner.xTransform.v2Pos);
                 this.xOwner.xTransform.v2Pos += v2ToEnd * this.fLocalMoveSpeed;

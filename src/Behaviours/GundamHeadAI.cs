@@ -83,6 +83,14 @@ namespace Behaviours
 
         public GundamHandAI xRightHand;
         public GundamHandAI xLeftHand;
+        /// <summary>
+        /// The mirror version fights in another room: its rockets hit inside recMissileTargetRec,
+        /// it wears its launchers as a backpack and two Elmevo hands fight beside it.
+        /// </summary>
+        public bool bMirrorVer = false;
+        public Rectangle recMissileTargetRec = new Rectangle(148, 291, 343, 105);
+        public ElmevoHandAI xLeftElmevoHand;
+        public ElmevoHandAI xRightElmevoHand;
         #endregion
 
         #region properties
@@ -203,6 +211,38 @@ namespace Behaviours
 
                 Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_Overheat_D");
             }
+        }
+        /// <summary>
+        /// Straps the six launchers to the head: each follows the head's transform, keeping its
+        /// place relative to the body anchor (236, 166).
+        /// </summary>
+        public void GiveBackpack()
+        {
+            Vector2 v2BodyAnchor = new Vector2(236f, 166f);
+            foreach (SortedAnimated xRocket in new SortedAnimated[] { xLeftRocketA, xLeftRocketB, xLeftRocketC, xRightRocketA, xRightRocketB, xRightRocketC })
+            {
+                xRocket.xRenderComponent.v2OffsetRenderPos += xRocket.xTransform.v2Pos - v2BodyAnchor;
+                xRocket.xTransform = xOwner.xTransform;
+                xRocket.xRenderComponent.xTransform = xOwner.xTransform;
+            }
+        }
+
+        /// <summary>
+        /// Takes the two Elmevo hands into this fight as a tandem, resting at the given points
+        /// inside this boss's home rectangle; they wait inactive until the battle wakes them.
+        /// </summary>
+        public void SetUpElmevoHands(Enemy xLeft, Enemy xRight, Vector2 v2LeftRestingPos, Vector2 v2RightRestingPos)
+        {
+            xLeftElmevoHand = xLeft.xBehaviour as ElmevoHandAI;
+            xRightElmevoHand = xRight.xBehaviour as ElmevoHandAI;
+            xLeftElmevoHand.v2DefaultRestingPos = v2LeftRestingPos;
+            xRightElmevoHand.v2DefaultRestingPos = v2RightRestingPos;
+            xLeftElmevoHand.enOrientation = ElmevoHandAI.Orientation.Left;
+            xRightElmevoHand.enOrientation = ElmevoHandAI.Orientation.Right;
+            xLeftElmevoHand.xTandemHand = xRightElmevoHand;
+            xRightElmevoHand.xTandemHand = xLeftElmevoHand;
+            xLeftElmevoHand.recHomeRectangle = xRightElmevoHand.recHomeRectangle = recHomeRectangle;
+            xLeftElmevoHand.bActive = xRightElmevoHand.bActive = false;
         }
         #endregion Behaviour METHODS
         #region GENERIC METHODS
@@ -2389,7 +2429,7 @@ namespace Behaviours
         public void FireRocket(Vector2 v2Pos, Vector2 v2Dir)
         {
             Random r = Program.game.randomInLogic;
-            Rectangle recTarg = new Rectangle(148, 291, 343, 105);
+            Rectangle recTarg = recMissileTargetRec;
             Vector2 v2Targ = new Vector2(recTarg.X + r.Next(recTarg.Width), recTarg.Y + r.Next(recTarg.Height));
             float fVel = 3.5f + 0.5f * (CAS.DifficultySetting + this.iAngerStage);
             if (xBonusMissileTarget != null)

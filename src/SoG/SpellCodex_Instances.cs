@@ -104,8 +104,7 @@ namespace SoG
         /// <summary>
         /// Creates the spell class of a type, with a blank placeholder animation for each of the
         /// four directions and, for every xAttackPhase... or xDummyPhase field the class leaves
-        /// empty, a phase with a small hitbox on the spell that targets players (enemy spells) or
-        /// enemies.
+        /// empty, a phase with one small hitbox on the spell. The caster sets the layers it hits.
         /// </summary>
         public static ISpellInstance GetSpellInstance(SpellTypes enType, int iPowerLevel, Level.WorldRegion enOverrideRegion)
         {
@@ -122,7 +121,6 @@ namespace SoG
                 }
                 xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
-            bool bEnemySpell = xSpell.GetType().Name.StartsWith("_EnemySpells_");
             foreach (FieldInfo xField in xSpell.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (xField.FieldType != typeof(AttackPhase) || !(xField.Name.StartsWith("xAttackPhase") || xField.Name == "xDummyPhase") || xField.GetValue(xSpell) != null)
@@ -131,18 +129,6 @@ namespace SoG
                 }
                 AttackPhase xPhase = new AttackPhase(xSpell);
                 xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
-                if (xField.Name.Contains("Environment") || xField.Name.Contains("Static"))
-                {
-                    xPhase.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
-                }
-                else if (xField.Name.Contains("Player") || (bEnemySpell && !xField.Name.Contains("Enemy")))
-                {
-                    xPhase.lenLayers.Add(Collider.ColliderLayers.Players);
-                }
-                else
-                {
-                    xPhase.lenLayers.Add(Collider.ColliderLayers.Enemies);
-                }
                 xField.SetValue(xSpell, xPhase);
             }
             return xSpell;
