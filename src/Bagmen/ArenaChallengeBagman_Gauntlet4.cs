@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using Bagmen;
-using AchievementCodex = SoG.AchievementCodex.AchievementID;
 
 namespace Bagmen
 {

@@ -20,5 +20,6 @@ namespace Bagmen
         Essence,
         GoldenEssence,
         HP,
+        LuckPercentage,
     }
 }

@@ -389,7 +389,7 @@ namespace Bagmen
 					Program.game.xEntityMaster.lxForcedUpdateList.Add(this);
 					Program.game.xEntityMaster.bHaltRegularUpdates = true;
 					CAS.LocalPlayer.xEntity.EnterLockedState();
-					(CAS.LocalPlayer.xEntity.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(86, Animation.CancelOptions.IgnoreIfPlaying);
+					CAS.LocalPlayer.xEntity.xRenderComponent.SwitchAnimation(86, Animation.CancelOptions.IgnoreIfPlaying);
 					return;
 				}
 				if (byInstructionID == 3)
@@ -400,7 +400,7 @@ namespace Bagmen
 						return;
 					}
 					this.bStartTimeNextFrame = true;
-					(CAS.LocalPlayer.xEntity.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
+					CAS.LocalPlayer.xEntity.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
 					return;
 				}
 				if (byInstructionID == 4)

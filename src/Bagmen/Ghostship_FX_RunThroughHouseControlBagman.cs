@@ -251,7 +251,7 @@ namespace Bagmen
                 {
                     iState = 3;
                     iCounter = 0;
-                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xPapaAtEnd.xRenderComponent, time: 30, startvalue: 1f, endvalue: 0f), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xPapaAtEnd.xRenderComponent, 30, 1f, 0f), true);
                 }
             }
             else if (iState == 3)

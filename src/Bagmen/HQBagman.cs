@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework;
 using SoG;
 using Game1 = SoG.Game1;
 using RenderMaster = SoG.RenderMaster;
-using Event = SoG.Event;
 using DynamicEnvironmentCodex = SoG.DynamicEnvironmentCodex;
 using System.Windows.Forms;
 using System.Xml.Serialization;

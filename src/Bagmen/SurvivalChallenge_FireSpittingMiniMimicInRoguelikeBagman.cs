@@ -64,7 +64,7 @@ namespace Bagmen
 
 
             // In challenge encounters this overrides both the seed and the variance flags.
-            if (xRoom.enChallengeEncounter != SpellCodex.SpellTypes.None)
+            if (xRoom.enChallengeEncounter != RogueLikeMode.Room.ChallengeRooms.None)
             {
                 iStartSide = 1;
             }

@@ -235,7 +235,7 @@ namespace Behaviours
                         bHitByDeath = true;
                     }
                     else if(xAtPhase.xOwner != null && xAtPhase.xOwner as SoG.PlayerEntity != null && (xAtPhase.xOwner as SoG.PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(SoG.EquipmentInfo.SpecialEffect.CatchFlies) &&
-                            xAtPhase.xStats.enAttackType == SoG.AttackStats.AttackTypes.SwipeMelee)
+                            xAtPhase.xStats.enAttackType == SoG.AttackStats.Type.Physical)
                     {
                         bHitByDeath = true;
                     }

@@ -129,6 +129,7 @@ namespace Behaviours
         private List<Action> lenPatternsLeftToChooseFrom = new List<Action>();
         public bool bAimForPlayerInThrow;
         public ushort iSpellIDSwordThrow;
+        private ElmevoAI xElmevoThrower;
         private bool bRandomPatternsFromNowOn;
 
         public List<BishopAI> lxBishopPool = new List<BishopAI>();
@@ -238,6 +239,76 @@ namespace Behaviours
                 }
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Elmevo throwing in place of the ruler: one bishop from the pool is reserved to catch
+        /// a sword at each target, and the sword IDs are reserved for Elmevo_ThrowPreparedSwords.
+        /// </summary>
+        public void Elmevo_PrepareThrows(ElmevoAI xElmevo, PlayerView xView, Vector2[] av2Targets)
+        {
+            xElmevoThrower = xElmevo;
+            lv2ThrowSwordToThesePlaces.Clear();
+            lxBishopsToGetSwords.Clear();
+            iSpellIDSwordThrow = ISpellInstance.iIDPool;
+            ISpellInstance.iIDPool += (ushort)av2Targets.Length;
+            Vector2 v2Offset = new Vector2(0, -12);
+            foreach (Vector2 v2Target in av2Targets)
+            {
+                BishopAI xCatcher = GetAvailableFromPool();
+                if (xCatcher == null)
+                    return;
+                xCatcher.enCurrentAction = Action.Throw_ReservedForCatch;
+                if (xView != null)
+                    xCatcher.xPlayerLockedOnto = xView.xEntity;
+                lv2ThrowSwordToThesePlaces.Add(v2Target);
+                lxBishopsToGetSwords.Add(xCatcher);
+                Vector2 v2ThrowDir = Utility.Normalize(v2Target - xElmevo.xOwner.xTransform.v2Pos);
+                for (int j = 0; j < 10; j++)
+                {
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xElmevo.xOwner.xTransform.v2Pos + v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDir * j * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                    xEffect.xRenderComponent.fScale = 0.4f;
+                }
+            }
+            Program.game.xSoundSystem.PlayCue("Bishop_SwordThrow_Trajectory", xElmevo.xOwner.xTransform.v2Pos);
+        }
+
+        /// <summary>
+        /// Throws the swords prepared by Elmevo_PrepareThrows from Elmevo to the waiting catchers.
+        /// </summary>
+        public void Elmevo_ThrowPreparedSwords()
+        {
+            if (xElmevoThrower == null)
+                return;
+            Vector2 v2Offset = new Vector2(0, -12);
+            for (int i = 0; i < lv2ThrowSwordToThesePlaces.Count && i < lxBishopsToGetSwords.Count; i++)
+            {
+                BishopAI xCatcher = lxBishopsToGetSwords[i];
+                xCatcher.enCurrentAction = Action.Throw_GoingToCatch;
+                xCatcher.xOwner.xTransform.SetBoth(lv2ThrowSwordToThesePlaces[i]);
+                xCatcher.iThrowsDone = 1;
+                xCatcher.iThrowsLeftToDo = 0;
+                xCatcher.xOwner.xRenderComponent.SwitchAnimation(2);
+                xCatcher.MakeTargetable();
+                xCatcher.CreateAppearEffect().xRenderComponent.AsAnimated().fAnimationTimeWarp = 2;
+
+                BishopWeaponThrow_Straight xSword = Program.game._EntityMaster_AddSpellInstance(iSpellIDSwordThrow++, SpellCodex.SpellTypes._EnemySkill_BishopWeaponThrow_Straight, xElmevoThrower.xOwner, xElmevoThrower.xOwner.xTransform.v2Pos + v2Offset) as BishopWeaponThrow_Straight;
+                xSword.v2Source = xSword.xTransform.v2Pos;
+                xSword.xTargetBishop = xCatcher;
+                Program.game.xSoundSystem.PlayCue("Bishop_SwordThrow_Throw", xSword.xTransform);
+                xSword.xAttackPhasePlayer.xStats.iBaseDamage = xElmevoThrower.xOwner.xBaseStats.iATK;
+                xSword.xAttackPhasePlayer.xStats.fArmorPenetration = 0.8f;
+                xSword.xAttackPhasePlayer.xStats.fKnockBack = 30;
+                xSword.xAttackPhasePlayer.xStats.bBreakBarrier = true;
+                xSword.xAttackPhasePlayer.xStats.fKnockBackOnPerfectGuard = 14;
+                xSword.xAttackPhasePlayer.xStats.enKnockbackShieldRedistribution = AttackStats.KnockbackShieldRedistribution.NeverRedistribute;
+                xSword.xAttackPhasePlayer.xStats.v2AttackDirectionOverride = Utility.Normalize(xCatcher.xOwner.xTransform.v2Pos - xSword.v2Source);
+                xSword.xAttackPhasePlayer.xStats.fStrengthVersusPerfectGuard = 1;
+                xSword.xAttackPhasePlayer.xStats.fStrengthVersusShields = 2;
+                xSword.fVelocity = 9;
+            }
+            lv2ThrowSwordToThesePlaces.Clear();
+            lxBishopsToGetSwords.Clear();
         }
 
         public BishopAI(Enemy xEnemy)

@@ -45,7 +45,7 @@ namespace Behaviours
 					SoG.CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Sword/Slash"),
 					new Vector2(50, 80), 4, 3, 106, 108, 0, 0, 8, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true);
 				// The UpRight direction reuses the sprite mirrored horizontally.
-				if (xOwner.byAnimationDirection == (byte)SoG.Directions.UpRight) { xAtkEffect.enSpriteEffect = SpriteEffects.FlipHorizontally; }
+				if (xOwner.byAnimationDirection == 3) { xAtkEffect.enSpriteEffect = SpriteEffects.FlipHorizontally; }
 				SoG.IEffect xAtkEffectRef = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAtkEffect));
 				xAtkEffectRef.xRenderComponent.fVirtualHeight = -4.0f;
 
@@ -105,7 +105,7 @@ namespace Behaviours
 					new Vector2(60, 96), 4, 5, 122, 29, 0, 0, 9, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
 					// Special care needs to be taken for this if the animation is winding up on the 3rd axis direction
-					if (xOwner.byAnimationDirection == (byte)SoG.Directions.UpRight)
+					if (xOwner.byAnimationDirection == 3)
 					{
 						// When facing UpRight, all three stages are mirrored. The finish and
 						// channel offsets are shifted so the mirrored art lines up.
@@ -222,7 +222,7 @@ namespace Behaviours
 				Vector2 v2TargetPos = xOwner.xTransform.v2Pos + new Vector2(20, -69);
 				// The launch point mirrors with facing: x is +20, or -20 for UpRight. The head
 				// position overrides both.
-				if (xOwner.byAnimationDirection == (byte)SoG.Directions.UpRight)
+				if (xOwner.byAnimationDirection == 3)
 				{
 					v2TargetPos = xOwner.xTransform.v2Pos + new Vector2(-20, -69);
 				}
@@ -295,7 +295,7 @@ namespace Behaviours
 							ldatTargets.Add(xBalonAux);
 
 							// Send nonsense to client
-							SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_PlaceHeavyBlock, (ushort)xBalonAux.iID, (ushort)xBalonAux.enType, v2TargetPosCatch.X, v2TargetPosCatch.Y);
+							SendClientInstruction((byte)12, (ushort)xBalonAux.iID, (ushort)xBalonAux.enType, v2TargetPosCatch.X, v2TargetPosCatch.Y);
 						}
 
 						// Maybe we do?
@@ -366,7 +366,7 @@ namespace Behaviours
 								// Send to client
 								if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
 								{
-									SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_TelekineticPoltergeist, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, bOutOfWater ? (byte)1 : (byte)0);
+									SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, bOutOfWater ? (byte)1 : (byte)0);
 								}
 							}
 						}
@@ -450,9 +450,9 @@ namespace Behaviours
 								{
 									// Placement must reach the client before the poltergeist
 									// message that refers to the ball's id.
-									SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_PlaceWaterball, (ushort)xBalon.iID, xBalon.xTransform.v2Pos.X, xBalon.xTransform.v2Pos.Y, xBalon.iSpellIDStart);
+									SendClientInstruction((byte)13, (ushort)xBalon.iID, xBalon.xTransform.v2Pos.X, xBalon.xTransform.v2Pos.Y, xBalon.iSpellIDStart);
 
-                                    SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_TelekineticPoltergeist, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, 1);
+                                    SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, 1);
                                 }
 							}
 						}
@@ -529,7 +529,7 @@ namespace Behaviours
 								// Send to client
 								if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
 								{
-									SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_TelekineticPoltergeist, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer);
+									SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer);
 								}
 							}
 						}
@@ -605,8 +605,8 @@ namespace Behaviours
 								{
 									// Placement is sent before the poltergeist message that refers
 									// to this shuriken's id.
-									SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_PlaceShuriken, (ushort)xShuriken.iID, xShuriken.xTransform.v2Pos.X, xShuriken.xTransform.v2Pos.Y, xShuriken.iSpellIDStart);
-									SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_TelekineticPoltergeist, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, 1);
+									SendClientInstruction((byte)14, (ushort)xShuriken.iID, xShuriken.xTransform.v2Pos.X, xShuriken.xTransform.v2Pos.Y, xShuriken.iSpellIDStart);
+									SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, 1);
                                 }
 							}
 						}
@@ -636,7 +636,7 @@ namespace Behaviours
 					iGhostSummonHelpCountdown = 90;
 					// Clients get only the start id. Skull ids follow from it, so the reservation
 					// above must stay the same on both sides.
-					SendClientInstruction((byte)SoG.NetworkInstr.EnSrv_PlaceGhostSkulls, iGhostSkullSpellID);
+					SendClientInstruction((byte)15, iGhostSkullSpellID);
 				}
 			}
 

@@ -253,7 +253,7 @@ namespace Behaviours
             if ( xOwner.xRenderComponent.iActiveAnimation == 100 )
                 return;
 
-            IEntity xPlayer = SoG.Program.GetTheGame().xGameSessionData.xMainCharacter.xEntity;
+            PlayerEntity xPlayer = SoG.Program.GetTheGame().xGameSessionData.xMainCharacter.xEntity;
 
             // player offset..
             Vector2 v2Target = xPlayer.xTransform.v2Pos;

@@ -16,6 +16,10 @@ namespace Behaviours
         protected Vector2 v2LastPos = Vector2.Zero;
         public bool bInvisible;
         public int iFadeInLol;
+        /// <summary>
+        /// While set, CheckFade leaves the alpha alone (someone else fades the pet).
+        /// </summary>
+        public bool bBlockFadeCheck;
 
         public PlayerEntity.ResurrectAid xResurrectAid = new PlayerEntity.ResurrectAid();
         protected int iStuckCounter;
@@ -76,7 +80,7 @@ namespace Behaviours
         {
             // Fading only runs when the pet owner is a PlayerEntity; for any other owner the alpha
             // is left untouched.
-            if (!(xPetOwner is PlayerEntity))
+            if (!(xPetOwner is PlayerEntity) || bBlockFadeCheck)
                 return;
 
             PlayerEntity xPlayerOwner = xPetOwner as PlayerEntity;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using SoG;
-using Spells;
 using Watchers;
 
 namespace Behaviours

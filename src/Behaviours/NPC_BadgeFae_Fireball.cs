@@ -254,7 +254,7 @@ namespace Behaviours
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight-2;
                 xAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
             }
-            SpellAssets.SpellInstance xSI;
+            ISpellInstance xSI;
             // A client spawns only a temporary local fireball for its own player and relies on the
             // server for the real one. A client acting for another player shows the cast effect
             // but spawns nothing.
@@ -355,11 +355,11 @@ namespace Behaviours
                         }
                     } else if (iSpellFireCooldownLeft<50 && xFollowView==CAS.LocalPlayer
                     && iSpellFireCooldownLeft%3==0) {
-                        Vector2 v2Dir=Utility.RandomizeVector2Direction(CAS.RandomInVisual);
+                        Vector2 v2ParticleDir=Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                         _Effect_MovingAnimated xEffect=Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                             xOwner.xTransform.v2Pos, 
                             SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, 
-                            -v2Dir, 10, 2, 0.98f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            -v2ParticleDir, 10, 2, 0.98f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
                         xEffect.bMoveOffsetNotPosition=true;
                         xEffect.xRenderComponent.v2OffsetRenderPos=new Vector2(0,-14);
                         xEffect.xRenderComponent.fVirtualHeight=4f;

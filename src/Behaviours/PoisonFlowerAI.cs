@@ -84,6 +84,10 @@ namespace Behaviours
 
         public ushort iSpellIDStartForExplosion = 0;
         public int iSeedBeams = 1;
+        /// <summary>
+        /// Set, the flower opens its first circle laser as soon as it is active.
+        /// </summary>
+        public bool bInstaIntoLaserLmao = false;
         public int iSpecialsDone = 0;
         public int iShakeCounter = 0;
         public string sSubAction = "";
@@ -1236,6 +1240,16 @@ namespace Behaviours
 
             if (bGonnaDie)
                 return;
+
+            if (bInstaIntoLaserLmao && bActive)
+            {
+                bInstaIntoLaserLmao = false;
+                enCurrentAction = Action.GoingIntoSpecial;
+                enSpecialAttack = Action.Special_CircleLaser;
+                iSeedBeams = CAS.DifficultySetting > 1 ? 2 : 1;
+                if (iSpecialsDone == 0)
+                    iSpecialsDone++;
+            }
 
             // Animation 30 is held for 12 × 8 = 96 counted frames before switching to 31.
             // Animation callback 0 later fires the bullets while the action is

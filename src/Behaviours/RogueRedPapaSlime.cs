@@ -437,7 +437,7 @@ namespace Behaviours
                                 {
                                     // The hammer animations follow BigSlimeHammerUp in enum order,
                                     // up/right/down/left, matching iAttackType 0-3.
-                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)(Slime.AnimationType.BigSlimeHammerUp + iAttackType));
+                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)((int)Slime.AnimationType.BigSlimeHammerUp + iAttackType));
 
                                     iNextHardUpdate = 120;
                                     iCounterAtLastHammer = iCounter;

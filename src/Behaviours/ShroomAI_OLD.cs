@@ -528,7 +528,7 @@ namespace Behaviours
                             iMeriGoRound = 100;
                         }
                         iNextHardUpdate = 122;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(iMeriGoRound - 100 + Enemy.AnimationCatalogue.Shroom_WalkDown_BlownUp), Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation((ushort)(iMeriGoRound - 100 + (ushort)Enemy.AnimationCatalogue.Shroom_WalkDown_BlownUp), Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
             }

@@ -281,7 +281,7 @@ namespace Behaviours
                     {
                         bBug = true;
                     }
-                    else if (xAtPhase.xOwner != null && xAtPhase.xOwner is PlayerEntity && ((PlayerEntity)xAtPhase.xOwner).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.BugCatch) && xAtPhase.xStats.enAttackType == AttackStats.AttackType.Physical)
+                    else if (xAtPhase.xOwner != null && xAtPhase.xOwner is PlayerEntity && ((PlayerEntity)xAtPhase.xOwner).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.BugCatch) && xAtPhase.xStats.enAttackType == AttackStats.Type.Physical)
                     {
                         bBug = true;
                     }

@@ -105,6 +105,18 @@ namespace Behaviours
         private int iTurnAroundFanThingyIn = 0;
         private SoG.SortedAnimated xSignsEffect;
         public Vector2 v2PlayfieldOffset = Vector2.Zero;
+        /// <summary>
+        /// The mirror version fights in its home rectangle: the playfield is moved so that the
+        /// arena's middle (375, 1690) lies at the rectangle's center.
+        /// </summary>
+        public bool bMirrorVersion = false;
+        private void ApplyMirrorPlayfield()
+        {
+            if (bMirrorVersion && recHomeRectangle != Rectangle.Empty)
+            {
+                v2PlayfieldOffset = new Vector2(recHomeRectangle.Center.X, recHomeRectangle.Center.Y) - new Vector2(375, 1690);
+            }
+        }
         public SoG.SoundSystem.CueWrapper cueAmbientFanLoop,cueSilentAmbientFanLoop;
         public float fPendulumSpeed;
         public int iDontMoveFor = 0;
@@ -1121,6 +1133,7 @@ namespace Behaviours
         }
         public void EnterSideSpawnFiesta(int iRandSeed = -1,int iVariant=0,int iSpawnFrequency=12)
         {
+            ApplyMirrorPlayfield();
             //prepare some stuffs and start the animation
             iSideSpawnCounter = 0;
             ushort iSpawnIDCap = 60;
@@ -1956,6 +1969,7 @@ namespace Behaviours
         {
             if (!bActive)
                 return;
+            ApplyMirrorPlayfield();
             iCounter++;
             iNextHardUpdate--;//like an easy tick but it also stops you from skipping important events :)
             if(iDontMoveFor>0)
@@ -2066,7 +2080,7 @@ namespace Behaviours
                         // The entity is cast to PlayerEntity, so it must be a player.
                         var lol = SoG.CAS.LocalPlayer.xEntity;
                         if (l.Count > 0)
-                            lol = l[SoG.CAS.RandomInLogic.Next(l.Count)];
+                            lol = (PlayerEntity)l[SoG.CAS.RandomInLogic.Next(l.Count)];
                         PingPlayerForHoming((lol as SoG.PlayerEntity).Owner);
                     }
                     if (iHomingSideFansCounter == 100)

@@ -66,6 +66,19 @@ namespace Behaviours
         private int iDiveTime = 0;
         public int iMeriGoRoundLogic;
         public int iSubMeri;
+        /// <summary>
+        /// The mirror version keeps its dives inside its home rectangle.
+        /// </summary>
+        public bool bMirrorVersion = false;
+
+        /// <summary>
+        /// With bSkip the first update does not bury the weed; it stays as placed.
+        /// </summary>
+        public void SkipInit(bool bSkip)
+        {
+            this.bInited = bSkip;
+            this.bAggro = bSkip || this.bAggro;
+        }
 
         /// <summary>
         /// Used by the client to update terrorweed behaviours
@@ -221,6 +234,10 @@ namespace Behaviours
                 else
                 {
                     v2TargetToAppearAt = xOwner.xTransform.v2Pos;
+                }
+                if (bMirrorVersion && recHomeRectangle != Rectangle.Empty)
+                {
+                    v2TargetToAppearAt = Vector2.Clamp(v2TargetToAppearAt, new Vector2(recHomeRectangle.Left, recHomeRectangle.Top), new Vector2(recHomeRectangle.Right, recHomeRectangle.Bottom));
                 }
 
                 this.iMeriGoRoundLogic = 5;

@@ -3585,7 +3585,7 @@ namespace Behaviours {
 							float offsetRad = (float)i/(float)howManyToSpawn*(float)Math.PI*2f;
 							_EnemySpells_GenericOrbitBullet bb = 
 							FireOrbitBullet(spellID++,orbitVariation, (float)(offsetRad + (3*Math.PI/2) - (0*Math.PI/4)), 
-								orbitDegreesPerFrame: 0.004f, orbitTime: 1.2f);
+								fRotVelocity: 0.004f, fDistanceVelocity: 1.2f);
 							bb.iDestroyAt = 600;
 						}
 
@@ -3598,9 +3598,9 @@ namespace Behaviours {
 
 					if (iCounter%(0+40) == 10) {
 						if (iCounter/(0+40)%2 == 0) {
-							FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), missleSpeed: 2f, accelerate: 1f*0.97f, missleDuration: 60);
+							FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), fVelocity: 2f, fAcceleration: 1f*0.97f, iSurviveTime: 60);
 						} else {
-							FireMegaBullet_SpawnsHoming(Utility.RandomizeVector2Direction(CAS.RandomInLogic), missleSpeed: 2f, accelerate: 1f*0.97f, missleDuration: 60);
+							FireMegaBullet_SpawnsHoming(Utility.RandomizeVector2Direction(CAS.RandomInLogic), fVelocity: 2f, fAcceleration: 1f*0.97f, iSurviveTime: 60);
 						}
 					}
 
@@ -3643,7 +3643,7 @@ namespace Behaviours {
 							//spawn a bullet every new full cycle
 							int iShot = 1;
 							for (int i = 0; i < iShot; i++) {
-								FireMegaBullet_SpawnsHoming(Utility.RandomizeVector2Direction(CAS.RandomInLogic), missleSpeed: 3f, accelerate: 1f*0.97f, missleDuration: 40);
+								FireMegaBullet_SpawnsHoming(Utility.RandomizeVector2Direction(CAS.RandomInLogic), fVelocity: 3f, fAcceleration: 1f*0.97f, iSurviveTime: 40);
 							}
 						}
 
@@ -3686,7 +3686,7 @@ namespace Behaviours {
 							//spawn a bullet every new full cycle
 							int iShot = 1;
 							for (int i = 0; i < iShot; i++) {
-								FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), missleSpeed: 3f, accelerate: 1f*0.97f, missleDuration: 40);
+								FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), fVelocity: 3f, fAcceleration: 1f*0.97f, iSurviveTime: 40);
 							}
 						}
 
@@ -3762,7 +3762,7 @@ namespace Behaviours {
 					int iBulletDensityPerCycle = 1;
 					if ((iCounter - 1)%iFrequency == 0) {
 						for (int miss = 0; miss < iBulletDensityPerCycle; miss++) {
-							FireMegaBullet_SpawnsHoming(Utility.RandomizeVector2Direction(CAS.RandomInLogic), missleSpeed: 2f, accelerate: 1f*0.97f, missleDuration: 60);
+							FireMegaBullet_SpawnsHoming(Utility.RandomizeVector2Direction(CAS.RandomInLogic), fVelocity: 2f, fAcceleration: 1f*0.97f, iSurviveTime: 60);
 						}
 					}
 
@@ -3775,7 +3775,7 @@ namespace Behaviours {
 					int iBulletDensityPerCycle = 1;
 					if ((iCounter - 1)%iFrequency == 0) {
 						for (int miss = 0; miss < iBulletDensityPerCycle; miss++) {
-							FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), missleSpeed: 2f, accelerate: 1f*0.97f, missleDuration: 60);
+							FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), fVelocity: 2f, fAcceleration: 1f*0.97f, iSurviveTime: 60);
 						}
 					}
 
@@ -3794,7 +3794,7 @@ namespace Behaviours {
 							float offsetRad = (float)i/(float)howManyToSpawn*(float)Math.PI*2f;
 							_EnemySpells_GenericOrbitBullet bb = 
 							FireOrbitBullet(spellID++,orbitVariation, (float)(offsetRad + (3*Math.PI/2) - (0*Math.PI/4)), 
-								orbitDegreesPerFrame: 0.004f, orbitTime: 1.2f);
+								fRotVelocity: 0.004f, fDistanceVelocity: 1.2f);
 							bb.iDestroyAt = 600;
 						}
 
@@ -3829,7 +3829,7 @@ namespace Behaviours {
 							//spawn a bullet every new full cycle
 							int iShot = 1;
 							for (int i = 0; i < iShot; i++) {
-								FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), missleSpeed: 3f, accelerate: 1f*0.97f, missleDuration: 40);
+								FireMegaBullet(Utility.RandomizeVector2Direction(CAS.RandomInLogic), fVelocity: 3f, fAcceleration: 1f*0.97f, iSurviveTime: 40);
 							}
 						}
 

@@ -367,7 +367,7 @@ namespace Behaviours
             }
         }
 
-        public void FireGenericBullet(Vector2 v2Dir, float fSpeed)
+        public void FireGenericBullet(Vector2 v2Dir, float fSpeed = 1f)
         {
             // Bullets leave 25 units above the owner's position.
             Vector2 v2Pos = this.xOwner.xTransform.v2Pos + new Vector2(0f, -25f);

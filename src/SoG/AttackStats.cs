@@ -82,6 +82,10 @@ namespace SoG
         public bool bNonFatal;
         public bool bDoesNotBreakIce;
         public bool bCantHurtChickens;
+        /// <summary>
+        /// The attack reaches dynamic environment objects only, and hurts nothing.
+        /// </summary>
+        public bool bCanHitDynamicButDealsNoDamage;
         public DOT enDotType;
         public float fDamageModifier = 1;
         public int iBaseDamage;
@@ -235,6 +239,7 @@ namespace SoG
             v2SideKnockbackOverride = xSource.v2SideKnockbackOverride;
             bNonFatal = xSource.bNonFatal;
             bDoesNotBreakIce = xSource.bDoesNotBreakIce;
+            bCanHitDynamicButDealsNoDamage = xSource.bCanHitDynamicButDealsNoDamage;
             bDontTriggerPlayerInvincibility = xSource.bDontTriggerPlayerInvincibility;
             bForceShortStunTime = xSource.bForceShortStunTime;
             bSuperShortStunTime = xSource.bSuperShortStunTime;

@@ -43,6 +43,24 @@ namespace Behaviours
             public List<HydraBall> lxBalls = new List<HydraBall>();
             private SoundSystem.CueWrapper xBreathCue; //Set while a breath plays
             public float fWiggleGrade = 1.0f; //On which magnitude should the hydra wiggle. Used to smoothen.
+            /// <summary>
+            /// The water the heads stand in; a headbutt lands below its bottom edge, between its sides.
+            /// </summary>
+            public Rectangle recWaterRec = new Rectangle(168, 186, 304, 64);
+            /// <summary>
+            /// Animation direction the head faces while rising out of the water.
+            /// </summary>
+            public byte byDirOnRise = 1;
+            /// <summary>
+            /// The mirror version's winter head sweeps its frost breath along these paths (start
+            /// point first), taking them in turn.
+            /// </summary>
+            public List<List<Vector2>> llv2WinterHeadPaths = new List<List<Vector2>>()
+            {
+                new List<Vector2>() { new Vector2(508, 220), new Vector2(508, 257), new Vector2(425, 307), new Vector2(352, 263), new Vector2(285, 312), new Vector2(220, 264), new Vector2(146, 311), new Vector2(90, 312), new Vector2(84, 225) },
+                new List<Vector2>() { new Vector2(555, 220), new Vector2(555, 300), new Vector2(491, 314), new Vector2(425, 264), new Vector2(353, 308), new Vector2(286, 264), new Vector2(218, 309), new Vector2(144, 261), new Vector2(145, 225) },
+            };
+            public bool bMirrorVersion = false;
             #endregion
 
             public SeasonHydraAI(Enemy xEnemy) : base()
@@ -411,22 +429,22 @@ namespace Behaviours
                 // on that edge. If it would fall above Y 250, the Y part of the direction is
                 // scaled so the head stops there.
                 Vector2 v2ThudPosition = (xOwner.xTransform.v2Pos - (v2AttackDirection * 60));
-                if (v2ThudPosition.X < 168) //Correct if we're going too far westwards.
+                if (v2ThudPosition.X < recWaterRec.Left) //Correct if we're going too far westwards.
                 {
-                    v2AttackDirection = Utility.Normalize(xOwner.xTransform.v2Pos - new Vector2(168 + 7, 253));
+                    v2AttackDirection = Utility.Normalize(xOwner.xTransform.v2Pos - new Vector2(recWaterRec.Left + 7, recWaterRec.Bottom + 3));
                 }
-                else if (v2ThudPosition.X > 472) //Correct if we're going too far eastwards.
+                else if (v2ThudPosition.X > recWaterRec.Right) //Correct if we're going too far eastwards.
                 {
-                    v2AttackDirection = Utility.Normalize(xOwner.xTransform.v2Pos - new Vector2(472 - 2, 253));
+                    v2AttackDirection = Utility.Normalize(xOwner.xTransform.v2Pos - new Vector2(recWaterRec.Right - 2, recWaterRec.Bottom + 3));
                 }
-                if (v2ThudPosition.Y < 250) //Correct if we're going too far up.
+                if (v2ThudPosition.Y < recWaterRec.Bottom) //Correct if we're going too far up.
                 {
-                    v2ThudPosition.Y = 250;
+                    v2ThudPosition.Y = recWaterRec.Bottom;
                     // The scale is the distance to Y 250 divided by 60. For example, a head at Y
                     // 220 gives 30/60 = 0.5.
                     float f1 = MathHelper.Distance(v2ThudPosition.Y, xOwner.xTransform.v2Pos.Y); f1 /= 60.0f;
                     v2AttackDirection.Y *= f1;
-                    if (xOwner.xTransform.v2Pos.Y < 250) { v2AttackDirection.Y *= -1; }
+                    if (xOwner.xTransform.v2Pos.Y < recWaterRec.Bottom) { v2AttackDirection.Y *= -1; }
                 }
 
                 //The cloud (if he hits the cloud) of Autumn Hydra leaves:
@@ -1291,7 +1309,25 @@ namespace Behaviours
                                     // 257 or 300, depending on the breath parity. Each later stage
                                     // steers toward the next waypoint until its X is passed. The
                                     // final waypoint ends the scene once its Y is reached.
-                                    if (iIceBreathPart == 0)
+                                    if (bMirrorVersion)
+                                    {
+                                        List<Vector2> lv2Path = llv2WinterHeadPaths[iBreathsDone % llv2WinterHeadPaths.Count];
+                                        if (iIceBreathPart == 0)
+                                        {
+                                            v2IceBreathTarget = lv2Path[0];
+                                            v2IceBreathDirection = Utility.Normalize(lv2Path[1] - lv2Path[0]);
+                                            iIceBreathPart = 1;
+                                        }
+                                        v2IceBreathTarget += v2IceBreathDirection * fIceBreathChangeTargetSpeed;
+                                        Vector2 v2GoalTarg = lv2Path[iIceBreathPart];
+                                        v2IceBreathDirection = Vector2.Lerp(v2IceBreathDirection, Utility.Normalize(v2GoalTarg - v2IceBreathTarget), 0.1f);
+                                        if (Vector2.Distance(v2IceBreathTarget, v2GoalTarg) < 10)
+                                        {
+                                            iIceBreathPart++;
+                                            if (iIceBreathPart >= lv2Path.Count) { bSceneDone = true; }
+                                        }
+                                    }
+                                    else if (iIceBreathPart == 0)
                                     {
                                         v2IceBreathTarget += v2IceBreathDirection * fIceBreathChangeTargetSpeed;
                                         if (iBreathsDone % 2 == 0)
@@ -1505,7 +1541,7 @@ namespace Behaviours
                                 iCounter = 0;
                                 fWiggleGrade = 0;
                                 Program.game._EffectMaster_AddEffect(new SortedAnimated(v2RootPosition + new Vector2(0, 4), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_HeadAppearWaterBack, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                xOwner.xRenderComponent.SwitchAnimation(27);
+                                xOwner.xRenderComponent.SwitchAnimation((ushort)(byDirOnRise == 1 ? 27 : 28));
                                 xOwner.xRenderComponent.fAlpha = 1;
                             }
                         }
@@ -1534,6 +1570,13 @@ namespace Behaviours
                     }
                     #endregion
                 }
+            }
+            /// <summary>
+            /// Makes this head the mirror version: its winter breath follows llv2WinterHeadPaths.
+            /// </summary>
+            public void Mirrorify()
+            {
+                bMirrorVersion = true;
             }
             public void Underwater(int iDelay = 0)
             {

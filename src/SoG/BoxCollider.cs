@@ -93,6 +93,14 @@ namespace SoG
         }
 
         /// <summary>
+        /// Mounted box with default weight and the given owner.
+        /// </summary>
+        public BoxCollider(int p_iWidth, int p_iHeight, float p_fRotation, Vector2 p_v2LocalPosition, TransformComponent p_xMount, IEntity xParent)
+            : this(p_iWidth, p_iHeight, p_fRotation, p_v2LocalPosition, p_xMount, 10f, xParent)
+        {
+        }
+
+        /// <summary>
         /// The local position is the rectangle's centre, not its corner. Rectangle(10, 20, 30, 40)
         /// centres at (25, 40). Rectangle.Center uses integer division, so an odd width rounds the
         /// centre down.

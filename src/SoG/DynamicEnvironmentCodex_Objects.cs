@@ -468,10 +468,9 @@ namespace SoG
                 case ObjectTypes.Bush: case ObjectTypes.BushOrange: case ObjectTypes.Bush_Winter: case ObjectTypes.Jar:
                 case ObjectTypes.Jar_TaiMingPast: case ObjectTypes.Jar_TaiMingPresent: case ObjectTypes.CyberJar: case ObjectTypes.Crate_Single:
                 case ObjectTypes.Crate: case ObjectTypes.Crate_GhostShip: case ObjectTypes.Crate_GhostShipB: case ObjectTypes.Crate_TaiMingWhole:
-                case ObjectTypes.Crate_TaiMing_OldA: case ObjectTypes.Crate_TaiMing_OldB: case ObjectTypes.Crate_TaiMing_OldC:
-                case ObjectTypes.Crate_TaiMing_OldD: case ObjectTypes._Misc_CrateOne: case ObjectTypes.Barrel: case ObjectTypes.Barrel_GhostShip:
-                case ObjectTypes.Barrel_TaiMingWhole: case ObjectTypes.Barrel_TaiMing_OldA: case ObjectTypes.Barrel_TaiMing_OldB:
-                case ObjectTypes.Barrel_TaiMing_OldC: case ObjectTypes.BigCactusHealth1: case ObjectTypes.BigCactusHealth3:
+                case ObjectTypes._Misc_CrateOne: case ObjectTypes.Barrel: case ObjectTypes.Barrel_GhostShip:
+                case ObjectTypes.Barrel_TaiMingWhole:
+                case ObjectTypes.BigCactusHealth1: case ObjectTypes.BigCactusHealth3:
                 case ObjectTypes.BigCactusHealth4: case ObjectTypes.BigCactusHealth6: case ObjectTypes.BigCactusHealth7:
                 case ObjectTypes.BigCactusHealth9: case ObjectTypes.CactusPotHeavy: case ObjectTypes.ClothPile_Colored: case ObjectTypes.Dummy01:
                 case ObjectTypes.Dummy02: case ObjectTypes.EvilEyeballExplosion: case ObjectTypes.HealthCrystal: case ObjectTypes.KitchenMisc04:
@@ -502,7 +501,7 @@ namespace SoG
                     break;
                 case ObjectTypes._Puzzle_World_Dragon: case ObjectTypes.Boulder: case ObjectTypes.FortressElevatorHead:
                 case ObjectTypes.MountainRock_Smaller: case ObjectTypes.PushableImmovableBagman32: case ObjectTypes.PushableImmovableBagman33:
-                case ObjectTypes.PuzzleRuneBlock01: case ObjectTypes.PuzzleRuneBlock01_GhostShip: case ObjectTypes.PuzzleStopBlock01:
+                case ObjectTypes.PuzzleStopBlock01:
                 case ObjectTypes.Ghostship_CorridorStairs: case ObjectTypes.Puzzlish_TaiMing_PushableBeerKeg:
                 case ObjectTypes.Puzzlish_TaiMing_PushableFloatingBlock: case ObjectTypes.Puzzlish_TaiMing_PushableFloatingBlock_Present:
                 case ObjectTypes.Rock:
@@ -595,8 +594,8 @@ namespace SoG
                 case ObjectTypes.BurnableEnvironment: case ObjectTypes.FireTreeStump:
                     xDE = new BurnableEnvironment();
                     break;
-                case ObjectTypes.Chest_Generic_BrassKey: case ObjectTypes.ElmevoBlessingChest: case ObjectTypes.FlyingFortress_Chest:
-                case ObjectTypes.MultiplayerChest: case ObjectTypes.MultiplayerChest_ArcadeModeFinishElmevoChest:
+                case ObjectTypes.Chest_Generic_BrassKey: case ObjectTypes.FlyingFortress_Chest:
+                case ObjectTypes.MultiplayerChest:
                 case ObjectTypes.MultiplayerChest_GhostShip_GhostChest: case ObjectTypes.MultiplayerChest_TaiMingPast:
                 case ObjectTypes.MysteryChest_SpinBarrel: case ObjectTypes._000340_Chest_Main:
                 case ObjectTypes._Chest_MarinoMansion_FertilizerMapChest: case ObjectTypes._Chest_NotDoneCode_TimeTemple_FallingPuzzleRoom:
@@ -609,7 +608,7 @@ namespace SoG
                 case ObjectTypes.Coop_Roaming: case ObjectTypes.Quest_SuperChickenCoop:
                     xDE = new SuperChickenCoop();
                     break;
-                case ObjectTypes.DEO_SporeBall_Poison: case ObjectTypes.DebuffSporeBall: case ObjectTypes.Debuff_Root_Teal:
+                case ObjectTypes.DEO_SporeBall_Poison: case ObjectTypes.DebuffSporeBall:
                     xDE = new DebuffSporeBall();
                     break;
                 case ObjectTypes.DE_Lostwood_PlaygroundGeanFasVid:
@@ -720,7 +719,7 @@ namespace SoG
                 case ObjectTypes.PapaSlimePrisonExplode: case ObjectTypes._Enemy_PapaBossPrison:
                     xDE = new PapaSlimePrisonRain();
                     break;
-                case ObjectTypes.MonsterSpawn_PapaSlimePrisonRain_Red: case ObjectTypes.MonsterSpawn_PapaSlimeRain_Red:
+                case ObjectTypes.MonsterSpawn_PapaSlimeRain_Red:
                     xDE = new RedPapaSlimeRain();
                     break;
                 case ObjectTypes.MtBloomBigCrystal01:
@@ -852,6 +851,30 @@ namespace SoG
                     break;
                 case ObjectTypes._Special_TeleportPlate:
                     xDE = new TeleportPlate();
+                    break;
+                case ObjectTypes.Barrel_TaiMing_OldA: case ObjectTypes.Barrel_TaiMing_OldB: case ObjectTypes.Barrel_TaiMing_OldC:
+                    xDE = new TaiMingPresentBarrel(1);
+                    break;
+                case ObjectTypes.Crate_TaiMing_OldA: case ObjectTypes.Crate_TaiMing_OldB: case ObjectTypes.Crate_TaiMing_OldC: case ObjectTypes.Crate_TaiMing_OldD:
+                    xDE = new TaiMingPresentCrate(1);
+                    break;
+                case ObjectTypes.Debuff_Root_Teal:
+                    xDE = new RootedPlayer();
+                    break;
+                case ObjectTypes.ElmevoBlessingChest:
+                    xDE = new ElmevoStatueChest();
+                    break;
+                case ObjectTypes.MultiplayerChest_ArcadeModeFinishElmevoChest:
+                    xDE = new ArcadeModeFinalChest();
+                    break;
+                case ObjectTypes.MonsterSpawn_PapaSlimePrisonRain_Red:
+                    xDE = new PapaSlimePrisonRain();
+                    break;
+                case ObjectTypes.PuzzleRuneBlock01_GhostShip: case ObjectTypes.PuzzleRuneBlock01:
+                    xDE = new PuzzleBox();
+                    break;
+                case ObjectTypes.PapaSlime_GreenSlimePrisonFloor: case ObjectTypes.PapaSlime_RedSlimePrisonFloor:
+                    xDE = new SlowSlime();
                     break;
                 default:
                     if (InGroup(enType, ObjectTypes.Bush, 5) || InGroup(enType, ObjectTypes.Jar, 6) || InGroup(enType, ObjectTypes.Crate_Single, 13) || InGroup(enType, ObjectTypes.Barrel, 11))

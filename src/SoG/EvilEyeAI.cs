@@ -166,7 +166,7 @@ namespace Behaviours
             public List<SortedAnimated> lxSplitPupils = new List<SortedAnimated>();
             public List<Watchers.EyeFightColorLaserWatcher> lxColorLaserWatchers = new List<Watchers.EyeFightColorLaserWatcher>();
 
-            bool bTailJumpingVariant_HitTheBlueEye = false;
+            public bool bTailJumpingVariant_HitTheBlueEye = false;
 
             public ushort iSpinningBulletID;
 

@@ -146,7 +146,7 @@ namespace SoG
             {
                 contOverrideFonts.Unload();
             }
-            contOverrideFonts = new ContentManager(Content.ServiceProvider, sPath);
+            contOverrideFonts = new Placeholders.BlankContentManager(Content.ServiceProvider, sPath);
         }
 
         /// <summary>

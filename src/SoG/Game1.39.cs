@@ -100,7 +100,7 @@ namespace SoG
 		/// Loads a sprite through the level's region content manager and registers it in the sorted
 		/// layer, so it is depth-sorted with other objects. No collider is created.
 		/// </summary>
-		public StaticEnvironment _LoadObject_LoadArbitraryStatic(string sAsset, Vector2 v2Position, Vector2 v2Offset, float fVirtualHeight = 0f)
+		public StaticEnvironment _LoadObject_LoadArbitraryStatic(string sAsset, Vector2 v2Position, Vector2 v2Offset = default(Vector2), float fVirtualHeight = 0f)
 		{
 			StaticEnvironment xEnv = new StaticEnvironment();
 			xEnv.xTransform = new TransformComponent(v2Position);
@@ -121,7 +121,7 @@ namespace SoG
 		/// and has no virtual height. It loads through CAS.RegionContent, not
 		/// xLevelMaster.contRegionContent, and only the render component is returned.
 		/// </summary>
-		public StaticRenderComponent _LoadObject_LoadArbitraryBelowSorted(string sAsset, Vector2 v2Position, Vector2 v2Offset)
+		public StaticRenderComponent _LoadObject_LoadArbitraryBelowSorted(string sAsset, Vector2 v2Position, Vector2 v2Offset = default(Vector2))
 		{
 			StaticRenderComponent xRender = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>(sAsset));
 			xRender.v2Offset = v2Offset;

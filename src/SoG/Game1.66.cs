@@ -160,7 +160,7 @@ namespace SoG
         {
             return _EntityMaster_AddDynamicEnvironment(DynamicEnvironment.iIDPool++, enType, p_v2Pos, p_fHeightBonus, p_iCollisionLayer);
         }
-        public DynamicEnvironment _EntityMaster_AddDynamicEnvironment(ushort iObjectID, DynamicEnvironmentCodex.ObjectTypes enType, Vector2 p_v2Pos, float p_fHeightBonus, int p_ibitCollisionLayer)
+        public DynamicEnvironment _EntityMaster_AddDynamicEnvironment(ushort iObjectID, DynamicEnvironmentCodex.ObjectTypes enType, Vector2 p_v2Pos = default, float p_fHeightBonus = 0f, int p_ibitCollisionLayer = 1)
         {
             // The ID is the dictionary key, so an existing object with the same ID is torn down
             // first. It gets OnDestroy and then full unregistration before the new one takes its

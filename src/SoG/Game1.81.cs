@@ -436,7 +436,7 @@ namespace SoG
 
             // A buffer weapon with no auto-attack spell is treated as melee and uses ATK only. A
             // spell-casting weapon adds MATK and ATK.
-            if (pEntity.Owner.xEquipment.xBufferWeapon.enAutoAttackSpell == default(SpellCodex.SpellTypes))
+            if (pEntity.Owner.xEquipment.xBufferWeapon.enAutoAttackSpell == WeaponInfo.AutoAttackSpell.None)
             {
                 xAS.iBaseDamage = pEntity.xBaseStats.iATK + iFlatCC;
                 // The default weapon category is taken as one-handed; every other category uses

@@ -542,6 +542,94 @@ namespace SoG
         }
         #endregion
 
+        #region Player and NPC Damage
+        /// <summary>
+        /// Barrier HP takes the damage first, then HP; at 0 HP the server or a local game kills the
+        /// player. The server tells the clients (message 21).
+        /// </summary>
+        public void _Player_TakeDamage(PlayerView xView, int iDamage, int iDamageType = 0)
+        {
+            if (xView == null || xView.xViewStats.bIsDead || iDamage <= 0)
+            {
+                return;
+            }
+            BaseStats xStats = xView.xEntity.xBaseStats;
+            int iToBarrier = Math.Min(xStats.iBarrierHP, iDamage);
+            xStats.TakeBarrierDamage(iToBarrier);
+            int iToHP = iDamage - iToBarrier;
+            xStats.TakeBaseDamage(iToHP);
+            if (xStats.fHPCantGoBelow >= 0 && xStats.iHP < xStats.fHPCantGoBelow)
+            {
+                xStats.iHP = (int)xStats.fHPCantGoBelow;
+            }
+            xView.xEntity.iShowHealthCounter = xView.xEntity.iShowHealthDisplayTime;
+            if (iToHP > 0 && xOptions.byDamageNumbers <= 2)
+            {
+                _EffectMaster_AddEffect(new NoticeNumbers(xView.xEntity.xTransform.v2Pos + new Vector2(0, -30), iToHP, false, NoticeNumbers.NumberTileset.RedNumbers));
+            }
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                foreach (PlayerView xPlayer in dixPlayers.Values)
+                {
+                    if (xPlayer != xLocalPlayer && xPlayer.bInitializedToServer)
+                    {
+                        OutMessage xOut = _Network_CreateMessage();
+                        xOut.Write((byte)21);
+                        xOut.Write(xView.iConnectionIdentifier);
+                        xOut.Write(iDamage);
+                        xOut.Write((byte)iDamageType);
+                        _Network_SendMessage(xOut, xPlayer, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+                    }
+                }
+            }
+            if (xStats.iHP <= 0 && !xStats.bDeathImmune && xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
+            {
+                _Player_KillPlayer(xView);
+            }
+        }
+
+        /// <summary>
+        /// Like _Enemy_TakeDamage for NPCs (message 84 to clients); at 0 HP the NPC's behaviour
+        /// plays its death, or the NPC is removed.
+        /// </summary>
+        public void _NPC_TakeDamage(NPC xNPC, int iDamage, byte byDamageType, AttackPhase xAtPhase)
+        {
+            if (xNPC == null || xNPC.bDefeated || xNPC.bToBeDestroyed)
+            {
+                return;
+            }
+            xNPC.xBaseStats.TakeBaseDamage(Math.Max(iDamage, 0));
+            xNPC.iHitEffect = (int)Enemy.kfHitEffectTimer;
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                foreach (PlayerView xPlayer in dixPlayers.Values)
+                {
+                    if (xPlayer != xLocalPlayer && xPlayer.bInitializedToServer)
+                    {
+                        OutMessage xOut = _Network_CreateMessage();
+                        xOut.Write((byte)84);
+                        xOut.Write((short)xNPC.iID);
+                        xOut.Write(iDamage);
+                        xOut.Write(byDamageType);
+                        _Network_SendMessage(xOut, xPlayer, SequenceChannel.MonsterStuff_5, NetDeliveryMethod.ReliableOrdered);
+                    }
+                }
+            }
+            if (xNPC.xBaseStats.iHP <= 0 && !xNPC.bDontAutoKillAt0HP && !xNPC.xBaseStats.bDeathImmune && xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
+            {
+                xNPC.bDefeated = true;
+                if (xNPC.xBehaviour.GetType().GetMethod("OnDeathOverride").DeclaringType != typeof(EnemyBehaviour))
+                {
+                    xNPC.xBehaviour.OnDeathOverride(xAtPhase ?? new AttackPhase(xNPC));
+                }
+                else
+                {
+                    xNPC.bToBeDestroyed = true;
+                }
+            }
+        }
+        #endregion
+
         #region AttackStats Methods
         /// <summary>
         /// Damage left after the target's defense: each point of defense (less armor penetration,
@@ -604,6 +692,16 @@ namespace SoG
         public ISpellInstance _EntityMaster_AddSpellInstance(ushort iSpellID, SpellCodex.SpellTypes enSpellType, IEntity xOwner, Vector2 p_v2Pos)
         {
             return _EntityMaster_AddSpellInstance(iSpellID, enSpellType, xOwner, p_v2Pos, true);
+        }
+
+        public DynamicEnvironment _EntityMaster_AddDynamicEnvironment(ushort iObjectID, DynamicEnvironmentCodex.ObjectTypes enType, Vector2 p_v2Pos)
+        {
+            return _EntityMaster_AddDynamicEnvironment(iObjectID, enType, p_v2Pos, 0f, 1);
+        }
+
+        public DynamicEnvironment _EntityMaster_AddDynamicEnvironment(ushort iObjectID, DynamicEnvironmentCodex.ObjectTypes enType, Vector2 p_v2Pos, float p_fHeightBonus)
+        {
+            return _EntityMaster_AddDynamicEnvironment(iObjectID, enType, p_v2Pos, p_fHeightBonus, 1);
         }
 
         #region CollisionMaster Methods
@@ -829,12 +927,16 @@ namespace SoG
 
         private void _CollisionMaster_ResolveAttackHit(AttackPhase xPhase, Collider colAttack, Collider colHit, IEntity xTarget)
         {
+            if (xPhase.xStats.bCanHitDynamicButDealsNoDamage && !(xTarget is DynamicEnvironment))
+            {
+                return;
+            }
             Vector2 v2Impact = (colAttack.WorldPosition + colHit.WorldPosition) / 2f;
             WorldActor xActor = xTarget as WorldActor;
             BaseStats xTargetStats = xActor != null ? xActor.xBaseStats : colHit.xBaseStats;
             int iDamage = 0;
             bool bCrit = false;
-            if (!xPhase.xStats.bNonDamaging && xTargetStats != null)
+            if (!xPhase.xStats.bNonDamaging && !xPhase.xStats.bCanHitDynamicButDealsNoDamage && xTargetStats != null)
             {
                 iDamage = xPhase.xStats.iBaseDamage;
                 WorldActor xAttacker = xPhase.xOwner as WorldActor;
@@ -852,7 +954,14 @@ namespace SoG
             }
             AttackCollisionData xData = new AttackCollisionData(false, v2Impact, xPhase, iDamage, bCrit);
             Vector2 v2Direction = xPhase.xStats.v2KnockbackDirectionOverride != Vector2.Zero ? xPhase.xStats.v2KnockbackDirectionOverride : Utility.Normalize(xTarget.xTransform.v2Pos - xPhase.xOwner.xTransform.v2Pos);
-            if (xTarget is Enemy)
+            if (xTarget is NPC)
+            {
+                if (!xPhase.xStats.bNonDamaging)
+                {
+                    _NPC_TakeDamage(xTarget as NPC, iDamage, bCrit ? (byte)BaseStats.DamageType.Crit : (byte)BaseStats.DamageType.Normal, xPhase);
+                }
+            }
+            else if (xTarget is Enemy)
             {
                 Enemy xEnemy = xTarget as Enemy;
                 if (!xPhase.xStats.bNonDamaging)

@@ -227,11 +227,13 @@ namespace SoG
         /// Adds an examine icon at v2IconPos that shows while the local player stands in the area
         /// on the given collider layer.
         /// </summary>
-        public void _SpecialConditions_AddExamineIcon(Vector2 v2IconPos, Rectangle recArea, int iLayer)
+        public ShowExamineIconTrigger _SpecialConditions_AddExamineIcon(Vector2 v2IconPos, Rectangle recArea, int iLayer = 1)
         {
             BoxCollider colArea = new BoxCollider(recArea);
             colArea.ibitLayers = Utility.CreateIntMask(iLayer);
-            xLevelMaster.lxSceneTriggers.Add(new ShowExamineIconTrigger(v2IconPos, colArea));
+            ShowExamineIconTrigger xTrig = new ShowExamineIconTrigger(v2IconPos, colArea);
+            xLevelMaster.lxSceneTriggers.Add(xTrig);
+            return xTrig;
         }
     }
 }

@@ -607,7 +607,7 @@ namespace SoG
         public static void Init(ContentManager Content)
         {
             xQueueContent = new QueuableContentManager(Content);
-            contTempAssetManager = new ContentManager(Content.ServiceProvider, Content.RootDirectory);
+            contTempAssetManager = new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory);
 
             InGameMenu.txSkills_Animation_TalentPoint = Content.Load<Texture2D>("GUI/InGameMenu/Skills/Animation/Talent");
             InGameMenu.txSkills_Animation_GoldPoint = Content.Load<Texture2D>("GUI/InGameMenu/Skills/Animation/Gold");

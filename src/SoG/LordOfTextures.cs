@@ -50,8 +50,8 @@ namespace SoG
             denxManagers.Add(ManagerID.Global, new ContentWrapper(Content));
             // The extra managers share the root and services of the main one, so the same asset
             // names resolve in every pool.
-            denxManagers.Add(ManagerID.Region, new ContentWrapper(new ContentManager(Content.ServiceProvider, Content.RootDirectory)));
-            denxManagers.Add(ManagerID.TemporaryMenu, new ContentWrapper(new ContentManager(Content.ServiceProvider, Content.RootDirectory)));
+            denxManagers.Add(ManagerID.Region, new ContentWrapper(new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory)));
+            denxManagers.Add(ManagerID.TemporaryMenu, new ContentWrapper(new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory)));
         }
 
         public enum ManagerID

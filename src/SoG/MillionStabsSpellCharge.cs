@@ -352,11 +352,11 @@ namespace SoG
             // temporary.
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client || (xOwnerView != CAS.LocalPlayer && bReceivedReservedID))
             {
-                xStab = (_Skills_StabInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(iReservedID, SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, xOwnerView.xEntity);
+                xStab = (_Skills_StabInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(iReservedID, SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, xOwnerView.xEntity, Vector2.Zero, false);
             }
             else
             {
-                xStab = (Program.GetTheGame()._EntityMaster_AddTemporarySpellInstance(SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, xOwnerView.xEntity) as _Skills_StabInstance);
+                xStab = (Program.GetTheGame()._EntityMaster_AddTemporarySpellInstance(SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, xOwnerView.xEntity, Vector2.Zero) as _Skills_StabInstance);
             }
             xStab.xPlayer = xOwnerView;
             xStab.v2Dir = Utility.AnimationDirectionToVector2(xOwnerView.xEntity.byAnimationDirection);
@@ -438,7 +438,7 @@ namespace SoG
             iStabDuration = (int)((float)iStabDuration / fASPD);
             fAnimationTimeWarp *= fASPD;
 
-            _Skills_StabInstance xStab = (_Skills_StabInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(iReservedID, SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, xOwnerView.xEntity);
+            _Skills_StabInstance xStab = (_Skills_StabInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(iReservedID, SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, xOwnerView.xEntity, Vector2.Zero, false);
             xStab.xPlayer = xOwnerView;
             xStab.v2Dir = Utility.AnimationDirectionToVector2(xOwnerView.xEntity.byAnimationDirection);
             xStab.iLevel = iChargeLevel;

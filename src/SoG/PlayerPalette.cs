@@ -240,7 +240,7 @@ namespace SoG
         {
             // A separate content manager lets the palette textures be unloaded once their colours
             // have been copied, without affecting assets in the shared manager.
-            ContentManager lContent = new ContentManager(cont.ServiceProvider, cont.RootDirectory);
+            ContentManager lContent = new Placeholders.BlankContentManager(cont.ServiceProvider, cont.RootDirectory);
 
             denSkinPalettes.Add(SkinColors.c01, new PaletteData("Pale", lContent.Load<Texture2D>("Shaders/Palettes/Skin/01")));
             denSkinPalettes.Add(SkinColors.c02, new PaletteData("White", lContent.Load<Texture2D>("Shaders/Palettes/Skin/02")));

@@ -1719,7 +1719,7 @@ namespace SoG
                     // A wand projectile is scheduled only with a buffered weapon that has an
                     // auto-attack spell, or with the badge that makes all weapons fire one.
                     if (xOwnerObject.Owner.xEquipment.xBufferWeapon == null 
-                        || (xOwnerObject.Owner.xEquipment.xBufferWeapon.enAutoAttackSpell == SpellCodex.SpellTypes.NULL
+                        || (xOwnerObject.Owner.xEquipment.xBufferWeapon.enAutoAttackSpell == WeaponInfo.AutoAttackSpell.None
                         && !xOwnerObject.Owner.xEquipment.HasBadge(PinCodex.PinType.AllWeaponsFireWandProjectiles))) { return; }
                     xOwnerObject.iTryWandProjectileSpawnIn = 1;
                 }

@@ -23,7 +23,7 @@ namespace SoG
 		public QueuableContentManager(ContentManager Content)
 		{
 			// A separate ContentManager, so Unload here frees only textures loaded through it.
-			cont = new ContentManager(Content.ServiceProvider, Content.RootDirectory);
+			cont = new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory);
 		}
 
 		public void QueueTexture(string sString)

@@ -324,7 +324,7 @@ namespace SoG
         {
             // A separate ContentManager over the same root lets player assets be unloaded apart
             // from the main content.
-            contPlayerStuff = new ContentManager(Content.ServiceProvider, Content.RootDirectory);
+            contPlayerStuff = new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory);
 
             txCircleRad25 = Content.Load<Texture2D>("5050circle");
             txCircleRad75 = Content.Load<Texture2D>("150150circle");

@@ -165,7 +165,7 @@ namespace SoG
             // its own. Unload below then frees only this mode's artwork, and the main manager's
             // textures stay alive. Call this before Load: until it runs, Content is null and Load
             // throws on its first call.
-            Content = new ContentManager(pContent.ServiceProvider, pContent.RootDirectory);
+            Content = new Placeholders.BlankContentManager(pContent.ServiceProvider, pContent.RootDirectory);
         }
 
         /// <summary>

@@ -153,7 +153,7 @@ namespace SpellAssets
         public ISpellContentManager(ContentManager Content)
         {
             // A separate ContentManager per spell lets Unload free only this spell's textures.
-            this.contSpellContent =new ContentManager(Content.ServiceProvider, Content.RootDirectory);
+            this.contSpellContent =new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory);
             Content = null;
         }
 

@@ -22,7 +22,7 @@ namespace Watchers {
         public SortedAnimated xArrow;
         public Vector2 v2SpawnPosition;
         public ushort iEnemyID;
-        public ArcadeModeGauntletSpawnWatcher(OpenGatesAtEnemyClear.GauntletSpawn xSpawnInfo, Vector2 v2SpawnPosition, ushort iEnemyID, int iDelayUntilStart) {
+        public ArcadeModeGauntletSpawnWatcher(OpenGatesAtEnemyClear.GauntletSpawn xSpawnInfo, Vector2 v2SpawnPosition, ushort iEnemyID, int iDelayUntilStart = 0) {
             this.xSpawnInfo = xSpawnInfo;
             this.v2SpawnPosition = v2SpawnPosition;
             this.iEnemyID = iEnemyID;

@@ -2,10 +2,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using CProj2;
-using Globals;
-using Pathfinding;
-using Skills;
 using SoG;
 
 namespace Watchers

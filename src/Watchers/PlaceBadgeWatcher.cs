@@ -32,6 +32,7 @@ namespace Watchers
 		Texture2D txTopBG, txDetailsBGA, txDetailsBGB, txArrowDown, txArrowSwap, txTrash;
 
 		public PinSpawned xParentWatcher;
+		PinCodex.PinType enBadgeType;
 
 		List<BadgeRender> lxEquippedBadges = new List<BadgeRender>();
 		BadgeRender xBadgeToPlace;
@@ -71,10 +72,11 @@ namespace Watchers
 
 
 
-		public PlaceBadgeWatcher(PinCodex.PinType enBadgeType, PinSpawned xParentWatcher)
+		public PlaceBadgeWatcher(PinCodex.PinType enBadgeType, PinSpawned xParentWatcher = null)
 		{			
 			Program.game.xStolenInput = this;
 			this.xParentWatcher = xParentWatcher;
+			this.enBadgeType = enBadgeType;
 		}
 
 		
@@ -537,13 +539,13 @@ namespace Watchers
 			txDetailsBGB = CAS.GlobalContent.Load<Texture2D>("GUI/HUD/Pins/InfoBgB");
 			txTrash = CAS.GlobalContent.Load<Texture2D>("GUI/HUD/Pins/Trash_Small");
 
-			this.xBadgeToPlace = new BadgeRender(this.xParentWatcher.enBadge);
+			this.xBadgeToPlace = new BadgeRender(this.enBadgeType);
 
 			
 			// Add to codex
 			if (xBadgeToPlace.xInfo.enLibraryDisplay == PinCodex.PinType.EmptySlot)
 			{
-				CAS.LocalRogueLikeData.henSeenPins.Add(this.xParentWatcher.enBadge);
+				CAS.LocalRogueLikeData.henSeenPins.Add(this.enBadgeType);
 			}
 			else
 			{

@@ -51,7 +51,7 @@ namespace Watchers
 		{
 			// A separate ContentManager so that its Unload frees only preloaded assets, not the
 			// game's own content.
-			this.cont = new ContentManager(Program.game.Content.ServiceProvider,Program.game.Content.RootDirectory);
+			this.cont = new Placeholders.BlankContentManager(Program.game.Content.ServiceProvider,Program.game.Content.RootDirectory);
 			this.xRC = new DelegateRenderComponent(Render);
 			Program.game.xRenderMaster.RegisterAboveAllRenderComponent(this.xRC);
 			string curDir = Directory.GetCurrentDirectory() + "\\";

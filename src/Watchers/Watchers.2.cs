@@ -523,7 +523,7 @@ namespace Watchers
         }
 
         public PlayerGoToThenRunMethod(PlayerView xPlayer, Vector2 v2GoTo, Utility.BaseFunction delFunc,
-            ushort iRunAnimationAtEnd, int iDelayBeforeMethodRun)
+            ushort iRunAnimationAtEnd, int iDelayBeforeMethodRun = 0)
         {
             this.xView = xPlayer;
             this.v2GoTo = v2GoTo;

@@ -23,7 +23,7 @@ namespace WeaponAssets
         public WeaponAssetLibrary(ContentManager Content)
         {
             //Create content manager we'll use to spawn smaller content managers for individual weapons
-            contMainContent = new ContentManager(Content.ServiceProvider, Content.RootDirectory);
+            contMainContent = new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory);
         }
         #endregion
 

@@ -26,7 +26,7 @@ namespace WeaponAssets
             enType = p_enType;
 
             // Each weapon has its own ContentManager, so Unload frees only this weapon's textures.
-            contWeaponContent = new ContentManager(Content.ServiceProvider, Content.RootDirectory);
+            contWeaponContent = new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory);
             Content = null;
             ditxWeaponTextures = new Dictionary<ushort, Texture2D>();
 
