@@ -37,7 +37,7 @@ namespace Bagmen
             }
 
             // In this mode clients spawn nothing; the host's flowers stand.
-            if (CAS.GameMode == StateMaster.GameModes.SPC && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
+            if (CAS.GameMode == StateMaster.GameModes.Story && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 return;
             }

@@ -50,7 +50,7 @@ namespace Behaviours
                 {
                     uiMaxMobs++;
                 }
-                if (CAS.GameMode == CAS.GameModes.Adventure && uiMaxMobs > 2)
+                if (CAS.GameMode == StateMaster.GameModes.Story && uiMaxMobs > 2)
                 {
                     uiMaxMobs--;
                 }

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Lidgren.Network;
 
-using Random = SoG.CAS.RandomInLogic;
 
 namespace Behaviours
 {
@@ -122,7 +121,7 @@ namespace Behaviours
                         // fraction; e.g. factor 2 and a pause of 60 gives 0 to 119 ticks. A result
                         // of 0 makes the decrement branch go negative, so the stop index does not
                         // advance and walking resumes toward the same stop.
-                        iStopFor = (int)(Random.NextDouble() * (float)fRandomizeStops * iStopThisTime);
+                        iStopFor = (int)(CAS.RandomInLogic.NextDouble() * (float)fRandomizeStops * iStopThisTime);
                     }
                     else
                         iStopFor = iStopThisTime;

@@ -3,14 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SoG;
-using SoG.Animations;
-using Console = SoG.GenericConsole;
-using SoGVideoRecorder;
-using SoGModrelatedContent;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using Watchers;
-using Effects;
 #endregion
 
 namespace Behaviours

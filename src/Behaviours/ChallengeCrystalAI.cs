@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using SoG;
-using CollisionAndPhysics;
 
 namespace Behaviours
 {

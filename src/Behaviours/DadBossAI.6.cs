@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using SoG;
 using Watchers;
 using Microsoft.Xna.Framework.Graphics;
-using SoundEffects;
 
 namespace Behaviours
 {

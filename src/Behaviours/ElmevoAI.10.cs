@@ -12,7 +12,6 @@ using Lidgren.Network;
 using System.Windows.Forms;
 using System.Linq;
 
-using Helpers = ContentReference.Helpers;
 using CAS = SoG.CAS;
 using Color = Microsoft.Xna.Framework.Color;
 using Watchers;

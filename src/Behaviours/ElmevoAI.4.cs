@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SoG;
 using Microsoft.Xna.Framework;
-using WarFlag;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using System.Net.NetworkInformation;

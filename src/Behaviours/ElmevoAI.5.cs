@@ -3,7 +3,6 @@
     using System.Linq;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
-    using ProjectMagma;
     using Steamworks;
     //----------------------//
     using Action = Behaviours.ElmevoAI.Action;

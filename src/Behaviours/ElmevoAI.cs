@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using SoG.Utility;
+using static SoG.Utility;
 using Watchers;
 
 

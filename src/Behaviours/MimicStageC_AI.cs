@@ -1874,7 +1874,7 @@ namespace Behaviours
                 }
                 else if (iCounter == 76)
                 {
-                    if (CAS.GameMode == StateMaster.GameModes.Classic)
+                    if (CAS.GameMode == StateMaster.GameModes.Story)
                         Program.GetTheGame().xRenderMaster.xBossPresentation =
                             new BossNameAppears(EnemyCodex.EnemyTypes.TimeTemple_MimicStage3, false);
                     // The boss can only take damage from frame 76 of waking up onwards.
@@ -2230,7 +2230,7 @@ namespace Behaviours
                     // timelines end on even numbers (432 and 360).
                     if (iCounter == iBeam1End && Program.game.xStateMaster.enPlayingState != StateMaster.GameplayStates.GameOverScreen)
                     {
-                        if (CAS.GameMode == SoG.StateMaster.GameModes.Classic)
+                        if (CAS.GameMode == SoG.StateMaster.GameModes.Story)
                         {
                             if (CAS.CurrentZone == Level.ZoneEnum.ArenaBossRefightBaseLevel)
                             {

@@ -2260,7 +2260,7 @@ namespace Behaviours
             {
                 // After 54 ticks, a key lying idle counts as a missed catch and all key-waiting
                 // state is reset.
-                if (iCounter >= 54 && xThisIsTheKey.enCurrentAction == MonkeyThrowThing.Action.Idle)
+                if (iCounter >= 54 && xThisIsTheKey.enCurrentAction == MonkeyThrowThing.Action.Chillin)
                 {
                     // key out of range. failed catch attempt.
 

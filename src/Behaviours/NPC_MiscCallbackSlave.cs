@@ -1,7 +1,6 @@
 using SoG;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SpriteLibrary;
 
 namespace Behaviours
 {

@@ -205,7 +205,7 @@ namespace Behaviours
                     ((SoG.SlimeBoss)xOwner).xSpinnerAttackPhase.xStats.v2AttackDirectionOverride = v2RandMoveDir;
 
                     if (bReUpdate)
-                        SendClientInstruction((byte)7, ((PlayerEntity)xPlayerLockedOnto).byPlayerNumberOnServer, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, iSpinCounter, iHitWithSpin);
+                        SendClientInstruction((byte)7, ((SoG.PlayerEntity)xPlayerLockedOnto).byPlayerNumberOnServer, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, iSpinCounter, iHitWithSpin);
 
                 }
                 UpdateSpinAnimation();

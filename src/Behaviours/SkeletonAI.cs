@@ -652,7 +652,7 @@ namespace Behaviours
             {
                 if (!CAS.IsDebugFlagSet("skullspawn"))
                 {
-                    Enemy xNew = Program.game._EntityMaster_AddEnemy(this.iEnemyIDForHead, EnemyCodex.EnemyTypes.GhostShip_LivingSkull, xFlyingHead.xTransform.v2Pos, inPlaceSpawnEffect: Enemy.SpawnEffectType.Standard);
+                    Enemy xNew = Program.game._EntityMaster_AddEnemy(this.iEnemyIDForHead, EnemyCodex.EnemyTypes.GhostShip_LivingSkull, xFlyingHead.xTransform.v2Pos, 1, 0f, Enemy.SpawnEffectType.Standard);
 
                     // Side 3 starts the skull in animation 13, and every other side in animation
                     // 12.

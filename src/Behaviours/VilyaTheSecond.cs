@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using SoG;
-using SoG.GUI;
+using static SoG.GUI;
 using Watchers;
 using Bagmen;
 using Microsoft.Xna.Framework.Graphics;

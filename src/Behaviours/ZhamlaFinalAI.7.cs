@@ -1091,7 +1091,7 @@ namespace Behaviours {
 				int iFlyUpStart = 80;
 				int iFlyUpEnd = iFlyUpStart+20 + 1;
 				if (iCounter == iFlyUpStart - 4) {
-					SoundSystem.CueWrapper cwFly = CAS.SoundSystem.PlayInterfaceCue("Zhamla_FlyAwayAfterSummon");
+					CAS.SoundSystem.PlayInterfaceCue("Zhamla_FlyAwayAfterSummon");
 				}
 
 				if (iCounter == iFlyUpStart) {

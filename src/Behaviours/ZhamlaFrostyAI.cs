@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using Watchers;
 using Bagmen;
-using Shots;
 
 namespace Behaviours
 {

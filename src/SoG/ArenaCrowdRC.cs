@@ -1,7 +1,5 @@
-using CAS;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using CAS.UI;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;

@@ -182,7 +182,7 @@ namespace SoG
                 {
                     // With a gamepad, the game's Attack and Shield bindings are looked up on the
                     // menu input's pad slot. Keyboard-only play uses the menu bindings directly.
-                    if (xMenuInput.enControlMode != LocalInputHelper.ControlMode.KeyboardOnly)
+                    if (xMenuInput.enControlMode != LocalInputHelper.ControlMode.Keyboard)
                     {
                         var gameAtk = xGameInput.Attack.Button;
                         var gameShield = xGameInput.Shield.Button;

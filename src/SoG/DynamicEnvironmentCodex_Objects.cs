@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace SoG
 {
@@ -888,6 +889,12 @@ namespace SoG
                     break;
             }
             xDE.enType = enType;
+            if (xDE.xRenderComponent.dixAnimations.Count == 0)
+            {
+                Texture2D txLook = CAS.RegionContent.Load<Texture2D>("Sprites/Environment/DynamicEnvironment/" + enType.ToString());
+                xDE.xRenderComponent.dixAnimations.Add(0, new Animation(0, 0, txLook, Utility.PointToVector2(txLook.Bounds.Center)));
+                xDE.xRenderComponent.SwitchAnimation(0);
+            }
             if (xDE is GenericPushableThing)
                 xDE.enCategory = ObjectCategories.PuzzleBlock;
             else if (xDE is InteractableDynamic)

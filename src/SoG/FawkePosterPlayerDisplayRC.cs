@@ -1,9 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using CAS;
-using CAS.UI;
 
-using SoG.GlobalData;
+using static SoG.GlobalData;
 
 namespace SoG
 {

@@ -602,7 +602,7 @@ namespace SoG
 			}
 			// Round robin applies only on a multiplayer host. It covers every item when sharing
 			// setting 1 is on, and coins always.
-			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && CAS.GameMode == GameModes.MultiPlayer && !bIgnoreRoundRobin && (xOptions.iItemShareSetting == 1 || xDES.lenCategory.Contains(ItemCodex.ItemCategories.Coin)))
+			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && CAS.GameMode == StateMaster.GameModes.Story && !bIgnoreRoundRobin && (xOptions.iItemShareSetting == 1 || xDES.lenCategory.Contains(ItemCodex.ItemCategories.Coin)))
 			{
 				// The turn moves through slots 0 to 3, skipping empty ones. It tries at most four
 				// times. If every slot is empty, the original picker keeps the item.

@@ -22,7 +22,7 @@ namespace SoG
 		{
 			Color color = Color.Gray;
 			Color color2 = Color.White;
-			if (Game1.xInGameMenu.enCurrentView == InGameMenu.BaseView.Equip)
+			if (this.xInGameMenu.enCurrentView == InGameMenu.BaseView.Equip)
 			{
 				color2 = Color.White;
 			}
@@ -35,13 +35,13 @@ namespace SoG
 			spriteBatch.Draw(InGameMenu.txWindow_MainContent, new Vector2(413f, 203f), default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txWindow_MainContent.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			// Any equip override brightens the item information window even when the page itself
 			// is greyed out, because the information panel is still in use.
-			if (Game1.xInGameMenu.xEquipmentView.enEquipOverride != InGameMenu.EquipmentView.EquipOverride.None)
+			if (this.xInGameMenu.xEquipmentView.enEquipOverride != InGameMenu.EquipmentView.EquipOverride.None)
 			{
 				color2 = Color.White;
 			}
 			spriteBatch.Draw(InGameMenu.txWindow_ItemInformation, new Vector2(413f, 306f), default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txWindow_ItemInformation.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			Vector2 vector = new Vector2(0f, 0f);
-			if ((Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 0) && (Game1.xInGameMenu.enCurrentView != InGameMenu.BaseView.Main))
+			if ((this.xInGameMenu.xEquipmentView.iSelectedGroup == 0) && (this.xInGameMenu.enCurrentView != InGameMenu.BaseView.Main))
 			{
 				color2 = Color.White;
 			}
@@ -68,19 +68,19 @@ namespace SoG
 			// English text. Presumably this is because the Reg7 font used here can't draw the
 			// localized glyphs.
 			bool flag = FontManager.dsxCategoryFonts.ContainsKey("SmallTitle");
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_WeaponTitle") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_WeaponTitle"), new Vector2(283f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_ShieldTitle") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_ShieldTitle"), new Vector2(336f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_ArmorTitle") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_ArmorTitle"), new Vector2(387f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_HatTitle") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_HatTitle"), new Vector2(439f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryAccessories") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryAccessories"), new Vector2(309f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryShoes") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryShoes"), new Vector2(387f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryFacegear") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryFacegear"), new Vector2(439f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_WeaponTitle") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_WeaponTitle"), new Vector2(283f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_ShieldTitle") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_ShieldTitle"), new Vector2(336f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_ArmorTitle") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_ArmorTitle"), new Vector2(387f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_HatTitle") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_HatTitle"), new Vector2(439f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryAccessories") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryAccessories"), new Vector2(309f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryShoes") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryShoes"), new Vector2(387f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryFacegear") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryFacegear"), new Vector2(439f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
 			// The style column uses the same caption keys as the gear column. It holds only
 			// weapon, shield, hat and facegear, so it has no armour, accessory or shoes captions.
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_WeaponTitle") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_WeaponTitle"), new Vector2(496f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_ShieldTitle") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_ShieldTitle"), new Vector2(542f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_HatTitle") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_HatTitle"), new Vector2(497f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
-			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? Game1.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryFacegear") : Game1.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryFacegear"), new Vector2(542f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_WeaponTitle") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_WeaponTitle"), new Vector2(496f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_ShieldTitle") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_ShieldTitle"), new Vector2(542f, 100f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_LeftInfo_HatTitle") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_LeftInfo_HatTitle"), new Vector2(497f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
+			Program.GetTheGame()._RenderMaster_RenderTextWithOutline(fFont, s = flag ? this.MiscTextLibrary_GetText_English("Menus", "InGameMenu_Inventory_CategoryFacegear") : this.MiscTextLibrary_GetText("Menus", "InGameMenu_Inventory_CategoryFacegear"), new Vector2(542f, 143f), Utility.Vector2_ToInts(fFont.MeasureString(s) / 2f), 1f, color2 * fAlpha, Color.Black * 0.5f * fAlpha, false);
 			float num3 = 283f;
 			float num4 = 52f;
 			float num5 = 120f;
@@ -89,9 +89,9 @@ namespace SoG
 			// 4-5 are the weapon and shield styles; 6-9 are the two accessories, shoes and
 			// facegear; 10-11 are the hat and facegear styles.
 			int num7 = -1;
-			if (Game1.xInGameMenu.xEquipmentView.bInGroup && (Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 0))
+			if (this.xInGameMenu.xEquipmentView.bInGroup && (this.xInGameMenu.xEquipmentView.iSelectedGroup == 0))
 			{
-				num7 = Game1.xInGameMenu.xEquipmentView.iCursorPosition;
+				num7 = this.xInGameMenu.xEquipmentView.iCursorPosition;
 			}
 			// The top row of gear starts at x=283 with a step of 52, so slot i is centred at
 			// 283+52*i (0→283, 3→439), on the row at y=120.
@@ -107,9 +107,9 @@ namespace SoG
 				}
 				if (i == 0)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xBufferWeapon != null)
+					if (this.xLocalPlayer.xEquipment.xBufferWeapon != null)
 					{
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -118,9 +118,9 @@ namespace SoG
 				}
 				else if (i == 1)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xShield != null)
+					if (this.xLocalPlayer.xEquipment.xShield != null)
 					{
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -129,9 +129,9 @@ namespace SoG
 				}
 				else if (i == 2)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xArmor != null)
+					if (this.xLocalPlayer.xEquipment.xArmor != null)
 					{
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -143,13 +143,13 @@ namespace SoG
 					// A hidden hat is drawn at half alpha, so it stays visible in the menu but
 					// reads as inactive.
 					float num9 = 1f;
-					if (Game1.xLocalPlayer.xEquipment.xHat != null)
+					if (this.xLocalPlayer.xEquipment.xHat != null)
 					{
-						if (Game1.xLocalPlayer.xEquipment.bHideHat)
+						if (this.xLocalPlayer.xEquipment.bHideHat)
 						{
 							num9 = 0.5f;
 						}
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num9)), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num9)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -166,17 +166,17 @@ namespace SoG
 			{
 				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
-			if (Game1.xLocalPlayer.xEquipment.xWeaponStyle != null)
+			if (this.xLocalPlayer.xEquipment.xWeaponStyle != null)
 			{
 				float num10 = 1f;
 				// The weapon style is drawn at half alpha when no weapon is equipped, or when its
 				// category differs from the equipped weapon's. In either case the style isn't
 				// being applied.
-				if ((Game1.xLocalPlayer.xEquipment.xBufferWeapon == null) || (Game1.xLocalPlayer.xEquipment.xWeaponStyle.enWeaponCategory != Game1.xLocalPlayer.xEquipment.xBufferWeapon.enWeaponCategory))
+				if ((this.xLocalPlayer.xEquipment.xBufferWeapon == null) || (this.xLocalPlayer.xEquipment.xWeaponStyle.enWeaponCategory != this.xLocalPlayer.xEquipment.xBufferWeapon.enWeaponCategory))
 				{
 					num10 = 0.5f;
 				}
-				spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num10)), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num10)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
@@ -191,9 +191,9 @@ namespace SoG
 			{
 				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
-			if (Game1.xLocalPlayer.xEquipment.xShieldStyle != null)
+			if (this.xLocalPlayer.xEquipment.xShieldStyle != null)
 			{
-				spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
@@ -215,9 +215,9 @@ namespace SoG
 				}
 				if (j == 6)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xAccessoryA != null)
+					if (this.xLocalPlayer.xEquipment.xAccessoryA != null)
 					{
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -226,9 +226,9 @@ namespace SoG
 				}
 				else if (j == 7)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xAccessoryB != null)
+					if (this.xLocalPlayer.xEquipment.xAccessoryB != null)
 					{
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -237,9 +237,9 @@ namespace SoG
 				}
 				else if (j == 8)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xShoes != null)
+					if (this.xLocalPlayer.xEquipment.xShoes != null)
 					{
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -249,22 +249,22 @@ namespace SoG
 				else if (j == 9)
 				{
 					float num8 = 1f;
-					if (Game1.xLocalPlayer.xEquipment.xFacegear != null)
+					if (this.xLocalPlayer.xEquipment.xFacegear != null)
 					{
 						// A double-slot hat also covers the facegear slot. The facegear is then
 						// dimmed by the hat's hide flag, not by its own.
-						if ((Game1.xLocalPlayer.xEquipment.xHat != null) && Game1.xLocalPlayer.xEquipment.xHat.bDoubleSlot)
+						if ((this.xLocalPlayer.xEquipment.xHat != null) && this.xLocalPlayer.xEquipment.xHat.bDoubleSlot)
 						{
-							if (Game1.xLocalPlayer.xEquipment.bHideHat)
+							if (this.xLocalPlayer.xEquipment.bHideHat)
 							{
 								num8 = 0.5f;
 							}
 						}
-						else if (Game1.xLocalPlayer.xEquipment.bHideFacegear)
+						else if (this.xLocalPlayer.xEquipment.bHideFacegear)
 						{
 							num8 = 0.5f;
 						}
-						spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num8)), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num8)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
@@ -281,14 +281,14 @@ namespace SoG
 			{
 				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
-			if (Game1.xLocalPlayer.xEquipment.xHatStyle != null)
+			if (this.xLocalPlayer.xEquipment.xHatStyle != null)
 			{
 				float num14 = 1f;
-				if (Game1.xLocalPlayer.xEquipment.bHideHat)
+				if (this.xLocalPlayer.xEquipment.bHideHat)
 				{
 					num14 = 0.5f;
 				}
-				spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num14)), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num14)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
@@ -303,14 +303,14 @@ namespace SoG
 			{
 				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
-			if (Game1.xLocalPlayer.xEquipment.xFacegearStyle != null)
+			if (this.xLocalPlayer.xEquipment.xFacegearStyle != null)
 			{
 				float num14 = 1f;
-				if (Game1.xLocalPlayer.xEquipment.bHideFacegear)
+				if (this.xLocalPlayer.xEquipment.bHideFacegear)
 				{
 					num14 = 0.5f;
 				}
-				spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num14)), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num14)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
@@ -318,7 +318,7 @@ namespace SoG
 			}
 			// Below this point, color2 tracks whether the quick slot group (group 1) is focused,
 			// separately from the gear group above.
-			if ((Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 1) && (Game1.xInGameMenu.enCurrentView != InGameMenu.BaseView.Main))
+			if ((this.xInGameMenu.xEquipmentView.iSelectedGroup == 1) && (this.xInGameMenu.enCurrentView != InGameMenu.BaseView.Main))
 			{
 				color2 = Color.White;
 			}
@@ -350,50 +350,50 @@ namespace SoG
 				list.Add(Program.GetTheGame().xInput_Game.Spell08.ToString());
 				list.Add(Program.GetTheGame().xInput_Game.Spell09.ToString());
 				list.Add(Program.GetTheGame().xInput_Game.Spell10.ToString());
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot1.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot1.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(0, Game1.xLocalPlayer.xEquipment.xQuickSlot1);
+					dictionary.Add(0, this.xLocalPlayer.xEquipment.xQuickSlot1);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot2.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot2.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(1, Game1.xLocalPlayer.xEquipment.xQuickSlot2);
+					dictionary.Add(1, this.xLocalPlayer.xEquipment.xQuickSlot2);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot3.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot3.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(2, Game1.xLocalPlayer.xEquipment.xQuickSlot3);
+					dictionary.Add(2, this.xLocalPlayer.xEquipment.xQuickSlot3);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot4.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot4.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(3, Game1.xLocalPlayer.xEquipment.xQuickSlot4);
+					dictionary.Add(3, this.xLocalPlayer.xEquipment.xQuickSlot4);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot5.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot5.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(4, Game1.xLocalPlayer.xEquipment.xQuickSlot5);
+					dictionary.Add(4, this.xLocalPlayer.xEquipment.xQuickSlot5);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot6.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot6.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(5, Game1.xLocalPlayer.xEquipment.xQuickSlot6);
+					dictionary.Add(5, this.xLocalPlayer.xEquipment.xQuickSlot6);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot7.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot7.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(6, Game1.xLocalPlayer.xEquipment.xQuickSlot7);
+					dictionary.Add(6, this.xLocalPlayer.xEquipment.xQuickSlot7);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot8.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot8.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(7, Game1.xLocalPlayer.xEquipment.xQuickSlot8);
+					dictionary.Add(7, this.xLocalPlayer.xEquipment.xQuickSlot8);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot9.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot9.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(8, Game1.xLocalPlayer.xEquipment.xQuickSlot9);
+					dictionary.Add(8, this.xLocalPlayer.xEquipment.xQuickSlot9);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot10.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot10.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary.Add(9, Game1.xLocalPlayer.xEquipment.xQuickSlot10);
+					dictionary.Add(9, this.xLocalPlayer.xEquipment.xQuickSlot10);
 				}
 				num7 = -1;
-				if (Game1.xInGameMenu.xEquipmentView.bInGroup && (Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 1))
+				if (this.xInGameMenu.xEquipmentView.bInGroup && (this.xInGameMenu.xEquipmentView.iSelectedGroup == 1))
 				{
-					num7 = Game1.xInGameMenu.xEquipmentView.iCursorPosition;
+					num7 = this.xInGameMenu.xEquipmentView.iCursorPosition;
 				}
 				for (int k = 0; k < 10; k++)
 				{
@@ -414,7 +414,7 @@ namespace SoG
 					}
 					// The ghost cursor marks a second slot at half alpha. A negative value means
 					// it is inactive.
-					if ((Game1.xInGameMenu.xEquipmentView.iGhostCursorPosition >= 0) && (Game1.xInGameMenu.xEquipmentView.iGhostCursorPosition == k))
+					if ((this.xInGameMenu.xEquipmentView.iGhostCursorPosition >= 0) && (this.xInGameMenu.xEquipmentView.iGhostCursorPosition == k))
 					{
 						spriteBatch.Draw(InGameMenu.txSkillFrame_Selected, vector3, default(Rectangle?), (Color) (color2 * 0.5f), 0f, new Vector2(1f, 1f), 1f, SpriteEffects.None, 0f);
 					}
@@ -422,15 +422,15 @@ namespace SoG
 					{
 						// Layer 0 is drawn for every cell first, then layer 1 only for filled
 						// cells. This keeps the overlay on top of the slot's base image.
-						this.IngameMenuRender_QuickSlot(spriteBatch, vector3 + new Vector2(15f, 15f), dictionary[k], Game1.xLocalPlayer, color2, 0);
+						this.IngameMenuRender_QuickSlot(spriteBatch, vector3 + new Vector2(15f, 15f), dictionary[k], this.xLocalPlayer, color2, 0);
 					}
 					else
 					{
-						this.IngameMenuRender_QuickSlot(spriteBatch, vector3 + new Vector2(15f, 15f), new Equipment.QuickSlot(), Game1.xLocalPlayer, color2, 0);
+						this.IngameMenuRender_QuickSlot(spriteBatch, vector3 + new Vector2(15f, 15f), new Equipment.QuickSlot(), this.xLocalPlayer, color2, 0);
 					}
 					if (dictionary.ContainsKey(k))
 					{
-						this.IngameMenuRender_QuickSlot(spriteBatch, vector3 + new Vector2(15f, 15f), dictionary[k], Game1.xLocalPlayer, color2, 1);
+						this.IngameMenuRender_QuickSlot(spriteBatch, vector3 + new Vector2(15f, 15f), dictionary[k], this.xLocalPlayer, color2, 1);
 					}
 					string sKeyText = list[k];
 					Vector2 vector4 = vector3 + new Vector2(5f, 26f);
@@ -500,7 +500,7 @@ namespace SoG
 				// Only quick slots 1 and 2 sit in the default cluster, at the position of their
 				// own face button. Slots 3-10 fill cells 4-11 of the two trigger clusters in
 				// order. If two bindings resolve to the same cell, Dictionary.Add throws.
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot1.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot1.enType != Equipment.QuickSlot.Type.Null)
 				{
 					int num19 = 0;
 					if (this.xInput_Game.Spell01.Button == Buttons.A)
@@ -515,9 +515,9 @@ namespace SoG
 					{
 						num19 = 3;
 					}
-					dictionary2.Add(num19, Game1.xLocalPlayer.xEquipment.xQuickSlot1);
+					dictionary2.Add(num19, this.xLocalPlayer.xEquipment.xQuickSlot1);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot2.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot2.enType != Equipment.QuickSlot.Type.Null)
 				{
 					int num20 = 0;
 					if (this.xInput_Game.Spell02.Button == Buttons.A)
@@ -532,44 +532,44 @@ namespace SoG
 					{
 						num20 = 3;
 					}
-					dictionary2.Add(num20, Game1.xLocalPlayer.xEquipment.xQuickSlot2);
+					dictionary2.Add(num20, this.xLocalPlayer.xEquipment.xQuickSlot2);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot3.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot3.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(4, Game1.xLocalPlayer.xEquipment.xQuickSlot3);
+					dictionary2.Add(4, this.xLocalPlayer.xEquipment.xQuickSlot3);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot4.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot4.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(5, Game1.xLocalPlayer.xEquipment.xQuickSlot4);
+					dictionary2.Add(5, this.xLocalPlayer.xEquipment.xQuickSlot4);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot5.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot5.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(6, Game1.xLocalPlayer.xEquipment.xQuickSlot5);
+					dictionary2.Add(6, this.xLocalPlayer.xEquipment.xQuickSlot5);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot6.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot6.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(7, Game1.xLocalPlayer.xEquipment.xQuickSlot6);
+					dictionary2.Add(7, this.xLocalPlayer.xEquipment.xQuickSlot6);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot7.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot7.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(8, Game1.xLocalPlayer.xEquipment.xQuickSlot7);
+					dictionary2.Add(8, this.xLocalPlayer.xEquipment.xQuickSlot7);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot8.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot8.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(9, Game1.xLocalPlayer.xEquipment.xQuickSlot8);
+					dictionary2.Add(9, this.xLocalPlayer.xEquipment.xQuickSlot8);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot9.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot9.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(10, Game1.xLocalPlayer.xEquipment.xQuickSlot9);
+					dictionary2.Add(10, this.xLocalPlayer.xEquipment.xQuickSlot9);
 				}
-				if (Game1.xLocalPlayer.xEquipment.xQuickSlot10.enType != Equipment.QuickSlot.Type.Null)
+				if (this.xLocalPlayer.xEquipment.xQuickSlot10.enType != Equipment.QuickSlot.Type.Null)
 				{
-					dictionary2.Add(11, Game1.xLocalPlayer.xEquipment.xQuickSlot10);
+					dictionary2.Add(11, this.xLocalPlayer.xEquipment.xQuickSlot10);
 				}
 				num7 = -1;
-				if (Game1.xInGameMenu.xEquipmentView.bInGroup && (Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 1))
+				if (this.xInGameMenu.xEquipmentView.bInGroup && (this.xInGameMenu.xEquipmentView.iSelectedGroup == 1))
 				{
-					num7 = Game1.xInGameMenu.xEquipmentView.iCursorPosition;
+					num7 = this.xInGameMenu.xEquipmentView.iCursorPosition;
 				}
 				spriteBatch.Draw(InGameMenu.txWindow_HelpBarBot_Xbox_LT, new Vector2(384f, 251f), default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 				spriteBatch.Draw(InGameMenu.txWindow_HelpBarBot_Xbox_RT, new Vector2(468f, 251f), default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
@@ -613,7 +613,7 @@ namespace SoG
 					{
 						spriteBatch.Draw(InGameMenu.txSkillFrame_Selected, zero, default(Rectangle?), color2, 0f, new Vector2(1f, 1f), 1f, SpriteEffects.None, 0f);
 					}
-					if ((Game1.xInGameMenu.xEquipmentView.iGhostCursorPosition >= 0) && (Game1.xInGameMenu.xEquipmentView.iGhostCursorPosition == m))
+					if ((this.xInGameMenu.xEquipmentView.iGhostCursorPosition >= 0) && (this.xInGameMenu.xEquipmentView.iGhostCursorPosition == m))
 					{
 						spriteBatch.Draw(InGameMenu.txSkillFrame_Selected, zero, default(Rectangle?), (Color) (color2 * 0.5f), 0f, new Vector2(1f, 1f), 1f, SpriteEffects.None, 0f);
 					}
@@ -651,32 +651,32 @@ namespace SoG
 					// The weapon and shield icons in the default cluster are drawn at full alpha
 					// only while the cursor and ghost cursor are both within cells 0-3, or while
 					// the gear group is selected. Otherwise they are dimmed.
-					bool flag2 = ((Game1.xInGameMenu.xEquipmentView.iCursorPosition <= 3) && (Game1.xInGameMenu.xEquipmentView.iGhostCursorPosition <= 3)) || (Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 0);
+					bool flag2 = ((this.xInGameMenu.xEquipmentView.iCursorPosition <= 3) && (this.xInGameMenu.xEquipmentView.iGhostCursorPosition <= 3)) || (this.xInGameMenu.xEquipmentView.iSelectedGroup == 0);
 					// The attack and shield cells show the equipped weapon or shield and are
 					// checked first. Any quick slot mapped to the same cell is never drawn here.
 					if (n == num17)
 					{
 						float scale = !flag2 ? 0.5f : 1f;
-						if (Game1.xLocalPlayer.xEquipment.xBufferWeapon != null)
+						if (this.xLocalPlayer.xEquipment.xBufferWeapon != null)
 						{
-							spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), (Color) (color2 * scale), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
+							spriteBatch.Draw(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), (Color) (color2 * scale), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
 						}
 					}
 					else if (n == num18)
 					{
 						float num31 = !flag2 ? 0.5f : 1f;
-						if (Game1.xLocalPlayer.xEquipment.xShield != null)
+						if (this.xLocalPlayer.xEquipment.xShield != null)
 						{
-							spriteBatch.Draw(Game1.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), (Color) (color2 * num31), 0f, Utility.PointToVector2(Game1.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
+							spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), (Color) (color2 * num31), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
 						}
 					}
 					else if (dictionary2.ContainsKey(n))
 					{
-						this.IngameMenuRender_QuickSlot(spriteBatch, vector6 + new Vector2(15f, 15f), dictionary2[n], Game1.xLocalPlayer, color2, 0);
+						this.IngameMenuRender_QuickSlot(spriteBatch, vector6 + new Vector2(15f, 15f), dictionary2[n], this.xLocalPlayer, color2, 0);
 					}
 					else
 					{
-						this.IngameMenuRender_QuickSlot(spriteBatch, vector6 + new Vector2(15f, 15f), new Equipment.QuickSlot(), Game1.xLocalPlayer, color2, 0);
+						this.IngameMenuRender_QuickSlot(spriteBatch, vector6 + new Vector2(15f, 15f), new Equipment.QuickSlot(), this.xLocalPlayer, color2, 0);
 					}
 					string sKeyText = list2[n];
 					Vector2 vector8 = vector6 + new Vector2(5f, 26f);
@@ -722,13 +722,13 @@ namespace SoG
 					}
 					if (dictionary2.ContainsKey(num34))
 					{
-						this.IngameMenuRender_QuickSlot(spriteBatch, vector10 + new Vector2(15f, 15f), dictionary2[num34], Game1.xLocalPlayer, color2, 1);
+						this.IngameMenuRender_QuickSlot(spriteBatch, vector10 + new Vector2(15f, 15f), dictionary2[num34], this.xLocalPlayer, color2, 1);
 					}
 				}
 			}
 			// From here on, color2 tracks only whether any group is entered. It tints the detail
 			// panels below.
-			if (Game1.xInGameMenu.xEquipmentView.bInGroup)
+			if (this.xInGameMenu.xEquipmentView.bInGroup)
 			{
 				color2 = Color.White;
 			}
@@ -739,203 +739,203 @@ namespace SoG
 			string text = "";
 			// Each gear slot sets the left panel's title and text IDs. Indices with no case leave
 			// iType null, so no item details are drawn.
-			if ((Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 0) && Game1.xInGameMenu.xEquipmentView.bInGroup)
+			if ((this.xInGameMenu.xEquipmentView.iSelectedGroup == 0) && this.xInGameMenu.xEquipmentView.bInGroup)
 			{
 				EquipmentInfo iType = null;
-				switch (Game1.xInGameMenu.xEquipmentView.iCursorPosition)
+				switch (this.xInGameMenu.xEquipmentView.iCursorPosition)
 				{
 					case 0:
-						iType = Game1.xLocalPlayer.xEquipment.xBufferWeapon;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_WeaponTitle";
+						iType = this.xLocalPlayer.xEquipment.xBufferWeapon;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_WeaponTitle";
 						text = "InGameMenu_LeftInfo_WeaponInfo";
 						break;
 
 					case 1:
-						iType = Game1.xLocalPlayer.xEquipment.xShield;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_ShieldTitle";
+						iType = this.xLocalPlayer.xEquipment.xShield;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_ShieldTitle";
 						text = "InGameMenu_LeftInfo_ShieldInfo";
 						break;
 
 					case 2:
-						iType = Game1.xLocalPlayer.xEquipment.xArmor;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_ArmorTitle";
+						iType = this.xLocalPlayer.xEquipment.xArmor;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_ArmorTitle";
 						text = "InGameMenu_LeftInfo_ArmorInfo";
 						break;
 
 					case 3:
-						iType = Game1.xLocalPlayer.xEquipment.xHat;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_HatTitle";
+						iType = this.xLocalPlayer.xEquipment.xHat;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_HatTitle";
 						text = "InGameMenu_LeftInfo_HatInfo";
 						break;
 
 					case 4:
-						iType = Game1.xLocalPlayer.xEquipment.xWeaponStyle;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_WeaponStyleTitle";
+						iType = this.xLocalPlayer.xEquipment.xWeaponStyle;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_WeaponStyleTitle";
 						text = "InGameMenu_LeftInfo_WeaponStyleInfo";
 						break;
 
 					case 5:
-						iType = Game1.xLocalPlayer.xEquipment.xShieldStyle;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_ShieldStyleTitle";
+						iType = this.xLocalPlayer.xEquipment.xShieldStyle;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_ShieldStyleTitle";
 						text = "InGameMenu_LeftInfo_ShieldStyleInfo";
 						break;
 
 					case 10:
-						iType = Game1.xLocalPlayer.xEquipment.xHatStyle;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_HatStyleTitle";
+						iType = this.xLocalPlayer.xEquipment.xHatStyle;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_HatStyleTitle";
 						text = "InGameMenu_LeftInfo_HatStyleInfo";
 						break;
 
 					case 6:
-						iType = Game1.xLocalPlayer.xEquipment.xAccessoryA;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_AccessoryTitle";
+						iType = this.xLocalPlayer.xEquipment.xAccessoryA;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_AccessoryTitle";
 						text = "InGameMenu_LeftInfo_AccessoryInfo";
 						break;
 
 					case 7:
-						iType = Game1.xLocalPlayer.xEquipment.xAccessoryB;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_AccessoryTitle";
+						iType = this.xLocalPlayer.xEquipment.xAccessoryB;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_AccessoryTitle";
 						text = "InGameMenu_LeftInfo_AccessoryInfo";
 						break;
 
 					case 8:
-						iType = Game1.xLocalPlayer.xEquipment.xShoes;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_Inventory_CategoryShoes";
+						iType = this.xLocalPlayer.xEquipment.xShoes;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_Inventory_CategoryShoes";
 						text = "InGameMenu_LeftInfo_ShoesInfo";
 						break;
 
 					case 9:
-						iType = Game1.xLocalPlayer.xEquipment.xFacegear;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_Inventory_CategoryFacegear";
+						iType = this.xLocalPlayer.xEquipment.xFacegear;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_Inventory_CategoryFacegear";
 						text = "InGameMenu_LeftInfo_FacegearInfo";
 						break;
 
 					case 11:
-						iType = Game1.xLocalPlayer.xEquipment.xFacegearStyle;
-						Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_FacegearStyleTitle";
+						iType = this.xLocalPlayer.xEquipment.xFacegearStyle;
+						this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_FacegearStyleTitle";
 						text = "InGameMenu_LeftInfo_FacegearStyleInfo";
 						break;
 				}
 				// While a preview pair exists, the comparison preview takes over the left panel
 				// and its title and text are cleared.
-				if (Game1.xInGameMenu.xPreviewPair != null)
+				if (this.xInGameMenu.xPreviewPair != null)
 				{
 					this._InGameMenu_RenderEquipPreview(fScale, fAlpha, new Vector2(132f, 204f), false);
-					Game1.xInGameMenu.sLeftInfoTitleID = "";
+					this.xInGameMenu.sLeftInfoTitleID = "";
 					text = "";
 				}
-				Game1.xInGameMenu.sLeftInfoTextID = text;
+				this.xInGameMenu.sLeftInfoTextID = text;
 				if ((iType != null) && (iType.enItemType != ItemCodex.ItemTypes.Null))
 				{
 					this._InGameMenu_RenderItemDetails(fScale, fAlpha, color2, iType.enItemType, true, false);
 				}
 			}
-			else if ((Game1.xInGameMenu.xEquipmentView.iSelectedGroup == 1) && Game1.xInGameMenu.xEquipmentView.bInGroup)
+			else if ((this.xInGameMenu.xEquipmentView.iSelectedGroup == 1) && this.xInGameMenu.xEquipmentView.bInGroup)
 			{
-				Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_SkillSetsTitle";
+				this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_SkillSetsTitle";
 				text = "InGameMenu_LeftInfo_QuickslotInfo";
 				// Here -1 stands for the attack cell and -2 for the shield cell. Any other value
 				// is a zero-based quick slot, and GetQuickSlotByNumber is one-based, hence the +1.
-				int num39 = this._InGameMenu_Equipment_GetAdjustedQuickslotSelection(Game1.xInGameMenu.xEquipmentView.iCursorPosition);
+				int num39 = this._InGameMenu_Equipment_GetAdjustedQuickslotSelection(this.xInGameMenu.xEquipmentView.iCursorPosition);
 				if (num39 == -1)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xBufferWeapon != null)
+					if (this.xLocalPlayer.xEquipment.xBufferWeapon != null)
 					{
-						this._InGameMenu_RenderItemDetails(fScale, fAlpha, color2, Game1.xLocalPlayer.xEquipment.xBufferWeapon.enItemType, true, false);
+						this._InGameMenu_RenderItemDetails(fScale, fAlpha, color2, this.xLocalPlayer.xEquipment.xBufferWeapon.enItemType, true, false);
 					}
 				}
 				else if (num39 == -2)
 				{
-					if (Game1.xLocalPlayer.xEquipment.xShield != null)
+					if (this.xLocalPlayer.xEquipment.xShield != null)
 					{
-						this._InGameMenu_RenderItemDetails(fScale, fAlpha, color2, Game1.xLocalPlayer.xEquipment.xShield.enItemType, true, false);
+						this._InGameMenu_RenderItemDetails(fScale, fAlpha, color2, this.xLocalPlayer.xEquipment.xShield.enItemType, true, false);
 					}
 				}
 				else
 				{
-					this._InGameMenu_RenderQuickslotDetails(fScale, fAlpha, color2, Game1.xLocalPlayer.xEquipment.GetQuickSlotByNumber(num39 + 1));
+					this._InGameMenu_RenderQuickslotDetails(fScale, fAlpha, color2, this.xLocalPlayer.xEquipment.GetQuickSlotByNumber(num39 + 1));
 				}
 			}
 			// When the equip view isn't active, the left panel always shows the general equipment
 			// title and text. This overrides anything set above.
-			if (Game1.xInGameMenu.enCurrentView != InGameMenu.BaseView.Equip)
+			if (this.xInGameMenu.enCurrentView != InGameMenu.BaseView.Equip)
 			{
-				Game1.xInGameMenu.sLeftInfoTitleID = "InGameMenu_EquipmentTitle";
-				Game1.xInGameMenu.sLeftInfoTextID = "InGameMenu_LeftInfo_EquipmentInfo";
+				this.xInGameMenu.sLeftInfoTitleID = "InGameMenu_EquipmentTitle";
+				this.xInGameMenu.sLeftInfoTextID = "InGameMenu_LeftInfo_EquipmentInfo";
 			}
 			// Popup variant 0 offers equip or remove, placed beside the focused gear slot. The
 			// default position of x=358 is used for slot 0 and for any index not listed. Slot
 			// offsets reuse num4, the 52-pixel column step.
-			if (Game1.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 0)
+			if (this.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 0)
 			{
 				float num40 = 358f;
 				Vector2 v = new Vector2(num40, 120f);
-				if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 1)
+				if (this.xInGameMenu.xEquipmentView.iCursorPosition == 1)
 				{
 					v = new Vector2(num40 + (num4 * 1f), 120f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 2)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 2)
 				{
 					v = new Vector2(num40 + (num4 * 2f), 120f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 4)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 4)
 				{
 					v = new Vector2(424f, 120f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 5)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 5)
 				{
 					v = new Vector2(470f, 120f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 6)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 6)
 				{
 					v = new Vector2(num40, 162f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 7)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 7)
 				{
 					v = new Vector2(num40 + (num4 * 1f), 162f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 8)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 8)
 				{
 					v = new Vector2(num40 + (num4 * 2f), 162f);
 				}
-				this._InGameMenu_RenderPopupA(v, fScale, fAlpha, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupFade, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Remove });
+				this._InGameMenu_RenderPopupA(v, fScale, fAlpha, this.xInGameMenu.xEquipmentView.xPopup.iPopupFade, this.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Remove });
 			}
-			else if (Game1.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 1)
+			else if (this.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 1)
 			{
 				// Variant 1 adds a hide/show toggle for the headgear and facegear slots. "Show" is
 				// offered when the relevant hide flag is already set. The final branch covers
 				// cursor 11, the facegear style.
 				InGameMenu.PopupA.Options enOptionB = InGameMenu.PopupA.Options.Hide;
 				Vector2 v2;
-				if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 3)
+				if (this.xInGameMenu.xEquipmentView.iCursorPosition == 3)
 				{
 					v2 = new Vector2(358f + (num4 * 3f), 120f);
-					if (Game1.xLocalPlayer.xEquipment.bHideHat)
+					if (this.xLocalPlayer.xEquipment.bHideHat)
 					{
 						enOptionB = InGameMenu.PopupA.Options.Show;
 					}
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 10)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 10)
 				{
 					v2 = new Vector2(424f, 162f);
-					if (Game1.xLocalPlayer.xEquipment.bHideHat)
+					if (this.xLocalPlayer.xEquipment.bHideHat)
 					{
 						enOptionB = InGameMenu.PopupA.Options.Show;
 					}
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 9)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 9)
 				{
 					v2 = new Vector2(358f + (num4 * 3f), 162f);
 					// This mirrors the dimming rule above: facegear under a double-slot hat
 					// follows the hat's hide flag.
-					if ((Game1.xLocalPlayer.xEquipment.xHat != null) && Game1.xLocalPlayer.xEquipment.xHat.bDoubleSlot)
+					if ((this.xLocalPlayer.xEquipment.xHat != null) && this.xLocalPlayer.xEquipment.xHat.bDoubleSlot)
 					{
-						if (Game1.xLocalPlayer.xEquipment.bHideHat)
+						if (this.xLocalPlayer.xEquipment.bHideHat)
 						{
 							enOptionB = InGameMenu.PopupA.Options.Show;
 						}
 					}
-					else if (Game1.xLocalPlayer.xEquipment.bHideFacegear)
+					else if (this.xLocalPlayer.xEquipment.bHideFacegear)
 					{
 						enOptionB = InGameMenu.PopupA.Options.Show;
 					}
@@ -943,46 +943,46 @@ namespace SoG
 				else
 				{
 					v2 = new Vector2(470f, 162f);
-					if (Game1.xLocalPlayer.xEquipment.bHideFacegear)
+					if (this.xLocalPlayer.xEquipment.bHideFacegear)
 					{
 						enOptionB = InGameMenu.PopupA.Options.Show;
 					}
 				}
-				this._InGameMenu_RenderPopupA(v2, fScale, fAlpha, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupFade, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipItem, enOptionB, InGameMenu.PopupA.Options.Remove });
+				this._InGameMenu_RenderPopupA(v2, fScale, fAlpha, this.xInGameMenu.xEquipmentView.xPopup.iPopupFade, this.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipItem, enOptionB, InGameMenu.PopupA.Options.Remove });
 			}
-			else if (Game1.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 2)
+			else if (this.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 2)
 			{
 				Vector2 vector11 = Vector2.Zero;
 				// The popup anchor depends on the menu input mode. The option list depends on the
 				// game input mode, and Rebind is offered only for mouse and keyboard.
 				if (xInput_Menu.enControlMode == LocalInputHelper.ControlMode.Keyboard)
 				{
-					if (Game1.xInGameMenu.xEquipmentView.iCursorPosition < 4)
+					if (this.xInGameMenu.xEquipmentView.iCursorPosition < 4)
 					{
 						// The mouse-mode anchor sits 93 pixels right of a top-row cell (399 =
 						// 306+93), using the 48-pixel column step. Cells 4 and 9 are the rightmost
 						// column, so their popup is pulled left to x=434, keeping it on screen.
-						vector11 = new Vector2((float) (399 + (0x30 * Game1.xInGameMenu.xEquipmentView.iCursorPosition)), 218f);
+						vector11 = new Vector2((float) (399 + (0x30 * this.xInGameMenu.xEquipmentView.iCursorPosition)), 218f);
 					}
-					else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 4)
+					else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 4)
 					{
 						vector11 = new Vector2(434f, 218f);
 					}
-					else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 9)
+					else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 9)
 					{
 						vector11 = new Vector2(434f, 252f);
 					}
 					else
 					{
 						// Bottom-row cells 5-8 map back to columns 0-3 by subtracting 5.
-						vector11 = new Vector2((float) (399 + (0x30 * (Game1.xInGameMenu.xEquipmentView.iCursorPosition - 5))), 252f);
+						vector11 = new Vector2((float) (399 + (0x30 * (this.xInGameMenu.xEquipmentView.iCursorPosition - 5))), 252f);
 					}
 				}
 				else
 				{
 					// The gamepad anchor is 82 pixels right of the cell and 18 down. When that
 					// would pass x=550, it moves 140 to the left.
-					vector11 = this._InGameMenu_RenderEquipment_GetGamepadQuickSlotPosition(Game1.xInGameMenu.xEquipmentView.iCursorPosition);
+					vector11 = this._InGameMenu_RenderEquipment_GetGamepadQuickSlotPosition(this.xInGameMenu.xEquipmentView.iCursorPosition);
 					vector11.X += 82f;
 					vector11.Y += 18f;
 					if (vector11.X > 550f)
@@ -992,40 +992,40 @@ namespace SoG
 				}
 				if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
 				{
-					this._InGameMenu_RenderPopupA(vector11, fScale, fAlpha, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupFade, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipSkill, InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Move, InGameMenu.PopupA.Options.Rebind, InGameMenu.PopupA.Options.Remove });
+					this._InGameMenu_RenderPopupA(vector11, fScale, fAlpha, this.xInGameMenu.xEquipmentView.xPopup.iPopupFade, this.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipSkill, InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Move, InGameMenu.PopupA.Options.Rebind, InGameMenu.PopupA.Options.Remove });
 				}
 				else
 				{
-					this._InGameMenu_RenderPopupA(vector11, fScale, fAlpha, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupFade, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipSkill, InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Move, InGameMenu.PopupA.Options.Remove });
+					this._InGameMenu_RenderPopupA(vector11, fScale, fAlpha, this.xInGameMenu.xEquipmentView.xPopup.iPopupFade, this.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipSkill, InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Move, InGameMenu.PopupA.Options.Remove });
 				}
 			}
-			else if (Game1.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 3)
+			else if (this.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 3)
 			{
 				Vector2 vector12 = Vector2.Zero;
-				if (Game1.xInGameMenu.xEquipmentView.iCursorPosition < 4)
+				if (this.xInGameMenu.xEquipmentView.iCursorPosition < 4)
 				{
-					vector12 = new Vector2((float) (399 + (0x30 * Game1.xInGameMenu.xEquipmentView.iCursorPosition)), 218f);
+					vector12 = new Vector2((float) (399 + (0x30 * this.xInGameMenu.xEquipmentView.iCursorPosition)), 218f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 4)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 4)
 				{
 					vector12 = new Vector2(434f, 218f);
 				}
-				else if (Game1.xInGameMenu.xEquipmentView.iCursorPosition == 9)
+				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 9)
 				{
 					vector12 = new Vector2(434f, 252f);
 				}
 				else
 				{
-					vector12 = new Vector2((float) (399 + (0x30 * (Game1.xInGameMenu.xEquipmentView.iCursorPosition - 5))), 252f);
+					vector12 = new Vector2((float) (399 + (0x30 * (this.xInGameMenu.xEquipmentView.iCursorPosition - 5))), 252f);
 				}
 				// Variant 3 is the key rebind prompt. It always uses the mouse-mode grid
 				// positions.
-				this._InGameMenu_RenderPopupKeyRebind(vector12, fScale, fAlpha, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupFade);
+				this._InGameMenu_RenderPopupKeyRebind(vector12, fScale, fAlpha, this.xInGameMenu.xEquipmentView.xPopup.iPopupFade);
 			}
-			else if (Game1.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 4)
+			else if (this.xInGameMenu.xEquipmentView.xPopup.iPopupVariant == 4)
 			{
 				Vector2 vector13 = Vector2.Zero;
-				vector13 = this._InGameMenu_RenderEquipment_GetGamepadQuickSlotPosition(Game1.xInGameMenu.xEquipmentView.iCursorPosition);
+				vector13 = this._InGameMenu_RenderEquipment_GetGamepadQuickSlotPosition(this.xInGameMenu.xEquipmentView.iCursorPosition);
 				vector13.X += 82f;
 				vector13.Y += 18f;
 				if (vector13.X > 550f)
@@ -1033,11 +1033,11 @@ namespace SoG
 					vector13.X -= 140f;
 				}
 				// Variant 4 offers only Move, anchored like the gamepad popup.
-				this._InGameMenu_RenderPopupA(vector13, fScale, fAlpha, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupFade, Game1.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.Move });
+				this._InGameMenu_RenderPopupA(vector13, fScale, fAlpha, this.xInGameMenu.xEquipmentView.xPopup.iPopupFade, this.xInGameMenu.xEquipmentView.xPopup.iPopupPosition, new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.Move });
 			}
 			// The cycle popup is drawn last, over any other popup, while the equipped cycle count
 			// is positive.
-			if (Game1.xInGameMenu.iEquippedCycle > 0)
+			if (this.xInGameMenu.iEquippedCycle > 0)
 			{
 				this._InGameMenu_RenderPopupCycle(fScale);
 			}

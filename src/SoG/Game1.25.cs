@@ -623,7 +623,7 @@ namespace SoG
                     // Mouse buttons replace the enum name with the mouse-button format, dropping
                     // the underscore replacement above.
                     if (xGlobalData.xMainMenuData.lxKeyboardButtonsToRebind[i].xModifiedKey.xMainKey.bIsMouseButton)
-                        sKey = Utility.String_ConvertFromKeyEnum(xGlobalData.xMainMenuData.lxKeyboardButtonsToRebind[i].xModifiedKey.xMainKey, XMenuKeyboardButton.Format.MouseButton);
+                        sKey = Utility.String_ConvertFromKeyEnum(xGlobalData.xMainMenuData.lxKeyboardButtonsToRebind[i].xModifiedKey.xMainKey, Utility.String_ConvertFromKeyEnum_Settings.MouseButtonAsMouseX);
 
                     // Key Title - BG
                     _RenderMaster_RenderTextWithOutline(FontManager.Reg7, sName,

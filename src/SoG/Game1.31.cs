@@ -1306,7 +1306,7 @@ namespace SoG
                         dixPlayers[iID].SteamID = msg.SteamID;
                     }
 
-                    if (CAS.GameMode == StateMaster.GameModes.Coop)
+                    if (CAS.GameMode == StateMaster.GameModes.Story)
                     {
                         _Progress_SynchProgressWithWorld(xNewView);
                     }

@@ -187,9 +187,10 @@ namespace SoG
                     }
                 }
             }
-            if (xStats.iHP <= 0 && !xEnemy.bDontAutoKillAt0HP && !xStats.bDeathImmune && xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
+            Enemy xDying = xStats.xOwner as Enemy ?? xEnemy;
+            if (xStats.iHP <= 0 && !xDying.bDontAutoKillAt0HP && !xStats.bDeathImmune && xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                _Enemy_HandleDeath(xEnemy, xAtPhase, true);
+                _Enemy_HandleDeath(xDying, xAtPhase, true);
             }
         }
 
@@ -273,7 +274,7 @@ namespace SoG
 
         public void _Enemy_Stun(Enemy xEnemy, ushort iDuration, bool bSendToClients = true)
         {
-            if (xEnemy == null || xEnemy.xBaseStats.bStunImmune || xEnemy.iStunReleaseCooldown > 0)
+            if (xEnemy == null || xEnemy.xBaseStats.bStunImmune)
             {
                 return;
             }
@@ -314,6 +315,7 @@ namespace SoG
                 return;
             }
             _EntityMaster_AddWatcher(new Watchers.EnemyKnockupWatcher(xEnemy, fKnockupSpeed, fSpeedModifier), true);
+            xEnemy.xRenderComponent.SwitchAnimation((ushort)(xEnemy.byAnimationDirection + 40000), Animation.CancelOptions.IgnoreIfPlaying);
             xEnemy.xBehaviour.OnKnockupStart();
             if (bSendToClients && xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
             {
@@ -322,7 +324,7 @@ namespace SoG
                     if (xPlayer != xLocalPlayer && xPlayer.bInitializedToServer)
                     {
                         OutMessage xOut = _Network_CreateMessage();
-                        xOut.Write((byte)255);
+                        xOut.Write((byte)NetworkMessageType.SpecialTactics);
                         xOut.Write((byte)7);
                         xOut.Write(xEnemy.iID);
                         xOut.Write(fKnockupSpeed);
@@ -343,16 +345,16 @@ namespace SoG
                 return;
             }
             xEn.xBehaviour.bIsElite = true;
+            Bagmen.OpenGatesAtEnemyClear xBag = null;
             if (CAS.GameMode == StateMaster.GameModes.RogueLike && xGameSessionData.xRogueLikeSession.xCurrentRoom != null)
             {
-                Bagmen.OpenGatesAtEnemyClear xBag = _EntityMaster_GetBagmanOfType<Bagmen.OpenGatesAtEnemyClear>();
-                if (xBag != null)
-                {
-                    _Enemy_ArcadeModeStandardEliteAdjustements(xEn, xGameSessionData.xRogueLikeSession.xCurrentRoom, xBag, bCreateEffect);
-                    return;
-                }
+                xBag = _EntityMaster_GetBagmanOfType<Bagmen.OpenGatesAtEnemyClear>();
             }
-            if (bCreateEffect)
+            if (xBag != null && (bCreateEffect || xEn.xEliteEffect != null))
+            {
+                _Enemy_ArcadeModeStandardEliteAdjustements(xEn, xGameSessionData.xRogueLikeSession.xCurrentRoom, xBag, bCreateEffect);
+            }
+            else if (bCreateEffect)
             {
                 SortedAnimated xEffect = _EffectMaster_AddEffect(new SortedAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
                 xEffect.xRenderComponent.xTransform = xEn.xRenderComponent.xTransform;
@@ -386,6 +388,19 @@ namespace SoG
             foreach (Enemy xEnemy in dixEnemyList.Values)
             {
                 if (xEnemy.enType == enType && !xEnemy.bToBeDestroyed && !xEnemy.bDefeated && (includeFrozenEnemies || !(xEnemy.bFrozen || xEnemy.bInStasis)))
+                {
+                    lxEnemies.Add(xEnemy);
+                }
+            }
+            return lxEnemies;
+        }
+
+        public List<Enemy> GetEnemiesInsideRectangle(Rectangle recArea)
+        {
+            List<Enemy> lxEnemies = new List<Enemy>();
+            foreach (Enemy xEnemy in dixEnemyList.Values)
+            {
+                if (!xEnemy.bToBeDestroyed && !xEnemy.bDefeated && recArea.Contains((int)xEnemy.xTransform.v2Pos.X, (int)xEnemy.xTransform.v2Pos.Y))
                 {
                     lxEnemies.Add(xEnemy);
                 }
@@ -526,12 +541,12 @@ namespace SoG
         }
 
         /// <summary>
-        /// Scales an ordinary enemy's max HP to the effective number of players (enemies with their
-        /// own ScaleForMultiplayer are left to it), keeping its HP share.
+        /// Scales a normal enemy's max HP to the effective number of players (bosses, minibosses and
+        /// enemies with their own ScaleForMultiplayer are left alone), keeping its HP share.
         /// </summary>
         public void _Enemy_AdjustForDifficulty(Enemy xEnemy)
         {
-            if (xEnemy.xBehaviour == null || xEnemy.xBehaviour.GetType().GetMethod("ScaleForMultiplayer").DeclaringType != typeof(EnemyBehaviour))
+            if (xEnemy.xBehaviour == null || xEnemy.xEnemyDescription.enCategory != EnemyDescription.Category.Normal || xEnemy.xBehaviour.GetType().GetMethod("ScaleForMultiplayer").DeclaringType != typeof(EnemyBehaviour))
             {
                 return;
             }
@@ -919,13 +934,30 @@ namespace SoG
                     }
                     xPhase.lxHitEntities.Add(xTarget);
                     bHit = true;
-                    _CollisionMaster_ResolveAttackHit(xPhase, colAttack, colHit, xTarget);
+                    bool bShielded = false;
+                    List<Collider> lxArmorboxes;
+                    if (!xPhase.xStats.bIgnoreShield && xCollisionMaster.dexArmorboxColliders.TryGetValue(xPhase.lenLayers[l], out lxArmorboxes))
+                    {
+                        foreach (Collider colArmor in lxArmorboxes)
+                        {
+                            if (colArmor.xOwnerObject == xTarget && xCollisionMaster.TryCollision(colAttack, colArmor))
+                            {
+                                bShielded = true;
+                                break;
+                            }
+                        }
+                    }
+                    _CollisionMaster_ResolveAttackHit(xPhase, colAttack, colHit, xTarget, bShielded);
                 }
             }
             return bHit;
         }
 
-        private void _CollisionMaster_ResolveAttackHit(AttackPhase xPhase, Collider colAttack, Collider colHit, IEntity xTarget)
+        /// <summary>
+        /// Works out the damage of one hit and hands it to the target. A shielded hit wears down
+        /// the target's shield instead of its HP.
+        /// </summary>
+        private void _CollisionMaster_ResolveAttackHit(AttackPhase xPhase, Collider colAttack, Collider colHit, IEntity xTarget, bool bShielded)
         {
             if (xPhase.xStats.bCanHitDynamicButDealsNoDamage && !(xTarget is DynamicEnvironment))
             {
@@ -952,7 +984,21 @@ namespace SoG
                     iDamage = (int)(iDamage * (1f + xAttacker.xBaseStats.iCritDamageModifier / 100f + xPhase.xStats.fBonusCritMultiplier));
                 }
             }
-            AttackCollisionData xData = new AttackCollisionData(false, v2Impact, xPhase, iDamage, bCrit);
+            AttackCollisionData xData = new AttackCollisionData(bShielded, v2Impact, xPhase, iDamage, bCrit);
+            if (bShielded)
+            {
+                if (xTargetStats != null && !xPhase.xStats.bNonDamaging)
+                {
+                    xTargetStats.TakeShieldDamage((int)(iDamage * xPhase.xStats.fStrengthVersusShields));
+                }
+                xPhase.xStats.bHasHitSomething = true;
+                xTarget.OnHitByAttack(xData, xPhase);
+                if (xPhase.xOwner != null && xTargetStats != null)
+                {
+                    xPhase.xOwner.OnAttackHit(xData, xTargetStats);
+                }
+                return;
+            }
             Vector2 v2Direction = xPhase.xStats.v2KnockbackDirectionOverride != Vector2.Zero ? xPhase.xStats.v2KnockbackDirectionOverride : Utility.Normalize(xTarget.xTransform.v2Pos - xPhase.xOwner.xTransform.v2Pos);
             if (xTarget is NPC)
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Lidgren.Network;
 
 namespace SoG
@@ -326,6 +327,44 @@ namespace SoG
                 xOut.Write((byte)94);
                 xOut.Write(iAmount);
                 _Network_SendMessage(xOut, xView, SequenceChannel.EquipmentChangesOrItemUse_3, NetDeliveryMethod.ReliableOrdered);
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Adds the bagman under key 0, the key of the level's own bagman.
+        /// </summary>
+        public Bagmen.Bagman _EntityMaster_AddBagman(Bagmen.Bagman xBagman)
+        {
+            return _EntityMaster_AddBagman(xBagman, 0);
+        }
+
+        #region Special conditions
+
+        /// <summary>
+        /// Draws the texture at sTexture (from the region's content) on top of the render component,
+        /// following its transform, pivoted at v2Origin.
+        /// </summary>
+        public void _SpecialConditions_AttachSprite(RenderComponent xRenderComponent, string sTexture, Vector2 v2Origin)
+        {
+            StaticRenderComponent xSprite = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>(sTexture), xRenderComponent.xTransform);
+            xSprite.v2Offset = v2Origin;
+            xSprite.bRegistered = true;
+            xRenderComponent.lxChainRender.Add(xSprite);
+        }
+
+        /// <summary>
+        /// Puts a small school of ambient fish swimming around v2Pos (variant 0 small fish, else big).
+        /// </summary>
+        public void _SpecialConditions_AddFiskeStim(Vector2 v2Pos, int iVariant)
+        {
+            DynamicEnvironmentCodex.ObjectTypes enFish = iVariant == 0 ? DynamicEnvironmentCodex.ObjectTypes.AmbientFish_Small : DynamicEnvironmentCodex.ObjectTypes.AmbientFish_Big;
+            for (int i = 0; i < 3; i++)
+            {
+                Vector2 v2Offset = new Vector2(randomInVisual.Next(-8, 9), randomInVisual.Next(-6, 7));
+                AmbientFish xFish = _EntityMaster_AddDynamicEnvironment(enFish, v2Pos + v2Offset) as AmbientFish;
+                xFish.SetInfo(60 + randomInVisual.Next(40), randomInVisual.Next(2) == 0, 0.15f);
             }
         }
 

@@ -695,7 +695,7 @@ namespace SoG
                                 xStateMaster.enGameMode = this.xGlobalData.xMainMenuData.enSteamClientConnect_GameMode;
                             }
 
-                            if (CAS.GameMode == StateMaster.GameModes.Normal)
+                            if (CAS.GameMode == StateMaster.GameModes.Story)
                             {
                                 xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.CharacterSelect);
                                 xGlobalData.xMainMenuData.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.MultiPlayerJoin;
@@ -857,7 +857,7 @@ namespace SoG
                         // is derived from the local one.
                         String sModeServer = "Story Mode";
                         String sModeClient = "Story Mode";
-                        if (xStateMaster.enGameMode == StateMaster.GameModes.Normal)
+                        if (xStateMaster.enGameMode == StateMaster.GameModes.Story)
                         {
                             sModeClient = "Arcade Mode";
                         }
@@ -1265,7 +1265,7 @@ namespace SoG
                     {
                         this._Network_ParseServerMessage(xNetworkInfo.xClientHelper.msg4);
                     }
-                    if (CAS.GameMode == StateMaster.GameModes.Normal)
+                    if (CAS.GameMode == StateMaster.GameModes.Story)
                     {
                         this._Progress_SynchProgressWithWorld(xLocalPlayer);
                     }

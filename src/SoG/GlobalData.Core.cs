@@ -10,7 +10,7 @@ namespace SoG
     /// Data kept across sessions: the save slot lists, the main menu state and the arcade
     /// (roguelike) progress of the local player and of the server.
     /// </summary>
-    public class GlobalData
+    public partial class GlobalData
     {
         public MainMenu xMainMenuData = new MainMenu();
         public RogueLikePersistentData xLocalRoguelikeData = new RogueLikePersistentData();
@@ -55,7 +55,7 @@ namespace SoG
         public Dictionary<string, int> dsiTimeSpentPlayingWithTranslations = new Dictionary<string, int>();
 
         /// <summary>The main menu: which page shows, the selections on each page and its textures.</summary>
-        public class MainMenu
+        public partial class MainMenu
         {
             public enum MenuLevel
             {
@@ -155,7 +155,7 @@ namespace SoG
             public static readonly Color MainMenuOutlineBlue = new Color(16, 86, 117);
 
             /// <summary>A character shown in the menus: body, hair, hat and facegear, drawn into rt2dPreRender.</summary>
-            public class CharacterDisplay
+            public partial class CharacterDisplay
             {
                 static readonly string[] asDirections = { "Up", "Right", "Down", "Left" };
 
@@ -513,7 +513,7 @@ namespace SoG
         }
 
         /// <summary>Arcade mode progress that lasts between runs.</summary>
-        public class RogueLikePersistentData
+        public partial class RogueLikePersistentData
         {
             /// <summary>Totals over all arcade runs.</summary>
             public class Stats
@@ -598,7 +598,7 @@ namespace SoG
             }
 
             /// <summary>One line of a high score list.</summary>
-            public class HighScoreEntry
+            public partial class HighScoreEntry
             {
                 public string sCharacterName;
                 public int iScore;
@@ -611,9 +611,9 @@ namespace SoG
                 public SpellCodex.SpellTypes enSecondarySpell;
                 public HighScoreMetaData xMetaData = new HighScoreMetaData();
                 public MainMenu.CharacterDisplay xDisplay;
-                public Texture2D txName;
-                public Texture2D txScore;
-                public Texture2D txFloor;
+                public StaticTextAsTexture txName;
+                public StaticTextAsTexture txScore;
+                public StaticTextAsTexture txFloor;
 
                 public HighScoreEntry(string sCharacterName, int iScore, int iFloorProgress)
                 {

@@ -359,7 +359,6 @@ namespace SoG
                     OutMessage xMessage;
                     xMessage = Program.game._Network_CreateMessage();
                     xMessage.Write((byte)255);
-                    xMessage.Write((byte)LowLevelTraffic.EnemyInstruction); // It is a low level instruction
                     xMessage.Write((byte)0);
                     xMessage.Write((byte)lxPlayers.Count); // Amount of players who got buffed
                     foreach (PlayerView xOtherView in lxPlayers)

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
-using Utility;
-using SoundSystem;
+using static SoG.Utility;
+using static SoG.SoundSystem;
 using System.IO;
 #if IW_CLIENT
 using IWClient;

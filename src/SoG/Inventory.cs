@@ -288,7 +288,7 @@ namespace SoG
                 else if (enType == ItemCodex.ItemTypes._PotionType_Spirit)
                 {
                     // The spirit potion has a separate recharge time outside Classic mode.
-                    if (CAS.GameMode == StateMaster.GameModes.Classic)
+                    if (CAS.GameMode == StateMaster.GameModes.Story)
                         iTime = (int)(60.0f * SpellVariable.Get(SpellVariable.Handle.Misc_PotionEnergy_RechargeTime));
                     else
                         iTime = (int)(60.0f * SpellVariable.Get(SpellVariable.Handle.Misc_PotionEnergy_RechargeTime_ArcadeMode));

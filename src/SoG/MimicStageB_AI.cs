@@ -1815,7 +1815,7 @@ namespace Behaviours
                                 Program.game.xStateMaster.xGameOverControl.lsPreferredTips.Add("GameOverHintBMimic_EatingAttack02");
                                 Program.game.xStateMaster.xGameOverControl.lsPreferredTips.Add("GameOverHintBMimic_EatingAttack03");
                             }
-                            else if (iCounter == 76 && CAS.GameMode == CAS.GameModes.Normal)
+                            else if (iCounter == 76 && CAS.GameMode == StateMaster.GameModes.Story)
                             {
                                 Program.GetTheGame().xRenderMaster.xBossPresentation = new BossNameAppears(EnemyCodex.EnemyTypes.TimeTemple_MimicStage2, false);
                             }
@@ -1900,7 +1900,7 @@ namespace Behaviours
                             // Coins on the floor near the boss are eaten. In Normal and Surface
                             // modes the coins are in the shared item list; in other modes only the
                             // local list is searched.
-                            if (CAS.GameMode == CAS.GameModes.Normal || CAS.GameMode == CAS.GameModes.Surface)
+                            if (CAS.GameMode == StateMaster.GameModes.Story)
                             {
                                 foreach (var item in Program.game.dixItemList.Values)
                                 {
@@ -2056,7 +2056,7 @@ namespace Behaviours
                                     float fDis = Vector2.Distance(v2CoinDest, v2Origin);
 
                                     Item xNew = null;
-                                    if (CAS.GameMode == CAS.GameModes.Normal || CAS.GameMode == CAS.GameModes.Surface)
+                                    if (CAS.GameMode == StateMaster.GameModes.Story)
                                     {
                                         if (randGoldenShower.Next(3) >= 1)
                                         {

@@ -1836,6 +1836,10 @@ namespace SoG
                 SwitchAnimation(iAnim, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
+        public void SwitchAnimation(ushort iID)
+        {
+            SwitchAnimation(iID, Animation.CancelOptions.IgnoreIfPlaying, 1);
+        }
         public void SwitchAnimation(ushort iID, Animation.CancelOptions enCancelOptions)
         {
             SwitchAnimation(iID, enCancelOptions, 1);

@@ -117,7 +117,7 @@ namespace SoG
                 // Registered with 10 here and in the red slime branch, while most other branches
                 // pass 1 or 2. The second argument is the same kind of value passed for the other
                 // bags.
-                _EntityMaster_AddBagman(xRogueLikeBag, (ushort)10);
+                _EntityMaster_AddBagman(xRogueLikeBag, (byte)10);
                 // 2600, the same value used by the red slime and crystal rooms.
                 xRogueLikeBag.iParTime = 2600;
                 xLevelMaster.xZoningHelper.bDisallowZoning = true;
@@ -169,7 +169,7 @@ namespace SoG
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign03, _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights)));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign04, _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion)));
 
-                _EntityMaster_AddBagman(xRogueLikeBag, (ushort)10);
+                _EntityMaster_AddBagman(xRogueLikeBag, (byte)10);
                 xRogueLikeBag.iParTime = 2600;
                 xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -433,10 +433,10 @@ namespace SoG
                 JumpDown xCombat;
                 // Two jump-down zones 140 px apart, one per side. Each is given layer mask 1, 310
                 // and 2, and is handed to the head's left or right slot.
-                xCombat = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.GundamJumpdownStuff) as JumpDown; xCombat.SetInfo(new Rectangle(235, 199, 30, 20), Utility.CreateIntMask(1), 0f /*sync local origin*/, 310, 2);
+                xCombat = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.GundamJumpdownStuff, Vector2.Zero) as JumpDown; xCombat.SetInfo(new Rectangle(235, 199, 30, 20), Utility.CreateIntMask(1), 0f /*sync local origin*/, 310, 2);
                 (xHead.xBehaviour as Behaviours.GundamHeadAI).xLeftJumpDown = xCombat;
 
-                xCombat = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.GundamJumpdownStuff) as JumpDown; xCombat.SetInfo(new Rectangle(235 + 140, 199, 30, 20), Utility.CreateIntMask(1), 0f /*sync local origin*/, 310, 2);
+                xCombat = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.GundamJumpdownStuff, Vector2.Zero) as JumpDown; xCombat.SetInfo(new Rectangle(235 + 140, 199, 30, 20), Utility.CreateIntMask(1), 0f /*sync local origin*/, 310, 2);
                 (xHead.xBehaviour as Behaviours.GundamHeadAI).xRightJumpDown = xCombat;
 
                 // The pillar box is on layer 2 only, so it blocks what is on the head's layer.
@@ -604,7 +604,7 @@ namespace SoG
                 xToyMachine.bUpdateInCutscene = true;
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = xToyMachine;
                 // Registered with 99.
-                Bagmen.RogueToyFactoryBossRoomBagman xToyBag = _EntityMaster_AddBagman(new Bagmen.RogueToyFactoryBossRoomBagman(), (ushort)99) as Bagmen.RogueToyFactoryBossRoomBagman;
+                Bagmen.RogueToyFactoryBossRoomBagman xToyBag = _EntityMaster_AddBagman(new Bagmen.RogueToyFactoryBossRoomBagman(), (byte)99) as Bagmen.RogueToyFactoryBossRoomBagman;
                 xToyBag.xBoss = xToyMachine.xBehaviour as Behaviours.EnragedToyMachineAI;
                 // Max and current HP are set together: players × 60000, plus 40000 per player when
                 // DifficultySetting > 1. Two players on difficulty 2 give 2 × 100000 = 200000.
@@ -842,7 +842,7 @@ namespace SoG
                 // added.
                 xBag.dxenAffectedEntities[xSumm] = (RenderMaster.PlayfieldRenderPass)2;
                 // The heads start at different underwater values: 0, 40 and 80.
-                xHydraSumm.Underwater(underwater: 0);
+                xHydraSumm.Underwater(0);
                 ((xSumm as Boss).xHPRenderComponent as MiniBossHPRenderComponent).v2OffsetRenderPos = new Vector2(0, 0);
 
                 // check1 and check2 stay 0 unless the summer name is translated and the SmallTitle
@@ -871,7 +871,7 @@ namespace SoG
                 xHydraAutu.InitBallzAndStuff(xAutum.xTransform.v2Pos);
                 xBag.AddAffectedEntity(xAutum);
                 xBag.dxenAffectedEntities[xAutum] = (RenderMaster.PlayfieldRenderPass)2;
-                xHydraAutu.Underwater(underwater: 40);
+                xHydraAutu.Underwater(40);
                 ((xAutum as Boss).xHPRenderComponent as MiniBossHPRenderComponent).v2OffsetRenderPos = new Vector2(-200, 0);
 
                 if (CAS.TranslationExists("Enemies", xAutum.xEnemyDescription.sNameLibraryHandle)
@@ -891,7 +891,7 @@ namespace SoG
                 xHydraWinte.InitBallzAndStuff(xWinte.xTransform.v2Pos);
                 xBag.AddAffectedEntity(xWinte);
                 xBag.dxenAffectedEntities[xWinte] = (RenderMaster.PlayfieldRenderPass)2;
-                xHydraWinte.Underwater(underwater: 80);
+                xHydraWinte.Underwater(80);
                 ((xWinte as Boss).xHPRenderComponent as MiniBossHPRenderComponent).v2OffsetRenderPos = new Vector2(200, 0);
 
                 if (CAS.TranslationExists("Enemies", xWinte.xEnemyDescription.sNameLibraryHandle)
@@ -1369,46 +1369,46 @@ namespace SoG
                 Vector2 v2Add = new Vector2(0, 10000);
 
                 // Bouncing debris spawned with strunique 2. The results are not kept.
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateBlackA, new Vector2(820, 538) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateBlackB, new Vector2(1156, 544) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedA, new Vector2(768, 551) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedB, new Vector2(780, 541) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedC, new Vector2(806, 530) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedD, new Vector2(837, 551) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedE, new Vector2(869, 540) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedF, new Vector2(1067, 545) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateYellowB, new Vector2(784, 558) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateYellowC, new Vector2(840, 538) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateYellowD, new Vector2(1082, 557) + v2Add, strunique: 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateBlackA, new Vector2(820, 538) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateBlackB, new Vector2(1156, 544) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedA, new Vector2(768, 551) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedB, new Vector2(780, 541) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedC, new Vector2(806, 530) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedD, new Vector2(837, 551) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedE, new Vector2(869, 540) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateRedF, new Vector2(1067, 545) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateYellowB, new Vector2(784, 558) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateYellowC, new Vector2(840, 538) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_CrateYellowD, new Vector2(1082, 557) + v2Add, 0, 2);
 
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(814, 636) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(801, 649) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(787, 665) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(800, 672) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartE, new Vector2(778, 681) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(801, 691) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartG, new Vector2(825, 665) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(854, 647) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(835, 679) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(851, 669) + v2Add, strunique: 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(814, 636) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(801, 649) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(787, 665) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(800, 672) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartE, new Vector2(778, 681) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(801, 691) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartG, new Vector2(825, 665) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(854, 647) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(835, 679) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(851, 669) + v2Add, 0, 2);
 
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(1027, 656) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartG, new Vector2(1039, 670) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(1074, 648) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(1091, 633) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartE, new Vector2(1096, 651) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartG, new Vector2(1100, 662) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(1099, 681) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(1122, 682) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(1122, 656) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(1114, 644) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(1159, 675) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(1154, 695) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(1155, 617) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(1175, 609) + v2Add, strunique: 2);
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(1162, 599) + v2Add, strunique: 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(1027, 656) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartG, new Vector2(1039, 670) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(1074, 648) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(1091, 633) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartE, new Vector2(1096, 651) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartG, new Vector2(1100, 662) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(1099, 681) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(1122, 682) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(1122, 656) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(1114, 644) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(1159, 675) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartB, new Vector2(1154, 695) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartC, new Vector2(1155, 617) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartF, new Vector2(1175, 609) + v2Add, 0, 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartA, new Vector2(1162, 599) + v2Add, 0, 2);
 
-                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(881, 665) + v2Add, strunique: 2);
+                Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientBounceCrap_DollPartD, new Vector2(881, 665) + v2Add, 0, 2);
 
 
 

@@ -122,7 +122,7 @@ namespace SoG
                 {
                     fFlashGrade -= 0.05f;
 
-                    xOwnerView.xEntity.xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], (int)PostProcess.Priority.ColorManipulation);
+                    xOwnerView.xEntity.xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], 6);
                     xOwnerView.xEntity.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = fFlashGrade;
                     
                     if (fFlashGrade <= 0)
@@ -196,7 +196,7 @@ namespace SoG
                 // The owner is tinted with cFlashCol so that Detach can tell this spell's tint
                 // apart and undo only that.
                 xOwnerView.xEntity.xRenderComponent.cColor = cFlashCol;
-                xOwnerView.xEntity.xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], (int)PostProcess.Priority.ColorManipulation);
+                xOwnerView.xEntity.xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], 6);
                 xOwnerView.xEntity.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = fFlashGrade;
             }
         }
@@ -375,8 +375,8 @@ namespace SoG
                     if (player != game.xLocalPlayer)
                     {
                         xOut = game._Network_CreateMessage();
-                        xOut.Write((byte)ThreadManager.ThreadTypes.Logic);
-                        xOut.Write((byte)LogicThread.LogicInstructions.ProtectEffect);
+                        xOut.Write((byte)255);
+                        xOut.Write((byte)4);
                         // The count is written as a byte, so it holds up to 255 players, followed
                         // by one connection identifier each.
                         xOut.Write((byte)lxPlayerViews.Count);

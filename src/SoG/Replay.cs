@@ -520,7 +520,7 @@ namespace SoG
 
             // In controller mode, the action button is not recorded as input. It is recorded as
             // event 25 through RecordActionButtonPressed.
-            if (xHelper.enControlMode != LocalInputHelper.ControlMode.Controller)
+            if (xHelper.enControlMode == LocalInputHelper.ControlMode.Keyboard)
             {
                 if (xHelper.Action.bPressed) xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 7);
                 if (xHelper.Action.bReleased) xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 8);

@@ -237,7 +237,7 @@ namespace SoG
             {
                 Abort(); return;
             }
-            Program.GetTheGame().xWeaponAssetLibrary.SetPRCWeapon(xOwnerView.xEntity.xRenderComponent as AnimatedRenderComponent, xOwnerView.xEquipment.DisplayWeapon.enItemType);
+            Program.GetTheGame().xWeaponAssetLibrary.SetPRCWeapon(xOwnerView.xEntity.xRenderComponent, xOwnerView.xEquipment.DisplayWeapon.enItemType);
             xOwnerView.xEquipment.xWeapon = xOwnerView.xEquipment.xBufferWeapon;
             base.Enter(xOwnerView);
             // The speed argument is 2 - fChargeSpeedModifier, so a modifier of 0.8 plays the

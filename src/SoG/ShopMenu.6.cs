@@ -210,7 +210,7 @@ namespace SoG
                         // The first potion choice in story mode ends the shop and queues follow-up
                         // dialogue after a 20-tick delay. The flag check keeps this to a single
                         // time.
-                        if (CAS.GameMode == StateMaster.GameModes.StoryMode &&
+                        if (CAS.GameMode == StateMaster.GameModes.Story &&
                             !CAS.Flags.Contains(FlagCodex.FlagID.S2_LW_MyFirstPotion))
                         {
                             ExitShop();
@@ -225,7 +225,7 @@ namespace SoG
                     if (CAS.LocalPlayer.xInventory.iMaxPotions == 1)
                     {
                         if (CAS.Flags.Contains(FlagCodex.FlagID.S2_LW_MyFirstPotion) ||
-                            CAS.GameMode != StateMaster.GameModes.StoryMode)
+                            CAS.GameMode != StateMaster.GameModes.Story)
                         {
                             TransitionTo(ShopType.PreMenu); //backout back to main shop menu
                             xSoundSystem.PlayInterfaceCue("Menu_Cancel");

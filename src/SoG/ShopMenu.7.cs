@@ -468,7 +468,7 @@ namespace SoG
                     // Furniture previews can be changed with R1 on a gamepad or Tab on the
                     // keyboard. Flooring and wallpaper are applied to the preview house, and any
                     // other furniture cycles its skin.
-                    if (this.xSelectedItem != null && ((xInputMenu.enControlMode != ControlMode.Keyboard && xInputMenu.R1.bPressed) || (xInputMenu.enControlMode == ControlMode.Keyboard && xInputMenu.KeyPressed(Keys.Tab))))
+                    if (this.xSelectedItem != null && ((xInputMenu.enControlMode != LocalInputHelper.ControlMode.Keyboard && xInputMenu.R1.bPressed) || (xInputMenu.enControlMode == LocalInputHelper.ControlMode.Keyboard && xInputMenu.KeyPressed(Keys.Tab))))
                     {
                         if (this.xSelectedItem.xItemDescription.lenCategory.Contains(ItemCodex.ItemCategories.Furniture_Flooring))
                         {

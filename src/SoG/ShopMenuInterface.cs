@@ -64,7 +64,7 @@ namespace SoG
                 // In Core mode the potion assignment menu cannot be closed with the menu button
                 // until that flag is held. The press is swallowed and nothing else happens this
                 // frame.
-                if (!Program.game.CAS.Flags.Contains(FlagCodex.FlagID._Archi_OakalurioBuff) && enCurrentMenu == ShopType.PotionAssignMenu && Program.game.CAS.GameMode == GameModes.Core)
+                if (!CAS.Flags.Contains(FlagCodex.FlagID._Archi_OakalurioBuff) && enCurrentMenu == ShopType.PotionAssignMenu && CAS.GameMode == StateMaster.GameModes.Story)
                 {
                     return;
                 }
@@ -364,7 +364,7 @@ namespace SoG
                             Program.game.xLocalPlayer.xEquipment.bHidePet = !Program.game.xLocalPlayer.xEquipment.bHidePet;
                             if (!Program.game.xLocalPlayer.xEquipment.bHidePet)
                             {
-                                NPC npc = Program.game._Pet_FindPetInstanceOfOwner(Program.game.CAS.LocalPlayer);
+                                NPC npc = Program.game._Pet_FindPetInstanceOfOwner(CAS.LocalPlayer);
                                 if (npc != null)
                                 {
                                     (npc.xBehaviour as Behaviours.PetAI).TurnVisible();
@@ -375,22 +375,22 @@ namespace SoG
                             // receiver takes the sender from the connection when a client sends.
                             // Both go reliable and ordered on the pets channel. Offline play sends
                             // nothing, and the entry stays on the list without returning to it.
-                            if (Program.game.CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
+                            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                             {
                                 OutMessage outMessage = Program.game._Network_CreateMessage();
                                 outMessage.Write((byte)91);
                                 outMessage.Write((byte)7);
-                                outMessage.Write(Program.game.CAS.LocalPlayer.iConnectionIdentifier);
-                                outMessage.Write(Program.game.CAS.LocalPlayer.xEquipment.bHidePet);
+                                outMessage.Write(CAS.LocalPlayer.iConnectionIdentifier);
+                                outMessage.Write(CAS.LocalPlayer.xEquipment.bHidePet);
                                 Program.game._Network_SendMessage(outMessage, SequenceChannel.Pets_10, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                                 return;
                             }
-                            if (Program.game.CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
+                            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                             {
                                 OutMessage outMessage2 = Program.game._Network_CreateMessage();
                                 outMessage2.Write((byte)91);
                                 outMessage2.Write((byte)7);
-                                outMessage2.Write(Program.game.CAS.LocalPlayer.xEquipment.bHidePet);
+                                outMessage2.Write(CAS.LocalPlayer.xEquipment.bHidePet);
                                 Program.game._Network_SendMessage(outMessage2, SequenceChannel.Pets_10, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                                 return;
                             }
@@ -443,7 +443,7 @@ namespace SoG
                                 // placeholder potion is replaced by the lightning potion. The
                                 // Contains check stops this from happening twice, because Remove
                                 // and Add would otherwise append a second lightning entry.
-                                if (this.CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) || this.CAS.LocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._KeyItem_GildedFlasks))
+                                if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) || CAS.LocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._KeyItem_GildedFlasks))
                                 {
                                     if (this.xPotionAssignMenu.lenPotionsAvailable.Contains(ItemCodex.ItemTypes._PotionType_UNKNOWN))
                                     {
@@ -456,7 +456,7 @@ namespace SoG
                                 // else, as index 0 is treated separately below.
                                 this.xPotionAssignMenu.iSelectedPotionSlot = 1;
                                 this.iShopPosition = 0;
-                                if (this.CAS.GameMode == GameModes.Core)
+                                if (CAS.GameMode == StateMaster.GameModes.Story)
                                 {
                                     // Entry 0 of the available list is rewritten on every visit,
                                     // depending on the game mode. It assumes the list is never
@@ -467,22 +467,22 @@ namespace SoG
                                 {
                                     this.xPotionAssignMenu.lenPotionsAvailable[0] = ItemCodex.ItemTypes._PotionType_HealthDISABLED;
                                 }
-                                if (this.CAS.LocalPlayer.xInventory.lxEquippedPotions[0].enType != ItemCodex.ItemTypes.Null)
+                                if (CAS.LocalPlayer.xInventory.lxEquippedPotions[0].enType != ItemCodex.ItemTypes.Null)
                                 {
                                     // If the equipped first potion is not in the list, IndexOf
                                     // leaves iShopPosition at -1.
-                                    this.iShopPosition = this.xPotionAssignMenu.lenPotionsAvailable.IndexOf(this.CAS.LocalPlayer.xInventory.lxEquippedPotions[0].enType);
+                                    this.iShopPosition = this.xPotionAssignMenu.lenPotionsAvailable.IndexOf(CAS.LocalPlayer.xInventory.lxEquippedPotions[0].enType);
                                 }
                                 // With only one potion slot there is no slot to choose, so the
                                 // cursor starts inside the list.
-                                if (this.CAS.LocalPlayer.xInventory.iMaxPotions == 1)
+                                if (CAS.LocalPlayer.xInventory.iMaxPotions == 1)
                                 {
                                     this.bInContentWindow = true;
                                 }
                                 Program.game.xInGameMenu.ChangeBotHelpBar(new InGameMenu.HelpBarBotEntry[]
                                 {
-                                    new InGameMenu.HelpBarBotEntry(Program.game.xInput_Menu.Action, Program.game.MiscTextLibrary_GetText("Menus", "InGameMenu_HelpBar_Select"), this.CAS.TranslationExists("Menus", "InGameMenu_HelpBar_Select")),
-                                    new InGameMenu.HelpBarBotEntry(Program.game.xInput_Menu.MenuBack, Program.game.MiscTextLibrary_GetText("Menus", "InGameMenu_HelpBar_Back"), this.CAS.TranslationExists("Menus", "InGameMenu_HelpBar_Back"))
+                                    new InGameMenu.HelpBarBotEntry(Program.game.xInput_Menu.Action, Program.game.MiscTextLibrary_GetText("Menus", "InGameMenu_HelpBar_Select"), CAS.TranslationExists("Menus", "InGameMenu_HelpBar_Select")),
+                                    new InGameMenu.HelpBarBotEntry(Program.game.xInput_Menu.MenuBack, Program.game.MiscTextLibrary_GetText("Menus", "InGameMenu_HelpBar_Back"), CAS.TranslationExists("Menus", "InGameMenu_HelpBar_Back"))
                                 });
                                 Program.game.xSoundSystem.PlayInterfaceCue("Menu_Changed");
                                 return;
@@ -500,7 +500,7 @@ namespace SoG
                                 this.xTreatCurseMenu.bInSlotSelect = false;
                                 // A curse that conflicts with treats is already equipped, so it is
                                 // marked as the conflict for this menu.
-                                if (this.CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Curse_NoHealthOrbs))
+                                if (CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Curse_NoHealthOrbs))
                                 {
                                     this.xTreatCurseMenu.enConflict = RogueLikeMode.TreatsCurses.Curse_NoHealthOrbs;
                                 }
@@ -517,7 +517,7 @@ namespace SoG
                                 this.xTreatCurseMenu.bInSlotSelect = false;
                                 // The mirror case: an equipped treat that conflicts with curses is
                                 // marked for the curse menu.
-                                if (this.CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Treat_BetterHealing))
+                                if (CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Treat_BetterHealing))
                                 {
                                     this.xTreatCurseMenu.enConflict = RogueLikeMode.TreatsCurses.Treat_BetterHealing;
                                 }
@@ -549,7 +549,7 @@ namespace SoG
                                 // The cursor starts at 1 only when the saved gold covers one
                                 // purchase at BuyPrice. Otherwise it starts at 0, so a new visit
                                 // never preselects an amount the player cannot afford.
-                                if (this.CAS.LocalRogueLikeData.iSavedGold >= ShopMenu.BankMenu.BuyPrice)
+                                if (CAS.LocalRogueLikeData.iSavedGold >= ShopMenu.BankMenu.BuyPrice)
                                 {
                                     this.xBankMenu.iSelectedEssence = 1;
                                 }
@@ -566,7 +566,7 @@ namespace SoG
                                 this.TransitionTo(ShopType.BankMenu);
                                 // In selling mode, 1 is preselected only when there is essence to
                                 // sell.
-                                if (this.CAS.LocalRogueLikeData.iEssence > 0)
+                                if (CAS.LocalRogueLikeData.iEssence > 0)
                                 {
                                     this.xBankMenu.iSelectedEssence = 1;
                                 }
@@ -705,12 +705,12 @@ namespace SoG
                             {
                                 // The catalyst menu opens only for a server or offline player. A
                                 // client is shown a dialogue instead, and the shop closes.
-                                if (Program.game.CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
+                                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                                 {
                                     this.TransitionTo(ShopType.CatalystMenu);
                                     // The cursor starts at the number of catalysts already
                                     // equipped.
-                                    this.iShopPosition = Program.game.CAS.WorldRogueLikeData.byCatalystsEquipped;
+                                    this.iShopPosition = CAS.WorldRogueLikeData.byCatalystsEquipped;
                                     this.iScrollOffset = 0;
                                     Bagmen.ArcadiaBagman arcadiaBagman = Program.game._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>();
                                     if (arcadiaBagman != null)

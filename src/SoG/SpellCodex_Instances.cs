@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 
@@ -96,6 +97,22 @@ namespace SoG
             }
         }
 
+        /// <summary>
+        /// Phases whose spell class places a second hitbox (lxCurrentColliders[1]) of its own.
+        /// </summary>
+        private static readonly Dictionary<Type, string[]> dxasPhasesWithTwoHitboxes = new Dictionary<Type, string[]>
+        {
+            { typeof(_Spells_ArrowInstance), new string[] { "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_FlamethrowerInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_InsectSwarmInstance), new string[] { "xAttackPhaseEnemy" } },
+            { typeof(_Spells_SmashInstance), new string[] { "xAttackPhaseEnemy" } },
+            { typeof(_Spells_PlantInstance), new string[] { "xAttackPhaseEnemy" } },
+            { typeof(_EnemySpells_MossClumpSporeVine), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ReplicatingThornSpore), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_MushroomSpawnSpore), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ThornSpore), new string[] { "xAttackPhasePlayer" } },
+        };
+
         public static ISpellInstance GetSpellInstance(SpellTypes enType)
         {
             return GetSpellInstance(enType, 1, Level.WorldRegion.NotLoaded);
@@ -129,6 +146,11 @@ namespace SoG
                 }
                 AttackPhase xPhase = new AttackPhase(xSpell);
                 xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
+                string[] asTwoHitboxes;
+                if (dxasPhasesWithTwoHitboxes.TryGetValue(xSpell.GetType(), out asTwoHitboxes) && Array.IndexOf(asTwoHitboxes, xField.Name) >= 0)
+                {
+                    xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
+                }
                 xField.SetValue(xSpell, xPhase);
             }
             return xSpell;

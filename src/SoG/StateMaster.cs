@@ -35,7 +35,10 @@ namespace SoG
 
         public enum StateInterruptReason : byte
         {
-            Cutscene
+            Cutscene,
+            ChangeState,
+            SaveAndQuit,
+            Evicted
         }
 
         public enum GameStates

@@ -40,7 +40,7 @@ namespace SoG
             if (this.xOwnerView.xEquipment.xBufferWeapon != null 
                 && this.xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.TwoHanded)
             {
-                WeaponInfo.WeaponItems enLast2H = this.xOwnerView.xEquipment.enLastTwoHand;
+                ItemCodex.ItemTypes enLast2H = this.xOwnerView.xEquipment.enLastTwoHand;
             }
             // Unlike ComparePrerequisites, this also refuses when two-hand use is disabled on the
             // entity, and it does not check EP before the base call.

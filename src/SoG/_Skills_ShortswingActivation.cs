@@ -23,7 +23,7 @@ namespace SoG
             // 15.
             iSPCost = (int)(xSpell.liSPCosts[0] * xSpell.GetCostMod(xView));
             //if not using one handed
-            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.ItemTypes.OneHanded)
+            if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
                 return PrereqConditionsMet.NotEligible_NeedOneHand;
             //big cost, no sp
             if (xView.xEntity.xBaseStats.iEP < iSPCost)
@@ -40,7 +40,7 @@ namespace SoG
         public override PrereqConditionsMet TryActivate()
         {
             //if not using one handed
-            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != ItemCodex.ItemTypes.OneHanded)
+            if (xOwnerView.xEquipment.xBufferWeapon == null || xOwnerView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
                 return PrereqConditionsMet.NotEligible_NeedOneHand;
             if (Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 112, 115))
                 return PrereqConditionsMet.InvalidState;

@@ -139,7 +139,7 @@ namespace SoG
                 }
                 else if (xAcidingActor.enEntityType == IEntity.EntityType.Player)
                 {
-                    Program.game._Player_TakeDamage((xAcidingActor as PlayerEntity).Owner, iDamage, (byte)DamageSource.Acid);
+                    Program.game._Player_TakeDamage((xAcidingActor as PlayerEntity).Owner, iDamage, 5);
                 }
                 xAcidingActor.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.StatusEffect_ControlledByAcid, 40);
             }

@@ -61,12 +61,12 @@ namespace SoG
 			{
 				// During the Evergrind Fields South archery minigame, a shot with no arrows left
 				// is dropped before anything is spawned.
-				if ( (Program.GetTheGame().xEntityMaster.dbyxBagmen[(byte)BagmenCodex.BagmenTypes.ArcheryChallengeDirector] as ArcherGameBagman).bGameActive )
+				if ( (Program.GetTheGame().xEntityMaster.dbyxBagmen[0] as ArcherGameBagman).bGameActive )
 				{
-					if ( (Program.GetTheGame().xEntityMaster.dbyxBagmen[(byte)BagmenCodex.BagmenTypes.ArcheryChallengeDirector] as ArcherGameBagman).iArrowsLeft == 0)
+					if ( (Program.GetTheGame().xEntityMaster.dbyxBagmen[0] as ArcherGameBagman).iArrowsLeft == 0)
 						return;
 					else 
-						(Program.GetTheGame().xEntityMaster.dbyxBagmen[(byte)BagmenCodex.BagmenTypes.ArcheryChallengeDirector] as ArcherGameBagman).RemoveArrow();
+						(Program.GetTheGame().xEntityMaster.dbyxBagmen[0] as ArcherGameBagman).RemoveArrow();
 				}
 			} 
 
