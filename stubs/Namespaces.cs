@@ -14,6 +14,9 @@ namespace SteamworksWrapper { }
 namespace CoreSteamWorks { }
 namespace SteamHelper { }
 namespace Storage { }
+namespace XnaGame { }
+namespace XnaGame.ParticleEffects { }
+namespace SubroutinesSpace { }
 
 namespace SoG.Abilities { }
 namespace SoG.Ambience { }

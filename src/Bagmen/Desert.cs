@@ -451,16 +451,16 @@ namespace Bagmen
             // These colliders sit only on the giant obstacle layer. They act as walls that keep
             // the statues inside the grid.
             BoxCollider col1 = new BoxCollider(216, 154, 219, 27);
-            col1.ibitLayers = Utility.CreateIntMask(new int[]{ (int)Level.CollisionLayer._GiantObstacle });
+            col1.ibitLayers = Utility.CreateIntMask(new int[]{ (int)ColliderLayer._GiantObstacle });
             Program.game.xCollisionMaster.RegisterStaticCollider(col1);
             BoxCollider col2 = new BoxCollider(411, 166, 42, 99);
-            col2.ibitLayers = Utility.CreateIntMask(new int[] { (int)Level.CollisionLayer._GiantObstacle });
+            col2.ibitLayers = Utility.CreateIntMask(new int[] { (int)ColliderLayer._GiantObstacle });
             Program.game.xCollisionMaster.RegisterStaticCollider(col2);
             BoxCollider col3 = new BoxCollider(170, 254, 260, 26);
-            col3.ibitLayers = Utility.CreateIntMask(new int[] { (int)Level.CollisionLayer._GiantObstacle });
+            col3.ibitLayers = Utility.CreateIntMask(new int[] { (int)ColliderLayer._GiantObstacle });
             Program.game.xCollisionMaster.RegisterStaticCollider(col3);
             BoxCollider col4 = new BoxCollider(192, 158, 36, 135);
-            col4.ibitLayers = Utility.CreateIntMask(new int[] { (int)Level.CollisionLayer._GiantObstacle });
+            col4.ibitLayers = Utility.CreateIntMask(new int[] { (int)ColliderLayer._GiantObstacle });
             Program.game.xCollisionMaster.RegisterStaticCollider(col4);
         }
 

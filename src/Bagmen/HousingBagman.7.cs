@@ -449,9 +449,9 @@ namespace Bagmen
                         // are set back to full alpha further down.
                         foreach (HousingItem xHI in xActiveHouse.dixLoadedHousingItems.Values)
                         {
-                            if (enSelectorMode == HousingItem.Category.FloorFurnishing)
+                            if (enSelectorMode == HousingItem.Category.Furniture)
                             {
-                                if (xHI.enItemCategory == HousingItem.Category.FloorFurnishing)
+                                if (xHI.enItemCategory == HousingItem.Category.Furniture)
                                     xHI.xRenderComponent.fAlpha = .5f;
                                 else if (xHI.enItemCategory == HousingItem.Category.Carpet)
                                     xHI.xRenderComponent.fAlpha = 0.75f;
@@ -467,7 +467,7 @@ namespace Bagmen
                             }
                             else
                             {
-                                if (xHI.enItemCategory == HousingItem.Category.FloorFurnishing)
+                                if (xHI.enItemCategory == HousingItem.Category.Furniture)
                                     xHI.xRenderComponent.fAlpha = .5f;
                                 else if (xHI.enItemCategory == HousingItem.Category.WallDecoration)
                                     xHI.xRenderComponent.fAlpha = .6f;
@@ -478,7 +478,7 @@ namespace Bagmen
 
                         bSelectorHoverOverItem = false;
 
-                        if (enSelectorMode == HousingItem.Category.FloorFurnishing && xSelectedDoorway != null)
+                        if (enSelectorMode == HousingItem.Category.Furniture && xSelectedDoorway != null)
                         {
                             if (iDoorwaySelectedDirection == 1) // down
                             {
@@ -512,7 +512,7 @@ namespace Bagmen
                                 rcSelection.v2Size = new Vector2(25, 98);
                             }
                         }
-                        else if (enSelectorMode == HousingItem.Category.FloorFurnishing && xSelectedDoorway == null)
+                        else if (enSelectorMode == HousingItem.Category.Furniture && xSelectedDoorway == null)
                         {
                             List<HousingItem> lxFurnitureOnPos = xActiveHouse.GetFurnitureStack(Utility.Vector2ToPoint(v2GridPosition));
 
@@ -711,7 +711,7 @@ namespace Bagmen
                             }
                         }
 
-                        if (enSelectorMode == HousingItem.Category.FloorFurnishing)
+                        if (enSelectorMode == HousingItem.Category.Furniture)
                         {
                             List<HousingItem> lCompleteSelection = xActiveHouse.GetFurnitureStack(Utility.Vector2ToPoint(v2GridPosition));
                             // The hand is raised by the height of the stack under the cursor, and
@@ -757,7 +757,7 @@ namespace Bagmen
                     {
                         foreach (HousingItem xHI in xActiveHouse.dixLoadedHousingItems.Values)
                         {
-                            if (xHI.enItemCategory == HousingItem.Category.FloorFurnishing)
+                            if (xHI.enItemCategory == HousingItem.Category.Furniture)
                             {
                                 if (lxBaseSelectionStack.Contains(xHI) == true)
                                     xHI.xRenderComponent.fAlpha = .5f;
@@ -857,7 +857,7 @@ namespace Bagmen
                                 xPlacementGhost.xEntity.xTransform.v2Pos.Y += v2CellSize.Y / 2;
                             }
 
-                            if (xPlacementGhost.enItemCategory == HousingItem.Category.FloorFurnishing)
+                            if (xPlacementGhost.enItemCategory == HousingItem.Category.Furniture)
                             {
                                 Vector2 v2PlacementGhost = v2GridOffset + v2GridPosition * v2CellSize;
                                 v2PlacementGhost -= Program.game.xCamera.v2TopLeft;
@@ -914,7 +914,7 @@ namespace Bagmen
                                 rcSelection.v2TopLeftPosition = xPlacementGhost.xRenderComponent.xTransform.v2Pos +
                                         xPlacementGhost.xRenderComponent.v2OffsetRenderPos;
                             }
-                            else if (xPlacementGhost.enItemCategory == HousingItem.Category.FloorFurnishing)
+                            else if (xPlacementGhost.enItemCategory == HousingItem.Category.Furniture)
                             {
                                 float flHeightNotPlacingIn = 0f;
                                 int iHighestItem = 0;

@@ -71,7 +71,7 @@ namespace Bagmen
 
             // Tagged with the RoomOpenBlock layer and registered as static; OpenBlockades
             // unregisters every collider added here.
-            add.ibitLayers = Utility.AddIntFlag(add.ibitLayers, (int)CollisionLayers.RoomOpenBlock);
+            add.ibitLayers = Utility.AddIntFlag(add.ibitLayers, (int)ColliderLayer.RoomOpenBlock);
             Program.game.xCollisionMaster.RegisterStaticCollider(add);
         }
 

@@ -472,7 +472,7 @@ namespace Bagmen
             // SetupWormBattle.
             xWORM2.xBehaviour.recHomeRectangle = new Rectangle(764, 10527, 414, 191);
             xWORM2.xHPRenderComponent.v2OffsetRenderPos = new Vector2(0, -24);
-            xWORM2.xCollisionComponent.ChangeColliderLayer((int)CollisionLayer.ICS_PLAYER);
+            xWORM2.xCollisionComponent.ChangeColliderLayer((int)Collider.BitMasks.ICS_PLAYER);
             xWORM2.bUpdateInCutscene = true;
 
             

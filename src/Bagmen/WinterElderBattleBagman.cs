@@ -335,7 +335,7 @@ namespace Bagmen
 							{
 								continue;
 							}
-							else if (Program.game._CollisionMaster_CheckVsStatic(v2TrySpawn, 10, (int)Level.CollisionLayer.Thrown))
+							else if (Program.game._CollisionMaster_CheckVsStatic(v2TrySpawn, 10, (int)Collider.BitMasks.Thrown))
 							{
 								continue;
 							}

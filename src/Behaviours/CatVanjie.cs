@@ -587,7 +587,7 @@ namespace Behaviours
             }
             else
             {
-                Entity xBestPlayer = null;
+                IEntity xBestPlayer = null;
                 // Only hat wearers closer than 80 units are followed. Those within 30 are ignored
                 // so the cat does not walk onto a player it has already reached.
                 float fClosestHat = 80.0f;
@@ -741,7 +741,7 @@ namespace Behaviours
                 }
                 else
                 {
-                    Entity xBestPlayer = null;
+                    IEntity xBestPlayer = null;
                     float fClosestHat = 80.0f;
 
                     foreach (PlayerView xView in Program.game.dixPlayers.Values)

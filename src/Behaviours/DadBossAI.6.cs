@@ -788,7 +788,7 @@ namespace Behaviours
                 if (iSwordSpinCounter == iPreExplosionWaitTime - 60)
                 {
                     SphereCollider sBigCol = new SphereCollider(75, v2ExplosionPos, 0, xOwner);
-                    Program.GetTheGame()._EntityMaster_AddWatcher(new ArbitraryHitboxWarningIndicatorEffectWatcher(sBigCol, Color.Red, repetitions: 5));
+                    Program.GetTheGame()._EntityMaster_AddWatcher(new ArbitraryHitboxWarningIndicatorEffectWatcher(sBigCol, Color.Red, iPulses: 5));
                 }
                 if (iSwordSpinCounter == iPreExplosionWaitTime - 30)
                 {
@@ -1028,7 +1028,7 @@ namespace Behaviours
                 if (iSwordSpinCounter == iPreExplosionWaitTime - 60)
                 {
                     SphereCollider sBigCol = new SphereCollider(150, v2ExplosionPos, 0, xOwner);
-                    Program.GetTheGame()._EntityMaster_AddWatcher(new ArbitraryHitboxWarningIndicatorEffectWatcher(sBigCol, Color.Red, repetitions: 5));
+                    Program.GetTheGame()._EntityMaster_AddWatcher(new ArbitraryHitboxWarningIndicatorEffectWatcher(sBigCol, Color.Red, iPulses: 5));
                 }
 
                 if (iSwordSpinCounter == iPreExplosionWaitTime)

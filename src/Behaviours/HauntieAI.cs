@@ -522,7 +522,7 @@ namespace Behaviours
             // barriers, even after fades toggle collider groups. This assumes at least two hitbox
             // colliders exist.
             Collider a = xOwner.xCollisionComponent.lxHitboxColliders[1];
-            a.ibitLayers = Utility.CreateIntMask(new int[] { (int)CollisionComponent.CollisionLayer.NonPassThruBarrier });
+            a.ibitLayers = Utility.CreateIntMask(new int[] { (int)ColliderLayer.NonPassThruBarrier });
             a.bIsActive = true;
             //If murdered in cutscene
             if (xOwner.bToBeDestroyed)

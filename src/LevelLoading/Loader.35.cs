@@ -167,7 +167,7 @@ namespace LevelLoading
             // flag is set and while the now-playing flag is still unset, so this zone starts the
             // theme once rather than restarting it on every entry.
             lbpCurrent.sDefaultMusic = "Stop";
-                if (CAS.Flags.Contains((FlagCodex.FlagID)ProgressionFlag.Felix_Recruited_SkyArmada_F2Start) && !CAS.Flags.Contains((FlagCodex.FlagID)ProgressionFlag.Bkg_NowPlayingGhostShipTheme))
+                if (CAS.Flags.Contains(FlagCodex.FlagID.Felix_Recruited_SkyArmada_F2Start) && !CAS.Flags.Contains(FlagCodex.FlagID.Bkg_NowPlayingGhostShipTheme))
                 {
                     lbpCurrent.sDefaultMusic = "GhostShip";
                 }

@@ -15,7 +15,7 @@ namespace SoG
 
         public Rectangle recClampEdgesToHere = Rectangle.Empty;
 
-        public BlindRenderComponent(SoG.Watchers.PlayerBlinded xWatcher)
+        public BlindRenderComponent(Watchers.PlayerBlinded xWatcher)
         {
             rt2dOverlay = new RenderTarget2D(Program.game.GraphicsDevice, 640, 360,
                 false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);

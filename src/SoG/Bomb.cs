@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG.Modding;
 
-using SoG.Content;
 namespace SoG
 {
     public class Bomb : CrateArchetype

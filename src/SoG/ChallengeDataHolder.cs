@@ -18,8 +18,11 @@ namespace SoG
             Challenge04_Gauntlet02 = 4,
             Challenge05_Gauntlet03 = 5,
             Challenge06_Gauntlet04 = 6,
+            Challenges = 999,
             Versus01_Chicken = 1000,
             Versus02_FarmOff = 1001,
+            BossPracticeAssist = 1002,
+            BossPracticeSolo = 1003,
         }
 
         /// <summary>
@@ -95,18 +98,18 @@ namespace SoG
                 Grade enGrade0 = Grade.C;
                 // Time thresholds in frames. At 60 fps, S is under 14400 frames, which is 4
                 // minutes.
-                if (iTime < Game1.iFrameRate * 60 * 4)
+                if (iTime < Program.game.iFrameRate * 60 * 4)
                     enGrade0 = Grade.S;
-                else if (iTime < Game1.iFrameRate * 60 * 6)
+                else if (iTime < Program.game.iFrameRate * 60 * 6)
                     enGrade0 = Grade.A;
-                else if (iTime < Game1.iFrameRate * 60 * 8)
+                else if (iTime < Program.game.iFrameRate * 60 * 8)
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
                 // Damage thresholds scale with the base maximum HP for the main character's level.
                 // Example: at a base of 500, S allows up to 200 damage, A up to 400 and B up to
                 // 600.
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((uint)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if(iDamageReceived <= iBase * 0.4f)
                     enGrade1 = Grade.S;
                 else if(iDamageReceived <= iBase * 0.8f)
@@ -133,11 +136,11 @@ namespace SoG
             else if (enChallengeType == ChallangeType.Challenge03_KingSlime)
             {
                 Grade enGrade0 = Grade.C;
-                if (iTime < Game1.iFrameRate * 60 * 1.5f)
+                if (iTime < Program.game.iFrameRate * 60 * 1.5f)
                     enGrade0 = Grade.S;
-                else if (iTime < Game1.iFrameRate * 60 * 2.5f)
+                else if (iTime < Program.game.iFrameRate * 60 * 2.5f)
                     enGrade0 = Grade.A;
-                else if (iTime < Game1.iFrameRate * 60 * 3.5f)
+                else if (iTime < Program.game.iFrameRate * 60 * 3.5f)
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
@@ -166,15 +169,15 @@ namespace SoG
             else if (enChallengeType == ChallangeType.Challenge04_Gauntlet02)
             {
                 Grade enGrade0 = Grade.C;
-                if (iTime < Game1.iFrameRate * 60 * 4)
+                if (iTime < Program.game.iFrameRate * 60 * 4)
                     enGrade0 = Grade.S;
-                else if (iTime < Game1.iFrameRate * 60 * 6)
+                else if (iTime < Program.game.iFrameRate * 60 * 6)
                     enGrade0 = Grade.A;
-                else if (iTime < Game1.iFrameRate * 60 * 8)
+                else if (iTime < Program.game.iFrameRate * 60 * 8)
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((uint)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if (iDamageReceived <= iBase * 0.4f)
                     enGrade1 = Grade.S;
                 else if (iDamageReceived <= iBase * 0.8f)
@@ -199,15 +202,15 @@ namespace SoG
             else if (enChallengeType == ChallangeType.Challenge05_Gauntlet03)
             {
                 Grade enGrade0 = Grade.C;
-                if (iTime < Game1.iFrameRate * 60 * 4.5f)
+                if (iTime < Program.game.iFrameRate * 60 * 4.5f)
                     enGrade0 = Grade.S;
-                else if (iTime < Game1.iFrameRate * 60 * 6f)
+                else if (iTime < Program.game.iFrameRate * 60 * 6f)
                     enGrade0 = Grade.A;
-                else if (iTime < Game1.iFrameRate * 60 * 8)
+                else if (iTime < Program.game.iFrameRate * 60 * 8)
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((uint)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if (iDamageReceived <= iBase * 0.2f)
                     enGrade1 = Grade.S;
                 else if (iDamageReceived <= iBase * 0.45f)
@@ -232,15 +235,15 @@ namespace SoG
             else if (enChallengeType == ChallangeType.Challenge06_Gauntlet04)
             {
                 Grade enGrade0 = Grade.C;
-                if (iTime < Game1.iFrameRate * 60 * 5f)
+                if (iTime < Program.game.iFrameRate * 60 * 5f)
                     enGrade0 = Grade.S;
-                else if (iTime < Game1.iFrameRate * 60 * 7f)
+                else if (iTime < Program.game.iFrameRate * 60 * 7f)
                     enGrade0 = Grade.A;
-                else if (iTime < Game1.iFrameRate * 60 * 9)
+                else if (iTime < Program.game.iFrameRate * 60 * 9)
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((uint)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if (iDamageReceived <= iBase * 0.4f)
                     enGrade1 = Grade.S;
                 else if (iDamageReceived <= iBase * 0.8f)

@@ -97,7 +97,7 @@ namespace SoG
                     null, Color.White * fAlpha * fVerticalScaleRatio, 0f, Vector2.Zero, this.fScale, SpriteEffects.None, 0);
                 // Time and DamageTaken are checked separately. A record of any other grade type
                 // gets a box with no label icon.
-                if (xChallengeResults.xDataHolder.lxChallengeRecords[i].enGradeType == ChallengeDataHolder.GradeType.Time)
+                if (xChallengeResults.xDataHolder.lxChallengeRecords[i].enGradeType == ChallengeDataHolder.GradeType.Time_LowerIsBetter)
                 {
                     spriteBatch.Draw(txTime, v2EntryPos + new Vector2(4, 8),
                         null, Color.White * fAlpha, 0f, Vector2.Zero, this.fScale, SpriteEffects.None, 0);
@@ -128,7 +128,7 @@ namespace SoG
                 for (int i = 0; i < xChallengeResults.xDataHolder.lxChallengeRecords.Count && i < xChallengeResults.iSubStage; i++)
                 {
                     Vector2 v2EntryPos = v2TopLeft + new Vector2(17, 61 + 25 * i);
-                    if (xChallengeResults.xDataHolder.lxChallengeRecords[i].enGradeType == ChallengeDataHolder.GradeType.Time)
+                    if (xChallengeResults.xDataHolder.lxChallengeRecords[i].enGradeType == ChallengeDataHolder.GradeType.Time_LowerIsBetter)
                     {
                         SpriteFont fontTime = InGameMenu.fontItemSorting;
                         // The record's own ToString gives the displayed text. The time value is

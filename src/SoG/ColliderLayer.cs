@@ -8,8 +8,12 @@ namespace SoG
     public enum ColliderLayer
     {
         Layer1 = 1,
+        RoomOpenBlock = 16,
         Offset1 = 20,
         Offset2 = 21,
+        _GiantObstacle = 21,
         BlockAll = 30,
+        NonPassThruBarrier = BlockAll,
+        Top_Blocking = 31,
     }
 }

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SoG.Animations;
 
 namespace SoG
 {
@@ -62,7 +61,7 @@ namespace SoG
             iCounter++;
             if ( iCounter % 2 == 0 )
             {
-                Program.game._EffectMaster_AddEffect( new Effects.VFX_GenericGhostImage( xTransform.v2Pos, xRenderComponent, 0.06f, 0.6f, 0 ) );
+                Program.game._EffectMaster_AddEffect( new VFX_GenericGhostImage( xTransform.v2Pos, xRenderComponent, 0.06f, 0.6f, 0 ) );
             }
 
             if ( xAttackPhasePlayer != null && !xAttackPhasePlayer.bRegistered )

@@ -12,6 +12,10 @@ namespace SoG
     /// </summary>
     public class DamagingCrateArchetype : CrateArchetype
     {
+        public enum Animations : ushort { Active, Hit, Spawning, Dying }
+        public enum AnimationTypes : ushort { Debris }
+        public enum Spritesheets : byte { Debris }
+
         /// <summary>
         /// Frames until the sprite becomes visible and the Spawning animation starts. On reaching
         /// zero a non-auto host sends instruction 11.

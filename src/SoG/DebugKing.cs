@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Graphics;
 using System.IO;
 using System.Diagnostics;
 using SoG.Provider;
-using EntityInfoFramework;
 using static SoG.RogueLikeMode;
 
 namespace SoG

@@ -559,43 +559,43 @@ namespace SoG
                         // This relies on HairColors being ordered in groups, each ending at its
                         // "3" member, so every comparison catches a whole colour band. A value
                         // past Pink3 leaves the name as the bare "hair_".
-                        if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Black3)
+                        if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.black03)
                         {
                             sHairColor += "black";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.White3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.white03)
                         {
                             sHairColor += "white";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Red3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.red03)
                         {
                             sHairColor += "red";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Brown3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.brown03)
                         {
                             sHairColor += "brown";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Blonde3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.yellow03)
                         {
                             sHairColor += "blonde";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Green3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.green03)
                         {
                             sHairColor += "green";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Teal3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.teal03)
                         {
                             sHairColor += "teal";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Blue3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.blue03)
                         {
                             sHairColor += "blue";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Purple3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.purple03)
                         {
                             sHairColor += "purple";
                         }
-                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.HairColors.Pink3)
+                        else if (xPlayer.xEquipment.xClothingSet.enHairColor <= PlayerPalette.PonchoColors.pink03)
                         {
                             sHairColor += "pink";
                         }

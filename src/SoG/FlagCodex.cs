@@ -373,6 +373,8 @@ namespace SoG
             _MainStory_GhostShip_MeetDalbedex = 701,
             _MainStory_GhostShip_KickDownLadderInMessHall = 702,
             _MainStory_GhostShip_HasEnteredTwilightAtLeastOnce = 703,
+            Felix_Recruited_SkyArmada_F2Start = 704,
+            Bkg_NowPlayingGhostShipTheme = 705,
 
             #endregion
             #region End

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using CAS = SoG.ClientAreaState;
 
 namespace SoG
 {
@@ -40,7 +39,7 @@ namespace SoG
             // One new puff every 12 updates while active, at a random X offset from -12 to 11.
             if (this.bActive && this.iCounter % iParticleFrequency == 0)
             {
-                lxParticles.Add(new GasParticle(-12 + ClientAreaState.RandomInVisual.Next(24)));
+                lxParticles.Add(new GasParticle(-12 + CAS.RandomInVisual.Next(24)));
             }
         }
         public override void Render(SpriteBatch spriteBatch)
@@ -92,7 +91,7 @@ namespace SoG
             {
                 this.v2Pos = new Vector2(fXOffset, 0);
                 // Next(5) gives 0..4, so speed is -0.2, -0.1, 0, 0.1 or 0.2.
-                this.fRotationSpeed = -0.2f + ClientAreaState.RandomInVisual.Next(5) * 0.1f; //1/5 chance of 0f rotation 2/5 each spin dir
+                this.fRotationSpeed = -0.2f + CAS.RandomInVisual.Next(5) * 0.1f; //1/5 chance of 0f rotation 2/5 each spin dir
             }
 
             public void Update()

@@ -26,7 +26,6 @@ using ComponentBased.ComponentTemplates.GeneralComponents.WatcherActorTemplate;
 using ComponentBased.ComponentTemplates.InventoryComponents;
 using ComponentBased.ComponentTemplates.QuestComponents;
 
-using UI_Template;
 
 using Steamworks;
 

@@ -259,6 +259,10 @@ namespace SoG
                 }
                 #endregion
 
+                else if (byMessageType == 5)
+                {
+                    _Network_OnClientAllSynched(msg);
+                }
                 #region Player Connect
                 else if (byMessageType == NetworkMessage.MessageTypes.PlayerConnect)
                 {

@@ -289,7 +289,7 @@ namespace SoG
                     }
                     else if (xItem.lenCategory.Contains(ItemCodex.ItemCategories.PetLure))
                     {
-                        if (CAS.GameMode == Cinematic_ArcadeSwitch.GameplayModes.Story)
+                        if (CAS.GameMode == StateMaster.GameModes.Story)
                         {
                             xView.xEntity.xCatchMode.BeginLure(enItem);
                             xInGameMenu.Exit();
@@ -307,7 +307,7 @@ namespace SoG
                         // butterfly swarm, the use acts as a toggle and no new swarm starts.
                         foreach (ISpellInstance iSpell in xEntityMaster.dixActiveSpellInstances.Values)
                         {
-                            if (iSpell.enSubType == ISpellInstance.SubType.Ridiculon && iSpell.xSpellOwner == xView.xEntity && (iSpell as IRidiculonInstance).enStackable == IRidiculonInstance.StackPossible.No)
+                            if (iSpell.enSubType == ISpellInstance.SubType.Ridiculon && iSpell.xSpellOwner == xView.xEntity && (iSpell as IRidiculonInstance).enStackable == IRidiculonInstance.Stackable.No)
                             {
                                 iSpell.bToBeDestroyed = true;
                                 if (iSpell.enType == SpellCodex.SpellTypes._Ridiculon_ButterflySwarm) { bNew = false; }
@@ -326,7 +326,7 @@ namespace SoG
                         bool bNew = true;
                         foreach (ISpellInstance iSpell in xEntityMaster.dixActiveSpellInstances.Values)
                         {
-                            if (iSpell.enSubType == ISpellInstance.SubType.Ridiculon && iSpell.xSpellOwner == xView.xEntity && (iSpell as IRidiculonInstance).enStackable == IRidiculonInstance.StackPossible.No)
+                            if (iSpell.enSubType == ISpellInstance.SubType.Ridiculon && iSpell.xSpellOwner == xView.xEntity && (iSpell as IRidiculonInstance).enStackable == IRidiculonInstance.Stackable.No)
                             {
                                 iSpell.bToBeDestroyed = true;
                                 if (iSpell.enType == SpellCodex.SpellTypes._Ridiculon_SnowCharm) { bNew = false; }
@@ -347,7 +347,7 @@ namespace SoG
                         bool bNew = true;
                         foreach (ISpellInstance iSpell in xEntityMaster.dixActiveSpellInstances.Values)
                         {
-                            if (iSpell.enSubType == ISpellInstance.SubType.Ridiculon && iSpell.xSpellOwner == xView.xEntity && (iSpell as IRidiculonInstance).enStackable == IRidiculonInstance.StackPossible.No)
+                            if (iSpell.enSubType == ISpellInstance.SubType.Ridiculon && iSpell.xSpellOwner == xView.xEntity && (iSpell as IRidiculonInstance).enStackable == IRidiculonInstance.Stackable.No)
                             {
                                 // Checks the type before marking the charm for destruction; the
                                 // outcome matches the other charms.
@@ -567,7 +567,7 @@ namespace SoG
                     //NOTE: Some Items are still on the server rather than client, stop them for sending to server.
                     if (xItem.lenCategory.Contains(ItemCodex.ItemCategories.PetLure))
                     {
-                        if (CAS.GameMode == Cinematic_ArcadeSwitch.GameplayModes.Story)
+                        if (CAS.GameMode == StateMaster.GameModes.Story)
                         {
                             xView.xEntity.xCatchMode.BeginLure(enItem);
                             xInGameMenu.Exit();

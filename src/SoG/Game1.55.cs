@@ -802,13 +802,13 @@ namespace SoG
                 if (CAS.CurrentRoom.bCompleted)
                 {
                     xMesidoOpenGates.bOpened = true;
-                    ((AnimatedEffect)xEffect.xRenderComponent).SwitchAnimation((ushort)AnimationStates._MesidoShrineAKG_Off_Opened);
+                    ((AnimatedRenderComponent)xEffect.xRenderComponent).SwitchAnimation((ushort)AnimationStates._MesidoShrineAKG_Off_Opened);
                     xNPC.bIsInteractable = true;
                 }
 
                 if (!CAS.CurrentRoom.bCompleted)
                 {
-                    ((AnimatedEffect)xEffect.xRenderComponent).SwitchAnimation((ushort)AnimationStates._MesidoShrineAKG_Off_Closed);
+                    ((AnimatedRenderComponent)xEffect.xRenderComponent).SwitchAnimation((ushort)AnimationStates._MesidoShrineAKG_Off_Closed);
                     bool _gold = true;
                     Enemy xEnemy = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonKnight_Autumn, new Vector2(130, 204), 1, 0, _gold);
                     xMesidoOpenGates.AttachEnemy(xEnemy);

@@ -10,7 +10,7 @@ namespace SoG {
 			// looot of variables incoming
 			#region Variable Inits
 			RogueLikeMode.Room xRoom = xGameSessionData.xRogueLikeSession.xCurrentRoom;
-			RogueLikeMode.Data xFloor = xGameSessionData.xRogueLikeSession.xCurrentFloor;
+			RogueLikeMode.Floor xFloor = xGameSessionData.xRogueLikeSession.xCurrentFloor;
 			int iTemp;
 
 			string szDecorationDir = "Bkg/ZoneX_RogueLike/MtBloom/";

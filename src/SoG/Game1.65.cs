@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Steamworks;
-using SoG.Watchers;
+using Watchers;
 using Lidgren.Network;
 using Bagmen;
 

@@ -199,7 +199,7 @@ namespace SoG
             if (xHUD.xTrackedQuest != null)
                 bw.Write((UInt16)this.xHUD.xTrackedQuest.enQuestID);
             else
-                bw.Write((UInt16)Quests.QuestID.Invalid);
+                bw.Write((UInt16)Quests.QuestCodex.QuestID.None);
            
             //Time to save our keys. First, the count. Then, that many entries.
             int iNumKeys = xLocalPlayer.xJournalInfo.denbyKeys.Count;

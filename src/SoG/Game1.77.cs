@@ -13,10 +13,6 @@ using SpellAssets;
 using System.Collections.Concurrent;
 using Lidgren.Network;
 using Watchers;
-using Rogue;
-using GameMaster;
-using DialogSpecial;
-using PlayerStates;
 
 namespace SoG
 {

@@ -410,7 +410,7 @@ namespace SoG
 
             if (bWithEffect && iHPDiff > 0)
             {
-               this._EntityMaster_AddWatcher(new SoG.Watchers.FullHealWatcher(xView), true);
+               this._EntityMaster_AddWatcher(new Watchers.FullHealWatcher(xView), true);
                this.xSoundSystem.PlayCue("Spells_Heal", xView.xEntity.xTransform);
                this._EffectMaster_AddEffect(
                    new DamageNumbers(xView.xEntity.xTransform.v2Pos + new Vector2(-3f, -20f),

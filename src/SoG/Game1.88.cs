@@ -11,7 +11,6 @@ using Lidgren.Network;
 using System.Xml.Linq;
 using SoG.Modding;
 using System.Runtime;
-using MicroThreadingFramework;
 using Steamworks;
 
 

@@ -10,7 +10,7 @@ using Microsoft.Xna.Framework.Input;
 
 using Lidgren.Network;
 using SoG.Enemies.Wild;
-using SoG.Quests;
+using Quests;
 using SoG.Minigames;
 
 namespace SoG

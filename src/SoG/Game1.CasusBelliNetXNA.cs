@@ -1232,7 +1232,7 @@ namespace SoG
             if (byType==46)//bombed !
             {
                 // Passing null as the caster means no local entity owns the bomb.
-                _Spells_CreateFireBomb(null, msg.ReadUInt16(), msg.ReadVector2(), msg.ReadVector2(), msg.ReadInt32());
+                _Spells_CreateFireBomb(null, msg.ReadUInt16(), msg.ReadVector2(), msg.ReadVector2(), msg.ReadInt32(), 0);
             }
 
             if (byType == 47)

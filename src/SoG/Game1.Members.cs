@@ -41,7 +41,7 @@ namespace SoG
         /// A client asks the server to raise the flag event (coop code 19); elsewhere the event is
         /// raised here.
         /// </summary>
-        public void _Trigger_SendFlagToServer(FlagCodex.FlagID enFlag, byte bySubTrigger)
+        public void _Trigger_SendFlagToServer(FlagCodex.FlagID enFlag, byte bySubTrigger = 0)
         {
             if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
             {
@@ -68,6 +68,35 @@ namespace SoG
                 {
                     xTrigger.Update();
                 }
+            }
+        }
+
+        /// <summary>
+        /// Turns the flag on or off in the session (and in the world flags in RogueLike); the host
+        /// tells the clients to do the same (255, 34).
+        /// </summary>
+        public void _ToggleFlagOnClient(FlagCodex.FlagID enFlag, bool bOn)
+        {
+            if (bOn)
+            {
+                xGameSessionData.henActiveFlags.Add(enFlag);
+                if (CAS.GameMode == StateMaster.GameModes.RogueLike)
+                    xGlobalData.WorldRelevantData.henActiveFlags.Add(enFlag);
+            }
+            else
+            {
+                xGameSessionData.henActiveFlags.Remove(enFlag);
+                if (CAS.GameMode == StateMaster.GameModes.RogueLike)
+                    xGlobalData.WorldRelevantData.henActiveFlags.Remove(enFlag);
+            }
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                OutMessage xOut = _Network_CreateMessage();
+                xOut.Write((byte)255);
+                xOut.Write((byte)34);
+                xOut.Write((ushort)enFlag);
+                xOut.Write(bOn);
+                _Network_SendMessage(xOut, SequenceChannel.SignificantEvents_5, NetDeliveryMethod.ReliableOrdered);
             }
         }
 
@@ -340,6 +369,344 @@ namespace SoG
             return _EntityMaster_AddBagman(xBagman, 0);
         }
 
+        #region Input
+
+        /// <summary>
+        /// Holds back every button of the given inputs for iDelay frames, or until it is seen up.
+        /// </summary>
+        public void _Input_AddDelayToButtons(LocalInputHelper xInputA, LocalInputHelper xInputB, int iDelay)
+        {
+            foreach (GameButton xButton in xInputA.lxAllButtons)
+                xButton.iMenuExitLock = iDelay;
+            foreach (GameButton xButton in xInputB.lxAllButtons)
+                xButton.iMenuExitLock = iDelay;
+        }
+
+        /// <summary>
+        /// Stops the local player walking: the direction buttons are let go and the entity's
+        /// movement input is cleared.
+        /// </summary>
+        public void _Input_StopAllMovement()
+        {
+            xInput_Game.Up.Reset();
+            xInput_Game.Right.Reset();
+            xInput_Game.Down.Reset();
+            xInput_Game.Left.Reset();
+            InputComponent xInput = xLocalPlayer.xEntity.xInput;
+            xInput.bMoveUp = xInput.bMoveRight = xInput.bMoveDown = xInput.bMoveLeft = false;
+        }
+
+        /// <summary>
+        /// Whether the direction (0 up, 1 right, 2 down, 3 left) is still held on xInput.
+        /// </summary>
+        public bool _Input_IsDirectionStillPressed(byte byDirection, LocalInputHelper xInput)
+        {
+            return (byDirection == Animation.DIRECTION_UP && xInput.Up.bDown)
+                || (byDirection == Animation.DIRECTION_RIGHT && xInput.Right.bDown)
+                || (byDirection == Animation.DIRECTION_DOWN && xInput.Down.bDown)
+                || (byDirection == Animation.DIRECTION_LEFT && xInput.Left.bDown);
+        }
+
+        /// <summary>
+        /// Turns the raised shield (animations 16 to 19) to the new direction; a client tells the
+        /// host (252, 5).
+        /// </summary>
+        public void _Input_ShieldDirChange(byte byDirection, PlayerEntity xEntity)
+        {
+            xEntity.byAnimationDirection = byDirection;
+            xEntity.xRenderComponent.SwitchAnimation((ushort)(16 + byDirection), Animation.CancelOptions.IgnoreIfPlaying);
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+            {
+                OutMessage xOut = _Network_CreateMessage();
+                xOut.Write((byte)252);
+                xOut.Write((byte)5);
+                xOut.Write(byDirection);
+                _Network_SendMessage(xOut, 7, NetDeliveryMethod.ReliableOrdered);
+            }
+        }
+
+        /// <summary>
+        /// A client sends one input code of the local player to the host as a movement message.
+        /// </summary>
+        public void _Input_SendInput(byte bySubMessage)
+        {
+            if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
+            {
+                return;
+            }
+            _Network_SendMessage(__Input_CreateSpellInputMessage(xLocalPlayer.xEntity, bySubMessage), SequenceChannel.Input_2, NetDeliveryMethod.ReliableOrdered);
+        }
+
+        #endregion
+
+        #region Twilight
+
+        /// <summary>
+        /// Moves the player into twilight. For the local player a block, a level override or a
+        /// place where twilight can't be entered stops it; the world is told of the shift, and the
+        /// change goes to the host (or from the host to the others).
+        /// </summary>
+        public void EnterTwilightMode(PlayerView xView)
+        {
+            _Twilight_Shift(xView, true);
+        }
+
+        /// <summary>
+        /// Takes the player out of twilight, like EnterTwilightMode the other way.
+        /// </summary>
+        public void ExitTwilightMode(PlayerView xView)
+        {
+            _Twilight_Shift(xView, false);
+        }
+
+        private void _Twilight_Shift(PlayerView xView, bool bEnter)
+        {
+            TwilightControl xTwilight = xEntityMaster.xTwilightControl;
+            if (xView.xEntity.bInTwilightMode == bEnter)
+            {
+                return;
+            }
+            if (xView == xLocalPlayer)
+            {
+                if (xView.xEntity.iBlockTwilightTransitionsFor > 0)
+                {
+                    return;
+                }
+                if (bEnter && xTwilight.funcRunInsteadOfEnter != null)
+                {
+                    xTwilight.funcRunInsteadOfEnter();
+                    return;
+                }
+                Vector2 v2Pos = xView.xEntity.xTransform.v2Pos;
+                if (!xTwilight.TryShift(new Point((int)v2Pos.X, (int)v2Pos.Y), bEnter))
+                {
+                    return;
+                }
+            }
+            if (bEnter)
+                xView.xEntity.EnterTwilightMode();
+            else
+                xView.xEntity.ExitTwilightMode();
+            if (xView == xLocalPlayer)
+            {
+                RenderMaster.TwilightTransition = bEnter ? 1 : -1;
+                if (bEnter)
+                    xTwilight.FadeOutRenderComponents();
+                else
+                    xTwilight.FadeInRenderComponents();
+                foreach (IEntity xThing in new List<IEntity>(xTwilight.lxAffectedThings))
+                    xThing.OnTwilightShift(bEnter);
+                foreach (Enemy xEnemy in new List<Enemy>(dixEnemyList.Values))
+                    xEnemy.xBehaviour.OnTwilightShift(bEnter);
+                if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                {
+                    OutMessage xOut = _Network_CreateMessage();
+                    xOut.Write(bEnter ? NetworkMessage.MessageTypes.PlayerMovesToTwilight : NetworkMessage.MessageTypes.PlayerMovesFromTwilight);
+                    _Network_SendMessage(xOut, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+                }
+            }
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                foreach (PlayerView xPlayer in dixPlayers.Values)
+                {
+                    if (xPlayer != xLocalPlayer && xPlayer != xView)
+                    {
+                        OutMessage xOut = _Network_CreateMessage();
+                        xOut.Write(bEnter ? (byte)125 : (byte)126);
+                        xOut.Write(xView.xEntity.byPlayerNumberOnServer);
+                        _Network_SendMessage(xOut, xPlayer, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+                    }
+                }
+            }
+        }
+
+        #endregion
+
+        #region Player stats, cards, pets, revive
+
+        /// <summary>
+        /// Lasting stat bonuses per player (from food and the like), kept as one bonus block so they
+        /// go through the same stat rules as equipment.
+        /// </summary>
+        public Dictionary<PlayerView, EquipmentInfo> dxPermanentStatBonuses = new Dictionary<PlayerView, EquipmentInfo>();
+
+        public int _Player_GetCurrentPermanentStatBonus(PlayerView xView, EquipmentInfo.StatEnum enStat)
+        {
+            EquipmentInfo xBonus;
+            int iValue;
+            if (dxPermanentStatBonuses.TryGetValue(xView, out xBonus) && xBonus.deniStatChanges.TryGetValue(enStat, out iValue))
+            {
+                return iValue;
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Sets the player's lasting bonus to enStat to iValue, changing the stats by the difference.
+        /// </summary>
+        public void _Player_SetPermanentStatBonus(PlayerView xView, EquipmentInfo.StatEnum enStat, int iValue)
+        {
+            EquipmentInfo xBonus;
+            if (!dxPermanentStatBonuses.TryGetValue(xView, out xBonus))
+            {
+                xBonus = new EquipmentInfo();
+                dxPermanentStatBonuses[xView] = xBonus;
+            }
+            xView.xEntity.xBaseStats.RemoveEquipmentBonus(xBonus);
+            xBonus.deniStatChanges[enStat] = iValue;
+            xView.xEntity.xBaseStats.AddEquipmentBonus(xBonus);
+        }
+
+        /// <summary>
+        /// Puts the enemy's card in the player's album; the cards that raise a stat outright give
+        /// their bonus once.
+        /// </summary>
+        public void _Cards_AddCardBonusToPlayer(PlayerView xView, EnemyCodex.EnemyTypes enType)
+        {
+            if (!xView.xJournalInfo.henCardAlbum.Add(enType))
+            {
+                return;
+            }
+            EquipmentInfo xBonus = new EquipmentInfo();
+            if (enType == EnemyCodex.EnemyTypes.SeasonKnight_CardEntry)
+            {
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.ATK] = SpellVariable.GetInt(SpellVariable.Handle.Card_SeasonKnights_ATKBonus);
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.ASPD] = SpellVariable.GetInt(SpellVariable.Handle.Card_SeasonKnights_ASPDBonus);
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.DEF] = SpellVariable.GetInt(SpellVariable.Handle.Card_SeasonKnights_DEFBonus);
+            }
+            else if (enType == EnemyCodex.EnemyTypes.SeasonMage_CardEntry)
+            {
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.MATK] = SpellVariable.GetInt(SpellVariable.Handle.Card_SeasonMages_MATKBonus);
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.CSPD] = SpellVariable.GetInt(SpellVariable.Handle.Card_SeasonMages_CSPDBonus);
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.EP] = SpellVariable.GetInt(SpellVariable.Handle.Card_SeasonMages_EPBonus);
+            }
+            else if (enType == EnemyCodex.EnemyTypes.TimeTemple_Moss)
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.EP] = SpellVariable.GetInt(SpellVariable.Handle.Card_Moss_MaxEPBonus);
+            else if (enType == EnemyCodex.EnemyTypes.TimeTemple_Statue)
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.DEF] = SpellVariable.GetInt(SpellVariable.Handle.Card_Statue_DEFBonus);
+            else if (enType == EnemyCodex.EnemyTypes.GhostShip_Crabby)
+                xBonus.deniStatChanges[EquipmentInfo.StatEnum.DEF] = SpellVariable.GetInt(SpellVariable.Handle.Card_Crabby_DEFIncrease);
+            xView.xEntity.xBaseStats.AddEquipmentBonus(xBonus);
+        }
+
+        /// <summary>
+        /// The equipped pet following the player, or null.
+        /// </summary>
+        public NPC _Pet_FindPetInstanceOfOwner(PlayerView xView)
+        {
+            foreach (NPC xNPC in dixNPCList.Values)
+            {
+                Behaviours.PetAI xPetAI = xNPC.xBehaviour as Behaviours.PetAI;
+                if (xPetAI != null && xPetAI.bEquipped && xPetAI.xPlayerOwner == xView.xEntity)
+                    return xNPC;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The player's pet of the given type (equipped or not), or null.
+        /// </summary>
+        public NPC _Pet_FindPetInstanceOfTypeAndOwner(NPCCodex.NPCTypes enType, PlayerView xView)
+        {
+            foreach (NPC xNPC in dixNPCList.Values)
+            {
+                Behaviours.PetAI xPetAI = xNPC.xBehaviour as Behaviours.PetAI;
+                if (xPetAI != null && xNPC.enType == enType && xPetAI.xPlayerOwner == xView.xEntity)
+                    return xNPC;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The first NPC of the given type in the level, or null.
+        /// </summary>
+        public NPC _NPC_FindByType(NPCCodex.NPCTypes enType)
+        {
+            foreach (NPC xNPC in dixNPCList.Values)
+            {
+                if (xNPC.enType == enType)
+                    return xNPC;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Brings a fallen player back in the fight at half health, standing and with colliders
+        /// restored.
+        /// </summary>
+        public void _Player_CombatRevivePlayer(PlayerView xView)
+        {
+            if (!xView.xViewStats.bIsDead)
+            {
+                return;
+            }
+            xView.xViewStats.bIsDead = false;
+            xView.xEntity.xBaseStats.Revive(0.5f);
+            xView.xEntity.iDeathLoop = 0;
+            _Player_RefreshView(xView);
+            xView.xEntity.xRenderComponent.SwitchAnimation((ushort)xView.xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+        }
+
+        /// <summary>
+        /// The host revives the player and tells the clients who was revived by whom (message 56).
+        /// </summary>
+        public void __Player_CombatRevivePlayerServerLogic(PlayerView xRevived, PlayerView xReviver)
+        {
+            _Player_CombatRevivePlayer(xRevived);
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                foreach (PlayerView xPlayer in dixPlayers.Values)
+                {
+                    if (xPlayer != xLocalPlayer)
+                    {
+                        OutMessage xOut = _Network_CreateMessage();
+                        xOut.Write((byte)56);
+                        xOut.Write(xRevived.iConnectionIdentifier);
+                        xOut.Write(xReviver.iConnectionIdentifier);
+                        _Network_SendMessage(xOut, xPlayer, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Takes items from the player: from the local inventory directly, from a remote player's
+        /// through the host (message 81).
+        /// </summary>
+        public void _Item_Remove(ItemCodex.ItemTypes enType, PlayerView xView, ushort iAmount)
+        {
+            if (xView == xLocalPlayer)
+            {
+                xView.xInventory.RemoveItem(enType, iAmount);
+            }
+            else if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                OutMessage xOut = _Network_CreateMessage();
+                xOut.Write((byte)81);
+                xOut.Write((int)enType);
+                xOut.Write(iAmount);
+                _Network_SendMessage(xOut, xView, SequenceChannel.EquipmentChangesOrItemUse_3, NetDeliveryMethod.ReliableOrdered);
+            }
+        }
+
+        /// <summary>
+        /// A challenge timer where more time is better, adjusted by perks and difficulty.
+        /// </summary>
+        public int _RogueLike_CalculateChallengeTimeBasedOnPerks(int iTime)
+        {
+            return _RogueLike_CalculateChallengeTimeBasedOnPerks(iTime, false);
+        }
+
+        /// <summary>
+        /// The rock layouts of Pillar Mountain rooms (variants 0 to 3).
+        /// </summary>
+        public void _RogueLike_PillarMountainRocks(int iVariant)
+        {
+            _RogueLike_PillarMountainStartRoomRocks(iVariant);
+        }
+
+        #endregion
+
         #region Special conditions
 
         /// <summary>
@@ -352,6 +719,20 @@ namespace SoG
             xSprite.v2Offset = v2Origin;
             xSprite.bRegistered = true;
             xRenderComponent.lxChainRender.Add(xSprite);
+        }
+
+        /// <summary>
+        /// Shows the icon effect at v2IconPos while the local player stands in recArea (on collider
+        /// layer iLayer); standing in recSuperArea keeps it showing for a while.
+        /// </summary>
+        public ShowArbitraryIconTrigger _SpecialConditions_AddArbitraryIndicatorIcon(Vector2 v2IconPos, Rectangle recArea, SortedAnimated.SortedAnimatedEffects enIcon, int iLayer, Rectangle recSuperArea)
+        {
+            BoxCollider colArea = new BoxCollider(recArea);
+            colArea.ibitLayers = Utility.CreateIntMask(iLayer);
+            ShowArbitraryIconTrigger xTrig = new ShowArbitraryIconTrigger(v2IconPos, colArea, enIcon);
+            xTrig.AddSuperTriggerCollider(new BoxCollider(recSuperArea));
+            xLevelMaster.lxSceneTriggers.Add(xTrig);
+            return xTrig;
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Maps;
 using static SoG.PathFindingSystem;
 
 using Behaviours;

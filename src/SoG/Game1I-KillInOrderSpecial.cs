@@ -1221,10 +1221,10 @@ namespace SoG
                             --i;
                         else
                         {
-                            SlowSlime xSlime = Program.game._EntityMaster_AddDynamicEnvironment(ids++, DynamicEnvironmentCodex.ObjectTypes.SlowSlime, v2Spot) as SlowSlime;
+                            SlowSlime xSlowSlime = Program.game._EntityMaster_AddDynamicEnvironment(ids++, DynamicEnvironmentCodex.ObjectTypes.SlowSlime, v2Spot) as SlowSlime;
                             // The slow grows with difficulty: 0 gives 0.45, and 2 gives 0.45 -
                             // 0.10 = 0.35.
-                            xSlime.fMoveSpeedDebuff = 0.45f - 0.05f * CAS.DifficultySetting;
+                            xSlowSlime.fMoveSpeedDebuff = 0.45f - 0.05f * CAS.DifficultySetting;
                         }
                     }
 

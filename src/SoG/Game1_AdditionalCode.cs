@@ -12,11 +12,8 @@ using Color = Microsoft.Xna.Framework.Color;
 using Microsoft.Xna.Framework.Media;
 using Steamworks;
 using SteamworksWrapper;
-using Preferences;
 using System.Security.Principal;
 using Microsoft.Win32;
-using Scripting;
-using InGameTutorial;
 
 namespace SoG
 {

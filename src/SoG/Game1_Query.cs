@@ -106,7 +106,7 @@ namespace SoG
             else if (sCommand == "TakeLibraryBook")
             {
                 _Item_CreateItemGetWatcher(xLocalPlayer, ItemCodex.ItemTypes._KeyItem_DrBorisBook, 60, 0, true);
-                _Item_PickUp(ItemCodex.ItemTypes._KeyItem_DrBorisBook, CAS.LocalPlayer, 1, false);
+                _Item_PickUp(ItemCodex.ItemTypes._KeyItem_DrBorisBook, CAS.LocalPlayer, 1);
 
                 // Shrinking the colliders to a 1x1 box at the origin, together with hiding the
                 // second entity, takes the book spot out of play once the book has been taken.

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Bagmen;
 using Microsoft.Xna.Framework.Media;
 
-using GameMessage = System.Collections.Generic.Dictionary<SoG.Network.SyncCodex.Syncs, object>;
 
 namespace SoG 
 {
@@ -1271,14 +1270,14 @@ namespace SoG
                 // below, and the watcher needs both.
                 Enemy hpEnemy = eForst;
 
-                MiniBossHPRenderComponent _consider = new MiniBossHPRenderComponent(eForst, CAS.RegionContent, 211);
-                _consider.v2OffsetRenderPos = new Vector2(0f, -30f);
+                MiniBossHPRenderComponent _considerBar = new MiniBossHPRenderComponent(eForst, CAS.RegionContent, 211);
+                _considerBar.v2OffsetRenderPos = new Vector2(0f, -30f);
                 string _consider2 = CAS.GetLibraryText("Enemies", "Smashie_Name");
                 if (CAS.TranslationExists("Enemies", "Smashie_Name"))
                 {
-                    _consider.bNameOverrideTranslated = true;
+                    _considerBar.bNameOverrideTranslated = true;
                 }
-                _consider.sNameOverride = _consider2;
+                _considerBar.sNameOverride = _consider2;
 
                 eForst.lxLootTable.Add(new DropChance(100000, xGameSessionData.xRogueLikeSession.GetRandomNiceTreasure(), 1));
 
@@ -1595,10 +1594,10 @@ namespace SoG
                 xCamera.OverrideViewPort(new Vector2(320f, 180f));
 
                 DynamicEnvironment deOrb = this._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.SeasonChangeOrb, new Vector2(144, 218));
-                _seasonHydra.xLeftOrb = deOrb as Objects.SeasonChangeOrb;
+                _seasonHydra.xLeftOrb = deOrb as SeasonChangeOrb;
 
                 deOrb = this._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.SeasonChangeOrb, new Vector2(492, 218));
-                _seasonHydra.xRightOrb = deOrb as Objects.SeasonChangeOrb;
+                _seasonHydra.xRightOrb = deOrb as SeasonChangeOrb;
 
 
                 // All three hydras must die before the gates open.

@@ -39,7 +39,7 @@ namespace SoG
                 // Added only when the edge the players came through leads from a room whose
                 // RoomVarianceK flag differs from this one, meaning the players crossed between
                 // past and present.
-                Program.GetTheGame()._EntityMaster_AddWatcher(new SoG.Watchers.ZoningBetweenAgesInArcadeTaiMing(-0.003f, 0.06f), true);
+                Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.ZoningBetweenAgesInArcadeTaiMing(-0.003f, 0.06f), true);
             }
 
             // Every static collider registered after this gets layer 30 forced on. Each boss

@@ -151,7 +151,7 @@ namespace SoG
 
         public void _RogueLike_CreateTimeCrystalEffect()
         {
-            _EntityMaster_AddWatcher(new SoG.Watchers.TimeShiftCrystalEffect(), true);
+            _EntityMaster_AddWatcher(new Watchers.TimeShiftCrystalEffect(), true);
             xGameSessionData.xRogueLikeSession.bJustUsedTimeShiftCrystal = true;
             // Only the server broadcasts the crystal effect; clients just play it locally.
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)

@@ -49,7 +49,7 @@ namespace SoG
                     // on top. For example, a base layer of 1 combined with Top_Blocking gives 1 |
                     // Top_Blocking. The other furniture in this method uses the base layer
                     // unchanged, so this item is the only one here that carries the extra flag.
-                    env.xCollisionComponent.ChangeColliderLayer(Utility.AddIntFlag(__iColliderLayerInObjectLoad, (int)MovementCollider.Layer.Top_Blocking));
+                    env.xCollisionComponent.ChangeColliderLayer(Utility.AddIntFlag(__iColliderLayerInObjectLoad, (int)ColliderLayer.Top_Blocking));
 
                     // This is the second box of the same desk. Its size and offset differ from the
                     // first box, so together the two boxes form a shape that a single box cannot
@@ -61,7 +61,7 @@ namespace SoG
                     xCollisionMaster.RegisterStaticCollider(env.xCollisionComponent.xMovementCollider);
                     // The same layer flag is applied again because the call affects only the
                     // collider that is current, which is now the second box.
-                    env.xCollisionComponent.ChangeColliderLayer(Utility.AddIntFlag(__iColliderLayerInObjectLoad, (int)MovementCollider.Layer.Top_Blocking));
+                    env.xCollisionComponent.ChangeColliderLayer(Utility.AddIntFlag(__iColliderLayerInObjectLoad, (int)ColliderLayer.Top_Blocking));
 
                 }
             }

@@ -1,7 +1,7 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using SoG.Watchers;
+using Watchers;
 
 namespace SoG
 {

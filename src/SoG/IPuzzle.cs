@@ -35,6 +35,8 @@ namespace SoG
             RogueLikeBoxPuzzle02,
             RogueLikeBoxPuzzle03,
             RogueLikeBoxPuzzle04,
+            _SokobanPuzzle,
+            _TrainBoxPuzzle,
         }
         public PuzzleID enID;
 

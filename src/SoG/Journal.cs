@@ -12,7 +12,6 @@ using Steamworks;
 
 using SoG;
 
-using InGameMenu;
 using Quests;
 using static SoG.InGameMenu;
 

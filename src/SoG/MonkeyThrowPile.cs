@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using SoG;
 using Microsoft.Xna.Framework.Graphics;
-using SoGContent;
 
 namespace SoG
 {

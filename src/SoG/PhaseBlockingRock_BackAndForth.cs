@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 
-using _GELTypes;
-using CollisionEngine_V2;
 using Lidgren.Network;
 
 namespace SoG {

@@ -152,6 +152,8 @@ namespace SoG
         public enum BitMasks
         {
             BoxArea = int.MaxValue,
+            ICS_PLAYER = 1 << 2,
+            Thrown = 1 << (int)ColliderLayer.BlockAll,
         }
 
         public enum SpecialLayer : ushort

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
-using SharedRenaTypes;
 using Cue = Microsoft.Xna.Framework.Audio.Cue;
 
 namespace SoG {

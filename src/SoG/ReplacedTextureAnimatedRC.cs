@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 
-using CAS = SoG.ClientAreaState;
 using System.Collections.Generic;
 
 namespace SoG {

@@ -63,7 +63,7 @@ namespace SoG
 			// move it and run selection.
 			if (!bIsLocalPlayer)
 			{
-				Program.GetTheGame().xRenderMaster.UnregisterRenderComponenent(this.xTargetEffect.xRenderComponent, true);
+				Program.GetTheGame().xRenderMaster.UnregisterRenderComponenent(this.xTargetEffect.xRenderComponent);
 			}
 			this.xTargetEffect.xTransform = new TransformComponent(xOwnerView.xEntity.xTransform.v2Pos + Utility.AnimationDirectionToVector2(xOwnerView.xEntity.byAnimationDirection) * 20f);
 			this.xTargetEffect.xRenderComponent.xTransform = this.xTargetEffect.xTransform;
@@ -91,7 +91,7 @@ namespace SoG
 				colliderA.xLocalTransform.v2Pos += v2Direction * fProbeStep;
 			}
 			Vector2 v2Pos = colliderA.xLocalTransform.v2Pos;
-			this.xTargetEffect.xTransform.SetBoth(v2Pos, false);
+			this.xTargetEffect.xTransform.SetBoth(v2Pos);
 			TransformComponent mountTransform = new TransformComponent(this.xTargetEffect.xTransform.v2Pos);
 			// This collider has its own mount transform, so Update must copy the marker position
 			// into it every frame.
@@ -104,7 +104,7 @@ namespace SoG
 			this.colHeightMan = new SphereCollider(12f, new Vector2(0f, 0f), this.xTargetEffect.xTransform, 0f, this.xTargetEffect);
 			this.colHeightMan.ibitLayers = xOwnerView.xEntity.xCollisionComponent.ibitCurrentColliderLayer;
 			Program.GetTheGame().xCollisionMaster.RegisterHitboxCollider(this.colHeightMan, Collider.ColliderLayers.HeighDifferenceIntercept, false);
-			this.rcTroll = new StaticRenderComponent(RenderMaster.txNullTex, null, new Color(1f, 1f, 1f), false);
+			this.rcTroll = new StaticRenderComponent(RenderMaster.txNullTex, null);
 			this.rcTroll.xTransform = this.xTargetEffect.xTransform;
 			this.rcTroll.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 			this.rcTroll.bReSortHeight = true;
@@ -376,7 +376,7 @@ namespace SoG
 			Program.GetTheGame().xCollisionMaster.UnregisterCollider(this.colCheckCollider);
 			Program.GetTheGame().xCollisionMaster.UnregisterCollider(this.colHeightMan);
 			Program.GetTheGame().xCollisionMaster.UnregisterCollider(this.colCheckColliderAdjusted);
-			Program.GetTheGame().xRenderMaster.UnregisterRenderComponenent(this.rcTroll, true);
+			Program.GetTheGame().xRenderMaster.UnregisterRenderComponenent(this.rcTroll);
 			if (this.rcDelegate != null)
 			{
 				this.rcDelegate.Unregister();

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
-using SGrain;
 
 using Microsoft.Xna.Framework.Audio;
 using System.Collections.Generic;

@@ -193,7 +193,7 @@ namespace SoG
 
             // In standard mode, music and level assets for these two destinations are preloaded so
             // the zone switch is quicker.
-            if (Program.game.xStateMaster.enGameMode == StateMaster.GameMode.Standard)
+            if (Program.game.xStateMaster.enGameMode == StateMaster.GameModes.Story)
             {
                 if (enZone == Level.ZoneEnum.FirstPillarMountainTop)
                 {

@@ -211,6 +211,10 @@ namespace SoG
 			#endregion
 		}
 
+		public void Render(SpriteBatch spriteBatch, Vector2 p_v2Position, float p_fAlpha, TextAlignment p_enAlignment)
+		{
+			this.Render(spriteBatch, p_v2Position, p_fAlpha, p_enAlignment, 1f);
+		}
 		public void Render(SpriteBatch spriteBatch, Vector2 p_v2Position, float p_fAlpha, TextAlignment p_enAlignment, float p_fScale)
 		{
 			this.Render(spriteBatch, p_v2Position, p_fAlpha, p_enAlignment, p_fScale, Color.White, false);

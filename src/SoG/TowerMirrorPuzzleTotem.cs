@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Bagmen;
-using CoDE.Networking;
 using Lidgren.Network;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
@@ -119,7 +118,7 @@ namespace SoG
         /// </summary>
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
-            Entity xOwner = xAtPhase.xOwner.GetTrueOwner();
+            IEntity xOwner = xAtPhase.xOwner.GetTrueOwner();
             {
                 // 24 frames of cooldown after a counted hit make a multi-hit attack count once.
                 if (iHitCooldown > 0)

@@ -3,7 +3,6 @@ namespace SoG
 #region using
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using SubroutineStructs;
 
 #endregion
 public class Unique_ArrowShieldSouthField : DynamicEnvironment

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
-using CAS = Cooldown.Character_Action_System;
 
 namespace SoG
 {

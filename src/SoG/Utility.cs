@@ -71,7 +71,7 @@ namespace SoG
             return Vector2.Normalize(v2);
         }
 
-        public static Vector2 Vector2_ToInts(Vector2 v2)
+        public static Vector2 Vector2_ToInts(this Vector2 v2)
         {
             return new Vector2((int)v2.X, (int)v2.Y);
         }
@@ -81,9 +81,14 @@ namespace SoG
             return new Vector2(p.X, p.Y);
         }
 
-        public static Vector2 PointToVector2(Texture2D tx)
+        public static Vector2 PointToVector2(this Texture2D tx)
         {
             return PointToVector2(tx.Bounds.Center);
+        }
+
+        public static Vector2 PointToVector2(this DerivedTexture tx)
+        {
+            return PointToVector2((Texture2D)tx);
         }
 
         public static Point Vector2ToPoint(Vector2 v2)

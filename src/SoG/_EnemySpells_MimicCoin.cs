@@ -230,7 +230,7 @@ namespace SoG
 			if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
 				return;
 
-			this.xTransform.DoPush();
+			this.xTransform.DoPush(1f);
 		}
 		public override void OnAttackHit(AttackCollisionData xAtColData, BaseStats xBaseStats)
 		{

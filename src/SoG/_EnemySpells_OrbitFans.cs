@@ -260,7 +260,7 @@ namespace SoG
             if (enNetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 return;
 
-            xTransform.DoPush();
+            xTransform.DoPush(1f);
         }
 
         public override void OnAttackHit(AttackCollisionData xAtColData, BaseStats xBaseStats)

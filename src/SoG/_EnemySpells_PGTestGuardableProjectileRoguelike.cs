@@ -79,7 +79,7 @@ namespace SoG
                 }
             }
 
-            xTransform.DoPush();
+            xTransform.DoPush(1f);
         }
 
         public override void OnAttackHit(AttackCollisionData xAtColData, BaseStats xBaseStats)

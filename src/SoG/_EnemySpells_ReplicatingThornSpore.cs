@@ -159,7 +159,7 @@ namespace SoG
                 if (rcShadow == null)
                 {
                     rcShadow = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Tai Ming/Moss/Attack/Spore/Shadow"), this.xTransform);
-                    Program.game.xRenderMaster.RegisterShadowLayer(rcShadow, (int)RenderMaster.ShadowRenderLayer.NPC);
+                    Program.game.xRenderMaster.RegisterShadowLayer(rcShadow, 60);
                 }
 
                 this.xTransform.v2Pos += v2DirSpeed;

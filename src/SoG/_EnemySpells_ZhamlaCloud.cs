@@ -113,7 +113,7 @@ namespace SoG
                     xBeamEffect.xRenderComponent.fVirtualHeight = -1;
 
                     Program.game._EntityMaster_AddWatcher(new Watchers.WhiteFadeInWatcher(xBeamEffect.xRenderComponent, 12), true);
-                    Program.game._EntityMaster_AddWatcher(new Watchers.ScaleInRenderComponent(xBeamEffect.xRenderComponent, 12, 0, DimensionToScale: Watchers.ScaleInRenderComponent.DimensionToScale.OnlyHorizontal), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.ScaleInRenderComponent(xBeamEffect.xRenderComponent, 12, 0, enToScale: Watchers.ScaleInRenderComponent.DimensionToScale.OnlyHorizontal), true);
                 }
                 iTimeUntilNextFunFun -= 1;
                 // Holes are dropped every 8 frames, but only after frame 40 and before iDestroyAt
@@ -136,7 +136,7 @@ namespace SoG
                             if (xBeamEffect != null)
                             {
                                 Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xBeamEffect.xRenderComponent, 30, 10, xBeamEffect), true);
-                                Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xBeamEffect.xRenderComponent, 30), true);
+                                Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xBeamEffect.xRenderComponent, 30, 1), true);
                                 xBeamEffect = null;
                             }
                             // Only the server moves on to the attack and sends the position. A
@@ -411,7 +411,7 @@ namespace SoG
                         // A shorter fade than the server's 30 frames, because the client is
                         // already behind by its network delay.
                         Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xBeamEffect.xRenderComponent, 8, xBeamEffect), true);
-                        Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xBeamEffect.xRenderComponent, 8), true);
+                        Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xBeamEffect.xRenderComponent, 8, 1), true);
                         xBeamEffect = null;
                     }
                 }
@@ -547,7 +547,7 @@ namespace SoG
             if (xBeamEffect != null)
             {
                 Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xBeamEffect.xRenderComponent, 30, 10, xBeamEffect), true);
-                Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xBeamEffect.xRenderComponent, 30), true);
+                Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xBeamEffect.xRenderComponent, 30, 1), true);
                 xBeamEffect = null;
             }
             // Destruction comes at most 90 frames after Kill. A later exist time is left as it is.

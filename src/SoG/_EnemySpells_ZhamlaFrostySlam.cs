@@ -222,7 +222,7 @@ namespace SoG
 		public override void UpdatePosition()
 		{
 			if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
-				xTransform.DoPush();
+				xTransform.DoPush(1f);
 		}
 
 		public void CreateThrowIndicatorEffect(Vector2 v2Origin, Vector2 v2Dir)

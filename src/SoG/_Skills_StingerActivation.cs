@@ -77,7 +77,7 @@ namespace SoG
             // a pair.
             if (enSwitchToWeapon != ItemCodex.ItemTypes.Null)
             {
-                Program.GetTheGame()._Item_Equipped(enSwitchToWeapon, xOwnerView, bQuietChange: false);
+                Program.GetTheGame()._Item_Equipped(enSwitchToWeapon, xOwnerView, false);
             }
             _Spells_StingerInstance xStinger = (_Spells_StingerInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_OneHanded_StingerInstance, xOwnerView.xEntity, Vector2.Zero, false, new float[0]);
             xStinger.xPlayer = xOwnerView;
@@ -94,7 +94,7 @@ namespace SoG
             xStats.fDamageModifier *= 1.5f;
             if (enSwitchToWeapon != ItemCodex.ItemTypes.Null)
             {
-                Program.GetTheGame()._Item_Equipped(enTrueWeapon, xOwnerView, bQuietChange: false);
+                Program.GetTheGame()._Item_Equipped(enTrueWeapon, xOwnerView, false);
             }
         }
     }

@@ -553,7 +553,7 @@ namespace SoG
                 }
             }
 
-            xTransform.DoPush();
+            xTransform.DoPush(1f);
         }
 
         /// <summary>

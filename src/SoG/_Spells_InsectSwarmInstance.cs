@@ -729,7 +729,7 @@ namespace SoG {
                 }
             }
 
-            xTransform.DoPush();
+            xTransform.DoPush(1f);
         }
         #endregion
         public override void OnAttackHit(AttackCollisionData xAtColData, BaseStats xBaseStats) {

@@ -1,0 +1,173 @@
+using System;
+using System.Reflection;
+using System.Text.RegularExpressions;
+
+namespace SoG
+{
+    public partial class Game1 : Microsoft.Xna.Framework.Game
+    {
+        /// <summary>
+        /// A game session starts (single player, or the host entering the lobby and starting): the
+        /// host's own player joins dixPlayers under its connection ID and gets its colliders.
+        /// </summary>
+        public void _State_OnNewSession()
+        {
+            if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client && !dixPlayers.ContainsKey(xLocalPlayer.iConnectionIdentifier))
+            {
+                _EntityMaster_AddPlayerView(xLocalPlayer.iConnectionIdentifier, xLocalPlayer);
+                _Player_RefreshView(xLocalPlayer);
+            }
+        }
+
+        /// <summary>
+        /// Gives a player its render component (made once, following the entity's transform) and
+        /// builds its animations from its current looks and gear, then faces it the way it looks.
+        /// </summary>
+        public void _Player_InitPlayerView(PlayerView xView)
+        {
+            PlayerEntity xEntity = xView.xEntity;
+            if (xEntity.xRenderComponent == null)
+                xEntity.xRenderComponent = new PlayerRenderComponent(xEntity);
+            xEntity.xRenderComponent.xTransform = xEntity.xTransform;
+            _Animations_InitPlayerRendercomponent(xView, xEntity.xRenderComponent);
+            xEntity.xRenderComponent.SwitchAnimation((ushort)xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+            if (!xRenderMaster.CheckForRendercomponent(xEntity.xRenderComponent, RenderMaster.SubRenderLayer.Sorted))
+                xRenderMaster.RegisterSortedRenderComponent(xEntity.xRenderComponent);
+        }
+
+        /// <summary>
+        /// Picks the player's stance from its movement input: idle (0-3) or walking (4-7) in the
+        /// facing direction, and with a raised shield holding (20-23) or walking (28-31). Other
+        /// animations (attacks, casts, hits...) run to their end untouched.
+        /// </summary>
+        public void _IngameInput_AnimationHandling(PlayerView xView)
+        {
+            PlayerEntity xEntity = xView.xEntity;
+            InputComponent xIn = xEntity.xInput;
+            bool bMoving = xIn.bMoveUp || xIn.bMoveRight || xIn.bMoveDown || xIn.bMoveLeft;
+            if (bMoving && !xIn.bLockStrafe && !xIn.IsDirectionPressed(xEntity.byAnimationDirection))
+                xEntity.byAnimationDirection = xIn.byLastDirectionPressed;
+
+            ushort iActive = xEntity.xRenderComponent.iActiveAnimation;
+            ushort iBase;
+            if (iActive < 8)
+                iBase = (ushort)(bMoving ? 4 : 0);
+            else if (Utility.IsWithinRange(iActive, 20, 23) || Utility.IsWithinRange(iActive, 28, 31))
+                iBase = (ushort)(bMoving ? 28 : 20);
+            else
+                return;
+            xEntity.xRenderComponent.SwitchAnimation((ushort)(iBase + xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+        }
+
+        /// <summary>
+        /// Replaces button tags such as "[R1BUTTON]" or "[ACTIONBUTTON]" (a button of
+        /// LocalInputHelper, upper case, without a trailing "Button", then "BUTTON") with the key
+        /// it is bound to, or with the gamepad button when a gamepad is used.
+        /// </summary>
+        public string String_ParseButtons(string sText)
+        {
+            if (sText.IndexOf('[') < 0)
+                return sText;
+            foreach (FieldInfo xField in typeof(LocalInputHelper).GetFields(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (xField.FieldType != typeof(GameButton))
+                    continue;
+                string sName = xField.Name.EndsWith("Button") && xField.Name != "Button" ? xField.Name.Substring(0, xField.Name.Length - 6) : xField.Name;
+                string sTag = "[" + sName.ToUpperInvariant() + "BUTTON]";
+                if (!sText.Contains(sTag))
+                    continue;
+                GameButton xButton = (GameButton)xField.GetValue(xInput_Game);
+                string sBound = xInput_Game.enControlMode == LocalInputHelper.ControlMode.Gamepad360 ? xButton.Button.ToString() : xButton.ToString();
+                sText = sText.Replace(sTag, sBound);
+            }
+            return sText;
+        }
+
+        static readonly Regex regexLibraryString = new Regex(@"\{lib=([^:}]+):([^}]+)\}");
+
+        /// <summary>
+        /// Replaces each "{lib=Category:ID}" with that text of the text library (itself parsed the
+        /// same way).
+        /// </summary>
+        public string String_ParseLibraryStrings(string sText)
+        {
+            if (sText.IndexOf("{lib=", StringComparison.Ordinal) < 0)
+                return sText;
+            return regexLibraryString.Replace(sText, xMatch => MiscTextLibrary_GetText(xMatch.Groups[1].Value, xMatch.Groups[2].Value));
+        }
+
+        /// <summary>
+        /// Pet messages (type 91, the type byte already read), then a sub-type byte. From a client
+        /// to the host: 1 = its pet's new skin (byte); 2 = its new pet (int type, then PetInfo);
+        /// 7 = pet hidden or shown (bool), passed on to the others as 7 = player ID (long) and bool.
+        /// From the host: 2 = skin (byte) of the local player's pet of the type (int) that follows;
+        /// 7 = player ID (long) and hidden (bool).
+        /// </summary>
+        public void _Pet_ParsePetMessage(InMessage msg)
+        {
+            byte bySubType = msg.ReadByte();
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                PlayerView xView = dixPlayers[msg.iConnectionIdentifier];
+                if (bySubType == 1)
+                {
+                    byte bySkin = msg.ReadByte();
+                    xView.xEquipment.xActivePet.bySkin = bySkin;
+                    _Pet_ReSkin(_Pet_FindPetInstanceOfOwner(xView), bySkin);
+                }
+                else if (bySubType == 2)
+                {
+                    PetInfo xPet = new PetInfo(xView);
+                    xPet.enNPCType = (NPCCodex.NPCTypes)msg.ReadInt32();
+                    xPet.ReadFrom(msg);
+                    xView.xEquipment.xActivePet = xPet;
+                    _Pet_InstantiatePlayerPet(xView);
+                }
+                else if (bySubType == 7)
+                {
+                    bool bHide = msg.ReadBoolean();
+                    xView.xEquipment.bHidePet = bHide;
+                    foreach (PlayerView xOther in dixPlayers.Values)
+                    {
+                        if (xOther == xView || xOther == xLocalPlayer)
+                            continue;
+                        OutMessage om = _Network_CreateMessage();
+                        om.Write(NetworkMessage.MessageTypes.PlayerPetActions);
+                        om.Write((byte)7);
+                        om.Write(xView.iConnectionIdentifier);
+                        om.Write(bHide);
+                        _Network_SendMessage(om, xOther);
+                    }
+                }
+            }
+            else
+            {
+                if (bySubType == 2)
+                {
+                    byte bySkin = msg.ReadByte();
+                    NPCCodex.NPCTypes enType = (NPCCodex.NPCTypes)msg.ReadInt32();
+                    if (xLocalPlayer.xEquipment.xActivePet != null && xLocalPlayer.xEquipment.xActivePet.enNPCType == enType)
+                        xLocalPlayer.xEquipment.xActivePet.bySkin = bySkin;
+                    _Pet_ReSkin(_Pet_FindPetInstanceOfTypeAndOwner(enType, xLocalPlayer), bySkin);
+                }
+                else if (bySubType == 7)
+                {
+                    long iID = msg.ReadInt64();
+                    bool bHide = msg.ReadBoolean();
+                    if (dixPlayers.ContainsKey(iID))
+                        dixPlayers[iID].xEquipment.bHidePet = bHide;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A client's message 5: everything the host sent on joining has arrived; its load counts
+        /// as done for the host's zoning.
+        /// </summary>
+        public void _Network_OnClientAllSynched(InMessage msg)
+        {
+            xNetworkInfo.sMessage = "Client synched!";
+            xLevelMaster.xZoningHelper.ReportLoadInPlayer(msg.iConnectionIdentifier, 100);
+        }
+    }
+}
