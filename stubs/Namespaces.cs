@@ -17,6 +17,8 @@ namespace Storage { }
 namespace XnaGame { }
 namespace XnaGame.ParticleEffects { }
 namespace SubroutinesSpace { }
+namespace Network { }
+namespace CURRENTSTUFFTOTESTTHISWITH { }
 
 namespace SoG.Abilities { }
 namespace SoG.Ambience { }

@@ -649,7 +649,7 @@ namespace Bagmen
                     Dictionary<ushort, Animation> dixAnim = new Dictionary<ushort, Animation>();
                     //Start animation
                     dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/FireFloor/Fire"), new Vector2(6, 22), 4, 5, 12, 24, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
-                    dixAnim[0].lxInstruction = new AnimationInstruction[] { new AnimationInstruction() { xCriteria = new AnimInsCriteria() { crit = AnimInsCriteria.Criteria.TriggerAtEnd }, xEvent = new AnimInsEvent() { evn = AnimInsEvent.EventType.PlayAnimation, afParams = new float[] { 1 } } } };
+                    dixAnim[0].lxAnimationInstructions = new List<AnimationInstruction> { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)) };
                     //Loop animation
                     dixAnim[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/FireFloor/Fire"), new Vector2(6, 22), 4, 2, 12, 24, 60, 0, 20, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
 
@@ -708,7 +708,7 @@ namespace Bagmen
                 Dictionary<ushort, Animation> dixAnim = new Dictionary<ushort, Animation>();
                 //Start animation
                 dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/FireFloor/Fire"), new Vector2(6, 22), 4, 4, 12, 24, 84, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
-                dixAnim[0].lxInstruction = new AnimationInstruction[] { new AnimationInstruction() { xCriteria = new AnimInsCriteria() { crit = AnimInsCriteria.Criteria.TriggerAtEnd }, xEvent = new AnimInsEvent() { evn = AnimInsEvent.EventType.PlayAnimation, afParams = new float[] { 1 } } } };
+                dixAnim[0].lxAnimationInstructions = new List<AnimationInstruction> { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)) };
                 //Loop animation
                 dixAnim[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/FireFloor/Fire"), new Vector2(6, 22), 4, 2, 12, 24, 132, 0, 20, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
                 //Stop loop animation
@@ -934,14 +934,14 @@ namespace Bagmen
                     Vector2 v2Po = new Vector2(recLimits.Left + (iX * (recLimits.Width / 5)) + CAS.RandomInVisual.Next(recLimits.Width / 6), recLimits.Top + (iY * (recLimits.Height / 5)) + CAS.RandomInVisual.Next(recLimits.Height / 6));
                     if (i % 2 == 1)
                     {
-                        xAn = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpin"), new Vector2(10, 46), 4, 1, 16, 20, 49, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction() { xCriteria = new AnimInsCriteria() { crit = AnimInsCriteria.Criteria.TriggerAtFrameX, afParams = new float[] { 14 } }, xEvent = new AnimInsEvent() { evn = AnimInsEvent.EventType.Effect_SmallPoof } } });
+                        xAn = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpin"), new Vector2(10, 46), 4, 1, 16, 20, 49, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.Effect_SmallPoof)) });
                         xDebris = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Po, xAn, Utility.Normalize(v2Po - Utility.PointToVector2(recLimits.Center)), 100000, 0, new Vector2(0.98f, 0.98f))) as SortedAnimated;
                         xDebris.bDestroyAtEnd = false;
                         this.lxStuffOnTable.Add(xDebris);
                     }
                     else
                     {
-                        xAn = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpinSmall"), new Vector2(6, 32), 4, 1, 15, 12, 35, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction() { xCriteria = new AnimInsCriteria() { crit = AnimInsCriteria.Criteria.TriggerAtFrameX, afParams = new float[] { 14 } }, xEvent = new AnimInsEvent() { evn = AnimInsEvent.EventType.Effect_SmallPoof } } });
+                        xAn = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpinSmall"), new Vector2(6, 32), 4, 1, 15, 12, 35, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.Effect_SmallPoof)) });
                         xDebris = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Po, xAn, Utility.Normalize(v2Po - Utility.PointToVector2(recLimits.Center)), 100000, 0, new Vector2(0.98f, 0.98f))) as SortedAnimated;
                         xDebris.bDestroyAtEnd = false;
                         this.lxStuffOnTable.Add(xDebris);

@@ -179,7 +179,7 @@ namespace Bagmen
 
             // Keyboard shows the key name as text; other control modes show the gamepad button
             // icon.
-            if (Program.game.xInput_Menu.enControlMode == Input.ControlMode.KeyboardMouse)
+            if (Program.game.xInput_Menu.enControlMode == LocalInputHelper.ControlMode.Keyboard)
                 RenderHelpButtonText(spriteBatch, GetKeyString(xButton), v2ButtonTopLeft);
             else
             {

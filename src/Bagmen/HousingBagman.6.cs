@@ -240,13 +240,13 @@ namespace Bagmen
                 // On the server, the guard is added and a message is sent with player number 0. A
                 // client sends its own player number instead.
                 SoG.Program.game.xNetworkInfo.xServerHelper.lsTemporaryConnectGuards.Add("housegui");
-                var msg = SoG.Program.game._Network_CreateMessage((byte)SoG.NetworkMessageType.AssistantMessage, true);
-                msg.Write((byte)AssistantBagman.AMessageContent.HousingState);
+                var msg = SoG.Program.game._Network_CreateMessage(SoG.NetworkMessageType.MiscellaneousObjectiveMessage, true);
+                msg.Write((byte)SoG.MiscObjectiveMessageType.HousesGUIAction);
                 msg.Write((byte)0);
                 SoG.Program.game._Network_SendMessage(msg, SoG.SequenceChannel.RandomAndUncommon_12, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             } else if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Client) {
-                var msg = SoG.Program.game._Network_CreateMessage((byte)SoG.NetworkMessageType.AssistantMessage, true);
-                msg.Write((byte)AssistantBagman.AMessageContent.HousingState);
+                var msg = SoG.Program.game._Network_CreateMessage(SoG.NetworkMessageType.MiscellaneousObjectiveMessage, true);
+                msg.Write((byte)SoG.MiscObjectiveMessageType.HousesGUIAction);
                 msg.Write((byte)SoG.CAS.LocalPlayer.xEntity.byPlayerNumberOnServer);
                 SoG.Program.game._Network_SendMessage(msg, SoG.SequenceChannel.RandomAndUncommon_12, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             }

@@ -3050,14 +3050,14 @@ namespace Bagmen
                             SpriteFont font2 = FontManager.Bold8Spacing1;
                             if (CAS.TranslationExists("Menus", "Housing_Options_ClearConfirm"))
                             {
-                                font3 = FontManager.GetFontByCategory("InMenuDescription");
+                                font3 = FontManager.GetFontByCategory("InMenuDescription", FontManager.FontType.Reg7);
                             }
                             if (CAS.TranslationExists("Menus", "MainMenu_Options_Yes"))
                             {
-                                font2 = FontManager.GetFontByCategory("SmallTitle");
+                                font2 = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
                             }
                             Program.game.xSoundSystem.PlayInterfaceCue("Menu_Changed");
-                            xWarningPopup = new GenericNoticeRenderComponent(BoxType.PopupNotice, new Vector2(540, 254), 190, font3, sWarningMessage, font2, 1,
+                            xWarningPopup = new GenericNoticeRenderComponent(BoxType.A, new Vector2(540, 254), 190, font3, sWarningMessage, font2, 1,
                                         CAS.GetLibraryText("Menus", "MainMenu_Options_Yes"),
                                         CAS.GetLibraryText("Menus", "MainMenu_Options_No"));
                             xWarningPopup.txTopTexture = GUI.txWarningNotice;
@@ -3113,15 +3113,15 @@ namespace Bagmen
                                 SpriteFont font2 = FontManager.Bold8Spacing1;
                                 if (CAS.TranslationExists("Menus", "Housing_Options_DeleteConfirm"))
                                 {
-                                    font3 = FontManager.GetFontByCategory("InMenuDescription");
+                                    font3 = FontManager.GetFontByCategory("InMenuDescription", FontManager.FontType.Reg7);
                                 }
                                 sWarningMessage = sWarningMessage.Replace("[LUMBER]", iDeleteLumberRefund.ToString());
                                 if (CAS.TranslationExists("Menus", "MainMenu_Options_Yes"))
                                 {
-                                    font2 = FontManager.GetFontByCategory("SmallTitle");
+                                    font2 = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
                                 }
                                 Program.game.xSoundSystem.PlayInterfaceCue("Menu_Changed");
-                                xWarningPopup = new GenericNoticeRenderComponent(BoxType.PopupNotice, new Vector2(540, 254), 190, font3, sWarningMessage, font2, 1,
+                                xWarningPopup = new GenericNoticeRenderComponent(BoxType.A, new Vector2(540, 254), 190, font3, sWarningMessage, font2, 1,
                                            CAS.GetLibraryText("Menus", "MainMenu_Options_Yes"),
                                            CAS.GetLibraryText("Menus", "MainMenu_Options_No"));
                                 xWarningPopup.txTopTexture = GUI.txWarningNotice;

@@ -278,7 +278,7 @@ namespace Bagmen
 
                     // In normal mode, the gate opens and flag 250 is set; in any other mode, only
                     // the host reports the win to the roguelike challenge if one exists.
-                    if (SoG.CAS.GameMode == GameModeConfig.GameModeEnum.Normal)
+                    if (SoG.CAS.GameMode == StateMaster.GameModes.Story)
                     {
                         Program.game._EntityMaster_AddWatcher(
                             new Watchers.MoveCameraToPlayer_UsingOffset(1), true);

@@ -284,7 +284,7 @@ namespace Bagmen
                 this.xAutumnFae.xOwner.xBaseStats = this.xSummerFae.xOwner.xBaseStats;
 
                 //Give the autumn fae a shared HP bar before entering battle
-                (xAutumnFae.xOwner as SoG.Boss).xHPRenderComponent = new SoG.MiniBossHPRenderComponent(xAutumnFae.xOwner, SoG.CAS.RegionContent, SoG.UISortedAnimated.UIElements.MiniBossHPBar);
+                (xAutumnFae.xOwner as SoG.Boss).xHPRenderComponent = new SoG.MiniBossHPRenderComponent(xAutumnFae.xOwner, SoG.CAS.RegionContent, 211);
                 ((xAutumnFae.xOwner as SoG.Boss).xHPRenderComponent as SoG.MiniBossHPRenderComponent).sNameOverride = SoG.CAS.GetLibraryText("Enemies", "ElderFaes_Name");
                 ((xAutumnFae.xOwner as SoG.Boss).xHPRenderComponent as SoG.MiniBossHPRenderComponent).bNameOverrideTranslated = SoG.CAS.TranslationExists("Enemies", "ElderFaes_Name");
                 (xAutumnFae.xOwner as SoG.Boss).EnterBattle();

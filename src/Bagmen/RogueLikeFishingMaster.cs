@@ -296,7 +296,7 @@ namespace Bagmen
                     // it from the message below.
                     Program.game._EntityMaster_AddWatcher(new Watchers.NewFishInAquariumWatcher(xPlate.enCurrentFish), true);
 
-                    if (CAS.NetworkRole != Role.NotOnline)
+                    if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         // The message fields are written in a fixed order: command byte, a byte,
                         // player number, then the fish as an int. Readers must use the same order.

@@ -578,7 +578,7 @@ namespace Bagmen
 
             // The scripted walk only advances in the normal playing state. This pauses it during
             // menus and cutscenes, including the mid and end puzzle cutscenes it starts itself.
-            if (Program.game.xStateMaster.enPlayingState == StateMaster.PlayingState.Normal)
+            if (Program.game.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing)
             {
                 PuzzleUpdate();
             }

@@ -48,13 +48,13 @@ namespace Behaviours
 			{
 				iSpellCastEffectCounter = 1;
 				Dictionary<ushort, Animation> dictionary = new Dictionary<ushort, Animation>();
-				dictionary[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Gauntlet/SpellcastEffect/Triangle"), new Vector2(29f, 54f), 4, 9, 58, 58, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, anchored: false, loadAsBackup: false);
+				dictionary[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Gauntlet/SpellcastEffect/Triangle"), new Vector2(29f, 54f), 4, 9, 58, 58, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 				((SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary))).xRenderComponent.fVirtualHeight = 15f;
 			}
 			else
 			{
 				Dictionary<ushort, Animation> dictionary2 = new Dictionary<ushort, Animation>();
-				dictionary2[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Gauntlet/SpellcastEffect/Circle"), new Vector2(29f, 54f), 4, 8, 58, 58, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, anchored: false, loadAsBackup: false);
+				dictionary2[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Gauntlet/SpellcastEffect/Circle"), new Vector2(29f, 54f), 4, 8, 58, 58, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 				((SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary2))).xRenderComponent.fVirtualHeight = -7f;
 			}
 		}
@@ -336,7 +336,7 @@ namespace Behaviours
 			// start velocity, after-aim velocity. The reader must use the same order.
 			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
 			{
-				OutMessage outMessage = CreateMessage(reliably: false);
+				OutMessage outMessage = CreateMessage(false);
 				outMessage.Write((byte)2);
 				outMessage.Write(xTarget.xEntity.byPlayerNumberOnServer);
 				outMessage.Write(iID);

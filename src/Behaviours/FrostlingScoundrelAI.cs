@@ -8,6 +8,14 @@ namespace Behaviours
     public class FrostlingScoundrelAI : EnemyBehaviour
     {
         /// <summary>
+        /// Instructions sent to clients; 2 is the frostlings' death instruction.
+        /// </summary>
+        public enum InstructionID : byte
+        {
+            SimpleDeath2x1 = 2,
+        }
+
+        /// <summary>
         /// Animation ids of the frostling attendants.
         /// </summary>
         public static class Attendant

@@ -227,7 +227,7 @@ namespace Behaviours
                 // In rogue-like boss rooms small flowers get half max HP. HP is reset to the new
                 // maximum so they do not spawn overhealed.
                 if (CAS.GameMode == StateMaster.GameModes.RogueLike)
-                    if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enBossEncounter != RogueLikeSessionData.LevelSubset.BossEncounters.None)
+                    if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enBossEncounter != RogueLikeMode.Room.BossEncounters.None)
                     {
                         xOwner.xBaseStats.fMaxHPMultiplier = 0.5f;
                         xOwner.xBaseStats.iHP = xOwner.xBaseStats.iMaxHP;

@@ -158,7 +158,7 @@ namespace CutsceneEvents
             // layer change from one event to the next.
             t_jd.SetInfo(Rectangle.Empty, ibitColliderLayer, fVirtualHeightDifference, fTargetY, 2);
 
-            p_e.xRenderComponent.SwitchAnimation((ushort)PlayerAnimCodex.PlayerAnims.Jump, Animation.CancelOptions.IgnoreIfPlaying);
+            p_e.xRenderComponent.SwitchAnimation(85, Animation.CancelOptions.IgnoreIfPlaying);
             p_e.xJumpDown = t_jd;
             // The player is locked and its input cleared, so the jump plays without control
             // carrying over from before the cutscene.

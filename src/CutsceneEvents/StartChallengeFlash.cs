@@ -19,35 +19,35 @@ namespace CutsceneEvents
 
             // Each check is an inclusive range of the challenge enum, so this relies on the order
             // of its values; a new variant must lie between the bounds of its group.
-            if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.CG_Level1_Merchant_RideTheChickens &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.CG_Level1_Merchant_RideTheChickens_SoWhatDoesTheSignSay)
+            if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.WhiteRabby &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.LastChickenChase)
                 sOutcome = "ArcadeModeChallenge_HerdTheChickens";
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.CG_Level2_SolveThePuzzle_SwitchPuzzle &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.CG_Level2_SolveThePuzzle_SwitchPuzzle_Version3)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.BlockPuzzle01 &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.BlockPuzzle03)
                 sOutcome = "ArcadeModeChallenge_SolveThePuzzle";
 
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.MasterBrian_Midgaard_One &&
-                 Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.MasterBrian_Midgaard_One)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.None &&
+                 Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.None)
                 sOutcome = "ArcadeModeChallenge_DefeatTheEnemy";
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.MasterBrian_Midgaard_Four &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.MasterBrian_Midgaard_Five)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.BoarDodging01 &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.LastSurvival)
                 sOutcome = "ArcadeModeChallenge_DontGetHit";
 
 
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.SOVCrate_1 &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.SOVCrate_1_With_Break)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.KillInOrderPillar01 &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.LastKillInOrder)
                 sOutcome = "ArcadeModeChallenge_KillInOrder";
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.SOVChallenge_PerfectGuard &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.SOVChallenge_PerfectGuard_With_Break)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.PerfectGuardFlying01 &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.LastPerfectGuard)
                 sOutcome = "ArcadeModeChallenge_PerfectGuardProjectiles";
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.SOVMushroom_Attack &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.SOVMushroom_Attack_Break)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.REMOVEDDestroyRock01_DestroyRock &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.LastDestroyRock)
                 sOutcome = "Destroy The Rock!";
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.SOVChest_Challenge &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.SOVChest_Challenge_Break)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.MtBloomOpenChest01_SpinBarrels &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.LastOpenChest)
                 sOutcome = "ArcadeModeChallenge_OpenTheChest";
-            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= CRDBrian_NEW.ChallengeEncounter.SOVBarreled_Kill &&
-                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= CRDBrian_NEW.ChallengeEncounter.SOVBarreled_Kill_Break)
+            else if (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter >= RogueLikeMode.Room.ChallengeRooms.TaiMingKillAtSameTime01_Statues &&
+                Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter <= RogueLikeMode.Room.ChallengeRooms.LastKillAtSameTime)
                 sOutcome = "ArcadeModeChallenge_KillAtSameTime";
 
             xFlash = new Watchers.RogueLikeChallengeTitleWatcher(sOutcome);

@@ -172,6 +172,15 @@ namespace SoG
     {
         public delegate void DelegateFunction();
 
+        /// <summary>Animation directions, in the order of the animation direction byte.</summary>
+        public enum Direction
+        {
+            Up,
+            Right,
+            Down,
+            Left,
+        }
+
         public enum EventType
         {
             PlayAnimation,      //Plays an animation in the anim chain or in the attach renderes of the animated rendercomponent.

@@ -64,7 +64,7 @@ namespace SoG
             base.OnSuccessfulRemove(bInHouse);
             var xRCE = (RenderComponentCarryEntity)xEntity;
 
-            if (bInHouse && enItemCategory == ItemCategory.Furniture)
+            if (bInHouse && enItemCategory == Category.Furniture)
             {
                 for (int w = 0; w < iItemWidth; ++w)
                 {

@@ -292,7 +292,7 @@ namespace SoG
                                                     bool flag32 = this.iMoneys == 0;
                                                     if (flag32)
                                                     {
-                                                        game1._Item_PickUp(this.enMainDrop, game1.xLocalPlayer, (int)this.iAmount);
+                                                        game1._Item_PickUp(this.enMainDrop, game1.xLocalPlayer, (ushort)this.iAmount);
                                                     }
                                                     else
                                                     {
@@ -320,7 +320,7 @@ namespace SoG
                                     bool flag35 = this.iMoneys == 0;
                                     if (flag35)
                                     {
-                                        game1._Item_PickUp(this.enMainDrop, CAS.LocalPlayer, (int)this.iAmount);
+                                        game1._Item_PickUp(this.enMainDrop, CAS.LocalPlayer, (ushort)this.iAmount);
                                     }
                                     else
                                     {
@@ -335,7 +335,7 @@ namespace SoG
                                         bool flag37 = this.iMoneys == 0;
                                         if (flag37)
                                         {
-                                            game1._Item_PickUp(this.enMainDrop, this.xViewToReward, (int)this.iAmount);
+                                            game1._Item_PickUp(this.enMainDrop, this.xViewToReward, (ushort)this.iAmount);
                                         }
                                         else
                                         {
@@ -349,7 +349,7 @@ namespace SoG
                                             bool flag38 = this.iMoneys == 0;
                                             if (flag38)
                                             {
-                                                game1._Item_PickUp(this.enMainDrop, current3, (int)this.iAmount);
+                                                game1._Item_PickUp(this.enMainDrop, current3, (ushort)this.iAmount);
                                             }
                                             else
                                             {

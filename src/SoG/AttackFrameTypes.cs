@@ -62,4 +62,28 @@ namespace SoG
             ATTACKUP = 4, ATTACKRIGHT, ATTACKDOWN, ATTACKLEFT,
         }
     }
+
+    /// <summary>Animation ids of the generic enemy bullet.</summary>
+    public enum GenericBullets : ushort
+    {
+        Normal = 0,
+    }
+
+    /// <summary>Animation ids of the pressure plates of PuzzleTriggers; 0 is the plate at rest.</summary>
+    public enum PuzzlePlateAnimations : ushort
+    {
+        Idle = 0,
+        GetDown = 1,
+        Stand = 2,
+        GetUp = 3,
+    }
+
+    /// <summary>Animation ids of enemy-made objects.</summary>
+    public static class ObjectEnemyANI
+    {
+        public enum _Enemy_SpellPhaseMan_RedSquare : ushort
+        {
+            Idle = 0,
+        }
+    }
 }

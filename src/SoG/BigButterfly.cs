@@ -85,7 +85,7 @@ namespace SoG
                         if (xAtPhase.xOwner != null && xAtPhase.xOwner is PlayerEntity)
                         {
                             if ((xAtPhase.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.BugCatcher)
-                                && xAtPhase.xStats.enAttackType == AttackStats.AttackType.Melee)
+                                && xAtPhase.xStats.enAttackType == AttackStats.Type.Physical)
                             {
 
                             }

@@ -221,6 +221,12 @@ public partial class CAS
     public static int DifficultyModifier { get { return Program.game._Enemy_GetDifficultyModifier(); } }
     public static int DifficultySetting { get { return GameSessionData.iBaseDifficulty; } }
 
+    /// <summary>Base difficulty values: 0 is Normal, and every setting above it counts as Hero.</summary>
+    public static class Difficulties
+    {
+        public const int Hero = 1;
+    }
+
     public static bool IsQuestCompleted(Quests.QuestCodex.QuestID enID)
     {
         return Program.game.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(enID) != null;

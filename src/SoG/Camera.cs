@@ -168,6 +168,10 @@ namespace SoG
                 this.iCameraShake = iShake;
             }
         }
+        public void StopShake()
+        {
+            this.iCameraShake = 0;
+        }
         public void SnapToMount()
         {
             this.v2ViewPort = Utility.Vector2_ToInts(this.xMountTransform.v2Pos) + this.v2AdjustPos;

@@ -12,7 +12,7 @@ namespace SoG
     /// </summary>
     public class DamagingCrateArchetype : CrateArchetype
     {
-        public enum Animations : ushort { Active, Hit, Spawning, Dying }
+        public enum Animations : ushort { Active, Hit, Spawning, Dying, Retract, Still, Idle, Really_Hit }
         public enum AnimationTypes : ushort { Debris }
         public enum Spritesheets : byte { Debris }
 

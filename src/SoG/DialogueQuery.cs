@@ -44,7 +44,7 @@ namespace SoG
                 // inventory holds at least one home key.
                 List<byte> lAnserables = new List<byte>();
 
-                foreach (Views.PlayerView xPlayer in Program.game.dixPlayers.Values)
+                foreach (PlayerView xPlayer in Program.game.dixPlayers.Values)
                 {
                     if (xPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_PlayerHomeKey) > 0)
                         lAnserables.Add(xPlayer.xEntity.byPlayerNumberOnServer);

@@ -27,5 +27,26 @@ namespace Behaviours
             ActB_Log044_LaunchSkyHighSpears = 44,
             ActB_Log047_LaunchSmallCentralLaserSmash = 47
         }
+
+        /// <summary>Standing instructions to clients (1 carries the worst client delay).</summary>
+        public enum SoG_Instructions : byte
+        {
+            Permanent_DelayInfo = 1,
+        }
+
+        /// <summary>
+        /// Purely visual instructions, numbered after the action instructions; clients with no
+        /// handler for one skip it.
+        /// </summary>
+        public enum SoG_GFX : byte
+        {
+            AnimElmevo_LaughingTaunt_CounterAttack = 48,
+        }
+
+        /// <summary>Opcodes of the boss's own network messages (OnAdvancedNetworkMessage).</summary>
+        public enum SoG_EnemyAction : byte
+        {
+            Small_LaughingTaunt_PerfectGuarded = 6,
+        }
     }
 }

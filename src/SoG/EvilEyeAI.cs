@@ -222,15 +222,15 @@ namespace Behaviours
 
 
                 Animation aniSlide = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/Slide/Effect"), new Vector2(1f, 36f), 4, 4, 50, 37, 0,0,100);
-                aniSlide.looping = Animation.LoopSettings.Looping;
-                aniSlide.cancelOption = Animation.CancelOptions.IgnoreIfPlaying;
+                aniSlide.enLoopSettings = Animation.LoopSettings.Looping;
+                aniSlide.enCancelOptions = Animation.CancelOptions.IgnoreIfPlaying;
                 xSlideEffectRight = SortedAnimated.CreateChameleon(new Vector2(197f, 82f), aniSlide);
                 xSlideEffectRight.xRenderComponent.xTransform = xSlideEffectRight.xTransform = xOwner.xTransform;
                 Program.game._EffectMaster_AddEffect(xSlideEffectRight);
 
                 aniSlide = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/Slide/Effect"), new Vector2(49f, 36f), 4, 4, 50, 37, 0, 0, 100);
-                aniSlide.looping = Animation.LoopSettings.Looping;
-                aniSlide.cancelOption = Animation.CancelOptions.IgnoreIfPlaying;
+                aniSlide.enLoopSettings = Animation.LoopSettings.Looping;
+                aniSlide.enCancelOptions = Animation.CancelOptions.IgnoreIfPlaying;
                 aniSlide.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
                 xSlideEffectLeft = SortedAnimated.CreateChameleon(new Vector2(197f, 82f), aniSlide);
@@ -415,7 +415,7 @@ namespace Behaviours
 
                 bGonnaDie = true;
 
-                Program.game.xSoundSystem.StopSong(prerecorded: true);
+                Program.game.xSoundSystem.StopSong(true);
                 if (this.cueLaserSpinLoop != null)
                 {
                     this.cueLaserSpinLoop.Stop();
@@ -1670,7 +1670,7 @@ namespace Behaviours
                         {
                             Vector2 v2RandomPos = Utility.RandomizePositionInsideRectangle(lrecPossLocKeys[i], CAS.RandomInLogic);
                             lv2PositionTargets.Add(v2RandomPos);
-                            lxEyes[i].PlotDeathCourse(v2RandomPos, speed: 3);
+                            lxEyes[i].PlotDeathCourse(v2RandomPos, iJumps: 3);
                         }
                     }
                     else if (iEyesLeft > 4)

@@ -189,7 +189,7 @@ namespace SoG
 
                     string sItemName = xMenu.lxDisplayItems[i].xItemDescription.sFullName;
                     // render name
-                    master._RenderMaster_RenderTextWithOutline
+                    xMenu.master._RenderMaster_RenderTextWithOutline
                         (FontManager.Reg7,
                          sItemName,
                          v2Pos + new Vector2(0, 19),

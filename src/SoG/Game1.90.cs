@@ -164,7 +164,7 @@ namespace SoG
                 // pick a swatch, and 6 is the Back button.
                 spriteBatch.Draw(xGlobalData.xMainMenuData.txChar_SkinColorPick, new Microsoft.Xna.Framework.Vector2(244, 114), null, Microsoft.Xna.Framework.Color.White * fLevelAlpha, 0.0f,
                     Microsoft.Xna.Framework.Vector2.Zero, 1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
-                var txTitle  = RenderMaster.xLocalizedTextures.txMainMenu_CharacterCreation_SkinColor;
+                Microsoft.Xna.Framework.Graphics.Texture2D txTitle  = RenderMaster.xLocalizedTextures.txMainMenu_CharacterCreation_SkinColor;
                 spriteBatch.Draw(txTitle, new Microsoft.Xna.Framework.Vector2(320, 98), null,
                     Microsoft.Xna.Framework.Color.White * fLevelAlpha, 0.0f, Utility.PointToVector2(txTitle.Bounds.Center),
                     1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
@@ -229,7 +229,7 @@ namespace SoG
                 spriteBatch.End();
                 spriteBatch.Begin(Microsoft.Xna.Framework.Graphics.SpriteSortMode.Deferred, Microsoft.Xna.Framework.Graphics.BlendState.AlphaBlend, Microsoft.Xna.Framework.Graphics.SamplerState.PointClamp,
                     Microsoft.Xna.Framework.Graphics.DepthStencilState.Default, null);
-                var txTitle = RenderMaster.xLocalizedTextures.txMainMenu_CharacterCreation_Hairstyle;
+                Microsoft.Xna.Framework.Graphics.Texture2D txTitle = RenderMaster.xLocalizedTextures.txMainMenu_CharacterCreation_Hairstyle;
                 spriteBatch.Draw(txTitle, new Microsoft.Xna.Framework.Vector2(320, 98), null,
                     Microsoft.Xna.Framework.Color.White * fLevelAlpha, 0.0f, Utility.PointToVector2(txTitle.Bounds.Center),
                     1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);

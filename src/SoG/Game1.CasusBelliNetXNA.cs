@@ -1340,6 +1340,10 @@ namespace SoG
             {
                 this.NewCatalystLevel(msg.ReadByte());
             }
+            if (byType == 52)//adjusted enemy rewards
+            {
+                this._Enemy_ReadAdjustedRewards(msg);
+            }
         }
     }
 }

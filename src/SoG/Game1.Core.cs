@@ -36,7 +36,7 @@ namespace SoG
 
         public string sVersion = "";
         public string sVersionNumberOnly = "";
-        public const int iSaveFileIteration = 68;
+        public int iSaveFileIteration = 68;
         public string sSaveAndLoadErrorMessage = "";
         public string sErrorOutputAddon = "";
 

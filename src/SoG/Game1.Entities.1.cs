@@ -377,12 +377,12 @@ namespace SoG
 
             if (enSpawnEffect == Enemy.SpawnEffectType.HorizontalFold)
             {
-                Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.HorizontalAppearWatcher(xEnemy.xRenderComponent, 30), refresh: true);
-                Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhiteFadeInWatcher(xEnemy.xRenderComponent, 60), refresh: true);
+                Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.HorizontalAppearWatcher(xEnemy.xRenderComponent, 30), true);
+                Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhiteFadeInWatcher(xEnemy.xRenderComponent, 60), true);
             }
             else if (enSpawnEffect == Enemy.SpawnEffectType.FadeIn)
             {
-                Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xEnemy.xRenderComponent, 40, 1f, 0f, 0), refresh: true);
+                Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xEnemy.xRenderComponent, 40, 1f, 0f, 0), true);
             }
 
             // Spawn conditions are applied before OnCreation, so the behaviour can already use
@@ -443,7 +443,7 @@ namespace SoG
         /// <summary>
         /// Removes the specified NPC from the game. ONLY CALL THIS FOR NPCs THAT ARE NOT ENEMIES IN DISGUISE.
         /// </summary>
-        public void _EntityMaster_DestroyNPC(ushort iEnemyID, bool bWithEffect, bool bUseNetwork)
+        public void _EntityMaster_DestroyNPC(ushort iEnemyID, bool bWithEffect = false, bool bUseNetwork = false)
         {
             if (!dixNPCList.ContainsKey(iEnemyID))
             {

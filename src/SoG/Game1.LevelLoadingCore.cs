@@ -139,6 +139,7 @@ namespace SoG
             _LevelLoading_DoStuff_Winterland(xBP.enZone, bStaticOnly);
             if (xBP.enZone == Level.ZoneEnum.ArenaBossRefightBaseLevel)
                 _LevelLoading_DoStuff_BossRefight(bStaticOnly);
+            _Level_LoadLocalMaps(xLevel);
 
             int iEntry = xLevel.byUsedEntryPoint;
             int iLayer = xBP.aiSpawnColliderLayer != null ? xBP.aiSpawnColliderLayer[iEntry] : 1;

@@ -7,6 +7,17 @@ namespace SoG
 {
     public partial class Game1 : Microsoft.Xna.Framework.Game
     {
+        /// <summary>
+        /// The published workshop file of the last item created in debug.
+        /// </summary>
+        public Steamworks.PublishedFileId_t xDebugSteamFileID;
+
+        /// <summary>
+        /// State of the HP check against the host (message 116).
+        /// </summary>
+        public bool bHPDiscrepancyReported;
+        public int iSilentSends;
+
         #region Triggers
 
         /// <summary>
@@ -636,12 +647,24 @@ namespace SoG
         /// </summary>
         public void _Player_CombatRevivePlayer(PlayerView xView)
         {
-            if (!xView.xViewStats.bIsDead)
+            if (xView.xViewStats.bIsDead)
             {
-                return;
+                __Player_Revive(xView, 0.5f);
             }
+        }
+
+        /// <summary>
+        /// Brings the player back at full health after a game over (or a time crystal).
+        /// </summary>
+        public void _Player_GameoverRevivePlayer(PlayerView xView)
+        {
+            __Player_Revive(xView, 1f);
+        }
+
+        private void __Player_Revive(PlayerView xView, float fHPPercentage)
+        {
             xView.xViewStats.bIsDead = false;
-            xView.xEntity.xBaseStats.Revive(0.5f);
+            xView.xEntity.xBaseStats.Revive(fHPPercentage);
             xView.xEntity.iDeathLoop = 0;
             _Player_RefreshView(xView);
             xView.xEntity.xRenderComponent.SwitchAnimation((ushort)xView.xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
@@ -667,6 +690,95 @@ namespace SoG
                     }
                 }
             }
+        }
+
+        public PlayerView _Player_GetPlayerViewBySteamID(ulong ulSteamID, bool bNullAllowed = false)
+        {
+            foreach (PlayerView xView in dixPlayers.Values)
+                if (xView.SteamID.m_SteamID == ulSteamID)
+                    return xView;
+            return null;
+        }
+
+        /// <summary>
+        /// Every player gets the experience of defeating an enemy of that level and category.
+        /// </summary>
+        public void _Player_GrantEXPToAll(int iLevelOfEnemy, EnemyDescription.Category enEnemyCategory)
+        {
+            foreach (PlayerView xView in dixPlayers.Values)
+                _Player_GrantEXPToPlayer(xView, iLevelOfEnemy, enEnemyCategory);
+        }
+
+        public bool _Player_AllPlayersHaveCard(EnemyCodex.EnemyTypes enCard)
+        {
+            foreach (PlayerView xView in dixPlayers.Values)
+                if (!xView.xJournalInfo.henCardAlbum.Contains(enCard))
+                    return false;
+            return true;
+        }
+
+        /// <summary>
+        /// Sets the player's phase shift shape (its colour set).
+        /// </summary>
+        public void _Player_ChangePhaseShiftShape(PlayerView xView, byte byShape)
+        {
+            xView.xEntity.byCurrentPhaseShiftShape = byShape;
+        }
+
+        /// <summary>
+        /// Raises the player's bow to iLevel (mastery flag; a bow in hand is swapped for the new
+        /// one). With bSend a client tells the host (coop 27), the host tells the others.
+        /// </summary>
+        public void _Player_SwitchBow(PlayerView xView, int iLevel, bool bSend)
+        {
+            FlagCodex.FlagID[] aenMastery = { FlagCodex.FlagID.BowMasteryLevel_2, FlagCodex.FlagID.BowMasteryLevel_3, FlagCodex.FlagID.BowMasteryLevel_4, FlagCodex.FlagID.BowMasteryLevel_5, FlagCodex.FlagID.BowMasteryLevel_6 };
+            for (int i = 2; i <= iLevel && i <= 6; i++)
+                xView.xJournalInfo.henPersonalFlags.Add(aenMastery[i - 2]);
+            ItemCodex.ItemTypes enBow = iLevel <= 1 ? ItemCodex.ItemTypes._Bow_WoodenBow : (ItemCodex.ItemTypes)((int)ItemCodex.ItemTypes._Bow_WoodenBow + System.Math.Min(iLevel, 6) - 1);
+            if (xView.xEquipment.xBufferWeapon != null && xView.xEquipment.xBufferWeapon.enWeaponCategory == WeaponInfo.WeaponCategory.Bow)
+                _Item_Equipped(enBow, Equipment.EquipSlot.Weapon, xView, false);
+            else if (xView.xEquipment.enLastBow != ItemCodex.ItemTypes.Null)
+                xView.xEquipment.enLastBow = enBow;
+            if (!bSend)
+            {
+                return;
+            }
+            OutMessage xOut = _Network_CreateMessage(NetworkMessage.MessageTypes.CoopCode, false);
+            xOut.Write((byte)27);
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+            {
+                xOut.Write((byte)iLevel);
+                _Network_SendMessage(xOut, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+            }
+            else if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                xOut.Write(xView.xEntity.byPlayerNumberOnServer);
+                xOut.Write((byte)iLevel);
+                _Network_SendMessage(xOut, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+            }
+        }
+
+        /// <summary>
+        /// The host plays the sound on the clients too (message 75); with no position it is an
+        /// interface sound.
+        /// </summary>
+        public void _SoundSystem_SendSoundToClients(SoundSystem.SendableSound enSound)
+        {
+            _SoundSystem_SendSoundToClients(enSound, new Vector2(-20000, -20000));
+        }
+
+        public void _SoundSystem_SendSoundToClients(SoundSystem.SendableSound enSound, Vector2 v2Pos)
+        {
+            if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server)
+            {
+                return;
+            }
+            OutMessage xOut = _Network_CreateMessage();
+            xOut.Write((byte)75);
+            xOut.Write((ushort)enSound);
+            xOut.Write((short)v2Pos.X);
+            xOut.Write((short)v2Pos.Y);
+            _Network_SendMessage(xOut, SequenceChannel.SpawnedEffects_9, NetDeliveryMethod.ReliableOrdered);
         }
 
         /// <summary>
@@ -703,6 +815,92 @@ namespace SoG
         public void _RogueLike_PillarMountainRocks(int iVariant)
         {
             _RogueLike_PillarMountainStartRoomRocks(iVariant);
+        }
+
+        #endregion
+
+        /// <summary>
+        /// An achievement that exists only on Steam: granted there when Steam is in use.
+        /// </summary>
+        public void _Trophies_AwardSteamTrophy(Trophies.TrophyTypes enType)
+        {
+            if (SteamworksMan.bUsingSteam)
+            {
+                SteamworksMan.Achieve(enType);
+            }
+        }
+
+        #region Replays
+
+        public Replay _RogueLike_Replays_LoadReplayFromFile(string sPath)
+        {
+            using (System.IO.BinaryReader xReader = new System.IO.BinaryReader(System.IO.File.OpenRead(sPath)))
+            {
+                return new Replay(xReader, false);
+            }
+        }
+
+        /// <summary>
+        /// One cinema entry per replay file (.are) in the folder, newest first; only the headers are
+        /// read. A missing folder gives an empty list.
+        /// </summary>
+        public List<ShopMenu.CinemaMenu.CinemaMenuEntry> _RogueLike_Replays_CreateCinemaMenuEntriesFromDirectory(string sDirectory)
+        {
+            List<ShopMenu.CinemaMenu.CinemaMenuEntry> lxEntries = new List<ShopMenu.CinemaMenu.CinemaMenuEntry>();
+            if (!System.IO.Directory.Exists(sDirectory))
+            {
+                return lxEntries;
+            }
+            foreach (string sFile in System.IO.Directory.GetFiles(sDirectory, "*.are"))
+            {
+                Replay xShell;
+                using (System.IO.BinaryReader xReader = new System.IO.BinaryReader(System.IO.File.OpenRead(sFile)))
+                {
+                    xShell = new Replay(xReader, true);
+                }
+                ShopMenu.CinemaMenu.CinemaMenuEntry xEntry = new ShopMenu.CinemaMenu.CinemaMenuEntry(xShell);
+                xEntry.sFullPathToReplay = sFile;
+                xEntry.timeOfCreation = System.IO.File.GetCreationTime(sFile);
+                lxEntries.Add(xEntry);
+            }
+            lxEntries.Sort((xA, xB) => xB.timeOfCreation.CompareTo(xA.timeOfCreation));
+            return lxEntries;
+        }
+
+        /// <summary>
+        /// Saves the replay in the favourites folder (under its file name, given one if it has
+        /// none) and lists it among the cinema favourites.
+        /// </summary>
+        public void _RogueLike_Replays_AddToFavorites(Replay xReplay)
+        {
+            string sDirectory = sAppData + "Replays/Favorites/";
+            System.IO.Directory.CreateDirectory(sDirectory);
+            if (xReplay.sFileNameIfAny == "")
+            {
+                xReplay.sFileNameIfAny = System.DateTime.Now.Ticks.ToString();
+            }
+            string sPath = sDirectory + xReplay.sFileNameIfAny + ".are";
+            using (System.IO.BinaryWriter xWriter = new System.IO.BinaryWriter(System.IO.File.Create(sPath)))
+            {
+                xReplay.Write(xWriter);
+            }
+            ShopMenu.CinemaMenu.CinemaMenuEntry xEntry = new ShopMenu.CinemaMenu.CinemaMenuEntry(xReplay);
+            xEntry.sFullPathToReplay = sPath;
+            xEntry.timeOfCreation = System.IO.File.GetCreationTime(sPath);
+            xShopMenu.xCinemaMenu.lxFavorites.Insert(0, xEntry);
+        }
+
+        /// <summary>
+        /// Deletes the replay's file from the favourites folder and takes it off the favourites list.
+        /// </summary>
+        public void _RogueLike_Replays_RemoveFromFavorites(Replay xReplay)
+        {
+            string sPath = sAppData + "Replays/Favorites/" + xReplay.sFileNameIfAny + ".are";
+            if (System.IO.File.Exists(sPath))
+            {
+                System.IO.File.Delete(sPath);
+            }
+            xShopMenu.xCinemaMenu.lxFavorites.RemoveAll(xEntry => xEntry.xAssociatedReplay != null && xEntry.xAssociatedReplay.sFileNameIfAny == xReplay.sFileNameIfAny);
         }
 
         #endregion

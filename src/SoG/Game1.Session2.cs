@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Microsoft.Xna.Framework;
 
 namespace SoG
 {
@@ -20,6 +21,55 @@ namespace SoG
         }
 
         /// <summary>
+        /// Ends the session and returns to the main menu's top page. With iFadeOut frames the
+        /// screen first fades to black (xStateMaster.xEndSessionFade, watched by _State_Update).
+        /// </summary>
+        public void _State_QuitSession(int iFadeOut = 0)
+        {
+            if (iFadeOut > 0)
+            {
+                xStateMaster.xEndSessionFade = xRenderMaster.xCurrentScreenFade = new ScreenFade(iFadeOut, true, false);
+                return;
+            }
+            _Network_ShutDown();
+            _UnloadSession();
+            xStateMaster.enGameState = StateMaster.GameStates.MainMenu;
+
+            GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
+            xMenu.pWaitForPlayerLoad = null;
+            xMenu.bInPreGameThread = false;
+            xMenu.bLockInput = false;
+            xMenu.iCharSelectFlash = 0;
+            xMenu.enTargetMenuLevel = GlobalData.MainMenu.MenuLevel.Null;
+            xMenu.enMenuLevel = GlobalData.MainMenu.MenuLevel.TopMenu;
+            xMenu.fCurrentMenuAlpha = 0f;
+            _MainMenu_PopulateCharacterSelect();
+            _Menu_CharacterSelect_Init();
+        }
+
+        /// <summary>
+        /// Drops everything of the session (level, players, session data) so a new one can start:
+        /// the local player is a fresh one and the camera follows it.
+        /// </summary>
+        public void _UnloadSession()
+        {
+            if (xLevelMaster.bLevelLoaded)
+                _UnloadLevel();
+            xLevelMaster.bLevelLoaded = false;
+            xLevelMaster.xZoningHelper.iZoningStateProgress = 0;
+            dixPlayers.Clear();
+            xGenericMenu = null;
+            xStolenInput = null;
+            xLocalPlayer = new PlayerView();
+            xCamera.SetNewMount(xLocalPlayer.xEntity.xTransform);
+            xGameSessionData = new GameSessionData();
+            xStateMaster.xEndSessionFade = null;
+            xRenderMaster.xCurrentScreenFade = null;
+            xStateMaster.xGameOverControl = new GameOverControl();
+            xStateMaster.enPlayingState = StateMaster.GameplayStates.Playing;
+        }
+
+        /// <summary>
         /// Gives a player its render component (made once, following the entity's transform) and
         /// builds its animations from its current looks and gear, then faces it the way it looks.
         /// </summary>
@@ -33,6 +83,24 @@ namespace SoG
             xEntity.xRenderComponent.SwitchAnimation((ushort)xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
             if (!xRenderMaster.CheckForRendercomponent(xEntity.xRenderComponent, RenderMaster.SubRenderLayer.Sorted))
                 xRenderMaster.RegisterSortedRenderComponent(xEntity.xRenderComponent);
+        }
+
+        /// <summary>
+        /// Builds the player's base animations: standing (0-3) and walking (4-7) per direction
+        /// (up, right, down, left), then, unless bSkipShield, the shield set (_Animations_SetShield).
+        /// </summary>
+        public void _Animations_InitPlayerRendercomponent(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, bool bSkipShield)
+        {
+            string[] asDirections = { "Up", "Right", "Down", "Left" };
+            for (byte by = 0; by < 4; by++)
+            {
+                xAnimlol.dixAnimations[by] = new PlayerAnimation(by, by, _Animations_GetAnimationSet(xPlayerView, "Idle", asDirections[by], false, false, true, false),
+                    new Vector2(12f, 30f), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
+                xAnimlol.dixAnimations[(ushort)(4 + by)] = new PlayerAnimation((ushort)(4 + by), by, _Animations_GetAnimationSet(xPlayerView, "Walk/" + asDirections[by], asDirections[by], false, false, true, false),
+                    new Vector2(12f, 30f), 4, 10, 24, 34, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
+            }
+            if (!bSkipShield)
+                _Animations_SetShield(xPlayerView, xAnimlol);
         }
 
         /// <summary>

@@ -86,6 +86,7 @@ namespace SoG
             if (!xEntity.bAttackCancelable && !xEntity.bSpellCancelable)
                 return false;
 
+            ItemCodex.ItemTypes enWeapon = __Input_BufferWeaponType(xView);
             ISpellActivation xActivation = SpellCodex.GetSpellDescription(xSlot.enSpellType).GetActivation();
             xActivation.xOwnerView = xView;
             if (xActivation.TryActivate() != ISpellActivation.PrereqConditionsMet.Eligible)
@@ -113,7 +114,7 @@ namespace SoG
 
                 OutMessage xMessage = __Input_CreateSpellInputMessage(xEntity, 14);
                 xMessage.Write((ushort)xSlot.enSpellType);
-                xMessage.Write((int)__Input_BufferWeaponType(xView));
+                xMessage.Write((int)enWeapon);
                 xMessage.Write(byClientID);
                 _Network_SendMessage(xMessage, SequenceChannel.Input_2, NetDeliveryMethod.ReliableOrdered);
             }
@@ -200,6 +201,55 @@ namespace SoG
             if (xView.xEquipment.xBufferWeapon == null)
                 return ItemCodex.ItemTypes.Null;
             return xView.xEquipment.xBufferWeapon.enItemType;
+        }
+
+        /// <summary>
+        /// Moves a blinking player to the target, leaving the particle trail. The owner's client
+        /// asks the host (message 155); the host takes the EP and tells the others (message 118).
+        /// </summary>
+        public void _Player_PerformBlink(PlayerView xView, Vector2 v2Destination, int ibitLayers, float fVirtualHeight, int iEPCost)
+        {
+            PlayerEntity xEntity = xView.xEntity;
+            Vector2 v2Origin = xEntity.xTransform.v2Pos;
+            xEntity.xTransform.SetBoth(v2Destination);
+            xEntity.xCollisionComponent.ChangeColliderLayer(ibitLayers);
+            xEntity.xRenderComponent.fVirtualHeight = fVirtualHeight;
+            _EntityMaster_AddWatcher(new Watchers.BlinkEffectWatcher(xView, v2Origin, v2Destination), true);
+
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+            {
+                if (xView == xLocalPlayer)
+                {
+                    OutMessage xMessage = _Network_CreateMessage(NetworkMessage.MessageTypes.PlayerWantsToBlink);
+                    xMessage.Write((short)v2Destination.X);
+                    xMessage.Write((short)v2Destination.Y);
+                    xMessage.Write(ibitLayers);
+                    xMessage.Write((short)fVirtualHeight);
+                    xMessage.Write((byte)iEPCost);
+                    _Network_SendMessage(xMessage, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+                }
+                return;
+            }
+
+            xEntity.xBaseStats.RemoveEP(iEPCost);
+            if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server)
+                return;
+
+            foreach (PlayerView xOther in dixPlayers.Values)
+            {
+                if (xOther == xLocalPlayer || xOther == xView || !xOther.bInitializedToServer)
+                    continue;
+
+                OutMessage xMessage = _Network_CreateMessage();
+                xMessage.Write((byte)118);
+                xMessage.Write(xEntity.byPlayerNumberOnServer);
+                xMessage.Write((short)v2Destination.X);
+                xMessage.Write((short)v2Destination.Y);
+                xMessage.Write(ibitLayers);
+                xMessage.Write((short)fVirtualHeight);
+                xMessage.Write((byte)iEPCost);
+                _Network_SendMessage(xMessage, xOther, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
+            }
         }
 
         /// <summary>

@@ -11,6 +11,7 @@ namespace SoG
             xStateMaster.enGameState = StateMaster.GameStates.MainMenu;
             xGlobalData.xMainMenuData.enMenuLevel = GlobalData.MainMenu.MenuLevel.PreMenu;
             xGlobalData.xMainMenuData.iPreMenuCounter = 0;
+            xStateMaster.bInitPlayerLoadComplete = true;
         }
 
         /// <summary>
@@ -34,6 +35,8 @@ namespace SoG
         {
             if (xStateMaster.iPauseFor > 0)
                 xStateMaster.iPauseFor--;
+            if (xStateMaster.xEndSessionFade != null && xStateMaster.xEndSessionFade.enState == ScreenFade.FadeState.BlackPause)
+                _State_QuitSession();
         }
 
         /// <summary>
@@ -77,6 +80,21 @@ namespace SoG
             GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
             xInput_Menu.Update();
 
+            if (xMenu.pWaitForPlayerLoad != null)
+                xMenu.pWaitForPlayerLoad();
+            // A level load started from the menu (single player start, lobby start, joining) runs
+            // here until the level is in place; then the game takes over.
+            if (xLevelMaster.xZoningHelper.iZoningStateProgress != 0 && !xMenu.bInPreGameThread)
+            {
+                _Level_UpdateZoning();
+                if (xLevelMaster.xZoningHelper.iZoningStateProgress != 1 && xLevelMaster.xZoningHelper.iZoningStateProgress != 3)
+                {
+                    xStateMaster.enGameState = StateMaster.GameStates.InGame;
+                    xMenu.bLockInput = false;
+                }
+                return;
+            }
+
             if (xMenu.enTargetMenuLevel != GlobalData.MainMenu.MenuLevel.Null)
             {
                 xMenu.fCurrentMenuAlpha -= 0.1f;
@@ -104,6 +122,12 @@ namespace SoG
                 case GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle:
                     _Menu_SelectMultiOrSingle_Interface();
                     break;
+                case GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom:
+                    _Menu_SelectCreateOrRandom_Interface();
+                    break;
+                case GlobalData.MainMenu.MenuLevel.CharacterCreation:
+                    _Menu_CharacterCreation_Interface();
+                    break;
                 case GlobalData.MainMenu.MenuLevel.CharacterSelect:
                     _Menu_CharacterSelect_Interface();
                     break;
@@ -129,9 +153,16 @@ namespace SoG
                     _Menu_Lobby_Interface();
                     break;
                 case GlobalData.MainMenu.MenuLevel.OptionsTop:
+                    xMenu.enFullScreenOption = xOptions.enFullScreen;
+                    xMenu.iZoomOption = xOptions.iZoom;
                     _Menu_Options_Top();
                     break;
+                case GlobalData.MainMenu.MenuLevel.Options:
+                    _Menu_Options_Interface();
+                    break;
                 case GlobalData.MainMenu.MenuLevel.BrowseTranslations:
+                    if (!xTextInputMaster.lxActiveInputs.ContainsKey("TranslationMenuSearchBar"))
+                        xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"] = new TextInput(30);
                     _Menu_LanguageBrowser_Interface();
                     break;
             }

@@ -735,7 +735,7 @@ namespace SoG
                                 {
                                     // Entities are frozen only while a game-locking fade holds.
                                     // The fade still runs on its own further down.
-                                    if (xRenderMaster.xCurrentScreenFade == null || xRenderMaster.xCurrentScreenFade.bLockGame == false || xRenderMaster.xCurrentScreenFade.enState != ScreenFade.FadeState.Hold)
+                                    if (xRenderMaster.xCurrentScreenFade == null || xRenderMaster.xCurrentScreenFade.bLockGame == false || xRenderMaster.xCurrentScreenFade.enState != ScreenFade.FadeState.BlackPause)
                                         _EntityMaster_Update();
                                 }
 

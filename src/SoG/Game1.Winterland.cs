@@ -901,7 +901,7 @@ namespace SoG
                 if (xGameSessionData.henActiveFlags.Contains(bagNumber.enFlagToSave))
                 {
                     gteGateNumber.Open();
-                    bagNumber.Disable(false);
+                    bagNumber.Disable();
                 }
 
                 posOff = new Vector2(6000, 0);

@@ -743,7 +743,7 @@ namespace SoG
                 // but also closes the text input.
                 if (xInput_Menu.KeyPressed(Keys.Enter))
                 {
-                    if (CAS.GameMode == GameMode.MultiPlayerHost)
+                    if (CAS.GameMode == StateMaster.GameModes.Story)
                     {
                         xGlobalData.xMainMenuData.Transition( GlobalData.MainMenu.MenuLevel.CharacterSelect); //<-- Note not _CreateNew.
                     }
@@ -812,7 +812,7 @@ namespace SoG
                     {
                         if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 1)
                         {
-                            if (CAS.GameMode == GameMode.MultiPlayerHost)
+                            if (CAS.GameMode == StateMaster.GameModes.Story)
                             {
                                 xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.CharacterSelect);
                             }

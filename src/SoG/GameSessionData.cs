@@ -29,7 +29,12 @@ namespace SoG
                 AllElites,
                 NoLevelsAllElites,
                 AlwaysBlind,
-                SRankOrDie
+                SRankOrDie,
+                Eyes,
+                Blackout,
+                EnemyHP,
+                GoodCurses,
+                GoodPerks,
             }
 
             public ushort iSeedToForce;

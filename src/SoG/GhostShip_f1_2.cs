@@ -551,7 +551,7 @@ namespace Bagmen
             NPC xPet = Program.game._Pet_FindPetInstanceOfOwner(xView);
             if (xPet != null)
             {
-                ((xPet.xBehaviour as Behaviours.PetAI).TurnInvisible(false));
+                (xPet.xBehaviour as Behaviours.PetAI).TurnInvisible(false);
             }
             // Only the falling player's own machine announces the fall. This stops every peer
             // from sending it.

@@ -36,7 +36,7 @@ namespace SoG
         {
             // Each health range of the cactus type gets its own frozen sheet and frame size, so
             // the three blocks differ only in asset, origin and cell sizes.
-            if (enType >= ObjectManager.ObjectTypes.BigCactusHealth1 && enType <= ObjectManager.ObjectTypes.BigCactusHealth3)
+            if (enType >= DynamicEnvironmentCodex.ObjectTypes.BigCactusHealth1 && enType <= DynamicEnvironmentCodex.ObjectTypes.BigCactusHealth3)
             {
                 // A new dictionary replaces any earlier freeze texture set for this render pass.
                 this.xRenderComponent.dditxAlternateTextures[RenderMaster.PlayfieldRenderPass.FreezeEffect] = new Dictionary<ushort, Texture2D>();
@@ -55,7 +55,7 @@ namespace SoG
             }
             // Ranges are checked separately, so a type outside all three ranges gets no freeze
             // texture and no animation 2.
-            if (this.enType >= ObjectManager.ObjectTypes.BigCactusHealth4 && this.enType <= ObjectManager.ObjectTypes.BigCactusHealth6)
+            if (this.enType >= DynamicEnvironmentCodex.ObjectTypes.BigCactusHealth4 && this.enType <= DynamicEnvironmentCodex.ObjectTypes.BigCactusHealth6)
             {
                 this.xRenderComponent.dditxAlternateTextures[RenderMaster.PlayfieldRenderPass.FreezeEffect] = new Dictionary<ushort, Texture2D>();
                 this.xRenderComponent.dditxAlternateTextures[RenderMaster.PlayfieldRenderPass.FreezeEffect][0] = CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Desert/BigCacti/ArmsFrozen");
@@ -72,7 +72,7 @@ namespace SoG
                     Animation.LoopSettings.LoopForever, Animation.CancelOptions.IgnoreIfPlaying));
             }
             // The small cactus uses framespeed 7 instead of 8 and a narrower 34-pixel cell.
-            if (this.enType >= ObjectManager.ObjectTypes.BigCactusHealth7 && this.enType <= ObjectManager.ObjectTypes.BigCactusHealth9)
+            if (this.enType >= DynamicEnvironmentCodex.ObjectTypes.BigCactusHealth7 && this.enType <= DynamicEnvironmentCodex.ObjectTypes.BigCactusHealth9)
             {
                 this.xRenderComponent.dditxAlternateTextures[RenderMaster.PlayfieldRenderPass.FreezeEffect] = new Dictionary<ushort, Texture2D>();
                 this.xRenderComponent.dditxAlternateTextures[RenderMaster.PlayfieldRenderPass.FreezeEffect][0] = CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Desert/BigCacti/SmallFrozen");

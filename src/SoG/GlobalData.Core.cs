@@ -52,7 +52,7 @@ namespace SoG
         public bool bHasSeenTheTranslationWelcome;
         public HashSet<string> hsTranslationsAwareOf = new HashSet<string>();
         public HashSet<string> hsTranslationsVotedFor = new HashSet<string>();
-        public Dictionary<string, int> dsiTimeSpentPlayingWithTranslations = new Dictionary<string, int>();
+        public Dictionary<string, uint> dsiTimeSpentPlayingWithTranslations = new Dictionary<string, uint>();
 
         /// <summary>The main menu: which page shows, the selections on each page and its textures.</summary>
         public partial class MainMenu
@@ -422,7 +422,7 @@ namespace SoG
             public Texture2D txHighScores_BoxTop3_3P;
             public Texture2D txHighScores_BoxTop3_Friends;
             public Texture2D txHighScores_HashTag;
-            public Texture2D txHighScores_Numbers;
+            public Texture2D[] txHighScores_Numbers = new Texture2D[10];
             public Texture2D txHighScores_SpecialFrameBot;
             public Texture2D txHighScores_SpecialFrameTop;
             public Texture2D txHighScores_SpecialHeart;
@@ -483,6 +483,8 @@ namespace SoG
                 foreach (System.Reflection.FieldInfo xField in typeof(MainMenu).GetFields())
                     if (xField.FieldType == typeof(Texture2D))
                         xField.SetValue(this, Content.Load<Texture2D>("GUI/MainMenu/" + xField.Name.Substring(2)));
+                for (int i = 0; i < txHighScores_Numbers.Length; i++)
+                    txHighScores_Numbers[i] = Content.Load<Texture2D>("GUI/MainMenu/HighScores_Numbers/" + i);
                 fontChat = FontManager.Reg7;
             }
 
@@ -672,7 +674,7 @@ namespace SoG
             public List<Equipment.QuickSlot> lxQuickSlotLocations = new List<Equipment.QuickSlot>(new Equipment.QuickSlot[10]);
             public Dictionary<ItemCodex.ItemTypes, byte> deniItemSlotLocations = new Dictionary<ItemCodex.ItemTypes, byte>();
             public Dictionary<SpellCodex.SpellTypes, byte> deniSpellSlotLocations = new Dictionary<SpellCodex.SpellTypes, byte>();
-            public List<Item> lxTruePotions;
+            public List<Inventory.EquippedPotion> lxTruePotions;
 
             public Dictionary<RogueLikeMode.Room.BossEncounters, List<PlayerView>> denlxBossPlayerSnapshots = new Dictionary<RogueLikeMode.Room.BossEncounters, List<PlayerView>>();
             public Dictionary<RogueLikeMode.Room.BossEncounters, GameSessionData.ArcadeGrade> denenArenaDamageGrades = new Dictionary<RogueLikeMode.Room.BossEncounters, GameSessionData.ArcadeGrade>();

@@ -28,6 +28,16 @@ namespace SoG
                 /// <summary>Text gradients of the top three places; the rest use the last one.</summary>
                 static readonly string[] asPlacementGradients = { "Fonts/gradients/goldie_bold8", "Fonts/gradients/superlightbrownie_bold8", "Fonts/gradients/lightbrownie_bold8", "Fonts/gradients/brownie_bold8" };
 
+                /// <summary>The entry of the run a replay recorded, with that run's hero as its portrait.</summary>
+                public HighScoreEntry(Replay xReplay)
+                    : this(xReplay.sCharacterName, xReplay.xArcadeRunData.iEndOfRecord_Score, xReplay.xArcadeRunData.byEndOfRecord_Floor)
+                {
+                    enMainSpell = xReplay.xArcadeRunData.enEndOfRecord_MainSpell;
+                    enSecondarySpell = xReplay.xArcadeRunData.enEndOfRecord_SecondarySpell;
+                    iSteamUGC = xReplay.iSteamUGCHandle;
+                    xDisplay = new MainMenu.CharacterDisplay(xReplay);
+                }
+
                 /// <summary>
                 /// An entry of a downloaded leaderboard. The first detail int is the floor reached.
                 /// </summary>

@@ -24,7 +24,70 @@ namespace SoG
         public ushort iCurrentHairAnimation = 0;
         public Vector4[] acolPalette;
 
-        public GoddessRenderComponent(IEntity p_xOwnerObject) : base(p_xOwnerObject) { }
+        public static List<Color> WhitePalette = new List<Color> { Color.White, Color.White, Color.White, Color.White, Color.White, Color.White, Color.White };
+        public static List<Color> GoldenPalette = new List<Color> { new Color(150, 90, 20), new Color(190, 130, 30), new Color(215, 160, 45), new Color(235, 185, 60), new Color(245, 210, 80), new Color(250, 230, 110), new Color(255, 250, 210) };
+
+        public List<Color> lcolDefaultPalette = new List<Color> { new Color(39, 119, 190), new Color(58, 165, 221), new Color(70, 178, 231), new Color(82, 190, 240), new Color(82, 215, 239), new Color(82, 240, 238), new Color(220, 254, 250) };
+        public List<Color> lcolCurrentPalette;
+        public bool bBlockCleanup;
+
+        private List<Color> lcolLerpFrom;
+        private List<Color> lcolLerpTo;
+        private int iLerpFrames;
+        private int iLerpCounter;
+
+        public GoddessRenderComponent(IEntity p_xOwnerObject) : base(p_xOwnerObject)
+        {
+            SetCurrentPalette(lcolDefaultPalette);
+        }
+
+        /// <summary>
+        /// Takes over the owner, animations and placement of an existing animated component.
+        /// </summary>
+        public GoddessRenderComponent(AnimatedRenderComponent xFrom) : this(xFrom.xOwnerObject)
+        {
+            dixAnimations = xFrom.dixAnimations;
+            iActiveAnimation = xFrom.iActiveAnimation;
+            xTransform = xFrom.xTransform;
+            fVirtualHeight = xFrom.fVirtualHeight;
+            v2OffsetRenderPos = xFrom.v2OffsetRenderPos;
+            v2Scale = xFrom.v2Scale;
+            fRotation = xFrom.fRotation;
+            enSpriteEffect = xFrom.enSpriteEffect;
+            cColor = xFrom.cColor;
+            fAlpha = xFrom.fAlpha;
+        }
+
+        /// <summary>
+        /// Uses the palette at once (a copy, so later changes to the list don't carry over).
+        /// </summary>
+        public void SetCurrentPalette(List<Color> lcolPalette)
+        {
+            lcolLerpTo = null;
+            lcolCurrentPalette = new List<Color>(lcolPalette);
+            acolPalette = lcolCurrentPalette.ConvertAll(c => c.ToVector4()).ToArray();
+        }
+
+        /// <summary>
+        /// Blends from the current palette to lcolTarget over iFrames updates (0 switches at once).
+        /// </summary>
+        public void LerpToPalette(List<Color> lcolTarget, int iFrames)
+        {
+            if (iFrames <= 0)
+            {
+                SetCurrentPalette(lcolTarget);
+                return;
+            }
+            lcolLerpFrom = new List<Color>(lcolCurrentPalette);
+            lcolLerpTo = new List<Color>(lcolTarget);
+            iLerpFrames = iFrames;
+            iLerpCounter = 0;
+        }
+
+        public void ReturnToDefaultPalette(int iFrames = 0)
+        {
+            LerpToPalette(lcolDefaultPalette, iFrames);
+        }
 
         /// <summary>
         /// Returns the cached target for an identifier, creating it on first use. Size and preserve
@@ -190,6 +253,18 @@ namespace SoG
         public override void Update()
         {
             base.Update();
+            if (lcolLerpTo != null)
+            {
+                iLerpCounter++;
+                float fProgress = (float)iLerpCounter / iLerpFrames;
+                List<Color> lcolTarget = lcolLerpTo;
+                List<Color> lcolStep = new List<Color>();
+                for (int i = 0; i < lcolTarget.Count; i++)
+                    lcolStep.Add(Color.Lerp(i < lcolLerpFrom.Count ? lcolLerpFrom[i] : lcolTarget[i], lcolTarget[i], fProgress));
+                SetCurrentPalette(lcolStep);
+                if (iLerpCounter < iLerpFrames)
+                    lcolLerpTo = lcolTarget;
+            }
             iPulseCounter++;
             // The hair animation advances by an accumulated float, so fHairSpeed can be fractional
             // or zero.

@@ -195,12 +195,12 @@ namespace SoG
                             spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)(xTransform.v2Pos.X - xCamera.v2TopLeft.X + iI * (int)xParentHouse.v2CellSize.X), (int)(xTransform.v2Pos.Y - xCamera.v2TopLeft.Y + fY), (int)xParentHouse.v2CellSize.X / 2, House.txInverseTopLeftDarkness.Height), cDarkColor);
                             // The texture is flipped vertically, with the origin at its height, so
                             // it hangs from fY as a rounded corner.
-                            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), cDarkColor, 0.0f, new Vector2(0.0f, House.txTopLeftDarkness.Height),
+                            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, cDarkColor, 0.0f, new Vector2(0.0f, House.txTopLeftDarkness.Height),
                                     1.0f, SpriteEffects.FlipVertically, 0.0f);
                         }
                         else if (iLeftWall == -1)
                         {
-                            spriteBatch.Draw(House.txInverseTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), cDarkColor, 0.0f,
+                            spriteBatch.Draw(House.txInverseTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, cDarkColor, 0.0f,
                                 new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
                         }
                         else
@@ -214,11 +214,11 @@ namespace SoG
                             spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)(xTransform.v2Pos.X - xCamera.v2TopLeft.X + iI * (int)xParentHouse.v2CellSize.X + (int)xParentHouse.v2CellSize.X / 2), (int)(xTransform.v2Pos.Y - xCamera.v2TopLeft.Y + fY), (int)xParentHouse.v2CellSize.X / 2, House.txInverseTopLeftDarkness.Height), cDarkColor);
                             // Rotating by pi about the cell's right edge mirrors the left corner
                             // onto the right side.
-                            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X + (int)xParentHouse.v2CellSize.X, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), cDarkColor, (float)(Math.PI), new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
+                            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X + (int)xParentHouse.v2CellSize.X, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, cDarkColor, (float)(Math.PI), new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
                         }
                         else if (iRightWall == -1)
                         {
-                            spriteBatch.Draw(House.txInverseTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X + (int)xParentHouse.v2CellSize.X / 2, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), cDarkColor, 0.0f,
+                            spriteBatch.Draw(House.txInverseTopLeftDarkness, xTransform.v2Pos + new Vector2(iI * (int)xParentHouse.v2CellSize.X + (int)xParentHouse.v2CellSize.X / 2, fY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, cDarkColor, 0.0f,
                                 new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.FlipHorizontally, 0.0f);
                         }
                         else
@@ -236,12 +236,12 @@ namespace SoG
             // the first values above are not used again.
             iFullHeight = xParentHouse.byHouseHeight * (int)xParentHouse.v2CellSize.Y;
             float fNonZeroY = (float)xParentHouse.lbyWallPushUp[0] * xParentHouse.v2CellSize.Y;
-            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(0, iFullHeight - fNonZeroY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), cDarkColor,
+            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(0, iFullHeight - fNonZeroY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, cDarkColor,
                         0.0f, new Vector2(0.0f, House.txTopLeftDarkness.Height), 1.0f, SpriteEffects.FlipVertically, 0.0f);
             // The right corner uses the push-up of the last column; this needs byHouseWidth of at
             // least 1.
             fNonZeroY = (float)xParentHouse.lbyWallPushUp[xParentHouse.byHouseWidth - 1] * xParentHouse.v2CellSize.Y;
-            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iFullWidth, iFullHeight - fNonZeroY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), 
+            spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iFullWidth, iFullHeight - fNonZeroY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, 
                 cDarkColor, (float)(Math.PI), Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
 
             //End the render state and allow other rendercomponents to continue

@@ -9,7 +9,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 #region Aditional Using
-using SoG.Watchers;
+using Watchers;
 #endregion
 
 namespace SoG

@@ -22,7 +22,7 @@ namespace SoG
 
         public override void Update()
         {
-            if (xOwnerItem.xOwnerHouse.xHouseBagman.byOwner == (byte)Housing.Owner.Unowned)
+            if (xOwnerItem.xOwnerHouse.xHouseBagman.byOwner == 4)
                 return;
 
             // Cut-out spots are offsets from the item's position; the wedding cut-out has two.

@@ -103,7 +103,7 @@ namespace SoG
         public override void Update()
         {
             // Nothing runs while the house has no owner.
-            if (xOwnerItem.xOwnerHouse.xHouseBagman.byOwner == (byte)Housing.Owner.Unowned) return;
+            if (xOwnerItem.xOwnerHouse.xHouseBagman.byOwner == 4) return;
             bool bIsOwner = xOwnerItem.xOwnerHouse.xOwningPlayer == CAS.LocalPlayer;
 
             //Move forward

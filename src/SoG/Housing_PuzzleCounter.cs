@@ -74,7 +74,7 @@ namespace SoG
 
         public override void Update()
         {
-            if (xOwnerItem.xOwnerHouse.xHouseBagman.byOwner == (byte)Housing.Owner.Unowned)
+            if (xOwnerItem.xOwnerHouse.xHouseBagman.byOwner == 4)
                 return;
 
             if (CAS.LocalPlayer == xOwnerItem.xOwnerHouse.xOwningPlayer)

@@ -35,6 +35,9 @@ namespace SoG
             RogueLikeBoxPuzzle02,
             RogueLikeBoxPuzzle03,
             RogueLikeBoxPuzzle04,
+            MK2_RogueLikeChallengeBlock_01,
+            MK2_RogueLikeChallengeBlock_02,
+            MK2_RogueLikeChallengeBlock_03,
             _SokobanPuzzle,
             _TrainBoxPuzzle,
         }

@@ -16,6 +16,10 @@ namespace SoG
     /// </summary>
     public class InGameMenu
     {
+        /// <summary>Menu actions a client sends the host (first byte), and the rogue-like ones (second byte).</summary>
+        public enum NetworkMenuCommands : byte { RogueLikeMenuCommand }
+        public enum RogueLikeMenuCommands : byte { Arcadia_AddingPetsCredentialsFromViewOnly }
+
         public static Color cCoffeeColorBase = new Color(255, 226, 169);
         public static Color cCoffeeColorOutline = new Color(45, 25, 3);
 

@@ -183,7 +183,7 @@ namespace SoG
                 // found-money stat. The cast to uint assumes p_iMoney is not negative.
                 if (CAS.RogueLikeSession.bInRun == true && CAS.RogueLikeSession.bInReplay == false)
                 {
-                    Program.game.xGlobalData.xLocalRoguelikeData.xStats.iMoneyFound += (uint)p_iMoney;
+                    Program.game.xGlobalData.xLocalRoguelikeData.xStats.iMoneyFound += p_iMoney;
                 }
                 else if (Program.game.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia)
                 {

@@ -13,6 +13,7 @@ namespace SoG
     /// </summary>
     public class JumpDown : DynamicEnvironment
     {
+        public const byte DIRECTION_SOUTH = 2;
         public Rectangle recTriggerRec;
         public int ibitTargetLayer;
         public float fVirtualHeightDifference;

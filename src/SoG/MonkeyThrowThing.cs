@@ -368,7 +368,7 @@ namespace SoG
 				xAP.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 				xAP.lxCurrentColliders.Add(xAttackCollider);
                 xAP.RegisterCurrent();
-                if ((CAS.GameMode == StateMaster.GameModes.RogueLike) && (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter != RogueLikeSession.RogueRoom.ChallengeEncounter.None))
+                if ((CAS.GameMode == StateMaster.GameModes.RogueLike) && (Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter != RogueLikeMode.Room.ChallengeRooms.None))
                 {
 					xAP.xStats.iBaseDamage = xAP.xStats.iBaseDamage / 2;
                 }

@@ -44,9 +44,30 @@ namespace SoG
             xNPC.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xNPC.xTransform, 10f, xNPC);
             xNPC.bIsInteractable = true;
             xNPC.bLookAtPlayerAtInteraction = true;
-            xNPC.xBehaviour = new Behaviours.StaticBehaviour();
+            xNPC.xBehaviour = GetPetBehaviour(xNPC);
+            if (xNPC.xBehaviour == null)
+                xNPC.xBehaviour = new Behaviours.StaticBehaviour();
             xNPC.xBehaviour.xOwner = xNPC;
             return xNPC;
+        }
+
+        /// <summary>The pet behaviour of a pet type, or null for other NPCs.</summary>
+        private static Behaviours.EnemyBehaviour GetPetBehaviour(NPC xNPC)
+        {
+            switch (xNPC.enType)
+            {
+                case NPCTypes.Pet_Rabby: case NPCTypes.Pet_Arcadia_WhiteRabby: return new Behaviours.PetBunnyAI(xNPC);
+                case NPCTypes.Pet_Slime: case NPCTypes.Pet_Arcadia_RedSlime: return new Behaviours.PetSlimeAI(xNPC);
+                case NPCTypes.Pet_Jumpkin: case NPCTypes.Pet_Gift: return new Behaviours.PetJumpkinAI(xNPC);
+                case NPCTypes.Pet_Bee: return new Behaviours.PetBeeAI(xNPC);
+                case NPCTypes.Pet_Chicken: case NPCTypes.Pet_Arcadia_MiniChicken: return new Behaviours.PetChickenAI(xNPC);
+                case NPCTypes.Pet_Wisp: return new Behaviours.PetWispAI(xNPC);
+                case NPCTypes.Pet_Vegetable: return new Behaviours.PetVegetableAI(xNPC);
+                case NPCTypes.Pet_Arcadia_FluffyFeathers: return new Behaviours.PetFluffyFeathersAI(xNPC);
+                case NPCTypes.Pet_Arcadia_GoldenLood: case NPCTypes.Pet_Arcadia_HealthLood: case NPCTypes.Pet_Arcadia_TreasureLood:
+                case NPCTypes.Pet_Arcadia_TalentLood: case NPCTypes.Pet_Arcadia_PinLood: return new Behaviours.PetLoodAI(xNPC);
+            }
+            return null;
         }
     }
 }

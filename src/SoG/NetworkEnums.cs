@@ -200,6 +200,25 @@ namespace SoG
     {
         PlayerImpulse = 2,
     }
+
+    /// <summary>
+    /// The system message (type 180): its sub-type, the kind of what follows, and the sub-system
+    /// signal it carries.
+    /// </summary>
+    public enum SystemMessageType : byte
+    {
+        StunToSend = 0,
+    }
+
+    public enum AdditionalMessageInfo : byte
+    {
+        SubSystemSignalType = 0,
+    }
+
+    public enum SSST : byte
+    {
+        Debug_Stun_Cancel = 0,
+    }
 }
 
 namespace SoG.Network.Messages

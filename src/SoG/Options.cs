@@ -8,6 +8,9 @@ namespace SoG
 	/// </summary>
 	public class Options
 	{
+		/// <summary>Values of byPlayerBars: when the players' health bars show.</summary>
+		public enum PlayerBarsType : byte { Off, Partial, AlwaysOn }
+
 		public enum FullScreenOption : byte
 		{
 			No,

@@ -435,8 +435,8 @@ namespace SoG
                 xPetInstance.xTransform.SetBoth(this.xTransform.v2Pos);
             }
 
-            if (this.of != null)
-                this.of(this, this.e);
+            if (this.HardRelocateEvent != null)
+                this.HardRelocateEvent(this, this.e);
 
             xRenderComponent.bReSortHeight = true;
             // Undoes the +7 from EnterLightShift.

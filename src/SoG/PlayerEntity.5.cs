@@ -39,9 +39,9 @@ namespace SoG
 				{
 					// A SmashBall hit notifies listeners and skips every drop, buff and counter
 					// below.
-					if (this.oe != null)
+					if (this.AttackHit != null)
 					{
-						this.oe(xAtColData, xTargetBaseStats, e);
+						this.AttackHit(xAtColData, xTargetBaseStats, e);
 					}
 				}
 				else
@@ -68,12 +68,12 @@ namespace SoG
 						{
 							xAttackPhase = xAtColData.xAttackPhaseOverride;
 						}
-						if (xAttackPhase.xStats.enAttackType == AttackStats.AttackType.MeleeBasic && Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) > 0)
+						if (xAttackPhase.xStats.enAttackType == AttackStats.Type.Physical && Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) > 0)
 						{
 							// The duration is converted from seconds to ticks at 60 per second.
 							// The DEF bonus is a percent per talent level: 5 per level at level 2
 							// gives a multiplier bonus of 0.1.
-							xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Talent_Brawler, new BaseStats.EBuffFloat((int)(SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_EffectDurationInSeconds) * 60f), SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_DEFIncrease) * (float)Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) / 100f, EquipmentInfo.StatEnum.DEFMultiplier, debugDisplayLog: false));
+							xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Talent_Brawler, new BaseStats.EBuffFloat((int)(SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_EffectDurationInSeconds) * 60f), SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_DEFIncrease) * (float)Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) / 100f, EquipmentInfo.StatEnum.DEFMultiplier, false));
 						}
 						if (xAttackPhase.xStats.sAttackHandle == "1HBasic" || xAttackPhase.xStats.sAttackHandle == "2HBasic" || xAttackPhase.xStats.sAttackHandle == "ShadowCloneX")
 						{
@@ -316,9 +316,9 @@ namespace SoG
 								}
 							}
 						}
-						if (this.oe != null)
+						if (this.AttackHit != null)
 						{
-							this.oe(xAtColData, xTargetBaseStats, e);
+							this.AttackHit(xAtColData, xTargetBaseStats, e);
 						}
 					}
 				}

@@ -492,8 +492,8 @@ namespace SoG
                 }
             }
 
-            if (og != null)
-                og(this, xAtColData, xAtPhase, e);
+            if (HitByAttack != null)
+                HitByAttack(this, xAtColData, xAtPhase, e);
         }
 
         /// <summary>

@@ -66,7 +66,7 @@ namespace SoG
         {
             get
             {
-                if (CAS.NetworkType == ServerClient.PureClient && netConnection != null)
+                if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client && netConnection != null)
                 {
                     return (ushort)(netConnection.AverageRoundtripTime * 1000);
                 }

@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Steamworks;
-using eSystemCodexEntries = SoG.SystemCodexEntry.eSystemCodexEntries;
 #endregion
 namespace SoG
 {
@@ -1275,7 +1274,7 @@ namespace SoG
                     _EffectMaster_AddEffect(new SortedAnimated(new Vector2(333 + 6 * i, 1771), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small));
 
                 // Read but not used in this branch.
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -1452,7 +1451,7 @@ namespace SoG
             }
             else if (enArenaEncounter == EnemyCodex.EnemyTypes.TimeTemple_MimicStage1)
             {
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -1699,7 +1698,7 @@ namespace SoG
             else if (enArenaEncounter == EnemyCodex.EnemyTypes.Desert_SolemBossSolgem)
             {
                 Vector2 v2CorrectMapOffset = new Vector2(0, 548 + 174);
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -1746,7 +1745,7 @@ namespace SoG
                 // The troll room sits 22000 px to the right. Literal positions below include 22_
                 // prefixes.
                 Vector2 v2CorrectMapOffset = new Vector2(22_000, 0);
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -1800,7 +1799,7 @@ namespace SoG
 
                 enPlayerEndAnimationBossDefeat = 1;
                 Vector2 v2CorrectMapOffset = new Vector2(0, 0);
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
 
@@ -1848,7 +1847,7 @@ namespace SoG
                 }
 
                 //twilight castle
-                RenderComponent xCom = _LoadObject_LoadArbitraryStatic("Bkg/Zone018_GhostShip/Floor01_Room02BossRoomDarkness", new Vector2(000, 000), new Vector2(000, 000), 000).xRenderComponent;
+                StaticRenderComponent xCom = (StaticRenderComponent)_LoadObject_LoadArbitraryStatic("Bkg/Zone018_GhostShip/Floor01_Room02BossRoomDarkness", new Vector2(000, 000), new Vector2(000, 000), 000).xRenderComponent;
                 xCom.Unregister(); xRenderMaster.RegisterBelowSorted(xCom);
                 // The darkness texture becomes the twilight render and the normal texture a
                 // forced-render null, so it draws only in twilight.
@@ -2058,7 +2057,7 @@ namespace SoG
 
                 Bagmen.BarnSpawnerBagman xBagner = _EntityMaster_AddBagman(new Bagmen.BarnSpawnerBagman()) as Bagmen.BarnSpawnerBagman;
                 // The mother plant comes from the barn spawner bag, not from a spawn here.
-                Boss xBarn = xBagner.xMotherPlant;
+                Boss xBarn = (Boss)xBagner.xMotherPlant;
                 xRogueLikeBag.AttachEnemy(xBarn);
                 Bagmen.BossRefightBagman.ScaleEnemy(xBarn);
                 xRogueLikeBag.SetTeleportSpawnLocations(new Vector2(211, 190), new Vector2(436, 200));

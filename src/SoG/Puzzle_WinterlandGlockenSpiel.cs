@@ -174,7 +174,7 @@ namespace SoG
             bChickensSpawned = true;
 
             Program.game.xSoundSystem.PlayInterfaceCue("puzzle_solved_fanfare");
-            Program.game._SoundSystem_SendSoundToClients(SoundSystem.SendableSound.PuzzleSolved_Fanfare);
+            Program.game._SoundSystem_SendSoundToClients(SoundSystem.SendableSound.Puzzle_Solved);
 
             List<Vector2> offsets = new List<Vector2>();
             List<Vector2> offsets_Fae = new List<Vector2>();

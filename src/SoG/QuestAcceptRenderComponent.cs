@@ -37,7 +37,7 @@ namespace SoG
             txMid = Content.Load<Texture2D>("GUI/HUD/Quest/Get/mid");
             txBot = Content.Load<Texture2D>("GUI/HUD/Quest/Get/bottom");
 
-            if (xQuest.xDescription.enType == Quests.QuestDescription.QuestType.MainQuest)
+            if (xQuest.xDescription.enType == Quests.QuestDescription.QuestType.Main)
             {
                 txType = InGameMenu.txJournal_Quests_Icons_Main;
             }

@@ -14,6 +14,11 @@ namespace SoG
             ParallaxComponent = 3
         }
 
+        public enum RenderLayers
+        {
+            WorldSpace = 0
+        }
+
         public delegate void RenderCall(SpriteBatch spriteBatch);
         public RenderCall delRenderBefore;
         public List<RenderComponent> lxChainRender = new List<RenderComponent>();

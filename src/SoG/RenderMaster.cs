@@ -54,6 +54,7 @@ namespace SoG
         //Configuration
         public const int CameraWidth = 640;
         public const int CameraHeight = 360;
+        public static float fGUIVirtualHeight = 1000f;
 
         //Per-frame calculations
         public static PlayfieldRenderPass enPlayfieldPassOne = PlayfieldRenderPass.Standard;
@@ -120,6 +121,7 @@ namespace SoG
         public List<SnatchRenderComponent> lxTextureSnatchers = new List<SnatchRenderComponent>();
         public List<IPreRenderable> lxPreRenderQueue = new List<IPreRenderable>();
         public List<IPreRenderable> lxRemoveFromPrerender = new List<IPreRenderable>();
+        public List<IPreRenderable> lxPostPlayfieldRenderQueue = new List<IPreRenderable>();
 
         //Brightness update to playfield
         public float fDesaturatePostProcess = 1;
@@ -523,6 +525,18 @@ namespace SoG
             else lxAbsoluteGUIRenderComponents.Add(p_toAdd);
         }
 
+        /// <summary>
+        /// Registers p_toAdd among the absolute GUI components next to xAnchor: iOffset places
+        /// after it (0 is right after). An anchor not in that list puts it at the end.
+        /// </summary>
+        public void RegisterAbsoluteGUIRenderComponent(RenderComponent p_toAdd, RenderComponent xAnchor, int iOffset)
+        {
+            p_toAdd.bRegistered = true;
+            int iAnchor = lxAbsoluteGUIRenderComponents.IndexOf(xAnchor);
+            if (iAnchor < 0) lxAbsoluteGUIRenderComponents.Add(p_toAdd);
+            else lxAbsoluteGUIRenderComponents.Insert(Math.Max(0, Math.Min(iAnchor + 1 + iOffset, lxAbsoluteGUIRenderComponents.Count)), p_toAdd);
+        }
+
         public void RegisterGUIRenderComponent(RenderComponent p_toAdd)
         {
             RegisterGUIRenderComponent(p_toAdd, false);
@@ -548,6 +562,25 @@ namespace SoG
             if (LevelMaster.IsPreLoaderThread) { Debug.WriteLine("Mistakenly tried to register as LevelMaster Preloader: " + p_toAdd.GetType().Name); return; }
             lxDynamicLights.Add(p_toAdd);
             p_toAdd.bRegistered = true;
+        }
+
+        /// <summary>
+        /// Drawn in the playfield right after the shadow layers, before the other below-sorted components.
+        /// </summary>
+        public void RegisterOverShadows(RenderComponent p_toAdd)
+        {
+            RegisterBelowSorted(p_toAdd, 0);
+        }
+
+        /// <summary>
+        /// Places xMoveThis just before xPlaceItBeforeThis in lxList, so it is drawn first; nothing
+        /// changes if the anchor is not in the list.
+        /// </summary>
+        public void MoveBeforeOther(List<RenderComponent> lxList, RenderComponent xMoveThis, RenderComponent xPlaceItBeforeThis)
+        {
+            if (!lxList.Contains(xPlaceItBeforeThis)) return;
+            lxList.Remove(xMoveThis);
+            lxList.Insert(lxList.IndexOf(xPlaceItBeforeThis), xMoveThis);
         }
 
         public void MoveAboveSortedBehind(RenderComponent xMoveThis, RenderComponent xPlaceItBeforeThis)

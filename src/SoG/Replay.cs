@@ -929,6 +929,34 @@ namespace SoG
             xCurrentFrameRecording.Writer.Write((byte)28);
             xCurrentFrameRecording.Writer.Write((byte)enNew);
         }
+        public void RecordRunInstructionOnBagman(byte byBagmanID, byte byInstructionID, params float[] afParams)
+        {
+            if (xCurrentFrameRecording.HasInput)
+            {
+                ForceRecord();
+            }
+            xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 6);
+            xCurrentFrameRecording.Writer.Write((byte)29);
+            xCurrentFrameRecording.Writer.Write(byBagmanID);
+            xCurrentFrameRecording.Writer.Write(byInstructionID);
+            xCurrentFrameRecording.Writer.Write((byte)afParams.Length);
+            foreach (float fParam in afParams)
+                xCurrentFrameRecording.Writer.Write(fParam);
+        }
+
+        /// <summary>
+        /// Type 30 is only kept in the recording; the chest itself opens again from the replayed input.
+        /// </summary>
+        public void RecordChestOpen(ItemCodex.ItemTypes enMainDrop)
+        {
+            if (xCurrentFrameRecording.HasInput)
+            {
+                ForceRecord();
+            }
+            xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 6);
+            xCurrentFrameRecording.Writer.Write((byte)30);
+            xCurrentFrameRecording.Writer.Write((int)enMainDrop);
+        }
         /// <summary>
         /// Reads the type byte and then exactly the fields its Record* counterpart wrote. Each type
         /// code here must keep the same meaning as in the recording methods.
@@ -1030,7 +1058,7 @@ namespace SoG
             {
                 ItemCodex.ItemTypes enItem = (ItemCodex.ItemTypes)xReader.ReadInt32();
                 Program.game._EffectMaster_AddEffect(new NoticeImage(CAS.LocalPlayer.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 15f, enItem, NoticeImage.ItemNoticeType.TreasureChest));
-                ItemCodex.ItemDescription xD = ItemCodex.GetItemDescription(enItem);
+                ItemDescription xD = ItemCodex.GetItemDescription(enItem);
                 Program.game._Item_PickUp(enItem, CAS.LocalPlayer, true);
             }
             else if (bArbType == 18)
@@ -1142,6 +1170,15 @@ namespace SoG
             {
                 LocalInputHelper.ControlMode enMode = (LocalInputHelper.ControlMode)xReader.ReadByte();
                 enCurrentControlmode = enMode;
+            }
+            else if (bArbType == 29)
+            {
+                byte byBagmanID = xReader.ReadByte();
+                byte byInstructionID = xReader.ReadByte();
+                float[] afParams = new float[xReader.ReadByte()];
+                for (int i = 0; i < afParams.Length; i++)
+                    afParams[i] = xReader.ReadSingle();
+                Program.game.xEntityMaster.dbyxBagmen[byBagmanID].OnInstruction(byInstructionID, afParams);
             }
         }
 

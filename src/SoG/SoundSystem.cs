@@ -37,6 +37,8 @@ namespace SoG
         public Cue cueBackgroundMusic, cueMixTrack1, cueMixTrack2;
         private ContentManager Content;
         private string sMixTrack1 = "", sMixTrack2 = "";
+        private bool bNoAutoLoopForNext, bNoAutoLoopForCurrent;
+        private string sSongAfterNext = "", sSongAfterCurrent = "";
         public MusicVolumeMods xMusicVolumeMods = new MusicVolumeMods();
         public string sCurrentMusicWaveBank = "";
         public bool bMixSongPlaying;
@@ -254,9 +256,16 @@ namespace SoG
                         {
                             string sSong = xMusicVolumeMods.sCurrentSong;
                             xMusicVolumeMods.sCurrentSong = "";
+                            if (bNoAutoLoopForCurrent)
+                            {
+                                bNoAutoLoopForCurrent = false;
+                                sSong = sSongAfterCurrent;
+                                sSongAfterCurrent = "";
+                            }
                             // Restarts with a fade-in so the replayed song does not start at full
                             // volume mid-scene.
-                            PlaySong(sSong, true);
+                            if (sSong != "")
+                                PlaySong(sSong, true);
                             Program.game.iMusicHasBeenRestarted++;
                         }
                     }
@@ -724,6 +733,10 @@ namespace SoG
                 // The name is recorded even when loading failed, so the retry logic in Update
                 // knows which song to try again.
                 xMusicVolumeMods.sCurrentSong = sSongName;
+                bNoAutoLoopForCurrent = bNoAutoLoopForNext;
+                sSongAfterCurrent = sSongAfterNext;
+                bNoAutoLoopForNext = false;
+                sSongAfterNext = "";
             }
             catch (Exception e)
             {
@@ -884,6 +897,40 @@ namespace SoG
                     else
                         cueBackgroundMusic.Stop(AudioStopOptions.Immediate);
                 }
+            }
+        }
+
+        /// <summary>The next song started plays once instead of starting over when it ends.</summary>
+        public void DisableAutoLoopForNext()
+        {
+            bNoAutoLoopForNext = true;
+        }
+
+        /// <summary>When the next song started ends without looping, this song follows it.</summary>
+        public void PlayThisSongAfterNext(string sSongName)
+        {
+            sSongAfterNext = sSongName;
+        }
+
+        public void PauseMusic()
+        {
+            if (cueBackgroundMusic != null && cueBackgroundMusic.IsPlaying)
+                cueBackgroundMusic.Pause();
+            if (bMixSongPlaying)
+            {
+                cueMixTrack1.Pause();
+                cueMixTrack2.Pause();
+            }
+        }
+
+        public void ResumeMusic()
+        {
+            if (cueBackgroundMusic != null && cueBackgroundMusic.IsPaused)
+                cueBackgroundMusic.Resume();
+            if (bMixSongPlaying)
+            {
+                cueMixTrack1.Resume();
+                cueMixTrack2.Resume();
             }
         }
 

@@ -99,7 +99,7 @@ namespace SoG
 		/// <summary>
 		/// Applies this tick's part of the push without any collision checks.
 		/// </summary>
-		public void DoPush(float fMod)
+		public void DoPush(float fMod = 1f)
 		{
 			if (this._v2SmoothPush == Vector2.Zero)
 			{

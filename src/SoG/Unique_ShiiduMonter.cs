@@ -182,7 +182,7 @@ namespace SoG
             {
                 xBagman.xTalkToShiiduTrigger = (FlagInteractionTrigger)
                     Program.game._EntityMaster_AddDynamicEnvironment(
-                        DynEnv._Unique_TaiMing_Zone03_TalkToShiiduTrigger,
+                        DynamicEnvironmentCodex.ObjectTypes._Unique_TaiMing_Zone03_TalkToShiiduTrigger,
                     xTransform.v2Pos);
 
 
@@ -223,7 +223,7 @@ namespace SoG
             {
                 xBagman.xTalkToShiiduTrigger = (FlagInteractionTrigger)
                     Program.game._EntityMaster_AddDynamicEnvironment(
-                        DynEnv._Unique_TaiMing_Zone03_TalkToShiiduTrigger,
+                        DynamicEnvironmentCodex.ObjectTypes._Unique_TaiMing_Zone03_TalkToShiiduTrigger,
                     xTransform.v2Pos);
 
 

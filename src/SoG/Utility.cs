@@ -60,6 +60,28 @@ namespace SoG
         /// <summary>Named variables of any type, kept by behaviours between updates.</summary>
         public class VariableHolder : Dictionary<string, object>
         {
+            public bool TryGet<T>(string sKey, out T xValue)
+            {
+                object xStored;
+                if (TryGetValue(sKey, out xStored) && xStored is T)
+                {
+                    xValue = (T)xStored;
+                    return true;
+                }
+                xValue = default(T);
+                return false;
+            }
+
+            public bool hasVariable(string sKey)
+            {
+                return ContainsKey(sKey);
+            }
+        }
+
+        extension(float f)
+        {
+            /// <summary>The whole-number part, cut toward zero.</summary>
+            public int IntegerPart => (int)f;
         }
 
         #region Vectors and points
@@ -91,7 +113,7 @@ namespace SoG
             return PointToVector2((Texture2D)tx);
         }
 
-        public static Point Vector2ToPoint(Vector2 v2)
+        public static Point Vector2ToPoint(this Vector2 v2)
         {
             return new Point((int)v2.X, (int)v2.Y);
         }
@@ -355,7 +377,7 @@ namespace SoG
             return RadiansToVector2((float)(rand.NextDouble() * Math.PI * 2));
         }
 
-        public static Vector2 RandomizePositionInsideRectangle(Rectangle rec, Random rand)
+        public static Vector2 RandomizePositionInsideRectangle(this Rectangle rec, Random rand)
         {
             return new Vector2(rec.X + (float)rand.NextDouble() * rec.Width, rec.Y + (float)rand.NextDouble() * rec.Height);
         }

@@ -56,9 +56,14 @@ namespace SoG
             return recallEffect;
         }
 
-        public static _Effect_MovingAnimated CreateChameleon(Vector2 v2Position, Animation xAnimation, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime)
+        public static _Effect_MovingAnimated CreateChameleon(Vector2 v2Position, Animation xAnimation, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime = int.MaxValue)
         {
             return CreateChameleon(v2Position, xAnimation, p_v2TravelDirSpeed, p_iSurviveTime, 0, Vector2.One);
+        }
+
+        public static _Effect_MovingAnimated CreateChameleon(Vector2 v2Position, Animation xAnimation, Vector2 p_v2TravelDirSpeed, int p_iSurviveTime, int p_iFadeBeforeEnd)
+        {
+            return CreateChameleon(v2Position, xAnimation, p_v2TravelDirSpeed, p_iSurviveTime, p_iFadeBeforeEnd, Vector2.One);
         }
 
         /// <summary>

@@ -183,7 +183,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + v2Dir * 20f;
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), (int)(35 + 25 * fTimeRnd), byPhysicLayer: 10, kfVelocityMultiplier: 0.93f, subLayer: RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
                     // Particles are raised to the worm's own virtual height so they appear to
                     // start from it and not from the ground.
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
@@ -326,7 +326,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + new Vector2(0, 5) + v2Dir * 15;
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), byPhysicLayer: 10, kfVelocityMultiplier: 0.93f, subLayer: RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     (xAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeRnd * 0.6f;
                 }
@@ -349,7 +349,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + v2Dir * 20;
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), byPhysicLayer: 10, kfVelocityMultiplier: 0.93f, subLayer: RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     (xAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeRnd * 0.6f;
                 }
@@ -371,7 +371,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + v2Dir * 20 + new Vector2(40*fSide, 0);
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), byPhysicLayer: 10, kfVelocityMultiplier: 0.93f, subLayer: RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     (xAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeRnd * 0.6f;
                 }
@@ -402,7 +402,7 @@ namespace SoG
 
                 if (xRenderComponent.xEffectWrapper == null)
                 {
-                    xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["ColorOverlay_IgnoreShadows"], RenderMaster.EffectType.ColorOverlay_IgnoreShadows);
+                    xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["ColorOverlay_IgnoreShadows"], 3);
                     xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = fWhiteGrade;
                 }
 
@@ -454,7 +454,7 @@ namespace SoG
                 {
                     if (this.xRenderComponent.xEffectWrapper == null)
                     {
-                        xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], RenderMaster.EffectType.FlashWhite);
+                        xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], 6);
                         xRenderComponent.cColor = Color.Red;
                     }
 

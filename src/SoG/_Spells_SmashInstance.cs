@@ -157,7 +157,7 @@ namespace SoG
                     {
                         bSmashSoundPlayed = true;
                         Program.game.xSoundSystem.PlayCue("Smash_Hit", xBaseStats.xOwner.xTransform.v2Pos);
-                        Program.game._SoundSystem_SendSoundToClients(SoundSystem.SendableSound.SofG_Smash_Hit, xBaseStats.xOwner.xTransform.v2Pos);
+                        Program.game._SoundSystem_SendSoundToClients(SoundSystem.SendableSound.Hit_TwoHandSmash, xBaseStats.xOwner.xTransform.v2Pos);
                     }
 
                     (xSpellOwner as PlayerEntity).CreateHitEffect(xAttackPhaseEnemy.enEffectEvent, xAttackPhaseEnemy.enEffectModifier, xAtColData.v2PointOfImpact, xBaseStats.xOwner);
@@ -302,7 +302,7 @@ namespace SoG
                     {
                         bSmashSoundPlayed = true;
                         Program.game.xSoundSystem.PlayCue("Smash_Hit", xBaseStats.xOwner.xTransform.v2Pos);
-                        Program.game._SoundSystem_SendSoundToClients(SoundSystem.SendableSound.SofG_Smash_Hit, xBaseStats.xOwner.xTransform.v2Pos);
+                        Program.game._SoundSystem_SendSoundToClients(SoundSystem.SendableSound.Hit_TwoHandSmash, xBaseStats.xOwner.xTransform.v2Pos);
                     }
 
                     (xSpellOwner as PlayerEntity).CreateHitEffect(xAttackPhaseEnemy.enEffectEvent, xAttackPhaseEnemy.enEffectModifier, xAtColData.v2PointOfImpact, xBaseStats.xOwner);

@@ -9,12 +9,21 @@ namespace Watchers
         public IEntity xAttachedTo;
         public RenderComponent xAttachedRC;
         public StaticRenderComponent xShadow;
+        public float fShadowAlpha = 1f;
+        public float fShadowScale = 1f;
 
         public AttachedShadow(IEntity xAttachedEntity, RenderComponent xAttachedRC)
             : base()
         {
             this.xAttachedTo = xAttachedEntity;
             this.xAttachedRC = xAttachedRC;
+        }
+
+        public AttachedShadow(IEntity xAttachedEntity, RenderComponent xAttachedRC, float fShadowAlpha, float fShadowScale)
+            : this(xAttachedEntity, xAttachedRC)
+        {
+            this.fShadowAlpha = fShadowAlpha;
+            this.fShadowScale = fShadowScale;
         }
 
         public override void OnAdd()
@@ -26,6 +35,7 @@ namespace Watchers
             // no per-frame copying.
             xShadow.xTransform = xAttachedRC.xTransform;
             xShadow.v2Offset = new Vector2(8, 3);
+            xShadow.fAlpha = fShadowAlpha;
         }
 
         public override void Update()
@@ -50,6 +60,7 @@ namespace Watchers
                 // 0.25 gives a height of 0.5.
                 this.xShadow.v2Scale.Y = 1.0f - 1.0f * (1.0f - (this.xShadow.v2Scale.X / 0.5f));
             }
+            this.xShadow.v2Scale *= fShadowScale;
         }
     }
 }

@@ -554,7 +554,7 @@ namespace Watchers
 				{
 					// Hit-count badges start fully grey until loaded. CalculateCubeSize then picks
 					// the size that matches the current count.
-					xEffect.xRenderComponent.AsAnimated().SetEffect((Effect)Program.game.dsxEffects["Desaturate"], 10);
+					xEffect.xRenderComponent.AsAnimated().SetEffect(Program.game.dsxEffects["Desaturate"], 10);
 					xEffect.xRenderComponent.AsAnimated().dsfFloatShaderParameters["Desaturation"] = 1;
 					
 					this.CalculateCubeSize();

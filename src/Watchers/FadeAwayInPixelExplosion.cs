@@ -42,6 +42,10 @@ namespace Watchers
 
         public RenderComponent rc;
         public float fDisappearEffectRandomTimeWarp;
+        /// <summary>
+        /// The older pixel burst for animated sources: more pixels and no doubled scale.
+        /// </summary>
+        public bool bUseLegacy;
 
         /// <summary>
         /// The default fade values here (5 and 15) differ from the field initialisers (20 and 5);
@@ -131,9 +135,9 @@ namespace Watchers
                 }
             }
 
-            // Always true here, so the Next(5) branches never run and particles are drawn at
-            // double scale.
-            bool bIsSpirit = true;
+            // Spirit particles (the default) skip two pixels in three and draw at double scale;
+            // the legacy look skips one in five at normal scale.
+            bool bIsSpirit = !bUseLegacy;
             foreach (KeyValuePair<Vector2, Color> kvPair in dpcFoundColors)
             {
                 if (fOverrideAppearChance > 0)

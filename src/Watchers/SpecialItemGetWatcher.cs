@@ -72,7 +72,7 @@ namespace Watchers
             {
                 this.bToBeDestroyed = true;
 
-                if (xView.xEntity.xCatchMode == null || xView.xEntity.xCatchMode.enPhase == Catchmode.CatchmodePhases.Off)
+                if (xView.xEntity.xCatchMode == null || xView.xEntity.xCatchMode.enPhase == CatchMode.Phase.None)
                     xView.xEntity.ExitLockedState();
                 return;
             }

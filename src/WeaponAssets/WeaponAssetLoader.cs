@@ -219,7 +219,7 @@ namespace WeaponAssets
             for (int i = 0; i < animationIDs.Length; i++)
             {
                 Texture2D nullTex = RenderMaster.txNullTex;
-                RenderMaster.TextureSetFixed nullset = PRC.dixAnimations[animationIDs[i]].xTextureSet;
+                PlayerAnimationTextureSet nullset = PRC.dixAnimations[animationIDs[i]].xTextureSet;
                 nullset.txWeapon = nullTex;
                 // The texture set is copied into a local, changed and assigned back, so the new
                 // weapon texture reaches the stored animation whether the set is a value type or a

@@ -32,7 +32,7 @@ namespace SoG
             av4ClothingColors = xParent.av4ClothingColors;
             av4HairdoColors = xParent.av4HairdoColors;
 
-            PlayerAnimation xRunAnimation = xParent.dixAnimations[(ushort)Player.enAnimationSets.Run];
+            PlayerAnimation xRunAnimation = xParent.dixAnimations[5];
             xOwnerObject = xParent.xOwnerObject;
             iActiveAnimation = xRunAnimation.iID;
             // The copy keeps the run frames and layout but always loops, so the figure keeps

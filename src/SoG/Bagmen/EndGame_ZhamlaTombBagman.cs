@@ -472,7 +472,7 @@ namespace Bagmen
                 if (bGoodEnding)
                 {
                     if (this.xElmevo.xTransform.v2Pos.X > 0 &&
-                        ((Behaviours.NPCElmevoAI)this.xElmevo.xBehaviour).enCurrentAction == Behaviours.NPCElmevoAI.ElmevoState.StandingStill)
+                        ((Behaviours.NPCElmevoAI)this.xElmevo.xBehaviour).enCurrentAction == Behaviours.NPCElmevoAI.Action.Chillin)
                     {
                         // Uses the global in-game frame count rather than iCounter, so particles
                         // keep their 20-frame rhythm across state changes.
