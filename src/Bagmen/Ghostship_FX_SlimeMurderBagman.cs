@@ -563,7 +563,7 @@ namespace Bagmen
                         // Each frame moves a remain 4 pixels toward the ball. The last step that
                         // ends within 4 pixels destroys it, gives the ball a 1.1 bounce and throws
                         // off a particle.
-                        Vector2 v2NormalVel = (v2Target - fx.xTransform.v2Pos).Normalize();
+                        Vector2 v2NormalVel = Utility.Normalize(v2Target - fx.xTransform.v2Pos);
 
                         if (Vector2.Distance(fx.xTransform.v2Pos, v2Target) > fSpeed)
                         {

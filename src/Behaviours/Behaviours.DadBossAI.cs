@@ -630,7 +630,7 @@ namespace Behaviours
             Rectangle recPossibles = this.recHomeRectangle;
             bool bGoLeft = this.xOwner.xTransform.v2Pos.X < (int)(recPossibles.Left + recPossibles.Right * 0.77f);
             // The bubble lasts 120 frames plus iAdditionalDisplayTime.
-            Watchers.ArbitraryChatBubble xWatcher = new Watchers.ArbitraryChatBubble(Vector2.Zero, sText, bGoLeft, 120, -1, bLiteral, false, ChatbubbleRendercomponent.ChatTileSet.Regular, dialoguefilename: "DialogueSnippets");
+            Watchers.ArbitraryChatBubble xWatcher = new Watchers.ArbitraryChatBubble(Vector2.Zero, sText, bGoLeft, 120, -1, bLiteral, false, ChatbubbleRendercomponent.ChatTileSet.Regular, sLibraryCategory: "DialogueSnippets");
             xWatcher.xAttachToThis = xOwner.xTransform;
             xWatcher.iAdditionalDisplayTime = iAdditionalDisplayTime;
             Program.game._EntityMaster_AddWatcher(xWatcher);

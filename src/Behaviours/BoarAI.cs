@@ -299,7 +299,7 @@ namespace Behaviours
         public void CheckForNewTarget()
         {
             Game1 game = Program.GetTheGame();
-            RectangleF recC = Program.GetTheGame().xLevelMaster.xCurrentLevel.recCurrentBounds;
+            Rectangle recC = Program.GetTheGame().xLevelMaster.xCurrentLevel.recCurrentBounds;
             float fLowestDist = 50000f;
             WorldActor wrClosest = null;
             List<WorldActor> lxResult = game._Enemy_GetTargetList(this, true);

@@ -61,8 +61,8 @@ namespace Behaviours
 
             recHomeRectangle = new Rectangle(169, 209, 303, 355);
 
-            ArbitraryChatBubble xBubble = new ArbitraryChatBubble(Vector2.Zero, "GhostShip_CaptainBones_MidBreak01", true, 120, -1, bUse3rdSortingPlane: false, 
-                bShake: false, ChatbubbleRendercomponent.ChatTileSet.Regular, "DialogueSnippets");
+            ArbitraryChatBubble xBubble = new ArbitraryChatBubble(Vector2.Zero, "GhostShip_CaptainBones_MidBreak01", true, 120, -1, false, 
+                false, ChatbubbleRendercomponent.ChatTileSet.Regular, "DialogueSnippets");
             xBubble.xAttachToThis = xOwner.xTransform;
             Program.game._EntityMaster_AddWatcher(xBubble, true);
             xBubble.xChatRC.v2OffsetRenderPos = new Vector2(10, -60f);
@@ -245,7 +245,7 @@ namespace Behaviours
 
             // The scripted defeat only runs in story mode outside the boss refight level. Every
             // other mode takes the roguelike defeat path.
-            if (CAS.GameMode == Game1.GameType.Story && CAS.CurrentZone != Level.ZoneEnum.ArenaBossRefightBaseLevel)
+            if (CAS.GameMode == StateMaster.GameModes.Story && CAS.CurrentZone != Level.ZoneEnum.ArenaBossRefightBaseLevel)
             {
                 enCurrentAction = Action.DefeatCutscene_GoingToMid;
             }

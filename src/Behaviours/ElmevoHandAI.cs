@@ -2258,7 +2258,7 @@ namespace Behaviours
             xSpit.bSharePositionToClient = true;
 
             // In the bishop battle, the fires are added to that battle's pyre list.
-            BagmanBase xBkg = Program.game._EntityMaster_GetBagmanOfType<EndGame_BishopBattleBagman>();
+            Bagmen.Bagman xBkg = Program.game._EntityMaster_GetBagmanOfType<EndGame_BishopBattleBagman>();
             if (xBkg != null)
                 xSpit.lxAddEffectsToThisList = (xBkg as EndGame_BishopBattleBagman).lxFirePyreFires;
         }

@@ -170,7 +170,7 @@ namespace Behaviours
 				fVelocity,
 				(float)this.xOwner.byAnimationDirection
 			}) as SoG._EnemySpells_HalloweedRoot;
-			halloweedRoot.xSpellOwner = (this.xOwner as SoG.IAttacker);
+			halloweedRoot.xSpellOwner = (this.xOwner as SoG.IEntity);
 			halloweedRoot.fVelocity = fVelocity;
 			halloweedRoot.v2Direction = v2Dir;
 			(halloweedRoot.xAttackPhasePlayer.lxCurrentColliders[0] as SoG.SphereCollider).fRadius = 10f;

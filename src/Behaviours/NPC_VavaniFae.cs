@@ -256,7 +256,7 @@ namespace Behaviours
             this.iCounter = this.iCounter + 1; //General update counter
 
             Game1 xGame = Program.game;
-            int bitLayer = xGame.xGameSessionData.henActiveFlags;
+            var bitLayer = xGame.xGameSessionData.henActiveFlags;
             this.iBanterCooldown--;
 
             if ( iCombatBanterCooldown > 0 )

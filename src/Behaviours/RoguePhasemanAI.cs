@@ -99,7 +99,7 @@ namespace Behaviours
         public Vector2 v2TacticalPosition = new Vector2(0, -1);
         public Vector2 v2PhaseTarget = Vector2.Zero;
 
-        CueWrapper xDuringPhaseShift;
+        SoundSystem.CueWrapper xDuringPhaseShift;
         ushort iWavePatternIDStart;
 
         public Rectangle recBattleField = new Rectangle(129, 79, 388, 228);

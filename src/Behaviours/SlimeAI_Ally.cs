@@ -195,7 +195,7 @@ namespace Behaviours
 
         public override void OnAnimationCallback(AnimationInstruction xIns)
         {
-            AnimationEvent ev = xIns.xEvent;
+            AnimInsEvent ev = xIns.xEvent;
 
             {
                 string s = ev.afAlterableValues[0].ToString();

@@ -1985,7 +1985,7 @@ namespace Behaviours
                     // the bagman with key 0, if present, receives instruction 50.
                     if (iCounter >= 60)
                     {
-                        if (SoG.CAS.GameMode == SoG.SoGModelSharedCode.GameModeEnum.BaseGame)
+                        if (SoG.CAS.GameMode == SoG.StateMaster.GameModes.Story)
                         {
                             if (SoG.CAS.CurrentZone == SoG.Level.ZoneEnum.ArenaBossRefightBaseLevel)
                             {
@@ -2372,7 +2372,7 @@ namespace Behaviours
                                             lxSpecialVariant2Extras.Add(lol);
                                             lol.iTrailSpawnInterval = 60000;
                                             lol.xAttackPhasePlayer.xStats.iBreakingPower = -1;
-                                            SoG.Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lol.xRenderComponent, 25, target: 1), false);
+                                            SoG.Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lol.xRenderComponent, 25, fTargetOpacity: 1), false);
                                         }
                                     }
                                 }

@@ -477,7 +477,7 @@ namespace Behaviours {
 								xOwner.xRenderComponent,
 								0.01f,
 								0.3f,
-								direction: v2direction));
+								v2FlowDir: v2direction));
 					}
 				}
 			}

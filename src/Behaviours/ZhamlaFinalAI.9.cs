@@ -28,6 +28,13 @@ namespace Behaviours
             StealBarrier_Failed = 69
         }
         /// <summary>
+        /// Sub-instructions of the boss's own network messages (OnAdvancedNetworkMessage).
+        /// </summary>
+        public enum PacketInstructions : byte
+        {
+            ZhamlaFinal_SendHelixLightning = 2,
+        }
+        /// <summary>
         /// Instruction numbers of the client orders sent from the action code (and the battle bag's storm).
         /// </summary>
         public enum WatcherDefinitions : byte

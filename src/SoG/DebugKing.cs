@@ -78,7 +78,8 @@ namespace SoG
             Top_Exit,
             Right_Exit,
             Bottom_Exit,
-            Left_Exit
+            Left_Exit,
+            ZhamlaExtraMoveStartup,
 
         }
         /// <summary>
@@ -108,6 +109,7 @@ namespace SoG
             dsfAlterableDebugFloats[DebugValueKeys.Right_River] = 0;
             dsfAlterableDebugFloats[DebugValueKeys.Bottom_River] = 0;
             dsfAlterableDebugFloats[DebugValueKeys.Left_River] = 0;
+            dsfAlterableDebugFloats[DebugValueKeys.ZhamlaExtraMoveStartup] = 0;
             dsfAlterableDebugFloats[DebugValueKeys.Top_Exit] = 0;
             dsfAlterableDebugFloats[DebugValueKeys.Right_Exit] = 0;
             dsfAlterableDebugFloats[DebugValueKeys.Bottom_Exit] = 0;

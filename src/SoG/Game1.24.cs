@@ -108,7 +108,7 @@ namespace SoG
 
             // These are the default help keys. The non-index block further down runs after this
             // and can replace them, so this assignment must stay before it.
-            if (xInGameMenu.xTopView.enSelectedMainView == InGameMenu.MainView.Character)
+            if (xInGameMenu.xTopView.enSelectedMainView == InGameMenu.BaseView.Character)
             {
                 xInGameMenu.sLeftInfoTitleID = "InGameMenu_CharacterTitle";
                 xInGameMenu.sLeftInfoTextID = "InGameMenu_LeftInfo_CharacterInfo";

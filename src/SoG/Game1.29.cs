@@ -25,7 +25,7 @@ namespace SoG
             Color colGrey = Color.Gray;
             Color colWhite = Color.White;
 
-            if (xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Crafting)
+            if (xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Inventory)
             {
                 colWhite = Color.White;
             }
@@ -136,7 +136,7 @@ namespace SoG
                 // The selected row is only highlighted in white while the crafting level or a
                 // deeper level has focus. Every other row, and every row at the category level, is
                 // drawn grey.
-                if (i == xInGameMenu.xInventoryView.iInRecipePosition && xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Crafting)
+                if (i == xInGameMenu.xInventoryView.iInRecipePosition && xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Inventory)
                 {
                     v2SelectedPos = v2CurPos;
                     colWhite = Color.White;
@@ -271,7 +271,7 @@ namespace SoG
 
                     // Amounts are dimmed to 60% on every row except the selected one while the
                     // crafting level has focus, matching the grey rows.
-                    if (!(i == xInGameMenu.xInventoryView.iInRecipePosition && xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Crafting))
+                    if (!(i == xInGameMenu.xInventoryView.iInRecipePosition && xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Inventory))
                     {
                         colIng *= 0.6f;
                     }
@@ -289,7 +289,7 @@ namespace SoG
             }
 
             //Render InfoBox
-            if (xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Crafting && xInGameMenu.xCraftingView.lxSortedCraftingView.Count != 0)
+            if (xInGameMenu.xCraftingView.enMenuLevel >= InGameMenu.CraftingView.MenuLevel.Inventory && xInGameMenu.xCraftingView.lxSortedCraftingView.Count != 0)
             {
                 if (bUndiscoveredRecipeHasAppeared)
                 {

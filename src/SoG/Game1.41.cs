@@ -301,7 +301,7 @@ namespace SoG
                 // skill_remove from _Skill_DeLeveled instead.
                 if (iMultiPlier == 1)
                 {
-                    const byte _flag = (byte)MainBase.Message.Flag.Relay_Spell_Leveled;
+                    const byte _flag = NetworkMessage.MessageTypes.PlayerLevelUpSpell;
                     // The flag byte is written first, then the spell type as UInt16. The receiver
                     // reads them in that order.
                     OutMessage xOutMessage = _Network_CreateMessage();
@@ -462,7 +462,7 @@ namespace SoG
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 // The flag byte is written first, then the spell type as UInt16.
-                const byte _flag = (byte)MainBase.Message.Flag.skill_remove;
+                const byte _flag = NetworkMessage.MessageTypes.PlayerDeLevelUpMessage;
                 OutMessage xOutMessage = _Network_CreateMessage();
                 xOutMessage.Write(_flag);
                 xOutMessage.Write((UInt16)enType);

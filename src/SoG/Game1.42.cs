@@ -41,7 +41,7 @@ namespace SoG
                 xEn.xBaseStats.SetDefaulKnockbackResistance(0);
             }
             xEn.xBehaviour.bIsElite = false;
-            if (CAS.GameMode == CoopAndSoloSystem.GameType.ARCADEMODE)
+            if (CAS.GameMode == StateMaster.GameModes.RogueLike)
             {
                 xEn.iBonusMoney = xEn.xBaseStats.iLevel * 2;
                 foreach (DropChance chance2 in xEn.lxLootTable)

@@ -21,7 +21,7 @@ namespace SoG
 		{
 			// Shared Style variables
 			Vector2 vMenuStart = new Vector2( 334, 180 );
-			List<ShopMenu.NpcMenuEntry> liMenuEntries = xShopMenu.liEntries;
+			List<int> liMenuEntries = xShopMenu.liEntries;
 			int iMidSectionHeight = ( 118 );
 			Color cMenuTitleDisabled = new Color( 120, 120, 120 );
 			Color cMenuTitleEnabled = Color.White;

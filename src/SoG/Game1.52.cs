@@ -28,7 +28,7 @@ namespace SoG
         /// that pair is not null. Both pairs' xSelectedItem must be non-null, since their textures
         /// and types are read without a check.
         /// </summary>
-        public void _ShopMenu_Render_Preview( float fScale, float fAlpha, Vector2 v2CategoryTopMid, bool bDrawBackgroundBox )
+        public void _ShopMenu_Render_Preview( float fScale, float fAlpha, Vector2 v2CategoryTopMid, bool bDrawBackgroundBox = true )
         {
             Color cColor = Color.White;
 

@@ -359,7 +359,7 @@ namespace SoG
 			for(int i = 0; i < iFloor - 1; ++i)
 			{
 				xGameSessionData.xRogueLikeSession.NextFloor();
-				xGameSessionData.xRogueLikeSession.lenFloorGrades.Add(GameSessionData.ArcadeGrade.F);
+				xGameSessionData.xRogueLikeSession.lenFloorGrades.Add(GameSessionData.ArcadeGrade.D);
 			}
 
 			foreach(PlayerView xPlayer in dixPlayers.Values)

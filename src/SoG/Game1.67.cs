@@ -273,7 +273,7 @@ namespace SoG
                     // the owned-pet table above, or the lookup throws and the whole load fails.
                     if ((Int32)enPet >= 10000 && (Int32)enPet <= 10018)
                     {
-                        _Player_EquipPet(xLocalPlayer, xLocalPlayer.xJournalInfo.denxOwnedPets[enPet]);
+                        _Player_EquipPet(xLocalPlayer, xLocalPlayer.xJournalInfo.denxOwnedPets[enPet], false);
                     }
 
                     if (iSaveFileVersion >= 53)

@@ -800,7 +800,7 @@ namespace SoG
                         byState = 1;
                     else
                         byState = 3;
-                    csReturn.AddEvent(new CutsceneEvents.AnimationEvent(kvi.Key, byState == 1 ? 5019 : 5021));
+                    csReturn.AddEvent(new CutsceneEvents.AnimationEvent(kvi.Key, (ushort)(byState == 1 ? 5019 : 5021)));
                 }
                 csReturn.AddEvent(new CutsceneEvents.WaitEvent(8));
 
@@ -830,7 +830,7 @@ namespace SoG
                         byState = 3;
                     // This is the second pose pair, 5020 and 5022, matching the first pair 5019
                     // and 5021 at line 730.
-                    csReturn.AddEvent(new CutsceneEvents.AnimationEvent(kvi.Key, byState == 1 ? 5020 : 5022));
+                    csReturn.AddEvent(new CutsceneEvents.AnimationEvent(kvi.Key, (ushort)(byState == 1 ? 5020 : 5022)));
 
                     //also if we skip the cutscene, just make them stand idle:
                     csReturn.lxEventsOnSkip.Add(new CutsceneEvents.AnimationEvent(kvi.Key, byState));

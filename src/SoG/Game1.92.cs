@@ -328,8 +328,7 @@ namespace SoG
                     {
                         //server tells clients to accept quest
                         OutMessage xMessage = this._Network_CreateMessage();
-                        xMessage.Write((byte)Enums.ServerPackageType.Game);
-                        xMessage.Write((byte)EnumServerGamePackageTypes.DialogueEvent_ClientAcceptQuest);
+                        xMessage.Write((byte)80);
                         xMessage.Write((UInt16)enQuestID);
                         xMessage.Write((byte)1);
 

@@ -418,7 +418,7 @@ namespace SoG
             }
             else
             {
-                if (enType == SoG.Trophies.TrophyTypes.Cards05)
+                if (enType == SoG.Trophies.TrophyTypes.CardNovice)
                 {
                     // The card trophy needs 5 albums entries, crafting needs 10 unique crafted
                     // items, and items needs 25 unique discovered items.

@@ -711,7 +711,7 @@ namespace SoG
             }
             if (byType == 35)//new trunkstuff
             {
-                WorldRogueLikeData wl = CAS.WorldRogueLikeData;
+                GlobalData.RogueLikePersistentData wl = CAS.WorldRogueLikeData;
                 RogueLikeMode.TreatsCurses t1 = (RogueLikeMode.TreatsCurses)msg.ReadUInt16();
                 RogueLikeMode.TreatsCurses t2 = (RogueLikeMode.TreatsCurses)msg.ReadUInt16();
                 RogueLikeMode.TreatsCurses t3 = (RogueLikeMode.TreatsCurses)msg.ReadUInt16();

@@ -18,6 +18,12 @@ namespace SoG
         public bool bHPDiscrepancyReported;
         public int iSilentSends;
 
+        /// <summary>
+        /// Listeners of OnEnemyKilledEvent and OnEnemyDamagedEvent.
+        /// </summary>
+        private GenericEnemyEvent n;
+        private EnemyDamageRecall q;
+
         #region Triggers
 
         /// <summary>
@@ -120,24 +126,62 @@ namespace SoG
         /// </summary>
         public void _Item_Equipped(ItemCodex.ItemTypes enItem, PlayerView xView, bool bSend)
         {
-            Equipment.EquipSlot enSlot = Equipment.EquipSlot.Auto;
-            if (enItem != ItemCodex.ItemTypes.Null)
-            {
-                HashSet<ItemCodex.ItemCategories> lenCat = ItemCodex.GetItemDescription(enItem).lenCategory;
-                if (lenCat.Contains(ItemCodex.ItemCategories.Weapon)) enSlot = Equipment.EquipSlot.Weapon;
-                else if (lenCat.Contains(ItemCodex.ItemCategories.Shield)) enSlot = Equipment.EquipSlot.Shield;
-                else if (lenCat.Contains(ItemCodex.ItemCategories.Hat)) enSlot = Equipment.EquipSlot.Hat;
-                else if (lenCat.Contains(ItemCodex.ItemCategories.Facegear)) enSlot = Equipment.EquipSlot.Facegear;
-                else if (lenCat.Contains(ItemCodex.ItemCategories.Armor)) enSlot = Equipment.EquipSlot.Armor;
-                else if (lenCat.Contains(ItemCodex.ItemCategories.Shoes)) enSlot = Equipment.EquipSlot.Shoes;
-                else if (lenCat.Contains(ItemCodex.ItemCategories.Accessory))
-                    enSlot = xView.xEquipment.xAccessoryA == null || xView.xEquipment.xAccessoryB != null ? Equipment.EquipSlot.AccessoryA : Equipment.EquipSlot.AccessoryB;
-            }
+            Equipment.EquipSlot enSlot = __Item_GetSlotForItem(enItem, xView);
             if (enSlot == Equipment.EquipSlot.Auto)
             {
                 return;
             }
             _Item_Equipped(enItem, enSlot, xView, bSend);
+        }
+
+        /// <summary>
+        /// The slot the item's category names; accessories take the first free one. Auto when the
+        /// item is no equipment.
+        /// </summary>
+        private Equipment.EquipSlot __Item_GetSlotForItem(ItemCodex.ItemTypes enItem, PlayerView xView)
+        {
+            if (enItem == ItemCodex.ItemTypes.Null)
+            {
+                return Equipment.EquipSlot.Auto;
+            }
+            HashSet<ItemCodex.ItemCategories> lenCat = ItemCodex.GetItemDescription(enItem).lenCategory;
+            if (lenCat.Contains(ItemCodex.ItemCategories.Weapon)) return Equipment.EquipSlot.Weapon;
+            if (lenCat.Contains(ItemCodex.ItemCategories.Shield)) return Equipment.EquipSlot.Shield;
+            if (lenCat.Contains(ItemCodex.ItemCategories.Hat)) return Equipment.EquipSlot.Hat;
+            if (lenCat.Contains(ItemCodex.ItemCategories.Facegear)) return Equipment.EquipSlot.Facegear;
+            if (lenCat.Contains(ItemCodex.ItemCategories.Armor)) return Equipment.EquipSlot.Armor;
+            if (lenCat.Contains(ItemCodex.ItemCategories.Shoes)) return Equipment.EquipSlot.Shoes;
+            if (lenCat.Contains(ItemCodex.ItemCategories.Accessory))
+                return xView.xEquipment.xAccessoryA == null || xView.xEquipment.xAccessoryB != null ? Equipment.EquipSlot.AccessoryA : Equipment.EquipSlot.AccessoryB;
+            return Equipment.EquipSlot.Auto;
+        }
+
+        /// <summary>
+        /// Equips new gear at once when its slot is empty (showing the auto-equip notice). False when
+        /// the item is no equipment or its slot is taken.
+        /// </summary>
+        public bool _Item_AutoEquip(ItemCodex.ItemTypes enItem, PlayerView xView, bool bSend)
+        {
+            Equipment.EquipSlot enSlot = __Item_GetSlotForItem(enItem, xView);
+            if (enSlot == Equipment.EquipSlot.Auto || xView.xEquipment.GetItemDescriptionBySlot(enSlot) != null)
+            {
+                return false;
+            }
+            _Item_Equipped(enItem, enSlot, xView, bSend);
+            xView.xGUIStuff.SetAutoEquippedNotice(enItem, enSlot);
+            return true;
+        }
+
+        /// <summary>
+        /// Puts on hat and facegear together; a hat covering both slots leaves the facegear off.
+        /// </summary>
+        public void _Item_EquipHatAndFacegear(ItemCodex.ItemTypes enHat, ItemCodex.ItemTypes enFacegear, PlayerView xView)
+        {
+            _Item_Equipped(enHat, Equipment.EquipSlot.Hat, xView, false);
+            if (xView.xEquipment.xHat == null || !xView.xEquipment.xHat.bDoubleSlot)
+            {
+                _Item_Equipped(enFacegear, Equipment.EquipSlot.Facegear, xView, false);
+            }
         }
 
         /// <summary>
@@ -446,6 +490,24 @@ namespace SoG
                 return;
             }
             _Network_SendMessage(__Input_CreateSpellInputMessage(xLocalPlayer.xEntity, bySubMessage), SequenceChannel.Input_2, NetDeliveryMethod.ReliableOrdered);
+        }
+
+        /// <summary>
+        /// A client sends the host the state of its four direction buttons again (held or let go,
+        /// with its position), so the host's copy of the local player catches up.
+        /// </summary>
+        public void _Input_ResendClientMovementView()
+        {
+            if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
+            {
+                return;
+            }
+            GameButton[] axDirections = { xInput_Game.Up, xInput_Game.Right, xInput_Game.Down, xInput_Game.Left };
+            for (int i = 0; i < axDirections.Length; i++)
+            {
+                byte bySubMessage = (byte)(i * 2 + (axDirections[i].bDown ? 0 : 1));
+                _Network_SendMessage(__Input_CreateSpellInputMessage(xLocalPlayer.xEntity, bySubMessage), SequenceChannel.Input_2, NetDeliveryMethod.ReliableOrdered);
+            }
         }
 
         #endregion
@@ -791,14 +853,26 @@ namespace SoG
             {
                 xView.xInventory.RemoveItem(enType, iAmount);
             }
-            else if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            else
             {
-                OutMessage xOut = _Network_CreateMessage();
-                xOut.Write((byte)81);
-                xOut.Write((int)enType);
-                xOut.Write(iAmount);
-                _Network_SendMessage(xOut, xView, SequenceChannel.EquipmentChangesOrItemUse_3, NetDeliveryMethod.ReliableOrdered);
+                _Inventory_RemotelyRemoveItemOnClient(xView, enType, iAmount);
             }
+        }
+
+        /// <summary>
+        /// The host takes items out of a client's inventory (message 81).
+        /// </summary>
+        public void _Inventory_RemotelyRemoveItemOnClient(PlayerView xView, ItemCodex.ItemTypes enType, ushort iAmount)
+        {
+            if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server || xView == xLocalPlayer)
+            {
+                return;
+            }
+            OutMessage xOut = _Network_CreateMessage();
+            xOut.Write((byte)81);
+            xOut.Write((int)enType);
+            xOut.Write(iAmount);
+            _Network_SendMessage(xOut, xView, SequenceChannel.EquipmentChangesOrItemUse_3, NetDeliveryMethod.ReliableOrdered);
         }
 
         /// <summary>
@@ -807,6 +881,30 @@ namespace SoG
         public int _RogueLike_CalculateChallengeTimeBasedOnPerks(int iTime)
         {
             return _RogueLike_CalculateChallengeTimeBasedOnPerks(iTime, false);
+        }
+
+        /// <summary>
+        /// Puts the pin into the player's pin place iSlot (0 to 3); with the network on, the new
+        /// set of pins goes to the host, or from the host to the others.
+        /// </summary>
+        public void _RogueLike_EquipPin(PlayerView xView, PinCodex.PinType enPin, int iSlot)
+        {
+            xView.xEquipment.lenEquippedPins[iSlot] = enPin;
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.LocalOnly)
+            {
+                return;
+            }
+            OutMessage xOut = _Network_CreateMessage(NetworkMessage.MessageTypes.PlayerPerformsPinActions, false);
+            xOut.Write((byte)0);
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                xOut.Write(xView.xEntity.byPlayerNumberOnServer);
+            }
+            for (int i = 0; i < 4; i++)
+            {
+                xOut.Write((ushort)xView.xEquipment.lenEquippedPins[i]);
+            }
+            _Network_SendMessage(xOut, SequenceChannel.EquipmentChangesOrItemUse_3, NetDeliveryMethod.ReliableOrdered);
         }
 
         /// <summary>
@@ -901,6 +999,88 @@ namespace SoG
                 System.IO.File.Delete(sPath);
             }
             xShopMenu.xCinemaMenu.lxFavorites.RemoveAll(xEntry => xEntry.xAssociatedReplay != null && xEntry.xAssociatedReplay.sFileNameIfAny == xReplay.sFileNameIfAny);
+        }
+
+        #endregion
+
+        #region Interaction
+
+        /// <summary>
+        /// The action button used on what the player stands at: an interactable (not a plate)
+        /// whose interaction area the player touches, else an interactable NPC's. Clients ask
+        /// the host. True when something took the press.
+        /// </summary>
+        public bool _Interaction_CheckActionOverrides(PlayerView xView)
+        {
+            if (xView.xViewStats.bIsDead)
+            {
+                return false;
+            }
+            Collider colPlayer = xView.xEntity.xCollisionComponent.xMovementCollider;
+            foreach (DynamicEnvironment xDyn in new List<DynamicEnvironment>(xEntityMaster.dixDynamicEnvironment.Values))
+            {
+                InteractableDynamic xInteractable = xDyn as InteractableDynamic;
+                if (xInteractable == null || xInteractable.bIsPlate || xInteractable.colInteractCollider == null || !xCollisionMaster.TryCollision(xInteractable.colInteractCollider, colPlayer))
+                {
+                    continue;
+                }
+                if (xInteractable.bEnforceDirection && Utility.ConvertV2DirectionToClosestAnimationDirection(xInteractable.xTransform.v2Pos - xView.xEntity.xTransform.v2Pos) != xView.xEntity.byAnimationDirection)
+                {
+                    continue;
+                }
+                if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                {
+                    OutMessage xOut = _Network_CreateMessage();
+                    xOut.Write(NetworkMessage.MessageTypes.DynamicInteractedWith);
+                    xOut.Write(xInteractable.iID);
+                    _Network_SendMessage(xOut, SequenceChannel.DynamicAdvanced_13, NetDeliveryMethod.ReliableOrdered);
+                    return true;
+                }
+                xInteractable.InteractedWith(xView);
+                if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+                {
+                    OutMessage xOut = _Network_CreateMessage();
+                    xOut.Write((byte)43);
+                    xOut.Write(xInteractable.iID);
+                    xOut.Write(xView.iConnectionIdentifier);
+                    _Network_SendMessage(xOut, SequenceChannel.DynamicAdvanced_13, NetDeliveryMethod.ReliableOrdered);
+                }
+                return true;
+            }
+            foreach (NPC xNPC in new List<NPC>(dixNPCList.Values))
+            {
+                if (!xNPC.bIsInteractable || xNPC.colInteractCollider == null || !xCollisionMaster.TryCollision(xNPC.colInteractCollider, colPlayer))
+                {
+                    continue;
+                }
+                if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                {
+                    OutMessage xOut = _Network_CreateMessage();
+                    xOut.Write(NetworkMessage.MessageTypes.TalkRequest);
+                    xOut.Write(xNPC.iID);
+                    _Network_SendMessage(xOut, SequenceChannel.NPC_6, NetDeliveryMethod.ReliableOrdered);
+                }
+                else
+                {
+                    _NPC_Interact(xView, xNPC);
+                }
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// The player talks to the NPC: it turns to the player (its standing animation for that
+        /// direction) if it should, and its behaviour answers.
+        /// </summary>
+        public void _NPC_Interact(PlayerView xView, NPC xNPC)
+        {
+            if (xNPC.bLookAtPlayerAtInteraction)
+            {
+                byte byDirection = Utility.ConvertV2DirectionToClosestAnimationDirection(xView.xEntity.xTransform.v2Pos - xNPC.xTransform.v2Pos);
+                xNPC.xRenderComponent.SwitchAnimation((ushort)(xNPC.iIdleStandAnimationQuadStart + byDirection), Animation.CancelOptions.IgnoreIfPlaying);
+            }
+            xNPC.xBehaviour.OnNPCInteraction(xView);
         }
 
         #endregion

@@ -107,7 +107,7 @@ namespace SoG
 				if (xEntityMaster.lxActiveEnemies[i].enType != EnemyCodex.EnemyTypes.Chicken)
 				{
 					xEntityMaster.lxActiveEnemies[i].bToBeDestroyed = true;
-					_EntityMaster_DestroyEnemy(xEntityMaster.lxActiveEnemies[i].iID);
+					_EntityMaster_DestroyEnemy(xEntityMaster.lxActiveEnemies[i].iID, false);
 					xEntityMaster.lxActiveEnemies.RemoveAt(i--);
 				}
 			}
@@ -123,7 +123,7 @@ namespace SoG
 				if (!xExceptSet.Contains(xEntityMaster.lxActiveEnemies[i]))
 				{
 					xEntityMaster.lxActiveEnemies[i].bToBeDestroyed = true;
-					_EntityMaster_DestroyEnemy(xEntityMaster.lxActiveEnemies[i].iID);
+					_EntityMaster_DestroyEnemy(xEntityMaster.lxActiveEnemies[i].iID, false);
 					xEntityMaster.lxActiveEnemies.RemoveAt(i--);
 				}
 			}

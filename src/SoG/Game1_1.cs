@@ -412,7 +412,7 @@ namespace SoG
 			// TransferrableItemReward does anything there, and any other reward grants nothing.
 			switch( xTrophy.xReward.enRewardType )
 			{
-				case Trophies.TrophyReward.RewardType.Coins:
+				case Trophies.TrophyReward.RewardType.Coin:
 					xLocalPlayer.xInventory.AddMoney( ( (Trophies.CoinReward) xTrophy.xReward ).iAmount );
 					break;
 				case Trophies.TrophyReward.RewardType.Item:

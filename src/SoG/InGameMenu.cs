@@ -190,6 +190,9 @@ namespace SoG
             public EquipOverride enEquipOverride = EquipOverride.None;
             public int iGhostCursorPosition = -1;
 
+            /// <summary>Values of iSelectedGroup: the gear (weapons first) and the quick slots.</summary>
+            public enum EquipGroups { Weapons = 0, QuickSlots = 1 }
+
             public int iSelectedGroup = 0;
             public bool bInGroup = false;
             public int iCursorPosition = 0;

@@ -264,14 +264,14 @@ namespace SoG
                                        fScale, SpriteEffects.None, 0.0f);
             }
             else if (xInGameMenu.xInventoryView.enEquipOverride == InGameMenu.InventoryView.EquipOverride.Weapons &&
-                     (((int)enCategory) < ((int)InGameMenu.InventoryView.CategorySorting.Swords) || ((int)enCategory) > ((int)InGameMenu.InventoryView.CategorySorting.Bows)))
+                     (((int)enCategory) < ((int)InGameMenu.InventoryView.CategorySorting.OneHanded) || ((int)enCategory) > ((int)InGameMenu.InventoryView.CategorySorting.AllWeapons)))
             {
                 cTextColor = Color.Black * 0.5f;
                 spriteBatch.DrawString(FontManager.Reg7, sText, new Vector2(217, fYPos), cTextColor * fAlpha, 0.0f, new Vector2(0, FontManager.Reg7.MeasureString(sText).Y / 2),
                                        fScale, SpriteEffects.None, 0.0f);
             }
-            else if (xInGameMenu.xInventoryView.enEquipOverride == InGameMenu.InventoryView.EquipOverride.Consumables && enCategory != InGameMenu.InventoryView.CategorySorting.Consumables
-                && (((int)enCategory) < ((int)InGameMenu.InventoryView.CategorySorting.Swords) || ((int)enCategory) > ((int)InGameMenu.InventoryView.CategorySorting.Bows)))
+            else if (xInGameMenu.xInventoryView.enEquipOverride == InGameMenu.InventoryView.EquipOverride.QuickSlot && enCategory != InGameMenu.InventoryView.CategorySorting.Consumables
+                && (((int)enCategory) < ((int)InGameMenu.InventoryView.CategorySorting.OneHanded) || ((int)enCategory) > ((int)InGameMenu.InventoryView.CategorySorting.AllWeapons)))
             {
                 cTextColor = Color.Black * 0.5f;
                 spriteBatch.DrawString(FontManager.Reg7, sText, new Vector2(217, fYPos), cTextColor * fAlpha, 0.0f, new Vector2(0, FontManager.Reg7.MeasureString(sText).Y / 2),

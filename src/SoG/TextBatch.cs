@@ -90,6 +90,10 @@ namespace SoG
 		/// p_afValues[0] == 1 switches to the darker palette; iWidth, when not -1, replaces the
 		/// measured width.
 		/// </summary>
+		public TextBatch(SpriteFont font, string p_sSourceText) : this(font, p_sSourceText, Color.White)
+		{
+		}
+
 		public TextBatch(SpriteFont font, string p_sSourceText, Color p_cMainColor, int iWidth = -1, params float[] p_afValues) // iWidth is the max sentence width, to be used with centering
 		{
 			fontToUse = font;

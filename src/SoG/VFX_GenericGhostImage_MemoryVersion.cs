@@ -15,6 +15,13 @@ namespace SoG
             this.v2FlowDir = v2FlowDir;
         }
 
+        /// <summary>
+        /// In the plain ghost colour (azure).
+        /// </summary>
+        public VFX_GenericGhostImage_MemoryVersion(Vector2 v2Pos, RenderComponent xParent, float fFadeSpeed, float fStartAlpha, Vector2 v2FlowDir) : this(v2Pos, xParent, fFadeSpeed, fStartAlpha, Color.Azure, v2FlowDir)
+        {
+        }
+
         public override void Update()
         {
             base.Update();

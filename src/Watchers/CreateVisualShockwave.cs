@@ -16,6 +16,15 @@ namespace Watchers
         public int iRippleTime = 60;
         public Vector2 v2RipplePosition;
         public bool bUpdateSourceAllFrames = false;
+        public Color cTint = Color.White;
+
+        /// <summary>
+        /// A ripple whose redrawn playfield is tinted with the colour.
+        /// </summary>
+        public CreateVisualShockwave(Vector2 v2Center, Color cTint, int iRippleTime = 60) : this(v2Center, iRippleTime)
+        {
+            this.cTint = cTint;
+        }
 
         public CreateVisualShockwave(Vector2 v2Center, int iRippleTime=60)
         {
@@ -77,7 +86,7 @@ namespace Watchers
             spriteBatch.End();
 
             spriteBatch.Begin(SpriteSortMode.Immediate, null, SamplerState.PointClamp, null, null, xEffect);
-            spriteBatch.Draw(image, new Vector2(0, 0), new Rectangle(0, 0, 640, 360), Color.White * 0.7f, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+            spriteBatch.Draw(image, new Vector2(0, 0), new Rectangle(0, 0, 640, 360), cTint * 0.7f, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
             
 
             spriteBatch.End();

@@ -20,7 +20,7 @@ namespace Watchers
 
         public bool bHorizontalOnly;
 
-        public ScaleOutRenderComponent(RenderComponent rcComponent, int iFadeOutEnd, float fStartScale, bool bHorizontalOnly = false, int iDelayBeforeStart = 0, IEntity xDestroyAtEnd = null)
+        public ScaleOutRenderComponent(RenderComponent rcComponent, int iFadeOutEnd, float fStartScale = 1.0f, bool bHorizontalOnly = false, int iDelayBeforeStart = 0, IEntity xDestroyAtEnd = null)
         {
             this.fStartScale = fStartScale;
             this.iFadeOutEnd = iFadeOutEnd;

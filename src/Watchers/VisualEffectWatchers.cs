@@ -628,7 +628,7 @@ namespace Watchers
     public class IncreasingDistortions : Watcher
     {
         int iFadeOut;
-        bool bDestroyedByConflict;
+        public bool bDestroyedByConflict;
         int iCounter = 0;
         float fDistortionChange ;
         float fStartDistortion;

@@ -1065,7 +1065,7 @@ namespace Watchers
 
         public float fTargetOpacity = 1f;
 
-        public FadeInRenderComponent(RenderComponent rcComponent, int iFadeInEnd, float fTargetOpacity = 1f, float fStartOpacity = 0f, int iDelay = 0)
+        public FadeInRenderComponent(RenderComponent rcComponent, int iFadeInEnd = 60, float fTargetOpacity = 1f, float fStartOpacity = 0f, int iDelay = 0)
         {
             this.fTargetOpacity = fTargetOpacity;
             this.iFadeInEnd = iFadeInEnd;
