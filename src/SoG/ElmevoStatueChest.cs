@@ -186,19 +186,19 @@ namespace SoG
 
 									for (int i = 0; i < iSmallSilvers; i++)
 									{
-										GroundItem gio2 = theGame._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_SmallSilver, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f, (float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f));
+										Item gio2 = theGame._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_SmallSilver, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f, (float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f));
 										// Each coin gets a random speed from -2 to 2 on each axis
 										// and ignores gravity for 20 frames so it scatters.
 										gio2.iDenyGravity = 20;
 									}
 									for (int i = 0; i < iBigSilvers; i++)
 									{
-										GroundItem gio2 = theGame._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_BigSilver, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f, (float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f));
+										Item gio2 = theGame._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_BigSilver, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f, (float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f));
 										gio2.iDenyGravity = 20;
 									}
 									for (int i = 0; i < iSmallGolds; i++)
 									{
-										GroundItem gio2 = theGame._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_SmallGold, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f, (float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f));
+										Item gio2 = theGame._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_SmallGold, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f, (float)(CAS.RandomInLogic.NextDouble() * 4.0) - 2f));
 										gio2.iDenyGravity = 20;
 									}
 								}

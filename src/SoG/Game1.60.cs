@@ -36,7 +36,7 @@ namespace SoG
             // A local alias for the room. Only the spawn rectangle is written through it; the exit
             // checks below read the same room through the session.
             RogueLikeMode.Room current = xGameSessionData.xRogueLikeSession.xCurrentRoom;
-            RogueLikeMode.RogueLikeFloor currentFloor = xGameSessionData.xRogueLikeSession.xCurrentFloor;
+            RogueLikeMode.Floor currentFloor = xGameSessionData.xRogueLikeSession.xCurrentFloor;
 
             switch (iVariant)
             {

@@ -175,7 +175,7 @@ namespace SoG
                 // in them.
                 if (GlobalData.bOwnsPreOrderHatDLC && !xLocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._Hat_ValkyrieHat_Neutral))
                 {
-                    _Item_PickUp(ItemCodex.ItemTypes._Hat_ValkyrieHat_Neutral, xLocalPlayer, 1, false);
+                    _Item_PickUp(ItemCodex.ItemTypes._Hat_ValkyrieHat_Neutral, xLocalPlayer, 1);
                 }
 
                 _InGameMenu_SortInventoryView();

@@ -500,9 +500,9 @@ namespace SoG
             }
             else if (sCommandToCall == "ExitItemGet")
             {
-                if (this.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == (ushort)NPC.NPCAnimation.ITEMGET_LOOP)
+                if (this.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == (ushort)81)
                 {
-                    this.xLocalPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)NPC.NPCAnimation.ITEMGET_LEAVING, Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xLocalPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)82, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             else if (sCommandToCall == "StartNewDialogue")

@@ -128,6 +128,7 @@ namespace SoG
                 iDamage = 0;
             }
             xStats.TakeBaseDamage(iDamage);
+            q?.Invoke(xEnemy, iDamage, byDamageType);
             if (xStats.fHPCantGoBelow >= 0 && xStats.iHP < xStats.fHPCantGoBelow)
             {
                 xStats.iHP = (int)xStats.fHPCantGoBelow;
@@ -205,6 +206,7 @@ namespace SoG
                 return;
             }
             xEnemy.bDefeated = true;
+            n?.Invoke(xEnemy);
             if (xKillingAP != null && xKillingAP.xOwner != null && xKillingAP.xOwner.GetTrueOwner() is PlayerEntity)
             {
                 xEnemy.xKilledByPlayer = xKillingAP.xOwner.GetTrueOwner() as PlayerEntity;

@@ -884,6 +884,23 @@ namespace SoG
         }
 
         /// <summary>
+        /// A pin of the codex not found yet this run (broken pins left out), now counted as found;
+        /// EmptySlot once all are found.
+        /// </summary>
+        public PinCodex.PinType _RogueLike_GetRandomPin()
+        {
+            List<PinCodex.PinType> lenFound = xGameSessionData.xRogueLikeSession.lenFoundBadges;
+            List<PinCodex.PinType> lenLeft = PinCodex.SortedPinEntries.FindAll(enPin => !lenFound.Contains(enPin) && !PinCodex.GetInfo(enPin).bBroken);
+            if (lenLeft.Count == 0)
+            {
+                return PinCodex.PinType.EmptySlot;
+            }
+            PinCodex.PinType enChosen = lenLeft[RogueLikeMode.randNonSynched.Next(lenLeft.Count)];
+            lenFound.Add(enChosen);
+            return enChosen;
+        }
+
+        /// <summary>
         /// Puts the pin into the player's pin place iSlot (0 to 3); with the network on, the new
         /// set of pins goes to the host, or from the host to the others.
         /// </summary>
@@ -1070,6 +1087,36 @@ namespace SoG
         }
 
         /// <summary>
+        /// Sends away every summon the entity has out.
+        /// </summary>
+        public void _Player_UnsummonAll(PlayerEntity xOwner)
+        {
+            foreach (ISpellInstance xSpell in xEntityMaster.dixActiveSpellInstances.Values)
+            {
+                if (xSpell.xSpellOwner == xOwner && xSpell.enSubType == ISpellInstance.SubType.Summon)
+                {
+                    xSpell.bToBeDestroyed = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// True when every player stands within fRange of v2Pos, or at most iAllowedAbsent do not.
+        /// </summary>
+        public bool _Interaction_CheckIfEveryoneIsHere(Vector2 v2Pos, float fRange, int iAllowedAbsent)
+        {
+            int iAbsent = 0;
+            foreach (PlayerView xView in dixPlayers.Values)
+            {
+                if (Vector2.Distance(xView.xEntity.xTransform.v2Pos, v2Pos) > fRange)
+                {
+                    iAbsent++;
+                }
+            }
+            return iAbsent <= iAllowedAbsent;
+        }
+
+        /// <summary>
         /// The player talks to the NPC: it turns to the player (its standing animation for that
         /// direction) if it should, and its behaviour answers.
         /// </summary>
@@ -1111,6 +1158,15 @@ namespace SoG
             xTrig.AddSuperTriggerCollider(new BoxCollider(recSuperArea));
             xLevelMaster.lxSceneTriggers.Add(xTrig);
             return xTrig;
+        }
+
+        /// <summary>
+        /// An ambient bird of a random colour (black, brown or white) at v2Pos.
+        /// </summary>
+        public DynamicEnvironment _SpecialConditions_AddRandomHappyBird(Vector2 v2Pos, float fHeightBonus, int iCollisionLayer)
+        {
+            DynamicEnvironmentCodex.ObjectTypes[] aenBirds = { DynamicEnvironmentCodex.ObjectTypes.AmbientBird_Black, DynamicEnvironmentCodex.ObjectTypes.AmbientBird_Brown, DynamicEnvironmentCodex.ObjectTypes.AmbientBird_White };
+            return _EntityMaster_AddNonReferentialDynamicEnvironment(aenBirds[randomInVisual.Next(aenBirds.Length)], v2Pos, fHeightBonus, iCollisionLayer);
         }
 
         /// <summary>

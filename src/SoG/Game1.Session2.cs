@@ -78,6 +78,8 @@ namespace SoG
             PlayerEntity xEntity = xView.xEntity;
             if (xEntity.xRenderComponent == null)
                 xEntity.xRenderComponent = new PlayerRenderComponent(xEntity);
+            if (xEntity.xAttackPhase == null)
+                xEntity.xAttackPhase = new AnimatedAttackPhase(xEntity.xRenderComponent, xEntity);
             xEntity.xRenderComponent.xTransform = xEntity.xTransform;
             _Animations_InitPlayerRendercomponent(xView, xEntity.xRenderComponent);
             xEntity.xRenderComponent.SwitchAnimation((ushort)xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);

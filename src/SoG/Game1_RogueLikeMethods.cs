@@ -1313,7 +1313,7 @@ namespace SoG
                 // Both mini-boss bars are registered only after they are fully configured.
                 Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent(_consider12);
 
-                Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent(_consider);
+                Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent(_considerBar);
 
 
                 

@@ -308,6 +308,16 @@ namespace SoG {
 
         public event GenericPlayerEvent HardRelocateEvent;
 
+        /// <summary>Tells the listeners (pets, followers) that the player was moved at once, so they follow.</summary>
+        public void TriggerHardRelocate()
+        {
+            if (this.HardRelocateEvent != null)
+                this.HardRelocateEvent(this, this.e);
+        }
+
+        /// <summary>Set while a zone turns off the collision between players.</summary>
+        public bool _bArbitraryPlayerOnPlayerCollisionDisable;
+
         public event OnHitByAttackEvent HitByAttack;
         public EventArgs e;
 

@@ -22,6 +22,8 @@ namespace SoG
         public TeleportMosRC xDistortedRC;
 
         public Level.ZoneEnum enZone;
+        /// <summary>When set, the fired portal raises this flag instead of switching zone.</summary>
+        public FlagCodex.FlagID enRunFlagInsteadOfZoning = FlagCodex.FlagID.Null;
         public int iSpawnPoint;
         public Collider colInteractCollider;
         public List<SnatchRenderComponent> lxSnatchedPlayerRC = new List<SnatchRenderComponent>();
@@ -438,7 +440,12 @@ namespace SoG
                                 // Once the portal has shrunk away, only a non-client starts the
                                 // zone switch. The shrink check then keeps succeeding, so this
                                 // branch runs again on every later frame.
-                                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
+                                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && enRunFlagInsteadOfZoning != FlagCodex.FlagID.Null)
+                                {
+                                    Program.game._Trigger_HandleTriggerEvent(enRunFlagInsteadOfZoning);
+                                    this.bClosing = true;
+                                }
+                                else if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                                 {
                                     Program.game.
                                         _Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(enZone),
