@@ -23,3 +23,4 @@ using System.Runtime.CompilerServices;
 //      Revision
 //
 [assembly: AssemblyVersion ("1.0.0.0")]
+[assembly: InternalsVisibleTo ("Game.Tests")]

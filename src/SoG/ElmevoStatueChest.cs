@@ -36,14 +36,16 @@ namespace SoG
 		public PlayerView xViewToReward;
 
 		public float fGatherFriends = 0f;
+		/// <summary>When above zero, a player this close opens the chest.</summary>
+		public float fAutoOpenDistance = 0f;
 
 		public override void Update()
 		{
 			// Blessing chests open by proximity: any player within 65 units triggers
 			// InteractedWith, which does nothing once the chest is open.
-			if(this.enType == DynamicEnvironmentCodex.ObjectTypes.ElmevoBlessingChest)
+			if(this.enType == DynamicEnvironmentCodex.ObjectTypes.ElmevoBlessingChest || this.fAutoOpenDistance > 0f)
 			{
-				float fRange = 65f;
+				float fRange = this.fAutoOpenDistance > 0f ? this.fAutoOpenDistance : 65f;
 				foreach (var kvp in Program.game.dixPlayers)
 				{
 					if (Vector2.Distance(this.xTransform.v2Pos, kvp.Value.xEntity.xTransform.v2Pos) < fRange)

@@ -36,7 +36,7 @@ namespace SoG
 
         public string sVersion = "";
         public string sVersionNumberOnly = "";
-        public int iSaveFileIteration = 68;
+        public int iSaveFileIteration = 109;
         public string sSaveAndLoadErrorMessage = "";
         public string sErrorOutputAddon = "";
 

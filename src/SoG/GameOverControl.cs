@@ -19,6 +19,7 @@ namespace SoG
         public const int MaxGenericTips = 10;
 
         public bool bDoNotTintNextGameOver;
+        public string sOverrideGameOverThemeNextGameOver;
 
         public int iSpecialTipCounter = 0;
 

@@ -638,7 +638,7 @@ namespace SoG
             }
 
             public Stats xStats = new Stats();
-            public List<HighScoreEntry> lxHighScoreEntries = new List<HighScoreEntry>();
+            public List<HighScoreEntry> lxHighScoreEntries = new List<HighScoreEntry>() { new HighScoreEntry("", 0, 0), new HighScoreEntry("", 0, 0), new HighScoreEntry("", 0, 0) };
             public MainMenu.CharacterDisplay xSavedDisplay;
             public Quests.Quest xSavedQuestInstance;
             public Quests.Quest xQuestInStasis;

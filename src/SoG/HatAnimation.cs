@@ -7,6 +7,16 @@ namespace SoG
 		public static Dictionary<ushort, HatAnimation> dixLibrary = new Dictionary<ushort, HatAnimation>();
 		public Vector2[] av2Offsets;
 		/// <summary>
+		/// Fills the library for the player's standing (0-3) and walking (4-7) animations with one
+		/// head point each; later frames use the last offset (see GetOffsetSafely).
+		/// </summary>
+		public static void Init()
+		{
+			dixLibrary.Clear();
+			for (ushort i = 0; i < 8; i++)
+				dixLibrary[i] = new HatAnimation(new Vector2(12f, 12f));
+		}
+		/// <summary>
 		/// Mirrors each X offset around the right offset, then moves it onto the left side.
 		/// Example: right 20, left 5, X 12 gives 5 + 8 - 10 = 3, then the -1/+2 shift gives (2,
 		/// Y+2).
