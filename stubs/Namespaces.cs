@@ -19,6 +19,24 @@ namespace XnaGame.ParticleEffects { }
 namespace SubroutinesSpace { }
 namespace Network { }
 namespace CURRENTSTUFFTOTESTTHISWITH { }
+namespace RogueLightning { }
+namespace Extensions { }
+namespace Items { }
+namespace SubClasses { }
+namespace GUI_Components { }
+namespace MusicTool { }
+namespace CAS_Extensions { }
+namespace CoreAnimation { }
+namespace CorruptionEngine { }
+namespace Achievements.Watchers { }
+namespace Tools { }
+namespace Cues { }
+namespace Story { }
+namespace SubBehaviourObjects { }
+namespace CustomExtensions { }
+namespace Framework.Input { }
+namespace Framework.Debounced.Pokes { }
+namespace Puzzling { }
 
 namespace SoG.Abilities { }
 namespace SoG.Ambience { }

@@ -438,7 +438,7 @@ namespace Bagmen
                         {
                             StaticRenderComponent door = Program.game._LoadObject_LoadArbitraryBelowSorted("Bkg/ZoneX_RogueLike/GhostShip/Stuff/Door", new Vector2(388, 117));
                             door.txTwilightRender= CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/GhostShip/Stuff/DoorT");
-                            game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(door, 30, 1, 0, Watchers.FadeInRenderComponent.FadeHandle.FadeH));
+                            game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(door, 30, 1, 0, 0));
 
                         }
 

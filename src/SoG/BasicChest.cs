@@ -35,6 +35,8 @@ namespace SoG
 		public bool bGiveToServer = false;
 
 		public int iOpenDelayLol = 0;
+		public int iItemAppearsAfter = 20;
+		public bool bSendInteraction = true;
 		public PlayerView xViewToReward;
 
 		public float fGatherFriends = 0f;
@@ -48,7 +50,7 @@ namespace SoG
 			{
 				this.iOpenDelayLol++;
 			}
-			if (this.iOpenDelayLol == 20)
+			if (this.iOpenDelayLol == this.iItemAppearsAfter)
 			{
 				Game1 theGame = Program.GetTheGame();
 				if (this.enMainDrop != ItemCodex.ItemTypes.Null)
@@ -146,6 +148,12 @@ namespace SoG
 		}
 
 
+		public void SetToOpened()
+		{
+			this.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+			this.bHasBeenOpened = true;
+		}
+
 		public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
 		{
 		}
@@ -187,7 +195,7 @@ namespace SoG
 				this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 				this.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
 				Program.GetTheGame().xSoundSystem.PlayCue("Chest_open", this.xTransform.v2Pos);
-				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
+				if (this.bSendInteraction && game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
 				{
 					// A client sends only its own opening to the host; openings echoed from the
 					// network are not sent back.

@@ -32,7 +32,10 @@ namespace SoG
             FlyingFortressSign,
             Shiidu,
             Trunk,
-            Bag
+            Bag,
+            Arcane,
+            RogueLike,
+            Braazlet
         }
 
         public ChatbubbleRendercomponent(ChatTileSet enTileSet, TransformComponent p_xMountTransform, string sMessage)
@@ -40,7 +43,7 @@ namespace SoG
             enType = ComponentType.StaticRenderComponent;
             xTransform = p_xMountTransform;
 
-            if (enTileSet == ChatTileSet.Regular)
+            if (enTileSet == ChatTileSet.Regular || enTileSet == ChatTileSet.Arcane || enTileSet == ChatTileSet.RogueLike || enTileSet == ChatTileSet.Braazlet)
             {
                 txCBBot = ChatWindow.txCBBot;
                 txCBBotLeft = ChatWindow.txCBBotLeft;

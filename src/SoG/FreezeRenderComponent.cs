@@ -22,6 +22,8 @@ namespace SoG
 
         public Animation xAnim;
         public int iFrameToFreeze, iGleamCounter;
+        /// <summary>Speed of the gleam's sweep; below 1 it crosses more slowly.</summary>
+        public float fGleamTimeMultiplier = 1f;
 
         /// <summary>
         /// Builds the frozen copy from a still texture. The render target matches the full texture
@@ -212,7 +214,7 @@ namespace SoG
                 float fAnimLength = 24f, fGleamWidth = 0.3f;
                 // The gleam band travels from -0.6 to 1.0 over 24 frames after frame 12; at
                 // counter 24 it sits at 0.2.
-                float fProgress = -(fGleamWidth * 2f) + (iGleamCounter - iGleamStart) / fAnimLength * (1f + fGleamWidth * 2f);
+                float fProgress = -(fGleamWidth * 2f) + (iGleamCounter - iGleamStart) * fGleamTimeMultiplier / fAnimLength * (1f + fGleamWidth * 2f);
                 xEffect.Parameters["foo"].SetValue(fProgress);
                 xEffect.Parameters["gleamWidth"].SetValue(fGleamWidth);
 

@@ -34,6 +34,26 @@ namespace SoG
         }
 
         /// <summary>
+        /// Puts the weapon layer of the player's shown weapon into its attack animations: a bow
+        /// by its level through _Animations_EquipBowAnimations, other weapons from the weapon asset library
+        /// (the null texture until their assets have loaded).
+        /// </summary>
+        public void _Animations_FillWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
+        {
+            WeaponInfo xWeapon = xPlayerView.xEquipment.DisplayWeapon;
+            if (xWeapon == null)
+                return;
+            if (xWeapon.enWeaponCategory == WeaponInfo.WeaponCategory.Bow)
+            {
+                int iLevel = xPlayerView.xEntity.BowLevel;
+                _Animations_EquipBowAnimations(xAnimlol, iLevel != 1 ? "Level" + iLevel : "WoodenBow");
+                return;
+            }
+            xWeaponAssetLibrary.LoadAssets(xWeapon.enItemType);
+            xWeaponAssetLibrary.SetPRCWeapon(xAnimlol, xWeapon.enItemType);
+        }
+
+        /// <summary>
         /// Brings the player's journal in line with the world it enters: map markers for content
         /// this world already holds are dropped.
         /// </summary>
@@ -58,8 +78,9 @@ namespace SoG
 
         /// <summary>
         /// Enters the game over screen (updated by _GameOver_Update, drawn by _State_RenderGameover):
-        /// every player gets a selection, a tip is picked for the bag and the game over theme plays
-        /// (or the override set for this game over).
+        /// every player gets a selection, a tip is picked for the bag, in arcade mode the score
+        /// screen gets the next score reward, and the game over theme plays (or the override set
+        /// for this game over).
         /// </summary>
         public void _State_GameOver()
         {
@@ -80,6 +101,14 @@ namespace SoG
             else
                 xControl.sCurrentlyDisplayedTipHandle = "GameOverHint" + (CAS.RandomInVisual.Next(GameOverControl.MaxGenericTips) + 1).ToString("00");
             xControl.xBagTalkTextBatch = new TextBatch(FontManager.GetFont(FontManager.FontType.Reg7), CAS.GetLibraryText("NoticesAndTips", xControl.sCurrentlyDisplayedTipHandle), Color.White);
+
+            if (CAS.GameMode == StateMaster.GameModes.RogueLike)
+            {
+                xControl.lxRewardsOnGameOver.Clear();
+                xControl.xRoguelike_NextReward = ItemCodex.GetItemDescription(xGlobalData.xLocalRoguelikeData.GetNextTotalScoreReward().enReward);
+                xControl.bBeatHighScoreThisRun = xGameSessionData.xRogueLikeSession.iScore > xGlobalData.xLocalRoguelikeData.GetHighScore();
+                xLocalPlayer.xGUIStuff.iDisplayGameOverGold = 0;
+            }
 
             string sTheme = xControl.sOverrideGameOverThemeNextGameOver ?? "GameOver";
             xControl.sOverrideGameOverThemeNextGameOver = null;

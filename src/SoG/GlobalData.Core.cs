@@ -638,7 +638,7 @@ namespace SoG
             }
 
             public Stats xStats = new Stats();
-            public List<HighScoreEntry> lxHighScoreEntries = new List<HighScoreEntry>() { new HighScoreEntry("", 0, 0), new HighScoreEntry("", 0, 0), new HighScoreEntry("", 0, 0) };
+            public List<HighScoreEntry> lxHighScoreEntries = new List<HighScoreEntry>();
             public MainMenu.CharacterDisplay xSavedDisplay;
             public Quests.Quest xSavedQuestInstance;
             public Quests.Quest xQuestInStasis;
@@ -697,8 +697,8 @@ namespace SoG
             public int iHighestFloor;
             public ulong iAccumulatedScore;
             public int iRoguelike_NextEssence;
-            public int iSaveRotation;
-            public long iUniqueID;
+            public short iSaveRotation;
+            public int iUniqueID;
             public int iTimesDiedOnHighestFloor;
             public int iFloorOnLatestDeath;
             public int iTimesReachedChestIsland;

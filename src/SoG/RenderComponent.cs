@@ -120,7 +120,7 @@ namespace SoG
             this.iEffectPriority = 0;
         }
 
-        public void SetEffect(SpriteEffectWrapper xEffectWrapper, int iPriority)
+        public void SetEffect(SpriteEffectWrapper xEffectWrapper, int iPriority = 0)
         {
             // Only a strictly higher stored priority blocks the call; an equal or higher iPriority
             // replaces the effect.

@@ -943,6 +943,18 @@ namespace SoG
             // cue itself is not stopped.
             xMusicVolumeMods.sCurrentSong = "";
         }
+        public void StopSong()
+        {
+            StopSong(100);
+        }
+
+        /// <summary>Stops every cue that is being tracked, at once; the music is left alone.</summary>
+        public void StopAllSounds()
+        {
+            foreach (CueWrapper xCue in lxCueWrappers)
+                xCue.Stop();
+        }
+
         public void StopSong(bool bFadeOut)
         {
 
