@@ -14,6 +14,7 @@ namespace Bagmen
     {
         public List<PlayerView> lxPlayersDone = new List<PlayerView>();
         public int iScoreToReward;
+        public int EndTime;
         public Vector2 v2SpawnItemAt = new Vector2(324, 157);
         private bool bHasSeenVictoryOrDefeat;
         private bool bFailOnPlayerHit;
@@ -54,7 +55,7 @@ namespace Bagmen
             // The given grade is replaced, so every victory is graded S.
             enGrade = GameSessionData.ArcadeGrade.S;
             {
-                ushort roomIndex = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.roomIndex;
+                ushort roomIndex = (ushort)Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
 
                 Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared += 1;
 

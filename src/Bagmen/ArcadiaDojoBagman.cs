@@ -523,7 +523,7 @@ namespace Bagmen
                             xStatue.xShadow.Unregister();                            
                         }
                     }
-                    Program.game._EntityMaster_DestroyEnemy(ene.iID);
+                    Program.game._EntityMaster_DestroyEnemy(ene.iID, false);
                 }
                 lxEnemies.Clear();
                 // Only the host broadcasts the removed IDs. The count is sent as one byte, so more

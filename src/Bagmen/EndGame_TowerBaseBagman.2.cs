@@ -64,7 +64,7 @@ namespace Bagmen
 
             //Summer Head
             
-            xHead = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Summer, FirstBattlesOffset + new Vector2(180 + iOff_H * 1, 115), Scaler: 1) ;
+            xHead = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Summer, FirstBattlesOffset + new Vector2(180 + iOff_H * 1, 115)) ;
             // The hard cast further down assumes every SeasonHydra enemy type carries a
             // SeasonHydraAI behaviour. A different behaviour would make this null and throw on the
             // next line.
@@ -106,7 +106,7 @@ namespace Bagmen
             (xHead.xBehaviour as Behaviours.SeasonHydraAI).Mirrorify();
 
             //Autumn Head
-            Enemy xHeadB = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Autumn, FirstBattlesOffset + new Vector2(180 + iOff_H * 2, 115), Scaler: 1);
+            Enemy xHeadB = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Autumn, FirstBattlesOffset + new Vector2(180 + iOff_H * 2, 115));
             xBallzAI = xHeadB.xBehaviour as Behaviours.SeasonHydraAI;
             xBallzAI.InitBallzAndStuff(xHeadB.xTransform.v2Pos);
             xSeasonBag.AddAffectedEntity(xHeadB);
@@ -125,7 +125,7 @@ namespace Bagmen
             (xHeadB.xBehaviour as Behaviours.SeasonHydraAI).Mirrorify();
 
             //Winter Head
-            Enemy xHeadC = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Winter, FirstBattlesOffset + new Vector2(180 + iOff_H * 3, 115), Scaler: 1);
+            Enemy xHeadC = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Winter, FirstBattlesOffset + new Vector2(180 + iOff_H * 3, 115));
             xBallzAI = xHeadC.xBehaviour as Behaviours.SeasonHydraAI;
             xBallzAI.InitBallzAndStuff(xHeadC.xTransform.v2Pos);
             // Only winter and spring get these overrides, so they rise facing the opposite side
@@ -148,7 +148,7 @@ namespace Bagmen
             (xHeadC.xBehaviour as Behaviours.SeasonHydraAI).Mirrorify();
 
             //Spring Head
-            Enemy xHeadD = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Spring, FirstBattlesOffset + new Vector2(180 + iOff_H * 4, 115), Scaler: 1);
+            Enemy xHeadD = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Spring, FirstBattlesOffset + new Vector2(180 + iOff_H * 4, 115));
             xBallzAI = xHeadD.xBehaviour as Behaviours.SeasonHydraAI;
             xBallzAI.InitBallzAndStuff(xHeadD.xTransform.v2Pos);
             xBallzAI.byDirOnRise = 3;

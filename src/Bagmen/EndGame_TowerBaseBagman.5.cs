@@ -121,7 +121,7 @@ namespace Bagmen
         {
             Dictionary<ushort, SoG.Animation> dixAnims = new Dictionary<ushort, SoG.Animation>();
 
-            dixAnims[0] = new SoG.Animation(0, 1, Program.game.xContent.Load<Texture2D>("Sprites/Monster/Special/Tower Mirror/WakeUp/ShardGrid"),
+            dixAnims[0] = new SoG.Animation(0, 1, Program.game.Content.Load<Texture2D>("Sprites/Monster/Special/Tower Mirror/WakeUp/ShardGrid"),
                 new Vector2(108, 68), 4, 28, 217, 154, 0, 0, 7, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false,
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFramesXtoY, new float[] { 1, 4 }),
                 new AnimInsEvent(AnimInsEvent.EventType.SkipFrameFractions, new float[] { 1 })));

@@ -170,7 +170,7 @@ public class MonsterSpawnInArenaTrials : Bagman
                 if ((playerView.xEntity.xRenderComponent.iActiveAnimation >= 200 && playerView.xEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame >= 6) || (playerView.xEntity.xRenderComponent.iActiveAnimation >= 100 && playerView.xEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame > 2))
                 {
                     Program.game._Enemy_TakeDamage(xPublicEnemy, 8, 0, new AttackPhase(new EntityShell()));
-                    Program.game._EntityMaster_DestroyEnemy(xPublicEnemy.iID, bAnimated: true);
+                    Program.game._EntityMaster_DestroyEnemy(xPublicEnemy.iID, bWithEffect: true);
                     xPublicEnemy.bToBeDestroyed = true;
                 }
             }
@@ -534,7 +534,7 @@ public class MonsterSpawnInArenaTrials : Bagman
             iCounter = 0;
             // The slime is set up to die in a single hit: one HP, untargetable, no loot and no HP
             // bar. It starts 200 pixels above the ground so stage 14 can drop it into place.
-            xPublicEnemy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(514f, 362f), 1, 0f, bUniqueEffect: false, Enemy.SpawnEffectType.None);
+            xPublicEnemy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(514f, 362f), 1, 0f, bAsElite: false, Enemy.SpawnEffectType.None);
             xPublicEnemy.xBaseStats.bUntargetable = true;
             xPublicEnemy.lxLootTable.Clear();
             xPublicEnemy.bDropsAnyLoot = false;
@@ -571,7 +571,7 @@ public class MonsterSpawnInArenaTrials : Bagman
                 return;
             }
             Program.game._Enemy_TakeDamage(xPublicEnemy, 8, 0, new AttackPhase(new EntityShell()));
-            Program.game._EntityMaster_DestroyEnemy(xPublicEnemy.iID, bAnimated: true);
+            Program.game._EntityMaster_DestroyEnemy(xPublicEnemy.iID, bWithEffect: true);
             xPublicEnemy.bToBeDestroyed = true;
         }
         else
@@ -633,7 +633,7 @@ public class MonsterSpawnInArenaTrials : Bagman
 
     protected Enemy SpawnEnemy(EnemyCodex.EnemyTypes en, Vector2 v2Pos, Vector2 v2Target)
     {
-        Enemy enemy = master._EntityMaster_AddEnemy(en, v2Pos, 1, 0f, bUniqueEffect: false, Enemy.SpawnEffectType.None);
+        Enemy enemy = master._EntityMaster_AddEnemy(en, v2Pos, 1, 0f, bAsElite: false, Enemy.SpawnEffectType.None);
         if (en == EnemyCodex.EnemyTypes.Rabbi)
         {
             (enemy.xBehaviour as BunnyAI).bAggro = true;

@@ -672,7 +672,7 @@ namespace Bagmen
             }
         }
 
-        public bool ChangeSeason(RenderMaster.PlayfieldRenderPass enChangeTo, Vector2 v2Source)
+        public bool ChangeSeason(RenderMaster.PlayfieldRenderPass enChangeTo, Vector2 v2Source, bool bSendToClients = true)
         {
             bool bReady = true;
             // Only the server waits for every player to be initialized. This keeps a change from
@@ -863,7 +863,7 @@ namespace Bagmen
                     Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enSeason = enCurrentSeason;
                 }
 
-                if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
+                if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && bSendToClients)
                 {
                     // Sends the target season as a byte, with the source position, to clients.
                     // Clients read this in OnInstruction and call ChangeSeason themselves, and

@@ -47,7 +47,7 @@ namespace Bagmen
 
         public override void OnAdd()
         {
-            if (CAS.GameMode == SoG.SavePoint.GameMode.StoryMode)
+            if (CAS.GameMode == StateMaster.GameModes.Story)
                 xBurnedBkg = Program.game._LoadObject_LoadArbitraryStatic("Bkg/Zone016_TimeTemple/Zone03_MimicRoomPast3Burned", Vector2.Zero + new Vector2(0, 10000));
             else
                 xBurnedBkg = Program.game._LoadObject_LoadArbitraryStatic("Bkg/ZoneX_RogueLike/Tai Ming/MimicBkg4", Vector2.Zero + new Vector2(0, 10000));
@@ -301,13 +301,13 @@ namespace Bagmen
                 {
                     Program.game._EntityMaster_AddItem(
                         60000, ItemCodex.ItemTypes._Special_AngelsThirstPickup,
-                        new Vector2(320, 10088));
+                        new Vector2(320, 10088), 0f, 1, Vector2.Zero);
                 }
             }
 
             // The goal check runs only in story mode, outside battle and before the completion
             // flag, so the puzzle cannot resolve twice.
-            if (xLivingPuzzleBlock != null && !bInBattle && !CAS.Flags.Contains(FlagCodex.FlagID._Story_MimicPuzzleCompleted) && CAS.GameMode == SavePoint.GameMode.StoryMode)
+            if (xLivingPuzzleBlock != null && !bInBattle && !CAS.Flags.Contains(FlagCodex.FlagID._Story_MimicPuzzleCompleted) && CAS.GameMode == StateMaster.GameModes.Story)
             {
                 Vector2 v2Goal = new Vector2(524, 10148);
                 if (Vector2.Distance(v2Goal, xLivingPuzzleBlock.xTransform.v2Pos) < 1f)
@@ -678,7 +678,7 @@ namespace Bagmen
                     DynamicEnvironmentCodex.bClientCreationEnabled = false;
                     BasicChest xChest = (BasicChest)Program.game._EntityMaster_AddDynamicEnvironment(60001, DynamicEnvironmentCodex.ObjectTypes.Chest_Generic_BrassKey, xEnemeh.xTransform.v2Pos + new Vector2(1f, 1f), 0f, 1);
                     DynamicEnvironmentCodex.bClientCreationEnabled = true;
-                    if (CAS.GameMode == SavePoint.GameMode.StoryMode)
+                    if (CAS.GameMode == StateMaster.GameModes.Story)
                     {
                         xChest.enMainDrop = ItemCodex.ItemTypes._KeyItem_ZhamlaCrown;
                         xChest.enFlagID = FlagCodex.FlagID._MainStory_TimeTemple_Zone03OpenMimicAfterBattle;

@@ -59,7 +59,7 @@ namespace Bagmen
         {
             // The whole haunted-altar setup is built only while the Deactivated flag is unset.
             // Otherwise the fields stay null, and Update checks xBloodlustTrigger for that.
-            if (CAS.Flags.Contains((FlagCodex.FlagID)BloodlustAltarFlags.Deactivated) == false)
+            if (CAS.Flags.Contains(FlagCodex.FlagID._Event_BeatBloodlustPuzzle) == false)
             {
                 // The overlay covers a 640x360 rectangle drawn through its own Camera, so it stays
                 // fixed to the screen. It starts invisible and only the ritual raises its alpha.
@@ -95,7 +95,7 @@ namespace Bagmen
                 // Registering the statue as a named entity lets other code look it up by NPC type.
                 Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Halloween_BloodlustSpirit] = xNPC;
 
-                GroundFlagTrigger xFlagT = new GroundFlagTrigger((FlagCodex.FlagID)BloodlustAltarFlags.Deactivated, (Byte)2, new BoxCollider(250, 248, 157, 76),
+                GroundFlagTrigger xFlagT = new GroundFlagTrigger(FlagCodex.FlagID._Event_BeatBloodlustPuzzle, (Byte)2, new BoxCollider(250, 248, 157, 76),
                     new List<Collider>(),
                     false);
                 xFlagT.bCheckVsPlayers = true;
@@ -112,7 +112,7 @@ namespace Bagmen
                 xBloodlustTrigger.colHitbox.ibitLayers = 0;
 
                 v2HealthOrbPos = new Vector2(325f, 298f);
-                xFlagT = new GroundFlagTrigger((FlagCodex.FlagID)BloodlustAltarFlags.Deactivated, (Byte)0, new BoxCollider((Int32)v2HealthOrbPos.X - 5, (Int32)v2HealthOrbPos.Y - 5, 10, 10),
+                xFlagT = new GroundFlagTrigger(FlagCodex.FlagID._Event_BeatBloodlustPuzzle, (Byte)0, new BoxCollider((Int32)v2HealthOrbPos.X - 5, (Int32)v2HealthOrbPos.Y - 5, 10, 10),
                     new List<Collider>(),
                     false);
                 xFlagT.bCheckVsPlayers = true;
@@ -1029,7 +1029,7 @@ namespace Bagmen
                     {
 									    new AnimationInstruction(
 										    new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, (Single)6),
-										    new AnimInsEvent((AnimInsEvent.EventType)EnemyAIEventCodex.EventID.EnemyPoofSound, "Enemy_Poof"))
+										    new AnimInsEvent(AnimInsEvent.EventType.PlaySound, "Enemy_Poof"))
                     }));
 
                 Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBloodlustThing.xTransform.v2Pos, dixAnimations[0]));

@@ -239,7 +239,7 @@ namespace Behaviours
             {
                 x1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeathRed, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
             }
-            x1.xRenderComponent.SetEffect(Program.game.dsxEffects["Desaturate"], Effect.DoAfterShader.UseAlphaOfOriginalTexture);
+            x1.xRenderComponent.SetEffect(Program.game.dsxEffects["Desaturate"]);
             x1.xRenderComponent.dsfFloatShaderParameters["Desaturation"] = 0.5f;
             CAS.SoundSystem.PlayCue("Slime_DamageSolo", this.xOwner.xTransform.v2Pos);
         }

@@ -797,7 +797,7 @@ namespace Behaviours
                         x.ExitSummonStage();
 
                     var y = Program.game._EntityMaster_GetBagmanOfType<SeasonChangeBagman>();
-                    y.ChangeSeason(RenderMaster.PlayfieldRenderPass.Standard, xOwner.xTransform.v2Pos + new Vector2(0, -20), true);
+                    y.ChangeSeason(RenderMaster.PlayfieldRenderPass.Standard, xOwner.xTransform.v2Pos + new Vector2(0, -20));
                 }
             }
             else if (xIns.xEvent.afAlterableValues[0] == 5)

@@ -34,9 +34,9 @@ namespace SoG
         }
 
         /// <summary>
-        /// Puts the weapon layer of the player's shown weapon into its attack animations: a bow
-        /// by its level through _Animations_EquipBowAnimations, other weapons from the weapon asset library
-        /// (the null texture until their assets have loaded).
+        /// Puts the weapon layer of the player's shown weapon into its attack animations: a bow by
+        /// its level through _Animations_EquipBowAnimations, other weapons from the weapon asset
+        /// library (the null texture until their assets have loaded).
         /// </summary>
         public void _Animations_FillWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
         {
@@ -54,21 +54,36 @@ namespace SoG
         }
 
         /// <summary>
-        /// Brings the player's journal in line with the world it enters: map markers for content
-        /// this world already holds are dropped.
+        /// Brings the world's quest progress in line with the player who enters it: the item
+        /// objectives of the current stages count what this player owns (a client sends its counts
+        /// to the host, which recounts and tells the others).
         /// </summary>
         public void _Progress_SynchProgressWithWorld(PlayerView xView)
         {
-            var dxMarkers = xView.xJournalInfo.lxNewContentUnlocked;
-            foreach (var enLocation in dxMarkers.Keys.ToList())
+            Quests.QuestLog xLog = xLocalPlayer.xJournalInfo.xQuestLog;
+            foreach (Quests.Quest xQuest in xLog.lxActiveQuests.ToList())
             {
-                if (dxMarkers[enLocation] == null || dxMarkers[enLocation].CheckForRemoval())
-                    dxMarkers.Remove(enLocation);
+                int iStart = xQuest.GetStartOfCurrentGroup();
+                int iEnd = Math.Min(iStart + xQuest.liObjectiveGroups[xQuest.byCurrentObjectiveGroup], xQuest.lxObjectives.Count);
+                for (int i = iStart; i < iEnd; i++)
+                {
+                    Quests.Objective_OwnItems xOwn = xQuest.lxObjectives[i] as Quests.Objective_OwnItems;
+                    if (xOwn == null)
+                        continue;
+                    if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                    {
+                        xLog.UpdateCheck_ItemCountChanged_Client(xOwn.enTypeToGet, xQuest.enQuestID, (byte)i);
+                        continue;
+                    }
+                    xOwn.diiAmountPerView[xView.iConnectionIdentifier] = (ushort)xView.xInventory.GetAmount(xOwn.enTypeToGet);
+                    xLog.UpdateCheck_RecountItemObjectiveAsNonClient(xOwn, xQuest.enQuestID, (byte)i);
+                }
             }
         }
 
         /// <summary>
-        /// Loads the spell assets that are kept loaded for everyone (SpellAssetLibrary.henOverrideLoading).
+        /// Loads the spell assets that are kept loaded for everyone
+        /// (SpellAssetLibrary.henOverrideLoading).
         /// </summary>
         public void __PreLoadGlobalAssets()
         {

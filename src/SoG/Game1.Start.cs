@@ -135,6 +135,8 @@ namespace SoG
                 _Draw_RenderList(xRenderMaster.lxAbsoluteGUIRenderComponents);
             }
             spriteBatch.End();
+            for (int i = 0; i < xRenderMaster.lxPostPlayfieldRenderQueue.Count; i++)
+                xRenderMaster.lxPostPlayfieldRenderQueue[i].PreRender(spriteBatch, GraphicsDevice);
 
             _Draw_PresentMasterTarget();
             base.Draw(gameTime);

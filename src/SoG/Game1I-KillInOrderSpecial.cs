@@ -1638,7 +1638,7 @@ namespace SoG
                     xAI.InitBallzAndStuff(xEnemy.xTransform.v2Pos);
                     // The hydra is attached to the thorn spawner. Its combat colliders are turned
                     // off and it is not instantiated over the network.
-                    xThorns.AttachEnemy(xEnemy);
+                    xThorns.xRoomClear.AttachEnemy(xEnemy);
                     xEnemy.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
                     xEnemy.bInstantiateInNetwork = false;
 

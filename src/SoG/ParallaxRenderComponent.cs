@@ -13,6 +13,7 @@ namespace SoG
         public Texture2D txTexture = null; //literally the texture itself - could be an animation
         public Dictionary<RenderMaster.PlayfieldRenderPass, Texture2D> dentxAlternateTextures = new Dictionary<RenderMaster.PlayfieldRenderPass, Texture2D>();
         public Vector2 v2TopLeftPosition;
+        public Vector2 v2CameraOriginOffset = Vector2.Zero;
 
         private Texture2D txToUse;
         public Texture2D txTwilightRender; //this is set after instantiation, as opposed to being auto set to an alternate texture.
@@ -41,7 +42,7 @@ namespace SoG
 
             // Both terms are rounded to whole pixels separately, so a factor of 0.5 moves the
             // layer one pixel per two camera pixels without subpixel shimmer.
-            spriteBatch.Draw(txToUse, Utility.Vector2_ToInts(v2TopLeftPosition) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor), null, cColor, 0.0f, Vector2.Zero, 1.0f, enSpriteEffect, 0.0f);
+            spriteBatch.Draw(txToUse, Utility.Vector2_ToInts(v2TopLeftPosition) - Utility.Vector2_ToInts((xCamera.v2TopLeft - v2CameraOriginOffset) * v2ParallaxFactor), null, cColor, 0.0f, Vector2.Zero, 1.0f, enSpriteEffect, 0.0f);
         }
     }
 }

@@ -34,6 +34,7 @@ namespace SoG
             GhostShip_F3 = 17,
             GhostShip_Startington = 18,
             TopOfPillar = 19,
+            FinalTower = 20,
         }
 
         /// <summary>
@@ -203,6 +204,10 @@ namespace SoG
             {
                 xField.enZoneToLoad = Level.ZoneEnum.PillarMountains_BonusPillarTopHalf;
                 xField.iTargetSpawnPoint = 2;
+            }
+            else if (en == SavePointID.FinalTower)
+            {
+                xField.enZoneToLoad = Level.ZoneEnum.Endgame_Tower_Base;
             }
             return xField;
         }
