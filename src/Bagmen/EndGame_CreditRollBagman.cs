@@ -237,7 +237,7 @@ namespace Bagmen
 
                         Vector2 v2RenderPos = new Vector2(320f, (int)fYCounter);
 
-                        if (lxCreditEntries[i].enType == SoG.StateMaster.CreditsEntry.Type.Line)
+                        if (lxCreditEntries[i].enType == SoG.StateMaster.CreditsEntry.Type.Text)
                         {
                             v2Measure = fntUse.MeasureString(lxCreditEntries[i].sText);
                             SoG.Program.game._RenderMaster_RenderTextWithOutline(fntUse, lxCreditEntries[i].sText,
@@ -332,7 +332,7 @@ namespace Bagmen
 
                         Vector2 v2RenderPos = new Vector2(320f, (int)fYCounter);
 
-                        if (lxCreditEntries[i].enType == SoG.StateMaster.CreditsEntry.Type.Line)
+                        if (lxCreditEntries[i].enType == SoG.StateMaster.CreditsEntry.Type.Text)
                         {
                             v2Measure = fntUse.MeasureString(lxCreditEntries[i].sText);
                             SoG.Program.game._RenderMaster_RenderTextWithOutline(fntUse, lxCreditEntries[i].sText,

@@ -864,7 +864,7 @@ namespace Bagmen
             xBleed.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -10);
             xBleed.xRenderComponent.AsAnimated().SwitchAnimation(1);
 
-            xBleed.xRenderComponent.PlaySound("GhostShip_Cutscene_HM_DadStab");
+            Program.game.xSoundSystem.PlayCue("GhostShip_Cutscene_HM_DadStab", xBleed.xRenderComponent.xTransform);
 
             //Shadow this too
             StaticRenderComponent src = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"));

@@ -1397,7 +1397,7 @@ namespace Bagmen
                 if (iCounter == 8)
                 {
                     Program.game._EntityMaster_AddWatcher(new Watchers.MoveCameraToPosition(CAS.Camera.v2ViewPort + new Vector2(0, 40), 
-                        1, 0, 0), true);
+                        1), true);
                 }
 
                 if (xDalbedex.xRenderComponent.v2OffsetRenderPos.Y >= 173)

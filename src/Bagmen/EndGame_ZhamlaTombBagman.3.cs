@@ -144,9 +144,9 @@ namespace Bagmen{
 
                     Dictionary<ushort, SoG.Animation> dxAnims = new Dictionary<ushort, SoG.Animation>();
                     //Default
-                    dxAnims.Add(0, new SoG.Animation(0, 2, SoG.RenderMaster.txNullTex,     v2Center: new Microsoft.Xna.Framework.Vector2(11, 14),    iFrames: 4,iWidth: 13, iHeight: 23, iFrameWidth: 28, iFrameHeight: 0, iFrameStart: 0, iTpf: 18));
-                    dxAnims.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/" + sUsedPath + "Appear"), v2Center: new Microsoft.Xna.Framework.Vector2(11, 14),    iFrames: 4,iWidth: 13, iHeight: 23, iFrameWidth: 28, iFrameHeight: 0, iFrameStart: 0, iTpf: 18));
-                    dxAnims.Add(11, new SoG.Animation(11, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sUsedPath + "/Placed"), v2Center: new Microsoft.Xna.Framework.Vector2(10, 10),    iFrames: 4,iWidth: 12, iHeight: 21, iFrameWidth: 25, iFrameHeight: 0, iFrameStart: 0, iTpf: 18));
+                    dxAnims.Add(0, new SoG.Animation(0, 2, SoG.RenderMaster.txNullTex,     new Microsoft.Xna.Framework.Vector2(11, 14),    4,13, 23, 28, 0, 0, 18));
+                    dxAnims.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/" + sUsedPath + "Appear"), new Microsoft.Xna.Framework.Vector2(11, 14),    4,13, 23, 28, 0, 0, 18));
+                    dxAnims.Add(11, new SoG.Animation(11, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sUsedPath + "/Placed"), new Microsoft.Xna.Framework.Vector2(10, 10),    4,12, 21, 25, 0, 0, 18));
                     // The chameleon starts on animation 0, the invisible default.
                     SoG.SortedAnimated xNewAnim = SoG.SortedAnimated.CreateChameleon(v2Pos, 0, dxAnims);
                     // bDestroyAtEnd is false so the effect stays alive after its animation
@@ -214,7 +214,7 @@ namespace Bagmen{
 
                 Dictionary<ushort, SoG.Animation> dxAnims;
                 dxAnims = new Dictionary<ushort, SoG.Animation>();
-                dxAnims.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/BraazletFly"), v2Center: new Microsoft.Xna.Framework.Vector2(4, 5), iFrames: 4, iWidth: 1, iHeight: 9, iFrameWidth: 9, iFrameHeight: 0, iFrameStart: 0, iTpf: 18));
+                dxAnims.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/BraazletFly"), new Microsoft.Xna.Framework.Vector2(4, 5), 4, 1, 9, 9, 0, 0, 18));
                 // The animation is placed at x = -100, which is off the left edge of the screen.
                 // This keeps it out of view until it is moved.
                 SoG.SortedAnimated xNewAnim = SoG.SortedAnimated.CreateChameleon(new Microsoft.Xna.Framework.Vector2(-100, 0), 10, dxAnims);
@@ -223,12 +223,12 @@ namespace Bagmen{
                 xMarinoBraazlet = xNewAnim;
 
                 dxAnims = new Dictionary<ushort, SoG.Animation>();
-                dxAnims.Add(0, new SoG.Animation(0, 2, SoG.RenderMaster.txNullTex, v2Center: new Microsoft.Xna.Framework.Vector2(11, 14), iFrames: 4, iWidth: 13, iHeight: 23, iFrameWidth: 28, iFrameHeight: 0, iFrameStart: 0, iTpf: 18));
+                dxAnims.Add(0, new SoG.Animation(0, 2, SoG.RenderMaster.txNullTex, new Microsoft.Xna.Framework.Vector2(11, 14), 4, 13, 23, 28, 0, 0, 18));
                 dxAnims.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/FinalBattleStart/Fly"), new Microsoft.Xna.Framework.Vector2(14, 70), 4, 2, 28, 70, 0, 0, 18, SoG.Animation.LoopSettings.Looping));
-                dxAnims.Add(20, new SoG.Animation(20, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/FinalBattleStart/Landing"), v2Center: new Microsoft.Xna.Framework.Vector2(45, 59), iFrames: 4, iWidth: 15, iHeight: 90, iFrameWidth: 88, iFrameHeight: 0, iFrameStart: 0, iTpf: 6));
+                dxAnims.Add(20, new SoG.Animation(20, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/FinalBattleStart/Landing"), new Microsoft.Xna.Framework.Vector2(45, 59), 4, 15, 90, 88, 0, 0, 6));
                 // Animation 21 reuses the Landing sheet but jumps to frame 16 at its start. This
                 // lets it play from partway into the landing.
-                dxAnims.Add(21, new SoG.Animation(21, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/FinalBattleStart/Landing"), v2Center: new Microsoft.Xna.Framework.Vector2(45, 59), iFrames: 4, iWidth: 24, iHeight: 90, iFrameWidth: 88, iFrameHeight: 0, iFrameStart: 0, iTpf: 6, xInstructions: new SoG.AnimationInstruction[]{new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 16))}));
+                dxAnims.Add(21, new SoG.Animation(21, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/FinalBattleStart/Landing"), new Microsoft.Xna.Framework.Vector2(45, 59), 4, 24, 90, 88, 0, 0, 6, SoG.Animation.LoopSettings.Clamp, new SoG.AnimationInstruction[]{new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 16))}));
                 xNewAnim = SoG.SortedAnimated.CreateChameleon(Microsoft.Xna.Framework.Vector2.Zero, 0, dxAnims);
                 xNewAnim.bDestroyAtEnd = false;
                 SoG.Program.game._EffectMaster_AddEffect(xNewAnim);
@@ -239,7 +239,7 @@ namespace Bagmen{
                 for(int i = 0; i < 4; i++){
                     dxAnims = new Dictionary<ushort, SoG.Animation>();
                     dxAnims.Add(0, new SoG.Animation(0, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/Window"), new Microsoft.Xna.Framework.Vector2(0, 0), 2, 1, 18, 84, 0, 0, 18, SoG.Animation.LoopSettings.Looping));
-                    dxAnims.Add(1, new SoG.Animation(1, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/Window"), v2Center: new Microsoft.Xna.Framework.Vector2(0, 0), iFrames: 2, iWidth: 6, iHeight: 18, iFrameWidth: 84, iFrameHeight: 0, iFrameStart: 0, iTpf: 6, xInstructions: new SoG.AnimationInstruction[]{new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 2))}));
+                    dxAnims.Add(1, new SoG.Animation(1, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/Window"), new Microsoft.Xna.Framework.Vector2(0, 0), 2, 6, 18, 84, 0, 0, 6, SoG.Animation.LoopSettings.Clamp, new SoG.AnimationInstruction[]{new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 2))}));
                     Microsoft.Xna.Framework.Vector2 v2Pos;
                     if(i == 0)
                         v2Pos = new Microsoft.Xna.Framework.Vector2(113, 150);

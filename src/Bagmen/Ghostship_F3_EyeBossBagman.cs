@@ -32,6 +32,7 @@ namespace Bagmen
         /// </summary>
         public enum InstructionTypes : byte
         {
+            HitWall = 12,
             NotifyWallBounceStop = 13,
             NotifyDeath = 20
         }

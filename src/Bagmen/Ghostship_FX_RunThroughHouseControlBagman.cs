@@ -180,12 +180,12 @@ namespace Bagmen
                         new Vector2(10f, 34), 4, 1, 20, 38, 0, 0, 1);
                     dix[1] = new Animation(1, 0,
                         CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Walk/Up"),
-              new Vector2(10f, 34), 7, 8, 20, 38, 0, 0, 100, loopSettings: Animation.LoopSettings.Looping);
+              new Vector2(10f, 34), 7, 8, 20, 38, 0, 0, 100, Animation.LoopSettings.Looping);
 
                     dix[2] = new Animation(2, 0,
                         CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Psykosington/BreakDown/FullOnBreak"),
-              new Vector2(12, 34), 6, 16, 28, 39, loopSettings: Animation.LoopSettings.Reverse,
-              iSwitchToFrame: 16, iInstructions: new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX,
+              new Vector2(12, 34), 6, 16, 28, 39, 0, 0, 16, Animation.LoopSettings.Reverse,
+              new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX,
               12f), new AnimInsEvent(AnimInsEvent.EventType.FireArbitrarySoundEffect, "BannerBreakB")));
                     // Add papa
                     xPapaAtEnd =(SortedAnimated) Program.game._EffectMaster_AddEffect(

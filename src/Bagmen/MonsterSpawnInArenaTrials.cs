@@ -542,7 +542,7 @@ public class MonsterSpawnInArenaTrials : Bagman
             xPublicEnemy.rcRegularHPRenderComponent.Unregister();
             // Animation 1337 is added directly to this enemy's animation dictionary. Adding it
             // twice to the same enemy would throw on the duplicate key.
-            xPublicEnemy.xRenderComponent.dixAnimations.Add(1337, new Animation(1337, 0, Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Papa Slime/Spawn/BallSmall"), new Vector2(11f, 16f), 4, 4, 22, 21, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, bStraightAlpha: true, bIgnoreTime: true));
+            xPublicEnemy.xRenderComponent.dixAnimations.Add(1337, new Animation(1337, 0, Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Papa Slime/Spawn/BallSmall"), new Vector2(11f, 16f), 4, 4, 22, 21, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true));
             xPublicEnemy.xRenderComponent.SwitchAnimation(1337);
             xPublicEnemy.xRenderComponent.v2OffsetRenderPos = new Vector2(0f, -200f);
             return;

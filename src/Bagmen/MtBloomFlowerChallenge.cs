@@ -282,7 +282,7 @@ namespace Bagmen
                     if (iActivatingCounter == 40 * 11)
                     {
                         Release();
-                        Program.game.xSoundSystem.PlaySong("MountBloom");
+                        Program.game.xSoundSystem.PlaySong("MountBloom", true);
                     }
                 }
 

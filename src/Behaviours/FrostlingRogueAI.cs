@@ -416,7 +416,7 @@ namespace Behaviours
                         // cost. With a clear line the path is dropped.
                         if (iCounter % 20 == 0)
                         {
-                            if (Program.game._CollisionMaster_RayCastVsStatic(xOwner.xTransform.v2Pos, xPlayerLockedOnto.GetBelievedPosition(), 3f, (int)CollisionHandler.CollidableLayers.Obstructive, Utility.CreateIntMask(30)))
+                            if (Program.game._CollisionMaster_RayCastVsStatic(xOwner.xTransform.v2Pos, xPlayerLockedOnto.GetBelievedPosition(), 3f, 3, Utility.CreateIntMask(30)))
                             {
                                 List<PathFindingSystem.PFNode> lxTempPath = Program.game.xLevelMaster.xPathFinding.FindPath(xOwner.xTransform.v2Pos, xPlayerLockedOnto.GetBelievedPosition());
                                 if (lxTempPath != null)

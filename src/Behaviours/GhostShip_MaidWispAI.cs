@@ -582,7 +582,7 @@ namespace Behaviours
                         for (int i = 0; i < lv2PathToExit.Count; i++)
                         {
                             if (!Program.game._CollisionMaster_RayCastVsStatic(
-                                xOwner.xTransform.v2Pos, lv2PathToExit[i], 1, CollisionResolution.STATIC, (short)1))
+                                xOwner.xTransform.v2Pos, lv2PathToExit[i], 1, 3, 1))
                             {
                                 // If no point is in sight, v2TargetPath stays zero and she moves
                                 // toward the world origin.

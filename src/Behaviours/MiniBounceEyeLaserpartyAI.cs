@@ -505,7 +505,7 @@ namespace Behaviours
                         var def02 = Program.game._EntityMaster_GetBagmanOfType<Ghostship_F3_EyeBossBagman>();
                         if (def02 != null)
                         {
-                            def02.OnInstruction((byte)Ghostship_F3_EyeBossBagman.ServerInstructions.HitWall);
+                            def02.OnInstruction((byte)Ghostship_F3_EyeBossBagman.InstructionTypes.HitWall);
                         }
                     }
                 }

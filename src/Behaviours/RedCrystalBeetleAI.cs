@@ -431,7 +431,7 @@ namespace Behaviours
                 if (xOwner.xAttackPhase != null)
                 {
                     xOwner.xAttackPhase.xStats.sAttackHandle = "SuperSpinsect";
-                    if (xAttackPhaseVSEnemies != null && CAS.GameMode == StateMaster.GameModes.RogueLike && (RogueLikeSession.enTilesInRoom)Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter == RogueLikeSession.enTilesInRoom.YellowChallenge)
+                    if (xAttackPhaseVSEnemies != null && CAS.GameMode == StateMaster.GameModes.RogueLike && Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter == RogueLikeMode.Room.ChallengeRooms.MtBloomSurvival01_RedSpinsectsAndMushroom)
                     {
                         xAttackPhaseVSEnemies.RegisterCurrent();
                         BlindingMushroom.AdditionalTriggers.Add(xOwner.xTransform);
@@ -651,7 +651,7 @@ namespace Behaviours
                     xOwner.xBaseStats.iKnockbackResistance = 4;
                     // Only in the yellow challenge room does a cloned attack hit enemies and
                     // dynamic environment, at 5× damage.
-                    if (CAS.GameMode == StateMaster.GameModes.RogueLike && (RogueLikeSession.enTilesInRoom)Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter == RogueLikeSession.enTilesInRoom.YellowChallenge)
+                    if (CAS.GameMode == StateMaster.GameModes.RogueLike && Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enChallengeEncounter == RogueLikeMode.Room.ChallengeRooms.MtBloomSurvival01_RedSpinsectsAndMushroom)
                     {
                         xAttackPhaseVSEnemies = xOwner.xAttackPhase.CloneCurrent();
                         xAttackPhaseVSEnemies.xStats.fDamageModifier = 5.0f;

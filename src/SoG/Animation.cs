@@ -259,6 +259,47 @@ namespace SoG
         {
         }
 
+        public const ushort iSTART_ZERO = 0;
+
+        /// <summary>
+        /// The named form of the scripted scenes: the values stand in the order of the full form
+        /// (ticks per frame, end frame, cell width, cell height, offsets, frames per row).
+        /// </summary>
+        public Animation(ushort p_iID, byte p_byAnimationDirection, Texture2D p_txTexture, Vector2 v2Center, int iFrames, int iWidth, int iHeight,
+            int iFrameWidth, int iFrameHeight, int iFrameStart, int iTpf, params AnimationInstruction[] xInstructions)
+            : this(p_iID, p_byAnimationDirection, p_txTexture, v2Center, iFrames, iWidth, iHeight, iFrameWidth, iFrameHeight, iFrameStart, iTpf, LoopSettings.Clamp, xInstructions)
+        {
+        }
+
+        public Animation(ushort p_iID, byte p_byAnimationDirection, Texture2D p_txTexture, Vector2 p_v2PositionOffset, int frames, int frameFrequency, int width,
+            int height, int verticalOffset, int horizontalOffset, int totalBytes, LoopSettings looping, CancelOptions? cancel, bool FlipHorizontally, bool FlipVertically,
+            AnimationInstruction instructions = null, AnimationInstruction xNextInstruction = null)
+            : this(p_iID, p_byAnimationDirection, p_txTexture, p_v2PositionOffset, frames, frameFrequency, width, height, verticalOffset, horizontalOffset, totalBytes,
+                  looping, cancel ?? CancelOptions.UseAnimationDefault, true, true, new AnimationInstruction[] { instructions, xNextInstruction }.Where(x => x != null).ToArray())
+        {
+            enSpriteEffect = (FlipHorizontally ? SpriteEffects.FlipHorizontally : SpriteEffects.None) | (FlipVertically ? SpriteEffects.FlipVertically : SpriteEffects.None);
+        }
+
+        /// <summary>
+        /// Starts at frame iSwitchToFrame when it is not 0.
+        /// </summary>
+        public Animation(ushort p_iID, byte p_byAnimationDirection, Texture2D p_txTexture, Vector2 p_v2PositionOffset, int p_iTicksPerFrame, int p_iEndFrame, int p_iCellWidth,
+            int p_iCellHeight, int iOffsetX = 0, int iOffsetY = 0, int iFramesPerRow = 0, LoopSettings loopSettings = LoopSettings.Clamp, int iSwitchToFrame = 0, params AnimationInstruction[] iInstructions)
+            : this(p_iID, p_byAnimationDirection, p_txTexture, p_v2PositionOffset, p_iTicksPerFrame, p_iEndFrame, p_iCellWidth, p_iCellHeight, iOffsetX, iOffsetY,
+                  iFramesPerRow == 0 ? p_iEndFrame : iFramesPerRow, loopSettings, iInstructions)
+        {
+            if (iSwitchToFrame != 0)
+                lxAnimationInstructions.Insert(0, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, iSwitchToFrame)));
+        }
+
+        public Animation(ushort p_iID, byte p_byAnimationDirection, Texture2D p_txTexture, Vector2 p_v2PositionOffset, int p_iTicksPerFrame, int p_iEndFrame, int p_iCellWidth,
+            int p_iCellHeight, int p_iOffsetX, int p_iOffsetY, int p_iFramesPerRow, LoopSettings p_enLoopSettings, CancelOptions p_enDefaultCancelOptions, bool? bStraightAlpha, bool bIgnoreTime = false)
+            : this(p_iID, p_byAnimationDirection, p_txTexture, p_v2PositionOffset, p_iTicksPerFrame, p_iEndFrame, p_iCellWidth, p_iCellHeight, p_iOffsetX, p_iOffsetY,
+                  p_iFramesPerRow, p_enLoopSettings, p_enDefaultCancelOptions, true, true)
+        {
+            bIgnoreSentTicks = bIgnoreTime;
+        }
+
         /// <summary>
         /// Computes the logic frame the same way Update does, but without touching render state or
         /// loop counters; zero ticks means not started (-1).

@@ -176,7 +176,7 @@ namespace SoG
                 // the player never has gear equipped that they no longer own.
                 if (CAS.LocalPlayer.xInventory.GetAmount(enRelatedItem) == 0 && CAS.LocalPlayer.xEquipment.IsItemEquipped(enRelatedItem))
                 {
-                    Program.game.UnequipItemByDescription(ItemCodex.GetItemDescription(enRelatedItem));
+                    Program.game.xShopMenu.UnequipItemByDescription(ItemCodex.GetItemDescription(enRelatedItem));
                 }
             }
 

@@ -480,6 +480,19 @@ namespace SoG
                 }
             }
 
+            /// <summary>Loads the textures of all image entries.</summary>
+            public static void LoadAll(ContentManager Content)
+            {
+                foreach (CreditsEntry xEntry in lxAllEntries)
+                    xEntry.LoadAsset(Content);
+            }
+
+            /// <summary>All entries, heaviest weight first, in random order among entries of equal weight.</summary>
+            public static List<CreditsEntry> RandomizeWithinTiers(Random rand)
+            {
+                return lxAllEntries.OrderByDescending(x => x.iWeight).ThenBy(x => rand.Next()).ToList();
+            }
+
             /// <summary>
             /// Builds the list of credits shown on the load screen by drawing from lxAllEntries by
             /// weight, without repeats. The master list is only read here, never changed.

@@ -22,6 +22,8 @@ namespace SoG
 			Fishing_Winter = 7,
 			Fishing_MtBloom = 8,
 			Fishing_Desert = 9,
+			NormalEnding = 10,
+			UseShiidu = 11,
 
 			SPillarMountains = 200,
 			SEvergrindFields= 201,
@@ -49,6 +51,11 @@ namespace SoG
 			STaiMing = 223,
 			EveryChallengeMtBloom = 224,
 			EveryChallengeTaiMing = 225,
+			SlimeEssence = 226,
+			VineEssence = 227,
+			SnowEssence = 228,
+			UnderwaterEssence = 229,
+			SandEssence = 230,
 		}
 
 		/// <summary>

@@ -46,6 +46,7 @@ namespace Watchers
         /// The older pixel burst for animated sources: more pixels and no doubled scale.
         /// </summary>
         public bool bUseLegacy;
+        public int iSpecialVersion;
 
         /// <summary>
         /// The default fade values here (5 and 15) differ from the field initialisers (20 and 5);

@@ -218,15 +218,14 @@ namespace Watchers
 				{
 					Dictionary<ushort, SoG.Animation> dxIceCreamAnim = new Dictionary<ushort, SoG.Animation>();
 
-					dxIceCreamAnim[SoG.Animation.iSTART_ZERO] = new SoG.Animation(SoG.Animation.iSTART_ZERO, 1, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Heroes/Icecream/Scoop"), new Vector2(7, 11),
-						frames: 4, frameFrequency: 5, width: 17, height: 16, verticalOffset: 0, horizontalOffset: 0, totalBytes: 19, looping: SoG.Animation.LoopSettings.Clamp, cancel: SoG.Animation.CancelOptions.UseAnimationDefault, FlipHorizontally: true, FlipVertically: false);
+					dxIceCreamAnim[0] = new SoG.Animation(0, 1, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Heroes/Icecream/Scoop"), new Vector2(7, 11),
+						4, 5, 17, 16, 0, 0, 19, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.UseAnimationDefault, true, false);
 
 					// Animation 1 is the eaten scoop. It jumps to frame 6 and marks itself for
 					// destruction when it ends, which is why bDestroyAtEnd is off here and the
 					// first animation clamps.
-					dxIceCreamAnim[SoG.Animation.iSTART_ZERO + 1] = new SoG.Animation(1, 1, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Heroes/Icecream/Scoop"), new Vector2(7, 11),
-						frames: 4, frameFrequency: 9, width: 17, height: 16, verticalOffset: 0, horizontalOffset: 0, totalBytes: 19, looping: SoG.Animation.LoopSettings.Clamp, cancel: SoG.Animation.CancelOptions.UseAnimationDefault, FlipHorizontally: true, FlipVertically: false,
-						instructions:
+					dxIceCreamAnim[0 + 1] = new SoG.Animation(1, 1, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Heroes/Icecream/Scoop"), new Vector2(7, 11),
+						4, 9, 17, 16, 0, 0, 19, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.UseAnimationDefault, true, false,
 						new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 6)),
 						new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.ToBeDestroyed, 1)));
 
@@ -289,7 +288,7 @@ namespace Watchers
 					// Eats from the top of the stack. The ball list and the flavor list are
 					// trimmed at the same index so they stay paired.
 					int idx = lxIceCreamBalls.Count - 1;
-					lxIceCreamBalls[idx].xRenderComponent.AsAnimated().SwitchAnimation((ushort)SoG.Animation.iSTART_ZERO + 1);
+					lxIceCreamBalls[idx].xRenderComponent.AsAnimated().SwitchAnimation((ushort)0 + 1);
 					lxIceCreamBalls.RemoveAt(idx);
 
 					string sEffect = lsFlavors[idx];

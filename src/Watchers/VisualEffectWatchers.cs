@@ -395,7 +395,7 @@ namespace Watchers
                 Vector2 v2Pos = xEn.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (40 + (float)CAS.RandomInVisual.NextDouble() * 40);
                 // This is a copy of the player's sprite at a random spot 40 to 100 px away. It
                 // fades in over 10 frames and fades out afterwards.
-                _Effect_GenericFadeOut xGFO = new _Effect_GenericFadeOut(new DuplicateRC(xEn.xEntity.xRenderComponent, new TransformComponent(v2Pos)), 60, 0.02f);
+                _Effect_GenericFadeOut xGFO = new _Effect_GenericFadeOut(new DuplicateRC(xEn.xEntity.xRenderComponent, new TransformComponent(v2Pos)), 60, 0.02f, 1f);
                 xGFO.iFadeIn = 10;
                 xGame._EffectMaster_AddEffect(xGFO);
 

@@ -1600,7 +1600,7 @@ namespace Bagmen
                             CAS.SoundSystem.PlayInterfaceCue("CatalystsFizzleAway");
                             foreach (CatalystVisuals xCat in this.lxCatalysts)
                             {
-                                Program.game._EntityMaster_AddWatcher(new Watchers.FadeAwayInPixelSmoke(xCat.xEffect, 0, true));
+                                Program.game._EntityMaster_AddWatcher(new Watchers.FadeAwayInPixelSmoke(xCat.xEffect, 0));
                             }
                         }
                         else
