@@ -10,6 +10,8 @@ namespace Bagmen
 {
 	public class EndGame_BishopBattleBagman : Bagman
 	{
+		/// <summary>Named OnInstruction IDs used by the boss refight.</summary>
+		public enum PhasePlaneScript : byte { BishopTogether_RemoveRoots = 5, BishopFight03_LightRay_1 = 7 }
 		public override void OnAdd()
 		{
 			// Teleporting stays disabled while the fight runs; it is lifted by instruction 11 or

@@ -8,6 +8,8 @@ namespace Bagmen
 {
     public class FestivalBlackFerretsBattleBagman : Bagman
     {
+        /// <summary>Named OnInstruction IDs used by the boss refight.</summary>
+        public enum BlackFerretScript : byte { RogueLikeActivateBroStuff = 101 }
         public TediBrawler_MK2 xTeddyAI;
         public TediBrawler_MK2 xFreddyAI;
         public VilyaTheSecond xVilyaAI;

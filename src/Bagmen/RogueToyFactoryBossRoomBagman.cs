@@ -13,6 +13,8 @@ namespace Bagmen
     /// </summary>
     public class RogueToyFactoryBossRoomBagman : ToyFactoryTrainStuffBagman
     {
+        /// <summary>Named OnInstruction IDs used by the boss refight.</summary>
+        public enum ToyMachineBossScript : byte { BigTable_AddRailLine = 19 }
         private int iCounter;
         private List<int> liUsedPatterns = new List<int>();
         private int iPreviousPattern = -1;

@@ -20,6 +20,8 @@ namespace Bagmen
     /// </summary>
     public class SeasonHydraBagman : Bagman
     {
+        /// <summary>Named OnInstruction IDs used by the boss refight.</summary>
+        public enum MegamanScript : byte { MegaScene_WinterVoiceAppears = 2, SummerStuff_HonourTheAngel = 8 }
         public Behaviours.SeasonHydraAI xSummerHead;
         public Behaviours.SeasonHydraAI xFallHead;
         public Behaviours.SeasonHydraAI xWinterHead;

@@ -100,6 +100,49 @@ namespace Bagmen {
 			Program.game.xGameSessionData.hsActiveStringFlags.Add( "shm" + ( iIndex + 1 ) );
 
 		}
+		/// <summary>
+		/// Takes a price from the local player: gold from the inventory, max HP as a penalty
+		/// divided by the max HP multiplier (as in BuyItem).
+		/// </summary>
+		public static void SubtractAppropriateResource( CostType enCostType, int iCost ) {
+			PlayerView xView = CAS.LocalPlayer;
+			if( enCostType == CostType.Gold ) {
+				xView.xInventory.SubtractMoney( iCost );
+			} else if( enCostType == CostType.MaxHP ) {
+				int iExtraMaxHPPenalty = (int)Math.Round((double)( iCost / xView.xEntity.xBaseStats.fMaxHPMultiplier ) );
+				Program.game._Player_SetCurrentMaxHPPenalty( xView, Program.game._Player_GetCurrentMaxHPPenalty( xView ) + iExtraMaxHPPenalty );
+			}
+		}
+		/// <summary>
+		/// Grants the items that are not picked up as inventory items: skill points, talent points,
+		/// and the time crystal (armed by the host, requested by a client, as in BuyItem).
+		/// </summary>
+		public static void HandleUnusualItemBuy( ItemCodex.ItemTypes enItem ) {
+			PlayerView xView = CAS.LocalPlayer;
+			if( enItem == ItemCodex.ItemTypes._KeyItem_TimeshiftCrystal ) {
+				if( CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client ) {
+					Program.game._RogueLike_ArmTimeCrystal( true );
+				} else {
+					Program.game._RogueLike_ClientRequestTimeCrystal();
+				}
+				Program.game._Item_PickUp( enItem, xView, true );
+				return;
+			}
+			if( enItem == ItemCodex.ItemTypes._Special_GoldSkillPointPickup ) {
+				xView.xViewStats.iSkillPointsGold += 1;
+				foreach( var kvp in xView.xViewStats._denbySkills ) {
+					if( kvp.Value >= 5 ) {
+						xView.xGUIStuff.iQuickLevelGo = 1;
+						xView.xGUIStuff.bCanQuickLevel = true;
+						break;
+					}
+				}
+				return;
+			}
+			xView.xViewStats.iTalentPoints += (ushort)( enItem == ItemCodex.ItemTypes._ArcadiaBlessings_ThreeTalents ? 3 : 1 );
+			xView.xGUIStuff.iQuickLevelGo = 1;
+			xView.xGUIStuff.bCanQuickLevel = true;
+		}
 		public List<ItemCodex.ItemTypes> lenItemsForSale = new List<ItemCodex.ItemTypes>();
 		public List<int> liItemCosts = new List<int>();
 		public List<bool> lbItemBought = new List<bool>();

@@ -232,7 +232,6 @@ namespace SoG
             CancelCombo,
             RunDelegate,    //Runs the delegate function.
             ReleaseTransformFromMount,
-            SwitchAnimation,    //Switches to animation value 0 (restarting it); value 1, if given, is the tick to start at.
             PlayCue,            //Plays the cue named by the custom script once, at the owner.
             None,
             AttackFrame,
@@ -279,6 +278,7 @@ namespace SoG
             PlaySoundTillEnd,
 
             NULL = None,
+            SwitchAnimation = PlayAnimation,    //Switches to animation value 0 (restarting it); value 1, if given, is the tick to start at.
             StartAnim = SwitchAnimation,
             ChangeAnimation = SwitchAnimation,
             JumpToFrame = GoToFrame,

@@ -54,6 +54,27 @@ namespace SoG
         }
 
         /// <summary>
+        /// The regular chat bubble frame (ChatWindow's pieces, laid out as ChatbubbleRendercomponent
+        /// draws them) stretched over rec: 16 px left, 26 px right, 9 px top and bottom.
+        /// </summary>
+        public static void RenderChatBubble_Regular(SpriteBatch spriteBatch, float fAlpha, Rectangle rec)
+        {
+            int iW = rec.Width - 42;
+            int iH = rec.Height - 18;
+            Vector2 v2 = new Vector2(rec.X, rec.Bottom - 9);
+            Color c = Color.White * fAlpha;
+            spriteBatch.Draw(ChatWindow.txCBBotLeft, v2, c);
+            spriteBatch.Draw(ChatWindow.txCBBot, v2 + new Vector2(16, 0), new Rectangle(0, 0, iW, 9), c);
+            spriteBatch.Draw(ChatWindow.txCBBotRight, v2 + new Vector2(16 + iW, 0), c);
+            spriteBatch.Draw(ChatWindow.txCBLeft, v2 + new Vector2(0, -iH), new Rectangle(0, 0, 16, iH), c);
+            spriteBatch.Draw(ChatWindow.txCBTopLeft, v2 + new Vector2(0, -iH - 9), c);
+            spriteBatch.Draw(ChatWindow.txCBTop, v2 + new Vector2(16, -iH - 9), new Rectangle(0, 0, iW, 9), c);
+            spriteBatch.Draw(ChatWindow.txCBTopRight, v2 + new Vector2(16 + iW, -iH - 9), c);
+            spriteBatch.Draw(ChatWindow.txCBRight, v2 + new Vector2(16 + iW, -iH), new Rectangle(0, 0, 26, iH), c);
+            spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)v2.X + 16, (int)v2.Y - iH, iW, iH), c);
+        }
+
+        /// <summary>
         /// Shorthand for the tinted overload with a white tint, so only the alpha fades the box.
         /// </summary>
         public static void RenderBoxTypeA(SpriteBatch spriteBatch, float fAlpha, Rectangle rec)

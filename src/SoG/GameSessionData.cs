@@ -55,6 +55,8 @@ namespace SoG
             public bool bInReplay;
             public bool bLocalPlayerStartedReplay;
             public bool bQuestCompletedDuringRun;
+            /// <summary>How the run ended (1 to 5, set by the portal or final fight that ends it).</summary>
+            public byte byRunFinishCode;
 
             public bool bInArenaPractice;
 
@@ -287,6 +289,16 @@ namespace SoG
                 foreach (ItemCodex.ItemTypes item in lenNormalTreasures)
                     lenTreasures.Add(item);
                 return lenTreasures;
+            }
+
+            /// <summary>The treasures of the floors whose equipment raises enStat.</summary>
+            public List<ItemCodex.ItemTypes> GetAllTreasuresFromFloors(int iStartFloor, int iEndFloor, EquipmentInfo.StatEnum enStat)
+            {
+                return this.GetAllTreasuresFromFloors(iStartFloor, iEndFloor).FindAll(enItem =>
+                {
+                    EquipmentInfo xInfo = WeaponCodex.GetWeaponInfo(enItem) ?? EquipmentCodex.GetArmorInfo(enItem) ?? EquipmentCodex.GetAccessoryInfo(enItem) ?? EquipmentCodex.GetShieldInfo(enItem) ?? EquipmentCodex.GetShoesInfo(enItem);
+                    return xInfo != null && xInfo.GetStatChange(enStat) > 0;
+                });
             }
 
             /// <summary>

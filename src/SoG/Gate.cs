@@ -7,6 +7,9 @@ namespace SoG
     //Class used to control the doors in dungeons
     public class Gate : DynamicEnvironment
     {
+        /// <summary>Animation IDs of a gate: Close plays 3 and Open plays 1.</summary>
+        public enum GateAnimation : ushort { Closed, Opening, Open, Closing, Rattle }
+
         /// <summary>
         /// A gate counts as closed exactly while its movement collider is active, so the collider
         /// state is the single source of truth for open or closed.

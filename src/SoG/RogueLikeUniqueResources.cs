@@ -29,6 +29,9 @@ namespace SoG
         public static Texture2D txRogueLike_DojoLine;
         public static Texture2D txRogueLike_KeepStuff_SmallBox;
         public static Texture2D txRogueLike_NewFish;
+        public static Texture2D txRogueLike_BetmanReminderBkg;
+        public static Texture2D txRogueLike_Quiz_ItemBackground;
+        public static Texture2D txRogueLike_Quiz_TimerHUD;
 
         public static Texture2D txFloorTitle_Floor;
         public static Texture2D txFloorTitle_0;
@@ -349,6 +352,9 @@ namespace SoG
 
             txRogueLike_NewFish = RogueLikeUniqueResources.Content.Load<Texture2D>("GUI/HUD/Roguelike/newfish");
             txRogueLike_KeepStuff_SmallBox = RogueLikeUniqueResources.Content.Load<Texture2D>("GUI/HUD/Roguelike/interface_smallbox");
+            txRogueLike_BetmanReminderBkg = RogueLikeUniqueResources.Content.Load<Texture2D>("GUI/HUD/Roguelike/betman_reminder");
+            txRogueLike_Quiz_ItemBackground = RogueLikeUniqueResources.Content.Load<Texture2D>("GUI/HUD/Roguelike/Quiz/itembkg");
+            txRogueLike_Quiz_TimerHUD = RogueLikeUniqueResources.Content.Load<Texture2D>("GUI/HUD/Roguelike/Quiz/timer");
 
             // Floor title pieces come from the background folder, not the HUD folder. The digits
             // are separate fields rather than an array, so a caller that picks a digit by number

@@ -19,6 +19,9 @@ namespace SoG
     /// </summary>
     public class SmashBall : DynamicEnvironment
     {
+        /// <summary>Animation IDs: 13 is played for every launch after the first.</summary>
+        public static class AnimationHandles { public const ushort Spin = 13; }
+
         public PlayerView xBallOwner;
         public PlayerView xSmashingPlayer;
 

@@ -774,7 +774,7 @@ namespace Watchers
                         }
                     }
                 }
-                Program.game._RogueLike_TryShowTrunkChat(new List<string>() { sChatID }, forcedLocalization: "TCry2", forcePortrait: 4, closeAllChats: true);
+                Program.game._RogueLike_TryShowTrunkChat(new List<string>() { sChatID }, 4, true, "TCry2");
                 this.bToBeDestroyed = true;
             }
         }

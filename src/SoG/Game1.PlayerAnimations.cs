@@ -1,0 +1,97 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace SoG
+{
+    public partial class Game1 : Microsoft.Xna.Framework.Game
+    {
+        /// <summary>
+        /// Builds the player's weapon animations, four per set in the order up, right, down, left,
+        /// so every key that the weapon layer writes (_Animations_EquipBowAnimations,
+        /// WeaponContentManager.InsertIntoPRC, WeaponAssetLoader.SetPRCWeaponToNullTex) exists.
+        /// Frame counts of the swings follow their attack phases (AttackPhaseCollection). Swings end
+        /// in standing (0-3); the basic swings (100-107, 200-203) can be attacked out of once the
+        /// blade has passed. Charge starts (550, 650) go on to their loops, the bow's draw (300) to
+        /// the bow stance (320) and its shot (304) back to standing.
+        /// </summary>
+        public void _Animations_SetWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
+        {
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 100, "OneHanded/AttackA", 8, 6, 0, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 104, "OneHanded/AttackB", 8, 6, 0, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 132, "OneHanded/MillionStab/Finish", 6, 0, 0, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 144, "OneHanded/MillionStab/Level 4/Finish", 15, 0, 0, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 574, "OneHanded/Shadow Clone", 6, 0, 0, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 578, "OneHanded/Samurai Slash", 6, 0, 0, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 550, "Charge/OneHand/Start", 6, 0, 554, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 554, "Charge/OneHand/Fladder", 6, 0, -1, false, true);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 558, "Charge/OneHand/Fladder", 6, 0, -1, false, true);
+
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 200, "TwoHanded/AttackA", 15, 9, 0, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 204, "TwoHanded/Overhead", 15, 0, 0, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 208, "TwoHanded/Spin/Level 1-2", 15, 0, 0, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 212, "TwoHanded/AttackB", 15, 0, 0, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 216, "TwoHanded/Overhead", 18, 0, 0, false, false);
+            for (ushort iSet = 220; iSet <= 232; iSet += 4)
+                _Animations_AddWeaponSet(xPlayerView, xAnimlol, iSet, "TwoHanded/Overhead", 6, 0, 0, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 260, "TwoHanded/Smash", 6, 0, 0, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 280, "TwoHanded/Spin/Level 3", 18, 0, 0, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 284, "TwoHanded/Spin/Level 3", 18, 0, 0, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 650, "Charge/TwoHand/Start", 6, 0, 654, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 654, "Charge/TwoHand/Fladder", 6, 0, -1, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 658, "Charge/TwoHand/Fladder", 6, 0, -1, false, false);
+
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 300, "BowNew/Charge", 6, 0, 320, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 304, "BowNew/Release", 6, 0, 0, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 320, "BowNew/Idle", 1, 0, -1, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 324, "BowNew/Walk", 10, 0, -1, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 330, "BowNew/FullCharge", 1, 0, -1, true, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 334, "BowNew/WalkCharge", 10, 0, -1, true, false);
+            xAnimlol.dixAnimations[328] = _Animations_CreateWeaponAnimation(xPlayerView, 328, 1, "BowNew/Walk", "Right", 10, 0, -1, false);
+            xAnimlol.dixAnimations[329] = _Animations_CreateWeaponAnimation(xPlayerView, 329, 3, "BowNew/Walk", "Left", 10, 0, -1, false);
+            xAnimlol.dixAnimations[338] = _Animations_CreateWeaponAnimation(xPlayerView, 338, 1, "BowNew/WalkCharge", "Right", 10, 0, -1, false);
+            xAnimlol.dixAnimations[339] = _Animations_CreateWeaponAnimation(xPlayerView, 339, 3, "BowNew/WalkCharge", "Left", 10, 0, -1, false);
+        }
+
+        /// <summary>
+        /// One set of four (iFirst + direction) from Sprites/Heroes/sAnimation/&lt;direction&gt;.
+        /// Without bOwnLeftSheet the left one is the right sheet mirrored, as in the shield set.
+        /// </summary>
+        private void _Animations_AddWeaponSet(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, ushort iFirst, string sAnimation, int iFrames, int iAttackCancelFrame, int iNext, bool bOwnLeftSheet, bool bWithShield)
+        {
+            string[] asDirections = { "Up", "Right", "Down", "Left" };
+            for (byte by = 0; by < 4; by++)
+            {
+                bool bMirror = by == 3 && !bOwnLeftSheet;
+                PlayerAnimation xAnim = _Animations_CreateWeaponAnimation(xPlayerView, (ushort)(iFirst + by), by, sAnimation, bMirror ? "Right" : asDirections[by], iFrames, iAttackCancelFrame, iNext, bWithShield);
+                if (bMirror)
+                    xAnim.enSpriteEffect = SpriteEffects.FlipHorizontally;
+                xAnimlol.dixAnimations[(ushort)(iFirst + by)] = xAnim;
+            }
+        }
+
+        /// <summary>
+        /// A looping stance when iNext is negative; else it plays once and then plays iNext plus its
+        /// direction, and from frame iAttackCancelFrame (1-based; 0 for never) it may be attacked
+        /// out of.
+        /// </summary>
+        private PlayerAnimation _Animations_CreateWeaponAnimation(PlayerView xPlayerView, ushort iID, byte byDirection, string sAnimation, string sSheetDirection, int iFrames, int iAttackCancelFrame, int iNext, bool bWithShield)
+        {
+            PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, sAnimation, sSheetDirection, true, false, bWithShield, false);
+            bool bLoop = iNext < 0;
+            AnimationInstruction[] axInstructions;
+            if (bLoop)
+                axInstructions = new AnimationInstruction[0];
+            else if (iAttackCancelFrame > 0)
+                axInstructions = new AnimationInstruction[] {
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, iAttackCancelFrame), new AnimInsEvent(AnimInsEvent.EventType.AttackCancelTrue)),
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iNext + byDirection)),
+                };
+            else
+                axInstructions = new AnimationInstruction[] {
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iNext + byDirection)),
+                };
+            return new PlayerAnimation(iID, byDirection, xSet, new Vector2(24f, 40f), 4, iFrames, 48, 48, 0, 0, iFrames,
+                bLoop ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, bLoop, bLoop, bLoop, axInstructions);
+        }
+    }
+}
