@@ -24,6 +24,10 @@ namespace Bagmen
     /// </summary>
     public class ArcadiaBagman : Bagman
     {
+        public enum SubInstruction : byte
+        {
+            PlacePetEgg = 0,
+        }
         private int iCounter;
         public System.Random rand;
         public int iEnterHouseCooldown;

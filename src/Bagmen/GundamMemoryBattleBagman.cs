@@ -22,6 +22,12 @@ namespace Bagmen
     /// </summary>
     public class GundamMemoryBattleBagman : Bagman
     {
+        /// <summary> The arcade mode's scripted steps of this fight; OnInstruction has no branch for them. </summary>
+        public enum GundamBoyScript
+        {
+            RogueLike_Intro_Part1 = 150, RogueLike_Intro_Part2, HandsOnlyExpectYouDead, YouGonnaBePunchedUpHard3Times,
+        }
+
         Collider colPillar;
         Collider colPathBarrierMos;
         List<SortedAnimated> lxLaserFence = new List<SortedAnimated>();

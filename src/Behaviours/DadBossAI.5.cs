@@ -1752,7 +1752,7 @@ namespace Behaviours
                     bool fromAnywhere = false;
                     _Spells_ChainLightningInstance.SimulateEffect(
                         xOwner.xTransform.v2Pos, xGaantletFlyW.RenderedPosition,
-                        false, false, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, length, fromAnywhere
+                        false, false, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent
                     );
                 }
 

@@ -335,7 +335,7 @@ namespace Behaviours
 							// tick 110.
 							float lowerLimit = (0.25f + (this.iGauntletCounter / 200f));
 							bool forceTele = false;
-							_Spells_ChainLightningInstance.SimulateEffect(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.xTransform.v2Pos, false, false, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, lowerLimit, forceTele);
+							_Spells_ChainLightningInstance.SimulateEffect(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.xTransform.v2Pos, false, false, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent);
 						}
 						// Strikes land on the player at ticks 60, 80 and 100.
 						if (this.iGauntletCounter >= 60 && this.iGauntletCounter % 20 == 0)

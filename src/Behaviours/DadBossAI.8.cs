@@ -255,7 +255,7 @@ namespace Behaviours
 				vector = Utility.RadiansToVector2(fRadians);
 				dsoVariables["BrandAim"] = vector;
 				CAS.SoundSystem.PlayCue("Dad_LightningBladeBounce", xBrandFlyW.RenderedPosition);
-				_Spells_ChainLightningInstance.SimulateEffect(xBrandFlyW.xArc.xTransform.v2Pos + vector * 2f, xBrandFlyW.xArc.xTransform.v2Pos + vector * 3f, mirrored: true, reversed: true, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, 1f, true);
+				_Spells_ChainLightningInstance.SimulateEffect(xBrandFlyW.xArc.xTransform.v2Pos + vector * 2f, xBrandFlyW.xArc.xTransform.v2Pos + vector * 3f, true, true, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent);
 			}
 		}
 

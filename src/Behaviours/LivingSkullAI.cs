@@ -136,7 +136,7 @@ namespace Behaviours
                 xSpawnCircle.bDestroyAtEnd = false;          //REASON : No need to destroy this chameleon at end
                 // The circle's render offset is moved down to the skull's ground line, and the +9
                 // sets it just below the feet.
-                xSpawnCircle.xRenderComponent.v2OffsetRenderPos.Y = xOwner.xRenderComponent.v2SheetSourceOrigin.Y - xOwner.xRenderComponent.v2GroundedRenderOrigin.Y + 9;
+                xSpawnCircle.xRenderComponent.v2OffsetRenderPos.Y = xOwner.xRenderComponent.GetCurrentAnimation().v2PositionOffset.Y - xOwner.xRenderComponent.v2OffsetRenderPos.Y + 9;
                 xSpawnCircle.xRenderComponent.fVirtualHeight = -20;
 
                 xOwner.xRenderComponent.SwitchAnimation(202);

@@ -16,6 +16,14 @@ namespace SoG
     /// </summary>
     public class Animation
     {
+        /// <summary> Player animations that scripted scenes switch to by name: the item-get pose, standing. </summary>
+        public static class AnimationIndexInstructions
+        {
+            public const ushort GrabbedByBishop = 0;
+            public const ushort TheTrollDiedInBossFight = 1;
+            public const ushort Item1DisplayDefeat = 81;
+        }
+
         public enum LoopSettings
         {
             Looping = 0, Clamp = 1, PingPong = 2, ReturnToIdle = 3,

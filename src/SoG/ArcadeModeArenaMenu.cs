@@ -12,6 +12,10 @@ namespace SoG
 {
     public class ArcadeModeArenaMenu : GenericMenu
     {
+        public const byte MSG_SENDPLAYERSNAPSHOT = 0;
+        public const byte MSG_PLAYER_CONFIRM = 1;
+        public const byte MSG_PLAYER_CANCELED = 2;
+
         public static void Init(ContentManager Content)
         {
             txCategoryBossPractice = Content.Load<Texture2D>("GUI/HUD/Roguelike/Arena/bosspractice");

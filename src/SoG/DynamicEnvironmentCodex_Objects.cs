@@ -428,6 +428,7 @@ namespace SoG
             _TimeShiftBell = 443,
             _Unique_Damistrum_BIGWALLPAPER = 444,
             _Unique_FlyingTemple_KeyPuzzleRoomReceiver = 445,
+            _Unique_TaiMing_Zone03_TalkToShiiduTrigger = 447,
             __DialogueInteractionTrigger = 446,
         }
 
@@ -652,7 +653,7 @@ namespace SoG
                 case ObjectTypes.FlagTriggerPlate: case ObjectTypes.Ghostship_FinalKitchenBruleHead: case ObjectTypes.InteractiveMessageTrigger:
                 case ObjectTypes.LODesertFlyingTempleAnchor: case ObjectTypes.Special_FlagInteractionTrigger: case ObjectTypes.Trigger_PhaseBurst:
                 case ObjectTypes.FlagInteractionTrigger: case ObjectTypes._Misc_BigQuestion_Map15_Red: case ObjectTypes._RogueLike_ArcadiaFlagSign:
-                case ObjectTypes._Special_FlagTriggerPlate: case ObjectTypes._Unique_Damistrum_BIGWALLPAPER:
+                case ObjectTypes._Special_FlagTriggerPlate: case ObjectTypes._Unique_Damistrum_BIGWALLPAPER: case ObjectTypes._Unique_TaiMing_Zone03_TalkToShiiduTrigger:
                     xDE = new FlagInteractionTrigger();
                     break;
                 case ObjectTypes.FlowerBush1: case ObjectTypes.FlowerBush2: case ObjectTypes.FlowerBush3: case ObjectTypes.WaterLeaf01:

@@ -65,7 +65,7 @@ namespace SoG
                 // Static colliders registered from here until the reset below also get the
                 // Blockade sub-collision layer. This covers the west collider registered directly
                 // in variant 2. The Mesido branch never sets this mask.
-                CollisionMaster.ForceAddColliderLayerToStatic = Utility.CreateIntMask((byte)SubSprite.SubCollisionLayer.Blockade);
+                CollisionMaster.ForceAddColliderLayerToStatic = Utility.CreateIntMask((byte)ColliderLayer.BlockAll);
 
                 if (iVariant == 0)
                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Lidgren.Network;
 using Steamworks;
 
@@ -214,7 +215,8 @@ namespace SoG
 
         /// <summary>
         /// Puts a player back to a fresh arcade character after a run: level 1, no skills, cards,
-        /// pins or perks, and the starting kit.
+        /// pins or perks, no gold, only key and no-trade items kept, the starting kit and (for the
+        /// local player) the items kept between runs.
         /// </summary>
         public void _Player_RogueLikeReset(PlayerView xView)
         {
@@ -242,7 +244,11 @@ namespace SoG
             for (int i = 1; i <= 10; i++)
                 xView.xEquipment.SetQuickSlotByNumber(new Equipment.QuickSlot(), i);
 
-            xView.xInventory.denxInventory.Clear();
+            foreach (Inventory.DisplayItem xItem in xView.xInventory.denxInventory.Values.ToList())
+            {
+                if (!xItem.xItemDescription.lenCategory.Contains(ItemCodex.ItemCategories.KeyItem) && !xItem.xItemDescription.lenCategory.Contains(ItemCodex.ItemCategories.NoDropNoTrade))
+                    xView.xInventory.denxInventory.Remove(xItem.xItemDescription.enType);
+            }
             xView.xInventory.SetMoney(0);
             xView.xInventory.AddItem(ItemCodex.ItemTypes._Shield_WoodenShield, 1);
             xView.xInventory.AddItem(ItemCodex.ItemTypes._OneHanded_WoodenSword, 1);
@@ -250,6 +256,14 @@ namespace SoG
             xView.xInventory.AddItem(ItemCodex.ItemTypes._OneHanded_ToyWand, 1);
             _Item_Equipped(ItemCodex.ItemTypes._Shield_WoodenShield, xView, false);
             _Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, xView, false);
+            if (xView == xLocalPlayer)
+            {
+                foreach (ItemCodex.ItemTypes enItem in xGlobalData.xLocalRoguelikeData.lenAquiredTransferrableItems)
+                {
+                    if (!xView.xInventory.denxInventory.ContainsKey(enItem))
+                        xView.xInventory.AddItem(enItem, 1);
+                }
+            }
         }
 
         /// <summary>

@@ -190,13 +190,13 @@ namespace SoG
 
         /// <summary>
         /// Reads a world file back in the order _Saving_SaveWorldToFile writes it. A slot without
-        /// a file leaves the session as it is (a new world).
+        /// a file leaves the session as it is (a new world) and answers false.
         /// </summary>
-        public void _Loading_LoadWorldFromFile(int iFileSlot)
+        public bool _Loading_LoadWorldFromFile(int iFileSlot)
         {
             string sPath = sAppData + "Worlds/" + iFileSlot + ".wld";
             if (!File.Exists(sPath))
-                return;
+                return false;
             using (BinaryReader br = new BinaryReader(new FileStream(sPath, FileMode.Open, FileAccess.Read)))
             {
                 br.ReadInt32();
@@ -263,6 +263,7 @@ namespace SoG
                     xGameSessionData.dsfArbitraryPersistentValues[sKey] = br.ReadSingle();
                 }
             }
+            return true;
         }
 
         /// <summary>

@@ -116,6 +116,7 @@ namespace SoG
         {
             PlayerEntity xEntity = xView.xEntity;
             InputComponent xIn = xEntity.xInput;
+            xEntity.byInputDirection = xIn.byLastDirectionPressed;
             bool bMoving = xIn.bMoveUp || xIn.bMoveRight || xIn.bMoveDown || xIn.bMoveLeft;
             if (bMoving && !xIn.bLockStrafe && !xIn.IsDirectionPressed(xEntity.byAnimationDirection))
                 xEntity.byAnimationDirection = xIn.byLastDirectionPressed;

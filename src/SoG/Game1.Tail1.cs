@@ -76,27 +76,6 @@ namespace SoG
         }
 
         /// <summary>
-        /// The quick slot under the equipment menu's cursor: -1 the attack cell, -2 the shield
-        /// cell, otherwise the zero-based quick slot. On a 360 gamepad cells 0-3 are the face
-        /// buttons X, A, Y, B and cells 4-11 hold quick slots 3-10.
-        /// </summary>
-        public int _InGameMenu_Equipment_GetAdjustedQuickslotSelection(int iCursorPosition)
-        {
-            if (xInput_Game.enControlMode != LocalInputHelper.ControlMode.Gamepad360)
-                return iCursorPosition;
-            if (iCursorPosition >= 4)
-                return iCursorPosition - 2;
-            Func<GameButton, int> funcCell = xButton => xButton.Button == Buttons.A ? 1 : xButton.Button == Buttons.Y ? 2 : xButton.Button == Buttons.B ? 3 : 0;
-            if (funcCell(xInput_Game.Attack) == iCursorPosition)
-                return -1;
-            if (funcCell(xInput_Game.Shield) == iCursorPosition)
-                return -2;
-            if (funcCell(xInput_Game.Spell02) == iCursorPosition)
-                return 1;
-            return 0;
-        }
-
-        /// <summary>
         /// An enemy's weight in a roguelike gauntlet: each counts 1, with no cap per type.
         /// </summary>
         public RogueLikeMode.EnemyThreatAndMax _RogueLike_GetEnemyThreatValueAndMaxOf(EnemyCodex.EnemyTypes enType)

@@ -984,7 +984,7 @@ namespace SoG
 
                 xGameSessionData.hsActiveStringFlags.Remove("GundamBoi");
 
-                Bagmen.RogueGundamBossBagman eWeed = this._EntityMaster_AddBagman(new Bagmen.RogueGundamBossBagman(), 0) as Bagmen.RogueGundamBossBagman;
+                Bagmen.GundamBossBagman eWeed = this._EntityMaster_AddBagman(new Bagmen.GundamBossBagman(), 0) as Bagmen.GundamBossBagman;
 
                 Enemy eHandLeft = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GundamHand, new Vector2(229, 336), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
                 // The hands start 100 above ground, invisible to collision, untargetable and

@@ -77,7 +77,7 @@ namespace SoG
             // Requires SetInfo to have been called; lxTrains must not be null.
             foreach (Bagmen.ToyFactoryTrainStuffBagman.Train train in lxTrains)
             {
-                if (train.enGraphicType == Bagmen.ToyFactoryTrainStuffBagman.Train.GraphicType.Locomotive01 && Vector2.Distance(train.xTransform.v2Pos, xTransform.v2Pos) < 25)
+                if (train.enGraphicType == Bagmen.ToyFactoryTrainStuffBagman.Train.GraphicType.Engine01 && Vector2.Distance(train.xTransform.v2Pos, xTransform.v2Pos) < 25)
                 { bSafe = false; }
 
                 if (train.enGraphicType == Bagmen.ToyFactoryTrainStuffBagman.Train.GraphicType.Cart01 && Vector2.Distance(train.xTransform.v2Pos, xTransform.v2Pos) < 40)

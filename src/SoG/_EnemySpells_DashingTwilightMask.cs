@@ -284,7 +284,7 @@ namespace SoG
                 xFireSpell.iDestroyAt = iDestroyAt;
                 (xFireSpell.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = fRadius;
                 (xFireSpell.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).ibitLayers =
-                    Utility.CreateIntMask((int)CollisionMaster.CollisionParameter.StaticObject);
+                    Utility.CreateIntMask((int)Collider.ColliderLayers.StaticEnvironment);
                 // The cloud parameters are damage, then 2 * 60 = 120 frames.
                 xFireSpell.afCloudParameters = new float[] { xAttackPhasePlayer.xStats.iBaseDamage / 4, 2 * 60 };
                 xFireSpell.v2Direction = Utility.RandomizeVector2Direction(CAS.RandomInLogic);
