@@ -154,6 +154,8 @@ namespace SoG
                 if (xLevel.aiLayerDefaultHeight != null)
                     xView.xEntity.xRenderComponent.fVirtualHeight = xLevel.aiLayerDefaultHeight[iLayer - 1];
             }
+            if (xBP.enZone == Level.ZoneEnum.RogueLike_TestMoset && !bStaticOnly)
+                _RogueLike_SetupRoom();
 
             Vector2 v2Local = xLocalPlayer.xEntity.xTransform.v2Pos;
             foreach (Level.LevelPartition xPart in xLevel.lxLevelPartitions)
