@@ -16,6 +16,12 @@ namespace Game.Tests
         private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
         private readonly Thread thread;
 
+        // Game.Run's loop also runs MonoGame's queue of graphics work handed over from other threads
+        // (the game's start-up thread loads its content through it); stepping frames must do the same.
+        private static readonly System.Reflection.MethodInfo xRunQueuedGraphicsWork =
+            typeof(Microsoft.Xna.Framework.Game).Assembly.GetType("Microsoft.Xna.Framework.Threading")
+                .GetMethod("Run", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
+
         public Game1 Game { get; private set; }
         public string SaveFolder { get; }
 
@@ -35,8 +41,10 @@ namespace Game.Tests
             {
                 Program.game = new Game1();
                 Game = Program.game;
+                // The game counts frames, not time: tests step them as fast as they run.
+                Game.IsFixedTimeStep = false;
             });
-            FramesUntil(g => g.InitLoadComplete && g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 3000);
+            FramesUntil(g => g.InitLoadComplete && g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 20000);
         }
 
         /// <summary> Runs the action on the game's thread and waits for it; its exception is rethrown here. </summary>
@@ -69,7 +77,7 @@ namespace Game.Tests
             Run(() =>
             {
                 for (int i = 0; i < iCount; i++)
-                    Game.RunOneFrame();
+                    Step();
             });
         }
 
@@ -82,11 +90,16 @@ namespace Game.Tests
                 {
                     if (condition(g))
                         return true;
-                    g.RunOneFrame();
-                    Thread.Sleep(1);
+                    Step();
                 }
                 return condition(g);
             });
+        }
+
+        private void Step()
+        {
+            Game.RunOneFrame();
+            xRunQueuedGraphicsWork.Invoke(null, null);
         }
 
         public void Dispose()

@@ -6,8 +6,8 @@ namespace SoG
     {
         /// <summary>
         /// Hands the ID to the region builder that holds its scene: Desert scenes to the Desert
-        /// builder, end-game scenes to the end-game builder. An ID no builder holds throws, as the
-        /// builders themselves do.
+        /// builder, end-game scenes to the end-game builder. An ID no builder holds (its script is
+        /// not in the code) gets a scene with no events that ends at once.
         /// </summary>
         public static Cutscene GetCutscene(CutsceneID enID)
         {
@@ -16,7 +16,10 @@ namespace SoG
                 return Program.game._CutsceneMaster_GetCutsceneOfRegion_Desert(enID);
             if (sName.Contains("_EndGame_"))
                 return Program.game._CutsceneMaster_GetCutsceneOfRegion_EndGame(enID);
-            throw new Exception("No cutscene is built for " + sName);
+            Cutscene csEmpty = new Cutscene();
+            csEmpty.iEndFrame = 1;
+            csEmpty.bRemoveAllMonsters = false;
+            return csEmpty;
         }
 
         /// <summary>

@@ -41,8 +41,6 @@ namespace SoG
             xCollisionMaster = new CollisionMaster();
             xEntityMaster = new EntityMaster();
             xGameSessionData = new GameSessionData();
-            xInGameMenu = new InGameMenu();
-            xShopMenu = new ShopMenu();
             xTextInputMaster = new TextInputMaster();
             xDialogueSystem = new DialogueSystem();
             xInput_Game = new LocalInputHelper();

@@ -17,6 +17,8 @@ namespace SoG
 
                 // Standard loading routines done in seperate thread.
                 FontManager.LoadNewFonts("english", this.Content);
+                xInGameMenu = new InGameMenu();
+                xShopMenu = new ShopMenu();
                 xSoundSystem = new SoundSystem(this.Content);
 
                 // Cutscenes
@@ -215,11 +217,11 @@ namespace SoG
             {
                 // Create the ass ton of world content managers
                 foreach (Level.WorldRegion enRegion in Enum.GetValues(typeof(Level.WorldRegion)))
-                    xLevelMaster.denxRegionContent[enRegion] = new Microsoft.Xna.Framework.Content.ContentManager(Content.ServiceProvider, Content.RootDirectory);
+                    xLevelMaster.denxRegionContent[enRegion] = new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory);
 
                 // Ten extra managers are kept in reserve in addition to the per-region ones.
                 for (int i = 0; i < 10; i++)
-                    xLevelMaster.lxReserveManagers.Add(new Microsoft.Xna.Framework.Content.ContentManager(Content.ServiceProvider, Content.RootDirectory));
+                    xLevelMaster.lxReserveManagers.Add(new Placeholders.BlankContentManager(Content.ServiceProvider, Content.RootDirectory));
 
                 // Gives the skill view a valid selected spell before any menu can read it.
                 this.xInGameMenu.xSkillView.xSelectedSpell = SpellCodex.GetSpellDescription(SpellCodex.SpellTypes._Skill_OneHanded_Stinger);

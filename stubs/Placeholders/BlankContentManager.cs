@@ -27,7 +27,7 @@ namespace Placeholders
                 {
                     return base.Load<T>(assetName);
                 }
-                xBlank = BlankContentManager.CreateBlank(typeof(T), ((IGraphicsDeviceService)this.ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice);
+                xBlank = BlankContentManager.CreateBlank(typeof(T), assetName, ((IGraphicsDeviceService)this.ServiceProvider.GetService(typeof(IGraphicsDeviceService))).GraphicsDevice);
                 if (xBlank == null)
                 {
                     return base.Load<T>(assetName);
@@ -60,11 +60,12 @@ namespace Placeholders
             this.dsxBlanks.Clear();
         }
 
-        private static object CreateBlank(Type type, GraphicsDevice xDevice)
+        private static object CreateBlank(Type type, string assetName, GraphicsDevice xDevice)
         {
             if (type == typeof(Texture2D))
             {
-                return BlankContentManager.CreateTexture(xDevice, 64, 64);
+                // A palette is a strip of colours that is read a pixel a colour; other art is one blank pixel.
+                return assetName.Contains("Palettes") ? BlankContentManager.CreateTexture(xDevice, 64, 1) : BlankContentManager.CreateTexture(xDevice, 1, 1);
             }
             if (type == typeof(SpriteFont))
             {
