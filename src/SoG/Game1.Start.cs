@@ -29,6 +29,7 @@ namespace SoG
         protected override void Initialize()
         {
             contInitialLoad = new Placeholders.BlankContentManager(Services, Content.RootDirectory);
+            EventInput.EventInput.Initialize(Window);
 
             randomInLogic = new Random();
             randomInVisual = new Random();
