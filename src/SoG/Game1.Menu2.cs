@@ -13,8 +13,8 @@ namespace SoG
         public List<TranslationInfo> lxOverridableDialogues_List = new List<TranslationInfo>();
 
         /// <summary>
-        /// Turns the local player into a new level 1 character with no items, gear or journal; in
-        /// story mode it takes the name and looks stored for its save slot.
+        /// Turns the local player into a new level 1 character with no items, gear, journal or stored
+        /// character values; in story mode it takes the name and looks stored for its save slot.
         /// </summary>
         public void _Menu_StartNewGame()
         {
@@ -23,6 +23,7 @@ namespace SoG
             xView.xEquipment = new Equipment();
             xView.xViewStats = new PlayerViewStats();
             xView.xJournalInfo = new Journal();
+            xView.dsfArbitraryPersistentCharacterValues.Clear();
             xView.xJournalInfo.iBirthdayDay = CAS.RandomInVisual.Next(30) + 1;
             xView.xJournalInfo.iBirthdayMonth = CAS.RandomInVisual.Next(12) + 1;
             xView.xJournalInfo.iCollectorID = CAS.RandomInVisual.Next(999999);
