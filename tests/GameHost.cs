@@ -7,7 +7,7 @@ using SoG;
 namespace Game.Tests
 {
     /// <summary>
-    /// Runs one Game1, as Program.Main makes it, on a thread of its own (its window and graphics
+    /// Runs one Game1, as Program.Main makes it (Steam set up first, then the game), on a thread of its own (its window and graphics
     /// device belong to that thread) and lets tests step its frames there. Its save folder is a
     /// fresh temporary folder.
     /// </summary>
@@ -39,6 +39,7 @@ namespace Game.Tests
             thread.Start();
             Run(() =>
             {
+                SteamworksMan.Init();
                 Program.game = new Game1();
                 Game = Program.game;
                 // The game counts frames, not time: tests step them as fast as they run.

@@ -193,7 +193,8 @@ namespace SoG
             FutureThorn = 208,
             Gate_Desert_MathGate = 209,
             GhostShipCaptainGate = 210,
-            GhostShipTorch = 211,
+            Aquarium = 211,
+            GhostShipTorch = 448,
             GhostShip_CaptainBones_BigBubble = 212,
             GhostShip_CaptainBones_Bridge = 213,
             GhostShip_CaptainBones_RandomThing = 214,
@@ -665,6 +666,9 @@ namespace SoG
                     break;
                 case ObjectTypes.GhostShipTorch:
                     xDE = new GhostShipTorch();
+                    break;
+                case ObjectTypes.Aquarium:
+                    xDE = new Aquarium();
                     break;
                 case ObjectTypes.GhostShip_CaptainBones_BigBubble: case ObjectTypes.GhostShip_CaptainBones_Bridge:
                 case ObjectTypes.GhostShip_CaptainBones_RandomThing: case ObjectTypes.GhostShip_CaptainBones_RandomThingPlatform:

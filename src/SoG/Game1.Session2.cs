@@ -13,6 +13,7 @@ namespace SoG
         /// </summary>
         public void _State_OnNewSession()
         {
+            xHUD = new HudRenderComponent(xLocalPlayer);
             if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client && !dixPlayers.ContainsKey(xLocalPlayer.iConnectionIdentifier))
             {
                 _EntityMaster_AddPlayerView(xLocalPlayer.iConnectionIdentifier, xLocalPlayer);
@@ -81,6 +82,7 @@ namespace SoG
             if (xEntity.xAttackPhase == null)
                 xEntity.xAttackPhase = new AnimatedAttackPhase(xEntity.xRenderComponent, xEntity);
             xEntity.xRenderComponent.xTransform = xEntity.xTransform;
+            xEntity.xRenderComponent.RefreshColorShader(xView.xEquipment.xClothingSet);
             _Animations_InitPlayerRendercomponent(xView, xEntity.xRenderComponent);
             xEntity.xRenderComponent.SwitchAnimation((ushort)xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
             if (!xRenderMaster.CheckForRendercomponent(xEntity.xRenderComponent, RenderMaster.SubRenderLayer.Sorted))

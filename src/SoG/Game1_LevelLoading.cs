@@ -12,7 +12,7 @@ namespace SoG
         {
             if (enLevel == Level.ZoneEnum.RogueLike_NewArcadia)
             {
-                Bagmen.ArcadiaBagman xArcadiaBagman = _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>();
+                Bagmen.ArcadiaBagman xArcadiaBagman = _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>() ?? (Bagmen.ArcadiaBagman)_EntityMaster_AddBagman(new Bagmen.ArcadiaBagman(), 1);
 
                 Bagmen.SeasonChangeBagman xSeasonChangeBagman = new Bagmen.SeasonChangeBagman();
                 _EntityMaster_AddBagman(xSeasonChangeBagman, 50);

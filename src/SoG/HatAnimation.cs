@@ -1,5 +1,6 @@
 using Microsoft.Xna.Framework;
 using System.Collections.Generic;
+using System.Linq;
 namespace SoG
 {
 	public class HatAnimation
@@ -7,14 +8,14 @@ namespace SoG
 		public static Dictionary<ushort, HatAnimation> dixLibrary = new Dictionary<ushort, HatAnimation>();
 		public Vector2[] av2Offsets;
 		/// <summary>
-		/// Fills the library for the player's standing (0-3) and walking (4-7) animations with one
-		/// head point each; later frames use the last offset (see GetOffsetSafely).
+		/// Fills the library for the player's standing (0-3, one frame) and walking (4-7, ten
+		/// frames) animations with the same head point for every frame.
 		/// </summary>
 		public static void Init()
 		{
 			dixLibrary.Clear();
 			for (ushort i = 0; i < 8; i++)
-				dixLibrary[i] = new HatAnimation(new Vector2(12f, 12f));
+				dixLibrary[i] = new HatAnimation(Enumerable.Repeat(new Vector2(12f, 12f), i < 4 ? 1 : 10).ToArray());
 		}
 		/// <summary>
 		/// Mirrors each X offset around the right offset, then moves it onto the left side.
