@@ -146,7 +146,7 @@ namespace SoG
             if (byDamageType != (byte)BaseStats.DamageType.True && xEnemy.bDisplayDamageNumbers && iDamage > 0 && xOptions.byDamageNumbers <= 2)
             {
                 xEnemy.AddHitToCombo(Math.Max(iBreakingPower, 0));
-                NoticeNumbers.NumberTileset enTileset = byDamageType == (byte)BaseStats.DamageType.Crit ? NoticeNumbers.NumberTileset.CritNumbers : NoticeNumbers.NumberTileset.GrayNumbersSmall;
+                NoticeNumbers.NumberTileset enTileset = byDamageType == (byte)BaseStats.DamageType.Crit ? NoticeNumbers.NumberTileset.CritNumbers : NoticeNumbers.NumberTileset.OldGrayNumbers;
                 if (xEnemy.xCurrentDamageNumber == null)
                 {
                     xEnemy.xCurrentDamageNumber = (NoticeNumbers)_EffectMaster_AddEffect(new NoticeNumbers(xEnemy.v2DamageNumberPos, iDamage, false, enTileset));

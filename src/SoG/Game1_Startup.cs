@@ -372,6 +372,7 @@ namespace SoG
                 this.xShopMenu.xCinemaMenu.Init();
 
                 this.xTextInputMaster.lxActiveInputs["LobbyChat"] = new TextInput(100);
+                this.xTextInputMaster.lxActiveInputs["ChatWindow"] = new TextInput(100);
 
                 // Each game state gets its own startup setup. The animation test screen adds the
                 // local player as view 1 with a hat. Name entry opens an active input prefilled
