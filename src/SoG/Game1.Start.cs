@@ -18,6 +18,7 @@ namespace SoG
             graphics = new GraphicsDeviceManager(this);
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
+            IsFixedTimeStep = false;
             Content = new Placeholders.BlankContentManager(Services, "Content");
             Content.RootDirectory = "Content";
             sAppData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + "/Secrets of Elmevo/";
