@@ -186,12 +186,12 @@ namespace SoG
         }
 
         /// <summary>
-        /// Runs each frame while the local player is in twilight: a block on shifting counts down.
+        /// Runs each frame while the local player is in twilight. The block on shifting
+        /// (iBlockTwilightTransitionsFor) already counts down in PlayerEntity.Update every frame, in
+        /// twilight or not, so nothing more is counted here.
         /// </summary>
         public void UpdateTwilightMode()
         {
-            if (xLocalPlayer.xEntity.iBlockTwilightTransitionsFor > 0)
-                xLocalPlayer.xEntity.iBlockTwilightTransitionsFor--;
         }
 
         /// <summary>
