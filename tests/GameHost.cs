@@ -82,6 +82,20 @@ namespace Game.Tests
             });
         }
 
+        // MonoGame's list of keys held down, which Keyboard.GetState reports and the window's key events fill.
+        private static readonly System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys> lenKeysDown =
+            (System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys>)typeof(Microsoft.Xna.Framework.Input.Keyboard)
+            .GetField("_keys", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+
+        /// <summary> Presses a key for one frame and lets it go, as a player would. </summary>
+        public void Press(Microsoft.Xna.Framework.Input.Keys enKey)
+        {
+            Run(() => lenKeysDown.Add(enKey));
+            Frames(1);
+            Run(() => lenKeysDown.Remove(enKey));
+            Frames(1);
+        }
+
         /// <summary> Steps frames until the condition holds; false if it still fails after iMax frames. </summary>
         public bool FramesUntil(Func<Game1, bool> condition, int iMax)
         {

@@ -9,10 +9,6 @@ namespace Game.Tests
     [Collection("game")]
     public class MenuTests
     {
-        // MonoGame's list of keys held down, which Keyboard.GetState reports and the window's key events fill.
-        private static readonly List<Keys> lenKeysDown = (List<Keys>)typeof(Keyboard)
-            .GetField("_keys", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-
         private readonly GameHost host;
 
         public MenuTests(GameFixture fixture)
@@ -22,13 +18,9 @@ namespace Game.Tests
 
         private GlobalData.MainMenu Menu => host.Game.xGlobalData.xMainMenuData;
 
-        /// <summary> Presses a key for one frame and lets it go, as a player would. </summary>
         private void Press(Keys enKey)
         {
-            host.Run(() => lenKeysDown.Add(enKey));
-            host.Frames(1);
-            host.Run(() => lenKeysDown.Remove(enKey));
-            host.Frames(1);
+            host.Press(enKey);
         }
 
         private void PressDownUntil(Func<int> selection, int iWanted)

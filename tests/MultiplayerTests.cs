@@ -1,6 +1,8 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework.Input;
 using SoG;
 using Xunit;
 
@@ -17,7 +19,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASecondGameConnectsToTheHostWithConnect()
+        public void ASecondGameJoinsTheHostWithConnectAndPlaysInItsLevel()
         {
             host.Run(() =>
             {
@@ -32,7 +34,12 @@ namespace Game.Tests
             Assert.Equal(NetworkHelperInterface.NetworkRole.Server, host.Run(g => g.xNetworkInfo.enCurrentRole));
 
             string sConfig = Path.Combine(Path.GetTempPath(), "game-client-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(sConfig);
+            // The second game gets the host's character file, so that once the host accepts it, its
+            // character page has a character for -autostart to pick.
+            string sCharacters = Path.Combine(sConfig, "Secrets of Elmevo", "Characters");
+            Directory.CreateDirectory(sCharacters);
+            host.Run(g => { g._Saving_SaveCharacterToFile(0); return 0; });
+            File.Copy(Path.Combine(host.Run(g => g.sAppData), "Characters", "0.cha"), Path.Combine(sCharacters, "0.cha"));
             ProcessStartInfo xStart = new ProcessStartInfo("dotnet");
             xStart.ArgumentList.Add(Path.Combine(Path.GetDirectoryName(typeof(Game1).Assembly.Location), "Game.dll"));
             xStart.ArgumentList.Add("-connect");
@@ -44,10 +51,20 @@ namespace Game.Tests
             try
             {
                 Stopwatch xWatch = Stopwatch.StartNew();
-                bool bJoining = false;
-                while (!bJoining && xWatch.Elapsed < TimeSpan.FromMinutes(5) && !xClient.HasExited)
-                    bJoining = host.FramesUntil(g => g.xNetworkInfo.xServerHelper.lxConnectingPlayers.Count > 0, 30);
-                Assert.True(bJoining);
+                bool bJoined = false;
+                while (!bJoined && xWatch.Elapsed < TimeSpan.FromMinutes(5) && !xClient.HasExited)
+                    bJoined = host.FramesUntil(g => g.dixPlayers.Count > 1, 30);
+                Assert.True(bJoined);
+
+                // The host starts from its lobby; the second game loads the same level and tells
+                // the host once it has.
+                host.Run(() => host.Game.xGlobalData.xMainMenuData.iMultiplayerLobbySelection = 2);
+                host.Press(Keys.Z);
+                bool bInGameTogether = false;
+                while (!bInGameTogether && xWatch.Elapsed < TimeSpan.FromMinutes(8) && !xClient.HasExited)
+                    bInGameTogether = host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame
+                        && g.dixPlayers.Values.All(x => x.bInitializedToServer), 30);
+                Assert.True(bInGameTogether);
             }
             finally
             {
@@ -55,13 +72,7 @@ namespace Game.Tests
                     xClient.Kill(true);
                 xClient.WaitForExit();
                 Directory.Delete(sConfig, true);
-                host.Run(() =>
-                {
-                    Game1 g = host.Game;
-                    g._Network_ShutDown();
-                    g._UnloadSession();
-                    g.xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.TopMenu);
-                });
+                host.Run(() => host.Game._State_QuitSession());
                 host.Frames(60);
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));

@@ -166,6 +166,30 @@ namespace SoG
                         xGlobalData.lxWorldSaves.Add(new SaveFileWorldInfo("", SavePoint.SavePointID.FirstHouse, 0));
                     }
 
+                    // From iteration 60 on, main.dtt keeps no slot summaries: each slot's character
+                    // file is loaded into a scratch player and session, as the backup restore does,
+                    // and gives the slot its name, looks, level and time played.
+                    PlayerView xStartView = xLocalPlayer;
+                    GameSessionData xStartSession = xGameSessionData;
+                    for (int i = 0; i < xGlobalData.lxCharacterSaves.Count; i++)
+                    {
+                        xLocalPlayer = new PlayerView();
+                        xGameSessionData = new GameSessionData();
+                        if (!_Loading_LoadCharacterFromFile(i))
+                            continue;
+                        SaveFileCharacterInfo xInfo = new SaveFileCharacterInfo(xLocalPlayer.sNetworkNickname, xLocalPlayer.xViewStats.iLevel, xLocalPlayer.xInventory.denxInventory.Count);
+                        xInfo.enHair = xLocalPlayer.xEquipment.xHairdo.enItemType;
+                        xInfo.enHat = xLocalPlayer.xEquipment.xHat == null ? ItemCodex.ItemTypes.Null : xLocalPlayer.xEquipment.xHat.enItemType;
+                        xInfo.enFacegear = xLocalPlayer.xEquipment.xFacegear == null ? ItemCodex.ItemTypes.Null : xLocalPlayer.xEquipment.xFacegear.enItemType;
+                        xInfo.chBodyType = xLocalPlayer.xEquipment.chBodyType;
+                        xInfo.bIsMale = xLocalPlayer.xViewStats.bIsMale;
+                        xInfo.xClothingSet = xLocalPlayer.xEquipment.xClothingSet;
+                        xInfo.iTimePlayedInFrames = xLocalPlayer.iTimePlayed;
+                        xGlobalData.lxCharacterSaves[i] = xInfo;
+                    }
+                    xLocalPlayer = xStartView;
+                    xGameSessionData = xStartSession;
+
                     // iAggregateNumber becomes the number of notes listed before the last-read
                     // one. For example, if the last-read patch is at index 2, the count is 2. If
                     // the last-read name is not in the list at all, the count equals the whole
