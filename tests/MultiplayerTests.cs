@@ -56,9 +56,8 @@ namespace Game.Tests
                     bJoined = host.FramesUntil(g => g.dixPlayers.Count > 1, 30);
                 Assert.True(bJoined);
 
-                // The host starts from its lobby; the second game loads the same level and tells
-                // the host once it has.
-                host.Run(() => host.Game.xGlobalData.xMainMenuData.iMultiplayerLobbySelection = 2);
+                // The host starts from its lobby (its selection is on start); the second game loads
+                // the same level and tells the host once it has.
                 host.Press(Keys.Z);
                 bool bInGameTogether = false;
                 while (!bInGameTogether && xWatch.Elapsed < TimeSpan.FromMinutes(8) && !xClient.HasExited)

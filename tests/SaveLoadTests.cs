@@ -60,5 +60,57 @@ namespace Game.Tests
             host.Run(g => { g.xGlobalData.xLocalRoguelikeData.iEssence = iEssence; g._Saving_SaveRogueToFile("arcademode.sav"); return 0; });
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        [Fact]
+        public void StoryWorldSavedByTheAutoSaveComesBackThroughCharacterSelect()
+        {
+            StartStoryGameOnSlot(1, true);
+            host.Run(() =>
+            {
+                Game1 g = host.Game;
+                g.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PumpkinWoods_ElitesDiscovered);
+                Quests.Quest xQuest = Quests.QuestCodex.GetQuestInstance(Quests.QuestCodex.QuestID._MainQuest_FirstVillage_FindApples);
+                g.xLocalPlayer.xJournalInfo.xQuestLog.AddQuest(xQuest);
+                g.xHUD.xTrackedQuest = xQuest;
+                g._Saving_DoTheAutoSaveBoom();
+                g._State_QuitSession();
+            });
+            Assert.DoesNotContain(FlagCodex.FlagID._MainStory_PumpkinWoods_ElitesDiscovered, host.Run(g => g.xGameSessionData.henActiveFlags));
+
+            StartStoryGameOnSlot(1, false);
+            Assert.Contains(FlagCodex.FlagID._MainStory_PumpkinWoods_ElitesDiscovered, host.Run(g => g.xGameSessionData.henActiveFlags));
+            Assert.Equal(Quests.QuestCodex.QuestID._MainQuest_FirstVillage_FindApples, host.Run(g => g.xHUD.xTrackedQuest?.enQuestID));
+
+            host.Run(() =>
+            {
+                Game1 g = host.Game;
+                g._State_QuitSession();
+                g._Saving_DeleteCharacterFile(1);
+                g._Saving_DeleteWorldFile(1);
+            });
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary> Story, single player: the slot is chosen on the character page (a new one is named first), as the menu pages do. </summary>
+        private void StartStoryGameOnSlot(int iSlot, bool bNewCharacter)
+        {
+            host.Run(() =>
+            {
+                Game1 g = host.Game;
+                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
+                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
+                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
+                xMenu.iCurrentCharSelectPage = 0;
+                xMenu.iSelectedChar = iSlot;
+                g.xGameSessionData.iSaveSlot = iSlot;
+                if (bNewCharacter)
+                {
+                    xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[iSlot];
+                    g._Menu_CreateCurrentCharacter("World");
+                }
+                g._Menu_CharacterSelect_Selected();
+            });
+            Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
+        }
     }
 }

@@ -13,7 +13,6 @@ namespace SoG
         /// </summary>
         public void _State_OnNewSession()
         {
-            xHUD = new HudRenderComponent(xLocalPlayer);
             if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client && !dixPlayers.ContainsKey(xLocalPlayer.iConnectionIdentifier))
             {
                 _EntityMaster_AddPlayerView(xLocalPlayer.iConnectionIdentifier, xLocalPlayer);
@@ -62,6 +61,7 @@ namespace SoG
             xGenericMenu = null;
             xStolenInput = null;
             xLocalPlayer = new PlayerView();
+            xHUD = new HudRenderComponent(xLocalPlayer);
             xCamera.SetNewMount(xLocalPlayer.xEntity.xTransform);
             xGameSessionData = new GameSessionData();
             xStateMaster.xEndSessionFade = null;

@@ -127,6 +127,7 @@ namespace SoG
                 {
                     // Create the local player
                     xLocalPlayer = new PlayerView();
+                    xHUD = new HudRenderComponent(xLocalPlayer);
 
                     xSpellAssetLibrary = new SpellAssets.SpellAssetLibrary(Content);
                     xWeaponAssetLibrary = new WeaponAssets.WeaponAssetLibrary(Content);
