@@ -462,6 +462,7 @@ namespace SoG
             // the sorted layer. The check avoids registering it twice.
             if (!xRenderMaster.CheckForRendercomponent(xLocalPlayer.xEntity.xRenderComponent, RenderMaster.SubRenderLayer.Sorted))
                 xRenderMaster.RegisterSortedRenderComponent(xLocalPlayer.xEntity.xRenderComponent);     //binarytime    050517
+            xRenderMaster.RegisterGUIRenderComponent(xHUD);
 
             xLocalPlayer.bFinalizedFirstSpawn = true;
 
