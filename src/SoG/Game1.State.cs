@@ -26,6 +26,8 @@ namespace SoG
             {
                 if (xGenericMenu != null && xGenericMenu.bInMenu && xGenericMenu.bPauseIfPossible)
                     return false;
+                if (xInGameMenu.bInGameMenu)
+                    return false;
             }
             return true;
         }
@@ -55,6 +57,16 @@ namespace SoG
             if (xGenericMenu != null && xGenericMenu.bInMenu)
             {
                 xGenericMenu.Interface(xInput_Menu);
+                return;
+            }
+            if (xInGameMenu.bInGameMenu)
+            {
+                _InGameMenu_Interface();
+                return;
+            }
+            if (xInput_Game.MenuButton.bPressed)
+            {
+                xInGameMenu.Enter();
                 return;
             }
             if (xLocalPlayer != null && dixPlayers.ContainsKey(xLocalPlayer.iConnectionIdentifier))

@@ -1,13 +1,37 @@
+using System.Collections.Generic;
+
 namespace SoG
 {
     public partial class ItemCodex
     {
+        /// <summary> The categories of the gear kinds, by the kind an item type's name starts with (_Hat_, _Shield_ ...). </summary>
+        private static readonly Dictionary<string, ItemCategories[]> dsaenGearCategories = new Dictionary<string, ItemCategories[]>
+        {
+            { "Hat", new[] { ItemCategories.Hat } },
+            { "Facegear", new[] { ItemCategories.Facegear } },
+            { "OneHanded", new[] { ItemCategories.Weapon, ItemCategories.OneHandedWeapon } },
+            { "TwoHanded", new[] { ItemCategories.Weapon, ItemCategories.TwoHandedWeapon } },
+            { "Bow", new[] { ItemCategories.Weapon, ItemCategories.Bow } },
+            { "Shield", new[] { ItemCategories.Shield } },
+            { "Armor", new[] { ItemCategories.Armor } },
+            { "Shoes", new[] { ItemCategories.Shoes } },
+            { "Accessory", new[] { ItemCategories.Accessory } },
+        };
+
         /// <summary>
-        /// The catalogue entry of an item type, built once and then served from the cache.
+        /// The catalogue entry of an item type, built once and then served from the cache; gear
+        /// with no category of its own gets the one its kind names.
         /// </summary>
         public static ItemDescription GetItemDescription(ItemTypes enType)
         {
-            return GetItemDescription_PostSpecial(enType);
+            ItemDescription xDesc = GetItemDescription_PostSpecial(enType);
+            if (xDesc.lenCategory.Count == 0)
+            {
+                string[] asParts = enType.ToString().Split('_');
+                if (asParts.Length > 2 && dsaenGearCategories.ContainsKey(asParts[1]))
+                    xDesc.lenCategory.UnionWith(dsaenGearCategories[asParts[1]]);
+            }
+            return xDesc;
         }
     }
 }

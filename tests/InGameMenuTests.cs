@@ -1,0 +1,83 @@
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class InGameMenuTests
+    {
+        private readonly GameHost host;
+
+        public InGameMenuTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        private void Press(Keys enKey, int iTimes = 1)
+        {
+            for (int i = 0; i < iTimes; i++)
+                host.Press(enKey);
+        }
+
+        /// <summary>
+        /// Story game; Escape (MenuButton) opens the menu, arrows move, Z (Action) selects, X
+        /// (MenuBack) steps back: Inventory tab, all items, the hat is put on; then System tab,
+        /// Save and Quit.
+        /// </summary>
+        [Fact]
+        public void TheInGameMenuEquipsAHatFromTheInventoryAndQuitsToTheMainMenu()
+        {
+            host.Run(() =>
+            {
+                Game1 g = host.Game;
+                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
+                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
+                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
+                xMenu.iCurrentCharSelectPage = 0;
+                xMenu.iSelectedChar = 0;
+                g.xGameSessionData.iSaveSlot = 0;
+                xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[0];
+                g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = "Hero" };
+                g._Menu_CreateCurrentCharacter("Hero");
+                g._Menu_CharacterSelect_Selected();
+            });
+            Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
+            try
+            {
+                host.Frames(30);
+                host.Run(g => g._Item_PickUp(ItemCodex.ItemTypes._Hat_SlimeHat, g.xLocalPlayer) && g._Item_PickUp(ItemCodex.ItemTypes._Hat_AppleHat, g.xLocalPlayer));
+                Assert.NotEqual(ItemCodex.ItemTypes._Hat_AppleHat, host.Run(g => g.xLocalPlayer.xEquipment.xHat?.enItemType ?? ItemCodex.ItemTypes.Null));
+
+                Press(Keys.Escape);
+                Assert.True(host.Run(g => g.xInGameMenu.bInGameMenu));
+                Press(Keys.Right, 2);
+                Press(Keys.Z, 2);
+                int iPos = host.Run(g => g.xInGameMenu.xInventoryView.lxSortedInventoryView.FindIndex(x => x.xItemDescription.enType == ItemCodex.ItemTypes._Hat_AppleHat));
+                Press(Keys.Right, iPos);
+                Press(Keys.Z);
+                Assert.Equal(ItemCodex.ItemTypes._Hat_AppleHat, host.Run(g => g.xLocalPlayer.xEquipment.xHat.enItemType));
+
+                Press(Keys.X, 2);
+                Press(Keys.Right, 5);
+                Press(Keys.Z);
+                Press(Keys.Down, 4);
+                Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 100));
+                Assert.False(host.Run(g => g.xInGameMenu.bInGameMenu));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    Game1 g = host.Game;
+                    if (g.xStateMaster.enGameState == StateMaster.GameStates.InGame)
+                    {
+                        g.xInGameMenu.TrueExit();
+                        g._State_QuitSession();
+                    }
+                });
+            }
+        }
+    }
+}
