@@ -740,8 +740,9 @@ namespace SoG
                                 }
 
                                 _EffectMaster_UpdateEffects();
-                                foreach (RenderComponent rcTemp in xLevelMaster.xCurrentLevel.lxBackgroundRenderComponents)
-                                    rcTemp.Update();
+                                if (xLevelMaster.xCurrentLevel != null)
+                                    foreach (RenderComponent rcTemp in xLevelMaster.xCurrentLevel.lxBackgroundRenderComponents)
+                                        rcTemp.Update();
 
                                 _EntityMaster_CheckForDestruction();
                                 if (xCutsceneMaster.bInCutscene == false)
