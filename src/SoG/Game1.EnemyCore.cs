@@ -968,6 +968,7 @@ namespace SoG
             Vector2 v2Impact = (colAttack.WorldPosition + colHit.WorldPosition) / 2f;
             WorldActor xActor = xTarget as WorldActor;
             BaseStats xTargetStats = xActor != null ? xActor.xBaseStats : colHit.xBaseStats;
+            bShielded = bShielded || (!xPhase.xStats.bIgnoreShield && xTargetStats != null && xTargetStats.iInShield >= 0 && Utility.ConvertV2DirectionToClosestAnimationDirection(colAttack.WorldPosition - colHit.WorldPosition) == xTargetStats.iInShield);
             int iDamage = 0;
             bool bCrit = false;
             if (!xPhase.xStats.bNonDamaging && !xPhase.xStats.bCanHitDynamicButDealsNoDamage && xTargetStats != null)
@@ -991,7 +992,7 @@ namespace SoG
             {
                 if (xTargetStats != null && !xPhase.xStats.bNonDamaging)
                 {
-                    xTargetStats.TakeShieldDamage((int)(iDamage * xPhase.xStats.fStrengthVersusShields));
+                    xTargetStats.bShieldBreak = xTargetStats.TakeShieldDamage((int)(iDamage * xPhase.xStats.fStrengthVersusShields)) || xTargetStats.bShieldBreak;
                 }
                 xPhase.xStats.bHasHitSomething = true;
                 xTarget.OnHitByAttack(xData, xPhase);

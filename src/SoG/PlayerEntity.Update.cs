@@ -56,6 +56,7 @@ namespace SoG
                 xCurrentSpellCharge.Update();
             }
             xBaseStats.Update();
+            xBaseStats.iInShield = (short)(bShieldUp ? byAnimationDirection : -1);
             xRunningInShit.Update();
             if (xCatchMode != null)
             {

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class ShieldTests
+    {
+        private readonly GameHost host;
+
+        public ShieldTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        [Fact]
+        public void HoldingTheShieldKeyTheShieldTakesAnEnemysHitInsteadOfThePlayer()
+        {
+            List<Keys> lenKeysDown = (List<Keys>)typeof(Keyboard).GetField("_keys", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+            host.Run(() =>
+            {
+                Game1 g = host.Game;
+                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
+                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
+                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
+                xMenu.iCurrentCharSelectPage = 0;
+                xMenu.iSelectedChar = 0;
+                g.xGameSessionData.iSaveSlot = 0;
+                xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[0];
+                g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = "Hero" };
+                g._Menu_CreateCurrentCharacter("Hero");
+                g._Menu_CharacterSelect_Selected();
+            });
+            try
+            {
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
+                host.Run(g => { g._Item_Equipped(ItemCodex.ItemTypes._Shield_WoodenShield, Equipment.EquipSlot.Shield, g.xLocalPlayer, false); return 0; });
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iShieldHP == g.xLocalPlayer.xEntity.xBaseStats.iShieldMaxHP, 1000));
+
+                // Facing down with the shield key (X) held, a slime below strikes the player.
+                host.Press(Keys.Down);
+                host.Run(() => lenKeysDown.Add(Keys.X));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iInShield == 2, 60));
+                BaseStats xStats = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats);
+                int iHP = xStats.iHP, iShieldHP = xStats.iShieldHP;
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 20)));
+                AttackPhase xBite = new AttackPhase(xSlime);
+                host.Run(() =>
+                {
+                    xBite.AddCollider(new SphereCollider(20, Vector2.Zero, xSlime.xTransform, 0, xSlime));
+                    xBite.lenLayers.Add(Collider.ColliderLayers.Players);
+                    xBite.xStats.iBaseDamage = 10;
+                    xBite.RegisterCurrent();
+                });
+                host.Frames(2);
+                host.Run(() => xBite.UnregisterCurrent());
+
+                Assert.Equal(iHP, host.Run(g => xStats.iHP));
+                Assert.True(host.Run(g => xStats.iShieldHP) < iShieldHP);
+            }
+            finally
+            {
+                host.Run(() => lenKeysDown.Remove(Keys.X));
+                host.Run(() => host.Game._State_QuitSession());
+                host.Frames(2);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+    }
+}
