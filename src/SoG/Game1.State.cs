@@ -43,7 +43,7 @@ namespace SoG
 
         /// <summary>
         /// Reads this frame's input and hands it to whatever holds it: something that has taken
-        /// the input (xStolenInput), an open generic menu, or else the local player's controls.
+        /// the input (xStolenInput), an open generic menu, an open shop, the in-game menu (Escape opens it), or else the local player's controls.
         /// </summary>
         public void _IngameInput_Handling()
         {
@@ -57,6 +57,11 @@ namespace SoG
             if (xGenericMenu != null && xGenericMenu.bInMenu)
             {
                 xGenericMenu.Interface(xInput_Menu);
+                return;
+            }
+            if (xShopMenu.bInMenu)
+            {
+                xShopMenu.Interface(xInput_Menu);
                 return;
             }
             if (xInGameMenu.bInGameMenu)

@@ -395,6 +395,8 @@ namespace SoG
 
                 // Shop menu acquire the cinema
                 this.xShopMenu.xCinemaMenu.Init();
+                this.xShopMenu.xHairStylistView.xPreviewDisplay = GlobalData.MainMenu.CharacterDisplay.CreateEmpty();
+                this.xShopMenu.xHairStylistView.xPreviewDisplay.RefreshShaderValues();
 
                 this.xTextInputMaster.lxActiveInputs["LobbyChat"] = new TextInput(100);
                 this.xTextInputMaster.lxActiveInputs["ChatWindow"] = new TextInput(100);
