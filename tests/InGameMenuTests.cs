@@ -52,6 +52,7 @@ namespace Game.Tests
                 Press(Keys.Escape);
                 Assert.True(host.Run(g => g.xInGameMenu.bInGameMenu));
                 Press(Keys.Right, 2);
+                Assert.Equal("InGameMenu_LeftInfo_InventoryTitle", host.Run(g => g.xInGameMenu.sLeftInfoTitleID));
                 Press(Keys.Z, 2);
                 int iPos = host.Run(g => g.xInGameMenu.xInventoryView.lxSortedInventoryView.FindIndex(x => x.xItemDescription.enType == ItemCodex.ItemTypes._Hat_AppleHat));
                 Press(Keys.Right, iPos);

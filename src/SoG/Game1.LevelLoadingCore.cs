@@ -97,6 +97,7 @@ namespace SoG
             xCamera.xCurLevel = xLevel;
 
             ContentManager contRegion = xLevelMaster.contRegionContent;
+            xInGameMenu.txCharBackground = contRegion.Load<Texture2D>("GUI/InGameMenu/CharBackground/" + xBP.sMenuBackground);
 
             foreach (Collider xWall in xBP.lxInvisibleWalls)
                 xCollisionMaster.RegisterStaticCollider(xWall);

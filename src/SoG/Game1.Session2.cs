@@ -2,6 +2,7 @@ using System;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 
 namespace SoG
 {
@@ -18,6 +19,9 @@ namespace SoG
                 _EntityMaster_AddPlayerView(xLocalPlayer.iConnectionIdentifier, xLocalPlayer);
                 _Player_RefreshView(xLocalPlayer);
             }
+            Texture2D txGradient = Content.Load<Texture2D>("Fonts/gradients/darkerbrownie_bold8");
+            xInGameMenu.txNameTextTexture = new StaticTextAsTexture(FontManager.FontType.Bold8Spacing1, txGradient, xLocalPlayer.sNetworkNickname, StaticTextAsTexture.TextType.Outlined, new Color(84, 23, 3), 1f);
+            xInGameMenu.txLevelTextTexture = new StaticTextAsTexture(FontManager.FontType.Bold8Spacing1, txGradient, xLocalPlayer.xViewStats.iLevel.ToString(), StaticTextAsTexture.TextType.Outlined, new Color(84, 23, 3), 1f);
         }
 
         /// <summary>

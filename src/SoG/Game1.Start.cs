@@ -133,6 +133,10 @@ namespace SoG
                 _Draw_RenderList(xRenderMaster.lxAboveAll);
                 _RenderMaster_RenderGUI();
                 _Draw_RenderList(xRenderMaster.lxAbsoluteGUIRenderComponents);
+                if (xInGameMenu.bInGameMenu)
+                    _InGameMenu_RenderTopStuff();
+                _ShopMenu_Render();
+                _Dialogue_Render();
             }
             spriteBatch.End();
             for (int i = 0; i < xRenderMaster.lxPostPlayfieldRenderQueue.Count; i++)

@@ -369,6 +369,7 @@ namespace SoG
 
                 // It draws the user interface
                 InGameMenu.Init(Content);
+                DialogueSystem.Init(Content);
 
                 // Load the distortion shapes
                 RenderMaster.DistortionControl.Init(this.GraphicsDevice);

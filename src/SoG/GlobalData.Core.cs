@@ -377,7 +377,7 @@ namespace SoG
             public int iTotalEntriesInCurrentLeaderboard;
             public int iVoteForTranslationPopup;
             public int iZoomOption;
-            public List<string> lsKeyboardButtonsNames = new List<string>();
+            public List<string> lsKeyboardButtonsNames = new List<string> { "Up", "Right", "Down", "Left", "Attack", "Shield", "L1", "Spell01", "Spell02", "Spell03", "Spell04", "Spell05", "Spell06", "Spell07", "Spell08", "Spell09", "Spell10" };
             public string sAutoSwitchToTranslation = "";
             public string sClientConnectMessage = "";
             public string sIPEntered = "";
