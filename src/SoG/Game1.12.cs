@@ -544,7 +544,7 @@ namespace SoG
             }
 
             #region REGULAR ARCADE
-            if (xStateMaster.enGameMode == StateMaster.GameModes.RogueLike)
+            if (xStateMaster.enGameMode == StateMaster.GameModes.Story)
             {
                 // Post press delay??
                 if (xStateMaster.xGameOverControl.iPostPressDelay > 0 && xStateMaster.xGameOverControl.iPostPressDelay < 31)
@@ -692,7 +692,7 @@ namespace SoG
                         // Go to start screen
                         if (xRenderMaster.xCurrentScreenFade == null)
                         {
-                            _State_QuitSession();
+                            _State_QuitSession(20);
                             return;
                         }
                     }

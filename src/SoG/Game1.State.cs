@@ -15,12 +15,14 @@ namespace SoG
         }
 
         /// <summary>
-        /// Game logic is held while a hit-stop pause counts down, and while a menu that pauses the
-        /// game is open in a game without other players.
+        /// Game logic is held while a hit-stop pause counts down, while the level load thread runs
+        /// (zoning state 3), and while a menu that pauses the game is open in a game without other players.
         /// </summary>
         public bool _State_ShouldUpdateLogic()
         {
             if (xStateMaster.iPauseFor > 0)
+                return false;
+            if (xLevelMaster.xZoningHelper.iZoningStateProgress == 3)
                 return false;
             if (dixPlayers.Count <= 1)
             {

@@ -740,9 +740,8 @@ namespace SoG
                                 }
 
                                 _EffectMaster_UpdateEffects();
-                                if (xLevelMaster.xCurrentLevel != null)
-                                    foreach (RenderComponent rcTemp in xLevelMaster.xCurrentLevel.lxBackgroundRenderComponents)
-                                        rcTemp.Update();
+                                foreach (RenderComponent rcTemp in xLevelMaster.xCurrentLevel.lxBackgroundRenderComponents)
+                                    rcTemp.Update();
 
                                 _EntityMaster_CheckForDestruction();
                                 if (xCutsceneMaster.bInCutscene == false)

@@ -1,0 +1,70 @@
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class GameOverTests
+    {
+        private readonly GameHost host;
+
+        public GameOverTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary> A deadly hit brings the game-over screen; its Continue/Quit window opens at tick 180. </summary>
+        private void Die()
+        {
+            host.Run(g => { g._Player_TakeDamage(g.xLocalPlayer, g.xLocalPlayer.xEntity.xBaseStats.iHP + g.xLocalPlayer.xEntity.xBaseStats.iBarrierHP); return 0; });
+            Assert.True(host.FramesUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen, 10));
+            Assert.True(host.FramesUntil(g => g.xStateMaster.xGameOverControl.iGameOverCounter >= 180, 200));
+        }
+
+        /// <summary> Story game; on the game-over screen Z (Action) takes Continue, then Down and Z take Quit to the start screen. </summary>
+        [Fact]
+        public void OnTheGameOverScreenThePlayerContinuesAliveThenQuitsToTheStartScreen()
+        {
+            host.Run(() =>
+            {
+                Game1 g = host.Game;
+                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
+                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
+                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
+                xMenu.iCurrentCharSelectPage = 0;
+                xMenu.iSelectedChar = 0;
+                g.xGameSessionData.iSaveSlot = 0;
+                xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[0];
+                g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = "Hero" };
+                g._Menu_CreateCurrentCharacter("Hero");
+                g._Menu_CharacterSelect_Selected();
+            });
+            try
+            {
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
+                host.Frames(30);
+                Die();
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.bLevelLoaded && !g.xLevelMaster.xZoningHelper.IsZoning, 600));
+                Assert.False(host.Run(g => g.xLocalPlayer.xViewStats.bIsDead));
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP) > 0);
+
+                host.Frames(30);
+                Die();
+                host.Press(Keys.Down);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
+                        host.Game._State_QuitSession();
+                });
+                host.Frames(2);
+            }
+        }
+    }
+}
