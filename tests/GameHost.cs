@@ -83,7 +83,7 @@ namespace Game.Tests
         }
 
         // MonoGame's list of keys held down, which Keyboard.GetState reports and the window's key events fill.
-        private static readonly System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys> lenKeysDown =
+        public static readonly System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys> lenKeysDown =
             (System.Collections.Generic.List<Microsoft.Xna.Framework.Input.Keys>)typeof(Microsoft.Xna.Framework.Input.Keyboard)
             .GetField("_keys", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
 
@@ -94,6 +94,32 @@ namespace Game.Tests
             Frames(1);
             Run(() => lenKeysDown.Remove(enKey));
             Frames(1);
+        }
+
+        /// <summary>
+        /// Story, single player: the slot is chosen on the character page (a new character is named first
+        /// unless sNewCharacter is null), as the menu pages do; true once play runs in a loaded level.
+        /// </summary>
+        public bool StartStoryGame(int iSlot = 0, string sNewCharacter = "Hero")
+        {
+            Run(() =>
+            {
+                Game1 g = Game;
+                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
+                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
+                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
+                xMenu.iCurrentCharSelectPage = 0;
+                xMenu.iSelectedChar = iSlot;
+                g.xGameSessionData.iSaveSlot = iSlot;
+                if (sNewCharacter != null)
+                {
+                    xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[iSlot];
+                    g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = sNewCharacter };
+                    g._Menu_CreateCurrentCharacter(sNewCharacter);
+                }
+                g._Menu_CharacterSelect_Selected();
+            });
+            return FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000);
         }
 
         /// <summary> Steps frames until the condition holds; false if it still fails after iMax frames. </summary>

@@ -26,23 +26,9 @@ namespace Game.Tests
         [Fact]
         public void OnTheGameOverScreenThePlayerContinuesAliveThenQuitsToTheStartScreen()
         {
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
-                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
-                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
-                xMenu.iCurrentCharSelectPage = 0;
-                xMenu.iSelectedChar = 0;
-                g.xGameSessionData.iSaveSlot = 0;
-                xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[0];
-                g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = "Hero" };
-                g._Menu_CreateCurrentCharacter("Hero");
-                g._Menu_CharacterSelect_Selected();
-            });
             try
             {
-                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
+                Assert.True(host.StartStoryGame());
                 host.Frames(30);
                 Die();
                 host.Press(Keys.Z);

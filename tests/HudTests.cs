@@ -17,23 +17,9 @@ namespace Game.Tests
         [Fact]
         public void InPlayTheHudDrawsASpellInTheQuickSlotBar()
         {
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
-                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
-                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
-                xMenu.iCurrentCharSelectPage = 0;
-                xMenu.iSelectedChar = 0;
-                g.xGameSessionData.iSaveSlot = 0;
-                xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[0];
-                g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = "Hero" };
-                g._Menu_CreateCurrentCharacter("Hero");
-                g._Menu_CharacterSelect_Selected();
-            });
             try
             {
-                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
+                Assert.True(host.StartStoryGame());
                 host.Run(g => { g._Spell_Equipped(SpellCodex.SpellTypes._Magic_Fire_Fireball, Equipment.EquipSlot.QuickSlot1, g.xLocalPlayer); return 0; });
                 host.Frames(2);
                 Assert.Equal(ISpellActivation.PrereqConditionsMet.Eligible, host.Run(g => ((Equipment.SpellSlot)g.xLocalPlayer.xEquipment.xQuickSlot1).enPrereqMetLastFrame));

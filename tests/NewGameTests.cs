@@ -16,26 +16,6 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        /// <summary> Story, single player, first free slot: creation, name, difficulty confirm, as the menu pages do. </summary>
-        private void StartNewStoryGame()
-        {
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
-                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
-                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
-                xMenu.iCurrentCharSelectPage = 0;
-                xMenu.iSelectedChar = 0;
-                g.xGameSessionData.iSaveSlot = 0;
-                xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[0];
-                g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = "Hero" };
-                g._Menu_CreateCurrentCharacter("Hero");
-                g._Menu_CharacterSelect_Selected();
-            });
-            Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
-        }
-
         private void QuitToMenu()
         {
             host.Run(() => host.Game._State_QuitSession());
@@ -46,8 +26,8 @@ namespace Game.Tests
         public void InPlayThePlayerWalksAndAnEnemyDiesOfItsWounds()
         {
             // MonoGame's list of keys held down, which Keyboard.GetState reports and the window's key events fill.
-            List<Keys> lenKeysDown = (List<Keys>)typeof(Keyboard).GetField("_keys", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-            StartNewStoryGame();
+            List<Keys> lenKeysDown = GameHost.lenKeysDown;
+            Assert.True(host.StartStoryGame());
             try
             {
                 host.Frames(30);
@@ -73,7 +53,7 @@ namespace Game.Tests
         [Fact]
         public void NewStoryGameReachesTheGameWithThePlayerInALevel()
         {
-            StartNewStoryGame();
+            Assert.True(host.StartStoryGame());
             try
             {
                 Assert.Equal("Hero", host.Run(g => g.xLocalPlayer.sNetworkNickname));

@@ -64,7 +64,7 @@ namespace Game.Tests
         [Fact]
         public void StoryWorldSavedByTheAutoSaveComesBackThroughCharacterSelect()
         {
-            StartStoryGameOnSlot(1, true);
+            Assert.True(host.StartStoryGame(1, "World"));
             host.Run(() =>
             {
                 Game1 g = host.Game;
@@ -77,7 +77,7 @@ namespace Game.Tests
             });
             Assert.DoesNotContain(FlagCodex.FlagID._MainStory_PumpkinWoods_ElitesDiscovered, host.Run(g => g.xGameSessionData.henActiveFlags));
 
-            StartStoryGameOnSlot(1, false);
+            Assert.True(host.StartStoryGame(1, null));
             Assert.Contains(FlagCodex.FlagID._MainStory_PumpkinWoods_ElitesDiscovered, host.Run(g => g.xGameSessionData.henActiveFlags));
             Assert.Equal(Quests.QuestCodex.QuestID._MainQuest_FirstVillage_FindApples, host.Run(g => g.xHUD.xTrackedQuest?.enQuestID));
 
@@ -89,28 +89,6 @@ namespace Game.Tests
                 g._Saving_DeleteWorldFile(1);
             });
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
-        }
-
-        /// <summary> Story, single player: the slot is chosen on the character page (a new one is named first), as the menu pages do. </summary>
-        private void StartStoryGameOnSlot(int iSlot, bool bNewCharacter)
-        {
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
-                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
-                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
-                xMenu.iCurrentCharSelectPage = 0;
-                xMenu.iSelectedChar = iSlot;
-                g.xGameSessionData.iSaveSlot = iSlot;
-                if (bNewCharacter)
-                {
-                    xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[iSlot];
-                    g._Menu_CreateCurrentCharacter("World");
-                }
-                g._Menu_CharacterSelect_Selected();
-            });
-            Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
         }
     }
 }

@@ -19,24 +19,10 @@ namespace Game.Tests
         [Fact]
         public void HoldingTheShieldKeyTheShieldTakesAnEnemysHitInsteadOfThePlayer()
         {
-            List<Keys> lenKeysDown = (List<Keys>)typeof(Keyboard).GetField("_keys", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
-                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
-                xMenu.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.SinglePlayer;
-                xMenu.iCurrentCharSelectPage = 0;
-                xMenu.iSelectedChar = 0;
-                g.xGameSessionData.iSaveSlot = 0;
-                xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[0];
-                g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = "Hero" };
-                g._Menu_CreateCurrentCharacter("Hero");
-                g._Menu_CharacterSelect_Selected();
-            });
+            List<Keys> lenKeysDown = GameHost.lenKeysDown;
             try
             {
-                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000));
+                Assert.True(host.StartStoryGame());
                 host.Run(g => { g._Item_Equipped(ItemCodex.ItemTypes._Shield_WoodenShield, Equipment.EquipSlot.Shield, g.xLocalPlayer, false); return 0; });
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iShieldHP == g.xLocalPlayer.xEntity.xBaseStats.iShieldMaxHP, 1000));
 
