@@ -213,19 +213,8 @@ namespace SoG
                // The old level texture is freed and unregistered from adapter-reset rebuilding
                // before it is replaced. Otherwise the render master would keep rebuilding the
                // discarded texture.
-               if (this.xInGameMenu.txLevelTextTexture != null)
-               {
-                  this.xInGameMenu.txLevelTextTexture.FreeResources();
-                  this.xRenderMaster.lxRemakeOnAdapterReset.Remove(
-                      this.xInGameMenu.txLevelTextTexture);
-               }
-               this.xInGameMenu.txLevelTextTexture = new StaticTextAsTexture(FontManager.FontType.Bold8Spacing1, 
-                   this.Content.Load<Texture2D>("Fonts/gradients/darkerbrownie_bold8"), 
-                   xLocalPlayer.xViewStats.iLevel.ToString(), 
-                   StaticTextAsTexture.TextType.Outlined, 
-                   new Color(84, 23, 3), 1f);
-               this.xRenderMaster.lxRemakeOnAdapterReset.Add(
-                   this.xInGameMenu.txLevelTextTexture);
+               this.xInGameMenu.txLevelTextTexture = _InGameMenu_RemakeTextPlate(this.xInGameMenu.txLevelTextTexture,
+                   xLocalPlayer.xViewStats.iLevel.ToString());
 
                if ( CAS.GameMode == StateMaster.GameModes.RogueLike &&
                     xGlobalData.xLocalRoguelikeData.CanQuickLevel(xLocalPlayer) )

@@ -19,9 +19,26 @@ namespace SoG
                 _EntityMaster_AddPlayerView(xLocalPlayer.iConnectionIdentifier, xLocalPlayer);
                 _Player_RefreshView(xLocalPlayer);
             }
-            Texture2D txGradient = Content.Load<Texture2D>("Fonts/gradients/darkerbrownie_bold8");
-            xInGameMenu.txNameTextTexture = new StaticTextAsTexture(FontManager.FontType.Bold8Spacing1, txGradient, xLocalPlayer.sNetworkNickname, StaticTextAsTexture.TextType.Outlined, new Color(84, 23, 3), 1f);
-            xInGameMenu.txLevelTextTexture = new StaticTextAsTexture(FontManager.FontType.Bold8Spacing1, txGradient, xLocalPlayer.xViewStats.iLevel.ToString(), StaticTextAsTexture.TextType.Outlined, new Color(84, 23, 3), 1f);
+            xInGameMenu.txNameTextTexture = _InGameMenu_RemakeTextPlate(xInGameMenu.txNameTextTexture, xLocalPlayer.sNetworkNickname);
+            xInGameMenu.txLevelTextTexture = _InGameMenu_RemakeTextPlate(xInGameMenu.txLevelTextTexture, xLocalPlayer.xViewStats.iLevel.ToString());
+        }
+
+        /// <summary>
+        /// A new name or level plate for the in-game menu's character page; the old one is freed and
+        /// taken out of the adapter-reset rebuild, and the new one put in.
+        /// </summary>
+        public StaticTextAsTexture _InGameMenu_RemakeTextPlate(StaticTextAsTexture xOld, string sText)
+        {
+            if (xOld != null)
+            {
+                xOld.FreeResources();
+                xRenderMaster.lxRemakeOnAdapterReset.Remove(xOld);
+            }
+            StaticTextAsTexture xNew = new StaticTextAsTexture(FontManager.FontType.Bold8Spacing1,
+                Content.Load<Texture2D>("Fonts/gradients/darkerbrownie_bold8"), sText,
+                StaticTextAsTexture.TextType.Outlined, new Color(84, 23, 3), 1f);
+            xRenderMaster.lxRemakeOnAdapterReset.Add(xNew);
+            return xNew;
         }
 
         /// <summary>

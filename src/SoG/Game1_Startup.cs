@@ -180,8 +180,8 @@ namespace SoG
                             continue;
                         SaveFileCharacterInfo xInfo = new SaveFileCharacterInfo(xLocalPlayer.sNetworkNickname, xLocalPlayer.xViewStats.iLevel, xLocalPlayer.xInventory.denxInventory.Count);
                         xInfo.enHair = xLocalPlayer.xEquipment.xHairdo.enItemType;
-                        xInfo.enHat = xLocalPlayer.xEquipment.xHat == null ? ItemCodex.ItemTypes.Null : xLocalPlayer.xEquipment.xHat.enItemType;
-                        xInfo.enFacegear = xLocalPlayer.xEquipment.xFacegear == null ? ItemCodex.ItemTypes.Null : xLocalPlayer.xEquipment.xFacegear.enItemType;
+                        xInfo.enHat = (ItemCodex.ItemTypes)_Saving_TypeOf(xLocalPlayer.xEquipment.xHat);
+                        xInfo.enFacegear = (ItemCodex.ItemTypes)_Saving_TypeOf(xLocalPlayer.xEquipment.xFacegear);
                         xInfo.chBodyType = xLocalPlayer.xEquipment.chBodyType;
                         xInfo.bIsMale = xLocalPlayer.xViewStats.bIsMale;
                         xInfo.xClothingSet = xLocalPlayer.xEquipment.xClothingSet;
