@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using SpellTypes = SoG.SpellCodex.SpellTypes;
 
 namespace SoG
 {
@@ -32,17 +34,25 @@ namespace SoG
             if (xInput.MenuButton.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                // The game input saw the same press; Exit's button lock would keep it pressed
+                // until the menu has faded out, and it would open the menu again.
+                xInput_Game.MenuButton.Reset();
                 xMenu.Exit();
                 return;
             }
 
             if (xMenu.enCurrentView == InGameMenu.BaseView.Main)
             {
-                int iView = (int)xMenu.xTopView.enSelectedMainView;
+                // The first tab, Character, stands on Main: the view its page and header are drawn
+                // for (_InGameMenu_RenderTopStuff).
+                int iView = Math.Max(0, (int)xMenu.xTopView.enSelectedMainView);
+                if (iView == 0)
+                    xMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Main;
                 if (xInput.Left.bPressed || xInput.Right.bPressed)
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Move");
-                    xMenu.xTopView.enSelectedMainView = (InGameMenu.BaseView)((iView + (xInput.Right.bPressed ? 1 : 7)) % 8);
+                    iView = (iView + (xInput.Right.bPressed ? 1 : 7)) % 8;
+                    xMenu.xTopView.enSelectedMainView = iView == 0 ? InGameMenu.BaseView.Main : (InGameMenu.BaseView)iView;
                 }
                 else if (xInput.Action.bPressed)
                 {
@@ -50,6 +60,7 @@ namespace SoG
                     xMenu.enCurrentView = xMenu.xTopView.enSelectedMainView;
                     xMenu.xInventoryView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Category;
                     xMenu.xSystemView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Category;
+                    xMenu.xSkillView.enMenuLevel = InGameMenu.SkillView.MenuLevel.Category;
                 }
                 else if (xInput.MenuBack.bPressed)
                 {
@@ -61,6 +72,10 @@ namespace SoG
                 _InGameMenu_Inventory_Interface(xInput);
             else if (xMenu.enCurrentView == InGameMenu.BaseView.System)
                 _InGameMenu_System_Interface(xInput);
+            else if (xMenu.enCurrentView == InGameMenu.BaseView.Skills)
+                _InGameMenu_Skills_Interface(xInput);
+            else if (xMenu.enCurrentView == InGameMenu.BaseView.Equip)
+                _InGameMenu_Equipment_Interface(xInput);
             else if (xInput.MenuBack.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
@@ -96,6 +111,8 @@ namespace SoG
                     xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                     xView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Top;
                     xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
+                    if (xView.enEquipOverride != InGameMenu.InventoryView.EquipOverride.None)
+                        _InGameMenu_Inventory_BackToEquipment();
                 }
                 return;
             }
@@ -119,7 +136,18 @@ namespace SoG
             else if (xInput.Action.bPressed && xView.iInventoryPosition < iCount)
             {
                 ItemDescription xItem = xView.lxSortedInventoryView[xView.iInventoryPosition].xItemDescription;
-                if (xItem.IsEquippable())
+                if (xView.enEquipOverride != InGameMenu.InventoryView.EquipOverride.None)
+                {
+                    // Picked for the equip page's slot (its EquipItem option): put there if it fits.
+                    int iGear = xInGameMenu.xEquipmentView.iCursorPosition;
+                    if (_InGameMenu_IsInCategory(xItem, aenEquipPageCategories[iGear].ToString()))
+                    {
+                        xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                        _Item_Equipped(xItem.enType, aenEquipPageSlots[iGear], xLocalPlayer, true);
+                        _InGameMenu_Inventory_BackToEquipment();
+                    }
+                }
+                else if (xItem.IsEquippable())
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
                     _Item_Equipped(xItem.enType, xLocalPlayer, true);
@@ -134,12 +162,29 @@ namespace SoG
 
         /// <summary>
         /// The system page's category list; Save and Quit saves the session, closes the menu and
-        /// fades out to the main menu.
+        /// fades out to the main menu, the others open their options page (Content).
         /// </summary>
         public void _InGameMenu_System_Interface(LocalInputHelper xInput)
         {
             InGameMenu.SystemView xView = xInGameMenu.xSystemView;
             int iCategory = (int)xView.enSelectedCategory;
+            if (xView.enMenuLevel == InGameMenu.SystemView.MenuLevel.Content)
+            {
+                // An open options page picks its line as _InGameMenu_RenderSystem draws them (full
+                // screen, zoom, preload; sounds, music; the six game lines; the keys to rebind).
+                int iLines = new int[] { 3, 2, 6, xGlobalData.xMainMenuData.lxKeyboardButtonsToRebind.Count }[iCategory];
+                if (xInput.Up.bPressed || xInput.Down.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Move");
+                    xView.iInContentPosition = (xView.iInContentPosition + (xInput.Down.bPressed ? 1 : iLines - 1)) % iLines;
+                }
+                else if (xInput.MenuBack.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                    xView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Category;
+                }
+                return;
+            }
             if (xInput.Up.bPressed || xInput.Down.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Move");
@@ -155,12 +200,387 @@ namespace SoG
                 xInGameMenu.Exit();
                 _State_QuitSession(20);
             }
+            else if (xInput.Action.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                xView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Content;
+                xView.iInContentPosition = 0;
+            }
             else if (xInput.MenuBack.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                 xView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Top;
                 xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
             }
+        }
+
+        /// <summary>
+        /// The cursor moved by the arrows over iCount cells lying in rows of iColumns; at an edge it
+        /// stays.
+        /// </summary>
+        private static int _InGameMenu_MoveInGrid(LocalInputHelper xInput, int iPos, int iCount, int iColumns)
+        {
+            int iNew = iPos;
+            if (xInput.Right.bPressed && iPos % iColumns < iColumns - 1)
+                iNew++;
+            else if (xInput.Left.bPressed && iPos % iColumns > 0)
+                iNew--;
+            else if (xInput.Down.bPressed)
+                iNew += iColumns;
+            else if (xInput.Up.bPressed)
+                iNew -= iColumns;
+            return iNew >= 0 && iNew < iCount ? iNew : iPos;
+        }
+
+        /// <summary>
+        /// The skill trees of the skills page's melee, magic and support categories, each tree's
+        /// skills from left to right, as _InGameMenu_RenderSkills draws them: one- and two-handed
+        /// above each other; fire, ice, earth and wind two by two; offensive, defensive and buffs
+        /// above each other.
+        /// </summary>
+        static readonly SpellTypes[][][] aaaenSkillTrees = new SpellTypes[][][]
+        {
+            new SpellTypes[][]
+            {
+                new SpellTypes[] { SpellTypes._Skill_OneHanded_Stinger, SpellTypes._Skill_OneHanded_MillionStabs, SpellTypes._Skill_OneHanded_SpiritSlash, SpellTypes._Skill_OneHanded_ShadowClone, SpellTypes._Skill_OneHanded_QuickCounter },
+                new SpellTypes[] { SpellTypes._Skill_TwoHanded_Overhead, SpellTypes._Skill_TwoHanded_Spin, SpellTypes._Skill_TwoHanded_Throw, SpellTypes._Skill_TwoHanded_Smash, SpellTypes._Skill_TwoHanded_BerserkMode },
+            },
+            new SpellTypes[][]
+            {
+                new SpellTypes[] { SpellTypes._Magic_Fire_Fireball, SpellTypes._Magic_Fire_Meteor, SpellTypes._Magic_Fire_Flamethrower },
+                new SpellTypes[] { SpellTypes._Magic_Ice_IceSpikes, SpellTypes._Magic_Ice_IceNova, SpellTypes._Magic_Ice_FrostyFriend },
+                new SpellTypes[] { SpellTypes._Magic_Earth_EarthSpike, SpellTypes._Magic_Earth_SummonPlant, SpellTypes._Magic_Earth_InsectSwarm },
+                new SpellTypes[] { SpellTypes._Magic_Wind_ChainLightning, SpellTypes._Magic_Wind_SummonCloud, SpellTypes._Magic_Wind_StaticTouch },
+            },
+            new SpellTypes[][]
+            {
+                new SpellTypes[] { SpellTypes._Magic_Support_DeathMark, SpellTypes._Magic_Support_Stasis, SpellTypes._Magic_Support_Taunt },
+                new SpellTypes[] { SpellTypes._Magic_Support_Blink, SpellTypes._Magic_Support_Focus, SpellTypes._Magic_Support_Barrier },
+                new SpellTypes[] { SpellTypes._Magic_Support_BuffATK, SpellTypes._Magic_Support_BuffSPD, SpellTypes._Magic_Support_BuffDEF },
+            },
+        };
+
+        /// <summary>
+        /// The tree under the skills page's cursor: a skill tree, or a talent category's talents in
+        /// their display order.
+        /// </summary>
+        private IList<SpellTypes> _InGameMenu_Skills_CurrentTree()
+        {
+            InGameMenu.SkillView xView = xInGameMenu.xSkillView;
+            if (xView.enSelectedCategory == InGameMenu.SkillView.CategorySorting.GeneralTalents)
+                return xView.lenGeneralTalentDisplayOrder;
+            if (xView.enSelectedCategory == InGameMenu.SkillView.CategorySorting.MeleeTalents)
+                return xView.lenMeleeTalentDisplayOrder;
+            if (xView.enSelectedCategory == InGameMenu.SkillView.CategorySorting.MagicTalents)
+                return xView.lenMagicTalentDisplayOrder;
+            return aaaenSkillTrees[(int)xView.enSelectedCategory][xView.iSelectedTree];
+        }
+
+        /// <summary>
+        /// The skills page: a category (Up/Down), then for skills a tree (the arrows; the magic
+        /// trees lie two by two), then a skill or talent (the arrows; talents lie in rows of seven,
+        /// general, or five). The action button offers to upgrade it with a point and, once learnt,
+        /// to put it on a quick slot, picked on the equip page. A skill learnt for the first time
+        /// also goes to the first empty quick slot, as a replay repeats it
+        /// (Replay.PlaybackSpellLeveled).
+        /// </summary>
+        public void _InGameMenu_Skills_Interface(LocalInputHelper xInput)
+        {
+            InGameMenu.SkillView xView = xInGameMenu.xSkillView;
+            xView.xPopup.StandardUpdate();
+            bool bTalents = xView.enSelectedCategory >= InGameMenu.SkillView.CategorySorting.GeneralTalents;
+            if (xView.enMenuLevel == InGameMenu.SkillView.MenuLevel.Category)
+            {
+                if (xInput.Up.bPressed || xInput.Down.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Move");
+                    xView.enSelectedCategory = (InGameMenu.SkillView.CategorySorting)(((int)xView.enSelectedCategory + (xInput.Down.bPressed ? 1 : 5)) % 6);
+                }
+                else if (xInput.Action.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xView.iSelectedTree = 0;
+                    xView.iInTreePosition = 0;
+                    xView.enMenuLevel = bTalents ? InGameMenu.SkillView.MenuLevel.InTree : InGameMenu.SkillView.MenuLevel.Tree;
+                    xView.xSelectedSpell = SpellCodex.GetSpellDescription(_InGameMenu_Skills_CurrentTree()[0]);
+                }
+                else if (xInput.MenuBack.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                    xView.enMenuLevel = InGameMenu.SkillView.MenuLevel.Top;
+                    xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
+                }
+                return;
+            }
+            if (xView.enMenuLevel == InGameMenu.SkillView.MenuLevel.Tree)
+            {
+                int iTree = _InGameMenu_MoveInGrid(xInput, xView.iSelectedTree, aaaenSkillTrees[(int)xView.enSelectedCategory].Length,
+                    xView.enSelectedCategory == InGameMenu.SkillView.CategorySorting.MagicSkills ? 2 : 1);
+                if (iTree != xView.iSelectedTree)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Move");
+                    xView.iSelectedTree = iTree;
+                }
+                else if (xInput.Action.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xView.iInTreePosition = 0;
+                    xView.enMenuLevel = InGameMenu.SkillView.MenuLevel.InTree;
+                    xView.xSelectedSpell = SpellCodex.GetSpellDescription(_InGameMenu_Skills_CurrentTree()[0]);
+                }
+                else if (xInput.MenuBack.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                    xView.enMenuLevel = InGameMenu.SkillView.MenuLevel.Category;
+                }
+                return;
+            }
+
+            if (xView.xPopup.iPopupVariant >= 0)
+            {
+                // A closing popup takes no input.
+                if (xView.xPopup.iPopupFade >= 0)
+                    _InGameMenu_Skills_Popup(xInput, xView);
+                return;
+            }
+            IList<SpellTypes> lenTree = _InGameMenu_Skills_CurrentTree();
+            int iRow = !bTalents ? lenTree.Count : (xView.enSelectedCategory == InGameMenu.SkillView.CategorySorting.GeneralTalents ? 7 : 5);
+            int iPos = _InGameMenu_MoveInGrid(xInput, xView.iInTreePosition, lenTree.Count, iRow);
+            if (iPos != xView.iInTreePosition)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xView.iInTreePosition = iPos;
+                xView.xSelectedSpell = SpellCodex.GetSpellDescription(lenTree[iPos]);
+            }
+            else if (xInput.Action.bPressed)
+            {
+                SpellDescription xSpell = xView.xSelectedSpell;
+                List<InGameMenu.PopupA.Options> lenOptions = xView.xPopup.lxOptionsToShow;
+                lenOptions.Clear();
+                if (xLocalPlayer.xViewStats.CanLevelSkill(xSpell) && !xSpell.IsMaxed(xLocalPlayer))
+                    lenOptions.Add(InGameMenu.PopupA.Options.Upgrade);
+                if (xSpell.bEquippable && xLocalPlayer.xViewStats.GetSkillLevel(xSpell.enSpellType) > 0)
+                    lenOptions.Add(InGameMenu.PopupA.Options.EquipSkill);
+                if (lenOptions.Count > 0)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xView.xPopup.EnterPopup(0);
+                }
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xView.enMenuLevel = bTalents ? InGameMenu.SkillView.MenuLevel.Category : InGameMenu.SkillView.MenuLevel.Tree;
+            }
+        }
+
+        /// <summary>
+        /// The skills page's open popup: Upgrade spends a point on the skill, EquipSkill goes to
+        /// the equip page's quick slots to pick one.
+        /// </summary>
+        private void _InGameMenu_Skills_Popup(LocalInputHelper xInput, InGameMenu.SkillView xView)
+        {
+            InGameMenu.PopupA xPopup = xView.xPopup;
+            int iCount = xPopup.lxOptionsToShow.Count;
+            if (xInput.Up.bPressed || xInput.Down.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xPopup.iPopupPosition = (xPopup.iPopupPosition + (xInput.Down.bPressed ? 1 : iCount - 1)) % iCount;
+            }
+            else if (xInput.Action.bPressed)
+            {
+                SpellTypes enSpell = xView.xSelectedSpell.enSpellType;
+                if (xPopup.lxOptionsToShow[xPopup.iPopupPosition] == InGameMenu.PopupA.Options.Upgrade)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                    bool bFirstLevel = xView.xSelectedSpell.bEquippable && xLocalPlayer.xViewStats.GetSkillLevel(enSpell) == 0;
+                    _Skill_LevelUp(xLocalPlayer, enSpell);
+                    Equipment.EquipSlot enSlot = bFirstLevel ? _Skill_LevelUp_TryFindEmptyQuickSlot() : Equipment.EquipSlot.Auto;
+                    if (enSlot != Equipment.EquipSlot.Auto)
+                        _Spell_Equipped(enSpell, enSlot, xLocalPlayer);
+                }
+                else
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    InGameMenu.EquipmentView xEquip = xInGameMenu.xEquipmentView;
+                    xEquip.enEquipOverride = InGameMenu.EquipmentView.EquipOverride.QuickSlotSpell;
+                    xEquip.iSelectedGroup = (int)InGameMenu.EquipmentView.EquipGroups.QuickSlots;
+                    xEquip.bInGroup = true;
+                    xEquip.iCursorPosition = 0;
+                    xInGameMenu.enCurrentView = InGameMenu.BaseView.Equip;
+                }
+                xPopup.ExitPopup();
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xPopup.ExitPopup();
+            }
+        }
+
+        /// <summary>
+        /// The equip page's gear slots by cursor, as _InGameMenu_RenderEquipment draws them in two
+        /// rows of six: weapon, shield, armour, hat, weapon style, shield style; accessories A and
+        /// B, shoes, facegear, hat style, facegear style.
+        /// </summary>
+        static readonly Equipment.EquipSlot[] aenEquipPageSlots = new Equipment.EquipSlot[]
+        {
+            Equipment.EquipSlot.Weapon, Equipment.EquipSlot.Shield, Equipment.EquipSlot.Armor, Equipment.EquipSlot.Hat, Equipment.EquipSlot.WeaponStyle, Equipment.EquipSlot.ShieldStyle,
+            Equipment.EquipSlot.AccessoryA, Equipment.EquipSlot.AccessoryB, Equipment.EquipSlot.Shoes, Equipment.EquipSlot.Facegear, Equipment.EquipSlot.HatStyle, Equipment.EquipSlot.FacegearStyle,
+        };
+
+        /// <summary> The inventory category holding each of those slots' gear. </summary>
+        static readonly InGameMenu.InventoryView.CategorySorting[] aenEquipPageCategories = new InGameMenu.InventoryView.CategorySorting[]
+        {
+            InGameMenu.InventoryView.CategorySorting.AllWeapons, InGameMenu.InventoryView.CategorySorting.Shields, InGameMenu.InventoryView.CategorySorting.Armor,
+            InGameMenu.InventoryView.CategorySorting.Hats, InGameMenu.InventoryView.CategorySorting.AllWeapons, InGameMenu.InventoryView.CategorySorting.Shields,
+            InGameMenu.InventoryView.CategorySorting.Accessories, InGameMenu.InventoryView.CategorySorting.Accessories, InGameMenu.InventoryView.CategorySorting.Shoes,
+            InGameMenu.InventoryView.CategorySorting.Facegear, InGameMenu.InventoryView.CategorySorting.Hats, InGameMenu.InventoryView.CategorySorting.Facegear,
+        };
+
+        /// <summary> What the inventory page picks for (its equip override) for each of those slots. </summary>
+        static readonly InGameMenu.InventoryView.EquipOverride[] aenEquipPageOverrides = new InGameMenu.InventoryView.EquipOverride[]
+        {
+            InGameMenu.InventoryView.EquipOverride.Weapons, InGameMenu.InventoryView.EquipOverride.Shield, InGameMenu.InventoryView.EquipOverride.Armor,
+            InGameMenu.InventoryView.EquipOverride.Hat, InGameMenu.InventoryView.EquipOverride.WeaponsStyle, InGameMenu.InventoryView.EquipOverride.ShieldStyle,
+            InGameMenu.InventoryView.EquipOverride.AccessoryA, InGameMenu.InventoryView.EquipOverride.AccessoryB, InGameMenu.InventoryView.EquipOverride.Shoes,
+            InGameMenu.InventoryView.EquipOverride.Facegear, InGameMenu.InventoryView.EquipOverride.HatStyle, InGameMenu.InventoryView.EquipOverride.FacegearStyle,
+        };
+
+        /// <summary>
+        /// The equip page: the gear or the quick slots (Up/Down), then a slot (the arrows). On gear
+        /// the action button opens its options (the hat and facegear slots also list hide or show,
+        /// not acted on here): EquipItem picks the piece on the inventory page, Remove takes it
+        /// off, so it is only in the inventory again and its bonuses leave. While the skills page puts a skill on a quick
+        /// slot (QuickSlotSpell), the action button puts it on the slot under the cursor and back
+        /// returns there.
+        /// </summary>
+        public void _InGameMenu_Equipment_Interface(LocalInputHelper xInput)
+        {
+            InGameMenu.EquipmentView xView = xInGameMenu.xEquipmentView;
+            xView.xPopup.StandardUpdate();
+            bool bPickForSkill = xView.enEquipOverride == InGameMenu.EquipmentView.EquipOverride.QuickSlotSpell;
+            if (xView.xPopup.iPopupVariant >= 0)
+            {
+                if (xView.xPopup.iPopupFade >= 0)
+                    _InGameMenu_Equipment_Popup(xInput, xView);
+                return;
+            }
+            if (!xView.bInGroup)
+            {
+                if (xInput.Up.bPressed || xInput.Down.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Move");
+                    xView.iSelectedGroup = 1 - xView.iSelectedGroup;
+                }
+                else if (xInput.Action.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xView.bInGroup = true;
+                    xView.iCursorPosition = 0;
+                }
+                else if (xInput.MenuBack.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                    xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
+                }
+                return;
+            }
+
+            bool bGamepad = xInput_Game.enControlMode == LocalInputHelper.ControlMode.Gamepad360;
+            int iPos = xView.iSelectedGroup == (int)InGameMenu.EquipmentView.EquipGroups.Weapons
+                ? _InGameMenu_MoveInGrid(xInput, xView.iCursorPosition, 12, 6)
+                : _InGameMenu_MoveInGrid(xInput, xView.iCursorPosition, bGamepad ? 12 : 10, bGamepad ? 4 : 5);
+            if (iPos != xView.iCursorPosition)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xView.iCursorPosition = iPos;
+            }
+            else if (xInput.Action.bPressed && xView.iSelectedGroup == (int)InGameMenu.EquipmentView.EquipGroups.Weapons)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                bool bHeadgear = xView.iCursorPosition == 3 || xView.iCursorPosition >= 9;
+                xView.xPopup.lxOptionsToShow.Clear();
+                xView.xPopup.lxOptionsToShow.Add(InGameMenu.PopupA.Options.EquipItem);
+                if (bHeadgear)
+                    xView.xPopup.lxOptionsToShow.Add(InGameMenu.PopupA.Options.Hide);
+                xView.xPopup.lxOptionsToShow.Add(InGameMenu.PopupA.Options.Remove);
+                xView.xPopup.EnterPopup(bHeadgear ? 1 : 0);
+            }
+            else if (xInput.Action.bPressed && bPickForSkill && _InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition) >= 0)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                int iSlot = _InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition);
+                _Spell_Equipped(xInGameMenu.xSkillView.xSelectedSpell.enSpellType, Equipment.GetEquipSlotByNumber(iSlot + 1), xLocalPlayer);
+                _InGameMenu_Equipment_BackToSkills();
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xView.bInGroup = false;
+                if (bPickForSkill)
+                    _InGameMenu_Equipment_BackToSkills();
+            }
+        }
+
+        /// <summary>
+        /// The equip page's open gear popup: EquipItem opens the inventory page on the slot's
+        /// category to pick the piece, Remove empties the slot.
+        /// </summary>
+        private void _InGameMenu_Equipment_Popup(LocalInputHelper xInput, InGameMenu.EquipmentView xView)
+        {
+            InGameMenu.PopupA xPopup = xView.xPopup;
+            int iCount = xPopup.lxOptionsToShow.Count;
+            int iGear = xView.iCursorPosition;
+            if (xInput.Up.bPressed || xInput.Down.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xPopup.iPopupPosition = (xPopup.iPopupPosition + (xInput.Down.bPressed ? 1 : iCount - 1)) % iCount;
+            }
+            else if (xInput.Action.bPressed)
+            {
+                InGameMenu.PopupA.Options enOption = xPopup.lxOptionsToShow[xPopup.iPopupPosition];
+                if (enOption == InGameMenu.PopupA.Options.Remove)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                    _Item_Equipped(ItemCodex.ItemTypes.Null, aenEquipPageSlots[iGear], xLocalPlayer, true);
+                }
+                else if (enOption == InGameMenu.PopupA.Options.EquipItem)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    InGameMenu.InventoryView xInventory = xInGameMenu.xInventoryView;
+                    xInventory.enEquipOverride = aenEquipPageOverrides[iGear];
+                    xInventory.enSelectedCategory = aenEquipPageCategories[iGear];
+                    xInventory.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Category;
+                    _InGameMenu_SortInventoryView();
+                    xInGameMenu.enCurrentView = InGameMenu.BaseView.Inventory;
+                }
+                xPopup.ExitPopup();
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xPopup.ExitPopup();
+            }
+        }
+
+        /// <summary> Ends the equip page's quick slot pick for the skills page and returns there. </summary>
+        private void _InGameMenu_Equipment_BackToSkills()
+        {
+            InGameMenu.EquipmentView xView = xInGameMenu.xEquipmentView;
+            xView.enEquipOverride = InGameMenu.EquipmentView.EquipOverride.None;
+            xView.bInGroup = false;
+            xView.iSelectedGroup = (int)InGameMenu.EquipmentView.EquipGroups.Weapons;
+            xView.iCursorPosition = 0;
+            xInGameMenu.enCurrentView = InGameMenu.BaseView.Skills;
+        }
+
+        /// <summary> Ends the inventory page's pick for an equip page slot and returns there. </summary>
+        private void _InGameMenu_Inventory_BackToEquipment()
+        {
+            xInGameMenu.xInventoryView.enEquipOverride = InGameMenu.InventoryView.EquipOverride.None;
+            xInGameMenu.xInventoryView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Top;
+            xInGameMenu.enCurrentView = InGameMenu.BaseView.Equip;
         }
     }
 }

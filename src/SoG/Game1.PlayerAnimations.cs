@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -92,6 +93,70 @@ namespace SoG
                 };
             return new PlayerAnimation(iID, byDirection, xSet, new Vector2(24f, 40f), 4, iFrames, 48, 48, 0, 0, iFrames,
                 bLoop ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, bLoop, bLoop, bLoop, axInstructions);
+        }
+
+        /// <summary>
+        /// Builds the player's spell animations that the spell charges switch to, four per set in
+        /// the order up, right, down, left (the left one the right sheet mirrored). A charge starts
+        /// (520; Focus 700), holds (524; 704) and flashes at each new charge level (528) back into
+        /// the hold; the start-up ends with the callback that lets a released button cast
+        /// (PlayerRenderComponent, CallBackAnimation 3, 0). The casts (532, 900, 920; Focus 708)
+        /// show the cast effect (3, 2: OnAnimationCallback) and then cast the spell (3, 1:
+        /// ExecuteSpellCallback); buffs (904) and the flamethrower (1000-1023: start, flames, end,
+        /// for power 3 and up from 1012) cast from their own code. Every cast ends in standing.
+        /// Frame counts are plain picks: no file gives them.
+        /// </summary>
+        public void _Animations_SetSpellAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
+        {
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 520, "Spells/Charge/Start", 4, 524, true, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 524, "Spells/Charge/Hold", 4, -1, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 528, "Spells/Charge/LevelUp", 4, 524, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 532, "Spells/Cast/Summon", 6, 0, false, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 700, "Spells/Focus/Start", 4, 704, true, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 704, "Spells/Focus/Hold", 4, -1, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 708, "Spells/Focus/Release", 6, 0, false, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 900, "Spells/Cast/Shoot", 6, 0, false, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 904, "Spells/Cast/Buff", 6, 0, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 920, "Spells/Cast/Taunt", 6, 0, false, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 1000, "Spells/Flamethrower/Start", 4, 1004, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 1004, "Spells/Flamethrower/Flames", 4, -1, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 1008, "Spells/Flamethrower/End", 4, 0, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 1012, "Spells/Flamethrower/BigStart", 6, 1016, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 1016, "Spells/Flamethrower/BigFlames", 4, -1, false, false);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 1020, "Spells/Flamethrower/BigEnd", 4, 0, false, false);
+        }
+
+        /// <summary>
+        /// One spell set of four (iFirst + direction). A looping stance when iNext is negative;
+        /// else it plays once and then plays iNext plus its direction. A charge's own animations
+        /// may be walked in when its spell lets the caster turn, else attacked out of
+        /// (SetMoveCancel 2). The callbacks come before the next animation, which a cast they start
+        /// replaces.
+        /// </summary>
+        private void _Animations_AddSpellSet(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, ushort iFirst, string sAnimation, int iFrames, int iNext, bool bStartup, bool bCast)
+        {
+            string[] asDirections = { "Up", "Right", "Down", "Left" };
+            for (byte by = 0; by < 4; by++)
+            {
+                List<AnimationInstruction> lxInstructions = new List<AnimationInstruction>();
+                if (iFirst < 900 && !bCast)
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.SetMoveCancel, 2)));
+                if (bStartup)
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 0)));
+                if (bCast)
+                {
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 2), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 2)));
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 1)));
+                }
+                if (iNext >= 0)
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iNext + by)));
+                PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, sAnimation, by == 3 ? "Right" : asDirections[by], false, false, true, false);
+                PlayerAnimation xAnim = new PlayerAnimation((ushort)(iFirst + by), by, xSet, new Vector2(24f, 40f), 4, iFrames, 48, 48, 0, 0, iFrames,
+                    iNext < 0 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, lxInstructions.ToArray());
+                if (by == 3)
+                    xAnim.enSpriteEffect = SpriteEffects.FlipHorizontally;
+                xAnimlol.dixAnimations[(ushort)(iFirst + by)] = xAnim;
+            }
         }
     }
 }

@@ -112,8 +112,9 @@ namespace SoG
 
         /// <summary>
         /// Builds the player's base animations: standing (0-3) and walking (4-7) per direction
-        /// (up, right, down, left), the weapon animations (_Animations_SetWeaponAnimations), then,
-        /// unless bSkipShield, the shield set (_Animations_SetShield).
+        /// (up, right, down, left), the weapon and spell animations (_Animations_SetWeaponAnimations,
+        /// _Animations_SetSpellAnimations), then, unless bSkipShield, the shield set
+        /// (_Animations_SetShield).
         /// </summary>
         public void _Animations_InitPlayerRendercomponent(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, bool bSkipShield)
         {
@@ -126,6 +127,7 @@ namespace SoG
                     new Vector2(12f, 30f), 4, 10, 24, 34, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
             }
             _Animations_SetWeaponAnimations(xPlayerView, xAnimlol);
+            _Animations_SetSpellAnimations(xPlayerView, xAnimlol);
             if (!bSkipShield)
                 _Animations_SetShield(xPlayerView, xAnimlol);
         }
