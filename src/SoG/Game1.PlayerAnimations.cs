@@ -12,8 +12,8 @@ namespace SoG
         /// WeaponContentManager.InsertIntoPRC, WeaponAssetLoader.SetPRCWeaponToNullTex) exists.
         /// Frame counts of the swings follow their attack phases (AttackPhaseCollection). Swings end
         /// in standing (0-3); the basic swings (100-107, 200-203) can be attacked out of once the
-        /// blade has passed. Charge starts (550, 650) go on to their loops, the bow's draw (300) to
-        /// the bow stance (320) and its shot (304) back to standing.
+        /// blade has passed. Charge starts (550, 650) end the start-up and go on to their loops,
+        /// the bow's draw (300) to the bow stance (320) and its shot (304) back to standing.
         /// </summary>
         public void _Animations_SetWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
         {
@@ -51,6 +51,15 @@ namespace SoG
             xAnimlol.dixAnimations[329] = _Animations_CreateWeaponAnimation(xPlayerView, 329, 3, "BowNew/Walk", "Left", 10, 0, -1, false);
             xAnimlol.dixAnimations[338] = _Animations_CreateWeaponAnimation(xPlayerView, 338, 1, "BowNew/WalkCharge", "Right", 10, 0, -1, false);
             xAnimlol.dixAnimations[339] = _Animations_CreateWeaponAnimation(xPlayerView, 339, 3, "BowNew/WalkCharge", "Left", 10, 0, -1, false);
+
+            // The weapon skills' charge starts end the start-up like the spells' do
+            // (_Animations_AddSpellSet), and may be walked or attacked out of.
+            foreach (ushort iID in new ushort[] { 550, 551, 552, 553, 650, 651, 652, 653 })
+            {
+                List<AnimationInstruction> lxInstructions = xAnimlol.dixAnimations[iID].lxAnimationInstructions;
+                lxInstructions.Insert(0, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 0)));
+                lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.SetMoveCancel, 2)));
+            }
         }
 
         /// <summary>
