@@ -139,22 +139,24 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The menu opens on the Character tab, and going back to it from the Equip tab: both
-        /// stand on Main, the view _InGameMenu_RenderTopStuff draws the Character page for.
+        /// The menu opens on the Character tab, and going back to it from the Equip tab draws the
+        /// Character page again (its render sets the left panel's character help).
         /// </summary>
         [Fact]
-        public void TheCharacterTabStandsOnTheViewItsPageIsDrawnFor()
+        public void TheCharacterTabDrawsTheCharacterPage()
         {
             try
             {
                 Assert.True(StartStoryGame());
                 Press(Keys.Escape);
                 host.Frames(2);
-                Assert.Equal(InGameMenu.BaseView.Main, host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView));
+                Assert.Equal("InGameMenu_CharacterTitle", host.Run(g => g.xInGameMenu.sLeftInfoTitleID));
                 Press(Keys.Right);
-                Assert.Equal(InGameMenu.BaseView.Equip, host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView));
+                host.Frames(2);
+                Assert.NotEqual("InGameMenu_CharacterTitle", host.Run(g => g.xInGameMenu.sLeftInfoTitleID));
                 Press(Keys.Left);
-                Assert.Equal(InGameMenu.BaseView.Main, host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView));
+                host.Frames(2);
+                Assert.Equal("InGameMenu_CharacterTitle", host.Run(g => g.xInGameMenu.sLeftInfoTitleID));
             }
             finally
             {

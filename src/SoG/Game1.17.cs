@@ -731,7 +731,7 @@ namespace SoG
                     SpriteEffects.None,
                     0.0f);
             }
-            else if (xInGameMenu.xTopView.enSelectedMainView == InGameMenu.BaseView.Main)
+            else if (xInGameMenu.xTopView.enSelectedMainView == InGameMenu.BaseView.Character)
             {
                 spriteBatch.Draw(
                     InGameMenu.txCharacter_Header,
@@ -810,7 +810,7 @@ namespace SoG
 				_InGameMenu_RenderMap( fSize, fAlpha );
 				return;
 			}
-			else if ( xInGameMenu.xTopView.enSelectedMainView == InGameMenu.BaseView.Main )
+			else if ( xInGameMenu.xTopView.enSelectedMainView == InGameMenu.BaseView.Character )
 			{
 				_InGameMenu_RenderCharacter( fSize, fAlpha );
 				return;

@@ -43,16 +43,11 @@ namespace SoG
 
             if (xMenu.enCurrentView == InGameMenu.BaseView.Main)
             {
-                // The first tab, Character, stands on Main: the view its page and header are drawn
-                // for (_InGameMenu_RenderTopStuff).
-                int iView = Math.Max(0, (int)xMenu.xTopView.enSelectedMainView);
-                if (iView == 0)
-                    xMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Main;
+                int iView = (int)xMenu.xTopView.enSelectedMainView;
                 if (xInput.Left.bPressed || xInput.Right.bPressed)
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Move");
-                    iView = (iView + (xInput.Right.bPressed ? 1 : 7)) % 8;
-                    xMenu.xTopView.enSelectedMainView = iView == 0 ? InGameMenu.BaseView.Main : (InGameMenu.BaseView)iView;
+                    xMenu.xTopView.enSelectedMainView = (InGameMenu.BaseView)((iView + (xInput.Right.bPressed ? 1 : 7)) % 8);
                 }
                 else if (xInput.Action.bPressed)
                 {
