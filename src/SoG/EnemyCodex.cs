@@ -10,7 +10,7 @@ namespace SoG
 {
     /// <summary>
     /// Every enemy type: its description (names, level, category, card) and how to build an Enemy
-    /// of it with stats, colliders, placeholder animations and its behaviour.
+    /// of it with stats, colliders, its behaviour and that behaviour's animations.
     /// </summary>
     public partial class EnemyCodex
     {
@@ -507,15 +507,12 @@ namespace SoG
             xEnemy.lxLootTable.AddRange(xDesc.lxLootTable);
             #endregion
 
-            #region Placeholder animations
-            // Forty short animations (ids 0 to 39, direction by id modulo 4) so the behaviours can
-            // switch between their states and see each one end.
+            #region Animations
+            // One still animation while the behaviour is made (a constructor may read the current
+            // animation); AddAnimations then gives the behaviour's own set.
             Texture2D txSprite = Content.Load<Texture2D>("Sprites/Monster/" + enType.ToString());
             int iCell = (int)xDesc.v2ApproximateSize.X * 2;
-            for (ushort i = 0; i < 40; i++)
-            {
-                xEnemy.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i % 4), txSprite, new Vector2(iCell / 2, iCell - 4), 6, 3, iCell, iCell, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-            }
+            xEnemy.xRenderComponent.dixAnimations[0] = new Animation(0, AnimationDirection.Down, txSprite, new Vector2(iCell / 2, iCell - 4), 6, 1, iCell, iCell);
             xEnemy.xRenderComponent.iActiveAnimation = 0;
             Program.game.xRenderMaster.RegisterSortedRenderComponent(xEnemy.xRenderComponent);
             #endregion
@@ -542,6 +539,7 @@ namespace SoG
             }
 
             xEnemy.xBehaviour = denxEntries[enType].delBehaviour(xEnemy);
+            AddAnimations(xEnemy, txSprite, iCell);
             return xEnemy;
         }
 
