@@ -16,14 +16,15 @@ namespace Behaviours
         }
 
         /// <summary>
-        /// Animation ids of the frostling attendants.
+        /// Animation ids of the frostling attendants: their deaths fly off to the left (10002) or
+        /// right (10003) as the other frostlings' and the rabbits' do (16 and 17 are idles here).
         /// </summary>
         public static class Attendant
         {
             public enum Animations : ushort
             {
-                Death_Left = 16,
-                Death_Right = 17
+                Death_Left = 10002,
+                Death_Right = 10003
             }
         }
 

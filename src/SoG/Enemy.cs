@@ -951,12 +951,16 @@ namespace SoG
             Shroom_SwitchToAttack = 12,
             Shroom_SwitchToDeathAnim = 16
         }
+        /// <summary>
+        /// The frostlings' attacks, as their attack category ("FrostlingRogue") has them: 8 up, 9
+        /// right, 10 down, 11 left.
+        /// </summary>
         public enum EnemyDirectionAnimations : ushort
         {
-            Ice_Enemy_Attack_Up = 12,
-            Ice_Enemy_Attack_Down = 13,
-            Ice_Enemy_Attack_Left = 14,
-            Ice_Enemy_Attack_Right = 15
+            Ice_Enemy_Attack_Up = 8,
+            Ice_Enemy_Attack_Down = 10,
+            Ice_Enemy_Attack_Left = 11,
+            Ice_Enemy_Attack_Right = 9
         }
         public virtual void OnRemoval()
         {

@@ -20,6 +20,8 @@ namespace SoG
         public static readonly byte[] RightLeft = { AnimationDirection.Right, AnimationDirection.Left };
         public static readonly byte[] LeftRight = { AnimationDirection.Left, AnimationDirection.Right };
         public static readonly byte[] One = { AnimationDirection.Down };
+        public static readonly byte[] Right = { AnimationDirection.Right };
+        public static readonly byte[] Left = { AnimationDirection.Left };
 
         /// <summary> Frame arguments of Callback and Push besides a frame number (one-based). </summary>
         public const int AtStart = 0, AtEnd = -1;
@@ -89,6 +91,14 @@ namespace SoG
         public EnemyAnimationSet Attacks(string sCategory)
         {
             xEnemy.sAttackPhaseCategory = sCategory;
+            return this;
+        }
+
+        /// <summary> A further hitbox like the first, for behaviours that read one by its index. </summary>
+        public EnemyAnimationSet Hitbox()
+        {
+            Collider xFirst = xEnemy.xCollisionComponent.lxHitboxColliders[0];
+            xEnemy.xCollisionComponent.AddHitboxCollider(new SphereCollider(((SphereCollider)xFirst).fRadius, xEnemy.xEnemyDescription.v2ApproximateOffsetToMid, xEnemy.xTransform, 10f, xEnemy), Collider.ColliderLayers.Enemies);
             return this;
         }
 

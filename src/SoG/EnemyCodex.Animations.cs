@@ -24,11 +24,11 @@ namespace SoG
                 .Once(4, Four, 18, Push(8, 16), Push(13, -16), Then(0)).Hit(8, 4, Then(0))
                 .Attacks(s.xEnemy.enType == EnemyTypes.BlueSlime ? "BlueSlime" : "GreenSlime").Speed(0.8f) },
             // Idles (0 to 3), hops (4 to 7: it moves on frames 4 to 8), bites (8 to 11, 15
-            // frames), lunging 20 (a pick) from as far as 48 and back, and flies off dying to the left
+            // frames), lunging 32 (a pick) from as far as 48 and half back, and flies off dying to the left
             // (10002) or right (10003): MoveInDeath slows on frames 8 to 11 and stops after.
             // 1.4 is its calm speed (server instruction 1); MakeAggro raises it to 1.8.
             { typeof(BunnyAI), s => s.Loop(0, Four, 4).Loop(4, Four, 10)
-                .Once(8, Four, 15, Push(8, 20), Push(13, -20), ThenFacing(0)).Hit(12, 4, ThenFacing(0))
+                .Once(8, Four, 15, Push(8, 32), Push(13, -16), ThenFacing(0)).Hit(12, 4, ThenFacing(0))
                 .Death(10002, LeftRight, 16).Attacks("Rabbi").Speed(1.4f) },
             // Flies (0 to 3) and dives sideways (4 right, 5 left, 27 frames), 45 far (a pick,
             // its dive range is 25 to 70); a blocked dive downs it (8, 9: callback 0 lands its
@@ -48,6 +48,120 @@ namespace SoG
                 .Once(12, Four, 10, Callback(AtEnd, 0)).Loop(16, Four, 4, Callback(4, 1))
                 .Once(24, Four, 15, ThenFacing(0)).Hit(28, 4, ThenFacing(0)).Death(32, Four, 8)
                 .Once(36, Four, 6, ThenFacing(0)).Loop(40, Four, 4).Loop(44, Four, 4).Attacks("Boar") },
+            // The rabbit's set (its bites use the rabbit's hitboxes), with callback 0 at a bite's
+            // end to decide again at once and a crouch (20 left, 21 right) to be caught in; it
+            // reads a speed it never sets: 1.8, the rabbit's angry one.
+            { typeof(WhiteBunnyAI), s => s.Loop(0, Four, 4).Loop(4, Four, 10)
+                .Once(8, Four, 15, Push(8, 32), Push(13, -16), Callback(AtEnd, 0), ThenFacing(0)).Hit(12, 4, ThenFacing(0))
+                .Loop(20, LeftRight, 4).Death(10002, LeftRight, 16).Attacks("Rabbi").Speed(1.8f) },
+            // Stands (0 right, 1 left), walks (2, 3), pecks (4, 5: callback 1 puts off its next
+            // cluck) and flees (8, 9); a hit stun ends in callback 0, which starts the flight.
+            // 0.5 is its calm speed (CalmDown).
+            { typeof(ChickenAI), s => s.Loop(0, RightLeft, 4).Loop(2, RightLeft, 8).Loop(4, RightLeft, 9, Callback(AtStart, 1))
+                .Loop(8, RightLeft, 6).Hit(10, 4, Callback(AtEnd, 0)).Speed(0.5f) },
+            // Sits (0) and shakes out a bee (2).
+            { typeof(BeeHiveAI), s => s.Loop(0, One, 4).Once(2, One, 8, Then(0)) },
+            // Hidden (0), springs up striking (10 right, 11 left, 20 frames), watches (6 right, 7
+            // left), turns (22 to the left, 23 to the right), bites (14 right, 15 left, 14
+            // frames), is hit (8 to 11, as its fire check has them).
+            { typeof(BlommaAI), s => s.Loop(0, One, 4).Once(10, RightLeft, 20, ThenFacing(6, RightLeft)).Loop(6, RightLeft, 4)
+                .Once(22, Left, 4, Then(7)).Once(23, Right, 4, Then(6)).Once(14, RightLeft, 14, ThenFacing(6, RightLeft))
+                .Hit(8, 4, ThenFacing(6, RightLeft)).Attacks("Blomma") },
+            // Floats (0 to 3), shoots (4 to 7: callback 1 fires the flame), reels from a shield (12
+            // to 15), is hit (8 to 11) and bursts (10002). It counts no time itself: callback 0,
+            // at the end of a float's loop and of a shot, lets it decide again. Its speed, 1, is a
+            // pick.
+            { typeof(JackLanternAI), s => s.Loop(0, Four, 4, Callback(4, 0)).Once(4, Four, 10, Callback(6, 1), Callback(AtEnd, 0), ThenFacing(0))
+                .Once(12, Four, 6, ThenFacing(0)).Hit(8, 4, ThenFacing(0)).Death(10002, One, 8).Speed(1f) },
+            // Stands (0 to 3), hops (4 to 7, moving on frames 3 to 7), swings (8 to 11, 16 frames,
+            // stepping 10 in, a pick) and floats (15). It counts no time itself: callback 0, as a
+            // stand's loop ends and as it lands, lets it decide again. Its speed, 1.5, is a pick.
+            { typeof(ScarecrowAI), s => s.Loop(0, Four, 4, Callback(4, 0)).Loop(4, Four, 8, Callback(8, 0)).Once(8, Four, 16, Push(9, 10), ThenFacing(0))
+                .Loop(15, One, 4).Hit(16, 4, ThenFacing(0)).Attacks("Scarecrow").Speed(1.5f) },
+            // Floats (0 to 3), winds up (5 right, 7 left: callback 1 at the end starts the swoop),
+            // swoops (9 right, 11 left, two frames while it lasts, dashing 60, a pick), pulls up
+            // (12 right, 13 left, 14 and 15 turning), is hit (16 to 19) and rises from a portal
+            // (205 waiting, 200 rising: callback 6 makes it targetable, 7 ends the spawn). It reads
+            // a second hitbox, which it keeps on the barrier layer. UpdateFade sets its speeds.
+            { typeof(HauntieAI), s => s.Hitbox().Loop(0, Four, 4).Once(4, Four, 8, Callback(AtEnd, 1))
+                .Add(8, Four, 2, Animation.LoopSettings.Looping, false, Push(AtStart, 60))
+                .Once(12, new byte[] { AnimationDirection.Right, AnimationDirection.Left, AnimationDirection.Left, AnimationDirection.Right }, 6, ThenFacing(0))
+                .Hit(16, 4, ThenFacing(0)).Loop(205, One, 4).Once(200, One, 10, Callback(5, 6), Callback(AtEnd, 7), ThenFacing(0))
+                .Attacks("Ghosty").Speed(0.5f) },
+            // Hops about (0 to 3) and at its target (4 to 7, 8 frames, the attack's); callback 0
+            // as each hop ends picks the next. Reels from a shield (8 to 11), rises from the
+            // ground (12) and, as the super salad, dies (200: callback 7 leaves its corpse).
+            { typeof(PumpkinAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0))
+                .Once(8, Four, 6).Once(12, One, 8, Then(2)).Once(200, One, 8, Callback(AtEnd, 7)).Attacks("Pumpkin") },
+            // Floats (0 right, 1 left), charges (2 right, 3 left, held until it fires), fires (8
+            // right, 9 left) and dies (6 right, 7 left: its callback at the end bursts it).
+            { typeof(BallSparkAI), s => s.Loop(0, RightLeft, 4).Add(2, RightLeft, 4, Animation.LoopSettings.Looping, false)
+                .Once(8, RightLeft, 6, ThenFacing(0, RightLeft)).Once(6, RightLeft, 8, Callback(AtEnd, 0)).Hit(12, 4, ThenFacing(0, RightLeft)) },
+            // Stands and glows (1).
+            { typeof(RiftCrystalAI), s => s.Loop(0, One, 4).Once(1, One, 8, Then(0)) },
+            // Stands (0 to 3), walks (4 to 7), strikes (8 to 11, 13 frames, stepping 16 in from the
+            // 40 it keeps: a pick), is hit (12 to 15)
+            // and flies off dying (10002 left, 10003 right: slower on frames 6 to 8, still after).
+            // Its speed, 1.2, is a pick.
+            { typeof(FrostlingRogueAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 13, Push(4, 16), ThenFacing(0))
+                .Hit(12, 4, ThenFacing(0)).Death(10002, LeftRight, 12).Attacks("FrostlingRogue").Speed(1.2f) },
+            // Stands with a snowball (0 to 3), without (16 to 19) or with a big one (20 to 23),
+            // walks (4 to 7), gathers snow (24 to 27: callback 1 readies a snowball; 28 to 31:
+            // callback 2 a big one), throws (8 to 11: callback 0; 32 to 35, big: callback 3), is
+            // hit (12 to 15) and flies off dying (10002, 10003). Its speed, 1, is a pick.
+            { typeof(FrostlingScoundrelAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Loop(16, Four, 4).Loop(20, Four, 4)
+                .Once(24, Four, 12, Callback(AtEnd, 1), ThenFacing(0)).Once(28, Four, 16, Callback(AtEnd, 2), ThenFacing(20))
+                .Once(8, Four, 10, Callback(6, 0), ThenFacing(16)).Once(32, Four, 12, Callback(8, 3), ThenFacing(16))
+                .Hit(12, 4, ThenFacing(0)).Death(10002, LeftRight, 12).Speed(1f) },
+            // Stands (0 to 3), hops (4 to 7, moving on frames 3 to 7), leaps at its target from as
+            // far as 64 (8 to 11, 18 frames, 40 in and 16 back: picks;
+            // callback 0 as it strikes), is hit (12 to 15), sails in (100 right, 101 left) and
+            // lands (104, 105: callback 1 stands it up). Its speed, 1.5, is a pick.
+            { typeof(GiftBoxMeleeAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 18, Push(5, 40), Push(10, -16), Callback(8, 0), ThenFacing(0))
+                .Hit(12, 4, ThenFacing(0)).Loop(100, RightLeft, 4).Once(104, RightLeft, 8, Callback(AtEnd, 1))
+                .Attacks("MeleeGiftBox").Speed(1.5f) },
+            // As the melee box, but shoots (8 to 11: callback 0 fires) and stands up after landing.
+            { typeof(GiftBoxRangedAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 12, Callback(7, 0), ThenFacing(0))
+                .Hit(12, 4, ThenFacing(0)).Loop(100, RightLeft, 4).Once(104, RightLeft, 8, ThenFacing(0, RightLeft)).Speed(1.5f) },
+            // Crawls (4 to 7; angry 8 to 11, calming 12 to 15), scooting 10 or 12 a cycle (a
+            // pick: its code moves it no other way), and callback 0 at each crawl's end picks the
+            // next; rears up angry (16 to 19: callback 10 spills acid), is hit (20 to 23) and
+            // flies off dying (100 left, 101 right; angry 102, 103: callback 11 spills more).
+            { typeof(MtBloomLarvaAI), s => s.Once(4, Four, 8, Push(3, 10), Callback(AtEnd, 0)).Once(8, Four, 6, Push(3, 12), Callback(AtEnd, 0))
+                .Once(12, Four, 8, Push(3, 10), Callback(AtEnd, 0)).Once(16, Four, 12, Callback(8, 10), Callback(AtEnd, 0))
+                .Hit(20, 4, Callback(AtEnd, 0)).Death(100, LeftRight, 12).Death(102, LeftRight, 12, Callback(4, 11)) },
+            // The pumpkin's hops (0 to 3, and 4 to 7 at a target: its attack category), reels (8
+            // to 11) and dies (16).
+            { typeof(ShroomAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0))
+                .Once(8, Four, 6).Death(16, One, 8).Attacks("Shroom") },
+            // Sits (0), swells (1), spits spores (3: callback 0 at the spit), hangs from a monkey
+            // (4), flies thrown (5) and lands into the room (100: callback 1 makes it targetable,
+            // 2 at the end settles it).
+            { typeof(MossClumpAI), s => s.Loop(0, One, 4).Once(1, One, 10).Once(3, One, 12, Callback(6, 0), Then(0))
+                .Loop(4, One, 4).Loop(5, One, 4).Once(100, One, 12, Callback(6, 1), Callback(AtEnd, 2), Then(0)) },
+            // Comes up (0 right, 1 left: callback 5 fills its hole, 2 makes it targetable, 0 at
+            // the end decides), waits (2 right, 4 left: callback 0 as each loop ends decides again),
+            // rears (6, 7: callback 3 takes it under, 1 at the end digs in), burrows (10, 11),
+            // reels from a hit (8, 9: callback 4 at the end digs in), hangs from a monkey (12,
+            // 13), flies thrown (16, 17), lands (18, 19: callback 7 the impact, 6 digs in), rises
+            // into the room (102) and dies (100 right, 101 left). Its burrowing speed, 1.5, is a
+            // pick.
+            { typeof(BurroWormAI), s => s.Once(0, RightLeft, 8, Callback(2, 5), Callback(5, 2), Callback(AtEnd, 0))
+                .Loop(2, Right, 8, Callback(8, 0)).Loop(4, Left, 8, Callback(8, 0))
+                .Once(6, RightLeft, 10, Callback(6, 3), Callback(AtEnd, 1)).Loop(10, RightLeft, 4).Once(8, RightLeft, 8, Callback(AtEnd, 4))
+                .Loop(12, RightLeft, 4).Loop(16, RightLeft, 4).Once(18, RightLeft, 8, Callback(2, 7), Callback(AtEnd, 6))
+                .Once(102, One, 10, Callback(AtEnd, 2), Callback(AtEnd, 0)).Death(100, RightLeft, 8).Speed(1.5f) },
+            // Stands (0 to 3), leaps and shoots (4 to 7, moving on frames 0 to 4: callback 2 its
+            // sound, 1 the needles), is hit (8 to 11) and puffs away (100: callback 0 at the end
+            // removes it).
+            { typeof(CacuteAI), s => s.Loop(0, Four, 4).Once(4, Four, 10, Callback(AtStart, 2), Callback(7, 1), ThenFacing(0))
+                .Hit(8, 4, ThenFacing(0)).Once(100, One, 8, Callback(AtEnd, 0)) },
+            // Sits (0), hops (1, moving on frames 2 to 6), winds up (10: callback 0 at the end
+            // starts the saw), spins (11: callback 3 its sound) and stops (12: callback 4 stops the
+            // sound, 2 at the end sits it down). It reads a walking speed it never sets: 1, a pick.
+            { typeof(OrangeSlimeAI), s => s.Loop(0, One, 4).Loop(1, One, 8).Once(10, One, 8, Callback(AtEnd, 0))
+                .Add(11, One, 4, Animation.LoopSettings.Looping, false, Callback(AtStart, 3)).Once(12, One, 6, Callback(AtStart, 4), Callback(AtEnd, 2))
+                .Speed(1f) },
         };
 
         /// <summary>

@@ -527,6 +527,10 @@ namespace SoG
             {
                 (xEnemy as Boss).xHPRenderComponent = new MiniBossHPRenderComponent(xEnemy, Content, 211);
             }
+            // The small health bar over an enemy, which some behaviours and bagmen take off
+            // (ChickenAI, LoodAI, the mother plant's).
+            xEnemy.rcRegularHPRenderComponent = new RegularEnemyHPRenderComponent(xEnemy);
+            Program.game.xRenderMaster.RegisterGUIRenderComponent(xEnemy.rcRegularHPRenderComponent);
             if (xEnemy is SlimeBoss)
             {
                 SlimeBoss xSlime = xEnemy as SlimeBoss;
