@@ -88,11 +88,6 @@ namespace SoG
                 .Once(12, new byte[] { AnimationDirection.Right, AnimationDirection.Left, AnimationDirection.Left, AnimationDirection.Right }, 6, ThenFacing(0))
                 .Hit(16, 4, ThenFacing(0)).Loop(205, One, 4).Once(200, One, 10, Callback(5, 6), Callback(AtEnd, 7), ThenFacing(0))
                 .Attacks("Ghosty").Speed(0.5f) },
-            // Hops about (0 to 3) and at its target (4 to 7, 8 frames, the attack's); callback 0
-            // as each hop ends picks the next. Reels from a shield (8 to 11), rises from the
-            // ground (12) and, as the super salad, dies (200: callback 7 leaves its corpse).
-            { typeof(PumpkinAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0))
-                .Once(8, Four, 6).Once(12, One, 8, Then(2)).Once(200, One, 8, Callback(AtEnd, 7)).Attacks("Pumpkin") },
             // Floats (0 right, 1 left), charges (2 right, 3 left, held until it fires), fires (8
             // right, 9 left) and dies (6 right, 7 left: its callback at the end bursts it).
             { typeof(BallSparkAI), s => s.Loop(0, RightLeft, 4).Add(2, RightLeft, 4, Animation.LoopSettings.Looping, false)
@@ -130,8 +125,8 @@ namespace SoG
             { typeof(MtBloomLarvaAI), s => s.Once(4, Four, 8, Push(3, 10), Callback(AtEnd, 0)).Once(8, Four, 6, Push(3, 12), Callback(AtEnd, 0))
                 .Once(12, Four, 8, Push(3, 10), Callback(AtEnd, 0)).Once(16, Four, 12, Callback(8, 10), Callback(AtEnd, 0))
                 .Hit(20, 4, Callback(AtEnd, 0)).Death(100, LeftRight, 12).Death(102, LeftRight, 12, Callback(4, 11)) },
-            // The pumpkin's hops (0 to 3, and 4 to 7 at a target: its attack category), reels (8
-            // to 11) and dies (16).
+            // Hops about (0 to 3) and at its target (4 to 7, 8 frames, its attack category);
+            // callback 0 as each hop ends picks the next; reels (8 to 11) and dies (16).
             { typeof(ShroomAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0))
                 .Once(8, Four, 6).Death(16, One, 8).Attacks("Shroom") },
             // Sits (0), swells (1), spits spores (3: callback 0 at the spit), hangs from a monkey
@@ -162,11 +157,19 @@ namespace SoG
             { typeof(OrangeSlimeAI), s => s.Loop(0, One, 4).Loop(1, One, 8).Once(10, One, 8, Callback(AtEnd, 0))
                 .Add(11, One, 4, Animation.LoopSettings.Looping, false, Callback(AtStart, 3)).Once(12, One, 6, Callback(AtStart, 4), Callback(AtEnd, 2))
                 .Speed(1f) },
+            // Waits underground (100: callback 0 at the end brings it up), comes up (101), hops
+            // (0 to 3, moving from frame 3; callback 1 at each end picks the next hop), is hit (8
+            // to 11) and dies (200: callback 2 at the end leaves its corpse). Its speed, 1, a pick,
+            // is read only when it is lured to be caught.
+            { typeof(VegetableAI), s => s.Once(100, One, 8, Callback(AtEnd, 0)).Once(101, One, 8, Callback(AtEnd, 1))
+                .Once(0, Four, 8, Callback(AtEnd, 1)).Hit(8, 4, Callback(AtEnd, 1)).Once(200, One, 8, Callback(AtEnd, 2)).Speed(1f) },
         };
 
         /// <summary>
         /// Gives a new enemy, its behaviour made, the animation set of its behaviour; a behaviour
         /// with none listed gets forty short animations (ids 0 to 39, facing by id modulo 4).
+        /// PumpkinAI and LivingSkullAI are left so: their Kill switches to no death and removes
+        /// nothing, and the hop callbacks that drive them would keep a dead one jumping and biting.
         /// </summary>
         private static void AddAnimations(Enemy xEnemy, Texture2D txSprite, int iCell)
         {
