@@ -326,6 +326,9 @@ namespace SoG
                 {
                     xOptions.enFullScreen = xMenu.enFullScreenOption;
                     xOptions.iZoom = xMenu.iZoomOption;
+                    // The back buffer follows the zoom as LoadText sets it: 640x360 per step.
+                    xOptions.iBackBufferWidth = 640 * xOptions.iZoom;
+                    xOptions.iBackBufferHeight = 360 * xOptions.iZoom;
                     graphics.PreferredBackBufferWidth = xOptions.iBackBufferWidth;
                     graphics.PreferredBackBufferHeight = xOptions.iBackBufferHeight;
                     Window.IsBorderless = false;
@@ -383,15 +386,11 @@ namespace SoG
             if (iRow == 5)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                // The keys that the list names (those of the in-game menu's key page), each a
+                // button of lxAllButtons, so that it has a menu sister and is saved.
                 xMenu.lxKeyboardButtonsToRebind.Clear();
-                xMenu.lsKeyboardButtonsNames.Clear();
-                foreach (System.Reflection.FieldInfo xField in typeof(LocalInputHelper).GetFields())
-                {
-                    if (xField.FieldType != typeof(GameButton) || xField.GetValue(xInput_Game) == null)
-                        continue;
-                    xMenu.lxKeyboardButtonsToRebind.Add((GameButton)xField.GetValue(xInput_Game));
-                    xMenu.lsKeyboardButtonsNames.Add(xField.Name);
-                }
+                foreach (string sName in xMenu.lsKeyboardButtonsNames)
+                    xMenu.lxKeyboardButtonsToRebind.Add((GameButton)typeof(LocalInputHelper).GetField(sName).GetValue(xInput_Game));
                 xMenu.iCreateNewChar = 0;
                 xMenu.xButtonToRebind = null;
                 xMenu.enOptionsLevel = GlobalData.MainMenu.OptionsLevel.KeyboardRebind;
@@ -402,6 +401,7 @@ namespace SoG
                 if (xMenu.iLanguageIndex == lxOverridableDialogues_List.Count)
                 {
                     xMenu.xTranslationMenu.enCurrentGroup = GlobalData.MainMenu.TranslationsMenu.CurrentGroup.OnSearchBar;
+                    xMenu.xTranslationMenu.iSelectedTranslation = -1;
                     xMenu.Transition(GlobalData.MainMenu.MenuLevel.BrowseTranslations);
                 }
                 else
@@ -414,18 +414,25 @@ namespace SoG
 
         /// <summary>
         /// Key config: up and down pick a button (the line after the list is back); action waits
-        /// for the next key pressed and binds it, unless it is Escape.
+        /// for the next key pressed (the confirm key still held is not one) and binds it to the
+        /// game's and the menu's input, unless it is Escape.
         /// </summary>
         void _Menu_Options_KeyboardRebind()
         {
             GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
             if (xMenu.xButtonToRebind != null)
             {
-                Keys[] aenKeys = Keyboard.GetState().GetPressedKeys();
-                if (aenKeys.Length == 0 || xInput_Menu.Action.bPressed)
+                Keys[] aenKeys = Array.FindAll(Keyboard.GetState().GetPressedKeys(), xInput_Menu.KeyPressed);
+                if (aenKeys.Length == 0)
                     return;
                 if (aenKeys[0] != Keys.Escape)
+                {
                     xMenu.xButtonToRebind.Key = aenKeys[0];
+                    _Options_GetButtonMenuSister(xMenu.xButtonToRebind).Key = aenKeys[0];
+                    // The new key, still held, must not also act as a press of the button it now
+                    // is (30 frames as the bagmen's menu locks; the lock ends once it is let go).
+                    _Input_AddDelayToButtons(xInput_Game, xInput_Menu, 30);
+                }
                 xMenu.xButtonToRebind = null;
                 xSoundSystem.PlayInterfaceCue("Menu_Changed");
                 return;

@@ -47,6 +47,10 @@ namespace SoG
             xDialogueSystem = new DialogueSystem();
             xInput_Game = new LocalInputHelper();
             xInput_Menu = new LocalInputHelper();
+            // The settings (and key bindings) are read once both input helpers exist; the legacy
+            // binary file is the fallback. The first splash frame applies their window size.
+            if (!xOptions.LoadText())
+                xOptions.LoadBinary();
 
             dixPlayers = new Dictionary<long, PlayerView>();
             dixEnemyList = new Dictionary<ushort, Enemy>();

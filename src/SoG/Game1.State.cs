@@ -181,7 +181,10 @@ namespace SoG
                     break;
                 case GlobalData.MainMenu.MenuLevel.BrowseTranslations:
                     if (!xTextInputMaster.lxActiveInputs.ContainsKey("TranslationMenuSearchBar"))
+                    {
                         xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"] = new TextInput(30);
+                        xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].Activate();
+                    }
                     _Menu_LanguageBrowser_Interface();
                     break;
             }

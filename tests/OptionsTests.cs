@@ -1,0 +1,183 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary> The main menu's options pages, by keys from the top menu. </summary>
+    [Collection("game")]
+    public class OptionsTests
+    {
+        private readonly GameHost host;
+
+        public OptionsTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        private GlobalData.MainMenu Menu => host.Game.xGlobalData.xMainMenuData;
+
+        private void PressDownUntil(Func<int> selection, int iWanted)
+        {
+            for (int i = 0; i < 10 && host.Run(g => selection()) != iWanted; i++)
+                host.Press(Keys.Down);
+            Assert.Equal(iWanted, host.Run(g => selection()));
+        }
+
+        private void WaitFor(GlobalData.MainMenu.MenuLevel enLevel)
+        {
+            Assert.True(host.FramesUntil(g => Menu.enMenuLevel == enLevel && Menu.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 100));
+            host.Frames(10);
+        }
+
+        /// <summary> Top menu -> Options -> page (0 video, 1 audio, 2 game), then the line iRow of it. </summary>
+        private void OpenOptions(int iPage, int iRow)
+        {
+            if (host.Run(g => Menu.enMenuLevel) == GlobalData.MainMenu.MenuLevel.PreMenu)
+                host.Press(Keys.Z);
+            WaitFor(GlobalData.MainMenu.MenuLevel.TopMenu);
+            PressDownUntil(() => Menu.iTopMenuSelection, 2);
+            host.Press(Keys.Z);
+            WaitFor(GlobalData.MainMenu.MenuLevel.OptionsTop);
+            PressDownUntil(() => Menu.iMultiplayerRootSelection, iPage);
+            host.Press(Keys.Z);
+            WaitFor(GlobalData.MainMenu.MenuLevel.Options);
+            PressDownUntil(() => Menu.iCharCreateTop, iRow);
+        }
+
+        /// <summary> Back out of the options pages to the top menu. </summary>
+        private void LeaveOptions()
+        {
+            for (int i = 0; i < 6 && host.Run(g => Menu.enMenuLevel != GlobalData.MainMenu.MenuLevel.TopMenu || Menu.enTargetMenuLevel != GlobalData.MainMenu.MenuLevel.Null); i++)
+            {
+                host.Press(host.Run(g => Menu.enMenuLevel) == GlobalData.MainMenu.MenuLevel.BrowseTranslations ? Keys.Escape : Keys.X);
+                host.Frames(20);
+            }
+            WaitFor(GlobalData.MainMenu.MenuLevel.TopMenu);
+        }
+
+        private Point WindowSize => host.Run(g => new Point(g.GraphicsDevice.PresentationParameters.BackBufferWidth, g.Window.ClientBounds.Width));
+
+        /// <summary> Video page, zoom line: left gives zoom 1, and leaving the page sets the window to 640 wide; right gives 2 again. </summary>
+        [Fact]
+        public void ZoomChangedInOptionsResizesTheWindow()
+        {
+            try
+            {
+                OpenOptions(0, 1);
+                host.Press(Keys.Left);
+                host.Press(Keys.X);
+                WaitFor(GlobalData.MainMenu.MenuLevel.OptionsTop);
+                Assert.Equal(new Point(640, 640), WindowSize);
+
+                PressDownUntil(() => Menu.iMultiplayerRootSelection, 0);
+                host.Press(Keys.Z);
+                WaitFor(GlobalData.MainMenu.MenuLevel.Options);
+                PressDownUntil(() => Menu.iCharCreateTop, 1);
+                host.Press(Keys.Right);
+                host.Press(Keys.X);
+                WaitFor(GlobalData.MainMenu.MenuLevel.OptionsTop);
+                Assert.Equal(new Point(1280, 1280), WindowSize);
+            }
+            finally
+            {
+                LeaveOptions();
+            }
+        }
+
+        /// <summary> Holds a key over some frames (each runs one or more game updates), as a player's press lasts, and lets it go. </summary>
+        private void Hold(Keys enKey)
+        {
+            host.Run(() => GameHost.lenKeysDown.Add(enKey));
+            host.Frames(3);
+            host.Run(() => GameHost.lenKeysDown.Remove(enKey));
+            host.Frames(2);
+        }
+
+        /// <summary>
+        /// Game page, key config, Up line: the z that picks it, held, binds nothing; w, held, is
+        /// bound to the game's and the menu's Up without also moving the cursor; w then moves the
+        /// menu up; Up is bound back the same way.
+        /// </summary>
+        [Fact]
+        public void KeyReboundInOptionsWaitsForANewKeyAndMovesTheMenu()
+        {
+            try
+            {
+                OpenOptions(2, 5);
+                host.Press(Keys.Z);
+                Assert.Equal(GlobalData.MainMenu.OptionsLevel.KeyboardRebind, host.Run(g => Menu.enOptionsLevel));
+                Assert.Equal(0, host.Run(g => Menu.iCreateNewChar));
+
+                Hold(Keys.Z);
+                Assert.Same(host.Run(g => g.xInput_Game.Up), host.Run(g => Menu.xButtonToRebind));
+                Assert.Equal(Keys.Up, host.Run(g => g.xInput_Game.Up.Key));
+
+                Hold(Keys.W);
+                Assert.Null(host.Run(g => Menu.xButtonToRebind));
+                Assert.Equal(Keys.W, host.Run(g => g.xInput_Game.Up.Key));
+                Assert.Equal(Keys.W, host.Run(g => g.xInput_Menu.Up.Key));
+                Assert.Equal(0, host.Run(g => Menu.iCreateNewChar));
+
+                host.Press(Keys.Down);
+                Assert.Equal(1, host.Run(g => Menu.iCreateNewChar));
+                host.Press(Keys.W);
+                Assert.Equal(0, host.Run(g => Menu.iCreateNewChar));
+
+                host.Press(Keys.Z);
+                Hold(Keys.Up);
+                Assert.Equal(Keys.Up, host.Run(g => g.xInput_Menu.Up.Key));
+                Assert.Equal(0, host.Run(g => Menu.iCreateNewChar));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    host.Game.xInput_Game.Up.Key = Keys.Up;
+                    host.Game.xInput_Menu.Up.Key = Keys.Up;
+                    Menu.xButtonToRebind = null;
+                });
+                LeaveOptions();
+            }
+        }
+
+        /// <summary>
+        /// Game page, language line (with no translations it is the browse entry): the browser opens
+        /// with its search field taking the typed text, Return searches (with no Steam the search
+        /// waits for an answer that never comes), Escape goes back to the field and out to the
+        /// options. (A browser that throws on its empty result list takes none of these.)
+        /// </summary>
+        [Fact]
+        public void TranslationBrowserOpensSearchesAndCloses()
+        {
+            System.Reflection.MethodInfo xTextInput = typeof(GameWindow).GetMethod("OnTextInput", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            try
+            {
+                OpenOptions(2, 7);
+                host.Press(Keys.Z);
+                WaitFor(GlobalData.MainMenu.MenuLevel.BrowseTranslations);
+                host.Frames(20);
+
+                host.Run(() =>
+                {
+                    foreach (char c in "fr\r")
+                        xTextInput.Invoke(host.Game.Window, new object[] { new TextInputEventArgs(c) });
+                });
+                host.Frames(2);
+                Assert.Equal("fr", host.Run(g => g.xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].sInput));
+                Assert.Equal(GlobalData.MainMenu.TranslationsMenu.CurrentGroup.Waiting, host.Run(g => Menu.xTranslationMenu.enCurrentGroup));
+
+                host.Press(Keys.Escape);
+                Assert.Equal(GlobalData.MainMenu.TranslationsMenu.CurrentGroup.OnSearchBar, host.Run(g => Menu.xTranslationMenu.enCurrentGroup));
+                host.Press(Keys.Escape);
+                WaitFor(GlobalData.MainMenu.MenuLevel.Options);
+            }
+            finally
+            {
+                LeaveOptions();
+            }
+        }
+    }
+}
