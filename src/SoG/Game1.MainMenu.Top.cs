@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
@@ -86,9 +87,12 @@ namespace SoG
             _Menu_Render_SelectMultiOrSingle(spriteBatch);
         }
 
+        /// <summary>Arcade mode has its own entry for the high score page, before back.</summary>
         public void _Menu_Render_ArcadeModeRender(SpriteBatch spriteBatch)
         {
-            _Menu_Render_SelectMultiOrSingle(spriteBatch);
+            RenderMaster.LocalizedTextures xTex = RenderMaster.xLocalizedTextures;
+            _Menu_RenderEntryColumn(spriteBatch, xGlobalData.xMainMenuData.fCurrentMenuAlpha, xGlobalData.xMainMenuData.iMultiOrSingleplayerSelection,
+                xTex.txMainMenu_SinglePlayer, xTex.txMainMenu_Multiplayer, xTex.txMainMenu_HighScore, xTex.txMainMenu_Back);
         }
 
         void _Menu_Render_SelectMultiOrSingle(SpriteBatch spriteBatch)
@@ -98,12 +102,16 @@ namespace SoG
                 xTex.txMainMenu_SinglePlayer, xTex.txMainMenu_Multiplayer, xTex.txMainMenu_Back);
         }
 
-        /// <summary>After picking a game mode: single player, multiplayer or back to the top menu.</summary>
+        /// <summary>
+        /// After picking a game mode: single player, multiplayer, (arcade mode only) the high
+        /// score page, or back to the top menu.
+        /// </summary>
         public void _Menu_SelectMultiOrSingle_Interface()
         {
             GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
-            xMenu.iMultiOrSingleplayerSelection = _Menu_MoveSelection(xMenu.iMultiOrSingleplayerSelection, 3);
-            if (xInput_Menu.MenuBack.bPressed || (xInput_Menu.Action.bPressed && xMenu.iMultiOrSingleplayerSelection == 2))
+            int iBack = xStateMaster.enGameMode == StateMaster.GameModes.RogueLike ? 3 : 2;
+            xMenu.iMultiOrSingleplayerSelection = _Menu_MoveSelection(xMenu.iMultiOrSingleplayerSelection, iBack + 1);
+            if (xInput_Menu.MenuBack.bPressed || (xInput_Menu.Action.bPressed && xMenu.iMultiOrSingleplayerSelection == iBack))
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                 xMenu.Transition(GlobalData.MainMenu.MenuLevel.TopMenu);
@@ -119,6 +127,18 @@ namespace SoG
                     xMenu.Transition(GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom);
                 else
                     xMenu.Transition(GlobalData.MainMenu.MenuLevel.CharacterSelect);
+            }
+            else if (xMenu.iMultiOrSingleplayerSelection == 2)
+            {
+                // The local board shows the top three entries, with their texts and portraits.
+                List<GlobalData.RogueLikePersistentData.HighScoreEntry> lxEntries = xGlobalData.xLocalRoguelikeData.lxHighScoreEntries;
+                for (int i = 0; i < 3 && i < lxEntries.Count; i++)
+                {
+                    if (lxEntries[i].iScore > 0 && lxEntries[i].xDisplay == null)
+                        lxEntries[i].CreateDisplay();
+                    lxEntries[i].StylizeTexts(i);
+                }
+                xMenu.Transition(GlobalData.MainMenu.MenuLevel.Highscore);
             }
             else
             {

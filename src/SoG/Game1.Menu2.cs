@@ -82,6 +82,7 @@ namespace SoG
             else
             {
                 xGameSessionData.xRogueLikeSession.bRandomizeCharacter = true;
+                _Menu_CharacterCreation_Randomize(xMenu.xCreationDisplay);
                 _Menu_OpenEnterName(xGlobalData.xLocalRoguelikeData.sSavedName);
             }
         }
@@ -91,6 +92,25 @@ namespace SoG
         {
             ItemCodex.ItemTypes enHair = (ItemCodex.ItemTypes)((bIsMale ? (int)ItemCodex.ItemTypes._Hairdo_Gay : (int)ItemCodex.ItemTypes._Hairdo_Sephina) + iCell);
             return Enum.IsDefined(typeof(ItemCodex.ItemTypes), enHair) ? enHair : ItemCodex.ItemTypes.Null;
+        }
+
+        /// <summary>A random look: gender, a hairstyle of that gender, hair, skin and clothing colours.</summary>
+        void _Menu_CharacterCreation_Randomize(GlobalData.MainMenu.CharacterDisplay xDisplay)
+        {
+            Random xRandom = CAS.RandomInVisual;
+            int iColors = Enum.GetValues(typeof(PlayerPalette.PonchoColors)).Length;
+            xDisplay.bIsMale = xRandom.Next(2) == 0;
+            ItemCodex.ItemTypes enHair;
+            do
+                enHair = _Menu_CharacterCreation_HairOfCell(xRandom.Next(24), xDisplay.bIsMale);
+            while (enHair == ItemCodex.ItemTypes.Null);
+            xDisplay.ChangeHair(enHair);
+            xDisplay.xClothingSet.enHairColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
+            xDisplay.xClothingSet.enSkinColor = (PlayerPalette.SkinColors)xRandom.Next(6);
+            xDisplay.xClothingSet.enPonchoColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
+            xDisplay.xClothingSet.enShirtColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
+            xDisplay.xClothingSet.enPantColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
+            xDisplay.RefreshShaderValues();
         }
 
         /// <summary>
@@ -118,23 +138,10 @@ namespace SoG
                 if (!xInput_Menu.Action.bPressed)
                     return;
                 xSoundSystem.PlayInterfaceCue("Menu_Changed");
-                Random xRandom = CAS.RandomInVisual;
-                int iColors = Enum.GetValues(typeof(PlayerPalette.PonchoColors)).Length;
                 switch (xMenu.iCharCreateTop)
                 {
                     case 0:
-                        xDisplay.bIsMale = xRandom.Next(2) == 0;
-                        ItemCodex.ItemTypes enHair;
-                        do
-                            enHair = _Menu_CharacterCreation_HairOfCell(xRandom.Next(24), xDisplay.bIsMale);
-                        while (enHair == ItemCodex.ItemTypes.Null);
-                        xDisplay.ChangeHair(enHair);
-                        xDisplay.xClothingSet.enHairColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
-                        xDisplay.xClothingSet.enSkinColor = (PlayerPalette.SkinColors)xRandom.Next(6);
-                        xDisplay.xClothingSet.enPonchoColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
-                        xDisplay.xClothingSet.enShirtColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
-                        xDisplay.xClothingSet.enPantColor = (PlayerPalette.PonchoColors)xRandom.Next(iColors);
-                        xDisplay.RefreshShaderValues();
+                        _Menu_CharacterCreation_Randomize(xDisplay);
                         break;
                     case 1:
                         xDisplay.ChangeGender();
