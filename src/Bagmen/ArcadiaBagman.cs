@@ -1497,6 +1497,12 @@ namespace Bagmen
                     {
                         Program.game._Player_RogueLikeReset(plvsPlayers[i]);
                     }
+                    if (bReturnFromRun)
+                    {
+                        // The run's game-over gold goes into the saved gold the player gets back.
+                        CAS.LocalRogueLikeData.iSavedGold += CAS.RogueLikeSession.iTotalGoldRewardFromRun;
+                        CAS.RogueLikeSession.iTotalGoldRewardFromRun = 0;
+                    }
                     CAS.LocalPlayer.xInventory.SetMoney(CAS.LocalRogueLikeData.iSavedGold);
 
                     if (bReturnFromRun)

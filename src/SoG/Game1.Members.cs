@@ -32,6 +32,12 @@ namespace SoG
         /// </summary>
         public bool _Trigger_HandleTriggerEvent(FlagCodex.FlagID enFlag, byte bySubTrigger = 0)
         {
+            // Arcadia's gate: the town's bagman starts the run (it is not kept as a flag).
+            if (enFlag == FlagCodex.FlagID._Roguelike_StartRunFromArcadia)
+            {
+                _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().InitiateRun();
+                return true;
+            }
             xGameSessionData.henActiveFlags.Add(enFlag);
             if (CAS.GameMode == StateMaster.GameModes.RogueLike)
             {

@@ -122,6 +122,9 @@ namespace SoG
                 xControl.lxRewardsOnGameOver.Clear();
                 xControl.xRoguelike_NextReward = ItemCodex.GetItemDescription(xGlobalData.xLocalRoguelikeData.GetNextTotalScoreReward().enReward);
                 xControl.bBeatHighScoreThisRun = xGameSessionData.xRogueLikeSession.iScore > xGlobalData.xLocalRoguelikeData.GetHighScore();
+                // A run that ends here goes into the local high scores before the screen drains its score.
+                if (xGameSessionData.xRogueLikeSession.bInRun)
+                    xGlobalData.xLocalRoguelikeData.AddHighScore(new GlobalData.RogueLikePersistentData.HighScoreEntry(xLocalPlayer.sNetworkNickname, xGameSessionData.xRogueLikeSession.iScore, xGameSessionData.xRogueLikeSession.iCurrentFloor));
                 xLocalPlayer.xGUIStuff.iDisplayGameOverGold = 0;
             }
 

@@ -13,6 +13,17 @@ namespace SoG
             if (enLevel == Level.ZoneEnum.RogueLike_NewArcadia)
             {
                 Bagmen.ArcadiaBagman xArcadiaBagman = _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>() ?? (Bagmen.ArcadiaBagman)_EntityMaster_AddBagman(new Bagmen.ArcadiaBagman(), 1);
+                // Arcadia loaded while a run is on (the respawn after a death, a skipped quest) is
+                // the return from that run, which the bagman ends on its first update.
+                xArcadiaBagman.bReturnFromRun = xGameSessionData.xRogueLikeSession.bInRun;
+
+                // The gate out of town: once every player stands in it, its flag starts the run
+                // (_Trigger_HandleTriggerEvent). No file here pins its place; it is put at the
+                // south end of the road down from the square, 330 pixels below the arrival point.
+                GroundFlagTrigger xRunGate = new GroundFlagTrigger(FlagCodex.FlagID._Roguelike_StartRunFromArcadia, new BoxCollider(new Rectangle(931, 556, 60, 12)));
+                xRunGate.bCheckVsPlayers = true;
+                xRunGate.bGatherFriends = true;
+                xLevelMaster.lxSceneTriggers.Add(xRunGate);
 
                 Bagmen.SeasonChangeBagman xSeasonChangeBagman = new Bagmen.SeasonChangeBagman();
                 _EntityMaster_AddBagman(xSeasonChangeBagman, 50);
