@@ -189,8 +189,8 @@ namespace Bagmen
             }
             for (int i = 0; i < list.Count; i++)
             {
-                // Bit i+1 of the mask selects cue i, assuming CreateIntMask sets that bit
-                // position; with two cues the masks 1..3 map to C alone, D alone, or both.
+                // Bit i of the mask selects cue i (CreateIntMask's layers are 1-based); with two
+                // cues the masks 1..3 map to C alone, D alone, or both.
                 if (SoG.Utility.BitLayerOverlap(SoG.Utility.CreateIntMask(new int[] { i + 1 }), iMask))
                 {
                     SoG.CAS.SoundSystem.PlayCue(list[i], v2);

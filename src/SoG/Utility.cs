@@ -330,7 +330,7 @@ namespace SoG
         {
             int iMask = 0;
             foreach (int i in aiBits)
-                iMask |= 1 << i;
+                iMask |= 1 << (i - 1);
             return iMask;
         }
 
