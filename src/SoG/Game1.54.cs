@@ -494,7 +494,14 @@ namespace SoG
             {
                 _UnloadLevel();
                 foreach (PlayerView who in dixPlayers.Values)
+                {
                     who.xEntity.xInput.Reset();
+                    // The unload emptied the collision master; the players stay, so their
+                    // movement and hit colliders join the next level again.
+                    who.xEntity.xCollisionComponent.RegisterMovementColliders();
+                    foreach (Collider xHitbox in who.xEntity.xCollisionComponent.lxHitboxColliders)
+                        xCollisionMaster.RegisterHitboxCollider(xHitbox, Collider.ColliderLayers.Players);
+                }
             }
             // The name "LevelLoad" must match the name polled by IsThreadFinished in
             // _Level_UpdateZoning state 3.

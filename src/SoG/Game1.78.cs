@@ -680,7 +680,8 @@ namespace SoG
             }
             p_xView.xEntity.xFullFocusGroundEffect = null;
             p_xView.xEntity.lxSpawnedSmashBalls.Clear();
-            // Revert Movement collider
+            // Revert Movement collider (the old colliders leave the collision master first)
+            p_xView.xEntity.xCollisionComponent.UnregisterAll();
             p_xView.xEntity.xCollisionComponent.xMovementCollider = new SphereCollider(4.0f, Vector2.Zero, p_xView.xEntity.xTransform, 10.0f, p_xView.xEntity);
             p_xView.xEntity.xCollisionComponent.xMovementCollider.bIsLarge = false;
             // Revert combat collider
