@@ -94,5 +94,23 @@ namespace SoG
             if (xAnimatedRenderComponent != null)
                 xAnimatedRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
         }
+
+        /// <summary>
+        /// A movement collider touches this item's ghost collider. A player takes a landed item
+        /// that no pickup block holds back: the host or an offline game hands out shared loot,
+        /// while local loot is taken by the local player only. The item is then gone.
+        /// </summary>
+        public override void OnMovementCollision(CollisionData xCollisionData)
+        {
+            PlayerEntity xPlayer = xCollisionData.xOtherEntity as PlayerEntity;
+            if (xPlayer == null || !bTakeAble || iDenyPickup > 0 || lxCantPickUp.Contains(xPlayer.Owner))
+                return;
+            Game1 xGame = Program.game;
+            if (EntityMaster.UseLocalLoot ? xPlayer.Owner != xGame.xLocalPlayer : CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
+                return;
+            bTakeAble = false;
+            xGame._Item_PickUp(enType, xPlayer.Owner);
+            xGame._EntityMaster_DestroyLoot(iID);
+        }
     }
 }

@@ -4,7 +4,7 @@ namespace SoG
 {
     public partial class ItemCodex
     {
-        /// <summary> The categories of the gear kinds, by the kind an item type's name starts with (_Hat_, _Shield_ ...). </summary>
+        /// <summary> The categories of the gear and coin kinds, by the kind an item type's name starts with (_Hat_, _Shield_, _Coin_ ...). </summary>
         private static readonly Dictionary<string, ItemCategories[]> dsaenGearCategories = new Dictionary<string, ItemCategories[]>
         {
             { "Hat", new[] { ItemCategories.Hat } },
@@ -16,11 +16,13 @@ namespace SoG
             { "Armor", new[] { ItemCategories.Armor } },
             { "Shoes", new[] { ItemCategories.Shoes } },
             { "Accessory", new[] { ItemCategories.Accessory } },
+            { "Coin", new[] { ItemCategories.Coin } },
         };
 
         /// <summary>
         /// The catalogue entry of an item type, built once and then served from the cache; gear
-        /// with no category of its own gets the one its kind names.
+        /// with no category of its own gets the one its kind names, and a coin (_Coin_SmallSilver ...)
+        /// the value that the spell variables give its kind (Misc_CoinValue_SmallSilver ...).
         /// </summary>
         public static ItemDescription GetItemDescription(ItemTypes enType)
         {
@@ -30,6 +32,9 @@ namespace SoG
                 string[] asParts = enType.ToString().Split('_');
                 if (asParts.Length > 2 && dsaenGearCategories.ContainsKey(asParts[1]))
                     xDesc.lenCategory.UnionWith(dsaenGearCategories[asParts[1]]);
+                SpellVariable.Handle enCoinValue;
+                if (asParts.Length > 2 && asParts[1] == "Coin" && System.Enum.TryParse("Misc_CoinValue_" + asParts[2], out enCoinValue))
+                    xDesc.iValue = SpellVariable.GetInt(enCoinValue);
             }
             return xDesc;
         }
