@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace SoG
@@ -462,6 +463,22 @@ namespace SoG
             return enType >= enFirst && enType < enFirst + iWidth;
         }
 
+        /// <summary>
+        /// A plain breakable (jar, crate, bush, barrel...): it blocks movement, attacks on the
+        /// DynamicEnvironment layer hit it, and the first hit breaks it (CrateArchetype.Destroy:
+        /// loot, removal). No file pins its sizes or loot; plain picks: a sphere of radius 8
+        /// blocks, one of radius 10 takes hits, and it always drops one small silver coin.
+        /// </summary>
+        private static CrateArchetype NewBreakable()
+        {
+            CrateArchetype xCrate = new CrateArchetype(1);
+            xCrate.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xCrate.xTransform, 20f, xCrate);
+            xCrate.xCollisionComponent.AddHitboxCollider(new SphereCollider(10f, Vector2.Zero, xCrate.xTransform, 10f, xCrate), Collider.ColliderLayers.DynamicEnvironment);
+            xCrate.bDestroyOnHit = true;
+            xCrate.lxLootTable.Add(new DropChance(100000, ItemCodex.ItemTypes._Coin_SmallSilver, 1));
+            return xCrate;
+        }
+
         /// <summary>Creates the DynamicEnvironment subclass that stands for enType.</summary>
         public static DynamicEnvironment GetObjectInstance(ObjectTypes enType, Level.WorldRegion enRegion)
         {
@@ -481,7 +498,7 @@ namespace SoG
                 case ObjectTypes.PumpkinC: case ObjectTypes.PumpkinD: case ObjectTypes.PumpkinE: case ObjectTypes.TaiMingShakeDummy:
                 case ObjectTypes.Tomato: case ObjectTypes.Watermelon: case ObjectTypes.Zhamla_EarthThorn:
                 case ObjectTypes._Farm_ComposterWithSolution: case ObjectTypes._Farm_FarmaFieldGrass: case ObjectTypes._Farm_PilableStrawBundle:
-                    xDE = new CrateArchetype(1);
+                    xDE = NewBreakable();
                     break;
                 case ObjectTypes.CrateIcy: case ObjectTypes.BarrelOpenChest: case ObjectTypes.BarrelOpenChestLinear: case ObjectTypes.BoulderPushable:
                 case ObjectTypes.Spikeball:
@@ -884,7 +901,7 @@ namespace SoG
                     break;
                 default:
                     if (InGroup(enType, ObjectTypes.Bush, 5) || InGroup(enType, ObjectTypes.Jar, 6) || InGroup(enType, ObjectTypes.Crate_Single, 13) || InGroup(enType, ObjectTypes.Barrel, 11))
-                        xDE = new CrateArchetype(1);
+                        xDE = NewBreakable();
                     else if (InGroup(enType, ObjectTypes.BlindingMushroom01, 5))
                         xDE = new BlindingMushroom();
                     else if (InGroup(enType, ObjectTypes._Puzzle_World_Dragon, 4))
