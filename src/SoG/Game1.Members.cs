@@ -296,7 +296,10 @@ namespace SoG
             if ((enSlot == Equipment.EquipSlot.Weapon || enSlot == Equipment.EquipSlot.WeaponStyle) && xEq.DisplayWeapon != null)
             {
                 xWeaponAssetLibrary.LoadAssets(xEq.DisplayWeapon.enItemType);
-                xWeaponAssetLibrary.SetPRCWeapon(xView.xEntity.xRenderComponent, xEq.DisplayWeapon.enItemType);
+                // A character read from its file has no view yet; its weapon is drawn once the
+                // view is built.
+                if (xView.xEntity.xRenderComponent != null)
+                    xWeaponAssetLibrary.SetPRCWeapon(xView.xEntity.xRenderComponent, xEq.DisplayWeapon.enItemType);
             }
 
             if (bSend && xView == xLocalPlayer)
