@@ -245,9 +245,13 @@ namespace SoG
                 // The finished .temp file overwrites the real .wld only after the writer is
                 // closed. If writing fails partway, the previous .wld is left untouched.
                 File.Copy(tempPath, sAppData + "Worlds/" + iFileSlot + ".wld", true);
-                // Slot 100 never gets a backup copy.
+                // Slot 100 never gets a backup copy. The character file goes beside the world
+                // under the same name, as the backup restore pairs them (latest.cha, latest.wld).
                 if (sBackupPath != "" && iFileSlot != 100)
+                {
                     File.Copy(sAppData + "Worlds/" + iFileSlot + ".wld.temp", sBackupPath + "latest.wld", true);
+                    File.Copy(sAppData + "Characters/" + iFileSlot + ".cha", sBackupPath + "latest.cha", true);
+                }
 
                 // Any exception from the copies or the delete is swallowed. The .temp file can
                 // then remain, and the caller gets no signal that the save failed.
