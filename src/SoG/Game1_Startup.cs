@@ -108,6 +108,13 @@ namespace SoG
                     BowInfo.Init();
                     PlayerPalette.Init(Content);
                     DialogueCharacterLoading.Init();
+
+                    // The English dialogue and text libraries, read from the content folder under
+                    // the names a translation folder gives them (no file pins their place); with no
+                    // dialogue file there, every dialogue is a blank placeholder.
+                    string sDialogues = Content.RootDirectory + "/Dialogues";
+                    xDialogueGod_Default = System.IO.File.Exists(sDialogues) ? DialogueGod.ReadFile(sDialogues) : Placeholders.BlankDialogues.Create();
+                    xMiscTextGod_Default = MiscTextGod.ReadFile(Content.RootDirectory + "/MiscTexts");
                 }
                 catch (Exception _Ex)
                 {
