@@ -32,6 +32,13 @@ namespace SoG
         /// </summary>
         public bool _Trigger_HandleTriggerEvent(FlagCodex.FlagID enFlag, byte bySubTrigger = 0)
         {
+            // An Arcadia build sign offers its building: the popup builds it once accepted and paid.
+            if (enFlag >= FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse && enFlag <= FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt)
+            {
+                _Input_StopAllMovement();
+                _EntityMaster_AddWatcher(new Watchers.BuildInArcadiaPopupWatcher(enFlag));
+                return true;
+            }
             xGameSessionData.henActiveFlags.Add(enFlag);
             if (CAS.GameMode == StateMaster.GameModes.RogueLike)
             {
@@ -1024,8 +1031,8 @@ namespace SoG
 
         /// <summary>
         /// The action button used on what the player stands at: an interactable (not a plate)
-        /// whose interaction area the player touches, else an interactable NPC's. Clients ask
-        /// the host. True when something took the press.
+        /// whose interaction area the player touches, else an interactable NPC's (not while the
+        /// NPC interaction cooldown runs). Clients ask the host. True when something took the press.
         /// </summary>
         public bool _Interaction_CheckActionOverrides(PlayerView xView)
         {
@@ -1045,28 +1052,12 @@ namespace SoG
                 {
                     continue;
                 }
-                if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
-                {
-                    OutMessage xOut = _Network_CreateMessage();
-                    xOut.Write(NetworkMessage.MessageTypes.DynamicInteractedWith);
-                    xOut.Write(xInteractable.iID);
-                    _Network_SendMessage(xOut, SequenceChannel.DynamicAdvanced_13, NetDeliveryMethod.ReliableOrdered);
-                    return true;
-                }
-                xInteractable.InteractedWith(xView);
-                if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
-                {
-                    OutMessage xOut = _Network_CreateMessage();
-                    xOut.Write((byte)43);
-                    xOut.Write(xInteractable.iID);
-                    xOut.Write(xView.iConnectionIdentifier);
-                    _Network_SendMessage(xOut, SequenceChannel.DynamicAdvanced_13, NetDeliveryMethod.ReliableOrdered);
-                }
+                _Interaction_InteractWith(xView, xInteractable);
                 return true;
             }
             foreach (NPC xNPC in new List<NPC>(dixNPCList.Values))
             {
-                if (!xNPC.bIsInteractable || xNPC.colInteractCollider == null || !xCollisionMaster.TryCollision(xNPC.colInteractCollider, colPlayer))
+                if (NPC.GlobalNPCInteractionCooldown > 0 || !xNPC.bIsInteractable || xNPC.colInteractCollider == null || !xCollisionMaster.TryCollision(xNPC.colInteractCollider, colPlayer))
                 {
                     continue;
                 }
@@ -1084,6 +1075,68 @@ namespace SoG
                 return true;
             }
             return false;
+        }
+
+        /// <summary>
+        /// The player uses the interactable: a client asks the host, which uses it and tells its
+        /// clients (43).
+        /// </summary>
+        public void _Interaction_InteractWith(PlayerView xView, InteractableDynamic xInteractable)
+        {
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+            {
+                OutMessage xOut = _Network_CreateMessage();
+                xOut.Write(NetworkMessage.MessageTypes.DynamicInteractedWith);
+                xOut.Write(xInteractable.iID);
+                _Network_SendMessage(xOut, SequenceChannel.DynamicAdvanced_13, NetDeliveryMethod.ReliableOrdered);
+                return;
+            }
+            xInteractable.InteractedWith(xView);
+            if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            {
+                OutMessage xOut = _Network_CreateMessage();
+                xOut.Write((byte)43);
+                xOut.Write(xInteractable.iID);
+                xOut.Write(xView.iConnectionIdentifier);
+                _Network_SendMessage(xOut, SequenceChannel.DynamicAdvanced_13, NetDeliveryMethod.ReliableOrdered);
+            }
+        }
+
+        /// <summary>
+        /// The plates the local player has set off and not yet stepped off.
+        /// </summary>
+        private List<InteractableDynamic> lxPlatesStoodOn = new List<InteractableDynamic>();
+
+        /// <summary>
+        /// A plate works by standing on it: a living player who steps into a plate's area (facing
+        /// it, where the plate enforces a direction) uses it once, and again only after stepping off.
+        /// </summary>
+        public void _Interaction_CheckPlates(PlayerView xView)
+        {
+            if (xView.xViewStats.bIsDead)
+            {
+                return;
+            }
+            Collider colPlayer = xView.xEntity.xCollisionComponent.xMovementCollider;
+            List<InteractableDynamic> lxStillOn = new List<InteractableDynamic>();
+            foreach (DynamicEnvironment xDyn in new List<DynamicEnvironment>(xEntityMaster.dixDynamicEnvironment.Values))
+            {
+                InteractableDynamic xPlate = xDyn as InteractableDynamic;
+                if (xPlate == null || !xPlate.bIsPlate || xPlate.colInteractCollider == null || !xCollisionMaster.TryCollision(xPlate.colInteractCollider, colPlayer))
+                {
+                    continue;
+                }
+                if (!lxPlatesStoodOn.Contains(xPlate))
+                {
+                    if (xPlate.bEnforceDirection && Utility.ConvertV2DirectionToClosestAnimationDirection(xPlate.xTransform.v2Pos - xView.xEntity.xTransform.v2Pos) != xView.xEntity.byAnimationDirection)
+                    {
+                        continue;
+                    }
+                    _Interaction_InteractWith(xView, xPlate);
+                }
+                lxStillOn.Add(xPlate);
+            }
+            lxPlatesStoodOn = lxStillOn;
         }
 
         /// <summary>
@@ -1118,7 +1171,10 @@ namespace SoG
 
         /// <summary>
         /// The player talks to the NPC: it turns to the player (its standing animation for that
-        /// direction) if it should, and its behaviour answers.
+        /// direction) if it should, its behaviour answers, and the local player's talk opens the
+        /// NPC's dialogue: a run's bet man (the bishop a room places as NPC 50000) proposes the
+        /// floor's bet; no file names what the others say, so their dialogue is the one named by
+        /// their type.
         /// </summary>
         public void _NPC_Interact(PlayerView xView, NPC xNPC)
         {
@@ -1128,6 +1184,18 @@ namespace SoG
                 xNPC.xRenderComponent.SwitchAnimation((ushort)(xNPC.iIdleStandAnimationQuadStart + byDirection), Animation.CancelOptions.IgnoreIfPlaying);
             }
             xNPC.xBehaviour.OnNPCInteraction(xView);
+            if (xView != xLocalPlayer)
+            {
+                return;
+            }
+            if (CAS.GameMode == StateMaster.GameModes.RogueLike && xNPC.iID == 50000)
+            {
+                _NPCInteraction_EnterBetmanDialogue();
+            }
+            else
+            {
+                _Dialogue_EnterWorldDialogue(xNPC.enType.ToString(), false, "");
+            }
         }
 
         #endregion

@@ -11,10 +11,14 @@ namespace SoG
         /// The basic attack: a one-handed or two-handed weapon swings in the facing direction
         /// (animations 100-103, a second one-handed swing 104-107 follows the first, 200-203 for
         /// two-handed) with the matching attack phase. A press while the player can't attack is
-        /// buffered for a few frames.
+        /// buffered for a few frames. When Attack shares its key with Action, a fresh press is
+        /// first offered to what the player stands at (an NPC, an interactable), as the spell and
+        /// shield keys do, and does not swing if taken.
         /// </summary>
         public void _Input_AttackButtonPressed(PlayerView xPlayer, bool bBuffered)
         {
+            if (!bBuffered && xPlayer == xLocalPlayer && xInput_Game.Action.bPressed && xInput_Game.CheckConflict(xInput_Game.Attack, xInput_Game.Action) && _Interaction_CheckActionOverrides(xPlayer))
+                return;
             PlayerEntity xEntity = xPlayer.xEntity;
             WeaponInfo xWeapon = xPlayer.xEquipment.xWeapon;
             if (xWeapon == null)

@@ -745,7 +745,10 @@ namespace SoG
 
                                 _EntityMaster_CheckForDestruction();
                                 if (xCutsceneMaster.bInCutscene == false)
+                                {
                                     _Trigger_UpdateTriggers();
+                                    _Interaction_CheckPlates(xLocalPlayer);
+                                }
 
                                 if (xLocalPlayer.xEntity.bInTwilightMode == true)
                                     UpdateTwilightMode();

@@ -30,7 +30,10 @@ namespace SoG
 
         /// <summary>
         /// Builds an NPC of the given type with its default animation set (loaded through the
-        /// region content), a movement collider and a standing behaviour.
+        /// region content), a movement collider, the area a player talks to it from (a box for the
+        /// guests and signs, whose width the level code sets, a sphere for the others, whose radius
+        /// it sets; none for pets) and its behaviour (a standing one for types with none of their
+        /// own).
         /// </summary>
         public static NPC GetNPCInstance(NPCTypes enType, Level.WorldRegion enRegion)
         {
@@ -42,13 +45,38 @@ namespace SoG
             if (xNPC.xRenderComponent.dixAnimations.ContainsKey(0))
                 xNPC.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             xNPC.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xNPC.xTransform, 10f, xNPC);
+            // No file pins the default sizes: the box is the one the port town gives its milk and
+            // dairy NPCs, the sphere reaches a player who stands against the movement collider.
+            // Pets and summons, which keep to their owner, are not talked to.
+            if (enType >= NPCTypes.GuestOrSign01)
+                xNPC.colInteractCollider = new BoxCollider(30, 25, 0f, Vector2.Zero, xNPC.xTransform, 0f, xNPC);
+            else if (enType < NPCTypes.Pet_Arcadia_FluffyFeathers || enType > NPCTypes.CombatPet_SlimeStaff_Red)
+                xNPC.colInteractCollider = new SphereCollider(20f, Vector2.Zero, xNPC.xTransform, 0f, xNPC);
             xNPC.bIsInteractable = true;
             xNPC.bLookAtPlayerAtInteraction = true;
-            xNPC.xBehaviour = GetPetBehaviour(xNPC);
+            xNPC.xBehaviour = GetPetBehaviour(xNPC) ?? GetNPCBehaviour(xNPC);
             if (xNPC.xBehaviour == null)
                 xNPC.xBehaviour = new Behaviours.StaticBehaviour();
             xNPC.xBehaviour.xOwner = xNPC;
             return xNPC;
+        }
+
+        /// <summary>
+        /// The behaviour written for the NPC type, or null for types with none. Behaviours that
+        /// need more than their owner (a follow target, a route, a crate) are given by the level
+        /// or bagman that places the NPC.
+        /// </summary>
+        private static Behaviours.EnemyBehaviour GetNPCBehaviour(NPC xNPC)
+        {
+            switch (xNPC.enType)
+            {
+                case NPCTypes.Slimy: return new Behaviours.NPC_Slimy(xNPC);
+                case NPCTypes.StarterTownOldMan01: return new Behaviours.NPC_Startington_Gramps(xNPC);
+                case NPCTypes.Evergrind_Ichi: return new Behaviours.NPC_Evergrind_Ichi(xNPC);
+                case NPCTypes.Evergrind_San: return new Behaviours.NPC_Evergrind_San(xNPC);
+                case NPCTypes.RogueLike_FriendlyBloomo: return new Behaviours.NPC_ArcadeMode_Bloomie(xNPC);
+            }
+            return null;
         }
 
         /// <summary>The pet behaviour of a pet type, or null for other NPCs.</summary>
