@@ -65,15 +65,18 @@ namespace Game.Tests
             return b;
         }
 
-        /// <summary> The open dialogue is a named one of one blank line (not the shared empty dialogue); z ends it and frees the player. </summary>
+        /// <summary> The open dialogue is a named one of one blank line (not the shared empty dialogue), the player does not walk while it is open, and z ends it. </summary>
         private void BlankNamedDialogueEndsOnZ()
         {
             Assert.True(host.Run(g => g.xDialogueSystem.bInDialogue && g.xDialogueSystem.xCurrentDialogue != DialogueSystem.xEmptyDialogue));
             Assert.True(host.Run(g => g.xDialogueSystem.xCurrentDialogue.lxDialogueLines.Count == 1 && g.xDialogueSystem.xCurrentLine.sUnparsedFullLine == ""));
+            Vector2 v2Pos = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos);
+            host.Run(() => GameHost.lenKeysDown.Add(Keys.Down));
             host.Frames(20);
+            host.Run(() => GameHost.lenKeysDown.Remove(Keys.Down));
+            Assert.Equal(v2Pos, host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos));
             host.Press(Keys.Z);
             Assert.True(host.FramesUntil(g => !g.xDialogueSystem.bInDialogue, 60));
-            Assert.False(host.Run(g => g.xLocalPlayer.xEntity.bInLockedState));
         }
 
         [Fact]
@@ -91,7 +94,6 @@ namespace Game.Tests
                 host.Frames(2);
                 host.Press(Keys.Z);
                 Assert.False(host.Run(g => Utility.IsWithinRange(g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 100, 107)));
-                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.bInLockedState));
                 BlankNamedDialogueEndsOnZ();
             }
             finally

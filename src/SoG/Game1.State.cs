@@ -46,8 +46,8 @@ namespace SoG
         /// <summary>
         /// Reads this frame's input and hands it to whatever holds it: something that has taken
         /// the input (xStolenInput), an open generic menu, an open shop, an open dialogue (which
-        /// reads the menu input itself; outside cutscenes it holds the players locked until it
-        /// ends), the in-game menu (Escape opens it), or else the local player's controls.
+        /// reads the menu input itself), the in-game menu (Escape opens it), or else the local
+        /// player's controls.
         /// </summary>
         public void _IngameInput_Handling()
         {
@@ -69,11 +69,7 @@ namespace SoG
                 return;
             }
             if (xDialogueSystem.bInDialogue)
-            {
-                if (!xCutsceneMaster.bInCutscene && !xLocalPlayer.xViewStats.bIsDead && !xLocalPlayer.xEntity.bLockedDueToDialogue)
-                    _Dialogue_LockPlayers();
                 return;
-            }
             if (xInGameMenu.bInGameMenu)
             {
                 _InGameMenu_Interface();
