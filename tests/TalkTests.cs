@@ -46,7 +46,8 @@ namespace Game.Tests
             }, g => g._Menu_EnterName_Interface());
             bool bIn = host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000);
             host.Frames(30);
-            return bIn;
+            // Past any arrival cutscene and the pause after it in which NPCs are not talked to.
+            return bIn && host.FramesUntil(g => !g.xCutsceneMaster.bInCutscene && NPC.GlobalNPCInteractionCooldown == 0, 3000);
         }
 
         private void QuitToMenu()
