@@ -45,7 +45,9 @@ namespace SoG
 
         /// <summary>
         /// Reads this frame's input and hands it to whatever holds it: something that has taken
-        /// the input (xStolenInput), an open generic menu, an open shop, the in-game menu (Escape opens it), or else the local player's controls.
+        /// the input (xStolenInput), an open generic menu, an open shop, an open dialogue (which
+        /// reads the menu input itself), the in-game menu (Escape opens it), or else the local
+        /// player's controls.
         /// </summary>
         public void _IngameInput_Handling()
         {
@@ -66,6 +68,8 @@ namespace SoG
                 xShopMenu.Interface(xInput_Menu);
                 return;
             }
+            if (xDialogueSystem.bInDialogue)
+                return;
             if (xInGameMenu.bInGameMenu)
             {
                 _InGameMenu_Interface();
