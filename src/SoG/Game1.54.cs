@@ -240,6 +240,7 @@ namespace SoG
                     OutMessage xZoningProgress = _Network_CreateMessage();
                     xZoningProgress.Write(byNextStep);
                     _Network_SendMessage(xZoningProgress);
+                    xLocalPlayer.bInitializedToServer = true;
                     _Level_FinalizeZoning();
                 }
             }

@@ -7,9 +7,8 @@ namespace SoG
 	public partial class Game1 : Game
 	{
 		/// <summary>
-		/// Draws the multiplayer root box. At the Root level it shows Host, Join and Back. At the
-		/// HostEnterPass level it shows the password field with Start and Back. Any other level
-		/// draws only the empty content box.
+		/// Draws the multiplayer root box. At the Root level (the input's Top) it shows Host, Join
+		/// and Back. At the HostEnterPass level it shows the password field with Start and Back.
 		/// </summary>
 		public void _Menu_MultiplayerRoot_Render(SpriteBatch spriteBatch)
 		{

@@ -336,6 +336,11 @@ namespace SoG
             if (iZone == -2)
             {
                 xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.Lobby);
+                // A client's lobby has only the chat line (4) and Leave (3), which Left/Right
+                // switch without touching the chat's text input; the host's start message
+                // (type 58, sub-type 3) is what turns that input off again.
+                xGlobalData.xMainMenuData.iMultiplayerLobbySelection = 4;
+                xTextInputMaster.lxActiveInputs["LobbyChat"].Activate();
             }
             else
             {

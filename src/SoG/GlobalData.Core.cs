@@ -95,7 +95,8 @@ namespace SoG
             public enum MultiplayerLevel
             {
                 Root,
-                Top,
+                // The page's input calls its first level Top, its drawing calls it Root.
+                Top = Root,
                 HostEnterPass,
             }
 
@@ -110,7 +111,8 @@ namespace SoG
             public enum ClientJoinLevel
             {
                 EnterIP,
-                ClientEnterIP,
+                // The join page's input calls the address step ClientEnterIP, its drawing EnterIP.
+                ClientEnterIP = EnterIP,
                 ClientEnterPass,
             }
 

@@ -23,6 +23,7 @@ namespace SoG
             public const byte PlayerCutsceneAnimationChange = 49;
             public const byte InCutscene = 53;
             public const byte GameOverControl = 57;
+            public const byte LobbyChatMessage = 58;
             public const byte PlayerEquippedSpell = 59;
             public const byte TransitionState = 61;
             public const byte LockingState = 76;
@@ -55,7 +56,6 @@ namespace SoG
             public const byte ClientEnemyRequest = 140;
             public const byte HealMeMessage = 141;
             public const byte TalkRequest = 142;
-            public const byte LobbyChatMessage = 143;
             public const byte BossSpawnRequest = 144;
             public const byte SpellInstanceClientRequest = 145;
             public const byte PlayerRequestTimeShiftResult = 146;
