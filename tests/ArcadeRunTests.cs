@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Microsoft.Xna.Framework.Input;
 using SoG;
@@ -16,44 +15,12 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private static object Fatal(Game1 g) => typeof(Game1).GetField("exceptionFatalError", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(g);
-
-        /// <summary> Waits for the menu to settle on the page, puts its cursor on the entry, then presses the key there. </summary>
-        private void PressOn(GlobalData.MainMenu.MenuLevel enPage, Action<GlobalData.MainMenu> select, Keys enKey)
-        {
-            Assert.True(host.FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == enPage && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 300));
-            host.Run(g => { select(g.xGlobalData.xMainMenuData); return 0; });
-            host.Press(enKey);
-        }
-
-        /// <summary> Top menu, arcade mode, single player, a random hero named "Runner"; true once the player stands in Arcadia. </summary>
-        private bool EnterArcadiaAsRandomHero()
-        {
-            host.Run(g => { g.xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.TopMenu); return 0; });
-            PressOn(GlobalData.MainMenu.MenuLevel.TopMenu, m => m.iTopMenuSelection = 1, Keys.Z);
-            PressOn(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle, m => m.iMultiOrSingleplayerSelection = 0, Keys.Z);
-            PressOn(GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom, m => m.iCreateOrRandomizeRogueSelection = 1, Keys.Z);
-            PressOn(GlobalData.MainMenu.MenuLevel.EnterName, m => host.Game.xTextInputMaster.lxActiveInputs["EnterName"].sInput = "Runner", Keys.Enter);
-            return host.FramesUntil(g => Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia
-                && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000) && Fatal(host.Game) == null;
-        }
-
-        private void QuitToMainMenu()
-        {
-            host.Run(() =>
-            {
-                if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                    host.Game._State_QuitSession();
-            });
-            host.Frames(5);
-        }
-
         [Fact]
         public void ARandomHeroGetsARandomLook()
         {
             try
             {
-                Assert.True(EnterArcadiaAsRandomHero());
+                Assert.True(host.EnterArcadia("Runner"));
                 // The default look (CharacterDisplay.CreateEmpty): the first male hairstyle and clothing set A.
                 PlayerPalette.ClothingSet xDefault = PlayerPalette.GetSet(PlayerPalette.ClothingSet.SetNames.TypeA);
                 Assert.False(host.Run(g => g.xLocalPlayer.xEquipment.xHairdo.enItemType == ItemCodex.ItemTypes._Hairdo_Gay
@@ -64,32 +31,38 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMainMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
 
-        /// <summary> Walking down from the arrival point into Arcadia's gate starts the run on floor 1. </summary>
+        /// <summary>
+        /// Walking down from the arrival point into Arcadia's gate starts the run on floor 1: the player is in
+        /// its first room (every room of a floor loads as the roguelike room layout, the zone its loader
+        /// names), set up with exits and its gate, and moves there.
+        /// </summary>
         [Fact]
         public void WalkingIntoArcadiasGateStartsFloorOne()
         {
             try
             {
-                Assert.True(EnterArcadiaAsRandomHero());
-                host.Frames(30);
-                host.Run(() => GameHost.lenKeysDown.Add(Keys.Down));
-                bool bLeft = host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600);
-                host.Run(() => GameHost.lenKeysDown.Remove(Keys.Down));
-                Assert.True(bLeft);
-                Assert.True(host.FramesUntil(g => Fatal(g) != null || g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset, 100000));
-                Assert.Null(host.Run(g => Fatal(g)));
-                Assert.Equal(1, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
-                Assert.True(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
+                Assert.True(host.EnterArcadia("Runner"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(60);
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                GameSessionData.RogueLikeSession xSession = host.Game.xGameSessionData.xRogueLikeSession;
+                Assert.Equal(1, host.Run(g => xSession.iCurrentFloor));
+                Assert.True(host.Run(g => xSession.bInRun));
+                Assert.True(host.Run(g => xSession.xCurrentRoom == xSession.xCurrentFloor.lxRooms[0] && !xSession.bJustEnteredNewFloor && !xSession.bJustEnteredRun));
+                Assert.True(host.Run(g => g.xLevelMaster.xCurrentLevel.lxZoningFields.Count > 0 && g._EntityMaster_GetBagmanOfType<Bagmen.OpenGatesAtEnemyClear>() != null));
+                float fY = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y);
+                for (int i = 0; i < 5; i++)
+                    host.Press(Keys.Up);
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y) < fY);
             }
             finally
             {
-                host.Run(() => GameHost.lenKeysDown.Remove(Keys.Down));
-                QuitToMainMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -103,10 +76,9 @@ namespace Game.Tests
         {
             try
             {
-                Assert.True(EnterArcadiaAsRandomHero());
+                Assert.True(host.EnterArcadia("Runner"));
                 int iSavedGold = host.Run(g => g.xGlobalData.xLocalRoguelikeData.iSavedGold);
-                host.Run(g => { g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().InitiateRun(); return 0; });
-                Assert.True(host.FramesUntil(g => Fatal(g) != null || g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset, 100000));
+                Assert.True(host.WalkIntoArcadiasGate());
                 host.Run(() =>
                 {
                     Game1 g = host.Game;
@@ -123,7 +95,7 @@ namespace Game.Tests
                 int iGold = host.Run(g => g.xGameSessionData.xRogueLikeSession.iTotalGoldRewardFromRun);
                 Assert.True(iGold > 0);
                 host.Press(Keys.Z);
-                Assert.True(host.FramesUntil(g => Fatal(g) != null || g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
                     && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia, 3000));
                 host.Frames(5);
                 Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
@@ -153,7 +125,7 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMainMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -162,23 +134,22 @@ namespace Game.Tests
         [Fact]
         public void TheArcadeHighscoreEntryOpensTheDrawnHighScorePage()
         {
-            host.Run(g =>
-            {
-                g.xGlobalData.xLocalRoguelikeData.AddHighScore(new GlobalData.RogueLikePersistentData.HighScoreEntry("Scorer", 99999, 7));
-                g.xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.TopMenu);
-                return 0;
-            });
-            PressOn(GlobalData.MainMenu.MenuLevel.TopMenu, m => m.iTopMenuSelection = 1, Keys.Z);
-            PressOn(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle, m => m.iMultiOrSingleplayerSelection = 0, Keys.Down);
-            host.Press(Keys.Down);
+            host.Run(g => { g.xGlobalData.xLocalRoguelikeData.AddHighScore(new GlobalData.RogueLikePersistentData.HighScoreEntry("Scorer", 99999, 7)); return 0; });
+            GlobalData.MainMenu xMenu = host.Game.xGlobalData.xMainMenuData;
+            host.OpenTopMenu();
+            host.PressDownUntil(() => xMenu.iTopMenuSelection, 1);
             host.Press(Keys.Z);
-            Assert.True(host.FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == GlobalData.MainMenu.MenuLevel.Highscore && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 300));
-            host.Frames(10);
-            Assert.Null(host.Run(g => Fatal(g)));
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
+            host.PressDownUntil(() => xMenu.iMultiOrSingleplayerSelection, 2);
+            host.Press(Keys.Z);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Highscore);
+            Assert.Null(host.Run(g => GameHost.Fatal(g)));
             Assert.Equal("Scorer", host.Run(g => g.xGlobalData.xLocalRoguelikeData.lxHighScoreEntries[0].txName.sText));
 
             host.Press(Keys.X);
-            Assert.True(host.FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle, 300));
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
+            host.Press(Keys.X);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.TopMenu);
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
     }

@@ -71,14 +71,6 @@ namespace Game.Tests
                     return 0;
                 });
                 Assert.True(host.FramesUntil(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Normal && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xEntityMaster.lxActiveEnemies.Count > 0, 3000));
-                // Until issue 14's fix (players' colliders registered again after a level load) lands, the test registers them.
-                host.Run(g =>
-                {
-                    PlayerEntity xPlayer = g.xLocalPlayer.xEntity;
-                    foreach (Collider xHitbox in xPlayer.xCollisionComponent.lxHitboxColliders.Where(c => !g.xCollisionMaster.dexHitboxColliders.Values.Any(l => l.Contains(c))))
-                        g.xCollisionMaster.RegisterHitboxCollider(xHitbox, Collider.ColliderLayers.Players);
-                    return 0;
-                });
 
                 int iHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP);
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iHP < iHP, 1200));

@@ -122,6 +122,143 @@ namespace Game.Tests
             return FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded, 3000);
         }
 
+        /// <summary> The game's fatal error, which stops its updates once set; null while there is none. </summary>
+        public static object Fatal(Game1 g) => typeof(Game1).GetField("exceptionFatalError", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(g);
+
+        /// <summary> Holds a key down for the frames, as a player's press lasts, and lets it go. </summary>
+        public void Hold(Microsoft.Xna.Framework.Input.Keys enKey, int iFrames)
+        {
+            Run(() => lenKeysDown.Add(enKey));
+            Frames(iFrames);
+            Run(() => lenKeysDown.Remove(enKey));
+            Frames(1);
+        }
+
+        /// <summary> Holds a key down until the condition holds (at most iMax frames) and lets it go; false if it never held. </summary>
+        public bool HoldUntil(Microsoft.Xna.Framework.Input.Keys enKey, Func<Game1, bool> condition, int iMax)
+        {
+            Run(() => lenKeysDown.Add(enKey));
+            bool bHeld = FramesUntil(condition, iMax);
+            Run(() => lenKeysDown.Remove(enKey));
+            return bHeld;
+        }
+
+        /// <summary> Waits until the main menu has settled on the page (no move to another page left), and some frames more. </summary>
+        public void WaitForMenu(GlobalData.MainMenu.MenuLevel enLevel)
+        {
+            Xunit.Assert.True(FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == enLevel && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 300));
+            Frames(10);
+        }
+
+        /// <summary> Leaves the start screen (Z) if it shows and waits for the main menu's top page. </summary>
+        public void OpenTopMenu()
+        {
+            if (Run(g => g.xGlobalData.xMainMenuData.enMenuLevel) == GlobalData.MainMenu.MenuLevel.PreMenu)
+                Press(Microsoft.Xna.Framework.Input.Keys.Z);
+            WaitForMenu(GlobalData.MainMenu.MenuLevel.TopMenu);
+        }
+
+        /// <summary> Presses Down until the selection is the wanted entry. </summary>
+        public void PressDownUntil(Func<int> selection, int iWanted)
+        {
+            for (int i = 0; i < 10 && Run(g => selection()) != iWanted; i++)
+                Press(Microsoft.Xna.Framework.Input.Keys.Down);
+            Xunit.Assert.Equal(iWanted, Run(g => selection()));
+        }
+
+        /// <summary>
+        /// From the main menu by keys: arcade mode, single player, a random hero of the given name; true once
+        /// the player stands in Arcadia.
+        /// </summary>
+        public bool EnterArcadia(string sName)
+        {
+            GlobalData.MainMenu xMenu = Game.xGlobalData.xMainMenuData;
+            OpenTopMenu();
+            PressDownUntil(() => xMenu.iTopMenuSelection, 1);
+            Press(Microsoft.Xna.Framework.Input.Keys.Z);
+            WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
+            PressDownUntil(() => xMenu.iMultiOrSingleplayerSelection, 0);
+            Press(Microsoft.Xna.Framework.Input.Keys.Z);
+            WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom);
+            PressDownUntil(() => xMenu.iCreateOrRandomizeRogueSelection, 1);
+            Press(Microsoft.Xna.Framework.Input.Keys.Z);
+            WaitForMenu(GlobalData.MainMenu.MenuLevel.EnterName);
+            Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput = sName);
+            Press(Microsoft.Xna.Framework.Input.Keys.Enter);
+            return FramesUntil(g => Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia
+                && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000) && Fatal(Game) == null;
+        }
+
+        /// <summary> In Arcadia, walks down from the arrival point into its gate; true once the run's first room (floor 1) is loaded. </summary>
+        public bool WalkIntoArcadiasGate()
+        {
+            Frames(30);
+            return HoldUntil(Microsoft.Xna.Framework.Input.Keys.Down, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600)
+                && FramesUntil(g => Fatal(g) != null || g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset, 100000)
+                && Fatal(Game) == null;
+        }
+
+        /// <summary> Hosts a story game with a new character (slot 0, no password); true once this game is the server, in its lobby. </summary>
+        public bool HostStoryGame(string sCharacter)
+        {
+            Run(() =>
+            {
+                Game1 g = Game;
+                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
+                g.xGlobalData.xMainMenuData.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.MultiPlayerHost;
+                g.xGlobalData.xMainMenuData.sMultiplayerServerPassword = "";
+                g.xGameSessionData.iSaveSlot = 0;
+                g._Menu_CreateCurrentCharacter(sCharacter);
+                g._Menu_CharacterSelect_Selected();
+            });
+            return Run(g => g.xNetworkInfo.enCurrentRole) == NetworkHelperInterface.NetworkRole.Server;
+        }
+
+        /// <summary> Steps frames until the condition holds, for at most the given seconds of real time (for waits on another process). </summary>
+        public bool RunUntil(Func<Game1, bool> condition, double dSeconds)
+        {
+            System.Diagnostics.Stopwatch xWatch = System.Diagnostics.Stopwatch.StartNew();
+            while (xWatch.Elapsed.TotalSeconds < dSeconds)
+                if (FramesUntil(condition, 30))
+                    return true;
+            return false;
+        }
+
+        /// <summary> The enemy strikes once around itself (a circle of 20 on the players' layer, 10 damage) for two frames, as an enemy's attack does. </summary>
+        public void EnemyStrikes(Enemy xEnemy)
+        {
+            AttackPhase xBite = null;
+            Run(() =>
+            {
+                xBite = new AttackPhase(xEnemy);
+                xBite.AddCollider(new SphereCollider(20, Microsoft.Xna.Framework.Vector2.Zero, xEnemy.xTransform, 0, xEnemy));
+                xBite.lenLayers.Add(Collider.ColliderLayers.Players);
+                xBite.xStats.iBaseDamage = 10;
+                xBite.RegisterCurrent();
+            });
+            Frames(2);
+            Run(() => xBite.UnregisterCurrent());
+        }
+
+        /// <summary>
+        /// Lets go of all keys, closes the in-game menu and quits the session if one runs (in play, or a hosted or
+        /// joined game's lobby); the game is then at the main menu's top page.
+        /// </summary>
+        public void QuitToMainMenu()
+        {
+            Run(() =>
+            {
+                lenKeysDown.Clear();
+                if (Game.xStateMaster.enGameState == StateMaster.GameStates.InGame || Game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
+                {
+                    if (Game.xInGameMenu.bInGameMenu)
+                        Game.xInGameMenu.TrueExit();
+                    Game._State_QuitSession();
+                }
+            });
+            Frames(5);
+        }
+
         /// <summary> Steps frames until the condition holds; false if it still fails after iMax frames. </summary>
         public bool FramesUntil(Func<Game1, bool> condition, int iMax)
         {

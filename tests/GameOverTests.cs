@@ -44,12 +44,7 @@ namespace Game.Tests
             }
             finally
             {
-                host.Run(() =>
-                {
-                    if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                        host.Game._State_QuitSession();
-                });
-                host.Frames(2);
+                host.QuitToMainMenu();
             }
         }
     }

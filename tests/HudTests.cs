@@ -26,8 +26,7 @@ namespace Game.Tests
             }
             finally
             {
-                host.Run(() => host.Game._State_QuitSession());
-                host.Frames(2);
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }

@@ -59,12 +59,8 @@ namespace Game.Tests
                 g.xInGameMenu.xInventoryView.enSelectedCategory = enInventoryCategory;
                 g.xInGameMenu.xSkillView.enSelectedCategory = enSkillCategory;
                 g.xInGameMenu.xSystemView.enSelectedCategory = enSystemCategory;
-                if (g.xInGameMenu.bInGameMenu)
-                    g.xInGameMenu.TrueExit();
-                if (g.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                    g._State_QuitSession();
             });
-            host.Frames(2);
+            host.QuitToMainMenu();
         }
 
         /// <summary>

@@ -55,15 +55,7 @@ namespace Game.Tests
             }
             finally
             {
-                host.Run(() =>
-                {
-                    Game1 g = host.Game;
-                    if (g.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                    {
-                        g.xInGameMenu.TrueExit();
-                        g._State_QuitSession();
-                    }
-                });
+                host.QuitToMainMenu();
             }
         }
     }

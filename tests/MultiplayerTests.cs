@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework.Input;
@@ -18,61 +17,53 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
+        /// <summary>
+        /// A character saved with a sword and shield at level 4 is read by a second game at its start (its
+        /// character page) and loaded on joining: it joins this host's lobby with them, its file stays as
+        /// saved, and once the host starts, both play in the host's level.
+        /// </summary>
         [Fact]
         public void ASecondGameJoinsTheHostWithConnectAndPlaysInItsLevel()
         {
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
-                g.xGlobalData.xMainMenuData.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.MultiPlayerHost;
-                g.xGlobalData.xMainMenuData.sMultiplayerServerPassword = "";
-                g.xGameSessionData.iSaveSlot = 0;
-                g._Menu_CreateCurrentCharacter("Host");
-                g._Menu_CharacterSelect_Selected();
-            });
-            Assert.Equal(NetworkHelperInterface.NetworkRole.Server, host.Run(g => g.xNetworkInfo.enCurrentRole));
-
-            string sConfig = Path.Combine(Path.GetTempPath(), "game-client-" + Guid.NewGuid().ToString("N"));
-            // The second game gets the host's character file, so that once the host accepts it, its
-            // character page has a character for -autostart to pick.
-            string sCharacters = Path.Combine(sConfig, "Secrets of Elmevo", "Characters");
-            Directory.CreateDirectory(sCharacters);
-            host.Run(g => { g._Saving_SaveCharacterToFile(0); return 0; });
-            File.Copy(Path.Combine(host.Run(g => g.sAppData), "Characters", "0.cha"), Path.Combine(sCharacters, "0.cha"));
-            ProcessStartInfo xStart = new ProcessStartInfo("dotnet");
-            xStart.ArgumentList.Add(Path.Combine(Path.GetDirectoryName(typeof(Game1).Assembly.Location), "Game.dll"));
-            xStart.ArgumentList.Add("-connect");
-            xStart.ArgumentList.Add("127.0.0.1");
-            xStart.ArgumentList.Add("-autostart");
-            xStart.Environment["XDG_CONFIG_HOME"] = sConfig;
-            xStart.UseShellExecute = false;
-            Process xClient = Process.Start(xStart);
+            Assert.True(host.HostStoryGame("Blade"));
             try
             {
-                Stopwatch xWatch = Stopwatch.StartNew();
-                bool bJoined = false;
-                while (!bJoined && xWatch.Elapsed < TimeSpan.FromMinutes(5) && !xClient.HasExited)
-                    bJoined = host.FramesUntil(g => g.dixPlayers.Count > 1, 30);
-                Assert.True(bJoined);
+                using (SecondGame xSecond = new SecondGame(host))
+                {
+                    host.Run(() =>
+                    {
+                        Game1 g = host.Game;
+                        PlayerView xView = g.xLocalPlayer;
+                        g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, xView, false);
+                        g._Item_Equipped(ItemCodex.ItemTypes._Shield_WoodenShield, Equipment.EquipSlot.Shield, xView, false);
+                        for (int i = 0; i < 3; i++)
+                            g._Player_ApplyLvUpBonus(xView);
+                    });
+                    xSecond.TakeCharacterOf(host);
+                    string sFile = Path.Combine(xSecond.AppData, "Characters", "0.cha");
+                    byte[] abySaved = File.ReadAllBytes(sFile);
+                    xSecond.Start();
+                    Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.dixPlayers.Count > 1, 300));
+                    Assert.False(xSecond.Process.HasExited);
+                    PlayerView xJoined = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
+                    Assert.Equal("Blade", host.Run(g => xJoined.sNetworkNickname));
+                    Assert.Equal(4, host.Run(g => (int)xJoined.xViewStats.iLevel));
+                    Assert.Equal(ItemCodex.ItemTypes._OneHanded_WoodenSword, host.Run(g => xJoined.xEquipment.xWeapon?.enItemType ?? ItemCodex.ItemTypes.Null));
+                    Assert.Equal(ItemCodex.ItemTypes._Shield_WoodenShield, host.Run(g => xJoined.xEquipment.xShield?.enItemType ?? ItemCodex.ItemTypes.Null));
+                    Assert.Equal(abySaved, File.ReadAllBytes(sFile));
 
-                // The host starts from its lobby (its selection is on start); the second game loads
-                // the same level and tells the host once it has.
-                host.Press(Keys.Z);
-                bool bInGameTogether = false;
-                while (!bInGameTogether && xWatch.Elapsed < TimeSpan.FromMinutes(8) && !xClient.HasExited)
-                    bInGameTogether = host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame
-                        && g.dixPlayers.Values.All(x => x.bInitializedToServer), 30);
-                Assert.True(bInGameTogether);
+                    // The host starts from its lobby (its selection is on start); the second game loads
+                    // the same level and tells the host once it has.
+                    host.Press(Keys.Z);
+                    Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
+                        && g.dixPlayers.Values.All(x => x.bInitializedToServer), 180));
+                    Assert.False(xSecond.Process.HasExited);
+                }
             }
             finally
             {
-                if (!xClient.HasExited)
-                    xClient.Kill(true);
-                xClient.WaitForExit();
-                Directory.Delete(sConfig, true);
-                host.Run(() => host.Game._State_QuitSession());
-                host.Frames(60);
+                host.QuitToMainMenu();
+                host.Frames(55);
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }

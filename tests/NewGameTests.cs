@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SoG;
@@ -16,25 +15,15 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private void QuitToMenu()
-        {
-            host.Run(() => host.Game._State_QuitSession());
-            host.Frames(2);
-        }
-
         [Fact]
         public void InPlayThePlayerWalksAndAnEnemyDiesOfItsWounds()
         {
-            // MonoGame's list of keys held down, which Keyboard.GetState reports and the window's key events fill.
-            List<Keys> lenKeysDown = GameHost.lenKeysDown;
             Assert.True(host.StartStoryGame());
             try
             {
                 host.Frames(30);
                 float fStartX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
-                host.Run(() => lenKeysDown.Add(Keys.Right));
-                host.Frames(30);
-                host.Run(() => lenKeysDown.Remove(Keys.Right));
+                host.Hold(Keys.Right, 30);
                 Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X) > fStartX);
 
                 Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 80)));
@@ -46,7 +35,7 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
         }
 
@@ -61,7 +50,7 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }

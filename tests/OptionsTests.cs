@@ -1,4 +1,3 @@
-using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SoG;
@@ -19,32 +18,17 @@ namespace Game.Tests
 
         private GlobalData.MainMenu Menu => host.Game.xGlobalData.xMainMenuData;
 
-        private void PressDownUntil(Func<int> selection, int iWanted)
-        {
-            for (int i = 0; i < 10 && host.Run(g => selection()) != iWanted; i++)
-                host.Press(Keys.Down);
-            Assert.Equal(iWanted, host.Run(g => selection()));
-        }
-
-        private void WaitFor(GlobalData.MainMenu.MenuLevel enLevel)
-        {
-            Assert.True(host.FramesUntil(g => Menu.enMenuLevel == enLevel && Menu.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 100));
-            host.Frames(10);
-        }
-
         /// <summary> Top menu -> Options -> page (0 video, 1 audio, 2 game), then the line iRow of it. </summary>
         private void OpenOptions(int iPage, int iRow)
         {
-            if (host.Run(g => Menu.enMenuLevel) == GlobalData.MainMenu.MenuLevel.PreMenu)
-                host.Press(Keys.Z);
-            WaitFor(GlobalData.MainMenu.MenuLevel.TopMenu);
-            PressDownUntil(() => Menu.iTopMenuSelection, 2);
+            host.OpenTopMenu();
+            host.PressDownUntil(() => Menu.iTopMenuSelection, 2);
             host.Press(Keys.Z);
-            WaitFor(GlobalData.MainMenu.MenuLevel.OptionsTop);
-            PressDownUntil(() => Menu.iMultiplayerRootSelection, iPage);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.OptionsTop);
+            host.PressDownUntil(() => Menu.iMultiplayerRootSelection, iPage);
             host.Press(Keys.Z);
-            WaitFor(GlobalData.MainMenu.MenuLevel.Options);
-            PressDownUntil(() => Menu.iCharCreateTop, iRow);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Options);
+            host.PressDownUntil(() => Menu.iCharCreateTop, iRow);
         }
 
         /// <summary> Back out of the options pages to the top menu. </summary>
@@ -55,7 +39,7 @@ namespace Game.Tests
                 host.Press(host.Run(g => Menu.enMenuLevel) == GlobalData.MainMenu.MenuLevel.BrowseTranslations ? Keys.Escape : Keys.X);
                 host.Frames(20);
             }
-            WaitFor(GlobalData.MainMenu.MenuLevel.TopMenu);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.TopMenu);
         }
 
         private Point WindowSize => host.Run(g => new Point(g.GraphicsDevice.PresentationParameters.BackBufferWidth, g.Window.ClientBounds.Width));
@@ -69,31 +53,22 @@ namespace Game.Tests
                 OpenOptions(0, 1);
                 host.Press(Keys.Left);
                 host.Press(Keys.X);
-                WaitFor(GlobalData.MainMenu.MenuLevel.OptionsTop);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.OptionsTop);
                 Assert.Equal(new Point(640, 640), WindowSize);
 
-                PressDownUntil(() => Menu.iMultiplayerRootSelection, 0);
+                host.PressDownUntil(() => Menu.iMultiplayerRootSelection, 0);
                 host.Press(Keys.Z);
-                WaitFor(GlobalData.MainMenu.MenuLevel.Options);
-                PressDownUntil(() => Menu.iCharCreateTop, 1);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Options);
+                host.PressDownUntil(() => Menu.iCharCreateTop, 1);
                 host.Press(Keys.Right);
                 host.Press(Keys.X);
-                WaitFor(GlobalData.MainMenu.MenuLevel.OptionsTop);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.OptionsTop);
                 Assert.Equal(new Point(1280, 1280), WindowSize);
             }
             finally
             {
                 LeaveOptions();
             }
-        }
-
-        /// <summary> Holds a key over some frames (each runs one or more game updates), as a player's press lasts, and lets it go. </summary>
-        private void Hold(Keys enKey)
-        {
-            host.Run(() => GameHost.lenKeysDown.Add(enKey));
-            host.Frames(3);
-            host.Run(() => GameHost.lenKeysDown.Remove(enKey));
-            host.Frames(2);
         }
 
         /// <summary>
@@ -111,11 +86,11 @@ namespace Game.Tests
                 Assert.Equal(GlobalData.MainMenu.OptionsLevel.KeyboardRebind, host.Run(g => Menu.enOptionsLevel));
                 Assert.Equal(0, host.Run(g => Menu.iCreateNewChar));
 
-                Hold(Keys.Z);
+                host.Hold(Keys.Z, 3);
                 Assert.Same(host.Run(g => g.xInput_Game.Up), host.Run(g => Menu.xButtonToRebind));
                 Assert.Equal(Keys.Up, host.Run(g => g.xInput_Game.Up.Key));
 
-                Hold(Keys.W);
+                host.Hold(Keys.W, 3);
                 Assert.Null(host.Run(g => Menu.xButtonToRebind));
                 Assert.Equal(Keys.W, host.Run(g => g.xInput_Game.Up.Key));
                 Assert.Equal(Keys.W, host.Run(g => g.xInput_Menu.Up.Key));
@@ -127,7 +102,7 @@ namespace Game.Tests
                 Assert.Equal(0, host.Run(g => Menu.iCreateNewChar));
 
                 host.Press(Keys.Z);
-                Hold(Keys.Up);
+                host.Hold(Keys.Up, 3);
                 Assert.Equal(Keys.Up, host.Run(g => g.xInput_Menu.Up.Key));
                 Assert.Equal(0, host.Run(g => Menu.iCreateNewChar));
             }
@@ -157,7 +132,7 @@ namespace Game.Tests
             {
                 OpenOptions(2, 7);
                 host.Press(Keys.Z);
-                WaitFor(GlobalData.MainMenu.MenuLevel.BrowseTranslations);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.BrowseTranslations);
                 host.Frames(20);
 
                 host.Run(() =>
@@ -172,7 +147,7 @@ namespace Game.Tests
                 host.Press(Keys.Escape);
                 Assert.Equal(GlobalData.MainMenu.TranslationsMenu.CurrentGroup.OnSearchBar, host.Run(g => Menu.xTranslationMenu.enCurrentGroup));
                 host.Press(Keys.Escape);
-                WaitFor(GlobalData.MainMenu.MenuLevel.Options);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Options);
             }
             finally
             {

@@ -45,23 +45,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ArcadeSaveRoundTrips()
-        {
-            int iEssence = host.Run(g => g.xGlobalData.xLocalRoguelikeData.iEssence);
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xGlobalData.xLocalRoguelikeData.iEssence = iEssence + 77;
-                g._Saving_SaveRogueToFile("arcademode.sav");
-                g.xGlobalData.xLocalRoguelikeData.iEssence = 0;
-            });
-            Assert.True(host.Run(g => g._Loading_LoadRogueFile("arcademode.sav")));
-            Assert.Equal(iEssence + 77, host.Run(g => g.xGlobalData.xLocalRoguelikeData.iEssence));
-            host.Run(g => { g.xGlobalData.xLocalRoguelikeData.iEssence = iEssence; g._Saving_SaveRogueToFile("arcademode.sav"); return 0; });
-            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
-        }
-
-        [Fact]
         public void StoryWorldSavedByTheAutoSaveComesBackThroughCharacterSelect()
         {
             Assert.True(host.StartStoryGame(1, "World"));

@@ -33,25 +33,14 @@ namespace Game.Tests
                 BaseStats xStats = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats);
                 int iHP = xStats.iHP, iShieldHP = xStats.iShieldHP;
                 Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 20)));
-                AttackPhase xBite = new AttackPhase(xSlime);
-                host.Run(() =>
-                {
-                    xBite.AddCollider(new SphereCollider(20, Vector2.Zero, xSlime.xTransform, 0, xSlime));
-                    xBite.lenLayers.Add(Collider.ColliderLayers.Players);
-                    xBite.xStats.iBaseDamage = 10;
-                    xBite.RegisterCurrent();
-                });
-                host.Frames(2);
-                host.Run(() => xBite.UnregisterCurrent());
+                host.EnemyStrikes(xSlime);
 
                 Assert.Equal(iHP, host.Run(g => xStats.iHP));
                 Assert.True(host.Run(g => xStats.iShieldHP) < iShieldHP);
             }
             finally
             {
-                host.Run(() => lenKeysDown.Remove(Keys.X));
-                host.Run(() => host.Game._State_QuitSession());
-                host.Frames(2);
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }

@@ -49,8 +49,7 @@ namespace Game.Tests
             }
             finally
             {
-                host.Run(() => host.Game._State_QuitSession());
-                host.Frames(2);
+                host.QuitToMainMenu();
             }
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Xna.Framework;
@@ -10,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary> Story play from a new character: walls, hits, pickups, breakables, saves and their backups. </summary>
+    /// <summary> Story play from a new character: walls, hits, pickups, breakables, saves and their backups (a saved character read by a second game: MultiplayerTests). </summary>
     [Collection("game")]
     public class StoryPlayTests
     {
@@ -19,17 +18,6 @@ namespace Game.Tests
         public StoryPlayTests(GameFixture fixture)
         {
             host = fixture.Host;
-        }
-
-        private void QuitToMenu()
-        {
-            host.Run(() =>
-            {
-                GameHost.lenKeysDown.Clear();
-                if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                    host.Game._State_QuitSession();
-            });
-            host.Frames(2);
         }
 
         /// <summary> The player takes a sword, and the game waits until its pictures are loaded, as it does before play. </summary>
@@ -45,14 +33,6 @@ namespace Game.Tests
             return g.xLocalPlayer.xEntity.xTransform.v2Pos + Utility.AnimationDirectionToVector2(g.xLocalPlayer.xEntity.byAnimationDirection) * fDistance;
         }
 
-        private void Hold(Keys enKey, int iFrames)
-        {
-            host.Run(() => GameHost.lenKeysDown.Add(enKey));
-            host.Frames(iFrames);
-            host.Run(() => GameHost.lenKeysDown.Remove(enKey));
-            host.Frames(1);
-        }
-
         /// <summary> A new game starts in the start house (House 5), whose right wall begins at x 15503.5. </summary>
         [Fact]
         public void OnTheStartLayerTheSwordHitsAnEnemyOfTheDefaultLayerAndAWallStopsThePlayer()
@@ -62,18 +42,18 @@ namespace Game.Tests
             {
                 host.Frames(30);
                 EquipSword();
-                Hold(Keys.Down, 2);
+                host.Hold(Keys.Down, 2);
                 Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, InFront(g, 16)));
                 int iHP = host.Run(g => xSlime.xBaseStats.iHP);
-                Hold(Keys.Z, 8);
+                host.Hold(Keys.Z, 8);
                 Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < iHP, 60));
 
-                Hold(Keys.Right, 150);
+                host.Hold(Keys.Right, 150);
                 Assert.InRange(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X), 15430f, 15500f);
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -92,21 +72,12 @@ namespace Game.Tests
                 BaseStats xStats = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats);
                 int iHP = host.Run(g => xStats.iHP);
                 Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 20)));
-                AttackPhase xBite = new AttackPhase(xSlime);
-                host.Run(() =>
-                {
-                    xBite.AddCollider(new SphereCollider(20, Vector2.Zero, xSlime.xTransform, 0, xSlime));
-                    xBite.lenLayers.Add(Collider.ColliderLayers.Players);
-                    xBite.xStats.iBaseDamage = 10;
-                    xBite.RegisterCurrent();
-                });
-                host.Frames(2);
-                host.Run(() => xBite.UnregisterCurrent());
+                host.EnemyStrikes(xSlime);
                 Assert.True(host.Run(g => xStats.iHP) < iHP);
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -124,14 +95,14 @@ namespace Game.Tests
                 Item xBranch = host.Run(g => g._EntityMaster_AddItem(ItemCodex.ItemTypes._Misc_Branch, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(45, 0), 0, 1, Vector2.Zero));
                 host.Frames(Item.iFlightFrames);
 
-                Hold(Keys.Right, 60);
+                host.Hold(Keys.Right, 60);
                 Assert.Equal(iMoney + SpellVariable.GetInt(SpellVariable.Handle.Misc_CoinValue_BigSilver), host.Run(g => g.xLocalPlayer.xInventory.GetMoney()));
                 Assert.Equal(1, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Misc_Branch)));
                 Assert.False(host.Run(g => g.dixItemList.ContainsKey(xCoin.iID) || g.dixItemList.ContainsKey(xBranch.iID)));
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -144,16 +115,16 @@ namespace Game.Tests
             {
                 host.Frames(30);
                 EquipSword();
-                Hold(Keys.Down, 2);
+                host.Hold(Keys.Down, 2);
                 DynamicEnvironment xJar = host.Run(g => g._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.Jar, InFront(g, 18), 0, 1));
                 int iItems = host.Run(g => g.dixItemList.Count);
-                Hold(Keys.Z, 8);
+                host.Hold(Keys.Z, 8);
                 Assert.True(host.FramesUntil(g => !g.xEntityMaster.dixDynamicEnvironment.ContainsKey(xJar.iID), 60));
                 Assert.Equal(iItems + 1, host.Run(g => g.dixItemList.Count));
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -172,78 +143,10 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
                 host.Run(g => { g._Saving_DeleteCharacterFile(5); g._Saving_DeleteWorldFile(5); return 0; });
                 foreach (string sDir in Directory.GetDirectories(Path.Combine(sAppData, "Backups"), "Backy_*"))
                     Directory.Delete(sDir, true);
-            }
-            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
-        }
-
-        /// <summary>
-        /// A character saved with a sword and shield at level 4 is read by a second start of the game (its start-up slot read,
-        /// then its load on joining), which joins this game's lobby with it; its file stays as saved.
-        /// </summary>
-        [Fact]
-        public void ACharacterSavedWithSwordAndShieldComesBackEquippedAfterARestart()
-        {
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                g.xStateMaster.enGameMode = StateMaster.GameModes.Story;
-                g.xGlobalData.xMainMenuData.enCharSelectReason = GlobalData.MainMenu.CharSelectReason.MultiPlayerHost;
-                g.xGlobalData.xMainMenuData.sMultiplayerServerPassword = "";
-                g.xGameSessionData.iSaveSlot = 0;
-                g._Menu_CreateCurrentCharacter("Blade");
-                g._Menu_CharacterSelect_Selected();
-            });
-            string sConfig = Path.Combine(Path.GetTempPath(), "game-restart-" + Guid.NewGuid().ToString("N"));
-            string sFile = Path.Combine(sConfig, "Secrets of Elmevo", "Characters", "0.cha");
-            Directory.CreateDirectory(Path.GetDirectoryName(sFile));
-            host.Run(() =>
-            {
-                Game1 g = host.Game;
-                PlayerView xView = g.xLocalPlayer;
-                g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, xView, false);
-                g._Item_Equipped(ItemCodex.ItemTypes._Shield_WoodenShield, Equipment.EquipSlot.Shield, xView, false);
-                for (int i = 0; i < 3; i++)
-                    g._Player_ApplyLvUpBonus(xView);
-                g._Saving_SaveCharacterToFile(7);
-                File.Copy(Path.Combine(g.sAppData, "Characters", "7.cha"), sFile);
-                g._Saving_DeleteCharacterFile(7);
-            });
-            byte[] abySaved = File.ReadAllBytes(sFile);
-
-            ProcessStartInfo xStart = new ProcessStartInfo("dotnet");
-            xStart.ArgumentList.Add(Path.Combine(Path.GetDirectoryName(typeof(Game1).Assembly.Location), "Game.dll"));
-            xStart.ArgumentList.Add("-connect");
-            xStart.ArgumentList.Add("127.0.0.1");
-            xStart.ArgumentList.Add("-autostart");
-            xStart.Environment["XDG_CONFIG_HOME"] = sConfig;
-            xStart.UseShellExecute = false;
-            Process xSecond = Process.Start(xStart);
-            try
-            {
-                Stopwatch xWatch = Stopwatch.StartNew();
-                bool bJoined = false;
-                while (!bJoined && xWatch.Elapsed < TimeSpan.FromMinutes(5) && !xSecond.HasExited)
-                    bJoined = host.FramesUntil(g => g.dixPlayers.Count > 1, 30);
-                Assert.True(bJoined);
-                PlayerView xJoined = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
-                Assert.Equal("Blade", host.Run(g => xJoined.sNetworkNickname));
-                Assert.Equal(4, host.Run(g => (int)xJoined.xViewStats.iLevel));
-                Assert.Equal(ItemCodex.ItemTypes._OneHanded_WoodenSword, host.Run(g => xJoined.xEquipment.xWeapon?.enItemType ?? ItemCodex.ItemTypes.Null));
-                Assert.Equal(ItemCodex.ItemTypes._Shield_WoodenShield, host.Run(g => xJoined.xEquipment.xShield?.enItemType ?? ItemCodex.ItemTypes.Null));
-                Assert.Equal(abySaved, File.ReadAllBytes(sFile));
-            }
-            finally
-            {
-                if (!xSecond.HasExited)
-                    xSecond.Kill(true);
-                xSecond.WaitForExit();
-                Directory.Delete(sConfig, true);
-                host.Run(() => host.Game._State_QuitSession());
-                host.Frames(60);
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
