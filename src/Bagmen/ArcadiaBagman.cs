@@ -1499,9 +1499,15 @@ namespace Bagmen
                     }
                     if (bReturnFromRun)
                     {
-                        // The run's game-over gold goes into the saved gold the player gets back.
+                        // The run's game-over gold goes into the saved gold the player gets back
+                        // (and to the HUD's "+gold"); its floor and score stay for the trunk's
+                        // banter (the game-over screen drained iScore, its checksum holds three
+                        // times the run's score). The next run starts from a new session.
                         CAS.LocalRogueLikeData.iSavedGold += CAS.RogueLikeSession.iTotalGoldRewardFromRun;
-                        CAS.RogueLikeSession.iTotalGoldRewardFromRun = 0;
+                        Program.game.xHUD.iArcadiaGoldAddAmount = CAS.RogueLikeSession.iTotalGoldRewardFromRun;
+                        iLastRunFloor = CAS.RogueLikeSession.iCurrentFloor;
+                        iLastRunScore = CAS.RogueLikeSession.xCurrentRunMetaData.chk_scoreChecksum / 3;
+                        CAS.RogueLikeSession.NewSession();
                     }
                     CAS.LocalPlayer.xInventory.SetMoney(CAS.LocalRogueLikeData.iSavedGold);
 

@@ -157,7 +157,8 @@ namespace SoG
 
         /// <summary>
         /// The system page's category list; Save and Quit saves the session, closes the menu and
-        /// fades out to the main menu, the others open their options page (Content).
+        /// fades out to the main menu; End Run (in its place while a host is in an arcade run) ends
+        /// the run as a death through the menu; the others open their options page (Content).
         /// </summary>
         public void _InGameMenu_System_Interface(LocalInputHelper xInput)
         {
@@ -183,7 +184,27 @@ namespace SoG
             if (xInput.Up.bPressed || xInput.Down.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Move");
-                xView.enSelectedCategory = (InGameMenu.SystemView.Categories)((iCategory + (xInput.Down.bPressed ? 1 : 4)) % 5);
+                // The fifth entry is End Run where _InGameMenu_RenderSystem draws it instead of Save and Quit.
+                xView.enSelectedCategory = (InGameMenu.SystemView.Categories)((Math.Min(iCategory, 4) + (xInput.Down.bPressed ? 1 : 4)) % 5);
+                if (xView.enSelectedCategory == InGameMenu.SystemView.Categories.SaveAndQuit && CAS.GameMode == StateMaster.GameModes.RogueLike
+                    && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && (CAS.RogueLikeSession.bInRun || CAS.RogueLikeSession.bInArenaPractice))
+                    xView.enSelectedCategory = InGameMenu.SystemView.Categories.EndRun;
+            }
+            else if (xInput.Action.bPressed && xView.enSelectedCategory == InGameMenu.SystemView.Categories.EndRun)
+            {
+                // Every player dies through the menu (which the arrival in Arcadia reads back) and
+                // the game over returns them; clients are told (message 42).
+                xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                CAS.RogueLikeSession.bDiedThroughMenu = true;
+                foreach (PlayerView xPlayer in new List<PlayerView>(dixPlayers.Values))
+                    _Player_KillPlayer(xPlayer);
+                if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
+                {
+                    OutMessage xOut = _Network_CreateMessage((NetworkMessageType)(byte)254, true);
+                    xOut.Write((byte)255);
+                    xOut.Write((byte)42);
+                    _Network_SendMessage(xOut, SequenceChannel.StateStuff_4);
+                }
             }
             else if (xInput.Action.bPressed && xView.enSelectedCategory == InGameMenu.SystemView.Categories.SaveAndQuit)
             {

@@ -14,8 +14,10 @@ namespace SoG
             {
                 Bagmen.ArcadiaBagman xArcadiaBagman = _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>() ?? (Bagmen.ArcadiaBagman)_EntityMaster_AddBagman(new Bagmen.ArcadiaBagman(), 1);
                 // Arcadia loaded while a run is on (the respawn after a death, a skipped quest) is
-                // the return from that run, which the bagman ends on its first update.
+                // the return from that run, which the bagman ends on its first update; a death
+                // through the menu's End Run is a return via End Run.
                 xArcadiaBagman.bReturnFromRun = xGameSessionData.xRogueLikeSession.bInRun;
+                xArcadiaBagman.bReturnedViaEndRun = xGameSessionData.xRogueLikeSession.bDiedThroughMenu;
 
                 // The gate out of town: once every player stands in it, its flag starts the run
                 // (_Trigger_HandleTriggerEvent). No file here pins its place; it is put at the
