@@ -1149,7 +1149,8 @@ namespace SoG
             }
 
             // Only the non-client side in RogueLike mode does this. During a run or arena practice
-            // a remembered SaveAndQuit selection is turned into EndRun.
+            // a remembered SaveAndQuit selection is turned into EndRun, and outside them a
+            // remembered EndRun (not drawn there) back into SaveAndQuit.
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && CAS.GameMode == StateMaster.GameModes.RogueLike)
             {
                 if (CAS.RogueLikeSession.bInRun || CAS.RogueLikeSession.bInArenaPractice)
@@ -1158,6 +1159,10 @@ namespace SoG
                     {
                         xSystemView.enSelectedCategory = SystemView.Categories.EndRun;
                     }
+                }
+                else if (xSystemView.enSelectedCategory == SystemView.Categories.EndRun)
+                {
+                    xSystemView.enSelectedCategory = SystemView.Categories.SaveAndQuit;
                 }
             }
 

@@ -1,0 +1,131 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class ArcadeSecondRunTests
+    {
+        private readonly GameHost host;
+
+        public ArcadeSecondRunTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        private bool ArrivedIn(Level.ZoneEnum enZone, int iMax) => host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame
+            && g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == enZone, iMax);
+
+        /// <summary> Arcade, single player, a random hero (the menu's cursors put on those entries), then, with the perk chosen, the run started as the gate starts it. </summary>
+        private void StartARun(RogueLikeMode.Perks enPerk = RogueLikeMode.Perks.None)
+        {
+            host.Run(g =>
+            {
+                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
+                xMenu.iTopMenuSelection = 1;
+                xMenu.iCreateOrRandomizeRogueSelection = 1;
+                xMenu.Transition(GlobalData.MainMenu.MenuLevel.TopMenu);
+                return 0;
+            });
+            foreach (GlobalData.MainMenu.MenuLevel enPage in new[] { GlobalData.MainMenu.MenuLevel.TopMenu, GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle, GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom, GlobalData.MainMenu.MenuLevel.EnterName })
+            {
+                Assert.True(host.FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == enPage && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 300));
+                if (enPage == GlobalData.MainMenu.MenuLevel.EnterName)
+                    host.Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput = "Again");
+                host.Press(enPage == GlobalData.MainMenu.MenuLevel.EnterName ? Keys.Enter : Keys.Z);
+            }
+            Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+            host.Run(g =>
+            {
+                g.xGlobalData.xLocalRoguelikeData.enPerkSlot01 = enPerk;
+                g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().InitiateRun();
+                return 0;
+            });
+            Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_TestMoset, 100000));
+        }
+
+        /// <summary> The game-over screen's Z, once it takes keys, back to Arcadia. </summary>
+        private void BackToArcadia()
+        {
+            Assert.True(host.FramesUntil(g => g.xStateMaster.xGameOverControl.iGameOverCounter >= 1000, 3000));
+            host.Press(Keys.Z);
+            Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+        }
+
+        /// <summary> After a death in a run, walking down into Arcadia's gate starts the next run on floor 1 with the chosen perks. </summary>
+        [Fact]
+        public void AfterADeathTheGateStartsTheNextRunOnFloorOne()
+        {
+            try
+            {
+                StartARun(RogueLikeMode.Perks.StartAtLvlTwo);
+                host.Run(g => { g._Player_KillPlayer(g.xLocalPlayer); return 0; });
+                BackToArcadia();
+                Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null, 3000));
+                // Right of the arrival point, past the Well's build sign that stands on the road after a run.
+                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(new Vector2(980, 231)); GameHost.lenKeysDown.Add(Keys.Down); return 0; });
+                Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600));
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.Down));
+                Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_TestMoset, 100000));
+                Assert.Equal(1, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
+                Assert.Contains(RogueLikeMode.Perks.StartAtLvlTwo, host.Run(g => g.xLocalPlayer.xViewStats.lenActivatedPerks));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    GameHost.lenKeysDown.Remove(Keys.Down);
+                    // The run's start saved the perk; the arcade save goes back to none for later tests.
+                    host.Game.xGlobalData.xLocalRoguelikeData.enPerkSlot01 = RogueLikeMode.Perks.None;
+                    host.Game._Saving_SaveRogueToFile();
+                    if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
+                        host.Game._State_QuitSession();
+                });
+                host.Frames(5);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
+        /// End Run (the in-game menu's System tab, Up from its first entry) ends the run: game over, then Arcadia with the
+        /// run over, where the menu's cursor is back on Save and Quit, which quits.
+        /// </summary>
+        [Fact]
+        public void EndRunInTheMenuEndsTheRun()
+        {
+            try
+            {
+                StartARun();
+                host.Press(Keys.Escape);
+                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
+                host.Press(Keys.Left);
+                host.Press(Keys.Z);
+                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
+                host.Press(Keys.Up);
+                host.Press(Keys.Z);
+                BackToArcadia();
+                Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
+                Assert.True(host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().bReturnedViaEndRun));
+
+                host.Press(Keys.Escape);
+                host.Press(Keys.Z);
+                Assert.Equal(InGameMenu.SystemView.Categories.SaveAndQuit, host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
+                        host.Game._State_QuitSession();
+                });
+                host.Frames(5);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+    }
+}
