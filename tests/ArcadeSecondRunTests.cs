@@ -19,32 +19,12 @@ namespace Game.Tests
         private bool ArrivedIn(Level.ZoneEnum enZone, int iMax) => host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame
             && g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == enZone, iMax);
 
-        /// <summary> Arcade, single player, a random hero (the menu's cursors put on those entries), then, with the perk chosen, the run started as the gate starts it. </summary>
+        /// <summary> Arcade, single player, a random hero, by keys into Arcadia, then, with the perk chosen, down through its gate into floor 1. </summary>
         private void StartARun(RogueLikeMode.Perks enPerk = RogueLikeMode.Perks.None)
         {
-            host.Run(g =>
-            {
-                GlobalData.MainMenu xMenu = g.xGlobalData.xMainMenuData;
-                xMenu.iTopMenuSelection = 1;
-                xMenu.iCreateOrRandomizeRogueSelection = 1;
-                xMenu.Transition(GlobalData.MainMenu.MenuLevel.TopMenu);
-                return 0;
-            });
-            foreach (GlobalData.MainMenu.MenuLevel enPage in new[] { GlobalData.MainMenu.MenuLevel.TopMenu, GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle, GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom, GlobalData.MainMenu.MenuLevel.EnterName })
-            {
-                Assert.True(host.FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == enPage && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 300));
-                if (enPage == GlobalData.MainMenu.MenuLevel.EnterName)
-                    host.Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput = "Again");
-                host.Press(enPage == GlobalData.MainMenu.MenuLevel.EnterName ? Keys.Enter : Keys.Z);
-            }
-            Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
-            host.Run(g =>
-            {
-                g.xGlobalData.xLocalRoguelikeData.enPerkSlot01 = enPerk;
-                g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().InitiateRun();
-                return 0;
-            });
-            Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_TestMoset, 100000));
+            Assert.True(host.EnterArcadia("Again"));
+            host.Run(g => g.xGlobalData.xLocalRoguelikeData.enPerkSlot01 = enPerk);
+            Assert.True(host.WalkIntoArcadiasGate());
         }
 
         /// <summary> The game-over screen's Z, once it takes keys, back to Arcadia. </summary>
@@ -66,25 +46,16 @@ namespace Game.Tests
                 BackToArcadia();
                 Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null, 3000));
                 // Right of the arrival point, past the Well's build sign that stands on the road after a run.
-                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(new Vector2(980, 231)); GameHost.lenKeysDown.Add(Keys.Down); return 0; });
-                Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600));
-                host.Run(() => GameHost.lenKeysDown.Remove(Keys.Down));
-                Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_TestMoset, 100000));
+                host.Run(() => host.Game.xLocalPlayer.xEntity.xTransform.SetBoth(new Vector2(980, 231)));
+                Assert.True(host.WalkIntoArcadiasGate());
                 Assert.Equal(1, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
                 Assert.Contains(RogueLikeMode.Perks.StartAtLvlTwo, host.Run(g => g.xLocalPlayer.xViewStats.lenActivatedPerks));
             }
             finally
             {
-                host.Run(() =>
-                {
-                    GameHost.lenKeysDown.Remove(Keys.Down);
-                    // The run's start saved the perk; the arcade save goes back to none for later tests.
-                    host.Game.xGlobalData.xLocalRoguelikeData.enPerkSlot01 = RogueLikeMode.Perks.None;
-                    host.Game._Saving_SaveRogueToFile();
-                    if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                        host.Game._State_QuitSession();
-                });
-                host.Frames(5);
+                // The run's start saved the perk; the arcade save goes back to none for later tests.
+                host.Run(g => { g.xGlobalData.xLocalRoguelikeData.enPerkSlot01 = RogueLikeMode.Perks.None; g._Saving_SaveRogueToFile(); return 0; });
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -118,12 +89,7 @@ namespace Game.Tests
             }
             finally
             {
-                host.Run(() =>
-                {
-                    if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                        host.Game._State_QuitSession();
-                });
-                host.Frames(5);
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
