@@ -833,7 +833,11 @@ namespace SoG
                     xDE = new HitStuff();
                     break;
                 case ObjectTypes.SmashBall:
+                    // The ball's own movement collider, which SmashBall.Setup registers and its
+                    // update moves once the ball no longer deals damage; as its smash collider (no
+                    // file pins the size): radius 8, weight 10.
                     xDE = new SmashBall();
+                    xDE.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xDE.xTransform, 10f, xDE);
                     break;
                 case ObjectTypes._TornadoedPlayer:
                     xDE = new TornadoedPlayer();

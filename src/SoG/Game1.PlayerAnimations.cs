@@ -21,7 +21,6 @@ namespace SoG
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 104, "OneHanded/AttackB", 8, 6, 0, false, true);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 132, "OneHanded/MillionStab/Finish", 6, 0, 0, false, true);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 144, "OneHanded/MillionStab/Level 4/Finish", 15, 0, 0, false, true);
-            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 574, "OneHanded/Shadow Clone", 6, 0, 0, false, true);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 578, "OneHanded/Samurai Slash", 6, 0, 0, false, true);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 550, "Charge/OneHand/Start", 6, 0, 554, false, true);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 554, "Charge/OneHand/Fladder", 6, 0, -1, false, true);
@@ -52,6 +51,8 @@ namespace SoG
             xAnimlol.dixAnimations[338] = _Animations_CreateWeaponAnimation(xPlayerView, 338, 1, "BowNew/WalkCharge", "Right", 10, 0, -1, false);
             xAnimlol.dixAnimations[339] = _Animations_CreateWeaponAnimation(xPlayerView, 339, 3, "BowNew/WalkCharge", "Left", 10, 0, -1, false);
 
+            _Animations_AddSkillSets(xPlayerView, xAnimlol);
+
             // The weapon skills' charge starts end the start-up like the spells' do
             // (_Animations_AddSpellSet), and may be walked or attacked out of.
             foreach (ushort iID in new ushort[] { 550, 551, 552, 553, 650, 651, 652, 653 })
@@ -59,6 +60,65 @@ namespace SoG
                 List<AnimationInstruction> lxInstructions = xAnimlol.dixAnimations[iID].lxAnimationInstructions;
                 lxInstructions.Insert(0, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 0)));
                 lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.SetMoveCancel, 2)));
+            }
+        }
+
+        /// <summary>
+        /// The weapon skills' own animations that their charges and instances switch to. One-handed:
+        /// the releases (562: Million Stabs, Spirit Slash; 566: Stinger, Quick Counter; 574: Shadow
+        /// Clone) cast the skill (3, 1: ExecuteSpellCallback), which goes on to the skill's move; Quick Counter's
+        /// hop back (582) starts its charge, ends the start-up (3, 0) and holds (554). Stinger's
+        /// dashes (112; from charge level 3, 156) and Million Stabs' stabs (124; level 4, 136) go
+        /// on until their instance ends them with the wind-downs (116, 160; 128, or the finishers
+        /// 132 and 144); Quick Counter's strike (152) plays once. Two-handed: Throw's release (240)
+        /// shows the cast effect (3, 2) and throws (3, 1). Frame counts of the moves follow their
+        /// attack phases; the others are plain picks, as no file gives them.
+        /// </summary>
+        private void _Animations_AddSkillSets(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
+        {
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 562, "Charge/OneHand/Release", 4, 0, true, false, true);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 566, "Charge/OneHand/Lunge", 4, 0, true, false, true);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 574, "OneHanded/Shadow Clone", 6, 0, true, false, true);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 582, "OneHanded/Quick Counter/Hop", 6, 554, true, true, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 112, "OneHanded/Stinger", 5, -1, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 116, "OneHanded/Stinger/End", 4, 0, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 156, "OneHanded/Stinger/Level 3", 5, -1, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 160, "OneHanded/Stinger/Level 3/End", 4, 0, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 124, "OneHanded/MillionStab/Stab", 6, -1, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 128, "OneHanded/MillionStab/End", 4, 0, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 136, "OneHanded/MillionStab/Level 4/Stab", 6, -1, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 152, "OneHanded/Quick Counter/Strike", 6, 0, true, false, false);
+            _Animations_AddSkillSet(xPlayerView, xAnimlol, 240, "TwoHanded/Throw", 6, 0, false, false, true);
+        }
+
+        /// <summary>
+        /// One weapon skill set of four (iFirst + direction; the left one the right sheet
+        /// mirrored), with the weapon layer, which none of them can be walked or attacked out of.
+        /// A loop when iNext is negative, else it plays once and then plays iNext plus its
+        /// direction. A start-up (bStartup) ends with the callback that lets a released button
+        /// cast; a release (bCast) shows the cast effect at frame 2 and casts at frame 3.
+        /// </summary>
+        private void _Animations_AddSkillSet(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, ushort iFirst, string sAnimation, int iFrames, int iNext, bool bWithShield, bool bStartup, bool bCast)
+        {
+            string[] asDirections = { "Up", "Right", "Down", "Left" };
+            for (byte by = 0; by < 4; by++)
+            {
+                List<AnimationInstruction> lxInstructions = new List<AnimationInstruction>();
+                if (bStartup)
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 0)));
+                if (bCast)
+                {
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 2), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 2)));
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 1)));
+                }
+                if (iNext >= 0)
+                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iNext + by)));
+                PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, sAnimation, by == 3 ? "Right" : asDirections[by], true, false, bWithShield, false);
+                PlayerAnimation xAnim = new PlayerAnimation((ushort)(iFirst + by), by, xSet, new Vector2(24f, 40f), 4, iFrames, 48, 48, 0, 0, iFrames,
+                    iNext < 0 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, lxInstructions.ToArray());
+                if (by == 3)
+                    xAnim.enSpriteEffect = SpriteEffects.FlipHorizontally;
+                xAnimlol.dixAnimations[(ushort)(iFirst + by)] = xAnim;
             }
         }
 

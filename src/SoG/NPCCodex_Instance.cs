@@ -54,7 +54,7 @@ namespace SoG
                 xNPC.colInteractCollider = new SphereCollider(20f, Vector2.Zero, xNPC.xTransform, 0f, xNPC);
             xNPC.bIsInteractable = true;
             xNPC.bLookAtPlayerAtInteraction = true;
-            xNPC.xBehaviour = GetPetBehaviour(xNPC) ?? GetNPCBehaviour(xNPC);
+            xNPC.xBehaviour = GetPetBehaviour(xNPC) ?? GetSummonBehaviour(xNPC) ?? GetNPCBehaviour(xNPC);
             if (xNPC.xBehaviour == null)
                 xNPC.xBehaviour = new Behaviours.StaticBehaviour();
             xNPC.xBehaviour.xOwner = xNPC;
@@ -96,6 +96,29 @@ namespace SoG
                 case NPCTypes.Pet_Arcadia_TalentLood: case NPCTypes.Pet_Arcadia_PinLood: return new Behaviours.PetLoodAI(xNPC);
             }
             return null;
+        }
+
+        /// <summary>
+        /// The ally behaviour that a summon's spell code casts it to (Frosty Friend's golems, the
+        /// slime staff's slimes), or null for other NPCs. A summon also gets the hitbox that the
+        /// golems' spell code registers, on the Neutrals layer that enemy attacks reach (a sphere
+        /// of radius 10: no file pins its size).
+        /// </summary>
+        private static Behaviours.EnemyBehaviour GetSummonBehaviour(NPC xNPC)
+        {
+            Behaviours.EnemyBehaviour xAlly = null;
+            switch (xNPC.enType)
+            {
+                case NPCTypes.CombatPet_IceGolemLv1: xAlly = new Behaviours.FrostyFriendLevelOneAI(xNPC); break;
+                case NPCTypes.CombatPet_IceGolemLv2: xAlly = new Behaviours.FrostyFriendLevelTwoAI(xNPC); break;
+                case NPCTypes.CombatPet_IceGolemLv3: xAlly = new Behaviours.FrostyFriendLevelThreeAI(xNPC); break;
+                case NPCTypes.CombatPet_SlimeStaff_Green: case NPCTypes.CombatPet_SlimeStaff_Red: xAlly = new Behaviours.SlimeAI_Ally(xNPC); break;
+                case NPCTypes.CombatPet_SlimeStaff_Blue: xAlly = new Behaviours.BlueSlimeAI_Ally(xNPC); break;
+                case NPCTypes.CombatPet_SlimeStaff_Orange: xAlly = new Behaviours.OrangeSlimeAI_Ally(xNPC); break;
+            }
+            if (xAlly != null)
+                xNPC.xCollisionComponent.AddHitboxCollider(new SphereCollider(10f, Vector2.Zero, xNPC.xTransform, 0f, xNPC), Collider.ColliderLayers.Neutrals);
+            return xAlly;
         }
     }
 }

@@ -1163,6 +1163,13 @@ namespace SoG
                     xAnim.enLoopSettings = Animation.LoopSettings.Looping;
                     xRC.dixAnimations[(ushort)RegularAnimations.LeftRight_Close] = SheetAnimation((ushort)RegularAnimations.LeftRight_Close, xAnim.txTexture, Animation.LoopSettings.Clamp);
                 }
+                else if (enEffect == SortedAnimatedEffects._SkillEffects_TwoHand_ThrownLantern)
+                {
+                    // A thrown weapon lies where it landed until it is picked up, which plays its
+                    // second animation on the same sheet (_Spells_ThrowInstance).
+                    xAnim.enLoopSettings = Animation.LoopSettings.Looping;
+                    xRC.dixAnimations[1] = SheetAnimation(1, xAnim.txTexture, Animation.LoopSettings.Clamp);
+                }
                 xRC.dixAnimations[0] = xAnim;
                 xRC.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }

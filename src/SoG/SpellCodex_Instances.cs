@@ -113,6 +113,16 @@ namespace SoG
             { typeof(_EnemySpells_ThornSpore), new string[] { "xAttackPhasePlayer" } },
         };
 
+        /// <summary>
+        /// Phases whose spell class sizes its hitbox as a box (Quick Counter's strike sets the
+        /// width and height of lxCurrentColliders[0] facing up or down). No file pins the size
+        /// the other directions keep: 24 by 24, a plain pick.
+        /// </summary>
+        private static readonly Dictionary<Type, string[]> dxasPhasesWithBoxHitbox = new Dictionary<Type, string[]>
+        {
+            { typeof(_Spells_ShortswingInstance), new string[] { "xAttackPhaseEnemy" } },
+        };
+
         public static ISpellInstance GetSpellInstance(SpellTypes enType)
         {
             return GetSpellInstance(enType, 1, Level.WorldRegion.NotLoaded);
@@ -121,7 +131,8 @@ namespace SoG
         /// <summary>
         /// Creates the spell class of a type, with a blank placeholder animation for each of the
         /// four directions and, for every xAttackPhase... or xDummyPhase field the class leaves
-        /// empty, a phase with one small hitbox on the spell. The caster sets the layers it hits.
+        /// empty, a phase with one small hitbox on the spell (a box for the phases listed above). The
+        /// caster sets the layers it hits.
         /// </summary>
         public static ISpellInstance GetSpellInstance(SpellTypes enType, int iPowerLevel, Level.WorldRegion enOverrideRegion)
         {
@@ -145,7 +156,11 @@ namespace SoG
                     continue;
                 }
                 AttackPhase xPhase = new AttackPhase(xSpell);
-                xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
+                string[] asBoxHitboxes;
+                if (dxasPhasesWithBoxHitbox.TryGetValue(xSpell.GetType(), out asBoxHitboxes) && Array.IndexOf(asBoxHitboxes, xField.Name) >= 0)
+                    xPhase.AddCollider(new BoxCollider(24, 24, 0f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
+                else
+                    xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
                 string[] asTwoHitboxes;
                 if (dxasPhasesWithTwoHitboxes.TryGetValue(xSpell.GetType(), out asTwoHitboxes) && Array.IndexOf(asTwoHitboxes, xField.Name) >= 0)
                 {
@@ -153,6 +168,25 @@ namespace SoG
                 }
                 xField.SetValue(xSpell, xPhase);
             }
+            // The insect swarm moves and finds its targets with a collision component of its own,
+            // whose movement collider its charge registers; the summoned cloud fades its shadow
+            // with itself, registers it again after a zone change (RefreshPersistent), and strikes
+            // enemies and breakables with its phase, whose layers no charge sets; a smash's travel
+            // rides the enemy it knocks away with a ghost collider, whose wall hits it takes
+            // (OnMovementCollision) and whose radius follows the enemy's sphere. Plain picks, no
+            // file pins them: spheres of radius 6 and 8, the small single shadow.
+            if (xSpell is _Spells_InsectSwarmInstance)
+                (xSpell as _Spells_InsectSwarmInstance).xCollisionComponent.AddMovementCollider(new SphereCollider(6f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
+            else if (xSpell is _Spells_CloudInstance)
+            {
+                _Spells_CloudInstance xCloud = xSpell as _Spells_CloudInstance;
+                xCloud.xShadowComponent = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
+                Program.game.xRenderMaster.RegisterShadowLayer(xCloud.xShadowComponent, 60);
+                xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.Enemies);
+                xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
+            }
+            else if (xSpell is _Spells_SmashTravelInstance)
+                (xSpell as _Spells_SmashTravelInstance).colMoveCollider = new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell);
             return xSpell;
         }
 
