@@ -1,0 +1,80 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// A weapon skill on quick slot 1 (as the skills page leaves a learnt skill), charged by
+    /// holding C and cast by letting go.
+    /// </summary>
+    [Collection("game")]
+    public class SkillTests
+    {
+        private readonly GameHost host;
+
+        public SkillTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        private void QuitToMenu()
+        {
+            host.Run(() =>
+            {
+                GameHost.lenKeysDown.Clear();
+                if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
+                    host.Game._State_QuitSession();
+            });
+            host.Frames(2);
+        }
+
+        /// <summary>
+        /// Stinger with a wooden sword: C held charges it (the one-handed charge start), let go it
+        /// lunges (its release casts the skill): the player dashes forward, the stab hits the slime
+        /// in its way, its EP is taken, and the dash ends standing.
+        /// </summary>
+        [Fact]
+        public void AStingerChargedAndCastByItsKeyDashesIntoAnEnemy()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                host.Run(g => { g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false); return 0; });
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEquipment.HaveWeaponAssetsLoaded(), 600));
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xViewStats.SetSkillLevel(SpellCodex.SpellTypes._Skill_OneHanded_Stinger, 1);
+                    g._Spell_Equipped(SpellCodex.SpellTypes._Skill_OneHanded_Stinger, Equipment.EquipSlot.QuickSlot1, g.xLocalPlayer);
+                    return 0;
+                });
+                host.Run(() => GameHost.lenKeysDown.Add(Keys.Right));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.byAnimationDirection == 1, 30));
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.Right));
+                host.Frames(1);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)));
+                int iHP = host.Run(g => xSlime.xBaseStats.iHP);
+                float fX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
+                int iEP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iEP);
+
+                host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge is StingerSpellCharge, 10));
+                host.Frames(30);
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.Any(x => x is _Spells_StingerInstance), 60));
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iEP) < iEP);
+                Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < iHP, 60));
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X) > fX + 5);
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4 && g.xLocalPlayer.xEntity.xCurrentSpellCharge == null, 120));
+            }
+            finally
+            {
+                QuitToMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+    }
+}
