@@ -102,7 +102,7 @@ namespace SoG
         /// The ally behaviour that a summon's spell code casts it to (Frosty Friend's golems, the
         /// slime staff's slimes), or null for other NPCs. A summon also gets the hitbox that the
         /// golems' spell code registers, on the Neutrals layer that enemy attacks reach (a sphere
-        /// of radius 10: no file pins its size).
+        /// of radius 10: no file pins its size), and a golem the animations its behaviour plays.
         /// </summary>
         private static Behaviours.EnemyBehaviour GetSummonBehaviour(NPC xNPC)
         {
@@ -118,6 +118,20 @@ namespace SoG
             }
             if (xAlly != null)
                 xNPC.xCollisionComponent.AddHitboxCollider(new SphereCollider(10f, Vector2.Zero, xNPC.xTransform, 0f, xNPC), Collider.ColliderLayers.Neutrals);
+            if (xAlly is Behaviours.FrostyFriendBaseAI)
+            {
+                // The golems stand (0 to 3), walk (4 to 7) and swing (8 to 15, the hitboxes of
+                // their "IceGolemLv..." phases on frames 6 and 7 of 9), and rise when summoned
+                // (100: callback 0 at the end turns on the colliders the spell turned off); they
+                // start at the walking speed of their first drive (ChangeSpeed(0), which they start
+                // in and so never set). Frame counts besides the swings' and the cell size are
+                // plain picks.
+                new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                    .Loop(0, EnemyAnimationSet.Four, 4).Loop(4, EnemyAnimationSet.Four, 6)
+                    .Once(8, EnemyAnimationSet.Four, 9, EnemyAnimationSet.ThenFacing(0)).Once(12, EnemyAnimationSet.Four, 9, EnemyAnimationSet.ThenFacing(0))
+                    .Once(100, EnemyAnimationSet.One, 8, EnemyAnimationSet.Callback(EnemyAnimationSet.AtEnd, 0), EnemyAnimationSet.ThenFacing(0))
+                    .Attacks(xNPC.enType.ToString().Replace("CombatPet_", "")).Speed(2f);
+            }
             return xAlly;
         }
     }
