@@ -55,19 +55,20 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.byAnimationDirection == 1, 30));
                 host.Run(() => GameHost.lenKeysDown.Remove(Keys.Right));
                 host.Frames(1);
-                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)));
-                int iHP = host.Run(g => xSlime.xBaseStats.iHP);
-                float fX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
                 int iEP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iEP);
 
                 host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge is StingerSpellCharge, 10));
                 host.Frames(30);
+                // The slime comes now, so that it has not hopped up to the player before the dash.
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)));
+                int iHP = host.Run(g => xSlime.xBaseStats.iHP);
+                float fX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
                 host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
                 Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.Any(x => x is _Spells_StingerInstance), 60));
                 Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iEP) < iEP);
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X > fX + 5, 30));
                 Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < iHP, 60));
-                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X) > fX + 5);
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4 && g.xLocalPlayer.xEntity.xCurrentSpellCharge == null, 120));
             }
             finally
