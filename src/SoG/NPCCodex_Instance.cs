@@ -54,7 +54,7 @@ namespace SoG
                 xNPC.colInteractCollider = new SphereCollider(20f, Vector2.Zero, xNPC.xTransform, 0f, xNPC);
             xNPC.bIsInteractable = true;
             xNPC.bLookAtPlayerAtInteraction = true;
-            xNPC.xBehaviour = GetPetBehaviour(xNPC) ?? GetNPCBehaviour(xNPC);
+            xNPC.xBehaviour = GetPetBehaviour(xNPC) ?? GetSummonBehaviour(xNPC) ?? GetNPCBehaviour(xNPC);
             if (xNPC.xBehaviour == null)
                 xNPC.xBehaviour = new Behaviours.StaticBehaviour();
             xNPC.xBehaviour.xOwner = xNPC;
@@ -96,6 +96,43 @@ namespace SoG
                 case NPCTypes.Pet_Arcadia_TalentLood: case NPCTypes.Pet_Arcadia_PinLood: return new Behaviours.PetLoodAI(xNPC);
             }
             return null;
+        }
+
+        /// <summary>
+        /// The ally behaviour that a summon's spell code casts it to (Frosty Friend's golems, the
+        /// slime staff's slimes), or null for other NPCs. A summon also gets the hitbox that the
+        /// golems' spell code registers, on the Neutrals layer that enemy attacks reach (a sphere
+        /// of radius 10: no file pins its size), and a golem the animations its behaviour plays.
+        /// </summary>
+        private static Behaviours.EnemyBehaviour GetSummonBehaviour(NPC xNPC)
+        {
+            Behaviours.EnemyBehaviour xAlly = null;
+            switch (xNPC.enType)
+            {
+                case NPCTypes.CombatPet_IceGolemLv1: xAlly = new Behaviours.FrostyFriendLevelOneAI(xNPC); break;
+                case NPCTypes.CombatPet_IceGolemLv2: xAlly = new Behaviours.FrostyFriendLevelTwoAI(xNPC); break;
+                case NPCTypes.CombatPet_IceGolemLv3: xAlly = new Behaviours.FrostyFriendLevelThreeAI(xNPC); break;
+                case NPCTypes.CombatPet_SlimeStaff_Green: case NPCTypes.CombatPet_SlimeStaff_Red: xAlly = new Behaviours.SlimeAI_Ally(xNPC); break;
+                case NPCTypes.CombatPet_SlimeStaff_Blue: xAlly = new Behaviours.BlueSlimeAI_Ally(xNPC); break;
+                case NPCTypes.CombatPet_SlimeStaff_Orange: xAlly = new Behaviours.OrangeSlimeAI_Ally(xNPC); break;
+            }
+            if (xAlly != null)
+                xNPC.xCollisionComponent.AddHitboxCollider(new SphereCollider(10f, Vector2.Zero, xNPC.xTransform, 0f, xNPC), Collider.ColliderLayers.Neutrals);
+            if (xAlly is Behaviours.FrostyFriendBaseAI)
+            {
+                // The golems stand (0 to 3), walk (4 to 7) and swing (8 to 15, the hitboxes of
+                // their "IceGolemLv..." phases on frames 6 and 7 of 9), and rise when summoned
+                // (100: callback 0 at the end turns on the colliders the spell turned off); they
+                // start at the walking speed of their first drive (ChangeSpeed(0), which they start
+                // in and so never set). Frame counts besides the swings' and the cell size are
+                // plain picks.
+                new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                    .Loop(0, EnemyAnimationSet.Four, 4).Loop(4, EnemyAnimationSet.Four, 6)
+                    .Once(8, EnemyAnimationSet.Four, 9, EnemyAnimationSet.ThenFacing(0)).Once(12, EnemyAnimationSet.Four, 9, EnemyAnimationSet.ThenFacing(0))
+                    .Once(100, EnemyAnimationSet.One, 8, EnemyAnimationSet.Callback(EnemyAnimationSet.AtEnd, 0), EnemyAnimationSet.ThenFacing(0))
+                    .Attacks(xNPC.enType.ToString().Replace("CombatPet_", "")).Speed(2f);
+            }
+            return xAlly;
         }
     }
 }
