@@ -20,17 +20,6 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private void QuitToMenu()
-        {
-            host.Run(() =>
-            {
-                GameHost.lenKeysDown.Clear();
-                if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                    host.Game._State_QuitSession();
-            });
-            host.Frames(2);
-        }
-
         /// <summary>
         /// Stinger with a wooden sword: C held charges it (the one-handed charge start), let go it
         /// lunges (its release casts the skill): the player dashes forward, the stab hits the slime
@@ -51,9 +40,7 @@ namespace Game.Tests
                     g._Spell_Equipped(SpellCodex.SpellTypes._Skill_OneHanded_Stinger, Equipment.EquipSlot.QuickSlot1, g.xLocalPlayer);
                     return 0;
                 });
-                host.Run(() => GameHost.lenKeysDown.Add(Keys.Right));
-                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.byAnimationDirection == 1, 30));
-                host.Run(() => GameHost.lenKeysDown.Remove(Keys.Right));
+                Assert.True(host.HoldUntil(Keys.Right, g => g.xLocalPlayer.xEntity.byAnimationDirection == 1, 30));
                 host.Frames(1);
                 int iEP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iEP);
 
@@ -73,7 +60,7 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
