@@ -200,11 +200,24 @@ namespace SoG
         /// <summary>
         /// Gives iAmount of an item to the player. A remote player's item goes to that player
         /// through the host (message 10); the local player gets it in the inventory (coins as
-        /// money), the journal and the quest log, and with bShowNotice a pickup notice.
+        /// money), the journal and the quest log, and with bShowNotice a pickup notice. A health orb
+        /// heals the player instead.
         /// </summary>
         public bool _Item_PickUp(ItemCodex.ItemTypes enItem, PlayerView xPlayer, ushort iAmount, bool bShowNotice)
         {
             ItemDescription xDES = ItemCodex.GetItemDescription(enItem);
+            if (xDES.lenCategory.Contains(ItemCodex.ItemCategories.HealthOrb))
+            {
+                // The share of max HP that the spell variables give an orb (their one base, named for
+                // the arcade, whose BetterHealing treat adds to it), raised by the HealthInsurance
+                // talent's percentage a level; the host's heal reaches the others (_Player_Heal).
+                float fHeal = SpellVariable.Get(SpellVariable.Handle.Misc_HealthOrbHealingBase_Roguelike);
+                if (CAS.GameMode == StateMaster.GameModes.RogueLike && CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Treat_BetterHealing))
+                    fHeal += SpellVariable.Get(SpellVariable.Handle.Misc_HealthOrbHealingFlatPCTIncrease_Treat);
+                fHeal *= 1 + SpellVariable.Get(SpellVariable.Handle.Talent_HealthInsurance_HealthOrbValueIncreaseInPCT) / 100f * xPlayer.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_General_HealthInsurance);
+                _Player_Heal(xPlayer, (ushort)(xPlayer.xEntity.xBaseStats.iMaxHP * fHeal));
+                return true;
+            }
             if (xPlayer != xLocalPlayer)
             {
                 if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server)

@@ -81,6 +81,9 @@ namespace SoG
                     xRenderComponent.fRotation = 0f;
                     v2TravelDir = Vector2.Zero;
                     bTakeAble = true;
+                    // An orb gets no ghost collider when added (_EntityMaster_AddItem): a touch takes it once it has landed.
+                    if (enInstanceType == ItemInstanceType.Orb)
+                        Program.game.xCollisionMaster.RegisterGhostCollider(xCollisionComponent.xMovementCollider);
                 }
             }
             else if (xForcedGravityToPlayer != null && iDenyGravity == 0 && xForcedGravityToPlayer.xEntity != null)

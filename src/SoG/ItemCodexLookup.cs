@@ -4,7 +4,7 @@ namespace SoG
 {
     public partial class ItemCodex
     {
-        /// <summary> The categories of the gear and coin kinds, by the kind an item type's name starts with (_Hat_, _Shield_, _Coin_ ...). </summary>
+        /// <summary> The categories of the gear, coin and orb kinds, by the kind an item type's name starts with (_Hat_, _Shield_, _Coin_, _Orb_ ...). </summary>
         private static readonly Dictionary<string, ItemCategories[]> dsaenGearCategories = new Dictionary<string, ItemCategories[]>
         {
             { "Hat", new[] { ItemCategories.Hat } },
@@ -17,6 +17,7 @@ namespace SoG
             { "Shoes", new[] { ItemCategories.Shoes } },
             { "Accessory", new[] { ItemCategories.Accessory } },
             { "Coin", new[] { ItemCategories.Coin } },
+            { "Orb", new[] { ItemCategories.HealthOrb } },
         };
 
         /// <summary>
