@@ -1,3 +1,8 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SoG;
@@ -48,6 +53,56 @@ namespace Game.Tests
             finally
             {
                 QuitToMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+        /// <summary>
+        /// A slot whose character file is broken is restored at the next start of the game from the newest backup of
+        /// that slot (the autosave's backup folder of a played character), and the broken file is kept aside.
+        /// </summary>
+        [Fact]
+        public void ABrokenCharacterFileIsRestoredFromItsBackupAtTheNextStart()
+        {
+            string sAppData = host.Run(g => g.sAppData);
+            string sConfig = Path.Combine(Path.GetTempPath(), "game-restore-" + Guid.NewGuid().ToString("N"));
+            string sSecond = Path.Combine(sConfig, "Secrets of Elmevo");
+            Process xSecond = null;
+            Assert.True(host.StartStoryGame(5, "Resty"));
+            try
+            {
+                QuitToMenu();
+                string sBackup = Directory.GetDirectories(Path.Combine(sAppData, "Backups"), "Resty_*").Single();
+                string sCopy = Path.Combine(sSecond, "Backups", Path.GetFileName(sBackup));
+                Directory.CreateDirectory(sCopy);
+                Directory.CreateDirectory(Path.Combine(sSecond, "Characters"));
+                foreach (string sFile in Directory.GetFiles(sBackup))
+                    File.Copy(sFile, Path.Combine(sCopy, Path.GetFileName(sFile)));
+                byte[] abyBackup = File.ReadAllBytes(Path.Combine(sCopy, "latest.cha"));
+                string sSlot = Path.Combine(sSecond, "Characters", "5.cha");
+                File.WriteAllBytes(sSlot, abyBackup.Take(40).ToArray());
+
+                ProcessStartInfo xStart = new ProcessStartInfo("dotnet");
+                xStart.ArgumentList.Add(Path.Combine(Path.GetDirectoryName(typeof(Game1).Assembly.Location), "Game.dll"));
+                xStart.Environment["XDG_CONFIG_HOME"] = sConfig;
+                xStart.UseShellExecute = false;
+                xSecond = Process.Start(xStart);
+                Stopwatch xWatch = Stopwatch.StartNew();
+                while (File.ReadAllBytes(sSlot).Length != abyBackup.Length && xWatch.Elapsed < TimeSpan.FromMinutes(5) && !xSecond.HasExited)
+                    Thread.Sleep(1000);
+                Assert.Equal(abyBackup, File.ReadAllBytes(sSlot));
+                Assert.Single(Directory.GetFiles(Path.Combine(sSecond, "Characters"), "badload_slot5_*.cha"));
+            }
+            finally
+            {
+                if (xSecond != null && !xSecond.HasExited)
+                    xSecond.Kill(true);
+                xSecond?.WaitForExit();
+                QuitToMenu();
+                host.Run(g => { g._Saving_DeleteCharacterFile(5); g._Saving_DeleteWorldFile(5); return 0; });
+                foreach (string sDir in Directory.GetDirectories(Path.Combine(sAppData, "Backups"), "Resty_*"))
+                    Directory.Delete(sDir, true);
+                if (Directory.Exists(sConfig))
+                    Directory.Delete(sConfig, true);
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }

@@ -183,8 +183,16 @@ namespace SoG
                     {
                         xLocalPlayer = new PlayerView();
                         xGameSessionData = new GameSessionData();
+                        // A slot whose file is there but fails to load is restored from the newest of its
+                        // backups that loads (AutoBackupLoader reads it into the scratch player too).
                         if (!_Loading_LoadCharacterFromFile(i))
-                            continue;
+                        {
+                            if (!System.IO.File.Exists(sAppData + "Characters/" + i + ".cha"))
+                                continue;
+                            AutoBackupLoader.LoadBackupsFromSlot(i);
+                            if (!AutoBackupLoader.bRestoreSuccessful)
+                                continue;
+                        }
                         SaveFileCharacterInfo xInfo = new SaveFileCharacterInfo(xLocalPlayer.sNetworkNickname, xLocalPlayer.xViewStats.iLevel, xLocalPlayer.xInventory.denxInventory.Count);
                         xInfo.enHair = xLocalPlayer.xEquipment.xHairdo.enItemType;
                         xInfo.enHat = (ItemCodex.ItemTypes)_Saving_TypeOf(xLocalPlayer.xEquipment.xHat);
