@@ -106,5 +106,40 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+        /// <summary>
+        /// A sword put on from the inventory page by keys gets its pictures into the attack animations' weapon layer once
+        /// its assets have loaded (the iron sword, which no other test loads first).
+        /// </summary>
+        [Fact]
+        public void ASwordPutOnFromTheInventoryGetsItsPicturesOnceLoaded()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                host.Run(g => g._Item_PickUp(ItemCodex.ItemTypes._OneHanded_IronSword, g.xLocalPlayer));
+                host.Press(Keys.Escape);
+                host.Press(Keys.Right);
+                host.Press(Keys.Right);
+                host.Press(Keys.Z);
+                host.Press(Keys.Z);
+                int iPos = host.Run(g => g.xInGameMenu.xInventoryView.lxSortedInventoryView.FindIndex(x => x.xItemDescription.enType == ItemCodex.ItemTypes._OneHanded_IronSword));
+                for (int i = 0; i < iPos; i++)
+                    host.Press(Keys.Right);
+                host.Press(Keys.Z);
+                Assert.Equal(ItemCodex.ItemTypes._OneHanded_IronSword, host.Run(g => g.xLocalPlayer.xEquipment.xWeapon?.enItemType ?? ItemCodex.ItemTypes.Null));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.dixAnimations[100].xTextureSet.txWeapon != RenderMaster.txNullTex, 600));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    if (host.Game.xInGameMenu.bInGameMenu)
+                        host.Game.xInGameMenu.TrueExit();
+                });
+                QuitToMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }

@@ -310,9 +310,9 @@ namespace SoG
             {
                 xWeaponAssetLibrary.LoadAssets(xEq.DisplayWeapon.enItemType);
                 // A character read from its file has no view yet; its weapon is drawn once the
-                // view is built.
+                // view is built (_Player_LoadAllRequiredAssets). Else its pictures go in once loaded.
                 if (xView.xEntity.xRenderComponent != null)
-                    xWeaponAssetLibrary.SetPRCWeapon(xView.xEntity.xRenderComponent, xEq.DisplayWeapon.enItemType);
+                    System.Threading.ThreadPool.QueueUserWorkItem(_Animations_FillWeaponAnimations_Thread, xView);
             }
 
             if (bSend && xView == xLocalPlayer)

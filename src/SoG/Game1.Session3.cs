@@ -11,7 +11,8 @@ namespace SoG
     {
         /// <summary>
         /// Starts loading every weapon and spell the player may show or switch to (gear and the
-        /// ten quick slots), then waits until the asset libraries have them all.
+        /// ten quick slots), waits until the asset libraries have them all, then puts the shown
+        /// weapon into the player's attack animations.
         /// </summary>
         public void _Player_LoadAllRequiredAssets(PlayerView xView)
         {
@@ -31,12 +32,16 @@ namespace SoG
             {
                 Thread.Sleep(10);
             }
+            // The view is built by now; its weapon layer takes the loaded weapon (a character read
+            // from its file had no view when its weapon was equipped).
+            _Animations_FillWeaponAnimations(xView);
         }
 
         /// <summary>
         /// Puts the weapon layer of the player's shown weapon into its attack animations: a bow by
         /// its level through _Animations_EquipBowAnimations, other weapons from the weapon asset
-        /// library (the null texture until their assets have loaded).
+        /// library once their assets have loaded (it waits, so an equip runs it on a thread:
+        /// _Animations_FillWeaponAnimations_Thread).
         /// </summary>
         public void _Animations_FillWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
         {
@@ -50,6 +55,8 @@ namespace SoG
                 return;
             }
             xWeaponAssetLibrary.LoadAssets(xWeapon.enItemType);
+            while (!xWeaponAssetLibrary.IsNullOrLoaded(xWeapon.enItemType))
+                Thread.Sleep(10);
             xWeaponAssetLibrary.SetPRCWeapon(xAnimlol, xWeapon.enItemType);
         }
 
