@@ -118,6 +118,8 @@ namespace Game.Tests
             {
                 host.Frames(30);
                 host.Run(g => g._Item_PickUp(ItemCodex.ItemTypes._OneHanded_IronSword, g.xLocalPlayer));
+                // The menu keeps its cursors between games, so the tab cursor is put on the first tab.
+                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
                 host.Press(Keys.Escape);
                 host.Press(Keys.Right);
                 host.Press(Keys.Right);
@@ -136,6 +138,8 @@ namespace Game.Tests
                 {
                     if (host.Game.xInGameMenu.bInGameMenu)
                         host.Game.xInGameMenu.TrueExit();
+                    host.Game.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character;
+                    host.Game.xInGameMenu.xInventoryView.iInventoryPosition = 0;
                 });
                 QuitToMenu();
             }
