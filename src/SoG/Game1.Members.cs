@@ -1041,7 +1041,8 @@ namespace SoG
         /// <summary>
         /// The action button used on what the player stands at: an interactable (not a plate)
         /// whose interaction area the player touches, else an interactable NPC's (not while the
-        /// NPC interaction cooldown runs). Clients ask the host. True when something took the press.
+        /// NPC interaction cooldown runs). Clients ask the host, and a client's talk opens its own
+        /// dialogue, as no message brings one from the host. True when something took the press.
         /// </summary>
         public bool _Interaction_CheckActionOverrides(PlayerView xView)
         {
@@ -1077,10 +1078,7 @@ namespace SoG
                     xOut.Write(xNPC.iID);
                     _Network_SendMessage(xOut, SequenceChannel.NPC_6, NetDeliveryMethod.ReliableOrdered);
                 }
-                else
-                {
-                    _NPC_Interact(xView, xNPC);
-                }
+                _NPC_Interact(xView, xNPC);
                 return true;
             }
             return false;
@@ -1180,7 +1178,8 @@ namespace SoG
 
         /// <summary>
         /// The player talks to the NPC: it turns to the player (its standing animation for that
-        /// direction) if it should, its behaviour answers, and the local player's talk opens the
+        /// direction) if it should, its behaviour answers (on the host or an offline game, which a
+        /// client asks with TalkRequest), and the local player's talk opens the
         /// NPC's dialogue: a run's bet man (the bishop a room places as NPC 50000) proposes the
         /// floor's bet; no file names what the others say, so their dialogue is the one named by
         /// their type.
@@ -1192,7 +1191,8 @@ namespace SoG
                 byte byDirection = Utility.ConvertV2DirectionToClosestAnimationDirection(xView.xEntity.xTransform.v2Pos - xNPC.xTransform.v2Pos);
                 xNPC.xRenderComponent.SwitchAnimation((ushort)(xNPC.iIdleStandAnimationQuadStart + byDirection), Animation.CancelOptions.IgnoreIfPlaying);
             }
-            xNPC.xBehaviour.OnNPCInteraction(xView);
+            if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
+                xNPC.xBehaviour.OnNPCInteraction(xView);
             if (xView != xLocalPlayer)
             {
                 return;
