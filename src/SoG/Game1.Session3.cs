@@ -11,7 +11,8 @@ namespace SoG
     {
         /// <summary>
         /// Starts loading every weapon and spell the player may show or switch to (gear and the
-        /// ten quick slots), then waits until the asset libraries have them all.
+        /// ten quick slots), waits until the asset libraries have them all, then puts the shown
+        /// weapon into the player's attack animations.
         /// </summary>
         public void _Player_LoadAllRequiredAssets(PlayerView xView)
         {
@@ -31,12 +32,16 @@ namespace SoG
             {
                 Thread.Sleep(10);
             }
+            // The view is built by now; its weapon layer takes the loaded weapon (a character read
+            // from its file had no view when its weapon was equipped).
+            _Animations_FillWeaponAnimations(xView);
         }
 
         /// <summary>
         /// Puts the weapon layer of the player's shown weapon into its attack animations: a bow by
         /// its level through _Animations_EquipBowAnimations, other weapons from the weapon asset
-        /// library (the null texture until their assets have loaded).
+        /// library once their assets have loaded (it waits, so an equip runs it on a thread:
+        /// _Animations_FillWeaponAnimations_Thread).
         /// </summary>
         public void _Animations_FillWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
         {
@@ -50,6 +55,8 @@ namespace SoG
                 return;
             }
             xWeaponAssetLibrary.LoadAssets(xWeapon.enItemType);
+            while (!xWeaponAssetLibrary.IsNullOrLoaded(xWeapon.enItemType))
+                Thread.Sleep(10);
             xWeaponAssetLibrary.SetPRCWeapon(xAnimlol, xWeapon.enItemType);
         }
 
@@ -200,11 +207,24 @@ namespace SoG
         /// <summary>
         /// Gives iAmount of an item to the player. A remote player's item goes to that player
         /// through the host (message 10); the local player gets it in the inventory (coins as
-        /// money), the journal and the quest log, and with bShowNotice a pickup notice.
+        /// money), the journal and the quest log, and with bShowNotice a pickup notice. A health orb
+        /// heals the player instead.
         /// </summary>
         public bool _Item_PickUp(ItemCodex.ItemTypes enItem, PlayerView xPlayer, ushort iAmount, bool bShowNotice)
         {
             ItemDescription xDES = ItemCodex.GetItemDescription(enItem);
+            if (xDES.lenCategory.Contains(ItemCodex.ItemCategories.HealthOrb))
+            {
+                // The share of max HP that the spell variables give an orb (their one base, named for
+                // the arcade, whose BetterHealing treat adds to it), raised by the HealthInsurance
+                // talent's percentage a level; the host's heal reaches the others (_Player_Heal).
+                float fHeal = SpellVariable.Get(SpellVariable.Handle.Misc_HealthOrbHealingBase_Roguelike);
+                if (CAS.GameMode == StateMaster.GameModes.RogueLike && CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Treat_BetterHealing))
+                    fHeal += SpellVariable.Get(SpellVariable.Handle.Misc_HealthOrbHealingFlatPCTIncrease_Treat);
+                fHeal *= 1 + SpellVariable.Get(SpellVariable.Handle.Talent_HealthInsurance_HealthOrbValueIncreaseInPCT) / 100f * xPlayer.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_General_HealthInsurance);
+                _Player_Heal(xPlayer, (ushort)(xPlayer.xEntity.xBaseStats.iMaxHP * fHeal));
+                return true;
+            }
             if (xPlayer != xLocalPlayer)
             {
                 if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server)
