@@ -319,6 +319,8 @@ namespace Behaviours
                     // same layer.
                     ecp.xAttackPhaseEnvironment.lxCurrentColliders[0].ibitLayers = this.xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                     ecp.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = this.xOwner.xCollisionComponent.ibitCurrentColliderLayer;
+                    ecp.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+                    ecp.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
                     ecp.xAttackPhasePlayer.xStats.iBaseDamage = this.xOwner.xBaseStats.iATK;
                     ecp.xAttackPhasePlayer.xStats.v2AttackDirectionOverride = v2Direction;
 

@@ -203,6 +203,8 @@ namespace Behaviours
             xOwner.bSyncNetworkPosition = false;
 
             this.bGonnaDie = true;
+            // It goes at once, leaving its death effect (as the pumpkin does).
+            xOwner.bToBeDestroyed = true;
         }
 
         public override void ToBeCaught()

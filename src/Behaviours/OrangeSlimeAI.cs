@@ -172,6 +172,8 @@ namespace Behaviours
             xOwner.bSyncAnimationWithServer = false;
             xOwner.bSyncNetworkPosition = false;
             bGonnaDie = true;
+            // It goes at once, leaving its death effect (as OrangeSlimeAI_Ally's death does).
+            xOwner.bToBeDestroyed = true;
         }
 
         private void ChangeAction(Action enChangeTo)

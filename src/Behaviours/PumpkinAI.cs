@@ -94,8 +94,12 @@ namespace Behaviours
             xOwner.bSyncNetworkPosition = false;
             bGonnaDie = true;
 
+            // The salad falls apart (200); a pumpkin goes at once, leaving its death effect
+            // (PhotoTakenWatcher finds those right after the pumpkins' defeat).
             if (xOwner.enType == EnemyCodex.EnemyTypes.Special_SuperSalad)
                 xOwner.xRenderComponent.SwitchAnimation((UInt16)200);
+            else
+                xOwner.bToBeDestroyed = true;
         }
         public override void ToBeCaught()
         {

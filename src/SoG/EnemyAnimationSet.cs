@@ -64,11 +64,11 @@ namespace SoG
         }
 
         /// <summary> The four hit-stun animations (up, right, down, left) that a hit switches to (aiHitAnimation). </summary>
-        public EnemyAnimationSet Hit(ushort iFirst, int iFrames, Instruction xThen)
+        public EnemyAnimationSet Hit(ushort iFirst, int iFrames, params Instruction[] axInstructions)
         {
             for (int i = 0; i < 4; i++)
                 xEnemy.aiHitAnimation[i] = (ushort)(iFirst + i);
-            return Once(iFirst, Four, iFrames, xThen);
+            return Once(iFirst, Four, iFrames, axInstructions);
         }
 
         /// <summary> A death that ends by removing the enemy (KillEnemy). </summary>
@@ -78,6 +78,13 @@ namespace SoG
             axInstructions.CopyTo(ax, 0);
             ax[axInstructions.Length] = d => new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.KillEnemy));
             return Once(iFirst, abyDirections, iFrames, ax);
+        }
+
+        /// <summary> The effect left where the enemy is removed (_EntityMaster_DestroyEnemy). </summary>
+        public EnemyAnimationSet DeathEffect(SortedAnimated.SortedAnimatedEffects enEffect)
+        {
+            xEnemy.enDeathEffect = enEffect;
+            return this;
         }
 
         /// <summary> The move speed the behaviour reads, where it sets none itself. </summary>
@@ -121,6 +128,12 @@ namespace SoG
         public static Instruction Callback(int iFrame, params float[] afValues)
         {
             return d => new AnimationInstruction(At(iFrame), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, (float[])afValues.Clone()));
+        }
+
+        /// <summary> Calls OnAnimationCallback with fValue and the animation's facing at frame iFrame. </summary>
+        public static Instruction CallbackFacing(int iFrame, float fValue)
+        {
+            return d => new AnimationInstruction(At(iFrame), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, fValue, d));
         }
 
         /// <summary> Pushes the enemy fDistance along its facing at frame iFrame (a lunge). </summary>

@@ -63,10 +63,11 @@ namespace SoG
             { typeof(BeeHiveAI), s => s.Loop(0, One, 4).Once(2, One, 8, Then(0)) },
             // Hidden (0), springs up striking (10 right, 11 left, 20 frames), watches (6 right, 7
             // left), turns (22 to the left, 23 to the right), bites (14 right, 15 left, 14
-            // frames), is hit (8 to 11, as its fire check has them).
+            // frames), is hit (16 to 19, picked ids: its fire check keeps hits off 8 to 11,
+            // which hold its rising).
             { typeof(BlommaAI), s => s.Loop(0, One, 4).Once(10, RightLeft, 20, ThenFacing(6, RightLeft)).Loop(6, RightLeft, 4)
                 .Once(22, Left, 4, Then(7)).Once(23, Right, 4, Then(6)).Once(14, RightLeft, 14, ThenFacing(6, RightLeft))
-                .Hit(8, 4, ThenFacing(6, RightLeft)).Attacks("Blomma") },
+                .Hit(16, 4, ThenFacing(6, RightLeft)).Attacks("Blomma") },
             // Floats (0 to 3), shoots (4 to 7: callback 1 fires the flame), reels from a shield (12
             // to 15), is hit (8 to 11) and bursts (10002). It counts no time itself: callback 0,
             // at the end of a float's loop and of a shot, lets it decide again. Its speed, 1, is a
@@ -156,20 +157,111 @@ namespace SoG
             // sound, 2 at the end sits it down). It reads a walking speed it never sets: 1, a pick.
             { typeof(OrangeSlimeAI), s => s.Loop(0, One, 4).Loop(1, One, 8).Once(10, One, 8, Callback(AtEnd, 0))
                 .Add(11, One, 4, Animation.LoopSettings.Looping, false, Callback(AtStart, 3)).Once(12, One, 6, Callback(AtStart, 4), Callback(AtEnd, 2))
-                .Speed(1f) },
+                .Speed(1f).DeathEffect(SortedAnimated.SortedAnimatedEffects.SlimeDeathOrange) },
             // Waits underground (100: callback 0 at the end brings it up), comes up (101), hops
             // (0 to 3, moving from frame 3; callback 1 at each end picks the next hop), is hit (8
             // to 11) and dies (200: callback 2 at the end leaves its corpse). Its speed, 1, a pick,
             // is read only when it is lured to be caught.
             { typeof(VegetableAI), s => s.Once(100, One, 8, Callback(AtEnd, 0)).Once(101, One, 8, Callback(AtEnd, 1))
                 .Once(0, Four, 8, Callback(AtEnd, 1)).Hit(8, 4, Callback(AtEnd, 1)).Once(200, One, 8, Callback(AtEnd, 2)).Speed(1f) },
+            // Lies in the ground (0 right, 1 left), digs in (3 right, 2 left: callback 1 hides it),
+            // tunnels (4, moving), springs up biting (10 right, 11 left, 20 frames as the Blomma
+            // category has them, which Halloweed shares for want of its own: callback 3 throws
+            // dirt, 0 at its hitbox frame brings it up), watches (6 right, 7 left), turns (22 to
+            // the left, 23 to the right), bites (14 right, 15 left, 14 frames), digs back in
+            // (26 right, 27 left: callback 1), throws its root (28 right, 29 left: callback 2),
+            // pulls it back (30 right, 31 left) and is hit (16 to 19, picked ids: 8 to 11 hold
+            // its rising, which its fire check skips). It tunnels at 1.5, the speed the arcade
+            // room gives it.
+            { typeof(HalloweedAI), s => s.Loop(0, RightLeft, 4).Once(2, LeftRight, 8, Callback(AtEnd, 1), Then(4)).Loop(4, One, 4)
+                .Once(10, RightLeft, 20, Callback(AtStart, 3), Callback(3, 0), ThenFacing(6, RightLeft)).Loop(6, RightLeft, 4)
+                .Once(22, Left, 4, Then(7)).Once(23, Right, 4, Then(6)).Once(14, RightLeft, 14, ThenFacing(6, RightLeft))
+                .Once(26, RightLeft, 8, Callback(AtEnd, 1), Then(4)).Once(28, RightLeft, 10, Callback(6, 2), ThenFacing(6, RightLeft))
+                .Once(30, RightLeft, 6, ThenFacing(6, RightLeft)).Hit(16, 4, ThenFacing(6, RightLeft)).Attacks("Blomma").Speed(1.5f) },
+            // The Halloweed's set with its own category (10, 11, 14, 15), but it dives: digging
+            // back in (26 right, 27 left) ends in callback 1 and then 4, which sends it under its
+            // target to come up there; it sows thorns (28 right, 29 left, then 32, 33 while they
+            // fall: callback 2 moves its hitbox to its side) and pulls back (30, 31).
+            { typeof(TerrorweedAI), s => s.Loop(0, RightLeft, 4).Loop(4, One, 4)
+                .Once(10, RightLeft, 20, Callback(AtStart, 3), Callback(3, 0), ThenFacing(6, RightLeft)).Loop(6, RightLeft, 4)
+                .Once(22, Left, 4, Then(7)).Once(23, Right, 4, Then(6)).Once(14, RightLeft, 14, ThenFacing(6, RightLeft))
+                .Once(26, RightLeft, 8, Callback(AtEnd, 1), Callback(AtEnd, 4), Then(4)).Once(28, RightLeft, 8, ThenFacing(32, RightLeft))
+                .Loop(32, RightLeft, 4, Callback(AtStart, 2)).Once(30, RightLeft, 6, ThenFacing(6, RightLeft))
+                .Hit(16, 4, ThenFacing(6, RightLeft)).Attacks("Terrorweed") },
+            // Waits (4 to 7; 0 to 3 the same), runs (8 to 11), crouches to spring (12 to 15, held
+            // while it aims), dashes (16 to 19), strikes (24 to 27, 10 frames as its category has
+            // them: callback 0 at the end makes a missed dash strike leave it dizzy), spins (42,
+            // 30 frames), winds up a single strike (44 to 47: callback 2 at the end strikes), is
+            // dizzy (28 to 31: callback 3 its sound, 1 as each loop ends wakes it once its dizzy
+            // time is out), shakes it off (38) and falls (50). It runs at 1 (a pick) and hits
+            // take it to 32 to 35 (picked ids).
+            { typeof(VilyaTheFirst), s => s.Loop(0, Four, 4).Loop(4, Four, 4).Loop(8, Four, 8).Loop(12, Four, 4).Loop(16, Four, 4)
+                .Once(24, Four, 10, ThenFacing(4), Callback(AtEnd, 0)).Once(42, One, 30, Then(6)).Once(44, Four, 10, Callback(AtEnd, 2))
+                .Loop(28, Four, 8, Callback(AtStart, 3), Callback(8, 1)).Once(38, One, 10, Then(6)).Hit(32, 4, ThenFacing(4))
+                .Death(50, One, 16).Attacks("VilyaFirst").Speed(1f) },
+            // Hops (0 to 3 toward a spot, 4 to 7 at its target with its bite, 8 frames as the
+            // Pumpkin category has them; it moves on ticks 4 to 24 of a hop): callback 0 at each
+            // hop's end picks the next. It reels from a hit or a block (8 to 11, held while its
+            // count runs), comes up out of the ground when spawned so (12, a pick: it waits while
+            // in it) and, as the salad, falls apart (200: callback 7 leaves its remains); a
+            // pumpkin leaves its PumpkinDeath effect. Its code sets its speeds.
+            { typeof(PumpkinAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0)).Hit(8, 6)
+                .Once(12, One, 12, Then(2)).Once(200, One, 12, Callback(AtEnd, 7)).Attacks("Pumpkin")
+                .DeathEffect(s.xEnemy.enType == EnemyTypes.Pumpkin ? SortedAnimated.SortedAnimatedEffects.PumpkinDeath : s.xEnemy.enDeathEffect) },
+            // The pumpkin's hops, bites (4 to 7 in the LivingSkull category), reels and wait in
+            // the ground (12); out of a portal it rises (202, 16 frames, a pick: callback 6 at
+            // frame 12 makes it solid, 0 at the end ends its spawning), or in 200 when the rising
+            // is still not over 100 ticks in. It goes at once when killed, leaving its
+            // LivingSkullDeath effect. Its code sets its speeds.
+            { typeof(LivingSkullAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0)).Hit(8, 6)
+                .Once(12, One, 12, Then(2)).Once(202, One, 16, Callback(12, 6), Callback(AtEnd, 0), Then(2))
+                .Once(200, One, 8, Callback(AtStart, 6), Callback(AtEnd, 0), Then(2)).Attacks("LivingSkull")
+                .DeathEffect(SortedAnimated.SortedAnimatedEffects.LivingSkullDeath) },
+            // Stands (0 to 3; 2 as the fight starts), hops about (4 to 7: it moves on frames 4 to
+            // 8), strikes (8 to 11, 25 frames as the TrickTreat category has them: its own is not
+            // in the collection, and the trick-or-treat strike is the closest), calls its crows
+            // (16 to 19: callback 2 sends them), crouches to leap (20 to 23: callback 3 takes it
+            // up), flies (32 to 35: callback 4 aims the leap), comes down (28 to 31) and lands
+            // (36 to 39: callback 5 drops its shadow, 0 lets it decide at once); 3 and 15 are its
+            // taunts. It hops at 1.5 (a pick); hits take it to 24 to 27 (picked ids).
+            { typeof(PumpkingAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 25, ThenFacing(0))
+                .Once(16, Four, 16, Callback(8, 2), ThenFacing(0)).Once(20, Four, 8, Callback(AtEnd, 3)).Once(32, Four, 4, Callback(2, 4))
+                .Once(28, Four, 4).Once(36, Four, 8, Callback(AtStart, 5), ThenFacing(0), Callback(AtEnd, 0)).Loop(15, One, 4)
+                .Hit(24, 4, ThenFacing(0)).Attacks("TrickTreat").Speed(1.5f) },
+            // Stands (0 to 3), prances (4 to 7), circles (8 to 11), gets up (12 right, 13 left),
+            // strikes (16 up, 17 right, 18 down, 19 left, 25 frames as the FreddiFirst category
+            // has them), falls (20) and reels from a shield (22 to 25). Its walk, 1.2, is the one
+            // the arcade room gives it; hits take it to 52 to 55 (picked ids). The arcade room
+            // swaps in TediBrawler, which switches to the same ids.
+            { typeof(TediBrawler_MK2), s => s.Loop(0, Four, 4).Loop(4, Four, 4).Loop(8, Four, 8).Once(12, RightLeft, 8, ThenFacing(0))
+                .Once(16, Four, 25, ThenFacing(0)).Death(20, One, 16).Once(22, Four, 8, ThenFacing(0)).Hit(52, 4, ThenFacing(0))
+                .Attacks("FreddiFirst").Speed(1.2f) },
+            { typeof(PapaSlime), PapaSlimeAnimations },
+            { typeof(RedPapaSlime), PapaSlimeAnimations },
         };
+
+        /// <summary>
+        /// The giga slimes (PapaSlime, RedPapaSlime): sits (0), crouches to hop (1, held until
+        /// it leaps), flies (2), lands with a slam (3, 10 frames as the PapaSlime category has
+        /// them: callback 5 leaves its slowing slime, which the next chained hop waits for),
+        /// hammers (4 up, 5 right, 6 down, 7 left, 18 frames: callback 2 with the side at the
+        /// blow), starts its spin (8) and spins (9) until it stops (10), throws up the slime rain
+        /// (11: callback 0), crouches for the high leap (12, held while it rises and falls),
+        /// lands from it (14, 11 frames) and dies (15). Lengths of the unattacking ones are
+        /// picks.
+        /// </summary>
+        private static void PapaSlimeAnimations(EnemyAnimationSet s)
+        {
+            s.Loop(0, One, 4).Loop(1, One, 8).Add(2, One, 4, Animation.LoopSettings.Looping, false)
+                .Once(3, One, 10, Callback(4, 5), Then(0)).Once(4, Four, 18, CallbackFacing(10, 2), Then(0))
+                .Once(8, One, 8, Then(9)).Add(9, One, 4, Animation.LoopSettings.Looping, false).Once(10, One, 8, Then(0))
+                .Once(11, One, 16, Callback(8, 0), Then(0)).Loop(12, One, 8)
+                .Once(14, One, 11, Then(0)).Death(15, One, 40).Attacks("PapaSlime");
+        }
 
         /// <summary>
         /// Gives a new enemy, its behaviour made, the animation set of its behaviour; a behaviour
         /// with none listed gets forty short animations (ids 0 to 39, facing by id modulo 4).
-        /// PumpkinAI and LivingSkullAI are left so: their Kill switches to no death and removes
-        /// nothing, and the hop callbacks that drive them would keep a dead one jumping and biting.
         /// </summary>
         private static void AddAnimations(Enemy xEnemy, Texture2D txSprite, int iCell)
         {

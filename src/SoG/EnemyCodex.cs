@@ -503,6 +503,9 @@ namespace SoG
             if (xDesc.enCategory != EnemyDescription.Category.Normal)
             {
                 xEnemy.xBaseStats.enSize = xDesc.enCategory == EnemyDescription.Category.Boss ? BaseStats.BodySize.Huge : BaseStats.BodySize.Large;
+                // Bosses are not knocked back or thrown into their hit animations by ordinary
+                // blows: 10 (a pick) is above the breaking power of the players' swings (1 to 4).
+                xEnemy.xBaseStats.SetDefaulKnockbackResistance(10);
             }
             xEnemy.lxLootTable.AddRange(xDesc.lxLootTable);
             #endregion

@@ -113,6 +113,29 @@ namespace SoG
             { typeof(_EnemySpells_ThornSpore), new string[] { "xAttackPhasePlayer" } },
         };
 
+        /// <summary>
+        /// Phases of enemy projectiles that hit from the moment they are made: their casters set
+        /// the layers they hit and their own code only unregisters them (at the end, on a hit, or
+        /// outside an activation area, to register again inside it). Spells that register a phase
+        /// themselves at a later moment (a landing, a delay) are not listed for it.
+        /// </summary>
+        private static readonly Dictionary<Type, string[]> dxasPhasesRegisteredOnCreation = new Dictionary<Type, string[]>
+        {
+            { typeof(_EnemySpells_JackLanternProjectile), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_CacuteProjectile), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_SmallSnowBall), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_BallSparkSpark), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_HalloweedRoot), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_SeasonMageProjectile), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_SummerElderRoot), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_GenericStraightBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_GenericOrbitBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_DelayedHomingBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_PhasemanSpecialProjectile), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_HomingTwilightSpark), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ZhamlaMeteorBurnedGround), new string[] { "xAttackPhasePlayer" } },
+        };
+
         public static ISpellInstance GetSpellInstance(SpellTypes enType)
         {
             return GetSpellInstance(enType, 1, Level.WorldRegion.NotLoaded);
@@ -121,7 +144,8 @@ namespace SoG
         /// <summary>
         /// Creates the spell class of a type, with a blank placeholder animation for each of the
         /// four directions and, for every xAttackPhase... or xDummyPhase field the class leaves
-        /// empty, a phase with one small hitbox on the spell. The caster sets the layers it hits.
+        /// empty, a phase with one small hitbox on the spell, registered at once where
+        /// dxasPhasesRegisteredOnCreation lists it. The caster sets the layers it hits.
         /// </summary>
         public static ISpellInstance GetSpellInstance(SpellTypes enType, int iPowerLevel, Level.WorldRegion enOverrideRegion)
         {
@@ -152,6 +176,11 @@ namespace SoG
                     xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
                 }
                 xField.SetValue(xSpell, xPhase);
+                string[] asRegistered;
+                if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && dxasPhasesRegisteredOnCreation.TryGetValue(xSpell.GetType(), out asRegistered) && Array.IndexOf(asRegistered, xField.Name) >= 0)
+                {
+                    xPhase.RegisterCurrent();
+                }
             }
             return xSpell;
         }
