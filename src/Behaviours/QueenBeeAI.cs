@@ -702,6 +702,8 @@ namespace Behaviours
                  newSpell.xAttackPhasePlayer.xStats.v2AttackDirectionOverride = Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection);
                  newSpell.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                  newSpell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
+                 newSpell.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+                 newSpell.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
                  newSpell.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
                  newSpell.xAttackPhasePlayer.xStats.fStrengthVersusShields = 0.4f;
                  newSpell.iTravelTime = 6;

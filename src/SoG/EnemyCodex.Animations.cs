@@ -236,6 +236,29 @@ namespace SoG
             { typeof(TediBrawler_MK2), s => s.Loop(0, Four, 4).Loop(4, Four, 4).Loop(8, Four, 8).Once(12, RightLeft, 8, ThenFacing(0))
                 .Once(16, Four, 25, ThenFacing(0)).Death(20, One, 16).Once(22, Four, 8, ThenFacing(0)).Hit(52, 4, ThenFacing(0))
                 .Attacks("FreddiFirst").Speed(1.2f) },
+            // Flies (0 to 3), stings (4 right, 5 left, 27 frames as the QueenBee category has
+            // them, diving 45 as the bee does: she stings from 25 to 70 away), lies downed after a blocked sting (8 right, 9 left, held while her count
+            // runs: callback 0 grounds her hitbox) and gets up (12 right, 13 left: callback 1
+            // lifts it), comes in (14: callback 2 hands animation sync back), fires stingers (25
+            // right, 26 left, again in 17, 18: callback 3 shoots, 4 at the end picks the next;
+            // 19, 20 end the volley), spews honey (21 right, 22 left: callback 5) and calls her
+            // guards (23 right, 24 left: callback 6). Hits take her to 32 to 35 (picked ids:
+            // 15 to 20 and 25 to 30 hold her decisions). Lengths but the sting's and her speed,
+            // 1.2 (the bee's), are picks.
+            { typeof(QueenBeeAI), s => s.Loop(0, Four, 4).Once(4, RightLeft, 27, Push(10, 45), ThenFacing(0))
+                .Add(8, RightLeft, 4, Animation.LoopSettings.Looping, false, Callback(AtStart, 0)).Once(12, RightLeft, 6, Callback(4, 1), ThenFacing(0))
+                .Once(14, One, 12, Callback(AtEnd, 2), ThenFacing(0)).Once(25, RightLeft, 8, Callback(4, 3), Callback(AtEnd, 4))
+                .Once(17, RightLeft, 8, Callback(4, 3), Callback(AtEnd, 4)).Once(19, RightLeft, 6, ThenFacing(0))
+                .Once(21, RightLeft, 16, Callback(8, 5), ThenFacing(0)).Once(23, RightLeft, 12, Callback(8, 6), ThenFacing(0))
+                .Hit(32, 4, ThenFacing(0)).Attacks("QueenBee").Speed(1.2f) },
+            // Comes up (0, the 40 ticks its code holds it: callback 10 makes it killable), stands
+            // (2), strikes with its special (31, 16 frames: callback 12 at frame 8 sends it, 13 at
+            // the end marks it done), sinks (20: callback 11 hides it, held while hidden) and dies
+            // (40, 40 frames, over its 120 ticks of explosions: callback 20 removes it). Hits take
+            // it to 32 to 35 (picked ids); lengths are picks.
+            { typeof(MotherPlantAI), s => s.Once(0, One, 10, Callback(AtStart, 10)).Loop(2, One, 4)
+                .Once(31, One, 16, Callback(8, 12), Callback(AtEnd, 13), Then(2)).Once(20, One, 8, Callback(4, 11))
+                .Once(40, One, 40, Callback(AtEnd, 20)).Hit(32, 4, Then(2)) },
             { typeof(PapaSlime), PapaSlimeAnimations },
             { typeof(RedPapaSlime), PapaSlimeAnimations },
         };
