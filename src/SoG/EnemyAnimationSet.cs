@@ -94,10 +94,16 @@ namespace SoG
             return this;
         }
 
-        /// <summary> The AttackPhaseCollection category whose hitboxes _Enemy_EnterAttackAnimation loads. </summary>
+        /// <summary>
+        /// The AttackPhaseCollection category whose hitboxes _Enemy_EnterAttackAnimation loads; its
+        /// animations are the ones with an attack phase, which UpdatePosition lets keep their lunge.
+        /// </summary>
         public EnemyAnimationSet Attacks(string sCategory)
         {
             xEnemy.sAttackPhaseCategory = sCategory;
+            System.Collections.Generic.Dictionary<ushort, AttackPhaseLoader> dixPhases;
+            if (Program.game.xAttackPhaseCollection.xMasterList.TryGetValue(sCategory, out dixPhases))
+                xEnemy.liAnimationsWithAttackphase.AddRange(dixPhases.Keys);
             return this;
         }
 
