@@ -21,17 +21,6 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private void QuitToMenu()
-        {
-            host.Run(() =>
-            {
-                GameHost.lenKeysDown.Clear();
-                if (host.Game.xStateMaster.enGameState == StateMaster.GameStates.InGame)
-                    host.Game._State_QuitSession();
-            });
-            host.Frames(2);
-        }
-
         /// <summary> A hurt player walks over a dropped health orb: it heals a tenth of max HP and is gone. </summary>
         [Fact]
         public void WalkingOverAHealthOrbHealsAndTakesIt()
@@ -44,15 +33,13 @@ namespace Game.Tests
                 host.Run(() => xStats.iHP = xStats.iMaxHP / 2);
                 Item xOrb = host.Run(g => g._EntityMaster_AddItem(ItemCodex.ItemTypes._Orb_Health_Medium, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(20, 0), 0, 1, Vector2.Zero));
                 host.Frames(Item.iFlightFrames);
-                host.Run(() => GameHost.lenKeysDown.Add(Keys.Right));
-                host.Frames(40);
-                host.Run(() => GameHost.lenKeysDown.Remove(Keys.Right));
+                host.Hold(Keys.Right, 40);
                 Assert.Equal(xStats.iMaxHP / 2 + xStats.iMaxHP / 10, host.Run(g => xStats.iHP));
                 Assert.False(host.Run(g => g.dixItemList.ContainsKey(xOrb.iID)));
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -64,45 +51,35 @@ namespace Game.Tests
         public void ABrokenCharacterFileIsRestoredFromItsBackupAtTheNextStart()
         {
             string sAppData = host.Run(g => g.sAppData);
-            string sConfig = Path.Combine(Path.GetTempPath(), "game-restore-" + Guid.NewGuid().ToString("N"));
-            string sSecond = Path.Combine(sConfig, "Secrets of Elmevo");
-            Process xSecond = null;
             Assert.True(host.StartStoryGame(5, "Resty"));
             try
             {
-                QuitToMenu();
-                string sBackup = Directory.GetDirectories(Path.Combine(sAppData, "Backups"), "Resty_*").Single();
-                string sCopy = Path.Combine(sSecond, "Backups", Path.GetFileName(sBackup));
-                Directory.CreateDirectory(sCopy);
-                Directory.CreateDirectory(Path.Combine(sSecond, "Characters"));
-                foreach (string sFile in Directory.GetFiles(sBackup))
-                    File.Copy(sFile, Path.Combine(sCopy, Path.GetFileName(sFile)));
-                byte[] abyBackup = File.ReadAllBytes(Path.Combine(sCopy, "latest.cha"));
-                string sSlot = Path.Combine(sSecond, "Characters", "5.cha");
-                File.WriteAllBytes(sSlot, abyBackup.Take(40).ToArray());
+                host.QuitToMainMenu();
+                using (SecondGame xSecond = new SecondGame(host))
+                {
+                    string sBackup = Directory.GetDirectories(Path.Combine(sAppData, "Backups"), "Resty_*").Single();
+                    string sCopy = Path.Combine(xSecond.AppData, "Backups", Path.GetFileName(sBackup));
+                    Directory.CreateDirectory(sCopy);
+                    foreach (string sFile in Directory.GetFiles(sBackup))
+                        File.Copy(sFile, Path.Combine(sCopy, Path.GetFileName(sFile)));
+                    byte[] abyBackup = File.ReadAllBytes(Path.Combine(sCopy, "latest.cha"));
+                    string sSlot = Path.Combine(xSecond.AppData, "Characters", "5.cha");
+                    File.WriteAllBytes(sSlot, abyBackup.Take(40).ToArray());
 
-                ProcessStartInfo xStart = new ProcessStartInfo("dotnet");
-                xStart.ArgumentList.Add(Path.Combine(Path.GetDirectoryName(typeof(Game1).Assembly.Location), "Game.dll"));
-                xStart.Environment["XDG_CONFIG_HOME"] = sConfig;
-                xStart.UseShellExecute = false;
-                xSecond = Process.Start(xStart);
-                Stopwatch xWatch = Stopwatch.StartNew();
-                while (File.ReadAllBytes(sSlot).Length != abyBackup.Length && xWatch.Elapsed < TimeSpan.FromMinutes(5) && !xSecond.HasExited)
-                    Thread.Sleep(1000);
-                Assert.Equal(abyBackup, File.ReadAllBytes(sSlot));
-                Assert.Single(Directory.GetFiles(Path.Combine(sSecond, "Characters"), "badload_slot5_*.cha"));
+                    xSecond.Start();
+                    Stopwatch xWatch = Stopwatch.StartNew();
+                    while (File.ReadAllBytes(sSlot).Length != abyBackup.Length && xWatch.Elapsed < TimeSpan.FromMinutes(5) && !xSecond.Process.HasExited)
+                        Thread.Sleep(1000);
+                    Assert.Equal(abyBackup, File.ReadAllBytes(sSlot));
+                    Assert.Single(Directory.GetFiles(Path.Combine(xSecond.AppData, "Characters"), "badload_slot5_*.cha"));
+                }
             }
             finally
             {
-                if (xSecond != null && !xSecond.HasExited)
-                    xSecond.Kill(true);
-                xSecond?.WaitForExit();
-                QuitToMenu();
+                host.QuitToMainMenu();
                 host.Run(g => { g._Saving_DeleteCharacterFile(5); g._Saving_DeleteWorldFile(5); return 0; });
                 foreach (string sDir in Directory.GetDirectories(Path.Combine(sAppData, "Backups"), "Resty_*"))
                     Directory.Delete(sDir, true);
-                if (Directory.Exists(sConfig))
-                    Directory.Delete(sConfig, true);
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -141,7 +118,7 @@ namespace Game.Tests
                     host.Game.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character;
                     host.Game.xInGameMenu.xInventoryView.iInventoryPosition = 0;
                 });
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }

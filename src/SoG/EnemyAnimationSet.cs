@@ -64,11 +64,11 @@ namespace SoG
         }
 
         /// <summary> The four hit-stun animations (up, right, down, left) that a hit switches to (aiHitAnimation). </summary>
-        public EnemyAnimationSet Hit(ushort iFirst, int iFrames, Instruction xThen)
+        public EnemyAnimationSet Hit(ushort iFirst, int iFrames, params Instruction[] axInstructions)
         {
             for (int i = 0; i < 4; i++)
                 xEnemy.aiHitAnimation[i] = (ushort)(iFirst + i);
-            return Once(iFirst, Four, iFrames, xThen);
+            return Once(iFirst, Four, iFrames, axInstructions);
         }
 
         /// <summary> A death that ends by removing the enemy (KillEnemy). </summary>
@@ -80,6 +80,13 @@ namespace SoG
             return Once(iFirst, abyDirections, iFrames, ax);
         }
 
+        /// <summary> The effect left where the enemy is removed (_EntityMaster_DestroyEnemy). </summary>
+        public EnemyAnimationSet DeathEffect(SortedAnimated.SortedAnimatedEffects enEffect)
+        {
+            xEnemy.enDeathEffect = enEffect;
+            return this;
+        }
+
         /// <summary> The move speed the behaviour reads, where it sets none itself. </summary>
         public EnemyAnimationSet Speed(float fSpeed)
         {
@@ -87,10 +94,16 @@ namespace SoG
             return this;
         }
 
-        /// <summary> The AttackPhaseCollection category whose hitboxes _Enemy_EnterAttackAnimation loads. </summary>
+        /// <summary>
+        /// The AttackPhaseCollection category whose hitboxes _Enemy_EnterAttackAnimation loads; its
+        /// animations are the ones with an attack phase, which UpdatePosition lets keep their lunge.
+        /// </summary>
         public EnemyAnimationSet Attacks(string sCategory)
         {
             xEnemy.sAttackPhaseCategory = sCategory;
+            System.Collections.Generic.Dictionary<ushort, AttackPhaseLoader> dixPhases;
+            if (Program.game.xAttackPhaseCollection.xMasterList.TryGetValue(sCategory, out dixPhases))
+                xEnemy.liAnimationsWithAttackphase.AddRange(dixPhases.Keys);
             return this;
         }
 
@@ -121,6 +134,12 @@ namespace SoG
         public static Instruction Callback(int iFrame, params float[] afValues)
         {
             return d => new AnimationInstruction(At(iFrame), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, (float[])afValues.Clone()));
+        }
+
+        /// <summary> Calls OnAnimationCallback with fValue and the animation's facing at frame iFrame. </summary>
+        public static Instruction CallbackFacing(int iFrame, float fValue)
+        {
+            return d => new AnimationInstruction(At(iFrame), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, fValue, d));
         }
 
         /// <summary> Pushes the enemy fDistance along its facing at frame iFrame (a lunge). </summary>
