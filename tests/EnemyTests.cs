@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -17,47 +16,13 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private void QuitToMenu()
-        {
-            host.Run(() => host.Game._State_QuitSession());
-            host.Frames(5);
-        }
-
-        /// <summary> Waits for the menu to settle on the page, then presses Action there with the given entry selected. </summary>
-        private void PressOn(GlobalData.MainMenu.MenuLevel enPage, Action<Game1> select, Action<Game1> page)
-        {
-            Assert.True(host.FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == enPage && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 200));
-            host.Run(() =>
-            {
-                select(host.Game);
-                host.Game.xInput_Menu.Action.bPressed = true;
-                page(host.Game);
-                host.Game.xInput_Menu.Action.bPressed = false;
-            });
-        }
-
         [Fact]
         public void AnEnemyOfAnArcadeRoomComesAtThePlayerAndHurtsIt()
         {
-            host.Run(() =>
-            {
-                if (host.Game.xGlobalData.xMainMenuData.enMenuLevel == GlobalData.MainMenu.MenuLevel.PreMenu)
-                    host.Game.xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.TopMenu);
-            });
-            PressOn(GlobalData.MainMenu.MenuLevel.TopMenu, g => g.xGlobalData.xMainMenuData.iTopMenuSelection = 1, g => g._Menu_TopMenu_Interface());
-            PressOn(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle, g => g.xGlobalData.xMainMenuData.iMultiOrSingleplayerSelection = 0, g => g._Menu_SelectMultiOrSingle_Interface());
-            PressOn(GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom, g => g.xGlobalData.xMainMenuData.iCreateOrRandomizeRogueSelection = 1, g => g._Menu_SelectCreateOrRandom_Interface());
-            PressOn(GlobalData.MainMenu.MenuLevel.EnterName, g =>
-            {
-                g.xTextInputMaster.lxActiveInputs["EnterName"].sInput = "Arcade";
-                g.xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection = 1;
-            }, g => g._Menu_EnterName_Interface());
             try
             {
-                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
-                host.Frames(60);
-                host.Run(g => { g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().InitiateRun(); return 0; });
-                Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 100000));
+                Assert.True(host.EnterArcadia("Arcade"));
+                Assert.True(host.WalkIntoArcadiasGate());
                 host.Frames(30);
 
                 // The player steps into the exit of a neighbouring normal room of floor 1; the room's own code sends its enemies.
@@ -77,7 +42,7 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
@@ -100,7 +65,7 @@ namespace Game.Tests
             }
             finally
             {
-                QuitToMenu();
+                host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
