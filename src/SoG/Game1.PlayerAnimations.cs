@@ -76,50 +76,19 @@ namespace SoG
         /// </summary>
         private void _Animations_AddSkillSets(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
         {
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 562, "Charge/OneHand/Release", 4, 0, true, false, true);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 566, "Charge/OneHand/Lunge", 4, 0, true, false, true);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 574, "OneHanded/Shadow Clone", 6, 0, true, false, true);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 582, "OneHanded/Quick Counter/Hop", 6, 554, true, true, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 112, "OneHanded/Stinger", 5, -1, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 116, "OneHanded/Stinger/End", 4, 0, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 156, "OneHanded/Stinger/Level 3", 5, -1, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 160, "OneHanded/Stinger/Level 3/End", 4, 0, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 124, "OneHanded/MillionStab/Stab", 6, -1, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 128, "OneHanded/MillionStab/End", 4, 0, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 136, "OneHanded/MillionStab/Level 4/Stab", 6, -1, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 152, "OneHanded/Quick Counter/Strike", 6, 0, true, false, false);
-            _Animations_AddSkillSet(xPlayerView, xAnimlol, 240, "TwoHanded/Throw", 6, 0, false, false, true);
-        }
-
-        /// <summary>
-        /// One weapon skill set of four (iFirst + direction; the left one the right sheet
-        /// mirrored), with the weapon layer, which none of them can be walked or attacked out of.
-        /// A loop when iNext is negative, else it plays once and then plays iNext plus its
-        /// direction. A start-up (bStartup) ends with the callback that lets a released button
-        /// cast; a release (bCast) shows the cast effect at frame 2 and casts at frame 3.
-        /// </summary>
-        private void _Animations_AddSkillSet(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, ushort iFirst, string sAnimation, int iFrames, int iNext, bool bWithShield, bool bStartup, bool bCast)
-        {
-            string[] asDirections = { "Up", "Right", "Down", "Left" };
-            for (byte by = 0; by < 4; by++)
-            {
-                List<AnimationInstruction> lxInstructions = new List<AnimationInstruction>();
-                if (bStartup)
-                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 0)));
-                if (bCast)
-                {
-                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 2), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 2)));
-                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 1)));
-                }
-                if (iNext >= 0)
-                    lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iNext + by)));
-                PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, sAnimation, by == 3 ? "Right" : asDirections[by], true, false, bWithShield, false);
-                PlayerAnimation xAnim = new PlayerAnimation((ushort)(iFirst + by), by, xSet, new Vector2(24f, 40f), 4, iFrames, 48, 48, 0, 0, iFrames,
-                    iNext < 0 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, lxInstructions.ToArray());
-                if (by == 3)
-                    xAnim.enSpriteEffect = SpriteEffects.FlipHorizontally;
-                xAnimlol.dixAnimations[(ushort)(iFirst + by)] = xAnim;
-            }
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 562, "Charge/OneHand/Release", 4, 0, false, true, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 566, "Charge/OneHand/Lunge", 4, 0, false, true, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 574, "OneHanded/Shadow Clone", 6, 0, false, true, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 582, "OneHanded/Quick Counter/Hop", 6, 554, true, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 112, "OneHanded/Stinger", 5, -1, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 116, "OneHanded/Stinger/End", 4, 0, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 156, "OneHanded/Stinger/Level 3", 5, -1, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 160, "OneHanded/Stinger/Level 3/End", 4, 0, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 124, "OneHanded/MillionStab/Stab", 6, -1, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 128, "OneHanded/MillionStab/End", 4, 0, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 136, "OneHanded/MillionStab/Level 4/Stab", 6, -1, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 152, "OneHanded/Quick Counter/Strike", 6, 0, false, false, true, true);
+            _Animations_AddSpellSet(xPlayerView, xAnimlol, 240, "TwoHanded/Throw", 6, 0, false, true, true, false);
         }
 
         /// <summary>
@@ -200,15 +169,16 @@ namespace SoG
         /// else it plays once and then plays iNext plus its direction. A charge's own animations
         /// may be walked in when its spell lets the caster turn, else attacked out of
         /// (SetMoveCancel 2). The callbacks come before the next animation, which a cast they start
-        /// replaces.
+        /// replaces. A weapon skill's set (bWeaponSkill) has the weapon layer, the shield where
+        /// bWithShield, and can't be walked or attacked out of.
         /// </summary>
-        private void _Animations_AddSpellSet(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, ushort iFirst, string sAnimation, int iFrames, int iNext, bool bStartup, bool bCast)
+        private void _Animations_AddSpellSet(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, ushort iFirst, string sAnimation, int iFrames, int iNext, bool bStartup, bool bCast, bool bWeaponSkill = false, bool bWithShield = true)
         {
             string[] asDirections = { "Up", "Right", "Down", "Left" };
             for (byte by = 0; by < 4; by++)
             {
                 List<AnimationInstruction> lxInstructions = new List<AnimationInstruction>();
-                if (iFirst < 900 && !bCast)
+                if (!bWeaponSkill && iFirst < 900 && !bCast)
                     lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.SetMoveCancel, 2)));
                 if (bStartup)
                     lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3, 0)));
@@ -219,7 +189,7 @@ namespace SoG
                 }
                 if (iNext >= 0)
                     lxInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iNext + by)));
-                PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, sAnimation, by == 3 ? "Right" : asDirections[by], false, false, true, false);
+                PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, sAnimation, by == 3 ? "Right" : asDirections[by], bWeaponSkill, false, bWithShield, false);
                 PlayerAnimation xAnim = new PlayerAnimation((ushort)(iFirst + by), by, xSet, new Vector2(24f, 40f), 4, iFrames, 48, 48, 0, 0, iFrames,
                     iNext < 0 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, lxInstructions.ToArray());
                 if (by == 3)
