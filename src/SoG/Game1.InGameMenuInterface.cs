@@ -56,6 +56,11 @@ namespace SoG
                     xMenu.xInventoryView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Category;
                     xMenu.xSystemView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Category;
                     xMenu.xSkillView.enMenuLevel = InGameMenu.SkillView.MenuLevel.Category;
+                    xMenu.xCraftingView.enMenuLevel = InGameMenu.CraftingView.MenuLevel.Category;
+                    xMenu.xJournalView.enMenuLevel = InGameMenu.JournalView.MenuLevel.Category;
+                    xMenu.xMapView.enMenuLevel = InGameMenu.MapView.MenuLevel.Content;
+                    if (xMenu.enCurrentView == InGameMenu.BaseView.Crafting)
+                        _InGameMenu_SortCraftingView();
                 }
                 else if (xInput.MenuBack.bPressed)
                 {
@@ -71,6 +76,12 @@ namespace SoG
                 _InGameMenu_Skills_Interface(xInput);
             else if (xMenu.enCurrentView == InGameMenu.BaseView.Equip)
                 _InGameMenu_Equipment_Interface(xInput);
+            else if (xMenu.enCurrentView == InGameMenu.BaseView.Crafting)
+                _InGameMenu_Crafting_Interface(xInput);
+            else if (xMenu.enCurrentView == InGameMenu.BaseView.Journal)
+                _InGameMenu_Journal_Interface(xInput);
+            else if (xMenu.enCurrentView == InGameMenu.BaseView.Map)
+                _InGameMenu_Map_Interface(xInput);
             else if (xInput.MenuBack.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
@@ -577,6 +588,270 @@ namespace SoG
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                 xPopup.ExitPopup();
+            }
+        }
+
+        /// <summary>
+        /// The crafting page: a category is picked from the list (Up/Down), then a recipe from the
+        /// rows (Up/Down) and its result or an ingredient (Left/Right), as _InGameMenu_RenderCrafting
+        /// draws them from the inventory view's recipe cursor; the action button opens the recipe's
+        /// popup (CraftPopup).
+        /// </summary>
+        public void _InGameMenu_Crafting_Interface(LocalInputHelper xInput)
+        {
+            InGameMenu.CraftingView xView = xInGameMenu.xCraftingView;
+            InGameMenu.InventoryView xCursor = xInGameMenu.xInventoryView;
+            xView.xPopup.StandardUpdate();
+            if (xView.enMenuLevel == InGameMenu.CraftingView.MenuLevel.Category)
+            {
+                int iCategory = (int)xView.enSelectedCategory;
+                if (xInput.Up.bPressed || xInput.Down.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Move");
+                    xView.enSelectedCategory = (InGameMenu.CraftingView.CategorySorting)((iCategory + (xInput.Down.bPressed ? 1 : 12)) % 13);
+                    _InGameMenu_SortCraftingView();
+                }
+                else if (xInput.Action.bPressed && xView.lxSortedCraftingView.Count > 0)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xView.enMenuLevel = InGameMenu.CraftingView.MenuLevel.Inventory;
+                    xCursor.iInRecipePosition = 0;
+                    xCursor.iRecipeScrollOffset = 0;
+                    xCursor.iInRecipeHorizontalPosition = 0;
+                }
+                else if (xInput.MenuBack.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                    xView.enMenuLevel = InGameMenu.CraftingView.MenuLevel.Top;
+                    xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
+                }
+                return;
+            }
+            if (xView.enMenuLevel == InGameMenu.CraftingView.MenuLevel.CraftPopup)
+            {
+                if (xView.xPopup.iPopupFade >= 0)
+                    _InGameMenu_Crafting_Popup(xInput, xView);
+                return;
+            }
+
+            List<Crafting.CraftSystem.DisplayRecipe> lxRecipes = xView.lxSortedCraftingView;
+            int iPos = xCursor.iInRecipePosition + (xInput.Down.bPressed ? 1 : 0) - (xInput.Up.bPressed ? 1 : 0);
+            int iHorizontal = xCursor.iInRecipeHorizontalPosition + (xInput.Right.bPressed ? 1 : 0) - (xInput.Left.bPressed ? 1 : 0);
+            if (iPos != xCursor.iInRecipePosition && iPos >= 0 && iPos < lxRecipes.Count)
+            {
+                // Four rows show; the cursor keeps the column it had where the new recipe has it.
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xCursor.iInRecipePosition = iPos;
+                xCursor.iRecipeScrollOffset = Math.Min(Math.Max(xCursor.iRecipeScrollOffset, iPos - 3), iPos);
+                xCursor.iInRecipeHorizontalPosition = Math.Min(xCursor.iInRecipeHorizontalPosition, lxRecipes[iPos].lxIngredientsAsList.Count);
+            }
+            else if (iHorizontal != xCursor.iInRecipeHorizontalPosition && iHorizontal >= 0 && iHorizontal <= lxRecipes[xCursor.iInRecipePosition].lxIngredientsAsList.Count)
+            {
+                // Column 0 is the result, 1 onward the ingredients.
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xCursor.iInRecipeHorizontalPosition = iHorizontal;
+            }
+            else if (xInput.Action.bPressed)
+            {
+                Crafting.CraftSystem.DisplayRecipe xRecipe = lxRecipes[xCursor.iInRecipePosition];
+                List<InGameMenu.PopupA.Options> lenOptions = xView.xPopup.lxOptionsToShow;
+                lenOptions.Clear();
+                if (xRecipe.fFinishPercentage >= 1f)
+                    lenOptions.Add(InGameMenu.PopupA.Options.Craft);
+                bool bTracked = xHUD.xTrackedRecipe != null && xHUD.xTrackedRecipe.xRecipe.xItemDescription.enType == xRecipe.xRecipe.xItemDescription.enType;
+                lenOptions.Add(bTracked ? InGameMenu.PopupA.Options.UnTrack : InGameMenu.PopupA.Options.Track);
+                xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                xView.xPopup.EnterPopup(0);
+                xView.enMenuLevel = InGameMenu.CraftingView.MenuLevel.CraftPopup;
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xView.enMenuLevel = InGameMenu.CraftingView.MenuLevel.Category;
+            }
+        }
+
+        /// <summary>
+        /// The crafting page's recipe popup: Craft makes the recipe (all its ingredients owned)
+        /// and lists the recipes again with the cursor kept on it, Track or UnTrack puts the
+        /// recipe on the HUD or takes it off.
+        /// </summary>
+        private void _InGameMenu_Crafting_Popup(LocalInputHelper xInput, InGameMenu.CraftingView xView)
+        {
+            InGameMenu.PopupA xPopup = xView.xPopup;
+            InGameMenu.InventoryView xCursor = xInGameMenu.xInventoryView;
+            int iCount = xPopup.lxOptionsToShow.Count;
+            if (xInput.Up.bPressed || xInput.Down.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xPopup.iPopupPosition = (xPopup.iPopupPosition + (xInput.Down.bPressed ? 1 : iCount - 1)) % iCount;
+            }
+            else if (xInput.Action.bPressed)
+            {
+                Crafting.CraftSystem.DisplayRecipe xRecipe = xView.lxSortedCraftingView[xCursor.iInRecipePosition];
+                InGameMenu.PopupA.Options enOption = xPopup.lxOptionsToShow[xPopup.iPopupPosition];
+                if (enOption == InGameMenu.PopupA.Options.Craft)
+                {
+                    xSoundSystem.PlayInterfaceCue("Buy_item");
+                    _Crafting_CraftThatShit(xRecipe.xRecipe);
+                    _InGameMenu_SortCraftingView();
+                    int iNewPos = xView.lxSortedCraftingView.FindIndex(x => x.xRecipe == xRecipe.xRecipe);
+                    xCursor.iInRecipePosition = iNewPos >= 0 ? iNewPos : Math.Max(0, Math.Min(xCursor.iInRecipePosition, xView.lxSortedCraftingView.Count - 1));
+                    xCursor.iRecipeScrollOffset = Math.Min(Math.Max(xCursor.iRecipeScrollOffset, xCursor.iInRecipePosition - 3), xCursor.iInRecipePosition);
+                    xCursor.iInRecipeHorizontalPosition = 0;
+                }
+                else
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                    bool bTrack = enOption == InGameMenu.PopupA.Options.Track;
+                    xHUD.xTrackedRecipe = bTrack ? xRecipe : null;
+                    xHUD.bRecipeTracked = bTrack;
+                }
+                xPopup.ExitPopup();
+                xView.enMenuLevel = xView.lxSortedCraftingView.Count > 0 ? InGameMenu.CraftingView.MenuLevel.Inventory : InGameMenu.CraftingView.MenuLevel.Category;
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xPopup.ExitPopup();
+                xView.enMenuLevel = InGameMenu.CraftingView.MenuLevel.Inventory;
+            }
+        }
+
+        /// <summary>
+        /// The number of entries the journal lists for its selected category, as
+        /// _InGameMenu_RenderJournal draws them.
+        /// </summary>
+        private int _InGameMenu_Journal_ContentCount()
+        {
+            InGameMenu.JournalView.Categories enCategory = xInGameMenu.xJournalView.enSelectedCategory;
+            if (enCategory == InGameMenu.JournalView.Categories.ActiveQuests)
+                return xLocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Count;
+            if (enCategory == InGameMenu.JournalView.Categories.CompletedQuests)
+                return xLocalPlayer.xJournalInfo.xQuestLog.lxCompletedQuests.Count;
+            if (enCategory == InGameMenu.JournalView.Categories.Maps)
+                return xLocalPlayer.xJournalInfo.lxTreasureMaps.Count;
+            if (enCategory == InGameMenu.JournalView.Categories.CodexAchievements)
+                return (CAS.GameMode == StateMaster.GameModes.RogueLike ? Trophies.lxSortedTrophies_ArcadeMode : Trophies.lxSortedTrophies).Count;
+            if (enCategory == InGameMenu.JournalView.Categories.CodexEnemies)
+                return EnemyCodex.lxSortedDescriptions.Count;
+            return EnemyCodex.lxSortedCardEntries.Count;
+        }
+
+        /// <summary>
+        /// The journal page: a category is picked from the list (Up/Down), then an entry of it: a
+        /// quest, map, trophy or enemy from the rows, a card from the album's two columns; on an
+        /// enemy, trophy or map Left/Right pick its loot slots or its reward. The action button
+        /// opens the details of a quest, a map, a known enemy or a card.
+        /// </summary>
+        public void _InGameMenu_Journal_Interface(LocalInputHelper xInput)
+        {
+            InGameMenu.JournalView xView = xInGameMenu.xJournalView;
+            InGameMenu.JournalView.Categories enCategory = xView.enSelectedCategory;
+            if (xView.enMenuLevel == InGameMenu.JournalView.MenuLevel.Category)
+            {
+                if (xInput.Up.bPressed || xInput.Down.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Move");
+                    xView.enSelectedCategory = (InGameMenu.JournalView.Categories)(((int)enCategory + (xInput.Down.bPressed ? 1 : 5)) % 6);
+                }
+                else if (xInput.Action.bPressed && _InGameMenu_Journal_ContentCount() > 0)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xView.enMenuLevel = InGameMenu.JournalView.MenuLevel.Content;
+                    xView.iInContentPosition = 0;
+                    xView.iInContentSubPosition = 0;
+                    xView.iScrollOffsetTopContent = 0;
+                }
+                else if (xInput.MenuBack.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                    xView.enMenuLevel = InGameMenu.JournalView.MenuLevel.Top;
+                    xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
+                }
+                return;
+            }
+            if (xView.enMenuLevel == InGameMenu.JournalView.MenuLevel.Details)
+            {
+                if (xInput.MenuBack.bPressed)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                    xView.enMenuLevel = InGameMenu.JournalView.MenuLevel.Content;
+                    xView.iScrollOffsetDetailContent = 0;
+                }
+                return;
+            }
+
+            // Four rows show; the album shows them two cards a row.
+            int iColumns = enCategory == InGameMenu.JournalView.Categories.CardAlbum ? 2 : 1;
+            int iPos = _InGameMenu_MoveInGrid(xInput, xView.iInContentPosition, _InGameMenu_Journal_ContentCount(), iColumns);
+            // An enemy's row has up to four loot slots after it, a trophy or map its reward button.
+            int iSubPositions = 0;
+            if (enCategory == InGameMenu.JournalView.Categories.CodexEnemies)
+                iSubPositions = Math.Min(4, EnemyCodex.lxSortedDescriptions[xView.iInContentPosition].lxLootTable.Count);
+            else if (enCategory == InGameMenu.JournalView.Categories.CodexAchievements)
+                iSubPositions = (CAS.GameMode == StateMaster.GameModes.RogueLike ? Trophies.lxSortedTrophies_ArcadeMode : Trophies.lxSortedTrophies)[xView.iInContentPosition].xReward != null ? 1 : 0;
+            else if (enCategory == InGameMenu.JournalView.Categories.Maps)
+                iSubPositions = xLocalPlayer.xJournalInfo.lxTreasureMaps[xView.iInContentPosition].xReward != null ? 1 : 0;
+            int iSub = xView.iInContentSubPosition + (xInput.Right.bPressed ? 1 : 0) - (xInput.Left.bPressed ? 1 : 0);
+            bool bKnownEnemy = enCategory == InGameMenu.JournalView.Categories.CodexEnemies
+                && xLocalPlayer.xJournalInfo.henKnownEnemies.Contains(EnemyCodex.lxSortedDescriptions[xView.iInContentPosition].enType);
+            if (iPos != xView.iInContentPosition)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xView.iInContentPosition = iPos;
+                xView.iInContentSubPosition = 0;
+                xView.iScrollOffsetTopContent = Math.Min(Math.Max(xView.iScrollOffsetTopContent, iPos / iColumns - 3), iPos / iColumns);
+            }
+            else if (iColumns == 1 && iSub != xView.iInContentSubPosition && iSub >= 0 && iSub <= iSubPositions)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xView.iInContentSubPosition = iSub;
+            }
+            else if (xInput.Action.bPressed && enCategory != InGameMenu.JournalView.Categories.CodexAchievements
+                && (enCategory != InGameMenu.JournalView.Categories.CodexEnemies || bKnownEnemy))
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                xView.enMenuLevel = InGameMenu.JournalView.MenuLevel.Details;
+                xView.iScrollOffsetDetailContent = 0;
+                if (bKnownEnemy)
+                {
+                    // The details' sprite header: the enemy's sheet as one still animation, the
+                    // way EnemyCodex.GetEnemyInstance first shows it, on the codex frame.
+                    EnemyDescription xDesc = EnemyCodex.lxSortedDescriptions[xView.iInContentPosition];
+                    Microsoft.Xna.Framework.Graphics.Texture2D txSprite = InGameMenu.contTempAssetManager.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xDesc.enType.ToString());
+                    int iCell = (int)xDesc.v2ApproximateSize.X * 2;
+                    xView.xEnemyCharSprite.dixAnimations[0] = new Animation(0, AnimationDirection.Down, txSprite, new Microsoft.Xna.Framework.Vector2(iCell / 2, iCell - 4), 6, 1, iCell, iCell);
+                    xView.xEnemyCharSprite.iActiveAnimation = 0;
+                    xView.xEnemyCharBackground = InGameMenu.txJournal_Enemycontent_BGFrame;
+                }
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xView.enMenuLevel = InGameMenu.JournalView.MenuLevel.Category;
+            }
+        }
+
+        /// <summary>
+        /// The map page: the arrows move between its locations (Right and Down to the next, Left
+        /// and Up to the one before).
+        /// </summary>
+        public void _InGameMenu_Map_Interface(LocalInputHelper xInput)
+        {
+            InGameMenu.MapView xView = xInGameMenu.xMapView;
+            int iLocations = Enum.GetValues(typeof(InGameMenu.MapView.Locations)).Length;
+            if (xInput.Right.bPressed || xInput.Down.bPressed || xInput.Left.bPressed || xInput.Up.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                bool bNext = xInput.Right.bPressed || xInput.Down.bPressed;
+                xView.enSelectedLocation = (InGameMenu.MapView.Locations)(((int)xView.enSelectedLocation + (bNext ? 1 : iLocations - 1)) % iLocations);
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xView.enMenuLevel = InGameMenu.MapView.MenuLevel.Top;
+                xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
             }
         }
 

@@ -63,9 +63,11 @@ namespace SoG
 
 		public ItemCodex.ItemTypes enType;
 
-		public string sFullName;
+		// Blank where neither a branch of the catalogue nor a library handle gives the text (the
+		// text content is missing), as the crafting page draws both.
+		public string sFullName = "";
 
-		public string sDescription;
+		public string sDescription = "";
 
 		public string sCategory;
 
