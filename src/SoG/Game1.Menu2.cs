@@ -407,6 +407,12 @@ namespace SoG
                 xSoundSystem.PlayInterfaceCue("Menu_Changed");
                 if (xMenu.iLanguageIndex == lxOverridableDialogues_List.Count)
                 {
+                    // The search field is made once, and on each entry emptied and activated
+                    // (typing goes into it only while the browser shows: leaving deactivates it).
+                    if (!xTextInputMaster.lxActiveInputs.ContainsKey("TranslationMenuSearchBar"))
+                        xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"] = new TextInput(30);
+                    xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].sInput = "";
+                    xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].Activate();
                     xMenu.xTranslationMenu.enCurrentGroup = GlobalData.MainMenu.TranslationsMenu.CurrentGroup.OnSearchBar;
                     xMenu.xTranslationMenu.iSelectedTranslation = -1;
                     xMenu.Transition(GlobalData.MainMenu.MenuLevel.BrowseTranslations);

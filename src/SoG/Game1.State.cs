@@ -184,11 +184,6 @@ namespace SoG
                     _Menu_Options_Interface();
                     break;
                 case GlobalData.MainMenu.MenuLevel.BrowseTranslations:
-                    if (!xTextInputMaster.lxActiveInputs.ContainsKey("TranslationMenuSearchBar"))
-                    {
-                        xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"] = new TextInput(30);
-                        xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].Activate();
-                    }
                     _Menu_LanguageBrowser_Interface();
                     break;
             }

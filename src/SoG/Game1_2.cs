@@ -491,6 +491,7 @@ namespace SoG
                             bool bPressed10 = xInput_Menu.MenuBack.bPressed;
                             if (bPressed10)
                             {
+                                xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].bIsActive = false;
                                 xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.Options);
                             }
                             else
@@ -728,6 +729,7 @@ namespace SoG
                                 xGlobalData.xMainMenuData.xTranslationMenu.lsCurrentSearchSuggestions.Clear();
                                 return;
                             }
+                            xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].bIsActive = false;
                             xGlobalData.xMainMenuData.Transition(GlobalData.MainMenu.MenuLevel.Options);
                         }
                         else
