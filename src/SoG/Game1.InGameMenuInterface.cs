@@ -166,18 +166,45 @@ namespace SoG
             int iCategory = (int)xView.enSelectedCategory;
             if (xView.enMenuLevel == InGameMenu.SystemView.MenuLevel.Content)
             {
+                // A key to rebind waits for the next key pressed, as the main menu's key config does.
+                if (xGlobalData.xMainMenuData.xButtonToRebind != null)
+                {
+                    _Options_RebindToPressedKey();
+                    return;
+                }
                 // An open options page picks its line as _InGameMenu_RenderSystem draws them (full
                 // screen, zoom, preload; sounds, music; the six game lines; the keys to rebind).
                 int iLines = new int[] { 3, 2, 6, xGlobalData.xMainMenuData.lxKeyboardButtonsToRebind.Count }[iCategory];
+                int iDelta = xInput.Right.bPressed ? 1 : (xInput.Left.bPressed ? -1 : 0);
                 if (xInput.Up.bPressed || xInput.Down.bPressed)
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Move");
                     xView.iInContentPosition = (xView.iInContentPosition + (xInput.Down.bPressed ? 1 : iLines - 1)) % iLines;
                 }
+                else if (iDelta != 0 && xView.enSelectedCategory != InGameMenu.SystemView.Categories.Controls)
+                {
+                    // The game page's lines 0-2 and 4 are the main menu's game lines 0-3; line 3
+                    // (buff notices) is drawn as no or yes; line 5 shows the session's difficulty,
+                    // which no options page sets.
+                    GlobalData.MainMenu.OptionsLevel enLevel = new GlobalData.MainMenu.OptionsLevel[] { GlobalData.MainMenu.OptionsLevel.Video, GlobalData.MainMenu.OptionsLevel.Audio, GlobalData.MainMenu.OptionsLevel.Game }[iCategory];
+                    int iRow = enLevel == GlobalData.MainMenu.OptionsLevel.Game ? new int[] { 0, 1, 2, -1, 3, -1 }[xView.iInContentPosition] : xView.iInContentPosition;
+                    if (enLevel == GlobalData.MainMenu.OptionsLevel.Game && xView.iInContentPosition == 3)
+                        xOptions.iShowBuffIcons = (xOptions.iShowBuffIcons + iDelta + 2) % 2;
+                    else if (iRow >= 0)
+                        _Options_ChangeValue(enLevel, iRow, iDelta, ref xView.enSelectedFullScreen, ref xView.iSelectedZoomLevel);
+                    if (xView.iInContentPosition != 5 || enLevel != GlobalData.MainMenu.OptionsLevel.Game)
+                        xSoundSystem.PlayInterfaceCue("Menu_Move");
+                }
+                else if (xInput.Action.bPressed && xView.enSelectedCategory == InGameMenu.SystemView.Categories.Controls)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xGlobalData.xMainMenuData.iRebindError = 0;
+                    xGlobalData.xMainMenuData.xButtonToRebind = xGlobalData.xMainMenuData.lxKeyboardButtonsToRebind[xView.iInContentPosition];
+                }
                 else if (xInput.MenuBack.bPressed)
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Cancel");
-                    xView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Category;
+                    _InGameMenu_System_LeaveOptions();
                 }
                 return;
             }
@@ -221,6 +248,7 @@ namespace SoG
                 xSoundSystem.PlayInterfaceCue("Menu_Changed");
                 xView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Content;
                 xView.iInContentPosition = 0;
+                xGlobalData.xMainMenuData.xButtonToRebind = null;
             }
             else if (xInput.MenuBack.bPressed)
             {
@@ -228,6 +256,20 @@ namespace SoG
                 xView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Top;
                 xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
             }
+        }
+
+        /// <summary>
+        /// Leaves an open options page of the system tab for its category list: the picked full
+        /// screen and zoom are set and the settings written, as the main menu's options do.
+        /// </summary>
+        public void _InGameMenu_System_LeaveOptions()
+        {
+            InGameMenu.SystemView xView = xInGameMenu.xSystemView;
+            if (xView.enSelectedCategory == InGameMenu.SystemView.Categories.OptionsVideo)
+                _Options_ApplyVideo(xView.enSelectedFullScreen, xView.iSelectedZoomLevel);
+            xOptions.SaveText();
+            xGlobalData.xMainMenuData.xButtonToRebind = null;
+            xView.enMenuLevel = InGameMenu.SystemView.MenuLevel.Category;
         }
 
         /// <summary>

@@ -329,21 +329,8 @@ namespace SoG
             if (xInput_Menu.MenuBack.bPressed || xInput_Menu.KeyPressed(Keys.Escape))
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
-                if (xMenu.enOptionsLevel == GlobalData.MainMenu.OptionsLevel.Video && (xOptions.enFullScreen != xMenu.enFullScreenOption || xOptions.iZoom != xMenu.iZoomOption))
-                {
-                    xOptions.enFullScreen = xMenu.enFullScreenOption;
-                    xOptions.iZoom = xMenu.iZoomOption;
-                    // The back buffer follows the zoom as LoadText sets it: 640x360 per step.
-                    xOptions.iBackBufferWidth = 640 * xOptions.iZoom;
-                    xOptions.iBackBufferHeight = 360 * xOptions.iZoom;
-                    graphics.PreferredBackBufferWidth = xOptions.iBackBufferWidth;
-                    graphics.PreferredBackBufferHeight = xOptions.iBackBufferHeight;
-                    Window.IsBorderless = false;
-                    graphics.IsFullScreen = xOptions.enFullScreen == Options.FullScreenOption.Yes;
-                    if (xOptions.enFullScreen == Options.FullScreenOption.WindowedFullScreen)
-                        _Options_EnterWindowFullscreen(false);
-                    graphics.ApplyChanges();
-                }
+                if (xMenu.enOptionsLevel == GlobalData.MainMenu.OptionsLevel.Video)
+                    _Options_ApplyVideo(xMenu.enFullScreenOption, xMenu.iZoomOption);
                 xOptions.SaveText();
                 xMenu.iCharCreateTop = 0;
                 xMenu.Transition(GlobalData.MainMenu.MenuLevel.OptionsTop);
@@ -354,39 +341,10 @@ namespace SoG
             if (iDelta != 0)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Move");
-                if (xMenu.enOptionsLevel == GlobalData.MainMenu.OptionsLevel.Video)
-                {
-                    if (iRow == 0)
-                        xMenu.enFullScreenOption = (Options.FullScreenOption)(((int)xMenu.enFullScreenOption + iDelta + 3) % 3);
-                    else if (iRow == 1)
-                        xMenu.iZoomOption = (xMenu.iZoomOption + iDelta + 2) % 3 + 1;
-                    else
-                        xOptions.bUsePreload = !xOptions.bUsePreload;
-                }
-                else if (xMenu.enOptionsLevel == GlobalData.MainMenu.OptionsLevel.Audio)
-                {
-                    if (iRow == 0)
-                        xOptions.fSoundVolume = MathHelper.Clamp(xOptions.fSoundVolume + iDelta * 0.1f, 0f, 1f);
-                    else
-                        xOptions.fMusicVolume = MathHelper.Clamp(xOptions.fMusicVolume + iDelta * 0.1f, 0f, 1f);
-                }
-                else if (iRow == 0)
-                    xMenu.iOptionsHPBarSelection = (xMenu.iOptionsHPBarSelection + iDelta + 3) % 3;
-                else if (iRow == 1)
-                {
-                    if (xMenu.iOptionsHPBarSelection == 0)
-                        xOptions.byEnemyBars = (byte)((xOptions.byEnemyBars + iDelta + 3) % 3);
-                    else if (xMenu.iOptionsHPBarSelection == 1)
-                        xOptions.byAllyBars = (byte)((xOptions.byAllyBars + iDelta + 3) % 3);
-                    else
-                        xOptions.byPlayerBars = (byte)((xOptions.byPlayerBars + iDelta + 3) % 3);
-                }
-                else if (iRow == 2)
-                    xOptions.byDamageNumbers = (byte)((xOptions.byDamageNumbers + iDelta + 3) % 3);
-                else if (iRow == 3)
-                    xOptions.iMessageDelay = (short)((xOptions.iMessageDelay + iDelta + 3) % 3);
-                else if (iRow == 7)
+                if (xMenu.enOptionsLevel == GlobalData.MainMenu.OptionsLevel.Game && iRow == 7)
                     xMenu.iLanguageIndex = (xMenu.iLanguageIndex + iDelta + lxOverridableDialogues_List.Count + 1) % (lxOverridableDialogues_List.Count + 1);
+                else
+                    _Options_ChangeValue(xMenu.enOptionsLevel, iRow, iDelta, ref xMenu.enFullScreenOption, ref xMenu.iZoomOption);
             }
             if (!xInput_Menu.Action.bPressed || xMenu.enOptionsLevel != GlobalData.MainMenu.OptionsLevel.Game)
                 return;
@@ -435,19 +393,7 @@ namespace SoG
             GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
             if (xMenu.xButtonToRebind != null)
             {
-                Keys[] aenKeys = Array.FindAll(Keyboard.GetState().GetPressedKeys(), xInput_Menu.KeyPressed);
-                if (aenKeys.Length == 0)
-                    return;
-                if (aenKeys[0] != Keys.Escape)
-                {
-                    xMenu.xButtonToRebind.Key = aenKeys[0];
-                    _Options_GetButtonMenuSister(xMenu.xButtonToRebind).Key = aenKeys[0];
-                    // The new key, still held, must not also act as a press of the button it now
-                    // is (30 frames as the bagmen's menu locks; the lock ends once it is let go).
-                    _Input_AddDelayToButtons(xInput_Game, xInput_Menu, 30);
-                }
-                xMenu.xButtonToRebind = null;
-                xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                _Options_RebindToPressedKey();
                 return;
             }
             int iCount = xMenu.lxKeyboardButtonsToRebind.Count;
@@ -463,6 +409,92 @@ namespace SoG
                 xSoundSystem.PlayInterfaceCue("Menu_Changed");
                 xMenu.xButtonToRebind = xMenu.lxKeyboardButtonsToRebind[xMenu.iCreateNewChar];
             }
+        }
+
+        /// <summary>
+        /// Binds the button waiting to be rebound (xButtonToRebind) to the next key pressed, in
+        /// the game's and the menu's input, unless it is Escape, which binds nothing; the main
+        /// menu's key config and the in-game menu's controls page wait for it the same way.
+        /// </summary>
+        public void _Options_RebindToPressedKey()
+        {
+            GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
+            Keys[] aenKeys = Array.FindAll(Keyboard.GetState().GetPressedKeys(), xInput_Menu.KeyPressed);
+            if (aenKeys.Length == 0)
+                return;
+            if (aenKeys[0] != Keys.Escape)
+            {
+                xMenu.xButtonToRebind.Key = aenKeys[0];
+                _Options_GetButtonMenuSister(xMenu.xButtonToRebind).Key = aenKeys[0];
+                // The new key, still held, must not also act as a press of the button it now is:
+                // the lock ends only once it is let go (a button seen up drops its lock at once).
+                _Input_AddDelayToButtons(xInput_Game, xInput_Menu, int.MaxValue);
+            }
+            xMenu.xButtonToRebind = null;
+            xSoundSystem.PlayInterfaceCue("Menu_Changed");
+        }
+
+        /// <summary>
+        /// Left or right (iDelta -1 or 1) on a line of the options pages that the main menu and the
+        /// in-game menu share. Video: 0 full screen, 1 zoom (both into the page's own copies,
+        /// applied on leaving), 2 preload. Audio: 0 sounds, 1 music. Game: 0 which health bars,
+        /// 1 their setting, 2 damage numbers, 3 message delay.
+        /// </summary>
+        public void _Options_ChangeValue(GlobalData.MainMenu.OptionsLevel enLevel, int iRow, int iDelta, ref Options.FullScreenOption enFullScreen, ref int iZoom)
+        {
+            GlobalData.MainMenu xMenu = xGlobalData.xMainMenuData;
+            if (enLevel == GlobalData.MainMenu.OptionsLevel.Video)
+            {
+                if (iRow == 0)
+                    enFullScreen = (Options.FullScreenOption)(((int)enFullScreen + iDelta + 3) % 3);
+                else if (iRow == 1)
+                    iZoom = (iZoom + iDelta + 2) % 3 + 1;
+                else
+                    xOptions.bUsePreload = !xOptions.bUsePreload;
+            }
+            else if (enLevel == GlobalData.MainMenu.OptionsLevel.Audio)
+            {
+                if (iRow == 0)
+                    xOptions.fSoundVolume = MathHelper.Clamp(xOptions.fSoundVolume + iDelta * 0.1f, 0f, 1f);
+                else
+                    xOptions.fMusicVolume = MathHelper.Clamp(xOptions.fMusicVolume + iDelta * 0.1f, 0f, 1f);
+            }
+            else if (iRow == 0)
+                xMenu.iOptionsHPBarSelection = (xMenu.iOptionsHPBarSelection + iDelta + 3) % 3;
+            else if (iRow == 1)
+            {
+                if (xMenu.iOptionsHPBarSelection == 0)
+                    xOptions.byEnemyBars = (byte)((xOptions.byEnemyBars + iDelta + 3) % 3);
+                else if (xMenu.iOptionsHPBarSelection == 1)
+                    xOptions.byAllyBars = (byte)((xOptions.byAllyBars + iDelta + 3) % 3);
+                else
+                    xOptions.byPlayerBars = (byte)((xOptions.byPlayerBars + iDelta + 3) % 3);
+            }
+            else if (iRow == 2)
+                xOptions.byDamageNumbers = (byte)((xOptions.byDamageNumbers + iDelta + 3) % 3);
+            else if (iRow == 3)
+                xOptions.iMessageDelay = (short)((xOptions.iMessageDelay + iDelta + 3) % 3);
+        }
+
+        /// <summary>
+        /// Sets the full screen and zoom picked on a video options page, where they differ from
+        /// the options: the back buffer follows the zoom as LoadText sets it, 640x360 per step.
+        /// </summary>
+        public void _Options_ApplyVideo(Options.FullScreenOption enFullScreen, int iZoom)
+        {
+            if (xOptions.enFullScreen == enFullScreen && xOptions.iZoom == iZoom)
+                return;
+            xOptions.enFullScreen = enFullScreen;
+            xOptions.iZoom = iZoom;
+            xOptions.iBackBufferWidth = 640 * xOptions.iZoom;
+            xOptions.iBackBufferHeight = 360 * xOptions.iZoom;
+            graphics.PreferredBackBufferWidth = xOptions.iBackBufferWidth;
+            graphics.PreferredBackBufferHeight = xOptions.iBackBufferHeight;
+            Window.IsBorderless = false;
+            graphics.IsFullScreen = xOptions.enFullScreen == Options.FullScreenOption.Yes;
+            if (xOptions.enFullScreen == Options.FullScreenOption.WindowedFullScreen)
+                _Options_EnterWindowFullscreen(false);
+            graphics.ApplyChanges();
         }
     }
 }

@@ -1366,6 +1366,11 @@ namespace SoG
                 Program.game._Network_SendMessage(msg, 7, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             }
 
+            // An options page of the system tab closed with the menu is left as its back key
+            // leaves it: the picked video options are set and the settings written.
+            if (xSystemView.enMenuLevel == SystemView.MenuLevel.Content)
+                Program.game._InGameMenu_System_LeaveOptions();
+
             // Puts every page back at its top level and clears popups, so the next Enter starts
             // fresh. ExitPopup only starts a fade, so those popups finish closing on their own
             // updates.
