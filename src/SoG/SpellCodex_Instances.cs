@@ -124,13 +124,25 @@ namespace SoG
         };
 
         /// <summary>
-        /// Phases of enemy projectiles that hit from the moment they are made: their casters set
-        /// the layers they hit and their own code only unregisters them (at the end, on a hit, or
-        /// outside an activation area, to register again inside it). Spells that register a phase
-        /// themselves at a later moment (a landing, a delay) are not listed for it.
+        /// Phases of projectiles (the enemies' and the players') that hit from the moment they are
+        /// made: their casters set the layers they hit and their own code only unregisters them (at
+        /// the end, on a hit, or outside an activation area, to register again inside it; Ice
+        /// Spikes' level-4 charge registers its phase again after adding a sphere, Earth Spike's
+        /// level 4 for its second strike). Spells that register a phase themselves only at a later
+        /// moment (a landing, a delay) are not listed for it.
         /// </summary>
         private static readonly Dictionary<Type, string[]> dxasPhasesRegisteredOnCreation = new Dictionary<Type, string[]>
         {
+            { typeof(_Spells_FireballInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_IcespikeInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_EarthSpikeInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_ArrowInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Skills_SplittingArrowInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_Wand_OneHandBasicInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_Wand_TwoHandBasicInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_MeteorBurnedGround), new string[] { "xAttackPhaseEnemy" } },
+            { typeof(_Spells_BadgeNovaInstance), new string[] { "xAttackPhaseEnemy" } },
+            { typeof(_Spells_BadgeSpinningFan), new string[] { "xAttackPhase" } },
             { typeof(_EnemySpells_JackLanternProjectile), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_CacuteProjectile), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_SmallSnowBall), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
