@@ -6,7 +6,10 @@ namespace Behaviours
     /// <summary>
     /// Hostile slime: every 56 frames picks the closest player within fFurthestAllowedDistance and
     /// hops toward it (animation 1), otherwise sits idle (animation 0); a target within
-    /// fAttackDistance is struck at (animations 4 to 7, up, right, down, left), as the ally slime does.
+    /// fAttackDistance is struck at (animations 4 to 7, up, right, down, left) once the slime stands
+    /// less than 4 off one of its straight lines, and until then the slime hops sideways onto the
+    /// closest of them, as the ally slime does. 4 is a pick: a strike's small circle meets the
+    /// player's hitbox only that near the line (at 8, the ally's, it strikes past the player).
     /// </summary>
     public class SlimeAI : EnemyBehaviour
     {
@@ -49,10 +52,17 @@ namespace Behaviours
                 float fDistance;
                 xPlayerLockedOnto = FindTarget(TargetSearchParameters.Closest, fFurthestAllowedDistance, out fDistance);
                 v2MoveDir = xPlayerLockedOnto == null ? Vector2.Zero : (xPlayerLockedOnto.GetBelievedPosition() - xOwner.xTransform.v2Pos).SafeNormalized();
-                if (xPlayerLockedOnto != null && fDistance <= fAttackDistance)
+                float fOffLine = 0f;
+                Vector2 v2ToLine = xPlayerLockedOnto == null ? Vector2.Zero : Utility.FindClosestStraightLine(xOwner.xTransform.v2Pos, xPlayerLockedOnto.xTransform.v2Pos, out fOffLine);
+                if (xPlayerLockedOnto != null && fDistance <= fAttackDistance && fOffLine < 4)
                 {
                     Program.game._Enemy_EnterAttackAnimation(xOwner, (ushort)(4 + Utility.ConvertV2DirectionToClosestAnimationDirection(v2MoveDir)));
                     v2MoveDir = Vector2.Zero;
+                }
+                else if (xPlayerLockedOnto != null && fDistance <= fAttackDistance)
+                {
+                    v2MoveDir = v2ToLine.SafeNormalized();
+                    xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
