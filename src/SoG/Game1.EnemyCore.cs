@@ -307,7 +307,10 @@ namespace SoG
             {
                 return;
             }
-            _EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._Magic_Ice_FreezeControlInstance, xEnemy, xEnemy.xTransform.v2Pos, true, xEnemy.iID, iDuration);
+            ISpellInstance xFreeze = _EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._Magic_Ice_FreezeControlInstance, xEnemy, xEnemy.xTransform.v2Pos, true, xEnemy.iID, iDuration);
+            // The freeze finds its enemy and freezes it in Init, from the floats the clients get
+            // with its creation; the host starts it the same way.
+            xFreeze.Init(null, xFreeze.afInitParams);
         }
 
         public void _Enemy_KnockUp(Enemy xEnemy, float fKnockupSpeed, float fSpeedModifier, bool bSendToClients = false)
