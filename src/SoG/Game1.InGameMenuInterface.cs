@@ -80,7 +80,8 @@ namespace SoG
 
         /// <summary>
         /// The inventory page: a category is picked from the list (Up/Down), then an item from the
-        /// grid of five a row; the action button puts on a piece of equipment.
+        /// grid of five a row; the action button puts on a piece of equipment, or the item picked for
+        /// the equip page's slot (its equip override) there.
         /// </summary>
         public void _InGameMenu_Inventory_Interface(LocalInputHelper xInput)
         {
@@ -133,12 +134,14 @@ namespace SoG
                 ItemDescription xItem = xView.lxSortedInventoryView[xView.iInventoryPosition].xItemDescription;
                 if (xView.enEquipOverride != InGameMenu.InventoryView.EquipOverride.None)
                 {
-                    // Picked for the equip page's slot (its EquipItem option): put there if it fits.
+                    // Picked for the equip page's slot (its EquipItem option): put there if it fits; a
+                    // quick slot takes a usable item.
                     int iGear = xInGameMenu.xEquipmentView.iCursorPosition;
-                    if (_InGameMenu_IsInCategory(xItem, aenEquipPageCategories[iGear].ToString()))
+                    bool bQuickSlot = xView.enEquipOverride == InGameMenu.InventoryView.EquipOverride.QuickSlot;
+                    if (_InGameMenu_IsInCategory(xItem, bQuickSlot ? "Consumables" : aenEquipPageCategories[iGear].ToString()))
                     {
                         xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
-                        _Item_Equipped(xItem.enType, aenEquipPageSlots[iGear], xLocalPlayer, true);
+                        _Item_Equipped(xItem.enType, _InGameMenu_Equipment_SelectedSlot(), xLocalPlayer, true);
                         _InGameMenu_Inventory_BackToEquipment();
                     }
                 }
@@ -469,7 +472,8 @@ namespace SoG
         /// not acted on here): EquipItem picks the piece on the inventory page, Remove takes it
         /// off, so it is only in the inventory again and its bonuses leave. While the skills page puts a skill on a quick
         /// slot (QuickSlotSpell), the action button puts it on the slot under the cursor and back
-        /// returns there.
+        /// returns there; else on a quick slot it opens the slot's options, whose EquipItem picks a
+        /// usable item on the inventory page.
         /// </summary>
         public void _InGameMenu_Equipment_Interface(LocalInputHelper xInput)
         {
@@ -530,6 +534,18 @@ namespace SoG
                 _Spell_Equipped(xInGameMenu.xSkillView.xSelectedSpell.enSpellType, Equipment.GetEquipSlotByNumber(iSlot + 1), xLocalPlayer);
                 _InGameMenu_Equipment_BackToSkills();
             }
+            else if (xInput.Action.bPressed && !bPickForSkill && _InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition) >= 0)
+            {
+                // A quick slot's options as _InGameMenu_RenderEquipment draws them (popup variant 2,
+                // Rebind with the keyboard only).
+                xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                xView.xPopup.lxOptionsToShow.Clear();
+                xView.xPopup.lxOptionsToShow.AddRange(new InGameMenu.PopupA.Options[] { InGameMenu.PopupA.Options.EquipSkill, InGameMenu.PopupA.Options.EquipItem, InGameMenu.PopupA.Options.Move });
+                if (xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
+                    xView.xPopup.lxOptionsToShow.Add(InGameMenu.PopupA.Options.Rebind);
+                xView.xPopup.lxOptionsToShow.Add(InGameMenu.PopupA.Options.Remove);
+                xView.xPopup.EnterPopup(2);
+            }
             else if (xInput.MenuBack.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
@@ -540,8 +556,9 @@ namespace SoG
         }
 
         /// <summary>
-        /// The equip page's open gear popup: EquipItem opens the inventory page on the slot's
-        /// category to pick the piece, Remove empties the slot.
+        /// The equip page's open gear or quick slot popup: EquipItem opens the inventory page on
+        /// the slot's category (a quick slot's: the usable items) to pick the piece, Remove empties
+        /// the slot; a quick slot's other options are not acted on here.
         /// </summary>
         private void _InGameMenu_Equipment_Popup(LocalInputHelper xInput, InGameMenu.EquipmentView xView)
         {
@@ -559,14 +576,15 @@ namespace SoG
                 if (enOption == InGameMenu.PopupA.Options.Remove)
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
-                    _Item_Equipped(ItemCodex.ItemTypes.Null, aenEquipPageSlots[iGear], xLocalPlayer, true);
+                    _Item_Equipped(ItemCodex.ItemTypes.Null, _InGameMenu_Equipment_SelectedSlot(), xLocalPlayer, true);
                 }
                 else if (enOption == InGameMenu.PopupA.Options.EquipItem)
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Changed");
                     InGameMenu.InventoryView xInventory = xInGameMenu.xInventoryView;
-                    xInventory.enEquipOverride = aenEquipPageOverrides[iGear];
-                    xInventory.enSelectedCategory = aenEquipPageCategories[iGear];
+                    bool bQuickSlot = xView.iSelectedGroup == (int)InGameMenu.EquipmentView.EquipGroups.QuickSlots;
+                    xInventory.enEquipOverride = bQuickSlot ? InGameMenu.InventoryView.EquipOverride.QuickSlot : aenEquipPageOverrides[iGear];
+                    xInventory.enSelectedCategory = bQuickSlot ? InGameMenu.InventoryView.CategorySorting.Consumables : aenEquipPageCategories[iGear];
                     xInventory.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Category;
                     _InGameMenu_SortInventoryView();
                     xInGameMenu.enCurrentView = InGameMenu.BaseView.Inventory;
@@ -578,6 +596,15 @@ namespace SoG
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                 xPopup.ExitPopup();
             }
+        }
+
+        /// <summary> The equip page's slot under the cursor: its gear slot, or in the quick slots the quick slot. </summary>
+        private Equipment.EquipSlot _InGameMenu_Equipment_SelectedSlot()
+        {
+            InGameMenu.EquipmentView xView = xInGameMenu.xEquipmentView;
+            if (xView.iSelectedGroup == (int)InGameMenu.EquipmentView.EquipGroups.QuickSlots)
+                return Equipment.GetEquipSlotByNumber(_InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition) + 1);
+            return aenEquipPageSlots[xView.iCursorPosition];
         }
 
         /// <summary> Ends the equip page's quick slot pick for the skills page and returns there. </summary>

@@ -4,7 +4,7 @@ namespace SoG
 {
     public partial class ItemCodex
     {
-        /// <summary> The categories of the gear, coin and orb kinds, by the kind an item type's name starts with (_Hat_, _Shield_, _Coin_, _Orb_ ...). </summary>
+        /// <summary> The categories of the gear, coin, orb and usable kinds, by the kind an item type's name starts with (_Hat_, _Shield_, _Coin_, _Orb_, _Usable_, _Consumable_ ...). </summary>
         private static readonly Dictionary<string, ItemCategories[]> dsaenGearCategories = new Dictionary<string, ItemCategories[]>
         {
             { "Hat", new[] { ItemCategories.Hat } },
@@ -18,11 +18,14 @@ namespace SoG
             { "Accessory", new[] { ItemCategories.Accessory } },
             { "Coin", new[] { ItemCategories.Coin } },
             { "Orb", new[] { ItemCategories.HealthOrb } },
+            { "Usable", new[] { ItemCategories.Usable } },
+            { "Consumable", new[] { ItemCategories.Usable } },
         };
 
         /// <summary>
         /// The catalogue entry of an item type, built once and then served from the cache; gear
-        /// with no category of its own gets the one its kind names, and a coin (_Coin_SmallSilver ...)
+        /// with no category of its own gets the one its kind names (the potion flasks, _Usable_PotionSingle
+        /// ..., also Potion, which their quick slots are found by: _Player_GetPotionFlask), and a coin (_Coin_SmallSilver ...)
         /// the value that the spell variables give its kind (Misc_CoinValue_SmallSilver ...).
         /// </summary>
         public static ItemDescription GetItemDescription(ItemTypes enType)
@@ -33,6 +36,8 @@ namespace SoG
                 string[] asParts = enType.ToString().Split('_');
                 if (asParts.Length > 2 && dsaenGearCategories.ContainsKey(asParts[1]))
                     xDesc.lenCategory.UnionWith(dsaenGearCategories[asParts[1]]);
+                if (asParts.Length > 2 && asParts[1] == "Usable" && asParts[2].StartsWith("Potion"))
+                    xDesc.lenCategory.Add(ItemCategories.Potion);
                 SpellVariable.Handle enCoinValue;
                 if (asParts.Length > 2 && asParts[1] == "Coin" && System.Enum.TryParse("Misc_CoinValue_" + asParts[2], out enCoinValue))
                     xDesc.iValue = SpellVariable.GetInt(enCoinValue);
