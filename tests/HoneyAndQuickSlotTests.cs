@@ -1,0 +1,112 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Queen Bee's honey spew, and a health potion put on a quick slot on the equip page and
+    /// drunk by the quick slot's key.
+    /// </summary>
+    [Collection("game")]
+    public class HoneyAndQuickSlotTests
+    {
+        private readonly GameHost host;
+
+        public HoneyAndQuickSlotTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary>
+        /// A Queen Bee beside the player spews honey at it (object 377, a GenericSlowingThing) with
+        /// no fault, and the player standing in it moves slower.
+        /// </summary>
+        [Fact]
+        public void QueenBeesHoneySlowsThePlayer()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                float fSpeed = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.fMovementSpeed);
+                host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.QueenBee, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)));
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.dixDynamicEnvironment.Values.Any(x => x is GenericSlowingThing) || GameHost.Fatal(g) != null, 3000));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRunningInShit.iRunningInHoney > 0 && g.xLocalPlayer.xEntity.xBaseStats.fMovementSpeed < fSpeed, 600));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
+        /// On the equip page a quick slot's EquipItem opens the usable items; the health potion
+        /// picked there goes on quick slot 1. Its key (C) drinks it: HP rises and the potion is
+        /// used up; a second press with none left does nothing.
+        /// </summary>
+        [Fact]
+        public void APotionPutOnAQuickSlotByKeysHealsWhenItsKeyIsPressed()
+        {
+            Assert.True(host.StartStoryGame());
+            InGameMenu.InventoryView.CategorySorting enCategory = host.Run(g => g.xInGameMenu.xInventoryView.enSelectedCategory);
+            try
+            {
+                host.Frames(30);
+                host.Run(g =>
+                {
+                    g._Item_PickUp(ItemCodex.ItemTypes._Consumable_HealthPotion, g.xLocalPlayer, 1, false);
+                    g.xLocalPlayer.xEntity.xBaseStats.iHP = 20;
+                    // The menu keeps its cursors between games, so the tab cursor is put on the first tab.
+                    g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character;
+                    return 0;
+                });
+                host.Press(Keys.Escape);
+                host.Press(Keys.Right);
+                host.Press(Keys.Z);
+                host.Press(Keys.Down);
+                host.Press(Keys.Z);
+                host.Press(Keys.Z);
+                host.Press(Keys.Down);
+                host.Press(Keys.Z);
+                Assert.Equal(InGameMenu.InventoryView.EquipOverride.QuickSlot, host.Run(g => g.xInGameMenu.xInventoryView.enEquipOverride));
+                host.Press(Keys.Z);
+                host.Press(Keys.Z);
+                Assert.Equal(ItemCodex.ItemTypes._Consumable_HealthPotion, host.Run(g => (g.xLocalPlayer.xEquipment.xQuickSlot1 as Equipment.ItemSlot)?.enItemType ?? ItemCodex.ItemTypes.Null));
+                Assert.Equal(InGameMenu.BaseView.Equip, host.Run(g => g.xInGameMenu.enCurrentView));
+                for (int i = 0; i < 3 && host.Run(g => g.xInGameMenu.bInGameMenu && !g.xInGameMenu.xTopView.bIsExiting); i++)
+                    host.Press(Keys.Escape);
+                Assert.True(host.FramesUntil(g => !g.xInGameMenu.bInGameMenu, 60));
+                host.Frames(20);
+
+                host.Press(Keys.C);
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iHP > 20, 120));
+                Assert.Equal(0, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Consumable_HealthPotion)));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+                int iHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP);
+
+                host.Press(Keys.C);
+                host.Frames(60);
+                Assert.Equal(iHP, host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP));
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    if (host.Game.xInGameMenu.bInGameMenu)
+                        host.Game.xInGameMenu.TrueExit();
+                    host.Game.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character;
+                    host.Game.xInGameMenu.xInventoryView.enSelectedCategory = enCategory;
+                    host.Game.xInGameMenu.xInventoryView.iInventoryPosition = 0;
+                });
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+    }
+}
