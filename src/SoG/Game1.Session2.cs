@@ -112,7 +112,7 @@ namespace SoG
 
         /// <summary>
         /// Builds the player's base animations: standing (0-3) and walking (4-7) per direction
-        /// (up, right, down, left), the health potion's drink (2319), the weapon and spell animations (_Animations_SetWeaponAnimations,
+        /// (up, right, down, left), the potions' drinks (2309-2319), the weapon and spell animations (_Animations_SetWeaponAnimations,
         /// _Animations_SetSpellAnimations), then, unless bSkipShield, the shield set
         /// (_Animations_SetShield).
         /// </summary>
@@ -126,13 +126,16 @@ namespace SoG
                 xAnimlol.dixAnimations[(ushort)(4 + by)] = new PlayerAnimation((ushort)(4 + by), by, _Animations_GetAnimationSet(xPlayerView, "Walk/" + asDirections[by], asDirections[by], false, false, true, false),
                     new Vector2(12f, 30f), 4, 10, 24, 34, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
             }
-            // The health potion's drink (_Item_Use): at its third frame the callback 11 heals and
-            // uses the potion up (_Player_ActivatePotion), and it ends standing the way the player
-            // faces. Its sheet and frame count are plain picks: no file gives them.
-            xAnimlol.dixAnimations[2319] = new PlayerAnimation(2319, 2, _Animations_GetAnimationSet(xPlayerView, "Potion/Drink", "Down", false, false, true, false),
-                new Vector2(12f, 30f), 4, 6, 24, 32, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false,
-                new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 11)),
-                new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
+            // The potions' drinks: at their third frame those of the potion menu (_Player_UsePotion,
+            // 2309-2318) apply the potion to drink (callback 10), the health potion's (_Item_Use,
+            // 2319) heals and uses the potion up (callback 11), both by _Player_ActivatePotion; they
+            // end standing the way the player faces. Sheet and frame count are plain picks: no file
+            // gives them.
+            for (ushort iID = 2309; iID <= 2319; iID++)
+                xAnimlol.dixAnimations[iID] = new PlayerAnimation(iID, 2, _Animations_GetAnimationSet(xPlayerView, "Potion/Drink", "Down", false, false, true, false),
+                    new Vector2(12f, 30f), 4, 6, 24, 32, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, iID == 2319 ? 11 : 10)),
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
             _Animations_SetWeaponAnimations(xPlayerView, xAnimlol);
             _Animations_SetSpellAnimations(xPlayerView, xAnimlol);
             if (!bSkipShield)
