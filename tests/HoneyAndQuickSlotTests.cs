@@ -108,5 +108,37 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        /// <summary>
+        /// A potion flask (which _Player_GetPotionFlask puts on quick slot 1) holding a health
+        /// potion: C opens the potion menu and Up drinks it; HP rises and the potion recharges.
+        /// </summary>
+        [Fact]
+        public void AFlasksPotionDrunkFromThePotionMenuHeals()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                host.Run(g =>
+                {
+                    g._Player_GetPotionFlask(g.xLocalPlayer);
+                    g.xLocalPlayer.xInventory.lxEquippedPotions[0].ChangePotionType(ItemCodex.ItemTypes._PotionType_Health);
+                    g.xLocalPlayer.xEntity.xBaseStats.iHP = 20;
+                    return 0;
+                });
+                Assert.Equal(ItemCodex.ItemTypes._Usable_PotionSingle, host.Run(g => (g.xLocalPlayer.xEquipment.xQuickSlot1 as Equipment.ItemSlot)?.enItemType ?? ItemCodex.ItemTypes.Null));
+                host.Press(Keys.C);
+                Assert.True(host.Run(g => g.xLocalPlayer.xGUIStuff.iPotionMenu > 0));
+                host.Press(Keys.Up);
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iHP > 20, 120));
+                Assert.False(host.Run(g => g.xLocalPlayer.xInventory.lxEquippedPotions[0].CanUse));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }
