@@ -619,7 +619,7 @@ namespace SoG
                 case ObjectTypes.MultiplayerChest_GhostShip_GhostChest: case ObjectTypes.MultiplayerChest_TaiMingPast:
                 case ObjectTypes.MysteryChest_SpinBarrel: case ObjectTypes._000340_Chest_Main:
                 case ObjectTypes._Chest_MarinoMansion_FertilizerMapChest: case ObjectTypes._Chest_NotDoneCode_TimeTemple_FallingPuzzleRoom:
-                case ObjectTypes._Chestholder: case ObjectTypes._Special_BasicChest:
+                case ObjectTypes._Special_BasicChest:
                     xDE = new BasicChest();
                     break;
                 case ObjectTypes.CloudEffect_QueenBee_HoneySlow: case ObjectTypes.HoneySlow_Hydra:
@@ -861,7 +861,7 @@ namespace SoG
                 case ObjectTypes.VaseGroup4_CameraVases:
                     xDE = new MultiDestructi();
                     break;
-                case ObjectTypes._Elmevo_BigChest:
+                case ObjectTypes._Chestholder: case ObjectTypes._Elmevo_BigChest:
                     xDE = new ElmevoStatueChest();
                     break;
                 case ObjectTypes._MainStory_SkyTemple_OrbOfMos:
