@@ -941,11 +941,28 @@ namespace SoG
         }
 
         /// <summary>
-        /// The rock layouts of Pillar Mountain rooms (variants 0 to 3).
+        /// Seals a Pillar Mountain room: every exit that the room's layout (variant 0 to 3, laid
+        /// out by _RogueLike_SetupPillarMountainScene before this) opened as a zoning field gets a
+        /// solid collider over it and a row of rock blockades, both held by the room's gate bag so
+        /// that it opens them at the room's clear, and zoning is switched off until then.
         /// </summary>
-        public void _RogueLike_PillarMountainRocks(int iVariant)
+        public void _RogueLike_PillarMountainRocks(int iVariant, Bagmen.OpenGatesAtRoomClear xBagToUse = null)
         {
-            _RogueLike_PillarMountainStartRoomRocks(iVariant);
+            Bagmen.OpenGatesAtRoomClear xBag = xBagToUse ?? _EntityMaster_GetBagmanOfType<Bagmen.OpenGatesAtRoomClear>();
+            foreach (Level.ZoningField xField in xLevelMaster.xCurrentLevel.lxZoningFields)
+            {
+                Rectangle recDoor = xField.recAreaLeaderBounds;
+                // Picked: the collider reaches 4 pixels beyond the field, and five rocks stand
+                // evenly along the field's long side.
+                recDoor.Inflate(4, 4);
+                xBag.AddCollider(new BoxCollider(recDoor));
+                for (int i = 0; i < 5; i++)
+                {
+                    Vector2 v2Rock = recDoor.Width > recDoor.Height ? new Vector2(recDoor.X + recDoor.Width * (i * 2 + 1) / 10, recDoor.Center.Y) : new Vector2(recDoor.Center.X, recDoor.Y + recDoor.Height * (i * 2 + 1) / 10);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2Rock, RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                }
+            }
+            xLevelMaster.xZoningHelper.bDisallowZoning = true;
         }
 
         #endregion

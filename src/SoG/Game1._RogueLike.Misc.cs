@@ -28,7 +28,7 @@ namespace SoG
 					// Layout is picked from the room's seed, so the same room always gets the same
 					// rock layout. If iRandSeed can be negative, C# % gives a value from -3 to 0,
 					// so the callee should cope with that range.
-					this._RogueLike_PillarMountainRocks(this.xGameSessionData.xRogueLikeSession.xCurrentRoom.iRandSeed % 4);
+					this._RogueLike_PillarMountainRocks(this.xGameSessionData.xRogueLikeSession.xCurrentRoom.iRandSeed % 4, xBag);
 					break;
 
 				case Level.WorldRegion.EverelmeVost:
