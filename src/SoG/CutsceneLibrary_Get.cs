@@ -16,6 +16,21 @@ namespace SoG
                 return Program.game._CutsceneMaster_GetCutsceneOfRegion_Desert(enID);
             if (sName.Contains("_EndGame_"))
                 return Program.game._CutsceneMaster_GetCutsceneOfRegion_EndGame(enID);
+            // A floor's transfer: the floor's results screen (FloorScoreBagman) holds the scene
+            // until the player leaves it, and the scene's end takes the players on to the next
+            // floor (the host switches the level; clients follow). No script of the run, teleport
+            // or fall moves is in the code, so the three are one plain transfer.
+            if (sName.StartsWith("_RogueLike_FloorTransfer"))
+            {
+                Cutscene csTransfer = new Cutscene();
+                csTransfer.bRemoveAllMonsters = false;
+                csTransfer.bUnskippable = true;
+                csTransfer.enZoneToAtEnd = Level.ZoneEnum.RogueLike_NewFloor;
+                csTransfer.iZoneSpawnPoint = 3;
+                csTransfer.AddEvent(new CutsceneEvents.CreateBagmanEvent(new Bagmen.FloorScoreBagman(), 0));
+                csTransfer.AddEvent(new CutsceneEvents.WaitIndefinitelyEvent());
+                return csTransfer;
+            }
             Cutscene csEmpty = new Cutscene();
             csEmpty.iEndFrame = 1;
             csEmpty.bRemoveAllMonsters = false;

@@ -157,6 +157,10 @@ namespace SoG
             }
             if (xBP.enZone == Level.ZoneEnum.RogueLike_TestMoset && !bStaticOnly)
                 _RogueLike_SetupRoom();
+            // A floor's transfer zone (RogueLike_Transfer resolves to one of the MidPath zones)
+            // shows the floor's results and then takes the players on to the next floor.
+            if (xBP.enZone >= Level.ZoneEnum.RogueLike_MidPathPillarToPillar && xBP.enZone <= Level.ZoneEnum.RogueLike_MidPathFinalToFinal)
+                xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FloorTransferRun);
 
             Vector2 v2Local = xLocalPlayer.xEntity.xTransform.v2Pos;
             foreach (Level.LevelPartition xPart in xLevel.lxLevelPartitions)
