@@ -61,7 +61,7 @@ namespace SoG
             public const byte PlayerRequestTimeShiftResult = 146;
             public const byte ClientNPCRequest = 147;
             public const byte NPCInteraction = 148;
-            public const byte DynamicActionRequest = 150;
+            public const byte DynamicActionRequest = 86;
             public const byte PlayerGetsItem = 151;
             public const byte PlayerDeLevelUpMessage = 152;
             public const byte PlayerPickupNoSpawn = 153;
