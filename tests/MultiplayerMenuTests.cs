@@ -63,7 +63,7 @@ namespace Game.Tests
         }
 
         /// <summary> Runs xdotool (key presses in a game's window, on the display the tests run in). </summary>
-        private static void Xdotool(params string[] asArgs)
+        internal static void Xdotool(params string[] asArgs)
         {
             ProcessStartInfo xStart = new ProcessStartInfo("xdotool") { UseShellExecute = false, RedirectStandardOutput = true };
             foreach (string s in asArgs)

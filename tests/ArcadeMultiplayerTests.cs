@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// An arcade run with a second player: this game hosts by keys, a second game (tests/SecondGame.cs) joins
+    /// through the arcade's join page by keys in its window (xdotool), both start a run from Arcadia's gate
+    /// and End Run on the host ends it for both.
+    /// </summary>
+    [Collection("game")]
+    public class ArcadeMultiplayerTests
+    {
+        private readonly GameHost host;
+
+        public ArcadeMultiplayerTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        private GlobalData.MainMenu Menu => host.Game.xGlobalData.xMainMenuData;
+
+        /// <summary> Keys in the focused window (the second game's), each followed by a second of this game's frames. </summary>
+        private void SecondGameKeys(params string[] asKeys)
+        {
+            foreach (string sKey in asKeys)
+            {
+                // Held a moment: the game reads the keyboard's state once a frame.
+                MultiplayerMenuTests.Xdotool("keydown", sKey);
+                host.RunUntil(g => false, 0.3);
+                MultiplayerMenuTests.Xdotool("keyup", sKey);
+                host.RunUntil(g => false, 1);
+            }
+        }
+
+        /// <summary>
+        /// From the main menu by keys: Arcade, multiplayer, host (no password), a random hero; true once this game
+        /// is the server, in its lobby.
+        /// </summary>
+        private bool HostArcadeGame()
+        {
+            host.OpenTopMenu();
+            host.PressDownUntil(() => Menu.iTopMenuSelection, 1);
+            host.Press(Keys.Z);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
+            host.PressDownUntil(() => Menu.iMultiOrSingleplayerSelection, 1);
+            host.Press(Keys.Z);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Multiplayer);
+            host.PressDownUntil(() => Menu.iMultiplayerRootSelection, 0);
+            host.Press(Keys.Z);
+            host.Press(Keys.Enter);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom);
+            host.PressDownUntil(() => Menu.iCreateOrRandomizeRogueSelection, 1);
+            host.Press(Keys.Z);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.EnterName);
+            host.Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput = "Hosty");
+            host.Press(Keys.Enter);
+            host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Lobby);
+            return host.Run(g => g.xNetworkInfo.enCurrentRole) == NetworkHelperInterface.NetworkRole.Server;
+        }
+
+        /// <summary>
+        /// The host and a client start a run together from Arcadia's gate (the client's answer to the run's start
+        /// is an advanced message, type 86, which the host must read) and both reach floor 1; End Run on the host
+        /// then ends it for both: game over, and both back in Arcadia with the run over.
+        /// </summary>
+        [Fact]
+        public void AHostAndAClientRunFromTheGateAndEndRunEndsItForBoth()
+        {
+            Assert.True(HostArcadeGame());
+            try
+            {
+                using (SecondGame xSecond = new SecondGame(host))
+                {
+                    try
+                    {
+                        // Its -connect tries a story game first, which this arcade host refuses ("Wrong mode");
+                        // then, by keys, back to the top menu, Arcade, multiplayer, join 127.0.0.1, a random hero.
+                        xSecond.Start();
+                        Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xNetworkInfo.iReceivedMessagesSoFarThisSecond > 0, 300));
+                        Assert.False(xSecond.Process.HasExited);
+                        host.RunUntil(g => false, 5);
+                        MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
+                        SecondGameKeys("Escape", "Escape", "x", "Down", "z", "Down", "z", "Up", "z");
+                        MultiplayerMenuTests.Xdotool("type", "--delay", "150", "127.0.0.1");
+                        SecondGameKeys("Return", "Down", "z");
+                        MultiplayerMenuTests.Xdotool("type", "--delay", "150", "Clio");
+                        SecondGameKeys("Return");
+                        Assert.True(host.RunUntil(g => g.dixPlayers.Count > 1, 60));
+                        PlayerView xClient = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
+
+                        // The host starts from its lobby; both arrive in Arcadia.
+                        host.Press(Keys.Z);
+                        Assert.True(host.RunUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia
+                            && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && xClient.bInitializedToServer, 120));
+
+                        // The gate fires once both stand in it: the client's player is set in it here (its walk is
+                        // played by hand), then the host walks down into it.
+                        host.Run(() => xClient.xEntity.xTransform.SetBoth(new Vector2(940, 562)));
+                        Assert.True(host.WalkIntoArcadiasGate());
+                        Assert.Equal(1, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
+                        Assert.True(host.RunUntil(g => xClient.bInitializedToServer && g.dixPlayers.Count == 2, 60));
+
+                        // End Run: the in-game menu's System tab, Up from its first entry.
+                        host.Press(Keys.Escape);
+                        host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
+                        host.Press(Keys.Left);
+                        host.Press(Keys.Z);
+                        host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
+                        host.Press(Keys.Up);
+                        host.Press(Keys.Z);
+                        Assert.True(host.FramesUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen && g.xGameSessionData.xRogueLikeSession.bDiedThroughMenu, 100));
+
+                        // The game over goes on once both press Z.
+                        Assert.True(host.FramesUntil(g => g.xStateMaster.xGameOverControl.iGameOverCounter >= 1000, 3000));
+                        host.Press(Keys.Z);
+                        for (int i = 0; i < 20 && !host.RunUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia, 3); i++)
+                            SecondGameKeys("z");
+                        Assert.True(host.RunUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
+                            && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia, 60));
+                        Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
+                        Assert.True(host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().bReturnedViaEndRun));
+                        Assert.True(host.RunUntil(g => g.dixPlayers.Count == 2 && xClient.bInitializedToServer, 60));
+                        Assert.False(xSecond.Process.HasExited);
+                    }
+                    finally
+                    {
+                        MultiplayerMenuTests.Xdotool("search", "--all", "--pid", Environment.ProcessId.ToString(), "--name", ".", "windowfocus");
+                    }
+                }
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Frames(55);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+            Assert.True(host.RunUntil(g => g.IsActive, 10));
+        }
+    }
+}
