@@ -383,8 +383,8 @@ namespace SoG
                 // Cavelings count as hired once the arena or the cinema exists. From then on,
                 // build signs for the forest and bridge expansions appear, and the caveling NPCs
                 // are placed.
-                bool bCavelingsHired = xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLike_Improvement_Arena)
-                    || xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLike_Improvement_Cinema);
+                bool bCavelingsHired = xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Arena)
+                    || xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Cinema);
                 if (bCavelingsHired)
                 {
                     #region Arcade Manager dudes
@@ -614,7 +614,7 @@ namespace SoG
                         xNewNPC.xTransform.v2Pos = liv2Pos[xRandomArcadiaContent.Next(liv2Pos.Count)];
                     }
                 }
-                if (xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLike_Improvement_Park))
+                if (xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Park))
                 {
                     if (!xGlobalData.WorldRelevantData.henNPCSeen.Contains(NPCCodex.NPCTypes.RogueLike_PinMaster))
                         xHUD.AddPendingNPCPresentation(NPCCodex.NPCTypes.RogueLike_PinMaster);

@@ -301,6 +301,9 @@ namespace Watchers
                         // Gold is taken only after the affordability check above passes, so the
                         // saved gold never goes below zero from this path.
                         SoG.Program.game.xGlobalData.xLocalRoguelikeData.iSavedGold -= iBuildCost;
+                        // The build's cutscene is blank here, so Arcadia is reloaded as its
+                        // instruction 3 does: the building then stands and its sign is gone.
+                        SoG.Program.game._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().OnInstruction(3);
                         // A closing counter of 1 starts the fade-out in Update. The return skips
                         // the remaining input handling this frame.
                         iClosingCounter = 1;
