@@ -38,6 +38,21 @@ namespace SoG
                 _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().InitiateRun();
                 return true;
             }
+            // The player house's door mat asks which house to enter (the "WhichHouse" question,
+            // whose answer _Dialogue_AnswerQuery enters); the town's house cooldown, which runs
+            // down outside dialogue, keeps a player still on the mat from being asked again at
+            // once. No dialogue file gives the question's line, so it is blank; 60 frames is picked.
+            if (enFlag == FlagCodex.FlagID._RogueLike_PlayerHouse_EnterMat)
+            {
+                Bagmen.ArcadiaBagman xArcadiaBagman = _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>();
+                if (xArcadiaBagman.iEnterHouseCooldown == 0 && !xDialogueSystem.bInDialogue)
+                {
+                    xArcadiaBagman.iEnterHouseCooldown = 60;
+                    _Dialogue_EnterCustomDialogueLine("");
+                    xDialogueSystem.xCurrentDialogue.lxDialogueLines[0].lsOnScripts.Add("Query WhichHouse");
+                }
+                return true;
+            }
             // An Arcadia build sign offers its building: the popup builds it once accepted and paid.
             if (enFlag >= FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse && enFlag <= FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt)
             {

@@ -145,7 +145,8 @@ namespace SoG
             if (xParent == null && lxDoorPlacementsDown.Count == 0)
                 lxDoorPlacementsDown.Add(new DoorWay((byte)(byWidth / 2 - 1), this));
 
-            if (xFloorRC == null)
+            bool bNewParts = xFloorRC == null;
+            if (bNewParts)
             {
                 xFloorRC = new HousingFloorRC(this);
                 xWallsRC = new HousingWallsRC(this);
@@ -153,9 +154,6 @@ namespace SoG
                 xFloorRC.xTransform = new TransformComponent(v2HousingGridOffset);
                 xWallsRC.xTransform = new TransformComponent(v2HousingGridOffset);
                 xDarknessRC.xTransform = new TransformComponent(v2HousingGridOffset);
-                Program.game.xRenderMaster.RegisterBelowSorted(xFloorRC);
-                Program.game.xRenderMaster.RegisterBelowSorted(xWallsRC);
-                Program.game.xRenderMaster.RegisterAboveSorted(xDarknessRC);
             }
             else
             {
@@ -163,6 +161,14 @@ namespace SoG
             }
             SetFlooring(enFloorType);
             SetWallpaper(enWallType);
+            // New parts are drawn only once they have their textures: a level (Arcadia with its
+            // player house) loads on its own thread while the game goes on drawing.
+            if (bNewParts)
+            {
+                Program.game.xRenderMaster.RegisterBelowSorted(xFloorRC);
+                Program.game.xRenderMaster.RegisterBelowSorted(xWallsRC);
+                Program.game.xRenderMaster.RegisterAboveSorted(xDarknessRC);
+            }
         }
 
         private static HousingSlot[,] NewGrid(int iWidth, int iHeight)
