@@ -1488,7 +1488,7 @@ namespace Bagmen
             // every player and restores the banked gold.
             if (iCounter == 0)
             {
-                if (bReturnFromRun || bReturnFromReplay)
+                if (bReturnFromRun || bReturnFromReplay || bReturnedFromArenaThing)
                 {
                     Program.game.xGameSessionData.xRogueLikeSession.bInRun = false;
                     bDoReset = false;
@@ -1511,6 +1511,25 @@ namespace Bagmen
                     }
                     CAS.LocalPlayer.xInventory.SetMoney(CAS.LocalRogueLikeData.iSavedGold);
 
+                    if (bReturnedFromArenaThing)
+                    {
+                        // The practice ends: each player gets back the look saved when it
+                        // started (ArcadeModeArenaMenu.StartChallenge), over the practice
+                        // snapshot's.
+                        CAS.RogueLikeSession.bInArenaPractice = false;
+                        foreach (KeyValuePair<PlayerView, GameSessionData.RogueLikeSession.SavedAppearance> kvSaved in CAS.RogueLikeSession.dxxSavedAppearances)
+                        {
+                            PlayerView xView = kvSaved.Key;
+                            xView.xViewStats.bIsMale = kvSaved.Value.bIsMale;
+                            xView.xEquipment.xClothingSet = kvSaved.Value.xSavedClothingSet;
+                            xView.xEntity.xRenderComponent.RefreshColorShader(xView.xEquipment.xClothingSet);
+                            // The save wrote _NoArmor for an empty style slot, which Null empties again.
+                            Program.game._Item_Equipped(kvSaved.Value.enSavedHatStyle == ItemCodex.ItemTypes._NoArmor ? ItemCodex.ItemTypes.Null : kvSaved.Value.enSavedHatStyle, Equipment.EquipSlot.HatStyle, xView, false);
+                            Program.game._Item_Equipped(kvSaved.Value.enSavedFacegearStyle == ItemCodex.ItemTypes._NoArmor ? ItemCodex.ItemTypes.Null : kvSaved.Value.enSavedFacegearStyle, Equipment.EquipSlot.FacegearStyle, xView, false);
+                            Program.game._Item_Equipped(kvSaved.Value.enSavedHairStyle, Equipment.EquipSlot.Hairdo, xView, false);
+                        }
+                        CAS.RogueLikeSession.dxxSavedAppearances.Clear();
+                    }
                     if (bReturnFromRun)
                     {
                         // A backup is made only after a real run, not after a replay.

@@ -18,6 +18,9 @@ namespace SoG
                 // through the menu's End Run is a return via End Run.
                 xArcadiaBagman.bReturnFromRun = xGameSessionData.xRogueLikeSession.bInRun;
                 xArcadiaBagman.bReturnedViaEndRun = xGameSessionData.xRogueLikeSession.bDiedThroughMenu;
+                // Arcadia loaded during an arena practice is the return from it (its exits, its
+                // game over), which the bagman also ends on its first update.
+                xArcadiaBagman.bReturnedFromArenaThing = xGameSessionData.xRogueLikeSession.bInArenaPractice;
 
                 // The gate out of town: once every player stands in it, its flag starts the run
                 // (_Trigger_HandleTriggerEvent). No file here pins its place; it is put at the
