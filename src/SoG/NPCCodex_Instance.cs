@@ -85,7 +85,12 @@ namespace SoG
             switch (xNPC.enType)
             {
                 case NPCTypes.Pet_Rabby: case NPCTypes.Pet_Arcadia_WhiteRabby: return new Behaviours.PetBunnyAI(xNPC);
-                case NPCTypes.Pet_Slime: case NPCTypes.Pet_Arcadia_RedSlime: return new Behaviours.PetSlimeAI(xNPC);
+                case NPCTypes.Pet_Slime: case NPCTypes.Pet_Arcadia_RedSlime:
+                    // Besides its codex idle (0) the slime hops (1, moving on frames 2 to 6), a
+                    // loop that a move may cut; its 8 frames are picked as the idle's.
+                    new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                        .Loop(1, EnemyAnimationSet.One, 8);
+                    return new Behaviours.PetSlimeAI(xNPC);
                 case NPCTypes.Pet_Jumpkin: case NPCTypes.Pet_Gift: return new Behaviours.PetJumpkinAI(xNPC);
                 case NPCTypes.Pet_Bee: return new Behaviours.PetBeeAI(xNPC);
                 case NPCTypes.Pet_Chicken: case NPCTypes.Pet_Arcadia_MiniChicken: return new Behaviours.PetChickenAI(xNPC);
