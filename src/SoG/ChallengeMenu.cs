@@ -709,6 +709,8 @@ namespace SoG
         public void StartChallange(ChallengeDataHolder.ChallangeType enType)
         {
             master.xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+            // The challenge's bagman counts its time and hits here.
+            master.xChallengeData = new ChallengeDataHolder(enType);
 
             // Challenge01_SuperTrials
             if (enType == ChallengeDataHolder.ChallangeType.Challenge01_SuperTrials)

@@ -77,6 +77,20 @@ namespace SoG
         /// Builds the current level from a blueprint on the level load thread: geometry, backgrounds,
         /// level objects, map files, puzzles and zone set-up, then places the players.
         /// </summary>
+        /// <summary>
+        /// An arena gauntlet's boss, waiting for its bagman to bring it in (which moves it to its
+        /// gate, wakes it and fades it in): still, unseen and out of the field (the spot is picked,
+        /// as the end game's phasemen wait at it); the puzzle block also disabled until then.
+        /// </summary>
+        private Enemy _LevelLoading_AddWaitingArenaEnemy(EnemyCodex.EnemyTypes enType, params float[] afBehaviourVariables)
+        {
+            Enemy xEnemy = _EntityMaster_AddEnemy(enType, new Vector2(-500, 0), 1, 0, false, Enemy.SpawnEffectType.Normal, afBehaviourVariables);
+            xEnemy.xBehaviour.bActive = false;
+            xEnemy.xRenderComponent.fAlpha = 0f;
+            xEnemy.bCompleteDisable = enType == EnemyCodex.EnemyTypes.LivingPuzzleBlock;
+            return xEnemy;
+        }
+
         public void _Level_Load(LevelBlueprint xBP, bool bStaticOnly = false)
         {
             xLevelMaster.bInContentLoad = true;
@@ -140,6 +154,17 @@ namespace SoG
             _LevelLoading_DoStuff_Winterland(xBP.enZone, bStaticOnly);
             if (xBP.enZone == Level.ZoneEnum.ArenaBossRefightBaseLevel)
                 _LevelLoading_DoStuff_BossRefight(bStaticOnly);
+            // A story arena challenge (ChallengeMenu.StartChallange) loads the arena with the
+            // special of its gauntlet (Challenge01 the first, Challenge04_Gauntlet02 the second...),
+            // whose bagman brings its enemies; the first two take their bosses, which wait unseen.
+            if (xBP.enZone == Level.ZoneEnum.EvergrindArena01 && xLevel.byUsedSpecial == 1)
+                _EntityMaster_AddBagman(new Bagmen.ArenaChallengeBagman_Gauntlet1(_LevelLoading_AddWaitingArenaEnemy(EnemyCodex.EnemyTypes.PapaSlime) as Boss, _LevelLoading_AddWaitingArenaEnemy(EnemyCodex.EnemyTypes.Vilya) as Boss), 0);
+            else if (xBP.enZone == Level.ZoneEnum.EvergrindArena01 && xLevel.byUsedSpecial == 6)
+                _EntityMaster_AddBagman(new Bagmen.ArenaChallengeBagman_Gauntlet2(_LevelLoading_AddWaitingArenaEnemy(EnemyCodex.EnemyTypes.PhaseMan) as Boss, _LevelLoading_AddWaitingArenaEnemy(EnemyCodex.EnemyTypes.LivingPuzzleBlock, 1f)), 0);
+            else if (xBP.enZone == Level.ZoneEnum.EvergrindArena01 && xLevel.byUsedSpecial == 7)
+                _EntityMaster_AddBagman(new Bagmen.ArenaChallengeBagman_Gauntlet3(), 0);
+            else if (xBP.enZone == Level.ZoneEnum.EvergrindArena01 && xLevel.byUsedSpecial == 8)
+                _EntityMaster_AddBagman(new Bagmen.ArenaChallengeBagman_Gauntlet4(), 0);
             _Level_LoadLocalMaps(xLevel);
 
             int iEntry = xLevel.byUsedEntryPoint;
