@@ -84,7 +84,15 @@ namespace SoG
         {
             switch (xNPC.enType)
             {
-                case NPCTypes.Pet_Rabby: case NPCTypes.Pet_Arcadia_WhiteRabby: return new Behaviours.PetBunnyAI(xNPC);
+                case NPCTypes.Pet_Rabby: case NPCTypes.Pet_Arcadia_WhiteRabby:
+                    // Besides its codex idle (0) the bunny faces the other ways idle (1 to 3), runs
+                    // (4 to 7 by facing, moving on frames 4 to 8) and flies off left or right (10002,
+                    // 10003). The idles' 12 frames are the codex idle's; the others' counts are picked.
+                    new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                        .Loop(1, new byte[] { AnimationDirection.Right, AnimationDirection.Down, AnimationDirection.Left }, 12)
+                        .Loop(4, EnemyAnimationSet.Four, 10)
+                        .Once(10002, EnemyAnimationSet.Left, 8).Once(10003, EnemyAnimationSet.Right, 8);
+                    return new Behaviours.PetBunnyAI(xNPC);
                 case NPCTypes.Pet_Slime: case NPCTypes.Pet_Arcadia_RedSlime:
                     // Besides its codex idle (0) the slime hops (1, moving on frames 2 to 6), a
                     // loop that a move may cut; its 8 frames are picked as the idle's.
