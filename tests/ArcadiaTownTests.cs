@@ -69,9 +69,7 @@ namespace Game.Tests
         {
             host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos = v2Below);
             host.Frames(5);
-            bool bHeld = host.HoldUntil(Keys.Up, condition, 120);
-            System.Console.WriteLine("WalkUpOnto " + v2Below + ": " + bHeld + " at " + host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos) + " stolen " + host.Run(g => "" + g.xStolenInput) + " dialogue " + host.Run(g => g.xDialogueSystem.bInDialogue));
-            return bHeld;
+            return host.HoldUntil(Keys.Up, condition, 120);
         }
 
         private static bool BuildPopupOpen(Game1 g) => g.xStolenInput is Watchers.BuildInArcadiaPopupWatcher;
