@@ -101,7 +101,15 @@ namespace SoG
                     return new Behaviours.PetSlimeAI(xNPC);
                 case NPCTypes.Pet_Jumpkin: case NPCTypes.Pet_Gift: return new Behaviours.PetJumpkinAI(xNPC);
                 case NPCTypes.Pet_Bee: return new Behaviours.PetBeeAI(xNPC);
-                case NPCTypes.Pet_Chicken: case NPCTypes.Pet_Arcadia_MiniChicken: return new Behaviours.PetChickenAI(xNPC);
+                case NPCTypes.Pet_Chicken: case NPCTypes.Pet_Arcadia_MiniChicken:
+                    // Besides its codex idle facing right (0) the chicken idles facing left (1),
+                    // walks right and left (2, 3), pecks right and left (4, 5) and flies off left or
+                    // right (10002, 10003); all but the fly-offs are loops a move may cut, of the
+                    // codex idle's 8 frames (picked).
+                    new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                        .Loop(1, EnemyAnimationSet.Left, 8).Loop(2, EnemyAnimationSet.RightLeft, 8).Loop(4, EnemyAnimationSet.RightLeft, 8)
+                        .Once(10002, EnemyAnimationSet.Left, 8).Once(10003, EnemyAnimationSet.Right, 8);
+                    return new Behaviours.PetChickenAI(xNPC);
                 case NPCTypes.Pet_Wisp: return new Behaviours.PetWispAI(xNPC);
                 case NPCTypes.Pet_Vegetable: return new Behaviours.PetVegetableAI(xNPC);
                 case NPCTypes.Pet_Arcadia_FluffyFeathers: return new Behaviours.PetFluffyFeathersAI(xNPC);
