@@ -18,6 +18,9 @@ namespace SoG
                 // through the menu's End Run is a return via End Run.
                 xArcadiaBagman.bReturnFromRun = xGameSessionData.xRogueLikeSession.bInRun;
                 xArcadiaBagman.bReturnedViaEndRun = xGameSessionData.xRogueLikeSession.bDiedThroughMenu;
+                // Arcadia loaded during an arena practice is the return from it (its exits, its
+                // game over), which the bagman also ends on its first update.
+                xArcadiaBagman.bReturnedFromArenaThing = xGameSessionData.xRogueLikeSession.bInArenaPractice;
 
                 // The gate out of town: once every player stands in it, its flag starts the run
                 // (_Trigger_HandleTriggerEvent). No file here pins its place; it is put at the
@@ -383,8 +386,8 @@ namespace SoG
                 // Cavelings count as hired once the arena or the cinema exists. From then on,
                 // build signs for the forest and bridge expansions appear, and the caveling NPCs
                 // are placed.
-                bool bCavelingsHired = xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLike_Improvement_Arena)
-                    || xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLike_Improvement_Cinema);
+                bool bCavelingsHired = xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Arena)
+                    || xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Cinema);
                 if (bCavelingsHired)
                 {
                     #region Arcade Manager dudes
@@ -614,7 +617,7 @@ namespace SoG
                         xNewNPC.xTransform.v2Pos = liv2Pos[xRandomArcadiaContent.Next(liv2Pos.Count)];
                     }
                 }
-                if (xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._RogueLike_Improvement_Park))
+                if (xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Park))
                 {
                     if (!xGlobalData.WorldRelevantData.henNPCSeen.Contains(NPCCodex.NPCTypes.RogueLike_PinMaster))
                         xHUD.AddPendingNPCPresentation(NPCCodex.NPCTypes.RogueLike_PinMaster);

@@ -84,11 +84,32 @@ namespace SoG
         {
             switch (xNPC.enType)
             {
-                case NPCTypes.Pet_Rabby: case NPCTypes.Pet_Arcadia_WhiteRabby: return new Behaviours.PetBunnyAI(xNPC);
-                case NPCTypes.Pet_Slime: case NPCTypes.Pet_Arcadia_RedSlime: return new Behaviours.PetSlimeAI(xNPC);
+                case NPCTypes.Pet_Rabby: case NPCTypes.Pet_Arcadia_WhiteRabby:
+                    // Besides its codex idle (0) the bunny faces the other ways idle (1 to 3), runs
+                    // (4 to 7 by facing, moving on frames 4 to 8) and flies off left or right (10002,
+                    // 10003). The idles' 12 frames are the codex idle's; the others' counts are picked.
+                    new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                        .Loop(1, new byte[] { AnimationDirection.Right, AnimationDirection.Down, AnimationDirection.Left }, 12)
+                        .Loop(4, EnemyAnimationSet.Four, 10)
+                        .Once(10002, EnemyAnimationSet.Left, 8).Once(10003, EnemyAnimationSet.Right, 8);
+                    return new Behaviours.PetBunnyAI(xNPC);
+                case NPCTypes.Pet_Slime: case NPCTypes.Pet_Arcadia_RedSlime:
+                    // Besides its codex idle (0) the slime hops (1, moving on frames 2 to 6), a
+                    // loop that a move may cut; its 8 frames are picked as the idle's.
+                    new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                        .Loop(1, EnemyAnimationSet.One, 8);
+                    return new Behaviours.PetSlimeAI(xNPC);
                 case NPCTypes.Pet_Jumpkin: case NPCTypes.Pet_Gift: return new Behaviours.PetJumpkinAI(xNPC);
                 case NPCTypes.Pet_Bee: return new Behaviours.PetBeeAI(xNPC);
-                case NPCTypes.Pet_Chicken: case NPCTypes.Pet_Arcadia_MiniChicken: return new Behaviours.PetChickenAI(xNPC);
+                case NPCTypes.Pet_Chicken: case NPCTypes.Pet_Arcadia_MiniChicken:
+                    // Besides its codex idle facing right (0) the chicken idles facing left (1),
+                    // walks right and left (2, 3), pecks right and left (4, 5) and flies off left or
+                    // right (10002, 10003); all but the fly-offs are loops a move may cut, of the
+                    // codex idle's 8 frames (picked).
+                    new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
+                        .Loop(1, EnemyAnimationSet.Left, 8).Loop(2, EnemyAnimationSet.RightLeft, 8).Loop(4, EnemyAnimationSet.RightLeft, 8)
+                        .Once(10002, EnemyAnimationSet.Left, 8).Once(10003, EnemyAnimationSet.Right, 8);
+                    return new Behaviours.PetChickenAI(xNPC);
                 case NPCTypes.Pet_Wisp: return new Behaviours.PetWispAI(xNPC);
                 case NPCTypes.Pet_Vegetable: return new Behaviours.PetVegetableAI(xNPC);
                 case NPCTypes.Pet_Arcadia_FluffyFeathers: return new Behaviours.PetFluffyFeathersAI(xNPC);
