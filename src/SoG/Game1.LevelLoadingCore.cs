@@ -74,10 +74,6 @@ namespace SoG
         }
 
         /// <summary>
-        /// Builds the current level from a blueprint on the level load thread: geometry, backgrounds,
-        /// level objects, map files, puzzles and zone set-up, then places the players.
-        /// </summary>
-        /// <summary>
         /// An arena gauntlet's boss, waiting for its bagman to bring it in (which moves it to its
         /// gate, wakes it and fades it in): still, unseen and out of the field (the spot is picked,
         /// as the end game's phasemen wait at it); the puzzle block also disabled until then.
@@ -91,6 +87,10 @@ namespace SoG
             return xEnemy;
         }
 
+        /// <summary>
+        /// Builds the current level from a blueprint on the level load thread: geometry, backgrounds,
+        /// level objects, map files, puzzles and zone set-up, then places the players.
+        /// </summary>
         public void _Level_Load(LevelBlueprint xBP, bool bStaticOnly = false)
         {
             xLevelMaster.bInContentLoad = true;
