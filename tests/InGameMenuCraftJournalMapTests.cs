@@ -136,8 +136,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Journal tab: the active quest opens to its details; the card album's second card (in
-        /// the album) and the codex's second enemy (seen) open theirs; an unseen enemy does not.
+        /// Journal tab: the active quest opens to its details, which Up/Down scroll; the card
+        /// album's second card (in the album) and the codex's second enemy (seen) open theirs; an
+        /// unseen enemy does not.
         /// </summary>
         [Fact]
         public void TheJournalMovesThroughQuestsEnemiesAndCards()
@@ -156,6 +157,12 @@ namespace Game.Tests
                 Press(Keys.Escape, Keys.Left, Keys.Left, Keys.Left, Keys.Z, Keys.Z, Keys.Z);
                 Assert.Equal(InGameMenu.JournalView.Categories.ActiveQuests, host.Run(g => xView.enSelectedCategory));
                 Assert.Equal(InGameMenu.JournalView.MenuLevel.Details, host.Run(g => xView.enMenuLevel));
+                // Its five objectives (120 + 5 * 44 - 8 = 332 px) scroll by Up/Down held, 77 px
+                // past the 255 px view at most.
+                host.Hold(Keys.Down, 40);
+                Assert.Equal(77, host.Run(g => xView.iScrollOffsetDetailContent));
+                host.Hold(Keys.Up, 40);
+                Assert.Equal(0, host.Run(g => xView.iScrollOffsetDetailContent));
 
                 Press(Keys.X, Keys.X, Keys.Up, Keys.Z, Keys.Right);
                 Assert.Equal(InGameMenu.JournalView.Categories.CardAlbum, host.Run(g => xView.enSelectedCategory));

@@ -275,6 +275,8 @@ namespace SoG
                     // Example: 3 objectives give 120 + 124 = 244, which fits in the 255 px view. 4
                     // objectives give 276, which needs scrolling.
                     iMaxHeightOfBox += iTextHeightInMenuTotal;
+                    // Up/Down scroll at most to the content's end below the 255 px view.
+                    xInGameMenu.xJournalView.iScrollOffsetDetailContent = System.Math.Max(0, System.Math.Min(xInGameMenu.xJournalView.iScrollOffsetDetailContent, iMaxHeightOfBox - 255));
                     // Content up to 255 px fits the visible area, so the thumb fills the whole 225
                     // px track.
                     if(iMaxHeightOfBox <= 255)
@@ -639,6 +641,8 @@ namespace SoG
                     // 126 px for the header, sprite and quick info, plus the text height. It uses
                     // the same 255 px view and 225 px track as the quest details.
                     int iMaxHeightOfBox = 126 + iYDescriptionLength;
+                    // Up/Down scroll at most to the content's end below the 255 px view.
+                    xInGameMenu.xJournalView.iScrollOffsetDetailContent = System.Math.Max(0, System.Math.Min(xInGameMenu.xJournalView.iScrollOffsetDetailContent, iMaxHeightOfBox - 255));
                     if (iMaxHeightOfBox <= 255)
                     {
                         spriteBatch.Draw(InGameMenu.txMainContentScroll_Top, new Vector2(571, 87), null, bC * fAlpha, 0.0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);

@@ -773,6 +773,12 @@ namespace SoG
             }
             if (xView.enMenuLevel == InGameMenu.JournalView.MenuLevel.Details)
             {
+                // A quest's or an enemy's details scroll while Up/Down is held, 3 px a frame as the
+                // lobby chat does (picked); their render keeps the offset within the content.
+                if (enCategory != InGameMenu.JournalView.Categories.Maps && enCategory != InGameMenu.JournalView.Categories.CardAlbum && (xInput.Up.bDown || xInput.Down.bDown))
+                {
+                    xView.iScrollOffsetDetailContent += xInput.Down.bDown ? 3 : -3;
+                }
                 if (xInput.MenuBack.bPressed)
                 {
                     xSoundSystem.PlayInterfaceCue("Menu_Cancel");
