@@ -186,7 +186,10 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> Map tab (two left of Character): the arrows move between its locations. </summary>
+        /// <summary>
+        /// Map tab (two left of Character): the arrows move between its locations; the menu closed
+        /// by a held Escape stays closed.
+        /// </summary>
         [Fact]
         public void TheMapPageMovesBetweenLocations()
         {
@@ -202,6 +205,10 @@ namespace Game.Tests
                 Assert.Equal(((int)enStart + 1) % 18, host.Run(g => (int)g.xInGameMenu.xMapView.enSelectedLocation));
                 Press(Keys.X);
                 Assert.Equal(InGameMenu.BaseView.Main, host.Run(g => g.xInGameMenu.enCurrentView));
+
+                // Escape held past the menu's fade-out closes it and does not open it again.
+                host.Hold(Keys.Escape, 40);
+                Assert.False(host.Run(g => g.xInGameMenu.bInGameMenu));
             }
             finally
             {

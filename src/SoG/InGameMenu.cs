@@ -1340,9 +1340,10 @@ namespace SoG
 
             xTopView.bIsExiting = true;
             xTopView.bIsEntering = false;
-            // Delays both the menu and game inputs by 20, so the press that closed the menu is not
-            // also handled by the game.
-            Program.game._Input_AddDelayToButtons(Program.game.xInput_Menu, Program.game.xInput_Game, 20);
+            // Locks both the menu and game inputs until the keys held are let go (a button seen up
+            // drops its lock at once), so the press that closed the menu is not also handled by
+            // the game, however long it is held.
+            Program.game._Input_AddDelayToButtons(Program.game.xInput_Menu, Program.game.xInput_Game, int.MaxValue);
         }
 
         public void TrueExit()
