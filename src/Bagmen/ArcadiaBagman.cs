@@ -912,6 +912,7 @@ namespace Bagmen
             }
             // Set last, after all the flag changes above.
             Program.game.xGameSessionData.xRogueLikeSession.bInRun = true;
+            Program.game._RogueLike_Replays_StartRecording();
         }
         /// <summary>
         /// A tip that matches the last one shown is not queued again.

@@ -76,6 +76,54 @@ namespace SoG
         }
 
         /// <summary>
+        /// In Arcadia, the NPC whose service it is opens the shop with the pre-menu entries of
+        /// that service, before the talk entry, whose dialogue is the one the NPC would have
+        /// opened; the arena's receptionist opens the arena practice menu. Which NPC offers which
+        /// entries is read from the pages and their callers: the Bishop (named by the challenge
+        /// and catalyst pages, owner of every perk shop opened) the perks and his challenges, the
+        /// candy witch the treats and curses, Master Ji the dojo, the rich mayor at the bank's
+        /// counter the bank, Oak the pet lures and pets (the Oak_ dialogues of 30 and 33), the
+        /// cinema's receptionist the replays, the pin collector the pins, the carpenter the lumber
+        /// (the lumber page speaks his Shop_Carpenter lines) and the bulletin board's signs the
+        /// run stats, trophies and high scores (xBulletinBoard). False for any other NPC.
+        /// </summary>
+        public bool _NPCInteraction_OpenArcadiaService(NPC xNPC)
+        {
+            if (CAS.GameMode != StateMaster.GameModes.RogueLike || _EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>() == null)
+            {
+                return false;
+            }
+            if (xNPC.enType == NPCCodex.NPCTypes.TaiMing_ReceptionistA)
+            {
+                _State_EnterNewGenericMenu(new ArcadeModeArenaMenu());
+                return true;
+            }
+            string sPortrait = "None";
+            int[] aiEntries = null;
+            switch (xNPC.enType)
+            {
+                case NPCCodex.NPCTypes.Halloween_Bishop: sPortrait = "Nurse"; aiEntries = new int[] { 12, 13, 27 }; break;
+                case NPCCodex.NPCTypes.Halloween_CandyWitch: sPortrait = "Candy"; aiEntries = new int[] { 24, 25 }; break;
+                case NPCCodex.NPCTypes.Evergrind_MasterJi: sPortrait = "Master Ji"; aiEntries = new int[] { 26 }; break;
+                case NPCCodex.NPCTypes.RogueLike_MayorRich: sPortrait = "Richie"; aiEntries = new int[] { 28, 29 }; break;
+                case NPCCodex.NPCTypes.Fields_FarmerOak: sPortrait = "Oak"; aiEntries = new int[] { 30, 31, 32, 33 }; break;
+                case NPCCodex.NPCTypes.TaiMing_ReceptionistB: sPortrait = "Receptionist"; aiEntries = new int[] { 34, 35, 36, 37, 38, 39 }; break;
+                case NPCCodex.NPCTypes.RogueLike_PinMaster: sPortrait = "Traveller"; aiEntries = new int[] { 40 }; break;
+                case NPCCodex.NPCTypes.Evergrind_Carpenter: sPortrait = "Carpenter"; aiEntries = new int[] { 22 }; break;
+                case NPCCodex.NPCTypes.GuestOrSign01: aiEntries = new int[] { 14, 15, 17 }; break;
+            }
+            if (aiEntries == null)
+            {
+                return false;
+            }
+            // The title box is picked: "shoptitle_perks" is the one title the Arcadia shops name.
+            xShopMenu.OpenShop(new List<ItemDescription>(), new List<Crafting.CraftSystem.DisplayRecipe>(), false, xNPC.enType, sPortrait, sPortrait == "None" ? "" : "Neutral", "", xNPC.enType.ToString(), "shoptitle_perks", false);
+            xShopMenu.liEntries.InsertRange(0, aiEntries);
+            xShopMenu.iPreMenuSelection = xShopMenu.liEntries[0];
+            return true;
+        }
+
+        /// <summary>
         /// Bets not listed below start no dialogue.
         /// </summary>
         public void _NPCInteraction_EnterBetmanDialogue()

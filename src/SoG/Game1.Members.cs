@@ -1022,6 +1022,86 @@ namespace SoG
         }
 
         /// <summary>
+        /// Starts recording the local player's run (called where a run from Arcadia starts, after
+        /// the switch to its first floor, which the playback makes itself): the file's header
+        /// takes what _RogueLike_Replays_PlayWaitingReplay puts back (the run's seed, perks,
+        /// treats and curses, challenge, quest, pets) and the hero's looks.
+        /// </summary>
+        public void _RogueLike_Replays_StartRecording()
+        {
+            Replay xReplay = new Replay();
+            Replay.ArcadeRunData xRun = xReplay.xArcadeRunData;
+            GameSessionData.RogueLikeSession xSession = xGameSessionData.xRogueLikeSession;
+            Equipment xEquipment = xLocalPlayer.xEquipment;
+            xRun.enStartingControlMode = xInput_Game.enControlMode;
+            xRun.iBaseSeed = (ushort)xSession.iRunSeed;
+            xRun.lenActivePerks.AddRange(new RogueLikeMode.Perks[] { xLocalPlayer.xViewStats.enPerk01, xLocalPlayer.xViewStats.enPerk02, xLocalPlayer.xViewStats.enPerk03 });
+            xRun.lenCursesTreats.AddRange(new RogueLikeMode.TreatsCurses[] { CAS.WorldRogueLikeData.enCurseTreatSlot01, CAS.WorldRogueLikeData.enCurseTreatSlot02, CAS.WorldRogueLikeData.enCurseTreatSlot03 });
+            xRun.enBishopChallenge = xSession.enBishopChallengeActive;
+            foreach (Inventory.EquippedPotion xPotion in xLocalPlayer.xInventory.lxEquippedPotions)
+            {
+                xRun.lenStartingPotions.Add(xPotion.enType);
+            }
+            xRun.henActiveFlags = new HashSet<FlagCodex.FlagID>(CAS.WorldRogueLikeData.henActiveFlags);
+            xRun.enActiveQuest = CAS.WorldRogueLikeData.enActiveQuest;
+            xRun.lenCompletedQuests = new List<Quests.QuestCodex.QuestID>(CAS.WorldRogueLikeData.lenCompletedQuests);
+            xRun.enHair = xEquipment.xHairdo.enItemType;
+            xRun.enStyleHat = xEquipment.xHatStyle != null ? xEquipment.xHatStyle.enItemType : ItemCodex.ItemTypes.Null;
+            xRun.enStyleFacegear = xEquipment.xFacegearStyle != null ? xEquipment.xFacegearStyle.enItemType : ItemCodex.ItemTypes.Null;
+            xRun.xClothingSet = new PlayerPalette.ClothingSet(xEquipment.xClothingSet);
+            // The pet counts are those IsRoamingPetsAtMaximum reads outside a replay.
+            byte byAmountLevel = 1;
+            xSession.dibyPetAmountLevel.TryGetValue(xLocalPlayer.iConnectionIdentifier, out byAmountLevel);
+            xRun.iMaxPets = (ushort)(SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadiaPetMaxIncrease_AllowedPetsPerLevel) * System.Math.Max((int)byAmountLevel, 1));
+            if (xSession.dxdPetsInTown.ContainsKey(xLocalPlayer))
+            {
+                foreach (ushort iAmount in xSession.dxdPetsInTown[xLocalPlayer].Values)
+                {
+                    xRun.iPetsAtStart += iAmount;
+                }
+            }
+            xRun.iOrganicNPCSpawnCooldown = (ushort)xSession.iRoomsToBeatBeforeOrganicNewNPCSpawn;
+            xReplay.sCharacterName = xLocalPlayer.sNetworkNickname;
+            xInput_Game.xRecordingReplay = xReplay;
+        }
+
+        /// <summary>
+        /// Ends the recording where the run ends (its game over) and writes it where the cinema
+        /// reads replays: Replays/Recent, and Replays/Highscore too when the run beat the high
+        /// score; it becomes the session's last run replay.
+        /// </summary>
+        public void _RogueLike_Replays_EndRecording(bool bBeatHighScore)
+        {
+            Replay xReplay = xInput_Game.xRecordingReplay;
+            xInput_Game.xRecordingReplay = null;
+            if (xReplay.xCurrentFrameRecording.HasInput)
+            {
+                xReplay.ForceRecord();
+            }
+            Replay.ArcadeRunData xRun = xReplay.xArcadeRunData;
+            xRun.enEndOfRecord_VisibleHat = xLocalPlayer.xEquipment.DisplayHat != null ? xLocalPlayer.xEquipment.DisplayHat.enItemType : ItemCodex.ItemTypes.Null;
+            xRun.enEndOfRecord_VisibleFacegear = xLocalPlayer.xEquipment.DisplayFacegear != null ? xLocalPlayer.xEquipment.DisplayFacegear.enItemType : ItemCodex.ItemTypes.Null;
+            xRun.iEndOfRecord_Score = xGameSessionData.xRogueLikeSession.iScore;
+            xRun.byEndOfRecord_Floor = (byte)xGameSessionData.xRogueLikeSession.iCurrentFloor;
+            xReplay.sFileNameIfAny = System.DateTime.Now.Ticks.ToString();
+            List<string> lsFolders = new List<string> { "Replays/Recent/" };
+            if (bBeatHighScore)
+            {
+                lsFolders.Add("Replays/Highscore/");
+            }
+            foreach (string sFolder in lsFolders)
+            {
+                System.IO.Directory.CreateDirectory(sAppData + sFolder);
+                using (System.IO.BinaryWriter xWriter = new System.IO.BinaryWriter(System.IO.File.Create(sAppData + sFolder + xReplay.sFileNameIfAny + ".are")))
+                {
+                    xReplay.Write(xWriter);
+                }
+            }
+            xReplay.sFullPathIfAny = sAppData + lsFolders[0] + xReplay.sFileNameIfAny + ".are";
+            xGameSessionData.xRogueLikeSession.xLastRunReplay = xReplay;
+        }
+
+        /// <summary>
         /// Deletes the replay's file from the favourites folder and takes it off the favourites list.
         /// </summary>
         public void _RogueLike_Replays_RemoveFromFavorites(Replay xReplay)
@@ -1181,8 +1261,8 @@ namespace SoG
         /// direction) if it should, its behaviour answers (on the host or an offline game, which a
         /// client asks with TalkRequest), and the local player's talk opens the
         /// NPC's dialogue: a run's bet man (the bishop a room places as NPC 50000) proposes the
-        /// floor's bet; no file names what the others say, so their dialogue is the one named by
-        /// their type.
+        /// floor's bet; an Arcadia NPC with a service opens it; no file names what the others say,
+        /// so their dialogue is the one named by their type.
         /// </summary>
         public void _NPC_Interact(PlayerView xView, NPC xNPC)
         {
@@ -1201,7 +1281,7 @@ namespace SoG
             {
                 _NPCInteraction_EnterBetmanDialogue();
             }
-            else
+            else if (!_NPCInteraction_OpenArcadiaService(xNPC))
             {
                 _Dialogue_EnterWorldDialogue(xNPC.enType.ToString(), false, "");
             }

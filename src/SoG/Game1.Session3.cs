@@ -132,6 +132,9 @@ namespace SoG
                 // A run that ends here goes into the local high scores before the screen drains its score.
                 if (xGameSessionData.xRogueLikeSession.bInRun)
                     xGlobalData.xLocalRoguelikeData.AddHighScore(new GlobalData.RogueLikePersistentData.HighScoreEntry(xLocalPlayer.sNetworkNickname, xGameSessionData.xRogueLikeSession.iScore, xGameSessionData.xRogueLikeSession.iCurrentFloor));
+                // The run's replay ends with it.
+                if (xGameSessionData.xRogueLikeSession.bInRun && xInput_Game.xRecordingReplay != null)
+                    _RogueLike_Replays_EndRecording(xControl.bBeatHighScoreThisRun);
                 xLocalPlayer.xGUIStuff.iDisplayGameOverGold = 0;
             }
 

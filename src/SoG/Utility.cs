@@ -358,9 +358,13 @@ namespace SoG
             return byMask;
         }
 
+        /// <summary>
+        /// Sets the mask position iBit, counted 1 to 8 for bits 0 to 7 (the replay records at
+        /// position 1 what GetBitFromByte reads back at bit 0).
+        /// </summary>
         public static byte AddByteToMask(byte byMask, int iBit)
         {
-            return (byte)(byMask | (1 << iBit));
+            return (byte)(byMask | (1 << (iBit - 1)));
         }
 
         public static bool GetBitFromByte(byte byMask, int iBit)
