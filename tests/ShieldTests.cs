@@ -30,6 +30,8 @@ namespace Game.Tests
                 host.Press(Keys.Down);
                 host.Run(() => lenKeysDown.Add(Keys.X));
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iInShield == 2, 60));
+                // Past the raise's perfect guard (AShieldRaisedJustBeforeTheHitGuardsPerfectly), which takes nothing from the shield.
+                Assert.True(host.FramesUntil(g => !g.xLocalPlayer.xEntity.xBaseStats.bPerfectGuard, 60));
                 BaseStats xStats = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats);
                 int iHP = xStats.iHP, iShieldHP = xStats.iShieldHP;
                 Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 20)));

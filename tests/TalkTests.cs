@@ -38,7 +38,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ZNextToArcadiasBishopOpensItsDialogueInsteadOfASwingAndZEndsIt()
+        public void ZNextToArcadiasBishopOpensHisShopInsteadOfASwingAndItsTalkEntryHisDialogueWhichZEnds()
         {
             try
             {
@@ -52,6 +52,12 @@ namespace Game.Tests
                 host.Frames(2);
                 host.Press(Keys.Z);
                 Assert.False(host.Run(g => Utility.IsWithinRange(g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 100, 107)));
+                // He offers his services first (ArcadiaServiceTests); the talk entry, last, opens his dialogue.
+                Assert.True(host.FramesUntil(g => g.xShopMenu.bInMenu && g.xShopMenu.iOpenCloseCounter == 0, 120));
+                host.Press(Keys.Up);
+                Assert.Equal(3, host.Run(g => g.xShopMenu.iPreMenuSelection));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => !g.xShopMenu.bInMenu && g.xDialogueSystem.bInDialogue, 120));
                 BlankNamedDialogueEndsOnZ();
             }
             finally

@@ -957,7 +957,7 @@ namespace SoG
 
         /// <summary>
         /// Works out the damage of one hit and hands it to the target. A shielded hit wears down
-        /// the target's shield instead of its HP.
+        /// the target's shield instead of its HP, or, guarded perfectly, nothing.
         /// </summary>
         private void _CollisionMaster_ResolveAttackHit(AttackPhase xPhase, Collider colAttack, Collider colHit, IEntity xTarget, bool bShielded)
         {
@@ -990,7 +990,17 @@ namespace SoG
             AttackCollisionData xData = new AttackCollisionData(bShielded, v2Impact, xPhase, iDamage, bCrit);
             if (bShielded)
             {
-                if (xTargetStats != null && !xPhase.xStats.bNonDamaging)
+                // A shield raised just before the hit (bPerfectGuard, which the raise animation
+                // holds for its first frames) guards perfectly, unless the attack crushes that
+                // too: the shield takes nothing and the perfect stance starts (deflecting while
+                // the bonus is over 60; the 90 frames are picked).
+                if (xTargetStats != null && xTargetStats.bPerfectGuard && xPhase.xStats.enShieldCrush != AttackStats.ShieldCrush.AllIncludingPerfectGuard)
+                {
+                    xTargetStats.bPerfectGuardedThisFrame = true;
+                    xTargetStats.iPerfectGuardBonus = 90;
+                    xSoundSystem.PlayCue("PerfectGuard", xTarget.xTransform.v2Pos);
+                }
+                else if (xTargetStats != null && !xPhase.xStats.bNonDamaging)
                 {
                     xTargetStats.bShieldBreak = xTargetStats.TakeShieldDamage((int)(iDamage * xPhase.xStats.fStrengthVersusShields)) || xTargetStats.bShieldBreak;
                 }

@@ -1718,6 +1718,9 @@ namespace SoG
                     xNewNPC = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Evergrind_MasterJi, new Vector2(320, 157) + new Vector2(9000, 9000));
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Evergrind_MasterJi] = xNewNPC;
                     xNewNPC.xRenderComponent.SwitchAnimation(100);
+                    // He stands inside the counter's box, so he is talked to from across it, as
+                    // the bank's mayors behind their table are.
+                    (xNewNPC.colInteractCollider as SphereCollider).fRadius = 40;
                     // 295,143 inside the dojo (+9000), next to Master Ji.
                     xCollisionMaster.RegisterStaticCollider(new BoxCollider(9295, 9143, 50, 30));
                     for (int i = 0; i < 1; i++)

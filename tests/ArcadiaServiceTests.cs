@@ -1,0 +1,272 @@
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class ArcadiaServiceTests
+    {
+        private readonly GameHost host;
+
+        public ArcadiaServiceTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary> Into Arcadia by keys, past the arrival cutscene and the pause in which NPCs are not talked to. </summary>
+        private void EnterArcadia()
+        {
+            Assert.True(host.EnterArcadia("Patron"));
+            host.Frames(30);
+            Assert.True(host.FramesUntil(g => !g.xCutsceneMaster.bInCutscene && NPC.GlobalNPCInteractionCooldown == 0, 3000));
+        }
+
+        /// <summary> Arcadia loaded again (set-up: a building's flag was set), as an arrival does. </summary>
+        private void ReloadArcadia()
+        {
+            host.Run(g => { g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewArcadia), 0); return 0; });
+            Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 60));
+            Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing, 3000));
+            host.Frames(30);
+        }
+
+        /// <summary> Set-up: the player stands at v2Pos; z then talks to what is there. True once the shop is open on its pre-menu. </summary>
+        private bool TalkAt(Vector2 v2Pos)
+        {
+            host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(v2Pos); return 0; });
+            host.Frames(2);
+            host.Press(Keys.Z);
+            return host.FramesUntil(g => g.xShopMenu.bInMenu && g.xShopMenu.iOpenCloseCounter == 0, 120);
+        }
+
+        /// <summary> The shop left open by a test is closed before the quit (the quit leaves it as it is). </summary>
+        private void CloseShop()
+        {
+            host.Run(g => { if (g.xShopMenu.bInMenu) g.xShopMenu.ExitShop(); return 0; });
+        }
+
+        private bool ShopOn(ShopMenu.ShopType enMenu) => host.FramesUntil(g => g.xShopMenu.enCurrentMenu == enMenu && g.xShopMenu.iOpenCloseCounter == 0, 120);
+
+        /// <summary>
+        /// The Bishop's shop offers the perks and his challenges before the talk: a perk bought and equipped on his perk page
+        /// is active in the challenge run that his challenge page starts.
+        /// </summary>
+        [Fact]
+        public void TheBishopsPagesGiveAPerkAndStartAChallengeRunWithIt()
+        {
+            int iEssence = 0;
+            try
+            {
+                EnterArcadia();
+                Vector2 v2Bishop = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.Halloween_Bishop).xTransform.v2Pos);
+                Assert.True(TalkAt(v2Bishop + new Vector2(0, 20)));
+                Assert.Equal(new List<int> { 12, 13, 27, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
+
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.Perks));
+                iEssence = host.Run(g => g.xGlobalData.xLocalRoguelikeData.iEssence);
+                host.Run(g => g.xGlobalData.xLocalRoguelikeData.iEssence = 1000);
+                RogueLikeMode.Perks enPerk = host.Run(g => g.xShopMenu.xPerkMenu.lxActiveViewSet[0].enPerk);
+                host.Press(Keys.Z);
+                host.Press(Keys.Z);
+                host.Press(Keys.Z);
+                Assert.Equal(enPerk, host.Run(g => g.xGlobalData.xLocalRoguelikeData.enPerkSlot01));
+
+                host.Press(Keys.X);
+                Assert.True(ShopOn(ShopMenu.ShopType.PreMenu));
+                host.Press(Keys.Down);
+                host.Press(Keys.Down);
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.BishopChallengeMenu));
+                GameSessionData.RogueLikeSession.BishopRunChallenges enChallenge = host.Run(g => g.xShopMenu.xBishopChallengeMenu.lenAllChallenges[0]);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset, 6000));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                Assert.Equal(enChallenge, host.Run(g => g.xGameSessionData.xRogueLikeSession.enBishopChallengeActive));
+                Assert.Contains(enPerk, host.Run(g => g.xLocalPlayer.xViewStats.lenActivatedPerks));
+            }
+            finally
+            {
+                host.Run(g =>
+                {
+                    RogueLikeMode.Perks enPerk = g.xGlobalData.xLocalRoguelikeData.enPerkSlot01;
+                    g.xGlobalData.xLocalRoguelikeData.lenPerksOwned.Remove(enPerk);
+                    g.xGlobalData.xLocalRoguelikeData.enPerkSlot01 = RogueLikeMode.Perks.None;
+                    g.xGlobalData.xLocalRoguelikeData.iEssence = iEssence;
+                    g._Saving_SaveRogueToFile();
+                    return 0;
+                });
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary> The candy witch (placed) offers treats and curses; a treat picked on her page goes into a treat slot. </summary>
+        [Fact]
+        public void TheCandyWitchsTreatPageFillsATreatSlot()
+        {
+            try
+            {
+                EnterArcadia();
+                host.Run(g => g._EntityMaster_AddNPC(NPCCodex.NPCTypes.Halloween_CandyWitch, new Vector2(1000, 280)));
+                Assert.True(TalkAt(new Vector2(1000, 300)));
+                Assert.Equal(new List<int> { 24, 25, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.TreatMenu));
+                RogueLikeMode.TreatsCurses enTreat = host.Run(g => g.xShopMenu.xTreatCurseMenu.lenTreatCursesAvailable[0]);
+                host.Press(Keys.Z);
+                host.Press(Keys.Z);
+                Assert.Contains(enTreat, host.Run(g => CAS.WorldRogueLikeData.GetTreatsAndCursesAsList()));
+            }
+            finally
+            {
+                host.Run(g =>
+                {
+                    CAS.WorldRogueLikeData.enCurseTreatSlot01 = CAS.WorldRogueLikeData.enCurseTreatSlot02 = CAS.WorldRogueLikeData.enCurseTreatSlot03 = RogueLikeMode.TreatsCurses.None;
+                    g._Saving_SaveRogueToFile();
+                    return 0;
+                });
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary> In the built arena (flags set up), z at the receptionist opens the arena practice menu. </summary>
+        [Fact]
+        public void TheArenaReceptionistOpensThePracticeMenu()
+        {
+            List<FlagCodex.FlagID> lenFlags = new List<FlagCodex.FlagID> { FlagCodex.FlagID._Roguelike_Improvement_RightTreesCleared, FlagCodex.FlagID._Roguelike_Improvement_Arena };
+            try
+            {
+                EnterArcadia();
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); return 0; });
+                ReloadArcadia();
+                Vector2 v2Receptionist = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.TaiMing_ReceptionistA).colInteractCollider.WorldPosition);
+                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(v2Receptionist + new Vector2(0, 20)); return 0; });
+                host.Frames(2);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xGenericMenu is ArcadeModeArenaMenu && g.xGenericMenu.bInMenu, 60));
+                Assert.False(host.Run(g => g.xShopMenu.bInMenu));
+            }
+            finally
+            {
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Remove(en)); if (g.xGenericMenu != null) g.xGenericMenu.OnTrueExit(); return 0; });
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// In the built dojo (flag set up), walking up to the counter stops the player 42 px from Master Ji; z there opens his
+        /// shop with the dojo page.
+        /// </summary>
+        [Fact]
+        public void MasterJiIsTalkedToAcrossTheDojosCounterAndOffersTheDojo()
+        {
+            try
+            {
+                EnterArcadia();
+                host.Run(g => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_Improvement_Dojo));
+                ReloadArcadia();
+                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(new Vector2(9320, 9230)); return 0; });
+                host.Hold(Keys.Up, 90);
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y) > 9170);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xShopMenu.bInMenu && g.xShopMenu.iOpenCloseCounter == 0, 120));
+                Assert.Equal(new List<int> { 26, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.DojoMenu));
+            }
+            finally
+            {
+                host.Run(g => g.xGlobalData.WorldRelevantData.henActiveFlags.Remove(FlagCodex.FlagID._Roguelike_Improvement_Dojo));
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// A shield raised just before the hit guards perfectly: the shield takes nothing and the perfect stance starts,
+        /// which the dojo's tutorial asks for (a hit once the shield has been up a while wears it: ShieldTests).
+        /// </summary>
+        [Fact]
+        public void AShieldRaisedJustBeforeTheHitGuardsPerfectly()
+        {
+            List<Keys> lenKeysDown = GameHost.lenKeysDown;
+            try
+            {
+                Assert.True(host.StartStoryGame());
+                host.Run(g => { g._Item_Equipped(ItemCodex.ItemTypes._Shield_WoodenShield, Equipment.EquipSlot.Shield, g.xLocalPlayer, false); return 0; });
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.iShieldHP == g.xLocalPlayer.xEntity.xBaseStats.iShieldMaxHP, 1000));
+                host.Press(Keys.Down);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 20)));
+                BaseStats xStats = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats);
+                int iHP = xStats.iHP, iShieldHP = xStats.iShieldHP;
+
+                host.Run(() => lenKeysDown.Add(Keys.X));
+                Assert.True(host.FramesUntil(g => xStats.bPerfectGuard, 30));
+                host.EnemyStrikes(xSlime);
+                Assert.Equal(iShieldHP, host.Run(g => xStats.iShieldHP));
+                Assert.Equal(iHP, host.Run(g => xStats.iHP));
+                Assert.True(host.Run(g => xStats.bPerfectStance));
+            }
+            finally
+            {
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
+        /// A run started through Arcadia's gate is recorded; its game over writes it to Replays/Recent, the cinema's
+        /// receptionist (placed) lists it on the Recent page, and z plays it back from its first floor.
+        /// </summary>
+        [Fact]
+        public void AFinishedRunsReplayIsListedInTheCinemaAndPlays()
+        {
+            try
+            {
+                EnterArcadia();
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Hold(Keys.Up, 40);
+                host.Run(g => { g._Player_KillPlayer(g.xLocalPlayer); return 0; });
+                Assert.True(host.FramesUntil(g => g.xStateMaster.xGameOverControl.iGameOverCounter >= 1000, 3000));
+                string sPath = host.Run(g => g.xGameSessionData.xRogueLikeSession.xLastRunReplay.sFullPathIfAny);
+                Assert.True(System.IO.File.Exists(sPath));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && NPC.GlobalNPCInteractionCooldown == 0, 3000));
+
+                host.Run(g => g._EntityMaster_AddNPC(NPCCodex.NPCTypes.TaiMing_ReceptionistB, new Vector2(1000, 280)));
+                Assert.True(TalkAt(new Vector2(1000, 300)));
+                Assert.Equal(new List<int> { 34, 35, 36, 37, 38, 39, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.Cinema_Recent));
+                Assert.Equal(sPath, host.Run(g => g.xShopMenu.xCinemaMenu.lxGeneral[0].sFullPathToReplay));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xInput_Game.xPlayingReplay != null && g.xGameSessionData.xRogueLikeSession.bInReplay, 60));
+                Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                Assert.True(host.FramesUntil(g => g.xStolenInput is Watchers.ReplayMenuWatcher, 6000));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.Run(g =>
+                {
+                    if (g.xInput_Game.xPlayingReplay != null || g.xGameSessionData.xRogueLikeSession.bInReplay)
+                        g._RogueLike_Replays_RestoreSessionFromReplay();
+                    g.xStolenInput = null;
+                    return 0;
+                });
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+        }
+    }
+}
