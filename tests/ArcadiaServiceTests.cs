@@ -106,15 +106,18 @@ namespace Game.Tests
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
 
-        /// <summary> The candy witch (placed) offers treats and curses; a treat picked on her page goes into a treat slot. </summary>
+        /// <summary>
+        /// The candy witch (placed) offers treats and curses; a treat picked on her page goes into a treat slot, lowers the
+        /// score multiplier, and the run started next through the gate scores with that multiplier.
+        /// </summary>
         [Fact]
-        public void TheCandyWitchsTreatPageFillsATreatSlot()
+        public void TheCandyWitchsTreatIsActiveInTheNextRunWithTheMultiplierChanged()
         {
             try
             {
                 EnterArcadia();
-                host.Run(g => g._EntityMaster_AddNPC(NPCCodex.NPCTypes.Halloween_CandyWitch, new Vector2(1000, 280)));
-                Assert.True(TalkAt(new Vector2(1000, 300)));
+                host.Run(g => g._EntityMaster_AddNPC(NPCCodex.NPCTypes.Halloween_CandyWitch, new Vector2(960, 280)));
+                Assert.True(TalkAt(new Vector2(960, 300)));
                 Assert.Equal(new List<int> { 24, 25, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
                 host.Press(Keys.Z);
                 Assert.True(ShopOn(ShopMenu.ShopType.TreatMenu));
@@ -122,12 +125,24 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 host.Press(Keys.Z);
                 Assert.Contains(enTreat, host.Run(g => CAS.WorldRogueLikeData.GetTreatsAndCursesAsList()));
+                float fMultiplier = host.Run(g => CAS.WorldRogueLikeData.fScoreMultiplier);
+                Assert.True(fMultiplier < 1f);
+
+                host.Press(Keys.X);
+                Assert.True(ShopOn(ShopMenu.ShopType.PreMenu));
+                host.Press(Keys.X);
+                Assert.True(host.FramesUntil(g => !g.xShopMenu.bInMenu, 120));
+                Assert.True(host.WalkIntoArcadiasGate());
+                Assert.True(host.Run(g => CAS.WorldRogueLikeData.IsTreatCurseEquipped(enTreat)));
+                Assert.Equal(fMultiplier, host.Run(g => g.xGameSessionData.xRogueLikeSession.fScoreMultiplierInRun));
             }
             finally
             {
                 host.Run(g =>
                 {
                     CAS.WorldRogueLikeData.enCurseTreatSlot01 = CAS.WorldRogueLikeData.enCurseTreatSlot02 = CAS.WorldRogueLikeData.enCurseTreatSlot03 = RogueLikeMode.TreatsCurses.None;
+                    g._RogueLike_ChangeScoreMultiplier();
+                    g.xGameSessionData.xRogueLikeSession.fScoreMultiplierInRun = 1f;
                     g._Saving_SaveRogueToFile();
                     return 0;
                 });

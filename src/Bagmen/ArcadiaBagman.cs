@@ -910,6 +910,9 @@ namespace Bagmen
             {
                 CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22042);
             }
+            // The run's score is multiplied by what its treats, curses and catalysts set
+            // (fScoreMultiplierInRun was read by the score code but set nowhere).
+            Program.game.xGameSessionData.xRogueLikeSession.fScoreMultiplierInRun = CAS.WorldRogueLikeData.fScoreMultiplier;
             // Set last, after all the flag changes above.
             Program.game.xGameSessionData.xRogueLikeSession.bInRun = true;
             Program.game._RogueLike_Replays_StartRecording();

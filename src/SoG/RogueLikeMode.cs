@@ -3519,11 +3519,6 @@ namespace SoG
             Treat_MoreLoods,
 
             Treat_CheaperStores,
-            Condiment,
-            Snack,
-            Pizza,
-            Candy,
-            DailyTreat,
             SupportEssence,
             //===PLAYER DEBUFF
             Curse_MoreElites = 200,
@@ -3536,15 +3531,6 @@ namespace SoG
             Curse_EnemiesFromHigherFloors,
             Curse_TakeDoubleDamage,
             Curse_Hard, //Always choose this difficulty
-            Dirty,
-            Broken,
-            Cost,
-            Sneaky,
-            Sticky,
-            Faulty,
-            Exhausted,
-            Shop,
-            Special,
 
             UNDEFINED = None,
         }

@@ -98,11 +98,15 @@ namespace SoG
 				lenTreatCursesAvailable.Clear();
 
 				//100s, Standard items that you won't lose
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Condiment);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Snack);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Pizza);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Candy);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.DailyTreat);
+				// The treats of the enum, the score info, the icons (treat01-07, in this order) and the
+				// slot conflicts; the grid's navigation is written for these 7.
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Treat_MoreTreasureRooms);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Treat_NoElites);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Treat_BetterHealing);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Treat_FreeTimeCrystal);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Treat_Easy);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Treat_MoreLoods);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Treat_CheaperStores);
 
 				// Support Essence Treat
 				if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID.Statue_2Room_MarketOfferingsUnlocked))
@@ -115,15 +119,17 @@ namespace SoG
 			{
 				lenTreatCursesAvailable.Clear();
 
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Dirty);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Broken);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Cost);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Sneaky);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Sticky);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Faulty);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Exhausted);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Shop);
-				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Special);
+				// The curses of the enum, in the order of their icons (curse01-10).
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_MoreElites);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_NoHealthOrbs);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_DefeatedEnemiesLeaveShit);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_TakeDoubleDamage);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_StartRoomBlind);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_EnemiesFromHigherFloors);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_FireAtEdges);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_IceyFloors);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_Hard);
+				lenTreatCursesAvailable.Add(RogueLikeMode.TreatsCurses.Curse_RandomMushroomPatches);
 			}
 
 			#endregion
