@@ -258,6 +258,7 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                 Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && NPC.GlobalNPCInteractionCooldown == 0, 3000));
 
+                host.Run(g => CAS.WorldRogueLikeData.enCurseTreatSlot01 = RogueLikeMode.TreatsCurses.Curse_IceyFloors);
                 host.Run(g => g._EntityMaster_AddNPC(NPCCodex.NPCTypes.TaiMing_ReceptionistB, new Vector2(1000, 280)));
                 Assert.True(TalkAt(new Vector2(1000, 300)));
                 Assert.Equal(new List<int> { 34, 35, 36, 37, 38, 39, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
@@ -268,6 +269,18 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => g.xInput_Game.xPlayingReplay != null && g.xGameSessionData.xRogueLikeSession.bInReplay, 60));
                 Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                 Assert.True(host.FramesUntil(g => g.xStolenInput is Watchers.ReplayMenuWatcher, 6000));
+                Assert.Equal(RogueLikeMode.TreatsCurses.None, host.Run(g => CAS.WorldRogueLikeData.enCurseTreatSlot01));
+
+                // z on the replay's end leaves it: back in Arcadia with the player's own session and curse slot.
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                host.Frames(5);
+                Assert.True(host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().bReturnFromReplay));
+                Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInReplay));
+                Assert.Null(host.Run(g => g.xInput_Game.xPlayingReplay));
+                Assert.Equal(NetworkHelperInterface.NetworkRole.LocalOnly, host.Run(g => g.xNetworkInfo.enCurrentRole));
+                Assert.True(host.Run(g => g.dixPlayers.Count == 1 && g.dixPlayers.Values.First() == g.xLocalPlayer));
+                Assert.Equal(RogueLikeMode.TreatsCurses.Curse_IceyFloors, host.Run(g => CAS.WorldRogueLikeData.enCurseTreatSlot01));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally
@@ -277,6 +290,8 @@ namespace Game.Tests
                     if (g.xInput_Game.xPlayingReplay != null || g.xGameSessionData.xRogueLikeSession.bInReplay)
                         g._RogueLike_Replays_RestoreSessionFromReplay();
                     g.xStolenInput = null;
+                    CAS.WorldRogueLikeData.enCurseTreatSlot01 = RogueLikeMode.TreatsCurses.None;
+                    g._Saving_SaveRogueToFile();
                     return 0;
                 });
                 CloseShop();

@@ -18,6 +18,8 @@ namespace SoG
                 // through the menu's End Run is a return via End Run.
                 xArcadiaBagman.bReturnFromRun = xGameSessionData.xRogueLikeSession.bInRun;
                 xArcadiaBagman.bReturnedViaEndRun = xGameSessionData.xRogueLikeSession.bDiedThroughMenu;
+                // Entry point 2 is the one _RogueLike_ExitReplay leads to: the return from a replay.
+                xArcadiaBagman.bReturnFromReplay = xLevelMaster.xZoningHelper.iEntryPoint == 2;
 
                 // The gate out of town: once every player stands in it, its flag starts the run
                 // (_Trigger_HandleTriggerEvent). No file here pins its place; it is put at the

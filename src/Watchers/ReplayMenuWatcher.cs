@@ -143,9 +143,9 @@ namespace Watchers
 						{
 
 							NetworkHelperInterface.NetworkRole enRole = Program.game.xNetworkInfo.enReplayOverride_TrueRole;
-							// In the pause version the host leaves immediately without waiting for
-							// a vote.
-							if (enRole == NetworkHelperInterface.NetworkRole.Server)
+							// In the pause version the host (or a player alone) leaves immediately
+							// without waiting for a vote.
+							if (enRole != NetworkHelperInterface.NetworkRole.Client)
 							{
 								Program.game._RogueLike_ExitReplay();
 							}
@@ -176,7 +176,7 @@ namespace Watchers
 				{
 					Game1 program = Program.game;
 					NetworkHelperInterface.NetworkRole enRole = program.xNetworkInfo.enReplayOverride_TrueRole;
-					if (enRole == NetworkHelperInterface.NetworkRole.Server)
+					if (enRole != NetworkHelperInterface.NetworkRole.Client)
 					{
 					
 						program._RogueLike_ExitReplay();
