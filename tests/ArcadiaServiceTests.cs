@@ -76,6 +76,8 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 Assert.Equal(enPerk, host.Run(g => g.xGlobalData.xLocalRoguelikeData.enPerkSlot01));
 
+                // x leaves the page only once the equip popup has faded out.
+                Assert.True(host.FramesUntil(g => g.xShopMenu.xPerkMenu.xPopup.iPopupVariant < 0, 30));
                 host.Press(Keys.X);
                 Assert.True(ShopOn(ShopMenu.ShopType.PreMenu));
                 host.Press(Keys.Down);
@@ -161,6 +163,14 @@ namespace Game.Tests
                 EnterArcadia();
                 host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); return 0; });
                 ReloadArcadia();
+                // The new NPCs' notices (the receptionist's and the others' the build brings) hold the
+                // input, one after the other, until z closes each once it has appeared.
+                for (int i = 0; i < 5 && host.FramesUntil(g => g.xStolenInput is Watchers.NewNPCInArcadiaPopupWatcher xNotice && xNotice.iAppearCounter < 0, 60); i++)
+                {
+                    host.Press(Keys.Z);
+                    host.Frames(15);
+                }
+                Assert.Null(host.Run(g => g.xStolenInput));
                 Vector2 v2Receptionist = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.TaiMing_ReceptionistA).colInteractCollider.WorldPosition);
                 host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(v2Receptionist + new Vector2(0, 20)); return 0; });
                 host.Frames(2);
