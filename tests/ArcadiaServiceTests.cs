@@ -298,5 +298,52 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// In the built bank (flags set up), the rich mayor's shop offers the bank's pages: buying essence takes its price from the
+        /// saved gold, selling essence gives its price back.
+        /// </summary>
+        [Fact]
+        public void TheRichMayorsBankTakesAndGivesGold()
+        {
+            List<FlagCodex.FlagID> lenFlags = new List<FlagCodex.FlagID> { FlagCodex.FlagID._Roguelike_Improvement_BottomTreesCleared, FlagCodex.FlagID._Roguelike_Improvement_Bank };
+            int iBuy = ShopMenu.BankMenu.BuyPrice, iSell = ShopMenu.BankMenu.SellPrice;
+            (int iGold, int iEssence) xBefore = (0, 0);
+            try
+            {
+                EnterArcadia();
+                xBefore = host.Run(g => (CAS.LocalRogueLikeData.iSavedGold, CAS.LocalRogueLikeData.iEssence));
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); CAS.LocalRogueLikeData.iSavedGold = 5000; CAS.LocalRogueLikeData.iEssence = 0; g.xLocalPlayer.xInventory.SetMoney(5000); return 0; });
+                ReloadArcadia();
+                if (host.Run(g => g.xStolenInput is Watchers.NewNPCInArcadiaPopupWatcher))
+                    host.Press(Keys.Z);
+                Vector2 v2Mayor = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.RogueLike_MayorRich).colInteractCollider.WorldPosition);
+                // The player is first set in the bank a while before the talk (the view follows him there).
+                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(v2Mayor + new Vector2(0, 15)); return 0; });
+                host.Frames(60);
+                Assert.True(TalkAt(v2Mayor + new Vector2(0, 15)));
+                Assert.Equal(new List<int> { 28, 29, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
+                // Buy two essence: the bank takes 2 x BuyPrice.
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.BankMenu));
+                host.Press(Keys.Right);
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.PreMenu));
+                Assert.Equal((5000 - 2 * iBuy, 2, 5000 - 2 * iBuy), host.Run(g => (CAS.LocalRogueLikeData.iSavedGold, CAS.LocalRogueLikeData.iEssence, g.xLocalPlayer.xInventory.GetMoney())));
+                // Sell one back: the bank gives SellPrice.
+                host.Press(Keys.Down);
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.BankMenu));
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.PreMenu));
+                Assert.Equal((5000 - 2 * iBuy + iSell, 1, 5000 - 2 * iBuy + iSell), host.Run(g => (CAS.LocalRogueLikeData.iSavedGold, CAS.LocalRogueLikeData.iEssence, g.xLocalPlayer.xInventory.GetMoney())));
+            }
+            finally
+            {
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Remove(en)); CAS.LocalRogueLikeData.iSavedGold = xBefore.iGold; CAS.LocalRogueLikeData.iEssence = xBefore.iEssence; g.xLocalPlayer.xInventory.SetMoney(xBefore.iGold); return 0; });
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+        }
     }
 }
