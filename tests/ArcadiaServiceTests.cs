@@ -49,6 +49,20 @@ namespace Game.Tests
             host.Run(g => { if (g.xShopMenu.bInMenu) g.xShopMenu.ExitShop(); return 0; });
         }
 
+        /// <summary>
+        /// The notices of the new NPCs that a build brings hold the input, one after the other, until z closes each once it
+        /// has appeared.
+        /// </summary>
+        private void CloseNewNPCNotices()
+        {
+            for (int i = 0; i < 5 && host.FramesUntil(g => g.xStolenInput is Watchers.NewNPCInArcadiaPopupWatcher xNotice && xNotice.iAppearCounter < 0, 60); i++)
+            {
+                host.Press(Keys.Z);
+                host.Frames(15);
+            }
+            Assert.Null(host.Run(g => g.xStolenInput));
+        }
+
         private bool ShopOn(ShopMenu.ShopType enMenu) => host.FramesUntil(g => g.xShopMenu.enCurrentMenu == enMenu && g.xShopMenu.iOpenCloseCounter == 0, 120);
 
         /// <summary>
@@ -163,14 +177,7 @@ namespace Game.Tests
                 EnterArcadia();
                 host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); return 0; });
                 ReloadArcadia();
-                // The new NPCs' notices (the receptionist's and the others' the build brings) hold the
-                // input, one after the other, until z closes each once it has appeared.
-                for (int i = 0; i < 5 && host.FramesUntil(g => g.xStolenInput is Watchers.NewNPCInArcadiaPopupWatcher xNotice && xNotice.iAppearCounter < 0, 60); i++)
-                {
-                    host.Press(Keys.Z);
-                    host.Frames(15);
-                }
-                Assert.Null(host.Run(g => g.xStolenInput));
+                CloseNewNPCNotices();
                 Vector2 v2Receptionist = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.TaiMing_ReceptionistA).colInteractCollider.WorldPosition);
                 host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(v2Receptionist + new Vector2(0, 20)); return 0; });
                 host.Frames(2);
@@ -325,8 +332,7 @@ namespace Game.Tests
                 xBefore = host.Run(g => (CAS.LocalRogueLikeData.iSavedGold, CAS.LocalRogueLikeData.iEssence));
                 host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); CAS.LocalRogueLikeData.iSavedGold = 5000; CAS.LocalRogueLikeData.iEssence = 0; g.xLocalPlayer.xInventory.SetMoney(5000); return 0; });
                 ReloadArcadia();
-                if (host.Run(g => g.xStolenInput is Watchers.NewNPCInArcadiaPopupWatcher))
-                    host.Press(Keys.Z);
+                CloseNewNPCNotices();
                 Vector2 v2Mayor = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.RogueLike_MayorRich).colInteractCollider.WorldPosition);
                 // The player is first set in the bank a while before the talk (the view follows him there).
                 host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(v2Mayor + new Vector2(0, 15)); return 0; });
