@@ -35,6 +35,8 @@ namespace Game.Tests
                 host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.QueenBee, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)));
                 Assert.True(host.FramesUntil(g => g.xEntityMaster.dixDynamicEnvironment.Values.Any(x => x is GenericSlowingThing) || GameHost.Fatal(g) != null, 3000));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                // Set-up: the player is put on the honey, as where it lands varies with the queen's moves.
+                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(g.xEntityMaster.dixDynamicEnvironment.Values.First(x => x is GenericSlowingThing).xTransform.v2Pos); return 0; });
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRunningInShit.iRunningInHoney > 0 && g.xLocalPlayer.xEntity.xBaseStats.fMovementSpeed < fSpeed, 600));
             }
             finally
