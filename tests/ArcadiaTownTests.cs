@@ -237,6 +237,13 @@ namespace Game.Tests
                     (xAdded.xBehaviour as Behaviours.PetAI).BringPet();
                     return xAdded;
                 });
+                // A notice or line that holds the input (a new NPC's, a hatched pet's, the arrival's) is closed by z first.
+                for (int i = 0; i < 5 && host.FramesUntil(g => g.xStolenInput != null || g.xDialogueSystem.bInDialogue, 60); i++)
+                {
+                    host.Frames(10);
+                    host.Press(Keys.Z);
+                    host.Frames(15);
+                }
                 host.Hold(Keys.Right, 60);
                 float fAway = host.Run(g => Vector2.Distance(xPet.xTransform.v2Pos, g.xLocalPlayer.xEntity.xTransform.v2Pos));
                 Assert.True(fAway > 60);
