@@ -233,8 +233,8 @@ namespace Game.Tests
                 {
                     g._RogueLike_SetNewPetAmountInTown(NPCCodex.NPCTypes.Pet_Arcadia_RedSlime, 1, g.xLocalPlayer);
                     NPC xAdded = g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().dxlPetsInTown[g.xLocalPlayer][0];
-                    xAdded.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2Pos;
                     (xAdded.xBehaviour as Behaviours.PetAI).BringPet();
+                    (xAdded.xBehaviour as Behaviours.PetAI).HardRelocate();
                     return xAdded;
                 });
                 // A notice or line that holds the input (a new NPC's, a hatched pet's, the arrival's) is closed by z first.
@@ -245,10 +245,10 @@ namespace Game.Tests
                     host.Frames(15);
                 }
                 host.Hold(Keys.Right, 60);
-                float fAway = host.Run(g => Vector2.Distance(xPet.xTransform.v2Pos, g.xLocalPlayer.xEntity.xTransform.v2Pos));
-                Assert.True(fAway > 60);
+                // The slime hops toward its owner while farther than 60 and stops within it.
+                Assert.True(host.Run(g => Vector2.Distance(xPet.xTransform.v2Pos, g.xLocalPlayer.xEntity.xTransform.v2Pos)) > 60);
                 Assert.True(host.FramesUntil(g => xPet.xRenderComponent.iActiveAnimation == 1, 60));
-                Assert.True(host.FramesUntil(g => Vector2.Distance(xPet.xTransform.v2Pos, g.xLocalPlayer.xEntity.xTransform.v2Pos) < fAway - 30, 300));
+                Assert.True(host.FramesUntil(g => Vector2.Distance(xPet.xTransform.v2Pos, g.xLocalPlayer.xEntity.xTransform.v2Pos) <= 60, 300));
             }
             finally
             {
