@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -39,7 +40,7 @@ namespace Game.Tests
         }
 
         /// <summary> By keys, walks to the middle of the field: sideways until in line with it, then on into it; true if the room changed meanwhile. </summary>
-        private bool WalkInto(Level.ZoningField xField, int iMax)
+        internal static bool WalkInto(GameHost host, Level.ZoningField xField, int iMax)
         {
             RogueLikeMode.Room xRoom = host.Run(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom);
             Rectangle rec = xField.recAreaLeaderBounds;
@@ -55,8 +56,48 @@ namespace Game.Tests
             return host.HoldUntil(enInto, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0 || g.xGameSessionData.xRogueLikeSession.xCurrentRoom != xRoom, iMax);
         }
 
+        /// <summary>
+        /// Set-up: the player steps room by room, as the exits' fields would take it (so joined games follow), along the
+        /// shortest way from the current room to the boss room; true once that is loaded and its start is over.
+        /// </summary>
+        internal static bool IntoTheBossRoom(GameHost host)
+        {
+            List<RogueLikeMode.Room> lxWay = host.Run(g =>
+            {
+                RogueLikeMode.Room xFrom = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> dixCameFrom = new Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> { { xFrom, null } };
+                Queue<RogueLikeMode.Room> qxNext = new Queue<RogueLikeMode.Room>(new[] { xFrom });
+                RogueLikeMode.Room xRoom = xFrom;
+                while (xRoom.enRoomType != RogueLikeMode.Room.RoomTypes.Boss)
+                {
+                    xRoom = qxNext.Dequeue();
+                    foreach (RogueLikeMode.Room xNear in new[] { xRoom.xNorth, xRoom.xEast, xRoom.xSouth, xRoom.xWest })
+                        if (xNear != null && dixCameFrom.TryAdd(xNear, xRoom))
+                            qxNext.Enqueue(xNear);
+                }
+                List<RogueLikeMode.Room> lxBack = new List<RogueLikeMode.Room>();
+                for (; xRoom != xFrom; xRoom = dixCameFrom[xRoom])
+                    lxBack.Insert(0, xRoom);
+                return lxBack;
+            });
+            foreach (RogueLikeMode.Room xNext in lxWay)
+            {
+                host.Run(g =>
+                {
+                    RogueLikeMode.Room xRoom = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                    Level.ZoneEnum enZone = xRoom.xNorth == xNext ? Level.ZoneEnum.RogueLike_ZoneNorth : xRoom.xEast == xNext ? Level.ZoneEnum.RogueLike_ZoneEast
+                        : xRoom.xSouth == xNext ? Level.ZoneEnum.RogueLike_ZoneSouth : Level.ZoneEnum.RogueLike_ZoneWest;
+                    g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(enZone), enZone == Level.ZoneEnum.RogueLike_ZoneNorth ? 3 : enZone == Level.ZoneEnum.RogueLike_ZoneEast ? 4 : enZone == Level.ZoneEnum.RogueLike_ZoneSouth ? 1 : 2, 0, -1, enZone);
+                    return 0;
+                });
+                if (!host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xNext && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000))
+                    return false;
+            }
+            return host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xCutsceneMaster.bInCutscene, 3000) && host.Run(g => GameHost.Fatal(g)) == null;
+        }
+
         /// <summary> Set-up: every enemy of the room dies (as the player's blows would end them), until the room's gate bag opens. </summary>
-        private bool KillTheRoom()
+        internal static bool KillTheRoom(GameHost host)
         {
             for (int i = 0; i < 100; i++)
             {
@@ -96,13 +137,13 @@ namespace Game.Tests
                 // Set-up: enough health to stand the room's enemies while the walk goes on.
                 host.Run(g => { g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = 50000; g.xLocalPlayer.xEntity.xBaseStats.iHP = g.xLocalPlayer.xEntity.xBaseStats.iMaxHP; return 0; });
                 Level.ZoningField xBack = host.Run(g => ExitTo(g, xStart));
-                Assert.False(WalkInto(xBack, 240));
+                Assert.False(WalkInto(host, xBack, 240));
                 Assert.Same(xNormal, host.Run(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom));
                 Assert.False(host.Run(g => xBack.recAreaLeaderBounds.Contains((int)g.xLocalPlayer.xEntity.xTransform.v2Pos.X, (int)g.xLocalPlayer.xEntity.xTransform.v2Pos.Y)));
 
-                Assert.True(KillTheRoom());
+                Assert.True(KillTheRoom(host));
                 Assert.True(host.FramesUntil(g => !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));
-                Assert.True(WalkInto(xBack, 600), host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos + " " + xBack.recAreaLeaderBounds));
+                Assert.True(WalkInto(host, xBack, 600), host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos + " " + xBack.recAreaLeaderBounds));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xStart && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
@@ -126,26 +167,13 @@ namespace Game.Tests
                 Assert.True(host.EnterArcadia("Climber"));
                 Assert.True(host.WalkIntoArcadiasGate());
                 host.Frames(30);
-                // Set-up: the player is put into the room before the boss's and steps into the boss room.
-                host.Run(g =>
-                {
-                    GameSessionData.RogueLikeSession xSession = g.xGameSessionData.xRogueLikeSession;
-                    RogueLikeMode.Room xBoss = xSession.xCurrentFloor.lxRooms.First(r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Boss);
-                    RogueLikeMode.Room xBefore = xSession.xCurrentFloor.lxRooms.First(r => r.xNorth == xBoss || r.xEast == xBoss || r.xSouth == xBoss || r.xWest == xBoss);
-                    xSession.xCurrentRoom = xBefore;
-                    Level.ZoneEnum enZone = xBefore.xNorth == xBoss ? Level.ZoneEnum.RogueLike_ZoneNorth : xBefore.xEast == xBoss ? Level.ZoneEnum.RogueLike_ZoneEast
-                        : xBefore.xSouth == xBoss ? Level.ZoneEnum.RogueLike_ZoneSouth : Level.ZoneEnum.RogueLike_ZoneWest;
-                    g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(enZone), enZone == Level.ZoneEnum.RogueLike_ZoneNorth ? 3 : enZone == Level.ZoneEnum.RogueLike_ZoneEast ? 4 : enZone == Level.ZoneEnum.RogueLike_ZoneSouth ? 1 : 2);
-                    return 0;
-                });
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Boss
-                    && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && !g.xCutsceneMaster.bInCutscene, 3000));
+                Assert.True(IntoTheBossRoom(host));
                 host.Run(g => { g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = 50000; g.xLocalPlayer.xEntity.xBaseStats.iHP = g.xLocalPlayer.xEntity.xBaseStats.iMaxHP; return 0; });
-                Assert.True(KillTheRoom());
+                Assert.True(KillTheRoom(host));
                 Assert.True(host.FramesUntil(g => !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));
 
                 Level.ZoningField xTransfer = host.Run(g => g.xLevelMaster.xCurrentLevel.lxZoningFields.First(f => f.enZoneToLoad == Level.ZoneEnum.RogueLike_Transfer));
-                Assert.True(WalkInto(xTransfer, 1200));
+                Assert.True(WalkInto(host, xTransfer, 1200));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_MidPathPillarToEGF
                     && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                 Assert.True(host.FramesUntil(g => g.xStolenInput is Bagmen.FloorScoreBagman, 60));

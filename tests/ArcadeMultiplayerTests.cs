@@ -9,7 +9,7 @@ namespace Game.Tests
 {
     /// <summary>
     /// An arcade run with a second player: this game hosts by keys, a second game (tests/SecondGame.cs) joins
-    /// through the arcade's join page by keys in its window (xdotool), both start a run from Arcadia's gate
+    /// through the arcade's join page by keys in its window (xdotool), both start a run from Arcadia's gate, go on to floor 2
     /// and End Run on the host ends it for both.
     /// </summary>
     [Collection("game")]
@@ -65,11 +65,12 @@ namespace Game.Tests
 
         /// <summary>
         /// The host and a client start a run together from Arcadia's gate (the client's answer to the run's start
-        /// is an advanced message, type 86, which the host must read) and both reach floor 1; End Run on the host
-        /// then ends it for both: game over, and both back in Arcadia with the run over.
+        /// is an advanced message, type 86, which the host must read) and both reach floor 1; after its boss both
+        /// go on to floor 2; End Run on the host then ends it for both: game over, and both back in Arcadia with the
+        /// run over.
         /// </summary>
-        [Fact(Skip = "Passes alone; in the whole suite the second game did not join by its keys within 60 s (line 93) twice, cause not found yet")]
-        public void AHostAndAClientRunFromTheGateAndEndRunEndsItForBoth()
+        [Fact]
+        public void AHostAndAClientRunFromTheGateOnToFloorTwoAndEndRunEndsItForBoth()
         {
             Assert.True(HostArcadeGame());
             try
@@ -80,8 +81,10 @@ namespace Game.Tests
                     {
                         // Its -connect tries a story game first, which this arcade host refuses ("Wrong mode");
                         // then, by keys, back to the top menu, Arcade, multiplayer, join 127.0.0.1, a random hero.
+                        // The host's count of received messages only grows (nothing resets it each second).
+                        int iReceivedBefore = host.Run(g => g.xNetworkInfo.iReceivedMessagesSoFarThisSecond);
                         xSecond.Start();
-                        Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xNetworkInfo.iReceivedMessagesSoFarThisSecond > 0, 300));
+                        Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xNetworkInfo.iReceivedMessagesSoFarThisSecond > iReceivedBefore, 300));
                         Assert.False(xSecond.Process.HasExited);
                         host.RunUntil(g => false, 5);
                         MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
@@ -104,6 +107,29 @@ namespace Game.Tests
                         Assert.True(host.WalkIntoArcadiasGate());
                         Assert.Equal(1, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
                         Assert.True(host.RunUntil(g => xClient.bInitializedToServer && g.dixPlayers.Count == 2, 60));
+
+                        // On to floor 2 together. Set-up: the host steps to floor 1's boss room (the client follows),
+                        // whose enemies die, and the client's player is set in the room's north field; the host
+                        // walks into it and the floor's results show.
+                        Assert.True(ArcadeFloorTests.IntoTheBossRoom(host));
+                        host.Run(g => { g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = 50000; g.xLocalPlayer.xEntity.xBaseStats.iHP = g.xLocalPlayer.xEntity.xBaseStats.iMaxHP; return 0; });
+                        Assert.True(ArcadeFloorTests.KillTheRoom(host));
+                        Level.ZoningField xTransfer = host.Run(g => g.xLevelMaster.xCurrentLevel.lxZoningFields.First(f => f.enZoneToLoad == Level.ZoneEnum.RogueLike_Transfer));
+                        host.Run(() => xClient.xEntity.xTransform.SetBoth(new Vector2(xTransfer.recAreaTeamBounds.Center.X, xTransfer.recAreaTeamBounds.Center.Y)));
+                        Assert.True(ArcadeFloorTests.WalkInto(host, xTransfer, 1200));
+                        Assert.True(host.FramesUntil(g => g.xStolenInput is Bagmen.FloorScoreBagman, 3000));
+                        // Each player leaves its own results (held Z); the host's scene ends once both have.
+                        MultiplayerMenuTests.Xdotool("keydown", "z");
+                        try
+                        {
+                            Assert.True(host.HoldUntil(Keys.Z, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 3000));
+                        }
+                        finally
+                        {
+                            MultiplayerMenuTests.Xdotool("keyup", "z");
+                        }
+                        Assert.True(host.RunUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 120));
+                        Assert.Equal(2, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
 
                         // End Run: the in-game menu's System tab, Up from its first entry.
                         host.Press(Keys.Escape);

@@ -249,7 +249,9 @@ namespace SoG
                 if (iPlayersIn == dixPlayers.Count)
                 {
                     xField.SetNewShowman(null, 0);
-                    _Level_PrepareSwitch(LevelBlueprint.GetBlueprint(xField.enZoneToLoad), xField.iTargetSpawnPoint, xField.bySpecial);
+                    // The field's own zone goes to clients and the replay: a rogue-like exit's direction
+                    // moves their current room too, where the built blueprint's zone would not.
+                    _Level_PrepareSwitch(LevelBlueprint.GetBlueprint(xField.enZoneToLoad), xField.iTargetSpawnPoint, xField.bySpecial, -1, xField.enZoneToLoad);
                     return;
                 }
                 xField.SetNewShowman(xShowman, iPlayersIn);

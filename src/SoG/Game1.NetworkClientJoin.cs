@@ -65,6 +65,8 @@ namespace SoG
                     xRogue.denlxBossPlayerSnapshots[enBoss] = lxSnapshots;
                 }
 
+                // The host's floor seeds replace the client's own, so both build the same floors.
+                xSession.liFloorSeeds.Clear();
                 usCount = msg.ReadUInt16();
                 for (int i = 0; i < usCount; i++)
                     xSession.liFloorSeeds.Add(msg.ReadInt32());
