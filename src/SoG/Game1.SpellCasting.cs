@@ -174,8 +174,8 @@ namespace SoG
         }
 
         /// <summary>
-        /// A player movement message from a client carrying a spell input (14 press, 15 release),
-        /// laid out as the server's parser reads it.
+        /// A player movement message from a client carrying an input code (0-13 a game button's
+        /// press or release, 14/15 a spell's), laid out as the server's parser reads it.
         /// </summary>
         private OutMessage __Input_CreateSpellInputMessage(PlayerEntity xEntity, byte bySubMessage)
         {

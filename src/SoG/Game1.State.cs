@@ -81,7 +81,16 @@ namespace SoG
                 return;
             }
             if (xLocalPlayer != null && dixPlayers.ContainsKey(xLocalPlayer.iConnectionIdentifier))
+            {
+                // A client tells the host of each press and release of its game buttons (codes 0-13).
+                GameButton[] axButtons = { xInput_Game.Up, xInput_Game.Right, xInput_Game.Down, xInput_Game.Left, xInput_Game.Attack, xInput_Game.Shield, xInput_Game.Action };
+                for (int i = 0; i < axButtons.Length; i++)
+                {
+                    if (axButtons[i].bPressed || axButtons[i].bReleased)
+                        _Input_SendInput((byte)(i * 2 + (axButtons[i].bPressed ? 0 : 1)));
+                }
                 _IngameInput_HandleInput(xLocalPlayer.iConnectionIdentifier, xInput_Game);
+            }
         }
 
         /// <summary>Leaves the open generic menu, if any, and opens xMenu.</summary>

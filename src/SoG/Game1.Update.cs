@@ -713,9 +713,15 @@ namespace SoG
                                     #endregion
                                     if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                                     {
+                                        // The host runs each client's input as the client sent it (a frame's
+                                        // presses and releases count once), then its animation.
                                         foreach (PlayerView pvTemp in dixPlayers.Values)
                                         {
-                                            if (pvTemp != xLocalPlayer && pvTemp.xEntity.iPhasing <= 0)
+                                            if (pvTemp == xLocalPlayer)
+                                                continue;
+                                            _IngameInput_HandleInput(pvTemp.iConnectionIdentifier, pvTemp.xInputHelper);
+                                            pvTemp.xInputHelper.SoftReset();
+                                            if (pvTemp.xEntity.iPhasing <= 0)
                                                 _IngameInput_AnimationHandling(pvTemp);
                                         }
                                     }
