@@ -20,7 +20,7 @@ namespace Game.Tests
         /// <summary>
         /// A character saved with a sword and shield at level 4 is read by a second game at its start (its
         /// character page) and loaded on joining: it joins this host's lobby with them, its file stays as
-        /// saved, and once the host starts, both play in the host's level.
+        /// saved, and once the host starts, both play in the host's level, where its strike hurts an enemy on the host.
         /// </summary>
         [Fact]
         public void ASecondGameJoinsTheHostWithConnectAndPlaysInItsLevel()
@@ -58,6 +58,31 @@ namespace Game.Tests
                     Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
                         && g.dixPlayers.Values.All(x => x.bInitializedToServer), 180));
                     Assert.False(xSecond.Process.HasExited);
+
+                    // Its keys act on the host: set-up, a slime below its player; by keys in its window it
+                    // turns down and strikes, and the slime loses HP on the host.
+                    host.RunUntil(g => false, 3);
+                    Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, xJoined.xEntity.xTransform.v2Pos + new Microsoft.Xna.Framework.Vector2(0, 20)));
+                    host.Run(() => { xSlime.xBaseStats.iHP = 1000; });
+                    try
+                    {
+                        MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
+                        for (int i = 0; i < 5 && host.Run(g => xSlime.xBaseStats.iHP) == 1000; i++)
+                        {
+                            foreach (string sKey in new[] { "Down", "z" })
+                            {
+                                MultiplayerMenuTests.Xdotool("keydown", sKey);
+                                host.RunUntil(g => false, 0.15);
+                                MultiplayerMenuTests.Xdotool("keyup", sKey);
+                                host.RunUntil(g => false, 1);
+                            }
+                        }
+                        Assert.True(host.Run(g => xSlime.xBaseStats.iHP) < 1000);
+                    }
+                    finally
+                    {
+                        MultiplayerMenuTests.Xdotool("search", "--all", "--pid", Environment.ProcessId.ToString(), "--name", ".", "windowfocus");
+                    }
                 }
             }
             finally

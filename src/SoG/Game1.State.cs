@@ -86,8 +86,21 @@ namespace SoG
                 GameButton[] axButtons = { xInput_Game.Up, xInput_Game.Right, xInput_Game.Down, xInput_Game.Left, xInput_Game.Attack, xInput_Game.Shield, xInput_Game.Action };
                 for (int i = 0; i < axButtons.Length; i++)
                 {
-                    if (axButtons[i].bPressed || axButtons[i].bReleased)
-                        _Input_SendInput((byte)(i * 2 + (axButtons[i].bPressed ? 0 : 1)));
+                    byte bySubMessage = (byte)(i * 2 + (axButtons[i].bPressed ? 0 : 1));
+                    if (!axButtons[i].bPressed && !axButtons[i].bReleased)
+                        continue;
+                    if (bySubMessage != 8)
+                        _Input_SendInput(bySubMessage);
+                    else if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                    {
+                        // An attack's press also carries the weapon, and a wand's the shot's client ID, as
+                        // the host's parser reads them.
+                        OutMessage xMessage = __Input_CreateSpellInputMessage(xLocalPlayer.xEntity, 8);
+                        xMessage.Write((int)__Input_BufferWeaponType(xLocalPlayer));
+                        if (xLocalPlayer.xEquipment.xBufferWeapon != null && xLocalPlayer.xEquipment.xBufferWeapon.enAutoAttackSpell != WeaponInfo.AutoAttackSpell.NONE)
+                            xMessage.Write(xLocalPlayer.xEntity.byBufferedClientSpellIDForWand = xLocalPlayer.xEntity.GetNextClientSpellID());
+                        _Network_SendMessage(xMessage, SequenceChannel.Input_2, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
+                    }
                 }
                 _IngameInput_HandleInput(xLocalPlayer.iConnectionIdentifier, xInput_Game);
             }
