@@ -59,18 +59,26 @@ namespace Game.Tests
                         && g.dixPlayers.Values.All(x => x.bInitializedToServer), 180));
                     Assert.False(xSecond.Process.HasExited);
 
-                    // Its keys act on the host: set-up, a slime below its player; by keys in its window it
-                    // turns down and strikes, and the slime loses HP on the host.
+                    // Its keys act on the host: by keys in its window it turns down (the press also brings the
+                    // host's copy of it to where it stands); set-up, a slime below it; it strikes, and the slime
+                    // loses HP on the host.
                     host.RunUntil(g => false, 3);
-                    Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, xJoined.xEntity.xTransform.v2Pos + new Microsoft.Xna.Framework.Vector2(0, 20)));
-                    host.Run(() => { xSlime.xBaseStats.iHP = 1000; });
+                    Enemy xSlime = null;
                     try
                     {
                         MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
-                        for (int i = 0; i < 5 && host.Run(g => xSlime.xBaseStats.iHP) == 1000; i++)
+                        for (int i = 0; i < 5 && (xSlime == null || host.Run(g => xSlime.xBaseStats.iHP) == 1000); i++)
                         {
                             foreach (string sKey in new[] { "Down", "z" })
                             {
+                                if (sKey == "z")
+                                {
+                                    if (xSlime != null)
+                                        host.Run(() => { xSlime.xTransform.SetBoth(xJoined.xEntity.xTransform.v2Pos + new Microsoft.Xna.Framework.Vector2(0, 20)); });
+                                    else
+                                        xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, xJoined.xEntity.xTransform.v2Pos + new Microsoft.Xna.Framework.Vector2(0, 20)));
+                                    host.Run(() => { xSlime.xBaseStats.iHP = 1000; });
+                                }
                                 MultiplayerMenuTests.Xdotool("keydown", sKey);
                                 host.RunUntil(g => false, 0.15);
                                 MultiplayerMenuTests.Xdotool("keyup", sKey);
