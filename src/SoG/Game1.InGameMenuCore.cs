@@ -334,7 +334,7 @@ namespace SoG
         /// <summary>
         /// The inventory page: the category list, the owned items of the chosen category five to
         /// a row (three rows in view from iScrollOffset) with their amounts, the cursor item's
-        /// details below and, for gear, its comparison on the left.
+        /// details below and, for gear, its comparison on the left; a usable item's open popup.
         /// </summary>
         public void _InGameMenu_RenderInventory(float fScale, float fAlpha)
         {
@@ -396,6 +396,9 @@ namespace SoG
                 xInGameMenu.sLeftInfoTitleID = "InGameMenu_LeftInfo_NonEquippableTitle";
                 xInGameMenu.sLeftInfoTextID = "InGameMenu_LeftInfo_NonEquippableInfo";
             }
+            // A usable item's popup (ItemContext) under its cell.
+            if (xView.xPopup.iPopupVariant >= 0)
+                _InGameMenu_RenderPopupA(new Vector2(311 + 56 * (xView.iInventoryPosition % 5), 159 + 57 * (xView.iInventoryPosition / 5 - xView.iScrollOffset)), fScale, fAlpha, xView.xPopup.iPopupFade, xView.xPopup.iPopupPosition, xView.xPopup.lxOptionsToShow.ToArray());
         }
 
         /// <summary>

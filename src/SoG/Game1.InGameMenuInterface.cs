@@ -92,11 +92,18 @@ namespace SoG
         /// <summary>
         /// The inventory page: a category is picked from the list (Up/Down), then an item from the
         /// grid of five a row; the action button puts on a piece of equipment, or the item picked for
-        /// the equip page's slot (its equip override) there.
+        /// the equip page's slot (its equip override) there, or opens a usable item's popup (ItemContext).
         /// </summary>
         public void _InGameMenu_Inventory_Interface(LocalInputHelper xInput)
         {
             InGameMenu.InventoryView xView = xInGameMenu.xInventoryView;
+            xView.xPopup.StandardUpdate();
+            if (xView.enMenuLevel == InGameMenu.InventoryView.MenuLevel.ItemContext)
+            {
+                if (xView.xPopup.iPopupFade >= 0)
+                    _InGameMenu_Inventory_Popup(xInput, xView);
+                return;
+            }
             if (xView.enMenuLevel == InGameMenu.InventoryView.MenuLevel.Category)
             {
                 int iCategory = (int)xView.enSelectedCategory;
@@ -161,11 +168,63 @@ namespace SoG
                     xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
                     _Item_Equipped(xItem.enType, xLocalPlayer, true);
                 }
+                else if (_InGameMenu_IsInCategory(xItem, "Consumables"))
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    xView.xPopup.lxOptionsToShow.Clear();
+                    xView.xPopup.lxOptionsToShow.Add(InGameMenu.PopupA.Options.Use);
+                    if (!xItem.lenCategory.Contains(ItemCodex.ItemCategories.NoQuickslot))
+                        xView.xPopup.lxOptionsToShow.Add(InGameMenu.PopupA.Options.Quickslot);
+                    xView.xPopup.EnterPopup(0);
+                    xView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.ItemContext;
+                }
             }
             else if (xInput.MenuBack.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                 xView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Category;
+            }
+        }
+
+        /// <summary>
+        /// The inventory page's usable item popup: Use uses the item (a used-up item leaves the
+        /// list), Quickslot goes to the equip page's quick slots to pick one (QuickSlotItem).
+        /// </summary>
+        private void _InGameMenu_Inventory_Popup(LocalInputHelper xInput, InGameMenu.InventoryView xView)
+        {
+            InGameMenu.PopupA xPopup = xView.xPopup;
+            int iCount = xPopup.lxOptionsToShow.Count;
+            if (xInput.Up.bPressed || xInput.Down.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xPopup.iPopupPosition = (xPopup.iPopupPosition + (xInput.Down.bPressed ? 1 : iCount - 1)) % iCount;
+            }
+            else if (xInput.Action.bPressed)
+            {
+                xPopup.ExitPopup();
+                xView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Inventory;
+                if (xPopup.lxOptionsToShow[xPopup.iPopupPosition] == InGameMenu.PopupA.Options.Use)
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                    _Item_Use(xView.lxSortedInventoryView[xView.iInventoryPosition].xItemDescription.enType, xLocalPlayer, true);
+                    _InGameMenu_SortInventoryView();
+                }
+                else
+                {
+                    xSoundSystem.PlayInterfaceCue("Menu_Changed");
+                    InGameMenu.EquipmentView xEquip = xInGameMenu.xEquipmentView;
+                    xEquip.enEquipOverride = InGameMenu.EquipmentView.EquipOverride.QuickSlotItem;
+                    xEquip.iSelectedGroup = (int)InGameMenu.EquipmentView.EquipGroups.QuickSlots;
+                    xEquip.bInGroup = true;
+                    xEquip.iCursorPosition = 0;
+                    xInGameMenu.enCurrentView = InGameMenu.BaseView.Equip;
+                }
+            }
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xPopup.ExitPopup();
+                xView.enMenuLevel = InGameMenu.InventoryView.MenuLevel.Inventory;
             }
         }
 
@@ -522,8 +581,8 @@ namespace SoG
         /// The equip page: the gear or the quick slots (Up/Down), then a slot (the arrows). On gear
         /// the action button opens its options (the hat and facegear slots also list hide or show,
         /// not acted on here): EquipItem picks the piece on the inventory page, Remove takes it
-        /// off, so it is only in the inventory again and its bonuses leave. While the skills page puts a skill on a quick
-        /// slot (QuickSlotSpell), the action button puts it on the slot under the cursor and back
+        /// off, so it is only in the inventory again and its bonuses leave. While the skills or the inventory page puts a skill or
+        /// an item on a quick slot (QuickSlotSpell, QuickSlotItem), the action button puts it on the slot under the cursor and back
         /// returns there; else on a quick slot it opens the slot's options, whose EquipItem picks a
         /// usable item on the inventory page.
         /// </summary>
@@ -532,6 +591,7 @@ namespace SoG
             InGameMenu.EquipmentView xView = xInGameMenu.xEquipmentView;
             xView.xPopup.StandardUpdate();
             bool bPickForSkill = xView.enEquipOverride == InGameMenu.EquipmentView.EquipOverride.QuickSlotSpell;
+            bool bPickForItem = xView.enEquipOverride == InGameMenu.EquipmentView.EquipOverride.QuickSlotItem;
             if (xView.xPopup.iPopupVariant >= 0)
             {
                 if (xView.xPopup.iPopupFade >= 0)
@@ -584,9 +644,16 @@ namespace SoG
                 xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
                 int iSlot = _InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition);
                 _Spell_Equipped(xInGameMenu.xSkillView.xSelectedSpell.enSpellType, Equipment.GetEquipSlotByNumber(iSlot + 1), xLocalPlayer);
-                _InGameMenu_Equipment_BackToSkills();
+                _InGameMenu_Equipment_BackToPicker();
             }
-            else if (xInput.Action.bPressed && !bPickForSkill && _InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition) >= 0)
+            else if (xInput.Action.bPressed && bPickForItem && _InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition) >= 0)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
+                InGameMenu.InventoryView xInventory = xInGameMenu.xInventoryView;
+                _Item_Equipped(xInventory.lxSortedInventoryView[xInventory.iInventoryPosition].xItemDescription.enType, _InGameMenu_Equipment_SelectedSlot(), xLocalPlayer, true);
+                _InGameMenu_Equipment_BackToPicker();
+            }
+            else if (xInput.Action.bPressed && !bPickForSkill && !bPickForItem && _InGameMenu_Equipment_GetAdjustedQuickslotSelection(xView.iCursorPosition) >= 0)
             {
                 // A quick slot's options as _InGameMenu_RenderEquipment draws them (popup variant 2,
                 // Rebind with the keyboard only).
@@ -602,8 +669,8 @@ namespace SoG
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                 xView.bInGroup = false;
-                if (bPickForSkill)
-                    _InGameMenu_Equipment_BackToSkills();
+                if (bPickForSkill || bPickForItem)
+                    _InGameMenu_Equipment_BackToPicker();
             }
         }
 
@@ -929,15 +996,15 @@ namespace SoG
             return aenEquipPageSlots[xView.iCursorPosition];
         }
 
-        /// <summary> Ends the equip page's quick slot pick for the skills page and returns there. </summary>
-        private void _InGameMenu_Equipment_BackToSkills()
+        /// <summary> Ends the equip page's quick slot pick for the skills or the inventory page and returns there. </summary>
+        private void _InGameMenu_Equipment_BackToPicker()
         {
             InGameMenu.EquipmentView xView = xInGameMenu.xEquipmentView;
+            xInGameMenu.enCurrentView = xView.enEquipOverride == InGameMenu.EquipmentView.EquipOverride.QuickSlotItem ? InGameMenu.BaseView.Inventory : InGameMenu.BaseView.Skills;
             xView.enEquipOverride = InGameMenu.EquipmentView.EquipOverride.None;
             xView.bInGroup = false;
             xView.iSelectedGroup = (int)InGameMenu.EquipmentView.EquipGroups.Weapons;
             xView.iCursorPosition = 0;
-            xInGameMenu.enCurrentView = InGameMenu.BaseView.Skills;
         }
 
         /// <summary> Ends the inventory page's pick for an equip page slot and returns there. </summary>
