@@ -78,7 +78,7 @@ namespace Game.Tests
                 EnterArcadia();
                 Vector2 v2Bishop = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.Halloween_Bishop).xTransform.v2Pos);
                 Assert.True(TalkAt(v2Bishop + new Vector2(0, 20)));
-                Assert.Equal(new List<int> { 12, 13, 27, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
+                Assert.Equal(new List<int> { 12, 13, 27, 41, 3 }, host.Run(g => g.xShopMenu.liEntries.ToList()));
 
                 host.Press(Keys.Z);
                 Assert.True(ShopOn(ShopMenu.ShopType.Perks));

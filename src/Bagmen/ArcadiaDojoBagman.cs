@@ -39,18 +39,6 @@ namespace Bagmen
             TaiMing = 13,
 
             Identification = 14,
-            EnhancedValues = 15,
-            DungeonSlime = 16,
-            Blackout = 17,
-            ConservePotions = 18,
-            RockSnake = 19,
-            SkyAssault = 20,
-            NoPerksOrCurses = 21,
-            MoltenGateway = 22,
-            TreeSpirit = 23,
-            WinterGeneral = 24,
-            ThreatLevelTwo = 25,
-            GoblinKing = 26,
 
             UNDEFINED = 255
         }

@@ -80,7 +80,7 @@ namespace SoG
         /// that service, before the talk entry, whose dialogue is the one the NPC would have
         /// opened; the arena's receptionist opens the arena practice menu. Which NPC offers which
         /// entries is read from the pages and their callers: the Bishop (named by the challenge
-        /// and catalyst pages, owner of every perk shop opened) the perks and his challenges, the
+        /// and catalyst pages, owner of every perk shop opened) the perks, his challenges and the catalysts, the
         /// candy witch the treats and curses, Master Ji the dojo, the rich mayor at the bank's
         /// counter the bank, Oak the pet lures and pets (the Oak_ dialogues of 30 and 33), the
         /// cinema's receptionist the replays, the pin collector the pins, the carpenter the lumber
@@ -102,7 +102,7 @@ namespace SoG
             int[] aiEntries = null;
             switch (xNPC.enType)
             {
-                case NPCCodex.NPCTypes.Halloween_Bishop: sPortrait = "Nurse"; aiEntries = new int[] { 12, 13, 27 }; break;
+                case NPCCodex.NPCTypes.Halloween_Bishop: sPortrait = "Nurse"; aiEntries = new int[] { 12, 13, 27, 41 }; break;
                 case NPCCodex.NPCTypes.Halloween_CandyWitch: sPortrait = "Candy"; aiEntries = new int[] { 24, 25 }; break;
                 case NPCCodex.NPCTypes.Evergrind_MasterJi: sPortrait = "Master Ji"; aiEntries = new int[] { 26 }; break;
                 case NPCCodex.NPCTypes.RogueLike_MayorRich: sPortrait = "Richie"; aiEntries = new int[] { 28, 29 }; break;

@@ -262,18 +262,18 @@ namespace SoG
 
 			public List<Bagmen.ArcadiaDojoBagman.DojoChallenge> lenAllChallenges = new List<Bagmen.ArcadiaDojoBagman.DojoChallenge>()
 			{
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.EnhancedValues,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.DungeonSlime,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.Blackout,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.ConservePotions,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.RockSnake,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.SkyAssault,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.NoPerksOrCurses,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.MoltenGateway,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.TreeSpirit,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.WinterGeneral,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.ThreatLevelTwo,
-				Bagmen.ArcadiaDojoBagman.DojoChallenge.GoblinKing,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.PillarMountains,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.DoubleBee,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.Evergrind,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.Halloween,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.Jacks,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.FlyingFortress,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.Seasonne,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.Marino,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.SmashieBashie,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.SeasonChange,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.MtBloom,
+				Bagmen.ArcadiaDojoBagman.DojoChallenge.TaiMing,
 
 			};
 
@@ -286,47 +286,47 @@ namespace SoG
 				// available list is always a leading part of it.
 				lenAvailableChallenges.Clear();
 
-				lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.EnhancedValues);
-				lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.DungeonSlime);
+				lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.PillarMountains);
+				lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.DoubleBee);
 
 				// Unlocks use the local player's highest floor. The taming lures below use the
 				// world value instead.
 				if (CAS.LocalRogueLikeData.iHighestFloor >= 2)
 				{
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.Blackout);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.Evergrind);
 				}
 
 				if (CAS.LocalRogueLikeData.iHighestFloor >= 3)
 				{
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.ConservePotions);
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.RockSnake);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.Halloween);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.Jacks);
 				}
 
 				if (CAS.LocalRogueLikeData.iHighestFloor >= 4)
 				{
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.SkyAssault);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.FlyingFortress);
 				}
 
 				if (CAS.LocalRogueLikeData.iHighestFloor >= 5)
 				{
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.NoPerksOrCurses);
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.MoltenGateway);
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.TreeSpirit);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.Seasonne);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.Marino);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.SmashieBashie);
 				}
 
 				if (CAS.LocalRogueLikeData.iHighestFloor >= 6)
 				{
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.WinterGeneral);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.SeasonChange);
 				}
 
 				if (CAS.LocalRogueLikeData.iHighestFloor >= 7)
 				{
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.ThreatLevelTwo);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.MtBloom);
 				}
 
 				if (CAS.LocalRogueLikeData.iHighestFloor >= 8)
 				{
-					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.GoblinKing);
+					lenAvailableChallenges.Add(Bagmen.ArcadiaDojoBagman.DojoChallenge.TaiMing);
 				}
 			}
 
