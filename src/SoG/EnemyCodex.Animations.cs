@@ -261,7 +261,63 @@ namespace SoG
                 .Once(40, One, 40, Callback(AtEnd, 20)).Hit(32, 4, Then(2)) },
             { typeof(PapaSlime), PapaSlimeAnimations },
             { typeof(RedPapaSlime), PapaSlimeAnimations },
+            // Pecko stands (0 right, 1 left), winds up a peck (2, 3: callback 0 at the end
+            // strikes), turns to the left (4) or right (5), looks back (6, 7), walks on (8, 9)
+            // and back (10, 11), takes off (12, 13: callback 2 lifts it) into its flight (14, 15,
+            // whose frame 4 starts a landing), lands (16, 17: callback 4 sets it down, 3 at the
+            // end ends the flight) and kicks sand behind it (18, 19: callback 5 with 0, 1 for the
+            // two kicks and 2 to end them). 1 is the walk speed its turns set (at difficulty 0);
+            // lengths are picks.
+            { typeof(BirdieAI), s => s.Loop(0, RightLeft, 4).Once(2, RightLeft, 6, Callback(AtEnd, 0), ThenFacing(0, RightLeft))
+                .Once(4, Right, 6, Then(1)).Once(5, Left, 6, Then(0)).Once(6, RightLeft, 4, ThenFacing(0, RightLeft))
+                .Loop(8, RightLeft, 8).Loop(10, RightLeft, 8).Once(12, RightLeft, 4, Callback(AtEnd, 2), ThenFacing(14, RightLeft))
+                .Loop(14, RightLeft, 6).Once(16, RightLeft, 8, Callback(7, 4), Callback(AtEnd, 3))
+                .Once(18, RightLeft, 12, Callback(3, 5, 0), Callback(6, 5, 1), Callback(9, 5, 2), ThenFacing(0, RightLeft)).Speed(1f) },
+            // The echo floats (0 right, 1 left), dashes (2, 3), swings after a dash (6, 7) or from
+            // close by (10, 11: callback 1 puts its sword behind, 0 at the end cuts) and dies
+            // (1000, 1001: callback 200 at the end leaves its remains and loot). Its speed, 1, and
+            // the lengths are picks.
+            { typeof(EchoOfMadnessAI), s => s.Loop(0, RightLeft, 4).Loop(2, RightLeft, 4).Loop(4, RightLeft, 4)
+                .Once(6, RightLeft, 8, Callback(3, 1), Callback(AtEnd, 0), ThenFacing(0, RightLeft))
+                .Once(10, RightLeft, 8, Callback(3, 1), Callback(AtEnd, 0), ThenFacing(0, RightLeft))
+                .Once(1000, RightLeft, 8, Callback(AtEnd, 200)).Speed(1f) },
+            { typeof(AutumnKnightAI), SeasonKnightAnimations },
+            { typeof(SummerKnightAI), SeasonKnightAnimations },
+            { typeof(WinterKnightAI), SeasonKnightAnimations },
+            { typeof(AutumnMageAI), SeasonMageAnimations },
+            { typeof(SummerMageAI), SeasonMageAnimations },
+            { typeof(WinterMageAI), SeasonMageAnimations },
         };
+
+        /// <summary>
+        /// The season knights: stand (0 to 3), walk (4), strike (8, 16 frames, the hitboxes of
+        /// their knight's category on frames 5 to 7), reel from a hit (12), stand (16), turn
+        /// (20) and walk (24) behind the shield, strike from it (28), flinch on it (32), have it
+        /// broken (40, over the 100 ticks they wait) and lower it (50). The winter knight slams
+        /// (36, 16 frames) and the autumn knight winds up its spin there (callback 2 at the end
+        /// starts the spin, or sends the others back to stand), spins (44: callback 3 at each
+        /// end counts the turns) and stops (45). Their speed, 1, and the lengths but the
+        /// strikes' are picks.
+        /// </summary>
+        private static void SeasonKnightAnimations(EnemyAnimationSet s)
+        {
+            s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 16, ThenFacing(0)).Once(12, Four, 6, ThenFacing(0))
+                .Loop(16, Four, 4).Loop(20, Four, 4).Loop(24, Four, 8).Once(28, Four, 16, ThenFacing(16))
+                .Once(32, Four, 5, ThenFacing(16)).Once(40, Four, 25, ThenFacing(0)).Once(50, Four, 3, ThenFacing(0))
+                .Once(36, Four, 16, Callback(AtEnd, 2)).Once(44, One, 4, Callback(AtEnd, 3)).Once(45, One, 6, Then(2))
+                .Attacks(s.xEnemy.xBehaviour is AutumnKnightAI ? "AutumnKnight" : (s.xEnemy.xBehaviour is SummerKnightAI ? "SummerKnight" : "WinterKnight")).Speed(1f);
+        }
+
+        /// <summary>
+        /// The season mages: stand (0 to 3), call their season's special (4 to 7: callback 0),
+        /// shoot (8 to 11: callback 1 at frame 6 fires), are hit (12 to 15) and die (16:
+        /// callback 2). Their speed, 0.8, and the lengths are picks.
+        /// </summary>
+        private static void SeasonMageAnimations(EnemyAnimationSet s)
+        {
+            s.Loop(0, Four, 4).Once(4, Four, 12, Callback(8, 0), ThenFacing(0)).Once(8, Four, 10, Callback(6, 1), ThenFacing(0))
+                .Once(12, Four, 4, ThenFacing(0)).Death(16, One, 8, Callback(AtStart, 2)).Speed(0.8f);
+        }
 
         /// <summary>
         /// The giga slimes (PapaSlime, RedPapaSlime): sits (0), crouches to hop (1, held until

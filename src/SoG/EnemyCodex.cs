@@ -510,6 +510,12 @@ namespace SoG
             xEnemy.lxLootTable.AddRange(xDesc.lxLootTable);
             #endregion
 
+            if (enType == EnemyTypes.TimeTemple_Echo)
+            {
+                // EchoOfMadnessAI sets the distortion pulses of its body (a PeriodicalDistortRC) as it spawns.
+                xEnemy.xRenderComponent = new PeriodicalDistortRC(xEnemy) { xTransform = xEnemy.xTransform };
+            }
+
             #region Animations
             // One still animation while the behaviour is made (a constructor may read the current
             // animation); AddAnimations then gives the behaviour's own set.
@@ -546,6 +552,50 @@ namespace SoG
             }
 
             xEnemy.xBehaviour = denxEntries[enType].delBehaviour(xEnemy);
+            if (xEnemy.xBehaviour is BirdieAI)
+            {
+                // Pecko's head, the five balls of its neck (BirdieAI.BallUpdate places them each
+                // frame from the neck's base offsets of the body's animation) and its flight
+                // shadow. Head looks 0 to 7 go clockwise from up, pecks (8 to 15) and rests after
+                // a peck (16 to 23) in the same order; 100 and 102 are its dead head, facing right
+                // and left. Like the bosses, ordinary blows do not throw it out of a peck.
+                BirdieAI xBirdie = xEnemy.xBehaviour as BirdieAI;
+                Texture2D txHead = Content.Load<Texture2D>("Sprites/Monster/Pecko/Head");
+                xBirdie.xRCHead = new AnimatedRenderComponent(xEnemy) { xTransform = xEnemy.xTransform };
+                foreach (ushort iID in new ushort[] { 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21, 22, 23, 100, 102 })
+                {
+                    xBirdie.xRCHead.dixAnimations[iID] = new Animation(iID, (byte)(iID % 8), txHead, new Vector2(12, 20), 4, 1, 24, 24, 0, 0, 1, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                }
+                xBirdie.xRCHead.iActiveAnimation = 2;
+                Program.game.xRenderMaster.RegisterSortedRenderComponent(xBirdie.xRCHead);
+                Texture2D txBall = Content.Load<Texture2D>("Sprites/Monster/Pecko/NeckBall");
+                for (int i = 0; i < 5; i++)
+                {
+                    xBirdie.lxBallz.Add(new StaticRenderComponent(txBall, xEnemy.xTransform));
+                    Program.game.xRenderMaster.RegisterSortedRenderComponent(xBirdie.lxBallz[i]);
+                }
+                xBirdie.xRCShadow = new StaticRenderComponent(Content.Load<Texture2D>("Sprites/Monster/Pecko/Shadow"), xEnemy.xTransform);
+                xBirdie.AttachNeckOffsets(0, new Vector2(12, -23), new Vector2(12, -24), new Vector2(12, -24), new Vector2(12, -23));
+                xBirdie.AttachNeckOffsets(1, new Vector2(-12, -23), new Vector2(-12, -24), new Vector2(-12, -24), new Vector2(-12, -23));
+                xEnemy.xBaseStats.SetDefaulKnockbackResistance(10);
+            }
+            else if (xEnemy.xBehaviour is EchoOfMadnessAI)
+            {
+                // The echo's sword, which EchoOfMadnessAI.UpdateSword registers and moves with the
+                // body: the body's animation ids (0 to 11), its flourish when idle (50 right, 51
+                // left) and its spawn (100 right, 101 left, whose frames 13 and 14 light the
+                // flames). Like the bosses, ordinary blows do not throw it out of a swing.
+                AnimatedRenderComponent xSword = new AnimatedRenderComponent(xEnemy) { xTransform = xEnemy.xTransform };
+                Texture2D txSword = Content.Load<Texture2D>("Sprites/Monster/Tai Ming/Echo Spirit/Sword");
+                foreach (ushort iID in new ushort[] { 0, 1, 2, 3, 4, 5, 6, 7, 10, 11, 50, 51, 100, 101 })
+                {
+                    int iFrames = iID >= 100 ? 19 : (iID >= 6 && iID < 50 ? 8 : 4);
+                    xSword.dixAnimations[iID] = new Animation(iID, iID % 2 == 0 ? AnimationDirection.Right : AnimationDirection.Left, txSword, new Vector2(iCell / 2, iCell - 4), 4, iFrames, iCell, iCell, 0, 0, iFrames, iID >= 100 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                }
+                xSword.iActiveAnimation = 0;
+                (xEnemy.xBehaviour as EchoOfMadnessAI).xSwordARC = xSword;
+                xEnemy.xBaseStats.SetDefaulKnockbackResistance(10);
+            }
             AddAnimations(xEnemy, txSprite, iCell);
             return xEnemy;
         }

@@ -1145,7 +1145,8 @@ namespace SoG
             this.enLayer = enOverrideLayer;
             this.enRegion = enRegion;
             xTransform = new TransformComponent(v2Position);
-            AnimatedRenderComponent xRC = new AnimatedRenderComponent(this);
+            // The echo's remains distort more and more as EchoOfMadnessAI plays its death.
+            AnimatedRenderComponent xRC = enEffect == SortedAnimatedEffects._EnemyEffects_EchoDeathAnimation ? new PeriodicalDistortRC(this) : new AnimatedRenderComponent(this);
             xRC.xTransform = xTransform;
             xRenderComponent = xRC;
             if (enEffect == SortedAnimatedEffects.Chameleon)

@@ -228,6 +228,14 @@ namespace SoG
             }
             else if (xSpell is _Spells_SmashTravelInstance)
                 (xSpell as _Spells_SmashTravelInstance).colMoveCollider = new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell);
+            else if (xSpell is _EnemySpells_ArbitraryCircularExplosion)
+            {
+                // A blast hits the players and breakables unless told otherwise: its casters (an
+                // echo's slash, a bomb) set only its size and stats, and
+                // _Spells_CreateArbitraryCircularExplosion takes the breakables off when asked.
+                (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+                (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
+            }
             return xSpell;
         }
 
