@@ -336,12 +336,12 @@ namespace SoG
 
         public static int AddIntFlag(int iMask, int iBit)
         {
-            return iMask | (1 << iBit);
+            return iMask | CreateIntMask(iBit);
         }
 
         public static int RemoveIntFlag(int iMask, int iBit)
         {
-            return iMask & ~(1 << iBit);
+            return iMask & ~CreateIntMask(iBit);
         }
 
         public static bool BitLayerOverlap(int iMaskA, int iMaskB)
