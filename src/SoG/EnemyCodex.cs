@@ -522,11 +522,24 @@ namespace SoG
 
             #region Colliders
             float fRadius = xDesc.v2ApproximateSize.X / 2f;
-            xEnemy.xCollisionComponent.xMovementCollider = new SphereCollider(fRadius * 0.6f, Vector2.Zero, xEnemy.xTransform, 10f, xEnemy);
+            if (enType == EnemyTypes.GhostShip_Fridge)
+            {
+                // LivingFridgeAI widens its box as it falls over.
+                xEnemy.xCollisionComponent.xMovementCollider = new BoxCollider((int)(fRadius * 1.2f), (int)(fRadius * 0.6f), 0f, Vector2.Zero, xEnemy.xTransform, 10f, xEnemy);
+            }
+            else
+            {
+                xEnemy.xCollisionComponent.xMovementCollider = new SphereCollider(fRadius * 0.6f, Vector2.Zero, xEnemy.xTransform, 10f, xEnemy);
+            }
             xEnemy.xCollisionComponent.AddHitboxCollider(new SphereCollider(fRadius, xDesc.v2ApproximateOffsetToMid, xEnemy.xTransform, 10f, xEnemy), Collider.ColliderLayers.Enemies);
             #endregion
 
-            if (xEnemy is Boss)
+            if (enType == EnemyTypes.TimeTemple_Zhamla)
+            {
+                // ZhamlaTaiMingAI fills the spell gauge of its own bar.
+                (xEnemy as Boss).xHPRenderComponent = new ZhamlaTaiMingHPRenderComponent(xEnemy, Content, 211);
+            }
+            else if (xEnemy is Boss)
             {
                 (xEnemy as Boss).xHPRenderComponent = new MiniBossHPRenderComponent(xEnemy, Content, 211);
             }
@@ -547,6 +560,38 @@ namespace SoG
 
             xEnemy.xBehaviour = denxEntries[enType].delBehaviour(xEnemy);
             AddAnimations(xEnemy, txSprite, iCell);
+            if (xEnemy.xBehaviour is SkeletonAI || xEnemy.xBehaviour is CaptainBonesAI)
+            {
+                // The sword (seen in twilight) and its handle (seen outside it), which the
+                // behaviour switches with the body's animations and fades by mode: each has the
+                // body's animation ids and facings.
+                AnimatedRenderComponent[] axSword = new AnimatedRenderComponent[2];
+                for (int i = 0; i < 2; i++)
+                {
+                    Texture2D txPart = Content.Load<Texture2D>("Sprites/Monster/" + enType.ToString() + (i == 0 ? "Sword" : "SwordHandle"));
+                    axSword[i] = new AnimatedRenderComponent(xEnemy) { xTransform = xEnemy.xTransform };
+                    foreach (Animation xBody in xEnemy.xRenderComponent.dixAnimations.Values)
+                    {
+                        axSword[i].dixAnimations[xBody.iID] = new Animation(xBody.iID, xBody.byAnimationDirection, txPart, new Vector2(iCell / 2, iCell - 4), 6, 3, iCell, iCell, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                    }
+                    Program.game.xRenderMaster.RegisterSortedRenderComponent(axSword[i]);
+                }
+                if (xEnemy.xBehaviour is SkeletonAI)
+                {
+                    (xEnemy.xBehaviour as SkeletonAI).xWeapon = axSword[0];
+                    (xEnemy.xBehaviour as SkeletonAI).xWeaponHandle = axSword[1];
+                }
+                else
+                {
+                    (xEnemy.xBehaviour as CaptainBonesAI).xWeapon = axSword[0];
+                    (xEnemy.xBehaviour as CaptainBonesAI).xWeaponHandle = axSword[1];
+                }
+            }
+            else if (xEnemy.xBehaviour is BrawlerBotAI)
+            {
+                // The shadow that BrawlerBotAI shows and moves at its landing spot while it jumps.
+                (xEnemy.xBehaviour as BrawlerBotAI).xShadowRC = new StaticRenderComponent(Content.Load<Texture2D>("Sprites/Monster/" + enType.ToString() + "Shadow"), new TransformComponent(xEnemy.xTransform.v2Pos));
+            }
             return xEnemy;
         }
 
