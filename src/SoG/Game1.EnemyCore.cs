@@ -207,6 +207,13 @@ namespace SoG
             }
             xEnemy.bDefeated = true;
             n?.Invoke(xEnemy);
+            // Host and client alike count the kill in the local player's journal, which lists the
+            // enemy from then on (and the card chance of _Enemy_DropLoot grows with the count).
+            if (xLocalPlayer != null)
+            {
+                xLocalPlayer.xJournalInfo.AddKillCount(xEnemy.enType);
+                xLocalPlayer.xJournalInfo.henKnownEnemies.Add(xEnemy.enType);
+            }
             if (xKillingAP != null && xKillingAP.xOwner != null && xKillingAP.xOwner.GetTrueOwner() is PlayerEntity)
             {
                 xEnemy.xKilledByPlayer = xKillingAP.xOwner.GetTrueOwner() as PlayerEntity;

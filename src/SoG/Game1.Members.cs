@@ -759,6 +759,9 @@ namespace SoG
             xView.xViewStats.bIsDead = false;
             xView.xEntity.xBaseStats.Revive(fHPPercentage);
             xView.xEntity.iDeathLoop = 0;
+            // Undoes what death did to the colliders, so the player blocks and is hit again.
+            xView.xEntity.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.NonGhost);
+            xView.xEntity.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
             _Player_RefreshView(xView);
             xView.xEntity.xRenderComponent.SwitchAnimation((ushort)xView.xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
         }
