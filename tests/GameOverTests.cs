@@ -22,7 +22,7 @@ namespace Game.Tests
             Assert.True(host.FramesUntil(g => g.xStateMaster.xGameOverControl.iGameOverCounter >= 180, 200));
         }
 
-        /// <summary> Story game; on the game-over screen Z (Action) takes Continue, then Down and Z take Quit to the start screen. </summary>
+        /// <summary> Story game; on the game-over screen Z (Action) takes Continue, and an enemy's hit takes HP again; then Down and Z take Quit to the start screen. </summary>
         [Fact]
         public void OnTheGameOverScreenThePlayerContinuesAliveThenQuitsToTheStartScreen()
         {
@@ -34,7 +34,16 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.bLevelLoaded && !g.xLevelMaster.xZoningHelper.IsZoning, 600));
                 Assert.False(host.Run(g => g.xLocalPlayer.xViewStats.bIsDead));
-                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP) > 0);
+                int iHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP);
+                Assert.True(iHP > 0);
+                // Back from death, the player is hit again.
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos));
+                for (int i = 0; i < 5 && host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP) == iHP; i++)
+                {
+                    host.EnemyStrikes(xSlime);
+                    host.Frames(30);
+                }
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP) < iHP);
 
                 host.Frames(30);
                 Die();
