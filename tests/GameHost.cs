@@ -189,11 +189,15 @@ namespace Game.Tests
                 && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000) && Fatal(Game) == null;
         }
 
-        /// <summary> In Arcadia, walks down from the arrival point into its gate; true once the run's first room (floor 1) is loaded. </summary>
+        /// <summary>
+        /// In Arcadia, walks right of the arrival point (past the Well's build sign, which stands on the road below it once the
+        /// town's intro is over) and down into its gate; true once the run's first room (floor 1) is loaded.
+        /// </summary>
         public bool WalkIntoArcadiasGate()
         {
             Frames(30);
-            return HoldUntil(Microsoft.Xna.Framework.Input.Keys.Down, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600)
+            return HoldUntil(Microsoft.Xna.Framework.Input.Keys.Right, g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X >= 980, 60)
+                && HoldUntil(Microsoft.Xna.Framework.Input.Keys.Down, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600)
                 && FramesUntil(g => Fatal(g) != null || g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset, 100000)
                 && Fatal(Game) == null;
         }

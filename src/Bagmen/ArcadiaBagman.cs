@@ -845,6 +845,7 @@ namespace Bagmen
         {
             // The seed is recorded and the save is written before the run begins.
             Program.game.xGlobalData.xLocalRoguelikeData.AddLatestSeed(CAS.RogueLikeSession.iRunSeed);
+            Program.game.xGlobalData.xLocalRoguelikeData.xStats.iRoundsPlayed++;
             Program.game._Saving_SaveRogueToFile();
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
@@ -1541,6 +1542,8 @@ namespace Bagmen
                     }
                     if (bReturnFromReplay)
                     {
+                        // The next run starts from a new session, not from the replay's.
+                        CAS.RogueLikeSession.NewSession();
                         foreach (PlayerView itPlayer in Program.game.dixPlayers.Values)
                         {
                             itPlayer.xEntity.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);

@@ -66,4 +66,24 @@ namespace CutsceneEvents
             }
         }
     }
+
+    /// <summary>
+    /// Sets an arcade flag in the world data and in the local data, as Arcadia's loading does for
+    /// the Trunk's flags.
+    /// </summary>
+    public class SetArcadeFlagEvent : CutsceneEvent
+    {
+        FlagCodex.FlagID enFlagID;
+
+        public SetArcadeFlagEvent(FlagCodex.FlagID enFlagID)
+        {
+            this.enFlagID = enFlagID;
+        }
+
+        public override void OnEnter()
+        {
+            Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add(enFlagID);
+            Program.game.xGlobalData.xLocalRoguelikeData.henActiveFlags.Add(enFlagID);
+        }
+    }
 }

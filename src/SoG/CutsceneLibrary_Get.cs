@@ -7,7 +7,8 @@ namespace SoG
         /// <summary>
         /// Hands the ID to the region builder that holds its scene: Desert scenes to the Desert
         /// builder, end-game scenes to the end-game builder. An ID no builder holds (its script is
-        /// not in the code) gets a scene with no events that ends at once.
+        /// not in the code) gets a scene with no events that ends at once (Arcadia's two intro scenes
+        /// only set their flag).
         /// </summary>
         public static Cutscene GetCutscene(CutsceneID enID)
         {
@@ -34,6 +35,12 @@ namespace SoG
             Cutscene csEmpty = new Cutscene();
             csEmpty.iEndFrame = 1;
             csEmpty.bRemoveAllMonsters = false;
+            // Arcadia's intro: the first arrival's scene and the first return from a run's scene
+            // each set the flag of their step (read by Arcadia's loading).
+            if (enID == CutsceneID._RogueLike_NewFirstArcadiaCutscene)
+                csEmpty.AddReleaseEvent(new CutsceneEvents.SetArcadeFlagEvent(FlagCodex.FlagID._RogueLike_EnteredArcadiaFirstTime));
+            else if (enID == CutsceneID._RogueLike_FirstReturnToArcadia)
+                csEmpty.AddReleaseEvent(new CutsceneEvents.SetArcadeFlagEvent(FlagCodex.FlagID._RogueLike_RoguelikePlayerIntroPending));
             return csEmpty;
         }
 

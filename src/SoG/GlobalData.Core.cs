@@ -695,7 +695,7 @@ namespace SoG
 
             public int iEssence;
             public int iSavedGold;
-            public int iPerkSlots;
+            public int iPerkSlots = 1;
             public int iHighestFloor;
             public ulong iAccumulatedScore;
             public int iRoguelike_NextEssence;
@@ -705,7 +705,7 @@ namespace SoG
             public int iFloorOnLatestDeath;
             public int iTimesReachedChestIsland;
             public float fScoreMultiplier = 1f;
-            public byte byPetSizeLevel;
+            public byte byPetSizeLevel = 1;
             public byte byReplayPrivacySetting;
             public byte byCatalystsEquipped;
             public bool bShowOtherPeoplesFishes;
