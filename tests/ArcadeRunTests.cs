@@ -98,6 +98,7 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
                     && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia, 3000));
                 host.Frames(5);
+                host.CloseNewNPCNotices();
                 Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
                 Assert.Equal(1, host.Run(g => (int)g.xLocalPlayer.xViewStats.iLevel));
                 Assert.Equal(iSavedGold + iGold, host.Run(g => g.xGlobalData.xLocalRoguelikeData.iSavedGold));

@@ -33,6 +33,7 @@ namespace Game.Tests
             Assert.True(host.FramesUntil(g => g.xStateMaster.xGameOverControl.iGameOverCounter >= 1000, 3000));
             host.Press(Keys.Z);
             Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+            host.CloseNewNPCNotices();
         }
 
         /// <summary> After a death in a run, walking down into Arcadia's gate starts the next run on floor 1 with the chosen perks. </summary>

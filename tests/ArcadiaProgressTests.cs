@@ -64,16 +64,6 @@ namespace Game.Tests
 
         private bool ShopOn(ShopMenu.ShopType enMenu) => host.FramesUntil(g => g.xShopMenu.enCurrentMenu == enMenu && g.xShopMenu.iOpenCloseCounter == 0, 120);
 
-        /// <summary> Set-up (the kill); then the game-over screen's Z, once it takes keys, back to Arcadia, where nothing holds the player. </summary>
-        private void DieAndGoBack()
-        {
-            host.Run(g => { g._Player_KillPlayer(g.xLocalPlayer); return 0; });
-            Assert.True(host.FramesUntil(g => g.xStateMaster.xGameOverControl.iGameOverCounter >= 1000, 3000));
-            host.Press(Keys.Z);
-            Assert.True(ArrivedInArcadia());
-            Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && NPC.GlobalNPCInteractionCooldown == 0, 3000));
-        }
-
         /// <summary>
         /// A new save: the first arrival has the Trunk's first visit, the first run's return ends the intro, so that after Save
         /// and Quit the save loads into the built town (its build signs, no Trunk, the score kept). A replay watched in the cinema

@@ -273,6 +273,7 @@ namespace Game.Tests
                 Assert.True(System.IO.File.Exists(sPath));
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                host.CloseNewNPCNotices();
                 Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && NPC.GlobalNPCInteractionCooldown == 0, 3000));
 
                 host.Run(g => CAS.WorldRogueLikeData.enCurseTreatSlot01 = RogueLikeMode.TreatsCurses.Curse_IceyFloors);

@@ -202,6 +202,19 @@ namespace Game.Tests
                 && Fatal(Game) == null;
         }
 
+        /// <summary>
+        /// Closes by Z the notices of new NPCs that hold the input on an arrival in Arcadia (once the town's intro is over, the
+        /// third return from a run brings one).
+        /// </summary>
+        public void CloseNewNPCNotices()
+        {
+            for (int i = 0; i < 5 && FramesUntil(g => g.xStolenInput is Watchers.NewNPCInArcadiaPopupWatcher xNotice && xNotice.iAppearCounter < 0, 60); i++)
+            {
+                Press(Microsoft.Xna.Framework.Input.Keys.Z);
+                Frames(15);
+            }
+        }
+
         /// <summary> Hosts a story game with a new character (slot 0, no password); true once this game is the server, in its lobby. </summary>
         public bool HostStoryGame(string sCharacter)
         {
