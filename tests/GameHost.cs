@@ -189,13 +189,30 @@ namespace Game.Tests
                 && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000) && Fatal(Game) == null;
         }
 
-        /// <summary> In Arcadia, walks down from the arrival point into its gate; true once the run's first room (floor 1) is loaded. </summary>
+        /// <summary>
+        /// In Arcadia, walks right of the arrival point (past the Well's build sign, which stands on the road below it once the
+        /// town's intro is over) and down into its gate; true once the run's first room (floor 1) is loaded.
+        /// </summary>
         public bool WalkIntoArcadiasGate()
         {
             Frames(30);
-            return HoldUntil(Microsoft.Xna.Framework.Input.Keys.Down, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600)
+            return HoldUntil(Microsoft.Xna.Framework.Input.Keys.Right, g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X >= 980, 60)
+                && HoldUntil(Microsoft.Xna.Framework.Input.Keys.Down, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 600)
                 && FramesUntil(g => Fatal(g) != null || g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset, 100000)
                 && Fatal(Game) == null;
+        }
+
+        /// <summary>
+        /// Closes by Z the notices of new NPCs that hold the input on an arrival in Arcadia (once the town's intro is over, the
+        /// third return from a run brings one).
+        /// </summary>
+        public void CloseNewNPCNotices()
+        {
+            for (int i = 0; i < 5 && FramesUntil(g => g.xStolenInput is Watchers.NewNPCInArcadiaPopupWatcher xNotice && xNotice.iAppearCounter < 0, 60); i++)
+            {
+                Press(Microsoft.Xna.Framework.Input.Keys.Z);
+                Frames(15);
+            }
         }
 
         /// <summary> Hosts a story game with a new character (slot 0, no password); true once this game is the server, in its lobby. </summary>
