@@ -102,5 +102,66 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// Challenges 4, 5 and 6, picked by keys in the challenge menu (opened as set-up), are won: each wave's enemies that the
+        /// gauntlet tracks are struck down as set-up (a blow of the player's too large to live), until the gauntlet's last
+        /// stage is cleared; its results show, are left by z, the record is kept in the journal and the player
+        /// is back in the arena's reception, with no exception on the way.
+        /// </summary>
+        private static string Stage(Game1 g)
+        {
+            Bagmen.Bagman xBagman = System.Linq.Enumerable.First(g.xEntityMaster.dbyxBagmen.Values, b => b is Bagmen.ArenaChallengeBagman);
+            System.Collections.Generic.List<Enemy> lxEnemies = (System.Collections.Generic.List<Enemy>)xBagman.GetType().GetField("lxEnemies").GetValue(xBagman);
+            return "stage " + xBagman.GetType().GetField("iEncounterStage").GetValue(xBagman) + " counter " + xBagman.GetType().GetField("iCounter").GetValue(xBagman)
+                + " enemies " + string.Join(",", System.Linq.Enumerable.Select(lxEnemies, e => e.enType + ":" + e.xBaseStats.iHP + ":" + e.bDefeated + ":" + e.xTransform.v2Pos));
+        }
+
+        [Fact]
+        public void ChallengesFourToSixCanBeWon()
+        {
+            for (int iChallenge = 1; iChallenge <= 3; iChallenge++)
+            {
+                try
+                {
+                    Assert.True(host.StartStoryGame());
+                    host.Run(g =>
+                    {
+                        g.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID.Recruited_Catherine);
+                        g.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID.TheLostVillage_DefeatImposterElder);
+                        g.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID.Farm_JumboShroom_Defeated);
+                        g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 1000000;
+                        g._State_EnterNewGenericMenu(new ChallengeMenu());
+                        return 0;
+                    });
+                    host.Frames(30);
+                    host.Press(Keys.Z);
+                    for (int i = 0; i < iChallenge; i++)
+                        host.Press(Keys.Down);
+                    host.Frames(10);
+                    host.Press(Keys.Z);
+                    Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                    Assert.True(host.FramesUntil(g =>
+                    {
+                        if (GameHost.Fatal(g) != null || g.xStolenInput is Bagmen.ChallengeResults && ((Bagmen.ChallengeResults)g.xStolenInput).iStage == 4)
+                            return true;
+                        Bagmen.Bagman xBagman = System.Linq.Enumerable.First(g.xEntityMaster.dbyxBagmen.Values, b => b is Bagmen.ArenaChallengeBagman);
+                        System.Collections.Generic.List<Enemy> lxEnemies = (System.Collections.Generic.List<Enemy>)xBagman.GetType().GetField("lxEnemies").GetValue(xBagman);
+                        foreach (Enemy xEnemy in lxEnemies.ToArray())
+                            if (!xEnemy.bDefeated && xEnemy.xBaseStats.iHP > 0 && g.xStateMaster.iInGameFrameUpdates % 30 == 0)
+                                g._Enemy_TakeDamage(xEnemy, 99999, 0, new AttackPhase(g.xLocalPlayer.xEntity));
+                        return false;
+                    }, 30000), host.Run(g => Stage(g)));
+                    Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                    host.Press(Keys.Z);
+                    Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 600));
+                    Assert.True(host.Run(g => g.xLocalPlayer.xJournalInfo.denxChallengeRecords.ContainsKey((ChallengeDataHolder.ChallangeType)(3 + iChallenge))));
+                }
+                finally
+                {
+                    host.QuitToMainMenu();
+                }
+            }
+        }
     }
 }

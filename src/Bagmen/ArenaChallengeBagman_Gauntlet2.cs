@@ -571,6 +571,7 @@ namespace Bagmen
                 {
                     // Handles trigger event 21003 once, then opens only the top door as the exit.
                     master._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)21003);
+                    master.xCutsceneMaster.LoadCutscene(SoG.CutsceneLibrary.CutsceneID._SideQuest_Trials_ChallengeX_ArbitraryArenaCompleted);
                     OpenTopDoor();
                 }
             }

@@ -215,6 +215,7 @@ namespace Bagmen
                 if (iCounter == 60)
                 {
                     master._Trigger_HandleTriggerEvent(FlagCodex.FlagID.Trigger_EvergrindEncounter_Gauntlet_Waitroom);
+                    Program.game.xCutsceneMaster.LoadCutscene(SoG.CutsceneLibrary.CutsceneID._SideQuest_Trials_ChallengeX_ArbitraryArenaCompleted);
                     OpenTopDoor();
                 }
             }

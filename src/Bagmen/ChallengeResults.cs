@@ -98,6 +98,9 @@ namespace Bagmen
                         Program.game.xStolenInput = null;
                     bActivated = false;
                     Program.game.xRenderMaster.UnregisterRenderComponenent(xRenderComponent);
+                    // Ends the scene of the won challenge, which then takes the players out of the arena.
+                    Program.game.xCutsceneMaster.xActiveCutscene.bUnskippable = false;
+                    Program.game.xCutsceneMaster.SkipCutscene();
                 }
             }
         }

@@ -31,6 +31,21 @@ namespace SoG
                 csTransfer.AddEvent(new CutsceneEvents.WaitIndefinitelyEvent());
                 return csTransfer;
             }
+            // A won story arena challenge: its results (ChallengeResults) hold the scene until the
+            // player leaves them, and the scene's end takes the players back to the reception, where
+            // the challenge was picked.
+            if (enID == CutsceneID._SideQuest_Trials_ChallengeX_ArbitraryArenaCompleted)
+            {
+                Cutscene csResults = new Cutscene();
+                csResults.bRemoveAllMonsters = false;
+                csResults.bUnskippable = true;
+                csResults.enZoneToAtEnd = Level.ZoneEnum.EvergrindArenaReception;
+                csResults.iZoneSpawnPoint = 2;
+                csResults.AddEvent(new CutsceneEvents.CreateBagmanEvent(new Bagmen.ChallengeResults(Program.game.xChallengeData), 1));
+                csResults.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 0));
+                csResults.AddEvent(new CutsceneEvents.WaitIndefinitelyEvent());
+                return csResults;
+            }
             Cutscene csEmpty = new Cutscene();
             csEmpty.iEndFrame = 1;
             csEmpty.bRemoveAllMonsters = false;
