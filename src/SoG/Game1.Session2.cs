@@ -25,7 +25,8 @@ namespace SoG
 
         /// <summary>
         /// A new name or level plate for the in-game menu's character page; the old one is freed and
-        /// taken out of the adapter-reset rebuild, and the new one put in.
+        /// taken out of the adapter-reset rebuild and the pre-render queue (it may not have drawn yet, as
+        /// with two level-ups in one frame), and the new one put in.
         /// </summary>
         public StaticTextAsTexture _InGameMenu_RemakeTextPlate(StaticTextAsTexture xOld, string sText)
         {
@@ -33,6 +34,7 @@ namespace SoG
             {
                 xOld.FreeResources();
                 xRenderMaster.lxRemakeOnAdapterReset.Remove(xOld);
+                xRenderMaster.lxPreRenderQueue.Remove(xOld);
             }
             StaticTextAsTexture xNew = new StaticTextAsTexture(FontManager.FontType.Bold8Spacing1,
                 Content.Load<Texture2D>("Fonts/gradients/darkerbrownie_bold8"), sText,
