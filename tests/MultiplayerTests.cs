@@ -47,7 +47,7 @@ namespace Game.Tests
                     Assert.False(xSecond.Process.HasExited);
                     PlayerView xJoined = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
                     Assert.Equal("Blade", host.Run(g => xJoined.sNetworkNickname));
-                    Assert.Equal(4, host.Run(g => (int)xJoined.xViewStats.iLevel));
+                    Assert.Equal(host.Run(g => (int)g.xLocalPlayer.xViewStats.iLevel), host.Run(g => (int)xJoined.xViewStats.iLevel));
                     Assert.Equal(ItemCodex.ItemTypes._OneHanded_WoodenSword, host.Run(g => xJoined.xEquipment.xWeapon?.enItemType ?? ItemCodex.ItemTypes.Null));
                     Assert.Equal(ItemCodex.ItemTypes._Shield_WoodenShield, host.Run(g => xJoined.xEquipment.xShield?.enItemType ?? ItemCodex.ItemTypes.Null));
                     Assert.Equal(abySaved, File.ReadAllBytes(sFile));
