@@ -113,6 +113,9 @@ namespace Game.Tests
                 g.xGameSessionData.iSaveSlot = iSlot;
                 if (sNewCharacter != null)
                 {
+                    // The menu creates a character only in an empty slot: an earlier test's files go first, as its delete does.
+                    g._Saving_DeleteCharacterFile(iSlot);
+                    g._Saving_DeleteWorldFile(iSlot);
                     xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[iSlot];
                     g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = sNewCharacter };
                     g._Menu_CreateCurrentCharacter(sNewCharacter);
