@@ -72,6 +72,7 @@ namespace SoG
             foreach (PlayerView p in dixPlayers.Values)
             {
                 p.xEntity.Update();
+                _Player_UpdateResurrectAid(p);
 
                 // A phasing player still gets its entity Update, but its render component and
                 // attack phase are frozen.
