@@ -51,6 +51,10 @@ namespace Bagmen
                 else
                     Program.game.xLocalPlayer.xJournalInfo.denxChallengeRecords[xDataHolder.enChallengeType] = 
                         ChallengeDataHolder.MergeRecords(Program.game.xLocalPlayer.xJournalInfo.denxChallengeRecords[xDataHolder.enChallengeType], xDataHolder.xChallangeRecord);
+                // The arena score follows the records as on load (400 for S, 300 for A, 200 for B, 100
+                // for C): a new or better grade adds its points less those of the grade it betters.
+                if (xDataHolder.bBrokeTotalRecord)
+                    Program.game.xLocalPlayer.xJournalInfo.iArenaScore += 100 * ((int)xDataHolder.enTotalGrade + 1) - (xDataHolder.enPreviousBest == ChallengeDataHolder.Grade.None ? 0 : 100 * ((int)xDataHolder.enPreviousBest + 1));
 
                 Program.game.xSoundSystem.PlayInterfaceCue("Thump");
 
