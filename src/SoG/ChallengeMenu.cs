@@ -711,6 +711,8 @@ namespace SoG
             master.xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
             // The challenge's bagman counts its time and hits here.
             master.xChallengeData = new ChallengeDataHolder(enType);
+            // A lost challenge leads back to the reception, as a lost boss refight does (leaving the arena cancels it).
+            master.xStateMaster.xGameOverControl.SetGameOverZoning(Level.ZoneEnum.EvergrindArenaReception, 2, 0);
 
             // Challenge01_SuperTrials
             if (enType == ChallengeDataHolder.ChallangeType.Challenge01_SuperTrials)

@@ -239,6 +239,10 @@ namespace SoG
 			{
 				this.xRenderMaster.bDalbedexBattleRender = false;
 			}
+			else if( this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01 )
+			{
+				this.xStateMaster.xGameOverControl.CancelGameOverZoning();
+			}
 			else if( this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.ArenaBossRefightBaseLevel )
 			{
 				this.xStateMaster.xGameOverControl.CancelGameOverZoning();
