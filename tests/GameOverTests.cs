@@ -56,5 +56,24 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary> A game over that shows a tip to read (a Wisp's spark sets one) takes Z once the tip has shown. </summary>
+        [Fact]
+        public void AGameOverWithATipToReadTakesContinueOnceItHasShown()
+        {
+            try
+            {
+                Assert.True(host.StartStoryGame());
+                host.Run(() => host.Game.xStateMaster.xGameOverControl.SetPreferredTips("GameOverHintBWisp01"));
+                Die();
+                host.Frames(120);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.Playing && g.xLevelMaster.bLevelLoaded, 600));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -143,6 +143,8 @@ namespace SoG
                 _Dialogue_Render();
             }
             spriteBatch.End();
+            if (xStateMaster.enGameState == StateMaster.GameStates.InGame && xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen)
+                _State_RenderGameover();
             for (int i = 0; i < xRenderMaster.lxPostPlayfieldRenderQueue.Count; i++)
                 xRenderMaster.lxPostPlayfieldRenderQueue[i].PreRender(spriteBatch, GraphicsDevice);
 
