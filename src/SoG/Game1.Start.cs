@@ -141,6 +141,7 @@ namespace SoG
                     _InGameMenu_RenderTopStuff();
                 _ShopMenu_Render();
                 _Dialogue_Render();
+                _RenderMaster_RenderFade();
             }
             spriteBatch.End();
             if (xStateMaster.enGameState == StateMaster.GameStates.InGame && xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen)
