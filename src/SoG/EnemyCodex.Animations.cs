@@ -281,6 +281,32 @@ namespace SoG
                 .Once(6, RightLeft, 8, Callback(3, 1), Callback(AtEnd, 0), ThenFacing(0, RightLeft))
                 .Once(10, RightLeft, 8, Callback(3, 1), Callback(AtEnd, 0), ThenFacing(0, RightLeft))
                 .Once(1000, RightLeft, 8, Callback(AtEnd, 200)).Speed(1f) },
+            // The robot stands and walks (0 to 3), strikes (4 to 7, 12 frames as its category has
+            // them, stepping 16 in, a pick, so its reach meets a target 35 away), is hit (8 to 11, picked ids), reels from a shield (12 to 15), winds up a dash
+            // (16 to 19) and dashes (20 to 23: callback 2 its sound), brakes sliding (24 to 27:
+            // callback 3 at the start slows it over 24 ticks, 0 at the end stops the sound and lets
+            // it decide), crouches to jump down (28 to 31), stands up after landing (36 to 39) and
+            // flies off dying (10002 left, 10003 right: slower on frames 7 to 10, still after 11).
+            // 1.2 is the walk speed SetFastMode gives at difficulty 0; lengths are picks.
+            { typeof(BrawlerBotAI), s => s.Loop(0, Four, 8).Once(4, Four, 12, Push(4, 16), ThenFacing(0)).Hit(8, 4, ThenFacing(0)).Once(12, Four, 6, ThenFacing(0))
+                .Once(16, Four, 6, ThenFacing(20)).Loop(20, Four, 4, Callback(AtStart, 2))
+                .Add(24, Four, 6, Animation.LoopSettings.Clamp, true, Callback(AtStart, 3), Callback(AtEnd, 0), ThenFacing(0))
+                .Once(28, Four, 6).Once(36, Four, 6, ThenFacing(0)).Death(10002, LeftRight, 16).Attacks("BrawlerBot").Speed(1.2f) },
+            // The guardian crystal idles green (0), blue (100) or purple (200); green, it starts a
+            // beam (1: callback 0 at the end fires it) and beams or is beamed at (2); blue, it
+            // readies its shield (101: callback 1 throws it) and shields (102); purple, it lays its
+            // slowing field (201) and ends it (203). Hits take it to 4 to 7 (picked ids), which
+            // end in callback 2, back to the idle of its colour; it dies in 10002. 1 is the speed
+            // SetFastMode gives out of a beam; lengths are picks.
+            { typeof(CrystalAI), s => s.Loop(0, One, 4).Once(1, One, 8, Callback(AtEnd, 0), Then(2)).Loop(2, One, 4)
+                .Loop(100, One, 4).Once(101, One, 8, Callback(AtEnd, 1)).Loop(102, One, 4).Loop(200, One, 4).Once(201, One, 8)
+                .Once(203, One, 8, Callback(AtEnd, 2)).Hit(4, 4, Callback(AtEnd, 2)).Death(10002, One, 8).Speed(1f) },
+            // The yeti stands (0 to 3), walks (4 to 7), swipes (8 to 11, 16 frames as its category
+            // has them), draws breath (12 to 15, the 30 ticks its code holds it), blows (20 to 23:
+            // callback 0 as the breath lands, 1 drops an elite's crate), gets its breath back (24
+            // to 27) and dies (28 to 31). Its code moves it; lengths but the swipe's are picks.
+            { typeof(YetiAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 16, ThenFacing(0)).Once(12, Four, 8)
+                .Once(20, Four, 15, Callback(5, 0), Callback(AtEnd, 1)).Once(24, Four, 8, ThenFacing(0)).Death(28, Four, 16).Attacks("Yeti") },
             { typeof(AutumnKnightAI), SeasonKnightAnimations },
             { typeof(SummerKnightAI), SeasonKnightAnimations },
             { typeof(WinterKnightAI), SeasonKnightAnimations },

@@ -1,0 +1,56 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary> Enemies of story arena challenge 4 that stood still without their animation sets. </summary>
+    [Collection("game")]
+    public class EnemyAnimationSetTests
+    {
+        private readonly GameHost host;
+
+        public EnemyAnimationSetTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary>
+        /// A BrawlerBot placed near the player in the first story zone comes at it and its strike takes HP; its health set to 1,
+        /// a sword swing kills it and it is removed once its death has played.
+        /// </summary>
+        [Fact]
+        public void ABrawlerBotInAStoryZoneHurtsThePlayerAndIsKilled()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false);
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    return 0;
+                });
+                Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BrawlerBot, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-60, 0)));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000, 400));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                host.Press(Keys.Left);
+                host.Run(g =>
+                {
+                    xEnemy.xBaseStats.iHP = 1;
+                    xEnemy.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-18, 0);
+                    return 0;
+                });
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => xEnemy.bDefeated, 30));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xEntityMaster.lxActiveEnemies.Contains(xEnemy), 300));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+    }
+}
