@@ -17,7 +17,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A BrawlerBot placed near the player in the first story zone comes at it and its strike takes HP; its health set to 1,
+        /// A BrawlerBot placed near the player (set on a flat stretch of the first story zone, where each side it may come from
+        /// is open) comes at it and its strike takes HP; its health set to 1,
         /// a sword swing kills it and it is removed once its death has played.
         /// </summary>
         [Fact]
@@ -30,16 +31,17 @@ namespace Game.Tests
                 {
                     g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false);
                     g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    g.xLocalPlayer.xEntity.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2ServerPos = new Vector2(15327, 254);
                     return 0;
                 });
-                Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BrawlerBot, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-60, 0)));
+                Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BrawlerBot, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000, 400));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
-                host.Press(Keys.Left);
+                host.Press(Keys.Right);
                 host.Run(g =>
                 {
                     xEnemy.xBaseStats.iHP = 1;
-                    xEnemy.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-18, 0);
+                    xEnemy.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(18, 0);
                     return 0;
                 });
                 host.Press(Keys.Z);

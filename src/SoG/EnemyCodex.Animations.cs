@@ -307,6 +307,17 @@ namespace SoG
             // to 27) and dies (28 to 31). Its code moves it; lengths but the swipe's are picks.
             { typeof(YetiAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 16, ThenFacing(0)).Once(12, Four, 8)
                 .Once(20, Four, 15, Callback(5, 0), Callback(AtEnd, 1)).Once(24, Four, 8, ThenFacing(0)).Death(28, Four, 16).Attacks("Yeti") },
+            // The statue sleeps still (18, a picked id, in which it starts: waking switches to 0 or
+            // 1, which a statue already in 0 would skip), wakes (0 right, 1 left, as the ids below:
+            // callback 0 at the end stands it up in 10), crouches to leap (2: callback 2 with 0 sends it), flies (4), falls (6),
+            // slams (8, 20 frames as the RegularStatue category has them: callback 2 with 2 and 20 as
+            // it lands), crumbles (16) into rubble (14, a picked id: a blow counts on rubble only
+            // below 16), breaks (100) and comes back to life (104: callback 3 with 0 and 1). Hits
+            // take it to 20 to 23 (picked ids). Its code moves it; lengths are picks.
+            { typeof(BasicStatueAI), s => s.Loop(18, One, 4).Once(0, RightLeft, 8, Callback(AtEnd, 0)).Loop(10, RightLeft, 4).Once(2, RightLeft, 6, Callback(AtEnd, 2, 0))
+                .Loop(4, RightLeft, 4).Loop(6, RightLeft, 4).Once(8, RightLeft, 20, Callback(AtStart, 2, 2), Callback(AtStart, 20), ThenFacing(10, RightLeft))
+                .Once(16, RightLeft, 8, ThenFacing(14, RightLeft)).Loop(14, RightLeft, 4).Once(100, RightLeft, 8)
+                .Once(104, RightLeft, 8, Callback(AtStart, 3, 0), Callback(AtEnd, 3, 1), ThenFacing(10, RightLeft)).Hit(20, 4, ThenFacing(10, RightLeft)).Attacks("RegularStatue").xEnemy.xRenderComponent.iActiveAnimation = 18 },
             { typeof(AutumnKnightAI), SeasonKnightAnimations },
             { typeof(SummerKnightAI), SeasonKnightAnimations },
             { typeof(WinterKnightAI), SeasonKnightAnimations },
