@@ -318,6 +318,19 @@ namespace SoG
                 .Loop(4, RightLeft, 4).Loop(6, RightLeft, 4).Once(8, RightLeft, 20, Callback(AtStart, 2, 2), Callback(AtStart, 20), ThenFacing(10, RightLeft))
                 .Once(16, RightLeft, 8, ThenFacing(14, RightLeft)).Loop(14, RightLeft, 4).Once(100, RightLeft, 8)
                 .Once(104, RightLeft, 8, Callback(AtStart, 3, 0), Callback(AtEnd, 3, 1), ThenFacing(10, RightLeft)).Hit(20, 4, ThenFacing(10, RightLeft)).Attacks("RegularStatue").xEnemy.xRenderComponent.iActiveAnimation = 18 },
+            // PhaseMan stands (0 to 3), fades out (4 to 7: callback 0 at the end takes its
+            // colliders away) into its phase (8 to 11, moving) and back in (12 to 15: callback 1
+            // gives them back), charges and fires its stun shot (18: callback 2 with 0 charges, 2
+            // with 1 fires; its end back to a stand ends the attack), reels stunned (20 to 23, held
+            // while its count runs) and gets up (28 to 31), readies its bullets (32 to 35: callback
+            // 3 at the end lets them fly), fires (36 to 39, 44 to 47) and stops (40 to 43), readies
+            // its zap (50, held while it marks the route), sets off on it (54, then the phase of
+            // 10) and dies (100 right, 101 left). Its phase speed, 3, and the lengths are picks.
+            { typeof(PhasemanAI), s => s.Loop(0, Four, 4).Once(4, Four, 6, Callback(AtEnd, 0), ThenFacing(8)).Loop(8, Four, 4)
+                .Once(12, Four, 6, Callback(AtStart, 1), ThenFacing(0)).Once(18, One, 16, Callback(4, 2, 0), Callback(10, 2, 1), Then(2))
+                .Once(20, Four, 4).Once(28, Four, 8, ThenFacing(0)).Once(32, Four, 8, Callback(AtEnd, 3)).Loop(36, Four, 4)
+                .Once(40, Four, 6, ThenFacing(0)).Once(44, Four, 6, ThenFacing(36)).Loop(50, One, 4).Once(54, One, 4, Callback(AtEnd, 0), Then(10))
+                .Death(100, RightLeft, 16).Speed(3f) },
             { typeof(AutumnKnightAI), SeasonKnightAnimations },
             { typeof(SummerKnightAI), SeasonKnightAnimations },
             { typeof(WinterKnightAI), SeasonKnightAnimations },
