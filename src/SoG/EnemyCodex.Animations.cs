@@ -331,6 +331,8 @@ namespace SoG
                 .Once(20, Four, 4).Once(28, Four, 8, ThenFacing(0)).Once(32, Four, 8, Callback(AtEnd, 3)).Loop(36, Four, 4)
                 .Once(40, Four, 6, ThenFacing(0)).Once(44, Four, 6, ThenFacing(36)).Loop(50, One, 4).Once(54, One, 4, Callback(AtEnd, 0), Then(10))
                 .Death(100, RightLeft, 16).Speed(3f) },
+            // Marino stands (0) and walks (4) toward its target at a speed it never sets: 1, a pick.
+            { typeof(MarinoOneAI), s => s.Loop(0, One, 4).Loop(4, One, 8).Speed(1f) },
             { typeof(AutumnKnightAI), SeasonKnightAnimations },
             { typeof(SummerKnightAI), SeasonKnightAnimations },
             { typeof(WinterKnightAI), SeasonKnightAnimations },
