@@ -17,9 +17,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A BrawlerBot placed near the player (set on a flat stretch of the first story zone, where each side it may come from
-        /// is open) comes at it and its strike takes HP; its health set to 1,
-        /// a sword swing kills it and it is removed once its death has played.
+        /// A BrawlerBot placed near the player in a story zone (the arena, reached as set-up: it is open on each side the robot
+        /// may come from, where the first zone's ledges can keep it from reaching) comes at it and its strike takes HP; its
+        /// health set to 1, a sword swing kills it and it is removed once its death has played.
         /// </summary>
         [Fact]
         public void ABrawlerBotInAStoryZoneHurtsThePlayerAndIsKilled()
@@ -31,9 +31,11 @@ namespace Game.Tests
                 {
                     g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false);
                     g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
-                    g.xLocalPlayer.xEntity.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2ServerPos = new Vector2(15327, 254);
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
                     return 0;
                 });
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
+                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01, 3000));
                 Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BrawlerBot, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000, 400));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
