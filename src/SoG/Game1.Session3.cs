@@ -136,6 +136,9 @@ namespace SoG
                 if (xGameSessionData.xRogueLikeSession.bInRun && xInput_Game.xRecordingReplay != null)
                     _RogueLike_Replays_EndRecording(xControl.bBeatHighScoreThisRun);
                 xLocalPlayer.xGUIStuff.iDisplayGameOverGold = 0;
+                // The floor reached, drawn under the arcade game over's title.
+                xControl.xFloorTextTexture = new RC_TextAsTexture(RC_TextAsTexture.TextType.Outlined, FontManager.Bold10, xGameSessionData.xRogueLikeSession.iCurrentFloor.ToString());
+                xRenderMaster.AddToPrerenderQueue(xControl.xFloorTextTexture);
             }
 
             string sTheme = xControl.sOverrideGameOverThemeNextGameOver ?? "GameOver";
