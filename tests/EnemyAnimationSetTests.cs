@@ -56,5 +56,42 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A monkey placed near the player in the first story zone jumps at it and its grab and shot take HP; its health set
+        /// to 1, a sword swing kills it and it is removed once it has slid off.
+        /// </summary>
+        [Fact]
+        public void AMonkeyInAStoryZoneHurtsThePlayerAndIsKilled()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false);
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    return 0;
+                });
+                Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_Monkey, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(70, 0)));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000, 400));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                host.Press(Keys.Right);
+                host.Run(g =>
+                {
+                    xEnemy.xBaseStats.iHP = 1;
+                    xEnemy.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(18, 0);
+                    return 0;
+                });
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => xEnemy.bDefeated, 30));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xEntityMaster.lxActiveEnemies.Contains(xEnemy), 300));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

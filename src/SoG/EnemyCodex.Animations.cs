@@ -147,6 +147,19 @@ namespace SoG
                 .Once(6, RightLeft, 10, Callback(6, 3), Callback(AtEnd, 1)).Loop(10, RightLeft, 4).Once(8, RightLeft, 8, Callback(AtEnd, 4))
                 .Loop(12, RightLeft, 4).Loop(16, RightLeft, 4).Once(18, RightLeft, 8, Callback(2, 7), Callback(AtEnd, 6))
                 .Once(102, One, 10, Callback(AtEnd, 2), Callback(AtEnd, 0)).Death(100, RightLeft, 8).Speed(1.5f) },
+            // Stands (0 to 3), jumps (4 to 7, moving on frames 2 to 5: callback 0 as it lands picks
+            // the next jump or action), grabs (8 to 11, 18 frames as the Monkey category has them:
+            // callback 3 at the end starts the shot), shoots (32 to 35, 12 frames) and rests (36 to
+            // 39), both back to standing, which ends its attack; is hit (12 to 15), lifts (16 to 19:
+            // callback 1 at the end; its frames 2 to 4 place what it lifts), carries (20 to 23) and walks with
+            // it (24 to 27, 10 frames), throws (28 to 31: callback 2 lets go), waits for a key (111
+            // right, 113 left) and slides off dying (10001 left, 10003 right: slower on frames 6 to
+            // 8, still after). It walks only carrying a barrel: 1, its speed then, is a pick.
+            { typeof(MonkeyAI), s => s.Loop(0, Four, 4).Once(4, Four, 6, Callback(AtEnd, 0))
+                .Once(8, Four, 18, Callback(AtEnd, 3)).Once(32, Four, 12, ThenFacing(0)).Once(36, Four, 6, ThenFacing(0))
+                .Hit(12, 4, ThenFacing(0)).Once(16, Four, 6, Callback(AtEnd, 1), ThenFacing(20)).Loop(20, Four, 4).Loop(24, Four, 10)
+                .Once(28, Four, 6, Callback(5, 2), ThenFacing(36)).Loop(111, Right, 4).Loop(113, Left, 4)
+                .Death(10001, Left, 12).Death(10003, Right, 12).Attacks("Monkey").Speed(1f) },
             // Stands (0 to 3), leaps and shoots (4 to 7, moving on frames 0 to 4: callback 2 its
             // sound, 1 the needles), is hit (8 to 11) and puffs away (100: callback 0 at the end
             // removes it).
