@@ -160,6 +160,23 @@ namespace SoG
                 .Hit(12, 4, ThenFacing(0)).Once(16, Four, 6, Callback(AtEnd, 1), ThenFacing(20)).Loop(20, Four, 4).Loop(24, Four, 10)
                 .Once(28, Four, 6, Callback(5, 2), ThenFacing(36)).Loop(111, Right, 4).Loop(113, Left, 4)
                 .Death(10001, Left, 12).Death(10003, Right, 12).Attacks("Monkey").Speed(1f) },
+            // The giant worm, right (even ids) or left (odd): rises as it spawns (0, 1, dust to
+            // frame 11: callback 5 starts the battle), stands (2, 3: callback 8 its idle sound),
+            // sleeps until a story scene wakes it (100), spits minions (16, 17: callback 4 readies
+            // them, 3 at the end sends them and lets it decide), dives (6, 7: callback 0 at the end
+            // makes it the ostkrok) and moves under the ground (8, 9) until it comes up (12, 13),
+            // gathers itself to teleport (18, 19), sinks (10, 11: callback 6 the hole, 7 at the end
+            // takes it under), waits under the ground (14, 15, the 60 ticks its code counts),
+            // emerges (4, 5) and dies (20, 21; 22, 23 as it comes up), its code counting the death
+            // and removing it. Coming up gives callback 1, the blast, and 2 at the end. Lengths are
+            // picks.
+            { typeof(GiantThornWormAI), s => s.Once(0, RightLeft, 12, Callback(8, 5), ThenFacing(2, RightLeft)).Loop(2, RightLeft, 4, Callback(AtStart, 8))
+                .Loop(100, One, 4).Once(16, RightLeft, 16, Callback(8, 4), Callback(AtEnd, 3), ThenFacing(2, RightLeft))
+                .Once(6, RightLeft, 8, Callback(AtEnd, 0), ThenFacing(8, RightLeft)).Loop(8, RightLeft, 4)
+                .Once(12, RightLeft, 10, Callback(6, 1), Callback(AtEnd, 2), ThenFacing(2, RightLeft))
+                .Once(18, RightLeft, 6, ThenFacing(10, RightLeft)).Once(10, RightLeft, 10, Callback(2, 6), Callback(AtEnd, 7), ThenFacing(14, RightLeft))
+                .Loop(14, RightLeft, 4).Once(4, RightLeft, 12, Callback(8, 1), Callback(AtEnd, 2), ThenFacing(2, RightLeft))
+                .Once(20, RightLeft, 12).Once(22, RightLeft, 12) },
             // Stands (0 to 3), leaps and shoots (4 to 7, moving on frames 0 to 4: callback 2 its
             // sound, 1 the needles), is hit (8 to 11) and puffs away (100: callback 0 at the end
             // removes it).
