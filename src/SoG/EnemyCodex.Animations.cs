@@ -147,6 +147,36 @@ namespace SoG
                 .Once(6, RightLeft, 10, Callback(6, 3), Callback(AtEnd, 1)).Loop(10, RightLeft, 4).Once(8, RightLeft, 8, Callback(AtEnd, 4))
                 .Loop(12, RightLeft, 4).Loop(16, RightLeft, 4).Once(18, RightLeft, 8, Callback(2, 7), Callback(AtEnd, 6))
                 .Once(102, One, 10, Callback(AtEnd, 2), Callback(AtEnd, 0)).Death(100, RightLeft, 8).Speed(1.5f) },
+            // Stands (0 to 3), jumps (4 to 7, moving on frames 2 to 5: callback 0 as it lands picks
+            // the next jump or action), grabs (8 to 11, 18 frames as the Monkey category has them:
+            // callback 3 at the end starts the shot), shoots (32 to 35, 12 frames) and rests (36 to
+            // 39), both back to standing, which ends its attack; is hit (12 to 15), lifts (16 to 19:
+            // callback 1 at the end; its frames 2 to 4 place what it lifts), carries (20 to 23) and walks with
+            // it (24 to 27, 10 frames), throws (28 to 31: callback 2 lets go), waits for a key (111
+            // right, 113 left) and slides off dying (10001 left, 10003 right: slower on frames 6 to
+            // 8, still after). It walks only carrying a barrel: 1, its speed then, is a pick.
+            { typeof(MonkeyAI), s => s.Loop(0, Four, 4).Once(4, Four, 6, Callback(AtEnd, 0))
+                .Once(8, Four, 18, Callback(AtEnd, 3)).Once(32, Four, 12, ThenFacing(0)).Once(36, Four, 6, ThenFacing(0))
+                .Hit(12, 4, ThenFacing(0)).Once(16, Four, 6, Callback(AtEnd, 1), ThenFacing(20)).Loop(20, Four, 4).Loop(24, Four, 10)
+                .Once(28, Four, 6, Callback(5, 2), ThenFacing(36)).Loop(111, Right, 4).Loop(113, Left, 4)
+                .Death(10001, Left, 12).Death(10003, Right, 12).Attacks("Monkey").Speed(1f) },
+            // The giant worm, right (even ids) or left (odd): rises as it spawns (0, 1, dust to
+            // frame 11: callback 5 starts the battle), stands (2, 3: callback 8 its idle sound),
+            // sleeps until a story scene wakes it (100), spits minions (16, 17: callback 4 readies
+            // them, 3 at the end sends them and lets it decide), dives (6, 7: callback 0 at the end
+            // makes it the ostkrok) and moves under the ground (8, 9) until it comes up (12, 13),
+            // gathers itself to teleport (18, 19), sinks (10, 11: callback 6 the hole, 7 at the end
+            // takes it under), waits under the ground (14, 15, the 60 ticks its code counts),
+            // emerges (4, 5) and dies (20, 21; 22, 23 as it comes up), its code counting the death
+            // and removing it. Coming up gives callback 1, the blast, and 2 at the end. Lengths are
+            // picks.
+            { typeof(GiantThornWormAI), s => s.Once(0, RightLeft, 12, Callback(8, 5), ThenFacing(2, RightLeft)).Loop(2, RightLeft, 4, Callback(AtStart, 8))
+                .Loop(100, One, 4).Once(16, RightLeft, 16, Callback(8, 4), Callback(AtEnd, 3), ThenFacing(2, RightLeft))
+                .Once(6, RightLeft, 8, Callback(AtEnd, 0), ThenFacing(8, RightLeft)).Loop(8, RightLeft, 4)
+                .Once(12, RightLeft, 10, Callback(6, 1), Callback(AtEnd, 2), ThenFacing(2, RightLeft))
+                .Once(18, RightLeft, 6, ThenFacing(10, RightLeft)).Once(10, RightLeft, 10, Callback(2, 6), Callback(AtEnd, 7), ThenFacing(14, RightLeft))
+                .Loop(14, RightLeft, 4).Once(4, RightLeft, 12, Callback(8, 1), Callback(AtEnd, 2), ThenFacing(2, RightLeft))
+                .Once(20, RightLeft, 12).Once(22, RightLeft, 12) },
             // Stands (0 to 3), leaps and shoots (4 to 7, moving on frames 0 to 4: callback 2 its
             // sound, 1 the needles), is hit (8 to 11) and puffs away (100: callback 0 at the end
             // removes it).
