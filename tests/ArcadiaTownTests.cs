@@ -18,9 +18,6 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private bool ArrivedIn(Level.ZoneEnum enZone, int iMax) => host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
-            && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == enZone, iMax) && GameHost.Fatal(host.Game) == null;
-
         /// <summary> Set-up: the world flags (buildings that take many runs) and the saved gold, then Arcadia loaded again to show them. </summary>
         private void SetUpTown(int iGold, params FlagCodex.FlagID[] aenFlags)
         {
@@ -33,7 +30,7 @@ namespace Game.Tests
                 return 0;
             });
             Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 100));
-            Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+            Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
             EndDialogues();
         }
 
@@ -99,7 +96,7 @@ namespace Game.Tests
                 ConfirmBuild();
 
                 Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 200));
-                Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
                 EndDialogues();
                 Assert.Equal(iCost, host.Run(g => g.xGlobalData.xLocalRoguelikeData.iSavedGold));
                 Assert.True(host.Run(g => g.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Park)));
@@ -132,7 +129,7 @@ namespace Game.Tests
                 ConfirmBuild();
 
                 Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 200));
-                Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
                 Assert.Equal(0, host.Run(g => g.xGlobalData.xLocalRoguelikeData.iSavedGold));
                 Assert.True(host.Run(g => g.dixNPCList.Values.Any(n => n.enType == NPCCodex.NPCTypes.TaiMing_ReceptionistA)));
                 Assert.True(host.Run(g => g.xHUD.lenNPCPresentationsPending.Contains(NPCCodex.NPCTypes.TaiMing_Caveling_Blueprint) || g.dixNPCList.Values.Any(n => n.enType == NPCCodex.NPCTypes.TaiMing_Caveling_Blueprint)));
@@ -199,14 +196,14 @@ namespace Game.Tests
                 host.Frames(60);
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => g.xGameSessionData.xRogueLikeSession.bInArenaPractice, 300));
-                Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_TestMoset, 3000));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_TestMoset, 3000));
                 Assert.NotEqual(enHair, host.Run(g => g.xLocalPlayer.xEquipment.xHairdo.enItemType));
 
                 // The fight is lost (set-up: the player killed, as the boss would); a practice's game over goes back to
                 // the arena by itself.
                 host.Run(g => { g._Player_KillPlayer(g.xLocalPlayer); return 0; });
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen, 300));
-                Assert.True(ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
                 host.Frames(5);
 
                 Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInArenaPractice));
@@ -272,7 +269,7 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 host.Frames(10);
                 host.Press(Keys.Z);
-                Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
                 Assert.NotNull(host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ArenaChallengeBagman_Gauntlet1>()));
                 int iWaiting = host.Run(g => g.xEntityMaster.lxActiveEnemies.Count);
                 Assert.True(host.FramesUntil(g => g.xEntityMaster.lxActiveEnemies.Count > iWaiting, 3000));

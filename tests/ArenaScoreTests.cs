@@ -16,9 +16,6 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private bool ArrivedIn(Level.ZoneEnum enZone, int iMax) => host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
-            && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == enZone, iMax) && GameHost.Fatal(host.Game) == null;
-
         /// <summary> A new story game; the challenge menu (opened as set-up, with the flag that unlocks challenge 4) picks challenge 4 by keys. </summary>
         private void EnterChallengeFour(int iHP)
         {
@@ -35,7 +32,7 @@ namespace Game.Tests
             host.Press(Keys.Down);
             host.Frames(10);
             host.Press(Keys.Z);
-            Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+            Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
             Assert.True(host.Run(g => g.xEntityMaster.dbyxBagmen.Values.Any(b => b is Bagmen.ArenaChallengeBagman_Gauntlet2)));
         }
 
@@ -60,7 +57,7 @@ namespace Game.Tests
                 });
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStolenInput is Bagmen.ChallengeResults && ((Bagmen.ChallengeResults)g.xStolenInput).iStage == 4, 600));
                 host.Press(Keys.Z);
-                Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 600));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 600));
                 ChallengeDataHolder.Grade enGrade = host.Run(g => g.xLocalPlayer.xJournalInfo.denxChallengeRecords[ChallengeDataHolder.ChallangeType.Challenge04_Gauntlet02].enTotalGrade);
                 int iPoints = enGrade == ChallengeDataHolder.Grade.S ? 400 : enGrade == ChallengeDataHolder.Grade.A ? 300 : enGrade == ChallengeDataHolder.Grade.B ? 200 : 100;
                 Assert.Equal(iPoints, host.Run(g => g.xLocalPlayer.xJournalInfo.iArenaScore));
@@ -87,7 +84,7 @@ namespace Game.Tests
             {
                 EnterChallengeFour(20);
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen, 3000));
-                Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 900));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 900));
                 host.Press(Keys.Z);
                 host.Frames(300);
                 Assert.Equal(StateMaster.GameplayStates.Playing, host.Run(g => g.xStateMaster.enPlayingState));

@@ -205,6 +205,10 @@ namespace Game.Tests
                 && Fatal(Game) == null;
         }
 
+        /// <summary> True once play runs in the zone, loaded and not zoning (at most iMax frames), and the game has no fatal error. </summary>
+        public bool ArrivedIn(Level.ZoneEnum enZone, int iMax) => FramesUntil(g => Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
+            && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == enZone, iMax) && Fatal(Game) == null;
+
         /// <summary>
         /// Closes by Z the notices of new NPCs that hold the input on an arrival in Arcadia (once the town's intro is over, the
         /// third return from a run brings one).

@@ -17,9 +17,6 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
-        private bool ArrivedIn(Level.ZoneEnum enZone, int iMax) => host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
-            && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xLevelMaster.xCurrentLevel.enZone == enZone, iMax) && GameHost.Fatal(host.Game) == null;
-
         /// <summary>
         /// Challenges 4, 5 and 6 (the second to fourth gauntlets: Pecko's, the season knights' and mages', the echo's), picked by keys in
         /// the challenge menu (opened as set-up, with the story flags that unlock them), load the arena with their gauntlet, whose
@@ -48,7 +45,7 @@ namespace Game.Tests
                         host.Press(Keys.Down);
                     host.Frames(10);
                     host.Press(Keys.Z);
-                    Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                    Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
                     Type xBagman = axBagmen[iChallenge - 1];
                     Assert.True(host.Run(g => System.Linq.Enumerable.Any(g.xEntityMaster.dbyxBagmen.Values, b => b.GetType() == xBagman)));
                     host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP = 20);
@@ -140,7 +137,7 @@ namespace Game.Tests
                         host.Press(Keys.Down);
                     host.Frames(10);
                     host.Press(Keys.Z);
-                    Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                    Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
                     Assert.True(host.FramesUntil(g =>
                     {
                         if (GameHost.Fatal(g) != null || g.xStolenInput is Bagmen.ChallengeResults && ((Bagmen.ChallengeResults)g.xStolenInput).iStage == 4)
@@ -154,7 +151,7 @@ namespace Game.Tests
                     }, 30000), host.Run(g => Stage(g)));
                     Assert.Null(host.Run(g => GameHost.Fatal(g)));
                     host.Press(Keys.Z);
-                    Assert.True(ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 600));
+                    Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 600));
                     Assert.True(host.Run(g => g.xLocalPlayer.xJournalInfo.denxChallengeRecords.ContainsKey((ChallengeDataHolder.ChallangeType)(3 + iChallenge))));
                 }
                 finally
