@@ -126,6 +126,52 @@ namespace SoG
             { typeof(MtBloomLarvaAI), s => s.Once(4, Four, 8, Push(3, 10), Callback(AtEnd, 0)).Once(8, Four, 6, Push(3, 12), Callback(AtEnd, 0))
                 .Once(12, Four, 8, Push(3, 10), Callback(AtEnd, 0)).Once(16, Four, 12, Callback(8, 10), Callback(AtEnd, 0))
                 .Hit(20, 4, Callback(AtEnd, 0)).Death(100, LeftRight, 12).Death(102, LeftRight, 12, Callback(4, 11)) },
+            // The crystal beetle stands (0 to 3), walks (4 to 7: callback 5 its sound), winds up
+            // (8 to 11: callback 0 at the end starts the spin), spins (16 to 19, three frames, the
+            // frames its category has hitboxes on: callback 1 at each end spins again while spins
+            // are left), reels as the spin ends (20 to 23) and slides off dying (100: slower on
+            // frames 7 and 8, still after; callback 10 throws its shards). Hits take it to 12 to
+            // 15 (picked ids). Its speed, 1.4, is the one its spin's bonus is reckoned from; the
+            // lengths but the spin's are picks.
+            { typeof(CrystalBeetleAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8, Callback(AtStart, 5)).Once(8, Four, 10, Callback(AtEnd, 0))
+                .Once(16, Four, 3, Callback(AtEnd, 1)).Once(20, Four, 15, ThenFacing(0)).Hit(12, 4, ThenFacing(0))
+                .Death(100, One, 12, Callback(9, 10)).Attacks("CrystalBeetle").Speed(1.4f) },
+            // The red beetle as the crystal beetle, but it rises as its challenge spawns it (100,
+            // particles to frame 12), spins on until a perfect guard jolts it (200) and winds up
+            // again (201: callback 0) once its pause is out, and dies in 101 (callback 10 its
+            // shells). Its code refills its health; only a room's end kills it.
+            { typeof(RedCrystalBeetleAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8, Callback(AtStart, 5)).Once(8, Four, 10, Callback(AtEnd, 0))
+                .Once(16, Four, 3, Callback(AtEnd, 1)).Hit(12, 4, ThenFacing(0)).Once(100, One, 16, Then(0)).Once(200, One, 8, Then(0))
+                .Once(201, One, 10, Callback(AtEnd, 0)).Death(101, One, 12, Callback(6, 10)).Attacks("RedCrystalBeetle").Speed(1.4f) },
+            // The poison flower grows through its stages, resting in 1, 3, 5, 7 and 8 (the huge one
+            // also shut, in 14), going up one by 0 (from 14), 2, 4 and 6 and down one by 13 (to
+            // 14), 12, 11 and 10 (7 or 8 to 5); full grown in 8 it opens (9: callback 0 spits its
+            // spores) and rests full again, or, the huge one, blesses the others (20: callback 1)
+            // until a hit closes it (21, to 7). A small flower made a bomb swells (30, held while
+            // its code counts) and bursts (31: callback 0); the huge one swells from a rest (40 to
+            // 44) into its special (30: callback 3 its light, 2 the lasers, 4 shows its face; held
+            // while they sweep). It dies shut (50), from a stage (51, 52, 53, 60) or open (55).
+            // Lengths are picks.
+            { typeof(PoisonFlowerAI), s => s.Loop(14, One, 4).Loop(1, One, 4).Loop(3, One, 4).Loop(5, One, 4).Loop(7, One, 4).Loop(8, One, 4)
+                .Once(0, One, 6, Then(1)).Once(2, One, 6, Then(3)).Once(4, One, 6, Then(5)).Once(6, One, 6, Then(7))
+                .Once(13, One, 6, Then(14)).Once(12, One, 6, Then(1)).Once(11, One, 6, Then(3)).Once(10, One, 6, Then(5))
+                .Once(9, One, 12, Callback(6, 0), Then(s.xEnemy.enType == EnemyTypes.MtBloom_PoisonFlower_Huge ? (ushort)20 : (ushort)8))
+                .Once(20, One, 16, Callback(AtStart, 1)).Once(21, One, 8, Then(7)).Once(31, One, 8, Callback(AtEnd, 0))
+                .Once(40, One, 8, Then(30)).Once(41, One, 8, Then(30)).Once(42, One, 8, Then(30)).Once(43, One, 8, Then(30)).Once(44, One, 8, Then(30))
+                .Death(50, One, 8).Death(51, One, 8).Death(52, One, 8).Death(53, One, 8).Death(55, One, 8).Death(60, One, 8)
+                .Once(30, One, 16, s.xEnemy.enType == EnemyTypes.MtBloom_PoisonFlower_Huge ? new[] { Callback(AtStart, 3), Callback(8, 2), Callback(12, 4) } : new Instruction[0]) },
+            // The desert bird stands and walks (0 right, 1 left), swoops (2 right, 3 left, 28
+            // frames as the Birdy category has them, its beak's hitbox 15 ahead on frames 12 to
+            // 16; the first 24 ticks take it to its start, 70 beside its target, and it dives 55,
+            // a pick, so the beak meets it), lies downed after a blocked swoop (8 right, 9 left,
+            // held while its count runs: callback 2 grounds its hitbox), gets up (12, 13: callback
+            // 3 lifts it) and lays an egg (14, 15 elite; 16, 17: callback 0 lays it, 1 its dust).
+            // Hits take it to 4 to 7 (picked ids); its speed, 1.5, and the lengths but the swoop's
+            // are picks.
+            { typeof(DesertBirdAI), s => s.Loop(0, RightLeft, 8).Once(2, RightLeft, 28, Push(8, 55), ThenFacing(0, RightLeft))
+                .Once(8, RightLeft, 6, Callback(AtStart, 2)).Once(12, RightLeft, 8, Callback(4, 3), ThenFacing(0, RightLeft))
+                .Once(14, RightLeft, 12, Callback(6, 0), Callback(6, 1), ThenFacing(0, RightLeft)).Once(16, RightLeft, 12, Callback(6, 0), Callback(6, 1), ThenFacing(0, RightLeft))
+                .Hit(4, 4, ThenFacing(0, RightLeft)).Attacks("Birdy").Speed(1.5f) },
             // Hops about (0 to 3) and at its target (4 to 7, 8 frames, its attack category);
             // callback 0 as each hop ends picks the next; reels (8 to 11) and dies (16).
             { typeof(ShroomAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0))
