@@ -160,6 +160,30 @@ namespace SoG
                 .Once(40, One, 8, Then(30)).Once(41, One, 8, Then(30)).Once(42, One, 8, Then(30)).Once(43, One, 8, Then(30)).Once(44, One, 8, Then(30))
                 .Death(50, One, 8).Death(51, One, 8).Death(52, One, 8).Death(53, One, 8).Death(55, One, 8).Death(60, One, 8)
                 .Once(30, One, 16, s.xEnemy.enType == EnemyTypes.MtBloom_PoisonFlower_Huge ? new[] { Callback(AtStart, 3), Callback(8, 2), Callback(12, 4) } : new Instruction[0]) },
+            // The solem rises as it comes (22 right, 23 left), stands (0, 1) and walks (2, 3),
+            // punches (4, 5, 17 frames as the Solem category has them), digs in (10 right, 11 left:
+            // callback 2 at the end takes it under, into 20, 21), bursts up by its target (6, 7:
+            // callback 0 at the end strikes, 8, 9, which give callback 1 as it surfaces), aims its
+            // laser (34, 35), fires (38, 39, then 42, 43 as it ends, all timed by its code) and
+            // crumbles (50, 51). Hits take it to 12 to 15 (picked ids). Its walk, 1, and the
+            // lengths but the strikes' are picks; the boss's own moves, which need its room, are
+            // not here.
+            { typeof(SolemAI), s => s.Once(22, RightLeft, 12, ThenFacing(0, RightLeft)).Loop(0, RightLeft, 4).Loop(2, RightLeft, 8)
+                .Once(4, RightLeft, 17, ThenFacing(0, RightLeft)).Once(10, RightLeft, 8, Callback(AtEnd, 2)).Loop(20, RightLeft, 4)
+                .Once(6, RightLeft, 6, Callback(AtEnd, 0)).Once(8, RightLeft, 17, Callback(AtStart, 1), ThenFacing(0, RightLeft))
+                .Loop(34, RightLeft, 4).Loop(38, RightLeft, 4).Once(42, RightLeft, 4, ThenFacing(0, RightLeft))
+                .Hit(12, 4, ThenFacing(0, RightLeft)).Death(50, RightLeft, 12).Attacks("Solem").Speed(1f) },
+            // The living puzzle block sleeps (0), wakes (1, held while its code waits), stands (2),
+            // crouches to jump (3: callback 0, 0 at the end sends it off in 4, which gives 0, 1 as
+            // it lands; its code moves it over 24 ticks), slams (5, 8 frames as the
+            // LivingPuzzleBlock category has them: callback 0, 2 on the hitbox frame), crouches for
+            // its super jump (6: callback 1, 0 into 7, which gives 1, 1), slams (8, 30 frames: 1, 2
+            // on the hitbox frame makes the shockwaves) and, beaten, is a block (9) that may fall
+            // into a hole (10). Lengths but the slams' are picks.
+            { typeof(LivingPuzzleBlockAI), s => s.Loop(0, One, 4).Once(1, One, 15).Loop(2, One, 4)
+                .Once(3, One, 6, Callback(AtEnd, 0, 0)).Once(4, One, 6, Callback(AtEnd, 0, 1)).Once(5, One, 8, Callback(4, 0, 2), Then(2))
+                .Once(6, One, 10, Callback(AtEnd, 1, 0)).Once(7, One, 6, Callback(AtEnd, 1, 1)).Once(8, One, 30, Callback(21, 1, 2), Then(2))
+                .Loop(9, One, 4).Once(10, One, 8).Attacks("LivingPuzzleBlock") },
             // The desert bird stands and walks (0 right, 1 left), swoops (2 right, 3 left, 28
             // frames as the Birdy category has them, its beak's hitbox 15 ahead on frames 12 to
             // 16; the first 24 ticks take it to its start, 70 beside its target, and it dives 55,
