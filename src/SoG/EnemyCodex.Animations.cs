@@ -173,6 +173,18 @@ namespace SoG
                 .Once(6, RightLeft, 6, Callback(AtEnd, 0)).Once(8, RightLeft, 17, Callback(AtStart, 1), ThenFacing(0, RightLeft))
                 .Loop(34, RightLeft, 4).Loop(38, RightLeft, 4).Once(42, RightLeft, 4, ThenFacing(0, RightLeft))
                 .Hit(12, 4, ThenFacing(0, RightLeft)).Death(50, RightLeft, 12).Attacks("Solem").Speed(1f) },
+            // The frostling boss stands (0 to 3), walks (4 to 7), strikes (8 to 11, 13 frames as the
+            // FrostlingBoss category has them, held as its code counts), winds up a dash (16 to 19:
+            // callback 0 at the end sends it), dashes (20 to 23, 13 frames, its code moving it),
+            // crouches to jump (24 to 27: callback 1 at the end), readies its snowballs (28 to 31)
+            // and throws one (32 to 35), each ending in callback 2, which picks the next throw,
+            // dash or rest, and flies off dying (10002 left, 10003 right: slower on frames 6 to 8,
+            // still after). Hits that stagger it take it to 12 to 15 (picked ids, about the 34
+            // ticks its code holds it). Its walk, 1, and the lengths but the strikes' are picks.
+            { typeof(FrostlingBossAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 13, ThenFacing(0))
+                .Once(16, Four, 10, Callback(AtEnd, 0)).Once(20, Four, 13, ThenFacing(0)).Once(24, Four, 6, Callback(AtEnd, 1))
+                .Once(28, Four, 8, Callback(AtEnd, 2)).Once(32, Four, 4, Callback(AtEnd, 2)).Hit(12, 8, ThenFacing(0))
+                .Death(10002, LeftRight, 12).Attacks("FrostlingBoss").Speed(1f) },
             // The living puzzle block sleeps (0), wakes (1, held while its code waits), stands (2),
             // crouches to jump (3: callback 0, 0 at the end sends it off in 4, which gives 0, 1 as
             // it lands; its code moves it over 24 ticks), slams (5, 8 frames as the
