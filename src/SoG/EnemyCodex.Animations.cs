@@ -369,6 +369,33 @@ namespace SoG
             { typeof(AutumnMageAI), SeasonMageAnimations },
             { typeof(SummerMageAI), SeasonMageAnimations },
             { typeof(WinterMageAI), SeasonMageAnimations },
+            // The skeleton idles (0 to 3, 18 frames: its hat and head offsets have 18 a facing,
+            // and it turns only before frame 8), slashes (4 to 7, 15 frames, the 60 ticks its code
+            // holds it: callback 0 at frame 9 the slash), loses its head (10: callback 7 its
+            // sound, 4 the drop, 3 sends the head off, 5 at the end back to idle), collapses
+            // (100: callback 2 drops its sword, 1 at the end bursts it and removes it) and comes
+            // out of a portal (202 waiting, 200 rising: callback 6 makes it solid in 201, whose
+            // end, callback 5, lets it act). Hits take it to 12 to 15 (picked ids). Its follow
+            // speed, 1, and the lengths but the idle's and the slash's are picks.
+            { typeof(SkeletonAI), s => s.Loop(0, Four, 18).Once(4, Four, 15, Callback(9, 0), ThenFacing(0))
+                .Once(10, One, 18, Callback(3, 7), Callback(6, 4), Callback(10, 3), Callback(AtEnd, 5)).Hit(12, 4, ThenFacing(0))
+                .Once(100, One, 12, Callback(4, 2), Callback(AtEnd, 1)).Loop(202, One, 4).Once(200, One, 12, Callback(AtEnd, 6))
+                .Once(201, One, 8, Callback(AtEnd, 5)).Speed(1f) },
+            // The crab idles (0 to 3), walks (4 to 7), snaps (8 to 11, 15 frames as the Crabby
+            // category has them, its code moving it on frames 3 to 9: callback 0 at the end back
+            // to idle), winds up a charge (12 to 15: callback 10 its sound; held in 16 to 19,
+            // where it turns), runs (20 to 23), recoils off a wall (24 to 27, moving on frames 0
+            // to 8), lies flipped (28 to 31) until it gets up (38: callback 1 at the end gives its
+            // defence back), slows after a run (40 to 43: callback 2 at the end), jumps out of
+            // the water (85 right, 86 left: its spawn ends at frame 10), falls from the ceiling
+            // (80) and lands (81: callback 0) and dies (100). Hits take it to 32 to 35 (picked
+            // ids), whose end, callback 1, lets it decide again. Its walk, 1, and the lengths but
+            // the snap's are picks.
+            { typeof(CrabbyAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 15, Callback(AtEnd, 0))
+                .Once(12, Four, 6, Callback(AtStart, 10), ThenFacing(16)).Loop(16, Four, 4).Loop(20, Four, 4)
+                .Once(24, Four, 10, ThenFacing(0)).Once(28, Four, 8).Once(38, One, 10, Callback(AtEnd, 1))
+                .Once(40, Four, 8, Callback(AtEnd, 2)).Once(85, RightLeft, 12, ThenFacing(0)).Loop(80, One, 4)
+                .Once(81, One, 8, Callback(AtEnd, 0)).Death(100, One, 8).Hit(32, 4, Callback(AtEnd, 1)).Attacks("Crabby").Speed(1f) },
         };
 
         /// <summary>
