@@ -236,6 +236,14 @@ namespace SoG
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             }
+            else if (xSpell is _EnemySpells_GiantWormOstkrok)
+            {
+                // The worm's ostkrok sinks (4 facing right, 5 left) once its time is out: callback 4
+                // at the end ends it. Its length, a frame, is a pick like the placeholders above.
+                for (ushort i = 4; i < 6; i++)
+                    xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i == 4 ? 1 : 3), RenderMaster.txNullTex, Vector2.Zero, 4, 1, 1, 1, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 4)));
+            }
             return xSpell;
         }
 
