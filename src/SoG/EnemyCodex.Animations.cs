@@ -369,6 +369,27 @@ namespace SoG
             { typeof(AutumnMageAI), SeasonMageAnimations },
             { typeof(SummerMageAI), SeasonMageAnimations },
             { typeof(WinterMageAI), SeasonMageAnimations },
+            // The troll, right (even ids) or left (odd): stands (0), walks (2), slams (4, 20 frames
+            // as the Troll category has them: callback 6 its sound and 1 the impact at the blow,
+            // frame 10; its end back to a stand ends the attack), crouches to jump (10; 22 for a
+            // quick jump attack, 28 after winding up in 26: callback 0 at the end takes it up),
+            // flies (12), comes down (16, held while it falls), lands (18: callback 2 at the end
+            // stands it up in 20 or slams in 24, as the ground slam), dashes (34, its code counting
+            // the dash), drinks a potion (40 red, 42 blue, 44 green, 46 white: callback 4 starts the
+            // drinking, 3 at the end takes its effect) and falls (50, held: its code hands the
+            // defeat to its battle's bagman, which keeps it). It walks at 1, a pick; lengths but
+            // the slams' are picks.
+            { typeof(TrollBossAI), s => s.Loop(0, RightLeft, 4).Loop(2, RightLeft, 8)
+                .Once(4, RightLeft, 20, Callback(10, 6), Callback(10, 1), ThenFacing(0, RightLeft))
+                .Once(10, RightLeft, 8, Callback(AtEnd, 0)).Loop(12, RightLeft, 4).Once(16, RightLeft, 6)
+                .Once(18, RightLeft, 4, Callback(AtEnd, 2)).Once(20, RightLeft, 8, ThenFacing(0, RightLeft))
+                .Once(22, RightLeft, 6, Callback(AtEnd, 0)).Once(24, RightLeft, 20, Callback(10, 6), Callback(10, 1), ThenFacing(0, RightLeft))
+                .Loop(26, RightLeft, 4).Once(28, RightLeft, 8, Callback(AtEnd, 0)).Loop(34, RightLeft, 4)
+                .Once(40, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
+                .Once(42, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
+                .Once(44, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
+                .Once(46, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
+                .Once(50, RightLeft, 16).Attacks("Troll").Speed(1f) },
         };
 
         /// <summary>
