@@ -193,6 +193,9 @@ namespace Behaviours
             xOwner.bSyncAnimationWithServer = false;
             xOwner.bSyncNetworkPosition = false;
             bGonnaDie = true;
+            // It goes at once, as OrangeSlimeAI's Kill does: nothing else removes a defeated enemy
+            // whose behaviour has its own death.
+            xOwner.bToBeDestroyed = true;
         }
 
         /// <summary>

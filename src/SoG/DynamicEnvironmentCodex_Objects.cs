@@ -921,6 +921,11 @@ namespace SoG
                 xDE.xRenderComponent.dixAnimations.Add(0, new Animation(0, 0, txLook, Utility.PointToVector2(txLook.Bounds.Center)));
                 xDE.xRenderComponent.SwitchAnimation(0);
             }
+            // A slime pool slows whoever stands in its debuff collider (SlowSlime.Update), which
+            // none of the callers that drop one builds (the ectoplasm drop only sets its layers).
+            // No file pins its size: a plain pick, a sphere of radius 20 on the pool.
+            if (xDE is SlowSlime)
+                (xDE as SlowSlime).colDebuffCollider = new SphereCollider(20f, Vector2.Zero, xDE.xTransform, 0f, xDE);
             if (xDE is GenericPushableThing)
                 xDE.enCategory = ObjectCategories.PuzzleBlock;
             else if (xDE is InteractableDynamic)

@@ -478,6 +478,14 @@ namespace SoG
                 .Once(24, Four, 10, ThenFacing(0)).Once(28, Four, 8).Once(38, One, 10, Callback(AtEnd, 1))
                 .Once(40, Four, 8, Callback(AtEnd, 2)).Once(85, RightLeft, 12, ThenFacing(0)).Loop(80, One, 4)
                 .Once(81, One, 8, Callback(AtEnd, 0)).Death(100, One, 8).Hit(32, 4, Callback(AtEnd, 1)).Attacks("Crabby").Speed(1f) },
+            // The small shadow slime sits (0), hops (1, moving on frames 2 to 6: callback 0 leaves
+            // its slowing goo, 2 at the end sits it down), calls its spikes (10, 20 frames within
+            // the 90 ticks its code holds it, the warning at tick 50: callback 3 starts the saw
+            // sound, 5 at frame 16 sends the spikes, 4 stops the sound), settles after them (11)
+            // and reels from a perfect guard (12, the 120 ticks it waits). Hits take it to its
+            // sit (0), which ends a hop. Its hop speed, 1, and the lengths are picks.
+            { typeof(SmallShadowSlimeAI), s => s.Loop(0, One, 4).Once(1, One, 8, Callback(3, 0), Callback(AtEnd, 2))
+                .Once(10, One, 20, Callback(2, 3), Callback(16, 5), Callback(18, 4)).Once(11, One, 8, Then(0)).Once(12, One, 30, Then(0)).Speed(1f) },
         };
 
         /// <summary>

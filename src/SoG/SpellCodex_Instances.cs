@@ -156,6 +156,8 @@ namespace SoG
             { typeof(_EnemySpells_PhasemanSpecialProjectile), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_HomingTwilightSpark), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_ZhamlaMeteorBurnedGround), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_GasCloud), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_LinearShockwave), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
         };
 
         public static ISpellInstance GetSpellInstance(SpellTypes enType)
@@ -235,6 +237,13 @@ namespace SoG
                 // _Spells_CreateArbitraryCircularExplosion takes the breakables off when asked.
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
+            }
+            else if (xSpell is _EnemySpells_GasCloud)
+            {
+                // A gas cloud blinds, poisons, corrodes or burns the players it touches
+                // (OnAttackHit); its casters set only its size, its collider's layer and its
+                // parameters.
+                (xSpell as _EnemySpells_GasCloud).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
             }
             return xSpell;
         }
@@ -605,9 +614,6 @@ namespace SoG
                 case SpellTypes._EnemySkill_GasCloudA_NoAnim:
                 case SpellTypes._EnemySpell_GasCloud:
                 case SpellTypes._EnemySpells_GasCloud:
-                case SpellTypes._EnemySpells_GasCloudAcid:
-                case SpellTypes._EnemySpells_GasCloudBlind:
-                case SpellTypes._EnemySpells_GasCloudPoison:
                 case SpellTypes._EnemySpells_MeteorShower_GasCloud:
                 case SpellTypes._EnemySpells_Plant_Infestation:
                 case SpellTypes._Enemy_Cloud:

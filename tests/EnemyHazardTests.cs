@@ -1,0 +1,66 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary> Enemies whose leavings (goo, gas) act on the player. </summary>
+    [Collection("game")]
+    public class EnemyHazardTests
+    {
+        private readonly GameHost host;
+
+        public EnemyHazardTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary>
+        /// A shadow slime placed near the player in the arena hops and leaves its goo, which slows the player walking in it
+        /// (no fatal error); its health set to 1, a sword swing kills it and it is removed.
+        /// </summary>
+        [Fact]
+        public void AShadowSlimesGooSlowsThePlayerAndTheSlimeIsKilled()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false);
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
+                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01, 3000));
+                Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.ShadowSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 60)));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xEntityMaster.dixDynamicEnvironment.Values.OfType<SlowSlime>().Any(), 400));
+                // The player is set just above the goo and walks down into it.
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xTransform.v2Pos = g.xEntityMaster.dixDynamicEnvironment.Values.OfType<SlowSlime>().First().xTransform.v2Pos + new Vector2(0, -14);
+                    return 0;
+                });
+                Assert.True(host.HoldUntil(Keys.Down, g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.fCurrentMoveSpeedDebuff < 1f, 20));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                host.Press(Keys.Right);
+                host.Run(g =>
+                {
+                    xEnemy.xBaseStats.iHP = 1;
+                    xEnemy.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(18, 0);
+                    return 0;
+                });
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xEntityMaster.lxActiveEnemies.Contains(xEnemy), 300));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+    }
+}
