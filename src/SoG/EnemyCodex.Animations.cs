@@ -499,6 +499,14 @@ namespace SoG
                 .Once(44, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
                 .Once(46, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
                 .Once(50, RightLeft, 16).Attacks("Troll").Speed(1f) },
+            // The small shadow slime sits (0), hops (1, moving on frames 2 to 6: callback 0 leaves
+            // its slowing goo, 2 at the end sits it down), calls its spikes (10, 20 frames within
+            // the 90 ticks its code holds it, the warning at tick 50: callback 3 starts the saw
+            // sound, 5 at frame 16 sends the spikes, 4 stops the sound), settles after them (11)
+            // and reels from a perfect guard (12, the 120 ticks it waits). Hits take it to its
+            // sit (0), which ends a hop. Its hop speed, 1, and the lengths are picks.
+            { typeof(SmallShadowSlimeAI), s => s.Loop(0, One, 4).Once(1, One, 8, Callback(3, 0), Callback(AtEnd, 2))
+                .Once(10, One, 20, Callback(2, 3), Callback(16, 5), Callback(18, 4)).Once(11, One, 8, Then(0)).Once(12, One, 30, Then(0)).Speed(1f) },
         };
 
         /// <summary>
