@@ -149,7 +149,8 @@ namespace Game.Tests
         /// <summary> Waits until the main menu has settled on the page (no move to another page left), and some frames more. </summary>
         public void WaitForMenu(GlobalData.MainMenu.MenuLevel enLevel)
         {
-            Xunit.Assert.True(FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == enLevel && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 300));
+            Xunit.Assert.True(FramesUntil(g => g.xGlobalData.xMainMenuData.enMenuLevel == enLevel && g.xGlobalData.xMainMenuData.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null, 300),
+                Run(g => "menu page " + g.xGlobalData.xMainMenuData.enMenuLevel + ", game " + g.xStateMaster.enGameState + ", fatal error: " + Fatal(g)));
             Frames(10);
         }
 
@@ -300,6 +301,11 @@ namespace Game.Tests
 
         private void Step()
         {
+            // A stepped frame is one update, whatever the real time: the game turns XNA's fixed time step on once its splash is
+            // over (which waits for or catches up with real time, two updates or more a frame on a slow machine), and its own
+            // wall-clock pacer (bStopWatchTimed) on for good once its clock and XNA's disagree.
+            Game.IsFixedTimeStep = false;
+            Game.bStopWatchTimed = false;
             Game.RunOneFrame();
             xRunQueuedGraphicsWork.Invoke(null, null);
         }
