@@ -153,6 +153,8 @@ namespace Game.Tests
                 Assert.Equal("house_self", host.Run(g => g.xDialogueSystem.xQuery.lxAnswers[0].sCommand));
                 Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery.iCounter >= 0, 60));
                 Vector2 v2Entrance = host.Run(g => g._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>((byte)(100 + g.xLocalPlayer.xEntity.byPlayerNumberOnServer)).xParentHouse.GetHouseEntrancePoint());
+                // A press in the frame after the question opens is not taken; a player reads it first.
+                host.Frames(10);
                 host.Press(Keys.Z);
 
                 Assert.True(host.FramesUntil(g => Vector2.Distance(g.xLocalPlayer.xEntity.xTransform.v2Pos, v2Entrance) < 30 && !g.xDialogueSystem.bInDialogue, 600),
