@@ -464,12 +464,10 @@ namespace SoG
             _EnemySpells_DalbedexSmashBall,
             _EnemySpells_DelayedHomingBullet,
             _EnemySpells_GasCloud,
-            // The spore balls' clouds (DebuffSporeBall) are the gas cloud kinds whose touch the
-            // cloud tells apart (_EnemySpells_GasCloud.OnAttackHit); the next member keeps its number.
-            _EnemySpells_GasCloudAcid = _EnemySkill_GasCloud_Acid,
-            _EnemySpells_GasCloudBlind = _EnemySkill_GasCloud_Blind,
-            _EnemySpells_GasCloudPoison = _EnemySkill_GasCloud_Poison,
-            _EnemySpells_GenericBullet = _EnemySpells_GasCloud + 4,
+            _EnemySpells_GasCloudAcid,
+            _EnemySpells_GasCloudBlind,
+            _EnemySpells_GasCloudPoison,
+            _EnemySpells_GenericBullet,
             _EnemySpells_GenericOrbit,
             _EnemySpells_GenericOrbitBullet,
             _EnemySpells_GenericStraightBullet,

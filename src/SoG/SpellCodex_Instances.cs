@@ -156,7 +156,6 @@ namespace SoG
             { typeof(_EnemySpells_PhasemanSpecialProjectile), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_HomingTwilightSpark), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_ZhamlaMeteorBurnedGround), new string[] { "xAttackPhasePlayer" } },
-            { typeof(_EnemySpells_GasCloud), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_LinearShockwave), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
         };
 
@@ -245,13 +244,6 @@ namespace SoG
                 for (ushort i = 4; i < 6; i++)
                     xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i == 4 ? 1 : 3), RenderMaster.txNullTex, Vector2.Zero, 4, 1, 1, 1, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 4)));
-            }
-            else if (xSpell is _EnemySpells_GasCloud)
-            {
-                // A gas cloud blinds, poisons, corrodes or burns the players it touches
-                // (OnAttackHit); its casters set only its size, its collider's layer and its
-                // parameters.
-                (xSpell as _EnemySpells_GasCloud).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
             }
             return xSpell;
         }
@@ -622,6 +614,9 @@ namespace SoG
                 case SpellTypes._EnemySkill_GasCloudA_NoAnim:
                 case SpellTypes._EnemySpell_GasCloud:
                 case SpellTypes._EnemySpells_GasCloud:
+                case SpellTypes._EnemySpells_GasCloudAcid:
+                case SpellTypes._EnemySpells_GasCloudBlind:
+                case SpellTypes._EnemySpells_GasCloudPoison:
                 case SpellTypes._EnemySpells_MeteorShower_GasCloud:
                 case SpellTypes._EnemySpells_Plant_Infestation:
                 case SpellTypes._Enemy_Cloud:
