@@ -91,10 +91,11 @@ namespace SoG
                         continue;
                     if (bySubMessage != 8)
                         _Input_SendInput(bySubMessage);
-                    else if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                    else if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client && xLocalPlayer.xEquipment.xWeapon != null)
                     {
                         // An attack's press also carries the weapon, and a wand's the shot's client ID, as
-                        // the host's parser reads them.
+                        // the host's parser reads them. Unarmed, it is not sent: the press does nothing
+                        // (_Input_AttackButtonPressed), and the host's parser would equip no weapon.
                         OutMessage xMessage = __Input_CreateSpellInputMessage(xLocalPlayer.xEntity, 8);
                         xMessage.Write((int)__Input_BufferWeaponType(xLocalPlayer));
                         if (xLocalPlayer.xEquipment.xBufferWeapon != null && xLocalPlayer.xEquipment.xBufferWeapon.enAutoAttackSpell != WeaponInfo.AutoAttackSpell.NONE)

@@ -165,11 +165,12 @@ namespace SoG
 		public bool Try(Microsoft.Xna.Framework.Input.KeyboardState ks, Microsoft.Xna.Framework.Input.KeyboardState ksLastState, Microsoft.Xna.Framework.Input.MouseState ms, Microsoft.Xna.Framework.Input.MouseState msLastState)
 		{
 			bool down = this.xModifiedKey.xMainKey.IsDown(ks, ms);
-			// The lock skips state updates entirely, so bDown and iFramesDown stay frozen until it
-			// ends.
+			// The lock skips state updates, so bDown and iFramesDown stay frozen until it ends; a
+			// locked button gives no press, so the press that set the lock does not carry on.
 			if (this.iMenuExitLock > 0)
 			{
 				this.iMenuExitLock--;
+				this.bPressed = false;
 				if (!down)
 				{
 					this.iMenuExitLock = 0;
@@ -225,6 +226,7 @@ namespace SoG
 			if (this.iMenuExitLock > 0)
 			{
 				this.iMenuExitLock--;
+				this.bPressed = false;
 				if (!ks.IsButtonDown(this.Button))
 				{
 					this.iMenuExitLock = 0;

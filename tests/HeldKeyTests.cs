@@ -1,0 +1,64 @@
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary> Keys held past the in-game menu's closing: the press that closed it acts once. </summary>
+    [Collection("game")]
+    public class HeldKeyTests
+    {
+        private readonly GameHost host;
+
+        public HeldKeyTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary>
+        /// Story game: Escape held 40 frames closes the in-game menu and leaves it closed; Z held 1.6 s
+        /// on Save and Quit ends on the main menu's top page, which stays there (the held Z does not go
+        /// on to the character page and load the character again).
+        /// </summary>
+        [Fact]
+        public void AHeldKeyThatClosesTheInGameMenuActsOnce()
+        {
+            InGameMenu.BaseView enTab = host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView);
+            InGameMenu.SystemView.Categories enCategory = host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory);
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                host.Press(Keys.Escape);
+                Assert.True(host.Run(g => g.xInGameMenu.bInGameMenu));
+                host.Hold(Keys.Escape, 40);
+                Assert.False(host.Run(g => g.xInGameMenu.bInGameMenu));
+
+                // Save and Quit: the System tab (left of the first), its entry above the first (the menu keeps its
+                // cursors, so they are put on the first tab and entry).
+                host.Press(Keys.Escape);
+                Assert.True(host.Run(g => g.xInGameMenu.bInGameMenu));
+                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
+                host.Press(Keys.Left);
+                host.Press(Keys.Z);
+                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
+                host.Press(Keys.Up);
+                Assert.Equal(InGameMenu.SystemView.Categories.SaveAndQuit, host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory));
+                host.Hold(Keys.Z, 96);
+                host.Frames(60);
+                Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+                Assert.Equal(GlobalData.MainMenu.MenuLevel.TopMenu, host.Run(g => g.xGlobalData.xMainMenuData.enMenuLevel));
+                Assert.Equal(GlobalData.MainMenu.MenuLevel.Null, host.Run(g => g.xGlobalData.xMainMenuData.enTargetMenuLevel));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Run(() =>
+                {
+                    host.Game.xInGameMenu.xTopView.enSelectedMainView = enTab;
+                    host.Game.xInGameMenu.xSystemView.enSelectedCategory = enCategory;
+                });
+            }
+        }
+    }
+}
