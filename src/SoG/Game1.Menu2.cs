@@ -14,7 +14,8 @@ namespace SoG
 
         /// <summary>
         /// Turns the local player into a new level 1 character with no items, gear, journal or stored
-        /// character values; in story mode it takes the name and looks stored for its save slot.
+        /// character values; in story mode it takes the name and looks stored for its save slot. In
+        /// arcade mode the journal keeps the quest the arcade file's load put in the quest log.
         /// </summary>
         public void _Menu_StartNewGame()
         {
@@ -23,6 +24,8 @@ namespace SoG
             xView.xEquipment = new Equipment();
             xView.xViewStats = new PlayerViewStats();
             xView.xJournalInfo = new Journal();
+            if (CAS.GameMode == StateMaster.GameModes.RogueLike && CAS.LocalRogueLikeData.xSavedQuestInstance != null)
+                xView.xJournalInfo.xQuestLog.lxActiveQuests.Add(CAS.LocalRogueLikeData.xSavedQuestInstance);
             xView.dsfArbitraryPersistentCharacterValues.Clear();
             xView.xJournalInfo.iBirthdayDay = CAS.RandomInVisual.Next(30) + 1;
             xView.xJournalInfo.iBirthdayMonth = CAS.RandomInVisual.Next(12) + 1;

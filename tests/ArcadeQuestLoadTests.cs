@@ -1,0 +1,66 @@
+using System.IO;
+using System.Linq;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection("game")]
+    public class ArcadeQuestLoadTests
+    {
+        private readonly GameHost host;
+
+        public ArcadeQuestLoadTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        private string SavePath => Path.Combine(host.Run(g => g.sAppData), "arcademode.sav");
+
+        /// <summary>
+        /// A quest started in Arcadia (the game's own StartQuest event) and saved by Save and Quit comes back when arcade mode
+        /// loads the save from the menu: the quest is in the log and the start goes on to give the transferable items.
+        /// </summary>
+        [Fact]
+        public void AnArcadeSaveWithAnActiveQuestLoadsWithTheQuest()
+        {
+            if (File.Exists(SavePath))
+                File.Copy(SavePath, SavePath + ".quest", true);
+            try
+            {
+                Assert.True(host.EnterArcadia("Questy"));
+                Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && !g.xCutsceneMaster.bInCutscene, 3000));
+                // Set-up: a transferable item owned, and a quest started as a dialogue's event starts it.
+                host.Run(g =>
+                {
+                    g.xGlobalData.xLocalRoguelikeData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Hat_BoarHat);
+                    g._Dialogue_ParseEvent("StartQuest _RogueLikeQuest_FindCarpenterHammer");
+                    return 0;
+                });
+
+                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first).
+                host.Press(Keys.Escape);
+                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
+                host.Press(Keys.Left);
+                host.Press(Keys.Z);
+                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
+                host.Press(Keys.Up);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
+
+                Assert.True(host.EnterArcadia("Questy"), host.Run(g => "fatal error: " + GameHost.Fatal(g)));
+                Assert.Equal(new[] { Quests.QuestCodex.QuestID._RogueLikeQuest_FindCarpenterHammer }, host.Run(g => g.xLocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Select(q => q.enQuestID).ToArray()));
+                Assert.True(host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Hat_BoarHat)) > 0);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                File.Delete(SavePath);
+                if (File.Exists(SavePath + ".quest"))
+                    File.Move(SavePath + ".quest", SavePath);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+    }
+}
