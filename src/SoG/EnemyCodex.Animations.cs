@@ -445,6 +445,67 @@ namespace SoG
                 .Death(100, RightLeft, 16).Speed(3f) },
             // Marino stands (0) and walks (4) toward its target at a speed it never sets: 1, a pick.
             { typeof(MarinoOneAI), s => s.Loop(0, One, 4).Loop(4, One, 8).Speed(1f) },
+            // The gundam's head stands (0) and looks about (100 to 106, left to right, as it turns
+            // to its target: callback 1 as it first looks shows its parts), readies the smash
+            // (14), is knocked down (15) and lies open to blows (20), flinching (18, 19), braces
+            // (21) and shocks (16), rises again (6), holds its bullet hells (7, 12; 22, 23 as it
+            // turns) until they end (9), is downed beaten (4), flickers and counts down in its
+            // overheat (10, 11), bursts (5) and lies wrecked (17). Its code times all of it and
+            // moves it not at all; lengths are picks.
+            { typeof(GundamHeadAI), s => s.Loop(0, One, 4).Loop(100, One, 4, Callback(AtStart, 1)).Loop(101, One, 4, Callback(AtStart, 1))
+                .Loop(102, One, 4, Callback(AtStart, 1)).Loop(103, One, 4, Callback(AtStart, 1)).Loop(104, One, 4, Callback(AtStart, 1))
+                .Loop(105, One, 4, Callback(AtStart, 1)).Loop(106, One, 4, Callback(AtStart, 1)).Once(14, One, 8).Once(15, One, 8, Then(20))
+                .Loop(20, One, 4).Once(18, One, 4, Then(20)).Once(19, One, 4, Then(20)).Once(21, One, 6).Once(16, One, 8).Once(6, One, 8, Then(103))
+                .Loop(7, One, 4).Loop(12, One, 4).Loop(22, One, 4).Loop(23, One, 4).Once(9, One, 8, Then(103)).Once(4, One, 8)
+                .Loop(10, One, 4).Loop(11, One, 4).Once(5, One, 12).Once(17, One, 8) },
+            // The gundam's hands, right (even ids) or left (odd): rest (0, 1), aim and punch (2, 3,
+            // its code moving it and making the punch's hitbox), lie where the punch landed (18,
+            // 19) and go back (4, 5, into their rest), rise for the smash (6 right, 7 left), slam
+            // (8, 9: callback 0 as they land, 7 ticks from where they rise to, makes the slam's
+            // hitbox and downs the head), shake on the ground (10, 11) and lift (12, 13: callback 1
+            // as they leave the ground, after the three frames their code holds them), go back
+            // after the smash (16, 17) or, the head beaten, slam once more (20, 21: callback 2 as
+            // they land from as high as 210 above) and twitch (22 to 27), flex at rest (28, 29),
+            // sink as the head dies (30, 31) and rise and drop as the fight starts (32 to 35).
+            // Lengths are picks.
+            { typeof(GundamHandAI), s => s.Loop(0, RightLeft, 4).Loop(2, RightLeft, 4).Once(18, RightLeft, 6).Once(4, RightLeft, 8, ThenFacing(0, RightLeft))
+                .Loop(6, Right, 4).Loop(7, Left, 4).Once(8, RightLeft, 8, Callback(3, 0)).Loop(10, RightLeft, 4).Once(12, RightLeft, 8, Callback(4, 1))
+                .Once(16, RightLeft, 8, ThenFacing(0, RightLeft)).Once(20, RightLeft, 8, Callback(5, 2)).Loop(22, RightLeft, 4).Loop(24, RightLeft, 4)
+                .Loop(26, RightLeft, 4).Once(28, RightLeft, 8, ThenFacing(0, RightLeft)).Once(30, RightLeft, 8).Loop(32, RightLeft, 4).Loop(34, RightLeft, 4) },
+            // The toy machine stands (0, 14 frames: its funnel has a place for each), its room's
+            // bagman spawning and bombing for it, flies off beaten (16 left, 17 right) and lies
+            // broken once the room's bagman has the victory (1); it is not removed. Lengths but
+            // the stand's are picks.
+            { typeof(EnragedToyMachineAI), s => s.Loop(0, One, 14).Once(16, Left, 12).Once(17, Right, 12).Once(1, One, 8) },
+            // The skeleton wizard rises as it comes (100: callback 2 picks its first spell, 1 makes
+            // its hand's glow, 5 at the end stands it in 2), or out of a portal (202 waiting, 200
+            // rising: callback 4 its dark burst, 6 at the end makes it solid in 201, which picks
+            // and glows the same and ends in 5), floats (2), channels its skull wave (10, 12 from
+            // half way), telekinesis (20, 22) or elite-making bolt (30, 32), each held while its
+            // code counts, casts (14, 24, 34: callback 0 lets the spell go) and lowers its hands
+            // (101: callback 1 glows them again for the next spell). Lengths are picks.
+            { typeof(WizardAI), s => s.Once(100, One, 12, Callback(AtStart, 2), Callback(6, 1), Callback(AtEnd, 5)).Loop(202, One, 4)
+                .Once(200, One, 12, Callback(6, 4), Callback(AtEnd, 6)).Once(201, One, 8, Callback(AtStart, 2), Callback(AtStart, 1), Callback(AtEnd, 5))
+                .Loop(2, One, 4).Once(10, One, 8).Loop(12, One, 4).Once(20, One, 8).Loop(22, One, 4).Once(30, One, 8).Loop(32, One, 4)
+                .Once(14, One, 10, Callback(6, 0), Then(101)).Once(24, One, 10, Callback(6, 0), Then(101)).Once(34, One, 10, Callback(6, 0), Then(101))
+                .Once(101, One, 8, Callback(AtStart, 1), Then(2)) },
+            // The challenge's crystal stands (0) and shatters (1: each callback bursts two
+            // explosions about it), its challenge's bagman spawning the fighters. Lengths are picks.
+            { typeof(ChallengeCrystalAI), s => s.Loop(0, One, 4).Death(1, One, 12, Callback(3, 0), Callback(7, 0), Callback(11, 0)) },
+            // The living fridge sleeps (0) and nods off (1, into its stand), stands (2), crouches
+            // to jump (3: callback 0, 0 at the end sends it off in 4, which gives 0, 1 as it lands;
+            // its code moves it over 24 ticks), slams (5, 8 frames as the LivingPuzzleBlock
+            // category has them, which the fridge, its like, shares for want of its own: callback
+            // 0, 2 on the hitbox frame), crouches for its super jump (6: callback 1, 0 into 7,
+            // which gives 1, 1), slams (8, 30 frames: 1, 2 on the hitbox frame makes the
+            // shockwaves), reels from a burn (10: callback 2 at the end lets it decide again, as a
+            // burn may cut a crouch), lies in its kitchen's intro (201, 202), falls (9, 99) and
+            // lies beaten (300, 301). Lengths but the slams' are picks.
+            { typeof(LivingFridgeAI), s => s.Loop(0, One, 4).Once(1, One, 15, Then(2)).Loop(2, One, 4)
+                .Once(3, One, 6, Callback(AtEnd, 0, 0)).Once(4, One, 6, Callback(AtEnd, 0, 1)).Once(5, One, 8, Callback(4, 0, 2), Then(2))
+                .Once(6, One, 10, Callback(AtEnd, 1, 0)).Once(7, One, 6, Callback(AtEnd, 1, 1)).Once(8, One, 30, Callback(21, 1, 2), Then(2))
+                .Once(10, One, 8, Callback(AtEnd, 2), Then(2)).Loop(201, One, 4).Loop(202, One, 4).Once(9, One, 8).Once(99, One, 8)
+                .Once(300, One, 12).Once(301, One, 8).Attacks("LivingPuzzleBlock") },
             { typeof(AutumnKnightAI), SeasonKnightAnimations },
             { typeof(SummerKnightAI), SeasonKnightAnimations },
             { typeof(WinterKnightAI), SeasonKnightAnimations },
