@@ -483,12 +483,15 @@ namespace SoG
             // and glows the same and ends in 5), floats (2), channels its skull wave (10, 12 from
             // half way), telekinesis (20, 22) or elite-making bolt (30, 32), each held while its
             // code counts, casts (14, 24, 34: callback 0 lets the spell go) and lowers its hands
-            // (101: callback 1 glows them again for the next spell). Lengths are picks.
+            // (101: callback 1 glows them again for the next spell). Hits take it to 4 to 7
+            // (picked ids; its hat has places for 4 to 6), whose end picks a spell (2), glows
+            // its hand (1) and lets it cast again (3), as a hit may cut a cast before it lets
+            // go. Lengths are picks.
             { typeof(WizardAI), s => s.Once(100, One, 12, Callback(AtStart, 2), Callback(6, 1), Callback(AtEnd, 5)).Loop(202, One, 4)
                 .Once(200, One, 12, Callback(6, 4), Callback(AtEnd, 6)).Once(201, One, 8, Callback(AtStart, 2), Callback(AtStart, 1), Callback(AtEnd, 5))
                 .Loop(2, One, 4).Once(10, One, 8).Loop(12, One, 4).Once(20, One, 8).Loop(22, One, 4).Once(30, One, 8).Loop(32, One, 4)
                 .Once(14, One, 10, Callback(6, 0), Then(101)).Once(24, One, 10, Callback(6, 0), Then(101)).Once(34, One, 10, Callback(6, 0), Then(101))
-                .Once(101, One, 8, Callback(AtStart, 1), Then(2)) },
+                .Once(101, One, 8, Callback(AtStart, 1), Then(2)).Hit(4, 4, Callback(AtEnd, 2), Callback(AtEnd, 1), Callback(AtEnd, 3), Then(2)) },
             // The challenge's crystal stands (0) and shatters (1: each callback bursts two
             // explosions about it), its challenge's bagman spawning the fighters. Lengths are picks.
             { typeof(ChallengeCrystalAI), s => s.Loop(0, One, 4).Death(1, One, 12, Callback(3, 0), Callback(7, 0), Callback(11, 0)) },
