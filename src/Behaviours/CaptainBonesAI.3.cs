@@ -78,7 +78,7 @@ namespace Behaviours
 
         public void MidAttackBridgeSpawn(ushort iDynamicID)
         {
-            TelekineticThing xTK_Bridge = (TelekineticThing)Program.game._EntityMaster_AddDynamicEnvironment(iDynamicID, DynamicEnvironmentCodex.ObjectTypes.GhostShip_CaptainBones_Bridge, new Vector2(285f, 388f), 0f, 1);
+            TelekineticThing xTK_Bridge = (TelekineticThing)Program.game._EntityMaster_AddDynamicEnvironment(iDynamicID, DynamicEnvironmentCodex.ObjectTypes.GhostShip_TelekineticThing_Bridge, new Vector2(285f, 388f), 0f, 1);
             xTK_Bridge.xRenderComponent.fAlpha = 0f;
             xTK_Bridge.xShadow.fAlpha = 0f;
 

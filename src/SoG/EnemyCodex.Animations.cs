@@ -507,6 +507,24 @@ namespace SoG
             // sit (0), which ends a hop. Its hop speed, 1, and the lengths are picks.
             { typeof(SmallShadowSlimeAI), s => s.Loop(0, One, 4).Once(1, One, 8, Callback(3, 0), Callback(AtEnd, 2))
                 .Once(10, One, 20, Callback(2, 3), Callback(16, 5), Callback(18, 4)).Once(11, One, 8, Then(0)).Once(12, One, 30, Then(0)).Speed(1f) },
+            // Captain Bones, right (even ids) or left (odd), as his head's animations in
+            // OnCreation: idles (0, 1, 18 frames: his hat offsets have 18), slashes (2, 3, the
+            // head's 23 frames: callback 0 the blow, at frame 10, after the 28 ticks of his run
+            // in), casts (4, 5, 40 frames: callback 1 the charge, 2 the spell), channels the mid
+            // attack (6, 7), winds up a dash (12, 13, then held in 16, 17 until his go time),
+            // leaps (14, 15, the 12 ticks before his dash's hitbox) and flies (18, 19), lands
+            // (20, 21, 11 frames), turns left (100) or right (101), reels and falls (202, 203, 14
+            // frames: his code removes him), opens his skull's eyes (30: callback 4 its light, 3
+            // takes the head off) and stands headless (31). He walks at 2, a pick; the lengths
+            // the head does not give are picks. He hovers over the water that his room's flat
+            // colliders keep the players out of: his mid attack and his head's loss send him into
+            // it.
+            { typeof(CaptainBonesAI), s => s.Loop(0, RightLeft, 18).Once(2, RightLeft, 23, Callback(10, 0), ThenFacing(0, RightLeft))
+                .Once(4, RightLeft, 40, Callback(4, 1), Callback(32, 2), ThenFacing(0, RightLeft)).Loop(6, RightLeft, 4)
+                .Once(12, RightLeft, 8, ThenFacing(16, RightLeft)).Loop(16, RightLeft, 6).Once(14, RightLeft, 3, ThenFacing(18, RightLeft))
+                .Loop(18, RightLeft, 1).Once(20, RightLeft, 11, ThenFacing(0, RightLeft)).Once(100, Right, 4, Then(1)).Once(101, Left, 4, Then(0))
+                .Once(202, RightLeft, 14).Once(30, Right, 12, Callback(4, 4), Callback(AtEnd, 3)).Once(31, Right, 8, Then(0)).Speed(2f)
+                .xEnemy.xCollisionComponent.xMovementCollider.bCollideWithFlat = false },
         };
 
         /// <summary>
