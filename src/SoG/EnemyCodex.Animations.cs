@@ -525,6 +525,12 @@ namespace SoG
                 .Loop(18, RightLeft, 1).Once(20, RightLeft, 11, ThenFacing(0, RightLeft)).Once(100, Right, 4, Then(1)).Once(101, Left, 4, Then(0))
                 .Once(202, RightLeft, 14).Once(30, Right, 12, Callback(4, 4), Callback(AtEnd, 3)).Once(31, Right, 8, Then(0)).Speed(2f)
                 .xEnemy.xCollisionComponent.xMovementCollider.bCollideWithFlat = false },
+            // The evil eye's rolling eye sits (0), rolls (4 to 7, by the facing of its roll:
+            // callback 1 at each cycle's end rolls on or starts the slow-down), slows down (8 to
+            // 11: callback 2 at the end sits it) and pops out of the wall (100: callback 3 at the
+            // end drops it, rolling down in 6). Its code moves it; the lengths are picks.
+            { typeof(MiniEyeRollingAI), s => s.Loop(0, One, 4).Once(4, Four, 8, Callback(AtEnd, 1)).Once(8, Four, 8, Callback(AtEnd, 2))
+                .Once(100, One, 12, Callback(AtEnd, 3)) },
         };
 
         /// <summary>
