@@ -804,6 +804,14 @@ namespace SoG
                 case ObjectTypes.Puzzlish_SeasonChangeOrb_Autumn: case ObjectTypes.Puzzlish_SeasonChangeOrb_Dead:
                 case ObjectTypes.Puzzlish_SeasonChangeOrb_Summer: case ObjectTypes.Puzzlish_SeasonChangeOrb_Winter: case ObjectTypes.SeasonChangeOrb:
                     xDE = new SeasonChangeOrb();
+                    // The looks SeasonChangeOrb.ChangeOrbColor takes 0 to 2 from (a season's 10 to
+                    // 12, 20 to 22, 30 to 32 or 40 to 42) after its change (13, 23, 33, 43 to 45),
+                    // its wobble on a hit (1) and, shattered, 50. Lengths are picks: 4 frames.
+                    Texture2D txOrb = CAS.RegionContent.Load<Texture2D>("Sprites/Environment/DynamicEnvironment/" + enType.ToString());
+                    foreach (ushort iID in new ushort[] { 0, 1, 2, 10, 11, 12, 13, 20, 21, 22, 23, 30, 31, 32, 33, 40, 41, 42, 43, 44, 45, 50 })
+                        xDE.xRenderComponent.dixAnimations[iID] = new Animation(iID, 0, txOrb, Utility.PointToVector2(txOrb.Bounds.Center), 4, 4, txOrb.Width, txOrb.Height, 0, 0, 4, iID % 10 == 1 || iID % 10 >= 3 && iID < 50 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping,
+                            iID % 10 == 1 || iID % 10 >= 3 && iID < 50 ? new[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 0)) } : new AnimationInstruction[0]);
+                    xDE.xRenderComponent.SwitchAnimation(0);
                     break;
                 case ObjectTypes.Puzzlish_TaiMing_MonkeyThrowPile_BotLeft: case ObjectTypes.Puzzlish_TaiMing_MonkeyThrowPile_Right:
                 case ObjectTypes.ThrowingPile_Grass: case ObjectTypes.ThrowingPile_Rock: case ObjectTypes.ThrowingPile_RockAlt:
