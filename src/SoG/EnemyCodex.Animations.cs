@@ -379,7 +379,10 @@ namespace SoG
             // ends it (20: callback 0 stops the breath's sound), rises out of the water or falls
             // dying (27, held: its code removes it) and settles (31, its frames 7 to 9 read). Out
             // of its season it plays the same 100 ids higher. Its neck is six balls (the count its
-            // comments reckon with), which InitBallzAndStuff places. Lengths are picks.
+            // comments reckon with), which InitBallzAndStuff places; its code moves the head by
+            // position past its room's blockers, which keep the players out of the water, and
+            // makes a head lying on the ground an obstacle with a collider of its own, so its
+            // movement collider is off. Lengths are picks.
             { typeof(SeasonHydraAI), SeasonHydraAnimations },
             // The temple guardian stands (0: its idle count runs only in it, and it glides to its
             // spots at 1, a pick, in it), throws fans to the right (1: callback 2) or left (6:
@@ -601,6 +604,7 @@ namespace SoG
         {
             for (int i = 0; i < 6; i++)
                 (s.xEnemy.xBehaviour as SeasonHydraAI).lxBalls.Add(new SeasonHydraAI.HydraBall(s.xEnemy.enType.ToString().Substring("SeasonHydra_".Length)));
+            s.xEnemy.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Movement);
             for (ushort i = 0; i <= 100; i += 100)
                 s.Loop(i, RightLeft, 4).Once((ushort)(i + 2), RightLeft, 4, ThenFacing(i, RightLeft)).Loop((ushort)(i + 4), RightLeft, 4)
                     .Once((ushort)(i + 6), RightLeft, 4, ThenFacing((ushort)(i + 4), RightLeft)).Loop((ushort)(i + 8), RightLeft, 4)
