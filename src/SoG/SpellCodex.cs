@@ -395,8 +395,10 @@ namespace SoG
             GiantWormBossGroundExplosion,
             IndieLC_Puzzle_MaskFlesh_Flame,
             LinearShockwave,
-            MonsOttogalm_GasCloud,
-            PGTestGuardableProjectileRoguelike,
+            // The blinding mushrooms' clouds (BlindingMushroom) are the blind gas cloud kind
+            // (_EnemySpells_GasCloud.OnAttackHit); the next member keeps its number.
+            MonsOttogalm_GasCloud = _EnemySkill_GasCloud_Blind,
+            PGTestGuardableProjectileRoguelike = LinearShockwave + 2,
             Phaseman_GenericBullet,
             Phaseman_Megabullet,
             Phaseman_SpecialBullet,
@@ -464,10 +466,12 @@ namespace SoG
             _EnemySpells_DalbedexSmashBall,
             _EnemySpells_DelayedHomingBullet,
             _EnemySpells_GasCloud,
-            _EnemySpells_GasCloudAcid,
-            _EnemySpells_GasCloudBlind,
-            _EnemySpells_GasCloudPoison,
-            _EnemySpells_GenericBullet,
+            // The spore balls' clouds (DebuffSporeBall) are the gas cloud kinds whose touch the
+            // cloud tells apart (_EnemySpells_GasCloud.OnAttackHit); the next member keeps its number.
+            _EnemySpells_GasCloudAcid = _EnemySkill_GasCloud_Acid,
+            _EnemySpells_GasCloudBlind = _EnemySkill_GasCloud_Blind,
+            _EnemySpells_GasCloudPoison = _EnemySkill_GasCloud_Poison,
+            _EnemySpells_GenericBullet = _EnemySpells_GasCloud + 4,
             _EnemySpells_GenericOrbit,
             _EnemySpells_GenericOrbitBullet,
             _EnemySpells_GenericStraightBullet,

@@ -156,6 +156,7 @@ namespace SoG
             { typeof(_EnemySpells_PhasemanSpecialProjectile), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_HomingTwilightSpark), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_ZhamlaMeteorBurnedGround), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_GasCloud), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_LinearShockwave), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
         };
 
@@ -229,6 +230,13 @@ namespace SoG
             }
             else if (xSpell is _Spells_SmashTravelInstance)
                 (xSpell as _Spells_SmashTravelInstance).colMoveCollider = new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell);
+            else if (xSpell is _EnemySpells_GasCloud)
+            {
+                // A gas cloud blinds, poisons, corrodes or burns the players it touches
+                // (OnAttackHit); its casters set only its size, its collider's layer and its
+                // parameters.
+                (xSpell as _EnemySpells_GasCloud).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+            }
             else if (xSpell is _EnemySpells_ArbitraryCircularExplosion)
             {
                 // A blast hits the players and breakables unless told otherwise: its casters (an
@@ -609,14 +617,10 @@ namespace SoG
                 case SpellTypes.Enemy_GasCloud:
                 case SpellTypes.GasCloud:
                 case SpellTypes.IndieLC_Puzzle_MaskFlesh_Flame:
-                case SpellTypes.MonsOttogalm_GasCloud:
                 case SpellTypes._EnemySkill_GasCloud:
                 case SpellTypes._EnemySkill_GasCloudA_NoAnim:
                 case SpellTypes._EnemySpell_GasCloud:
                 case SpellTypes._EnemySpells_GasCloud:
-                case SpellTypes._EnemySpells_GasCloudAcid:
-                case SpellTypes._EnemySpells_GasCloudBlind:
-                case SpellTypes._EnemySpells_GasCloudPoison:
                 case SpellTypes._EnemySpells_MeteorShower_GasCloud:
                 case SpellTypes._EnemySpells_Plant_Infestation:
                 case SpellTypes._Enemy_Cloud:

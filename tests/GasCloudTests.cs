@@ -1,0 +1,52 @@
+using Microsoft.Xna.Framework;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary> Gas clouds that act on the players they touch. </summary>
+    [Collection("game")]
+    public class GasCloudTests
+    {
+        private readonly GameHost host;
+
+        public GasCloudTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary>
+        /// A poison flower placed near the player in a story zone (the arena, reached as set-up) throws its spore balls, whose
+        /// clouds, touching the player, mark it poisoned (no fatal error).
+        /// </summary>
+        [Fact]
+        public void APoisonFlowersCloudMarksThePlayerPoisoned()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
+                    return 0;
+                });
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                // The flower throws its spores into its home rectangle, which a level gives it: here one around the player.
+                host.Run(g =>
+                {
+                    Vector2 v2Player = g.xLocalPlayer.xEntity.xTransform.v2Pos;
+                    Enemy xFlower = g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_PoisonFlower, v2Player + new Vector2(40, 0));
+                    xFlower.xBehaviour.recHomeRectangle = new Rectangle((int)v2Player.X - 20, (int)v2Player.Y - 20, 40, 40);
+                    return xFlower;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Poison), 900));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+    }
+}
