@@ -855,7 +855,11 @@ namespace SoG
                     xDE = new MonkeyThrowThing_Rock();
                     break;
                 case ObjectTypes.CrystalForceField:
+                    // The field slows and pulls whoever stands in its debuff collider
+                    // (CrystalForceField.Update), which its only caller (CrystalAI.CreateSlow) does
+                    // not build. No file pins its size: radius 30, where its suck particles spawn.
                     xDE = new CrystalForceField();
+                    (xDE as CrystalForceField).colDebuffCollider = new SphereCollider(30f, Vector2.Zero, xDE.xTransform, 0f, xDE);
                     break;
                 case ObjectTypes.VaseGroup1_CameraVases: case ObjectTypes.VaseGroup2_CameraVases: case ObjectTypes.VaseGroup3_CameraVases:
                 case ObjectTypes.VaseGroup4_CameraVases:

@@ -2028,7 +2028,7 @@ namespace SoG
                 Enemy.iIDPool = 100; // Reserve pool so network is happy!
                 Bagmen.Arcade_MaskBossBagman _consiMOAR = this._EntityMaster_AddBagman(new Bagmen.Arcade_MaskBossBagman(), 0) as Bagmen.Arcade_MaskBossBagman;
                 // Spawns with the bagman's reserved enemy ID, on layer 1 with a digging effect.
-                Boss bossWorm = this._EntityMaster_AddEnemy(_consiMOAR.iWormAEnemyID, EnemyCodex.EnemyTypes.SummerFae, new Vector2(448f, 185f), Utility.CreateIntMask(new int[] { 1 }), 0, Enemy.SpawnEffectType.Digging, false, false, new float[0]) as Boss;
+                Boss bossWorm = this._EntityMaster_AddEnemy(_consiMOAR.iWormAEnemyID, EnemyCodex.EnemyTypes.TimeTemple_GiantWorm, new Vector2(448f, 185f), Utility.CreateIntMask(new int[] { 1 }), 0, Enemy.SpawnEffectType.Digging, false, false, new float[0]) as Boss;
                 bossWorm.xBehaviour.recHomeRectangle = new Rectangle(100, 118, 440, 210);
                 bossWorm.xRenderComponent.SwitchAnimation(3);
                 bossWorm.xHPRenderComponent.v2OffsetRenderPos = new Vector2(0f, 6f);

@@ -239,11 +239,30 @@ namespace SoG
             }
             else if (xSpell is _EnemySpells_GiantWormOstkrok)
             {
-                // The worm's ostkrok sinks (4 facing right, 5 left) once its time is out: callback 4
-                // at the end ends it. Its length, a frame, is a pick like the placeholders above.
-                for (ushort i = 4; i < 6; i++)
-                    xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i == 4 ? 1 : 3), RenderMaster.txNullTex, Vector2.Zero, 4, 1, 1, 1, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
-                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 4)));
+                // The worm's ostkrok digs up (0 facing right, 1 left, as SetInfo picks): near its
+                // end the ground bursts (callback 0), at its end the head is up (callback 1: it
+                // blocks and hurts) and it stands (2 right, 3 left), open to hits from their start
+                // (callback 2). Once its time is out it sinks (4 right, 5 left): shut to hits at
+                // once (callback 3), ended at the end (callback 4). Its code reads each one's
+                // facing. Lengths (12 frames up, 4 standing, 1 sinking) are picks like the
+                // placeholders above.
+                for (ushort i = 0; i < 6; i++)
+                {
+                    byte byDirection = (byte)(i % 2 == 0 ? 1 : 3);
+                    if (i < 2)
+                        xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, byDirection, RenderMaster.txNullTex, Vector2.Zero, 4, 12, 1, 1, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 10), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 0)),
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 1)),
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, i + 2)));
+                    else if (i < 4)
+                        xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, byDirection, RenderMaster.txNullTex, Vector2.Zero, 4, 4, 1, 1, 0, 0, 4, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 2)));
+                    else
+                        xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, byDirection, RenderMaster.txNullTex, Vector2.Zero, 4, 1, 1, 1, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3)),
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 4)));
+                }
+                xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
             return xSpell;
         }
