@@ -19,7 +19,8 @@ namespace Game.Tests
 
         /// <summary>
         /// A purple Guardian placed near the player in the arena casts its slow field (CrystalAI.CreateSlow, as it does on
-        /// a player in reach) just below the player; walking down into it, the player is slowed, with no fatal error.
+        /// a player in reach) just below the player; walking down into it, the player is slowed, with no fatal error; the
+        /// field gathers and the Guardian goes on to hold its slow.
         /// </summary>
         [Fact]
         public void APurpleGuardiansSlowFieldSlowsThePlayerWalkingInIt()
@@ -35,19 +36,21 @@ namespace Game.Tests
                 });
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
                     && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01, 3000));
-                host.Run(g =>
+                Behaviours.CrystalAI xCrystal = host.Run(g =>
                 {
                     Vector2 v2Player = g.xLocalPlayer.xEntity.xTransform.v2Pos;
                     Enemy xGuardian = g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Guardian, v2Player + new Vector2(0, -70));
-                    Behaviours.CrystalAI xCrystal = xGuardian.xBehaviour as Behaviours.CrystalAI;
-                    xCrystal.enCrystalColor = Behaviours.CrystalAI.CrystalColor.Purple;
-                    xCrystal.recHomeRectangle = new Rectangle((int)v2Player.X - 150, (int)v2Player.Y - 150, 300, 300);
-                    xCrystal.CreateSlow(v2Player + new Vector2(0, 50));
-                    return 0;
+                    Behaviours.CrystalAI xCast = xGuardian.xBehaviour as Behaviours.CrystalAI;
+                    xCast.enCrystalColor = Behaviours.CrystalAI.CrystalColor.Purple;
+                    xCast.recHomeRectangle = new Rectangle((int)v2Player.X - 150, (int)v2Player.Y - 150, 300, 300);
+                    xCast.CreateSlow(v2Player + new Vector2(0, 50));
+                    return xCast;
                 });
                 Assert.True(host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<CrystalForceField>().Any()));
                 Assert.True(host.HoldUntil(Keys.Down, g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.fCurrentMoveSpeedDebuff < 1f, 60));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                // Once its field has gathered, the Guardian holds its slow (and drifts) until it ends it.
+                Assert.True(host.FramesUntil(g => xCrystal.enCurrentAction == Behaviours.CrystalAI.CrystalAction.Slow_Active, 120));
             }
             finally
             {

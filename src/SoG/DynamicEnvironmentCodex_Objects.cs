@@ -925,6 +925,18 @@ namespace SoG
                 xDE.xRenderComponent.dixAnimations.Add(0, new Animation(0, 0, txLook, Utility.PointToVector2(txLook.Bounds.Center)));
                 xDE.xRenderComponent.SwitchAnimation(0);
             }
+            // The Guardian's slow field gathers (0), holds (1: its Guardian waits for this one to
+            // start its slow, CrystalAI) and fades once disabled (2). Lengths are picks: the
+            // gathering 36 ticks, as long as its gathering particles spawn (35).
+            if (xDE is CrystalForceField)
+            {
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                xDE.xRenderComponent.dixAnimations[0] = new Animation(0, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 9, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 1)));
+                xDE.xRenderComponent.dixAnimations[1] = new Animation(1, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 4, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 4, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+                xDE.xRenderComponent.dixAnimations[2] = new Animation(2, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 8, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+                xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
+            }
             // A slime pool slows whoever stands in its debuff collider (SlowSlime.Update), which
             // none of the callers that drop one builds (the ectoplasm drop only sets its layers).
             // No file pins its size: a plain pick, a sphere of radius 20 on the pool.
