@@ -863,7 +863,11 @@ namespace SoG
                     xDE = new MonkeyThrowThing_Rock();
                     break;
                 case ObjectTypes.CrystalForceField:
+                    // The field slows and pulls whoever stands in its debuff collider
+                    // (CrystalForceField.Update), which its only caller (CrystalAI.CreateSlow) does
+                    // not build. No file pins its size: radius 30, where its suck particles spawn.
                     xDE = new CrystalForceField();
+                    (xDE as CrystalForceField).colDebuffCollider = new SphereCollider(30f, Vector2.Zero, xDE.xTransform, 0f, xDE);
                     break;
                 case ObjectTypes.VaseGroup1_CameraVases: case ObjectTypes.VaseGroup2_CameraVases: case ObjectTypes.VaseGroup3_CameraVases:
                 case ObjectTypes.VaseGroup4_CameraVases:
@@ -928,6 +932,18 @@ namespace SoG
                 Texture2D txLook = CAS.RegionContent.Load<Texture2D>("Sprites/Environment/DynamicEnvironment/" + enType.ToString());
                 xDE.xRenderComponent.dixAnimations.Add(0, new Animation(0, 0, txLook, Utility.PointToVector2(txLook.Bounds.Center)));
                 xDE.xRenderComponent.SwitchAnimation(0);
+            }
+            // The Guardian's slow field gathers (0), holds (1: its Guardian waits for this one to
+            // start its slow, CrystalAI) and fades once disabled (2). Lengths are picks: the
+            // gathering 36 ticks, as long as its gathering particles spawn (35).
+            if (xDE is CrystalForceField)
+            {
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                xDE.xRenderComponent.dixAnimations[0] = new Animation(0, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 9, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 1)));
+                xDE.xRenderComponent.dixAnimations[1] = new Animation(1, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 4, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 4, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+                xDE.xRenderComponent.dixAnimations[2] = new Animation(2, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 8, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+                xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
             // A slime pool slows whoever stands in its debuff collider (SlowSlime.Update), which
             // none of the callers that drop one builds (the ectoplasm drop only sets its layers).
