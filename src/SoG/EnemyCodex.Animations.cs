@@ -384,35 +384,6 @@ namespace SoG
             // makes a head lying on the ground an obstacle with a collider of its own, so its
             // movement collider is off. Lengths are picks.
             { typeof(SeasonHydraAI), SeasonHydraAnimations },
-            // The temple guardian stands (0: its idle count runs only in it, and it glides to its
-            // spots at 1, a pick, in it), throws fans to the right (1: callback 2) or left (6:
-            // callback 3) or homing, side or trail fans (2: callback 4), raises its special (3,
-            // then 4 again and again: callback 0 at each end, its code going on to 5 on the
-            // eighth; 5: callback 1 raises its shield and the ring), starts its fan rain or
-            // pendulum to the right (10: callback 5), left (13: 6) or both sides (16: 7), throws
-            // on (11, 14, 17: callback 8 at each end throws again or, once its code is done,
-            // goes on to 12, 15, 18, back to standing) and lies broken (110). Lengths are picks.
-            { typeof(TempleGuardianAI), s => s.Loop(0, One, 4).Once(1, One, 12, Callback(8, 2), Then(0)).Once(6, One, 12, Callback(8, 3), Then(0))
-                .Once(2, One, 12, Callback(8, 4), Then(0)).Once(3, One, 8, Callback(AtEnd, 0)).Once(4, One, 4, Callback(AtEnd, 0))
-                .Once(5, One, 8, Callback(4, 1), Then(0)).Once(10, One, 8, Callback(AtEnd, 5), Then(11)).Once(13, One, 8, Callback(AtEnd, 6), Then(14))
-                .Once(16, One, 8, Callback(AtEnd, 7), Then(17)).Once(11, One, 6, Callback(AtEnd, 8)).Once(14, One, 6, Callback(AtEnd, 8))
-                .Once(17, One, 6, Callback(AtEnd, 8)).Once(12, One, 6, Then(0)).Once(15, One, 6, Then(0)).Once(18, One, 6, Then(0))
-                .Once(110, One, 12).Speed(1f) },
-            // The summer fae circles facing the middle (0 to 3), sends roots (8 to 11: callback 0)
-            // or casts thorns (12 to 15: callback 1), each held over the 100 ticks its code
-            // gives it, leaves a blow (20 to 23), falls (24, held while it flies off) or is caught
-            // in a bottle (35: callback 10 breaks it, 11 its upset look). Hits take it to 28 to 31
-            // (picked ids) over its 40 ticks of taking damage. Lengths are picks.
-            { typeof(SummerFaeAI), s => s.Loop(0, Four, 4).Once(8, Four, 16, Callback(8, 0)).Once(12, Four, 16, Callback(8, 1))
-                .Once(20, Four, 8, ThenFacing(0)).Once(24, One, 16).Once(35, One, 16, Callback(4, 10), Callback(10, 11)).Hit(28, 4) },
-            // The autumn fae circles facing the middle (0 to 3), calls a tornado (10: callback 0,
-            // over the 100 ticks its code gives it), starts its blow (12 to 15, 24 frames: its
-            // leaves fly in the first 20) and swirls (16 to 19, whose ids its battle's bagman
-            // reads for the wind) until the bagman ends it (20 to 23, back to circling), falls
-            // (24) or is caught in a bottle (35: callback 10, 11). Hits take it to 28 to 31
-            // (picked ids). Lengths are picks.
-            { typeof(AutumnFaeAI), s => s.Loop(0, Four, 4).Once(10, One, 16, Callback(8, 0)).Once(12, Four, 24, ThenFacing(16)).Loop(16, Four, 4)
-                .Once(20, Four, 8, ThenFacing(0)).Once(24, One, 16).Once(35, One, 16, Callback(4, 10), Callback(10, 11)).Hit(28, 4) },
             { typeof(PapaSlime), PapaSlimeAnimations },
             { typeof(RedPapaSlime), PapaSlimeAnimations },
             // Pecko stands (0 right, 1 left), winds up a peck (2, 3: callback 0 at the end
