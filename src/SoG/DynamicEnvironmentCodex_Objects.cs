@@ -515,6 +515,12 @@ namespace SoG
                 case ObjectTypes.KingweedCrate: case ObjectTypes.RoseThorn_Basic: case ObjectTypes.ThornPlant:
                 case ObjectTypes._EnvironmentDamagePlayer: case ObjectTypes._Spiker01:
                     xDE = new DamagingCrateArchetype(1);
+                    // Its callers read its attack phase (SetDelay, the ice tremor's and the winter
+                    // fae's damage), which none of them builds: the thorns' damage, on a sphere of
+                    // radius 10 (a pick, as the breakables' hitbox); and its Destroy (iDestroyAt's
+                    // end, a hit) removes it, as a breakable's does.
+                    (xDE as DamagingCrateArchetype).SetAttackPhase(new SphereCollider(10f, Vector2.Zero, xDE.xTransform, 0f, xDE), DamagingCrateArchetype.ThornDamage);
+                    xDE.bDestroyOnHit = true;
                     break;
                 case ObjectTypes.BlindingMushroom01:
                     xDE = new BlindingMushroom();
