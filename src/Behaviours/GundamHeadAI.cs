@@ -274,10 +274,6 @@ namespace Behaviours
                 xSecondWall = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Gundam/Walls/Side"));
 
                 xMidWall = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Gundam/Walls/Front"));
-
-                Program.game.xRenderMaster.RegisterBackground(xBackWall);
-                Program.game.xRenderMaster.RegisterBackground(xMidWall);
-                Program.game.xRenderMaster.RegisterBackground(xSecondWall);
             }
 
             xMidScreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(247f, 90f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossFrontScreen, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
@@ -293,6 +289,11 @@ namespace Behaviours
                 xMidWall.v2OffsetRenderPos = new Vector2(-12f, -25f);
                 xSecondWall.v2OffsetRenderPos = new Vector2(-11f, -25f);
                 xBackWall.v2OffsetRenderPos = new Vector2(-25f, -25f);
+                // Registered once they have their transforms: the room loads on its own thread
+                // while the playfield is drawn, and a wall drawn without one threw.
+                Program.game.xRenderMaster.RegisterBackground(xBackWall);
+                Program.game.xRenderMaster.RegisterBackground(xMidWall);
+                Program.game.xRenderMaster.RegisterBackground(xSecondWall);
             }
 
             xLeftRocketC = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(236f, 166f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherC, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;

@@ -956,8 +956,29 @@ namespace SoG
             // No file pins its size: a plain pick, a sphere of radius 20 on the pool.
             if (xDE is SlowSlime)
                 (xDE as SlowSlime).colDebuffCollider = new SphereCollider(20f, Vector2.Zero, xDE.xTransform, 0f, xDE);
+            // A giga slime's rain falls 5 pixels a tick over its 100 ticks (500 in all) onto its
+            // shadow, which fades in as it falls (PapaSlimeRain.Update); none of its callers
+            // builds the shadow or lifts the drop. The shadow is the look the slime spawns'
+            // watchers give theirs.
+            if (xDE is PapaSlimeRain || xDE is RedPapaSlimeRain)
+            {
+                StaticRenderComponent xShadow = new StaticRenderComponent(Program.GetTheGame().Content.Load<Texture2D>("Sprites/Monster/Bosses/Papa Slime/Spawn/smallshadow"), xDE.xTransform);
+                xShadow.fAlpha = 0f;
+                Program.GetTheGame().xRenderMaster.RegisterBelowSorted(xShadow);
+                xDE.xRenderComponent.v2OffsetRenderPos.Y = -500f;
+                if (xDE is PapaSlimeRain)
+                    (xDE as PapaSlimeRain).xShadowRC = xShadow;
+                else
+                    (xDE as RedPapaSlimeRain).xShadowRC = xShadow;
+            }
+            // A pushable block is pushed by its box movement collider, which its Setup gives its
+            // layers and its SetInfo sizes its buffer collider from; none of its callers builds
+            // it. No file pins its size: a plain pick, 16 by 16.
             if (xDE is GenericPushableThing)
+            {
                 xDE.enCategory = ObjectCategories.PuzzleBlock;
+                xDE.xCollisionComponent.xMovementCollider = new BoxCollider(16, 16, 0f, Vector2.Zero, xDE.xTransform, xDE);
+            }
             else if (xDE is InteractableDynamic)
                 xDE.enCategory = ObjectCategories.Interactable;
             return xDE;
