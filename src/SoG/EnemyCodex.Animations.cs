@@ -384,6 +384,14 @@ namespace SoG
             // makes a head lying on the ground an obstacle with a collider of its own, so its
             // movement collider is off. Lengths are picks.
             { typeof(SeasonHydraAI), SeasonHydraAnimations },
+            // The solo hydra (the arcade's season survival challenge, the season rooms of floor 6,
+            // the dojo's season fight) is the season hydra's head on its own, with the same ids
+            // played the same way (its breaths for its season, its headbutt, stunned, getting up,
+            // rising and dying). Its neck is five balls (the count its comments reckon with: head
+            // root 70 px up, balls turning on ticks 0 to 8, exploding on ticks 70 to 110), which
+            // InitBallzAndStuff places; its movement collider is off as the season hydra's is (its
+            // pit's blocker lies right under its head). Lengths are picks.
+            { typeof(SoloHydraAI), SoloHydraAnimations },
             { typeof(PapaSlime), PapaSlimeAnimations },
             { typeof(RedPapaSlime), PapaSlimeAnimations },
             // Pecko stands (0 right, 1 left), winds up a peck (2, 3: callback 0 at the end
@@ -664,6 +672,11 @@ namespace SoG
             for (int i = 0; i < 6; i++)
                 (s.xEnemy.xBehaviour as SeasonHydraAI).lxBalls.Add(new SeasonHydraAI.HydraBall(s.xEnemy.enType.ToString().Substring("SeasonHydra_".Length)));
             s.xEnemy.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Movement);
+            HydraHeadAnimations(s);
+        }
+
+        private static void HydraHeadAnimations(EnemyAnimationSet s)
+        {
             for (ushort i = 0; i <= 100; i += 100)
                 s.Loop(i, RightLeft, 4).Once((ushort)(i + 2), RightLeft, 4, ThenFacing(i, RightLeft)).Loop((ushort)(i + 4), RightLeft, 4)
                     .Once((ushort)(i + 6), RightLeft, 4, ThenFacing((ushort)(i + 4), RightLeft)).Loop((ushort)(i + 8), RightLeft, 4)
@@ -671,6 +684,14 @@ namespace SoG
             s.Once(12, RightLeft, 8).Once(16, RightLeft, 4).Loop(18, RightLeft, 4).Loop(24, One, 4)
                 .Once(20, RightLeft, 8, Callback(AtStart, 0), ThenFacing(0, RightLeft)).Once(25, RightLeft, 15, ThenFacing(0, RightLeft))
                 .Once(27, RightLeft, 10).Once(31, RightLeft, 10, ThenFacing(0, RightLeft));
+        }
+
+        private static void SoloHydraAnimations(EnemyAnimationSet s)
+        {
+            for (int i = 0; i < 5; i++)
+                (s.xEnemy.xBehaviour as SoloHydraAI).lxBalls.Add(new SoloHydraAI.HydraBall(s.xEnemy.enType.ToString().Substring("SoloHydra_".Length)));
+            s.xEnemy.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Movement);
+            HydraHeadAnimations(s);
         }
 
         /// <summary>
