@@ -245,6 +245,12 @@ namespace SoG
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             }
+            else if (xSpell is _EnemySpells_AutumnHydraHomingShot)
+            {
+                // The autumn hydras' homing shot hits the player it chases (OnAttackHit bursts
+                // it): its casters (SeasonHydraAI, SoloHydraAI) add only the neutrals' layer.
+                (xSpell as _EnemySpells_AutumnHydraHomingShot).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+            }
             else if (xSpell is _EnemySpells_GiantWormOstkrok)
             {
                 // The worm's ostkrok digs up (0 facing right, 1 left, as SetInfo picks): near its
