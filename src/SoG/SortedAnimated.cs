@@ -1164,10 +1164,12 @@ namespace SoG
                     xAnim.enLoopSettings = Animation.LoopSettings.Looping;
                     xRC.dixAnimations[(ushort)RegularAnimations.LeftRight_Close] = SheetAnimation((ushort)RegularAnimations.LeftRight_Close, xAnim.txTexture, Animation.LoopSettings.Clamp);
                 }
-                else if (enEffect == SortedAnimatedEffects._SkillEffects_TwoHand_ThrownLantern)
+                else if (enEffect == SortedAnimatedEffects._SkillEffects_TwoHand_ThrownLantern || enEffect == SortedAnimatedEffects._EnemyEffects_AutumnProjectile_SmallParticle)
                 {
                     // A thrown weapon lies where it landed until it is picked up, which plays its
-                    // second animation on the same sheet (_Spells_ThrowInstance).
+                    // second animation on the same sheet (_Spells_ThrowInstance). The autumn
+                    // hydras' homing shot carries such particles as its spores until it bursts,
+                    // and its trail and burst play their second animation.
                     xAnim.enLoopSettings = Animation.LoopSettings.Looping;
                     xRC.dixAnimations[1] = SheetAnimation(1, xAnim.txTexture, Animation.LoopSettings.Clamp);
                 }

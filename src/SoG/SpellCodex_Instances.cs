@@ -250,6 +250,10 @@ namespace SoG
                 // The autumn hydras' homing shot hits the player it chases (OnAttackHit bursts
                 // it): its casters (SeasonHydraAI, SoloHydraAI) add only the neutrals' layer.
                 (xSpell as _EnemySpells_AutumnHydraHomingShot).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+                // Its Update trails and its OnDestroy bursts its spores, which nothing added: five
+                // small autumn particles on a ring of 8 around it (count, radius and look are picks).
+                for (int i = 0; i < 5; i++)
+                    (xSpell as _EnemySpells_AutumnHydraHomingShot).AddSpore(SortedAnimated.SortedAnimatedEffects._EnemyEffects_AutumnProjectile_SmallParticle, 8f * new Vector2((float)Math.Cos(i * MathHelper.TwoPi / 5), (float)Math.Sin(i * MathHelper.TwoPi / 5)));
             }
             else if (xSpell is _EnemySpells_GiantWormOstkrok)
             {
