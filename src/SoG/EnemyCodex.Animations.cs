@@ -576,6 +576,7 @@ namespace SoG
                 .Once(44, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
                 .Once(46, RightLeft, 24, Callback(AtStart, 4), Callback(AtEnd, 3), ThenFacing(0, RightLeft))
                 .Once(50, RightLeft, 16).Attacks("Troll").Speed(1f) },
+            { typeof(DalbedexBattleAI), DalbedexAnimations },
             // The small shadow slime sits (0), hops (1, moving on frames 2 to 6: callback 0 leaves
             // its slowing goo, 2 at the end sits it down), calls its spikes (10, 20 frames within
             // the 90 ticks its code holds it, the warning at tick 50: callback 3 starts the saw
@@ -627,6 +628,58 @@ namespace SoG
                 .Once(32, Four, 5, ThenFacing(16)).Once(40, Four, 25, ThenFacing(0)).Once(50, Four, 3, ThenFacing(0))
                 .Once(36, Four, 16, Callback(AtEnd, 2)).Once(44, One, 4, Callback(AtEnd, 3)).Once(45, One, 6, Then(2))
                 .Attacks(s.xEnemy.xBehaviour is AutumnKnightAI ? "AutumnKnight" : (s.xEnemy.xBehaviour is SummerKnightAI ? "SummerKnight" : "WinterKnight")).Speed(1f);
+        }
+
+        /// <summary>
+        /// Dalbedex (DalbedexBattleAI), by his code's ids, four-way blocks up, right, down, left:
+        /// stands (0 to 3; 1 right and 3 left as he smashes, ends a game or waits), runs (5 right,
+        /// 7 left; fast 9, 11; without his axe 13, 15). Attack A steps in (20), raises (24) and
+        /// swings (28), attack B the same (40, 44, 48), the berserk's attack C (500, then 504 and
+        /// 516 in turn: callback 18 at each end switches between them three times, then his
+        /// quick spin): callback 11 at frames 2 and 3 makes the swing's two arcs by the ids its
+        /// code reads, and his code ends A and B at the swing's end. The overhead leaps (60, or
+        /// 158 when a cool-down follows, its lerp 28 ticks) and lands at frame 10 of 64 (162; the
+        /// sprite offsets of OnCreation have him down there): callback 11 the blow, 5 the crack,
+        /// 12 four splinters; 64 ends in callback 0 (the next action, or the flipped second
+        /// swing), 162 in none (his code times the cool-down: stuck 350, 358, pulls free 366,
+        /// or gets up 370). The super-charged one leaps 40 ticks (151 right, 153 left) and lands
+        /// in 155, 157 as 64. The spin winds up (81 right, 83 left: callback 4 picks its target, 1
+        /// at the end spins) and holds while his code moves him, stops (92), and gets up (96:
+        /// callback 0 at the end) or, with a cool-down, falls (300), lies (308), stirs (316) and
+        /// rises (320), or pants (324 right, 325 left) and recovers (326, 327); the quick spin
+        /// is 89. The smash (121 right, 123 left; picking his axe up, 125, 127) primes its balls
+        /// (callback 7), smashes them (6) and ends in his stand (1, 3), so that a smash that
+        /// follows starts anew; the side barrage smashes in 103, 107 and 111
+        /// (callback 6; 107 and 111 swing left, callback 11). The throw winds up (201, 203),
+        /// throws (205, 207: callback 9) and calls the axe back (209, 211). The electric smash
+        /// raises (140 right, 141 left: callback 14 the lightning), smashes (144, 145: callback
+        /// 6), raises again (148, 149) and ends (137, 139). The berserk starts (1102, then 1104:
+        /// callback 16 at the end primes his actions), he falls (1000 left, 1001 right) and
+        /// breathes last (1221). His code moves him itself; the lengths are picks.
+        /// </summary>
+        private static void DalbedexAnimations(EnemyAnimationSet s)
+        {
+            s.Loop(0, Four, 4).Loop(5, Right, 8).Loop(7, Left, 8).Loop(9, Right, 6).Loop(11, Left, 6).Loop(13, Right, 8).Loop(15, Left, 8)
+                .Once(20, Four, 3, ThenFacing(24)).Once(24, Four, 4, ThenFacing(28)).Once(28, Four, 6, Callback(2, 11, 0), Callback(3, 11, 1))
+                .Once(40, Four, 3, ThenFacing(44)).Once(44, Four, 6, ThenFacing(48)).Once(48, Four, 6, Callback(2, 11, 0), Callback(3, 11, 1))
+                .Once(500, Four, 6, ThenFacing(504)).Once(504, Four, 6, Callback(2, 11, 0), Callback(3, 11, 1), Callback(AtEnd, 18, 0))
+                .Once(516, Four, 6, Callback(2, 11, 0), Callback(3, 11, 1), Callback(AtEnd, 18, 1))
+                .Once(60, Four, 6, ThenFacing(64)).Once(64, Four, 14, Callback(10, 11, 0), Callback(10, 5), Callback(10, 12, 4), Callback(AtEnd, 0))
+                .Once(158, Four, 6, ThenFacing(162)).Once(162, Four, 14, Callback(10, 11, 0), Callback(10, 5), Callback(10, 12, 4))
+                .Loop(350, Four, 4).Loop(358, Four, 4).Once(366, Four, 15).Once(370, Four, 6)
+                .Once(151, Right, 10).Once(153, Left, 10).Once(155, Right, 14, Callback(10, 11, 0), Callback(10, 5), Callback(10, 12, 4))
+                .Once(157, Left, 14, Callback(10, 11, 0), Callback(10, 5), Callback(10, 12, 4))
+                .Once(81, Right, 10, Callback(3, 4), Callback(AtEnd, 1)).Once(83, Left, 10, Callback(3, 4), Callback(AtEnd, 1)).Loop(89, One, 4)
+                .Once(92, Four, 5).Once(96, Four, 8, Callback(AtEnd, 0)).Once(300, Four, 12).Loop(308, Four, 4).Once(316, Four, 10).Once(320, Four, 6)
+                .Loop(324, RightLeft, 4).Once(326, RightLeft, 6)
+                .Once(121, Right, 12, Callback(3, 7), Callback(9, 6), Then(1)).Once(123, Left, 12, Callback(3, 7), Callback(9, 6), Then(3))
+                .Once(125, Right, 12, Callback(3, 7), Callback(9, 6), Then(1)).Once(127, Left, 12, Callback(3, 7), Callback(9, 6), Then(3))
+                .Once(103, Left, 12, Callback(8, 6)).Once(107, Left, 12, Callback(7, 11, 0), Callback(8, 11, 1), Callback(8, 6))
+                .Once(111, Left, 12, Callback(7, 11, 0), Callback(8, 11, 1), Callback(8, 6))
+                .Once(201, Right, 6).Once(203, Left, 6).Once(205, Right, 8, Callback(3, 9)).Once(207, Left, 8, Callback(3, 9)).Loop(209, Right, 4).Loop(211, Left, 4)
+                .Once(140, Right, 10, Callback(6, 14)).Once(141, Left, 10, Callback(6, 14)).Once(144, RightLeft, 12, Callback(6, 6))
+                .Once(148, RightLeft, 8).Once(137, Right, 8).Once(139, Left, 8)
+                .Once(1102, One, 16).Once(1104, One, 12, Callback(AtEnd, 16)).Once(1000, Left, 8).Once(1001, Right, 8).Once(1221, One, 30);
         }
 
         /// <summary>
