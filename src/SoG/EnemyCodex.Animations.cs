@@ -417,6 +417,34 @@ namespace SoG
                 .Once(16, Four, 6, ThenFacing(20)).Loop(20, Four, 4, Callback(AtStart, 2))
                 .Add(24, Four, 6, Animation.LoopSettings.Clamp, true, Callback(AtStart, 3), Callback(AtEnd, 0), ThenFacing(0))
                 .Once(28, Four, 6).Once(36, Four, 6, ThenFacing(0)).Death(10002, LeftRight, 16).Attacks("BrawlerBot").Speed(1.2f) },
+            // The bishop (BishopAI, ruler and pool copies alike) stands (0 to 3; 1 right and 3 left
+            // before a javelin; 2 when he appears or is parked), walks (4 to 7), swings (8 to 11,
+            // the 15 frames of the Bishop category, held until his code recovers at 60 ticks),
+            // recovers (12 to 15, back to his stand, from which his waiting turns him), dashes
+            // before a strike (21 right, 23 left: callback 13 at the end sends him in) and leaps to
+            // throw (25, 27). The scythe: he readies it (100), slashes (102 left to right, 108
+            // right to left: callback 0 its sweep, 1 the blow), readies again (105, 106) and puts
+            // it away (104: callback 4 its blast, a pick). The spear waits under ground (200) and
+            // thrusts (202: callback 2 the stab, 3 makes him targetable). The sword throw: winds up
+            // (300), throws (301: callback 5 picks the catchers, 6 sends the swords), follows
+            // through (302), catches to throw on (303) or for the last time (304: callback 7 at the
+            // end takes him away); roaming, he throws (305: callback 10 picks, 11 sends), follows
+            // through (306), ends (309) and a catcher catches (308: callback 7). The javelin: aims
+            // (401 right, 403 left), throws (405, 407: callback 9) and recovers (409, 411, to his stand). He
+            // tosses fire (500: callback 14 its sound, 12 the fire) and casts the multi-slash
+            // (600). His code times every step and moves him itself; his walk speed, 2, and the
+            // lengths are picks.
+            { typeof(BishopAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 15).Once(12, Four, 8, ThenFacing(0))
+                .Once(21, Right, 6, Callback(AtEnd, 13)).Once(23, Left, 6, Callback(AtEnd, 13)).Loop(25, Right, 4).Loop(27, Left, 4)
+                .Loop(100, One, 4).Once(102, One, 7, Callback(AtStart, 0), Callback(2, 1)).Once(108, One, 7, Callback(AtStart, 0), Callback(2, 1))
+                .Once(105, One, 4, Then(100)).Once(106, One, 4, Then(100)).Once(104, One, 8, Callback(2, 4))
+                .Loop(200, One, 4).Once(202, One, 12, Callback(2, 2), Callback(6, 3))
+                .Loop(300, One, 4).Once(301, One, 6, Callback(1, 5), Callback(3, 6)).Once(302, One, 6).Once(303, One, 6, Then(300))
+                .Once(304, One, 8, Callback(AtEnd, 7)).Once(305, One, 10, Callback(1, 10), Callback(3, 11)).Once(306, One, 8)
+                .Once(308, One, 8, Callback(AtEnd, 7)).Once(309, One, 6, Then(2))
+                .Loop(401, Right, 4).Loop(403, Left, 4).Once(405, Right, 6, Callback(AtStart, 9)).Once(407, Left, 6, Callback(AtStart, 9))
+                .Once(409, Right, 8, Then(1)).Once(411, Left, 8, Then(3)).Once(500, One, 10, Callback(AtStart, 14), Callback(6, 12), Then(2)).Once(600, One, 12)
+                .Attacks("Bishop").Speed(2f) },
             // The guardian crystal idles green (0), blue (100) or purple (200); green, it starts a
             // beam (1: callback 0 at the end fires it) and beams or is beamed at (2); blue, it
             // readies its shield (101: callback 1 throws it) and shields (102); purple, it lays its

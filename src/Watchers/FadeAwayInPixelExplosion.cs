@@ -101,7 +101,9 @@ namespace Watchers
             Texture2D txToUse = xRenderComponent.GetCurrentAnimation().txTexture;
             Animation xSourceAnimation = xRenderComponent.GetCurrentAnimation();
             Rectangle recCurrentFrame = xSourceAnimation.recCurrentFrame;
-            Rectangle recCell = new Rectangle(recCurrentFrame.X, recCurrentFrame.Y, recCurrentFrame.Width, recCurrentFrame.Height);
+            // Only the part of the frame inside its texture is read: a blank placeholder texture
+            // (1 x 1, no art) is smaller than the frame, and reading past it threw.
+            Rectangle recCell = Rectangle.Intersect(new Rectangle(recCurrentFrame.X, recCurrentFrame.Y, recCurrentFrame.Width, recCurrentFrame.Height), txToUse.Bounds);
 
             for (int i = 0; i < recCell.Height; i++)
             {
