@@ -228,6 +228,13 @@ namespace SoG
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.Enemies);
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             }
+            else if (xSpell is _EnemySpells_MimicFireSpit)
+            {
+                // The fire spit's flight shrinks and shows its shadow (Update), which no caster
+                // makes; the small single shadow is a pick.
+                (xSpell as _EnemySpells_MimicFireSpit).xShadow = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
+                Program.game.xRenderMaster.RegisterShadowLayer((xSpell as _EnemySpells_MimicFireSpit).xShadow, 60);
+            }
             else if (xSpell is _Spells_SmashTravelInstance)
                 (xSpell as _Spells_SmashTravelInstance).colMoveCollider = new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell);
             else if (xSpell is _EnemySpells_GasCloud)
