@@ -488,8 +488,11 @@ namespace SoG
             _EnemySpells_PhasemanMegaBullet,
             _EnemySpells_PhasemanMegabullet,
             _EnemySpells_PhasemanSpecialProjectile,
-            _EnemySpells_Plant_Infestation,
-            _EnemySpells_RedSquare,
+            // The fire spit's burning ground (_EnemySpells_MimicFireSpit.CreateFire, its damage and
+            // ticks) is the burning gas cloud kind (_EnemySpells_GasCloud.OnAttackHit); the next
+            // member keeps its number.
+            _EnemySpells_Plant_Infestation = _EnemySkill_GasCloud_Burn,
+            _EnemySpells_RedSquare = _EnemySpells_PhasemanSpecialProjectile + 2,
             _EnemySpells_Rocket,
             _EnemySpells_SmallSnowBall,
             _EnemySpells_StraightBullet,

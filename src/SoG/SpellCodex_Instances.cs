@@ -648,7 +648,6 @@ namespace SoG
                 case SpellTypes._EnemySpell_GasCloud:
                 case SpellTypes._EnemySpells_GasCloud:
                 case SpellTypes._EnemySpells_MeteorShower_GasCloud:
-                case SpellTypes._EnemySpells_Plant_Infestation:
                 case SpellTypes._Enemy_Cloud:
                 case SpellTypes._Enemy_GasCloud:
                     return new _EnemySpells_GasCloud();
