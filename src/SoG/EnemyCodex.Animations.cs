@@ -426,6 +426,21 @@ namespace SoG
             { typeof(CrystalAI), s => s.Loop(0, One, 4).Once(1, One, 8, Callback(AtEnd, 0), Then(2)).Loop(2, One, 4)
                 .Loop(100, One, 4).Once(101, One, 8, Callback(AtEnd, 1)).Loop(102, One, 4).Loop(200, One, 4).Once(201, One, 8)
                 .Once(203, One, 8, Callback(AtEnd, 2)).Hit(4, 4, Callback(AtEnd, 2)).Death(10002, One, 8).Speed(1f) },
+            // The temple guardian stands (0: its idle count runs only in it, and it glides to its
+            // spots at its move speed, 1, a pick), throws fans to the right (1: callback 2) or left
+            // (6: callback 3) or homing, side or trail fans (2: callback 4), raises its special (3,
+            // then 4 again and again: callback 0 at each end, its code going on to 5 on the
+            // eighth; 5: callback 1 raises its shield and the ring; its special waits for 0),
+            // starts its fan rain or pendulum to the right (10: callback 5), left (13: 6) or both
+            // sides (16: 7), throws on (11, 14, 17: callback 8 at each end throws again or, once
+            // its code is done, goes on to 12, 15, 18, back to standing) and lies broken (110).
+            // Nothing in its code switches back to 0: each attack's end does. Lengths are picks.
+            { typeof(TempleGuardianAI), s => s.Loop(0, One, 4).Once(1, One, 12, Callback(8, 2), Then(0)).Once(6, One, 12, Callback(8, 3), Then(0))
+                .Once(2, One, 12, Callback(8, 4), Then(0)).Once(3, One, 8, Callback(AtEnd, 0)).Once(4, One, 4, Callback(AtEnd, 0))
+                .Once(5, One, 8, Callback(4, 1), Then(0)).Once(10, One, 8, Callback(AtEnd, 5), Then(11)).Once(13, One, 8, Callback(AtEnd, 6), Then(14))
+                .Once(16, One, 8, Callback(AtEnd, 7), Then(17)).Once(11, One, 6, Callback(AtEnd, 8)).Once(14, One, 6, Callback(AtEnd, 8))
+                .Once(17, One, 6, Callback(AtEnd, 8)).Once(12, One, 6, Then(0)).Once(15, One, 6, Then(0)).Once(18, One, 6, Then(0))
+                .Once(110, One, 12).Speed(1f) },
             // The yeti stands (0 to 3), walks (4 to 7), swipes (8 to 11, 16 frames as its category
             // has them), draws breath (12 to 15, the 30 ticks its code holds it), blows (20 to 23:
             // callback 0 as the breath lands, 1 drops an elite's crate), gets its breath back (24

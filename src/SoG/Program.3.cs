@@ -1273,8 +1273,6 @@ namespace SoG
                 for (int i = 0; i < 13; i++)
                     _EffectMaster_AddEffect(new SortedAnimated(new Vector2(333 + 6 * i, 1771), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small));
 
-                // Read but not used in this branch.
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
