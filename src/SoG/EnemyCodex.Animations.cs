@@ -441,6 +441,19 @@ namespace SoG
                 .Once(16, One, 8, Callback(AtEnd, 7), Then(17)).Once(11, One, 6, Callback(AtEnd, 8)).Once(14, One, 6, Callback(AtEnd, 8))
                 .Once(17, One, 6, Callback(AtEnd, 8)).Once(12, One, 6, Then(0)).Once(15, One, 6, Then(0)).Once(18, One, 6, Then(0))
                 .Once(110, One, 12).Speed(1f) },
+            // The mimic's first stage stands (0 to 3: it starts in 2, as its floor sets it), hops at
+            // its target (4 to 7, 8 frames as its MimicA category has them, the bite on the sixth:
+            // callback 6 its sound at the start, 4 the bite's look with the bite, 0 at the end
+            // picks the next hop, its rage or its jump fiesta), reels from a blow or a perfect
+            // guard (8 to 11, also its hit animations), crouches for its fiesta (12 to 15, held the
+            // 100 ticks its code gives it), leaps (20 to 23: callback 1 at the end sends it
+            // flying), lands and bashes (28 to 31: callback 2 the landing's shockwaves, 3 at the
+            // end takes the next spot and leaps again in 24 to 27: callback 1 at the end), rages
+            // (32: callback 5 at the end) and shakes before its last bash (102 right, 103 left).
+            // A hop reaches 20 times its speed: 2 is a pick, as are the lengths but the hop's.
+            { typeof(MimicStageA_AI), s => s.Loop(0, Four, 4).Once(4, Four, 8, Callback(AtStart, 6), Callback(6, 4), Callback(AtEnd, 0)).Hit(8, 6)
+                .Loop(12, Four, 4).Once(20, Four, 6, Callback(AtEnd, 1)).Once(24, Four, 6, Callback(AtEnd, 1)).Once(28, Four, 8, Callback(2, 2), Callback(AtEnd, 3))
+                .Once(32, One, 16, Callback(AtEnd, 5)).Once(102, RightLeft, 4).Attacks("MimicA").Speed(2f) },
             // The yeti stands (0 to 3), walks (4 to 7), swipes (8 to 11, 16 frames as its category
             // has them), draws breath (12 to 15, the 30 ticks its code holds it), blows (20 to 23:
             // callback 0 as the breath lands, 1 drops an elite's crate), gets its breath back (24
