@@ -454,6 +454,23 @@ namespace SoG
             { typeof(MimicStageA_AI), s => s.Loop(0, Four, 4).Once(4, Four, 8, Callback(AtStart, 6), Callback(6, 4), Callback(AtEnd, 0)).Hit(8, 6)
                 .Loop(12, Four, 4).Once(20, Four, 6, Callback(AtEnd, 1)).Once(24, Four, 6, Callback(AtEnd, 1)).Once(28, Four, 8, Callback(2, 2), Callback(AtEnd, 3))
                 .Once(32, One, 16, Callback(AtEnd, 5)).Once(102, RightLeft, 4).Attacks("MimicA").Speed(2f) },
+            // The mimic's second stage sleeps (100) until a blow or a taunt wakes it (101, held the
+            // 120 ticks its code gives it), stands (2 down, 50 up, 51 right, 53 left: callback 7 at
+            // each loop's last frame lets it decide, once its count allows, on a coin shower, a jump or
+            // its finale), opens for a shower (30: callback 8 at the end starts the spew, which its
+            // code ends in 32: callback 7 at the end starts its eating), makes its first eating hop
+            // (20 to 23) and hops on to each next coin (8 to 11: callback 3 with 3 and 1 as it takes
+            // off, 10 the sound, 2 eats the coin, 0 lands and knocks up the next, 3 with 0 and 2 as
+            // it lands, 1 at the end hops on or stands; its code moves it over the frames 1 to 5
+            // its code reads, at 4 ticks a frame as its 20 ticks at its speed-up of 1.25 give),
+            // starts a jump (40: callback 5 picks the spot, 4 at the end flies; again in a chain
+            // 41: callback 4), flies (42, 15 frames as its code reads them: callback 6 lands it
+            // on its eighth, the 28 ticks its code gives the flight) and lands (43: callback 7 at
+            // the end). Its spew of the rest of its mouth (24 to 27, callback 9) is left out: no
+            // animation of its code sends that callback. Its landings strike with a box like its
+            // movement collider, which its code reads as a box: it gets one (28 by 14, as the
+            // fridge's, a pick). Lengths but the flight's are picks.
+            { typeof(MimicStageB_AI), MimicStageBAnimations },
             // The yeti stands (0 to 3), walks (4 to 7), swipes (8 to 11, 16 frames as its category
             // has them), draws breath (12 to 15, the 30 ticks its code holds it), blows (20 to 23:
             // callback 0 as the breath lands, 1 drops an elite's crate), gets its breath back (24
@@ -685,6 +702,17 @@ namespace SoG
                 .Once(8, One, 8, Then(9)).Add(9, One, 4, Animation.LoopSettings.Looping, false).Once(10, One, 8, Then(0))
                 .Once(11, One, 16, Callback(8, 0), Then(0)).Loop(12, One, 8)
                 .Once(14, One, 11, Then(0)).Death(15, One, 40).Attacks("PapaSlime");
+        }
+
+        private static void MimicStageBAnimations(EnemyAnimationSet s)
+        {
+            s.xEnemy.xCollisionComponent.xMovementCollider = new BoxCollider(28, 14, 0f, Vector2.Zero, s.xEnemy.xTransform, 10f, s.xEnemy);
+            s.Loop(100, One, 4).Once(101, One, 16).Loop(2, One, 4, Callback(4, 7)).Loop(50, Four, 4, Callback(4, 7))
+                .Once(30, One, 12, Callback(AtEnd, 8)).Once(32, One, 8, Callback(AtEnd, 7))
+                .Once(20, Four, 8, Callback(2, 3, 3), Callback(2, 3, 1), Callback(6, 10), Callback(7, 2), Callback(7, 0), Callback(7, 3, 0), Callback(7, 3, 2), Callback(AtEnd, 1))
+                .Once(8, Four, 8, Callback(2, 3, 3), Callback(2, 3, 1), Callback(6, 10), Callback(7, 2), Callback(7, 0), Callback(7, 3, 0), Callback(7, 3, 2), Callback(AtEnd, 1))
+                .Once(40, One, 8, Callback(4, 5), Callback(AtEnd, 4)).Once(41, One, 6, Callback(AtEnd, 4)).Once(42, One, 15, Callback(8, 6))
+                .Once(43, One, 8, Callback(AtEnd, 7));
         }
 
         private static void SeasonHydraAnimations(EnemyAnimationSet s)

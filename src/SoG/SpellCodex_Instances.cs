@@ -228,6 +228,17 @@ namespace SoG
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.Enemies);
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             }
+            else if (xSpell is _EnemySpells_MimicCoin)
+            {
+                // The mimic's coin scales and fades its shadow as it flies and unregisters it when
+                // destroyed (the mimic shows it as it spews the coin), and strikes the players it
+                // lands on with its phase, whose layers its mimic does not set. The small single
+                // shadow is a pick.
+                _EnemySpells_MimicCoin xCoin = xSpell as _EnemySpells_MimicCoin;
+                xCoin.xShadow = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
+                Program.game.xRenderMaster.RegisterShadowLayer(xCoin.xShadow, 60);
+                xCoin.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+            }
             else if (xSpell is _Spells_SmashTravelInstance)
                 (xSpell as _Spells_SmashTravelInstance).colMoveCollider = new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell);
             else if (xSpell is _EnemySpells_GasCloud)
