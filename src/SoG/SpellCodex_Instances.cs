@@ -239,6 +239,14 @@ namespace SoG
                 Program.game.xRenderMaster.RegisterShadowLayer(xCoin.xShadow, 60);
                 xCoin.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
             }
+            else if (xSpell is _EnemySpells_MimicFireSpit)
+            {
+                // The mimic's fire ball shows and scales its shadow as it flies and unregisters it
+                // when destroyed. The small single shadow is a pick.
+                _EnemySpells_MimicFireSpit xFire = xSpell as _EnemySpells_MimicFireSpit;
+                xFire.xShadow = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
+                Program.game.xRenderMaster.RegisterShadowLayer(xFire.xShadow, 60);
+            }
             else if (xSpell is _Spells_SmashTravelInstance)
                 (xSpell as _Spells_SmashTravelInstance).colMoveCollider = new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell);
             else if (xSpell is _EnemySpells_GasCloud)
