@@ -462,6 +462,51 @@ namespace SoG
             { typeof(CrystalAI), s => s.Loop(0, One, 4).Once(1, One, 8, Callback(AtEnd, 0), Then(2)).Loop(2, One, 4)
                 .Loop(100, One, 4).Once(101, One, 8, Callback(AtEnd, 1)).Loop(102, One, 4).Loop(200, One, 4).Once(201, One, 8)
                 .Once(203, One, 8, Callback(AtEnd, 2)).Hit(4, 4, Callback(AtEnd, 2)).Death(10002, One, 8).Speed(1f) },
+            // The temple guardian stands (0: its idle count runs only in it, and it glides to its
+            // spots at its move speed, 1, a pick), throws fans to the right (1: callback 2) or left
+            // (6: callback 3) or homing, side or trail fans (2: callback 4), raises its special (3,
+            // then 4 again and again: callback 0 at each end, its code going on to 5 on the
+            // eighth; 5: callback 1 raises its shield and the ring; its special waits for 0),
+            // starts its fan rain or pendulum to the right (10: callback 5), left (13: 6) or both
+            // sides (16: 7), throws on (11, 14, 17: callback 8 at each end throws again or, once
+            // its code is done, goes on to 12, 15, 18, back to standing) and lies broken (110).
+            // Nothing in its code switches back to 0: each attack's end does. Lengths are picks.
+            { typeof(TempleGuardianAI), s => s.Loop(0, One, 4).Once(1, One, 12, Callback(8, 2), Then(0)).Once(6, One, 12, Callback(8, 3), Then(0))
+                .Once(2, One, 12, Callback(8, 4), Then(0)).Once(3, One, 8, Callback(AtEnd, 0)).Once(4, One, 4, Callback(AtEnd, 0))
+                .Once(5, One, 8, Callback(4, 1), Then(0)).Once(10, One, 8, Callback(AtEnd, 5), Then(11)).Once(13, One, 8, Callback(AtEnd, 6), Then(14))
+                .Once(16, One, 8, Callback(AtEnd, 7), Then(17)).Once(11, One, 6, Callback(AtEnd, 8)).Once(14, One, 6, Callback(AtEnd, 8))
+                .Once(17, One, 6, Callback(AtEnd, 8)).Once(12, One, 6, Then(0)).Once(15, One, 6, Then(0)).Once(18, One, 6, Then(0))
+                .Once(110, One, 12).Speed(1f) },
+            // The mimic's first stage stands (0 to 3: it starts in 2, as its floor sets it), hops at
+            // its target (4 to 7, 8 frames as its MimicA category has them, the bite on the sixth:
+            // callback 6 its sound at the start, 4 the bite's look with the bite, 0 at the end
+            // picks the next hop, its rage or its jump fiesta), reels from a blow or a perfect
+            // guard (8 to 11, also its hit animations), crouches for its fiesta (12 to 15, held the
+            // 100 ticks its code gives it), leaps (20 to 23: callback 1 at the end sends it
+            // flying), lands and bashes (28 to 31: callback 2 the landing's shockwaves, 3 at the
+            // end takes the next spot and leaps again in 24 to 27: callback 1 at the end), rages
+            // (32: callback 5 at the end) and shakes before its last bash (102 right, 103 left).
+            // A hop reaches 20 times its speed: 2 is a pick, as are the lengths but the hop's.
+            { typeof(MimicStageA_AI), s => s.Loop(0, Four, 4).Once(4, Four, 8, Callback(AtStart, 6), Callback(6, 4), Callback(AtEnd, 0)).Hit(8, 6)
+                .Loop(12, Four, 4).Once(20, Four, 6, Callback(AtEnd, 1)).Once(24, Four, 6, Callback(AtEnd, 1)).Once(28, Four, 8, Callback(2, 2), Callback(AtEnd, 3))
+                .Once(32, One, 16, Callback(AtEnd, 5)).Once(102, RightLeft, 4).Attacks("MimicA").Speed(2f) },
+            // The mimic's second stage sleeps (100) until a blow or a taunt wakes it (101, held the
+            // 120 ticks its code gives it), stands (2 down, 50 up, 51 right, 53 left: callback 7 at
+            // each loop's last frame lets it decide, once its count allows, on a coin shower, a jump or
+            // its finale), opens for a shower (30: callback 8 at the end starts the spew, which its
+            // code ends in 32: callback 7 at the end starts its eating), makes its first eating hop
+            // (20 to 23) and hops on to each next coin (8 to 11: callback 3 with 3 and 1 as it takes
+            // off, 10 the sound, 2 eats the coin, 0 lands and knocks up the next, 3 with 0 and 2 as
+            // it lands, 1 at the end hops on or stands; its code moves it over the frames 1 to 5
+            // its code reads, at 4 ticks a frame as its 20 ticks at its speed-up of 1.25 give),
+            // starts a jump (40: callback 5 picks the spot, 4 at the end flies; again in a chain
+            // 41: callback 4), flies (42, 15 frames as its code reads them: callback 6 lands it
+            // on its eighth, the 28 ticks its code gives the flight) and lands (43: callback 7 at
+            // the end). Its spew of the rest of its mouth (24 to 27, callback 9) is left out: no
+            // animation of its code sends that callback. Its landings strike with a box like its
+            // movement collider, which its code reads as a box: it gets one (28 by 14, as the
+            // fridge's, a pick). Lengths but the flight's are picks.
+            { typeof(MimicStageB_AI), MimicStageBAnimations },
             // The yeti stands (0 to 3), walks (4 to 7), swipes (8 to 11, 16 frames as its category
             // has them), draws breath (12 to 15, the 30 ticks its code holds it), blows (20 to 23:
             // callback 0 as the breath lands, 1 drops an elite's crate), gets its breath back (24
@@ -746,6 +791,17 @@ namespace SoG
                 .Once(8, One, 8, Then(9)).Add(9, One, 4, Animation.LoopSettings.Looping, false).Once(10, One, 8, Then(0))
                 .Once(11, One, 16, Callback(8, 0), Then(0)).Loop(12, One, 8)
                 .Once(14, One, 11, Then(0)).Death(15, One, 40).Attacks("PapaSlime");
+        }
+
+        private static void MimicStageBAnimations(EnemyAnimationSet s)
+        {
+            s.xEnemy.xCollisionComponent.xMovementCollider = new BoxCollider(28, 14, 0f, Vector2.Zero, s.xEnemy.xTransform, 10f, s.xEnemy);
+            s.Loop(100, One, 4).Once(101, One, 16).Loop(2, One, 4, Callback(4, 7)).Loop(50, Four, 4, Callback(4, 7))
+                .Once(30, One, 12, Callback(AtEnd, 8)).Once(32, One, 8, Callback(AtEnd, 7))
+                .Once(20, Four, 8, Callback(2, 3, 3), Callback(2, 3, 1), Callback(6, 10), Callback(7, 2), Callback(7, 0), Callback(7, 3, 0), Callback(7, 3, 2), Callback(AtEnd, 1))
+                .Once(8, Four, 8, Callback(2, 3, 3), Callback(2, 3, 1), Callback(6, 10), Callback(7, 2), Callback(7, 0), Callback(7, 3, 0), Callback(7, 3, 2), Callback(AtEnd, 1))
+                .Once(40, One, 8, Callback(4, 5), Callback(AtEnd, 4)).Once(41, One, 6, Callback(AtEnd, 4)).Once(42, One, 15, Callback(8, 6))
+                .Once(43, One, 8, Callback(AtEnd, 7));
         }
 
         private static void SeasonHydraAnimations(EnemyAnimationSet s)
