@@ -1449,7 +1449,6 @@ namespace SoG
             }
             else if (enArenaEncounter == EnemyCodex.EnemyTypes.TimeTemple_MimicStage1)
             {
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -1696,7 +1695,6 @@ namespace SoG
             else if (enArenaEncounter == EnemyCodex.EnemyTypes.Desert_SolemBossSolgem)
             {
                 Vector2 v2CorrectMapOffset = new Vector2(0, 548 + 174);
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -1743,7 +1741,6 @@ namespace SoG
                 // The troll room sits 22000 px to the right. Literal positions below include 22_
                 // prefixes.
                 Vector2 v2CorrectMapOffset = new Vector2(22_000, 0);
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -1797,7 +1794,6 @@ namespace SoG
 
                 enPlayerEndAnimationBossDefeat = 1;
                 Vector2 v2CorrectMapOffset = new Vector2(0, 0);
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
 
