@@ -643,6 +643,9 @@ namespace SoG
                 case ObjectTypes.DamagingThorn_AutoDelayed: case ObjectTypes.DamagingThorn_Spawner: case ObjectTypes.FutureThorn:
                 case ObjectTypes.ReplicatingThorn: case ObjectTypes.SummerElderGrowingThorn:
                     xDE = new ReplicatingThorn(1);
+                    // As the damaging crates': the summer fae's thorns read its attack phase.
+                    (xDE as DamagingCrateArchetype).SetAttackPhase(new SphereCollider(10f, Vector2.Zero, xDE.xTransform, 0f, xDE), DamagingCrateArchetype.ThornDamage);
+                    xDE.bDestroyOnHit = true;
                     break;
                 case ObjectTypes.DelegateInteractionTrigger: case ObjectTypes._Housing_CatFoodBowlInteractionBox:
                     xDE = new DelegateInteractionTrigger();
@@ -939,6 +942,12 @@ namespace SoG
                 xDE.xRenderComponent.dixAnimations.Add(0, new Animation(0, 0, txLook, Utility.PointToVector2(txLook.Bounds.Center)));
                 xDE.xRenderComponent.SwitchAnimation(0);
             }
+            // A replicating thorn (the summer fae's) takes its plain looks as it replicates
+            // (BecomeNormal: ids 4 to 7), which the single look above lacked: its recall threw a
+            // KeyNotFoundException every frame. Each is that one look.
+            if (xDE is ReplicatingThorn)
+                for (ushort i = 1; i < 8; i++)
+                    xDE.xRenderComponent.dixAnimations[i] = xDE.xRenderComponent.dixAnimations[0];
             // The Guardian's slow field gathers (0), holds (1: its Guardian waits for this one to
             // start its slow, CrystalAI) and fades once disabled (2). Lengths are picks: the
             // gathering 36 ticks, as long as its gathering particles spawn (35).

@@ -528,6 +528,29 @@ namespace SoG
             { typeof(AutumnMageAI), SeasonMageAnimations },
             { typeof(SummerMageAI), SeasonMageAnimations },
             { typeof(WinterMageAI), SeasonMageAnimations },
+            // The summer fae circles facing the middle (0 to 3), sends a root at the first player
+            // (8 to 11: callback 0) or casts thorns (12 to 15: callback 1), each held over the 100
+            // ticks its code gives it, leaves a blow (20 to 23, as a client is told), falls (24,
+            // held) or is caught in a bottle (35: callback 10 breaks the bottle, 11 its upset
+            // look). Hits, once a dash has put its knockback resistance down, take it to 28 to 31
+            // (picked ids) over its 40 ticks of taking damage. It flies: its code sets its place, so
+            // its movement collider is off, as the autumn fae's. Lengths are picks.
+            { typeof(SummerFaeAI), s => s.Loop(0, Four, 4).Once(8, Four, 16, Callback(8, 0)).Once(12, Four, 16, Callback(8, 1))
+                .Once(20, Four, 8, ThenFacing(0)).Once(24, One, 16).Once(35, One, 16, Callback(4, 10), Callback(10, 11)).Hit(28, 4)
+                .xEnemy.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Movement) },
+            // The autumn fae circles facing the middle (0 to 3), calls the tornadoes (10: callback
+            // 0, held over the 100 ticks its code gives it), starts its blow at the edge (13 right,
+            // 14 down, 15 left, by its wind; 24 frames: its leaves fly in the first 20) and
+            // swirls (16 to 19, the ids in which its battle's bagman pushes the players) until
+            // the bagman ends the wind (20 to 23, back to circling), falls (24, held) or is caught
+            // in a bottle (35: callback 10, 11). Hits take it to 28 to 31 (picked ids). Its blow
+            // spots lie 180 from the middle, outside the bagman's ring of thorns (140), which it
+            // must cross to come within the 20 its code waits for: its movement collider is off
+            // (with it on, the thorns held it at the ring, in its blow for good). Lengths are picks.
+            { typeof(AutumnFaeAI), s => s.Loop(0, Four, 4).Once(10, One, 16, Callback(8, 0)).Once(12, Four, 24, ThenFacing(16)).Loop(16, Four, 4)
+                .Once(20, Four, 8, ThenFacing(0)).Once(24, One, 16).Once(35, One, 16, Callback(4, 10), Callback(10, 11)).Hit(28, 4)
+                .xEnemy.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Movement) },
+            { typeof(WinterFaeAI), WinterFaeAnimations },
             // The skeleton idles (0 to 3, 18 frames: its hat and head offsets have 18 a facing,
             // and it turns only before frame 8), slashes (4 to 7, 15 frames, the 60 ticks its code
             // holds it: callback 0 at frame 9 the slash), loses its head (10: callback 7 its
@@ -638,6 +661,27 @@ namespace SoG
         {
             s.Loop(0, Four, 4).Once(4, Four, 12, Callback(8, 0), ThenFacing(0)).Once(8, Four, 10, Callback(6, 1), ThenFacing(0))
                 .Once(12, Four, 4, ThenFacing(0)).Death(16, One, 8, Callback(AtStart, 2)).Speed(0.8f);
+        }
+
+        /// <summary>
+        /// The winter fae stands (4, the id her fight's spawn gives her; 13, 8 and 19 end in
+        /// it), charges her ice spikes (9, held over the cast time her code gives it) and casts
+        /// them (11: callback 1 throws the fist seeds at the player, held until her recovery
+        /// ends in 13), gathers her ring of spikes (5, held 120 ticks), smites with it (7, also
+        /// her floor of ice) and ends it (8), starts her tremors (14, then 16 at 60 ticks and 18
+        /// at 120: callback 0 at 18's end starts the first), lands from a tremor's teleport (20:
+        /// callback 0 at its end starts the next), casts one tremor (21: callback 0, 1, the
+        /// second value making it a single one), ends her tremors (19), calls her winds (36, or
+        /// 38 from the right), sinks dying (111, held; her bagman then switches her to 116,
+        /// beaten). Her code moves her only by teleports. Lengths are picks.
+        /// </summary>
+        private static void WinterFaeAnimations(EnemyAnimationSet s)
+        {
+            s.Loop(4, One, 4).Once(9, One, 8).Once(11, One, 6, Callback(2, 1)).Once(13, One, 6, Then(4))
+                .Once(5, One, 8).Once(7, One, 8).Once(8, One, 8, Then(4))
+                .Once(14, One, 8).Once(16, One, 8).Once(18, One, 8, Callback(AtEnd, 0)).Once(20, One, 6, Callback(AtEnd, 0))
+                .Once(21, One, 10, Callback(AtEnd, 0, 1)).Once(19, One, 12, Then(4)).Once(36, One, 20, Then(4)).Once(38, One, 20, Then(4))
+                .Once(111, One, 16).Once(116, One, 8);
         }
 
         /// <summary>
