@@ -188,7 +188,10 @@ namespace SoG
                     }
                 }
             }
-            Enemy xDying = xStats.xOwner as Enemy ?? xEnemy;
+            // Stats shared by two enemies (the summer and autumn fae's, set by their bagman) belong
+            // to the first: once it lies defeated, a blow that takes them to 0 fells the one hit
+            // (else the autumn fae, its death sent to the fallen summer fae, never fell).
+            Enemy xDying = xStats.xOwner is Enemy xStatsOwner && !xStatsOwner.bDefeated ? xStatsOwner : xEnemy;
             if (xStats.iHP <= 0 && !xDying.bDontAutoKillAt0HP && !xStats.bDeathImmune && xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
             {
                 _Enemy_HandleDeath(xDying, xAtPhase, true);
