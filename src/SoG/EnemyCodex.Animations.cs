@@ -608,7 +608,47 @@ namespace SoG
             // end drops it, rolling down in 6). Its code moves it; the lengths are picks.
             { typeof(MiniEyeRollingAI), s => s.Loop(0, One, 4).Once(4, Four, 8, Callback(AtEnd, 1)).Once(8, Four, 8, Callback(AtEnd, 2))
                 .Once(100, One, 12, Callback(AtEnd, 3)) },
+            // The evil eye: looks (0) or shuts its eye (1: its socket, the end of a return), jumps
+            // in its eye open (2: callback 1 the landing at frame 3, where its code stops the arc)
+            // after winding up (4, 40 ticks, so that frame 3 falls at the arc's end, tick 52 of
+            // its code) and hops shut (3, looping over its code's 32-tick hop: callback 1, its
+            // landing blast, at each hop's start, the last hop's landing). For its colour laser it readies (20, the next ones 27: callback 2 at the
+            // end splits the pupil and starts the charge), spreads the pupils (5: callback 4 with
+            // their places 0 to 3), blasts (7: callback 3 brings the wall's eyes) and pulses (6:
+            // callback 5 takes the pupils off at its start, as the bagman cuts it at once). It
+            // leaves the wall (40, the 90 ticks its bagman gives: callback 6 at the end shows the
+            // rest of the leap) and comes down (42: its code reads frames 0 to 10; callback 8 at
+            // frame 10 makes it solid with its body's attack, 7 at the end sends it dashing), hops
+            // shut after; it waits hidden in the wall (100) and stands by (101: callback 0 at the
+            // end ends the intro's hold). Its code moves it; it is a ghost in the wall (no movement
+            // collider) until callback 8 makes it solid, and passes its own flat body collider, which
+            // its code mounts on it and turns on with it. Its hitbox is a box, as its landing
+            // blast clones it (60 wide as its body colliders, 48 high as the codex's bosses; a
+            // pick). Its hop's twilight art is the stencil its pupil takes after the jump-out (its
+            // room is in twilight): its placeholder art. Callback 9 no id of its code gives. The
+            // lengths are picks.
+            { typeof(EvilEyeAI), EvilEyeAnimations },
+            // The darkness floor eye opens (0, 12 frames, a pick: callback 0 at the end counts it
+            // with the bagman's darkness and starts its pulse) and stays open.
+            { typeof(FloorEyeDarknessAI), s => s.Once(0, One, 12, Callback(AtEnd, 0)) },
         };
+
+        private static void EvilEyeAnimations(EnemyAnimationSet s)
+        {
+            CollisionComponent xCol = s.xEnemy.xCollisionComponent;
+            Program.game.xCollisionMaster.UnregisterCombatCollider(xCol.lxHitboxColliders[0]);
+            xCol.lxHitboxColliders.Clear();
+            xCol.AddHitboxCollider(new BoxCollider(60, 48, 0f, s.xEnemy.xEnemyDescription.v2ApproximateOffsetToMid, s.xEnemy.xTransform, 10f, s.xEnemy), Collider.ColliderLayers.Enemies);
+            xCol.DeactivateGroup(CollisionComponent.ColliderGroup.Movement);
+            xCol.xMovementCollider.bCollideWithFlat = false;
+            s.Loop(0, One, 4).Loop(1, One, 4).Once(4, One, 10, Then(2)).Once(2, One, 6, Callback(3, 1), Then(0))
+                .Loop(3, One, 8, Callback(1, 1)).Once(20, One, 12, Callback(AtEnd, 2)).Once(27, One, 12, Callback(AtEnd, 2))
+                .Once(5, One, 8, Callback(2, 4, 0), Callback(4, 4, 1), Callback(6, 4, 2), Callback(8, 4, 3))
+                .Once(7, One, 6, Callback(AtStart, 3)).Once(6, One, 8, Callback(AtStart, 5))
+                .Once(40, One, 18, Callback(AtEnd, 6)).Once(42, One, 12, Callback(10, 8), Callback(AtEnd, 7), Then(3))
+                .Loop(100, One, 4).Once(101, One, 8, Callback(AtEnd, 0));
+            s.xEnemy.xRenderComponent.dixAnimations[3].txTwilightTexture = s.xEnemy.xRenderComponent.dixAnimations[3].txTexture;
+        }
 
         /// <summary>
         /// The season knights: stand (0 to 3), walk (4), strike (8, 16 frames, the hitboxes of

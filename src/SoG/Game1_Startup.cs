@@ -91,6 +91,9 @@ namespace SoG
                     // from being initialised twice.
                     if (EnemyCodex.denxDescriptionDict.Count == 0)
                         EnemyCodex.Init();
+                    // Fills DebugKing's tunable floats (the evil eye's fight reads its HP thresholds
+                    // and darkness eye count there); unbuilt, every read gave 0.
+                    new DebugKing();
 
                     Crafting.CraftSystem.InitCraftSystem();
                     NPCCodex.Init();
