@@ -177,6 +177,10 @@ namespace SoG
                 xView.xEntity.xTransform.v2Pos = v2Spawn;
                 xView.xEntity.v2ZoningOffset = Vector2.Zero;
                 xView.xEntity.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(iLayer));
+                // A living player is hit again in the new level: a cleared room (its gates'
+                // bagman) switches its players' combat colliders off for the rest of its stay.
+                if (!xView.xViewStats.bIsDead)
+                    xView.xEntity.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
                 if (xLevel.aiLayerDefaultHeight != null)
                     xView.xEntity.xRenderComponent.fVirtualHeight = xLevel.aiLayerDefaultHeight[iLayer - 1];
             }
