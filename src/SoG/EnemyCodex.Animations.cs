@@ -471,6 +471,20 @@ namespace SoG
             // movement collider, which its code reads as a box: it gets one (28 by 14, as the
             // fridge's, a pick). Lengths but the flight's are picks.
             { typeof(MimicStageB_AI), MimicStageBAnimations },
+            // The mimic's third stage sleeps (100) until blows of breaking power 4 or a taunt wake
+            // it (101, held the 120 ticks its code gives its waking, then 0), sits (0: only in 0
+            // does its code pick its next spit), readies a small spit (10, held the 60 ticks its
+            // code gives it) and spits (12: callback 0 on its sixth frame sends the spit and sets
+            // it sitting, then 0), readies a coin shower (20, 22, held 40 ticks each by its code),
+            // opens (24: callback 2 at the end, the burst, then 25), spews (25: its shower counts
+            // only the ticks of 25) and closes (26, then 0). Its death is timed by its code alone:
+            // it flickers (220, 222, 224), grows (226, 227) and beams (200, 202, 203, 206, 207,
+            // 211), each held till the next. It does not walk: its code moves it nowhere, and
+            // its attacks are the things it spits. Lengths are picks but the waking's.
+            { typeof(MimicStageC_AI), s => s.Loop(100, One, 4).Once(101, One, 30, Then(0)).Loop(0, One, 4).Loop(10, One, 4)
+                .Once(12, One, 8, Callback(6, 0), Then(0)).Loop(20, One, 4).Loop(22, One, 4).Once(24, One, 6, Callback(AtEnd, 2), Then(25))
+                .Loop(25, One, 4).Once(26, One, 6, Then(0)).Loop(220, One, 2).Loop(222, One, 2).Loop(224, One, 2).Once(226, One, 6)
+                .Loop(227, One, 4).Once(200, One, 4).Once(202, One, 6).Once(203, One, 6).Once(206, One, 6).Once(207, One, 6).Once(211, One, 2) },
             // The yeti stands (0 to 3), walks (4 to 7), swipes (8 to 11, 16 frames as its category
             // has them), draws breath (12 to 15, the 30 ticks its code holds it), blows (20 to 23:
             // callback 0 as the breath lands, 1 drops an elite's crate), gets its breath back (24

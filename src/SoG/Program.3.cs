@@ -1449,7 +1449,6 @@ namespace SoG
             }
             else if (enArenaEncounter == EnemyCodex.EnemyTypes.TimeTemple_MimicStage1)
             {
-                int iScreenToSpawnIn = xGameSessionData.xRogueLikeSession.xCurrentRoom.iLocalID;
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
