@@ -960,6 +960,19 @@ namespace SoG
                 xDE.xRenderComponent.dixAnimations[2] = new Animation(2, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 8, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                 xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
+            // A chicken coop stands (0, one frame) and shakes as it takes a chicken (7 frames,
+            // then back), and carries its spinner (xMossan), which its Update moves by the frame
+            // it shows; none of its callers builds the two. The spinner's look and the shaking's
+            // speed are picks.
+            if (xDE is SuperChickenCoop)
+            {
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                xDE.xRenderComponent.dixAnimations[1] = new Animation(1, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 7, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 0)));
+                SortedAnimated xSpinner = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_Egg_Chicken)) as SortedAnimated;
+                xSpinner.xTransform = xSpinner.xRenderComponent.xTransform = xDE.xTransform;
+                (xDE as SuperChickenCoop).xMossan = xSpinner;
+            }
             // A slime pool slows whoever stands in its debuff collider (SlowSlime.Update), which
             // none of the callers that drop one builds (the ectoplasm drop only sets its layers).
             // No file pins its size: a plain pick, a sphere of radius 20 on the pool.
