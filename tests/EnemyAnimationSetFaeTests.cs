@@ -69,14 +69,19 @@ namespace Game.Tests
                     Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || (xFae == xSummer ? xSummer.enCurrentAction == Behaviours.SummerFaeAI.Action.RootAttack
                         || xSummer.enCurrentAction == Behaviours.SummerFaeAI.Action.ThornSpawn : xAutumn.enCurrentAction == Behaviours.AutumnFaeAI.Action.TornadoAttack), 3000));
                     host.Press(Keys.Up);
-                    host.Run(g =>
+                    // The fae flies on: the player is set below it again before each of up to three swings.
+                    for (int i = 0; i < 3 && !host.Run(g => xFae.xOwner.bDefeated); i++)
                     {
-                        xFae.xOwner.xBaseStats.iHP = 1;
-                        g.xLocalPlayer.xEntity.xTransform.v2Pos = xFae.xOwner.xTransform.v2Pos + new Vector2(0, 20);
-                        return 0;
-                    });
-                    host.Press(Keys.Z);
-                    Assert.True(host.FramesUntil(g => xFae.xOwner.bDefeated, 30));
+                        host.Run(g =>
+                        {
+                            xFae.xOwner.xBaseStats.iHP = 1;
+                            g.xLocalPlayer.xEntity.xTransform.v2Pos = xFae.xOwner.xTransform.v2Pos + new Vector2(0, 20);
+                            return 0;
+                        });
+                        host.Press(Keys.Z);
+                        host.FramesUntil(g => xFae.xOwner.bDefeated, 30);
+                    }
+                    Assert.True(host.Run(g => xFae.xOwner.bDefeated));
                     if (xFae == xSummer)
                         Assert.True(host.Run(g => xAutumn.xOwner.xBaseStats.iHP == 1 && !xAutumn.xOwner.bDefeated));
                 }

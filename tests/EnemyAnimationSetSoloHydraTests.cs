@@ -18,7 +18,7 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The solo hydra of an arcade floor 6 room (the floor reached as set-up, a room next to the first one, of a layout
+        /// The solo hydra of an arcade floor 6 room (the floor reached as set-up, a room of a layout
         /// that leaves room for its pit, drawn as one that allows a difficult enemy) headbutts and takes the player's HP; lying stunned after a
         /// headbutt, its health set to 1, it falls to a sword swing and is removed.
         /// </summary>
@@ -39,9 +39,11 @@ namespace Game.Tests
                     && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                 Level.ZoneEnum enZone = host.Run(g =>
                 {
-                    RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
-                    RogueLikeMode.Room xRoom = new[] { xStart.xEast, xStart.xWest, xStart.xSouth, xStart.xNorth }.First(r => r != null && r.enRoomType == RogueLikeMode.Room.RoomTypes.Normal
+                    // A room of the floor of a layout that leaves room for the pit, entered from a room beside it.
+                    RogueLikeMode.Room xRoom = g.xGameSessionData.xRogueLikeSession.xCurrentFloor.lxRooms.First(r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Normal
                         && (r.xNorth == null || r.iRandSeed % 3 != 2));
+                    RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentFloor.lxRooms.First(r => r.xNorth == xRoom || r.xEast == xRoom || r.xSouth == xRoom || r.xWest == xRoom);
+                    g.xGameSessionData.xRogueLikeSession.xCurrentRoom = xStart;
                     xRoom.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.AllowDifficultEnemy;
                     g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
                     return xStart.xEast == xRoom ? Level.ZoneEnum.RogueLike_ZoneEast : xStart.xWest == xRoom ? Level.ZoneEnum.RogueLike_ZoneWest
