@@ -515,12 +515,6 @@ namespace SoG
                 case ObjectTypes.KingweedCrate: case ObjectTypes.RoseThorn_Basic: case ObjectTypes.ThornPlant:
                 case ObjectTypes._EnvironmentDamagePlayer: case ObjectTypes._Spiker01:
                     xDE = new DamagingCrateArchetype(1);
-                    // Its callers read its attack phase (SetDelay, the ice tremor's and the winter
-                    // fae's damage), which none of them builds: the thorns' damage, on a sphere of
-                    // radius 10 (a pick, as the breakables' hitbox); and its Destroy (iDestroyAt's
-                    // end, a hit) removes it, as a breakable's does.
-                    (xDE as DamagingCrateArchetype).SetAttackPhase(new SphereCollider(10f, Vector2.Zero, xDE.xTransform, 0f, xDE), DamagingCrateArchetype.ThornDamage);
-                    xDE.bDestroyOnHit = true;
                     break;
                 case ObjectTypes.BlindingMushroom01:
                     xDE = new BlindingMushroom();
@@ -643,9 +637,6 @@ namespace SoG
                 case ObjectTypes.DamagingThorn_AutoDelayed: case ObjectTypes.DamagingThorn_Spawner: case ObjectTypes.FutureThorn:
                 case ObjectTypes.ReplicatingThorn: case ObjectTypes.SummerElderGrowingThorn:
                     xDE = new ReplicatingThorn(1);
-                    // As the damaging crates': the summer fae's thorns read its attack phase.
-                    (xDE as DamagingCrateArchetype).SetAttackPhase(new SphereCollider(10f, Vector2.Zero, xDE.xTransform, 0f, xDE), DamagingCrateArchetype.ThornDamage);
-                    xDE.bDestroyOnHit = true;
                     break;
                 case ObjectTypes.DelegateInteractionTrigger: case ObjectTypes._Housing_CatFoodBowlInteractionBox:
                     xDE = new DelegateInteractionTrigger();
@@ -936,6 +927,15 @@ namespace SoG
                     break;
             }
             xDE.enType = enType;
+            // A damaging crate's callers (a replicating thorn's among them) read its attack phase
+            // (SetDelay, the ice tremor's, the winter and summer fae's damage), which none of them
+            // builds: the thorns' damage, on a sphere of radius 10 (a pick, as the breakables'
+            // hitbox); and its Destroy (iDestroyAt's end, a hit) removes it, as a breakable's does.
+            if (xDE is DamagingCrateArchetype)
+            {
+                (xDE as DamagingCrateArchetype).SetAttackPhase(new SphereCollider(10f, Vector2.Zero, xDE.xTransform, 0f, xDE), DamagingCrateArchetype.ThornDamage);
+                xDE.bDestroyOnHit = true;
+            }
             if (xDE.xRenderComponent.dixAnimations.Count == 0)
             {
                 Texture2D txLook = CAS.RegionContent.Load<Texture2D>("Sprites/Environment/DynamicEnvironment/" + enType.ToString());

@@ -223,8 +223,7 @@ namespace SoG
             else if (xSpell is _Spells_CloudInstance)
             {
                 _Spells_CloudInstance xCloud = xSpell as _Spells_CloudInstance;
-                xCloud.xShadowComponent = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
-                Program.game.xRenderMaster.RegisterShadowLayer(xCloud.xShadowComponent, 60);
+                xCloud.xShadowComponent = SmallShadow(xSpell);
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.Enemies);
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             }
@@ -235,8 +234,7 @@ namespace SoG
                 // lands on with its phase, whose layers its mimic does not set. The small single
                 // shadow is a pick.
                 _EnemySpells_MimicCoin xCoin = xSpell as _EnemySpells_MimicCoin;
-                xCoin.xShadow = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
-                Program.game.xRenderMaster.RegisterShadowLayer(xCoin.xShadow, 60);
+                xCoin.xShadow = SmallShadow(xSpell);
                 xCoin.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
             }
             else if (xSpell is _EnemySpells_MimicFireSpit)
@@ -244,9 +242,7 @@ namespace SoG
                 // The fire spit (the mimic's fire balls, the bishop's fire toss) shows and scales
                 // its shadow as it flies and unregisters it when destroyed; no caster makes it.
                 // The small single shadow is a pick.
-                _EnemySpells_MimicFireSpit xFire = xSpell as _EnemySpells_MimicFireSpit;
-                xFire.xShadow = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
-                Program.game.xRenderMaster.RegisterShadowLayer(xFire.xShadow, 60);
+                (xSpell as _EnemySpells_MimicFireSpit).xShadow = SmallShadow(xSpell);
             }
             else if (xSpell is _Spells_SmashTravelInstance)
                 (xSpell as _Spells_SmashTravelInstance).colMoveCollider = new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell);
@@ -303,6 +299,14 @@ namespace SoG
                 xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
             return xSpell;
+        }
+
+        /// <summary> The small single shadow a spell's flight shows, registered in the shadow layer under it. </summary>
+        private static StaticRenderComponent SmallShadow(ISpellInstance xSpell)
+        {
+            StaticRenderComponent xShadow = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Idle/ShadowSingle"), xSpell.xTransform);
+            Program.game.xRenderMaster.RegisterShadowLayer(xShadow, 60);
+            return xShadow;
         }
 
         /// <summary>
