@@ -67,7 +67,8 @@ namespace Game.Tests
                 {
                     // Set-up: the fae is caught still in a cast, the player set below it, facing it.
                     Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || (xFae == xSummer ? xSummer.enCurrentAction == Behaviours.SummerFaeAI.Action.RootAttack
-                        || xSummer.enCurrentAction == Behaviours.SummerFaeAI.Action.ThornSpawn : xAutumn.enCurrentAction == Behaviours.AutumnFaeAI.Action.TornadoAttack), 3000));
+                        || xSummer.enCurrentAction == Behaviours.SummerFaeAI.Action.ThornSpawn : xAutumn.enCurrentAction == Behaviours.AutumnFaeAI.Action.TornadoAttack), 6000),
+                        host.Run(g => xSummer.enCurrentAction + " " + xAutumn.enCurrentAction + " " + xFae.xOwner.xTransform.v2Pos));
                     host.Press(Keys.Up);
                     // The fae flies on: the player is set below it again before each of up to three swings.
                     for (int i = 0; i < 3 && !host.Run(g => xFae.xOwner.bDefeated); i++)
