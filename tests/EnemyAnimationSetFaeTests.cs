@@ -73,6 +73,8 @@ namespace Game.Tests
                     // The fae flies on: the player is set below it again before each of up to three swings.
                     for (int i = 0; i < 3 && !host.Run(g => xFae.xOwner.bDefeated); i++)
                     {
+                        // The autumn fae flying over the summer one would take the same swing: the swing waits until they are apart.
+                        host.FramesUntil(g => xFae != xSummer || Vector2.Distance(xSummer.xOwner.xTransform.v2Pos, xAutumn.xOwner.xTransform.v2Pos) > 48, 600);
                         host.Run(g =>
                         {
                             xFae.xOwner.xBaseStats.iHP = 1;
@@ -84,7 +86,8 @@ namespace Game.Tests
                     }
                     Assert.True(host.Run(g => xFae.xOwner.bDefeated));
                     if (xFae == xSummer)
-                        Assert.True(host.Run(g => xAutumn.xOwner.xBaseStats.iHP == 1 && !xAutumn.xOwner.bDefeated));
+                        Assert.True(host.Run(g => xAutumn.xOwner.xBaseStats.iHP == 1 && !xAutumn.xOwner.bDefeated),
+                            host.Run(g => xAutumn.xOwner.xBaseStats.iHP + " " + xAutumn.xOwner.bDefeated + " " + Vector2.Distance(xSummer.xOwner.xTransform.v2Pos, xAutumn.xOwner.xTransform.v2Pos)));
                 }
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xLevelMaster.xZoningHelper.bDisallowZoning, 600));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
