@@ -335,8 +335,10 @@ namespace SoG
             // (16 to 19: callback 2 sends them), crouches to leap (20 to 23: callback 3 takes it
             // up), flies (32 to 35: callback 4 aims the leap), comes down (28 to 31) and lands
             // (36 to 39: callback 5 drops its shadow, 0 lets it decide at once); 3 and 15 are its
-            // taunts. It hops at 1.5 (a pick); hits take it to 24 to 27 (picked ids).
-            { typeof(PumpkingAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 25, ThenFacing(0))
+            // taunts. It counts no time itself: callback 0, as a stand's loop ends and as a hop
+            // ends, lets it decide again. It hops at 1.5 (a pick); hits take it to 24 to 27
+            // (picked ids).
+            { typeof(PumpkingAI), s => s.Loop(0, Four, 4, Callback(4, 0)).Loop(4, Four, 8, Callback(8, 0)).Once(8, Four, 25, ThenFacing(0))
                 .Once(16, Four, 16, Callback(8, 2), ThenFacing(0)).Once(20, Four, 8, Callback(AtEnd, 3)).Once(32, Four, 4, Callback(2, 4))
                 .Once(28, Four, 4).Once(36, Four, 8, Callback(AtStart, 5), ThenFacing(0), Callback(AtEnd, 0)).Loop(15, One, 4)
                 .Hit(24, 4, ThenFacing(0)).Attacks("TrickTreat").Speed(1.5f) },
