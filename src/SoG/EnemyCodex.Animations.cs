@@ -547,11 +547,14 @@ namespace SoG
             // while its count runs) and gets up (28 to 31), readies its bullets (32 to 35: callback
             // 3 at the end lets them fly), fires (36 to 39, 44 to 47) and stops (40 to 43), readies
             // its zap (50, held while it marks the route), sets off on it (54, then the phase of
-            // 10) and dies (100 right, 101 left). Its phase speed, 3, and the lengths are picks.
-            { typeof(PhasemanAI), s => s.Loop(0, Four, 4).Once(4, Four, 6, Callback(AtEnd, 0), ThenFacing(8)).Loop(8, Four, 4)
+            // 10) and dies (100 right, 101 left). Its code moves it along its last heading in any
+            // animation that moving may cut: only its phase (8 to 11) is so, its stand, volley and
+            // zap wind-up loops hold it where it is. The arcade's phase man (RoguePhasemanAI) is
+            // made as this one and keeps this set. Its phase speed, 3, and the lengths are picks.
+            { typeof(PhasemanAI), s => s.Add(0, Four, 4, Animation.LoopSettings.Looping, false).Once(4, Four, 6, Callback(AtEnd, 0), ThenFacing(8)).Loop(8, Four, 4)
                 .Once(12, Four, 6, Callback(AtStart, 1), ThenFacing(0)).Once(18, One, 16, Callback(4, 2, 0), Callback(10, 2, 1), Then(2))
-                .Once(20, Four, 4).Once(28, Four, 8, ThenFacing(0)).Once(32, Four, 8, Callback(AtEnd, 3)).Loop(36, Four, 4)
-                .Once(40, Four, 6, ThenFacing(0)).Once(44, Four, 6, ThenFacing(36)).Loop(50, One, 4).Once(54, One, 4, Callback(AtEnd, 0), Then(10))
+                .Once(20, Four, 4).Once(28, Four, 8, ThenFacing(0)).Once(32, Four, 8, Callback(AtEnd, 3)).Add(36, Four, 4, Animation.LoopSettings.Looping, false)
+                .Once(40, Four, 6, ThenFacing(0)).Once(44, Four, 6, ThenFacing(36)).Add(50, One, 4, Animation.LoopSettings.Looping, false).Once(54, One, 4, Callback(AtEnd, 0), Then(10))
                 .Death(100, RightLeft, 16).Speed(3f) },
             // Marino stands (0) and walks (4) toward its target at a speed it never sets: 1, a pick.
             { typeof(MarinoOneAI), s => s.Loop(0, One, 4).Loop(4, One, 8).Speed(1f) },
