@@ -335,8 +335,10 @@ namespace SoG
             // (16 to 19: callback 2 sends them), crouches to leap (20 to 23: callback 3 takes it
             // up), flies (32 to 35: callback 4 aims the leap), comes down (28 to 31) and lands
             // (36 to 39: callback 5 drops its shadow, 0 lets it decide at once); 3 and 15 are its
-            // taunts. It hops at 1.5 (a pick); hits take it to 24 to 27 (picked ids).
-            { typeof(PumpkingAI), s => s.Loop(0, Four, 4).Loop(4, Four, 8).Once(8, Four, 25, ThenFacing(0))
+            // taunts. It counts no time itself: callback 0, as a stand's loop ends and as a hop
+            // ends, lets it decide again. It hops at 1.5 (a pick); hits take it to 24 to 27
+            // (picked ids).
+            { typeof(PumpkingAI), s => s.Loop(0, Four, 4, Callback(4, 0)).Loop(4, Four, 8, Callback(8, 0)).Once(8, Four, 25, ThenFacing(0))
                 .Once(16, Four, 16, Callback(8, 2), ThenFacing(0)).Once(20, Four, 8, Callback(AtEnd, 3)).Once(32, Four, 4, Callback(2, 4))
                 .Once(28, Four, 4).Once(36, Four, 8, Callback(AtStart, 5), ThenFacing(0), Callback(AtEnd, 0)).Loop(15, One, 4)
                 .Hit(24, 4, ThenFacing(0)).Attacks("TrickTreat").Speed(1.5f) },
@@ -545,11 +547,14 @@ namespace SoG
             // while its count runs) and gets up (28 to 31), readies its bullets (32 to 35: callback
             // 3 at the end lets them fly), fires (36 to 39, 44 to 47) and stops (40 to 43), readies
             // its zap (50, held while it marks the route), sets off on it (54, then the phase of
-            // 10) and dies (100 right, 101 left). Its phase speed, 3, and the lengths are picks.
-            { typeof(PhasemanAI), s => s.Loop(0, Four, 4).Once(4, Four, 6, Callback(AtEnd, 0), ThenFacing(8)).Loop(8, Four, 4)
+            // 10) and dies (100 right, 101 left). Its code moves it along its last heading in any
+            // animation that moving may cut: only its phase (8 to 11) is so, its stand, volley and
+            // zap wind-up loops hold it where it is. The arcade's phase man (RoguePhasemanAI) is
+            // made as this one and keeps this set. Its phase speed, 3, and the lengths are picks.
+            { typeof(PhasemanAI), s => s.Add(0, Four, 4, Animation.LoopSettings.Looping, false).Once(4, Four, 6, Callback(AtEnd, 0), ThenFacing(8)).Loop(8, Four, 4)
                 .Once(12, Four, 6, Callback(AtStart, 1), ThenFacing(0)).Once(18, One, 16, Callback(4, 2, 0), Callback(10, 2, 1), Then(2))
-                .Once(20, Four, 4).Once(28, Four, 8, ThenFacing(0)).Once(32, Four, 8, Callback(AtEnd, 3)).Loop(36, Four, 4)
-                .Once(40, Four, 6, ThenFacing(0)).Once(44, Four, 6, ThenFacing(36)).Loop(50, One, 4).Once(54, One, 4, Callback(AtEnd, 0), Then(10))
+                .Once(20, Four, 4).Once(28, Four, 8, ThenFacing(0)).Once(32, Four, 8, Callback(AtEnd, 3)).Add(36, Four, 4, Animation.LoopSettings.Looping, false)
+                .Once(40, Four, 6, ThenFacing(0)).Once(44, Four, 6, ThenFacing(36)).Add(50, One, 4, Animation.LoopSettings.Looping, false).Once(54, One, 4, Callback(AtEnd, 0), Then(10))
                 .Death(100, RightLeft, 16).Speed(3f) },
             // Marino stands (0) and walks (4) toward its target at a speed it never sets: 1, a pick.
             { typeof(MarinoOneAI), s => s.Loop(0, One, 4).Loop(4, One, 8).Speed(1f) },
