@@ -579,7 +579,15 @@ namespace SoG
         /// </summary>
         public void _Player_TakeDamage(PlayerView xView, int iDamage, int iDamageType = 0)
         {
-            if (xView == null || xView.xViewStats.bIsDead || iDamage <= 0)
+            if (xView == null || xView.xViewStats.bIsDead)
+            {
+                return;
+            }
+            // The hit is told to lxCallOnPlayerDamage (no-damage challenges fail on it) even when
+            // it deals nothing: the dodge rooms' enemies have their attack lowered below 0.
+            foreach (PlayerDamageRecall xCall in lxCallOnPlayerDamage)
+                xCall(xView, iDamage, (byte)iDamageType);
+            if (iDamage <= 0)
             {
                 return;
             }
