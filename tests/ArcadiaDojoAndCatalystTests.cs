@@ -106,11 +106,14 @@ namespace Game.Tests
                     }
                     else
                     {
-                        // Won: each enemy killed as it comes.
+                        // Won: each enemy killed as it comes (its ultimate guard lifted, as a perfect guard of its blow would).
                         Assert.True(host.FramesUntil(g =>
                         {
                             foreach (Enemy xEnemy in Dojo(g).lxEnemies.ToList())
+                            {
+                                xEnemy.xBaseStats.bUltimateGuard = false;
                                 g._Enemy_TakeDamage(xEnemy, xEnemy.xBaseStats.iHP + 1, 0, null);
+                            }
                             return g.xStolenInput == Dojo(g) && Dojo(g).iGUICounter >= 60;
                         }, 1500));
                         Assert.Contains(Bagmen.ArcadiaDojoBagman.DojoChallenge.PillarMountains, host.Run(g => CAS.LocalRogueLikeData.henDojoChallengesCompleted.ToList()));

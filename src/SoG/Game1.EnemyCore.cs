@@ -123,7 +123,9 @@ namespace SoG
                 return;
             }
             BaseStats xStats = xEnemy.xBaseStats.xDealDamageToThisInstead ?? xEnemy.xBaseStats;
-            if (iDamage < 0)
+            // An enemy under ultimate guard takes no damage (its hit flash stays white; the rooms
+            // that guard enemies lift the guard before they kill them).
+            if (iDamage < 0 || xEnemy.xBaseStats.bUltimateGuard)
             {
                 iDamage = 0;
             }
