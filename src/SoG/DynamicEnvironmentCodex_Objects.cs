@@ -973,6 +973,22 @@ namespace SoG
                 xSpinner.xTransform = xSpinner.xRenderComponent.xTransform = xDE.xTransform;
                 (xDE as SuperChickenCoop).xMossan = xSpinner;
             }
+            // A bomb slides to a stop (0, 1 by its direction; Bomb.Update halts it by its 52nd
+            // tick), then burns (2, 3), flashes before it blows (the burning look's direction + 4)
+            // and flies in an arc (6, 7). Its Update counts to the blast only in the looks above 1,
+            // which no caller builds: with the single look above no bomb ever fell or blew (the
+            // winter challenge room's bombs hung unseen). Each is that one look; lengths are picks.
+            // Its blast (Destroy) removes it, as a breakable's does.
+            if (xDE is Bomb)
+            {
+                xDE.bDestroyOnHit = true;
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                for (ushort i = 0; i < 8; i++)
+                    xDE.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i % 2), xLook.txTexture, xLook.v2PositionOffset, 52, 1, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 1,
+                        i < 2 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                        i < 2 ? new[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, i + 2)) } : new AnimationInstruction[0]);
+                xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
+            }
             // A slime pool slows whoever stands in its debuff collider (SlowSlime.Update), which
             // none of the callers that drop one builds (the ectoplasm drop only sets its layers).
             // No file pins its size: a plain pick, a sphere of radius 20 on the pool.
