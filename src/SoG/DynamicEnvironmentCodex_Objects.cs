@@ -989,6 +989,27 @@ namespace SoG
                         i < 2 ? new[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, i + 2)) } : new AnimationInstruction[0]);
                 xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
+            // The perfect guard machine (its challenge room's) turns on (1, then on: 2) while its
+            // plate is pressed, fires a shot at the call back of 3 (value 0, then on again), ends
+            // at the call back of 5 (value 2, then done: 6) and turns off (7, then idle 0, from
+            // which alone it turns on). No caller builds these: it never left idle and never fired.
+            // Each is its one look; lengths are picks. Its shots take the layers of its movement
+            // collider, which none builds either (no file pins its size: a pick, 16 by 16).
+            if (xDE is Unique_PerfectGuardRoguelikeChallenge)
+            {
+                xDE.xCollisionComponent.xMovementCollider = new BoxCollider(16, 16, 0f, Vector2.Zero, xDE.xTransform, xDE);
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                foreach (int[] ai in new[] { new[] { 1, 2, -1 }, new[] { 2, -1, -1 }, new[] { 3, 2, 0 }, new[] { 5, 6, 2 }, new[] { 6, -1, -1 }, new[] { 7, 0, -1 } })
+                {
+                    System.Collections.Generic.List<AnimationInstruction> lxAtEnd = new System.Collections.Generic.List<AnimationInstruction>();
+                    if (ai[2] >= 0)
+                        lxAtEnd.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, ai[2])));
+                    if (ai[1] >= 0)
+                        lxAtEnd.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, ai[1])));
+                    xDE.xRenderComponent.dixAnimations[(ushort)ai[0]] = new Animation((ushort)ai[0], 0, xLook.txTexture, xLook.v2PositionOffset, 20, 1, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 1,
+                        ai[1] >= 0 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, lxAtEnd.ToArray());
+                }
+            }
             // A slime pool slows whoever stands in its debuff collider (SlowSlime.Update), which
             // none of the callers that drop one builds (the ectoplasm drop only sets its layers).
             // No file pins its size: a plain pick, a sphere of radius 20 on the pool.

@@ -151,6 +151,7 @@ namespace SoG
             { typeof(_EnemySpells_SeasonMageProjectile), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_SummerElderRoot), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_GenericStraightBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_PGTestGuardableProjectileRoguelike), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_GenericOrbitBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_DelayedHomingBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_PhasemanSpecialProjectile), new string[] { "xAttackPhasePlayer" } },
