@@ -799,7 +799,14 @@ namespace SoG
                     break;
                 case ObjectTypes.Puzzlish_Desert_LaserBlockingRock_Large: case ObjectTypes.Puzzlish_Desert_LaserBlockingRock_Medium:
                 case ObjectTypes.Puzzlish_Desert_LaserBlockingRock_Small:
+                    // The rock that the SolGem drops blocks movement and, on layer 15 (which
+                    // LaserBlockingRock.Setup adds), the ultra laser's ray; the laser breaks it
+                    // through a hitbox on the DynamicEnvironment layer. No caller builds them and no
+                    // file pins their sizes: radius 20, 14 and 9 (large, medium, small), picks.
                     xDE = new LaserBlockingRock();
+                    float fRockRadius = enType == ObjectTypes.Puzzlish_Desert_LaserBlockingRock_Large ? 20f : enType == ObjectTypes.Puzzlish_Desert_LaserBlockingRock_Medium ? 14f : 9f;
+                    xDE.xCollisionComponent.xMovementCollider = new SphereCollider(fRockRadius, Vector2.Zero, xDE.xTransform, 100f, xDE);
+                    xDE.xCollisionComponent.AddHitboxCollider(new SphereCollider(fRockRadius, Vector2.Zero, xDE.xTransform, 10f, xDE), Collider.ColliderLayers.DynamicEnvironment);
                     break;
                 case ObjectTypes.Puzzlish_SeasonChangeOrb_Autumn: case ObjectTypes.Puzzlish_SeasonChangeOrb_Dead:
                 case ObjectTypes.Puzzlish_SeasonChangeOrb_Summer: case ObjectTypes.Puzzlish_SeasonChangeOrb_Winter: case ObjectTypes.SeasonChangeOrb:

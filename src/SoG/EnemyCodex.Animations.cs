@@ -166,13 +166,13 @@ namespace SoG
             // callback 0 at the end strikes, 8, 9, which give callback 1 as it surfaces), aims its
             // laser (34, 35), fires (38, 39, then 42, 43 as it ends, all timed by its code) and
             // crumbles (50, 51). Hits take it to 12 to 15 (picked ids). Its walk, 1, and the
-            // lengths but the strikes' are picks; the boss's own moves, which need its room, are
-            // not here.
-            { typeof(SolemAI), s => s.Once(22, RightLeft, 12, ThenFacing(0, RightLeft)).Loop(0, RightLeft, 4).Loop(2, RightLeft, 8)
+            // lengths but the strikes' are picks; the SolGem boss's own moves are added by
+            // SolGemAnimations.
+            { typeof(SolemAI), s => SolGemAnimations(s.Once(22, RightLeft, 12, ThenFacing(0, RightLeft)).Loop(0, RightLeft, 4).Loop(2, RightLeft, 8)
                 .Once(4, RightLeft, 17, ThenFacing(0, RightLeft)).Once(10, RightLeft, 8, Callback(AtEnd, 2)).Loop(20, RightLeft, 4)
                 .Once(6, RightLeft, 6, Callback(AtEnd, 0)).Once(8, RightLeft, 17, Callback(AtStart, 1), ThenFacing(0, RightLeft))
                 .Loop(34, RightLeft, 4).Loop(38, RightLeft, 4).Once(42, RightLeft, 4, ThenFacing(0, RightLeft))
-                .Hit(12, 4, ThenFacing(0, RightLeft)).Death(50, RightLeft, 12).Attacks("Solem").Speed(1f) },
+                .Hit(12, 4, ThenFacing(0, RightLeft)).Death(50, RightLeft, 12).Attacks("Solem").Speed(1f)) },
             // The frostling boss stands (0 to 3), walks (4 to 7), strikes (8 to 11, 13 frames as the
             // FrostlingBoss category has them, held as its code counts), winds up a dash (16 to 19:
             // callback 0 at the end sends it), dashes (20 to 23, 13 frames, its code moving it),
@@ -927,6 +927,31 @@ namespace SoG
                 (s.xEnemy.xBehaviour as SoloHydraAI).lxBalls.Add(new SoloHydraAI.HydraBall(s.xEnemy.enType.ToString().Substring("SoloHydra_".Length)));
             s.xEnemy.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Movement);
             HydraHeadAnimations(s);
+        }
+
+        /// <summary>
+        /// The SolGem boss's own moves (SolemAI, Desert_SolemBossSolgem). Its strike on surfacing
+        /// (8, 9) ends in callback 6, which dives it again, up to three times (the switch to the
+        /// stand comes first, so the dive's switch underground holds). Its side smash rises at the
+        /// arena's side (80 right, 81 left: callback 1 as it surfaces, 7 as it slams) and slams
+        /// again (84 right, 85 left: callback 7, which restarts it until the last slam, then the
+        /// stand; its ghost trail is drawn on frame 4). Its ultra laser surfaces (6, callback 0)
+        /// into two slams (110 right, 111 left, as 8 and 9), aims (34), charges (60: callback 17
+        /// at the end fires the beam, 21 its sound) and sweeps through poses 61 to 71 (one each,
+        /// picked by the beam's angle), ending in 75. Lengths are picks.
+        /// </summary>
+        private static EnemyAnimationSet SolGemAnimations(EnemyAnimationSet s)
+        {
+            if (s.xEnemy.enType != EnemyTypes.Desert_SolemBossSolgem)
+                return s;
+            s.Once(8, RightLeft, 17, Callback(AtStart, 1), ThenFacing(0, RightLeft), Callback(AtEnd, 6))
+                .Once(80, RightLeft, 12, Callback(AtStart, 1), Callback(8, 7), ThenFacing(0, RightLeft))
+                .Once(84, RightLeft, 8, Callback(6, 7), ThenFacing(0, RightLeft))
+                .Once(110, RightLeft, 17, Callback(AtStart, 1), ThenFacing(0, RightLeft))
+                .Once(60, One, 8, Callback(AtEnd, 17), Callback(AtEnd, 21)).Once(75, One, 8, Then(0));
+            for (ushort i = 61; i <= 71; i++)
+                s.Loop(i, One, 4);
+            return s;
         }
 
         /// <summary>

@@ -445,6 +445,12 @@ namespace SoG
                 {
                     xDesc.iCardDropChance = 100;
                 }
+                if (kv.Key == EnemyTypes.Desert_SolemBossSolgem)
+                {
+                    // The arcade's SolGem room takes the first entry off this boss's table
+                    // (_RogueLike_InitBossRoom). No file gives the tables; this one drop is a pick.
+                    xDesc.lxLootTable.Add(new DropChance(100000, ItemCodex.ItemTypes._Shield_SolemShield, 1));
+                }
                 denxDescriptionDict[kv.Key] = xDesc;
             }
             foreach (EnemyDescription xDesc in denxDescriptionDict.Values.OrderBy(x => x.iLevel))
