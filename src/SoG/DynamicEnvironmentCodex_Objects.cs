@@ -978,6 +978,21 @@ namespace SoG
             // No file pins its size: a plain pick, a sphere of radius 20 on the pool.
             if (xDE is SlowSlime)
                 (xDE as SlowSlime).colDebuffCollider = new SphereCollider(20f, Vector2.Zero, xDE.xTransform, 0f, xDE);
+            // A train switch lever is hit by the players (OnHitByAttack), which needs a hitbox,
+            // and has two sides (its animations' direction, 0 and 1): stands (0, 2), is thrown
+            // (1 ends in 2, 3 in 0; hits are refused while they play), is shown (4, 5: ending
+            // in 0, 2), hidden (6, 7: ending in 8, 9) and lies hidden (8, 9). None of its
+            // callers builds them: the toy machine's levers could not be hit. The hitbox is the
+            // breakables' (radius 10); lengths are picks.
+            if (xDE is TrainSwitchLever)
+            {
+                xDE.xCollisionComponent.AddHitboxCollider(new SphereCollider(10f, Vector2.Zero, xDE.xTransform, 10f, xDE), Collider.ColliderLayers.DynamicEnvironment);
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                ushort[] aiThen = { 0, 2, 2, 0, 0, 2, 8, 9, 8, 9 };
+                for (ushort i = 0; i < 10; i++)
+                    xDE.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(aiThen[i] == 2 || aiThen[i] == 9 ? 1 : 0), xLook.txTexture, xLook.v2PositionOffset, 4, 4, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                        aiThen[i] == i ? new AnimationInstruction[0] : new[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, aiThen[i])) });
+            }
             // A giga slime's rain falls 5 pixels a tick over its 100 ticks (500 in all) onto its
             // shadow, which fades in as it falls (PapaSlimeRain.Update); none of its callers
             // builds the shadow or lifts the drop. The shadow is the look the slime spawns'
