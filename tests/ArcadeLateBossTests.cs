@@ -1,0 +1,79 @@
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using SoG;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary> Arcade floor 5's toy machine, whose trains are steered into it by levers the players hit. </summary>
+    [Collection("game")]
+    public class ArcadeLateBossTests
+    {
+        private readonly GameHost host;
+
+        public ArcadeLateBossTests(GameFixture fixture)
+        {
+            host = fixture.Host;
+        }
+
+        /// <summary>
+        /// The toy machine's room (floor 5, reached as set-up, the other two bosses of the floor counted as met): once its
+        /// levers are shown and unlocked, as its bagman does when a train's round begins, a sword swing at a lever throws
+        /// it and flips its rail.
+        /// </summary>
+        [Fact]
+        public void AToyMachineLeverStruckBySwordFlipsItsRail()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Lever"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Run(g =>
+                {
+                    GameSessionData.RogueLikeSession xRun = g.xGameSessionData.xRogueLikeSession;
+                    xRun.iCurrentFloor = 4;
+                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.FrostlingYeti);
+                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.Marino);
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewFloor), 3, Level.ZoneEnum.RogueLike_NewFloor);
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.iCurrentFloor == 5
+                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    RogueLikeMode.Floor xFloor = g.xGameSessionData.xRogueLikeSession.xCurrentFloor;
+                    g.xGameSessionData.xRogueLikeSession.xCurrentRoom = xFloor.lxRooms.First(r => r.enRoomType != RogueLikeMode.Room.RoomTypes.Boss
+                        && new[] { r.xNorth, r.xEast, r.xSouth, r.xWest }.Any(n => n != null && n.enBossEncounter == RogueLikeMode.Room.BossEncounters.ToyMachine));
+                    return 0;
+                });
+                Assert.True(ArcadeFloorTests.IntoTheBossRoom(host));
+                Bagmen.RogueToyFactoryBossRoomBagman xBag = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>());
+                TrainSwitchLever xLever = xBag.lxTrainSwitchLevers[2];
+                bool bRail = host.Run(g =>
+                {
+                    // Set-up: the levers shown and unlocked, as the bagman does when a train's round begins (its state 1).
+                    xBag.ShowLevers();
+                    foreach (TrainSwitchLever xEach in xBag.lxTrainSwitchLevers)
+                    {
+                        xEach.bUnlocked = true;
+                        xEach.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
+                    }
+                    // Set-up: the player stands below the middle lever.
+                    g.xLocalPlayer.xEntity.xTransform.v2Pos = xLever.xTransform.v2Pos + new Vector2(0, 14);
+                    return xBag.lxSwitches[2].bSwitchedState;
+                });
+                host.Frames(30);
+                host.Press(Keys.Up);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || xBag.lxSwitches[2].bSwitchedState != bRail, 60));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+    }
+}
