@@ -77,6 +77,7 @@ namespace Behaviours
                 this.bGonnaDie = true;
                 this.rcFlashing.Unregister();
                 SoG.Program.game.xSoundSystem.PlayCue("EvilEye_FloorEyeDeath", this.xOwner.xTransform);
+                this.xOwner.bToBeDestroyed = true;
             }
         }
 
