@@ -75,6 +75,8 @@ namespace Game.Tests
                 host.Run(g =>
                 {
                     xEye.xBaseStats.iHP = 1;
+                    // Set-up: its HP floor on the wall (a fifth of its HP) lifted, as the end of its jump-out does.
+                    xEye.xBaseStats.fHPCantGoBelow = -1f;
                     // Set-up: the player stands below the eye in its wall.
                     g.xLocalPlayer.xEntity.xTransform.v2Pos = xEye.xTransform.v2Pos + new Vector2(0, 18);
                     return 0;

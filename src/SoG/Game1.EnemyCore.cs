@@ -129,9 +129,10 @@ namespace SoG
             }
             xStats.TakeBaseDamage(iDamage);
             q?.Invoke(xEnemy, iDamage, byDamageType);
-            if (xStats.fHPCantGoBelow >= 0 && xStats.iHP < xStats.fHPCantGoBelow)
+            // The floor is a share of the max HP (the eye's 0.2 on its wall, Dalbedex's 0.22).
+            if (xStats.fHPCantGoBelow >= 0 && xStats.iHP < xStats.fHPCantGoBelow * xStats.iMaxHP)
             {
-                xStats.iHP = (int)xStats.fHPCantGoBelow;
+                xStats.iHP = (int)(xStats.fHPCantGoBelow * xStats.iMaxHP);
             }
             if (xAtPhase != null && xAtPhase.xStats.bNonFatal && xStats.iHP <= 0 && byDamageType != (byte)BaseStats.DamageType.True)
             {
