@@ -58,10 +58,10 @@ namespace Behaviours
             recHomeRectangle = new Rectangle(300, 300, 200, 200);
             xOwner = xEnemy; bActive = false;
 
-            // In the mimic's cave, the arena refight (encounter 82) and the rogue-like mimic room,
-            // the first spin comes at 0.5 HP instead of 0.75.
+            // In the mimic's cave, the mimic's arena refight and the rogue-like mimic room, the
+            // first spin comes at 0.5 HP instead of 0.75.
             if (SoG.Program.game.xLevelMaster.xCurrentLevel.enZone == SoG.Level.ZoneEnum.TimeTown_Map03_MimicCave ||
-                (SoG.CAS.CurrentZone == SoG.Level.ZoneEnum.ArenaBossRefightBaseLevel && (int)SoG.CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] == 82) ||
+                (SoG.CAS.CurrentZone == SoG.Level.ZoneEnum.ArenaBossRefightBaseLevel && (int)SoG.CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] == (int)SoG.EnemyCodex.EnemyTypes.TimeTemple_MimicStage1) ||
                 (SoG.CAS.GameMode == SoG.StateMaster.GameModes.RogueLike && (SoG.CAS.RogueLikeSession.bInRun || SoG.CAS.RogueLikeSession.bInArenaPractice) && SoG.CAS.CurrentRoom.enBossEncounter == SoG.RogueLikeMode.Room.BossEncounters.AncientMimic))
             {
                 bSpawnedByMimic = true;

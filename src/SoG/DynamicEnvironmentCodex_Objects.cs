@@ -1003,6 +1003,11 @@ namespace SoG
             }
             else if (xDE is InteractableDynamic)
                 xDE.enCategory = ObjectCategories.Interactable;
+            // A chest is opened where the player touches its interaction box, which its callers
+            // only switch on or off (the mimic's chest in its arena); none builds it. No file pins
+            // its size: the box the NPCs get.
+            if (xDE is BasicChest)
+                (xDE as BasicChest).colInteractCollider = new BoxCollider(30, 25, 0f, Vector2.Zero, xDE.xTransform, 0f, xDE);
             return xDE;
         }
     }
