@@ -525,6 +525,7 @@ namespace Behaviours
             }
 
             iCounter++;
+            iNextHardUpdate--;
 
             //do nothing for first 40 frames (fade in)
             if (iCounter < 40)

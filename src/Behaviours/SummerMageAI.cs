@@ -291,6 +291,7 @@ namespace Behaviours
 				this.xOwner.xTransform.v2Pos += this.xOwner.xBaseStats.fMovementSpeed * this.v2RandMoveDir;
 			}
 			this.iCounter++;
+			this.iNextHardUpdate--;
 			// The first 40 frames after spawn only play drift movement; no targeting or attacking
 			// happens.
 			if (this.iCounter < 40) {

@@ -258,7 +258,7 @@ namespace Behaviours
                 v2DirectionOffset = new Vector2(-6f, 0f);
             }
             float fAcceleration = 1f;
-            _EnemySpells_SeasonMageProjectile xProjectile = (_EnemySpells_SeasonMageProjectile)(Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_SeasonMage_Projectile, xOwner, xOwner.xTransform.v2Pos + v2DirectionOffset + v2Offset, true, new float[]
+            _EnemySpells_SeasonMageProjectile xProjectile = (_EnemySpells_SeasonMageProjectile)(Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_WinterMageProjectile, xOwner, xOwner.xTransform.v2Pos + v2DirectionOffset + v2Offset, true, new float[]
             {
                 fVelocity,
                 fAcceleration,
@@ -399,6 +399,7 @@ namespace Behaviours
                 xOwner.xTransform.v2Pos += xOwner.xBaseStats.fMovementSpeed * v2RandMoveDir;
             }
             iCounter++;
+            iNextHardUpdate--;
             if (iCounter < 40)
             {
                 return;
