@@ -53,6 +53,13 @@ namespace SoG
                 }
                 return true;
             }
+            // The arcade's chest challenge (MtBloomOpenChest01) is won when its chest, opened,
+            // raises this flag: nothing else tells the room's timed challenge.
+            if (enFlag == FlagCodex.FlagID._Roguelike_ArbitraryChallengeClear)
+            {
+                _EntityMaster_GetBagmanOfType<Bagmen.ArbitraryTimedRoguelikeChallenge>().Victory();
+                return true;
+            }
             // An Arcadia build sign offers its building: the popup builds it once accepted and paid.
             if (enFlag >= FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse && enFlag <= FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt)
             {
