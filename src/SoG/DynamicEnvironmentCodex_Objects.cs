@@ -741,7 +741,11 @@ namespace SoG
                 case ObjectTypes.Monkeys_Barrel: case ObjectTypes.Monkeys_Sword: case ObjectTypes.Puzzlish_TaiMing_MonkeyThrowThing_BouncingBarrel:
                 case ObjectTypes.Puzzlish_TaiMing_MonkeyThrowThing_BouncingBarrel_Metal: case ObjectTypes.ThrowThing_BouncingBarrelA:
                 case ObjectTypes.ThrowThing_BouncingBarrelB:
+                    // The barrel rolls and bounces on its movement collider, which its Setup
+                    // registers and its OnLand sets on the ground (no file pins the size): radius
+                    // 8, weight 10, as the smash ball's.
                     xDE = new MonkeyThrowThing_BouncingBarrel();
+                    xDE.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xDE.xTransform, 10f, xDE);
                     break;
                 case ObjectTypes.MonsterSpawn_PapaSlimePrisonRain: case ObjectTypes.PapaPrison_Rain: case ObjectTypes.PapaSlimeGoesRain:
                 case ObjectTypes.PapaSlimePrisonExplode: case ObjectTypes._Enemy_PapaBossPrison:
