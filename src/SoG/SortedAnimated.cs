@@ -1173,6 +1173,24 @@ namespace SoG
                     xAnim.enLoopSettings = Animation.LoopSettings.Looping;
                     xRC.dixAnimations[1] = SheetAnimation(1, xAnim.txTexture, Animation.LoopSettings.Clamp);
                 }
+                else if (enEffect == SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeMiniMimic_SuperJumpFiestaVersion)
+                {
+                    // The jump fiesta's mimic stands until its bagman, which gets its callbacks,
+                    // has it leap (20 to 23: callback 1 at the end sends it flying), bash as it
+                    // lands (28 to 31: callback 2 the shockwaves, 3 at the end takes the next spot
+                    // and leaps again in 24 to 27: callback 1) or end (1), as the first stage
+                    // mimic's set has them; its bagman removes it.
+                    bDestroyAtEnd = false;
+                    xAnim.enLoopSettings = Animation.LoopSettings.Looping;
+                    xRC.dixAnimations[1] = SheetAnimation(1, xAnim.txTexture, Animation.LoopSettings.Clamp);
+                    for (ushort i = 20; i < 32; i++)
+                    {
+                        xRC.dixAnimations[i] = SheetAnimation(i, xAnim.txTexture, Animation.LoopSettings.Clamp);
+                        if (i >= 28)
+                            xRC.dixAnimations[i].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 2f)));
+                        xRC.dixAnimations[i].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, i < 28 ? 1f : 3f)));
+                    }
+                }
                 xRC.dixAnimations[0] = xAnim;
                 xRC.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
