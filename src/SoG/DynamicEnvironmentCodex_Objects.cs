@@ -620,12 +620,7 @@ namespace SoG
                 case ObjectTypes.MysteryChest_SpinBarrel: case ObjectTypes._000340_Chest_Main:
                 case ObjectTypes._Chest_MarinoMansion_FertilizerMapChest: case ObjectTypes._Chest_NotDoneCode_TimeTemple_FallingPuzzleRoom:
                 case ObjectTypes._Special_BasicChest:
-                    // A chest opens to the action button when the player touches its interaction
-                    // box (_Interaction_CheckActionOverrides), which its callers only move, widen
-                    // or take off layers; none builds it. No file pins its size: 30 by 25, as an
-                    // NPC's.
                     xDE = new BasicChest();
-                    (xDE as BasicChest).colInteractCollider = new BoxCollider(30, 25, 0f, Vector2.Zero, xDE.xTransform, 0f, xDE);
                     break;
                 case ObjectTypes.CloudEffect_QueenBee_HoneySlow: case ObjectTypes.HoneySlow_Hydra:
                     xDE = new GenericSlowingThing();
