@@ -464,6 +464,21 @@ namespace SoG
         }
 
         /// <summary>
+        /// An animation of an object's one look (the sheet of its first animation): iFrames frames
+        /// of iTicks ticks each, the given instructions at its end.
+        /// </summary>
+        private static Animation OfLook(Animation xLook, ushort iID, byte byDirection, int iTicks, int iFrames, Animation.LoopSettings enLoop, params AnimationInstruction[] axAtEnd)
+        {
+            return new Animation(iID, byDirection, xLook.txTexture, xLook.v2PositionOffset, iTicks, iFrames, xLook.iCellWidth, xLook.iCellHeight, 0, 0, iFrames, enLoop,
+                Animation.CancelOptions.IgnoreIfPlaying, false, false, axAtEnd);
+        }
+
+        private static AnimationInstruction AtEnd(AnimInsEvent.EventType enEvent, float fValue)
+        {
+            return new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(enEvent, fValue));
+        }
+
+        /// <summary>
         /// A plain breakable (jar, crate, bush, barrel...): it blocks movement, attacks on the
         /// DynamicEnvironment layer hit it, and the first hit breaks it (CrateArchetype.Destroy:
         /// loot, removal). No file pins its sizes or loot; plain picks: a sphere of radius 8
@@ -965,10 +980,9 @@ namespace SoG
             if (xDE is CrystalForceField)
             {
                 Animation xLook = xDE.xRenderComponent.dixAnimations[0];
-                xDE.xRenderComponent.dixAnimations[0] = new Animation(0, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 9, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
-                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 1)));
-                xDE.xRenderComponent.dixAnimations[1] = new Animation(1, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 4, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 4, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
-                xDE.xRenderComponent.dixAnimations[2] = new Animation(2, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 8, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+                xDE.xRenderComponent.dixAnimations[0] = OfLook(xLook, 0, 0, 4, 9, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.SwitchAnimation, 1));
+                xDE.xRenderComponent.dixAnimations[1] = OfLook(xLook, 1, 0, 4, 4, Animation.LoopSettings.Looping);
+                xDE.xRenderComponent.dixAnimations[2] = OfLook(xLook, 2, 0, 4, 8, Animation.LoopSettings.Clamp);
                 xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
             // A chicken coop stands (0, one frame) and shakes as it takes a chicken (7 frames,
@@ -978,8 +992,7 @@ namespace SoG
             if (xDE is SuperChickenCoop)
             {
                 Animation xLook = xDE.xRenderComponent.dixAnimations[0];
-                xDE.xRenderComponent.dixAnimations[1] = new Animation(1, 0, xLook.txTexture, xLook.v2PositionOffset, 4, 7, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
-                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 0)));
+                xDE.xRenderComponent.dixAnimations[1] = OfLook(xLook, 1, 0, 4, 7, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.SwitchAnimation, 0));
                 SortedAnimated xSpinner = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_Egg_Chicken)) as SortedAnimated;
                 xSpinner.xTransform = xSpinner.xRenderComponent.xTransform = xDE.xTransform;
                 (xDE as SuperChickenCoop).xMossan = xSpinner;
@@ -995,9 +1008,8 @@ namespace SoG
                 xDE.bDestroyOnHit = true;
                 Animation xLook = xDE.xRenderComponent.dixAnimations[0];
                 for (ushort i = 0; i < 8; i++)
-                    xDE.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i % 2), xLook.txTexture, xLook.v2PositionOffset, 52, 1, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 1,
-                        i < 2 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false,
-                        i < 2 ? new[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, i + 2)) } : new AnimationInstruction[0]);
+                    xDE.xRenderComponent.dixAnimations[i] = OfLook(xLook, i, (byte)(i % 2), 52, 1, i < 2 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping,
+                        i < 2 ? new[] { AtEnd(AnimInsEvent.EventType.SwitchAnimation, i + 2) } : new AnimationInstruction[0]);
                 xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
             // The perfect guard machine (its challenge room's) turns on (1, then on: 2) while its
@@ -1010,16 +1022,12 @@ namespace SoG
             {
                 xDE.xCollisionComponent.xMovementCollider = new BoxCollider(16, 16, 0f, Vector2.Zero, xDE.xTransform, xDE);
                 Animation xLook = xDE.xRenderComponent.dixAnimations[0];
-                foreach (int[] ai in new[] { new[] { 1, 2, -1 }, new[] { 2, -1, -1 }, new[] { 3, 2, 0 }, new[] { 5, 6, 2 }, new[] { 6, -1, -1 }, new[] { 7, 0, -1 } })
-                {
-                    System.Collections.Generic.List<AnimationInstruction> lxAtEnd = new System.Collections.Generic.List<AnimationInstruction>();
-                    if (ai[2] >= 0)
-                        lxAtEnd.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, ai[2])));
-                    if (ai[1] >= 0)
-                        lxAtEnd.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, ai[1])));
-                    xDE.xRenderComponent.dixAnimations[(ushort)ai[0]] = new Animation((ushort)ai[0], 0, xLook.txTexture, xLook.v2PositionOffset, 20, 1, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 1,
-                        ai[1] >= 0 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, lxAtEnd.ToArray());
-                }
+                xDE.xRenderComponent.dixAnimations[1] = OfLook(xLook, 1, 0, 20, 1, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.SwitchAnimation, 2));
+                xDE.xRenderComponent.dixAnimations[2] = OfLook(xLook, 2, 0, 20, 1, Animation.LoopSettings.Looping);
+                xDE.xRenderComponent.dixAnimations[3] = OfLook(xLook, 3, 0, 20, 1, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.CallBackAnimation, 0), AtEnd(AnimInsEvent.EventType.SwitchAnimation, 2));
+                xDE.xRenderComponent.dixAnimations[5] = OfLook(xLook, 5, 0, 20, 1, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.CallBackAnimation, 2), AtEnd(AnimInsEvent.EventType.SwitchAnimation, 6));
+                xDE.xRenderComponent.dixAnimations[6] = OfLook(xLook, 6, 0, 20, 1, Animation.LoopSettings.Looping);
+                xDE.xRenderComponent.dixAnimations[7] = OfLook(xLook, 7, 0, 20, 1, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.SwitchAnimation, 0));
             }
             // A slime pool slows whoever stands in its debuff collider (SlowSlime.Update), which
             // none of the callers that drop one builds (the ectoplasm drop only sets its layers).
@@ -1038,8 +1046,8 @@ namespace SoG
                 Animation xLook = xDE.xRenderComponent.dixAnimations[0];
                 ushort[] aiThen = { 0, 2, 2, 0, 0, 2, 8, 9, 8, 9 };
                 for (ushort i = 0; i < 10; i++)
-                    xDE.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(aiThen[i] == 2 || aiThen[i] == 9 ? 1 : 0), xLook.txTexture, xLook.v2PositionOffset, 4, 4, xLook.iCellWidth, xLook.iCellHeight, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
-                        aiThen[i] == i ? new AnimationInstruction[0] : new[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, aiThen[i])) });
+                    xDE.xRenderComponent.dixAnimations[i] = OfLook(xLook, i, (byte)(aiThen[i] == 2 || aiThen[i] == 9 ? 1 : 0), 4, 4, Animation.LoopSettings.Clamp,
+                        aiThen[i] == i ? new AnimationInstruction[0] : new[] { AtEnd(AnimInsEvent.EventType.SwitchAnimation, aiThen[i]) });
             }
             // A giga slime's rain falls 5 pixels a tick over its 100 ticks (500 in all) onto its
             // shadow, which fades in as it falls (PapaSlimeRain.Update); none of its callers
