@@ -27,28 +27,7 @@ namespace Game.Tests
         {
             try
             {
-                Assert.True(host.EnterArcadia("Lever"));
-                Assert.True(host.WalkIntoArcadiasGate());
-                host.Run(g =>
-                {
-                    GameSessionData.RogueLikeSession xRun = g.xGameSessionData.xRogueLikeSession;
-                    xRun.iCurrentFloor = 4;
-                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.FrostlingYeti);
-                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.Marino);
-                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewFloor), 3, Level.ZoneEnum.RogueLike_NewFloor);
-                    return 0;
-                });
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.iCurrentFloor == 5
-                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
-                host.Run(g =>
-                {
-                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
-                    RogueLikeMode.Floor xFloor = g.xGameSessionData.xRogueLikeSession.xCurrentFloor;
-                    g.xGameSessionData.xRogueLikeSession.xCurrentRoom = xFloor.lxRooms.First(r => r.enRoomType != RogueLikeMode.Room.RoomTypes.Boss
-                        && new[] { r.xNorth, r.xEast, r.xSouth, r.xWest }.Any(n => n != null && n.enBossEncounter == RogueLikeMode.Room.BossEncounters.ToyMachine));
-                    return 0;
-                });
-                Assert.True(ArcadeFloorTests.IntoTheBossRoom(host));
+                IntoTheToyMachinesRoom("Lever");
                 Bagmen.RogueToyFactoryBossRoomBagman xBag = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>());
                 TrainSwitchLever xLever = xBag.lxTrainSwitchLevers[2];
                 bool bRail = host.Run(g =>
@@ -74,6 +53,62 @@ namespace Game.Tests
             {
                 host.QuitToMainMenu();
             }
+        }
+
+        /// <summary>
+        /// The felled toy machine (its health taken by a set-up blow, as its trains would) plays its defeat, which leaves a
+        /// way past its body: the player walks up through it into the floor's transfer and its results.
+        /// </summary>
+        [Fact]
+        public void TheFelledToyMachineLetsThePlayerOnToTheNextFloor()
+        {
+            try
+            {
+                IntoTheToyMachinesRoom("Felled");
+                host.Run(g =>
+                {
+                    Bagmen.RogueToyFactoryBossRoomBagman xBag = g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>();
+                    g._Enemy_TakeArbitraryDamage(xBag.xBoss.xOwner, xBag.xBoss.xOwner.xBaseStats.iHP, 0, new AttackPhase(xBag));
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xCutsceneMaster.bInCutscene, 120));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xCutsceneMaster.bInCutscene, 600));
+                Level.ZoningField xTransfer = host.Run(g => g.xLevelMaster.xCurrentLevel.lxZoningFields.First(f => f.enZoneToLoad == Level.ZoneEnum.RogueLike_Transfer && f.recAreaLeaderBounds.Y > 100));
+                Assert.True(ArcadeFloorTests.WalkInto(host, xTransfer, 600));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStolenInput is Bagmen.FloorScoreBagman, 3000));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary> Set-up: a run on floor 5 (its other two bosses counted as met), the player, strengthened, in the toy machine's room. </summary>
+        private void IntoTheToyMachinesRoom(string sName)
+        {
+            Assert.True(host.EnterArcadia(sName));
+            Assert.True(host.WalkIntoArcadiasGate());
+            host.Run(g =>
+            {
+                GameSessionData.RogueLikeSession xRun = g.xGameSessionData.xRogueLikeSession;
+                xRun.iCurrentFloor = 4;
+                xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.FrostlingYeti);
+                xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.Marino);
+                g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewFloor), 3, Level.ZoneEnum.RogueLike_NewFloor);
+                return 0;
+            });
+            Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.iCurrentFloor == 5
+                && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+            host.Run(g =>
+            {
+                g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                RogueLikeMode.Floor xFloor = g.xGameSessionData.xRogueLikeSession.xCurrentFloor;
+                g.xGameSessionData.xRogueLikeSession.xCurrentRoom = xFloor.lxRooms.First(r => r.enRoomType != RogueLikeMode.Room.RoomTypes.Boss
+                    && new[] { r.xNorth, r.xEast, r.xSouth, r.xWest }.Any(n => n != null && n.enBossEncounter == RogueLikeMode.Room.BossEncounters.ToyMachine));
+                return 0;
+            });
+            Assert.True(ArcadeFloorTests.IntoTheBossRoom(host));
         }
     }
 }

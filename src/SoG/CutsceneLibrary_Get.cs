@@ -47,6 +47,20 @@ namespace SoG
                 csResults.AddEvent(new CutsceneEvents.WaitIndefinitelyEvent());
                 return csResults;
             }
+            // The toy machine's defeat: no script of the scene is in the code, so it only gives its
+            // room's bagman (99) the steps it waits for, with the waits of its own fades: white in
+            // (14, 120 frames), the dead machine in its place and white out (15, 60 frames), the way
+            // past its body opened (16), the white overlay taken off (17).
+            if (enID == CutsceneID._RogueLike_ToyMachineDefeated)
+            {
+                Cutscene csDefeat = new Cutscene();
+                csDefeat.bRemoveAllMonsters = false;
+                csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 14), 120);
+                csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 15), 60);
+                csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 16));
+                csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 17));
+                return csDefeat;
+            }
             Cutscene csEmpty = new Cutscene();
             csEmpty.iEndFrame = 1;
             csEmpty.bRemoveAllMonsters = false;

@@ -60,6 +60,13 @@ namespace SoG
                 _EntityMaster_GetBagmanOfType<Bagmen.ArbitraryTimedRoguelikeChallenge>().Victory();
                 return true;
             }
+            // The arcade toy machine's fall (its room's bagman raises this 60 frames after the
+            // victory) plays the machine's defeat scene.
+            if (enFlag == FlagCodex.FlagID.RogueToyFactoryBossVictory)
+            {
+                xCutsceneMaster.LoadCutscene(CutsceneLibrary.CutsceneID._RogueLike_ToyMachineDefeated);
+                return true;
+            }
             // An Arcadia build sign offers its building: the popup builds it once accepted and paid.
             if (enFlag >= FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse && enFlag <= FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt)
             {
