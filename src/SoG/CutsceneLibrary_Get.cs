@@ -32,6 +32,17 @@ namespace SoG
                 csTransfer.AddEvent(new CutsceneEvents.WaitIndefinitelyEvent());
                 return csTransfer;
             }
+            // The Gund4m's fight begins: its bagman (id 0) brings the hands forth (101, which resets
+            // what the scene's earlier steps would have done) and makes them targetable (100). No
+            // script of the awakening is in the code.
+            if (enID == CutsceneID._RogueLike_FightBegin && CAS.CurrentRoom?.enBossEncounter == RogueLikeMode.Room.BossEncounters.Gund4m)
+            {
+                Cutscene csGundam = new Cutscene();
+                csGundam.bRemoveAllMonsters = false;
+                csGundam.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 101));
+                csGundam.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 100));
+                return csGundam;
+            }
             // A won story arena challenge: its results (ChallengeResults) hold the scene until the
             // player leaves them, and the scene's end takes the players back to the reception, where
             // the challenge was picked.
