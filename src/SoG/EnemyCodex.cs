@@ -544,6 +544,24 @@ namespace SoG
                 xEnemy.xCollisionComponent.xMovementCollider = new SphereCollider(fRadius * 0.6f, Vector2.Zero, xEnemy.xTransform, 10f, xEnemy);
             }
             xEnemy.xCollisionComponent.AddHitboxCollider(new SphereCollider(fRadius, xDesc.v2ApproximateOffsetToMid, xEnemy.xTransform, 10f, xEnemy), Collider.ColliderLayers.Enemies);
+            if (enType == EnemyTypes.GundamHand)
+            {
+                // The gundam's fists are placed by their code alone (GundamHandAI starts the smash
+                // only with both resting exactly on their points), so they fly over walkers, who
+                // shoved them off it; and they are hit where their punch hits (radius 21, 10 below
+                // their point): the boss's sphere reached, as they rose to aim, into the arcade
+                // room's door boxes, whose layer (2) their punch took, and it passed the players.
+                xEnemy.xCollisionComponent.xMovementCollider.bIsFlying = true;
+                ((SphereCollider)xEnemy.xCollisionComponent.lxHitboxColliders[0]).fRadius = 21f;
+                xEnemy.xCollisionComponent.lxHitboxColliders[0].xLocalTransform.SetBoth(new Vector2(0f, 10f));
+            }
+            else if (enType == EnemyTypes.GundamMain)
+            {
+                // The gundam's head is struck where it lies smashed down between its fists, on the
+                // arena floor (its smash's stones fly from 320, 305; its point is 318, 195): the
+                // boss's sphere sat in the wall above, out of the players' reach. A pick.
+                xEnemy.xCollisionComponent.lxHitboxColliders[0].xLocalTransform.SetBoth(new Vector2(2f, 110f));
+            }
             #endregion
 
             if (enType == EnemyTypes.TimeTemple_Zhamla)
