@@ -791,12 +791,14 @@ namespace Behaviours
 
         /// <summary>
         /// Restores the right hand to full HP with a fresh HP bar and makes the head untargetable
-        /// again. Only the right hand is revived here.
+        /// again. Only the right hand is revived here: it owns the stats both hands share, and its
+        /// death marked it defeated, which would keep the next round's blows off it.
         /// </summary>
         public void ReviveHands()
         {
             xOwner.xBaseStats.bUntargetable = true;
             xRightHand.xOwner.xBaseStats.iHP = xRightHand.xOwner.xBaseStats.iMaxHP;
+            xRightHand.xOwner.bDefeated = false;
             Program.game.xRenderMaster.UnregisterRenderComponenent((xRightHand.xOwner as Boss).xHPRenderComponent);
             (xRightHand.xOwner as Boss).xHPRenderComponent = new MiniBossHPRenderComponent(xRightHand.xOwner, Program.game.xLevelMaster.contRegionContent, 211);
             (xRightHand.xOwner as Boss).EnterBattle();
