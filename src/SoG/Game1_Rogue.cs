@@ -1227,6 +1227,11 @@ namespace SoG
                     
                     if(xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                         xLevelMaster.xCurrentLevel.lxZoningFields.Add(new Level.ZoningField(new Microsoft.Xna.Framework.Rectangle(286, 433, 65, 11), Level.ZoneEnum.RogueLike_ZoneSouth, 1));
+                    // A run leaves the floor where the arena practice's exit lies, the hole by the
+                    // west wall (_RogueLike_InitBossRoom): nothing else made a way on (the jump's
+                    // ground flag, 22003, has no handler and its scene no script).
+                    if (!xGameSessionData.xRogueLikeSession.bInArenaPractice)
+                        xLevelMaster.xCurrentLevel.lxZoningFields.Add(new Level.ZoningField(new Microsoft.Xna.Framework.Rectangle(165, 393, 31, 16), Level.ZoneEnum.RogueLike_Transfer, 0));
 
                     lvecSlate.Add(new Vector2(223, 427));
                     lvecSlate.Add(new Vector2(229, 430));
