@@ -21,7 +21,7 @@ namespace Game.Tests
         /// <summary>
         /// The Gund4m's room (floor 4, reached as set-up, the floor's other two bosses counted as met): the fight begins
         /// by itself (the fists come forth, targetable), a fist struck by z punches the player, the fists felled by z
-        /// bring the head's smash, where the head falls to z, the gate opens and the hole by the west wall leads off the
+        /// bring the head's smash, and the head falls to z from beside it, the gate opens and the hole by the west wall leads off the
         /// floor.
         /// </summary>
         [Fact]
@@ -68,9 +68,12 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || (xHead.xBehaviour as Behaviours.GundamHeadAI).enCurrentAction == Behaviours.GundamHeadAI.GundamAction.SmashDown, 3000));
 
-                // Set-up: the head has 1 HP left; z below it, where it lies, fells it.
-                host.Run(g => { xHead.xBaseStats.iHP = 1; g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(320, 356); return 0; });
-                host.Press(Keys.Up);
+                // Set-up: the player in the left door (whose trigger puts it on the head's layer), then beside the head,
+                // which has 1 HP left; z fells it.
+                host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(268, 200));
+                host.Frames(2);
+                host.Run(g => { xHead.xBaseStats.iHP = 1; g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(302, 224); return 0; });
+                host.Press(Keys.Right);
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => xHead.bDefeated, 60));
                 Assert.True(host.FramesUntil(g => g._EntityMaster_GetBagmanOfType<Bagmen.OpenGatesAtRoomClear>().bOpened && !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));

@@ -555,13 +555,6 @@ namespace SoG
                 ((SphereCollider)xEnemy.xCollisionComponent.lxHitboxColliders[0]).fRadius = 21f;
                 xEnemy.xCollisionComponent.lxHitboxColliders[0].xLocalTransform.SetBoth(new Vector2(0f, 10f));
             }
-            else if (enType == EnemyTypes.GundamMain)
-            {
-                // The gundam's head is struck where it lies smashed down between its fists, on the
-                // arena floor (its smash's stones fly from 320, 305; its point is 318, 195): the
-                // boss's sphere sat in the wall above, out of the players' reach. A pick.
-                xEnemy.xCollisionComponent.lxHitboxColliders[0].xLocalTransform.SetBoth(new Vector2(2f, 110f));
-            }
             #endregion
 
             if (enType == EnemyTypes.TimeTemple_Zhamla)
