@@ -70,5 +70,33 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// The giant worm's refight in the story arena (picked as set-up): its room loads (the toy crates and doll parts
+        /// strewn there got no colliders, and loading threw) and the worm strikes the player.
+        /// </summary>
+        [Fact]
+        public void TheGiantWormsRefightLoadsAndTheWormStrikes()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] = (float)(int)EnemyCodex.EnemyTypes.TimeTemple_GiantWorm;
+                    g.xLocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"] = 0f;
+                    g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(Level.ZoneEnum.ArenaBossRefightBaseLevel), 0, 0, -1, Level.ZoneEnum.None, false);
+                    return 0;
+                });
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.ArenaBossRefightBaseLevel, 3000));
+                host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000);
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000, 1500));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

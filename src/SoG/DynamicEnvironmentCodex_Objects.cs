@@ -571,7 +571,12 @@ namespace SoG
                 case ObjectTypes.AmbientBounceCrap_DollPartB: case ObjectTypes.AmbientBounceCrap_DollPartC:
                 case ObjectTypes.AmbientBounceCrap_DollPartD: case ObjectTypes.AmbientBounceCrap_DollPartE:
                 case ObjectTypes.AmbientBounceCrap_DollPartF: case ObjectTypes.AmbientBounceCrap_DollPartG:
+                    // Its Setup puts its movement collider (a ghost, on only while knocked up) and its
+                    // first hitbox on their layers (no file pins the sizes): radius 8, weight 10, as the
+                    // barrel's.
                     xDE = new BouncyAmbientThing();
+                    xDE.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xDE.xTransform, 10f, xDE);
+                    xDE.xCollisionComponent.AddHitboxCollider(new SphereCollider(8f, Vector2.Zero, xDE.xTransform, 10f, xDE), Collider.ColliderLayers.DynamicEnvironment);
                     break;
                 case ObjectTypes.AmbientButterfly_Blue: case ObjectTypes.AmbientButterfly_Green: case ObjectTypes.AmbientButterfly_Pink:
                 case ObjectTypes.AmbientButterfly_Purple: case ObjectTypes.AmbientButterfly_White: case ObjectTypes.AmbientButterfly_Yellow:
