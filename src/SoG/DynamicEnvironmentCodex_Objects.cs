@@ -1049,6 +1049,27 @@ namespace SoG
                     xDE.xRenderComponent.dixAnimations[i] = OfLook(xLook, i, (byte)(aiThen[i] == 2 || aiThen[i] == 9 ? 1 : 0), 4, 4, Animation.LoopSettings.Clamp,
                         aiThen[i] == i ? new AnimationInstruction[0] : new[] { AtEnd(AnimInsEvent.EventType.SwitchAnimation, aiThen[i]) });
             }
+            // A thing thrown by telekinesis (Captain Bones's, the skeleton wizards') rests (0), from
+            // which its lift (Update, state 1) starts at once, and rises out of the water as a
+            // telekinesis orb reaches it (1, WizardTelekineticPoltergeistEffect), which the lift
+            // waits out: a ring where it leaves the water (call back 0), drops from it (2, 3), then
+            // rest. It flies (11: bubble, skull), the bridge hits a wall (2) and lies landed (4), and
+            // the bubble bursts (3: call back 1 fires its ring of bullets and removes it). Its flight
+            // turns its movement collider on and off and crashes on what that touches. None of its
+            // callers builds either: the lift never began, and hundreds of things piled up, unthrown.
+            // Each is its one look; lengths and the collider (the breakables') are picks.
+            if (xDE is TelekineticThing)
+            {
+                xDE.xCollisionComponent.xMovementCollider = new SphereCollider(8f, Vector2.Zero, xDE.xTransform, 20f, xDE);
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                foreach (ushort i in new ushort[] { 0, 2, 4, 11 })
+                    xDE.xRenderComponent.dixAnimations[i] = OfLook(xLook, i, 0, 20, 1, i == 0 || i == 11 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp);
+                xDE.xRenderComponent.dixAnimations[0].bIsMoveCancellable = true;
+                xDE.xRenderComponent.dixAnimations[1] = OfLook(xLook, 1, 0, 30, 1, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.CallBackAnimation, 0),
+                    AtEnd(AnimInsEvent.EventType.CallBackAnimation, 2), AtEnd(AnimInsEvent.EventType.CallBackAnimation, 3), AtEnd(AnimInsEvent.EventType.SwitchAnimation, 0));
+                xDE.xRenderComponent.dixAnimations[3] = OfLook(xLook, 3, 0, 20, 1, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.CallBackAnimation, 1));
+                xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
+            }
             // A giga slime's rain falls 5 pixels a tick over its 100 ticks (500 in all) onto its
             // shadow, which fades in as it falls (PapaSlimeRain.Update); none of its callers
             // builds the shadow or lifts the drop. The shadow is the look the slime spawns'
