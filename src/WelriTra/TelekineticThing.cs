@@ -486,6 +486,13 @@ namespace SoG
 					this.xCollisionComponent.xMovementCollider.bIsActive = true;
 				}
 				this.xTransform.v2Pos += this.v2Direction * this.fVelocity;
+				// In flight its movement collider is a ghost, which the collision master tries
+				// only against movers, never walls: once on, a wall crashes it here.
+				if (this.xCollisionComponent.xMovementCollider.bIsActive && Program.game._CollisionMaster_CheckVsStatic(this.xCollisionComponent.xMovementCollider))
+				{
+					this.OnMovementCollision(null);
+					return;
+				}
 				if (this.iCounter % 3 == 0)
 				{
 					Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xTransform.v2Pos, this.xRenderComponent));
