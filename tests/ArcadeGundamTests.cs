@@ -80,7 +80,8 @@ namespace Game.Tests
 
                 host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(180, 370));
                 Assert.True(host.HoldUntil(Keys.Down, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 120));
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_MidPathFlyingToFlying, 600));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_MidPathFlyingToFlying
+                    && g.xStolenInput is Bagmen.FloorScoreBagman, 3000));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally

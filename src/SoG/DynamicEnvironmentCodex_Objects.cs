@@ -834,6 +834,7 @@ namespace SoG
                     break;
                 case ObjectTypes.Puzzlish_SeasonChangeOrb_Autumn: case ObjectTypes.Puzzlish_SeasonChangeOrb_Dead:
                 case ObjectTypes.Puzzlish_SeasonChangeOrb_Summer: case ObjectTypes.Puzzlish_SeasonChangeOrb_Winter: case ObjectTypes.SeasonChangeOrb:
+                case ObjectTypes.MegamanOrb:
                     xDE = new SeasonChangeOrb();
                     // The looks SeasonChangeOrb.ChangeOrbColor takes 0 to 2 from (a season's 10 to
                     // 12, 20 to 22, 30 to 32 or 40 to 42) after its change (13, 23, 33, 43 to 45),

@@ -125,6 +125,12 @@ namespace SoG
             {
                 _Menu_Render(spriteBatch);
             }
+            else if (xStateMaster.enGameState == StateMaster.GameStates.InGame && xLevelMaster.xZoningHelper.iZoningStateProgress == 3)
+            {
+                // The level load thread fills the render lists meanwhile (the game's logic waits
+                // too): a list read as it grows may hand out an empty slot, so only the fade is drawn.
+                _RenderMaster_RenderFade();
+            }
             else if (xStateMaster.enGameState == StateMaster.GameStates.InGame && !xRenderMaster.bNoPlayfieldRender)
             {
                 _Draw_RenderList(xRenderMaster.lxParallax);
