@@ -529,6 +529,7 @@ namespace SoG
             int iCell = (int)xDesc.v2ApproximateSize.X * 2;
             xEnemy.xRenderComponent.dixAnimations[0] = new Animation(0, AnimationDirection.Down, txSprite, new Vector2(iCell / 2, iCell - 4), 6, 1, iCell, iCell);
             xEnemy.xRenderComponent.iActiveAnimation = 0;
+            Program.game.xRenderMaster.RegisterSortedRenderComponent(xEnemy.xRenderComponent);
             #endregion
 
             #region Colliders
@@ -626,9 +627,6 @@ namespace SoG
                 xEnemy.xBaseStats.SetDefaulKnockbackResistance(10);
             }
             AddAnimations(xEnemy, txSprite, iCell);
-            // Drawn only once its set is built: levels load on their own thread while the game draws,
-            // and a draw that reads the animations while AddAnimations grows them may miss animation 0.
-            Program.game.xRenderMaster.RegisterSortedRenderComponent(xEnemy.xRenderComponent);
             if (xEnemy.xBehaviour is SkeletonAI || xEnemy.xBehaviour is CaptainBonesAI)
             {
                 // The sword (seen in twilight) and its handle (seen outside it), which the
