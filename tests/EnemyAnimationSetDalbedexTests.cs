@@ -20,11 +20,13 @@ namespace Game.Tests
         /// <summary>
         /// Dalbedex in his arcade room (floor 10, reached as set-up, the other two bosses of the floor counted as met so
         /// that his room is drawn): his axe's swings take the player's HP; brought low, a sword swing fells him as his
-        /// code has it (his fake death: he lies in his death pose at 1 HP, waiting for the berserk), and his room's gates
-        /// open.
+        /// code has it (his fake death: he lies in his death pose at 1 HP, waiting for the berserk, the room still shut);
+        /// his scene before the berserk heals him and lets him be hurt, he rises in his berserk (his own bar), and once
+        /// his HP floor is lifted and his HP set low, sword swings take him to 10 HP or less, he falls for good at his
+        /// next action (RogueKill) and his room's gates open.
         /// </summary>
         [Fact]
-        public void DalbedexInHisArcadeRoomSwingsAtThePlayerAndFalls()
+        public void DalbedexInHisArcadeRoomFallsRisesInHisBerserkAndFallsForGood()
         {
             try
             {
@@ -71,8 +73,21 @@ namespace Game.Tests
                     host.FramesUntil(g => xAI.bHasFakeDied, 30);
                 }
                 Assert.True(host.Run(g => xAI.bHasFakeDied));
-                Assert.True(host.Run(g => xDalbedex.bDefeated && xDalbedex.xBaseStats.iHP == 1 && xDalbedex.xRenderComponent.iActiveAnimation >= 1000
-                    && xAI.enCurrentAction == Behaviours.DalbedexBattleAI.Action.WaitingForBerserk));
+                Assert.True(host.Run(g => !xDalbedex.bDefeated && xDalbedex.xRenderComponent.iActiveAnimation >= 1000 && g.xLevelMaster.xZoningHelper.bDisallowZoning
+                    && (xAI.enCurrentAction == Behaviours.DalbedexBattleAI.Action.WaitingForBerserk || xAI.enCurrentAction == Behaviours.DalbedexBattleAI.Action.BerserkGO)));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || xAI.bBerserkActivated, 600));
+                Assert.True(host.Run(g => !xDalbedex.xBaseStats.bDamageIneffective && xAI.iHPAtBerserk == 1 + xDalbedex.xBaseStats.iMaxHP / 3
+                    && ((xDalbedex as Boss).xHPRenderComponent as DalbedexBossHPRenderComponent).bInBerserk && g.xLevelMaster.xZoningHelper.bDisallowZoning));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || xDalbedex.xBaseStats.fHPCantGoBelow < 0, 6000));
+                host.Run(g => xDalbedex.xBaseStats.iHP = 40);
+                for (int i = 0; i < 30 && !host.Run(g => xDalbedex.bDefeated); i++)
+                {
+                    host.Press(Keys.Right);
+                    host.Run(g => xDalbedex.xTransform.v2Pos = g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(24, 0));
+                    host.Press(Keys.Z);
+                    host.FramesUntil(g => xDalbedex.bDefeated, 30);
+                }
+                Assert.True(host.Run(g => xDalbedex.bDefeated && xAI.bGoDieNextBreak && !xAI.bActive));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }

@@ -72,6 +72,17 @@ namespace SoG
                 csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 17));
                 return csDefeat;
             }
+            // Dalbedex's scene before his berserk in the arcade: no script of it is in the code, so
+            // it only gives his room's bagman (1) its step 1, which heals him by a third, sets the
+            // floor his HP cannot fall below and the HP his berserk's cracks count from, and lets
+            // him be hurt again. The death pose he lies in starts the berserk itself (callback 17).
+            if (enID == CutsceneID._MainStory_GhostShip_DalbedexPreBerserkBreak_ArcadeMode)
+            {
+                Cutscene csBerserk = new Cutscene();
+                csBerserk.bRemoveAllMonsters = false;
+                csBerserk.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 1));
+                return csBerserk;
+            }
             Cutscene csEmpty = new Cutscene();
             csEmpty.iEndFrame = 1;
             csEmpty.bRemoveAllMonsters = false;

@@ -817,7 +817,8 @@ namespace SoG
         /// throws (205, 207: callback 9) and calls the axe back (209, 211). The electric smash
         /// raises (140 right, 141 left: callback 14 the lightning), smashes (144, 145: callback
         /// 6), raises again (148, 149) and ends (137, 139). The berserk starts (1102, then 1104:
-        /// callback 16 at the end primes his actions), he falls (1000 left, 1001 right) and
+        /// callback 16 at the end primes his actions), he falls (1000 left, 1001 right: lying there,
+        /// callback 17 at the end starts the berserk, whose code stands him up 80 ticks later) and
         /// breathes last (1221). His code moves him itself; the lengths are picks.
         /// </summary>
         private static void DalbedexAnimations(EnemyAnimationSet s)
@@ -842,7 +843,7 @@ namespace SoG
                 .Once(201, Right, 6).Once(203, Left, 6).Once(205, Right, 8, Callback(3, 9)).Once(207, Left, 8, Callback(3, 9)).Loop(209, Right, 4).Loop(211, Left, 4)
                 .Once(140, Right, 10, Callback(6, 14)).Once(141, Left, 10, Callback(6, 14)).Once(144, RightLeft, 12, Callback(6, 6))
                 .Once(148, RightLeft, 8).Once(137, Right, 8).Once(139, Left, 8)
-                .Once(1102, One, 16).Once(1104, One, 12, Callback(AtEnd, 16)).Once(1000, Left, 8).Once(1001, Right, 8).Once(1221, One, 30);
+                .Once(1102, One, 16).Once(1104, One, 12, Callback(AtEnd, 16)).Once(1000, Left, 8, Callback(AtEnd, 17)).Once(1001, Right, 8, Callback(AtEnd, 17)).Once(1221, One, 30);
         }
 
         /// <summary>

@@ -562,6 +562,11 @@ namespace SoG
                 // ZhamlaTaiMingAI fills the spell gauge of its own bar.
                 (xEnemy as Boss).xHPRenderComponent = new ZhamlaTaiMingHPRenderComponent(xEnemy, Content, 211);
             }
+            else if (enType == EnemyTypes.GhostShip_Dalbedex)
+            {
+                // Dalbedex's behaviour and bagmen crack and break his own bar.
+                (xEnemy as Boss).xHPRenderComponent = new DalbedexBossHPRenderComponent(xEnemy, Content, 211);
+            }
             else if (xEnemy is Boss)
             {
                 (xEnemy as Boss).xHPRenderComponent = new MiniBossHPRenderComponent(xEnemy, Content, 211);

@@ -141,6 +141,12 @@ namespace SoG
                 xStats.iHP = 1;
                 xStats.bSurvivedNonFatal = true;
             }
+            // A boss's bar shakes at each hit; Dalbedex's also counts the hits of his berserk.
+            MiniBossHPRenderComponent xBossBar = (xEnemy as Boss)?.xHPRenderComponent as MiniBossHPRenderComponent;
+            if (xBossBar is DalbedexBossHPRenderComponent)
+                (xBossBar as DalbedexBossHPRenderComponent).OnHit(iDamage);
+            else
+                xBossBar?.OnHit();
             int iBreakingPower = xAtPhase != null ? xAtPhase.xStats.iBreakingPower : 0;
             if (!xEnemy.bOverrideHitEffect || xEnemy.iHitEffect <= 0)
             {
@@ -257,6 +263,10 @@ namespace SoG
             if (xEnemy.xBehaviour.GetType().GetMethod("OnDeathOverride").DeclaringType != typeof(EnemyBehaviour))
             {
                 xEnemy.xBehaviour.OnDeathOverride(xKillingAP);
+                // A death its behaviour only feigns, leaving it death-immune at 1 HP, does not
+                // defeat it (Dalbedex rises in his berserk; his RogueKill fells him for good).
+                if (xEnemy.xBaseStats.bDeathImmune)
+                    xEnemy.bDefeated = false;
             }
             else if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
             {

@@ -67,6 +67,13 @@ namespace SoG
                 xCutsceneMaster.LoadCutscene(CutsceneLibrary.CutsceneID._RogueLike_ToyMachineDefeated);
                 return true;
             }
+            // Dalbedex's feigned death (his behaviour raises this as he falls) in the arcade and the
+            // arena refight plays his scene before the berserk, whose bagman step lets him be hurt.
+            if (enFlag == FlagCodex.FlagID.Dalbedex_Battle_End && (CAS.GameMode == StateMaster.GameModes.RogueLike || CAS.CurrentZone == Level.ZoneEnum.ArenaBossRefightBaseLevel))
+            {
+                xCutsceneMaster.LoadCutscene(CutsceneLibrary.CutsceneID._MainStory_GhostShip_DalbedexPreBerserkBreak_ArcadeMode);
+                return true;
+            }
             // An Arcadia build sign offers its building: the popup builds it once accepted and paid.
             if (enFlag >= FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse && enFlag <= FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt)
             {
