@@ -21,8 +21,8 @@ namespace Game.Tests
         /// <summary>
         /// The Gund4m's room (floor 4, reached as set-up, the floor's other two bosses counted as met): the fight begins
         /// by itself (the fists come forth, targetable), a fist struck by z punches the player, the fists felled by z
-        /// bring the head's smash, and the head falls to z from beside it, the gate opens and the hole by the west wall leads off the
-        /// floor.
+        /// bring the head's smash, and the head falls to z from beside it, the gate opens, the room's treasure drops and is taken
+        /// on the floor, and the hole by the west wall leads off the floor.
         /// </summary>
         [Fact]
         public void TheGund4mIsBeatenByZAndLeftThroughItsHole()
@@ -78,7 +78,13 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => xHead.bDefeated, 60));
                 Assert.True(host.FramesUntil(g => g._EntityMaster_GetBagmanOfType<Bagmen.OpenGatesAtRoomClear>().bOpened && !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));
 
+                // The room's treasure drops as the gate opens (its gate bag's, OpenGatesAtEnemyClear), and the player on the floor takes it.
+                Assert.True(host.FramesUntil(g => g.dixLocalItemList.Values.Concat(g.dixItemList.Values).Any(), 60));
+                ItemCodex.ItemTypes enTreasure = host.Run(g => g.dixLocalItemList.Values.Concat(g.dixItemList.Values).First().enType);
+                int iHad = host.Run(g => g.xLocalPlayer.xInventory.GetAmount(enTreasure));
                 host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(180, 370));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xInventory.GetAmount(enTreasure) > iHad, 300));
+
                 Assert.True(host.HoldUntil(Keys.Down, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 120));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_MidPathFlyingToFlying
                     && g.xStolenInput is Bagmen.FloorScoreBagman, 3000));
