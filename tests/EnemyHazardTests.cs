@@ -37,7 +37,8 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
                     && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01, 3000));
                 Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.ShadowSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 60)));
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xEntityMaster.dixDynamicEnvironment.Values.OfType<SlowSlime>().Any(), 400));
+                // Its first hop (which drops the goo) may come after a shockwave and its rest, some 300 frames in, and the hop is a coin toss.
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xEntityMaster.dixDynamicEnvironment.Values.OfType<SlowSlime>().Any(), 1200));
                 // The player is set just above the goo and walks down into it.
                 host.Run(g =>
                 {
