@@ -143,8 +143,8 @@ namespace SoG
             }
             // A boss's bar shakes at each hit; Dalbedex's also counts the hits of his berserk.
             MiniBossHPRenderComponent xBossBar = (xEnemy as Boss)?.xHPRenderComponent as MiniBossHPRenderComponent;
-            if (xBossBar is DalbedexBossHPRenderComponent)
-                (xBossBar as DalbedexBossHPRenderComponent).OnHit(iDamage);
+            if (xBossBar is DalbedexBossHPRenderComponent xDalbedexBar)
+                xDalbedexBar.OnHit(iDamage);
             else
                 xBossBar?.OnHit();
             int iBreakingPower = xAtPhase != null ? xAtPhase.xStats.iBreakingPower : 0;
