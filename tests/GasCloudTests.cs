@@ -1,3 +1,4 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using SoG;
 using Xunit;
@@ -15,6 +16,18 @@ namespace Game.Tests
             host = fixture.Host;
         }
 
+        /// <summary> Set-up: the player's HP set to 100000 and the arena reached. </summary>
+        private void IntoTheArena()
+        {
+            host.Run(g =>
+            {
+                g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
+                return 0;
+            });
+            Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+        }
+
         /// <summary>
         /// A poison flower placed near the player in a story zone (the arena, reached as set-up) throws its spore balls, whose
         /// clouds, touching the player, mark it poisoned (no fatal error).
@@ -25,13 +38,7 @@ namespace Game.Tests
             Assert.True(host.StartStoryGame());
             try
             {
-                host.Run(g =>
-                {
-                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
-                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
-                    return 0;
-                });
-                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                IntoTheArena();
                 // The flower throws its spores into its home rectangle, which a level gives it: here one around the player.
                 host.Run(g =>
                 {
@@ -42,6 +49,33 @@ namespace Game.Tests
                 });
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Poison), 900));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// An elite fire shroom placed near the player in the arena (reached as set-up) leaves a cloud where each hop
+        /// starts; touching one sets a burn on the player, and his HP runs down.
+        /// </summary>
+        [Fact]
+        public void AFireShroomsCloudBurnsThePlayer()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                IntoTheArena();
+                host.Run(g =>
+                {
+                    Enemy xShroom = g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_FireShroom, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(70, 0));
+                    g._Enemy_MakeElite(xShroom);
+                    return xShroom;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_BurnInstance>().Any(x => x.xBurningActor == g.xLocalPlayer.xEntity), 1800));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP) < 100000);
             }
             finally
             {

@@ -465,13 +465,16 @@ namespace SoG
             _EnemySpells_CrystalShieldProjectile,
             _EnemySpells_DalbedexSmashBall,
             _EnemySpells_DelayedHomingBullet,
-            _EnemySpells_GasCloud,
+            // The clouds made under this name (the fire shroom's, the orange slime's, the burning
+            // edges', Dad's and Dalbedex's smash ball's, each with a burn's damage and ticks) are the
+            // burning gas cloud kind (_EnemySpells_GasCloud.OnAttackHit).
+            _EnemySpells_GasCloud = _EnemySkill_GasCloud_Burn,
             // The spore balls' clouds (DebuffSporeBall) are the gas cloud kinds whose touch the
             // cloud tells apart (_EnemySpells_GasCloud.OnAttackHit); the next member keeps its number.
             _EnemySpells_GasCloudAcid = _EnemySkill_GasCloud_Acid,
             _EnemySpells_GasCloudBlind = _EnemySkill_GasCloud_Blind,
             _EnemySpells_GasCloudPoison = _EnemySkill_GasCloud_Poison,
-            _EnemySpells_GenericBullet = _EnemySpells_GasCloud + 4,
+            _EnemySpells_GenericBullet = _EnemySpells_DelayedHomingBullet + 5,
             _EnemySpells_GenericOrbit,
             _EnemySpells_GenericOrbitBullet,
             _EnemySpells_GenericStraightBullet,

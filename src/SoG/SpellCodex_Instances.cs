@@ -674,7 +674,6 @@ namespace SoG
                 case SpellTypes._EnemySkill_GasCloud:
                 case SpellTypes._EnemySkill_GasCloudA_NoAnim:
                 case SpellTypes._EnemySpell_GasCloud:
-                case SpellTypes._EnemySpells_GasCloud:
                 case SpellTypes._EnemySpells_MeteorShower_GasCloud:
                 case SpellTypes._Enemy_Cloud:
                 case SpellTypes._Enemy_GasCloud:
