@@ -143,7 +143,17 @@ namespace Lidgren.Network
 
         public NetConnection Connect(string host, int port)
         {
-            IPEndPoint xEndPoint = new IPEndPoint(Resolve(host), port);
+            IPAddress xAddress;
+            try
+            {
+                xAddress = Resolve(host);
+            }
+            catch (SocketException)
+            {
+                // A name that resolves to nothing is a host that never answers: the handshake times out.
+                xAddress = IPAddress.None;
+            }
+            IPEndPoint xEndPoint = new IPEndPoint(xAddress, port);
             lock (m_xLock)
             {
                 NetConnection xConnection = new NetConnection(this, xEndPoint, NetConnectionStatus.InitiatedConnect);
