@@ -20,7 +20,8 @@ namespace Game.Tests
         /// <summary>
         /// The gundam's refight in the story arena (picked as the challenge menu picks it, as set-up): a sword swing fells its
         /// hands (their health set to 1), which rise and slam down on the player (callback 0 as they land), downing the head,
-        /// which lies open to blows; its health set to 1 and the player set beside it, a swing fells it and the refight ends.
+        /// which lies open to blows; its health set to 1 and the player set beside it, a swing fells it and the refight ends;
+        /// the player walks into its exit teleporter and arrives at the arena reception.
         /// </summary>
         [Fact]
         public void TheGundamsHandsSlamThePlayerAndItsHeadFalls()
@@ -64,6 +65,11 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => xHead.bDefeated, 30));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g._EntityMaster_GetBagmanOfType<Bagmen.BossRefightBagman>().bFinished, 120));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                // Its exit teleporter (at 225,287, below the platform) takes the player walking into it to the reception.
+                Assert.True(host.HoldUntil(Keys.Down, g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y > 290, 120));
+                Assert.True(host.HoldUntil(Keys.Left, g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X < 228, 120));
+                Assert.True(host.HoldUntil(Keys.Up, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0, 60));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArenaReception, 3000));
             }
             finally
             {

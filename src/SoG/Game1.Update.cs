@@ -739,9 +739,11 @@ namespace SoG
                                 // Let the server send positions first!
                                 if (xLocalPlayer.bInitializedToServer)
                                 {
-                                    // Entities are frozen only while a game-locking fade holds.
+                                    // Entities are frozen while a game-locking fade fades out (its hold on
+                                    // the game: the phasing fade, which never pauses at black, unlocks
+                                    // itself), so a fired teleport field starts no second zone switch.
                                     // The fade still runs on its own further down.
-                                    if (xRenderMaster.xCurrentScreenFade == null || xRenderMaster.xCurrentScreenFade.bLockGame == false || xRenderMaster.xCurrentScreenFade.enState != ScreenFade.FadeState.BlackPause)
+                                    if (xRenderMaster.xCurrentScreenFade == null || xRenderMaster.xCurrentScreenFade.bLockGame == false || xRenderMaster.xCurrentScreenFade.enState != ScreenFade.FadeState.FadingOut)
                                         _EntityMaster_Update();
                                 }
 

@@ -438,8 +438,8 @@ namespace SoG
                             else
                             {
                                 // Once the portal has shrunk away, only a non-client starts the
-                                // zone switch. The shrink check then keeps succeeding, so this
-                                // branch runs again on every later frame.
+                                // zone switch. The shrink check keeps succeeding, but the switch's
+                                // fade-out freezes the entities, so this branch runs once.
                                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && enRunFlagInsteadOfZoning != FlagCodex.FlagID.Null)
                                 {
                                     Program.game._Trigger_HandleTriggerEvent(enRunFlagInsteadOfZoning);
