@@ -20,7 +20,7 @@ namespace Game.Tests
 
         /// <summary>
         /// A quest started in Arcadia (the game's own StartQuest event) and saved by Save and Quit comes back when arcade mode
-        /// loads the save from the menu: the quest is in the log and the start goes on to give the transferable items.
+        /// loads the save from the menu: the quest is in the log and the start goes on to give the transferable items, each once.
         /// </summary>
         [Fact]
         public void AnArcadeSaveWithAnActiveQuestLoadsWithTheQuest()
@@ -51,7 +51,7 @@ namespace Game.Tests
 
                 Assert.True(host.EnterArcadia("Questy"), host.Run(g => "fatal error: " + GameHost.Fatal(g)));
                 Assert.Equal(new[] { Quests.QuestCodex.QuestID._RogueLikeQuest_FindCarpenterHammer }, host.Run(g => g.xLocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Select(q => q.enQuestID).ToArray()));
-                Assert.True(host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Hat_BoarHat)) > 0);
+                Assert.Equal(1, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Hat_BoarHat)));
             }
             finally
             {

@@ -171,6 +171,8 @@ namespace SoG
             int iLayer = xBP.aiSpawnColliderLayer != null ? xBP.aiSpawnColliderLayer[iEntry] : 1;
             foreach (PlayerView xView in dixPlayers.Values)
             {
+                if (!xView.bSpawnedInWorld)
+                    _Player_RefreshView(xView);
                 Vector2 v2Spawn = xLevel.av2SpawnPoint[iEntry] + xView.xEntity.v2ZoningOffset;
                 if (xView == xLocalPlayer && xLevelMaster.v2ForceLocalSpawnPosition != Vector2.Zero)
                     v2Spawn = xLevelMaster.v2ForceLocalSpawnPosition;

@@ -122,7 +122,7 @@ namespace SoG
             }
 
             xLocalPlayer.xEntity.xTransform.v2Pos = xLocalPlayer.xEntity.xTransform.v2ServerPos = new Vector2(msg.ReadSingle(), msg.ReadSingle());
-            // The client's own player gets its colliders, as the host's does on a new session (_State_OnNewSession).
+            // The client's own player gets its colliders, as the host's does at its first spawn (_Level_Load).
             _Player_RefreshView(xLocalPlayer);
             xLocalPlayer.xEntity.xCollisionComponent.ChangeColliderLayer(msg.ReadInt32());
             xLocalPlayer.xEntity.xRenderComponent.fVirtualHeight = msg.ReadSingle();

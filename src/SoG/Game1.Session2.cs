@@ -10,14 +10,14 @@ namespace SoG
     {
         /// <summary>
         /// A game session starts (single player, or the host entering the lobby and starting): the
-        /// host's own player joins dixPlayers under its connection ID and gets its colliders.
+        /// host's own player joins dixPlayers under its connection ID (it gets its colliders and kept
+        /// items at its first spawn in the world, in _Level_Load, after the start's own items).
         /// </summary>
         public void _State_OnNewSession()
         {
             if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client && !dixPlayers.ContainsKey(xLocalPlayer.iConnectionIdentifier))
             {
                 _EntityMaster_AddPlayerView(xLocalPlayer.iConnectionIdentifier, xLocalPlayer);
-                _Player_RefreshView(xLocalPlayer);
             }
             xInGameMenu.txNameTextTexture = _InGameMenu_RemakeTextPlate(xInGameMenu.txNameTextTexture, xLocalPlayer.sNetworkNickname);
             xInGameMenu.txLevelTextTexture = _InGameMenu_RemakeTextPlate(xInGameMenu.txLevelTextTexture, xLocalPlayer.xViewStats.iLevel.ToString());
