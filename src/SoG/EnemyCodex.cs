@@ -555,6 +555,13 @@ namespace SoG
                 ((SphereCollider)xEnemy.xCollisionComponent.lxHitboxColliders[0]).fRadius = 21f;
                 xEnemy.xCollisionComponent.lxHitboxColliders[0].xLocalTransform.SetBoth(new Vector2(0f, 10f));
             }
+            else if (enType == EnemyTypes.TimeTemple_TempleGuardianBoss)
+            {
+                // TempleGuardianAI glides its body to fixed spots and waits (Chillin) until it is
+                // on them; some lie in boxes no mover passes (the arcade room's gate box reaches
+                // GoTo_Top's spot; in the story it rises in its statue's box): only its code moves it.
+                xEnemy.xCollisionComponent.xMovementCollider.bIsActive = false;
+            }
             #endregion
 
             if (enType == EnemyTypes.TimeTemple_Zhamla)
