@@ -96,6 +96,19 @@ namespace Game.Tests
             Frames(1);
         }
 
+        private static readonly System.Reflection.MethodInfo xTextInput =
+            typeof(Microsoft.Xna.Framework.GameWindow).GetMethod("OnTextInput", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
+        /// <summary> Types the text into the window's text input, as a keyboard's characters come. </summary>
+        public void Type(string sText)
+        {
+            Run(() =>
+            {
+                foreach (char c in sText)
+                    xTextInput.Invoke(Game.Window, new object[] { new Microsoft.Xna.Framework.TextInputEventArgs(c) });
+            });
+        }
+
         /// <summary>
         /// Story, single player: the slot is chosen on the character page (a new character is named first
         /// unless sNewCharacter is null), as the menu pages do; true once play runs in a loaded level.

@@ -142,12 +142,6 @@ namespace Game.Tests
         public void TranslationSearchFieldTakesNoKeysAfterTheBrowserIsLeft()
         {
             GlobalData.MainMenu xMenu = host.Game.xGlobalData.xMainMenuData;
-            System.Reflection.MethodInfo xTextInput = typeof(GameWindow).GetMethod("OnTextInput", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            void Type(string s) => host.Run(() =>
-            {
-                foreach (char c in s)
-                    xTextInput.Invoke(host.Game.Window, new object[] { new TextInputEventArgs(c) });
-            });
             string Field() => host.Run(g => g.xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].sInput);
             try
             {
@@ -161,21 +155,21 @@ namespace Game.Tests
                 host.PressDownUntil(() => xMenu.iCharCreateTop, 7);
                 host.Press(Keys.Z);
                 host.WaitForMenu(GlobalData.MainMenu.MenuLevel.BrowseTranslations);
-                Type("fr");
+                host.Type("fr");
                 Assert.Equal("fr", Field());
 
                 // The first Escape clears the search suggestions where there are any.
                 for (int i = 0; i < 2 && host.Run(g => xMenu.enTargetMenuLevel == GlobalData.MainMenu.MenuLevel.Null && xMenu.enMenuLevel == GlobalData.MainMenu.MenuLevel.BrowseTranslations); i++)
                     host.Press(Keys.Escape);
                 host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Options);
-                Type("de\r");
+                host.Type("de\r");
                 Assert.Equal("fr", Field());
 
                 host.Press(Keys.Z);
                 host.WaitForMenu(GlobalData.MainMenu.MenuLevel.BrowseTranslations);
                 Assert.Equal("", Field());
                 Assert.Equal(GlobalData.MainMenu.TranslationsMenu.CurrentGroup.OnSearchBar, host.Run(g => xMenu.xTranslationMenu.enCurrentGroup));
-                Type("it");
+                host.Type("it");
                 Assert.Equal("it", Field());
             }
             finally

@@ -52,12 +52,8 @@ namespace Game.Tests
             host.Press(Keys.Z);
             host.WaitForMenu(GlobalData.MainMenu.MenuLevel.ClientEnterIP);
             Assert.True(host.Run(g => g.xTextInputMaster.lxActiveInputs["ClientInput"].bIsActive));
-            System.Reflection.MethodInfo xTextInput = typeof(Microsoft.Xna.Framework.GameWindow).GetMethod("OnTextInput", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            foreach (char c in "bad..ip")
-            {
-                host.Run(g => xTextInput.Invoke(g.Window, new object[] { new Microsoft.Xna.Framework.TextInputEventArgs(c) }));
-                host.Frames(1);
-            }
+            host.Type("bad..ip");
+            host.Frames(1);
             host.Press(Keys.Enter);
             Assert.True(host.RunUntil(g => GameHost.Fatal(g) != null || Menu.sClientConnectMessage == "Could not connect to server!", 30));
             Assert.Null(host.Run(g => GameHost.Fatal(g)));

@@ -127,7 +127,6 @@ namespace Game.Tests
         [Fact]
         public void TranslationBrowserOpensSearchesAndCloses()
         {
-            System.Reflection.MethodInfo xTextInput = typeof(GameWindow).GetMethod("OnTextInput", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
             try
             {
                 OpenOptions(2, 7);
@@ -135,11 +134,7 @@ namespace Game.Tests
                 host.WaitForMenu(GlobalData.MainMenu.MenuLevel.BrowseTranslations);
                 host.Frames(20);
 
-                host.Run(() =>
-                {
-                    foreach (char c in "fr\r")
-                        xTextInput.Invoke(host.Game.Window, new object[] { new TextInputEventArgs(c) });
-                });
+                host.Type("fr\r");
                 host.Frames(2);
                 Assert.Equal("fr", host.Run(g => g.xTextInputMaster.lxActiveInputs["TranslationMenuSearchBar"].sInput));
                 Assert.Equal(GlobalData.MainMenu.TranslationsMenu.CurrentGroup.Waiting, host.Run(g => Menu.xTranslationMenu.enCurrentGroup));
