@@ -49,12 +49,18 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
 
+                // A warm load: the start thread's graphics work (its text plates, after it cleared bInPreGameThread) waits
+                // 300 frames, before its starter kit and kept items; the level's first spawn must still come after them.
+                int iHeld = 0;
+                host.HoldGraphicsWork = g => g.xGlobalData.xMainMenuData.bLockInput && !g.xGlobalData.xMainMenuData.bInPreGameThread && g.xGlobalData.xMainMenuData.pWaitForPlayerLoad == null && iHeld++ < 300;
                 Assert.True(host.EnterArcadia("Questy"), host.Run(g => "fatal error: " + GameHost.Fatal(g)));
+                host.Frames(300);
                 Assert.Equal(new[] { Quests.QuestCodex.QuestID._RogueLikeQuest_FindCarpenterHammer }, host.Run(g => g.xLocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Select(q => q.enQuestID).ToArray()));
                 Assert.Equal(1, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Hat_BoarHat)));
             }
             finally
             {
+                host.HoldGraphicsWork = null;
                 host.QuitToMainMenu();
                 File.Delete(SavePath);
                 if (File.Exists(SavePath + ".quest"))

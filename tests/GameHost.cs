@@ -23,6 +23,9 @@ namespace Game.Tests
                 .GetMethod("Run", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public);
 
         public Game1 Game { get; private set; }
+
+        /// <summary> While this holds, stepped frames leave MonoGame's queue of graphics work from other threads waiting, as slow frames do. </summary>
+        public Func<Game1, bool> HoldGraphicsWork;
         public string SaveFolder { get; }
 
         public GameHost()
@@ -320,7 +323,8 @@ namespace Game.Tests
             Game.IsFixedTimeStep = false;
             Game.bStopWatchTimed = false;
             Game.RunOneFrame();
-            xRunQueuedGraphicsWork.Invoke(null, null);
+            if (HoldGraphicsWork == null || !HoldGraphicsWork(Game))
+                xRunQueuedGraphicsWork.Invoke(null, null);
         }
 
         public void Dispose()

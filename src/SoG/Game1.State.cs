@@ -129,8 +129,10 @@ namespace SoG
             if (xMenu.pWaitForPlayerLoad != null)
                 xMenu.pWaitForPlayerLoad();
             // A level load started from the menu (single player start, lobby start, joining) runs
-            // here until the level is in place; then the game takes over.
-            if (xLevelMaster.xZoningHelper.iZoningStateProgress != 0 && !xMenu.bInPreGameThread)
+            // here until the level is in place; then the game takes over. The arcade start's thread
+            // clears bInPreGameThread before its session, starter kit and kept items: the load
+            // waits for the thread's end, as the level's first spawn gives kept items the player lacks.
+            if (xLevelMaster.xZoningHelper.iZoningStateProgress != 0 && !xMenu.bInPreGameThread && xThreadManager.IsThreadFinished("RogueLikeStart"))
             {
                 _Level_UpdateZoning();
                 if (xLevelMaster.xZoningHelper.iZoningStateProgress != 1 && xLevelMaster.xZoningHelper.iZoningStateProgress != 3)

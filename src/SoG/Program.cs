@@ -506,7 +506,7 @@ namespace SoG
             this.xSoundSystem.StopSong(true);
 
             xGlobalData.xMainMenuData.bInPreGameThread = true;
-            ThreadPool.QueueUserWorkItem(delegate(object state)
+            xThreadManager.CreateNewThread("RogueLikeStart", delegate(object state)
             {
                 try
                 {
@@ -517,7 +517,7 @@ namespace SoG
                     exceptionFatalError = ex;
                     Crash();
                 }
-            });
+            }).Start();
             xGlobalData.xMainMenuData.pWaitForPlayerLoad = null;
         }
 
@@ -557,7 +557,8 @@ namespace SoG
             this.__PreLoadGlobalAssets();
 
             // In roguelike start the flag is cleared before the session and roguelike
-            // initialization and the starter gear below have run.
+            // initialization and the starter gear below have run; the menu's zoning also waits
+            // for this thread's end ("RogueLikeStart"), so the first spawn comes after them.
             xGlobalData.xMainMenuData.bInPreGameThread = false;
 
             this._State_OnNewSession();
