@@ -56,6 +56,18 @@ namespace Game.Tests
             return host.HoldUntil(enInto, g => g.xLevelMaster.xZoningHelper.iZoningStateProgress != 0 || g.xGameSessionData.xRogueLikeSession.xCurrentRoom != xRoom, iMax);
         }
 
+        /// <summary> By keys, walks out into the neighbouring room and back in; true once back, 60 frames after the load. </summary>
+        internal static bool OutAndBackIn(GameHost host, RogueLikeMode.Room xNear)
+        {
+            RogueLikeMode.Room xRoom = host.Run(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom);
+            foreach (RogueLikeMode.Room xNext in new[] { xNear, xRoom })
+                if (!WalkInto(host, host.Run(g => ExitTo(g, xNext)), 1200) || !host.FramesUntil(g => GameHost.Fatal(g) != null
+                    || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xNext && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000))
+                    return false;
+            host.Frames(60);
+            return host.Run(g => GameHost.Fatal(g)) == null;
+        }
+
         /// <summary>
         /// Set-up: the player steps room by room, as the exits' fields would take it (so joined games follow), along the
         /// shortest way from the current room to the boss room; true once that is loaded and its start is over.
@@ -155,7 +167,8 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// After floor 1's boss the north field leads into the floor's transfer zone, which shows the floor's results
+        /// After floor 1's boss its room, walked out of and into again by keys, is open with no boss and gives no second
+        /// reward; its north field leads into the floor's transfer zone, which shows the floor's results
         /// (they take the input and grade the floor); holding Z leaves them and the player arrives on floor 2, in the
         /// starting room of its own region.
         /// </summary>
@@ -172,6 +185,14 @@ namespace Game.Tests
                 Assert.True(KillTheRoom(host));
                 Assert.True(host.FramesUntil(g => !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));
 
+                // Out by the south field and in again: the beaten room comes back open, with no boss and no second reward.
+                GameSessionData.RogueLikeSession xRun = host.Game.xGameSessionData.xRogueLikeSession;
+                RogueLikeMode.Room xBoss = host.Run(g => xRun.xCurrentRoom);
+                // Set-up: the room below, passed through by set-up steps, counts as cleared.
+                int iScore = host.Run(g => { xBoss.xSouth.bCompleted = true; return xRun.iScore; });
+                Assert.True(OutAndBackIn(host, xBoss.xSouth));
+                Assert.True(host.Run(g => g.xEntityMaster.lxActiveEnemies.Count == 0 && !g.xLevelMaster.xZoningHelper.bDisallowZoning && !g.xCutsceneMaster.bInCutscene && xRun.iScore == iScore));
+
                 Level.ZoningField xTransfer = host.Run(g => g.xLevelMaster.xCurrentLevel.lxZoningFields.First(f => f.enZoneToLoad == Level.ZoneEnum.RogueLike_Transfer));
                 Assert.True(WalkInto(host, xTransfer, 1200));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_MidPathPillarToEGF
@@ -183,7 +204,6 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset
                     && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
-                GameSessionData.RogueLikeSession xRun = host.Game.xGameSessionData.xRogueLikeSession;
                 Assert.Equal(2, host.Run(g => xRun.iCurrentFloor));
                 Assert.True(host.Run(g => xRun.xCurrentRoom == xRun.xCurrentFloor.lxRooms[0] && xRun.xCurrentFloor.enRegion != Level.WorldRegion.PillarMountains));
                 Assert.True(host.Run(g => g.xStolenInput == null && !g.xCutsceneMaster.bInCutscene));

@@ -57,7 +57,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The felled toy machine (its health taken by a set-up blow, as its trains would) plays its defeat, which leaves a
-        /// way past its body: the player walks up through it into the floor's transfer and its results.
+        /// way past its body; walked out of and into again, the room is open without the machine, and the player walks up
+        /// into the floor's transfer and its results.
         /// </summary>
         [Fact]
         public void TheFelledToyMachineLetsThePlayerOnToTheNextFloor()
@@ -73,6 +74,13 @@ namespace Game.Tests
                 });
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xCutsceneMaster.bInCutscene, 120));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xCutsceneMaster.bInCutscene, 600));
+                // Out by the south field and in again (the room below counted as cleared, as set-up): the room comes back
+                // open, built as before (its own transfer), without the machine.
+                RogueLikeMode.Room xBelow = host.Run(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth);
+                host.Run(g => xBelow.bCompleted = true);
+                Assert.True(ArcadeFloorTests.OutAndBackIn(host, xBelow));
+                Assert.True(host.Run(g => !g.xEntityMaster.lxActiveEnemies.Any(e => e.enType == EnemyCodex.EnemyTypes.EnragedToyMachine)
+                    && !g.xLevelMaster.xZoningHelper.bDisallowZoning && !g.xCutsceneMaster.bInCutscene));
                 Level.ZoningField xTransfer = host.Run(g => g.xLevelMaster.xCurrentLevel.lxZoningFields.First(f => f.enZoneToLoad == Level.ZoneEnum.RogueLike_Transfer && f.recAreaLeaderBounds.Y > 100));
                 Assert.True(ArcadeFloorTests.WalkInto(host, xTransfer, 600));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStolenInput is Bagmen.FloorScoreBagman, 3000));

@@ -56,7 +56,10 @@ namespace SoG
                 default: _RogueLike_SetupPlainScene(xRoom); break;
             }
 
-            if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Boss)
+            // A beaten boss's room comes back empty and open: the boss set-up brings the fight whole (its boss,
+            // shut exits and opening scene), so a completed room gets only its scene above, which holds its exits
+            // and transfer; the toy machine's set-up builds its room too, and holds back its fight itself.
+            if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Boss && (!xRoom.bCompleted || xRoom.enBossEncounter == RogueLikeMode.Room.BossEncounters.ToyMachine))
                 _RogueLike_InitBossRoom(iFloor, xRoom.iRandSeed, iMidY, iMidX, iTop, iBottom, iLeft, iRight);
             else if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Challenge)
                 _RogueLike_InitChallengeRoom(iFloor, xRoom.iRandSeed, iMidY, iMidX, iTop, iBottom, iLeft, iRight);

@@ -1328,9 +1328,6 @@ namespace SoG
                 // Par time 9000.
                 xBag.iParTime = 9000;
 
-                this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
-                this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
-
                 
                 // A dark strip drawn behind the top wall area at virtual height 50.
                 RectangleRenderComponent backGrounder = new RectangleRenderComponent(new Rectangle(92, 0, 437, 37), new Color(33, 35, 30));
@@ -1371,31 +1368,39 @@ namespace SoG
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = _consider;
                 _consider.xRenderComponent.fVirtualHeight = 19f;
 
-                Enemy eMachine = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.EnragedToyMachine, new Vector2(313f, 150f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                // A beaten machine's room is built again without its fight: the walls and exits
+                // above and below stay (as the challenge rooms' set-ups keep theirs).
+                if (!xGameSessionData.xRogueLikeSession.xCurrentRoom.bCompleted)
+                {
+                    this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
+                    this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                // The machine keeps updating during cutscenes, unlike most bosses.
-                eMachine.bUpdateInCutscene = true;
+                    Enemy eMachine = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.EnragedToyMachine, new Vector2(313f, 150f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
 
-                xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = eMachine;
+                    // The machine keeps updating during cutscenes, unlike most bosses.
+                    eMachine.bUpdateInCutscene = true;
 
-                Bagmen.RogueToyFactoryBossRoomBagman xBagMan = _EntityMaster_AddBagman(new Bagmen.RogueToyFactoryBossRoomBagman(), 99) as Bagmen.RogueToyFactoryBossRoomBagman;
-                xBagMan.xBoss = eMachine.xBehaviour as Behaviours.EnragedToyMachineAI;
+                    xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = eMachine;
 
-                // The train hits for 3000 per player, so 2 players give 6000.
-                xBagMan.iTrainDamage = CAS.NumberOfPlayers * 3000;
+                    Bagmen.RogueToyFactoryBossRoomBagman xBagMan = _EntityMaster_AddBagman(new Bagmen.RogueToyFactoryBossRoomBagman(), 99) as Bagmen.RogueToyFactoryBossRoomBagman;
+                    xBagMan.xBoss = eMachine.xBehaviour as Behaviours.EnragedToyMachineAI;
 
-                // Health is set flat from the player count: 60000 per player, plus 40000 per
-                // player above difficulty 1. For example, 2 players on difficulty 2 give 200000.
-                eMachine.xBaseStats.iBaseMaxHP = eMachine.xBaseStats.iHP = CAS.NumberOfPlayers * (60000 + (CAS.DifficultySetting > 1? 40000: 0));
-                eMachine.xRenderComponent.SwitchAnimation(0);
+                    // The train hits for 3000 per player, so 2 players give 6000.
+                    xBagMan.iTrainDamage = CAS.NumberOfPlayers * 3000;
 
-                eMachine.xBehaviour.bActive = true;
-                (eMachine as Boss).EnterBattle();
+                    // Health is set flat from the player count: 60000 per player, plus 40000 per
+                    // player above difficulty 1. For example, 2 players on difficulty 2 give 200000.
+                    eMachine.xBaseStats.iBaseMaxHP = eMachine.xBaseStats.iHP = CAS.NumberOfPlayers * (60000 + (CAS.DifficultySetting > 1? 40000: 0));
+                    eMachine.xRenderComponent.SwitchAnimation(0);
 
-                xBag.AttachEnemy(eMachine);
+                    eMachine.xBehaviour.bActive = true;
+                    (eMachine as Boss).EnterBattle();
 
-                // Instruction 19 is sent only after the machine has been attached and started.
-                xBagMan.OnInstruction(19, new float[0]);
+                    xBag.AttachEnemy(eMachine);
+
+                    // Instruction 19 is sent only after the machine has been attached and started.
+                    xBagMan.OnInstruction(19, new float[0]);
+                }
 
                 // Gate Windows:
                 this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(384, 56), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomMachinery, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
