@@ -1,5 +1,6 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SoG;
 using Xunit;
 
@@ -58,7 +59,8 @@ namespace Game.Tests
 
         /// <summary>
         /// An elite fire shroom placed near the player in the arena (reached as set-up) leaves a cloud where each hop
-        /// starts; touching one sets a burn on the player, and his HP runs down.
+        /// starts; touching one sets a burn on the player, and his HP runs down. A non-elite one, its hop blocked by the
+        /// shield (X, held facing it), reels and leaves a cloud as it reels.
         /// </summary>
         [Fact]
         public void AFireShroomsCloudBurnsThePlayer()
@@ -76,6 +78,12 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_BurnInstance>().Any(x => x.xBurningActor == g.xLocalPlayer.xEntity), 1800));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
                 Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP) < 100000);
+
+                host.Run(g => { g._EntityMaster_DestroyAllEnemies(); g._Item_Equipped(ItemCodex.ItemTypes._Shield_WoodenShield, Equipment.EquipSlot.Shield, g.xLocalPlayer, false); return 0; });
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_EnemySpells_GasCloud>().Any() && g.xLocalPlayer.xEntity.xBaseStats.iShieldHP == g.xLocalPlayer.xEntity.xBaseStats.iShieldMaxHP, 1000));
+                host.Press(Keys.Right);
+                host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_FireShroom, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(50, 0)));
+                Assert.True(host.HoldUntil(Keys.X, g => g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_EnemySpells_GasCloud>().Any(), 600));
             }
             finally
             {

@@ -209,9 +209,11 @@ namespace SoG
                 .Once(14, RightLeft, 12, Callback(6, 0), Callback(6, 1), ThenFacing(0, RightLeft)).Once(16, RightLeft, 12, Callback(6, 0), Callback(6, 1), ThenFacing(0, RightLeft))
                 .Hit(4, 4, ThenFacing(0, RightLeft)).Attacks("Birdy").Speed(1.5f) },
             // Hops about (0 to 3) and at its target (4 to 7, 8 frames, its attack category);
-            // callback 0 as each hop ends picks the next; reels (8 to 11) and dies (16).
+            // callback 0 as each hop ends picks the next; reels from a shield or a hit (8 to 11:
+            // callback 1 on frame 3, a pick within its shortest rest of 20 ticks, is its special
+            // attack, mushrooms or a burning cloud; its rest's end hops again) and dies (16).
             { typeof(ShroomAI), s => s.Once(0, Four, 8, Callback(AtEnd, 0)).Once(4, Four, 8, Callback(AtEnd, 0))
-                .Once(8, Four, 6).Death(16, One, 8).Attacks("Shroom") },
+                .Once(8, Four, 6, Callback(3, 1)).Death(16, One, 8).Attacks("Shroom") },
             // Sits (0), swells (1), spits spores (3: callback 0 at the spit), hangs from a monkey
             // (4), flies thrown (5) and lands into the room (100: callback 1 makes it targetable,
             // 2 at the end settles it).
