@@ -90,5 +90,27 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// In Arcadia (entered by keys; the dojo's Mt Bloom fight brings shrooms there) a plain shroom placed near the player
+        /// (HP 100000 as set-up), its hop blocked by the shield (X, held facing it), reels and grows mushrooms around it.
+        /// </summary>
+        [Fact]
+        public void APlainShroomsBlockedHopGrowsMushrooms()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Spore"));
+                host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000);
+                host.Frames(30);
+                host.Press(Keys.Right);
+                host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_Shroom, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(50, 0)));
+                Assert.True(host.HoldUntil(Keys.X, g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<BlindingMushroom>().Any(), 600));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

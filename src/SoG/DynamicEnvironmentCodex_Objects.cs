@@ -37,22 +37,25 @@ namespace SoG
             Barrel_TaiMing_OldB = 29,
             Barrel_TaiMing_OldC = 30,
             SummerFaeThorns = 40,
-            BlindingMushroom01 = 41,
+            // The mushrooms: 60 to 64 (the spinsect challenges', the kill-in-order room's, the autumn
+            // hydra's) and 65 to 69 (the Mt Bloom shrooms'), as their makers number them.
+            BlindingMushroom01 = 60,
             DamagingThorn_Ice_Delayed = 48,
             DamagingThorn_IceMice_NoCollider = 49,
             _Puzzle_World_Dragon = 50,
             Bomb = 58,
             InvariantHugeRock1 = 59,
-            GreenSlimeParticle_01 = 60,
-            SlowSlime = 61,
-            EnvSlowSlime = 62,
-            DYNAMIC__SLOW_PUDDLE = 63,
-            EnemyRelated_SlowSlime = 64,
-            _AttackDeco_SlowSlime = 65,
-            CloudEffect_BossPapaSlime_SlowSlimeLarge = 66,
-            CloudEffect_BossPapaSlime_SlowSlimeMedium = 67,
-            CloudEffect_BossPapaSlime_SlowSlimeSpintrail = 68,
-            PapaRainOfDoom_Green = 69,
+            // The green slimes (SlowSlime reads them as one range) past the last number.
+            GreenSlimeParticle_01 = 449,
+            SlowSlime = 450,
+            EnvSlowSlime = 451,
+            DYNAMIC__SLOW_PUDDLE = 452,
+            EnemyRelated_SlowSlime = 453,
+            _AttackDeco_SlowSlime = 454,
+            CloudEffect_BossPapaSlime_SlowSlimeLarge = 455,
+            CloudEffect_BossPapaSlime_SlowSlimeMedium = 456,
+            CloudEffect_BossPapaSlime_SlowSlimeSpintrail = 457,
+            PapaRainOfDoom_Green = 458,
             RedSlimeParticle_01 = 70,
             CloudEffect_BossPapaSlime_SlowSlimeLarge_Red = 71,
             CloudEffect_BossPapaSlime_SlowSlimeMedium_Red = 72,
@@ -950,7 +953,7 @@ namespace SoG
                 default:
                     if (InGroup(enType, ObjectTypes.Bush, 5) || InGroup(enType, ObjectTypes.Jar, 6) || InGroup(enType, ObjectTypes.Crate_Single, 13) || InGroup(enType, ObjectTypes.Barrel, 11))
                         xDE = NewBreakable();
-                    else if (InGroup(enType, ObjectTypes.BlindingMushroom01, 5))
+                    else if (InGroup(enType, ObjectTypes.BlindingMushroom01, 10))
                         xDE = new BlindingMushroom();
                     else if (InGroup(enType, ObjectTypes._Puzzle_World_Dragon, 4))
                         xDE = new GenericPushableThing();

@@ -433,7 +433,9 @@ namespace Watchers
             if (SoG.RenderMaster.enPlayfieldPassOne != SoG.RenderMaster.PlayfieldRenderPass.Season_Fall
                 && SoG.RenderMaster.enPlayfieldPassOne != SoG.RenderMaster.PlayfieldRenderPass.Season_GodsGraveyard)
             {
-                if (SoG.CAS.GameMode != SoG.StateMaster.GameModes.RogueLike || SoG.CAS.CurrentRoom.enRoomType == SoG.RogueLikeMode.Room.RoomTypes.Boss)
+                // New Arcadia (the dojo's shrooms) has no room before a run: no room is no boss
+                // room, and the mushrooms grow there, as the season bagman's look-up below allows.
+                if (SoG.CAS.GameMode != SoG.StateMaster.GameModes.RogueLike || SoG.CAS.CurrentRoom?.enRoomType == SoG.RogueLikeMode.Room.RoomTypes.Boss)
                 {
                     this.bToBeDestroyed = true;
                     return;
