@@ -19,7 +19,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The SolGem room (floor 9, reached as set-up, the floor's other two bosses counted as met) loads with no fatal
-        /// error; the boss's attacks take the player's HP, and at 1 HP a sword swing fells it, which opens the room.
+        /// error; the boss's attacks take the player's HP, and at 1 HP a sword swing fells it, which opens the room; a walk
+        /// within the arena leads into its transfer and the floor's results.
         /// </summary>
         [Fact]
         public void TheSolGemRoomLoadsAndItsFightRuns()
@@ -71,6 +72,14 @@ namespace Game.Tests
                 }
                 Assert.True(host.Run(g => xSolGem.bDefeated));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xLevelMaster.xZoningHelper.bDisallowZoning, 600));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+
+                // By keys into the floor's transfer: the walk (sideways, then straight on) ends within the arena's bounds, so it
+                // never left them; then the floor's results.
+                Level.ZoningField xTransfer = host.Run(g => g.xLevelMaster.xCurrentLevel.lxZoningFields.First(f => f.enZoneToLoad == Level.ZoneEnum.RogueLike_Transfer));
+                Assert.True(ArcadeFloorTests.WalkInto(host, xTransfer, 1200));
+                Assert.True(host.Run(g => g.xLevelMaster.xCurrentLevel.recCurrentBounds.Contains(g.xLocalPlayer.xEntity.xTransform.v2Pos.ToPoint())));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStolenInput is Bagmen.FloorScoreBagman, 3000));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally

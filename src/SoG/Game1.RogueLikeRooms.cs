@@ -147,7 +147,12 @@ namespace SoG
             if (xRoom.xNorth != null)
                 lxFields.Add(new Level.ZoningField(new Rectangle((int)av2Spawn[1].X - 35, (int)av2Spawn[1].Y - 40, 70, 16), Level.ZoneEnum.RogueLike_ZoneNorth, 3));
             else if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Boss)
-                lxFields.Add(new Level.ZoningField(new Rectangle((int)av2Spawn[1].X - 35, (int)av2Spawn[1].Y - 40, 70, 16), Level.ZoneEnum.RogueLike_Transfer, 0));
+            {
+                // An arena set off from the origin (SolGem's, MarinoV2's) keeps the default north spawn point of a room
+                // at the origin, while its bounds, entry and the boss's north gate blocker carry the offset: so does this.
+                Point pArena = xLevelMaster.xCurrentLevel.recCurrentBounds.Location;
+                lxFields.Add(new Level.ZoningField(new Rectangle((int)av2Spawn[1].X - 35 + pArena.X, (int)av2Spawn[1].Y - 40 + pArena.Y, 70, 16), Level.ZoneEnum.RogueLike_Transfer, 0));
+            }
             if (xRoom.xEast != null)
                 lxFields.Add(new Level.ZoningField(new Rectangle((int)av2Spawn[2].X + 24, (int)av2Spawn[2].Y - 35, 16, 70), Level.ZoneEnum.RogueLike_ZoneEast, 4));
             if (xRoom.xSouth != null)
