@@ -63,5 +63,47 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A ghost ship hauntie placed beside the player in the arena attacks; its ectoplasm drops lay slowing puddles where they
+        /// fall and end, the player walking into a puddle is slowed, and the puddle goes after its lifetime (no fatal error).
+        /// </summary>
+        [Fact]
+        public void AHauntiesDropsLayPuddlesThatSlowThePlayerAndGo()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
+                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01, 3000));
+                host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_Hauntie, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(40, 0)));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xEntityMaster.dixActiveSpellInstances.Values.Any(s => s is _EnemySpells_HauntieEctoplasmDrop), 1200));
+                ISpellInstance xDrop = host.Run(g => g.xEntityMaster.dixActiveSpellInstances.Values.First(s => s is _EnemySpells_HauntieEctoplasmDrop));
+                // The drop lays its puddles and ends soon after it is made.
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xEntityMaster.dixActiveSpellInstances.ContainsValue(xDrop), 120));
+                SlowSlime xPuddle = host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<SlowSlime>().FirstOrDefault(s => s.enType == DynamicEnvironmentCodex.ObjectTypes.DYNAMIC__SLOW_PUDDLE));
+                Assert.NotNull(xPuddle);
+                // The player is set just above the puddle and walks down into it.
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xTransform.v2Pos = xPuddle.xTransform.v2Pos + new Vector2(0, -14);
+                    return 0;
+                });
+                Assert.True(host.HoldUntil(Keys.Down, g => GameHost.Fatal(g) != null || g.xCollisionMaster.TryCollision(xPuddle.colDebuffCollider, g.xLocalPlayer.xEntity.xCollisionComponent.xMovementCollider)
+                    && g.xLocalPlayer.xEntity.xBaseStats.fCurrentMoveSpeedDebuff < 1f, 20));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xEntityMaster.dixDynamicEnvironment.ContainsValue(xPuddle), xPuddle.iDeath + 10));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

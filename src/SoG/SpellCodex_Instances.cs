@@ -299,6 +299,19 @@ namespace SoG
                 }
                 xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
+            else if (xSpell is _EnemySpells_HauntieEctoplasmDrop)
+            {
+                // The hauntie's drop hangs from it (HauntieAI gives it the hauntie's transform),
+                // lets go (callback 0: it stays where it fell), lays its puddles as it lands
+                // (callback 1) and is gone at its end, some frames later, so that a client's drop
+                // (made later, from HauntieAI's message 4) is still there for the host's puddles.
+                // Lengths (frame 3, frame 6, 12 frames) are picks like the placeholders above.
+                xSpell.xRenderComponent.dixAnimations[0] = new Animation(0, 0, RenderMaster.txNullTex, Vector2.Zero, 4, 12, 1, 1, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 0)),
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 6), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 1)),
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1)));
+                xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
+            }
             return xSpell;
         }
 
