@@ -28,6 +28,15 @@ namespace Game.Tests
         public Func<Game1, bool> HoldGraphicsWork;
         public string SaveFolder { get; }
 
+        /// <summary>
+        /// While this holds, stepped frames leave the messages other games sent to this one (as host) waiting, as a slow
+        /// network delays them; they come in their order once it no longer holds.
+        /// </summary>
+        public bool HoldMessages;
+        private readonly ConcurrentQueue<Lidgren.Network.NetIncomingMessage> xHeldMessages = new ConcurrentQueue<Lidgren.Network.NetIncomingMessage>();
+        private static readonly System.Reflection.FieldInfo xIncomingMessages =
+            typeof(Lidgren.Network.NetPeer).GetField("m_xIncoming", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
         public GameHost()
         {
             SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
@@ -322,6 +331,14 @@ namespace Game.Tests
             // wall-clock pacer (bStopWatchTimed) on for good once its clock and XNA's disagree.
             Game.IsFixedTimeStep = false;
             Game.bStopWatchTimed = false;
+            if (HoldMessages || !xHeldMessages.IsEmpty)
+            {
+                ConcurrentQueue<Lidgren.Network.NetIncomingMessage> xIncoming = (ConcurrentQueue<Lidgren.Network.NetIncomingMessage>)xIncomingMessages.GetValue(Game.xNetworkInfo.server);
+                while (xIncoming.TryDequeue(out Lidgren.Network.NetIncomingMessage xMessage))
+                    xHeldMessages.Enqueue(xMessage);
+                while (!HoldMessages && xHeldMessages.TryDequeue(out Lidgren.Network.NetIncomingMessage xMessage))
+                    xIncoming.Enqueue(xMessage);
+            }
             Game.RunOneFrame();
             if (HoldGraphicsWork == null || !HoldGraphicsWork(Game))
                 xRunQueuedGraphicsWork.Invoke(null, null);

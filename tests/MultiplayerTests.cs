@@ -52,11 +52,26 @@ namespace Game.Tests
                     Assert.Equal(ItemCodex.ItemTypes._Shield_WoodenShield, host.Run(g => xJoined.xEquipment.xShield?.enItemType ?? ItemCodex.ItemTypes.Null));
                     Assert.Equal(abySaved, File.ReadAllBytes(sFile));
 
-                    // The host starts from its lobby (its selection is on start); the second game loads
-                    // the same level and tells the host once it has.
-                    host.Press(Keys.Z);
+                    // After some seconds in the lobby (its join's sync done), the host starts from its lobby (its
+                    // selection is on start); the second game loads the same level and tells the host once it has.
+                    // Its reports reach the host only after the host's own load: the host waits for them, not for
+                    // the report of its join.
+                    host.RunUntil(g => false, 5);
+                    host.HoldMessages = true;
+                    try
+                    {
+                        host.Press(Keys.Z);
+                        Assert.True(host.FramesUntil(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress == 4, 3000));
+                        host.Frames(30);
+                        Assert.Equal(4, host.Run(g => g.xLevelMaster.xZoningHelper.iZoningStateProgress));
+                    }
+                    finally
+                    {
+                        host.HoldMessages = false;
+                        host.Frames(1);
+                    }
                     Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
-                        && g.dixPlayers.Values.All(x => x.bInitializedToServer), 180));
+                        && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.dixPlayers.Values.All(x => x.bInitializedToServer), 180));
                     Assert.False(xSecond.Process.HasExited);
 
                     // Its keys act on the host: by keys in its window it turns down (the press also brings the

@@ -271,13 +271,17 @@ namespace SoG
         }
 
         /// <summary>
-        /// A client's message 5: everything the host sent on joining has arrived; its load counts
-        /// as done for the host's zoning.
+        /// A client's message 5: everything the host sent on joining has arrived. Its load counts
+        /// as done only for a zoning the host is in when it comes (a zoning begun during the join,
+        /// which the joining client does not report on); outside one a stored 100 would outlive
+        /// into the lobby start, which keeps the reports, and pass the host's state-4 check before
+        /// the client's own load.
         /// </summary>
         public void _Network_OnClientAllSynched(InMessage msg)
         {
             xNetworkInfo.sMessage = "Client synched!";
-            xLevelMaster.xZoningHelper.ReportLoadInPlayer(msg.iConnectionIdentifier, 100);
+            if (xLevelMaster.xZoningHelper.IsZoning)
+                xLevelMaster.xZoningHelper.ReportLoadInPlayer(msg.iConnectionIdentifier, 100);
         }
     }
 }
