@@ -138,7 +138,6 @@ namespace SoG
                 foreach (LevelBlueprint.LevelObjectBlueprint xObject in xBP.lxDynamicLevelObjects)
                     _LevelLoading_LoadObject(xObject);
             }
-            xLevelMaster.xZoningHelper.iInThreadLoadProgress = 75;
 
             int iAddDynamic;
             foreach (KeyValuePair<string, Vector2> kvFile in xBP.dsv2ElmevoSpriteFiles)
@@ -205,7 +204,10 @@ namespace SoG
             }
             xCamera.SnapToMount();
 
-            xLevelMaster.xZoningHelper.iInThreadLoadProgress = 100;
+            // The thread raises no load progress (iInThreadLoadProgress): a client's report of 100
+            // counts as done on the host, whose go-ahead could then reach the client before its
+            // state 3 sees the thread end, and a rise reported in the frame of its done message
+            // would set the host's count of it back below 100.
             xLevelMaster.bInContentLoad = false;
         }
 
