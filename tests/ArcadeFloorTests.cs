@@ -180,6 +180,8 @@ namespace Game.Tests
                 Assert.True(host.EnterArcadia("Climber"));
                 Assert.True(host.WalkIntoArcadiasGate());
                 host.Frames(30);
+                // Set-up: the floor's boss is Vilya (one of floor 1's three), whose own death drops her loot.
+                host.Run(g => { g.xGameSessionData.xRogueLikeSession.xCurrentFloor.lxRooms.First(r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Boss).enBossEncounter = RogueLikeMode.Room.BossEncounters.VilyaSolo; return 0; });
                 Assert.True(IntoTheBossRoom(host));
                 host.Run(g => { g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = 50000; g.xLocalPlayer.xEntity.xBaseStats.iHP = g.xLocalPlayer.xEntity.xBaseStats.iMaxHP; return 0; });
                 Assert.True(KillTheRoom(host));

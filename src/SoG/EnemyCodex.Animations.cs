@@ -307,12 +307,14 @@ namespace SoG
             // them: callback 0 at the end makes a missed dash strike leave it dizzy), spins (42,
             // 30 frames), winds up a single strike (44 to 47: callback 2 at the end strikes), is
             // dizzy (28 to 31: callback 3 its sound, 1 as each loop ends wakes it once its dizzy
-            // time is out), shakes it off (38) and falls (50). It runs at 1 (a pick) and hits
-            // take it to 32 to 35 (picked ids).
+            // time is out), shakes it off (38) and falls (50), and lies there: its own death drops
+            // its loot, and its body stays (a ghost collider, faded out by the arena's gauntlet)
+            // rather than being removed, which would drop the loot again. It runs at 1 (a pick)
+            // and hits take it to 32 to 35 (picked ids).
             { typeof(VilyaTheFirst), s => s.Loop(0, Four, 4).Loop(4, Four, 4).Loop(8, Four, 8).Loop(12, Four, 4).Loop(16, Four, 4)
                 .Once(24, Four, 10, ThenFacing(4), Callback(AtEnd, 0)).Once(42, One, 30, Then(6)).Once(44, Four, 10, Callback(AtEnd, 2))
                 .Loop(28, Four, 8, Callback(AtStart, 3), Callback(8, 1)).Once(38, One, 10, Then(6)).Hit(32, 4, ThenFacing(4))
-                .Death(50, One, 16).Attacks("VilyaFirst").Speed(1f) },
+                .Once(50, One, 16).Attacks("VilyaFirst").Speed(1f) },
             // Hops (0 to 3 toward a spot, 4 to 7 at its target with its bite, 8 frames as the
             // Pumpkin category has them; it moves on ticks 4 to 24 of a hop): callback 0 at each
             // hop's end picks the next. It reels from a hit or a block (8 to 11, held while its
