@@ -20,7 +20,7 @@ namespace Game.Tests
         /// <summary>
         /// In his room (floor 10, reached as set-up, the floor's other two bosses counted as met), below 40 % HP his mid
         /// attack throws things up from the water and at last its bridge, which lands by itself and makes him hittable:
-        /// a sword swing takes his HP, and at 1 HP one fells him, which opens the room.
+        /// a sword swing takes his HP (and his head), and at 1 HP one fells him once he is hittable again, which opens the room.
         /// </summary>
         [Fact]
         public void HisMidAttacksBridgeLandsAndHeCanBeFelled()
@@ -66,6 +66,8 @@ namespace Game.Tests
                 int iHP = host.Run(g => xBones.xBaseStats.iHP);
                 for (int i = 0; i < 12 && !host.Run(g => xBones.bDefeated); i++)
                 {
+                    // A hit this late in his mid attack also knocks his head off, and he takes no hits until the fight resumes.
+                    host.FramesUntil(g => !xBones.xBaseStats.bUntargetable && !xBones.xBaseStats.bDamageIneffective, 900);
                     host.Run(g =>
                     {
                         if (xBones.xBaseStats.iHP < iHP)
