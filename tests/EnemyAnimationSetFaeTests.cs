@@ -69,9 +69,9 @@ namespace Game.Tests
                     Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || (xFae == xSummer ? xSummer.enCurrentAction == Behaviours.SummerFaeAI.Action.RootAttack
                         || xSummer.enCurrentAction == Behaviours.SummerFaeAI.Action.ThornSpawn : xAutumn.enCurrentAction == Behaviours.AutumnFaeAI.Action.TornadoAttack), 6000),
                         host.Run(g => xSummer.enCurrentAction + " " + xAutumn.enCurrentAction + " " + xFae.xOwner.xTransform.v2Pos));
-                    host.Press(Keys.Up);
-                    // The fae flies on: the player is set below it again before each of up to three swings.
-                    for (int i = 0; i < 3 && !host.Run(g => xFae.xOwner.bDefeated); i++)
+                    // The fae flies on: the player is set below it again, facing it, before each of up to six swings (a root or thorn
+                    // that hits the player knocks it off and turns it).
+                    for (int i = 0; i < 6 && !host.Run(g => xFae.xOwner.bDefeated); i++)
                     {
                         // The autumn fae flying over the summer one would take the same swing: the swing waits until they are apart.
                         host.FramesUntil(g => xFae != xSummer || Vector2.Distance(xSummer.xOwner.xTransform.v2Pos, xAutumn.xOwner.xTransform.v2Pos) > 48, 600);
@@ -81,6 +81,7 @@ namespace Game.Tests
                             g.xLocalPlayer.xEntity.xTransform.v2Pos = xFae.xOwner.xTransform.v2Pos + new Vector2(0, 20);
                             return 0;
                         });
+                        host.Press(Keys.Up);
                         host.Press(Keys.Z);
                         host.FramesUntil(g => xFae.xOwner.bDefeated, 30);
                     }
