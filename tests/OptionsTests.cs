@@ -119,6 +119,32 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Game page, health bars setting line (enemy bars picked): the enemy bars count from 1 (1 off,
+        /// 2 on hit, 3 always); right from on hit gives always, then off; left from off gives always.
+        /// </summary>
+        [Fact]
+        public void EnemyBarsSettingCyclesOffOnHitAlways()
+        {
+            try
+            {
+                host.Run(g => g.xOptions.byEnemyBars = 2);
+                OpenOptions(2, 1);
+                Assert.Equal(0, host.Run(g => Menu.iOptionsHPBarSelection));
+                host.Press(Keys.Right);
+                Assert.Equal(3, host.Run(g => (int)g.xOptions.byEnemyBars));
+                host.Press(Keys.Right);
+                Assert.Equal(1, host.Run(g => (int)g.xOptions.byEnemyBars));
+                host.Press(Keys.Left);
+                Assert.Equal(3, host.Run(g => (int)g.xOptions.byEnemyBars));
+            }
+            finally
+            {
+                host.Run(g => g.xOptions.byEnemyBars = 2);
+                LeaveOptions();
+            }
+        }
+
+        /// <summary>
         /// Game page, language line (with no translations it is the browse entry): the browser opens
         /// with its search field taking the typed text, Return searches (with no Steam the search
         /// waits for an answer that never comes), Escape goes back to the field and out to the

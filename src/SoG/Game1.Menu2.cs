@@ -441,7 +441,8 @@ namespace SoG
         /// Left or right (iDelta -1 or 1) on a line of the options pages that the main menu and the
         /// in-game menu share. Video: 0 full screen, 1 zoom (both into the page's own copies,
         /// applied on leaving), 2 preload. Audio: 0 sounds, 1 music. Game: 0 which health bars,
-        /// 1 their setting, 2 damage numbers, 3 message delay.
+        /// 1 their setting (enemy bars count 1 to 3, the others 0 to 2), 2 damage numbers, 3 message
+        /// delay.
         /// </summary>
         public void _Options_ChangeValue(GlobalData.MainMenu.OptionsLevel enLevel, int iRow, int iDelta, ref Options.FullScreenOption enFullScreen, ref int iZoom)
         {
@@ -467,7 +468,7 @@ namespace SoG
             else if (iRow == 1)
             {
                 if (xMenu.iOptionsHPBarSelection == 0)
-                    xOptions.byEnemyBars = (byte)((xOptions.byEnemyBars + iDelta + 3) % 3);
+                    xOptions.byEnemyBars = (byte)((xOptions.byEnemyBars + iDelta + 2) % 3 + 1);
                 else if (xMenu.iOptionsHPBarSelection == 1)
                     xOptions.byAllyBars = (byte)((xOptions.byAllyBars + iDelta + 3) % 3);
                 else
