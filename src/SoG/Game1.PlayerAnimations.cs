@@ -92,6 +92,36 @@ namespace SoG
         }
 
         /// <summary>
+        /// The catch poses (CatchMode), facing right, and left (odd IDs) as the right sheet
+        /// mirrored: the start (2100, 2101: the enemy to the right, or not) goes on to the held
+        /// lure (2102, 2103), which lasts until the catch ends; the end (2104, 2105) goes back to
+        /// standing that way. The start and the lure have the render-on-top slot in which
+        /// EnterMiniGame puts the bait, laid out like their sheets. Sheets and frame counts are
+        /// plain picks: no file gives them.
+        /// </summary>
+        public void _Animations_AddCatchPoses(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
+        {
+            string[] asSheets = { "PetFeed/Start", "PetFeed/Lure", "PetFeed/End" };
+            int[] aiFrames = { 6, 4, 4 };
+            for (ushort iID = 2100; iID <= 2105; iID++)
+            {
+                int iStage = (iID - 2100) / 2;
+                byte byDirection = (byte)(iID % 2 == 0 ? 1 : 3);
+                PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, asSheets[iStage], "Right", false, false, false, false);
+                if (iStage < 2)
+                    xSet.ltxRenderOnTop.Add(RenderMaster.txNullTex);
+                AnimationInstruction[] axInstructions = new AnimationInstruction[0];
+                if (iStage != 1)
+                    axInstructions = new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iStage == 0 ? iID + 2 : byDirection)) };
+                PlayerAnimation xAnim = new PlayerAnimation(iID, byDirection, xSet, new Vector2(12f, 30f), 4, aiFrames[iStage], 24, 32, 0, 0, aiFrames[iStage],
+                    iStage == 1 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, axInstructions);
+                if (byDirection == 3)
+                    xAnim.enSpriteEffect = SpriteEffects.FlipHorizontally;
+                xAnimlol.dixAnimations[iID] = xAnim;
+            }
+        }
+
+        /// <summary>
         /// One set of four (iFirst + direction) from Sprites/Heroes/sAnimation/&lt;direction&gt;.
         /// Without bOwnLeftSheet the left one is the right sheet mirrored, as in the shield set.
         /// </summary>

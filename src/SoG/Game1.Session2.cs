@@ -115,7 +115,7 @@ namespace SoG
         /// <summary>
         /// Builds the player's base animations: standing (0-3) and walking (4-7) per direction
         /// (up, right, down, left), the potions' drinks (2309-2319), the weapon and spell animations (_Animations_SetWeaponAnimations,
-        /// _Animations_SetSpellAnimations), then, unless bSkipShield, the shield set
+        /// _Animations_SetSpellAnimations), the catch poses (_Animations_AddCatchPoses), then, unless bSkipShield, the shield set
         /// (_Animations_SetShield).
         /// </summary>
         public void _Animations_InitPlayerRendercomponent(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, bool bSkipShield)
@@ -140,6 +140,7 @@ namespace SoG
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
             _Animations_SetWeaponAnimations(xPlayerView, xAnimlol);
             _Animations_SetSpellAnimations(xPlayerView, xAnimlol);
+            _Animations_AddCatchPoses(xPlayerView, xAnimlol);
             if (!bSkipShield)
                 _Animations_SetShield(xPlayerView, xAnimlol);
         }
