@@ -64,5 +64,44 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        /// <summary>
+        /// Overhead with the Stick, C held to charge level 4 and let go: after its three spins the
+        /// end section spins and lands its finisher (knockback 40, no longer non-fatal), which
+        /// fells the slime that the non-fatal spins left alive; the player ends standing.
+        /// </summary>
+        [Fact]
+        public void AnOverheadChargedToLevelFourEndsWithItsFinisher()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                host.Run(g => { g._Item_Equipped(ItemCodex.ItemTypes._TwoHanded_Stick, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false); return 0; });
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEquipment.HaveWeaponAssetsLoaded(), 600));
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xViewStats.SetSkillLevel(SpellCodex.SpellTypes._Skill_TwoHanded_Overhead, 10);
+                    g._Spell_Equipped(SpellCodex.SpellTypes._Skill_TwoHanded_Overhead, Equipment.EquipSlot.QuickSlot1, g.xLocalPlayer);
+                    return 0;
+                });
+                Assert.True(host.HoldUntil(Keys.Right, g => g.xLocalPlayer.xEntity.byAnimationDirection == 1, 30));
+                host.Frames(1);
+
+                host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
+                Assert.True(host.FramesUntil(g => (g.xLocalPlayer.xEntity.xCurrentSpellCharge as OverheadSpellCharge)?.iChargeLevel == 4, 300));
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(20, 0)));
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
+                _Spells_OverheadInstance xOverhead = null;
+                Assert.True(host.FramesUntil(g => (xOverhead = g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_OverheadInstance>().FirstOrDefault()) != null, 30));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4 && !g.xEntityMaster.dixActiveSpellInstances.ContainsValue(xOverhead), 300));
+                Assert.Equal((40f, false), host.Run(g => (xOverhead.xAtPhase.xStats.fKnockBack, xOverhead.xAtPhase.xStats.bNonFatal)));
+                Assert.True(host.Run(g => xSlime.xBaseStats.iHP <= 0));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -13,7 +13,10 @@ namespace SoG
         /// Frame counts of the swings follow their attack phases (AttackPhaseCollection). Swings end
         /// in standing (0-3); the basic swings (100-107, 200-203) can be attacked out of once the
         /// blade has passed. Charge starts (550, 650) end the start-up and go on to their loops,
-        /// the bow's draw (300) to the bow stance (320) and its shot (304) back to standing.
+        /// the bow's draw (300) to the bow stance (320) and its shot (304) back to standing. The
+        /// Overhead's level 4 spins (232: three spins, the stamp at frame 6) go on to its end
+        /// section (236: two spins, the finisher at frame 4; _Spells_OverheadInstance), whose
+        /// frame count is a pick.
         /// </summary>
         public void _Animations_SetWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
         {
@@ -31,8 +34,10 @@ namespace SoG
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 208, "TwoHanded/Spin/Level 1-2", 15, 0, 0, true, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 212, "TwoHanded/AttackB", 15, 0, 0, false, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 216, "TwoHanded/Overhead", 18, 0, 0, false, false);
-            for (ushort iSet = 220; iSet <= 232; iSet += 4)
+            for (ushort iSet = 220; iSet <= 228; iSet += 4)
                 _Animations_AddWeaponSet(xPlayerView, xAnimlol, iSet, "TwoHanded/Overhead", 6, 0, 0, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 232, "TwoHanded/Overhead", 6, 0, 236, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 236, "TwoHanded/Overhead", 6, 0, 0, false, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 260, "TwoHanded/Smash", 6, 0, 0, false, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 280, "TwoHanded/Spin/Level 3", 18, 0, 0, true, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 284, "TwoHanded/Spin/Level 3", 18, 0, 0, true, false);
