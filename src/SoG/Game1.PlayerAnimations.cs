@@ -13,7 +13,10 @@ namespace SoG
         /// Frame counts of the swings follow their attack phases (AttackPhaseCollection). Swings end
         /// in standing (0-3); the basic swings (100-107, 200-203) can be attacked out of once the
         /// blade has passed. Charge starts (550, 650) end the start-up and go on to their loops,
-        /// the bow's draw (300) to the bow stance (320) and its shot (304) back to standing.
+        /// the bow's draw (300) to the bow stance (320) and its shot (304) back to standing. The
+        /// Overhead's level 4 spins (232: three spins, the stamp at frame 6) go on to its end
+        /// section (236: two spins, the finisher at frame 4; _Spells_OverheadInstance), whose
+        /// frame count is a pick.
         /// </summary>
         public void _Animations_SetWeaponAnimations(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
         {
@@ -31,8 +34,10 @@ namespace SoG
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 208, "TwoHanded/Spin/Level 1-2", 15, 0, 0, true, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 212, "TwoHanded/AttackB", 15, 0, 0, false, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 216, "TwoHanded/Overhead", 18, 0, 0, false, false);
-            for (ushort iSet = 220; iSet <= 232; iSet += 4)
+            for (ushort iSet = 220; iSet <= 228; iSet += 4)
                 _Animations_AddWeaponSet(xPlayerView, xAnimlol, iSet, "TwoHanded/Overhead", 6, 0, 0, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 232, "TwoHanded/Overhead", 6, 0, 236, false, false);
+            _Animations_AddWeaponSet(xPlayerView, xAnimlol, 236, "TwoHanded/Overhead", 6, 0, 0, false, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 260, "TwoHanded/Smash", 6, 0, 0, false, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 280, "TwoHanded/Spin/Level 3", 18, 0, 0, true, false);
             _Animations_AddWeaponSet(xPlayerView, xAnimlol, 284, "TwoHanded/Spin/Level 3", 18, 0, 0, true, false);
@@ -89,6 +94,36 @@ namespace SoG
             _Animations_AddSpellSet(xPlayerView, xAnimlol, 136, "OneHanded/MillionStab/Level 4/Stab", 6, -1, false, false, true, true);
             _Animations_AddSpellSet(xPlayerView, xAnimlol, 152, "OneHanded/Quick Counter/Strike", 6, 0, false, false, true, true);
             _Animations_AddSpellSet(xPlayerView, xAnimlol, 240, "TwoHanded/Throw", 6, 0, false, true, true, false);
+        }
+
+        /// <summary>
+        /// The catch poses (CatchMode), facing right, and left (odd IDs) as the right sheet
+        /// mirrored: the start (2100, 2101: the enemy to the right, or not) goes on to the held
+        /// lure (2102, 2103), which lasts until the catch ends; the end (2104, 2105) goes back to
+        /// standing that way. The start and the lure have the render-on-top slot in which
+        /// EnterMiniGame puts the bait, laid out like their sheets. Sheets and frame counts are
+        /// plain picks: no file gives them.
+        /// </summary>
+        public void _Animations_AddCatchPoses(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
+        {
+            string[] asSheets = { "PetFeed/Start", "PetFeed/Lure", "PetFeed/End" };
+            int[] aiFrames = { 6, 4, 4 };
+            for (ushort iID = 2100; iID <= 2105; iID++)
+            {
+                int iStage = (iID - 2100) / 2;
+                byte byDirection = (byte)(iID % 2 == 0 ? 1 : 3);
+                PlayerAnimationTextureSet xSet = _Animations_GetAnimationSet(xPlayerView, asSheets[iStage], "Right", false, false, false, false);
+                if (iStage < 2)
+                    xSet.ltxRenderOnTop.Add(RenderMaster.txNullTex);
+                AnimationInstruction[] axInstructions = new AnimationInstruction[0];
+                if (iStage != 1)
+                    axInstructions = new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, iStage == 0 ? iID + 2 : byDirection)) };
+                PlayerAnimation xAnim = new PlayerAnimation(iID, byDirection, xSet, new Vector2(12f, 30f), 4, aiFrames[iStage], 24, 32, 0, 0, aiFrames[iStage],
+                    iStage == 1 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, axInstructions);
+                if (byDirection == 3)
+                    xAnim.enSpriteEffect = SpriteEffects.FlipHorizontally;
+                xAnimlol.dixAnimations[iID] = xAnim;
+            }
         }
 
         /// <summary>
