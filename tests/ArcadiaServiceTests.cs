@@ -390,7 +390,7 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => !g.xShopMenu.bInMenu && g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_GoldenCarrot) == 1, 120));
 
-                host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(150, 0)));
+                Enemy xBunny = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(150, 0)));
                 host.Frames(30);
                 foreach (Keys enKey in new[] { Keys.Escape, Keys.Right, Keys.Right, Keys.Z, Keys.Z })
                     host.Press(enKey);
@@ -410,6 +410,7 @@ namespace Game.Tests
                 host.Press(Keys.Z);
                 Assert.True(host.FramesUntil(g => xCatch.enPhase == CatchMode.Phase.None && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
                 Assert.Equal(NPCCodex.NPCTypes.Pet_Rabby, host.Run(g => g.xLocalPlayer.xEquipment.xActivePet?.enNPCType));
+                Assert.DoesNotContain(xBunny, host.Run(g => g.xEntityMaster.lxActiveEnemies.ToList()));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally

@@ -243,7 +243,11 @@ namespace SoG
             {
                 xGlobalData.WorldRelevantData.henActiveFlags.Add(FlagCodex.FlagID.Tamed_Pet_Rabby);
             }
+            // Taken off the active enemies as _EntityMaster_DestroyAllEnemies does: the destroy
+            // alone leaves the tamed enemy updated there.
+            xEnemy.bToBeDestroyed = true;
             _EntityMaster_DestroyEnemy(xEnemy.iID, true, false);
+            xEntityMaster.lxActiveEnemies.Remove(xEnemy);
             if (xView.xEquipment.xActivePet == null)
             {
                 _Player_EquipPet(xView, xInfo, false);
