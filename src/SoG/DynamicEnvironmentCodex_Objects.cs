@@ -674,8 +674,11 @@ namespace SoG
                 case ObjectTypes._Unique_FlyingTemple_KeyPuzzleRoomReceiver: case ObjectTypes.__DialogueInteractionTrigger:
                     xDE = new DialogueInteractionTrigger();
                     break;
-                case ObjectTypes.ElderTrapRoot: case ObjectTypes._EnvironmentObject_RootedPlayer:
+                case ObjectTypes.ElderTrapRoot: case ObjectTypes._EnvironmentObject_RootedPlayer: case ObjectTypes.Debuff_Root_Teal:
+                    // A root loses one HP a frame and 15 a shake, and ends at none; its spell frees
+                    // it sooner (Free). No file gives its HP: 300, a plain pick (five seconds).
                     xDE = new RootedPlayer();
+                    xDE.xBaseStats.iHP = 300;
                     break;
                 case ObjectTypes.Emitter_ChimneySmoke: case ObjectTypes.EffectEmitter:
                     xDE = new EffectEmitter(null, 60, 30);
@@ -702,7 +705,10 @@ namespace SoG
                     xDE = new FloatingThingy();
                     break;
                 case ObjectTypes.FrozenPlayer: case ObjectTypes._FrozenPlayer:
+                    // Ice loses one HP a frame, 15 a shake and 30 a hit, and ends at none. No file
+                    // gives its HP: 120, a plain pick (two seconds unshaken).
                     xDE = new FrozenPlayer();
+                    xDE.xBaseStats.iHP = 120;
                     break;
                 case ObjectTypes.GhostShipTorch:
                     xDE = new GhostShipTorch();
@@ -931,9 +937,6 @@ namespace SoG
                     break;
                 case ObjectTypes.Crate_TaiMing_OldA: case ObjectTypes.Crate_TaiMing_OldB: case ObjectTypes.Crate_TaiMing_OldC: case ObjectTypes.Crate_TaiMing_OldD:
                     xDE = new TaiMingPresentCrate(1);
-                    break;
-                case ObjectTypes.Debuff_Root_Teal:
-                    xDE = new RootedPlayer();
                     break;
                 case ObjectTypes.ElmevoBlessingChest:
                     xDE = new ElmevoStatueChest();

@@ -138,6 +138,26 @@ namespace SoG
                     new Vector2(12f, 30f), 4, 6, 24, 32, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, iID == 2319 ? 11 : 10)),
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
+            // The stuck poses of a freeze, a root and a tornado (FrozenPlayer, RootedPlayer,
+            // TornadoedPlayer; ids in PlayerEntity.AzothAnimations), per direction: frozen or spun
+            // (2600-2603) and rooted (2607-2610) hold until their hold switches the player away; a
+            // root's shake (2615-2618) falls back to the rooted pose; the push a tornado throws
+            // with (1200-1203) ends standing. None can be cancelled by moving. Sheets and frame
+            // counts are plain picks: no file gives them.
+            for (byte by = 0; by < 4; by++)
+            {
+                ushort iFrozen = (ushort)(PlayerEntity.AzothAnimations.RootedEnd + by), iRooted = (ushort)(iFrozen + 7), iShake = (ushort)(iFrozen + 15), iPush = (ushort)(PlayerEntity.AzothAnimations.PushingStart + by);
+                xAnimlol.dixAnimations[iFrozen] = new PlayerAnimation(iFrozen, by, _Animations_GetAnimationSet(xPlayerView, "Frozen", asDirections[by], false, false, true, false),
+                    new Vector2(12f, 30f), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, false);
+                xAnimlol.dixAnimations[iRooted] = new PlayerAnimation(iRooted, by, _Animations_GetAnimationSet(xPlayerView, "Rooted", asDirections[by], false, false, true, false),
+                    new Vector2(12f, 30f), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, false);
+                xAnimlol.dixAnimations[iShake] = new PlayerAnimation(iShake, by, _Animations_GetAnimationSet(xPlayerView, "Rooted/Shake", asDirections[by], false, false, true, false),
+                    new Vector2(12f, 30f), 4, 3, 24, 32, 0, 0, 3, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, (float)PlayerEntity.AzothAnimations.RootedEnd + 7)));
+                xAnimlol.dixAnimations[iPush] = new PlayerAnimation(iPush, by, _Animations_GetAnimationSet(xPlayerView, "Push", asDirections[by], false, false, true, false),
+                    new Vector2(12f, 30f), 6, 4, 24, 32, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
+            }
             _Animations_SetWeaponAnimations(xPlayerView, xAnimlol);
             _Animations_SetSpellAnimations(xPlayerView, xAnimlol);
             if (!bSkipShield)

@@ -12,17 +12,21 @@ namespace SoG
         }
 
         /// <summary>
-        /// Animation IDs of the player's stuck, pushing and spawn-hole poses. RootedEnd starts four
-        /// directional poses; RootedPlayer's own set starts at RootedEnd + 7 and spans 13 IDs.
+        /// Animation IDs of the player's stuck, pushing and spawn-hole poses. The stuck poses are
+        /// where the first commit's checks look for them: RootedEnd starts the four frozen poses
+        /// (2600-2603, YetiAI and the winter hydra's breath freeze no one in them); RootedPlayer's
+        /// own set starts at RootedEnd + 7 (held 2607-2610, shaking 2615-2618); the autumn fae's
+        /// wind pushes no one from RootedEnd to RootedWalkUp (2600-2618). PushingStart (four
+        /// directions), the spawn-hole poses and IdleHorizontal (the idle facing right) are picks.
         /// </summary>
         public enum AzothAnimations : ushort
         {
             PushingStart = 1200,
-            IdleHorizontal = 1204,
+            IdleHorizontal = Animations.Idle_Right,
             EnterSpawnHole = 1205,
             EnterSpawnHoleWalk = 1206,
-            RootedEnd = 1210,
-            RootedWalkUp = 1216,
+            RootedEnd = 2600,
+            RootedWalkUp = 2618,
         }
     }
 }
