@@ -262,6 +262,12 @@ namespace SoG
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             }
+            else if (xSpell is _EnemySpells_WinterHydraBreath)
+            {
+                // The winter hydras' breath freezes the players it lands on (OnAttackHit): its
+                // casters (SeasonHydraAI, SoloHydraAI) set only its damage.
+                (xSpell as _EnemySpells_WinterHydraBreath).xAttackPhase.lenLayers.Add(Collider.ColliderLayers.Players);
+            }
             else if (xSpell is _EnemySpells_AutumnHydraHomingShot)
             {
                 // The autumn hydras' homing shot hits the player it chases (OnAttackHit bursts
