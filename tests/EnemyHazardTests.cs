@@ -105,5 +105,46 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A Yeti placed near the player in the arena breathes ice on it: the ice holds the player, in its frozen pose, against a
+        /// held arrow key, then ends on its own, and the player walks again.
+        /// </summary>
+        [Fact]
+        public void AYetisIceHoldsThePlayerAndEnds()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
+                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01, 3000));
+                Enemy xYeti = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Yeti, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-50, 0)));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStolenInput is FrozenPlayer, 3000));
+                // Set-up: the Yeti is removed, so that no blow of its ends the ice early or freezes the player again.
+                float fX = host.Run(g =>
+                {
+                    xYeti.bToBeDestroyed = true;
+                    return g.xLocalPlayer.xEntity.xTransform.v2Pos.X;
+                });
+                host.Hold(Keys.Left, 60);
+                Assert.True(host.Run(g => g.xStolenInput is FrozenPlayer && Utility.IsWithinRange(g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 2600, 2603)
+                    && g.xLocalPlayer.xEntity.xTransform.v2Pos.X >= fX));
+                Assert.True(host.FramesUntil(g => g.xStolenInput == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 8, 300));
+                fX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
+                host.Hold(Keys.Left, 30);
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X < fX - 5));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -139,16 +139,19 @@ namespace SoG
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, iID == 2319 ? 11 : 10)),
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
             // The stuck poses of a freeze, a root and a tornado (FrozenPlayer, RootedPlayer,
-            // TornadoedPlayer; ids in PlayerEntity.AzothAnimations), per direction: frozen or spun
-            // (2600-2603) and rooted (2607-2610) hold until their hold switches the player away; a
-            // root's shake (2615-2618) falls back to the rooted pose; the push a tornado throws
-            // with (1200-1203) ends standing. None can be cancelled by moving. Sheets and frame
-            // counts are plain picks: no file gives them.
+            // TornadoedPlayer; ids in PlayerEntity.AzothAnimations), per direction: rooted
+            // (2607-2610) holds until its root switches the player away; frozen or spun
+            // (2600-2603) ends standing after 128 frames, past the ice's longest hold (its HP, 120),
+            // as the ice that a hit on the player ends leaves the pose; a root's shake (2615-2618)
+            // falls back to the rooted pose; the push a tornado throws with (1200-1203) ends
+            // standing. None can be cancelled by moving. Sheets and frame counts are plain picks:
+            // no file gives them.
             for (byte by = 0; by < 4; by++)
             {
                 ushort iFrozen = (ushort)(PlayerEntity.AzothAnimations.RootedEnd + by), iRooted = (ushort)(iFrozen + 7), iShake = (ushort)(iFrozen + 15), iPush = (ushort)(PlayerEntity.AzothAnimations.PushingStart + by);
                 xAnimlol.dixAnimations[iFrozen] = new PlayerAnimation(iFrozen, by, _Animations_GetAnimationSet(xPlayerView, "Frozen", asDirections[by], false, false, true, false),
-                    new Vector2(12f, 30f), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, false);
+                    new Vector2(12f, 30f), 4, 32, 24, 32, 0, 0, 32, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
                 xAnimlol.dixAnimations[iRooted] = new PlayerAnimation(iRooted, by, _Animations_GetAnimationSet(xPlayerView, "Rooted", asDirections[by], false, false, true, false),
                     new Vector2(12f, 30f), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, false);
                 xAnimlol.dixAnimations[iShake] = new PlayerAnimation(iShake, by, _Animations_GetAnimationSet(xPlayerView, "Rooted/Shake", asDirections[by], false, false, true, false),
