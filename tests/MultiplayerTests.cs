@@ -115,5 +115,63 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        /// <summary>
+        /// A slow that the host puts on its copy of a joined second game's player (as a slime's goo does) reaches
+        /// the second game: its own player, walked by keys in its window, goes slower there, as the host sees it.
+        /// </summary>
+        [Fact]
+        public void ASlowOnTheHostsCopyOfAClientSlowsTheClientsOwnPlayer()
+        {
+            Assert.True(host.HostStoryGame("Slowy"));
+            try
+            {
+                using (SecondGame xSecond = new SecondGame(host))
+                {
+                    xSecond.TakeCharacterOf(host);
+                    xSecond.Start();
+                    Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.dixPlayers.Count > 1, 300));
+                    PlayerView xJoined = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
+                    host.RunUntil(g => false, 5);
+                    host.Press(Keys.Z);
+                    Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
+                        && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.dixPlayers.Values.All(x => x.bInitializedToServer), 180));
+                    Assert.False(xSecond.Process.HasExited);
+                    host.RunUntil(g => false, 3);
+
+                    // How far the second game's player walks in half a second with a key held in its window.
+                    Func<string, float> walk = sKey =>
+                    {
+                        Microsoft.Xna.Framework.Vector2 v2From = host.Run(g => xJoined.xEntity.xTransform.v2Pos);
+                        MultiplayerMenuTests.Xdotool("keydown", sKey);
+                        host.RunUntil(g => false, 0.5);
+                        MultiplayerMenuTests.Xdotool("keyup", sKey);
+                        host.RunUntil(g => false, 1);
+                        return Microsoft.Xna.Framework.Vector2.Distance(v2From, host.Run(g => xJoined.xEntity.xTransform.v2Pos));
+                    };
+                    try
+                    {
+                        MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
+                        // Right and back, then right again (the same way) after the slow.
+                        float fFree = walk("Right");
+                        walk("Left");
+                        host.Run(() => xJoined.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(100000, 0.5f)));
+                        host.RunUntil(g => false, 1);
+                        float fSlowed = walk("Right");
+                        Assert.True(fFree > 20 && fSlowed < fFree * 0.75f, fFree + " px free, " + fSlowed + " px slowed");
+                    }
+                    finally
+                    {
+                        MultiplayerMenuTests.Xdotool("search", "--all", "--pid", Environment.ProcessId.ToString(), "--name", ".", "windowfocus");
+                    }
+                }
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Frames(55);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }

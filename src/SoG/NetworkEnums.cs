@@ -77,33 +77,36 @@ namespace SoG
 namespace SoG
 {
     /// <summary>
-    /// Type bytes of entity, world and status messages. ThroughCutscene is the prefix that lets a
-    /// message pass while a cutscene runs; PlayerMask_ReceivedPackets doubles as the channel these go on.
+    /// Type bytes of entity, world and status messages, as the client's parser
+    /// (_Network_ParseServerMessage) reads them. DIR_DIRECTMESSAGE and ThroughCutscene are the
+    /// wrap (253) that the parser unwraps to the type after it, and lets through while logic is
+    /// paused or a cutscene runs; World (255) is the special tactics message, of which
+    /// World_TornadoThrow is a sub-type. PlayerMask_ReceivedPackets is the channel these go on.
     /// </summary>
     public enum PacketType : byte
     {
         PlayerMask_ReceivedPackets = 7,
-        C_ADDEBUFFCLIENT = 200,
-        C_DIR_EN_NEWMOVESPEED,
-        C_DIR_PC_NEWMOVESPEED,
-        C_SENDBACKSTATUSEFFECTS,
-        C_SENDEBACKCONTROLLERSTATUSSFFECTS,
-        C_SPBLOCKCHANGE,
-        C_SYNCPLEASEHELPME,
-        DIR_DIRECTMESSAGE,
-        DIR_STATCHANGECONTROLLERPLEASE,
-        DIR_STATCHANGEPLAYERPLEASE,
-        DynamicEnvironmentAnOeventOccured,
-        DynamicEnvironmentObjectOnInteraction,
-        DynamicEnvironmentOnHitCommand,
-        Entity_ChangeAnimationTo,
-        Entity_TakeOverInput,
-        Entity_TakeOverInput_Type,
-        PuzzleSolved,
-        World,
-        World_TornadoThrow,
-        WriteDynamicEnvironment,
-        PartyRoguelike,
+        C_ADDEBUFFCLIENT = 85,
+        C_DIR_EN_NEWMOVESPEED = 69,
+        C_DIR_PC_NEWMOVESPEED = 68,
+        C_SENDBACKSTATUSEFFECTS = 47,
+        C_SENDEBACKCONTROLLERSTATUSSFFECTS = 48,
+        C_SPBLOCKCHANGE = 73,
+        C_SYNCPLEASEHELPME = 70,
+        DIR_DIRECTMESSAGE = 253,
+        DIR_STATCHANGECONTROLLERPLEASE = 67,
+        DIR_STATCHANGEPLAYERPLEASE = 66,
+        DynamicEnvironmentAnOeventOccured = 50,
+        DynamicEnvironmentObjectOnInteraction = 43,
+        DynamicEnvironmentOnHitCommand = 28,
+        Entity_ChangeAnimationTo = 49,
+        Entity_TakeOverInput = 103,
+        Entity_TakeOverInput_Type = 105,
+        PuzzleSolved = 46,
+        World = 255,
+        World_TornadoThrow = 16,
+        WriteDynamicEnvironment = 27,
+        PartyRoguelike = 99,
         ThroughCutscene = 253,
     }
 }
