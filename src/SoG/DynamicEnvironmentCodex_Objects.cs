@@ -176,7 +176,7 @@ namespace SoG
             Dummy01 = 187,
             Dummy02 = 188,
             DynamicTrigger = 189,
-            ElderTrapRoot = 190,
+            ElderTrapRoot = Debuff_Root_Teal,
             ElmevoBlessingChest = 191,
             Emitter_ChimneySmoke = 192,
             EnemyDisplayGoblet = 193,
@@ -396,7 +396,7 @@ namespace SoG
             _EnemyInteractableTypes_Winter_Ice_CoverAreaSlippery = 406,
             _Enemy_PapaBossPrison = 407,
             _EnvironmentDamagePlayer = 408,
-            _EnvironmentObject_RootedPlayer = 409,
+            _EnvironmentObject_RootedPlayer = Debuff_Root_Teal,
             _Farm_ComposterWithSolution = 410,
             _Farm_FarmaFieldGrass = 411,
             _Farm_PilableStrawBundle = 412,
@@ -674,7 +674,7 @@ namespace SoG
                 case ObjectTypes._Unique_FlyingTemple_KeyPuzzleRoomReceiver: case ObjectTypes.__DialogueInteractionTrigger:
                     xDE = new DialogueInteractionTrigger();
                     break;
-                case ObjectTypes.ElderTrapRoot: case ObjectTypes._EnvironmentObject_RootedPlayer: case ObjectTypes.Debuff_Root_Teal:
+                case ObjectTypes.Debuff_Root_Teal:
                     // A root loses one HP a frame and 15 a shake, and ends at none; its spell frees
                     // it sooner (Free). No file gives its HP: 300, a plain pick (five seconds).
                     xDE = new RootedPlayer();
