@@ -73,12 +73,12 @@ namespace Game.Tests
                 host.Press(Keys.Down);
                 byte byBars = host.Run(g => g.xOptions.byEnemyBars);
                 host.Press(Keys.Right);
-                Assert.Equal((byBars + 1) % 3, host.Run(g => (int)g.xOptions.byEnemyBars));
+                Assert.Equal(byBars % 3 + 1, host.Run(g => (int)g.xOptions.byEnemyBars));
                 host.Press(Keys.X);
 
                 Options xSaved = host.Run(g => { Options x = new Options(); Assert.True(x.LoadText()); return x; });
                 Assert.Equal(0.4f, xSaved.fSoundVolume, 3);
-                Assert.Equal((byBars + 1) % 3, (int)xSaved.byEnemyBars);
+                Assert.Equal(byBars % 3 + 1, (int)xSaved.byEnemyBars);
             }
             finally
             {
