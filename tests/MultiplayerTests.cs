@@ -152,10 +152,12 @@ namespace Game.Tests
                     try
                     {
                         MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
-                        // Right and back, then right again (the same way) after the slow.
+                        // Right and back, then right again (the same way) after the slow. The start spot is
+                        // boxed in (about 75 px wide), which stops the free walk; a late key-up on a loaded
+                        // machine lengthens both, so the slow is strong enough that the slowed walk stays short of it.
                         float fFree = walk("Right");
                         walk("Left");
-                        host.Run(() => xJoined.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(100000, 0.5f)));
+                        host.Run(() => xJoined.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(100000, 0.2f)));
                         host.RunUntil(g => false, 1);
                         float fSlowed = walk("Right");
                         Assert.True(fFree > 20 && fSlowed < fFree * 0.75f, fFree + " px free, " + fSlowed + " px slowed");
