@@ -122,8 +122,7 @@ namespace Game.Tests
                     g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
                     return 0;
                 });
-                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
-                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01, 3000));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
                 Enemy xYeti = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Yeti, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-50, 0)));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xStolenInput is FrozenPlayer, 3000));
                 // Set-up: the Yeti is removed, so that no blow of its ends the ice early or freezes the player again.
