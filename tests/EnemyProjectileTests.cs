@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using SoG;
 using Xunit;
@@ -31,6 +33,41 @@ namespace Game.Tests
                 host.Frames(5);
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
+        /// In the arcade's season hydras challenge, the summer hydra's breath (fireballs its behaviour makes, each with 40
+        /// damage and no layer of its own) lands on the player standing still and hits them: a fireball's phase hits
+        /// something and the player's HP drops.
+        /// </summary>
+        [Fact]
+        public void TheSummerHydrasFireballHurtsThePlayerItLandsOn()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Fire"));
+                host.Run(g =>
+                {
+                    ArcadeModeArenaMenu.StartChallenge(RogueLikeMode.Room.BossEncounters.SeasonHydras, new Dictionary<byte, PlayerView>());
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0
+                    && g.xEntityMaster.lxActiveEnemies.Count(e => e.xBehaviour is Behaviours.SeasonHydraAI) == 3, 3000));
+                host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000);
+                // Each fireball hits on the frame it lands and is gone the next: every one made is kept to be asked.
+                HashSet<_EnemySpells_SummerHydraFire> hsxFires = new HashSet<_EnemySpells_SummerHydraFire>();
+                Assert.True(host.FramesUntil(g =>
+                {
+                    hsxFires.UnionWith(g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_EnemySpells_SummerHydraFire>());
+                    return GameHost.Fatal(g) != null || hsxFires.Any(f => f.xAttackPhase.xStats.bHasHitSomething);
+                }, 3000), hsxFires.Count + " fireballs made, none hit");
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
         }
     }
 }

@@ -428,7 +428,7 @@ namespace Behaviours
                 // The sword appears 10 units from the boss towards the throw point. Here the local
                 // ID iSwordThrowSpellID is used, so it stays the same across machines.
                 Vector2 v2ASD = SoG.Utility.Normalize(v2SwordThrowPos - xOwner.xTransform.v2Pos) * 10;
-                xThrownSword = (SoG._EnemySpells_ZhamlaSwordThrow)SoG.Program.game._EntityMaster_AddSpellInstance(iSwordThrowSpellID, (SoG.SpellCodex.SpellTypes)(ushort)40062, xOwner, xOwner.xTransform.v2Pos + v2ASD);
+                xThrownSword = (SoG._EnemySpells_ZhamlaSwordThrow)SoG.Program.game._EntityMaster_AddSpellInstance(iSwordThrowSpellID, SoG.SpellCodex.SpellTypes._EnemySkill_ZhamlaTaiMing_SwordThrow, xOwner, xOwner.xTransform.v2Pos + v2ASD);
                 xThrownSword.v2TargetLocation = v2SwordThrowPos;
                 xThrownSword.fVelocity = 12;
                 xThrownSword.xAttackPhasePlayer.xStats.bCanHitDynamicButDealsNoDamage = true;

@@ -151,6 +151,7 @@ namespace SoG
             { typeof(_EnemySpells_SeasonMageProjectile), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_SummerElderRoot), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_GenericStraightBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_SeedBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_PGTestGuardableProjectileRoguelike), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_GenericOrbitBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
             { typeof(_EnemySpells_DelayedHomingBullet), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
@@ -159,6 +160,36 @@ namespace SoG
             { typeof(_EnemySpells_ZhamlaMeteorBurnedGround), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_GasCloud), new string[] { "xAttackPhasePlayer" } },
             { typeof(_EnemySpells_LinearShockwave), new string[] { "xAttackPhasePlayer", "xAttackPhaseEnvironment" } },
+            { typeof(_EnemySpells_ZhamlaInfernoWind), new string[] { "xAttackPhasePlayer", "xAttackPhaseStatic" } },
+        };
+
+        /// <summary>
+        /// Phases that strike the players (their OnAttackHit and stats are made for them) but
+        /// whose casters set only their stats (the inferno wind's static phase, whose hits with
+        /// no stats make it burst, strikes the walls): the layers are given here.
+        /// </summary>
+        private static readonly Dictionary<Type, string[]> dxasPhasesHittingPlayers = new Dictionary<Type, string[]>
+        {
+            { typeof(_EnemySpells_SummerHydraFire), new string[] { "xAttackPhase" } },
+            { typeof(BishopWeaponThrow_Straight), new string[] { "xAttackPhasePlayer" } },
+            { typeof(BishopJavelinToss), new string[] { "xAttackPhasePlayer" } },
+            { typeof(DalbedexWeaponThrow_Straight), new string[] { "xAttackPhasePlayer" } },
+            { typeof(TeddyFreddyWeaponThrow), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ElmevoReboundWeaponThrow), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_MimicFireSpit), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_MiniGhostSkull), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_MossClumpSporeVine), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_MushroomSpawnSpore), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ReplicatingThornSpore), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_Rocket), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ZhamlaDelayedLightningBolt), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_GigaEarthSpike), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_GenericObjectFlyingInArc), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ZhamlaCloneDash), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ZhamlaCloud), new string[] { "xAttackPhase_ContinuousBeam" } },
+            { typeof(_EnemySpells_ZhamlaFrostySlam), new string[] { "xAttackPhase" } },
+            { typeof(_EnemySpells_ZhamlaSwordThrow), new string[] { "xAttackPhasePlayer" } },
+            { typeof(_EnemySpells_ZhamlaInfernoWind), new string[] { "xAttackPhasePlayer" } },
         };
 
         public static ISpellInstance GetSpellInstance(SpellTypes enType)
@@ -171,7 +202,7 @@ namespace SoG
         /// four directions and, for every xAttackPhase... or xDummyPhase field the class leaves
         /// empty, a phase with one small hitbox on the spell (a box where dxasPhasesWithBoxHitbox
         /// lists it), registered at once where dxasPhasesRegisteredOnCreation lists it. The caster
-        /// sets the layers it hits.
+        /// sets the layers it hits, save where dxasPhasesHittingPlayers lists it.
         /// </summary>
         public static ISpellInstance GetSpellInstance(SpellTypes enType, int iPowerLevel, Level.WorldRegion enOverrideRegion)
         {
@@ -206,6 +237,11 @@ namespace SoG
                     xPhase.AddCollider(new SphereCollider(8f, Vector2.Zero, xSpell.xTransform, 0f, xSpell));
                 }
                 xField.SetValue(xSpell, xPhase);
+                string[] asHittingPlayers;
+                if (dxasPhasesHittingPlayers.TryGetValue(xSpell.GetType(), out asHittingPlayers) && Array.IndexOf(asHittingPlayers, xField.Name) >= 0)
+                    xPhase.lenLayers.Add(Collider.ColliderLayers.Players);
+                else if (xSpell is _EnemySpells_ZhamlaInfernoWind && xField.Name == "xAttackPhaseStatic")
+                    xPhase.lenLayers.Add(Collider.ColliderLayers.StaticEnvironment);
                 string[] asRegistered;
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && dxasPhasesRegisteredOnCreation.TryGetValue(xSpell.GetType(), out asRegistered) && Array.IndexOf(asRegistered, xField.Name) >= 0)
                 {
@@ -241,8 +277,8 @@ namespace SoG
             else if (xSpell is _EnemySpells_MimicFireSpit)
             {
                 // The fire spit (the mimic's fire balls, the bishop's fire toss) shows and scales
-                // its shadow as it flies and unregisters it when destroyed; no caster makes it.
-                // The small single shadow is a pick.
+                // its shadow as it flies and unregisters it when destroyed. The small single
+                // shadow is a pick.
                 (xSpell as _EnemySpells_MimicFireSpit).xShadow = SmallShadow(xSpell);
             }
             else if (xSpell is _Spells_SmashTravelInstance)
@@ -548,7 +584,6 @@ namespace SoG
                 case SpellTypes.CannonShotNeutral:
                 case SpellTypes.Phaseman_GenericBullet:
                 case SpellTypes.Skeleton_SplittingBubbleRing:
-                case SpellTypes._EnemySkill_StraightBullet:
                 case SpellTypes._EnemySkill_ZhamlaTaiMing_LinearBullet:
                 case SpellTypes._EnemySkill_ZhamlaTaiMing_LinearBullet_StopDown:
                 case SpellTypes._EnemySpells_GenericBullet:
@@ -703,6 +738,7 @@ namespace SoG
                 case SpellTypes._EnemySkill_TeddyFreddy_Throw:
                     return new TeddyFreddyWeaponThrow();
                 case SpellTypes._EnemySkill_BossFlower_StraightShotSeed:
+                case SpellTypes._EnemySkill_StraightBullet:
                     return new _EnemySpells_SeedBullet();
                 case SpellTypes._EnemySkill_AcidControlInstance:
                     return new _Spells_AcidInstance();
