@@ -103,5 +103,54 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary> The skill learnt at the level and put on quick slot 1, as the skills page leaves it. </summary>
+        private void Learn(SpellCodex.SpellTypes enSkill, int iLevel)
+        {
+            host.Run(g =>
+            {
+                g.xLocalPlayer.xViewStats.SetSkillLevel(enSkill, (byte)iLevel);
+                g._Spell_Equipped(enSkill, Equipment.EquipSlot.QuickSlot1, g.xLocalPlayer);
+                return 0;
+            });
+        }
+
+        /// <summary> The weapon equipped, its art loaded, and the player facing right. </summary>
+        private void Wield(ItemCodex.ItemTypes enWeapon)
+        {
+            host.Run(g => { g._Item_Equipped(enWeapon, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false); return 0; });
+            Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEquipment.HaveWeaponAssetsLoaded(), 600));
+            Assert.True(host.HoldUntil(Keys.Right, g => g.xLocalPlayer.xEntity.byAnimationDirection == 1, 30));
+            host.Frames(1);
+        }
+
+        /// <summary>
+        /// Berserk Mode cast with the Stick raises ATK; C again ends it, and ATK is back to the
+        /// stick's (its attack bonus was left on before).
+        /// </summary>
+        [Fact]
+        public void BerserkModesAttackBonusGoesWhenItEnds()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Wield(ItemCodex.ItemTypes._TwoHanded_Stick);
+                Learn(SpellCodex.SpellTypes._Skill_TwoHanded_BerserkMode, 1);
+                int iATK = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iATK);
+                host.Hold(Keys.C, 60);
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.Any(x => x is _Skills_BerserkInstance), 120));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iATK) > iATK);
+                host.Press(Keys.C);
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.dixActiveSpellInstances.Values.Any(x => x is _Skills_BerserkInstance), 60));
+                host.Frames(2);
+                Assert.Equal(iATK, host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iATK));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -321,6 +321,7 @@ namespace SoG
                 xPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.BerserkModeASPD);
                 xPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.BerserkModeDEF);
                 xPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.BerserkModeDMG);
+                xPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.BerserkModeATK);
 
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 {
