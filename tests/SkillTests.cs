@@ -152,5 +152,26 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary> Ice Nova cast by C hits and chills a slime beside the player. </summary>
+        [Fact]
+        public void AnIceNovaHitsAndChillsASlimeBesideThePlayer()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Learn(SpellCodex.SpellTypes._Magic_Ice_IceNova, 1);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(18, 0)));
+                host.Run(g => xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000);
+                host.Hold(Keys.C, 20);
+                Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < 2000, 90));
+                Assert.True(host.Run(g => xSlime.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Chilled)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

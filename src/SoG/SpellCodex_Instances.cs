@@ -136,6 +136,7 @@ namespace SoG
             { typeof(_Spells_FireballInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
             { typeof(_Spells_IcespikeInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
             { typeof(_Spells_EarthSpikeInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
+            { typeof(_Spells_IceNovaInstance), new string[] { "xAttackPhaseEnemy" } },
             { typeof(_Spells_ArrowInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
             { typeof(_Skills_SplittingArrowInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
             { typeof(_Spells_Wand_OneHandBasicInstance), new string[] { "xAttackPhaseEnemy", "xAttackPhaseEnvironment" } },
