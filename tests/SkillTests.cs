@@ -173,5 +173,39 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// Million Stabs charged to level 2 with a wooden sword, a 2000-HP slime in front: each
+        /// stab hits it, not only the first.
+        /// </summary>
+        [Fact]
+        public void MillionStabsHitsOnEachStab()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Wield(ItemCodex.ItemTypes._OneHanded_WoodenSword);
+                Learn(SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, 5);
+                host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
+                Assert.True(host.FramesUntil(g => (g.xLocalPlayer.xEntity.xCurrentSpellCharge as MillionStabsSpellCharge)?.iChargeLevel >= 2, 300));
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(22, 0)));
+                host.Run(g => { xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000; xSlime.xBaseStats.bAllowKnockback = false; return 0; });
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
+                int iHits = 0, iHP = 2000;
+                Assert.True(host.FramesUntil(g =>
+                {
+                    if (xSlime.xBaseStats.iHP < iHP)
+                        iHits++;
+                    iHP = xSlime.xBaseStats.iHP;
+                    return g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4;
+                }, 600));
+                Assert.True(iHits > 1, "hits: " + iHits);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }
