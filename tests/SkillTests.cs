@@ -207,5 +207,35 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// Quick Counter started by C: a slime's strike during the hop back is countered (the
+        /// charge speeds up) and does not hurt the player.
+        /// </summary>
+        [Fact]
+        public void AQuickCounterCountersASlimesStrikeDuringItsHop()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Wield(ItemCodex.ItemTypes._OneHanded_WoodenSword);
+                Learn(SpellCodex.SpellTypes._Skill_OneHanded_QuickCounter, 1);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(16, 0)));
+                host.Run(g => { xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000; return 0; });
+                int iHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP);
+                host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge is ShortswingSpellCharge, 10));
+                host.Frames(2);
+                host.EnemyStrikes(xSlime);
+                Assert.Equal(0.35f, host.Run(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge.fChargeSpeedModifier), 3);
+                Assert.Equal(iHP, host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP));
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

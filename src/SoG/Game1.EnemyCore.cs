@@ -945,10 +945,14 @@ namespace SoG
                 return false;
             }
             bool bHit = false;
-            for (int l = 0; l < xPhase.lenLayers.Count; l++)
+            // An attack on the players meets their priority hitboxes (Quick Counter's hop) first.
+            List<Collider.ColliderLayers> lenLayers = new List<Collider.ColliderLayers>(xPhase.lenLayers);
+            if (lenLayers.Contains(Collider.ColliderLayers.Players) && !lenLayers.Contains(Collider.ColliderLayers.Players_Priority))
+                lenLayers.Insert(lenLayers.IndexOf(Collider.ColliderLayers.Players), Collider.ColliderLayers.Players_Priority);
+            for (int l = 0; l < lenLayers.Count; l++)
             {
                 List<Collider> lxHitboxes;
-                if (!xCollisionMaster.dexHitboxColliders.TryGetValue(xPhase.lenLayers[l], out lxHitboxes))
+                if (!xCollisionMaster.dexHitboxColliders.TryGetValue(lenLayers[l], out lxHitboxes))
                 {
                     continue;
                 }
@@ -972,7 +976,7 @@ namespace SoG
                     bHit = true;
                     bool bShielded = false;
                     List<Collider> lxArmorboxes;
-                    if (!xPhase.xStats.bIgnoreShield && xCollisionMaster.dexArmorboxColliders.TryGetValue(xPhase.lenLayers[l], out lxArmorboxes))
+                    if (!xPhase.xStats.bIgnoreShield && xCollisionMaster.dexArmorboxColliders.TryGetValue(lenLayers[l], out lxArmorboxes))
                     {
                         foreach (Collider colArmor in lxArmorboxes)
                         {
