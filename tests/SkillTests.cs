@@ -237,5 +237,34 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// Static Touch cast by C puts orbs round the player; a sword hit (z) on a slime then
+        /// fires one at it.
+        /// </summary>
+        [Fact]
+        public void AStaticTouchOrbFiresOnASwordHit()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Wield(ItemCodex.ItemTypes._OneHanded_WoodenSword);
+                Learn(SpellCodex.SpellTypes._Magic_Wind_StaticTouch, 1);
+                host.Hold(Keys.C, 20);
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xBaseStats.xStaticTouchInstance?.lxOrbs.Count > 0 && g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+                int iOrbs = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.xStaticTouchInstance.lxOrbs.Count);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(20, 0)));
+                host.Run(g => { xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000; return 0; });
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < 2000, 30));
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.Any(x => x is _Spells_StaticTouchDamage), 10));
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.xStaticTouchInstance.lxOrbs.Count) < iOrbs);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

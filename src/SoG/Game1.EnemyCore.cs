@@ -1064,6 +1064,11 @@ namespace SoG
                 if (!xPhase.xStats.bNonDamaging)
                 {
                     _Enemy_TakeDamage(xEnemy, iDamage, bCrit ? (byte)BaseStats.DamageType.Crit : (byte)BaseStats.DamageType.Normal, xPhase);
+                    // A player's weapon hit fires a ready Static Touch orb at the enemy, as the
+                    // skills' own hits do (Stinger, Spirit Slash).
+                    PlayerEntity xHitter = xPhase.xOwner as PlayerEntity;
+                    if (xHitter != null && xHitter.xBaseStats.xStaticTouchInstance != null && xHitter.xBaseStats.xStaticTouchInstance.iCurrentCooldown <= 0)
+                        xHitter.xBaseStats.xStaticTouchInstance.DetonateOrb_Delayed(xEnemy.xBaseStats, xEnemy.xTransform.v2Pos);
                 }
                 if (xPhase.xStats.iBreakingPower >= xEnemy.xBaseStats.iKnockbackResistance && xEnemy.xBaseStats.bAllowKnockback && !xEnemy.bFrozen)
                 {
