@@ -266,5 +266,35 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// Frosty Friend cast by C, then dismissed by C: the golem and its spell go, and C casts
+        /// it again.
+        /// </summary>
+        [Fact]
+        public void ADismissedFrostyFriendGoesAndCanBeCastAgain()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Learn(SpellCodex.SpellTypes._Magic_Ice_FrostyFriend, 1);
+                host.Hold(Keys.C, 20);
+                _Spells_FrostyFriendInstance xFrosty = null;
+                Assert.True(host.FramesUntil(g => (xFrosty = g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_FrostyFriendInstance>().FirstOrDefault())?.xPet != null, 120));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+                host.Frames(60);
+                NPC xGolem = host.Run(g => xFrosty.xPet);
+                host.Press(Keys.C);
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.dixActiveSpellInstances.ContainsValue(xFrosty) && !g.dixNPCList.ContainsValue(xGolem), 120));
+                host.Frames(10);
+                host.Hold(Keys.C, 20);
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_FrostyFriendInstance>().Any(), 120));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

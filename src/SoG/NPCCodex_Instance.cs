@@ -143,14 +143,15 @@ namespace SoG
             {
                 // The golems stand (0 to 3), walk (4 to 7) and swing (8 to 15, the hitboxes of
                 // their "IceGolemLv..." phases on frames 6 and 7 of 9), and rise when summoned
-                // (100: callback 0 at the end turns on the colliders the spell turned off); they
-                // start at the walking speed of their first drive (ChangeSpeed(0), which they start
+                // (100: callback 0 at the end turns on the colliders the spell turned off), and go
+                // when dismissed (20 to 23: callback 1 at the end removes the golem); they start at the walking speed of their first drive (ChangeSpeed(0), which they start
                 // in and so never set). Frame counts besides the swings' and the cell size are
                 // plain picks.
                 new EnemyAnimationSet(xNPC, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/" + xNPC.enType), 32)
                     .Loop(0, EnemyAnimationSet.Four, 4).Loop(4, EnemyAnimationSet.Four, 6)
                     .Once(8, EnemyAnimationSet.Four, 9, EnemyAnimationSet.ThenFacing(0)).Once(12, EnemyAnimationSet.Four, 9, EnemyAnimationSet.ThenFacing(0))
                     .Once(100, EnemyAnimationSet.One, 8, EnemyAnimationSet.Callback(EnemyAnimationSet.AtEnd, 0), EnemyAnimationSet.ThenFacing(0))
+                    .Once(20, EnemyAnimationSet.Four, 8, EnemyAnimationSet.Callback(EnemyAnimationSet.AtEnd, 1))
                     .Attacks(xNPC.enType.ToString().Replace("CombatPet_", "")).Speed(2f);
             }
             return xAlly;
