@@ -296,5 +296,33 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// Summon Cloud cast by C, then dismissed by C: the cloud goes, and C casts it again.
+        /// </summary>
+        [Fact]
+        public void ADismissedCloudGoesAndCanBeCastAgain()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Learn(SpellCodex.SpellTypes._Magic_Wind_SummonCloud, 1);
+                host.Hold(Keys.C, 20);
+                _Spells_CloudInstance xCloud = null;
+                Assert.True(host.FramesUntil(g => (xCloud = g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_CloudInstance>().FirstOrDefault()) != null, 120));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+                host.Frames(30);
+                host.Press(Keys.C);
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.dixActiveSpellInstances.ContainsValue(xCloud), 120));
+                host.Frames(10);
+                host.Hold(Keys.C, 20);
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_CloudInstance>().Any(), 120));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -228,6 +228,12 @@ namespace SoG
                 xCloud.xShadowComponent = SmallShadow(xSpell);
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.Enemies);
                 xCloud.xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
+                // Dismissed, it dies facing right or left (2 and 3, and 12, 13 and 22, 23 for the
+                // charge levels 3 and 4 its Kill adds 10 and 20 for) and is gone at the end
+                // (callback 0). Six frames are a pick like the placeholders above.
+                foreach (ushort i in new ushort[] { 2, 3, 12, 13, 22, 23 })
+                    xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i % 2 == 0 ? 1 : 3), RenderMaster.txNullTex, Vector2.Zero, 4, 6, 1, 1, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 0)));
             }
             else if (xSpell is _EnemySpells_MimicCoin)
             {
