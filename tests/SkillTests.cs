@@ -268,6 +268,34 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Summon Plant cast by C beside a 2000-HP slime: the plant bites it, ages and goes at its
+        /// end.
+        /// </summary>
+        [Fact]
+        public void ASummonedPlantBitesAgesAndGoes()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Assert.True(host.HoldUntil(Keys.Right, g => g.xLocalPlayer.xEntity.byAnimationDirection == 1, 30));
+                Learn(SpellCodex.SpellTypes._Magic_Earth_SummonPlant, 1);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(36, 0)));
+                host.Run(g => { xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000; xSlime.xBaseStats.bAllowKnockback = false; return 0; });
+                host.Hold(Keys.C, 20);
+                _Spells_PlantInstance xPlant = null;
+                Assert.True(host.FramesUntil(g => (xPlant = g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_PlantInstance>().FirstOrDefault()) != null, 60));
+                Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < 2000, 300));
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.dixActiveSpellInstances.ContainsValue(xPlant), 1500));
+                Assert.True(host.Run(g => xPlant.iExistTimer) > 100);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
         /// Frosty Friend cast by C, then dismissed by C: the golem and its spell go, and C casts
         /// it again.
         /// </summary>

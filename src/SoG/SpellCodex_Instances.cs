@@ -235,6 +235,35 @@ namespace SoG
                     xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i % 2 == 0 ? 1 : 3), RenderMaster.txNullTex, Vector2.Zero, 4, 6, 1, 1, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 0)));
             }
+            else if (xSpell is _Spells_PlantInstance)
+            {
+                // The plant of each charge level (sets at 0, 5, 10 and 17) comes up (0: the plant
+                // waits through it) and stands (1), or vanishes (2: callback 0 at the end moves it
+                // or, dying, ends it); bronze bites to the left and right (3, 4: callback 1 turns
+                // its bite on, callback 2 off), silver shoots its seed at the enemy each way (13
+                // to 16: callback 3), each going back to standing. Its bite hits enemies. Lengths
+                // (8 frames up, a bite or a shot, 6 vanishing, the callbacks on frames 3 and 6,
+                // the shot's on 4) are picks like the placeholders above.
+                (xSpell as _Spells_PlantInstance).xAttackPhaseEnemy.lenLayers.Add(Collider.ColliderLayers.Enemies);
+                foreach (ushort s in new ushort[] { 0, 5, 10, 17 })
+                {
+                    xSpell.xRenderComponent.dixAnimations[s] = new Animation(s, 2, RenderMaster.txNullTex, Vector2.Zero, 4, 8, 1, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, s + 1)));
+                    xSpell.xRenderComponent.dixAnimations[(ushort)(s + 1)] = new Animation((ushort)(s + 1), 2, RenderMaster.txNullTex, Vector2.Zero, 4, 4, 1, 1, 0, 0, 4, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                    xSpell.xRenderComponent.dixAnimations[(ushort)(s + 2)] = new Animation((ushort)(s + 2), 2, RenderMaster.txNullTex, Vector2.Zero, 4, 6, 1, 1, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 0)));
+                    for (ushort i = (ushort)(s + 3); s < 10 && i <= s + 4; i++)
+                        xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i == s + 3 ? 3 : 1), RenderMaster.txNullTex, Vector2.Zero, 4, 8, 1, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 1)),
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 6), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 2)),
+                            new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, s + 1)));
+                }
+                for (ushort i = 13; i <= 16; i++)
+                    xSpell.xRenderComponent.dixAnimations[i] = new Animation(i, (byte)(i - 13), RenderMaster.txNullTex, Vector2.Zero, 4, 8, 1, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 4), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 3)),
+                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 11)));
+                xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
+            }
             else if (xSpell is _EnemySpells_MimicCoin)
             {
                 // The mimic's coin scales and fades its shadow as it flies and unregisters it when
