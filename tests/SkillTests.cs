@@ -268,6 +268,44 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Death Mark cast by C at a 2000-HP slime in front: it takes its EP once and marks the
+        /// slime once; a sword hit (z) fills the mark, which counts down and at its end deals its
+        /// own damage to the slime.
+        /// </summary>
+        [Fact]
+        public void ADeathMarkCostsItsEPOnceAndDealsItsDamageAtItsEnd()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Wield(ItemCodex.ItemTypes._OneHanded_WoodenSword);
+                Learn(SpellCodex.SpellTypes._Magic_Support_DeathMark, 1);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(20, 0)));
+                host.Run(g => { xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000; return 0; });
+                int iEP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iEP);
+                host.Hold(Keys.C, 20);
+                _Spells_DeathMarkInstance xMark = null;
+                Assert.True(host.FramesUntil(g => (xMark = g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_DeathMarkInstance>().FirstOrDefault()) != null, 60));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+                Assert.Equal(1, host.Run(g => g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_DeathMarkInstance>().Count()));
+                // Its cost once (35), less the little EP regained since.
+                Assert.InRange(iEP - host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iEP), SpellVariable.GetInt(SpellVariable.Handle.Spells_Utility_DeathMarkEPCost) - 5, SpellVariable.GetInt(SpellVariable.Handle.Spells_Utility_DeathMarkEPCost));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => xMark.fAccumulatedDamage > 0, 30));
+                host.Frames(30);
+                int iHP = host.Run(g => xSlime.xBaseStats.iHP);
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.dixActiveSpellInstances.ContainsValue(xMark), 400));
+                Assert.True(host.Run(g => xSlime.xBaseStats.iHP) < iHP);
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
         /// Summon Plant cast by C beside a 2000-HP slime: the plant bites it, ages and goes at its
         /// end.
         /// </summary>

@@ -1191,6 +1191,18 @@ namespace SoG
                         xRC.dixAnimations[i].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, i < 28 ? 1f : 3f)));
                     }
                 }
+                else if (enEffect == SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations)
+                {
+                    // The death mark's blade, meter (2 and 3), pre-blade and flames play the
+                    // animations of this sheet that _Spells_DeathMarkInstance switches them to
+                    // (0 to 13) and stay until it ends them; the blade's flash (5) goes back to 0,
+                    // and the blade left to fade away (11) is gone at its end.
+                    bDestroyAtEnd = false;
+                    for (ushort i = 1; i < 14; i++)
+                        xRC.dixAnimations[i] = SheetAnimation(i, xAnim.txTexture, Animation.LoopSettings.Clamp);
+                    xRC.dixAnimations[5].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.SwitchAnimation, 0f)));
+                    xRC.dixAnimations[11].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed)));
+                }
                 xRC.dixAnimations[0] = xAnim;
                 xRC.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
