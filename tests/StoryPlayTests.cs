@@ -129,6 +129,56 @@ namespace Game.Tests
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
 
+        /// <summary> The game's own zoning (as a zoning field starts it) takes the player to entry iEntry of the zone; true once play runs there. </summary>
+        private bool ZoneTo(Level.ZoneEnum enZone, int iEntry)
+        {
+            host.Run(g => { g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(enZone), iEntry); return 0; });
+            return host.ArrivedIn(enZone, 3000);
+        }
+
+        /// <summary>
+        /// A ghost-ship zone preloads its region's enemies on the preloader thread, the Hauntie among them (whose set
+        /// copies its first hitbox, which that thread does not add); the zone loads and the player walks up in it.
+        /// </summary>
+        [Fact]
+        public void AGhostShipZoneLoadsAndThePlayerWalksInIt()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Assert.True(ZoneTo(Level.ZoneEnum.GhostShip_F1InsideEntrance, 0));
+                float fY = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y);
+                host.Hold(Keys.Up, 30);
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y) < fY - 20);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary> WinterLand_Right gives layers to its phase-shift plates' interaction boxes; the zone loads and the player walks in it. </summary>
+        [Fact]
+        public void WinterLandRightLoadsAndThePlayerWalksInIt()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Assert.True(ZoneTo(Level.ZoneEnum.WinterLand_Right, 1));
+                float fY = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y);
+                host.Hold(Keys.Down, 30);
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.Y) > fY + 20);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
         /// <summary> The autosave at the end of the first level load backs the character up beside its world. </summary>
         [Fact]
         public void TheAutoSavesBackupHoldsTheCharacterBesideTheWorld()

@@ -648,6 +648,10 @@ namespace SoG
 
             LoadPortrait("Luck", "Neutral", "Portraits/Mt Bloom/Tai Ming/padawan01");
 
+            // Asked for by TimeTown_Map01's preload; no file pins their art: a path in Tai Ming's folder.
+            LoadPortrait("Paiez", "Neutral", "Portraits/Mt Bloom/Tai Ming/paiez");
+            LoadPortrait("Dwout", "Neutral", "Portraits/Mt Bloom/Tai Ming/dwout");
+
             LoadPortrait("Preia", "Neutral", "Portraits/Mt Bloom/Tai Ming/priestess01");
             LoadPortrait("Preia", "Serious", "Portraits/Mt Bloom/Tai Ming/priestess01_srs");
             LoadPortrait("Preia", "ToThink", "Portraits/Mt Bloom/Tai Ming/priestess01_tothink");

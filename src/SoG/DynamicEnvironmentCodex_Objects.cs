@@ -1107,11 +1107,12 @@ namespace SoG
             }
             else if (xDE is InteractableDynamic)
                 xDE.enCategory = ObjectCategories.Interactable;
-            // A chest is opened where the player touches its interaction box, which its callers
-            // only switch on or off (the mimic's chest in its arena); none builds it. No file pins
+            // A chest is opened, and a phase-shift plate entered, where the player touches its
+            // interaction box, which their callers only switch on or off or give layers (the
+            // mimic's chest in its arena, WinterLand_Right's plates); none builds it. No file pins
             // its size: the box the NPCs get.
-            if (xDE is BasicChest)
-                (xDE as BasicChest).colInteractCollider = new BoxCollider(30, 25, 0f, Vector2.Zero, xDE.xTransform, 0f, xDE);
+            if (xDE is BasicChest || xDE is PhaseShiftPlate)
+                (xDE as InteractableDynamic).colInteractCollider = new BoxCollider(30, 25, 0f, Vector2.Zero, xDE.xTransform, 0f, xDE);
             return xDE;
         }
     }

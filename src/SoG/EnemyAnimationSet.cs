@@ -110,6 +110,8 @@ namespace SoG
         /// <summary> A further hitbox like the first, for behaviours that read one by its index. </summary>
         public EnemyAnimationSet Hitbox()
         {
+            // The preloader thread adds no hitbox (AddHitboxCollider), so there is no first one to copy.
+            if (LevelMaster.IsPreLoaderThread) return this;
             Collider xFirst = xEnemy.xCollisionComponent.lxHitboxColliders[0];
             xEnemy.xCollisionComponent.AddHitboxCollider(new SphereCollider(((SphereCollider)xFirst).fRadius, xEnemy.xEnemyDescription.v2ApproximateOffsetToMid, xEnemy.xTransform, 10f, xEnemy), Collider.ColliderLayers.Enemies);
             return this;
