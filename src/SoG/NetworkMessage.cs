@@ -36,7 +36,7 @@ namespace SoG
             public const byte ClienRequestsArrowStorageStatus = 96;
             public const byte ReceivePassword = 97;
             public const byte PlayerChangesPerks = 98;
-            public const byte PlayerReadingTreasureMap = 99;
+            public const byte PlayerReadingTreasureMap = 63;
             public const byte PlayerChangesHeadgearVisibility = 100;
             public const byte ChatSystemMessage = 102;
             public const byte PlayerUsesEmote = 111;
