@@ -112,6 +112,72 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A bow put on quick slot 1 from the equip page by keys (its picker's weapons category):
+        /// holding C readies it, letting go shoots an arrow that hurts a slime, and the player
+        /// stands again with the bow kept; readied again, X puts it away and the player walks.
+        /// </summary>
+        [Fact]
+        public void ABowOnAQuickSlotShootsWhenItsKeyIsLetGo()
+        {
+            Assert.True(host.StartStoryGame());
+            InGameMenu.InventoryView.CategorySorting enCategory = host.Run(g => g.xInGameMenu.xInventoryView.enSelectedCategory);
+            try
+            {
+                host.Frames(30);
+                host.Run(g =>
+                {
+                    g._Item_PickUp(ItemCodex.ItemTypes._Bow_WoodenBow, g.xLocalPlayer, 1, false);
+                    g._Item_PickUp(ItemCodex.ItemTypes._Bow_Arrows, g.xLocalPlayer, 10, false);
+                    g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character;
+                    return 0;
+                });
+                foreach (Keys enKey in new[] { Keys.Escape, Keys.Right, Keys.Z, Keys.Down, Keys.Z, Keys.Z, Keys.Down, Keys.Z })
+                    host.Press(enKey);
+                Assert.Equal(InGameMenu.InventoryView.EquipOverride.QuickSlot, host.Run(g => g.xInGameMenu.xInventoryView.enEquipOverride));
+                // From the usable items down to all weapons, where the bow is picked.
+                for (int i = 0; i < 5; i++)
+                    host.Press(Keys.Down);
+                host.Press(Keys.Z);
+                for (int i = 0; i < 4 && host.Run(g => g.xInGameMenu.xInventoryView.lxSortedInventoryView[g.xInGameMenu.xInventoryView.iInventoryPosition].xItemDescription.enType != ItemCodex.ItemTypes._Bow_WoodenBow); i++)
+                    host.Press(Keys.Right);
+                host.Press(Keys.Z);
+                Assert.Equal(ItemCodex.ItemTypes._Bow_WoodenBow, host.Run(g => (g.xLocalPlayer.xEquipment.xQuickSlot1 as Equipment.ItemSlot)?.enItemType ?? ItemCodex.ItemTypes.Null));
+                for (int i = 0; i < 3 && host.Run(g => g.xInGameMenu.bInGameMenu && !g.xInGameMenu.xTopView.bIsExiting); i++)
+                    host.Press(Keys.Escape);
+                Assert.True(host.FramesUntil(g => !g.xInGameMenu.bInGameMenu, 60));
+                host.Press(Keys.Right);
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(90, 0)));
+                host.Run(g => { xSlime.xBaseStats.iBaseMaxHP = 3000; xSlime.xBaseStats.iHP = 3000; return 0; });
+                host.Frames(20);
+
+                Assert.True(host.HoldUntil(Keys.C, g => g.xLocalPlayer.xEntity.bBowReady && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 321, 60));
+                Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < 3000, 60));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 60));
+                Assert.Equal(1, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_WoodenBow)));
+
+                host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 321, 60));
+                host.Press(Keys.X);
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
+                Assert.True(host.FramesUntil(g => !g.xLocalPlayer.xEntity.bBowReady && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 30));
+                Assert.True(host.HoldUntil(Keys.Down, g => Utility.IsWithinRange(g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 4, 7), 30));
+            }
+            finally
+            {
+                host.Run(() =>
+                {
+                    if (host.Game.xInGameMenu.bInGameMenu)
+                        host.Game.xInGameMenu.TrueExit();
+                    host.Game.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character;
+                    host.Game.xInGameMenu.xInventoryView.enSelectedCategory = enCategory;
+                    host.Game.xInGameMenu.xInventoryView.iInventoryPosition = 0;
+                });
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
         /// A potion flask (which _Player_GetPotionFlask puts on quick slot 1) holding a health
         /// potion: C opens the potion menu and Up drinks it; HP rises and the potion recharges.
         /// </summary>

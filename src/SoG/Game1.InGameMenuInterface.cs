@@ -153,10 +153,10 @@ namespace SoG
                 if (xView.enEquipOverride != InGameMenu.InventoryView.EquipOverride.None)
                 {
                     // Picked for the equip page's slot (its EquipItem option): put there if it fits; a
-                    // quick slot takes a usable item.
+                    // quick slot takes a usable item or a bow (which _Item_Use readies).
                     int iGear = xInGameMenu.xEquipmentView.iCursorPosition;
                     bool bQuickSlot = xView.enEquipOverride == InGameMenu.InventoryView.EquipOverride.QuickSlot;
-                    if (_InGameMenu_IsInCategory(xItem, bQuickSlot ? "Consumables" : aenEquipPageCategories[iGear].ToString()))
+                    if (_InGameMenu_IsInCategory(xItem, bQuickSlot ? "Consumables" : aenEquipPageCategories[iGear].ToString()) || bQuickSlot && xItem.lenCategory.Contains(ItemCodex.ItemCategories.Bow))
                     {
                         xSoundSystem.PlayInterfaceCue("Menu_Confirmed");
                         _Item_Equipped(xItem.enType, _InGameMenu_Equipment_SelectedSlot(), xLocalPlayer, true);

@@ -170,8 +170,10 @@ namespace SoG
 
         /// <summary>
         /// Picks the player's stance from its movement input: idle (0-3) or walking (4-7) in the
-        /// facing direction, and with a raised shield holding (20-23) or walking (28-31). Other
-        /// animations (attacks, casts, hits...) run to their end untouched.
+        /// facing direction, and with a raised shield holding (20-23) or walking (28-31); a bow pose
+        /// (320-339) whose bow is no longer ready (a shield press puts it away) gives way to idle or
+        /// walking, as the first commit's recheck does. Other animations (attacks, casts, hits...)
+        /// run to their end untouched.
         /// </summary>
         public void _IngameInput_AnimationHandling(PlayerView xView)
         {
@@ -188,6 +190,8 @@ namespace SoG
                 iBase = (ushort)(bMoving ? 4 : 0);
             else if (Utility.IsWithinRange(iActive, 20, 23) || Utility.IsWithinRange(iActive, 28, 31))
                 iBase = (ushort)(bMoving ? 28 : 20);
+            else if (Utility.IsWithinRange(iActive, 320, 339) && !xEntity.bBowReady)
+                iBase = (ushort)(bMoving ? 4 : 0);
             else
                 return;
             xEntity.xRenderComponent.SwitchAnimation((ushort)(iBase + xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);

@@ -11,7 +11,7 @@ namespace SoG
             { "Facegear", new[] { ItemCategories.Facegear } },
             { "OneHanded", new[] { ItemCategories.Weapon, ItemCategories.OneHandedWeapon } },
             { "TwoHanded", new[] { ItemCategories.Weapon, ItemCategories.TwoHandedWeapon } },
-            { "Bow", new[] { ItemCategories.Weapon, ItemCategories.Bow } },
+            { "Bow", new[] { ItemCategories.Weapon, ItemCategories.Bow, ItemCategories.DontRemoveOnUse } },
             { "Shield", new[] { ItemCategories.Shield } },
             { "Armor", new[] { ItemCategories.Armor } },
             { "Shoes", new[] { ItemCategories.Shoes } },
