@@ -39,6 +39,46 @@ namespace Game.Tests
                 && host.Run(g => GameHost.Fatal(g)) == null;
         }
 
+        /// <summary>
+        /// The spinning fan pin (dropped beside the player as a room clear drops a pin, set-up) is walked
+        /// onto and placed by Z: its fan cuts a slime it passes, and after a room change the fan is there
+        /// again with the pin still worn.
+        /// </summary>
+        [Fact]
+        public void TheSpinningFanPinCutsASlimeAndComesBackInTheNextRoom()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Runner"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(60);
+                host.Run(g => g._EntityMaster_AddWatcher(new Watchers.PinSpawned(PinCodex.PinType.PriestessFan_Close, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -40), g.xLocalPlayer.xEntity.xTransform.v2Pos), true));
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.lxWatchers.Any(w => w is Watchers.PlaceBadgeWatcher), 300));
+                for (int i = 0; i < 30 && !host.Run(g => g.xLocalPlayer.xEquipment.lenEquippedPins.Contains(PinCodex.PinType.PriestessFan_Close)); i++)
+                {
+                    host.Press(Keys.Z);
+                    host.Frames(5);
+                }
+                System.Func<Game1, bool> bFan = g => g.xEntityMaster.dixActiveSpellInstances.Values.Any(x => x is _Spells_BadgeSpinningFan);
+                Assert.True(host.FramesUntil(g => bFan(g) && !g.xEntityMaster.lxWatchers.Any(w => w is Watchers.PlaceBadgeWatcher), 300));
+
+                // The close fan circles 20 from the player.
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(20, 0)));
+                host.Run(g => { xSlime.xBaseStats.iBaseMaxHP = 3000; xSlime.xBaseStats.iHP = 3000; g.xLocalPlayer.xEntity.xBaseStats.iHP = g.xLocalPlayer.xEntity.xBaseStats.iMaxHP; return 0; });
+                Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < 3000, 120));
+
+                RogueLikeMode.Room xRoom = host.Run(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom);
+                Assert.True(StepInto(new[] { xRoom.xNorth, xRoom.xEast, xRoom.xSouth, xRoom.xWest }.First(r => r != null)));
+                Assert.True(host.FramesUntil(bFan, 60));
+                Assert.Contains(PinCodex.PinType.PriestessFan_Close, host.Run(g => g.xLocalPlayer.xEquipment.lenEquippedPins));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
         /// <summary> By keys, walks to the middle of the field: sideways until in line with it, then on into it; true if the room changed meanwhile. </summary>
         internal static bool WalkInto(GameHost host, Level.ZoningField xField, int iMax)
         {

@@ -131,6 +131,41 @@ namespace Game.Tests
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
 
+        /// <summary>
+        /// In a run, a slime's hit takes twice as much with the double-damage curse worn (set-up) as without,
+        /// and the floor's damage-taken count, which its grade reads, holds every point taken.
+        /// </summary>
+        [Fact]
+        public void TheDoubleDamageCurseDoublesAHitAndTheFloorCountsWhatIsTaken()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Runner"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(60);
+                BaseStats xStats = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats);
+                int iStart = host.Run(g => xStats.iHP);
+                Assert.Equal(0, host.Run(g => g.xGameSessionData.xRogueLikeSession.iDamageTakenOnFloor));
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos));
+
+                host.EnemyStrikes(xSlime);
+                int iPlain = iStart - host.Run(g => xStats.iHP);
+                Assert.True(iPlain > 0);
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.iPostHitInvincibility <= 0 && g.xLocalPlayer.xEntity.iFakeHitInvincibility <= 0, 300));
+                host.Run(g => CAS.WorldRogueLikeData.enCurseTreatSlot01 = RogueLikeMode.TreatsCurses.Curse_TakeDoubleDamage);
+                int iBefore = host.Run(g => xStats.iHP);
+                host.EnemyStrikes(xSlime);
+                Assert.Equal(2 * iPlain, iBefore - host.Run(g => xStats.iHP));
+                Assert.Equal(iStart - host.Run(g => xStats.iHP), host.Run(g => g.xGameSessionData.xRogueLikeSession.iDamageTakenOnFloor));
+            }
+            finally
+            {
+                host.Run(g => CAS.WorldRogueLikeData.enCurseTreatSlot01 = RogueLikeMode.TreatsCurses.None);
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
         /// <summary> Arcade mode's Highscore entry opens the high score page, which draws the local list. </summary>
         [Fact]
         public void TheArcadeHighscoreEntryOpensTheDrawnHighScorePage()

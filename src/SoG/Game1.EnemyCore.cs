@@ -604,6 +604,15 @@ namespace SoG
             {
                 return;
             }
+            if (CAS.GameMode == StateMaster.GameModes.RogueLike)
+            {
+                // The double-damage curse doubles a hit (on the host or a local game: a client is
+                // told the doubled hit), and the floor's grade counts what is taken (its
+                // FloorScoreBagman halves the count again under the curse).
+                if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client && CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Curse_TakeDoubleDamage))
+                    iDamage *= 2;
+                xGameSessionData.xRogueLikeSession.iDamageTakenOnFloor += iDamage;
+            }
             BaseStats xStats = xView.xEntity.xBaseStats;
             int iToBarrier = Math.Min(xStats.iBarrierHP, iDamage);
             xStats.TakeBarrierDamage(iToBarrier);

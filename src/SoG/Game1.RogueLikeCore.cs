@@ -18,19 +18,23 @@ namespace SoG
                 _RogueLike_SendPinAction(xView, enPin, 1);
 
             BaseStats xStats = xView.xEntity.xBaseStats;
-            if (enPin == PinCodex.PinType.MoreMaxEPButNoNaturalRecharge)
+            // A room's start activates the worn pins again (ActivatePinsAfterDelay, made by
+            // _RogueLike_SetupRoom) for their effects that the room change ended; the gains below
+            // were given when the pin was put on.
+            bool bPutOn = !xEntityMaster.lxWatchers.Exists(x => x is Watchers.ActivatePinsAfterDelay && !x.bToBeDestroyed);
+            if (bPutOn && enPin == PinCodex.PinType.MoreMaxEPButNoNaturalRecharge)
             {
                 int iBoost = SpellVariable.GetInt(SpellVariable.Handle.Pin_MoreMaxEPButNoNaturalRegen_MaxEPBoost);
                 xStats.iMaxEP += iBoost;
                 xStats._ichkBaseMaxEP += iBoost * 2;
             }
-            else if (enPin == PinCodex.PinType.GainHPAndHealSticky)
+            else if (bPutOn && enPin == PinCodex.PinType.GainHPAndHealSticky)
             {
                 xStats.iBaseMaxHP += SpellVariable.GetInt(SpellVariable.Handle.Pin_GainMaxHPAndHeal_MaxHPGain);
                 xStats.iHP = xStats.iMaxHP;
                 xStats._ichkHPBalance = xStats.iHP + xStats._ichkHPBalanceRandomAdd;
             }
-            else if (enPin == PinCodex.PinType.GainLotsOfGoldSticky && xView == xLocalPlayer)
+            else if (bPutOn && enPin == PinCodex.PinType.GainLotsOfGoldSticky && xView == xLocalPlayer)
             {
                 xView.xInventory.AddMoney(SpellVariable.GetInt(SpellVariable.Handle.Pin_GainGoldPin_GoldAmount));
             }

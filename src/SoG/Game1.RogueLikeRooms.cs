@@ -38,6 +38,8 @@ namespace SoG
             int iMidY = (iTop + iBottom) / 2;
 
             _RogueLike_StartOfRoomResetsAndChecks();
+            // The worn pins' effects (the spinning fan...) ended with the last room: they start again.
+            _EntityMaster_AddWatcher(new Watchers.ActivatePinsAfterDelay());
             if (xSession.bJustEnteredRun)
             {
                 foreach (PlayerView xView in dixPlayers.Values)

@@ -262,6 +262,12 @@ namespace SoG
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 (xSpell as _EnemySpells_ArbitraryCircularExplosion).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             }
+            else if (xSpell is _Spells_BadgeSpinningFan)
+            {
+                // The spinning fan pin's fan cuts the enemies it passes: its watcher
+                // (InstantiatePinEffectAfterDelay) sets only its stats.
+                (xSpell as _Spells_BadgeSpinningFan).xAttackPhase.lenLayers.Add(Collider.ColliderLayers.Enemies);
+            }
             else if (xSpell is _EnemySpells_WinterHydraBreath)
             {
                 // The winter hydras' breath freezes the players it lands on (OnAttackHit): its
