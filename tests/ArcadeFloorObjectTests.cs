@@ -1,5 +1,6 @@
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using SoG;
 using Xunit;
 
@@ -53,6 +54,80 @@ namespace Game.Tests
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
                 DynamicEnvironment xHead = host.Run(g => g._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.FortressElevatorHead, new Vector2(320, 252)));
                 Assert.True(xHead is GenericPushableThing && xHead.xCollisionComponent.xMovementCollider.bIsRegistered);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// In a fishing room (drawn as set-up), with the rod (given: only the story's quest gives it), on a plate facing the
+        /// water: z casts (it only swung the weapon); the float stays until the bite; z hooks it, Right starts the reeling,
+        /// the arrows keep the fish in the zone until it is reeled in; the fish is paid once the reel-in pose is over (the
+        /// wait passed on its first frame without the pose, before the splash), and the catch pose holds until the plate
+        /// lets the player go.
+        /// </summary>
+        [Fact]
+        public void AFishingCastStartedByTheActionKeyLandsItsFish()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Angler"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                RogueLikeMode.Room xPond = host.Run(g =>
+                {
+                    RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                    RogueLikeMode.Room xRoom = new[] { xStart.xNorth, xStart.xEast, xStart.xSouth, xStart.xWest }.First(r => r != null);
+                    xRoom.enRoomType = RogueLikeMode.Room.RoomTypes.EventRoom;
+                    xRoom.enEvent = RogueLikeMode.Room.EventTypes.Fishing;
+                    g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._KeyItem_FishingRod, 1);
+                    return xRoom;
+                });
+                Assert.True(ArcadeFloorTests.WalkInto(host, host.Run(g => ArcadeFloorTests.ExitTo(g, xPond)), 600));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xPond && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                host.Frames(30);
+                // Set-up: the player stands just above a plate on the pond's upper shore, then walks down onto it by keys.
+                FishingPlate xPlate = host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<FishingPlate>().First(p => p.byDirToLook == 2));
+                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.SetBoth(new Vector2(xPlate.recCollider.Center.X, xPlate.recCollider.Top - 6)); return 0; });
+                host.Frames(2);
+                Assert.True(host.HoldUntil(Keys.Down, g => g.xLocalPlayer.xEntity.xOnFishplate == xPlate, 60));
+                host.Frames(2);
+
+                host.Press(Keys.Z);
+                Assert.True(host.Run(g => g.xStolenInput == xPlate && xPlate.iPhase == 1 && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 2002));
+                SortedAnimated xFloat = host.Run(g => xPlate.xFloatEffect);
+                Assert.True(host.FramesUntil(g => xFloat.bToBeDestroyed || xPlate.iPhase == 4, 300));
+                Assert.False(host.Run(g => xFloat.bToBeDestroyed));
+
+                host.Press(Keys.Z);
+                host.Press(Keys.Right);
+                Assert.Equal(5, host.Run(g => xPlate.iPhase));
+                ItemCodex.ItemTypes enFish = host.Run(g => xPlate.enCurrentFish);
+                int iBefore = host.Run(g => g.xLocalPlayer.xInventory.GetAmount(enFish));
+                for (int i = 0; i < 2000 && host.Run(g => xPlate.iPhase) == 5; i++)
+                {
+                    host.Run(g =>
+                    {
+                        GameHost.lenKeysDown.Remove(Keys.Left);
+                        GameHost.lenKeysDown.Remove(Keys.Right);
+                        GameHost.lenKeysDown.Add(xPlate.fFishPos < xPlate.iGreenZoneXPos + xPlate.iGreenZoneWidth / 2 ? Keys.Left : Keys.Right);
+                        return 0;
+                    });
+                    host.Frames(1);
+                }
+                host.Run(g => { GameHost.lenKeysDown.Clear(); return 0; });
+                Assert.Equal(7, host.Run(g => xPlate.iPhase));
+                int iReelIn = 0;
+                Assert.True(host.FramesUntil(g => iReelIn++ >= 0 && g.xLocalPlayer.xInventory.GetAmount(enFish) > iBefore, 130));
+                Assert.True(iReelIn > 24, "paid after " + iReelIn + " frames of the reel-in");
+                Assert.True(host.Run(g => xPlate.iPhase == 8 && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 81));
+                host.Frames(110);
+                Assert.Equal(81, host.Run(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation != 81, 20));
+                Assert.True(host.Run(g => xPlate.iPhase == 0 && g.xStolenInput == null && !g.xLocalPlayer.xEntity.bInLockedState));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally
             {

@@ -18,7 +18,7 @@ namespace Game.Tests
         }
 
         /// <summary> The exit field of the current room that leads into the given room. </summary>
-        private static Level.ZoningField ExitTo(Game1 g, RogueLikeMode.Room xTarget)
+        internal static Level.ZoningField ExitTo(Game1 g, RogueLikeMode.Room xTarget)
         {
             RogueLikeMode.Room xRoom = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             return g.xLevelMaster.xCurrentLevel.lxZoningFields.First(f =>

@@ -420,5 +420,43 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// The farm built (flags set up): a lure taken on Oak's lure page is shown in the item-get pose, which holds the
+        /// player for its 60 frames (it ended on the next frame without the pose), then the player lowers it and walks again.
+        /// </summary>
+        [Fact]
+        public void ALuresItemGetPoseHoldsThePlayerForItsDuration()
+        {
+            List<FlagCodex.FlagID> lenFlags = new List<FlagCodex.FlagID> { FlagCodex.FlagID._Roguelike_Improvement_BottomTreesCleared, FlagCodex.FlagID._Roguelike_Improvement_Farm };
+            try
+            {
+                EnterArcadia();
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); return 0; });
+                ReloadArcadia();
+                CloseNewNPCNotices();
+                Vector2 v2Oak = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.Fields_FarmerOak).xTransform.v2Pos);
+                Assert.True(TalkAt(v2Oak + new Vector2(0, 22)));
+                host.PressDownUntil(() => host.Game.xShopMenu.iPreMenuSelection, 31);
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.SwapPetLure));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 81 && g.xLocalPlayer.xEntity.bInLockedState, 10));
+                int iHeld = 0;
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation != 81 || !g.xLocalPlayer.xEntity.bInLockedState || iHeld++ < 0, 120));
+                Assert.InRange(iHeld, 57, 61);
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 82 && !g.xLocalPlayer.xEntity.bInLockedState));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4 && !g.xShopMenu.bInMenu, 60));
+                float fX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
+                Assert.True(host.HoldUntil(Keys.Left, g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X < fX - 10, 60));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Remove(en)); return 0; });
+                CloseShop();
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -1175,16 +1175,22 @@ namespace SoG
         #region Interaction
 
         /// <summary>
-        /// The action button used on what the player stands at: an interactable (not a plate)
-        /// whose interaction area the player touches, else an interactable NPC's (not while the
-        /// NPC interaction cooldown runs). Clients ask the host, and a client's talk opens its own
-        /// dialogue, as no message brings one from the host. True when something took the press.
+        /// The action button used on what the player stands at: the fishing plate that marks the
+        /// player (xOnFishplate) casts, else an interactable (not a plate) whose interaction area
+        /// the player touches, else an interactable NPC's (not while the NPC interaction cooldown
+        /// runs). Clients ask the host, and a client's talk opens its own dialogue, as no message
+        /// brings one from the host. True when something took the press.
         /// </summary>
         public bool _Interaction_CheckActionOverrides(PlayerView xView)
         {
             if (xView.xViewStats.bIsDead)
             {
                 return false;
+            }
+            if (xView.xEntity.xOnFishplate != null)
+            {
+                xView.xEntity.xOnFishplate.PlayerAction();
+                return true;
             }
             Collider colPlayer = xView.xEntity.xCollisionComponent.xMovementCollider;
             foreach (DynamicEnvironment xDyn in new List<DynamicEnvironment>(xEntityMaster.dixDynamicEnvironment.Values))

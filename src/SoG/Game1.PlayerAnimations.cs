@@ -127,6 +127,50 @@ namespace SoG
         }
 
         /// <summary>
+        /// The item-get poses and the fishing poses (FishingPlate), which the player is switched to
+        /// and waited on. Item get, facing down: the raised item (81; 83 the same, as no file tells
+        /// them apart) holds its last frame until SpecialItemGetWatcher, the plate or a dialogue
+        /// lowers it (82; 84), which ends standing the way the player is to look. Fishing, four per
+        /// set in the order up, right, down, left (the left one the right sheet mirrored): the cast
+        /// (2000, 24 frames, as the plate throws the float at its 24th) goes on to the wait with the
+        /// rod out (2004), as does a false nibble (2032); the bite (2012) to its hold (2016); the
+        /// hook (2020) to the reeling (2024), as does the tug every 300 frames of it (2028); the
+        /// reel-in (2036, 32 frames, past the splash at the plate's 24th) and putting the rod away
+        /// (2008) end standing, which the plate waits for before it pays the catch. Sheets and
+        /// frame counts are plain picks: no file gives them.
+        /// </summary>
+        public void _Animations_AddFishingPoses(PlayerView xPlayerView, PlayerRenderComponent xAnimlol)
+        {
+            for (ushort iID = 81; iID <= 84; iID++)
+            {
+                bool bRaise = iID % 2 == 1;
+                AnimationInstruction[] axInstructions = bRaise ? new AnimationInstruction[0] : new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)) };
+                xAnimlol.dixAnimations[iID] = new PlayerAnimation(iID, 2, _Animations_GetAnimationSet(xPlayerView, bRaise ? "ItemGet/Raise" : "ItemGet/Lower", "Down", false, false, false, false),
+                    new Vector2(12f, 30f), 4, 3, 24, 32, 0, 0, 3, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, axInstructions);
+            }
+            string[] asDirections = { "Up", "Right", "Down", "Left" };
+            string[] asSheets = { "Cast", "Wait", "End", "Bite", "Bite/Hold", "Reel/Start", "Reel", "Reel/Tug", "Nibble", "ReelIn" };
+            int[] aiFrames = { 6, 4, 4, 4, 4, 4, 4, 6, 4, 8 };
+            // The set each goes on to: -1 loops, 0 is standing.
+            int[] aiNext = { 2004, -1, 0, 2016, -1, 2024, -1, 2024, 2004, 0 };
+            for (int iSet = 0; iSet < asSheets.Length; iSet++)
+            {
+                for (byte by = 0; by < 4; by++)
+                {
+                    ushort iID = (ushort)(2000 + iSet * 4 + by);
+                    AnimationInstruction[] axInstructions = new AnimationInstruction[0];
+                    if (aiNext[iSet] >= 0)
+                        axInstructions = new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, aiNext[iSet] + by)) };
+                    PlayerAnimation xAnim = new PlayerAnimation(iID, by, _Animations_GetAnimationSet(xPlayerView, "Fishing/" + asSheets[iSet], by == 3 ? "Right" : asDirections[by], false, false, false, false),
+                        new Vector2(12f, 30f), 4, aiFrames[iSet], 24, 32, 0, 0, aiFrames[iSet], aiNext[iSet] < 0 ? Animation.LoopSettings.Looping : Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, axInstructions);
+                    if (by == 3)
+                        xAnim.enSpriteEffect = SpriteEffects.FlipHorizontally;
+                    xAnimlol.dixAnimations[iID] = xAnim;
+                }
+            }
+        }
+
+        /// <summary>
         /// One set of four (iFirst + direction) from Sprites/Heroes/sAnimation/&lt;direction&gt;.
         /// Without bOwnLeftSheet the left one is the right sheet mirrored, as in the shield set.
         /// </summary>

@@ -115,8 +115,8 @@ namespace SoG
         /// <summary>
         /// Builds the player's base animations: standing (0-3) and walking (4-7) per direction
         /// (up, right, down, left), the potions' drinks (2309-2319), the weapon and spell animations (_Animations_SetWeaponAnimations,
-        /// _Animations_SetSpellAnimations), the catch poses (_Animations_AddCatchPoses), then, unless bSkipShield, the shield set
-        /// (_Animations_SetShield).
+        /// _Animations_SetSpellAnimations), the catch poses (_Animations_AddCatchPoses), the item-get and fishing poses
+        /// (_Animations_AddFishingPoses), then, unless bSkipShield, the shield set (_Animations_SetShield).
         /// </summary>
         public void _Animations_InitPlayerRendercomponent(PlayerView xPlayerView, PlayerRenderComponent xAnimlol, bool bSkipShield)
         {
@@ -164,6 +164,7 @@ namespace SoG
             _Animations_SetWeaponAnimations(xPlayerView, xAnimlol);
             _Animations_SetSpellAnimations(xPlayerView, xAnimlol);
             _Animations_AddCatchPoses(xPlayerView, xAnimlol);
+            _Animations_AddFishingPoses(xPlayerView, xAnimlol);
             if (!bSkipShield)
                 _Animations_SetShield(xPlayerView, xAnimlol);
         }

@@ -1173,6 +1173,17 @@ namespace SoG
                     xAnim.enLoopSettings = Animation.LoopSettings.Looping;
                     xRC.dixAnimations[1] = SheetAnimation(1, xAnim.txTexture, Animation.LoopSettings.Clamp);
                 }
+                else if (enEffect == SortedAnimatedEffects.FishingFloat)
+                {
+                    // The fishing float stays until its plate (FishingPlate) removes it, which
+                    // switches it between hidden before the cast (4), flying (0), floating (1),
+                    // landing or nibbled (2, then floating again) and bitten (3), all on its sheet.
+                    bDestroyAtEnd = false;
+                    xAnim.enLoopSettings = Animation.LoopSettings.Looping;
+                    for (ushort i = 1; i <= 4; i++)
+                        xRC.dixAnimations[i] = SheetAnimation(i, xAnim.txTexture, i == 2 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping);
+                    xRC.dixAnimations[2].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1f)));
+                }
                 else if (enEffect == SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeMiniMimic_SuperJumpFiestaVersion)
                 {
                     // The jump fiesta's mimic stands until its bagman, which gets its callbacks,
