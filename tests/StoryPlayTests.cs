@@ -82,6 +82,48 @@ namespace Game.Tests
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
 
+        /// <summary>
+        /// A pet (a bunny made a pet as the game's taming makes it, set-up) comes along into the next zone (the village's
+        /// cave, entered where its zoning field is) and stands beside the player there; after Save and Quit (by keys) and a
+        /// load of the character it is the active pet again and out beside the player.
+        /// </summary>
+        [Fact]
+        public void APetComesAlongIntoTheNextZoneAndBackAfterALoad()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                host.Run(g => { g._Enemy_TurnEnemyIntoPet(g.xLocalPlayer, g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(60, 0)), true); return 0; });
+                Assert.NotNull(host.Run(g => g._Pet_FindPetInstanceOfOwner(g.xLocalPlayer)));
+                host.Run(g => { g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(1077, 342); return 0; });
+                Assert.True(host.FramesUntil(g => g.xLevelMaster.xCurrentLevel?.enZone == Level.ZoneEnum.FirstVillage_Cave && g.xLevelMaster.bLevelLoaded && !g.xLevelMaster.xZoningHelper.IsZoning, 2000));
+                host.Frames(60);
+                Assert.InRange(host.Run(g => Vector2.Distance(g._Pet_FindPetInstanceOfOwner(g.xLocalPlayer)?.xTransform.v2Pos ?? Vector2.Zero, g.xLocalPlayer.xEntity.xTransform.v2Pos)), 0f, 60f);
+
+                // Save and Quit: the in-game menu, the System tab (left of the first), its entry above the first.
+                InGameMenu.BaseView enTab = host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView);
+                InGameMenu.SystemView.Categories enCategory = host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory);
+                host.Run(g => { g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character; g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo; return 0; });
+                foreach (Keys enKey in new[] { Keys.Escape, Keys.Left, Keys.Z, Keys.Up, Keys.Z })
+                    host.Press(enKey);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
+                host.Run(g => { g.xInGameMenu.xTopView.enSelectedMainView = enTab; g.xInGameMenu.xSystemView.enSelectedCategory = enCategory; return 0; });
+
+                Assert.True(host.StartStoryGame(0, null));
+                host.Frames(60);
+                Assert.Equal(NPCCodex.NPCTypes.Pet_Rabby, host.Run(g => g.xLocalPlayer.xEquipment.xActivePet?.enNPCType));
+                Assert.InRange(host.Run(g => Vector2.Distance(g._Pet_FindPetInstanceOfOwner(g.xLocalPlayer)?.xTransform.v2Pos ?? Vector2.Zero, g.xLocalPlayer.xEntity.xTransform.v2Pos)), 0f, 60f);
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Run(g => { g._Saving_DeleteCharacterFile(0); g._Saving_DeleteWorldFile(0); return 0; });
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
         [Fact]
         public void WalkingOverADroppedCoinAndItemTakesThem()
         {

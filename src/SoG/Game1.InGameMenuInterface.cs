@@ -82,10 +82,44 @@ namespace SoG
                 _InGameMenu_Journal_Interface(xInput);
             else if (xMenu.enCurrentView == InGameMenu.BaseView.Map)
                 _InGameMenu_Map_Interface(xInput);
+            else if (xMenu.enCurrentView == InGameMenu.BaseView.Character)
+                _InGameMenu_Character_Interface(xInput);
             else if (xInput.MenuBack.bPressed)
             {
                 xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                 xMenu.enCurrentView = InGameMenu.BaseView.Main;
+            }
+        }
+
+        /// <summary>
+        /// The character page: the arrows choose among its boxes as they are drawn (0 the card
+        /// above, 1 the stats below left, 2 the pet below right); the action button on the pet box
+        /// opens the active pet's menu, from the menu (ShopMenu.OpenPetMenu_MainCharacters).
+        /// </summary>
+        public void _InGameMenu_Character_Interface(LocalInputHelper xInput)
+        {
+            InGameMenu.CharacterView xView = xInGameMenu.xCharacterView;
+            int iBox = xView.iSelectedBox;
+            if (xInput.Up.bPressed)
+                iBox = 0;
+            else if (xInput.Down.bPressed && iBox == 0)
+                iBox = 1;
+            else if (xInput.Right.bPressed && iBox == 1)
+                iBox = 2;
+            else if (xInput.Left.bPressed && iBox == 2)
+                iBox = 1;
+            else if (xInput.Action.bPressed && xView.bPetSelected && xLocalPlayer.xEquipment.xActivePet != null)
+                xShopMenu.OpenPetMenu_MainCharacters(xLocalPlayer.xEquipment.xActivePet.enNPCType, MiscTextLibrary_GetText("Menus", "PetMenu_GenericPetInteraction"), true);
+            else if (xInput.MenuBack.bPressed)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Cancel");
+                xView.iSelectedBox = 0;
+                xInGameMenu.enCurrentView = InGameMenu.BaseView.Main;
+            }
+            if (iBox != xView.iSelectedBox)
+            {
+                xSoundSystem.PlayInterfaceCue("Menu_Move");
+                xView.iSelectedBox = iBox;
             }
         }
 

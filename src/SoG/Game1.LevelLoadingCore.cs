@@ -184,6 +184,8 @@ namespace SoG
                     xView.xEntity.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
                 if (xLevel.aiLayerDefaultHeight != null)
                     xView.xEntity.xRenderComponent.fVirtualHeight = xLevel.aiLayerDefaultHeight[iLayer - 1];
+                // The unload took the pet with every NPC; it comes out again beside its owner.
+                _Pet_InstantiatePlayerPet(xView);
             }
             if (xBP.enZone == Level.ZoneEnum.RogueLike_TestMoset && !bStaticOnly)
                 _RogueLike_SetupRoom();

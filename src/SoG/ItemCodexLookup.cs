@@ -26,7 +26,8 @@ namespace SoG
         /// The catalogue entry of an item type, built once and then served from the cache; gear
         /// with no category of its own gets the one its kind names (the potion flasks, _Usable_PotionSingle
         /// ..., also Potion, which their quick slots are found by: _Player_GetPotionFlask), and a coin (_Coin_SmallSilver ...)
-        /// the value that the spell variables give its kind (Misc_CoinValue_SmallSilver ...).
+        /// the value that the spell variables give its kind (Misc_CoinValue_SmallSilver ...), and a pet food
+        /// (PetCodex.denxFoodInfo) the PetFood category.
         /// </summary>
         public static ItemDescription GetItemDescription(ItemTypes enType)
         {
@@ -42,6 +43,9 @@ namespace SoG
                 if (asParts.Length > 2 && asParts[1] == "Coin" && System.Enum.TryParse("Misc_CoinValue_" + asParts[2], out enCoinValue))
                     xDesc.iValue = SpellVariable.GetInt(enCoinValue);
             }
+            // The pet menu's feed list (ShopMenu.11) lists the items of this category.
+            if (PetCodex.denxFoodInfo.ContainsKey(enType))
+                xDesc.lenCategory.Add(ItemCategories.PetFood);
             return xDesc;
         }
     }
