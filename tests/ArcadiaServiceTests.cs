@@ -364,58 +364,129 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The farm built (flags set up): Oak's lure page gives the golden carrot; used from the inventory page with a bunny
-        /// (placed) near, the bunny comes, the catch mini-game opens with the player in its lure pose and takes the keys: each
-        /// arrow's key pressed at its mark wins it, z on the prompt tames the bunny, which becomes the player's pet.
+        /// By keys, in Arcadia with the farm built (flags set up): Oak's lure page gives its iLure-th lure, which is used from
+        /// the inventory page with the enemy placed 150 px right of the player; the enemy comes, the catch mini-game opens with
+        /// the player in its lure pose and takes the keys: each arrow's key pressed at its mark wins it, z on the prompt tames
+        /// the enemy. Returns the enemy.
+        /// </summary>
+        private Enemy TameWithOaksLure(int iLure, EnemyCodex.EnemyTypes enEnemy)
+        {
+            Dictionary<CatchMode.Game.Arrow.ArrowType, Keys> denKeys = new Dictionary<CatchMode.Game.Arrow.ArrowType, Keys> {
+                { CatchMode.Game.Arrow.ArrowType.Up, Keys.Up }, { CatchMode.Game.Arrow.ArrowType.Right, Keys.Right }, { CatchMode.Game.Arrow.ArrowType.Down, Keys.Down },
+                { CatchMode.Game.Arrow.ArrowType.Left, Keys.Left }, { CatchMode.Game.Arrow.ArrowType.Sword, Keys.Z }, { CatchMode.Game.Arrow.ArrowType.Shield, Keys.X } };
+            Vector2 v2Oak = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.Fields_FarmerOak).xTransform.v2Pos);
+            Assert.True(TalkAt(v2Oak + new Vector2(0, 22)));
+            host.PressDownUntil(() => host.Game.xShopMenu.iPreMenuSelection, 31);
+            host.Press(Keys.Z);
+            Assert.True(ShopOn(ShopMenu.ShopType.SwapPetLure));
+            ItemCodex.ItemTypes enLure = host.Run(g => g.xShopMenu.xArcadiaPetLureBuyAndSwitchMenu.lenAllTamingItems[iLure]);
+            for (int i = 0; i < iLure; i++)
+                host.Press(Keys.Down);
+            host.Press(Keys.Z);
+            Assert.True(host.FramesUntil(g => !g.xShopMenu.bInMenu && g.xLocalPlayer.xInventory.GetAmount(enLure) == 1, 120));
+
+            Enemy xEnemy = host.Run(g => g._EntityMaster_AddEnemy(enEnemy, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(150, 0)));
+            host.Frames(30);
+            foreach (Keys enKey in new[] { Keys.Escape, Keys.Right, Keys.Right, Keys.Z, Keys.Z })
+                host.Press(enKey);
+            int iPos = host.Run(g => g.xInGameMenu.xInventoryView.lxSortedInventoryView.FindIndex(x => x.xItemDescription.enType == enLure));
+            for (int i = 0; i < iPos; i++)
+                host.Press(Keys.Right);
+            host.Press(Keys.Z);
+            host.Press(Keys.Z);
+            CatchMode xCatch = host.Run(g => g.xLocalPlayer.xEntity.xCatchMode);
+            Assert.True(host.FramesUntil(g => xCatch.enPhase == CatchMode.Phase.Minigame, 600));
+            Assert.True(host.Run(g => g.xStolenInput == xCatch && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation is >= 2100 and <= 2103));
+
+            while (host.FramesUntil(g => xCatch.enPhase != CatchMode.Phase.Minigame || xCatch.xGame.lxActiveArrows.Count > 0 && xCatch.xGame.lxActiveArrows[0].fProgress >= 98, 2000)
+                && host.Run(g => xCatch.enPhase) == CatchMode.Phase.Minigame)
+                host.Press(denKeys[host.Run(g => xCatch.xGame.lxActiveArrows[0].enType)]);
+            Assert.True(host.FramesUntil(g => xCatch.enPhase == CatchMode.Phase.VictoryPrompt, 60));
+            host.Press(Keys.Z);
+            Assert.True(host.FramesUntil(g => xCatch.enPhase == CatchMode.Phase.None && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+            return xEnemy;
+        }
+
+        private string ArcadeSavePath => System.IO.Path.Combine(host.Run(g => g.sAppData), "arcademode.sav");
+
+        /// <summary>
+        /// The farm built (flags set up): the golden carrot from Oak's lure page tames a bunny in the catch mini-game (by
+        /// keys), which becomes the player's pet; the arcade keeps it: after Save and Quit and a new arcade game it is owned
+        /// and Oak's pet page lists it.
         /// </summary>
         [Fact]
         public void AGoldenCarrotFromOaksLurePageTamesABunnyInTheCatchMiniGame()
         {
             List<FlagCodex.FlagID> lenFlags = new List<FlagCodex.FlagID> { FlagCodex.FlagID._Roguelike_Improvement_BottomTreesCleared, FlagCodex.FlagID._Roguelike_Improvement_Farm, FlagCodex.FlagID.Tamed_Pet_Rabby };
-            Dictionary<CatchMode.Game.Arrow.ArrowType, Keys> denKeys = new Dictionary<CatchMode.Game.Arrow.ArrowType, Keys> {
-                { CatchMode.Game.Arrow.ArrowType.Up, Keys.Up }, { CatchMode.Game.Arrow.ArrowType.Right, Keys.Right }, { CatchMode.Game.Arrow.ArrowType.Down, Keys.Down },
-                { CatchMode.Game.Arrow.ArrowType.Left, Keys.Left }, { CatchMode.Game.Arrow.ArrowType.Sword, Keys.Z }, { CatchMode.Game.Arrow.ArrowType.Shield, Keys.X } };
             InGameMenu.BaseView enTab = host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView);
+            if (System.IO.File.Exists(ArcadeSavePath))
+                System.IO.File.Copy(ArcadeSavePath, ArcadeSavePath + ".pets", true);
             try
             {
                 EnterArcadia();
                 host.Run(g => { lenFlags.Take(2).ToList().ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character; return 0; });
                 ReloadArcadia();
                 CloseNewNPCNotices();
-                Vector2 v2Oak = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.Fields_FarmerOak).xTransform.v2Pos);
-                Assert.True(TalkAt(v2Oak + new Vector2(0, 22)));
-                host.PressDownUntil(() => host.Game.xShopMenu.iPreMenuSelection, 31);
-                host.Press(Keys.Z);
-                Assert.True(ShopOn(ShopMenu.ShopType.SwapPetLure));
-                host.Press(Keys.Z);
-                Assert.True(host.FramesUntil(g => !g.xShopMenu.bInMenu && g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_GoldenCarrot) == 1, 120));
-
-                Enemy xBunny = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(150, 0)));
-                host.Frames(30);
-                foreach (Keys enKey in new[] { Keys.Escape, Keys.Right, Keys.Right, Keys.Z, Keys.Z })
-                    host.Press(enKey);
-                int iPos = host.Run(g => g.xInGameMenu.xInventoryView.lxSortedInventoryView.FindIndex(x => x.xItemDescription.enType == ItemCodex.ItemTypes._KeyItem_GoldenCarrot));
-                for (int i = 0; i < iPos; i++)
-                    host.Press(Keys.Right);
-                host.Press(Keys.Z);
-                host.Press(Keys.Z);
-                CatchMode xCatch = host.Run(g => g.xLocalPlayer.xEntity.xCatchMode);
-                Assert.True(host.FramesUntil(g => xCatch.enPhase == CatchMode.Phase.Minigame, 600));
-                Assert.True(host.Run(g => g.xStolenInput == xCatch && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation is >= 2100 and <= 2103));
-
-                while (host.FramesUntil(g => xCatch.enPhase != CatchMode.Phase.Minigame || xCatch.xGame.lxActiveArrows.Count > 0 && xCatch.xGame.lxActiveArrows[0].fProgress >= 98, 2000)
-                    && host.Run(g => xCatch.enPhase) == CatchMode.Phase.Minigame)
-                    host.Press(denKeys[host.Run(g => xCatch.xGame.lxActiveArrows[0].enType)]);
-                Assert.True(host.FramesUntil(g => xCatch.enPhase == CatchMode.Phase.VictoryPrompt, 60));
-                host.Press(Keys.Z);
-                Assert.True(host.FramesUntil(g => xCatch.enPhase == CatchMode.Phase.None && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 120));
+                Enemy xBunny = TameWithOaksLure(0, EnemyCodex.EnemyTypes.Rabbi);
                 Assert.Equal(NPCCodex.NPCTypes.Pet_Rabby, host.Run(g => g.xLocalPlayer.xEquipment.xActivePet?.enNPCType));
                 Assert.DoesNotContain(xBunny, host.Run(g => g.xEntityMaster.lxActiveEnemies.ToList()));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+
+                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first), then Arcade again.
+                host.Press(Keys.Escape);
+                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
+                host.Press(Keys.Left);
+                host.Press(Keys.Z);
+                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
+                host.Press(Keys.Up);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
+                host.Run(g => { g.xGlobalData.xLocalRoguelikeData.deniPetsOwned.Clear(); return 0; });
+                EnterArcadia();
+                CloseNewNPCNotices();
+                Assert.Equal((ushort)1, host.Run(g => g.xGlobalData.xLocalRoguelikeData.deniPetsOwned.GetValueOrDefault(NPCCodex.NPCTypes.Pet_Rabby)));
+                Vector2 v2Oak = host.Run(g => g.dixNPCList.Values.First(x => x.enType == NPCCodex.NPCTypes.Fields_FarmerOak).xTransform.v2Pos);
+                Assert.True(TalkAt(v2Oak + new Vector2(0, 22)));
+                host.PressDownUntil(() => host.Game.xShopMenu.iPreMenuSelection, 32);
+                host.Press(Keys.Z);
+                Assert.True(ShopOn(ShopMenu.ShopType.ArcadiaPetSwap));
+                Assert.Equal(new[] { NPCCodex.NPCTypes.Pet_Rabby }, host.Run(g => g.xShopMenu.xArcadiaPetIncreaseDecreaseMenu.lenOwnedPetsAsList.ToArray()));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally
             {
-                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Remove(en)); g.xInGameMenu.xTopView.enSelectedMainView = enTab; return 0; });
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Remove(en)); g.xGlobalData.xLocalRoguelikeData.deniPetsOwned.Clear(); g.xInGameMenu.xTopView.enSelectedMainView = enTab; return 0; });
+                CloseShop();
+                host.QuitToMainMenu();
+                System.IO.File.Delete(ArcadeSavePath);
+                if (System.IO.File.Exists(ArcadeSavePath + ".pets"))
+                    System.IO.File.Move(ArcadeSavePath + ".pets", ArcadeSavePath);
+            }
+        }
+
+        /// <summary>
+        /// The farm built (flags set up): the Juicy Apple from Oak's lure page, used on a green slime (placed), brings the
+        /// slime, and the catch mini-game won by keys tames it (Pet_Slime), as the bunny's lure does.
+        /// </summary>
+        [Fact]
+        public void AJuicyAppleFromOaksLurePageBringsAGreenSlimeThatTheMiniGameTames()
+        {
+            List<FlagCodex.FlagID> lenFlags = new List<FlagCodex.FlagID> { FlagCodex.FlagID._Roguelike_Improvement_BottomTreesCleared, FlagCodex.FlagID._Roguelike_Improvement_Farm };
+            InGameMenu.BaseView enTab = host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView);
+            try
+            {
+                EnterArcadia();
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Add(en)); g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character; return 0; });
+                ReloadArcadia();
+                CloseNewNPCNotices();
+                Enemy xSlime = TameWithOaksLure(1, EnemyCodex.EnemyTypes.GreenSlime);
+                Assert.Equal(NPCCodex.NPCTypes.Pet_Slime, host.Run(g => g.xLocalPlayer.xEquipment.xActivePet?.enNPCType));
+                Assert.DoesNotContain(xSlime, host.Run(g => g.xEntityMaster.lxActiveEnemies.ToList()));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.Run(g => { lenFlags.ForEach(en => g.xGlobalData.WorldRelevantData.henActiveFlags.Remove(en)); g.xGlobalData.xLocalRoguelikeData.deniPetsOwned.Clear(); g.xInGameMenu.xTopView.enSelectedMainView = enTab; return 0; });
                 CloseShop();
                 host.QuitToMainMenu();
             }

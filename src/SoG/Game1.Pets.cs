@@ -243,6 +243,13 @@ namespace SoG
             {
                 xGlobalData.WorldRelevantData.henActiveFlags.Add(FlagCodex.FlagID.Tamed_Pet_Rabby);
             }
+            // The arcade keeps its pets as a count per kind, saved with the arcade data.
+            if (CAS.GameMode == StateMaster.GameModes.RogueLike && xView == xLocalPlayer)
+            {
+                ushort iOwned;
+                xGlobalData.xLocalRoguelikeData.deniPetsOwned.TryGetValue(enPet, out iOwned);
+                xGlobalData.xLocalRoguelikeData.deniPetsOwned[enPet] = (ushort)(iOwned + 1);
+            }
             // Taken off the active enemies as _EntityMaster_DestroyAllEnemies does: the destroy
             // alone leaves the tamed enemy updated there.
             xEnemy.bToBeDestroyed = true;

@@ -45,6 +45,30 @@ namespace Behaviours
                 return;
             }
             iNextHardUpdate--;
+            // A baited slime skips its AI: it hops to 30 beside the player and starts the catch's
+            // mini-game within 5, as the first commit's other lured enemies do (OrangeSlime_OLD_AI).
+            if (xCatchMode != null)
+            {
+                if (xCatchMode.enPhase == CatchMode.Phase.WaitingForBaitedEnemy)
+                {
+                    Vector2 v2Player = xCatchMode.xView.xEntity.xTransform.v2Pos;
+                    Vector2 v2Target = v2Player + new Vector2(v2Player.X >= xOwner.xTransform.v2Pos.X ? -30 : 30, 0);
+                    float fDist = Vector2.Distance(v2Target, xOwner.xTransform.v2Pos);
+                    if (fDist < 5)
+                    {
+                        xCatchMode.EnterMiniGame();
+                        xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.UseAnimationDefault);
+                    }
+                    else
+                    {
+                        // Within 18 the step shrinks with the distance, so it does not hop past the mark.
+                        xOwner.xTransform.v2Pos += (v2Target - xOwner.xTransform.v2Pos).SafeNormalized() * xOwner.xBaseStats.fMovementSpeed * System.Math.Min(1f, fDist / 18);
+                        xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                    }
+                }
+                v2MoveDir = Vector2.Zero;
+                return;
+            }
             bool bInReach = xPlayerLockedOnto != null && Vector2.Distance(xPlayerLockedOnto.xTransform.v2Pos, xOwner.xTransform.v2Pos) <= fAttackDistance;
             if ((iNextHardUpdate <= 0 || bInReach) && xOwner.xRenderComponent.GetCurrentAnimation().bIsMoveCancellable)
             {
