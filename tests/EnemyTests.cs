@@ -69,5 +69,36 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        [Fact]
+        public void ALoodWarnsAndLeavesAtItsTimeOrDropsItsBallWhenFelled()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                // A Lood left alone warns 60 ticks before its 300 (103: it faces no right) and leaves
+                // (111), rising out of sight and gone.
+                Enemy xLood = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Lood_Gold, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -80)));
+                Assert.True(host.FramesUntil(g => xLood.xRenderComponent.iActiveAnimation == 103, 260));
+                Assert.True(host.FramesUntil(g => xLood.xRenderComponent.iActiveAnimation == 111, 80));
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.lxActiveEnemies.Contains(xLood), 120));
+                Assert.True(host.Run(g => xLood.xRenderComponent.v2OffsetRenderPos.Y < -300));
+
+                // One felled by the sword drops its Lood ball.
+                host.Run(g => { g._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, g.xLocalPlayer, false); return 0; });
+                host.Frames(10);
+                host.Press(Keys.Right);
+                xLood = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Lood_Gold, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(18, 0)));
+                host.Run(g => xLood.xBaseStats.iHP = 1);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.lxActiveEnemies.Contains(xLood), 30));
+                Assert.True(host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<LoodBall>().Any()));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }

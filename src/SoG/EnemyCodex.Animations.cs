@@ -560,6 +560,11 @@ namespace SoG
                 .Once(20, Four, 4).Once(28, Four, 8, ThenFacing(0)).Once(32, Four, 8, Callback(AtEnd, 3)).Add(36, Four, 4, Animation.LoopSettings.Looping, false)
                 .Once(40, Four, 6, ThenFacing(0)).Once(44, Four, 6, ThenFacing(36)).Add(50, One, 4, Animation.LoopSettings.Looping, false).Once(54, One, 4, Callback(AtEnd, 0), Then(10))
                 .Death(100, RightLeft, 16).Speed(3f) },
+            // The Lood runs (0, in place: its code moves it nowhere), warns as its time runs out
+            // (101 right, 103 left, held over the 60 ticks its code gives them) and leaves (109
+            // right, 111 left: callback 2 as it starts begins its natural death, which its code
+            // ends once it has risen out of sight). Lengths are picks.
+            { typeof(LoodAI), s => s.Loop(0, One, 4).Loop(101, Right, 4).Loop(103, Left, 4).Once(109, Right, 8, Callback(AtStart, 2)).Once(111, Left, 8, Callback(AtStart, 2)) },
             // Marino stands (0) and walks (4) toward its target at a speed it never sets: 1, a pick.
             { typeof(MarinoOneAI), s => s.Loop(0, One, 4).Loop(4, One, 8).Speed(1f) },
             // The gundam's head stands (0) and looks about (100 to 106, left to right, as it turns
