@@ -92,6 +92,73 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// Marino's room (floor 9, reached as set-up, the floor's other two bosses counted as met): Marino, come by the
+        /// room's own spawn, swipes at the player set in his reach (one of his swipes, 16 to 19, takes its HP) and sends his
+        /// shadow dash; at 1 HP a sword swing fells him.
+        /// </summary>
+        [Fact]
+        public void MarinoSwipesAndDashesAtThePlayerAndFalls()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Marino"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Run(g =>
+                {
+                    GameSessionData.RogueLikeSession xRun = g.xGameSessionData.xRogueLikeSession;
+                    xRun.iCurrentFloor = 8;
+                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.SolGem);
+                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.Remedi);
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewFloor), 3, Level.ZoneEnum.RogueLike_NewFloor);
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.iCurrentFloor == 9
+                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                host.Run(g =>
+                {
+                    RogueLikeMode.Floor xFloor = g.xGameSessionData.xRogueLikeSession.xCurrentFloor;
+                    RogueLikeMode.Room xBoss = xFloor.lxRooms.First(r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Boss);
+                    g.xGameSessionData.xRogueLikeSession.xCurrentRoom = xFloor.lxRooms.First(r => r.xNorth == xBoss || r.xEast == xBoss || r.xSouth == xBoss || r.xWest == xBoss);
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    return 0;
+                });
+                Assert.True(ArcadeFloorTests.IntoTheBossRoom(host));
+                Enemy xMarino = host.Run(g => g.xEntityMaster.lxActiveEnemies.First(e => e.enType == EnemyCodex.EnemyTypes.MarinoV2));
+
+                // Set-up: the player beside Marino (his clones, which swipe too, taken off so that his own swipe is seen).
+                host.Run(g =>
+                {
+                    foreach (Enemy xClone in g.xEntityMaster.lxActiveEnemies.Where(e => e.enType == EnemyCodex.EnemyTypes.MarinoShadowClone))
+                        xClone.xTransform.v2Pos += new Vector2(0, 2000);
+                    g.xLocalPlayer.xEntity.xTransform.v2Pos = xMarino.xTransform.v2Pos + new Vector2(-22, 0);
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000
+                    && xMarino.xRenderComponent.iActiveAnimation >= 16 && xMarino.xRenderComponent.iActiveAnimation <= 19, 600));
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_EnemySpells_MarinoShadowDash>().Any(d => d.iState == 1), 600));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+
+                for (int i = 0; i < 5 && !host.Run(g => xMarino.bDefeated); i++)
+                {
+                    host.Run(g =>
+                    {
+                        xMarino.xBaseStats.iHP = 1;
+                        g.xLocalPlayer.xEntity.xTransform.v2Pos = xMarino.xTransform.v2Pos + new Vector2(-22, 0);
+                        return 0;
+                    });
+                    host.Press(Keys.Right);
+                    host.Press(Keys.Z);
+                    host.FramesUntil(g => xMarino.bDefeated, 30);
+                }
+                Assert.True(host.Run(g => xMarino.bDefeated));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
         /// <summary> Set-up: a run on floor 5 (its other two bosses counted as met), the player, strengthened, in the toy machine's room. </summary>
         private void IntoTheToyMachinesRoom(string sName)
         {

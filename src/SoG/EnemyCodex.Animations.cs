@@ -565,8 +565,9 @@ namespace SoG
             // right, 111 left: callback 2 as it starts begins its natural death, which its code
             // ends once it has risen out of sight). Lengths are picks.
             { typeof(LoodAI), s => s.Loop(0, One, 4).Loop(101, Right, 4).Loop(103, Left, 4).Once(109, Right, 8, Callback(AtStart, 2)).Once(111, Left, 8, Callback(AtStart, 2)) },
-            // Marino stands (0) and walks (4) toward its target at a speed it never sets: 1, a pick.
-            { typeof(MarinoOneAI), s => s.Loop(0, One, 4).Loop(4, One, 8).Speed(1f) },
+            // Marino stands (0) and walks (4) toward its target at a speed it never sets: 1, a pick,
+            // and swipes (16 to 19, 12 frames as the Marino category has them).
+            { typeof(MarinoOneAI), s => s.Loop(0, One, 4).Loop(4, One, 8).Once(16, Four, 12, Then(0)).Attacks("Marino").Speed(1f) },
             // The gundam's head stands (0) and looks about (100 to 106, left to right, as it turns
             // to its target: callback 1 as it first looks shows its parts), readies the smash
             // (14), is knocked down (15) and lies open to blows (20), flinching (18, 19), braces

@@ -121,6 +121,7 @@ namespace SoG
         private static readonly Dictionary<Type, string[]> dxasPhasesWithBoxHitbox = new Dictionary<Type, string[]>
         {
             { typeof(_Spells_ShortswingInstance), new string[] { "xAttackPhaseEnemy" } },
+            { typeof(_EnemySpells_MarinoShadowDash), new string[] { "xAttackPhasePlayer" } },
         };
 
         /// <summary>
@@ -267,6 +268,20 @@ namespace SoG
                 // The winter hydras' breath freezes the players it lands on (OnAttackHit): its
                 // casters (SeasonHydraAI, SoloHydraAI) set only its damage.
                 (xSpell as _EnemySpells_WinterHydraBreath).xAttackPhase.lenLayers.Add(Collider.ColliderLayers.Players);
+            }
+            else if (xSpell is _EnemySpells_MarinoShadowDash)
+            {
+                // Marino's shadow dash hits the players in its path (its caster, MarinoOneAI, sets
+                // its damage) and sizes its box along the dash. It appears (12 to 15, by its
+                // facing up, right, down, left), spins (5007), starts its dash (84 to 87: callback
+                // 5 at the end sends it) and dashes (88 to 91). Lengths (4 frames, 3 for the start)
+                // are picks.
+                (xSpell as _EnemySpells_MarinoShadowDash).xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+                foreach (ushort iID in new ushort[] { 12, 13, 14, 15, 5007, 84, 85, 86, 87, 88, 89, 90, 91 })
+                {
+                    xSpell.xRenderComponent.dixAnimations[iID] = new Animation(iID, (byte)(iID % 4), RenderMaster.txNullTex, Vector2.Zero, 4, iID >= 84 && iID <= 87 ? 3 : 4, 1, 1, 0, 0, 4, iID >= 84 && iID <= 87 ? Animation.LoopSettings.Clamp : Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                        iID >= 84 && iID <= 87 ? new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 5)) } : new AnimationInstruction[0]);
+                }
             }
             else if (xSpell is _EnemySpells_AutumnHydraHomingShot)
             {
