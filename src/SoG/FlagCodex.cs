@@ -1281,12 +1281,16 @@ namespace SoG
             _Roguelike_ElmevoPhase3Reached,
             _Roguelike_EnterHouse,
             _Roguelike_FinishRunViaElmevoPortal,
-            _Roguelike_NPCSaved_LittleJuny,
-            _Roguelike_NPCSaved_Pott_TM,
-            _Roguelike_NPCSaved_Tannie_TM,
             _Roguelike_TakeBet,
             enRL_anvil_hard_unlocked,
             enRL_anvil_moderate_unlocked,
+            /// <summary>
+            /// The rescue rooms ask for these; CapturedNPCInRoguelikeBagman sets the same flags
+            /// by their numbers.
+            /// </summary>
+            _Roguelike_NPCSaved_LittleJuny = 22046,
+            _Roguelike_NPCSaved_Pott_TM = 22820,
+            _Roguelike_NPCSaved_Tannie_TM = 22819,
             #endregion
 
             #region Bow levels
