@@ -1337,6 +1337,15 @@ namespace SoG
             {
                 _NPCInteraction_EnterBetmanDialogue();
             }
+            // The run's nurse (NPC 50001) asks whether to buy medicine or be healed (the "MedicineOrHealing" question,
+            // whose answers _Dialogue_AnswerQuery takes); no dialogue file gives the question's line, so it is blank. The
+            // press that talked is not taken again as the answer, as a world dialogue's opening press is not.
+            else if (CAS.GameMode == StateMaster.GameModes.RogueLike && xNPC.enType == NPCCodex.NPCTypes.RogueLike_Nurse)
+            {
+                _Dialogue_EnterCustomDialogueLine("");
+                xDialogueSystem.xCurrentDialogue.lxDialogueLines[0].lsOnScripts.Add("Query MedicineOrHealing");
+                xInput_Menu.Action.bPressed = false;
+            }
             else if (!_NPCInteraction_OpenArcadiaService(xNPC))
             {
                 _Dialogue_EnterWorldDialogue(xNPC.enType.ToString(), false, "");

@@ -67,6 +67,11 @@ namespace SoG
                 _RogueLike_InitEventRoom(iFloor, xRoom.iRandSeed, iMidY, iMidX, iTop, iBottom, iLeft, iRight);
             else if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Normal)
                 _RogueLike_InitNormalRoom(iFloor, iMidY, iMidX, iTop, iBottom, iLeft, iRight);
+            // A cleared room the nurse came to (OpenGatesAtEnemyClear.SpawnNurse made it a Nurse room) has her again, on
+            // the spot she appeared on.
+            else if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Nurse)
+                _EntityMaster_AddNPC((ushort)50001, NPCCodex.NPCTypes.RogueLike_Nurse, xSession.enCurrentRegion == Level.WorldRegion.FlyingFortress && xRoom.iRandSeed % 8 == 0
+                    && !xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceA) ? new Vector2(451, 138) : new Vector2(640, 360) / 2);
         }
 
         /// <summary>
