@@ -53,6 +53,16 @@ namespace SoG
                 }
                 return true;
             }
+            // A shadier merchant's item stepped on (its trigger's byte is the item's index) is offered for max HP (the
+            // "AMAcceptShadierOffer" question, whose Yes buys the item at the merchant's current index); no dialogue
+            // file gives the offer's line, so it is blank.
+            if (enFlag == FlagCodex.FlagID._RoguelikeRUN_ShadierMerchant_LookItem)
+            {
+                _EntityMaster_GetBagmanOfType<Bagmen.ShadierMerchantInRoguelikeBagman>().byCurrentIndex = bySubTrigger;
+                _Dialogue_EnterCustomDialogueLine("");
+                xDialogueSystem.xCurrentDialogue.lxDialogueLines[0].lsOnScripts.Add("Query AMAcceptShadierOffer");
+                return true;
+            }
             // The arcade's chest challenge (MtBloomOpenChest01) is won when its chest, opened,
             // raises this flag: nothing else tells the room's timed challenge.
             if (enFlag == FlagCodex.FlagID._Roguelike_ArbitraryChallengeClear)
