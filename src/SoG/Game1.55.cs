@@ -188,23 +188,24 @@ namespace SoG
 
 
                 var lv2Buffs = new List<StatusEffectSource>() {
-                    StatusEffectSource.BuffShrine_ColdAttack,
-                    StatusEffectSource.BuffShrine_FireAttack,
-                    StatusEffectSource.BuffShrine_ShockAttack,
-                    StatusEffectSource.BuffShrine_SpawnMummy,
-                    StatusEffectSource.BuffShrine_SpawnSantassassin,
-                    StatusEffectSource.BuffShrine_RestartCooldowns
+                    StatusEffectSource.ShrineBuffATK_ATK,
+                    StatusEffectSource.ShrineBuffASPD_ASPD,
+                    StatusEffectSource.ShrineBuffEPReg,
+                    StatusEffectSource.ShrineBuffMSPD,
+                    StatusEffectSource.ShrineBuffShield,
+                    StatusEffectSource.ShrineBuffKnockback,
+                    StatusEffectSource.ShrineBuffSRankHeal
                     };
 
-                // Restart-cooldowns is withheld during the unfinished challenge quest or with the
-                // no-health-orbs curse. Five buffs always remain, so the index below is never out
+                // The S-rank heal is withheld during the unfinished challenge quest or with the
+                // no-health-orbs curse. Six buffs always remain, so the index below is never out
                 // of range.
                 if ((xGlobalData.WorldRelevantData.enActiveQuest == QuestCodex.QuestID._RogueLikeQuest_ElmevoChallenge02 &&
                    !xGameSessionData.xRogueLikeSession.bQuestCompletedDuringRun)
                    || xGlobalData.WorldRelevantData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Curse_NoHealthOrbs))
                 {
 
-                    lv2Buffs.Remove(StatusEffectSource.BuffShrine_RestartCooldowns);
+                    lv2Buffs.Remove(StatusEffectSource.ShrineBuffSRankHeal);
                 }
 
 
