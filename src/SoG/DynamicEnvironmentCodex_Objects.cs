@@ -391,7 +391,8 @@ namespace SoG
             _BowgameTargetShort = 401,
             _Chest_MarinoMansion_FertilizerMapChest = 402,
             _Chest_NotDoneCode_TimeTemple_FallingPuzzleRoom = 403,
-            _Chestholder = 404,
+            // The blessing shrine's chest: the room makes it by this name, ElmevoStatueChest knows it by the other.
+            _Chestholder = ElmevoBlessingChest,
             _Elmevo_BigChest = 405,
             _EnemyInteractableTypes_Winter_Ice_CoverAreaSlippery = 406,
             _Enemy_PapaBossPrison = 407,
@@ -937,9 +938,6 @@ namespace SoG
                     break;
                 case ObjectTypes.Crate_TaiMing_OldA: case ObjectTypes.Crate_TaiMing_OldB: case ObjectTypes.Crate_TaiMing_OldC: case ObjectTypes.Crate_TaiMing_OldD:
                     xDE = new TaiMingPresentCrate(1);
-                    break;
-                case ObjectTypes.ElmevoBlessingChest:
-                    xDE = new ElmevoStatueChest();
                     break;
                 case ObjectTypes.MultiplayerChest_ArcadeModeFinishElmevoChest:
                     xDE = new ArcadeModeFinalChest();
