@@ -108,6 +108,44 @@ namespace Game.Tests
             return host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xCutsceneMaster.bInCutscene, 3000) && host.Run(g => GameHost.Fatal(g)) == null;
         }
 
+        /// <summary> Set-up: the start room's first neighbour is made a room of the given type and event; true once the player is stepped into it. </summary>
+        private bool IntoANeighbourAs(RogueLikeMode.Room.RoomTypes enType, RogueLikeMode.Room.EventTypes enEvent)
+        {
+            RogueLikeMode.Room xRoom = host.Run(g =>
+            {
+                RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                RogueLikeMode.Room xNear = new[] { xStart.xNorth, xStart.xEast, xStart.xSouth, xStart.xWest }.First(r => r != null);
+                xNear.enRoomType = enType;
+                xNear.enEvent = enEvent;
+                return xNear;
+            });
+            return StepInto(xRoom);
+        }
+
+        /// <summary> By keys, walks toward v2To, across and then along, until fThere holds; true once it does. </summary>
+        internal static bool WalkUpTo(GameHost host, Vector2 v2To, System.Func<Game1, bool> fThere, int iMax)
+        {
+            for (int i = 0; i < 3 && !host.Run(fThere); i++)
+            {
+                Vector2 v2 = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos);
+                if (System.Math.Abs(v2To.X - v2.X) > 3)
+                    host.HoldUntil(v2To.X > v2.X ? Keys.Right : Keys.Left, g => fThere(g) || System.Math.Abs(g.xLocalPlayer.xEntity.xTransform.v2Pos.X - v2To.X) <= 3, iMax);
+                if (System.Math.Abs(v2To.Y - v2.Y) > 3 && !host.Run(fThere))
+                    host.HoldUntil(v2To.Y > v2.Y ? Keys.Down : Keys.Up, g => fThere(g) || System.Math.Abs(g.xLocalPlayer.xEntity.xTransform.v2Pos.Y - v2To.Y) <= 3, iMax);
+            }
+            return host.Run(fThere);
+        }
+
+        /// <summary> Once the open question can take a key (a player reads it first), Z answers with its first answer, Down and Z with its second. </summary>
+        private void Answer(int iAnswer)
+        {
+            Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery.iCounter >= 0, 60));
+            host.Frames(10);
+            if (iAnswer == 1)
+                host.Press(Keys.Down);
+            host.Press(Keys.Z);
+        }
+
         /// <summary> Set-up: every enemy of the room dies (as the player's blows would end them), until the room's gate bag opens. </summary>
         internal static bool KillTheRoom(GameHost host)
         {
@@ -217,9 +255,12 @@ namespace Game.Tests
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
 
-        /// <summary> The blessing shrine event room loads with its shrine chest, the blessing it grants chosen. </summary>
+        /// <summary>
+        /// The blessing shrine event room loads with its shrine chest, the blessing it grants chosen; walking up to it
+        /// opens it (the room made it under a type the chest did not know as a blessing chest).
+        /// </summary>
         [Fact]
-        public void TheBlessingShrineRoomLoadsWithItsChest()
+        public void TheBlessingShrineRoomLoadsWithItsChestThatOpensWhenWalkedUpTo()
         {
             try
             {
@@ -238,14 +279,155 @@ namespace Game.Tests
                 Assert.True(StepInto(xShrine));
                 host.Frames(10);
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
-                Assert.True(host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.Any(d => d.enType == DynamicEnvironmentCodex.ObjectTypes._Chestholder
-                    && d is ElmevoStatueChest && ((ElmevoStatueChest)d).enMainDrop != ItemCodex.ItemTypes.Null)));
+                ElmevoStatueChest xChest = host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<ElmevoStatueChest>().FirstOrDefault(d => d.enType == DynamicEnvironmentCodex.ObjectTypes._Chestholder));
+                Assert.True(xChest != null && xChest.enMainDrop != ItemCodex.ItemTypes.Null);
+
+                // Walked up to by keys, the shrine opens by itself and grants its blessing once: the run keeps it as opened.
+                Assert.True(WalkUpTo(host, xChest.xTransform.v2Pos + new Vector2(0, 40), g => xChest.bHasBeenOpened, 300));
+                Assert.True(host.FramesUntil(g => xChest.iOpenDelayLol > 96, 300));
+                Assert.Contains(xChest.v3FloorAndPosition, host.Run(g => g.xGameSessionData.xRogueLikeSession.lv3OpenedChests));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally
             {
                 host.QuitToMainMenu();
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+        /// <summary>
+        /// Tannie freed (the trap sprung by walking up to her cage, its enemies dead) marks her rescue; her room, walked
+        /// out of and into again, comes back open and empty and pays nothing more (the flag the rescue sets was not
+        /// the one the room asked for, so the cage and its fight came back).
+        /// </summary>
+        [Fact]
+        public void AFreedCaptivesRoomComesBackOpenAndEmpty()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Rescuer"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                GameSessionData.RogueLikeSession xRun = host.Game.xGameSessionData.xRogueLikeSession;
+                RogueLikeMode.Room xStart = host.Run(g => xRun.xCurrentRoom);
+                Assert.True(IntoANeighbourAs(RogueLikeMode.Room.RoomTypes.EventRoom, RogueLikeMode.Room.EventTypes.SaveNPC_Tannie));
+                host.Run(g => { g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = 50000; g.xLocalPlayer.xEntity.xBaseStats.iHP = g.xLocalPlayer.xEntity.xBaseStats.iMaxHP; return 0; });
+                Bagmen.CapturedNPCInRoguelikeBagman xCage = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.CapturedNPCInRoguelikeBagman>());
+                Assert.True(WalkUpTo(host, new Vector2(320, 160), g => xCage.bEncounterTriggered, 300));
+                Assert.True(host.FramesUntil(g => g.xEntityMaster.lxActiveEnemies.Count > 0, 600));
+                Assert.True(KillTheRoom(host));
+                Assert.True(host.FramesUntil(g => xCage.bNPCFreed, 600));
+                // The clear's score counts in over some frames.
+                host.Frames(300);
+
+                int iScore = host.Run(g => xRun.iScore);
+                Assert.True(OutAndBackIn(host, xStart));
+                Assert.True(host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.CapturedNPCInRoguelikeBagman>() == null && g.xEntityMaster.lxActiveEnemies.Count == 0));
+                Assert.True(host.Run(g => !g.xLevelMaster.xZoningHelper.bDisallowZoning && xRun.iScore == iScore), host.Run(g => "score " + xRun.iScore + ", was " + iScore));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// The run's nurse, there when her room is entered, asks her question at Z; Healing opens her menu, where Right
+        /// and Z heal for gold, and with no gold nothing is bought.
+        /// </summary>
+        [Fact]
+        public void TheNurseIsThereAsksHerQuestionAndHealsForGold()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Patient"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                // Set-up: the neighbour is a room the nurse came to (its clear made it a Nurse room); the player is hurt.
+                Assert.True(IntoANeighbourAs(RogueLikeMode.Room.RoomTypes.Nurse, RogueLikeMode.Room.EventTypes.None));
+                NPC xNurse = host.Run(g => g.dixNPCList.Values.FirstOrDefault(n => n.enType == NPCCodex.NPCTypes.RogueLike_Nurse));
+                Assert.NotNull(xNurse);
+                host.Run(g => { g.xLocalPlayer.xEntity.xBaseStats.iHP = g.xLocalPlayer.xEntity.xBaseStats.iMaxHP / 2; g.xLocalPlayer.xInventory.AddMoney(1000 - g.xLocalPlayer.xInventory.GetMoney()); return 0; });
+
+                Assert.True(WalkUpTo(host, xNurse.xTransform.v2Pos + new Vector2(0, 20), g => g.xCollisionMaster.TryCollision(xNurse.colInteractCollider, g.xLocalPlayer.xEntity.xCollisionComponent.xMovementCollider), 300));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery != null, 60));
+                Assert.Equal("HealPls", host.Run(g => g.xDialogueSystem.xQuery.lxAnswers[1].sCommand));
+                Answer(1);
+                Assert.True(host.FramesUntil(g => g.xShopMenu.bInMenu && g.xShopMenu.enCurrentMenu == ShopMenu.ShopType.NurseHeal, 60));
+
+                int iHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP);
+                host.Press(Keys.Right);
+                host.Press(Keys.Right);
+                host.Press(Keys.Z);
+                Assert.True(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP == iHP + 2 && g.xLocalPlayer.xInventory.GetMoney() < 1000));
+
+                // Set-up: the gold is gone; the same keys buy nothing.
+                host.Run(g => { g.xLocalPlayer.xInventory.SubtractMoney(g.xLocalPlayer.xInventory.GetMoney()); return 0; });
+                host.Press(Keys.Right);
+                host.Press(Keys.Z);
+                Assert.Equal(iHP + 2, host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// Stepping on a shadier merchant's item offers it; Yes buys it for its cost in max HP.
+        /// </summary>
+        [Fact]
+        public void TheShadierMerchantOffersTheItemSteppedOnForMaxHP()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Shady"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                Assert.True(IntoANeighbourAs(RogueLikeMode.Room.RoomTypes.EventRoom, RogueLikeMode.Room.EventTypes.ShadierMerchant));
+                // Set-up: max HP enough for any price.
+                host.Run(g => { g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = 1000; return 0; });
+                Bagmen.ShadierMerchantInRoguelikeBagman xShop = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ShadierMerchantInRoguelikeBagman>());
+                Vector2 v2Item = host.Run(g => xShop.lxFlagTriggers[0].xTransform.v2Pos);
+
+                Assert.True(WalkUpTo(host, v2Item + new Vector2(0, 12), g => g.xDialogueSystem.xQuery != null, 300));
+                Assert.Equal("AMAcceptShadierOffer", host.Run(g => g.xDialogueSystem.xQuery.lxAnswers[0].sCommand));
+                int iItem = host.Run(g => xShop.byCurrentIndex);
+                int iMaxHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iMaxHP);
+                Answer(0);
+                Assert.True(host.FramesUntil(g => xShop.lbItemBought[iItem], 60));
+                Assert.Equal(iMaxHP - xShop.liItemCosts[iItem], host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iMaxHP));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary> Walking into a buff shrine gives its buff, for the shrines' time. </summary>
+        [Fact]
+        public void WalkingIntoABuffShrineGivesItsBuff()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Shrined"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                Assert.True(IntoANeighbourAs(RogueLikeMode.Room.RoomTypes.EventRoom, RogueLikeMode.Room.EventTypes.BuffShrine));
+                Bagmen.BuffShrineInRoguelikeBagman xShrine = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.BuffShrineInRoguelikeBagman>());
+                Vector2 v2Shrine = host.Run(g => Utility.PointToVector2(g.xGameSessionData.xRogueLikeSession.xCurrentRoom.recSpawnRectangle.Center));
+                Assert.True(WalkUpTo(host, v2Shrine + new Vector2(0, 20), g => xShrine.bBuffApplied, 300));
+                BaseStats.StatusEffectSource[] aenShrineBuffs = { BaseStats.StatusEffectSource.ShrineBuffATK_ATK, BaseStats.StatusEffectSource.ShrineBuffASPD_ASPD, BaseStats.StatusEffectSource.ShrineBuffEPReg,
+                    BaseStats.StatusEffectSource.ShrineBuffMSPD, BaseStats.StatusEffectSource.ShrineBuffShield, BaseStats.StatusEffectSource.ShrineBuffKnockback, BaseStats.StatusEffectSource.ShrineBuffSRankHeal };
+                Assert.True(host.Run(g => aenShrineBuffs.Any(en => g.xLocalPlayer.xEntity.xBaseStats.IsBuffActive(en))));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
         }
     }
 }
