@@ -27,7 +27,7 @@ namespace Game.Tests
         {
             try
             {
-                IntoTheToyMachinesRoom("Lever");
+                IntoTheBossRoomOf("Lever", 5, RogueLikeMode.Room.BossEncounters.ToyMachine, RogueLikeMode.Room.BossEncounters.FrostlingYeti, RogueLikeMode.Room.BossEncounters.Marino);
                 Bagmen.RogueToyFactoryBossRoomBagman xBag = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>());
                 TrainSwitchLever xLever = xBag.lxTrainSwitchLevers[2];
                 bool bRail = host.Run(g =>
@@ -65,7 +65,7 @@ namespace Game.Tests
         {
             try
             {
-                IntoTheToyMachinesRoom("Felled");
+                IntoTheBossRoomOf("Felled", 5, RogueLikeMode.Room.BossEncounters.ToyMachine, RogueLikeMode.Room.BossEncounters.FrostlingYeti, RogueLikeMode.Room.BossEncounters.Marino);
                 host.Run(g =>
                 {
                     Bagmen.RogueToyFactoryBossRoomBagman xBag = g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>();
@@ -102,28 +102,7 @@ namespace Game.Tests
         {
             try
             {
-                Assert.True(host.EnterArcadia("Marino"));
-                Assert.True(host.WalkIntoArcadiasGate());
-                host.Run(g =>
-                {
-                    GameSessionData.RogueLikeSession xRun = g.xGameSessionData.xRogueLikeSession;
-                    xRun.iCurrentFloor = 8;
-                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.SolGem);
-                    xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.Remedi);
-                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewFloor), 3, Level.ZoneEnum.RogueLike_NewFloor);
-                    return 0;
-                });
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.iCurrentFloor == 9
-                    && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
-                host.Run(g =>
-                {
-                    RogueLikeMode.Floor xFloor = g.xGameSessionData.xRogueLikeSession.xCurrentFloor;
-                    RogueLikeMode.Room xBoss = xFloor.lxRooms.First(r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Boss);
-                    g.xGameSessionData.xRogueLikeSession.xCurrentRoom = xFloor.lxRooms.First(r => r.xNorth == xBoss || r.xEast == xBoss || r.xSouth == xBoss || r.xWest == xBoss);
-                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
-                    return 0;
-                });
-                Assert.True(ArcadeFloorTests.IntoTheBossRoom(host));
+                IntoTheBossRoomOf("Marino", 9, RogueLikeMode.Room.BossEncounters.MarinoV2, RogueLikeMode.Room.BossEncounters.SolGem, RogueLikeMode.Room.BossEncounters.Remedi);
                 Enemy xMarino = host.Run(g => g.xEntityMaster.lxActiveEnemies.First(e => e.enType == EnemyCodex.EnemyTypes.MarinoV2));
 
                 // Set-up: the player beside Marino (his clones, which swipe too, taken off so that his own swipe is seen).
@@ -159,28 +138,27 @@ namespace Game.Tests
             }
         }
 
-        /// <summary> Set-up: a run on floor 5 (its other two bosses counted as met), the player, strengthened, in the toy machine's room. </summary>
-        private void IntoTheToyMachinesRoom(string sName)
+        /// <summary> Set-up: a run on floor iFloor (its other two bosses counted as met), the player, strengthened, in enBoss's room. </summary>
+        private void IntoTheBossRoomOf(string sName, int iFloor, RogueLikeMode.Room.BossEncounters enBoss, params RogueLikeMode.Room.BossEncounters[] aenMet)
         {
             Assert.True(host.EnterArcadia(sName));
             Assert.True(host.WalkIntoArcadiasGate());
             host.Run(g =>
             {
                 GameSessionData.RogueLikeSession xRun = g.xGameSessionData.xRogueLikeSession;
-                xRun.iCurrentFloor = 4;
-                xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.FrostlingYeti);
-                xRun.lenEncounteredBosses.Add(RogueLikeMode.Room.BossEncounters.Marino);
+                xRun.iCurrentFloor = iFloor - 1;
+                xRun.lenEncounteredBosses.AddRange(aenMet);
                 g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewFloor), 3, Level.ZoneEnum.RogueLike_NewFloor);
                 return 0;
             });
-            Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.iCurrentFloor == 5
+            Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.iCurrentFloor == iFloor
                 && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
             host.Run(g =>
             {
                 g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
                 RogueLikeMode.Floor xFloor = g.xGameSessionData.xRogueLikeSession.xCurrentFloor;
                 g.xGameSessionData.xRogueLikeSession.xCurrentRoom = xFloor.lxRooms.First(r => r.enRoomType != RogueLikeMode.Room.RoomTypes.Boss
-                    && new[] { r.xNorth, r.xEast, r.xSouth, r.xWest }.Any(n => n != null && n.enBossEncounter == RogueLikeMode.Room.BossEncounters.ToyMachine));
+                    && new[] { r.xNorth, r.xEast, r.xSouth, r.xWest }.Any(n => n != null && n.enBossEncounter == enBoss));
                 return 0;
             });
             Assert.True(ArcadeFloorTests.IntoTheBossRoom(host));
