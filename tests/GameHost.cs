@@ -138,9 +138,11 @@ namespace Game.Tests
                 g.xGameSessionData.iSaveSlot = iSlot;
                 if (sNewCharacter != null)
                 {
-                    // The menu creates a character only in an empty slot: an earlier test's files go first, as its delete does.
+                    // The menu creates a character only in an empty slot: an earlier test's files go first, and the world's save point
+                    // (where the new game starts), as its delete does.
                     g._Saving_DeleteCharacterFile(iSlot);
                     g._Saving_DeleteWorldFile(iSlot);
+                    g.xGlobalData.lxWorldSaves[iSlot].enSavePointID = SavePoint.SavePointID.FirstHouse;
                     xMenu.xCreationDisplay = xMenu.lxCharacterDisplay[iSlot];
                     g.xTextInputMaster.lxActiveInputs["EnterName"] = new TextInput(15) { sInput = sNewCharacter };
                     g._Menu_CreateCurrentCharacter(sNewCharacter);
