@@ -133,7 +133,7 @@ namespace Game.Tests
 
         /// <summary>
         /// In a run, a slime's hit takes twice as much with the double-damage curse worn (set-up) as without,
-        /// and the floor's damage-taken count, which its grade reads, holds every point taken.
+        /// and the floor's damage-taken count and hit count, which its grade reads, hold every point and hit taken.
         /// </summary>
         [Fact]
         public void TheDoubleDamageCurseDoublesAHitAndTheFloorCountsWhatIsTaken()
@@ -157,6 +157,7 @@ namespace Game.Tests
                 host.EnemyStrikes(xSlime);
                 Assert.Equal(2 * iPlain, iBefore - host.Run(g => xStats.iHP));
                 Assert.Equal(iStart - host.Run(g => xStats.iHP), host.Run(g => g.xGameSessionData.xRogueLikeSession.iDamageTakenOnFloor));
+                Assert.Equal(2f, host.Run(g => g.xGameSessionData.xRogueLikeSession.fHitsTakenOnFloor));
             }
             finally
             {

@@ -608,10 +608,13 @@ namespace SoG
             {
                 // The double-damage curse doubles a hit (on the host or a local game: a client is
                 // told the doubled hit), and the floor's grade counts what is taken (its
-                // FloorScoreBagman halves the count again under the curse).
+                // FloorScoreBagman halves the count again under the curse) and the hits (one a
+                // hit: a pick; at one or none it lifts the damage grade to A, and the Elmevo
+                // battle grades by them alone).
                 if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client && CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Curse_TakeDoubleDamage))
                     iDamage *= 2;
                 xGameSessionData.xRogueLikeSession.iDamageTakenOnFloor += iDamage;
+                xGameSessionData.xRogueLikeSession.fHitsTakenOnFloor += 1f;
             }
             BaseStats xStats = xView.xEntity.xBaseStats;
             int iToBarrier = Math.Min(xStats.iBarrierHP, iDamage);
