@@ -166,7 +166,8 @@ namespace Game.Tests
                 host.Run(g => xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000);
                 host.Hold(Keys.C, 20);
                 Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < 2000, 90));
-                Assert.True(host.Run(g => xSlime.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Chilled)));
+                // The nova's freeze chance, where it lands, takes the chill's place (Enemy's hit: no chill on the frozen).
+                Assert.True(host.Run(g => xSlime.bFrozen || xSlime.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Chilled)));
             }
             finally
             {
