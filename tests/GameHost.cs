@@ -301,6 +301,10 @@ namespace Game.Tests
             Run(() =>
             {
                 lenKeysDown.Clear();
+                // A shop or dialogue that a failed test left open would hold the next game's input: it is closed first.
+                if (Game.xShopMenu.bInMenu)
+                    Game.xShopMenu.ExitShop();
+                Game.xDialogueSystem.EndDialogueFinal();
                 if (Game.xStateMaster.enGameState == StateMaster.GameStates.InGame || Game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                 {
                     if (Game.xInGameMenu.bInGameMenu)
