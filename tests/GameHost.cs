@@ -305,6 +305,12 @@ namespace Game.Tests
                 if (Game.xShopMenu.bInMenu)
                     Game.xShopMenu.ExitShop();
                 Game.xDialogueSystem.EndDialogueFinal();
+            });
+            // ExitShop locks the game's buttons (iMenuExitLock) until its input sees them up, which only a frame in play does:
+            // quit in the same frame, the lock would take the next game's first press (its Escape would open no menu).
+            Frames(1);
+            Run(() =>
+            {
                 if (Game.xStateMaster.enGameState == StateMaster.GameStates.InGame || Game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                 {
                     if (Game.xInGameMenu.bInGameMenu)

@@ -161,6 +161,43 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A pet (made as the game's taming makes it) and four damage pet foods given as set-up: on the Character page Down
+        /// and Right choose the pet box and Z opens the pet menu; its feed page (first entry) opens no list on a category
+        /// without food (HP), lists the damage foods on the third, and each Z feeds one: 4 x 3 points take the pet's damage
+        /// to level 1 and give its damage bonus.
+        /// </summary>
+        [Fact]
+        public void ThePetBoxOfTheCharacterPageOpensThePetMenuThatFeedsThePet()
+        {
+            try
+            {
+                Assert.True(StartStoryGame());
+                PetInfo xPet = host.Run(g =>
+                {
+                    g._Item_PickUp(ItemCodex.ItemTypes._Misc_DamagePetFood, g.xLocalPlayer, 4, false);
+                    g._Enemy_TurnEnemyIntoPet(g.xLocalPlayer, g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Microsoft.Xna.Framework.Vector2(60, 0)), true);
+                    return g.xLocalPlayer.xEquipment.xActivePet;
+                });
+                Press(Keys.Escape, Keys.Z, Keys.Down, Keys.Right, Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xShopMenu.bInMenu && g.xShopMenu.bIsPetMenu && g.xShopMenu.iOpenCloseCounter == 0, 120));
+                Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xShopMenu.enCurrentMenu == ShopMenu.ShopType.Feed && g.xShopMenu.iOpenCloseCounter == 0, 120));
+                Press(Keys.Z);
+                Assert.False(host.Run(g => g.xShopMenu.bInContentWindow));
+                Press(Keys.Down, Keys.Down, Keys.Z);
+                Assert.True(host.Run(g => g.xShopMenu.bInContentWindow && g.xShopMenu.lxCurrentDisplay.Count == 1));
+                for (int i = 0; i < 4; i++)
+                    Press(Keys.Z);
+                Assert.Equal((0, (ushort)1, (ushort)2), host.Run(g => (g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Misc_DamagePetFood), xPet.deniStatLevels[PetInfo.PetBonus.Damage], xPet.deniStatLevelProgress[PetInfo.PetBonus.Damage])));
+                Assert.True(host.Run(g => xPet.deniStatBonuses[PetInfo.PetBonus.Damage]) > 0);
+            }
+            finally
+            {
+                QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
         /// System tab (left of Character): Z opens the video options page, down moves its line,
         /// X closes it again.
         /// </summary>
