@@ -69,5 +69,33 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A moss clump beside the player in a story game (its home, which a room gives it, set around the player) throws its spore
+        /// vines there; each bursts where it lands (the vine's animation 4 ends in callback 10, whose Recall makes the blast) and
+        /// the blast hurts the player.
+        /// </summary>
+        [Fact]
+        public void AMossClumpsSporeVinesBurstUnderThePlayer()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    Vector2 v2Player = g.xLocalPlayer.xEntity.xTransform.v2Pos;
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    Enemy xMoss = g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_Moss, v2Player + new Vector2(60, 0));
+                    xMoss.xBehaviour.recHomeRectangle = new Rectangle((int)v2Player.X - 12, (int)v2Player.Y - 12, 24, 24);
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000, 1500));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

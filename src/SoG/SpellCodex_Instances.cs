@@ -411,6 +411,24 @@ namespace SoG
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1)));
                 xSpell.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
+            else if (xSpell is _EnemySpells_MushroomSpawnSpore || xSpell is _EnemySpells_ReplicatingThornSpore)
+            {
+                // A landed spore (the troll's mushroom spores, the mother plant's thorn spore)
+                // bursts (104): its phase hits the players on it from callback 1 to 2, and at the
+                // end callback 10 grows its mushroom or thorn. Lengths (frames 2 and 5 of 8) are
+                // picks like the placeholders above.
+                xSpell.xRenderComponent.dixAnimations[104] = new Animation(104, 0, RenderMaster.txNullTex, Vector2.Zero, 4, 8, 1, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 2), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 1)),
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 5), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 2)),
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 10)));
+            }
+            else if (xSpell is _EnemySpells_MossClumpSporeVine)
+            {
+                // The moss clump's and the troll's spore vines burst where they land (4: callback
+                // 10 at the end blows them up through Recall). Its length is a pick like the placeholders above.
+                xSpell.xRenderComponent.dixAnimations[4] = new Animation(4, 0, RenderMaster.txNullTex, Vector2.Zero, 4, 8, 1, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
+                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 10)));
+            }
             return xSpell;
         }
 
