@@ -31,13 +31,21 @@ namespace Game.Tests
             {
                 Assert.True(host.EnterArcadia("Questy"));
                 Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && !g.xCutsceneMaster.bInCutscene, 3000));
-                // Set-up: a transferable item owned, and a quest started as a dialogue's event starts it.
+                // Set-up: a transferable item owned, and a quest started by its event in a blank dialogue, as the game's own
+                // quest givers outside a dialogue do (GetQuestAndEnterPopup); Z closes its notice once the notice's guard is over. The
+                // event run outside a dialogue left the notice and its 90-frame guard, which only a dialogue counts down, to
+                // hold up the next test's first dialogue.
                 host.Run(g =>
                 {
                     g.xGlobalData.xLocalRoguelikeData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Hat_BoarHat);
+                    g._Dialogue_EnterWorldDialogue("", false, "");
                     g._Dialogue_ParseEvent("StartQuest _RogueLikeQuest_FindCarpenterHammer");
                     return 0;
                 });
+                Assert.True(host.FramesUntil(g => g.xDialogueSystem.iSkipDelayGuard == 0, 300));
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => !g.xDialogueSystem.bInDialogue, 300));
+                Assert.Null(host.Run(g => g.xDialogueSystem.xPopUpRenderComponent));
 
                 // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first).
                 host.Press(Keys.Escape);
