@@ -37,6 +37,14 @@ namespace Game.Tests
         private static readonly System.Reflection.FieldInfo xIncomingMessages =
             typeof(Lidgren.Network.NetPeer).GetField("m_xIncoming", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
+        /// <summary> Puts the message, as sent from the connection, among those this game (as host) has received. </summary>
+        public void Receive(Lidgren.Network.NetConnection xFrom, OutMessage xMessage)
+        {
+            object xReceived = typeof(Lidgren.Network.NetIncomingMessage).GetConstructors(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)[0]
+                .Invoke(new object[] { Lidgren.Network.NetIncomingMessageType.Data, xMessage.xMemoryStream.ToArray(), xFrom, xFrom.RemoteEndPoint });
+            Run(() => ((ConcurrentQueue<Lidgren.Network.NetIncomingMessage>)xIncomingMessages.GetValue(Game.xNetworkInfo.server)).Enqueue((Lidgren.Network.NetIncomingMessage)xReceived));
+        }
+
         public GameHost()
         {
             SaveFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));

@@ -117,6 +117,45 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A joined second game's reading of a treasure map at its spot reaches the host: its message (63, sub-type 1 and
+        /// the map's id, as Game1_Level.cs sends it; the dig itself has no animation without content) comes from its
+        /// connection, and the host shows the dig at its copy of the reader.
+        /// </summary>
+        [Fact]
+        public void AClientsTreasureMapReadingShowsItsDigOnTheHost()
+        {
+            Assert.True(host.HostStoryGame("Digger"));
+            try
+            {
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Lobby);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.bLevelLoaded && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                using (SecondGame xSecond = new SecondGame(host))
+                {
+                    xSecond.TakeCharacterOf(host);
+                    xSecond.Start();
+                    Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.dixPlayers.Count > 1 && g.dixPlayers.Values.All(x => x.bInitializedToServer), 300));
+                    Assert.False(xSecond.Process.HasExited);
+                    PlayerView xReader = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
+                    host.Frames(10);
+                    Assert.Empty(host.Run(g => g.lxEffects.OfType<NoticeImage>().ToList()));
+                    OutMessage xReading = new OutMessage(new MemoryStream());
+                    xReading.Write((byte)63);
+                    xReading.Write((byte)1);
+                    xReading.Write((int)(ushort)TreasureMapEntry.TreasureMapID.TreasureMap01);
+                    host.Receive(xReader.netConnection, xReading);
+                    Assert.True(host.FramesUntil(g => g.lxEffects.OfType<NoticeImage>().Any(x => x.xRenderComponent.xTransform.v2Pos == xReader.xEntity.xTransform.v2Pos), 10));
+                }
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Frames(55);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
         /// A slow that the host puts on its copy of a joined second game's player (as a slime's goo does) reaches
         /// the second game: its own player, walked by keys in its window, goes slower there, as the host sees it.
         /// </summary>
