@@ -178,28 +178,33 @@ namespace Game.Tests
                     Assert.False(xSecond.Process.HasExited);
                     host.RunUntil(g => false, 3);
 
-                    // How far the second game's player walks in half a second with a key held in its window.
+                    // How far the second game's own player walks while the key is held for half a second, that is for
+                    // some 30 of its frames (it runs at 60 a second), from where it stood to where it stops: its
+                    // messages carry its own position, and a press of x (shield) after the walk brings the host's
+                    // copy of it there (a press sets the copy where the client says it is; the host moves the copy
+                    // in between by its own stats). The key is held and let go in one xdotool run, so that both
+                    // walks last as long whatever the load, and the host takes no frames meanwhile.
                     Func<string, float> walk = sKey =>
                     {
                         Microsoft.Xna.Framework.Vector2 v2From = host.Run(g => xJoined.xEntity.xTransform.v2Pos);
-                        MultiplayerMenuTests.Xdotool("keydown", sKey);
-                        host.RunUntil(g => false, 0.5);
-                        MultiplayerMenuTests.Xdotool("keyup", sKey);
+                        MultiplayerMenuTests.Xdotool("keydown", sKey, "sleep", "0.5", "keyup", sKey);
+                        MultiplayerMenuTests.Xdotool("keydown", "x", "sleep", "0.1", "keyup", "x");
                         host.RunUntil(g => false, 1);
                         return Microsoft.Xna.Framework.Vector2.Distance(v2From, host.Run(g => xJoined.xEntity.xTransform.v2Pos));
                     };
                     try
                     {
                         MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
-                        // Right and back, then right again (the same way) after the slow. The start spot is
-                        // boxed in (about 75 px wide), which stops the free walk; a late key-up on a loaded
-                        // machine lengthens both, so the slow is strong enough that the slowed walk stays short of it.
+                        MultiplayerMenuTests.Xdotool("keydown", "x", "sleep", "0.1", "keyup", "x");
+                        host.RunUntil(g => false, 1);
+                        // Right from the left side of its start spot (boxed in about 75 px wide: half a second
+                        // free goes some 60 px), back, then right again with the slow at a fifth.
                         float fFree = walk("Right");
                         walk("Left");
                         host.Run(() => xJoined.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(100000, 0.2f)));
                         host.RunUntil(g => false, 1);
                         float fSlowed = walk("Right");
-                        Assert.True(fFree > 20 && fSlowed < fFree * 0.75f, fFree + " px free, " + fSlowed + " px slowed");
+                        Assert.True(fFree > 20 && fSlowed < fFree * 0.5f, fFree + " px free, " + fSlowed + " px slowed");
                     }
                     finally
                     {
