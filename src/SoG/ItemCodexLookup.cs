@@ -27,7 +27,8 @@ namespace SoG
         /// with no category of its own gets the one its kind names (the potion flasks, _Usable_PotionSingle
         /// ..., also Potion, which their quick slots are found by: _Player_GetPotionFlask), and a coin (_Coin_SmallSilver ...)
         /// the value that the spell variables give its kind (Misc_CoinValue_SmallSilver ...), and a pet food
-        /// (PetCodex.denxFoodInfo) the PetFood category.
+        /// (PetCodex.denxFoodInfo) the PetFood category. The bow's arrows (_Bow_Arrows), its ammunition,
+        /// which the bow code reads as a count, get none of the bow kind's.
         /// </summary>
         public static ItemDescription GetItemDescription(ItemTypes enType)
         {
@@ -35,7 +36,7 @@ namespace SoG
             if (xDesc.lenCategory.Count == 0)
             {
                 string[] asParts = enType.ToString().Split('_');
-                if (asParts.Length > 2 && dsaenGearCategories.ContainsKey(asParts[1]))
+                if (asParts.Length > 2 && dsaenGearCategories.ContainsKey(asParts[1]) && enType != ItemTypes._Bow_Arrows)
                     xDesc.lenCategory.UnionWith(dsaenGearCategories[asParts[1]]);
                 if (asParts.Length > 2 && asParts[1] == "Usable" && asParts[2].StartsWith("Potion"))
                     xDesc.lenCategory.Add(ItemCategories.Potion);
