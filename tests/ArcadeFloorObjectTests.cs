@@ -134,5 +134,43 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A health Lood (set-up) felled by Z in a room of floor 1 drops its ball; at the room's clear the ball hatches and
+        /// gives its drop once (a potion, or one time in 25 its egg). It never opened: it had no hatching to end.
+        /// </summary>
+        [Fact]
+        public void AFelledLoodsBallHatchesAtTheRoomsClearAndGivesItsDropOnce()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Lood"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                RogueLikeMode.Room xRoom = host.Run(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom);
+                xRoom = host.Run(g => new[] { xRoom.xNorth, xRoom.xEast, xRoom.xSouth, xRoom.xWest }.First(r => r != null && r.enRoomType == RogueLikeMode.Room.RoomTypes.Normal));
+                Assert.True(ArcadeFloorTests.WalkInto(host, host.Run(g => ArcadeFloorTests.ExitTo(g, xRoom)), 600));
+                Assert.True(host.FramesUntil(g => g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xRoom && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.xEntityMaster.lxActiveEnemies.Count > 0, 3000));
+                host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000);
+                host.Press(Keys.Right);
+                Enemy xLood = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Lood_Health, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(18, 0)));
+                host.Run(g => xLood.xBaseStats.iHP = 1);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.lxActiveEnemies.Contains(xLood), 30));
+                LoodBall xBall = host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<LoodBall>().Single());
+                Assert.True(host.Run(g => xBall.xRenderComponent.iActiveAnimation is 101 or 103));
+
+                System.Func<Game1, int> iDrops = g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Consumable_HealthPotion) + g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Egg_HealthLood);
+                int iBefore = host.Run(iDrops);
+                Assert.True(ArcadeFloorTests.KillTheRoom(host));
+                Assert.True(host.FramesUntil(g => iDrops(g) > iBefore, 300));
+                host.Frames(120);
+                Assert.Equal(iBefore + 1, host.Run(iDrops));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

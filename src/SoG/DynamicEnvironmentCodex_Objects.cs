@@ -1080,6 +1080,17 @@ namespace SoG
                 xDE.xRenderComponent.dixAnimations[3] = OfLook(xLook, 3, 0, 20, 1, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.CallBackAnimation, 1));
                 xDE.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             }
+            // A felled Lood's ball drops (101, 103 by the Lood's facing, LoodAI), then lies (0), and
+            // hatches at its room's clear (110, TurnToChest), whose call back 0 at its end opens it
+            // for the local player. None of its callers builds these: no ball ever opened. Each is
+            // its one look; lengths are picks.
+            if (xDE is LoodBall)
+            {
+                Animation xLook = xDE.xRenderComponent.dixAnimations[0];
+                foreach (ushort i in new ushort[] { 101, 103 })
+                    xDE.xRenderComponent.dixAnimations[i] = OfLook(xLook, i, 0, 4, 6, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.SwitchAnimation, 0));
+                xDE.xRenderComponent.dixAnimations[110] = OfLook(xLook, 110, 0, 4, 8, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.CallBackAnimation, 0));
+            }
             // A giga slime's rain falls 5 pixels a tick over its 100 ticks (500 in all) onto its
             // shadow, which fades in as it falls (PapaSlimeRain.Update); none of its callers
             // builds the shadow or lifts the drop. The shadow is the look the slime spawns'
