@@ -210,6 +210,44 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Million Stabs charged to level 2 (its highest at skill level 1), a 2000-HP slime in
+        /// front: each stab (a loop of the stab pose) hits it once, the first too.
+        /// </summary>
+        [Fact]
+        public void EachMillionStabsStabHitsOnce()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                Wield(ItemCodex.ItemTypes._OneHanded_WoodenSword);
+                Learn(SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, 1);
+                host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
+                Assert.True(host.FramesUntil(g => (g.xLocalPlayer.xEntity.xCurrentSpellCharge as MillionStabsSpellCharge)?.iChargeLevel == 2, 300));
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(22, 0)));
+                host.Run(g => { xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000; xSlime.xBaseStats.bAllowKnockback = false; return 0; });
+                host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
+                int iHits = 0, iStabs = 0, iHP = 2000;
+                Assert.True(host.FramesUntil(g =>
+                {
+                    PlayerRenderComponent xRC = g.xLocalPlayer.xEntity.xRenderComponent;
+                    if (xRC.iActiveAnimation / 4 == 31)
+                        iStabs = xRC.GetCurrentAnimation().iLoops + 1;
+                    if (xSlime.xBaseStats.iHP < iHP)
+                        iHits++;
+                    iHP = xSlime.xBaseStats.iHP;
+                    return g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && xRC.iActiveAnimation < 4;
+                }, 600));
+                Assert.True(iStabs > 1, "stabs: " + iStabs);
+                Assert.Equal(iStabs, iHits);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
         /// Quick Counter started by C: a slime's strike during the hop back is countered (the
         /// charge speeds up) and does not hurt the player.
         /// </summary>

@@ -94,10 +94,10 @@ namespace SoG
             _Animations_AddSpellSet(xPlayerView, xAnimlol, 136, "OneHanded/MillionStab/Level 4/Stab", 6, -1, false, false, true, true);
             _Animations_AddSpellSet(xPlayerView, xAnimlol, 152, "OneHanded/Quick Counter/Strike", 6, 0, false, false, true, true);
             _Animations_AddSpellSet(xPlayerView, xAnimlol, 240, "TwoHanded/Throw", 6, 0, false, true, true, false);
-            // Each loop of a Million Stabs stab (its first frame) clears the attack's hit list, so
-            // every stab may hit again; it is otherwise cleared only when an attack phase loads.
+            // Each new loop of a Million Stabs stab (its first frame, entered from its last) clears the
+            // attack's hit list, so every stab may hit once; the first's is cleared as its phase loads.
             foreach (ushort iID in new ushort[] { 124, 125, 126, 127, 136, 137, 138, 139 })
-                xAnimlol.dixAnimations[iID].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 1), new AnimInsEvent(AnimInsEvent.EventType.ClearAttackphaseHitlist)));
+                xAnimlol.dixAnimations[iID].lxAnimationInstructions.Add(new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFramesXtoY, 1, 1), new AnimInsEvent(AnimInsEvent.EventType.ClearAttackphaseHitlist)));
         }
 
         /// <summary>
