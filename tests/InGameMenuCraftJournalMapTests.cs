@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SoG;
 using Xunit;
@@ -179,6 +180,35 @@ namespace Game.Tests
 
                 Press(Keys.X, Keys.X, Keys.X);
                 Assert.Equal(InGameMenu.BaseView.Main, host.Run(g => g.xInGameMenu.enCurrentView));
+            }
+            finally
+            {
+                QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
+        /// Journal tab, Maps: a treasure map walked over (the first village's, dropped by the
+        /// player) is listed, its spot marked; Z on its details, on that spot, closes the menu and
+        /// the reading pose (69) digs it up: its reward is given and the map found.
+        /// </summary>
+        [Fact]
+        public void AFoundMapIsReadFromTheJournalAtItsSpot()
+        {
+            try
+            {
+                Assert.True(StartStoryGame());
+                host.Run(g => g._EntityMaster_AddItem(ItemCodex.ItemTypes._TreasureMap_001, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(40, 0), 0f, 1, Vector2.Zero));
+                Assert.True(host.FramesUntil(g => g.dixItemList.Values.Single().bTakeAble, 60));
+                Assert.True(host.HoldUntil(Keys.Right, g => g.xLocalPlayer.xJournalInfo.lxTreasureMaps.Count > 0, 60));
+                Assert.Equal(new Vector2(508, 561), host.Run(g => g.xLevelMaster.xCurrentLevel.dxxTreasureMapRCs.Values.Single().xTransform.v2Pos));
+                host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(508, 561));
+
+                Press(Keys.Escape, Keys.Left, Keys.Left, Keys.Left, Keys.Z, Keys.Down, Keys.Down, Keys.Z, Keys.Z, Keys.Z);
+                Assert.Equal(69, host.Run(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation));
+                Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation != 69, 60));
+                Assert.Equal(1, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Furniture_Decoration_PlantGreen)));
+                Assert.Contains(TreasureMapEntry.TreasureMapID.TreasureMap01, host.Run(g => g.xLocalPlayer.xJournalInfo.lenFoundTreasures.ToList()));
             }
             finally
             {

@@ -902,7 +902,8 @@ namespace SoG
         /// The journal page: a category is picked from the list (Up/Down), then an entry of it: a
         /// quest, map, trophy or enemy from the rows, a card from the album's two columns; on an
         /// enemy, trophy or map Left/Right pick its loot slots or its reward. The action button
-        /// opens the details of a quest, a map, a known enemy or a card.
+        /// opens the details of a quest, a map, a known enemy or a card; on a map's details it reads
+        /// the map.
         /// </summary>
         public void _InGameMenu_Journal_Interface(LocalInputHelper xInput)
         {
@@ -944,6 +945,20 @@ namespace SoG
                     xSoundSystem.PlayInterfaceCue("Menu_Cancel");
                     xView.enMenuLevel = InGameMenu.JournalView.MenuLevel.Content;
                     xView.iScrollOffsetDetailContent = 0;
+                }
+                else if (xInput.Action.bPressed && enCategory == InGameMenu.JournalView.Categories.Maps)
+                {
+                    // A shown map is read: the menu closes and the player takes the reading pose
+                    // (69), whose callback digs; a client's host shows the pose (message 63, 0).
+                    xInGameMenu.Exit();
+                    xLocalPlayer.xEntity.xRenderComponent.SwitchAnimation(69, Animation.CancelOptions.IgnoreIfPlaying);
+                    if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                    {
+                        OutMessage xMessage = _Network_CreateMessage();
+                        xMessage.Write(NetworkMessage.MessageTypes.PlayerReadingTreasureMap);
+                        xMessage.Write((byte)0);
+                        _Network_SendMessage(xMessage, SequenceChannel.RandomAndUncommon_12);
+                    }
                 }
                 return;
             }

@@ -152,6 +152,14 @@ namespace SoG
                 xAnimlol.dixAnimations[iID] = new PlayerAnimation(iID, 2, _Animations_GetAnimationSet(xPlayerView, bRaise ? "ItemGet/Raise" : "ItemGet/Lower", "Down", false, false, false, false),
                     new Vector2(12f, 30f), 4, 3, 24, 32, 0, 0, 3, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false, axInstructions);
             }
+            // The reading of a treasure map (69; the journal's map details start it, and the host
+            // for a client's reading), facing down: at its sixth frame it digs up the zone's map
+            // buried where the player stands (callback 1: _TreasureMap_UncoverTreasure), and it
+            // ends standing. Sheet and frame count are plain picks: no file gives them.
+            xAnimlol.dixAnimations[69] = new PlayerAnimation(69, 2, _Animations_GetAnimationSet(xPlayerView, "TreasureMap/Read", "Down", false, false, false, false),
+                new Vector2(12f, 30f), 4, 8, 24, 32, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, false,
+                new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 6), new AnimInsEvent(AnimInsEvent.EventType.CallBackAnimation, 1)),
+                new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimationOfWantedQuad, 0)));
             string[] asDirections = { "Up", "Right", "Down", "Left" };
             string[] asSheets = { "Cast", "Wait", "End", "Bite", "Bite/Hold", "Reel/Start", "Reel", "Reel/Tug", "Nibble", "ReelIn" };
             int[] aiFrames = { 6, 4, 4, 4, 4, 4, 4, 6, 4, 8 };

@@ -213,8 +213,8 @@ namespace SoG
         /// <summary>
         /// Gives iAmount of an item to the player. A remote player's item goes to that player
         /// through the host (message 10); the local player gets it in the inventory (coins as
-        /// money), the journal and the quest log, and with bShowNotice a pickup notice. A health orb
-        /// heals the player instead.
+        /// money, a treasure map among the journal's maps), the journal and the quest log, and
+        /// with bShowNotice a pickup notice. A health orb heals the player instead.
         /// </summary>
         public bool _Item_PickUp(ItemCodex.ItemTypes enItem, PlayerView xPlayer, ushort iAmount, bool bShowNotice)
         {
@@ -248,6 +248,14 @@ namespace SoG
                 return false;
             if (xDES.lenCategory.Contains(ItemCodex.ItemCategories.Coin))
                 xPlayer.xInventory.AddMoney(xDES.iValue * iAmount);
+            else if (xDES.lenCategory.Contains(ItemCodex.ItemCategories.TreasureMap))
+            {
+                // A map goes to the journal as the shop's purchase of one does (ShopMenu): an
+                // inventory entry of amount 0, and the level's maps reloaded to mark its spot.
+                _TreasureMap_CreateMapEntry(enItem, xPlayer);
+                xPlayer.xInventory.AddItem(enItem, 0);
+                _Level_LoadLocalMaps(xLevelMaster.xCurrentLevel);
+            }
             else
                 xPlayer.xInventory.AddItem(enItem, iAmount);
             xJournal.henUniqueDiscoveredItems.Add(enItem);
