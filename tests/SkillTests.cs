@@ -176,45 +176,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// Million Stabs charged to level 2 with a wooden sword, a 2000-HP slime in front: each
-        /// stab hits it, not only the first.
+        /// Million Stabs charged to level 2 (its highest at skill level 1) with a wooden sword, a
+        /// 2000-HP slime in front: each stab (a loop of the stab pose) hits it, not only the
+        /// first, and once, the first too.
         /// </summary>
         [Fact]
         public void MillionStabsHitsOnEachStab()
-        {
-            Assert.True(host.StartStoryGame());
-            try
-            {
-                host.Frames(30);
-                Wield(ItemCodex.ItemTypes._OneHanded_WoodenSword);
-                Learn(SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, 5);
-                host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
-                Assert.True(host.FramesUntil(g => (g.xLocalPlayer.xEntity.xCurrentSpellCharge as MillionStabsSpellCharge)?.iChargeLevel >= 2, 300));
-                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(22, 0)));
-                host.Run(g => { xSlime.xBaseStats.iHP = xSlime.xBaseStats.iBaseMaxHP = 2000; xSlime.xBaseStats.bAllowKnockback = false; return 0; });
-                host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
-                int iHits = 0, iHP = 2000;
-                Assert.True(host.FramesUntil(g =>
-                {
-                    if (xSlime.xBaseStats.iHP < iHP)
-                        iHits++;
-                    iHP = xSlime.xBaseStats.iHP;
-                    return g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4;
-                }, 600));
-                Assert.True(iHits > 1, "hits: " + iHits);
-            }
-            finally
-            {
-                host.QuitToMainMenu();
-            }
-        }
-
-        /// <summary>
-        /// Million Stabs charged to level 2 (its highest at skill level 1), a 2000-HP slime in
-        /// front: each stab (a loop of the stab pose) hits it once, the first too.
-        /// </summary>
-        [Fact]
-        public void EachMillionStabsStabHitsOnce()
         {
             Assert.True(host.StartStoryGame());
             try
@@ -238,7 +205,7 @@ namespace Game.Tests
                     iHP = xSlime.xBaseStats.iHP;
                     return g.xLocalPlayer.xEntity.xCurrentSpellCharge == null && xRC.iActiveAnimation < 4;
                 }, 600));
-                Assert.True(iStabs > 1, "stabs: " + iStabs);
+                Assert.True(iHits > 1, "hits: " + iHits);
                 Assert.Equal(iStabs, iHits);
             }
             finally
