@@ -73,8 +73,12 @@ namespace Game.Tests
                     // that hits the player knocks it off and turns it).
                     for (int i = 0; i < 6 && !host.Run(g => xFae.xOwner.bDefeated); i++)
                     {
-                        // The autumn fae flying over the summer one would take the same swing: the swing waits until they are apart.
-                        host.FramesUntil(g => xFae != xSummer || Vector2.Distance(xSummer.xOwner.xTransform.v2Pos, xAutumn.xOwner.xTransform.v2Pos) > 48, 600);
+                        // The swing waits until the player stands free (a root or tornado that caught it holds it and takes its keys,
+                        // and the tornado's throw ends in a pose no key cancels), the fae takes hits (the autumn fae's blow takes none),
+                        // and the autumn fae, which flying over the summer one would take the same swing, is apart from it.
+                        host.FramesUntil(g => g.xStolenInput == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4
+                            && xFae.xOwner.xCollisionComponent.IsGroupActive(CollisionComponent.ColliderGroup.Combat)
+                            && (xFae != xSummer || Vector2.Distance(xSummer.xOwner.xTransform.v2Pos, xAutumn.xOwner.xTransform.v2Pos) > 48), 600);
                         host.Run(g =>
                         {
                             xFae.xOwner.xBaseStats.iHP = 1;
