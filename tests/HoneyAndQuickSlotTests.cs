@@ -114,7 +114,8 @@ namespace Game.Tests
         /// <summary>
         /// A bow put on quick slot 1 from the equip page by keys (its picker's weapons category):
         /// holding C readies it, letting go shoots an arrow that hurts a slime, and the player
-        /// stands again with the bow kept; readied again, X puts it away and the player walks.
+        /// stands again with the bow kept and one arrow spent; readied again, X puts it away
+        /// (spending none) and the player walks.
         /// </summary>
         [Fact]
         public void ABowOnAQuickSlotShootsWhenItsKeyIsLetGo()
@@ -154,12 +155,14 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => xSlime.xBaseStats.iHP < 3000, 60));
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 60));
                 Assert.Equal(1, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_WoodenBow)));
+                Assert.Equal(9, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_Arrows)));
 
                 host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
                 Assert.True(host.FramesUntil(g => g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 321, 60));
                 host.Press(Keys.X);
                 host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
                 Assert.True(host.FramesUntil(g => !g.xLocalPlayer.xEntity.bBowReady && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4, 30));
+                Assert.Equal(9, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_Arrows)));
                 Assert.True(host.HoldUntil(Keys.Down, g => Utility.IsWithinRange(g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 4, 7), 30));
             }
             finally

@@ -174,7 +174,7 @@ namespace SoG
 
             // Letting go of a readied bow shoots it: a client sends bow action 1 (the ready is its
             // action 0, _Item_Use), which the host answers in its bow branch; the host or a local
-            // game shoots as that branch does.
+            // game shoots as that branch does and spends an arrow (as a client does on CoopCode 10, 0).
             if (!xView.xEntity.bBowReady || !ItemCodex.GetItemDescription(xSlot.enItemType).lenCategory.Contains(ItemCodex.ItemCategories.Bow))
                 return;
             if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
@@ -187,6 +187,7 @@ namespace SoG
                 return;
             }
             xView.xEntity.bBowReady = false;
+            xView.xInventory.RemoveItem(ItemCodex.ItemTypes._Bow_Arrows, 1);
             xView.xEntity.xRenderComponent.SwitchAnimation((ushort)(304 + xView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
             ISpellActivation xActivation = SpellCodex.GetSpellDescription(SpellCodex.SpellTypes._Skill_Bow_ShootArrow).GetActivation();
             xActivation.xOwnerView = xView;
