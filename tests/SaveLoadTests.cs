@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.IO;
+using Microsoft.Xna.Framework.Input;
 using SoG;
 using Xunit;
 
@@ -71,6 +74,67 @@ namespace Game.Tests
                 g._Saving_DeleteCharacterFile(1);
                 g._Saving_DeleteWorldFile(1);
             });
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
+        /// Each start of the game loads the arcade file before the character page, and that load puts the arcade's lumber
+        /// count ("lmb") among the local player's stored values. A story character saved by Save and Quit loads after it
+        /// from character select with its name, money, sword, items and only its own stored values, and so again after
+        /// the next start (the autosave on its arrival wrote no "lmb" into its file).
+        /// </summary>
+        [Fact]
+        public void AStoryCharacterLoadsWithItsOwnValuesAfterTheStartsArcadeFileLoad()
+        {
+            string sAppData = host.Run(g => g.sAppData);
+            byte[] abyArcade = File.ReadAllBytes(Path.Combine(sAppData, "arcademode.sav"));
+            GlobalData.RogueLikePersistentData xArcade = host.Run(g => g.xGlobalData.xLocalRoguelikeData);
+            // An arcade file holding lumber, written by the game's own save code.
+            host.Run(() =>
+            {
+                host.Game.xLocalPlayer.dsfArbitraryPersistentCharacterValues["lmb"] = 12;
+                host.Game._Saving_SaveRogueToFile();
+            });
+            Assert.True(host.StartStoryGame(3, "Lumby"));
+            try
+            {
+                host.Run(() =>
+                {
+                    PlayerView xView = host.Game.xLocalPlayer;
+                    xView.xInventory.SetMoney(777);
+                    host.Game._Item_Equipped(ItemCodex.ItemTypes._OneHanded_WoodenSword, Equipment.EquipSlot.Weapon, xView, false);
+                    xView.xInventory.AddItem(ItemCodex.ItemTypes._Misc_Branch, 3);
+                    xView.dsfArbitraryPersistentCharacterValues["tpsc"] = 300;
+                });
+                // Save and Quit: the in-game menu, the System tab (left of the first), its entry above the first.
+                host.Run(g => { g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character; g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo; return 0; });
+                foreach (Keys enKey in new[] { Keys.Escape, Keys.Left, Keys.Z, Keys.Up, Keys.Z })
+                    host.Press(enKey);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
+
+                for (int iStart = 0; iStart < 2; iStart++)
+                {
+                    // The start's arcade file load, into the fresh local player that a quit leaves.
+                    host.Run(g => { g.xGlobalData.xLocalRoguelikeData = new GlobalData.RogueLikePersistentData(); return g._Loading_LoadRogueFile("arcademode.sav"); });
+                    Assert.Equal(12f, host.Run(g => g.xLocalPlayer.dsfArbitraryPersistentCharacterValues["lmb"]));
+                    Assert.True(host.StartStoryGame(3, null));
+                    Assert.Equal("Lumby", host.Run(g => g.xLocalPlayer.sNetworkNickname));
+                    Assert.Equal(777, host.Run(g => g.xLocalPlayer.xInventory.GetMoney()));
+                    Assert.Equal(ItemCodex.ItemTypes._OneHanded_WoodenSword, host.Run(g => g.xLocalPlayer.xEquipment.xWeapon?.enItemType));
+                    Assert.Equal(3, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Misc_Branch)));
+                    Assert.Equal(new Dictionary<string, float> { ["tpsc"] = 300 }, host.Run(g => new Dictionary<string, float>(g.xLocalPlayer.dsfArbitraryPersistentCharacterValues)));
+                    host.QuitToMainMenu();
+                }
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Run(g => { g._Saving_DeleteCharacterFile(3); g._Saving_DeleteWorldFile(3); g.xGlobalData.xLocalRoguelikeData = xArcade; return 0; });
+                File.WriteAllBytes(Path.Combine(sAppData, "arcademode.sav"), abyArcade);
+                if (Directory.Exists(Path.Combine(sAppData, "Backups")))
+                    foreach (string sDir in Directory.GetDirectories(Path.Combine(sAppData, "Backups"), "Lumby_*"))
+                        Directory.Delete(sDir, true);
+            }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
     }

@@ -159,9 +159,10 @@ namespace SoG
             File.Delete(sPath + ".temp");
         }
 
-        /// <summary>Loads the local player's character of a save slot; false if there is none or it could not be read.</summary>
+        /// <summary>Loads the local player's character of a save slot, from no stored values (its file holds all of its own); false if there is none or it could not be read.</summary>
         public bool _GameLoading_LoadLocalCharacter(int iSaveSlot)
         {
+            xLocalPlayer.dsfArbitraryPersistentCharacterValues.Clear();
             return _Loading_LoadCharacterFromFile(iSaveSlot);
         }
 
