@@ -712,7 +712,7 @@ namespace SoG
             public bool bOption_TrunkActivated;
             public bool bOption_SubmitHighscores = true;
             public bool bNightInArcadia;
-            public bool bFurnitureInBox;
+            public bool bFurnitureInBox = true;
             public string sSavedName = "";
 
             /// <summary>How many of the bank's life insurance upgrades are bought.</summary>
