@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -64,6 +65,43 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The second game joins this hosted arcade game by keys, both start from the lobby and go through Arcadia's gate
+        /// to floor 1; returns the client's player.
+        /// </summary>
+        private PlayerView JoinAndGoToFloorOne(SecondGame xSecond)
+        {
+            // Its -connect tries a story game first, which this arcade host refuses ("Wrong mode");
+            // then, by keys, back to the top menu, Arcade, multiplayer, join 127.0.0.1, a random hero.
+            // The host's count of received messages only grows (nothing resets it each second).
+            int iReceivedBefore = host.Run(g => g.xNetworkInfo.iReceivedMessagesSoFarThisSecond);
+            xSecond.Start();
+            Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xNetworkInfo.iReceivedMessagesSoFarThisSecond > iReceivedBefore, 300));
+            Assert.False(xSecond.Process.HasExited);
+            host.RunUntil(g => false, 5);
+            MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
+            SecondGameKeys("Escape", "Escape", "x", "Down", "z", "Down", "z", "Up", "z");
+            MultiplayerMenuTests.Xdotool("type", "--delay", "150", "127.0.0.1");
+            SecondGameKeys("Return", "Down", "z");
+            MultiplayerMenuTests.Xdotool("type", "--delay", "150", "Clio");
+            SecondGameKeys("Return");
+            Assert.True(host.RunUntil(g => g.dixPlayers.Count > 1, 60));
+            PlayerView xClient = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
+
+            // The host starts from its lobby; both arrive in Arcadia.
+            host.Press(Keys.Z);
+            Assert.True(host.RunUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia
+                && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && xClient.bInitializedToServer, 120));
+
+            // The gate fires once both stand in it: the client's player is set in it here (its walk is
+            // played by hand), then the host walks down into it.
+            host.Run(() => xClient.xEntity.xTransform.SetBoth(new Vector2(940, 562)));
+            Assert.True(host.WalkIntoArcadiasGate());
+            Assert.Equal(1, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
+            Assert.True(host.RunUntil(g => xClient.bInitializedToServer && g.dixPlayers.Count == 2, 60));
+            return xClient;
+        }
+
+        /// <summary>
         /// The host and a client start a run together from Arcadia's gate (the client's answer to the run's start
         /// is an advanced message, type 86, which the host must read) and both reach floor 1; after its boss both
         /// go on to floor 2; End Run on the host then ends it for both: game over, and both back in Arcadia with the
@@ -79,34 +117,7 @@ namespace Game.Tests
                 {
                     try
                     {
-                        // Its -connect tries a story game first, which this arcade host refuses ("Wrong mode");
-                        // then, by keys, back to the top menu, Arcade, multiplayer, join 127.0.0.1, a random hero.
-                        // The host's count of received messages only grows (nothing resets it each second).
-                        int iReceivedBefore = host.Run(g => g.xNetworkInfo.iReceivedMessagesSoFarThisSecond);
-                        xSecond.Start();
-                        Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xNetworkInfo.iReceivedMessagesSoFarThisSecond > iReceivedBefore, 300));
-                        Assert.False(xSecond.Process.HasExited);
-                        host.RunUntil(g => false, 5);
-                        MultiplayerMenuTests.Xdotool("search", "--sync", "--all", "--pid", xSecond.Process.Id.ToString(), "--name", ".", "windowfocus");
-                        SecondGameKeys("Escape", "Escape", "x", "Down", "z", "Down", "z", "Up", "z");
-                        MultiplayerMenuTests.Xdotool("type", "--delay", "150", "127.0.0.1");
-                        SecondGameKeys("Return", "Down", "z");
-                        MultiplayerMenuTests.Xdotool("type", "--delay", "150", "Clio");
-                        SecondGameKeys("Return");
-                        Assert.True(host.RunUntil(g => g.dixPlayers.Count > 1, 60));
-                        PlayerView xClient = host.Run(g => g.dixPlayers.Values.First(x => x != g.xLocalPlayer));
-
-                        // The host starts from its lobby; both arrive in Arcadia.
-                        host.Press(Keys.Z);
-                        Assert.True(host.RunUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia
-                            && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && xClient.bInitializedToServer, 120));
-
-                        // The gate fires once both stand in it: the client's player is set in it here (its walk is
-                        // played by hand), then the host walks down into it.
-                        host.Run(() => xClient.xEntity.xTransform.SetBoth(new Vector2(940, 562)));
-                        Assert.True(host.WalkIntoArcadiasGate());
-                        Assert.Equal(1, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
-                        Assert.True(host.RunUntil(g => xClient.bInitializedToServer && g.dixPlayers.Count == 2, 60));
+                        PlayerView xClient = JoinAndGoToFloorOne(xSecond);
 
                         // On to floor 2 together. Set-up: the host steps to floor 1's boss room (the client follows),
                         // whose enemies die, and the client's player is set in the room's north field; the host
@@ -151,6 +162,88 @@ namespace Game.Tests
                         Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
                         Assert.True(host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().bReturnedViaEndRun));
                         Assert.True(host.RunUntil(g => g.dixPlayers.Count == 2 && xClient.bInitializedToServer, 60));
+                        Assert.False(xSecond.Process.HasExited);
+                    }
+                    finally
+                    {
+                        MultiplayerMenuTests.Xdotool("search", "--all", "--pid", Environment.ProcessId.ToString(), "--name", ".", "windowfocus");
+                    }
+                }
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Frames(55);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+            Assert.True(host.RunUntil(g => g.IsActive, 10));
+        }
+
+        /// <summary> The live enemies' kinds, sorted and comma-separated (as the second game's probe writes its own). </summary>
+        private static string EnemyKinds(Game1 g) => string.Join(",", g.dixEnemyList.Values.Where(x => !x.bDefeated).Select(x => x.enType.ToString()).OrderBy(s => s, StringComparer.Ordinal));
+
+        /// <summary> The way (the rooms to step into) from the current room to the nearest uncleared normal room, through cleared ones. </summary>
+        private static List<RogueLikeMode.Room> WayToAnUnclearedRoom(Game1 g)
+        {
+            RogueLikeMode.Room xFrom = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> dixCameFrom = new Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> { { xFrom, null } };
+            Queue<RogueLikeMode.Room> qxNext = new Queue<RogueLikeMode.Room>(new[] { xFrom });
+            while (qxNext.Count > 0)
+            {
+                RogueLikeMode.Room xRoom = qxNext.Dequeue();
+                if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Normal && !xRoom.bCompleted)
+                {
+                    List<RogueLikeMode.Room> lxWay = new List<RogueLikeMode.Room>();
+                    for (; xRoom != xFrom; xRoom = dixCameFrom[xRoom])
+                        lxWay.Insert(0, xRoom);
+                    return lxWay;
+                }
+                if (xRoom == xFrom || xRoom.bCompleted)
+                    foreach (RogueLikeMode.Room xNear in new[] { xRoom.xNorth, xRoom.xEast, xRoom.xSouth, xRoom.xWest })
+                        if (xNear != null && dixCameFrom.TryAdd(xNear, xRoom))
+                            qxNext.Enqueue(xNear);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Host and client go through Arcadia's gate to floor 1, then into three uncleared rooms in a row by the exits' fields
+        /// (the client's player set in each field, the host walking into it by keys). In each, once the host's first wave is
+        /// out, the client (read by its probe, tests/SecondGameProbe.cs) has as many enemies as the host, of the same kinds; the
+        /// room's enemies then die (set-up) and its gates open.
+        /// </summary>
+        [Fact]
+        public void AfterARoomChangeTheClientHasTheHostsEnemies()
+        {
+            Assert.True(HostArcadeGame());
+            try
+            {
+                using (SecondGame xSecond = new SecondGame(host) { WithProbe = true })
+                {
+                    try
+                    {
+                        PlayerView xClient = JoinAndGoToFloorOne(xSecond);
+                        host.Run(g => { foreach (PlayerView xView in g.dixPlayers.Values) { xView.xEntity.xBaseStats.iBaseMaxHP = 50000; xView.xEntity.xBaseStats.iHP = xView.xEntity.xBaseStats.iMaxHP; } return 0; });
+                        for (int iRoom = 0; iRoom < 3; iRoom++)
+                        {
+                            List<RogueLikeMode.Room> lxWay = host.Run(g => WayToAnUnclearedRoom(g));
+                            Assert.NotNull(lxWay);
+                            foreach (RogueLikeMode.Room xNext in lxWay)
+                            {
+                                Assert.True(host.FramesUntil(g => !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));
+                                Level.ZoningField xField = host.Run(g => ArcadeFloorTests.ExitTo(g, xNext));
+                                host.Run(() => xClient.xEntity.xTransform.SetBoth(new Vector2(xField.recAreaTeamBounds.Center.X, xField.recAreaTeamBounds.Center.Y)));
+                                Assert.True(ArcadeFloorTests.WalkInto(host, xField, 1200));
+                                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xNext && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                            }
+
+                            // The host's first wave is out once its spawn watchers are done; the client then has the same.
+                            Assert.True(host.FramesUntil(g => g.dixEnemyList.Values.Any(x => !x.bDefeated) && !g.xEntityMaster.lxWatchers.Any(w => w is Watchers.ArcadeModeGauntletSpawnWatcher), 600));
+                            string sHosts = host.Run(g => EnemyKinds(g));
+                            Assert.True(host.RunUntil(g => xSecond.Probe() == "0:" + sHosts, 10), "host " + sHosts + ", client " + xSecond.Probe());
+                            Assert.True(ArcadeFloorTests.KillTheRoom(host));
+                        }
                         Assert.False(xSecond.Process.HasExited);
                     }
                     finally

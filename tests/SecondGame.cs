@@ -20,6 +20,16 @@ namespace Game.Tests
 
         public Process Process { get; private set; }
 
+        /// <summary> Set before Start: the game runs the probe (tests/SecondGameProbe.cs), which Probe() reads. </summary>
+        public bool WithProbe;
+
+        /// <summary> The probe's last reading: the zoning state, a colon, the live enemies' kinds (sorted, comma-separated). </summary>
+        public string Probe()
+        {
+            try { return File.ReadAllText(Path.Combine(sConfig, "probe")); }
+            catch (IOException) { return ""; }
+        }
+
         public SecondGame(GameHost host)
         {
             AppData = Path.Combine(sConfig, Path.GetRelativePath(host.SaveFolder, host.Run(g => g.sAppData)));
@@ -46,6 +56,11 @@ namespace Game.Tests
             xStart.ArgumentList.Add("127.0.0.1");
             xStart.ArgumentList.Add("-autostart");
             xStart.Environment["XDG_CONFIG_HOME"] = sConfig;
+            if (WithProbe)
+            {
+                xStart.Environment["DOTNET_STARTUP_HOOKS"] = typeof(SecondGame).Assembly.Location;
+                xStart.Environment["GAME_PROBE"] = Path.Combine(sConfig, "probe");
+            }
             xStart.UseShellExecute = false;
             Process = Process.Start(xStart);
         }

@@ -739,11 +739,12 @@ namespace SoG
                                 // Let the server send positions first!
                                 if (xLocalPlayer.bInitializedToServer)
                                 {
-                                    // Entities are frozen while a game-locking fade fades out (its hold on
-                                    // the game: the phasing fade, which never pauses at black, unlocks
-                                    // itself), so a fired teleport field starts no second zone switch.
+                                    // Entities are frozen while a game-locking fade holds the game, from its
+                                    // fade-out through its black pause (the phasing fade, which never pauses
+                                    // at black, unlocks itself): a fired teleport field starts no second zone
+                                    // switch, and a new room comes alive only once the zoning has ended for all.
                                     // The fade still runs on its own further down.
-                                    if (xRenderMaster.xCurrentScreenFade == null || xRenderMaster.xCurrentScreenFade.bLockGame == false || xRenderMaster.xCurrentScreenFade.enState != ScreenFade.FadeState.FadingOut)
+                                    if (xRenderMaster.xCurrentScreenFade == null || xRenderMaster.xCurrentScreenFade.bLockGame == false || xRenderMaster.xCurrentScreenFade.enState >= ScreenFade.FadeState.FadingIn)
                                         _EntityMaster_Update();
                                 }
 
