@@ -157,7 +157,8 @@ namespace Game.Tests
 
         /// <summary>
         /// A slow that the host puts on its copy of a joined second game's player (as a slime's goo does) reaches
-        /// the second game: its own player, walked by keys in its window, goes slower there, as the host sees it.
+        /// the second game: its own player, walked by keys in its window, goes slower there, as the host sees it. Before
+        /// the slow, its bow shot from quick slot 1 puts the bow down on its own screen too (a readied bow slows the walk).
         /// </summary>
         [Fact]
         public void ASlowOnTheHostsCopyOfAClientSlowsTheClientsOwnPlayer()
@@ -167,6 +168,13 @@ namespace Game.Tests
             {
                 using (SecondGame xSecond = new SecondGame(host))
                 {
+                    host.Run(g =>
+                    {
+                        g._Item_PickUp(ItemCodex.ItemTypes._Bow_WoodenBow, g.xLocalPlayer, 1, false);
+                        g._Item_PickUp(ItemCodex.ItemTypes._Bow_Arrows, g.xLocalPlayer, 1, false);
+                        g.xLocalPlayer.xEquipment.xQuickSlot1 = new Equipment.ItemSlot(ItemCodex.ItemTypes._Bow_WoodenBow);
+                        return 0;
+                    });
                     xSecond.TakeCharacterOf(host);
                     xSecond.Start();
                     Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.dixPlayers.Count > 1, 300));
@@ -200,6 +208,19 @@ namespace Game.Tests
                         // Right from the left side of its start spot (boxed in about 75 px wide: half a second
                         // free goes some 60 px), back, then right again with the slow at a fifth.
                         float fFree = walk("Right");
+                        walk("Left");
+                        // Its one arrow shot (C held, then let go: the host's copy readies and shoots), it walks as fast as before;
+                        // with no arrow left, C readies no more.
+                        MultiplayerMenuTests.Xdotool("keydown", "c");
+                        Assert.True(host.RunUntil(g => xJoined.xEntity.bBowReady, 5));
+                        MultiplayerMenuTests.Xdotool("keyup", "c");
+                        Assert.True(host.RunUntil(g => !xJoined.xEntity.bBowReady, 5));
+                        host.RunUntil(g => false, 1);
+                        float fShot = walk("Right");
+                        Assert.True(fShot > fFree * 0.8f, fFree + " px free, " + fShot + " px after the shot");
+                        MultiplayerMenuTests.Xdotool("keydown", "c");
+                        Assert.False(host.RunUntil(g => xJoined.xEntity.bBowReady, 2));
+                        MultiplayerMenuTests.Xdotool("keyup", "c");
                         walk("Left");
                         host.Run(() => xJoined.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(100000, 0.2f)));
                         host.RunUntil(g => false, 1);

@@ -172,11 +172,13 @@ namespace SoG
             if (xInput_Game.xRecordingReplay != null && xView == xLocalPlayer)
                 xInput_Game.xRecordingReplay.RecordItemReleased(xSlot.enItemType);
 
-            // Letting go of a readied bow shoots it: a client sends bow action 1 (the ready is its
-            // action 0, _Item_Use), which the host answers in its bow branch; the host or a local
-            // game shoots as that branch does and spends an arrow (as a client does on CoopCode 10, 0).
+            // Letting go of a readied bow puts it down and shoots it: a client sends bow action 1 (the
+            // ready is its action 0, _Item_Use), which the host answers in its bow branch; the host or
+            // a local game shoots as that branch does and spends an arrow (as a client does on CoopCode 10, 0).
             if (!xView.xEntity.bBowReady || !ItemCodex.GetItemDescription(xSlot.enItemType).lenCategory.Contains(ItemCodex.ItemCategories.Bow))
                 return;
+            xView.xEntity.bBowReady = false;
+            xView.xEntity.xRenderComponent.SwitchAnimation((ushort)(304 + xView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
             if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 OutMessage xOut = _Network_CreateMessage();
@@ -186,9 +188,7 @@ namespace SoG
                 _Network_SendMessage(xOut, 3, NetDeliveryMethod.ReliableOrdered);
                 return;
             }
-            xView.xEntity.bBowReady = false;
             xView.xInventory.RemoveItem(ItemCodex.ItemTypes._Bow_Arrows, 1);
-            xView.xEntity.xRenderComponent.SwitchAnimation((ushort)(304 + xView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
             ISpellActivation xActivation = SpellCodex.GetSpellDescription(SpellCodex.SpellTypes._Skill_Bow_ShootArrow).GetActivation();
             xActivation.xOwnerView = xView;
             xActivation.AnimationActivationCallback("");
