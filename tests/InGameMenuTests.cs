@@ -35,6 +35,9 @@ namespace Game.Tests
                 host.Run(g => g._Item_PickUp(ItemCodex.ItemTypes._Hat_SlimeHat, g.xLocalPlayer) && g._Item_PickUp(ItemCodex.ItemTypes._Hat_AppleHat, g.xLocalPlayer));
                 Assert.NotEqual(ItemCodex.ItemTypes._Hat_AppleHat, host.Run(g => g.xLocalPlayer.xEquipment.xHat?.enItemType ?? ItemCodex.ItemTypes.Null));
 
+                // The menu's cursors stay where an earlier test left them: from the Character tab and the System page's
+                // first entry, the keys below reach the Inventory tab and Save and Quit.
+                host.Run(g => { g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character; g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo; return 0; });
                 Press(Keys.Escape);
                 Assert.True(host.Run(g => g.xInGameMenu.bInGameMenu));
                 Press(Keys.Right, 2);
