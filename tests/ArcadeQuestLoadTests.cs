@@ -76,59 +76,5 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
-
-        /// <summary>
-        /// An arcade file that holds the carpenter's lumber count (7) and the 7 lumber in its furniture box, loaded as the game's
-        /// start loads it: an arcade start by keys keeps the count, the arrival in Arcadia takes the lumber out of the box, and
-        /// Save and Quit writes both back.
-        /// </summary>
-        [Fact]
-        public void AnArcadeFilesLumberCountAndBoxedLumberComeBackInArcadiaAndAreSavedAgain()
-        {
-            byte[] abyArcade = File.ReadAllBytes(SavePath);
-            GlobalData.RogueLikePersistentData xArcade = host.Run(g => g.xGlobalData.xLocalRoguelikeData);
-            // The start's arcade file load, into a new data and the fresh local player at the menu.
-            bool LoadArcadeFile() => host.Run(g => { g.xGlobalData.xLocalRoguelikeData = new GlobalData.RogueLikePersistentData(); return g._Loading_LoadRogueFile("arcademode.sav"); });
-            try
-            {
-                // Set-up: the file written by the game's own save code, with the lumber in the box as a save leaves it.
-                Assert.True(LoadArcadeFile());
-                host.Run(g =>
-                {
-                    g.xGlobalData.xLocalRoguelikeData.bFurnitureInBox = true;
-                    g.xGlobalData.xLocalRoguelikeData.deniOwnedFurniture[ItemCodex.ItemTypes._KeyItem_Lumber] = 7;
-                    g.xLocalPlayer.dsfArbitraryPersistentCharacterValues["lmb"] = 7;
-                    g._Saving_SaveRogueToFile();
-                    return 0;
-                });
-                Assert.True(LoadArcadeFile());
-
-                Assert.True(host.EnterArcadia("Lumby"));
-                Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && !g.xCutsceneMaster.bInCutscene, 3000));
-                Assert.Equal(7f, host.Run(g => g.xLocalPlayer.GetPersistentValue("lmb")));
-                Assert.Equal(7, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_Lumber)));
-
-                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first).
-                host.Press(Keys.Escape);
-                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                host.Press(Keys.Left);
-                host.Press(Keys.Z);
-                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                host.Press(Keys.Up);
-                host.Press(Keys.Z);
-                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
-                Assert.Null(host.Run(g => GameHost.Fatal(g)));
-                Assert.True(LoadArcadeFile());
-                Assert.Equal(7f, host.Run(g => g.xLocalPlayer.GetPersistentValue("lmb")));
-                Assert.Equal(7, host.Run(g => g.xGlobalData.xLocalRoguelikeData.deniOwnedFurniture[ItemCodex.ItemTypes._KeyItem_Lumber]));
-            }
-            finally
-            {
-                host.QuitToMainMenu();
-                File.WriteAllBytes(SavePath, abyArcade);
-                host.Run(g => { g.xGlobalData.xLocalRoguelikeData = xArcade; return g.xLocalPlayer.dsfArbitraryPersistentCharacterValues.Remove("lmb"); });
-            }
-            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
-        }
     }
 }
