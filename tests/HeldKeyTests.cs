@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary> Keys held past the in-game menu's closing: the press that closed it acts once. </summary>
+    /// <summary> Held keys: one held past the in-game menu's closing acts once; Escape held through a scene skips it. </summary>
     [Collection("game")]
     public class HeldKeyTests
     {
@@ -58,6 +58,43 @@ namespace Game.Tests
                     host.Game.xInGameMenu.xTopView.enSelectedMainView = enTab;
                     host.Game.xInGameMenu.xSystemView.enSelectedCategory = enCategory;
                 });
+            }
+        }
+
+        /// <summary>
+        /// Story, the toy machine's arena refight (picked as the challenge menu picks it, the machine felled by a set-up blow):
+        /// Escape held through its defeat scene (180 frames of its own) opens no in-game menu and skips the scene, after which
+        /// the player has control again.
+        /// </summary>
+        [Fact]
+        public void EscapeHeldThroughASceneSkipsIt()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] = (float)(int)EnemyCodex.EnemyTypes.EnragedToyMachine;
+                    g.xLocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"] = 0f;
+                    g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(Level.ZoneEnum.ArenaBossRefightBaseLevel), 0, 0, -1, Level.ZoneEnum.None, false);
+                    return 0;
+                });
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.ArenaBossRefightBaseLevel, 3000));
+                host.Run(g =>
+                {
+                    Bagmen.RogueToyFactoryBossRoomBagman xBag = g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>();
+                    g._Enemy_TakeArbitraryDamage(xBag.xBoss.xOwner, xBag.xBoss.xOwner.xBaseStats.iHP, 0, new AttackPhase(xBag));
+                    return 0;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xCutsceneMaster.bInCutscene, 120));
+                Assert.True(host.HoldUntil(Keys.Escape, g => !g.xCutsceneMaster.bInCutscene, 100), host.Run(g => "menu open: " + g.xInGameMenu.bInGameMenu));
+                Assert.False(host.Run(g => g.xInGameMenu.bInGameMenu));
+                Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xRenderMaster.xCurrentScreenFade == null, 60));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
             }
         }
     }

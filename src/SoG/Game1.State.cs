@@ -46,8 +46,8 @@ namespace SoG
         /// <summary>
         /// Reads this frame's input and hands it to whatever holds it: something that has taken
         /// the input (xStolenInput), an open generic menu, an open shop, an open dialogue (which
-        /// reads the menu input itself), the in-game menu (Escape opens it), or else the local
-        /// player's controls.
+        /// reads the menu input itself), the in-game menu (Escape opens it outside a cutscene, where
+        /// holding it skips the scene), or else the local player's controls.
         /// </summary>
         public void _IngameInput_Handling()
         {
@@ -75,7 +75,7 @@ namespace SoG
                 _InGameMenu_Interface();
                 return;
             }
-            if (xInput_Game.MenuButton.bPressed)
+            if (xInput_Game.MenuButton.bPressed && !xCutsceneMaster.bInCutscene)
             {
                 xInGameMenu.Enter();
                 return;
