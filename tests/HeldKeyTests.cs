@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using SoG;
 using Xunit;
@@ -89,6 +90,7 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xCutsceneMaster.bInCutscene, 120));
                 Assert.True(host.HoldUntil(Keys.Escape, g => !g.xCutsceneMaster.bInCutscene, 100), host.Run(g => "menu open: " + g.xInGameMenu.bInGameMenu));
                 Assert.False(host.Run(g => g.xInGameMenu.bInGameMenu));
+                Assert.Equal(new Vector2(1000, 1000), host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>().xBoss.xOwner.xTransform.v2Pos));
                 Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xRenderMaster.xCurrentScreenFade == null, 60));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }

@@ -61,11 +61,14 @@ namespace SoG
             // The toy machine's defeat: no script of the scene is in the code, so it only gives its
             // room's bagman (99) the steps it waits for, with the waits of its own fades: white in
             // (14, 120 frames), the dead machine in its place and white out (15, 60 frames), the way
-            // past its body opened (16), the white overlay taken off (17).
+            // past its body opened (16), the white overlay taken off (17). A skip ends the waits, so
+            // it gives the last three steps itself.
             if (enID == CutsceneID._RogueLike_ToyMachineDefeated)
             {
                 Cutscene csDefeat = new Cutscene();
                 csDefeat.bRemoveAllMonsters = false;
+                for (byte byStep = 15; byStep <= 17; byStep++)
+                    csDefeat.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(99, byStep));
                 csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 14), 120);
                 csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 15), 60);
                 csDefeat.AddEvent(new CutsceneEvents.BagmanInstructionEvent(99, 16));
