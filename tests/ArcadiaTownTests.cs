@@ -169,6 +169,44 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// In the player house Tab opens the editor: the painting (set-up: in the inventory) chosen by keys among the wall
+        /// decorations, moved one cell left along the wall and placed by Z hangs there, one fewer in the inventory, while the
+        /// editor draws each frame.
+        /// </summary>
+        [Fact]
+        public void APaintingIsPlacedOnTheHouseWallByKeysInTheEditor()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Owner"));
+                SetUpTown(0, FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
+                host.Run(g => { g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers, 1); return 0; });
+                Assert.True(WalkUpOnto(new Vector2(804, 480), g => g.xDialogueSystem.xQuery != null));
+                Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery.iCounter >= 0, 60));
+                House xHouse = host.Run(g => g._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>((byte)(100 + g.xLocalPlayer.xEntity.byPlayerNumberOnServer)).xParentHouse);
+                host.Frames(10);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => Vector2.Distance(g.xLocalPlayer.xEntity.xTransform.v2Pos, xHouse.GetHouseEntrancePoint()) < 30 && !g.xDialogueSystem.bInDialogue, 600));
+
+                // Tab, Down, Right, Right to the wall decorations, Z on them and Z on the painting, Left along the wall, Z places it.
+                foreach (Keys enKey in new[] { Keys.Tab, Keys.Down, Keys.Right, Keys.Right, Keys.Z, Keys.Z, Keys.Left, Keys.Z })
+                {
+                    host.Press(enKey);
+                    host.Frames(10);
+                }
+                Assert.Equal(0, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers)));
+                HousingItem xPainting = host.Run(g => xHouse.dixLoadedHousingItems.Values.Single(h => h.enType == ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers));
+                Assert.Equal(new Point(xHouse.byHouseWallWidth / 2 - 1, xHouse.byHouseWallHeight / 2), xPainting.pOwnerCell);
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                TakeDownTown(FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
         /// A practice fight picked by keys in the arena's practice menu (opened as set-up at the arena's counter, with a
         /// snapshot of the player with another hairdo as the boss's record) is lost and ends back at the arena: the
         /// practice is over (no End Run, no practice room for the next run) and the player has their own look back.

@@ -10,13 +10,13 @@ namespace Bagmen
     {
         /// <summary>
         /// The editor's GUI: the top menu of two rows of five category icons with the item list of
-        /// the chosen category below it, the wall highlight while a wall decoration is placed or
-        /// moved, and the button help bar of the placing levels.
+        /// the chosen category below it, the highlight of the wall column chosen for a reshape, and
+        /// the button help bar of the placing levels.
         /// </summary>
         private void RenderInterface(SpriteBatch spriteBatch)
         {
-            if (enMenuLevel == MenuLevel.WallDecorationPlacement || enMenuLevel == MenuLevel.WallDecorationMovement)
-                RenderWallSelection(spriteBatch, v2WallPosition);
+            if (enMenuLevel == MenuLevel.ReshapeRoom_SelectWall)
+                RenderWallSelection(spriteBatch, v2ReshapeRoomSelectionOrigin);
 
             if (fGUIAlpha > 0f)
             {
