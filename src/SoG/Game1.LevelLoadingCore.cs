@@ -147,6 +147,13 @@ namespace SoG
             foreach (IPuzzle.PuzzleID enPuzzle in xBP.lenPuzzles)
                 _LevelLoading_LoadPuzzle(enPuzzle, bStaticOnly);
 
+            // A view not yet in the world gets its colliders (and kept items) first: the zone's
+            // set-up below takes them (Arcadia's house door mat, the local movement collider).
+            foreach (PlayerView xView in dixPlayers.Values)
+            {
+                if (!xView.bSpawnedInWorld)
+                    _Player_RefreshView(xView);
+            }
             _LevelLoading_DoStuff_Arcadia(xBP.enZone, bStaticOnly);
             _LevelLoading_DoStuff_EndGame(xBP.enZone, bStaticOnly);
             _LevelLoading_DoStuff_MarinoMansion(xBP.enZone, bStaticOnly);
@@ -170,8 +177,6 @@ namespace SoG
             int iLayer = xBP.aiSpawnColliderLayer != null ? xBP.aiSpawnColliderLayer[iEntry] : 1;
             foreach (PlayerView xView in dixPlayers.Values)
             {
-                if (!xView.bSpawnedInWorld)
-                    _Player_RefreshView(xView);
                 Vector2 v2Spawn = xLevel.av2SpawnPoint[iEntry] + xView.xEntity.v2ZoningOffset;
                 if (xView == xLocalPlayer && xLevelMaster.v2ForceLocalSpawnPosition != Vector2.Zero)
                     v2Spawn = xLevelMaster.v2ForceLocalSpawnPosition;
