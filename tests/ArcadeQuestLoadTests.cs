@@ -76,5 +76,47 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        /// <summary>
+        /// An arcade file with saved gold (860), the carpenter's lumber count (7) and the 7 lumber in its furniture box, loaded as
+        /// the game's start loads it: an arcade start by keys puts the money at the saved gold, keeps the count, and the arrival in
+        /// Arcadia takes the lumber out of the box (its bagman's first update, a frame after the player has control).
+        /// </summary>
+        [Fact]
+        public void AnArcadeStartHasTheSavedGoldAsMoneyAndTheFilesLumber()
+        {
+            byte[] abyArcade = File.ReadAllBytes(SavePath);
+            GlobalData.RogueLikePersistentData xArcade = host.Run(g => g.xGlobalData.xLocalRoguelikeData);
+            // The start's arcade file load, into a new data and the fresh local player at the menu.
+            bool LoadArcadeFile() => host.Run(g => { g.xGlobalData.xLocalRoguelikeData = new GlobalData.RogueLikePersistentData(); return g._Loading_LoadRogueFile("arcademode.sav"); });
+            try
+            {
+                // Set-up: the file written by the game's own save code, with the lumber in the box as a save leaves it.
+                Assert.True(LoadArcadeFile());
+                host.Run(g =>
+                {
+                    g.xGlobalData.xLocalRoguelikeData.iSavedGold = 860;
+                    g.xGlobalData.xLocalRoguelikeData.bFurnitureInBox = true;
+                    g.xGlobalData.xLocalRoguelikeData.deniOwnedFurniture[ItemCodex.ItemTypes._KeyItem_Lumber] = 7;
+                    g.xLocalPlayer.dsfArbitraryPersistentCharacterValues["lmb"] = 7;
+                    g._Saving_SaveRogueToFile();
+                    return g.xLocalPlayer.dsfArbitraryPersistentCharacterValues.Remove("lmb");
+                });
+                Assert.True(LoadArcadeFile());
+
+                Assert.True(host.EnterArcadia("Lumby"), host.Run(g => "fatal error: " + GameHost.Fatal(g)));
+                Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && !g.xCutsceneMaster.bInCutscene && !g.xGlobalData.xLocalRoguelikeData.bFurnitureInBox, 3000));
+                Assert.Equal(860, host.Run(g => g.xLocalPlayer.xInventory.GetMoney()));
+                Assert.Equal(7f, host.Run(g => g.xLocalPlayer.GetPersistentValue("lmb")));
+                Assert.Equal(7, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_Lumber)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                File.WriteAllBytes(SavePath, abyArcade);
+                host.Run(g => { g.xGlobalData.xLocalRoguelikeData = xArcade; return g.xLocalPlayer.dsfArbitraryPersistentCharacterValues.Remove("lmb"); });
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }

@@ -15,8 +15,9 @@ namespace SoG
         /// <summary>
         /// Turns the local player into a new level 1 character with no items, gear, journal or stored
         /// character values; in story mode it takes the name and looks stored for its save slot. In
-        /// arcade mode the journal keeps the quest the arcade file's load put in the quest log, and
-        /// the stored character values keep what that load gave the player (the lumber count).
+        /// arcade mode the journal keeps the quest the arcade file's load put in the quest log, the
+        /// stored character values keep what that load gave the player (the lumber count), and the
+        /// money is the saved gold, as the return from a run sets it.
         /// </summary>
         public void _Menu_StartNewGame()
         {
@@ -29,6 +30,8 @@ namespace SoG
                 xView.xJournalInfo.xQuestLog.lxActiveQuests.Add(CAS.LocalRogueLikeData.xSavedQuestInstance);
             if (CAS.GameMode != StateMaster.GameModes.RogueLike)
                 xView.dsfArbitraryPersistentCharacterValues.Clear();
+            else
+                xView.xInventory.SetMoney(CAS.LocalRogueLikeData.iSavedGold);
             xView.xJournalInfo.iBirthdayDay = CAS.RandomInVisual.Next(30) + 1;
             xView.xJournalInfo.iBirthdayMonth = CAS.RandomInVisual.Next(12) + 1;
             xView.xJournalInfo.iCollectorID = CAS.RandomInVisual.Next(999999);
