@@ -359,6 +359,8 @@ namespace SoG
             // Stored roguelike essence is moved into the inventory as a key item, with an amount
             // equal to iEssence.
             xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, xGlobalData.xLocalRoguelikeData.iEssence);
+            // The money is the client's own saved gold, as the return from a run sets it.
+            xLocalPlayer.xInventory.SetMoney(xGlobalData.xLocalRoguelikeData.iSavedGold);
 
             // Each item in the transferable list is added with a quantity of 1, so duplicates in
             // the list give separate additions.
