@@ -171,7 +171,8 @@ namespace Game.Tests
         /// <summary>
         /// In the player house Tab opens the editor: the painting (set-up: in the inventory) chosen by keys among the wall
         /// decorations, moved one cell left along the wall and placed by Z hangs there, one fewer in the inventory, while the
-        /// editor draws each frame.
+        /// editor draws each frame. Then the hand tool takes it and moves it one cell further: its picture moves with it;
+        /// and a carpet (also set-up) is chosen among the carpets and placed by Z the same way.
         /// </summary>
         [Fact]
         public void APaintingIsPlacedOnTheHouseWallByKeysInTheEditor()
@@ -180,7 +181,7 @@ namespace Game.Tests
             {
                 Assert.True(host.EnterArcadia("Owner"));
                 SetUpTown(0, FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
-                host.Run(g => { g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers, 1); return 0; });
+                host.Run(g => { g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers, 1); g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue, 1); return 0; });
                 Assert.True(WalkUpOnto(new Vector2(804, 480), g => g.xDialogueSystem.xQuery != null));
                 Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery.iCounter >= 0, 60));
                 House xHouse = host.Run(g => g._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>((byte)(100 + g.xLocalPlayer.xEntity.byPlayerNumberOnServer)).xParentHouse);
@@ -197,6 +198,20 @@ namespace Game.Tests
                 Assert.Equal(0, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers)));
                 HousingItem xPainting = host.Run(g => xHouse.dixLoadedHousingItems.Values.Single(h => h.enType == ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers));
                 Assert.Equal(new Point(xHouse.byHouseWallWidth / 2 - 1, xHouse.byHouseWallHeight / 2), xPainting.pOwnerCell);
+
+                // X, X to the top menu, Up, Left, Left to the hand tool, Z; Up ten times from the floor onto the wall and up
+                // to the painting's row, Left to it, Z takes it, Left, Z puts it down. Then X, Down, Right to the carpets, Z
+                // on them and Z on the carpet, Down, Down onto the floor, Z places it.
+                foreach (Keys enKey in new[] { Keys.X, Keys.X, Keys.Up, Keys.Left, Keys.Left, Keys.Z }.Concat(Enumerable.Repeat(Keys.Up, 10))
+                    .Concat(new[] { Keys.Left, Keys.Z, Keys.Left, Keys.Z, Keys.X, Keys.Down, Keys.Right, Keys.Z, Keys.Z, Keys.Down, Keys.Down, Keys.Z }))
+                {
+                    host.Press(enKey);
+                    host.Frames(10);
+                }
+                Assert.Equal(new Point(xHouse.byHouseWallWidth / 2 - 2, xHouse.byHouseWallHeight / 2), xPainting.pOwnerCell);
+                Assert.Equal(xPainting.xEntity.xTransform.v2Pos, host.Run(g => xPainting.xRenderComponent.xTransform.v2Pos));
+                Assert.Equal(0, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue)));
+                Assert.Contains(host.Run(g => xHouse.dixLoadedHousingItems.Values.ToList()), h => h.enType == ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue);
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally

@@ -18,10 +18,10 @@ namespace SoG
 
             if (iID >= 1000 && iID < 1500)
             {
-                HousingCarpetsRC xRC = new HousingCarpetsRC();
-                xRC.xTransform = new TransformComponent(Vector2.Zero);
-                xRC.txNW = xRC.txN = xRC.txNE = xRC.txW = xRC.txCenter = xRC.txE = xRC.txSW = xRC.txS = xRC.txSE = txImage;
                 xItem = new CarpetHousingItem();
+                HousingCarpetsRC xRC = new HousingCarpetsRC();
+                xRC.xTransform = xItem.xEntity.xTransform;
+                xRC.txNW = xRC.txN = xRC.txNE = xRC.txW = xRC.txCenter = xRC.txE = xRC.txSW = xRC.txS = xRC.txSE = txImage;
                 xItem.xRenderComponent = xRC;
                 xRC.iWidth = xRC.iHeight = 1;
                 xItem.enItemCategory = HousingItem.Category.Carpet;
@@ -29,7 +29,7 @@ namespace SoG
             else if (iID >= 4000 && iID < 5000)
             {
                 xItem = new StaticHousingItem();
-                (xItem.xEntity as StaticEnvironment).xRenderComponent = new StaticRenderComponent(txImage, new TransformComponent(Vector2.Zero));
+                (xItem.xEntity as StaticEnvironment).xRenderComponent = new StaticRenderComponent(txImage, xItem.xEntity.xTransform);
                 xItem.enItemCategory = HousingItem.Category.WallDecoration;
                 xItem.bIsOnWall = true;
             }

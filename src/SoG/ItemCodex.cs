@@ -1923,6 +1923,18 @@ namespace SoG
                 NextItem.lenCategory.Add(ItemCategories.Furniture_WallDecoration);
                 NextItem.lenCategory.Add(ItemCategories.NoDropNoTrade);
             }
+            // The other furniture ID ranges of ItemTypes are furniture of their kind, which the house
+            // editor's lists and the furniture shop's pages go by.
+            else if ((int)enType >= 1000 && (int)enType < 1500)
+                NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Carpet });
+            else if ((int)enType >= 1500 && (int)enType < 2000)
+                NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Surface });
+            else if ((int)enType >= 2000 && (int)enType < 2250)
+                NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Chair });
+            else if ((int)enType >= 3000 && (int)enType < 4000)
+                NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Decoration });
+            else if ((int)enType >= 5000 && (int)enType < 7000)
+                NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Bigstuff });
 
             // Ids from 1000 to 6999 that were not given a description handle fall back to the
             // generic furniture description. This must run before the lookups below, or the
