@@ -141,6 +141,23 @@ namespace Game.Tests
             }
         }
 
+        /// <summary> Walks onto the player house's door mat, whose question's first answer is the own house, and takes it by Z. </summary>
+        private House EnterThePlayerHouse()
+        {
+            Assert.True(WalkUpOnto(new Vector2(804, 480), g => g.xDialogueSystem.xQuery != null));
+            Assert.Equal("house_self", host.Run(g => g.xDialogueSystem.xQuery.lxAnswers[0].sCommand));
+            Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery.iCounter >= 0, 60));
+            House xHouse = host.Run(g => g._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>((byte)(100 + g.xLocalPlayer.xEntity.byPlayerNumberOnServer)).xParentHouse);
+            Vector2 v2Entrance = host.Run(g => xHouse.GetHouseEntrancePoint());
+            // A press in the frame after the question opens is not taken; a player reads it first.
+            host.Frames(10);
+            host.Press(Keys.Z);
+
+            Assert.True(host.FramesUntil(g => Vector2.Distance(g.xLocalPlayer.xEntity.xTransform.v2Pos, v2Entrance) < 30 && !g.xDialogueSystem.bInDialogue, 600),
+                "at " + host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos) + " entrance " + v2Entrance + " dialogue " + host.Run(g => g.xDialogueSystem.bInDialogue) + " query " + host.Run(g => g.xDialogueSystem.xQuery == null ? "none" : "" + g.xDialogueSystem.xQuery.iCounter));
+            return xHouse;
+        }
+
         /// <summary> Stepping onto the player house's door mat asks which house; Z on "Mine" takes the player into it. </summary>
         [Fact]
         public void ThePlayerEntersThePlayerHouseFromItsDoorMat()
@@ -149,16 +166,7 @@ namespace Game.Tests
             {
                 Assert.True(host.EnterArcadia("Owner"));
                 SetUpTown(0, FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
-                Assert.True(WalkUpOnto(new Vector2(804, 480), g => g.xDialogueSystem.xQuery != null));
-                Assert.Equal("house_self", host.Run(g => g.xDialogueSystem.xQuery.lxAnswers[0].sCommand));
-                Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery.iCounter >= 0, 60));
-                Vector2 v2Entrance = host.Run(g => g._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>((byte)(100 + g.xLocalPlayer.xEntity.byPlayerNumberOnServer)).xParentHouse.GetHouseEntrancePoint());
-                // A press in the frame after the question opens is not taken; a player reads it first.
-                host.Frames(10);
-                host.Press(Keys.Z);
-
-                Assert.True(host.FramesUntil(g => Vector2.Distance(g.xLocalPlayer.xEntity.xTransform.v2Pos, v2Entrance) < 30 && !g.xDialogueSystem.bInDialogue, 600),
-                    "at " + host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos) + " entrance " + v2Entrance + " dialogue " + host.Run(g => g.xDialogueSystem.bInDialogue) + " query " + host.Run(g => g.xDialogueSystem.xQuery == null ? "none" : "" + g.xDialogueSystem.xQuery.iCounter));
+                EnterThePlayerHouse();
                 Assert.True(host.Run(g => g.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_EnterHouse)));
             }
             finally
@@ -182,12 +190,7 @@ namespace Game.Tests
                 Assert.True(host.EnterArcadia("Owner"));
                 SetUpTown(0, FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
                 host.Run(g => { g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers, 1); g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue, 1); return 0; });
-                Assert.True(WalkUpOnto(new Vector2(804, 480), g => g.xDialogueSystem.xQuery != null));
-                Assert.True(host.FramesUntil(g => g.xDialogueSystem.xQuery.iCounter >= 0, 60));
-                House xHouse = host.Run(g => g._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>((byte)(100 + g.xLocalPlayer.xEntity.byPlayerNumberOnServer)).xParentHouse);
-                host.Frames(10);
-                host.Press(Keys.Z);
-                Assert.True(host.FramesUntil(g => Vector2.Distance(g.xLocalPlayer.xEntity.xTransform.v2Pos, xHouse.GetHouseEntrancePoint()) < 30 && !g.xDialogueSystem.bInDialogue, 600));
+                House xHouse = EnterThePlayerHouse();
 
                 // Tab, Down, Right, Right to the wall decorations, Z on them and Z on the painting, Left along the wall, Z places it.
                 foreach (Keys enKey in new[] { Keys.Tab, Keys.Down, Keys.Right, Keys.Right, Keys.Z, Keys.Z, Keys.Left, Keys.Z })
