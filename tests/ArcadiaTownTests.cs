@@ -338,5 +338,42 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// In the player house's editor the Wallpaper tool lists the owned wall types (set-up: in the inventory) and the Floor
+        /// tool the floor types: the Halloween wall and floor, chosen by keys and confirmed by Z, are the house's when the
+        /// editor is closed.
+        /// </summary>
+        [Fact]
+        public void AWallpaperAndAFloorAreChosenByKeysInTheEditor()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Owner"));
+                SetUpTown(0, FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
+                host.Run(g =>
+                {
+                    foreach (ItemCodex.ItemTypes enType in new[] { ItemCodex.ItemTypes._Furniture_WallType00, ItemCodex.ItemTypes._Furniture_WallType03_Halloween, ItemCodex.ItemTypes._Furniture_FloorType00, ItemCodex.ItemTypes._Furniture_FloorType03_Halloween })
+                        g.xLocalPlayer.xInventory.AddItem(enType, 1);
+                    return 0;
+                });
+                House xHouse = EnterThePlayerHouse();
+
+                // Tab, Right to the wallpapers, Z on them, Right to the second, Z; Right to the floors, the same; X closes the editor.
+                foreach (Keys enKey in new[] { Keys.Tab, Keys.Right, Keys.Z, Keys.Right, Keys.Z, Keys.Right, Keys.Z, Keys.Right, Keys.Z, Keys.X })
+                {
+                    host.Press(enKey);
+                    host.Frames(10);
+                }
+                Assert.Equal(ItemCodex.ItemTypes._Furniture_WallType03_Halloween, host.Run(g => xHouse.enWallType));
+                Assert.Equal(ItemCodex.ItemTypes._Furniture_FloorType03_Halloween, host.Run(g => xHouse.enFloorType));
+                Assert.Null(host.Run(g => g.xStolenInput));
+            }
+            finally
+            {
+                TakeDownTown(FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

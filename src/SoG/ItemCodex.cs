@@ -1935,6 +1935,10 @@ namespace SoG
                 NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Decoration });
             else if ((int)enType >= 5000 && (int)enType < 7000)
                 NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Bigstuff });
+            else if ((int)enType >= 7000 && (int)enType < 7200)
+                NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_WallPaper });
+            else if ((int)enType >= 7200 && (int)enType < 7400)
+                NextItem.lenCategory.UnionWith(new[] { ItemCategories.Furniture, ItemCategories.Furniture_Flooring });
 
             // Ids from 1000 to 6999 that were not given a description handle fall back to the
             // generic furniture description. This must run before the lookups below, or the
