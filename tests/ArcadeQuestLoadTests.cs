@@ -78,6 +78,54 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The second arcade start in one process offers on its name page the first start's name, which Save and Quit wrote
+        /// into the arcade file (a new file, or one with another name, offered the file's name as loaded before), and Return
+        /// takes it straight into Arcadia.
+        /// </summary>
+        [Fact]
+        public void TheSecondArcadeStartOffersTheNameThatTheSaveWrote()
+        {
+            byte[] abyArcade = File.ReadAllBytes(SavePath);
+            GlobalData.MainMenu xMenu = host.Run(g => g.xGlobalData.xMainMenuData);
+            try
+            {
+                Assert.True(host.EnterArcadia("Ada"));
+                Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && !g.xCutsceneMaster.bInCutscene, 3000));
+                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first).
+                host.Press(Keys.Escape);
+                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
+                host.Press(Keys.Left);
+                host.Press(Keys.Z);
+                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
+                host.Press(Keys.Up);
+                host.Press(Keys.Z);
+                Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
+
+                // Arcade again (Single, Random), by keys to the name page.
+                host.OpenTopMenu();
+                host.PressDownUntil(() => xMenu.iTopMenuSelection, 1);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
+                host.PressDownUntil(() => xMenu.iMultiOrSingleplayerSelection, 0);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom);
+                host.PressDownUntil(() => xMenu.iCreateOrRandomizeRogueSelection, 1);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.EnterName);
+                Assert.Equal("Ada", host.Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput));
+                host.Press(Keys.Enter);
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+                Assert.Equal("Ada", host.Run(g => g.xLocalPlayer.sNetworkNickname));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                File.WriteAllBytes(SavePath, abyArcade);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
         /// An arcade file with saved gold (860), the carpenter's lumber count (7) and the 7 lumber in its furniture box, loaded as
         /// the game's start loads it: an arcade start by keys puts the money at the saved gold, keeps the count, and the arrival in
         /// Arcadia takes the lumber out of the box (its bagman's first update, a frame after the player has control).

@@ -473,8 +473,9 @@ namespace SoG
                 bw.Write((int)xGlobalData.xLocalRoguelikeData.xSavedDisplay.xHairdo.enItemType);
 
                 // Stores the local network nickname inside the display block, so it is written
-                // only when a display exists.
+                // only when a display exists; sSavedName, which the name page offers, follows it.
                 bw.Write(xLocalPlayer.sNetworkNickname);
+                xGlobalData.xLocalRoguelikeData.sSavedName = xLocalPlayer.sNetworkNickname;
             }
 
             bw.Write(xGlobalData.xLocalRoguelikeData.iUniqueID);
