@@ -180,7 +180,8 @@ namespace Game.Tests
         /// In the player house Tab opens the editor: the painting (set-up: in the inventory) chosen by keys among the wall
         /// decorations, moved one cell left along the wall and placed by Z hangs there, one fewer in the inventory, while the
         /// editor draws each frame. Then the hand tool takes it and moves it one cell further: its picture moves with it;
-        /// and a carpet (also set-up) is chosen among the carpets and placed by Z the same way.
+        /// and a carpet (also set-up) is chosen among the carpets and placed by Z the same way. The cells that the hand tool
+        /// emptied take items again: a second painting hangs at the first one's old cell, and a moved carpet's old cell is free.
         /// </summary>
         [Fact]
         public void APaintingIsPlacedOnTheHouseWallByKeysInTheEditor()
@@ -189,7 +190,7 @@ namespace Game.Tests
             {
                 Assert.True(host.EnterArcadia("Owner"));
                 SetUpTown(0, FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse);
-                host.Run(g => { g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers, 1); g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue, 1); return 0; });
+                host.Run(g => { g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Flowers, 1); g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue, 1); g.xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Sky, 1); return 0; });
                 House xHouse = EnterThePlayerHouse();
 
                 // Tab, Down, Right, Right to the wall decorations, Z on them and Z on the painting, Left along the wall, Z places it.
@@ -214,7 +215,21 @@ namespace Game.Tests
                 Assert.Equal(new Point(xHouse.byHouseWallWidth / 2 - 2, xHouse.byHouseWallHeight / 2), xPainting.pOwnerCell);
                 Assert.Equal(xPainting.xEntity.xTransform.v2Pos, host.Run(g => xPainting.xRenderComponent.xTransform.v2Pos));
                 Assert.Equal(0, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue)));
-                Assert.Contains(host.Run(g => xHouse.dixLoadedHousingItems.Values.ToList()), h => h.enType == ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue);
+                HousingItem xCarpet = host.Run(g => xHouse.dixLoadedHousingItems.Values.Single(h => h.enType == ItemCodex.ItemTypes._Furniture_Carpet_MasterHQBlue));
+                Point pCarpet = xCarpet.pOwnerCell;
+
+                // X, X, Right to the wall decorations, Z on them and Z on the second painting, Right to the first one's old cell
+                // (the cursor is where the hand left it), Z places it. Then X, X, Up, Left, Left, Z to the hand tool, two cells below
+                // the carpet, Tab to carpets, Up, Up, Z takes it, Down, Z puts it down.
+                foreach (Keys enKey in new[] { Keys.X, Keys.X, Keys.Right, Keys.Z, Keys.Z, Keys.Right, Keys.Z, Keys.X, Keys.X, Keys.Up, Keys.Left, Keys.Left, Keys.Z, Keys.Tab, Keys.Up, Keys.Up, Keys.Z, Keys.Down, Keys.Z })
+                {
+                    host.Press(enKey);
+                    host.Frames(10);
+                }
+                Assert.Equal(new[] { new Point(xHouse.byHouseWallWidth / 2 - 1, xHouse.byHouseWallHeight / 2) },
+                    host.Run(g => xHouse.dixLoadedHousingItems.Values.Where(h => h.enType == ItemCodex.ItemTypes._Furniture_WallDecor_Painting_Sky).Select(h => h.pOwnerCell).ToArray()));
+                Assert.Equal(new Point(pCarpet.X, pCarpet.Y + 1), xCarpet.pOwnerCell);
+                Assert.Empty(host.Run(g => xHouse.axCarpetGrid[pCarpet.X, pCarpet.Y].liFurniture.ToList()));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }
             finally

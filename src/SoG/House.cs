@@ -386,7 +386,8 @@ namespace SoG
         {
             foreach (HousingItem xItem in lxItems)
                 if (dixLoadedHousingItems.ContainsKey(xItem.iUniqueID))
-                    Vacate(axHousingGrid, xItem, true);
+                    Vacate(xItem.enItemCategory == HousingItem.Category.WallDecoration ? axWallDecorations
+                        : xItem.enItemCategory == HousingItem.Category.Carpet ? axCarpetGrid : axHousingGrid, xItem, true);
         }
 
         public bool CanAddCarpet(Point p, int iWidth, int iHeight)
