@@ -142,14 +142,8 @@ namespace Game.Tests
                         Assert.True(host.RunUntil(g => g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_TestMoset && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 120));
                         Assert.Equal(2, host.Run(g => g.xGameSessionData.xRogueLikeSession.iCurrentFloor));
 
-                        // End Run: the in-game menu's System tab, Up from its first entry.
-                        host.Press(Keys.Escape);
-                        host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                        host.Press(Keys.Left);
-                        host.Press(Keys.Z);
-                        host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                        host.Press(Keys.Up);
-                        host.Press(Keys.Z);
+                        // End Run (the System tab's entry above the first).
+                        host.PressSaveAndQuit();
                         Assert.True(host.FramesUntil(g => g.xStateMaster.enPlayingState == StateMaster.GameplayStates.GameOverScreen && g.xGameSessionData.xRogueLikeSession.bDiedThroughMenu, 100));
 
                         // The game over goes on once both press Z.

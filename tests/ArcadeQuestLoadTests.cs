@@ -47,14 +47,8 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => !g.xDialogueSystem.bInDialogue, 300));
                 Assert.Null(host.Run(g => g.xDialogueSystem.xPopUpRenderComponent));
 
-                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first).
-                host.Press(Keys.Escape);
-                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                host.Press(Keys.Left);
-                host.Press(Keys.Z);
-                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                host.Press(Keys.Up);
-                host.Press(Keys.Z);
+                // Save and Quit.
+                host.PressSaveAndQuit();
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
 
                 // A warm load: the start thread's graphics work (its text plates, after it cleared bInPreGameThread) waits
@@ -91,14 +85,8 @@ namespace Game.Tests
             {
                 Assert.True(host.EnterArcadia("Ada"));
                 Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null && !g.xCutsceneMaster.bInCutscene, 3000));
-                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first).
-                host.Press(Keys.Escape);
-                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                host.Press(Keys.Left);
-                host.Press(Keys.Z);
-                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                host.Press(Keys.Up);
-                host.Press(Keys.Z);
+                // Save and Quit.
+                host.PressSaveAndQuit();
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
 
                 // Arcade again (Single, Random), by keys to the name page.

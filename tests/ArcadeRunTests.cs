@@ -104,17 +104,10 @@ namespace Game.Tests
                 Assert.Equal(iSavedGold + iGold, host.Run(g => g.xGlobalData.xLocalRoguelikeData.iSavedGold));
                 Assert.Equal(iSavedGold + iGold, host.Run(g => g.xLocalPlayer.xInventory.GetMoney()));
 
-                // Save and Quit: the in-game menu, the System tab (left of the first), its Save and Quit entry
-                // (the menu keeps its cursors, so they are put on the first tab and entry).
+                // Save and Quit.
                 string sSave = Path.Combine(host.Run(g => g.sAppData), "arcademode.sav");
                 File.Delete(sSave);
-                host.Press(Keys.Escape);
-                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                host.Press(Keys.Left);
-                host.Press(Keys.Z);
-                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                host.Press(Keys.Up);
-                host.Press(Keys.Z);
+                host.PressSaveAndQuit();
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
                 Assert.True(File.Exists(sSave));
 

@@ -71,13 +71,8 @@ namespace Game.Tests
             try
             {
                 StartARun();
-                host.Press(Keys.Escape);
-                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                host.Press(Keys.Left);
-                host.Press(Keys.Z);
-                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                host.Press(Keys.Up);
-                host.Press(Keys.Z);
+                // End Run (the System tab's entry above the first).
+                host.PressSaveAndQuit();
                 BackToArcadia();
                 Assert.False(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
                 Assert.True(host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>().bReturnedViaEndRun));

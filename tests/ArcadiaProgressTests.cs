@@ -88,15 +88,9 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => WorldAndLocalFlag(g, FlagCodex.FlagID._RogueLike_RoguelikePlayerIntroPending), 600));
                 Assert.True(host.FramesUntil(g => g._State_PlayerHasControl() && g.xStolenInput == null, 3000));
 
-                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first), then Arcade again.
+                // Save and Quit, then Arcade again.
                 host.Run(g => g.xGlobalData.xLocalRoguelikeData.iAccumulatedScore = 123);
-                host.Press(Keys.Escape);
-                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                host.Press(Keys.Left);
-                host.Press(Keys.Z);
-                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                host.Press(Keys.Up);
-                host.Press(Keys.Z);
+                host.PressSaveAndQuit();
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
                 Assert.True(host.EnterArcadia("Newcomer"));
                 host.Frames(30);

@@ -432,14 +432,8 @@ namespace Game.Tests
                 Assert.DoesNotContain(xBunny, host.Run(g => g.xEntityMaster.lxActiveEnemies.ToList()));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
 
-                // Save and Quit (the in-game menu's System tab, left of the first, its entry above the first), then Arcade again.
-                host.Press(Keys.Escape);
-                host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
-                host.Press(Keys.Left);
-                host.Press(Keys.Z);
-                host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
-                host.Press(Keys.Up);
-                host.Press(Keys.Z);
+                // Save and Quit, then Arcade again.
+                host.PressSaveAndQuit();
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
                 host.Run(g => { g.xGlobalData.xLocalRoguelikeData.deniPetsOwned.Clear(); return 0; });
                 EnterArcadia();

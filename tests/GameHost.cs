@@ -206,6 +206,21 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// In play, by keys: the in-game menu's System tab (left of the first), its entry above the first: Save and Quit, or End Run
+        /// in an arcade run. The menu keeps its cursors, so they are put on the first tab and entry first.
+        /// </summary>
+        public void PressSaveAndQuit()
+        {
+            Press(Microsoft.Xna.Framework.Input.Keys.Escape);
+            Run(g => g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character);
+            Press(Microsoft.Xna.Framework.Input.Keys.Left);
+            Press(Microsoft.Xna.Framework.Input.Keys.Z);
+            Run(g => g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo);
+            Press(Microsoft.Xna.Framework.Input.Keys.Up);
+            Press(Microsoft.Xna.Framework.Input.Keys.Z);
+        }
+
+        /// <summary>
         /// From the main menu by keys: arcade mode, single player, a random hero of the given name; true once
         /// the player stands in Arcadia.
         /// </summary>

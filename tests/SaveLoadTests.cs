@@ -106,10 +106,8 @@ namespace Game.Tests
                     xView.xInventory.AddItem(ItemCodex.ItemTypes._Misc_Branch, 3);
                     xView.dsfArbitraryPersistentCharacterValues["tpsc"] = 300;
                 });
-                // Save and Quit: the in-game menu, the System tab (left of the first), its entry above the first.
-                host.Run(g => { g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character; g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo; return 0; });
-                foreach (Keys enKey in new[] { Keys.Escape, Keys.Left, Keys.Z, Keys.Up, Keys.Z })
-                    host.Press(enKey);
+                // Save and Quit.
+                host.PressSaveAndQuit();
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
 
                 for (int iStart = 0; iStart < 2; iStart++)

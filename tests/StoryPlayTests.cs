@@ -101,12 +101,10 @@ namespace Game.Tests
                 host.Frames(60);
                 Assert.InRange(host.Run(g => Vector2.Distance(g._Pet_FindPetInstanceOfOwner(g.xLocalPlayer)?.xTransform.v2Pos ?? Vector2.Zero, g.xLocalPlayer.xEntity.xTransform.v2Pos)), 0f, 60f);
 
-                // Save and Quit: the in-game menu, the System tab (left of the first), its entry above the first.
+                // Save and Quit (the menu's cursors are put back after).
                 InGameMenu.BaseView enTab = host.Run(g => g.xInGameMenu.xTopView.enSelectedMainView);
                 InGameMenu.SystemView.Categories enCategory = host.Run(g => g.xInGameMenu.xSystemView.enSelectedCategory);
-                host.Run(g => { g.xInGameMenu.xTopView.enSelectedMainView = InGameMenu.BaseView.Character; g.xInGameMenu.xSystemView.enSelectedCategory = InGameMenu.SystemView.Categories.OptionsVideo; return 0; });
-                foreach (Keys enKey in new[] { Keys.Escape, Keys.Left, Keys.Z, Keys.Up, Keys.Z })
-                    host.Press(enKey);
+                host.PressSaveAndQuit();
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
                 host.Run(g => { g.xInGameMenu.xTopView.enSelectedMainView = enTab; g.xInGameMenu.xSystemView.enSelectedCategory = enCategory; return 0; });
 
