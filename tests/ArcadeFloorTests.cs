@@ -109,29 +109,39 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The way (the rooms to step into) from the current room to the nearest room that fGoal takes, through rooms that fCross
+        /// takes (breadth first); null if there is none.
+        /// </summary>
+        internal static List<RogueLikeMode.Room> WayTo(Game1 g, System.Func<RogueLikeMode.Room, bool> fGoal, System.Func<RogueLikeMode.Room, bool> fCross)
+        {
+            RogueLikeMode.Room xFrom = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+            Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> dixCameFrom = new Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> { { xFrom, null } };
+            Queue<RogueLikeMode.Room> qxNext = new Queue<RogueLikeMode.Room>(new[] { xFrom });
+            while (qxNext.Count > 0)
+            {
+                RogueLikeMode.Room xRoom = qxNext.Dequeue();
+                if (fGoal(xRoom))
+                {
+                    List<RogueLikeMode.Room> lxWay = new List<RogueLikeMode.Room>();
+                    for (; xRoom != xFrom; xRoom = dixCameFrom[xRoom])
+                        lxWay.Insert(0, xRoom);
+                    return lxWay;
+                }
+                if (xRoom == xFrom || fCross(xRoom))
+                    foreach (RogueLikeMode.Room xNear in new[] { xRoom.xNorth, xRoom.xEast, xRoom.xSouth, xRoom.xWest })
+                        if (xNear != null && dixCameFrom.TryAdd(xNear, xRoom))
+                            qxNext.Enqueue(xNear);
+            }
+            return null;
+        }
+
+        /// <summary>
         /// Set-up: the player steps room by room, as the exits' fields would take it (so joined games follow), along the
         /// shortest way from the current room to the boss room; true once that is loaded and its start is over.
         /// </summary>
         internal static bool IntoTheBossRoom(GameHost host)
         {
-            List<RogueLikeMode.Room> lxWay = host.Run(g =>
-            {
-                RogueLikeMode.Room xFrom = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
-                Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> dixCameFrom = new Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> { { xFrom, null } };
-                Queue<RogueLikeMode.Room> qxNext = new Queue<RogueLikeMode.Room>(new[] { xFrom });
-                RogueLikeMode.Room xRoom = xFrom;
-                while (xRoom.enRoomType != RogueLikeMode.Room.RoomTypes.Boss)
-                {
-                    xRoom = qxNext.Dequeue();
-                    foreach (RogueLikeMode.Room xNear in new[] { xRoom.xNorth, xRoom.xEast, xRoom.xSouth, xRoom.xWest })
-                        if (xNear != null && dixCameFrom.TryAdd(xNear, xRoom))
-                            qxNext.Enqueue(xNear);
-                }
-                List<RogueLikeMode.Room> lxBack = new List<RogueLikeMode.Room>();
-                for (; xRoom != xFrom; xRoom = dixCameFrom[xRoom])
-                    lxBack.Insert(0, xRoom);
-                return lxBack;
-            });
+            List<RogueLikeMode.Room> lxWay = host.Run(g => WayTo(g, r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Boss, r => true));
             foreach (RogueLikeMode.Room xNext in lxWay)
             {
                 host.Run(g =>

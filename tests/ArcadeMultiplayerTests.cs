@@ -176,30 +176,6 @@ namespace Game.Tests
         /// <summary> The live enemies' kinds, sorted and comma-separated (as the second game's probe writes its own). </summary>
         private static string EnemyKinds(Game1 g) => string.Join(",", g.dixEnemyList.Values.Where(x => !x.bDefeated).Select(x => x.enType.ToString()).OrderBy(s => s, StringComparer.Ordinal));
 
-        /// <summary> The way (the rooms to step into) from the current room to the nearest uncleared normal room, through cleared ones. </summary>
-        private static List<RogueLikeMode.Room> WayToAnUnclearedRoom(Game1 g)
-        {
-            RogueLikeMode.Room xFrom = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
-            Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> dixCameFrom = new Dictionary<RogueLikeMode.Room, RogueLikeMode.Room> { { xFrom, null } };
-            Queue<RogueLikeMode.Room> qxNext = new Queue<RogueLikeMode.Room>(new[] { xFrom });
-            while (qxNext.Count > 0)
-            {
-                RogueLikeMode.Room xRoom = qxNext.Dequeue();
-                if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Normal && !xRoom.bCompleted)
-                {
-                    List<RogueLikeMode.Room> lxWay = new List<RogueLikeMode.Room>();
-                    for (; xRoom != xFrom; xRoom = dixCameFrom[xRoom])
-                        lxWay.Insert(0, xRoom);
-                    return lxWay;
-                }
-                if (xRoom == xFrom || xRoom.bCompleted)
-                    foreach (RogueLikeMode.Room xNear in new[] { xRoom.xNorth, xRoom.xEast, xRoom.xSouth, xRoom.xWest })
-                        if (xNear != null && dixCameFrom.TryAdd(xNear, xRoom))
-                            qxNext.Enqueue(xNear);
-            }
-            return null;
-        }
-
         /// <summary>
         /// Host and client go through Arcadia's gate to floor 1, then into three uncleared rooms in a row by the exits' fields
         /// (the client's player set in each field, the host walking into it by keys). In each, once the host's first wave is
@@ -220,7 +196,7 @@ namespace Game.Tests
                         host.Run(g => { foreach (PlayerView xView in g.dixPlayers.Values) { xView.xEntity.xBaseStats.iBaseMaxHP = 50000; xView.xEntity.xBaseStats.iHP = xView.xEntity.xBaseStats.iMaxHP; } return 0; });
                         for (int iRoom = 0; iRoom < 3; iRoom++)
                         {
-                            List<RogueLikeMode.Room> lxWay = host.Run(g => WayToAnUnclearedRoom(g));
+                            List<RogueLikeMode.Room> lxWay = host.Run(g => ArcadeFloorTests.WayTo(g, r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Normal && !r.bCompleted, r => r.bCompleted));
                             Assert.NotNull(lxWay);
                             foreach (RogueLikeMode.Room xNext in lxWay)
                             {
