@@ -208,10 +208,11 @@ namespace Game.Tests
                                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
                             }
 
-                            // The host's first wave is out once its spawn watchers are done; the client then has the same.
+                            // The host's first wave is out once its spawn watchers are done; the client then has the same live
+                            // enemies as the host (read each time: an attack in the room may fell some of them in the wait).
                             Assert.True(host.FramesUntil(g => g.dixEnemyList.Values.Any(x => !x.bDefeated) && !g.xEntityMaster.lxWatchers.Any(w => w is Watchers.ArcadeModeGauntletSpawnWatcher), 600));
                             string sHosts = host.Run(g => EnemyKinds(g));
-                            Assert.True(host.RunUntil(g => xSecond.Probe() == "0:" + sHosts, 10), "host " + sHosts + ", client " + xSecond.Probe());
+                            Assert.True(host.RunUntil(g => xSecond.Probe() == "0:" + EnemyKinds(g), 10), "host " + sHosts + " (now " + host.Run(g => EnemyKinds(g)) + "), client " + xSecond.Probe());
                             Assert.True(ArcadeFloorTests.KillTheRoom(host));
                         }
                         Assert.False(xSecond.Process.HasExited);
