@@ -80,7 +80,6 @@ namespace Game.Tests
         public void TheSecondArcadeStartOffersTheNameThatTheSaveWrote()
         {
             byte[] abyArcade = File.ReadAllBytes(SavePath);
-            GlobalData.MainMenu xMenu = host.Run(g => g.xGlobalData.xMainMenuData);
             try
             {
                 Assert.True(host.EnterArcadia("Ada"));
@@ -90,16 +89,7 @@ namespace Game.Tests
                 Assert.True(host.FramesUntil(g => g.xStateMaster.enGameState == StateMaster.GameStates.MainMenu, 200));
 
                 // Arcade again (Single, Random), by keys to the name page.
-                host.OpenTopMenu();
-                host.PressDownUntil(() => xMenu.iTopMenuSelection, 1);
-                host.Press(Keys.Z);
-                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
-                host.PressDownUntil(() => xMenu.iMultiOrSingleplayerSelection, 0);
-                host.Press(Keys.Z);
-                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectCreateOrRandom);
-                host.PressDownUntil(() => xMenu.iCreateOrRandomizeRogueSelection, 1);
-                host.Press(Keys.Z);
-                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.EnterName);
+                host.OpenArcadeNamePage();
                 Assert.Equal("Ada", host.Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput));
                 host.Press(Keys.Enter);
                 Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));

@@ -226,6 +226,16 @@ namespace Game.Tests
         /// </summary>
         public bool EnterArcadia(string sName)
         {
+            OpenArcadeNamePage();
+            Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput = sName);
+            Press(Microsoft.Xna.Framework.Input.Keys.Enter);
+            return FramesUntil(g => Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia
+                && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000) && Fatal(Game) == null;
+        }
+
+        /// <summary> From the main menu by keys: arcade mode, single player, a random hero, to the name page. </summary>
+        public void OpenArcadeNamePage()
+        {
             GlobalData.MainMenu xMenu = Game.xGlobalData.xMainMenuData;
             OpenTopMenu();
             PressDownUntil(() => xMenu.iTopMenuSelection, 1);
@@ -237,10 +247,6 @@ namespace Game.Tests
             PressDownUntil(() => xMenu.iCreateOrRandomizeRogueSelection, 1);
             Press(Microsoft.Xna.Framework.Input.Keys.Z);
             WaitForMenu(GlobalData.MainMenu.MenuLevel.EnterName);
-            Run(g => g.xTextInputMaster.lxActiveInputs["EnterName"].sInput = sName);
-            Press(Microsoft.Xna.Framework.Input.Keys.Enter);
-            return FramesUntil(g => Fatal(g) != null || g.xStateMaster.enGameState == StateMaster.GameStates.InGame && g.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia
-                && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000) && Fatal(Game) == null;
         }
 
         /// <summary>
