@@ -49,10 +49,12 @@ namespace Game.Tests
                 Assert.NotEqual(v2Start, host.Run(g => xGuardian.xTransform.v2Pos));
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xLocalPlayer.xEntity.xBaseStats.iHP < 100000, 900));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
-                // Back standing, its shield (raised by its specials) down.
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || (xGuardian.xRenderComponent.iActiveAnimation == 0 && !xGuardian.xBaseStats.bDamageIneffective
-                    && (xGuardian.xBehaviour as Behaviours.TempleGuardianAI).enCurrentAction == Behaviours.TempleGuardianAI.Action.Chillin), 3000));
                 host.Press(Keys.Up);
+                // Back standing, not gliding, its shield (raised by its specials) down, and the player no longer pushed by the fans'
+                // hits (a push left over carries the player away from the spot it is set to, and the swing misses).
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || (xGuardian.xRenderComponent.iActiveAnimation == 0 && !xGuardian.xBaseStats.bDamageIneffective
+                    && (xGuardian.xBehaviour as Behaviours.TempleGuardianAI).enCurrentAction == Behaviours.TempleGuardianAI.Action.Chillin
+                    && (xGuardian.xBehaviour as Behaviours.TempleGuardianAI).v2CurrentTarget == Vector2.Zero && g.xLocalPlayer.xEntity.xTransform.v2SmoothPush == Vector2.Zero), 3000));
                 host.Run(g =>
                 {
                     xGuardian.xBaseStats.iHP = 1;
