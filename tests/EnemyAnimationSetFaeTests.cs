@@ -74,20 +74,34 @@ namespace Game.Tests
                     for (int i = 0; i < 6 && !host.Run(g => xFae.xOwner.bDefeated); i++)
                     {
                         // The swing waits until the player stands free (a root or tornado that caught it holds it and takes its keys,
-                        // and the tornado's throw ends in a pose no key cancels), the fae takes hits (the autumn fae's blow takes none),
-                        // and the autumn fae, which flying over the summer one would take the same swing, is apart from it.
+                        // and the tornado's throw ends in a pose no key cancels) and the fae takes hits (the autumn fae's blow takes none).
                         host.FramesUntil(g => g.xStolenInput == null && g.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation < 4
-                            && xFae.xOwner.xCollisionComponent.IsGroupActive(CollisionComponent.ColliderGroup.Combat)
-                            && (xFae != xSummer || Vector2.Distance(xSummer.xOwner.xTransform.v2Pos, xAutumn.xOwner.xTransform.v2Pos) > 48), 600);
-                        host.Run(g =>
+                            && xFae.xOwner.xCollisionComponent.IsGroupActive(CollisionComponent.ColliderGroup.Combat), 600);
+                        bool bAutumnTakesHits = host.Run(g =>
                         {
                             xFae.xOwner.xBaseStats.iHP = 1;
                             g.xLocalPlayer.xEntity.xTransform.v2Pos = xFae.xOwner.xTransform.v2Pos + new Vector2(0, 20);
-                            return 0;
+                            // Set-up: the autumn fae is held still and takes no hits until the summer fae's swing is over. The swing
+                            // hits for some 30 frames, on past the summer fae's fall, and the autumn fae flying into it fell with it.
+                            bool bTakesHits = xAutumn.xOwner.xCollisionComponent.IsGroupActive(CollisionComponent.ColliderGroup.Combat);
+                            if (xFae == xSummer)
+                            {
+                                xAutumn.bActive = false;
+                                xAutumn.xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
+                            }
+                            return bTakesHits;
                         });
                         host.Press(Keys.Up);
                         host.Press(Keys.Z);
                         host.FramesUntil(g => xFae.xOwner.bDefeated, 30);
+                        host.FramesUntil(g => !g.xLocalPlayer.xEntity.xAttackPhase.bInAttackPhase, 60);
+                        host.Run(g =>
+                        {
+                            if (!xAutumn.bActive && bAutumnTakesHits)
+                                xAutumn.xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
+                            xAutumn.bActive = true;
+                            return 0;
+                        });
                     }
                     Assert.True(host.Run(g => xFae.xOwner.bDefeated));
                     if (xFae == xSummer)
