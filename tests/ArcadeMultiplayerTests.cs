@@ -196,11 +196,13 @@ namespace Game.Tests
                         host.Run(g => { foreach (PlayerView xView in g.dixPlayers.Values) { xView.xEntity.xBaseStats.iBaseMaxHP = 50000; xView.xEntity.xBaseStats.iHP = xView.xEntity.xBaseStats.iMaxHP; } return 0; });
                         for (int iRoom = 0; iRoom < 3; iRoom++)
                         {
+                            // The way starts once the room is open and no zone runs: the fight may have left both players in an
+                            // exit's field, and the room's opening then zones them through it.
+                            Assert.True(host.FramesUntil(g => !g.xLevelMaster.xZoningHelper.bDisallowZoning && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                             List<RogueLikeMode.Room> lxWay = host.Run(g => ArcadeFloorTests.WayTo(g, r => r.enRoomType == RogueLikeMode.Room.RoomTypes.Normal && !r.bCompleted, r => r.bCompleted));
                             Assert.NotNull(lxWay);
                             foreach (RogueLikeMode.Room xNext in lxWay)
                             {
-                                Assert.True(host.FramesUntil(g => !g.xLevelMaster.xZoningHelper.bDisallowZoning, 300));
                                 Level.ZoningField xField = host.Run(g => ArcadeFloorTests.ExitTo(g, xNext));
                                 host.Run(() => xClient.xEntity.xTransform.SetBoth(new Vector2(xField.recAreaTeamBounds.Center.X, xField.recAreaTeamBounds.Center.Y)));
                                 Assert.True(ArcadeFloorTests.WalkInto(host, xField, 1200));
