@@ -57,6 +57,11 @@ namespace Game.Tests
                 host.Run(g => xBones.xBaseStats.iHP = (int)(xBones.xBaseStats.iMaxHP * 0.39f));
                 System.Func<Game1, TelekineticThing> fBridge = g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<TelekineticThing>()
                     .FirstOrDefault(t => t.enType == DynamicEnvironmentCodex.ObjectTypes.GhostShip_TelekineticThing_Bridge);
+                // Set-up: the room's collision map is absent, so north of the water only the north gate's blocker (X 275-359)
+                // stops the bridge; the things thrown around it can push it off that span before it flies (X 243 seen), and it
+                // then flies on. As it sets off it is put back at the X it rises at (285).
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || fBridge(g) != null && fBridge(g).iState == 3, 2400));
+                host.Run(g => fBridge(g).xTransform.v2Pos.X = 285);
                 Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || fBridge(g) != null && fBridge(g).iState == -1 && fBridge(g).xRenderComponent.iActiveAnimation == 4, 2400),
                     host.Run(g => (xBones.xBehaviour as Behaviours.CaptainBonesAI).enCurrentAction + " bridge " + (fBridge(g) == null ? "none" : fBridge(g).iState + " " + fBridge(g).xRenderComponent.iActiveAnimation + " " + fBridge(g).xTransform.v2Pos)));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
