@@ -94,14 +94,17 @@ namespace Game.Tests
                         host.Press(Keys.Up);
                         host.Press(Keys.Z);
                         host.FramesUntil(g => xFae.xOwner.bDefeated, 30);
-                        host.FramesUntil(g => !g.xLocalPlayer.xEntity.xAttackPhase.bInAttackPhase, 60);
-                        host.Run(g =>
+                        if (xFae == xSummer)
                         {
-                            if (!xAutumn.bActive && bAutumnTakesHits)
-                                xAutumn.xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
-                            xAutumn.bActive = true;
-                            return 0;
-                        });
+                            host.FramesUntil(g => !g.xLocalPlayer.xEntity.xAttackPhase.bInAttackPhase, 60);
+                            host.Run(g =>
+                            {
+                                if (bAutumnTakesHits)
+                                    xAutumn.xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
+                                xAutumn.bActive = true;
+                                return 0;
+                            });
+                        }
                     }
                     Assert.True(host.Run(g => xFae.xOwner.bDefeated));
                     if (xFae == xSummer)
