@@ -151,6 +151,10 @@ namespace Bagmen
                 Vector2 v2Pos = new Vector2(afParams[1], afParams[2]);
                 SpawnNumberTwo(v2Pos, iID);
             }
+            else if (byInstructionID == 39)
+            {
+                SecondWormRumbleSoundStart();
+            }
         }
     }
 }
