@@ -29,6 +29,7 @@ namespace Bagmen
             PlacePetEgg = 0,
         }
         private int iCounter;
+        private bool bStartRunWithBishopChallenge;
         public System.Random rand;
         public int iEnterHouseCooldown;
         /// <summary>
@@ -89,6 +90,7 @@ namespace Bagmen
             liPlayerViewsReplies.Clear();
             liPlayerViewsReplies.Add(CAS.LocalPlayer.iConnectionIdentifier);
             iStartRunState = 1;
+            bStartRunWithBishopChallenge = false;
             // Starting at 10 puts the first check in Update (iCounter % 60 == 0) at 60, 50 frames
             // later. After that the check repeats every 60 frames.
             iCounter = 10;
@@ -132,6 +134,7 @@ namespace Bagmen
             liPlayerViewsReplies.Clear();
             liPlayerViewsReplies.Add(CAS.LocalPlayer.iConnectionIdentifier);
             iStartRunState = 1;
+            bStartRunWithBishopChallenge = true;
             iCounter = 10;
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
@@ -1585,14 +1588,26 @@ namespace Bagmen
                 }
                 if (bSend)
                 {
+                    OnArcadiaRunStart();
                     Program.game._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.RogueLike_NewFloor), 3, Level.ZoneEnum.RogueLike_NewFloor);
                     iStartRunState = 0;
                 }
                 else
                 {
                     OutMessage msg = CreateMessage();
-                    msg.Write((byte)0);
-                    msg.Write((ushort)Program.game.xGlobalData.WorldRelevantData.enActiveQuest);
+                    if (bStartRunWithBishopChallenge)
+                    {
+                        msg.Write((byte)1);
+                        msg.Write((byte)Program.game.xGameSessionData.xRogueLikeSession.enBishopChallengeActive);
+                    }
+                    else
+                    {
+                        msg.Write((byte)0);
+                        msg.Write((ushort)Program.game.xGlobalData.WorldRelevantData.enActiveQuest);
+                        msg.Write((ushort)Program.game.xGlobalData.WorldRelevantData.enCurseTreatSlot01);
+                        msg.Write((ushort)Program.game.xGlobalData.WorldRelevantData.enCurseTreatSlot02);
+                        msg.Write((ushort)Program.game.xGlobalData.WorldRelevantData.enCurseTreatSlot03);
+                    }
                     SendMessage(msg);
                 }
             }
