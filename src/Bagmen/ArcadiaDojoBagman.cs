@@ -1190,6 +1190,8 @@ namespace Bagmen
                 {
                     TrueQuitChallenge();
                     iSummonStage = 0;
+                    bInChallenge = false;
+                    return;
                 }
                 if (iPraiseBubbleCooldown > 0)
                 {
