@@ -852,7 +852,7 @@ using Behaviours;
                     this.CloseTopDoor();
                     this.CloseLeftDoor();
                 }
-                else if(this.lxEnemies.Contains(this.xVilya) && this.iCounter % iSpacing == iSpacing / 2 && this.ActiveEnemies < 6 + CAS.NumberOfPlayers * 2)
+                else if(this.lxEnemies.Contains(this.xVilya) && this.iCounter % iSpacing == iSpacing / 2 - 1 && this.ActiveEnemies < 6 + CAS.NumberOfPlayers * 2)
                 {
                     // The two flowers take separate random points in the inner rectangle, one
                     // after the other from knark.
