@@ -152,7 +152,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[0].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 0].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[0].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -160,7 +160,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[1].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 1].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[1].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -168,7 +168,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[2].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 2].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[2].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -176,7 +176,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[3].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 3].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[3].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -184,7 +184,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[4].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 4].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[4].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -192,7 +192,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[5].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 5].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[5].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -200,7 +200,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[6].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 6].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[6].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -208,7 +208,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[7].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 7].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[7].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -216,7 +216,7 @@ namespace Bagmen
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(shake);
-                    (lxBlocksLeft[8].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxBlocksLeft[lxBlocksLeft.Count - lxBlocksRight.Count + 8].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     (lxBlocksRight[8].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     iPhase = 4;
                 }
