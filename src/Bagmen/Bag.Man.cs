@@ -587,6 +587,7 @@ namespace Bagmen
                 if (iUseRec >= 0)
                 {
                     rec = this.lrecRectangles[iUseRec];
+                    this.iFiresLit = iUseRec;
                 }
                 
                 //Search and destroy ice stuff
