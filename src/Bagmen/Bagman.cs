@@ -52,6 +52,7 @@ namespace Bagmen
             else if (game.xNetworkInfo.enCurrentRole == SoG.NetworkHelperInterface.NetworkRole.Client)
             {
                 SoG.OutMessage xOutMessage = game._Network_CreateMessage();
+                if (bThroughCutscene) xOutMessage.Write((byte)253); // in cutscene
                 xOutMessage.Write((byte)60);
                 xOutMessage.Write(byID);
                 xOutMessage.Write(byInstructionID);
