@@ -91,11 +91,12 @@ namespace Bagmen
                 for (int i = 0; i < lxColliders.Count; ++i)
                 {
                     // A collider whose position lies in two overlapping rectangles of this region
-                    // is added to lcol twice.
+                    // is added to lcol only once.
                     foreach (var rec in lrecRegionsToTrigger)
                         if (rec.Contains(Utility.Vector2ToPoint(lxColliders[i].WorldPosition)) && ((lxColliders[i].ibitLayers & ibitExceptions) == 0))
                         {
                             lcol.Add(lxColliders[i]);
+                            break;
                         }
                 }
 
