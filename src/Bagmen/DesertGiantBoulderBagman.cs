@@ -284,8 +284,7 @@ namespace Bagmen
                 {
                     //Sounds
                     Program.game.xSoundSystem.StopSong(true);
-                    // The rolling cue is only stopped when it exists and is still playing, since
-                    // instruction 4 may have started it without a roll.
+                    // The rolling cue is only stopped when it exists and is still playing.
                     if (this.cueBoulder != null && this.cueBoulder.IsPlaying == true) this.cueBoulder.Stop();
                     Program.game.xSoundSystem.PlayInterfaceCue("BoulderHitArch");
 
@@ -392,8 +391,8 @@ namespace Bagmen
                 }
             }
 
-            // Zero means idle. Instruction 8 starts it at 60, so frame numbers here are counted
-            // from 60. The sound plays at 30 only if the counter is ever set lower.
+            // Zero means idle. Instruction 8 starts it at 1, so frame numbers here are counted
+            // from the start of the collapse.
             if (this.iFallingRocksCounter > 0)
             {
                 this.iFallingRocksCounter++;
@@ -484,7 +483,7 @@ namespace Bagmen
             }
             else if (byInstructionID == 1) //Start boulder
             {
-                // The cue is kept so impact can stop it. Instruction 4 reuses it when it is
+                // The cue is kept so impact can stop it. Instruction 4 stops it when it is
                 // already set.
                 this.cueBoulder = Program.game.xSoundSystem.PlayTrackableInterfaceCue("BoulderRolling");
 
@@ -528,7 +527,7 @@ namespace Bagmen
             {
                 // Skip path: this puts the scene in the state instruction 0, the fall and the gem
                 // drop would have left.
-                if (this.cueBoulder == null) this.cueBoulder = Program.game.xSoundSystem.PlayTrackableInterfaceCue("BoulderRolling");
+                if (this.cueBoulder != null && this.cueBoulder.IsPlaying == true) this.cueBoulder.Stop();
                 this.iGemState = 1;
                 this.iGemCounter = 0;
                 this.xGem.xRenderComponent.AsAnimated().SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
@@ -592,8 +591,8 @@ namespace Bagmen
             }
             else if (byInstructionID == 8) //Start collapsing roof
             {
-                // Starts at 60, the small rock's first frame, so the roof begins falling at once.
-                this.iFallingRocksCounter = 60;
+                // Starts at 1, so the collapse sound and every rock frame in Update are reached.
+                this.iFallingRocksCounter = 1;
             }
             else if (byInstructionID == 9) //Show boulder shadow
             {
