@@ -501,7 +501,7 @@ namespace Bagmen
 						// short.
 						PayForIceCream();
 						SoG.Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._SideQuest_Desert_IceCreamRun_BoughtIceCream, 1);
-						SoG.Program.game._Item_CreateItemGetWatcher(SoG.Program.game.xGameSessionData.xMainCharacter, ItemCodex.ItemTypes._KeyItem_MalletIceCream, 90, 0, false);
+						SoG.Program.game._Item_CreateItemGetWatcher(SoG.Program.game.xGameSessionData.xMainCharacter, bIceCream ? ItemCodex.ItemTypes._KeyItem_MalletIceCream : ItemCodex.ItemTypes._KeyItem_GenericIceCream, 90, 0, false);
 						SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Objective_SpecialObjective.UniqueID._Find_MalletIceCream);
 
 						bool bMeetsCondition = false;
