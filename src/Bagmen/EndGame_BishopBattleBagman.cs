@@ -501,7 +501,7 @@ namespace Bagmen
 							SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig
 						}, 8, 0f, 0f, 1f, 2f, 0.95f, 45, 8, RenderMaster.SubRenderLayer.AboveSorted);
 						Program.game._EntityMaster_AddWatcher(new WhiteFadeInWatcher(playerView.xEntity.xRenderComponent, 8), true);
-						if (byPlayer == 0)
+						if (byPlayer < 4)
 						{
 							if (byPlayer == 0 || byPlayer == 2)
 							{
