@@ -415,7 +415,7 @@ namespace Bagmen
             // Only the seed owner builds the list. A client waits for the seed in instruction 0.
             if (SoG.CAS.NetworkRole != SoG.NetworkHelperInterface.NetworkRole.Client)
             {
-                iRandSeed = SoG.CAS.RandomInVisual.Next();
+                iRandSeed = SoG.CAS.RandomInVisual.Next(1 << 24);
                 LoadCredits();
             }
         }
@@ -701,12 +701,12 @@ namespace Bagmen
             else if (byInstructionID == 2)
             {
                 // Start registers the render component and resets state. After that this
-                // instruction jumps to IxnoVia and repeats the cameo setup that would normally run
-                // on frame 1.
+                // instruction jumps to IxnoVia and performs the cameo setup that would normally run
+                // on frame 1, so the counter starts past that frame.
                 Start();
 
                 enState = State.IxnoVia;
-                iCounter = 0;
+                iCounter = 1;
                 delRender.fAlpha = 0f;
 
                 xTeddy.xTransform.SetBoth(new Vector2(229, 202));
