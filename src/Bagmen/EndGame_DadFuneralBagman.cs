@@ -92,6 +92,8 @@ namespace Bagmen
                 Program.game._EffectMaster_AddEffect(saTmp);
                 saTmp.xRenderComponent.Unregister();
                 Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(saTmp.xRenderComponent, true);
+                // A missing catalyst's pulse is never faded in, so it must start hidden.
+                if (!liOwnedCatalysts.Contains(i)) saTmp.xRenderComponent.fAlpha = 0f;
                 lxCatalystPulses.Add(saTmp);
             }
 
@@ -218,12 +220,13 @@ namespace Bagmen
                         Vector2 v2TrianglePos = xBishop.xTransform.v2Pos + new Vector2(0, -66);
                         lxCatalysts[0].xTransform.v2Pos = v2TrianglePos;
                         lxCatalysts[0].xRenderComponent.AsAnimated().SwitchAnimation(10);
-                        // The pulse is only moved onto the triangle for owned catalysts. The
-                        // fade-in below runs either way, so a missing catalyst's pulse fades in at
-                        // its spawn position of Vector2.Zero.
+                        // The pulse is only moved onto the triangle and faded in for owned
+                        // catalysts, so a missing catalyst's pulse is never shown.
                         if (liOwnedCatalysts.Contains(0))
+                        {
                             lxCatalystPulses[0].xTransform.v2Pos = v2TrianglePos;
-                        Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lxCatalystPulses[0].xRenderComponent, 16, 0.5f, 0f, 12), true);
+                            Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lxCatalystPulses[0].xRenderComponent, 16, 0.5f, 0f, 12), true);
+                        }
                     }
 
                     if (iBishopCounter == Catalysts)
@@ -232,8 +235,10 @@ namespace Bagmen
                         lxCatalysts[1].xTransform.v2Pos = v2TrianglePos;
                         lxCatalysts[1].xRenderComponent.AsAnimated().SwitchAnimation(10);
                         if (liOwnedCatalysts.Contains(1))
+                        {
                             lxCatalystPulses[1].xTransform.v2Pos = v2TrianglePos;
-                        Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lxCatalystPulses[1].xRenderComponent, 16, 0.5f, 0f, 12), true);
+                            Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lxCatalystPulses[1].xRenderComponent, 16, 0.5f, 0f, 12), true);
+                        }
                     }
 
                     if (iBishopCounter == Catalysts + 4)
@@ -248,8 +253,10 @@ namespace Bagmen
                         lxCatalysts[2].xTransform.v2Pos = v2TrianglePos;
                         lxCatalysts[2].xRenderComponent.AsAnimated().SwitchAnimation(10);
                         if (liOwnedCatalysts.Contains(2))
+                        {
                             lxCatalystPulses[2].xTransform.v2Pos = v2TrianglePos;
-                        Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lxCatalystPulses[2].xRenderComponent, 16, 0.5f, 0f, 12), true);
+                            Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(lxCatalystPulses[2].xRenderComponent, 16, 0.5f, 0f, 12), true);
+                        }
                     }
 
                     if (iBishopCounter == 180)
