@@ -32,10 +32,12 @@ namespace Bagmen
                 {
                     (xSpell as _Spells_CloudInstance).bBlockAlphaChanges = false;
 
-                    // This fades in only the cloud's main render component. Nothing here fades the
-                    // shadow component back in, though HidePetsAndStuff fades it out.
+                    // This fades in the cloud's main render component and its shadow component,
+                    // both of which HidePetsAndStuff fades out.
                     if (xSpell.xRenderComponent.fAlpha < 1.0f)
                         Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xSpell.xRenderComponent, 8, 1.0f, 0.0f, 0), true);
+                    if ((xSpell as _Spells_CloudInstance).xShadowComponent.fAlpha < 1.0f)
+                        Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent((xSpell as _Spells_CloudInstance).xShadowComponent, 8, 1.0f, 0.0f, 0), true);
                 }
             }
         }
