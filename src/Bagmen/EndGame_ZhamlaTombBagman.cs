@@ -137,7 +137,7 @@ namespace Bagmen
             {
                 dsxA.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Trio"), new Vector2(16, 46), 4, 1, (ushort)32, (ushort)53, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 if (iFallVersion == 0)
-                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Trio"), new Vector2(39, 29), 4, 12, (ushort)45, (ushort)49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fall"), new Vector2(39, 29), 4, 12, (ushort)45, (ushort)49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
             }
 
             // The holder is created from dsxA before the dictionary is cleared and reused for the
