@@ -53,7 +53,7 @@ namespace Bagmen
 
                 int i = iCounter;
                 // Records how many thorns the ring already has, so the mid-spawn sync in
-                // instruction 1 can start from this index and not place any thorn twice.
+                // instruction 1 can start after this index and not place any thorn twice.
                 iThornsSpawned = i; //for sync on middle spawn
 
                 // This runs once per frame, one thorn per tick, around a ring of 64. It starts at
@@ -264,7 +264,7 @@ namespace Bagmen
 
                     // Resumes from iThornsSpawned. If that is already 64 or more, no thorns are
                     // added, but the arena and shared HP are still set up.
-                    for (int i = iThornsSpawned; i < 64; i++)
+                    for (int i = iThornsSpawned + 1; i <= 64; i++)
                     {
                         float fCurAngle = 2 * (float)Math.PI * (i / 64.0f) - (float)Math.PI / 2.0f;
                         Vector2 v2DirToCenter = Utility.RadiansToVector2(fCurAngle);
