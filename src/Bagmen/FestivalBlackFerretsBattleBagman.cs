@@ -1711,10 +1711,10 @@ namespace Bagmen
             TediBrawler_MK2 xUp;
             TediBrawler_MK2 xDown;
 
-            // A passed spot other than -1 gives Freddy the left throw position and Teddy the right
+            // A passed spot of 1 gives Freddy the left throw position and Teddy the right
             // one. The chosen assignment is sent to clients as parameter 8, so they rebuild the
             // same pairing from the received value instead of from their own positions.
-            if (iForceTediSpot != -1 || (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xFreddyAI.xOwner.xTransform.v2Pos.X <= xTeddyAI.xOwner.xTransform.v2Pos.X))
+            if (iForceTediSpot == 1 || (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xFreddyAI.xOwner.xTransform.v2Pos.X <= xTeddyAI.xOwner.xTransform.v2Pos.X))
             {
                 xUp = xFreddyAI;
                 xDown = xTeddyAI;
