@@ -714,7 +714,7 @@ namespace Bagmen
 						Program.game._Dialogue_EnterWorldDialogue("Haddock_FishingGame04_MarinoWon", false, "");
 						return;
 					}
-					if (!winner)
+					if (!winner && iBestOtherCount == iRivalCount)
 					{
 						Program.game._Dialogue_EnterWorldDialogue("Haddock_FishingGame04_MarinoTie", false, "");
 						return;
@@ -749,7 +749,7 @@ namespace Bagmen
 						Program.game._Dialogue_EnterWorldDialogue("Haddock_FishingGame04_Rematch_MarinoWon", false, "");
 						return;
 					}
-					if (!winner2)
+					if (!winner2 && iBestOtherCount == iRivalCount)
 					{
 						Program.game._Dialogue_EnterWorldDialogue("Haddock_FishingGame04_Rematch_MarinoTie", false, "");
 						return;
