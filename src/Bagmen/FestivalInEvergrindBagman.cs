@@ -215,9 +215,9 @@ namespace Bagmen
             }
             else
             {
-                // Here the 8-per-character cost depends only on the font, not on whether the text
+                // Here the 8-per-character cost depends on both the font and whether the text
                 // is translated.
-                xChatBubbleMadeleine.xBubble.iPopupTimer = 60 + sSay.Length * ((FontManager.dsxCategoryFonts.ContainsKey("InMenuDescription") == true) ? 8 : 2);
+                xChatBubbleMadeleine.xBubble.iPopupTimer = 60 + sSay.Length * ((bIsTranslated && FontManager.dsxCategoryFonts.ContainsKey("InMenuDescription") == true) ? 8 : 2);
             }
 
             xChatBubbleMadeleine.xBubble.sMessage = sSay;
@@ -924,6 +924,7 @@ namespace Bagmen
 
                     iPhotoState = 0;
                     iPhotoCounter = 0;
+                    (Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Evergrind_Photographer] as NPC).bIsInteractable = true;
 
                     // Brings the HUD back and lets the player talk to the photographer again.
                     // Instruction 11 turned that off.
