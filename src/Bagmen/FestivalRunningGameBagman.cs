@@ -390,7 +390,7 @@ namespace Bagmen
 				dxfMomentum[xEntity] = fMomentum;
 
 				//Where the guy okta be.
-				Microsoft.Xna.Framework.Vector2 v2Supp = v2Pos + new Microsoft.Xna.Framework.Vector2((fMomentum)*(iCounter-iCounterAtUpdate));
+				Microsoft.Xna.Framework.Vector2 v2Supp = v2Pos + new Microsoft.Xna.Framework.Vector2((fMomentum)*(iCounter-iCounterAtUpdate), 0);
 				dxv2Supposed[xEntity] = v2Supp;
 
 				//~~~~~Server relays INSTANTLY to all people.
@@ -467,9 +467,9 @@ namespace Bagmen
 
 				float fRun = 520;
 
-				// Goal X is overwritten per actor rather than cleared. Any actor left from an
-				// earlier line-up keeps its entry, which also counts toward the done check in
-				// Update.
+				// Goal X is cleared and rebuilt per line-up, so only the actors lined up now
+				// count toward the done check in Update.
+				dxfGoalX.Clear();
 				dxiGoalTime.Clear();
 				lxWinnerList.Clear();
 				hxCompletelyDone.Clear();
