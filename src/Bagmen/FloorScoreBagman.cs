@@ -282,13 +282,12 @@ namespace Bagmen
             else
             {
                 // iRoomRanksAppeared only matches one slot at a time. So each cue plays once, in
-                // slot order, and the number stops counting at 12, which gives at most 12 distinct
+                // slot order, and the cue number stops at 12, which gives at most 12 distinct
                 // cue names.
                 if (iCounter >= fAppearAt && iRoomRanksAppeared == iIndex + 1)
                 {
-                    Program.game.xSoundSystem.PlayInterfaceCue("FloorCleared_SmallLetterAppear " + iRoomRanksAppeared);
-                    if (iRoomRanksAppeared < 12)
-                        iRoomRanksAppeared++;
+                    Program.game.xSoundSystem.PlayInterfaceCue("FloorCleared_SmallLetterAppear " + Math.Min(iRoomRanksAppeared, 12));
+                    iRoomRanksAppeared++;
                 }
 
 
@@ -521,7 +520,7 @@ namespace Bagmen
                                  1.0f, SpriteEffects.None, 0.0f);
 
                         RenderRoomGrade(spriteBatch, lxRoomsTotal[iIndex].enRoomGrade, new Vector2(iX2 + i * iOnRoomW, iY2),
-                            fRoomScoreApperExactlyAt + lxRoomsCleared.IndexOf(lxRoomsTotal[iIndex]) * fRoomScoreAnimateTime, i);
+                            fRoomScoreApperExactlyAt + lxRoomsCleared.IndexOf(lxRoomsTotal[iIndex]) * fRoomScoreAnimateTime, iIndex);
                     }
                     else
                     {
