@@ -159,7 +159,7 @@ namespace Bagmen
             {
                 // Only answers once finished; an unfinished gauntlet will send Finish_Messenger
                 // itself on completion.
-                if(!bActive)
+                if(bFinished)
                     SendNetworkInstruction((byte)bagmanproxies.GenericDefeatAllEnemiesGauntletBagman.Instructions.Finish_Messenger);
             }
         }
