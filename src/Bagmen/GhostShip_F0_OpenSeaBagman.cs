@@ -73,7 +73,7 @@ namespace Bagmen
             Program.game.xRenderMaster.RegisterAboveSorted(delRenderAbove);
 
             delRenderBelow = new DelegateRenderComponent(RenderBelow);
-            Program.game.xRenderMaster.RegisterAboveSorted(delRenderBelow);
+            Program.game.xRenderMaster.RegisterBelowSorted(delRenderBelow);
 
             // Start colour is overridden here, so the white fade-in interpolates from near-black
             // rather than from the field initialiser's grey.
