@@ -381,11 +381,11 @@ namespace Bagmen
 				Animation ani = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/Canon/Shine"), new Vector2(0, 0),
 				4, 15, 89 , 29, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 				CAS.SoundSystem.PlayCue("SwordShine", xCannon.xTransform.v2Pos);
-				// From here on xCannon refers to the shine effect. Later position lookups, such as
-				// the fuse cue in instruction 8, follow the shine.
-				xCannon = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xCannon.xTransform.v2Pos, ani));
-				xCannon.xRenderComponent.v2OffsetRenderPos = new Vector2(-72, -35);
-				xCannon.xRenderComponent.fVirtualHeight = 20;
+				// The shine is a separate effect placed at the cannon. xCannon still refers to the
+				// cannon, so later lookups such as the fuse cue in instruction 8 follow the cannon.
+				SortedAnimated xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xCannon.xTransform.v2Pos, ani));
+				xShine.xRenderComponent.v2OffsetRenderPos = new Vector2(-72, -35);
+				xShine.xRenderComponent.fVirtualHeight = 20;
 			}
 			else if(byInstructionID == 8)
 			{
