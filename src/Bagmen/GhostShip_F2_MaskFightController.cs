@@ -196,10 +196,10 @@ namespace Bagmen
                         }
                     }
 
-                    // Needs an empty wave list and more than 120 ticks in the current stage before
-                    // moving on.
+                    // Needs an empty wave list and more than 120 ticks in the current stage (180 in
+                    // stage 3) before moving on.
                     if (lxEnemies.Count == 0
-                     && iCounter > 120)
+                     && iCounter > (iFightStage == 3 ? 180 : 120))
                     {
                         bool bEyeDone = false;
 
