@@ -202,8 +202,8 @@ namespace Bagmen
                 }
 
                 // The counter must pass 120 so a wave is not judged cleared before its last timed
-                // spawn. Stage 3 still spawns at 140 and 180, so an early clear at 121 skips them.
-                if (lxEnemies.Count == 0 && iCounter > 120)
+                // spawn. Stage 3 still spawns at 140 and 180, so it must pass 180 instead.
+                if (lxEnemies.Count == 0 && iCounter > (iFightStage == 3 ? 180 : 120))
                 {
                     bool bWhateverInArc = false; //don't go to the next stage while the player can kill a bunch of enemies w a hundred arcs lmao
                     // Any item still flying in an arc holds the stage back. The stage advances on
