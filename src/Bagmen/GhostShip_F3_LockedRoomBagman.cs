@@ -87,6 +87,7 @@ namespace Bagmen
                 this.rcMoon.Render(spriteBatch);
                 this.rcMoon.cColor = Color.White;
                 this.rcMoon.fAlpha = fSave;
+                this.rcMoon.v2OffsetRenderPos = Vector2.Zero;
 
                 c = this.RandomColor(rand);
                 fSave = this.xBones.xRenderComponent.fAlpha;
@@ -94,8 +95,9 @@ namespace Bagmen
                 this.xBones.xRenderComponent.fAlpha = 0.5f;
                 this.xBones.xRenderComponent.v2OffsetRenderPos = new Vector2(-10 + rand.Next(20), -10 + rand.Next(20));
                 this.xBones.xRenderComponent.Render(spriteBatch);
-                this.xBones.xRenderComponent.cColor = Color.White;
+                this.xBones.xRenderComponent.cColor = Color.Black;
                 this.xBones.xRenderComponent.fAlpha = fSave;
+                this.xBones.xRenderComponent.v2OffsetRenderPos = Vector2.Zero;
 
                 foreach (PlayerView pv in Program.game.dixPlayers.Values)
                 {
