@@ -59,7 +59,7 @@ namespace Bagmen
 				});
 				dicIdleFrames[2].enSpriteEffect = SpriteEffects.FlipHorizontally;
 				dicIdleFrames[3] = new Animation(3, 1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Restless Spirit/Disappear/Down"), new Vector2(19f, 52f), 2, 36, 37, 62, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0]);
-				this.xRestlessSpirit = (Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1283f, 202f), 0, dicIdleFrames)) as SortedAnimated);
+				this.xRestlessSpirit = (Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1339f, 202f), 0, dicIdleFrames)) as SortedAnimated);
 				this.xRestlessSpirit.xRenderComponent.fVirtualHeight = 11f;
 				this.xRestlessInteractionTrigger = (Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.FlagTriggerPlate, Vector2.Zero, 0f, 1) as FlagInteractionTrigger);
 				// The pickup box is 15 by 26, starting 7 left and 2 above the spirit's position.
