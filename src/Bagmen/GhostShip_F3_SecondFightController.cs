@@ -280,7 +280,7 @@ namespace Bagmen
 
         public void StartFight()
         {
-            if (CAS.Flags.Contains(FlagCodex.FlagID.GhostShip_MainHall_F2FightEncounterWon))
+            if (CAS.Flags.Contains(FlagCodex.FlagID.GhostShip_F3_E9_FightEncounterWon))
                 return;
 
             if (bInFight)
