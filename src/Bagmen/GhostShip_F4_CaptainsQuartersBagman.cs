@@ -59,6 +59,7 @@ namespace Bagmen
                 rcMoon.Render(spriteBatch);
                 this.rcMoon.cColor = Color.White;
                 this.rcMoon.fAlpha = fAlpha;
+                this.rcMoon.v2OffsetRenderPos = Vector2.Zero;
 
                 xColor = RandomColor(rand);
                 fAlpha = this.xBones.xRenderComponent.fAlpha;
@@ -68,6 +69,7 @@ namespace Bagmen
                 xBones.xRenderComponent.Render(spriteBatch);
                 this.xBones.xRenderComponent.cColor = Color.White;
                 this.xBones.xRenderComponent.fAlpha = fAlpha;
+                this.xBones.xRenderComponent.v2OffsetRenderPos = Vector2.Zero;
 
                 foreach (PlayerView view in Program.game.dixPlayers.Values)
                 {
@@ -77,9 +79,9 @@ namespace Bagmen
                     view.xEntity.xRenderComponent.fAlpha = 0.5f;
                     view.xEntity.xRenderComponent.v2OffsetRenderPos = new Vector2(-10 + rand.Next(20), -10 + rand.Next(20));
                     view.xEntity.xRenderComponent.Render(spriteBatch);
-                    // Player colour is reset to black rather than white after the ghost copy is
+                    // Player colour is reset to white after the ghost copy is
                     // drawn.
-                    view.xEntity.xRenderComponent.cColor = Color.Black;
+                    view.xEntity.xRenderComponent.cColor = Color.White;
                     view.xEntity.xRenderComponent.fAlpha = fAlpha;
                     view.xEntity.xRenderComponent.v2OffsetRenderPos = Vector2.Zero;
                 }
