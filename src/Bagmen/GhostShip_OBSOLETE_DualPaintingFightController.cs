@@ -200,6 +200,7 @@ namespace Bagmen
                         xLivingPaintingA.xRenderComponent.SwitchAnimation((byte)(i));
                         // B's frame is offset by 4 of 8 because it stands half a lap away from A.
                         xLivingPaintingB.xRenderComponent.SwitchAnimation((byte)((i + 4) % 8));
+                        break;
                     }
                 }
             }
@@ -288,7 +289,7 @@ namespace Bagmen
 
         public void StartFight()
         {
-            if (CAS.Flags.Contains(FlagCodex.FlagID.GhostShip_MainHall_F2FightEncounterWon))
+            if (CAS.Flags.Contains(FlagCodex.FlagID.GhostShip_DualPaintingFightEncounterWon))
                 return;
 
             if (bInFight)
