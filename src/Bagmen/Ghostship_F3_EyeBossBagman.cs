@@ -1726,6 +1726,7 @@ namespace Bagmen
                     bHasFastForwardedCurrentLabyrinth = false;
                     // Generate burst openings
                     labForCurrentBurst.lv2PlannedFireLabyrinthSpots.Clear();
+                    labForCurrentBurst.lv2PlannedFireLabyrinthSpots_NoCollider.Clear();
 
                     int iPreviousBurstEnd = 0;
 
