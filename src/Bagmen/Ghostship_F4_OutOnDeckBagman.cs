@@ -525,7 +525,7 @@ namespace Bagmen
             {
                 // The pre-increment counts the frame in the check. Resetting to 1 rather than 0
                 // keeps every later gap the same length as the first.
-                if (++iHeartBeatCounter == 120 + 15 * iHeartBeatState)
+                if (++iHeartBeatCounter >= 120 + 15 * iHeartBeatState)
                 {
                     Program.game.xSoundSystem.PlayInterfaceCue("Dalbedex_End_HeartBeat");
                     iHeartBeatCounter = 1;
