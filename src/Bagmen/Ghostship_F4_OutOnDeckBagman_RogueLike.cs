@@ -633,8 +633,8 @@ namespace Bagmen
 				if(this.iDalbedexCutsceneCounter == fTime)
 				{
 					this.iDalbedexCutsceneCounter = 0;
-					// 121 moves on to 122, and every later bounce state goes straight to 125.
-					if(this.iDalbedexCutsceneState <= 121)
+					// 121 and 122 move on to the next bounce state, and 123 goes on to 125.
+					if(this.iDalbedexCutsceneState <= 122)
 					{
 						++this.iDalbedexCutsceneState;
 					}
