@@ -185,8 +185,11 @@ namespace Bagmen
                 iBagMonoState = iCompleted;
                 iBagMonoCounter = 0;
                 iBagMonoAppearDisappearCounter = 0;
-                delRender = new DelegateRenderComponent(Render);
-                Program.game.xRenderMaster.RegisterAboveAllRenderComponent(delRender);
+                if (delRender == null)
+                {
+                    delRender = new DelegateRenderComponent(Render);
+                    Program.game.xRenderMaster.RegisterAboveAllRenderComponent(delRender);
+                }
                 SpriteFont sf = FontManager.GetFontByCategory("Dialogue", FontManager.FontType.Reg7);
                 string sText = CAS.GetLibraryText(
                     "DialogueSnippets", "Spookington_Bag01");
