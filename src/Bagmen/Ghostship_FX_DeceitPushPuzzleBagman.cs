@@ -129,8 +129,8 @@ namespace Bagmen
 
 			iCounter++;
 
-			// The O key starts the sequence directly, the same as instruction 0.
-			if (Program.game.xInput_Game.KeyPressed(Microsoft.Xna.Framework.Input.Keys.O))
+			// With debug enabled, the O key starts the sequence directly, the same as instruction 0.
+			if (Program.game.bUseDebugInRelease && Program.game.xInput_Game.KeyPressed(Microsoft.Xna.Framework.Input.Keys.O))
 			{
 				OnInstruction(0);
 			}
