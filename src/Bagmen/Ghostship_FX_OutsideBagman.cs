@@ -247,7 +247,7 @@ namespace Bagmen
 
                 // The shake strength is derived from the cutscene frame count.
                 int iShake = this.iFinalCutsceneCounter / 4;
-                iShake = Math.Min(20, Math.Max(38, iShake));
+                iShake = Math.Min(38, Math.Max(20, iShake));
                 CAS.Camera.SetShake(iShake);
 
                 if (this.iFinalCutsceneCounter == 4)
