@@ -239,20 +239,20 @@ namespace Bagmen
                 }
                 Vector2 v2SpawnPoint = new Vector2(515.0f, 428.0f);
 
-                // Becomes false as soon as any player is more than 50 units from the lower point.
+                // Becomes false as soon as any player is within 50 units of the lower point.
                 bool bNobodyInAlcove = true;
                 foreach(var v in Program.game.dixPlayers.Values)
                 {
-                    if(Vector2.Distance(v.xEntity.xTransform.v2Pos, v2SpawnPoint) > 50.0f)
+                    if(Vector2.Distance(v.xEntity.xTransform.v2Pos, v2SpawnPoint) <= 50.0f)
                     {
                         bNobodyInAlcove = false;
                         break;
                     }
                 }
 
-                // Only when every player is within 50 units of the lower point does the teleporter
-                // go to the upper point.
-                if(bNobodyInAlcove)
+                // When any player is within 50 units of the lower point, the teleporter goes to
+                // the upper point.
+                if(!bNobodyInAlcove)
                     v2SpawnPoint = new Vector2(515.0f, 275.0f);
 
                 TeleportField xTeleporter = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._Telefield_OneWay, v2SpawnPoint) as TeleportField;
