@@ -1021,7 +1021,7 @@ namespace Bagmen
                         continue;
                     }
 
-                    if(new Rectangle( 239, 325, 74*4, 10* 4 ).Contains(new Point((int)v2SpawnHere.X, (int)v2SpawnHere.Y)))
+                    if(new Rectangle( 3000 + 239, 1000 + 325, 74*4, 10* 4 ).Contains(new Point((int)v2SpawnHere.X, (int)v2SpawnHere.Y)))
                     {
                         continue;
                     }
