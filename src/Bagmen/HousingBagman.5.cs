@@ -396,8 +396,8 @@ namespace Bagmen
 
 		public void ResizeHouse(int iWidth, int iHeight)
 		{
-			xActiveHouse.ClearHouse();
-			// Resizing clears the room without returning items. ClearHouse afterwards sees an
+			ClearHouse(xActiveHouse);
+			// The room's items are returned before resizing. ClearHouse afterwards sees an
 			// empty item set, so nothing is refunded twice.
 			xActiveHouse.Init((byte)iWidth, (byte)iHeight, 6, null);
 			ClearHouse(xActiveHouse);
