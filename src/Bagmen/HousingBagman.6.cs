@@ -65,6 +65,8 @@ namespace Bagmen
                     xActiveHouse.lxDoorPlacementsLeft.Add(xSelectedDoorway);
                     xSelectedDoorway.xConnectedDoorway.xOwnerHouse.lxDoorPlacementsRight.Add(xSelectedDoorway.xConnectedDoorway);
                 }
+
+                enMenuLevel = MenuLevel.Settings;
             } else if (enMenuLevel == MenuLevel.ReshapeRoom_Reshaping) {
                 // revoke movement
                 for (int i = 0; i < xActiveHouse.lbyWallPushUp.Count; ++i) {
