@@ -35,15 +35,19 @@ namespace Bagmen
 
                     if (txScreenshotOfAHouseJustLoaded == null)
                     {
-                        FileStream fsScreenShot = new FileStream(GetScreenshotPath(iSaveScreenShot), FileMode.Create);
-                        rt2dHouseScreenshot.SaveAsPng(fsScreenShot, 85, 63);
-                        fsScreenShot.Close();
+                        using (FileStream fsScreenShot = new FileStream(GetScreenshotPath(iSaveScreenShot), FileMode.Create))
+                        {
+                            rt2dHouseScreenshot.SaveAsPng(fsScreenShot, 85, 63);
+                            fsScreenShot.Close();
+                        }
                     }
                     else
                     {
-                        FileStream fsScreenShot = new FileStream(GetScreenshotPath(iSaveScreenShot), FileMode.Create);
-                        txScreenshotOfAHouseJustLoaded.SaveAsPng(fsScreenShot, 85, 63);
-                        fsScreenShot.Close();
+                        using (FileStream fsScreenShot = new FileStream(GetScreenshotPath(iSaveScreenShot), FileMode.Create))
+                        {
+                            txScreenshotOfAHouseJustLoaded.SaveAsPng(fsScreenShot, 85, 63);
+                            fsScreenShot.Close();
+                        }
                     }
                 }
                 catch
@@ -1133,7 +1137,7 @@ namespace Bagmen
                                 xActiveHouse.byHouseWidth * xActiveHouse.v2CellSize.X) + 210 - 640;
                             }
                             if (rec.Bottom > (int)(xActiveHouse.v2HousingGridOffset.Y +
-                                xActiveHouse.byHouseHeight * xActiveHouse.v2CellSize.Y) + 40)
+                                xActiveHouse.byHouseHeight * xActiveHouse.v2CellSize.Y) + 75)
                             {
                                 rec.Y = (int)(xActiveHouse.v2HousingGridOffset.Y +
                                 xActiveHouse.byHouseHeight * xActiveHouse.v2CellSize.Y) + 75 - 360;
