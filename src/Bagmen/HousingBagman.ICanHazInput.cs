@@ -2386,7 +2386,7 @@ namespace Bagmen
                                                     CAS.AddChatMessage("Selection error!");
                                                     // If the grid lists an item id that is not loaded,
                                                     // that entry is dropped and the frame ends early.
-                                                    xActiveHouse.axHousingGrid[(int)v2GridPosition.X + m, (int)v2GridPosition.Y + n].liFurniture.RemoveAt(iHogger - 1);
+                                                    xActiveHouse.axHousingGrid[(int)v2LastFrameOfMovement.X + m, (int)v2LastFrameOfMovement.Y + n].liFurniture.RemoveAt(iHogger - 1);
                                                     return;
                                                 }
                                                 float fitemUnderHeight = xActiveHouse.dixLoadedHousingItems[usItemUnder].xRenderComponent.fVirtualHeight;
