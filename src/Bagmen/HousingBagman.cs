@@ -496,6 +496,7 @@ namespace Bagmen
             // without locking, and readers on the game thread poll bScreenShotLoading.
             String MyPath = (String)Path;
             bScreenShotLoading = true;
+            bSceenShotLoadFAIL = false;
             FileStream file = null;
             try
             {
