@@ -84,9 +84,12 @@ namespace Bagmen
                         //Or if they're RESIZING the wall, because then the wall would actually grow/shrink below/above the item, meaning it would then be on the wall!
                         if (topItem.enItemCategory == SoG.HousingItem.Category.WallDecoration)
                         {
-                            // Every wall decoration is added to the list before its straddle test,
-                            // so the list holds all of them and not only the ones on the span.
-                            this.lxItemsOnMovingWall.Add(topItem);
+                            // A wall decoration is added to the list before its straddle test
+                            // only when its floor column lies on the span.
+                            if (topItem.pOwnerCell.X / 2 >= iXLow && topItem.pOwnerCell.X / 2 <= iXHigh)
+                            {
+                                this.lxItemsOnMovingWall.Add(topItem);
+                            }
                             // Blocks the selection when a decoration straddles either edge of the
                             // span, starting left of iXLow and reaching into it, or starting
                             // inside and reaching past iXHigh. Pixel columns are halved to floor
