@@ -206,6 +206,7 @@ namespace Bagmen
                     // Each shake keeps the side for twice its lead time (lead 4 gives 8). The next
                     // transition must fit after this point.
                     iFormerPossibleAt = iPossibleAt;
+                    iLastDirection = iCurDirection;
                 }
             }
 
@@ -305,11 +306,11 @@ namespace Bagmen
                 {
                     this.cueMaracasSong = CAS.SoundSystem.ReadySongInCue("MaracasV2");
                 }
-                else if (iMaracasCounter > iStartMaracasMusic)
+                else if (iMaracasCounter > iStartMaracasMusic && iDanceState == 0)
                 {
                     // Starts once the cue is prepared. A null cue still starts the dance without
-                    // music. This block runs every frame after step 100, so the stopwatch and the
-                    // step count are restarted for as long as state 1 holds.
+                    // music. This block runs each frame after step 100 until the dance has started,
+                    // so the stopwatch and the step count are set once.
                     if (this.cueMaracasSong == null || this.cueMaracasSong.xCue.IsPrepared)
                     {
                         if (this.cueMaracasSong != null)
