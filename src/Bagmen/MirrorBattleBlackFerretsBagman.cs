@@ -897,10 +897,10 @@ namespace Bagmen
             }
 
             Behaviours.TediBrawler_MK2 Left, Right;
-            // Any iForceTediSpot other than -1 puts Freddy on the left. The local call passes 0,
-            // so on the server Freddy always goes left. The resulting 1 or -1 is what clients
-            // receive.
-            if (iForceTediSpot != -1 || (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xFreddyAI.xOwner.xTransform.v2Pos.X <= xTeddyAI.xOwner.xTransform.v2Pos.X))
+            // An iForceTediSpot of 1 puts Freddy on the left. The local call passes 0, so on the
+            // server Freddy goes left only if he already stands left of Teddy. The resulting 1 or
+            // -1 is what clients receive.
+            if (iForceTediSpot == 1 || (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xFreddyAI.xOwner.xTransform.v2Pos.X <= xTeddyAI.xOwner.xTransform.v2Pos.X))
             {
                 Left = xFreddyAI; Right = xTeddyAI; iForceTediSpot = 1;
             }
