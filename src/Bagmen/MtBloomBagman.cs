@@ -186,12 +186,10 @@ namespace Bagmen
         {
             // When a client has just connected, asks the other side for the current phase exactly
             // once. bSentClientMessage keeps this from repeating on later connects.
-            if (bClientConnected)
+            if (bClientConnected && !bSentClientMessage)
             {
-                if (!bSentClientMessage)
-                    SendNetworkInstruction(10);
+                SendNetworkInstruction(10);
 
-                bClientConnected = false;
                 bSentClientMessage = true;
             }
 
@@ -207,7 +205,7 @@ namespace Bagmen
                     {
                         // Applies to every remote player, and to the local player only if the
                         // local player owns no Chicken pet.
-                        if (pv != SoG.CAS.LocalPlayer || !pv.xJournalInfo.denxOwnedPets.ContainsKey(SoG.NPCCodex.NPCTypes.Chicken))
+                        if (pv != SoG.CAS.LocalPlayer || !pv.xJournalInfo.denxOwnedPets.ContainsKey(SoG.NPCCodex.NPCTypes.Pet_Chicken))
                         {
                             // Server player number 0 uses GuestOrSign01 and numbers 1 to 3 use 02
                             // to 04. These named entities must exist and be Enemy objects, or the
@@ -717,11 +715,12 @@ namespace Bagmen
                     // 101 for 5 and above. Both set iPlace themselves, so a value such as 3 or 10
                     // ends up as 2 or 5. Calling 101 without parameters takes its first-time
                     // branch.
-                    iPlace = (int)afParams[0];
-                    if (iPlace >= 2)
+                    int iServerPlace = (int)afParams[0];
+                    iPlace = iServerPlace;
+                    if (iServerPlace >= 2)
                         OnInstruction(100);
                     
-                    if (iPlace >= 5)
+                    if (iServerPlace >= 5)
                         OnInstruction(101);
 
                     bClientConnected = false;
