@@ -312,7 +312,7 @@ namespace Bagmen
                 {
                     v2Position = v2PosGobletTarget;
 
-                    sDraw = iTargetNumber.ToString();
+                    sDraw = iTargetNumber.ToString("0.##");
                 }
                 else if (i == 2)
                 {
@@ -1061,7 +1061,7 @@ namespace Bagmen
                 int iMakeMonsterAppear = iMonsterSpawnCounter - 16;
                 if (iMakeMonsterAppear > 0 && iMakeMonsterAppear % iDelay == 10)
                 {
-                    int iReferenceIndex = iMonsterSpawnCounter / iDelay;
+                    int iReferenceIndex = iMakeMonsterAppear / iDelay;
 
                     if (iReferenceIndex < lxMonsterSpawnAt.Count)
                     {
