@@ -849,7 +849,7 @@ namespace Bagmen
                             EnemyCodex.EnemyTypes type = nextInLine.enType;
                             lenGauntletUnblockEnemies.Remove(type);
                             int counter = 0;
-                            while (counter < llenGauntletWaves[0].Count)
+                            while (counter < llenGauntletWaves[0].Count && lenGauntletUnblockEnemies.Count > 0)
                             {
                                 if (llenGauntletWaves[0][counter].enType != type)
                                     break;
