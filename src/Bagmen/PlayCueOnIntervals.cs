@@ -40,9 +40,9 @@ namespace Bagmen
 
 			iCounter--;
 
-			// Fires only when the counter hits exactly zero, so a starting wait of zero counts
-			// into the negatives and never plays.
-			if (iCounter == 0)
+			// Fires once the counter reaches zero or below, so a starting wait of zero plays
+			// on the next frame.
+			if (iCounter <= 0)
 			{
 				iCounter = SoG.Program.game.randomInVisual.Next(iRandomAdd) + iMin;
 				SoG.Program.game.xSoundSystem.PlayInterfaceCue(sCueToPlay);
