@@ -100,12 +100,12 @@ namespace Bagmen
                 this.iSpearCounter++;
                 Vector2 v2GeneralOffset = new Vector2(22000, 0);
                 List<Vector2> rgv2Positions = new List<Vector2>() { new Vector2(436, 210), new Vector2(435, 214), new Vector2(435, 218), new Vector2(435, 222), new Vector2(436, 225) };
-                // Spears spawn every 4 ticks: counter values 5, 9, 13, 17, 21 give indices 1..4
-                // and 5, so index 0 is never placed and at 21 (index 5) the counter resets to 0,
+                // Spears spawn every 4 ticks: counter values 5, 9, 13, 17, 21 give indices 0..4,
+                // and at 25 (index 5) the counter resets to 0,
                 // stopping the sequence.
                 if (this.iSpearCounter % 4 == 1)
                 {
-                    int iSpear = this.iSpearCounter / 4;
+                    int iSpear = this.iSpearCounter / 4 - 1;
                     if (iSpear < rgv2Positions.Count)
                     {
                         Vector2 v2Pos = rgv2Positions[iSpear] + v2GeneralOffset;
