@@ -40,11 +40,11 @@ namespace Bagmen
                 // Leaves start just off the screen edge that the wind blows from; each direction
                 // uses its own edge.
                 if (iWindState == 1)
-                    v2Start = new Vector2(-20, CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
+                    v2Start = new Vector2(Program.game.xCamera.v2TopLeft.X - 20, CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
                 else if (iWindState == 2)
                     v2Start = new Vector2(Program.game.xCamera.v2TopLeft.X + CAS.RandomInVisual.Next(640), Program.game.xCamera.v2TopLeft.Y - 20);
                 else
-                    v2Start = new Vector2(660, CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
+                    v2Start = new Vector2(Program.game.xCamera.v2TopLeft.X + 660, CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
                 // The leaf colour cycles yellow, red, orange, one leaf per frame.
                 if (iWindCounter % 3 == 0)
                     Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Start, SortedAnimated.SortedAnimatedEffects._GUIEffects_SeasonChange_AutumnLeafYellow, Utility.AnimationDirectionToVector2(iWindState) * 10.0f, 300));
