@@ -234,7 +234,7 @@ namespace Bagmen
                 SoG.DynamicEnvironmentCodex.bClientCreationEnabled = false;
                 // Finishes the thorn ring immediately, starting from the staged progress. After a
                 // full staged ring it spawns nothing.
-                for (int i = this.iThornsSpawned; i < 64; i++)
+                for (int i = this.iThornsSpawned + 1; i <= 64; i++)
                 {
                     //Spawn thorns
                     float fAngle = (float)Math.PI * 2.0f * ((float)i / 64.0f) - (float)Math.PI / 2.0f;
@@ -320,8 +320,8 @@ namespace Bagmen
                 foreach (SoG.Collider col in lxSurroundingColliders)
                     game.xCollisionMaster.UnregisterCollider(col);
 
-                // Leaves the season alone if it is already fall.
-                if(SoG.RenderMaster.enPlayfieldPassOne != SoG.RenderMaster.PlayfieldRenderPass.Season_Fall)
+                // Changes the season back only if it is currently fall.
+                if(SoG.RenderMaster.enPlayfieldPassOne == SoG.RenderMaster.PlayfieldRenderPass.Season_Fall)
                 {
                     SeasonChangeBagman bag = SoG.Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman;
                     bag.ChangeSeason(SoG.RenderMaster.PlayfieldRenderPass.Season_Summer, xSummerFae.xOwner.xTransform.v2Pos);
