@@ -145,7 +145,7 @@ namespace Bagmen {
 
         public void GlockenSpielSaysSuccess()
         {
-            if (this.bHasSeenVictoryOrDefeat)
+            if (this.bHasSeenVictoryOrDefeat || this.lxPlayersDone.Contains(this.xOwnerView))
                 return;
             if (this.bIsForLocalPlayer)
                 this.Victory(SoG.GameSessionData.ArcadeGrade.S);
