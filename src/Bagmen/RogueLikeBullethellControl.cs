@@ -318,9 +318,8 @@ namespace Bagmen
                 {
                     xBulletHellMachine.xRenderComponent.AsAnimated().SwitchAnimation(3);
 
-                    // j runs 0, 2, ..., 32, which is 17 bullets. j = 0 and j = 32 are a full turn
-                    // apart, so those two share a direction.
-                    for (int j = 0; j <= 32; j += 2)
+                    // j runs 0, 2, ..., 30, which is 16 bullets spaced evenly around a full turn.
+                    for (int j = 0; j < 32; j += 2)
                     {
                         float fAngle = (j / 32.0f) * ((float)Math.PI) * 2.0f;
 
