@@ -383,7 +383,9 @@ namespace Bagmen
             }
             if (byInstructionID == 1)
             {
-                Defeat();
+                Byte bRecallID = (Byte)afParams[0];
+                if (bRecallID == CAS.LocalPlayer.xEntity.byPlayerNumberOnServer)
+                    Defeat();
                 return;
             }
             if (byInstructionID == 2)
