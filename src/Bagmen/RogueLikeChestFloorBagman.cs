@@ -190,7 +190,7 @@ namespace Bagmen
             infoView.xEntity.xTransform.v2Pos.Y -= num5;
           }
         }
-        if (flag1)
+        if (flag1 && index >= infoSortedByNumber.Count)
         {
           this.iCutsceneCounter = 0;
           this.iCutsceneState = 2;
