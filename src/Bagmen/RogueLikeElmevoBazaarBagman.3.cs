@@ -42,9 +42,8 @@ namespace Bagmen
 				SortedAnimated zEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevoEndHand.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Crush/Effect"), new Vector2(126, 57), 4, 8, 249, 70, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false)));
                 zEffect.xRenderComponent.fVirtualHeight = 10;
                 
-                // The zoom target is the hand in screen space, which is its world position minus
-                // the camera's top-left corner.
-                Program.game.xRenderMaster.xCoolZoomControls.Enter(xElmevoEndHand.xTransform.v2Pos - CAS.Camera.v2TopLeft, 30, 5, 50, 2, 0.3f, 0.1f);
+                // The zoom target is the hand's world position.
+                Program.game.xRenderMaster.xCoolZoomControls.Enter(xElmevoEndHand.xTransform.v2Pos, 30, 5, 50, 2, 0.3f, 0.1f);
 
 
                 foreach (PlayerView view in Program.game.dixPlayers.Values)
