@@ -340,6 +340,7 @@ namespace Bagmen
             }
             else if (byInstructionID == (byte)SoG.EnemyCodex.EnemyInstructionTypes.RoguelikeCrystalTrap_SynchCrystalState)
             {
+                bDoClientSynch = false;
                 xCrystalEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)afParams[0]);
                 xGlassEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)afParams[1]);
                 // The fields in order are crystal animation, glass animation, HP, and trap set as
