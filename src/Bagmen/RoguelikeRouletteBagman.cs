@@ -247,12 +247,12 @@ namespace Bagmen
             {
                 // First find a good one that's not the same weapon type to change it up a bit.
                 WeaponInfo xInfo = WeaponCodex.GetWeaponInfo(enCandidate);
-                // A candidate compared against its own stat change never passes, so this loop
-                // cannot pick an item.
+                // A candidate replaces the current pick only if it gives more of the preferred
+                // stat.
                 if (xInfo != null && 
                     enStat != EquipmentInfo.StatEnum.MATK && 
                     xInfo.enWeaponCategory != enCurrentCategory && 
-                    xInfo.GetStatChange(enStat) > xInfo.GetStatChange(enStat))
+                    xInfo.GetStatChange(enStat) > (enItem == ItemCodex.ItemTypes.Null ? 0 : WeaponCodex.GetWeaponInfo(enItem).GetStatChange(enStat)))
                 {
                     enItem = enCandidate;
                 }
@@ -291,7 +291,7 @@ namespace Bagmen
             foreach (ItemCodex.ItemTypes enCandidate in lenAllItems)
             {
                 EquipmentInfo xInfo = EquipmentCodex.GetArmorInfo(enCandidate);
-                if (xInfo != null && xInfo.GetStatChange(enStat) > xInfo.GetStatChange(enStat))
+                if (xInfo != null && xInfo.GetStatChange(enStat) > (enItem == ItemCodex.ItemTypes.Null ? 0 : EquipmentCodex.GetArmorInfo(enItem).GetStatChange(enStat)))
                 {
                     enItem = enCandidate;
                 }
@@ -329,7 +329,7 @@ namespace Bagmen
             foreach (ItemCodex.ItemTypes enCandidate in lenAllItems)
             {
                 EquipmentInfo xInfo = EquipmentCodex.GetAccessoryInfo(enCandidate);
-                if (xInfo != null && xInfo.GetStatChange(enStat) > xInfo.GetStatChange(enStat))
+                if (xInfo != null && xInfo.GetStatChange(enStat) > (enItem == ItemCodex.ItemTypes.Null ? 0 : EquipmentCodex.GetAccessoryInfo(enItem).GetStatChange(enStat)))
                 {
                     enItem = enCandidate;
                 }
