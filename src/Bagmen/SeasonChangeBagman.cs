@@ -199,7 +199,7 @@ namespace Bagmen
                                         (enPair.Key as ClimbUp).bActive = true;
                                     }
                                     else
-                                        (enPair.Key as ClimbUp).bActive = true;
+                                        (enPair.Key as ClimbUp).bActive = false;
 
                                     lenAffected.Add(enPair.Key);
                                     continue;
