@@ -95,9 +95,9 @@ namespace Bagmen
                 // Restored slots skip the 14-frame pour animation.
                 sa.xRenderComponent.AsAnimated().SwitchAnimation(1);
             }
-            else
+            else if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                // Only a freshly placed goo re-arms the completion check. Instant placements
+                // Only a freshly placed goo on a non-client role re-arms the completion check. Instant placements
                 // during OnAdd restore saved state, and OnAdd itself arms the check on non-client
                 // roles.
                 iCheckForCompletionIn = 60;
