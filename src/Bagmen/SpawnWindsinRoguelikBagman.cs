@@ -429,8 +429,7 @@ namespace Bagmen
 
         /// <summary>
         /// Instruction 0 resumes spawning. Instruction 1 stops it and force-destroys active winds.
-        /// The slot dictionary is left alone and is only cleared for winds still tracked in
-        /// lxActiveWinds.
+        /// The slot dictionary is cleared along with lxActiveWinds.
         /// </summary>
         public override void OnInstruction(byte byInstructionID, params float[] afParams)
         {
@@ -446,6 +445,7 @@ namespace Bagmen
                     xWind.ForceDestroy();
                 }
                 lxActiveWinds.Clear();
+                dxiPersistentWindSlots.Clear();
             }
         }
 
