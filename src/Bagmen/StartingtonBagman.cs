@@ -235,12 +235,12 @@ namespace Bagmen
                         {
 
 
-                            // Takes the second-to-last displayed character. Both branches only
-                            // clear the pause flag, so the check has no visible effect.
+                            // Takes the second-to-last displayed character. A full stop or
+                            // exclamation mark pauses typing until Action is held.
                             last = last.Substring(last.Length - 2, 1);
                             if (last == "." || last == "!")
                             {
-                                bPauseAfterExclaimLol = false;
+                                bPauseAfterExclaimLol = true;
                             }
                         }
                     }
