@@ -242,11 +242,11 @@ namespace Bagmen
                     xMimic3.xBaseStats.bDamageIneffective = false;
                 }
 
-                // Stage three is at Y 10000 and above, yet the shift is only 5000, so a client
-                // still in the first band lands in the second band, not the third.
+                // Stage three is at Y 10000 and above, so a client still in the first band is
+                // moved up two layers and one in the second band is moved up one.
                 if (CAS.LocalPlayer.xEntity.xTransform.v2Pos.Y < 10000)
                 {
-                    CAS.LocalPlayer.xEntity.xTransform.v2Pos.Y += 5000;
+                    CAS.LocalPlayer.xEntity.xTransform.v2Pos.Y += CAS.LocalPlayer.xEntity.xTransform.v2Pos.Y < 5000 ? 10000 : 5000;
                 }
             }
         }
@@ -578,6 +578,8 @@ namespace Bagmen
                 rcDelegate.xTransform = new TransformComponent(new Vector2(321, 255) + new Vector2(0, 10000));
                 // 640 by 360 matches the rectangle drawn in RenderRipple and the divisor that
                 // turns world position into shader UV.
+                if (rt2dSourceForRipple != null)
+                    rt2dSourceForRipple.Dispose();
                 rt2dSourceForRipple = new RenderTarget2D(Program.game.GraphicsDevice, 640, 360);
                 Program.game.xRenderMaster.AddToPrerenderQueue(rcDelegate);
             }
@@ -595,6 +597,8 @@ namespace Bagmen
                 Program.game.xRenderMaster.RegisterAboveSorted(rcDelegate);
                 iRippleCounter++;
                 rcDelegate.xTransform = new TransformComponent(new Vector2(321, 255) + new Vector2(0, 10000));
+                if (rt2dSourceForRipple != null)
+                    rt2dSourceForRipple.Dispose();
                 rt2dSourceForRipple = new RenderTarget2D(Program.game.GraphicsDevice, 640, 360);
                 Program.game.xRenderMaster.AddToPrerenderQueue(rcDelegate);
             }
