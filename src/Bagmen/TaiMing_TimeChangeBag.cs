@@ -514,8 +514,8 @@ namespace Bagmen
             if (byInstructionID == 10)
             {
                 // Touches are ignored while a flash countdown is in progress. A touch during the
-                // fade (negative counter) restarts the sequence.
-                if (iTouchOrbCounter <= 0)
+                // fade (negative counter) is also ignored until the teardown has run.
+                if (iTouchOrbCounter == 0)
                 {
                     iTouchOrbCounter = 1;
                     // afParams must have at least one element. It is cast to int, so fractional
