@@ -560,7 +560,7 @@ namespace Bagmen
                     rcPastDamWaterShadowsBot.fVirtualHeight = -190;
                     foreach (SortedAnimated sa in lxWaterDetailsNearDam)
                     {
-                        rcPastDamWaterShadowsBot.fVirtualHeight = 0;
+                        sa.xRenderComponent.fVirtualHeight = 0;
                     }
                 }
             }
