@@ -71,7 +71,7 @@ namespace Bagmen
                             }
                             else if (random == 1)
                             {
-                                d = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium;
+                                d = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig;
                             }
                             
                             Vector2 v2Pos = Utility.RandomizePositionInsideRectangle(zone, CAS.RandomInVisual);
