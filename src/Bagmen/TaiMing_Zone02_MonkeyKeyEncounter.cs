@@ -728,6 +728,7 @@ namespace Bagmen
                     while (iNew == iLastSpawnLocation)
                         iNew = CAS.RandomInLogic.Next(lv2PossibleSpawnLocations.Count);
                     Vector2 v2SpawnPos = lv2PossibleSpawnLocations[iNew];
+                    iLastSpawnLocation = iNew;
                     SpawnMonkeyHere(v2SpawnPos, Enemy.iIDPool++);
                 }
                 // Dead monkeys are removed after the spawn check, so a monkey killed this frame
