@@ -150,7 +150,7 @@ namespace Bagmen
 			colBridgeAbsent.bIsFlatCollider = true;
 			SoG.Program.game.xCollisionMaster.RegisterStaticCollider(colBridgeAbsent);
 			xFallenSingleButtonBlock = SoG.Program.game._LoadObject_LoadArbitraryStatic("Bkg/Zone016_TimeTemple/Zone02_PuzzleCave/FallStatues_SingleButton_Present_Block", Vector2.Zero, new Vector2(18f, 51f), 0.0f);
-			xFallenSingleButtonBlock.xCollisionComponent.AddMovementCollider(new SoG.BoxCollider(36, 23, 0f, new Vector2(0f, 11f), xFallenSingleButtonBlock.xTransform, 0f, xFallenSingleButton));
+			xFallenSingleButtonBlock.xCollisionComponent.AddMovementCollider(new SoG.BoxCollider(36, 23, 0f, new Vector2(0f, 11f), xFallenSingleButtonBlock.xTransform, 0f, xFallenSingleButtonBlock));
 			xFallenSingleButtonBlock.xCollisionComponent.RegisterMovementCollidersAsStatic();
 			xFallenSingleButton = SoG.Program.game._LoadObject_LoadArbitraryStatic("Bkg/Zone016_TimeTemple/Zone02_PuzzleCave/FallStatues_SingleButton_Present_Head", Vector2.Zero, new Vector2(50f, 40f), 0.0f);
 			SoG.BoxCollider aabbBtnCol = new SoG.BoxCollider(24, 10, 0f, new Vector2(0f, 0f), xFallenSingleButton.xTransform, 0f, xFallenSingleButton);
@@ -469,7 +469,7 @@ namespace Bagmen
 			}
 			else if (bCageDestroyed)
 			{
-				xStatueCagePresent_Whole.xTransform.v2Pos = xStatueCagePresent_Destroyed.xTransform.v2Pos;
+				xStatueCagePresent_Whole.xTransform.v2Pos = new Vector2(114f, 274f);
 				xStatueCagePresent_Destroyed.xRenderComponent.fAlpha = 0.0f;
 				bCageDestroyed = false;
 				xStatueAI.xOwner.xTransform.v2Pos = new Vector2(-100f, -100f);
