@@ -167,7 +167,7 @@ namespace Bagmen
             // Decide on a direction by comparing the location's x with the centre of the screen.
             if (v2Pos.X > 300f)
             {
-                v2Dir.X = -3 + CAS.RandomInLogic.Next(6);
+                v2Dir.X = -3 + CAS.RandomInLogic.Next(3);
                 v2Dir.Y = -CAS.RandomInLogic.Next(5);
                 v2Dir = Utility.Normalize(v2Dir);
             }
