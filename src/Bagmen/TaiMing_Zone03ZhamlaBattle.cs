@@ -1467,6 +1467,10 @@ namespace Bagmen
 				rcDelegate.xTransform = new TransformComponent(new Vector2(321f, 255f) + new Vector2(0f, 10000f));
 				// 640x360 matches the screen size that RenderRipple divides by to get shader
 				// coordinates.
+				if (rt2dSourceForRipple != null)
+				{
+					rt2dSourceForRipple.Dispose();
+				}
 				rt2dSourceForRipple = new RenderTarget2D(Program.game.GraphicsDevice, 640, 360);
 				Program.game.xRenderMaster.AddToPrerenderQueue(rcDelegate);
 
