@@ -331,6 +331,7 @@ namespace Bagmen
             {
                 if (!bPostFightMonkeySpawnActive)
                 {
+                    bInMonkeyBarrelFight = false;
                     foreach (DynamicEnvironment ddtEntity in Program.game.xEntityMaster.dixDynamicEnvironment.Values)
                     {
                         if (ddtEntity.enType == DynamicEnvironmentCodex.ObjectTypes.Puzzlish_TaiMing_MonkeyThrowThing_BouncingBarrel_Metal)
