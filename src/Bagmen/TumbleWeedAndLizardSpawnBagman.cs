@@ -106,7 +106,7 @@ namespace Bagmen
                 float fVirtualHeight = afParams[6];
                 ushort usID = (ushort)afParams[7];
 
-                AmbientLizard ambientLizard0 = (AmbientLizard)Program.game._EntityMaster_AddDynamicEnvironment(usID, (DynamicEnvironmentCodex.ObjectTypes)157, v2Initial, fVirtualHeight, ibitLayer); 
+                AmbientLizard ambientLizard0 = (AmbientLizard)Program.game._EntityMaster_AddDynamicEnvironment(usID, (DynamicEnvironmentCodex.ObjectTypes)usType, v2Initial, fVirtualHeight, ibitLayer); 
                 ambientLizard0.SetInfo(v2Target, ibitLayer);
                 ambientLizard0.xRenderComponent.fVirtualHeight = fVirtualHeight;
             }
