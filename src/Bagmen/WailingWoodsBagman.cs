@@ -474,7 +474,7 @@ namespace Bagmen
                                     break;
                                 }
                             }
-                            if(xPlayerView != null)
+                            if(xPlayerView != null && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                             {
                                 BloodlustFail();
                                 return;
