@@ -173,12 +173,13 @@ namespace Bagmen
             }
             else
             {
-                // The spawned-collider list is not cleared here, so a later non-winter switch adds
-                // new colliders on top of the entries already in it.
+                // The spawned-collider list is cleared here, so a later non-winter switch starts
+                // from an empty list.
                 for (int i = 0; i < lxSpawnedColliders.Count; i++)
                 {
                     SoG.Program.game.xCollisionMaster.UnregisterStaticCollider(lxSpawnedColliders[i]);
                 }
+                lxSpawnedColliders.Clear();
 
                 for (int i = 0; i < lxWaterPuzzleBlocks.Count; i++)
                 {
