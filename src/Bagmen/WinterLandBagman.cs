@@ -325,6 +325,11 @@ namespace Bagmen
 					// Skips trees ahead by only the distance they have not yet walked, so the
 					// total shift is always 100 pixels.
 					iDistance = 100 - this.iCounter;
+					this.iState = 4;
+				}
+				else if (this.iState == 4)
+				{
+					iDistance = 0;
 				}
 				for (int j = 0; j < this.lxThemTrees.Count; j++)
 				{
