@@ -442,6 +442,11 @@ namespace Behaviours
                         xOwner.xBaseStats.iKnockbackResistance = -1;
                         if (xOccupiedTornado != null)
                             ExitTornadoMode();
+                        if (xReflectedSpinAP != null)
+                        {
+                            xReflectedSpinAP.UnregisterCurrent();
+                            xReflectedSpinAP = null;
+                        }
                     }
 
                     sSubAction = "Wait";
