@@ -514,7 +514,7 @@ namespace Behaviours
                         {
                             this.xPlayerLockedOnto = xBestTarget;
 
-                            if (iWannaCircleBaby == 0)
+                            if (iWannaCircleBaby <= 0)
                             {
                                 iWannaCircleBaby = 60 + rand.Next(120);
                             }
