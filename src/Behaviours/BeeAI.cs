@@ -290,7 +290,7 @@ namespace Behaviours
                     {
                         xPlayerLockedOnto = xPlayer;
 
-                        if (iWannaCircleBaby == 0)
+                        if (iWannaCircleBaby <= 0)
                             iWannaCircleBaby = 60 + random.Next(230);
 
                         fRotDir = 1;
