@@ -628,7 +628,7 @@ namespace Behaviours
             this.iTimeSinceLastBubble = 0;
 
             Rectangle recPossibles = this.recHomeRectangle;
-            bool bGoLeft = this.xOwner.xTransform.v2Pos.X < (int)(recPossibles.Left + recPossibles.Right * 0.77f);
+            bool bGoLeft = this.xOwner.xTransform.v2Pos.X < (int)(recPossibles.Left + recPossibles.Width * 0.77f);
             // The bubble lasts 120 frames plus iAdditionalDisplayTime.
             Watchers.ArbitraryChatBubble xWatcher = new Watchers.ArbitraryChatBubble(Vector2.Zero, sText, bGoLeft, 120, -1, bLiteral, false, ChatbubbleRendercomponent.ChatTileSet.Regular, sLibraryCategory: "DialogueSnippets");
             xWatcher.xAttachToThis = xOwner.xTransform;
