@@ -806,7 +806,8 @@ namespace Behaviours
 
         public override void OnClientUpdate()
         {
-            xRCHead.Update();
+            if (iKillCounter > 0)
+                xRCHead.Update();
             foreach (RenderComponent rc in lxBallz)
             {
                 rc.fAlpha = xOwner.xRenderComponent.fAlpha;
@@ -906,7 +907,7 @@ namespace Behaviours
                     lxBallz[2].v2OffsetRenderPos += v2Down * fCorr * 0.9f;
                     lxBallz[1].v2OffsetRenderPos += v2Down * fCorr * 0.7f;
                 }
-                if (v2Hea.X > v2Sou.Y)
+                if (v2Sou.X > v2Hea.X)
                 {
                     Vector2 v2Out = new Vector2(-4 * LookingDirMod(), 1);
                     // The outward push scales with how far the head sits behind the base on X,
@@ -1115,7 +1116,7 @@ namespace Behaviours
 
                     lxBallz[1].v2OffsetRenderPos = lxBallz[1].v2OffsetRenderPos + v2Down * fCorr * 0.7f;
                 }
-                if (v2Hea.X > v2Sou.Y)
+                if (v2Sou.X > v2Hea.X)
                 {
 
                     Vector2 v2Out = new Vector2(-4 * LookingDirMod(), 1);
