@@ -2502,7 +2502,7 @@ namespace Behaviours
 
                     xSpawn.FadeInTargetIndicator();
 
-                    if(iMultiSlashToDo == 0 && iPatternResets > 3)
+                    if(iMultiSlashToDo == 1 && iPatternResets > 3)
                     {
                         v2AppearDir = xSpawn.xOwner.xTransform.v2Pos.X < xAimAt.xTransform.v2Pos.X ? new Vector2(1, 0) : new Vector2(-1, 0);
 
