@@ -465,6 +465,7 @@ namespace Behaviours
                         }
                         if (actor != null)
                         {
+                            this.iTimeWithoutTarget = 0;
                             this.xPlayerLockedOnto = actor;
                             this.xItemLockedOnto = null;
                             float num7 = Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
