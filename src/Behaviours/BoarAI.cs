@@ -1030,10 +1030,12 @@ namespace Behaviours
                 {
                     float fBoarDir = Utility.Vector2ToRadians(v2RandMoveDir);
                     float fObsDir = Utility.Vector2ToRadians(Vector2.Normalize(wa.xTransform.v2Pos - xOwner.xTransform.v2Pos));
-                    // When the boar heads past pi, the obstacle angle is shifted by 2π so the two
-                    // angles can be compared across the wrap.
-                    if (fBoarDir > MathHelper.Pi)
+                    // When the two angles are more than pi apart, the obstacle angle is shifted by
+                    // 2π so the two angles can be compared across the wrap.
+                    if (fBoarDir - fObsDir > MathHelper.Pi)
                         fObsDir += MathHelper.TwoPi;
+                    else if (fObsDir - fBoarDir > MathHelper.Pi)
+                        fObsDir -= MathHelper.TwoPi;
                     // The boar bounces only off obstacles within about 108° of its heading, so a
                     // glancing contact does not stun it.
                     if (MathHelper.Distance(fBoarDir, fObsDir) < MathHelper.PiOver2 * 1.2f)
