@@ -102,7 +102,7 @@ namespace Behaviours
                     // The bright dot moves one place every 8 render frames and wraps through the 5
                     // dots.
                     int iOffset = iRenderCounter / 8;
-                    int iActiveSpotI = (i + iOffset) % iTotalAmount;
+                    int iActiveSpotI = iOffset % iTotalAmount;
                     float fAlpha = 0.4f;
                     Color cLeColor = Color.Pink;
 
@@ -182,7 +182,7 @@ namespace Behaviours
                 om.Write(fTravelBeforeJump);
                 om.Write(v2TravelDirBeforeJump.X);
                 om.Write(v2TravelDirBeforeJump.Y);
-                om.Write(fJumpDownHeight);
+                om.Write(-fJumpDownHeight);
                 om.Write(ibitCollisionLayerAtLanding);
 
                 om.Write(fJumpTargetY);
