@@ -471,7 +471,8 @@ namespace Behaviours
 
                 // Player lookup and dynamic object lookup can both fail on a client, so the
                 // projectile is only created when both exist.
-                PlayerEntity xPlayerClosest = Program.game._Player_GetPlayerViewByNumber(byTargetedPlayer, true).xEntity;
+                PlayerView xTargetedView = Program.game._Player_GetPlayerViewByNumber(byTargetedPlayer, true);
+                PlayerEntity xPlayerClosest = xTargetedView != null ? xTargetedView.xEntity : null;
 
                 TelekineticThing xTK_Chosen = Program.game.xEntityMaster.dixDynamicEnvironment[iDynamicID] as TelekineticThing;
 
