@@ -267,10 +267,10 @@ namespace Behaviours
 						}
 
 						// Obtain player number
-						List<SoG.PlayerView> lxActivePlayer = SoG.Program.game._Players_GetPlayersSortedByNumber();
-						for (int iAux = 0; iAux < lxActivePlayer.Count; iAux++)
+						List<SoG.PlayerView> lxActivePlayer = new List<SoG.PlayerView>(SoG.Program.game._Players_GetPlayersSortedByNumber());
+						for (int iAux = lxActivePlayer.Count - 1; iAux >= 0; iAux--)
 						{
-							if (lxActivePlayer[iAux].xViewStats.bIsDead) { continue; }
+							if (lxActivePlayer[iAux].xViewStats.bIsDead) { lxActivePlayer.RemoveAt(iAux); }
 						}
 
 						// Spawn fallback block
