@@ -508,9 +508,9 @@ namespace Behaviours
                     xDashAP.xStats.iBreakingPower = 9;
                     xDashAP.xStats.fKnockBack = 35f;
                     // The side knockback follows the dash direction. At this frame v2RandMoveDir
-                    // still points at the start point, and it is replaced with the charge
-                    // direction only after the phase is built.
-                    xDashAP.xStats.v2SideKnockbackOverride = v2RandMoveDir * 0.7f;
+                    // still points at the start point, so the charge direction is taken from the
+                    // end target here.
+                    xDashAP.xStats.v2SideKnockbackOverride = Utility.Normalize(v2DashAttackEndTarget - xOwner.xTransform.v2Pos) * 0.7f;
                     xDashAP.xStats.iBaseDamage = 20 + xOwner.xBaseStats.iBaseATK;
                     xDashAP.xStats.enAttackElement = AttackStats.Element.Neutral;
                     xDashAP.xStats.enAttackType = AttackStats.Type.Physical;
