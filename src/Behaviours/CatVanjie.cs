@@ -205,7 +205,11 @@ namespace Behaviours
 
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == 0) // Go for fish
+            if (byInstructionID == 0 && afParams.Length == 0) // Die
+            {
+                Kill();
+            }
+            else if (byInstructionID == 0) // Go for fish
             {
                 // Parameters are fish id, then target X and Y. Ids travel as floats and are cast
                 // back to ushort.
@@ -614,11 +618,16 @@ namespace Behaviours
 
                 if (xBestPlayer != null)
                 {
+                    Vector2 v2PreviousTarget = v2TargetPos;
                     ChoseSidePosition(xBestPlayer.xTransform.v2Pos);
 
                     // Vector2.Zero means ChoseSidePosition found no usable side, and in that case
                     // the current action is kept.
-                    if (v2TargetPos != Vector2.Zero)
+                    if (v2TargetPos == Vector2.Zero)
+                    {
+                        v2TargetPos = v2PreviousTarget;
+                    }
+                    else
                     {
                         SendClientInstruction(3, v2TargetPos.X, v2TargetPos.Y);
 
@@ -678,7 +687,7 @@ namespace Behaviours
 
             }
 
-            iCounter = 0;
+            if (enCurrentAction != Action.Chillin) iCounter = 0;
         }
 
         public override void OnUpdate()
@@ -931,7 +940,7 @@ namespace Behaviours
                             iCounter = -60;
                         }
 
-                        iCounter = 0;
+                        if (enCurrentAction != Action.Chillin) iCounter = 0;
                     }
                 }
             }
