@@ -100,7 +100,10 @@ namespace Behaviours
         {
             StopBeamSound();
             if (xShieldedEnemy != null)
+            {
                 xShieldedEnemy.xBaseStats.bUltimateGuard = false;
+                xShieldedEnemy = null;
+            }
             if (xShieldEffect != null)
                 (xShieldEffect.xRenderComponent as SoG.AnimatedRenderComponent).SwitchAnimation((ushort)2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             if (xSlowThingy != null)
@@ -618,7 +621,7 @@ namespace Behaviours
                             SoG.Utility.ShuffleList(list,SoG.CAS.RandomInLogic);
                             foreach (SoG.Enemy xEn in list)
                             {
-                                if (Vector2.Distance(xEn.xTransform.v2Pos, xOwner.xTransform.v2Pos) < 400 + 40 * SoG.Program.GetTheGame()._Enemy_GetDifficultyModifier())
+                                if (xEn != xOwner && Vector2.Distance(xEn.xTransform.v2Pos, xOwner.xTransform.v2Pos) < 400 + 40 * SoG.Program.GetTheGame()._Enemy_GetDifficultyModifier())
                                 {
                                     CrystalAI xBehv = xEn.xBehaviour as CrystalAI;
                                     if (xBehv.enCurrentAction == CrystalAction.Chillin || xBehv.enCurrentAction == CrystalAction.ChooseColor)
