@@ -401,6 +401,7 @@ namespace Behaviours
                 {
                     xOwner.xBaseStats.iKnockbackResistance = -1;
                     EndSpin();
+                    SoG.BlindingMushroom.AdditionalTriggers.Remove(xOwner.xTransform);
                     iNextHardUpdate = 60;
                     return;
                 }
