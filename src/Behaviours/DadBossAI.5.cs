@@ -62,7 +62,7 @@ namespace Behaviours
                 }
                 if (xOwner.xBaseStats.denxActiveEffects.ContainsKey(BaseStats.StatusEffectSource.OnFire))
                 {
-                    xOwner.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.Burning);
+                    xOwner.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.OnFire);
                 }
 
                 // While HP is effectively full the intro timer keeps resetting, so the threshold
@@ -902,7 +902,7 @@ namespace Behaviours
                 if (iCounter == 4)
                 {
                     xBrandFlyW.bMatchDadMovementsPerfectly = false;
-                    xBraazletFlyW.bMatchDadMovementsPerfectly = false;
+                    xAmaletFlyW.bMatchDadMovementsPerfectly = false;
                     xCrownFlyW.bMatchDadMovementsPerfectly = false;
                 }
 
