@@ -129,11 +129,11 @@ namespace Behaviours
                         // up.
                         if (Vector2.Distance(v2Desired, v2Current) <= 0.1f || iSwordSpinCounter >= 120)
                         {
+                            bool bTimedOut = iSwordSpinCounter >= 120;
                             iSwordSpinState = 4;
                             iSwordSpinCounter = 0;
                             xBrandFlyW.xArc.fAnimationTimeWarp = 1.33f;
 
-                            bool bTimedOut = iSwordSpinCounter >= 120;
                             if (bTimedOut)
                             {
                                 dsoVariables["SwordTargetingTimedOut"] = true;
@@ -221,7 +221,7 @@ namespace Behaviours
                         // on the owner's horizontal line. The one nearer the owner becomes the
                         // passive target.
                         Vector2 v2X = new Vector2(xOwner.xTransform.v2Pos.X, xBrandFlyW.RenderedPosition.Y + MathHelper.Distance(xOwner.xTransform.v2Pos.X, xBrandFlyW.RenderedPosition.X) * v2Dir2.Y);
-                        Vector2 v2Y = new Vector2(xBrandFlyW.RenderedPosition.X + MathHelper.Distance(xOwner.xTransform.v2Pos.Y, xBrandFlyW.RenderedPosition.Y) * v2Dir2.Y, xOwner.xTransform.v2Pos.Y);
+                        Vector2 v2Y = new Vector2(xBrandFlyW.RenderedPosition.X + MathHelper.Distance(xOwner.xTransform.v2Pos.Y, xBrandFlyW.RenderedPosition.Y) * v2Dir2.X, xOwner.xTransform.v2Pos.Y);
                         Vector2 v2ToUse;
                         if (Vector2.DistanceSquared(v2X, xOwner.xTransform.v2Pos) < Vector2.DistanceSquared(v2Y, xOwner.xTransform.v2Pos)) { v2ToUse = v2X; } else { v2ToUse = v2Y; }
 
