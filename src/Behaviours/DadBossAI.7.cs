@@ -36,13 +36,13 @@ namespace Behaviours
 		public void UpdateGauntlet()
 		{
 			// On a client, each tick with iClientDelayToCover_Gauntlet above zero runs one extra
-			// UpdateSword and uses up one unit of that delay, so the client catches up on lag one
+			// UpdateGauntlet and uses up one unit of that delay, so the client catches up on lag one
 			// step at a time. The flag is raised around the call so this branch cannot run again
 			// while the extra update is in progress.
 			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client && this.iClientDelayToCover_Gauntlet > 0 && !this.bInExtraUpdate_Gauntlet)
 			{
 				this.bInExtraUpdate_Gauntlet = true;
-				this.UpdateSword(); //This is an extra update of the sword IA.
+				this.UpdateGauntlet(); //This is an extra update of the gauntlet IA.
 				this.iClientDelayToCover_Gauntlet--;
 				this.bInExtraUpdate_Gauntlet = false;
 			}
@@ -1010,7 +1010,7 @@ namespace Behaviours
 					}
 					else
 					{
-						bcond = this.xGaantletFlyW.RenderedPosition.Y < (referencePos2.Y + fYPos);
+						bcond = this.xGaantletFlyW.RenderedPosition.Y < (referencePos.Y + fYPos);
 					}
 
 					if (bcond)
