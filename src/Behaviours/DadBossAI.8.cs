@@ -202,6 +202,7 @@ namespace Behaviours
 				if (num4 == 4)
 				{
 					list.RemoveAt(j--);
+					num5 = list[j];
 					num4 = 0;
 				}
 			}
