@@ -215,6 +215,7 @@ namespace Behaviours
             this.iTargetPhotoSpot = iSpot;
 
             (this.xOwner as NPC).bIsInteractable = false;
+            this.SendClientInstruction( (byte)CAS.Instructions.not_interactable, new float[ 0 ] );
         }
 
         /// <summary>
