@@ -76,9 +76,9 @@ namespace Behaviours
 
         public void EnterEggLaying(ushort iDynamicID, int iVariant)
         {
-            // Only the server or a single player advances the shared ID pool; clients take the ID
-            // the server sent.
-            if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
+            // The server or a single player has already advanced the shared ID pool before this
+            // call; clients take the ID the server sent and advance their pool here to stay in step.
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 DynamicEnvironment.iIDPool = (ushort)(DynamicEnvironment.iIDPool + 1);
             }
