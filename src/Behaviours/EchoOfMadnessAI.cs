@@ -493,7 +493,7 @@ namespace Behaviours
             base.OnHitByAttack(xAtColData, xAtPhase);
 
             // Being hit raises the aggro range to 500 px.
-            fAggroDistance = 500f;
+            fAggroDistance = Math.Max(fAggroDistance, 500f);
         }
 
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
