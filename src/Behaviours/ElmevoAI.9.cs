@@ -33,6 +33,7 @@ namespace Behaviours {
                 if (iClientGhostMovement_Counter == iWorstNetworkDelay) {
                     iClientGhostMovement_Counter           = 0;
                     v2ClientGhostMovement_SourceOffset = Vector2.Zero;
+                    xOwner.xRenderComponent.v2OffsetRenderPos = Vector2.Zero;
                 }
             }
 
