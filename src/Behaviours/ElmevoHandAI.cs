@@ -431,7 +431,7 @@ namespace Behaviours
                     {
                         float fHurryUpSpeed = MathHelper.Max(0.5f, fDist * 0.025f);
                         Vector2 v2FrontlineMoveDir = Utility.Normalize(v2RestingPos - xOwner.xTransform.v2Pos);
-                        xOwner.xTransform.v2Pos += v2FrontlineMoveDir * 0.5f;
+                        xOwner.xTransform.v2Pos += v2FrontlineMoveDir * fHurryUpSpeed;
                     }
                 }
             }
@@ -1419,9 +1419,9 @@ namespace Behaviours
 
                             bool bCollided;
                             Vector2 v2RayCastReturn = Program.game._CollisionMaster_RayCastVsStatic_ReturnPositionOfLastNonCollision(out bCollided, xLaser.v2Origin, v2HitTargetPreliminary, 5f, 10, Utility.CreateIntMask(10));
-                            // If the ray ended close to the sweep's end point, draw the full 600
+                            // If the ray ended close to its own 400 px end point, draw the full 600
                             // px beam instead of stopping at that point.
-                            if (Vector2.Distance(v2PosTarget, v2RayCastReturn) < 10)
+                            if (Vector2.Distance(v2HitTargetPreliminary, v2RayCastReturn) < 10)
                                 xLaser.v2Target = xLaser.v2Origin + v2LaserDir * 600f;
                             else
                                 xLaser.v2Target = v2RayCastReturn;
@@ -1608,7 +1608,7 @@ namespace Behaviours
                 float fMoveSpeed = 3;
                 AdjustToZeroOffset();
                 if (Vector2.Distance(xOwner.xTransform.v2Pos, v2TargetPos) > fMoveSpeed)
-                    xOwner.xTransform.v2Pos += Utility.Normalize(v2TargetPos - xOwner.xTransform.v2Pos);
+                    xOwner.xTransform.v2Pos += Utility.Normalize(v2TargetPos - xOwner.xTransform.v2Pos) * fMoveSpeed;
                 else
                 {
                     xOwner.xTransform.v2Pos = v2TargetPos;
@@ -1908,7 +1908,7 @@ namespace Behaviours
             {
                 // Clamped to 0..1: shadow scale runs from 0.8 down to 0.4, and alpha from 0.7 down
                 // to 0.55.
-                float fAnimRatio = Math.Min(1, Math.Max(0, -xOwner.xRenderComponent.v2OffsetRenderPos.Y / -60f));
+                float fAnimRatio = Math.Min(1, Math.Max(0, -xOwner.xRenderComponent.v2OffsetRenderPos.Y / 60f));
                 rcShadow.fScale = 0.8f - fAnimRatio * 0.4f;
                 rcShadow.fAlpha = 0.7f - fAnimRatio * 0.15f;
             }
