@@ -304,7 +304,7 @@ namespace Behaviours
 
                 // Horizontal launch speed is random in [-2, 2) and vertical in [1, 3.5); both are
                 // halved for ranged gift boxes.
-                xTemp = Program.game._EntityMaster_AddEnemy_NoLoot(enCur, xOwner.xTransform.v2Pos, 1, 0, false, Enemy.SpawnEffectType.LeapOut, 1, iOrdering, 1, -2f + (float)CAS.RandomInLogic.NextDouble() * 4 * fAirMod, 1f + (float)CAS.RandomInLogic.NextDouble() * 2.5f * fAirMod, 1);
+                xTemp = Program.game._EntityMaster_AddEnemy_NoLoot(enCur, xOwner.xTransform.v2Pos, 1, 0, false, Enemy.SpawnEffectType.LeapOut, 1, iOrdering, 1, (-2f + (float)CAS.RandomInLogic.NextDouble() * 4) * fAirMod, 1f + (float)CAS.RandomInLogic.NextDouble() * 2.5f * fAirMod, 1);
 
                 if (CAS.CurrentZone == Level.ZoneEnum.ArenaBossRefightBaseLevel)
                 {
