@@ -398,8 +398,8 @@ namespace Behaviours
         }
 
         /// <summary>
-        /// 0 starts a dash and 1 starts a jump, each to the target given in afParams[0..1]. 2 and 3
-        /// only call ChangeSpeed.
+        /// 0 starts a dash and 1 starts a jump, each to the target given in afParams[0..1]. 2 kills
+        /// the boss with the fly vector in afParams[0..1], and 3 only calls ChangeSpeed.
         /// </summary>
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
@@ -431,7 +431,7 @@ namespace Behaviours
             }
             if (byInstructionID == 2)
             {
-                ChangeSpeed(0);
+                Kill(new Vector2(afParams[0], afParams[1]));
             }
             else if (byInstructionID == 3)
             {
