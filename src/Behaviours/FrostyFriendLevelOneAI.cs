@@ -109,8 +109,7 @@ namespace Behaviours
             iCurrentSpeed = iDrive;
             if (iDrive == -1) {
                 this.xOwner.xBaseStats.fBaseMoveSpeed = 1.5f;
-                // A client receiving instruction 4 treats it as a kill and reads two parameters,
-                // so this send does not match the receiver.
+                // Instruction 4 with no parameters tells clients to apply the slow speed.
                 this.SendClientInstruction(4);
                 return;
             }
@@ -170,8 +169,8 @@ namespace Behaviours
         }
         /// <summary>
         /// The IDs handled here must match those sent by SendClientInstruction elsewhere. 0 is
-        /// knockback, 1 revive, 2 and 3 speed, 4 kill, 5 HP, 6 buff, 100 teleport and 101
-        /// invincibility.
+        /// knockback, 1 revive, 2 and 3 speed, 4 kill (slow speed when sent without parameters),
+        /// 5 HP, 6 buff, 100 teleport and 101 invincibility.
         /// </summary>
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams) {
             if (byInstructionID == 0) {
@@ -192,6 +191,10 @@ namespace Behaviours
                 return;
             }
             if (byInstructionID == 4) {
+                if (afParams.Length < 2) {
+                    this.ChangeSpeed(-1);
+                    return;
+                }
                 this.Kill(new Vector2(afParams[0], afParams[1]));
                 return;
             }
