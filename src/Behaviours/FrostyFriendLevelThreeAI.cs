@@ -194,6 +194,7 @@ namespace Behaviours
                     this.xDizzyStars.xRenderComponent.xTransform = this.xOwner.xTransform;
                 }
             }
+            this.xOwner.xTransform.v2Pos += this.v2RandMoveDir * this.fDeathSpeed;
             // The server position is pinned to the local one so the network sync does not pull the
             // sliding body back.
             this.xOwner.xTransform.v2ServerPos = this.xOwner.xTransform.v2Pos;
@@ -1316,6 +1317,9 @@ namespace Behaviours
                             {
                                 this.iNextHardUpdate = (int)(60 / (1 + SpellVariable.Get(SpellVariable.Handle.Spells_FrostyFriend_FrenzyASPD) / 100));
                             }
+                            float extraBoost = this.iNextHardUpdate - (this.iNextHardUpdate / this.xPetOwner.xBaseStats.fCastSPDFactor);
+                            extraBoost *=  SpellVariable.Get(SpellVariable.Handle.Spells_FrostyFriend_CSPDConvertedToASPDInPCT) / 100;
+                            this.iNextHardUpdate = (int)(this.iNextHardUpdate - extraBoost);
 
                             if (xOwner.xTransform.v2Pos.X < this.xPlayerLockedOnto.xTransform.v2Pos.X)
                             {
