@@ -521,10 +521,10 @@ namespace Behaviours
                     {
                         xPlayerLockedOnto = xClosestPlayer;
 
-                        // The circle timer is only re-rolled once it is exactly zero. A lost lock
+                        // The circle timer is only re-rolled once it has run out. A lost lock
                         // sets it to zero, so each new lock gets a random 60 to 289 frames of
                         // circling.
-                        if (iWannaCircleBaby == 0)
+                        if (iWannaCircleBaby <= 0)
                         {
                             iWannaCircleBaby = 60 + rand.Next(230);
                         }
