@@ -712,6 +712,9 @@ new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
                     {
                         iNextHardUpdate = 70 + rand.Next(40);
                         v2RandMoveDir = Utility.Normalize(new Vector2(recLevel.Center.X, recLevel.Center.Y) - xOwner.xTransform.v2Pos);
+                        byte byNewDirection = (byte)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir) + 4);
+                        xOwner.xRenderComponent.SwitchAnimation(byNewDirection,
+                            Animation.CancelOptions.UseAnimationDefault);
                     }
                     else if (rand.Next(10) == 1)
                     {
