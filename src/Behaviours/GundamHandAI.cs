@@ -760,11 +760,10 @@ namespace Behaviours
                     {
                         // Turtle to the punch track
 
-                        if (MathHelper.Distance(xPlayerLockedOnto.xTransform.v2Pos.X, this.xOwner.xTransform.v2Pos.X) < this.fLocalMoveSpeed)
+                        if (MathHelper.Distance(this.fReportedPunchPrepareOriginX, this.xOwner.xTransform.v2Pos.X) < this.fLocalMoveSpeed)
                         {
-                            // This snaps to the reported X, but the test is against the player's
-                            // X. Within one step of the player, the hand jumps straight onto the
-                            // host's lane.
+                            // This snaps to the reported X once the hand is within one step of
+                            // it, so the hand settles on the host's lane.
                             this.xOwner.xTransform.v2Pos.X = this.fReportedPunchPrepareOriginX;
                         }
                         else if (this.fReportedPunchPrepareOriginX < xOwner.xTransform.v2Pos.X)
