@@ -1121,7 +1121,7 @@ namespace Behaviours
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
 
-                            if (iCounter % 2 == 4)
+                            if (iCounter % 2 == 1)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
                                 _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
@@ -2072,6 +2072,11 @@ namespace Behaviours
                         Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-35f,0f), SoG.SortedAnimated.SortedAnimatedEffects.ExplosionRed, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
                         Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_Death");
+
+                        if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
+                        {
+                            Program.game.xNetworkInfo.xServerHelper.lsTemporaryConnectGuards.Remove("InBullet");
+                        }
                     }
                 }
             }
