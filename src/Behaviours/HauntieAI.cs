@@ -238,7 +238,7 @@ namespace Behaviours
                 _EnemySpells_HauntieEctoplasmDrop sp = (_EnemySpells_HauntieEctoplasmDrop)Program.game._EntityMaster_AddSpellInstance(
                     newId,
                     SpellCodex.SpellTypes.Slime_Hauntie, xOwner, attackedPos);
-                sp.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 3f;
+                sp.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight - 3f;
                 sp.iSlimeSurviveTime = (int)afParams[3];
                 sp.xOwnerHauntie = xOwner;
                 sp.bSendNetworkUpdates = false;
@@ -738,7 +738,7 @@ namespace Behaviours
 
                     // Passive ghosts alternate between fading in and out at each decision, every
                     // 70 to 109 frames.
-                    if (xOwner.xRenderComponent.fAlpha == 0f)
+                    if (fTheoreticalAlpha == 0f)
                     {
                         FadeIn();
                     }
@@ -754,10 +754,9 @@ namespace Behaviours
                     {
                         xPlayerLockedOnto = xAggro;
 
-                        // A circling time of 60 to 289 frames is only rolled when the timer is
-                        // exactly 0. Otherwise the remaining time, possibly negative, carries over
-                        // and the ghost may ambush immediately.
-                        if (iWannaCircleBaby == 0)
+                        // A circling time of 60 to 289 frames is only rolled when the timer has
+                        // run out. Otherwise the remaining time carries over.
+                        if (iWannaCircleBaby <= 0)
                         {
                             iWannaCircleBaby = 60 + rand.Next(230); //Minimum 60 frames.
                         }
