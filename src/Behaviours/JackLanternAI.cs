@@ -292,6 +292,7 @@ namespace Behaviours
 			// Nothing below this point runs during the first 40 updates. iCounter keeps growing
 			// after that and serves as the clock for the attack cooldown.
 			if(iCounter < 40) { return; } 
+			iNextHardUpdate--;
 			// The hold only drops once per 10-tick hard update. A hold of 4 therefore pauses
 			// decisions for about 40 ticks, unless an animation callback resets iNextHardUpdate.
 			// v2ServerPos is still synced during the pause.
