@@ -709,8 +709,8 @@ namespace Behaviours {
             // Each hit brings the next dive 100 ticks closer.
             iCounterAtLastAgressiveAction -= 100;
 
-            // Once hit, the boss keeps a 700-unit lock range for the rest of the fight.
-            fFurthestAllowedDistance = 700f;
+            // Once hit, the boss keeps at least a 700-unit lock range for the rest of the fight.
+            fFurthestAllowedDistance = Math.Max(fFurthestAllowedDistance, 700f);
             bEngaged = true;
             // A fire hit during animation 6 or 7 interrupts the boss and removes its root
             // outright. Any other hit only advances the root's cancel count.
