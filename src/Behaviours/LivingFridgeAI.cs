@@ -407,12 +407,12 @@ namespace Behaviours
                     int iRandSeed = CAS.RandomInLogic.Next(10000);
                     randIceTremors = new Random(iRandSeed);
                     iTremorDynamicIDStart = DynamicEnvironment.iIDPool;
-                    if (CAS.DifficultySetting == 0)
+                    if (CAS.DifficultySetting == 0 && !bIsElite)
                         DynamicEnvironment.iIDPool += 120;
                     else
                         DynamicEnvironment.iIDPool += 120 * 2;
 
-                    if (CAS.DifficultySetting == 0)
+                    if (CAS.DifficultySetting == 0 && !bIsElite)
                         ISpellInstance.iIDPool += 5;
                     else
                         ISpellInstance.iIDPool += 10;
