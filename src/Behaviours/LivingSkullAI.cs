@@ -497,6 +497,7 @@ namespace Behaviours
                 {
                     xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
                 }
+                xOwner.xBaseStats.bUntargetable = false;
 
                 if (xSpawnCircle != null)
                 {
