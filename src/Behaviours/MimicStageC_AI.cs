@@ -1943,10 +1943,18 @@ namespace Behaviours
                 if (dilxNextPlatinumShower.ContainsKey(iCounter))
                 {
                     // The boss is queued for recall, and Recall then instantiates lxRecallSpit. If
-                    // two keys came due before a recall ran, the later list would replace the
-                    // earlier one.
-                    Program.game.xEntityMaster.lxToRecall.Add(xOwner);
-                    lxRecallSpit = dilxNextPlatinumShower[iCounter];
+                    // two keys come due before a recall runs, the later list is appended to a
+                    // copy of the earlier one and the boss is queued only once.
+                    if (Program.game.xEntityMaster.lxToRecall.Contains(xOwner))
+                    {
+                        lxRecallSpit = new List<SpitOutThing>(lxRecallSpit);
+                        lxRecallSpit.AddRange(dilxNextPlatinumShower[iCounter]);
+                    }
+                    else
+                    {
+                        Program.game.xEntityMaster.lxToRecall.Add(xOwner);
+                        lxRecallSpit = dilxNextPlatinumShower[iCounter];
+                    }
                     dilxNextPlatinumShower.Remove(iCounter);
                 }
                 if (dilxNextPlatinumShower.Count == 0)
