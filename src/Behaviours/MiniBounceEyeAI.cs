@@ -112,7 +112,7 @@ namespace Behaviours
                     fAttackForce = 1.5f;
                 v2Force *= fAttackForce;
                 Kill();
-                SendClientInstruction((byte)0);
+                SendClientInstruction((byte)0, iShockwaveSpellID);
             }
         }
         public void Kill()
@@ -245,6 +245,8 @@ namespace Behaviours
         {
             if (byInstructionID == (byte)0)
             {
+                if (afParams.Length > 0)
+                    iShockwaveSpellID = (UInt16)afParams[0];
                 Kill();
             }
             else if (byInstructionID == (byte)1)
@@ -590,11 +592,11 @@ namespace Behaviours
             {
                 // Living hops use the sprite set at +4. Dying hops use the base direction sprites,
                 // which give the shorter 25-frame timing in the Walkin lerp.
-                iNewSprite = (UInt16)(4 + Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(v2TargetJumpSpot - v2JumpOrigin)));
+                iNewSprite = (UInt16)(4 + Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(v2Position - v2JumpOrigin)));
             }
             else
             {
-                iNewSprite = Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(v2TargetJumpSpot - v2JumpOrigin));
+                iNewSprite = Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(v2Position - v2JumpOrigin));
             }
             Program.game._Enemy_EnterAttackAnimation(xOwner, iNewSprite);
 
