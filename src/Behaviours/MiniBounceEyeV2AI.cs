@@ -138,7 +138,7 @@ namespace Behaviours
                 v2PushBack *= fModifierPassedOn;
 
                 Kill();
-                SendClientInstruction(0);
+                SendClientInstruction(0, iShockwaveSpellID);
             }
         }
         public override void Recall()
@@ -269,6 +269,7 @@ namespace Behaviours
         {
             if (byInstructionID == 0)
             {
+                if (afParams != null && afParams.Length > 0) { iShockwaveSpellID = (ushort)afParams[0]; }
                 Kill();
             }
         }
