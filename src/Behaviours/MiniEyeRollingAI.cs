@@ -661,6 +661,7 @@ namespace Behaviours
                     if (v2RollRoll.Length() < 0.1f)
                     {
                         enCurrentAction = Action.Chillin;
+                        v2RollRoll = Vector2.Zero;
                         iSyncPositionIn = 5;
 
                     }
