@@ -800,6 +800,7 @@ namespace Behaviours
         public override void OnKnockupStart()
         {
             DropCarriedEntity();
+            xWannaThrowKeyToThisGuy = null;
             enCurrentAction = Action.Chillin;
             // After a knockup the monkey rests 70 ticks before its next decision (-40 up to 30).
             iCounter = -40;
@@ -902,8 +903,8 @@ namespace Behaviours
                             else
                             {
                                 // Restablish some control.
-                                xThrowThingToPickup = null;
                                 ReleaseThrowTarget();
+                                xThrowThingToPickup = null;
                                 enCurrentAction = Action.Chillin;
                                 iCounter = 0;
                             }
@@ -1462,12 +1463,14 @@ namespace Behaviours
             // syncs that to clients through instruction 16.
             if (xPlayerLockedOnto != null && xPlayerLockedOnto is Enemy)
             {
+                xWannaThrowKeyToThisGuy = (xPlayerLockedOnto as Enemy).xBehaviour as MonkeyAI;
                 ((xPlayerLockedOnto as Enemy).xBehaviour as MonkeyAI).IWannaThrowAKeyToYou(xThisIsTheKey, this);
             }
         }
 
         public void KeyTargetDead()
         {
+            xWannaThrowKeyToThisGuy = null;
             // Resetting the counter restarts the carry timer, so the key target search runs again.
             if (enCurrentAction == Action.CarryingSomething && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
@@ -2039,6 +2042,8 @@ namespace Behaviours
                         else
                             v2AwayDir = new Vector2(v2TargetBarrelLane.X, xOwner.xTransform.v2Pos.Y);
                     }
+                    else
+                        v2AwayDir += xOwner.xTransform.v2Pos;
 
                     v2CarryingTargetPos = v2AwayDir;
                     v2RandMoveDir = Utility.Normalize(v2CarryingTargetPos - xOwner.xTransform.v2Pos);
