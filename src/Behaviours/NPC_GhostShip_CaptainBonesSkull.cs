@@ -72,7 +72,7 @@ namespace Behaviours
 			xOwner.bSyncNetworkPosition = false;
 			xOwner.bInstantiateInNetwork = false;
 			// These subscriptions live on the game object, so they keep this behaviour alive until
-			// OnLevelUnload removes them; any handler added here must be removed there too.
+			// OnLevelUnload or OnRemoval removes them; any handler added here must be removed there too.
 			Program.game.OnEnemyKilledEvent += OnEnemyDestroyed;
 			Program.game.OnLevelUnloadEvent += OnLevelUnload;
 			Program.game.OnEnemyDamagedEvent += OnEnemyHurt;
@@ -347,6 +347,10 @@ namespace Behaviours
 
 		public override void OnRemoval()
 		{
+			Program.game.OnEnemyKilledEvent -= OnEnemyDestroyed;
+			Program.game.OnLevelUnloadEvent -= OnLevelUnload;
+			Program.game.OnEnemyDamagedEvent -= OnEnemyHurt;
+			Program.game.lxCallOnPlayerDamage.Remove(OnPlayerHurt);
 			if (xShadowComponent != null)
 			{ xShadowComponent.Unregister(); }
 			if (xChargeSpellEffect != null)
@@ -559,10 +563,9 @@ namespace Behaviours
 							xBone.xOwningPlayer = xFollowView;
 							xBone.enSpellType = _Spells_BonesSummonProjectile.SpellType.Damage;
 							xBone.xRenderComponent.fVirtualHeight = 100;
-							// Flight time is limited to between 4 and 12. The Vector2.Distance
-							// argument is the enemy centre halved, so this value is not the
-							// distance to the enemy.
-							xBone.iTimeToFly = (int)Math.Max(4, Math.Min(Vector2.Distance(xBone.xTransform.v2Pos, Utility.PointToVector2(xBone.xTargetedEnemy.Bounds.Center) / 2f), 12));
+							// Flight time is limited to between 4 and 12. It is half the
+							// distance to the enemy centre.
+							xBone.iTimeToFly = (int)Math.Max(4, Math.Min(Vector2.Distance(xBone.xTransform.v2Pos, Utility.PointToVector2(xBone.xTargetedEnemy.Bounds.Center)) / 2f, 12));
 							// Damage is a percentage of the player's ATK plus MATK. Example: 50
 							// ATK, 30 MATK at 25 gives 20.
 							xBone.iDamageToDeal = (int)((xFollowView.xEntity.xBaseStats.iATK + xFollowView.xEntity.xBaseStats.iMATK) * (SpellVariable.Get(SpellVariable.Handle.Equipment_Bones_PCTOfATKAndMATK) / 100.0f));
