@@ -211,6 +211,7 @@ namespace Behaviours
 			IEntity xTargetEntity = this.xOverrideFlyTo;
 
 			iCounter += 1;
+			iExistTimer += 1;
 
 			float fDistance = Vector2.Distance(xOwner.xTransform.v2Pos, xTargetEntity.xTransform.v2Pos);
 
