@@ -506,6 +506,7 @@ namespace Behaviours
                 {
                     xOwner.xRenderComponent.SwitchAnimation( 30, Animation.CancelOptions.IgnoreIfPlaying );
                     iCycleProgress = 16;
+                    iCounter = 0;
                 }
             }
             else if ( iCycleProgress == 16 )
