@@ -337,7 +337,7 @@ namespace Behaviours
             {
                 foreach (Level.ZoningField field in Program.game.xLevelMaster.xCurrentLevel.lxZoningFields)
                     if (field.enZoneToLoad == Level.ZoneEnum.MountBloom_Poison01)
-                        field.bActive = false;
+                        field.bActive = true;
                 Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._System_Cutscene_Active);
              }
         }
