@@ -194,8 +194,8 @@ namespace Behaviours
 
 		/// <summary>
 		/// Shows the hint text for one flag. Flags that are added to henActiveFlags become
-		/// one-time: OnUpdate skips them afterwards. The introduction chain steps, BagBanter01 and
-		/// BagTips_Naniva4, are not recorded here. It always ends by setting enCurrentHint and may
+		/// one-time: OnUpdate skips them afterwards. The introduction chain steps and BagBanter01
+		/// are not recorded here. It always ends by setting enCurrentHint and may
 		/// queue _BagTips_Naniva3.
 		/// </summary>
 		public void HandleFlagTrigger(FlagCodex.FlagID enFlag)
@@ -387,6 +387,7 @@ namespace Behaviours
 
                 // Clearing the queue ends the chain. The cooldown then holds off new object hints
                 // for 600 frames.
+                Program.game.xGameSessionData.henActiveFlags.Add(enFlag);
                 this.enQueuedHint = FlagCodex.FlagID.Null;
                 this.iHintCooldown = 600; //10 seconds cooldown
             }
@@ -397,13 +398,15 @@ namespace Behaviours
 			this.enCurrentHint = enFlag;
 
 			// Once 4 or more HeyListen flags in the counted range are active, BagTips_Naniva3 is
-			// queued again on each trigger. This keeps happening until
-			// _TRIGGER_SHOWED_UNEXPECTED_HINT is set.
+			// queued once and _TRIGGER_SHOWED_UNEXPECTED_HINT is set.
 			if (
 				!Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._TRIGGER_SHOWED_UNEXPECTED_HINT) &&
 				this.CheckHeyListenCount() >= 4
 			)
+			{
+				Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._TRIGGER_SHOWED_UNEXPECTED_HINT);
 				this.enQueuedHint = FlagCodex.FlagID._BagTips_Naniva3;
+			}
 		}
 
 		/// <summary>
