@@ -284,7 +284,7 @@ namespace Behaviours
                 iCounter = 0;
                 xOwner.xRenderComponent.SwitchAnimation(3);
 
-                this.SendClientInstruction(0, xBarrel.iRotationCounter, xBarrel.iRotationDirection);
+                this.SendClientInstruction(0, xBarrel.iRotationCounter, xBarrel.xBarrelInfo.byFireDir);
             }
         }
 
