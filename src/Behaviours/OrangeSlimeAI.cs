@@ -168,6 +168,11 @@ namespace Behaviours
             xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
 
             xOwner.xAttackPhase.CancelPhase();
+            if (xAP != null)
+            {
+                xAP.UnregisterCurrent();
+                xAP = null;
+            }
             // Stops server sync so the death animation plays locally without being overridden.
             xOwner.bSyncAnimationWithServer = false;
             xOwner.bSyncNetworkPosition = false;
@@ -261,7 +266,7 @@ namespace Behaviours
                     xAP = null;
                 }
             }
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
         }
 
         public void CreateFireEffect(Vector2 v2Pos, int iExistTime)
@@ -336,7 +341,7 @@ namespace Behaviours
                 xOwner.xBaseStats.fBaseMoveSpeed = afParams[0];
                 xOwner.bSyncAnimationWithServer = false;
                 xOwner.xRenderComponent.SwitchAnimation((ushort)10);
-                enCurrentAction = OrangeSlimeAI.Action.Walkin;
+                enCurrentAction = OrangeSlimeAI.Action.NormalAttack;
                 iCounter = 0;
             }
             else if (byInstructionID == 2)
@@ -505,7 +510,7 @@ namespace Behaviours
                     int iAttackingCount = 0;
                     foreach (Enemy xSlime in lxOrangeSlimes)
                     {
-                        if (((xSlime.xBehaviour as OrangeSlimeAI).enCurrentAction) == Action.NormalAttack)
+                        if (xSlime.xBehaviour != this && ((xSlime.xBehaviour as OrangeSlimeAI).enCurrentAction) == Action.NormalAttack)
                         {
                             ++iAttackingCount;
                         }
