@@ -364,7 +364,7 @@ namespace Behaviours
                 this.xOwner.bSyncAnimationWithServer = false;
                 this.xOwner.xRenderComponent.SwitchAnimation(10);
 
-                enCurrentAction = Action.Walkin;
+                enCurrentAction = Action.NormalAttack;
 
                 this.iCounter = 0;
 
