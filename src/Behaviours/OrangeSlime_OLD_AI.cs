@@ -466,6 +466,7 @@ namespace Behaviours {
                                 this.v2RandMoveDir = this.lv2PathFindingPositions[0] - this.xOwner.xTransform.v2Pos;
                                 this.v2RandMoveDir.Normalize();
                                 this.xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                                this.xOwner.xTransform.v2ServerPos = this.xOwner.xTransform.v2Pos;
                                 return;
                             }
                         }
