@@ -1190,6 +1190,8 @@ namespace Behaviours
             if (iMeriGoRoundLogic == 4 && iSpinCounter < 400)
             {
                 // Jumps the spin to its end phase so it winds down when the player party is lost.
+                if (iSpinCounter >= 30 && iSpinCounter < 380)
+                    ((SoG.SlimeBoss)xOwner).xSpinnerAttackPhase.UnregisterCurrent();
                 iSpinCounter = 400;
             }
         }
