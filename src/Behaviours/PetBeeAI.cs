@@ -335,6 +335,9 @@ namespace Behaviours {
             else if (byInstructionID == 1) {
 
             }
+            else if (byInstructionID == 2) {
+                this.Kill(new Vector2(afParams[0], afParams[1]));
+            }
         }
 
         public override void OnGenericOutsideInstruction(int iID) {
