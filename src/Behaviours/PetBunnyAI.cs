@@ -475,6 +475,10 @@ namespace Behaviours
             {
                 TeleportToOwner();
             }
+            else if (byInstructionID == 2) // Kill with knockback direction
+            {
+                Kill(new Vector2(afParams[0], afParams[1]));
+            }
         }
 
         public override void OnGenericOutsideInstruction(int iID)
