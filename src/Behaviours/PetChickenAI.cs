@@ -403,7 +403,7 @@ namespace Behaviours
         {
             this.bAggro = true;
             // The clients are only told about the first aggro, while the speed boost is still off.
-            if (bSpeedBoost == false) { this.SendClientInstruction(0); }
+            if (bSpeedBoost == false) { this.SendClientInstruction(1); }
             this.bSpeedBoost = true;
             this.xOwner.xBaseStats.fMovementSpeed = 1.8f;
             this.fFurthestAllowedDistance = 600f;
@@ -440,7 +440,12 @@ namespace Behaviours
             }
             if (byInstructionID == 1)
             {
+                this.MakeAggro();
                 return;
+            }
+            if (byInstructionID == 2)
+            {
+                this.Kill(new Vector2(afParams[0], afParams[1]));
             }
         }
 
