@@ -288,7 +288,7 @@ namespace Behaviours
             bAggro = true;
             if (!bSpeedBoost)
             {
-                SendClientInstruction(0);
+                SendClientInstruction(1);
             }
             bSpeedBoost = true;
             xOwner.xBaseStats.fMovementSpeed = 1.8f;
@@ -343,6 +343,12 @@ namespace Behaviours
             }
             else if (byInstructionID == 1)
             {
+                bSpeedBoost = true;
+                MakeAggro();
+            }
+            else if (byInstructionID == 2)
+            {
+                Kill(new Vector2(afParams[0], afParams[1]));
             }
         }
 
