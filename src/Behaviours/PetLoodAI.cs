@@ -283,8 +283,8 @@ namespace Behaviours
                     if (v2RandMoveDir == Vector2.Zero) v2RandMoveDir = new Vector2(1, 0);
                     v2RandMoveDir.Normalize();
                     byte byDir = 0;
-                    if (v2RandMoveDir.X > 0) byDir = (byte)0;
-                    else byDir = (byte)1;
+                    if (v2RandMoveDir.X > 0) byDir = (byte)1;
+                    else byDir = (byte)3;
                     xOwner.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying);
                     bFollow = true;
                 }
