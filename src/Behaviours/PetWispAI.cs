@@ -245,9 +245,9 @@ namespace Behaviours
                     if (this.enCurrentAction == PetWispAI.BallSparkAction.Chillin)
                     {
                         this.iTimeUntilNextMove--;
-                        // This check uses == 0 rather than <= 0, so the value must reach zero
-                        // exactly; a teleport sets it to Chillin without resetting it.
-                        if (this.iTimeUntilNextMove == 0)
+                        // This check uses <= 0, so a value already below zero still starts a
+                        // move; a teleport sets it to Chillin without resetting it.
+                        if (this.iTimeUntilNextMove <= 0)
                         {
                             
                             Vector2 v2NewTarget = this.xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (12f + (float)CAS.RandomInVisual.NextDouble() * 20f);
