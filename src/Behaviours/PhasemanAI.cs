@@ -762,8 +762,8 @@ namespace Behaviours
                             RenderMaster.SubRenderLayer.Unregistered, 
                             Level.WorldRegion.NotLoaded));
                 }
-                // Alpha follows iCounter / 60; the owner is destroyed at exactly 60.
-                this.xOwner.xRenderComponent.fAlpha = this.iCounter / 60f;
+                // Alpha follows 1 - iCounter / 60; the owner is destroyed at exactly 60.
+                this.xOwner.xRenderComponent.fAlpha = 1f - this.iCounter / 60f;
                 if (this.iCounter == 60)
                 {
                     this.xOwner.bToBeDestroyed = true;
