@@ -347,11 +347,15 @@ namespace Behaviours
                     // We are battling... recalculate some things...
                     WorldActor xOtherCatch = this.xCatchMode.xView.xEntity;
 
-                    Vector2 v2Goal;
+                    Vector2 v2Goal = xOwner.xTransform.v2Pos;
 
                     // The goal is 30 units to the side of the other actor that faces this enemy,
                     // so it lines up beside it rather than on top of it.
-                    if (xOtherCatch.xTransform.v2Pos.X >= xOwner.xTransform.v2Pos.X)
+                    if (xOtherCatch == null)
+                    {
+                        // No actor to line up with; the goal stays where we are.
+                    }
+                    else if (xOtherCatch.xTransform.v2Pos.X >= xOwner.xTransform.v2Pos.X)
                     {
                         // Player is on the right, we want to be to his left.
                         v2Goal = xOtherCatch.xTransform.v2Pos - new Vector2(30, 0); 
@@ -363,8 +367,7 @@ namespace Behaviours
 
                     fDistance = Vector2.Distance(v2Goal, xOwner.xTransform.v2Pos);
 
-                    // The null check comes after the actor's position has already been read above,
-                    // so a null actor is never caught by it.
+                    // With no actor there is nothing to line up with, so no decision is made.
                     if (xOtherCatch != null && iNextHardUpdate <= 0)
                     {
                         // If we are nearby and we want to catch...
@@ -419,6 +422,8 @@ namespace Behaviours
                 return;
             }
             
+            iNextHardUpdate--;
+
             // If we are still following a direction and our animation isn't cancelled...
             if (!(v2RandMoveDir != Vector2.Zero && iNextHardUpdate > 0 && xOwner.xRenderComponent.GetCurrentAnimation().bIsMoveCancellable))
             {
@@ -520,6 +525,8 @@ namespace Behaviours
                             this.v2RandMoveDir = Vector2.Zero;
                             this.iNextHardUpdate = 0;
                             this.iMeriGoRound = 0;
+                            this.xOwner.xTransform.v2ServerPos = this.xOwner.xTransform.v2Pos;
+                            return;
                         }
 
                         Vector2 v2MoveDir = (this.xPlayerLockedOnto.xTransform.v2Pos - this.xOwner.xTransform.v2Pos);
