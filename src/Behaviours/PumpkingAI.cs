@@ -115,7 +115,7 @@ namespace Behaviours
             {
                 v2TargetPos = Utility.RandomizePositionInsideRectangle(recBox, CAS.RandomInLogic);
             }
-            while (Program.game._CollisionMaster_CheckVsStatic(v2TargetPos, 2, xOwner.xCollisionComponent.ibitCurrentColliderLayer) && (CAS.GameMode == StateMaster.GameModes.RogueLike && Vector2.Distance(v2TargetPos, xOwner.xTransform.v2Pos) < 140));
+            while (Program.game._CollisionMaster_CheckVsStatic(v2TargetPos, 2, xOwner.xCollisionComponent.ibitCurrentColliderLayer) || (CAS.GameMode == StateMaster.GameModes.RogueLike && Vector2.Distance(v2TargetPos, xOwner.xTransform.v2Pos) < 140));
 
             var xJColdkin = Program.game._EntityMaster_AddEnemy_NoLoot(EnemyCodex.EnemyTypes.Pumpkin, v2TargetPos, xOwner.xCollisionComponent.ibitCurrentColliderLayer, xOwner.xRenderComponent.fVirtualHeight, 
                 false, Enemy.SpawnEffectType.Burrow, 1);
@@ -330,6 +330,7 @@ namespace Behaviours
                 xOwner.xRenderComponent.SwitchAnimation((ushort)(2), Animation.CancelOptions.IgnoreIfPlaying);
             }
             iCounter++;
+            iNextHardUpdate--;
             iMoveLol++;
             iSpawnCooldown--;
             // Up to 3 + 2 per player minions are spawned each cycle, one every 30 frames, and only
