@@ -436,7 +436,7 @@ namespace Behaviours
                      if (xPlayerLockedOnto == null || Vector2.Distance(toAttack.xTransform.v2Pos, xOwner.xTransform.v2Pos) < Vector2.Distance(xPlayerLockedOnto.GetBelievedPosition(0.3f), xOwner.xTransform.v2Pos) - 60f)
                      {
                          xPlayerLockedOnto = toAttack;
-                         if (iWannaCircleBaby == 0)
+                         if (iWannaCircleBaby <= 0)
                          {
                              // The circling phase lasts 60 to 289 ticks. It is only rolled when no
                              // phase is running, so retargeting does not extend a phase already in
