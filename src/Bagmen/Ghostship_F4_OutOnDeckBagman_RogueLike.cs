@@ -437,7 +437,7 @@ namespace Bagmen
 				// The heartbeat runs alongside any cutscene state. It sits above the state chain
 				// so the early return in state 1000 cannot skip it. A beat plays when the counter
 				// reaches 120+15*state: 135 frames at state 1, 150 at state 2.
-				if(++this.iHeartBeatCounter == 120+15*this.iHeartBeatState)
+				if(++this.iHeartBeatCounter >= 120+15*this.iHeartBeatState)
 				{
 					Program.game.xSoundSystem.PlayInterfaceCue("Dalbedex_End_HeartBeat");
 					// The counter resets to 1 rather than 0, so later beats come one frame sooner
