@@ -747,9 +747,8 @@ namespace Bagmen
                     if (iDalbedexCutsceneCounter == fCounterFactor)
                     {
                         iDalbedexCutsceneCounter = 0;
-                        // Moves from 121 to 122 only. Ending bounce 122 jumps straight to 125, so
-                        // the 123 branch is never entered from here.
-                        if (iDalbedexCutsceneState <= 121)
+                        // 121 and 122 move on to the next bounce state, and 123 goes on to 125.
+                        if (iDalbedexCutsceneState <= 122)
                         {
                             iDalbedexCutsceneState++;
                         }
