@@ -170,6 +170,7 @@ namespace Bagmen
                     rc.Render(spriteBatch);
                     rc.cColor = Color.White;
                     rc.fAlpha = fOldAlpha;
+                    rc.v2OffsetRenderPos = Vector2.Zero;
                 }
 
                 if (this.iExitCutsceneRender == 2)
@@ -183,6 +184,7 @@ namespace Bagmen
                     rc.Render(spriteBatch);
                     rc.cColor = Color.White;
                     rc.fAlpha = fOldAlpha;
+                    rc.v2OffsetRenderPos = Vector2.Zero;
                 }
 
                 if (this.iExitCutsceneRender == 3)
