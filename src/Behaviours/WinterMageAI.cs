@@ -456,7 +456,7 @@ namespace Behaviours
                         xPlayerLockedOnto = xPlayer;
                         // The mage circles for 60 to 289 decision ticks before its first attack is
                         // allowed. The timer is decremented once per tick after the 40-tick gate.
-                        if (iWannaCircleBaby == 0)
+                        if (iWannaCircleBaby <= 0)
                         {
                             iWannaCircleBaby = 60 + randomInLogic.Next(230);
                         }
