@@ -604,7 +604,7 @@ namespace Behaviours
 
                         // A new lock sets a circling delay of 60 to 289 frames unless one is still
                         // running.
-                        if (iWannaCircleBaby == 0)
+                        if (iWannaCircleBaby <= 0)
                         {
                             iWannaCircleBaby = 60 + random.Next(230);
                         }
