@@ -338,9 +338,9 @@ namespace Behaviours
 				if (worldActor != null) {
 					if (this.xPlayerLockedOnto == null) {
 						this.xPlayerLockedOnto = worldActor;
-						// The circling delay is set only when it has hit exactly zero, so a fresh
+						// The circling delay is set only once it has run out, so a fresh
 						// lock after losing the target gets 60 to 289 frames of circling first.
-						if (this.iWannaCircleBaby == 0) {
+						if (this.iWannaCircleBaby <= 0) {
 							this.iWannaCircleBaby = 60 + randomInLogic.Next (230);
 						}
 						this.fRotDir = 1;
