@@ -266,8 +266,8 @@ namespace Behaviours
             {
                 // Despawn checks run only off-client; a client removes its copy when the server's
                 // instruction 1 arrives. iTimeWithoutTarget rises at most once per decision with
-                // no target and is never reset here, so ten targetless decisions end the pet even
-                // if it later fights. 30 * 60 is the owner's input-free frame count, 1800 frames.
+                // no target and is reset when a target is found, so ten targetless decisions in a
+                // row end the pet. 30 * 60 is the owner's input-free frame count, 1800 frames.
                 if (Vector2.Distance(xOwner.xTransform.v2Pos, xPlayerOwner.xEntity.xTransform.v2Pos) > AutoKillDistance
                     || iTimeWithoutTarget >= 10 || Program.game.xCutsceneMaster.bInCutscene == true
                     || xPlayerOwner.xEntity.iFramesWithoutInput > 30 * 60)
@@ -509,7 +509,7 @@ namespace Behaviours
 
                         if (t != null)
                         {
-                            
+                            iTimeWithoutTarget = 0;
 
                             xPlayerLockedOnto = t;
                             xItemLockedOnto = null;
