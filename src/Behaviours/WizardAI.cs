@@ -719,7 +719,8 @@ public class WizardAI : EnemyBehaviour
                     Vector2 v2Dir = new Vector2(afParams[3], afParams[4]);
                     byte iPlayer = (byte)afParams[5];
 
-                    PlayerEntity target = Program.game._Player_GetPlayerViewByNumber(iPlayer, true).xEntity;
+                    PlayerView xTargetView = Program.game._Player_GetPlayerViewByNumber(iPlayer, true);
+                    PlayerEntity target = xTargetView != null ? xTargetView.xEntity : null;
                     TelekineticThing xDyn = Program.game.xEntityMaster.dixDynamicEnvironment[iTargetID] as TelekineticThing;
                     if (target != null && xDyn != null)
                     {
