@@ -291,10 +291,9 @@ namespace Behaviours {
 
         public void MakeAggro() {
             this.bAggro = true;
-            // Instruction 0 is sent only on the first aggro. Clients handle it by teleporting to
-            // the owner.
+            // Instruction 1 is sent only on the first aggro.
             if (this.bSpeedBoost == false) {
-                this.SendClientInstruction(0);
+                this.SendClientInstruction(1);
             }
             this.bSpeedBoost = true;
             this.xOwner.xBaseStats.fMovementSpeed = 1.8f;
