@@ -428,7 +428,7 @@ namespace Behaviours
             // The instruction is sent only the first time aggro is raised, so repeated hits do not
             // resend it.
             if (bSpeedBoost == false)
-                SendClientInstruction((byte)0);
+                SendClientInstruction((byte)1);
 
             bSpeedBoost = true;
             xOwner.xBaseStats.fMovementSpeed = 1.8f;
