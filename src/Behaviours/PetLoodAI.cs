@@ -358,9 +358,9 @@ namespace Behaviours
         public void MakeAggro()
         {
             bAggro = true;
-            // The teleport instruction is sent only the first time the boost is granted, not on
+            // The aggro instruction is sent only the first time the boost is granted, not on
             // every hit.
-            if (!bSpeedBoost) SendClientInstruction(0);
+            if (!bSpeedBoost) SendClientInstruction(1);
             bSpeedBoost = true; 
             xOwner.xBaseStats.fMovementSpeed = 1.8f;
             fFurthestAllowedDistance = 600;
@@ -394,7 +394,7 @@ namespace Behaviours
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
             base.InstructionsFromServer(byInstructionID, afParams);
-            // Instruction 0 is the teleport sent by TeleportToOwner and MakeAggro.
+            // Instruction 0 is the teleport sent by TeleportToOwner.
             if (byInstructionID == 0)
             {
                 TeleportToOwner();
