@@ -406,6 +406,11 @@ namespace Behaviours
                 return;
             }
 
+            if (byInstructionID == 2)
+            {
+                Kill(new Vector2(afParams[0], afParams[1]));
+            }
+
         }
 
         public override void OnGenericOutsideInstruction(int iID)
