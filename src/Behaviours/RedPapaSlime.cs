@@ -1049,7 +1049,11 @@ namespace Behaviours
             // When the players get a game over, the spin skips to its wind-up end so it stops.
             if(iMeriGoRoundLogic==4)
                 if (iSpinCounter < 400)
+                {
+                    if (iSpinCounter >= 30 && iSpinCounter < 380)
+                        (xOwner as SoG.SlimeBoss).xSpinnerAttackPhase.UnregisterCurrent();
                     iSpinCounter = 400;
+                }
         }
 
         public void Kill()
