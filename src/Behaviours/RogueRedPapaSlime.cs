@@ -1206,6 +1206,8 @@ namespace Behaviours
             // On player game over a running spin jumps to frame 400 so it winds down at once.
             if (iMeriGoRoundLogic == 4 && iSpinCounter < 400)
             {
+                if (iSpinCounter >= 30 && iSpinCounter < 380)
+                    (this.xOwner as SlimeBoss).xSpinnerAttackPhase.UnregisterCurrent();
                 iSpinCounter = 400;
             }
         }
