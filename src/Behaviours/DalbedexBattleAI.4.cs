@@ -67,6 +67,7 @@ namespace Behaviours
                 {
                     iClientGhostMovement_Counter = 0;
                     v2ClientGhostMovement_SourceOffset = Vector2.Zero;
+                    xOwner.xRenderComponent.v2OffsetRenderPos = Vector2.Zero;
                 }
             }
             OnUpdate();
