@@ -669,6 +669,8 @@ namespace Behaviours
 
 					v2RandMoveDir = new Vector2(recArea.Center.X, recArea.Center.Y) - xOwner.xTransform.v2Pos;
 					v2RandMoveDir.Normalize();
+					byte byAnimDir = (byte)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir) + 4);
+					xOwner.xRenderComponent.SwitchAnimation(byAnimDir, Animation.CancelOptions.UseAnimationDefault);
 				}
 				else if (r.Next(10) == 1)
 				{
