@@ -506,7 +506,7 @@ namespace Behaviours
 
                     // can fade in and out to simulate "passive phase"?
 
-                    if (xOwner.xRenderComponent.fAlpha == 0f)
+                    if (fTheoreticalAlpha == 0f)
                     {
                         FadeIn();
                     }
