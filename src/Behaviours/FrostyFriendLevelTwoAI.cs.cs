@@ -1140,14 +1140,16 @@ namespace Behaviours
                         {
                             enCurrentAction = FrostyFriendAction.PostAttackChill;
                             
-                            // This branch gets the frenzy reduction but not the cast speed
-                            // conversion used for vertical swings, so side swings can wait longer
-                            // than up or down swings.
+                            // Like vertical swings, this branch gets the frenzy reduction and the
+                            // cast speed conversion.
                             iNextHardUpdate = 60;
                             if (iFrenzyCounter > 0)
                             {
                                 iNextHardUpdate = (int)(60 / (1 + SpellVariable.Get(SpellVariable.Handle.Spells_FrostyFriend_FrenzyASPD) / 100.0f));
                             }
+                            float fOldSpeed = iNextHardUpdate - iNextHardUpdate / xPetOwner.xBaseStats.fCastSPDFactor;
+                            fOldSpeed *= SpellVariable.Get(SpellVariable.Handle.Spells_FrostyFriend_CSPDConvertedToASPDInPCT) / 100.0f;
+                            iNextHardUpdate = (int)(iNextHardUpdate - fOldSpeed);
 
                             if (xOwner.xTransform.v2Pos.X < xPlayerLockedOnto.xTransform.v2Pos.X)
                             {
