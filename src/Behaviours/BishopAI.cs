@@ -538,7 +538,7 @@ namespace Behaviours
             base.OnHitByAttack(xAtColData, xAtPhase);
             // Counts damage for the flee check. RemoveFromRoaming resets it.
             iDamageTakenDuringThisRoam += (int)(xAtPhase.xStats.iBaseDamage * xAtPhase.xStats.fDamageModifier);
-            fAggroDistance = 500f; //makes the boss aggro slightly from further
+            fAggroDistance = Math.Max(fAggroDistance, 500f); //makes the boss aggro slightly from further
 
             if(xOwner.bAutoSwitchToHitAnimation)
             {

@@ -190,7 +190,7 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            this.fFurthestAllowedDistance = 500f;
+            this.fFurthestAllowedDistance = Math.Max(this.fFurthestAllowedDistance, 500f);
             this.AddHitEffect();
             if (Program.game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
             {

@@ -126,7 +126,7 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            this.fFurthestAllowedDistance = 500f;
+            this.fFurthestAllowedDistance = Math.Max(this.fFurthestAllowedDistance, 500f);
             // Animations 28 to 31 are the ones in which being hit cancels the charge and drops its
             // hitboxes.
             if (xChargeAP != null && Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 28, 31))

@@ -334,7 +334,7 @@ namespace Behaviours
                         this.iCounter -= 30;
                 }
             }
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500f);
         }
 
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)

@@ -192,7 +192,7 @@ namespace Behaviours
                 iIndicatorSpinCounter = 40;
                 this.SendClientInstruction(1);
             }
-            fAggroDistance = 500f;
+            fAggroDistance = Math.Max(fAggroDistance, 500f);
             iCounter = -20;
         }
 

@@ -341,7 +341,7 @@ namespace Behaviours
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             }
 
-            fAggroDistance = 500f;
+            fAggroDistance = Math.Max(fAggroDistance, 500f);
 
             // The head can only be knocked off after 600 ticks of the mid attack. The same state
             // changes are mirrored on clients by instruction 19, so both blocks must be kept

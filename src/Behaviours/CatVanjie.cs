@@ -163,9 +163,9 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            // Being hit widens aggro to 500, which falls between the default 200 and the
+            // Being hit widens aggro to at least 500, which falls between the default 200 and the
             // aggressive 1000.
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
         }
 

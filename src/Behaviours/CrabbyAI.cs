@@ -223,7 +223,7 @@ namespace Behaviours
 		public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
 		{
 			base.OnHitByAttack(xAtColData, xAtPhase);
-			fAggroDistance = 500;
+			fAggroDistance = Math.Max(fAggroDistance, 500);
 			fAggressionChance += 0.2f;
 		}
 

@@ -199,7 +199,7 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500f);
             if (this.enCurrentAction == Action.Chillin)
             {
                 // During Idle, several quick hits count as one. Each counted hit starts a cooldown

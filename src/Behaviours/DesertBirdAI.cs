@@ -352,7 +352,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
             // Being hit widens aggro to 500 until something else changes it.
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500f);
             // Feathers scale with breaking power: power 6 gives 6 / 3 + 1 = 3, and even 0 gives 1.
             int amount = (xAtPhase.xStats.iBreakingPower / 3) + 1;
             this.CreateFeathers(amount);

@@ -117,7 +117,7 @@ namespace Behaviours
         public override void OnHitByAttack(SoG.AttackCollisionData xAtColData, SoG.AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500f);
         }
 
         public override void OnAdvancedNetworkMessage(SoG.InMessage msg)

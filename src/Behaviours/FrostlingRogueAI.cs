@@ -263,7 +263,7 @@ namespace Behaviours
             {
                 v2RandMoveDir = Vector2.Zero;
             }
-            fAggroDistance = 500f;
+            fAggroDistance = Math.Max(fAggroDistance, 500f);
             base.OnHitByAttack(xAtColData, xAtPhase);
         }
 

@@ -286,7 +286,7 @@ namespace Behaviours
             // A dying enemy keeps its fly direction; otherwise a hit stops any walk in progress.
             if (!bGonnaDie) { v2RandMoveDir = Vector2.Zero; }
 
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             base.OnHitByAttack(xAtColData, xAtPhase);
         }

@@ -336,8 +336,8 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            // Being hit sets the range to 500, even if it was 1000 before.
-            fAggroDistance = 500;
+            // Being hit widens the range to at least 500; a 1000 set before stays.
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             if (xAtPhase != null && xAtPhase.xOwner != null)
             {

@@ -307,9 +307,9 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            // Taking a hit raises the aggro distance to 500 for good, even in RogueLike where the
-            // constructor had set it to 1000.
-            fAggroDistance = 500f;
+            // Taking a hit raises the aggro distance to at least 500 for good; in RogueLike the
+            // constructor's 1000 stays.
+            fAggroDistance = Math.Max(fAggroDistance, 500f);
 
             // The hit is credited to the closest of active ostkroks, the tail and the body, so the
             // combined damage number appears on the part that was struck. Anything farther than

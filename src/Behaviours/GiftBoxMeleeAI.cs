@@ -277,7 +277,7 @@ namespace Behaviours
             base.OnHitByAttack(xAtColData, xAtPhase);
 
 			// Being hit widens the detection range to 500.
-			fFurthestAllowedDistance = 500f;
+			fFurthestAllowedDistance = Math.Max(fFurthestAllowedDistance, 500f);
 
 			AddHitEffect();
 

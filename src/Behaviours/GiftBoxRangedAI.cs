@@ -334,7 +334,7 @@ new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            fFurthestAllowedDistance = 500f;
+            fFurthestAllowedDistance = Math.Max(fFurthestAllowedDistance, 500f);
             AddHitEffect();
 
             if (Program.game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)

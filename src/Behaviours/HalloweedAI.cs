@@ -471,7 +471,7 @@ namespace Behaviours
 			base.OnHitByAttack(xAtColData, xAtPhase);
 			// Being hit brings the next reburrow closer and widens its tracking range to 700.
 			this.iCounterAtLastAgressiveAction -= 100;
-			this.fFurthestAllowedDistance = 700f;
+			this.fFurthestAllowedDistance = System.Math.Max(this.fFurthestAllowedDistance, 700f);
 			this.bEngaged = true;
 			// Fire during animations 6 and 7 interrupts the foe with a hit animation and frees any
 			// root outright. Any other hit only asks the root to cancel.

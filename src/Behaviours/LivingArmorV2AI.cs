@@ -141,7 +141,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             if (enCurrentAction == Action.Awake)
             {

@@ -289,7 +289,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
             // Any hit widens the chase range to 500.
-            this.fFurthestAllowedDistance = 500;
+            this.fFurthestAllowedDistance = Math.Max(this.fFurthestAllowedDistance, 500);
             if (this.enCurrentAction == Action.Chillin || this.enCurrentAction == Action.Walkin)
             {
                 // Only a skull that is sitting or hopping is knocked back into a 65-frame stun.

@@ -255,7 +255,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             if (this.enCurrentAction == Action.Walkin || this.enCurrentAction == Action.Chillin)
             {

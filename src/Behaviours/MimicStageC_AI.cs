@@ -518,8 +518,8 @@ namespace Behaviours
                 }
             }
 
-            // Once the boss is hit, aggro range is set to 500, even when it was 1000 in roguelike.
-            fAggroDistance = 500;
+            // Once the boss is hit, aggro range is at least 500; the 1000 of roguelike stays.
+            fAggroDistance = Math.Max(fAggroDistance, 500);
         }
 
         int iTotalSleepingBreakingPower;

@@ -213,7 +213,7 @@ namespace Behaviours
         {        
             base.OnHitByAttack(xAtColData, xAtPhase);
             // Being hit widens how far away the eye keeps chasing, to 500.
-            fFurthestAllowedDistance = 500f;
+            fFurthestAllowedDistance = Math.Max(fFurthestAllowedDistance, 500f);
         }
         #endregion
         #endregion

@@ -402,7 +402,7 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500f);
         }
 
         public override void OnAdvancedNetworkMessage(InMessage msg)

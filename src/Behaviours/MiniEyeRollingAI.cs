@@ -322,7 +322,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             // Smash attacks and negative breaking power do not knock the eye away.
             if(xAtPhase != null && xAtPhase.xOwner != null && xAtPhase.xStats.iBreakingPower >=0 && xAtPhase.xStats.sAttackHandle != "smash")

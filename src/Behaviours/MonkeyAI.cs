@@ -478,7 +478,7 @@ namespace Behaviours
                 return;
             
             // Being hit widens aggro to 500, unless a later reset changes it.
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             // Only attacks with non-negative breaking power interrupt. If hit stun is off but the
             // monkey is mid-jump (animations 4..7), the hit is stored and resolved on landing.

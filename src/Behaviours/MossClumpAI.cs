@@ -318,9 +318,9 @@ namespace Behaviours
 
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            // Being hit widens aggro range to 600, which lowers the 1000 range of rogue-like mode
+            // Being hit widens aggro range to at least 600, keeping the 1000 range of rogue-like mode
             // or MakeAgressive.
-            fAggroDistance = 600;
+            fAggroDistance = Math.Max(fAggroDistance, 600);
         }
 
         /// <summary>

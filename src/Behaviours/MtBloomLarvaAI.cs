@@ -203,7 +203,7 @@ namespace Behaviours
             }
 
             base.OnHitByAttack(xAtColData, xAtPhase);
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500f);
 
             // Anger only starts from the calm state, and not while animations 12 to 15 are
             // playing.

@@ -306,9 +306,9 @@ namespace Behaviours
                 }
             }
 
-            // Being hit raises aggro range to 500, which also replaces the 1000 set by
+            // Being hit raises aggro range to at least 500, keeping the 1000 set by
             // MakeAgressive or rogue-like mode.
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500f);
         }
 
         public override void OnAdvancedNetworkMessage(InMessage msg)

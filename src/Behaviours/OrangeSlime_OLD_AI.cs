@@ -143,7 +143,7 @@ namespace Behaviours {
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase) {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            this.fFurthestAllowedDistance = 500;
+            this.fFurthestAllowedDistance = Math.Max(this.fFurthestAllowedDistance, 500);
 
             AddHitEffect();
 

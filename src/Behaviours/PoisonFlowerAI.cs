@@ -458,7 +458,7 @@ namespace Behaviours
                 v2RandMoveDir = Vector2.Zero;
 
             base.OnHitByAttack(xAtColData, xAtPhase);
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             // Basic two-handed attacks count double toward knocking the bloom back.
             float fWeaponBonus = xAtPhase.xStats.sAttackHandle == "2HBasic" ? 2 : 1;

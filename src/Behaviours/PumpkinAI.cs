@@ -188,7 +188,7 @@ namespace Behaviours
 
             base.OnHitByAttack(xAtColData, xAtPhase);
             // After being hit, the monster searches for targets within 500 units.
-            fFurthestAllowedDistance = 500.0f;
+            fFurthestAllowedDistance = Math.Max(fFurthestAllowedDistance, 500.0f);
 
             if (enCurrentAction == Action.Chillin || enCurrentAction == Action.Walkin)
             {

@@ -143,7 +143,7 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            fAggroDistance = 600f;
+            fAggroDistance = Math.Max(fAggroDistance, 600f);
             var role = Program.GetTheGame().xNetworkInfo.enCurrentRole;
         }
 

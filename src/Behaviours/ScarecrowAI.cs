@@ -110,9 +110,9 @@ namespace Behaviours
             public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
             {
                 base.OnHitByAttack(xAtColData, xAtPhase);
-                // Being hit widens aggro to 600. This also replaces a 1000 range set by
-                // MakeAgressive or rogue-like mode.
-                this.fAggroDistance = 600.0f;
+                // Being hit widens aggro to at least 600. A 1000 range set by
+                // MakeAgressive or rogue-like mode stays.
+                this.fAggroDistance = Math.Max(this.fAggroDistance, 600.0f);
                 NetworkHelperInterface.NetworkRole role = Program.GetTheGame().xNetworkInfo.enCurrentRole;
             }
             public override void OnAnimationCallback(AnimationInstruction xIns)

@@ -768,7 +768,7 @@ namespace Behaviours
             base.OnHitByAttack(xAtColData, xAtPhase);
 
             // Taking a hit sets aggro to 500, and a one-in-three chance requests a target refresh.
-            this.fAggroDistance = 500;
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500);
 
             if (CAS.RandomInLogic.Next(3) == 0)
             {

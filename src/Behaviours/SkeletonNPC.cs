@@ -216,8 +216,8 @@ namespace Behaviours
 		public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
 		{
 			base.OnHitByAttack(xAtColData, xAtPhase);
-			// A hit widens aggro to 500, below the 1000 given by MakeAgressive or rogue-like mode.
-			fAggroDistance = 500f;
+			// A hit widens aggro to at least 500, keeping the 1000 given by MakeAgressive or rogue-like mode.
+			fAggroDistance = Math.Max(fAggroDistance, 500f);
 		}
 		public override void OnAdvancedNetworkMessage(InMessage msg)
 		{

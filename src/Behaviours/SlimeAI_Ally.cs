@@ -183,7 +183,7 @@ namespace Behaviours
             base.OnHitByAttack(xAtColData, xAtPhase);
 
             // Taking a hit widens the chase range to 500.
-            fFurthestAllowedDistance = 500;
+            fFurthestAllowedDistance = Math.Max(fFurthestAllowedDistance, 500);
 
             AddHitEffect();
             if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)

@@ -301,7 +301,7 @@ namespace Behaviours
             }
 
             // Being hit raises the aggro range to 500, which is wider than the default of 200.
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
         }
 
         public void CreateFireEffect(Vector2 v2Pos, int iExistTime)

@@ -592,7 +592,7 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            fAggroDistance = 500f;
+            fAggroDistance = Math.Max(fAggroDistance, 500f);
         }
 
         /// <summary>

@@ -645,7 +645,7 @@ namespace Behaviours
                 SendClientInstruction(13, (float)xAtColData.iActualDamage);
             }
             base.OnHitByAttack(xAtColData, xAtPhase);
-            fAggroDistance = 500f;
+            fAggroDistance = Math.Max(fAggroDistance, 500f);
         }
         public override void OnAnimationCallback(SoG.AnimationInstruction xIns)
         {

@@ -707,7 +707,7 @@ namespace Behaviours
             base.OnHitByAttack(xAtColData, xAtPhase);
             // Each hit shortens the wait before the next aggressive action by 100 ticks.
             iCounterAtLastAgressiveAction = iCounterAtLastAgressiveAction - 100; // hits activate aggro faster.
-            fFurthestAllowedDistance = 700f;
+            fFurthestAllowedDistance = Math.Max(fFurthestAllowedDistance, 700f);
             bEngaged = true;
 
             // Burns handling.

@@ -322,8 +322,8 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            // Being hit sets the aggro range to 500, whatever it was before.
-            this.fAggroDistance = 500;
+            // Being hit widens the aggro range to at least 500.
+            this.fAggroDistance = Math.Max(this.fAggroDistance, 500);
         }
 
         /// <summary>

@@ -139,10 +139,10 @@ namespace Behaviours
             base.OnHitByAttack(xAtColData, xAtPhase);
 
             // Clearing the move step stops any chill movement straight away. The aggro range
-            // widens to 500 after a hit, and MakeAgressive or roguelike mode set it to 1000.
+            // widens to at least 500 after a hit, and MakeAgressive or roguelike mode set it to 1000.
             enCurrentAction = Action.SpecialAttack;
             v2RandMoveDir = Vector2.Zero;
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
 
             // A negative counter gives 60 updates of delay, since OnUpdate only clears a "Wait"
             // subaction once iCounter reaches zero again.

@@ -121,7 +121,7 @@ namespace Behaviours
                 return;
             }
             base.OnHitByAttack(xAtColData, xAtPhase); 
-            this.fAggroDistance = 500f;
+            this.fAggroDistance = System.Math.Max(this.fAggroDistance, 500f);
             string sAttackHandle = xAtPhase.xStats.sAttackHandle;
             if (sAttackHandle != null)
             {

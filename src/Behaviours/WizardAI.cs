@@ -668,8 +668,8 @@ public class WizardAI : EnemyBehaviour
     {
         base.OnHitByAttack(xAtColData, xAtPhase);
 
-        // Being hit widens aggro to 500. This also lowers it if MakeAgressive had set it to 1000.
-        fAggroDistance = 500f;
+        // Being hit widens aggro to at least 500, keeping a 1000 that MakeAgressive had set.
+        fAggroDistance = Math.Max(fAggroDistance, 500f);
     }
 
     public override void OnAdvancedNetworkMessage(InMessage msg)

@@ -311,7 +311,7 @@ namespace Behaviours
                 this.v2RandMoveDir = Vector2.Zero;
             }
             base.OnHitByAttack(xAtColData, xAtPhase);
-            this.fAggroDistance = 500;
+            this.fAggroDistance = System.Math.Max(this.fAggroDistance, 500);
             if (this.xPlayerLockedOnto != null)
             {
                 if (xAtPhase.xOwner != null)

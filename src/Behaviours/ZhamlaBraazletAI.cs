@@ -243,7 +243,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            fAggroDistance = 500.0f;
+            fAggroDistance = Math.Max(fAggroDistance, 500.0f);
 
             if (this.enCurrentAction == ZhamlaBraazletAI.Action.Vulnerable)
             {

@@ -287,7 +287,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            fAggroDistance = 500;
+            fAggroDistance = Math.Max(fAggroDistance, 500);
         }
 
         public override void OnMovementCollision(CollisionData xCollisionData)

@@ -510,7 +510,7 @@ namespace Behaviours
             public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
             {
                 base.OnHitByAttack(xAtColData, xAtPhase);
-                fAggroDistance = 500f;
+                fAggroDistance = Math.Max(fAggroDistance, 500f);
             }
 
             public override void OnMovementCollision(CollisionData xCollisionData)

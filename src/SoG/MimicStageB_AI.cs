@@ -928,7 +928,7 @@ namespace Behaviours
                     this.xOwner.xBaseStats.bDamageIneffective = true;
                 }
 
-                this.fAggroDistance = 500;
+                this.fAggroDistance = Math.Max(this.fAggroDistance, 500);
             }
 
             public override void OnAdvancedNetworkMessage(InMessage msg)

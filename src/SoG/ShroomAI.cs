@@ -172,7 +172,7 @@ namespace Behaviours
             {
                 base.OnHitByAttack(xAtColData, xAtPhase);
 
-                this.fFurthestAllowedDistance = 500f;
+                this.fFurthestAllowedDistance = Math.Max(this.fFurthestAllowedDistance, 500f);
                 if (this.xOwner.xBaseStats.iHP > 0)
                 {
                     if (this.enCurrentAction == Action.Chillin || this.enCurrentAction == Action.Walkin)

@@ -35,7 +35,7 @@ namespace Behaviours
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
-            fFurthestAllowedDistance = 500;
+            fFurthestAllowedDistance = System.Math.Max(fFurthestAllowedDistance, 500);
         }
 
         public override void OnUpdate()
