@@ -349,7 +349,7 @@ namespace Behaviours
 						// The first lock-on circles for 60 to 289 decision rounds before it may
 						// attack. The timer is only decremented on updates that get past the
 						// 40-update warm-up and the hold.
-						if(this.iWannaCircleBaby == 0)
+						if(this.iWannaCircleBaby <= 0)
 						{ this.iWannaCircleBaby = 60+rRandom.Next(230); } 
 						this.fRotDir = 1;
 						if(rRandom.Next(2) == 0)
