@@ -173,6 +173,41 @@ namespace Game.Tests
             Assert.True(host.RunUntil(g => g.IsActive, 10));
         }
 
+        /// <summary>
+        /// The host's run start waits for every player's reply and retries every 60 frames; once the players still there
+        /// have all replied (the one that had not left meanwhile), the retry starts the run itself: the run is on and counted.
+        /// Set-up: hosted with no one joined, the wait as InitiateRun leaves it, by direct calls (a client leaving in that
+        /// second is out of a test's reach).
+        /// </summary>
+        [Fact]
+        public void WhenTheLastMissingPlayerLeftTheHostsRetryStartsTheRun()
+        {
+            Assert.True(HostArcadeGame());
+            try
+            {
+                host.Press(Keys.Z);
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_NewArcadia, 3000));
+                int iRounds = host.Run(g => g.xGlobalData.xLocalRoguelikeData.xStats.iRoundsPlayed);
+                host.Run(g =>
+                {
+                    Bagmen.ArcadiaBagman xBag = g._EntityMaster_GetBagmanOfType<Bagmen.ArcadiaBagman>();
+                    xBag.liPlayerViewsReplies.Clear();
+                    xBag.liPlayerViewsReplies.Add(g.xLocalPlayer.iConnectionIdentifier);
+                    xBag.iStartRunState = 1;
+                    return 0;
+                });
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.RogueLike_TestMoset, 3000));
+                Assert.True(host.Run(g => g.xGameSessionData.xRogueLikeSession.bInRun));
+                Assert.Equal(iRounds + 1, host.Run(g => g.xGlobalData.xLocalRoguelikeData.xStats.iRoundsPlayed));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Frames(55);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
         /// <summary> The live enemies' kinds, sorted and comma-separated (as the second game's probe writes its own). </summary>
         private static string EnemyKinds(Game1 g) => string.Join(",", g.dixEnemyList.Values.Where(x => !x.bDefeated).Select(x => x.enType.ToString()).OrderBy(s => s, StringComparer.Ordinal));
 
