@@ -417,6 +417,7 @@ namespace Bagmen
             }
             else if (byInstructionID == INSTR_SYNCH)
             {
+                bDoClientSynch = false;
                 xCrystalEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)afParams[0], Animation.CancelOptions.IgnoreIfPlaying);
                 xGlassEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)afParams[1], Animation.CancelOptions.IgnoreIfPlaying);
                 xMasterCrystal.xBaseStats.iHP = (int)afParams[2];
