@@ -329,6 +329,7 @@ namespace Behaviours
 						float fOutAngle = fOfNormalAngle - fAngle;
 						v2RandMoveDir = Utility.RadiansToVector2(fOutAngle);
 						
+						ResetBounceCount();
 						SendClientInstruction((byte)Instructions.SetMovementNoCounterReset,
 							xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, (int)iBounced);
 					}
@@ -603,7 +604,7 @@ namespace Behaviours
             v2RandMoveDir = Vector2.Zero;
             iBounced = 0;
             xOwner.xBaseStats.fCurrentMoveSpeedMod = 1.0f;
-            SendClientInstruction((byte)Instructions.PauseSpinMode, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+            SendClientInstruction((byte)Instructions.PauseSpinMode, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, 0f, 0f);
         }
 
         public void PauseSpin()
