@@ -487,12 +487,15 @@ namespace Behaviours
                             iNextHardUpdate = 0;
                             iMeriGoRound = 0;
                         }
+                        else
+                        {
                         v2RandMoveDir = xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos;
                         v2RandMoveDir.Normalize();
                         iNextHardUpdate = 32;
                         iCurrentAggroJumps++;
                         _parent._Enemy_EnterAttackAnimation(xOwner, (ushort)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir) + Enemy.AnimationCatalogue.Shroom_SwitchToAttack));
                         SendClientInstruction((byte)InstCatalogue.Shroom_UpdateServerPositions);
+                        }
                     }
                     else if (iMeriGoRound == 3)
                     {
