@@ -515,7 +515,7 @@ namespace Behaviours
         {
             if (Program.game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                Vector2 v2Throw = Utility.Normalize(this.xOwner.xTransform.v2Pos - xKillingAP.xOwner.xTransform.v2Pos);
+                Vector2 v2Throw = xKillingAP.xOwner != null ? Utility.Normalize(this.xOwner.xTransform.v2Pos - xKillingAP.xOwner.xTransform.v2Pos) : Vector2.Zero;
                 float fDamageMult = xKillingAP.xStats.fDamageModifier;
 
                 // clamping to 1.5f, if we're above that to begin with we don't do anything
@@ -1359,6 +1359,7 @@ namespace Behaviours
                 }
 
                 xOwner.xTransform.v2Pos += v2RandMoveDir * xOwner.xBaseStats.fMovementSpeed;
+                iAutoFollowFor--;
             }
 
             #region LogicIdleAction
