@@ -46,8 +46,8 @@ namespace Behaviours
 
         /// <summary>
         /// Movement is applied only during animation 1 (the hop) on rendered frames 2 to 6, so the
-        /// slime travels mid-jump and stays put otherwise. The direction is normalised first, so
-        /// the distance per frame is always the movement speed.
+        /// slime travels mid-jump and stays put otherwise. A direction longer than one is normalised
+        /// first, so the distance per frame never exceeds the movement speed.
         /// </summary>
         public void Move(Vector2 v2MoveDir)
         {
@@ -58,7 +58,8 @@ namespace Behaviours
             
             if (Utility.IsWithinRange(iCurFrame, 2, 6))
             {
-                v2MoveDir = Utility.Normalize(v2MoveDir);
+                if (v2MoveDir.Length() > 1f)
+                    v2MoveDir = Utility.Normalize(v2MoveDir);
                 this.xOwner.xTransform.v2Pos += v2MoveDir * this.xOwner.xBaseStats.fMovementSpeed;
             }
         }
