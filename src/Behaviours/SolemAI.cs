@@ -683,12 +683,12 @@ namespace Behaviours
                 if (afParams[1] < 300)
                 {
                     xSolgemOnly.v2ShockwaveSideTarget = new Microsoft.Xna.Framework.Vector2(135, 869);
-                    xOwner.xRenderComponent.SwitchAnimation(10);
+                    xOwner.xRenderComponent.SwitchAnimation(11);
                 }
                 else
                 {
                     xSolgemOnly.v2ShockwaveSideTarget = new Microsoft.Xna.Framework.Vector2(500, 869);
-                    xOwner.xRenderComponent.SwitchAnimation(11);
+                    xOwner.xRenderComponent.SwitchAnimation(10);
                 }
                 // The client runs about 90% of its network delay as extra updates, through
                 // OnClientUpdate, to catch up with the host, which started earlier.
@@ -1616,7 +1616,7 @@ new Microsoft.Xna.Framework.Vector2(3, 3), 4, 7, 7, 7, 0, 0);
                                 gc.afCloudParameters = new float[2] { 40, Math.Max(80, 140 - (CAS.DifficultySetting + 1) * 15) };
                                 gc.v2Direction = v2Angle;
                                 int ibit = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
-                                if (xPlayerLockedOnto != null)
+                                if (xPlayerLockedOnto != null && xPlayerLockedOnto.xCollisionComponent != null)
                                 {
                                     ibit = xPlayerLockedOnto.xCollisionComponent.ibitCurrentColliderLayer;
                                 }
@@ -1758,6 +1758,7 @@ new Microsoft.Xna.Framework.Vector2(3, 3), 4, 7, 7, 7, 0, 0);
                     iLaserTicksFiredThisRound = 0;
                     xPlayerLockedOnto = null;
                     enCurrentAction = Action.SpecialAttack_End;
+                    iCounter = 0;
                     lv2OffCenterLasers.Clear();
                 }
             }
