@@ -169,12 +169,12 @@ namespace Behaviours
             v2HeadRoot = lxBalls.Count * new Vector2(0, -14) + v2RootPosition;
             xOwner.xTransform.v2Pos = v2HeadRoot;
 
-            // If the current playfield season does not match this hydra's type, the head starts on
+            // If the current playfield season matches this hydra's type, the head starts on
             // animation 100. This is the same +100 split used for the matched and unmatched
             // variants elsewhere.
-            if (xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Winter && RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Season_Winter ||
-                xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Autumn && RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Season_Fall ||
-                xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Summer && RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Season_Summer)
+            if (xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Winter && RenderMaster.enCurrentPass == RenderMaster.PlayfieldRenderPass.Season_Winter ||
+                xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Autumn && RenderMaster.enCurrentPass == RenderMaster.PlayfieldRenderPass.Season_Fall ||
+                xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Summer && RenderMaster.enCurrentPass == RenderMaster.PlayfieldRenderPass.Season_Summer)
             {
                 xOwner.xRenderComponent.SwitchAnimation(100);
             }
@@ -715,7 +715,7 @@ namespace Behaviours
                 if (i % 2 == 0)
                 {
                     fAngle = Utility.Vector2ToRadiansReverse(-v2AttackDirection);
-                    fAngle += -MathHelper.PiOver2 + (float)CAS.RandomInLogic.NextDouble() * MathHelper.Pi;
+                    fAngle += -MathHelper.PiOver2 + (float)r.NextDouble() * MathHelper.Pi;
                 }
 
                 if (xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Autumn)
@@ -778,11 +778,11 @@ namespace Behaviours
         {
             StopBreathSound();
 
-            if (xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Summer)
+            if (xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Summer)
             {
                 xBreathCue = Program.game.xSoundSystem.PlayCue( "Hydra_FireBreath_Breathe" , xOwner.xTransform);
             }
-            else if (xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Winter)
+            else if (xOwner.enType == EnemyCodex.EnemyTypes.SoloHydra_Winter)
             {
                 xBreathCue = Program.game.xSoundSystem.PlayCue("Hydra_IceBreath_Breathe", xOwner.xTransform);
             }
