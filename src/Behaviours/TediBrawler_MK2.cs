@@ -254,6 +254,7 @@ namespace Behaviours
 		    xProj.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
 		    xProj.xAttackPhasePlayer.xStats.fDamageModifier = 1.5f;
 		    xProj.xAttackPhasePlayer.xStats.fKnockBack = 20.0f;
+            xProj.xAttackPhasePlayer.xStats.iBreakingPower = 2;
             // Super throw speed is 3 + difficulty, slower than a regular throw at the same
             // difficulty.
             xProj.fVelocity = 3 + SoG.CAS.DifficultySetting;
