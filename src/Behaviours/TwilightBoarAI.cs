@@ -156,10 +156,9 @@ namespace Behaviours
                 xOwner.xTransform.SetBoth(new Vector2(afParams[2], afParams[3]));
                 fDistanceTraveledInCharge = 0;
                 enCurrentAction = BoarAction.ChargeRun;
-                // This speed formula uses CAS.DifficultySetting with a base of 3.5. The host uses
-                // _Enemy_GetDifficultyModifier with a base of 3, so the two speeds may differ.
+                // This speed formula matches the host's, so both sides charge at the same speed.
                 // ChangeSpeed sends UpdateMovementSpeed as well.
-                ChangeSpeed(3.5f + CAS.DifficultySetting * 0.5f);
+                ChangeSpeed(3 + Program.GetTheGame()._Enemy_GetDifficultyModifier() * 0.5f);
                 fDistanceTraveledInCharge = 0;
                 xOwner.xBaseStats.iKnockbackResistance = 5;
 
@@ -793,11 +792,15 @@ namespace Behaviours
                     float fRad = Utility.Vector2ToRadians(v2RandMoveDir);
                     float fRad2 = Utility.Vector2ToRadians(Vector2.Normalize(xOtherEntity.xTransform.v2Pos - xOwner.xTransform.v2Pos));
 
-                    // Adding 2π to the second angle when the heading is past π handles angles on
-                    // either side of the wraparound point.
-                    if (fRad > MathHelper.Pi)
+                    // Shifting the second angle by 2π when the two angles are more than π apart
+                    // handles angles on either side of the wraparound point.
+                    if (fRad - fRad2 > MathHelper.Pi)
                     {
                         fRad2 += (float)(2 * Math.PI);
+                    }
+                    else if (fRad2 - fRad > MathHelper.Pi)
+                    {
+                        fRad2 -= (float)(2 * Math.PI);
                     }
 
                     if (MathHelper.Distance(fRad, fRad2) < MathHelper.Pi * 0.6f)
