@@ -344,7 +344,7 @@ namespace Behaviours
                 SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2;
 
-                xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
+                xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
             }
         }
 
