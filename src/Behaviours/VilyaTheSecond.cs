@@ -437,14 +437,14 @@ namespace Behaviours
                             byte byWalkAnimDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2Dir);
 
                             // Stand still unless walking and the target is more than 50 away, or
-                            // idle and the target is within 120. These two thresholds make the
+                            // idle and the target is more than 120 away. These two thresholds make the
                             // boss keep walking until it is close and stay put until the target
                             // moves well away.
-                            bool bStandStill = (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11) &&
+                            bool bStandStill = !((Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11) &&
                                 Vector2.Distance(xOwner.xTransform.v2Pos, xClosestTargetActor.xTransform.v2Pos) > 50f)
                                 ||
-                                !(Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11) &&
-                                Vector2.Distance(xOwner.xTransform.v2Pos, xClosestTargetActor.xTransform.v2Pos) > 120f);
+                                (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11) &&
+                                Vector2.Distance(xOwner.xTransform.v2Pos, xClosestTargetActor.xTransform.v2Pos) > 120f));
 
                             // An idle pause is allowed only when the slash cooldown still has more
                             // than 30 frames left. Otherwise the boss closes in so the slash can
