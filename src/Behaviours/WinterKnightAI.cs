@@ -251,10 +251,12 @@ namespace Behaviours
                     v2GenPos += v2Pos;
 
                     SoG.IEffect _effect1 = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2GenPos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundFrostAbove_Medium, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                    Watchers.Watcher _w1 = SoG.Program.game._EntityMaster_AddWatcher(new Watchers.PeriodicalAnimationSwitch(_effect1.xRenderComponent.AsAnimated(), 2, iDuration), true);
+                    Watchers.Watcher _w2 = SoG.Program.game._EntityMaster_AddWatcher(new Watchers.PeriodicalAnimationSwitch(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2GenPos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundFrostBelow_Medium, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)).xRenderComponent.AsAnimated(), 2, iDuration), true);
                     if (xBagman != null)
                     {
-                        xBagman.AddAffectedEntity(SoG.Program.game._EntityMaster_AddWatcher(new Watchers.PeriodicalAnimationSwitch(_effect1.xRenderComponent.AsAnimated(), 2, iDuration), true));
-                        xBagman.AddAffectedEntity(SoG.Program.game._EntityMaster_AddWatcher(new Watchers.PeriodicalAnimationSwitch(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2GenPos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundFrostBelow_Medium, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)).xRenderComponent.AsAnimated(), 2, iDuration), true));
+                        xBagman.AddAffectedEntity(_w1);
+                        xBagman.AddAffectedEntity(_w2);
                     }
 
                     SoG.IEntity _e1 = SoG.Program.game._EntityMaster_AddWatcher(new Watchers.PeriodicalAnimationSwitch(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2GenPos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundFrostAbove_Small, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)).xRenderComponent.AsAnimated(), 2, iDuration), true);
