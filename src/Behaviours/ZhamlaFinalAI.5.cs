@@ -671,6 +671,7 @@ namespace Behaviours
                     // Summon_LochNess goes in front so it is the next action after the steal, once
                     // the current head is removed below.
                     lenActionQueue.Insert(0, Action.Summon_LochNess);
+                    lenActionQueue.Insert(0, Action.Meta_StealBarrier);
                 }
             }
 
@@ -681,7 +682,7 @@ namespace Behaviours
                 // stands inside this central area.
                 if (new Rectangle(126, 296, 386, 148).Contains(xOwner.xTransform.v2Pos.Vector2ToPoint()))
                 {
-                    lenActionQueue.Insert(0, Action.Meta_SideAirDash);
+                    lenActionQueue.Insert(1, Action.Meta_SideAirDash);
                     enCurrentAction = Action.Meta_SpaceJump;
                 }
             }
