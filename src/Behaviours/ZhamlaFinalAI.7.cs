@@ -1285,8 +1285,8 @@ namespace Behaviours {
 								Vector2 v2Pos;
 								bool bGotValidPosition = false;
 								// Draws again until the spot is at least 100px from earlier
-								// extras. Positions are only added to the list if something else
-								// fills it; here it stays empty.
+								// extras. Each accepted position is added to the list after the
+								// draw.
 								do {
 									v2Pos = Utility.RandomizePositionInsideRectangle(recWhereFrom, CAS.RandomInLogic);
 									bGotValidPosition = false;
@@ -1296,6 +1296,7 @@ namespace Behaviours {
 										}
 									}
 								} while (bGotValidPosition == true);
+								lv2Positions.Add(v2Pos);
 
 
 								// Extra spikes are staggered by 30 frames each through a negative
@@ -1550,7 +1551,7 @@ namespace Behaviours {
 						infernoWind.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
 						infernoWind.xAttackPhasePlayer.xStats.fArmorPenetration = ArmorPenetration;
 						infernoWind.xAttackPhasePlayer.xStats.fDamageModifier = 1.4f;
-						infernoWind.xAttackPhasePlayer.xStats.v2AttackDirectionOverride = v2Where;
+						infernoWind.xAttackPhasePlayer.xStats.v2AttackDirectionOverride = v2Dir;
 						infernoWind.xAttackPhasePlayer.xStats.fKnockBack = 30f;
 						if (iFireWindDirection != 0) {
 							infernoWind.xAttackPhaseStatic.lxCurrentColliders[0].xLocalTransform.v2Pos -= v2Dir*11;
