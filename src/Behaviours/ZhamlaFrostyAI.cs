@@ -1916,6 +1916,7 @@ namespace Behaviours
                 if (this.iCounter == 40)
                 {
                     this.enCurrentAction = Action.Chillin;
+                    this.iCounter = 0;
                 }
             }
             else if (this.enCurrentAction == Action.SnowBallRoll_Startup)
