@@ -180,7 +180,12 @@ namespace Behaviours
         }
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == 0)
+            if (byInstructionID == 0 && afParams.Length == 0)
+            {
+                //Kill
+                Kill();
+            }
+            else if (byInstructionID == 0)
             {
                 //Jump
                 byte byViewNumber = (byte)afParams[0];
