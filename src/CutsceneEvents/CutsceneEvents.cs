@@ -535,6 +535,11 @@ namespace CutsceneEvents
 
         public override void Update()
         {
+            if (rc == null)
+            {
+                this.bToBeDestroyed = true;
+                return;
+            }
             iCounter++;
             // iCounter starts at -1 and is incremented first, so the first tick uses 0 and spawns
             // an image right away. With an interval of 4 and iDestroyAt of 10, images spawn on
@@ -543,7 +548,7 @@ namespace CutsceneEvents
             if (iCounter % iSpawnGhostImageInterval == 0)
             {
                 // A rc that is still null, because the named entity was neither a player nor an
-                // Enemy or NPC, reaches this branch and is dereferenced.
+                // Enemy or NPC, ends the event before this branch.
                 if (rc is PlayerRenderComponent)
                 {
                     // The player ghost image takes no colour, fade, alpha or scale settings; those
