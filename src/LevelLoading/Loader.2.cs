@@ -86,7 +86,7 @@ namespace LevelLoading
             curBluePrint.lxBackgroundSprites.Add(new BackgroundSpriteBP(
                 "Bkg" + Filepaths.zoneArtOffset + "Zone018_GhostShip/Floor03_Room02Hytt02", new Vector2(0.0f, 0.0f)));
             // FileMode.Open throws if auto.png is missing from the working directory. The stream
-            // is disposed when the block ends, but the loaded texture is not.
+            // is disposed when the block ends, and the loaded texture once its size has been read.
             using (System.IO.FileStream fileStream = new System.IO.FileStream("auto.png", System.IO.FileMode.Open))
             {
                 Microsoft.Xna.Framework.Graphics.Texture2D text = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(Program.game.GraphicsDevice, fileStream);
@@ -101,6 +101,7 @@ namespace LevelLoading
                 // Integer division happens before the conversion to float, so an odd size rounds
                 // down: a 641x361 image spawns at (320, 180).
                 curBluePrint.av2SpawnPoint[0] = new Vector2(text.Width / 2, text.Height / 2);
+                text.Dispose();
 
                 curBluePrint.aiSpawnColliderLayer = new int[3];
                 curBluePrint.aiSpawnColliderLayer[0] = (int)ColliderLayer.Layer1;
