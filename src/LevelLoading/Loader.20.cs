@@ -311,6 +311,9 @@ namespace LevelLoading
 			// Spawn 0 is above the south exit and spawn 1 is west of the east exit, matching the
 			// zoning order.
 			lbBlueprint.av2SpawnPoint = new Vector2[] { new Vector2(318, 311), new Vector2(463, 228), Vector2.Zero, Vector2.Zero, Vector2.Zero };
+
+
+			LoadCollidersFromFile("Bkg/Zone014_SeasonChange/F3 Battle 2.col", lxScratchColliders, Vector2.Zero, 0);
 			{
 				int[] aiLayerHeight = new int[] { 0, 60, 120 };
 				lbBlueprint.aiLayerDefaultHeight = aiLayerHeight;
