@@ -171,7 +171,6 @@ namespace LevelLoading
 
             lxCurrentLevelObjectsBP.Add(new SoG.LevelBlueprint.LevelObjectBlueprint(SoG.LevelBlueprint.StaticObject._Forest_Tree02, new Vector2(1389, 477), true, 0, 1));
             lxCurrentLevelObjectsBP.Add(new SoG.LevelBlueprint.LevelObjectBlueprint(SoG.LevelBlueprint.StaticObject._Forest_Tree03, new Vector2(1350, 520), true, 0, 1));
-            lxCurrentLevelObjectsBP.Add(new SoG.LevelBlueprint.LevelObjectBlueprint(SoG.LevelBlueprint.StaticObject._Forest_Tree02, new Vector2(1389, 477), true, 0, 1));
 
             #endregion
             #region bushes big
