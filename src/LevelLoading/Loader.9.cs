@@ -241,8 +241,8 @@ namespace LevelLoading
             xLoadedLvlMap.lxDynamicLevelObjects = xDynamicObjectsList;
 
             #region Height Layers and Colliders
-            // There is one height per layer: 0 for layer 0, 45 for layer 1 and 205 for layer 2.
-            // The roof and props below use layer 3, which has no entry here.
+            // There is one height per layer, read at index layer - 1: 0 for layer 1, 45 for layer 2
+            // and 205 for layer 3, which the roof and props below use.
             int[] aiLayerHeights = new int[] { 0, 45, 205 };
             xLoadedLvlMap.aiLayerDefaultHeight = aiLayerHeights;
             // The static copy is stored as float because the collider loaders read
@@ -629,9 +629,9 @@ namespace LevelLoading
                 xStaticObjectsList.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Indoors_SitStuff_WoodenChairLeft, v2 + new Vector2(271, 210), true, 0f));
                 xStaticObjectsList.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Indoors_SitStuff_WoodenChairLeft, v2 + new Vector2(272, 232), true, 0f));
 
-                // This object is at 17000 + (217,575) = (17217,575). That is below the 360-high
-                // partition of that room.
-                xStaticObjectsList.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_EvergrindCity_OutsideHQMurbit, v2 + new Vector2(217, 575), true, 0f));
+                // This object belongs to the area outside HQ, at 19000 + (217,575) = (19217,575),
+                // inside that area's 825 by 633 partition.
+                xStaticObjectsList.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_EvergrindCity_OutsideHQMurbit, new Vector2(19000, 0) + new Vector2(217, 575), true, 0f));
             }
             #endregion
 
