@@ -119,7 +119,7 @@ namespace LevelLoading
             lbbReturn.aiSpawnColliderLayer[0] = 1;
             lbbReturn.aiSpawnColliderLayer[1] = 1;
             lbbReturn.aiSpawnColliderLayer[2] = 2;
-            lbbReturn.aiSpawnColliderLayer[3] = 1;
+            lbbReturn.aiSpawnColliderLayer[3] = 2;
             lbbReturn.aiSpawnColliderLayer[4] = 1;
             lbbReturn.aiSpawnColliderLayer[5] = 1;
             #endregion
