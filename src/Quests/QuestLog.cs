@@ -288,7 +288,8 @@ namespace Quests
 
                                         if (xObjective.liAlterableValues[0] >= xObjective.liAlterableValues[1])
                                         {
-                                            this.CheckForCompleteSet(this.lxActiveQuests[i]);
+                                            if (this.lxActiveQuests[i].byCurrentObjectiveGroup < this.lxActiveQuests[i].liObjectiveGroups.Count)
+                                                this.CheckForCompleteSet(this.lxActiveQuests[i]);
                                             Program.game.xHUD.SetQuestForUpdate(this.lxActiveQuests[i]);
                                         }
                                     }
@@ -312,6 +313,10 @@ namespace Quests
 
             for (int i = 0; i < this.lxActiveQuests.Count; i++)
             {
+                if (this.lxActiveQuests[i].byCurrentObjectiveGroup >= this.lxActiveQuests[i].liObjectiveGroups.Count)
+                {
+                    continue;
+                }
                 int iIterateOverObjectives = (this.lxActiveQuests[i].GetStartOfCurrentGroup() + this.lxActiveQuests[i].liObjectiveGroups[this.lxActiveQuests[i].byCurrentObjectiveGroup]);
                 for (int j = this.lxActiveQuests[i].GetStartOfCurrentGroup(); j < iIterateOverObjectives; j++)
                 {
@@ -719,7 +724,7 @@ namespace Quests
                                     {
                                         if (theGame.dixPlayers.ContainsKey(AmountFor.Key))
                                         {
-                                            UInt16 iRemovedNow = AmountFor.Value;
+                                            UInt16 iRemovedNow = (UInt16)(AmountFor.Value - Math.Min(AmountFor.Value, iEqualShare));
                                             if (iRemovedNow > iAmountLeft)
                                                 iRemovedNow = iAmountLeft;
                                             theGame._Item_Remove(xObjective.enTypeToGet, theGame.dixPlayers[AmountFor.Key], iRemovedNow);
@@ -887,7 +892,7 @@ namespace Quests
                         //Go through and remove equal share for all players
                         {
                             UInt16 iAmountLeft = xObjective.liAlterableValues[0];
-                            UInt16 iEqualShare = (UInt16)(iAmountLeft / xObjective.diiAmountPerView.Count);
+                            UInt16 iEqualShare = (UInt16)(xObjective.diiAmountPerView.Count == 0 ? 0 : iAmountLeft / xObjective.diiAmountPerView.Count);
                             foreach (KeyValuePair<Int64, UInt16> AmountFor in xObjective.diiAmountPerView)
                             {
                                 if (theGame.dixPlayers.ContainsKey(AmountFor.Key))
