@@ -107,9 +107,8 @@ namespace SoG
                 {
                     iAmount = 1;
                 }
-                // KeyPressed for Left Control means the modifier applies only if it registers as
-                // pressed on this same frame.
-                if(xMenuInput.KeyPressed(Keys.LeftControl))
+                // The Left Control modifier applies whenever the key is held down on this frame.
+                if(xMenuInput.KeyDown(Keys.LeftControl))
                 {
                     iAmount *= 5;
                 }
@@ -123,7 +122,7 @@ namespace SoG
                 {
                     iAmount = 1;
                 }
-                if (xMenuInput.KeyPressed(Keys.LeftControl))
+                if (xMenuInput.KeyDown(Keys.LeftControl))
                 {
                     iAmount *= 5;
                 }
