@@ -34,7 +34,7 @@ namespace SoG
             this.fFlyInTime = fFlyInTime;
             iHardUpdate = 0;
             Vector2 v2Dir = Utility.Normalize(v2LandingPos - v2ComeFrom);
-            xTransform.v2Pos = (v2LandingPos - (v2Dir * v2ComeFrom));
+            xTransform.v2Pos = v2ComeFrom;
             xRenderComponent.v2OffsetRenderPos.Y -= 160;
 
             if (v2Dir.X >= 0)
