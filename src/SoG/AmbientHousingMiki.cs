@@ -42,6 +42,21 @@ namespace SoG
                 xMiki.bToBeDestroyed = true;
                 xMiki = null;
             }
+            if (xDialogue != null)
+            {
+                xDialogue.bToBeDestroyed = true;
+                xDialogue = null;
+            }
+            if (xMikiAsGhost != null)
+            {
+                xMikiAsGhost.bToBeDestroyed = true;
+                xMikiAsGhost = null;
+            }
+            if (colTwilight != null)
+            {
+                Program.game.xCollisionMaster.UnregisterStaticCollider(colTwilight);
+                colTwilight = null;
+            }
         }
 
         int iCreateMikiIn = 0;
@@ -103,8 +118,8 @@ namespace SoG
                 xDialogue.SetInfo( new SphereCollider( 25f, xMiki.xTransform.v2Pos, 0f, xMiki ), "Housing_MikiGhost01" );
                 xDialogue.bIsPlate = false;
                 xDialogue.colInteractCollider.ibitLayers = Utility.CreateIntMask( new int[] { 11 } );
-                // The small static collider on layer 11 is registered here and unregistered in
-                // OnDestroy.
+                // The small static collider on layer 11 is registered here and unregistered when
+                // the GUI is entered or in OnDestroy.
                 colTwilight = new SphereCollider( 6f, xMiki.xTransform.v2Pos, 0f, null );
                 colTwilight.ibitLayers = Utility.CreateIntMask( new int[] { 11 } );
                 Program.game.xCollisionMaster.RegisterStaticCollider( colTwilight );
