@@ -79,6 +79,7 @@ namespace SoG
             if (!bRoaming)
             {
                 SpawnChatBubble(1);
+                SendNetworkInstruction(2);
 
                 xCollisionComponent.xMovementCollider.bIsActive = false;
                 iNextAction = 15;
@@ -90,6 +91,7 @@ namespace SoG
             else
             {
                 SpawnChatBubble(0);
+                SendNetworkInstruction(1);
                 xCollisionComponent.xMovementCollider.bIsActive = true;
                 iNextAction = 45;
 
