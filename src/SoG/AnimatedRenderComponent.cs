@@ -156,7 +156,7 @@ namespace SoG
             Vector2 v2Offset = dixAnimations[iActiveAnimation].v2PositionOffset;
 
             //Special parse one - if this is "in a pass" that has alternate textures, then pick the currect one
-            if (RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Normal && dditxAlternateTextures.ContainsKey(RenderMaster.enCurrentPass))
+            if (RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Normal && dditxAlternateTextures.ContainsKey(RenderMaster.enCurrentPass) && dditxAlternateTextures[RenderMaster.enCurrentPass].ContainsKey(iActiveAnimation))
             {
                 txUsed = dditxAlternateTextures[RenderMaster.enCurrentPass][iActiveAnimation];
             }
