@@ -44,6 +44,8 @@ namespace SoG
             else
                 xClonedAnimIns = new AnimationInstruction(new AnimInsCriteria(xCriteria.enCriteriaType, xCriteria.afAlterableValues.ToArray()), new AnimInsEvent(xEvent.enEventType, xEvent.sCustomScript, xEvent.afAlterableValues.ToArray()));
 
+            xClonedAnimIns.xEvent.xEffect = xEvent.xEffect;
+
             return xClonedAnimIns;
         }
 
