@@ -318,7 +318,6 @@ namespace Bagmen
                     Program.game.xRenderMaster.xDistortions.fDistortGrade = 0.045f;
                     Program.game.xRenderMaster.xDistortions.bEffectOn = true;
 
-                    Program.game.xRenderMaster.xDistortions = new RenderMaster.DistortionControl(Program.game.GraphicsDevice, "distortiontest");
                     Program.game.xRenderMaster.xDistortions.bAutoMoveOffset = false;
                     // The haze mask limits the distortion to the window area.
                     StaticRenderComponent rcDistortMask = new StaticRenderComponent(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/HQSubSpace_DistortionMask"), new TransformComponent(v2DistortPos));
