@@ -217,7 +217,7 @@ namespace SoG
         public override void WriteNetworkInstanceInfo(OutMessage om)
         {
             //Maximum 255 pieces can be sent. I shouldn't be that limited anyway though.
-            om.Write((Byte)this.iPieces);
+            om.Write((Byte)Math.Max(0, this.lrcPieces.Count - 1));
         }
 
         public override void ReadNetworkInstanceInfo(InMessage msg)
@@ -252,7 +252,7 @@ namespace SoG
                 Program.GetTheGame().xSoundSystem.PlayCue(this.sOnDestroySound, this.xTransform.v2Pos);
             }
 
-            float[] f = new float[1];
+            float[] f = new float[3];
             base.SendNetworkInstruction(f); //send info to server
         }
 
