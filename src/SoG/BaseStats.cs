@@ -808,7 +808,7 @@ namespace SoG
                 fRate *= ( 100 + iEPRegenMultiplierInPCT ) / 100f;
                 RegenerateEP( fRate );
             }
-            else
+            else if ( iEPCooldown > 0 )
                 --iEPCooldown;
             // This catches EP above max, such as after a block or an equipment change lowered
             // iMaxEP, and keeps the shadow counter at twice the real value.
@@ -1397,7 +1397,7 @@ namespace SoG
 					this.iBaseATK += iAddition;
 
 					// Health balance
-					_ichkBaseATK += xPair.Value * 2;
+					_ichkBaseATK += iAddition * 2;
 				}
                 else if ( xPair.Key == EquipmentInfo.StatEnum.MATK )
                 {
@@ -1501,7 +1501,7 @@ namespace SoG
 					this.iBaseATK -= iRemoval;
 
 					// Health balance
-					_ichkBaseATK -= xPair.Value * 2;
+					_ichkBaseATK -= iRemoval * 2;
 				}
                 else if ( xPair.Key == EquipmentInfo.StatEnum.MATK )
                 {
