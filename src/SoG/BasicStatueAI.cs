@@ -842,7 +842,7 @@ namespace Behaviours
                         this.SendClientInstruction(1, (float)ISpellInstance.iIDPool, 8);
                         if (CAS.DifficultySetting == 0)
                         {
-                            ISpellInstance.iIDPool += (ushort)5;
+                            ISpellInstance.iIDPool += (ushort)8;
                         }
                         else
                         {
@@ -1216,6 +1216,7 @@ namespace Behaviours
                         // With a count of 0 this creates nothing, so plain throws land without
                         // shockwaves.
                         CreateShockwaves(iShockWaveSpellIDStart, iAmountOfShockWavesOnLanding, false);
+                        iAmountOfShockWavesOnLanding = 0;
                     }
                 }
             }
