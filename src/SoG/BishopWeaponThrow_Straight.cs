@@ -52,9 +52,9 @@ namespace SoG
             if (xAttackPhasePlayer != null && !xAttackPhasePlayer.bRegistered)
                 xAttackPhasePlayer.RegisterCurrent();
 
-            // The direction is taken from the fixed source, not from the current position, so the
-            // sword flies straight and does not home in when the boss moves.
-            Vector2 v2Direction = Utility.Normalize(xTargetBishop.xOwner.xTransform.v2Pos + new Vector2(0, -12) - v2Source);
+            // The direction is taken from the current position, so the sword homes in on the
+            // boss when he moves.
+            Vector2 v2Direction = Utility.Normalize(v2TargetPos - xTransform.v2Pos);
             if (iState != 1)
             {
                 // Moves while more than one step away. The last step snaps to the target so it
