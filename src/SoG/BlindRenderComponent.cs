@@ -99,10 +99,10 @@ namespace SoG
             {
                 spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(0, 0, 640, (int)v2Target.Y - iPlayerLigth), Color.Black);
             }
-            if ((360 - ((int)v2Target.Y - iPlayerLigth)) > 0)
+            if ((360 - ((int)v2Target.Y + iPlayerLigth)) > 0)
             {
                 spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(0,
-                    (int)v2Target.Y + iPlayerLigth, 640, 360 - ((int)v2Target.Y - iPlayerLigth)), Color.Black);
+                    (int)v2Target.Y + iPlayerLigth, 640, 360 - ((int)v2Target.Y + iPlayerLigth)), Color.Black);
             }
             if (((int)v2Target.X - iPlayerLigth) > 0)
             {
