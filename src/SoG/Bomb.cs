@@ -101,6 +101,8 @@ namespace SoG
             if (this.bExploded)
                 return;
             this.bExploded = true;
+            if (this.xShadowRC != null)
+                this.xShadowRC.Unregister();
             base.Destroy();
             this.CreateEffect();
             // Clients only show the effect; the damaging explosion spell is created everywhere
