@@ -74,6 +74,7 @@ namespace SoG
             {
                 return;
             }
+            this.v2MoveDirSpeed = Vector2.Zero;
             Program.game._EntityMaster_AddWatcher(new Watchers.ArbitraryRenderComponentKnockup(this.xRenderComponent, (-1.0f - (float)CAS.RandomInVisual.NextDouble()), 0.1f, 0.0f, 0.0f, ""));
 
         }
