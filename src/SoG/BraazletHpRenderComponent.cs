@@ -186,8 +186,8 @@ namespace SoG
 
                 fShakePower *= 3.5f;
 
-                v2RenderPos += new Vector2(fShakePower* (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f,
-                               fShakePower * (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f);
+                v2RenderPos += new Vector2(fShakePower* ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f),
+                               fShakePower * ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f));
 
                 iShaker--;
 
