@@ -340,7 +340,7 @@ namespace SoG
             {
                 if (this.recViewRec.Bottom > recCurrentBounds.Bottom)
                 {
-                    this.recViewRec.Y = recCurrentBounds.Bottom - this.iScreenHeight;
+                    this.recViewRec.Y = Math.Max(recCurrentBounds.Top, recCurrentBounds.Bottom - this.iScreenHeight);
                 }
             }
             if (this.recViewRec.Left < recCurrentBounds.Left)
@@ -351,7 +351,7 @@ namespace SoG
             {
                 if (this.recViewRec.Right > recCurrentBounds.Right)
                 {
-                    this.recViewRec.X = recCurrentBounds.Right - this.iScreenWidth;
+                    this.recViewRec.X = Math.Max(recCurrentBounds.Left, recCurrentBounds.Right - this.iScreenWidth);
                 }
             }
             if (this.xMountTransform != null)
