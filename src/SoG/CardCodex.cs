@@ -22,7 +22,7 @@ namespace SoG
 
             // Asset names do not always follow the enum names, so each mapping has to be checked
             // against the content files rather than derived from the type name.
-            if (enEnemy == EnemyCodex.EnemyTypes.BlackBlob)
+            if (enEnemy == EnemyCodex.EnemyTypes.GreenSlime)
             {
                 path += "slime_green";
             }
