@@ -468,6 +468,7 @@ namespace SoG
                         master.xSoundSystem.PlayInterfaceCue("Menu_Changed");
                         iListSelection = 0;
                         iScrollOffset = 0;
+                        enSelectedEncounter = lenBossEncountersFullList[iListSelection];
                     }
                 }
             }
