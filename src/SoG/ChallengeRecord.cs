@@ -19,7 +19,7 @@ namespace SoG
         /// <summary>
         /// Layout: total grade byte, count byte, then for each entry a type byte, a grade byte, and
         /// an Int32 value only for time or damage types. An entry of any other type has its type
-        /// byte read but nothing after it, so its remaining bytes would be misread. This matches
+        /// and grade bytes read and carries no value. This matches
         /// the order WriteToBinary uses.
         /// </summary>
         public static ChallengeRecord ReadFromBinaryReader(System.IO.BinaryReader br)
@@ -34,6 +34,8 @@ namespace SoG
                     lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)br.ReadByte(), br.ReadInt32()));
                 else if (enGradeType == ChallengeDataHolder.GradeType.DamageTaken)
                     lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)br.ReadByte(), br.ReadInt32()));
+                else
+                    lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)br.ReadByte()));
             }
             return new ChallengeRecord(enTotalGrade, lxEntries.ToArray());
         }
@@ -54,6 +56,8 @@ namespace SoG
                     lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte(), (int)msg.ReadInt32()));
                 else if (enGradeType == ChallengeDataHolder.GradeType.DamageTaken)
                     lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte(), (int)msg.ReadInt32()));
+                else
+                    lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte()));
             }
             return new ChallengeRecord(enTotalGrade, lxEntries.ToArray());
         }
