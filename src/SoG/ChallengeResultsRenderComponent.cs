@@ -85,7 +85,7 @@ namespace SoG
             // height.
             spriteBatch.Draw(txScoreBoardMid, v2TopLeft + new Vector2(13, 62),
                 new Rectangle(0, 0, 201, iScoreBoardMidLength), Color.White * fAlpha * fVerticalScaleRatio, 0f, Vector2.Zero, this.fScale, SpriteEffects.None, 0);
-            spriteBatch.Draw(txScoreBoardBot, v2TopLeft + new Vector2(4, 61 + 48),
+            spriteBatch.Draw(txScoreBoardBot, v2TopLeft + new Vector2(4, 61 + iScoreBoardMidLength - 2),
                 null, Color.White * fAlpha * fVerticalScaleRatio, 0f, Vector2.Zero, this.fScale, SpriteEffects.None, 0);
 
             for (int i = 0; i < xChallengeResults.xDataHolder.lxChallengeRecords.Count; i++)
