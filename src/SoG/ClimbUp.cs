@@ -105,11 +105,11 @@ namespace SoG
                     xClimber.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
                     xClimber.xInput.Reset();
 
-                    // Unlike the server formula there is no +2 here, so the divisor is zero when
-                    // the climber already stands at fTargetY.
+                    // Same formula as the server, including the +2, so the per-tick height
+                    // matches the server's.
                     if (bIncreaseVirtualHeightGradually)
                         xClimber.fClimbingVirtualHeightDifferencePerTick =
-                            fVirtualHeightDifference / (xClimber.xTransform.v2Pos.Y - fTargetY);
+                            fVirtualHeightDifference / (xClimber.xTransform.v2Pos.Y - fTargetY + 2);
 
                     if (!xClimber.Owner.xViewStats.bIsDead)
                     {
