@@ -318,8 +318,8 @@ namespace SoG
 
 
             // The first hitbox seeds the search; if it is inactive, its point is replaced by
-            // (100000, 100000) so any other hitbox wins. Later hitboxes are compared whether
-            // active or not, so an inactive one past index 0 can still be returned.
+            // (100000, 100000) so any other hitbox wins. Later hitboxes are compared only when
+            // active, so an inactive one past index 0 is skipped.
             Vector2 v2Closest = lxHitboxColliders[0].GetClosestPoint(v2Origin);
             if (!lxHitboxColliders[0].bIsActive)
                 v2Closest = new Vector2(100000, 100000);
@@ -330,6 +330,8 @@ namespace SoG
 
             for (int i = 1; i < lxHitboxColliders.Count; ++i)
             {
+                if (!lxHitboxColliders[i].bIsActive)
+                    continue;
                 Vector2 v2New = lxHitboxColliders[i].GetClosestPoint(v2Origin);
                 float fNewDist = Vector2.Distance(v2New, v2Origin);
 
