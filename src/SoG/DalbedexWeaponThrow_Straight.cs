@@ -104,8 +104,8 @@ namespace SoG
                 xAttackPhasePlayer.RegisterCurrent();
             }
 
-            // Direction comes from v2Source to the original target, so in state 3 the path does
-            // not bend toward the moving owner while the direction is taken from here.
+            // Direction comes from v2Source to the target; state 3 recomputes it below from the
+            // current position toward the moving owner.
             Vector2 v2Direction = Utility.Normalize( v2TargetPos - v2Source );
 
             if ( iState != 1 )
@@ -113,6 +113,7 @@ namespace SoG
                 if ( iState == 3 )
                 {
                     v2TargetPos = xDalbedexAI.xOwner.xTransform.v2Pos;
+                    v2Direction = Utility.Normalize( v2TargetPos - xTransform.v2Pos );
                 }
 
                 // Snaps to the target once it is within one step, so it never overshoots.
