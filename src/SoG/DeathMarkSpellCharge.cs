@@ -177,6 +177,10 @@ public class DeathMarkSpellCharge : TargetableSpellCharge
         {
             xSelectedEnemy = xNewEnemy;
         }
+        else
+        {
+            xSelectedEnemy = null;
+        }
     }
 
 
@@ -291,6 +295,11 @@ public class DeathMarkSpellCharge : TargetableSpellCharge
                 xOverrideTarget = null;
                 v2OverrideIndicatorPosition = Vector2.Zero;
             }
+        }
+        else
+        {
+            xOverrideTarget = null;
+            v2OverrideIndicatorPosition = Vector2.Zero;
         }
 
         if (lxAtStart.Count == 0)
