@@ -139,6 +139,7 @@ namespace SoG
         {
             this.iFramesToRender = iFramesToRender;
             this.iRenderStep = iRenderStep;
+            this.iFramesRendered = 0;
         }
 
         /// <summary>
@@ -209,8 +210,8 @@ namespace SoG
                         rt2d.SaveAsPng(CocioFilestream, rt2d.Width, rt2d.Height);
                         CocioFilestream.Close();
                         iFramesRendered++;
-                        // Clearing the request ends the run, but iFramesRendered is never reset,
-                        // so a later run needs a higher count to produce anything.
+                        // Clearing the request ends the run; RenderFrames resets iFramesRendered
+                        // when a later run starts.
                         if (iFramesRendered == iFramesToRender)
                         {
                             iFramesToRender = 0;
