@@ -515,7 +515,7 @@ namespace SoG
                 // and marks itself clocked, matching what Destroy does on the host.
                 bNetworkSynchEnabled = false;
                 bNetworkMessagesEnabled = false;
-                bNetworkAnimationSynchDisabled = false;
+                bNetworkAnimationSynchDisabled = true;
                 bClocked = true;
                 this.xCollisionComponent.UnregisterAll();
                 
