@@ -68,7 +68,7 @@ namespace SoG
 			}
 			string sDescription = Program.game.MiscTextLibrary_GetText("Spells", sSkillGotten + "_GetDescription");
 			sDescription = Program.game.String_ParseButtons(sDescription);
-			iDescriptionHeight = (int)fontName.MeasureString(Utility.String_CutToSize(sDescription, iTitleLength + 10, font)).Y;
+			iDescriptionHeight = (int)font.MeasureString(Utility.String_CutToSize(sDescription, iTitleLength + 10, font)).Y;
 			xTextBatchTitle = new TextBatch(fontName, Utility.String_CutToSize(Program.game.MiscTextLibrary_GetText("Spells", sSkillGotten + "_GetName"), iTitleLength, font), Color.White, iTitleLength);
 			xTextBatchText = new TextBatch(font, Utility.String_CutToSize(sDescription, iTitleLength + 10, font), Color.White, iTitleLength + 10);
 		}
