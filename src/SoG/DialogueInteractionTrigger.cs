@@ -44,9 +44,9 @@ namespace SoG
             // Unlike the delegate version, this always moves the object onto the collider.
             this.xTransform.SetBoth(colInteractCollider.WorldPosition);
             this.colInteractCollider = colInteractCollider;
-            // Uses <=, so a value equal to NumberCommonDirections is still passed to
+            // Uses <, so a value equal to NumberCommonDirections is not passed to
             // SwitchAnimation.
-            if (byDir <= (byte)Animation.CommonAnimationDirection.NumberCommonDirections)
+            if (byDir < (byte)Animation.CommonAnimationDirection.NumberCommonDirections)
                 this.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying);
             this.sDialogueID = sDialogueID;
             bIsPlate = true;
