@@ -96,7 +96,11 @@ namespace SoG
                         fAlpha = 1 - (iFlashDestroy - fFlashIncTime) / (fShrinkTime - fFlashIncTime);
                     }
                     else
+                    {
+                        v2ScaleTmp = (v2OriginScale + v2BigScale) * 0.35f;
+                        fAlpha = 0;
                         bToBeDestroyed = true;
+                    }
 
                     xRenderComponent.v2Scale = v2ScaleTmp;
                     xRenderComponent.fAlpha = fAlpha;
@@ -121,6 +125,8 @@ namespace SoG
                     }
                     else
                     {
+                        fScaleTmp = 0;
+                        fAlphaTmp = 0;
                         bToBeDestroyed = true;
                     }
 
