@@ -165,7 +165,7 @@ namespace SoG
             }
 
             //Flash
-            if (this.fFlashGrade > 0)
+            if (this.fFlashGrade > 0 && this.iChargeLevel < 3)
             {
                 // A one-off white flash fades out over about 1 / 0.05 = 20 ticks, after which the
                 // shader effect is cleared.
