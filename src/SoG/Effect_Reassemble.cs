@@ -102,11 +102,11 @@ namespace SoG
                     v2DirLol[i] *= .9f;
                 }
             }
-            else if (iCounter == 30)
+            else
             {
                 for (int i = 0; i < v2DirLol.Count; i++)
                 {
-                    // On frame 30, each particle is re-aimed straight at the target at a fixed
+                    // From frame 30 on, each particle is re-aimed straight at the target every frame at a fixed
                     // speed of 10.
                     v2DirLol[i] = Vector2.Normalize(xTarget.v2Pos - lxBeamParts[i].xRenderComponent.xTransform.v2Pos) * 10;
                 }
