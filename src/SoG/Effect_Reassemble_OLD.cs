@@ -87,11 +87,11 @@ namespace SoG
                     v2DirLol[i] *= 0.9f;
                 }
             }
-            else if (iCounter == 30)
+            else
             {
                 for (int i = 0; i < v2DirLol.Count; i++)
                 {
-                    // On tick 30 only, each remaining part is aimed at the target at 10 units per
+                    // From tick 30 on, each remaining part is re-aimed at the target every tick at 10 units per
                     // tick. A part already within 6 units was removed above before this runs.
                     v2DirLol[i] = Vector2.Normalize(xTarget.v2Pos - lxBeamParts[i].xRenderComponent.xTransform.v2Pos) * 10f;
                 }
