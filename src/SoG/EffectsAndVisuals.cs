@@ -354,7 +354,7 @@ namespace SoG
 
         /// <summary>
         /// Disposes the target and clears bFinalRendered's backing texture reference, so calling
-        /// this twice does nothing the second time. bFinalRendered itself is left as it was.
+        /// this twice does nothing the second time. bFinalRendered is cleared as well.
         /// </summary>
         public virtual void FreeResources()
         {
@@ -363,6 +363,7 @@ namespace SoG
                 rt2dFinal.Dispose();
                 rt2dFinal = null;
             }
+            bFinalRendered = false;
         }
 
         public virtual void Remake() { }
