@@ -344,7 +344,6 @@ namespace SoG
                     }
                     if (iHitEffect > 0)
                     {
-                        iHitEffect--;
                         float fAdditive = iHitEffect / 10f;
                         r.cColor = Color.Lerp(cChillColor, Color.Red, fAdditive);
                         if (fAdditive > 0.75f) { fAdditive = 0.75f; } if (fAdditive < fBaseGrade) { fAdditive = fBaseGrade; }
@@ -587,8 +586,8 @@ namespace SoG
                 if (iCurrentComboNumber >= 5)
                 {
                     Program.game._EffectMaster_AddEffect(new ComboHitEffect(xCurrentDamageNumber, iCurrentComboNumber));
-                    iCurrentComboNumber = 0;
                 }
+                iCurrentComboNumber = 0;
                 xCurrentDamageNumber = null;
             }
         }
