@@ -216,15 +216,15 @@ namespace SoG
                 Microsoft.Xna.Framework.Vector2 v2NewDir;
                 if (bHomeInOnReflect && xSpellOwner.GetTrueOwner().enEntityType == IEntity.EntityType.Enemy)
                 {
-                    v2NewDir = xSpellOwner.GetTrueOwner().xTransform.v2Pos - xTransform.v2Pos;
+                    v2NewDir = Utility.Normalize(xSpellOwner.GetTrueOwner().xTransform.v2Pos - xTransform.v2Pos);
                 }
                 else
                 {
                     v2NewDir = v2Direction * -1f;
                 }
-                // The direction is normalized for the local move, but the raw vector is sent to
-                // clients and later stored in v2Direction, so with homing the speed then scales
-                // with the distance to the owner.
+                // The direction is normalized for the local move; the vector sent to clients and
+                // later stored in v2Direction is the one chosen above, which is unit length when
+                // homing.
                 Reflect(Utility.Normalize(v2NewDir));
                 SendClientInstruction((byte)ReflectInstructions.Reflect, xTransform.v2Pos.X, xTransform.v2Pos.Y, v2NewDir.X, v2NewDir.Y);
                 // From here it stops hitting players and neutrals and hits enemies and dynamic
