@@ -66,9 +66,9 @@ namespace SoG
 
 
         /// <summary>
-        /// Moves the whole cage by the same offset so conduits, boundary effects and wall colliders
-        /// stay aligned; spawn and target positions are not shifted, so conduits still travelling
-        /// will snap back onto their lerp path next tick.
+        /// Moves the whole cage by the same offset so conduits, boundary effects, wall colliders
+        /// and damage strips stay aligned; spawn and target positions are shifted too, so conduits
+        /// keep following their moved lerp path.
         /// </summary>
         public void SetNewPosition(Vector2 v2NewPos)
         {
@@ -79,6 +79,8 @@ namespace SoG
             foreach (Conduit xCon in lxConduits)
             {
                 xCon.xEffect.xTransform.v2Pos += v2Diff;
+                xCon.v2SpawnPos += v2Diff;
+                xCon.v2TargetPos += v2Diff;
             }
 
             foreach (SortedAnimated xBound in lxBoundaryEffects)
@@ -89,6 +91,14 @@ namespace SoG
             foreach (Collider xCol in lcol)
             {
                 xCol.xLocalTransform.v2Pos += v2Diff;
+            }
+
+            if (xAP_Boundaries != null)
+            {
+                foreach (Collider xCol in xAP_Boundaries.lxCurrentColliders)
+                {
+                    xCol.xLocalTransform.v2Pos += v2Diff;
+                }
             }
         }
 
@@ -110,6 +120,15 @@ namespace SoG
                 return;
 
             iCounter++;
+
+            // Conduit movement runs every tick, also before tick 12, so the effects reach their
+            // targets before the walls are measured.
+            for (int i = 0; i < lxConduits.Count; i++)
+            {
+                lxConduits[i].iCounter++;
+
+                lxConduits[i].xEffect.xTransform.v2Pos = Vector2.Lerp(lxConduits[i].v2SpawnPos, lxConduits[i].v2TargetPos, Math.Min(1, lxConduits[i].iCounter / (float)lxConduits[i].iTravelTime));
+            }
 
             // Tick 12 equals the default conduit travel time, so the conduits have just reached
             // their targets and the wall positions read from the effects match the final cage.
@@ -215,15 +234,6 @@ namespace SoG
                 xAP_Boundaries.xStats.bIgnoreShield = true;
 
                 xAP_Boundaries.RegisterCurrent();
-            }
-
-            // Conduit movement runs every tick, also before tick 12, so the effects reach their
-            // targets before the walls are measured.
-            for (int i = 0; i < lxConduits.Count; i++)
-            {
-                lxConduits[i].iCounter++;
-
-                lxConduits[i].xEffect.xTransform.v2Pos = Vector2.Lerp(lxConduits[i].v2SpawnPos, lxConduits[i].v2TargetPos, Math.Min(1, lxConduits[i].iCounter / (float)lxConduits[i].iTravelTime));
             }
 
             // The strike hits every pair of conduits, not just the neighbours, so the lines cross
