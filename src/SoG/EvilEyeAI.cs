@@ -2584,7 +2584,7 @@ namespace Behaviours
                                                     new Vector2(296f, 136f), "Red", 1.8f,"RedBig",2), true));
                                     #endregion
                                 }
-                                else if (iCounter == (iAfterSwitchFramesToFullyFormed + iLaserOriginStartLeftRightFrameSwitch + (iAfterSwitchFramesToFullyFormed / 2)))
+                                else if (iCounter == (iEndAtCounter + iLaserOriginStartLeftRightFrameSwitch + (iAfterSwitchFramesToFullyFormed / 2)))
                                 {
                                     #region Do a blink, if it's not been beamed
                                     for (int i = 0; i < this.xBagman.lxLaserEyes.Count; i++)
