@@ -73,7 +73,7 @@ namespace SoG
                 // Looking slightly up (Y between -0.4 and 0.1) pins X near the eye's edge and
                 // pulls it inward as Y drops. For example, at Y = -0.4 the pull is 0.5*27.2 =
                 // 13.6, so X is ±20.4 when the half width is 34.
-                float fAdj = v2CurrentLookDir.Y - 0.1f;
+                float fAdj = 0.1f - v2CurrentLookDir.Y;
                 v2Dest.X = ( v2CurrentLookDir.X < 0 ? -fHalfWidth : fHalfWidth );
                 v2Dest.X += ( fAdj *( fHalfWidth*0.8f ) * ( v2CurrentLookDir.X < 0 ? 1 : -1 ) );
             }
