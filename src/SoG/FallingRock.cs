@@ -62,7 +62,7 @@ namespace SoG
              float fPerc = (float)iCounter / (float)iTotalTime;
 
              // Visible fall happens only during the last iFallTime frames of iTotalTime.
-             if (iCounter >= iTotalTime - iFallTime)
+             if (iCounter > iTotalTime - iFallTime)
              {
                  // Per-frame drop chosen so the 100 pixel start height is covered exactly in
                  // iFallTime frames.
