@@ -1224,8 +1224,9 @@ namespace SoG
                     EnterGame(xView);
                 }
                 // Every type except a successful start needs an active fisher, so stale or
-                // out-of-order messages after the game ended are dropped here.
-                if (xFishingPlayer == null)
+                // out-of-order messages after the game ended are dropped here, as are messages
+                // from anyone other than the fisher.
+                if (xFishingPlayer == null || xFishingPlayer != xView)
                 {
                     return;
                 }
