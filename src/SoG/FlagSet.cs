@@ -90,7 +90,7 @@ namespace SoG
             else if (xMenuInput.Up.bPressed)
             {
                 iCursorPosition--;
-                // With an empty list this gives -1.
+                // With an empty list this gives -1; UpdateScrollOffset raises it to 0.
                 if (iCursorPosition < 0)
                     iCursorPosition = lenFiltered.Count - 1;
 
@@ -133,6 +133,8 @@ namespace SoG
 
         private void UpdateScrollOffset()
         {
+            if (iCursorPosition < 0)
+                iCursorPosition = 0;
             // The window shows cursor rows up to 20 below the scroll offset, e.g. cursor 25 gives
             // offset 5.
             if (iCursorPosition > iScrollOffset + 20)
