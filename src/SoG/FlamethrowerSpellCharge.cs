@@ -450,7 +450,7 @@ namespace SoG
 				{
 					fBaseTime = SpellVariable.Get(SpellVariable.Handle.Spells_FlameThrower_BaseDurationL3);
 				}
-				else if (iChargeLevel == 4)
+				else if (iChargeLevel >= 4)
 				{
 					fBaseTime = SpellVariable.Get(SpellVariable.Handle.Spells_FlameThrower_BaseDurationL4);
 				}
