@@ -24,20 +24,20 @@ namespace SoG
 
             float fSpeedy = 0.5f;
             float fDistancy = 2f;
-            if (iCounter < 70 * fDistancy)
+            if (iCounter <= 70 * fDistancy)
             {
                 xTransform.v2Pos.X -= 0.05f * fSpeedy;
             }
-            else if (iCounter < 120 * fDistancy)
+            else if (iCounter <= 120 * fDistancy)
             {
                 xTransform.v2Pos.X -= 0.02f * fSpeedy;
                 xTransform.v2Pos.Y += 0.02f * fSpeedy;
             }
-            else if (iCounter < 190 * fDistancy)
+            else if (iCounter <= 190 * fDistancy)
             {
                 xTransform.v2Pos.X += 0.05f * fSpeedy;
             }
-            else if (iCounter < 240 * fDistancy)
+            else if (iCounter <= 240 * fDistancy)
             {
                 xTransform.v2Pos.X += 0.02f * fSpeedy;
                 xTransform.v2Pos.Y -= 0.02f * fSpeedy;
