@@ -159,8 +159,8 @@ namespace SoG
       switch (byInstructionID)
       {
         case (byte)1:
-          // Only the local or server side releases on instruction 1, which Release itself sends.
-          if (bLocalOrServer == true)
+          // Only remote copies release on instruction 1, which Release itself sends.
+          if (bLocalOrServer == false)
             Release();
           break;
         case (byte)2: //enter new level
