@@ -263,6 +263,7 @@ namespace SoG
 
             for (int i = 0; i < xInGameMenu.axEntriesBot.Length; i++)
             {
+                HelpBarFont = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
                 if (xInGameMenu.axEntriesBot[i].bIsTranslated == true)
                 {
                     HelpBarFont = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
