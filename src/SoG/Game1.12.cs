@@ -599,9 +599,9 @@ namespace SoG
                         {
                             if (!xStateMaster.xGameOverControl.bHasPressed)
                             {
-                                // The client records its id locally, then sends subcommand 2 so
+                                // The client removes its id locally, then sends subcommand 2 so
                                 // the host can withdraw its acceptance.
-                                xStateMaster.xGameOverControl.liPlayersHasPressed.Add(xLocalPlayer.iConnectionIdentifier);
+                                xStateMaster.xGameOverControl.liPlayersHasPressed.Remove(xLocalPlayer.iConnectionIdentifier);
                                 Byte packetHeader = (Byte)NetworkMessage.MessageTypes.GameOverControl;
                                 OutMessage newOutMSg = _Network_CreateMessage();
                                 newOutMSg.Write(packetHeader);
