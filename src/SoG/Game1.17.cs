@@ -320,6 +320,7 @@ namespace SoG
 			// For example, a total of 200 starts the row at 313.
 			for( int i = 0; i < xInGameMenu.axEntriesBot.Length; i++)
 			{
+                xEntryFont = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
                 if (xInGameMenu.axEntriesBot[i].bIsTranslated)
                 {
                     xEntryFont = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
@@ -531,7 +532,7 @@ namespace SoG
             int iCoinBkgWidth = 17;
             SpriteFont xCoinSpriteFont = FontManager.Reg7;
             string sCoin = "" + xLocalPlayer.xInventory.GetMoney();
-            Vector2 v2CoinSize = Utility.Vector2_ToInts(xSpriteFont.MeasureString(sCoin) / 2.0f);
+            Vector2 v2CoinSize = Utility.Vector2_ToInts(xCoinSpriteFont.MeasureString(sCoin) / 2.0f);
             if (v2CoinSize.X * 2.0f > iCoinBkgWidth)
             {
                 iCoinBkgWidth = (int)(v2CoinSize.X * 2.0f);
