@@ -26,6 +26,7 @@ namespace SoG
             float fTotalWidth = 0.0f;
             for (int i = 0; i < axEntriesBot.Length; i++)
             {
+                sfontToUse = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
                 if (axEntriesBot[i].bIsTranslated)
                 {
                     sfontToUse = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
