@@ -306,7 +306,7 @@ namespace SoG
 
                     // Top left frame.
                     sCol1 = _BoolBasedColorChange(Color.White, sCol0, (xInGameMenu.xSkillView.iSelectedTree == 0 && xInGameMenu.xSkillView.enMenuLevel >= InGameMenu.SkillView.MenuLevel.Tree));
-                    float fY = 93;
+                    float fY = 93 - xInGameMenu.xSkillView.iScrollOffset * 65;
                     spriteBatch.Draw(InGameMenu.txSkills_Frame_SupportOffensive, new Vector2(309 + fX1, fY + 47 + 6), null, sCol1 * fAlpha, 0.0f, new Vector2(0, InGameMenu.txSkills_Frame_SupportOffensive.Height), fScale, SpriteEffects.None, 0);
                     spriteBatch.Draw(RenderMaster.xLocalizedTextures.txInGameMenu_Skills_UtilityOffensiveTitle, new Vector2(309 + fX1, fY + 47 + 6) + new Vector2(98, -61), null, sCol1 * fAlpha, 0.0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txInGameMenu_Skills_UtilityOffensiveTitle), 1.0f, SpriteEffects.None, 0);
 
