@@ -1064,7 +1064,7 @@ namespace SoG
                 // Same count as in the Bishop scene. It is read before this scene's own flag is
                 // set on release.
                 int numCatalystsPreviouslyObtained = 0;
-                if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_EndGame_CatalystOfAwakening))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_EndGame_CatalystOfPower))
                 {
                     numCatalystsPreviouslyObtained++;
                 }
@@ -2203,8 +2203,7 @@ namespace SoG
                 }
 
                 // Virtual height is raised to 60 for all four players. Skip and release set
-                // Player01 back to 40, but no event in this scene changes it back for Player02 to
-                // Player04.
+                // Player01 back to 40, and release sets Player02 to Player04 back to 40 as well.
                 cutscene.AddEvent(new CutsceneEvents.SetVirtualHeight(60, NPCCodex.NPCTypes.Player01));
                 cutscene.AddEvent(new CutsceneEvents.SetVirtualHeight(60, NPCCodex.NPCTypes.Player02));
                 cutscene.AddEvent(new CutsceneEvents.SetVirtualHeight(60, NPCCodex.NPCTypes.Player03));
@@ -2272,6 +2271,9 @@ namespace SoG
                 cutscene.AddReleaseEvent(new CutsceneEvents.ToggleFlagEvent(FlagCodex.FlagID._MainStory_EndGame_CharlottesLetterRead, true));
                 cutscene.AddReleaseEvent(new CutsceneEvents.CheckForQuestsEvent());
                 cutscene.AddReleaseEvent(new CutsceneEvents.SetVirtualHeight(40, NPCCodex.NPCTypes.Player01));
+                cutscene.AddReleaseEvent(new CutsceneEvents.SetVirtualHeight(40, NPCCodex.NPCTypes.Player02));
+                cutscene.AddReleaseEvent(new CutsceneEvents.SetVirtualHeight(40, NPCCodex.NPCTypes.Player03));
+                cutscene.AddReleaseEvent(new CutsceneEvents.SetVirtualHeight(40, NPCCodex.NPCTypes.Player04));
 
                 if (cutscene.bFadeOnSetup == true)
                 {
