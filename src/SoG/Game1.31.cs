@@ -2681,9 +2681,9 @@ namespace SoG
                         byte byNumParams = msg.ReadByte();
                         float[] afParams = new float[byNumParams];
                         for (int i = 0; i < afParams.Length; i++)
-                            msg.ReadSingle();
+                            afParams[i] = msg.ReadSingle();
 
-                        if (afParams[0] == 0f)
+                        if (afParams.Length > 0 && afParams[0] == 0f)
                         {
                             if (!xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Misc_RemoteTrigger01))
                                 _Trigger_HandleTriggerEvent(FlagCodex.FlagID._Misc_RemoteTrigger01);
