@@ -188,9 +188,8 @@ namespace SoG
                     statEnv.xCollisionComponent.xMovementCollider.bIsLarge = false;
                     statEnv.xCollisionComponent.xMovementCollider.bStaticKnockback = false;
                     xCollisionMaster.RegisterStaticCollider(statEnv.xCollisionComponent.xMovementCollider);
-                    // The plain bed adds flag 31 to the load-time collider layer, but the
-                    // left-facing bed below keeps the load-time layer unchanged, so the two beds
-                    // collide with different sets of colliders.
+                    // The plain bed adds flag 31 to the load-time collider layer, and the
+                    // left-facing bed below does the same, so the two beds collide alike.
                     statEnv.xCollisionComponent.ChangeColliderLayer(Utility.AddIntFlag(__iColliderLayerInObjectLoad, 31));
                 }
             }
@@ -207,9 +206,8 @@ namespace SoG
                     statEnv.xCollisionComponent.xMovementCollider.bIsLarge = false;
                     statEnv.xCollisionComponent.xMovementCollider.bStaticKnockback = false;
                     xCollisionMaster.RegisterStaticCollider(statEnv.xCollisionComponent.xMovementCollider);
-                    // Unlike the right-facing bed, flag 31 is not added here, so this collider
-                    // stays on the plain load-time layer.
-                    statEnv.xCollisionComponent.ChangeColliderLayer(__iColliderLayerInObjectLoad);
+                    // As with the right-facing bed, flag 31 is added to the load-time layer.
+                    statEnv.xCollisionComponent.ChangeColliderLayer(Utility.AddIntFlag(__iColliderLayerInObjectLoad, 31));
                 }
             }
             else
