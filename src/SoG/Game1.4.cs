@@ -37,7 +37,6 @@ namespace SoG
             // a non-empty resource name; otherwise those fields stay unset.
             if (bCustomHat && xPlayerView.xEquipment.xHat != null && xPlayerView.xEquipment.xHat.sResourceName != "") {
                 toRet.txHat = RenderMaster.contPlayerStuff.Load<Texture2D>("Sprites/Heroes/" + sSex + sAnimation + "/" + "Hats/" + xPlayerView.xEquipment.xHat.sResourceName + "/" + sDirection);
-                toRet.txHat = RenderMaster.contPlayerStuff.Load<Texture2D>("Sprites/Heroes/" + sSex + sAnimation + "/" + "Facegear/" + xPlayerView.xEquipment.xFacegear.sResourceName + "/" + sDirection);
                 toRet.txHair = RenderMaster.contPlayerStuff.Load<Texture2D>("Sprites/Heroes/" + sSex + sAnimation + "/" + "Hairdos/" + xPlayerView.xEquipment.xHairdo.sResourceName + "/" + sDirection);
             }
             // The shield layer follows the same rule, keyed on the shield being displayed.
