@@ -157,12 +157,14 @@ namespace SoG
                         e.xTransform.DoPush(e.xBaseStats.fCurrentMoveSpeedMod);
 
                     // A frozen enemy, or one with stun frames left, skips its behaviour update.
-                    // The stun timer loses one frame here whenever this branch is reached.
+                    // On a client the stun timer loses one frame here whenever this branch is
+                    // reached. The host AI pass further down counts it on the host or offline.
                     bool bCannotUpdate = e.bFrozen;
                     if (e.iStunTimer > 0)
                     {
                         bCannotUpdate = true;
-                        e.iStunTimer--;
+                        if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
+                            e.iStunTimer--;
                     }
 
                     if (!bCannotUpdate)
