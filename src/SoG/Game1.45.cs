@@ -37,10 +37,9 @@ namespace SoG
             spriteBatch.Draw(RenderMaster.xLocalizedTextures.txArcadeMode_BulletinBoard_RewardTitle, new Vector2(423, 75), null, cSelectedBkg * fAlpha, 0, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txArcadeMode_BulletinBoard_RewardTitle), fScale, SpriteEffects.None, 0);
 
             int iEnd = 0;
-            // The loop bound counts EnemyCodex.lxSortedDescriptions, not xTrophies, so the rows
-            // drawn depend on that list's size as well as the four-row window starting at
-            // iScrollOffset.
-            for (int i = xShopMenu.xBulletinBoard.iScrollOffset; i < EnemyCodex.lxSortedDescriptions.Count && i < 4 + xShopMenu.xBulletinBoard.iScrollOffset; ++i)
+            // The loop bound counts xTrophies, so the rows drawn depend on that list's size as
+            // well as the four-row window starting at iScrollOffset.
+            for (int i = xShopMenu.xBulletinBoard.iScrollOffset; i < xTrophies.Count && i < 4 + xShopMenu.xBulletinBoard.iScrollOffset; ++i)
             {
                 iEnd = i;
 
@@ -218,7 +217,7 @@ namespace SoG
                 Vector2 vLocalPos = vPetPos + new Vector2(0, (i) * (-41));
 
                 //selector
-                if (xShopMenu.xPetMenu.iMenuSelection != i)
+                if (xShopMenu.xPetMenu.iMenuSelection != iIndex)
                     spriteBatch.Draw(ShopMenu.txPetSelect_EntryNotSelected, vPos, null, Color.White * fAlpha, 0, Utility.PointToVector2(ShopMenu.txPetSelect_EntryNotSelected) + vLocalPos, fScale, SpriteEffects.None, 0);
                 else
                     spriteBatch.Draw(ShopMenu.txPetSelect_EntrySelected, vPos, null, Color.White * fAlpha, 0, Utility.PointToVector2(ShopMenu.txPetSelect_EntrySelected) + vLocalPos, fScale, SpriteEffects.None, 0);
