@@ -297,6 +297,7 @@ namespace SoG
 
                 // The unit price in the popup uses the same formula as the grid.
                 int iCost = (int)(xShopMenu.xSelectedItem.xItemDescription.iValue * xShopMenu.fSellPenalty * ((CAS.GameMode == StateMaster.GameModes.RogueLike && xShopMenu.xSelectedItem.xItemDescription.IsEquippable()) ? ShopMenu.RogueLikeEquipmentSellPenalty : 1));
+                if (iCost <= 0){ iCost = 1; }
                 string strQuantity = iCost.ToString();
                 _RenderMaster_RenderTextWithOutline(FontManager.Reg7, strQuantity, vDrawPosition + new Vector2(-55, 17), Utility.Vector2_ToInts(FontManager.Reg7.MeasureString(strQuantity) / 2), 1.0f, cContentColor * fAlpha, Color.Black * 0.35f * fAlpha, false);
                 spriteBatch.Draw(ShopMenu.txShopMenuPeng, vDrawPosition + new Vector2(-65 - FontManager.Reg7.MeasureString(strQuantity).X / 2, 13), null, cContentColor * fAlpha, 0.0f, Vector2.Zero, fScale, 0, 0.0f);
