@@ -212,8 +212,8 @@ namespace SoG
                     xRenderComponent.enSpriteEffect = SpriteEffects.FlipHorizontally;
                 _LoadObject_LoadArbitraryStatic("Bkg/Zone011_EvergrindSouth/Mansion/Stuff/SolemStatue", new Vector2(392, 293) + v, new Vector2(35, 79));
                 // Absolute X of 14445 is this room's offset of 14000 plus 445.
-                xCollisionMaster.RegisterStaticCollider(new BoxCollider(14445, 131, 29, 36));
-                xCollisionMaster.RegisterStaticCollider(new BoxCollider(14445, 131, 29, 36));
+                if (!CAS.Flags.Contains(FlagCodex.FlagID._MarinoMansion_WordFromBoss))
+                    xCollisionMaster.RegisterStaticCollider(new BoxCollider(14445, 131, 29, 36));
 
                 // Mladimir is present before the player first meets him, and again after the
                 // word-from-boss flag is set. In between, an empty chair with its own collider
