@@ -959,7 +959,7 @@ namespace SoG {
 						}
 						else
 						{
-							xCollisionMaster.RegisterStaticCollider(new BoxCollider(295, iSaveFileIteration, 65, 28));
+							xCollisionMaster.RegisterStaticCollider(new BoxCollider(295, 109, 65, 28));
 						}
 
 
@@ -1027,7 +1027,7 @@ namespace SoG {
 						}
 						else
 						{
-							xCollisionMaster.RegisterStaticCollider(new BoxCollider(274, 323, iSaveFileIteration, 28));
+							xCollisionMaster.RegisterStaticCollider(new BoxCollider(274, 323, 109, 28));
 							_LoadObject_LoadArbitraryStatic(szDecorationDir + "AntiDoorDown", new Vector2(266, 305), new Vector2(0, 0), 120f);
 						}
 
