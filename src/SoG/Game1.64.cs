@@ -372,7 +372,7 @@ namespace SoG
 					{xPlayer.xViewStats.iSkillPointsSilver++;}
 					else
 					{xPlayer.xViewStats.iSkillPointsGold++;}
-					_Player_ApplyLvUpBonus(xLocalPlayer);
+					_Player_ApplyLvUpBonus(xPlayer);
 
 					xPlayer.xInventory.AddItem(xGameSessionData.xRogueLikeSession.GetRandomNormalTreasure(), 1);
 					xPlayer.xInventory.AddItem(xGameSessionData.xRogueLikeSession.GetRandomNiceTreasure(), 1);
