@@ -328,7 +328,7 @@ namespace SoG
                     // must be non-null here.
                     _EntityMaster_AddItem(xDE.lxLootTable[i].enItemToDrop, xDE.xTransform.v2Pos,
                         xDE.xRenderComponent.fVirtualHeight, xDE.xCollisionComponent.xMovementCollider.ibitLayers,
-                        new Vector2((float)randomInLogic.NextDouble() * 1f - 1f, (float)randomInLogic.NextDouble() * 1f - 1f));
+                        new Vector2((float)randomInLogic.NextDouble() * 2f - 1f, (float)randomInLogic.NextDouble() * 2f - 1f));
                 }
             }
             // The drop sound plays at most once per call, however many items dropped.
