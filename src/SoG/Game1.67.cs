@@ -537,12 +537,11 @@ namespace SoG
                 ShuffleInventory(ItemCodex.ItemTypes._Furniture_WallPlanks_OBSOLETE, ItemCodex.ItemTypes._Furniture_WallDecor_Decor_TaiMing_WallDecor);
 
                 //Extra wooden bows become arrows
-                if (xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_WoodenBow) > 0)
+                if (xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_WoodenBow) > 1)
                 {
-                    // The bow count becomes the arrow count, and one bow is kept. Three bows give
-                    // one bow and three arrows, and any arrows already held are replaced, not
-                    // added to.
-                    int iArrows = xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_WoodenBow);
+                    // The bow count is added to the arrow count, and one bow is kept. Three bows
+                    // give one bow and three more arrows, and any arrows already held are kept.
+                    int iArrows = xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_WoodenBow) + xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_Arrows);
                     xLocalPlayer.xInventory.SetItemAmount(ItemCodex.ItemTypes._Bow_WoodenBow, 1);
                     xLocalPlayer.xInventory.SetItemAmount(ItemCodex.ItemTypes._Bow_Arrows, iArrows);
                 }
