@@ -253,12 +253,15 @@ namespace SoG
                     File.Copy(sAppData + "Characters/" + iFileSlot + ".cha", sBackupPath + "latest.cha", true);
                 }
 
-                // Any exception from the copies or the delete is swallowed. The .temp file can
-                // then remain, and the caller gets no signal that the save failed.
+                // Any exception from the copies or the delete is reported in the chat, as no
+                // caller catches it (an autosave would crash the game). The .temp file can then
+                // remain.
                 File.Delete(sAppData + "Worlds/" + iFileSlot + ".wld.temp");
             }
             catch
-            { }
+            {
+                CAS.AddChatMessage("Could not save!");
+            }
 
             return;
         }
