@@ -252,8 +252,16 @@ namespace SoG
             RenderMaster.oldStencilState = graphics.GraphicsDevice.DepthStencilState;
             graphics.GraphicsDevice.BlendState = RenderMaster.maskStencilBlendState;
             graphics.GraphicsDevice.DepthStencilState = RenderMaster.maskDepthState01;
-            // Unlike the other overloads, this one does not reset the stencil over the full screen
-            // first, so values left by earlier stencil draws stay in the buffer.
+            // Like the other overloads, this one resets the stencil over the full screen first,
+            // so values left by earlier stencil draws do not stay in the buffer.
+            DepthStencilState yStencilMaskLow = new DepthStencilState();
+            yStencilMaskLow.StencilFunction = CompareFunction.Always;
+            yStencilMaskLow.StencilEnable = true;
+            yStencilMaskLow.ReferenceStencil = 0;
+            yStencilMaskLow.StencilPass = StencilOperation.Replace;
+            spriteBatch.Begin(SpriteSortMode.Deferred, RenderMaster.maskStencilBlendState, SamplerState.PointClamp, yStencilMaskLow, null, Program.game.dsxEffects["OpaqueOnly"].xEffect);
+            spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(0, 0, 640, 360), Color.White);
+            spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.Deferred, RenderMaster.maskStencilBlendState, SamplerState.PointClamp, RenderMaster.maskDepthState01, null, dsxEffects["OpaqueOnly"].xEffect);
             // The mask texture has a radius of 150, so the scale is radius over 150; for example a
             // radius of 75 draws it at 0.5.
