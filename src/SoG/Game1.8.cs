@@ -733,7 +733,7 @@ namespace SoG
                     byte byState = 0;
                     Point pPosLoc = Utility.Vector2ToPoint(kvp.Value);
 
-                    Rectangle rKeepOut = new Rectangle(iSaveFileIteration, 855, 182, 175);
+                    Rectangle rKeepOut = new Rectangle(109, 855, 182, 175);
                     if (rKeepOut.Contains(pPosLoc))
                         byState = 1;
                     else if (new Rectangle(351, 855, 182, 175).Contains(pPosLoc))
