@@ -13,9 +13,9 @@ public partial class Game1 : Microsoft.Xna.Framework.Game {
             // Each removed level goes through _Skill_DeLeveled so its effect on the stats is
             // undone one level at a time before the new penalty is applied.
             while (xView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Hidden_MaxHPPenalty1) > 0) {
-                xLocalPlayer.xViewStats._denbySkills[SpellCodex.SpellTypes._Hidden_MaxHPPenalty1] -= 1;      _Skill_DeLeveled(xView, SpellCodex.SpellTypes._Hidden_MaxHPPenalty1, true);      }
+                xView.xViewStats._denbySkills[SpellCodex.SpellTypes._Hidden_MaxHPPenalty1] -= 1;      _Skill_DeLeveled(xView, SpellCodex.SpellTypes._Hidden_MaxHPPenalty1, true);      }
             while (xView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Hidden_MaxHPPenalty10) > 0) {
-                xLocalPlayer.xViewStats._denbySkills[SpellCodex.SpellTypes._Hidden_MaxHPPenalty10] -= 1;      _Skill_DeLeveled(xView, SpellCodex.SpellTypes._Hidden_MaxHPPenalty10, true);      }
+                xView.xViewStats._denbySkills[SpellCodex.SpellTypes._Hidden_MaxHPPenalty10] -= 1;      _Skill_DeLeveled(xView, SpellCodex.SpellTypes._Hidden_MaxHPPenalty10, true);      }
             // The penalty is split into tens and ones, e.g. 23 gives two levels of
             // _Hidden_MaxHPPenalty10 and three of _Hidden_MaxHPPenalty1. Tens come first so the
             // number of level-ups stays small.
@@ -192,7 +192,7 @@ public partial class Game1 : Microsoft.Xna.Framework.Game {
                         if (xInGameMenu.axEntriesBot[i].bIsTranslated) {
                             xMenuKeyRowTextFont = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
                         }
-                        _RenderMaster_RenderTextWithOutline(xMenuKeyRowTextFont, xInGameMenu.axEntriesBot[i].sAction, Utility.Vector2_ToInts(v2DrawAt + new Vector2(13 + fWidthOfKiey, 0)), Vector2.Zero, 1.0f, Color.LightBlue, Color.Black * fCurrentMenuAlpha * 0.65f);
+                        _RenderMaster_RenderTextWithOutline(xMenuKeyRowTextFont, xInGameMenu.axEntriesBot[i].sAction, Utility.Vector2_ToInts(v2DrawAt + new Vector2(13 + fWidthOfKiey, 0)), Vector2.Zero, 1.0f, Color.LightBlue * fCurrentMenuAlpha, Color.Black * fCurrentMenuAlpha * 0.65f);
                         // Advances by the same measure used in the first pass, so the drawn row
                         // keeps the width it was centred for.
                         fWidthOffset += xInGameMenu.axEntriesBot[i].MeasureWidth(bShowXboxStuff, xMenuKeyRowTextFont);
