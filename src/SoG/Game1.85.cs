@@ -203,11 +203,11 @@ namespace SoG
 			int num2 = texture2D.Width + 16;
 			int num3 = texture2D2.Width + 16;
 			// With no saved list, the buttons sit at y = 208. With a list, they keep the same
-			// distance from the box bottom because the 38 px header part is taken back out.
+			// distance from the box bottom, which is 39 px below them.
 			float num4 = (float)(74 + num);
 			if (enNetworkType == NetworkType.Lidgren && xGlobalData.lxSavedIPs.Count > 0)
 			{
-				num4 -= 38f;
+				num4 = (float)(rectangle.Bottom - 39);
 			}
 			if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 1)
 			{
