@@ -124,7 +124,7 @@ namespace SoG
             int iChoiceHeight = 0;
             int iSpaceBetweenChoices = 6;
             if (ltxChoices.Count > 0)
-                iChoiceHeight = ltxChoices[0].Height + iSpaceBetweenChoices;
+                iChoiceHeight = (ltxChoices[0].Height + iSpaceBetweenChoices) * ltxChoices.Count;
 
             int iPopUpHeight = 49 + iTitleHeight + iInfoHeight + 12 + iChoiceHeight + 20;
             //Offset position by alpha (for opening effect)
