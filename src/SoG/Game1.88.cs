@@ -231,7 +231,7 @@ namespace SoG
             // fits inside it, the thumb fills the whole track and the offset math below is not
             // run. That branch is also what keeps the division by (iTotalLength - 208) away from
             // zero.
-            if (xGlobalData.xMainMenuData.xLobbyChat.iTotalLength < 208)
+            if (xGlobalData.xMainMenuData.xLobbyChat.iTotalLength <= 208)
             {
                 spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_LobbyScrollBkg, new Vector2(436f, 47f), null, Color.White * menuColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0f);
                 spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_LobbyScrollTop, new Vector2(436f, 55f), null, Color.White * menuColor, 0, Vector2.Zero, 1, SpriteEffects.None, 0f);
