@@ -29,7 +29,7 @@ namespace SoG
             }
             else
             {
-                spriteBatch.Draw(xGlobalData.xMainMenuData.txChar_GenderFemale, new Microsoft.Xna.Framework.Vector2(332, 68), null, Microsoft.Xna.Framework.Color.White * fLevelAlpha, 0.0f, Utility.PointToVector2(xGlobalData.xMainMenuData.txChar_GenderMale.Bounds.Center), 1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+                spriteBatch.Draw(xGlobalData.xMainMenuData.txChar_GenderFemale, new Microsoft.Xna.Framework.Vector2(332, 68), null, Microsoft.Xna.Framework.Color.White * fLevelAlpha, 0.0f, Utility.PointToVector2(xGlobalData.xMainMenuData.txChar_GenderFemale.Bounds.Center), 1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
             }            
 
             // Entries that are not selected use gray at 75% strength. The selected entry switches
