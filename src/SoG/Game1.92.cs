@@ -741,14 +741,14 @@ namespace SoG
                     }
                     while (iIdxMax >= 0);
 
-                    // Only the first "[p" marker in a chunk is removed, and the removal stops
-                    // before the "]", so that bracket stays in the plain text. Example: "x[p5]y"
-                    // becomes "x]y".
+                    // Only the first "[p" marker in a chunk is removed, and the removal takes
+                    // the "]" with it. Example: "x[p5]y"
+                    // becomes "xy".
                     iIdxMax = sReal.IndexOf("[p");
                     int iIdxMin2 = sReal.IndexOf("]", iIdxMax + 1);
                     if (iIdxMax >= 0)
                     {
-                        sReal = sReal.Remove(iIdxMax, iIdxMin2 - iIdxMax);
+                        sReal = sReal.Remove(iIdxMax, iIdxMin2 - iIdxMax + 1);
                     }
                 }
 
