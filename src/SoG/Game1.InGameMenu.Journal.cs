@@ -376,9 +376,9 @@ namespace SoG
 
                     for (int i = 0; i < iObjectiveCountToRender; i++)
                     {
-                        // A divider is drawn under every objective except the last in the quest.
-                        // When later groups are hidden, the last shown row can still get one.
-                        if (i < qDraw.lxObjectives.Count - 1)
+                        // A divider is drawn under every objective except the last one shown.
+                        // When later groups are hidden, the last shown row gets none either.
+                        if (i < iObjectiveCountToRender - 1)
                         {
                             spriteBatch.Draw(InGameMenu.txJournal_Quests_Content_HorizontalDivider, new Vector2(310, 222 + iHeightOfOneText * i + fScrollPos), null, bC * fAlpha, 0.0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);
                         }
