@@ -98,11 +98,12 @@ namespace SoG
                         {
                             xInput_Game.enControlMode = LocalInputHelper.ControlMode.Keyboard;
                             xInput_Menu.enControlMode = LocalInputHelper.ControlMode.Keyboard;
-                            // Only the game helper's recheck is guarded by the replay check. The
-                            // menu helper is rechecked unconditionally.
+                            // Both helpers' rechecks are guarded by the replay check.
                             if (CAS.PlayingReplay == null)
+                            {
                                 xInput_Game.RecheckAll();
-                            xInput_Menu.RecheckAll();
+                                xInput_Menu.RecheckAll();
+                            }
                             xInput_Game.bControlModeChangedThisFrame = xInput_Menu.bControlModeChangedThisFrame = true;
                             if (CAS.RecordingReplay != null)
                                 CAS.RecordingReplay.RecordInputmethodChanged(xInput_Menu.enControlMode);
