@@ -2926,11 +2926,11 @@ namespace SoG
                     }
                     else if(iCode == 120)
                     {
-                        // Raises max HP by the pin value and adds the same amount to current HP
-                        // and the HP check balance.
+                        // Raises base max HP by the pin value and adds the rise in max HP to
+                        // current HP and the HP check balance, as the host does.
                         int oldHP = reciever.xEntity.xBaseStats.iMaxHP;
                         reciever.xEntity.xBaseStats.iBaseMaxHP += SpellVariable.GetInt(SpellVariable.Handle.Pin_MaxHPIncreaseOnPerfectGuard_MaxHPIncrease);
-                        int dif = reciever.xEntity.xBaseStats.iBaseMaxHP - oldHP;
+                        int dif = reciever.xEntity.xBaseStats.iMaxHP - oldHP;
                         reciever.xEntity.xBaseStats.iHP += dif;
                         reciever.xEntity.xBaseStats._ichkHPBalance += dif;
                         if(reciever == CAS.LocalPlayer)
