@@ -625,7 +625,7 @@ namespace SoG
                         xHUD.AddPendingNPCPresentation(NPCCodex.NPCTypes.RogueLike_PinMaster);
                     xNewNPC = _EntityMaster_AddNPC(NPCCodex.NPCTypes.RogueLike_PinMaster, new Vector2(911, 386));
                     xNewNPC.xRenderComponent.SwitchAnimation(1);
-                    xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Evergrind_Photographer] = xNewNPC;
+                    xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.RogueLike_PinMaster] = xNewNPC;
                 }
 
                 #endregion
