@@ -418,6 +418,7 @@ namespace SoG
             }
             else if (iRank == 0)
             {
+                xGlobalData.xMainMenuData.bWaitingForLocalUserScore = false;
                 //The player has no score on the leaderboard. This is normal if this is the first time the player plays. Without a leaderboard
                 //position, it makes no sense to list an "around user" board, so we cancel it.
                 return true;
