@@ -134,9 +134,10 @@ namespace SoG
                         xGlobalData.xMainMenuData.sClientConnectMessage = "Connecting";
                         return;
                     }
-                    else if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection > 2)
+                    else if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection > 2 &&
+                        xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection - 3 < xGlobalData.lxSavedIPs.Count)
                     {
-                        // Enter on a saved entry indexes lxSavedIPs without the range check used
+                        // Enter on a saved entry indexes lxSavedIPs with the same range check used
                         // by the Action path further down.
                         this.sNetworkAdressOverride = xGlobalData.lxSavedIPs[xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection - 3].sAdress;
                         this.xTextInputMaster.lxActiveInputs["ClientInput"].sInput = this.sNetworkAdressOverride;
