@@ -1001,7 +1001,7 @@ namespace SoG
                     {
                         hsBagman.ChangeAllSeasonItems("summer");
                     }
-                    if (hsBagman.enCurrentSeason == RenderMaster.PlayfieldRenderPass.Season_Fall)
+                    else if (hsBagman.enCurrentSeason == RenderMaster.PlayfieldRenderPass.Season_Fall)
                     {
                         hsBagman.ChangeAllSeasonItems("fall");
                     }
@@ -1609,6 +1609,7 @@ namespace SoG
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                     {
                         OutMessage creator = this._Network_CreateMessage();
+                        creator.Write((Byte)253);
                         creator.Write((Byte)80);
                         creator.Write((UInt16)xGameSessionData.xRogueLikeSession.enQuestSavedForQuery);
                         creator.Write((Byte)3);
@@ -1637,6 +1638,7 @@ namespace SoG
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                         {
                             OutMessage creator = _Network_CreateMessage();
+                            creator.Write((Byte)253);
                             creator.Write((Byte)80);
                             creator.Write((UInt16)questID);
                             creator.Write((Byte)1);
