@@ -197,11 +197,11 @@ namespace SoG
             bool bIsGamepad = this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Gamepad360;
             SpriteFont font = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
             // First pass: measures the total width of all help entries so the row can be centered
-            // on this_vectorhelp.X. The font chosen in this pass carries over from one entry to
-            // the next once any entry is translated.
+            // on this_vectorhelp.X. The font is chosen per entry, as in the draw pass below.
             float num6 = 0f;
             for (int j = 0; j < this.xInGameMenu.axEntriesBot.Length; j++)
             {
+                font = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
                 if (this.xInGameMenu.axEntriesBot[j].bIsTranslated)
                 {
                     font = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
