@@ -188,8 +188,8 @@ namespace SoG
 
             Vector2 v2Render = new Vector2(226, 98) + v2Shake;
 
-            spriteBatch.Draw(ShopMenu.txSeeds_Bkg, v2Render + v2Shake, new Rectangle(0, 0, 188, 162), Color.White * fAlpha, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
-            spriteBatch.Draw(ShopMenu.txSeeds_Bkg, v2Render + v2Shake + new Vector2(188, 0), new Rectangle(189, 0, 3, 162), Color.White * fAlpha, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.Draw(ShopMenu.txSeeds_Bkg, v2Render, new Rectangle(0, 0, 188, 162), Color.White * fAlpha, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
+            spriteBatch.Draw(ShopMenu.txSeeds_Bkg, v2Render + new Vector2(188, 0), new Rectangle(189, 0, 3, 162), Color.White * fAlpha, 0, Vector2.Zero, 1, SpriteEffects.None, 0);
 
             // The scrollbar is sized for 5 visible rows out of the whole display list, starting at
             // the current scroll offset. It must use the same row count as the loop below.
