@@ -98,15 +98,15 @@ namespace SoG
                 {
                     // The outline is chosen by comparing the text colour with the inactive colour,
                     // so only the selected row gets the brighter shadow.
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Yes"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Yes")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Yes"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Yes")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else if (xGlobalData.xMainMenuData.enFullScreenOption == Options.FullScreenOption.WindowedFullScreen)
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_WindowFull"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_WindowFull")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_WindowFull"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_WindowFull")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_No"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_No")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_No"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_No")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
 
                 #endregion
@@ -145,15 +145,15 @@ namespace SoG
                 // renders a label.
                 if (xGlobalData.xMainMenuData.iZoomOption == 1)
                 {
-                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "1x", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("1x") / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "1x", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("1x") / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else if (xGlobalData.xMainMenuData.iZoomOption == 2)
                 {
-                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "2x", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("2x") / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "2x", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("2x") / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else
                 {
-                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "3x", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("3x") / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "3x", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("3x") / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
 
                 #endregion
@@ -186,11 +186,11 @@ namespace SoG
 
                 if (xOptions.bUsePreload)
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Yes"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Yes")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Yes"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Yes")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_No"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_No")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_No"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_No")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
 
                 #endregion
@@ -395,15 +395,15 @@ namespace SoG
                     // means always, while ally and player bars count from 0.
                     if (xOptions.byEnemyBars == 1)
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                     else if (xOptions.byEnemyBars == 2)
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_OnHit"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_OnHit")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_OnHit"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_OnHit")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                     else
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                 }
                 else if (xGlobalData.xMainMenuData.iOptionsHPBarSelection == 1)
@@ -415,15 +415,15 @@ namespace SoG
                     }
                     if (xOptions.byAllyBars == 0)
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                     else if (xOptions.byAllyBars == 1)
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                     else
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                 }
                 else
@@ -435,15 +435,15 @@ namespace SoG
                     }
                     if (xOptions.byPlayerBars == 0)
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                     else if (xOptions.byPlayerBars == 1)
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_LowHP")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                     else
                     {
-                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                        _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_HPBars_Always")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                     }
                 }
 
@@ -478,19 +478,19 @@ namespace SoG
                 // shows as off.
                 if (xOptions.byDamageNumbers == 0)
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Default"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Default")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Default"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Default")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else if (xOptions.byDamageNumbers == 1)
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Classic"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Classic")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Classic"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Classic")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else if (xOptions.byDamageNumbers == 2)
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Minimalist"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Minimalist")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Minimalist"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Minimalist")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_DamageNumbers_Off")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
 
                 #endregion
@@ -524,15 +524,15 @@ namespace SoG
                 // as instant.
                 if (xOptions.iMessageDelay == 0)
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Slow"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Slow")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Slow"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Slow")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else if (xOptions.iMessageDelay == 1)
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Normal"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Normal")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Normal"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Normal")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else
                 {
-                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Instant"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Instant")) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(xFont, CAS.GetLibraryText("Menus", "MainMenu_Options_Instant"), new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(xFont.MeasureString(CAS.GetLibraryText("Menus", "MainMenu_Options_Instant")) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
 
                 #endregion
@@ -560,11 +560,11 @@ namespace SoG
                 // empty while the arrows are still drawn.
                 if (enNetworkType == NetworkType.Steam)
                 {
-                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "Steam", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("Steam") / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "Steam", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("Steam") / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
                 else if (enNetworkType == NetworkType.Lidgren)
                 {
-                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "IP", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("IP") / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                    _RenderMaster_RenderTextWithOutline(FontManager.Bold10, "IP", new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString("IP") / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
                 }
 
                 #endregion
@@ -634,7 +634,7 @@ namespace SoG
                     // is active.
                     szLanguageName = lxOverridableDialogues_List[xGlobalData.xMainMenuData.iLanguageIndex].sDisplayNameEnglish;
                 }
-                _RenderMaster_RenderTextWithOutline(FontManager.Bold10, szLanguageName, new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString(szLanguageName) / 2), 1, xTextColor, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
+                _RenderMaster_RenderTextWithOutline(FontManager.Bold10, szLanguageName, new Vector2(321, iLine_Y + 18), Utility.Vector2_ToInts(FontManager.Bold10.MeasureString(szLanguageName) / 2), 1, xTextColor * fFade, xTextColor != xMenu_InactiveColor1 ? xMenu_ShadowColor1 : xMenu_ShadowColor2, false);
 
                 #endregion
             }
