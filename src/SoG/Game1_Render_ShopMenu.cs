@@ -296,9 +296,8 @@ namespace SoG
 			float fMaxWidth = 0.0f;
 			for (int i = 0; i < xInGameMenu.axEntriesBot.Length; ++i)
 			{
-				// The font is not reset inside this loop. Once a translated entry switches it,
-				// later entries are measured with that font too, unlike the drawing loop, which
-				// resets it for each entry.
+				// The font is reset for each entry, as in the drawing loop.
+				fontMage = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
 				if (xInGameMenu.axEntriesBot[i].bIsTranslated == true)
 				{ fontMage = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1); }
 
