@@ -1031,9 +1031,9 @@ namespace SoG
                                     }
                                     else
                                     {
-                                        // The left pool's map is loaded from global content, while
-                                        // the right one comes from region content.
-                                        xLevelMaster.xCurrentLevel.xSurfaceMap.AddSurfaceMap(CAS.GlobalContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/SeasonChange/Water/WaterA_WaterMap"), pWaterArea);
+                                        // The left pool's map is loaded from region content, like
+                                        // the right one.
+                                        xLevelMaster.xCurrentLevel.xSurfaceMap.AddSurfaceMap(CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/SeasonChange/Water/WaterA_WaterMap"), pWaterArea);
                                         xLevelMaster.xCurrentLevel.xSurfaceMap.AddSurfaceMap(RenderMaster.txNoTex, new Point(0, 0), RenderMaster.PlayfieldRenderPass.Season_Winter);
                                     }
                                     scb.AddShallowWater(CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/SeasonChange/Water/WaterA_WaterSurface"), CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/SeasonChange/Water/WaterA_WaterSurface"), new Vector2(pWaterArea.X, pWaterArea.Y));
