@@ -310,54 +310,52 @@ namespace SoG
         {
             int iVal = 0;
 
-            // Only the first reward found in this order counts, because the checks are an else-if
-            // chain. Owning the tavern tent yields 1000 even if later rewards are also owned. The
-            // result is 0 when none is owned.
+            // Every owned reward adds its value to the total. The result is 0 when none is owned.
             if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_TavernTent))
             {
                 iVal += 1000;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_Roads))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_Roads))
             {
                 iVal += 1235;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_Well))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_Well))
             {
                 iVal += 1500;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_FarmField))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_FarmField))
             {
                 iVal += 1800;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_StartingtonHouses))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_StartingtonHouses))
             {
                 iVal += 2100;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_ChickenCoop))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_ChickenCoop))
             {
                 iVal += 2400;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_ElmevoRenewed))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_ElmevoRenewed))
             {
                 iVal += 2700;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_PavedRoads))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_PavedRoads))
             {
                 iVal += 3000;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_BetterFarmsAndFlowers))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_BetterFarmsAndFlowers))
             {
                 iVal += 3300;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_StreetLights))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_StreetLights))
             {
                 iVal += 3600;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_Fountain))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_Fountain))
             {
                 iVal += 3900;
             }
-            else if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_EvergrindHouses))
+            if (xGlobalData.xLocalRoguelikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_EvergrindHouses))
             {
                 iVal += 4200;
             }
