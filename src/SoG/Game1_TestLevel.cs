@@ -350,8 +350,6 @@ namespace SoG
         // Swap render layers with cafe sign
         xEnv.xRenderComponent.fVirtualHeight += __iHeightModInObjectLoad;
         xRenderMaster.RegisterSortedRenderComponent(xEnv.xRenderComponent);
-        xEnv.xRenderComponent.fVirtualHeight += __iHeightModInObjectLoad;
-        xRenderMaster.RegisterSortedRenderComponent(xEnv.xRenderComponent);
         // From this point xEnv.xRenderComponent refers to the lower cafe picture. The main picture
         // is already registered, so replacing the field does not remove it.
         xEnv.xRenderComponent = new StaticRenderComponent(xLevelMaster.contRegionContent.Load<Texture2D>("Sprites/Environment/Buildings/Evergrind/cafe_bot"));
