@@ -231,6 +231,9 @@ namespace SoG
                     // both ends of the list.
                     if (!bInvitePermitted && licsToChooseFrom.Count > 0)
                     {
+                        if (xGlobalData.xMainMenuData.iInviteScreenSelection >= licsToChooseFrom.Count)
+                            xGlobalData.xMainMenuData.iInviteScreenSelection = licsToChooseFrom.Count - 1;
+
                         if (xInput_Menu.Down.bPressed)
                         {
                             xGlobalData.xMainMenuData.iInviteScreenSelection++;
@@ -258,9 +261,8 @@ namespace SoG
                             xGlobalData.xMainMenuData.iInviteScreenScrollOffset = xGlobalData.xMainMenuData.iInviteScreenSelection;
 
 
-                        // This index assumes iInviteScreenSelection is still within the current
-                        // list. It is only reset to 0 when the panel opens, so it can go out of
-                        // range if the list shrinks while the panel is open.
+                        // iInviteScreenSelection is kept within the current list above, so it
+                        // stays in range even if the list shrinks while the panel is open.
                         CSteamID cs = licsToChooseFrom[xGlobalData.xMainMenuData.iInviteScreenSelection];
                         if (xInput_Menu.Action.bPressed && 
                             !xGlobalData.xMainMenuData.diiInviteDelayTimer.ContainsKey(cs.m_SteamID))
