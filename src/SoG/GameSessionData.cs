@@ -237,7 +237,7 @@ namespace SoG
                     this.lenRandomNormalTreasure.RemoveAt(0);
 
                 for (int i = 0; i < lenFloorTreasure.Count; i++)
-                    this.lenRandomNormalTreasure.Add(lenFloorTreasure[i]);
+                    this.AddTreasureToList(this.lenRandomNormalTreasure, lenFloorTreasure[i]);
 
                 iToRemove = this.lenRandomNiceTreasure.Count / 3;
                 for (int i = 0; i < iToRemove; i++)
@@ -249,7 +249,7 @@ namespace SoG
                 }
 
                 for (int i = 0; i < lenFloorNiceTreasure.Count; i++)
-                    this.lenRandomNiceTreasure.Add(lenFloorNiceTreasure[i]);
+                    this.AddTreasureToList(this.lenRandomNiceTreasure, lenFloorNiceTreasure[i]);
             }
 
             public List<ItemCodex.ItemTypes> GetNormalTreasuresFromFloors(int iStartFloor, int iEndFloor)
@@ -1143,6 +1143,8 @@ namespace SoG
                         xSession.iLastFloorWithNurse = this.iLastFloorWithNurse;
 
 
+                        xSession.iFloorsWithoutShop = this.iFloorsWithoutShop;
+                        xSession.iFloorsWithoutEvents = this.iFloorsWithoutEvents;
                         xSession.iFloorsWithoutDoubleGauntlets = this.iFloorsWithoutDoubleGauntlet;
 
                         xSession.iRoomsWithoutNurse = this.iRoomsWithoutNurse;
