@@ -655,7 +655,7 @@ namespace SoG
                     }
                     else
                     {
-
+                        iLoopingSoundCloseCounter = 0;
                         if (cuePushLoop == null)
                         {
                             cuePushLoop = Program.game.xSoundSystem.PlayCue(sSoundPath, xTransform);
