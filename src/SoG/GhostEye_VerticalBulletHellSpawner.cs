@@ -75,20 +75,22 @@ namespace SoG
 
         public override void Update()
         {
-            if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client
-                || xRenderComponent.iActiveAnimation == 3 )
+            if( xRenderComponent.iActiveAnimation == 3 )
+                return;
+
+            if( iClientDelayLol > 0 )
+            {
+                --iClientDelayLol;
+                // Advances the animation one extra step per frame while a client-side delay is pending.
+                xRenderComponent.Update();
+            }
+
+            if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client )
                 return;
             if( iFirstExtraDelay > 0 )
             {
                 --iFirstExtraDelay;
                 return;
-            }
-
-            if( iClientDelayLol > 0 )
-            {
-                --iClientDelayLol;
-                // Intended to advance the animation further while a client-side delay is pending.
-                xRenderComponent.Update();
             }
 
             ++iCounter;
