@@ -226,6 +226,28 @@ namespace SoG
                         }
                         else
                         {
+                            if (this.iTouched > 0)
+                            {
+                                if (cueSpotted != null)
+                                {
+                                    cueSpotted.Stop();
+                                    cueSpotted = null;
+                                }
+                                foreach (DynamicEnvironment de in Program.game.xEntityMaster.dixDynamicEnvironment.Values)
+                                {
+                                    if (de != this && de is GhostEye_Scanning)
+                                    {
+                                        (de as GhostEye_Scanning).xLight.SetScale(1f);
+                                    }
+                                }
+                                if (this.xRenderComponent.iActiveAnimation == (ushort)AnimationStates.Angry_LockOn)
+                                {
+                                    this.xRenderComponent.SwitchAnimation((ushort)AnimationStates.Angry_Idle);
+                                }
+                                this.xOnEyeLight.SetAlpha(0f);
+                                Program.game.xRenderMaster.xZoomControls.fScale = 1f;
+                                Program.game.xLevelMaster.xCurrentLevel.cDark = Program.game.xLevelMaster.xCurrentLevel.cCurrentTrueDarknessColor * Program.game.xLevelMaster.xCurrentLevel.fCurrentTrueDarknessAlpha;
+                            }
                             this.iTouched = 0;
                         }
                     }
