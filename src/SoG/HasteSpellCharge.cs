@@ -312,14 +312,14 @@ namespace SoG
 
             float fASPD = 2.0f;
             float fCSPD = 2.0f;
-            // Levels 4 and 5 fall back to the level 1 value of 2, since only levels 2 and 3 are
-            // raised here; iSpellLevel is then added to each stat.
+            // Level 2 raises each stat to 5 and level 3 and above raise it to 10; iSpellLevel is
+            // then added to each stat.
             if (iChargeLevel == 2)
             {
                 fASPD = 5.0f;
                 fCSPD = 5.0f;
             }
-            else if (iChargeLevel == 3)
+            else if (iChargeLevel >= 3)
             {
                 fASPD = 10.0f;
                 fCSPD = 10.0f;
