@@ -195,13 +195,13 @@ namespace SoG
         {
             base.InstructionsFromServer(byInstructionID, afParams);
 
-            // Instruction 1 (release) runs only where bLocalOrServer holds, and instruction 2 (new
-            // level) only where it does not. Each side thus acts on the message the other side
+            // Instruction 1 (release) and instruction 2 (new level) both run only where
+            // bLocalOrServer does not hold. Each side thus acts on the message the other side
             // sent.
             if (byInstructionID == 1)
             {
                 // Release
-                if (bLocalOrServer) Release();
+                if (!bLocalOrServer) Release();
             }
 
             else if (byInstructionID == 2)
