@@ -44,7 +44,7 @@ namespace SoG
             // Lights sit 4 pixels above the flame; the big candle is taller, so its light goes a
             // further 3 up, to -7.
             Program.game._EntityMaster_AddWatcher(new Watchers.MatchRenderOffsetWatcher(xFire1.xRenderComponent, xLight1.xRenderComponent, new Microsoft.Xna.Framework.Vector2(0, -4 + (enEffect == SortedAnimated.SortedAnimatedEffects._Stuff_Candle_BigA_NoLight ? -3 : 0))));
-            Program.game._EntityMaster_AddWatcher(new Watchers.MatchVirtualHeightWatcher(xFire1.xRenderComponent, xFire1.xRenderComponent, 0));
+            Program.game._EntityMaster_AddWatcher(new Watchers.MatchVirtualHeightWatcher(xFire1.xRenderComponent, xLight1.xRenderComponent, 0));
             Program.GetTheGame()._DynamicLight_CreateDynamicLight(xLight1);
             // Only the flame is tracked; its light is mounted on the flame and set to fade, so the
             // light is cleaned up through the flame rather than through this list.
