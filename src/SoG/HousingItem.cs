@@ -412,7 +412,7 @@ namespace SoG
         protected override void ReadExtraData(BinaryReader data)
         {
             byte sCurrentSkin = data.ReadByte();
-            if (dsxFurnitureSkins.Count > 0)
+            if (dsxFurnitureSkins.Count > 0 && sCurrentSkin < lsSkinListOrder.Count)
             {
                 this.sCurrentSkin = lsSkinListOrder[sCurrentSkin];
                 SetNewSkin(this.sCurrentSkin);
@@ -470,6 +470,7 @@ namespace SoG
 
         public override void Update()
         {
+            base.bUpdateEntity = false;
             base.Update();
             if (bUpdateEntity)
                 xEntity.Update();
@@ -564,7 +565,7 @@ namespace SoG
         protected override void ReadExtraData(BinaryReader data)
         {
             byte sCurrentSkin = data.ReadByte();
-            if (dsxFurnitureSkins.Count > 0)
+            if (dsxFurnitureSkins.Count > 0 && sCurrentSkin < lsSkinListOrder.Count)
             {
                 this.sCurrentSkin = lsSkinListOrder[sCurrentSkin];
                 SetNewSkin(this.sCurrentSkin);
