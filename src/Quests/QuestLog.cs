@@ -913,7 +913,7 @@ namespace Quests
                                 {
                                     if (theGame.dixPlayers.ContainsKey(AmountFor.Key))
                                     {
-                                        UInt16 iRemovedNow = AmountFor.Value;
+                                        UInt16 iRemovedNow = (UInt16)(AmountFor.Value - Math.Min(AmountFor.Value, iEqualShare));
                                         if (iRemovedNow > iAmountLeft)
                                             iRemovedNow = iAmountLeft;
                                         theGame._Item_Remove(xObjective.enTypeToGet, theGame.dixPlayers[AmountFor.Key], iRemovedNow);
