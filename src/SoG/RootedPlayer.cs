@@ -195,6 +195,8 @@ namespace SoG {
 			if (Program.game.xStolenInput == this)
 				Program.game.xStolenInput	= null;
 
+			if (xStuckPlayer == null)
+				return;
 			xStuckPlayer.xCollisionComponent.xMovementCollider.fWeight	= 10f;
 			xStuckPlayer.xRenderComponent.SwitchAnimation((ushort)PlayerEntity.AzothAnimations.IdleHorizontal, Animation.CancelOptions.IgnoreIfPlaying);
 		}
