@@ -117,6 +117,8 @@ namespace SoG {
 			if (Program.game.xStolenInput == this)
 				Program.game.xStolenInput	= null;
 
+			if (xStuckPlayer == null)
+				return;
 			xStuckPlayer.xCollisionComponent.xMovementCollider.fWeight	= 10f;
 
 			if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client) {
