@@ -28,9 +28,8 @@ namespace SoG
 
             for (int i = 0; i < lenItemsToDrop.Count; i++)
             {
-                // Each random velocity part is NextDouble minus 1, so it lies in [-1, 0) and items
-                // scatter up and to the left.
-                xGame._EntityMaster_AddItem(lenItemsToDrop[i], v2DropSpot, 0f, 1, new Vector2((float)xGame.randomInLogic.NextDouble() * 1f - 1f, (float)xGame.randomInLogic.NextDouble() * 1f - 1f));
+                // Each random velocity part lies in [-1, 1), so items scatter all around.
+                xGame._EntityMaster_AddItem(lenItemsToDrop[i], v2DropSpot, 0f, 1, new Vector2((float)xGame.randomInLogic.NextDouble() * 2f - 1f, (float)xGame.randomInLogic.NextDouble() * 2f - 1f));
             }
         }
     }
