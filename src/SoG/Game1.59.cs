@@ -107,7 +107,7 @@ namespace SoG
 
 				if (xCurrentRoom.xWest != null)
 				{
-					xBag.AddCollider(new BoxCollider(new Rectangle(60, 168, 39, iSaveFileIteration)));
+					xBag.AddCollider(new BoxCollider(new Rectangle(60, 168, 39, 109)));
 
 					// The west column mirrors the east one. The outer sprites are at x 90 and the
 					// middle six at x 92, so the outer pair sits 2 px further out, here to the
@@ -167,7 +167,7 @@ namespace SoG
 
 				if (xCurrentRoom.xWest != null)
 				{
-					xBag.AddCollider(new BoxCollider(new Rectangle(149, 168, 39, iSaveFileIteration)));
+					xBag.AddCollider(new BoxCollider(new Rectangle(149, 168, 39, 109)));
 
 					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(179f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
 					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
@@ -224,7 +224,7 @@ namespace SoG
 
 				if (xCurrentRoom.xWest != null)
 				{
-					xBag.AddCollider(new BoxCollider(new Rectangle(60, 198, 39, iSaveFileIteration)));
+					xBag.AddCollider(new BoxCollider(new Rectangle(60, 198, 39, 109)));
 
 					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
 					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 6f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
@@ -282,7 +282,7 @@ namespace SoG
 
 				if (xCurrentRoom.xWest != null)
 				{
-					xBag.AddCollider(new BoxCollider(new Rectangle(184, 168, 39, iSaveFileIteration)));
+					xBag.AddCollider(new BoxCollider(new Rectangle(184, 168, 39, 109)));
 
 					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(214f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
 					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
@@ -339,7 +339,7 @@ namespace SoG
 
 				if (xCurrentRoom.xWest != null)
 				{
-					xBag.AddCollider(new BoxCollider(new Rectangle(125, 188, 39, iSaveFileIteration)));
+					xBag.AddCollider(new BoxCollider(new Rectangle(125, 188, 39, 109)));
 
 					// The west sprites start at y 212, which is 24 px below the collider's top at
 					// 188. The east column in this layout starts 19 px below its collider, so the
