@@ -71,10 +71,7 @@ namespace SoG
                         // along the collider.
                         if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xNorth != null)
                         {
-                            // Unlike the other sides, the Y of this rectangle comes from
-                            // iSaveFileIteration rather than a literal, so its vertical position
-                            // depends on that field's value.
-                            xBagRef.AddCollider(new BoxCollider(new Rectangle(292, iSaveFileIteration, 58, 23)));
+                            xBagRef.AddCollider(new BoxCollider(new Rectangle(292, 109, 58, 23)));
                             // The effect sprite comes from the session's current region, so the
                             // same coordinates show a different barrier art per region. The result
                             // of _EffectMaster_AddEffect is cast with "as", and the bagman
@@ -125,9 +122,7 @@ namespace SoG
                         // can be shared with variant 0 even though the structure is identical.
                         if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xNorth != null)
                         {
-                            // Like variant 0's north side, this rectangle's Y is
-                            // iSaveFileIteration and not a fixed coordinate.
-                            xBagRef.AddCollider(new BoxCollider(new Rectangle(289, iSaveFileIteration, 62, 29)));
+                            xBagRef.AddCollider(new BoxCollider(new Rectangle(289, 109, 62, 29)));
                             xBagRef.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295, 126), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
                             xBagRef.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(308, 132), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
                             xBagRef.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(322, 134), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
