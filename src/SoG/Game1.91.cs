@@ -31,7 +31,7 @@ namespace SoG
             }
             else
             {
-                spriteBatch.Draw(xGlobalData.xMainMenuData.txChar_GenderFemale, new Vector2(332, 152), null, Color.White * fAlpha, 0, Utility.PointToVector2(xGlobalData.xMainMenuData.txChar_GenderMale.Bounds.Center), 1, SpriteEffects.None, 0);
+                spriteBatch.Draw(xGlobalData.xMainMenuData.txChar_GenderFemale, new Vector2(332, 152), null, Color.White * fAlpha, 0, Utility.PointToVector2(xGlobalData.xMainMenuData.txChar_GenderFemale.Bounds.Center), 1, SpriteEffects.None, 0);
             }
 
             Color xColBadEntry = Color.Gray * 0.8f;
