@@ -303,13 +303,13 @@ namespace SoG
             float fRadius = 150.0f;
 
             ushort usDEFIncrease = 10;
-            // DEF bonus: 10 at level 1, 15 at level 2 and 30 at level 3. Levels 4 and 5 fall back
-            // to 10. Each spell level adds 2, so spell level 3 at charge 3 gives 36.
+            // DEF bonus: 10 at level 1, 15 at level 2 and 30 at level 3 and above. Each spell level
+            // adds 2, so spell level 3 at charge 3 gives 36.
             if (iChargeLevel == 2)
             {
                 usDEFIncrease = 15;
             }
-            else if (iChargeLevel == 3)
+            else if (iChargeLevel >= 3)
             {
                 usDEFIncrease = 30;
             }
