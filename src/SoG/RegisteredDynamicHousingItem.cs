@@ -116,10 +116,10 @@ namespace SoG
 					dynamicLight.enDestructionType = DynamicLight.DestructionType.Fade;
 					dynamicLight.fFlicker = 0.2f;
 					dynamicLight.iFlickerInterval = 38;
-					// These watchers keep the light's render offset matched to the wisp's and
-					// update the wisp's virtual height.
+					// These watchers keep the light's render offset and virtual height matched
+					// to the wisp's.
 					Program.game._EntityMaster_AddWatcher(new Watchers.MatchRenderOffsetWatcher(ambientHousingWisp.xRenderComponent, dynamicLight.xRenderComponent, new Vector2(10f, 1f)), true);
-					Program.game._EntityMaster_AddWatcher(new Watchers.MatchVirtualHeightWatcher(ambientHousingWisp.xRenderComponent, ambientHousingWisp.xRenderComponent, 0f), true);
+					Program.game._EntityMaster_AddWatcher(new Watchers.MatchVirtualHeightWatcher(ambientHousingWisp.xRenderComponent, dynamicLight.xRenderComponent, 0f), true);
 					Program.GetTheGame()._DynamicLight_CreateDynamicLight(dynamicLight);
 				}
 				else if (dynamicEnvironment is Housing_AncientStatue)
