@@ -243,11 +243,11 @@ namespace SoG
 
                 fShakePower *= 3.5f;
 
-                // Each axis moves by a random amount in [-0.5, power - 0.5). Right after a hit the
-                // power is 50 / 50 * 3.5 = 3.5, so each axis moves between -0.5 and 3.0 pixels.
+                // Each axis moves by a random amount in [-power / 2, power / 2). Right after a hit
+                // the power is 50 / 50 * 3.5 = 3.5, so each axis moves between -1.75 and 1.75 pixels.
                 // The range falls off as iShaker counts down.
-                v2RenderPos  += new Vector2(fShakePower* (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f,
-                               fShakePower * (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f);
+                v2RenderPos  += new Vector2(fShakePower* ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f),
+                               fShakePower * ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f));
 
                 iShaker--;
 
@@ -377,8 +377,8 @@ namespace SoG
 
                 fShakePower *= 3.5f;
 
-                v2RenderPos += new Vector2(fShakePower * (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f,
-                               fShakePower * (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f);
+                v2RenderPos += new Vector2(fShakePower * ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f),
+                               fShakePower * ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f));
 
                 iShaker--;
 
