@@ -87,7 +87,7 @@ namespace SoG
             if (iShaker > 0)
             {
                 float fShake = iShaker / 50f * 3.5f;
-                v2RenderPos += new Vector2(fShake * (float)CAS.RandomInVisual.NextDouble() - 0.5f, fShake * (float)CAS.RandomInVisual.NextDouble() - 0.5f);
+                v2RenderPos += new Vector2(fShake * ((float)CAS.RandomInVisual.NextDouble() - 0.5f), fShake * ((float)CAS.RandomInVisual.NextDouble() - 0.5f));
                 iShaker--;
             }
             if (iFlash > 0)
