@@ -420,11 +420,10 @@ namespace SoG
             {
                 // Shake strength scales with iShaker, which OnHit sets to 50 and which drops by
                 // one each frame, so the offset starts near 3.5 pixels and eases to zero. The
-                // random offset is shifted by only 0.5, so the bar jitters mostly down and right
-                // rather than around its resting spot.
+                // random offset is centred, so the bar jitters around its resting spot.
                 float fAmount = (float)iShaker / 50;
                 fAmount *= 3.5f;
-                v2DrawPos += new Vector2(fAmount * (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f, fAmount * (float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f);
+                v2DrawPos += new Vector2(fAmount * ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f), fAmount * ((float)Program.GetTheGame().randomInVisual.NextDouble() - 0.5f));
                 iShaker--;
             }
 
