@@ -645,7 +645,7 @@ namespace Watchers
             }
             else if (recCameraTooltip.Bottom > xLevel.recCurrentBounds.Bottom)
             {
-                recCameraTooltip.Y = xLevel.recCurrentBounds.Bottom - iScreenHeight;
+                recCameraTooltip.Y = Math.Max(xLevel.recCurrentBounds.Top, xLevel.recCurrentBounds.Bottom - iScreenHeight);
             }
 
             if (recCameraTooltip.Left < xLevel.recCurrentBounds.Left)
@@ -654,7 +654,7 @@ namespace Watchers
             }
             else if (recCameraTooltip.Right > xLevel.recCurrentBounds.Right)
             {
-                recCameraTooltip.X = xLevel.recCurrentBounds.Right - iScreenWidth;
+                recCameraTooltip.X = Math.Max(xLevel.recCurrentBounds.Left, xLevel.recCurrentBounds.Right - iScreenWidth);
             }
 
             v2PlayerPosition = Utility.PointToVector2(recCameraTooltip.Center);
@@ -749,7 +749,7 @@ namespace Watchers
             }
             else if (recCameraTooltip.Bottom > xLevel.recCurrentBounds.Bottom)
             {
-                recCameraTooltip.Y = xLevel.recCurrentBounds.Bottom - iScreenHeight;
+                recCameraTooltip.Y = Math.Max(xLevel.recCurrentBounds.Top, xLevel.recCurrentBounds.Bottom - iScreenHeight);
             }
 
             if (recCameraTooltip.Left < xLevel.recCurrentBounds.Left)
@@ -758,7 +758,7 @@ namespace Watchers
             }
             else if (recCameraTooltip.Right > xLevel.recCurrentBounds.Right)
             {
-                recCameraTooltip.X = xLevel.recCurrentBounds.Right - iScreenWidth;
+                recCameraTooltip.X = Math.Max(xLevel.recCurrentBounds.Left, xLevel.recCurrentBounds.Right - iScreenWidth);
             }
 
             // Offset is clamped player center minus the rounded current view center, so the first
@@ -839,7 +839,7 @@ namespace Watchers
                 }
                 else if (recCameraTooltip.Bottom > xLevel.recCurrentBounds.Bottom)
                 {
-                    recCameraTooltip.Y = xLevel.recCurrentBounds.Bottom - iScreenHeight;
+                    recCameraTooltip.Y = Math.Max(xLevel.recCurrentBounds.Top, xLevel.recCurrentBounds.Bottom - iScreenHeight);
                 }
 
                 if (recCameraTooltip.Left < xLevel.recCurrentBounds.Left)
@@ -848,7 +848,7 @@ namespace Watchers
                 }
                 else if (recCameraTooltip.Right > xLevel.recCurrentBounds.Right)
                 {
-                    recCameraTooltip.X = xLevel.recCurrentBounds.Right - iScreenWidth;
+                    recCameraTooltip.X = Math.Max(xLevel.recCurrentBounds.Left, xLevel.recCurrentBounds.Right - iScreenWidth);
                 }
 
                 v2PlayerPosition = Utility.PointToVector2(recCameraTooltip.Center);
