@@ -305,6 +305,11 @@ namespace SoG
 					this.v2OverrideIndicatorPosition = Vector2.Zero;
 				}
 			}
+			else
+			{
+				this.xOverrideTarget = null;
+				this.v2OverrideIndicatorPosition = Vector2.Zero;
+			}
 			if (lxEnemies.Count == 0)
 			{
 				return null;
