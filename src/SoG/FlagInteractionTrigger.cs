@@ -77,9 +77,9 @@ namespace SoG
         public void SetInfo(Collider colInteractCollider, byte byDir, FlagCodex.FlagID enFlagID, byte bySubFlag = 0)
         {
             this.colInteractCollider = colInteractCollider;
-            // Uses <=, so a value equal to NumberCommonDirections is still passed to
+            // Uses <, so a value equal to NumberCommonDirections is not passed to
             // SwitchAnimation.
-            if (byDir <= (byte)Animation.CommonAnimationDirection.NumberCommonDirections)
+            if (byDir < (byte)Animation.CommonAnimationDirection.NumberCommonDirections)
                 this.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying); 
             this.enFlagID = enFlagID;
             this.bySubFlag = bySubFlag;
