@@ -203,7 +203,7 @@ namespace SoG
 
             // This fades an earlier flash by 0.05 per frame and clears the shader once it reaches
             // zero.
-            if (fFlashGrade > 0.0f)
+            if (fFlashGrade > 0.0f && iChargeLevel < 3)
             {
                 fFlashGrade -= 0.05f;
                 xOwnerView.xEntity.xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], 6);
