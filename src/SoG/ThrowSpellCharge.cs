@@ -197,9 +197,9 @@ namespace SoG
                 SendServerRequest((byte)100, new float[] { xTargetEffect.xTransform.v2Pos.X, xTargetEffect.xTransform.v2Pos.Y });
             }
 
-            // This fade runs before the level 3+ pulse below, so below level 3 any leftover flash
-            // drains by 0.05 per update and the effect is cleared once it reaches zero.
-            if (fFlashGrade > 0)
+            // This fade runs only below level 3, so it does not fight the level 3+ pulse below; any
+            // leftover flash drains by 0.05 per update and the effect is cleared once it reaches zero.
+            if (fFlashGrade > 0 && iChargeLevel < 3)
             {
                 fFlashGrade -= 0.05f;
                 xOwnerView.xEntity.xRenderComponent.SetEffect(Program.GetTheGame().dsxEffects["FlashWhite"], 6);
