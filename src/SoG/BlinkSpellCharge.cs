@@ -101,7 +101,7 @@ namespace SoG
             iNetworkCounter++;
 
             // Make the caster flash white!
-            if (fFlashGrade > 0.0f)
+            if (fFlashGrade > 0.0f && iChargeLevel < 3)
             {
                 // Fades 0.05 per frame, and the effect is cleared once the grade reaches zero so
                 // the caster stops rendering white.
