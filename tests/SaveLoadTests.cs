@@ -29,6 +29,8 @@ namespace Game.Tests
                     g._Player_ApplyLvUpBonus(xView);
                 xView.xInventory.SetMoney(1234);
                 xView.xInventory.AddItem(ItemCodex.ItemTypes._Misc_Branch, 3);
+                xView.xInventory.AddItem(ItemCodex.ItemTypes._Bow_WoodenBow, 1);
+                xView.xInventory.AddItem(ItemCodex.ItemTypes._Bow_Arrows, 40);
                 g._Saving_SaveCharacterToFile(2);
 
                 g._Menu_StartNewGame();
@@ -41,6 +43,7 @@ namespace Game.Tests
             Assert.Equal(5, host.Run(g => (int)g.xLocalPlayer.xViewStats.iLevel));
             Assert.Equal(1234, host.Run(g => g.xLocalPlayer.xInventory.GetMoney()));
             Assert.Equal(3, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Misc_Branch)));
+            Assert.Equal(40, host.Run(g => g.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Bow_Arrows)));
 
             host.Run(g => g._Saving_DeleteCharacterFile(2));
             host.Run(g => { g._Menu_StartNewGame(); return 0; });
