@@ -88,6 +88,7 @@ namespace Behaviours
             this.xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             this.xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             this.xOwner.xAttackPhase.CancelPhase();
+            this.RemoveBreathAP();
             // Animation and position sync are turned off so that server updates cannot pull the
             // body out of its local death animation.
             this.xOwner.bSyncAnimationWithServer = false;
