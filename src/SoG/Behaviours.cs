@@ -455,12 +455,11 @@ namespace Behaviours
                 {
                     float fRad = (0.25f * MathHelper.Pi * i) + (float)x2.NextDouble() * 0.25f * MathHelper.Pi;
                     // Even-numbered particles are sent backward along the headbutt direction,
-                    // spread over a half circle, with odd-numbered particles spread in a ring. The
-                    // spread uses the logic random generator while the rest uses the visual one.
+                    // spread over a half circle, with odd-numbered particles spread in a ring.
                     if (i % 2 == 0) //Half go back...
                     {
                         fRad = Utility.Vector2ToRadiansReverse(-v2AttackDirection);
-                        fRad += -MathHelper.PiOver2 + ((float)CAS.RandomInLogic.NextDouble() * MathHelper.Pi);
+                        fRad += -MathHelper.PiOver2 + ((float)x2.NextDouble() * MathHelper.Pi);
                     }
                     if (xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Autumn)
                     {
