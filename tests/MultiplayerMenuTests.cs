@@ -67,6 +67,46 @@ namespace Game.Tests
             Assert.Equal(NetworkHelperInterface.NetworkRole.LocalOnly, host.Run(g => g.xNetworkInfo.enCurrentRole));
         }
 
+        /// <summary>
+        /// Join page: a connect to 127.0.0.1 (nothing listens there) cancelled by Escape leaves the cursor parked at 10;
+        /// Enter then is no saved address (there are none) and gives no fatal error.
+        /// </summary>
+        [Fact]
+        public void EnterAfterACancelledConnectDoesNotIndexPastTheSavedAddresses()
+        {
+            try
+            {
+                host.OpenTopMenu();
+                host.PressDownUntil(() => Menu.iTopMenuSelection, 0);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
+                host.PressDownUntil(() => Menu.iMultiOrSingleplayerSelection, 1);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Multiplayer);
+                host.PressDownUntil(() => Menu.iMultiplayerRootSelection, 1);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.ClientEnterIP);
+                host.Type("127.0.0.1");
+                host.Frames(1);
+                host.Press(Keys.Enter);
+                Assert.True(host.Run(g => Menu.bLockInput));
+                host.Press(Keys.Escape);
+                Assert.Equal(10, host.Run(g => Menu.iMultiplayerSetPasswordSelection));
+                host.Press(Keys.Enter);
+                host.Frames(5);
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                for (int i = 0; i < 6 && host.Run(g => Menu.enMenuLevel != GlobalData.MainMenu.MenuLevel.TopMenu || Menu.enTargetMenuLevel != GlobalData.MainMenu.MenuLevel.Null); i++)
+                {
+                    host.Press(host.Run(g => Menu.enMenuLevel) == GlobalData.MainMenu.MenuLevel.ClientEnterIP ? Keys.Escape : Keys.X);
+                    host.Frames(20);
+                }
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.TopMenu);
+            }
+        }
+
         /// <summary> Runs xdotool (key presses in a game's window, on the display the tests run in). </summary>
         internal static void Xdotool(params string[] asArgs)
         {
