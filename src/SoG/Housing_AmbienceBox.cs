@@ -67,7 +67,7 @@ namespace SoG
         #region Network
         public void CreateAndSendMessage(byte byMain, int iSub)
         {
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client) { return; }
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client && CAS.LocalPlayer != xOwnerItem.xOwnerHouse.xOwningPlayer) { return; }
             OutMessage xOutMessage = CreateMessage();
             xOutMessage.Write(byMain);
             xOutMessage.Write(iSub);
