@@ -113,9 +113,9 @@ namespace SoG
         #region Network
         public void CreateAndSendMessage(byte byMain, int iSub)
         {
-            // Clients never send. The owner's client changes are forwarded by the server from
+            // Clients other than the owner never send. The owner's client changes are forwarded by the server from
             // OnAdvancedNetworkMessage.
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client) { return; }
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client && xOwnerItem.xOwnerHouse.xOwningPlayer != CAS.LocalPlayer) { return; }
             OutMessage xOutMessage = CreateMessage();
             xOutMessage.Write(byMain);
             xOutMessage.Write(iSub);
@@ -144,8 +144,8 @@ namespace SoG
         #endregion
 
         /// <summary>
-        /// Runs on every machine. Inventory changes land on CAS.LocalPlayer, and only the owner
-        /// saves and sends.
+        /// Runs on every machine. Inventory changes land on CAS.LocalPlayer only on the owner's
+        /// machine, and only the owner saves and sends.
         /// </summary>
         public void HarvestOrPlant()
         {
@@ -164,12 +164,12 @@ namespace SoG
             xOwnerItem.xOwnerHouse.AddItem(xOwnerItem.pOwnerCell, xNewItem);
             if (xOwnerItem.xOwnerHouse.xOwningPlayer == CAS.LocalPlayer) { xOwnerItem.xOwnerHouse.xHouseBagman.SaveAndSendSoon(4); }
 
-            if (bHarvestable)
+            if (bHarvestable && xOwnerItem.xOwnerHouse.xOwningPlayer == CAS.LocalPlayer)
             {
                 Program.game._Item_PickUp(enRelatedItem, CAS.LocalPlayer, true);
                 Program.game._Item_CreateItemGetWatcher(CAS.LocalPlayer, enRelatedItem, 120, 0);
             }
-            else
+            else if (xOwnerItem.xOwnerHouse.xOwningPlayer == CAS.LocalPlayer)
             {
                 CAS.LocalPlayer.xInventory.RemoveItem(enRelatedItem, 1);
                 // When the last copy of the item leaves the inventory it is unequipped as well, so
