@@ -94,9 +94,9 @@ namespace SoG
             // Kind 0 carries the new item type as its int. Kind 1 is a removal, and its int is
             // ignored. Any other kind changes nothing, but the server still forwards it.
             if (byMain == 0)
-                NewWeapon((ItemCodex.ItemTypes)iSub);
+                NewWeapon((ItemCodex.ItemTypes)iSub, false);
             else if (byMain == 1)
-                RemoveWeapon();
+                RemoveWeapon(false);
 
             //Propagate to all
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
