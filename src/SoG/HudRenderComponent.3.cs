@@ -99,7 +99,7 @@ namespace SoG
                 // already dimmer.
                 if (fHIDE < Program.game.fHUDRenderAlpha) Program.game.fHUDRenderAlpha = fHIDE;
 
-                if (iHIDE == iHUDFadeCounter)
+                if (iHIDE >= ffFadeViaSpan)
                 {
                     iHUDFadeCounter = 0;
                 }
