@@ -235,6 +235,10 @@ using Microsoft.Xna.Framework.Graphics;
             if ((this.xAttackPhasePlayer != null)) {
                 this.xAttackPhasePlayer.UnregisterCurrent();
             }
+            if ((this.cueSkullLoop != null)) {
+                this.cueSkullLoop.Stop();
+                this.cueSkullLoop = null;
+            }
             Program.game.xEntityMaster.xTwilightControl.RemoveRenderComponent(this.xRenderComponent);
             base.OnDestroy();
         }
