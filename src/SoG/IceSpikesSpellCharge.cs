@@ -206,7 +206,7 @@ namespace SoG
             base.InstructionsFromServer(byInstructionID, afParams);
 
             //byInstructionID should be 1 for a Release and 2 for a charge up.
-            if (byInstructionID == 1 && bLocalOrServer)
+            if (byInstructionID == 1 && !bLocalOrServer)
             {
                 Release();
             }
