@@ -103,7 +103,7 @@ namespace SoG
                     else
                     {
                         if (bSendFlagToServer && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
-                            Program.game._Trigger_SendFlagToServer(enTriggerFlagAsWell);
+                            Program.game._Trigger_SendFlagToServer(enTriggerFlagInstead);
                         else Program.game._Trigger_HandleTriggerEvent(enTriggerFlagInstead);
                         // Resetting lets a player who keeps holding down trigger the flag again
                         // every 20 ticks.
