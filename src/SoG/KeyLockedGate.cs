@@ -32,7 +32,10 @@ namespace SoG
             if (p_af[0] == 0)
             {
                 var k = Program.GetTheGame().xLocalPlayer.xJournalInfo.denbyKeys;
-                k[enLockRegion] -= 1;
+                if (k.ContainsKey(enLockRegion))
+                {
+                    k[enLockRegion] -= 1;
+                }
                 Open();
                 Program.GetTheGame().xGameSessionData.henActiveFlags.Add(enFlagToSet);
             }
