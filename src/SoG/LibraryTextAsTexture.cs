@@ -420,6 +420,10 @@ namespace SoG
                 rt2dFinal.Dispose();
             }
 
+            if (rt2dA != null) { rt2dA.Dispose(); rt2dA = null; }
+            if (rt2dB != null) { rt2dB.Dispose(); rt2dB = null; }
+            if (rt2dC != null) { rt2dC.Dispose(); rt2dC = null; }
+
             //creates a rendertaget that is the -exact- size of the text's bounding rectangle
             rt2dA = new RenderTarget2D(Program.game.GraphicsDevice, (int)v2Temp.X, (int)v2Temp.Y, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
             rt2dB = new RenderTarget2D(Program.game.GraphicsDevice, (int)v2Temp.X, (int)v2Temp.Y, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
