@@ -126,11 +126,13 @@ namespace SoG
             //Get rid of the old resource
             if (this.rt2dFinal != null)
             {
-                // Only the final target is released here; A, B and C are disposed at the end of
-                // PreRender, so a Setup run twice before a prerender replaces them without
-                // disposing them.
+                // The final target is released here; A, B and C are disposed at the end of
+                // PreRender, or below if an earlier Setup left them undrawn.
                 rt2dFinal.Dispose();
             }
+            if (rt2dA != null) { rt2dA.Dispose(); }
+            if (rt2dB != null) { rt2dB.Dispose(); }
+            if (rt2dC != null) { rt2dC.Dispose(); }
 
             //Create new 2d render target, take size of the string...
             rt2dA = new RenderTarget2D(Program.game.GraphicsDevice, (int)v2A.X, (int)v2A.Y, false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
