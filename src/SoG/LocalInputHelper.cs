@@ -608,6 +608,7 @@ namespace SoG
             Spell10.bReleased = true;
             L1.bReleased = true;
             L2.bReleased = true;
+            R1.bReleased = true;
             R2.bReleased = true;
 
             Up.bDown = false;
@@ -711,7 +712,7 @@ namespace SoG
                     bRecheckThisFrame = false;
                     bChangedThisFrame = true;
                     ksLastState = new KeyboardState();
-                    msCurrentState = new MouseState();
+                    msLastState = new MouseState();
                 }
                 bChangedThisFrame = false;
 
