@@ -22,6 +22,12 @@ namespace SoG
 
         public void UnloadManager(ManagerID p_enManagerID)
         {
+            if (p_enManagerID == ManagerID.All)
+            {
+                denxManagers[ManagerID.Region].Unload();
+                denxManagers[ManagerID.TemporaryMenu].Unload();
+                return;
+            }
             if (p_enManagerID == ManagerID.Global)
             {
                 // The Global pool is never unloaded here. Init must run before any other call, or
@@ -33,10 +39,11 @@ namespace SoG
 
         public Texture2D LoadTexture2D(string p_sAssetName, ManagerID p_enManagerID)
         {
-            // A texture already loaded in any pool is returned from there, even when another pool
-            // is requested. This keeps one asset from being cached twice.
-            foreach (ContentWrapper xVal in denxManagers.Values)
+            // A texture already loaded in the requested pool or in Global is returned from there.
+            // Global is never unloaded, so its textures are safe to share with any pool.
+            foreach (ManagerID enID in new ManagerID[] { p_enManagerID, ManagerID.Global })
             {
+                ContentWrapper xVal = denxManagers[enID];
                 if (xVal.dsxLoadedTextures.ContainsKey(p_sAssetName))
                 {
                     return xVal.dsxLoadedTextures[p_sAssetName];
@@ -86,7 +93,7 @@ namespace SoG
             public Texture2D LoadTexture2D(string p_sAssetName)
             {
                 Texture2D val = xManager.Load<Texture2D>(p_sAssetName);
-                // Add throws on a duplicate name. LoadTexture2D checks all pools first, so a
+                // Add throws on a duplicate name. LoadTexture2D checks the requested pool first, so a
                 // duplicate can only come from calling this method directly.
                 dsxLoadedTextures.Add(p_sAssetName, val);
                 return val;
