@@ -280,9 +280,9 @@ namespace SoG
 
                 // Released
                 case 1:
-                    // Release instruction: it is acted on only where the charge is local or
-                    // server-owned.
-                    if (bLocalOrServer)
+                    // Release instruction: it is acted on only on remote copies, since the local
+                    // owner or server has already released.
+                    if (!bLocalOrServer)
                     {
                         Release();
                     }
