@@ -331,12 +331,12 @@ namespace SoG
             }
             else if (iChargeLevel == 3)
             {
-                iStabDuration = 40;
+                iStabDuration = 30;
                 fAnimationTimeWarp = 1.4f;
             }
             else if (iChargeLevel == 4)
             {
-                iStabDuration = 35;
+                iStabDuration = 20;
                 fAnimationTimeWarp = 1.4f;
             }
 
