@@ -188,16 +188,14 @@ namespace Behaviours
                 byte byDirection = 4;
                 
                 // Try the four directions in random order until one has room for three coins in a
-                // row. byDirection starts at 4, which is never picked, so the first pass skips
-                // nothing; a direction that fails is taken out of the list.
+                // row. byTriedButFailedShowerDirection is 4 on the first plan, which is never
+                // picked, so nothing is skipped; a direction that fails is taken out of the list.
                 while (v2FirstSpawnLocation == Vector2.Zero)
                 {
                     byte byPicked = liValidDirections[CAS.RandomInLogic.Next(liValidDirections.Count)];
 
-                    // byDirection is still 4 on entry, so this can only match after a direction
-                    // has been assigned during this pass. byTriedButFailedShowerDirection is not
-                    // read here.
-                    if (byPicked == byDirection) //This direction is failed, dont try it 
+                    // On a retry, the direction that failed on the previous plan is skipped.
+                    if (byPicked == byTriedButFailedShowerDirection) //This direction is failed, dont try it 
                     {
                         liValidDirections.Remove(byPicked);
 
@@ -240,8 +238,8 @@ namespace Behaviours
                     Vector2 v2Forward = v2Cur + v2CurVx * v2OffsetDistance;
                     // After more than 4 straight steps the trail may be forced to turn. Each
                     // further step makes keeping on straight less likely: at 5 straight steps,
-                    // Next(5) < 1 keeps it straight 1 time in 5; at 9 it always turns.
-                    bool bLockInForwards = iLockedForwards > 4 && !(CAS.RandomInLogic.Next(5) < iLockedForwards - 4);
+                    // Next(5) < 1 forces a turn 1 time in 5; at 9 it always turns.
+                    bool bLockInForwards = iLockedForwards > 4 && CAS.RandomInLogic.Next(5) < iLockedForwards - 4;
 
                     if (!bLockInForwards && CoinCanLandHere(v2Forward))
                     {
