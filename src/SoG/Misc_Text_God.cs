@@ -213,7 +213,7 @@ namespace SoG
 						
 					}
 				}
-				string sBaseLine = br.ReadString();
+				xReturn.sUnparsedBaseLine = br.ReadString();
 			}
 
 		
@@ -225,15 +225,15 @@ namespace SoG
 			}
 			else if ( MiscTextGod.iLoadedIteration >= 5 )
 			{
-				string sVersion = br.ReadString();
+				xReturn.sLatestEditIteration = br.ReadString();
 			}
 
 			xReturn.sUnparsedFullLine = br.ReadString();
-			int iMaxWidth2 = br.ReadInt32();
-			int iMaxHeight = br.ReadInt32();
-			bool bColorAvailable = br.ReadBoolean();
-			FontManager.FontType enType = (FontManager.FontType)br.ReadInt32();
-			string sNotes = br.ReadString();
+			xReturn.iMaxWidth = br.ReadInt32();
+			xReturn.iMaxHeight = br.ReadInt32();
+			xReturn.bColorAvailable = br.ReadBoolean();
+			xReturn.enFontType = (FontManager.FontType)br.ReadInt32();
+			xReturn.sNotes = br.ReadString();
 
 			if ( MiscTextGod.iLoadedIteration >= 7 )
 			{
