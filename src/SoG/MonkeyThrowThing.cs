@@ -559,7 +559,6 @@ namespace SoG
 				{
 					// The damage cooldown is reset even while it is still active, so sustained
 					// hits keep extending it.
-					iHP--;
 					if (xAtPhase != null)
 					{
 						//not if its a clone
@@ -567,6 +566,7 @@ namespace SoG
 						{
 							return;
 						}
+						iHP--;
 						if (xAtPhase.xStats.denxSpecialEffects.ContainsKey(AttackStats.SpecialEffect.EffectType.BreakingPower))
 						{
 							iHP -= (int)xAtPhase.xStats.denxSpecialEffects[AttackStats.SpecialEffect.EffectType.BreakingPower].afAlterableValues[0];
@@ -602,7 +602,7 @@ namespace SoG
 				SendNetworkInstruction(sad);
 				return;
             }
-			byte byDirOffPlayer = Utility.ConvertV2DirectionToClosestAnimationDirection(xBaseStats.xOwner.xTransform.v2Pos - this.xTransform.v2Pos);
+			byte byDirOffPlayer = xBaseStats.xOwner != null ? Utility.ConvertV2DirectionToClosestAnimationDirection(xBaseStats.xOwner.xTransform.v2Pos - this.xTransform.v2Pos) : (byte)0;
 			byte byDirOfFall = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RollDirection);
 			if (xBaseStats.xOwner != null && byDirOffPlayer != byDirOfFall)
 			{
