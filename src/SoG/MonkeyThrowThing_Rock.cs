@@ -219,9 +219,8 @@ namespace SoG
                         xAttackPhasePlayer.UnregisterCurrent();
                         Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 4 * (float)CAS.RandomInVisual.NextDouble(),
                             SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                        // Only lands when nearly stopped; at throw speed it keeps sliding along
-                        // the ground with its hitbox already off.
-                        if (fVelocity < 0.5f) OnLand();
+                        // Lands as soon as it touches the ground, with its hitbox already off.
+                        OnLand();
                     }
 
                     if (iCounter < iEstimatedTime
