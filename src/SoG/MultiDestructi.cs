@@ -97,8 +97,6 @@ namespace SoG
                     Animation.CancelOptions.RestartIfPlaying, 0.75f + (float)
                     Program.GetTheGame().randomInVisual.NextDouble() * 0.5f);
 
-                // The break is shared here, so a break from OnHitByAttack is sent twice.
-                SendNetworkInstruction(1);
                 string sSound = sDefaultSound;
                 if (disSoundsOnHit.ContainsKey(xRenderComponent.iActiveAnimation))
                     sSound = disSoundsOnHit[xRenderComponent.iActiveAnimation];
