@@ -183,7 +183,7 @@ namespace SoG
             {
                 return Content.Load<Texture2D>("GUI/InGameMenu/Journal/EnemyIcons/Vegetables");
             }
-            if (enType == NPCCodex.NPCTypes.Pet_Chicken)
+            if (enType == NPCCodex.NPCTypes.Pet_Wisp)
             {
                 return Content.Load<Texture2D>("GUI/InGameMenu/Journal/EnemyIcons/wisp");
             }
