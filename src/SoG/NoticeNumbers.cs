@@ -92,9 +92,11 @@ namespace SoG
             }
             else if (enTileset == NumberTileset.GrayNumbersSmall)
             {
-                // This branch and the large one reuse the existing render component and transform
-                // instead of creating new ones as the other branches do.
-                NumberRenderComponent xRenderComp = (this.xRenderComponent as NumberRenderComponent);
+                // This branch and the large one create a new render component and transform, as
+                // the other branches do.
+                NumberRenderComponent xRenderComp = new NumberRenderComponent();
+                this.xTransform = new TransformComponent(v2Origin);
+                xRenderComp.xTransform = this.xTransform;
 
                 string sTileset = "GrayNumbers_Small";
                 // This branch has no sign handling. For a negative number the '-' character
@@ -128,7 +130,9 @@ namespace SoG
             }
             else if (enTileset == NumberTileset.GrayNumbersLarge)
             {
-                NumberRenderComponent xRenderComp = (this.xRenderComponent as NumberRenderComponent);
+                NumberRenderComponent xRenderComp = new NumberRenderComponent();
+                this.xTransform = new TransformComponent(v2Origin);
+                xRenderComp.xTransform = this.xTransform;
 
                 string sTileset = "GrayNumbers_Large";
                 string sNumber = iNumber.ToString();
@@ -491,8 +495,8 @@ namespace SoG
             }
             else if (enTileset != NumberTileset.OldCritNumbers)
             {
-                // Any value that reaches this branch uses 16 by 24 cells. PurpleNumbers is not
-                // listed below, so here it falls back to the RedNumbers texture.
+                // Any value that reaches this branch uses 16 by 24 cells. Values not listed
+                // below fall back to the RedNumbers texture.
                 NumberRenderComponent xRenderComp = (this.xRenderComponent as NumberRenderComponent);
 
                 string sTileset = "RedNumbers";
@@ -524,6 +528,10 @@ namespace SoG
                 else if (enTileset == NumberTileset.CritNumbersSmall)
                 {
                     sTileset = "CriticalNumbersSmall";
+                }
+                else if (enTileset == NumberTileset.PurpleNumbers)
+                {
+                    sTileset = "PurpleNumbers";
                 }
                 xRenderComp.iNumberWidth = 10;
                 this.iCellWidth = 16;
