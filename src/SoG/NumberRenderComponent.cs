@@ -18,8 +18,10 @@ namespace SoG
 
         public override void Render(SpriteBatch spriteBatch)
         {
+            if (lrecCellsToRender.Count == 0)
+                return;
             // Centres the row using the cell count and the height of the first cell. An empty list
-            // throws here. For example, 3 digits at width 10 and scale 1 shift the start 15 px
+            // draws nothing. For example, 3 digits at width 10 and scale 1 shift the start 15 px
             // left.
             Vector2 v2Start = this.xTransform.v2Pos -
                 new Vector2(lrecCellsToRender.Count * iNumberWidth / 2f,
