@@ -220,9 +220,10 @@ namespace SoG
 				return false;
 			}
 			bool result;
+			FileStream stream = null;
 			try
 			{
-				FileStream stream = new FileStream(t.sAppData + "Config.txt", FileMode.Open, FileAccess.Read);
+				stream = new FileStream(t.sAppData + "Config.txt", FileMode.Open, FileAccess.Read);
 				StreamReader reader = new StreamReader(stream);
 
 				reader.ReadLine();
@@ -490,6 +491,10 @@ namespace SoG
 			}
 			catch
 			{
+				if (stream != null)
+				{
+					stream.Close();
+				}
 				result = false;
 				return result;
 			}
@@ -533,9 +538,10 @@ namespace SoG
 			{
 				return false;
 			}
+			FileStream stream = null;
 			try
 			{
-				FileStream stream = new FileStream(game_Main.sAppData + "Config.cfg", FileMode.Open, FileAccess.Read);
+				stream = new FileStream(game_Main.sAppData + "Config.cfg", FileMode.Open, FileAccess.Read);
 				BinaryReader read_Configs = new BinaryReader(stream);
 
 				int iConfig_Version = read_Configs.ReadInt32();
@@ -625,6 +631,10 @@ namespace SoG
 			}
 			catch
 			{
+				if (stream != null)
+				{
+					stream.Close();
+				}
 				return false;
 			}
 			return true;
