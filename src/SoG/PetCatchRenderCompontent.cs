@@ -179,9 +179,8 @@ namespace SoG
                 }
                 else if (v2_menu_pos.Y > 268f)
                 {
-                    // Above 268 the position is set to 157, not 268, so this branch snaps the menu
-                    // higher than the lower clamp.
-                    v2_menu_pos.Y = 157f;
+                    // Above 268 the position is clamped to 268, keeping the menu near the entity.
+                    v2_menu_pos.Y = 268f;
                 }
 
                 if (v2_menu_pos.X < 91f)
