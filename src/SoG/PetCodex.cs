@@ -13,7 +13,7 @@ namespace SoG {
         /// <summary>
         /// Total number of pets
         /// </summary>
-        public const int NumberOfPets = 7;
+        public const int NumberOfPets = 8;
 
         /// <summary>
         /// Shortcut that reads the kind and the colour variant from the stored pet info.
