@@ -577,8 +577,8 @@ namespace SoG {
                         }else if( xPlayer.byLightShiftDir == 2 ){
                             bySide = 3;
                             xPlayer.xTransform.v2Pos.Y = ( this.xTransform.v2Pos.Y );
-                        }else if( xPlayer.byLightShiftDir == 100 ){
-                            bySide = 102;
+                        }else if( xPlayer.byLightShiftDir == 101 ){
+                            bySide = 103;
                         }
                         if( bySide == 4 ){
                             xPlayer.OnMovementCollision( new CollisionData( this, null, null ) );
