@@ -94,9 +94,8 @@ namespace SoG
             //When this collider is mounted to an entity, we need to adjust it
             if (bFollowMount)
             {
-                // When following a mount, the local position is set to the mount position itself,
-                // so WorldPosition adds the mount position twice.
-                xLocalTransform.v2Pos = xMountTransform.v2Pos;
+                // When following a mount, the local position stays an offset from the mount,
+                // and WorldPosition adds the mount position to it.
             }
         }
 
@@ -291,9 +290,9 @@ namespace SoG
             // 5 and 5 that are exactly 10 apart do not collide.
             if ((fDeltaX * fDeltaX) + (fDeltaY * fDeltaY) < (fRadSum * fRadSum))
             {
-                // Points from col2 toward col1; if both centres coincide, normalizing a zero
-                // vector gives NaN components.
-                v2Normal = Vector2.Normalize(v2Col1 - v2Col2);
+                // Points from col2 toward col1; if both centres coincide, the normal stays zero.
+                if (v2Col1 != v2Col2)
+                    v2Normal = Vector2.Normalize(v2Col1 - v2Col2);
                 return true;
             }
             return false;
@@ -319,12 +318,12 @@ namespace SoG
                 // For a warp of (2,1) and a horizontal direction (1,0), the weighted vector is
                 // (2,0), doubling the radius.
                 Vector2 v2Warp = col1.v2Warp * v2Direction * v2Direction;
-                fScalarX1 = Vector2.Distance(Vector2.Zero, v2Warp) * col1.fRadius;
+                fScalarX1 = (v2Warp.X + v2Warp.Y) * col1.fRadius;
             }
             if (col2.bUseWarp)
             { 
                 Vector2 v2Warp = col2.v2Warp * v2Direction * v2Direction;
-                fScalarX2 = Vector2.Distance(Vector2.Zero, v2Warp) * col2.fRadius;
+                fScalarX2 = (v2Warp.X + v2Warp.Y) * col2.fRadius;
             }
             
             float fDeltaX = v2Col1.X - v2Col2.X;
@@ -350,6 +349,8 @@ namespace SoG
         public static bool CheckSphereVsBoxCollision(SphereCollider col1, BoxCollider col2, out Vector2 v2Normal)
         {
             v2Normal = Vector2.Zero;
+            if (!col1.bIsActive || !col2.bIsActive)
+                return false;
 
             Vector2 v2Col1Pos = col1.WorldPosition;
             Vector2 v2Col2Pos = col2.WorldPosition;
@@ -547,7 +548,7 @@ namespace SoG
         {
             get
             {
-                if (xMountTransform != null)
+                if (xMountTransform != null && bFollowMount)
                 {
                     return xMountTransform.v2Pos;
                 }
