@@ -426,7 +426,7 @@ namespace SoG
 
                     // Relative to new center.
                     arrPoses[zz] = v2NewPos + (arrPoses[zz] - old.xTransform.v2Pos);
-                    Vector2 random_dir = Utility.Normalize(v2NewPos - arrPoses[zz]);
+                    Vector2 random_dir = Utility.Normalize(arrPoses[zz] - v2NewPos);
                     while (_max < 10)
                     {
                         bool bProblem = false;
