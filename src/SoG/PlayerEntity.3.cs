@@ -141,7 +141,7 @@ namespace SoG
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
                     // we ARE NOT client, we're either server in multiplayer or singleplayer
-                    xProj = (_Spells_Wand_TwoHandBasicInstance)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)517, this, v2OriginPoint, true, new float[] { byBufferedClientSpellIDForWand, byPlayerNumberOnServer, fSpeed });
+                    xProj = (_Spells_Wand_TwoHandBasicInstance)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)517, this, v2OriginPoint, true, new float[] { byUseClientID, byPlayerNumberOnServer, fSpeed });
                 }
                 else // just clientside player sending wand projectile
                 {
@@ -154,7 +154,7 @@ namespace SoG
                     fSpeed *= 1.4f;
                 }
 
-                xProj.byTemporaryClientID = byBufferedClientSpellIDForWand;
+                xProj.byTemporaryClientID = byUseClientID;
 
                 var av4Colors = this.xRenderComponent.av4ClothingColors;
                 xProj.xRenderComponent.av4ColorReplace = new Vector4[av4Colors.Length];
