@@ -171,6 +171,9 @@ namespace SoG
                 cColor = cWeaponColor;
                 RenderSword(spriteBatch, xAnim, v2TruPos, SpriteEffectWrapper.RenderSpan.None, true);
                 cColor = cRestColor;
+            }
+            if (xAnim.byAnimationDirection == 0)
+            {
                 RenderShield(spriteBatch, xAnim, v2TruPos, SpriteEffectWrapper.RenderSpan.None);
             }
 
@@ -360,8 +363,11 @@ namespace SoG
             if ((xAnim.byAnimationDirection == 0 && iWeaponRenderOrderOverride == 0) || iWeaponRenderOrderOverride == -1)
             {
                 RenderSword(spriteBatch, xAnim, v2TruPos, enEffectSpan);
+            }
 
-                //Render Shield
+            //Render Shield
+            if (xAnim.byAnimationDirection == 0)
+            {
                 RenderShield(spriteBatch, xAnim, v2TruPos, enEffectSpan);
             }
             #endregion
@@ -983,8 +989,8 @@ namespace SoG
                         if (ins.xCriteria.enCriteriaType == AnimInsCriteria.Criteria.TriggerONCEAtFrameX)
                         {
                             // For TriggerONCEAtFrameX, slot 1 is the fired flag. Once set, the
-                            // instruction stays silent until Reset clears it, for example on a
-                            // backward GoToFrame.
+                            // instruction stays silent until Reset clears it when the animation
+                            // starts again; loops and backward GoToFrame jumps keep it.
                             if (ins.xCriteria.afAlterableValues[1] > 0) { continue; }
                             else { ins.xCriteria.afAlterableValues[1] = 1; }
                         }
@@ -1187,8 +1193,8 @@ namespace SoG
                 if (iFrameGotoIndex < iFrameCurrentIndex)
                 {
                     // On a backward jump, instructions keyed to the frames being replayed (from
-                    // the target up to the frame just left) are reset, so once-only and counted
-                    // triggers can fire again.
+                    // the target up to the frame just left) are reset, so frame and counted
+                    // triggers can fire again, as on a loop. Once-only triggers stay spent.
                     foreach (AnimationInstruction xInstruction in GetCurrentAnimation().lxAnimationInstructions)
                     {
                         if (
