@@ -123,7 +123,7 @@ namespace SoG
                 for (int P = 0; P < xInGameMenu.xPreviewPairSecondary.lxStatChanges.Count; P++)
                 {
                     fFontThis = FontManager.Reg7;
-                    if (P >= xInGameMenu.xPreviewPair.lxEquipStats.Count)
+                    if (P >= xInGameMenu.xPreviewPairSecondary.lxEquipStats.Count)
                     {
                         if (FontManager.dsxCategoryFonts.ContainsKey("InMenuDescription"))
                         {
