@@ -101,6 +101,7 @@ namespace SoG
                             else if (args[i] == "-steamconnect")
                             {
                                 sConnectThrough = args[i];
+                                iExpect = 0;
                                 game.enNetworkType = NetworkType.Steam;
                                 // continue skips the value check, so the -steamconnect flag is not
                                 // parsed as its own ID.
