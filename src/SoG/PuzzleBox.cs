@@ -397,10 +397,10 @@ namespace SoG
                         //--If we have a buffered move, do it. This is a hackjob of the week.
                         if (this.lxBufferedMoves.Count > 0)
                         {
-                            // The newest queued move is taken first; when several are waiting they
-                            // run in reverse order of arrival.
-                            ClientMove xMove = this.lxBufferedMoves[this.lxBufferedMoves.Count - 1];
-                            this.lxBufferedMoves.RemoveAt(this.lxBufferedMoves.Count - 1);
+                            // The oldest queued move is taken first; when several are waiting they
+                            // run in order of arrival.
+                            ClientMove xMove = this.lxBufferedMoves[0];
+                            this.lxBufferedMoves.RemoveAt(0);
                             this.fMoveSpeed = xMove.fSpeed;
                             this.StartPush(xMove.v2Dir, false);
                         }
