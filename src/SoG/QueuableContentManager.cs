@@ -18,7 +18,7 @@ namespace SoG
 		private string sNextInQueue = "";
 
 		private Thread xWorkThread;
-		private bool bInLoad = false;
+		private volatile bool bInLoad = false;
 
 		public QueuableContentManager(ContentManager Content)
 		{
@@ -46,10 +46,13 @@ namespace SoG
 
 		public Texture2D GetTextureOrLoad(string sPath)
 		{
-			if (dstxLoadedContent.ContainsKey(sPath))
-				return dstxLoadedContent[sPath];
-			else
-				QueueTexture(sPath);
+			lock (dstxLoadedContent)
+			{
+				if (dstxLoadedContent.ContainsKey(sPath))
+					return dstxLoadedContent[sPath];
+				else
+					QueueTexture(sPath);
+			}
 			// Null until the texture has loaded; callers must retry on later frames.
 			return null;
 		}
@@ -68,21 +71,26 @@ namespace SoG
 		public void _LoadShit()
 		{
 			Texture2D tex = cont.Load<Texture2D>(sNextInQueue);
-			dstxLoadedContent.Add(sNextInQueue, tex);
-			bInLoad = false;
-			sNextInQueue = "";
+			lock (dstxLoadedContent)
+			{
+				dstxLoadedContent.Add(sNextInQueue, tex);
+				sNextInQueue = "";
+				bInLoad = false;
+			}
 		}
 
 		public void Unload()
 		{
-			Abort();
+			// A running worker is left to finish: it clears bInLoad itself, and Thread.Abort is not
+			// supported on this runtime.
 			// The content manager is unloaded only when no worker is still alive.
 			if ((xWorkThread == null || !xWorkThread.IsAlive))
 			{
 				cont.Unload();
 			}
 			hsAdded.Clear();
-			dstxLoadedContent.Clear();
+			lock (dstxLoadedContent)
+				dstxLoadedContent.Clear();
 			lsQueuedContent.Clear();
 		}
 
