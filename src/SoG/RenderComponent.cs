@@ -129,6 +129,7 @@ namespace SoG
             // Replacing also drops the old shader parameters, timer and priority.
             this.ClearEffect();
             this._xEffectWrapper = xEffectWrapper;
+            this.iEffectPriority = iPriority;
         }
 
         public virtual void Update()
