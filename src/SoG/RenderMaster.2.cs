@@ -57,6 +57,7 @@ namespace SoG
                     lxParallellTargets[i].Dispose();
                 }
                 lxParallellTargets.Clear();
+                iPassedShots = 0;
                 // Clearing the list and bSave leaves the sequence empty. It needs new targets
                 // before RenderToNext can be called again.
                 bSave = false;
