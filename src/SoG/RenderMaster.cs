@@ -33,8 +33,10 @@ namespace SoG
                 iTargetScreenShots = iShots;
                 iScreenShotDelay = iDelay;
                 iPassedShots = 0;
-                // The old targets are dropped without Dispose, so each call allocates iShots new
-                // 640x360 GPU surfaces.
+                // The old targets are disposed before the list is cleared, and each call allocates
+                // iShots new 640x360 GPU surfaces.
+                foreach (RenderTarget2D rt2d in lxParallellTargets)
+                    rt2d.Dispose();
                 lxParallellTargets.Clear();
 
                 //Create the render targets
