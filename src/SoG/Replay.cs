@@ -807,7 +807,7 @@ namespace SoG
         public void RecordPetMiniGameTime(int iTime, bool bSuccess)
         {
             InputChange xTimeRecording = new InputChange();
-            xTimeRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 6);
+            xTimeRecording.byInputC = Utility.AddByteToMask(xTimeRecording.byInputC, 6);
             xTimeRecording.Writer.Write((byte)18);
             xTimeRecording.Writer.Write((UInt16)iTime);
             xTimeRecording.Writer.Write((bool)bSuccess);
