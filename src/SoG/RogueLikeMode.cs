@@ -2015,6 +2015,7 @@ namespace SoG
                                 continue; //Don't want to make a colliding L shape
                             }
                             bool bConserveAbyss = xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.AllowDifficultEnemy);
+                            bool bHadAbyss = xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceK);
                             // Assigning the flags wipes every earlier variant on this room. Only
                             // AllowDifficultEnemy is carried over.
                             xRoom.enPropertyFlags = Room.RoomProperties.RoomVarianceL; //Alt vert
@@ -2026,7 +2027,7 @@ namespace SoG
                             xRoom.xNorth.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceG;
                             xRoom.xSouth.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceE;
 
-                            if (xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceK))
+                            if (bHadAbyss)
                             {
                                 xRoom.xNorth.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceK; //Some abyss
                                 xRoom.xSouth.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceK; //Some abyss
@@ -2048,6 +2049,7 @@ namespace SoG
                                 continue; //Don't want to make a colliding L shape
                             }
                             bool bConserveAbyss = xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.AllowDifficultEnemy);
+                            bool bHadAbyss = xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceK);
                             xRoom.enPropertyFlags = Room.RoomProperties.RoomVarianceL; //Alt horiz
                             if (bConserveAbyss)
                             {
@@ -2056,7 +2058,7 @@ namespace SoG
                             xRoom.bHasTraps = false;
                             xRoom.xWest.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceF;
                             xRoom.xEast.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceH;
-                            if (xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceK))
+                            if (bHadAbyss)
                             {
                                 xRoom.xWest.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceK; //Some abyss
                                 xRoom.xEast.enPropertyFlags |= RogueLikeMode.Room.RoomProperties.RoomVarianceK; //Some abyss
