@@ -155,7 +155,7 @@ namespace SoG
             {
                 enState = FadeState.FadingIn;
                 iStateProgress = 0;
-                if (iCounterAtBlack > 20)
+                if (iCounterAtBlack >= 20)
                 {
                     iStateProgress = -10;
                     foreach (PlayerLoadingRunRenderComponent lxPLRRC in lxRunRCs)
