@@ -24,6 +24,8 @@ namespace SoG
 
         private GraphicsDevice graphics;
 
+        private static DepthStencilState readStencilShared, writeStencilShared, endStencilShared;
+
         public RenderTarget2D rt2dDistortionMos;
 
         /// <summary>
@@ -55,13 +57,22 @@ namespace SoG
             // stencil test pass
             spriteBatch.End();
 
-            DepthStencilState readStencil = new DepthStencilState();
+            bool bCreateStencils = readStencilShared == null;
+            if (bCreateStencils)
+            {
+                readStencilShared = new DepthStencilState();
+                writeStencilShared = new DepthStencilState();
+                endStencilShared = new DepthStencilState();
+            }
 
-            DepthStencilState writeStencil = new DepthStencilState();
+            DepthStencilState readStencil = readStencilShared;
 
-            DepthStencilState endStencil = new DepthStencilState();
+            DepthStencilState writeStencil = writeStencilShared;
 
+            DepthStencilState endStencil = endStencilShared;
 
+            if (bCreateStencils)
+            {
             readStencil.StencilFunction = CompareFunction.Always;
             readStencil.StencilEnable = true;
             readStencil.ReferenceStencil = 0;
@@ -74,12 +85,13 @@ namespace SoG
             writeStencil.ReferenceStencil = 1;
             writeStencil.StencilPass = StencilOperation.IncrementSaturation;
         
-            // With reference 0, LessEqual passes wherever 0 <= stencil value. The water therefore
-            // draws only where the two passes above left the buffer as they set it.
-            endStencil.StencilFunction = CompareFunction.LessEqual;
+            // With reference 1, Less passes wherever 1 < stencil value. The water therefore
+            // draws only where both passes above incremented the buffer.
+            endStencil.StencilFunction = CompareFunction.Less;
             endStencil.StencilEnable = true;
-            endStencil.ReferenceStencil = 0;
+            endStencil.ReferenceStencil = 1;
             endStencil.StencilPass = StencilOperation.Keep;
+            }
 
 
             // Saved into shared RenderMaster fields, so this blend state and depth-stencil state
