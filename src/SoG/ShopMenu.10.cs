@@ -151,9 +151,11 @@ namespace SoG
 
             // The list is rebuilt on every call, so nothing in the previous display carries over.
             lxCurrentDisplay = xQuery5.ToList<Inventory.DisplayItem>();
-            // When the list is empty no ChangeSelectedItem call is made here.
+            // When the list is empty the selection is cleared with null.
             if (lxCurrentDisplay.Count > 0)
                 ChangeSelectedItem(lxCurrentDisplay[0]);
+            else
+                ChangeSelectedItem((Inventory.DisplayItem)null);
         }
 
         public void SortSellView()
