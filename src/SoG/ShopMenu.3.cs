@@ -794,6 +794,8 @@ namespace SoG
                             if (iScrollOffset < 0)
                                 iScrollOffset = 0;
                         }
+                        if (enCurrentMenu == ShopType.Cinema_Favorites && iShopPosition >= xCinemaMenu.lxFavorites.Count)
+                            iShopPosition = Math.Max(0, xCinemaMenu.lxFavorites.Count - 1);
                     }
                     xSoundSystem.PlayInterfaceCue("EquipGear");
                 }
