@@ -584,7 +584,7 @@ namespace SoG
                 else if (!this.xBankMenu.bIsSelling && this.xBankMenu.iSelectedEssence * ShopMenu.BankMenu.BuyPrice > CAS.LocalRogueLikeData.iSavedGold)
                 {
                     // Integer division rounds down to whole essence the saved gold can cover.
-                    this.xBankMenu.iSelectedEssence = CAS.LocalRogueLikeData.iSavedGold / ShopMenu.BankMenu.BuyPrice;
+                    this.xBankMenu.iSelectedEssence = Math.Min(CAS.LocalRogueLikeData.iSavedGold / ShopMenu.BankMenu.BuyPrice, 999 - CAS.LocalRogueLikeData.iEssence);
                 }
                 else if (!this.xBankMenu.bIsSelling && this.xBankMenu.iSelectedEssence + CAS.LocalRogueLikeData.iEssence > 999)
                 {
