@@ -470,6 +470,7 @@ namespace SoG
                                 }
                                 xTreatCurseMenu.enConflict = RogueLikeMode.TreatsCurses.None;
                                 Program.game._RogueLike_ChangeScoreMultiplier();
+                                CAS.RogueLikeSession.bTreatsChanged = true;
 
                                 xSoundSystem.PlayInterfaceCue("EquipGear");
                             }
