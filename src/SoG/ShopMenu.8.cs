@@ -107,7 +107,7 @@ namespace SoG
                 }
             }
 
-            else if (xCraftingView.lxSortedCraftingView.Count > 1)
+            else if (xCraftingView.lxSortedCraftingView.Count > 0)
             {
                 if (xCraftingView.enMenuLevel != ShopMenu.CraftingView.MenuLevel.CraftPopup)
                 {
