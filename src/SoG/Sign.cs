@@ -35,7 +35,7 @@ namespace SoG
                 Program.GetTheGame().xRenderMaster.UnregisterRenderComponenent(xChatBubble);
             }
             xChatBubble = new ChatbubbleRendercomponent(enTileSet, xTransform, txMessage);
-            Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent(xChatBubble);
+            Program.GetTheGame().xRenderMaster.RegisterAboveSorted(xChatBubble);
             recTrigger = new Rectangle((int)xTransform.v2Pos.X - 15, (int)xTransform.v2Pos.Y, 30, 20);
         }
 
