@@ -98,6 +98,7 @@ namespace SoG
                                             // Undoes the last step so the probe sits on the free
                                             // side of the obstacle it just hit.
                                             scCheckerOuter.xLocalTransform.v2Pos -= v2Dires * moveStep;
+                                            destCount -= moveStep;
                                             break;
                                         }
 
