@@ -39,9 +39,14 @@ namespace SoG
             iNewWidth = this.rt2dRenderTarget.Width;
             iNewHeight = this.rt2dRenderTarget.Height;
 
-            // A new target matching this one's size is created each call and replaces the
-            // receiver's.
-            snatch.rt2dRenderTarget = new RenderTarget2D(Device, iNewWidth, iNewHeight, false, SurfaceFormat.Color, DepthFormat.Depth24);
+            // The receiver's target is reused when it matches this one's size; otherwise a new
+            // one replaces it.
+            if (snatch.rt2dRenderTarget == null || snatch.rt2dRenderTarget.IsDisposed || snatch.rt2dRenderTarget.Width != iNewWidth || snatch.rt2dRenderTarget.Height != iNewHeight)
+            {
+                if (snatch.rt2dRenderTarget != null)
+                    snatch.rt2dRenderTarget.Dispose();
+                snatch.rt2dRenderTarget = new RenderTarget2D(Device, iNewWidth, iNewHeight, false, SurfaceFormat.Color, DepthFormat.Depth24);
+            }
 
             Device.SetRenderTarget(snatch.rt2dRenderTarget);
             Device.Clear(Color.Transparent);
