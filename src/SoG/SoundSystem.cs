@@ -558,12 +558,11 @@ namespace SoG
             if (!bSystemActive)
                 return null;
 
-            // An entity already speaking either keeps its current voice (when
-            // bAlwaysReplaceCurrent is set) or refuses a repeat of the same line; other lines
-            // replace the current voice further down.
+            // An entity already speaking refuses a repeat of the same line unless
+            // bAlwaysReplaceCurrent is set; other lines replace the current voice further down.
             if (bIsVoice && lxVoiceEntities.ContainsKey(xEntity))
             {
-                if (bAlwaysReplaceCurrent || lxVoiceEntities[xEntity].sName == sCueName)
+                if (!bAlwaysReplaceCurrent && lxVoiceEntities[xEntity].sName == sCueName)
                     return null;
             }
             if (!AllowDuplicateCues && hsCuesPlayedThisFrame.Contains(sCueName))
@@ -593,9 +592,16 @@ namespace SoG
                 }
                 return xAmbient;
             }
-            catch
+            catch (Exception e)
             {
+                CAS.ToggleDebugFlag("silentsend");
+                Program.GetTheGame().OutputError("ErrorLog.txt", e);
                 bSystemActive = false;
+
+                CAS.ToggleDebugFlag("silentsend");
+
+                if (iRestartedXTimes < 10)
+                    iRestartIn = 5 * 2;
             }
             return null;
         }
@@ -822,6 +828,7 @@ namespace SoG
             //unload everything that was prepared through PlayInLevel..
             //killing it all, basically.  Only important if the level's one enormous sound and something gets cut off too early; but good to have
             lxVoiceEntities.Clear();
+            dxxReverseVoiceEntities.Clear();
             for (int i = 0; i < lxCuesInLevel.Count; i++)
                 lxCuesInLevel[i].Stop();
             lxCuesInLevel.Clear();
