@@ -477,7 +477,7 @@ namespace SoG
             //for items
             if (xOwnerView.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.UtilityAndSpecialsChargeSPEED15PctSlower))
             {
-                fChargeSpeedModifier *= 0.7f;
+                fChargeSpeedModifier *= 0.85f;
             }
 
             // xOwnerView is only assigned here, after the cost and speed steps, which use the
