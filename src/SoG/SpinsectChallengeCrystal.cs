@@ -37,7 +37,7 @@ namespace SoG
                 // last frame.
                 int iShakeDir = (iShakeCounter % 2 == 0) ? 1 : -1;
 
-                xRenderComponent.v2OffsetRenderPos.X = 1 + CAS.RandomInVisual.Next(2) * iShakeDir;
+                xRenderComponent.v2OffsetRenderPos.X = (1 + CAS.RandomInVisual.Next(2)) * iShakeDir;
 
                 iShakeCounter--;
                 if (iShakeCounter == 0)
