@@ -68,7 +68,7 @@ public class StasisRenderComponent : RenderComponent, IPreRenderable
         if (xARC.iActiveAnimation != iPrerenderedAnimation)
         {
             xAnim = xARC.GetCurrentAnimation();
-            if (rt2d.Width != xAnim.iCellRenderWidth || rt2d.Height != xAnim.iCellRenderHeight)
+            if (rt2d.Width != xAnim.iCellWidth || rt2d.Height != xAnim.iCellHeight)
             {
                 rt2d.Dispose();
                 rt2d = new RenderTarget2D(Program.game.GraphicsDevice, (Int32)xAnim.iCellWidth, (Int32)xAnim.iCellHeight,
@@ -125,7 +125,7 @@ public class StasisRenderComponent : RenderComponent, IPreRenderable
         effect.xEffect.Parameters["discardAlpha"].SetValue(fAlphaCutoff);
         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, effect.xEffect);
 
-        spriteBatch.Draw(txToRender, v2Offset, recSource, cColor * fAlpha, fRotation, v2Offset, fScale, enSpriteEffect, 0);
+        spriteBatch.Draw(txToRender, v2Offset, recSource, cColor * fAlpha, 0f, v2Offset, 1f, enSpriteEffect, 0);
 
         spriteBatch.End();
 
