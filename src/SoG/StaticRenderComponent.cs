@@ -254,8 +254,8 @@ namespace SoG
         #region Class Methods
 
         /// <summary>
-        /// Captures at full texture size with the pivot at the origin. Without an effect, the whole
-        /// texture is drawn, because the source is null. With an effect, only recSource is drawn.
+        /// Captures at full texture size with the pivot at the origin. With or without an effect,
+        /// only recSource is drawn.
         /// </summary>
         public override void SnatchRender(SnatchRenderComponent snatch, GraphicsDevice Device, SpriteBatch spriteBatch)
         {
@@ -280,7 +280,7 @@ namespace SoG
             }
             if (this.xEffectWrapper == null)
             {
-                spriteBatch.Draw(this.txToUse, Vector2.Zero, null, this.cColor * this.fAlpha, this.fRotation, Vector2.Zero, 1.0f, enSpriteEffect, 0.0f);
+                spriteBatch.Draw(this.txToUse, Vector2.Zero, recSource, this.cColor * this.fAlpha, this.fRotation, Vector2.Zero, 1.0f, enSpriteEffect, 0.0f);
             }
             else
             {
