@@ -281,6 +281,9 @@ namespace SoG
 
             this.bFinalRendered = false;
             if ( this.rt2dFinal != null ) this.rt2dFinal.Dispose();
+            if ( this.rt2dA != null ) this.rt2dA.Dispose();
+            if ( this.rt2dB != null ) this.rt2dB.Dispose();
+            if ( this.rt2dC != null ) this.rt2dC.Dispose();
 
             this.rt2dA = new RenderTarget2D(
                 Program.game.GraphicsDevice, (int)v2WidthHeight.X, (int)v2WidthHeight.Y,
