@@ -71,7 +71,7 @@ namespace SoG
         {
             byte[] iarr = incoming.Data;
             MemoryStream xMS = new MemoryStream();
-            xMS.Write(iarr, 0, iarr.Length);
+            xMS.Write(iarr, 0, incoming.LengthBytes);
             xMS.Position = 0;
             InMessage ret = new InMessage(xMS);
             ret.iConnectionIdentifier = incoming.SenderConnection.RemoteUniqueIdentifier;
@@ -136,13 +136,13 @@ namespace SoG
         }
 
         /// <summary>
-        /// GetBuffer returns the whole internal buffer, which can be longer than Length, so bytes
-        /// past the written data may be sent as well.
+        /// GetBuffer returns the whole internal buffer, which can be longer than Length, so only
+        /// the first Length bytes are sent.
         /// </summary>
         public void WriteIntoLidgren(Lidgren.Network.NetOutgoingMessage om)
         {
             byte[] ret = xMemoryStream.GetBuffer();
-            om.Write(ret);
+            om.Write(ret, 0, (int)xMemoryStream.Length);
         }
 
     }

@@ -65,6 +65,14 @@ namespace Lidgren.Network
             m_lengthBytes += source.Length;
         }
 
+        /// <summary>Writes numberOfBytes bytes of source from offsetInBytes, with no length before them.</summary>
+        public void Write(byte[] source, int offsetInBytes, int numberOfBytes)
+        {
+            EnsureSpace(numberOfBytes);
+            Buffer.BlockCopy(source, offsetInBytes, m_data, m_lengthBytes, numberOfBytes);
+            m_lengthBytes += numberOfBytes;
+        }
+
         /// <summary>Writes the UTF-8 byte count (7 bits a byte) and then the bytes.</summary>
         public void Write(string source)
         {
