@@ -302,6 +302,8 @@ namespace SoG
                     }
                 }
 
+                SteamUGC.ReleaseQueryUGCRequest(pCallback.m_handle);
+
                 if (Program.game.xGlobalData.xMainMenuData.xTranslationMenu.lxDisplayTranslations.Count > 0)
                 {
                     Program.game.xGlobalData.xMainMenuData.xTranslationMenu.enCurrentGroup = GlobalData.MainMenu.TranslationsMenu.CurrentGroup.InTranslations;
@@ -389,6 +391,7 @@ namespace SoG
                     catch
                     {
                         CAS.AddChatMessage("File Download Error! Could not load. " + pCallback.m_eResult);
+                        Program.game.xShopMenu.xCinemaMenu.bWaitingForEntryDownload = false;
                     }
                 }
             }
@@ -1084,7 +1087,7 @@ namespace SoG
                 List<SteamFriend> lxOnline = new List<SteamFriend>();
                 for (int i = 0; i < lxFriends.Count; i++)
                 {
-                    if (lxFriends[i].enFriendState != EPersonaState.k_EPersonaStateOffline)
+                    if (!bOnlineOnly || lxFriends[i].enFriendState != EPersonaState.k_EPersonaStateOffline)
                     {
                         lxOnline.Add(lxFriends[i]);
                     }
@@ -1121,6 +1124,13 @@ namespace SoG
                             lxReturn.Add(lxOnline[j].xSteamID);
                             lxOnline.RemoveAt(j--);
                         }
+                    }
+                }
+                if (!bOnlineOnly)
+                {
+                    for (int j = 0; j < lxOnline.Count; j++)
+                    {
+                        lxReturn.Add(lxOnline[j].xSteamID);
                     }
                 }
                 return lxReturn;

@@ -100,6 +100,7 @@ namespace Steamworks
         public static SteamAPICall_t UnsubscribeItem(PublishedFileId_t nPublishedFileID) { return new SteamAPICall_t(); }
         public static UGCQueryHandle_t CreateQueryAllUGCRequest(EUGCQuery eQueryType, EUGCMatchingUGCType eMatchingeMatchingUGCTypeFileType, AppId_t nCreatorAppID, AppId_t nConsumerAppID, uint unPage) { return new UGCQueryHandle_t(); }
         public static bool AddRequiredTag(UGCQueryHandle_t handle, string pTagName) { return false; }
+        public static bool ReleaseQueryUGCRequest(UGCQueryHandle_t handle) { return false; }
         public static bool SetSearchText(UGCQueryHandle_t handle, string pSearchText) { return false; }
         public static bool SetReturnMetadata(UGCQueryHandle_t handle, bool bReturnMetadata) { return false; }
         public static SteamAPICall_t SendQueryUGCRequest(UGCQueryHandle_t handle) { return new SteamAPICall_t(); }
