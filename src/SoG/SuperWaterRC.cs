@@ -67,11 +67,11 @@ namespace SoG
             writeStencil.ReferenceStencil = 1;
             writeStencil.StencilPass = StencilOperation.IncrementSaturation;
         
-            // Draws pass where stencil >= 0 (reference 0, LessEqual), using the values the two
+            // Draws pass where stencil > 1 (reference 1, Less), using the values the two
             // increment passes wrote.
-            endStencil.StencilFunction = CompareFunction.LessEqual;
+            endStencil.StencilFunction = CompareFunction.Less;
             endStencil.StencilEnable = true;
-            endStencil.ReferenceStencil = 0;
+            endStencil.ReferenceStencil = 1;
             endStencil.StencilPass = StencilOperation.Keep;
 
 
