@@ -123,7 +123,7 @@ namespace SoG
 			{
 				#region Get the closest { and trim the end
 				iTagStart = sTempText.IndexOf("{");
-				iTagEnd = sTempText.IndexOf("}");
+				iTagEnd = sTempText.IndexOf("}", iTagStart + 1);
 				// Stops at the first missing brace, so any text after an unclosed tag is printed
 				// as plain text.
 				if (iTagStart == -1 || iTagEnd == -1) { break; }
@@ -186,8 +186,8 @@ namespace SoG
 			{
 				this.sCleanText += lxProcessedTexts[i].sText;
 
-				// Width is the widest single strip, not the sum of strips on one line.
-				int iTempWidth = (int)fontToUse.MeasureString(lxProcessedTexts[i].sText).X;
+				// Width is the widest line end, counting each strip's X offset on its line.
+				int iTempWidth = (int)(lxProcessedTexts[i].v2Offset.X + fontToUse.MeasureString(lxProcessedTexts[i].sText).X);
 				if (iTempWidth > iTextWidth)
 				{
 					iTextWidth = iTempWidth;
@@ -432,7 +432,7 @@ namespace SoG
 		#endregion
 
 		/// <summary>
-		/// Centres each strip on its own line inside iWidth; for iWidth 200 and a strip 80 wide, X
+		/// Centres each line inside iWidth; for iWidth 200 and a line 80 wide, its first strip's X
 		/// becomes 60.
 		/// </summary>
 		public void MakeTextCentered(int iWidth)
@@ -440,11 +440,18 @@ namespace SoG
 			int iCenter = iWidth / 2;
 			this.iTextWidth = iWidth;
 
+			float fLineY = float.NaN, fLineX = 0;
 			foreach (TextItem xIt in lxProcessedTexts)
 			{
 				float fWidth = fontToUse.MeasureString(xIt.sText).X;
-				float fAlign = iCenter - fWidth / 2;
-				xIt.v2Offset.X = (int)fAlign;
+				if (xIt.v2Offset.Y != fLineY)
+				{
+					fLineY = xIt.v2Offset.Y;
+					float fLineWidth = lxProcessedTexts.Where(x => x.v2Offset.Y == xIt.v2Offset.Y).Sum(x => (int)fontToUse.MeasureString(x.sText).X);
+					fLineX = (int)(iCenter - fLineWidth / 2);
+				}
+				xIt.v2Offset.X = (int)fLineX;
+				fLineX += (int)fWidth;
 			}
 		}
 		/// <summary>
@@ -478,7 +485,15 @@ namespace SoG
 		public string GetCurrentDisplayedCleanText()
 		{
 			// Clamped because iTextPosition can exceed the clean length.
-			return sCleanText.Substring(0, Math.Min(sCleanText.Length, iTextPosition));
+			int iCount = 0, iLeft = iTextPosition;
+			foreach (TextItem xIt in lxProcessedTexts)
+			{
+				if (iLeft <= xIt.sText.Length) { iCount += iLeft; break; }
+				iCount += xIt.sText.Length;
+				iLeft -= xIt.sText.Length;
+				if (xIt.bFromLineBreak) { iLeft--; }
+			}
+			return sCleanText.Substring(0, Math.Min(sCleanText.Length, iCount));
 		}
 	}
 }
