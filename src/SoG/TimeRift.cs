@@ -308,7 +308,11 @@ namespace SoG
                         {
                             // Second pass: any living player who is out of reach, unsynced or on
                             // another collider layer blocks the trigger.
-                            if (xView.xViewStats.bIsDead || !xView.bInitializedToServer || Vector2.Distance(xView.xEntity.xTransform.v2Pos, xTransform.v2Pos) > 10 + 2 * Program.game.dixPlayers.Count
+                            if (xView.xViewStats.bIsDead)
+                            {
+                                continue;
+                            }
+                            if (!xView.bInitializedToServer || Vector2.Distance(xView.xEntity.xTransform.v2Pos, xTransform.v2Pos) > 10 + 2 * Program.game.dixPlayers.Count
                                 || (iColliderLayer > 0 && ((iColliderLayer & xView.xEntity.xCollisionComponent.ibitCurrentColliderLayer) == 0)))
                             {
                                 bSomeoneStrayed = true;
@@ -330,12 +334,8 @@ namespace SoG
                         // arrives.
                         if (!bSomeoneStrayed && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                         {
-                            // Send a Triggering
+                            // Mark as triggering. Instruction 0 is sent once by the triggering branch next frame.
                             bTriggered = true;
-                            // A single zero float is instruction 0, which means trigger.
-                            float[] afData = new float[1];
-
-                            SendNetworkInstruction(afData);
                             return;
                         }
                         // The local player wins the display if involved. Otherwise the display
