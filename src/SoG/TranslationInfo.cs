@@ -54,9 +54,10 @@ namespace SoG
                 }
             }
             if (sTlp == "") { return false; }
+            FileStream xFileStream = null;
             try
                 {
-                FileStream xFileStream = new FileStream(sTlp, FileMode.Open, FileAccess.Read);
+                xFileStream = new FileStream(sTlp, FileMode.Open, FileAccess.Read);
                 BinaryReader xBinaryReader = new BinaryReader(xFileStream);
 
                 // Field order must match the writer exactly. Counts exist from version 3, and a
@@ -83,11 +84,12 @@ namespace SoG
                     int iCharSet = xBinaryReader.ReadInt32();
                 }
 
-                // If a read throws, the stream is never closed.
+                // If a read throws, the catch closes the stream.
                 xBinaryReader.Close();
             }
             catch
             {
+                if (xFileStream != null) { xFileStream.Close(); }
                 return false;
             }
 
