@@ -184,10 +184,10 @@ namespace Behaviours
                                     if (!(xOwner.xTransform.v2Pos.Y + 8 > xTargets[i].xTransform.v2Pos.Y))
                                     {
                                         // fCurrentDistance ends up holding the distance of the
-                                        // last target that got past the check above. The stop test
-                                        // below uses that value.
+                                        // nearest target that got past the check above. The stop
+                                        // test below uses that value.
                                         float currentdist = Vector2.Distance(xOwner.xTransform.v2Pos, xTargets[i].xTransform.v2Pos);
-                                        fCurrentDistance = currentdist;
+                                        fCurrentDistance = Math.Min(fCurrentDistance, currentdist);
                                         if (currentdist < fDistance)
                                         {
                                             // A player within 10 units is swallowed and the update
@@ -214,8 +214,8 @@ namespace Behaviours
                                     }                                    
                                 }
                             }
-                            // The pull gives up after 300 updates, or when the last checked target
-                            // below is outside 60 units.
+                            // The pull gives up after 300 updates, or when no checked target
+                            // below is within 60 units.
                             if (iCounter >= 300 || fCurrentDistance > fDistance)
                             {
                                 xOwner.xRenderComponent.SwitchAnimation(14, SoG.Animation.CancelOptions.IgnoreIfPlaying);
@@ -264,7 +264,7 @@ namespace Behaviours
                     }
                     else if (enCurrentAction == CurrentAction.WaitTo0)
                     {
-                        if (iCounter == 0) enCurrentAction = CurrentAction.WaitingForlead;
+                        if (iCounter >= 0) enCurrentAction = CurrentAction.WaitingForlead;
                     }
                     else if (xOwner.xRenderComponent.GetCurrentAnimation().bIsMoveCancellable)
                     {
@@ -321,10 +321,10 @@ namespace Behaviours
                                 if (xClosest != null)
                                 {
                                     xPlayerLockedOnto = xClosest;
-                                    // Circling lasts 60 to 289 updates. It is only re-rolled after
-                                    // reaching exactly 0, which happens here or through the
-                                    // decrement each update.
-                                    if(iWannaCircleBaby == 0) iWannaCircleBaby = 60 + random.Next(230);
+                                    // Circling lasts 60 to 289 updates. It is re-rolled once it
+                                    // has run down to 0 or below, which happens here or through
+                                    // the decrement each update.
+                                    if(iWannaCircleBaby <= 0) iWannaCircleBaby = 60 + random.Next(230);
                                     if(bIsLead && random.Next(2) == 0)
                                     {
                                         fRotDir *= -1;
