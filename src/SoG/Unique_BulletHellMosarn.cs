@@ -181,9 +181,9 @@ namespace SoG
 
                 // The next skipped pillar is chosen here, after firing, so the next glow round
                 // uses it. On difficulty 0 the pick is limited to 0..3 except in the volley at
-                // iCounter % 240 == 20. This keeps iSkip + 1 a real pillar in the rounds where a
+                // iCounter % 240 == 180. This keeps iSkip + 1 a real pillar in the rounds where a
                 // second pillar rests.
-                if ((int)GameSessionData.iBaseDifficulty > 0 || iCounter % 240 == 20)
+                if ((int)GameSessionData.iBaseDifficulty > 0 || iCounter % 240 == 180)
                     iSkip = Program.GetTheGame().randomInLogic.Next(5);
                 else iSkip = Program.GetTheGame().randomInLogic.Next(4); 
             }          
