@@ -314,6 +314,7 @@ public class WindSliceSpellCharge : SpellCharge
         v2Dir *= -1f;
         sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1)) as SortedAnimated;
         sortedAnimated.xRenderComponent.fRotation = fRotation;
+        sortedAnimated.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 20f;
         if (iChargeLevel >= 3)
         {
             v2Dir = Utility.RadiansToVector2(GetSecondaryRotation());
