@@ -64,7 +64,7 @@ namespace SoG
                     if (iThisCounter >= iTimeUntilFadeout + iTimeAfterFadeoutToDie)
                     {
                         bToBeDestroyed = true;
-                        fTot = 0f;
+                        fTot = 1f;
                     }
 
                     xRenderComponent.fAlpha = 1f - fTot;
