@@ -121,6 +121,7 @@ namespace SoG
 		public override void Destroy()
 		{
 			bToBeDestroyed = true;
+			if (xRenderComponent == null) return;
 			(xRenderComponent as RC).rt2DCurrent.Dispose();
 			(xRenderComponent as RC).rt2DWaiting.Dispose();
 			Program.game.xRenderMaster.RemoveFromPrerenderQueue(xRenderComponent as RC);
