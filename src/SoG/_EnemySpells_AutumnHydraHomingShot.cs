@@ -461,7 +461,7 @@ namespace SoG
                         DynamicEnvironmentCodex.bClientCreationEnabled = true;
                     }
                 }
-                else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
+                if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     SendClientInstruction(0);
                 }
