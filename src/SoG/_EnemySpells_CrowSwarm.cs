@@ -100,12 +100,12 @@ namespace SoG
 					this.lxBatEffects.Add(x);
 
 					// liIndexesOfOffensiveBats holds values taken as "Count - 1" at schedule time,
-					// and they are compared against the spawned total. This only pairs up when
-					// crows spawn in schedule order. Delays are non-decreasing except for the
-					// trailing iTrailEnd block, which comes after every offensive entry. Example:
-					// if an offensive entry was the 21st scheduled (value 20), it fires when the
-					// 20th crow is spawned.
-					if (this.liIndexesOfOffensiveBats.Count > 0 && this.lxBatEffects.Count == this.liIndexesOfOffensiveBats[0])
+					// and they are compared against the index of the crow just spawned. This only
+					// pairs up when crows spawn in schedule order. Delays are non-decreasing except
+					// for the trailing iTrailEnd block, which comes after every offensive entry.
+					// Example: if an offensive entry was the 21st scheduled (value 20), it fires
+					// when the 21st crow is spawned.
+					if (this.liIndexesOfOffensiveBats.Count > 0 && this.lxBatEffects.Count - 1 == this.liIndexesOfOffensiveBats[0])
 					{
 						this.AttachAttackPhase(x);
 						this.liIndexesOfOffensiveBats.RemoveAt(0);
