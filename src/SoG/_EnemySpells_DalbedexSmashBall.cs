@@ -48,7 +48,7 @@ namespace SoG
             xAttackPhaseEnemy.lenLayers.Add( Collider.ColliderLayers.StaticEnvironment );
             xAttackPhaseEnemy.lxCurrentColliders.Add( xSphere );
             // This is the value of v2Direction at setup; a later reflect assigns a new vector to
-            // v2Direction, so the override is not updated by it.
+            // v2Direction, so PerfectGuardReflect sets the override again.
             xAttackPhaseEnemy.xStats.v2AttackDirectionOverride = v2Direction;
 
             xSphere = new SphereCollider( 10, new Vector2( 0, -2 ), xTransform, 0, this );
@@ -100,9 +100,9 @@ namespace SoG
 
             Vector2 v2CurrentPos = v2LastFramePosition;
 
-            // The last interval can overshoot the current position by up to 14 units; the extra
-            // CreateFire covers the exact end point.
-            while ( fDistance > 0 )
+            // Patches stop before the current position; the extra CreateFire covers the exact
+            // end point.
+            while ( fDistance > fInterval )
             {
                 fDistance -= fInterval;
                 v2CurrentPos += v2Direction * fInterval;
@@ -207,6 +207,7 @@ namespace SoG
         public void PerfectGuardReflect( Vector2 v2NewDir )
         {
             v2Direction = v2NewDir;
+            xAttackPhaseEnemy.xStats.v2AttackDirectionOverride = v2Direction;
         }
 
         /// <summary>
