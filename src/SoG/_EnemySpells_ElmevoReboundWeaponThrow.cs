@@ -262,7 +262,7 @@ namespace SoG
 
                 // The server position is pushed ahead by the client delay, capped at 8 frames, so
                 // it matches where the sickle is on the server now.
-                CLIENT_v2ReboundGhostPosition += v2CurrentDir * Math.Min(CAS.ClientDelayInFrames, 8);
+                CLIENT_v2ReboundGhostPosition += v2CurrentDir * fVelocity * Math.Min(CAS.ClientDelayInFrames, 8);
             }
             else if (byInstructionID == 1)
             {
