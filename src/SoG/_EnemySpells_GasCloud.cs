@@ -186,7 +186,8 @@ namespace SoG
             {
                 // Damage stops exactly when the fade begins. The equality check means this runs
                 // once.
-                xAttackPhasePlayer.UnregisterCurrent();
+                if (xAttackPhasePlayer != null)
+                    xAttackPhasePlayer.UnregisterCurrent();
             }
 
             if (iExistTimer >= (iDestroyAt - ISub))
