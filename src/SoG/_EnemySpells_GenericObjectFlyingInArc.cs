@@ -50,12 +50,12 @@ namespace SoG
                 fStartGradeForYOffset = 0.5f;
                 return;
             }
-            // Finds the first frame fraction whose arc grade reaches fHeight; if none does, the
+            // Finds the first frame fraction whose arc height reaches fHeight; if none does, the
             // arc starts from the ground.
             for (int iI = 0; iI < iFlyTime; iI++)
             {
                 float fGrade = Utility.Percent_RealAndragrad(((float)iI) / ((float)iFlyTime));
-                if (fGrade >= fHeight)
+                if (fGrade * fMaxHeight >= fHeight)
                 {
                     fStartGradeForYOffset = ((float)iI) / ((float)iFlyTime);
                     return;
