@@ -128,8 +128,9 @@ namespace SoG
             }
 
             // Points the sprite along this frame's movement. If the bullet did not move, the
-            // normalized direction is NaN.
-            xRenderComponent.fRotation = Utility.Vector2ToRadiansReverse(Vector2.Normalize(xTransform.v2Pos - v2OldDir)) + MathHelper.PiOver2;
+            // previous rotation is kept.
+            if (xTransform.v2Pos != v2OldDir)
+                xRenderComponent.fRotation = Utility.Vector2ToRadiansReverse(Vector2.Normalize(xTransform.v2Pos - v2OldDir)) + MathHelper.PiOver2;
             
             // The hitbox goes away 10 frames before removal, so the shrinking bullet can no longer
             // hurt. With iDestroyAt 800: frames 0-13 grow from 0.5 to 1, frames 770-789 swell to
