@@ -392,6 +392,7 @@ namespace SoG
                 this.bChillRecolorActive = false;
                 xRenderComponent.ClearEffect();
                 xRenderComponent.cColor = Color.White;
+                xRenderComponent.fPersistentTimeWarp = 1f;
             }
 
             if (Program.GetTheGame().bEffectsOn &&
