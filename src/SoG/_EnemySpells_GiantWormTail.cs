@@ -392,14 +392,15 @@ namespace SoG
                 {
                     for (int lis = 0; lis < lxPossibleTargets.Count; lis++)
                     {
-                        // This overwrites the priority target with each candidate, so after a
-                        // failed search it holds the last candidate tested.
-                        xPriorityTarget = lxPossibleTargets[lis];
-                        Vector2 v2Compare2 = Utility.Normalize(xPriorityTarget.xTransform.v2Pos - this.xTransform.v2Pos);
+                        // The priority target is replaced only by a candidate that passes the
+                        // test; after a failed search it is kept.
+                        WorldActor xCandidate = lxPossibleTargets[lis];
+                        Vector2 v2Compare2 = Utility.Normalize(xCandidate.xTransform.v2Pos - this.xTransform.v2Pos);
                         float fError2;
-                        Utility.FindClosestStraightLine(xPriorityTarget.xTransform.v2Pos, this.xTransform.v2Pos, out fError2);
-                        if (fError2 < 20 && Vector2.Distance(this.xTransform.v2Pos, xPriorityTarget.xTransform.v2Pos) < 40.0f)
+                        Utility.FindClosestStraightLine(xCandidate.xTransform.v2Pos, this.xTransform.v2Pos, out fError2);
+                        if (fError2 < 20 && Vector2.Distance(this.xTransform.v2Pos, xCandidate.xTransform.v2Pos) < 40.0f)
                         {
+                            xPriorityTarget = xCandidate;
                             bChoseNewTarget = true;
                             byNewDirection = Utility.ConvertV2DirectionToClosestAnimationDirection(v2Compare2);
                             break;
@@ -407,8 +408,8 @@ namespace SoG
                     }
                 }
 
-                // Adds a new attack collider rather than replacing one; later code reads index 0,
-                // the first one added.
+                // Replaces the attack collider with one for the new direction; later code reads
+                // index 0.
                 ChangeDirectionForColliders(byNewDirection); //NEW Rotational dir.
                 // The direction byte doubles as the instruction ID; clients treat IDs 0 to 3 as
                 // direction changes.
@@ -458,6 +459,7 @@ namespace SoG
             colTailNode9.xOwnerObject = this;
             colTailNode9.xAttackPhase = this.xAttackPhasePlayer;
             colTailNode9.ibitLayers = Utility.AddIntFlag(xParentWorm.xCollisionComponent.ibitCurrentColliderLayer, (int)Collider.ColliderLayers.EnemyCombat); //Has Enemy Combat but not PC insurance
+            this.xAttackPhasePlayer.lxCurrentColliders.Clear();
             this.xAttackPhasePlayer.lxCurrentColliders.Add(colTailNode9);
 
             //Change Tail Animation for Up
@@ -608,7 +610,6 @@ namespace SoG
                 }
                 for (int i = 0; i < 10; i++)
                 {
-                    this.iSmokeSpawnCounter += 1;
                     foreach (Vector2 v2SmokeIndexOffset in this.lv2SavedSmokePositions)
                     {
                         bool bSmokeNow = false;
@@ -671,6 +672,7 @@ namespace SoG
                             }
                         }
                     }
+                    this.iSmokeSpawnCounter += 1;
                 }
             }
 
@@ -721,6 +723,7 @@ namespace SoG
             if (this.bChillRecolorActive && !this.xParentWorm.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Chilled)) //Remove chill recolor effects
             {
                 this.bChillRecolorActive = false;
+                this.xRenderComponent.fPersistentTimeWarp = 1.0f;
                 this.xRenderComponent.ClearEffect();
                 this.xRenderComponent.cColor = Color.White;
             }
