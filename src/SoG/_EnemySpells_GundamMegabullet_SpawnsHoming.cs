@@ -141,7 +141,7 @@ namespace SoG
                     {
                         xAttackPhasePlayer.UnregisterCurrent();
                     }
-                    else if (!xAttackPhasePlayer.bRegistered && recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
+                    else if (!xAttackPhasePlayer.bRegistered && iExistTimer < iDestroyAt - 10 && recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
                     {
                         xAttackPhasePlayer.RegisterCurrent();
                     }
@@ -262,6 +262,8 @@ namespace SoG
                 byte byTarget = (byte)afParams[5];
 
                 PlayerView xTarget = Program.game._Player_GetPlayerViewByNumber(byTarget, true);
+                if (xTarget == null)
+                    xTarget = CAS.LocalPlayer;
 
                 ExplodeLol(xTarget, fVelo, fMost, iIDPool);
             }
