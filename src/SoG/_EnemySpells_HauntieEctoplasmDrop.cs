@@ -49,7 +49,7 @@ namespace SoG
                 Vector2 posMiddle = xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos;
                 this.SpawnTheSlime(posMiddle);
                 // The base ID is sent so clients create the puddles under the same two IDs.
-                SendClientInstruction((byte)SpellEventTypes.HAUNTIE_ECTOPLASM__SPAWN_SLIME, posMiddle.X, posMiddle.Y, iDynamicID);
+                SendClientInstruction((byte)SpellEventTypes.HAUNTIE_ECTOPLASM__SPAWN_SLIME, posMiddle.X, posMiddle.Y, (ushort)(iDynamicID - 1));
             }
         }
 
