@@ -44,11 +44,11 @@ namespace SoG
             }
 
             // Fly towards the target first part.
-            if (Vector2.Distance(xTransform.v2Pos, v2FirstTarget) > fFirstVelocity)
+            if (iCounter < iGoSecondAtCounter && Vector2.Distance(xTransform.v2Pos, v2FirstTarget) > fFirstVelocity)
             {
                 xTransform.v2Pos += Utility.Normalize(v2FirstTarget - xTransform.v2Pos) * fFirstVelocity;
             }
-            else
+            else if (iCounter < iGoSecondAtCounter)
             {
                 xTransform.v2Pos = v2FirstTarget;
             }
