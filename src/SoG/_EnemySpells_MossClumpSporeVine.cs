@@ -229,6 +229,8 @@ namespace SoG {
 
         private void Explode()
         {
+            if (enState == State.Exploding) return;
+            enState = State.Exploding;
             xRenderComponent.SwitchAnimation((ushort)SporeVineAnimations.Frozen);
             SendClientInstruction(1);
         }
