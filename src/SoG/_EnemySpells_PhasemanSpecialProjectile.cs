@@ -173,10 +173,10 @@ namespace SoG
             {
                 this.xTransform.SetBoth(new Vector2(afParams[0], afParams[1]));
                 Reflect();
-                // Clients repeat Reflect and then override the velocity to 4, so their speed
-                // differs from the server's 5.
+                // Clients repeat Reflect and keep the velocity at 5, so their speed
+                // matches the server's 5.
                 iDestroyAt = 140;
-                fVelocity = 4;
+                fVelocity = 5;
             }
             else if (byInstructionID == 2)
             {
