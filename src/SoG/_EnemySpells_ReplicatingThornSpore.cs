@@ -42,7 +42,7 @@ namespace SoG
 
         public override void Init(InMessage msg, params float[] p_afInitFloats)
         {        
-            new Vector2(p_afInitFloats[0], p_afInitFloats[1]);
+            this.v2TargetPlace = new Vector2(p_afInitFloats[0], p_afInitFloats[1]);
 
             this.enState = State.Spore;
         }
@@ -230,6 +230,7 @@ namespace SoG
         {
             // Destroyed after 10 frames, matching the 10-frame fade.
             this.iAutoDeath = 10;
+            this.bDying = true;
 
             Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(this.xRenderComponent, 10, 1f, 0f), false);
         }
