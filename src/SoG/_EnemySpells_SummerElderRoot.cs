@@ -75,7 +75,8 @@ namespace SoG
             if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client || this.iClientPhase != 0)
                 return;
 
-            this.v2Direction = Vector2.Normalize(this.xTransform.v2ServerPos - this.xTransform.v2Pos);
+            if (this.xTransform.v2ServerPos != this.xTransform.v2Pos)
+                this.v2Direction = Vector2.Normalize(this.xTransform.v2ServerPos - this.xTransform.v2Pos);
 
             //follows the server pos
             if (this.xTransform.v2ServerPos != this.xTransform.v2Pos && this.xTransform.v2SmoothPush == Vector2.Zero)
