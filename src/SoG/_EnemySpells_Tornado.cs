@@ -102,7 +102,7 @@ namespace SoG
                 xRenderComponent.fScale = ((float)iExistTimer / (float)iConst);
                 xRenderComponent.fAlpha = 0.5f;
             }
-            else if (iExistTimer == iConst)
+            else if (iExistTimer == iConst || (xOwnerEnemy != null && iExistTimer == iConst + 1))
             {
                 // Player damage is only switched on once the spawn-in has finished.
                 if (xAttackPhasePlayer != null)
@@ -147,8 +147,8 @@ namespace SoG
                 {
                     bToBeDestroyed = true;
                 }
-                // Together with line 448, an owned tornado ages 2 ticks per update. It can then
-                // step past the equality checks on lines 386 and 451.
+                // Together with line 448, an owned tornado ages 2 ticks per update. The checks
+                // below also accept the following value so a skipped value still triggers them.
                 iExistTimer++;
             }
 
@@ -161,7 +161,7 @@ namespace SoG
 
             // Every 90 ticks it picks a new turn rate in [-0.06, 0.06) radians per tick. The Lerp
             // below eases toward it, which gives a smooth wander.
-            if (iExistTimer % 90 == 0) //Change directions
+            if (iExistTimer % 90 == 0 || (xOwnerEnemy != null && iExistTimer % 90 == 1)) //Change directions
             {
                 float fMaxRot = 0.06f;
                 double dubResult = CAS.RandomInLogic.NextDouble();
@@ -177,7 +177,7 @@ namespace SoG
             iExistTimer++;
             int iCurrentDifficulty = GameSessionData.iBaseDifficulty;
 
-            if (iExistTimer == iDestroyAt - 60)
+            if (iExistTimer == iDestroyAt - 60 || (xOwnerEnemy != null && iExistTimer == iDestroyAt - 59))
             {
                 // Player damage stops as the fade-out starts.
                 xAttackPhasePlayer.UnregisterCurrent();
