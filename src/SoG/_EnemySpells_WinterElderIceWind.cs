@@ -89,11 +89,11 @@ namespace SoG
             // gives a horizontal strip. The strip spans a fixed 640 by 360 view.
             if (v2Direction.Y != 0)
             {
-                rec = new Rectangle((int)(v2OriginPoint.X - fWidth / 2.0f), 0, (int)fWidth, 360);
+                rec = new Rectangle((int)(v2OriginPoint.X - fWidth / 2.0f), (int)CAS.Camera.v2TopLeft.Y, (int)fWidth, 360);
             }
             else
             {
-                rec = new Rectangle(0, (int)(v2OriginPoint.Y - fWidth / 2.0f), 640, (int)fWidth);
+                rec = new Rectangle((int)CAS.Camera.v2TopLeft.X, (int)(v2OriginPoint.Y - fWidth / 2.0f), 640, (int)fWidth);
             }
             // The strip is built in world coordinates and shifted by the camera because it is
             // drawn as a GUI component.
