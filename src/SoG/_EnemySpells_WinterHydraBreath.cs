@@ -127,7 +127,7 @@ namespace SoG
             {
                 bDidHitMonster = true;
             }
-            if (xBaseStats.xOwner is PlayerEntity)
+            if (xBaseStats != null && xBaseStats.xOwner is PlayerEntity)
             {
                 PlayerEntity xPlayer = xBaseStats.xOwner as PlayerEntity;
                 // A frozen-player object is added only when the player is not already in a frozen
