@@ -546,6 +546,7 @@ namespace SoG
 
             if (xBeamEffect != null)
             {
+                xAttackPhase_ContinuousBeam.UnregisterCurrent();
                 Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xBeamEffect.xRenderComponent, 30, 10, xBeamEffect), true);
                 Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xBeamEffect.xRenderComponent, 30, 1), true);
                 xBeamEffect = null;
