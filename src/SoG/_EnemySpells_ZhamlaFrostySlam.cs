@@ -29,7 +29,7 @@ namespace SoG
 			int iIceyDeathAt = 350 + (CAS.DifficultySetting > 0 ? 150 : 0);
 
 			//show the extra stuff
-			Vector2 v2CenterPos = xTransform.v2Pos + new Vector2(10, 0); //float the effects a bit up high
+			Vector2 v2CenterPos = xTransform.v2Pos + new Vector2(0, -10); //float the effects a bit up high
 			int width = 146; //size of the extra effects spawned by this boss attack
 			int height = 144;
 			Rectangle rec = new Rectangle((int)(v2CenterPos.X - width / 2), (int)(v2CenterPos.Y - height / 2), width, height);
