@@ -34,7 +34,10 @@ namespace SoG
 
             if (iExistTimer >= iDestroyAt)
             {
-                xAttackPhasePlayer.UnregisterCurrent();
+                if (xAttackPhasePlayer != null)
+                {
+                    xAttackPhasePlayer.UnregisterCurrent();
+                }
                 bToBeDestroyed = true;
             }
         }
