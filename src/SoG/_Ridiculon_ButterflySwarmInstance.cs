@@ -44,7 +44,10 @@ namespace SoG
 
         public override void RefreshPersistent()
         {
-            SpawnDemButters();
+            if (xSpellOwner != null)
+            {
+                SpawnDemButters();
+            }
         }
 
         /// <summary>
