@@ -41,6 +41,8 @@ namespace SoG
         public void StartupAndRefresh()
         {
             // A refresh replaces xEffect with a new effect each time.
+            if (xEffect != null)
+                Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xEffect.xRenderComponent, 120, xEffect, xEffect.xRenderComponent.fAlpha, 0));
             xEffect = new _Effect_ElmevoLights(xPlayer.Owner);
             Program.game._EffectMaster_AddEffect(xEffect);
         }
