@@ -105,10 +105,14 @@ namespace SoG
         {
             SendClientInstruction(0);
 
-            // OnDestroy assumes xPlayer was set by Init.
-            if(xPlayer.xRenderComponent.HasVFXChainLink("GhostTrinket"))
+            // xPlayer stays null when Init received an unknown owner.
+            if(xPlayer != null && xPlayer.xRenderComponent.HasVFXChainLink("GhostTrinket"))
             {
                 xPlayer.xRenderComponent.RemoveVFXChainLink("GhostTrinket");
+            }
+            if (xPlayer != null && xPlayer.Owner == CAS.LocalPlayer && Program.game.xInGameMenu.xPlayerPreview != null && Program.game.xInGameMenu.xPlayerPreview.HasVFXChainLink("GhostTrinket"))
+            {
+                Program.game.xInGameMenu.xPlayerPreview.RemoveVFXChainLink("GhostTrinket");
             }
 
             base.OnDestroy();
