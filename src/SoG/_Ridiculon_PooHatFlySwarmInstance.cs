@@ -43,7 +43,8 @@ namespace SoG
         }
         public override void RefreshPersistent()
         {
-            SpawnDemButters();//--Just go again, do eet! (Honestly a little wasteful but who cares?)
+            if (this.xSpellOwner != null)
+                SpawnDemButters();//--Just go again, do eet! (Honestly a little wasteful but who cares?)
         }
 
         /// <summary>
