@@ -35,6 +35,7 @@ namespace SoG
 
         public override void RefreshPersistent()
         {
+            if (xSpellOwner == null) return;
             StartupAndRefresh();
         }
 
