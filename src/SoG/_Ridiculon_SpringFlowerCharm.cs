@@ -39,7 +39,7 @@ namespace SoG
 		}
 		public override void RefreshPersistent()
 		{
-			StartupAndRefresh();
+			if (xSpellOwner != null) StartupAndRefresh();
 		}
 
 		public void StartupAndRefresh()
