@@ -52,13 +52,13 @@ namespace SoG
                 {
                     this.xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort) (0x80 + this.xPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
-                if (Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x88, 0x8b))
+                if (Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x88, 0x8b) || Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x90, 0x93))
                 {
                     this.xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort) (0x80 + this.xPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             this.bToBeDestroyed = true;
-            if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
+            if ((this.xPlayer != null) && (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server))
             {
                 Game1 game = Program.GetTheGame();
                 foreach (PlayerView view in game.dixPlayers.Values)
