@@ -272,6 +272,7 @@ namespace SoG
 								if (iBarrageFiesta == 0)
 								{
 									flag3 = false;
+									this.bNoChain = false;
 								}
 							}
 							// Only ordinary strikes record the recoil direction and reset the
