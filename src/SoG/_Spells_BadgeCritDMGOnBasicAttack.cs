@@ -148,7 +148,10 @@ namespace SoG
 
         public override void OnDestroy()
         {
-            xOwningPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.Badge_CritDMGAfterBasicAttack);
+            if (xOwningPlayer != null)
+            {
+                xOwningPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.Badge_CritDMGAfterBasicAttack);
+            }
             base.OnDestroy();
         }
     }
