@@ -139,6 +139,8 @@ namespace SoG
 			if (xOwningPlayer == null)
 				return;
 
+			lv2SpawnHereOnRecall.Clear();
+
 			// iCounter is zero on the first update and after RefreshPersistent; damage is taken
 			// from the owner's stats only then, and the current spot is queued for fire.
 			if (iCounter == 0)
@@ -155,9 +157,6 @@ namespace SoG
 			//amount of flames per tile and the size of the tiles
 			float fDesiredDist = SpellVariable.Get(SpellVariable.Handle.Pin_FireTrail_BurnTrailSize) * 0.75f;
 
-			// Clearing here drops the spot added on the first update, which Recall has not yet run
-			// for.
-			lv2SpawnHereOnRecall.Clear();
 
 			// Steps toward the player in fixed strides of 0.75 of the burn size, so fire patches
 			// overlap; a fast move adds several spots in one update.
