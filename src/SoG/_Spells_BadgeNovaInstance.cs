@@ -38,7 +38,7 @@ namespace SoG
             // dropped.
             if (byOwnerNumber == CAS.LocalPlayer.xEntity.byPlayerNumberOnServer && byFootprintOwnerNumber != 255)
             {
-                x = Program.game._EntityMaster_GetTemporarySpellInstanceOfTypeAndOwner(SpellCodex.SpellTypes._Magic_Ice_IceNova, CAS.LocalPlayer.xEntity, byFootprintOwnerNumber);
+                x = Program.game._EntityMaster_GetTemporarySpellInstanceOfTypeAndOwner((SpellCodex.SpellTypes)(ushort)3012, CAS.LocalPlayer.xEntity, byFootprintOwnerNumber);
                 if (x == null)
                 {
                     this.xRenderComponent.Unregister();
