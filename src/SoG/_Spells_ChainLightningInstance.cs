@@ -259,7 +259,7 @@ namespace SoG
                         {
                             if (xTarget.xCollisionComponent.lxHitboxColliders.Count <= 0
                                 || (xTarget.xCollisionComponent.IsGroupActive(CollisionComponent.ColliderGroup.Combat)
-                                && xTarget.xCollisionComponent.lxHitboxColliders[0].ComparePrerequisites(xAttackPhaseEnemy.lxCurrentColliders[0])))
+                                && CheckColliderPrereqs(xTarget)))
                             {
                                 if (!xTarget.xBaseStats.bUntargetable
                                 && (!xTarget.xBaseStats.bUntargetableForNonTwilight || ((this.xSpellOwner as PlayerEntity).bInTwilightMode)))
