@@ -239,10 +239,10 @@ namespace SoG
 
                 if(fDist > fImpactRad/2.0f)
                 {
-                    // Past half the radius, knock-up scales with how far beyond half it is. With
-                    // radius 14 and distance 10, fR = 3/7, giving 3 × 0.43 ≈ 1.29. Results under 1
+                    // Past half the radius, knock-up scales with how close it is to the edge. With
+                    // radius 14 and distance 10, fR = 4/7, giving 3 × 0.57 ≈ 1.71. Results under 1
                     // skip the hit entirely.
-                    float fR = (fDist - (fImpactRad/2.0f))/(fImpactRad/2.0f);
+                    float fR = (fImpactRad - fDist)/(fImpactRad/2.0f);
                     fKnockup = fKnockup * fR;
                 }
                 if (fKnockup < 1)
