@@ -145,8 +145,8 @@ namespace SoG
 			// Server position moves with local position so the two stay equal during prediction.
 			base.xTransform.v2ServerPos += v2Dir * this.fVelocity;
 			this.iExistTimer++;
-			// Slowdown starts at tick 40 here but at tick 44 in Update.
-			if (this.iExistTimer >= 40)
+			// Slowdown starts at tick 44, as in Update.
+			if (this.iExistTimer >= 44)
 			{
 				this.fVelocity *= 0.98f;
 			}
