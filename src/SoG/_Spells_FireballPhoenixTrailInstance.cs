@@ -66,9 +66,12 @@ namespace SoG
 
       // When the parent ball dies, the timer jumps so that the burst threshold of 44 is reached
       // after iActivateAt more frames. Clients get the same jump through instruction 2.
-      if (xParentBall != null && xParentBall.bToBeDestroyed == true && iExistTimer >= iActivateAt)
+      if (xParentBall != null && xParentBall.bToBeDestroyed == true)
       {
-        iExistTimer = 44 - iActivateAt;
+        // The jump skips the activation frame, so a trail not yet activated starts its fade-in here.
+        if (iExistTimer < iActivateAt && xRenderComponent.fAlpha == 0)
+          Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, (byte)0), false);
+        iExistTimer = System.Math.Max(iExistTimer, 44 - iActivateAt);
         SendClientInstruction(2);
 
         // The parent may die before activation, so any phase still unregistered is turned on here
@@ -182,7 +185,7 @@ namespace SoG
         case 2:
           {
             // Mirrors the server's timer jump when the parent ball dies.
-            iExistTimer = 44 - iActivateAt;
+            iExistTimer = System.Math.Max(iExistTimer, 44 - iActivateAt);
             if (xRenderComponent.fAlpha == 0)
               Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, (byte)0), false);
             break;
