@@ -436,7 +436,7 @@ namespace SoG {
                             if (!bDeathSoundPlayed && fSwarmHealth < 360) {
                                 bDeathSoundPlayed = true;
                                 Program.game.xSoundSystem.PlayCue("insects_dead", xTransform);
-                                SendClientInstruction(2);
+                                SendClientInstruction(5);
                             }
                             float fLifeSteal = 5;
                             fSwarmHealth -= fLifeSteal;
