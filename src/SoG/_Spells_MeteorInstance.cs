@@ -43,7 +43,6 @@ namespace SoG
             // The init floats are cast speed factor, virtual height and charge level, in that
             // order.
             this.fCSPDFactor = p_afInitFloats[0];
-            Program.GetTheGame().xSoundSystem.PlayCue("meteor_impact", this);
 
             xRenderComponent.fVirtualHeight = p_afInitFloats[1];
             iChargeLevel = (int)p_afInitFloats[2];
