@@ -135,6 +135,7 @@ namespace SoG
                 // int.MaxValue acts as an endless life. Every lifetime scaling checks iToLive <
                 // 100000 first so this value is never multiplied into an overflow.
                 iToLive = int.MaxValue;
+                iAnimPlus = 17;
                 xRenderComponent.SwitchAnimation(17, Animation.CancelOptions.IgnoreIfPlaying);
             }
 
@@ -193,7 +194,7 @@ namespace SoG
             {
                 xAttackPhaseEnemy.RegisterCurrent();
                 // Animation 3 faces left, so the colliders are mirrored to negative X.
-                if (xRenderComponent.iActiveAnimation == 3)
+                if (xRenderComponent.iActiveAnimation == 3 || xRenderComponent.iActiveAnimation == 8)
                 {
                     xAttackPhaseEnemy.lxCurrentColliders[0].xLocalTransform.v2Pos = new Vector2(-10f, -6f);
                     xAttackPhaseEnemy.lxCurrentColliders[1].xLocalTransform.v2Pos = new Vector2(-10f, 9f);
