@@ -194,7 +194,7 @@ namespace SoG
                     xRenderComponent.fScale = 1 + fPercent * 0.2f;
                 }
             }
-            else if (iExistTimer < 5)
+            else if (iExistTimer <= 5)
             {
                 if (bScaleIn)
                 {
