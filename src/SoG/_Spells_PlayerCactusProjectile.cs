@@ -284,6 +284,12 @@ namespace SoG
                 return;
             }
 
+            fVelocity *= fAcceleration;
+            if (fVelocity < 0.2f)
+            {
+                fVelocity = 0f;
+            }
+
             xTransform.v2Pos += v2Direction * fVelocity;
             xTransform.v2ServerPos = xTransform.v2Pos;
         }
