@@ -275,9 +275,9 @@ namespace SoG
             Vector2 v2OffsetRight = v2Offset;
             // Rotates by 126 degrees, about 2.199 rad.
             v2Offset = Utility.RotateDirectionVector(v2Offset, ((126.0f * 3.14159265f / 180.0f)));        //The angle offsets based on overall testing. These values probably aren't even true, the tester solution created clear overlay circles and these values gave a 
-            // This rotates the already rotated vector back by the same angle, so v2OffsetRight
-            // ends up as the direct owner-to-target direction.
-            v2OffsetRight = Utility.RotateDirectionVector(v2Offset, -((126.0f * 3.14159265f / 180.0f)));  //nice even spread out hitting the base targetPos's basic gameFeel!
+            // This rotates the original direction by the same angle the other way, so the two
+            // reference directions lie on either side of the owner-to-target direction.
+            v2OffsetRight = Utility.RotateDirectionVector(v2OffsetRight, -((126.0f * 3.14159265f / 180.0f)));  //nice even spread out hitting the base targetPos's basic gameFeel!
             for (int i = 0; i < lxOrbs.Count; i++)
             {
                 Vector2 v2Direction = Utility.Normalize(v2TargetPos - lxOrbs[i].xEffect.xTransform.v2Pos);     //Simple direction from target to orb
