@@ -268,9 +268,12 @@ namespace SoG
             }
             else if (byInstructionID == (byte)InstructionSet.InterruptThrow)
             {
-                // This assumes the weapon has landed. If InterruptThrow arrives while xThrowAtEnd
-                // is still null, it throws.
-                xThrowAtEnd.bToBeDestroyed = true;
+                // The landed weapon is only cleared when it exists; InterruptThrow may arrive
+                // before this copy has landed.
+                if (xThrowAtEnd != null)
+                {
+                    xThrowAtEnd.bToBeDestroyed = true;
+                }
                 if (xThrowMidAir != null)
                 {
                     xThrowMidAir.bToBeDestroyed = true;
@@ -470,16 +473,22 @@ namespace SoG
 
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                (xAttackPhaseEnemy.lxCurrentColliders[0] as SphereCollider).fRadius -= 5f;
-                (xAttackPhaseEnvironment.lxCurrentColliders[0] as SphereCollider).fRadius -= 5f;
+                if (bStopped && iChargeLevel >= 3)
+                {
+                    (xAttackPhaseEnemy.lxCurrentColliders[0] as SphereCollider).fRadius -= 5f;
+                    (xAttackPhaseEnvironment.lxCurrentColliders[0] as SphereCollider).fRadius -= 5f;
+                }
 
                 xAttackPhaseEnemy.RegisterCurrent();
                 xAttackPhaseEnemy.lxHitEntities.Clear();
                 xAttackPhaseEnvironment.lxHitEntities.Clear();
 
-                // This undoes the 1.5 near-target bonus applied in flight. When that bonus was
-                // never applied, it lowers the damage instead.
-                xAttackPhaseEnemy.xStats.fDamageModifier /= 1.5f;
+                // This undoes the 1.5 near-target bonus applied in flight, only when that bonus
+                // was applied.
+                if (xAttackPhaseEnemy.xStats.sAttackHandle == "ost")
+                {
+                    xAttackPhaseEnemy.xStats.fDamageModifier /= 1.5f;
+                }
 
                 this.SendClientInstruction((byte)InstructionSet.ReturnDone);
             }
