@@ -274,9 +274,10 @@ namespace SpellAssets
         protected void LoadBatch(object knoe)
         {
             LoadBatch(knoe as string[]);
-            bThreadWorking = false;
-            bLoaded = true;
             SetUnloadTimer();
+            Thread.MemoryBarrier();
+            bLoaded = true;
+            bThreadWorking = false;
         }
 
         protected void LoadBatch(params string[] slol)
