@@ -168,7 +168,7 @@ namespace SpellDescriptions
         {
             sDescription = "Lets you channel and cast spells faster!";
             sFullName = "Cast Speed";
-            enSpellType = SpellCodex.SpellTypes._Basic_MagicDamage;
+            enSpellType = SpellCodex.SpellTypes._Basic_CastSpeed;
         }
 
         public override int GetCostToLevel(int iCurrentLevel)
