@@ -130,6 +130,8 @@ namespace Watchers
             {
                 SoG.Program.game.xRenderMaster.RemoveFromPrerenderQueue(this.rcDel);
                 this.rcDel.Unregister();
+                this.rt2dSnapshot.Dispose();
+                this.rt2dGlow.Dispose();
             }
         }
     }
