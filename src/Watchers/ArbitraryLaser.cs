@@ -619,6 +619,11 @@ namespace Watchers
 				xLaserAP.UnregisterCurrent();
 			}
 
+			if ( iState == 2 && !bEndEffectIsOneShot && xEndEffect != null )
+			{
+				xEndEffect.xRenderComponent.AsAnimated().SwitchAnimation( 2 );
+			}
+
 			Program.game.xRenderMaster.lxDynamicLights.Remove( delRender );
 			delRender.Unregister();
 			if ( cueLoopSound != null )
