@@ -511,6 +511,7 @@ namespace Watchers
             this.xWhatever = xWhatever;
             if(xWhatever.GetRenderComponentIfAny() != null)
             this.xRenderComponent = xWhatever.GetRenderComponentIfAny();
+            if (this.xRenderComponent != null) fVirtualHeightAtStart = this.xRenderComponent.fVirtualHeight;
 
             this.iAnimationOnLand = iAnimationOnLand;
             this.v2Origin = v2Origin;
