@@ -55,6 +55,7 @@ namespace Watchers
                     // Two or more casts start on the second animation, matching what Update sets
                     // for stage 2.
                     this.xEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
+                    this.iCurrentEffect = 2;
                 }
 
                 this.xEffect.xRenderComponent.fAlpha = 0.7f;
