@@ -73,10 +73,9 @@ namespace Watchers
                 _Spells_ArrowInstance xArrow = (_Spells_ArrowInstance)(Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._BaseArrow, xOwner.xEntity, v2Origin + v2FireOffset, true, fArrowVel, (float)byFireDirection, 0f));
                 xArrow.xSpellOwner = xOwner.xEntity;
                 xArrow.fVelocity = fArrowVel;
-                // Travel direction comes from the owner's current facing, not from
-                // byFireDirection, so it can differ from the sprite and offset chosen at
-                // construction.
-                xArrow.v2Direction = Utility.AnimationDirectionToVector2(xOwner.xEntity.byAnimationDirection);
+                // Travel direction comes from byFireDirection, so it matches the sprite and
+                // offset chosen at construction.
+                xArrow.v2Direction = Utility.AnimationDirectionToVector2(byFireDirection);
                 ((SphereCollider)xArrow.xAttackPhaseEnemy.lxCurrentColliders[0]).fRadius = 9;
                 // All three colliders take the owner's movement layer bits, so arrows only
                 // interact on the layer the player currently stands on.
@@ -206,9 +205,9 @@ namespace Watchers
                         SmashBall xSmashBALL = SmashBall.SpawnBall(DynamicEnvironment.iIDPool++, v2Pos, 1, 0, xView.xEntity.byPlayerNumberOnServer);
                         if (xSmashBALL == null)
                         {
-                            // A failed spawn returns before bToBeDestroyed is set; iCounter then
-                            // passes 10 and the block never runs again.
-                            return;
+                            // A failed spawn skips this slot, and the remaining balls are still
+                            // attempted.
+                            continue;
                         }
                         ///We need to give it the right layer data for this player
                         xSmashBALL.xCollisionComponent.ChangeColliderLayer(xView.xEntity.xCollisionComponent.ibitCurrentColliderLayer);
