@@ -128,9 +128,9 @@ namespace Watchers
                         if (xSourceAnimation.enSpriteEffect == SpriteEffects.FlipHorizontally)
                         {
                             // Mirrors the column for flipped sprites; with width 16, column 0 maps
-                            // to 16 and column 15 to 1, so the mirrored range is shifted one pixel
-                            // right of the unflipped one.
-                            iXToUse = recCurrentFrame.Width - j;
+                            // to 15 and column 15 to 0, so the mirrored range covers the same
+                            // columns as the unflipped one.
+                            iXToUse = recCurrentFrame.Width - 1 - j;
                         }
 
                         dpcFoundColors.Add(new Vector2(-xSourceAnimation.v2PositionOffset.X + (iXToUse), -xSourceAnimation.v2PositionOffset.Y + i), cFoundColor);
