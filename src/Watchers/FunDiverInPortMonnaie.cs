@@ -47,7 +47,7 @@ namespace Watchers
                 new Vector2(25, 29), 4, 12, 49, 46, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false, null));
             xAnims.Add(3, new Animation(3, 0,
                 CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/Diver/Diving/Appear"),
-                new Vector2(25, 29), 4, 17, 49, 46, 0, 0, 17, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 2)) }));
+                new Vector2(25, 29), 4, 17, 49, 46, 0, 0, 17, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 0)) }));
             xAnims.Add(4, new Animation(4, 0,
                 CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/Diver/Diving/Snorkel"),
                 new Vector2(10, 12), 4, 21, 20, 18, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 2)) }));
