@@ -142,6 +142,8 @@ namespace Watchers
 
             // Text
 
+            if (lxItems.Count == 0)
+                return;
             SoG.Inventory.DisplayItem xItemSelected = lxItems[iSelection];
 
             SpriteFont font = SoG.CAS.GetAppropriateFont("Items", xItemSelected.xItemDescription.sNameLibraryHandle, SoG.FontManager.FontType.Bold10);
