@@ -273,6 +273,7 @@ namespace Watchers
         /// </summary>
         public void Cancel()
         {
+            rcFreeze.CleanUp();
             rcFreeze.Unregister();
             if (xShatteredEffect != null)
                 xShatteredEffect.bDestroyAtEnd = true;
