@@ -132,9 +132,9 @@ namespace Watchers
                 else if (iFadeAnimType == 1) // Bounce, fly off
                 {
                     int iBounceTime = 20;
-                    if (xFade.iCounter < iBounceTime && iBounceTime % 4 == 0)
+                    if (xFade.iCounter < iBounceTime && xFade.iCounter % 4 == 0)
                     {
-                        xFade.xWatcher.xRenderComponent.v2OffsetRenderPos.X = (iCounter % 2 == 0) ? -1 : 1;
+                        xFade.xWatcher.xRenderComponent.v2OffsetRenderPos.X = ((xFade.iCounter / 4) % 2 == 0) ? -1 : 1;
                     }
                     else if (xFade.iCounter >= iBounceTime)
                     {
