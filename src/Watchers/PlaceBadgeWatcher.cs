@@ -213,8 +213,8 @@ namespace Watchers
 					new Rectangle(0, 0, 20, 21),
 					delRender.cColor * delRender.fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 
-				spriteBatch.Draw(xBadgeToPlace.txBadgeBigShape, v2RenderAt, null, delRender.cColor * delRender.fAlpha, 0f, Vector2.Zero, fBadgeToPutOpacity, SpriteEffects.None, 0f);
-				spriteBatch.Draw(xBadgeToPlace.txBadgeBigSymbol, v2RenderAt, null, delRender.cColor * delRender.fAlpha, 0f, Vector2.Zero, fBadgeToPutOpacity, SpriteEffects.None, 0f);
+				spriteBatch.Draw(xBadgeToPlace.txBadgeBigShape, v2RenderAt, null, delRender.cColor * delRender.fAlpha * fBadgeToPutOpacity, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+				spriteBatch.Draw(xBadgeToPlace.txBadgeBigSymbol, v2RenderAt, null, delRender.cColor * delRender.fAlpha * fBadgeToPutOpacity, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 			}
 
 			sCutToSize = Utility.String_CutToSize(xBadgeToPlace.xInfo.sDescription, 317, xBadgeToPlace.xInfo.fontDescription);
