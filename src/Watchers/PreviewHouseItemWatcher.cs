@@ -230,7 +230,10 @@ namespace Watchers
 
                     this.xCurrentItem.Rotate();
 
-                    this.xContainerHouse.AddItem(this.xCurrentItem.pOwnerCell, this.xCurrentItem);
+                    if (this.xCurrentItem.enItemCategory == SoG.HousingItem.Category.WallDecoration)
+                        this.xContainerHouse.AddWallDecoration(this.xCurrentItem.pOwnerCell, this.xCurrentItem);
+                    else
+                        this.xContainerHouse.AddItem(this.xCurrentItem.pOwnerCell, this.xCurrentItem);
                     this.xCurrentItem.Create(true);
                 }
             }
