@@ -436,8 +436,9 @@ namespace Watchers
                 iClosingCounter++;
                 // Fades from 0.9 at counter 1 to 0 at counter 10.
                 delRender.fAlpha = 1 - iClosingCounter / 10f;
-                // On reaching 10, state 4 moves on to 5 for the reward, and state 2 ends the game
-                // with the failure bubble.
+                // On reaching 10, state 4 moves on to 5 for the reward, state 2 ends the game
+                // with the failure bubble, and states 0 and 1 (closed by a cutscene) just close.
+                // State 3 waits until its pick has moved on to state 0 or 4.
                 if (iClosingCounter >= 10)
                 {
                     if (iState == 4)
@@ -447,6 +448,9 @@ namespace Watchers
                     else if (iState == 2) {
                         this.Close();
                         Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(xQuamerel.xTransform.v2Pos, "QuamerelChatBubble_FailedGame", true, 120, -1, false, false, ChatbubbleRendercomponent.ChatTileSet.Regular, "DialogueSnippets"), true);
+                    }
+                    else if (iState == 0 || iState == 1) {
+                        this.Close();
                     }
                 }
             }
