@@ -62,7 +62,7 @@ namespace Watchers
 				float fOpacity = MathHelper.Min(0.3f, (iCounter) / 10f * 0.3f);
 				spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(0, 0, 640, 360), Color.Black * fOpacity);
 				spriteBatch.Draw(RenderMaster.xLocalizedTextures.txArcadeMode_Replay_ReplayOverTitle, new Vector2(320, 180),
-					null, Color.White, 0, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txArcadeMode_Replay_PauseMenuTitle), 
+					null, Color.White, 0, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txArcadeMode_Replay_ReplayOverTitle), 
 					1f, SpriteEffects.None, 0);
 				if (bCausedByFloorDesync == true)
 				{
