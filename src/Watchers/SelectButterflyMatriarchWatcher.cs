@@ -50,14 +50,14 @@ namespace Watchers
                 Texture2D tx = i == iSelection ? InGameMenu.txItemFrame_Selected : InGameMenu.txItemFrame_NotSelected;
                 Texture2D txItem = desc.txDisplayImage;
 
-                spriteBatch.Draw(tx, v2Render, null, Color.White * delRender.fAlpha, 0, Utility.PointToVector2(tx), delRender.fScale, SpriteEffects.FlipHorizontally, 0f);
+                spriteBatch.Draw(tx, v2Render, null, Color.White * delRender.fAlpha, 0, Utility.PointToVector2(tx), delRender.fScale, SpriteEffects.None, 0f);
                 // the frame around items
 
                 if (iSelection == i)
                 {
-                    spriteBatch.Draw(InGameMenu.txItemFrame_SelectedFrame, v2Render, null, Color.White * delRender.fAlpha, 0, Utility.PointToVector2(InGameMenu.txItemFrame_SelectedFrame), delRender.fScale, SpriteEffects.FlipHorizontally, 0f);
+                    spriteBatch.Draw(InGameMenu.txItemFrame_SelectedFrame, v2Render, null, Color.White * delRender.fAlpha, 0, Utility.PointToVector2(InGameMenu.txItemFrame_SelectedFrame), delRender.fScale, SpriteEffects.None, 0f);
                 }
-                spriteBatch.Draw(txItem, v2Render, null, Color.White * delRender.fAlpha, 0, Utility.PointToVector2(txItem), delRender.fScale, SpriteEffects.FlipHorizontally, 0f);
+                spriteBatch.Draw(txItem, v2Render, null, Color.White * delRender.fAlpha, 0, Utility.PointToVector2(txItem), delRender.fScale, SpriteEffects.None, 0f);
             }
         }
 
