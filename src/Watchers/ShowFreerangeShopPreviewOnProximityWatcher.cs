@@ -73,7 +73,7 @@ namespace Watchers
             Vector2 l_v2Pos = v2PreviewBoxPlacement;
             if (xShadierExtraInfo != null)
             {
-                if (!l_xItemToCompareWith.IsEquippable()) l_v2Pos.Y += 100;
+                if (l_xItemToCompareWith == null || !l_xItemToCompareWith.IsEquippable()) l_v2Pos.Y += 100;
 
                 SpriteFont l_fontPrice = FontManager.Bold8Spacing1;
                 string l_sCost = "" + xShadierExtraInfo.iCost;
