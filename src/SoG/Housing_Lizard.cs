@@ -192,7 +192,7 @@ namespace SoG
         public void CreateAndSendMessage(byte byMain, params float[] afParams)
         {
             // Local clients only ever receive; the owner's client and the server send.
-            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client) return;
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client && CAS.LocalPlayer != xOwnerItem.xOwnerHouse.xOwningPlayer) return;
             OutMessage msg = CreateMessage();
 
             msg.Write(byMain);
