@@ -44,7 +44,7 @@ namespace SoG
             {
                 float fShake = (iShaker / 50f);
                 fShake *= 3.5f;
-                v2RenderPos = v2RenderPos + new Vector2((((float)Program.GetTheGame().randomInVisual.NextDouble()) * fShake) - 0.5f, (((float)Program.GetTheGame().randomInVisual.NextDouble()) * fShake) - 0.5f);
+                v2RenderPos = v2RenderPos + new Vector2((((float)Program.GetTheGame().randomInVisual.NextDouble()) - 0.5f) * fShake, (((float)Program.GetTheGame().randomInVisual.NextDouble()) - 0.5f) * fShake);
                 iShaker--;
             }
 
