@@ -79,8 +79,7 @@ namespace SoG
 
 		public _Effect_GenericFadingTrail(Rectangle recAffectedArea, List<TransformComponent> lxTransforms, float fFadeSpeed = 0.98f)
 		{
-			// With low effects nothing is created or registered, so Destroy must not be reached
-			// for this instance.
+			// With low effects nothing is created or registered, so Destroy has nothing to release.
 			if (Program.game.LowEffects)
 			{
 				bToBeDestroyed = true;
@@ -101,6 +100,7 @@ namespace SoG
 		public override void Destroy()
 		{
 			bToBeDestroyed = true;
+			if (xRenderComponent == null) return;
 			(xRenderComponent as RC).rt2DCurrent.Dispose();
 			(xRenderComponent as RC).rt2DWaiting.Dispose();
 			Program.game.xRenderMaster.RemoveFromPrerenderQueue(xRenderComponent as RC);
