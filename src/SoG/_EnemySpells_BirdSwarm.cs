@@ -118,10 +118,10 @@ namespace SoG
 
                     lxBatEffects.Add(xBat);
 
-                    // Offensive indexes are compared with the bat count after adding, so an index
-                    // of n arms the n-th bat spawned. Entries must stay in ascending order because
-                    // only the first is checked.
-                    if (liIndexesOfOffensiveBats.Count > 0 && lxBatEffects.Count == liIndexesOfOffensiveBats[0])
+                    // Offensive indexes are compared with the index of the bat just added, so an
+                    // index of n arms the (n+1)-th bat spawned. Entries must stay in ascending order
+                    // because only the first is checked.
+                    if (liIndexesOfOffensiveBats.Count > 0 && lxBatEffects.Count - 1 == liIndexesOfOffensiveBats[0])
                     {
                         AttachAttackPhase(xBat);
                         liIndexesOfOffensiveBats.RemoveAt(0);
@@ -153,7 +153,7 @@ namespace SoG
             AddDelayedSpawn(3, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2f);
 
             AddDelayedSpawn(5, Vector2.Zero);
-            // Count - 1 after adding the bat at delay 5 is 3, so the fourth bat spawned gets an
+            // Count - 1 after adding the bat at delay 5 is 2, so the third bat spawned gets an
             // attack phase; the same rule gives the sixth and ninth bats below.
             liIndexesOfOffensiveBats.Add(liSpawnDelays.Count - 1);
             AddDelayedSpawn(5, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 4f);
