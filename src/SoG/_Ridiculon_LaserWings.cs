@@ -55,7 +55,8 @@ namespace SoG
 
         public override void RefreshPersistent()
         {
-            this.StartupAndRefresh();
+            if (this.xSpellOwner != null)
+                this.StartupAndRefresh();
         }
 
         public void StartupAndRefresh()
