@@ -40,6 +40,7 @@ namespace SoG
         /// </summary>
         public override void RefreshPersistent()
         {
+            if (xSpellOwner == null) return;
             StartupAndRefresh();
         }
        
