@@ -343,12 +343,12 @@ namespace SoG
                             if (bMultiple)
                             {
                                 this.iBarrageFiesta--;
-                                // Once set, bNoChain is never cleared in this class, so after the
-                                // first barrage the strike gate at the interval check ignores
-                                // bIsMoveCancellable.
                                 this.bNoChain = true;
                                 if (this.iBarrageFiesta == 0)
+                                {
                                     bMultiple = false;
+                                    this.bNoChain = false;
+                                }
                             }
 
                             if (!bMultiple)
