@@ -134,7 +134,10 @@ namespace SoG
 
         public override void OnDestroy()
         {
-            xOwningPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.Badge_ASPDAfterBasicAttack);
+            if (xOwningPlayer != null)
+            {
+                xOwningPlayer.xEntity.xBaseStats.RemoveStatusEffect(BaseStats.StatusEffectSource.Badge_ASPDAfterBasicAttack);
+            }
 
             base.OnDestroy();
         }
