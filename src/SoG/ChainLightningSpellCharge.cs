@@ -225,12 +225,12 @@ namespace SoG
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
             base.InstructionsFromServer(byInstructionID, afParams);
-            // Instruction 1 releases the spell only on the local or server side. Instruction 2
-            // mirrors a level change on remote copies, with bSend false so the change is not sent
-            // back.
+            // Instruction 1 releases the spell only on remote copies, since the local owner or
+            // server has already released. Instruction 2 mirrors a level change on remote copies,
+            // with bSend false so the change is not sent back.
             if (byInstructionID == 1)
             {
-                if (bLocalOrServer)
+                if (!bLocalOrServer)
                 {
                     Release();
                 }
