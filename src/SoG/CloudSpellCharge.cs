@@ -210,7 +210,7 @@ namespace SoG
             // spell as cast.
             if (byInstructionID == 1)
             {
-                if (this.bLocalOrServer)
+                if (!this.bLocalOrServer)
                 {
                     this.Release();
                 }
