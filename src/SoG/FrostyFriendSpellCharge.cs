@@ -192,11 +192,11 @@ namespace SoG
         {
             base.InstructionsFromServer(byInstructionID, afParams);
 
-            // Instruction 1 releases, 2 syncs the level on remote copies, and 3 marks the spell as
-            // cast.
+            // Instruction 1 releases and 2 syncs the level, both on remote copies, and 3 marks the
+            // spell as cast.
             if (byInstructionID == 1)
             {
-                if (bLocalOrServer)
+                if (!bLocalOrServer)
                     Release();
             }
             else if (byInstructionID == 2)
