@@ -196,11 +196,12 @@ namespace SoG
         {
             base.InstructionsFromServer(byInstructionID, afParams);
 
-            // Instruction 1 asks the owning side to release, and instruction 2 mirrors a level
-            // change on a remote copy, taking the level from afParams[0].
+            // Instruction 1 releases a remote copy, since the owning side has already released,
+            // and instruction 2 mirrors a level change on a remote copy, taking the level from
+            // afParams[0].
             if (byInstructionID == 1) // Remote release
             {
-                if (bLocalOrServer)
+                if (!bLocalOrServer)
                     Release();
             }
             else if (byInstructionID == 2 && !bLocalOrServer)
