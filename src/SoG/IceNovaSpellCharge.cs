@@ -195,11 +195,11 @@ namespace SoG
         {
             base.InstructionsFromServer(byInstructionID, afParams);
 
-            // Instruction 1 releases on the authoritative side; instruction 2 replays a level
-            // change on remote copies without resending it.
+            // Instruction 1 releases remote copies, since the owner or server has already released;
+            // instruction 2 replays a level change on remote copies without resending it.
             if (byInstructionID == 1)
             {
-                if (this.bLocalOrServer)
+                if (!this.bLocalOrServer)
                     this.Release();
             }
             else if (byInstructionID == 2)
