@@ -205,12 +205,12 @@ namespace SoG
         {
             base.InstructionsFromServer(byInstructionID, afParams);
 
-            // Instruction 1 means release and is acted on only locally or on the server.
+            // Instruction 1 means release and is acted on only on remote copies (owner released).
             // Instruction 2 carries the new level in afParams[0] and is applied only on remote
             // copies, with bSend false so it is not sent again.
             if (byInstructionID == 1)
             {
-                if (bLocalOrServer)
+                if (!bLocalOrServer)
                 {
                     Release();
                 }
