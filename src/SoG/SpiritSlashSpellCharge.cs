@@ -185,7 +185,7 @@ namespace SoG
 
             if (byInstructionID == 1)
             {
-                if (bLocalOrServer)
+                if (!bLocalOrServer)
                     Release();
             }
             else if (byInstructionID == 2)
