@@ -249,7 +249,7 @@ namespace SoG
             
             if (byInstructionID == 1)
             {
-                if (this.bLocalOrServer)
+                if (!this.bLocalOrServer)
                     Release();
             }
             else if (byInstructionID == 2 && !this.bLocalOrServer)
@@ -359,7 +359,7 @@ namespace SoG
             base.Release();
 
             // Tells clients to release their copy. Clients handle this in InstructionsFromServer,
-            // where only the local or server side acts on it.
+            // where only remote copies act on it.
             this.SendClientInstruction(1, new float[] { });
 
             this.xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(532 + this.xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, this.xOwnerView.xEntity.xBaseStats.fCastSPDFactor);
