@@ -62,7 +62,7 @@ namespace SoG
             base.InstructionsFromServer(byInstructionID, afParams);
             if (byInstructionID == GenericSpellInstruction.RELEASE)
             {
-                if (bLocalOrServer)
+                if (!bLocalOrServer)
                 {
                     Release();
                 }
