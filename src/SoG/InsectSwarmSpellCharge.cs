@@ -188,8 +188,8 @@ namespace SoG
             // Client release
             if (byInstructionID == 1)
             {
-                // Shouldn't happen in MP, special treatment for SP
-                if (this.bLocalOrServer)
+                // Only remote copies release here; the owner or server has already released
+                if (!this.bLocalOrServer)
                 {
                     this.Release();
                 }
