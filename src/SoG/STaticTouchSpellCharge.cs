@@ -205,11 +205,11 @@ namespace SoG
         {
             base.InstructionsFromServer(byInstructionID, afParams);
 
-            // Instruction 1 makes the local or server side release the charge; clients ignore it
-            // here.
+            // Instruction 1 makes a remote copy release the charge; the local or server side has
+            // already released.
             if (byInstructionID == 1) //freeloader aborted
             {
-                if (bLocalOrServer)
+                if (!bLocalOrServer)
                     Release();
             }
             else if (byInstructionID == 2) //new charge level
