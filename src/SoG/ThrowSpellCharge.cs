@@ -304,7 +304,7 @@ namespace SoG
             switch (byInstructionID)
             {
                 case 1:
-                    if (bLocalOrServer)
+                    if (!bLocalOrServer)
                     {
                         Release();
                     }
