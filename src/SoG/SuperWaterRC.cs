@@ -40,6 +40,8 @@ namespace SoG
         {
         }
 
+        private static DepthStencilState readStencil, writeStencil, endStencil;
+
         public override void Render(SpriteBatch spriteBatch)
         {
             // Winter pass skips the draw before any batch is ended, so the caller's batch stays
@@ -50,11 +52,14 @@ namespace SoG
             // stencil test pass
             spriteBatch.End();
 
-            DepthStencilState readStencil = new DepthStencilState();
+            // The three states are made once and shared by every render.
+            if (readStencil == null)
+            {
+            readStencil = new DepthStencilState();
 
-            DepthStencilState writeStencil = new DepthStencilState();
+            writeStencil = new DepthStencilState();
 
-            DepthStencilState endStencil = new DepthStencilState();
+            endStencil = new DepthStencilState();
 
 
             readStencil.StencilFunction = CompareFunction.Always;
@@ -73,6 +78,7 @@ namespace SoG
             endStencil.StencilEnable = true;
             endStencil.ReferenceStencil = 1;
             endStencil.StencilPass = StencilOperation.Keep;
+            }
 
 
             // Kept in shared RenderMaster fields and read back after the mask batches.
