@@ -221,7 +221,7 @@ public class WindSliceSpellCharge : SpellCharge
         // afParams[0]. Clients apply the level without sending, to avoid echoing it back.
         if (byInstructionID == 1)
         {
-            if (bLocalOrServer)
+            if (!bLocalOrServer)
             {
                 Release();
             }
