@@ -171,7 +171,7 @@ namespace SoG
                         xAttackPhasePlayer.UnregisterCurrent();
                     }
                 }
-                else if (recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
+                else if (iExistTimer < iDestroyAt - 10 && recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
                 {
                     xAttackPhasePlayer.RegisterCurrent();
                 }
