@@ -156,7 +156,7 @@ namespace SoG
                     }
                     else
                     {
-                        if (recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
+                        if (iExistTimer < iDestroyAt - CAS.iFrameRate / 6 && recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
                         {
                             xAttackPhasePlayer.RegisterCurrent();
                         }
