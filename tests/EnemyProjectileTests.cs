@@ -97,5 +97,37 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A homing-spawning mega shot (Gundam, Zhamla) with an activation rectangle, set still beside the player: its
+        /// attack is turned off 10 frames before its end, when it bursts, and stays off while it shrinks.
+        /// </summary>
+        [Fact]
+        public void AMegaShotsAttackIsOffWhenItBursts()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                _EnemySpells_GundamMegabullet_SpawnsHoming xShot = host.Run(g =>
+                {
+                    Vector2 v2Player = g.xLocalPlayer.xEntity.xTransform.v2Pos;
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    _EnemySpells_GundamMegabullet_SpawnsHoming x = (_EnemySpells_GundamMegabullet_SpawnsHoming)g._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_GundamMegabullet_SpawnsHoming,
+                        g.xLocalPlayer.xEntity, v2Player + new Vector2(80, 0), false, new float[] { 0f, 1f, g.xLocalPlayer.xEntity.byPlayerNumberOnServer });
+                    x.xPlayerToTarget = g.xLocalPlayer;
+                    x.iDestroyAt = 60;
+                    x.recOnlyActivateWithin = new Rectangle((int)v2Player.X - 200, (int)v2Player.Y - 200, 400, 400);
+                    return x;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || xShot.iExistTimer >= xShot.iDestroyAt - 10, 120));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                Assert.Equal(xShot.iDestroyAt - 10, xShot.iExistTimer);
+                Assert.False(host.Run(g => xShot.xAttackPhasePlayer.bRegistered));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }
