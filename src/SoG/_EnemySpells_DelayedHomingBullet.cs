@@ -94,7 +94,7 @@ namespace SoG
                     }
                     else
                     {
-                        if (recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
+                        if (iExistTimer < iDestroyAt - 10 && recOnlyActivateWithin.Contains((int)xTransform.v2Pos.X, (int)xTransform.v2Pos.Y))
                         {
                             xAttackPhasePlayer.RegisterCurrent();
                         }
