@@ -32,6 +32,7 @@ namespace SoG
 
         public override void RefreshPersistent()
         {
+            if (xPlayer == null) return;
             StartupAndRefresh();
         }
 
