@@ -374,10 +374,10 @@ namespace SoG
             base.InstructionsFromServer(byInstructionID, afParams);
 
             // Instruction 1 means release. Instruction 2 carries the new charge level in
-            // afParams[0], and only remote copies apply it.
+            // afParams[0]. Only remote copies apply either.
             if (byInstructionID == 1)
             {
-                if (this.bLocalOrServer)
+                if (!this.bLocalOrServer)
                 {
                     this.Release();
                 }
@@ -455,8 +455,7 @@ namespace SoG
         }
         public override void Release()
         {
-            // Guards against releasing twice, for example a local release followed by the server's
-            // instruction 1.
+            // Guards against releasing twice (bCasted is set only where the real cast is built).
             if (this.bCasted)
             {
                 return;
