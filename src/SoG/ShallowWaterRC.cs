@@ -24,7 +24,7 @@ namespace SoG
 
         private GraphicsDevice graphics;
 
-        private static DepthStencilState readStencilShared, writeStencilShared, endStencilShared;
+        private static DepthStencilState readStencil, writeStencil, endStencil;
 
         public RenderTarget2D rt2dDistortionMos;
 
@@ -57,22 +57,15 @@ namespace SoG
             // stencil test pass
             spriteBatch.End();
 
-            bool bCreateStencils = readStencilShared == null;
-            if (bCreateStencils)
+            // The three states are made once and shared by every render.
+            if (readStencil == null)
             {
-                readStencilShared = new DepthStencilState();
-                writeStencilShared = new DepthStencilState();
-                endStencilShared = new DepthStencilState();
-            }
+            readStencil = new DepthStencilState();
 
-            DepthStencilState readStencil = readStencilShared;
+            writeStencil = new DepthStencilState();
 
-            DepthStencilState writeStencil = writeStencilShared;
+            endStencil = new DepthStencilState();
 
-            DepthStencilState endStencil = endStencilShared;
-
-            if (bCreateStencils)
-            {
             readStencil.StencilFunction = CompareFunction.Always;
             readStencil.StencilEnable = true;
             readStencil.ReferenceStencil = 0;
