@@ -20,7 +20,7 @@ namespace Watchers
         {
             this.enEnemyToSpawn = enEnemyToSpawn;
             this.v2Pos = v2Pos;
-            // The delay is clamped to at least 1, so at least one teleport effect is always shown.
+            // The delay is clamped to at least 1, so the teleport effect is always shown once.
             this.iDelayUntilEffectShows = Math.Max(1, iDelayUntilEffectShows);
             this.bAsElite = bAsElite;
             this.lxAddToList = lxAddToList;
@@ -32,8 +32,8 @@ namespace Watchers
             if (iDelayUntilEffectShows > 0)
             {
                 iDelayUntilEffectShows--;
-                // A new effect is added on every delay frame.
-                Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_TeleportSpawn));
+                // The effect is added once, on the last delay frame.
+                if (iDelayUntilEffectShows == 0) Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_TeleportSpawn));
                 return;
             }
             
