@@ -126,9 +126,23 @@ namespace Watchers
 			}
 			
 			
+			// The last batch is drawn before the content manager is released.
+			if (this.lxToRender.Count > 0) 
+			{
+				return;
+			}
+			
 			CAS.AddChatMessage("Preloading completed!");
 			
 			bToBeDestroyed = true;
+		}
+		
+		public override void OnRemove()
+		{
+			// Released here, so it is freed whether loading finished or the watcher was removed early.
+			this.lxToRender.Clear();
+			this.cont.Unload();
+			this.cont.Dispose();
 		}
 	}
 }
