@@ -448,11 +448,11 @@ namespace Watchers
             if (!xStats.deniStatusChangeDuration.ContainsKey(enTypeToWatch))
             {
                 // Animated effects are switched to animation 1000 and left to end themselves; this
-                // watcher then keeps running and re-requests it each frame, which IgnoreIfPlaying
-                // makes harmless.
+                // watcher then ends, since the effect no longer needs it.
                 if (xEffect.xRenderComponent.enType == RenderComponent.ComponentType.AnimatedRenderComponent)
                 {
                     ((AnimatedRenderComponent)xEffect.xRenderComponent).SwitchAnimation((ushort)1000, Animation.CancelOptions.IgnoreIfPlaying);
+                    bToBeDestroyed = true;
                 }
                 else
                 {
