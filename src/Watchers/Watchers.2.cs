@@ -398,9 +398,9 @@ namespace Watchers
             (xSpell.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = 4;
 
             var xPhase = new AttackPhase(xOwner.xEntity);
-            // Environment damage uses a separate phase centred on the owner's position at spawn
-            // time, not on v2Pos, with radius 8. The enemy-hitting collider uses radius 4.
-            xPhase.AddCollider(new SphereCollider(8, xOwner.xEntity.xTransform.v2Pos + Vector2.Zero, 0, xOwner.xEntity));
+            // Environment damage uses a separate phase centred on v2Pos, with radius 8. The
+            // enemy-hitting collider uses radius 4.
+            xPhase.AddCollider(new SphereCollider(8, v2Pos + Vector2.Zero, 0, xOwner.xEntity));
             xPhase.lxCurrentColliders[0].ibitLayers = xOwner.xEntity.xCollisionComponent.ibitCurrentColliderLayer;
             xPhase.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             xSpell.xAttackPhaseEnvironment = xPhase;
