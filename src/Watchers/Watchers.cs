@@ -131,7 +131,7 @@ namespace Watchers
             // This can be zero or negative, in which case the loop opens nothing.
             int iEyesToOpen = iEyesToBeOpen - iAlreadyOpen;
 
-            for (int i = 0; i < iEyesToOpen; i++)
+            for (int i = 0; i < iEyesToOpen && lxWaitingToOpen.Count > 0; i++)
             {
                 int iIndex = randCutsceneOpenings.Next(lxWaitingToOpen.Count);
 
