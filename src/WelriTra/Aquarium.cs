@@ -67,6 +67,7 @@ namespace SoG
             {
                 if (lxFishesInTank[i].enFishType == enFishType)
                 {
+                    lxFishesInTank[i].xRenderComponent.Unregister();
                     lxFishesInTank.RemoveAt(i);
                     break;
                 }
