@@ -388,11 +388,12 @@ namespace SoG
             {
                 txPicture = content.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino_PortraitB");
                 txName = content.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino");
-                txFlavourText = content.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino02");
+                txFlavourText = content.Load<Texture2D>(@"GUI/HUD/Boss Introductions/marino02b");
                 // The extra textures loaded here are not stored; they are fetched again by path
                 // while drawing. Loading them here keeps that later load from hitting the disk
                 // mid-animation.
                 content.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino_Portrait_CloneFrontB");
+                content.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino_Portrait_CloneBack");
 
                 v2PortraitOffset = new Vector2(175, -184);
             }
@@ -536,10 +537,12 @@ namespace SoG
                 if (iCounter < iI)
                 {
                     // For the first iI frames the plate slides in linearly to 91% of its travel,
-                    // and the scene desaturation ramps from 0 to 1. For example, frame 5 gives a
-                    // width grade of 0.455 and desaturation of 0.5.
+                    // and the scene desaturation ramps from 0 to 1, then holds until the Fight
+                    // stage. fDesaturatePostProcess is the colour kept (1 is full colour), so it
+                    // falls from 1 to 0. For example, frame 5 gives a width grade of 0.455 and
+                    // desaturation of 0.5.
                     fWidthGrade = iCounter / (float)iI * (1f - fDesatBase);
-                    fDesatAmt = iCounter / (float)iI;
+                    fDesatAmt = 1f - iCounter / (float)iI;
                 }
                 else if (iCounter < iII)
                 {
@@ -685,7 +688,7 @@ namespace SoG
                         if ((i - blahMin) < fFlashWhiteMax)
                             f2 = (i - blahMin) / fFlashWhiteMax;
                         else
-                            f2 = 1f - ((i - blahMin - fFlashWhiteMax)) / fFlashWhiteMax;
+                            f2 = Math.Max(0f, 1f - ((i - blahMin - fFlashWhiteMax)) / fFlashWhiteMax);
                         ef.Parameters["WhiteGrade"].SetValue(f2);
                         spriteBatch.End();
                         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, ef);
@@ -705,7 +708,8 @@ namespace SoG
                         spriteBatch.Draw(txFight, new Vector2(189 + 500f * f, 117), new Rectangle(0, 0, txFight.Width, iHeightPart), Color.White);
                         spriteBatch.Draw(txFight, new Vector2(189 - 500f * f, 117 + iHeightPart), new Rectangle(0, (int)iHeightPart, txFight.Width, iHeightPart), Color.White);
                     }
-                    // Desaturation fades back from 1 to 0 as the portrait and plate slide out.
+                    // Desaturation fades back from 1 to 0 as the portrait and plate slide out, so
+                    // fDesaturatePostProcess returns from 0 to full colour, 1.
                     // fWidePart goes from 0 to 1, and the plate moves left by 1000 * fWidePart.
                     Program.GetTheGame().xRenderMaster.fDesaturatePostProcess = fPortraitFadePt;
                     
@@ -719,6 +723,14 @@ namespace SoG
                         thingy -= (int)v2PortraitOffset.X - 90;
                     if (!bNoPortrait)
                     {
+                        if (enType == EnemyCodex.EnemyTypes.MarinoV2)
+                        {
+                            float f = 1f;
+                            spriteBatch.Draw(CAS.RegionContent.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino_Portrait_CloneBack"), Utility.Vector2_ToInts(new Vector2((v2Offset + v2PortraitOffset).X + thingy * fWidePart, v2Offset.Y + v2PortraitOffset.Y)), null, Color.White, 0, new Vector2(f * 87, -f * 12), 1f, SpriteEffects.None, 0);
+                            spriteBatch.Draw(CAS.RegionContent.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino_Portrait_CloneBack"), Utility.Vector2_ToInts(new Vector2((v2Offset + v2PortraitOffset).X + thingy * fWidePart, v2Offset.Y + v2PortraitOffset.Y)), null, Color.White, 0, new Vector2(f * -87, -f * 12), 1f, SpriteEffects.None, 0);
+                            spriteBatch.Draw(CAS.RegionContent.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino_Portrait_CloneFrontB"), Utility.Vector2_ToInts(new Vector2((v2Offset + v2PortraitOffset).X + thingy * fWidePart, v2Offset.Y + v2PortraitOffset.Y)), null, Color.White, 0, new Vector2(f * 52, -f * 6), 1f, SpriteEffects.None, 0);
+                            spriteBatch.Draw(CAS.RegionContent.Load<Texture2D>(@"GUI/HUD/Boss Introductions/Marino_Portrait_CloneFrontB"), Utility.Vector2_ToInts(new Vector2((v2Offset + v2PortraitOffset).X + thingy * fWidePart, v2Offset.Y + v2PortraitOffset.Y)), null, Color.White, 0, new Vector2(f * -52, -f * 6), 1f, SpriteEffects.None, 0);
+                        }
                         spriteBatch.Draw(txPicture, Utility.Vector2_ToInts(new Vector2((v2Offset + v2PortraitOffset).X + thingy * fWidePart, v2Offset.Y + v2PortraitOffset.Y)), null, Color.White);
                         spriteBatch.Draw(txWholeBit, v2B, null, Color.White);
                         spriteBatch.Draw(txName, v2B + new Vector2(267, 27), null, Color.White, 0, Utility.PointToVector2(txName.Bounds.Center), 1f, SpriteEffects.None, 0);
