@@ -170,6 +170,8 @@ namespace SoG
         /// </summary>
         public override void Update()
         {
+            if (this.xRenderComponent == null)
+                return;
             this.xRenderComponent.Update();
             if ((this.xRenderComponent as ParticleRenderComponent).bToBeDestroyed)
             {
