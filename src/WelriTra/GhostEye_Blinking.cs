@@ -40,15 +40,12 @@ namespace SoG
 			{
 				flag = true;
 				// Clients show the gaze effects but leave the damage to the server.
-				if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
-				{
-					return;
-				}
+				bool bIsClient = CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client;
 				Vector2 vector = this.xTransform.v2Pos + new Vector2(-14f, 0f);
 				Vector2 vector2 = this.xTransform.v2Pos + new Vector2(20f, 0f);
 				// Every 8 frames, players in twilight mode below the eye are hit if they stand in
 				// a cone that widens by one unit to each side for every unit of depth.
-				if (this.iCounter % 8 == 0)
+				if (!bIsClient && this.iCounter % 8 == 0)
 				{
 					bool flag2 = false;
 					foreach (PlayerView playerView in Program.game.dixPlayers.Values)
