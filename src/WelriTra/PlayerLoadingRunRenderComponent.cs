@@ -126,7 +126,7 @@ namespace SoG
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);
             // Facegear that sits under the hair is drawn here, before the hair; facegear over the
             // hair is drawn further down, after the hair.
-            if (!xCurrentAnimation.xTextureSet.bIgnoreHatStuff && xOwnerObject.Owner.xEquipment.xFacegear != null && !xOwnerObject.Owner.xEquipment.xFacegear.abOverHair[xCurrentAnimation.byAnimationDirection])
+            if (!xCurrentAnimation.xTextureSet.bIgnoreHatStuff && xOwnerObject.Owner.xEquipment.DisplayFacegear != null && !xOwnerObject.Owner.xEquipment.DisplayFacegear.abOverHair[xCurrentAnimation.byAnimationDirection])
             {
                RenderFacegear(spriteBatch);
             }
