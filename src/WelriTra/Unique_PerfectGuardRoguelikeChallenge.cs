@@ -354,6 +354,10 @@ namespace SoG
                 // once per press while the frame countdown is refreshed every frame.
                 StepOnPlate(); //signal everyone
             }
+            else
+            {
+                StepOffPlate();
+            }
             #endregion
             //Just in case it starts on, when its on animation dont repeat
             if (!bEnabled)
