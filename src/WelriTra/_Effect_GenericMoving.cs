@@ -17,6 +17,7 @@ namespace SoG
         public int iFadeOutTime = 0;
         public bool bDestroyAfterFadeout = false;
         float fFadeOutStartAlpha = 0.0f;
+        bool bFadeOutStarted = false;
 
         // The velocity (jump) of the stone
         public Vector2 v2SpeedDir;
@@ -47,6 +48,7 @@ namespace SoG
             this.iFadeOutAfter = iFadeOutAfter;
             this.iFadeOutTime = iFadeOutTime;
             this.bDestroyAfterFadeout = bDestroyAfterFadeout;
+            this.bFadeOutStarted = false;
         }
 
         public override void Update()
@@ -73,14 +75,17 @@ namespace SoG
                 {
                     // Takes the starting alpha on the first fade frame, so the fade scales from
                     // whatever alpha the effect had then.
-                    if (iCounter == iFadeOutAfter)
+                    if (!bFadeOutStarted)
+                    {
                         fFadeOutStartAlpha = xRenderComponent.fAlpha;
+                        bFadeOutStarted = true;
+                    }
 
                     int iTimeCounter = iCounter - iFadeOutAfter;
 
                     // Linear fade to zero over iFadeOutTime frames; an iFadeOutTime of 0 makes
-                    // this divide by zero.
-                    float fAlpha = (1.0f - (float)iTimeCounter / (float)iFadeOutTime) * fFadeOutStartAlpha;
+                    // the effect vanish at once.
+                    float fAlpha = iFadeOutTime > 0 ? (1.0f - (float)iTimeCounter / (float)iFadeOutTime) * fFadeOutStartAlpha : 0.0f;
 
                     xRenderComponent.fAlpha = fAlpha;
                     // Without bDestroyAfterFadeout the alpha keeps dropping below zero and the
