@@ -36,7 +36,7 @@ namespace SoG
         }
 
         /// <summary>
-        /// Every refresh calls StartupAndRefresh, which adds four more spiders each time.
+        /// Every refresh calls StartupAndRefresh, which replaces the four spiders each time.
         /// </summary>
         public override void RefreshPersistent()
         {
@@ -49,6 +49,11 @@ namespace SoG
         {
             v2OwnerPositionLastFrame = xSpellOwner.xTransform.v2Pos;
 
+            foreach (AmbientTinySpider xSpider in lxSpiders)
+            {
+                xSpider.bToBeDestroyed = true;
+            }
+            lxSpiders.Clear();
 
             lxSpiders.Add((Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientTinySpider, v2OwnerPositionLastFrame + new Vector2(10, 0), 0.0f, 1) as AmbientTinySpider));
             lxSpiders.Add((Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.AmbientTinySpider, v2OwnerPositionLastFrame + new Vector2(-10, 0), 0.0f, 1) as AmbientTinySpider));
