@@ -334,7 +334,7 @@ namespace SoG
                 if (xBaseStats.enSize > xTravelingEntity.xBaseStats.enSize)
                 {
                     v2TravelDir = Utility.DirectionBetweenVectors(xBaseStats.xOwner.xTransform.v2Pos, xTravelingEntity.xTransform.v2Pos);
-                    SendClientInstruction(1, xTravelingEntity.xTransform.v2Pos.X, xTravelingEntity.xTransform.v2Pos.Y, v2TravelDir.X, v2TravelDir.Y);
+                    SendClientInstruction(0, xTravelingEntity.xTransform.v2Pos.X, xTravelingEntity.xTransform.v2Pos.Y, v2TravelDir.X, v2TravelDir.Y);
                 }
                 else if (this.iChargeLevel == 4 && xBaseStats.xOwner is Enemy)
                 {
