@@ -392,7 +392,7 @@ namespace Bagmen
                 lcolFarmGateColliders.Add(newColA);
                 xFarmGate.xRenderComponent.AsAnimated().SwitchAnimation(3);
                 // AddPet checks this flag to decide between farm placement and the town spots.
-                CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22027);
+                CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_FarmGateClosed);
                 OutMessage msgX = null;
                 // Pets outside this rectangle are treated as being outside the farm and are
                 // teleported in.
@@ -470,7 +470,7 @@ namespace Bagmen
                 Collider newColB = new BoxCollider(681, 627, 10, 23);
                 Program.game.xCollisionMaster.RegisterStaticCollider(newColB);
                 lcolFarmGateColliders.Add(newColB);
-                CAS.WorldRogueLikeData.henActiveFlags.Remove((FlagCodex.FlagID)22027);
+                CAS.WorldRogueLikeData.henActiveFlags.Remove(FlagCodex.FlagID._Roguelike_FarmGateClosed);
             }
         }
         /// <summary>
@@ -481,7 +481,7 @@ namespace Bagmen
         public void AddPet(NPCCodex.NPCTypes enType, PlayerView xOwner)
         {
             Vector2 v2Pos;
-            if (CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22027))
+            if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_FarmGateClosed))
             {
                 if (CAS.RandomInVisual.Next(5) == 0)
                 {
@@ -855,64 +855,64 @@ namespace Bagmen
                 // Only the server sets this flag, because it owns the world data.
                 if (CAS.LocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._Egg_FluffyFeathers) || CAS.LocalRogueLikeData.deniPetsOwned.ContainsKey(NPCCodex.NPCTypes.Pet_Arcadia_FluffyFeathers))
                 {
-                    CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22033);
+                    CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_WorldOwnerBoughtDragonEgg);
                 }
             }
-            if (!CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22044) && CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20003)
+            if (!CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_OldmanHasComeToTown) && CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20003)
                 && CAS.WorldRogueLikeData.iHighestFloor >= 5)
             {
                 CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Clear();
-                CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Add((FlagCodex.FlagID)22044);
+                CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Add(FlagCodex.FlagID._Roguelike_OldmanHasComeToTown);
             }
             if (CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20014) && CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20015))
             {
-                if (CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22818) || CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22816) || CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22817))
+                if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt) || CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_RightTreesCleared) || CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_BottomTreesCleared))
                 {
-                    if (!CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22056))
+                    if (!CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_CammyHasComeToTown))
                     {
                         CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Clear();
-                        CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Add((FlagCodex.FlagID)22056);
+                        CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Add(FlagCodex.FlagID._Roguelike_CammyHasComeToTown);
                     }
                 }
             }
-            if (CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22804) && !CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22043))
+            if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Well) && !CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_LuigiHasComeToTown))
             {
                 CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Clear();
-                CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Add((FlagCodex.FlagID)22043);
+                CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Add(FlagCodex.FlagID._Roguelike_LuigiHasComeToTown);
             }
             if (CAS.WorldRogueLikeData.lenAquiredScoreRewards.Contains(ItemCodex.ItemTypes._RogueLikeArcadiaReward_NPC_PapaGuard))
             {
-                CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22050);
+                CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_Seen_PapaGuard);
             }
-            if (CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22022))
+            if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_HasTalkedTo_Pine))
             {
-                CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22053);
+                CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_PineGonnaGiveDistressSignalQuest);
             }
             // A two-step unlock. The first run after quest 20010 sets 22021 and announces a new
             // NPC. The next run swaps 22021 for 22020, so the announcement happens once.
             if (Program.game.xGlobalData.WorldRelevantData.lenCompletedQuests.Contains((QuestCodex.QuestID)20010) && 
-                !Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22020) &&  
-                !Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22021)) 
+                !Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Seen_WorkmanCavelings) &&  
+                !Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_ArriveNextTurn_WorkmanCavelings)) 
             {
-                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add((FlagCodex.FlagID)22021);
+                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_ArriveNextTurn_WorkmanCavelings);
                 CAS.RogueLikeSession.bNewNPCWillAppearAfterRun = true;
             }
-            else if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22021))                         
+            else if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_ArriveNextTurn_WorkmanCavelings))                         
             {
-                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Remove((FlagCodex.FlagID)22021);
-                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add((FlagCodex.FlagID)22020);
+                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Remove(FlagCodex.FlagID._Roguelike_ArriveNextTurn_WorkmanCavelings);
+                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_Seen_WorkmanCavelings);
             }
-            if (CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22046))
+            if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_LittleJHasBeenRescued))
             {
-                CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22047);
+                CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_LittleJIsReadyForBusiness);
             }
             if (CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20012))
             {
-                CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22024);
+                CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_Seen_TannieSaved);
             }
-            if (CAS.WorldRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22820))
+            if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_NPCSaved_Pott))
             {
-                CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22042);
+                CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_Seen_PottSaved);
             }
             // The run's score is multiplied by what its treats, curses and catalysts set
             // (fScoreMultiplierInRun was read by the score code but set nowhere).
@@ -940,23 +940,23 @@ namespace Bagmen
         {
             int iBuildings = 0;
             List<FlagCodex.FlagID> liFlags = new List<FlagCodex.FlagID>() {
-            (FlagCodex.FlagID)22806,
-            (FlagCodex.FlagID)22807,
-            (FlagCodex.FlagID)22809,    
-            (FlagCodex.FlagID)22808,    
-            (FlagCodex.FlagID)22817,
-            (FlagCodex.FlagID)22818,    
-            (FlagCodex.FlagID)22805,                
-            (FlagCodex.FlagID)22814,
-            (FlagCodex.FlagID)22812,    
-            (FlagCodex.FlagID)22810,    
-            (FlagCodex.FlagID)22815,    
-            (FlagCodex.FlagID)22811,
-            (FlagCodex.FlagID)22802,    
-            (FlagCodex.FlagID)22816,
-            (FlagCodex.FlagID)22813,    
-            (FlagCodex.FlagID)22803,    
-            (FlagCodex.FlagID)22804,    
+            FlagCodex.FlagID._Roguelike_Improvement_Alchemist,
+            FlagCodex.FlagID._Roguelike_Improvement_Aquarium,
+            FlagCodex.FlagID._Roguelike_Improvement_Arena,    
+            FlagCodex.FlagID._Roguelike_Improvement_Bank,    
+            FlagCodex.FlagID._Roguelike_Improvement_BottomTreesCleared,
+            FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt,    
+            FlagCodex.FlagID._Roguelike_Improvement_Cinema,                
+            FlagCodex.FlagID._Roguelike_Improvement_ClockTower,
+            FlagCodex.FlagID._Roguelike_Improvement_Dojo,    
+            FlagCodex.FlagID._Roguelike_Improvement_FaeTree,    
+            FlagCodex.FlagID._Roguelike_Improvement_Farm,    
+            FlagCodex.FlagID._Roguelike_Improvement_Park,
+            FlagCodex.FlagID._Roguelike_Improvement_PlayerHouse,    
+            FlagCodex.FlagID._Roguelike_Improvement_RightTreesCleared,
+            FlagCodex.FlagID._Roguelike_Improvement_Statue,    
+            FlagCodex.FlagID._Roguelike_Improvement_Tavern,    
+            FlagCodex.FlagID._Roguelike_Improvement_Well,    
             };
             foreach (var itFlag in liFlags)
             {
@@ -1286,7 +1286,7 @@ namespace Bagmen
                 var xRogueData = Program.game.xGlobalData.xLocalRoguelikeData;
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 {
-                    if (!CAS.LocalRogueLikeData.henActiveFlags.Contains((FlagCodex.FlagID)22013))
+                    if (!CAS.LocalRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_AcceptedOrDeclinedGoldTransfer))
                     {
                         Program.game._Dialogue_EnterWorldDialogue("Notice_TransferToNewArcadia");
                     }
@@ -1613,7 +1613,7 @@ namespace Bagmen
             }
             // Every 40 frames a bubble rises from the aquarium floor. Its lifetime is 80 + 2 × (y
             // − 7090), so from 80 at the top row to 114 at Y 7107.
-            if (CAS.Flags.Contains((FlagCodex.FlagID)22807) && iCounter % 40 == 0)
+            if (CAS.Flags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Aquarium) && iCounter % 40 == 0)
             {
                 var v2Pos = Utility.RandomizePositionInsideRectangle(new Rectangle(7223, 7090, 175, 17), CAS.RandomInVisual);
                 var newSnowFlake = (_Effect_SnowFlakeAnimated)(Program.game._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(v2Pos, Utility.RandomizeAnEnumFromSelected(CAS.RandomInVisual, new SortedAnimated.SortedAnimatedEffects[] {
@@ -1636,7 +1636,7 @@ namespace Bagmen
             {
                 Program.game.xSoundSystem.PlayCue("Clocktower_BellHit", new Vector2(4000, 4000) + new Vector2(309, 221));
             }
-            if (!CAS.Flags.Contains((FlagCodex.FlagID)22014))
+            if (!CAS.Flags.Contains(FlagCodex.FlagID._Roguelike_IsNightInArcadia))
             {
                 var xPartition = Program.game.xLevelMaster.xCurrentLevel.lxLevelPartitions[0];
                 // Night uses half of cMultiplyAtNight as the overlay. Day multiplies it by 0,
@@ -1648,8 +1648,8 @@ namespace Bagmen
                 }
                 xClockTowerView.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 xClockTowerClock.xRenderComponent.AsAnimated().SwitchAnimation(1);
-                CAS.Flags.Add((FlagCodex.FlagID)22014);
-                CAS.WorldRogueLikeData.henActiveFlags.Add((FlagCodex.FlagID)22014);
+                CAS.Flags.Add(FlagCodex.FlagID._Roguelike_IsNightInArcadia);
+                CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_IsNightInArcadia);
                 (Program.game.xLevelMaster.xCurrentLevel.lxBackgroundRenderComponents[0] as ParallaxRenderComponent).txTexture = CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/ArcadiaParallax_Night");
                 if (!bInLevelLoad)
                 {
@@ -1681,8 +1681,8 @@ namespace Bagmen
                 xPartition.cOverlayColor = cMultiplyAtNight * 0;
                 xClockTowerView.xRenderComponent.AsAnimated().SwitchAnimation(3);
                 xClockTowerClock.xRenderComponent.AsAnimated().SwitchAnimation(0);
-                CAS.Flags.Remove((FlagCodex.FlagID)22014);
-                CAS.WorldRogueLikeData.henActiveFlags.Remove((FlagCodex.FlagID)22014);
+                CAS.Flags.Remove(FlagCodex.FlagID._Roguelike_IsNightInArcadia);
+                CAS.WorldRogueLikeData.henActiveFlags.Remove(FlagCodex.FlagID._Roguelike_IsNightInArcadia);
                 (Program.game.xLevelMaster.xCurrentLevel.lxBackgroundRenderComponents[0] as ParallaxRenderComponent).txTexture = CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/ArcadiaParallax");
                 Program.game.xSoundSystem.PlayInterfaceCue("Clocktower_NightToDay");
                 for (int i = 0; i < lxTorchesThatSwitchAtNight.Count; i++)
@@ -1756,8 +1756,8 @@ namespace Bagmen
             }
             else if (byInstructionID == 5)
             {
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)20217);
-                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add((FlagCodex.FlagID)20217);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._Event_GetPotionFlaskFromRemedi);
+                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add(FlagCodex.FlagID._Event_GetPotionFlaskFromRemedi);
                 Program.game._Item_CreateItemGetWatcher(CAS.LocalPlayer, ItemCodex.ItemTypes._PotionType_EMPTY, 120);
                 // Instructions 5 and 8 set the flag for each potion step, in both the session and
                 // global data, and raise the maximum potions to 1 and then 2.
@@ -1769,8 +1769,8 @@ namespace Bagmen
             }
             else if (byInstructionID == 8)
             {
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)20219);
-                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add((FlagCodex.FlagID)20219);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._Event_GetSecondPotionFlask);
+                Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Add(FlagCodex.FlagID._Event_GetSecondPotionFlask);
                 Program.game._Item_CreateItemGetWatcher(CAS.LocalPlayer, ItemCodex.ItemTypes._PotionType_EMPTY, 120);
                 CAS.LocalPlayer.xInventory.iMaxPotions = 2;
             }

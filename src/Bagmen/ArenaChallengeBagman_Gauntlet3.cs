@@ -879,7 +879,7 @@ using Behaviours;
                 {
                     // This stage only fires the trigger and reopens the top door at 60. No later
                     // stage follows in this class.
-                    Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)21003);
+                    Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._Challenges_ArbitraryCompletedArenaGauntlet);
                     Program.game.xCutsceneMaster.LoadCutscene(SoG.CutsceneLibrary.CutsceneID._SideQuest_Trials_ChallengeX_ArbitraryArenaCompleted);
                     this.OpenTopDoor();
                 }

@@ -47,7 +47,7 @@ namespace Bagmen
             {
                 // Flag 8064 is set once the seagull has flown off. Without it the hat sits on the
                 // perched bird. With it the hat is already on the ground with its pickup.
-                if (!CAS.Flags.Contains((FlagCodex.FlagID)8064))
+                if (!CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_SailorHatDropped))
                 {
                     // Preloads the fall texture here so it is already in RegionContent when Update
                     // loads it again on frame 69.
@@ -549,7 +549,7 @@ namespace Bagmen
                 this.colSeagullFlyAway.bIsActive = false;
                 // Setting the flag makes later loads of the area start with the hat already on the
                 // ground.
-                CAS.Flags.Add((FlagCodex.FlagID)8064);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Desert_SailorHatDropped);
 
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
@@ -574,7 +574,7 @@ namespace Bagmen
                 // nothing checks for that here.
                 xQuest.lxObjectives[0].bFinished = false;
                 xQuest.byCurrentObjectiveGroup = 0;
-                CAS.Flags.Remove((FlagCodex.FlagID)8073);
+                CAS.Flags.Remove(FlagCodex.FlagID._SideQuest_Desert_IceCreamRun_GotWrongIceCream);
             }
             else if (byInstructionID == 3) // Darker and darker
             {

@@ -48,7 +48,7 @@ namespace Bagmen
 
             // When already solved, the digits show the answer and no plates are created, so plate
             // input can no longer reach this puzzle.
-            if (CAS.Flags.Contains((FlagCodex.FlagID)8079))
+            if (CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_OptionalMath01))
             {
                 for (int i = 0; i < liIntended.Count; i++)
                 {
@@ -132,7 +132,7 @@ namespace Bagmen
 
             Program.game.xSoundSystem.PlayInterfaceCue("puzzle_solved_fanfare");
             xGate.Open();
-            CAS.Flags.Add((FlagCodex.FlagID)8079);
+            CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Desert_OptionalMath01);
         }
 
 
@@ -141,7 +141,7 @@ namespace Bagmen
             if (byInstructionID == 0)
             {
                 // Presses after solving are ignored, so Open cannot fire twice from extra presses.
-                if (CAS.Flags.Contains((FlagCodex.FlagID)8079))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_OptionalMath01))
                     return;
 
                 int i = (int)afParams[0];

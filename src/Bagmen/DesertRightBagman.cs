@@ -24,7 +24,7 @@ namespace Bagmen
         {
             // Flag 500 marks the sequence as already done; returning here skips the anti-collider
             // and the cacti, so the bridge stays open and no frozen cacti are spawned.
-            if (Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)500))
+            if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_CactusFrozen))
             {
                 return;
             }

@@ -18,7 +18,7 @@ namespace Bagmen
         {
             // With flag 504 the cart was moved before, so the blocking collider is never
             // registered.
-            if (CAS.Flags.Contains((FlagCodex.FlagID)504))
+            if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_Desert_CartMoved))
             {
                 bCartMoved = true;
                 return;
@@ -33,7 +33,7 @@ namespace Bagmen
             // open on later visits.
             if (!bCartMoved && xCart.xTransform.v2Pos.Y < 500)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)504);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_CartMoved);
                 bCartMoved = true;
                 col.bIsActive = false;
                 // Clearing the list ends the pushes that were always allowed.

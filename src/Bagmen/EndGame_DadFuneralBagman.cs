@@ -33,9 +33,9 @@ namespace Bagmen
             if (xCueWind != null)
                 xCueWind.xCue.SetVariable("Volume", 32.5f);
             Dictionary<ushort, Animation> dicAnims = new Dictionary<ushort, Animation>();
-            if (CAS.Flags.Contains((FlagCodex.FlagID)805)) liOwnedCatalysts.Add(0);
-            if (CAS.Flags.Contains((FlagCodex.FlagID)806)) liOwnedCatalysts.Add(1);
-            if (CAS.Flags.Contains((FlagCodex.FlagID)804)) liOwnedCatalysts.Add(2);
+            if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_EndGame_CatalystOfAwakening)) liOwnedCatalysts.Add(0);
+            if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_EndGame_CatalystOfMortality)) liOwnedCatalysts.Add(1);
+            if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_EndGame_CatalystOfPower)) liOwnedCatalysts.Add(2);
             SortedAnimated saTmp;
             // Missing is whatever the flags did not mark as owned, so the two lists always split
             // the indices 0 to 2 between them.

@@ -1077,9 +1077,9 @@ namespace Bagmen
         /// </summary>
         public bool CheckIfAllCompleted()
         {
-            if (Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)177) == true &&
-                Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)175) == true &&
-                Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)176) == true)
+            if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_StrengthComplete) == true &&
+                Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_RunningComplete) == true &&
+                Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FishingComplete) == true)
             {
                 return true;
             }
@@ -1110,11 +1110,11 @@ namespace Bagmen
                 Program.game.xLocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Quests.Objective_SpecialObjective.UniqueID._DoStuff_TryTheStrengthGame);
                 // Each minigame adds its own completion flag, then keeps exactly one of 178, 179
                 // and 180 as the most recent game.
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)177);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_StrengthComplete);
 
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)180);
-                Program.game.xGameSessionData.henActiveFlags.Remove((FlagCodex.FlagID)178);
-                Program.game.xGameSessionData.henActiveFlags.Remove((FlagCodex.FlagID)179);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidStrength);
+                Program.game.xGameSessionData.henActiveFlags.Remove(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidRunning);
+                Program.game.xGameSessionData.henActiveFlags.Remove(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidFishing);
                 // Quest markers are refreshed after the flags change, so NPCs see the new state.
                 Program.game._NPC_CheckForQuests();
 
@@ -1129,11 +1129,11 @@ namespace Bagmen
                 //Running game completed
                 
                 Program.game.xLocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Quests.Objective_SpecialObjective.UniqueID._DoStuff_TryTheRunningGame);
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)175);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_RunningComplete);
 
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)178);
-                Program.game.xGameSessionData.henActiveFlags.Remove((FlagCodex.FlagID)180);
-                Program.game.xGameSessionData.henActiveFlags.Remove((FlagCodex.FlagID)179);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidRunning);
+                Program.game.xGameSessionData.henActiveFlags.Remove(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidStrength);
+                Program.game.xGameSessionData.henActiveFlags.Remove(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidFishing);
                 Program.game._NPC_CheckForQuests();
 
                 if (CheckIfAllCompleted())
@@ -1146,11 +1146,11 @@ namespace Bagmen
                 //Fishing game completed
 
                 Program.game.xLocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Quests.Objective_SpecialObjective.UniqueID._DoStuff_TryTheFishingGame);
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)176);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_FishingComplete);
 
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)179);
-                Program.game.xGameSessionData.henActiveFlags.Remove((FlagCodex.FlagID)180);
-                Program.game.xGameSessionData.henActiveFlags.Remove((FlagCodex.FlagID)178);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidFishing);
+                Program.game.xGameSessionData.henActiveFlags.Remove(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidStrength);
+                Program.game.xGameSessionData.henActiveFlags.Remove(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidRunning);
                 Program.game._NPC_CheckForQuests();
 
                 if (CheckIfAllCompleted())
@@ -1248,7 +1248,7 @@ namespace Bagmen
                 // back.
                 Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Evergrind_Guard01].xTransform.SetBoth(new Vector2(-100, 0));
                 Program.game.xLocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Quests.Objective_SpecialObjective.UniqueID._TalkTo_Father);
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)181);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_AllClearAndTalkedToDad);
             }
             else if (byInstructionID == 15)
             {
@@ -1262,7 +1262,7 @@ namespace Bagmen
                 }
 
                 Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Evergrind_Guard01].xTransform.SetBoth(new Vector2(783, 88));
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)187);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_GivenBakingSodaToDad);
             }
             else if (byInstructionID == 16)
             {

@@ -81,7 +81,7 @@ namespace Bagmen
 			// set, a later block reassigns the same fields and can move the crystals to a later
 			// animation. For example, with flags 28 and 29 set, the bottom crystals end on
 			// animation 4.
-			if (Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)28)) //00: Main Generator
+			if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_StartedGeneratorA)) //00: Main Generator
 			{
 				(xCrystalBotLeft.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying); //Crystals online
 				(xCrystalBotRight.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying); //Crystals online
@@ -127,7 +127,7 @@ namespace Bagmen
 			}
 			// Second generator restore. It uses the main-generator layout shifted by -p +
 			// v2StartOfSecondGenerator.
-			if (Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)29)) //01: Second Generator
+			if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_StartedGeneratorB)) //01: Second Generator
 			{
 				(xCrystalTopLeft.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying); //Crystals online
 				(xCrystalTopRight.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying); //Crystals online
@@ -178,7 +178,7 @@ namespace Bagmen
 			}
 			// Third generator restore. It marks all four crystals as done, since this is the last
 			// stage.
-			if (Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)30)) //02: Third generator
+			if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_StartedGeneratorC)) //02: Third generator
 			{
 				(xCrystalTopLeft.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying); //Crystals done
 				(xCrystalTopRight.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying); //Crystals done

@@ -240,8 +240,8 @@ namespace Bagmen
             xMask.Defeated();
 
             // Fires the trigger event for flag 661 and records the flag in CAS.Flags.
-            Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)661);
-            CAS.Flags.Add((FlagCodex.FlagID)661);
+            Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_GhostShip_DefeatedF2BattleRoomLeft);
+            CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_DefeatedF2BattleRoomLeft);
 
             // Animation 2 is applied to every spear, including pairs added during the fight.
             foreach (SortedAnimated xCurrent in lxSpears)

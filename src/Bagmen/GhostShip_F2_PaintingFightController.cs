@@ -313,8 +313,8 @@ namespace Bagmen
             xLivingPainting.Kill();
 
             // Fires the trigger event for flag 660 and records the flag in CAS.Flags.
-            Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)660);
-            CAS.Flags.Add((FlagCodex.FlagID)660);
+            Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_GhostShip_DefeatedF2BattleRoomRight);
+            CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_DefeatedF2BattleRoomRight);
 
             // Switches every spear to animation 2, including any pairs added by the spear counter.
             foreach (SortedAnimated xCurrent in lxSpears)

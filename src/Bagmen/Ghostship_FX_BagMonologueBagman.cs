@@ -155,17 +155,17 @@ namespace Bagmen
                 // The number of set flags picks the default text and becomes the state. With no
                 // flags set, the state is 0, nothing renders and Update does nothing.
                 iCompleted = 0;
-                if (CAS.Flags.Contains((FlagCodex.FlagID)690))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword))
                 {
                     iCompleted++;
                 }
 
-                if (CAS.Flags.Contains((FlagCodex.FlagID)691))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotShield))
                 {
                     iCompleted++;
                 }
 
-                if (CAS.Flags.Contains((FlagCodex.FlagID)692))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotCard))
                 {
                     iCompleted++;
                 }

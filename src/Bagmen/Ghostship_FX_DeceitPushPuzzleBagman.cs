@@ -24,7 +24,7 @@ namespace Bagmen
 
 			// Flag 690 is set by the ground trigger made in state 4. Once it exists, only the
 			// broken statue is built and xSword stays null, so Update does nothing.
-			if (!CAS.Flags.Contains((FlagCodex.FlagID)690))
+			if (!CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword))
 			{
 				// Blocks movement through the intact statue until StatueBreak turns it off.
 				colStatue = new BoxCollider(275, 166, 46, 15); Program.game.xCollisionMaster.RegisterStaticCollider(colStatue);
@@ -191,7 +191,7 @@ namespace Bagmen
 				{
 					// A 20x8 box centred on the sword's x, with its top 4 pixels above the sword's
 					// y. Touching it sets flag 690 once, because bDisableOnTrigger is set.
-					GroundFlagTrigger trigger = new GroundFlagTrigger((FlagCodex.FlagID)690, Program.game.xLocalPlayer.xEntity.byPlayerNumberOnServer, new BoxCollider((int)xSword.xTransform.v2Pos.X - 10, (int)xSword.xTransform.v2Pos.Y - 4, 20, 8), null);
+					GroundFlagTrigger trigger = new GroundFlagTrigger(FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword, Program.game.xLocalPlayer.xEntity.byPlayerNumberOnServer, new BoxCollider((int)xSword.xTransform.v2Pos.X - 10, (int)xSword.xTransform.v2Pos.Y - 4, 20, 8), null);
 					trigger.bRunOnClients = true;
 					trigger.bDisableOnTrigger = true;
 					trigger.bCheckVsPlayers = true;

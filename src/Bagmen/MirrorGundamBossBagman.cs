@@ -706,7 +706,7 @@ namespace Bagmen
                 {
                     // The trigger checks players, gathers friends and runs on clients while
                     // ignoring the flag there.
-                    GroundFlagTrigger xGround = new GroundFlagTrigger((FlagCodex.FlagID)22003, new BoxCollider(new Rectangle(165, 403, 31, 6)), new List<Collider>(), true);
+                    GroundFlagTrigger xGround = new GroundFlagTrigger(FlagCodex.FlagID._Roguelike_ActivateGundamAlternateZoning, new BoxCollider(new Rectangle(165, 403, 31, 6)), new List<Collider>(), true);
                     xGround.bCheckVsPlayers = true;
                     xGround.bGatherFriends = true;
                     xGround.bRunOnClients = true;

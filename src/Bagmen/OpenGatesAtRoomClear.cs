@@ -208,7 +208,7 @@ namespace Bagmen
                 if (Program.game.xGameSessionData.hsActiveStringFlags.Contains("SucPhoto"))
                 {
                     Program.game.xGameSessionData.hsActiveStringFlags.Remove("SucPhoto");
-                    Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID) 20223);
+                    Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._Event_SuccessfulPhoto);
                 }
             }
 

@@ -39,7 +39,7 @@ namespace Bagmen
         {
             // Nothing advances unless flag 651 is set, and the state and counter stay frozen while
             // it is unset.
-            if (CAS.Flags.Contains((FlagCodex.FlagID)651))
+            if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_GotTwilightShift))
                 UpdateMundiDisappears();
         }
 

@@ -965,7 +965,7 @@ namespace Behaviours
 
                     // Only the host raises the story trigger so it fires once. Clients only play
                     // the arrival animation.
-                    if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)8091);
+                    if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._SideQuest_Desert_Vanjie_CatFoundSandie);
                 }
             }
 

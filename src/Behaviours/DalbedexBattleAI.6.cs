@@ -1101,7 +1101,7 @@ namespace Behaviours
                     // means.
                     if (iCounter == 70 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
-                        Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)699, 0);
+                        Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_GhostShip_DalbedexDefeated, 0);
                     }
                 }
             }

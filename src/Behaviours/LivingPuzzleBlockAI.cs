@@ -547,7 +547,7 @@ namespace Behaviours
                 {
                     xOwner.xRenderComponent.SwitchAnimation((ushort)10);
                     SendClientInstruction((byte)2);
-                    Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)15007);
+                    Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._Puzzle_008_WinterlandLivingBlockDefeated);
                 }
                 return;
             }

@@ -88,7 +88,7 @@ namespace Behaviours
 		{
 			if (CAS.LocalPlayer.xEntity.bInTwilightMode == false)
 				return;
-			if (CAS.Flags.Contains((FlagCodex.FlagID)8143))
+			if (CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_FlyingFortress_BeatTanniesCourseOnce))
 				return;
 			// HashSet.Add returns false when the key is already present, so each checkpoint line
 			// plays at most once per session.
@@ -102,7 +102,7 @@ namespace Behaviours
 		{
 			if (CAS.LocalPlayer.xEntity.bInTwilightMode == false)
 				return;
-			if (CAS.Flags.Contains((FlagCodex.FlagID)8143))
+			if (CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_FlyingFortress_BeatTanniesCourseOnce))
 				return;
 			if (!Program.game.xGameSessionData.hsActiveStringFlags.Add("tfc2"))
 				return;

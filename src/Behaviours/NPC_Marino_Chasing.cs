@@ -340,7 +340,7 @@ namespace Behaviours
                             this.FadeOut();
                             base.SendClientInstruction(1, new float[0]);
                             this.iPartialProgress = 3;
-                            Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)102, 0);
+                            Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_PostFlyingTemple_MarinoChase, 0);
                         }
                     }
                     else if (this.iPartialProgress == 3)
@@ -469,7 +469,7 @@ namespace Behaviours
                             this.iPartialProgress = 4;
                             // At y 500 a one-shot trigger for flag 102 is placed on layer 2 for
                             // players to step on, and event 102 fires with value 3.
-                            GroundFlagTrigger xtrig = new GroundFlagTrigger((FlagCodex.FlagID)102, 5, new BoxCollider(new Rectangle(854, 392, 338, 198)), new List<Collider>(), false);
+                            GroundFlagTrigger xtrig = new GroundFlagTrigger(FlagCodex.FlagID._MainStory_PostFlyingTemple_MarinoChase, 5, new BoxCollider(new Rectangle(854, 392, 338, 198)), new List<Collider>(), false);
                             xtrig.bCheckVsPlayers = true;
                             xtrig.bDisableOnTrigger = true;
                             xtrig.colHitbox.ibitLayers = Utility.CreateIntMask(new int[]
@@ -477,7 +477,7 @@ namespace Behaviours
                                 2
                             });
                             Program.game.xLevelMaster.lxSceneTriggers.Add(xtrig);
-                            Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)102, 3);
+                            Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_PostFlyingTemple_MarinoChase, 3);
                         }
                     }
                     else if (this.iPartialProgress == 4)

@@ -28,10 +28,10 @@ namespace LevelLoading
             // Festival decor is active only while flag 174 is set and flag 171 is not. Clearing
             // 174 or setting 171 ends it, and that switches the dialogue file, the music, the
             // master room art and its extra colliders together.
-            bool bFestival = Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)174) && !Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)171);
+            bool bFestival = Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_BeginFestival) && !Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FestivalOver);
             // The dragon cave backdrop shows only between flag 168 being set and flag 169 being
             // set.
-            bool bSeeTheDragon = Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)168) && !Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)169);
+            bool bSeeTheDragon = Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_ReturnToSantaFae) && !Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_TalkWithFather);
             
             levelBP.sDialogueFiles = "HQ";
             if (bFestival)
@@ -47,7 +47,7 @@ namespace LevelLoading
             {
                 levelBP.sDefaultMusic = "Stop";
             }
-            else if(CAS.Flags.Contains((FlagCodex.FlagID)801))
+            else if(CAS.Flags.Contains(FlagCodex.FlagID._MainStory_EndGame_TowerAppeared))
             {
                 levelBP.sDefaultMusic = "HQ_LastDefense";
             }
@@ -107,7 +107,7 @@ namespace LevelLoading
             // The master room links exist only once flag 699 is set. Before that, the room at
             // x=10000 still has art, colliders and a partition, but no phasing field leads into
             // it.
-            if (CAS.Flags.Contains((FlagCodex.FlagID)699))
+            if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_DalbedexDefeated))
             {
                 levelBP.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(361, 123, 53, 7), new Vector2(10000, 0) + new Vector2(324, 440), 1)); // To master room
                 // The return point (388,136) is just below the master room trigger at y=123 to

@@ -196,7 +196,7 @@ namespace LevelLoading
             // point. Then comes a return rectangle inside the interior that moves the player back
             // just outside the door. The sprite and the colliders share the block offset, so a
             // change to one offset must be matched in all four places.
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22803))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Tavern))
             { // Tavern
                 // For example, the town door at (1109,463) sends the player to 3000+320 and
                 // 3000+302, which is (3320,3302). The return strip at (3294,3308) sends the player
@@ -208,21 +208,21 @@ namespace LevelLoading
                 // offset as the sprite.
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/Arcadia/Moseditor/Inside/Tavern.col", lxStaticColliders, new Vector2(3000, 3000));
             }
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22814))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_ClockTower))
             { // Clock Tower
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(1175, 257, 33, 4), new Vector2(4000, 4000) + new Vector2(320, 320), 1));
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(4293, 4329, 53, 5), new Vector2(1192, 264), 1));
                 xLevelReturn.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/ZoneX_RogueLike/Arcadia/ClockTower", new Vector2(4000, 4000)));
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/Arcadia/Moseditor/Inside/ClockTower.col", lxStaticColliders, new Vector2(4000, 4000));
             }
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22809))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Arena))
             { // Reception
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(1374, 330, 29, 7), new Vector2(5000, 5000) + new Vector2(320, 284), 1));
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(5294, 5294, 52, 6), new Vector2(1389, 339), 1));
                 xLevelReturn.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/ZoneX_RogueLike/Arcadia/Reception", new Vector2(5000, 5000)));
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/Arcadia/Moseditor/Inside/Reception.col", lxStaticColliders, new Vector2(5000, 5000));
             }
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22808))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Bank))
             { // Bank
                 // The bank door is tall and narrow (12x20), and its return strip is vertical
                 // (6x43). This means the bank is entered from the side rather than from below.
@@ -231,21 +231,21 @@ namespace LevelLoading
                 xLevelReturn.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/ZoneX_RogueLike/Arcadia/Banken", new Vector2(6000, 6000)));
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/Arcadia/Moseditor/Inside/Bank.col", lxStaticColliders, new Vector2(6000, 6000));
             }
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22807))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Aquarium))
             { // Aquarium
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(1072, 692, 23, 20), new Vector2(7000, 7000) + new Vector2(187, 246), 1));
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(7174, 7219, 7, 51), new Vector2(1060, 701), 1));
                 xLevelReturn.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/ZoneX_RogueLike/Arcadia/Aquarium", new Vector2(7000, 6960)));
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/Arcadia/Moseditor/Inside/Aquarium.col", lxStaticColliders, new Vector2(7000, 7000));
             }
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22805))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Cinema))
             { // Cinema
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(1383, 523, 24, 5), new Vector2(8000, 8000) + new Vector2(320, 334), 1));
                 xLevelReturn.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(8294, 8342, 53, 6), new Vector2(1394, 536), 1));
                 xLevelReturn.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/ZoneX_RogueLike/Arcadia/Cinema2", new Vector2(8000, 8000)));
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/Arcadia/Moseditor/Inside/Cinema2.col", lxStaticColliders, new Vector2(8000, 8000));
             }
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22812))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Dojo))
             { // Huge dojo
                 // Only the first dojo copy, at x 9000, gets door links. The copies at 10000 to
                 // 13000 reuse the same sprite with Dojo_Empty colliders and have no phasing fields
@@ -268,7 +268,7 @@ namespace LevelLoading
                 xLevelReturn.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/ZoneX_RogueLike/Arcadia/Dojo", new Vector2(13000, 9000)));
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/Arcadia/Moseditor/Inside/Dojo_Empty.col", lxStaticColliders, new Vector2(13000, 9000));
             }
-            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains((FlagCodex.FlagID)22815))
+            if (Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Farm))
             { // Farm
                 // The farm has two entrances, each with its own pair of door and return fields. It
                 // also loads its own sprite file at the block offset in addition to the background

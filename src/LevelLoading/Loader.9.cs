@@ -47,7 +47,7 @@ namespace LevelLoading
             xLoadedLvlMap.sZoneNameTranslationHandle = "zt_egc";
 
             //Main background map.
-            bool bHasPrefestive = Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)171);
+            bool bHasPrefestive = Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FestivalOver);
 
             // When flag 171 is active, the "_littered" variant of the main map is used instead,
             // for example "Bkg/Zone005_City/evergrind_littered".
@@ -205,7 +205,7 @@ namespace LevelLoading
             // This reads CAS.Flags, while the map and prefestival checks read
             // xGameSessionData.henActiveFlags. It is the same flag 171 that picks the littered
             // map. The door to the 21000 room exists only while the flag is set.
-            if (CAS.Flags.Contains((FlagCodex.FlagID)171))
+            if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FestivalOver))
             {
                 // The player arrives at 21000 + 322 = 21322, inside the room's partition at 21000.
                 xLoadedLvlMap.lxPhasingFields.Add(new Level.PhasingField(new Rectangle(1216, 368, 36, 8), new Vector2(21000, 0) + new Vector2(322, 329), 1));
@@ -374,7 +374,7 @@ namespace LevelLoading
             // This is true only between flag 168 being set and flag 171 being set. Once 171 is
             // active, the littered map and library door are used instead, and these colliders are
             // not loaded.
-            if (Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)168) && !Program.game.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)171))
+            if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_ReturnToSantaFae) && !Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FestivalOver))
             {
                 LoadCollidersFromFile("Bkg/Zone005_City/prefestival.col", xColliderList, new Vector2(0, 0), 0);
             }
@@ -501,7 +501,7 @@ namespace LevelLoading
 
                 // The second table set is only placed while flag 658 is not set, so it disappears
                 // once that flag is active.
-                if (CAS.Flags.Contains((FlagCodex.FlagID)658) == false)
+                if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_DefeatedFirstCaptainBones) == false)
                 {
                     xStaticObjectsList.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._City_Cafe_Table01, v2 + new Vector2(335, 203), true, 0f));
                     xStaticObjectsList.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._City_Cafe_Chair01Down, v2 + new Vector2(343, 195), true, 0f));

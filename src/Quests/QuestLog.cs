@@ -942,16 +942,16 @@ namespace Quests
         {
             if (enQuest == QuestCodex.QuestID._MainQuest_FirstVillage_GearUp)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)3);
-                CAS.Flags.Add((FlagCodex.FlagID)4);
-                CAS.Flags.Add((FlagCodex.FlagID)2);
-                CAS.Flags.Add((FlagCodex.FlagID)10);
-                CAS.Flags.Add((FlagCodex.FlagID)19);
-                CAS.Flags.Add((FlagCodex.FlagID)7);
-                CAS.Flags.Add((FlagCodex.FlagID)5);
-                CAS.Flags.Add((FlagCodex.FlagID)10000);
-                CAS.Flags.Add((FlagCodex.FlagID)15502);
-                CAS.Flags.Add((FlagCodex.FlagID)15515);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FirstCutscene);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FirstWakingUp);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Bagcutscene);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PillarMountain_FirstJalneLinBattle);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_EnterEvergrind);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FirstVillage_GotSwordFromJonathansMom);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FirstVillage_GrampaMoved);
+                CAS.Flags.Add(FlagCodex.FlagID._Chest_00001_WoodenShield);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_EverelmeVost);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_PillarMountains);
 
                 Program.game._Item_PickUp(SoG.ItemCodex.ItemTypes._OneHanded_WoodenSword, CAS.LocalPlayer, true);
                 Program.game._Item_PickUp(SoG.ItemCodex.ItemTypes._TwoHanded_Stick, CAS.LocalPlayer, true);
@@ -975,13 +975,13 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_EvergrindCity_TheCollectorsExam)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)18);
-                CAS.Flags.Add((FlagCodex.FlagID)21);
-                CAS.Flags.Add((FlagCodex.FlagID)15);
-                CAS.Flags.Add((FlagCodex.FlagID)20);
-                CAS.Flags.Add((FlagCodex.FlagID)17);
-                CAS.Flags.Add((FlagCodex.FlagID)16);
-                CAS.Flags.Add((FlagCodex.FlagID)24);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_AllComplete);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_BecomeACollector);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_DiggingComplete);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_EnterReception);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_PapaSlimeDefeated);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_PuzzleComplete);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Trials_WavesBeforePapaDefeated);
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.PapaSlime);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._MainQuest_EvergrindCity_TheCollectorsExam);
@@ -995,30 +995,30 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_SkyTemple_GetToSkyTemple)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)15500);
-                CAS.Flags.Add((FlagCodex.FlagID)15504);
-                CAS.Flags.Add((FlagCodex.FlagID)15509);
-                CAS.Flags.Add((FlagCodex.FlagID)15601);
-                CAS.Flags.Add((FlagCodex.FlagID)15602);
-                CAS.Flags.Add((FlagCodex.FlagID)15604);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_EvergrindSouth);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_PumpkinWoods);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_FlyingTemple);
+                CAS.Flags.Add(FlagCodex.FlagID._Teleport_Evergrind);
+                CAS.Flags.Add(FlagCodex.FlagID._Teleport_Pumpkin);
+                CAS.Flags.Add(FlagCodex.FlagID._Teleport_FlyingTemple);
 
-                CAS.Flags.Add((FlagCodex.FlagID)22);
-                CAS.Flags.Add((FlagCodex.FlagID)23);
-                CAS.Flags.Add((FlagCodex.FlagID)25);
-                CAS.Flags.Add((FlagCodex.FlagID)26);
-                CAS.Flags.Add((FlagCodex.FlagID)27);
-                CAS.Flags.Add((FlagCodex.FlagID)28);
-                CAS.Flags.Add((FlagCodex.FlagID)29);
-                CAS.Flags.Add((FlagCodex.FlagID)30);
-                CAS.Flags.Add((FlagCodex.FlagID)31);
-                CAS.Flags.Add((FlagCodex.FlagID)32);
-                CAS.Flags.Add((FlagCodex.FlagID)34);
-                CAS.Flags.Add((FlagCodex.FlagID)35);
-                CAS.Flags.Add((FlagCodex.FlagID)36);
-                CAS.Flags.Add((FlagCodex.FlagID)37);
-                CAS.Flags.Add((FlagCodex.FlagID)38);
-                CAS.Flags.Add((FlagCodex.FlagID)14000);
-                CAS.Flags.Add((FlagCodex.FlagID)14001);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_GotTheQuestFromQuintus);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_PukeUpTheThang);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_PerfectGuardRoomCompleted);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_WalkIntoRightBridgeTrap);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_PhaseShiftObtained);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_StartedGeneratorA);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_StartedGeneratorB);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_StartedGeneratorC);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_BrawlBotsWoken);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_EnterPhasemanCutscene);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_LeftBridgeChallengeCompleted);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_PeckoInLeftLobbySeen);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_CrystalChallengeCompleted);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_TriggerGundam);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_FlyingTemple_TempleCleared);
+                CAS.Flags.Add(FlagCodex.FlagID._Key_001_FlyingFortressBulletHell);
+                CAS.Flags.Add(FlagCodex.FlagID._Key_002_FlyingFortressMirrorPuzzle);
 
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.GundamMain);
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.Marino);
@@ -1045,9 +1045,9 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_PumpkinWoods_GhostHunt)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)39);
-                CAS.Flags.Add((FlagCodex.FlagID)40);
-                CAS.Flags.Add((FlagCodex.FlagID)41);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PumpkinWoods_ElitesDiscovered);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PumpkinWoods_ExitedEast);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PumpkinWoods_GhostHunt_TalkToReverend);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._MainQuest_PumpkinWoods_GhostHunt);
                 CAS.LocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Remove(xQuest);
@@ -1072,9 +1072,9 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_PostSkyTemple_MarinoAmulet)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)101);
-                CAS.Flags.Add((FlagCodex.FlagID)102);
-                CAS.Flags.Add((FlagCodex.FlagID)103);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostFlyingTemple_MarinoStealTriggered);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostFlyingTemple_MarinoChase);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostFlyingTemple_MarinoDefeated);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._MainQuest_PostSkyTemple_MarinoAmulet);
                 if (xQuest != null)
@@ -1091,7 +1091,7 @@ namespace Quests
 
                 // Runs the trigger for this flag so its effects happen now instead of waiting for
                 // the player to reach it.
-                Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)102, 2);
+                Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_PostFlyingTemple_MarinoChase, 2);
 
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.Marino);
 
@@ -1100,43 +1100,43 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_SeasonTemple_MainArc)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)15506);
-                CAS.Flags.Add((FlagCodex.FlagID)15507);
-                CAS.Flags.Add((FlagCodex.FlagID)15508);
-                CAS.Flags.Add((FlagCodex.FlagID)15503);
-                CAS.Flags.Add((FlagCodex.FlagID)15605);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_Winterland);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_SantaFae);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_SeasonChange);
+                CAS.Flags.Add(FlagCodex.FlagID._Map_EvergrindWest);
+                CAS.Flags.Add(FlagCodex.FlagID._Teleport_SantaFae);
 
-                CAS.Flags.Add((FlagCodex.FlagID)104);
-                CAS.Flags.Add((FlagCodex.FlagID)105);
-                CAS.Flags.Add((FlagCodex.FlagID)106);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostFlyingTemple_TalkWithDad);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostFlyingTemple_TalkedWithLeader);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostFlyingTemple_TalkedWithNanivaAndDad);
                 // This flag is removed, not added, so the state after skipping does not keep it
                 // set.
-                CAS.Flags.Remove((FlagCodex.FlagID)107);
-                CAS.Flags.Add((FlagCodex.FlagID)108);
-                CAS.Flags.Add((FlagCodex.FlagID)150);
-                CAS.Flags.Add((FlagCodex.FlagID)151);
-                CAS.Flags.Add((FlagCodex.FlagID)152);
-                CAS.Flags.Add((FlagCodex.FlagID)153);
-                CAS.Flags.Add((FlagCodex.FlagID)154);
-                CAS.Flags.Add((FlagCodex.FlagID)155);
-                CAS.Flags.Add((FlagCodex.FlagID)156);
-                CAS.Flags.Add((FlagCodex.FlagID)157);
-                CAS.Flags.Add((FlagCodex.FlagID)158);
-                CAS.Flags.Add((FlagCodex.FlagID)159);
-                CAS.Flags.Add((FlagCodex.FlagID)160);
-                CAS.Flags.Add((FlagCodex.FlagID)161);
-                CAS.Flags.Add((FlagCodex.FlagID)162);
-                CAS.Flags.Add((FlagCodex.FlagID)163);
-                CAS.Flags.Add((FlagCodex.FlagID)164);
-                CAS.Flags.Add((FlagCodex.FlagID)165);
-                CAS.Flags.Add((FlagCodex.FlagID)166);
-                CAS.Flags.Add((FlagCodex.FlagID)167);
-                CAS.Flags.Add((FlagCodex.FlagID)14502);
-                CAS.Flags.Add((FlagCodex.FlagID)168);
-                CAS.Flags.Add((FlagCodex.FlagID)169);
-                CAS.Flags.Add((FlagCodex.FlagID)14010);     
-                CAS.Flags.Add((FlagCodex.FlagID)116);
-                CAS.Flags.Add((FlagCodex.FlagID)115);
+                CAS.Flags.Remove(FlagCodex.FlagID._MainStory_PostFlyingTemple_NanivaIsFollowing);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_CantEnterSantaFae);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_SeasonChangedTrigger);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_DefeatedSummerAndAutumn);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_HydraAwoken);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_HydraDefeated);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_Switch01Flipped);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_Switch02Flipped);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_F02Battle01Beaten);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_F02Battle02Beaten);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_EnterTempleLobby);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_ObstacleChallenge);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_ObstacleChallenge_Battle);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_PuzzleBlockBridgeInWater);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_F03Puzzle03Beaten);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_F03Battle01Beaten);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_ObstacleCourseCutsceneWatched);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_ObstacleCourseBeaten);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_WinterBossCutscene);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_SeasonChange_TempleBeaten);
+                CAS.Flags.Add(FlagCodex.FlagID._Gate_003_SeasonChangeFirstDoor);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_ReturnToSantaFae);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_TalkWithFather);
+                CAS.Flags.Add(FlagCodex.FlagID._Key_010_SeasonTempleAfterWaterPuzzle);     
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_EnterSantaFae);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_MovedTrees);
 
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.SeasonHydra_CodexEntry);
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.AutumnFae);
@@ -1164,13 +1164,13 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_SeasonTemple_ToyFactoryQuest)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)109);
-                CAS.Flags.Add((FlagCodex.FlagID)110);
-                CAS.Flags.Add((FlagCodex.FlagID)111);
-                CAS.Flags.Add((FlagCodex.FlagID)112);
-                CAS.Flags.Add((FlagCodex.FlagID)117);
-                CAS.Flags.Add((FlagCodex.FlagID)114);
-                CAS.Flags.Add((FlagCodex.FlagID)113);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_TalkToSantaMom);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_TalkToDalbedex);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_ToyFactoryBattleRoom);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_ToyFactoryEntranceDalbedexFightSeen);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_ToyFactoryBeatToyMachine);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_ToyFactoryDalbedexSolverMaster);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Winterland_ToyFactoryTriggerTrainChallenge);
                 
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.EnragedToyMachine);
 
@@ -1210,27 +1210,27 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_PostSeasonTemple_FestivalPreparations)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)170);
-                CAS.Flags.Add((FlagCodex.FlagID)171);
-                CAS.Flags.Add((FlagCodex.FlagID)172);
-                CAS.Flags.Add((FlagCodex.FlagID)173);
-                CAS.Flags.Add((FlagCodex.FlagID)174);
-                CAS.Flags.Add((FlagCodex.FlagID)175);
-                CAS.Flags.Add((FlagCodex.FlagID)176);
-                CAS.Flags.Add((FlagCodex.FlagID)177);
-                CAS.Flags.Add((FlagCodex.FlagID)178);
-                CAS.Flags.Add((FlagCodex.FlagID)179);
-                CAS.Flags.Add((FlagCodex.FlagID)180);
-                CAS.Flags.Add((FlagCodex.FlagID)181);
-                CAS.Flags.Add((FlagCodex.FlagID)182);
-                CAS.Flags.Add((FlagCodex.FlagID)183);
-                CAS.Flags.Add((FlagCodex.FlagID)184);
-                CAS.Flags.Add((FlagCodex.FlagID)185);
-                CAS.Flags.Add((FlagCodex.FlagID)186);
-                CAS.Flags.Add((FlagCodex.FlagID)187);
-                CAS.Flags.Add((FlagCodex.FlagID)188);
-                CAS.Flags.Add((FlagCodex.FlagID)189);
-                CAS.Flags.Add((FlagCodex.FlagID)191);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_QuintonFestivalPreparations);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_FestivalOver);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_PickUpHoney);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_BeeQueenSpawned);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_BeginFestival);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_RunningComplete);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_FishingComplete);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_StrengthComplete);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidRunning);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidFishing);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_JustDidStrength);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_AllClearAndTalkedToDad);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_IvyAndTheArtifacts);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_FerretCutsceneTriggered);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_FerretsDefeated);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_TakePhoto);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_SpawnIntoBlackFerretBattle);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_GivenBakingSodaToDad);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_JalneLinsDefeated);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_IvyInspectionFlag);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_PostSeasonChange_TalkedToFestivalTrader);
 
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._MainQuest_PostSeasonTemple_FestivalPreparations);
@@ -1246,11 +1246,11 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_MtBloom_FirstRequest)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)250);
-                CAS.Flags.Add((FlagCodex.FlagID)251);
-                CAS.Flags.Add((FlagCodex.FlagID)256);
-                CAS.Flags.Add((FlagCodex.FlagID)10050);
-                CAS.Flags.Add((FlagCodex.FlagID)10051);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_SpinsectChallengeCompleted);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_FlowerChallengeCompleted);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_HaggloxRanAway);
+                CAS.Flags.Add(FlagCodex.FlagID._Chest_00050_MtBloom_SpinsectChallenge);
+                CAS.Flags.Add(FlagCodex.FlagID._Chest_00051_MtBloom_FlowerChallenge);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._MainQuest_MtBloom_FirstRequest);
                 // When the quest is not active, a fresh instance is used so the skip still records
@@ -1286,15 +1286,15 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_MtBloom_SecondRequest)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)252);
-                CAS.Flags.Add((FlagCodex.FlagID)253);
-                CAS.Flags.Add((FlagCodex.FlagID)254);
-                CAS.Flags.Add((FlagCodex.FlagID)255);
-                CAS.Flags.Add((FlagCodex.FlagID)257);
-                CAS.Flags.Add((FlagCodex.FlagID)258);
-                CAS.Flags.Add((FlagCodex.FlagID)259);
-                CAS.Flags.Add((FlagCodex.FlagID)260);
-                CAS.Flags.Add((FlagCodex.FlagID)10052);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_PoisonChallengeCompleted);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_PoisonFightTriggers);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_OpenedMountBloom);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_MushroomMinerRanAway);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_LurifixQuestline);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_StartedPhaseShiftChallenge);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_Poison02Fight);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_MountBloom_Poison03Fights);
+                CAS.Flags.Add(FlagCodex.FlagID._Chest_00052_MtBloom_PoisonChallenge);
 
                 CAS.LocalPlayer.xJournalInfo.henKnownEnemies.Add(SoG.EnemyCodex.EnemyTypes.MtBloom_PoisonFlower_Huge);
 
@@ -1319,12 +1319,12 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_TaiMing_TheSecretsOfMana)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)385);
-                CAS.Flags.Add((FlagCodex.FlagID)419);
-                CAS.Flags.Add((FlagCodex.FlagID)392);
-                CAS.Flags.Add((FlagCodex.FlagID)399);
-                CAS.Flags.Add((FlagCodex.FlagID)402);
-                CAS.Flags.Add((FlagCodex.FlagID)400);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02MonkeysFreed);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02EliteEchoDefeated);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02HasUsedDamControls);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02ManaBridgeComplete);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkedToManaAboutQuest);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkedToSizou);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._MainQuest_TaiMing_TheSecretsOfMana);
                 if (xQuest != null) xQuest.SetToCompleted();
@@ -1345,13 +1345,13 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_TaiMing_TheThousandYearAle)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)398);
-                CAS.Flags.Add((FlagCodex.FlagID)387);
-                CAS.Flags.Add((FlagCodex.FlagID)384);
-                CAS.Flags.Add((FlagCodex.FlagID)392);
-                CAS.Flags.Add((FlagCodex.FlagID)396);
-                CAS.Flags.Add((FlagCodex.FlagID)397);
-                CAS.Flags.Add((FlagCodex.FlagID)391);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02AcquiredAle);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02AleBarrelPositionedCorrectly);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02FightInsideInnPresent);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02HasUsedDamControls);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02InspectBarrel);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02InspectBottle);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkToBranDi);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(enQuest);
                 if (xQuest != null) xQuest.SetToCompleted();
@@ -1372,13 +1372,13 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_TaiMing_TreasureForAKing)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)420);
-                CAS.Flags.Add((FlagCodex.FlagID)416);
-                CAS.Flags.Add((FlagCodex.FlagID)414);
-                CAS.Flags.Add((FlagCodex.FlagID)413);
-                CAS.Flags.Add((FlagCodex.FlagID)426);
-                CAS.Flags.Add((FlagCodex.FlagID)417);
-                CAS.Flags.Add((FlagCodex.FlagID)412);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02PuzzleWorld_BattleRoomDefeated);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02PuzzleWorld_FallingPuzzleSolved_StatueOnLower);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02PuzzleWorld_MonkeyDoorOpened);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02PuzzleWorld_MonkeyKeyPickedUp);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02PuzzleWorld_PhaseShiftSolved);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02PuzzleWorld_PickedUpCrown);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02PuzzleWorld_StatueRoomSolved);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(enQuest);
                 if (xQuest != null) xQuest.SetToCompleted();
@@ -1400,8 +1400,8 @@ namespace Quests
                 {
                     CAS.LocalPlayer.xJournalInfo.xQuestLog.lxCompletedQuests.Add(xQuest);
                     CAS.LocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Remove(xQuest);
-                    CAS.Flags.Add((FlagCodex.FlagID)421);
-                    CAS.Flags.Add((FlagCodex.FlagID)388);
+                    CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02GiveCrownToTessen);
+                    CAS.Flags.Add(FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfFaith);
                 }
 
                 if (bZoneAtEnd)
@@ -1412,16 +1412,16 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_Desert_AFarePrice)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)506);
-                CAS.Flags.Add((FlagCodex.FlagID)508);
-                CAS.Flags.Add((FlagCodex.FlagID)518);
-                CAS.Flags.Add((FlagCodex.FlagID)511);
-                CAS.Flags.Add((FlagCodex.FlagID)505);
-                CAS.Flags.Add((FlagCodex.FlagID)520);
-                CAS.Flags.Add((FlagCodex.FlagID)522);
-                CAS.Flags.Add((FlagCodex.FlagID)523);
-                CAS.Flags.Add((FlagCodex.FlagID)521);
-                CAS.Flags.Add((FlagCodex.FlagID)526);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_BoulderTrigger);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_FoundTranslations);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_GotQuestFromBlackFerrets);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_MathPuzzleCutsceneWatched);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_StatuePuzzleSolved);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_Tome_TalkedToArcha);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_Tome_TalkedToDee);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_Tome_TalkedToFidget);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_Tome_TalkedToFinder);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_Desert_FoundMainRuinTreasure);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(enQuest);
                 if (xQuest != null) xQuest.SetToCompleted();
@@ -1448,17 +1448,17 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8103);
-                CAS.Flags.Add((FlagCodex.FlagID)8104);
-                CAS.Flags.Add((FlagCodex.FlagID)8105);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost01_PianistKiy);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost02_BouncerMac);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost03_BarbackShaik);
 
-                CAS.Flags.Add((FlagCodex.FlagID)682);
-                CAS.Flags.Add((FlagCodex.FlagID)687);
-                CAS.Flags.Add((FlagCodex.FlagID)678);
-                CAS.Flags.Add((FlagCodex.FlagID)679);
-                CAS.Flags.Add((FlagCodex.FlagID)680);
-                CAS.Flags.Add((FlagCodex.FlagID)674);
-                CAS.Flags.Add((FlagCodex.FlagID)675);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_DefeatedEvilEye);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_KickedDownRopeLadderInCabin);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_DefeatedF3BattleRoomA);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_DefeatedF3BattleRoomB);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_FinishedTorchPuzzle);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_GetMixeQuest);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_FinishedMixeQuest);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(enQuest);
                 if (xQuest != null) xQuest.SetToCompleted();
@@ -1487,8 +1487,8 @@ namespace Quests
             // every call, but each ID matches in only one of the two chains.
             if (enQuest == QuestCodex.QuestID._SideQuest_ChickenSavior)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8017);
-                CAS.Flags.Add((FlagCodex.FlagID)8018);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_EvergrindFields_ChickenSaveStart);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_EvergrindFIelds_ChickenSaveFinished);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_ChickenSavior);
 
@@ -1504,8 +1504,8 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_CookingWitchCandy)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8003);
-                CAS.Flags.Add((FlagCodex.FlagID)8004);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Halloween_Witch_GatherStuffStart);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Halloween_Witch_GatherStuffComplete);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_CookingWitchCandy);
 
@@ -1523,7 +1523,7 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_CrystalClear)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8043);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_MountBloom_CrystalClearJones);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_CrystalClear);
 
@@ -1539,7 +1539,7 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_FaerlyBrave)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8022);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Winterland_FaerlyBraveFinished);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_FaerlyBrave);
 
@@ -1555,8 +1555,8 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_ForOldTimes)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8006);
-                CAS.Flags.Add((FlagCodex.FlagID)8007);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Evergrind_Pidgy_Joe01TalkToJoe);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Evergrind_Pidgy_Joe01Finished);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_ForOldTimes);
 
@@ -1572,7 +1572,7 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_PetDetective)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8040);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_MountBloom_ChickenReward);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_PetDetective);
 
@@ -1611,7 +1611,7 @@ namespace Quests
                 //Gain first flask.
                 if (CAS.LocalPlayer.xInventory.iMaxPotions == 1)
                 {
-                    Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)20219);
+                    Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._Event_GetSecondPotionFlask);
                     Program.game._Player_GetPotionFlask(CAS.LocalPlayer, -1);
                 }
 
@@ -1665,7 +1665,7 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_SteveGetsFired)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8042);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_MountBloom_StevesPickaxeFound);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_SteveGetsFired);
 
@@ -1704,7 +1704,7 @@ namespace Quests
                 //Gain Second potion in UI
                 if (CAS.LocalPlayer.xInventory.iMaxPotions == 2)
                 {
-                    Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)20220);
+                    Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._Event_GetThirdPotionFlask);
                     Program.game._Player_GetPotionFlask(CAS.LocalPlayer, -1);
                 }
 
@@ -1722,7 +1722,7 @@ namespace Quests
                 CAS.LocalPlayer.xJournalInfo.xQuestLog.lxCompletedQuests.Add(xQuest);
                 CAS.LocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Remove(xQuest);
 
-                Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)8076);
+                Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._SideQuest_Desert_BridgeRepaired);
 
                 if (bZoneAtEnd)
                 {
@@ -1814,7 +1814,7 @@ namespace Quests
                 CAS.LocalPlayer.xJournalInfo.xQuestLog.lxCompletedQuests.Add(xQuest);
                 CAS.LocalPlayer.xJournalInfo.xQuestLog.lxActiveQuests.Remove(xQuest);
 
-                CAS.Flags.Add((FlagCodex.FlagID)8066);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Desert_FinishGoneWithTheWind);
 
                 if (bZoneAtEnd)
                 {
@@ -1866,26 +1866,26 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)688);
-                CAS.Flags.Add((FlagCodex.FlagID)8106);
-                CAS.Flags.Add((FlagCodex.FlagID)8107);
-                CAS.Flags.Add((FlagCodex.FlagID)8108);
-                CAS.Flags.Add((FlagCodex.FlagID)8109);
-                CAS.Flags.Add((FlagCodex.FlagID)8110);
-                CAS.Flags.Add((FlagCodex.FlagID)8111);
-                CAS.Flags.Add((FlagCodex.FlagID)8112);
-                CAS.Flags.Add((FlagCodex.FlagID)8113);
-                CAS.Flags.Add((FlagCodex.FlagID)8114);
-                CAS.Flags.Add((FlagCodex.FlagID)8115);
-                CAS.Flags.Add((FlagCodex.FlagID)8116);
-                CAS.Flags.Add((FlagCodex.FlagID)8120);
-                CAS.Flags.Add((FlagCodex.FlagID)8132);
-                CAS.Flags.Add((FlagCodex.FlagID)8133);
-                CAS.Flags.Add((FlagCodex.FlagID)8134);
-                CAS.Flags.Add((FlagCodex.FlagID)8135);
-                CAS.Flags.Add((FlagCodex.FlagID)8137);
-                CAS.Flags.Add((FlagCodex.FlagID)20242);
-                CAS.Flags.Add((FlagCodex.FlagID)8136);
+                CAS.Flags.Add(FlagCodex.FlagID._MainStory_GhostShip_RanAwayFromMixeAfterQuestFinish);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost04_Pine);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost05_OldMan);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost06_ChefBrule);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost07_OldWoman);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost08_OldCoupleSaved);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost09_Fae);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost10_SeamstressWove);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost11_DoctorBoris);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost12_DivaAna);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost13_Kailan);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost14_HeadlessGhost);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_ConfusedGhost18_Ancelotte);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_MaidWispMoved01);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_MaidWispMoved02);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_MaidWispMoved03);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_MaidWispMovedToF3);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_PickUpBrulesHead);
+                CAS.Flags.Add(FlagCodex.FlagID._Event_GotMirrorFromMirar);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_GhostShip_PickUpDrBorisLibraryBook);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3);
                 if (xQuest != null)
@@ -1910,8 +1910,8 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_PhaseOff)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8142);
-                CAS.Flags.Add((FlagCodex.FlagID)8143);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_FlyingFortress_OpenTanniesCourse);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_FlyingFortress_BeatTanniesCourseOnce);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_PhaseOff);
                 if (xQuest != null)
@@ -2011,8 +2011,8 @@ namespace Quests
                 CAS.LocalPlayer.xInventory.SetItemAmount(SoG.ItemCodex.ItemTypes._KeyItem_DesertRose, 0);
                 CAS.LocalPlayer.xInventory.SetItemAmount(SoG.ItemCodex.ItemTypes._KeyItem_SuperSaladLeaf, 0);
 
-                CAS.Flags.Add((FlagCodex.FlagID)8181);
-                CAS.Flags.Add((FlagCodex.FlagID)8185);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_TheRemedy_GotDesertRoseFromFarma);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_TheRemedy_GetSuperSalad);
 
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_TheRemedy);
                 if (xQuest != null)
@@ -2060,7 +2060,7 @@ namespace Quests
             }
             else if (enQuest == QuestCodex.QuestID._SideQuest_CareerChange)
             {
-                CAS.Flags.Add((FlagCodex.FlagID)8188);
+                CAS.Flags.Add(FlagCodex.FlagID._SideQuest_Desert_CareerChange_TalkToSteve);
                 Quest xQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_CareerChange);
                 if (xQuest != null)
                 {

@@ -64,7 +64,7 @@ namespace SoG
         {
             if (xOwnerItem != null && xOwnerItem.xOwnerHouse != null && xOwnerItem.xOwnerHouse.xOwningPlayer == Program.game.xGameSessionData.xMainCharacter)
             {
-                CAS.Flags.Add( (FlagCodex.FlagID)20248 );
+                CAS.Flags.Add( FlagCodex.FlagID._Event_MikisGhostSummoned );
             }
 
             Vector2 v2SpawnSpot = Vector2.Zero;

@@ -873,7 +873,7 @@ namespace SoG
                         xFishingPlayer.xJournalInfo.henUniqueFishies.Add(enCurrentFish);
                         // Flag 20012 marks that a fish has been caught before; with it set the
                         // left-right hint is skipped on the next hook.
-                        Program.GetTheGame().xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)20012);
+                        Program.GetTheGame().xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._BagTips_CaughtAFish);
                         Program.GetTheGame()._Trophies_CheckTrophy(Trophies.TrophyTypes.Fishing_Evergrind);
                         Program.GetTheGame()._Trophies_CheckTrophy(Trophies.TrophyTypes.Fishing_Hallow);
                         Program.GetTheGame()._Trophies_CheckTrophy(Trophies.TrophyTypes.Fishing_Pillars);
@@ -897,7 +897,7 @@ namespace SoG
                         // catch here and for remote catches per player slot.
                         if (Program.GetTheGame().xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindArena01 && Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
                         {
-                            Program.GetTheGame()._Trigger_HandleTriggerEvent((FlagCodex.FlagID)11, 0);
+                            Program.GetTheGame()._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_Trials_Player01DugUp, 0);
                         }
                     }
                 }
@@ -958,7 +958,7 @@ namespace SoG
                 {
                     // Players who have caught a fish before go straight to reeling; first-timers
                     // stop in phase 10 until they press left or right after a hint.
-                    if (Program.GetTheGame().xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)20012))
+                    if (Program.GetTheGame().xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._BagTips_CaughtAFish))
                     {
                         iPhase = 5;
                         iCounter = 0;
@@ -1119,7 +1119,7 @@ namespace SoG
                 {
                     (xEmote.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
-                if (!hostGame.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)20012))
+                if (!hostGame.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._BagTips_CaughtAFish))
                 {
                     hostGame.xLocalPlayer.xGUIStuff.SetBagOfTricks(CAS.GetLibraryText("NoticesAndTips", "BagTips_FishBite"), CAS.TranslationExists("NoticesAndTips", "BagTips_FishBite"));
                 }
@@ -1273,15 +1273,15 @@ namespace SoG
                         PlayerView pShooter = xFishingPlayer;
                         if (pShooter.xEntity.byPlayerNumberOnServer == 1)
                         {
-                            hostGame._Trigger_HandleTriggerEvent((FlagCodex.FlagID)12, 0);
+                            hostGame._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_Trials_Player02DugUp, 0);
                         }
                         else if (pShooter.xEntity.byPlayerNumberOnServer == 2)
                         {
-                            hostGame._Trigger_HandleTriggerEvent((FlagCodex.FlagID)13, 0);
+                            hostGame._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_Trials_Player03DugUp, 0);
                         }
                         else if (pShooter.xEntity.byPlayerNumberOnServer == 3)
                         {
-                            hostGame._Trigger_HandleTriggerEvent((FlagCodex.FlagID)14, 0);
+                            hostGame._Trigger_HandleTriggerEvent(FlagCodex.FlagID._MainStory_Trials_Player04DugUp, 0);
                         }
                     }
                     iPhase = 8;

@@ -60,7 +60,7 @@ namespace SoG
 
                 // Each of the three finale key items raises its own trigger flag. All three
                 // branches are identical apart from the flag value.
-                _Trigger_HandleTriggerEvent((FlagCodex.FlagID)20716);
+                _Trigger_HandleTriggerEvent(FlagCodex.FlagID._ReadBook_PennWryte_SummoningBook06b_Duty);
 
                 bSend = false;
             }
@@ -71,7 +71,7 @@ namespace SoG
                 xInput_Game.Attack.iMenuExitLock = 10;
                 xInput_Game.Shield.iMenuExitLock = 10;
 
-                _Trigger_HandleTriggerEvent((FlagCodex.FlagID)20717);
+                _Trigger_HandleTriggerEvent(FlagCodex.FlagID._ReadBook_PennWryte_SummoningBook06c_Power);
 
                 bSend = false;
             }
@@ -82,7 +82,7 @@ namespace SoG
                 xInput_Game.Attack.iMenuExitLock = 10;
                 xInput_Game.Shield.iMenuExitLock = 10;
 
-                _Trigger_HandleTriggerEvent((FlagCodex.FlagID)20715);
+                _Trigger_HandleTriggerEvent(FlagCodex.FlagID._ReadBook_PennWryte_SummoningBook06a_Love);
 
                 bSend = false;
             }

@@ -74,7 +74,7 @@ namespace SoG
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_PostSeasonTemple_FestivalPreparations;
 						}
-						if (npc.enType == NPCCodex.NPCTypes.Evergrind_MerchantTrip && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)191))
+						if (npc.enType == NPCCodex.NPCTypes.Evergrind_MerchantTrip && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_TalkedToFestivalTrader))
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_CrystalClear;
 						}
@@ -83,7 +83,7 @@ namespace SoG
 					{
 						if (npc.enType == NPCCodex.NPCTypes.StarterTownWoman02)
 						{
-							if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)7))
+							if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FirstVillage_GotSwordFromJonathansMom))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_FirstVillage_GearUp;
 							}
@@ -100,7 +100,7 @@ namespace SoG
 							// When this branch is taken it also moves the NPC: a static behaviour,
 							// animation 2 and a fixed position. Because this runs on every pass,
 							// any movement the NPC had is replaced while the condition holds.
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)18) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_StartingtonChickenCatcher) == null)
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Trials_AllComplete) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_StartingtonChickenCatcher) == null)
 							{
 								npc.xBehaviour = new Behaviours.StaticBehaviour();
 								npc.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
@@ -142,7 +142,7 @@ namespace SoG
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_FirstVillage_GearUp;
 								}
 							}
-							else if (!CAS.Flags.Contains((FlagCodex.FlagID)803) && CAS.Flags.Contains((FlagCodex.FlagID)509))
+							else if (!CAS.Flags.Contains(FlagCodex.FlagID._MainStory_EndGame_CharlottesLetterRead) && CAS.Flags.Contains(FlagCodex.FlagID._MainStory_Desert_DadGaveBoatQuest))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_CareerChange;
 							}
@@ -170,7 +170,7 @@ namespace SoG
 						// fresh after the StarterTown chain above.
 						if (npc.enType == NPCCodex.NPCTypes.Evergrind_Guard01)
 						{
-							if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)18))
+							if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Trials_AllComplete))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_CookingWitchCandy;
 							}
@@ -218,9 +218,9 @@ namespace SoG
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_CrystalClear;
 							}
-							else if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)699))
+							else if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_GhostShip_DalbedexDefeated))
 							{
-								if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)170))
+								if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_QuintonFestivalPreparations))
 								{
 									Quests.Quest festivalQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_PostSeasonTemple_FestivalPreparations);
 									if (festivalQuest != null && festivalQuest.lxObjectives[1].bFinished)
@@ -228,7 +228,7 @@ namespace SoG
 										npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_PostSeasonTemple_FestivalPreparations;
 									}
 								}
-								else if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)169) && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)170))
+								else if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_TalkWithFather) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_QuintonFestivalPreparations))
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_PostSeasonTemple_FestivalPreparations;
 								}
@@ -252,7 +252,7 @@ namespace SoG
 									// set and MarinoAmulet has not started yet. Otherwise the
 									// marker stays at "given" so the player still sees the quest
 									// is in progress.
-									if (skyTempleQuest.lxObjectives[5].bFinished && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)100) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_PostSkyTemple_MarinoAmulet) == null)
+									if (skyTempleQuest.lxObjectives[5].bFinished && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostFlyingTemple_TalkedToQuintus) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_PostSkyTemple_MarinoAmulet) == null)
 									{
 										npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_SkyTemple_GetToSkyTemple;
 									}
@@ -269,7 +269,7 @@ namespace SoG
 							// hold, the last one that sets enQuestUpdate wins. The available
 							// marker at the end is a different field and can show alongside an
 							// update.
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)435) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Entered_Skytemple_First_Time))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone03WatchedFinalCutsceneInCourtyard) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Entered_Skytemple_First_Time))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc;
 							}
@@ -283,11 +283,11 @@ namespace SoG
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_SkyTemple_GetToSkyTemple;
 								}
 							}
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)168) && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)169))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_ReturnToSantaFae) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_TalkWithFather))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_SeasonTemple_MainArc;
 							}
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)171) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Temple_Pass_Granted))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FestivalOver) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Temple_Pass_Granted))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc;
 							}
@@ -319,12 +319,12 @@ namespace SoG
 							// The offset moves the marker for this NPC only. Other branches leave
 							// v2QuestIndicatorOffset as it was, because it is not reset at the
 							// start of the pass.
-							if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && !CAS.Flags.Contains((FlagCodex.FlagID)8186))
+							if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && !CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_TheRemedy_LightningPotionUnlocked))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
 								npc.v2QuestIndicatorOffset = new Vector2(1f, -2f);
 							}
-							else if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)20217))
+							else if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Event_GetPotionFlaskFromRemedi))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_SteveGetsFired;
 							}
@@ -332,7 +332,7 @@ namespace SoG
 							{
 								// ":3)" is a string flag kept in hsActiveStringFlags, separate
 								// from the numeric flags. It is compared as an exact string.
-								if (this.xGameSessionData.hsActiveStringFlags.Contains(":3)") && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)38) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) == null)
+								if (this.xGameSessionData.hsActiveStringFlags.Contains(":3)") && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_TempleCleared) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) == null)
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection;
 								}
@@ -365,7 +365,7 @@ namespace SoG
 							// Remedy is offered only after AlchemistsApprentice is completed and
 							// Remedy itself is not. The Apprentice branch below handles the time
 							// before that.
-							if (this.xGameSessionData.hsActiveStringFlags.Contains(":3D") && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)513) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheAlchemistsApprentice))
+							if (this.xGameSessionData.hsActiveStringFlags.Contains(":3D") && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_EnterPortMonnaieCutsceneWatched) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheRemedy) && CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_TheAlchemistsApprentice))
 							{
 								if (!CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_TheRemedy))
 								{
@@ -395,7 +395,7 @@ namespace SoG
 									}
 								}
 							}
-							else if (this.xGameSessionData.hsActiveStringFlags.Contains(":3P") && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)15603) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheAlchemistsApprentice) == null && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) != null)
+							else if (this.xGameSessionData.hsActiveStringFlags.Contains(":3P") && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Teleport_Mountbloom) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheAlchemistsApprentice) == null && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) != null)
 							{
 								if (this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheAlchemistsApprentice) == null)
 								{
@@ -416,11 +416,11 @@ namespace SoG
 									}
 								}
 							}
-							else if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)20217))
+							else if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Event_GetPotionFlaskFromRemedi))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
-							else if (this.xGameSessionData.hsActiveStringFlags.Contains(":3)") && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)20219) && CAS.Flags.Contains((FlagCodex.FlagID)38) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) == null)
+							else if (this.xGameSessionData.hsActiveStringFlags.Contains(":3)") && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Event_GetSecondPotionFlask) && CAS.Flags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_TempleCleared) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection) == null)
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection;
 							}
@@ -437,7 +437,7 @@ namespace SoG
 							// The && binds tighter than ||, so the flag 38 pair, the flag 168 pair
 							// and the flag 435 pair are three alternatives, and the zone check
 							// applies to all three.
-							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && (CAS.Flags.Contains((FlagCodex.FlagID)38) && !CAS.Flags.Contains((FlagCodex.FlagID)20284) || (CAS.Flags.Contains((FlagCodex.FlagID)168) && !CAS.Flags.Contains((FlagCodex.FlagID)20285)) || (CAS.Flags.Contains((FlagCodex.FlagID)435) && !CAS.Flags.Contains((FlagCodex.FlagID)20286))))
+							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_TempleCleared) && !CAS.Flags.Contains(FlagCodex.FlagID._Event_TalkedToSimonAfter_FlyingFortress) || (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_ReturnToSantaFae) && !CAS.Flags.Contains(FlagCodex.FlagID._Event_TalkedToSimonAfter_Season)) || (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone03WatchedFinalCutsceneInCourtyard) && !CAS.Flags.Contains(FlagCodex.FlagID._Event_TalkedToSimonAfter_TaiMing))))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_OBSOLETE;
 							}
@@ -455,14 +455,14 @@ namespace SoG
 						// The string flag name ends with the local player's server number. It is
 						// tracked per player, so players in the same session can see different
 						// markers.
-						if (npc.enType == NPCCodex.NPCTypes.Evergrind_Scientist_Chemist && this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && !this.xGameSessionData.hsActiveStringFlags.Contains("t2kim" + this.xLocalPlayer.xEntity.byPlayerNumberOnServer) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)38) && this.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_PlayerHomeKey) == 0)
+						if (npc.enType == NPCCodex.NPCTypes.Evergrind_Scientist_Chemist && this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindCity_Main && !this.xGameSessionData.hsActiveStringFlags.Contains("t2kim" + this.xLocalPlayer.xEntity.byPlayerNumberOnServer) && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_TempleCleared) && this.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_PlayerHomeKey) == 0)
 						{
 							npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_FirstVillage_FindApples;
 						}
 						// This is the same string flag as the rule above, but required to be
 						// present. The scientist offers the quest and the carpenter takes it over
 						// once the flag exists.
-						if (npc.enType == NPCCodex.NPCTypes.Evergrind_Carpenter && this.xGameSessionData.hsActiveStringFlags.Contains("t2kim" + this.xLocalPlayer.xEntity.byPlayerNumberOnServer) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)38) && this.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_PlayerHomeKey) == 0)
+						if (npc.enType == NPCCodex.NPCTypes.Evergrind_Carpenter && this.xGameSessionData.hsActiveStringFlags.Contains("t2kim" + this.xLocalPlayer.xEntity.byPlayerNumberOnServer) && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_TempleCleared) && this.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_PlayerHomeKey) == 0)
 						{
 							npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_FirstVillage_FindApples;
 						}
@@ -470,7 +470,7 @@ namespace SoG
 						{
 							Quests.Quest crystalQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_CrystalClear);
 							Quests.Quest museumQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_TheMuseumIsClosed);
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)171))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FestivalOver))
 							{
 								// While CrystalClear is active outside Desert_PortTown it hides
 								// the museum quest here. The museum quest is only considered when
@@ -511,7 +511,7 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Evergrind_Scientist_DrSpengler)
 						{
-							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.Desert_PortTown && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)517))
+							if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.Desert_PortTown && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_TalkedToSpengler))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc;
 							}
@@ -532,7 +532,7 @@ namespace SoG
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_BeatsByWyl;
 							}
-							else if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)8045))
+							else if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._SideQuest_MountBloom_TalkToDalbedex))
 							{
 								Quests.Quest crystalQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_CrystalClear);
 								if (this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_CrystalClear) == null && crystalQuest != null && crystalQuest.byCurrentObjectiveGroup == 0)
@@ -562,7 +562,7 @@ namespace SoG
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_Butterflown;
 								}
 							}
-							else if (!CAS.Flags.Contains((FlagCodex.FlagID)8164))
+							else if (!CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_ButterflyQuest_AllFoundAndReleased))
 							{
 								// This starts true and is cleared by any missing flag, so the
 								// result is true only if every flag in the list passes.
@@ -599,7 +599,7 @@ namespace SoG
 							// The string flag "marsl0" suppresses this marker once set. Its
 							// absence, together with flag 435 and the quest not being active or
 							// completed, is what shows it.
-							if (!CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)435) && !this.xGameSessionData.hsActiveStringFlags.Contains("marsl0"))
+							if (!CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone03WatchedFinalCutsceneInCourtyard) && !this.xGameSessionData.hsActiveStringFlags.Contains("marsl0"))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors;
 							}
@@ -698,7 +698,7 @@ namespace SoG
 									}
 								}
 							}
-							else if (CAS.Flags.Contains((FlagCodex.FlagID)167) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
+							else if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_SeasonChange_TempleBeaten) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_BloomyBarnBrawl;
 							}
@@ -722,11 +722,11 @@ namespace SoG
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
-							else if (this.xLocalPlayer.xEntity.BowLevel == 2 && CAS.Flags.Contains((FlagCodex.FlagID)167))
+							else if (this.xLocalPlayer.xEntity.BowLevel == 2 && CAS.Flags.Contains(FlagCodex.FlagID._MainStory_SeasonChange_TempleBeaten))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
-							else if (this.xLocalPlayer.xEntity.BowLevel == 3 && CAS.Flags.Contains((FlagCodex.FlagID)435))
+							else if (this.xLocalPlayer.xEntity.BowLevel == 3 && CAS.Flags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone03WatchedFinalCutsceneInCourtyard))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_ChickenSavior;
 							}
@@ -762,7 +762,7 @@ namespace SoG
 								}
 							}
 						}
-						if (npc.enType == NPCCodex.NPCTypes.MarinoMansion_Mladimir && CAS.Flags.Contains((FlagCodex.FlagID)435) && !CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors))
+						if (npc.enType == NPCCodex.NPCTypes.MarinoMansion_Mladimir && CAS.Flags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone03WatchedFinalCutsceneInCourtyard) && !CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors))
 						{
 							npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_AWordFromOurSponsors;
 						}
@@ -917,7 +917,7 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Fae_Winato)
 						{
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)167))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_SeasonChange_TempleBeaten))
 							{
 								Quests.Quest braveQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_FaerlyBrave);
 								if (braveQuest != null)
@@ -960,7 +960,7 @@ namespace SoG
 										npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_MtBloom_SecondRequest;
 									}
 								}
-								else if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)190))
+								else if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_PostSeasonChange_FatherGiveTimeTempleQuest))
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_MtBloom_FirstRequest;
 								}
@@ -1037,7 +1037,7 @@ namespace SoG
 						{
 							if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Intro_Taiming_Key))
 							{
-								if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)377) && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)378))
+								if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02InspectDoor) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkToTessenAgain))
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc;
 								}
@@ -1052,21 +1052,21 @@ namespace SoG
 							// The first group is false only when both the half-completed and
 							// completed flags are set. The second needs the started flag to be
 							// absent and flag 378 to be present.
-							if ((!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Half_Completed) || !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Completed)) && (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Started) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)378)))
+							if ((!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Half_Completed) || !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Completed)) && (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Started) && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkToTessenAgain)))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc;
 							}
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.TaiMing_EmbassyKid_Adult)
 						{
-							if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Completed) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Abandonted_Embassy_Quest_Started) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)378))
+							if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Hidden_Priest_Quest_Completed) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Abandonted_Embassy_Quest_Started) && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkToTessenAgain))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc;
 							}
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.TaiMing_QuestMaster)
 						{
-							if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)393) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)378))
+							if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02GottenHQQuests) && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkToTessenAgain))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc;
 							}
@@ -1078,7 +1078,7 @@ namespace SoG
 						else if (npc.enType == NPCCodex.NPCTypes.TaiMing_BranDi)
 						{
 							Quests.Quest aleQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheThousandYearAle);
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)393) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheThousandYearAle) == null && aleQuest == null)
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02GottenHQQuests) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheThousandYearAle) == null && aleQuest == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheThousandYearAle;
 							}
@@ -1098,7 +1098,7 @@ namespace SoG
 						else if (npc.enType == NPCCodex.NPCTypes.TaiMing_Sizou)
 						{
 							Quests.Quest manaQuest = this.xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheSecretsOfMana);
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)393) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheSecretsOfMana) == null && manaQuest == null)
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_TimeTemple_Zone02GottenHQQuests) && this.xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheSecretsOfMana) == null && manaQuest == null)
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_TaiMing_TheSecretsOfMana;
 							}
@@ -1138,7 +1138,7 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Farmer_Mama)
 						{
-							if (this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)8061) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Mama_Big_Smuggling_Conversation_Done))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._SideQuest_Desert_FarmaReleased) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Mama_Big_Smuggling_Conversation_Done))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_Desert_WhatFloatsYourBoat;
 							}
@@ -1148,13 +1148,13 @@ namespace SoG
 							Quests.Quest remedyQuest = CAS.GetQuestInstanceIfAny(Quests.QuestCodex.QuestID._SideQuest_TheRemedy);
 							// This requires the NPC's own X position to be below 4000, so only a
 							// copy of this NPC placed left of that line shows the marker.
-							if (remedyQuest != null && CAS.Flags.Contains((FlagCodex.FlagID)8061) && npc.xTransform.v2Pos.X < 4000f && remedyQuest.byCurrentObjectiveGroup == 0 && !remedyQuest.lxObjectives[2].bFinished)
+							if (remedyQuest != null && CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_FarmaReleased) && npc.xTransform.v2Pos.X < 4000f && remedyQuest.byCurrentObjectiveGroup == 0 && !remedyQuest.lxObjectives[2].bFinished)
 							{
-								if (!CAS.Flags.Contains((FlagCodex.FlagID)8180))
+								if (!CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_TheRemedy_FarmaIsGrowingDesertRose))
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
 								}
-								else if (CAS.Flags.Contains((FlagCodex.FlagID)8182) || CAS.Flags.Contains((FlagCodex.FlagID)8183) || CAS.Flags.Contains((FlagCodex.FlagID)8184))
+								else if (CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_TheRemedy_HasWrongIceCream) || CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_TheRemedy_HasWrongIceCream_Order) || CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_TheRemedy_HasRightIceCream))
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheRemedy;
 								}
@@ -1207,7 +1207,7 @@ namespace SoG
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_IceCreamRun;
 							}
-							else if (iceCreamQuest != null && iceCreamQuest.lxObjectives[0].bFinished && !CAS.Flags.Contains((FlagCodex.FlagID)8076))
+							else if (iceCreamQuest != null && iceCreamQuest.lxObjectives[0].bFinished && !CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_BridgeRepaired))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_IceCreamRun;
 							}
@@ -1315,18 +1315,18 @@ namespace SoG
 							Quests.Quest groceryQuest = CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(Quests.QuestCodex.QuestID._SideQuest_GroceryRun);
 							// While flag 8053 is missing, the Knark marker takes priority over the
 							// grocery quest.
-							if (!CAS.Flags.Contains((FlagCodex.FlagID)8053))
+							if (!CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_GotAutographFromPenn))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_Knark;
 							}
 							else if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._SideQuest_GroceryRun))
 							{
-								if (!CAS.Flags.Contains((FlagCodex.FlagID)20280))
+								if (!CAS.Flags.Contains(FlagCodex.FlagID._Event_GotFinalBookFromPenn))
 								{
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_Knark;
 								}
 							}
-							else if (!this.xGameSessionData.hsActiveStringFlags.Contains("juGoAut") && groceryQuest == null && CAS.Flags.Contains((FlagCodex.FlagID)8061) && CAS.Flags.Contains((FlagCodex.FlagID)8053))
+							else if (!this.xGameSessionData.hsActiveStringFlags.Contains("juGoAut") && groceryQuest == null && CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_FarmaReleased) && CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_GotAutographFromPenn))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_GroceryRun;
 							}
@@ -1351,28 +1351,28 @@ namespace SoG
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Archeologist_Marion)
 						{
-							if (!this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)505) && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)508) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)524))
+							if (!this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_StatuePuzzleSolved) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_FoundTranslations) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_KnowTranslationIsNeeded))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_Desert_AFarePrice;
 							}
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Archeologist_Think)
 						{
-							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)522))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_Tome_TalkedToDee))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_Desert_AFarePrice;
 							}
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Archeologist_Brush)
 						{
-							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)523))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_Tome_TalkedToFidget))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_Desert_AFarePrice;
 							}
 						}
 						else if (npc.enType == NPCCodex.NPCTypes.Desert_Archeologist_Howard)
 						{
-							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && !this.xGameSessionData.henActiveFlags.Contains((FlagCodex.FlagID)508))
+							if (this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.Carlos_Tavern_Conversation_Part_3) && !this.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_Desert_FoundTranslations))
 							{
 								npc.enQuestUpdate = Quests.QuestCodex.QuestID._MainQuest_Desert_AFarePrice;
 							}
@@ -1394,14 +1394,14 @@ namespace SoG
 									npc.enQuestUpdate = Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3;
 								}
 							}
-							else if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering) && CAS.Flags.Contains((FlagCodex.FlagID)688))
+							else if (CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering) && CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_RanAwayFromMixeAfterQuestFinish))
 							{
-								if (!CAS.Flags.Contains((FlagCodex.FlagID)677))
+								if (!CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_MixeExplainedOptionalGhostQuest))
 								{
 									npc.enQuestAvailable = Quests.QuestCodex.QuestID._SideQuest_TheSpectralBall_MK3;
 								}
 							}
-							else if (CAS.Flags.Contains((FlagCodex.FlagID)676) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering))
+							else if (CAS.Flags.Contains(FlagCodex.FlagID._MainStory_GhostShip_SawLockedF3Door) && !CAS.IsQuestCompleted(Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering))
 							{
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._MainQuest_GhostShip_AGhastlyGathering;
 							}
@@ -1481,7 +1481,7 @@ namespace SoG
 								npc.enQuestAvailable = Quests.QuestCodex.QuestID._RogueLikeQuest_HalloweedPollenForGardener;
 							}
 						}
-						else if (!this.xGlobalData.WorldRelevantData.lenCompletedQuests.Contains(Quests.QuestCodex.QuestID._RogueLikeQuest_ButterflyCatcher) && !CAS.WorldRogueLikeData.denbyFlagRoomCountdown.ContainsKey((FlagCodex.FlagID)22045))
+						else if (!this.xGlobalData.WorldRelevantData.lenCompletedQuests.Contains(Quests.QuestCodex.QuestID._RogueLikeQuest_ButterflyCatcher) && !CAS.WorldRogueLikeData.denbyFlagRoomCountdown.ContainsKey(FlagCodex.FlagID._Roguelike_Seen_BloomoReward))
 						{
 							if (this.xGlobalData.WorldRelevantData.enActiveQuest == Quests.QuestCodex.QuestID._RogueLikeQuest_ButterflyCatcher)
 							{

@@ -1054,7 +1054,7 @@ namespace SoG
 
                 // The flag decides whether the jump leads to the cave scene with the boss or to
                 // the empty-cave variant.
-                if (!CAS.Flags.Contains((FlagCodex.FlagID)8061))
+                if (!CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_FarmaReleased))
                     csReturn.lxEventsAtRelease.Add(new CutsceneEvents.EnterAnotherCutscene(CutsceneLibrary.CutsceneID._SideQuest_Desert_JumpDownToFarma));
                 else
                     csReturn.lxEventsAtRelease.Add(new CutsceneEvents.EnterAnotherCutscene(CutsceneLibrary.CutsceneID._SideQuest_Desert_JumpDownToFarmaEMPTYCAVE));
@@ -1701,7 +1701,7 @@ namespace SoG
                 bool isQuesting = CAS.IsQuestActive(Quests.QuestCodex.QuestID._SideQuest_IceCreamRun);
                 // This can only be true while the quest is active, so the two-ice-cream line never
                 // plays outside the quest.
-                bool haveGotPoop = isQuesting && CAS.Flags.Contains((FlagCodex.FlagID)8180);
+                bool haveGotPoop = isQuesting && CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_TheRemedy_FarmaIsGrowingDesertRose);
                 if (enID == CutsceneLibrary.CutsceneID._SideQuest_Desert_BridgeRepair_StartIceCreamBuy_Milk)
                 {
                     csReturn.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_MilkBuyMalletIceCream01"));
@@ -1729,7 +1729,7 @@ namespace SoG
 
                 // When the flag is set, the cannot-afford dialogue of the shop owner plays.
                 // Otherwise the instruction runs at release instead.
-                if (CAS.Flags.Contains((FlagCodex.FlagID)8077))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_IceCreamRun_CantAffordIceCream))
                 {
                     csReturn.AddEvent(new CutsceneEvents.AttachedEffectEvent(SortedAnimatedEffects._GUIEffects_Emote_Dots, eType, new Vector2(4, -25), 1f));
                     csReturn.AddEvent(new CutsceneEvents.WaitEvent(60));
@@ -1767,7 +1767,7 @@ namespace SoG
 
                 csReturn.AddEvent(new CutsceneEvents.WaitEvent(60));
 
-                if (CAS.Flags.Contains((FlagCodex.FlagID)8074))
+                if (CAS.Flags.Contains(FlagCodex.FlagID._SideQuest_Desert_IceCreamRun_TalkToMilk))
                     csReturn.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_MilkConfirmIceCream01"));
                 else
                     csReturn.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_DairyConfirmIceCream01"));

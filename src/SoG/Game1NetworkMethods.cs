@@ -3020,11 +3020,11 @@ namespace SoG
                             byte byType = msg.ReadByte();
                             if (byType == 0)
                             {
-                                this._Trigger_HandleTriggerEvent((FlagCodex.FlagID)20023);
+                                this._Trigger_HandleTriggerEvent(FlagCodex.FlagID._BagTips_OnlyOnePotion);
                             }
                             else if (byType == 1)
                             {
-                                this._Trigger_HandleTriggerEvent((FlagCodex.FlagID)20024);
+                                this._Trigger_HandleTriggerEvent(FlagCodex.FlagID._BagTips_OnlyOnePotionV2);
                             }
                             break;
                         case 11:

@@ -282,7 +282,7 @@ namespace SoG
                 }
 
                 // Flag 0 means the field has no trigger.
-                if (xPhasingField.enTriggerFlagOnPhase != (FlagCodex.FlagID)0)
+                if (xPhasingField.enTriggerFlagOnPhase != FlagCodex.FlagID.Null)
                 {
                     _Trigger_HandleTriggerEvent(xPhasingField.enTriggerFlagOnPhase,
                                                 xPhasingField.bySubFlag);
@@ -456,7 +456,7 @@ namespace SoG
                         xView.xGUIStuff.RefreshGoldTimer();
                     }
 
-                    if (xEntry.enFlag != (FlagCodex.FlagID)0)
+                    if (xEntry.enFlag != FlagCodex.FlagID.Null)
                     {
                         // Servers and local-only flags run the trigger here; a client otherwise
                         // forwards the flag to the server to run.

@@ -37,13 +37,13 @@ namespace SoG
 			// Each supported zone keeps its own grown flag; in any other zone growing sets no
 			// flag.
 			if (CAS.CurrentZone == Level.ZoneEnum.FirstPillarMountainTop)
-				CAS.Flags.Add((FlagCodex.FlagID)15008);
+				CAS.Flags.Add(FlagCodex.FlagID._Puzzle_PillarMountainsSprout);
 			else if (CAS.CurrentZone == Level.ZoneEnum.HalloweenForestWest)
-				CAS.Flags.Add((FlagCodex.FlagID)15009);
+				CAS.Flags.Add(FlagCodex.FlagID._Puzzle_HalloweenSprout);
 			else if (CAS.CurrentZone == Level.ZoneEnum.WinterLand_Right)
-				CAS.Flags.Add((FlagCodex.FlagID)15010);
+				CAS.Flags.Add(FlagCodex.FlagID._Puzzle_WinterlandSprout);
 			else if (CAS.CurrentZone == Level.ZoneEnum.FlyingTemple_LeftHub_OutsideBridge)
-				CAS.Flags.Add((FlagCodex.FlagID)15011);
+				CAS.Flags.Add(FlagCodex.FlagID._Puzzle_FlyingFortressSprout);
 
 			// Turns off the interaction triggers so a grown plant cannot be used again.
 			if(xDialTrigger != null)

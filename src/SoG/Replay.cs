@@ -1253,7 +1253,7 @@ namespace SoG
         public void PlaybackBetmanBet(RogueLikeMode.RoomBaseBets enBet)
         {
             Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enProposedBet = enBet;
-            Program.game._Trigger_HandleTriggerEvent((FlagCodex.FlagID)22004);
+            Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._Roguelike_BetmanAccept);
         }
 
         /// <summary>

@@ -111,7 +111,7 @@ namespace SoG
             // portal.
             colInteractCollider.ibitLayers = xOwner.xEntity.xCollisionComponent.ibitCurrentColliderLayer;
 
-            Program.game.xGameSessionData.henActiveFlags.Add((FlagCodex.FlagID)20025);
+            Program.game.xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._BagTips_TeleportationPlate);
 
             // Each owner can have only one open portal. Any other TeleportField with the same
             // owner starts closing, and Close also tells the other peers.
