@@ -249,7 +249,7 @@ namespace Bagmen
 					{
 						// The huge parameter and destroy time keep the cloud alive until
 						// instruction 1 or 9 removes it.
-						_EnemySpells_GasCloud gasCloud = Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40038, this, Vector2.Zero, false, new float[]
+						_EnemySpells_GasCloud gasCloud = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_GasCloud_Burn, this, Vector2.Zero, false, new float[]
 						{
 							1000000f
 						}) as _EnemySpells_GasCloud;

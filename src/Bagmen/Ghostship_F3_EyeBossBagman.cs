@@ -1930,7 +1930,7 @@ namespace Bagmen
                             // checks for null.
                             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                             {
-                                var spBurn = Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40038, xEyeBoss, col.WorldPosition, false, 10000f) as _EnemySpells_GasCloud;
+                                var spBurn = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_GasCloud_Burn, xEyeBoss, col.WorldPosition, false, 10000f) as _EnemySpells_GasCloud;
                                 spBurn.xRenderComponent.Unregister();
 
                                 AttackPhase ap = new AttackPhase(enBurn);

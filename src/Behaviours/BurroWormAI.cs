@@ -652,7 +652,7 @@ namespace Behaviours
         {
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                var xspell = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012,
+                var xspell = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage,
                     xOwner, v2LandingImpactPosition);
                 (xspell.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = fRadius;
                 xspell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
@@ -767,7 +767,7 @@ namespace Behaviours
 
                         if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                         {
-                            var xAttackPhase = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012,
+                            var xAttackPhase = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage,
                                 xOwner, xOwner.xTransform.v2Pos);
                             xAttackPhase.iDelay = 4;
                             xAttackPhase.xAttackPhasePlayer.xOwner = xOwner;

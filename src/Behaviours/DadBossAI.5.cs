@@ -1777,7 +1777,7 @@ namespace Behaviours
 
                     CAS.Camera.OverrideViewPort(new Vector2(320f, 290f), 0.5f);
 
-                    _EnemySpells_ArbitraryCircularExplosion xExplosion = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40014, xOwner, xOwner.xTransform.v2Pos, false, new float[0]);
+                    _EnemySpells_ArbitraryCircularExplosion xExplosion = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_OrbitBullet_Fat, xOwner, xOwner.xTransform.v2Pos, false, new float[0]);
                     // Explosion collides with the boss's own layers plus flag 15; it deals no
                     // damage but knocks back with hit stun.
                     xExplosion.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;

@@ -1013,7 +1013,7 @@ namespace Behaviours
                             // Only the host creates the damaging ground shock. Clients build just
                             // the shockwaves, from the shared seed.
                             _EnemySpells_ArbitraryCircularExplosion xGroundShock =
-                            (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40014, xOwner, xOwner.xTransform.v2Pos);
+                            (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_OrbitBullet_Fat, xOwner, xOwner.xTransform.v2Pos);
                             (xGroundShock.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = 60f;
                             // The ground shock takes the locked player's collider layer when there
                             // is one, otherwise the hand's own layer.
@@ -1065,7 +1065,7 @@ namespace Behaviours
                                     Vector2 v2NormalizedDir = Utility.RadiansToVector2(fShockStart + fShockSliceSegment * i);
                                     float fShockVelocity = 3;
                                     _EnemySpells_LinearShockwave xShockwave =
-                                        (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iShockwaveSpellIDStart++, (SpellCodex.SpellTypes)40025,
+                                        (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iShockwaveSpellIDStart++, SpellCodex.SpellTypes._EnemySkill_AutumnMageProjectile,
                                         xOwner, v2SpawnedAt, false, fShockVelocity, v2NormalizedDir.X, v2NormalizedDir.Y);
                                     xShockwave.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                                     xShockwave.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
@@ -2237,7 +2237,7 @@ namespace Behaviours
         {
             Vector2 v2Traject = Utility.Normalize(v2Target - xOwner.xTransform.v2Pos);
             Vector2 v2Origin = xOwner.xTransform.v2Pos + new Vector2(8, -27);
-            _EnemySpells_MimicFireSpit xSpit = (_EnemySpells_MimicFireSpit)Program.game._EntityMaster_AddSpellInstance(iSpellID, (SpellCodex.SpellTypes)40064, xOwner, xOwner.xTransform.v2Pos);
+            _EnemySpells_MimicFireSpit xSpit = (_EnemySpells_MimicFireSpit)Program.game._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._EnemySkill_CacuteProjectile, xOwner, xOwner.xTransform.v2Pos);
             xSpit.v2Target = v2Target;
             xSpit.v2Origin = v2Origin;
             xSpit.iBurnDamage = (int)(xOwner.xBaseStats.iATK * 1.25f);
@@ -2304,7 +2304,7 @@ namespace Behaviours
                 // Each shockwave takes the next reserved ID. Host and client must start from the
                 // same iShockwaveSpellIDStart, or the spells will not pair up across the network.
                 _EnemySpells_LinearShockwave xShockwave =
-                    (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iShockwaveSpellIDStart++, (SpellCodex.SpellTypes)40025,
+                    (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iShockwaveSpellIDStart++, SpellCodex.SpellTypes._EnemySkill_AutumnMageProjectile,
                     xOwner, v2SpawnedAt, false, fShockVelocity, v2NormalizedDir.X, v2NormalizedDir.Y);
                 xShockwave.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 xShockwave.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);

@@ -902,7 +902,7 @@ namespace Behaviours
                 {
                     // Surfacing creates a small circular explosion that uses the worm's attack
                     // stat.
-                    _EnemySpells_ArbitraryCircularExplosion xExpl = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012, xOwner, xOwner.xTransform.v2Pos);
+                    _EnemySpells_ArbitraryCircularExplosion xExpl = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, xOwner, xOwner.xTransform.v2Pos);
                     (xExpl.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = 13f;
                     xExpl.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
                     xExpl.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = Utility.AddIntFlag(xOwner.xCollisionComponent.ibitCurrentColliderLayer, 19);

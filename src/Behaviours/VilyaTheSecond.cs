@@ -166,7 +166,7 @@ namespace Behaviours
             // Two identical explosions are spawned, one raised by 8 units and one at the feet.
             // Each uses the owner's collider layers plus flag 15 and a flattened hitbox (height
             // 0.5625 of its width), and it crushes every guard except a perfect one.
-            _EnemySpells_ArbitraryCircularExplosion spell = Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012, xOwner, xOwner.xTransform.v2Pos + v2Offset, false) as _EnemySpells_ArbitraryCircularExplosion;
+            _EnemySpells_ArbitraryCircularExplosion spell = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, xOwner, xOwner.xTransform.v2Pos + v2Offset, false) as _EnemySpells_ArbitraryCircularExplosion;
             spell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
             spell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = Utility.AddIntFlag(spell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers, 15);
             spell.xAttackPhasePlayer.xStats.iBreakingPower = 100;
@@ -177,7 +177,7 @@ namespace Behaviours
             (spell.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = fSpinAttackRadius;
             (spell.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).SetWarp(new Vector2(1f, 0.5625f));
 
-            spell = Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012, xOwner, xOwner.xTransform.v2Pos, false) as _EnemySpells_ArbitraryCircularExplosion;
+            spell = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, xOwner, xOwner.xTransform.v2Pos, false) as _EnemySpells_ArbitraryCircularExplosion;
             spell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
             spell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = Utility.AddIntFlag(spell.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers, 15);
             spell.xAttackPhasePlayer.xStats.iBreakingPower = 100;

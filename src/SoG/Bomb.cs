@@ -109,7 +109,7 @@ namespace SoG
             // except on a client.
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                _EnemySpells_ArbitraryCircularExplosion instanceSpell = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012, (IEntity)this, this.xTransform.v2Pos, false, new float[0]);
+                _EnemySpells_ArbitraryCircularExplosion instanceSpell = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, (IEntity)this, this.xTransform.v2Pos, false, new float[0]);
                 instanceSpell.xAttackPhasePlayer.xStats.sAttackHandle = "Bomb";
                 instanceSpell.xAttackPhasePlayer.xStats.iBreakingPower = 10;
                 // Example: 35 base, plus 30 when DifficultySetting is above 0, plus iExtraDamage,

@@ -379,7 +379,7 @@ namespace SoG {
                         }
                     }
                     _Spells_BuffATKInstance xInst  = Program.game._EntityMaster_AddSpellInstance(
-                        (SpellCodex.SpellTypes)507, xOwnerView.xEntity, xTarget.xEntity.xTransform.v2Pos, true,
+                        SpellCodex.SpellTypes._Magic_Support_BuffATK, xOwnerView.xEntity, xTarget.xEntity.xTransform.v2Pos, true,
                         (float)xOwnerView.xEntity.byPlayerNumberOnServer,
                         (float)xTarget.xEntity.byPlayerNumberOnServer,
                         fBuffPower, iDuration

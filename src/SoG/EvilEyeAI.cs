@@ -469,11 +469,11 @@ namespace Behaviours
 
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
-                    xShockWave = (_EnemySpells_LinearShockwave)(Program.game._EntityMaster_AddSpellInstance(iSpellID, (SpellCodex.SpellTypes)40023, xOwner, xOwner.xTransform.v2Pos, false, new List<float> { fVelocity, v2Direction.X, v2Direction.Y }.ToArray()));
+                    xShockWave = (_EnemySpells_LinearShockwave)(Program.game._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._EnemySkill_LinearShockwave, xOwner, xOwner.xTransform.v2Pos, false, new List<float> { fVelocity, v2Direction.X, v2Direction.Y }.ToArray()));
                 }
                 else
                 {
-                    xShockWave = (_EnemySpells_LinearShockwave)(Program.game._EntityMaster_AddSpellInstance(iSpellID, (SpellCodex.SpellTypes)40023, xOwner, xOwner.xTransform.v2Pos, false, new List<float> { fVelocity, v2Direction.X, v2Direction.Y }.ToArray()));
+                    xShockWave = (_EnemySpells_LinearShockwave)(Program.game._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._EnemySkill_LinearShockwave, xOwner, xOwner.xTransform.v2Pos, false, new List<float> { fVelocity, v2Direction.X, v2Direction.Y }.ToArray()));
                 }
                 xShockWave.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                 xShockWave.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
@@ -1699,7 +1699,7 @@ namespace Behaviours
 
                 Game1 game = Program.GetTheGame();
                 _EnemySpells_GenericStraightBullet bullet = (_EnemySpells_GenericStraightBullet)game._EntityMaster_AddSpellInstance(iSpinningBulletID++,
-                                                                                                                                  (SpellCodex.SpellTypes)40008,
+                                                                                                                                  SpellCodex.SpellTypes._EnemySkill_PhasemanRedBullet,
                                                                                                                                   this.xOwner, this.rcEye.v2LastRenderPosition, false,
                                                                                                                                   new float[] { fVelocity, fAcceleration, v2Dir.X, v2Dir.Y });
                 bullet.bSendNetworkUpdates = false;

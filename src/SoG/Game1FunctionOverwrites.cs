@@ -243,7 +243,7 @@ namespace SoG
 
 		public _EnemySpells_ArbitraryCircularExplosion _Spells_CreateArbitraryCircularExplosion(Vector2 v2Position, float fRadius, int iDamage, int iKnockback, IEntity xOwner = null, int ibitColliderLayer = 1, bool bHitDynamic = true)
 		{
-			_EnemySpells_ArbitraryCircularExplosion xInstance = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012, xOwner, v2Position, false);
+			_EnemySpells_ArbitraryCircularExplosion xInstance = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, xOwner, v2Position, false);
 			(xInstance.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = fRadius;
 			if (xOwner != null) { xInstance.xAttackPhasePlayer.xOwner = xOwner; }
 
@@ -265,7 +265,7 @@ namespace SoG
 
 		public _EnemySpells_MimicFireSpit _Spells_CreateFireBomb(IEntity xSpellOwner, ushort iSpellID, Vector2 v2Origin, Vector2 v2Target, int iTravelTime, int iDamage, bool bSend = true)
 		{
-			_EnemySpells_MimicFireSpit xInstance = (_EnemySpells_MimicFireSpit)Program.game._EntityMaster_AddSpellInstance(iSpellID, (SpellCodex.SpellTypes)40062, xSpellOwner, v2Origin, false);
+			_EnemySpells_MimicFireSpit xInstance = (_EnemySpells_MimicFireSpit)Program.game._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._EnemySkill_Mimic_FireSpit, xSpellOwner, v2Origin, false);
 			xInstance.v2Target = v2Target;
 			xInstance.v2Origin = v2Origin;
 			xInstance.iBurnDamage = iDamage;

@@ -144,7 +144,7 @@ namespace SoG {
             }
 
             if (byType != 8 && bCreate) {
-                _Ridiculon_ButterflyPheromones ridiculon = (_Ridiculon_ButterflyPheromones)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)30006, xView.xEntity, xView.xEntity.xTransform.v2Pos, true, byType);
+                _Ridiculon_ButterflyPheromones ridiculon = (_Ridiculon_ButterflyPheromones)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Ridiculon_ButterflyPheromones, xView.xEntity, xView.xEntity.xTransform.v2Pos, true, byType);
                 ridiculon.xSpellOwner = xView.xEntity;
                 ridiculon.xPlayer = xView.xEntity;
                 ridiculon.iPlayersLastFrame = Program.game.dixPlayers.Count;

@@ -348,7 +348,7 @@ namespace SoG
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
                 xinstance = (_Spells_IcespikeInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(
-                    (SpellCodex.SpellTypes)100,
+                    SpellCodex.SpellTypes._Magic_Ice_IceSpikes,
                     xOwnerView.xEntity,
                     xOwnerView.xEntity.xTransform.v2Pos + v2PositionOffset, true,
                     new float[]

@@ -416,7 +416,7 @@ namespace SoG
 
                     // One faster skull per frame, aimed at the target's mouth with up to 5 degrees
                     // either way; its keep-alive rectangle is 160 by 120 around this painting.
-                    var skull = (_EnemySpells_MiniGhostSkull)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40070, this, v2Mouth, false);
+                    var skull = (_EnemySpells_MiniGhostSkull)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_TwilightMiniSkull, this, v2Mouth, false);
                     skull.v2FlyDir = v2DirVec;
                     skull.fFlyVelocity = 8f;
                     skull.recDontDestroyWhenInsideHere = new Microsoft.Xna.Framework.Rectangle((int)xTransform.v2Pos.X - 80, (int)xTransform.v2Pos.Y - 60, 160, 120);

@@ -33,7 +33,7 @@ namespace SoG
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
                     // we ARE NOT client, we're either server in multiplayer or singleplayer
-                    xProj = (_Spells_Wand_OneHandBasicInstance)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)516, this, v2OriginPoint, true, new float[] { byUseClientID, byPlayerNumberOnServer, fSpeed });
+                    xProj = (_Spells_Wand_OneHandBasicInstance)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Magic_OneHandProjectile_Basic, this, v2OriginPoint, true, new float[] { byUseClientID, byPlayerNumberOnServer, fSpeed });
                 }
                 else // just clientside player sending wand projectile
                 {
@@ -141,7 +141,7 @@ namespace SoG
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
                     // we ARE NOT client, we're either server in multiplayer or singleplayer
-                    xProj = (_Spells_Wand_TwoHandBasicInstance)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)517, this, v2OriginPoint, true, new float[] { byUseClientID, byPlayerNumberOnServer, fSpeed });
+                    xProj = (_Spells_Wand_TwoHandBasicInstance)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Magic_TwoHandProjectile_Basic, this, v2OriginPoint, true, new float[] { byUseClientID, byPlayerNumberOnServer, fSpeed });
                 }
                 else // just clientside player sending wand projectile
                 {

@@ -80,7 +80,7 @@ namespace SoG
                 return;
             }
 
-            _EnemySpells_ArbitraryCircularExplosion xBigCircularAttack = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)40012, this, this.xTransform.v2Pos, false);
+            _EnemySpells_ArbitraryCircularExplosion xBigCircularAttack = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, this, this.xTransform.v2Pos, false);
             (xBigCircularAttack.xAttackPhasePlayer.lxCurrentColliders[0] as SphereCollider).fRadius = 11f;
             xBigCircularAttack.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = Utility.AddIntFlag(xParentWorm.xCollisionComponent.ibitCurrentColliderLayer, (int)Collider.ColliderLayers.EnemyCombat);
 

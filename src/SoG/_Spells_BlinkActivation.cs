@@ -21,7 +21,7 @@ namespace SoG
 
             // EP is checked only after the cooldown, so a blink on cooldown always reports
             // OnCooldown.
-            if (xView.xEntity.deniSpellsOnCooldown.ContainsKey((SpellCodex.SpellTypes)510))
+            if (xView.xEntity.deniSpellsOnCooldown.ContainsKey(SpellCodex.SpellTypes._Magic_Support_Blink))
             {
                 return ISpellActivation.PrereqConditionsMet.OnCooldown;
             }

@@ -240,7 +240,7 @@ namespace SoG
             //None here, we don't really need one also there are too many things going on
             #endregion
             #region Damage Instance
-            _Spells_StaticTouchDamage xDamageInstance = (_Spells_StaticTouchDamage)Program.game._EntityMaster_AddSpellInstance(iSpellID, (SpellCodex.SpellTypes)404,
+            _Spells_StaticTouchDamage xDamageInstance = (_Spells_StaticTouchDamage)Program.game._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._Magic_Wind_StaticTouchProjectile,
                 xSpellOwner, xOrbToUse.xEffect.xTransform.v2Pos, false);
 
             // The damage instance takes over the orb's effect as its projectile. The orb is then
@@ -329,7 +329,7 @@ namespace SoG
             #endregion
             #region Damage Instance
             //Create an instance that will do the damage with the basestats we've specified
-            _Spells_StaticTouchDamage xDamageInstance = (_Spells_StaticTouchDamage)Program.game._EntityMaster_AddSpellInstance(iDetonationID, (SpellCodex.SpellTypes)404, 
+            _Spells_StaticTouchDamage xDamageInstance = (_Spells_StaticTouchDamage)Program.game._EntityMaster_AddSpellInstance(iDetonationID, SpellCodex.SpellTypes._Magic_Wind_StaticTouchProjectile, 
                 xSpellOwner, xOrbToUse.xEffect.xTransform.v2Pos, false);
 
             xDamageInstance.xCubeEffect = xOrbToUse.xEffect;

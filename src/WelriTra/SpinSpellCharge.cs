@@ -362,7 +362,7 @@ namespace SoG
             }
 
             // The client builds the instance under the server's reserved ID so both sides match.
-            _Spells_SpinInstance xSpellInstance = (_Spells_SpinInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(this.iReservedID, (SpellCodex.SpellTypes)1001, this.xOwnerView.xEntity, Vector2.Zero, false);
+            _Spells_SpinInstance xSpellInstance = (_Spells_SpinInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(this.iReservedID, SpellCodex.SpellTypes._Skill_TwoHanded_Spin, this.xOwnerView.xEntity, Vector2.Zero, false);
 
             xSpellInstance.xPlayer = xOwnerView;
             xSpellInstance.xSpellOwner = xOwnerView.xEntity;
@@ -448,7 +448,7 @@ namespace SoG
                     fDMGMul = 0.65f;
                 }
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
-                    xSpellInstance = (_Spells_SpinInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(this.iReservedID, (SpellCodex.SpellTypes)1001, this.xOwnerView.xEntity, Vector2.Zero, false);
+                    xSpellInstance = (_Spells_SpinInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(this.iReservedID, SpellCodex.SpellTypes._Skill_TwoHanded_Spin, this.xOwnerView.xEntity, Vector2.Zero, false);
                 else
                 {
                     xSpellInstance = (_Spells_SpinInstance)Program.GetTheGame()._EntityMaster_AddTemporarySpellInstance(SpellCodex.SpellTypes._Skill_TwoHanded_Spin, xOwnerView.xEntity, Vector2.Zero);
