@@ -46,7 +46,7 @@ namespace SoG
                 // from the level-load random source, not the visual one, so it must stay in step
                 // with the room seed.
                 bool bRabbiNotTheOriginalBoss = RogueLikeMode.randLevelLoadStuff.Next(2) == 0;
-                Enemy eRabbi = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, new Vector2(325f, 217f),1,0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eRabbi = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, new Vector2(325f, 217f),1,0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eRabbi.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 // Bonus money grows with depth; for example, floor 3 gives 45 here, and each slime
                 // gives 30.
@@ -62,7 +62,7 @@ namespace SoG
                     this._Enemy_MakeElite(eRabbi);
                 }
                 
-                Enemy eGreenSlime = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(300f, 194f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eGreenSlime = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(300f, 194f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eGreenSlime.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 eGreenSlime.iBonusMoney = xGameSessionData.xRogueLikeSession.iCurrentFloor * 10;
 
@@ -73,7 +73,7 @@ namespace SoG
                     this._Enemy_MakeElite(eGreenSlime);
                 }
 
-                eGreenSlime = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(352f, 194f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eGreenSlime = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(352f, 194f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eGreenSlime.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 eGreenSlime.iBonusMoney = xGameSessionData.xRogueLikeSession.iCurrentFloor * 10;
 
@@ -84,7 +84,7 @@ namespace SoG
                     this._Enemy_MakeElite(eGreenSlime);
                 }
 
-                Enemy eBeehive = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BeeHive, new Vector2(210f, 167f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eBeehive = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BeeHive, new Vector2(210f, 167f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // Each hive gives 10 per floor plus a flat 50, so floor 3 yields 80.
                 eBeehive.iBonusMoney = xGameSessionData.xRogueLikeSession.iCurrentFloor * 10 + 50;
                 ((eBeehive.xBehaviour as Behaviours.BeeHiveAI)).xBagMan = xBag;
@@ -102,7 +102,7 @@ namespace SoG
                     eBeehive.lxLootTable.Add(new DropChance(100000, xGameSessionData.xRogueLikeSession.GetRandomNiceTreasure(), 1));
                 }
 
-                eBeehive = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BeeHive, new Vector2(415f, 167f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eBeehive = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BeeHive, new Vector2(415f, 167f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eBeehive.iBonusMoney = xGameSessionData.xRogueLikeSession.iCurrentFloor * 10 + 50;
                 ((eBeehive.xBehaviour as Behaviours.BeeHiveAI)).xBagMan = xBag;
                 eBeehive.lxLootTable.Add(new DropChance(5000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
@@ -135,7 +135,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2(380f, 150f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2(380f, 150f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eVilala.xBehaviour.bActive = true;
                 eVilala.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
                 // The base maximum is halved first, and current HP is then read back from iMaxHP.
@@ -177,7 +177,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eHW = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Halloweed, new Vector2(320f, 100f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eHW = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Halloweed, new Vector2(320f, 100f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eHW.xBehaviour.bActive = true;
                 // Halving the attack and fixing the move speed to 1.5 tune this boss for the
                 // roguelike pace.
@@ -212,14 +212,14 @@ namespace SoG
                 // attached, so they must also die before the gates open.
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun >= 2)
                 {
-                    eHW = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(258f, 136f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    eHW = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(258f, 136f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                     this._Enemy_MakeElite(eHW);
                     xBag.AttachEnemy(eHW);
                 }
 
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun >= 3)
                 {
-                    eHW = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(244f, 179f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    eHW = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(244f, 179f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                     this._Enemy_MakeElite(eHW);
                     xBag.AttachEnemy(eHW);
                 }
@@ -307,7 +307,7 @@ namespace SoG
                 // Every enemy that counts toward the combined health bar is collected here.
                 List<Enemy> _lenGreenSlimePrison = new List<Enemy>();
 
-                Enemy _consider2 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.RabbyWhite, new Vector2(iMidX, iTop + 20), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy _consider2 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.RabbyWhite, new Vector2(iMidX, iTop + 20), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 _consider2.xBehaviour.bActive = true;
                 _consider2.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 _consider2.lxLootTable.Add(new DropChance(10000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
@@ -331,7 +331,7 @@ namespace SoG
 
                 // Helpers all spawn on one row 60 below the top, at x offsets of -50, -25, 0, +25
                 // and +50 from the centre.
-                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(iMidX - 50, iTop + 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, new Vector2(iMidX - 50, iTop + 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 _consider2.lxLootTable.Add(new DropChance(100, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
 
                 xBag.AttachEnemy(_consider2);
@@ -345,7 +345,7 @@ namespace SoG
                 }
 
 
-                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, new Vector2(iMidX - 25, iTop + 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Rabbi, new Vector2(iMidX - 25, iTop + 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 _consider2.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 _consider2.lxLootTable.Add(new DropChance(100, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
 
@@ -357,7 +357,7 @@ namespace SoG
                     this._Enemy_MakeElite(_consider2);
                 }
 
-                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Boar, new Vector2(iMidX, iTop + 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Boar, new Vector2(iMidX, iTop + 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 _consider2.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 _consider2.lxLootTable.Add(new DropChance(100, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
 
@@ -365,7 +365,7 @@ namespace SoG
                 _lenGreenSlimePrison.Add(_consider2);
 
 
-                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Bee, new Vector2(iMidX + 25, iTop + 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Bee, new Vector2(iMidX + 25, iTop + 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 _consider2.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 _consider2.lxLootTable.Add(new DropChance(100, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
 
@@ -380,9 +380,9 @@ namespace SoG
 
                 // The chicken spawns but is never attached and never added to the list. The
                 // variable is reassigned to the Blomma, which spawns at the room centre.
-                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Chicken, new Vector2(iMidX + 50, iTop + 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _consider2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Chicken, new Vector2(iMidX + 50, iTop + 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 EnemyCodex.EnemyTypes ____consider = EnemyCodex.EnemyTypes.Blomma;
-                _consider2 = this._EntityMaster_AddEnemy(____consider, new Vector2(iMidX, iMidY), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _consider2 = this._EntityMaster_AddEnemy(____consider, new Vector2(iMidX, iMidY), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 _consider2.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 _consider2.lxLootTable.Add(new DropChance(100, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
 
@@ -450,7 +450,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2((float)iMidX, (float)(iMidY-30)), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2((float)iMidX, (float)(iMidY-30)), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eVilala.xBehaviour.bActive = true;
                 eVilala.bDropsAnyLoot = true;
                 eVilala.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
@@ -483,7 +483,7 @@ namespace SoG
 
                 // The Teddy reuses the same variable. It gets a brawler behaviour and 600 + 250
                 // per player HP, so 2 players give 1100. The Freddy below matches it.
-                eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Teddy, new Vector2(iMidX - 40, iMidY - 40), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Teddy, new Vector2(iMidX - 40, iMidY - 40), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eVilala.xBehaviour = new Behaviours.TediBrawler(eVilala);
                 eVilala.xBaseStats.iHP = eVilala.xBaseStats.iBaseMaxHP = 600 + 250 * xGameSessionData.xRogueLikeSession.iPlayersInRun;
                 eVilala.xBaseStats.iBaseATK = 6;
@@ -495,7 +495,7 @@ namespace SoG
 
                 xBag.AttachEnemy(eVilala);
 
-                eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Freddy, new Vector2(iMidX + 40, iMidY - 40), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Freddy, new Vector2(iMidX + 40, iMidY - 40), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eVilala.xBehaviour = new Behaviours.TediBrawler(eVilala);
                 eVilala.xBaseStats.iHP = eVilala.xBaseStats.iBaseMaxHP =  600 + 250 * xGameSessionData.xRogueLikeSession.iPlayersInRun;
                 eVilala.xBaseStats.iBaseATK = 6;
@@ -585,14 +585,14 @@ namespace SoG
                     // The red slime is halved in HP with max HP read back afterwards. The regular
                     // slime keeps its full HP but gets a fresh behaviour. Both get 15 base
                     // defense.
-                    eGorp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.RedPapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    eGorp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.RedPapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                     eGorp.xBaseStats.iBaseMaxHP /= 2;
                     eGorp.xBaseStats.iHP = eGorp.xBaseStats.iMaxHP;
                     eGorp.xBaseStats.iBaseDEF = 15;
                 }
                 else
                 {
-                    eGorp = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.PapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    eGorp = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.PapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                     eGorp.xBehaviour = new Behaviours.PapaSlime(eGorp);
                     eGorp.xBaseStats.iBaseDEF = 15;
                 }
@@ -669,7 +669,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TerrorWeed, new Vector2(320f, iMidY - 80), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TerrorWeed, new Vector2(320f, iMidY - 80), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 eWeed.lxLootTable.Add(new DropChance(20000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 // Adds 30% plus 20% per player to the base maximum HP. With 2 players and a base
@@ -694,7 +694,7 @@ namespace SoG
                 hPRenderComponent.sNameOverride = translatedname;
                 Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent(hPRenderComponent);
 
-                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Scarecrow, new Vector2(300f, iMidY-40), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Scarecrow, new Vector2(300f, iMidY-40), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 eWeed.lxLootTable.Add(new DropChance(1000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 eWeed.iBonusMoney = 20;
@@ -708,7 +708,7 @@ namespace SoG
                 }
 
 
-                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Scarecrow, new Vector2(340f, iMidY - 40), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Scarecrow, new Vector2(340f, iMidY - 40), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 eWeed.lxLootTable.Add(new DropChance(1000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 eWeed.iBonusMoney = 20;
@@ -771,7 +771,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpking, new Vector2(320f, iMidY - 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpking, new Vector2(320f, iMidY - 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 eWeed.lxLootTable.Add(new DropChance(20000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 // Player scaling comes first, then difficulty on top. For example, base 1000 with
@@ -807,7 +807,7 @@ namespace SoG
                 Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent(hPRenderComponent);
 
 
-                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(300f, iMidY - 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(300f, iMidY - 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 // The pumpkins have a small 500-weight essence chance and 20 bonus money each. All
                 // four must die before the gates open.
@@ -817,7 +817,7 @@ namespace SoG
                 xBag.AttachEnemy(eWeed);
 
 
-                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(310f, iMidY - 50), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(310f, iMidY - 50), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 eWeed.lxLootTable.Add(new DropChance(500, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 eWeed.iBonusMoney = 20;
@@ -825,7 +825,7 @@ namespace SoG
                 xBag.AttachEnemy(eWeed);
 
 
-                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(340f, iMidY - 60), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(340f, iMidY - 60), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 eWeed.lxLootTable.Add(new DropChance(500, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 eWeed.iBonusMoney = 20;
@@ -833,7 +833,7 @@ namespace SoG
                 xBag.AttachEnemy(eWeed);
 
 
-                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(330f, iMidY - 50), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Pumpkin, new Vector2(330f, iMidY - 50), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eWeed.xBehaviour.bActive = true;
                 eWeed.lxLootTable.Add(new DropChance(500, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 eWeed.iBonusMoney = 20;
@@ -851,7 +851,7 @@ namespace SoG
 
                 xBag.iParTime = 2600;
 
-                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FlyingTempleChallengeCrystal, new Vector2(314f, 194f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FlyingTempleChallengeCrystal, new Vector2(314f, 194f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // The challenge bagman wraps the crystal and the gate bagman. It is initialized
                 // here but only registered further down, after the health scaling.
                 Bagmen.RoguelikeCrystalChallengeBagman xCrystalBagman = new Bagmen.RoguelikeCrystalChallengeBagman(eWeed as Boss, xBag);
@@ -922,7 +922,7 @@ namespace SoG
                 xBag.iParTime = 1800;
 
 
-                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.PhaseMan, new Vector2(314f, 194f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eWeed = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.PhaseMan, new Vector2(314f, 194f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
                 eWeed.xBehaviour = new Behaviours.RoguePhasemanAI(eWeed);
 
@@ -986,15 +986,15 @@ namespace SoG
 
                 Bagmen.GundamBossBagman eWeed = this._EntityMaster_AddBagman(new Bagmen.GundamBossBagman(), 0) as Bagmen.GundamBossBagman;
 
-                Enemy eHandLeft = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GundamHand, new Vector2(229, 336), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eHandLeft = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GundamHand, new Vector2(229, 336), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // The hands start 100 above ground, invisible to collision, untargetable and
                 // dimmed grey until the bagman brings them in.
                 eHandLeft.xRenderComponent.fVirtualHeight = -100f;
 
-                Enemy eHandRight = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GundamHand, new Vector2(414, 336), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eHandRight = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GundamHand, new Vector2(414, 336), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eHandRight.xRenderComponent.fVirtualHeight = -100f;
 
-                Enemy eGundamMain = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GundamMain, new Vector2(318, 195), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eGundamMain = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GundamMain, new Vector2(318, 195), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // Moves the head's colliders to layer 2.
                 eGundamMain.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(new int[] { 2 })); // Prevent SFX from playing
                 eGundamMain.lxLootTable.Add(new DropChance(100000, xGameSessionData.xRogueLikeSession.GetRandomNiceTreasure(), 1));
@@ -1169,7 +1169,7 @@ namespace SoG
                 Enemy eGorp;
                 
 
-                eGorp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Marino, new Vector2(iMidX, iTop + 70), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eGorp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Marino, new Vector2(iMidX, iTop + 70), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // Scales from the current iMaxHP by 1.35 into the base, for example 1000 to 1350,
                 // then fills HP.
                 eGorp.xBaseStats.iBaseMaxHP = (int)((float)eGorp.xBaseStats.iMaxHP * 1.35f);
@@ -1257,7 +1257,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
 
-                Enemy eForst = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingBoss, new Vector2(iMidX + 50, iTop + 20), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eForst = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingBoss, new Vector2(iMidX + 50, iTop + 20), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eForst.xBehaviour.bActive = true;
                 eForst.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 eForst.lxLootTable.Add(new DropChance(10000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
@@ -1285,7 +1285,7 @@ namespace SoG
 
                 xBag.AttachEnemy(eForst);
 
-                eForst = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.LivingPuzzleBlock, new Vector2(iMidX - 50, iTop + 20), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                eForst = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.LivingPuzzleBlock, new Vector2(iMidX - 50, iTop + 20), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eForst.lxLootTable.Add(new DropChance(100, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 eForst.xRenderComponent.SwitchAnimation(0);
                 eForst.bDisplayNameOnHit = false;
@@ -1375,7 +1375,7 @@ namespace SoG
                     this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                     this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                    Enemy eMachine = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.EnragedToyMachine, new Vector2(313f, 150f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    Enemy eMachine = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.EnragedToyMachine, new Vector2(313f, 150f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
                     // The machine keeps updating during cutscenes, unlike most bosses.
                     eMachine.bUpdateInCutscene = true;
@@ -1436,8 +1436,8 @@ namespace SoG
                 }
 
 
-                Boss xSummer = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SummerFae, new Vector2(289f, 250f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]) as Boss;
-                Boss xAutumn = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.AutumnFae, new Vector2(339f, 250f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]) as Boss;
+                Boss xSummer = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SummerFae, new Vector2(289f, 250f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]) as Boss;
+                Boss xAutumn = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.AutumnFae, new Vector2(339f, 250f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]) as Boss;
                 xSummer.xRenderComponent.SwitchAnimation(0);
                 xAutumn.xRenderComponent.SwitchAnimation(0);
 
@@ -1493,7 +1493,7 @@ namespace SoG
                     this._EntityMaster_AddBagman(xSeasonCollBag, 0);
                 }
 
-                Enemy eSummerHydra = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Summer, new Vector2(322f, 210f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eSummerHydra = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Summer, new Vector2(322f, 210f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 Behaviours.SeasonHydraAI bSummerHydraAI = eSummerHydra.xBehaviour as Behaviours.SeasonHydraAI;
                 // Each hydra sets up its orbs from its spawn point, is rendered behind dynamic
                 // environment through the season bagman, and submerges with a staggered delay of
@@ -1529,7 +1529,7 @@ namespace SoG
                 eSummerHydra.bInstantiateInNetwork = false;
 
 
-                Enemy eAutumnHydra = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Autumn, new Vector2(224f, 206f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eAutumnHydra = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Autumn, new Vector2(224f, 206f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 Behaviours.SeasonHydraAI bAutumnHydraAI = eAutumnHydra.xBehaviour as Behaviours.SeasonHydraAI;
                 bAutumnHydraAI.InitBallzAndStuff(eAutumnHydra.xTransform.v2Pos);
                 xSeasonCollBag.AddAffectedEntity(eAutumnHydra);
@@ -1548,7 +1548,7 @@ namespace SoG
                 eAutumnHydra.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
                 eAutumnHydra.bInstantiateInNetwork = false;
 
-                Enemy eWinterHydra = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Winter, new Vector2(420f, 206f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eWinterHydra = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SeasonHydra_Winter, new Vector2(420f, 206f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 Behaviours.SeasonHydraAI bWinterHydraAI = eWinterHydra.xBehaviour as Behaviours.SeasonHydraAI;
                 bWinterHydraAI.InitBallzAndStuff(eWinterHydra.xTransform.v2Pos);
                 xSeasonCollBag.AddAffectedEntity(eWinterHydra);
@@ -1629,7 +1629,7 @@ namespace SoG
                     this._EntityMaster_AddBagman(xSeasonCollBag, 0);
                 }
 
-                Enemy eWinterFae = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.WinterFae, new Vector2(320f, 175f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eWinterFae = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.WinterFae, new Vector2(320f, 175f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // The static behaviour keeps her idle until the battle bagman begins the fight.
                 eWinterFae.xBehaviour = new Behaviours.StaticBehaviour(); // Hide a sec!
                 eWinterFae.bInstantiateInNetwork = false;
@@ -1697,7 +1697,7 @@ namespace SoG
                 this._EntityMaster_AddBagman(xBC, 1);
 
                 // Freddy:
-                Enemy eFreddy = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Freddy, new Vector2(410f, 140f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eFreddy = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Freddy, new Vector2(410f, 140f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eFreddy.xBehaviour = new Behaviours.TediBrawler_MK2(eFreddy);
                 this.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fred] = eFreddy;
                 eFreddy.bInstantiateInNetwork = false;
@@ -1705,7 +1705,7 @@ namespace SoG
                 xBag.AttachEnemy(eFreddy);
 
                 // Teddy:
-                Enemy teddySniffer = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Teddy, new Vector2(370f, 140f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy teddySniffer = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Teddy, new Vector2(370f, 140f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 teddySniffer.xBehaviour = new Behaviours.TediBrawler_MK2(teddySniffer);
                 this.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Teddy] = teddySniffer;
                 teddySniffer.bInstantiateInNetwork = false;
@@ -1713,7 +1713,7 @@ namespace SoG
                 xBag.AttachEnemy(teddySniffer);
 
                 // Vilya:
-                Enemy eVilya = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2(390f, 160f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eVilya = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2(390f, 160f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eVilya.xBehaviour = new Behaviours.VilyaTheSecond(eVilya);
                 eVilya.iBonusMoney = 100;
                 this.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Vilya] = eVilya;
@@ -1791,7 +1791,7 @@ namespace SoG
 
                 // The huge poison flower is kept out of network spawning and held inside its home
                 // rectangle.
-                Enemy ePoison = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_PoisonFlower_Huge, new Vector2(316f, 515), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy ePoison = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_PoisonFlower_Huge, new Vector2(316f, 515), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
                 ePoison.bInstantiateInNetwork = false;
 
@@ -1852,7 +1852,7 @@ namespace SoG
                 xBag.AddCollider(new BoxCollider(297, 374, 44, 49));
                 xBag.AddCollider(new BoxCollider(273, 615, 92, 22));
 
-                Enemy eQB = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.QueenBee, new Vector2(319f, 489f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eQB = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.QueenBee, new Vector2(319f, 489f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 (eQB.xBehaviour as Behaviours.QueenBeeAI).Recall();
                 (eQB.xBehaviour as Behaviours.QueenBeeAI).Recall();
                 xBag.AttachEnemy(eQB);
@@ -1877,7 +1877,7 @@ namespace SoG
                 // Runs with more than 2 players add a larva, which also holds the gates.
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 2)
                 {
-                    Enemy eSeedling = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_Larva, new Vector2(249, 476), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    Enemy eSeedling = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MtBloom_Larva, new Vector2(249, 476), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
                     eSeedling.xBehaviour.recHomeRectangle = new Rectangle(212, 453, 221, 147);
                     xBag.AttachEnemy(eSeedling);
@@ -1937,7 +1937,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eTemple = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_TempleGuardianBoss, new Vector2(318f, 143f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eTemple = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_TempleGuardianBoss, new Vector2(318f, 143f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // HP scales by 1.35 + 0.3 per difficulty step. With more than one run player it is
                 // scaled again by 0.3 + 0.7 per player, so 2 players add 1.7x.
                 eTemple.xBaseStats.iBaseMaxHP = (int)((float)eTemple.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
@@ -2113,7 +2113,7 @@ namespace SoG
                     Program.game.xSoundSystem.iMixTrackFadeDirection = 0;
                 }
 
-                Enemy eMimic1 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_MimicStage1, new Vector2(320f, 136f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eMimic1 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_MimicStage1, new Vector2(320f, 136f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eMimic1.xBehaviour.recHomeRectangle = new Rectangle(142, 136, 340, 156);
                 this.xLevelMaster.dsxNamedEntities["mimic1"] = eMimic1;
                 this.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = eMimic1;
@@ -2129,7 +2129,7 @@ namespace SoG
                 taiBoi.bInBattle = true;
 
 
-                Enemy eMimic2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_MimicStage2, new Vector2(320f, 5144f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eMimic2 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_MimicStage2, new Vector2(320f, 5144f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eMimic2.xBehaviour.recHomeRectangle = new Rectangle(113, 5147, 414, 147);
                 this.xLevelMaster.dsxNamedEntities["mimic2"] = eMimic2;
                 // The later stages start asleep, inactive and immune to damage. They get the same
@@ -2163,7 +2163,7 @@ namespace SoG
 
 
 
-                Enemy _consider27 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_MimicStage3, new Vector2(319f, 10144f), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy _consider27 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_MimicStage3, new Vector2(319f, 10144f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 _consider27.xBehaviour.recHomeRectangle = new Rectangle(104, 10142, 424, 165);
                 this.xLevelMaster.dsxNamedEntities["mimic3"] = _consider27;
                 _consider27.xBehaviour.bActive = false;
@@ -2258,7 +2258,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eMarino1 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoV2, new Vector2(320f, 167f) + v2ShadowWorldOffset, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eMarino1 = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoV2, new Vector2(320f, 167f) + v2ShadowWorldOffset, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eMarino1.xBehaviour.recHomeRectangle = new Rectangle(220, 944, 355, 161);
 
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival] = eMarino1;
@@ -2287,27 +2287,27 @@ namespace SoG
 
                 // Four clones at ±17 and ±34 on x around Marino, each at 0.6 HP multiplier.
                 // Marino's AI tracks them, but they are not attached.
-                Enemy _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(-17, -11) + v2ShadowWorldOffset, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(-17, -11) + v2ShadowWorldOffset, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 (eMarino1.xBehaviour as Behaviours.MarinoOneAI).lxLivingShadowClones.Add(_considershadowy);
                 _considershadowy.xBehaviour.bActive = true;
                 _considershadowy.xBaseStats.fMaxHPMultiplier = 0.6f;
                 _considershadowy.xBaseStats.iHP = _considershadowy.xBaseStats.iMaxHP;
 
-                _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(-17, -11)*2f +v2ShadowWorldOffset, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
-                (eMarino1.xBehaviour as Behaviours.MarinoOneAI).lxLivingShadowClones.Add(_considershadowy);
-                _considershadowy.xBehaviour.bActive = true;
-                _considershadowy.xBaseStats.fMaxHPMultiplier = 0.6f;
-                _considershadowy.xBaseStats.iHP = _considershadowy.xBaseStats.iMaxHP;
-
-
-                _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(17, -11) + v2ShadowWorldOffset, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(-17, -11)*2f +v2ShadowWorldOffset, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 (eMarino1.xBehaviour as Behaviours.MarinoOneAI).lxLivingShadowClones.Add(_considershadowy);
                 _considershadowy.xBehaviour.bActive = true;
                 _considershadowy.xBaseStats.fMaxHPMultiplier = 0.6f;
                 _considershadowy.xBaseStats.iHP = _considershadowy.xBaseStats.iMaxHP;
 
 
-                _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(17, -11) * 2f + v2ShadowWorldOffset, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(17, -11) + v2ShadowWorldOffset, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
+                (eMarino1.xBehaviour as Behaviours.MarinoOneAI).lxLivingShadowClones.Add(_considershadowy);
+                _considershadowy.xBehaviour.bActive = true;
+                _considershadowy.xBaseStats.fMaxHPMultiplier = 0.6f;
+                _considershadowy.xBaseStats.iHP = _considershadowy.xBaseStats.iMaxHP;
+
+
+                _considershadowy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(320f, 167f) + new Vector2(17, -11) * 2f + v2ShadowWorldOffset, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 (eMarino1.xBehaviour as Behaviours.MarinoOneAI).lxLivingShadowClones.Add(_considershadowy);
                 _considershadowy.xBehaviour.bActive = true;
                 _considershadowy.xBaseStats.fMaxHPMultiplier = 0.6f;
@@ -2348,7 +2348,7 @@ namespace SoG
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eSolgem = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Desert_SolemBossSolgem, new Vector2(320f, 167f) + __temppointy, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eSolgem = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Desert_SolemBossSolgem, new Vector2(320f, 167f) + __temppointy, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
                 eSolgem.xBaseStats.iBaseMaxHP = (int)((float)eSolgem.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
                 eSolgem.xBaseStats.iHP = eSolgem.xBaseStats.iBaseMaxHP;
@@ -2410,7 +2410,7 @@ namespace SoG
 
                 __temppointy = new Vector2(0, 0);
 
-                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BossTroll, new Vector2(320f, 167f) + __temppointy, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.BossTroll, new Vector2(320f, 167f) + __temppointy, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
 
                 // HP scales by 1.2 + 0.2 per difficulty step, and again by 0.3 + 0.7 per player
@@ -2457,7 +2457,7 @@ namespace SoG
 
                 __temppointy = new Vector2(0, 0);
 
-                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_CaptainBones, new Vector2(367f, 296f) + __temppointy, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_CaptainBones, new Vector2(367f, 296f) + __temppointy, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
 
                 // Same scaling as the troll: 1.2 + 0.2 per difficulty step, then co-op.
@@ -2542,7 +2542,7 @@ namespace SoG
 
                 Bagmen.Ghostship_F3_EyeBossBagman xGhostBagman = new Bagmen.Ghostship_F3_EyeBossBagman();
 
-                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_EvilEye, new Vector2(299, 151), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_EvilEye, new Vector2(299, 151), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
                 xGhostBagman.xEyeBoss = eRM as Boss;
 
@@ -2600,7 +2600,7 @@ namespace SoG
 
                 // Dalbedex's arena lies to the right, around x 1032. He uses subtle hit effects and is
                 // kept out of network spawning.
-                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_Dalbedex, new Vector2(1032, 289) + __temppointy, 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                Enemy eRM = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_Dalbedex, new Vector2(1032, 289) + __temppointy, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
                 eRM.xBehaviour.recHomeRectangle = new Rectangle(659, 179, 526, 203);
                 eRM.bSubtleHitEffects = true;
@@ -2719,11 +2719,11 @@ namespace SoG
 
                 if (xGlobalData.WorldRelevantData.enActiveQuest == Quests.QuestCodex.QuestID._RogueLikeQuest_OldmanRedGigaSlime)
                 {
-                    eGorp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.RedPapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    eGorp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.RedPapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 }
                 else
                 {
-                    eGorp = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.PapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, (Enemy.SpawnEffectType)0, new float[0]);
+                    eGorp = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.PapaSlime, new Vector2(iMidX, iTop + 70), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                     eGorp.xBehaviour = new Behaviours.PapaSlime(eGorp);
                 }
                 // Either slime is halved, and HP is then filled from the base maximum.

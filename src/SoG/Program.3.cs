@@ -1430,7 +1430,7 @@ namespace SoG
                 Bagmen.Arcade_MaskBossBagman xBossBag = _EntityMaster_AddBagman(new Bagmen.Arcade_MaskBossBagman()) as Bagmen.Arcade_MaskBossBagman;
                 // Spawned by explicit ID from the mask bag, with spawn effect type 1, at 1108,
                 // 10594.
-                Boss xFrontMask = Program.game._EntityMaster_AddEnemy(xBossBag.iWormAEnemyID, (EnemyCodex.EnemyTypes)78, new Vector2(1108, 594) + new Vector2(0, 10000), Utility.CreateIntMask(1), 0f, (Enemy.SpawnEffectType)1) as Boss;
+                Boss xFrontMask = Program.game._EntityMaster_AddEnemy(xBossBag.iWormAEnemyID, (EnemyCodex.EnemyTypes)78, new Vector2(1108, 594) + new Vector2(0, 10000), Utility.CreateIntMask(1), 0f, Enemy.SpawnEffectType.None) as Boss;
                 xFrontMask.xBehaviour.recHomeRectangle = new Rectangle(764, 10527, 414, 191);
                 xFrontMask.xRenderComponent.SwitchAnimation(3);
                 xFrontMask.xHPRenderComponent.v2OffsetRenderPos = new Vector2(0f, 6f);
