@@ -570,7 +570,7 @@ namespace Bagmen
                 if (iCounter == 60)
                 {
                     // Handles trigger event 21003 once, then opens only the top door as the exit.
-                    master._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)21003);
+                    master._Trigger_HandleTriggerEvent(SoG.FlagCodex.FlagID._Challenges_ArbitraryCompletedArenaGauntlet);
                     master.xCutsceneMaster.LoadCutscene(SoG.CutsceneLibrary.CutsceneID._SideQuest_Trials_ChallengeX_ArbitraryArenaCompleted);
                     OpenTopDoor();
                 }

@@ -28,7 +28,7 @@ namespace Bagmen
 
             // Flag 8061 is set when the quest finishes. Once it is set, the field props, the crate
             // and the gate and exit colliders are not created again.
-            if (!SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)8061))
+            if (!SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._SideQuest_Desert_FarmaReleased))
             {
             // The ID pool is reset to a fixed value so that the local-only props get the same IDs
             // on every machine.
@@ -323,7 +323,7 @@ namespace Bagmen
                 SoG.Program.game.xLevelMaster.xCurrentLevel.lxLevelPartitions[2].cOverlayColor = newColor;
 
                 colExit.bIsActive = false;
-                SoG.CAS.Flags.Add((SoG.FlagCodex.FlagID)8061);
+                SoG.CAS.Flags.Add(SoG.FlagCodex.FlagID._SideQuest_Desert_FarmaReleased);
                 SoG.Program.game._NPC_CheckForQuests();
                 // The host forwards the finish so clients also set flag 8061 and clear the
                 // darkness.
@@ -382,7 +382,7 @@ namespace Bagmen
                 }
 
 
-                SoG.CAS.Flags.Add((SoG.FlagCodex.FlagID)8062);
+                SoG.CAS.Flags.Add(SoG.FlagCodex.FlagID._SideQuest_Desert_FarmaRewardClaimed);
                 SoG.Program.game._NPC_CheckForQuests();
                 if (SoG.CAS.NetworkRole != SoG.NetworkHelperInterface.NetworkRole.Client)
                 {

@@ -78,7 +78,7 @@ namespace Bagmen
                             // Flag 260 is added by instruction 101. Until it is set, mid and end
                             // objects start with collision off, and instruction 100 or 101 turns
                             // it back on.
-                            if (!SoG.Program.game.xGameSessionData.henActiveFlags.Contains((SoG.FlagCodex.FlagID)260))
+                            if (!SoG.Program.game.xGameSessionData.henActiveFlags.Contains(SoG.FlagCodex.FlagID._MainStory_MountBloom_Poison03Fights))
                                 dyn.xCollisionComponent.DeactivateGroup(SoG.CollisionComponent.ColliderGroup.All);
 
                             if (dyn.enType != SoG.DynamicEnvironmentCodex.ObjectTypes.HealthCrystal && dyn is SoG.CrateArchetype)
@@ -87,7 +87,7 @@ namespace Bagmen
                         if (new Rectangle(611, 1488, 1257, 488).Contains(SoG.Utility.Vector2ToPoint(dyn.xTransform.v2Pos)))
                         {
                             lxEndPointDynamicEnvironments.Add(dyn);
-                            if (!SoG.Program.game.xGameSessionData.henActiveFlags.Contains((SoG.FlagCodex.FlagID)260))
+                            if (!SoG.Program.game.xGameSessionData.henActiveFlags.Contains(SoG.FlagCodex.FlagID._MainStory_MountBloom_Poison03Fights))
                                 dyn.xCollisionComponent.DeactivateGroup(SoG.CollisionComponent.ColliderGroup.All);
                         }
                     }
@@ -256,8 +256,8 @@ namespace Bagmen
                         SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xChicken.xRenderComponent, 30, 1f, 0f), true);
                         SendNetworkInstruction(5, 1);
 
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8035);
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8036);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotLeft);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotRight);
 
                         xChicken.xCollisionComponent.UnregisterAll();
                     }
@@ -266,9 +266,9 @@ namespace Bagmen
                         SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xChicken.xRenderComponent, 30, xChicken, 1f, 0f), true);
                         SendNetworkInstruction(5, 0);
 
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8035);
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8037);
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8038);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotLeft);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight_FromLeft);
 
                         xChicken.xCollisionComponent.UnregisterAll();
                     }
@@ -281,9 +281,9 @@ namespace Bagmen
                         SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xChicken.xRenderComponent, 30, xChicken, 1f, 0f), true);
                         SendNetworkInstruction(5, 2);
 
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8036);
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8037);
-                        SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8039);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotRight);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight);
+                        SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight_FromRight);
 
                         xChicken.xCollisionComponent.UnregisterAll();
                     }
@@ -546,9 +546,9 @@ namespace Bagmen
                     // The lobby zone uses trigger flag 262 and every other zone uses 258, with
                     // events 4 and 5 being the two steps.
                     if (SoG.Program.game.xLevelMaster.xCurrentLevel.enZone == SoG.Level.ZoneEnum.MountBloom_BonusPhasing_Lobby)
-                        SoG.Program.game._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)262, 4);
+                        SoG.Program.game._Trigger_HandleTriggerEvent(SoG.FlagCodex.FlagID._MainStory_MountBloom_BonusPhasing_Opened, 4);
                     else
-                        SoG.Program.game._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)258, 4);
+                        SoG.Program.game._Trigger_HandleTriggerEvent(SoG.FlagCodex.FlagID._MainStory_MountBloom_StartedPhaseShiftChallenge, 4);
 
                     SoG.Program.game.xSoundSystem.PlayInterfaceCue("Generator_Keyboardpress");
                     SoG.Program.game.xSoundSystem.PlayCue("Generator_ScreenStart", new Vector2(450, 100));
@@ -568,11 +568,11 @@ namespace Bagmen
                             (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign05] as SoG.SortedAnimated).xRenderComponent,
                             60, 1f, 0f, 0), true);
 
-                        SoG.Program.game._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)258, 5);
+                        SoG.Program.game._Trigger_HandleTriggerEvent(SoG.FlagCodex.FlagID._MainStory_MountBloom_StartedPhaseShiftChallenge, 5);
                     }
                     else
                     {
-                        SoG.Program.game._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)262, 5);
+                        SoG.Program.game._Trigger_HandleTriggerEvent(SoG.FlagCodex.FlagID._MainStory_MountBloom_BonusPhasing_Opened, 5);
                     }
                 }
             }
@@ -636,26 +636,26 @@ namespace Bagmen
                 if (afParams[0] == 0)
                 {
                     SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xChicken.xRenderComponent, 30, xChicken, 1f, 0f), true);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8035);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8037);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8038);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotLeft);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight_FromLeft);
 
                     xChicken.xCollisionComponent.UnregisterAll();
                 }
                 else if (afParams[0] == 1)
                 {
                     SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xChicken.xRenderComponent, 30, xChicken, 1f, 0f), true);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8035);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8036);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotLeft);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotRight);
 
                     xChicken.xCollisionComponent.UnregisterAll();
                 }
                 else if (afParams[0] == 2)
                 {
                     SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xChicken.xRenderComponent, 30, xChicken, 1f, 0f), true);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8036);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8037);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8039);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenBotRight);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight_FromRight);
 
                     xChicken.xCollisionComponent.UnregisterAll();
                 }
@@ -684,10 +684,10 @@ namespace Bagmen
 
                 SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Objective_SpecialObjective.UniqueID._TalkTo_Chix, true);
 
-                SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8039);
-                SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8038);
-                SoG.Program.game.xGameSessionData.henActiveFlags.Remove((SoG.FlagCodex.FlagID)8037);
-                SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)8040);
+                SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight_FromRight);
+                SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight_FromLeft);
+                SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight);
+                SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenReward);
             }
             else if (byInstructionID == (byte)9)
             {
@@ -860,7 +860,7 @@ namespace Bagmen
                     }
 
                     (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] as SoG.DynamicEnvironment).xRenderComponent.SwitchAnimation(11);
-                    SoG.Program.game.xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)260);
+                    SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._MainStory_MountBloom_Poison03Fights);
 
                     foreach (SoG.ITrigger thing in SoG.Program.game.xLevelMaster.lxSceneTriggers)
                     {

@@ -30,7 +30,7 @@ namespace Bagmen
             SoG.Program.game.xGlobalData.xLocalRoguelikeData.xStats.iChallengesCleared++;
             // && binds tighter than ||. A treasure drops when flag 22830 is not active, or when
             // the local player lacks Restocker and floor plus run seed is odd.
-            if (!SoG.CAS.WorldRogueLikeData.henActiveFlags.Contains((SoG.FlagCodex.FlagID)22830) || !SoG.CAS.LocalPlayer.xViewStats.lenActivatedPerks.Contains(SoG.RogueLikeMode.Perks.Restocker) && (SoG.CAS.RogueLikeSession.iCurrentFloor + SoG.CAS.RogueLikeSession.iRunSeed) % 2 != 0)
+            if (!SoG.CAS.WorldRogueLikeData.henActiveFlags.Contains(SoG.FlagCodex.FlagID._Roguelike_PinsUnlocked) || !SoG.CAS.LocalPlayer.xViewStats.lenActivatedPerks.Contains(SoG.RogueLikeMode.Perks.Restocker) && (SoG.CAS.RogueLikeSession.iCurrentFloor + SoG.CAS.RogueLikeSession.iRunSeed) % 2 != 0)
             {
                 // There is a one in ten chance of essence; otherwise a random treasure. This uses
                 // the non-synched random source.

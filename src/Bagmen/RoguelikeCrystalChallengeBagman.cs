@@ -295,7 +295,7 @@ namespace Bagmen
             {
                 ((lxLaserFence[i].xRenderComponent as SoG.AnimatedRenderComponent)).SwitchAnimation(3);
             }
-            SoG.Program.game._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)36);
+            SoG.Program.game._Trigger_HandleTriggerEvent(SoG.FlagCodex.FlagID._MainStory_FlyingTemple_CrystalChallengeCompleted);
 
             if (bInTrap)
             {

@@ -50,7 +50,7 @@ namespace Bagmen
 			
 			if ( byInstructionID == 5 )
 			{
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)385 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02MonkeysFreed );
 				( SoG.Program.game.xLevelMaster.denxNamedEntities[ SoG.NPCCodex.NPCTypes.TaiMing_Igor ] as SoG.NPC ).bLookAtPlayerAtInteraction = false;
 				return;
 			}
@@ -67,7 +67,7 @@ namespace Bagmen
 			
 			if ( byInstructionID == 7 )
 			{
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)391 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkToBranDi );
 				bBranDiAwake = true;
 				return;
 			}
@@ -103,7 +103,7 @@ namespace Bagmen
 			
 			if ( byInstructionID == 10 )
 			{
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)393 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GottenHQQuests );
 				SoG.Program.game._NPC_CheckForQuests(  );
 				// Unlike 8 and 13, this branch tolerates the main arc being absent and then only
 				// sets the flag and rechecks quests.
@@ -125,7 +125,7 @@ namespace Bagmen
 				SoG.Program.game.xDialogueSystem.SetPopUpDialogue( new SoG.QuestAcceptRenderComponent( xQuest, SoG.CAS.GlobalContent ) );
 				SoG.Program.game.xLocalPlayer.xJournalInfo.xQuestLog.AddQuest( xQuest );
 				SoG.Program.game._NPC_CheckForQuests(  );
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)400 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02TalkedToSizou );
 				return;
 			}
 			
@@ -159,8 +159,8 @@ namespace Bagmen
 			
 			if ( byInstructionID == 14 )
 			{
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)403 );
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)404 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02InWormFight );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02HQRuined );
 				// The "maskstrid" reason blocks teleporting until instruction 15 removes the same
 				// string. Both strings must stay identical.
 				SoG.Program.game.xLevelMaster.AddTeleportDisableReason( "maskstrid" );
@@ -185,7 +185,7 @@ namespace Bagmen
 					// The trigger covers exactly the field's area, so stepping where the field was
 					// sets flag 403. The field is switched off so the trigger replaces it until
 					// instruction 15 turns it back on.
-					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( (SoG.FlagCodex.FlagID)403, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
+					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02InWormFight, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
 					xTrigger.bCheckVsPlayers = true;
 					xTrigger.bGatherFriends = true;
 					xTrigger.bDisregardFlagOnClients = true;
@@ -231,9 +231,9 @@ namespace Bagmen
 				
 				// Flag 403 is removed so the ground trigger placed by instruction 14 no longer
 				// counts as fired.
-				SoG.Program.game.xGameSessionData.henActiveFlags.Remove( (SoG.FlagCodex.FlagID)403 );
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)395 );
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)394 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Remove( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02InWormFight );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02DefeatedGiantWorm );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02TurnedInHQQuests );
 				SoG.Program.game.xLevelMaster.RemoveTeleportDisableReason( "maskstrid" );
 				( SoG.Program.game.xLevelMaster.denxNamedEntities[ SoG.NPCCodex.NPCTypes.TaiMing_Faita ] as SoG.NPC ).ChangeColliderLayer( 2 );
 				( SoG.Program.game.xLevelMaster.denxNamedEntities[ SoG.NPCCodex.NPCTypes.TaiMing_Faita ] as SoG.NPC ).bLookAtPlayerAtInteraction = true;
@@ -252,7 +252,7 @@ namespace Bagmen
 				}
 				
 				SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition( Quests.Objective_SpecialObjective.UniqueID._DoStuff_FindEmblemOfValor, true );
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)389 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfValor );
 				SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum( Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc );
 				// Only the server or a single-player game grants the emblem here, so clients do
 				// not add a second copy.
@@ -276,7 +276,7 @@ namespace Bagmen
 				// Re-enables the field found by the 12593 bounds test, undoing the deactivation
 				// done in instruction 14.
 				xField.bIsActive = true;
-				if ( SoG.Program.game.xGameSessionData.henActiveFlags.Contains( (SoG.FlagCodex.FlagID)390 ) )
+				if ( SoG.Program.game.xGameSessionData.henActiveFlags.Contains( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfLoyalty ) )
 				{
 					// Calls instruction 24 directly with an empty parameter array. Instruction 24
 					// reads no parameters, so the empty array is fine.
@@ -402,7 +402,7 @@ namespace Bagmen
 			if ( byInstructionID == 23 )
 			{
 				SoG.Program.game._Item_PickUp( SoG.ItemCodex.ItemTypes._TreasureMap_TaiMing_TessensMap, SoG.CAS.LocalPlayer, true );
-				SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)406 );
+				SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02CurrentlyLookingForCrown );
 				Quests.Quest xMainArc = SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum( Quests.QuestCodex.QuestID._MainQuest_TimeTemple_MainArc );
 				xMainArc.lxObjectives[ 5 ].SetNewDescription( "AMatterOfTimeObjective03C2", "AMatterOfTimeObjective03C2" );
 				SoG.Program.game.xHUD.SetQuestForUpdate( xMainArc );
@@ -463,7 +463,7 @@ namespace Bagmen
 					// Same pattern as instruction 14, but this trigger sets flag 388 and runs on
 					// clients. Its hitbox is limited to layer mask 2, set after the trigger is
 					// added.
-					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( (SoG.FlagCodex.FlagID)388, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
+					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfFaith, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
 					xTrigger.bCheckVsPlayers = true;
 					xTrigger.bGatherFriends = true;
 					xTrigger.bDisregardFlagOnClients = true;
@@ -521,7 +521,7 @@ namespace Bagmen
 					xBallGirl.xRenderComponent.SwitchAnimation( (ushort)101, SoG.Animation.CancelOptions.RestartIfPlaying );
 					iBallGirlSadnessState = 1;
 					iBallGirlSadnessCounter = 0;
-					SoG.Program.game.xGameSessionData.henActiveFlags.Add( (SoG.FlagCodex.FlagID)407 );
+					SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02MikiLostBall );
 					// Future Miki is looked up by the string key "futuremiki", not by NPC type.
 					SoG.NPC xFutureMiki = SoG.Program.game.xLevelMaster.dsxNamedEntities[ "futuremiki" ] as SoG.NPC;
 					xFutureMiki.xRenderComponent.SwitchAnimation( (ushort)104 );
@@ -606,7 +606,7 @@ namespace Bagmen
 					SoG.Program.game._Item_PickUp( SoG.ItemCodex.ItemTypes._Special_EmblemOfFaith, SoG.CAS.LocalPlayer, true );
 				}
 				
-				SoG.CAS.Flags.Add( (SoG.FlagCodex.FlagID)388 );
+				SoG.CAS.Flags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfFaith );
 				SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition( Quests.Objective_SpecialObjective.UniqueID._DoStuff_FindEmblemOfFaith, true );
 				SoG.LevelMaster xMaster = SoG.Program.game.xLevelMaster;
 				SoG.Level.PhasingField xField = null;
@@ -624,7 +624,7 @@ namespace Bagmen
 				
 				if ( xField != null )
 				{
-					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( (SoG.FlagCodex.FlagID)410, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
+					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02ZhamlaLeftTown, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
 					xTrigger.bCheckVsPlayers = true;
 					xTrigger.bGatherFriends = true;
 					xTrigger.bDisregardFlagOnClients = true;
@@ -663,7 +663,7 @@ namespace Bagmen
 			if ( byInstructionID == 33 )
 			{
 				SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition( Quests.Objective_SpecialObjective.UniqueID._DoStuff_FindEmblemOfFaith, true );
-				SoG.CAS.Flags.Add( (SoG.FlagCodex.FlagID)388 );
+				SoG.CAS.Flags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfFaith );
 				if ( SoG.CAS.LocalPlayer.xInventory.GetAmount( SoG.ItemCodex.ItemTypes._Special_EmblemOfFaith ) == 0 )
 				{
 					SoG.Program.game._Item_PickUp( SoG.ItemCodex.ItemTypes._Special_EmblemOfFaith, SoG.CAS.LocalPlayer, true );
@@ -739,7 +739,7 @@ namespace Bagmen
 					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
 					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
 					xInnerShrineGate.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)2 );
-					SoG.CAS.Flags.Add( (SoG.FlagCodex.FlagID)425 );
+					SoG.CAS.Flags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02InnerShrineGateOpened );
 					// Sub-flag 2 changes what the door interaction trigger reports once the gate
 					// is open.
 					xDoorInteractionTrigger.bySubFlag = 2;
@@ -908,7 +908,7 @@ namespace Bagmen
 				
 				// The pickup box spans x 1176 to 1196 and y 813 to 828. It surrounds the bottle
 				// position used in instruction 51.
-				xPickupRumBottleTrigger = new SoG.GroundFlagTrigger( (SoG.FlagCodex.FlagID)20245, new SoG.BoxCollider( 1176, 813, 20, 15 ), new System.Collections.Generic.List<SoG.Collider>(  ), false );
+				xPickupRumBottleTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._Event_PickedUpEmptyRumBottle, new SoG.BoxCollider( 1176, 813, 20, 15 ), new System.Collections.Generic.List<SoG.Collider>(  ), false );
 				xPickupRumBottleTrigger.colHitbox.ibitLayers = 2;
 				xPickupRumBottleTrigger.bCheckVsPlayers = true;
 				xPickupRumBottleTrigger.bForwardFlagAsClient = true;

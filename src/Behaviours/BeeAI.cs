@@ -413,7 +413,7 @@ namespace Behaviours
             else if (xIns.xEvent.afAlterableValues[0] == 1)
             {
                 xOwner.xCollisionComponent.lxHitboxColliders[0].bIsFlying = true;
-                SoG.Program.GetTheGame()._Trigger_HandleTriggerEvent((SoG.FlagCodex.FlagID)20000);
+                SoG.Program.GetTheGame()._Trigger_HandleTriggerEvent(SoG.FlagCodex.FlagID._BagTips_BlockedBee);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 2)
             {
@@ -472,7 +472,7 @@ namespace Behaviours
                 // Clients are told so their hit animations don't interrupt the downed animation.
                 SendClientInstruction((byte)Instructions.Disable);
 
-                SoG.Program.GetTheGame().xGameSessionData.henActiveFlags.Add((SoG.FlagCodex.FlagID)20000);
+                SoG.Program.GetTheGame().xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._BagTips_BlockedBee);
             }
 
             

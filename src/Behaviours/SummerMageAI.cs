@@ -163,7 +163,7 @@ namespace Behaviours
 				}
 			}
 			float fAccel = 1f;
-			SoG._EnemySpells_SeasonMageProjectile _EnemySpells_SeasonMageProjectile = (SoG._EnemySpells_SeasonMageProjectile)SoG.Program.GetTheGame ()._EntityMaster_AddSpellInstance ((SoG.SpellCodex.SpellTypes)40027, this.xOwner, this.xOwner.xTransform.v2Pos + vector + v2Offset, true, new float[] {
+			SoG._EnemySpells_SeasonMageProjectile _EnemySpells_SeasonMageProjectile = (SoG._EnemySpells_SeasonMageProjectile)SoG.Program.GetTheGame ()._EntityMaster_AddSpellInstance (SoG.SpellCodex.SpellTypes._EnemySkill_SummerMageProjectile, this.xOwner, this.xOwner.xTransform.v2Pos + vector + v2Offset, true, new float[] {
 				fSpeed,
 				fAccel,
 				v2Dir.X,

@@ -206,7 +206,7 @@ namespace Behaviours
             v2WeaponThrowDir = SoG.Utility.Normalize(v2Target - v2StartPos);
 
             bHasWeapon = false;
-            SoG.TeddyFreddyWeaponThrow xProj = SoG.Program.game._EntityMaster_AddSpellInstance(iLocalSpellIDPool++, (SoG.SpellCodex.SpellTypes)40042, xOwner, v2StartPos) as SoG.TeddyFreddyWeaponThrow;
+            SoG.TeddyFreddyWeaponThrow xProj = SoG.Program.game._EntityMaster_AddSpellInstance(iLocalSpellIDPool++, SoG.SpellCodex.SpellTypes._EnemySkill_TeddyFreddy_Throw, xOwner, v2StartPos) as SoG.TeddyFreddyWeaponThrow;
             xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
             xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = SoG.Utility.AddIntFlag(xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers, 15);
             xProj.xAttackPhasePlayer.xStats.enShieldCrush = SoG.AttackStats.ShieldCrush.AllButPerfectGuard;
@@ -245,7 +245,7 @@ namespace Behaviours
 
 		    // Two projectiles share the same start, target and speed. Their zig-zag radii are +54
 		    // and -54, so they weave in mirror image.
-		    SoG.TeddyFreddyWeaponThrow xProj = SoG.Program.game._EntityMaster_AddSpellInstance(iLocalSpellIDPool++, (SoG.SpellCodex.SpellTypes)40042, xOwner, v2StartPos) as SoG.TeddyFreddyWeaponThrow;
+		    SoG.TeddyFreddyWeaponThrow xProj = SoG.Program.game._EntityMaster_AddSpellInstance(iLocalSpellIDPool++, SoG.SpellCodex.SpellTypes._EnemySkill_TeddyFreddy_Throw, xOwner, v2StartPos) as SoG.TeddyFreddyWeaponThrow;
             xProj.xAttackPhasePlayer.xStats.enShieldCrush = SoG.AttackStats.ShieldCrush.AllButPerfectGuard;
             xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
             xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = SoG.Utility.AddIntFlag(xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers, 15);
@@ -261,7 +261,7 @@ namespace Behaviours
             xProj.v2TargetPos = v2Target;
 		    xProj.xPersonWhoTakesIt = xTargetForWeaponThrow;
 
-            xProj = SoG.Program.game._EntityMaster_AddSpellInstance(iLocalSpellIDPool++, (SoG.SpellCodex.SpellTypes)40042, xOwner, v2StartPos) as SoG.TeddyFreddyWeaponThrow;
+            xProj = SoG.Program.game._EntityMaster_AddSpellInstance(iLocalSpellIDPool++, SoG.SpellCodex.SpellTypes._EnemySkill_TeddyFreddy_Throw, xOwner, v2StartPos) as SoG.TeddyFreddyWeaponThrow;
             xProj.xAttackPhasePlayer.xStats.enShieldCrush = SoG.AttackStats.ShieldCrush.AllButPerfectGuard;
             xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
             xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = SoG.Utility.AddIntFlag(xProj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers, 15);
@@ -347,7 +347,7 @@ namespace Behaviours
 
 		    if (SoG.CAS.NetworkRole != SoG.NetworkHelperInterface.NetworkRole.Client)
 		    {
-			    SoG._EnemySpells_ArbitraryCircularExplosion explosion = SoG.Program.game._EntityMaster_AddSpellInstance((SoG.SpellCodex.SpellTypes)40012, xOwner, xOwner.xTransform.v2Pos) as SoG._EnemySpells_ArbitraryCircularExplosion;
+			    SoG._EnemySpells_ArbitraryCircularExplosion explosion = SoG.Program.game._EntityMaster_AddSpellInstance(SoG.SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, xOwner, xOwner.xTransform.v2Pos) as SoG._EnemySpells_ArbitraryCircularExplosion;
 			    explosion.xAttackPhasePlayer.xStats.iBreakingPower = 10;
                 explosion.xAttackPhasePlayer.xStats.enShieldCrush = SoG.AttackStats.ShieldCrush.AllButPerfectGuard;
                 explosion.xAttackPhasePlayer.xStats.bKnockBackOwner = false;

@@ -20,9 +20,9 @@ namespace LevelLoading
             int iVictoryCount = 0;
             // Each of the three flags adds one, so iVictoryCount ranges 0 to 3; 2 and 3 both fall
             // to "StartingtonGhostVar", while scenery below changes only at exactly 3.
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)692)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)691)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)690)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotCard)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotShield)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword)) { iVictoryCount++; }
             if (iVictoryCount == 0)
             {
                 // HashSet.Add returns false when the flag was already present, so only the first
@@ -184,11 +184,11 @@ namespace LevelLoading
             LoadCollidersFromFile("Bkg/Zone018_GhostShip/ZoneX/FloorX_Boyroom.col", lxSC, new Vector2(15120, 0), 0);
 
             // ris or nice?
-            if (!SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)690))
+            if (!SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword))
                 bp.dsv2ElmevoSpriteFiles["Bkg/Zone018_GhostShip/ZoneX/Psykosington_botleft_nice.gsf"] = Vector2.Zero;
             else
                 bp.dsv2ElmevoSpriteFiles["Bkg/Zone018_GhostShip/ZoneX/Psykosington_botleft_ris.gsf"] = Vector2.Zero;
-            if (!SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)691))
+            if (!SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotShield))
                 bp.dsv2ElmevoSpriteFiles["Bkg/Zone018_GhostShip/ZoneX/Psykosington_right_nice.gsf"] = Vector2.Zero;
             else
                 bp.dsv2ElmevoSpriteFiles["Bkg/Zone018_GhostShip/ZoneX/Psykosington_right_ris.gsf"] = Vector2.Zero;
@@ -286,9 +286,9 @@ namespace LevelLoading
 
             //Music
             int iVictoryCount = 0;
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)692)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)691)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)690)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotCard)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotShield)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword)) { iVictoryCount++; }
             // Unlike the village, zero victories always plays "StartingtonGhost1" here and sets no
             // string flag.
             if (iVictoryCount == 0)
@@ -355,9 +355,9 @@ namespace LevelLoading
             bp.enZone = SoG.Level.ZoneEnum.GhostShip_FXBotLeftHouse;
             //Music
             int iVictoryCount = 0;
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)692)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)691)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)690)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotCard)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotShield)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword)) { iVictoryCount++; }
             if (iVictoryCount == 0)
                 bp.sDefaultMusic = "StartingtonGhost1";
             else if (iVictoryCount == 1)
@@ -424,9 +424,9 @@ namespace LevelLoading
             bp.enZone = SoG.Level.ZoneEnum.GhostShip_FXBotRightHouse;
             //Music
             int iVictoryCount = 0;
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)692)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)691)) { iVictoryCount++; }
-            if (SoG.CAS.Flags.Contains((SoG.FlagCodex.FlagID)690)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotCard)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotShield)) { iVictoryCount++; }
+            if (SoG.CAS.Flags.Contains(SoG.FlagCodex.FlagID._MainStory_GhostShip_SpookingtonGotSword)) { iVictoryCount++; }
             if (iVictoryCount == 0)
                 bp.sDefaultMusic = "StartingtonGhost1";
             else if (iVictoryCount == 1)
