@@ -858,13 +858,13 @@ namespace Bagmen
                     CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_WorldOwnerBoughtDragonEgg);
                 }
             }
-            if (!CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_OldmanHasComeToTown) && CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20003)
+            if (!CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_OldmanHasComeToTown) && CAS.WorldRogueLikeData.lenCompletedQuests.Contains(QuestCodex.QuestID._RogueLikeQuest_GiantsEssenceForPlott)
                 && CAS.WorldRogueLikeData.iHighestFloor >= 5)
             {
                 CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Clear();
                 CAS.RogueLikeSession.lenFlagsToAddAtRunEnd.Add(FlagCodex.FlagID._Roguelike_OldmanHasComeToTown);
             }
-            if (CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20014) && CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20015))
+            if (CAS.WorldRogueLikeData.lenCompletedQuests.Contains(QuestCodex.QuestID._RogueLikeQuest_RobinHuntingQuest) && CAS.WorldRogueLikeData.lenCompletedQuests.Contains(QuestCodex.QuestID._RogueLikeQuest_LoodHunt))
             {
                 if (CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_BridgeBuilt) || CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_RightTreesCleared) || CAS.WorldRogueLikeData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Improvement_BottomTreesCleared))
                 {
@@ -890,7 +890,7 @@ namespace Bagmen
             }
             // A two-step unlock. The first run after quest 20010 sets 22021 and announces a new
             // NPC. The next run swaps 22021 for 22020, so the announcement happens once.
-            if (Program.game.xGlobalData.WorldRelevantData.lenCompletedQuests.Contains((QuestCodex.QuestID)20010) && 
+            if (Program.game.xGlobalData.WorldRelevantData.lenCompletedQuests.Contains(QuestCodex.QuestID._RogueLikeQuest_CarpenterFirstHuntingQuest) && 
                 !Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_Seen_WorkmanCavelings) &&  
                 !Program.game.xGlobalData.WorldRelevantData.henActiveFlags.Contains(FlagCodex.FlagID._Roguelike_ArriveNextTurn_WorkmanCavelings)) 
             {
@@ -906,7 +906,7 @@ namespace Bagmen
             {
                 CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_LittleJIsReadyForBusiness);
             }
-            if (CAS.WorldRogueLikeData.lenCompletedQuests.Contains((QuestCodex.QuestID)20012))
+            if (CAS.WorldRogueLikeData.lenCompletedQuests.Contains(QuestCodex.QuestID._RogueLikeQuest_DistressSignal))
             {
                 CAS.WorldRogueLikeData.henActiveFlags.Add(FlagCodex.FlagID._Roguelike_Seen_TannieSaved);
             }
@@ -1449,44 +1449,44 @@ namespace Bagmen
                         Program.game._RogueLike_TrunkChat_ShowBubble(sTrunkBanterOnSpawn);
                     }
                 }
-                if (xRogueData.lenCompletedQuests.Contains((QuestCodex.QuestID)20009))
+                if (xRogueData.lenCompletedQuests.Contains(QuestCodex.QuestID._RogueLikeQuest_OldmanRedGigaSlime))
                 {
                     Program.game._Trophies_CheckTrophy(Trophies.TrophyTypes.RedTerror);
                 }
                 // Each trophy reward is given only once. Recording it in
                 // lenAquiredTransferrableItems stops it from being handed out again on later
                 // visits.
-                if (xRogueData.xStats.lenTrophies.Contains((Trophies.TrophyTypes)219) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_RedSlimeKingHat))
+                if (xRogueData.xStats.lenTrophies.Contains(Trophies.TrophyTypes.RedTerror) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_RedSlimeKingHat))
                 {
                     xRogueData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Hat_RedSlimeKingHat);
                     Program.game._Item_PickUp(ItemCodex.ItemTypes._Hat_RedSlimeKingHat, CAS.LocalPlayer, true);
                 }
-                if (xRogueData.xStats.lenTrophies.Contains((Trophies.TrophyTypes)201) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_BoarHat))
+                if (xRogueData.xStats.lenTrophies.Contains(Trophies.TrophyTypes.SEvergrindFields) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_BoarHat))
                 {
                     xRogueData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Hat_BoarHat);
                     Program.game._Item_PickUp(ItemCodex.ItemTypes._Hat_BoarHat, CAS.LocalPlayer, true);
                 }
-                if (xRogueData.xStats.lenTrophies.Contains((Trophies.TrophyTypes)203) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_PeckoHat))
+                if (xRogueData.xStats.lenTrophies.Contains(Trophies.TrophyTypes.SFlyingFortress) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_PeckoHat))
                 {
                     xRogueData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Hat_PeckoHat);
                     Program.game._Item_PickUp(ItemCodex.ItemTypes._Hat_PeckoHat, CAS.LocalPlayer, true);
                 }
-                if (xRogueData.xStats.lenTrophies.Contains((Trophies.TrophyTypes)217) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_SnowbaccaHat))
+                if (xRogueData.xStats.lenTrophies.Contains(Trophies.TrophyTypes.SSnowland) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Hat_SnowbaccaHat))
                 {
                     xRogueData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Hat_SnowbaccaHat);
                     Program.game._Item_PickUp(ItemCodex.ItemTypes._Hat_SnowbaccaHat, CAS.LocalPlayer, true);
                 }
-                if (xRogueData.xStats.lenTrophies.Contains((Trophies.TrophyTypes)200) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._KeyItem_BeeTamingFlower))
+                if (xRogueData.xStats.lenTrophies.Contains(Trophies.TrophyTypes.SPillarMountains) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._KeyItem_BeeTamingFlower))
                 {
                     xRogueData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._KeyItem_BeeTamingFlower);
                     Program.game._Item_PickUp(ItemCodex.ItemTypes._KeyItem_BeeTamingFlower, CAS.LocalPlayer, true);
                 }
-                if (xRogueData.xStats.lenTrophies.Contains((Trophies.TrophyTypes)218) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Usable_FaeCharm))
+                if (xRogueData.xStats.lenTrophies.Contains(Trophies.TrophyTypes.STempleOfSeasons) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Usable_FaeCharm))
                 {
                     xRogueData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Usable_FaeCharm);
                     Program.game._Item_PickUp(ItemCodex.ItemTypes._Usable_FaeCharm, CAS.LocalPlayer, true);
                 }
-                if (xRogueData.xStats.lenTrophies.Contains((Trophies.TrophyTypes)202) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Usable_GhostCharm))
+                if (xRogueData.xStats.lenTrophies.Contains(Trophies.TrophyTypes.SHalloweenForest) && !xRogueData.lenAquiredTransferrableItems.Contains(ItemCodex.ItemTypes._Usable_GhostCharm))
                 {
                     xRogueData.lenAquiredTransferrableItems.Add(ItemCodex.ItemTypes._Usable_GhostCharm);
                     Program.game._Item_PickUp(ItemCodex.ItemTypes._Usable_GhostCharm, CAS.LocalPlayer, true);

@@ -1481,7 +1481,7 @@ namespace Behaviours
 					// handling.
 					if (xAtPhase.xStats.denxSpecialEffects.ContainsKey(AttackStats.SpecialEffect.EffectType.BugCatch) == true)
 						bSpooked = true;
-					else if (xAtPhase.xOwner != null && xAtPhase.xOwner is PlayerEntity && (xAtPhase.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains((EquipmentInfo.SpecialEffect)37) == true && (int)xAtPhase.xStats.enAttackType == (int)AttackStats.Type.Physical)
+					else if (xAtPhase.xOwner != null && xAtPhase.xOwner is PlayerEntity && (xAtPhase.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect._Unique_BugNet_BugCatcher) == true && (int)xAtPhase.xStats.enAttackType == (int)AttackStats.Type.Physical)
 						bSpooked = true;
 				}
 				if (bSpooked)

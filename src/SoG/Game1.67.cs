@@ -487,7 +487,7 @@ namespace SoG
                 xLocalPlayer.xGUIStuff.iDisplayGold = xLocalPlayer.xInventory.GetMoney();
 
                 // The fish hat is granted with trophy 3 if the inventory does not already hold it.
-                if (xLocalPlayer.xJournalInfo.henAwardedTrophies.Contains((Trophies.TrophyTypes)3) && !xLocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._Hat_Fish))
+                if (xLocalPlayer.xJournalInfo.henAwardedTrophies.Contains(Trophies.TrophyTypes.Fishing_Pillars) && !xLocalPlayer.xInventory.denxInventory.ContainsKey(ItemCodex.ItemTypes._Hat_Fish))
                 {
                     xLocalPlayer.xInventory.AddItem(ItemCodex.ItemTypes._Hat_Fish, 1);
                 }
@@ -500,10 +500,10 @@ namespace SoG
 
                 // Quest 3 without quest 15 grants one talent point and marks 15 as done. This
                 // keeps the point from being granted again on later loads.
-                if (xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Contains((Quests.QuestCodex.QuestID)3) && !xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Contains((Quests.QuestCodex.QuestID)15))
+                if (xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Contains(Quests.QuestCodex.QuestID._MainQuest_PumpkinWoods_GhostHunt) && !xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Contains(Quests.QuestCodex.QuestID._MainQuest_EvergrindCity_TheCollectorsExam))
                 {
                     xLocalPlayer.xViewStats.iTalentPoints++;
-                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Add((Quests.QuestCodex.QuestID)15);
+                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Add(Quests.QuestCodex.QuestID._MainQuest_EvergrindCity_TheCollectorsExam);
                 }
 
                 //Fine Taste is capped at level 3, the rest goes back as talent points
@@ -591,7 +591,7 @@ namespace SoG
                             xStats.iSkillPointsGold++;
                     }
                     // Quest 10002 is worth one talent point on top of the points from level.
-                    if (xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Contains((Quests.QuestCodex.QuestID)10002))
+                    if (xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Contains(Quests.QuestCodex.QuestID._SideQuest_CookingWitchCandy))
                         xStats.iTalentPoints++;
                 }
 
@@ -641,10 +641,10 @@ namespace SoG
                 if (iSaveFileVersion < 51)
                 {
                     // These four completed quests are dropped from saves before version 51.
-                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove((Quests.QuestCodex.QuestID)10008);
-                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove((Quests.QuestCodex.QuestID)10012);
-                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove((Quests.QuestCodex.QuestID)10011);
-                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove((Quests.QuestCodex.QuestID)10013);
+                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove(Quests.QuestCodex.QuestID._SideQuest_PoorThanksgiving);
+                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove(Quests.QuestCodex.QuestID._SideQuest_SplitTheBill);
+                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove(Quests.QuestCodex.QuestID._SideQuest_TheGoblinGrinch);
+                    xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Remove(Quests.QuestCodex.QuestID._SideQuest_FaerlyBrave);
                 }
 
                 // Potion icons are flagged to be drawn again for the loaded potion setup.

@@ -2944,7 +2944,7 @@ namespace SoG
                         {
                             if(reciever.xEquipment.lenEquippedPins[i] == PinCodex.PinType.FullHealAtCriticalHPAndVanishPinSticky)
                             {
-                                reciever.xEquipment.lenEquippedPins[i] = (PinCodex.PinType)0;
+                                reciever.xEquipment.lenEquippedPins[i] = PinCodex.PinType.EmptySlot;
                                 break;
                             }
                         }
@@ -2956,7 +2956,7 @@ namespace SoG
                             if (reciever.xEquipment.lenEquippedPins[i] == PinCodex.PinType.ExplodeAtCriticalHPAndBreakPinSticky)
                             {
                                 // The sticky pin is replaced by pin type 59.
-                                reciever.xEquipment.lenEquippedPins[i] = (PinCodex.PinType)59; //BREAK
+                                reciever.xEquipment.lenEquippedPins[i] = PinCodex.PinType.ExplodeAtCriticalHPAndBreakPinSticky_BROKEN; //BREAK
                                 break;
                             }
                         }

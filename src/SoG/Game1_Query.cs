@@ -902,7 +902,7 @@ namespace SoG
                 }
                 if (this.xLocalPlayer.xInventory.GetMoney() >= SpellVariable.GetInt(SpellVariable.Handle.Misc_Potion_CostToBuySecond))
                 {
-                    this.xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Add((Quests.QuestCodex.QuestID)10004);
+                    this.xLocalPlayer.xJournalInfo.xQuestLog.henQuestsCompletedOnThisCharacter.Add(Quests.QuestCodex.QuestID._SideQuest_PumpkinInspection);
                     this.xLocalPlayer.xInventory.SubtractMoney(SpellVariable.GetInt(SpellVariable.Handle.Misc_Potion_CostToBuySecond));
                     this._Item_CreateItemGetWatcher(this.xLocalPlayer, ItemCodex.ItemTypes._Usable_PotionSingleDISPLAY, 60, 0);
                     this._Player_GetPotionFlask(this.xLocalPlayer, -1);
