@@ -10,9 +10,6 @@ namespace ProjectMercury.Modifiers { }
 namespace ProjectMercury.Renderers { }
 namespace Nuclex.UserInterface.Controls.Desktop { }
 namespace XInputDotNetPure { }
-namespace SteamworksWrapper { }
-namespace CoreSteamWorks { }
-namespace SteamHelper { }
 namespace Storage { }
 namespace XnaGame { }
 namespace XnaGame.ParticleEffects { }

@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Input;
 using Lidgren.Network;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
-using CoreSteamWorks;
 using Steamworks;
 #endregion
 

@@ -11,7 +11,6 @@ using System.Security.Cryptography;
 using Color = Microsoft.Xna.Framework.Color;
 using Microsoft.Xna.Framework.Media;
 using Steamworks;
-using SteamworksWrapper;
 using System.Security.Principal;
 using Microsoft.Win32;
 

@@ -12,7 +12,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using System.Windows.Forms;
 using Lidgren.Network;
-using SteamHelper;
 #endregion
 
 namespace SoG
