@@ -10,7 +10,6 @@ namespace ProjectMercury.Modifiers { }
 namespace ProjectMercury.Renderers { }
 namespace Nuclex.UserInterface.Controls.Desktop { }
 namespace XInputDotNetPure { }
-namespace Storage { }
 namespace XnaGame { }
 namespace XnaGame.ParticleEffects { }
 namespace SubroutinesSpace { }

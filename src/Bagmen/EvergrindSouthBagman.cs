@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Storage;
+using Microsoft.Xna.Framework.Storage;
 using SoG;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

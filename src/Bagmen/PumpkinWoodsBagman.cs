@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 
-using Storage;
+using Microsoft.Xna.Framework.Storage;
 using SoG;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
