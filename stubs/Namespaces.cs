@@ -13,7 +13,6 @@ namespace XInputDotNetPure { }
 namespace XnaGame { }
 namespace XnaGame.ParticleEffects { }
 namespace SubroutinesSpace { }
-namespace Network { }
 namespace CURRENTSTUFFTOTESTTHISWITH { }
 namespace RogueLightning { }
 namespace Extensions { }

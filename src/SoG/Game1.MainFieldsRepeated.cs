@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Network;
+using Lidgren.Network;
 using PathFindingSystem;
 
 using Animations;
