@@ -29,7 +29,6 @@ namespace Cues { }
 namespace Story { }
 namespace SubBehaviourObjects { }
 namespace CustomExtensions { }
-namespace Framework.Input { }
 namespace Framework.Debounced.Pokes { }
 namespace Puzzling { }
 

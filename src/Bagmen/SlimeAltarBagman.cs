@@ -4,8 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using SoG;
-using Framework;
-using Framework.Input;
 using Framework.Debounced;
 using Microsoft.Xna.Framework.Input;
 using Key = Microsoft.Xna.Framework.Input.Keys;
