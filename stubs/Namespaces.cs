@@ -3,7 +3,6 @@ namespace Microsoft.Xna.Framework.GamerServices { }
 namespace Microsoft.Xna.Framework.Storage { }
 namespace Microsoft.Xna.Framework.Xact { }
 namespace Microsoft.Xna.Framework.Net { }
-namespace Microsoft.Xna.Framework.Audio.XAct { }
 namespace System.Windows.Media.Animation { }
 namespace ProjectMercury.Emitters { }
 namespace ProjectMercury.Modifiers { }

@@ -13,7 +13,6 @@ using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 using System.Media;
-using Microsoft.Xna.Framework.Audio.XAct;
 using Steamworks;
 using System.Xml.Serialization;
 using Lidgren.Network;
