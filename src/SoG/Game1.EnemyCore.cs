@@ -130,7 +130,7 @@ namespace SoG
                 iDamage = 0;
             }
             xStats.TakeBaseDamage(iDamage);
-            q?.Invoke(xEnemy, iDamage, byDamageType);
+            delEnemyDamaged?.Invoke(xEnemy, iDamage, byDamageType);
             // The floor is a share of the max HP (the eye's 0.2 on its wall, Dalbedex's 0.22).
             if (xStats.fHPCantGoBelow >= 0 && xStats.iHP < xStats.fHPCantGoBelow * xStats.iMaxHP)
             {
@@ -218,7 +218,7 @@ namespace SoG
                 return;
             }
             xEnemy.bDefeated = true;
-            n?.Invoke(xEnemy);
+            delEnemyKilled?.Invoke(xEnemy);
             // Host and client alike count the kill in the local player's journal, which lists the
             // enemy from then on (and the card chance of _Enemy_DropLoot grows with the count).
             if (xLocalPlayer != null)

@@ -21,8 +21,8 @@ namespace SoG
         /// <summary>
         /// Listeners of OnEnemyKilledEvent and OnEnemyDamagedEvent.
         /// </summary>
-        private GenericEnemyEvent n;
-        private EnemyDamageRecall q;
+        private GenericEnemyEvent delEnemyKilled;
+        private EnemyDamageRecall delEnemyDamaged;
 
         #region Triggers
 

@@ -230,14 +230,14 @@ namespace SoG
 		#region EnemySpells
 		public event GenericEnemyEvent OnEnemyKilledEvent
 		{
-			add { n += value; }
-			remove { n -= value; }
+			add { delEnemyKilled += value; }
+			remove { delEnemyKilled -= value; }
 		}
 
 		public event EnemyDamageRecall OnEnemyDamagedEvent
 		{
-			add { q += value; }
-			remove { q -= value; }
+			add { delEnemyDamaged += value; }
+			remove { delEnemyDamaged -= value; }
 		}
 		#endregion
 
