@@ -608,15 +608,15 @@ namespace Behaviours
             this.OnUpdate();
             // The dr flag stops the extra OnUpdate from starting yet another catch-up step inside
             // itself, so each client update runs at most two steps.
-            if (iClientDelayToCover > 0 && this.dp == false)
+            if (iClientDelayToCover > 0 && this.bInCatchUpUpdate == false)
             {
-                this.dp = true;
+                this.bInCatchUpUpdate = true;
 
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
 
                 iClientDelayToCover--;
-                this.dp = false;
+                this.bInCatchUpUpdate = false;
             }
         }
         public void CreateChatBubble(string sText)

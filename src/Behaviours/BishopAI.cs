@@ -2061,17 +2061,17 @@ namespace Behaviours
         {
             OnUpdate();
 
-            // Runs one extra update per frame while behind the host. The dp flag keeps the nested
+            // Runs one extra update per frame while behind the host. The bInCatchUpUpdate flag keeps the nested
             // OnUpdate from starting a second catch-up inside itself.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
 
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
 
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -633,17 +633,17 @@ namespace Behaviours
         public override void OnClientUpdate()
         {
             this.OnUpdate();
-            if (!dp)
+            if (!bInCatchUpUpdate)
             {
                 if (iClientDelayToCover > 0)
                 {
                     --iClientDelayToCover;
-                    // The dp flag stops the recursive catch-up call from recursing again; each
+                    // The bInCatchUpUpdate flag stops the recursive catch-up call from recursing again; each
                     // outer call runs one extra update per remaining delay frame.
-                    this.dp = true; //No recursion
+                    this.bInCatchUpUpdate = true; //No recursion
                     Program.game._CollisionMaster_HandleStaticCollisions_SingleCollider(xOwner.xCollisionComponent.xMovementCollider);
                     this.OnClientUpdate();
-                    this.dp = false;
+                    this.bInCatchUpUpdate = false;
                 }
             }
         }

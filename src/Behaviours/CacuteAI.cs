@@ -424,15 +424,15 @@ namespace Behaviours
         {
             OnUpdate();
 
-            // The flag dp stops the extra OnUpdate from nesting. Each client frame runs at most
+            // The flag bInCatchUpUpdate stops the extra OnUpdate from nesting. Each client frame runs at most
             // one catch-up step and uses up one frame of delay.
-            if (this.iClientDelayToCover > 0 && !dp)
+            if (this.iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 --this.iClientDelayToCover;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -31,15 +31,15 @@ namespace Behaviours
 
             this.OnUpdate();
             // Runs a second update each client tick while the cover delay counts down, one step
-            // per tick. Setting dp during the extra pass stops any nested OnClientUpdate from
+            // per tick. Setting bInCatchUpUpdate during the extra pass stops any nested OnClientUpdate from
             // doubling it again.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
     }

@@ -342,18 +342,18 @@ namespace Behaviours
             OnUpdate();
 
             // While iClientDelayToCover is positive, one extra update runs per frame so a lagging
-            // client catches up, taking one frame off the delay each time. The dp flag stops this
+            // client catches up, taking one frame off the delay each time. The bInCatchUpUpdate flag stops this
             // nested OnUpdate from starting another catch-up pass.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 // The render component is advanced first so the extra update sees the animation
                 // state for that frame.
                 xOwner.xRenderComponent.Update();
 
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

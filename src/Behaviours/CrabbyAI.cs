@@ -432,18 +432,18 @@ namespace Behaviours
 		{
 			// A client normally runs one update per frame. While iClientDelayToCover is positive
 			// it runs a second render and logic update each frame, so it catches up with a server
-			// that is ahead by the network delay. The dp flag stops the nested OnUpdate from doing
+			// that is ahead by the network delay. The bInCatchUpUpdate flag stops the nested OnUpdate from doing
 			// another catch-up step.
 			OnUpdate();
 
-			if (iClientDelayToCover > 0 && dp == false)
+			if (iClientDelayToCover > 0 && bInCatchUpUpdate == false)
 			{
-				dp = true;
+				bInCatchUpUpdate = true;
 				xOwner.xRenderComponent.Update();
 				OnUpdate();
 
 				iClientDelayToCover -= 1;
-				dp = false;
+				bInCatchUpUpdate = false;
 			}
 		}
 		public override void OnUpdate()

@@ -2048,7 +2048,7 @@ namespace Behaviours
             #endregion
 
             // Artifact updates run after the state machine so they see this frame's state changes.
-            if (!dp)
+            if (!bInCatchUpUpdate)
             {
                 this.UpdateSword();
                 this.UpdateAmalet();

@@ -72,15 +72,15 @@ namespace Behaviours
             }
             OnUpdate();
             // To make up for lag, one extra OnUpdate runs per frame until iClientDelayToCover
-            // reaches zero. dp guards against re-entry, so the extra update cannot start yet
+            // reaches zero. bInCatchUpUpdate guards against re-entry, so the extra update cannot start yet
             // another one.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -319,15 +319,15 @@ namespace Behaviours
         public override void OnClientUpdate()
         {
             this.OnUpdate();
-            // The dp flag prevents re-entry while a client runs one extra catch-up update per
+            // The bInCatchUpUpdate flag prevents re-entry while a client runs one extra catch-up update per
             // frame until iClientDelayToCover reaches zero.
-            if ((this.iClientDelayToCover > 0) && !base.dp)
+            if ((this.iClientDelayToCover > 0) && !base.bInCatchUpUpdate)
             {
-                base.dp = true;
+                base.bInCatchUpUpdate = true;
                 base.xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 this.iClientDelayToCover--;
-                base.dp = false;
+                base.bInCatchUpUpdate = false;
             }
         }
 

@@ -740,13 +740,13 @@ namespace Behaviours
         {
             
             // While covering client delay, one extra update runs per frame to catch up on the 80%
-            // of network delay set at instruction 6. The dp flag stops the nested call from adding
+            // of network delay set at instruction 6. The bInCatchUpUpdate flag stops the nested call from adding
             // more.
-            if (iClientDelayToCover-- > 0 && !dp)
+            if (iClientDelayToCover-- > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 this.OnUpdate();
-                dp = false;
+                bInCatchUpUpdate = false;
             }
 
             this.OnUpdate();

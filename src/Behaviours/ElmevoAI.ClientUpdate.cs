@@ -40,13 +40,13 @@ namespace Behaviours {
             OnUpdate();
             // The dr flag keeps a nested catch-up update from starting another one. Only one extra
             // update runs per call, so pending delay is paid off one tick at a time.
-            if (iClientDelayToCover > 0 && !dp) 
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate) 
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
     }

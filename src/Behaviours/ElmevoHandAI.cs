@@ -301,17 +301,17 @@ namespace Behaviours
             // it runs a second one, so the hand catches up on frames it missed. With a cover of 8,
             // it catches up 8 frames over the next 8 frames.
             OnUpdate();
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
                 // The guard and the flag stop the nested OnUpdate from starting yet another
                 // catch-up step inside this one.
-                dp = true;
+                bInCatchUpUpdate = true;
                 // Advance the render component as well, so animation time stays in step with the
                 // extra logic update.
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

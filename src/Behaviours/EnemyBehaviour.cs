@@ -57,7 +57,7 @@ namespace Behaviours
     /// </summary>
     public int iClientDelayToCover;
 
-    protected bool dp;
+    protected bool bInCatchUpUpdate;
 
     /// <summary>
     /// Whether pets are skipped when searching for targets.

@@ -190,14 +190,14 @@ namespace Behaviours
         {
             this.OnUpdate();
             // On clients the update runs a second time while iClientDelayToCover is positive, to
-            // catch up. The dp flag stops this from recursing.
-            if ((this.iClientDelayToCover > 0) && !this.dp)
+            // catch up. The bInCatchUpUpdate flag stops this from recursing.
+            if ((this.iClientDelayToCover > 0) && !this.bInCatchUpUpdate)
             {
-                this.dp = true;
+                this.bInCatchUpUpdate = true;
                 this.xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 this.iClientDelayToCover--;
-                this.dp = false;
+                this.bInCatchUpUpdate = false;
             }
         }
 

@@ -462,13 +462,13 @@ namespace Behaviours
             OnUpdate();
 
             // Later delay updates for one turn to account for split frame rate AI updating.
-            if (iClientDelayToCover > 0 && dp == false)
+            if (iClientDelayToCover > 0 && bInCatchUpUpdate == false)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -1029,19 +1029,19 @@ namespace Behaviours
 
         public override void OnClientUpdate()
         {
-            // Updates are replayed recursively to cover the client's delay. The dp flag allows
+            // Updates are replayed recursively to cover the client's delay. The bInCatchUpUpdate flag allows
             // only one extra frame per call.
             OnUpdate();
 
             //Client-side magic frame catchup system that should work except the sound stuff, which
             //I can't predict anyway, not in this game.
-            if (!dp && iClientDelayToCover > 0)
+            if (!bInCatchUpUpdate && iClientDelayToCover > 0)
             {
                 iClientDelayToCover--;
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnClientUpdate();
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

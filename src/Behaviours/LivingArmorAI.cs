@@ -214,15 +214,15 @@ namespace Behaviours
         {
             OnUpdate();
 
-            // Runs extra update passes to catch up on client delay, one per tick at most. The dp
+            // Runs extra update passes to catch up on client delay, one per tick at most. The bInCatchUpUpdate
             // flag stops the inner OnUpdate from recursing into this block.
-            if (iClientDelayToCover > 0 && dp == false)
+            if (iClientDelayToCover > 0 && bInCatchUpUpdate == false)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover -= 1;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

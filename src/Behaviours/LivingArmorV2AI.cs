@@ -249,19 +249,19 @@ namespace Behaviours
         {
             OnUpdate();
 
-            // Each extra update on a client spends one unit of iClientDelayToCover; dp stops the
+            // Each extra update on a client spends one unit of iClientDelayToCover; bInCatchUpUpdate stops the
             // nested OnUpdate from recursing.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 
-        private bool dp = false;
+        private bool bInCatchUpUpdate = false;
 
         public override void OnUpdate()
         {

@@ -682,14 +682,14 @@ namespace Behaviours
         {
             OnUpdate();
             // While catching up on network delay, the client runs one extra update per frame,
-            // rendering plus logic. dp guards against re-entry so the extra step never nests.
-            if (iClientDelayToCover > 0 && !dp)
+            // rendering plus logic. bInCatchUpUpdate guards against re-entry so the extra step never nests.
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

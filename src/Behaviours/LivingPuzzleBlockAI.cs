@@ -488,15 +488,15 @@ namespace Behaviours
             // Quick patch for the missing delay in animations
             OnUpdate();
             // On a client, one extra update is run per frame while iClientDelayToCover is above
-            // zero. This catches the jump up by the network delay. The dp flag stops the nested
+            // zero. This catches the jump up by the network delay. The bInCatchUpUpdate flag stops the nested
             // OnUpdate call from running OnClientUpdate's catch-up again.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

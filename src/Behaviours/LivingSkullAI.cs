@@ -836,14 +836,14 @@ namespace Behaviours
             OnUpdate();
             
             //REASON : If the client has been given the okay to predict the AI's movement locally, then once the enemy's position has been updated locally, there may be HUGE collision offsets between the supposed position we predicted and HOW WE ARE MEANT TO BE offset by terrain collisions. Said offsets are TOO big. We should test the smaller offsets instead and shift the enemy's position by the offset between the supposed position and how the terrain offsetted it.
-            if (this.iClientDelayToCover > 0 && !this.dp)
+            if (this.iClientDelayToCover > 0 && !this.bInCatchUpUpdate)
             {
-                this.dp = true;
+                this.bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 Program.game._CollisionMaster_HandleStaticCollisions_SingleCollider(xOwner.xCollisionComponent.xMovementCollider);
                     OnUpdate();
                 this.iClientDelayToCover--;
-                this.dp = false;
+                this.bInCatchUpUpdate = false;
             }
         }
         public override void OnUpdate()

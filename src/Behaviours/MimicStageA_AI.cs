@@ -908,16 +908,16 @@ namespace Behaviours
             OnUpdate();
 
             // Runs one extra update per frame while delay remains, letting clients catch up with
-            // the host; dp prevents the extra pass from recursing.
+            // the host; bInCatchUpUpdate prevents the extra pass from recursing.
             if (iClientDelayToCover > 0)
             {
-                if (dp == false)
+                if (bInCatchUpUpdate == false)
                 {
-                    dp = true;
+                    bInCatchUpUpdate = true;
                     this.xOwner.xRenderComponent.Update();
                     OnUpdate();
                     iClientDelayToCover--;
-                    dp = false;
+                    bInCatchUpUpdate = false;
                 }
             }
         }

@@ -1676,19 +1676,19 @@ namespace Behaviours
         /// <summary>
         /// Clients receive a wave message late by about CAS.ClientDelayInFrames. While
         /// iClientDelayToCover is above zero, every client frame runs one extra animation and
-        /// behaviour step so the client catches up with the server. The dp flag stops the nested
+        /// behaviour step so the client catches up with the server. The bInCatchUpUpdate flag stops the nested
         /// OnUpdate from starting another catch-up step of its own.
         /// </summary>
         public override void OnClientUpdate()
         {
             OnUpdate();
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -616,18 +616,18 @@ namespace Behaviours
         public override void OnClientUpdate()
         {
             OnUpdate();
-            // dp guards against re-entry, so each client update gives at most one extra catch-up
+            // bInCatchUpUpdate guards against re-entry, so each client update gives at most one extra catch-up
             // step.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 Program.game._CollisionMaster_HandleStaticCollisions_SingleCollider(xOwner.xCollisionComponent.xMovementCollider);
                 // The catch-up step also updates rendering and collision, so the animation
                 // callbacks and wall collisions keep pace with the extra logic step.
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
         public override void OnUpdate()

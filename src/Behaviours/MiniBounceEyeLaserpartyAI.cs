@@ -447,19 +447,19 @@ namespace Behaviours
 
         /// <summary>
         /// On clients, one extra update is run per frame while iClientDelayToCover is positive, to
-        /// catch up with the server. The dp flag keeps that extra OnUpdate from starting another
+        /// catch up with the server. The bInCatchUpUpdate flag keeps that extra OnUpdate from starting another
         /// catch-up.
         /// </summary>
         public override void OnClientUpdate()
         {
             OnUpdate();
-            if (this.iClientDelayToCover > 0 && !dp)
+            if (this.iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                this.dp = true;
+                this.bInCatchUpUpdate = true;
                 this.xOwner.xRenderComponent.Update();
                 OnUpdate();
                 this.iClientDelayToCover--;
-                this.dp = false;
+                this.bInCatchUpUpdate = false;
             }
         }
 

@@ -297,9 +297,9 @@ namespace Behaviours
         public override void OnClientUpdate()
         {
             OnUpdate();
-            // dp blocks re-entry while an extra update catches the client up, running one
+            // bInCatchUpUpdate blocks re-entry while an extra update catches the client up, running one
             // additional tick per call until iClientDelayToCover reaches 0.
-            if (iClientDelayToCover > 0 && !dp) { dp = true; xOwner.xRenderComponent.Update(); OnUpdate(); iClientDelayToCover--; dp = false; }
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate) { bInCatchUpUpdate = true; xOwner.xRenderComponent.Update(); OnUpdate(); iClientDelayToCover--; bInCatchUpUpdate = false; }
         }
 
         public override void OnUpdate()

@@ -502,17 +502,17 @@ namespace Behaviours
         {
             //CLIENT SPECIAL
             OnUpdate();
-            // Runs extra updates to catch up on network delay. dp stops the nested OnUpdate from
+            // Runs extra updates to catch up on network delay. bInCatchUpUpdate stops the nested OnUpdate from
             // recursing back in here.
             if (iClientDelayToCover > 0)
             {
-                if (!dp)
+                if (!bInCatchUpUpdate)
                 {
-                    dp = true;
+                    bInCatchUpUpdate = true;
                     xOwner.xRenderComponent.Update();
                     OnUpdate();
                     iClientDelayToCover--;
-                    dp = false;
+                    bInCatchUpUpdate = false;
                 }
             }
         }

@@ -1548,17 +1548,17 @@ namespace Behaviours
         {
             OnUpdate();
             // While there is client delay to cover, one extra update runs per tick to catch up.
-            // The dp flag stops the nested call from recursing further.
-            if (!dp && iClientDelayToCover > 0)
+            // The bInCatchUpUpdate flag stops the nested call from recursing further.
+            if (!bInCatchUpUpdate && iClientDelayToCover > 0)
             {
                 iClientDelayToCover--; // Render covering for the half a frame delay on the network.
-                dp = true;
+                bInCatchUpUpdate = true;
 
                 // We want to ensure at least that there's no "clipping" when we're going through this hurdle.
                 Program.game._CollisionMaster_HandleStaticCollisions_SingleCollider(xOwner.xCollisionComponent.xMovementCollider);
                 xOwner.xRenderComponent.Update();
                 OnClientUpdate();
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

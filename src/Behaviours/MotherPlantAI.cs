@@ -569,15 +569,15 @@ namespace Behaviours
         {
             //If we're a client, and the known delay suggests that we should wait a few frames before making judgements, then do so, but on the client only!
             OnUpdate();
-            // dp guards against re-entry, so the catch-up pass runs a single extra update per
+            // bInCatchUpUpdate guards against re-entry, so the catch-up pass runs a single extra update per
             // frame and uses up iClientDelayToCover one frame at a time.
-            if (iClientDelayToCover > 0 && dp == false)
+            if (iClientDelayToCover > 0 && bInCatchUpUpdate == false)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
         

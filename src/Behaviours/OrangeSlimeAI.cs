@@ -435,15 +435,15 @@ namespace Behaviours
         public override void OnClientUpdate()
         {
             OnUpdate();
-            // The dp flag stops the extra update from calling itself again. Each client update
+            // The bInCatchUpUpdate flag stops the extra update from calling itself again. Each client update
             // runs at most one extra step to work off iClientDelayToCover.
-            if (iClientDelayToCover > 0 && dp == false)
+            if (iClientDelayToCover > 0 && bInCatchUpUpdate == false)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -479,15 +479,15 @@ namespace Behaviours
         {
             this.OnUpdate();
 
-            // The dp flag stops the catch-up update from running again inside itself, and each
+            // The bInCatchUpUpdate flag stops the catch-up update from running again inside itself, and each
             // client frame works off at most one frame of the delay.
-            if (this.iClientDelayToCover > 0 && dp == false)
+            if (this.iClientDelayToCover > 0 && bInCatchUpUpdate == false)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 this.xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 this.iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

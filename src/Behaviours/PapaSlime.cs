@@ -973,15 +973,15 @@ namespace Behaviours
 
         public override void OnClientUpdate()
         {
-            // While catching up, the client runs two updates per frame. The dp flag stops the
+            // While catching up, the client runs two updates per frame. The bInCatchUpUpdate flag stops the
             // nested call from recursing further.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 OnClientUpdate();
                 xOwner.xRenderComponent.Update();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
             OnUpdate();
         }

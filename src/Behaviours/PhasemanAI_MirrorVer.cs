@@ -252,13 +252,13 @@ namespace Behaviours
 
 			// Runs one extra update per frame while client delay remains, so the client catches up
 			// with the host; dr keeps the nested OnUpdate from repeating this.
-			if ( this.iClientDelayToCover > 0 && !dp )
+			if ( this.iClientDelayToCover > 0 && !bInCatchUpUpdate )
 			{
-				dp = true;
+				bInCatchUpUpdate = true;
 				this.xOwner.xRenderComponent.Update();
 				this.OnUpdate();
 				this.iClientDelayToCover--;
-				this.dp = false;
+				this.bInCatchUpUpdate = false;
 			}
 		}
 

@@ -627,16 +627,16 @@ namespace Behaviours
             OnUpdate();
 
             //preview environmental influences. check at least one possible ani change in front
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 // Static collisions are resolved before the extra OnUpdate so that blocking events
                 // can change the action before the entity moves again.
                 Program.game._CollisionMaster_HandleStaticCollisions_SingleCollider(xOwner.xCollisionComponent.xMovementCollider); //check if events block us and act before continuing
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
         public override void OnUpdate()

@@ -1279,18 +1279,18 @@ namespace Behaviours
         {
             OnUpdate();
 
-            // This runs one extra update per client frame to catch up with the host's lead. dp
+            // This runs one extra update per client frame to catch up with the host's lead. bInCatchUpUpdate
             // blocks re-entry, because OnUpdate can reach this method again. Each pass uses up one
             // frame of iClientDelayToCover.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
 
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
 
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

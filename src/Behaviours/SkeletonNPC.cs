@@ -263,15 +263,15 @@ namespace Behaviours
 		public override void OnClientUpdate()
 		{
 			OnUpdate();
-			// The dp flag stops the extra catch-up update from nesting; each call spends one step
+			// The bInCatchUpUpdate flag stops the extra catch-up update from nesting; each call spends one step
 			// of iClientDelayToCover.
-			if (iClientDelayToCover > 0 && !dp)
+			if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
 			{
-				dp = true;
+				bInCatchUpUpdate = true;
 				xOwner.xRenderComponent.Update();
 				OnUpdate();
 				iClientDelayToCover--;
-				dp = false;
+				bInCatchUpUpdate = false;
 			}
 		}
 		public override void OnUpdate()

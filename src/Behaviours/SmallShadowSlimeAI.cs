@@ -514,13 +514,13 @@ namespace Behaviours
             this.OnUpdate();
             // When a client is behind, this runs one extra render and logic step per frame. The dr
             // flag stops the nested OnUpdate call from starting another catch-up step.
-            if (this.iClientDelayToCover > 0 && !this.dp)
+            if (this.iClientDelayToCover > 0 && !this.bInCatchUpUpdate)
             {
-                this.dp = true;
+                this.bInCatchUpUpdate = true;
                 this.xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 this.iClientDelayToCover--;
-                this.dp = false;
+                this.bInCatchUpUpdate = false;
             }    
         }
 

@@ -1334,18 +1334,18 @@ namespace Behaviours
         }
         /// <summary>
         /// Clients run one extra update per frame while iClientDelayToCover is positive, to catch
-        /// up with the host. dp stops the nested OnUpdate call from starting another catch-up.
+        /// up with the host. bInCatchUpUpdate stops the nested OnUpdate call from starting another catch-up.
         /// </summary>
         public override void OnClientUpdate()
         {
             OnUpdate();
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
         public override void OnUpdate()

@@ -157,19 +157,19 @@ namespace Behaviours
         }
 
         /// <summary>
-        /// When the client lags, one extra update with a forced render update runs per tick. The dp
+        /// When the client lags, one extra update with a forced render update runs per tick. The bInCatchUpUpdate
         /// flag blocks re-entry while that extra update is running.
         /// </summary>
         public override void OnClientUpdate()
         {
             OnUpdate();
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -1948,20 +1948,20 @@ namespace Behaviours
         public override void OnClientUpdate()
         {
             // Client catch-up works like this. While iClientDelayToCover is positive, each client
-            // frame runs a second update: the recursive call sees dp set, runs OnUpdate once and
+            // frame runs a second update: the recursive call sees bInCatchUpUpdate set, runs OnUpdate once and
             // does not recurse again. The client therefore moves at double speed until it has made
             // up about 85% of ClientDelayInFrames, which is the lag behind the host at the moment
             // an attack started.
             OnUpdate();
-            if(!dp)
+            if(!bInCatchUpUpdate)
             {
                 if(iClientDelayToCover>0)
                 {
                     iClientDelayToCover--;
-                    dp = true;
+                    bInCatchUpUpdate = true;
                     xOwner.xRenderComponent.Update();
                     OnClientUpdate();
-                    dp = false;
+                    bInCatchUpUpdate = false;
                 }
             }
         }

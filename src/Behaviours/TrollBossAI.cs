@@ -534,14 +534,14 @@ namespace Behaviours
         {
             this.OnUpdate();
             // The client runs one extra update per frame while it owes delay frames, so it can
-            // catch up. dp stops that extra update from triggering another one.
-            if (iClientDelayToCover > 0 && !dp)
+            // catch up. bInCatchUpUpdate stops that extra update from triggering another one.
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -370,18 +370,18 @@ namespace Behaviours
         {
             OnUpdate();
 
-            // The dp flag keeps the nested OnUpdate from running this block again. Each pass runs
+            // The bInCatchUpUpdate flag keeps the nested OnUpdate from running this block again. Each pass runs
             // one extra render and logic update to work off iClientDelayToCover, so a lagging
             // client catches up.
-            if (iClientDelayToCover > 0 && dp == false) //2nd update
+            if (iClientDelayToCover > 0 && bInCatchUpUpdate == false) //2nd update
             {
-                dp = true;
+                bInCatchUpUpdate = true;
 
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
 
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
 

@@ -226,14 +226,14 @@ namespace Behaviours
         {
             this.OnUpdate();
             // This runs one extra update per frame while there are frames of client delay to make
-            // up; the dp flag stops the nested OnUpdate from starting another catch-up step.
-            if (this.iClientDelayToCover > 0 && !dp)
+            // up; the bInCatchUpUpdate flag stops the nested OnUpdate from starting another catch-up step.
+            if (this.iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                this.dp = true;
+                this.bInCatchUpUpdate = true;
                 this.xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 this.iClientDelayToCover--;
-                this.dp = false;
+                this.bInCatchUpUpdate = false;
             }
         }
 

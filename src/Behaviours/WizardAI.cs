@@ -1067,15 +1067,15 @@ public class WizardAI : EnemyBehaviour
 
         OnUpdate();
 
-        // While there is client delay to make up, each client update runs one extra update. dp
+        // While there is client delay to make up, each client update runs one extra update. bInCatchUpUpdate
         // stops that extra OnUpdate from nesting again.
-        if (iClientDelayToCover > 0 && !dp)
+        if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
         {
-            dp = true;
+            bInCatchUpUpdate = true;
             xOwner.xRenderComponent.Update();
             OnUpdate();
             --iClientDelayToCover;
-            dp = false;
+            bInCatchUpUpdate = false;
         }
     }
 

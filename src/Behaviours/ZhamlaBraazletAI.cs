@@ -375,13 +375,13 @@ namespace Behaviours
             this.OnUpdate();
             // Clients that are behind run one extra update per frame to catch up. The dr flag
             // stops this from nesting.
-            if (this.iClientDelayToCover > 0 && !this.dp)
+            if (this.iClientDelayToCover > 0 && !this.bInCatchUpUpdate)
             {
-                this.dp = true;
+                this.bInCatchUpUpdate = true;
                 this.xOwner.xRenderComponent.Update();
                 this.OnUpdate();
                 this.iClientDelayToCover--;
-                this.dp = false;
+                this.bInCatchUpUpdate = false;
             }
         }
 

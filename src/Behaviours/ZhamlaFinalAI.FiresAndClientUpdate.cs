@@ -227,15 +227,15 @@ namespace Behaviours
 
             // The dr flag stops the nested OnUpdate from running catch-up again, so each client
             // update covers at most one frame of the remaining delay.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
 
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
 
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
     }

@@ -1191,13 +1191,13 @@ namespace Behaviours
                 // dr keeps the extra OnUpdate from starting another catch-up pass inside itself.
                 // Each frame therefore runs at most one extra step and iClientDelayToCover drops
                 // by exactly one.
-                if (!dp)
+                if (!bInCatchUpUpdate)
                 {
-                    dp = true;
+                    bInCatchUpUpdate = true;
                     this.xOwner.xRenderComponent.Update();
                     OnUpdate();
                     iClientDelayToCover--;
-                    dp = false;
+                    bInCatchUpUpdate = false;
                 }
             }
         }

@@ -1060,16 +1060,16 @@ namespace Behaviours
         {
             OnUpdate();
 
-            // The dp flag stops the catch-up update from running recursively. Each client frame
+            // The bInCatchUpUpdate flag stops the catch-up update from running recursively. Each client frame
             // runs at most one extra update until iClientDelayToCover reaches zero, letting
             // clients make up for network delay.
-            if (iClientDelayToCover > 0 && !dp)
+            if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
             {
-                dp = true;
+                bInCatchUpUpdate = true;
                 xOwner.xRenderComponent.Update();
                 OnUpdate();
                 iClientDelayToCover--;
-                dp = false;
+                bInCatchUpUpdate = false;
             }
         }
         public override void OnUpdate()

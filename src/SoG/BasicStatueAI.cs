@@ -867,15 +867,15 @@ namespace Behaviours
                 OnUpdate();
 
                 // Extra updates replay frames lost to network delay, one per call, until
-                // iClientDelayToCover runs out. dp stops the nested call from starting another
+                // iClientDelayToCover runs out. bInCatchUpUpdate stops the nested call from starting another
                 // round, and static collisions are resolved between steps.
-                if (!dp && iClientDelayToCover > 0)
+                if (!bInCatchUpUpdate && iClientDelayToCover > 0)
                 {
                     --iClientDelayToCover;
-                    dp = true;
+                    bInCatchUpUpdate = true;
                     Program.game._CollisionMaster_HandleStaticCollisions_SingleCollider(xOwner.xCollisionComponent.xMovementCollider);
                     OnClientUpdate();
-                    dp = false;
+                    bInCatchUpUpdate = false;
                 }
             }
             public override void OnUpdate()

@@ -1739,16 +1739,16 @@ namespace Behaviours
 
                 // Covers client lag by running OnUpdate a second time per frame while
                 // iClientDelayToCover > 0, and updating the render component first so animations
-                // advance in step. dp guards against re-entry, because OnUpdate can reach code
+                // advance in step. bInCatchUpUpdate guards against re-entry, because OnUpdate can reach code
                 // that sets iClientDelayToCover again. Each doubled frame takes one frame off the
                 // lag.
-                if (this.iClientDelayToCover > 0 && !dp)
+                if (this.iClientDelayToCover > 0 && !bInCatchUpUpdate)
                 {
-                    this.dp = true;
+                    this.bInCatchUpUpdate = true;
                     this.xOwner.xRenderComponent.Update();
                     OnUpdate();
                     this.iClientDelayToCover--;
-                    dp = false;
+                    bInCatchUpUpdate = false;
                 }
             }
 

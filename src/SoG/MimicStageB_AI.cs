@@ -1729,16 +1729,16 @@ namespace Behaviours
             {
                 this.OnUpdate();
 
-                // The dp guard stops the extra OnUpdate from nesting. Each client update runs one
+                // The bInCatchUpUpdate guard stops the extra OnUpdate from nesting. Each client update runs one
                 // extra step until iClientDelayToCover reaches 0, so the client catches up with
                 // the server's lead.
-                if (iClientDelayToCover > 0 && !dp)
+                if (iClientDelayToCover > 0 && !bInCatchUpUpdate)
                 {
-                    dp = true;
+                    bInCatchUpUpdate = true;
                     xOwner.xRenderComponent.Update();
                     OnUpdate();
                     iClientDelayToCover--;
-                    dp = false;
+                    bInCatchUpUpdate = false;
                 }
             }
 

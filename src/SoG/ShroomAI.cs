@@ -797,17 +797,17 @@ namespace Behaviours
                 this.OnUpdate();
                 if (this.iClientDelayToCover > 0)
                 {
-                    // The dp flag stops the nested OnUpdate from recursing into another catch-up
+                    // The bInCatchUpUpdate flag stops the nested OnUpdate from recursing into another catch-up
                     // step.
-                    if (this.dp == false)
+                    if (this.bInCatchUpUpdate == false)
                     {
-                        this.dp = true;
+                        this.bInCatchUpUpdate = true;
                         this.xOwner.xRenderComponent.Update();
                         Program.game._CollisionMaster_HandleStaticCollisions_SingleCollider(this.xOwner.xCollisionComponent.xMovementCollider);
                         OnUpdate();
                         this.iClientDelayToCover--;
 
-                        this.dp = false;
+                        this.bInCatchUpUpdate = false;
                     }
                 }
             }
