@@ -121,7 +121,7 @@ namespace SoG
                 }
                 lxBeamParts[iIndex].xTransform.v2Pos = v2Start + (v2Dir * (iDist * iIndex));
                 lxBeamParts[iIndex].fRotation = -Utility.Vector2ToRadians(v2Dir);
-                lxBeamParts[iIndex].bNo = false;
+                lxBeamParts[iIndex].bHidden = false;
                 // Every drawn part copies height and alpha from part 0, undoing the fade applied
                 // last frame.
                 lxBeamParts[iIndex].fVirtualHeight = lxBeamParts[0].fVirtualHeight;
@@ -142,7 +142,7 @@ namespace SoG
             // Unused parts are hidden, not removed.
             while (iIndex < iAntal)
             {
-                lxBeamParts[iIndex].bNo = true;
+                lxBeamParts[iIndex].bHidden = true;
                 iIndex++;
             }
 

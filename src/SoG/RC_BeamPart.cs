@@ -21,7 +21,7 @@ namespace SoG
         public Vector2 v2StartPos;
         public float fProgress;
         public int iToFade;
-        public bool bNo =false;
+        public bool bHidden =false;
         public RC_BeamPart(float fVirtualHeight,  float fBeamOffset, string sAssetPath)
         {
             enType = ComponentType.StaticRenderComponent;
@@ -38,19 +38,19 @@ namespace SoG
             txTexturePaths[3] = RenderMaster.contPlayerStuff.Load<Texture2D>(sAssetPath + "beam04");
             v2OffsetRenderPos.Y = fBeamOffset;
         }
-        public int iLoL;
+        public int iRenderCount;
         public override void Render(SpriteBatch spriteBatch)
         {
             // Counts up even while hidden, so the animation keeps its timing when drawing resumes.
-            iLoL++;
-            if (bNo)
+            iRenderCount++;
+            if (bHidden)
             {
                 return;
             }
             v2StartPos = xTransform.v2Pos;
             // Advances one frame every 5 renders over an 8-step cycle; steps 4..7 map to 3..0,
             // giving the sequence 0,1,2,3,3,2,1,0.
-            int iProfitLack =iLoL / 5;
+            int iProfitLack =iRenderCount / 5;
             iProfitLack = iProfitLack % 8;
             if (iProfitLack >= 4)
             {
