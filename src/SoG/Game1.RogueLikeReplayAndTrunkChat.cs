@@ -34,7 +34,7 @@ namespace SoG
                 msgResume.Write((byte)SystemMessageType.StunToSend);
                 msgResume.Write((byte)AdditionalMessageInfo.SubSystemSignalType);
                 msgResume.Write(CAS.LocalPlayer.xEntity.byPlayerNumberOnServer);
-                msgResume.Write((byte)SSST.Debug_Stun_Cancel);
+                msgResume.Write((byte)SubSystemSignalType.Debug_Stun_Cancel);
                 Program.game._Network_SendMessage(msgResume, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);               
             }
 

@@ -218,7 +218,7 @@ namespace SoG
         SubSystemSignalType = 0,
     }
 
-    public enum SSST : byte
+    public enum SubSystemSignalType : byte
     {
         Debug_Stun_Cancel = 0,
     }
