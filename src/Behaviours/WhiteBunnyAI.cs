@@ -438,12 +438,12 @@ namespace Behaviours
                 if (xKillingAP.xStats.sAttackHandle == "BoarCharge")
                 {
                     this.bKilledByBoar = true;
-                    // Instruction 4 only flags a boar kill on clients; it has no IIDS entry, so it
+                    // Instruction 4 only flags a boar kill on clients; it has no InstructionIDs entry, so it
                     // must stay distinct from 2 and 3.
                     SendClientInstruction(4);
                 }
 
-                SendClientInstruction((byte)IIDS.Kill, new float[] { v2FlyDir.X, v2FlyDir.Y });
+                SendClientInstruction((byte)InstructionIDs.Kill, new float[] { v2FlyDir.X, v2FlyDir.Y });
             }
         }
         /// <summary>
@@ -520,7 +520,7 @@ namespace Behaviours
             anim.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 3f;
             anim.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -10f);
 
-            SendClientInstruction((byte)IIDS.MadMax, new float[]{this.iSuperMadmanMaxCounter});
+            SendClientInstruction((byte)InstructionIDs.MadMax, new float[]{this.iSuperMadmanMaxCounter});
             // Rage lasts 300 updates.
             iSuperMadmanMaxCounter = 300;
         }
@@ -530,7 +530,7 @@ namespace Behaviours
         /// <summary>
         /// Instruction ids sent to clients; 4 is also used, for the boar flag.
         /// </summary>
-        public enum IIDS
+        public enum InstructionIDs
         {
             Kill = 2,
             MadMax = 3
@@ -577,12 +577,12 @@ namespace Behaviours
         #region Instructions
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)IIDS.Kill)
+            if (byInstructionID == (byte)InstructionIDs.Kill)
             {
                 Kill(new Vector2(afParams[0], afParams[1]));
                 bRunClientUpdate = true;
             }
-            else if (byInstructionID == (byte)IIDS.MadMax)
+            else if (byInstructionID == (byte)InstructionIDs.MadMax)
             {
                 // The server's count is set first, but MakeMadMax then resets it to 300.
                 this.iSuperMadmanMaxCounter = (int)afParams[0];
