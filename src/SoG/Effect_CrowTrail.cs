@@ -35,14 +35,14 @@ namespace SoG
         /// <summary>
         /// Used for moving stuff
         /// </summary>
-        public List<PAA> lxPositionsAndAnimations = new List<PAA>();
+        public List<PositionAndAnimation> lxPositionsAndAnimations = new List<PositionAndAnimation>();
 
-        public class PAA
+        public class PositionAndAnimation
         {
             public Vector2 v2Pos;
             public ushort iAnim;
 
-            public PAA(Vector2 v2Position, ushort iAnim)
+            public PositionAndAnimation(Vector2 v2Position, ushort iAnim)
             {
                 v2Pos = v2Position;
                 this.iAnim = iAnim;
@@ -53,9 +53,9 @@ namespace SoG
         /// Newest entry goes to index 0, so index d is the sample from d registrations back; the
         /// list keeps at most iHighestDelay + 1 entries, e.g. highest delay 8 keeps 9.
         /// </summary>
-        public void RegisterPAA(Vector2 v2Pos, byte byAnim)
+        public void RegisterPositionAndAnimation(Vector2 v2Pos, byte byAnim)
         {
-            lxPositionsAndAnimations.Insert(0, new PAA(v2Pos, byAnim));
+            lxPositionsAndAnimations.Insert(0, new PositionAndAnimation(v2Pos, byAnim));
             if (lxPositionsAndAnimations.Count > iHighestDelay + 1)
             {
                 lxPositionsAndAnimations.RemoveAt(lxPositionsAndAnimations.Count - 1);
@@ -123,7 +123,7 @@ namespace SoG
         public void Start()
         {
             this.bStarted = true;
-            this.lxPositionsAndAnimations = new List<PAA>();
+            this.lxPositionsAndAnimations = new List<PositionAndAnimation>();
         }
         public void Destroy()
         {
@@ -170,7 +170,7 @@ namespace SoG
                 {
                     foreach (SortedAnimated xAnimasa in kvpBirds.Value)
                     {
-                        // Assumes RegisterPAA has been called at least key + 1 times since Start;
+                        // Assumes RegisterPositionAndAnimation has been called at least key + 1 times since Start;
                         // otherwise this index is out of range.
                         xAnimasa.xTransform.v2Pos = lxPositionsAndAnimations[kvpBirds.Key].v2Pos;
                         xAnimasa.xRenderComponent.AsAnimated().SwitchAnimation(lxPositionsAndAnimations[kvpBirds.Key].iAnim);

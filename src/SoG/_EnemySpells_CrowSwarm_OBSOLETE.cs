@@ -301,7 +301,7 @@ namespace SoG
 
             // The current head position is recorded before the trail updates, so the delayed
             // lookups below include this tick.
-            xTrailEffect.RegisterPAA(xTransform.v2Pos, 0);
+            xTrailEffect.RegisterPositionAndAnimation(xTransform.v2Pos, 0);
             xTrailEffect.Update();
 
             // Startup: a tight spiral turning 0.2 rad per tick, while speed ramps from 1 by 0.1
