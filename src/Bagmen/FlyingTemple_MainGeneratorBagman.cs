@@ -39,12 +39,12 @@ namespace Bagmen
 		public _Effect_GlowTrailAfterglow xSecondGlow_Right;
 
 		/// <summary>
-		/// Main-generator positions are written in the main room's coordinates. p holds the same
+		/// Main-generator positions are written in the main room's coordinates. v2MainGeneratorOrigin holds the same
 		/// point as v2StartOfMainGenerator, and the other generators reuse those positions by
-		/// subtracting p and adding their own start.
+		/// subtracting v2MainGeneratorOrigin and adding their own start.
 		/// </summary>
 		public Vector2 v2StartOfMainGenerator = new Vector2(158f, 497f);
-		public Vector2 p = new Vector2(158f, 497f);
+		public Vector2 v2MainGeneratorOrigin = new Vector2(158f, 497f);
 		/// <summary>
 		/// For example, the big screen at (282, 547) on the second generator lands at (282 - 158 +
 		/// 10132, 547 - 497 + 67) = (10256, 117).
@@ -125,7 +125,7 @@ namespace Bagmen
 				xFirstGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator1"),
 				                                                                  new Vector2(0, 400), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
 			}
-			// Second generator restore. It uses the main-generator layout shifted by -p +
+			// Second generator restore. It uses the main-generator layout shifted by -v2MainGeneratorOrigin +
 			// v2StartOfSecondGenerator.
 			if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._MainStory_FlyingTemple_StartedGeneratorB)) //01: Second Generator
 			{
@@ -136,25 +136,25 @@ namespace Bagmen
 				
 				// Each reassignment here replaces the field set by the main-generator block when
 				// both flags are present. The earlier effect stays in the effect list.
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBigScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xEmblemEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xKeyboardEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xLeftScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xRightScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xTopLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(5, Animation.CancelOptions.RestartIfPlaying);
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(6, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(7, Animation.CancelOptions.RestartIfPlaying);
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
@@ -163,7 +163,7 @@ namespace Bagmen
 				// generator offset.
 				xLockLightMid = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 162f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xLockLightMid.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
-				// The floor and wall trail positions are absolute, not derived from p.
+				// The floor and wall trail positions are absolute, not derived from v2MainGeneratorOrigin.
 				xSecondGlow_Right = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_rightgenerator_floor"),
 				                                                                                        new Vector2(10101, 132), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
 				// Both floor pieces of the second generator are stored in xSecondGlow, so after
@@ -185,25 +185,25 @@ namespace Bagmen
 				(xCrystalBotLeft.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying); //Crystals done
 				(xCrystalBotRight.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying); //Crystals done
 				 
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBigScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xEmblemEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xKeyboardEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xLeftScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xRightScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xTopLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(5, Animation.CancelOptions.RestartIfPlaying);
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(6, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(7, Animation.CancelOptions.RestartIfPlaying);
 				// The top power lines on this generator keep the same virtual height of 70.
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
@@ -329,34 +329,34 @@ namespace Bagmen
 			// of them match 10 to 19.
 			if (byInstructionID == 10) //Keyboard
 			{
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 			}
 			else if (byInstructionID == 11) //Screenz 
 			{
 				// Sets the main-generator glow's counter to -200. xFirstGlow must already exist,
 				// from instruction 5 or from the flag 28 restore, or this throws.
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xFirstGlow.xRenderComponent as GlowTrailConPostRenderComponent).iCounter = -200;
 			}
 			else if (byInstructionID == 12) //Left and Right screen
 			{
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 			}
 			else if (byInstructionID == 13) //Top power on generator
 			{
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				// The top-right line is placed at x = 323 here, while OnAdd restores it at 324.
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
 			}
 			else if (byInstructionID == 14) // Bottom PowerLines 
 			{
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
 			}
 			else if (byInstructionID == 15) // Glow trails on generator 2
@@ -411,7 +411,7 @@ namespace Bagmen
 			}
 			else if (byInstructionID == 18) //Emblem
 			{
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - p + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 			}
 			else if (byInstructionID == 19) //Movement
 			{
@@ -445,31 +445,31 @@ namespace Bagmen
 			// trailing else-if branches.
 			if (byInstructionID == 20) //Keyboard
 			{
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 			}
 			else if (byInstructionID == 21) //Big screen
 			{
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xFirstGlow.xRenderComponent as GlowTrailConPostRenderComponent).iCounter = +200;
 			}
 			else if (byInstructionID == 22) //Left and Right screen
 			{
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 			}
 			else if (byInstructionID == 23) //Top power on generator
 			{
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
 			}
 			else if (byInstructionID == 24) // Bottom PowerLines
 			{
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
 			}
 			else if (byInstructionID == 25) // Glow trails on generator 3
@@ -528,7 +528,7 @@ namespace Bagmen
 			}
 			else if (byInstructionID == 28) //Emblem
 			{
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - p + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
 			}
 			else if (byInstructionID == 29) //Movement
 			{
