@@ -44,7 +44,7 @@ namespace SoG
                 if (asParts.Length > 2 && asParts[1] == "Coin" && System.Enum.TryParse("Misc_CoinValue_" + asParts[2], out enCoinValue))
                     xDesc.iValue = SpellVariable.GetInt(enCoinValue);
             }
-            // The pet menu's feed list (ShopMenu.11) lists the items of this category.
+            // The pet menu's feed list (ShopMenu.FeedListAndSelection.cs) lists the items of this category.
             if (PetCodex.denxFoodInfo.ContainsKey(enType))
                 xDesc.lenCategory.Add(ItemCategories.PetFood);
             return xDesc;

@@ -279,7 +279,7 @@ namespace SoG
             Misc_ButterflyMatriarch,
             Misc_FollowCard,
 
-            // The pets are 10000 on, as the save's load equips them (Game1.67.cs: 10000-10018).
+            // The pets are 10000 on, as the save's load equips them (Game1.CharacterFileLoading.cs: 10000-10018).
             Pet_Arcadia_FluffyFeathers = 10000,
             Pet_Arcadia_GoldenLood,
             Pet_Arcadia_HealthLood,
