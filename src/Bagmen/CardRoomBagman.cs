@@ -140,21 +140,21 @@ namespace Bagmen
 
         public void AddFlameAt(Vector2 v2, bool bInstant = false, bool bPostCatalystVersion = false)
         {
-            string str = "";
+            string sColor = "";
             // Acts as an exclusive-or: with bRedFirst set, ordinary flames use the red texture and
             // post-catalyst flames use the plain one, so the colour swaps when the wall is
             // reforged.
             if ((bPostCatalystVersion && !this.bRedFirst) || (this.bRedFirst && !bPostCatalystVersion))
             {
-                str = "Red";
+                sColor = "Red";
             }
             Dictionary<ushort, Animation> animations = new Dictionary<ushort, Animation>();
             // Animation 0 is the ignition and hands over to animation 1 when it ends; animation 1
             // restarts at frame 8 and repeats itself at its end, giving a lit loop that never
             // replays the ignition.
-            animations[0] = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Light" + str), new Vector2(12f, 15f), 4, 7, 0x15, 0x17, 0, 0, 0x11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] { 1f })) });
-            animations[1] = new Animation(1, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Light" + str), new Vector2(12f, 15f), 4, 13, 0x15, 0x17, 0, 0, 0x11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] { 8f })), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] { 1f })) });
-            animations[2] = new Animation(2, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Light" + str), new Vector2(12f, 15f), 4, 13, 0x15, 0x17, 0, 0, 0x11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
+            animations[0] = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Light" + sColor), new Vector2(12f, 15f), 4, 7, 0x15, 0x17, 0, 0, 0x11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] { 1f })) });
+            animations[1] = new Animation(1, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Light" + sColor), new Vector2(12f, 15f), 4, 13, 0x15, 0x17, 0, 0, 0x11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] { 8f })), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] { 1f })) });
+            animations[2] = new Animation(2, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Light" + sColor), new Vector2(12f, 15f), 4, 13, 0x15, 0x17, 0, 0, 0x11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
             // An instant flame starts directly in animation 1, skipping ignition, which is used
             // when redrawing already-lit lanterns on entry or after a refill.
             SortedAnimated component = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2 + new Vector2(3f, 8f), (ushort)(bInstant ? 1 : 0), animations));
@@ -181,19 +181,19 @@ namespace Bagmen
         {
             // Picks a random non-empty subset of the cues: the mask is drawn from 1 to 2^n - 1, so
             // at least one cue always plays and up to all of them layer together.
-            List<string> list = new List<string> { "CardCatalyst_LanternLightC", "CardCatalyst_LanternLightD" };
+            List<string> lsCues = new List<string> { "CardCatalyst_LanternLightC", "CardCatalyst_LanternLightD" };
             int iMask = 0;
             while (iMask == 0)
             {
-                iMask = SoG.CAS.RandomInVisual.Next((int)Math.Pow(2.0, (double)list.Count));
+                iMask = SoG.CAS.RandomInVisual.Next((int)Math.Pow(2.0, (double)lsCues.Count));
             }
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < lsCues.Count; i++)
             {
                 // Bit i of the mask selects cue i (CreateIntMask's layers are 1-based); with two
                 // cues the masks 1..3 map to C alone, D alone, or both.
                 if (SoG.Utility.BitLayerOverlap(SoG.Utility.CreateIntMask(new int[] { i + 1 }), iMask))
                 {
-                    SoG.CAS.SoundSystem.PlayCue(list[i], v2);
+                    SoG.CAS.SoundSystem.PlayCue(lsCues[i], v2);
                 }
             }
         }
@@ -206,11 +206,11 @@ namespace Bagmen
             if (((SoG.CAS.NetworkRole != SoG.NetworkHelperInterface.NetworkRole.Client) && !this.bCheckedCards) && new Rectangle(0x57, 0x8c, 0x1ca, 0x7e).Contains(SoG.Utility.Vector2ToPoint(SoG.CAS.LocalPlayer.xEntity.xTransform.v2Pos)))
             {
                 this.bCheckedCards = true;
-                int num = 0;
+                int iCards = 0;
                 int count = SoG.CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count;
                 if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.LocalOnly)
                 {
-                    num = count;
+                    iCards = count;
                 }
                 else
                 {
@@ -224,16 +224,16 @@ namespace Bagmen
                             set.Add(types);
                         }
                     }
-                    num = set.Count;
+                    iCards = set.Count;
                 }
                 // Clamped to the slot count so later slot indexing stays in range however many
                 // cards exist.
-                num = Math.Min(this.lv2CardSlotsTL.Count, num);
+                iCards = Math.Min(this.lv2CardSlotsTL.Count, iCards);
                 // A lower count is ignored; the wall never loses lanterns from this check.
-                if (num > this.iCardsNow)
+                if (iCards > this.iCardsNow)
                 {
-                    this.CardAmountIncreased(num);
-                    base.SendNetworkInstruction((byte)0, new float[] { num });
+                    this.CardAmountIncreased(iCards);
+                    base.SendNetworkInstruction((byte)0, new float[] { iCards });
                 }
             }
             // One counter is shared by every state; each state transition resets it to 0, and its
@@ -245,20 +245,20 @@ namespace Bagmen
             {
                 if (this.iCardAddState == 2)
                 {
-                    int num4 = 8;
+                    int iMinDelay = 8;
                     if (this.iCardsAddedThisVisit > 0x1d)
                     {
-                        num4 = 6;
+                        iMinDelay = 6;
                     }
                     else if (this.iCardsAddedThisVisit > 0x12)
                     {
-                        num4 = 4;
+                        iMinDelay = 4;
                     }
                     // Lighting speeds up as more cards are added: 30 ticks for the first, 26, 22,
                     // … down to a floor of 8, then 4 after 18 cards and 6 after 29 cards this
                     // visit.
-                    int num5 = Math.Max(30 - (this.iCardsAddedThisVisit * 4), num4);
-                    if (this.iCardAddCounter >= num5)
+                    int iDelay = Math.Max(30 - (this.iCardsAddedThisVisit * 4), iMinDelay);
+                    if (this.iCardAddCounter >= iDelay)
                     {
                         this.iCardAddCounter = 0;
                         this.iCardsAddedThisVisit++;
@@ -292,14 +292,14 @@ namespace Bagmen
                 {
                     if (this.lxActiveFlames.Count > 0)
                     {
-                        int num6 = 5;
+                        int iMinDelay2 = 5;
                         // Removal speeds up as flames vanish: 41 flames gives 30 ticks, each
                         // removed flame takes 4 off, floored at 5.
-                        int num7 = Math.Max(30 - ((0x29 - this.lxActiveFlames.Count) * 4), num6);
-                        if (this.iCardAddCounter >= num7)
+                        int iDelay2 = Math.Max(30 - ((0x29 - this.lxActiveFlames.Count) * 4), iMinDelay2);
+                        if (this.iCardAddCounter >= iDelay2)
                         {
                             this.iCardAddCounter = 0;
-                            string str = this.bRedFirst ? "Red" : "";
+                            string sColor = this.bRedFirst ? "Red" : "";
                             int index = SoG.CAS.RandomInVisual.Next(this.lxActiveFlames.Count);
                             Vector2 v2Pos = this.lxActiveFlames[index].xTransform.v2Pos;
                             this.lxActiveFlames[index].bToBeDestroyed = true;
@@ -316,7 +316,7 @@ namespace Bagmen
                             Dictionary<ushort, Animation> dictionary2 = new Dictionary<ushort, Animation>();
                             // The "Red" suffix here follows bRedFirst directly, so departing cards
                             // match the colour of the pre-catalyst flames.
-                            dictionary2[0] = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Card" + str), new Vector2(5f, 6f), 4, 7, 12, 12, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
+                            dictionary2[0] = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Card" + sColor), new Vector2(5f, 6f), 4, 7, 12, 12, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
                             if (SoG.CAS.RandomInVisual.Next(2) == 0)
                             {
                                 dictionary2[0].enSpriteEffect = SpriteEffects.FlipHorizontally;
@@ -348,38 +348,38 @@ namespace Bagmen
                         this.xMidBall.xRenderComponent.Unregister();
                         SoG.Program.game.xRenderMaster.RegisterGUIRenderComponent(this.xMidBall.xRenderComponent, true);
                     }
-                    Vector2 v4 = new Vector2(0f, -2f);
-                    float num8 = 60f;
+                    Vector2 v2Up = new Vector2(0f, -2f);
+                    float fTurnTime = 60f;
                     for (int i = 0; i < this.lxCardKeepers.Count; i++)
                     {
                         CardKeeper keeper = this.lxCardKeepers[i];
                         // Each card's heading blends from its outward drift to straight up over 60
                         // counter units, while its speed and spin slow to zero.
-                        Vector2 vector = Vector2.Lerp(keeper.v2MainDirection, v4, keeper.fCounter / num8);
+                        Vector2 v2Direction = Vector2.Lerp(keeper.v2MainDirection, v2Up, keeper.fCounter / fTurnTime);
                         keeper.fCounter += keeper.fTimeWarp;
                         keeper.iGlitterCounter++;
-                        if (keeper.fCounter < num8)
+                        if (keeper.fCounter < fTurnTime)
                         {
-                            keeper.xCard.xTransform.v2Pos += (Vector2)(vector * (1.5f * (1f - (keeper.fCounter / num8))));
-                            keeper.xCard.xRenderComponent.AsAnimated().fPersistentTimeWarp = 3f - (2f * (keeper.fCounter / num8));
+                            keeper.xCard.xTransform.v2Pos += (Vector2)(v2Direction * (1.5f * (1f - (keeper.fCounter / fTurnTime))));
+                            keeper.xCard.xRenderComponent.AsAnimated().fPersistentTimeWarp = 3f - (2f * (keeper.fCounter / fTurnTime));
                         }
                     }
                 }
                 else if (this.iCardAddState == 11)
                 {
                     Vector2 v6 = new Vector2(319f, 81f);
-                    int num9 = 4;
+                    int iDelay3 = 4;
                     // Cards are pulled into the ball faster as fewer remain: every 4 ticks, then 3
                     // below 28 cards, then 2 below 14.
                     if (this.lxCardKeepers.Count < 0x1c)
                     {
-                        num9 = 3;
+                        iDelay3 = 3;
                     }
                     if (this.lxCardKeepers.Count < 0xe)
                     {
-                        num9 = 2;
+                        iDelay3 = 2;
                     }
-                    if (this.iCardAddCounter >= num9)
+                    if (this.iCardAddCounter >= iDelay3)
                     {
                         this.iCardAddCounter = 0;
                         CardKeeper keeper2 = this.lxCardKeepers[0];
@@ -401,10 +401,10 @@ namespace Bagmen
                         SoG.Program.game._EntityMaster_AddWatcher(new LerpToColor(xCard.xRenderComponent, cFirstColor, 6, -1, false), true);
                         // The streak is scaled to reach the ball: 1.0 per 100 pixels of distance,
                         // rotated to point from the card to the centre.
-                        float num10 = Vector2.Distance(v6, xCard.xTransform.v2Pos) / 100f;
+                        float fScale = Vector2.Distance(v6, xCard.xTransform.v2Pos) / 100f;
                         xCard.xRenderComponent.fRotation = SoG.Utility.Vector2ToRadiansReverse(v6 - keeper2.xCard.xTransform.v2Pos) - 1.57079637f;
                         SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xCard.xRenderComponent, 8, 1f, 0f), true);
-                        SoG.Program.game._EntityMaster_AddWatcher(new ScaleOutRenderComponent(xCard.xRenderComponent, 8, num10, true, 0, null), true);
+                        SoG.Program.game._EntityMaster_AddWatcher(new ScaleOutRenderComponent(xCard.xRenderComponent, 8, fScale, true, 0, null), true);
                     }
                     // Shake is renewed every tick while cards remain and stops once the last card
                     // is absorbed.
@@ -422,17 +422,17 @@ namespace Bagmen
                 {
                     // The burst happens 26 ticks into state 12, with two more zoom pulses 12 and
                     // 24 ticks later.
-                    int num11 = 0x1a;
-                    if (this.iCardAddCounter == num11)
+                    int iBurstTick = 0x1a;
+                    if (this.iCardAddCounter == iBurstTick)
                     {
-                        Vector2 vector3 = new Vector2(319f, 81f);
+                        Vector2 v2BallCenter = new Vector2(319f, 81f);
                         SoG.CAS.Camera.SetShake(60);
-                        SoG.Program.game.xRenderMaster.xCoolZoomControls.Enter(vector3 - SoG.CAS.Camera.v2TopLeft, 30, 5, 50, 2, 0.3f, 0.1f, 0f);
+                        SoG.Program.game.xRenderMaster.xCoolZoomControls.Enter(v2BallCenter - SoG.CAS.Camera.v2TopLeft, 30, 5, 50, 2, 0.3f, 0.1f, 0f);
                         // Passing 41 drives the room to its brightest level of 0.1 darkness.
                         this.SetDarknessBasedOnCards(0x29, 0.85f);
-                        SoG.Program.game._EffectMaster_CreateParticleExplosion(vector3, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall }, 0x28, 0f, 0f, 3f, 5f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
-                        SoG.Program.game._EffectMaster_CreateParticleExplosion(vector3, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleMedium }, 30, 1.0367256f, 0f, 3f, 4f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
-                        SoG.Program.game._EffectMaster_CreateParticleExplosion(vector3, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig }, 20, 2.0734513f, 0f, 2.5f, 3f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
+                        SoG.Program.game._EffectMaster_CreateParticleExplosion(v2BallCenter, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall }, 0x28, 0f, 0f, 3f, 5f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
+                        SoG.Program.game._EffectMaster_CreateParticleExplosion(v2BallCenter, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleMedium }, 30, 1.0367256f, 0f, 3f, 4f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
+                        SoG.Program.game._EffectMaster_CreateParticleExplosion(v2BallCenter, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig }, 20, 2.0734513f, 0f, 2.5f, 3f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
                         this.xCatalyst = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(319f, 175f), new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/Red/CatalystPulse"), new Vector2(9f, 10f), 4, 8, 0x13, 20, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                         // Advanced by 12 ticks and updated once so the catalyst appears mid-pulse
                         // on its first frame.
@@ -440,7 +440,7 @@ namespace Bagmen
                         this.xCatalyst.xRenderComponent.Update();
                         // The catalyst's transform sits at y 175 but it is drawn at the ball's
                         // height, y 81; state 13 lowers this offset to land it.
-                        this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y = vector3.Y - this.xCatalyst.xTransform.v2Pos.Y;
+                        this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y = v2BallCenter.Y - this.xCatalyst.xTransform.v2Pos.Y;
                         this.xCatalyst.xRenderComponent.fVirtualHeight = -10f;
                         this.xCatalyst.xRenderComponent.fAlpha = 1f;
                         this.xCatalyst.xRenderComponent.xTransform = this.xCatalyst.xTransform;
@@ -448,17 +448,17 @@ namespace Bagmen
                         this.rcCatalystShadow.fScale = 0.4f;
                         SoG.Program.game.xRenderMaster.RegisterBelowSorted(this.rcCatalystShadow);
                     }
-                    if (this.iCardAddCounter == (num11 + 12))
+                    if (this.iCardAddCounter == (iBurstTick + 12))
                     {
                         SoG.Program.game.xRenderMaster.xCoolZoomControls.Enter(new Vector2(319f, 81f) - SoG.CAS.Camera.v2TopLeft, 30, 5, 50, 2, 0.3f, 0.1f, 0f);
                     }
-                    if (this.iCardAddCounter == (num11 + 0x18))
+                    if (this.iCardAddCounter == (iBurstTick + 0x18))
                     {
                         SoG.Program.game.xRenderMaster.xCoolZoomControls.Enter(new Vector2(319f, 81f) - SoG.CAS.Camera.v2TopLeft, 30, 5, 50, 2, 0.3f, 0.1f, 0f);
                     }
                     // After the burst one post-catalyst flame relights per tick, refilling slots
                     // in the shuffled order until all are lit.
-                    if ((this.iCardAddCounter > num11) && (this.lxActiveFlames.Count < this.lv2CardSlotsTL.Count))
+                    if ((this.iCardAddCounter > iBurstTick) && (this.lxActiveFlames.Count < this.lv2CardSlotsTL.Count))
                     {
                         bool bPostCatalystVersion = true;
                         this.AddFlameAt(this.lv2CardSlotsTL[this.lxActiveFlames.Count], false, bPostCatalystVersion);
@@ -473,14 +473,14 @@ namespace Bagmen
                 {
                     // Descent speed ramps by 0.025 per tick up to 0.5; below an offset of -16 it
                     // falls freely, then eases toward -13 where it stops.
-                    float num12 = Math.Min((float)0.5f, (float)(((float)this.iCardAddCounter) * 0.025f));
+                    float fSpeed = Math.Min((float)0.5f, (float)(((float)this.iCardAddCounter) * 0.025f));
                     if (this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y < -16f)
                     {
-                        this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y += num12;
+                        this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y += fSpeed;
                     }
                     else if (this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y < -13f)
                     {
-                        this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y += num12 - (0.1f * (-this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y - 13f));
+                        this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y += fSpeed - (0.1f * (-this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y - 13f));
                     }
                     else
                     {
@@ -492,8 +492,8 @@ namespace Bagmen
                 }
                 else if (this.iCardAddState == 20)
                 {
-                    int num13 = 40;
-                    if (this.iCardAddCounter < num13)
+                    int iLiftTicks = 40;
+                    if (this.iCardAddCounter < iLiftTicks)
                     {
                         // Raises the catalyst 10 pixels over 40 ticks above the main character.
                         this.xCatalyst.xTransform.v2Pos.Y -= 0.25f;
