@@ -19,7 +19,7 @@ namespace Bagmen
 		{
 			int iBest = -1;
 			xActor = null;
-			bool result = false;
+			bool bTie = false;
 			foreach (KeyValuePair<WorldActor, int> keyValuePair in this.dxiCaughtFishies)
 			{
 				if (keyValuePair.Value > iBest)
@@ -28,14 +28,14 @@ namespace Bagmen
 					xActor = keyValuePair.Key;
 					// A new higher count clears an earlier tie, so only a tie at the final best
 					// score counts.
-					result = false;
+					bTie = false;
 				}
 				else if (keyValuePair.Value == iBest)
 				{
-					result = true;
+					bTie = true;
 				}
 			}
-			return !result;
+			return !bTie;
 		}
 
 		public void Render(SpriteBatch spriteBatch)
@@ -50,15 +50,15 @@ namespace Bagmen
 					// check keeps the frame index in range before it is used.
 					if (sortedAnimated.xTransform.v2Pos != Vector2.Zero && FishingPlate.ddiv2LineOffset.ContainsKey(playerEntity.xRenderComponent.iActiveAnimation) && FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation].Count > playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame)
 					{
-						List<Vector2> list = Utility.BresenhamLine((int)sortedAnimated.xTransform.v2Pos.X + 1, (int)sortedAnimated.xTransform.v2Pos.Y - 3, (int)Math.Round((double)playerEntity.xTransform.v2Pos.X) - 1 + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].X, (int)Math.Round((double)playerEntity.xTransform.v2Pos.Y) + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].Y);
+						List<Vector2> lv2Line = Utility.BresenhamLine((int)sortedAnimated.xTransform.v2Pos.X + 1, (int)sortedAnimated.xTransform.v2Pos.Y - 3, (int)Math.Round((double)playerEntity.xTransform.v2Pos.X) - 1 + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].X, (int)Math.Round((double)playerEntity.xTransform.v2Pos.Y) + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].Y);
 						// The line fades to transparent at its middle and reaches alpha 0.3 at
 						// both ends. Example: with 10 points, iHalf is 5, point 0 has alpha 0.3
 						// and point 5 has alpha 0. Lines shorter than 5 points are skipped.
-						if (list.Count >= 5)
+						if (lv2Line.Count >= 5)
 						{
 							float fAlpha = 1f;
-							int iHalf = list.Count / 2;
-							for (int i = 0; i < list.Count; i++)
+							int iHalf = lv2Line.Count / 2;
+							for (int i = 0; i < lv2Line.Count; i++)
 							{
 								if (i < iHalf)
 								{
@@ -68,7 +68,7 @@ namespace Bagmen
 								{
 									fAlpha = 0.3f * ((float)(i - iHalf) / (float)iHalf);
 								}
-								spriteBatch.Draw(RenderMaster.txNoTex, list[i] - Program.game.xCamera.v2TopLeft, null, Color.Azure * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+								spriteBatch.Draw(RenderMaster.txNoTex, lv2Line[i] - Program.game.xCamera.v2TopLeft, null, Color.Azure * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 							}
 						}
 					}
@@ -78,23 +78,23 @@ namespace Bagmen
 					SortedAnimated sortedAnimated2 = this.dxxFloats[keyValuePair.Key];
 					if (!(sortedAnimated2.xTransform.v2Pos == Vector2.Zero))
 					{
-						Vector2 vector = Vector2.Zero;
+						Vector2 v2RodTip = Vector2.Zero;
 						if ((keyValuePair.Key as NPC).enType == NPCCodex.NPCTypes.Main_Polarn)
 						{
 							// The rod tip offset differs for Main_Polarn. The same offsets are
 							// used in Update's flight code, so the two places must stay in step.
-							vector = keyValuePair.Key.xTransform.v2Pos + new Vector2(15f, -31f);
+							v2RodTip = keyValuePair.Key.xTransform.v2Pos + new Vector2(15f, -31f);
 						}
 						else
 						{
-							vector = keyValuePair.Key.xTransform.v2Pos + new Vector2(16f, -30f);
+							v2RodTip = keyValuePair.Key.xTransform.v2Pos + new Vector2(16f, -30f);
 						}
-						List<Vector2> list2 = Utility.BresenhamLine((int)sortedAnimated2.xTransform.v2Pos.X + 1, (int)sortedAnimated2.xTransform.v2Pos.Y - 3, (int)vector.X, (int)vector.Y);
-						if (list2.Count >= 5)
+						List<Vector2> lv2Line2 = Utility.BresenhamLine((int)sortedAnimated2.xTransform.v2Pos.X + 1, (int)sortedAnimated2.xTransform.v2Pos.Y - 3, (int)v2RodTip.X, (int)v2RodTip.Y);
+						if (lv2Line2.Count >= 5)
 						{
 							float fAlpha = 1f;
-							int iHalf = list2.Count / 2;
-							for (int j = 0; j < list2.Count; j++)
+							int iHalf = lv2Line2.Count / 2;
+							for (int j = 0; j < lv2Line2.Count; j++)
 							{
 								if (j < iHalf)
 								{
@@ -104,7 +104,7 @@ namespace Bagmen
 								{
 									fAlpha = 0.3f * ((float)(j - iHalf) / (float)iHalf);
 								}
-								spriteBatch.Draw(RenderMaster.txNoTex, list2[j] - Program.game.xCamera.v2TopLeft, null, Color.Azure * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+								spriteBatch.Draw(RenderMaster.txNoTex, lv2Line2[j] - Program.game.xCamera.v2TopLeft, null, Color.Azure * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 							}
 						}
 					}
@@ -381,16 +381,16 @@ namespace Bagmen
 				else if (keyValuePair.Value.iState == 2)
 				{
 					keyValuePair.Value.iCounter++;
-					Vector2 vector = Vector2.Zero;
+					Vector2 v2RodTipOffset = Vector2.Zero;
 					if (keyValuePair.Key is NPC)
 					{
 						if ((keyValuePair.Key as NPC).enType == NPCCodex.NPCTypes.Main_Polarn)
 						{
-							vector = new Vector2(15f, -31f);
+							v2RodTipOffset = new Vector2(15f, -31f);
 						}
 						else
 						{
-							vector = new Vector2(16f, -30f);
+							v2RodTipOffset = new Vector2(16f, -30f);
 						}
 					}
 					else if (keyValuePair.Key is PlayerEntity)
@@ -398,18 +398,18 @@ namespace Bagmen
 						PlayerEntity playerEntity = keyValuePair.Key as PlayerEntity;
 						if (FishingPlate.ddiv2LineOffset.ContainsKey(playerEntity.xRenderComponent.iActiveAnimation) && FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation].Count > playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame)
 						{
-							vector = FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame];
+							v2RodTipOffset = FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame];
 						}
 						if (playerEntity.byAnimationDirection == 3)
 						{
-							vector.X -= 4f;
+							v2RodTipOffset.X -= 4f;
 						}
 						else
 						{
-							vector.X += 4f;
+							v2RodTipOffset.X += 4f;
 						}
 					}
-					vector = Utility.Vector2_ToInts(vector);
+					v2RodTipOffset = Utility.Vector2_ToInts(v2RodTipOffset);
 					float fDropDistance = 21f;
 					if (keyValuePair.Key is NPC)
 					{
@@ -418,7 +418,7 @@ namespace Bagmen
 					// The float drops from the rod tip over 15 ticks. NPCs drop 24 pixels instead
 					// of 21. Example: at counter 5 a player's float sits 21*5/15 = 7 pixels below
 					// the tip.
-					Vector2 v2FloatOffset = vector + new Vector2(0f, fDropDistance * ((float)keyValuePair.Value.iCounter / 15f));
+					Vector2 v2FloatOffset = v2RodTipOffset + new Vector2(0f, fDropDistance * ((float)keyValuePair.Value.iCounter / 15f));
 					SortedAnimated sortedAnimated = this.dxxFloats[keyValuePair.Key];
 					sortedAnimated.xTransform.v2Pos = v2FloatOffset + keyValuePair.Key.xTransform.v2Pos;
 					// On tick 15 the float lands and state 3 waits for a bite. If this actor is
@@ -532,7 +532,7 @@ namespace Bagmen
 				this.iCounter++;
 				// NPC bite schedules in match ticks. Each NPC lands its fish 240 ticks after a
 				// bite, so a bite at 2600 lands at 2840, which is still before the 3000 end.
-				List<int> list = new List<int>
+				List<int> liRivalBites = new List<int>
 				{
 					200,
 					800,
@@ -541,7 +541,7 @@ namespace Bagmen
 					2250,
 					2600
 				};
-				List<int> list2 = new List<int>
+				List<int> liPolarnBites = new List<int>
 				{
 					110,
 					600,
@@ -549,19 +549,19 @@ namespace Bagmen
 					2000,
 					2500
 				};
-				if (list.Contains(this.iCounter))
+				if (liRivalBites.Contains(this.iCounter))
 				{
 					this.NPCBite(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival] as NPC);
 				}
-				if (list.Contains(this.iCounter - 240))
+				if (liRivalBites.Contains(this.iCounter - 240))
 				{
 					this.NPCGetFish(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival] as NPC, this.xFakePlateMaster.GetRandomDrop());
 				}
-				if (list2.Contains(this.iCounter))
+				if (liPolarnBites.Contains(this.iCounter))
 				{
 					this.NPCBite(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Polarn] as NPC);
 				}
-				if (list2.Contains(this.iCounter - 240))
+				if (liPolarnBites.Contains(this.iCounter - 240))
 				{
 					this.NPCGetFish(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Polarn] as NPC, this.xFakePlateMaster.GetRandomDrop());
 				}
