@@ -216,7 +216,7 @@ namespace Bagmen
 					}
 				}
 			}
-			bool flag9 = true;
+			bool bDoorMayOpen = true;
 			// A door-open flag starts true and is cleared by any player left of x 700 who faces
 			// the door: direction 0 anywhere in that band, direction 1 only at x 365 or less,
 			// direction 3 only at x 335 or more.
@@ -228,21 +228,21 @@ namespace Bagmen
 					bool flag11 = view.xEntity.byAnimationDirection == 0;
 					if (flag11)
 					{
-						flag9 = false;
+						bDoorMayOpen = false;
 					}
 					else
 					{
 						bool flag12 = view.xEntity.byAnimationDirection == 1 && view.xEntity.xTransform.v2Pos.X <= 365f;
 						if (flag12)
 						{
-							flag9 = false;
+							bDoorMayOpen = false;
 						}
 						else
 						{
 							bool flag13 = view.xEntity.byAnimationDirection == 3 && view.xEntity.xTransform.v2Pos.X >= 335f;
 							if (flag13)
 							{
-								flag9 = false;
+								bDoorMayOpen = false;
 							}
 						}
 					}
@@ -253,7 +253,7 @@ namespace Bagmen
 			{
 				// Only the host or a single-player game decides to open; clients follow through
 				// the instruction sent by OpenDoor.
-				bool flag15 = flag9 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client;
+				bool flag15 = bDoorMayOpen && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client;
 				if (flag15)
 				{
 					this.OpenDoor();
@@ -264,7 +264,7 @@ namespace Bagmen
 				bool flag16 = this.iDoorState == 1;
 				if (flag16)
 				{
-					bool flag17 = !flag9 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client;
+					bool flag17 = !bDoorMayOpen && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client;
 					if (flag17)
 					{
 						this.CloseDoor();
