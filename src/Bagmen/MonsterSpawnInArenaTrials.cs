@@ -204,9 +204,9 @@ public class MonsterSpawnInArenaTrials : Bagman
                     v2Dir.Normalize();
                     // One random value drives both lifetime (35 to 59 frames) and animation speed
                     // (0.7x to 1.3x), so particles that live longer also animate faster.
-                    float num = (float)random.NextDouble();
-                    SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2f), 35 + (int)(25f * num))) as SortedAnimated;
-                    (sortedAnimated.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + num * 0.6f;
+                    float fRandom = (float)random.NextDouble();
+                    SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom))) as SortedAnimated;
+                    (sortedAnimated.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
                 }
             }
         }
@@ -256,18 +256,18 @@ public class MonsterSpawnInArenaTrials : Bagman
             // Spawn period in frames shrinks by 30 per player: 200 with one player, 110 with four.
             // With five or more players it drops to 80 or below, and at seven players it reaches
             // zero, which would make the modulo throw.
-            int num2 = 230 - 30 * Program.game.dixPlayers.Count;
+            int iSpawnPeriod = 230 - 30 * Program.game.dixPlayers.Count;
             // The three gates fire at counter offsets 0, 10 and 20, so each period spawns left,
             // then top, then right, staggered by 10 frames.
-            if (iCounter % num2 == 0)
+            if (iCounter % iSpawnPeriod == 0)
             {
                 SpawnEnemy(EnemyCodex.EnemyTypes.GreenSlime, v2SpawnLeft, new Vector2(351f, 341f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60)));
             }
-            if ((iCounter - 10) % num2 == 0)
+            if ((iCounter - 10) % iSpawnPeriod == 0)
             {
                 SpawnEnemy(EnemyCodex.EnemyTypes.GreenSlime, v2SpawnTop, new Vector2(516f, 295f) + new Vector2(-40 + master.randomInLogic.Next(80), -20 + master.randomInLogic.Next(40)));
             }
-            if ((iCounter - 20) % num2 == 0)
+            if ((iCounter - 20) % iSpawnPeriod == 0)
             {
                 SpawnEnemy(EnemyCodex.EnemyTypes.GreenSlime, v2SpawnRight, new Vector2(674f, 347f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60)));
             }
@@ -317,22 +317,22 @@ public class MonsterSpawnInArenaTrials : Bagman
                 // Wave two uses a shorter period: 160 with one player, 70 with four. Here the
                 // offsets are +10 and +20, so the order within each period is right, then top,
                 // then left.
-                int num3 = 190 - 30 * count;
-                if ((iCounter + 10) % num3 == 0)
+                int iSpawnPeriod = 190 - 30 * count;
+                if ((iCounter + 10) % iSpawnPeriod == 0)
                 {
                     Vector2 v2Pos2 = v2SpawnLeft;
                     Vector2 v2Target = new Vector2(351f, 341f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60));
                     EnemyCodex.EnemyTypes[] aenSpawnable = new EnemyCodex.EnemyTypes[2] { EnemyCodex.EnemyTypes.Rabbi, EnemyCodex.EnemyTypes.GreenSlime };
                     SpawnEnemy(v2Pos2, v2Target, aenSpawnable);
                 }
-                if ((iCounter + 20) % num3 == 0)
+                if ((iCounter + 20) % iSpawnPeriod == 0)
                 {
                     Vector2 v2Pos2 = v2SpawnTop;
                     Vector2 v2Target2 = new Vector2(516f, 295f) + new Vector2(-40 + master.randomInLogic.Next(80), -20 + master.randomInLogic.Next(40));
                     EnemyCodex.EnemyTypes[] aenSpawnable2 = new EnemyCodex.EnemyTypes[2] { EnemyCodex.EnemyTypes.Rabbi, EnemyCodex.EnemyTypes.GreenSlime };
                     SpawnEnemy(v2Pos2, v2Target2, aenSpawnable2);
                 }
-                if (iCounter % num3 == 0)
+                if (iCounter % iSpawnPeriod == 0)
                 {
                     Vector2 v2Pos2 = v2SpawnRight;
                     Vector2 v2Target3 = new Vector2(674f, 347f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60));
@@ -379,30 +379,30 @@ public class MonsterSpawnInArenaTrials : Bagman
                 int count2 = Program.game.dixPlayers.Count;
                 // Period is 140 with one player and 80 with four. With eight or more players it
                 // reaches zero, which would make the modulo throw.
-                int num4 = 160 - 20 * count2;
+                int iSpawnPeriod = 160 - 20 * count2;
                 // Only games with three or more players get this extra triple of bees, once every
                 // three periods.
-                if (count2 > 2 && iCounter % (num4 * 3) == 0)
+                if (count2 > 2 && iCounter % (iSpawnPeriod * 3) == 0)
                 {
                     SpawnEnemy(v2SpawnLeft, new Vector2(351f, 341f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60)), EnemyCodex.EnemyTypes.Bee);
                     SpawnEnemy(v2SpawnTop, new Vector2(516f, 295f) + new Vector2(-40 + master.randomInLogic.Next(80), -20 + master.randomInLogic.Next(40)), EnemyCodex.EnemyTypes.Bee);
                     SpawnEnemy(v2SpawnRight, new Vector2(674f, 347f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60)), EnemyCodex.EnemyTypes.Bee);
                 }
-                if ((iCounter + 10) % num4 == 0)
+                if ((iCounter + 10) % iSpawnPeriod == 0)
                 {
                     Vector2 v2Pos2 = v2SpawnLeft;
                     Vector2 v2Target4 = new Vector2(351f, 341f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60));
                     EnemyCodex.EnemyTypes[] aenSpawnable4 = new EnemyCodex.EnemyTypes[2] { EnemyCodex.EnemyTypes.Rabbi, EnemyCodex.EnemyTypes.GreenSlime };
                     SpawnEnemy(v2Pos2, v2Target4, aenSpawnable4);
                 }
-                if ((iCounter + 20) % num4 == 0)
+                if ((iCounter + 20) % iSpawnPeriod == 0)
                 {
                     Vector2 v2Pos2 = v2SpawnTop;
                     Vector2 v2Target5 = new Vector2(516f, 295f) + new Vector2(-40 + master.randomInLogic.Next(80), -20 + master.randomInLogic.Next(40));
                     EnemyCodex.EnemyTypes[] aenSpawnable5 = new EnemyCodex.EnemyTypes[2] { EnemyCodex.EnemyTypes.Rabbi, EnemyCodex.EnemyTypes.GreenSlime };
                     SpawnEnemy(v2Pos2, v2Target5, aenSpawnable5);
                 }
-                if (iCounter % num4 == 0)
+                if (iCounter % iSpawnPeriod == 0)
                 {
                     Vector2 v2Pos2 = v2SpawnRight;
                     Vector2 v2Target6 = new Vector2(674f, 347f) + new Vector2(-20 + master.randomInLogic.Next(40), -30 + master.randomInLogic.Next(60));
