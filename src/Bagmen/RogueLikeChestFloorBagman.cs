@@ -91,44 +91,44 @@ namespace Bagmen
         this.iPortalVersion = 2;
       if (this.iOverridePortalVersion >= 0)
         this.iPortalVersion = this.iOverridePortalVersion;
-      string str = "ElmevoGateGreen";
+      string sPortalTexture = "ElmevoGateGreen";
       if (this.iPortalVersion == 1)
       {
-        str = "ElmevoGateSpace";
+        sPortalTexture = "ElmevoGateSpace";
         // The target arena is preloaded once a player reaches the first torch collider, so zoning
         // through the portal later is quicker.
         SoG.Program.game.xLevelMaster.lxSceneTriggers.Add((ITrigger) new PreLoadZoneTrigger(Level.ZoneEnum.RogueLike_BishopBattleArena, Level.WorldRegion.Ascension, "", this.colFirstTorches));
       }
       else if (this.iPortalVersion == 2)
       {
-        str = "ElmevoGateDarkBlue";
+        sPortalTexture = "ElmevoGateDarkBlue";
         SoG.Program.game.xLevelMaster.lxSceneTriggers.Add((ITrigger) new PreLoadZoneTrigger(Level.ZoneEnum.RogueLike_ElmevoBattleArena, Level.WorldRegion.Ascension, "", this.colFirstTorches));
       }
-      SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + str);
+      SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture);
       for (int index = 0; index < 3; ++index)
       {
-        string str1 = "";
+        string sCatalystColor = "";
         Vector2 zero = Vector2.Zero;
         if (index == 0)
         {
-          str1 = "Green";
+          sCatalystColor = "Green";
           zero = new Vector2(471f, 286f);
         }
         else if (index == 1)
         {
-          str1 = "Blue";
+          sCatalystColor = "Blue";
           zero = new Vector2(413f, 285f);
         }
         else
         {
-          str1 = "Red";
+          sCatalystColor = "Red";
           zero = new Vector2(440f, 279f);
         }
         Dictionary<ushort, SoG.Animation> dictionary = new Dictionary<ushort, SoG.Animation>();
         // Animation 10 is the single idle frame of the marker. Animation 11 plays the 12-frame
         // placed sequence and clamps on its last frame.
-        dictionary.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + str1 + "/Placed"), Vector2.Zero, 4, 1, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
-        dictionary.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + str1 + "/Placed"), Vector2.Zero, 4, 12, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
+        dictionary.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sCatalystColor + "/Placed"), Vector2.Zero, 4, 1, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
+        dictionary.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sCatalystColor + "/Placed"), Vector2.Zero, 4, 12, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
         SortedAnimated sortedAnimated = SoG.SortedAnimated.CreateChameleon(zero, (ushort) 10, dictionary);
         sortedAnimated.bDestroyAtEnd = false;
         SoG.Program.game._EffectMaster_AddEffect(sortedAnimated);
@@ -159,38 +159,38 @@ namespace Bagmen
       ++this.iCutsceneCounter;
       if (this.iCutsceneState == 1)
       {
-        float num1 = 1f;
-        float num2 = 5f;
+        float fMinStep = 1f;
+        float fMaxStep = 5f;
         List<SoG.PlayerView> infoSortedByNumber = SoG.Program.game._Players_GetPlayersSortedByNumber();
-        int num3 = 30;
+        int iStartInterval = 30;
         int index = 0;
-        bool flag1 = true;
+        bool bAllArrived = true;
         // Players start in a staggered order: player i begins moving once iCutsceneCounter reaches
         // 30*i. At counter 65, players 0, 1 and 2 are moving. flag1 only covers players that have
         // already started.
-        for (; index < infoSortedByNumber.Count && this.iCutsceneCounter / num3 >= index; ++index)
+        for (; index < infoSortedByNumber.Count && this.iCutsceneCounter / iStartInterval >= index; ++index)
         {
           SoG.PlayerView infoView = infoSortedByNumber[index];
           // Every player in the sorted list needs an entry in dxv2EndPoints, or the lookup throws.
           // Entries are only made in OnAdd, for players 0 to 3 present at that time.
-          float num4 = Vector2.Distance(infoView.xEntity.xTransform.v2Pos, this.dxv2EndPoints[infoView]);
+          float fDistance = Vector2.Distance(infoView.xEntity.xTransform.v2Pos, this.dxv2EndPoints[infoView]);
           // The step is the distance divided by 10, clamped to 1..5 px. At a distance of 30 the
           // step is 3 px; at 100 it is 5 px. Only Y decreases, so the end points must lie straight
           // above each player's position.
-          float num5 = MathHelper.Clamp(num4 / 10f, num1, num2);
+          float fStep = MathHelper.Clamp(fDistance / 10f, fMinStep, fMaxStep);
           // Within 1 px the player snaps onto the end point. This avoids creeping forever, since
           // the step never drops below 1.
-          if ((double) num4 <= (double) num1)
+          if ((double) fDistance <= (double) fMinStep)
           {
             infoView.xEntity.xTransform.v2Pos = this.dxv2EndPoints[infoView];
           }
           else
           {
-            flag1 = false;
-            infoView.xEntity.xTransform.v2Pos.Y -= num5;
+            bAllArrived = false;
+            infoView.xEntity.xTransform.v2Pos.Y -= fStep;
           }
         }
-        if (flag1 && index >= infoSortedByNumber.Count)
+        if (bAllArrived && index >= infoSortedByNumber.Count)
         {
           this.iCutsceneCounter = 0;
           this.iCutsceneState = 2;
@@ -208,13 +208,13 @@ namespace Bagmen
       {
         // Fall speed ramps up linearly to 1 px per frame over 40 frames. Starting from the -25
         // offset set at 378, landing takes roughly 45 frames.
-        float num1 = MathHelper.Min(1f, (float) this.iCutsceneCounter / 40f);
+        float fFallSpeed = MathHelper.Min(1f, (float) this.iCutsceneCounter / 40f);
         List<SoG.PlayerView> infoSortedByNumber = SoG.Program.game._Players_GetPlayersSortedByNumber();
-        bool flag = true;
+        bool bAllLanded = true;
         for (int index = 0; index < infoSortedByNumber.Count; ++index)
         {
           SoG.PlayerView infoView = infoSortedByNumber[index];
-          infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y += num1;
+          infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y += fFallSpeed;
           if ((double) infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y >= 0.0)
           {
             infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y = 0.0f;
@@ -227,9 +227,9 @@ namespace Bagmen
             }
           }
           else
-            flag = false;
+            bAllLanded = false;
         }
-        if (flag)
+        if (bAllLanded)
         {
           this.iCutsceneCounter = 0;
           this.iCutsceneState = 4;
@@ -247,10 +247,10 @@ namespace Bagmen
       // of stopping at the first hit.
       if (!SoG.Program.game.xGameSessionData.hsActiveStringFlags.Contains("tch1"))
       {
-        bool flag = false;
+        bool bTouched = false;
         foreach (SoG.PlayerView infoView in SoG.Program.game.dixPlayers.Values)
-          flag |= SoG.Program.game.xCollisionMaster.TryCollision(infoView.xEntity.xCollisionComponent.xMovementCollider, this.colFirstTorches);
-        if (flag)
+          bTouched |= SoG.Program.game.xCollisionMaster.TryCollision(infoView.xEntity.xCollisionComponent.xMovementCollider, this.colFirstTorches);
+        if (bTouched)
         {
           SoG.Program.game.xGameSessionData.hsActiveStringFlags.Add("tch1");
           this.LightTorch(new Vector2(436f, 529f), 15f);
@@ -259,10 +259,10 @@ namespace Bagmen
       }
       if (!SoG.Program.game.xGameSessionData.hsActiveStringFlags.Contains("tch2"))
       {
-        bool flag = false;
+        bool bTouched = false;
         foreach (SoG.PlayerView infoView in SoG.Program.game.dixPlayers.Values)
-          flag |= SoG.Program.game.xCollisionMaster.TryCollision(infoView.xEntity.xCollisionComponent.xMovementCollider, this.colSecondTorches);
-        if (flag)
+          bTouched |= SoG.Program.game.xCollisionMaster.TryCollision(infoView.xEntity.xCollisionComponent.xMovementCollider, this.colSecondTorches);
+        if (bTouched)
         {
           SoG.Program.game.xGameSessionData.hsActiveStringFlags.Add("tch2");
           this.LightTorch(new Vector2(436f, 497f), 42f);
@@ -345,15 +345,15 @@ namespace Bagmen
           this.iPortalVersion = 2;
         if (this.iOverridePortalVersion >= 0)
           this.iPortalVersion = this.iOverridePortalVersion;
-        string str1 = "ElmevoGateGreen";
+        string sPortalTexture = "ElmevoGateGreen";
         if (this.iPortalVersion == 1)
-          str1 = "ElmevoGateSpace";
+          sPortalTexture = "ElmevoGateSpace";
         else if (this.iPortalVersion == 2)
-          str1 = "ElmevoGateDarkBlue";
+          sPortalTexture = "ElmevoGateDarkBlue";
         Dictionary<ushort, SoG.Animation> dictionary1 = new Dictionary<ushort, SoG.Animation>();
         // The portal opens over 17 frames, then loops starting at frame 18 of animation 11.
-        dictionary1.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + str1), new Vector2(49f, 103f), 4, 17, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
-        dictionary1.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + str1), new Vector2(49f, 103f), 4, 35, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+        dictionary1.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture), new Vector2(49f, 103f), 4, 17, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+        dictionary1.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture), new Vector2(49f, 103f), 4, 35, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
         SortedAnimated sortedAnimated1 = SortedAnimated.CreateChameleon(new Vector2(450f, 395f), (ushort) 10, dictionary1);
         sortedAnimated1.bDestroyAtEnd = false;
         sortedAnimated1.xRenderComponent.fVirtualHeight = -10f;
