@@ -51,7 +51,7 @@ namespace Bagmen
 		public void BarrackGuardSays(string sStringID, int iTimerOverride = -1)
 		{
 			string libraryText = CAS.GetLibraryText("DialogueSnippets", sStringID);
-			bool flag = CAS.TranslationExists("DialogueSnippets", sStringID);
+			bool bTranslated = CAS.TranslationExists("DialogueSnippets", sStringID);
 			// -1 is the sentinel for "derive the popup time from the text"; any other value is
 			// used as given.
 			if (iTimerOverride != -1)
@@ -63,13 +63,13 @@ namespace Bagmen
 				// Bubble lifetime grows with message length: 60 frames plus 2 per character, or 8
 				// per character when a translation exists and the "InMenuDescription" font
 				// category is loaded. A 20-character untranslated line stays up 100 frames.
-				xChatBubbleBarrackGuard.xBubble.iPopupTimer = 60 + libraryText.Length * ((flag && FontManager.dsxCategoryFonts.ContainsKey("InMenuDescription")) ? 8 : 2);
+				xChatBubbleBarrackGuard.xBubble.iPopupTimer = 60 + libraryText.Length * ((bTranslated && FontManager.dsxCategoryFonts.ContainsKey("InMenuDescription")) ? 8 : 2);
 			}
 			xChatBubbleBarrackGuard.xBubble.sMessage = libraryText;
 			xChatBubbleBarrackGuard.RefreshBubble();
 			// The translated flag is set after RefreshBubble, so the refresh runs with the flag
 			// left by the previous message.
-			xChatBubbleBarrackGuard.bTranslated = flag;
+			xChatBubbleBarrackGuard.bTranslated = bTranslated;
 		}
 
 		public override void OnAdd()
@@ -124,8 +124,8 @@ namespace Bagmen
 			// flickers in width, between 1.0 and 1.4 of its scale.
 			if (iCloseRiftCounter < 0)
 			{
-				float num = 1f + 0.4f * (float)CAS.RandomInVisual.NextDouble();
-				xExitRift.xRenderComponent.v2Scale.X = num;
+				float fWidth = 1f + 0.4f * (float)CAS.RandomInVisual.NextDouble();
+				xExitRift.xRenderComponent.v2Scale.X = fWidth;
 			}
 			// Positive iCloseRiftCounter runs the closing sequence; 0 means idle.
 			if (iCloseRiftCounter > 0)
@@ -135,22 +135,22 @@ namespace Bagmen
 				{
 					// Ground glow and light fade out over 20 frames, e.g. counter 10 gives alpha
 					// 0.5. Width shrinks over 80 frames plus up to 0.35 of jitter.
-					float num2 = (float)iCloseRiftCounter / 20f;
-					num2 = 1f - num2;
-					if (num2 < 0f)
+					float fAlpha = (float)iCloseRiftCounter / 20f;
+					fAlpha = 1f - fAlpha;
+					if (fAlpha < 0f)
 					{
-						num2 = 0f;
+						fAlpha = 0f;
 					}
-					xExitRift.xGroundEffect.xRenderComponent.fAlpha = num2;
-					xExitRift.xLightEffect.xRenderComponent.fAlpha = num2;
-					float num3 = (float)iCloseRiftCounter / 80f;
-					num3 = 1f - num3;
-					if (num3 < 0f)
+					xExitRift.xGroundEffect.xRenderComponent.fAlpha = fAlpha;
+					xExitRift.xLightEffect.xRenderComponent.fAlpha = fAlpha;
+					float fWidth = (float)iCloseRiftCounter / 80f;
+					fWidth = 1f - fWidth;
+					if (fWidth < 0f)
 					{
-						num3 = 0f;
+						fWidth = 0f;
 					}
-					num3 += 0.35f * (float)CAS.RandomInVisual.NextDouble();
-					xExitRift.xRenderComponent.v2Scale.X = num3;
+					fWidth += 0.35f * (float)CAS.RandomInVisual.NextDouble();
+					xExitRift.xRenderComponent.v2Scale.X = fWidth;
 					// At frame 120 the rift bursts and the counter is reset to 0. That is why the
 					// branch after it, for frames 141 to 150, is never reached from this branch.
 					if (iCloseRiftCounter == 120)
@@ -160,21 +160,21 @@ namespace Bagmen
 						for (int i = 0; i < 30; i++)
 						{
 							SortedAnimated.SortedAnimatedEffects sortedAnimatedEffects = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall;
-							int num4 = CAS.RandomInVisual.Next(3);
-							if (num4 == 0)
+							int iRoll = CAS.RandomInVisual.Next(3);
+							if (iRoll == 0)
 							{
 								sortedAnimatedEffects = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium;
 							}
-							else if (num4 == 1)
+							else if (iRoll == 1)
 							{
 								sortedAnimatedEffects = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig;
 							}
-							Vector2 vector = Utility.RandomizePositionInsideRectangle(r, CAS.RandomInVisual);
-							Vector2 vector2 = vector - to;
+							Vector2 v2Pos = Utility.RandomizePositionInsideRectangle(r, CAS.RandomInVisual);
+							Vector2 v2Direction = v2Pos - to;
 							// Scaling Y by 0.2 flattens the burst so particles fly mostly sideways
 							// from the vertical rift strip.
-							vector2 *= new Vector2(1f, 0.2f);
-							_Effect_MovingAnimated eEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(vector, sortedAnimatedEffects, Utility.Normalize(vector2) * (0.4f + 2f * (float)CAS.RandomInVisual.NextDouble()), 80, 20, 0.95f));
+							v2Direction *= new Vector2(1f, 0.2f);
+							_Effect_MovingAnimated eEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, sortedAnimatedEffects, Utility.Normalize(v2Direction) * (0.4f + 2f * (float)CAS.RandomInVisual.NextDouble()), 80, 20, 0.95f));
 						}
 						Program.game.xCamera.SetShake(30);
 						iCloseRiftCounter = 0;
@@ -185,27 +185,27 @@ namespace Bagmen
 				}
 				else if (iCloseRiftCounter <= 150)
 				{
-					// num5 is the count after frame 40. Over its first 30 frames the width goes
+					// iClosingFrame is the count after frame 40. Over its first 30 frames the width goes
 					// from 1 to 0.7, then toward 0 over 120 frames, never below 0.07.
-					int num5 = iCloseRiftCounter - 40;
-					float num6 = 1f;
-					if (num5 <= 30)
+					int iClosingFrame = iCloseRiftCounter - 40;
+					float fWidth = 1f;
+					if (iClosingFrame <= 30)
 					{
-						num6 = (float)num5 / 30f;
-						num6 = 1f - num6 * 0.3f;
+						fWidth = (float)iClosingFrame / 30f;
+						fWidth = 1f - fWidth * 0.3f;
 					}
 					else
 					{
-						int num7 = 120;
-						num6 = (float)(num5 - 30) / (float)num7;
-						num6 = 0.7f - num6 * 0.7f;
-						if (num6 < 0.07f)
+						int iShrinkFrames = 120;
+						fWidth = (float)(iClosingFrame - 30) / (float)iShrinkFrames;
+						fWidth = 0.7f - fWidth * 0.7f;
+						if (fWidth < 0.07f)
 						{
-							num6 = 0.07f;
+							fWidth = 0.07f;
 						}
 					}
-					xExitRift.xRenderComponent.v2Scale.X = num6;
-					if (num5 > 70 && num5 < 90)
+					xExitRift.xRenderComponent.v2Scale.X = fWidth;
+					if (iClosingFrame > 70 && iClosingFrame < 90)
 					{
 						Program.game.xCamera.SetShake(Math.Max(30, 30));
 					}
@@ -215,12 +215,12 @@ namespace Bagmen
 						for (int j = 0; j < 30; j++)
 						{
 							SortedAnimated.SortedAnimatedEffects sPriestessHomingProjectile = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall;
-							int num8 = CAS.RandomInVisual.Next(3);
-							if (num8 == 0)
+							int iRoll = CAS.RandomInVisual.Next(3);
+							if (iRoll == 0)
 							{
 								sPriestessHomingProjectile = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium;
 							}
-							else if (num8 == 1)
+							else if (iRoll == 1)
 							{
 								sPriestessHomingProjectile = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig;
 							}
@@ -242,11 +242,11 @@ namespace Bagmen
 				{
 					xGigaSlimeExplosion = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTempleGuardianStatue.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xGigaSlimeExplosion.xRenderComponent.AsAnimated().SwitchAnimation(1);
-					float num9 = 0f;
+					float fAngle = 0f;
 					for (int k = 0; k < 160; k++)
 					{
-						num9 = (float)Math.PI * 2f * ((float)k / 160f);
-						Vector2 v2Direction = Utility.RadiansToVector2(num9);
+						fAngle = (float)Math.PI * 2f * ((float)k / 160f);
+						Vector2 v2Direction = Utility.RadiansToVector2(fAngle);
 						Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTempleGuardianStatue.xTransform.v2Pos, (CAS.RandomInVisual.Next(2) != 0) ? SortedAnimated.SortedAnimatedEffects._EnemyEffects_ToxicSewersMidgrindmother_PapaSlimeShrapnel02 : SortedAnimated.SortedAnimatedEffects._EnemyEffects_ToxicSewersMidgrindmother_PapaSlimeShrapnel01, v2Direction * 9f, 80));
 					}
 				}
@@ -279,8 +279,8 @@ namespace Bagmen
 				// grows by 0.2 per frame like gravity.
 				if (iGrampaState == 0)
 				{
-					float num10 = -3f + (float)iGrampaCounter * 0.2f;
-					xGrampaOnRoof.xTransform.v2Pos.Y += num10;
+					float fFallSpeed = -3f + (float)iGrampaCounter * 0.2f;
+					xGrampaOnRoof.xTransform.v2Pos.Y += fFallSpeed;
 					// Virtual height is dropped to 0 a little before landing, so he draws at
 					// ground level during the last 30 units.
 					if (xGrampaOnRoof.xTransform.v2Pos.Y >= 11600f)
@@ -299,27 +299,27 @@ namespace Bagmen
 						{
 							// Angle is π×l plus a random value up to π. Since π×l alternates
 							// halves, the puffs spread on both sides.
-							float num11 = (float)Math.PI * (float)l + (float)randomInVisual.NextDouble() * (float)Math.PI;
-							Vector2 vector3 = Utility.RadiansToVector2(num11);
-							float num12 = (float)randomInVisual.NextDouble();
-							_Effect_MovingAnimated obj = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, vector3 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * num12), 10, 0.9f)) as _Effect_MovingAnimated;
-							(obj.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
-							obj.fRotationMod = (float)randomInVisual.NextDouble() * 0.5f - 0.25f;
+							float fAngle = (float)Math.PI * (float)l + (float)randomInVisual.NextDouble() * (float)Math.PI;
+							Vector2 v2Direction = Utility.RadiansToVector2(fAngle);
+							float fRandom = (float)randomInVisual.NextDouble();
+							_Effect_MovingAnimated xPuff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * fRandom), 10, 0.9f)) as _Effect_MovingAnimated;
+							(xPuff.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
+							xPuff.fRotationMod = (float)randomInVisual.NextDouble() * 0.5f - 0.25f;
 						}
 						for (int m = 0; m < 8; m++)
 						{
-							float num13 = (float)Math.PI * (float)m + (float)randomInVisual.NextDouble() * (float)Math.PI;
-							Vector2 vector4 = Utility.RadiansToVector2(num13);
-							float num14 = (float)randomInVisual.NextDouble();
-							_Effect_MovingAnimated obj2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, vector4 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * num14), 10, 0.9f)) as _Effect_MovingAnimated;
-							(obj2.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
-							obj2.fRotationMod = (float)randomInVisual.NextDouble() * 0.5f - 0.25f;
+							float fAngle = (float)Math.PI * (float)m + (float)randomInVisual.NextDouble() * (float)Math.PI;
+							Vector2 v2Direction = Utility.RadiansToVector2(fAngle);
+							float fRandom = (float)randomInVisual.NextDouble();
+							_Effect_MovingAnimated xPuff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * fRandom), 10, 0.9f)) as _Effect_MovingAnimated;
+							(xPuff.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
+							xPuff.fRotationMod = (float)randomInVisual.NextDouble() * 0.5f - 0.25f;
 						}
 					}
 				}
 				else if (iGrampaState >= 1)
 				{
-					List<Vector2> list = new List<Vector2>
+					List<Vector2> lv2Waypoints = new List<Vector2>
 					{
 						new Vector2(370f, 1630f),
 						new Vector2(371f, 1702f),
@@ -329,25 +329,25 @@ namespace Bagmen
 						new Vector2(660f, 1380f),
 						new Vector2(708f, 1333f)
 					};
-					for (int n = 0; n < list.Count; n++)
+					for (int n = 0; n < lv2Waypoints.Count; n++)
 					{
 						// The waypoints are written in local coordinates and moved into this
 						// area's +10000 Y band.
-						list[n] = list[n] + new Vector2(0f, 10000f);
+						lv2Waypoints[n] = lv2Waypoints[n] + new Vector2(0f, 10000f);
 					}
-					Vector2 vector5 = Vector2.Zero;
-					Vector2 vector6 = list[iGrampaState];
-					vector5 = Utility.Normalize(vector6 - xGrampaOnRoof.xTransform.v2Pos);
-					xGrampaOnRoof.xRenderComponent.SwitchAnimation((ushort)(4 + Utility.ConvertV2DirectionToClosestAnimationDirection(vector5)));
-					float num15 = 0.75f;
-					xGrampaOnRoof.xTransform.v2Pos += vector5 * num15;
+					Vector2 v2Direction = Vector2.Zero;
+					Vector2 v2Target = lv2Waypoints[iGrampaState];
+					v2Direction = Utility.Normalize(v2Target - xGrampaOnRoof.xTransform.v2Pos);
+					xGrampaOnRoof.xRenderComponent.SwitchAnimation((ushort)(4 + Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction)));
+					float fSpeed = 0.75f;
+					xGrampaOnRoof.xTransform.v2Pos += v2Direction * fSpeed;
 					xGrampaOnRoof.xTransform.v2ServerPos = xGrampaOnRoof.xTransform.v2Pos;
 					// He arrives when he is within one step (0.75). Past the last waypoint he
 					// idles and becomes interactable again.
-					if (Vector2.Distance(xGrampaOnRoof.xTransform.v2Pos, vector6) <= num15)
+					if (Vector2.Distance(xGrampaOnRoof.xTransform.v2Pos, v2Target) <= fSpeed)
 					{
 						iGrampaState++;
-						if (iGrampaState >= list.Count)
+						if (iGrampaState >= lv2Waypoints.Count)
 						{
 							xGrampaOnRoof.xRenderComponent.SwitchAnimation(2);
 							iGrampaState = 0;
@@ -360,12 +360,12 @@ namespace Bagmen
 			if (iFaitaSwordCounter > 0)
 			{
 				iFaitaSwordCounter++;
-				Vector2 vector3 = Utility.Normalize(new Vector2(-54f, -10f));
-				xFaitaSword.xTransform.v2Pos += vector3 * 2f;
+				Vector2 v2Direction = Utility.Normalize(new Vector2(-54f, -10f));
+				xFaitaSword.xTransform.v2Pos += v2Direction * 2f;
 				// The sword follows a short arc: upward offset starts at -3 and gains 0.2 per
 				// frame. It slides along (-54, -10) until it falls back to ground level.
-				float num16 = -3f + (float)iFaitaSwordCounter * 0.2f;
-				xFaitaSword.xRenderComponent.v2OffsetRenderPos.Y += num16;
+				float fFallSpeed = -3f + (float)iFaitaSwordCounter * 0.2f;
+				xFaitaSword.xRenderComponent.v2OffsetRenderPos.Y += fFallSpeed;
 				if (xFaitaSword.xRenderComponent.v2OffsetRenderPos.Y > 0f)
 				{
 					xFaitaSword.xRenderComponent.v2OffsetRenderPos.Y = 0f;
@@ -422,17 +422,17 @@ namespace Bagmen
 				case 450:
 				case 470:
 				{
-					float num17 = 0.02f;
+					float fMaxGrade = 0.02f;
 					if (iGuardianDeathDistortionCounter > 200)
 					{
-						float num18 = (float)(iGuardianDeathDistortionCounter - 200) / 200f;
-						if (num18 > 1f)
+						float fFade = (float)(iGuardianDeathDistortionCounter - 200) / 200f;
+						if (fFade > 1f)
 						{
-							num18 = 1f;
+							fFade = 1f;
 						}
-						num17 *= 1f - num18;
+						fMaxGrade *= 1f - fFade;
 					}
-					fGuardianDeathDistortionGrade = (float)CAS.RandomInVisual.NextDouble() * 0.02f + num17;
+					fGuardianDeathDistortionGrade = (float)CAS.RandomInVisual.NextDouble() * 0.02f + fMaxGrade;
 					Program.game.xRenderMaster.xDistortions.fDistortionOffset = (float)CAS.RandomInVisual.NextDouble();
 					// The sound choice follows the rolled strength: below 0.035 the subtle rip cue
 					// plays.
@@ -453,21 +453,21 @@ namespace Bagmen
 				iGuardianDeathParticleInsugCounter++;
 				// Particle scale rises to 0.7 over 140 frames. Every 6 frames counter/50 particles
 				// spawn, so none appear before frame 50.
-				float num19 = (float)iGuardianDeathParticleInsugCounter / 140f * 0.7f;
-				if (num19 > 0.7f)
+				float fScale = (float)iGuardianDeathParticleInsugCounter / 140f * 0.7f;
+				if (fScale > 0.7f)
 				{
-					num19 = 0.7f;
+					fScale = 0.7f;
 				}
 				if (iGuardianDeathParticleInsugCounter % 6 == 0)
 				{
-					for (int num20 = 0; num20 < iGuardianDeathParticleInsugCounter / 50; num20++)
+					for (int iParticle = 0; iParticle < iGuardianDeathParticleInsugCounter / 50; iParticle++)
 					{
 						Vector2 v2Offset = Utility.RandomizeVector2Direction(Program.game.randomInVisual);
 						// Particles start 30 units out along a random direction and move in that
 						// same direction, so they drift outward from the point.
 						_Effect_MovingAnimated om = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(373f, 1626f) - v2Offset * 30f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_RiftSpawnParticles, v2Offset * 0.6f, 40, 6, 1f));
 						om.fScaleMod = 0.975f;
-						om.xRenderComponent.fScale = num19;
+						om.xRenderComponent.fScale = fScale;
 					}
 				}
 			}
@@ -627,19 +627,19 @@ namespace Bagmen
 						nPC.xTransform.SetBoth(new Vector2(563f, 10425f));
 						nPC.xRenderComponent.SwitchAnimation(1);
 						ContentManager regionContent = CAS.RegionContent;
-						string str = "Sprites/NPC/";
+						string sFolder = "Sprites/NPC/";
 						NPC nPC2 = (NPC)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_ZhamlaYoung];
 						// Replaces her idle and walk sprites with the crown versions. Slots 3 and
 						// 7 reuse the right-facing sheets, flipped, for left.
-						nPC2.xRenderComponent.dixAnimations[0] = new Animation(0, 0, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Up"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC2.xRenderComponent.dixAnimations[1] = new Animation(1, 1, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC2.xRenderComponent.dixAnimations[2] = new Animation(2, 2, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Down"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC2.xRenderComponent.dixAnimations[3] = new Animation(3, 3, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[0] = new Animation(0, 0, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Up"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[1] = new Animation(1, 1, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[2] = new Animation(2, 2, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Down"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[3] = new Animation(3, 3, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownIdle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
 						nPC2.xRenderComponent.dixAnimations[3].enSpriteEffect = SpriteEffects.FlipHorizontally;
-						nPC2.xRenderComponent.dixAnimations[4] = new Animation(4, 0, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Up"), new Vector2(9f, 30f), 4, 8, 18, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC2.xRenderComponent.dixAnimations[5] = new Animation(5, 1, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Right"), new Vector2(12f, 30f), 4, 8, 22, 34, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC2.xRenderComponent.dixAnimations[6] = new Animation(6, 2, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Down"), new Vector2(9f, 31f), 4, 8, 18, 36, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC2.xRenderComponent.dixAnimations[7] = new Animation(7, 3, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Right"), new Vector2(10f, 30f), 4, 8, 22, 34, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[4] = new Animation(4, 0, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Up"), new Vector2(9f, 30f), 4, 8, 18, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[5] = new Animation(5, 1, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Right"), new Vector2(12f, 30f), 4, 8, 22, 34, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[6] = new Animation(6, 2, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Down"), new Vector2(9f, 31f), 4, 8, 18, 36, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC2.xRenderComponent.dixAnimations[7] = new Animation(7, 3, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/CrownWalk/Right"), new Vector2(10f, 30f), 4, 8, 22, 34, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
 						nPC2.xRenderComponent.dixAnimations[7].enSpriteEffect = SpriteEffects.FlipHorizontally;
 					}
 				}
@@ -827,28 +827,28 @@ namespace Bagmen
 						Vector2 v2Pos2 = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01].xTransform.v2Pos;
 						// The crown rises at 1.8 per frame, slowing by 2% a frame, from a virtual
 						// height of 1100, drawn as a faded ghost.
-						_Effect_MovingAnimated obj = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos2, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownDrop, new Vector2(0f, -0.9f) * 2f, 10000, 0, 0.98f));
-						obj.xRenderComponent.fVirtualHeight = 1100f;
-						xZhamlaFlashbackCrown = obj;
-						obj.xRenderComponent.fAlpha = 0.85f;
-						obj.xRenderComponent.SetEffect(Program.game.dsxEffects["SpecialGhostLol"], 1);
-						obj.xRenderComponent.dsfFloatShaderParameters["Desaturation"] = 0.45f;
-						obj.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = 0.2f;
-						Watchers.GhostWavyEffect watchable = new Watchers.GhostWavyEffect(obj.xRenderComponent);
+						_Effect_MovingAnimated xCrown = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos2, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownDrop, new Vector2(0f, -0.9f) * 2f, 10000, 0, 0.98f));
+						xCrown.xRenderComponent.fVirtualHeight = 1100f;
+						xZhamlaFlashbackCrown = xCrown;
+						xCrown.xRenderComponent.fAlpha = 0.85f;
+						xCrown.xRenderComponent.SetEffect(Program.game.dsxEffects["SpecialGhostLol"], 1);
+						xCrown.xRenderComponent.dsfFloatShaderParameters["Desaturation"] = 0.45f;
+						xCrown.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = 0.2f;
+						Watchers.GhostWavyEffect watchable = new Watchers.GhostWavyEffect(xCrown.xRenderComponent);
 						watchable.v2MainDir = new Vector2(0f, -0.25f);
 						Program.game._EntityMaster_AddWatcher(watchable);
 						ContentManager regionContent = CAS.RegionContent;
-						string str = "Sprites/NPC/";
+						string sFolder = "Sprites/NPC/";
 						NPC nPC4 = (NPC)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01];
-						nPC4.xRenderComponent.dixAnimations[0] = new Animation(0, 0, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Idle/Up"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC4.xRenderComponent.dixAnimations[1] = new Animation(1, 1, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Idle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC4.xRenderComponent.dixAnimations[2] = new Animation(2, 2, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Idle/Down"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC4.xRenderComponent.dixAnimations[3] = new Animation(3, 3, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Idle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[0] = new Animation(0, 0, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Idle/Up"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[1] = new Animation(1, 1, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Idle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[2] = new Animation(2, 2, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Idle/Down"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[3] = new Animation(3, 3, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Idle/Right"), new Vector2(12f, 31f), 4, 1, 24, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
 						nPC4.xRenderComponent.dixAnimations[3].enSpriteEffect = SpriteEffects.FlipHorizontally;
-						nPC4.xRenderComponent.dixAnimations[4] = new Animation(4, 0, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Walk/Up"), new Vector2(9f, 30f), 4, 8, 18, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC4.xRenderComponent.dixAnimations[5] = new Animation(5, 1, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Walk/Right"), new Vector2(12f, 29f), 4, 8, 22, 33, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC4.xRenderComponent.dixAnimations[6] = new Animation(6, 2, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Walk/Down"), new Vector2(9f, 31f), 4, 8, 18, 36, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-						nPC4.xRenderComponent.dixAnimations[7] = new Animation(7, 3, regionContent.Load<Texture2D>(str + "Tai Ming/VIP/Zhamla/Young/Walk/Right"), new Vector2(10f, 29f), 4, 8, 22, 33, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[4] = new Animation(4, 0, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Walk/Up"), new Vector2(9f, 30f), 4, 8, 18, 35, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[5] = new Animation(5, 1, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Walk/Right"), new Vector2(12f, 29f), 4, 8, 22, 33, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[6] = new Animation(6, 2, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Walk/Down"), new Vector2(9f, 31f), 4, 8, 18, 36, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
+						nPC4.xRenderComponent.dixAnimations[7] = new Animation(7, 3, regionContent.Load<Texture2D>(sFolder + "Tai Ming/VIP/Zhamla/Young/Walk/Right"), new Vector2(10f, 29f), 4, 8, 22, 33, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
 						nPC4.xRenderComponent.dixAnimations[7].enSpriteEffect = SpriteEffects.FlipHorizontally;
 						return;
 					}
