@@ -287,38 +287,38 @@ namespace Behaviours
             {
                 if (this.xOwner.xRenderComponent.GetCurrentAnimation().bIsMoveCancellable)
                 {
-                    int num6;
+                    int iNextUpdate;
                     if ((this.xPlayerLockedOnto != null) && this.bTotallyMad)
                     {
-                        float num = Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
-                        Vector2 vector2 = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos;
-                        vector2.Normalize();
+                        float fDistance = Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
+                        Vector2 v2Direction = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos;
+                        v2Direction.Normalize();
 
                         xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.UseAnimationDefault);
                         // Beyond 2.2 × fAttackDistance (88 at the default 40) the slime heads
                         // straight at the target's predicted position.
-                        if (num > (fAttackDistance * 2.2f) )
+                        if (fDistance > (fAttackDistance * 2.2f) )
                         {
-                            this.TryMove(vector2);
+                            this.TryMove(v2Direction);
 
                             xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.UseAnimationDefault);
                         }
-                        else if (num > (fAttackDistance * 1.25f))
+                        else if (fDistance > (fAttackDistance * 1.25f))
                         {
-                            Vector2 vector = Utility.FindClosestStraightLine(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.GetBelievedPosition(0.4f));
+                            Vector2 v2StraightLine = Utility.FindClosestStraightLine(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.GetBelievedPosition(0.4f));
 
-                            if (vector != Vector2.Zero)
+                            if (v2StraightLine != Vector2.Zero)
                             {
-                                vector.Normalize();
+                                v2StraightLine.Normalize();
                             }
-                            vector2 += vector;
+                            v2Direction += v2StraightLine;
 
-                            if (vector2 != Vector2.Zero)
+                            if (v2Direction != Vector2.Zero)
                             {
-                                vector2.Normalize();
+                                v2Direction.Normalize();
                             }
 
-                            this.TryMove(vector2);
+                            this.TryMove(v2Direction);
 
                             xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.UseAnimationDefault);
                         }
@@ -328,39 +328,39 @@ namespace Behaviours
                             // down when the remaining gap is under fMovementSpeed × 24, so it
                             // doesn't overshoot. For example, at speed 1 and a gap of 12 the
                             // direction is halved.
-                            vector2 = Utility.FindClosestStraightLine(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.GetBelievedPosition(0.4f));
+                            v2Direction = Utility.FindClosestStraightLine(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.GetBelievedPosition(0.4f));
 
-                            if (vector2 != Vector2.Zero)
+                            if (v2Direction != Vector2.Zero)
                             {
-                                vector2.Normalize();
+                                v2Direction.Normalize();
                             }
 
-                            if (vector2 != Vector2.Zero)
+                            if (v2Direction != Vector2.Zero)
                             {
-                                if (vector2.X != 0f)
+                                if (v2Direction.X != 0f)
                                 {
-                                    float num3 = MathHelper.Distance(this.xOwner.xTransform.v2Pos.X, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).X);
-                                    if (num3 < (((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f)))
+                                    float fGapX = MathHelper.Distance(this.xOwner.xTransform.v2Pos.X, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).X);
+                                    if (fGapX < (((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f)))
                                     {
-                                        vector2 *= (num3 / (((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f)));
+                                        v2Direction *= (fGapX / (((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f)));
                                     }
                                 }
                                 else
                                 {
-                                    float num4 = MathHelper.Distance(this.xOwner.xTransform.v2Pos.Y, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).Y);
-                                    if (num4 < ((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f))
+                                    float fGapY = MathHelper.Distance(this.xOwner.xTransform.v2Pos.Y, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).Y);
+                                    if (fGapY < ((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f))
                                     {
-                                        vector2 *= num4 / ((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f);
+                                        v2Direction *= fGapY / ((this.xOwner.xBaseStats.fMovementSpeed * 6f) * 4f);
                                     }
                                 }
                             }
 
-                            this.TryMove(vector2);
+                            this.TryMove(v2Direction);
                         }
                         // An attack starts only within 1.3 × fAttackDistance (52) and when the
                         // slime is aligned within 8 units on one axis. The animation is chosen by
                         // which side the target is on.
-                        if (num <= (this.fAttackDistance * 1.3f))
+                        if (fDistance <= (this.fAttackDistance * 1.3f))
                         {
                             if (MathHelper.Distance(this.xOwner.xTransform.v2Pos.X, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).X) < 8f)
                             {
@@ -371,16 +371,16 @@ namespace Behaviours
                                     Program.game._Enemy_EnterAttackAnimation(this.xOwner, 6);
                                     this.bTotallyMad = false;
                                     this.v2RandMoveDir = Vector2.Zero;
-                                    num6 = 1;
-                                    this.iNextHardUpdate = num6;
+                                    iNextUpdate = 1;
+                                    this.iNextHardUpdate = iNextUpdate;
                                 }
                                 else
                                 {
                                     Program.game._Enemy_EnterAttackAnimation(this.xOwner, 4);
                                     this.bTotallyMad = false;
                                     this.v2RandMoveDir = Vector2.Zero;
-                                    num6 = 1;
-                                    this.iNextHardUpdate = num6;
+                                    iNextUpdate = 1;
+                                    this.iNextHardUpdate = iNextUpdate;
                                 }
                             }
                             else if (MathHelper.Distance(this.xOwner.xTransform.v2Pos.Y, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).Y) < 8f)
@@ -390,23 +390,23 @@ namespace Behaviours
                                     Program.game._Enemy_EnterAttackAnimation(this.xOwner, 5);
                                     this.bTotallyMad = false;
                                     this.v2RandMoveDir = Vector2.Zero;
-                                    num6 = 1;
-                                    this.iNextHardUpdate = num6;
+                                    iNextUpdate = 1;
+                                    this.iNextHardUpdate = iNextUpdate;
                                 }
                                 else
                                 {
                                     Program.game._Enemy_EnterAttackAnimation(this.xOwner, 7);
                                     this.bTotallyMad = false;
                                     this.v2RandMoveDir = Vector2.Zero;
-                                    num6 = 1;
-                                    this.iNextHardUpdate = num6;
+                                    iNextUpdate = 1;
+                                    this.iNextHardUpdate = iNextUpdate;
                                 }
                             }
                         }
                         // The lock is dropped when the target is farther than
                         // fFurthestAllowedDistance. Getting hit (500) or MakeAgressive (1000)
                         // widens that range.
-                        if (num > this.fFurthestAllowedDistance)
+                        if (fDistance > this.fFurthestAllowedDistance)
                         {
                             this.xPlayerLockedOnto = null;
                         }
@@ -440,13 +440,13 @@ namespace Behaviours
                         Item item = null;
                         WorldActor actor = null;
                         WorldActor actor2 = Program.GetTheGame()._Enemies_GetClosestEnemyByDistanceToHitbox(this.xOwner.xTransform.v2Pos, 200f, this.xOwner.xCollisionComponent.xMovementCollider);
-                        float num5 = 9999f;
+                        float fEnemyDistance = 9999f;
                         if (actor2 != null)
                         {
-                            num5 = Vector2.Distance(actor2.xTransform.v2Pos, this.xPlayerOwner.xEntity.xTransform.v2Pos);
+                            fEnemyDistance = Vector2.Distance(actor2.xTransform.v2Pos, this.xPlayerOwner.xEntity.xTransform.v2Pos);
                             // A candidate is rejected if it is more than 300 from the owner or is
                             // a chicken, so the ally stays near its owner.
-                            if ((num5 > 300f) || ((actor2 as Enemy).enType == EnemyCodex.EnemyTypes.Chicken))
+                            if ((fEnemyDistance > 300f) || ((actor2 as Enemy).enType == EnemyCodex.EnemyTypes.Chicken))
                             {
                                 actor2 = null;
                             }
@@ -468,7 +468,7 @@ namespace Behaviours
                             this.iTimeWithoutTarget = 0;
                             this.xPlayerLockedOnto = actor;
                             this.xItemLockedOnto = null;
-                            float num7 = Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
+                            float fTargetDistance = Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
 
                             if (!this.bTotallyMad)
                             {
@@ -476,18 +476,18 @@ namespace Behaviours
                                 // aggression. Otherwise it is a 1 in 3 chance of a jittered
                                 // approach, where each axis of the heading is scaled by a random
                                 // 0.5 to 1.0.
-                                if (num7 <= 30f)
+                                if (fTargetDistance <= 30f)
                                 {
                                     this.bTotallyMad = true;
                                 }
                                 else if (randomInLogic.Next(3) == 0)
                                 {
                                     this.iNextHardUpdate = 0x38;
-                                    Vector2 vector3 = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos;
-                                    vector3.Normalize();
+                                    Vector2 v2ToTarget = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos;
+                                    v2ToTarget.Normalize();
                                     this.v2RandMoveDir = new Vector2((((float)randomInLogic.NextDouble()) / 2f) + 0.5f, (((float)randomInLogic.NextDouble()) / 2f) + 0.5f);
-                                    this.v2RandMoveDir.X *= vector3.X;
-                                    this.v2RandMoveDir.Y *= vector3.Y;
+                                    this.v2RandMoveDir.X *= v2ToTarget.X;
+                                    this.v2RandMoveDir.Y *= v2ToTarget.Y;
                                     this.v2RandMoveDir.Normalize();
                                     this.xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
