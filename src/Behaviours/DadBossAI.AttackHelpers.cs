@@ -100,27 +100,27 @@ namespace Behaviours
 		{
 			float fVelocity = 0f;
 			float velocityMultiplier = 0f;
-			int num = 600;
+			int iDuration = 600;
 			// The cloud is spawned off-map and its lifetime is set to 600 frames. Its collider is
 			// then swapped for the given rectangle.
-			_EnemySpells_GasCloud obj = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_GasCloud, xOwner, new Vector2(-100f, -100f), true, new float[1] { num });
-			obj.DisableNetwork();
-			obj.fVelocity = fVelocity;
-			obj.fVelocityMultiplier = velocityMultiplier;
-			obj.iDestroyAt = num;
+			_EnemySpells_GasCloud xCloud = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_GasCloud, xOwner, new Vector2(-100f, -100f), true, new float[1] { iDuration });
+			xCloud.DisableNetwork();
+			xCloud.fVelocity = fVelocity;
+			xCloud.fVelocityMultiplier = velocityMultiplier;
+			xCloud.iDestroyAt = iDuration;
 			BoxCollider boxCollider = new BoxCollider(rec);
 			// The attack phase must be unregistered before the collider swap and registered again
 			// afterwards, so the new box is the one that gets tracked.
-			obj.xAttackPhasePlayer.UnregisterCurrent();
-			obj.xAttackPhasePlayer.lxCurrentColliders[0] = boxCollider;
-			boxCollider.xAttackPhase = obj.xAttackPhasePlayer;
-			obj.xAttackPhasePlayer.RegisterCurrent();
-			obj.afCloudParameters = new float[2]
+			xCloud.xAttackPhasePlayer.UnregisterCurrent();
+			xCloud.xAttackPhasePlayer.lxCurrentColliders[0] = boxCollider;
+			boxCollider.xAttackPhase = xCloud.xAttackPhasePlayer;
+			xCloud.xAttackPhasePlayer.RegisterCurrent();
+			xCloud.afCloudParameters = new float[2]
 			{
 				xOwner.xBaseStats.iATK / 4,
 				120f
 			};
-			obj.Setup();
+			xCloud.Setup();
 			// Burn sprites are laid on a 5-pixel grid that reaches 6 pixels past each edge of the
 			// rectangle and is jittered by up to 5 pixels. Each sprite fades at the cloud's end
 			// plus up to 19 random frames.
@@ -138,9 +138,9 @@ namespace Behaviours
 						enAnimation = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorGroundBurnC;
 						break;
 					}
-					Vector2 vector = new Vector2(i, j) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 5f;
-					SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(vector, enAnimation)) as SortedAnimated;
-					Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(sortedAnimated.xRenderComponent, 15, num + CAS.RandomInVisual.Next(20), sortedAnimated), false);
+					Vector2 v2Pos = new Vector2(i, j) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 5f;
+					SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimation)) as SortedAnimated;
+					Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(sortedAnimated.xRenderComponent, 15, iDuration + CAS.RandomInVisual.Next(20), sortedAnimated), false);
 					sortedAnimated.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
 				}
 			}
@@ -157,83 +157,83 @@ namespace Behaviours
 		/// </summary>
 		public void PrepareForFireballRow()
 		{
-			int num = 20;
-			int num2 = recHomeRectangle.Height / num;
-			if (recHomeRectangle.Height % num > 0)
+			int iLaneHeight = 20;
+			int iLaneCount = recHomeRectangle.Height / iLaneHeight;
+			if (recHomeRectangle.Height % iLaneHeight > 0)
 			{
-				num2++;
+				iLaneCount++;
 			}
-			List<int> list = new List<int>();
+			List<int> liLanes = new List<int>();
 			// The first and last rows are always lanes, so both edges are covered whatever the
 			// random picks are.
-			list.Add(0);
-			list.Add(num2 - 1);
+			liLanes.Add(0);
+			liLanes.Add(iLaneCount - 1);
 			// About 85% of the rows become lanes, with the two edge rows counted in that share;
 			// with 7 rows that is (int)(5.95) - 2 = 3 extra random rows.
-			int num3 = (int)((float)num2 * 0.85f);
-			num3 -= 2;
-			List<int> list2 = new List<int>();
-			for (int i = 1; i < num2 - 1; i++)
+			int iLanesToAdd = (int)((float)iLaneCount * 0.85f);
+			iLanesToAdd -= 2;
+			List<int> liFreeLanes = new List<int>();
+			for (int i = 1; i < iLaneCount - 1; i++)
 			{
-				list2.Add(i);
+				liFreeLanes.Add(i);
 			}
 			// Each inner row can be drawn at most once because it is removed from the pool after
 			// being picked. If the row count is below 3, the pool is empty but num3 is zero or
 			// less, so Next is never called on an empty list.
-			while (num3 > 0)
+			while (iLanesToAdd > 0)
 			{
-				int index = CAS.RandomInLogic.Next(list2.Count);
-				list.Add(list2[index]);
-				list2.RemoveAt(index);
-				num3--;
+				int index = CAS.RandomInLogic.Next(liFreeLanes.Count);
+				liLanes.Add(liFreeLanes[index]);
+				liFreeLanes.RemoveAt(index);
+				iLanesToAdd--;
 			}
 			// Sorting is required before the run check below, which only compares each row with
 			// the previous one.
-			list.Sort();
-			int num4 = 0;
-			int num5 = list[0];
+			liLanes.Sort();
+			int iRun = 0;
+			int iPrevLane = liLanes[0];
 			// A run of five consecutive lanes loses its fifth row and the counter restarts, so no
 			// more than four adjacent rows fire together. For lanes 0,1,2,3,4,5 the 4 is removed
 			// and 5 starts a new run.
-			for (int j = 1; j < list.Count; j++)
+			for (int j = 1; j < liLanes.Count; j++)
 			{
-				num4 = ((list[j] == num5 + 1) ? (num4 + 1) : 0);
-				num5 = list[j];
-				if (num4 == 4)
+				iRun = ((liLanes[j] == iPrevLane + 1) ? (iRun + 1) : 0);
+				iPrevLane = liLanes[j];
+				if (iRun == 4)
 				{
-					list.RemoveAt(j--);
-					num5 = list[j];
-					num4 = 0;
+					liLanes.RemoveAt(j--);
+					iPrevLane = liLanes[j];
+					iRun = 0;
 				}
 			}
 			// The lane list is shared with CreateFireballWarnings and the firing code through
 			// dsoVariables. "FiredFireballs" restarts at zero for each new row.
-			dsoVariables["FireballLanes"] = list;
+			dsoVariables["FireballLanes"] = liLanes;
 			dsoVariables["FiredFireballs"] = 0;
 			// Clients get the lanes as a count followed by the row indices, e.g. lanes 0,2,6 are
 			// sent as [3,0,2,6].
-			float[] array = new float[list.Count + 1];
-			array[0] = list.Count;
-			for (int k = 0; k < list.Count; k++)
+			float[] afLanes = new float[liLanes.Count + 1];
+			afLanes[0] = liLanes.Count;
+			for (int k = 0; k < liLanes.Count; k++)
 			{
-				array[k + 1] = list[k];
+				afLanes[k + 1] = liLanes[k];
 			}
-			SendClientInstruction(12, array);
+			SendClientInstruction(12, afLanes);
 		}
 
 		public void CreateFireballWarnings(int iDelay)
 		{
-			int num = 20;
-			Vector2 vector = (Vector2)dsoVariables["GauntletTargetPos"];
-			List<int> list = (List<int>)dsoVariables["FireballLanes"];
-			for (int i = 0; i < list.Count; i++)
+			int iLaneHeight = 20;
+			Vector2 v2TargetPos = (Vector2)dsoVariables["GauntletTargetPos"];
+			List<int> liLanes = (List<int>)dsoVariables["FireballLanes"];
+			for (int i = 0; i < liLanes.Count; i++)
 			{
 				// Row i sits i * 20 pixels below the gauntlet target, which keeps the warnings on
 				// the same 20-pixel grid used to pick the lanes.
-				Vector2 v2Origin = vector + new Vector2(10f, list[i] * 20);
+				Vector2 v2Origin = v2TargetPos + new Vector2(10f, liLanes[i] * 20);
 				// Each warning strip is 20 high and centred on its lane, and it runs 30 pixels
 				// wider than the home rectangle, starting 10 pixels to the left of the target.
-				Rectangle rectangle = new Rectangle((int)v2Origin.X - 20, (int)v2Origin.Y - num / 2, recHomeRectangle.Width + 30, num);
+				Rectangle rectangle = new Rectangle((int)v2Origin.X - 20, (int)v2Origin.Y - iLaneHeight / 2, recHomeRectangle.Width + 30, iLaneHeight);
 				BoxCollider tarCol = new BoxCollider(rectangle);
 				Program.game._EntityMaster_AddWatcher(new Watchers.ArbitraryHitboxWarningIndicatorEffectWatcher(tarCol, Color.OrangeRed, iDelay, 4f, 0.25f, 8f, 6, 0.15f, 8f, RenderMaster.SubRenderLayer.ShadowLayer));
 			}
@@ -241,22 +241,22 @@ namespace Behaviours
 
 		public void SwordMovementCollision(CollisionData xCollisionData)
 		{
-			Vector2 vector = (Vector2)dsoVariables["BrandAim"];
+			Vector2 v2Aim = (Vector2)dsoVariables["BrandAim"];
 			// A bounce happens only when the aim and the collision normal differ by 2 or more in
 			// summed per-axis distance. Without this check, repeated contacts that are already
 			// heading away would keep flipping the aim.
-			if (MathHelper.Distance(vector.X, xCollisionData.v2CollisionNormal.X) + MathHelper.Distance(vector.Y, xCollisionData.v2CollisionNormal.Y) >= 2f)
+			if (MathHelper.Distance(v2Aim.X, xCollisionData.v2CollisionNormal.X) + MathHelper.Distance(v2Aim.Y, xCollisionData.v2CollisionNormal.Y) >= 2f)
 			{
 				// This reflects the reversed aim about the normal: the new angle is normal -
 				// (incoming - normal).
-				float num = Utility.Vector2ToRadiansReverse(-vector);
-				float num2 = Utility.Vector2ToRadiansReverse(xCollisionData.v2CollisionNormal);
-				float num3 = num - num2;
-				float fRadians = num2 - num3;
-				vector = Utility.RadiansToVector2(fRadians);
-				dsoVariables["BrandAim"] = vector;
+				float fInAngle = Utility.Vector2ToRadiansReverse(-v2Aim);
+				float fNormalAngle = Utility.Vector2ToRadiansReverse(xCollisionData.v2CollisionNormal);
+				float fAngleDiff = fInAngle - fNormalAngle;
+				float fRadians = fNormalAngle - fAngleDiff;
+				v2Aim = Utility.RadiansToVector2(fRadians);
+				dsoVariables["BrandAim"] = v2Aim;
 				CAS.SoundSystem.PlayCue("Dad_LightningBladeBounce", xBrandFlyW.RenderedPosition);
-				_Spells_ChainLightningInstance.SimulateEffect(xBrandFlyW.xArc.xTransform.v2Pos + vector * 2f, xBrandFlyW.xArc.xTransform.v2Pos + vector * 3f, true, true, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent);
+				_Spells_ChainLightningInstance.SimulateEffect(xBrandFlyW.xArc.xTransform.v2Pos + v2Aim * 2f, xBrandFlyW.xArc.xTransform.v2Pos + v2Aim * 3f, true, true, 0f, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent);
 			}
 		}
 
@@ -264,8 +264,8 @@ namespace Behaviours
 		{
 			for (int i = 0; i < 10; i++)
 			{
-				_Effect_MovingAnimated obj = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12));
-				obj.xRenderComponent.fScale = 0.4f;
+				_Effect_MovingAnimated xHeart = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12));
+				xHeart.xRenderComponent.fScale = 0.4f;
 			}
 			Program.game.xSoundSystem.PlayCue("DalbedexPlotting", xOwner.xTransform.v2Pos);
 		}
@@ -278,7 +278,7 @@ namespace Behaviours
 			{
 				return;
 			}
-			_EnemySpells_PhasemanMegabullet obj = (_EnemySpells_PhasemanMegabullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_PhasemanMegaBullet, xOwner, v2Origin, true, new float[6]
+			_EnemySpells_PhasemanMegabullet xBullet = (_EnemySpells_PhasemanMegabullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_PhasemanMegaBullet, xOwner, v2Origin, true, new float[6]
 			{
 				fVelocity,
 				fAcceleration,
@@ -287,31 +287,31 @@ namespace Behaviours
 				v2Direction.X,
 				v2Direction.Y
 			});
-			obj.bSendNetworkUpdates = false;
-			obj.xSpellOwner = xOwner;
-			obj.iOverrideDifficulty = 0;
-			obj.fVelocity = fVelocity;
-			obj.v2Direction = v2Direction;
-			((SphereCollider)obj.xAttackPhasePlayer.lxCurrentColliders[0]).fRadius = 3f;
-			obj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.xMovementCollider.ibitLayers;
-			obj.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
-			obj.xAttackPhasePlayer.xStats.fKnockBack = 50f;
-			obj.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK * 2;
-			obj.iDamageOfSpawnedBullets = xOwner.xBaseStats.iATK;
-			obj.xAttackPhasePlayer.xStats.enShieldCrush = AttackStats.ShieldCrush.AllButPerfectGuard;
-			obj.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
-			obj.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
-			obj.xAttackPhasePlayer.xStats.fArmorPenetration = 0.7f;
-			obj.bInheritShieldProperties = true;
-			obj.iDestroyAt = iSurviveTime;
-			obj.fAcceleration = fAcceleration;
-			obj.recOnlyActivateWithin = recHomeRectangle;
-			obj.bSpawnedBulletsDoNotColliderWithEnvironment = true;
-			obj.xRenderComponent.SwitchAnimation(0);
-			obj.xRenderComponent.fVirtualHeight = 200f;
+			xBullet.bSendNetworkUpdates = false;
+			xBullet.xSpellOwner = xOwner;
+			xBullet.iOverrideDifficulty = 0;
+			xBullet.fVelocity = fVelocity;
+			xBullet.v2Direction = v2Direction;
+			((SphereCollider)xBullet.xAttackPhasePlayer.lxCurrentColliders[0]).fRadius = 3f;
+			xBullet.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.xMovementCollider.ibitLayers;
+			xBullet.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+			xBullet.xAttackPhasePlayer.xStats.fKnockBack = 50f;
+			xBullet.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK * 2;
+			xBullet.iDamageOfSpawnedBullets = xOwner.xBaseStats.iATK;
+			xBullet.xAttackPhasePlayer.xStats.enShieldCrush = AttackStats.ShieldCrush.AllButPerfectGuard;
+			xBullet.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
+			xBullet.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
+			xBullet.xAttackPhasePlayer.xStats.fArmorPenetration = 0.7f;
+			xBullet.bInheritShieldProperties = true;
+			xBullet.iDestroyAt = iSurviveTime;
+			xBullet.fAcceleration = fAcceleration;
+			xBullet.recOnlyActivateWithin = recHomeRectangle;
+			xBullet.bSpawnedBulletsDoNotColliderWithEnvironment = true;
+			xBullet.xRenderComponent.SwitchAnimation(0);
+			xBullet.xRenderComponent.fVirtualHeight = 200f;
 			// The bullet starts 200 units high and drops to 0 over 20 frames after a 10-frame
 			// wait.
-			Program.game._EntityMaster_AddWatcher(new Watchers.AdjustVirtualHeight(obj.xRenderComponent, 10, 200f, 0f, 20));
+			Program.game._EntityMaster_AddWatcher(new Watchers.AdjustVirtualHeight(xBullet.xRenderComponent, 10, 200f, 0f, 20));
 		}
 
 		/// <summary>
@@ -357,32 +357,32 @@ namespace Behaviours
 		public void FireDelayedHomingBullet(Vector2 v2Origin, Vector2 v2Dir, float fMaxVelocity, float fAfterAimVelocity, TransformComponent xAimTowards, ushort iID)
 		{
 			Vector2 v2Pos = v2Origin;
-			_EnemySpells_DelayedHomingBullet obj = (_EnemySpells_DelayedHomingBullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_DelayedHomingBullet, xOwner, v2Pos, false);
-			obj.xSpellOwner = xOwner;
-			obj.fVelocityAfterAim = fAfterAimVelocity;
-			obj.fVelocityAtStart = fMaxVelocity;
-			obj.v2MoveDir = v2Dir;
-			obj.xAimTowards = xAimTowards;
-			obj.iFreezeTime = 10;
-			obj.iAimTime = 50;
-			((SphereCollider)obj.xAttackPhasePlayer.lxCurrentColliders[0]).fRadius = 3f;
-			obj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = 1;
-			obj.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
-			obj.xAttackPhasePlayer.xStats.fKnockBack = 10f;
-			obj.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
-			obj.xAttackPhasePlayer.xStats.enShieldCrush = AttackStats.ShieldCrush.AllButPerfectGuard;
-			obj.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
-			obj.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
-			obj.xAttackPhasePlayer.xStats.fArmorPenetration = 0.7f;
-			obj.iDestroyAt = 600;
-			obj.recOnlyActivateWithin = recHomeRectangle;
+			_EnemySpells_DelayedHomingBullet xBullet = (_EnemySpells_DelayedHomingBullet)Program.GetTheGame()._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_DelayedHomingBullet, xOwner, v2Pos, false);
+			xBullet.xSpellOwner = xOwner;
+			xBullet.fVelocityAfterAim = fAfterAimVelocity;
+			xBullet.fVelocityAtStart = fMaxVelocity;
+			xBullet.v2MoveDir = v2Dir;
+			xBullet.xAimTowards = xAimTowards;
+			xBullet.iFreezeTime = 10;
+			xBullet.iAimTime = 50;
+			((SphereCollider)xBullet.xAttackPhasePlayer.lxCurrentColliders[0]).fRadius = 3f;
+			xBullet.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = 1;
+			xBullet.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+			xBullet.xAttackPhasePlayer.xStats.fKnockBack = 10f;
+			xBullet.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
+			xBullet.xAttackPhasePlayer.xStats.enShieldCrush = AttackStats.ShieldCrush.AllButPerfectGuard;
+			xBullet.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
+			xBullet.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
+			xBullet.xAttackPhasePlayer.xStats.fArmorPenetration = 0.7f;
+			xBullet.iDestroyAt = 600;
+			xBullet.recOnlyActivateWithin = recHomeRectangle;
 			if (CAS.GameMode == StateMaster.GameModes.RogueLike)
 			{
-				obj.xAttackPhaseEnvironment.UnregisterCurrent();
+				xBullet.xAttackPhaseEnvironment.UnregisterCurrent();
 			}
-			obj.xRenderComponent.SwitchAnimation(0);
-			obj.xRenderComponent.fVirtualHeight = 200f;
-			Program.game._EntityMaster_AddWatcher(new Watchers.AdjustVirtualHeight(obj.xRenderComponent, 10, 200f, 0f, 180));
+			xBullet.xRenderComponent.SwitchAnimation(0);
+			xBullet.xRenderComponent.fVirtualHeight = 200f;
+			Program.game._EntityMaster_AddWatcher(new Watchers.AdjustVirtualHeight(xBullet.xRenderComponent, 10, 200f, 0f, 180));
 		}
 
 		public void FireWispProjectile(float fDir)
@@ -398,78 +398,78 @@ namespace Behaviours
 			// For example, a 15-frame delay gives 10, and a 5-frame delay gives 4.
 			int iMaximumExtraDelay = (int)Math.Min(10f, (float)CAS.FrameDelayOfWorstClient * 0.8f);
 			// Retargets rise with difficulty from 2 and are capped at 4.
-			int num = Math.Min(2 + CAS.DifficultySetting, 4);
-			_EnemySpells_BallSparkSpark obj = (_EnemySpells_BallSparkSpark)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_BallSpark, xOwner, xAmaletFlyW.RenderedPosition, true, new float[6] { fMaxVelocity, fTargetDistance, fDir, iMaximumExtraDelay, num, 100f });
-			obj.xSpellOwner = xOwner;
-			obj.fMaxVelocity = fMaxVelocity;
-			obj.fCurrentVelocity = fMaxVelocity;
-			obj.v2Direction = v2Direction;
-			obj.iMaxRetargets = num;
-			obj.iExtraRetargetDelay = iMaximumExtraDelay;
-			((SphereCollider)obj.xAttackPhasePlayer.lxCurrentColliders[0]).fRadius = 8f;
-			obj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.xMovementCollider.ibitLayers;
+			int iMaxRetargets = Math.Min(2 + CAS.DifficultySetting, 4);
+			_EnemySpells_BallSparkSpark xSpark = (_EnemySpells_BallSparkSpark)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_BallSpark, xOwner, xAmaletFlyW.RenderedPosition, true, new float[6] { fMaxVelocity, fTargetDistance, fDir, iMaximumExtraDelay, iMaxRetargets, 100f });
+			xSpark.xSpellOwner = xOwner;
+			xSpark.fMaxVelocity = fMaxVelocity;
+			xSpark.fCurrentVelocity = fMaxVelocity;
+			xSpark.v2Direction = v2Direction;
+			xSpark.iMaxRetargets = iMaxRetargets;
+			xSpark.iExtraRetargetDelay = iMaximumExtraDelay;
+			((SphereCollider)xSpark.xAttackPhasePlayer.lxCurrentColliders[0]).fRadius = 8f;
+			xSpark.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.xMovementCollider.ibitLayers;
 			// Clears bit 30 (0x40000000) from the layers copied from the owner's movement
 			// collider.
-			obj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers &= -1073741825;
-			obj.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
-			obj.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
-			obj.xAttackPhasePlayer.xStats.fKnockBack = 10f;
-			obj.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
-			obj.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
-			obj.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
-			obj.xAttackPhasePlayer.xStats.fStrengthVersusShields = 0.6f;
-			obj.xAttackPhasePlayer.xStats.v2AttackDirectionOverride = v2Direction;
-			obj.fTargetDistance = fTargetDistance;
-			obj.xAttackPhaseEnvironment.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
-			obj.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
-			obj.xRenderComponent.SwitchAnimation(0);
-			obj.xTargetActor = xPlayerLockedOnto;
+			xSpark.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers &= -1073741825;
+			xSpark.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+			xSpark.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
+			xSpark.xAttackPhasePlayer.xStats.fKnockBack = 10f;
+			xSpark.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
+			xSpark.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
+			xSpark.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
+			xSpark.xAttackPhasePlayer.xStats.fStrengthVersusShields = 0.6f;
+			xSpark.xAttackPhasePlayer.xStats.v2AttackDirectionOverride = v2Direction;
+			xSpark.fTargetDistance = fTargetDistance;
+			xSpark.xAttackPhaseEnvironment.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
+			xSpark.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
+			xSpark.xRenderComponent.SwitchAnimation(0);
+			xSpark.xTargetActor = xPlayerLockedOnto;
 		}
 
 		public void FireMeteor(Vector2 v2LoLOPos, int pRainCounter = -1)
 		{
-			float num = 4f;
+			float fVelocity = 4f;
 			// The meteor waits 30 frames plus half the worst network delay. Clients subtract up to
 			// 8 frames of their own delay so they land closer to the host.
-			int num2 = 30 + iWorstNetworkDelay / 2;
+			int iDelay = 30 + iWorstNetworkDelay / 2;
 			// -1 means the meteor belongs to the current gauntlet counter and is not part of a
 			// numbered rain.
-			int num3 = ((pRainCounter == -1) ? iGauntletCounter : pRainCounter);
-			_EnemySpells_ZhamlaMeteorInstance obj = (_EnemySpells_ZhamlaMeteorInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_ZhamlaMeteorInstance, xOwner, v2LoLOPos, false, new float[4]
+			int iRainCounter = ((pRainCounter == -1) ? iGauntletCounter : pRainCounter);
+			_EnemySpells_ZhamlaMeteorInstance xMeteor = (_EnemySpells_ZhamlaMeteorInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_ZhamlaMeteorInstance, xOwner, v2LoLOPos, false, new float[4]
 			{
-				num,
+				fVelocity,
 				0f,
-				num2,
-				num3
+				iDelay,
+				iRainCounter
 			});
 			int iBaseDamage = xOwner.xBaseStats.iATK;
-			obj.xSpellOwner = xOwner;
-			obj.fVelocity = num;
-			obj.iDelayBeforeGo = num2;
+			xMeteor.xSpellOwner = xOwner;
+			xMeteor.fVelocity = fVelocity;
+			xMeteor.iDelayBeforeGo = iDelay;
 			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
 			{
-				obj.iDelayBeforeGo -= Math.Min(CAS.ClientDelayInFrames, 8);
+				xMeteor.iDelayBeforeGo -= Math.Min(CAS.ClientDelayInFrames, 8);
 			}
-			obj.v2Direction = ((CAS.RandomInVisual.Next(2) != 0) ? new Vector2(-1f, 0f) : new Vector2(1f, 0f));
-			obj.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = 1;
-			obj.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
-			obj.xAttackPhasePlayer.xStats.fKnockBack = 34f;
-			obj.xAttackPhasePlayer.xStats.iBaseDamage = iBaseDamage;
-			obj.xAttackPhasePlayer.xStats.fArmorPenetration = 0.5f;
-			obj.iParentRainCounter = num3;
-			obj.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Fire;
-			obj.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Magical;
-			obj.xAttackPhasePlayer.xStats.iBreakingPower = 10;
-			obj.xRenderComponent.fVirtualHeight = 0f;
-			obj.xRenderComponent.bReSortHeight = true;
-			obj.Setup();
-			obj.iBurnDamage = (int)((float)iBaseDamage * 0.75f);
+			xMeteor.v2Direction = ((CAS.RandomInVisual.Next(2) != 0) ? new Vector2(-1f, 0f) : new Vector2(1f, 0f));
+			xMeteor.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = 1;
+			xMeteor.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
+			xMeteor.xAttackPhasePlayer.xStats.fKnockBack = 34f;
+			xMeteor.xAttackPhasePlayer.xStats.iBaseDamage = iBaseDamage;
+			xMeteor.xAttackPhasePlayer.xStats.fArmorPenetration = 0.5f;
+			xMeteor.iParentRainCounter = iRainCounter;
+			xMeteor.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Fire;
+			xMeteor.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Magical;
+			xMeteor.xAttackPhasePlayer.xStats.iBreakingPower = 10;
+			xMeteor.xRenderComponent.fVirtualHeight = 0f;
+			xMeteor.xRenderComponent.bReSortHeight = true;
+			xMeteor.Setup();
+			xMeteor.iBurnDamage = (int)((float)iBaseDamage * 0.75f);
 			// The dependency record is registered in lxActiveFires so ice placed later can put the
 			// fire out. FiresAdded runs through it when the fire appears.
-			obj.xDependencyDeclaration = new _EnemySpells_ZhamlaMeteorInstance.Dependencies();
-			lxActiveFires.Add(obj.xDependencyDeclaration);
-			obj.xDependencyDeclaration.delMethodToRun = FiresAdded;
-			SendClientInstruction(22, new float[3] { v2LoLOPos.X, v2LoLOPos.Y, num3 });
+			xMeteor.xDependencyDeclaration = new _EnemySpells_ZhamlaMeteorInstance.Dependencies();
+			lxActiveFires.Add(xMeteor.xDependencyDeclaration);
+			xMeteor.xDependencyDeclaration.delMethodToRun = FiresAdded;
+			SendClientInstruction(22, new float[3] { v2LoLOPos.X, v2LoLOPos.Y, iRainCounter });
 		}
 
 		/// <summary>
@@ -487,10 +487,10 @@ namespace Behaviours
 			{
 				Vector2 v2Pos = currentCaller.xCloud.xTransform.v2Pos;
 				Vector2 v2Pos2 = lxActiveIces[i].xBottomIce.xTransform.v2Pos;
-				float num = v2Pos.X - v2Pos2.X;
-				float num2 = v2Pos.Y - v2Pos2.Y;
-				float num3 = 35f;
-				if (num * num + num2 * num2 < num3 * num3)
+				float fDX = v2Pos.X - v2Pos2.X;
+				float fDY = v2Pos.Y - v2Pos2.Y;
+				float fRadius = 35f;
+				if (fDX * fDX + fDY * fDY < fRadius * fRadius)
 				{
 					lxActiveIces[i].xBottomIce.xRenderComponent.AsAnimated().SwitchAnimation(2);
 					lxActiveIces[i].xTopIce.xRenderComponent.AsAnimated().SwitchAnimation(2);
@@ -510,11 +510,11 @@ namespace Behaviours
 			for (int i = 0; i < lxActiveFires.Count; i++)
 			{
 				Vector2 v2Pos = lxActiveFires[i].xCloud.xTransform.v2Pos;
-				Vector2 vector = v2IcePos;
-				float num = v2Pos.X - vector.X;
-				float num2 = v2Pos.Y - vector.Y;
-				float num3 = 35f;
-				if (!(num * num + num2 * num2 < num3 * num3))
+				Vector2 v2Ice = v2IcePos;
+				float fDX = v2Pos.X - v2Ice.X;
+				float fDY = v2Pos.Y - v2Ice.Y;
+				float fRadius = 35f;
+				if (!(fDX * fDX + fDY * fDY < fRadius * fRadius))
 				{
 					continue;
 				}
@@ -553,17 +553,17 @@ namespace Behaviours
 
 		public void SpawnVine(ushort iID, Vector2 v2Spot, byte byDir)
 		{
-			_EnemySpells_GiantVineSlam obj = (_EnemySpells_GiantVineSlam)Program.game._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_GiantVineSlam, xOwner, v2Spot, false);
-			obj.SetInfo(xOwner.xBaseStats.iATK / 2, byDir, new Vector2(0.5f));
-			obj.iBitColliderLayer = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
-			obj.xPriorityTarget = xPlayerLockedOnto;
-			obj.xAttackPhasePlayer.xStats.fKnockBack = 15f;
-			obj.xAttackPhasePlayer.xStats.bDontTriggerPlayerInvincibility = true;
-			obj.xAttackPhasePlayer.xStats.bForceShortStunTime = true;
+			_EnemySpells_GiantVineSlam xSlam = (_EnemySpells_GiantVineSlam)Program.game._EntityMaster_AddSpellInstance(iID, SpellCodex.SpellTypes._EnemySpells_GiantVineSlam, xOwner, v2Spot, false);
+			xSlam.SetInfo(xOwner.xBaseStats.iATK / 2, byDir, new Vector2(0.5f));
+			xSlam.iBitColliderLayer = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
+			xSlam.xPriorityTarget = xPlayerLockedOnto;
+			xSlam.xAttackPhasePlayer.xStats.fKnockBack = 15f;
+			xSlam.xAttackPhasePlayer.xStats.bDontTriggerPlayerInvincibility = true;
+			xSlam.xAttackPhasePlayer.xStats.bForceShortStunTime = true;
 			// The vine's animation is offset by 20 plus its current direction, so the direction
 			// chosen in SetInfo is kept.
-			byte byAnimationDirection = obj.xRenderComponent.GetCurrentAnimation().byAnimationDirection;
-			obj.xRenderComponent.SwitchAnimation((ushort)(20 + byAnimationDirection));
+			byte byAnimationDirection = xSlam.xRenderComponent.GetCurrentAnimation().byAnimationDirection;
+			xSlam.xRenderComponent.SwitchAnimation((ushort)(20 + byAnimationDirection));
 			// Clients receive the id, position and direction so they can spawn the same vine under
 			// the same id.
 			SendClientInstruction(21, new float[4] { iID, v2Spot.X, v2Spot.Y, byDir });
