@@ -329,9 +329,9 @@ namespace Behaviours
 			{
 				// The pool counter is a ushort and wraps past 65535. If it reaches MaxValue, that
 				// id would be read as "no id" on a later call.
-				ushort num = ISpellInstance.iIDPool;
-				ISpellInstance.iIDPool = (ushort)(num + 1);
-				iID = num;
+				ushort iPooledID = ISpellInstance.iIDPool;
+				ISpellInstance.iIDPool = (ushort)(iPooledID + 1);
+				iID = iPooledID;
 			}
 			// The message fields follow a fixed order: type 2, player, id, origin, direction,
 			// start velocity, after-aim velocity. The reader must use the same order.
