@@ -48,14 +48,14 @@ namespace Behaviours
             {
                 // xKillingAP is dereferenced without a null check, so callers must pass the
                 // killing attack. The knockback vector is capped at 1.5× but not used afterwards.
-                Vector2 vector = this.xOwner.xTransform.v2Pos - xKillingAP.xOwner.xTransform.v2Pos;
-                vector = Utility.Normalize(vector);
+                Vector2 v2Knockback = this.xOwner.xTransform.v2Pos - xKillingAP.xOwner.xTransform.v2Pos;
+                v2Knockback = Utility.Normalize(v2Knockback);
                 float fDamageModifier = xKillingAP.xStats.fDamageModifier;
                 if (fDamageModifier > 1.5f)
                 {
                     fDamageModifier = 1.5f;
                 }
-                vector *= fDamageModifier;
+                v2Knockback *= fDamageModifier;
                 this.Kill();
                 this.SendClientInstruction(0);
             }
@@ -122,10 +122,10 @@ namespace Behaviours
 
         public override void OnAdvancedNetworkMessage(SoG.InMessage msg)
         {
-            byte num = msg.ReadByte();
-            if (num != 0)
+            byte byMessageType = msg.ReadByte();
+            if (byMessageType != 0)
             {
-                if (num == 1)
+                if (byMessageType == 1)
                 {
                     Action action = (Action)msg.ReadInt32();
                     this.ChangeAction(action);
@@ -222,13 +222,13 @@ namespace Behaviours
                 }
                 if (this.enCurrentAction == Action.NormalAttack)
                 {
-                    int num = 0x12;
-                    float num2 = 0.3f;
-                    float num3 = 0.4f;
+                    int iPeriod = 0x12;
+                    float fMinAlpha = 0.3f;
+                    float fMaxAlpha = 0.4f;
                     // Alpha pulses between 0.3 and 0.4 at a period of 0x12 (18) frames. iCounter %
                     // 60 is not a multiple of 18, so the wave jumps once every 60 frames.
-                    float num4 = ((float)Math.Sin((double)((((float)(this.iCounter % 60)) / ((float)num)) * 6.28318548f))) * 0.5f + 0.5f;
-                    float fAlpha = (num4 * (num3 - num2)) + num2;
+                    float fWave = ((float)Math.Sin((double)((((float)(this.iCounter % 60)) / ((float)iPeriod)) * 6.28318548f))) * 0.5f + 0.5f;
+                    float fAlpha = (fWave * (fMaxAlpha - fMinAlpha)) + fMinAlpha;
                     // Only the first BlindRenderComponent found is used. When the local player is
                     // inside its radius, alpha fades over a 30-unit band and is clamped at 0.
                     for (int i = 0; i < SoG.Program.game.xRenderMaster.lxAboveSorted.Count; i++)
@@ -236,12 +236,12 @@ namespace Behaviours
                         if (SoG.Program.game.xRenderMaster.lxAboveSorted[i] is BlindRenderComponent)
                         {
                             BlindRenderComponent component = SoG.Program.game.xRenderMaster.lxAboveSorted[i] as BlindRenderComponent;
-                            float num7 = Vector2.Distance(SoG.CAS.LocalPlayer.xEntity.xTransform.v2Pos, this.xOwner.xTransform.v2Pos) * 2f;
-                            if (!(num7 < component.xWatcher.fRadius))
+                            float fDistance = Vector2.Distance(SoG.CAS.LocalPlayer.xEntity.xTransform.v2Pos, this.xOwner.xTransform.v2Pos) * 2f;
+                            if (!(fDistance < component.xWatcher.fRadius))
                             {
                                 break;
                             }
-                            fAlpha *= 1f - ((component.xWatcher.fRadius - num7) / 30f);
+                            fAlpha *= 1f - ((component.xWatcher.fRadius - fDistance) / 30f);
                             if (!(fAlpha < 0f))
                             {
                                 break;
