@@ -53,10 +53,10 @@ namespace Behaviours
 				}
 				if (this.v2RandMoveDir != Microsoft.Xna.Framework.Vector2.Zero)
 				{
-					float num = 1f;
+					float fSpeedFactor = 1f;
 					// Drift runs every frame, but its direction only changes on a hard update.
 					// Between hard updates the foe keeps moving in a straight line.
-					this.xOwner.xTransform.v2Pos += this.xOwner.xBaseStats.fMovementSpeed * this.v2RandMoveDir * num;
+					this.xOwner.xTransform.v2Pos += this.xOwner.xBaseStats.fMovementSpeed * this.v2RandMoveDir * fSpeedFactor;
 				}
 				if (this.iShieldKnockLol > 0)
 				{
@@ -69,16 +69,16 @@ namespace Behaviours
 				if (this.iDowned > 0)
 				{
 					this.iDowned = (this.iDowned - 1);
-					ushort num2 = 12;
+					ushort iRecoverAnimation = 12;
 					if (this.xOwner.byAnimationDirection == 3)
 					{
-						num2 = 13;
+						iRecoverAnimation = 13;
 					}
 					// The recovery animation starts only on the frame the downed counter reaches
 					// zero. Facing 3 uses animation 13, and every other facing uses 12.
 					if (this.iDowned == 0)
 					{
-						this.xOwner.xRenderComponent.SwitchAnimation(num2, SoG.Animation.CancelOptions.UseAnimationDefault);
+						this.xOwner.xRenderComponent.SwitchAnimation(iRecoverAnimation, SoG.Animation.CancelOptions.UseAnimationDefault);
 					}
 				}
 				this.iCounter++;
@@ -92,8 +92,8 @@ namespace Behaviours
 						// to 7 (facing plus 4). It does not move.
 						Microsoft.Xna.Framework.Vector2 a = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos;
 						a.Normalize();
-						byte value = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(a);
-						this.xOwner.xRenderComponent.SwitchAnimation((ushort)(value + 4), SoG.Animation.CancelOptions.UseAnimationDefault);
+						byte byDirection = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(a);
+						this.xOwner.xRenderComponent.SwitchAnimation((ushort)(byDirection + 4), SoG.Animation.CancelOptions.UseAnimationDefault);
 					}
 					if (this.iNextHardUpdate <= 0)
 					{
@@ -104,7 +104,7 @@ namespace Behaviours
 						SoG.Game1 theGame = SoG.Program.GetTheGame();
 						System.Random randomInLogic = SoG.Program.GetTheGame().randomInLogic;
 						Microsoft.Xna.Framework.Rectangle recCurrentBounds = SoG.Program.GetTheGame().xLevelMaster.xCurrentLevel.recCurrentBounds;
-						float num3 = 50000f;
+						float fClosestDistance = 50000f;
 						SoG.PlayerEntity playerEntity = null;
 						if (this.bAggro)
 						{
@@ -112,14 +112,14 @@ namespace Behaviours
 							{
 								if (!playerView.xViewStats.bIsDead)
 								{
-									float num4 = Microsoft.Xna.Framework.Vector2.Distance(playerView.xEntity.xTransform.v2Pos, this.xOwner.xTransform.v2Pos);
+									float fDistance = Microsoft.Xna.Framework.Vector2.Distance(playerView.xEntity.xTransform.v2Pos, this.xOwner.xTransform.v2Pos);
 									// Picks the nearest living player within aggro range. Starting
 									// from 50000 means any player in range wins the first
 									// comparison.
-									if (num4 < this.fAggroDistance && num4 < num3)
+									if (fDistance < this.fAggroDistance && fDistance < fClosestDistance)
 									{
 										playerEntity = playerView.xEntity;
-										num3 = num4;
+										fClosestDistance = fDistance;
 									}
 								}
 							}
@@ -157,21 +157,21 @@ namespace Behaviours
 							// clockwise, taken as Atan2(x, -y). Cos and Sin are applied to it
 							// below.
 							this.fCurrentRotation = (float)System.Math.Atan2(a2.X, (double)(-(double)a2.Y));
-							float num5 = Microsoft.Xna.Framework.Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
-							if (num5 >= 80f && this.xOwner.xBaseStats.fMovementSpeed != 0.75f)
+							float fPlayerDistance = Microsoft.Xna.Framework.Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
+							if (fPlayerDistance >= 80f && this.xOwner.xBaseStats.fMovementSpeed != 0.75f)
 							{
 								this.SpeedUp();
 							}
-							else if (num5 <= 50f && this.xOwner.xBaseStats.fMovementSpeed != 0.5f)
+							else if (fPlayerDistance <= 50f && this.xOwner.xBaseStats.fMovementSpeed != 0.5f)
 							{
 								this.SlowDown();
 							}
-							bool flag = false;
+							bool bAttacked = false;
 							// Attacks only when close enough (from 5 to 35 units) and aligned with
 							// the player on an axis within 10 units. If it is in range but not
 							// aligned, it still stops moving and forces a hard update on the next
 							// frame.
-							if (this.iWannaCircleBaby <= 0 && num5 <= this.fFurthestAllowedDistance && num5 >= this.fMinAttackDistance)
+							if (this.iWannaCircleBaby <= 0 && fPlayerDistance <= this.fFurthestAllowedDistance && fPlayerDistance >= this.fMinAttackDistance)
 							{
 								if (Microsoft.Xna.Framework.MathHelper.Distance(this.xOwner.xTransform.v2Pos.Y, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).Y) < 10f)
 								{
@@ -186,7 +186,7 @@ namespace Behaviours
 									{
 										SoG.Program.GetTheGame()._Enemy_EnterAttackAnimation(this.xOwner, 19);
 									}
-									flag = true;
+									bAttacked = true;
 								}
 								else if (Microsoft.Xna.Framework.MathHelper.Distance(this.xOwner.xTransform.v2Pos.X, this.xPlayerLockedOnto.GetBelievedPosition(0.4f).X) < 10f)
 								{
@@ -198,12 +198,12 @@ namespace Behaviours
 									{
 										SoG.Program.GetTheGame()._Enemy_EnterAttackAnimation(this.xOwner, 16);
 									}
-									flag = true;
+									bAttacked = true;
 								}
 								this.v2RandMoveDir = Microsoft.Xna.Framework.Vector2.Zero;
 								this.iNextHardUpdate = 0;
 							}
-							if (!flag)
+							if (!bAttacked)
 							{
 								if (this.iPassiveAction == 0)
 								{
@@ -214,14 +214,14 @@ namespace Behaviours
 									this.iNextHardUpdate = 5;
 									Microsoft.Xna.Framework.Vector2 a3 = (this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos);
 									a3.Normalize();
-									byte value2 = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(a3);
-									this.xOwner.xRenderComponent.SwitchAnimation((ushort)(value2 + 8), SoG.Animation.CancelOptions.UseAnimationDefault);
-									float num6 = (float)System.Math.Cos((double)this.fCurrentRotation);
-									float num7 = (float)System.Math.Sin((double)this.fCurrentRotation);
+									byte byOrbitDirection = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(a3);
+									this.xOwner.xRenderComponent.SwitchAnimation((ushort)(byOrbitDirection + 8), SoG.Animation.CancelOptions.UseAnimationDefault);
+									float fCos = (float)System.Math.Cos((double)this.fCurrentRotation);
+									float fSin = (float)System.Math.Sin((double)this.fCurrentRotation);
 									// Orbit point sits fTargetDistance from the believed player
 									// position. At 50 units and angle 0 it is (50, 0) from the
 									// player.
-									this.v2TargetPos = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) + new Microsoft.Xna.Framework.Vector2(num6 * this.fTargetDistance, num7 * this.fTargetDistance);
+									this.v2TargetPos = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) + new Microsoft.Xna.Framework.Vector2(fCos * this.fTargetDistance, fSin * this.fTargetDistance);
 									if (Microsoft.Xna.Framework.Vector2.Distance(this.v2TargetPos, this.xOwner.xTransform.v2Pos) > 20f)
 									{
 										this.fCurrentRotation -= (float)this.fRotDir * 0.1f;
