@@ -115,10 +115,10 @@ namespace Behaviours
 					}
 					a.Normalize();
 					Microsoft.Xna.Framework.Vector2 position = this.xOwner.xTransform.v2Pos + a * 8f;
-					float num = (float)randomInVisual.NextDouble();
-					SoG.SortedAnimated sortedAnimated = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(position, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Halloweed_UnburrowParticle, a * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * num), 10, 0.92f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated;
+					float fRandom = (float)randomInVisual.NextDouble();
+					SoG.SortedAnimated sortedAnimated = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(position, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Halloweed_UnburrowParticle, a * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom), 10, 0.92f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated;
 					sortedAnimated.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
-					(sortedAnimated.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + num * 0.6f;
+					(sortedAnimated.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
 				}
 			}
 			// Only the server acts on events 0 to 2 and tells clients. This keeps appear and
@@ -272,20 +272,20 @@ namespace Behaviours
 			{
 				SoG.Game1 theGame = SoG.Program.GetTheGame();
 				Microsoft.Xna.Framework.Rectangle recCurrentBounds = SoG.Program.GetTheGame().xLevelMaster.xCurrentLevel.recCurrentBounds;
-				float num = 50000f;
+				float fDistance = 50000f;
 				SoG.WorldActor worldActor = null;
-				System.Collections.Generic.List<SoG.WorldActor> list = theGame._Enemy_GetTargetList(this, true);
+				System.Collections.Generic.List<SoG.WorldActor> lxTargets = theGame._Enemy_GetTargetList(this, true);
 				if (this.bAggro)
 				{
-					foreach (SoG.WorldActor worldActor2 in list)
+					foreach (SoG.WorldActor worldActor2 in lxTargets)
 					{
-						float num2 = Microsoft.Xna.Framework.Vector2.Distance(worldActor2.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
+						float fCandidateDistance = Microsoft.Xna.Framework.Vector2.Distance(worldActor2.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
 						// Distance uses believed positions, so a target's predicted location
 						// decides who is nearest.
-						if (num2 < this.fFurthestAllowedDistance && num2 < num)
+						if (fCandidateDistance < this.fFurthestAllowedDistance && fCandidateDistance < fDistance)
 						{
 							worldActor = worldActor2;
-							num = num2;
+							fDistance = fCandidateDistance;
 						}
 					}
 				}
@@ -305,7 +305,7 @@ namespace Behaviours
 				{
 					// State 0 is idle. After 60 frames, a target within activation range makes it
 					// burrow and switch to state 1.
-					if (this.iCounter > 60 && worldActor != null && num < this.fActivationDistance)
+					if (this.iCounter > 60 && worldActor != null && fDistance < this.fActivationDistance)
 					{
 						this.iNextHardUpdate = 10;
 						this.iCounterAtBury = this.iCounter;
@@ -327,7 +327,7 @@ namespace Behaviours
 						this.xOwner.xRenderComponent.SwitchAnimation(11, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 						this.iMeriGoRoundLogic = 2;
 					}
-					else if (num < this.fUnburrowDistance || this.iCounter > this.iCounterAtBury + 300 + SoG.CAS.NumberOfPlayers * 60)
+					else if (fDistance < this.fUnburrowDistance || this.iCounter > this.iCounterAtBury + 300 + SoG.CAS.NumberOfPlayers * 60)
 					{
 						this.iMeriGoRoundLogic = 2;
 						if (this.xPlayerLockedOnto.GetBelievedPosition(0.4f).X < this.xOwner.xTransform.v2Pos.X)
@@ -368,8 +368,8 @@ namespace Behaviours
 						}
 						if (this.xPlayerLockedOnto != null)
 						{
-							num = Microsoft.Xna.Framework.Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
-							if (num < this.fAttackDistance)
+							fDistance = Microsoft.Xna.Framework.Vector2.Distance(this.xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
+							if (fDistance < this.fAttackDistance)
 							{
 								// Attack cooldown shrinks with players and difficulty. One player
 								// at difficulty 0 gives 135 frames, and four players at difficulty
@@ -387,13 +387,13 @@ namespace Behaviours
 							}
 							// After 300 frames without aggression and with the target out of
 							// reach, it chooses between reburrowing and another action.
-							if (this.iCounterAtLastAgressiveAction + 300 < this.iCounter && num > this.fAttackDistance)
+							if (this.iCounterAtLastAgressiveAction + 300 < this.iCounter && fDistance > this.fAttackDistance)
 							{
-								System.Collections.Generic.List<SoG.Enemy> list2 = SoG.Program.GetTheGame()._Enemies_GetEnemiesByTarget(this.xPlayerLockedOnto);
+								System.Collections.Generic.List<SoG.Enemy> lxEnemiesOnTarget = SoG.Program.GetTheGame()._Enemies_GetEnemiesByTarget(this.xPlayerLockedOnto);
 								// It reburrows if the target is not a player, if it is the only
 								// enemy on that target, if fewer than two players are effective,
 								// or on a coin flip when fewer than four targets exist.
-								if (this.xPlayerLockedOnto.enEntityType != SoG.IEntity.EntityType.Player || list2.Count <= 1 || SoG.Program.game._Enemy_GetEffectivePlayerNumber() < 2 || (SoG.Program.GetTheGame()._Enemy_GetTargetList(this, true).Count < 4 && randomInLogic.Next(2) == 0))
+								if (this.xPlayerLockedOnto.enEntityType != SoG.IEntity.EntityType.Player || lxEnemiesOnTarget.Count <= 1 || SoG.Program.game._Enemy_GetEffectivePlayerNumber() < 2 || (SoG.Program.GetTheGame()._Enemy_GetTargetList(this, true).Count < 4 && randomInLogic.Next(2) == 0))
 								{
 									this.iMeriGoRoundLogic = 1;
 									this.iCounterAtBury = this.iCounter;
