@@ -91,8 +91,8 @@ namespace Behaviours
         /// </summary>
         public bool AcceptedOverridePosition(Vector2 v2Pos)
         {
-            int num = Program.game.xLevelMaster.xCurrentLevel.recCurrentBounds.Right;
-            if (v2Pos.X > (float)(num - 300))
+            int iRightEdge = Program.game.xLevelMaster.xCurrentLevel.recCurrentBounds.Right;
+            if (v2Pos.X > (float)(iRightEdge - 300))
                 return false;
             if (v2Pos.X > this.xOwner.xTransform.v2Pos.X)
                 return false;
@@ -136,18 +136,18 @@ namespace Behaviours
 		public void SetBubble(string sStringID)
 		{
 			string libraryText = CAS.GetLibraryText("DialogueSnippets", sStringID);
-			bool flag = CAS.TranslationExists("DialogueSnippets", sStringID);
+			bool bTranslated = CAS.TranslationExists("DialogueSnippets", sStringID);
 			xChatBubble.xBubble.sMessage = libraryText;
 			xChatBubble.RefreshBubble();
-			xChatBubble.bTranslated = flag;
+			xChatBubble.bTranslated = bTranslated;
 		}
 		public void SetCombatBubble(string sStringID)
 		{
 			string libraryText = CAS.GetLibraryText("DialogueSnippets", sStringID);
-			bool flag = CAS.TranslationExists("DialogueSnippets", sStringID);
+			bool bTranslated = CAS.TranslationExists("DialogueSnippets", sStringID);
 			xCombatBubble.xBubble.sMessage = libraryText;
 			xCombatBubble.RefreshBubble();
-			xCombatBubble.bTranslated = flag;
+			xCombatBubble.bTranslated = bTranslated;
 		}
         /// <summary>
         /// True when any enemy shares a collider layer bit with the follow target and is within 300
@@ -155,10 +155,10 @@ namespace Behaviours
         /// </summary>
         public bool EnemiesNearby()
         {
-            bool result;
+            bool bNearby;
             if (this.xFollowView == null)
             {
-                result = false;
+                bNearby = false;
             }
             else
             {
@@ -174,9 +174,9 @@ namespace Behaviours
                         }
                     }
                 }
-                result = false;
+                bNearby = false;
             }
-            return result;
+            return bNearby;
         }
         public override void OnUpdate()
         {
@@ -278,7 +278,7 @@ namespace Behaviours
             {
                 this.TeleportToOwner();
             }
-            float num = Vector2.Distance(this.xOwner.xTransform.v2Pos, xEntity.xTransform.v2Pos);
+            float fDistance = Vector2.Distance(this.xOwner.xTransform.v2Pos, xEntity.xTransform.v2Pos);
             Vector2 v2ToTarget;
             // Normalising a zero vector would give NaN and spread into the position. When both
             // positions are equal, an arbitrary unit direction is used instead.
@@ -310,24 +310,24 @@ namespace Behaviours
             // The drift turns 3% of the way toward the wanted direction each frame, which gives
             // smooth curves instead of snapping.
             this.v2AmbientTravelDirection = Vector2.Lerp(this.v2AmbientTravelDirection, this.v2AmbientWantDirection, 0.03f);
-            bool flag25 = (double)num > (double)this.fDistanceAtMove;
+            bool flag25 = (double)fDistance > (double)this.fDistanceAtMove;
             if (flag25)
             {
                 // Speed grows with distance beyond fDistanceAtMove. With the defaults 15 and 120:
                 // a distance of 67.5 gives 1, 120 gives 2, and from 146.25 on it is capped at 2.5.
-                float num2 = (num - this.fDistanceAtMove) / (this.fMaxVelocityAtDistance - this.fDistanceAtMove) * 2f;
-                bool flag26 = (double)num2 > 2.5;
+                float fSpeed = (fDistance - this.fDistanceAtMove) / (this.fMaxVelocityAtDistance - this.fDistanceAtMove) * 2f;
+                bool flag26 = (double)fSpeed > 2.5;
                 if (flag26)
                 {
-                    num2 = 2.5f;
+                    fSpeed = 2.5f;
                 }
-                this.xOwner.xTransform.v2Pos += v2ToTarget * num2;
+                this.xOwner.xTransform.v2Pos += v2ToTarget * fSpeed;
                 bool flag27 = ((NPC)(this.xOwner)).enType == NPCCodex.NPCTypes.Misc_FollowCard;
                 if (flag27)
                 {
 					// The follow card's animation speeds up with movement, e.g. speed 1.5 gives a
 					// warp of 1.95, clamped to the range [1, 2.5].
-					float fAnimationTimeWarp = MathHelper.Clamp(num2 * 1.3f, 1f, 2.5f);
+					float fAnimationTimeWarp = MathHelper.Clamp(fSpeed * 1.3f, 1f, 2.5f);
 					xOwner.xRenderComponent.fAnimationTimeWarp = fAnimationTimeWarp;
                 }
             }
