@@ -90,15 +90,15 @@ namespace Behaviours
         {
             Vector2 v2 = new Vector2(1014f, 351f);
             Vector2 v2Change = v2NewOrigin - v2;
-            foreach (List<Vector2> list in this.llv2ZapTargets)
+            foreach (List<Vector2> lv2Targets in this.llv2ZapTargets)
             {
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < lv2Targets.Count; i++)
                 {
                     // The list is copied into a local and the element reassigned because Vector2
                     // is a struct; the indexer returns a copy, so the sum has to be written back.
-                    List<Vector2> list2 = list;
+                    List<Vector2> lv2TargetsAlias = lv2Targets;
                     int index = i;
-                    list2[index] += v2Change;
+                    lv2TargetsAlias[index] += v2Change;
                 }
             }
         }
