@@ -61,8 +61,8 @@ namespace Behaviours
         {
             if (Utility.IsWithinRange((int)xOwner.xRenderComponent.GetCurrentAnimation().iID, 4, 7) == false)
                 return;
-            int num = xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame;
-            if (Utility.IsWithinRange(num, 3, 7) == true)
+            int iFrame = xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame;
+            if (Utility.IsWithinRange(iFrame, 3, 7) == true)
             {
                 xOwner.xTransform.v2Pos += v2MoveDir * xOwner.xBaseStats.fMovementSpeed;
             }
@@ -86,14 +86,14 @@ namespace Behaviours
             Vector2 v2Pos = xOwner.xTransform.v2Pos + new Vector2(0, -3);
             for (int i = 0; i < 6; i++)
             {
-                Vector2 vector = new Vector2(-1f + (float)random.NextDouble() * 2f, -1f + (float)random.NextDouble() * 2f);
-                if (vector == Vector2.Zero)
-                    vector = new Vector2(1, 0);
-                vector.Normalize();
+                Vector2 v2Direction = new Vector2(-1f + (float)random.NextDouble() * 2f, -1f + (float)random.NextDouble() * 2f);
+                if (v2Direction == Vector2.Zero)
+                    v2Direction = new Vector2(1, 0);
+                v2Direction.Normalize();
 
                 float time = (float)random.NextDouble();
 
-                var effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, vector * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * time),25)) as SortedAnimated;
+                var effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * time),25)) as SortedAnimated;
                 effect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (effect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + time * 0.6f;
             }
@@ -167,25 +167,25 @@ namespace Behaviours
 
                 // Starting angle in radians, drawn from the logic random so it comes out the same
                 // on every machine that rolls it, in the range 0 to 2*pi.
-                float num = 6.28318548f * (float)CAS.RandomInLogic.NextDouble();
+                float fStartRotation = 6.28318548f * (float)CAS.RandomInLogic.NextDouble();
                 Vector2 v2Owner = new Vector2(320f, 180f);
-                int num2 = CAS.RandomInLogic.Next(1000);
-                int num3 = 50;
+                int iSeed = CAS.RandomInLogic.Next(1000);
+                int iStartup = 50;
                 var xCrows = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_CrowSwarm, xOwner, xOwner.xTransform.v2Pos + new Vector2(0f, -15f), true, new float[]
                 {
                     v2Owner.X,
                     v2Owner.Y,
-                    num,
-                    (float)num2,
-                    (float)num3
+                    fStartRotation,
+                    (float)iSeed,
+                    (float)iStartup
                 }) as _EnemySpells_CrowSwarm;
 
                 Program.game.xSoundSystem.PlayCue("Pumpking_SummonBats", xCrows, true, false);
                 // The same seed, startup and rotation passed as spell parameters are also set on
                 // the instance here, so the swarm's fields match the values it was created with.
-                xCrows.iSeed = num2;
-                xCrows.iStartup = num3;
-                xCrows.fStartRotation = num;
+                xCrows.iSeed = iSeed;
+                xCrows.iStartup = iStartup;
+                xCrows.fStartRotation = fStartRotation;
                 xCrows.SetOwner(v2Owner);
                 this.lxActiveSwarms.Add(xCrows);
                 // Counts swarms summoned so far; the health threshold check starts at this index,
@@ -366,14 +366,14 @@ namespace Behaviours
 
                 if (iCounter % iSpawnIsReverseOSkip == 0)
                 {
-                    float num = (float)CAS.RandomInVisual.NextDouble() * 20f + 20f;
-                    float num2 = (float)CAS.RandomInVisual.Next(1000) / 1000f;
-                    num2 *= 6.28318548f;
-                    Vector2 v2 = Utility.RadiansToVector2(num2);
-                    Vector2 v2Pos = xOwner.xTransform.v2Pos + v2 * num;
+                    float fDistance = (float)CAS.RandomInVisual.NextDouble() * 20f + 20f;
+                    float fAngle = (float)CAS.RandomInVisual.Next(1000) / 1000f;
+                    fAngle *= 6.28318548f;
+                    Vector2 v2 = Utility.RadiansToVector2(fAngle);
+                    Vector2 v2Pos = xOwner.xTransform.v2Pos + v2 * fDistance;
                     // The particle speed is its distance divided by 24, so it reaches the boss
                     // center in about 24 frames.
-                    Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_SlowEffectAppearParticle, -v2 * (num / (float)24), 30));
+                    Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_SlowEffectAppearParticle, -v2 * (fDistance / (float)24), 30));
                 }
             }
             
@@ -464,7 +464,7 @@ namespace Behaviours
                     Game1 game1 = Program.GetTheGame();
                     Random randomInLogic = Program.GetTheGame().randomInLogic;
                     var recBounds = Program.GetTheGame().xLevelMaster.xCurrentLevel.recCurrentBounds;
-                    float num = 50000f;
+                    float fClosestDistance = 50000f;
                     WorldActor xPlayerTarget = null;
 
 
@@ -473,14 +473,14 @@ namespace Behaviours
                     // found the target becomes null and the state stays 0.
                     if (iMeriGoRound == 0)// check if anyone is near we h8 and we forget the closest
                     {
-                        List<WorldActor> list = game1._Enemy_GetTargetList(this, true);
-                        foreach (WorldActor current in list)
+                        List<WorldActor> lxTargets = game1._Enemy_GetTargetList(this, true);
+                        foreach (WorldActor current in lxTargets)
                         {
-                            float num2 = Vector2.Distance(current.xTransform.v2Pos, xOwner.xTransform.v2Pos);
-                            if (num2 < fAggroDistance && num2 < num)
+                            float fDistance = Vector2.Distance(current.xTransform.v2Pos, xOwner.xTransform.v2Pos);
+                            if (fDistance < fAggroDistance && fDistance < fClosestDistance)
                             {
                                 xPlayerTarget = current;
-                                num = num2;
+                                fClosestDistance = fDistance;
                             }
                         }
                         xPlayerLockedOnto = xPlayerTarget;//aggros
@@ -543,11 +543,11 @@ namespace Behaviours
 
 
 
-                        float num3 = Utility.Vector2ManhattanLength(xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos);
+                        float fManhattanDistance = Utility.Vector2ManhattanLength(xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos);
                         // It attacks only when the Manhattan distance is under fAttackDistance and
                         // the target lies close to one of the straight attack lines, within 20
                         // units.
-                        if (num3 < fAttackDistance && Utility.FindClosestStraightLine(xOwner.xTransform.v2Pos, xPlayerLockedOnto.xTransform.v2Pos).Length() < 20f)
+                        if (fManhattanDistance < fAttackDistance && Utility.FindClosestStraightLine(xOwner.xTransform.v2Pos, xPlayerLockedOnto.xTransform.v2Pos).Length() < 20f)
                         {
                             iMeriGoRound = 2;
                             iSubMeri = 0;
@@ -560,11 +560,11 @@ namespace Behaviours
                             Vector2 v4 = xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos;
                             v4.Normalize();
                             byte byDir2 = Utility.ConvertV2DirectionToClosestAnimationDirection(v4);
-                            Vector2 vector = Utility.AnimationDirectionToVector2(byDir2);
+                            Vector2 v2AttackLine = Utility.AnimationDirectionToVector2(byDir2);
                             // Otherwise it moves toward a point fAttackDistance from the player
                             // along the nearest animation direction, so it ends up lined up for a
                             // straight attack.
-                            Vector2 v5 = xPlayerLockedOnto.xTransform.v2Pos + vector * fAttackDistance;
+                            Vector2 v5 = xPlayerLockedOnto.xTransform.v2Pos + v2AttackLine * fAttackDistance;
                             iNextHardUpdate = 32;
                             v2RandMoveDir = Vector2.Normalize(v5 - xOwner.xTransform.v2Pos);
                             xOwner.xRenderComponent.SwitchAnimation((ushort)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir) + 4), Animation.CancelOptions.RestartIfPlaying);
