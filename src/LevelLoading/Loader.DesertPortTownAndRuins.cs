@@ -18,12 +18,12 @@ namespace LevelLoading
             afCurrentHeightLayers = null;
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint level = new LevelBlueprint();
-            List<LevelBlueprint.LevelObjectBlueprint> list = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxStaticLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
             // Colliders loaded below go into this same list through the shared static, which is
             // also handed to the level as its invisible walls.
-            lxCurrentSC = list3;
+            lxCurrentSC = lxInvisibleWalls;
             level.enZone = Level.ZoneEnum.Desert_PortTown;
             level.sDialogueFiles = "Desert";
             level.enRegion = Level.WorldRegion.Desert;
@@ -45,7 +45,7 @@ namespace LevelLoading
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/inside_mayorF2", new Vector2(9000f, 9000f)));
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/inside_warehouse", new Vector2(10000f, 10000f)));
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/inside_churchBasement", new Vector2(11000f, 11000f)));
-            level.lxInvisibleWalls = list3;
+            level.lxInvisibleWalls = lxInvisibleWalls;
             level.recLevelBounds = new Rectangle(0, 0, 1517, 1388);
             // The first partition covers the whole outdoor map; each further one frames one
             // interior at its offset, so sound settings switch per room.
@@ -111,31 +111,31 @@ namespace LevelLoading
             level.av2SpawnPoint[4] = new Vector2(200f, 200f) + new Vector2(3000f, 3000f);
             // Each collider file is shifted by the same offset as its room so walls line up with
             // the interior sprite.
-            LoadCollidersFromFile("Bkg/Zone017_Desert/town.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/town.col", lxInvisibleWalls, Vector2.Zero, 0);
             level.dsv2ElmevoSpriteFiles["Bkg/Zone017_Desert/town.gsf"] = new Vector2(0f, 0f);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_authorhouse.col", list3, new Vector2(3000f, 3000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_home1.col", list3, new Vector2(4000f, 4000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_church.col", list3, new Vector2(5000f, 5000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_houseboat.col", list3, new Vector2(6000f, 6000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_icecreambar.col", list3, new Vector2(7000f, 7000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_mayorF1.col", list3, new Vector2(8000f, 8000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_mayorF2.col", list3, new Vector2(9000f, 9000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_warehouse.col", list3, new Vector2(10000f, 10000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_authorhouse.col", lxInvisibleWalls, new Vector2(3000f, 3000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_home1.col", lxInvisibleWalls, new Vector2(4000f, 4000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_church.col", lxInvisibleWalls, new Vector2(5000f, 5000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_houseboat.col", lxInvisibleWalls, new Vector2(6000f, 6000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_icecreambar.col", lxInvisibleWalls, new Vector2(7000f, 7000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_mayorF1.col", lxInvisibleWalls, new Vector2(8000f, 8000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_mayorF2.col", lxInvisibleWalls, new Vector2(9000f, 9000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_warehouse.col", lxInvisibleWalls, new Vector2(10000f, 10000f), 0);
             level.dsv2ElmevoSpriteFiles["Bkg/Zone017_Desert/inside_warehouse.gsf"] = new Vector2(10000f, 10000f);
             // This file name is lower-case "churchbasement" while the sprite uses
             // "inside_churchBasement".
-            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_churchbasement.col", list3, new Vector2(11000f, 11000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/inside_churchbasement.col", lxInvisibleWalls, new Vector2(11000f, 11000f), 0);
             int[] aiLayerDefaultHeight;
             { var temp = new int[2]; temp[1] = 200; aiLayerDefaultHeight = temp; }
             level.aiLayerDefaultHeight = aiLayerDefaultHeight;
             // A float copy of the layer heights is left in the static for later steps that read
             // the current level's layers.
-            float[] array3 = new float[aiLayerDefaultHeight.Length];
+            float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                array3[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
             }
-            afCurrentHeightLayers = array3;
+            afCurrentHeightLayers = afLayerHeights;
             // There are six entries though only five spawn points exist; every spawn starts on
             // collider layer 1.
             level.aiSpawnColliderLayer = new int[6];
@@ -146,8 +146,8 @@ namespace LevelLoading
             level.aiSpawnColliderLayer[4] = 1;
             level.aiSpawnColliderLayer[5] = 1;
             // No static or dynamic objects are added, so both lists stay empty.
-            level.lxStaticLevelObjects = list;
-            level.lxDynamicLevelObjects = list2;
+            level.lxStaticLevelObjects = lxStaticLevelObjects;
+            level.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return level;
         }
 
@@ -160,10 +160,10 @@ namespace LevelLoading
             afCurrentHeightLayers = null;
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint level = new LevelBlueprint();
-            List<LevelBlueprint.LevelObjectBlueprint> list = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxStaticLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             level.enZone = Level.ZoneEnum.Desert_MagicNumberCaveMain;
             level.sDialogueFiles = "Desert";
             level.enRegion = Level.WorldRegion.Desert;
@@ -173,7 +173,7 @@ namespace LevelLoading
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/cave03a", new Vector2(0f, 0f)));
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/cave03b", new Vector2(3000f, 3000f)));
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/cave03c", new Vector2(4000f, 4000f)));
-            level.lxInvisibleWalls = list3;
+            level.lxInvisibleWalls = lxInvisibleWalls;
             level.recLevelBounds = new Rectangle(0, 0, 640, 516);
             level.lxLevelPartitions.Add(new Level.LevelPartition(level.recLevelBounds, false, Level.LevelPartition.ReverbSetting.Normal));
             level.lxLevelPartitions.Add(new Level.LevelPartition(new Rectangle(3000, 3000, 640, 360), false, Level.LevelPartition.ReverbSetting.Normal));
@@ -194,18 +194,18 @@ namespace LevelLoading
             level.av2SpawnPoint[1] = new Vector2(4000f, 4000f) + new Vector2(324f, 109f);
             // This point lies outside the 640x516 bounds and all room partitions.
             level.av2SpawnPoint[2] = new Vector2(407f, 1166f);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/cave03a.col", list3, Vector2.Zero, 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/cave03b.col", list3, new Vector2(3000f, 3000f), 0);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/cave03c.col", list3, new Vector2(4000f, 4000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/cave03a.col", lxInvisibleWalls, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/cave03b.col", lxInvisibleWalls, new Vector2(3000f, 3000f), 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/cave03c.col", lxInvisibleWalls, new Vector2(4000f, 4000f), 0);
             int[] aiLayerDefaultHeight;
             { var temp = new int[2]; temp[1] = 45; aiLayerDefaultHeight = temp; }
             level.aiLayerDefaultHeight = aiLayerDefaultHeight;
-            float[] array3 = new float[aiLayerDefaultHeight.Length];
+            float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                array3[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
             }
-            afCurrentHeightLayers = array3;
+            afCurrentHeightLayers = afLayerHeights;
             level.aiSpawnColliderLayer = new int[6];
             level.aiSpawnColliderLayer[0] = 1;
             level.aiSpawnColliderLayer[1] = 1;
@@ -213,8 +213,8 @@ namespace LevelLoading
             level.aiSpawnColliderLayer[3] = 1;
             level.aiSpawnColliderLayer[4] = 1;
             level.aiSpawnColliderLayer[5] = 1;
-            level.lxStaticLevelObjects = list;
-            level.lxDynamicLevelObjects = list2;
+            level.lxStaticLevelObjects = lxStaticLevelObjects;
+            level.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return level;
         }
 
@@ -226,10 +226,10 @@ namespace LevelLoading
             afCurrentHeightLayers = null;
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint level = new LevelBlueprint();
-            List<LevelBlueprint.LevelObjectBlueprint> list = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxStaticLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             level.enZone = Level.ZoneEnum.Desert_MainRuins01;
             level.sDialogueFiles = "Desert";
             level.enRegion = Level.WorldRegion.Desert;
@@ -237,7 +237,7 @@ namespace LevelLoading
             level.sDefaultMusic = "Desert";
             level.lxBackgroundSprites = new List<LevelBlueprint.BackgroundSpriteBP>();
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/ruin01", new Vector2(0f, 0f)));
-            level.lxInvisibleWalls = list3;
+            level.lxInvisibleWalls = lxInvisibleWalls;
             level.recLevelBounds = new Rectangle(0, 0, 640, 360);
             level.lxZoningFields.Add(new Level.ZoningField(new Rectangle(294, 307, 53, 7), Level.ZoneEnum.Desert_MidTop, 4));
             // The northern exit leads into the second ruin at its spawn 0, next to that ruin's
@@ -248,17 +248,17 @@ namespace LevelLoading
             // second ruin.
             level.av2SpawnPoint[0] = new Vector2(320f, 303f);
             level.av2SpawnPoint[1] = new Vector2(320f, 147f);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/ruin01.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/ruin01.col", lxInvisibleWalls, Vector2.Zero, 0);
             level.dsv2ElmevoSpriteFiles["Bkg/Zone017_Desert/ruin01.gsf"] = new Vector2(0f, 0f);
             int[] aiLayerDefaultHeight;
             { var temp = new int[2]; temp[1] = 45; aiLayerDefaultHeight = temp; }
             level.aiLayerDefaultHeight = aiLayerDefaultHeight;
-            float[] array3 = new float[aiLayerDefaultHeight.Length];
+            float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                array3[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
             }
-            afCurrentHeightLayers = array3;
+            afCurrentHeightLayers = afLayerHeights;
             level.aiSpawnColliderLayer = new int[6];
             level.aiSpawnColliderLayer[0] = 1;
             level.aiSpawnColliderLayer[1] = 1;
@@ -266,8 +266,8 @@ namespace LevelLoading
             level.aiSpawnColliderLayer[3] = 1;
             level.aiSpawnColliderLayer[4] = 1;
             level.aiSpawnColliderLayer[5] = 1;
-            level.lxStaticLevelObjects = list;
-            level.lxDynamicLevelObjects = list2;
+            level.lxStaticLevelObjects = lxStaticLevelObjects;
+            level.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return level;
         }
 
@@ -279,10 +279,10 @@ namespace LevelLoading
             afCurrentHeightLayers = null;
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint level = new LevelBlueprint();
-            List<LevelBlueprint.LevelObjectBlueprint> list = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxStaticLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             level.enZone = Level.ZoneEnum.Desert_MainRuins02;
             level.sDialogueFiles = "Desert";
             level.enRegion = Level.WorldRegion.Desert;
@@ -290,7 +290,7 @@ namespace LevelLoading
             level.sDefaultMusic = "Desert";
             level.lxBackgroundSprites = new List<LevelBlueprint.BackgroundSpriteBP>();
             level.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone017_Desert/ruin02", new Vector2(0f, 0f)));
-            level.lxInvisibleWalls = list3;
+            level.lxInvisibleWalls = lxInvisibleWalls;
             level.recLevelBounds = new Rectangle(0, 0, 640, 1082);
             // The bottom exit returns to spawn 1 of the first ruin, right below its upper exit.
             level.lxZoningFields.Add(new Level.ZoningField(new Rectangle(294, 1043, 52, 8), Level.ZoneEnum.Desert_MainRuins01, 1));
@@ -298,17 +298,17 @@ namespace LevelLoading
             level.av2SpawnPoint[0] = new Vector2(320f, 1032f);
             // Spawn 1 sits far up the map and no exit shown here targets it.
             level.av2SpawnPoint[1] = new Vector2(320f, 205f);
-            LoadCollidersFromFile("Bkg/Zone017_Desert/ruin02.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone017_Desert/ruin02.col", lxInvisibleWalls, Vector2.Zero, 0);
             level.dsv2ElmevoSpriteFiles["Bkg/Zone017_Desert/ruin02.gsf"] = new Vector2(0f, 0f);
             int[] aiLayerDefaultHeight;
             { var temp = new int[2]; temp[1] = 45; aiLayerDefaultHeight = temp; }
             level.aiLayerDefaultHeight = aiLayerDefaultHeight;
-            float[] array3 = new float[aiLayerDefaultHeight.Length];
+            float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                array3[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
             }
-            afCurrentHeightLayers = array3;
+            afCurrentHeightLayers = afLayerHeights;
             level.aiSpawnColliderLayer = new int[6];
             level.aiSpawnColliderLayer[0] = 1;
             level.aiSpawnColliderLayer[1] = 1;
@@ -316,8 +316,8 @@ namespace LevelLoading
             level.aiSpawnColliderLayer[3] = 1;
             level.aiSpawnColliderLayer[4] = 1;
             level.aiSpawnColliderLayer[5] = 1;
-            level.lxStaticLevelObjects = list;
-            level.lxDynamicLevelObjects = list2;
+            level.lxStaticLevelObjects = lxStaticLevelObjects;
+            level.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return level;
         }
     }

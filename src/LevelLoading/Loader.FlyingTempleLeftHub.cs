@@ -15,11 +15,11 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
             // lxCurrentSC refers to the same list as lxInvisibleWalls below, so colliders loaded
             // later into list3 show up in both.
-            lxCurrentSC = list3;
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_LeftHub_Lobby;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -28,7 +28,7 @@ namespace LevelLoading
             blueprint.lxBackgroundSprites = new List<LevelBlueprint.BackgroundSpriteBP>();
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/F3Lobby", new Vector2(0f, 0f)));
             blueprint.lrecBattleBoxes.Add(new Rectangle(180, 0x80, 0x126, 0xac));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             blueprint.recLevelBounds = new Rectangle(0, 0, 640, 360);
             blueprint.lxZoningFields.Add(new Level.ZoningField(new Rectangle(0x12f, 0x14f, 0x30, 11), Level.ZoneEnum.FlyingTemple_LeftHub_OutsideBridge, 1));
             blueprint.lxZoningFields.Add(new Level.ZoningField(new Rectangle(0x6f, 0xc2, 10, 0x29), Level.ZoneEnum.FlyingTemple_LeftHub_BulletHellRoom, 0));
@@ -45,7 +45,7 @@ namespace LevelLoading
             blueprint.av2SpawnPoint[3] = new Vector2(327f, 128f);
             // Colliders are appended to list3, which is already assigned to lxInvisibleWalls, so
             // the load can come after that assignment.
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_lobby.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_lobby.col", lxInvisibleWalls, Vector2.Zero, 0);
             // Two height layers, ground at 0 and a raised layer at 60; the same array is stored on
             // the blueprint and copied as floats into the shared afCurrentHeightLayers.
             int[] numArray = new int[] { 0, 60 };
@@ -61,7 +61,7 @@ namespace LevelLoading
             // points.
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
 
@@ -71,9 +71,9 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_LeftHub_TreasureRoom;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -82,7 +82,7 @@ namespace LevelLoading
             blueprint.lxBackgroundSprites = new List<LevelBlueprint.BackgroundSpriteBP>();
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/F3Skattrum", new Vector2(0f, 0f)));
             blueprint.lrecBattleBoxes.Add(new Rectangle(180, 0x80, 0x126, 0xac));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             blueprint.recLevelBounds = new Rectangle(0, 0, 640, 360);
             // Arrivals from the crystal challenge use spawn 1 here at (321, 146), next to this
             // field at y 0x77 (119).
@@ -93,7 +93,7 @@ namespace LevelLoading
             blueprint.av2SpawnPoint = new Vector2[4];
             blueprint.av2SpawnPoint[0] = new Vector2(322f, 301f);
             blueprint.av2SpawnPoint[1] = new Vector2(321f, 146f);
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_treasureroom.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_treasureroom.col", lxInvisibleWalls, Vector2.Zero, 0);
             int[] numArray = new int[] { 0, 60 };
             blueprint.aiLayerDefaultHeight = numArray;
             afCurrentHeightLayers = new float[numArray.Length];
@@ -103,7 +103,7 @@ namespace LevelLoading
             }
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
         public static LevelBlueprint GetZone_FlyingTemple_LeftHub_BulletHellRoom()
@@ -112,9 +112,9 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_LeftHub_BulletHellRoom;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -124,7 +124,7 @@ namespace LevelLoading
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/F3BulletHell", new Vector2(0f, 0f)));
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/F3ControlRoom", new Vector2(5000f, 0f)));
             blueprint.lrecBattleBoxes.Add(new Rectangle(150, 0x71, 0x153, 0xc2));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             // 0x3a9 by 0x337 is 937 by 823, larger than the usual 640 by 360; the control-room
             // copy at x 5000 lies outside these bounds and is reached only through the phasing
             // fields.
@@ -151,10 +151,10 @@ namespace LevelLoading
             // Only one spawn point, index 0, so any entry from another room arrives at (872, 665)
             // beside the exit back to the lobby.
             blueprint.av2SpawnPoint = new Vector2[] { new Vector2(872f, 665f) };
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/bullethelltest.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/bullethelltest.col", lxInvisibleWalls, Vector2.Zero, 0);
             // The control-room colliders are shifted by the same (5000, 0) as its backdrop and
             // partition; changing one offset without the others would misalign walls and art.
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_controlroom.col", list3, new Vector2(5000f, 0f), 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_controlroom.col", lxInvisibleWalls, new Vector2(5000f, 0f), 0);
             int[] numArray = new int[] { 0, 60 };
             blueprint.aiLayerDefaultHeight = numArray;
             afCurrentHeightLayers = new float[numArray.Length];
@@ -164,7 +164,7 @@ namespace LevelLoading
             }
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
 
@@ -174,9 +174,9 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_LeftHub_PuzzleRoom;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -188,7 +188,7 @@ namespace LevelLoading
             // position.
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/BG", new Vector2(-100f, 0f), new Vector2(0.2f, 0.2f)));
             blueprint.lrecBattleBoxes.Add(new Rectangle(150, 0x71, 0x153, 0xc2));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             blueprint.recLevelBounds = new Rectangle(0, 0, 640, 360);
             blueprint.lxZoningFields.Add(new Level.ZoningField(new Rectangle(0x13, 0xd3, 10, 0x33), Level.ZoneEnum.FlyingTemple_LeftHub_Lobby, 1));
             blueprint.lxZoningFields.Add(new Level.ZoningField(new Rectangle(100, 0x7f, 0x27, 8), Level.ZoneEnum.FlyingTemple_LeftHub_TreasureRoom, 0));
@@ -197,7 +197,7 @@ namespace LevelLoading
             blueprint.av2SpawnPoint[1] = new Vector2(120f, 145f);
             // The colliders are shifted 20 down, while the backdrop and the other rooms use no
             // offset.
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_pusselrum.col", list3, new Vector2(0f, 20f), 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_pusselrum.col", lxInvisibleWalls, new Vector2(0f, 20f), 0);
             int[] numArray = new int[] { 0, 60 };
             blueprint.aiLayerDefaultHeight = numArray;
             afCurrentHeightLayers = new float[numArray.Length];
@@ -207,7 +207,7 @@ namespace LevelLoading
             }
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
 
@@ -217,9 +217,9 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_LeftHub_ControlRoom;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -228,14 +228,14 @@ namespace LevelLoading
             blueprint.lxBackgroundSprites = new List<LevelBlueprint.BackgroundSpriteBP>();
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/F3ControlRoom", new Vector2(0f, 0f)));
             blueprint.lrecBattleBoxes.Add(new Rectangle(150, 0x71, 0x153, 0xc2));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             blueprint.recLevelBounds = new Rectangle(0, 0, 640, 360);
             // This zoning field takes two rectangles, both with the same values.
             blueprint.lxZoningFields.Add(new Level.ZoningField(new Rectangle(0x10d, 0x142, 0x54, 11), new Rectangle(0x10d, 0x142, 0x54, 11), Level.ZoneEnum.FlyingTemple_LeftHub_PuzzleRoom, 1));
             blueprint.av2SpawnPoint = new Vector2[2];
             blueprint.av2SpawnPoint[0] = new Vector2(308f, 302f);
             blueprint.av2SpawnPoint[1] = new Vector2(157f, 215f);
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_controlroom.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_controlroom.col", lxInvisibleWalls, Vector2.Zero, 0);
             int[] numArray = new int[] { 0, 60 };
             blueprint.aiLayerDefaultHeight = numArray;
             afCurrentHeightLayers = new float[numArray.Length];
@@ -245,7 +245,7 @@ namespace LevelLoading
             }
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
 
@@ -255,9 +255,9 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_LeftHub_CrystalChallenge;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -268,7 +268,7 @@ namespace LevelLoading
             blueprint.lxBackgroundSprites = new List<LevelBlueprint.BackgroundSpriteBP>();
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/F3CrystalChallenge", new Vector2(0f, 0f)));
             blueprint.lrecBattleBoxes.Add(new Rectangle(150, 0x71, 0x153, 0xc2));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             blueprint.recLevelBounds = new Rectangle(0, 0, 640, 360);
             blueprint.lxZoningFields.Add(new Level.ZoningField(new Rectangle(420, 0x14d, 0x31, 10), Level.ZoneEnum.FlyingTemple_LeftHub_TreasureRoom, 1));
             // Index 4 must be a valid entry in the main generator's spawn array, just as the lobby
@@ -281,7 +281,7 @@ namespace LevelLoading
             // Spawn 2 at (324, 112) is the arrival point from the office, whose exit here uses
             // index 2.
             blueprint.av2SpawnPoint[2] = new Vector2(324f, 112f);
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_crystalchallenge.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/lefthub_crystalchallenge.col", lxInvisibleWalls, Vector2.Zero, 0);
             int[] numArray = new int[] { 0, 60 };
             blueprint.aiLayerDefaultHeight = numArray;
             afCurrentHeightLayers = new float[numArray.Length];
@@ -291,7 +291,7 @@ namespace LevelLoading
             }
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
 
@@ -301,9 +301,9 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_PineOffice;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -315,13 +315,13 @@ namespace LevelLoading
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/BG", new Vector2(100f, 0f), new Vector2(0.2f, 0.2f)));
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/PineOffice", new Vector2(0f, 0f)));
             blueprint.lrecBattleBoxes.Add(new Rectangle(150, 0x71, 0x153, 0xc2));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             blueprint.recLevelBounds = new Rectangle(0, 0, 640, 360);
             blueprint.lxZoningFields.Add(new Level.ZoningField(new Rectangle(0x128, 0x14d, 0x31, 7), Level.ZoneEnum.FlyingTemple_LeftHub_CrystalChallenge, 2));
             blueprint.av2SpawnPoint = new Vector2[2];
             blueprint.av2SpawnPoint[0] = new Vector2(320f, 323f);
             blueprint.av2SpawnPoint[1] = new Vector2(207f, 328f);
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/pineoffice.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/pineoffice.col", lxInvisibleWalls, Vector2.Zero, 0);
             int[] numArray = new int[] { 0, 60 };
             blueprint.aiLayerDefaultHeight = numArray;
             afCurrentHeightLayers = new float[numArray.Length];
@@ -331,7 +331,7 @@ namespace LevelLoading
             }
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
 
@@ -341,9 +341,9 @@ namespace LevelLoading
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint blueprint = new LevelBlueprint();
             List<LevelBlueprint.LevelObjectBlueprint> lobps = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
-            lxCurrentSC = list3;
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
+            lxCurrentSC = lxInvisibleWalls;
             blueprint.enZone = Level.ZoneEnum.FlyingTemple_TanniesCourse;
             blueprint.sDialogueFiles = "FlyingTemple";
             blueprint.enRegion = Level.WorldRegion.FlyingFortress;
@@ -353,7 +353,7 @@ namespace LevelLoading
             // A factor of 0.05 scrolls the backdrop very little over the 1756-high course.
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/BG", new Vector2(0f, 0f), new Vector2(0.05f, 0.05f)));
             blueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP("Bkg/Zone009_FlyingTemple/Inside/TannieCourse", new Vector2(0f, 0f)));
-            blueprint.lxInvisibleWalls = list3;
+            blueprint.lxInvisibleWalls = lxInvisibleWalls;
             blueprint.recLevelBounds = new Rectangle(0, 0, 640, 0x6dc);
             // The wider bounds apply only after section 1 is flagged and before completion is
             // flagged; with neither flag, or with both, the bounds stay 640 wide. Flags are read
@@ -372,7 +372,7 @@ namespace LevelLoading
             // of (0, 0).
             blueprint.av2SpawnPoint = new Vector2[2];
             blueprint.av2SpawnPoint[0] = new Vector2(320f, 1722f);
-            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/tanniescourse.col", list3, Vector2.Zero, 0);
+            LoadCollidersFromFile("Bkg/Zone009_FlyingTemple/Inside/tanniescourse.col", lxInvisibleWalls, Vector2.Zero, 0);
             int[] numArray = new int[] { 0, 60 };
             blueprint.aiLayerDefaultHeight = numArray;
             afCurrentHeightLayers = new float[numArray.Length];
@@ -382,7 +382,7 @@ namespace LevelLoading
             }
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lobps;
-            blueprint.lxDynamicLevelObjects = list2;
+            blueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return blueprint;
         }
     }

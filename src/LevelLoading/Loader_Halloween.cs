@@ -15,12 +15,12 @@ namespace LevelLoading
             afCurrentHeightLayers = null;
             v2CurrentColliderOffset = Vector2.Zero;
             LevelBlueprint levelBlueprint = new LevelBlueprint();
-            List<LevelBlueprint.LevelObjectBlueprint> list = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<LevelBlueprint.LevelObjectBlueprint> list2 = new List<LevelBlueprint.LevelObjectBlueprint>();
-            List<Collider> list3 = new List<Collider>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxStaticLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<LevelBlueprint.LevelObjectBlueprint> lxDynamicLevelObjects = new List<LevelBlueprint.LevelObjectBlueprint>();
+            List<Collider> lxInvisibleWalls = new List<Collider>();
             // lxCurrentSC is pointed at the same list later handed to the blueprint, so helpers
             // that add colliders through the static field fill this zone's walls.
-            lxCurrentSC = list3;
+            lxCurrentSC = lxInvisibleWalls;
             levelBlueprint.enZone = Level.ZoneEnum.HalloweenForestWest;
             levelBlueprint.sDialogueFiles = "Halloween";
             levelBlueprint.enRegion = Level.WorldRegion.HalloweenForest;
@@ -37,7 +37,7 @@ namespace LevelLoading
             // partition rather than the whole area.
             levelBlueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP(@"Bkg/Zone008_HalloForest/Grottoz/Grotta2", new Vector2(5000f, 0f) + new Vector2(161f, 57f)));
             levelBlueprint.lxBackgroundSprites.Add(new LevelBlueprint.BackgroundSpriteBP(@"Bkg/Zone008_HalloForest/Candywitch/candywitch_bkg", new Vector2(7500f, 0f) + new Vector2(162f, 33f)));
-            levelBlueprint.lxInvisibleWalls = list3;
+            levelBlueprint.lxInvisibleWalls = lxInvisibleWalls;
             levelBlueprint.recLevelBounds = new Rectangle(0, 0, 0x922, 0x2c9);
             Color tint = new Color(7, 0x12, 0x35) * 0.4f;
             // Story progress picks the forest tint. The default is brighter (alpha 0.4); until the
@@ -95,79 +95,79 @@ namespace LevelLoading
             // Every collider file goes into list3, the same list assigned as lxInvisibleWalls, so
             // loading order only affects list order. Each offset must match that area's partition
             // origin.
-            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo01_colliders.col", list3, Vector2.Zero, 0);
-            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo_cave01.col", list3, new Vector2(2500f, 0f), 0);
-            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo_cave02.col", list3, new Vector2(5000f, 0f), 0);
+            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo01_colliders.col", lxInvisibleWalls, Vector2.Zero, 0);
+            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo_cave01.col", lxInvisibleWalls, new Vector2(2500f, 0f), 0);
+            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo_cave02.col", lxInvisibleWalls, new Vector2(5000f, 0f), 0);
             // top.col loads at the origin like the main map's colliders. It pairs with the
             // toptrees sprite file placed at (0, 0).
-            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/top.col", list3, Vector2.Zero, 0);
-            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo_candywitchhouse.col", list3, new Vector2(7500f, 0f), 0);
+            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/top.col", lxInvisibleWalls, Vector2.Zero, 0);
+            LoadCollidersFromFile(@"Bkg/Zone008_HalloForest/hallo_candywitchhouse.col", lxInvisibleWalls, new Vector2(7500f, 0f), 0);
             levelBlueprint.dsv2ElmevoSpriteFiles[@"Bkg/Zone008_HalloForest/toptrees.gsf"] = new Vector2(0f, 0f);
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_Map01Tree, new Vector2(0f, 0f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_GiantLog, new Vector2(1503f, 408f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_WitchFenceBot, new Vector2(1049f, 564f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_Well, new Vector2(1255f, 514f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(262f, 310f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1056f, 574f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1089f, 574f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1300f, 574f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1277f, 475f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1776f, 414f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1640f, 183f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1825f, 244f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_GhostTree02, new Vector2(1903f, 625f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_SmallSign, new Vector2(1239f, 601f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_PondWater, new Vector2(1937f, 243f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_CaveWater, new Vector2(2009f, 226f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_FirstCaveBot, new Vector2(2500f, 0f) + new Vector2(43f, 226f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_SecondCaveBot, new Vector2(5000f, 0f) + new Vector2(208f, 251f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_WitchHouse_Bedimedi, new Vector2(7500f, 0f) + new Vector2(390f, 188f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_WitchHouse_Godisbord, new Vector2(7500f, 0f) + new Vector2(220f, 212f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Indoors_SitStuff_Pall, new Vector2(7500f, 0f) + new Vector2(245f, 227f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Indoors_SitStuff_Pall, new Vector2(7500f, 0f) + new Vector2(250f, 253f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_Map01Tree, new Vector2(0f, 0f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_GiantLog, new Vector2(1503f, 408f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_WitchFenceBot, new Vector2(1049f, 564f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_Well, new Vector2(1255f, 514f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(262f, 310f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1056f, 574f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1089f, 574f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1300f, 574f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1277f, 475f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1776f, 414f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1640f, 183f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_BigBush, new Vector2(1825f, 244f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_GhostTree02, new Vector2(1903f, 625f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_SmallSign, new Vector2(1239f, 601f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_PondWater, new Vector2(1937f, 243f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_CaveWater, new Vector2(2009f, 226f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_FirstCaveBot, new Vector2(2500f, 0f) + new Vector2(43f, 226f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Halloween_SecondCaveBot, new Vector2(5000f, 0f) + new Vector2(208f, 251f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_WitchHouse_Bedimedi, new Vector2(7500f, 0f) + new Vector2(390f, 188f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Halloween_WitchHouse_Godisbord, new Vector2(7500f, 0f) + new Vector2(220f, 212f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Indoors_SitStuff_Pall, new Vector2(7500f, 0f) + new Vector2(245f, 227f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Indoors_SitStuff_Pall, new Vector2(7500f, 0f) + new Vector2(250f, 253f), true, 0f, 1));
             // Sparkles are placed relative to the pond's corner (1935, 203), so moving the pond
             // only needs that base changed. For example, 1935 + 96 = 2031 and 203 + 79 = 282.
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween01, new Vector2(1935f, 203f) + new Vector2(96f, 79f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween01, new Vector2(1935f, 203f) + new Vector2(18f, 56f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween02, new Vector2(1935f, 203f) + new Vector2(136f, 59f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween02, new Vector2(1935f, 203f) + new Vector2(41f, 94f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween03, new Vector2(1935f, 203f) + new Vector2(64f, 52f), true, 0f, 1));
-            list.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween03, new Vector2(1935f, 203f) + new Vector2(153f, 85f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween01, new Vector2(1935f, 203f) + new Vector2(96f, 79f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween01, new Vector2(1935f, 203f) + new Vector2(18f, 56f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween02, new Vector2(1935f, 203f) + new Vector2(136f, 59f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween02, new Vector2(1935f, 203f) + new Vector2(41f, 94f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween03, new Vector2(1935f, 203f) + new Vector2(64f, 52f), true, 0f, 1));
+            lxStaticLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Unique_Generic_WaterSparkles_Halloween03, new Vector2(1935f, 203f) + new Vector2(153f, 85f), true, 0f, 1));
             // Breakables go into list2, which becomes the dynamic object list; scenery goes into
             // list, which becomes the static list. Putting an entry in the wrong list changes how
             // it behaves.
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Barrel, new Vector2(7500f, 0f) + new Vector2(282f, 141f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Barrel, new Vector2(7500f, 0f) + new Vector2(225f, 177f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Jar, new Vector2(7500f, 0f) + new Vector2(257f, 133f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Jar, new Vector2(7500f, 0f) + new Vector2(306f, 133f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Crate, new Vector2(7500f, 0f) + new Vector2(384f, 271f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(172f, 345f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(683f, 309f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1194f, 167f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1129f, 137f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1497f, 450f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1923f, 400f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinB, new Vector2(277f, 288f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinB, new Vector2(666f, 312f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinB, new Vector2(2116f, 413f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinC, new Vector2(1019f, 149f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinC, new Vector2(1439f, 630f), true, 0f, 1));
-            list2.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinC, new Vector2(1888f, 420f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Barrel, new Vector2(7500f, 0f) + new Vector2(282f, 141f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Barrel, new Vector2(7500f, 0f) + new Vector2(225f, 177f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Jar, new Vector2(7500f, 0f) + new Vector2(257f, 133f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Jar, new Vector2(7500f, 0f) + new Vector2(306f, 133f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_Crate, new Vector2(7500f, 0f) + new Vector2(384f, 271f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(172f, 345f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(683f, 309f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1194f, 167f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1129f, 137f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1497f, 450f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinA, new Vector2(1923f, 400f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinB, new Vector2(277f, 288f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinB, new Vector2(666f, 312f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinB, new Vector2(2116f, 413f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinC, new Vector2(1019f, 149f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinC, new Vector2(1439f, 630f), true, 0f, 1));
+            lxDynamicLevelObjects.Add(new LevelBlueprint.LevelObjectBlueprint(LevelBlueprint.StaticObject._Dynamic_PumpkinC, new Vector2(1888f, 420f), true, 0f, 1));
             // The bush helpers take both lists and may add to either, so they must run before the
             // lists are assigned to the blueprint below.
-            AddBushRows_Orange(new Vector2(531f, 307f), 3, 2, 1, list, list2);
-            AddBushRows_Orange(new Vector2(1120f, 573f), 2, 1, 1, list, list2);
-            AddBushRows_Orange(new Vector2(1224f, 573f), 3, 1, 1, list, list2);
-            AddBushRows_Orange(new Vector2(1770f, 521f), 2, 2, 1, list, list2);
-            AddBushRows_Orange(new Vector2(1982f, 343f), 2, 2, 1, list, list2);
-            AddBushRows_Orange(new Vector2(2072f, 344f), 2, 2, 1, list, list2);
-            AddLotsOfBushes_Orange(1, list, list2, new Vector2[] { 
+            AddBushRows_Orange(new Vector2(531f, 307f), 3, 2, 1, lxStaticLevelObjects, lxDynamicLevelObjects);
+            AddBushRows_Orange(new Vector2(1120f, 573f), 2, 1, 1, lxStaticLevelObjects, lxDynamicLevelObjects);
+            AddBushRows_Orange(new Vector2(1224f, 573f), 3, 1, 1, lxStaticLevelObjects, lxDynamicLevelObjects);
+            AddBushRows_Orange(new Vector2(1770f, 521f), 2, 2, 1, lxStaticLevelObjects, lxDynamicLevelObjects);
+            AddBushRows_Orange(new Vector2(1982f, 343f), 2, 2, 1, lxStaticLevelObjects, lxDynamicLevelObjects);
+            AddBushRows_Orange(new Vector2(2072f, 344f), 2, 2, 1, lxStaticLevelObjects, lxDynamicLevelObjects);
+            AddLotsOfBushes_Orange(1, lxStaticLevelObjects, lxDynamicLevelObjects, new Vector2[] { 
             new Vector2(144f, 432f), new Vector2(170f, 442f), new Vector2(200f, 446f), new Vector2(2006f, 391f), new Vector2(2072f, 391f), new Vector2(777f, 606f), new Vector2(793f, 628f)
              });
             // Both lists are stored by reference, so anything added to them after this point still
             // ends up in the blueprint.
-            levelBlueprint.lxStaticLevelObjects = list;
-            levelBlueprint.lxDynamicLevelObjects = list2;
+            levelBlueprint.lxStaticLevelObjects = lxStaticLevelObjects;
+            levelBlueprint.lxDynamicLevelObjects = lxDynamicLevelObjects;
             return levelBlueprint;
         }
     }
