@@ -34,10 +34,10 @@ namespace SoG
             bool flag = this.enType == DynamicEnvironmentCodex.ObjectTypes.ElmevoBlessingChest;
             if (flag)
             {
-                float num = 65f;
+                float fOpenRadius = 65f;
                 foreach (PlayerView current in Program.game.dixPlayers.Values)
                 {
-                    bool flag2 = Vector2.Distance(this.xTransform.v2Pos, current.xEntity.xTransform.v2Pos) < num;
+                    bool flag2 = Vector2.Distance(this.xTransform.v2Pos, current.xEntity.xTransform.v2Pos) < fOpenRadius;
                     if (flag2)
                     {
                         this.InteractedWith(current);
@@ -58,7 +58,7 @@ namespace SoG
                 // The steps from frame 4 to frame 80 expect an entry at key 0 in dbyxBagmen.
                 Program.GetTheGame().xEntityMaster.dbyxBagmen[0].OnInstruction(1, new float[0]);
             }
-            int num2 = 20;
+            int iStepLength = 20;
             bool flag5 = this.iOpenDelayLol == 32;
             if (flag5)
             {
@@ -84,8 +84,8 @@ namespace SoG
                     2f
                 });
             }
-            // num2 * 4 is 80, the last step of the sequence.
-            bool flag8 = this.iOpenDelayLol == num2 * 4;
+            // iStepLength * 4 is 80, the last step of the sequence.
+            bool flag8 = this.iOpenDelayLol == iStepLength * 4;
             if (flag8)
             {
                 Program.GetTheGame().xEntityMaster.dbyxBagmen[0].OnInstruction(0, new float[0]);
@@ -170,30 +170,30 @@ namespace SoG
                                     // Heal fraction: 0.4 base, +0.3 with the better-healing treat,
                                     // +0.3 with fewer than 2 catalysts, so at most 1.0. With 200
                                     // max HP that gives 80, 140 or 200.
-                                    float num3 = 0.4f;
+                                    float fHealFraction = 0.4f;
                                     bool flag20 = CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Treat_BetterHealing);
                                     if (flag20)
                                     {
-                                        num3 += 0.3f;
+                                        fHealFraction += 0.3f;
                                     }
                                     bool flag21 = CAS.WorldRogueLikeData.byCatalystsEquipped < 2;
                                     if (flag21)
                                     {
-                                        num3 += 0.3f;
+                                        fHealFraction += 0.3f;
                                     }
-                                    int num4 = (int)((float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP * num3);
+                                    int iHealAmount = (int)((float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP * fHealFraction);
                                     // Only a non-client heals directly. A client sends message 51
                                     // with the amount instead.
                                     bool flag22 = CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client;
                                     if (flag22)
                                     {
-                                        Program.game._Player_Heal(CAS.LocalPlayer, (ushort)num4);
+                                        Program.game._Player_Heal(CAS.LocalPlayer, (ushort)iHealAmount);
                                     }
                                     else
                                     {
                                         OutMessage outMessage = Program.game._Network_CreateMessage();
                                         outMessage.Write((byte)51);
-                                        outMessage.Write((ushort)num4);
+                                        outMessage.Write((ushort)iHealAmount);
                                         Program.game._Network_SendMessage(outMessage, 17, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                                     }
                                 }
@@ -238,50 +238,50 @@ namespace SoG
                                                     // Gold total is 500 on floor 1 and grows by 400 per
                                                     // floor. Floor 0 gives 100, and a total of 0 or
                                                     // below drops no coins.
-                                                    int num5 = 500 + (CAS.RogueLikeSession.iCurrentFloor - 1) * 400;
-                                                    bool flag28 = num5 > 0;
+                                                    int iGoldLeft = 500 + (CAS.RogueLikeSession.iCurrentFloor - 1) * 400;
+                                                    bool flag28 = iGoldLeft > 0;
                                                     if (flag28)
                                                     {
-                                                        int num6 = 0;
-                                                        int num7 = 0;
-                                                        int num8 = 0;
+                                                        int iSmallSilvers = 0;
+                                                        int iBigSilvers = 0;
+                                                        int iSmallGolds = 0;
                                                         // Each pass takes one gold coin while more than 25
                                                         // remain, then one big silver while more than 10
                                                         // remain, and puts any remainder of 10 or less into
                                                         // small silvers. For 500 that is 16 gold, 17 big
                                                         // silver and 10 small: 16*20 + 17*10 + 10 = 500.
-                                                        while (num5 > 0)
+                                                        while (iGoldLeft > 0)
                                                         {
-                                                            bool flag29 = num5 > 25;
+                                                            bool flag29 = iGoldLeft > 25;
                                                             if (flag29)
                                                             {
-                                                                num8++;
-                                                                num5 -= 20;
+                                                                iSmallGolds++;
+                                                                iGoldLeft -= 20;
                                                             }
-                                                            bool flag30 = num5 > 10;
+                                                            bool flag30 = iGoldLeft > 10;
                                                             if (flag30)
                                                             {
-                                                                num7++;
-                                                                num5 -= 10;
+                                                                iBigSilvers++;
+                                                                iGoldLeft -= 10;
                                                             }
-                                                            bool flag31 = num5 <= 10;
+                                                            bool flag31 = iGoldLeft <= 10;
                                                             if (flag31)
                                                             {
-                                                                num6 += num5;
-                                                                num5 = 0;
+                                                                iSmallSilvers += iGoldLeft;
+                                                                iGoldLeft = 0;
                                                             }
                                                         }
-                                                        for (int i = 0; i < num6; i++)
+                                                        for (int i = 0; i < iSmallSilvers; i++)
                                                         {
                                                             // Each coin gets a random launch velocity of up to 2
                                                             // on each axis and ignores gravity for 20 frames.
                                                             Program.game._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_SmallSilver, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)CAS.RandomInLogic.NextDouble() * 4f - 2f, (float)CAS.RandomInLogic.NextDouble() * 4f - 2f)).iDenyGravity = 20;
                                                         }
-                                                        for (int j = 0; j < num7; j++)
+                                                        for (int j = 0; j < iBigSilvers; j++)
                                                         {
                                                             Program.game._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_BigSilver, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)CAS.RandomInLogic.NextDouble() * 4f - 2f, (float)CAS.RandomInLogic.NextDouble() * 4f - 2f)).iDenyGravity = 20;
                                                         }
-                                                        for (int k = 0; k < num8; k++)
+                                                        for (int k = 0; k < iSmallGolds; k++)
                                                         {
                                                             Program.game._EntityMaster_AddItem(ItemCodex.ItemTypes._Coin_SmallGold, this.xTransform.v2Pos, this.xRenderComponent.fVirtualHeight, this.xCollisionComponent.ibitCurrentColliderLayer, new Vector2((float)CAS.RandomInLogic.NextDouble() * 4f - 2f, (float)CAS.RandomInLogic.NextDouble() * 4f - 2f)).iDenyGravity = 20;
                                                         }
@@ -413,16 +413,16 @@ namespace SoG
                 bool flag2 = this.fGatherFriends > 0f;
                 if (flag2)
                 {
-                    bool flag3 = true;
+                    bool bAllGathered = true;
                     foreach (PlayerView current in Program.game.dixPlayers.Values)
                     {
                         bool flag4 = Vector2.Distance(this.xTransform.v2Pos, current.xEntity.xTransform.v2Pos) > this.fGatherFriends;
                         if (flag4)
                         {
-                            flag3 = false;
+                            bAllGathered = false;
                         }
                     }
-                    bool flag5 = !flag3;
+                    bool flag5 = !bAllGathered;
                     if (flag5)
                     {
                         return;
