@@ -69,22 +69,22 @@ namespace SoG
                 // The 16 puffs are spaced 2π/16 apart, so one full turn.
                 float f = 6.2831855f * ((float)index / 16f);
                 Vector2 direction = Utility.RadiansToVector2(f);
-                float num1 = 2f;
-                float num2 = 0.2f;
-                float num4 = 1f - num2;
+                float fSpeedFactor = 2f;
+                float fVariation = 0.2f;
+                float fLowFactor = 1f - fVariation;
                 // The speed factor varies between 0.8 and 1 in four segments, so the ring bulges
                 // and pinches rather than being a perfect circle.
                 if (index < 4)
-                    num1 = 1f - num2 * (index / 4f);
+                    fSpeedFactor = 1f - fVariation * (index / 4f);
                 else if (index < 8)
-                    num1 = num4 + num2 * ((index - 4) / 4f);
+                    fSpeedFactor = fLowFactor + fVariation * ((index - 4) / 4f);
                 else if (index < 12)
-                    num1 = 1f - num2 * ((index - 8) / 4f);
+                    fSpeedFactor = 1f - fVariation * ((index - 8) / 4f);
                 else if (index < 16)
-                    num1 = num4 + num2 * ((index - 12) / 4f);
+                    fSpeedFactor = fLowFactor + fVariation * ((index - 12) / 4f);
                 // This draw discards a value but still advances the shared visual random stream.
                 randomInVisual.NextDouble();
-                _Effect_MovingAnimated effect = (Program.GetTheGame()._EffectMaster_AddEffect((IEffect)new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, direction * 1.6f * num1, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated);
+                _Effect_MovingAnimated effect = (Program.GetTheGame()._EffectMaster_AddEffect((IEffect)new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, direction * 1.6f * fSpeedFactor, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated);
                 // Puffs start at the bomb's height rather than at ground level.
                 effect.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                 (effect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
@@ -217,20 +217,20 @@ namespace SoG
             Program.game.xRenderMaster.RegisterBelowSorted((RenderComponent)this.xShadowRC);
             this.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.All, CollisionComponent.ColliderProperty.Ghost);
             this.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
-            double num1 = 29.2000007629395;
+            double dShortenBy = 29.2000007629395;
             // Speed per update, for example 100 units over 50 updates gives 2.
-            float num2 = Vector2.Distance(this.v2ArcFall_StartPos, this.v2ArcFall_EndPos) / (float)this.iArcFall_TravelTime;
-            this.v2StartMoveDir = Utility.Normalize(this.v2ArcFall_EndPos - this.v2ArcFall_StartPos) * num2;
+            float fSpeed = Vector2.Distance(this.v2ArcFall_StartPos, this.v2ArcFall_EndPos) / (float)this.iArcFall_TravelTime;
+            this.v2StartMoveDir = Utility.Normalize(this.v2ArcFall_EndPos - this.v2ArcFall_StartPos) * fSpeed;
             if (Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2StartMoveDir) < 2)
                 this.xRenderComponent.SwitchAnimation((ushort)6);
             else
                 this.xRenderComponent.SwitchAnimation((ushort)7);
             // Pulls the endpoint back toward the start by about 29 updates' worth of travel and
             // shortens the flight by 29 updates. The bomb then slides the rest after landing.
-            this.v2ArcFall_EndPos += Utility.Normalize(this.v2ArcFall_StartPos - this.v2ArcFall_EndPos) * num2 * (float)num1;
+            this.v2ArcFall_EndPos += Utility.Normalize(this.v2ArcFall_StartPos - this.v2ArcFall_EndPos) * fSpeed * (float)dShortenBy;
             // p_iTravelTime must exceed 29, or the flight time becomes zero or negative and the
             // landing check below never matches.
-            this.iArcFall_TravelTime -= (int)num1;
+            this.iArcFall_TravelTime -= (int)dShortenBy;
         }
 
         public override void Update()
@@ -243,11 +243,11 @@ namespace SoG
                 // bShareArcFallPos is set.
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && this.iArcFall_Counter == this.iArcFall_TravelTime / 2 && this.bShareArcFallPos)
                     this.SendNetworkInstruction(2f, this.v2ArcFall_EndPos.X, this.v2ArcFall_EndPos.Y);
-                float num1 = (float)this.iArcFall_Counter / (float)this.iArcFall_TravelTime;
+                float fProgress = (float)this.iArcFall_Counter / (float)this.iArcFall_TravelTime;
                 // Height follows the arc curve scaled by fArcFall_MaxHeight. Drawing is offset
                 // upward while the transform moves along the ground line.
-                float percentRealAndragrad = Utility.Percent_RealAndragrad(num1) * this.fArcFall_MaxHeight;
-                this.xTransform.v2Pos = Vector2.Lerp(this.v2ArcFall_StartPos, this.v2ArcFall_EndPos, num1);
+                float percentRealAndragrad = Utility.Percent_RealAndragrad(fProgress) * this.fArcFall_MaxHeight;
+                this.xTransform.v2Pos = Vector2.Lerp(this.v2ArcFall_StartPos, this.v2ArcFall_EndPos, fProgress);
                 this.xRenderComponent.v2OffsetRenderPos.Y = -percentRealAndragrad;
                 if ((double)this.xRenderComponent.fVirtualHeight > 0.0)
                     --this.xRenderComponent.fVirtualHeight;
@@ -307,13 +307,13 @@ namespace SoG
                     }
                     if (this.xShadowRC != null)
                     {
-                        float num1 = (float)this.iCounter / (float)this.iFallAppearDelay;
-                        if ((double)num1 > 1.0)
-                            num1 = 1f;
-                        if ((double)num1 < 0.0)
-                            num1 = 0.0f;
-                        this.xShadowRC.fAlpha = num1 * 0.7f;
-                        this.xShadowRC.fScale = num1;
+                        float fAppear = (float)this.iCounter / (float)this.iFallAppearDelay;
+                        if ((double)fAppear > 1.0)
+                            fAppear = 1f;
+                        if ((double)fAppear < 0.0)
+                            fAppear = 0.0f;
+                        this.xShadowRC.fAlpha = fAppear * 0.7f;
+                        this.xShadowRC.fScale = fAppear;
                     }
                 }
                 // Animations above 1 run the explode timer. Slide animations 0 and 1 first
@@ -348,10 +348,10 @@ namespace SoG
                     this.xRenderComponent.SwitchAnimation((ushort)((uint)this.xRenderComponent.GetCurrentAnimation().byAnimationDirection + 4U), Animation.CancelOptions.IgnoreIfPlaying);
                     if (this.iCounter <= 52)
                     {
-                        int num = 93;
+                        int iWarpDivisor = 93;
                         // The flash speeds up early: at iCounter 52 the time warp is 1 + 52/93,
                         // about 1.56.
-                        this.xRenderComponent.fAnimationTimeWarp = 1f + (float)this.iCounter / (float)num;
+                        this.xRenderComponent.fAnimationTimeWarp = 1f + (float)this.iCounter / (float)iWarpDivisor;
                     }
                 }
                 if (this.iCounter != this.iExplodeAt)
