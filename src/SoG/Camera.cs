@@ -201,40 +201,40 @@ namespace SoG
             }
             if (this.v2AdjustTarget != this.v2AdjustPos)
             {
-                float num = 1f;
+                float fSpeed = 1f;
                 Vector2 v2Normal = Utility.Normalize(this.v2AdjustTarget - this.v2AdjustPos);
-                float num2 = Vector2.Distance(this.v2AdjustPos, this.v2AdjustTarget);
+                float fDistance = Vector2.Distance(this.v2AdjustPos, this.v2AdjustTarget);
                 // Adjustment speed grows with distance past 10 units and is capped by
                 // fMaxAdjustSpeed. Example: 50 units away gives (50-10)/40+1 = 2.
-                if (num2 > 10f)
+                if (fDistance > 10f)
                 {
-                    num = (num2 - 10f) / 40f + 1f;
+                    fSpeed = (fDistance - 10f) / 40f + 1f;
                 }
-                if (num > this.fMaxAdjustSpeed)
+                if (fSpeed > this.fMaxAdjustSpeed)
                 {
-                    num = this.fMaxAdjustSpeed;
+                    fSpeed = this.fMaxAdjustSpeed;
                 }
-                Vector2 vector = Vector2.Zero;
+                Vector2 v2MountMotion = Vector2.Zero;
                 if (this.xMountTransform != null)
                 {
                     // Mount motion since last frame, kept only along the adjustment axis, is
                     // subtracted so the offset does not add to player movement along that axis.
-                    vector = (this.xMountTransform.v2Pos - this.v2LastMountedPos) * new Vector2(Math.Abs(v2Normal.X), Math.Abs(v2Normal.Y));
+                    v2MountMotion = (this.xMountTransform.v2Pos - this.v2LastMountedPos) * new Vector2(Math.Abs(v2Normal.X), Math.Abs(v2Normal.Y));
                 }
-                if (vector != Vector2.Zero && Program.game.xLevelMaster.xCurrentLevel.enRegion != Level.WorldRegion.Desert)
+                if (v2MountMotion != Vector2.Zero && Program.game.xLevelMaster.xCurrentLevel.enRegion != Level.WorldRegion.Desert)
                 {
                     this.iCameraShake = 1;
                 }
-                Vector2 vector2 = v2Normal * num;
-                vector2 -= vector;
+                Vector2 v2Step = v2Normal * fSpeed;
+                v2Step -= v2MountMotion;
                 // Snaps when closer than one step so the offset cannot overshoot and oscillate.
-                if (num2 < num)
+                if (fDistance < fSpeed)
                 {
                     this.v2AdjustPos = this.v2AdjustTarget;
                 }
                 else
                 {
-                    this.v2AdjustPos += vector2;
+                    this.v2AdjustPos += v2Step;
                 }
             }
             if (!this.bEnableViewPortOverride)
@@ -250,7 +250,7 @@ namespace SoG
                     else
                     {
                         Vector2 a = Utility.Vector2_ToInts(this.xMountTransform.v2Pos) + this.v2AdjustPos;
-                        Vector2 vector3 = Vector2.Normalize(a - this.v2ViewPort);
+                        Vector2 v2Direction = Vector2.Normalize(a - this.v2ViewPort);
                         if (Vector2.Distance(a, this.v2ViewPort) <= this.fStandardMoveSpeed)
                         {
                             this.v2ViewPort = a;
@@ -258,7 +258,7 @@ namespace SoG
                         }
                         else
                         {
-                            this.v2ViewPort += vector3 * this.fStandardMoveSpeed;
+                            this.v2ViewPort += v2Direction * this.fStandardMoveSpeed;
                         }
                     }
                 }
@@ -274,7 +274,7 @@ namespace SoG
                     else
                     {
                         Vector2 v2ViewPortOverride = this.v2ViewPortOverride;
-                        Vector2 vector4 = Vector2.Normalize(v2ViewPortOverride - this.v2ViewPort);
+                        Vector2 v2OverrideDirection = Vector2.Normalize(v2ViewPortOverride - this.v2ViewPort);
                         if (Vector2.Distance(v2ViewPortOverride, this.v2ViewPort) <= this.fStandardMoveSpeed)
                         {
                             this.v2ViewPort = v2ViewPortOverride;
@@ -282,7 +282,7 @@ namespace SoG
                         }
                         else
                         {
-                            this.v2ViewPort += vector4 * this.fStandardMoveSpeed;
+                            this.v2ViewPort += v2OverrideDirection * this.fStandardMoveSpeed;
                         }
                     }
                 }
@@ -291,9 +291,9 @@ namespace SoG
                 // rectangle.
                 if (this.iEdgeMode > 0)
                 {
-                    int num6;
-                    this.iEdgeModeCounter = (num6 = this.iEdgeModeCounter) + 1;
-                    if (num6 > 2 && this.xMountTransform != null)
+                    int iPreviousEdgeCounter;
+                    this.iEdgeModeCounter = (iPreviousEdgeCounter = this.iEdgeModeCounter) + 1;
+                    if (iPreviousEdgeCounter > 2 && this.xMountTransform != null)
                     {
                         // Once an edge has been hit the override target is no longer applied, so
                         // start from the last rectangle's center.
