@@ -139,44 +139,44 @@ namespace SoG
 		{
 			// Heart is the fallback, so enum values without a case (Laugh, Cry) also show the
 			// heart effect.
-			SortedAnimated.SortedAnimatedEffects result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Heart;
+			SortedAnimated.SortedAnimatedEffects enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Heart;
 			switch (enEmote)
 			{
 			case Emotes.Exclamation:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation;
 				break;
 			case Emotes.QuestionMark:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Question;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Question;
 				break;
 			case Emotes.Love:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Heart;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Heart;
 				break;
 			case Emotes.Upset:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset;
 				break;
 			case Emotes.Angry:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry;
 				break;
 			case Emotes.Annoyed:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Annoyed;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Annoyed;
 				break;
 			case Emotes.Dots:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots;
 				break;
 			case Emotes.SweatDrop:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_SweatDrop;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_SweatDrop;
 				break;
 			case Emotes.Fish:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_FishAuto;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_FishAuto;
 				break;
 			case Emotes.Examine:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_ExamineAuto;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_ExamineAuto;
 				break;
 			case Emotes.Cute:
-				result = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute;
+				enEffect = SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute;
 				break;
 			}
-			return result;
+			return enEffect;
 		}
 
 		/// <summary>
@@ -312,9 +312,9 @@ namespace SoG
 		/// </summary>
 		public void RenderChatWindow_Last2(SpriteBatch spriteBatch, Vector2 v2LowerLeft)
 		{
-			float num = 0f;
-			int num2 = (int)v2LowerLeft.X;
-			int num3 = (int)v2LowerLeft.Y;
+			float fBoxHeight = 0f;
+			int iLeft = (int)v2LowerLeft.X;
+			int iBottom = (int)v2LowerLeft.Y;
 			TextInputMaster xTextInputMaster = Program.GetTheGame().xTextInputMaster;
 			if (this.lxChatMessages.Count == 0)
 			{
@@ -323,40 +323,40 @@ namespace SoG
 			ChatMessage chatMessage = this.lxChatMessages[0];
 			// Messages are cut to the 250-pixel box width before measuring, so the height matches
 			// what is drawn.
-			num += this.font.MeasureString(Utility.String_CutToSize(chatMessage.sMessage, 250, this.font, false)).Y;
-			num += this.font.MeasureString("I").Y;
-			float num4 = 1f;
+			fBoxHeight += this.font.MeasureString(Utility.String_CutToSize(chatMessage.sMessage, 250, this.font, false)).Y;
+			fBoxHeight += this.font.MeasureString("I").Y;
+			float fAlpha = 1f;
 			// While the chat input is active, the window stays fully opaque regardless of how far
 			// the newest message has faded.
 			if (this.lxChatMessages.Count > 0 && !xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive)
 			{
-				num4 = chatMessage.fRenderAlpha;
+				fAlpha = chatMessage.fRenderAlpha;
 			}
-			float num5 = 0f;
+			float fInputShift = 0f;
 			// Once typed text is wider than the 250-pixel box, it is shifted left by the excess so
 			// the end of the text and the cursor stay visible.
-			num5 = this.font.MeasureString(xTextInputMaster.lxActiveInputs["ChatWindow"].sInput).X - 250f;
-			if (num5 < 0f)
+			fInputShift = this.font.MeasureString(xTextInputMaster.lxActiveInputs["ChatWindow"].sInput).X - 250f;
+			if (fInputShift < 0f)
 			{
-				num5 = 0f;
+				fInputShift = 0f;
 			}
 			// The backdrop height covers the messages plus one line for the input. Its top is
 			// raised by that height minus the input line, so it reaches up from just below the
 			// input row.
-			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(num2, num3 - 25 - (int)(num - this.font.MeasureString("I").Y), 250, (int)num), Color.Black * num4 * 0.5f);
-			int num6 = 0;
-			float num7 = 0f;
-			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)num2 - num5, (float)(num3 - 25)), Color.White);
+			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(iLeft, iBottom - 25 - (int)(fBoxHeight - this.font.MeasureString("I").Y), 250, (int)fBoxHeight), Color.Black * fAlpha * 0.5f);
+			int iLine = 0;
+			float fLineOffset = 0f;
+			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), Color.White);
 			// The cursor blinks with a 40-frame period and is shown only on frames 21–39 of each
 			// cycle.
 			if (xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive && Program.GetTheGame().xStateMaster.iInGameFrameUpdates % 40u > 20u)
 			{
-				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)num2 - num5, (float)(num3 - 25)), this.font);
+				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), this.font);
 			}
 			string sMessage = Utility.String_CutToSize(chatMessage.sMessage, 250, this.font, false);
-			num7 += this.font.MeasureString(sMessage).Y;
-			spriteBatch.DrawString(this.font, sMessage, new Vector2((float)num2, (float)(num3 - 25) - num7), chatMessage.cColor * num4);
-			num6++;
+			fLineOffset += this.font.MeasureString(sMessage).Y;
+			spriteBatch.DrawString(this.font, sMessage, new Vector2((float)iLeft, (float)(iBottom - 25) - fLineOffset), chatMessage.cColor * fAlpha);
+			iLine++;
 		}
 
 		/// <summary>
@@ -365,37 +365,37 @@ namespace SoG
 		/// </summary>
 		public void RenderChatWindow_Last(SpriteBatch spriteBatch, Vector2 v2LowerLeft)
 		{
-			float num = 0f;
-			int num2 = (int)v2LowerLeft.X;
-			int num3 = (int)v2LowerLeft.Y;
+			float fBoxHeight = 0f;
+			int iLeft = (int)v2LowerLeft.X;
+			int iBottom = (int)v2LowerLeft.Y;
 			TextInputMaster xTextInputMaster = Program.GetTheGame().xTextInputMaster;
 			for (int i = 0; i < this.lxChatMessages.Count; i++)
 			{
 				ChatMessage chatMessage = this.lxChatMessages[i];
 				if (chatMessage.fRenderAlpha > 0f)
 				{
-					num += this.font.MeasureString(Utility.String_CutToSize(chatMessage.sMessage, 250, this.font, false)).Y;
+					fBoxHeight += this.font.MeasureString(Utility.String_CutToSize(chatMessage.sMessage, 250, this.font, false)).Y;
 				}
 			}
-			num += this.font.MeasureString("I").Y;
-			float num4 = 1f;
+			fBoxHeight += this.font.MeasureString("I").Y;
+			float fAlpha = 1f;
 			if (this.lxChatMessages.Count > 0 && !xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive)
 			{
-				num4 = this.lxChatMessages[0].fRenderAlpha;
+				fAlpha = this.lxChatMessages[0].fRenderAlpha;
 			}
-			float num5 = 0f;
-			num5 = this.font.MeasureString(xTextInputMaster.lxActiveInputs["ChatWindow"].sInput).X - 250f;
-			if (num5 < 0f)
+			float fInputShift = 0f;
+			fInputShift = this.font.MeasureString(xTextInputMaster.lxActiveInputs["ChatWindow"].sInput).X - 250f;
+			if (fInputShift < 0f)
 			{
-				num5 = 0f;
+				fInputShift = 0f;
 			}
-			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(num2, num3 - 25 - (int)(num - this.font.MeasureString("I").Y), 250, (int)num), Color.Black * num4 * 0.5f);
-			int num6 = 0;
-			float num7 = 0f;
-			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)num2 - num5, (float)(num3 - 25)), Color.White);
+			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(iLeft, iBottom - 25 - (int)(fBoxHeight - this.font.MeasureString("I").Y), 250, (int)fBoxHeight), Color.Black * fAlpha * 0.5f);
+			int iLine = 0;
+			float fLineOffset = 0f;
+			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), Color.White);
 			if (xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive && Program.GetTheGame().xStateMaster.iInGameFrameUpdates % 40u > 20u)
 			{
-				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)num2 - num5, (float)(num3 - 25)), this.font);
+				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), this.font);
 			}
 			for (int j = 0; j < this.lxChatMessages.Count; j++)
 			{
@@ -403,9 +403,9 @@ namespace SoG
 				if (!(chatMessage2.fRenderAlpha <= 0f))
 				{
 					string sMessage = Utility.String_CutToSize(chatMessage2.sMessage, 250, this.font, false);
-					num7 += this.font.MeasureString(sMessage).Y;
-					spriteBatch.DrawString(this.font, sMessage, new Vector2((float)num2, (float)(num3 - 25) - num7), chatMessage2.cColor * num4);
-					num6++;
+					fLineOffset += this.font.MeasureString(sMessage).Y;
+					spriteBatch.DrawString(this.font, sMessage, new Vector2((float)iLeft, (float)(iBottom - 25) - fLineOffset), chatMessage2.cColor * fAlpha);
+					iLine++;
 				}
 			}
 		}
@@ -416,42 +416,42 @@ namespace SoG
 		/// </summary>
 		public void RenderChatWindow_Full(SpriteBatch spriteBatch, Vector2 v2LowerLeft)
 		{
-			float num = 0f;
-			int num2 = (int)v2LowerLeft.X;
-			int num3 = (int)v2LowerLeft.Y;
+			float fBoxHeight = 0f;
+			int iLeft = (int)v2LowerLeft.X;
+			int iBottom = (int)v2LowerLeft.Y;
 			TextInputMaster xTextInputMaster = Program.GetTheGame().xTextInputMaster;
 			foreach (ChatMessage xMess in this.lxChatMessages)
 			{
-				num += this.font.MeasureString(Utility.String_CutToSize(xMess.sMessage, 250, this.font, false)).Y;
+				fBoxHeight += this.font.MeasureString(Utility.String_CutToSize(xMess.sMessage, 250, this.font, false)).Y;
 			}
-			num += this.font.MeasureString("I").Y;
-			float num4 = 1f;
+			fBoxHeight += this.font.MeasureString("I").Y;
+			float fAlpha = 1f;
 			if (this.lxChatMessages.Count > 0 && !xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive)
 			{
-				num4 = this.lxChatMessages[0].fRenderAlpha;
+				fAlpha = this.lxChatMessages[0].fRenderAlpha;
 			}
-			float num5 = 0f;
-			num5 = this.font.MeasureString(xTextInputMaster.lxActiveInputs["ChatWindow"].sInput).X - 250f;
-			if (num5 < 0f)
+			float fInputShift = 0f;
+			fInputShift = this.font.MeasureString(xTextInputMaster.lxActiveInputs["ChatWindow"].sInput).X - 250f;
+			if (fInputShift < 0f)
 			{
-				num5 = 0f;
+				fInputShift = 0f;
 			}
-			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(num2, num3 - 25 - (int)(num - this.font.MeasureString("I").Y), 250, (int)num), Color.Black * num4 * 0.5f);
-			int num6 = 0;
-			float num7 = 0f;
-			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)num2 - num5, (float)(num3 - 25)), Color.White);
+			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(iLeft, iBottom - 25 - (int)(fBoxHeight - this.font.MeasureString("I").Y), 250, (int)fBoxHeight), Color.Black * fAlpha * 0.5f);
+			int iLine = 0;
+			float fLineOffset = 0f;
+			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), Color.White);
 			if (xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive && Program.GetTheGame().xStateMaster.iInGameFrameUpdates % 40u > 20u)
 			{
-				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)num2 - num5, (float)(num3 - 25)), this.font);
+				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), this.font);
 			}
 			foreach (ChatMessage current in this.lxChatMessages)
 			{
 				string sMessage = Utility.String_CutToSize(current.sMessage, 250, this.font, false);
-				num7 += this.font.MeasureString(sMessage).Y;
+				fLineOffset += this.font.MeasureString(sMessage).Y;
 				// Messages stack upward from the input line, newest first, because the list keeps
 				// the newest at index 0.
-				spriteBatch.DrawString(this.font, sMessage, new Vector2((float)num2, (float)(num3 - 25) - num7), current.cColor * num4);
-				num6++;
+				spriteBatch.DrawString(this.font, sMessage, new Vector2((float)iLeft, (float)(iBottom - 25) - fLineOffset), current.cColor * fAlpha);
+				iLine++;
 			}
 		}
 
