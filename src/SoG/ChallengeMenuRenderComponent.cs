@@ -36,51 +36,51 @@ namespace SoG
 			// panel can never be brighter than the menu itself.
 			if (this.xMenu.iScoreMosAppear != 0)
 			{
-				Color color = new Color(69, 28, 3);
-				float num = 1f;
+				Color cScoreText = new Color(69, 28, 3);
+				float fScoreAlpha = 1f;
 				if (this.xMenu.iScoreMosAppear < 0)
 				{
-					num = 1f - (float)(-(float)this.xMenu.iScoreMosAppear) / 10f;
+					fScoreAlpha = 1f - (float)(-(float)this.xMenu.iScoreMosAppear) / 10f;
 				}
 				else if (this.xMenu.iScoreMosAppear > 0)
 				{
-					num = (float)this.xMenu.iScoreMosAppear / 10f;
+					fScoreAlpha = (float)this.xMenu.iScoreMosAppear / 10f;
 				}
 				// The score panel images are always drawn at scale 1 and do not shrink with
 				// fScale, but the numbers drawn over them do scale.
-				num *= this.fAlpha;
+				fScoreAlpha *= this.fAlpha;
 				SpriteFont fontItemSorting = InGameMenu.fontItemSorting;
-				spriteBatch.Draw(ChallengeMenu.txCurrentPoints, new Vector2(103f, 101f), null, Color.White * num, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-				spriteBatch.Draw(ChallengeMenu.txNextReward, new Vector2(103f, 151f), null, Color.White * num, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
-				spriteBatch.Draw(ChallengeMenu.txPointTable, new Vector2(441f, 108f), null, Color.White * num, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+				spriteBatch.Draw(ChallengeMenu.txCurrentPoints, new Vector2(103f, 101f), null, Color.White * fScoreAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+				spriteBatch.Draw(ChallengeMenu.txNextReward, new Vector2(103f, 151f), null, Color.White * fScoreAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+				spriteBatch.Draw(ChallengeMenu.txPointTable, new Vector2(441f, 108f), null, Color.White * fScoreAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 				int iArenaScore_EasyThreshold = 100;
-				string text = iArenaScore_EasyThreshold.ToString();
-				spriteBatch.DrawString(fontItemSorting, text, new Vector2(498f, 144f), color * num, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(text) / 2f), this.fScale, SpriteEffects.None, 0f);
+				string sNumber = iArenaScore_EasyThreshold.ToString();
+				spriteBatch.DrawString(fontItemSorting, sNumber, new Vector2(498f, 144f), cScoreText * fScoreAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(sNumber) / 2f), this.fScale, SpriteEffects.None, 0f);
 				int iArenaScore_NormalThreshold = 200;
-				text = iArenaScore_NormalThreshold.ToString();
-				spriteBatch.DrawString(fontItemSorting, text, new Vector2(498f, 166f), color * num, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(text) / 2f), this.fScale, SpriteEffects.None, 0f);
+				sNumber = iArenaScore_NormalThreshold.ToString();
+				spriteBatch.DrawString(fontItemSorting, sNumber, new Vector2(498f, 166f), cScoreText * fScoreAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(sNumber) / 2f), this.fScale, SpriteEffects.None, 0f);
 				int iArenaScore_HardThreshold = 300;
-				text = iArenaScore_HardThreshold.ToString();
-				spriteBatch.DrawString(fontItemSorting, text, new Vector2(498f, 188f), color * num, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(text) / 2f), this.fScale, SpriteEffects.None, 0f);
+				sNumber = iArenaScore_HardThreshold.ToString();
+				spriteBatch.DrawString(fontItemSorting, sNumber, new Vector2(498f, 188f), cScoreText * fScoreAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(sNumber) / 2f), this.fScale, SpriteEffects.None, 0f);
 				int iArenaScore_NightmareThreshold = 400;
-				text = iArenaScore_NightmareThreshold.ToString();
-				spriteBatch.DrawString(fontItemSorting, text, new Vector2(498f, 212f), color * num, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(text) / 2f), this.fScale, SpriteEffects.None, 0f);
-				text = Program.GetTheGame().xLocalPlayer.xJournalInfo.iArenaScore.ToString();
-				spriteBatch.DrawString(fontItemSorting, text, new Vector2(149f, 137f), color * num, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(text) / 2f), this.fScale, SpriteEffects.None, 0f);
+				sNumber = iArenaScore_NightmareThreshold.ToString();
+				spriteBatch.DrawString(fontItemSorting, sNumber, new Vector2(498f, 212f), cScoreText * fScoreAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(sNumber) / 2f), this.fScale, SpriteEffects.None, 0f);
+				sNumber = Program.GetTheGame().xLocalPlayer.xJournalInfo.iArenaScore.ToString();
+				spriteBatch.DrawString(fontItemSorting, sNumber, new Vector2(149f, 137f), cScoreText * fScoreAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(sNumber) / 2f), this.fScale, SpriteEffects.None, 0f);
 				// The reward's required points are shown only while the reward item is not yet in
 				// the player's inventory. Once the player owns it, a check mark is drawn in the
 				// same place instead.
 				if (!CAS.LocalPlayer.xInventory.denxInventory.ContainsKey(this.xMenu.xReward.enItemType))
 				{
-					text = this.xMenu.xReward.iRequiredPoints.ToString();
-					spriteBatch.DrawString(fontItemSorting, text, new Vector2(149f, 224f), color * num, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(text) / 2f), this.fScale, SpriteEffects.None, 0f);
+					sNumber = this.xMenu.xReward.iRequiredPoints.ToString();
+					spriteBatch.DrawString(fontItemSorting, sNumber, new Vector2(149f, 224f), cScoreText * fScoreAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(sNumber) / 2f), this.fScale, SpriteEffects.None, 0f);
 				}
 				else
 				{
-					spriteBatch.Draw(ChallengeMenu.txCheckMark, new Vector2(148f, 222f), null, Color.White * num, 0f, Utility.PointToVector2(ChallengeMenu.txCheckMark), 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw(ChallengeMenu.txCheckMark, new Vector2(148f, 222f), null, Color.White * fScoreAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txCheckMark), 1f, SpriteEffects.None, 0f);
 				}
 				Texture2D itemDescriptionTexture = ItemCodex.GetItemDescription(this.xMenu.xReward.enItemType).txDisplayImage;
-				spriteBatch.Draw(itemDescriptionTexture, new Vector2(148f, 194f), null, Color.White * num, 0f, Utility.PointToVector2(itemDescriptionTexture), 1f, SpriteEffects.None, 0f);
+				spriteBatch.Draw(itemDescriptionTexture, new Vector2(148f, 194f), null, Color.White * fScoreAlpha, 0f, Utility.PointToVector2(itemDescriptionTexture), 1f, SpriteEffects.None, 0f);
 			}
 			spriteBatch.Draw(ChallengeMenu.txContent, new Vector2(319f, 160f), null, Color.White * this.fAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txContent), this.fScale, SpriteEffects.None, 0f);
 			// When no list is open, only the two category tabs and the description of the
@@ -91,10 +91,10 @@ namespace SoG
 				{
 					spriteBatch.Draw(ChallengeMenu.txCategoryChallenges, new Vector2(274f, 165f), null, Color.White * this.fAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txCategoryChallenges), this.fScale, SpriteEffects.None, 0f);
 					spriteBatch.Draw(ChallengeMenu.txCategorySelectFrame, new Vector2(274f, 165f), null, Color.White * this.fAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txCategorySelectFrame), this.fScale, SpriteEffects.None, 0f);
-					string text = CAS.GetLibraryText("Menus", "Arena_Challenges_Description");
+					string sDescription = CAS.GetLibraryText("Menus", "Arena_Challenges_Description");
 					SpriteFont appropriateFont = CAS.GetAppropriateFont("Menus", "Arena_Challenges_Description", FontManager.FontType.Reg7);
-					text = Utility.String_CutToSize(text, 193, appropriateFont);
-					string[] strings = text.Split(new char[]
+					sDescription = Utility.String_CutToSize(sDescription, 193, appropriateFont);
+					string[] strings = sDescription.Split(new char[]
 					{
 						'\n'
 					});
@@ -108,10 +108,10 @@ namespace SoG
 				{
 					spriteBatch.Draw(ChallengeMenu.txCategoryBosses, new Vector2(364f, 165f), null, Color.White * this.fAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txCategoryBosses), this.fScale, SpriteEffects.None, 0f);
 					spriteBatch.Draw(ChallengeMenu.txCategorySelectFrame, new Vector2(364f, 165f), null, Color.White * this.fAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txCategorySelectFrame), this.fScale, SpriteEffects.None, 0f);
-					string text = CAS.GetLibraryText("Menus", "Arena_Bosses_Description");
+					string sDescription = CAS.GetLibraryText("Menus", "Arena_Bosses_Description");
 					SpriteFont appropriateFont = CAS.GetAppropriateFont("Menus", "Arena_Bosses_Description", FontManager.FontType.Reg7);
-					text = Utility.String_CutToSize(text, 193, appropriateFont);
-					string[] strings = text.Split(new char[]
+					sDescription = Utility.String_CutToSize(sDescription, 193, appropriateFont);
+					string[] strings = sDescription.Split(new char[]
 					{
 						'\n'
 					});
@@ -152,10 +152,10 @@ namespace SoG
 							if (this.xMenu.denbChallengeAvailable[enChallengeType])
 							{
 								string sDescriptionHandle = ChallengeMenu.denxChallengeDescriptions[enChallengeType].sDescriptionHandle;
-								string text2 = CAS.GetLibraryText("Menus", sDescriptionHandle);
+								string sDescription = CAS.GetLibraryText("Menus", sDescriptionHandle);
 								SpriteFont appropriateFont2 = CAS.GetAppropriateFont("Menus", sDescriptionHandle, FontManager.FontType.Reg7);
-								text2 = Utility.String_CutToSize(text2, 193, appropriateFont2);
-								string[] strings2 = text2.Split(new char[]
+								sDescription = Utility.String_CutToSize(sDescription, 193, appropriateFont2);
+								string[] strings2 = sDescription.Split(new char[]
 								{
 									'\n'
 								});
@@ -163,10 +163,10 @@ namespace SoG
 							}
 							else
 							{
-								string text3 = CAS.GetLibraryText("Menus", "Arena_Locked_Description");
+								string sLockedDescription = CAS.GetLibraryText("Menus", "Arena_Locked_Description");
 								SpriteFont appropriateFont3 = CAS.GetAppropriateFont("Menus", "Arena_Locked_Description", FontManager.FontType.Reg7);
-								text3 = Utility.String_CutToSize(text3, 193, appropriateFont3);
-								string[] strings3 = text3.Split(new char[]
+								sLockedDescription = Utility.String_CutToSize(sLockedDescription, 193, appropriateFont3);
+								string[] strings3 = sLockedDescription.Split(new char[]
 								{
 									'\n'
 								});
@@ -186,21 +186,21 @@ namespace SoG
 							texture2D = ChallengeMenu.txIconUknown;
 						}
 						spriteBatch.Draw(texture2D, new Vector2(247f, (float)(126 + 25 * i)), null, this.cColor * this.fAlpha, 0f, Utility.PointToVector2(texture2D), this.fScale, SpriteEffects.None, 0f);
-						Color color2 = this.cLightName;
+						Color cName = this.cLightName;
 						// Any row that is not selected has its name drawn in gray instead of the
 						// light name color.
 						if (this.cColor != Color.White)
 						{
-							color2 = Color.Gray;
+							cName = Color.Gray;
 						}
-						string text4 = ChallengeMenu.denxChallengeDescriptions[enChallengeType].sDisplayName;
-						string libraryText = CAS.GetLibraryText("Menus", text4);
-						SpriteFont appropriateFont4 = CAS.GetAppropriateFont("Menus", text4, FontManager.FontType.Bold8Spacing1);
+						string sNameHandle = ChallengeMenu.denxChallengeDescriptions[enChallengeType].sDisplayName;
+						string libraryText = CAS.GetLibraryText("Menus", sNameHandle);
+						SpriteFont appropriateFont4 = CAS.GetAppropriateFont("Menus", sNameHandle, FontManager.FontType.Bold8Spacing1);
 						if (!this.xMenu.denbChallengeAvailable[enChallengeType])
 						{
 							libraryText = "? ? ?";
 						}
-						this.xMenu.master._RenderMaster_RenderTextWithOutline(appropriateFont4, libraryText, new Vector2(319f, (float)(126 + 25 * i)), Utility.Vector2_ToInts(appropriateFont4.MeasureString(libraryText) / 2f), this.fScale, color2 * this.fAlpha, Color.Black * 0.3f * this.fAlpha, false);
+						this.xMenu.master._RenderMaster_RenderTextWithOutline(appropriateFont4, libraryText, new Vector2(319f, (float)(126 + 25 * i)), Utility.Vector2_ToInts(appropriateFont4.MeasureString(libraryText) / 2f), this.fScale, cName * this.fAlpha, Color.Black * 0.3f * this.fAlpha, false);
 						Texture2D texture2D2 = ChallengeMenu.txNoScore;
 						// A challenge with no stored record shows the no-score image, and only
 						// recorded challenges show a grade.
@@ -216,40 +216,40 @@ namespace SoG
 				// scaling screen replaces the grid for the boss at iListSelection.
 				if (!this.xMenu.bInScalingSelect)
 				{
-					int num2 = 0;
+					int iCellsDrawn = 0;
 					// Drawing starts at the first cell of the scrolled-to row, three entries per
 					// row. At most six cells are drawn, which is two rows, and this matches the
 					// visible-rows argument of 2 passed to the scrollbar below.
-					int num3 = this.xMenu.iScrollOffset * 3;
-					while (num3 < ChallengeMenu.lenBossEncountersFullList.Count && num2 < 6)
+					int iEntry = this.xMenu.iScrollOffset * 3;
+					while (iEntry < ChallengeMenu.lenBossEncountersFullList.Count && iCellsDrawn < 6)
 					{
-						num2++;
-						Texture2D texture2D3 = (num3 == this.xMenu.iListSelection) ? ChallengeMenu.txSelectionBKG_Selected : ChallengeMenu.txSelectionBKG_NotSelected;
+						iCellsDrawn++;
+						Texture2D texture2D3 = (iEntry == this.xMenu.iListSelection) ? ChallengeMenu.txSelectionBKG_Selected : ChallengeMenu.txSelectionBKG_NotSelected;
 						// Cells are laid out three per row, 57 pixels apart horizontally and 47
 						// pixels apart vertically, with rows counted from the scroll offset. For
 						// example, with iScrollOffset 1 and index 5, the cell is at column 2 and
 						// row 0, so it is drawn at (344, 119).
-						Vector2 vector = new Vector2((float)(230 + num3 % 3 * 57), (float)(119 + (num3 / 3 - this.xMenu.iScrollOffset) * 47));
-						Color color3 = (num3 == this.xMenu.iListSelection) ? Color.White : Color.Gray;
-						spriteBatch.Draw(texture2D3, vector, null, color3 * this.fAlpha, 0f, Vector2.Zero, this.fScale, SpriteEffects.None, 0f);
-						EnemyCodex.EnemyTypes enemyType = ChallengeMenu.lenBossEncountersFullList[num3];
+						Vector2 v2CellPos = new Vector2((float)(230 + iEntry % 3 * 57), (float)(119 + (iEntry / 3 - this.xMenu.iScrollOffset) * 47));
+						Color cCell = (iEntry == this.xMenu.iListSelection) ? Color.White : Color.Gray;
+						spriteBatch.Draw(texture2D3, v2CellPos, null, cCell * this.fAlpha, 0f, Vector2.Zero, this.fScale, SpriteEffects.None, 0f);
+						EnemyCodex.EnemyTypes enemyType = ChallengeMenu.lenBossEncountersFullList[iEntry];
 						Texture2D texture2D4 = EnemyCodex.GetEnemyDisplayIcon(enemyType, CAS.RegionContent, false);
 						EnemyDescription enemyDescription = EnemyCodex.GetEnemyDescription(enemyType);
-						Vector2 vector2 = vector + new Vector2(28f, 20f);
-						bool flag = !this.xMenu.lenBossEncountersAvailable.Contains(enemyType);
-						if (flag)
+						Vector2 v2IconPos = v2CellPos + new Vector2(28f, 20f);
+						bool bLocked = !this.xMenu.lenBossEncountersAvailable.Contains(enemyType);
+						if (bLocked)
 						{
 							texture2D4 = InGameMenu.txJournal_Quests_Content_LockedObjective;
 						}
-						spriteBatch.Draw(InGameMenu.txJournal_Enemy_IconBackground, vector2, null, color3 * this.fAlpha, 0f, Utility.PointToVector2(InGameMenu.txJournal_Enemy_IconBackground), this.fScale, SpriteEffects.None, 0f);
-						spriteBatch.Draw(texture2D4, vector2, null, color3 * this.fAlpha, 0f, Utility.PointToVector2(texture2D4), this.fScale, SpriteEffects.None, 0f);
-						if (num3 == this.xMenu.iListSelection)
+						spriteBatch.Draw(InGameMenu.txJournal_Enemy_IconBackground, v2IconPos, null, cCell * this.fAlpha, 0f, Utility.PointToVector2(InGameMenu.txJournal_Enemy_IconBackground), this.fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(texture2D4, v2IconPos, null, cCell * this.fAlpha, 0f, Utility.PointToVector2(texture2D4), this.fScale, SpriteEffects.None, 0f);
+						if (iEntry == this.xMenu.iListSelection)
 						{
 							Vector2 position = new Vector2(247f, 235f);
-							spriteBatch.Draw(InGameMenu.txJournal_Enemy_IconBackground, position, null, color3 * this.fAlpha, 0f, Utility.PointToVector2(InGameMenu.txJournal_Enemy_IconBackground), this.fScale, SpriteEffects.None, 0f);
-							spriteBatch.Draw(texture2D4, position, null, color3 * this.fAlpha, 0f, Utility.PointToVector2(texture2D4), this.fScale, SpriteEffects.None, 0f);
+							spriteBatch.Draw(InGameMenu.txJournal_Enemy_IconBackground, position, null, cCell * this.fAlpha, 0f, Utility.PointToVector2(InGameMenu.txJournal_Enemy_IconBackground), this.fScale, SpriteEffects.None, 0f);
+							spriteBatch.Draw(texture2D4, position, null, cCell * this.fAlpha, 0f, Utility.PointToVector2(texture2D4), this.fScale, SpriteEffects.None, 0f);
 							SpriteFont appropriateFont5 = CAS.GetAppropriateFont("Enemies", enemyDescription.sNameLibraryHandle, FontManager.FontType.Bold8Spacing1);
-							if (!flag)
+							if (!bLocked)
 							{
 								Program.game._RenderMaster_RenderTextWithOutline(appropriateFont5, enemyDescription.sFullName, new Vector2(276f, 235f), Utility.Vector2_ToInts(new Vector2(0f, appropriateFont5.MeasureString(enemyDescription.sFullName).Y / 2f)), 1f, Color.White * this.fAlpha, Color.Black * this.fAlpha * 0.35f, false);
 							}
@@ -261,7 +261,7 @@ namespace SoG
 								Program.game._RenderMaster_RenderTextWithOutline(appropriateFont5, "? ? ?", new Vector2(276f, 235f), Utility.Vector2_ToInts(new Vector2(0f, appropriateFont5.MeasureString(enemyDescription.sFullName).Y / 2f)), 1f, Color.Gray * this.fAlpha, Color.Black * this.fAlpha * 0.35f, false);
 							}
 						}
-						if (flag)
+						if (bLocked)
 						{
 							// Each locked boss cell ends the current sprite batch and begins a new
 							// one with point sampling and no rotation culling, so the locked icon
@@ -271,7 +271,7 @@ namespace SoG
 							spriteBatch.End();
 							spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone);
 						}
-						num3++;
+						iEntry++;
 					}
 					// The row count is the boss count divided by three and rounded up, so a partly
 					// filled last row still counts as a row. For example, 7 bosses give 3 rows and
