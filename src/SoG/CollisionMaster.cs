@@ -119,14 +119,14 @@ namespace SoG
                 return;
             }
             xCol.bIsRegistered = false;
-            bool flag = false;
-            flag |= this.lxStaticColliders.Remove(xCol);
-            flag |= this.lxMovementColliders.Remove(xCol);
-            flag |= this.lxGhostColliders.Remove(xCol);
-            flag |= this.lxAttackboxColliders.Remove(xCol);
+            bool bRemoved = false;
+            bRemoved |= this.lxStaticColliders.Remove(xCol);
+            bRemoved |= this.lxMovementColliders.Remove(xCol);
+            bRemoved |= this.lxGhostColliders.Remove(xCol);
+            bRemoved |= this.lxAttackboxColliders.Remove(xCol);
             // Dictionary lists are searched only if no flat list held the collider; in each
             // dictionary only the first list holding it is cleared.
-            if (!flag)
+            if (!bRemoved)
             {
                 foreach (List<Collider> current in this.dexArmorboxColliders.Values)
                 {
@@ -150,9 +150,9 @@ namespace SoG
             {
                 return;
             }
-            bool flag = false;
-            flag |= this.lxAttackboxColliders.Remove(xCol);
-            if (!flag)
+            bool bRemoved = false;
+            bRemoved |= this.lxAttackboxColliders.Remove(xCol);
+            if (!bRemoved)
             {
                 foreach (List<Collider> current in this.dexArmorboxColliders.Values)
                 {
@@ -212,8 +212,8 @@ namespace SoG
             {
                 return false;
             }
-            Vector2 vector;
-            return this.TryCollision(col1, col2, out vector);
+            Vector2 v2Push;
+            return this.TryCollision(col1, col2, out v2Push);
         }
         /// <summary>
         /// Filters run before geometry: inactive, special-layer mismatch, heavy-ignore at weight
@@ -235,15 +235,15 @@ namespace SoG
                 {
                     if (col2.hsSpecialLayers != null)
                     {
-                        bool flag = false;
+                        bool bSharedLayer = false;
                         foreach (Collider.SpecialLayer current in col1.hsSpecialLayers)
                         {
                             if (col2.hsSpecialLayers.Contains(current))
                             {
-                                flag = true;
+                                bSharedLayer = true;
                             }
                         }
-                        if (!flag)
+                        if (!bSharedLayer)
                         {
                             return false;
                         }
@@ -355,38 +355,38 @@ namespace SoG
         /// </summary>
         private Vector2 ResolveMovementCollision(SphereCollider col1, SphereCollider col2)
         {
-            Vector2 vector = default(Vector2);
-            float num = Vector2.Distance(col1.v2Center, col2.v2Center);
-            if (num == 0f)
+            Vector2 v2Normal = default(Vector2);
+            float fDistance = Vector2.Distance(col1.v2Center, col2.v2Center);
+            if (fDistance == 0f)
             {
-                num = 1f;
-                vector = new Vector2(0f, 1f);
+                fDistance = 1f;
+                v2Normal = new Vector2(0f, 1f);
             }
             else
             {
-                vector = col1.v2Center - col2.v2Center;
-                vector.Normalize();
-                if (float.IsNaN(vector.X))
+                v2Normal = col1.v2Center - col2.v2Center;
+                v2Normal.Normalize();
+                if (float.IsNaN(v2Normal.X))
                 {
-                    num = 1f;
-                    vector = new Vector2(0f, 1f);
+                    fDistance = 1f;
+                    v2Normal = new Vector2(0f, 1f);
                 }
             }
             // An override push direction on either collider replaces the geometric normal; col1's
             // is negated.
             if (col1.v2OverridePushDirection != Vector2.Zero)
             {
-                vector = -col1.v2OverridePushDirection;
+                v2Normal = -col1.v2OverridePushDirection;
             }
             else
             {
                 if (col2.v2OverridePushDirection != Vector2.Zero)
                 {
-                    vector = col2.v2OverridePushDirection;
+                    v2Normal = col2.v2OverridePushDirection;
                 }
             }
-            float num2 = col2.fRadius + col1.fRadius - num;
-            return vector * num2;
+            float fOverlap = col2.fRadius + col1.fRadius - fDistance;
+            return v2Normal * fOverlap;
         }
         /// <summary>
         /// Works in the box's unrotated frame and rotates the result back. If the center is inside,
@@ -394,99 +394,99 @@ namespace SoG
         /// </summary>
         private Vector2 ResolveMovementCollision(SphereCollider col1, BoxCollider col2)
         {
-            Vector2 vector = col1.WorldPosition;
+            Vector2 v2Center = col1.WorldPosition;
             if (col2.fRotation != 0f)
             {
-                vector = Utility.RotateVector2AroundPoint(col2.WorldPosition, vector, -col2.fRotation);
+                v2Center = Utility.RotateVector2AroundPoint(col2.WorldPosition, v2Center, -col2.fRotation);
             }
-            Vector2 vector2 = default(Vector2);
-            Vector2 vector3 = new Vector2(MathHelper.Clamp(vector.X, col2.Left, col2.Right), MathHelper.Clamp(vector.Y, col2.Top, col2.Bottom));
-            bool flag = false;
-            if (vector.X >= col2.Left && vector.X <= col2.Right && vector.Y >= col2.Top && vector.Y <= col2.Bottom)
+            Vector2 v2Push = default(Vector2);
+            Vector2 v2Closest = new Vector2(MathHelper.Clamp(v2Center.X, col2.Left, col2.Right), MathHelper.Clamp(v2Center.Y, col2.Top, col2.Bottom));
+            bool bCenterInside = false;
+            if (v2Center.X >= col2.Left && v2Center.X <= col2.Right && v2Center.Y >= col2.Top && v2Center.Y <= col2.Bottom)
             {
-                float num = vector.Y - col2.Top;
+                float fEdgeGap = v2Center.Y - col2.Top;
                 // Nearest edge index: 0 top, 1 right, 2 bottom, 3 left, fed to
                 // AnimationDirectionToVector2.
                 byte b = 0;
-                if (col2.Bottom - vector.Y < num)
+                if (col2.Bottom - v2Center.Y < fEdgeGap)
                 {
-                    num = col2.Bottom - vector.Y;
+                    fEdgeGap = col2.Bottom - v2Center.Y;
                     b = 2;
                 }
-                if (vector.X - col2.Left < num)
+                if (v2Center.X - col2.Left < fEdgeGap)
                 {
-                    num = vector.X - col2.Left;
+                    fEdgeGap = v2Center.X - col2.Left;
                     b = 3;
                 }
-                if (col2.Right - vector.X < num)
+                if (col2.Right - v2Center.X < fEdgeGap)
                 {
                     b = 1;
                 }
-                vector2 = Utility.AnimationDirectionToVector2(b);
+                v2Push = Utility.AnimationDirectionToVector2(b);
                 if (b == 1)
                 {
-                    vector3.X = col2.Right;
+                    v2Closest.X = col2.Right;
                 }
                 else
                 {
                     if (b == 2)
                     {
-                        vector3.Y = col2.Bottom;
+                        v2Closest.Y = col2.Bottom;
                     }
                     else
                     {
                         if (b == 3)
                         {
-                            vector3.X = col2.Left;
+                            v2Closest.X = col2.Left;
                         }
                         else
                         {
-                            vector3.Y = col2.Top;
+                            v2Closest.Y = col2.Top;
                         }
                     }
                 }
-                flag = true;
+                bCenterInside = true;
             }
             else
             {
                 if (col2.fRotation == 0f)
                 {
-                    vector2 = col1.xMountTransform.v2Pos - vector3;
+                    v2Push = col1.xMountTransform.v2Pos - v2Closest;
                 }
                 else
                 {
-                    vector2 = Utility.RotateVector2AroundPoint(col2.WorldPosition, col1.xMountTransform.v2Pos, -col2.fRotation) - vector3;
+                    v2Push = Utility.RotateVector2AroundPoint(col2.WorldPosition, col1.xMountTransform.v2Pos, -col2.fRotation) - v2Closest;
                 }
-                vector2.Normalize();
-                if (float.IsNaN(vector2.X))
+                v2Push.Normalize();
+                if (float.IsNaN(v2Push.X))
                 {
-                    vector2 = new Vector2(0f, 1f);
+                    v2Push = new Vector2(0f, 1f);
                 }
             }
             if (col2.fRotation != 0f)
             {
-                vector2 = Utility.RotateDirectionVector(vector2, col2.fRotation);
+                v2Push = Utility.RotateDirectionVector(v2Push, col2.fRotation);
             }
             if (col1.v2OverridePushDirection != Vector2.Zero)
             {
-                vector2 = -col1.v2OverridePushDirection;
+                v2Push = -col1.v2OverridePushDirection;
             }
             else
             {
                 if (col2.v2OverridePushDirection != Vector2.Zero)
                 {
-                    vector2 = col2.v2OverridePushDirection;
+                    v2Push = col2.v2OverridePushDirection;
                 }
             }
-            if (!flag)
+            if (!bCenterInside)
             {
-                vector2 *= col1.fRadius - Vector2.Distance(vector, vector3);
+                v2Push *= col1.fRadius - Vector2.Distance(v2Center, v2Closest);
             }
             else
             {
-                vector2 *= col1.fRadius + Vector2.Distance(vector, vector3);
+                v2Push *= col1.fRadius + Vector2.Distance(v2Center, v2Closest);
             }
-            return vector2;
+            return v2Push;
         }
         /// <summary>
         /// If col1 is rotated, mode 1 is used, which yields zero. Otherwise an unrotated pair uses
@@ -495,19 +495,19 @@ namespace SoG
         /// </summary>
         private Vector2 ResolveMovementCollision(BoxCollider col1, BoxCollider col2)
         {
-            int num = 0;
-            Vector2 vector = new Vector2(col1.Left, col1.Top);
+            int iMode = 0;
+            Vector2 v2TopLeft = new Vector2(col1.Left, col1.Top);
             Vector2 v2TopRight = new Vector2(col1.Right, col1.Top);
             Vector2 v2BottomLeft = new Vector2(col1.Left, col1.Bottom);
             Vector2 v2BottomRight = new Vector2(col1.Right, col1.Bottom);
             if (col1.fRotation != 0f)
             {
-                num = 1;
-                vector = new Vector2(col2.Left, col2.Top);
+                iMode = 1;
+                v2TopLeft = new Vector2(col2.Left, col2.Top);
                 v2TopRight = new Vector2(col2.Right, col2.Top);
                 v2BottomLeft = new Vector2(col2.Left, col2.Bottom);
                 v2BottomRight = new Vector2(col2.Right, col2.Bottom);
-                vector = Utility.RotateVector2AroundPoint(col1.WorldPosition, vector, -col1.fRotation);
+                v2TopLeft = Utility.RotateVector2AroundPoint(col1.WorldPosition, v2TopLeft, -col1.fRotation);
                 v2TopRight = Utility.RotateVector2AroundPoint(col1.WorldPosition, v2TopRight, -col1.fRotation);
                 v2BottomLeft = Utility.RotateVector2AroundPoint(col1.WorldPosition, v2BottomLeft, -col1.fRotation);
                 v2BottomRight = Utility.RotateVector2AroundPoint(col1.WorldPosition, v2BottomRight, -col1.fRotation);
@@ -516,75 +516,75 @@ namespace SoG
             {
                 if (col2.fRotation != 0f)
                 {
-                    num = 2;
-                    vector = Utility.RotateVector2AroundPoint(col2.WorldPosition, vector, -col2.fRotation);
+                    iMode = 2;
+                    v2TopLeft = Utility.RotateVector2AroundPoint(col2.WorldPosition, v2TopLeft, -col2.fRotation);
                     v2TopRight = Utility.RotateVector2AroundPoint(col2.WorldPosition, v2TopRight, -col2.fRotation);
                     v2BottomLeft = Utility.RotateVector2AroundPoint(col2.WorldPosition, v2BottomLeft, -col2.fRotation);
                     v2BottomRight = Utility.RotateVector2AroundPoint(col2.WorldPosition, v2BottomRight, -col2.fRotation);
                 }
             }
-            Vector2 vector2 = Vector2.Zero;
-            if (num == 0)
+            Vector2 v2Push = Vector2.Zero;
+            if (iMode == 0)
             {
                 Rectangle rectangle = new Rectangle((int)col1.Left, (int)col1.Top, col1.iWidth, col1.iHeight);
                 Rectangle rectangle2 = new Rectangle((int)col2.Left, (int)col2.Top, col2.iWidth, col2.iHeight);
                 byte b = 0;
-                int num2 = Math.Abs(rectangle.Top - rectangle2.Bottom);
-                int num3 = Math.Abs(rectangle.Right - rectangle2.Left);
-                int num4 = Math.Abs(rectangle.Bottom - rectangle2.Top);
-                int num5 = Math.Abs(rectangle.Left - rectangle2.Right);
-                int num6 = num2;
-                if (num6 > num3)
+                int iGapTop = Math.Abs(rectangle.Top - rectangle2.Bottom);
+                int iGapRight = Math.Abs(rectangle.Right - rectangle2.Left);
+                int iGapBottom = Math.Abs(rectangle.Bottom - rectangle2.Top);
+                int iGapLeft = Math.Abs(rectangle.Left - rectangle2.Right);
+                int iSmallestGap = iGapTop;
+                if (iSmallestGap > iGapRight)
                 {
                     b = 1;
-                    num6 = num3;
+                    iSmallestGap = iGapRight;
                 }
-                if (num6 > num4)
+                if (iSmallestGap > iGapBottom)
                 {
                     b = 2;
-                    num6 = num4;
+                    iSmallestGap = iGapBottom;
                 }
-                if (num6 > num5)
+                if (iSmallestGap > iGapLeft)
                 {
                     b = 3;
-                    num6 = num5;
+                    iSmallestGap = iGapLeft;
                 }
                 // Picks the smallest gap between facing edges and pushes col1 the opposite way by
                 // that many units.
-                vector2 = -Utility.AnimationDirectionToVector2(b) * (float)num6;
+                v2Push = -Utility.AnimationDirectionToVector2(b) * (float)iSmallestGap;
             }
             else
             {
-                if (num != 1)
+                if (iMode != 1)
                 {
-                    if (col2.IsPointInside(vector))
+                    if (col2.IsPointInside(v2TopLeft))
                     {
-                        vector2 = col2.GetDistanceToClosestEdge(vector);
+                        v2Push = col2.GetDistanceToClosestEdge(v2TopLeft);
                     }
                     else
                     {
                         if (col2.IsPointInside(v2TopRight))
                         {
-                            vector2 = col2.GetDistanceToClosestEdge(v2TopRight);
+                            v2Push = col2.GetDistanceToClosestEdge(v2TopRight);
                         }
                         else
                         {
                             if (col2.IsPointInside(v2BottomLeft))
                             {
-                                vector2 = col2.GetDistanceToClosestEdge(v2BottomLeft);
+                                v2Push = col2.GetDistanceToClosestEdge(v2BottomLeft);
                             }
                             else
                             {
                                 if (col2.IsPointInside(v2BottomRight))
                                 {
-                                    vector2 = col2.GetDistanceToClosestEdge(v2BottomRight);
+                                    v2Push = col2.GetDistanceToClosestEdge(v2BottomRight);
                                 }
                             }
                         }
                     }
                 }
             }
-            return vector2;
+            return v2Push;
         }
     }
 }
