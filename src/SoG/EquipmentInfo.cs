@@ -30,16 +30,16 @@ namespace SoG
 		/// </summary>
 		public static string GetSpecialEffectString(EquipmentInfo.SpecialEffect enEffect)
 		{
-			string result = "";
+			string sText = "";
 			if (enEffect == EquipmentInfo.SpecialEffect._Unique_StingerBonuses)
 			{
-				result = "Piercing Dash Charge Speed";
+				sText = "Piercing Dash Charge Speed";
 			}
 			else if (enEffect == EquipmentInfo.SpecialEffect._Unique_ArcherApple)
 			{
-				result = "Mosmossa";
+				sText = "Mosmossa";
 			}
-			return result;
+			return sText;
 		}
 		/// <summary>
 		/// Each stat is checked in turn and the last match wins. Stats with no case keep the
@@ -47,71 +47,71 @@ namespace SoG
 		/// </summary>
 		public static string StatEnumAsString(EquipmentInfo.StatEnum en)
 		{
-			string result = "Stat";
+			string sText = "Stat";
 			if (en == EquipmentInfo.StatEnum.ASPD)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ASPD");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ASPD");
 			}
 			if (en == EquipmentInfo.StatEnum.ATK)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
 			}
 			if (en == EquipmentInfo.StatEnum.Crit)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit");
 			}
 			if (en == EquipmentInfo.StatEnum.CON)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CON");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CON");
 			}
 			if (en == EquipmentInfo.StatEnum.CSPD)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CSPD");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CSPD");
 			}
 			if (en == EquipmentInfo.StatEnum.DEF)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_DEF");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_DEF");
 			}
 			if (en == EquipmentInfo.StatEnum.EP)
 			{
 				// EP and HP use the max-value labels, not current-value ones.
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxEP");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxEP");
 			}
 			if (en == EquipmentInfo.StatEnum.HP)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxHP");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxHP");
 			}
 			if (en == EquipmentInfo.StatEnum.MATK)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MATK");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MATK");
 			}
 			if (en == EquipmentInfo.StatEnum.ShldHP)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ShldHP");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ShldHP");
 			}
 			if (en == EquipmentInfo.StatEnum.EPRegen)
 			{
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_EPRegenCooldownReduction");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_EPRegenCooldownReduction");
 			}
 			if (en == EquipmentInfo.StatEnum.CritDMG)
 			{
 				// Crit damage has no label of its own, so it joins the Crit and DMG texts.
-				result = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit") + CAS.GetLibraryText("Menus", "InGameMenu_Stats_DMG");
+				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit") + CAS.GetLibraryText("Menus", "InGameMenu_Stats_DMG");
 			}
-			return result;
+			return sText;
 		}
 		public int GetStatChange(EquipmentInfo.StatEnum p_enStatToGet)
 		{
-			int result;
+			int iChange;
 			if (this.deniStatChanges.ContainsKey(p_enStatToGet))
 			{
-				result = this.deniStatChanges[p_enStatToGet];
+				iChange = this.deniStatChanges[p_enStatToGet];
 			}
 			else
 			{
-				result = 0;
+				iChange = 0;
 			}
-			return result;
+			return iChange;
 		}
 		/// <summary>
 		/// Works out the stat change from swapping xFrom for xTo, as a map from stat to delta.
@@ -153,10 +153,10 @@ namespace SoG
 					// ATK.
 					if (xTo != null && xTo.lenSpecialEffects.Contains(EquipmentInfo.SpecialEffect._Unique_ExtraDamagePerCard))
 					{
-						int num = (int)(CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count * SpellVariable.Get(SpellVariable.Handle.Equipment_AngelsThirst_ATKPerCard));
+						int iCardBonus = (int)(CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count * SpellVariable.Get(SpellVariable.Handle.Equipment_AngelsThirst_ATKPerCard));
 						System.Collections.Generic.Dictionary<EquipmentInfo.StatEnum, int> dictionary2;
 						EquipmentInfo.StatEnum key;
-						(dictionary2 = dictionary)[key = EquipmentInfo.StatEnum.ATK] = dictionary2[key] + num;
+						(dictionary2 = dictionary)[key = EquipmentInfo.StatEnum.ATK] = dictionary2[key] + iCardBonus;
 					}
 				}
 			}
@@ -164,9 +164,9 @@ namespace SoG
 			// the same, so the bonus is removed with nothing added back.
 			if (xFrom != null && xFrom.lenSpecialEffects.Contains(EquipmentInfo.SpecialEffect._Unique_ExtraDamagePerCard))
 			{
-				int num2 = (int)(CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count * SpellVariable.Get(SpellVariable.Handle.Equipment_AngelsThirst_ATKPerCard));
+				int iCardBonus = (int)(CAS.LocalPlayer.xJournalInfo.henCardAlbum.Count * SpellVariable.Get(SpellVariable.Handle.Equipment_AngelsThirst_ATKPerCard));
 				// The ATK read throws unless ATK has already been put in the map.
-				dictionary[EquipmentInfo.StatEnum.ATK] = dictionary[EquipmentInfo.StatEnum.ATK] - num2;
+				dictionary[EquipmentInfo.StatEnum.ATK] = dictionary[EquipmentInfo.StatEnum.ATK] - iCardBonus;
 			}
 			return dictionary;
 		}
