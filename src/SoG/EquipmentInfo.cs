@@ -30,16 +30,16 @@ namespace SoG
 		/// </summary>
 		public static string GetSpecialEffectString(EquipmentInfo.SpecialEffect enEffect)
 		{
-			string sText = "";
+			string sEffectText = "";
 			if (enEffect == EquipmentInfo.SpecialEffect._Unique_StingerBonuses)
 			{
-				sText = "Piercing Dash Charge Speed";
+				sEffectText = "Piercing Dash Charge Speed";
 			}
 			else if (enEffect == EquipmentInfo.SpecialEffect._Unique_ArcherApple)
 			{
-				sText = "Mosmossa";
+				sEffectText = "Mosmossa";
 			}
-			return sText;
+			return sEffectText;
 		}
 		/// <summary>
 		/// Each stat is checked in turn and the last match wins. Stats with no case keep the
@@ -47,58 +47,58 @@ namespace SoG
 		/// </summary>
 		public static string StatEnumAsString(EquipmentInfo.StatEnum en)
 		{
-			string sText = "Stat";
+			string sStatName = "Stat";
 			if (en == EquipmentInfo.StatEnum.ASPD)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ASPD");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ASPD");
 			}
 			if (en == EquipmentInfo.StatEnum.ATK)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
 			}
 			if (en == EquipmentInfo.StatEnum.Crit)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit");
 			}
 			if (en == EquipmentInfo.StatEnum.CON)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CON");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CON");
 			}
 			if (en == EquipmentInfo.StatEnum.CSPD)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CSPD");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_CSPD");
 			}
 			if (en == EquipmentInfo.StatEnum.DEF)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_DEF");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_DEF");
 			}
 			if (en == EquipmentInfo.StatEnum.EP)
 			{
 				// EP and HP use the max-value labels, not current-value ones.
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxEP");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxEP");
 			}
 			if (en == EquipmentInfo.StatEnum.HP)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxHP");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MaxHP");
 			}
 			if (en == EquipmentInfo.StatEnum.MATK)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MATK");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_MATK");
 			}
 			if (en == EquipmentInfo.StatEnum.ShldHP)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ShldHP");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_ShldHP");
 			}
 			if (en == EquipmentInfo.StatEnum.EPRegen)
 			{
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_EPRegenCooldownReduction");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_EPRegenCooldownReduction");
 			}
 			if (en == EquipmentInfo.StatEnum.CritDMG)
 			{
 				// Crit damage has no label of its own, so it joins the Crit and DMG texts.
-				sText = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit") + CAS.GetLibraryText("Menus", "InGameMenu_Stats_DMG");
+				sStatName = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Crit") + CAS.GetLibraryText("Menus", "InGameMenu_Stats_DMG");
 			}
-			return sText;
+			return sStatName;
 		}
 		public int GetStatChange(EquipmentInfo.StatEnum p_enStatToGet)
 		{
