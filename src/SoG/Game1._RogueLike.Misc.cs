@@ -112,18 +112,18 @@ namespace SoG
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
 					{
-						for (int num = 0; num < 5; num++)
+						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate7 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iRight + 5 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * num)), xTemplate7, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iRight + 5 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate7, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
 					{
-						for (int num2 = 0; num2 < 5; num2++)
+						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate8 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * num2)), xTemplate8, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate8, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
 						}
 					}
 					this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
@@ -136,37 +136,37 @@ namespace SoG
 					xBag.AddCollider(new BoxCollider(new Rectangle(xRoomSize.iRight, xRoomSize.iMidY - 50, 50, 100)));
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xNorth != null)
 					{
-						for (int num3 = 0; num3 < 6; num3++)
+						for (int iBlockade = 0; iBlockade < 6; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate9 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * num3), (float)(xRoomSize.iTop - 10 + this.randomInVisual.Next(10))), xTemplate9, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * iBlockade), (float)(xRoomSize.iTop - 10 + this.randomInVisual.Next(10))), xTemplate9, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
 					{
-						for (int num4 = 0; num4 < 6; num4++)
+						for (int iBlockade = 0; iBlockade < 6; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate10 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
 							// Winterland places the south row 7 pixels below the bottom edge
 							// rather than 17, so its south effects sit 10 pixels higher than in
 							// the other two regions.
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * num4), (float)(xRoomSize.iBottom + 7 + this.randomInVisual.Next(10))), xTemplate10, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * iBlockade), (float)(xRoomSize.iBottom + 7 + this.randomInVisual.Next(10))), xTemplate10, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
 					{
-						for (int num5 = 0; num5 < 5; num5++)
+						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate11 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iRight + 5 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * num5)), xTemplate11, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iRight + 5 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate11, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
 					{
-						for (int num6 = 0; num6 < 5; num6++)
+						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate12 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * num6)), xTemplate12, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate12, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
 						}
 					}
 					this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
