@@ -12,34 +12,34 @@ namespace SoG
         /// </summary>
         public void _ShopMenu_Render_PotionAssign(float fScale, float fAlpha)
         {
-            Vector2 vector = new Vector2(330f, 235f);
+            Vector2 v2MainPos = new Vector2(330f, 235f);
             Vector2 position = new Vector2(330f, 104f);
             Color white = Color.White;
             Color gray = Color.Gray;
-            this.spriteBatch.Draw(ShopMenu.txPotionAssign_Main, vector, null, (this.xShopMenu.bInContentWindow ? white : white) * fAlpha, 0f, Utility.PointToVector2(ShopMenu.txPotionAssign_Main), fScale, SpriteEffects.None, 0f);
+            this.spriteBatch.Draw(ShopMenu.txPotionAssign_Main, v2MainPos, null, (this.xShopMenu.bInContentWindow ? white : white) * fAlpha, 0f, Utility.PointToVector2(ShopMenu.txPotionAssign_Main), fScale, SpriteEffects.None, 0f);
             this.spriteBatch.Draw(ShopMenu.txPotionAssign_Top, position, null, Color.White * fAlpha, 0f, Utility.PointToVector2(ShopMenu.txPotionAssign_Top), fScale, SpriteEffects.None, 0f);
             this.spriteBatch.Draw(ShopMenu.txPotionAssign_Title, new Vector2(277f, 69f), null, Color.White * fAlpha);
             Texture2D texture = null;
             // Slot 0 on screen is the left arrow, but it shows lxEquippedPotions[1]. The screen
             // order left, up, right maps to inventory indices 1, 0, 2. The detail panel below uses
             // the same mapping, so the two must change together.
-            Color color = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 0) ? white : gray;
+            Color cSlot = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 0) ? white : gray;
             Inventory.EquippedPotion lepPotion = CAS.LocalPlayer.xInventory.lxEquippedPotions[1];
             Texture2D iconPotionSmall;
-            int num = 40;
+            int iPulsePeriod = 40;
             // Pulse strength for the selected slot's arrow over a 40-update cycle. The value rises
             // from 0 to 19/20 over each 20 updates; in the first half of the cycle it is flipped,
             // so it falls from 1 back toward 0. For example, update 5 gives 1 - 5/20 = 0.75 and
             // update 25 gives 5/20 = 0.25, both then scaled by 0.35.
-            float num2 = (this.xStateMaster.iInGameFrameUpdates % (num / 2)) / ((float) (num / 2));
-            if ((this.xStateMaster.iInGameFrameUpdates % num) < (num / 2))
+            float fPulse = (this.xStateMaster.iInGameFrameUpdates % (iPulsePeriod / 2)) / ((float) (iPulsePeriod / 2));
+            if ((this.xStateMaster.iInGameFrameUpdates % iPulsePeriod) < (iPulsePeriod / 2))
             {
-                num2 = 1f - num2;
+                fPulse = 1f - fPulse;
             }
             // Caps the overlay's opacity at 0.35 of the slot color, so the flash tints the arrow
             // rather than replacing it.
-            num2 *= 0.35f;
-            this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowLeft, new Vector2(245f, 95f), null, color * fAlpha);
+            fPulse *= 0.35f;
+            this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowLeft, new Vector2(245f, 95f), null, cSlot * fAlpha);
             // The left slot needs at least two unlocked potion slots. That matches its inventory
             // index 1, just as the up slot needs one and the right slot needs three.
             if (CAS.LocalPlayer.xInventory.iMaxPotions < 2)
@@ -56,7 +56,7 @@ namespace SoG
             {
                 texture = ItemCodex.GetItemDescription(lepPotion.enType).txDisplayImage;
             }
-            this.spriteBatch.Draw(texture, new Vector2(278f, 110f), null, color * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
+            this.spriteBatch.Draw(texture, new Vector2(278f, 110f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
             // The pulse is drawn only while focus is on the slot row, not the grid. The batch is
             // ended and restarted with the "ShieldFlash" effect for this one arrow. It is then
             // restarted without an effect, so the later draws are not shaded by it. The Begin
@@ -66,7 +66,7 @@ namespace SoG
             {
                 this.spriteBatch.End();
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone, Program.GetTheGame().dsxEffects["ShieldFlash"].xEffect);
-                this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowLeft, new Vector2(245f, 95f), null, (color * fAlpha) * num2);
+                this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowLeft, new Vector2(245f, 95f), null, (cSlot * fAlpha) * fPulse);
                 this.spriteBatch.End();
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone);
             }
@@ -75,11 +75,11 @@ namespace SoG
             if (lepPotion.enType != ItemCodex.ItemTypes.Null)
             {
                 iconPotionSmall = Inventory.EquippedPotion.GetPotionSmallIconByType(lepPotion.enType);
-                this.spriteBatch.Draw(iconPotionSmall, new Vector2(278f, 110f) + new Vector2(12f, 10f), null, color * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
+                this.spriteBatch.Draw(iconPotionSmall, new Vector2(278f, 110f) + new Vector2(12f, 10f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
             }
-            color = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 1) ? white : gray;
+            cSlot = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 1) ? white : gray;
             lepPotion = CAS.LocalPlayer.xInventory.lxEquippedPotions[0];
-            this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowUp, new Vector2(314f, 81f), null, color * fAlpha);
+            this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowUp, new Vector2(314f, 81f), null, cSlot * fAlpha);
             if (CAS.LocalPlayer.xInventory.iMaxPotions < 1)
             {
                 texture = ShopMenu.txPotionAssign_Lock;
@@ -92,23 +92,23 @@ namespace SoG
             {
                 texture = ItemCodex.GetItemDescription(lepPotion.enType).txDisplayImage;
             }
-            this.spriteBatch.Draw(texture, new Vector2(330f, 110f), null, color * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
+            this.spriteBatch.Draw(texture, new Vector2(330f, 110f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
             if (!this.xShopMenu.bInContentWindow && (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 1))
             {
                 this.spriteBatch.End();
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone, Program.GetTheGame().dsxEffects["ShieldFlash"].xEffect);
-                this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowUp, new Vector2(314f, 81f), null, (color * fAlpha) * num2);
+                this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowUp, new Vector2(314f, 81f), null, (cSlot * fAlpha) * fPulse);
                 this.spriteBatch.End();
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone);
             }
             if (lepPotion.enType != ItemCodex.ItemTypes.Null)
             {
                 iconPotionSmall = Inventory.EquippedPotion.GetPotionSmallIconByType(lepPotion.enType);
-                this.spriteBatch.Draw(iconPotionSmall, new Vector2(330f, 110f) + new Vector2(12f, 10f), null, color * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
+                this.spriteBatch.Draw(iconPotionSmall, new Vector2(330f, 110f) + new Vector2(12f, 10f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
             }
-            color = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 2) ? white : gray;
+            cSlot = (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 2) ? white : gray;
             lepPotion = CAS.LocalPlayer.xInventory.lxEquippedPotions[2];
-            this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowRight, new Vector2(369f, 95f), null, color * fAlpha);
+            this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowRight, new Vector2(369f, 95f), null, cSlot * fAlpha);
             if (CAS.LocalPlayer.xInventory.iMaxPotions < 3)
             {
                 texture = ShopMenu.txPotionAssign_Lock;
@@ -121,19 +121,19 @@ namespace SoG
             {
                 texture = ItemCodex.GetItemDescription(lepPotion.enType).txDisplayImage;
             }
-            this.spriteBatch.Draw(texture, new Vector2(385f, 110f), null, color * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
+            this.spriteBatch.Draw(texture, new Vector2(385f, 110f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
             if (!this.xShopMenu.bInContentWindow && (this.xShopMenu.xPotionAssignMenu.iSelectedPotionSlot == 2))
             {
                 this.spriteBatch.End();
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone, Program.GetTheGame().dsxEffects["ShieldFlash"].xEffect);
-                this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowRight, new Vector2(369f, 95f), null, (color * fAlpha) * num2);
+                this.spriteBatch.Draw(ShopMenu.txPotionAssign_ArrowRight, new Vector2(369f, 95f), null, (cSlot * fAlpha) * fPulse);
                 this.spriteBatch.End();
                 this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, RasterizerState.CullNone);
             }
             if (lepPotion.enType != ItemCodex.ItemTypes.Null)
             {
                 iconPotionSmall = Inventory.EquippedPotion.GetPotionSmallIconByType(lepPotion.enType);
-                this.spriteBatch.Draw(iconPotionSmall, new Vector2(385f, 110f) + new Vector2(12f, 10f), null, color * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
+                this.spriteBatch.Draw(iconPotionSmall, new Vector2(385f, 110f) + new Vector2(12f, 10f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
             }
             // This loop reads exactly ten entries of lenPotionsAvailable, so that list must hold
             // at least ten entries. Cell i sits at column i % 5 and row i / 5, 65 px apart across
@@ -146,21 +146,21 @@ namespace SoG
                 Vector2 itemPosition = this_vector2 + new Vector2(29f, 23f);
                 // A cell is lit only when the grid has focus and the cursor is on it. The frame,
                 // however, follows iShopPosition even while the slot row has focus.
-                color = (this.xShopMenu.bInContentWindow && (this.xShopMenu.iShopPosition == i)) ? white : gray;
-                this.spriteBatch.Draw(InGameMenu.txItemBackground, this_vector2, null, color * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+                cSlot = (this.xShopMenu.bInContentWindow && (this.xShopMenu.iShopPosition == i)) ? white : gray;
+                this.spriteBatch.Draw(InGameMenu.txItemBackground, this_vector2, null, cSlot * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
                 Texture2D txItemFrame_Selected = (this.xShopMenu.iShopPosition == i) ? InGameMenu.txItemFrame_Selected : InGameMenu.txItemFrame_NotSelected;
                 texture = ItemCodex.GetItemDescription(this.xShopMenu.xPotionAssignMenu.lenPotionsAvailable[i]).txDisplayImage;
-                this.spriteBatch.Draw(txItemFrame_Selected, itemPosition, null, color * fAlpha, 0f, Utility.PointToVector2(txItemFrame_Selected), 1f, SpriteEffects.None, 0f);
-                this.spriteBatch.Draw(texture, itemPosition, null, color * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
+                this.spriteBatch.Draw(txItemFrame_Selected, itemPosition, null, cSlot * fAlpha, 0f, Utility.PointToVector2(txItemFrame_Selected), 1f, SpriteEffects.None, 0f);
+                this.spriteBatch.Draw(texture, itemPosition, null, cSlot * fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
                 iconPotionSmall = Inventory.EquippedPotion.GetPotionSmallIconByType(this.xShopMenu.xPotionAssignMenu.lenPotionsAvailable[i]);
-                this.spriteBatch.Draw(iconPotionSmall, itemPosition + new Vector2(14f, 12f), null, color * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
+                this.spriteBatch.Draw(iconPotionSmall, itemPosition + new Vector2(14f, 12f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(iconPotionSmall), 1f, SpriteEffects.None, 0f);
                 // The equipped marker is drawn once for each slot holding this type. If a type sat
                 // in two slots, the marker would be drawn twice at the same spot.
                 foreach (Inventory.EquippedPotion potion3 in this.xLocalPlayer.xInventory.lxEquippedPotions)
                 {
                     if (potion3.enType == this.xShopMenu.xPotionAssignMenu.lenPotionsAvailable[i])
                     {
-                        this.spriteBatch.Draw(InGameMenu.txItem_EquippedE, itemPosition + new Vector2(20f, -15f), null, color * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItem_EquippedE), 1f, SpriteEffects.None, 0f);
+                        this.spriteBatch.Draw(InGameMenu.txItem_EquippedE, itemPosition + new Vector2(20f, -15f), null, cSlot * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItem_EquippedE), 1f, SpriteEffects.None, 0f);
                     }
                 }
             }
@@ -198,7 +198,7 @@ namespace SoG
             SpriteFont font = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
             // First pass: measures the total width of all help entries so the row can be centered
             // on this_vectorhelp.X. The font is chosen per entry, as in the draw pass below.
-            float num6 = 0f;
+            float fTotalWidth = 0f;
             for (int j = 0; j < this.xInGameMenu.axEntriesBot.Length; j++)
             {
                 font = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
@@ -206,14 +206,14 @@ namespace SoG
                 {
                     font = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
                 }
-                num6 += this.xInGameMenu.axEntriesBot[j].MeasureWidth(bIsGamepad, font);
+                fTotalWidth += this.xInGameMenu.axEntriesBot[j].MeasureWidth(bIsGamepad, font);
             }
-            float num7 = 0f;
+            float fOffset = 0f;
             for (int k = 0; k < this.xInGameMenu.axEntriesBot.Length; k++)
             {
                 // Rounds the position to whole pixels so the point-sampled text and key caps do
                 // not blur.
-                Vector2 this_vector1 = Utility.Vector2_ToInts(new Vector2((this_vectorhelp.X - (num6 / 2f)) + num7, this_vectorhelp.Y - 7f));
+                Vector2 this_vector1 = Utility.Vector2_ToInts(new Vector2((this_vectorhelp.X - (fTotalWidth / 2f)) + fOffset, this_vectorhelp.Y - 7f));
                 if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Keyboard)
                 {
                     // Builds a key cap from a left edge, a middle part stretched to the key text
@@ -235,20 +235,20 @@ namespace SoG
                     this._RenderMaster_RenderTextWithOutline(font, this.xInGameMenu.axEntriesBot[k].sAction, this_vector1 + new Vector2(13f + x, 0f), Vector2.Zero, 1f, Color.White * fAlpha, (Color.Black * fAlpha) * 0.7f, false);
                     // Advances the cursor with the same MeasureWidth used for the centering pass.
                     // If the two disagree, the row drifts off center.
-                    num7 += this.xInGameMenu.axEntriesBot[k].MeasureWidth(bIsGamepad, font);
+                    fOffset += this.xInGameMenu.axEntriesBot[k].MeasureWidth(bIsGamepad, font);
                 }
                 else if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Gamepad360)
                 {
                     Texture2D textureFromGamepadButton = Utility.GetTextureFromGamepadButton(this.xInGameMenu.axEntriesBot[k].xButton.Button);
-                    float num9 = (float) textureFromGamepadButton.Width;
+                    float fButtonWidth = (float) textureFromGamepadButton.Width;
                     this.spriteBatch.Draw(textureFromGamepadButton, this_vector1 + new Vector2(0f, 2f), null, Color.White * fAlpha, 0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);
                     font = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
                     if (this.xInGameMenu.axEntriesBot[k].bIsTranslated)
                     {
                         font = FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Bold8Spacing1);
                     }
-                    this._RenderMaster_RenderTextWithOutline(font, this.xInGameMenu.axEntriesBot[k].sAction, this_vector1 + new Vector2(7f + num9, 0f), Vector2.Zero, 1f, Color.White * fAlpha, (Color.Black * fAlpha) * 0.7f, false);
-                    num7 += this.xInGameMenu.axEntriesBot[k].MeasureWidth(bIsGamepad, font);
+                    this._RenderMaster_RenderTextWithOutline(font, this.xInGameMenu.axEntriesBot[k].sAction, this_vector1 + new Vector2(7f + fButtonWidth, 0f), Vector2.Zero, 1f, Color.White * fAlpha, (Color.Black * fAlpha) * 0.7f, false);
+                    fOffset += this.xInGameMenu.axEntriesBot[k].MeasureWidth(bIsGamepad, font);
                 }
             }
         }
