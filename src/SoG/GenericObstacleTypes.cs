@@ -64,34 +64,34 @@ namespace SoG
             // The child lives as long as this patch has left, but never less than 120 frames. For
             // example, with iDeath 1200 and iCounter 1150 the 50 remaining frames are raised to
             // 120.
-            int num = this.iDeath - this.iCounter;
+            int iLifeTime = this.iDeath - this.iCounter;
 
-            if (num < 120)
+            if (iLifeTime < 120)
             {
-                num = 120;
+                iLifeTime = 120;
             }
 
             // The slow factor drops 0.05 per difficulty step, with a floor of 0.3. Difficulty 0
             // gives 0.45, difficulty 3 gives 0.3, and difficulty 4 would give 0.25 but is clamped
             // to 0.3.
-            float num2 = 0.5f - (float)(CAS.DifficultySetting + 1) * 0.05f;
+            float fSlowStrength = 0.5f - (float)(CAS.DifficultySetting + 1) * 0.05f;
 
-            if (num2 < 0.3f)
+            if (fSlowStrength < 0.3f)
             {
-                num2 = 0.3f;
+                fSlowStrength = 0.3f;
             }
 
             var fx = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_QueenBee_GroundHoneySmallAbove, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx.xRenderComponent.AsAnimated(),(ushort)2,num,new ushort[]{}), true);
+            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx.xRenderComponent.AsAnimated(),(ushort)2,iLifeTime,new ushort[]{}), true);
 
             var fx2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_QueenBee_GroundHoneySmallBelow, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx2.xRenderComponent.AsAnimated(),(ushort)2,num,new ushort[]{}), true);
+            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx2.xRenderComponent.AsAnimated(),(ushort)2,iLifeTime,new ushort[]{}), true);
 
             GenericSlowingThing genericSlowingThing = (GenericSlowingThing)Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.CloudEffect_QueenBee_HoneySlow, v2Pos, 0f, 1);
 
             // Children are created with bCanSpread false, so a trail patch never spawns further
             // patches. This keeps the spread to one generation.
-            genericSlowingThing.SetInfo(new SphereCollider(6 , Vector2.Zero, genericSlowingThing.xTransform, 0f, genericSlowingThing), num2, num, false);
+            genericSlowingThing.SetInfo(new SphereCollider(6 , Vector2.Zero, genericSlowingThing.xTransform, 0f, genericSlowingThing), fSlowStrength, iLifeTime, false);
 
             // The child inherits this patch's collision layers so it slows the same targets.
             genericSlowingThing.colDebuffCollider.ibitLayers = this.colDebuffCollider.ibitLayers;
@@ -124,13 +124,13 @@ namespace SoG
         public override void Recall()
         {
             // This is the number of patches spawned per queued player per recall.
-            int num2 = 1;
+            int iPatchesPerPlayer = 1;
 
 
             foreach (PlayerView current in this.lxCreateMoreHoneyAt)
             {
                 Vector2 v2PlayerPos = current.xEntity.xTransform.v2Pos;
-                for (int i = 0; i < num2; i++)
+                for (int i = 0; i < iPatchesPerPlayer; i++)
                 {
                     // Each patch lands up to 2 units from the player in a random direction.
                     // CAS.RandomInVisual is used because clients receive the position rather than
@@ -305,31 +305,31 @@ namespace SoG
             {
                 return;
             }
-            bool flag = false;
+            bool bPushed = false;
             // Later checks overwrite earlier ones. If both axes pass the threshold, the Y
             // direction wins.
-            float num = 40f;
-            if (this.v2PushDir.X < -num)
+            float fPushThreshold = 40f;
+            if (this.v2PushDir.X < -fPushThreshold)
             {
-                flag = true;
+                bPushed = true;
                 this.v2TravelDir = new Vector2(-1f, 0f);
             }
-            if (this.v2PushDir.X > num)
+            if (this.v2PushDir.X > fPushThreshold)
             {
-                flag = true;
+                bPushed = true;
                 this.v2TravelDir = new Vector2(1f, 0f);
             }
-            if (this.v2PushDir.Y < -num)
+            if (this.v2PushDir.Y < -fPushThreshold)
             {
-                flag = true;
+                bPushed = true;
                 this.v2TravelDir = new Vector2(0f, -1f);
             }
-            if (this.v2PushDir.Y > num)
+            if (this.v2PushDir.Y > fPushThreshold)
             {
-                flag = true;
+                bPushed = true;
                 this.v2TravelDir = new Vector2(0f, 1f);
             }
-            if (flag)
+            if (bPushed)
             {
                 if (this.v2TravelDir.Y == 0f)
                 {
@@ -339,31 +339,31 @@ namespace SoG
                 {
                     this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * (float)this.iPushLengthY;
                 }
-                bool flag2 = false;
+                bool bBlocked = false;
                 Vector2 v2Pos = this.xCollisionComponent.xMovementCollider.xLocalTransform.v2Pos;
                 // The movement collider is shifted to the target for the static check, then
                 // restored below. It must be put back before anything else reads it.
                 this.xCollisionComponent.xMovementCollider.xLocalTransform.v2Pos += this.v2TargetPos - this.xTransform.v2Pos;
-                List<Collider> list = new List<Collider>();
-                if (Program.game._CollisionMaster_CheckVsStatic(this.xCollisionComponent.xMovementCollider, list))
+                List<Collider> lxStaticHits = new List<Collider>();
+                if (Program.game._CollisionMaster_CheckVsStatic(this.xCollisionComponent.xMovementCollider, lxStaticHits))
                 {
-                    flag2 = true;
+                    bBlocked = true;
                 }
                 // Listed animation directions ignore blocking, so a push that way is never stopped
                 // by static geometry.
                 if (this.lbyAlwaysAllowPush.Contains(Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2TravelDir)))
                 {
-                    flag2 = false;
+                    bBlocked = false;
                 }
                 this.xCollisionComponent.xMovementCollider.xLocalTransform.v2Pos = v2Pos;
                 // Any pushable found in the way receives the same push and runs its own check
                 // first. This lets a row of blocks move together, and the chain recurses through
                 // each neighbour in turn.
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < lxStaticHits.Count; i++)
                 {
-                    if (list[i].xOwnerObject != null && list[i].xOwnerObject is GenericPushableThing)
+                    if (lxStaticHits[i].xOwnerObject != null && lxStaticHits[i].xOwnerObject is GenericPushableThing)
                     {
-                        GenericPushableThing genericPushableThing = list[i].xOwnerObject as GenericPushableThing;
+                        GenericPushableThing genericPushableThing = lxStaticHits[i].xOwnerObject as GenericPushableThing;
                         if (!genericPushableThing.bCantBePushed)
                         {
                             genericPushableThing.v2PushDir = this.v2PushDir;
@@ -371,7 +371,7 @@ namespace SoG
                         }
                     }
                 }
-                if (!flag2)
+                if (!bBlocked)
                 {
                     // An empty sound path means a silent push.
                     if (sSoundPath != "")
@@ -510,8 +510,8 @@ namespace SoG
             else if (this.iInTravel == 1)
             {
                 // The block slides 0.5 per frame. A 32-unit push takes 64 frames.
-                float num = 0.5f;
-                this.xTransform.v2Pos += this.v2TravelDir * num;
+                float fSpeed = 0.5f;
+                this.xTransform.v2Pos += this.v2TravelDir * fSpeed;
 
                 if (enPushParticle == SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke)
                 {
@@ -606,7 +606,7 @@ namespace SoG
                 }
                 // The block snaps to the target once within one step, so float drift never leaves
                 // it off-grid. The buffer collider then returns under the block.
-                if (Vector2.Distance(this.xTransform.v2Pos, this.v2TargetPos) < num)
+                if (Vector2.Distance(this.xTransform.v2Pos, this.v2TargetPos) < fSpeed)
                 {
                     if(cuePushLoop != null)
                     {
@@ -621,18 +621,18 @@ namespace SoG
             }
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
-                float num = 1f;
+                float fSpeed = 1f;
                 // While idle, a client walks toward the server position at 1 unit per frame and
                 // snaps within 1. During travel it runs its own slide instead.
                 if (this.iInTravel == 0)
                 {
-                    if (Vector2.Distance(this.xTransform.v2Pos, this.xTransform.v2ServerPos) < num)
+                    if (Vector2.Distance(this.xTransform.v2Pos, this.xTransform.v2ServerPos) < fSpeed)
                     {
                         this.xTransform.v2Pos = this.xTransform.v2ServerPos;
                         return;
                     }
-                    Vector2 vector = Utility.Normalize(this.xTransform.v2ServerPos - this.xTransform.v2Pos);
-                    this.xTransform.v2Pos += vector * num;
+                    Vector2 v2Direction = Utility.Normalize(this.xTransform.v2ServerPos - this.xTransform.v2Pos);
+                    this.xTransform.v2Pos += v2Direction * fSpeed;
                     return;
                 }
             }
