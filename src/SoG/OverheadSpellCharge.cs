@@ -161,35 +161,35 @@ namespace SoG
                         // The flash grade swings between 0.05 and a peak of 0.2, 0.3 or 0.4 for
                         // levels 3, 4 and 5. The step per tick is 0.01, 0.015 or 0.02. At level 3
                         // one rise from 0.05 to 0.2 takes about 15 ticks.
-                        float num = 0.2f;
-                        float num2 = 0.05f;
-                        float num3 = 0.01f;
+                        float fMaxFlash = 0.2f;
+                        float fMinFlash = 0.05f;
+                        float fFlashStep = 0.01f;
                         if (iChargeLevel == 4)
                         {
-                            num = 0.3f;
-                            num3 = 0.015f;
+                            fMaxFlash = 0.3f;
+                            fFlashStep = 0.015f;
                         }
                         else if (iChargeLevel == 5)
                         {
-                            num = 0.4f;
-                            num3 = 0.02f;
+                            fMaxFlash = 0.4f;
+                            fFlashStep = 0.02f;
                         }
                         if (iFlashDir == 1)
                         {
-                            fFlashGrade += num3;
-                            if (fFlashGrade > num)
+                            fFlashGrade += fFlashStep;
+                            if (fFlashGrade > fMaxFlash)
                             {
                                 iFlashDir = -1;
-                                fFlashGrade = num;
+                                fFlashGrade = fMaxFlash;
                             }
                         }
                         else
                         {
-                            fFlashGrade -= num3;
-                            if (fFlashGrade < num2)
+                            fFlashGrade -= fFlashStep;
+                            if (fFlashGrade < fMinFlash)
                             {
                                 iFlashDir = 1;
-                                fFlashGrade = num2;
+                                fFlashGrade = fMinFlash;
                             }
                         }
                         // The owner is tinted with cFlashCol. Detach uses that colour to tell
@@ -276,27 +276,27 @@ namespace SoG
             // The client swing speed mirrors the host: 0.95 for level 1, 1.1 for levels 2 and 3,
             // and 0.95 for level 4, all times attack speed. The host always uses 0.95, and level 5
             // plays no swing here.
-            float num = 0.95f;
+            float fSwingSpeed = 0.95f;
             if (iChargeLevel == 2)
             {
-                num = 1.1f;
+                fSwingSpeed = 1.1f;
             }
             else if (iChargeLevel == 3)
             {
-                num = 1.1f;
+                fSwingSpeed = 1.1f;
             }
-            num *= xOwnerView.xEntity.xBaseStats.fAttackSPDFactor;
+            fSwingSpeed *= xOwnerView.xEntity.xBaseStats.fAttackSPDFactor;
             if (iChargeLevel < 3)
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(204 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, num);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(204 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, fSwingSpeed);
             }
             else if (iChargeLevel == 3)
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(216 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, num);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(216 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, fSwingSpeed);
             }
             else if (iChargeLevel == 4)
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(232 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, num);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(232 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, fSwingSpeed);
             }
         }
 
@@ -327,19 +327,19 @@ namespace SoG
                 ClientStab();
                 return;
             }
-            float num = 0.95f;
-            num *= xOwnerView.xEntity.xBaseStats.fAttackSPDFactor;
+            float fSwingSpeed = 0.95f;
+            fSwingSpeed *= xOwnerView.xEntity.xBaseStats.fAttackSPDFactor;
             AttackStats attackStats = null;
             _Spells_OverheadInstance _Spells_OverheadInstance = null;
             if (this.iChargeLevel < 3)
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(204 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, num);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(204 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, fSwingSpeed);
                 xOwnerView.xEntity.xAttackPhase.LoadAttackPhase("TwoHanded", (ushort)(204 + xOwnerView.xEntity.byAnimationDirection));
                 attackStats = xOwnerView.xEntity.xAttackPhase.xStats;
             }
             else if (this.iChargeLevel == 3)
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(216 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, num);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(216 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, fSwingSpeed);
                 xOwnerView.xEntity.xAttackPhase.LoadAttackPhase("TwoHanded", (ushort)(216 + xOwnerView.xEntity.byAnimationDirection));
                 _Spells_OverheadInstance = (Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Spells_Overhead, xOwnerView.xEntity, Vector2.Zero, false, new float[0]) as _Spells_OverheadInstance);
                 _Spells_OverheadInstance.xPlayer = xOwnerView;
@@ -350,7 +350,7 @@ namespace SoG
             }
             else if (this.iChargeLevel == 4)
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(232 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, num);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(232 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying, fSwingSpeed);
                 _Spells_OverheadInstance = (Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Spells_Overhead, xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos, false, new float[0]) as _Spells_OverheadInstance);
                 _Spells_OverheadInstance.xPlayer = xOwnerView;
                 _Spells_OverheadInstance.xSpellOwner = xOwnerView.xEntity;
@@ -449,8 +449,8 @@ namespace SoG
                 // The extra crit is the talent value times the ComboStarter skill level, truncated
                 // to an int. It is reset to 0 above first, so an inactive combo starter leaves no
                 // bonus behind.
-                int num2 = (int)(SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * (float)xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Melee_ComboStarter));
-                attackStats.iBonusCritFlat = num2;
+                int iBonusCrit = (int)(SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * (float)xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Melee_ComboStarter));
+                attackStats.iBonusCritFlat = iBonusCrit;
             }
             // This only ever raises breaking power to the minimum and never lowers a higher value.
             if (bCastFromPerfectStance && attackStats.iBreakingPower < SpellVariable.GetInt(SpellVariable.Handle.Spells_MinimumBreakingPowerAfterPerfectGuard))
