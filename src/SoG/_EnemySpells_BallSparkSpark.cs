@@ -66,9 +66,9 @@ namespace SoG
 			// drawn as a short line toward the target.
 			for (int i = 0; i < 10; i++)
 			{
-				_Effect_MovingAnimated obj = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2ChosenNextDir * (float)i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
-				obj.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos + new Vector2(0f, 0f);
-				obj.xRenderComponent.fScale = 0.6f;
+				_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2ChosenNextDir * (float)i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+				xEffect.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos + new Vector2(0f, 0f);
+				xEffect.xRenderComponent.fScale = 0.6f;
 			}
 		}
 
@@ -90,10 +90,10 @@ namespace SoG
 
 		public override void Update()
 		{
-			float num = 0.94f;
+			float fBrake = 0.94f;
 			// Frames spent at full speed before braking starts. For example, 80 / 3 gives 26
 			// frames.
-			int num2 = (int)(fTargetDistance / fMaxVelocity);
+			int iFullSpeedFrames = (int)(fTargetDistance / fMaxVelocity);
 			iCounter++;
 			// Only the server drops a dead target. Instruction 2 tells clients to do the same.
 			// Setting iReTargets above any limit means the spark never brakes to re-aim again, and
@@ -113,12 +113,12 @@ namespace SoG
 				// Braking happens only while retargets remain. Speed is multiplied by 0.94 each
 				// frame, or by about 0.88 from six frames later. Otherwise the spark flies on and
 				// leaves a ghost trail every fourth frame: green normally, blue once reflected.
-				if (iCounter > num2 && iReTargets < iMaxRetargets)
+				if (iCounter > iFullSpeedFrames && iReTargets < iMaxRetargets)
 				{
-					fCurrentVelocity *= num;
-					if (iCounter > num2 + 6)
+					fCurrentVelocity *= fBrake;
+					if (iCounter > iFullSpeedFrames + 6)
 					{
-						fCurrentVelocity *= num;
+						fCurrentVelocity *= fBrake;
 					}
 				}
 				else if (iCounter % 4 == 0)
@@ -126,16 +126,16 @@ namespace SoG
 					if (!bReflected)
 					{
 						Game1 game = Program.game;
-						float num3 = 0.4f;
-						float num4 = -0.1f;
-						game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, xRenderComponent, Color.LightGreen, 0.03f, num3, num4));
+						float fStartAlpha = 0.4f;
+						float fAlphaChange = -0.1f;
+						game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, xRenderComponent, Color.LightGreen, 0.03f, fStartAlpha, fAlphaChange));
 					}
 					else
 					{
 						Game1 game2 = Program.game;
-						float num3 = 0.4f;
-						float num4 = -0.1f;
-						game2._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, xRenderComponent, Color.LightBlue, 0.03f, num3, num4));
+						float fStartAlpha = 0.4f;
+						float fAlphaChange = -0.1f;
+						game2._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, xRenderComponent, Color.LightBlue, 0.03f, fStartAlpha, fAlphaChange));
 					}
 				}
 				// Below 0.5 the spark stops. Only the server picks the new heading. A client holds
@@ -254,9 +254,9 @@ namespace SoG
 				{
 					(xSpellOwner as WorldActor).xBaseStats.bUltimateGuard = false;
 				}
-				Vector2 vector = Utility.AnimationDirectionToVector2((xBaseStats.xOwner as PlayerEntity).byAnimationDirection);
-				Vector2 vector2 = v2Direction - 2f * (Vector2.Dot(v2Direction, vector) * vector);
-				vector2.Normalize();
+				Vector2 v2Facing = Utility.AnimationDirectionToVector2((xBaseStats.xOwner as PlayerEntity).byAnimationDirection);
+				Vector2 v2Reflected = v2Direction - 2f * (Vector2.Dot(v2Direction, v2Facing) * v2Facing);
+				v2Reflected.Normalize();
 				// Swapping collider layers makes the spark hurt enemies instead of players and
 				// neutrals.
 				xAttackPhasePlayer.lenLayers.Remove(Collider.ColliderLayers.Players);
@@ -297,16 +297,16 @@ namespace SoG
 					xTargetActor = owner;
 					return;
 				}
-				List<Enemy> list = Program.GetTheGame()._Enemies_GetEnemiesByDistanceToHitbox(xTransform.v2Pos, 300f, false);
-				Utility.ShuffleList(list, CAS.RandomInLogic);
-				bool flag = false;
-				foreach (Enemy item in list)
+				List<Enemy> lxEnemies = Program.GetTheGame()._Enemies_GetEnemiesByDistanceToHitbox(xTransform.v2Pos, 300f, false);
+				Utility.ShuffleList(lxEnemies, CAS.RandomInLogic);
+				bool bFoundTarget = false;
+				foreach (Enemy item in lxEnemies)
 				{
 					xTargetActor = item;
-					flag = true;
+					bFoundTarget = true;
 					break;
 				}
-				if (!flag)
+				if (!bFoundTarget)
 				{
 					// With no enemy in range, 10 stops further re-aiming so the spark just flies
 					// on.
@@ -342,9 +342,9 @@ namespace SoG
 				{
 					anim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Temple/Sphere/Projectile/ParticleB"), new Vector2(4f, 4f), 6, 6, 8, 8, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
 				}
-				Vector2 vector = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-				float num2 = (float)CAS.RandomInVisual.NextDouble() * 1f + 1f;
-				Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos, anim, vector * num2, 40, 0, new Vector2(0.96f), RenderMaster.SubRenderLayer.Unregistered));
+				Vector2 v2Drift = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
+				float fSpeed = (float)CAS.RandomInVisual.NextDouble() * 1f + 1f;
+				Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos, anim, v2Drift * fSpeed, 40, 0, new Vector2(0.96f), RenderMaster.SubRenderLayer.Unregistered));
 			}
 			// Clients are told to destroy their copy, and both attack phases are unregistered so
 			// they stop dealing hits.
