@@ -98,45 +98,45 @@ namespace SoG
                     // first slash.
                     if (this.iExistTimer == 0)
                     {
-                        int num = 3 + (this.iLevel * 2);
-                        float num2 = this.iRange;
+                        int iMaxTargets = 3 + (this.iLevel * 2);
+                        float fRange = this.iRange;
                         Vector2 v2Position = this.xPlayer.xEntity.xTransform.v2Pos;
                         if (this.v2OverrideOrigin != Vector2.Zero)
                         {
                             v2Position = this.v2OverrideOrigin;
                         }
-                        List<Enemy> list = Program.game._Enemies_GetEnemiesByDistanceToHitbox(v2Position, num2, true);
+                        List<Enemy> lxEnemies = Program.game._Enemies_GetEnemiesByDistanceToHitbox(v2Position, fRange, true);
                         this.lxTargetsHit = new List<WorldActor>();
                         List<Enemy.EnemyPart> lxAdditionalEnemyParts = Program.game.xEntityMaster.lxAdditionalEnemyParts;
-                        SphereCollider checkcollider = new SphereCollider(num2, v2Position, 0f, this);
+                        SphereCollider checkcollider = new SphereCollider(fRange, v2Position, 0f, this);
                         checkcollider.ibitLayers = this.xPlayer.xEntity.xCollisionComponent.ibitCurrentColliderLayer;
                         checkcollider.bIsLarge = false;
                         // Extra enemy parts are taken first and count toward the cap, so they can
                         // crowd out whole enemies.
-                        for (int i = 0; (i < lxAdditionalEnemyParts.Count) && (this.lxTargetsHit.Count < num); i++)
+                        for (int i = 0; (i < lxAdditionalEnemyParts.Count) && (this.lxTargetsHit.Count < iMaxTargets); i++)
                         {
                             if (Program.game.xCollisionMaster.TryCollision(checkcollider, lxAdditionalEnemyParts[i].colHitbox))
                             {
                                 this.lxTargetsHit.Add(lxAdditionalEnemyParts[i]);
                             }
                         }
-                        for (int j = 0; (j < list.Count) && (this.lxTargetsHit.Count < num); j++)
+                        for (int j = 0; (j < lxEnemies.Count) && (this.lxTargetsHit.Count < iMaxTargets); j++)
                         {
-                            if (!Utility.BitLayerOverlap(list[j].xCollisionComponent.ibitCurrentColliderLayer, this.xPlayer.xEntity.xCollisionComponent.ibitCurrentColliderLayer))
+                            if (!Utility.BitLayerOverlap(lxEnemies[j].xCollisionComponent.ibitCurrentColliderLayer, this.xPlayer.xEntity.xCollisionComponent.ibitCurrentColliderLayer))
                             {
                                 continue;
                             }
                             // When extra parts exist, an enemy's first hitbox must also touch the
                             // check circle.
-                            if ((lxAdditionalEnemyParts.Count > 0) && !Program.game.xCollisionMaster.TryCollision(checkcollider, list[j].xCollisionComponent.lxHitboxColliders[0]))
+                            if ((lxAdditionalEnemyParts.Count > 0) && !Program.game.xCollisionMaster.TryCollision(checkcollider, lxEnemies[j].xCollisionComponent.lxHitboxColliders[0]))
                             {
                                 continue;
                             }
-                            List<Collider> hitboxes = list[j].xCollisionComponent.lxHitboxColliders;
+                            List<Collider> hitboxes = lxEnemies[j].xCollisionComponent.lxHitboxColliders;
                             bool inRange;
                             // For these two types a second hitbox also counts. The check also
                             // passes if an enemy has no hitboxes.
-                            if ((list[j].enType == EnemyCodex.EnemyTypes.GhostShip_Hauntie) || (list[j].enType == EnemyCodex.EnemyTypes.Ghosty))
+                            if ((lxEnemies[j].enType == EnemyCodex.EnemyTypes.GhostShip_Hauntie) || (lxEnemies[j].enType == EnemyCodex.EnemyTypes.Ghosty))
                             {
                                 inRange = (hitboxes.Count <= 0) || Program.game.xCollisionMaster.TryCollision(checkcollider, hitboxes[0]) || (hitboxes.Count <= 1) || Program.game.xCollisionMaster.TryCollision(checkcollider, hitboxes[1]);
                             }
@@ -146,16 +146,16 @@ namespace SoG
                             }
                             if (inRange)
                             {
-                                this.lxTargetsHit.Add(list[j]);
+                                this.lxTargetsHit.Add(lxEnemies[j]);
                             }
                         }
                         // With no target, a puff is drawn 30 units from the origin in a random
                         // direction, clients are told, and the spell ends.
                         if (this.lxTargetsHit.Count == 0)
                         {
-                            Vector2 vector2 = v2Position + (30f * Utility.RandomizeVector2Direction(CAS.RandomInVisual));
-                            Program.game._EffectMaster_AddEffect(new SortedAnimated(vector2, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_SpiritSlash_CloneWat, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight += this.xPlayer.xEntity.xRenderComponent.fVirtualHeight;
-                            base.SendClientInstruction(2, new float[] { vector2.X, vector2.Y, this.xPlayer.xEntity.xRenderComponent.fVirtualHeight });
+                            Vector2 v2EffectPos = v2Position + (30f * Utility.RandomizeVector2Direction(CAS.RandomInVisual));
+                            Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_SpiritSlash_CloneWat, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight += this.xPlayer.xEntity.xRenderComponent.fVirtualHeight;
+                            base.SendClientInstruction(2, new float[] { v2EffectPos.X, v2EffectPos.Y, this.xPlayer.xEntity.xRenderComponent.fVirtualHeight });
                             this.bToBeDestroyed = true;
                             return;
                         }
@@ -210,13 +210,13 @@ namespace SoG
                     }
                     else
                     {
-                        // The first slash after the opening comes num4 frames in, then one every
-                        // num5 frames; e.g. power level 3 at speed 1 gives 10 then every 10. num5
+                        // The first slash after the opening comes iFirstSlashDelay frames in, then one every
+                        // iSlashInterval frames; e.g. power level 3 at speed 1 gives 10 then every 10. iSlashInterval
                         // is at least 1 so the modulo never divides by zero.
-                        int num4 = (int) (10f / this.fASPDFactor);
-                        int num5 = 0x10 - (this.iPowerLevel * 2);
-                        num5 = Math.Max(1, (int) (num5 / this.fASPDFactor));
-                        if (((this.iExistTimer >= num4) && (((this.iExistTimer - num4) % num5) == 0)) && (this.iSlashes > 0))
+                        int iFirstSlashDelay = (int) (10f / this.fASPDFactor);
+                        int iSlashInterval = 0x10 - (this.iPowerLevel * 2);
+                        iSlashInterval = Math.Max(1, (int) (iSlashInterval / this.fASPDFactor));
+                        if (((this.iExistTimer >= iFirstSlashDelay) && (((this.iExistTimer - iFirstSlashDelay) % iSlashInterval) == 0)) && (this.iSlashes > 0))
                         {
                             this.iSlashes--;
                             // The pause before the last slash is set only for power levels 3 and
@@ -254,16 +254,16 @@ namespace SoG
         /// </summary>
         public bool CanSlash(WorldActor xTarget)
         {
-            bool flag = true;
+            bool bCanSlash = true;
             if ((((xTarget.xBaseStats.bUntargetableForNonTwilight && !(this.xSpellOwner as PlayerEntity).bInTwilightMode) || xTarget.xBaseStats.bUntargetable) || xTarget.bToBeDestroyed) || (xTarget.xBaseStats.iHP <= 0))
             {
-                flag = false;
+                bCanSlash = false;
             }
             if (((CAS.GameMode == StateMaster.GameModes.RogueLike) && (Program.game.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia)) && xTarget.xBaseStats.bUltimateGuard)
             {
-                flag = false;
+                bCanSlash = false;
             }
-            return flag;
+            return bCanSlash;
         }
 
         public bool DoSlash()
@@ -298,14 +298,14 @@ namespace SoG
                 {
                     // Hitting a part damages its parent enemy.
                     Enemy enemy = (target is Enemy) ? (target as Enemy) : (target as Enemy.EnemyPart).xParentEnemy;
-                    float num2 = 0f;
+                    float fArmorPen = 0f;
                     if (this.xPlayer.xJournalInfo.henCardAlbum.Contains(EnemyCodex.EnemyTypes.TimeTemple_Echo))
                     {
-                        num2 += SpellVariable.Get(SpellVariable.Handle.Card_Echo_ArPen);
+                        fArmorPen += SpellVariable.Get(SpellVariable.Handle.Card_Echo_ArPen);
                     }
                     int iBaseDMG = AttackStats.ApplyPhysicalBonusDamage(this.xPlayer, enemy.xBaseStats, this.iBaseDamage);
                     iBaseDMG = (int) (iBaseDMG * Program.game._AttackStats_GetDamageModifier(this.xAttackPhase, enemy.xBaseStats));
-                    bool flag2 = false;
+                    bool bCrit = false;
                     int iCritChance = 0;
                     BaseStats statsSpellOwner = (this.xSpellOwner as WorldActor).xBaseStats;
                     BaseStats statsTarget = enemy.xBaseStats;
@@ -320,13 +320,13 @@ namespace SoG
                     if ((this.xSpellOwner is PlayerEntity) && ((this.xSpellOwner as PlayerEntity).iComboStarterActive > 0))
                     {
                         int skillLevel = (this.xSpellOwner as PlayerEntity).Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Melee_ComboStarter);
-                        int num5 = (int) (SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * skillLevel);
-                        iCritChance += num5;
+                        int iComboCrit = (int) (SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * skillLevel);
+                        iCritChance += iComboCrit;
                     }
                     // Next(100) gives 0 to 99, so a chance of 100 or more always crits.
                     if (CAS.RandomInLogic.Next(100) < (iCritChance * (1f + this.xAttackPhase.xStats.fBonusCritMultiplier)))
                     {
-                        flag2 = true;
+                        bCrit = true;
                     }
                     if ((this.xSpellOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.CriticalHitPowerUpEachLevel))
                     {
@@ -335,18 +335,18 @@ namespace SoG
                         if ((this.xSpellOwner as PlayerEntity).iLuckyNumberSeventhCounter >= 7)
                         {
                             (this.xSpellOwner as PlayerEntity).iLuckyNumberSeventhCounter = 0;
-                            flag2 = true;
+                            bCrit = true;
                         }
                     }
-                    if (flag2)
+                    if (bCrit)
                     {
-                        float num6 = 1f + (statsSpellOwner.GetStatByEnum(EquipmentInfo.StatEnum.CritDMG) / 100f);
-                        iBaseDMG = (int) (iBaseDMG * num6);
+                        float fCritMultiplier = 1f + (statsSpellOwner.GetStatByEnum(EquipmentInfo.StatEnum.CritDMG) / 100f);
+                        iBaseDMG = (int) (iBaseDMG * fCritMultiplier);
                     }
                     // Up to 10% random extra damage is added before defence; e.g. 50 gives 50 to
                     // 55.
-                    int iDamage = Program.game._AttackStats_CalculateDefenseReduction(iBaseDMG + CAS.RandomInLogic.Next(1 + (iBaseDMG / 10)), enemy.xBaseStats, this.xAttackPhase.xStats.fArmorPenetration + num2, false, false);
-                    Program.game._Enemy_TakeArbitraryDamage(enemy, iDamage, (byte) (flag2 ? 5 : 0), this.xAttackPhase, target.xTransform.v2Pos);
+                    int iDamage = Program.game._AttackStats_CalculateDefenseReduction(iBaseDMG + CAS.RandomInLogic.Next(1 + (iBaseDMG / 10)), enemy.xBaseStats, this.xAttackPhase.xStats.fArmorPenetration + fArmorPen, false, false);
+                    Program.game._Enemy_TakeArbitraryDamage(enemy, iDamage, (byte) (bCrit ? 5 : 0), this.xAttackPhase, target.xTransform.v2Pos);
                     if (enemy.bDisplayNameOnHit && (enemy.xEnemyDescription.enCategory == EnemyDescription.Category.Normal))
                     {
                         if (enemy.sOverrideName == "")
@@ -403,13 +403,13 @@ namespace SoG
                 Program.game.xSoundSystem.PlayCue("SpiritSlashAttackA", v2CreateSlashAt);
                 Program.game.xSoundSystem.PlayCue("Hit_Slash", v2CreateSlashAt);
             }
-            byte num = Utility.ConvertV2DirectionToClosestAnimationDirection(v2SlashDir);
+            byte byDirection = Utility.ConvertV2DirectionToClosestAnimationDirection(v2SlashDir);
             SortedAnimated.SortedAnimatedEffects enPiece = SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_SpiritSlash_CloneRight;
-            if (num == 2)
+            if (byDirection == 2)
             {
                 enPiece = SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_SpiritSlash_CloneDown;
             }
-            else if (num == 3)
+            else if (byDirection == 3)
             {
                 enPiece = SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_SpiritSlash_CloneLeft;
             }
