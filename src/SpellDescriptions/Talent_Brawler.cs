@@ -35,21 +35,21 @@ namespace SpellDescriptions
             SoG.SpellVariable.Handle sh = SoG.SpellVariable.Handle.Talent_Brawler_DEFIncrease;
             // The label is the DEF text followed by the bonus word, joined with a space in every
             // branch.
-            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_DEF");
-            string text2 = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
+            string sStat = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_DEF");
+            string sBonus = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
             if (iLevel == 0)
             {
                 // Level 0 shows a step from "0 %" to one level's bonus.
-                return text + " " + text2 + "\n  0 % > " + SoG.SpellVariable.Get(sh) + " %";
+                return sStat + " " + sBonus + "\n  0 % > " + SoG.SpellVariable.Get(sh) + " %";
             }
             // With 2 per level and iLevel 3, this prints "6 % > 8 %".
             if (iLevel < abyTierSpans[0])
             {
                 return string.Concat(new object[]
                 {
-                    text,
+                    sStat,
                     " ",
-                    text2,
+                    sBonus,
                     "\n  ",
                     (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
                     " % > ",
@@ -59,9 +59,9 @@ namespace SpellDescriptions
             }
             return string.Concat(new object[]
             {
-                text,
+                sStat,
                 " ",
-                text2,
+                sBonus,
                 "\n  ",
                 (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
                 " %"

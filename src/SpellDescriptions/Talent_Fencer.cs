@@ -31,24 +31,24 @@ namespace SpellDescriptions
         {
             SoG.SpellVariable.Handle idAttackSpeed = SoG.SpellVariable.Handle.Talent_Fencer_ASPDIncrease;
 
-            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_ASPD");
-            string text2 = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
+            string sStat = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_ASPD");
+            string sBonus = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
 
             // The base attack speed comes from the entity's base stats. With a base of 100 and a
             // talent value of 10, the preview prints "100 > 110".
-            int num = xPlayer.xEntity.xBaseStats.iAttackSPD;
+            int iBaseAttackSpeed = xPlayer.xEntity.xBaseStats.iAttackSPD;
             if (iLevel == 0)
             {
                 // The level-0 branch and the below-cap branch build the same text. The level is
                 // not used in the sum.
-                return text + "\n  " + num + " > " + (num + SoG.SpellVariable.Get(idAttackSpeed));
+                return sStat + "\n  " + iBaseAttackSpeed + " > " + (iBaseAttackSpeed + SoG.SpellVariable.Get(idAttackSpeed));
             }
             if (iLevel < abyTierSpans[0])
             {
-                return text + "\n  " + num + " > " + (num + SoG.SpellVariable.Get(idAttackSpeed));
+                return sStat + "\n  " + iBaseAttackSpeed + " > " + (iBaseAttackSpeed + SoG.SpellVariable.Get(idAttackSpeed));
             }
             // At the cap only the base attack speed is shown.
-            return text + "\n  " + num;
+            return sStat + "\n  " + iBaseAttackSpeed;
         }
 
     }

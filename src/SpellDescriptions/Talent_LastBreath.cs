@@ -34,16 +34,16 @@ namespace SpellDescriptions
             SoG.SpellVariable.Handle idDamage = SoG.SpellVariable.Handle.Talent_LastBreath_ATKIncrease;
             // The label is the ATK text followed by the bonus word, joined with a space in every
             // branch.
-            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
-            string text2 = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
+            string sStat = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
+            string sBonus = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
             if (iLevel == 0)
             {
                 // Level 0 goes from "0 %" to one level's bonus, which is the raw per-level value.
                 return string.Concat(new object[]
                 {
-                    text,
+                    sStat,
                     " ",
-                    text2,
+                    sBonus,
                     "\n  0 % > ",
                     SoG.SpellVariable.Get(idDamage),
                     " %"
@@ -55,9 +55,9 @@ namespace SpellDescriptions
             {
                 return string.Concat(new object[]
                 {
-                    text,
+                    sStat,
                     " ",
-                    text2,
+                    sBonus,
                     "\n  ",
                     (float)SoG.SpellVariable.Get(idDamage) * iLevel,
                     " % > ",
@@ -68,9 +68,9 @@ namespace SpellDescriptions
             // At or above the cap only the current total is shown.
             return string.Concat(new object[]
             {
-                text,
+                sStat,
                 " ",
-                text2,
+                sBonus,
                 "\n  ",
                 (float)SoG.SpellVariable.Get(idDamage) * iLevel,
                 " %"

@@ -35,17 +35,17 @@ namespace SpellDescriptions
         public override string GetSkillupPreview(SoG.PlayerView xPlayer, int iLevel)
         {
             SoG.SpellVariable.Handle sh = SoG.SpellVariable.Handle.Talent_SecondWind_EnergyPerProc;
-            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_EP");
-            string text2 = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
+            string sStat = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_EP");
+            string sBonus = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
             if (iLevel == 0)
             {
                 // The trailing space takes the place of a unit, so the layout matches the
                 // percentage talents.
                 return string.Concat(new object[]
                 {
-                    text,
+                    sStat,
                     " ",
-                    text2,
+                    sBonus,
                     "\n  0 > ",
                     SoG.SpellVariable.Get(sh),
                     " "
@@ -57,9 +57,9 @@ namespace SpellDescriptions
             {
                 return string.Concat(new object[]
                 {
-                    text,
+                    sStat,
                     " ",
-                    text2,
+                    sBonus,
                     "\n  ",
                     (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
                     "  > ",
@@ -70,9 +70,9 @@ namespace SpellDescriptions
             // At the cap only the current amount is shown.
             return string.Concat(new object[]
             {
-                text,
+                sStat,
                 " ",
-                text2,
+                sBonus,
                 "\n  ",
                 (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
                 " "

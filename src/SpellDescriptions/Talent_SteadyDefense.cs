@@ -26,17 +26,17 @@ namespace SpellDescriptions
 
         public override string GetSkillupPreview(SoG.PlayerView xPlayer, int iLevel) {
             SoG.SpellVariable.Handle sh = SoG.SpellVariable.Handle.Talent_SteadyDefense_BaseDefRequirement;
-            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_Requirement");
+            string sRequirement = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_Requirement");
             // The current requirement is the base minus the per-level reduction times the level.
             // With a base of 50, a reduction of 5 and iLevel 2, this gives 40.
-            string text2 = ((float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)iLevel).ToString();
+            string sCurrentRequirement = ((float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)iLevel).ToString();
             // At level 0 the talent imposes no requirement yet, so "--" is shown in place of the
             // base value.
             if (iLevel == 0)
             {
                 return string.Concat(new object[]
                 {
-                    text,
+                    sRequirement,
                     "\n  -- > ",
                     (float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel + 1)
                 });
@@ -47,15 +47,15 @@ namespace SpellDescriptions
             {
                 return string.Concat(new object[]
                 {
-                    text,
+                    sRequirement,
                     "\n  ",
-                    text2,
+                    sCurrentRequirement,
                     " > ",
                     (float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel + 1)
                 });
             }
             // At the cap only the current requirement is shown.
-            return text + "\n  " + text2;
+            return sRequirement + "\n  " + sCurrentRequirement;
         }
     }
 }

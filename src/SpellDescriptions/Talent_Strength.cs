@@ -35,21 +35,21 @@ namespace SpellDescriptions
             SoG.SpellVariable.Handle sh = SoG.SpellVariable.Handle.Talent_Strength_ATKIncrease;
             // The label is the ATK text followed by the bonus word, joined with a space in every
             // branch.
-            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
-            string text2 = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
+            string sStat = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_ATK");
+            string sBonus = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
             if (iLevel == 0)
             {
                 // Level 0 shows a step from "0 %" to one level's bonus.
-                return text + " " + text2 + "\n  0 % > " + SoG.SpellVariable.Get(sh) + " %";
+                return sStat + " " + sBonus + "\n  0 % > " + SoG.SpellVariable.Get(sh) + " %";
             }
             // With 3 per level and iLevel 4, this prints "12 % > 15 %".
             if (iLevel < abyTierSpans[0])
             {
                 return string.Concat(new object[]
                 {
-                    text,
+                    sStat,
                     " ",
-                    text2,
+                    sBonus,
                     "\n  ",
                     (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
                     " % > ",
@@ -59,9 +59,9 @@ namespace SpellDescriptions
             }
             return string.Concat(new object[]
             {
-                text,
+                sStat,
                 " ",
-                text2,
+                sBonus,
                 "\n  ",
                 (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
                 " %"

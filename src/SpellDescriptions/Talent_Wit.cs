@@ -32,12 +32,12 @@ namespace SpellDescriptions
         public override string GetSkillupPreview(SoG.PlayerView xPlayer, int iLevel)
         {
             SoG.SpellVariable.Handle idCSPD = SoG.SpellVariable.Handle.Talent_Wit_ChargeSpeedBonus;
-            string text = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_CSPD");
-            string text2 = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
+            string sStat = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_CSPD");
+            string sBonus = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_BONUS");
             if (iLevel == 0)
             {
                 // Level 0 goes from "0 %" to one level's bonus.
-                return string.Concat(new object[] { text, " ", text2, "\n  0 % > ", SoG.SpellVariable.Get(idCSPD), " %" });
+                return string.Concat(new object[] { sStat, " ", sBonus, "\n  0 % > ", SoG.SpellVariable.Get(idCSPD), " %" });
             }
             // The int level is promoted to float when it is multiplied. With 5 per level and
             // iLevel 2, this prints "10 % > 15 %".
@@ -45,9 +45,9 @@ namespace SpellDescriptions
             {
                 return string.Concat(new object[]
                 {
-                    text,
+                    sStat,
                     " ",
-                    text2,
+                    sBonus,
                     "\n  ",
                     (float)SoG.SpellVariable.Get(idCSPD) * iLevel,
                     " % > ",
@@ -58,9 +58,9 @@ namespace SpellDescriptions
             // At or above the cap only the current bonus is shown.
             return string.Concat(new object[]
             {
-                text,
+                sStat,
                 " ",
-                text2,
+                sBonus,
                 "\n  ",
                 (float)SoG.SpellVariable.Get(idCSPD) * iLevel,
                 " %"
