@@ -41,35 +41,35 @@ namespace Watchers
         /// </summary>
         public override void OnAdd()
         {
-            string text = "DuskPink";
+            string sPalette = "DuskPink";
             if (this.enBadgeType == PinCodex.PinType.StandInCirclesToGainGuaranteedCrit)
             {
-                text = "PaletteBase";
+                sPalette = "PaletteBase";
                 this.iPer = 300;
                 this.iCircleCloseTime = 100;
             }
             else if (this.enBadgeType == PinCodex.PinType.CirclesAppear_GivesFocus)
             {
-                text = "Magenta";
+                sPalette = "Magenta";
                 this.iPer = 300;
                 this.iCircleCloseTime = 100;
             }
             else if (this.enBadgeType == PinCodex.PinType.CirclesAppear_RepairsShield)
             {
-                text = "KoboltBlue";
+                sPalette = "KoboltBlue";
                 this.iPer = 200;
                 this.iCircleCloseTime = 100;
             }
             else if (this.enBadgeType == PinCodex.PinType.CirclesAppear_IncreasedDamageForEverySuccessive)
             {
-                text = "RubyRed";
+                sPalette = "RubyRed";
                 this.iPer = 220;
                 this.iCircleCloseTime = 120;
             }
             this.txCircleTexture = CAS.RegionContent.Load<Texture2D>("Effects/Targeting/PinCircle/CirclePin");
             Texture2D texture2D = CAS.RegionContent.Load<Texture2D>("Effects/Targeting/PinCircle/Success");
             Texture2D texture2D2 = CAS.RegionContent.Load<Texture2D>("Effects/Targeting/PinCircle/Fail");
-            this.av4Palette = new PlayerPalette.PaletteData("Standard", CAS.GlobalContent.Load<Texture2D>("Effects/Pins/Charges/Palettes/" + text)).av4Palette;
+            this.av4Palette = new PlayerPalette.PaletteData("Standard", CAS.GlobalContent.Load<Texture2D>("Effects/Pins/Charges/Palettes/" + sPalette)).av4Palette;
         }
 
         /// <summary>
@@ -103,19 +103,19 @@ namespace Watchers
                 {
                     IEntity entity2 = Program.game._EntityMaster_AddWatcher(new BadgeOrbitParticleEffectWatcher(xView, PinCodex.PinType.CirclesAppear_IncreasedDamageForEverySuccessive), true);
                 }
-                float num;
+                float fCircles;
                 // A missing key starts the stack at zero, so the first success gives a stack of 1.
-                num = ((!xView.xEntity.dsfArbitraryTemporaryValues.TryGetValue("SuccessiveIncreaseCircle", out num)) ? 0f : num);
-                num += 1f;
-                xView.xEntity.dsfArbitraryTemporaryValues["SuccessiveIncreaseCircle"] = num;
+                fCircles = ((!xView.xEntity.dsfArbitraryTemporaryValues.TryGetValue("SuccessiveIncreaseCircle", out fCircles)) ? 0f : fCircles);
+                fCircles += 1f;
+                xView.xEntity.dsfArbitraryTemporaryValues["SuccessiveIncreaseCircle"] = fCircles;
                 Program.game._Player_ShowArbitraryBuffIcon(xView, 1, RogueLikeUniqueResources.txShrineBuff_ATKUp);
                 // The bonus grows linearly with the stack: stack 3 with a 10 percent per-circle
                 // variable gives 0.3 on both ATK and MATK multipliers.
-                float num2 = num * (SpellVariable.Get(SpellVariable.Handle.Pin_CirclesIncreaseATKMATK_MultiplierAddPerCircleInPCT) / 100f);
+                float fMultiplier = fCircles * (SpellVariable.Get(SpellVariable.Handle.Pin_CirclesIncreaseATKMATK_MultiplierAddPerCircleInPCT) / 100f);
                 // The effect is replaced rather than stacked, and its very long duration means it
                 // lasts until a failure removes it.
-                xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Badge_MountingCircleDamage_ATK, new BaseStats.EBuffFloat(1000000, num2, EquipmentInfo.StatEnum.ATKMultiplier, false), true);
-                xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Badge_MountingCircleDamage_MATK, new BaseStats.EBuffFloat(1000000, num2, EquipmentInfo.StatEnum.MATKMultiplier, false), true);
+                xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Badge_MountingCircleDamage_ATK, new BaseStats.EBuffFloat(1000000, fMultiplier, EquipmentInfo.StatEnum.ATKMultiplier, false), true);
+                xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Badge_MountingCircleDamage_MATK, new BaseStats.EBuffFloat(1000000, fMultiplier, EquipmentInfo.StatEnum.MATKMultiplier, false), true);
             }
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
@@ -136,8 +136,8 @@ namespace Watchers
         {
             if (enBadgeType == PinCodex.PinType.CirclesAppear_IncreasedDamageForEverySuccessive)
             {
-                float num;
-                if (xView.xEntity.dsfArbitraryTemporaryValues.TryGetValue("SuccessiveIncreaseCircle", out num))
+                float fCircles;
+                if (xView.xEntity.dsfArbitraryTemporaryValues.TryGetValue("SuccessiveIncreaseCircle", out fCircles))
                 {
                     // Detonation and icon removal happen only when a stack exists. The status
                     // effects are removed either way.
@@ -190,7 +190,7 @@ namespace Watchers
             {
                 Rectangle recBounds = CAS.CurrentRoom.recBounds;
                 this.v2CurrentPos = Utility.RandomizePositionInsideRectangle(recBounds, CAS.RandomInLogic);
-                int num = 0;
+                int iTries = 0;
                 // A candidate is rejected when it overlaps static geometry or when static geometry
                 // lies on the straight line from the player to it, so every circle is reachable in
                 // a straight line.
@@ -198,28 +198,28 @@ namespace Watchers
                 {
                     // The first five retries redraw anywhere in the room. After that, a random
                     // direction from the player is probed instead.
-                    if (num < 5)
+                    if (iTries < 5)
                     {
                         this.v2CurrentPos = Utility.RandomizePositionInsideRectangle(recBounds, CAS.RandomInLogic);
                     }
                     else
                     {
                         Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInLogic);
-                        Vector2 vector = Program.game._CollisionMaster_RayCastVsStatic_ReturnPositionOfLastNonCollision(CAS.LocalPlayer.xEntity.xTransform.v2Pos, CAS.LocalPlayer.xEntity.xTransform.v2Pos + v2Dir * 200f, 5f, 10, CAS.LocalPlayer.xEntity.xCollisionComponent.xMovementCollider.ibitLayers);
+                        Vector2 v2LastFree = Program.game._CollisionMaster_RayCastVsStatic_ReturnPositionOfLastNonCollision(CAS.LocalPlayer.xEntity.xTransform.v2Pos, CAS.LocalPlayer.xEntity.xTransform.v2Pos + v2Dir * 200f, 5f, 10, CAS.LocalPlayer.xEntity.xCollisionComponent.xMovementCollider.ibitLayers);
                         // A direction is used only if at least 40 units are free along it. The
                         // circle then lands somewhere between 40 units out and the last free
                         // point, which is at most 200 units away.
-                        if (Vector2.Distance(vector, CAS.LocalPlayer.xEntity.xTransform.v2Pos) > 40f)
+                        if (Vector2.Distance(v2LastFree, CAS.LocalPlayer.xEntity.xTransform.v2Pos) > 40f)
                         {
-                            Vector2 vector2 = CAS.LocalPlayer.xEntity.xTransform.v2Pos + v2Dir * 40f;
-                            this.v2CurrentPos = Vector2.Lerp(vector2, vector, (float)CAS.RandomInLogic.NextDouble());
+                            Vector2 v2MinPos = CAS.LocalPlayer.xEntity.xTransform.v2Pos + v2Dir * 40f;
+                            this.v2CurrentPos = Vector2.Lerp(v2MinPos, v2LastFree, (float)CAS.RandomInLogic.NextDouble());
                             break;
                         }
                     }
-                    num++;
+                    iTries++;
                     // After 30 failed tries no circle spawns this period, and the next attempt
                     // comes a full iPer later.
-                    if (num >= 30)
+                    if (iTries >= 30)
                     {
                         return;
                     }
@@ -229,14 +229,14 @@ namespace Watchers
             if (this.iThingyCounter > 0)
             {
                 this.iThingyCounter--;
-                float num2 = 20f;
+                float fCatchRadius = 20f;
                 // Once caught, a circle stays caught even if the player steps back out, because
                 // bHasBeenCaught is never cleared before the circle resolves.
-                bool flag = Vector2.Distance(CAS.LocalPlayer.xEntity.xTransform.v2Pos, this.v2CurrentPos) < num2 || this.bHasBeenCaught;
-                this.bHasBeenCaught |= flag;
+                bool bCaught = Vector2.Distance(CAS.LocalPlayer.xEntity.xTransform.v2Pos, this.v2CurrentPos) < fCatchRadius || this.bHasBeenCaught;
+                this.bHasBeenCaught |= bCaught;
                 // Being inside makes the countdown run twice as fast, which also shrinks the inner
                 // ring faster.
-                if (flag && this.iThingyCounter > 0)
+                if (bCaught && this.iThingyCounter > 0)
                 {
                     this.iThingyCounter--;
                     this.iCaughtForceCount++;
@@ -247,18 +247,18 @@ namespace Watchers
                 if (this.iThingyCounter % 10 == 0)
                 {
                     Vector2 v2Dir2 = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                    SortedAnimated sortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir2 * (float)CAS.RandomInVisual.NextDouble() * num2, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated sortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir2 * (float)CAS.RandomInVisual.NextDouble() * fCatchRadius, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     sortedAnimated.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.6f + (float)CAS.RandomInVisual.NextDouble() * 0.6f;
                 }
                 // A circle resolves when time runs out, or when it is caught with 8 or fewer
                 // frames left, or after 8 extra caught decrements. A caught circle therefore
                 // resolves within about 8 frames of being reached.
-                if (this.iThingyCounter == 0 || (flag && this.iThingyCounter <= 8) || (this.bHasBeenCaught && this.iCaughtForceCount == 8))
+                if (this.iThingyCounter == 0 || (bCaught && this.iThingyCounter <= 8) || (this.bHasBeenCaught && this.iCaughtForceCount == 8))
                 {
                     for (int i = 0; i < 30; i++)
                     {
                         Vector2 v2Dir3 = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                        SortedAnimated sortedAnimated2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir3 * (float)CAS.RandomInVisual.NextDouble() * num2, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated sortedAnimated2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir3 * (float)CAS.RandomInVisual.NextDouble() * fCatchRadius, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         sortedAnimated2.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.6f + (float)CAS.RandomInVisual.NextDouble() * 0.6f;
                     }
                     IEntity entity = Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(this.xIndicatorOuter.xRenderComponent, 4, 0, this.xIndicatorOuter, 1f, 0f), false);
