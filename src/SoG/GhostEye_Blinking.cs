@@ -11,12 +11,12 @@ namespace SoG
 		public override void Update()
 		{
 			this.iCounter++;
-			bool flag = false;
+			bool bResetState = false;
 			if (this.iState == 0)
 			{
 				if (this.iCounter >= 80)
 				{
-					flag = true;
+					bResetState = true;
 				}
 				if (this.iCounter >= 120)
 				{
@@ -28,7 +28,7 @@ namespace SoG
 			else if (this.iState == 1)
 			{
 				this.xRenderComponent.v2OffsetRenderPos.X = (this.iCounter / 3 % 2 == 0) ? 1f : -1f;
-				flag = true;
+				bResetState = true;
 				if (this.iCounter >= 40)
 				{
 					this.iState = 2;
@@ -38,26 +38,26 @@ namespace SoG
 			}
 			else if (this.iState == 2)
 			{
-				flag = true;
+				bResetState = true;
 				// Clients show the gaze effects but leave the damage to the server.
 				bool bIsClient = CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client;
-				Vector2 vector = this.xTransform.v2Pos + new Vector2(-14f, 0f);
-				Vector2 vector2 = this.xTransform.v2Pos + new Vector2(20f, 0f);
+				Vector2 v2LeftEye = this.xTransform.v2Pos + new Vector2(-14f, 0f);
+				Vector2 v2RightEye = this.xTransform.v2Pos + new Vector2(20f, 0f);
 				// Every 8 frames, players in twilight mode below the eye are hit if they stand in
 				// a cone that widens by one unit to each side for every unit of depth.
 				if (!bIsClient && this.iCounter % 8 == 0)
 				{
-					bool flag2 = false;
+					bool bPlayerInCone = false;
 					foreach (PlayerView playerView in Program.game.dixPlayers.Values)
 					{
 						if (playerView.xEntity.bInTwilightMode && playerView.xEntity.xTransform.v2Pos.Y >= this.xTransform.v2Pos.Y && !playerView.xViewStats.bIsDead)
 						{
-							float num = playerView.xEntity.xTransform.v2Pos.Y - this.xTransform.v2Pos.Y;
-							float num2 = vector.X - num;
-							float num3 = vector2.X + num;
-							if (playerView.xEntity.xTransform.v2Pos.X > num2 && playerView.xEntity.xTransform.v2Pos.X < num3)
+							float fDepth = playerView.xEntity.xTransform.v2Pos.Y - this.xTransform.v2Pos.Y;
+							float fConeLeft = v2LeftEye.X - fDepth;
+							float fConeRight = v2RightEye.X + fDepth;
+							if (playerView.xEntity.xTransform.v2Pos.X > fConeLeft && playerView.xEntity.xTransform.v2Pos.X < fConeRight)
 							{
-								flag2 = true;
+								bPlayerInCone = true;
 								playerView.xEntity.xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(4, 0.1f), false);
 								// Each hit does one twentieth of max HP and adds a move-speed
 								// debuff.
@@ -66,7 +66,7 @@ namespace SoG
 							}
 						}
 					}
-					if (flag2)
+					if (bPlayerInCone)
 					{
 						// A hit pulls the counter back 4 frames, so the gaze lasts longer while
 						// anyone is caught in it.
@@ -86,7 +86,7 @@ namespace SoG
 				this.iState = 0;
 				this.iCounter = 0;
 			}
-			if (flag)
+			if (bResetState)
 			{
 				SortedAnimated sortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + new Vector2((float)(-14 + CAS.RandomInVisual.Next(33)), (float)(-6 + CAS.RandomInVisual.Next(9))), SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				sortedAnimated.xRenderComponent.fAlpha = 0.2f;
