@@ -352,8 +352,8 @@ namespace SoG
 			this.iCounter++;
 			// The shadow narrows as the sprite rises: at offset -8 its X scale is 0.7; once X
 			// drops below 0.5 the Y scale shrinks by the same amount.
-			float num = this.xRenderComponent.v2OffsetRenderPos.Y / -8f;
-			this.xShadow.v2Scale = new Vector2(0.9f - 0.2f * num, 1f);
+			float fLift = this.xRenderComponent.v2OffsetRenderPos.Y / -8f;
+			this.xShadow.v2Scale = new Vector2(0.9f - 0.2f * fLift, 1f);
 			if (this.xShadow.v2Scale.X < 0.5f)
 			{
 				this.xShadow.v2Scale.Y = 1f - (0.5f - this.xShadow.v2Scale.X);
@@ -369,24 +369,24 @@ namespace SoG
 				}
 				// The lift slows over time, 1 pixel per frame at first and 0.5 by frame 10, never
 				// below 0.1; the sailor hat rises 1.5 times faster.
-				float num2 = 1f - (float)this.iCounter / 10f * 0.5f;
-				if (num2 < 0.1f)
+				float fRise = 1f - (float)this.iCounter / 10f * 0.5f;
+				if (fRise < 0.1f)
 				{
-					num2 = 0.1f;
+					fRise = 0.1f;
 				}
 				if (this.enType == DynamicEnvironmentCodex.ObjectTypes.GhostShip_TelekineticThing_SailorHat)
 				{
-					num2 *= 1.5f;
+					fRise *= 1.5f;
 				}
-				this.xRenderComponent.v2OffsetRenderPos.Y = this.xRenderComponent.v2OffsetRenderPos.Y - num2;
-				float num3 = -15f;
+				this.xRenderComponent.v2OffsetRenderPos.Y = this.xRenderComponent.v2OffsetRenderPos.Y - fRise;
+				float fMaxHeight = -15f;
 				if (this.enType == DynamicEnvironmentCodex.ObjectTypes.GhostShip_TelekineticThing_SplittingBubble)
 				{
-					num3 = -15f;
+					fMaxHeight = -15f;
 				}
-				if (this.xRenderComponent.v2OffsetRenderPos.Y < num3)
+				if (this.xRenderComponent.v2OffsetRenderPos.Y < fMaxHeight)
 				{
-					this.xRenderComponent.v2OffsetRenderPos.Y = num3;
+					this.xRenderComponent.v2OffsetRenderPos.Y = fMaxHeight;
 					this.iState = 2;
 					this.iCounter = 0;
 					return;
@@ -397,11 +397,11 @@ namespace SoG
 				// A jitter of up to one pixel around height -16 while the object drifts backward,
 				// away from its flight direction.
 				this.xRenderComponent.v2OffsetRenderPos = new Vector2((float)(-1 + CAS.RandomInVisual.Next(3)), (float)(-16 + CAS.RandomInVisual.Next(3)));
-				int num4 = 40;
-				int num5 = 4;
+				int iLaunchFrame = 40;
+				int iImplodeFrames = 4;
 				if (this.enType == DynamicEnvironmentCodex.ObjectTypes.GhostShip_TelekineticThing_SailorHat)
 				{
-					num4 = 30;
+					iLaunchFrame = 30;
 				}
 				if (this.xTarget != null)
 				{
@@ -413,19 +413,19 @@ namespace SoG
 				}
 				if (this.xEffectWatcher != null)
 				{
-					// The poltergeist effect spirals out until num5 frames before launch, then
-					// implodes over those num5 frames.
-					if (this.iCounter < num4 - num5)
+					// The poltergeist effect spirals out until iImplodeFrames frames before launch, then
+					// implodes over those iImplodeFrames frames.
+					if (this.iCounter < iLaunchFrame - iImplodeFrames)
 					{
 						this.xEffectWatcher.fCurrentRotation += 0.1f;
 						this.xEffectWatcher.fCurrentDistanceFromCenter += 0.2f;
 					}
-					else if (this.iCounter == num4 - num5)
+					else if (this.iCounter == iLaunchFrame - iImplodeFrames)
 					{
-						this.xEffectWatcher.Implode(num5);
+						this.xEffectWatcher.Implode(iImplodeFrames);
 					}
 				}
-				if (this.iCounter == num4)
+				if (this.iCounter == iLaunchFrame)
 				{
 					// Clients do not launch on their own; they wait for instruction 0 from the
 					// server.
@@ -600,25 +600,25 @@ namespace SoG
 				this.bToBeDestroyed = true;
 				// 16 bullets, or 32 above difficulty 1, spaced evenly; with 16 they are 22.5
 				// degrees apart.
-				int num = 16;
+				int iBullets = 16;
 				if (CAS.DifficultySetting > 1)
 				{
-					num = 32;
+					iBullets = 32;
 				}
-				float num2 = 6.2831855f / (float)num;
-				float num3 = 2f;
-				for (int i = 0; i < num; i++)
+				float fAngleStep = 6.2831855f / (float)iBullets;
+				float fBulletSpeed = 2f;
+				for (int i = 0; i < iBullets; i++)
 				{
-					float radians = num2 * (float)i;
-					Vector2 vector = Utility.RadiansToVector2(radians);
+					float radians = fAngleStep * (float)i;
+					Vector2 v2BulletDir = Utility.RadiansToVector2(radians);
 					// Bullet IDs run from iSpellIDStart up by i, so the block of IDs after it must
 					// stay free on every peer.
 					_EnemySpells_GenericStraightBullet _EnemySpells_GenericStraightBullet = (_EnemySpells_GenericStraightBullet)Program.GetTheGame()._EntityMaster_AddSpellInstance((ushort)(this.iSpellIDStart + (ushort)i), SpellCodex.SpellTypes.Skeleton_SplittingBubbleRing, this, this.xTransform.v2Pos + new Vector2(0f, 0f), false, new float[]
 					{
-						num3,
+						fBulletSpeed,
 						1f,
-						vector.X,
-						vector.Y
+						v2BulletDir.X,
+						v2BulletDir.Y
 					});
 					if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
 					{
@@ -626,8 +626,8 @@ namespace SoG
 					}
 					_EnemySpells_GenericStraightBullet.bRunRegularUpdateOnClient = true;
 					_EnemySpells_GenericStraightBullet.xSpellOwner = this;
-					_EnemySpells_GenericStraightBullet.fVelocity = num3;
-					_EnemySpells_GenericStraightBullet.v2Direction = vector;
+					_EnemySpells_GenericStraightBullet.fVelocity = fBulletSpeed;
+					_EnemySpells_GenericStraightBullet.v2Direction = v2BulletDir;
 					_EnemySpells_GenericStraightBullet.iDestroyAt = 200;
 					_EnemySpells_GenericStraightBullet.fAcceleration = 1f;
 					if (this.xAtPhase != null)
