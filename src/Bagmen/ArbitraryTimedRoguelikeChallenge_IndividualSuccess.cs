@@ -81,7 +81,7 @@ namespace Bagmen
                 Game1 g = Program.game;
                 g._RogueLike_OnChallengeClear();
 
-                int iScore = (int)(1 + (byte)enGrade);
+                int iScore = 1 + (byte)enGrade;
                 g.xLocalPlayer.xGUIStuff.iRoomClearCounter = 1;
 
                 // Reserved score is floor times 125 times the grade score. Example: floor 3 with

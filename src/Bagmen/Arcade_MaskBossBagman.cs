@@ -25,7 +25,7 @@ namespace Bagmen
             {
                 // Only the server tells clients to play the rumble; clients never start it
                 // themselves.
-                SendNetworkInstruction((byte)39);
+                SendNetworkInstruction(39);
             }
         }
         public void SpawnNumberTwo(Vector2 v2Pos, ushort iID)
@@ -71,7 +71,7 @@ namespace Bagmen
             }
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
-                SendNetworkInstruction((byte)2, new float[]{(float)iID,v2Pos.X,v2Pos.Y});
+                SendNetworkInstruction(2, new float[]{ iID, v2Pos.X,v2Pos.Y});
             }
         }
         public override void Update()

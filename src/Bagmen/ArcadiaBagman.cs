@@ -343,7 +343,7 @@ namespace Bagmen
                 }
                 // Slots are spaced 27 pixels apart, starting at X 442. For example, spot 2 sits at
                 // X 496 and Y 125, both then shifted by 10000.
-                var xNewEgg = (Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(442 + byCurrentSpot * 27, 125) + new Vector2(10000, 10000), enEgg, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                var xNewEgg = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(442 + byCurrentSpot * 27, 125) + new Vector2(10000, 10000), enEgg, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The hatching stage picks the animation: 0.75 and above uses 20, 0.25 up to 0.75
                 // uses 10, and anything lower uses 100.
                 if (xSource.fHatchingProgress >= 0.75f)
@@ -589,7 +589,7 @@ namespace Bagmen
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.NULL)),
                 });
             dxnewAnims[3].bReversePlayback = true;
-            var newRenderComponent = (Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dxnewAnims)) as SortedAnimated);
+            var newRenderComponent = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dxnewAnims));
             // The effect is kept after its animation ends, because the catalyst stays in the scene
             // and is switched between states.
             newRenderComponent.bDestroyAtEnd = false;
@@ -1099,8 +1099,8 @@ namespace Bagmen
                     foreach (var itPlayerView in Program.game.dixPlayers.Values)
                     {
                         Vector2 v2BeamPoint = itPlayerView.xEntity.xTransform.v2Pos + new Vector2(0, 3);
-                        var xNewBeamFX = ((SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BeamPoint,
-                                                                              SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_PlayerSpawn_BeamCircle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))));
+                        var xNewBeamFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BeamPoint,
+                                                                              SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_PlayerSpawn_BeamCircle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     }
                 }
                 if (iFirstPlayerSpawnEffect == iBeamHappensAt + 32)
@@ -1112,8 +1112,8 @@ namespace Bagmen
                         {
                             // Six beam segments are stacked upward, 46 pixels apart, so the column
                             // reaches 230 pixels above the base point.
-                            var xNewBeamFX = ((SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BeamPoint + new Vector2(0, i * -46),
-                                                                              SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_PlayerSpawn_BeamTop, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))));
+                            var xNewBeamFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BeamPoint + new Vector2(0, i * -46),
+                                                                              SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_PlayerSpawn_BeamTop, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         }
                     }
                     Program.game.xDialogueSystem.EndDialogue();
@@ -1123,8 +1123,8 @@ namespace Bagmen
                     foreach (var itPlayerView in Program.game.dixPlayers.Values)
                     {
                         Vector2 v2BeamPoint = itPlayerView.xEntity.xTransform.v2Pos + new Vector2(0, 3);
-                        var xNewBeamFX = ((SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BeamPoint,
-                                                                              SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_PlayerSpawn_BeamBot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))));
+                        var xNewBeamFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BeamPoint,
+                                                                              SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_PlayerSpawn_BeamBot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xNewBeamFX.xRenderComponent.fVirtualHeight = 1f;
                         // Effects:
                         Vector2 v2Pt = v2BeamPoint;
@@ -1135,8 +1135,8 @@ namespace Bagmen
                         for (int i = 0; i < iParticlesInFlash - 8; i++)
                         {
                             Vector2 v2PartOfCircle = Utility.RadiansToVector2(Utility.RandomizeRadianFromPartOfCircle(iParticlesInFlash, i, CAS.RandomInVisual)) * new Vector2(1f, 0.7f);
-                            var xEffect = (_Effect_MovingAnimated)(Program.game._EffectMaster_AddEffect(
-                                new _Effect_MovingAnimated(v2Pt + v2PartOfCircle * 24, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2PartOfCircle * (2f + 1f * (float)CAS.RandomInVisual.NextDouble()), 40, 10, 0.915f, RenderMaster.SubRenderLayer.Sorted)));
+                            var xEffect = Program.game._EffectMaster_AddEffect(
+                                new _Effect_MovingAnimated(v2Pt + v2PartOfCircle * 24, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2PartOfCircle * (2f + 1f * (float)CAS.RandomInVisual.NextDouble()), 40, 10, 0.915f, RenderMaster.SubRenderLayer.Sorted));
                             xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                             xEffect.xRenderComponent.v2OffsetRenderPos.Y = -12f;
                             xEffect.xRenderComponent.fVirtualHeight = -12f;
@@ -1145,8 +1145,8 @@ namespace Bagmen
                         for (int i = 0; i < iParticlesInFlash - 8; i++)
                         {
                             Vector2 v2PartOfCircle = Utility.RadiansToVector2(Utility.RandomizeRadianFromPartOfCircle(iParticlesInFlash, i, CAS.RandomInVisual)) * new Vector2(1f, 0.7f);
-                            var xEffect = (_Effect_MovingAnimated)(Program.game._EffectMaster_AddEffect(
-                                new _Effect_MovingAnimated(v2Pt + v2PartOfCircle * 20, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2PartOfCircle * (1f + 2f * (float)CAS.RandomInVisual.NextDouble()) * 0.6f, 40, 10, 0.945f, RenderMaster.SubRenderLayer.Sorted)));
+                            var xEffect = Program.game._EffectMaster_AddEffect(
+                                new _Effect_MovingAnimated(v2Pt + v2PartOfCircle * 20, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2PartOfCircle * (1f + 2f * (float)CAS.RandomInVisual.NextDouble()) * 0.6f, 40, 10, 0.945f, RenderMaster.SubRenderLayer.Sorted));
                             xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                             xEffect.xRenderComponent.v2OffsetRenderPos.Y = -12f;
                             xEffect.xRenderComponent.fVirtualHeight = -12f;
@@ -1168,7 +1168,7 @@ namespace Bagmen
                     {
                         for (int i = 0; i < iSpawnMax; i++)
                         {
-                            Vector2 v2Pt = itPlayerView.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * ((float)CAS.RandomInVisual.Next(18)) * (new Vector2(1f, 0.7f)) + new Vector2(0, 3f);
+                            Vector2 v2Pt = itPlayerView.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * CAS.RandomInVisual.Next(18) * (new Vector2(1f, 0.7f)) + new Vector2(0, 3f);
                             var newSpawnSouly = SortedAnimated.SortedAnimatedEffects._HitEffect_LostSoulSpawn_Small;
                             int iRandomForSoul = CAS.RandomInVisual.Next(4);
                             // Big souls appear only after frame 46, and dark souls only after
@@ -1188,8 +1188,8 @@ namespace Bagmen
                             Vector2 v2Vel = new Vector2(0f, -1f);
                             float fMaxSpeed = (0.5f + 0.5f * (float)CAS.RandomInVisual.NextDouble());
                             int iEffectTotalTime = 40;
-                            var xEffect = (_Effect_MovingAnimated)(Program.game._EffectMaster_AddEffect(
-                                new _Effect_MovingAnimated(v2Pt, newSpawnSouly, v2Vel * fMaxSpeed, iEffectTotalTime, 10, (float)1f, RenderMaster.SubRenderLayer.AboveSorted)));
+                            var xEffect = Program.game._EffectMaster_AddEffect(
+                                new _Effect_MovingAnimated(v2Pt, newSpawnSouly, v2Vel * fMaxSpeed, iEffectTotalTime, 10, (float)1f, RenderMaster.SubRenderLayer.AboveSorted));
                             xEffect.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.5f;
                         }
                     }
@@ -1236,9 +1236,9 @@ namespace Bagmen
                     else if (enBanterWithThisOne == NPCCodex.NPCTypes.Halloween_Bishop && DistanceToNPC(NPCCodex.NPCTypes.Halloween_Bishop) < 300)
                     {
                         var xChatBubble = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
-                                                                            SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                        (xChatBubble as SortedAnimated).xRenderComponent.xTransform = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Halloween_Bishop].xTransform;
-                        (xChatBubble as SortedAnimated).xRenderComponent.v2OffsetRenderPos = new Vector2(6, -28);
+                                                                            SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        xChatBubble.xRenderComponent.xTransform = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Halloween_Bishop].xTransform;
+                        xChatBubble.xRenderComponent.v2OffsetRenderPos = new Vector2(6, -28);
                     }
                     else if (enBanterWithThisOne == NPCCodex.NPCTypes.Winterland_Muffin && DistanceToNPC(NPCCodex.NPCTypes.Winterland_Muffin) < 300)
                     {
@@ -1616,11 +1616,11 @@ namespace Bagmen
             if (CAS.Flags.Contains(FlagCodex.FlagID._Roguelike_Improvement_Aquarium) && iCounter % 40 == 0)
             {
                 var v2Pos = Utility.RandomizePositionInsideRectangle(new Rectangle(7223, 7090, 175, 17), CAS.RandomInVisual);
-                var newSnowFlake = (_Effect_SnowFlakeAnimated)(Program.game._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(v2Pos, Utility.RandomizeAnEnumFromSelected(CAS.RandomInVisual, new SortedAnimated.SortedAnimatedEffects[] {
+                var newSnowFlake = Program.game._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(v2Pos, Utility.RandomizeAnEnumFromSelected(CAS.RandomInVisual, new SortedAnimated.SortedAnimatedEffects[] {
                                                                                     SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_BigAquarium_BubbleSmall,
                                                                                     SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_BigAquarium_BubbleMedium,
                                                                                     SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_BigAquarium_BubbleBig,
-                }), 0f, -0.5f, 210, 0.2f + ((float)CAS.RandomInVisual.NextDouble() * 0.5f), 80 + ((int)(v2Pos.Y - 7090)) * 2)));
+                }), 0f, -0.5f, 210, 0.2f + ((float)CAS.RandomInVisual.NextDouble() * 0.5f), 80 + ((int)(v2Pos.Y - 7090)) * 2));
             }
             ++iCounter;
         }

@@ -76,7 +76,7 @@ namespace Bagmen
                 // broadcast from ClearEnemies, laid out as [100][count][count x ushort ID]. IDs
                 // the client does not know are skipped, so a client can only clear enemies that
                 // were instantiated on its side.
-                if (byConnectionID == (byte)100)
+                if (byConnectionID == 100)
                 {
                     // The list is replaced rather than cleared, so the enemies the broadcast names
                     // become the only ones removed. All clears go through instance 0, whichever
@@ -103,7 +103,7 @@ namespace Bagmen
                 byte byInstruction = msg.ReadByte();
                 // 0x14 is 20, the camera shake strength used for every failed-guard cue, both here
                 // and in OnHitByAttack.
-                int iMaxPlusDamageAmount = (int)0x14;
+                int iMaxPlusDamageAmount = 0x14;
                 switch (byInstruction)
                 {
                     // The instruction numbers must match those the host sends: 0 DoSpecialStuff
@@ -112,12 +112,12 @@ namespace Bagmen
                     // silently.
                     case 0:
                         {
-                            lxDojoInstances[(int)byConnectionID].DoSpecialStuff(msg.ReadByte());
+                            lxDojoInstances[byConnectionID].DoSpecialStuff(msg.ReadByte());
                             break;
                         }
                     case 1:
                         {
-                            lxDojoInstances[(int)byConnectionID].ServerReadyConfirmation();
+                            lxDojoInstances[byConnectionID].ServerReadyConfirmation();
                             break;
                         }
                     case 2:
@@ -125,7 +125,7 @@ namespace Bagmen
                             // Next(3) + 1 gives 1 to 3, so the text ID becomes
                             // "MasterJiTooEarly01" to "MasterJiTooEarly03".
                             int iChit = CAS.RandomInVisual.Next(3) + 1;
-                            lxDojoInstances[(int)byConnectionID].ShowHelpfulBubble("MasterJiTooEarly0" + iChit, 150);
+                            lxDojoInstances[byConnectionID].ShowHelpfulBubble("MasterJiTooEarly0" + iChit, 150);
                             CAS.Camera.SetShake(iMaxPlusDamageAmount);
                             break;
                         }
@@ -134,29 +134,29 @@ namespace Bagmen
                             // The client only arms the 15-frame window here. The too-late bubble
                             // is then decided locally in Update, when the shield is pressed within
                             // that window.
-                            lxDojoInstances[(int)byConnectionID].iPossiblyTooLate = 15;
+                            lxDojoInstances[byConnectionID].iPossiblyTooLate = 15;
                             CAS.Camera.SetShake(iMaxPlusDamageAmount);
                             break;
                         }
                     case 4:
                         {
-                            lxDojoInstances[(int)byConnectionID].TryPraiseBubble();
+                            lxDojoInstances[byConnectionID].TryPraiseBubble();
                             break;
                         }
                     case 5:
                         {
-                            lxDojoInstances[(int)byConnectionID].ShowHelpfulBubble("MasterJiCannotBePerfectGuarded01", 150);
+                            lxDojoInstances[byConnectionID].ShowHelpfulBubble("MasterJiCannotBePerfectGuarded01", 150);
                             CAS.Camera.SetShake(iMaxPlusDamageAmount);
                             break;
                         }
                     case 6:
                         {
-                            lxDojoInstances[(int)byConnectionID].DefeatedInChallenge();
+                            lxDojoInstances[byConnectionID].DefeatedInChallenge();
                             break;
                         }
                     case 7:
                         {
-                            lxDojoInstances[(int)byConnectionID].ChallengeVictory();
+                            lxDojoInstances[byConnectionID].ChallengeVictory();
                             break;
                         }
                 }                
@@ -181,8 +181,8 @@ namespace Bagmen
                     }
                     PlayerView pv = Program.game.dixPlayers[msg.iConnectionIdentifier];
                     ArcadiaDojoBagman.DojoChallenge enChallenge = (ArcadiaDojoBagman.DojoChallenge)msg.ReadByte();
-                    lxDojoInstances[(int)pv.xEntity.byPlayerNumberOnServer].enActiveChallenge = enChallenge;
-                    lxDojoInstances[(int)pv.xEntity.byPlayerNumberOnServer].SetupChallenge();
+                    lxDojoInstances[pv.xEntity.byPlayerNumberOnServer].enActiveChallenge = enChallenge;
+                    lxDojoInstances[pv.xEntity.byPlayerNumberOnServer].SetupChallenge();
                 }
             }        
         }
@@ -209,7 +209,7 @@ namespace Bagmen
             {
                 // The ID is sent as a float through the generic instruction channel. A float holds
                 // every ushort value exactly, so the ID survives the round trip.
-                base.SendNetworkInstruction(6, (float)iID, v2Spot.X, v2Spot.Y, byDir);
+                base.SendNetworkInstruction(6, iID, v2Spot.X, v2Spot.Y, byDir);
             }
         }
 
@@ -234,7 +234,7 @@ namespace Bagmen
             }
             if (byInstructionID == 6)
             {
-                SpawnTail((ushort)afParams[0], new Vector2((float)afParams[1], (float)afParams[2]), (byte)afParams[3], null);
+                SpawnTail((ushort)afParams[0], new Vector2(afParams[1], afParams[2]), (byte)afParams[3], null);
             }
         }
 
@@ -356,7 +356,7 @@ namespace Bagmen
                     // (9320, 9180) is the centre of the shared room at the base point, outside
                     // every player's arena.
                     pvCurrentPlayer.xEntity.xTransform.SetBoth(new Vector2(9000, 9000) + new Vector2(320, 180));
-                    pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                    pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                     ((Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent as NPCRenderComponent).SwitchAnimation(2);
                     // The partition has to be re-entered after teleporting. Otherwise the level
                     // bounds stay set to the arena the player just left.
@@ -712,12 +712,12 @@ namespace Bagmen
                     iGUICounter++;
                     // The desaturation goes from 1 down to a floor of 0.3 over the first 7 frames.
                     // For example, at frame 5 it is 1 - 0.5 = 0.5.
-                    Program.game.xRenderMaster.fDesaturatePostProcess = (float)MathHelper.Max(0.3f, 1f - (iGUICounter / 10f));
+                    Program.game.xRenderMaster.fDesaturatePostProcess = MathHelper.Max(0.3f, 1f - (iGUICounter / 10f));
                     //Shield
                     {
                         // The shield sheet has 71px frames and each one is held for 4 ticks,
                         // clamped at frame 14. For example, tick 30 shows frame 7.
-                        int iFrame = (int)MathHelper.Min(14, iGUICounter / 4);
+                        int iFrame = MathHelper.Min(14, iGUICounter / 4);
                         spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_DojoDefeatShield, v2CenterScreen,
                             new Rectangle(iFrame * 71, 0, 71, 107), Color.White * delRender.fAlpha, 0f, new Vector2(36, 80), 1f, SpriteEffects.None, 0f);
                         if (iGUICounter == 1)
@@ -789,10 +789,10 @@ namespace Bagmen
                         GUI.RenderBoxTypeA(spriteBatch, delRender.fAlpha * fPortion, recBox);
                         string sText = CAS.GetLibraryText("Menus", "DojoChallenge_Retry");
                         Color colActualText = byRetrySelection == 0 ? Color.White : Color.Gray;
-                        Program.game._RenderMaster_RenderTextWithOutline(sfMenu, sText, new Vector2((float)recBox.Center.X, recBox.Top + recBox.Height / 4 + 4), Utility.Vector2_ToInts(sfMenu.MeasureString(sText) / 2), 1f, colActualText * fPortion * delRender.fAlpha, Color.Black * 0.3f * delRender.fAlpha * fPortion);
+                        Program.game._RenderMaster_RenderTextWithOutline(sfMenu, sText, new Vector2(recBox.Center.X, recBox.Top + recBox.Height / 4 + 4), Utility.Vector2_ToInts(sfMenu.MeasureString(sText) / 2), 1f, colActualText * fPortion * delRender.fAlpha, Color.Black * 0.3f * delRender.fAlpha * fPortion);
                         sText = CAS.GetLibraryText("Menus", "DojoChallenge_Quit");
                         colActualText = byRetrySelection == 1 ? Color.White : Color.Gray;
-                        Program.game._RenderMaster_RenderTextWithOutline(sfMenu, sText, new Vector2((float)recBox.Center.X, recBox.Top + recBox.Height / 4 * 3 - 2), Utility.Vector2_ToInts(sfMenu.MeasureString(sText) / 2), 1f, colActualText * fPortion * delRender.fAlpha, Color.Black * 0.3f * delRender.fAlpha * fPortion);
+                        Program.game._RenderMaster_RenderTextWithOutline(sfMenu, sText, new Vector2(recBox.Center.X, recBox.Top + recBox.Height / 4 * 3 - 2), Utility.Vector2_ToInts(sfMenu.MeasureString(sText) / 2), 1f, colActualText * fPortion * delRender.fAlpha, Color.Black * 0.3f * delRender.fAlpha * fPortion);
                     }
                 }
                 else
@@ -819,10 +819,10 @@ namespace Bagmen
                         {
                             Program.game.xSoundSystem.PlayInterfaceCue("DojoVictory");
                         }
-                        Program.game.xRenderMaster.fDesaturatePostProcess = (float)MathHelper.Max(0.3f, 1f - (iGUICounter / 10f));
+                        Program.game.xRenderMaster.fDesaturatePostProcess = MathHelper.Max(0.3f, 1f - (iGUICounter / 10f));
                         // The victory shield sheet has 21 frames (0 to 20), and each one is held
                         // for 4 ticks.
-                        int iFrame = (int)MathHelper.Min(20, iGUICounter / 4); 
+                        int iFrame = MathHelper.Min(20, iGUICounter / 4); 
                         spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_DojoVictoryShield, v2CenterScreen,
                             new Rectangle(iFrame * 71, 0, 71, 107), Color.White * delRender.fAlpha, 0f, new Vector2(36, 80), 1f, SpriteEffects.None, 0f);
                         Vector2 v2TextPos = v2CenterScreen + new Vector2(0, -4);
@@ -844,7 +844,7 @@ namespace Bagmen
                                     for (int i = 0; i < iNumOfStars; i++)
                                     {
                                         Vector2 v2Dir = Utility.RadiansToVector2(Utility.RandomizeRadianFromPartOfCircle(iNumOfStars, i, CAS.RandomInVisual));
-                                        _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2Forward, SortedAnimated.SortedAnimatedEffects.Confetti01,
+                                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2Forward, SortedAnimated.SortedAnimatedEffects.Confetti01,
                                             v2Dir * (5f + (float)(1.5 * CAS.RandomInVisual.NextDouble())), 70, 22, 0.915f, RenderMaster.SubRenderLayer.AboveAll));
                                         xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                                         xEffect.xRenderComponent.Unregister();
@@ -853,7 +853,7 @@ namespace Bagmen
                                     for (int i = 0; i < iNumOfStars; i++)
                                     {
                                         Vector2 v2Dir = Utility.RadiansToVector2(Utility.RandomizeRadianFromPartOfCircle(iNumOfStars, i, CAS.RandomInVisual));
-                                        _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2Forward, SortedAnimated.SortedAnimatedEffects.Confetti01,
+                                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2Forward, SortedAnimated.SortedAnimatedEffects.Confetti01,
                                             v2Dir * (4f + (float)(1f * CAS.RandomInVisual.NextDouble())), 70, 22, 0.945f, RenderMaster.SubRenderLayer.AboveAll));
                                         xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                                     }
@@ -925,7 +925,7 @@ namespace Bagmen
                 {
                     return;
                 }
-                int iMaxPlusDamageAmount = (int)0x14;
+                int iMaxPlusDamageAmount = 0x14;
                 // Any hit that is not cleanly shielded counts as a loss, even when it does no
                 // damage to HP. That is the basic rule of the dojo.
                 if (!xAtColData.bShielded || xPlayerEntity.xBaseStats.bShieldBreak)
@@ -1372,7 +1372,7 @@ namespace Bagmen
                     Program.game.xCamera.OverrideViewPort(v2TopLeft + new Vector2(320, 240));
                     //Dojo master
                     Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.SetBoth(new Vector2(320, 157) + new Vector2(9000 + (byPlayerNumber + 1) * 1000, 9000));
-                    (Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent.SwitchAnimation((ushort)2);
+                    (Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent.SwitchAnimation(2);
                 
                     ArcadiaBagman xBagman = Program.game._EntityMaster_GetBagmanOfType<ArcadiaBagman>();
                     xBagman.bInDojoPractice = true;
@@ -1410,11 +1410,11 @@ namespace Bagmen
                     if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.UltraBasic)
                     {
                         bAllowPraiseBubbles = false;
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.SetBoth(new Vector2(271, 279) + new Vector2(9000 + (byPlayerNumber + 1) * 1000, 9000));
-                            (Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent.SwitchAnimation((ushort)101);
+                            (Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent.SwitchAnimation(101);
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiBasicTutorial01",
                                 true, 120, 180, false, false, ChatbubbleRendercomponent.ChatTileSet.Regular, "DialogueSnippets"), true); 
                         }
@@ -1426,14 +1426,14 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(100, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 80;
                         }
                     }
                     #endregion
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.PillarMountains)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1450,11 +1450,11 @@ namespace Bagmen
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.DoubleBee)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.SetBoth(new Vector2(271, 279) + new Vector2(9000 + (byPlayerNumber + 1) * 1000, 9000));
-                            (Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent.SwitchAnimation((ushort)101);
+                            (Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] as NPC).xRenderComponent.SwitchAnimation(101);
                             // iLossesInARow is also used as a flag. DoSpecialStuff(1) sets it to
                             // 100 once the slow intro has been cleared, and from then on retries
                             // skip the tutorial bubble and use fast bees.
@@ -1478,7 +1478,7 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(50, 0));
                             BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             if (iLossesInARow < 100)
                             {
                                 xBee.iCountDownThenAttack = 230;
@@ -1494,7 +1494,7 @@ namespace Bagmen
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.Evergrind)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1512,7 +1512,7 @@ namespace Bagmen
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.Halloween)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1531,7 +1531,7 @@ namespace Bagmen
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.Jacks)
                     {
                         bAllowPraiseBubbles = false;
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiLanternJackChallenge01",
@@ -1545,13 +1545,13 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(100, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.FlyingFortress)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1567,7 +1567,7 @@ namespace Bagmen
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.Seasonne)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1583,7 +1583,7 @@ namespace Bagmen
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.Marino)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiMarinoChallengeStart01",
@@ -1596,7 +1596,7 @@ namespace Bagmen
                         if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Marino, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(114, 0));
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)15);
+                            xEnemy.xRenderComponent.SwitchAnimation(15);
                             MarinoOneAI xMari = xEnemy.xBehaviour as MarinoOneAI;
                             xMari.bDojoTrainingVersion = true;
                             xMari.xPlayerLockedOnto = pvCurrentPlayer.xEntity;
@@ -1605,7 +1605,7 @@ namespace Bagmen
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.SmashieBashie)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1620,13 +1620,13 @@ namespace Bagmen
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.LivingPuzzleBlock, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(100, 0), false);
                             LivingPuzzleBlockAI xBeh = xEnemy.xBehaviour as LivingPuzzleBlockAI;
                             xBeh.bDojoVersion = true;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1);
+                            xEnemy.xRenderComponent.SwitchAnimation(1);
                             xBeh.iCounter = 100;
                         }
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.SeasonChange)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1646,7 +1646,7 @@ namespace Bagmen
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.MtBloom)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1661,12 +1661,12 @@ namespace Bagmen
                         if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.MtBloom_Shroom, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(55, 0));
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3);
+                            xEnemy.xRenderComponent.SwitchAnimation(3);
                         }
                     }
                     else if (enActiveChallenge == ArcadiaDojoBagman.DojoChallenge.TaiMing)
                     {
-                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        pvCurrentPlayer.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         if (pvCurrentPlayer == CAS.LocalPlayer)
                         {
                             Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou].xTransform.v2Pos, "MasterJiChallengeStarted01",
@@ -1714,7 +1714,7 @@ namespace Bagmen
                                 iChallengeCounter = 0;
                                 Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(50, 0));
                                 BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                                xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                                 xBee.iCountDownThenAttack = 180;
                             }
                         }
@@ -1731,7 +1731,7 @@ namespace Bagmen
                                 iChallengeCounter = 0;
                                 Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(50, 0));
                                 BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                                xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                                 xBee.iCountDownThenAttack = 180;
                             }
                         }
@@ -1815,7 +1815,7 @@ namespace Bagmen
                             iChallengeCounter = 0;
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-50, 0));
                             BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             if (iLossesInARow < 100)
                             {
                                 xBee.iCountDownThenAttack = 200;
@@ -1837,7 +1837,7 @@ namespace Bagmen
                                 iChallengeCounter = 0;
                                 Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(50, 0));
                                 BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                                xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                                 xBee.iCountDownThenAttack = 60;
                                 DoSpecialStuff(1);
                             }
@@ -1852,7 +1852,7 @@ namespace Bagmen
                             iChallengeCounter = 0;
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-50, 0));
                             BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             xBee.iCountDownThenAttack = 60;
                         }
                     }
@@ -1867,7 +1867,7 @@ namespace Bagmen
                                 iChallengeCounter = 0;
                                 Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(50, 0));
                                 BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                                xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                                 xBee.iCountDownThenAttack = 60;
                                 DoSpecialStuff(2);
                             }
@@ -1882,7 +1882,7 @@ namespace Bagmen
                             iChallengeCounter = 0;
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.Bee, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-50, 0));
                             BeeAI xBee = (BeeAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             xBee.iCountDownThenAttack = 60;
                         }
                     }
@@ -2047,7 +2047,7 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-100, 5));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (lxEnemies.Count == 0)
@@ -2059,7 +2059,7 @@ namespace Bagmen
                                 iChallengeCounter = 0;
                                 Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(5, -75));
                                 JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                                xEnemy.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEnemy.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                                 xLantern.iCountDownThenAttack = 50;
                             }
                         }
@@ -2072,7 +2072,7 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-5, 75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (lxEnemies.Count == 0)
@@ -2084,7 +2084,7 @@ namespace Bagmen
                                 iChallengeCounter = 0;
                                 Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-75, 5));
                                 JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                                xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                                 xLantern.iCountDownThenAttack = 50;
                                 DoSpecialStuff(1);
                             }
@@ -2098,21 +2098,21 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 50)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 75)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (lxEnemies.Count == 0)
@@ -2128,42 +2128,42 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 50)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 75)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 100)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 115)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 130)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (lxEnemies.Count == 0)
@@ -2418,7 +2418,7 @@ namespace Bagmen
                         if (iChallengeCounter == 25)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.MtBloom_Shroom, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-iSpawnDistance, 0));
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1);
+                            xEnemy.xRenderComponent.SwitchAnimation(1);
                         }
                         if (iChallengeCounter == 25 + iPeriod)
                         {
@@ -2427,26 +2427,26 @@ namespace Bagmen
                         if (iChallengeCounter == 25 + iPeriod * 2)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.MtBloom_Shroom, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-iSpawnDistance, 0));
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1);
+                            xEnemy.xRenderComponent.SwitchAnimation(1);
                         }
                         if (iChallengeCounter == 25 + iPeriod * 3)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.MtBloom_CrystalBeetle, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(iSpawnDistance, -20));
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1);
+                            xEnemy.xRenderComponent.SwitchAnimation(1);
                             CrystalBeetleAI xCrystal = xEnemy.xBehaviour as CrystalBeetleAI;
                             xCrystal.bDojoVersion = true;
                         }
                         if (iChallengeCounter == 25 + iPeriod * 5)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.MtBloom_CrystalBeetle, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-iSpawnDistance, -20));
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1);
+                            xEnemy.xRenderComponent.SwitchAnimation(1);
                             CrystalBeetleAI xCrystal = xEnemy.xBehaviour as CrystalBeetleAI;
                             xCrystal.bDojoVersion = true;
                         }
                         if (iChallengeCounter == 25 + iPeriod * 4)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.MtBloom_FireShroom, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(iSpawnDistance, 0));
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1);
+                            xEnemy.xRenderComponent.SwitchAnimation(1);
                         }
                         if (lxEnemies.Count == 0)
                         {
@@ -2465,7 +2465,7 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-5, 75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (lxEnemies.Count == 0)
@@ -2477,7 +2477,7 @@ namespace Bagmen
                                 iChallengeCounter = 0;
                                 Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-75, 5));
                                 JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                                xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                                 xLantern.iCountDownThenAttack = 50;
                                 DoSpecialStuff(1);
                             }
@@ -2491,21 +2491,21 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 50)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 75)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (lxEnemies.Count == 0)
@@ -2521,42 +2521,42 @@ namespace Bagmen
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 50)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 75)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 100)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(0, -75));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 115)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(-75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (iChallengeCounter == 130)
                         {
                             Enemy xEnemy = PrepareEnemy(EnemyCodex.EnemyTypes.PyroPumpkin, pvCurrentPlayer.xEntity.xTransform.v2Pos + new Vector2(75, 0));
                             JackLanternAI xLantern = (JackLanternAI)xEnemy.xBehaviour;
-                            xEnemy.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xEnemy.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             xLantern.iCountDownThenAttack = 50;
                         }
                         if (lxEnemies.Count == 0)
@@ -2726,7 +2726,7 @@ namespace Bagmen
                         {
                             Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(hb.xRC, 40, 1f, 0f, 0), true);                               
                         }
-                        xEnemy.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.RestartIfPlaying);
+                        xEnemy.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
                         xHydra.iCannotBreathFor = 60;
                         xHydra.enCurrentAction = SoloHydraAI.Action.Walkin;
                         xEnemy.bInstantiateInNetwork = false;

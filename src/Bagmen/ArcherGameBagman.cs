@@ -272,7 +272,7 @@ namespace Bagmen
             scoreGain = (iTier + 1) * 100;
             // Combo multiplies the base by 1 + 0.25 per combo; e.g. tier 2 with combo 4 gives 300
             // * 2.0 = 600.
-            scoreGain = (int)(scoreGain * (1f + ((float)iCurrentCombo * 0.25f)));
+            scoreGain = (int)(scoreGain * (1f + (iCurrentCombo * 0.25f)));
             iCurrentScore += scoreGain;
             iCurrentCombo += 1;
             iComboRefresh = iComboRefreshTime;

@@ -56,7 +56,7 @@ namespace Bagmen
                     Vector2 v2OffPos = new Vector2(88, 205) + new Vector2(-1, 16);
                     Dictionary<ushort, Animation> dixAnimations = new Dictionary<ushort, Animation>();
                     dixAnimations[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Mt Bloom/Adventurer/RopeSlide/Rope"), v2OffPos, 4, 18, 101, 205, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    xRope = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2LandingPos, 0, dixAnimations));
+                    xRope = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2LandingPos, 0, dixAnimations));
                     // The rope stays after its animation ends so it can be pulled up later.
                     xRope.bDestroyAtEnd = false;
                 }
@@ -87,7 +87,7 @@ namespace Bagmen
                 if (iCounter == 4)
                     for (int i = 0; i < 10; i++)
                     {
-                        _Effect_MovingAnimated part = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xArchie.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.0f), 90, 20, 0.93f));
+                        _Effect_MovingAnimated part = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xArchie.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.0f), 90, 20, 0.93f));
                         part.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                     }
                 if (iCounter == 20)

@@ -134,27 +134,27 @@ namespace Bagmen
         /// </summary>
         public override void OnInstruction(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)20) 
+            if (byInstructionID == 20) 
             {
                 this.OpenLeftDoor();
             }
-            if (byInstructionID == (byte)21)
+            if (byInstructionID == 21)
             {
                 this.CloseLeftDoor();
             }
-            if (byInstructionID == (byte)22)
+            if (byInstructionID == 22)
             {
                 this.OpenTopDoor();
             } 
-            if (byInstructionID == (byte)23)
+            if (byInstructionID == 23)
             {
                 this.CloseTopDoor();
             }
-            if (byInstructionID == (byte)24)
+            if (byInstructionID == 24)
             {
                 this.OpenRightDoor();
             }
-            if (byInstructionID == (byte)25)
+            if (byInstructionID == 25)
             {
                 this.CloseRightDoor();
             }

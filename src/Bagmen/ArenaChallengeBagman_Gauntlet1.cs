@@ -49,14 +49,14 @@ namespace Bagmen
 
             // Bosses are scaled to the average of the player's level and that level capped at 15.
             // Level 25 gives (15 + 25) / 2 = 20, while level 10 stays 10.
-            int iScaledLevel = (int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel;
+            int iScaledLevel = Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel;
             iScaledLevel = Math.Min( iScaledLevel, 15 );
 
             int iScaledToLevel = ( iScaledLevel + Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel ) / 2;
 
-            BossRefightBagman.ScaleEnemy( xGigaSlime, (int)1, iScaledToLevel );
+            BossRefightBagman.ScaleEnemy( xGigaSlime, 1, iScaledToLevel );
 
-            BossRefightBagman.ScaleEnemy( xVilya, (int)1, iScaledToLevel );
+            BossRefightBagman.ScaleEnemy( xVilya, 1, iScaledToLevel );
 
             master = Program.game;
         }
@@ -70,19 +70,19 @@ namespace Bagmen
             Game1 game = Program.game;
 
             rcLeftDoor1 = game._EffectMaster_AddEffect( new SortedAnimated( new Vector2( 283f, 322f ), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered,
-                Level.WorldRegion.NotLoaded ) ) as SortedAnimated;
+                Level.WorldRegion.NotLoaded ) );
             rcLeftDoor2 = game._EffectMaster_AddEffect( new SortedAnimated( new Vector2( 283f, 322f ), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered,
-                Level.WorldRegion.NotLoaded ) ) as SortedAnimated;
+                Level.WorldRegion.NotLoaded ) );
 
             //Right
             rcRightDoor1 = game._EffectMaster_AddEffect( new SortedAnimated( new Vector2( 750f, 322f ), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered,
-                Level.WorldRegion.NotLoaded ) ) as SortedAnimated;
+                Level.WorldRegion.NotLoaded ) );
             rcRightDoor2 = game._EffectMaster_AddEffect( new SortedAnimated( new Vector2( 750f, 322f ), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered,
-                Level.WorldRegion.NotLoaded ) ) as SortedAnimated;
+                Level.WorldRegion.NotLoaded ) );
 
             //Top
             rcTopDoor = game._EffectMaster_AddEffect( new SortedAnimated( new Vector2( 516f, 243f ), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered,
-                Level.WorldRegion.NotLoaded ) ) as SortedAnimated;
+                Level.WorldRegion.NotLoaded ) );
 
 
             // Colliders are configured before they are registered, so none is briefly active with
@@ -557,10 +557,10 @@ namespace Bagmen
 
                 // The animation with ID 1337 must be registered before SwitchAnimation can select
                 // it. The offset draws it 200 pixels above its position.
-                xPublicEnemy.xRenderComponent.dixAnimations.Add( (UInt16)1337,
+                xPublicEnemy.xRenderComponent.dixAnimations.Add(1337,
                     new Animation( 1337, 0, Program.game.xLevelMaster.contRegionContent.Load<Texture2D>( "Sprites/Monster/Bosses/Papa Slime/Spawn/BallSmall" ), new Vector2( 11, 16 ), 4, 4, 22, 21, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true ) );
 
-                xPublicEnemy.xRenderComponent.SwitchAnimation( (UInt16)1337, Animation.CancelOptions.IgnoreIfPlaying );
+                xPublicEnemy.xRenderComponent.SwitchAnimation(1337, Animation.CancelOptions.IgnoreIfPlaying );
 
                 xPublicEnemy.xRenderComponent.v2OffsetRenderPos = new Vector2( 0, -200 );
             }
@@ -580,12 +580,12 @@ namespace Bagmen
                 {
                     if( xView.xEquipment.xWeapon.enWeaponCategory == WeaponInfo.WeaponCategory.OneHanded )
                     {
-                        xView.xEntity.xRenderComponent.SwitchAnimation( (UInt16)100, Animation.CancelOptions.IgnoreIfPlaying );
+                        xView.xEntity.xRenderComponent.SwitchAnimation(100, Animation.CancelOptions.IgnoreIfPlaying );
                         xView.xEntity.xAttackPhase.LoadAttackPhase( "OneHanded", 100 );
                     }
                     else if( xView.xEquipment.xWeapon.enWeaponCategory == WeaponInfo.WeaponCategory.TwoHanded )
                     {
-                        xView.xEntity.xRenderComponent.SwitchAnimation( (UInt16)200, Animation.CancelOptions.IgnoreIfPlaying );
+                        xView.xEntity.xRenderComponent.SwitchAnimation(200, Animation.CancelOptions.IgnoreIfPlaying );
                         xView.xEntity.xAttackPhase.LoadAttackPhase( "TwoHanded", 200 );
                     }
                 }

@@ -70,7 +70,7 @@ namespace Bagmen
             int iWishedLevel;
             // Target level is the average of 10 and the main character's level, capped at 26. For
             // example, level 40 gives min(26, 40) = 26, then (10 + 26) / 2 = 18.
-            iWishedLevel = 10 + Math.Min(iMaxPlayerLevel, (int)SoG.Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+            iWishedLevel = 10 + Math.Min(iMaxPlayerLevel, SoG.Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
             iWishedLevel /= 2;
 
             BossRefightBagman.ScaleEnemy(xLivingPuzzleBlock, IEnemyScalingMethod.ScalingMethod.PLAYER_AVERAGE_LEVEL, iWishedLevel);
@@ -87,11 +87,11 @@ namespace Bagmen
         {
             SoG.Game1 game = SoG.Program.game;
 
-            rcLeftDoor1 = (game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
-            rcLeftDoor2 = (game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
-            rcRightDoor1 = (game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
-            rcRightDoor2 = (game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
-            rcTopDoor = (game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(516, 243), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
+            rcLeftDoor1 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered));
+            rcLeftDoor2 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered));
+            rcRightDoor1 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered));
+            rcRightDoor2 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750, 322), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered));
+            rcTopDoor = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(516, 243), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, SoG.RenderMaster.SubRenderLayer.Unregistered));
 
             colLeft1.bIsActive = false;
             colLeft2.bIsActive = false;
@@ -159,7 +159,7 @@ namespace Bagmen
                     lxEnemies.RemoveAt(i--);
 
                 else if (!new Rectangle(190, 214, 652, 489).Contains(SoG.Utility.Vector2ToPoint(lxEnemies[i].xTransform.v2Pos))) //original arena bounds
-                    SoG.Program.game._Enemy_TakeArbitraryDamage(lxEnemies[i], 9999, (byte)0);
+                    SoG.Program.game._Enemy_TakeArbitraryDamage(lxEnemies[i], 9999, 0);
             }
 
             //Open catch everything level 0
@@ -756,7 +756,7 @@ namespace Bagmen
             // Wave level differs from the constructor's: (15 + min(level, 30)) / 2. For example,
             // level 40 gives 22, and level 1 gives 8.
             int iMaxPlayerLevel = 30;
-            int iWishedLevel = 15 + Math.Min(iMaxPlayerLevel, (int)SoG.Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+            int iWishedLevel = 15 + Math.Min(iMaxPlayerLevel, SoG.Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
             iWishedLevel /= 2;
             BossRefightBagman.ScaleEnemy(xReturn, IEnemyScalingMethod.ScalingMethod.PLAYER_AVERAGE_LEVEL, iWishedLevel);
             // Dodge spawnhang

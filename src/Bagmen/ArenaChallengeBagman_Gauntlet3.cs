@@ -79,13 +79,13 @@ using Behaviours;
 
             //Doors
             {
-                this.rcLeftDoor1 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                this.rcLeftDoor2 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                this.rcLeftDoor1 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                this.rcLeftDoor2 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
-                this.rcRightDoor1 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                this.rcRightDoor2 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                this.rcRightDoor1 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                this.rcRightDoor2 = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750.0f, 322.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
-                this.rcTopDoor = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516.0f, 243.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                this.rcTopDoor = m._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516.0f, 243.0f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 
                 // Of the door colliders, only colMidClosed starts active.
                 this.colLeft1.bIsActive = false;
@@ -189,7 +189,7 @@ using Behaviours;
                 int iMaxLevel = 30;
                 // Integer division. A level 20 player gives (12 + 20) / 2 = 16, and any level of
                 // 30 or more is capped at (12 + 30) / 2 = 21.
-                int iSetting = ((12 + (int)Math.Min((int)m.xGameSessionData.xMainCharacter.xViewStats.iLevel, iMaxLevel)) / 2);
+                int iSetting = ((12 + Math.Min(m.xGameSessionData.xMainCharacter.xViewStats.iLevel, iMaxLevel)) / 2);
 
                 BossRefightBagman.ScaleEnemy(this.xAutumn, 1, iSetting);
                 BossRefightBagman.ScaleEnemy(this.xSummer, 1, iSetting);
@@ -1180,7 +1180,7 @@ using Behaviours;
                 int iCap = 30;
                 // Integer division. Level 10 gives (15 + 10) / 2 = 12, and level 30 or more is
                 // capped at 22.
-                int iSetting = (15 + (int)Math.Min(iCap, (int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel)) / 2;
+                int iSetting = (15 + Math.Min(iCap, Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel)) / 2;
 
                 BossRefightBagman.ScaleEnemy(xAdded, 1, iSetting);
             }

@@ -72,11 +72,11 @@ namespace Bagmen
         public override void OnAdd()
         {
             Game1 game = Program.game;
-            this.rcLeftDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283,322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.rcLeftDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.rcRightDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.rcRightDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.rcTopDoor = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516, 243), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.rcLeftDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283,322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.rcLeftDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.rcRightDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.rcRightDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.rcTopDoor = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516, 243), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             this.colLeft1.bIsActive = false;
             this.colLeft2.bIsActive = false;
@@ -104,13 +104,13 @@ namespace Bagmen
             // the worm stays in the arena bounds in both modes.
             xThornWormA.xBehaviour.recHomeRectangle = new Rectangle(242, 296, 538, 338);
             (xThornWormA.xBehaviour as Behaviours.GiantThornWormAI).recOverrideSmallHomeRec = new Rectangle(242, 296, 538, 338);
-            xThornWormA.xRenderComponent.SwitchAnimation((ushort)2);
+            xThornWormA.xRenderComponent.SwitchAnimation(2);
             xThornWormB = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_GiantWorm_Recolor, new Vector2(-300, -305), 1, 0, false, 0);
             xThornWormB.xBehaviour.bActive = false;
             xThornWormB.bDisplayNameOnHit = true;
             xThornWormB.xBehaviour.recHomeRectangle = new Rectangle(242, 296, 538, 338);
             (xThornWormB.xBehaviour as Behaviours.GiantThornWormAI).recOverrideSmallHomeRec = new Rectangle(242, 296, 538, 338);
-            xThornWormB.xRenderComponent.SwitchAnimation((ushort)2);
+            xThornWormB.xRenderComponent.SwitchAnimation(2);
 
             xStatueA = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_Statue, new Vector2(352, 425), 1, 0, false, 0);
             xStatueA.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -128,7 +128,7 @@ namespace Bagmen
             Enemy xSpawn = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2(-1500, -100), 1, 0, false, 0);
             xSpawn.xBehaviour.bActive = false;
             xSpawn.bDropsAnyLoot = false;
-            xSpawn.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+            xSpawn.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
             xSpawn.bDisplayNameOnHit = true;
             Program.game._Enemy_MakeElite(xSpawn, false);
             // Move speed is raised first and then copied into the AI's original speed. That way,
@@ -141,14 +141,14 @@ namespace Bagmen
             xSpawn = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Marino, new Vector2(-1500, -100), 1, 0, false, 0);
             xSpawn.xBehaviour.bActive = false;
             xSpawn.bDropsAnyLoot = false;
-            xSpawn.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+            xSpawn.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
             xSpawn.bDisplayNameOnHit = true;
             this.xMarino = xSpawn;
 
             int iCap = 30;
             // Scale level is (18 + min(level, 30)) / 2 using integer division. For level 10 this
             // gives 14. For level 40 the cap applies and it gives 24.
-            int iActualLevelLOL = (int)(18 + Math.Min((Int32)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel, iCap)) / 2;
+            int iActualLevelLOL = (18 + Math.Min(Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel, iCap)) / 2;
             BossRefightBagman.ScaleEnemy(xThornWormA, 1, iActualLevelLOL - 0);
             // The recolored worm scales one level above the first worm. Both bosses scale four
             // levels below the base.
@@ -461,7 +461,7 @@ namespace Bagmen
                             // clients too. The two Ghosty spawns skip the queue and use the left
                             // and right doors directly.
                             OnInstruction(14);
-                            SendNetworkInstruction((byte)14);
+                            SendNetworkInstruction(14);
                             SpawnEnemy(new OpenGatesAtEnemyClear.GauntletSpawn(EnemyCodex.EnemyTypes.Ghosty, true), 0);
                             SpawnEnemy(new OpenGatesAtEnemyClear.GauntletSpawn(EnemyCodex.EnemyTypes.Ghosty, true), 2);
                             lxSpawnQueue.Add(new OpenGatesAtEnemyClear.GauntletSpawn(EnemyCodex.EnemyTypes.TimeTemple_Moss));
@@ -474,7 +474,7 @@ namespace Bagmen
                             {
                                 bMarinoSpawned = true;
                                 OnInstruction(15);
-                                SendNetworkInstruction((byte)15);
+                                SendNetworkInstruction(15);
                                 lxSpawnQueue.Add(new OpenGatesAtEnemyClear.GauntletSpawn(EnemyCodex.EnemyTypes.MtBloom_Shroom));
                                 lxSpawnQueue.Add(new OpenGatesAtEnemyClear.GauntletSpawn(EnemyCodex.EnemyTypes.MtBloom_FireShroom));
                                 lxSpawnQueue.Add(new OpenGatesAtEnemyClear.GauntletSpawn(EnemyCodex.EnemyTypes.MtBloom_Shroom));
@@ -606,7 +606,7 @@ namespace Bagmen
                 // on every peer so each one tracks the worm in lxEnemies.
                 xThornWormA.xTransform.SetBoth(new Vector2(427, 484));
                 xThornWormA.xBehaviour.bActive = true;
-                xThornWormA.xRenderComponent.SwitchAnimation((ushort)4);
+                xThornWormA.xRenderComponent.SwitchAnimation(4);
                 xThornWormA.bDisplayNameOnHit = true;
                 lxEnemies.Add(xThornWormA);
             }
@@ -614,7 +614,7 @@ namespace Bagmen
             {
                 xThornWormB.xTransform.SetBoth(new Vector2(607, 484));
                 xThornWormB.xBehaviour.bActive = true;
-                xThornWormB.xRenderComponent.SwitchAnimation((ushort)5);
+                xThornWormB.xRenderComponent.SwitchAnimation(5);
                 xThornWormB.bDisplayNameOnHit = true;
                 lxEnemies.Add(xThornWormB);
             }
@@ -718,7 +718,7 @@ namespace Bagmen
                         v2Target = v2Pos;
 
                     Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Target, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_TeleportSpawn, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                    SendNetworkInstruction((byte)13, v2Target.X, v2Target.Y);
+                    SendNetworkInstruction(13, v2Target.X, v2Target.Y);
                     lxFFSpawn.Add(new FFSpawn(v2Target, new OpenGatesAtEnemyClear.GauntletSpawn(en, bElite)));
 
                     return null;
@@ -752,14 +752,14 @@ namespace Bagmen
                 // and only the server forwards the instruction.
                 OnInstruction(11);
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                    SendNetworkInstruction((byte)11);
+                    SendNetworkInstruction(11);
                 return xThornWormA;
             }
             else if (en == EnemyCodex.EnemyTypes.TimeTemple_GiantWorm_Recolor)
             {
                 OnInstruction(12);
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                    SendNetworkInstruction((byte)12);
+                    SendNetworkInstruction(12);
                 return xThornWormB;
             }
             #endregion
@@ -789,11 +789,11 @@ namespace Bagmen
                 // in. X = 512 is the dividing line.
                 if (v2Pos.X <= 512)
                 {
-                    xLol.xRenderComponent.SwitchAnimation((ushort)10, Animation.CancelOptions.IgnoreIfPlaying);
+                    xLol.xRenderComponent.SwitchAnimation(10, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
-                    xLol.xRenderComponent.SwitchAnimation((ushort)11, Animation.CancelOptions.IgnoreIfPlaying);
+                    xLol.xRenderComponent.SwitchAnimation(11, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             else if (en == EnemyCodex.EnemyTypes.Pumpkin)
@@ -831,7 +831,7 @@ namespace Bagmen
             int iCap = 30;
             // Regular enemies use a base of 20 instead of 18. For level 10 the scale level is 15;
             // the level is capped at 30, which gives 25.
-            int iActualLevelLOL = (int)(20 + Math.Min(iCap, (Int32)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel)) / 2;
+            int iActualLevelLOL = (20 + Math.Min(iCap, Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel)) / 2;
             BossRefightBagman.ScaleEnemy(xLol, 1, iActualLevelLOL);
 
             // The enemy walks from its door to the jittered target, so it does not stay in the

@@ -158,7 +158,7 @@ namespace Bagmen
             //Idle
             dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Chef/Idle/HeadShocked"), new Vector2(12, 23), 4, 1, 19, 27, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
 
-            this.xChefHead = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(174, 145), 0, dixAnim));
+            this.xChefHead = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(174, 145), 0, dixAnim));
             this.xChefHead.bDestroyAtEnd = false;
             this.xChefHead.xRenderComponent.AsAnimated().TurnToTwilightOnly();
             // This collider is 24 by 8 and sits just around the head's base. With the head at
@@ -204,7 +204,7 @@ namespace Bagmen
                 if (iSpearCounter % 6 == 0)
                 {
                     int iF = (iSpearCounter / 6) - 1;
-                    lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(296 + (7 * iF), 312), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)));
+                    lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(296 + (7 * iF), 312), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)));
                     if (iF >= 7)
                     {
                         this.iSpearCounter = 0;
@@ -345,7 +345,7 @@ namespace Bagmen
                         {
                             // The red ghost fades in as the burn goes on, with alpha 0.7 * counter
                             // / 60: about 0.12 at tick 10 and about 0.58 at tick 50.
-                            VFX_GenericGhostImage xG = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xFridge.xTransform.v2Pos, this.xFridge.xRenderComponent, Color.Red, 0.03f, 0.7f * (this.iFireBurnCounter / 60f), 0.1f)) as VFX_GenericGhostImage;
+                            VFX_GenericGhostImage xG = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xFridge.xTransform.v2Pos, this.xFridge.xRenderComponent, Color.Red, 0.03f, 0.7f * (this.iFireBurnCounter / 60f), 0.1f));
                             xG.xRenderComponent.fVirtualHeight = 10;
                             //Search and destroy ice stuff
                             this.SearchAndDestroyIceStuff(recNow);
@@ -376,7 +376,7 @@ namespace Bagmen
                 if ((this.iFireBurnCounter % 1 == 0) && (this.lxBigFires.Count > 0))
                 {
                     SortedAnimated xG = this.lxBigFires[CAS.RandomInVisual.Next(this.lxBigFires.Count)];
-                    SortedAnimated xShlav = Program.game._EffectMaster_AddEffect(new SortedAnimated(xG.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeDarkSmallOneshot)) as SortedAnimated;
+                    SortedAnimated xShlav = Program.game._EffectMaster_AddEffect(new SortedAnimated(xG.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeDarkSmallOneshot));
                     xShlav.xRenderComponent.v2OffsetRenderPos.Y = -10 - CAS.RandomInVisual.Next(6);
                     xShlav.xRenderComponent.v2OffsetRenderPos.X = -1 + CAS.RandomInVisual.Next(3);
                     xShlav.xRenderComponent.fVirtualHeight = 3;
@@ -568,7 +568,7 @@ namespace Bagmen
                 {
                     Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xAn.xRenderComponent, 4, xAn.xRenderComponent.fScale, true, 0, (xAn)), false);
 
-                    SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xAn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaFireBig)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xAn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaFireBig));
                     xAnim.xRenderComponent.fScale = 0.4f;
                     this.lxSmallFires.Add(xAnim);
                 }
@@ -654,7 +654,7 @@ namespace Bagmen
                     //Loop animation
                     dixAnim[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/FireFloor/Fire"), new Vector2(6, 22), 4, 2, 12, 24, 60, 0, 20, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
 
-                    SortedAnimated xAn = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2, 0, dixAnim)) as SortedAnimated;
+                    SortedAnimated xAn = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2, 0, dixAnim));
                     this.lxSmallFires.Add(xAn);
                 }
             }
@@ -715,7 +715,7 @@ namespace Bagmen
                 //Stop loop animation
                 dixAnim[2] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/FireFloor/Fire"), new Vector2(6, 22), 4, 7, 12, 24, 156, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
 
-                SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xAn.xTransform.v2Pos, 0, dixAnim)) as SortedAnimated;
+                SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xAn.xTransform.v2Pos, 0, dixAnim));
 
 
 
@@ -827,7 +827,7 @@ namespace Bagmen
                 for (int j = 0; j < iMaxY; j++)
                 {
                     Vector2 v2Where = new Vector2(this.recNextBurn.X + iStartX * i + CAS.RandomInVisual.Next(iStartX), this.recNextBurn.Y + iStartY * j + CAS.RandomInVisual.Next(iStartY));
-                    SortedAnimated xAn = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Where, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaFireSmall)) as SortedAnimated;
+                    SortedAnimated xAn = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Where, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaFireSmall));
                     xAn.xRenderComponent.fScale = 0.2f;
                     this.lxTinyFires.Add(xAn);
                 }
@@ -907,10 +907,10 @@ namespace Bagmen
                         xAn = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/Debris"), new Vector2(10, 8), 4, 1, 20, 15, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     Vector2 v2StartPo = new Vector2(recLimits.Left + (iX * (recLimits.Width / 5)) + CAS.RandomInVisual.Next(recLimits.Width / 6), recLimits.Top + (iY * (recLimits.Height / 5)) + CAS.RandomInVisual.Next(recLimits.Height / 6));
-                    SortedAnimated xDebris = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2StartPo, xAn)) as SortedAnimated;
+                    SortedAnimated xDebris = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2StartPo, xAn));
                     xDebris.bDestroyAtEnd = false;
                     // Each piece flies outward from the table's center by 20 to 49 pixels.
-                    Watchers.WhateverFlyingInArcWatcher xDebrisWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xDebris, xDebris.xTransform.v2Pos, v2StartPo + Utility.Normalize(v2StartPo - Utility.PointToVector2(recLimits.Center)) * (20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                    Watchers.WhateverFlyingInArcWatcher xDebrisWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xDebris, xDebris.xTransform.v2Pos, v2StartPo + Utility.Normalize(v2StartPo - Utility.PointToVector2(recLimits.Center)) * (20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                     xDebrisWatch.fSecondLoopFraction = 0.5f;
                     
                     // Debris and food go into lxStuffOnTable so that a later fire over them
@@ -936,14 +936,14 @@ namespace Bagmen
                     if (i % 2 == 1)
                     {
                         xAn = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpin"), new Vector2(10, 46), 4, 1, 16, 20, 49, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.Effect_SmallPoof)) });
-                        xDebris = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Po, xAn, Utility.Normalize(v2Po - Utility.PointToVector2(recLimits.Center)), 100000, 0, new Vector2(0.98f, 0.98f))) as SortedAnimated;
+                        xDebris = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Po, xAn, Utility.Normalize(v2Po - Utility.PointToVector2(recLimits.Center)), 100000, 0, new Vector2(0.98f, 0.98f)));
                         xDebris.bDestroyAtEnd = false;
                         this.lxStuffOnTable.Add(xDebris);
                     }
                     else
                     {
                         xAn = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpinSmall"), new Vector2(6, 32), 4, 1, 15, 12, 35, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.Effect_SmallPoof)) });
-                        xDebris = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Po, xAn, Utility.Normalize(v2Po - Utility.PointToVector2(recLimits.Center)), 100000, 0, new Vector2(0.98f, 0.98f))) as SortedAnimated;
+                        xDebris = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Po, xAn, Utility.Normalize(v2Po - Utility.PointToVector2(recLimits.Center)), 100000, 0, new Vector2(0.98f, 0.98f)));
                         xDebris.bDestroyAtEnd = false;
                         this.lxStuffOnTable.Add(xDebris);
                     }
@@ -953,33 +953,33 @@ namespace Bagmen
                 #region Row1
                 //Red spice going to the right
                 Animation xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/GreenSpice"), new Vector2(4, 6), 4, 1, 8, 10, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                SortedAnimated xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(306, 211), xAnim)) as SortedAnimated;
+                SortedAnimated xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(306, 211), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                Watchers.WhateverFlyingInArcWatcher xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(30, 10), 40, 50, (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                Watchers.WhateverFlyingInArcWatcher xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(30, 10), 40, 50, 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, (float) Math.PI / 2, 6, 75, true), true);
                 this.lxStuffOnTable.Add(xAn1);
 
                 xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/RedSpice"), new Vector2(4, 6), 4, 1, 8, 10, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(315, 211), xAnim)) as SortedAnimated;
+                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(315, 211), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(40, 5), 35, 56, (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(40, 5), 35, 56, 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, (float)-Math.PI, 6, 80, true), true);
                 this.lxStuffOnTable.Add(xAn1);
                 
                 xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/RedSpice"), new Vector2(4, 6), 4, 1, 8, 10, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(310, 206), xAnim)) as SortedAnimated;
+                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(310, 206), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(30, -15), 40, 56, (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(30, -15), 40, 56, 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, (float)-Math.PI, 6, 80, true), true);
                 this.lxStuffOnTable.Add(xAn1);
 
                 xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/GreenSpice"), new Vector2(4, 6), 4, 1, 8, 10, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(310, 206), xAnim)) as SortedAnimated;
+                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(310, 206), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(20, -25), 50, 50, (ushort)65535, 0.5f, 6), true) as Watchers.WhateverFlyingInArcWatcher;
+                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(20, -25), 50, 50, 65535, 0.5f, 6), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, -(float)Math.PI / 2, 6, 75, true), true);
                 this.lxStuffOnTable.Add(xAn1);
@@ -988,17 +988,17 @@ namespace Bagmen
                 #region Row2
                 //Left Fish
                 xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/LeftFish"), new Vector2(6, 7), 4, 1, 15, 13, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(274, 215), xAnim)) as SortedAnimated;
+                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(274, 215), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-40, 5), 35, 56, (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-40, 5), 35, 56, 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, -(float)Math.PI / 2, 6, 80, true), true);
                 this.lxStuffOnTable.Add(xAn1);
                 //Right Fish
                 xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/RightFish"), new Vector2(5, 4), 4, 1, 12, 7, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(280, 220), xAnim)) as SortedAnimated;
+                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(280, 220), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-25, 15), 45, 46, (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-25, 15), 45, 46, 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, -(float)Math.PI / 2, 6, 80, true), true);
                 this.lxStuffOnTable.Add(xAn1);
@@ -1007,17 +1007,17 @@ namespace Bagmen
                 #region Row3
                 //Left Tomato
                 xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/LeftTomato"), new Vector2(3, 4), 4, 1, 7, 8, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(270, 205), xAnim)) as SortedAnimated;
+                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(270, 205), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-30, -5), 40, 60, (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-30, -5), 40, 60, 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, -(float)Math.PI / 2, 4, 80, true), true);
                 this.lxStuffOnTable.Add(xAn1);
                 //Right Tomato
                 xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/RightTomato"), new Vector2(3, 3), 4, 1, 7, 7, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(277, 203), xAnim)) as SortedAnimated;
+                xAn1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(277, 203), xAnim));
                 xAn1.bDestroyAtEnd = false;
-                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-10, -25), 50, 50, (ushort)65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
+                xWatch = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xAn1, xAn1.xTransform.v2Pos, xAn1.xTransform.v2Pos + new Vector2(-10, -25), 50, 50, 65535, 0.5f, 0), true) as Watchers.WhateverFlyingInArcWatcher;
                 xWatch.fSecondLoopFraction = 0.5f;
                 Program.game._EntityMaster_AddWatcher(new Watchers.RotateInSteps(xAn1.xRenderComponent, -(float)Math.PI / 2, 4, 80, true), true);
                 this.lxStuffOnTable.Add(xAn1);

@@ -52,11 +52,11 @@ namespace Bagmen
 
             // Both left door halves share one anchor and are told apart by their virtual height,
             // set when they open or close.
-            this.rcLeftDoor1 = (SoG.SortedAnimated)game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
-            this.rcLeftDoor2 = (SoG.SortedAnimated)game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
-            this.rcRightDoor1 = (SoG.SortedAnimated)game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
-            this.rcRightDoor2 = (SoG.SortedAnimated)game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
-            this.rcTopDoor = (SoG.SortedAnimated)game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(516f, 243f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            this.rcLeftDoor1 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            this.rcLeftDoor2 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(283f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            this.rcRightDoor1 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            this.rcRightDoor2 = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(750f, 322f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            this.rcTopDoor = game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(516f, 243f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             
             colLeft1.bIsActive = false;
             colLeft2.bIsActive = false;
@@ -167,31 +167,31 @@ namespace Bagmen
         {
             // The arena-wide open runs left, right, top; the close below runs right, top, left.
             // Only the top door plays a sound, so the order affects nothing visible.
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 this.OpenLeftDoor();
                 this.OpenRightDoor();
                 this.OpenTopDoor();
             }
 
-            if (byInstructionID == (byte)1)
+            if (byInstructionID == 1)
             {
                 this.CloseRightDoor();
                 this.CloseTopDoor();
                 this.CloseLeftDoor();
             }
 
-            if (byInstructionID == (byte)2)
+            if (byInstructionID == 2)
             {
                 this.OpenTopDoor();
             }
 
-            if (byInstructionID == (byte)3)
+            if (byInstructionID == 3)
             {
                 this.CloseTopDoor();
             }
 
-            if (byInstructionID == (byte)4)
+            if (byInstructionID == 4)
             {
                 // Plays the close animation and sound, then switches to animation 0.
                 // IgnoreIfPlaying may leave the close animation running.
@@ -199,7 +199,7 @@ namespace Bagmen
                 (this.rcTopDoor.xRenderComponent as SoG.AnimatedRenderComponent).SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             }
 
-            if (byInstructionID == (byte)6)
+            if (byInstructionID == 6)
             {
                 foreach (SoG.PlayerView xView in SoG.Program.game.dixPlayers.Values)
                 {
@@ -222,7 +222,7 @@ namespace Bagmen
                 }
             }
 
-            else if (byInstructionID == (byte)9)
+            else if (byInstructionID == 9)
             {
                 SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero,
                     SoG.SortedAnimated.SortedAnimatedEffects.TotalBlackFade,
@@ -289,22 +289,22 @@ namespace Bagmen
         /// </summary>
         public override void OnInstruction(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 SoG.Program.game._Dialogue_EnterWorldDialogue("ChickenChallenge01_Player01", false, "");
                 SoG.Program.game.xSoundSystem.PlayInterfaceCue("LevelUp");
             }
-            if (byInstructionID == (byte)1)
+            if (byInstructionID == 1)
             {
                 SoG.Program.game._Dialogue_EnterWorldDialogue("ChickenChallenge01_Player02", false, "");
                 SoG.Program.game.xSoundSystem.PlayInterfaceCue("LevelUp");
             }
-            if (byInstructionID == (byte)2)
+            if (byInstructionID == 2)
             {
                 SoG.Program.game._Dialogue_EnterWorldDialogue("ChickenChallenge01_Player03", false, "");
                 SoG.Program.game.xSoundSystem.PlayInterfaceCue("LevelUp");
             }
-            if (byInstructionID == (byte)3)
+            if (byInstructionID == 3)
             {
                 SoG.Program.game._Dialogue_EnterWorldDialogue("ChickenChallenge01_Player04", false, "");
                 SoG.Program.game.xSoundSystem.PlayInterfaceCue("LevelUp");

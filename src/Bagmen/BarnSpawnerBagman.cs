@@ -218,7 +218,7 @@ namespace Bagmen
                 SendNetworkInstruction(5, new float[]{
                     (float)enType,
                     v2Pos.X, v2Pos.Y,
-                    (ushort)iEnemyID
+                    iEnemyID
                 });
             }
         }
@@ -259,7 +259,7 @@ namespace Bagmen
 
             // This must follow the type 0 instruction above, because only that call assigns
             // xMotherPlant.
-            xMotherPlant.xRenderComponent.SwitchAnimation((ushort)10);
+            xMotherPlant.xRenderComponent.SwitchAnimation(10);
             (xMotherPlant as Boss).EnterBattle();
             (xMotherPlant.xBehaviour as Behaviours.MotherPlantAI).iCounter = 0;
 
@@ -270,7 +270,7 @@ namespace Bagmen
                 float f = 371;
                 if (n == 1)
                     f -= 3;
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(
                         new Vector2(299 + 20 * n, f),
                         SortedAnimated.SortedAnimatedEffects._Blocks_BushAHalloween,
@@ -561,7 +561,7 @@ namespace Bagmen
                     float f = 371;
                     if (n == 1)
                         f -= 3;
-                    SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                             new Vector2(299 + 20 * n, f),
                             SortedAnimated.SortedAnimatedEffects._Blocks_BushAHalloween,
@@ -583,7 +583,7 @@ namespace Bagmen
                 colExit.bIsActive = false;
                 foreach (SortedAnimated sa in lxBlockingThorns)
                 {
-                    sa.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    sa.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
 
                 
@@ -625,17 +625,17 @@ namespace Bagmen
                     // Facing depends on which side of X = 320 the enemy stands, so every peer gets
                     // the same result from the position alone.
                     if (v2Spawn.X < 320)
-                        xEnemy.xRenderComponent.SwitchAnimation((ushort)10);
+                        xEnemy.xRenderComponent.SwitchAnimation(10);
                     else
-                        xEnemy.xRenderComponent.SwitchAnimation((ushort)11);
+                        xEnemy.xRenderComponent.SwitchAnimation(11);
                 }
                 else if (afParams[0] == 2)
                 {
                     xEnemy = Program.game._EntityMaster_AddEnemy(iInstanceID, EnemyCodex.EnemyTypes.Halloweed, v2Spawn, 1, 0, Enemy.SpawnEffectType.Flash);
                     if (v2Spawn.X < 320)
-                        xEnemy.xRenderComponent.SwitchAnimation((ushort)10);
+                        xEnemy.xRenderComponent.SwitchAnimation(10);
                     else
-                        xEnemy.xRenderComponent.SwitchAnimation((ushort)11);
+                        xEnemy.xRenderComponent.SwitchAnimation(11);
                     
                 }
                 else if (afParams[0] == 3)
@@ -673,7 +673,7 @@ namespace Bagmen
             }
             else if (byInstructionID == 6)
             {
-                xMotherPlant.xRenderComponent.SwitchAnimation((ushort)2);
+                xMotherPlant.xRenderComponent.SwitchAnimation(2);
             }
         }
     }

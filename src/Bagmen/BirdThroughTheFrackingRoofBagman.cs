@@ -34,8 +34,7 @@ namespace Bagmen
                     new Vector2(277f, 227f),
                     SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockLarge,
                     RenderMaster.SubRenderLayer.Unregistered,
-                    Level.WorldRegion.NotLoaded))
-                as SortedAnimated;
+                    Level.WorldRegion.NotLoaded));
 
             xMediumRock =
                 Program.game._EffectMaster_AddEffect(
@@ -43,8 +42,7 @@ namespace Bagmen
                     new Vector2(357f, 216f),
                     SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMedium,
                     RenderMaster.SubRenderLayer.Unregistered,
-                    Level.WorldRegion.NotLoaded))
-                as SortedAnimated;
+                    Level.WorldRegion.NotLoaded));
 
             xSmallRock =
                 Program.game._EffectMaster_AddEffect(
@@ -52,8 +50,7 @@ namespace Bagmen
                     new Vector2(308f, 184f),
                     SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall,
                     RenderMaster.SubRenderLayer.Unregistered,
-                    Level.WorldRegion.NotLoaded))
-                as SortedAnimated;
+                    Level.WorldRegion.NotLoaded));
 
             // Without the collapse flag the rocks start raised above the roof by their negative Y
             // offsets and fall in Update; with it they are shown landed and Update does nothing
@@ -67,9 +64,9 @@ namespace Bagmen
             }
             else
             {
-                (xLargeRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2);
-                (xMediumRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2);
-                (xSmallRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2);
+                (xLargeRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2);
+                (xMediumRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2);
+                (xSmallRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2);
 
                 Program.game.xRenderMaster.UnregisterRenderComponenent(xLargeRock.xRenderComponent);
                 Program.game.xRenderMaster.RegisterBelowSorted(xLargeRock.xRenderComponent);
@@ -80,8 +77,8 @@ namespace Bagmen
                 Program.game.xRenderMaster.UnregisterRenderComponenent(xSmallRock.xRenderComponent);
                 Program.game.xRenderMaster.RegisterBelowSorted(xSmallRock.xRenderComponent);
 
-                (Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(267f, 0f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofLightBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1);
-                (Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 212f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofLightSpot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1);
+                (Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(267f, 0f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofLightBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1);
+                (Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 212f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofLightSpot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1);
             }
         }
 
@@ -196,7 +193,7 @@ namespace Bagmen
                     {
                         xLargeRock.xRenderComponent.v2OffsetRenderPos.Y = 0f;
 
-                        (xLargeRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1);
+                        (xLargeRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1);
 
                         // Re-registering below the sorted layer moves the landed rubble behind
                         // sorted objects; this is the same pair of calls the already-collapsed
@@ -217,7 +214,7 @@ namespace Bagmen
                     {
                         xMediumRock.xRenderComponent.v2OffsetRenderPos.Y = 0f;
 
-                        (xMediumRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1);
+                        (xMediumRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1);
 
                         Program.game.xRenderMaster.UnregisterRenderComponenent(xMediumRock.xRenderComponent);
                         Program.game.xRenderMaster.RegisterBelowSorted(xMediumRock.xRenderComponent);
@@ -237,7 +234,7 @@ namespace Bagmen
                     {
                         xSmallRock.xRenderComponent.v2OffsetRenderPos.Y = 0f;
 
-                        (xSmallRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1);
+                        (xSmallRock.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1);
 
                         Program.game.xRenderMaster.UnregisterRenderComponenent(xSmallRock.xRenderComponent);
                         Program.game.xRenderMaster.RegisterBelowSorted(xSmallRock.xRenderComponent);

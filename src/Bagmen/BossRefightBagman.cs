@@ -75,7 +75,7 @@ namespace Bagmen
             {
                 // Only the server broadcasts. Clients reach Finish through OnInstruction, which
                 // stops them from sending it again.
-                SendNetworkInstruction(true, 10, (float)iTeleportLocation);
+                SendNetworkInstruction(true, 10, iTeleportLocation);
             }
         }
 

@@ -45,7 +45,7 @@ namespace Bagmen {
 
 			// The statue effect is created here once; the buff symbol and particles are added
 			// later by CreateEffect and Update.
-			xShrine = Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated( v2ShrinePos, enShrineEffect ) ) as SortedAnimated;
+			xShrine = Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated( v2ShrinePos, enShrineEffect ) );
 	
 		}
 		public override void OnAdd() {
@@ -57,7 +57,7 @@ namespace Bagmen {
 				if( this.xBuffMoso != null ){
 					// Puts the symbol straight into animation 1 so it does not replay its appear
 					// animation.
-					this.xBuffMoso.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)1 );
+					this.xBuffMoso.xRenderComponent.AsAnimated().SwitchAnimation(1);
 				}
 			}
 		}
@@ -92,14 +92,14 @@ namespace Bagmen {
 				enBuffSymbol = SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_BuffShrine_Symbol_SRankHeal;
 				strDesc = "ArcadeMode_BuffShrine_SRankHealBuff";
 			}
-			this.xBuffMoso = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2ShrinePos, enBuffSymbol ) ) as SortedAnimated;
+			this.xBuffMoso = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2ShrinePos, enBuffSymbol ) );
 			this.xBuffMoso.xRenderComponent.v2OffsetRenderPos.Y = -42f;
 			// A negative virtual height is used here while particles use 1f, so the symbol sorts
 			// differently from them.
 			this.xBuffMoso.xRenderComponent.fVirtualHeight = -1f;
 
 			if( bWithText ) {
-				xShrine.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)10 );
+				xShrine.xRenderComponent.AsAnimated().SwitchAnimation(10);
 
 				string strName					= CAS.GetLibraryText( "NoticesAndTips", strDesc );
 				Microsoft.Xna.Framework.Graphics.SpriteFont fntList				= CAS.GetAppropriateFont( "NoticesAndTips", strDesc, FontManager.FontType.Bold8Spacing1 ); 
@@ -135,7 +135,7 @@ namespace Bagmen {
 					Rectangle recFlame = new Rectangle( -6 - 5, -27 - 18, 12 + 10, 24 );
 					var v2FlamePos = Utility.RandomizePositionInsideRectangle( recFlame, CAS.RandomInVisual );
 
-					SortedAnimated sa = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2ShrinePos, this.enFlameType ) ) as SortedAnimated;
+					SortedAnimated sa = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2ShrinePos, this.enFlameType ) );
 					sa.xRenderComponent.v2OffsetRenderPos = v2FlamePos;
 					sa.xRenderComponent.fVirtualHeight = 1f;
 				}

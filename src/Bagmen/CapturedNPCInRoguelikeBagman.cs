@@ -41,8 +41,8 @@ namespace Bagmen {
 			this.lv2ExitBlockades = lv2ExitBlockades;
 			this.enExitBlockadeEffect = enExitBlockadeEffect;
 
-			xCageFront = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( v2CagePos , SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageFront , RenderMaster.SubRenderLayer.Unregistered , Level.WorldRegion.NotLoaded ) );
-			xCageBack = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( v2CagePos , SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageBack , RenderMaster.SubRenderLayer.Unregistered , Level.WorldRegion.NotLoaded ) );
+			xCageFront = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2CagePos, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageFront, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xCageBack = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2CagePos, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageBack, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			// Lowers the back half's virtual height relative to the front so that the two halves
 			// of the cage draw in the correct order around the NPC.
 			xCageBack.xRenderComponent.fVirtualHeight -= 23.0f;
@@ -129,11 +129,11 @@ namespace Bagmen {
 					// from the back sprite. Each flies off in a random direction at a speed from 2
 					// to 3. The second and fourth use animation 10, so alternate bars look
 					// different.
-					effCage = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimatedWithCollision(
-					   xCageBack.xTransform.v2Pos + new Vector2( 0.0f , -16.0f ) ,
-					   SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar ,
-					   Utility.RandomizeVector2Direction( CAS.RandomInVisual ) * ( 2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f ) ,
-					   100000 , 10 , 0.98f ) );
+					effCage = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(
+                       xCageBack.xTransform.v2Pos + new Vector2(0.0f, -16.0f),
+                       SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar,
+                       Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f),
+                       100000, 10, 0.98f));
 
 					effCage.xCollisionComponent.AddMovementCollider( new SphereCollider( 5.0f , Vector2.Zero , effCage.xTransform , 10.0f , effCage ) );
 					// Movement colliders are set to Ghost, so the bars keep moving and are not
@@ -145,11 +145,11 @@ namespace Bagmen {
 						Program.game._EntityMaster_AddWatcher( new Watchers.FadeOutRenderComponent( effCage.xRenderComponent , 90 , 12 , null , 1.0f , 0.0f ) , true );
 					}
 
-					effCage = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimatedWithCollision(
-					   xCageBack.xTransform.v2Pos + new Vector2( 0.0f , -11.0f ) ,
-					   SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar ,
-					   Utility.RandomizeVector2Direction( CAS.RandomInVisual ) * ( 2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f ) ,
-					   100000 , 10 , 0.98f ) );
+					effCage = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(
+                       xCageBack.xTransform.v2Pos + new Vector2(0.0f, -11.0f),
+                       SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar,
+                       Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f),
+                       100000, 10, 0.98f));
 
 					effCage.xCollisionComponent.AddMovementCollider( new SphereCollider( 5.0f , Vector2.Zero , effCage.xTransform , 10.0f , effCage ) );
 					effCage.xCollisionComponent.SetPropertyInGroup( CollisionComponent.ColliderGroup.Movement , CollisionComponent.ColliderProperty.Ghost );
@@ -160,11 +160,11 @@ namespace Bagmen {
 						Program.game._EntityMaster_AddWatcher( new Watchers.FadeOutRenderComponent( effCage.xRenderComponent , 90 , 12 , null , 1.0f , 0.0f ) , true );
 					}
 
-					effCage = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimatedWithCollision(
-					   xCageBack.xTransform.v2Pos + new Vector2( 0.0f , -6.0f ) ,
-					   SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar ,
-					   Utility.RandomizeVector2Direction( CAS.RandomInVisual ) * ( 2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f ) ,
-					   100000 , 10 , 0.98f ) );
+					effCage = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(
+                       xCageBack.xTransform.v2Pos + new Vector2(0.0f, -6.0f),
+                       SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar,
+                       Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f),
+                       100000, 10, 0.98f));
 
 					effCage.xCollisionComponent.AddMovementCollider( new SphereCollider( 5.0f , Vector2.Zero , effCage.xTransform , 10.0f , effCage ) );
 					effCage.xCollisionComponent.SetPropertyInGroup( CollisionComponent.ColliderGroup.Movement , CollisionComponent.ColliderProperty.Ghost );
@@ -174,11 +174,11 @@ namespace Bagmen {
 						Program.game._EntityMaster_AddWatcher( new Watchers.FadeOutRenderComponent( effCage.xRenderComponent , 90 , 12 , null , 1.0f , 0.0f ) , true );
 					}
 
-					effCage = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimatedWithCollision(
-					   xCageBack.xTransform.v2Pos + new Vector2( 0.0f , -1.0f ) ,
-					   SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar ,
-					   Utility.RandomizeVector2Direction( CAS.RandomInVisual ) * ( 2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f ) ,
-					   100000 , 10 , 0.98f ) );
+					effCage = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(
+                       xCageBack.xTransform.v2Pos + new Vector2(0.0f, -1.0f),
+                       SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CageTopBar,
+                       Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (2.0f + (float)CAS.RandomInVisual.NextDouble() * 1.0f),
+                       100000, 10, 0.98f));
 
 					effCage.xCollisionComponent.AddMovementCollider( new SphereCollider( 5.0f , Vector2.Zero , effCage.xTransform , 10.0f , effCage ) );
 					effCage.xCollisionComponent.SetPropertyInGroup( CollisionComponent.ColliderGroup.Movement , CollisionComponent.ColliderProperty.Ghost );
@@ -222,13 +222,13 @@ namespace Bagmen {
 							// and 2.9.
 							float fSpeed = Vector2.Distance( v2RandomPosition , v2Middle ) / 50.0f + 0.8f + 1.3f * (float)CAS.RandomInVisual.NextDouble();
 
-							_Effect_MovingAnimated eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(
-								v2RandomPosition ,
-								SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01 ,
-								v2RandomDirection * fSpeed ,
-								48, 16 ,
-								0.92f ,
-								RenderMaster.SubRenderLayer.Unregistered ) );
+							_Effect_MovingAnimated eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                                v2RandomPosition,
+                                SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01,
+                                v2RandomDirection * fSpeed,
+                                48, 16,
+                                0.92f,
+                                RenderMaster.SubRenderLayer.Unregistered));
 							// Lifts the smoke above the front cage sprite so it draws over the
 							// bars.
 							eff.xRenderComponent.fVirtualHeight += xCageFront.xRenderComponent.fVirtualHeight + 5.0f;
@@ -339,7 +339,7 @@ namespace Bagmen {
 				xRoomBag.AddCollider( colExitCollider );
 
 				foreach( Vector2 v2Blockade in this.lv2ExitBlockades ) {
-					xRoomBag.AddBlockadeEffect( (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Blockade , this.enExitBlockadeEffect , RenderMaster.SubRenderLayer.Unregistered , Level.WorldRegion.NotLoaded ) ) );
+					xRoomBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Blockade, this.enExitBlockadeEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 				}
 			}
 		}

@@ -126,7 +126,7 @@ namespace Bagmen
         /// </summary>
         public void SetDarknessBasedOnCards(int iCards, float fMaxDarkness = 0.85f)
         {
-            this.fTargetDarkness = fMaxDarkness - ((fMaxDarkness - 0.1f) * (((float)iCards) / ((float)this.lv2CardSlotsTL.Count)));
+            this.fTargetDarkness = fMaxDarkness - ((fMaxDarkness - 0.1f) * (iCards / ((float)this.lv2CardSlotsTL.Count)));
             // Only one darkness watcher may run; the previous one is flagged for removal before a
             // new blend starts, otherwise two watchers would fight over the overlay colour.
             if (this.xCurrentDarknessWatcher != null)
@@ -135,7 +135,7 @@ namespace Bagmen
             }
             // The blend always starts from the level's dark colour, not from the colour currently
             // on screen.
-            this.xCurrentDarknessWatcher = (DarknessOverlayColorChange)SoG.Program.game._EntityMaster_AddWatcher(new DarknessOverlayColorChange(SoG.Program.game.xLevelMaster.xCurrentLevel.cDark, (Color)(this.cDarknessColor * this.fTargetDarkness), 30), true);
+            this.xCurrentDarknessWatcher = (DarknessOverlayColorChange)SoG.Program.game._EntityMaster_AddWatcher(new DarknessOverlayColorChange(SoG.Program.game.xLevelMaster.xCurrentLevel.cDark, this.cDarknessColor * this.fTargetDarkness, 30), true);
         }
 
         public void AddFlameAt(Vector2 v2, bool bInstant = false, bool bPostCatalystVersion = false)
@@ -157,7 +157,7 @@ namespace Bagmen
             animations[2] = new Animation(2, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Light" + sColor), new Vector2(12f, 15f), 4, 13, 0x15, 0x17, 0, 0, 0x11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
             // An instant flame starts directly in animation 1, skipping ignition, which is used
             // when redrawing already-lit lanterns on entry or after a refill.
-            SortedAnimated component = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2 + new Vector2(3f, 8f), (ushort)(bInstant ? 1 : 0), animations));
+            SortedAnimated component = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2 + new Vector2(3f, 8f), (ushort)(bInstant ? 1 : 0), animations));
             // Each flame gets a speed between 0.86 and 1.16 so adjacent flames do not flicker in
             // sync.
             component.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.86f + (((float)SoG.CAS.RandomInVisual.NextDouble()) * 0.3f);
@@ -185,7 +185,7 @@ namespace Bagmen
             int iMask = 0;
             while (iMask == 0)
             {
-                iMask = SoG.CAS.RandomInVisual.Next((int)Math.Pow(2.0, (double)lsCues.Count));
+                iMask = SoG.CAS.RandomInVisual.Next((int)Math.Pow(2.0, lsCues.Count));
             }
             for (int i = 0; i < lsCues.Count; i++)
             {
@@ -233,7 +233,7 @@ namespace Bagmen
                 if (iCards > this.iCardsNow)
                 {
                     this.CardAmountIncreased(iCards);
-                    base.SendNetworkInstruction((byte)0, new float[] { iCards });
+                    base.SendNetworkInstruction(0, new float[] { iCards });
                 }
             }
             // One counter is shared by every state; each state transition resets it to 0, and its
@@ -321,7 +321,7 @@ namespace Bagmen
                             {
                                 dictionary2[0].enSpriteEffect = SpriteEffects.FlipHorizontally;
                             }
-                            SortedAnimated animated2 = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos + new Vector2(0f, 0f), 0, dictionary2));
+                            SortedAnimated animated2 = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos + new Vector2(0f, 0f), 0, dictionary2));
                             animated2.xRenderComponent.AsAnimated().fPersistentTimeWarp = 3f;
                             animated2.xRenderComponent.Unregister();
                             // Moved into the GUI render layer so the card draws above the darkened
@@ -331,7 +331,7 @@ namespace Bagmen
                             // Cards drift outward, right for lanterns right of x 320 and left
                             // otherwise, with a slight downward component and a random speed and
                             // time warp per card.
-                            this.lxCardKeepers.Add(new CardKeeper(animated2, new Vector2((float)((v2Pos.X > 320f) ? 1 : -1), 0.1f + (0.1f * ((float)SoG.CAS.RandomInVisual.NextDouble()))) * (1f + (2f * ((float)SoG.CAS.RandomInVisual.NextDouble()))), 0.9f + (0.2f * ((float)SoG.CAS.RandomInVisual.NextDouble()))));
+                            this.lxCardKeepers.Add(new CardKeeper(animated2, new Vector2((v2Pos.X > 320f) ? 1 : -1, 0.1f + (0.1f * ((float)SoG.CAS.RandomInVisual.NextDouble()))) * (1f + (2f * ((float)SoG.CAS.RandomInVisual.NextDouble()))), 0.9f + (0.2f * ((float)SoG.CAS.RandomInVisual.NextDouble()))));
                         }
                     }
                     else if (this.iCardAddCounter == 90)
@@ -343,7 +343,7 @@ namespace Bagmen
                         // animation plays.
                         dictionary3[0] = new Animation(0, 0, SoG.RenderMaster.txNullTex, new Vector2(14f, 14f), 3, 3, 0x1d, 0x1d, 0, 0, 40, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] { 1f })) });
                         dictionary3[1] = new Animation(1, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/Ball"), new Vector2(20f, 20f), 4, 0x23, 0x29, 0x29, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
-                        this.xMidBall = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(319f, 81f), 0, dictionary3));
+                        this.xMidBall = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(319f, 81f), 0, dictionary3));
                         this.xMidBall.xRenderComponent.AsAnimated().fPersistentTimeWarp = 1f;
                         this.xMidBall.xRenderComponent.Unregister();
                         SoG.Program.game.xRenderMaster.RegisterGUIRenderComponent(this.xMidBall.xRenderComponent, true);
@@ -360,7 +360,7 @@ namespace Bagmen
                         keeper.iGlitterCounter++;
                         if (keeper.fCounter < fTurnTime)
                         {
-                            keeper.xCard.xTransform.v2Pos += (Vector2)(v2Direction * (1.5f * (1f - (keeper.fCounter / fTurnTime))));
+                            keeper.xCard.xTransform.v2Pos += v2Direction * (1.5f * (1f - (keeper.fCounter / fTurnTime)));
                             keeper.xCard.xRenderComponent.AsAnimated().fPersistentTimeWarp = 3f - (2f * (keeper.fCounter / fTurnTime));
                         }
                     }
@@ -387,7 +387,7 @@ namespace Bagmen
                         keeper2.xCard.bToBeDestroyed = true;
                         Dictionary<ushort, SoG.Animation> dictionary4 = new Dictionary<ushort, SoG.Animation>();
                         dictionary4[0] = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/EfeTest" + (SoG.CAS.RandomInVisual.Next(2) + 3)), new Vector2(4f, 2f), 4, 1, 9, 100, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
-                        SortedAnimated xCard = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(keeper2.xCard.xTransform.v2Pos, 0, dictionary4));
+                        SortedAnimated xCard = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(keeper2.xCard.xTransform.v2Pos, 0, dictionary4));
                         SoG.Program.game.xRenderMaster.RegisterGUIRenderComponent(xCard.xRenderComponent);
                         xCard.xRenderComponent.cColor = new Color(0xff, 0xec, 0x85);
                         // The first colour assignment is overwritten at once; the streak starts
@@ -433,7 +433,7 @@ namespace Bagmen
                         SoG.Program.game._EffectMaster_CreateParticleExplosion(v2BallCenter, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall }, 0x28, 0f, 0f, 3f, 5f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
                         SoG.Program.game._EffectMaster_CreateParticleExplosion(v2BallCenter, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleMedium }, 30, 1.0367256f, 0f, 3f, 4f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
                         SoG.Program.game._EffectMaster_CreateParticleExplosion(v2BallCenter, new List<SortedAnimated.SortedAnimatedEffects> { SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig }, 20, 2.0734513f, 0f, 2.5f, 3f, 0.95f, 0x2d, 8, SoG.RenderMaster.SubRenderLayer.AboveAll);
-                        this.xCatalyst = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(319f, 175f), new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/Red/CatalystPulse"), new Vector2(9f, 10f), 4, 8, 0x13, 20, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                        this.xCatalyst = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(319f, 175f), new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/Red/CatalystPulse"), new Vector2(9f, 10f), 4, 8, 0x13, 20, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                         // Advanced by 12 ticks and updated once so the catalyst appears mid-pulse
                         // on its first frame.
                         this.xCatalyst.xRenderComponent.AsAnimated().fPassedTicks = 12f;
@@ -473,7 +473,7 @@ namespace Bagmen
                 {
                     // Descent speed ramps by 0.025 per tick up to 0.5; below an offset of -16 it
                     // falls freely, then eases toward -13 where it stops.
-                    float fSpeed = Math.Min((float)0.5f, (float)(((float)this.iCardAddCounter) * 0.025f));
+                    float fSpeed = Math.Min((float)0.5f, (float)(iCardAddCounter * 0.025f));
                     if (this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y < -16f)
                     {
                         this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y += fSpeed;

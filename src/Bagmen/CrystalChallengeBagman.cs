@@ -94,8 +94,8 @@ namespace Bagmen
 
                     if (iFenceID + 1 < lxLaserFence.Count)
                     {
-                        (lxLaserFence[iFenceID].xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                        (lxLaserFence[iFenceID + 1].xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (lxLaserFence[iFenceID].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (lxLaserFence[iFenceID + 1].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else
                     {
@@ -211,23 +211,23 @@ namespace Bagmen
 
             // HP is converted to a fraction of max HP. Each tier below checks that fraction and
             // only ever raises iDamageState.
-            float fHPPercent = (float)xMasterCrystal.xBaseStats.iHP / (float)xMasterCrystal.xBaseStats.iMaxHP;
+            float fHPPercent = xMasterCrystal.xBaseStats.iHP / (float)xMasterCrystal.xBaseStats.iMaxHP;
 
             // Only one branch can run per frame, so a big hit moves up one tier per tick until the
             // state catches up with the HP.
             if (iDamageState <= 0 && fHPPercent < 0.9f)
             {
-                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 iDamageState = 1;
             }
             else if (iDamageState <= 1 && fHPPercent < 0.80f)
             {
-                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 iDamageState = 2;
             }
             else if (iDamageState <= 2 && fHPPercent < 0.70f)
             {
-                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 iDamageState = 3;
 
                 // Dropping below 70% HP moves the waves into their second phase.
@@ -235,7 +235,7 @@ namespace Bagmen
             }
             else if (iDamageState <= 3 && fHPPercent < 0.60f)
             {
-                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                (xGlassEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 iDamageState = 4;
             }
             else if (iDamageState <= 4 && fHPPercent < 0.50f)
@@ -258,12 +258,12 @@ namespace Bagmen
             else if (iDamageState <= 5 && fHPPercent < 0.35f)
             {
                 xCrystalEffect.xRenderComponent.fAlpha = 1.0f;
-                (xCrystalEffect.xRenderComponent  as AnimatedRenderComponent).SwitchAnimation((ushort)0, Animation.CancelOptions.RestartIfPlaying);
+                (xCrystalEffect.xRenderComponent  as AnimatedRenderComponent).SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
                 iDamageState = 6;
             }
             else if (iDamageState <= 6 && fHPPercent < 0.25f)
             {
-                (xCrystalEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                (xCrystalEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 iDamageState = 7;
 
                 // Below 25% HP spawning resumes in the final phase with the highest enemy cap.
@@ -271,7 +271,7 @@ namespace Bagmen
             }
             else if (iDamageState <= 7 && fHPPercent < 0.15f)
             {
-                (xCrystalEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.RestartIfPlaying);
+                (xCrystalEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
                 iDamageState = 8;
             }
             else if (xMasterCrystal.xBaseStats.iHP <= 0 && iDamageState < 10)
@@ -327,7 +327,7 @@ namespace Bagmen
             {
                 // The end is announced to peers, and then the same effects run locally. The
                 // receiving side does this in the INSTR_END_TRAP branch.
-                SendNetworkInstruction((byte)INSTR_END_TRAP);
+                SendNetworkInstruction(INSTR_END_TRAP);
             }
 
             if (bInTrap)
@@ -346,7 +346,7 @@ namespace Bagmen
             {
                 for (int i = 0; i < lxLaserFence.Count; ++i)
                 {
-                    (lxLaserFence[i].xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    (lxLaserFence[i].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID.FlyingTemple_ChallengeSpawnX);
@@ -407,7 +407,7 @@ namespace Bagmen
 
                     for (int i = 0; i < lxLaserFence.Count; ++i)
                     {
-                        (lxLaserFence[i].xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                        (lxLaserFence[i].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
             }
@@ -496,8 +496,8 @@ namespace Bagmen
             {
                 // The opening runs locally and is also forwarded to peers, so every player sees
                 // the fanfare and the gate opening.
-                this.OnInstruction((byte)INSTR_OPEN_KEY_GATE_PART2, new float[] { });
-                SendNetworkInstruction((byte)INSTR_OPEN_KEY_GATE_PART2);
+                this.OnInstruction(INSTR_OPEN_KEY_GATE_PART2, new float[] { });
+                SendNetworkInstruction(INSTR_OPEN_KEY_GATE_PART2);
             }
             else if (byInstructionID == INSTR_OPEN_KEY_GATE_PART2)
             {

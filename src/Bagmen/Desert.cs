@@ -80,10 +80,10 @@ namespace Bagmen
                 {
                     Vector2 pos = new Vector2(397 + iSpawnSpears / 4 * 7, 940);
                     lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(pos,
-                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     pos = new Vector2(383 + iSpawnSpears / 4 * 7, 1107);
                     lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(pos,
-                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 iSpawnSpears++;
                 if (iSpawnSpears > 20)
@@ -120,7 +120,7 @@ namespace Bagmen
                             // is defeated.
                             foreach (Enemy xShadow in bevMarino.lxLivingShadowClones)
                             {
-                                Program.game._Enemy_TakeArbitraryDamage(xShadow, 1, (byte)4);
+                                Program.game._Enemy_TakeArbitraryDamage(xShadow, 1, 4);
                             }
 
                             // Sent to peers first and then run locally. Instruction 4 checks
@@ -191,7 +191,7 @@ namespace Bagmen
                     Enemy xMarino = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival] as Enemy;
                     // Index 0 caches the rival in the field. The later indices use that cached
                     // field rather than looking it up again.
-                    this.xMarino = xMarino as Enemy;
+                    this.xMarino = xMarino;
                     Enemy xShadow = Program.game._EntityMaster_AddEnemy(
                         EnemyCodex.EnemyTypes.MarinoShadowClone, new Vector2(369, 996));
                     (xMarino.xBehaviour as MarinoOneAI).lxLivingShadowClones.Add(xShadow);
@@ -241,7 +241,7 @@ namespace Bagmen
             else if (byInstructionID == 3) // begin fight
             {
                 Enemy xMarino = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival] as Enemy;
-                this.xMarino = xMarino as Enemy;
+                this.xMarino = xMarino;
                 MarinoOneAI bevMarino = xMarino.xBehaviour as MarinoOneAI;
                 foreach (Enemy xShadow in bevMarino.lxLivingShadowClones)
                 {
@@ -314,7 +314,7 @@ namespace Bagmen
                     // Clients arrive here with -2 already set by instruction 7.
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                     {
-                        SendNetworkInstruction(true, (byte)6, afParams[0]);
+                        SendNetworkInstruction(true, 6, afParams[0]);
                     }
                 }
             }
@@ -331,7 +331,7 @@ namespace Bagmen
                         xMainCharDots = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                             Program.game.xGameSessionData.xMainCharacter.xEntity.xTransform.v2Pos,
                             SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots,
-                            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         // Lifts the dots above the character's head and draws them over nearby
                         // sprites.
                         xMainCharDots.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -30);
@@ -358,7 +358,7 @@ namespace Bagmen
                 // If nobody has answered yet, send choice 0 so peers receive a default answer.
                 if (iMorganChoice == -1)
                 {
-                    SendNetworkInstruction(true, (byte)6, 0);
+                    SendNetworkInstruction(true, 6, 0);
                 }
             }
             else if (byInstructionID == 11)
@@ -506,7 +506,7 @@ namespace Bagmen
                                             // Started locally and on peers with the same ID, so
                                             // every machine runs the same opening timeline.
                                             OnInstruction(0);
-                                            SendNetworkInstruction((byte)0);
+                                            SendNetworkInstruction(0);
                                         }
                                     }
                                 }
@@ -552,7 +552,7 @@ namespace Bagmen
                 Animation twirl = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>(
                     @"Bkg/Zone017_Desert/Stuff/Ruin/DragonFinished"), new Vector2(27, 39), 4, 11, 51, 41, 0, 0, 11,
                     Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(321, 153), twirl)) as SortedAnimated;
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(321, 153), twirl));
                 sa.xRenderComponent.fVirtualHeight = 80;
                 sa.bDestroyAtEnd = false;
                 xDragonFlash = sa;

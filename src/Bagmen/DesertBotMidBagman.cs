@@ -134,7 +134,7 @@ namespace Bagmen
                         Vector2 randomDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                         float speed = 10 + CAS.RandomInVisual.Next(10);
 
-                        _Effect_MovingAnimated LWT = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir*speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
+                        _Effect_MovingAnimated LWT = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir * speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
                         LWT.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                         LWT.xRenderComponent.v2OffsetRenderPos = xLeafcifer.xRenderComponent.v2OffsetRenderPos + new Vector2(0, -8);
                     }
@@ -185,7 +185,7 @@ namespace Bagmen
                         Vector2 randomDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                         float speed = 10 + CAS.RandomInVisual.Next(10);
 
-                        _Effect_MovingAnimated LWT = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir * speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
+                        _Effect_MovingAnimated LWT = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir * speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
                         LWT.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                         LWT.xRenderComponent.v2OffsetRenderPos = xLeafcifer.xRenderComponent.v2OffsetRenderPos + new Vector2(0, -8);
                     }
@@ -230,7 +230,7 @@ namespace Bagmen
                         Vector2 randomDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                         float speed = 10 + CAS.RandomInVisual.Next(10);
 
-                        _Effect_MovingAnimated LWT = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir * speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
+                        _Effect_MovingAnimated LWT = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir * speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
                         LWT.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                         LWT.xRenderComponent.v2OffsetRenderPos = xLeafcifer.xRenderComponent.v2OffsetRenderPos + new Vector2(0, -8);
                     }
@@ -307,7 +307,7 @@ namespace Bagmen
                         Vector2 randomDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                         float speed = 10 + CAS.RandomInVisual.Next(10);
 
-                        _Effect_MovingAnimated LWT = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir * speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
+                        _Effect_MovingAnimated LWT = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xLeafcifer.xTransform.v2Pos + randomDir * speed, effect, -randomDir * speed / 16f, 16, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
                         LWT.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                         LWT.xRenderComponent.v2OffsetRenderPos = xLeafcifer.xRenderComponent.v2OffsetRenderPos + new Vector2(0, -8);
                     }
@@ -384,7 +384,7 @@ namespace Bagmen
                                 // they appear in the canopy and can fall back to that line.
                                 float newY = 295f + CAS.RandomInVisual.Next(30);
 
-                                _Effect_MovingAnimated LWT = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(randomPos.X, newY), effect,
+                                _Effect_MovingAnimated LWT = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(randomPos.X, newY), effect,
                                     randomDir * (1f + 1f * (float)CAS.RandomInVisual.NextDouble()), 600 + CAS.RandomInVisual.Next(20), 10, 0.94f, RenderMaster.SubRenderLayer.Unregistered));
                                 LWT.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                                 LWT.xRenderComponent.v2OffsetRenderPos.Y = randomPos.Y - newY;
@@ -489,7 +489,7 @@ namespace Bagmen
                     // Hat is flying away
                     this.xSeagullHat.xRenderComponent.fAlpha = 0;
                     SoG.Animation xHatAnimation = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/Seagull/HatQuest/HatFall"), new Vector2(12, 75), 4, 13, 24, 87, 0, 0, 13, Animation.LoopSettings.Clamp);
-                    SortedAnimated xAnimation = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xSpecialSeagull.xTransform.v2Pos + new Vector2(-2, 66), xHatAnimation));
+                    SortedAnimated xAnimation = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xSpecialSeagull.xTransform.v2Pos + new Vector2(-2, 66), xHatAnimation));
                     xAnimation.xRenderComponent.fVirtualHeight = 200;
 
                     xAnimation.bDestroyAtEnd = false;
@@ -512,7 +512,7 @@ namespace Bagmen
                 {
                     xSeagullHat_Falling.xRenderComponent.fVirtualHeight = 0;
                     SoG.Animation xHatAnimation = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Effects/Smoke Effects/Sand/Circle"), new Vector2(26, 24), 4, 8, 53, 41, 0, 0, 13, Animation.LoopSettings.Clamp);
-                    SortedAnimated xAnimation = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xSeagullHat_Falling.xTransform.v2Pos + new Vector2(0, 8), xHatAnimation));
+                    SortedAnimated xAnimation = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xSeagullHat_Falling.xTransform.v2Pos + new Vector2(0, 8), xHatAnimation));
                     xAnimation.xRenderComponent.fVirtualHeight = 10;
                 }
             }

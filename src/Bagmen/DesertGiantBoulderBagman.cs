@@ -63,7 +63,7 @@ namespace Bagmen
             Dictionary<ushort, Animation> dicAnimations = new Dictionary<ushort, Animation>();
 
             //0
-            this.xGem = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 175f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_BouncingGem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xGem = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 175f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_BouncingGem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             this.xGem.xRenderComponent.fVirtualHeight = 25;
             // Registers the gem under this named slot so other scripted steps can find it.
             Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.GuestOrSign01] = this.xGem;
@@ -79,7 +79,7 @@ namespace Bagmen
             animation = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone017_Desert/Stuff/Ruin/Boulder/Rolling"), new Vector2(102f, 182f), 4, 3, 211, 198, 0, 0, 8, Animation.LoopSettings.Looping);
             dicAnimations.Add(2, animation);
 
-            this.xBoulder = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(317f, 150f), 0, dicAnimations)) as SortedAnimated;
+            this.xBoulder = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(317f, 150f), 0, dicAnimations));
             // The boulder starts 220 units above its ground spot, and falling state 1 lowers this
             // offset back to 0.
             this.xBoulder.xRenderComponent.v2OffsetRenderPos.Y = -220f;
@@ -91,9 +91,9 @@ namespace Bagmen
             this.rcRockShadow.fScale = 0.1f;
             Program.game.xRenderMaster.RegisterBelowSorted(this.rcRockShadow);
 
-            this.xLargeRock = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(321f, 141f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_RoofRockLarge, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.xMediumRock = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(285f, 158f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_RoofRockMedium, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.xSmallRock = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(339f, 152f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_RoofRockSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xLargeRock = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(321f, 141f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_RoofRockLarge, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.xMediumRock = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(285f, 158f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_RoofRockMedium, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.xSmallRock = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(339f, 152f), SortedAnimated.SortedAnimatedEffects._Unique_Desert_RoofRockSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // Each roof rock starts lifted by its own offset. Update drops them to 0 once
             // iFallingRocksCounter passes that rock's start frame.
             this.xLargeRock.xRenderComponent.v2OffsetRenderPos.Y = -250f;
@@ -212,11 +212,11 @@ namespace Bagmen
                     CAS.Camera.SetShake(65);
 
                     Animation sandAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Grab/SandEffectAppear"), new Vector2(48, 60), 4, 16, 99, 80, 0, 0, 8, Animation.LoopSettings.Clamp);
-                    SortedAnimated sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBoulder.xTransform.v2Pos + new Vector2(0f, 9f), sandAnim)) as SortedAnimated;
+                    SortedAnimated sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBoulder.xTransform.v2Pos + new Vector2(0f, 9f), sandAnim));
                     sandBoom.xRenderComponent.fVirtualHeight = this.xBoulder.xRenderComponent.fVirtualHeight + 2f;
-                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBoulder.xTransform.v2Pos + new Vector2(-40f, -5f), sandAnim)) as SortedAnimated;
+                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBoulder.xTransform.v2Pos + new Vector2(-40f, -5f), sandAnim));
                     sandBoom.xRenderComponent.fVirtualHeight = this.xBoulder.xRenderComponent.fVirtualHeight + 7f;
-                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBoulder.xTransform.v2Pos + new Vector2(40f, -5f), sandAnim)) as SortedAnimated;
+                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBoulder.xTransform.v2Pos + new Vector2(40f, -5f), sandAnim));
                     sandBoom.xRenderComponent.fVirtualHeight = this.xBoulder.xRenderComponent.fVirtualHeight + 7f;
                 }
             }
@@ -298,11 +298,11 @@ namespace Bagmen
                     IEffect pFX = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xBoulder.xTransform.v2Pos + new Vector2(0f, 1f), this.xBoulder.xRenderComponent, 0.04f, 0.95f, 0.008f));
                     pFX.xRenderComponent.fVirtualHeight = 2f;
                     Animation sandAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Grab/SandEffectAppear"), new Vector2(48f, 60f), 4, 16, 99, 80, 0, 0, 8, Animation.LoopSettings.Clamp);
-                    SortedAnimated sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(262f, 857f), sandAnim)) as SortedAnimated;
+                    SortedAnimated sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(262f, 857f), sandAnim));
                     sandBoom.xRenderComponent.fVirtualHeight = this.xBoulder.xRenderComponent.fVirtualHeight + 15f;
-                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(376f, 857f), sandAnim)) as SortedAnimated;
+                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(376f, 857f), sandAnim));
                     sandBoom.xRenderComponent.fVirtualHeight = this.xBoulder.xRenderComponent.fVirtualHeight + 15f;
-                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(319f, 862f), sandAnim)) as SortedAnimated;
+                    sandBoom = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(319f, 862f), sandAnim));
                     sandBoom.xRenderComponent.fVirtualHeight = this.xBoulder.xRenderComponent.fVirtualHeight + 15f;
                     // This swaps the whole arch for its broken version. The new collider matches
                     // the one OnAdd registers for an already completed fight.
@@ -343,7 +343,7 @@ namespace Bagmen
                         // grows as each rock is added, so kinds and timings alternate through the
                         // list instead of repeating.
                         SortedAnimated sortRock = SortedAnimated.CreateChameleon(v2Final, 0, (Program.game.lxEffects.Count % 2 == 0) ? dicRock : dicRockSmall);
-                        FallingThing fallRock = Program.game._EffectMaster_AddEffect(new FallingThing(sortRock, v2Final, v2Final.Y - v2Pos.Y, 0.1f + (Program.game.lxEffects.Count % 3) * 0.05f, 0.08f, 1.05f, iType)) as FallingThing;
+                        FallingThing fallRock = Program.game._EffectMaster_AddEffect(new FallingThing(sortRock, v2Final, v2Final.Y - v2Pos.Y, 0.1f + (Program.game.lxEffects.Count % 3) * 0.05f, 0.08f, 1.05f, iType));
 
                         StaticRenderComponent shadowRock = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Tai Ming/Echo Spirit/Death/Shadow"));
                         shadowRock.v2Offset = new Vector2(6f, 4f);
@@ -363,7 +363,7 @@ namespace Bagmen
                     };
                     foreach (Vector2 v2Target in v2Puffs)
                     {
-                        SortedAnimated smoke = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Target, smokeAnim)) as SortedAnimated;
+                        SortedAnimated smoke = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Target, smokeAnim));
                         // The virtual height is measured from ground line 860. For example, a puff
                         // at Y 772 gets height 88, so it draws at its lifted spot.
                         smoke.xRenderComponent.fVirtualHeight = 860 - v2Target.Y;
@@ -467,7 +467,7 @@ namespace Bagmen
                 // Eight spears 7 units apart span X 296 to 345 along the fence line at Y 1026.
                 for (int i = 0; i < 8; i++)
                 {
-                    this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(296 + i * 7, 1026), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                    this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(296 + i * 7, 1026), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)));
                 }
 
                 this.iBoulderState = 1; //Falling
@@ -547,7 +547,7 @@ namespace Bagmen
                     Program.game.xCollisionMaster.RegisterStaticCollider_Outline(this.colFightColliders);
                     for (int i = 0; i < 8; i++)
                     {
-                        this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(296 + i * 7, 1026), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                        this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(296 + i * 7, 1026), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)));
                     }
                 }
 

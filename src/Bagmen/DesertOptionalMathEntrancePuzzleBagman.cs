@@ -162,7 +162,7 @@ namespace Bagmen
                     {
                         // Instruction 4 sends the resulting digit instead of a press, so clients
                         // set the same value rather than stepping again from their own state.
-                        SendNetworkInstruction(4, i, (int)iTarget);
+                        SendNetworkInstruction(4, i, iTarget);
                     }
                 }
             }

@@ -164,7 +164,7 @@ namespace Bagmen
 				}
 				SoG.Program.game.xSoundSystem.PlayCue("Itemdrop", v2Pos);
 				Animation xAnim = new Animation(0, 1, SoG.CAS.RegionContent.Load<Texture2D>("GUI/HUD/Roguelike/TreatsCurses/Arrow"), new Vector2(7, 18), 4, 8, 15, 19, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[0]);
-				SortedAnimated xArrow = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
+				SortedAnimated xArrow = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
 				xArrow.xRenderComponent.fVirtualHeight = 200;
 				// Keyed by flavor index so a later deselect can find and fade this exact arrow.
 				dixArrows[iFlavor] = xArrow;
@@ -311,7 +311,7 @@ namespace Bagmen
 					else if (iMode == 2) { sRace = "MushroomB"; }
 
 					Animation xAnim = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/ShroomSailor/"+sRace+"/Down"), new Vector2(13, 37), 4, 8, 26, 42, 0, 0, 14, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
-					SortedAnimated xMan = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1148, 672), xAnim));
+					SortedAnimated xMan = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1148, 672), xAnim));
 					lxShroomSailorCargoMen.Add(xMan);
 				}
 				if (iSteveCutscenCounter == 300)
@@ -330,7 +330,7 @@ namespace Bagmen
 
 				if ((this.iCounter % 6) == 0)
 				{
-					_Effect_MovingAnimated xSmoke = (_Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xShroom.xTransform.v2Pos + new Vector2(-8 + SoG.CAS.RandomInVisual.Next(16), 4), SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, new Vector2(0, 2), 100, 0, 0.995f, RenderMaster.SubRenderLayer.Unregistered));
+					_Effect_MovingAnimated xSmoke = SoG.Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xShroom.xTransform.v2Pos + new Vector2(-8 + SoG.CAS.RandomInVisual.Next(16), 4), SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, new Vector2(0, 2), 100, 0, 0.995f, RenderMaster.SubRenderLayer.Unregistered));
 					xSmoke.xRenderComponent.fVirtualHeight = 0;
 					xSmoke.xRenderComponent.fAlpha = 0.6f;
 				}
@@ -354,14 +354,14 @@ namespace Bagmen
 				if ((iSteveCutscenCounter % 60) == 0 || (iSteveCutscenCounter % 60) == 44)
 				{
 					Animation xAnim = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Intro/WaterRingA"), new Vector2(20, 15), 6, 11, 39, 30, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-					_Effect_MovingAnimated xRing = (_Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(SoG.Program.game.xLevelMaster.dsxNamedEntities["shroomboat"].xTransform.v2Pos + new Vector2(200, -15 + SoG.CAS.RandomInVisual.Next(30)), xAnim, new Vector2(fSail, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted));
+					_Effect_MovingAnimated xRing = SoG.Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(SoG.Program.game.xLevelMaster.dsxNamedEntities["shroomboat"].xTransform.v2Pos + new Vector2(200, -15 + SoG.CAS.RandomInVisual.Next(30)), xAnim, new Vector2(fSail, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted));
 					xRing.xRenderComponent.fVirtualHeight = -100;
 					xRing.xRenderComponent.fAlpha = 0.75f;
 				}
 				if ((iSteveCutscenCounter % 60) == 22)
 				{
 					Animation xAnim = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Intro/WaterRingB"), new Vector2(20, 15), 6, 13, 49, 36, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-					_Effect_MovingAnimated xRing = (_Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(SoG.Program.game.xLevelMaster.dsxNamedEntities["shroomboat"].xTransform.v2Pos + new Vector2(200, -15 + SoG.CAS.RandomInVisual.Next(30)), xAnim, new Vector2(fSail, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted));
+					_Effect_MovingAnimated xRing = SoG.Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(SoG.Program.game.xLevelMaster.dsxNamedEntities["shroomboat"].xTransform.v2Pos + new Vector2(200, -15 + SoG.CAS.RandomInVisual.Next(30)), xAnim, new Vector2(fSail, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted));
 					xRing.xRenderComponent.fVirtualHeight = -100;
 					xRing.xRenderComponent.fAlpha = 0.75f;
 				}
@@ -690,7 +690,7 @@ namespace Bagmen
 
 				string sRace = "MushroomB";
 				Animation xAnim = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/ShroomSailor/" + sRace + "/Down"), new Vector2(13, 37), 4, 1, 26, 42, 0, 0, 14, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
-				SortedAnimated xMan = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(979, 1153) + new Vector2 (47,12), xAnim));
+				SortedAnimated xMan = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(979, 1153) + new Vector2(47, 12), xAnim));
 				xMan.xRenderComponent.fVirtualHeight = 150;
 
 				lxTransformsAttachedToShroomBoat.Add(xShroom.xTransform);
@@ -762,7 +762,7 @@ namespace Bagmen
 					this.iPennChoice = -2;
 					if (SoG.CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
 					{
-						xMainCharDots = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(SoG.Program.game.xGameSessionData.xMainCharacter.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						xMainCharDots = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(SoG.Program.game.xGameSessionData.xMainCharacter.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						xMainCharDots.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -30);
 						xMainCharDots.xRenderComponent.fVirtualHeight = 30;
 						return;

@@ -136,7 +136,7 @@ namespace Bagmen
                 {
                     if (iCounter == iDuration + i * 6)
                     {
-                        lxCactus[i].xRenderComponent.SwitchAnimation((ushort)2);
+                        lxCactus[i].xRenderComponent.SwitchAnimation(2);
                     }
                 }
 
@@ -229,7 +229,7 @@ namespace Bagmen
 
                 float fRand = (float)rnd.NextDouble();
 
-                _Effect_MovingAnimated effect = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                _Effect_MovingAnimated effect = Program.GetTheGame()._EffectMaster_AddEffect(
                     new _Effect_MovingAnimated(xTransform.v2Pos + new Vector2(0, -4),
                     SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge_Particle,
                     v2Speed * (3 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.5f),

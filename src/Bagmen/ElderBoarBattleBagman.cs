@@ -114,13 +114,13 @@ namespace Bagmen
 
             Game1 game = Program.game;
 
-            this.rcLeftDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.rcLeftDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.rcLeftDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.rcLeftDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
-            this.rcRightDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            this.rcRightDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.rcRightDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.rcRightDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
-            this.rcTopDoor = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516f, 243f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.rcTopDoor = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516f, 243f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             // Starting layout is all doors closed: the side-door colliders are off and only
             // colMidClosed blocks the top gate.
@@ -151,11 +151,11 @@ namespace Bagmen
         #region Doors
         private void OpenLeftDoor()
         {
-            (this.rcLeftDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcLeftDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
             this.rcLeftDoor1.xRenderComponent.fVirtualHeight = 21f;
 
             this.rcLeftDoor2.xRenderComponent.fVirtualHeight = -2f;
-            (this.rcLeftDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcLeftDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
             this.colLeft1.bIsActive = true;
             this.colLeft2.bIsActive = true;
@@ -163,26 +163,26 @@ namespace Bagmen
             // The float parameter names the door for OnInstruction: 1 is left, 2 is top, 3 is
             // right. The other door methods use the same mapping.
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.OpenDoor, 1f);
+                this.SendNetworkInstruction(InstructionID.OpenDoor, 1f);
         }
         private void CloseLeftDoor()
         {
-            (this.rcLeftDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcLeftDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
             this.rcLeftDoor1.xRenderComponent.fVirtualHeight = -50f;
 
             this.rcLeftDoor2.xRenderComponent.fVirtualHeight = -50f;
-            (this.rcLeftDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcLeftDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 
             this.colLeft1.bIsActive = false;
             this.colLeft2.bIsActive = false;
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.CloseDoor, 1f);
+                this.SendNetworkInstruction(InstructionID.CloseDoor, 1f);
         }
 
         private void OpenTopDoor()
         {
-            (this.rcTopDoor.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcTopDoor.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
             // Opening swaps the single blocking box for the two gate-post boxes, and closing
             // reverses it. The three mid colliders are always toggled together.
@@ -193,11 +193,11 @@ namespace Bagmen
             Program.game.xSoundSystem.PlayInterfaceCue("Gates_open");
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.OpenDoor, 2f);
+                this.SendNetworkInstruction(InstructionID.OpenDoor, 2f);
         }
         private void CloseTopDoor()
         {
-            (this.rcTopDoor.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcTopDoor.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 
             this.colMid1.bIsActive = false;
             this.colMid2.bIsActive = false;
@@ -206,36 +206,36 @@ namespace Bagmen
             Program.game.xSoundSystem.PlayInterfaceCue("Gates_close");
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.CloseDoor, 2f);
+                this.SendNetworkInstruction(InstructionID.CloseDoor, 2f);
         }
 
         private void OpenRightDoor()
         {
-            (this.rcRightDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcRightDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
             this.rcRightDoor1.xRenderComponent.fVirtualHeight = 16f;
 
             this.rcRightDoor2.xRenderComponent.fVirtualHeight = -8f;
-            (this.rcRightDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcRightDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
             this.colRight1.bIsActive = true;
             this.colRight2.bIsActive = true;
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.OpenDoor, 3f);
+                this.SendNetworkInstruction(InstructionID.OpenDoor, 3f);
         }
         private void CloseRightDoor()
         {
-            (this.rcRightDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcRightDoor1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
             this.rcRightDoor1.xRenderComponent.fVirtualHeight = -50f;
 
             this.rcRightDoor2.xRenderComponent.fVirtualHeight = -50f;
-            (this.rcRightDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+            (this.rcRightDoor2.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 
             this.colRight1.bIsActive = false;
             this.colRight2.bIsActive = false;
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.CloseDoor, 3f);
+                this.SendNetworkInstruction(InstructionID.CloseDoor, 3f);
         }
         #endregion
 
@@ -260,7 +260,7 @@ namespace Bagmen
             lxIceThorns.Add(dc);
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.SpawnBigIceThorn, v2Position.X, v2Position.Y, iID);
+                this.SendNetworkInstruction(InstructionID.SpawnBigIceThorn, v2Position.X, v2Position.Y, iID);
         }
         #endregion
 
@@ -306,7 +306,7 @@ namespace Bagmen
             this.lxEnemiesInWave.Add(e);
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server) 
-                this.SendNetworkInstruction((byte)InstructionID.SpawnEnemy, (int)enType, v2Pos.X, v2Pos.Y, (ushort)iEnemyID);
+                this.SendNetworkInstruction(InstructionID.SpawnEnemy, (int)enType, v2Pos.X, v2Pos.Y, iEnemyID);
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace Bagmen
             boarLeft.rcRegularHPRenderComponent.Unregister();
             boarLeft.bDisplayNameOnHit = false;
 
-            boarLeft.xRenderComponent.SwitchAnimation((ushort)1);
+            boarLeft.xRenderComponent.SwitchAnimation(1);
 
             this.lxEnemiesInWave.Add(boarLeft);
 
@@ -340,7 +340,7 @@ namespace Bagmen
             boarRight.rcRegularHPRenderComponent.Unregister();
             boarRight.bDisplayNameOnHit = false;
 
-            boarRight.xRenderComponent.SwitchAnimation((ushort)3);
+            boarRight.xRenderComponent.SwitchAnimation(3);
 
             if (bRefight)
             {
@@ -366,7 +366,7 @@ namespace Bagmen
             Program.game.xGameSessionData.hsActiveStringFlags.Add("instaboar");
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                this.SendNetworkInstruction((byte)InstructionID.SpawnBoar, (ushort)iEnemyID);
+                this.SendNetworkInstruction(InstructionID.SpawnBoar, iEnemyID);
         }
 
         #endregion
@@ -456,7 +456,7 @@ namespace Bagmen
                 // just above the top edge.
                 if (this.iConfettiCounter % 2 == 0)
                 {
-                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)r.Next(630), -10f), SortedAnimated.SortedAnimatedEffects.Confetti01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(r.Next(630), -10f), SortedAnimated.SortedAnimatedEffects.Confetti01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                     lxConfettiLol.Add(sa);
                 }
@@ -495,19 +495,19 @@ namespace Bagmen
                     this.bHasDisplayedDialogueThisWave = true;
                     this.xDialogueWatcher = Program.game._EntityMaster_AddWatcher(new Watchers.AutoDialogueDisplayWatcher("EvergrindArena", "WordFromOurSponsors_Announcement01"), true) as Watchers.AutoDialogueDisplayWatcher;
                     // Mirrored to clients with the announcement number (1 to 3).
-                    this.SendNetworkInstruction((byte)InstructionID.DisplayDialogue, 1f);
+                    this.SendNetworkInstruction(InstructionID.DisplayDialogue, 1f);
                 }
                 else if (this.iWaveSpawnsCompleted == 2 && this.iEnemiesDefeatedInWave == 3 && !this.bHasDisplayedDialogueThisWave)
                 {
                     this.bHasDisplayedDialogueThisWave = true;
                     this.xDialogueWatcher = Program.game._EntityMaster_AddWatcher(new Watchers.AutoDialogueDisplayWatcher("EvergrindArena", "WordFromOurSponsors_Announcement02"), true) as Watchers.AutoDialogueDisplayWatcher;
-                    this.SendNetworkInstruction((byte)InstructionID.DisplayDialogue, 2f);
+                    this.SendNetworkInstruction(InstructionID.DisplayDialogue, 2f);
                 }
                 else if (this.iWaveSpawnsCompleted == 3 && this.iEnemiesDefeatedInWave == 3 && !this.bHasDisplayedDialogueThisWave)
                 {
                     this.bHasDisplayedDialogueThisWave = true;
                     this.xDialogueWatcher = Program.game._EntityMaster_AddWatcher(new Watchers.AutoDialogueDisplayWatcher("EvergrindArena", "WordFromOurSponsors_Announcement03"), true) as Watchers.AutoDialogueDisplayWatcher;
-                    this.SendNetworkInstruction((byte)InstructionID.DisplayDialogue, 3f);
+                    this.SendNetworkInstruction(InstructionID.DisplayDialogue, 3f);
                 }
 
                 // A wave ends when nothing tracked is alive and the wave's own end frame has reset
@@ -527,7 +527,7 @@ namespace Bagmen
                     else if (this.xDialogueWatcher.iTextSpeed > 1)
                     {
                         this.xDialogueWatcher.iTextSpeed = 1;
-                        SendNetworkInstruction((byte)InstructionID.Speedup);
+                        SendNetworkInstruction(InstructionID.Speedup);
                     }
                 }
             }
@@ -797,7 +797,7 @@ namespace Bagmen
                         this.xDialogueWatcher = Program.game._EntityMaster_AddWatcher(new Watchers.AutoDialogueDisplayWatcher("EvergrindArena", "WordFromOurSponsors_Announcement04"), true) as Watchers.AutoDialogueDisplayWatcher;
                         this.bHasDisplayedDialogueThisWave = true;
 
-                        this.SendNetworkInstruction((byte)InstructionID.DisplayDialogue, 4f);
+                        this.SendNetworkInstruction(InstructionID.DisplayDialogue, 4f);
                     }
 
                     // Pins the counter at 1 while the announcement is on screen. Example: the

@@ -76,7 +76,7 @@ namespace Bagmen
                 else if (iSpaceTransitionState == 2)
                 {
                     // The alpha climbs 1/16 per frame and reaches 1 at frame 16.
-                    rcBlackFade.fAlpha = (float)iSpaceTransitionCounter / (float)a;
+                    rcBlackFade.fAlpha = iSpaceTransitionCounter / (float)a;
 
                     if (iSpaceTransitionCounter == a)
                     {
@@ -116,7 +116,7 @@ namespace Bagmen
                 else if (iSpaceTransitionState == 4)
                 {
                     // Mirror of state 2: the alpha drops from 1 to 0 over the same 16 frames.
-                    rcBlackFade.fAlpha = 1 - (float)iSpaceTransitionCounter / (float)a;
+                    rcBlackFade.fAlpha = 1 - iSpaceTransitionCounter / (float)a;
 
                     if (iSpaceTransitionCounter == a)
                     {
@@ -185,7 +185,7 @@ namespace Bagmen
                 // times the number of players in the run.
                 int iAvgBaseHP = Program.game._Player_CalculateBaseMaxHPOfLevel(CAS.LocalPlayer.xViewStats.iLevel);
                 int iFactormaxBase = 4;
-                iAvgBaseHP = (int)(iAvgBaseHP * iFactormaxBase);
+                iAvgBaseHP = iAvgBaseHP * iFactormaxBase;
                 iAvgBaseHP *= Program.game.xGameSessionData.xRogueLikeSession.iPlayersInRun;
                 // Example: a 1000 allowance and 250 damage taken give (1 - 0.25) * 4 = 3. The
                 // result is clamped at 0 but can go above 4 if the damage counter is negative.

@@ -45,7 +45,7 @@ namespace Bagmen
 			// The pool size is fixed at 40; nothing here adds more later.
 			for (int i = 0; i < 40; i++)
 			{
-				Enemy enemy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Boss_Bishop, new Vector2(-10000f, (float)(100 * i)), 1, 0f, false, Enemy.SpawnEffectType.None, new float[0]);
+				Enemy enemy = Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Boss_Bishop, new Vector2(-10000f, 100 * i), 1, 0f, false, Enemy.SpawnEffectType.None, new float[0]);
 				(enemy.xBehaviour as BishopAI).xRulerBishop = this.xBishop;
 				this.xBishop.lxBishopPool.Add(enemy.xBehaviour as BishopAI);
 				(enemy.xBehaviour as BishopAI).MakeUntargetable();
@@ -75,14 +75,14 @@ namespace Bagmen
 					CAS.Camera.SetShake(40);
 					Vector2 v2BishopPos = new Vector2(327f, 151f);
 					CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Bishop).xTransform.SetBoth(v2BishopPos);
-					SortedAnimated xSmoke = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BishopPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+					SortedAnimated xSmoke = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2BishopPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xSmoke.xRenderComponent.fVirtualHeight = 5f;
 					CAS.SoundSystem.PlayCue("ShadowClone_MaxLevel", v2BishopPos);
 					CAS.SoundSystem.QueueSong("TheUnknown");
 				}
 				else if (this.iEndingCounter == 210)
 				{
-					((CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Bishop) as NPC).xRenderComponent as AnimatedRenderComponent).SwitchAnimation(140);
+					(CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Bishop) as NPC).xRenderComponent.SwitchAnimation(140);
 					this.iEndingState = 0;
 				}
 			}
@@ -161,7 +161,7 @@ namespace Bagmen
 				// Each frame advances the sweep by two passes of 1/60 each: frame 1 draws progress
 				// 0 and 1/60, frame 2 draws 1/80 and 1/80+1/60, so the bands overlap, and the loop
 				// ends once the second pass reaches 1, on about frame 66.
-				float fProgress = (float)(this.iFireStarter - 1) / 80f;
+				float fProgress = (this.iFireStarter - 1) / 80f;
 				Vector2 v2Origin = new Vector2(94f, 126f);
 				Vector2 v2Centre = new Vector2(318f, 214f);
 				for (int iPass = 0; iPass < 2; iPass++)
@@ -175,7 +175,7 @@ namespace Bagmen
 						// turn back so progress 0 points straight up; 40 steps of 7 units (300/40,
 						// integer division) reach 273 units out, and subtracting v2Origin turns
 						// the point into mask pixel coordinates.
-						Vector2 v2Point = v2Centre + Utility.RadiansToVector2(fAngle - 1.5707964f) * (float)iStep * (float)iStepLength - v2Origin;
+						Vector2 v2Point = v2Centre + Utility.RadiansToVector2(fAngle - 1.5707964f) * iStep * iStepLength - v2Origin;
 						int iX = (int)v2Point.X;
 						int iY = (int)v2Point.Y;
 						// The mask is read as 446 pixels wide and the red channel above 100 marks
@@ -201,11 +201,11 @@ namespace Bagmen
 							}
 							// The fixed seed of 11 makes the jitter, start frame and speed of the
 							// flames repeat identically each time the sweep runs.
-							Vector2 v2FirePos = v2Origin + new Vector2(0f, 7f) + new Vector2((float)iX, (float)iY) + new Vector2((float)(-3 + this.ranFireStarter.Next(7)), (float)(-3 + this.ranFireStarter.Next(7)));
-							SortedAnimated xFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enFireEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+							Vector2 v2FirePos = v2Origin + new Vector2(0f, 7f) + new Vector2(iX, iY) + new Vector2(-3 + this.ranFireStarter.Next(7), -3 + this.ranFireStarter.Next(7));
+							SortedAnimated xFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enFireEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 							// Random start ticks and a speed between 0.8 and 1.2 keep neighbouring
 							// flames from animating in step.
-							xFire.xRenderComponent.AsAnimated().fPassedTicks = (float)this.ranFireStarter.Next(20);
+							xFire.xRenderComponent.AsAnimated().fPassedTicks = this.ranFireStarter.Next(20);
 							xFire.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.8f + 0.4f * (float)this.ranFireStarter.NextDouble();
 							this.lxFireToDisappear.Add(xFire);
 							// Only the first side of the ring gets a rising smoke puff.
@@ -213,7 +213,7 @@ namespace Bagmen
 						}
 						// The mirrored ray, at minus the same angle, so both halves of the ring
 						// close together and meet at the bottom once progress hits 1.
-						v2Point = v2Centre + Utility.RadiansToVector2(-fAngle - 1.5707964f) * (float)iStep * (float)iStepLength - v2Origin;
+						v2Point = v2Centre + Utility.RadiansToVector2(-fAngle - 1.5707964f) * iStep * iStepLength - v2Origin;
 						iX = (int)v2Point.X;
 						iY = (int)v2Point.Y;
 						iIndex = iX + iY * 446;
@@ -229,9 +229,9 @@ namespace Bagmen
 							{
 								enFireEffect2 = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_CircleFireMedium;
 							}
-							Vector2 v2FirePos2 = v2Origin + new Vector2(0f, 7f) + new Vector2((float)iX, (float)iY) + new Vector2((float)(-3 + this.ranFireStarter.Next(7)), (float)(-3 + this.ranFireStarter.Next(7)));
-							SortedAnimated xFire2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos2, enFireEffect2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-							xFire2.xRenderComponent.AsAnimated().fPassedTicks = (float)this.ranFireStarter.Next(20);
+							Vector2 v2FirePos2 = v2Origin + new Vector2(0f, 7f) + new Vector2(iX, iY) + new Vector2(-3 + this.ranFireStarter.Next(7), -3 + this.ranFireStarter.Next(7));
+							SortedAnimated xFire2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos2, enFireEffect2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+							xFire2.xRenderComponent.AsAnimated().fPassedTicks = this.ranFireStarter.Next(20);
 							xFire2.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.8f + 0.4f * (float)this.ranFireStarter.NextDouble();
 							this.lxFireToDisappear.Add(xFire2);
 						}
@@ -313,7 +313,7 @@ namespace Bagmen
 						// Damage per tick is taken from the boss's attack stat.
 						gasCloud.afCloudParameters = new float[]
 						{
-							(float)iATK,
+                            iATK,
 							60f
 						};
 						gasCloud.v2Direction = Utility.RandomizeVector2Direction(CAS.RandomInLogic);
@@ -410,7 +410,7 @@ namespace Bagmen
 					Vector2 centrePointInAbsoluteCoords = new Vector2(318f, 212f);
 					// 4 clears a safe circle in the centre that grows with the party: radius 30
 					// for one player, 66 for four, and clouds get 18 extra units of reach.
-					float fRadius = (float)(30 + (CAS.NumberOfLivingPlayers - 1) * 12);
+					float fRadius = 30 + (CAS.NumberOfLivingPlayers - 1) * 12;
 					foreach (SortedAnimated sortedAnimated in this.lxFirePyreFires)
 					{
 						if (Vector2.Distance(centrePointInAbsoluteCoords, sortedAnimated.xTransform.v2Pos) <= fRadius)
@@ -441,8 +441,8 @@ namespace Bagmen
 					{
 						this.SendNetworkInstruction(16, new float[]
 						{
-							(float)CAS.FrameDelayOfWorstClient
-						});
+                            CAS.FrameDelayOfWorstClient
+                        });
 						this.xBishop.iDelayOfWorstClient = CAS.FrameDelayOfWorstClient;
 						return;
 					}
@@ -494,7 +494,7 @@ namespace Bagmen
 							new Vector2(365f, 258f),
 							new Vector2(286f, 252f)
 						};
-						Vector2 v2Target = lv2Positions[(int)playerView.xEntity.byPlayerNumberOnServer];
+						Vector2 v2Target = lv2Positions[playerView.xEntity.byPlayerNumberOnServer];
 						playerView.xEntity.xTransform.SetBoth(v2Target);
 						Program.game._EffectMaster_CreateParticleExplosion(v2Target + new Vector2(0f, -8f), new List<SortedAnimated.SortedAnimatedEffects>
 						{
@@ -562,7 +562,7 @@ namespace Bagmen
 							// 10 creates the catalyst above the NPC with its shadow sharing the
 							// same transform, so the shadow follows it when state 2 lifts the
 							// catalyst.
-							this.xCatalyst = (Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2CatalystPos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/Green/CatalystPulse"), new Vector2(9f, 10f), 4, 8, 19, 20, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0]))) as SortedAnimated);
+							this.xCatalyst = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2CatalystPos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/Green/CatalystPulse"), new Vector2(9f, 10f), 4, 8, 19, 20, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
 							this.xCatalyst.xRenderComponent.AsAnimated().fPassedTicks = 12f;
 							this.xCatalyst.xRenderComponent.Update();
 							this.xCatalyst.xRenderComponent.v2OffsetRenderPos.Y = -16f;
@@ -648,9 +648,9 @@ namespace Bagmen
 									{
 										enParticle = SortedAnimated.SortedAnimatedEffects._HitEffect_SummerOrbParticleBig;
 									}
-									_Effect_MovingAnimated effect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Bishop).xTransform.v2Pos + new Vector2(0f, -16f), enParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (1f + 2f * (float)CAS.RandomInVisual.NextDouble()), 120, 10, 0.89f, RenderMaster.SubRenderLayer.AboveSorted)) as _Effect_MovingAnimated;
+									_Effect_MovingAnimated effect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Bishop).xTransform.v2Pos + new Vector2(0f, -16f), enParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (1f + 2f * (float)CAS.RandomInVisual.NextDouble()), 120, 10, 0.89f, RenderMaster.SubRenderLayer.AboveSorted));
 									effect.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.8f + 0.4f * (float)CAS.RandomInVisual.NextDouble();
-									effect = (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Bishop).xTransform.v2Pos + new Vector2(0f, -16f), enParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (3f + 2f * (float)CAS.RandomInVisual.NextDouble()), 120, 10, 0.87f, RenderMaster.SubRenderLayer.AboveSorted)) as _Effect_MovingAnimated);
+									effect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Bishop).xTransform.v2Pos + new Vector2(0f, -16f), enParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (3f + 2f * (float)CAS.RandomInVisual.NextDouble()), 120, 10, 0.87f, RenderMaster.SubRenderLayer.AboveSorted));
 									effect.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.8f + 0.4f * (float)CAS.RandomInVisual.NextDouble();
 								}
 								CAS.Camera.SetShake(50);

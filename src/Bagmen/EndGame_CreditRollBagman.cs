@@ -116,11 +116,11 @@ namespace Bagmen
                 // because the Update formulas keep climbing past 1 after their fade length.
                 if (enState == State.TheEnd)
                 {
-                    fTheEndAlpha = Math.Min(1f, (float)iCounter / 60f);
+                    fTheEndAlpha = Math.Min(1f, iCounter / 60f);
                 }
                 else if (enState == State.TheEndQuestionMark)
                 {
-                    fQuestionAlpha = Math.Min(1f, (float)iCounter / 60f);
+                    fQuestionAlpha = Math.Min(1f, iCounter / 60f);
                 }
             }
             else if (enState == State.IxnoVia)
@@ -213,7 +213,7 @@ namespace Bagmen
                     // frames and is gone by frame 100 of the roll.
                     if (iCounter > iFadeInTime)
                     {
-                        fAlphaBoost = Math.Max(0f, 1f - ((float)(iCounter - iFadeInTime) / (float)60));
+                        fAlphaBoost = Math.Max(0f, 1f - ((iCounter - iFadeInTime) / (float)60));
                     }
 
                     fntUse = SoG.FontManager.Verdana20;
@@ -307,7 +307,7 @@ namespace Bagmen
 
                     float fAlphaBoost = 1f;
                     if (iCountOffset >= lxCreditEntries.Count)
-                        fAlphaBoost = 1f - ((float)iCounter / (float)60);
+                        fAlphaBoost = 1f - (iCounter / (float)60);
 
                     fntUse = SoG.FontManager.Verdana20;
                     string sText = sThanks;
@@ -320,9 +320,9 @@ namespace Bagmen
                     float fAlphaTimeBoost = (1f);
                     int iForceHoldLength = 180;
                     if (iCounter < 25)
-                        fAlphaTimeBoost = (((float)iCounter / (float)25));
+                        fAlphaTimeBoost = ((iCounter / (float)25));
                     else if (iCounter > iForceHoldLength - 25)
-                        fAlphaTimeBoost = (1 - ((float)(iCounter - (iForceHoldLength - 25)) / (float)25));
+                        fAlphaTimeBoost = (1 - ((iCounter - (iForceHoldLength - 25)) / (float)25));
 
                     fntUse = SoG.FontManager.Bold10;
                     float fYCounter = 110f;
@@ -386,14 +386,14 @@ namespace Bagmen
             // Cameos spawn at X -100, outside the view. Each gets its own Camera so it is drawn
             // independently of the game camera.
             xVilya = SoG.Program.game._EntityMaster_AddNPC(SoG.NPCCodex.NPCTypes.PortTown_YoungVilya, new Vector2(-100f, 0f));
-            xVilya.xRenderComponent.SwitchAnimation((ushort)0);
+            xVilya.xRenderComponent.SwitchAnimation(0);
             xVilya.xRenderComponent.xCamera = new SoG.Camera();
             xTeddy = SoG.Program.game._EntityMaster_AddNPC(SoG.NPCCodex.NPCTypes.PortTown_YoungTeddy, new Vector2(-100f, 0f));
-            xTeddy.xRenderComponent.SwitchAnimation((ushort)30); xTeddy.xRenderComponent.xCamera = new SoG.Camera();
+            xTeddy.xRenderComponent.SwitchAnimation(30); xTeddy.xRenderComponent.xCamera = new SoG.Camera();
             xFred = SoG.Program.game._EntityMaster_AddNPC(SoG.NPCCodex.NPCTypes.PortTown_YoungFreddy, new Vector2(-100f, 0f));
-            xFred.xRenderComponent.SwitchAnimation((ushort)30); xFred.xRenderComponent.xCamera = new SoG.Camera();
+            xFred.xRenderComponent.SwitchAnimation(30); xFred.xRenderComponent.xCamera = new SoG.Camera();
             xQuamerel = SoG.Program.game._EntityMaster_AddNPC(SoG.NPCCodex.NPCTypes.Desert_Quamerel, new Vector2(-100f, 0f));
-            xQuamerel.xRenderComponent.SwitchAnimation((ushort)112); xQuamerel.xRenderComponent.xCamera = new SoG.Camera();
+            xQuamerel.xRenderComponent.SwitchAnimation(112); xQuamerel.xRenderComponent.xCamera = new SoG.Camera();
             xMariusz = SoG.Program.game._EntityMaster_AddEnemy(SoG.EnemyCodex.EnemyTypes.Chicken_Mariusz, new Vector2(-100f, 0f), 1, 0f, false, SoG.Enemy.SpawnEffectType.None);
             (xMariusz.xBehaviour as Behaviours.ChickenAI).bPlayClucks = false;
             (xMariusz.xBehaviour as Behaviours.ChickenAI).bStayPut = true;
@@ -438,7 +438,7 @@ namespace Bagmen
             if (iExistTimer == 60)
             {
                 if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
-                    SendNetworkInstruction(true, (byte)0, new float[1] { iRandSeed });
+                    SendNetworkInstruction(true, 0, new float[1] { iRandSeed });
             }
 
             // Inactive is the default until Start or instruction 1 or 2 is received, so nothing
@@ -472,7 +472,7 @@ namespace Bagmen
                 if (iTheEnd == 3)
                     iEnd += 60;
 
-                fTheEndAlpha = (float)iCounter / (float)iLength;
+                fTheEndAlpha = iCounter / (float)iLength;
 
                 // Outside roguelike mode, the ending song is queued at frame 126 (360 - 234), well
                 // before the question mark. The music box theme is queued after it, and auto-loop
@@ -498,7 +498,7 @@ namespace Bagmen
                 // The question mark fades in over 60 frames and the state lasts 180 frames.
                 int iEnd = iLength + 120;
 
-                fQuestionAlpha = (float)iCounter / (float)iLength;
+                fQuestionAlpha = iCounter / (float)iLength;
 
                 if (iCounter == iEnd)
                 {
@@ -516,7 +516,7 @@ namespace Bagmen
 
                 // The title and question mark fade out together over 60 frames, and the state ends
                 // at frame 120.
-                fQuestionAlpha = fTheEndAlpha = 1f - ((float)iCounter / (float)iLength);
+                fQuestionAlpha = fTheEndAlpha = 1f - (iCounter / (float)iLength);
 
                 if (iCounter == iEnd)
                 {
@@ -543,10 +543,10 @@ namespace Bagmen
                 delRender.fAlpha = 1f;
                 if (iCounter < iLength)
                 {
-                    delRender.fAlpha = (float)iCounter / (float)iLength;
+                    delRender.fAlpha = iCounter / (float)iLength;
                 } else if (iCounter > iPauseEnd)
                 {
-                    delRender.fAlpha = 1f - (float)(iCounter - iPauseEnd) / (float)iChilloutForRandom;
+                    delRender.fAlpha = 1f - (iCounter - iPauseEnd) / (float)iChilloutForRandom;
                 }
 
                 // The cameos are placed on frame 1 rather than 0, so this runs once after the
@@ -592,11 +592,11 @@ namespace Bagmen
 
                 if (iCounter < iLength)
                 {
-                    delRender.fAlpha = (float)iCounter / (float)iLength;
+                    delRender.fAlpha = iCounter / (float)iLength;
                 }
                 else if (iCounter > iPauseEnd)
                 {
-                    delRender.fAlpha = 1f - (float)(iCounter - iPauseEnd) / (float)iChilloutForRandom;
+                    delRender.fAlpha = 1f - (iCounter - iPauseEnd) / (float)iChilloutForRandom;
                 }
 
                 if (iCounter == iPauseEnd)
@@ -641,7 +641,7 @@ namespace Bagmen
 
                 if (iCounter < iLength)
                 {
-                    delRender.fAlpha = (float)iCounter / (float)iLength;
+                    delRender.fAlpha = iCounter / (float)iLength;
                 }
 
 
@@ -673,7 +673,7 @@ namespace Bagmen
 
                 if (iCounter < iLength)
                 {
-                    delRender.fAlpha = (float)iCounter / (float)iLength;
+                    delRender.fAlpha = iCounter / (float)iLength;
                 }
 
 

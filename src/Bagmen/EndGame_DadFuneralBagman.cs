@@ -192,7 +192,7 @@ namespace Bagmen
                     int CatalystSpawn = 20, Bishop = CatalystSpawn + 60, Catalysts = Bishop + 8, Shines = Catalysts + 8, Len = 150;
                     // Vertical bob of plus or minus 2 pixels over a 150-tick cycle, driven by the
                     // counter so it keeps running through every later step of state 3.
-                    xBishop.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin(((float)(iBishopCounter % Len) / (float)Len) * MathHelper.TwoPi) * 2f;
+                    xBishop.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin((iBishopCounter % Len / (float)Len) * MathHelper.TwoPi) * 2f;
 
                     #region Spawn stuff
                     if (iBishopCounter == CatalystSpawn)
@@ -209,7 +209,7 @@ namespace Bagmen
 
                         xBishop.xTransform.v2Pos = CAS.Camera.v2ViewPort;
 
-                        SortedAnimated saTmp = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xBishop.xTransform.v2Pos,
+                        SortedAnimated saTmp = Program.game._EffectMaster_AddEffect(new SortedAnimated(xBishop.xTransform.v2Pos,
                             SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered));
                         saTmp.xRenderComponent.Unregister();
                         Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(saTmp.xRenderComponent, false);
@@ -358,7 +358,7 @@ namespace Bagmen
                             v2Pos = new Vector2(650, CAS.RandomInVisual.Next(410)) + CAS.Camera.v2TopLeft;
 
                         Animation animTmp = new Animation(0, 0, txTmp, new Vector2(0, txTmp.Height));
-                        _Effect_MovingAnimated meTmp = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, animTmp, 
+                        _Effect_MovingAnimated meTmp = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, animTmp,
                             new Vector2(-fXSpeedMod, fYSpeedMod), 10000, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.BelowSorted));
                         // Clouds are kept in lxMov so later steps can change their speed.
                         meTmp.bDestroyAtEnd = false;
@@ -372,7 +372,7 @@ namespace Bagmen
             // The counter stops once it passes 130, leaving the alpha at 1.
             if (iFadeOutCounter > 0 && iFadeOutCounter <= iFadeOutDuration)
             {
-                rcRec.fAlpha = (float)iFadeOutCounter / (float)iFadeOutDuration;
+                rcRec.fAlpha = iFadeOutCounter / (float)iFadeOutDuration;
                 iFadeOutCounter++;
             }
         }

@@ -141,7 +141,7 @@ namespace Bagmen
                 Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
             // The looping overlay sits at X 30000 + 256, Y 232. Its negative virtual height
             // changes where it sorts against the other sorted objects there.
-            SortedAnimated saLol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(256, 232), dixCloudAnimations[0]));
+            SortedAnimated saLol = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(256, 232), dixCloudAnimations[0]));
             saLol.xRenderComponent.fVirtualHeight = -30.0f;
 
             //Preload middle piece for growing action
@@ -175,7 +175,7 @@ namespace Bagmen
             dixGaantlet[6] = new Animation(6, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/RevealScene/Levitate/Artifacts/Gaantlet/StopLightning"),
                 new Vector2(6, 17), 4, 17, 17, 27, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 15)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)));
 
-            xGaantlet = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000f, 0f) + new Vector2(301f, 209f), 0, dixGaantlet));
+            xGaantlet = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000f, 0f) + new Vector2(301f, 209f), 0, dixGaantlet));
             // The gauntlet is switched between several clamped animations, so it must not be
             // removed when one of them ends. The same holds for the other artifacts marked this
             // way.
@@ -189,7 +189,7 @@ namespace Bagmen
             Dictionary<ushort, Animation> dixAmalet = new Dictionary<ushort, Animation>();
             dixAmalet[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/RevealScene/Levitate/Artifacts/Amalet/Idle"),
                 new Vector2(5f, 13f), 4, 1, 12, 18, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-            xAmalet = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000f, 0f) + new Vector2(338f, 208f), 0, dixAmalet));
+            xAmalet = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000f, 0f) + new Vector2(338f, 208f), 0, dixAmalet));
             xAmalet.bDestroyAtEnd = false;
 
             xAmalet.xRenderComponent.fVirtualHeight = 20;
@@ -198,7 +198,7 @@ namespace Bagmen
             Dictionary<ushort, Animation> dixCrown = new Dictionary<ushort, Animation>();
             dixCrown[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/RevealScene/Levitate/Artifacts/Crown/Idle"),
                 new Vector2(9f, 18f), 4, 1, 18, 22, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-            xCrown = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000f, 0f) + new Vector2(320, 205), 0, dixCrown));
+            xCrown = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000f, 0f) + new Vector2(320, 205), 0, dixCrown));
             xCrown.bDestroyAtEnd = false;
 
             xCrown.xRenderComponent.fVirtualHeight = 20;
@@ -245,7 +245,7 @@ namespace Bagmen
                 // reaches 30/60 = 0.5 at count 30, and at 60 the counter resets to 0 with the
                 // overlay left fully black.
                 iDarknessFadeCounter++;
-                rcBlackOverlay.fAlpha = (float)iDarknessFadeCounter / (float)(iTotalFadeDistance);
+                rcBlackOverlay.fAlpha = iDarknessFadeCounter / (float)(iTotalFadeDistance);
                 if (iDarknessFadeCounter == iTotalFadeDistance)
                     iDarknessFadeCounter = 0;
             }
@@ -254,7 +254,7 @@ namespace Bagmen
                 // Runs as the mirror of the fade-out: at count -30 alpha is 1 - 30/60 = 0.5, and
                 // at -60 alpha is 0 and the counter goes back to idle.
                 iDarknessFadeCounter--;
-                rcBlackOverlay.fAlpha = 1.0f - (float)(-iDarknessFadeCounter) / (float)(iTotalFadeDistance);
+                rcBlackOverlay.fAlpha = 1.0f - (-iDarknessFadeCounter) / (float)(iTotalFadeDistance);
                 if (iDarknessFadeCounter == -iTotalFadeDistance)
                     iDarknessFadeCounter = 0;
             }
@@ -383,7 +383,7 @@ namespace Bagmen
                             // Each shard starts on the floor line at Y 186 plus 0 to 5 and is
                             // lifted by its drawn height. For a point at Y 120 the lift is 186 -
                             // 120 - 30 = 36.
-                            FallingThing ftLol = (FallingThing)Program.GetTheGame()._EffectMaster_AddEffect(new FallingThing(SortedAnimated.SortedAnimatedEffects._HitEffect_CrystalParticle, new Vector2(v2.X, 186 + CAS.RandomInVisual.Next(6)), 186f - v2.Y - 30f, 2.0f, 0, 1.0f, ushort.MaxValue, true));
+                            FallingThing ftLol = Program.GetTheGame()._EffectMaster_AddEffect(new FallingThing(SortedAnimated.SortedAnimatedEffects._HitEffect_CrystalParticle, new Vector2(v2.X, 186 + CAS.RandomInVisual.Next(6)), 186f - v2.Y - 30f, 2.0f, 0, 1.0f, ushort.MaxValue, true));
                             ftLol.bDestroyAtEnd = false;
                             // A negative fall speed between -1.9 and -2.9 throws the shard upward
                             // first. The flat acceleration of 0.15 then pulls it back down.
@@ -496,7 +496,7 @@ namespace Bagmen
                         // six frames and stays, since it is not destroyed at end.
                         dixCrack[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Cracks"), new Vector2(0, 0), 4, 6, 72, 30, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.Queue, true, true,
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 40)));
-                        xCracks = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(295, 216), 0, dixCrack));
+                        xCracks = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(295, 216), 0, dixCrack));
                         xCracks.bDestroyAtEnd = false;
                         xCracks.xRenderComponent.fVirtualHeight = 0;
                     }
@@ -556,12 +556,12 @@ namespace Bagmen
 
                             Animation an = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSmall"), new Vector2(6, 5), 4, 1, 12, 10, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                             Vector2 v2JumpToLoc = v2;
-                            SortedAnimated sa = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpToLoc, an));
+                            SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpToLoc, an));
                             sa.bDestroyAtEnd = false;
 
                             SoG.Game1 theGame = Program.GetTheGame();
                             float iTravelTime = 0.5f;
-                            Watchers.WhateverFlyingInArcWatcher wwarc = (Watchers.WhateverFlyingInArcWatcher)theGame._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa, sa.xTransform.v2Pos, v2JumpToLoc + SoG.Utility.Normalize(v2JumpToLoc - new Vector2(30332, 227)) * (float)(20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, iTravelTime, 0.0f), true);
+                            Watchers.WhateverFlyingInArcWatcher wwarc = (Watchers.WhateverFlyingInArcWatcher)theGame._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa, sa.xTransform.v2Pos, v2JumpToLoc + SoG.Utility.Normalize(v2JumpToLoc - new Vector2(30332, 227)) * (20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, iTravelTime, 0.0f), true);
                             wwarc.fSecondLoopFraction = 0.5f;
 
                             float rot = MathHelper.PiOver2;
@@ -576,7 +576,7 @@ namespace Bagmen
 
                         //Create table debris
                         Animation an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/01"), new Vector2(5, 8), 4, 1, 12, 15, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        SortedAnimated sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(343, 258) + new Vector2(30000, 0), an2));
+                        SortedAnimated sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(343, 258) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         Watchers.WhateverFlyingInArcWatcher wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(419, 348) + new Vector2(30000, 0), 45f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         wwarcPiece.fSecondLoopFraction = 0.5f;
@@ -585,21 +585,21 @@ namespace Bagmen
                         Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.RotateInSteps(sa2.xRenderComponent, -MathHelper.PiOver2, 6, (int)(wwarcPiece.iTravelTime * 1.9f), true), true);
 
                         an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/02"), new Vector2(8, 8), 4, 1, 16, 16, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(337, 252) + new Vector2(30000, 0), an2));
+                        sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(337, 252) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(351, 340) + new Vector2(30000, 0), 55f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         wwarcPiece.fSecondLoopFraction = 0.5f;
                         Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.RotateInSteps(sa2.xRenderComponent, -MathHelper.PiOver2, 4, (int)(wwarcPiece.iTravelTime * 1.9f), true), true);
 
                         an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/03"), new Vector2(5, 3), 4, 1, 11, 7, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(274, 243) + new Vector2(30000, 0), an2));
+                        sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(274, 243) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(166, 264) + new Vector2(30000, 0), 60f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         wwarcPiece.fSecondLoopFraction = 0.5f;
                         Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.RotateInSteps(sa2.xRenderComponent, -MathHelper.PiOver2, 6, (int)(wwarcPiece.iTravelTime * 1.9f), true), true);
 
                         an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/04"), new Vector2(6, 12), 4, 1, 14, 23, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(291, 249) + new Vector2(30000, 0), an2));
+                        sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(291, 249) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(241, 332) + new Vector2(30000, 0), 40f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         wwarcPiece.fSecondLoopFraction = 0.5f;
@@ -607,26 +607,26 @@ namespace Bagmen
 
                         //Bigger
                         an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/08"), new Vector2(13, 11), 4, 1, 26, 22, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(291, 258) + new Vector2(30000, 0), an2));
+                        sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(291, 258) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(172, 295) + new Vector2(30000, 0), 55f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.RotateInSteps(sa2.xRenderComponent, -MathHelper.PiOver2, 8, (int)(wwarcPiece.iTravelTime * 1f), true), true);
 
                         //Bigger
                         an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/09"), new Vector2(11, 16), 4, 1, 22, 26, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(265, 250) + new Vector2(30000, 0), an2));
+                        sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(265, 250) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(205, 318) + new Vector2(30000, 0), 55f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.RotateInSteps(sa2.xRenderComponent, MathHelper.PiOver2, 4, (int)(wwarcPiece.iTravelTime * 1f), true), true);
 
                         an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/10"), new Vector2(9, 12), 4, 1, 18, 20, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(362, 254) + new Vector2(30000, 0), an2));
+                        sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(362, 254) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(430, 370) + new Vector2(30000, 0), 55f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.RotateInSteps(sa2.xRenderComponent, MathHelper.PiOver2, 4, (int)(wwarcPiece.iTravelTime * 1f), true), true);
 
                         an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/Pieces/11"), new Vector2(8, 18), 4, 1, 16, 22, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(386, 251) + new Vector2(30000, 0), an2));
+                        sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(386, 251) + new Vector2(30000, 0), an2));
                         sa2.bDestroyAtEnd = false;
                         wwarcPiece = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, new Vector2(511, 276) + new Vector2(30000, 0), 45f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                         Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.RotateInSteps(sa2.xRenderComponent, MathHelper.PiOver2, 5, (int)(wwarcPiece.iTravelTime * 1f), true), true);
@@ -673,7 +673,7 @@ namespace Bagmen
                                     }
 
                                     Animation an5 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/towertoppiece"), new Vector2(73, 148), 4, 1, 146, 167, 0, 0, 21, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                                    _Effect_MovingAnimated sa4 = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(331, 377), an5, new Vector2(0, -6), 100, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Unregistered));
+                                    _Effect_MovingAnimated sa4 = Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(331, 377), an5, new Vector2(0, -6), 100, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Unregistered));
                                     // The pieces move their render offset up by 6 per frame for
                                     // 100 frames, not their position, so they all sort from the
                                     // same floor point.
@@ -684,7 +684,7 @@ namespace Bagmen
 
                                     //Middle piece
                                     an5 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/towermidpiece"), new Vector2(73, 112), 4, 1, 146, 221, 0, 0, 21, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                                    sa4 = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(331, 377), an5, new Vector2(0, -6), 100, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Unregistered));
+                                    sa4 = Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(331, 377), an5, new Vector2(0, -6), 100, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Unregistered));
                                     sa4.bMoveOffsetNotPosition = true;
                                     sa4.xRenderComponent.fVirtualHeight = -210;
                                     break;
@@ -693,7 +693,7 @@ namespace Bagmen
                             default://Further middle pieces
                                 {
                                     Animation anLol = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone012_EvergrindWest/Ruins/Tower Appear/towermidpiece"), new Vector2(73, 112), 4, 1, 146, 221, 0, 0, 21, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                                    _Effect_MovingAnimated sa4Lol = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(331, 377), anLol, new Vector2(0, -6), 100, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Unregistered));
+                                    _Effect_MovingAnimated sa4Lol = Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(30000, 0) + new Vector2(331, 377), anLol, new Vector2(0, -6), 100, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Unregistered));
                                     sa4Lol.bMoveOffsetNotPosition = true;
                                     sa4Lol.xRenderComponent.fVirtualHeight = -210;
                                     break;
@@ -728,7 +728,7 @@ namespace Bagmen
                     if (rcTowerAppear.v2OffsetRenderPos.Y > -17 && iCounter >= 16 && iCounter % 2 == 0)
                     {
                         Vector2 v2P = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                        SortedAnimated sa4 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282, 83) + v2P * (float)CAS.RandomInVisual.NextDouble() * 9 * new Vector2(1, 0.74f)
+                        SortedAnimated sa4 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282, 83) + v2P * (float)CAS.RandomInVisual.NextDouble() * 9 * new Vector2(1, 0.74f)
                             , SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         // The dust is moved to the above-all layer with a fresh Camera, so it
                         // draws over the map like the tower.
@@ -765,7 +765,7 @@ namespace Bagmen
                             if (v2P.Y < 0)
                                 v2P.Y *= -1;
 
-                            SortedAnimated sa4 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282, 83) + v2P * 10.0f * new Vector2(1, 0.74f)
+                            SortedAnimated sa4 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282, 83) + v2P * 10.0f * new Vector2(1, 0.74f)
                                 , SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             sa4.xRenderComponent.Unregister();
                             Program.GetTheGame().xRenderMaster.RegisterAboveAllRenderComponent(sa4.xRenderComponent);
@@ -806,7 +806,7 @@ namespace Bagmen
             dixLol[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/RevealScene/Levitate/Artifacts/Braazlet/Idle"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
             // The bracelet appears 2 units above the bag NPC, with its sprite drawn 30 units
             // higher still.
-            xBraazlet = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Program.GetTheGame().xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.MrBag].xTransform.v2Pos + new Vector2(0, -2), 0, dixLol));
+            xBraazlet = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Program.GetTheGame().xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.MrBag].xTransform.v2Pos + new Vector2(0, -2), 0, dixLol));
             xBraazlet.bDestroyAtEnd = false;
             xBraazlet.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -30);
 
@@ -859,7 +859,7 @@ namespace Bagmen
             dixBrokenSwordIdle[3] = new Animation(3, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/RevealScene/Levitate/Artifacts/Brand/Threat"), new Vector2(10, 12), 4, 25, 46, 25, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.Queue, true, true,
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18)),
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 0)));
-            xBleed = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPapa.xTransform.v2Pos + new Vector2(10, 0), 0, dixBrokenSwordIdle));
+            xBleed = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPapa.xTransform.v2Pos + new Vector2(10, 0), 0, dixBrokenSwordIdle));
             xBleed.bDestroyAtEnd = false;
             xBleed.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -10);
             xBleed.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -970,7 +970,7 @@ namespace Bagmen
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySound, "Earth_Spike", 0)));
                 dixLol[5] = new Animation(5, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Spells/Earth Spike/Level 4/End"), new Vector2(46, 54), 4, 12, 87, 72, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-                xEarthFist = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(448, 365) + new Vector2(10000f, 0f), 4, dixLol));
+                xEarthFist = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(448, 365) + new Vector2(10000f, 0f), 4, dixLol));
                 xEarthFist.bDestroyAtEnd = false;
 
                 for (int i = 0; i < 7; i++)
@@ -986,7 +986,7 @@ namespace Bagmen
                     v2RandomDir.Normalize();
                     Vector2 v2FistPos = new Vector2(448, 365) + new Vector2(10000f, 0f);
                     float fRandom = (float)randomInVisual.NextDouble();
-                    SortedAnimated saParticle = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2FistPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Mid, v2RandomDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 80 + (int)(25f * fRandom), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated saParticle = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2FistPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Mid, v2RandomDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 80 + (int)(25f * fRandom), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
                     (saParticle.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
                 }
 
@@ -1001,7 +1001,7 @@ namespace Bagmen
                     v2RandomDir.Normalize();
                     Vector2 v2FistPos = new Vector2(448, 365) + new Vector2(10000f, 0f);
                     float fRandom = (float)randomInVisual.NextDouble();
-                    SortedAnimated saParticle = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2FistPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Big, v2RandomDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 80 + (int)(25f * fRandom), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated saParticle = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2FistPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Big, v2RandomDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 80 + (int)(25f * fRandom), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
                     (saParticle.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
                 }
 
@@ -1042,13 +1042,13 @@ namespace Bagmen
                     Vector2 v2JumpToLoc = new Vector2(
                         recOverTable.Left + iTableX * (recOverTable.Width / 5) + CAS.RandomInVisual.Next(recOverTable.Width / 6),
                         recOverTable.Top + iTableY * (recOverTable.Height / 5) + CAS.RandomInVisual.Next(recOverTable.Height / 6));
-                    SortedAnimated sa = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpToLoc, an));
+                    SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpToLoc, an));
                     sa.bDestroyAtEnd = false;
 
                     SoG.Game1 theGame = Program.GetTheGame();
                     float iTravelTime = 0.5f;
                     // Each chunk is thrown 20 to 49 units away from the table centre.
-                    Watchers.WhateverFlyingInArcWatcher wwarc = (Watchers.WhateverFlyingInArcWatcher)theGame._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa, sa.xTransform.v2Pos, v2JumpToLoc + SoG.Utility.Normalize(v2JumpToLoc - SoG.Utility.PointToVector2(recOverTable.Center)) * (float)(20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, iTravelTime, 0.0f), true);
+                    Watchers.WhateverFlyingInArcWatcher wwarc = (Watchers.WhateverFlyingInArcWatcher)theGame._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa, sa.xTransform.v2Pos, v2JumpToLoc + SoG.Utility.Normalize(v2JumpToLoc - SoG.Utility.PointToVector2(recOverTable.Center)) * (20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, iTravelTime, 0.0f), true);
                     wwarc.fSecondLoopFraction = 0.5f;
 
                     float rot = MathHelper.PiOver2;
@@ -1068,14 +1068,14 @@ namespace Bagmen
                         Animation anLol = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpin"), new Vector2(10, 46), 4, 16, 20, 49, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.Queue, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.PlaySound, 0)));
                         // The spinning debris moves one unit per frame away from the table centre,
                         // slowing by a factor of 0.98 each frame.
-                        sa = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2JumpToLoc, anLol, Utility.Normalize(v2JumpToLoc - Utility.PointToVector2(recOverTable.Center)),
+                        sa = Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2JumpToLoc, anLol, Utility.Normalize(v2JumpToLoc - Utility.PointToVector2(recOverTable.Center)),
                             100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                         sa.bDestroyAtEnd = false;
                     }
                     else
                     {
                         Animation anLol = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/TableBreak/DebrisSpinSmall"), new Vector2(6, 32), 4, 15, 12, 35, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.Queue, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.PlaySound, 0)));
-                        sa = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2JumpToLoc, anLol, Utility.Normalize(v2JumpToLoc - Utility.PointToVector2(recOverTable.Center)),
+                        sa = Program.GetTheGame()._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2JumpToLoc, anLol, Utility.Normalize(v2JumpToLoc - Utility.PointToVector2(recOverTable.Center)),
                             100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                         sa.bDestroyAtEnd = false;
                     }
@@ -1083,7 +1083,7 @@ namespace Bagmen
 
                 //Treasures fly off the table
                 Animation an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone010_CollectorsHQ/Masterroom/treasure_helmet"), new Vector2(13, 16), 4, 1, 23, 27, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                SortedAnimated sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(491, 348) + new Vector2(10000, 0), an2));
+                SortedAnimated sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(491, 348) + new Vector2(10000, 0), an2));
                 sa2.bDestroyAtEnd = false;
                 Watchers.WhateverFlyingInArcWatcher wwarc2 = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, sa2.xTransform.v2Pos + new Vector2(-25, 15), 45f, 46, ushort.MaxValue, 0.5f, 0.0f), true);
                 wwarc2.fSecondLoopFraction = 0.5f;
@@ -1093,7 +1093,7 @@ namespace Bagmen
                 xTreasureHelmet = sa2;
 
                 an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone010_CollectorsHQ/Masterroom/treasure_skull"), new Vector2(7, 13), 4, 1, 15, 18, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(431, 351) + new Vector2(10000, 0), an2));
+                sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(431, 351) + new Vector2(10000, 0), an2));
                 sa2.bDestroyAtEnd = false;
                 wwarc2 = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, sa2.xTransform.v2Pos + new Vector2(-30, -5), 40f, 60, ushort.MaxValue, 0.5f, 0.0f), true);
                 wwarc2.fSecondLoopFraction = 0.5f;
@@ -1101,7 +1101,7 @@ namespace Bagmen
                 xTreasureSkull = sa2;
 
                 an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone010_CollectorsHQ/Masterroom/treasure_staff"), new Vector2(5, 16), 4, 1, 10, 33, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(461, 345) + new Vector2(10000, 0), an2));
+                sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(461, 345) + new Vector2(10000, 0), an2));
                 sa2.bDestroyAtEnd = false;
                 wwarc2 = (Watchers.WhateverFlyingInArcWatcher)Program.GetTheGame()._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sa2, sa2.xTransform.v2Pos, sa2.xTransform.v2Pos + new Vector2(-10, -25), 50f, 50, ushort.MaxValue, 0.5f, 0.0f), true);
                 wwarc2.fSecondLoopFraction = 0.5f;
@@ -1330,22 +1330,22 @@ namespace Bagmen
                     dixLol[4] = new Animation(4, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Spells/Earth Spike/Level 4/Start"), new Vector2(46, 54), 4, 19, 87, 72, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.Queue, true, true,
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 19)));
 
-                    xEarthFist = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(448, 365) + new Vector2(10000f, 0f), 4, dixLol));
+                    xEarthFist = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(448, 365) + new Vector2(10000f, 0f), 4, dixLol));
                     xEarthFist.bDestroyAtEnd = false;
                 }
 
                 if (xTreasureHelmet == null)
                 {
                     Animation an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone010_CollectorsHQ/Masterroom/treasure_helmet"), new Vector2(13, 16), 4, 1, 23, 27, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    SortedAnimated sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(461, 368) + new Vector2(10000, 0), an2));
+                    SortedAnimated sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(461, 368) + new Vector2(10000, 0), an2));
                     sa2.bDestroyAtEnd = false;
 
                     an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone010_CollectorsHQ/Masterroom/treasure_skull"), new Vector2(7, 13), 4, 1, 15, 18, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(395, 345) + new Vector2(10000, 0), an2));
+                    sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(395, 345) + new Vector2(10000, 0), an2));
                     sa2.bDestroyAtEnd = false;
 
                     an2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone010_CollectorsHQ/Masterroom/treasure_staff"), new Vector2(5, 16), 4, 1, 10, 33, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    sa2 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(448, 313) + new Vector2(10000, 0), an2));
+                    sa2 = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(448, 313) + new Vector2(10000, 0), an2));
                     sa2.bDestroyAtEnd = false;
                 }
 
@@ -1377,7 +1377,7 @@ namespace Bagmen
                 SortedAnimated.SortedAnimatedEffects eChosenEffect = SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent;
                 if (bFat) eChosenEffect = SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent_Fat;
 
-                SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Origin + (v2Dir * fDistanceDisplaced), eChosenEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Origin + (v2Dir * fDistanceDisplaced), eChosenEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sa.xRenderComponent.fRotation = fRot;
                 if(fElectricityDistanceToGo < 24)
                     (sa.xRenderComponent as AnimatedRenderComponent).dixAnimations[0].iCellRenderWidth = (int)fElectricityDistanceToGo;

@@ -44,7 +44,7 @@ namespace Bagmen
                 new Vector2(35, 108), 4, 16, 73, 129, 0, 0, 8, Animation.LoopSettings.Looping,
                 Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-            this.xStatue = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, iAnim, dixAnimations)) as SortedAnimated;
+            this.xStatue = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, iAnim, dixAnimations));
             // Keeps the statue after its clamped start animation ends, since it must stay in the
             // scene.
             this.xStatue.bDestroyAtEnd = false;
@@ -119,7 +119,7 @@ namespace Bagmen
                     for (Int32 i = 0; i < iCount; i++)
                     {
                         // t runs from 0 to 39/40, so the top point v2Flt itself is never reached.
-                        Vector2 v2Cur = Vector2.Lerp(v2Fbr, v2Flt, (Single)(i) / (Single)(iCount));
+                        Vector2 v2Cur = Vector2.Lerp(v2Fbr, v2Flt, i / (Single)(iCount));
                         Vector2 v2Dir = new Vector2(1.0f, 0);
                         // Even indices go left and odd go right, so the 40 particles split evenly
                         // to both sides.
@@ -132,7 +132,7 @@ namespace Bagmen
                         var dl = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                             v2Cur - v2Dir * 4.0f, li[CAS.RandomInVisual.Next(li.Count)],
                             v2Dir * (1.0f + 2.0f * (Single)(CAS.RandomInVisual.NextDouble())),
-                            120, 10, 0.96f, RenderMaster.SubRenderLayer.AboveSorted)) as _Effect_MovingAnimated;
+                            120, 10, 0.96f, RenderMaster.SubRenderLayer.AboveSorted));
                         dl.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.3f + 0.2f * (Single)CAS.RandomInVisual.NextDouble();
                     }
                 }

@@ -79,7 +79,7 @@ namespace Bagmen
           true,
           true);
 
-        xLightningEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(CAS.Camera.v2TopLeft.X + 223 * byIndex, v2LightningAdjustedPlayerXY.Y),
+        xLightningEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(CAS.Camera.v2TopLeft.X + 223 * byIndex, v2LightningAdjustedPlayerXY.Y),
                                                      xLightningAnim, new Vector2(0f, 0f), 100, 0, new Vector2(1f, 1f),
                                                      RenderMaster.SubRenderLayer.AboveSorted));
         Program.game.xEntityMaster.lxForcedUpdateList.Add(xLightningEffect);
@@ -211,7 +211,7 @@ namespace Bagmen
               // appearance.
               CAS.LocalPlayer.xEntity.xRenderComponent.SwitchAnimation(98);
               Dictionary<ushort, Animation> dxAnims = new Dictionary<ushort, Animation>();
-              dxAnims[0] = new Animation((ushort)0, (byte)0,
+              dxAnims[0] = new Animation(0, 0,
                 CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Tai Ming/Zone 3/Shield/FinalBattle/Activated"),
                 new Vector2(15 + 19, 15 + 39),
                 4,
@@ -226,7 +226,7 @@ namespace Bagmen
                 false,
                 false);
 
-              dxAnims[1] = new Animation((ushort)1, (byte)0,
+              dxAnims[1] = new Animation(1, 0,
                 CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Tai Ming/Zone 3/Shield/FinalBattle/Activated"),
                 new Vector2(15 + 19, 15 + 39),
                 4,
@@ -244,7 +244,7 @@ namespace Bagmen
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtInterval, 37f), new AnimInsEvent(CreateLines))
                 );
 
-              xShiidu = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+              xShiidu = Program.game._EffectMaster_AddEffect(
                   SortedAnimated.CreateChameleon(CAS.LocalPlayer.xEntity.xTransform.v2Pos + new Vector2(2f, 10f), 0,
                                                                   dxAnims
                                                 )
@@ -321,7 +321,7 @@ namespace Bagmen
                   true,
                   true);
 
-              SortedAnimated xBeamTemp = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2ZoomTarg,
+              SortedAnimated xBeamTemp = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2ZoomTarg,
                                                      xBeamAnim, new Vector2(0f, 0f), 100, 0, new Vector2(1f, 1f),
                                                      RenderMaster.SubRenderLayer.AboveSorted));
               xBeamTemp.xRenderComponent.Unregister();
@@ -361,7 +361,7 @@ namespace Bagmen
           Animation.CancelOptions.IgnoreIfPlaying,
           true,
           true);
-      SortedAnimated xBeamTemp = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2ZoomTarg,
+      SortedAnimated xBeamTemp = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2ZoomTarg,
                                                      xBeamAnim, new Vector2(0f, 0f), 100, 0, new Vector2(1f, 1f),
                                                      RenderMaster.SubRenderLayer.AboveSorted));
       xBeamTemp.xRenderComponent.Unregister();

@@ -31,9 +31,9 @@ namespace Bagmen
 
             //Elevator
             Dictionary<ushort, Animation> dixElevatorAnims = new Dictionary<ushort, Animation>();
-            dixElevatorAnims.Add((ushort)AnimationIDCodex.SharedAnimations.STANDARD_WHITE_PIXEL, new Animation((ushort)0, (byte)2, RenderMaster.txNullTex_ForceRender, new Vector2(30,78), 4, 12, 59, 78, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { }));
-            dixElevatorAnims.Add((ushort)10, new Animation((ushort)10, (byte)2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Elevator"), new Vector2(0, 0), 4,1, 191, 122, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { }));
-            xElevator = SortedAnimated.CreateChameleon(StartRoomOffset + new Vector2(300, 578), (ushort)10, dixElevatorAnims);
+            dixElevatorAnims.Add((ushort)AnimationIDCodex.SharedAnimations.STANDARD_WHITE_PIXEL, new Animation(0, 2, RenderMaster.txNullTex_ForceRender, new Vector2(30,78), 4, 12, 59, 78, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { }));
+            dixElevatorAnims.Add(10, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Elevator"), new Vector2(0, 0), 4,1, 191, 122, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { }));
+            xElevator = SortedAnimated.CreateChameleon(StartRoomOffset + new Vector2(300, 578), 10, dixElevatorAnims);
 
             xElevator.bDestroyAtEnd = false;
             Program.game._EffectMaster_AddEffect(xElevator);
@@ -496,10 +496,10 @@ namespace Bagmen
                 DynamicEnvironment denvHelperLeft = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.PhasePlate, Vector2.Zero + FirstBattlesOffset + new Vector2(252, 49));
                 // These helper plates play animation 4 at zero alpha, so they act but are not
                 // seen.
-                denvHelperLeft.xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                denvHelperLeft.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 denvHelperLeft.xRenderComponent.fAlpha = 0;
                 DynamicEnvironment denvHelperRight = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.PhasePlate, Vector2.Zero + FirstBattlesOffset + new Vector2(393, 49));
-                denvHelperRight.xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                denvHelperRight.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 denvHelperRight.xRenderComponent.fAlpha = 0;
 
 
@@ -700,8 +700,8 @@ namespace Bagmen
 
                 // The thrown projectile's animation loops. The effect is created off screen at x =
                 // -500.
-                Animation anmThrowInProgress = new Animation((ushort)0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Teddy/Throw/Projectile"), new Vector2(23, 18), 4, 3, 47, 36, 0, 0, 28, Animation.LoopSettings.Looping);
-                xDalbedexThrow = Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon(new Vector2(-500, 0), anmThrowInProgress) ) as SortedAnimated;
+                Animation anmThrowInProgress = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Teddy/Throw/Projectile"), new Vector2(23, 18), 4, 3, 47, 36, 0, 0, 28, Animation.LoopSettings.Looping);
+                xDalbedexThrow = Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon(new Vector2(-500, 0), anmThrowInProgress) );
             }
         }
     }

@@ -17,7 +17,7 @@ namespace Bagmen
             // register survives the reset.
             Program.game.xCollisionMaster.lxStaticColliders.Clear();
             OnInstruction(4, new float[0]);
-            OnInstruction((byte)5, new float[0]);
+            OnInstruction(5, new float[0]);
 
             // Scene triggers from any earlier setup are dropped. StartGundamFight adds its own
             // triggers again.

@@ -106,7 +106,7 @@ namespace Bagmen
 						// Torch positions are relative to StartRoomOffset and nudged by (1, -1).
 						// bDestroyAtEnd is cleared so the looping torch lives until the puzzle
 						// floor is left.
-						SortedAnimated wTorch = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Start + v2Pos + new Vector2(1, -1), 0, dAnimations));
+						SortedAnimated wTorch = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Start + v2Pos + new Vector2(1, -1), 0, dAnimations));
 						wTorch.bDestroyAtEnd = false;
 						wTorch.xRenderComponent.fVirtualHeight = 5;
 						// This list is what later steps fade out or destroy when the puzzle floor
@@ -349,8 +349,8 @@ namespace Bagmen
 					4, 4, 107, 119, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
 
-				SortedAnimated wEnemySummoned = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-					SortedAnimated.CreateChameleon(xMirror.xTransform.v2Pos, 0, diExplosionAnimation));
+				SortedAnimated wEnemySummoned = Program.game._EffectMaster_AddEffect(
+                    SortedAnimated.CreateChameleon(xMirror.xTransform.v2Pos, 0, diExplosionAnimation));
 				// The explosion shares the mirror's transform so it follows the mirror. It is
 				// drawn one virtual-height unit below the mirror.
 				wEnemySummoned.xTransform = xMirror.xTransform;
@@ -828,7 +828,7 @@ namespace Bagmen
 
 				// A flat rectangle in the same dark color covers a fixed world area at X 108, Y
 				// 1862, sized 1000 × 300.
-				RectangleRenderComponent wRC2 = new RectangleRenderComponent(new Rectangle((int)(108), 1862, 1000, 300), new Color(33, 35, 30));
+				RectangleRenderComponent wRC2 = new RectangleRenderComponent(new Rectangle(108, 1862, 1000, 300), new Color(33, 35, 30));
 				Program.game.xRenderMaster.RegisterBackground(wRC2);
 
 
@@ -970,7 +970,7 @@ namespace Bagmen
 					// line from that point. For example, (63, 109) points almost straight left, so
 					// it starts near x = 63 - 300 = -237.
 					Vector2 v2Pos = FirstBattlesOffset + lv2Position[i] + Utility.Normalize(lv2Position[i] - v2MiddleSpearPoint) * 300; //away from middle.
-					SortedAnimated wSpear = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dSpearAnim));
+					SortedAnimated wSpear = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dSpearAnim));
 					wSpear.xRenderComponent.fAlpha = 1f;
 					wSpear.bDestroyAtEnd = false;
 					// The spears are kept in this list. Its count is what tells instruction 54
@@ -1100,7 +1100,7 @@ namespace Bagmen
 
 						Vector2 v2MiddleSpearPoint = new Vector2(320, 112);
 						Vector2 v2Pos = FirstBattlesOffset + lv2Position[i] + Utility.Normalize(lv2Position[i] - v2MiddleSpearPoint) * 300; //away from middle.
-						SortedAnimated wSpear = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dSpearAnim));
+						SortedAnimated wSpear = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dSpearAnim));
 						wSpear.xRenderComponent.fAlpha = 1f;
 						wSpear.bDestroyAtEnd = false;
 						lxLaserSpearsForSeasons.Add(wSpear);
@@ -1541,7 +1541,7 @@ namespace Bagmen
 								new AnimInsEvent(AnimInsEvent.EventType.Delay, 11f)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
 							   new AnimInsEvent(AnimInsEvent.EventType.FrameNumber, 1f))});
 
-					SortedAnimated wTorch = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dAnimations));
+					SortedAnimated wTorch = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dAnimations));
 					wTorch.bDestroyAtEnd = false;
 					wTorch.xRenderComponent.fVirtualHeight = 12;
 					lxSortedsToDestroyOnPuzzleFloorLeave.Add(wTorch);
@@ -1714,7 +1714,7 @@ namespace Bagmen
 								new AnimInsEvent(AnimInsEvent.EventType.Delay, 11f)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
 							   new AnimInsEvent(AnimInsEvent.EventType.FrameNumber, 1f))});
 
-						SortedAnimated wTorch = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos + PuzzleFloorOffset, 0, dAnimations));
+						SortedAnimated wTorch = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos + PuzzleFloorOffset, 0, dAnimations));
 						wTorch.bDestroyAtEnd = false;
 						wTorch.xRenderComponent.fVirtualHeight = 12;
 						lxSortedsToDestroyOnPuzzleFloorLeave.Add(wTorch);
@@ -2148,7 +2148,7 @@ namespace Bagmen
 				Dictionary<ushort, Animation> dAnimations = new Dictionary<ushort, Animation>();
 				dAnimations[0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>(@"Bkg/Zone019_Endgame/Tower/ElevatorEffect/EffectYellow"), new Vector2(0, 0), 4, 21, 189, 112, 0, 0, 7, Animation.LoopSettings.Clamp,
 					Animation.CancelOptions.UseAnimationDefault, true, true);
-				SortedAnimated wEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElevator.xTransform.v2Pos + new Vector2(1, 1), 0, dAnimations));
+				SortedAnimated wEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElevator.xTransform.v2Pos + new Vector2(1, 1), 0, dAnimations));
 				wEffect.xRenderComponent.fVirtualHeight = 12;
 			}
             else if (byInstructionID == 115)
@@ -2292,7 +2292,7 @@ namespace Bagmen
 				rcDarkness.Unregister();
 				Program.game.xRenderMaster.RegisterBelowSorted(rcDarkness);
 
-				RectangleRenderComponent wRC2 = new RectangleRenderComponent(new Rectangle((int)(108), 1862, 1000, 300), new Color(33, 35, 30));
+				RectangleRenderComponent wRC2 = new RectangleRenderComponent(new Rectangle(108, 1862, 1000, 300), new Color(33, 35, 30));
 				Program.game.xRenderMaster.RegisterBackground(wRC2);
 
 				// All three doors are respawned directly. The fight is set to the hydra entry so

@@ -550,7 +550,7 @@ namespace Bagmen
         {
             xTessen.xTransform.SetBoth(FirstBattlesOffset + new Vector2(323, 145));
 
-            xTessen.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.RestartIfPlaying);
+            xTessen.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
             xTessen.xBehaviour.bActive = true;
             xTessen.xBehaviour.recHomeRectangle = new Rectangle((int)FirstBattlesOffset.X + 150, (int)FirstBattlesOffset.Y + 150, 346, 165);
 

@@ -391,7 +391,7 @@ namespace Bagmen
 										new Vector2(24, 11 + 6), 4, 9, 34, 29, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
 
-									SoG.SortedAnimated saEffect2 = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(lSmokePositions[j] + new Vector2(0, -15 + SoG.CAS.RandomInVisual.Next(18)), anim));
+									SoG.SortedAnimated saEffect2 = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(lSmokePositions[j] + new Vector2(0, -15 + SoG.CAS.RandomInVisual.Next(18)), anim));
 									saEffect2.xRenderComponent.fRotation = fRotationRadians;
 								}
 							}
@@ -453,7 +453,7 @@ namespace Bagmen
 								{
 									Vector2 v2Pos = SoG.Utility.RandomizePositionInsideRectangle(recMainSmokeHitBox, SoG.CAS.RandomInVisual);
 
-									SoG._Effect_MovingAnimated meEffect = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG._Effect_MovingAnimated.CreateChameleon(v2Pos, anim, v2AnimateDir, 120, 0, new Vector2(1), SoG.RenderMaster.SubRenderLayer.BelowSorted));
+									SoG._Effect_MovingAnimated meEffect = SoG.Program.game._EffectMaster_AddEffect(SoG._Effect_MovingAnimated.CreateChameleon(v2Pos, anim, v2AnimateDir, 120, 0, new Vector2(1), SoG.RenderMaster.SubRenderLayer.BelowSorted));
 									meEffect.xRenderComponent.fRotation = fRotationRadians;
 									meEffect.xRenderComponent.Unregister();
 

@@ -93,7 +93,7 @@ namespace Bagmen
         /// </summary>
         public void DalbedexWingEffect()
         {
-            SortedAnimated xDalbedexWingEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xDalbedex.xTransform.v2Pos,
+            SortedAnimated xDalbedexWingEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xDalbedex.xTransform.v2Pos,
                     new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Main/Polarn/Revive/WingSwosh"), new Vector2(83, 26), 4, 5, 169, 72, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false)));
 
             xDalbedexWingEffect.xRenderComponent.fVirtualHeight = 5f;
@@ -383,8 +383,8 @@ namespace Bagmen
                 {
                     // Spreads the shines evenly across the animation phase. For example, with 4
                     // shines, j = 2 gives 0.5, so the shine starts 40 of 80 ticks in.
-                    float fTimeOffset = ((float)j) / ((float)lvBlinkies.Count);
-                    SortedAnimated xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                    float fTimeOffset = j / ((float)lvBlinkies.Count);
+                    SortedAnimated xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/StarShine"), new Vector2(5, 6), 4, 20, 9, 10, 0, 0, 20, Animation.LoopSettings.Looping)));
                     AnimatedRenderComponent xShineRC = xShine.xRenderComponent.AsAnimated();
                     xShineRC.v2OffsetRenderPos = lvBlinkies[j];
@@ -418,7 +418,7 @@ namespace Bagmen
 
             for (int i = 0; i < lvStarShinePositionsFixed.Count; i++)
             {
-                SortedAnimated xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                SortedAnimated xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/StarBlinkConstant"), new Vector2(4, 5), 4, 10, 7, 9, 0, 0, 10, Animation.LoopSettings.Looping)));
                 AnimatedRenderComponent xShineRC = xShine.xRenderComponent.AsAnimated();
                 float fStarTimeOffset = (float)r.NextDouble();
@@ -436,7 +436,7 @@ namespace Bagmen
 
             for (int i = 0; i < lvStarShinePositionsFixed.Count; i++)
             {
-                SortedAnimated xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                SortedAnimated xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/StarBlinkConstant"), new Vector2(4, 5), 4, 12, 7, 9, 0, 0, 12, Animation.LoopSettings.Looping,
                         Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 12), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 40 + r.Next(20))))));
                 AnimatedRenderComponent xShineRC = xShine.xRenderComponent.AsAnimated();
@@ -467,7 +467,7 @@ namespace Bagmen
             else
             {
                 #region The Missing One, Planned All Along
-                SortedAnimated xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                SortedAnimated xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/Missing"), new Vector2(0, 0), 4, 10, 31, 31, 0, 0, 30, Animation.LoopSettings.Looping)));
                 AnimatedRenderComponent xShineRC = xShine.xRenderComponent.AsAnimated();
                 float fStarTimeOffset = (float)r.NextDouble();
@@ -487,12 +487,12 @@ namespace Bagmen
                 
                 if (iRand == 0)
                 {
-                    xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                    xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/BigA"), new Vector2(0, 0), 4, 30, 13, 20, 0, 0, 30, Animation.LoopSettings.Looping)));
                 }
                 else
                 {
-                    xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                    xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/BigB"), new Vector2(0, 0), 4, 20, 13, 19, 0, 0, 20, Animation.LoopSettings.Looping)));
 
                 }
@@ -517,7 +517,7 @@ namespace Bagmen
 
             for (int i = 0; i < lvStarShinePositionsFixed.Count; i++)
             {
-                SortedAnimated xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                SortedAnimated xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/SmallA"), new Vector2(0, 0), 4, 18, 13, 15, 0, 0, 18, Animation.LoopSettings.Looping)));
                 AnimatedRenderComponent xShineRC = xShine.xRenderComponent.AsAnimated();
                 float fStarTimeOffset = (float)r.NextDouble();
@@ -538,14 +538,14 @@ namespace Bagmen
                 SortedAnimated xShine;
                 if (i == 0)
                 {
-                    xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                    xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/SmallB"), new Vector2(0, 0), 4, 8, 7, 9, 0, 0, 18, Animation.LoopSettings.Looping,
                         Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 1), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 20)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 8), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 40)))));
                 }
                 else
                 {
-                    xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
+                    xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Ending/Cards/SmallB"), new Vector2(0, 0), 4, 8, 7, 9, 0, 0, 18, Animation.LoopSettings.Looping,
                         Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 8), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 60)))));
                 }
@@ -577,15 +577,15 @@ namespace Bagmen
 
             #region The Bishop, And Her Animations
             Dictionary<ushort, Animation> xBishopAnims = new Dictionary<ushort,Animation>();
-            xBishopAnims[(ushort)0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Bishop"), new Vector2(16, 58),
+            xBishopAnims[0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Bishop"), new Vector2(16, 58),
                 4, 1, 32, 69, 0, 0, 25, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-            xBishopAnims[(ushort)20] = new Animation(20, 2, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Halloween/Hooded/Turn/Left"), new Vector2(12, 32),
+            xBishopAnims[20] = new Animation(20, 2, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Halloween/Hooded/Turn/Left"), new Vector2(12, 32),
                 6, 6, 24, 38, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
 
             // Placed relative to the Divan before the version-1 shift below, so the shift moves it
             // in addition to that. In version 1 the Bishop starts invisible until instruction 12
             // shows it with smoke.
-            xBishop = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xDivan.xTransform.v2Pos + new Vector2(120, -3), 0, xBishopAnims));
+            xBishop = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xDivan.xTransform.v2Pos + new Vector2(120, -3), 0, xBishopAnims));
             xBishop.xRenderComponent.xCamera = xElmevoSceneCamera;
             // Keeps the effect alive past the point where it would end on its own, because it is
             // faded and unregistered by the cutscene later.
@@ -628,11 +628,11 @@ namespace Bagmen
             this.xElmevo.xRenderComponent.SwitchAnimation(4000);
             
             Dictionary<ushort, Animation> xCardAnims = new Dictionary<ushort,Animation>();
-            xCardAnims[(ushort)0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Items/Card/Card"), new Vector2(7, 7), 4, 12, 15, 15, 0, 0, 30, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false);
+            xCardAnims[0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Items/Card/Card"), new Vector2(7, 7), 4, 12, 15, 15, 0, 0, 30, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false);
 
             // The card starts 35 pixels above Elmevo. It is kept alive so states 12 to 17 can
             // move it manually.
-            this.xCard = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xElmevo.xTransform.v2Pos + new Vector2(-1, -35),0, xCardAnims));
+            this.xCard = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xElmevo.xTransform.v2Pos + new Vector2(-1, -35), 0, xCardAnims));
             this.xCard.xRenderComponent.xCamera = this.xElmevoSceneCamera;
             this.xCard.bDestroyAtEnd = false;
             this.xCard.xRenderComponent.fVirtualHeight = 50;
@@ -662,7 +662,7 @@ namespace Bagmen
                     // and 479. Each piece drifts 0.5 right and 1 down per frame, so the ones
                     // starting left of the screen drift into view.
                     SortedAnimated xConfetti = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(r.Next(630) - 150, -10),
-                        SortedAnimated.SortedAnimatedEffects.Confetti01, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated.SortedAnimatedEffects.Confetti01, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
                     this.lxConfettiLol.Add(xConfetti);
                     xConfetti.xRenderComponent.xCamera = CAS.StaticCamera;
                 }
@@ -707,13 +707,13 @@ namespace Bagmen
             // partition (X from 2067). Big waves follow the same pattern every 180 frames.
             if (iCounter % 40 == 15)
             {
-                _Effect_MovingAnimated xWaveSmall1 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2067, 562, 638, 57), CAS.RandomInVisual),
+                _Effect_MovingAnimated xWaveSmall1 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2067, 562, 638, 57), CAS.RandomInVisual),
                         SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveSmall, new Vector2(0, 0), 100));
                 xWaveSmall1.xRenderComponent.fVirtualHeight = -100;
                 xWaveSmall1.xRenderComponent.fAlpha = 0.75f;
                 xWaveSmall1.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
 
-                xWaveSmall1 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2078, 112, 574, 64), CAS.RandomInVisual),
+                xWaveSmall1 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2078, 112, 574, 64), CAS.RandomInVisual),
                         SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveSmall, new Vector2(0, 0), 100));
                 xWaveSmall1.xRenderComponent.fVirtualHeight = -100;
                 xWaveSmall1.xRenderComponent.fAlpha = 0.75f;
@@ -722,13 +722,13 @@ namespace Bagmen
 
             if (iCounter % 180 == 24)
             {
-                _Effect_MovingAnimated xWaveBig1 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2067, 562, 638, 57), CAS.RandomInVisual),
+                _Effect_MovingAnimated xWaveBig1 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2067, 562, 638, 57), CAS.RandomInVisual),
                         SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveBig, new Vector2(0, 0), 100));
                 xWaveBig1.xRenderComponent.fVirtualHeight = -100;
                 xWaveBig1.xRenderComponent.fAlpha = 0.75f;
                 xWaveBig1.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
 
-                xWaveBig1 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2078, 112, 574, 64), CAS.RandomInVisual),
+                xWaveBig1 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(2078, 112, 574, 64), CAS.RandomInVisual),
                         SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveBig, new Vector2(0, 0), 100));
                 xWaveBig1.xRenderComponent.fVirtualHeight = -100;
                 xWaveBig1.xRenderComponent.fAlpha = 0.75f;
@@ -785,7 +785,7 @@ namespace Bagmen
                 if (iCounter % (10 * iStarsFruit) == 0)
                 {
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                    _Effect_MovingAnimated xGlimmerSolid = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + new Vector2(0, 10) + this.xCard.xRenderComponent.v2OffsetRenderPos + v2Dir * 3,
+                    _Effect_MovingAnimated xGlimmerSolid = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + new Vector2(0, 10) + this.xCard.xRenderComponent.v2OffsetRenderPos + v2Dir * 3,
                                 SortedAnimated.SortedAnimatedEffects.Card_GlitterC, v2Dir * v2StarsScale * (0.5f + 0.5f * (float)CAS.RandomInVisual.NextDouble()), 30, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                     xGlimmerSolid.xRenderComponent.fAlpha = 0.7f;
                     xGlimmerSolid.xRenderComponent.xCamera = this.xElmevoSceneCamera;
@@ -796,7 +796,7 @@ namespace Bagmen
                     if (iCounter % (20 * iStarsFruit) == 1)
                     {
                         Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                        _Effect_MovingAnimated xGlimmerA = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + new Vector2(0, 10) + this.xCard.xRenderComponent.v2OffsetRenderPos + v2Dir * 3,
+                        _Effect_MovingAnimated xGlimmerA = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + new Vector2(0, 10) + this.xCard.xRenderComponent.v2OffsetRenderPos + v2Dir * 3,
                                 SortedAnimated.SortedAnimatedEffects.Card_GlitterB, v2Dir * v2StarsScale * (0.5f + 0.5f * (float)CAS.RandomInVisual.NextDouble()), 30, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                         xGlimmerA.xRenderComponent.fAlpha = 0.7f;
                         xGlimmerA.xRenderComponent.xCamera = this.xElmevoSceneCamera;
@@ -805,7 +805,7 @@ namespace Bagmen
                     if (iCounter % (30 * iStarsFruit) == 3)
                     {
                         Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                        _Effect_MovingAnimated xGlimmerB = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + new Vector2(0, 10) + this.xCard.xRenderComponent.v2OffsetRenderPos + v2Dir * 3,
+                        _Effect_MovingAnimated xGlimmerB = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + new Vector2(0, 10) + this.xCard.xRenderComponent.v2OffsetRenderPos + v2Dir * 3,
                                 SortedAnimated.SortedAnimatedEffects.Card_GlitterA, v2Dir * v2StarsScale * (0.5f + 0.5f * (float)CAS.RandomInVisual.NextDouble()), 30, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                         xGlimmerB.xRenderComponent.fAlpha = 0.7f;
                         xGlimmerB.xRenderComponent.xCamera = this.xElmevoSceneCamera;
@@ -909,7 +909,7 @@ namespace Bagmen
                 if (iCounter >= 40 && iCounter % 3 == 0) //Generate cool energy things
                 {
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                    _Effect_MovingAnimated xEnergy = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + v2Dir * 3,
+                    _Effect_MovingAnimated xEnergy = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xCard.xTransform.v2Pos + v2Dir * 3,
                        SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, v2Dir * (1f + 1f * (float)CAS.RandomInVisual.NextDouble()), 30, 0, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                     xEnergy.xRenderComponent.xCamera = this.xElmevoSceneCamera;
                 }
@@ -993,7 +993,7 @@ namespace Bagmen
 
                 if (iCounter < iRiseDelay)
                 {
-                    fRise += 0.29f * (1f - ((float)iCounter / (float)iRiseDelay));
+                    fRise += 0.29f * (1f - (iCounter / (float)iRiseDelay));
                 }
 
                 // The card's distance below the top of the scene camera's view. The card stops at
@@ -1232,7 +1232,7 @@ namespace Bagmen
                     iState = 18;
                     iCounter = 0;
 
-                    SortedAnimated xRevive = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xDalbedex.xTransform.v2Pos,
+                    SortedAnimated xRevive = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xDalbedex.xTransform.v2Pos,
                     new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Main/Polarn/Revive/StartEffect"), new Vector2(30, 32), 4, 7, 57, 56, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying)));
                     xRevive.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterAboveSorted(xRevive.xRenderComponent);
@@ -1261,7 +1261,7 @@ namespace Bagmen
                 int iFloatCount = 60;
                 // Dalbedex rises 2 px per frame, easing to 0 at frame 60, for about 60 px in total.
                 // Max keeps later frames from pushing him back down.
-                float fSpeed = Math.Max(0, 2 * (1 - ((float)iCounter / (float)iFloatCount)));
+                float fSpeed = Math.Max(0, 2 * (1 - (iCounter / (float)iFloatCount)));
 
                 xDalbedex.xRenderComponent.v2OffsetRenderPos.Y -= fSpeed;
 
@@ -1346,7 +1346,7 @@ namespace Bagmen
                 }
                 else if (iCounter == iStarBefore)
                 {
-                    SortedAnimated xSparkleFX = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero,
+                    SortedAnimated xSparkleFX = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Main/Polarn/Dive/StarEffect"),
                         new Vector2(51, 53), 4, 8, 93, 85, 0, 0, 8, Animation.LoopSettings.Clamp)));
                     xSparkleFX.xRenderComponent.xCamera = xDalbedex.xRenderComponent.xCamera;
@@ -1356,7 +1356,7 @@ namespace Bagmen
                     xSparkleFX.xTransform = xSparkleFX.xRenderComponent.xTransform = xDalbedex.xTransform;
                     xSparkleFX.xRenderComponent.v2OffsetRenderPos = xDalbedex.xRenderComponent.v2OffsetRenderPos;
 
-                    xSparkleFX = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero,
+                    xSparkleFX = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero,
                         new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Main/Polarn/Dive/Clothes"),
                         new Vector2(90, 106), 4, 5, 172, 179, 0, 0, 8, Animation.LoopSettings.Clamp)));
                     xSparkleFX.xRenderComponent.xCamera = xDalbedex.xRenderComponent.xCamera;
@@ -1456,7 +1456,7 @@ namespace Bagmen
                 float fBobHeight = 5f;
                 // Card bob with a 120-frame period and ±5 px height. Its phase comes from the
                 // global frame count, so it does not jump when iCounter resets.
-                this.xCard.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin(MathHelper.TwoPi * ((float)((long)Program.game.xStateMaster.iInGameFrameUpdates % iBobPeriod) / (float)iBobPeriod)) * fBobHeight;
+                this.xCard.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin(MathHelper.TwoPi * (Program.game.xStateMaster.iInGameFrameUpdates % iBobPeriod / (float)iBobPeriod)) * fBobHeight;
             }
             #endregion
 
@@ -1515,16 +1515,16 @@ namespace Bagmen
                         fTravelSpeedX = 0.5f;
                     }
 
-                    Animation cloud = new Animation(0, 0, txSelectCloud, new Vector2(0, (float)txSelectCloud.Height));
+                    Animation cloud = new Animation(0, 0, txSelectCloud, new Vector2(0, txSelectCloud.Height));
                     _Effect_MovingAnimated xCLOUD;
                     if (!bInFront)
                     {
-                        xCLOUD = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, cloud,
+                        xCLOUD = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, cloud,
                         new Vector2(-fTravelSpeedX, fTravelSpeedY), 10000, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.BelowSorted));
                     }
                     else
                     {
-                        xCLOUD = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, cloud,
+                        xCLOUD = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, cloud,
                         new Vector2(-fTravelSpeedX, fTravelSpeedY), 10000, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.AboveSorted));
                     }
                     xCLOUD.bDestroyAtEnd = false;
@@ -1594,7 +1594,7 @@ namespace Bagmen
                     // arrives.
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                     {
-                    xMainCharDots = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Program.game.xGameSessionData.xMainCharacter.xEntity.xTransform.v2Pos,
+                    xMainCharDots = Program.game._EffectMaster_AddEffect(new SortedAnimated(Program.game.xGameSessionData.xMainCharacter.xEntity.xTransform.v2Pos,
                        SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xMainCharDots.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -30);
                     xMainCharDots.xRenderComponent.fVirtualHeight = 30;
@@ -1646,8 +1646,8 @@ namespace Bagmen
                     // to the edge itself, so the ascent starts with clouds already in view.
                     Vector2 v2Pos = new Vector2(-txSelectCloud.Width/2 + rand.Next(640), -rand.Next(310));
                    
-                    Animation cloud = new Animation(0, 0, txSelectCloud, new Vector2(0, (float)txSelectCloud.Height));
-                    _Effect_MovingAnimated xCLOUD = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, cloud,
+                    Animation cloud = new Animation(0, 0, txSelectCloud, new Vector2(0, txSelectCloud.Height));
+                    _Effect_MovingAnimated xCLOUD = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, cloud,
                     new Vector2(-fTravelSpeedX, fTravelSpeedY), 10000, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.BelowSorted));
                     xCLOUD.bDestroyAtEnd = false;
                     xCLOUD.xRenderComponent.xCamera = new Camera();
@@ -1692,7 +1692,7 @@ namespace Bagmen
             }
             else if (byInstructionID == 8) //Emote dots on Bishop
             {
-                SortedAnimated xExc = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xBishop.xTransform.v2Pos + new Vector2(10,-27),
+                SortedAnimated xExc = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xBishop.xTransform.v2Pos + new Vector2(10, -27),
                        SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
                 xExc.xRenderComponent.xCamera = this.xElmevoSceneCamera;
             }

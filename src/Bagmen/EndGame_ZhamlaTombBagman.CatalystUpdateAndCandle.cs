@@ -72,7 +72,7 @@ namespace Bagmen
                         {
                             // The red burst uses a wider, shorter frame (213 by 73) than blue and
                             // green (106 by 183), so its centre offset differs too.
-                            SortedAnimated xNova = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Blast/Red"), new Vector2(106, 37), 4, 7, 213, 73, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                            SortedAnimated xNova = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Blast/Red"), new Vector2(106, 37), 4, 7, 213, 73, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                             Program.game._EffectMaster_AddEffect(xNova);
                             // The effect is taken off its default render list and put into the
                             // absolute GUI layer so it draws in screen space with the scene's
@@ -86,7 +86,7 @@ namespace Bagmen
                         }
                         else if (iColor == 1)
                         {
-                            SortedAnimated xNova = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Blast/Blue"), new Vector2(52, 90), 4, 7, 106, 183, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                            SortedAnimated xNova = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Blast/Blue"), new Vector2(52, 90), 4, 7, 106, 183, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                             Program.game._EffectMaster_AddEffect(xNova);
                             xNova.xRenderComponent.Unregister();
                             Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xNova.xRenderComponent, true);
@@ -94,7 +94,7 @@ namespace Bagmen
                         }
                         else if (iColor == 2)
                         {
-                            SortedAnimated xNova = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Blast/Green"), new Vector2(52, 90), 4, 7, 106, 183, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                            SortedAnimated xNova = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Blast/Green"), new Vector2(52, 90), 4, 7, 106, 183, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                             Program.game._EffectMaster_AddEffect(xNova);
                             xNova.xRenderComponent.Unregister();
                             Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xNova.xRenderComponent, true);
@@ -108,11 +108,11 @@ namespace Bagmen
                             Dictionary<ushort, Animation> dAnimLine = new Dictionary<ushort, Animation>();
                             // Animation 10 plays the 2-frame beam start and then chains into
                             // animation 1.
-                            dAnimLine.Add(0, new Animation((ushort)10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Red"), new Vector2(0, -1), 4, 2, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
+                            dAnimLine.Add(0, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Red"), new Vector2(0, -1), 4, 2, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
                             // Animation 11 jumps to frame 3 when it starts and replays itself at
                             // the end, so after the intro the beam keeps cycling over its later
                             // frames.
-                            dAnimLine.Add(1, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Red"), new Vector2(0, -1), 4, 5, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
+                            dAnimLine.Add(1, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Red"), new Vector2(0, -1), 4, 5, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
                             SortedAnimated xLineOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, 0, dAnimLine);
                             // Keeping the beam alive after its animation ends lets state 2 switch
                             // it back to animation 10 later.
@@ -124,7 +124,7 @@ namespace Bagmen
                             Program.game.xEntityMaster.lxForcedUpdateList.Add(xLine);
 
 
-                            SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/RedShine"), new Vector2(11, 14), 4, 8, 23, 28, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                            SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/RedShine"), new Vector2(11, 14), 4, 8, 23, 28, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                             Program.game._EffectMaster_AddEffect(xPulseOut);
                             // The pulse copies the GUI virtual height so it sorts at the same
                             // depth as the other GUI-layer effects.
@@ -142,8 +142,8 @@ namespace Bagmen
                             Dictionary<ushort, Animation> dAnimLine = new Dictionary<ushort, Animation>();
                             // The blue beam is horizontal (95 by 18 frames), so its anchor and
                             // frame size differ from the red and green beams.
-                            dAnimLine.Add(0, new Animation((ushort)10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Blue"), new Vector2(95, 13), 4, 2, 95, 18, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
-                            dAnimLine.Add(1, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Blue"), new Vector2(95, 13), 4, 5, 95, 18, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
+                            dAnimLine.Add(0, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Blue"), new Vector2(95, 13), 4, 2, 95, 18, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
+                            dAnimLine.Add(1, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Blue"), new Vector2(95, 13), 4, 5, 95, 18, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
                             SortedAnimated xLineOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, 0, dAnimLine);
                             xLineOut.bDestroyAtEnd = false;
                             Program.game._EffectMaster_AddEffect(xLineOut);
@@ -152,7 +152,7 @@ namespace Bagmen
                             Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xLineOut.xRenderComponent, true);
                             Program.game.xEntityMaster.lxForcedUpdateList.Add(xLine);
 
-                            SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/BlueShine"), new Vector2(11, 14), 4, 8, 23, 28, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                            SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/BlueShine"), new Vector2(11, 14), 4, 8, 23, 28, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                             Program.game._EffectMaster_AddEffect(xPulseOut);
                             xPulseOut.xRenderComponent.Unregister();
                             Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xPulseOut.xRenderComponent, xEffect.xRenderComponent, 0);
@@ -162,8 +162,8 @@ namespace Bagmen
                         else if (iColor == 2)
                         {
                             Dictionary<ushort, Animation> dAnimLine = new Dictionary<ushort, Animation>();
-                            dAnimLine.Add(0, new Animation((ushort)10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Green"), new Vector2(1, 83), 4, 2, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
-                            dAnimLine.Add(1, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Green"), new Vector2(1, 83), 4, 5, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
+                            dAnimLine.Add(0, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Green"), new Vector2(1, 83), 4, 2, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
+                            dAnimLine.Add(1, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/Green"), new Vector2(1, 83), 4, 5, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))));
                             SortedAnimated xLineOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, 0, dAnimLine);
                             xLineOut.bDestroyAtEnd = false;
                             Program.game._EffectMaster_AddEffect(xLineOut);
@@ -173,7 +173,7 @@ namespace Bagmen
                             Program.game.xEntityMaster.lxForcedUpdateList.Add(xLine);
 
 
-                            SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation((ushort)11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/GreenShine"), new Vector2(11, 14), 4, 8, 23, 28, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                            SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Catalyst/GreenShine"), new Vector2(11, 14), 4, 8, 23, 28, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                             Program.game._EffectMaster_AddEffect(xPulseOut);
                             xPulseOut.xRenderComponent.Unregister();
                             Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xPulseOut.xRenderComponent, xEffect.xRenderComponent, 0);
@@ -185,7 +185,7 @@ namespace Bagmen
                             //StartFlames
                             Dictionary<ushort, Animation> dAnimLineFlames = new Dictionary<ushort, Animation>
                             {
-                                { 0, new Animation((ushort)10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/GreenFlames"), new Vector2(1, 83), 4, 2, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))) }
+                                { 0, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/GreenFlames"), new Vector2(1, 83), 4, 2, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))) }
                             };
 
                             // The xPulseOut variable is reused here; xPulse already holds the
@@ -207,7 +207,7 @@ namespace Bagmen
                     // Switches the beam back to animation 10 and restarts it, replaying the intro
                     // and then the looping animation 11.
                     if (iCounter == 8)
-                        xLine.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10, Animation.CancelOptions.RestartIfPlaying);
+                        xLine.xRenderComponent.AsAnimated().SwitchAnimation(10, Animation.CancelOptions.RestartIfPlaying);
                     // Red and blue flames come 4 frames after the beam restarts, and they attach
                     // to xLine, so this phase needs the good-ending beam to exist.
                     if (iCounter == 12)
@@ -216,7 +216,7 @@ namespace Bagmen
                         {
                             Dictionary<ushort, Animation> dAnimLineFlames = new Dictionary<ushort, Animation>
                             {
-                                { 0, new Animation((ushort)10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/RedFlames"), new Vector2(-2, -1), 4, 5, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))) }
+                                { 0, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/RedFlames"), new Vector2(-2, -1), 4, 5, 53, 86, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))) }
                             };
                             SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, 0, dAnimLineFlames);
                             xPulseOut.bDestroyAtEnd = false;
@@ -230,7 +230,7 @@ namespace Bagmen
                         {
                             Dictionary<ushort, Animation> dAnimLineFlames = new Dictionary<ushort, Animation>
                             {
-                                { 0, new Animation((ushort)10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/BlueFlames"), new Vector2(95, 13), 4, 5, 95, 18, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))) }
+                                { 0, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/Beams/BlueFlames"), new Vector2(95, 13), 4, 5, 95, 18, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))) }
                             };
                             SortedAnimated xPulseOut = SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, 0, dAnimLineFlames);
                             xPulseOut.bDestroyAtEnd = false;
@@ -330,7 +330,7 @@ namespace Bagmen
             /// </summary>
             public void Fall()
             {
-                xHolder.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                xHolder.xRenderComponent.AsAnimated().SwitchAnimation(1);
             }
         }
         #endregion

@@ -97,7 +97,7 @@ namespace Bagmen
             {
                 // Animation 10 is the appear animation and 11 is the fill animation; these IDs
                 // have to match the effect's animation set.
-                xEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                xEffect.xRenderComponent.AsAnimated().SwitchAnimation(10);
             }
 
             /// <summary>
@@ -150,7 +150,7 @@ namespace Bagmen
             /// </summary>
             public void Fill()
             {
-                xEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)11);
+                xEffect.xRenderComponent.AsAnimated().SwitchAnimation(11);
 
                 iState = 1;
                 iCounter = 0;

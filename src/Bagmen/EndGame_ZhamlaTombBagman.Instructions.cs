@@ -95,11 +95,11 @@ namespace Bagmen
 				iCounter = 0;
 
 				Dictionary<ushort, Animation> dixTestAnimation = new Dictionary<ushort, Animation>();  //Creating animation from scratch
-				dixTestAnimation[(ushort)0] = new Animation((ushort)0, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/StartingTon/Papa New/Boss/Braazlet/Orb"), new Vector2(10, 10), 4, 8, 21, 21, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+				dixTestAnimation[0] = new Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/StartingTon/Papa New/Boss/Braazlet/Orb"), new Vector2(10, 10), 4, 8, 21, 21, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
 				// The animation dictionary is built locally and holds only key 0, which is the
 				// animation the effect starts with.
-				xBraazletChargeEffect = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon((xDad.xBehaviour as Behaviours.DadBossAI).xArtifact_Bracelet.xTransform.v2Pos, (ushort)0, dixTestAnimation)) as SoG.SortedAnimated;
+				xBraazletChargeEffect = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon((xDad.xBehaviour as Behaviours.DadBossAI).xArtifact_Bracelet.xTransform.v2Pos, 0, dixTestAnimation));
 				// The effect and its render component take the bracelet's own transform object
 				// rather than a copy of its position. The charge orb therefore follows the
 				// bracelet every frame with no extra tracking.
@@ -145,8 +145,8 @@ namespace Bagmen
 				iState = -2;
 				iCounter = 0;
 
-				this.xPapaSummonCharge.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(1));
-				this.xSarkofagSummonCharge.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(1));
+				this.xPapaSummonCharge.xRenderComponent.AsAnimated().SwitchAnimation(1);
+				this.xSarkofagSummonCharge.xRenderComponent.AsAnimated().SwitchAnimation(1);
 				if (cueDadChargeArtifactLoop != null) { cueDadChargeArtifactLoop.Stop(); cueDadChargeArtifactLoop = null; }
 			}
 			else if (byInstructionID == 6)  //P SARK CHARGING - RESUME
@@ -227,21 +227,21 @@ namespace Bagmen
 				// -0.0075 × 0.5 = -0.00375 for the outer pair of ghosts.
 				IEffect effectChaser = SoG.Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xMarino.xTransform.v2Pos, xMarino.xRenderComponent, Color.White, fSpeedMult, 0.7f, -0.005f * fMarinoBlurLinearBase));
 				// Ghosts drift at -2, -4, 2 and 4 units on X, so two spread left and two right.
-				_Effect_GenericMoving effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(-2f, 0f))) as _Effect_GenericMoving;
+				_Effect_GenericMoving effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(-2f, 0f)));
 				effectDrift.iSlowDownAfter = 4;
 
 
 				effectChaser = SoG.Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xMarino.xTransform.v2Pos, xMarino.xRenderComponent, Color.White, fSpeedMult, 0.7f, -0.0075f * fMarinoBlurLinearBase));
-				effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(-4f, 0f))) as _Effect_GenericMoving;
+				effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(-4f, 0f)));
 				effectDrift.iSlowDownAfter = 4;
 
 
 				effectChaser = SoG.Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xMarino.xTransform.v2Pos, xMarino.xRenderComponent, Color.White, fSpeedMult, 0.7f, -0.005f * fMarinoBlurLinearBase));
-				effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(2f, 0f))) as _Effect_GenericMoving;
+				effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(2f, 0f)));
 				effectDrift.iSlowDownAfter = 4;
 
 				effectChaser = SoG.Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xMarino.xTransform.v2Pos, xMarino.xRenderComponent, Color.White, fSpeedMult, 0.7f, -0.0075f * fMarinoBlurLinearBase));
-				effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(4f, 0f))) as _Effect_GenericMoving;
+				effectDrift = SoG.Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(effectChaser.xRenderComponent, new Vector2(4f, 0f)));
 				effectDrift.iSlowDownAfter = 4;
 
 
@@ -288,25 +288,25 @@ namespace Bagmen
 				// Each bishop is placed at a fixed arena coordinate before its smoke and sound, so
 				// both spawn at the new position.
 				xBishopA.xTransform.v2Pos = new Vector2(206f, 318f);
-				(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopA.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated).xRenderComponent.fVirtualHeight = 2;
+				SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopA.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)).xRenderComponent.fVirtualHeight = 2;
 				CAS.SoundSystem.PlayCue("Bishop_Appear", xBishopA.xTransform.v2Pos);
 			}
 			else if (byInstructionID == 24)  //End Game: Bishop B Creation
 			{ iCounter = 0; iState = (int)(EndGameStates.BishopB_Idle);
 				xBishopB.xTransform.v2Pos = new Vector2(251f, 298f);
-				(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopB.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated).xRenderComponent.fVirtualHeight = 2;
+				SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopB.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)).xRenderComponent.fVirtualHeight = 2;
 				CAS.SoundSystem.PlayCue("Bishop_Appear", xBishopB.xTransform.v2Pos);
 			}
 			else if (byInstructionID == 25)  //End Game: Bishop C Creation
 			{ iCounter = 0; iState = (int)(EndGameStates.BishopC_Idle);
 				xBishopC.xTransform.v2Pos = new Vector2(393f, 298f);
-				(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopC.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated).xRenderComponent.fVirtualHeight = 2;
+				SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopC.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)).xRenderComponent.fVirtualHeight = 2;
 				CAS.SoundSystem.PlayCue("Bishop_Appear", xBishopC.xTransform.v2Pos);
 			}
 			else if (byInstructionID == 26)  //End Game: Bishop D Creation
 			{ iCounter = 0; iState = (int)(EndGameStates.BishopD_Idle);
 				xBishopD.xTransform.v2Pos = new Vector2(441f, 318f);
-				(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopD.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated).xRenderComponent.fVirtualHeight = 2;
+				SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xBishopD.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered)).xRenderComponent.fVirtualHeight = 2;
 				CAS.SoundSystem.PlayCue("Bishop_Appear", xBishopD.xTransform.v2Pos);
 			}
 			else if (byInstructionID == 27)  //Bishop Battle start (Treat each individually, for now)
@@ -378,9 +378,9 @@ namespace Bagmen
 					// and 657.
 					Vector2 v2Point = new Vector2(((i * 134) - 13), 317f);
 
-					SoG.Animation anim = new SoG.Animation((ushort)0, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/Effect"), Vector2.Zero, 4, 20, 147, 45, 0, 0, 5, Animation.LoopSettings.Playonce, Animation.CancelOptions.IgnoreIfPlaying, false, false,
+					SoG.Animation anim = new SoG.Animation(0, 0, SoG.CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/Effect"), Vector2.Zero, 4, 20, 147, 45, 0, 0, 5, Animation.LoopSettings.Playonce, Animation.CancelOptions.IgnoreIfPlaying, false, false,
 						new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 11), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, iFreezeFrame)));
-					SortedAnimated spawnAtRandom = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Point, anim)) as SortedAnimated;
+					SortedAnimated spawnAtRandom = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Point, anim));
 					// Moves the effect out of its default layer into the above-sorted layer, so it
 					// draws over the sorted scene.
 					spawnAtRandom.xRenderComponent.Unregister();
@@ -407,10 +407,10 @@ namespace Bagmen
 				#region Register Relevant Entity Lists (bishop orbs will require manual positional transfers)
 				SoG.CAS.Camera.OverrideViewPort(new Vector2(320, 150f), 1f);
 				// All four bishops switch to animation 155 together.
-				xBishopA.xRenderComponent.SwitchAnimation((ushort)155);
-				xBishopB.xRenderComponent.SwitchAnimation((ushort)155);
-				xBishopC.xRenderComponent.SwitchAnimation((ushort)155);
-				xBishopD.xRenderComponent.SwitchAnimation((ushort)155);
+				xBishopA.xRenderComponent.SwitchAnimation(155);
+				xBishopB.xRenderComponent.SwitchAnimation(155);
+				xBishopC.xRenderComponent.SwitchAnimation(155);
+				xBishopD.xRenderComponent.SwitchAnimation(155);
 
 				lxArtifactsAsList.Add((xDad.xBehaviour as Behaviours.DadBossAI).xArtifact_Sword);
 				lxArtifactsAsList.Add((xDad.xBehaviour as Behaviours.DadBossAI).xArtifact_Crown);

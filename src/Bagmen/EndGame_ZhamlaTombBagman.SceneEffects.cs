@@ -66,10 +66,10 @@ namespace Bagmen
                     Dictionary<ushort,Animation> xWindSpikes = new Dictionary<ushort,Animation>();
                     // Animation 10 is the looping state the spike starts in. Only the first trail
                     // of each zone gets a different value for this argument.
-                    xWindSpikes.Add((ushort)10,new Animation((ushort)10,(byte)2,CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/" + sWhatColor),new Vector2(10,5),4,(j==0 ? 1 : 4),19,10,0,0,19,Animation.LoopSettings.Looping,Animation.CancelOptions.IgnoreIfPlaying,true,true ));
+                    xWindSpikes.Add(10, new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/" + sWhatColor),new Vector2(10,5),4,(j==0 ? 1 : 4),19,10,0,0,19,Animation.LoopSettings.Looping,Animation.CancelOptions.IgnoreIfPlaying,true,true ));
                     // Animation 11 jumps to frame 5. At frame 8 it holds for 80 to 139 ticks,
                     // starts fading, and holds for another 60.
-                    xWindSpikes.Add( (ushort)11, new Animation( (ushort)11, (byte)2, CAS.RegionContent.Load<Texture2D>( "Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/" + sWhatColor ), new Vector2( 10, 5 ), 4, 8, 19, 10, 0, 0, 19, Animation.LoopSettings.Clamp,
+                    xWindSpikes.Add(11, new Animation(11, 2, CAS.RegionContent.Load<Texture2D>( "Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/" + sWhatColor ), new Vector2( 10, 5 ), 4, 8, 19, 10, 0, 0, 19, Animation.LoopSettings.Clamp,
                         Animation.CancelOptions.IgnoreIfPlaying, true, true,
                         new AnimationInstruction( new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtStart, new float[0] ),
                             new AnimInsEvent( AnimInsEvent.EventType.GoToFrame, new float[1] { 5 } ) ),
@@ -83,7 +83,7 @@ namespace Bagmen
                     ) );
 
                     // Animation 21 also starts at frame 5 but clamps without holding or fading.
-                    xWindSpikes.Add( (ushort)21, new Animation((ushort)21,(byte)2,CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/" + sWhatColor),new Vector2(10,5),4,10,19,10,0,0,19,Animation.LoopSettings.Clamp,Animation.CancelOptions.IgnoreIfPlaying,true,true,
+                    xWindSpikes.Add(21, new Animation(21, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/WindowBreak/" + sWhatColor),new Vector2(10,5),4,10,19,10,0,0,19,Animation.LoopSettings.Clamp,Animation.CancelOptions.IgnoreIfPlaying,true,true,
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart,new float[0]),
                             new AnimInsEvent(AnimInsEvent.EventType.GoToFrame,new float[1]{5}))
                             ) );
@@ -101,7 +101,7 @@ namespace Bagmen
                     fHorizontalMovement = fHorizontalMovement * 0.4f;
                     // The speed is 16 to 31.
                     int iSpeed = 16 + CAS.RandomInVisual.Next( 16 );
-                    SortedAnimated xWindSpike = SortedAnimated.CreateChameleon(v2Temp,(ushort)10,xWindSpikes);
+                    SortedAnimated xWindSpike = SortedAnimated.CreateChameleon(v2Temp, 10, xWindSpikes);
                     // Each spike plays at 0.8 to 1.2 speed so the trails don't animate in step.
                     xWindSpike.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.8f + 0.4f * (float)CAS.RandomInVisual.NextDouble();
                     Program.game._EffectMaster_AddEffect( xWindSpike );
@@ -109,7 +109,7 @@ namespace Bagmen
                     // random factor from 1.3 to 4.8. A speed of 20 moves it 26 to 96 pixels along
                     // that direction.
                     WhateverFlyingInArcWatcher xTrail = new WhateverFlyingInArcWatcher( xWindSpike, v2Temp, v2Temp + 
-                        Utility.Normalize( new Vector2(fHorizontalMovement, (float)15 + 5f * (float)CAS.RandomInVisual.NextDouble() ) ) * iSpeed * 
+                        Utility.Normalize( new Vector2(fHorizontalMovement, 15 + 5f * (float)CAS.RandomInVisual.NextDouble() ) ) * iSpeed * 
                         (float)( CAS.RandomInVisual.NextDouble() * 3.5 + 1.3f ), fVerticalDirection, iSpeed, 11, 0.32f,
                         fVerticalDirection - 1f );
                     Program.game._EntityMaster_AddWatcher( xTrail, true );

@@ -124,20 +124,20 @@ namespace Bagmen
             Dictionary<ushort, Animation> dsxA = new Dictionary<ushort, Animation>();
             if (iVersion == 0)
             {
-                dsxA.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Single"), new Vector2(6, 35), 4, 1, (ushort)12, (ushort)42, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                dsxA.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Single"), new Vector2(6, 35), 4, 1, 12, 42, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 if(iFallVersion == 0)
-                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fall"), new Vector2(39, 29), 4, 12, (ushort)45, (ushort)49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fall"), new Vector2(39, 29), 4, 12, 45, 49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 else if(iFallVersion == 1)
                 {
-                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fall"), new Vector2(6, 29), 4, 12, (ushort)45, (ushort)49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fall"), new Vector2(6, 29), 4, 12, 45, 49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                     dsxA[1].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                 }
             }
             else if (iVersion == 1)
             {
-                dsxA.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Trio"), new Vector2(16, 46), 4, 1, (ushort)32, (ushort)53, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                dsxA.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Trio"), new Vector2(16, 46), 4, 1, 32, 53, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 if (iFallVersion == 0)
-                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fall"), new Vector2(39, 29), 4, 12, (ushort)45, (ushort)49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fall"), new Vector2(39, 29), 4, 12, 45, 49, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
             }
 
             // The holder is created from dsxA before the dictionary is cleared and reused for the
@@ -171,18 +171,18 @@ namespace Bagmen
 
                 dsxA.Clear();
 
-                dsxA.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fire"), new Vector2(1, 9), 4, 6, (ushort)3, (ushort)9, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
+                dsxA.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/Fire"), new Vector2(1, 9), 4, 6, 3, 9, 0, 0, 18, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
 
                 if (iSmokeRand == 0)
                 {
-                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeA"), new Vector2(17, 15), 4, 11, (ushort)19, (ushort)14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
-                    dsxA.Add(2, new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeA"), new Vector2(2, 15), 4, 11, (ushort)19, (ushort)14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
+                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeA"), new Vector2(17, 15), 4, 11, 19, 14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
+                    dsxA.Add(2, new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeA"), new Vector2(2, 15), 4, 11, 19, 14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
                     dsxA[2].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                 }
                 else if(iSmokeRand == 1)
                 {
-                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeB"), new Vector2(17, 15), 4, 12, (ushort)19, (ushort)14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
-                    dsxA.Add(2, new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeB"), new Vector2(2, 15), 4, 12, (ushort)19, (ushort)14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
+                    dsxA.Add(1, new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeB"), new Vector2(17, 15), 4, 12, 19, 14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
+                    dsxA.Add(2, new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/Candle/SmokeB"), new Vector2(2, 15), 4, 12, 19, 14, 0, 0, 18, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1))));
                     dsxA[2].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                 }
 
@@ -243,7 +243,7 @@ namespace Bagmen
                 // The window opens or closes by scaling on X over 10 frames. Example: a counter of
                 // 5 gives scale 0.5. State -1 runs the same counter in reverse to close the
                 // window.
-                float fScaleX_0_to_1 = ((float)iHQWindowCounter) / 10f;
+                float fScaleX_0_to_1 = iHQWindowCounter / 10f;
                 if (iHQWindowState == -1)
                     fScaleX_0_to_1 = 1f - fScaleX_0_to_1;
                 else if (iHQWindowState == 2)
@@ -281,7 +281,7 @@ namespace Bagmen
                         cFrameColor = new Color(58, 165, 221);
                     else if(iHQWindowCounter > 30)
                     {
-                        float fLightUpProgress = ((float)Math.Sin(((float)(iHQWindowCounter - 30) / 60f) * MathHelper.TwoPi) + 1f) / 2f;
+                        float fLightUpProgress = ((float)Math.Sin(((iHQWindowCounter - 30) / 60f) * MathHelper.TwoPi) + 1f) / 2f;
                         cFrameColor = Color.Lerp(Color.White, new Color(82, 240, 238), fLightUpProgress);
                     }
                 }
@@ -300,7 +300,7 @@ namespace Bagmen
                 float fCracksEffectSpeed = 30f;//in frames
                 // Progress is capped at 2, so the counter can keep rising without pushing the
                 // shader past its final state. Example: 45/30 = 1.5.
-                float fCracksProgress = Math.Min(2f, ((float)iZhamlaCracksA / fCracksEffectSpeed));
+                float fCracksProgress = Math.Min(2f, (iZhamlaCracksA / fCracksEffectSpeed));
 
                 // The centre is given in texture UV space: a pixel position divided by the texture
                 // size.
@@ -323,7 +323,7 @@ namespace Bagmen
                 spriteBatch.Begin(SpriteSortMode.Immediate, null, SamplerState.PointClamp, null, null, cracksEffect);
 
                 float fCracksEffectSpeed = 20f;//in frames
-                float fCracksProgress = Math.Min(2f, ((float)iZhamlaCracksB / fCracksEffectSpeed));
+                float fCracksProgress = Math.Min(2f, (iZhamlaCracksB / fCracksEffectSpeed));
 
                 // This uses the same UV-space centre, this time for the mid crack texture. It
                 // grows faster because it spreads over 20 frames.
@@ -351,7 +351,7 @@ namespace Bagmen
             {
                 // fSkyAlpha is read before the increment, so the blend starts at 1/target, not 0.
                 // Example: with a target of 30, the first frame of a transition uses 1/30.
-                float fSkyAlpha = (float)iSkyTransitionCounter / (float)iSkyTransitionTargetTime;
+                float fSkyAlpha = iSkyTransitionCounter / (float)iSkyTransitionTargetTime;
                 iSkyTransitionCounter++;
                 // The new sky is drawn first at full strength, then the previous sky is drawn on
                 // top with a fading alpha. Reversing this order would make the old sky vanish at
@@ -386,7 +386,7 @@ namespace Bagmen
                     // per render. Example: at 30 the blend is 30/60 = 0.5, and the counter then
                     // becomes 31. At 60 this branch stops and the else branch holds the hot
                     // colour.
-                    fProgress = (float)(iDadCrownTransition++) / (float)iTransitionTime;
+                    fProgress = iDadCrownTransition++ / (float)iTransitionTime;
                     cBG = Color.Lerp(cCool, cHot, fProgress);
                 }
                 else if (iDadCrownTransition < 0 && -iDadCrownTransition < iTransitionTime)
@@ -397,7 +397,7 @@ namespace Bagmen
 
                     --iDadCrownTransition;
 
-                    fProgress = 1f - (float)iPos / (float)iTransitionTime;
+                    fProgress = 1f - iPos / (float)iTransitionTime;
                     cBG = Color.Lerp(cCool, cHot, fProgress);
 
                     // Once the last reverse step (-59) is drawn, the counter is set to 0 and the

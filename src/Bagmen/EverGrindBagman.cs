@@ -86,7 +86,7 @@ namespace Bagmen
                         // then build her under the same ID instead of making one of their own.
                         NPC xAdded = Program.game._EntityMaster_AddNPC(NPCCodex.NPCTypes.Evergrind_Scientist_Chemist, new Vector2(951.0f, 295.0f));
                         xAdded.ChangeColliderLayer(2);
-                        xAdded.xRenderComponent.SwitchAnimation((ushort)100);
+                        xAdded.xRenderComponent.SwitchAnimation(100);
                         xAdded.xRenderComponent.fVirtualHeight = 45.0f;
                         Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(xAdded.xRenderComponent, 8, 1.0f, 0.0f, 0), true);
                         Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Evergrind_Scientist_Chemist] = xAdded;
@@ -188,7 +188,7 @@ namespace Bagmen
                                 enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Troll_SmokeBig;
                             }
 
-                            _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Loc, enEffect, new Vector2(((float)CAS.RandomInVisual.NextDouble() * 1.5f) + 2.0f, 0.0f), 80, 12, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Loc, enEffect, new Vector2(((float)CAS.RandomInVisual.NextDouble() * 1.5f) + 2.0f, 0.0f), 80, 12, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
                             // Each puff plays at 0.9 to 1.1 speed so the puffs don't play in step.
                             xEffect.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.9f + ((float)CAS.RandomInVisual.NextDouble() * 0.2f);
                         }
@@ -338,7 +338,7 @@ namespace Bagmen
                     // same Kim.
                     NPC xAdded = Program.game._EntityMaster_AddNPC(((ushort)afParams[0]), NPCCodex.NPCTypes.Evergrind_Scientist_Chemist, new Vector2(951.0f, 295.0f));
                     xAdded.ChangeColliderLayer(2);
-                    xAdded.xRenderComponent.SwitchAnimation((ushort)100);
+                    xAdded.xRenderComponent.SwitchAnimation(100);
                     xAdded.xRenderComponent.fVirtualHeight = 45.0f;
                     Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(xAdded.xRenderComponent, 8, 1.0f, 0.0f, 0), true);
                     Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Evergrind_Scientist_Chemist] = xAdded;

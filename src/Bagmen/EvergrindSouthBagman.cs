@@ -28,7 +28,7 @@ namespace Bagmen
                 // at frame 35 ends building.
                 if (iCounter % 5 == 0)
                 {
-                    SortedAnimated xPiece = (Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1000 + 8 * lxBarricadePieces.Count, 456), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                    SortedAnimated xPiece = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1000 + 8 * lxBarricadePieces.Count, 456), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered));
                     xPiece.xRenderComponent.fVirtualHeight = 60;
                     lxBarricadePieces.Add(xPiece);
                     if (lxBarricadePieces.Count >= 7)
@@ -46,7 +46,7 @@ namespace Bagmen
                 {
                     if (lxBarricadePieces.Count > 0)
                     {
-                        lxBarricadePieces[0].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                        lxBarricadePieces[0].xRenderComponent.AsAnimated().SwitchAnimation(2);
                         lxBarricadePieces.RemoveAt(0);
                     }
                     else
@@ -92,14 +92,14 @@ namespace Bagmen
         private void OpenGate()
         {
             SortedAnimated xGate = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] as SortedAnimated;
-            xGate.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+            xGate.xRenderComponent.AsAnimated().SwitchAnimation(1);
             StaticEnvironment xGateCollider = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] as StaticEnvironment;
             xGateCollider.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
         }
         private void CloseGate()
         {
             SortedAnimated xGate = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] as SortedAnimated;
-            xGate.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+            xGate.xRenderComponent.AsAnimated().SwitchAnimation(2);
             StaticEnvironment xGateCollider = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] as StaticEnvironment;
             xGateCollider.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
         }

@@ -96,7 +96,7 @@ namespace Bagmen
                 // 6, which also resets their wind counter so they stay aligned.
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
-                    SendNetworkInstruction(6, (float)iWindState);
+                    SendNetworkInstruction(6, iWindState);
                 }
             }
 
@@ -297,7 +297,7 @@ namespace Bagmen
                     // HP pool. This is why Update ends the fight once the summer boss's HP reaches
                     // zero.
                     xAutumnFae.xOwner.xBaseStats = xSummerFae.xOwner.xBaseStats; //use boss HP
-                    (xAutumnFae.xOwner as Boss).xHPRenderComponent = new MiniBossHPRenderComponent(xAutumnFae.xOwner, CAS.RegionContent, (ushort)211); //boss HP bar
+                    (xAutumnFae.xOwner as Boss).xHPRenderComponent = new MiniBossHPRenderComponent(xAutumnFae.xOwner, CAS.RegionContent, 211); //boss HP bar
                     ((xAutumnFae.xOwner as Boss).xHPRenderComponent as MiniBossHPRenderComponent).sNameOverride = CAS.GetLibraryText("Enemies", "ElderFaes_Name");
                     ((xAutumnFae.xOwner as Boss).xHPRenderComponent as MiniBossHPRenderComponent).bNameOverrideTranslated = CAS.TranslationExists("Enemies", "ElderFaes_Name");
 

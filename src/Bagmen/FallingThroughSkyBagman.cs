@@ -27,7 +27,7 @@ namespace Bagmen
             this.xBGRC = new SoG.StaticRenderComponent(SoG.CAS.RegionContent.Load<Texture2D>("Bkg/StartVillage/Paralaxie"), new SoG.TransformComponent(new Vector2(0, 0)));
             this.xBGRC.v2Offset = Vector2.Zero;
 
-            SoG.Program.game.xRenderMaster.RegisterBelowSorted((SoG.RenderComponent)this.xBGRC);
+            SoG.Program.game.xRenderMaster.RegisterBelowSorted(xBGRC);
             this.iNextCloud = 60;
         }
 
@@ -60,7 +60,7 @@ namespace Bagmen
                 if (iRange == 5)
                     sCloud = "Effects/Ambient/Clouds/Close/TypeF";
 
-                SoG.StaticRenderComponent xCloud = new SoG.StaticRenderComponent(SoG.CAS.RegionContent.Load<Texture2D>(sCloud), new SoG.TransformComponent(new Vector2((float)SoG.CAS.RandomInVisual.Next(640), 500)));
+                SoG.StaticRenderComponent xCloud = new SoG.StaticRenderComponent(SoG.CAS.RegionContent.Load<Texture2D>(sCloud), new SoG.TransformComponent(new Vector2(SoG.CAS.RandomInVisual.Next(640), 500)));
                 this.iCo++;
 
                 // Every fourth cloud is drawn above the sorted layer, and the rest are drawn below
@@ -68,7 +68,7 @@ namespace Bagmen
                 if(this.iCo % 4 == 0)
                     SoG.Program.game.xRenderMaster.RegisterAboveSorted(xCloud);
                 else
-                    SoG.Program.game.xRenderMaster.RegisterBelowSorted((SoG.RenderComponent)xCloud);
+                    SoG.Program.game.xRenderMaster.RegisterBelowSorted(xCloud);
 
                 lxClouds.Add(xCloud);
                 // The next cloud comes in 4 to 13 ticks, and every twelfth cloud adds a 60-tick

@@ -130,7 +130,7 @@ namespace Bagmen
                 {
                     if (iCounter == 1)
                     {
-                        (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.Desert_Farmer_Master] as SoG.NPC).xRenderComponent.SwitchAnimation((ushort)110);
+                        (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.Desert_Farmer_Master] as SoG.NPC).xRenderComponent.SwitchAnimation(110);
                     }
 
                     // The counter stalls while a full wave is alive. The one case that still
@@ -278,7 +278,7 @@ namespace Bagmen
                 // opens.
                 for (int i = 0; i < 9; i++)
                 {
-                    lxGateParts.Add((SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(302 + 5 * i, 263) + new Vector2(4000, 4000),
+                    lxGateParts.Add(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(302 + 5 * i, 263) + new Vector2(4000, 4000),
                         SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                         SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)));
                 }
@@ -288,7 +288,7 @@ namespace Bagmen
                 // The host relays the end to clients, and each peer then restores the freeze and
                 // plays the cutscene locally.
                 if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
-                    SendNetworkInstruction((byte)2);
+                    SendNetworkInstruction(2);
                 xFreezeOp.Restore();
                 bEncounterActive = false;
 
@@ -305,7 +305,7 @@ namespace Bagmen
                 colSpearGate.bIsActive = false;
                 foreach (SoG.SortedAnimated s in lxGateParts)
                 {
-                    s.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    s.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
             }
             else if (byInstructionID == 4)
@@ -350,7 +350,7 @@ namespace Bagmen
                         SoG._Effect_MovingAnimated particle = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(e.xTransform.v2Pos,
                             SoG.SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, unit * (1.0f + ((float)SoG.Program.GetTheGame().randomInVisual.NextDouble()) * 0.75f),
                             30 + (int)(5 * fTimeMod),
-                            10, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG._Effect_MovingAnimated;
+                            10, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                         particle.xRenderComponent.fVirtualHeight += e.xRenderComponent.fVirtualHeight;
                         (particle.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 
@@ -364,7 +364,7 @@ namespace Bagmen
                         SoG._Effect_MovingAnimated particle = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(e.xTransform.v2Pos,
                             SoG.SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, unit * (1.0f + ((float)SoG.Program.GetTheGame().randomInVisual.NextDouble()) * 0.75f),
                             30 + (int)(5 * fTimeMod),
-                            10, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG._Effect_MovingAnimated;
+                            10, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                         particle.xRenderComponent.fVirtualHeight += e.xRenderComponent.fVirtualHeight;
                         (particle.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 
@@ -405,7 +405,7 @@ namespace Bagmen
                 light.xRenderComponent.xTransform = new SoG.TransformComponent(new Vector2(320, 312) + new Vector2(4000, 4000));
                 // The well light starts at 0.75 scale. Once instruction 8 sets iLightFadeCounter,
                 // Update grows it by 1% per update up to 2.5.
-                light.xRenderComponent.dixAnimations.Add((ushort)0, new SoG.Animation((ushort)0, (byte)0, SoG.Program.GetTheGame().xRenderMaster.dstxLightSources["OmniSoftLightRad100"],
+                light.xRenderComponent.dixAnimations.Add(0, new SoG.Animation(0, 0, SoG.Program.GetTheGame().xRenderMaster.dstxLightSources["OmniSoftLightRad100"],
                     new Vector2(100, 100), 4, 1, 200, 200, 0, 0, 1, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 light.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -3);
                 light.SetScale(0.75f);
@@ -428,19 +428,19 @@ namespace Bagmen
                     {
                         newEnemy = SoG.Program.game._EntityMaster_AddEnemy(SoG.EnemyCodex.EnemyTypes.Desert_VegetableCarrot,
                             new Vector2(227, 319) + new Vector2(4000, 4000));
-                        newEnemy.xRenderComponent.SwitchAnimation((ushort)1);
+                        newEnemy.xRenderComponent.SwitchAnimation(1);
                     }
                     else if (i == 1)
                     {
                         newEnemy = SoG.Program.game._EntityMaster_AddEnemy(SoG.EnemyCodex.EnemyTypes.Desert_VegetableLettuce,
                             new Vector2(422, 322) + new Vector2(4000, 4000));
-                        newEnemy.xRenderComponent.SwitchAnimation((ushort)3);
+                        newEnemy.xRenderComponent.SwitchAnimation(3);
                     }
                     else if (i == 2)
                     {
                         newEnemy = SoG.Program.game._EntityMaster_AddEnemy(SoG.EnemyCodex.EnemyTypes.Desert_VegetableOnion,
                             new Vector2(322, 414) + new Vector2(4000, 4000));
-                        newEnemy.xRenderComponent.SwitchAnimation((ushort)0);
+                        newEnemy.xRenderComponent.SwitchAnimation(0);
                     }
 
                     newEnemy.xBehaviour.MakeAgressive();

@@ -112,7 +112,7 @@ namespace Bagmen
                     enToSpawn = SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig;
                 }
 
-                lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(209 + CAS.RandomInVisual.Next(6), 130+ 12 * i), enToSpawn)) as SortedAnimated);
+                lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(209 + CAS.RandomInVisual.Next(6), 130+ 12 * i), enToSpawn)));
 
                 iRand = CAS.RandomInVisual.Next(3);
 
@@ -126,13 +126,13 @@ namespace Bagmen
                     enToSpawn = SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig;
                 }
 
-                lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(557 + CAS.RandomInVisual.Next(6), 130 + 12 * i), enToSpawn)) as SortedAnimated);
+                lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(557 + CAS.RandomInVisual.Next(6), 130 + 12 * i), enToSpawn)));
 
-                lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(345 + 9 * i, 246), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)) as SortedAnimated);
+                lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(345 + 9 * i, 246), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)));
 
                 if (i < 6)
                 {
-                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(369 + 8 * i, 123), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)) as SortedAnimated);
+                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(369 + 8 * i, 123), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)));
                 }
             }
 
@@ -305,7 +305,7 @@ namespace Bagmen
                         enToSpawn = SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig;
                     }
 
-                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(209 + CAS.RandomInVisual.Next(6), 130 + 12 * iRow1), enToSpawn)) as SortedAnimated);
+                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(209 + CAS.RandomInVisual.Next(6), 130 + 12 * iRow1), enToSpawn)));
 
                     iRand = CAS.RandomInVisual.Next(3);
 
@@ -319,14 +319,14 @@ namespace Bagmen
                         enToSpawn = SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig;
                     }
 
-                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(557 + CAS.RandomInVisual.Next(6), 130 + 12 * iRow1), enToSpawn)) as SortedAnimated);
+                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(557 + CAS.RandomInVisual.Next(6), 130 + 12 * iRow1), enToSpawn)));
 
-                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(345 + 9 * iRow1, 246), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)) as SortedAnimated);
+                    lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(345 + 9 * iRow1, 246), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)));
 
                     // The top spear fence has only 6 segments, against 10 for the other rows.
                     if (iRow1 < 6)
                     {
-                        lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(369 + 8 * iRow1, 123), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)) as SortedAnimated);
+                        lxBarricadeStuff.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(369 + 8 * iRow1, 123), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)));
                     }
 
                     if (iRow1 == 9)
@@ -609,8 +609,8 @@ namespace Bagmen
                         // appears once two are hidden.
                         if (lxSmokeBombs.Count < iNumInSmoke + 1)
                         {
-                            SortedAnimated saBomb1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(345 - 6, 189), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                            saBomb1.xRenderComponent.AsAnimated().SwitchAnimation((UInt16)1);
+                            SortedAnimated saBomb1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(345 - 6, 189), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                            saBomb1.xRenderComponent.AsAnimated().SwitchAnimation(1);
                             lxSmokeBombs.Add(saBomb1);
                         }
 
@@ -618,8 +618,8 @@ namespace Bagmen
                         {
                             if (lxSmokeBombs.Count < iNumInSmoke + 2)
                             {
-                                SortedAnimated saBomb2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(442 - 6, 189), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                                saBomb2.xRenderComponent.AsAnimated().SwitchAnimation((UInt16)1);
+                                SortedAnimated saBomb2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(442 - 6, 189), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                saBomb2.xRenderComponent.AsAnimated().SwitchAnimation(1);
                                 lxSmokeBombs.Add(saBomb2);
                             }
                         }
@@ -1883,10 +1883,10 @@ namespace Bagmen
 
                     SortedAnimated saLeg;
 
-                    saLeg =  Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(406, 259), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_TeddyDropLoot)) as SortedAnimated;
+                    saLeg =  Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(406, 259), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_TeddyDropLoot));
                     saLeg.xRenderComponent.AsAnimated().SwitchAnimation(1);
 
-                    saLeg = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(366, 259), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_FreddyDropLoot)) as SortedAnimated;
+                    saLeg = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(366, 259), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_FreddyDropLoot));
                     saLeg.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
             }
@@ -1915,12 +1915,12 @@ namespace Bagmen
                     OutMessage reply = CreateMessage(true);
 
                     reply.Write((Byte)fPlayerNumber);
-                    reply.Write((Single)xFreddyAI.xOwner.xTransform.v2Pos.X);
-                    reply.Write((Single)xFreddyAI.xOwner.xTransform.v2Pos.Y);
-                    reply.Write((Single)xTeddyAI.xOwner.xTransform.v2Pos.X);
-                    reply.Write((Single)xTeddyAI.xOwner.xTransform.v2Pos.Y);
-                    reply.Write((Single)xVilyaAI.xOwner.xTransform.v2Pos.X);
-                    reply.Write((Single)xVilyaAI.xOwner.xTransform.v2Pos.Y);
+                    reply.Write(xFreddyAI.xOwner.xTransform.v2Pos.X);
+                    reply.Write(xFreddyAI.xOwner.xTransform.v2Pos.Y);
+                    reply.Write(xTeddyAI.xOwner.xTransform.v2Pos.X);
+                    reply.Write(xTeddyAI.xOwner.xTransform.v2Pos.Y);
+                    reply.Write(xVilyaAI.xOwner.xTransform.v2Pos.X);
+                    reply.Write(xVilyaAI.xOwner.xTransform.v2Pos.Y);
                 }
             }
         }
@@ -1957,7 +1957,7 @@ namespace Bagmen
             Vector2 v2Center = new Vector2(394, 159) + new Vector2(12, -17);
             Vector2 v2Vel = Utility.Normalize(v2Pos - v2Center);
 
-            _Effect_MovingAnimated xSmoke = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, v2Vel * 2.4f, 25, 15, .9f)) as _Effect_MovingAnimated;
+            _Effect_MovingAnimated xSmoke = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, v2Vel * 2.4f, 25, 15, .9f));
             
             // Each particle spins at a rate from 0.1 up to 0.3.
             xSmoke.fRotationMod = .1f + (Single)CAS.RandomInVisual.NextDouble() * .2f;

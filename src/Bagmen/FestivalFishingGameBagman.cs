@@ -50,7 +50,7 @@ namespace Bagmen
 					// check keeps the frame index in range before it is used.
 					if (sortedAnimated.xTransform.v2Pos != Vector2.Zero && FishingPlate.ddiv2LineOffset.ContainsKey(playerEntity.xRenderComponent.iActiveAnimation) && FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation].Count > playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame)
 					{
-						List<Vector2> lv2Line = Utility.BresenhamLine((int)sortedAnimated.xTransform.v2Pos.X + 1, (int)sortedAnimated.xTransform.v2Pos.Y - 3, (int)Math.Round((double)playerEntity.xTransform.v2Pos.X) - 1 + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].X, (int)Math.Round((double)playerEntity.xTransform.v2Pos.Y) + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].Y);
+						List<Vector2> lv2Line = Utility.BresenhamLine((int)sortedAnimated.xTransform.v2Pos.X + 1, (int)sortedAnimated.xTransform.v2Pos.Y - 3, (int)Math.Round(playerEntity.xTransform.v2Pos.X) - 1 + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].X, (int)Math.Round(playerEntity.xTransform.v2Pos.Y) + (int)FishingPlate.ddiv2LineOffset[playerEntity.xRenderComponent.iActiveAnimation][playerEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame].Y);
 						// The line fades to transparent at its middle and reaches alpha 0.3 at
 						// both ends. Example: with 10 points, iHalf is 5, point 0 has alpha 0.3
 						// and point 5 has alpha 0. Lines shorter than 5 points are skipped.
@@ -62,11 +62,11 @@ namespace Bagmen
 							{
 								if (i < iHalf)
 								{
-									fAlpha = 0.3f * (1f - (float)i / (float)iHalf);
+									fAlpha = 0.3f * (1f - i / (float)iHalf);
 								}
 								else
 								{
-									fAlpha = 0.3f * ((float)(i - iHalf) / (float)iHalf);
+									fAlpha = 0.3f * ((i - iHalf) / (float)iHalf);
 								}
 								spriteBatch.Draw(RenderMaster.txNoTex, lv2Line[i] - Program.game.xCamera.v2TopLeft, null, Color.Azure * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 							}
@@ -98,11 +98,11 @@ namespace Bagmen
 							{
 								if (j < iHalf)
 								{
-									fAlpha = 0.3f * (1f - (float)j / (float)iHalf);
+									fAlpha = 0.3f * (1f - j / (float)iHalf);
 								}
 								else
 								{
-									fAlpha = 0.3f * ((float)(j - iHalf) / (float)iHalf);
+									fAlpha = 0.3f * ((j - iHalf) / (float)iHalf);
 								}
 								spriteBatch.Draw(RenderMaster.txNoTex, lv2Line2[j] - Program.game.xCamera.v2TopLeft, null, Color.Azure * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 							}
@@ -177,16 +177,16 @@ namespace Bagmen
 			this.dxxFishingStates[xEntity].ChangeState(4, true);
 			this.SendNetworkInstruction(true, 2, new float[]
 			{
-				(float)CAS.LocalPlayer.xEntity.byPlayerNumberOnServer
-			});
+                CAS.LocalPlayer.xEntity.byPlayerNumberOnServer
+            });
 		}
 
 		public void LocalHookedFish()
 		{
 			this.SendNetworkInstruction(true, 3, new float[]
 			{
-				(float)CAS.LocalPlayer.xEntity.byPlayerNumberOnServer
-			});
+                CAS.LocalPlayer.xEntity.byPlayerNumberOnServer
+            });
 		}
 
 		public void LocalLoseFish()
@@ -198,8 +198,8 @@ namespace Bagmen
 			sortedAnimated.xRenderComponent.xTransform.v2Pos = Vector2.Zero;
 			this.SendNetworkInstruction(true, 4, new float[]
 			{
-				(float)CAS.LocalPlayer.xEntity.byPlayerNumberOnServer
-			});
+                CAS.LocalPlayer.xEntity.byPlayerNumberOnServer
+            });
 		}
 
 		/// <summary>
@@ -216,7 +216,7 @@ namespace Bagmen
 			this.dxiCaughtFishies[xEntity]++;
 			this.SendNetworkInstruction(true, 5, new float[]
 			{
-				(float)CAS.LocalPlayer.xEntity.byPlayerNumberOnServer,
+                CAS.LocalPlayer.xEntity.byPlayerNumberOnServer,
 				(float)enItem
 			});
 		}
@@ -241,13 +241,13 @@ namespace Bagmen
 			SortedAnimated sortedAnimated = this.dxxFloats[playerEntity];
 			sortedAnimated.xRenderComponent.AsAnimated().SwitchAnimation(3);
 			this.dxxFishingStates[playerEntity].ChangeState(4, true);
-			playerEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + (int)playerEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+			playerEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + playerEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
 			{
 				this.SendNetworkInstruction(true, 2, new float[]
 				{
-					(float)byOwner
-				});
+                    byOwner
+                });
 			}
 		}
 
@@ -263,13 +263,13 @@ namespace Bagmen
 			{
 				return;
 			}
-			playerEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + (int)playerEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+			playerEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + playerEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
 			{
 				this.SendNetworkInstruction(true, 3, new float[]
 				{
-					(float)byOwner
-				});
+                    byOwner
+                });
 			}
 		}
 
@@ -293,8 +293,8 @@ namespace Bagmen
 			{
 				this.SendNetworkInstruction(true, 4, new float[]
 				{
-					(float)byOwner
-				});
+                    byOwner
+                });
 			}
 		}
 
@@ -318,7 +318,7 @@ namespace Bagmen
 			{
 				this.SendNetworkInstruction(true, 5, new float[]
 				{
-					(float)byOwner,
+                    byOwner,
 					(float)enItem
 				});
 			}
@@ -369,7 +369,7 @@ namespace Bagmen
 					{
 						keyValuePair.Value.ChangeState(2, true);
 					}
-					else if (keyValuePair.Key is PlayerEntity && Utility.IsWithinRange((int)(keyValuePair.Key as PlayerEntity).xRenderComponent.iActiveAnimation, 2004, 2007))
+					else if (keyValuePair.Key is PlayerEntity && Utility.IsWithinRange((keyValuePair.Key as PlayerEntity).xRenderComponent.iActiveAnimation, 2004, 2007))
 					{
 						keyValuePair.Value.ChangeState(2, true);
 						if (keyValuePair.Key == CAS.LocalPlayer.xEntity && !this.xFakePlateMaster.bInFishing)
@@ -418,7 +418,7 @@ namespace Bagmen
 					// The float drops from the rod tip over 15 ticks. NPCs drop 24 pixels instead
 					// of 21. Example: at counter 5 a player's float sits 21*5/15 = 7 pixels below
 					// the tip.
-					Vector2 v2FloatOffset = v2RodTipOffset + new Vector2(0f, fDropDistance * ((float)keyValuePair.Value.iCounter / 15f));
+					Vector2 v2FloatOffset = v2RodTipOffset + new Vector2(0f, fDropDistance * (keyValuePair.Value.iCounter / 15f));
 					SortedAnimated sortedAnimated = this.dxxFloats[keyValuePair.Key];
 					sortedAnimated.xTransform.v2Pos = v2FloatOffset + keyValuePair.Key.xTransform.v2Pos;
 					// On tick 15 the float lands and state 3 waits for a bite. If this actor is
@@ -471,7 +471,7 @@ namespace Bagmen
 						{
 							itemInstance.xRenderComponent.enSpriteEffect = SpriteEffects.FlipHorizontally;
 						}
-						itemInstance.fRotationSpeed = 0.13962634f * (float)(CAS.RandomInVisual.Next(2) + 1);
+						itemInstance.fRotationSpeed = 0.13962634f * (CAS.RandomInVisual.Next(2) + 1);
 						// Next(2)+1 is 1 or 2, so the speed is already nonzero here.
 						if (itemInstance.fRotationSpeed == 0f)
 						{
@@ -520,7 +520,7 @@ namespace Bagmen
 						// Dividing by 45 makes the item reach the jittered target in about 45
 						// updates.
 						itemInstance.v2TravelDir = (v2Target - itemInstance.xTransform.v2Pos) / 45f;
-						itemInstance.fTargetYOffset = (float)(CAS.RandomInVisual.Next(60) + 30);
+						itemInstance.fTargetYOffset = CAS.RandomInVisual.Next(60) + 30;
 						itemInstance.xRenderComponent.v2OffsetRenderPos.Y = -15f;
 						Program.game.xRenderMaster.RegisterSortedRenderComponent(itemInstance.xRenderComponent);
 						this.lxFishedFishies.Add(itemInstance);
@@ -622,7 +622,7 @@ namespace Bagmen
 				foreach (WorldActor worldActor in this.dxxFishingStates.Keys)
 				{
 					this.dxxFishingStates[worldActor].ChangeState(1, true);
-					this.dxxFloats[worldActor] = (Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.FishingFloat, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+					this.dxxFloats[worldActor] = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.FishingFloat, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					this.dxxFloats[worldActor].xRenderComponent.fVirtualHeight = 40f;
 					this.dxiCaughtFishies[worldActor] = 0;
 				}

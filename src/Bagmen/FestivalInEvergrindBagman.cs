@@ -726,7 +726,7 @@ namespace Bagmen
                     {
                         // A dots emote is attached to Biggs's transform, so it follows him, 30
                         // units above.
-                        SortedAnimated xEmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated xEmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                         xEmote.xRenderComponent.xTransform = xBiggs.xTransform;
                         xEmote.xRenderComponent.v2OffsetRenderPos = new Vector2(4.0f, -30.0f);

@@ -65,7 +65,7 @@ namespace Bagmen
 		public void CreateChatBubbles()
 		{
 			xChatBubblePlott = new SoG.ChatbubbleRendercomponent(SoG.ChatbubbleRendercomponent.ChatTileSet.Regular, SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.Evergrind_Commentator].xTransform, "Let's go!");
-			SoG.Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent((SoG.RenderComponent)xChatBubblePlott,true);
+			SoG.Program.GetTheGame().xRenderMaster.RegisterGUIRenderComponent(xChatBubblePlott, true);
 			xChatBubblePlott.xBubble.iPopupTimer = 80;//we can also support this instead... this will make it stay around.
 			xChatBubblePlott.xBubble.iDisplayTimer = 0;
 			xChatBubblePlott.bRenderOnLeft = true;
@@ -283,7 +283,7 @@ namespace Bagmen
 			// The finish tick travels as a float inside the instruction. Receivers cast it back
 			// with (int), so ticks stay exact only while they are small enough for a float to hold
 			// exactly.
-			SendNetworkInstruction(6, (byte)LocalEntity.byPlayerNumberOnServer, (float)this.iCounter);//This is different because it's rare.
+			SendNetworkInstruction(6, LocalEntity.byPlayerNumberOnServer, iCounter);//This is different because it's rare.
 		}
 
 		public void RemoteFinish(SoG.PlayerEntity xEntity, int iCounterAtFinish)
@@ -319,7 +319,7 @@ namespace Bagmen
 			// own number at instruction 6.
 			if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
 			{
-				SendNetworkInstruction(6, (byte)xEntity.byPlayerNumberOnServer, (float)iCounterAtFinish);//This is different because it's rare.
+				SendNetworkInstruction(6, xEntity.byPlayerNumberOnServer, iCounterAtFinish);//This is different because it's rare.
 			}
 		}
 
@@ -380,7 +380,7 @@ namespace Bagmen
 				byPlayerNumberOnServer = LocalEntity.byPlayerNumberOnServer;//I'm lazy.
 			}
 
-			SendNetworkInstruction(5, (float)byPlayerNumberOnServer,LocalEntity.xTransform.v2Pos.X,LocalEntity.xTransform.v2Pos.Y,dxfMomentum[LocalEntity],(float)iCounter);
+			SendNetworkInstruction(5, byPlayerNumberOnServer, LocalEntity.xTransform.v2Pos.X,LocalEntity.xTransform.v2Pos.Y,dxfMomentum[LocalEntity], iCounter);
 		}
 
 		public void RemoteUpdate(SoG.PlayerEntity xEntity, Microsoft.Xna.Framework.Vector2 v2Pos, float fMomentum, int iCounterAtUpdate)
@@ -397,7 +397,7 @@ namespace Bagmen
 				if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
 				{
 					//Relay information to all other people.
-					SendNetworkInstruction(5, (float)xEntity.byPlayerNumberOnServer,v2Pos.X,v2Pos.Y,fMomentum,(float)iCounterAtUpdate);
+					SendNetworkInstruction(5, xEntity.byPlayerNumberOnServer, v2Pos.X,v2Pos.Y,fMomentum, iCounterAtUpdate);
 				}
 			}
 		}
@@ -463,7 +463,7 @@ namespace Bagmen
 				// The divisor is never zero because at least three actors (both NPCs and the main
 				// character) are always present. With 3 racers the spacing is half the span, and
 				// with 6 it is one fifth.
-				Microsoft.Xna.Framework.Vector2 v2Spacing = (v2P2 - v2P1)/(float)(xPlayers.Count-1);
+				Microsoft.Xna.Framework.Vector2 v2Spacing = (v2P2 - v2P1)/ (xPlayers.Count - 1);
 
 				float fRun = 520;
 

@@ -92,12 +92,12 @@ namespace Bagmen
             xPunchingMachineBell = Game.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100f, -100f), //Position doesn't matter though, come back later
                 SortedAnimated.SortedAnimatedEffects._Unique_Festival_PunchingMachine_Bell,
                 RenderMaster.SubRenderLayer.Unregistered,
-                Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                Level.WorldRegion.NotLoaded));
 
             xPunchingMachineBag = Game.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100f, -100f), //Position doesn't matter though, come back later
                  SortedAnimated.SortedAnimatedEffects._Unique_Festival_PunchingMachine_FlyingBag,
                  RenderMaster.SubRenderLayer.Unregistered,
-                 Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                 Level.WorldRegion.NotLoaded));
             xPunchingMachineBell.xRenderComponent.fAlpha = 0f;
             xPunchingMachineBag.xRenderComponent.fVirtualHeight = 45f;
             xPunchingMachineBell.xRenderComponent.fVirtualHeight = 85f;
@@ -198,7 +198,7 @@ namespace Bagmen
 
                 // The arrow position is converted to screen space, where 0 sits at Y = 280 and 1
                 // at Y = 74. For example, 0.5 gives 280 - 103 = 177.
-                Vector2 v2ArrowPos = new Vector2(455/*FIXED*/, (float)(280 /*bottom*/ - (int)(fArrowProgress * fMaxHeight)));
+                Vector2 v2ArrowPos = new Vector2(455/*FIXED*/, 280 /*bottom*/ - (int)(fArrowProgress * fMaxHeight));
                 spriteBatch.Draw(txGUIArrow, v2ArrowPos, null, Color.White * a, 0f, new Vector2(18, 8), v2Scale, SpriteEffects.None, 0f);
 
             }
@@ -485,7 +485,7 @@ namespace Bagmen
                     // The trail effect is turned toward the next leg so that it points where the
                     // bag is about to fly.
                     float fRotTowards = Utility.Vector2ToRadiansReverse(Utility.Normalize(new Vector2(387f, 200f) - new Vector2(483f, 228f)));
-                    SortedAnimated fx = (SortedAnimated)Game.game._EffectMaster_AddEffect(new SortedAnimated(v2HitPos,
+                    SortedAnimated fx = Game.game._EffectMaster_AddEffect(new SortedAnimated(v2HitPos,
                         SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitTrailL4_Dalbedex,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     fx.xRenderComponent.fRotation = fRotTowards;
@@ -512,7 +512,7 @@ namespace Bagmen
                 RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight = 200f;
 
                     float fRotTowards = Utility.Vector2ToRadiansReverse(Utility.Normalize(new Vector2(751f, 121f) - new Vector2(387f, 200f)));
-                    SortedAnimated fx = (SortedAnimated)Game.game._EffectMaster_AddEffect(new SortedAnimated(v2HitPos,
+                    SortedAnimated fx = Game.game._EffectMaster_AddEffect(new SortedAnimated(v2HitPos,
                         SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitTrailL4_Dalbedex,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     fx.xRenderComponent.fRotation = fRotTowards;
@@ -902,7 +902,7 @@ namespace Bagmen
                 RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight = 200f;
 
                 float fRotTowards = Utility.Vector2ToRadiansReverse( Utility.Normalize(new Vector2(483f, 228f) - new Vector2(408f, 244f)) );
-                SortedAnimated fx = (SortedAnimated)Game.game._EffectMaster_AddEffect(new SortedAnimated(v2HitPos,
+                SortedAnimated fx = Game.game._EffectMaster_AddEffect(new SortedAnimated(v2HitPos,
                     SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitTrailL4_Dalbedex,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 fx.xRenderComponent.fRotation = fRotTowards;

@@ -142,7 +142,7 @@ namespace Bagmen {
 			}
 
 			foreach( var v2Pos in lv2SpawnFlamesAt ) {
-				var sa = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Pos, SortedAnimated.SortedAnimatedEffects.BurningFire01 ) ) as SortedAnimated;
+				var sa = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Pos, SortedAnimated.SortedAnimatedEffects.BurningFire01 ) );
 				// A random start frame keeps neighbouring flames out of sync.
 				sa.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next( 200 );
 				sa.xRenderComponent.cColor = Color.Red;
@@ -205,7 +205,7 @@ namespace Bagmen {
 							break;
 					}
 
-					var sa = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Pos, sae ) ) as SortedAnimated;
+					var sa = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Pos, sae ) );
 					sa.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next( 200 );
 
 					Program.game._EntityMaster_AddWatcher( new ScaleInRenderComponent( sa.xRenderComponent, 6, 0f, 0, ScaleInRenderComponent.DimensionToScale.Both, 1f ), false );

@@ -54,7 +54,7 @@ namespace Bagmen
         {
             xRenderFunction = new DelegateRenderComponent(Render);
             Program.game.xRenderMaster.RegisterGUIRenderComponent(xRenderFunction);
-            Program.game.xStolenInput = (ICanHazInput)this;
+            Program.game.xStolenInput = this;
             Program.game.xHUD.bRenderRightSide = false;
             Program.game.xHUD.bRenderQuickslots = false;
 
@@ -89,7 +89,7 @@ namespace Bagmen
             // HP of everyone in the run. For example, 10 damage against 100 HP gives 4 * 0.9 =
             // 3.6. Taking more damage than that max HP makes the value negative, so it is clamped
             // to 0.
-            float fMod = 1.0f - ((float)iDamage / (float)iPossibleMaxHPOnFloor);
+            float fMod = 1.0f - (iDamage / (float)iPossibleMaxHPOnFloor);
             fMod *= 4.0f;
             if (fMod < 0.0f)
                 fMod = 0.0f;
@@ -152,7 +152,7 @@ namespace Bagmen
 
             // This is the average room grade on the same 0 to 4 scale as fMod. For example, grades
             // 4, 4, 3 give 11 / 3 = 3.67, which rounds to S.
-            float fMod2 = (float)iTotalRankingNow / (float)lxRoomsCleared.Count;
+            float fMod2 = iTotalRankingNow / (float)lxRoomsCleared.Count;
             int iRoundRanking = (int)Math.Round(fMod2);
 
 
@@ -240,7 +240,7 @@ namespace Bagmen
                 // copy on top of the plain letter.
                 float fNormalMod = 1.0f - (iCounter - fMoveTime - fAppearAt) / fShineTime;
                 spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_FloorClear_TitleBig,
-                    v2Pos + new Vector2((float)recPart.X, 0),
+                    v2Pos + new Vector2(recPart.X, 0),
                     recPart, Color.White * 1.0f, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
 
                 {
@@ -252,7 +252,7 @@ namespace Bagmen
                         Program.GetTheGame().dsxEffects["ShieldFlash"].xEffect);
                 }
                 spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_FloorClear_TitleBig,
-                   v2Pos + new Vector2((float)recPart.X, 0),
+                   v2Pos + new Vector2(recPart.X, 0),
                    recPart, Color.White * fNormalMod, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
                 {
                     spriteBatch.End();
@@ -262,7 +262,7 @@ namespace Bagmen
             else
             {
                 spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_FloorClear_TitleBig,
-                    v2Pos + new Vector2((float)recPart.X, 0),
+                    v2Pos + new Vector2(recPart.X, 0),
                     recPart, Color.White * 1.0f, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
             }
         }
@@ -395,7 +395,7 @@ namespace Bagmen
             {
                 // Moves the whole big title toward the small title's position and shrinks it to
                 // 65% over 20 frames. After that the separate small texture takes over.
-                float fDonePercent = ((float)iCounter - fFloorClearMorphDone) / (fAtSmall - fFloorClearMorphDone);
+                float fDonePercent = (iCounter - fFloorClearMorphDone) / (fAtSmall - fFloorClearMorphDone);
                 spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_FloorClear_TitleBig,
                     Vector2.Lerp(v2FloorClearBig, v2FloorClearSmall, fDonePercent), null,
                     Color.White * 1.0f, 0.0f, Vector2.Zero, 1.0f - fDonePercent * 0.35f, SpriteEffects.None, 0.0f);
@@ -536,7 +536,7 @@ namespace Bagmen
                     // The board fades in with a flash that starts at half strength and falls to 0
                     // by fAtSmallDone. By then the board itself has been visible since
                     // fScoreBoardAppearAt.
-                    float fBlinded = 1.0f - ((float)iCounter - fScoreBoardAppearAt) / (fAtSmallDone - fScoreBoardAppearAt);
+                    float fBlinded = 1.0f - (iCounter - fScoreBoardAppearAt) / (fAtSmallDone - fScoreBoardAppearAt);
 
                     fBlinded *= 0.5f;
 
@@ -941,7 +941,7 @@ namespace Bagmen
         /// </summary>
         public override void OnZoneOut()
         {
-            if (Program.game.xStolenInput == (ICanHazInput)this)
+            if (Program.game.xStolenInput == this)
             {
                 Program.game.xStolenInput = null;
             }

@@ -71,10 +71,10 @@ namespace Bagmen
 			// The four crystals are always created, whatever the saved progress. The flag blocks
 			// below and instructions 6, 16 and 26 switch their animations and expect these fields
 			// to be set.
-			xCrystalBotLeft = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(74f, 418f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-			xCrystalBotRight = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(572f, 418f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-			xCrystalTopLeft = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(134f, 335f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-			xCrystalTopRight = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(512f, 335f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+			xCrystalBotLeft = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(74f, 418f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xCrystalBotRight = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(572f, 418f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xCrystalTopLeft = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(134f, 335f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xCrystalTopRight = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(512f, 335f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Crystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
 
 			// The three flag blocks run in order and each is independent. When several flags are
@@ -89,41 +89,41 @@ namespace Bagmen
 				// Restore path for the main generator. It rebuilds each effect already in its
 				// powered animation instead of replaying the step-by-step build that instructions
 				// 0 to 8 perform.
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBigScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xEmblemEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xKeyboardEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xLeftScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xRightScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
 				// Power lines restored from saved progress use animations 4 to 7. The live build
 				// in instructions 3 and 4 uses 1 to 3.
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(5, Animation.CancelOptions.RestartIfPlaying);
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(6, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(7, Animation.CancelOptions.RestartIfPlaying);
 				// Only the top power lines get a virtual height of 70, here and in every other
 				// place the lines are created.
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
 
-				xLockLightBot = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 188f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLockLightBot = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 188f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xLockLightBot.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				
 				// The restored glow uses a final argument of 2, where the live version in
 				// instruction 5 uses 300. Instructions 11 and 21 later change this glow's counter,
 				// so xFirstGlow must be set by this point or by instruction 5.
 				xFirstGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator1"),
-				                                                                  new Vector2(0, 400), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
+				                                                                  new Vector2(0, 400), new Color(58, 251, 103), 0.1f, 1, 2));
 			}
 			// Second generator restore. It uses the main-generator layout shifted by -v2MainGeneratorOrigin +
 			// v2StartOfSecondGenerator.
@@ -136,42 +136,42 @@ namespace Bagmen
 				
 				// Each reassignment here replaces the field set by the main-generator block when
 				// both flags are present. The earlier effect stays in the effect list.
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBigScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xEmblemEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xKeyboardEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xLeftScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xRightScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(5, Animation.CancelOptions.RestartIfPlaying);
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(6, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(7, Animation.CancelOptions.RestartIfPlaying);
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
 
 				// The middle lock light sits at a fixed position and is not shifted by the
 				// generator offset.
-				xLockLightMid = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 162f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLockLightMid = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 162f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xLockLightMid.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				// The floor and wall trail positions are absolute, not derived from v2MainGeneratorOrigin.
 				xSecondGlow_Right = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_rightgenerator_floor"),
-				                                                                                        new Vector2(10101, 132), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
+				                                                                                        new Vector2(10101, 132), new Color(58, 251, 103), 0.1f, 1, 2));
 				// Both floor pieces of the second generator are stored in xSecondGlow, so after
 				// these two lines the field refers to the "b" piece.
 				xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator2a"),
-				                                                                                          new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
+				                                                                                          new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 2));
 				xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator2b"),
-				                                                                                  new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
+				                                                                                  new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 2));
 				// The wall trail is not stored in a field, so nothing here can address it later.
 				Program.game._EffectMaster_AddEffect(new _Effect_GlowTrail(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_rightgenerator_wall"),
 				                                                           new Vector2(10103, 22), new Color(191, 255, 241), 0.09f, 4, 400));
@@ -185,25 +185,25 @@ namespace Bagmen
 				(xCrystalBotLeft.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying); //Crystals done
 				(xCrystalBotRight.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying); //Crystals done
 				 
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBigScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xEmblemEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xKeyboardEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xLeftScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xRightScreenEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(5, Animation.CancelOptions.RestartIfPlaying);
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(6, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(7, Animation.CancelOptions.RestartIfPlaying);
 				// The top power lines on this generator keep the same virtual height of 70.
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
@@ -212,11 +212,11 @@ namespace Bagmen
 				// xSecondGlow_Right and xSecondGlow are reused for the third generator's floor
 				// trails and overwrite the second generator's references.
 				xSecondGlow_Right = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_leftgenerator_floor"),
-				                                                                                        new Vector2(20113f, 151f), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
+				                                                                                        new Vector2(20113f, 151f), new Color(58, 251, 103), 0.1f, 1, 2));
 				xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator3a"),
-				                                                                                          new Vector2(22, 334), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
+				                                                                                          new Vector2(22, 334), new Color(58, 251, 103), 0.1f, 1, 2));
 				xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator3b"),
-				                                                                                  new Vector2(145, 253), new Color(58, 251, 103), 0.1f, 1, 2)) as _Effect_GlowTrailAfterglow;
+				                                                                                  new Vector2(145, 253), new Color(58, 251, 103), 0.1f, 1, 2));
 				Program.game._EffectMaster_AddEffect(new _Effect_GlowTrail(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_leftgenerator_wall"),
 				                                                           new Vector2(20113, 84), new Color(191, 255, 241), 0.09f, 4, 400));
 
@@ -273,24 +273,24 @@ namespace Bagmen
 			{
 				// In the live build, the effects from instructions 0 to 8 are created without an
 				// explicit animation switch, except for the power lines and crystals.
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				Program.game.xGameSessionData.enSavePoint = SavePoint.SavePointID.FlyingTemple;
 			}
 			else if (byInstructionID == 1) //Big screen on main generator
 			{
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 2) //Left and Right screen
 			{
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 3) //Top power on maingenerator
 			{
 				// Only the top-right line gets a start animation (1). The top-left line keeps its
 				// default.
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 497f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
@@ -299,16 +299,16 @@ namespace Bagmen
 			{
 				// The bottom lines start on animations 2 and 3. OnAdd uses 6 and 7 for the same
 				// lines once they are restored.
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
 			}
 			else if (byInstructionID == 5) // On generator1
 			{
 				// Unlike the restore in OnAdd, the final argument here is 300.
 				xFirstGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator1"),
-				                                                                                          new Vector2(0, 400), new Color(58, 251, 103), 0.1f, 1, 300)) as _Effect_GlowTrailAfterglow;
+				                                                                                          new Vector2(0, 400), new Color(58, 251, 103), 0.1f, 1, 300));
 			}
 			else if (byInstructionID == 6) // Crystals 1
 			{
@@ -317,11 +317,11 @@ namespace Bagmen
 			}
 			else if (byInstructionID == 7) // Lock with light
 			{
-				xLockLightBot = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 188f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLockLightBot = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 188f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 8) //Emblem
 			{
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			#endregion
 			#region 10-19
@@ -329,34 +329,34 @@ namespace Bagmen
 			// of them match 10 to 19.
 			if (byInstructionID == 10) //Keyboard
 			{
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 11) //Screenz 
 			{
 				// Sets the main-generator glow's counter to -200. xFirstGlow must already exist,
 				// from instruction 5 or from the flag 28 restore, or this throws.
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xFirstGlow.xRenderComponent as GlowTrailConPostRenderComponent).iCounter = -200;
 			}
 			else if (byInstructionID == 12) //Left and Right screen
 			{
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 13) //Top power on generator
 			{
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				// The top-right line is placed at x = 323 here, while OnAdd restores it at 324.
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
 			}
 			else if (byInstructionID == 14) // Bottom PowerLines 
 			{
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
 			}
 			else if (byInstructionID == 15) // Glow trails on generator 2
@@ -367,24 +367,24 @@ namespace Bagmen
 				if (afParams[0] == 0)//0R
 				{
 					xSecondGlow_Right = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_rightgenerator_floor"),
-					                                                                                        new Vector2(10101f, 132), new Color(58, 251, 103), 0.1f, 1, 300)) as _Effect_GlowTrailAfterglow;
+					                                                                                        new Vector2(10101f, 132), new Color(58, 251, 103), 0.1f, 1, 300));
 				}
 				else if (afParams[0] == 1)//1L
 				{
 					xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator2a"),
-					                                                                                          new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 300)) as _Effect_GlowTrailAfterglow;
+					                                                                                          new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 300));
 				}
 				else if (afParams[0] == 2)//2L
 				{
 					xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator2b"),
-					                                                                                  new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 300)) as _Effect_GlowTrailAfterglow;
+					                                                                                  new Vector2(15, 325), new Color(58, 251, 103), 0.1f, 1, 300));
 				}
 				else if (afParams[0] == 3)//3R
 				{
 					// A wall trail lit live starts with its counter at -300. A restored one keeps
 					// the counter it was constructed with.
 					_Effect_GlowTrail t = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrail(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_rightgenerator_wall"),
-					                                                                                new Vector2(10103, 22), new Color(191, 255, 241), 0.09f, 4, 400)) as _Effect_GlowTrail;
+					                                                                                new Vector2(10103, 22), new Color(191, 255, 241), 0.09f, 4, 400));
 					(t.xRenderComponent as GlowTrailRenderComponent).iCounter = -300;
 				}
 			}
@@ -407,11 +407,11 @@ namespace Bagmen
 			else if (byInstructionID == 17) // Lock with light
 			{
 				// Same fixed middle lock position that OnAdd restores for flag 29.
-				xLockLightMid = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 162f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLockLightMid = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 162f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 18) //Emblem
 			{
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfSecondGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 19) //Movement
 			{
@@ -445,31 +445,31 @@ namespace Bagmen
 			// trailing else-if branches.
 			if (byInstructionID == 20) //Keyboard
 			{
-				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xKeyboardEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294f, 589f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyboard, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 21) //Big screen
 			{
-				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBigScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(282f, 547f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_BigScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xFirstGlow.xRenderComponent as GlowTrailConPostRenderComponent).iCounter = +200;
 			}
 			else if (byInstructionID == 22) //Left and Right screen
 			{
-				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLeftScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(231f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_LeftScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xRightScreenEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(390f, 546f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_RightScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 23) //Top power on generator
 			{
-				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xTopLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(221f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xTopRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 497f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xTopRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				xTopLeftPower.xRenderComponent.fVirtualHeight = 70f;
 				xTopRightPower.xRenderComponent.fVirtualHeight = 70f;
 			}
 			else if (byInstructionID == 24) // Bottom PowerLines
 			{
-				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotLeftPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(171f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotLeftPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
-				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xBotRightPower = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(429f, 525f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Powerlines, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				(xBotRightPower.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
 			}
 			else if (byInstructionID == 25) // Glow trails on generator 3
@@ -479,22 +479,22 @@ namespace Bagmen
 				if (afParams[0] == 0)//0L
 				{
 					xSecondGlow_Right = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_leftgenerator_floor"),
-					                                                                                        new Vector2(20113f, 151f), new Color(58, 251, 103), 0.1f, 1, 300)) as _Effect_GlowTrailAfterglow;
+					                                                                                        new Vector2(20113f, 151f), new Color(58, 251, 103), 0.1f, 1, 300));
 				}
 				else if (afParams[0] == 1f) //1R
 				{
 					xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator3a"),
-					                                                                                          new Vector2(22, 334), new Color(58, 251, 103), 0.1f, 1, 300)) as _Effect_GlowTrailAfterglow;
+					                                                                                          new Vector2(22, 334), new Color(58, 251, 103), 0.1f, 1, 300));
 				}
 				else if (afParams[0] == 2f) //2R
 				{
 					xSecondGlow = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/GeneratorEffects/floorlights_generator3b"),
-					                                                                                  new Vector2(145, 253), new Color(58, 251, 103), 0.1f, 1, 300)) as _Effect_GlowTrailAfterglow;
+					                                                                                  new Vector2(145, 253), new Color(58, 251, 103), 0.1f, 1, 300));
 				}
 				else if (afParams[0] == 3f) //3L
 				{
 					_Effect_GlowTrail t = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrail(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_leftgenerator_wall"),
-					                                                                                new Vector2(20113, 84), new Color(191, 255, 241), 0.09f, 4, 400)) as _Effect_GlowTrail;
+					                                                                                new Vector2(20113, 84), new Color(191, 255, 241), 0.09f, 4, 400));
 					(t.xRenderComponent as GlowTrailRenderComponent).iCounter = -300;
 				}
 				else if (afParams[0] == 4f)
@@ -502,7 +502,7 @@ namespace Bagmen
 					// Lights the main-generator wall trail at the main generator's own
 					// coordinates, without the offset.
 					_Effect_GlowTrail t = Program.game._EffectMaster_AddEffect(new _Effect_GlowTrail(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_maingeneratorwall"),
-					                                                                                new Vector2(22, 62), new Color(191, 255, 241), 0.09f, 4, 400)) as _Effect_GlowTrail;
+					                                                                                new Vector2(22, 62), new Color(191, 255, 241), 0.09f, 4, 400));
 					(t.xRenderComponent as GlowTrailRenderComponent).iCounter = -300;
 				}
 			}
@@ -524,11 +524,11 @@ namespace Bagmen
 			{
 				// This lock light uses y = 137 but is stored in xLockLightMid and overwrites the
 				// instruction 17 reference. xLockLightTop is never assigned in this file.
-				xLockLightMid = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 137f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xLockLightMid = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(315f, 137f), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Keyhole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 28) //Emblem
 			{
-				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				xEmblemEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(305f, 503f) - v2MainGeneratorOrigin + v2StartOfThirdGenerator, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_GeneratorEffects_Emblem, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			}
 			else if (byInstructionID == 29) //Movement
 			{

@@ -62,7 +62,7 @@ namespace Bagmen
                     for (int i = 0; i < lxEffectsLol.Count; i++)
                     {
                         lxEffectsLol[i].SetNewSpeedMod(new Vector2(1, 1));
-                        Vector2 v2Force = ((v2Target - lxEffectsLol[i].xTransform.v2Pos) / (float)(iEffectGuideFrame));
+                        Vector2 v2Force = ((v2Target - lxEffectsLol[i].xTransform.v2Pos) / iEffectGuideFrame);
                         lxEffectsLol[i].SetNewDirSpeed(v2Force);
                     }
                 }
@@ -151,7 +151,7 @@ namespace Bagmen
                 float iRotation = iRadPerCycle * i + (float)rEffect.NextDouble() * iRadPerCycle;
                 Vector2 vLateRotation = Utility.RadiansToVector2(iRotation);
                 float fRand = (float)rEffect.NextDouble();
-                _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + new Vector2(0, -4), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge_Particle, vLateRotation * ((float)Program.GetTheGame().randomInVisual.NextDouble() * .5f + 3), 500 + (int)(5*fRand), 15, .93f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + new Vector2(0, -4), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge_Particle, vLateRotation * ((float)Program.GetTheGame().randomInVisual.NextDouble() * .5f + 3), 500 + (int)(5*fRand), 15, .93f, RenderMaster.SubRenderLayer.Unregistered));
                 xEffect.xRenderComponent.fVirtualHeight = 500;
                 lxEffectsLol.Add(xEffect);
             }

@@ -60,7 +60,7 @@ namespace Bagmen
 					foreach(_Effect_MovingAnimated xAn in lxEffectsLol)
 					{
 						xAn.SetNewSpeedMod(new Vector2(1, 1));
-						Vector2 v2Speed = (v2EffectFinal - xAn.xTransform.v2Pos) / (float)iMoveTime;
+						Vector2 v2Speed = (v2EffectFinal - xAn.xTransform.v2Pos) / iMoveTime;
 
 						xAn.SetNewDirSpeed(v2Speed);
 					}
@@ -135,7 +135,7 @@ namespace Bagmen
 
 			for (int i = 0; i < iCount; i++)
 			{
-				float fRadiant = fEffectRotationOffset + (i * MathHelper.TwoPi / (float)iCount);
+				float fRadiant = fEffectRotationOffset + (i * MathHelper.TwoPi / iCount);
 
 				lxEffectsLol[i].xTransform.v2Pos = this.v2EffectCenter + Utility.RadiansToVector2(fRadiant) * fEffectRadius;
 
@@ -152,17 +152,17 @@ namespace Bagmen
 			Random xRandom = Program.GetTheGame().randomInVisual;
 
 			int iCount = 14;
-			float fBasicRadiant = MathHelper.TwoPi / (float)iCount;
+			float fBasicRadiant = MathHelper.TwoPi / iCount;
 			for (int i = 0; i < iCount; i++)
 			{
 				// Each of the 14 particles gets a random angle inside its own equal share of the
 				// circle, so they spread all the way round.
-				float fRadiant = fBasicRadiant * (float)i + (float)xRandom.NextDouble() * fBasicRadiant;
+				float fRadiant = fBasicRadiant * i + (float)xRandom.NextDouble() * fBasicRadiant;
 				Vector2 v2Dir = Utility.RadiansToVector2(fRadiant);
 
 				float fPercent = (float)xRandom.NextDouble();
 
-				_Effect_MovingAnimated xNew = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + new Vector2(0, -4), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge_Particle, v2Dir * (3f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.5f), 500 + (int)(5 * fPercent), 15, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xNew = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + new Vector2(0, -4), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge_Particle, v2Dir * (3f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.5f), 500 + (int)(5 * fPercent), 15, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 				xNew.xRenderComponent.fVirtualHeight = 500;
 
 				lxEffectsLol.Add(xNew);

@@ -58,7 +58,7 @@ namespace Bagmen
 
                 CAS.LocalPlayer.xEntity.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 
-                xWaterEdge_Boat = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(863f, 13f), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/Zone018_GhostShip/Water/Outside/RowBoat"), Vector2.Zero,6,10,139, 25,0,0,10,Animation.LoopSettings.Looping,Animation.CancelOptions.UseAnimationDefault,false,false)));
+                xWaterEdge_Boat = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(863f, 13f), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/Zone018_GhostShip/Water/Outside/RowBoat"), Vector2.Zero, 6, 10, 139, 25, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false)));
                 // The water edge shares the boat's transform object, so MoveAll moving the boat
                 // carries the edge with it without updating it separately.
                 xWaterEdge_Boat.xRenderComponent.xTransform = xBoat.xTransform;
@@ -196,14 +196,14 @@ namespace Bagmen
             // iCounter resets on state changes, which shifts this rhythm.
             if (iCounter % 40 == 15)
             {
-                _Effect_MovingAnimated xWaveA = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(902, 563, 698, 140), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveSmall, new Vector2(0, 0), 100));
+                _Effect_MovingAnimated xWaveA = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(902, 563, 698, 140), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveSmall, new Vector2(0, 0), 100));
                 xWaveA.xRenderComponent.fVirtualHeight = -100f;
                 xWaveA.xRenderComponent.fAlpha = 0.75f;
                 ((AnimatedRenderComponent)xWaveA.xRenderComponent).fAnimationTimeWarp = 0.9f + 0.2f*(float)(CAS.RandomInVisual.NextDouble());
             }
             if (iCounter % 180 == 24)
             {
-                _Effect_MovingAnimated xWaveA = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(902, 563, 698, 140), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveBig, new Vector2(0, 0), 100));
+                _Effect_MovingAnimated xWaveA = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(902, 563, 698, 140), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveBig, new Vector2(0, 0), 100));
                 xWaveA.xRenderComponent.fVirtualHeight = -100f;
                 xWaveA.xRenderComponent.fAlpha = 0.75f;
                 ((AnimatedRenderComponent)xWaveA.xRenderComponent).fAnimationTimeWarp = 0.9f + 0.2f * (float)(CAS.RandomInVisual.NextDouble());
@@ -222,7 +222,7 @@ namespace Bagmen
                 if (iCounter % 60 == 0 || iCounter % 60 == 44)
                 {
                     Animation aniRing1 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/Zone018_GhostShip/Intro/WaterRingA"), new Vector2(20, 15), 6, 11, 39, 30,0,0,11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    _Effect_MovingAnimated xRingEffect1 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing1, new Vector2(0.5f, 0f),200,0,new Vector2(1f,1f),RenderMaster.SubRenderLayer.Sorted));
+                    _Effect_MovingAnimated xRingEffect1 = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing1, new Vector2(0.5f, 0f), 200, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Sorted));
                     xRingEffect1.xRenderComponent.fVirtualHeight = -100f;
                     xRingEffect1.xRenderComponent.fAlpha = 0.75f;
                 }
@@ -230,7 +230,7 @@ namespace Bagmen
                 if (iCounter % 60 == 22)
                 {
                     Animation aniRing2 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/Zone018_GhostShip/Intro/WaterRingB"), new Vector2(20, 15), 6, 13, 49, 36,0,0,13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    _Effect_MovingAnimated xRingEffect2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing2, new Vector2(0.5f, 0f), 200,0,new Vector2(1f,1f),RenderMaster.SubRenderLayer.Sorted));
+                    _Effect_MovingAnimated xRingEffect2 = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing2, new Vector2(0.5f, 0f), 200, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Sorted));
                     xRingEffect2.xRenderComponent.fVirtualHeight = -100f;               
                     xRingEffect2.xRenderComponent.fAlpha = 0.75f;                    
                 }
@@ -260,7 +260,7 @@ namespace Bagmen
                 if (iCounter % 60 == 0)
                 {
                     Animation aniRing1 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/Zone018_GhostShip/Intro/WaterRingA"), new Vector2(20, 15), 6, 11, 39, 30,0,0,11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    _Effect_MovingAnimated xRingEffect1 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing1, new Vector2(0.2f, 0f),200,0,new Vector2(1f,1f), RenderMaster.SubRenderLayer.Sorted));
+                    _Effect_MovingAnimated xRingEffect1 = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing1, new Vector2(0.2f, 0f), 200, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Sorted));
                     xRingEffect1.xRenderComponent.fVirtualHeight = -100f;
                     xRingEffect1.xRenderComponent.fAlpha = 0.75f;
                 }
@@ -268,7 +268,7 @@ namespace Bagmen
                 if (iCounter % 60 == 22)
                 {
                     Animation aniRing2 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/Zone018_GhostShip/Intro/WaterRingB"), new Vector2(20, 15), 6, 13, 49, 36,0,0,13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    _Effect_MovingAnimated xRingEffect2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing2, new Vector2(0.2f, 0f), 200,0,new Vector2(1f,1f),RenderMaster.SubRenderLayer.Sorted));
+                    _Effect_MovingAnimated xRingEffect2 = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xBoat.xTransform.v2Pos + new Vector2(62f, 11 + CAS.RandomInVisual.Next(30)), aniRing2, new Vector2(0.2f, 0f), 200, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.Sorted));
                     xRingEffect2.xRenderComponent.fVirtualHeight = -100f;
                     xRingEffect2.xRenderComponent.fAlpha = 0.75f;
                 }
@@ -278,7 +278,7 @@ namespace Bagmen
                 // Speed eases from 1 down by 1/120 per frame and is floored at 0.25. For example,
                 // it is 0.5 at counter 60 and 0.25 from counter 90 on. The boat stops once X drops
                 // below 1165. State 4 has no branch, so the boat stays there.
-                float fSpd = 1f - ((float)iCounter)/120f;
+                float fSpd = 1f - iCounter / 120f;
                 if (fSpd < 0.25f)
                 {
                     fSpd = 0.25f;
@@ -314,7 +314,7 @@ namespace Bagmen
                 {
                     v2JewelMomentum.X += 0.17f;
 
-                    SortedAnimated xShockEmote = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xVilya.xTransform.v2Pos + new Vector2(0, -37f), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xShockEmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(xVilya.xTransform.v2Pos + new Vector2(0, -37f), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xJewel.xRenderComponent.AsAnimated().fAnimationTimeWarp = 2f;
                     xVilya.xRenderComponent.SwitchAnimation(230);
                     xFred.xRenderComponent.SwitchAnimation(221);
@@ -326,17 +326,17 @@ namespace Bagmen
                     //Poof!
                     for (int i = 0; i < 4; i++)
                     {
-                        _Effect_MovingAnimated xSmallPoof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
+                        _Effect_MovingAnimated xSmallPoof = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                         xSmallPoof.bMoveOffsetNotPosition = true;
                         xSmallPoof.xRenderComponent.v2OffsetRenderPos = xGull.xRenderComponent.v2OffsetRenderPos;
                         xSmallPoof.xRenderComponent.fVirtualHeight = 30f;
 
-                        xSmallPoof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WhiteFeatherParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
+                        xSmallPoof = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WhiteFeatherParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                         xSmallPoof.bMoveOffsetNotPosition = true;
                         xSmallPoof.xRenderComponent.v2OffsetRenderPos = xGull.xRenderComponent.v2OffsetRenderPos;
                         xSmallPoof.xRenderComponent.fVirtualHeight = 30f;
 
-                        xSmallPoof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WhiteFeatherParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
+                        xSmallPoof = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WhiteFeatherParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                         xSmallPoof.bMoveOffsetNotPosition = true;
                         xSmallPoof.xRenderComponent.v2OffsetRenderPos = xGull.xRenderComponent.v2OffsetRenderPos;
                         xSmallPoof.xRenderComponent.fVirtualHeight = 30f;
@@ -364,7 +364,7 @@ namespace Bagmen
                 }
                 if (iCounter % 30 == 0 || iCounter == 15)
                 {
-                    _Effect_MovingAnimated xSmallPoof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WhiteFeatherParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
+                    _Effect_MovingAnimated xSmallPoof = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGull.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WhiteFeatherParticle, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                     xSmallPoof.bMoveOffsetNotPosition = true;
                     xSmallPoof.xRenderComponent.v2OffsetRenderPos = xGull.xRenderComponent.v2OffsetRenderPos;
                     xSmallPoof.xRenderComponent.fVirtualHeight = 30f;
@@ -391,7 +391,7 @@ namespace Bagmen
             {
                 if (iCounter == 130)
                 {
-                    xShakingDots = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xVilya.xTransform.v2Pos + new Vector2(2,-20f), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    xShakingDots = Program.game._EffectMaster_AddEffect(new SortedAnimated(xVilya.xTransform.v2Pos + new Vector2(2, -20f), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xShakingDots.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f;
                 }
                 if (xShakingDots != null)
@@ -494,7 +494,7 @@ namespace Bagmen
                     //Shatter effect
                     for (int i = 0; i < 2; i++)
                     {
-                        _Effect_MovingAnimated xSmallPoof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xJewel.xTransform.v2Pos + new Vector2(0f, -3f),SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 1.5f, 20, 4, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
+                        _Effect_MovingAnimated xSmallPoof = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xJewel.xTransform.v2Pos + new Vector2(0f, -3f), SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 1.5f, 20, 4, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
                         xSmallPoof.bMoveOffsetNotPosition = true;
                         xSmallPoof.xRenderComponent.v2OffsetRenderPos = xJewel.xRenderComponent.v2OffsetRenderPos;
                         xSmallPoof.xRenderComponent.fVirtualHeight = 30f;
@@ -549,7 +549,7 @@ namespace Bagmen
                 , new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[]{1f})));
                 
 
-                xGull = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(844, 500f), 0, sheetAnimations));
+                xGull = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(844, 500f), 0, sheetAnimations));
                 // The gull and jewel are moved and ended by this class, so they are kept alive
                 // when their animations end.
                 xGull.bDestroyAtEnd = false;
@@ -561,7 +561,7 @@ namespace Bagmen
                 Dictionary<ushort, Animation> sheetAnimaitons = new Dictionary<ushort, Animation>();
                 sheetAnimaitons[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Vilya/BoatScene/Jewel"), new Vector2(6,22), 4, 6, 16, 20, 0, 0, 6, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true);
                 
-                xJewel = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xVilya.xTransform.v2Pos + new Vector2(-12f, -22f), 0,sheetAnimaitons));
+                xJewel = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xVilya.xTransform.v2Pos + new Vector2(-12f, -22f), 0, sheetAnimaitons));
                 xJewel.bDestroyAtEnd = false;
                 xJewel.xRenderComponent.fVirtualHeight = 100f;
                 // The jewel is thrown up at 5 units a frame from above Vilya's hands. This starts
@@ -603,7 +603,7 @@ namespace Bagmen
                     aniSeagull.enSpriteEffect = SpriteEffects.FlipHorizontally;
                 }
 
-                _Effect_MovingAnimated xGullFly = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Start, aniSeagull, v2End, 1000, 0, new Vector2(1f, 1f),RenderMaster.SubRenderLayer.AboveSorted));
+                _Effect_MovingAnimated xGullFly = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Start, aniSeagull, v2End, 1000, 0, new Vector2(1f, 1f), RenderMaster.SubRenderLayer.AboveSorted));
                 xGullFly.bDestroyAtEnd = false;
             }
         }

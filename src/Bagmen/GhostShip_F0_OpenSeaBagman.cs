@@ -44,7 +44,7 @@ namespace Bagmen
 
             CAS.LocalPlayer.xEntity.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 
-            xWaterEdge_Boat = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(847 + 16, 13), new Animation(0, 0,CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Water/Outside/RowBoat"), Vector2.Zero, 6,10, 139, 25, 0,0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false,false))) as SortedAnimated;
+            xWaterEdge_Boat = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(847 + 16, 13), new Animation(0, 0,CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Water/Outside/RowBoat"), Vector2.Zero, 6,10, 139, 25, 0,0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false,false)));
             // Sharing the boat's transform makes the water edge follow the boat without separate
             // updates.
             xWaterEdge_Boat.xRenderComponent.xTransform = xBoat.xTransform;
@@ -228,7 +228,7 @@ namespace Bagmen
             {
                 int iTemp = iCounter - iTime1;
 
-                float fProgress = (float)(iTemp) / ((float)(iDur1));
+                float fProgress = iTemp / ((float)(iDur1));
                 SetColorOfAll(Color.Lerp(cFadeInCol, Color.White, fProgress));
                 // Ends at 1 - 180/180 = 0, which fully removes the third fog layer in RenderAbove
                 // and leaves the first two at .2 and .1 of white.
@@ -239,7 +239,7 @@ namespace Bagmen
                 // Each row stage adds .75 to the horizontal drift of rings and waves, so after
                 // instruction 0 they move at 1.25 instead of .5 per step, which reads as the boat
                 // paddling faster.
-                float fNonVelocity = (float)(iRowStage) * .75f;
+                float fNonVelocity = iRowStage * .75f;
                 // Boat water edge is hidden while the overlay is fully opaque and reaches full
                 // alpha as the fade-in completes.
                 xWaterEdge_Boat.xRenderComponent.fAlpha = 1f - fFinalOverlayAlpha;
@@ -253,8 +253,8 @@ namespace Bagmen
 
                     // Rings start at x 381 with a random y between 190 and 219, just ahead of the
                     // boat.
-                    var m = (Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(381, 172+ 18+CAS.RandomInVisual.Next(30) ),
-                    animWater, new Vector2(.5f + fNonVelocity, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted)) as _Effect_MovingAnimated);
+                    var m = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(381, 172+ 18+CAS.RandomInVisual.Next(30) ),
+                    animWater, new Vector2(.5f + fNonVelocity, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted));
                     // Negative virtual height keeps the spawned water effects sorted beneath the
                     // boat and crew.
                     m.xRenderComponent.fVirtualHeight = -100f;
@@ -265,8 +265,8 @@ namespace Bagmen
                 if (iCounter%60==22)
                 {
                     var animWater = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Intro/WaterRingB"), new Vector2(20, 15), 6, 13, 49, 36, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    var m = (Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(381, 172+ 18+CAS.RandomInVisual.Next(30) ),
-                    animWater, new Vector2(.5f + fNonVelocity, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted)) as _Effect_MovingAnimated);
+                    var m = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(381, 172+ 18+CAS.RandomInVisual.Next(30) ),
+                    animWater, new Vector2(.5f + fNonVelocity, 0), 200, 0, new Vector2(1, 1), RenderMaster.SubRenderLayer.Sorted));
                     m.xRenderComponent.fVirtualHeight = -100f;
                     m.xRenderComponent.fAlpha = .75f * (1f - fFinalOverlayAlpha);
                 }
@@ -275,16 +275,16 @@ namespace Bagmen
                 // 180, with a random animation speed from .9 to 1.1 so they do not pulse in sync.
                 if (iCounter % 30 == 15)
                 {
-                    var m = (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(0, 0, 640, 360), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveSmall, new Vector2(.5f + fNonVelocity, 0)
-                                                , 100)) as _Effect_MovingAnimated);
+                    var m = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(0, 0, 640, 360), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveSmall, new Vector2(.5f + fNonVelocity, 0)
+                                                , 100));
                     m.xRenderComponent.fVirtualHeight = -100f;
                     m.xRenderComponent.fAlpha = .75f * (1f - fFinalOverlayAlpha);
                     m.xRenderComponent.AsAnimated().fAnimationTimeWarp = .9f + .2f*(float)CAS.RandomInVisual.NextDouble();
                 }
                 if (iCounter % 180 == 24)
                 {
-                    var m = (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(0, 0, 640, 360), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveBig, new Vector2(.5f + fNonVelocity, 0)
-                                                , 100)) as _Effect_MovingAnimated);
+                    var m = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(new Rectangle(0, 0, 640, 360), CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._Unique_Desert_WaveBig, new Vector2(.5f + fNonVelocity, 0)
+                                                , 100));
                     m.xRenderComponent.fVirtualHeight = -100f;
                     m.xRenderComponent.fAlpha = .75f * (1f - fFinalOverlayAlpha);
                     m.xRenderComponent.AsAnimated().fAnimationTimeWarp = .9f + .2f*(float)CAS.RandomInVisual.NextDouble();

@@ -60,7 +60,7 @@ namespace Bagmen
             {
                 // Spears step 5 pixels down per row, covering y 300 to 330.
                 this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(471, 300 + 5 * i),
-                    SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
             }
             Program.game.xCollisionMaster.RegisterStaticCollider_Outline(newCollider);
         }
@@ -78,13 +78,13 @@ namespace Bagmen
                     // eight rows are added before the counter is reset to 0.
                     int position = this.iSpearCounter / 6 - 1;
                     this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(166, 300 + 5 * position),
-                            SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
                     this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(166, 471 + 5 * position),
-                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
                     this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(471, 471 + 5 * position),
-                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
                     if (position >= 7)
                     {
@@ -201,8 +201,8 @@ namespace Bagmen
                                                             iTotalFrames, (Animation.LoopSettings)loopSettings, (Animation.CancelOptions)cancelOptions, bUseMasterFrameCounter,
                                                             playNow, aInstructions);
 
-                _Effect_MovingAnimated newEffect = (Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xCaptainBones.xTransform.v2Pos, thisAnimation, new Vector2(-0.5f, -4f), 500, 0,
-                    new Vector2(0.8f, 0.8f), RenderMaster.SubRenderLayer.Unregistered))) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated newEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xCaptainBones.xTransform.v2Pos, thisAnimation, new Vector2(-0.5f, -4f), 500, 0,
+                    new Vector2(0.8f, 0.8f), RenderMaster.SubRenderLayer.Unregistered));
                 newEffect.xRenderComponent.fVirtualHeight = 20f;
 
                 // The height adjustment moves the falling sheet effect from 20 to 0 over 35 units.
@@ -213,7 +213,7 @@ namespace Bagmen
                 (this.xCaptainBones.xBehaviour as Behaviours.CaptainBonesAI).UpdateHeadAndSword();
                 SortedAnimated emote =
                    Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xCaptainBones.xTransform.v2Pos,
-                        SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
                 emote.xRenderComponent.xTransform = this.xCaptainBones.xTransform;
                 emote.xRenderComponent.v2OffsetRenderPos = new Vector2(13, -74);
                 var messageBubble = (this.xCaptainBones.xBehaviour as Behaviours.CaptainBonesAI).xActiveBubble;

@@ -56,12 +56,12 @@ namespace Bagmen
                         // start.
                         int position = this.iSpearCounter / 6 - 1;
                         this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(278 - 221, 349 - 162 + 5 * position),
-                                SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
                         // This fence runs horizontally, 7 pixels per row, unlike the vertical one
                         // above.
                         this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(423 + 7 * position, 310),
-                            SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
                         if (position >= 7)
                         {

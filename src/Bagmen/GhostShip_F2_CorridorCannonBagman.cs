@@ -107,7 +107,7 @@ namespace Bagmen
 				v2 = new Vector2(462, 190);
 			}
 
-			xCannon = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2,0,dic));
+			xCannon = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2, 0, dic));
 			xCannon.xRenderComponent.fVirtualHeight = 3f;
 			xCannon.bDestroyAtEnd = false;
 			Program.game.xCollisionMaster.RegisterStaticCollider(colCannon);
@@ -161,9 +161,9 @@ namespace Bagmen
 					iCannonCounter = 0;
 					iCannonState = 2;
 					
-					xFlyingCannonBall = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(366,163),
-						new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/kanonkula"), new Vector2(6,10),
-						4,1,13,13,0,0,12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0])));
+					xFlyingCannonBall = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(366, 163),
+                        new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/kanonkula"), new Vector2(6, 10),
+                        4, 1, 13, 13, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0])));
 				}
 			}
 			else if(iCannonState == 2)
@@ -235,7 +235,7 @@ namespace Bagmen
 						4,1,20,15,0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 				
 				Vector2 v2 = new Vector2(r.Left + iX*(r.Width/5) + CAS.RandomInVisual.Next(r.Width/6), r.Top + iY*(r.Height/5) + CAS.RandomInVisual.Next(r.Height/6));
-				SortedAnimated a = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2, ani));
+				SortedAnimated a = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2, ani));
 				a.bDestroyAtEnd = false;
 
 				// Index i pairs each piece with its own slot in lv2DebrisTargets, so the list
@@ -260,7 +260,7 @@ namespace Bagmen
 			Animation ani2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/Corridor_Lock"), new Vector2(5,6),
 				4,1,10,13,0,0,16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 			
-			SortedAnimated sa2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(136,131), ani2));
+			SortedAnimated sa2 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(136, 131), ani2));
 			sa2.bDestroyAtEnd = false;
 			WhateverFlyingInArcWatcher wa = (WhateverFlyingInArcWatcher)Program.game._EntityMaster_AddWatcher(
 				new WhateverFlyingInArcWatcher( sa2, sa2.xTransform.v2Pos, new Vector2(136,158), 40f, 50, 0xFFFF, 0.5f, 0) );
@@ -291,14 +291,14 @@ namespace Bagmen
 						4,1,20,15,0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 				
 				Vector2 v2 = lv2DebrisTargets[i];
-				SortedAnimated a = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2, ani));
+				SortedAnimated a = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2, ani));
 				a.bDestroyAtEnd = false;
 			}
 
 			Animation ani2 = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/PropsF2/Corridor_Lock"), new Vector2(5,6),
 				4,1,10,13,0,0,16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 			
-			SortedAnimated sa2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(136, 158), ani2));
+			SortedAnimated sa2 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(136, 158), ani2));
 			sa2.bDestroyAtEnd = false;
 
 			colCannon.xLocalTransform.v2Pos.X += 20;
@@ -318,8 +318,8 @@ namespace Bagmen
 			//Show quest
 			else if(byInstructionID == 1)
 			{
-				xFakeQuestUpdate = (SortedAnimated)Program.game._EffectMaster_AddEffect( 
-					new SortedAnimated(new Vector2(441,154), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate) );
+				xFakeQuestUpdate = Program.game._EffectMaster_AddEffect(
+                    new SortedAnimated(new Vector2(441, 154), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
 			}
 			//Destroy quest
 			else if(byInstructionID == 2)
@@ -383,7 +383,7 @@ namespace Bagmen
 				CAS.SoundSystem.PlayCue("SwordShine", xCannon.xTransform.v2Pos);
 				// The shine is a separate effect placed at the cannon. xCannon still refers to the
 				// cannon, so later lookups such as the fuse cue in instruction 8 follow the cannon.
-				SortedAnimated xShine = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xCannon.xTransform.v2Pos, ani));
+				SortedAnimated xShine = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xCannon.xTransform.v2Pos, ani));
 				xShine.xRenderComponent.v2OffsetRenderPos = new Vector2(-72, -35);
 				xShine.xRenderComponent.fVirtualHeight = 20;
 			}

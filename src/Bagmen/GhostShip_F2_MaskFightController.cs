@@ -59,7 +59,7 @@ namespace Bagmen
             // Three small spears at x 305, 312 and 319, at y 141.
             for (int iSideBySide = 0; iSideBySide < 3; iSideBySide++)
             {
-                lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+                lxSpears.Add(Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(new Microsoft.Xna.Framework.Vector2(305 + 7 * iSideBySide, 141),
                                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                                        RenderMaster.SubRenderLayer.Unregistered,
@@ -68,8 +68,8 @@ namespace Bagmen
             // Five tall spears at y 197 to 217. The middle three sit at x 455 instead of 456.
             for (int iTopDown = 0; iTopDown < 5; iTopDown++)
             {
-                lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
-                    new SortedAnimated(new Microsoft.Xna.Framework.Vector2(456 - ((iTopDown >= 1 && iTopDown <= 3) ? 1 : 0), 197 + 5*iTopDown),
+                lxSpears.Add(Program.game._EffectMaster_AddEffect(
+                    new SortedAnimated(new Microsoft.Xna.Framework.Vector2(456 - ((iTopDown >= 1 && iTopDown <= 3) ? 1 : 0), 197 + 5 * iTopDown),
                                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                                        RenderMaster.SubRenderLayer.Unregistered,
                                        Level.WorldRegion.NotLoaded)));
@@ -97,12 +97,12 @@ namespace Bagmen
                     {
                         int iSet = (iSpearCounter / 6) - 1;
 
-                        lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
-                            new SortedAnimated(new Microsoft.Xna.Framework.Vector2(57, 187 + 5*iSet),
+                        lxSpears.Add(Program.game._EffectMaster_AddEffect(
+                            new SortedAnimated(new Microsoft.Xna.Framework.Vector2(57, 187 + 5 * iSet),
                                                 SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                                                 RenderMaster.SubRenderLayer.Unregistered,
                                                 Level.WorldRegion.NotLoaded)));
-                        lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        lxSpears.Add(Program.game._EffectMaster_AddEffect(
                             new SortedAnimated(new Microsoft.Xna.Framework.Vector2(423 + 7 * iSet, 310),
                                                 SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                                                 RenderMaster.SubRenderLayer.Unregistered,

@@ -71,7 +71,7 @@ namespace Bagmen
             // Three small spears side by side at x 319, 326 and 333, at y 141.
             for (int iSideBySide = 0; iSideBySide < 3; iSideBySide++)
             {
-                lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+                lxSpears.Add(Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(new Microsoft.Xna.Framework.Vector2(319 + 7 * iSideBySide, 141),
                                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                                        RenderMaster.SubRenderLayer.Unregistered,
@@ -81,8 +81,8 @@ namespace Bagmen
             // instead of 184.
             for (int iTopDown = 0; iTopDown < 5; iTopDown++)
             {
-                lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
-                    new SortedAnimated(new Microsoft.Xna.Framework.Vector2(184 + ((iTopDown >= 1 && iTopDown <= 3) ? 1 : 0), 197 + 5*iTopDown),
+                lxSpears.Add(Program.game._EffectMaster_AddEffect(
+                    new SortedAnimated(new Microsoft.Xna.Framework.Vector2(184 + ((iTopDown >= 1 && iTopDown <= 3) ? 1 : 0), 197 + 5 * iTopDown),
                                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                                        RenderMaster.SubRenderLayer.Unregistered,
                                        Level.WorldRegion.NotLoaded)));
@@ -108,7 +108,7 @@ namespace Bagmen
             xLivingPainting.iCounter = 0;
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
-                SendNetworkInstruction(2, (float)iState);
+                SendNetworkInstruction(2, iState);
             }
         }
 
@@ -121,7 +121,7 @@ namespace Bagmen
             xLivingPainting.NewPosition(iMove, iAttack);
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
-                SendNetworkInstruction(3, (float)iMove, (float)iAttack);
+                SendNetworkInstruction(3, iMove, iAttack);
             }
         }
 
@@ -139,12 +139,12 @@ namespace Bagmen
                     {
                         int iSet = (iSpearCounter / 6) - 1;
 
-                        lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
-                            new SortedAnimated(new Microsoft.Xna.Framework.Vector2(57, 187 + 5*iSet),
+                        lxSpears.Add(Program.game._EffectMaster_AddEffect(
+                            new SortedAnimated(new Microsoft.Xna.Framework.Vector2(57, 187 + 5 * iSet),
                                                 SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                                                 RenderMaster.SubRenderLayer.Unregistered,
                                                 Level.WorldRegion.NotLoaded)));
-                        lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        lxSpears.Add(Program.game._EffectMaster_AddEffect(
                             new SortedAnimated(new Microsoft.Xna.Framework.Vector2(423 + 7 * iSet, 310),
                                                 SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                                                 RenderMaster.SubRenderLayer.Unregistered,

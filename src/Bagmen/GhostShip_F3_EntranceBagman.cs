@@ -102,28 +102,28 @@ namespace Bagmen
             {
                 Dictionary<ushort, Animation> dixAnim = new Dictionary<ushort, Animation>();
 
-                dixAnim[(ushort)0] = new Animation((ushort)0, 0, RenderMaster.txNullTex, new Vector2(3, 3), 4, 9, 7, 7, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
-                dixAnim[(ushort)1] = new Animation((ushort)1, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/Trap"), new Vector2(8, 13), 4, 9, 15, 18, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
+                dixAnim[0] = new Animation(0, 0, RenderMaster.txNullTex, new Vector2(3, 3), 4, 9, 7, 7, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
+                dixAnim[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/Trap"), new Vector2(8, 13), 4, 9, 15, 18, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
                 // When the last frame ends, OnPineBehind switches the front layer too, so both
                 // layers stay in step. Animation 3 jumps to frame 16 at start and replays itself
                 // at end, looping the tail of the sheet.
-                dixAnim[(ushort)2] = new Animation((ushort)2, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Behind"), new Vector2(19, 45), 4, 15, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, 10f), new AnimInsEvent(OnPineBehind)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
-                dixAnim[(ushort)3] = new Animation((ushort)3, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Behind"), new Vector2(19, 45), 4, 19, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 16)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
-                dixAnim[(ushort)4] = new Animation((ushort)4, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Finish"), new Vector2(20, 45), 4, 23, 39, 51, 0, 0, 23, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
-                dixAnim[(ushort)4].enSpriteEffect = SpriteEffects.FlipHorizontally;
+                dixAnim[2] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Behind"), new Vector2(19, 45), 4, 15, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, 10f), new AnimInsEvent(OnPineBehind)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
+                dixAnim[3] = new Animation(3, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Behind"), new Vector2(19, 45), 4, 19, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 16)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
+                dixAnim[4] = new Animation(4, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Finish"), new Vector2(20, 45), 4, 23, 39, 51, 0, 0, 23, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
+                dixAnim[4].enSpriteEffect = SpriteEffects.FlipHorizontally;
                
-                xPineTrapBehind = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, (ushort)0, dixAnim)) as SortedAnimated;
+                xPineTrapBehind = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixAnim));
                 xPineTrapBehind.bDestroyAtEnd = false;
                 xPineTrapBehind.xRenderComponent.fVirtualHeight = -5f;
 
                 dixAnim = new Dictionary<ushort, Animation>();
-                dixAnim[(ushort)0] = new Animation((ushort)0, 0, RenderMaster.txNullTex, new Vector2(3, 3), 4, 9, 7, 7, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
+                dixAnim[0] = new Animation(0, 0, RenderMaster.txNullTex, new Vector2(3, 3), 4, 9, 7, 7, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
                 // Each animation ID here mirrors the same ID in the back layer; OnPineBehind
                 // depends on ID 2 existing.
-                dixAnim[(ushort)2] = new Animation((ushort)2, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Front"), new Vector2(19, 45), 4, 6, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
-                dixAnim[(ushort)3] = new Animation((ushort)3, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Front"), new Vector2(19, 45), 4, 10, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 7)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
+                dixAnim[2] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Front"), new Vector2(19, 45), 4, 6, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
+                dixAnim[3] = new Animation(3, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Ghost Ship/Pine/TannieScene/SuckedIn/Front"), new Vector2(19, 45), 4, 10, 39, 51, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 7)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)) });
 
-                xPineTrapInFront = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, (ushort)0, dixAnim)) as SortedAnimated;
+                xPineTrapInFront = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixAnim));
                 xPineTrapInFront.bDestroyAtEnd = false;
                 // The front layer shares the back layer's transform, so moving one moves both.
                 // Virtual heights -5 and 15 sort Pine between the two layers.
@@ -134,7 +134,7 @@ namespace Bagmen
 
         public void OnPineBehind()
         {
-            xPineTrapInFront.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+            xPineTrapInFront.xRenderComponent.AsAnimated().SwitchAnimation(2);
         }
 
         public SoundSystem.CueWrapper cueBishopAppear;
@@ -268,7 +268,7 @@ namespace Bagmen
                 iBishopBoppCounter++;
                 // Sine bob with a period of 120 ticks and an amplitude of 2 pixels. For example,
                 // at counter 30 the offset is sin(pi/2)*2 = 2.
-                xBishop.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin(((float)(iBishopBoppCounter) / 120f) * 2f * (float)Math.PI) * 2f;
+                xBishop.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin((iBishopBoppCounter / 120f) * 2f * (float)Math.PI) * 2f;
                 // The flapping layer copies the bob so it stays attached to the bishop; it only
                 // exists from counter 84 on.
                 if (xBishopHoverFladder != null) { 
@@ -331,9 +331,9 @@ namespace Bagmen
                     else if (iMortalityCatalystCounter == iIn)
                     {
                         Dictionary<ushort, Animation> dixAnim = new Dictionary<ushort, Animation>();
-                        dixAnim[(ushort)0] = new Animation((ushort)0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Spawn"), new Vector2(15, 36), iFrames, 6, 30, 45, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
+                        dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Spawn"), new Vector2(15, 36), iFrames, 6, 30, 45, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
                         
-                        xBishopAppearAnim = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(289, 235), (ushort)0, dixAnim)) as SortedAnimated;
+                        xBishopAppearAnim = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(289, 235), 0, dixAnim));
                         xBishopAppearAnim.xRenderComponent.Unregister();
                         Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xBishopAppearAnim.xRenderComponent, true);
 
@@ -342,15 +342,15 @@ namespace Bagmen
                     else if (iMortalityCatalystCounter == iIn + 4 * iFrames - 1)
                     {
                         xBishop.xTransform.SetBoth(new Vector2(289, 235));
-                        xBishop.xRenderComponent.SwitchAnimation((ushort)125);
+                        xBishop.xRenderComponent.SwitchAnimation(125);
                     }
                     else if (iMortalityCatalystCounter == iSpawn + 20)
                     {
-                        xBishop.xRenderComponent.SwitchAnimation((ushort)120);
+                        xBishop.xRenderComponent.SwitchAnimation(120);
                         Dictionary<ushort, Animation> dixAnim = new Dictionary<ushort, Animation>();
-                        dixAnim[(ushort)0] = new Animation((ushort)0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Fladder"), new Vector2(11, 32), 4, 6, 22, 38, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
+                        dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Fladder"), new Vector2(11, 32), 4, 6, 22, 38, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
 
-                        xBishopHoverFladder = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(289, 235), (ushort)0, dixAnim)) as SortedAnimated;
+                        xBishopHoverFladder = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(289, 235), 0, dixAnim));
                         xBishopHoverFladder.xRenderComponent.Unregister();
                         xBishopHoverFladder.xRenderComponent.xTransform = xBishop.xTransform;
                         xBishopHoverFladder.xRenderComponent.v2OffsetRenderPos.Y = xBishop.xRenderComponent.v2OffsetRenderPos.Y;
@@ -358,25 +358,25 @@ namespace Bagmen
                     }
                     else if (iMortalityCatalystCounter == iJump)
                     {
-                        xBishop.xRenderComponent.SwitchAnimation((ushort)121);
+                        xBishop.xRenderComponent.SwitchAnimation(121);
                     }
                     else if (iMortalityCatalystCounter == iCatalyst)
                     {
                         Dictionary<ushort, Animation> dixAnim = new Dictionary<ushort, Animation>();
-                        dixAnim[(ushort)0] = new Animation((ushort)0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 8, 13, 15, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 6)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)) });
-                        dixAnim[(ushort)1] = new Animation((ushort)1, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 8, 13, 15, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 2)) });
-                        dixAnim[(ushort)2] = new Animation((ushort)2, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 1, 13, 15, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
-                        dixAnim[(ushort)3] = new Animation((ushort)3, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 25, 13, 15, 0, 0, 25, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 9)) });
+                        dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 8, 13, 15, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 6)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)) });
+                        dixAnim[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 8, 13, 15, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 2)) });
+                        dixAnim[2] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 1, 13, 15, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { });
+                        dixAnim[3] = new Animation(3, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/NPC/Halloween/Hooded/CatalystDrop/Catalyst"), new Vector2(6, 9), 4, 25, 13, 15, 0, 0, 25, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 9)) });
 
                         // The catalyst spawns 4 pixels right of and 2 pixels above the bishop.
                         // Virtual height 103 puts it above the pulse, which sits at 100.
-                        xCatalystOfMortality = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xBishop.xTransform.v2Pos + new Vector2(4f, -2f), (ushort)0, dixAnim)) as SortedAnimated;
+                        xCatalystOfMortality = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xBishop.xTransform.v2Pos + new Vector2(4f, -2f), 0, dixAnim));
                         xCatalystOfMortality.xRenderComponent.fVirtualHeight = 103;
                         xCatalystOfMortality.bDestroyAtEnd = false;
                         xCatalystOfMortality.xRenderComponent.Unregister();
                         Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xCatalystOfMortality.xRenderComponent, false);
 
-                        xCatalystOfMortalityPulse = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(292, 271), new Animation((ushort)0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/ZoneX_RogueLike/Arcadia/Catalysts/Blue/CatalystPulse"), new Vector2(9, 10), 4, 8, 19, 20, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[] { }))) as SortedAnimated;
+                        xCatalystOfMortalityPulse = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(292, 271), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Bkg/ZoneX_RogueLike/Arcadia/Catalysts/Blue/CatalystPulse"), new Vector2(9, 10), 4, 8, 19, 20, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[] { })));
                         xCatalystOfMortalityPulse.xRenderComponent.fVirtualHeight = 100;
                         xCatalystOfMortalityPulse.xRenderComponent.fAlpha = 0f;
                         // The pulse shares the catalyst's transform, so it follows the fall. It
@@ -397,7 +397,7 @@ namespace Bagmen
 
                     if (xCatalystOfMortality.xTransform.v2Pos.Y >= 271f)
                     {
-                        xCatalystOfMortality.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3);
+                        xCatalystOfMortality.xRenderComponent.AsAnimated().SwitchAnimation(3);
                         xCatalystOfMortality.xTransform.v2Pos.Y = 271f;
 
                         iMortalityCatalystState = 3;
@@ -413,7 +413,7 @@ namespace Bagmen
                     if (iMortalityCatalystCounter == 40)
                     {
                         Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(xCatalystOfMortalityPulse.xRenderComponent, 12, 1f, 0f, 0), true);
-                        xBishop.xRenderComponent.SwitchAnimation((ushort)122);
+                        xBishop.xRenderComponent.SwitchAnimation(122);
                     }
                     if (iMortalityCatalystCounter == 99)
                     {
@@ -451,7 +451,7 @@ namespace Bagmen
                 // Lerp over 50 ticks. The counter is incremented after the position is set, so the
                 // end point is reached on the 51st tick and the state ends on that tick (counter
                 // 51 > 50).
-                float fPerc = (float)iCaptainBonesCounter / (float)iMaxCounter;
+                float fPerc = iCaptainBonesCounter / (float)iMaxCounter;
 
                 xBones.xTransform.v2Pos = Vector2.Lerp(v2BonesOriginPos, v2End, fPerc);
                 iCaptainBonesCounter++;
@@ -483,7 +483,7 @@ namespace Bagmen
                 {
                     iCaptainBonesState = 2;
                     Program.game.xCutsceneMaster.bBreak = false;
-                    (xBones.xBehaviour as CaptainBonesAI).xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1341);
+                    (xBones.xBehaviour as CaptainBonesAI).xHead.xRenderComponent.AsAnimated().SwitchAnimation(1341);
                 }
             }
 
@@ -537,7 +537,7 @@ namespace Bagmen
                 }
                 // The head follows the player and rises 10 pixels over 20 ticks, then holds at
                 // -30.
-                float fPerc = (float)iCaptainBonesCounter / 20f;
+                float fPerc = iCaptainBonesCounter / 20f;
 
                 xBonesHead.xTransform.v2Pos = Program.game.xGameSessionData.xMainCharacter.xEntity.xTransform.v2Pos;
                 xBonesHead.xRenderComponent.v2OffsetRenderPos = new Vector2(-12f, -20f - fPerc * 10f);
@@ -590,14 +590,14 @@ namespace Bagmen
         {
             if (byInstructionID == 0)
             {
-                (xBones.xBehaviour as CaptainBonesAI).xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1339);
+                (xBones.xBehaviour as CaptainBonesAI).xHead.xRenderComponent.AsAnimated().SwitchAnimation(1339);
             }
             else if (byInstructionID == 1)
             {
                 iCaptainBonesCounter = 0;
                 iCaptainBonesState = 1;
                 v2BonesOriginPos = xBones.xTransform.v2Pos;
-                (xBones.xBehaviour as CaptainBonesAI).xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1340);
+                (xBones.xBehaviour as CaptainBonesAI).xHead.xRenderComponent.AsAnimated().SwitchAnimation(1340);
             }
             else if (byInstructionID == 2)
             {
@@ -653,7 +653,7 @@ namespace Bagmen
 
                 (xBones.xBehaviour as CaptainBonesAI).xHead = null;
 
-                xBonesHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1337, Animation.CancelOptions.IgnoreIfPlaying);
+                xBonesHead.xRenderComponent.AsAnimated().SwitchAnimation(1337, Animation.CancelOptions.IgnoreIfPlaying);
                 xBonesHead.xRenderComponent.v2OffsetRenderPos.X = -12f;
 
                 iCaptainBonesState = 10;
@@ -677,7 +677,7 @@ namespace Bagmen
             {
                 iPlayerRunState = 1;
                 iPlayerRunCounter = 0;
-                Program.game.xGameSessionData.xMainCharacter.xEntity.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                Program.game.xGameSessionData.xMainCharacter.xEntity.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
             }
             else if (byInstructionID == 9)
             {
@@ -720,12 +720,12 @@ namespace Bagmen
             else if (byInstructionID == 30)
             {
                 iPineTrapState = 1;
-                xPineTrapBehind.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                xPineTrapBehind.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 xPineTrapBehind.xTransform.v2Pos = new Vector2(369f, 395f);
             }
             else if (byInstructionID == 31)
             {
-                xPineTrapBehind.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                xPineTrapBehind.xRenderComponent.AsAnimated().SwitchAnimation(2);
             }
             else if (byInstructionID == 32)
             {
@@ -742,7 +742,7 @@ namespace Bagmen
                 // plays the flipped finish animation instead, because bDestroyAtEnd is false.
                 xPineTrapInFront.bToBeDestroyed = true;
                 
-                xPineTrapBehind.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4);
+                xPineTrapBehind.xRenderComponent.AsAnimated().SwitchAnimation(4);
             }
             else if (byInstructionID == 34)
             {

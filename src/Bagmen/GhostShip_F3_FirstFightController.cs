@@ -114,7 +114,7 @@ namespace Bagmen
                     }
                     else if (iCounter == 90)
                     {
-                        var enem = (Enemy)Program.game._EntityMaster_AddEnemy(
+                        var enem = Program.game._EntityMaster_AddEnemy(
                                EnemyCodex.EnemyTypes.Skeleton_Small, new Vector2(243f, 199f), 1, 0f, false, Enemy.SpawnEffectType.Awesome, 0f);
 
                         (enem.xBehaviour as Behaviours.SkeletonAI).lxToAddHeadToOnSpawn = lxEnemies;
@@ -122,7 +122,7 @@ namespace Bagmen
                     }
                     else if (iCounter == 120)
                     {
-                        var enem = (Enemy)Program.game._EntityMaster_AddEnemy(
+                        var enem = Program.game._EntityMaster_AddEnemy(
                                EnemyCodex.EnemyTypes.Skeleton_Small, new Vector2(364f, 204f), 1, 0f, false, Enemy.SpawnEffectType.Awesome, 0f);
 
                         (enem.xBehaviour as Behaviours.SkeletonAI).lxToAddHeadToOnSpawn = lxEnemies;
@@ -148,7 +148,7 @@ namespace Bagmen
                     }
                     else if (iCounter == 70)
                     {
-                        var enem = (Enemy)Program.game._EntityMaster_AddEnemy(
+                        var enem = Program.game._EntityMaster_AddEnemy(
                                EnemyCodex.EnemyTypes.Skeleton_Mini, new Vector2(235f, 234f), 1, 0f, false, Enemy.SpawnEffectType.Awesome, 0f);
                         // Keeps the mini skeleton's home area inside the arena.
                         enem.xBehaviour.recHomeRectangle = recFightBounds;
@@ -158,7 +158,7 @@ namespace Bagmen
                     else if (iCounter == 100)
                     {
                         var enem =
-                            (Enemy)
+
                             Program.game._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GhostShip_Crabby,
                                                                 new Vector2(412f, 202f), 1, 0f, false,
                                                                 Enemy.SpawnEffectType.None, 1f);
@@ -177,7 +177,7 @@ namespace Bagmen
                     }
                     else if (iCounter == 90)
                     {
-                        var enem = (Enemy)Program.game._EntityMaster_AddEnemy(
+                        var enem = Program.game._EntityMaster_AddEnemy(
                                EnemyCodex.EnemyTypes.Skeleton_Mini, new Vector2(233f, 171f), 1, 0f, false, Enemy.SpawnEffectType.Awesome, 0f);
                         enem.xBehaviour.recHomeRectangle = recFightBounds;
 
@@ -185,7 +185,7 @@ namespace Bagmen
                     }
                     else if (iCounter == 140)
                     {
-                        var enem = (Enemy)Program.game._EntityMaster_AddEnemy(
+                        var enem = Program.game._EntityMaster_AddEnemy(
                                EnemyCodex.EnemyTypes.Skeleton_Small, new Vector2(215f, 244f), 1, 0f, false, Enemy.SpawnEffectType.Awesome, 0f);
 
                         (enem.xBehaviour as Behaviours.SkeletonAI).lxToAddHeadToOnSpawn = lxEnemies;
@@ -193,7 +193,7 @@ namespace Bagmen
                     }
                     else if (iCounter == 180)
                     {
-                        var enem = (Enemy)Program.game._EntityMaster_AddEnemy(
+                        var enem = Program.game._EntityMaster_AddEnemy(
                                EnemyCodex.EnemyTypes.Skeleton_Small, new Vector2(394f, 181f), 1, 0f, false, Enemy.SpawnEffectType.Awesome, 0f);
 
                         (enem.xBehaviour as Behaviours.SkeletonAI).lxToAddHeadToOnSpawn = lxEnemies;

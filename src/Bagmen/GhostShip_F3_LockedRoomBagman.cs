@@ -162,7 +162,7 @@ namespace Bagmen
                 {
                     // Fades Bones in from 0 to 1 over 30 frames; the return skips the curse
                     // timeline while state 2 runs.
-                    this.xBones.xRenderComponent.fAlpha = (float)iBonesSpellCastCounter/30f;
+                    this.xBones.xRenderComponent.fAlpha = iBonesSpellCastCounter / 30f;
                     if (this.iBonesSpellCastCounter == 30)
                     {
                         this.iBonesState = 0;
@@ -190,7 +190,7 @@ namespace Bagmen
                     if (this.iBonesSpellCastCounter >= iBlackStart && this.iBonesSpellCastCounter <= iBlackStart + iBlackLength)
                     {
                         int iSince = this.iBonesSpellCastCounter - iBlackStart;
-                        this.rcBlackness.fAlpha = (float)iSince/(float)iBlackLength;
+                        this.rcBlackness.fAlpha = iSince / (float)iBlackLength;
                     }
                     const int iGrabSwordAt = 140;
                     if (this.iBonesSpellCastCounter >= iBlackStart+iBlackLength && this.iBonesSpellCastCounter <= iGrabSwordAt)
@@ -198,7 +198,7 @@ namespace Bagmen
                         int iSince = this.iBonesSpellCastCounter -(iBlackStart + iBlackLength);
                         // Shake ramps from 0 at frame 100 to 30 at frame 140; at frame 120 it is
                         // 15.
-                        CAS.Camera.SetShake((int)(30 * ((float)iSince/((float)(iGrabSwordAt - (iBlackStart + iBlackLength))))));
+                        CAS.Camera.SetShake((int)(30 * (iSince / ((float)(iGrabSwordAt - (iBlackStart + iBlackLength))))));
                     }
                     if (this.iBonesSpellCastCounter == iGrabSwordAt)
                     {

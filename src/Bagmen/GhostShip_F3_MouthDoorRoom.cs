@@ -59,7 +59,7 @@ namespace Bagmen
 				});
 				dicIdleFrames[2].enSpriteEffect = SpriteEffects.FlipHorizontally;
 				dicIdleFrames[3] = new Animation(3, 1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Restless Spirit/Disappear/Down"), new Vector2(19f, 52f), 2, 36, 37, 62, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0]);
-				this.xRestlessSpirit = (Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1339f, 202f), 0, dicIdleFrames)) as SortedAnimated);
+				this.xRestlessSpirit = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1339f, 202f), 0, dicIdleFrames));
 				this.xRestlessSpirit.xRenderComponent.fVirtualHeight = 11f;
 				this.xRestlessInteractionTrigger = (Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.FlagTriggerPlate, Vector2.Zero, 0f, 1) as FlagInteractionTrigger);
 				// The pickup box is 15 by 26, starting 7 left and 2 above the spirit's position.
@@ -102,7 +102,7 @@ namespace Bagmen
 					0f
 				}))
 			});
-			this.xMouthDoor = (Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(330f, 105f), 0, dicDoorFrames)) as SortedAnimated);
+			this.xMouthDoor = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(330f, 105f), 0, dicDoorFrames));
 			this.xMouthDoor.bDestroyAtEnd = false;
 			// The door starts on the open pose, matching iDoorState 1.
 			this.xMouthDoor.xRenderComponent.AsAnimated().SwitchAnimation(2);
@@ -177,10 +177,10 @@ namespace Bagmen
 						// The slide lasts seven frames of the current animation, so the lerp
 						// finishes together with the slide sprite; SmoothStep eases the move at
 						// both ends.
-						float fla = (float)(this.xRestlessSpirit.xRenderComponent.AsAnimated().GetCurrentAnimation().iTicksPerFrame * 7);
-						float fla2 = (float)this.iRestlessCounter / fla;
+						float fla = this.xRestlessSpirit.xRenderComponent.AsAnimated().GetCurrentAnimation().iTicksPerFrame * 7;
+						float fla2 = iRestlessCounter / fla;
 						this.xRestlessSpirit.xTransform.v2Pos = Vector2.Lerp(lxSpots[this.iRestlessCurrentSpot], lxSpots[this.iRestlessTargetSpot], MathHelper.SmoothStep(0f, 1f, fla2));
-						bool flag7 = (float)this.iRestlessCounter >= fla;
+						bool flag7 = iRestlessCounter >= fla;
 						if (flag7)
 						{
 							this.iRestlessCurrentSpot = this.iRestlessTargetSpot;

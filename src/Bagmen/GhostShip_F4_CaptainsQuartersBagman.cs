@@ -149,7 +149,7 @@ namespace Bagmen
                     {
                         int iCounter = iBonesSpellCastCounter - iStartEffectTime;
                         // Blackness rises from 0 to 1 over ticks 10 to 100.
-                        rcBlackness.fAlpha = (float)iCounter / (float)(iTimeToBlacken);
+                        rcBlackness.fAlpha = iCounter / (float)(iTimeToBlacken);
                     }
 
                     
@@ -162,7 +162,7 @@ namespace Bagmen
 
                         // The shake grows linearly from 0 to 40 over 105 ticks. It is not reset
                         // here when it ends.
-                        CAS.Camera.SetShake((int)(40f * ((float)iCounter / (float)(iTimeToShake))));
+                        CAS.Camera.SetShake((int)(40f * (iCounter / (float)(iTimeToShake))));
 
 
                         // Particles spawn every 6 ticks. Each one starts 50 units out from just

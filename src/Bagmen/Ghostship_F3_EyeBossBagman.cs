@@ -100,7 +100,7 @@ namespace Bagmen
         /// with a cap of 5: five eyes give 5/6, about 0.83, on difficulty 0, and exactly 1.0 on
         /// higher settings.
         /// </summary>
-        public float TargetDarkness { get { return (float)lxDarknessEnemies.Count / (float)(MaxDarknessEyes + (CAS.DifficultySetting > 0 ? 0 : 1)); } }
+        public float TargetDarkness { get { return lxDarknessEnemies.Count / (float)(MaxDarknessEyes + (CAS.DifficultySetting > 0 ? 0 : 1)); } }
         public int MaxDarknessEyes { get { return (int)DebugKing.GetDebugFloat(DebugKing.DebugValueKeys.Eye_DarknessEyes_AmountUntilMaxBlind); } }
 
 
@@ -219,7 +219,7 @@ namespace Bagmen
 
                 // The four colour eyes are effects that persist invisibly, with alpha 0 and no
                 // destroy at end, and are reused by every colour laser.
-                lxLaserEyes.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnimsTemp)));
+                lxLaserEyes.Add(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnimsTemp)));
                 lxLaserEyes[i].xRenderComponent.fAlpha = 0f;
                 lxLaserEyes[i].bDestroyAtEnd = false;
             }
@@ -303,7 +303,7 @@ namespace Bagmen
                     }
                 }
 
-                lxLaserEyesSide.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnimsTemp)));
+                lxLaserEyesSide.Add(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnimsTemp)));
                 lxLaserEyesSide[i].xRenderComponent.fVirtualHeight = 600f;
                 lxLaserEyesSide[i].xRenderComponent.fAlpha = 0f;
                 lxLaserEyesSide[i].bDestroyAtEnd = false;
@@ -335,7 +335,7 @@ namespace Bagmen
                 );
 
 
-                xTwilightEye = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixAnimsTemp));
+                xTwilightEye = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixAnimsTemp));
                 xTwilightEye.xRenderComponent.Unregister();
                 Program.game.xRenderMaster.RegisterGUIRenderComponent(xTwilightEye.xRenderComponent);
                 xTwilightEye.bDestroyAtEnd = false;
@@ -399,7 +399,7 @@ namespace Bagmen
             // 100 gives 1.0.
             if (this.iStage == -3)
             {
-                Program.game.xLevelMaster.xCurrentLevel.byUsedSpecial = (byte)1;
+                Program.game.xLevelMaster.xCurrentLevel.byUsedSpecial = 1;
                 float fBossHPPercent = DebugKing.GetDebugFloat(DebugKing.DebugValueKeys.Eye_MaxHPModifierPercent) / 100f;
                 xEyeBoss.xBaseStats.fMaxHPMultiplier = fBossHPPercent;
                 xEyeBoss.xBaseStats.iHP = xEyeBoss.xBaseStats.iMaxHP;
@@ -531,7 +531,7 @@ namespace Bagmen
 
                 // If the eye has not yet reached its open loop, it jumps to animation 4.
                 if (xTwilightEye.xRenderComponent.AsAnimated().iActiveAnimation < 2)
-                { xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4); }
+                { xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation(4); }
 
                 Program.game.xEntityMaster.xTwilightControl.funcRunInsteadOfEnter = OnTwilightShiftBlock;
 
@@ -658,12 +658,12 @@ namespace Bagmen
             if (arbLaser.v2Origin.Y > 164)
             {
                 if (arbLaser.v2Origin.X > 320)
-                { sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(arbLaser.v2Origin + new Vector2(12, 0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide)); }
-                else { sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(arbLaser.v2Origin - new Vector2(14, 0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide)); }
+                { sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(arbLaser.v2Origin + new Vector2(12, 0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide)); }
+                else { sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(arbLaser.v2Origin - new Vector2(14, 0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide)); }
             }
             else
             {
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(arbLaser.v2Origin + new Vector2(0, 0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
+                sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(arbLaser.v2Origin + new Vector2(0, 0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
             }
             arbLaser.xThingThatIsFiring = sa;
             arbLaser.iAnimationForPrepareFire = 1;
@@ -765,7 +765,7 @@ namespace Bagmen
 
             if (iStage == -3)
             {
-                if (iCounter == 30) { xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1); }
+                if (iCounter == 30) { xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation(1); }
 
                 // Intro darkness rises by 0.01 per frame up to 0.7, about 70 frames. The camera
                 // shake scales with it, up to 21.
@@ -778,7 +778,7 @@ namespace Bagmen
             }
             else if (iStage == -4)
             {
-                if (iCounter > 60) { if (xTwilightEye.xRenderComponent.AsAnimated().iActiveAnimation == 2) { xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3); } if (fIntroDarkness > 0) { fIntroDarkness -= 0.03f; } if (fIntroDarkness < 0) { fIntroDarkness = 0; } }
+                if (iCounter > 60) { if (xTwilightEye.xRenderComponent.AsAnimated().iActiveAnimation == 2) { xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation(3); } if (fIntroDarkness > 0) { fIntroDarkness -= 0.03f; } if (fIntroDarkness < 0) { fIntroDarkness = 0; } }
                 else { if (fIntroDarkness < 0.7f) { fIntroDarkness += 0.01f; } }
                 Program.game.xLevelMaster.xCurrentLevel.cDark = Program.game.xLevelMaster.xCurrentLevel.cCurrentTrueDarknessColor * fIntroDarkness;
 
@@ -798,7 +798,7 @@ namespace Bagmen
                 if (iCounter >= 400)
                 {
                     if (xTwilightEye.xRenderComponent.AsAnimated().iActiveAnimation == 2 || xTwilightEye.xRenderComponent.AsAnimated().iActiveAnimation == 4)
-                        xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3);
+                        xTwilightEye.xRenderComponent.AsAnimated().SwitchAnimation(3);
 
                     Program.game.xCutsceneMaster.LoadCutscene(CutsceneLibrary.CutsceneID._MainStory_GhostShip_EyeBossIntroP1);
 
@@ -1147,7 +1147,7 @@ namespace Bagmen
                         foreach (DynamicEnvironment x in lxColoredChargingEyeballs)
                         {
                             Program.game._EffectMaster_AddEffect(new SortedAnimated(x.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionBombA));
-                            Program.game._Spells_CreateArbitraryCircularExplosion(x.xTransform.v2Pos, 10, 100, 40, null, (byte)1);
+                            Program.game._Spells_CreateArbitraryCircularExplosion(x.xTransform.v2Pos, 10, 100, 40, null, 1);
                             x.bToBeDestroyed = true;
                         }
                         lxColoredChargingEyeballs.Clear();
@@ -1163,7 +1163,7 @@ namespace Bagmen
                                 foreach (DynamicEnvironment x in lxColoredChargingEyeballs)
                                 {
                                     Program.game._EffectMaster_AddEffect(new SortedAnimated(x.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionBombA));
-                                    Program.game._Spells_CreateArbitraryCircularExplosion(x.xTransform.v2Pos, 10, 100, 40, null, (byte)1);
+                                    Program.game._Spells_CreateArbitraryCircularExplosion(x.xTransform.v2Pos, 10, 100, 40, null, 1);
                                     x.bToBeDestroyed = true;
                                 }
                                 lxColoredChargingEyeballs.Clear();
@@ -1181,7 +1181,7 @@ namespace Bagmen
                 if (iCounter == 60)
                 {
                     Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(640, 360) / 2f, SortedAnimated.SortedAnimatedEffects.ExplosionBombA)).xRenderComponent.fScale = 10;
-                    Program.game._Spells_CreateArbitraryCircularExplosion(new Vector2(640, 360) / 2f, 300, 100, 40, null, (byte)1);
+                    Program.game._Spells_CreateArbitraryCircularExplosion(new Vector2(640, 360) / 2f, 300, 100, 40, null, 1);
                     iStage = 6;
                     iCounter = 0;
                 }
@@ -1717,7 +1717,7 @@ namespace Bagmen
                 // X position of the last barrier in sweep order. Drawing from the left with 5
                 // bursts it is 157 + 70*4 = 437. A player beyond this line, on the side the sweep
                 // has already covered, triggers the fast-forward below.
-                float fBurstGetToThisPoint = bDrawFromLeft ? (int)(recLaserArea.X + iWidthBetweenBarriers * (iMaxBursts - 1)) : recLaserArea.Right - iWidthBetweenBarriers * (iMaxBursts - 1);
+                float fBurstGetToThisPoint = bDrawFromLeft ? recLaserArea.X + iWidthBetweenBarriers * (iMaxBursts - 1) : recLaserArea.Right - iWidthBetweenBarriers * (iMaxBursts - 1);
 
 
                 #region BURN "PATHS"
@@ -1758,7 +1758,7 @@ namespace Bagmen
                         for (int l = 0; l < iNumberOfPositions; l++)
                         {
                             if (l >= iStartPoint && l < iStartPoint + iFireHeight) { continue; }
-                            Vector2 v2DrawPos = new Vector2(bDrawFromLeft ? (int)(recLaserArea.X + iWidthBetweenBarriers * i) : recLaserArea.Right - iWidthBetweenBarriers * i, recLaserArea.Y + iFireWidth * l) + Utility.Vector2_ToInts(new Vector2(iFireWidth, iFireWidth) / 2f);
+                            Vector2 v2DrawPos = new Vector2(bDrawFromLeft ? recLaserArea.X + iWidthBetweenBarriers * i : recLaserArea.Right - iWidthBetweenBarriers * i, recLaserArea.Y + iFireWidth * l) + Utility.Vector2_ToInts(new Vector2(iFireWidth, iFireWidth) / 2f);
                             labForCurrentBurst.lv2PlannedFireLabyrinthSpots.Add(v2DrawPos);
 
                             if (l == iStartPoint - 1 || l == iStartPoint + iFireHeight)
@@ -1805,7 +1805,7 @@ namespace Bagmen
                         !bDrawFromLeft && pView.xEntity.xTransform.v2Pos.X > fBurstGetToThisPoint)
                         {
                             iCounter = iBeginMovingBackAt;
-                            SendNetworkInstruction((byte)14, iBeginMovingBackAt);
+                            SendNetworkInstruction(14, iBeginMovingBackAt);
                             bHasFastForwardedCurrentLabyrinth = true;
                             break;
                         }
@@ -1911,7 +1911,7 @@ namespace Bagmen
                             // Fancy green bits for cool animtion
                             for (int e = 0; e < 5; e++)
                             {
-                                pieceNew.lxEffect.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * (iFireWidth / 2),
+                                pieceNew.lxEffect.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * (iFireWidth / 2),
                                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_MimicB_MeteorGroundBurnB)));
                             }
 

@@ -143,7 +143,7 @@ namespace Bagmen
 
                 // The sprite starts 3 units along v2Dir. The arc watcher and the fade watcher
                 // decide its lifetime, so it is not destroyed when its animation ends.
-                SortedAnimated saDebris = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Position + v2Dir * 3, aDebrisAnim));
+                SortedAnimated saDebris = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Position + v2Dir * 3, aDebrisAnim));
                 saDebris.bDestroyAtEnd = false;
 
                 float fStartV = 0.5f;
@@ -308,8 +308,8 @@ namespace Bagmen
                 if (iDalbedexCutsceneCounter % iFrequency == 0)
                 {
                     Vector2 v2Pos = xAxeInCutscene.xTransform.v2Pos + new Vector2(0, -CAS.RandomInVisual.Next(18));
-                    _Effect_MovingAnimated effWisp = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, 
-                        SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall,  
+                    _Effect_MovingAnimated effWisp = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
+                        SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall,
                         Utility.Normalize(xDalbedex.xTransform.v2Pos - v2Pos) * fSpeed, 100));
                     effWisp.xRenderComponent.fVirtualHeight = 1000f;
                     effWisp.xRenderComponent.fAlpha = fAlpha;
@@ -575,14 +575,14 @@ namespace Bagmen
                         for (int i = 0; i < 3; i++)
                         {
 
-                            _Effect_MovingAnimated mafxStar = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
+                            _Effect_MovingAnimated mafxStar = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
                                 SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star,
                             Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                             mafxStar.bMoveOffsetNotPosition = true;
                             mafxStar.xRenderComponent.v2OffsetRenderPos = xBraazlet.xRenderComponent.v2OffsetRenderPos;
 
 
-                            _Effect_MovingAnimated mafx = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
+                            _Effect_MovingAnimated mafx = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
                                 SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart,
                             Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                             mafx.bMoveOffsetNotPosition = true;
@@ -710,14 +710,14 @@ namespace Bagmen
                         for (int i = 0; i < 3; i++)
                         {
 
-                            _Effect_MovingAnimated mafxStar = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
+                            _Effect_MovingAnimated mafxStar = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
                                 SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star,
                             Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                             mafxStar.bMoveOffsetNotPosition = true;
                             mafxStar.xRenderComponent.v2OffsetRenderPos = xBraazlet.xRenderComponent.v2OffsetRenderPos;
 
 
-                            _Effect_MovingAnimated mafx = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
+                            _Effect_MovingAnimated mafx = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraazlet.xTransform.v2Pos,
                                 SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart,
                             Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                             mafx.bMoveOffsetNotPosition = true;
@@ -763,8 +763,8 @@ namespace Bagmen
                     // State 125: rolling and spinning slow linearly to zero over 40 frames, 20.5
                     // units in all, then idle.
                     int iFrameDur = 40;
-                    xBraazlet.xTransform.v2Pos.X += 1f - (1f * ((float)iDalbedexCutsceneCounter / (float)iFrameDur));
-                    xBraazlet.xRenderComponent.fRotation += 0.13f * (1f - ((float)iDalbedexCutsceneCounter / (float)iFrameDur));
+                    xBraazlet.xTransform.v2Pos.X += 1f - (1f * (iDalbedexCutsceneCounter / (float)iFrameDur));
+                    xBraazlet.xRenderComponent.fRotation += 0.13f * (1f - (iDalbedexCutsceneCounter / (float)iFrameDur));
 
                     if (iDalbedexCutsceneCounter == iFrameDur)
                     {
@@ -786,7 +786,7 @@ namespace Bagmen
 
                     if (iDalbedexCutsceneCounter == iFrames - 8)
                     {
-                        SortedAnimated emote = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xBraazlet.xTransform.v2Pos + new Vector2(2, -7), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
+                        SortedAnimated emote = Program.game._EffectMaster_AddEffect(new SortedAnimated(xBraazlet.xTransform.v2Pos + new Vector2(2, -7), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
                         emote.xRenderComponent.AsAnimated().fAnimationTimeWarp = 1.6f;
                     }
 
@@ -819,7 +819,7 @@ namespace Bagmen
                     const int iDuration = 60;
                     const float fHeight = 45;
 
-                    float fPerc = Utility.Percent_RealAndragrad((float)iDalbedexCutsceneCounter / (float)iDuration);
+                    float fPerc = Utility.Percent_RealAndragrad(iDalbedexCutsceneCounter / (float)iDuration);
                     xBraazlet.xRenderComponent.fRotation += 0.25f;
                     
                     if (iDalbedexCutsceneCounter == 10)
@@ -889,14 +889,14 @@ namespace Bagmen
                     {
                         if (iDalbedexCutsceneCounter % 12 == 0)
                         {
-                            _Effect_MovingAnimated mafx = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)),
+                            _Effect_MovingAnimated mafx = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)),
                                 SortedAnimated.SortedAnimatedEffects.Glitter_Small_Naniva,
                             new Vector2(0, -2 + (float)(CAS.RandomInVisual.NextDouble() * 1)), 30, 6, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                             mafx.xRenderComponent.fScale = 1.2f;
                         }
                         if (iDalbedexCutsceneCounter % 12 == 6)
                         {
-                            _Effect_MovingAnimated mafx = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)),
+                            _Effect_MovingAnimated mafx = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)),
                                 SortedAnimated.SortedAnimatedEffects.Glitter_Small_Summer,
                             new Vector2(0, -2 + (float)(CAS.RandomInVisual.NextDouble() * 1)), 30, 6, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
                             mafx.xRenderComponent.fScale = 1.2f;
@@ -980,7 +980,7 @@ namespace Bagmen
                 
                 // The axe is kept alive after its animations end because Update keeps moving it.
                 // Only instruction 99 or state 20 destroys it.
-                xAxeInCutscene = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-6, -12), 0, dictAnimations));
+                xAxeInCutscene = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-6, -12), 0, dictAnimations));
                 xAxeInCutscene.bDestroyAtEnd = false;
 
                 Program.game.xSoundSystem.PlayCue("Dalbedex_ThrowAxe_InAir", xAxeInCutscene.xTransform);
@@ -1013,7 +1013,7 @@ namespace Bagmen
                 
                 // The bracelet starts 32 units left of the boss and 20 units up. The shadow must
                 // follow its transform before it is registered.
-                xBraazlet = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-32, 0), 0, dictAnimations));
+                xBraazlet = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-32, 0), 0, dictAnimations));
                 xBraazlet.xRenderComponent.v2OffsetRenderPos.Y = -20;
                 xBraazlet.bDestroyAtEnd = false;
 

@@ -82,7 +82,7 @@ namespace Bagmen
 				// v2Position.
 				v2StartPos = v2Position + v2Dir*3;
 
-				xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon(v2StartPos, xAnim) );
+				xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2StartPos, xAnim));
 				// The piece is kept after its animation ends, because the fade-out watcher below
 				// owns its removal.
 				xEffect.bDestroyAtEnd = false;
@@ -234,7 +234,7 @@ namespace Bagmen
 				{
 					Vector2 v2Pos = this.xAxeInCutscene.xTransform.v2Pos + new Vector2(0, -CAS.RandomInVisual.Next(18) );
 					
-					SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.Normalize(this.xDalbedex.xTransform.v2Pos-v2Pos)*fSpawnSpeed, 100 ) );
+					SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.Normalize(this.xDalbedex.xTransform.v2Pos - v2Pos) * fSpawnSpeed, 100));
 					xEffect.xRenderComponent.fVirtualHeight = 1000f;
 					xEffect.xRenderComponent.fAlpha = fSpawnAlpha;
 					xEffect.xRenderComponent.fScale = fSpawnScale;
@@ -482,11 +482,11 @@ namespace Bagmen
 
 					for(int i = 0; i < 3; ++i)
 					{
-						_Effect_MovingAnimated xFadeEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual)*2, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted) );
+						_Effect_MovingAnimated xFadeEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
 						xFadeEffect.bMoveOffsetNotPosition = true;
 						xFadeEffect.xRenderComponent.v2OffsetRenderPos = this.xBraazlet.xRenderComponent.v2OffsetRenderPos;
 						
-						xFadeEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RandomizeVector2Direction(CAS.RandomInVisual)*3, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted) );
+						xFadeEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
 						xFadeEffect.bMoveOffsetNotPosition = true;
 						xFadeEffect.xRenderComponent.v2OffsetRenderPos = this.xBraazlet.xRenderComponent.v2OffsetRenderPos;
 					}
@@ -604,11 +604,11 @@ namespace Bagmen
 
 					for(int i = 0; i < 3; ++i)
 					{
-						_Effect_MovingAnimated xFadeEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual)*2, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted) );
+						_Effect_MovingAnimated xFadeEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterA_Star, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
 						xFadeEffect.bMoveOffsetNotPosition = true;
 						xFadeEffect.xRenderComponent.v2OffsetRenderPos = this.xBraazlet.xRenderComponent.v2OffsetRenderPos;
 						
-						xFadeEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RandomizeVector2Direction(CAS.RandomInVisual)*3, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted) );
+						xFadeEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xBraazlet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3, 20, 4, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
 						xFadeEffect.bMoveOffsetNotPosition = true;
 						xFadeEffect.xRenderComponent.v2OffsetRenderPos = this.xBraazlet.xRenderComponent.v2OffsetRenderPos;
 					}
@@ -668,7 +668,7 @@ namespace Bagmen
 
 				if(this.iDalbedexCutsceneCounter == iTime-8)
 				{
-					SortedAnimated xAnim = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated(this.xBraazlet.xTransform.v2Pos + new Vector2(2, -7), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset) );
+					SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xBraazlet.xTransform.v2Pos + new Vector2(2, -7), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
 					xAnim.xRenderComponent.AsAnimated().fAnimationTimeWarp = 1.6f;
 				}
 				if(this.iDalbedexCutsceneCounter == iTime)
@@ -751,11 +751,11 @@ namespace Bagmen
 					// grows with the counter (-0.5 - counter/40).
 					if(iDalbedexCutsceneCounter%20 == 0)
 					{
-						_Effect_MovingAnimated xGlitter = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12+CAS.RandomInVisual.Next(24), 2+CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Naniva, new Vector2(0, -0.5f - this.iDalbedexCutsceneCounter/40f + (float)(CAS.RandomInVisual.NextDouble()*1)), 30, 6, 0.94f, RenderMaster.SubRenderLayer.AboveSorted) );
+						_Effect_MovingAnimated xGlitter = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Naniva, new Vector2(0, -0.5f - this.iDalbedexCutsceneCounter / 40f + (float)(CAS.RandomInVisual.NextDouble() * 1)), 30, 6, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
 					}
 					if(iDalbedexCutsceneCounter%20 == 10)
 					{
-						_Effect_MovingAnimated xGlitter = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12+CAS.RandomInVisual.Next(24), 2+CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Summer, new Vector2(0, -0.5f - this.iDalbedexCutsceneCounter/40f + (float)(CAS.RandomInVisual.NextDouble()*1)), 30, 6, 0.94f, RenderMaster.SubRenderLayer.AboveSorted) );
+						_Effect_MovingAnimated xGlitter = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Summer, new Vector2(0, -0.5f - this.iDalbedexCutsceneCounter / 40f + (float)(CAS.RandomInVisual.NextDouble() * 1)), 30, 6, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
 					}
 				}
 				else
@@ -764,12 +764,12 @@ namespace Bagmen
 					// speed of about -2.
 					if(iDalbedexCutsceneCounter%(12) == 0)
 					{
-						_Effect_MovingAnimated xGlitter = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12+CAS.RandomInVisual.Next(24), 2+CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Naniva, new Vector2(0, -2 + (float)(CAS.RandomInVisual.NextDouble()*1)), 30, 6, 0.97f, RenderMaster.SubRenderLayer.AboveSorted) );
+						_Effect_MovingAnimated xGlitter = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Naniva, new Vector2(0, -2 + (float)(CAS.RandomInVisual.NextDouble() * 1)), 30, 6, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
 						xGlitter.xRenderComponent.fScale = 1.2f;
 					}
 					if(iDalbedexCutsceneCounter%(12) == 6)
 					{
-						_Effect_MovingAnimated xGlitter = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12+CAS.RandomInVisual.Next(24), 2+CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Summer, new Vector2(0, -2 + (float)(CAS.RandomInVisual.NextDouble()*1)), 30, 6, 0.97f, RenderMaster.SubRenderLayer.AboveSorted) );
+						_Effect_MovingAnimated xGlitter = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xDalbedex.xTransform.v2Pos + new Vector2(-12 + CAS.RandomInVisual.Next(24), 2 + CAS.RandomInVisual.Next(4)), SortedAnimated.SortedAnimatedEffects.Glitter_Small_Summer, new Vector2(0, -2 + (float)(CAS.RandomInVisual.NextDouble() * 1)), 30, 6, 0.97f, RenderMaster.SubRenderLayer.AboveSorted));
 						xGlitter.xRenderComponent.fScale = 1.2f;
 					}
 				}
@@ -796,7 +796,7 @@ namespace Bagmen
 				}
 				this.bDalbedexHasBeenHealed = true;
 				// Heals a third of max HP, using integer division.
-				Program.game._Enemy_Heal(xDalbedex, (int)(xDalbedex.xBaseStats.iMaxHP/3));
+				Program.game._Enemy_Heal(xDalbedex, xDalbedex.xBaseStats.iMaxHP / 3);
 				xDalbedex.xBaseStats.fDamageResistance = 2f;
 
 				Vector2 v2Pos = xDalbedex.xTransform.v2Pos+new Vector2(-3,0);
@@ -847,7 +847,7 @@ namespace Bagmen
 
 				// The axe spawns at Dalbedex's hand and uses animation set 0 to 8. Update switches
 				// between these by ID, so the IDs must stay in step with the states.
-				this.xAxeInCutscene = (SortedAnimated)Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-6,-12), 0, xAnims) );
+				this.xAxeInCutscene = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-6, -12), 0, xAnims));
 				this.xAxeInCutscene.bDestroyAtEnd = false;
 
 				Program.game.xSoundSystem.PlayCue("Dalbedex_ThrowAxe_InAir", this.xAxeInCutscene.xTransform);
@@ -879,7 +879,7 @@ namespace Bagmen
 				xAnims[0].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
 				xAnims[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Dalbedex/Dead/BraazletFly"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 						
-				this.xBraazlet = (SortedAnimated)Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-32,0), 0, xAnims) );
+				this.xBraazlet = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xDalbedex.xTransform.v2Pos + new Vector2(-32, 0), 0, xAnims));
 				this.xBraazlet.xRenderComponent.v2OffsetRenderPos.Y = -20;
 				this.xBraazlet.bDestroyAtEnd = false;
 

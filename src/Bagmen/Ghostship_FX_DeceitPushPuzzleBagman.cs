@@ -38,7 +38,7 @@ namespace Bagmen
 
 				dxAnimsStatue[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/MamaSword/StatueBreakRis"), new Vector2(47f, 59), 4, 1, 92, 75, 0, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-			    xStatue = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center, 0, dxAnimsStatue));
+			    xStatue = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center, 0, dxAnimsStatue));
 				xStatue.bDestroyAtEnd = false;
 				// Instruction 0 of animation 1 is the frame-5 RunDelegate, so the particle burst
 				// and collider removal happen mid-crumble, not when the break starts.
@@ -49,7 +49,7 @@ namespace Bagmen
 				dxAnims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/MamaSword/Sword"), new Vector2(10f, 59f), 4, 17, 26, 61, 0, 0, 35, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 9)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 2)));
 				dxAnims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/MamaSword/Sword"), new Vector2(10f, 59f), 4, 35, 26, 61, 0, 0, 35, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 24), new AnimInsEvent(AnimInsEvent.EventType.RunDelegate)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18)));
 				
-				xSword = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center + new Vector2(-2f, 7f), 0, dxAnims));
+				xSword = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center + new Vector2(-2f, 7f), 0, dxAnims));
                 xSword.bDestroyAtEnd = false;
 				// Draws the sword behind the statue until Update sets this to 0 once the break
 				// reaches frame 6.
@@ -64,7 +64,7 @@ namespace Bagmen
 			Dictionary<ushort, Animation> dxAnimsStatue2 = new Dictionary<ushort, Animation>();
             dxAnimsStatue2[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/MamaSword/StatueBreakRis"), new Vector2(47f, 59), 4, 1, 92, 75, 0, 0, 14, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 			
-			xStatue = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center, 0, dxAnimsStatue2));
+			xStatue = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center, 0, dxAnimsStatue2));
 			xStatue.bDestroyAtEnd = false;
 
 			// Keeps the rubble sorted behind actors standing near it, matching the state the live
@@ -83,7 +83,7 @@ namespace Bagmen
             Program.game.xSoundSystem.PlayCue("DadShieldHitsFloor", xSword.xTransform.v2Pos);
 			xStatue.xRenderComponent.AsAnimated().SwitchAnimation(2);
 			// Set the zoom parameters above before calling Enter, so this effect uses them.
-			Program.game.xRenderMaster.xCoolZoomControls.Enter(xSword.xTransform.v2Pos, (ushort)2, 5, 50, 2, 0.3f, 0.1f, 0f);
+			Program.game.xRenderMaster.xCoolZoomControls.Enter(xSword.xTransform.v2Pos, 2, 5, 50, 2, 0.3f, 0.1f, 0f);
 
 			(Program.game.xLevelMaster.dsxNamedEntities["wa"] as Watchers.SpookingtonTextureReplacementWatcher).ReplaceTextures();
 
@@ -114,7 +114,7 @@ namespace Bagmen
 				}
 				// v2Pos is a random unit direction. Particles start 5 pixels out and move at 2 to
 				// 6 times that direction.
-				_Effect_MovingAnimated eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Center + v2Pos * 5, type, v2Pos*(2 + (float)CAS.RandomInVisual.NextDouble()*4), 60, 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Center + v2Pos * 5, type, v2Pos * (2 + (float)CAS.RandomInVisual.NextDouble() * 4), 60, 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				eff.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.2f + (float)CAS.RandomInVisual.NextDouble() * 0.4f;
 			}
 		}

@@ -230,7 +230,7 @@ namespace Bagmen
                 if (this.iBagMonoAppearDisappearCounter > 60)
                 {
                     int iLeft = this.iBagMonoAppearDisappearCounter - 60;
-                    fScaleMod = 1f - (float)iLeft / 60f;
+                    fScaleMod = 1f - iLeft / 60f;
                 }
                 xBatch.Render(spriteBatch, v2Pos, fScaleMod, TextBatch.TextAlignment.Center, fScale);
 	        }
@@ -402,33 +402,33 @@ namespace Bagmen
 		            {
                         if (this.xBishop.xRenderComponent.iActiveAnimation == 100)
                         {
-                            this.xBishop.xRenderComponent.SwitchAnimation((ushort)(101));
+                            this.xBishop.xRenderComponent.SwitchAnimation(101);
                         }
                         else if (this.xBishop.xRenderComponent.iActiveAnimation == 110)
                         {
-                            this.xBishop.xRenderComponent.SwitchAnimation((ushort)(111));
+                            this.xBishop.xRenderComponent.SwitchAnimation(111);
                         }
 		            }
                     else if (rcLeftBound.Contains(Utility.Vector2ToPoint(CAS.LocalPlayer.xEntity.xTransform.v2Pos)))
                     {
                         if (this.xBishop.xRenderComponent.iActiveAnimation == 0)
                         {
-                            this.xBishop.xRenderComponent.SwitchAnimation((ushort)(100));
+                            this.xBishop.xRenderComponent.SwitchAnimation(100);
                         }
                         else if (this.xBishop.xRenderComponent.iActiveAnimation == 110)
                         {
-                            this.xBishop.xRenderComponent.SwitchAnimation((ushort)(111));
+                            this.xBishop.xRenderComponent.SwitchAnimation(111);
                         }
                     }
                     else if (rcRightBound.Contains(Utility.Vector2ToPoint(CAS.LocalPlayer.xEntity.xTransform.v2Pos)))
                     {
                         if (this.xBishop.xRenderComponent.iActiveAnimation == 0)
                         {
-                            this.xBishop.xRenderComponent.SwitchAnimation((ushort)(110));
+                            this.xBishop.xRenderComponent.SwitchAnimation(110);
                         }
                         else if (this.xBishop.xRenderComponent.iActiveAnimation == 100)
                         {
-                            this.xBishop.xRenderComponent.SwitchAnimation((ushort)(101));
+                            this.xBishop.xRenderComponent.SwitchAnimation(101);
                         }
                     }
                 }

@@ -326,19 +326,19 @@ namespace Bagmen
 						{
 							if (xInput.Up.bDown)
 							{
-								ent.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+								ent.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
 							}
 							else if (xInput.Right.bDown)
 							{
-								ent.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+								ent.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 							}
 							else if (xInput.Down.bDown)
 							{
-								ent.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+								ent.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
 							}
 							else if (xInput.Left.bDown)
 							{
-								ent.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+								ent.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 							}
 						}
 					}
@@ -475,17 +475,17 @@ namespace Bagmen
 					int offset = 0;
 					if (this.iCounter == 30 + offset)
 					{
-						var xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(275f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Rabby"), new Vector2(14f, 22f), 3, 15, 30, 26,
-									0, 0, 15, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 10f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 12f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 12f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 12f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 12f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Rabby_Attack", 1f))
-								)));
+						var xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(275f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Rabby"), new Vector2(14f, 22f), 3, 15, 30, 26,
+                                    0, 0, 15, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 10f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 12f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 12f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 12f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 12f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Rabby_Attack", 1f))
+                                )));
 
 						// Keeping the effect alive at the end lets the lifetime check fade it out,
 						// instead of it vanishing abruptly.
@@ -505,13 +505,13 @@ namespace Bagmen
 
 					if (iCounter == 90 + offset)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(374, 223) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Bloomo"), new Vector2(66f, 54), 4, 14, 118, 88, 0, 0, 14, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 4f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Halloweed_Attack", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(374, 223) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Bloomo"), new Vector2(66f, 54), 4, 14, 118, 88, 0, 0, 14, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 4f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Halloweed_Attack", 1f))
+                                )));
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
 						xProjectile.bDestroyAtEnd = false;
@@ -529,19 +529,19 @@ namespace Bagmen
 
 					if (iCounter == 150 + offset)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(275f, 223) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Bee"), new Vector2(15f, 53f), 3, 27, 27, 57, 0, 0, 27, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Bee_AttackC", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f, 6f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 2f, 6f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f, 11f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 12f, 19f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 14f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 20f, 21f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 14f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 22f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 5f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 23f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 3f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 24f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(275f, 223) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Bee"), new Vector2(15f, 53f), 3, 27, 27, 57, 0, 0, 27, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Bee_AttackC", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f, 6f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 2f, 6f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f, 11f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 12f, 19f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 14f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 20f, 21f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 14f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 22f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 5f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 23f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 3f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 24f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 1f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -560,15 +560,15 @@ namespace Bagmen
 
 					if (iCounter == 160 + offset)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(461, 227) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Boar"), new Vector2(17f, 27f), 3, 7, 37, 36, 0, 0, 30, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BoarRun", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 3f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BoarRun", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 4f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BoarRun", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -6f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(461, 227) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Boar"), new Vector2(17f, 27f), 3, 7, 37, 36, 0, 0, 30, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BoarRun", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 3f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BoarRun", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 4f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BoarRun", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -6f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -610,14 +610,14 @@ namespace Bagmen
 				{
 					if (this.iCounter == 30)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.PlaySample, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -634,15 +634,15 @@ namespace Bagmen
 
 					if (iCounter == 90)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228), 
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -661,15 +661,15 @@ namespace Bagmen
 
 					if (iCounter == 150)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -686,14 +686,14 @@ namespace Bagmen
 
 					if (iCounter == 200)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(402, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(402, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -731,14 +731,14 @@ namespace Bagmen
 				{
 					if (this.iCounter == 30)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -755,15 +755,15 @@ namespace Bagmen
 
 					if (iCounter == 90)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -782,15 +782,15 @@ namespace Bagmen
 
 					if (iCounter == 150)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -807,14 +807,14 @@ namespace Bagmen
 
 					if (iCounter == 200)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(402, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(402, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -851,14 +851,14 @@ namespace Bagmen
 					// Stage 4 repeats the stage-3 attackers with shorter gaps: 30, 70, 110, 150.
 					if (this.iCounter == 30)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -875,15 +875,15 @@ namespace Bagmen
 
 					if (iCounter == 70)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -902,15 +902,15 @@ namespace Bagmen
 
 					if (iCounter == 110)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -927,14 +927,14 @@ namespace Bagmen
 
 					if (iCounter == 150)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(402, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(402, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -964,14 +964,14 @@ namespace Bagmen
 					// encouragement bubbles before falling through to stage 6.
 					if (this.iCounter == 30 + 0)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -988,15 +988,15 @@ namespace Bagmen
 
 					if (iCounter == 50)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1015,15 +1015,15 @@ namespace Bagmen
 
 					if (iCounter == 70)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1040,14 +1040,14 @@ namespace Bagmen
 
 					if (iCounter == 90)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(402, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(402, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1066,14 +1066,14 @@ namespace Bagmen
 
 					if (iCounter == 110)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1090,15 +1090,15 @@ namespace Bagmen
 
 					if (iCounter == 130)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1117,15 +1117,15 @@ namespace Bagmen
 
 					if (iCounter == 150)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1142,14 +1142,14 @@ namespace Bagmen
 
 					if (iCounter == 170)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(402, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(402, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1186,14 +1186,14 @@ namespace Bagmen
 				{
 					if (this.iCounter == 30)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1210,15 +1210,15 @@ namespace Bagmen
 
 					if (iCounter == 50)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1237,15 +1237,15 @@ namespace Bagmen
 
 					if (iCounter == 70)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1262,14 +1262,14 @@ namespace Bagmen
 
 					if (iCounter == 90)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(402, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(402, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1288,14 +1288,14 @@ namespace Bagmen
 
 					if (iCounter == 130)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1312,15 +1312,15 @@ namespace Bagmen
 
 					if (iCounter == 150)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1339,15 +1339,15 @@ namespace Bagmen
 
 					if (iCounter == 170)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1364,14 +1364,14 @@ namespace Bagmen
 
 					if (iCounter == 185)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(290f, 228) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(290f, 228) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Scarecrow"), new Vector2(23f, 44), 3, 19, 61, 55, 0, 0, 19, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Scarecrow_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 11f, 13f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1388,15 +1388,15 @@ namespace Bagmen
 
 					if (iCounter == 200)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(355.5f, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(355.5f, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/BrawlBot"), new Vector2(23f, 28f), 4, 12, 45, 31, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "BrawlerBot_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 6f, 7f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -10f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 8f, 9f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, -5f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1415,15 +1415,15 @@ namespace Bagmen
 
 					if (iCounter == 215)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(288, 230) + v2Offset,
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(288, 230) + v2Offset,
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Yeti"), new Vector2(24f, 40), 4, 16, 60, 44, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 2f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart1", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 7f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 2f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Yeti_AttackPart2", 1f))
+                                )));
 
 						xProjectile.bDestroyAtEnd = false;
 
@@ -1440,14 +1440,14 @@ namespace Bagmen
 
 					if (iCounter == 230)
 					{
-						SortedAnimated xProjectile = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-							SortedAnimated.CreateChameleon(
-								new Vector2(402, 228),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false, 
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
-									new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
-								)));
+						SortedAnimated xProjectile = Program.game._EffectMaster_AddEffect(
+                            SortedAnimated.CreateChameleon(
+                                new Vector2(402, 228),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Enemies/Knight"), new Vector2(32f, 31f), 4, 13, 65, 42, 0, 0, 20, Animation.LoopSettings.OneTime, Animation.CancelOptions.IgnoreIfPlaying, true, false,
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.DelayAnimation, 20f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 1f), new AnimInsEvent(AnimInsEvent.EventType.PlayCue, "Knight_Hammer_Attack", 1f)),
+                                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 5f), new AnimInsEvent(AnimInsEvent.EventType.ClearFromMakeshiftCurrentameFifty, 4f))
+                                )));
 
 						xProjectile.enSpriteEffect = SpriteEffects.FlipHorizontally;
 
@@ -1480,7 +1480,7 @@ namespace Bagmen
 					// checks for.
 					if (iCounter == 04)
 					{
-						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation((ushort)40);
+						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation(40);
 					}
 
 					if (iCounter == 140)
@@ -1491,12 +1491,12 @@ namespace Bagmen
 
 					if (iCounter == 160)
 					{
-						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation((ushort)45);
+						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation(45);
 					}
 
 					if (iCounter == 220)
 					{
-						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation((ushort)46);
+						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation(46);
 					}
 
 					// Charge particles converge on a point 11 pixels above the father between
@@ -1533,12 +1533,12 @@ namespace Bagmen
 							// centre.
 							Vector2 v2Pos = pos + v2Dir * 36;
 
-							_Effect_MovingAnimated xMove = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
-									new _Effect_MovingAnimated(
-										v2Pos,
-										SortedAnimated.SortedAnimatedEffects._HitEffect_SummerOrbParticleMedium,
-										-v2Dir,
-										40));
+							_Effect_MovingAnimated xMove = Program.game._EffectMaster_AddEffect(
+                                    new _Effect_MovingAnimated(
+                                        v2Pos,
+                                        SortedAnimated.SortedAnimatedEffects._HitEffect_SummerOrbParticleMedium,
+                                        -v2Dir,
+                                        40));
 
 							xMove.xRenderComponent.fVirtualHeight = -10;
 						}
@@ -1650,14 +1650,14 @@ namespace Bagmen
 
 							SortedAnimated.SortedAnimatedEffects enEffect = (i % 2 == 0) ? SortedAnimated.SortedAnimatedEffects.DADUSTBROOM1_CYANSPARKLE : SortedAnimated.SortedAnimatedEffects.DADUSTBROOM1_WHITESPARKLE;
 
-							_Effect_MovingAnimated xMove = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
-								new _Effect_MovingAnimated(
-									xProjectileLMAO.xTransform.v2Pos,
-									enEffect,
-									v2Dir * ((2.0f + ((float)CAS.RandomInVisual.NextDouble() * 4.0f))),
-									40 + CAS.RandomInVisual.Next(20),
-									10,
-									0.9f + 0.05f * (float)CAS.RandomInVisual.NextDouble()));
+							_Effect_MovingAnimated xMove = Program.game._EffectMaster_AddEffect(
+                                new _Effect_MovingAnimated(
+                                    xProjectileLMAO.xTransform.v2Pos,
+                                    enEffect,
+                                    v2Dir * ((2.0f + ((float)CAS.RandomInVisual.NextDouble() * 4.0f))),
+                                    40 + CAS.RandomInVisual.Next(20),
+                                    10,
+                                    0.9f + 0.05f * (float)CAS.RandomInVisual.NextDouble()));
 
 							// The sparks are raised high in virtual height so they rain down from
 							// above the impact.
@@ -1667,7 +1667,7 @@ namespace Bagmen
 						this.iCutsceneStage = 11;
 						this.iCounter = 0;
 
-						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation((ushort)56);
+						(CAS.GetNamedEntity(NPCCodex.NPCTypes.Father) as NPC).xRenderComponent.SwitchAnimation(56);
 					}
 				}
 				else if (iCutsceneStage == 11)

@@ -188,9 +188,9 @@ namespace Bagmen
               new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX,
               12f), new AnimInsEvent(AnimInsEvent.EventType.FireArbitrarySoundEffect, "BannerBreakB")));
                     // Add papa
-                    xPapaAtEnd =(SortedAnimated) Program.game._EffectMaster_AddEffect(
+                    xPapaAtEnd = Program.game._EffectMaster_AddEffect(
                         SortedAnimated.CreateChameleon(
-                       v2Offset+ new Vector2(337-8, 179), 0, dix));
+                       v2Offset + new Vector2(337 - 8, 179), 0, dix));
                     xPapaAtEnd.bDestroyAtEnd = false;
                     Program.game._EntityMaster_AddWatcher(
                         new Watchers.FadeInRenderComponent(xPapaAtEnd.xRenderComponent, 20,
@@ -231,7 +231,7 @@ namespace Bagmen
                 int iAppearHeadTime = iBaseTime + 100 + 30;
                 if (iCounter == iAppearHeadTime)
                 {
-                    xPapaAtEnd.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    xPapaAtEnd.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
                 // This waits for the 16-frame breakdown animation at 4 ticks per frame, plus 2
                 // ticks.
@@ -239,9 +239,9 @@ namespace Bagmen
                 {
                     Animation bannerHead = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Psykosington/BreakDown/Portrait"),
               new Vector2(0, 0), 4, 5, 24, 26, 0, 0, 16);
-                    SortedAnimated papabannerhead =  (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated papabannerhead = Program.game._EffectMaster_AddEffect(
                         SortedAnimated.CreateChameleon(
-                       v2Offset+new Vector2(337- 20, 126+1), bannerHead));
+                       v2Offset + new Vector2(337 - 20, 126 + 1), bannerHead));
                     papabannerhead.xRenderComponent.SetEffect(Program.game.dsxEffects["Desaturate"], 10);
                     papabannerhead.xRenderComponent.dsfFloatShaderParameters["Desaturation"] = 0.75f;
                     papabannerhead.xRenderComponent.cColor = Color.Lerp(Color.White, Color.Gray, 0.75f * 0.2f);

@@ -175,7 +175,7 @@ namespace Bagmen
                 // copy.
                 dixAnimations[10] = new Animation(2, 0, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/Zone018_GhostShip/ZoneX/Slime Avatar/Slime"), new Vector2(13, 31), 4, 37, 26, 37, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 28)),  new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 33), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 8)));
-                this.xSlimeBall = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(277, 178), 0, dixAnimations));
+                this.xSlimeBall = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(277, 178), 0, dixAnimations));
                 // Kept invisible and scaled down until stage 4 fills it. bDestroyAtEnd is false so
                 // the clamped animations do not remove it.
                 this.xSlimeBall.xRenderComponent.fAlpha = 0f;
@@ -696,21 +696,21 @@ namespace Bagmen
                         {
                             var fx = (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xSlimeBall.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, (1 + (2 * (float)CAS.RandomInVisual.NextDouble())) * Utility.RandomizeVector2Direction(CAS.RandomInVisual), 90, 12, 0.9f)));
                             fx.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + (0.2f * (float)CAS.RandomInVisual.NextDouble());
-                            (fx as _Effect_MovingAnimated).bDestroyAtEnd = false;
+                            fx.bDestroyAtEnd = false;
                         }
 
                         for (int i = 0; i < 14; i++)
                         {
                             var fx = (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xSlimeBall.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, (3 + (3 * (float)CAS.RandomInVisual.NextDouble())) * Utility.RandomizeVector2Direction(CAS.RandomInVisual), 90, 12, 0.9f)));
                             fx.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + (0.2f * (float)CAS.RandomInVisual.NextDouble());
-                            (fx as _Effect_MovingAnimated).bDestroyAtEnd = false;
+                            fx.bDestroyAtEnd = false;
                         }
 
                         for (int i = 0; i < 14; i++)
                         {
                             var fx = (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xSlimeBall.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, (5 + (4 * (float)CAS.RandomInVisual.NextDouble())) * Utility.RandomizeVector2Direction(CAS.RandomInVisual), 90, 12, 0.9f)));
                             fx.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + (0.2f * (float)CAS.RandomInVisual.NextDouble());
-                            (fx as _Effect_MovingAnimated).bDestroyAtEnd = false;
+                            fx.bDestroyAtEnd = false;
                         }
                     }
                 }

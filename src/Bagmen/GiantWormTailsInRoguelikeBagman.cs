@@ -41,7 +41,7 @@ namespace Bagmen
             // play.
             xFakeEnemy.xBaseStats.iBaseMaxHP = xFakeEnemy.xBaseStats.iHP = 10000000;
 
-            xStartTail = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            xStartTail = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(Utility.PointToVector2(room.recBounds.Center), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeGiantWormTail, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
         }
 
@@ -53,7 +53,7 @@ namespace Bagmen
             xTail.xPriorityTarget = xTarget;
             xTail.xPartThatIsThis = new Enemy.EnemyPart(xFakeEnemy, v2Pos, xTail.colHitBox); ;
             Program.game.xEntityMaster.lxAdditionalEnemyParts.Add(xTail.xPartThatIsThis);
-            xTail.colHitBox.ibitLayers = (int)(1 << (int)Collider.ColliderLayers.Neutrals);
+            xTail.colHitBox.ibitLayers = 1 << (int)Collider.ColliderLayers.Neutrals;
             xTail.bArcadeModeTrapVersion = true;
 
             byte byStartDir = xTail.xRenderComponent.GetCurrentAnimation().byAnimationDirection;

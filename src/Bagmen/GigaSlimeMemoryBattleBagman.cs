@@ -48,11 +48,11 @@ namespace Bagmen
         public override void OnAdd()
         {
             Game1 level = Program.game;
-            rcLeftDoor1 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            rcLeftDoor2 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            rcRightDoor1 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            rcRightDoor2 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            rcTopDoor = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516, 243), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            rcLeftDoor1 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            rcLeftDoor2 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            rcRightDoor1 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            rcRightDoor2 = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750, 322), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            rcTopDoor = level._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516, 243), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             colLeft1.bIsActive = false;
             colLeft2.bIsActive = false;

@@ -78,7 +78,7 @@ namespace Bagmen
             }
             else if (byInstructionID == 1)
             {
-                xPillar.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(1));
+                xPillar.xRenderComponent.AsAnimated().SwitchAnimation(1);
             }
             else if (byInstructionID == 2)
             {
@@ -90,7 +90,7 @@ namespace Bagmen
             {
                 xAmulet.xRenderComponent.fAlpha = 1;
 
-                xAmulet.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(1));
+                xAmulet.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 // Moving the amulet from the sorted layer to the GUI layer draws it above the
                 // black overlay during the awakening.
                 Program.game.xRenderMaster.UnregisterRenderComponenent(xAmulet.xRenderComponent);
@@ -150,7 +150,7 @@ namespace Bagmen
             else if (byInstructionID == 100)
             {
                 Program.game.xRenderMaster.UnregisterRenderComponenent(xFloor.xRenderComponent);
-                Program.game.xRenderMaster.RegisterBelowSorted((SoG.RenderComponent)xFloor.xRenderComponent);
+                Program.game.xRenderMaster.RegisterBelowSorted(xFloor.xRenderComponent);
                 xLeftHand.xOwner.xCollisionComponent.ActivateGroup(SoG.CollisionComponent.ColliderGroup.All);
                 xRightHand.xOwner.xCollisionComponent.ActivateGroup(SoG.CollisionComponent.ColliderGroup.All);
                 xLeftHand.xOwner.xBaseStats.bUntargetable = false;
@@ -167,15 +167,15 @@ namespace Bagmen
                 // already reached it.
                 if (xPillar.xRenderComponent.AsAnimated().iActiveAnimation < 2)
                 {
-                    xPillar.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(2));
+                    xPillar.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
 
                 // If the body is still in animation 12, the hands get the grey-to-white fade by
                 // setting iLerpColorCounter to 30; Update counts that up to 140 and restarts it at
                 // 1, which runs the 15-frame lerp.
-                if (xHead.xBody.xRenderComponent.AsAnimated().iActiveAnimation == (ushort)12)
+                if (xHead.xBody.xRenderComponent.AsAnimated().iActiveAnimation == 12)
                 {
-                    xHead.xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(13));
+                    xHead.xBody.xRenderComponent.AsAnimated().SwitchAnimation(13);
                     iLerpColorCounter = 30;
                 }
                 else
@@ -188,9 +188,9 @@ namespace Bagmen
                 xLeftHand.xOwner.xRenderComponent.fVirtualHeight = 0f;
                 xRightHand.xOwner.xRenderComponent.fVirtualHeight = 0f;
 
-                xHead.xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
-                xHead.xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
-                xHead.xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                xHead.xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(1);
+                xHead.xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation(1);
+                xHead.xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 // Instruction 101 resets every overlay and cutscene element at once so it can be
                 // run without the earlier cutscene steps having happened; the overlays are
                 // null-checked for the case where Init has not created them.
@@ -224,13 +224,13 @@ namespace Bagmen
                 {
                     xHead.xEndAmulet.bToBeDestroyed = true;
                 }
-                xHead.xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)11);
-                xHead.xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9);
-                xHead.xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9);
-                xHead.xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9);
+                xHead.xBody.xRenderComponent.AsAnimated().SwitchAnimation(11);
+                xHead.xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation(9);
+                xHead.xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(9);
+                xHead.xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation(9);
                 Program.game.xRenderMaster.UnregisterRenderComponenent(xHead.xScreenCountDown);
 
-                xHead.xOwner.xRenderComponent.SwitchAnimation((ushort)17);
+                xHead.xOwner.xRenderComponent.SwitchAnimation(17);
                 // A large passed-tick value makes animation 17 treat itself as long finished.
                 xHead.xOwner.xRenderComponent.fPassedTicks = 10000f;
             }
@@ -337,7 +337,7 @@ namespace Bagmen
         public override void OnAdvancedNetworkMessage(InMessage msg)
         {
             byte byFunction = msg.ReadByte();
-            if (byFunction == (byte)0)
+            if (byFunction == 0)
             {
                 //(0) Receive loot
                 lxLoot = new List<PreSeededLoot>();
@@ -363,7 +363,7 @@ namespace Bagmen
             // colour is 1/15 of the way, at 15 fully white, then the counter sits at 16 and stops.
             if (iLerpColorCounter > 0 && iLerpColorCounter <= 15)
             {
-                Color c = Color.Lerp(new Color(55, 55, 55), Color.White, ((float)iLerpColorCounter / 15f));
+                Color c = Color.Lerp(new Color(55, 55, 55), Color.White, (iLerpColorCounter / 15f));
                 xLeftHand.xOwner.xRenderComponent.cColor = c;
                 xRightHand.xOwner.xRenderComponent.cColor = c;
                 iLerpColorCounter++;
@@ -452,7 +452,7 @@ namespace Bagmen
                 else
                 {
                     int j = (iCounter - 80) % 120;
-                    float fCurrentNum = (float)j / 120f; //  [0,1]
+                    float fCurrentNum = j / 120f; //  [0,1]
                     float fSin = (float)Math.Sin(6.28318548f * fCurrentNum);
                     xAmulet.xRenderComponent.xTransform.v2Pos.Y += fSin * 0.4f;
                 }
@@ -534,11 +534,11 @@ namespace Bagmen
                 if (xAmulet.xRenderComponent.xTransform.v2Pos.Y < 190)
                 {
                     xAmulet.xRenderComponent.fAlpha = 0f;
-                    xHead.xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)13);
+                    xHead.xBody.xRenderComponent.AsAnimated().SwitchAnimation(13);
                     xColorOverlayWhite.fAlpha = 0.5f;
                     iState = 7;
                     iCounter = 0;
-                    xPillar.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    xPillar.xRenderComponent.AsAnimated().SwitchAnimation(2);
                     Program.game.xCollisionMaster.UnregisterCollider(colPillar);
                     Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(320, 191), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamAmuletFlash, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xLeftHand.xOwner.xTransform.v2Pos.X = xLeftHand.v2StartPos.X;
@@ -553,12 +553,12 @@ namespace Bagmen
                 }
                 if (iCounter == 40)
                 {
-                    xHead.xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                    xHead.xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
                 else if (iCounter == 50)
                 {
-                    xHead.xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
-                    xHead.xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                    xHead.xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(1);
+                    xHead.xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
                 else if (iCounter > 50)
                 {
@@ -567,8 +567,8 @@ namespace Bagmen
                     xRightHand.xOwner.xTransform.v2Pos.Y -= (1f - (iCounter - 50) / 70f) * 3f;
                     if (iCounter == 70)
                     {
-                        xLeftHand.xOwner.xRenderComponent.SwitchAnimation((ushort)33);
-                        xRightHand.xOwner.xRenderComponent.SwitchAnimation((ushort)32);
+                        xLeftHand.xOwner.xRenderComponent.SwitchAnimation(33);
+                        xRightHand.xOwner.xRenderComponent.SwitchAnimation(32);
                     }
                     if (iCounter == 110)
                     {
@@ -580,8 +580,8 @@ namespace Bagmen
                         iCounter = 0;
                         xLeftHand.xOwner.xRenderComponent.fVirtualHeight = 0f;
                         xRightHand.xOwner.xRenderComponent.fVirtualHeight = 0f;
-                        xLeftHand.xOwner.xRenderComponent.SwitchAnimation((ushort)35);
-                        xRightHand.xOwner.xRenderComponent.SwitchAnimation((ushort)34);
+                        xLeftHand.xOwner.xRenderComponent.SwitchAnimation(35);
+                        xRightHand.xOwner.xRenderComponent.SwitchAnimation(34);
                     }
                 }
             }
@@ -614,13 +614,13 @@ namespace Bagmen
                     {
                         // Falling rock spawn inside an area 360 by 75 starting at (140, 100).
                         Vector2 v2Pos = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        _Effect_MovingAnimated anim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated anim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered));
                         anim.SetFadeIn(15);
                     }
                     if (iCounter % 12 == 0)
                     {
                         Vector2 v2Pos = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        _Effect_MovingAnimated anim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated anim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered));
                         anim.SetFadeIn(20);
                     }
                 }
@@ -633,7 +633,7 @@ namespace Bagmen
             {
                 if (iCounter == 10)
                 {
-                    SortedAnimated emote = Program.game._EffectMaster_AddEffect(new SortedAnimated(xHead.xEndAmulet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated emote = Program.game._EffectMaster_AddEffect(new SortedAnimated(xHead.xEndAmulet.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     emote.xRenderComponent.v2OffsetRenderPos = new Vector2(5, -10);
                 }
                 if (iCounter == 120)

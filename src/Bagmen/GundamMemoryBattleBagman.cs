@@ -85,10 +85,10 @@ namespace Bagmen
                 // This runs on ticks 1..15. At tick 15 the hands reach full White and the overlay
                 // alpha reaches 0. At tick 8 the lerp weight is 8/15 ≈ 0.53, which gives an
                 // overlay alpha of about 0.42.
-                Color colLerp = Color.Lerp(new Color(55,55,55), Color.White, (float)iLerpColorCounter / 15f);
+                Color colLerp = Color.Lerp(new Color(55,55,55), Color.White, iLerpColorCounter / 15f);
                 xLeftHand.xOwner.xRenderComponent.cColor = colLerp;
                 xRightHand.xOwner.xRenderComponent.cColor = colLerp;
-                xNiceOverlay.fAlpha = 0.9f * (1f - ((float)iLerpColorCounter / 15f));
+                xNiceOverlay.fAlpha = 0.9f * (1f - (iLerpColorCounter / 15f));
                 // Once the counter passes 15, neither block runs until something sets it to 30 or
                 // higher, so the fade-in plays only once per trigger.
                 iLerpColorCounter++;
@@ -245,8 +245,8 @@ namespace Bagmen
                     // The hands rise by 3*(1 - t) pixels each frame, where t = (iCounter-50)/70.
                     // Over frames 51..120 the speed eases from about 2.96 down to 0, for a total
                     // lift of about 105 px.
-                    xLeftHand.xOwner.xTransform.v2Pos.Y -= (1f - ((float)(iCounter - 50) / 70f)) * 3;
-                    xRightHand.xOwner.xTransform.v2Pos.Y -= (1f - ((float)(iCounter - 50) / 70f)) * 3;
+                    xLeftHand.xOwner.xTransform.v2Pos.Y -= (1f - ((iCounter - 50) / 70f)) * 3;
+                    xRightHand.xOwner.xTransform.v2Pos.Y -= (1f - ((iCounter - 50) / 70f)) * 3;
 
                     if (iCounter == 70)
                     {
@@ -304,19 +304,17 @@ namespace Bagmen
                     if (iCounter % 2 == 0)
                     {
                         Vector2 v2Pos = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
+                        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
                             SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini,
-                            new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1)))
-                            as _Effect_MovingAnimated).SetFadeIn(15);
+                            new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1))).SetFadeIn(15);
                     }
 
                     if (iCounter % 12 == 0)
                     {
                         Vector2 v2Pos = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
+                        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
                             SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall,
-                            new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1)))
-                            as _Effect_MovingAnimated).SetFadeIn(20);
+                            new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1))).SetFadeIn(20);
                     }
                 }
                 if (iCounter == 70)

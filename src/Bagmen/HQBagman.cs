@@ -148,7 +148,7 @@ namespace Bagmen
                 v2Pos.Y -= 4f;
                 v2NaviSpellProjectile = v2Pos;
 
-                SortedAnimated sFade = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated( v2NaviSpellProjectile + new Vector2(-3+CAS.RandomInVisual.Next(6), -3+CAS.RandomInVisual.Next(6)), SortedAnimated.SortedAnimatedEffects.Leaf_Tumbling));
+                SortedAnimated sFade = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(v2NaviSpellProjectile + new Vector2(-3 + CAS.RandomInVisual.Next(6), -3 + CAS.RandomInVisual.Next(6)), SortedAnimated.SortedAnimatedEffects.Leaf_Tumbling));
                 SoG.Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(sFade.xRenderComponent, 30, sFade, 1f, 0f), true);
                 iCounter++;
 
@@ -354,7 +354,7 @@ namespace Bagmen
                     // slide linearly, from 3 px per frame toward 0.
                     SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(xCharlotte.xTransform.v2Pos + new Vector2(4, 0) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke));
                     Vector2 v2Pos2 = xCharlotte.xTransform.v2Pos;
-                    v2Pos2.X -= 3f * (1f - (((float)( iCounter - 2000 )) / 20f));
+                    v2Pos2.X -= 3f * (1f - ((iCounter - 2000) / 20f));
                     xCharlotte.xTransform.v2Pos = v2Pos2;
                 }
                 else
@@ -406,11 +406,11 @@ namespace Bagmen
                             _iduration = 130;
                         }
 
-                        _Effect_MovingAnimatedWithCollision xFlamebreath = (_Effect_MovingAnimatedWithCollision)SoG.Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(
+                        _Effect_MovingAnimatedWithCollision xFlamebreath = SoG.Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(
                         v2Pos
-                        + new Vector2( -fshiftback, _fxrand ),
+                        + new Vector2(-fshiftback, _fxrand),
                         SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Slankerz_FlameBreath,
-                        new Vector2(-10 - 1f * fPercent, fback), _iduration,0, new Vector2(1f, .97f)));
+                        new Vector2(-10 - 1f * fPercent, fback), _iduration, 0, new Vector2(1f, .97f)));
                         // Flames start at 5% scale and grow to full size, and each starts at a
                         // random animation tick so the wave does not flicker in sync.
                         xFlamebreath.xRenderComponent.fScale = .05f;
@@ -453,7 +453,7 @@ namespace Bagmen
             {
                 int iCounterMax = 25;
                 iWooshCounter++;
-                float fPercent = ((float)iWooshCounter) / ((float)iCounterMax);
+                float fPercent = iWooshCounter / ((float)iCounterMax);
                 rcFatWooshEffect.v2OffsetRenderPos = new Vector2( (int)(fPercent * -iWooshState * rcFatWooshEffect.txTexture.Width), 0f);
                 if(iWooshCounter == iCounterMax * 2)
                 {
@@ -477,7 +477,7 @@ namespace Bagmen
                 // Intensity is counter / 12, capped at 0.75. A counter of 15 (instruction 28)
                 // gives 1.25, so it stays capped for its first 6 frames. A counter of 3 (a fake
                 // ball landing) gives 0.25 and fades from there.
-                float fPercentage = ((float)iDragonDamageCounter) / 12f;
+                float fPercentage = iDragonDamageCounter / 12f;
                 if (fPercentage > .75f){
                     fPercentage = .75f;
                 }
@@ -556,7 +556,7 @@ namespace Bagmen
             {
                 // Spawns the amulet at (3442, 150) and fades it in over 20 frames, then starts the
                 // stage 1 rise.
-                xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3442, 150), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossAmulet)) as SortedAnimated;
+                xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3442, 150), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossAmulet));
                 SoG.Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent((xAmulet.xRenderComponent), 20, 1f, 0f));
                 iState = 1;
                 iCounter = 0;
@@ -682,7 +682,7 @@ namespace Bagmen
                 // Reuses an existing prop if there is one and only moves it to Y = 138.
                 if (xAmulet == null)
                 {
-                    xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3442, 138), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossAmulet)) as SortedAnimated;
+                    xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3442, 138), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossAmulet));
                 }
                 xAmulet.xTransform.v2Pos.Y = 138;
             }
@@ -796,7 +796,7 @@ namespace Bagmen
             {
                 // Overwrites xAmulet with the gauntlet prop and starts the 20-frame rise of stage
                 // 5.
-                xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3460, 150), SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_Gauntlet)) as SortedAnimated;
+                xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3460, 150), SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_Gauntlet));
                 xAmulet.xRenderComponent.AsAnimated().SwitchAnimation(0);
                 SoG.Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent((xAmulet.xRenderComponent), 20, 1f, 0f));
 
@@ -818,7 +818,7 @@ namespace Bagmen
                 // otherwise the existing one is moved.
                 if (xAmulet == null)
                 {
-                    xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3460, 141), SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_Gauntlet)) as SortedAnimated;
+                    xAmulet = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3460, 141), SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_Gauntlet));
                 }
                 else
                 {
@@ -1100,7 +1100,7 @@ namespace Bagmen
                 Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3442, 138), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossAmulet, RenderMaster.SubRenderLayer.Unregistered));
 
                 // The last prop spawned becomes xAmulet, placed 200 ticks into its animation.
-                xAmulet =Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3460, 141), SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_Gauntlet, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                xAmulet =Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3460, 141), SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_Gauntlet, RenderMaster.SubRenderLayer.Unregistered));
                 xAmulet.xRenderComponent.AsAnimated().SwitchAnimation(0);
 
                 xAmulet.xRenderComponent.AsAnimated().fPassedTicks = 200;
@@ -1185,7 +1185,7 @@ namespace Bagmen
                 for (byte i = 0; i < 3; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects enToShoot = (SortedAnimated.SortedAnimatedEffects._Unique_DragonCutscene_SwordParticle);
-                    float fDirection = MathHelper.TwoPi * (float)i / 3 - (float)(Math.PI / 2f);
+                    float fDirection = MathHelper.TwoPi * i / 3 - (float)(Math.PI / 2f);
                     Vector2 v2Direction = Utility.RadiansToVector2(fDirection);
 
                     float fRand1 = (float)xRand.NextDouble();
@@ -1194,7 +1194,7 @@ namespace Bagmen
                         CAS.GetNamedEntity(NPCCodex.NPCTypes.GuestOrSign01).xTransform.v2Pos + new Vector2(4,-10),
                         enToShoot,
                         v2Direction * .7f * fRotationAmount,
-                        60 + (int)(5 * fRand1),10, .95f)) as _Effect_MovingAnimated;
+                        60 + (int)(5 * fRand1),10, .95f));
 
                     xSwordSparkle.xRenderComponent.fVirtualHeight += 25f;
                     (xSwordSparkle.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
@@ -1205,7 +1205,7 @@ namespace Bagmen
             else if (byInstructionID == 50)
             {
                 // Places the quest marker at (3350, 152).
-                xQuestMarker = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(0x15e, 0x98) + new Vector2(3000, 0), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
+                xQuestMarker = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(0x15e, 0x98) + new Vector2(3000, 0), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
                 Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent((xQuestMarker.xRenderComponent), 30, 1f, 0f));
 
             }
@@ -1357,7 +1357,7 @@ namespace Bagmen
             else if (byInstructionID == 60)//put crown in
             {
                 // Overwrites xAmulet with the crown and starts the 20-frame rise of stage 5.
-                xAmulet = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3482, 162), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownOnPodium, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                xAmulet = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3482, 162), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownOnPodium, RenderMaster.SubRenderLayer.Unregistered));
                 xAmulet.xRenderComponent.AsAnimated().SwitchAnimation(0);
                 Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xAmulet.xRenderComponent, 20, 1f, 0f));
 
@@ -1371,7 +1371,7 @@ namespace Bagmen
                 CAS.LocalPlayer.xInventory.SetItemAmount(ItemCodex.ItemTypes._KeyItem_ZhamlaCrown, 0);
                 if (xAmulet == null)
                 {
-                    xAmulet = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3482, 162), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownOnPodium, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    xAmulet = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(3482, 162), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownOnPodium, RenderMaster.SubRenderLayer.Unregistered));
                     xAmulet.xRenderComponent.AsAnimated().SwitchAnimation(0);
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xAmulet.xRenderComponent, 20, 1f, 0f));
 

@@ -249,7 +249,7 @@ namespace Bagmen
             } else if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Client) {
                 var msg = SoG.Program.game._Network_CreateMessage(SoG.NetworkMessageType.MiscellaneousObjectiveMessage, true);
                 msg.Write((byte)SoG.MiscObjectiveMessageType.HousesGUIAction);
-                msg.Write((byte)SoG.CAS.LocalPlayer.xEntity.byPlayerNumberOnServer);
+                msg.Write(SoG.CAS.LocalPlayer.xEntity.byPlayerNumberOnServer);
                 SoG.Program.game._Network_SendMessage(msg, SoG.SequenceChannel.RandomAndUncommon_12, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             }
         }
@@ -303,7 +303,7 @@ namespace Bagmen
             // The field must be added to the level's phasing fields before it can take effect.
             SoG.Program.game.xLevelMaster.xCurrentLevel.lxPhasingFields.Add(xPhaseField);
 
-            xSelectorHand = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(170, 148), SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_HousingSelectorBeam, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xSelectorHand = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(170, 148), SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_HousingSelectorBeam, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             xSelectorHand.xRenderComponent.fAlpha = 0;
 
             rcSelection = new SoG.HousingItemSelectionRenderComponent(xSelectorHand.xRenderComponent.AsAnimated());

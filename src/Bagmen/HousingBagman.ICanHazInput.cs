@@ -1380,7 +1380,7 @@ namespace Bagmen
                                     // and 1 row below it.
                                     foreach (House.DoorWay xDoorway in xActiveHouse.lxDoorPlacementsLeft)
                                     {
-                                        if (Utility.IsWithinRange(v2GridPosition.Y, (float)(xDoorway.byPosition - 4), xDoorway.byPosition + 1))
+                                        if (Utility.IsWithinRange(v2GridPosition.Y, xDoorway.byPosition - 4, xDoorway.byPosition + 1))
                                         {
                                             xSelectedDoorway = xDoorway;
                                             // Doorway directions here are 0 up, 1 right, 2 down
@@ -1450,7 +1450,7 @@ namespace Bagmen
                                 {
                                     foreach (House.DoorWay xDoorway in xActiveHouse.lxDoorPlacementsRight)
                                     {
-                                        if (Utility.IsWithinRange(v2GridPosition.Y, (float)(xDoorway.byPosition - 4), xDoorway.byPosition + 1))
+                                        if (Utility.IsWithinRange(v2GridPosition.Y, xDoorway.byPosition - 4, xDoorway.byPosition + 1))
                                         {
                                             xSelectedDoorway = xDoorway;
                                             iDoorwaySelectedDirection = 1; // right
@@ -1550,7 +1550,7 @@ namespace Bagmen
                                 {
                                     foreach (House.DoorWay xDoorway in xActiveHouse.lxDoorPlacementsDown)
                                     {
-                                        if (Utility.IsWithinRange(v2GridPosition.X, (float)xDoorway.byPosition, (float)xDoorway.byPosition + 1))
+                                        if (Utility.IsWithinRange(v2GridPosition.X, xDoorway.byPosition, (float)xDoorway.byPosition + 1))
                                         {
                                             xSelectedDoorway = xDoorway;
                                             iDoorwaySelectedDirection = 2; // down
@@ -1678,7 +1678,7 @@ namespace Bagmen
                                 enSelectorMode = Category.Furniture;
                                 // Stepping down off the bottom wall row lands on the first floor
                                 // row of that column and clears any doorway selection.
-                                v2GridPosition = new Vector2((int)(v2WallPosition.X / 2f), (int)xActiveHouse.lbyWallPushDown[(int)(v2WallPosition.X / 2f)]);
+                                v2GridPosition = new Vector2((int)(v2WallPosition.X / 2f), xActiveHouse.lbyWallPushDown[(int)(v2WallPosition.X / 2f)]);
                                 xSelectedDoorway = null;
                             }
                             UpdatePosition();
@@ -1715,16 +1715,16 @@ namespace Bagmen
                                 // column −1.
                                 if (iDoorwaySelectedDirection == 2)
                                 {
-                                    v2AddNewRoomSelection = new Vector2((int)(xSelectedDoorway.byPosition), xActiveHouse.byHouseHeight);
+                                    v2AddNewRoomSelection = new Vector2(xSelectedDoorway.byPosition, xActiveHouse.byHouseHeight);
 
                                 }
                                 else if (iDoorwaySelectedDirection == 1)
                                 {
-                                    v2AddNewRoomSelection = new Vector2((int)(xActiveHouse.byHouseWidth), (int)(xSelectedDoorway.byPosition));
+                                    v2AddNewRoomSelection = new Vector2(xActiveHouse.byHouseWidth, xSelectedDoorway.byPosition);
                                 }
                                 else if (iDoorwaySelectedDirection == 3)
                                 {
-                                    v2AddNewRoomSelection = new Vector2(-1, (int)(xSelectedDoorway.byPosition));
+                                    v2AddNewRoomSelection = new Vector2(-1, xSelectedDoorway.byPosition);
                                 }
                                 CheckIfCan_RoomConnect_Connecting();
 
@@ -1853,7 +1853,7 @@ namespace Bagmen
                                 xActiveHouse.RemoveDoorway(xSelectedDoorway);
                                 xSelectedDoorway.xConnectedDoorway.xOwnerHouse.RemoveDoorway(xSelectedDoorway.xConnectedDoorway);
 
-                                v2AddNewRoomSelection = new Vector2((int)(xSelectedDoorway.byPosition), -1f);
+                                v2AddNewRoomSelection = new Vector2(xSelectedDoorway.byPosition, -1f);
 
                                 CheckIfCan_RoomConnect_Connecting();
 
@@ -3013,8 +3013,8 @@ namespace Bagmen
                             xActiveHouse.lbyWallPushDown[(int)v2AddNewRoomSelection.X + 1] = 0;
 
 
-                            xConnectingHouse.lbyWallPushUp[(int)xConnectingHouse_FakeDoor.byPosition] = 0;
-                            xConnectingHouse.lbyWallPushUp[(int)xConnectingHouse_FakeDoor.byPosition + 1] = 0;
+                            xConnectingHouse.lbyWallPushUp[xConnectingHouse_FakeDoor.byPosition] = 0;
+                            xConnectingHouse.lbyWallPushUp[xConnectingHouse_FakeDoor.byPosition + 1] = 0;
                         }
                         else
                         {
@@ -4087,8 +4087,8 @@ namespace Bagmen
                         xActiveHouse.lbyWallPushDown[(int)v2AddNewRoomSelection.X + 1] = 0;
                         if (CheckPossibility("canconnect"))
                         {
-                            xConnectingHouse.lbyWallPushUp[(int)xConnectingHouse_FakeDoor.byPosition] = 0;
-                            xConnectingHouse.lbyWallPushUp[(int)xConnectingHouse_FakeDoor.byPosition + 1] = 0;
+                            xConnectingHouse.lbyWallPushUp[xConnectingHouse_FakeDoor.byPosition] = 0;
+                            xConnectingHouse.lbyWallPushUp[xConnectingHouse_FakeDoor.byPosition + 1] = 0;
                         }
                     }
                     else if (v2AddNewRoomSelection.Y == xActiveHouse.byHouseHeight)
@@ -4097,8 +4097,8 @@ namespace Bagmen
                         xActiveHouse.lbyWallPushUp[(int)v2AddNewRoomSelection.X + 1] = 0;
                         if (CheckPossibility("canconnect"))
                         {
-                            xConnectingHouse.lbyWallPushDown[(int)xConnectingHouse_FakeDoor.byPosition] = 0;
-                            xConnectingHouse.lbyWallPushDown[(int)xConnectingHouse_FakeDoor.byPosition + 1] = 0;
+                            xConnectingHouse.lbyWallPushDown[xConnectingHouse_FakeDoor.byPosition] = 0;
+                            xConnectingHouse.lbyWallPushDown[xConnectingHouse_FakeDoor.byPosition + 1] = 0;
                         }
                     }
                     else if (v2AddNewRoomSelection.X == -1)
@@ -4202,7 +4202,7 @@ namespace Bagmen
                         {
                             // A flashing door effect marks the new connection, on whichever wall
                             // it was made.
-                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xActiveHouse.txTopDoorTexture, xActiveHouse.v2HousingGridOffset + (xActiveHouse.v2CellSize * new Vector2(v2AddNewRoomSelection.X + 1, 0)), new Vector2(20, xActiveHouse.txTopDoorTexture.Height))) as StaticEffect;
+                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xActiveHouse.txTopDoorTexture, xActiveHouse.v2HousingGridOffset + (xActiveHouse.v2CellSize * new Vector2(v2AddNewRoomSelection.X + 1, 0)), new Vector2(20, xActiveHouse.txTopDoorTexture.Height)));
                             s.xRenderComponent.SetEffect(Program.game.dsxEffects["ShieldFlash"], 10);
                             Program.game.xRenderMaster.RegisterAboveSorted(s.xRenderComponent);
                             Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(s.xRenderComponent, 20, s, 1, 0), true);
@@ -4210,14 +4210,14 @@ namespace Bagmen
                         }
                         else if (v2AddNewRoomSelection.Y == xActiveHouse.byHouseHeight)
                         {
-                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xConnectingHouse.txTopDoorTexture, xConnectingHouse.v2HousingGridOffset + (xConnectingHouse.v2CellSize * new Vector2((xConnectingHouse_FakeDoor.byPosition + 1), 0)), new Vector2(20, xConnectingHouse.txTopDoorTexture.Height))) as StaticEffect;
+                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xConnectingHouse.txTopDoorTexture, xConnectingHouse.v2HousingGridOffset + (xConnectingHouse.v2CellSize * new Vector2((xConnectingHouse_FakeDoor.byPosition + 1), 0)), new Vector2(20, xConnectingHouse.txTopDoorTexture.Height)));
                             s.xRenderComponent.SetEffect(Program.game.dsxEffects["ShieldFlash"], 10);
                             Program.game.xRenderMaster.RegisterAboveSorted(s.xRenderComponent);
                             Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(s.xRenderComponent, 20, s, 1, 0), true);
                         }
                         else if (v2AddNewRoomSelection.X == -1)
                         {
-                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xActiveHouse.txSideDoorTexture, xActiveHouse.v2HousingGridOffset + (xActiveHouse.v2CellSize * new Vector2(0, v2AddNewRoomSelection.Y)), new Vector2(xActiveHouse.txSideDoorTexture.Width, 64))) as StaticEffect;
+                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xActiveHouse.txSideDoorTexture, xActiveHouse.v2HousingGridOffset + (xActiveHouse.v2CellSize * new Vector2(0, v2AddNewRoomSelection.Y)), new Vector2(xActiveHouse.txSideDoorTexture.Width, 64)));
                             s.xRenderComponent.SetEffect(Program.game.dsxEffects["ShieldFlash"], 10);
                             s.xRenderComponent.enSpriteEffect = SpriteEffects.FlipHorizontally;
                             Program.game.xRenderMaster.RegisterAboveSorted(s.xRenderComponent);
@@ -4225,7 +4225,7 @@ namespace Bagmen
                         }
                         else
                         {
-                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xActiveHouse.txSideDoorTexture, xActiveHouse.v2HousingGridOffset + (xActiveHouse.v2CellSize * new Vector2(xActiveHouse.byHouseWidth, v2AddNewRoomSelection.Y)), new Vector2(0, 64))) as StaticEffect;
+                            StaticEffect s = Program.game._EffectMaster_AddEffect(new StaticEffect(xActiveHouse.txSideDoorTexture, xActiveHouse.v2HousingGridOffset + (xActiveHouse.v2CellSize * new Vector2(xActiveHouse.byHouseWidth, v2AddNewRoomSelection.Y)), new Vector2(0, 64)));
                             s.xRenderComponent.SetEffect(Program.game.dsxEffects["ShieldFlash"], 10);
                             Program.game.xRenderMaster.RegisterAboveSorted(s.xRenderComponent);
                             Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(s.xRenderComponent, 20, s, 1, 0), true);

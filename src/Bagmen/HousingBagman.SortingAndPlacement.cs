@@ -177,7 +177,7 @@ namespace Bagmen
                 xThisHouse.iDarknessSetting = iLightLevel;
             }
 
-            float fPercent = (float)xThisHouse.iDarknessSetting / 100f;
+            float fPercent = xThisHouse.iDarknessSetting / 100f;
 
             Color cRegularColor = new Color(29, 55, 237);
 

@@ -184,15 +184,15 @@ namespace Bagmen
                             // 1000 / 2550 ≈ 0.39. Brighter rooms therefore pull the shared colour
                             // toward cColFullShadows harder than their area alone would.
                             ilEffectivePercentage += (int)(0.55f * ilEffectivePercentage *
-                                (1f - ((float)xKVP.Key.iDarknessSetting / 100f)));
+                                (1f - (xKVP.Key.iDarknessSetting / 100f)));
 
                             il100Percentage += ilEffectivePercentage;
-                            flMixTowardsRoomColor += (float)ilEffectivePercentage * ((float)xKVP.Key.iDarknessSetting / 100f);
+                            flMixTowardsRoomColor += ilEffectivePercentage * (xKVP.Key.iDarknessSetting / 100f);
                         }
 
                         if (il100Percentage > 0)
                         {
-                            flMixTowardsRoomColor /= (float)il100Percentage;
+                            flMixTowardsRoomColor /= il100Percentage;
                         }
                         else
                         {
@@ -612,7 +612,7 @@ namespace Bagmen
                                 bSelectorHoverOverItem = true;
                             }
 
-                            xSelectorHand.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0);
+                            xSelectorHand.xRenderComponent.AsAnimated().SwitchAnimation(0);
 
                             // The sentinels are only replaced when related items exist. The
                             // selection box is therefore rebuilt from them only in that case.
@@ -642,7 +642,7 @@ namespace Bagmen
                         else if (enSelectorMode == HousingItem.Category.WallDecoration)
                         {
                             List<UInt16> liFurniture = xActiveHouse.axWallDecorations[(int)v2WallPosition.X, (int)v2WallPosition.Y].liFurniture;
-                            xSelectorHand.xRenderComponent.AsAnimated().SwitchAnimation((UInt16)1);
+                            xSelectorHand.xRenderComponent.AsAnimated().SwitchAnimation(1);
                             xSelectorHand.xRenderComponent.fVirtualHeight = 1000f;
 
                             if (liFurniture.Count > 0)
@@ -653,7 +653,7 @@ namespace Bagmen
                                 bSelectorHoverOverItem = true;
 
                                 rcSelection.v2TopLeftPosition = xActiveHouse.v2WallStart + v2WallCellSize * Utility.PointToVector2(xCurrentSelection.pOwnerCell) +
-                                    new Vector2(0f, xActiveHouse.lbyWallPushDown[(int)(xCurrentSelection.pOwnerCell.X / 2)] * v2CellSize.Y);
+                                    new Vector2(0f, xActiveHouse.lbyWallPushDown[xCurrentSelection.pOwnerCell.X / 2] * v2CellSize.Y);
                                 rcSelection.v2Size = v2WallCellSize * new Vector2(xCurrentSelection.iItemWidth, xCurrentSelection.iItemHeight);
                             }
                             else

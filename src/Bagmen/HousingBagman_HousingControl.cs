@@ -28,7 +28,7 @@ namespace Bagmen
                 {
                     // A door at byPosition p occupies columns p and p + 1, so a chosen column
                     // within that pair blocks reshaping.
-                    if (SoG.Utility.IsWithinRange(v2ReshapeRoomSelectionOrigin.X, (float)this.xActiveHouse.lxDoorPlacementsUp[i].byPosition, (float)(this.xActiveHouse.lxDoorPlacementsUp[i].byPosition + 1)))
+                    if (SoG.Utility.IsWithinRange(v2ReshapeRoomSelectionOrigin.X, xActiveHouse.lxDoorPlacementsUp[i].byPosition, this.xActiveHouse.lxDoorPlacementsUp[i].byPosition + 1))
                     {
                         this.dsbCheckedPossibilities["allowed"] = false;
                         break;
@@ -39,7 +39,7 @@ namespace Bagmen
             {
                 for (int i = 0; i < this.xActiveHouse.lxDoorPlacementsDown.Count; i++)
                 {
-                    if (SoG.Utility.IsWithinRange(v2ReshapeRoomSelectionOrigin.X, (float)this.xActiveHouse.lxDoorPlacementsDown[i].byPosition, (float)(this.xActiveHouse.lxDoorPlacementsDown[i].byPosition + 1)))
+                    if (SoG.Utility.IsWithinRange(v2ReshapeRoomSelectionOrigin.X, xActiveHouse.lxDoorPlacementsDown[i].byPosition, this.xActiveHouse.lxDoorPlacementsDown[i].byPosition + 1))
                     {
                         this.dsbCheckedPossibilities["allowed"] = false;
                         break;
@@ -67,7 +67,7 @@ namespace Bagmen
                 {
                     // The range starts at iXLow - 1 because a door at byPosition p fills columns p
                     // and p + 1, so a door just left of the span still reaches into it.
-                    if (SoG.Utility.IsWithinRange((int)this.xActiveHouse.lxDoorPlacementsUp[i].byPosition, iXLow - 1, iXHigh))
+                    if (SoG.Utility.IsWithinRange(xActiveHouse.lxDoorPlacementsUp[i].byPosition, iXLow - 1, iXHigh))
                     {
                         bAllowed = false;
                         break;
@@ -108,7 +108,7 @@ namespace Bagmen
             {
                 for (int i = 0; i < this.xActiveHouse.lxDoorPlacementsDown.Count; i++)
                 {
-                    if (SoG.Utility.IsWithinRange((int)this.xActiveHouse.lxDoorPlacementsDown[i].byPosition, iXLow - 1, iXHigh))
+                    if (SoG.Utility.IsWithinRange(xActiveHouse.lxDoorPlacementsDown[i].byPosition, iXLow - 1, iXHigh))
                     {
                         bAllowed = false;
                         break;
@@ -590,7 +590,7 @@ namespace Bagmen
                 {
                     // Top and bottom doors are kept at least three cells from the new doorway,
                     // since each fills two columns.
-                    if (SoG.Utility.IsWithinRange((float)this.xActiveHouse.lxDoorPlacementsUp[i].byPosition, v2AddNewRoomSelection.X - 2, v2AddNewRoomSelection.X + 2))
+                    if (SoG.Utility.IsWithinRange(xActiveHouse.lxDoorPlacementsUp[i].byPosition, v2AddNewRoomSelection.X - 2, v2AddNewRoomSelection.X + 2))
                     {
                         return; 
                     }
@@ -600,7 +600,7 @@ namespace Bagmen
             {
                 for (int i = 0; i < this.xActiveHouse.lxDoorPlacementsDown.Count; i++)
                 {
-                    if (SoG.Utility.IsWithinRange((float)this.xActiveHouse.lxDoorPlacementsDown[i].byPosition, v2AddNewRoomSelection.X - 2, v2AddNewRoomSelection.X + 2))
+                    if (SoG.Utility.IsWithinRange(xActiveHouse.lxDoorPlacementsDown[i].byPosition, v2AddNewRoomSelection.X - 2, v2AddNewRoomSelection.X + 2))
                     {
                         return;
                     }
@@ -611,7 +611,7 @@ namespace Bagmen
                 for (int i = 0; i < this.xActiveHouse.lxDoorPlacementsLeft.Count; i++)
                 {
                     //Doorways here are checked at the TOP of the ladder to avoid similar rooms.
-                    if (SoG.Utility.IsWithinRange((float)this.xActiveHouse.lxDoorPlacementsLeft[i].byPosition, v2AddNewRoomSelection.Y - 8, v2AddNewRoomSelection.Y + 8))
+                    if (SoG.Utility.IsWithinRange(xActiveHouse.lxDoorPlacementsLeft[i].byPosition, v2AddNewRoomSelection.Y - 8, v2AddNewRoomSelection.Y + 8))
                     {
                         return;
                     }
@@ -622,7 +622,7 @@ namespace Bagmen
                 for (int i = 0; i < this.xActiveHouse.lxDoorPlacementsRight.Count; i++)
                 {
                     //Doorways here are checked at the TOP of the ladder to avoid similar rooms.
-                    if (SoG.Utility.IsWithinRange((float)this.xActiveHouse.lxDoorPlacementsRight[i].byPosition, v2AddNewRoomSelection.Y - 8, v2AddNewRoomSelection.Y + 8))
+                    if (SoG.Utility.IsWithinRange(xActiveHouse.lxDoorPlacementsRight[i].byPosition, v2AddNewRoomSelection.Y - 8, v2AddNewRoomSelection.Y + 8))
                     {
                         return;
                     }
@@ -701,7 +701,7 @@ namespace Bagmen
 
                         for (int i = 0; i < xConnectingHouse.lxDoorPlacementsRight.Count; i++)
                         {
-                            if (SoG.Utility.IsWithinRange((int)this.xConnectingHouse.lxDoorPlacementsRight[i].byPosition, byDoorwayPosition - 8, byDoorwayPosition + 8))
+                            if (SoG.Utility.IsWithinRange(xConnectingHouse.lxDoorPlacementsRight[i].byPosition, byDoorwayPosition - 8, byDoorwayPosition + 8))
                             {
                                 return;
                             }
@@ -721,7 +721,7 @@ namespace Bagmen
 
                         for (int i = 0; i < xConnectingHouse.lxDoorPlacementsLeft.Count; i++)
                         {
-                            if (SoG.Utility.IsWithinRange((int)this.xConnectingHouse.lxDoorPlacementsLeft[i].byPosition, byDoorwayPosition - 8, byDoorwayPosition + 8))
+                            if (SoG.Utility.IsWithinRange(xConnectingHouse.lxDoorPlacementsLeft[i].byPosition, byDoorwayPosition - 8, byDoorwayPosition + 8))
                             {
                                 return;
                             }
@@ -742,7 +742,7 @@ namespace Bagmen
                     {
                         for (int i = 0; i < xConnectingHouse.lxDoorPlacementsDown.Count; i++)
                         {
-                            if (SoG.Utility.IsWithinRange((int)this.xConnectingHouse.lxDoorPlacementsDown[i].byPosition, byDoorwayPosition - 2, byDoorwayPosition + 2))
+                            if (SoG.Utility.IsWithinRange(xConnectingHouse.lxDoorPlacementsDown[i].byPosition, byDoorwayPosition - 2, byDoorwayPosition + 2))
                             {
                                 return;
                             }
@@ -752,7 +752,7 @@ namespace Bagmen
                     {
                         for (int i = 0; i < xConnectingHouse.lxDoorPlacementsUp.Count; i++)
                         {
-                            if (SoG.Utility.IsWithinRange((int)this.xConnectingHouse.lxDoorPlacementsUp[i].byPosition, byDoorwayPosition - 2, byDoorwayPosition + 2))
+                            if (SoG.Utility.IsWithinRange(xConnectingHouse.lxDoorPlacementsUp[i].byPosition, byDoorwayPosition - 2, byDoorwayPosition + 2))
                             {
                                 return;
                             }

@@ -96,7 +96,7 @@ namespace Bagmen
             {
                 // Starts at the top (−π/2). Y is squashed to 0.7 so the rings form ellipses
                 // matching the room's perspective.
-                float fAngle = (float)(2 * (float)System.Math.PI * ((float)i / (float)iThorns)) - MathHelper.PiOver2;
+                float fAngle = (float)(2 * (float)System.Math.PI * (i / (float)iThorns)) - MathHelper.PiOver2;
                 Vector2 v2AngleVector = Utility.RadiansToVector2(fAngle);
 
                 Vector2 v2ToBeCreatedPosition = v2Origin + v2AngleVector * fRadius * v2StretchRatio;

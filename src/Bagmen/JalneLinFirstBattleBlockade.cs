@@ -47,72 +47,72 @@ namespace Bagmen
                     Program.game.xCamera.SetShake(iShakeAmount);
                     // Left blocks stack downward from y 319 to 413 while right blocks go upward
                     // from 413 to 319, so the two sides fill from opposite ends.
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1065, 319), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1535, 413), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1065, 319), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1535, 413), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 2)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1058, 331), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1537, 403), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1058, 331), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1537, 403), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 3)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1067, 343), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1544, 391), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1067, 343), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1544, 391), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 4)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1060, 355), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1539, 379), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1060, 355), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1539, 379), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 5)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1068, 367), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1543, 367), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1068, 367), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1543, 367), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 6)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1063, 379), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1540, 355), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1063, 379), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1540, 355), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 7)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1061, 391), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1537, 343), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1061, 391), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1537, 343), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 8)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1068, 403), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1542, 331), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1068, 403), SortedAnimated.SortedAnimatedEffects._Blocks_StoneBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1542, 331), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmallVariant, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 if (iCounter == iDelay * 9)
                 {
                     Program.game.xSoundSystem.PlayCue("GravelRockMove", Program.game.xLocalPlayer.xEntity.xTransform);
                     Program.game.xCamera.SetShake(iShakeAmount);
-                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1065, 413), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1535, 319), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    lxBlocksLeft.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1065, 413), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxBlocksRight.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1535, 319), SortedAnimated.SortedAnimatedEffects._Blocks_StoneSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     // Once set to 2, no later check in this phase matches again and the blockade
                     // stays at rest until another instruction.
                     iPhase = 2;

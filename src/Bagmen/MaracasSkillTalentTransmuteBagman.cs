@@ -382,7 +382,7 @@ namespace Bagmen
                         PlayerView xPlayerView = Program.game._Player_GetPlayerViewByNumber(byPlayerIDOfDance, true);
                         if (xPlayerView != null)
                         {
-                            xPlayerEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPlayerView.xEntity.xTransform.v2Pos, 0, dixEffect));
+                            xPlayerEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPlayerView.xEntity.xTransform.v2Pos, 0, dixEffect));
                             // Shares the player's transform so the effect follows the player.
                             // Drawn one height step below the player.
                             xPlayerEffect.xTransform = xPlayerEffect.xRenderComponent.xTransform = xPlayerView.xEntity.xTransform;
@@ -497,11 +497,11 @@ namespace Bagmen
                                 // instruction 3.
                                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                                 {
-                                    SendNetworkInstruction(0, (float)byTriggeredPlayerID);
+                                    SendNetworkInstruction(0, byTriggeredPlayerID);
                                 }
                                 else
                                 {
-                                    SendNetworkInstruction(2, (float)byTriggeredPlayerID);
+                                    SendNetworkInstruction(2, byTriggeredPlayerID);
                                 }
                             }
                         }

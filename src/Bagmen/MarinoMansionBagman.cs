@@ -111,7 +111,7 @@ namespace Bagmen
                 for (Int32 i = 0; i < 7; i++)
                 {
                     lxBarricadeEffects.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(298 + i * 7, 116) + new Vector2(8000, 0),
-                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered ) ) as SortedAnimated);
+                        SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered ) ));
                 }
             }
             else if (byInstructionID == 2)
@@ -122,7 +122,7 @@ namespace Bagmen
                 {
                     bPapaItemDropped = true;
                     Random rand = new Random(0);
-                    Item xNewItem = Program.game._EntityMaster_AddItem( (UInt16)1000, ItemCodex.ItemTypes._Special_RedSlimeCubeToken, xGigaSlime.xTransform.v2Pos, 0, 1,
+                    Item xNewItem = Program.game._EntityMaster_AddItem(1000, ItemCodex.ItemTypes._Special_RedSlimeCubeToken, xGigaSlime.xTransform.v2Pos, 0, 1,
                         Utility.RandomizeVector2Direction(rand), true);
                     xNewItem.xForcedGravityToPlayer = Program.game.xGameSessionData.xMainCharacter;
                     Program.game._NPC_CheckForQuests();
@@ -178,7 +178,7 @@ namespace Bagmen
 
                 xWellLight = new DynamicLight();
                 xWellLight.xRenderComponent.xTransform = new TransformComponent(new Vector2(319, 60) + new Vector2(8000, 0)); 
-                xWellLight.xRenderComponent.dixAnimations.Add((UInt16)0, new Animation((UInt16)0, (Byte)0, Program.GetTheGame().xRenderMaster.dstxLightSources["OmniSoftLightRad100"], new Vector2(100, 100), 4, 1, 200, 200, 0, 0, 1,
+                xWellLight.xRenderComponent.dixAnimations.Add(0, new Animation(0, 0, Program.GetTheGame().xRenderMaster.dstxLightSources["OmniSoftLightRad100"], new Vector2(100, 100), 4, 1, 200, 200, 0, 0, 1,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 xWellLight.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -3);
                 xWellLight.SetScale(0.75f);

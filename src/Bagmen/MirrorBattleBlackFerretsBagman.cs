@@ -51,7 +51,7 @@ namespace Bagmen
 
         public void VilyaOrderAnimation()
         {
-            xVilyaAI.xOwner.xRenderComponent.SwitchAnimation((ushort)70);
+            xVilyaAI.xOwner.xRenderComponent.SwitchAnimation(70);
             xVilyaAI.enAction = Behaviours.VilyaTheSecond.Action.GiveOrder;
             if (iThrowPatternToUse == 0)
             {
@@ -113,7 +113,7 @@ namespace Bagmen
                     VilyaOrderAnimation();
                     // The pattern is sent as a float. Instruction 3 casts it back to int on the
                     // client.
-                    SendNetworkInstruction((byte)3, new float[1] {iThrowPatternToUse});
+                    SendNetworkInstruction(3, new float[1] {iThrowPatternToUse});
                     ++iFunnyStuffDone;
                 }
             }
@@ -216,7 +216,7 @@ namespace Bagmen
                     {
                         // Each throw the server counts is mirrored to clients as one instruction
                         // 6. Sending it twice or skipping it would put clients out of step.
-                        SendNetworkInstruction((byte)6, new float[0]);
+                        SendNetworkInstruction(6, new float[0]);
                     }
                     iTediFrediState = 11;
                     iTediFrediCounter = 0;
@@ -263,7 +263,7 @@ namespace Bagmen
                     ++iThrowsHappened;
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                     {
-                        SendNetworkInstruction((byte)6, new float[0]);
+                        SendNetworkInstruction(6, new float[0]);
                     }
                     iTediFrediState = 13;
                     iTediFrediCounter = 0;
@@ -433,7 +433,7 @@ namespace Bagmen
                     ++iThrowsHappened;
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                     {
-                        SendNetworkInstruction((byte)6, new float[0]);
+                        SendNetworkInstruction(6, new float[0]);
                     }
                     iTediFrediState = 18;
                     iTediFrediCounter = 0;
@@ -509,7 +509,7 @@ namespace Bagmen
                             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                             {
                                 // Clients receive these exact positions as instruction 7.
-                                SendNetworkInstruction((byte)7, new float[4] { v2Left.X, v2Left.Y, v2Right.X, v2Right.Y });
+                                SendNetworkInstruction(7, new float[4] { v2Left.X, v2Left.Y, v2Right.X, v2Right.Y });
                             }
                             iTediFrediState = 17;
                             iTediFrediCounter = 0;
@@ -543,7 +543,7 @@ namespace Bagmen
                         ++iThrowsHappened;
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                         {
-                            SendNetworkInstruction((byte)6, new float[0]);
+                            SendNetworkInstruction(6, new float[0]);
                         }
                         iTediFrediState = 21;
                         iTediFrediCounter = 0;
@@ -623,7 +623,7 @@ namespace Bagmen
                         ++iThrowsHappened;
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                         {
-                            SendNetworkInstruction((byte)6, new float[0]);
+                            SendNetworkInstruction(6, new float[0]);
                         }
                         iTediFrediState = 151;
                         iTediFrediCounter = 0;
@@ -710,7 +710,7 @@ namespace Bagmen
                         ++iThrowsHappened;
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                         {
-                            SendNetworkInstruction((byte)6, new float[0]);
+                            SendNetworkInstruction(6, new float[0]);
                         }
                         // The direction alternates: odd throws give +1, even throws give -1. The
                         // brothers therefore zigzag in opposite vertical directions.
@@ -850,8 +850,8 @@ namespace Bagmen
             {
                 // Instruction 5 repeats this setup on clients. Instruction 6 accounts for the
                 // throw so the client gate stays in step.
-                SendNetworkInstruction((byte)5, new float[0]);
-                SendNetworkInstruction((byte)6, new float[0]);
+                SendNetworkInstruction(5, new float[0]);
+                SendNetworkInstruction(6, new float[0]);
             }
         }
 
@@ -926,7 +926,7 @@ namespace Bagmen
                 {
                     // The parameter order must match the reads in instruction 0: left and right
                     // positions, state, seed, the two pools, and the side flag.
-                    this.SendNetworkInstruction((byte)0, new float[9] { v2Left.X, v2Left.Y, v2Right.X, v2Right.Y, iSetTediFrediState, iRandSeed, xTeddyAI.iLocalSpellIDPool, xFreddyAI.iLocalSpellIDPool, iForceTediSpot });
+                    this.SendNetworkInstruction(0, new float[9] { v2Left.X, v2Left.Y, v2Right.X, v2Right.Y, iSetTediFrediState, iRandSeed, xTeddyAI.iLocalSpellIDPool, xFreddyAI.iLocalSpellIDPool, iForceTediSpot });
                 }
             }
         }
@@ -1005,9 +1005,9 @@ namespace Bagmen
             }
             else if (byInstructionID == 104) // Victory animation.
             {
-                xFreddyAI.xOwner.xRenderComponent.SwitchAnimation((ushort)32);
-                xTeddyAI.xOwner.xRenderComponent.SwitchAnimation((ushort)32);
-                xVilyaAI.xOwner.xRenderComponent.SwitchAnimation((ushort)54);
+                xFreddyAI.xOwner.xRenderComponent.SwitchAnimation(32);
+                xTeddyAI.xOwner.xRenderComponent.SwitchAnimation(32);
+                xVilyaAI.xOwner.xRenderComponent.SwitchAnimation(54);
             }
             else if(byInstructionID == 105) // stone door killed, remove everything
             {
@@ -1034,9 +1034,9 @@ namespace Bagmen
                 if(!bTeddyFreddyLootDropped)
                 {
                     bTeddyFreddyLootDropped = true;
-                    SortedAnimated asP = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(406, 259), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_TeddyDropLoot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated asP = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(406, 259), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_TeddyDropLoot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 		            asP.xRenderComponent.AsAnimated().SwitchAnimation(1);
-                    asP = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(366, 259), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_FreddyDropLoot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    asP = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(366, 259), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_FreddyDropLoot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 		            asP.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
             }
@@ -1078,7 +1078,7 @@ namespace Bagmen
 
         public void ClientRequestState()
         {
-            SendNetworkInstruction((byte)200, CAS.LocalPlayer.xEntity.byPlayerNumberOnServer);
+            SendNetworkInstruction(200, CAS.LocalPlayer.xEntity.byPlayerNumberOnServer);
         }
         
         public override void OnAdvancedNetworkMessage(InMessage msg)
@@ -1101,7 +1101,7 @@ namespace Bagmen
             // Puffs move away from this centre point at speed 2.4.
             Vector2 v2Dir = new Vector2(394, 159) + new Vector2(12, -17);
             Vector2 v2Speed = Utility.Normalize(v2Pos - v2Dir);
-            _Effect_MovingAnimated temp = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, v2Speed * 2.4f, 25, 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+            _Effect_MovingAnimated temp = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, v2Speed * 2.4f, 25, 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
             // The visual RNG is used so smoke does not consume values from the logic RNG that
             // server and clients share.
             temp.fRotationMod = 0.1f + 0.2f * (float)CAS.RandomInVisual.NextDouble();

@@ -155,7 +155,7 @@ namespace Bagmen
             // the counter stops, and the hands stay white.
             if (iLerpColorCounter > 0 && iLerpColorCounter <= 15)
             {
-                Color cLerped = Color.Lerp(new Color(55, 55, 55), Color.White, ((float)iLerpColorCounter) / 15f);
+                Color cLerped = Color.Lerp(new Color(55, 55, 55), Color.White, iLerpColorCounter / 15f);
                 xLeftHand.xOwner.xRenderComponent.cColor = cLerped;
                 xRightHand.xOwner.xRenderComponent.cColor = cLerped;
                 iLerpColorCounter++;
@@ -380,13 +380,13 @@ namespace Bagmen
                         // 100). Mini rocks appear every 2 frames and small rocks every 12 frames,
                         // for 60 frames.
                         Vector2 v2Pos = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated).SetFadeIn(15);
+                        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered)).SetFadeIn(15);
 
                     }
                     if (iCounter % 12 == 0)
                     {
                         Vector2 v2Pos = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated).SetFadeIn(20);
+                        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3f + (float)CAS.RandomInVisual.NextDouble() * 1f), 55, 15, 1f, RenderMaster.SubRenderLayer.Unregistered)).SetFadeIn(20);
                     }
                 }
 
@@ -437,7 +437,7 @@ namespace Bagmen
             {
                 // The alpha matches state 4's 60-frame timer: 1 at the start, 0 when the state
                 // ends.
-                float fAlpha = 1f - (((float)iTextCounter) / 60f);
+                float fAlpha = 1f - (iTextCounter / 60f);
                 xFunMessageTextBatch.Render(spriteBatch, new Vector2(320, 180), 1f, TextBatch.TextAlignment.Center, 2f, (Color.White * fAlpha));
             }
         }

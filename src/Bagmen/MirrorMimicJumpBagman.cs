@@ -50,7 +50,7 @@ namespace Bagmen
         public MirrorMimicJumpBagman()
         {
             Vector2 v2Pos = new Vector2(-320, 150);
-            xOwner = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeMiniMimic_SuperJumpFiestaVersion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xOwner = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeMiniMimic_SuperJumpFiestaVersion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xOwner.xForwardAnimationEventsTo = this;
             xOwner.xRenderComponent.AsAnimated().SwitchAnimation(0);
             xShadow = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Ancient Mimic/Stage 1/SuperJump/Shadow"), xOwner.xTransform);
@@ -189,7 +189,7 @@ namespace Bagmen
         {
             // Fade out, and removed by a watcher
             SortedAnimated.SortedAnimatedEffects en = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeTargetFade;
-            SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, en, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, en, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xAnim.xRenderComponent.cColor = Color.Yellow;
             Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xAnim.xRenderComponent, iTiming, 1, false), false);
         }
@@ -235,12 +235,12 @@ namespace Bagmen
                 if (lv2SuperJumpTargets.Count > 0)
                 {
                     Vector2 v2Dest = lv2SuperJumpTargets[0];
-                    byte byDir = (byte)1;
+                    byte byDir = 1;
                     // Direction 1 faces right and 3 faces left, chosen by whether the next target
                     // is left of the current position.
                     if (v2Dest.X < xOwner.xTransform.v2Pos.X)
                     {
-                        byDir = (byte)3;
+                        byDir = 3;
                     }
                     // The origin is saved before the leap so the flight lerp runs from here to the
                     // new target.
@@ -343,7 +343,7 @@ namespace Bagmen
                 {
                     // fProc reaches 1 when iCounter equals iTotalJumpTimer, so the mimic arrives
                     // exactly on the target.
-                    float fProc = (float)iCounter / (float)iTotalJumpTimer;
+                    float fProc = iCounter / (float)iTotalJumpTimer;
                     xOwner.xTransform.v2Pos = Vector2.Lerp(v2ThisSuperJumpOrigin, lv2SuperJumpTargets[0], fProc);
                 }
                 else if (iCounter == iTotalJumpTimer + iSlamEffectIn)

@@ -62,11 +62,11 @@ public class MonsterSpawnInArenaTrials : Bagman
     public override void OnAdd()
     {
         Game1 game = Program.game;
-        rcLeftDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1)) as SortedAnimated;
-        rcLeftDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2)) as SortedAnimated;
-        rcRightDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1)) as SortedAnimated;
-        rcRightDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2)) as SortedAnimated;
-        rcTopDoor = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516f, 243f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor)) as SortedAnimated;
+        rcLeftDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor1));
+        rcLeftDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(283f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_LeftDoor2));
+        rcRightDoor1 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor1));
+        rcRightDoor2 = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(750f, 322f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_RightDoor2));
+        rcTopDoor = game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(516f, 243f), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindArena_TopDoor));
         // All gates start shut: only the closed top-gate blocker is active, and the side and top
         // post colliders switch on when the gates open.
         colLeft1.bIsActive = false;
@@ -205,7 +205,7 @@ public class MonsterSpawnInArenaTrials : Bagman
                     // One random value drives both lifetime (35 to 59 frames) and animation speed
                     // (0.7x to 1.3x), so particles that live longer also animate faster.
                     float fRandom = (float)random.NextDouble();
-                    SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom))) as SortedAnimated;
+                    SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom)));
                     (sortedAnimated.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
                 }
             }
@@ -217,7 +217,7 @@ public class MonsterSpawnInArenaTrials : Bagman
             // clients never increment iCounter.
             if (iCounter % 2 == 0)
             {
-                SortedAnimated sortedAnimated2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(random2.Next(630), -10f), SortedAnimated.SortedAnimatedEffects.Confetti01)) as SortedAnimated;
+                SortedAnimated sortedAnimated2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(random2.Next(630), -10f), SortedAnimated.SortedAnimatedEffects.Confetti01));
                 lxConfettiLol.Add(sortedAnimated2);
             }
             // The confetti list only grows, and every piece is moved each frame for as long as

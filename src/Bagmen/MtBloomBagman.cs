@@ -660,19 +660,19 @@ namespace Bagmen
                     xChicken.xCollisionComponent.UnregisterAll();
                 }
             }
-            else if (byInstructionID == (byte)6)
+            else if (byInstructionID == 6)
             {
                 SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Objective_SpecialObjective.UniqueID._DoStuff_HerdChickenToChix, true);
                 SoG.Program.game._NPC_CheckForQuests();
             }
-            else if (byInstructionID == (byte)7)
+            else if (byInstructionID == 7)
             {
                 if (xBirdie != null)
                 {
                     iBirdieState = 10;
                 }
             }
-            else if (byInstructionID == (byte)8)
+            else if (byInstructionID == 8)
             {
                 // Instruction 8 finishes the chicken quest. Flags 8037 to 8039 are cleared in
                 // favour of 8040 whether or not the catch sequence starts.
@@ -689,7 +689,7 @@ namespace Bagmen
                 SoG.Program.game.xGameSessionData.henActiveFlags.Remove(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenTopRight);
                 SoG.Program.game.xGameSessionData.henActiveFlags.Add(SoG.FlagCodex.FlagID._SideQuest_MountBloom_ChickenReward);
             }
-            else if (byInstructionID == (byte)9)
+            else if (byInstructionID == 9)
             {
                 if (xPickaxeOnGround != null)
                     xPickaxeOnGround.bToBeDestroyed = true;
@@ -700,7 +700,7 @@ namespace Bagmen
                 if (colPickaxe != null)
                     colPickaxe.bIsActive = false;
             }
-            else if (byInstructionID == (byte)10)
+            else if (byInstructionID == 10)
             {
                 // The server answers a client's request with its iPlace. The client applies it
                 // only while bClientConnected is still set, then clears it so the answer is not
@@ -726,13 +726,13 @@ namespace Bagmen
                     bClientConnected = false;
                 }
             }
-            else if (byInstructionID == (byte)11)
+            else if (byInstructionID == 11)
             {
                 // Jones
                 if(xJonesCrystal != null)
                     xJonesCrystal.xRenderComponent.AsAnimated().SwitchAnimation(1, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             }
-            else if (byInstructionID == (byte)12)
+            else if (byInstructionID == 12)
             {
                 Quest xQuest = SoG.CAS.LocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_CrystalClear);
 
@@ -756,13 +756,13 @@ namespace Bagmen
                     SoG.Program.game.xHUD.bRecipeTracked = false;
                 }
             }
-            else if (byInstructionID == (byte)13)
+            else if (byInstructionID == 13)
             {
                 // Jones
                 if (xJonesCrystal != null)
                     xJonesCrystal.xRenderComponent.AsAnimated().SwitchAnimation(2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             }
-            else if (byInstructionID == (byte)14)
+            else if (byInstructionID == 14)
             {
                 if (iPhaseLobbyCounter == 0)
                     iPhaseLobbyCounter = -1;
@@ -886,7 +886,7 @@ namespace Bagmen
             Vector2 v2Dest = new Vector2(433, 114);
             // v2Pos must differ from v2Dest, or the direction has zero length.
             Vector2 v2Dir = SoG.Utility.Normalize(v2Pos - v2Dest);
-            SoG._Effect_MovingAnimated eff = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, v2Dir * 2.4f, 25, 15, 0.9f));
+            SoG._Effect_MovingAnimated eff = SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, v2Dir * 2.4f, 25, 15, 0.9f));
             eff.fRotationMod = 0.1f + 0.2f * (float)SoG.CAS.RandomInVisual.NextDouble();
         }
 

@@ -165,7 +165,7 @@ namespace Bagmen
             colTop.AddSpecialLayer(Collider.SpecialLayer.StaticOutlineCollider);
             Program.game.xCollisionMaster.RegisterStaticCollider(this.colTop);
             Program.game.xCollisionMaster.RegisterStaticCollider(this.colBot);
-            this.xBlockingEffectTop = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            this.xBlockingEffectTop = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(new Vector2(294, 375), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingVinesGate, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             Vector2 v2Start = new Vector2(293, 630);
@@ -177,7 +177,7 @@ namespace Bagmen
                 if (CAS.RandomInVisual.Next(2) == 0)
                     enRockType = SortedAnimated.SortedAnimatedEffects._Blocks_MtBloom_StoneBig;
 
-                lxGateRocks.Add((SortedAnimated)
+                lxGateRocks.Add(
                     Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         v2Start + new Vector2(ix * 14, -2 + CAS.RandomInVisual.Next(5)),
                         enRockType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
@@ -331,7 +331,7 @@ namespace Bagmen
                                     new _Effect_MovingAnimated(v2Target,
                                         enIconType,
                                         Utility.Normalize(v2Target - this.xBossAI.xOwner.xTransform.v2Pos) * (.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f),
-                                        35 + (int)(25f * fDisRelated), 25, 0.88f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                                        35 + (int)(25f * fDisRelated), 25, 0.88f, RenderMaster.SubRenderLayer.Unregistered));
                                 xadded.xRenderComponent.fVirtualHeight += this.xBossAI.xOwner.xRenderComponent.fVirtualHeight;
                                 xadded.xRenderComponent.AsAnimated().fAnimationTimeWarp = (.7f + fDisRelated * .6f);
                             }

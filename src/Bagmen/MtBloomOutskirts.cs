@@ -37,13 +37,13 @@ namespace Bagmen
                 return;
             }
 
-            SortedAnimated sanWinter = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+            SortedAnimated sanWinter = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         new Microsoft.Xna.Framework.Vector2(567, 191),
                         SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge,
                         RenderMaster.SubRenderLayer.Unregistered));
             // Animation 1 is shown when the area loads already frozen, while the freeze sequence
             // adds the effect with its default animation.
-            sanWinter.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+            sanWinter.xRenderComponent.AsAnimated().SwitchAnimation(1);
         }
 
         public override void Update()
@@ -90,7 +90,7 @@ namespace Bagmen
                     Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center,
                         SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge_Explode,
                         RenderMaster.SubRenderLayer.Unregistered));
-                    (Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman).ChangeSeason(RenderMaster.PlayfieldRenderPass.Season_Winter, v2Center);
+                    (Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman).ChangeSeason(RenderMaster.PlayfieldRenderPass.Season_Winter, v2Center);
 
                     // Resetting iCounter here lets state 2 time its steps from the moment of the
                     // explosion.
@@ -149,7 +149,7 @@ namespace Bagmen
                     this.lxEffectsLol[i].bToBeDestroyed = true;
                 }
 
-                (Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman).ChangeSeason(RenderMaster.PlayfieldRenderPass.Season_Winter, v2Center);
+                (Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman).ChangeSeason(RenderMaster.PlayfieldRenderPass.Season_Winter, v2Center);
                 this.iState = 2;
                 iCounter = 0;
                 return;
@@ -214,7 +214,7 @@ namespace Bagmen
                     SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_EntranceIceBridge_Particle,
                     v2RotOffset * (3 + (float)Program.game.randomInVisual.NextDouble() * (0.5f)),
                     (int)(500 + 5 * fRand),
-                    15, 0.93f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                    15, 0.93f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 this.lxEffectsLol.Add(effPart);
             }
 

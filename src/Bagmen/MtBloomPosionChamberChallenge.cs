@@ -29,7 +29,7 @@ namespace Bagmen
             float f01 = this.iLocalPlayerInside / 60f;
             f01 = f01 * .55f;
             // Scale pulses between 1.25 and 1.30 over a 200-frame cycle.
-            float fWarp = (float)(Program.game.xStateMaster.iInGameFrameUpdates % 200) / 200f;
+            float fWarp = Program.game.xStateMaster.iInGameFrameUpdates % 200 / 200f;
             fWarp = Utility.GetCosWave(fWarp);
             float fScaleMod = 1.25f + fWarp * 0.05f;
             spriteBatch.Draw(this.txGasEdgeEffect, new Vector2(640, 360) / 2, null, Color.White * f01, 0f, new Vector2(640, 360) / 2, fScaleMod, SpriteEffects.FlipHorizontally, 0f);

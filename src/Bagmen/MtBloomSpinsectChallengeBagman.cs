@@ -60,7 +60,7 @@ namespace Bagmen
             // them through _Enemy_TakeArbitraryDamage.
             xInsect.xBaseStats.iBaseMaxHP = 1000000;
             xInsect.xBaseStats.iHP = 1000000;
-            xInsect.xRenderComponent.SwitchAnimation((ushort)100);
+            xInsect.xRenderComponent.SwitchAnimation(100);
 
             this.lxSpinsects.Add(xInsect);
         }
@@ -97,9 +97,9 @@ namespace Bagmen
                     enEffect = enEffectsB;
                 }
 
-                this.lxGateRocks.Add((SortedAnimated)
+                this.lxGateRocks.Add(
                     Program.game._EffectMaster_AddEffect(new SortedAnimated(
-                        v2RockPos + 
+                        v2RockPos +
                         new Microsoft.Xna.Framework.Vector2(i * 14, -2 + SoG.CAS.RandomInVisual.Next(5)),
                         enEffect, SoG.RenderMaster.SubRenderLayer.Unregistered)));
             }
@@ -265,8 +265,8 @@ namespace Bagmen
 
                     foreach (var xInsect in this.lxSpinsects)
                     {
-                        SoG.Program.game._Enemy_TakeArbitraryDamage(xInsect, (int)1,
-                    (byte)4, new AttackPhase(this));
+                        SoG.Program.game._Enemy_TakeArbitraryDamage(xInsect, 1,
+                    4, new AttackPhase(this));
                     }
 
                     this.xCrystal.bToBeDestroyed = true;
@@ -284,7 +284,7 @@ namespace Bagmen
                             new Watchers.MoveCameraToPlayer_UsingOffset(1), true);
                         for (int i = 0; i < this.lxGateRocks.Count; i++)
                         {
-                            this.lxGateRocks[i].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                            this.lxGateRocks[i].xRenderComponent.AsAnimated().SwitchAnimation(2);
                         }
                         SoG.Program.game.xSoundSystem.PlayInterfaceCue("puzzle_solved_fanfare");
                         SoG.Program.game.xSoundSystem.QueueSong("MountBloom");
@@ -330,34 +330,34 @@ namespace Bagmen
             }
             else if (byInstructionID == 3)
             {
-                SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     new Microsoft.Xna.Framework.Vector2(322, 430),
                     SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground, SoG.RenderMaster.SubRenderLayer.Unregistered));
-                xEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                xEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 BoxCollider colBlocking = new BoxCollider(35, 16 - 1,
                     0.0f, Microsoft.Xna.Framework.Vector2.Zero, xEffect.xTransform, 10000f, xEffect);
                 colBlocking.ibitLayers = Utility.CreateIntMask(new int[] { 1, 31 });
                 SoG.Program.game.xCollisionMaster.RegisterStaticCollider(colBlocking);
 
-                xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     new Microsoft.Xna.Framework.Vector2(217, 465),
                     SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground, SoG.RenderMaster.SubRenderLayer.Unregistered));
-                xEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                xEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 colBlocking = new BoxCollider(35, 16 - 1,
                     0.0f, Microsoft.Xna.Framework.Vector2.Zero, xEffect.xTransform, 10000f, xEffect);
                 colBlocking.ibitLayers = Utility.CreateIntMask(new int[] { 1, 31 });
                 SoG.Program.game.xCollisionMaster.RegisterStaticCollider(colBlocking);
 
-                xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     new Microsoft.Xna.Framework.Vector2(421, 465),
                     SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground, SoG.RenderMaster.SubRenderLayer.Unregistered));
-                xEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                xEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 colBlocking = new BoxCollider(35, 16 - 1,
                     0.0f, Microsoft.Xna.Framework.Vector2.Zero, xEffect.xTransform, 10000f, xEffect);
                 colBlocking.ibitLayers = Utility.CreateIntMask(new int[] { 1, 31 });
                 SoG.Program.game.xCollisionMaster.RegisterStaticCollider(colBlocking);
 
-                var xEffectas = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                var xEffectas = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     this.xCrystal.xTransform.v2Pos,
                     SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_HugeBreakingRock, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 // A large tick count pushes the break animation straight to its end.
@@ -401,11 +401,11 @@ namespace Bagmen
             public FallingHugeRock(Microsoft.Xna.Framework.Vector2 v2FallPosition)
             {
                 this.v2FallPosition = v2FallPosition;
-                this.xFallingEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                this.xFallingEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     v2FallPosition, SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Falling, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 this.xFallingEffect.xRenderComponent.v2OffsetRenderPos.Y = -240;
                 this.xFallingEffect.xRenderComponent.fAlpha = 0;
-                this.xGroundEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                this.xGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     v2FallPosition, SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 
                 SoG.Program.game.xSoundSystem.PlayCue("FallingBlockingBoulder", v2FallPosition);
@@ -464,7 +464,7 @@ namespace Bagmen
                         Microsoft.Xna.Framework.Vector2 v2Pos = this.xGroundEffect.xTransform.v2Pos +
                             Utility.RandomizeVector2Direction(SoG.CAS.RandomInVisual) * (12) + new Microsoft.Xna.Framework.Vector2(0, -1);
                         float fRand = (float)rand.NextDouble();
-                        _Effect_MovingAnimated effPart = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                        _Effect_MovingAnimated effPart = Program.GetTheGame()._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(
                                 new Microsoft.Xna.Framework.Vector2(v2Pos.X, v2Pos.Y),
                             enEffect,

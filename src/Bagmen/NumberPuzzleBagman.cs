@@ -71,7 +71,7 @@ namespace Bagmen
 
             // Both goblets start with time warp 0, frozen on their first frame until the puzzle
             // starts.
-            xLeftGoblet = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PosGobletCurrent,
+            xLeftGoblet = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PosGobletCurrent,
                 new Animation(0, 1,
                 CAS.RegionContent.Load<Texture2D>("Bkg/Zone017_Desert/Stuff/MathPuzzle/Magic Numbers/Goblet"),
                 new Vector2(11, 25), 4, 5, 23, 34, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault)));
@@ -1040,13 +1040,13 @@ namespace Bagmen
                             false,
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 11)));
 
-                        SortedAnimated xLeftBeamEnd = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPlate.xTransform.v2Pos + new Vector2(18, 20), 0, duhBeam1));
+                        SortedAnimated xLeftBeamEnd = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPlate.xTransform.v2Pos + new Vector2(18, 20), 0, duhBeam1));
                         xLeftBeamEnd.xRenderComponent.fVirtualHeight = 4;
                         dxlxBeamEffects[xPlate].Add(xLeftBeamEnd);
 
                         for (int j = 0; j < 10; j++)
                         {
-                            SortedAnimated xLeftBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPlate.xTransform.v2Pos + new Vector2(18, 20), 0, duhBeam2));
+                            SortedAnimated xLeftBeam = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xPlate.xTransform.v2Pos + new Vector2(18, 20), 0, duhBeam2));
                             xLeftBeam.xRenderComponent.v2OffsetRenderPos.Y = -5 - 29 * j;
                             xLeftBeam.xRenderComponent.fVirtualHeight = 4;
                             dxlxBeamEffects[xPlate].Add(xLeftBeam);

@@ -98,7 +98,7 @@ namespace Bagmen
             RoomClear(enGrade);
             // Instruction 0 sends the grade as a byte. OnInstruction casts it back, so the grade
             // enum has to stay within byte range.
-            SendNetworkInstruction(true, (byte)0, (byte)enGrade);
+            SendNetworkInstruction(true, 0, (byte)enGrade);
         }
 
         public void RoomClear(GameSessionData.ArcadeGrade enGrade)
@@ -385,7 +385,7 @@ namespace Bagmen
                             }
 
                             // The NPC IDs are fixed, 50000 for the bishop and 50001 for the nurse.
-                            game._EntityMaster_AddNPC((ushort)50000, NPCCodex.NPCTypes.Halloween_Bishop, spawnpos);
+                            game._EntityMaster_AddNPC(50000, NPCCodex.NPCTypes.Halloween_Bishop, spawnpos);
                             game.xSoundSystem.PlayCue("betman_appears", spawnpos);
                             game._EffectMaster_AddEffect(new SortedAnimated(spawnpos, SortedAnimated.SortedAnimatedEffects.PoofEffectC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             if (CAS.RandomInVisual.Next(3) == 0)
@@ -408,8 +408,8 @@ namespace Bagmen
 
                             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                             {
-                                byte instruction = (byte)101;
-                                float[] param = new float[] { (float)0 };
+                                byte instruction = 101;
+                                float[] param = new float[] { 0 };
                                 SendNetworkInstruction(instruction, param);
                             }
 
@@ -578,7 +578,7 @@ namespace Bagmen
                 spawnpos = new Vector2(451, 138);
             }
             game.xGameSessionData.xRogueLikeSession.xCurrentRoom.enRoomType = RogueLikeMode.Room.RoomTypes.Nurse;
-            game._EntityMaster_AddNPC((ushort)50001, NPCCodex.NPCTypes.RogueLike_Nurse, spawnpos);
+            game._EntityMaster_AddNPC(50001, NPCCodex.NPCTypes.RogueLike_Nurse, spawnpos);
             game._EffectMaster_AddEffect(new SortedAnimated(spawnpos, SortedAnimated.SortedAnimatedEffects.PoofEffectC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             game.xSoundSystem.PlayCue("nurse_appears", spawnpos);
             int iShowTime = 30;

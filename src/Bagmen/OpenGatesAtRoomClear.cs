@@ -275,7 +275,7 @@ namespace Bagmen
                 if (e.enType == EnemyCodex.EnemyTypes.MtBloom_CrystalBeetleRed)
                 {
                     // Deals one damage of type 4 to any red crystal beetle still present.
-                    Program.game._Enemy_TakeArbitraryDamage(e, 1, (byte)4, new AttackPhase(this));
+                    Program.game._Enemy_TakeArbitraryDamage(e, 1, 4, new AttackPhase(this));
                 }
             }
 

@@ -138,7 +138,7 @@ namespace Bagmen
         public int GetCost(int iIndex)
         {
             // A sale multiplies the base cost by the discount variable and truncates toward zero.
-            return (int)((float)this.liItemCosts[iIndex] * (this.lbIsOnSale[iIndex] ? SpellVariable.Get(SpellVariable.Handle.Misc_ArcadeMode_ShadierMerchantSaleDiscount) : 1f));
+            return (int)(this.liItemCosts[iIndex] * (this.lbIsOnSale[iIndex] ? SpellVariable.Get(SpellVariable.Handle.Misc_ArcadeMode_ShadierMerchantSaleDiscount) : 1f));
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace Bagmen
             bActive = true;
             RogueLikeMode.Room room = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
 
-            xCursedPriestess = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            xCursedPriestess = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(Utility.PointToVector2(room.recBounds.Center), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeCursedPriestess, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
         }
 
@@ -115,7 +115,7 @@ namespace Bagmen
                 {
                     // Fans start just past one side edge at a random height from 122 to 305, since
                     // Next(184) yields 0 to 183.
-                    Vector2 v2Pos = new Vector2(670, (float)(122 + rand.Next(184)));
+                    Vector2 v2Pos = new Vector2(670, 122 + rand.Next(184));
                     if (v2Dir.X > 0)
                     {
                         v2Pos.X = -30;

@@ -67,7 +67,7 @@ namespace Bagmen
                     // The animation switch waits for frame 0 so it starts on a clean loop.
                     if (iPumpkinsDestroyed >= 2 && xMandarin.xRenderComponent.GetCurrentAnimation().iRenderedFrame == 0)
                     {
-                        xMandarin.xRenderComponent.SwitchAnimation((ushort)2);
+                        xMandarin.xRenderComponent.SwitchAnimation(2);
                         Program.game.xGameSessionData.hsActiveStringFlags.Add("ManD1");
                     }
                 }
@@ -88,7 +88,7 @@ namespace Bagmen
                 if (iIngredientDropInCandyKettle < 80 && iIngredientDropInCandyKettle % 3 == 0)
                 {
                     ItemCodex.ItemTypes eItem = ItemCodex.ItemTypes._Misc_PumpkinMeat;
-                    NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(new Vector2(7789 + CAS.RandomInVisual.Next(3), 138) + new Vector2(50, 0), eItem, NoticeImage.ItemNoticeType.Immediate)) as NoticeImage;
+                    NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(new Vector2(7789 + CAS.RandomInVisual.Next(3), 138) + new Vector2(50, 0), eItem, NoticeImage.ItemNoticeType.Immediate));
                     xNotice.fMoveSpeed = 1.5f;
                     xNotice.iFadeFrame = 45;
                     xNotice.iStopFrame = 55;
@@ -100,7 +100,7 @@ namespace Bagmen
                 if (iIngredientDropInCandyKettle == 100)
                 {
                     ItemCodex.ItemTypes eItem = ItemCodex.ItemTypes._Misc_Ectoplasm;
-                    NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(new Vector2(7789 + CAS.RandomInVisual.Next(3), 138) + new Vector2(50, 0), eItem, NoticeImage.ItemNoticeType.Immediate)) as NoticeImage;
+                    NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(new Vector2(7789 + CAS.RandomInVisual.Next(3), 138) + new Vector2(50, 0), eItem, NoticeImage.ItemNoticeType.Immediate));
                     xNotice.fMoveSpeed = 1.5f;
                     xNotice.iFadeFrame = 45;
                     xNotice.iStopFrame = 55;
@@ -117,7 +117,7 @@ namespace Bagmen
                 iStatueCounter++;
                 if (iStatueCounter == 60)
                 {
-                    xStatueEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                    xStatueEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
                 if (iStatueCounter == 90)
                 {
@@ -142,7 +142,7 @@ namespace Bagmen
                 iStatueCounter++;
                 if (iStatueCounter == 75)
                 {
-                    xStatueEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    xStatueEffect.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
 
                 int iOscillationFrames = 50;
@@ -158,13 +158,13 @@ namespace Bagmen
                 // move apart, for the next 50 they come back, with speed peaking mid half-cycle.
                 if ((iStatueCounter % (2 * iOscillationFrames)) < iOscillationFrames)
                 {
-                    v2SparklePosition.X -= fScaleModifier * ((float)iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
-                    v2SparklePosition2.X += fScaleModifier * ((float)iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
+                    v2SparklePosition.X -= fScaleModifier * (iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
+                    v2SparklePosition2.X += fScaleModifier * (iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
                 }
                 else
                 {
-                    v2SparklePosition.X += fScaleModifier * ((float)iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
-                    v2SparklePosition2.X -= fScaleModifier * ((float)iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
+                    v2SparklePosition.X += fScaleModifier * (iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
+                    v2SparklePosition2.X -= fScaleModifier * (iOscillateAbsDiffFromEdgeInv / (float)iOscillateHalfCycleCounter);
                 }
                 
                 v2SparklePosition2.Y -= 0.6f;
@@ -234,7 +234,7 @@ namespace Bagmen
         {
             if (byInstructionID == 0) //do statue stuff, visual stuff for cutsceneman
             {
-                xStatueEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(779, 923), SortedAnimated.SortedAnimatedEffects._Unique_HalloweenForest_StatueStuff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                xStatueEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(779, 923), SortedAnimated.SortedAnimatedEffects._Unique_HalloweenForest_StatueStuff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 
                 iStatueSparkleState = 1;
                 iStatueCounter = 0;
@@ -275,7 +275,7 @@ namespace Bagmen
                 // The scarecrow must be a named entity in this region; its position is both the
                 // poof centre and the particle origin.
                 NPC xNPC = CAS.GetNamedEntity(NPCCodex.NPCTypes.Halloween_Scarecrow) as NPC;
-                SortedAnimated xAnim = (Program.game._EffectMaster_AddEffect(new SortedAnimated(xNPC.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectA, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xNPC.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectA, RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.fScale = 0.5f;
                 xAnim.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -32);
                 xAnim.xRenderComponent.cColor = Color.LightPink;
@@ -290,7 +290,7 @@ namespace Bagmen
                     // The particles take the opposite of the poof's -32 offset, which is +32, as
                     // their render offset.
                     float fYOffS = -xAnim.xRenderComponent.v2OffsetRenderPos.Y;
-                    _Effect_MovingAnimated eff = (Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Pos.X, v2Pos.Y), eColour, v2Dir * (1 + 1 * (float)CAS.RandomInVisual.NextDouble()), 70 + CAS.RandomInVisual.Next(20), 10, .94f, RenderMaster.SubRenderLayer.Unregistered))) as _Effect_MovingAnimated;
+                    _Effect_MovingAnimated eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Pos.X, v2Pos.Y), eColour, v2Dir * (1 + 1 * (float)CAS.RandomInVisual.NextDouble()), 70 + CAS.RandomInVisual.Next(20), 10, .94f, RenderMaster.SubRenderLayer.Unregistered));
                     eff.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                     eff.xRenderComponent.v2OffsetRenderPos.Y = -fYOffS;
                     eff.iSlowFallVersion = 3;

@@ -35,7 +35,7 @@ namespace Bagmen
 
         public void CreateEntranceTrigger()
         {
-            this.colBlockOutOfHouse = (Collider)new BoxCollider(22435, 196, 48, 37);
+            this.colBlockOutOfHouse = new BoxCollider(22435, 196, 48, 37);
             Program.game.xCollisionMaster.RegisterStaticCollider_Outline(this.colBlockOutOfHouse);
 
             Rectangle recArea = Rectangle.Empty;
@@ -54,12 +54,12 @@ namespace Bagmen
 
             // The trigger reuses the phasing field's area; if no field matched, recArea stays
             // empty.
-            GroundFlagTrigger xTr = new GroundFlagTrigger(FlagID.RailriverIsDone, (Collider)new BoxCollider(recArea), new List<Collider>(), false);
+            GroundFlagTrigger xTr = new GroundFlagTrigger(FlagID.RailriverIsDone, new BoxCollider(recArea), new List<Collider>(), false);
             xTr.bCheckVsPlayers = true;
             xTr.bRunOnClients = true;
             xTr.bGatherFriends = true;
             xTr.bDisregardFlagOnClients = true;
-            Program.game.xLevelMaster.lxSceneTriggers.Add((ITrigger)xTr);
+            Program.game.xLevelMaster.lxSceneTriggers.Add(xTr);
             this.xEntryCutsceneTrigger = xTr;
 
 
@@ -151,7 +151,7 @@ namespace Bagmen
                 // which marks the landing; until then it keeps spinning.
                 if (this.xFlyingPotion.xRenderComponent.AsAnimated().iActiveAnimation != 0)
                 {
-                    Program.game.xSoundSystem.PlayCue("PottPotionBreak", (TransformComponent)this.xFlyingPotion.xTransform);
+                    Program.game.xSoundSystem.PlayCue("PottPotionBreak", xFlyingPotion.xTransform);
                     this.xFlyingPotion.xRenderComponent.fRotation = 0f;
                     this.iDefeatCutsceneStage = 3;
                     this.iDefeatCutsceneCounter = 0;
@@ -171,7 +171,7 @@ namespace Bagmen
                         xM.xRenderComponent.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     }
                     // This collider blocks walking through the mushroom that was just placed.
-                    Program.game.xCollisionMaster.RegisterStaticCollider(new BoxCollider(35, 7, 0f, new Vector2(-3f, 0f), new SoG.TransformComponent(v2MushroomPos), 0f, (IEntity)null));
+                    Program.game.xCollisionMaster.RegisterStaticCollider(new BoxCollider(35, 7, 0f, new Vector2(-3f, 0f), new SoG.TransformComponent(v2MushroomPos), 0f, null));
 
                     // Animations 58/59 and later 60/61 are chosen by facing; direction 1 takes the
                     // lower of each pair.
@@ -189,10 +189,10 @@ namespace Bagmen
                 // next animation at 60, so the sound slightly leads the visual change.
                 if (this.iDefeatCutsceneCounter == 8)
                 {
-                    Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xRemedi.xTransform.v2Pos, (RenderComponent)this.xRemedi.xRenderComponent, new Color(190, 113, 241), 0.1f, 1f, 0.0f)).xRenderComponent.fVirtualHeight = 10f;
+                    Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xRemedi.xTransform.v2Pos, xRemedi.xRenderComponent, new Color(190, 113, 241), 0.1f, 1f, 0.0f)).xRenderComponent.fVirtualHeight = 10f;
                 }
                 if (this.iDefeatCutsceneCounter == 56)
-                    Program.game.xSoundSystem.PlayCue("RemediTransform", (TransformComponent)this.xRemedi.xTransform);
+                    Program.game.xSoundSystem.PlayCue("RemediTransform", xRemedi.xTransform);
                 if (this.iDefeatCutsceneCounter == 60)
                 {
                     this.xRemedi.xRenderComponent.SwitchAnimation((ushort)(this.xRemedi.byAnimationDirection == 1 ? 60 : 61));
@@ -260,7 +260,7 @@ namespace Bagmen
                 this.colBlockOutOfHouse.bIsActive = false;
     
                 // Animation 2 on each spear is used when the fight ends.
-                foreach (SortedAnimated xSp in this.lxSpears) xSp.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                foreach (SortedAnimated xSp in this.lxSpears) xSp.xRenderComponent.AsAnimated().SwitchAnimation(2);
 
                 CAS.LocalPlayer.xJournalInfo.xQuestLog.UpdateCheck_SpecialCondition(Quests.Objective_SpecialObjective.UniqueID._DoStuff_DefeatRemedi);
 
@@ -274,7 +274,7 @@ namespace Bagmen
             else if (byInstructionID == 3)
             {
                 NPC xPott = CAS.GetNamedEntity(SoG.NPCCodex.NPCTypes.Evergrind_PotionBoy_Pott) as NPC;
-                xPott.xRenderComponent.SwitchAnimation((ushort)130, Animation.CancelOptions.IgnoreIfPlaying);
+                xPott.xRenderComponent.SwitchAnimation(130, Animation.CancelOptions.IgnoreIfPlaying);
                 this.iDefeatCutsceneStage = 1;
                 this.iDefeatCutsceneCounter = 0;
 
@@ -285,16 +285,16 @@ namespace Bagmen
                 OnInstruction(11);
                 // This static collider makes the transformed boss solid, and a larger trigger
                 // sphere around it opens the dialogue.
-                SphereCollider xCollider = new SphereCollider(7f, xRemedi.xTransform.v2Pos, 1000f, (IEntity)xRemedi);
+                SphereCollider xCollider = new SphereCollider(7f, xRemedi.xTransform.v2Pos, 1000f, xRemedi);
                 Program.game.xCollisionMaster.RegisterStaticCollider(xCollider);
                 DialogueInteractionTrigger xTrigger = (DialogueInteractionTrigger)Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.DialogueInteractionTrigger_EvergrindMarketRing, xRemedi.xTransform.v2Pos);
-                xTrigger.SetInfo((Collider)new SphereCollider(18f, xRemedi.xTransform.v2Pos, 1000f, (IEntity)xRemedi), "Remedi_RightAfterWomanTransform01", (byte)4, false, "");
+                xTrigger.SetInfo(new SphereCollider(18f, xRemedi.xTransform.v2Pos, 1000f, xRemedi), "Remedi_RightAfterWomanTransform01", 4, false, "");
                 xTrigger.bIsPlate = false;
                 this.RestoreEntrance();
                 this.colBlockOutOfHouse.bIsActive = false;
                 // This forwards instruction 6 to the bagman at slot 0 once the entrance has been
                 // restored.
-                Program.game.xEntityMaster.dbyxBagmen[(byte)0].OnInstruction((byte)6, new float[0]);
+                Program.game.xEntityMaster.dbyxBagmen[0].OnInstruction(6, new float[0]);
             }
             else if (byInstructionID == 11)
             {

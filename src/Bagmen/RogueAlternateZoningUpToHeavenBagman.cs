@@ -103,12 +103,12 @@ namespace Bagmen
                     Dictionary<ushort, Animation> dxLightBeamAnimDict = new Dictionary<ushort, Animation>();
                     // The animation holds frame 6 for 60 frames, then clamps on its last frame.
                     // bDestroyAtEnd is false, so the beam stays in the scene.
-                    dxLightBeamAnimDict.Add((ushort)0, new Animation((ushort)0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightBeam"),
+                    dxLightBeamAnimDict.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightBeam"),
                         new Vector2(71, 212), 4, 10, 111, 229, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 6f), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 60f))));
 
                     SortedAnimated xLightBeam = SortedAnimated.CreateChameleon(v2LightBeamMid,
-                        (ushort)0, dxLightBeamAnimDict);
+                        0, dxLightBeamAnimDict);
 
                     xLightBeam.bDestroyAtEnd = false;
 
@@ -119,12 +119,12 @@ namespace Bagmen
                     xLightBeam.xRenderComponent.fVirtualHeight = 120f;
 
                     dxLightBeamAnimDict = new Dictionary<ushort, Animation>();
-                    dxLightBeamAnimDict.Add((ushort)0, new Animation((ushort)0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightSpot"),
+                    dxLightBeamAnimDict.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightSpot"),
                         new Vector2(40, 17), 4, 10, 80, 34, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 6f), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 60f))));
 
                     SortedAnimated xLightOnGround = SortedAnimated.CreateChameleon(v2LightBeamMid,
-                        (ushort)0, dxLightBeamAnimDict);
+                        0, dxLightBeamAnimDict);
 
                     // The ground spot is drawn at 35% opacity so the floor shows through it.
                     xLightOnGround.xRenderComponent.fAlpha = 0.35f;
@@ -163,12 +163,12 @@ namespace Bagmen
                 Dictionary<ushort, Animation> dxLightBeamAnimDict = new Dictionary<ushort, Animation>();
                 // This variant jumps straight to frame 10, so the beam appears already lit. It
                 // plays no sound and has no delay, and its trigger is added at once.
-                dxLightBeamAnimDict.Add((ushort)0, new Animation((ushort)0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightBeam"),
+                dxLightBeamAnimDict.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightBeam"),
                     new Vector2(71, 212), 4, 10, 111, 229, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 10))));
 
                 SortedAnimated xLightBeam = SortedAnimated.CreateChameleon(v2LightBeamMid,
-                    (ushort)0, dxLightBeamAnimDict);
+                    0, dxLightBeamAnimDict);
 
                 xLightBeam.bDestroyAtEnd = false;
 
@@ -177,12 +177,12 @@ namespace Bagmen
                 xLightBeam.xRenderComponent.fVirtualHeight = 120f;
 
                 dxLightBeamAnimDict = new Dictionary<ushort, Animation>();
-                dxLightBeamAnimDict.Add((ushort)0, new Animation((ushort)0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightSpot"),
+                dxLightBeamAnimDict.Add(0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/Roof/LightSpot"),
                     new Vector2(40, 17), 4, 10, 80, 34, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 10))));
 
                 SortedAnimated xLightOnGround = SortedAnimated.CreateChameleon(v2LightBeamMid,
-                    (ushort)0, dxLightBeamAnimDict);
+                    0, dxLightBeamAnimDict);
 
                 xLightOnGround.xRenderComponent.fAlpha = 0.35f;
                 xLightOnGround.bDestroyAtEnd = false;

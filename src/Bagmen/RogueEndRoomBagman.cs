@@ -102,7 +102,7 @@ namespace Bagmen
 
                 // The bars reach full size after 12 frames. Each bar is then 180 high, half of the
                 // 360-high screen, so together they cover it.
-                float f = System.Math.Min(1, (float)this.iCounter / (float)iCloseFromTop);
+                float f = System.Math.Min(1, iCounter / (float)iCloseFromTop);
 
                 int rent = (int)(f * 180);
                 spriteBatch.Draw(SoG.RenderMaster.txNoTex, new Microsoft.Xna.Framework.Rectangle(0, 0, 640, rent), Microsoft.Xna.Framework.Color.Black);
@@ -222,18 +222,18 @@ namespace Bagmen
             }
 
             Dictionary<ushort, SoG.Animation> dixCatalystCreateAnims = new Dictionary<ushort,SoG.Animation>();
-            dixCatalystCreateAnims[0] = new SoG.Animation((ushort)0, (byte)0, SoG.RenderMaster.txNullTex, new Vector2(3, 3), 4, 9, 7, 7, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false);
+            dixCatalystCreateAnims[0] = new SoG.Animation(0, 0, SoG.RenderMaster.txNullTex, new Vector2(3, 3), 4, 9, 7, 7, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false);
             // Animations 1 to 4 each play through the frames and then loop back to themselves.
             // Animations 2 to 4 jump to a later frame when they start, so every growth stage keeps
             // the frames already shown. Animation 5 plays once; 10 is the looping hover pulse.
-            dixCatalystCreateAnims[1] = new SoG.Animation((ushort)1, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 3,  23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 2)));
-            dixCatalystCreateAnims[2] = new SoG.Animation((ushort)2, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 6,  23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 4)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 2)));
-            dixCatalystCreateAnims[3] = new SoG.Animation((ushort)3, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 9,  23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 7)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 3)));
-            dixCatalystCreateAnims[4] = new SoG.Animation((ushort)4, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 12, 23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 10)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 4)));
-            dixCatalystCreateAnims[5] = new SoG.Animation((ushort)5, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 16, 23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 13)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation)));
-            dixCatalystCreateAnims[10] = new SoG.Animation((ushort)10, (byte)0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/CatalystPulse"), new Vector2(9, 10), 4, 8, 19, 20, 0, 0, 8, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false);
+            dixCatalystCreateAnims[1] = new SoG.Animation(1, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 3,  23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 2)));
+            dixCatalystCreateAnims[2] = new SoG.Animation(2, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 6,  23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 4)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 2)));
+            dixCatalystCreateAnims[3] = new SoG.Animation(3, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 9,  23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 7)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 3)));
+            dixCatalystCreateAnims[4] = new SoG.Animation(4, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 12, 23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 10)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation, 4)));
+            dixCatalystCreateAnims[5] = new SoG.Animation(5, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/Start"), new Vector2(12, 12), 4, 16, 23, 23, 0, 0, 16, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false, new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.GoToFrame, 13)), new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.PlayAnimation)));
+            dixCatalystCreateAnims[10] = new SoG.Animation(10, 0, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/CatalystPulse"), new Vector2(9, 10), 4, 8, 19, 20, 0, 0, 8, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-            this.xCatalystOrb = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(new Vector2(320, 138), 0, dixCatalystCreateAnims));
+            this.xCatalystOrb = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(new Vector2(320, 138), 0, dixCatalystCreateAnims));
             this.xCatalystOrb.xRenderComponent.fVirtualHeight = 15;
             // The orb must outlive its animation, because later states move it, re-register it and
             // finally destroy it by hand.
@@ -415,25 +415,25 @@ namespace Bagmen
                 int iFloatyBits = this.iItemsSpewed - this.lxFlyingThings.Count;
                 if (this.xCatalystOrb.xRenderComponent.AsAnimated().iActiveAnimation <= 2)
                 {
-                    if (iFloatyBits >= 30) this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3);
+                    if (iFloatyBits >= 30) this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation(3);
                 }
                 else if (this.xCatalystOrb.xRenderComponent.AsAnimated().iActiveAnimation == 3 &&
                     iFloatyBits >= 60)
                 {
-                    this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4);
+                    this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation(4);
                 }
 
                 // Equality is enough because absorbed items only go up by one or more each frame
                 // and can never pass 100.
                 if (iFloatyBits == 100)
                 {
-                    this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5);
+                    this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation(5);
                     this.iState = 2;
                     this.iCounter = 0;
                     SoG.Program.game.xCutsceneMaster.bBreak = false;
                     foreach (SoG.PlayerView xPlayer in SoG.Program.game.dixPlayers.Values)
                     {
-                        xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)73);
+                        xPlayer.xEntity.xRenderComponent.SwitchAnimation(73);
                     }
                 }
 		    }
@@ -457,7 +457,7 @@ namespace Bagmen
                 if (this.iCounter == iSpotHighlight)
                 {
                     Texture2D txCatalystLight = SoG.CAS.GlobalContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + this.sCatalystColor + "/LightEffect");
-                    this.xCatalystLight = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(new Vector2(320, 138), new SoG.Animation(0, 0, txCatalystLight, new Vector2(127, 116), 4, 12, 255, 150, 0, 0, 6, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true)));
+                    this.xCatalystLight = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(new Vector2(320, 138), new SoG.Animation(0, 0, txCatalystLight, new Vector2(127, 116), 4, 12, 255, 150, 0, 0, 6, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true)));
                     this.xCatalystLight.xRenderComponent.fVirtualHeight = 12;
                 }
 
@@ -475,7 +475,7 @@ namespace Bagmen
 
                 if (this.iCounter == iAppearFromDarkness)
                 {
-                    this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                    this.xCatalystOrb.xRenderComponent.AsAnimated().SwitchAnimation(10);
                     this.cueHover = SoG.CAS.SoundSystem.PlayTrackableInterfaceCue("CatalystHover");
                 }
 
@@ -647,7 +647,7 @@ namespace Bagmen
 
                 if (enItemType == SoG.ItemCodex.ItemTypes.Card)
                 {
-                    this.xEffect = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Position, new SoG.Animation(0, 0, SoG.CAS.GlobalContent.Load<Texture2D>("Items/Card/Card"), new Vector2(7, 7), 4, 12, 15, 15, 0, 0, 30, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true)));
+                    this.xEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Position, new SoG.Animation(0, 0, SoG.CAS.GlobalContent.Load<Texture2D>("Items/Card/Card"), new Vector2(7, 7), 4, 12, 15, 15, 0, 0, 30, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true)));
                     this.xEffect.xRenderComponent.fVirtualHeight = 200;
                     this.v2InitialDirection *= 2f;
                 }
@@ -677,7 +677,7 @@ namespace Bagmen
                             xAnim = new SoG.Animation(0, 0, SoG.CAS.GlobalContent.Load<Texture2D>("Items/Coins/BigGold"), new Vector2(5, 5), 4, 6, 10, 10, 0, 0, 10, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.UseAnimationDefault, true, true);
                         }
 
-                        this.xEffect = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Position, xAnim));
+                        this.xEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Position, xAnim));
                         this.xEffect.xRenderComponent.fVirtualHeight = 200;
                         this.v2InitialDirection *= 2.5f;
                     }       
@@ -685,7 +685,7 @@ namespace Bagmen
                     {
                         SoG.ItemDescription xItem = SoG.ItemCodex.GetItemDescription(enItemType);
 
-                        this.xEffect = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Position, new SoG.Animation(0, 0, xItem.txDisplayImage, SoG.Utility.PointToVector2(xItem.txDisplayImage), 4, 1, xItem.txDisplayImage.Width, xItem.txDisplayImage.Height, 0, 0, 1, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true)));
+                        this.xEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Position, new SoG.Animation(0, 0, xItem.txDisplayImage, SoG.Utility.PointToVector2(xItem.txDisplayImage), 4, 1, xItem.txDisplayImage.Width, xItem.txDisplayImage.Height, 0, 0, 1, SoG.Animation.LoopSettings.Looping, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true)));
                         this.xEffect.xRenderComponent.fVirtualHeight = 200;
                         SoG.Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(this.xEffect.xRenderComponent, 8, 1f, 0, 0), false);
                         // Only item sprites spin, up to 0.4 radians per frame either way; cards

@@ -69,7 +69,7 @@ namespace Bagmen
 
                 // Index i of 64 sits at angle 2π·i/64 − π/2. Index 0 is straight up and each step
                 // adds 5.625°. For example, i=16 gives 0 rad, which is the right side.
-                float fAngle = (float)Math.PI * 2.0f * ((float)spawn / 64.0f) - (float)Math.PI / 2.0f;
+                float fAngle = (float)Math.PI * 2.0f * (spawn / 64.0f) - (float)Math.PI / 2.0f;
                 Vector2 v2Spawn = SoG.Utility.RadiansToVector2(fAngle);
                 Vector2 v2Center = new Vector2(320, 360);
 
@@ -88,7 +88,7 @@ namespace Bagmen
                     thorn.xAttackPhase.xStats.iBaseDamage += this.xSummerFae.xOwner.xBaseStats.iATK;
 
                 //So the thorn is removed correctly when the season changes back
-                (SoG.Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman).AddAffectedEntity(thorn);
+                (SoG.Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman).AddAffectedEntity(thorn);
 
                 // Only the 64th thorn leaves the spawning state. Instruction 1 arriving in between
                 // also sets the state to 0.
@@ -237,7 +237,7 @@ namespace Bagmen
                 for (int i = this.iThornsSpawned + 1; i <= 64; i++)
                 {
                     //Spawn thorns
-                    float fAngle = (float)Math.PI * 2.0f * ((float)i / 64.0f) - (float)Math.PI / 2.0f;
+                    float fAngle = (float)Math.PI * 2.0f * (i / 64.0f) - (float)Math.PI / 2.0f;
                     Vector2 v2Spawn = SoG.Utility.RadiansToVector2(fAngle);
                     Vector2 v2Center = new Vector2(320, 360);
 
@@ -245,7 +245,7 @@ namespace Bagmen
                     thorn.xCollisionComponent.DeactivateGroup(SoG.CollisionComponent.ColliderGroup.Combat);
                     thorn.xCollisionComponent.ChangeColliderLayer(SoG.Utility.CreateIntMask(new int[] { 1, 30 }));
 
-                    (SoG.Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman).AddAffectedEntity(thorn);
+                    (SoG.Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman).AddAffectedEntity(thorn);
                     thorn.xAttackPhase.xStats.iBaseDamage = 40;
 
                     if (SoG.CAS.CurrentZone == SoG.Level.ZoneEnum.ArenaBossRefightBaseLevel)
@@ -308,7 +308,7 @@ namespace Bagmen
             #region fall
             else if (byInstructionID == 3)
             {
-                SeasonChangeBagman bag = SoG.Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman;
+                SeasonChangeBagman bag = SoG.Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman;
                 bag.ChangeSeason(SoG.RenderMaster.PlayfieldRenderPass.Season_Fall, new Vector2(303, 320));
             }
             #endregion
@@ -323,7 +323,7 @@ namespace Bagmen
                 // Changes the season back only if it is currently fall.
                 if(SoG.RenderMaster.enPlayfieldPassOne == SoG.RenderMaster.PlayfieldRenderPass.Season_Fall)
                 {
-                    SeasonChangeBagman bag = SoG.Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman;
+                    SeasonChangeBagman bag = SoG.Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman;
                     bag.ChangeSeason(SoG.RenderMaster.PlayfieldRenderPass.Season_Summer, xSummerFae.xOwner.xTransform.v2Pos);
                 }
             }

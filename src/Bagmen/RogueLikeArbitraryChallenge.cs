@@ -162,7 +162,7 @@ namespace Bagmen
                     OpenBlockades();
                     foreach(SoG.Collider item in lcolCageColliders)
                         item.bIsActive = false;
-                    SendNetworkInstruction((byte)2);
+                    SendNetworkInstruction(2);
                 }
             }
         }

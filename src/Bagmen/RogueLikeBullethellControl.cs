@@ -149,7 +149,7 @@ namespace Bagmen
 
             // The machine sprite sits 94 units below v2Source. The intro then lifts it 104 units,
             // above the source.
-            xBulletHellMachine = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Source + new Vector2(0.0f, 94.0f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BulletHellMachine, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+            xBulletHellMachine = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Source + new Vector2(0.0f, 94.0f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BulletHellMachine, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             rand = new System.Random(SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.iRandSeed);
         }
 
@@ -160,7 +160,7 @@ namespace Bagmen
                 // Instruction 3 is a rocket. The params are position x and y, direction x and y,
                 // end target x and y, velocity, and spell ID, the same order
                 // SendNetworkInstruction uses in FireRocket.
-                if (byInstructionID == (byte)3)
+                if (byInstructionID == 3)
                     FireRocket(new Vector2(afParams[0], afParams[1]), new Vector2(afParams[2], afParams[3]), new Vector2(afParams[4], afParams[5]), afParams[6], (ushort)afParams[7]);
             }
         }
@@ -326,7 +326,7 @@ namespace Bagmen
                         // A nonzero fStartRot turns the ring with the counter by counter /
                         // fStartRot radians, signed by iRotationDirection. For example, -30 at
                         // tick 300 offsets every bullet by -10 radians. Zero gives a fixed ring.
-                        FireOrbitBullet(xPrefab.iRotationDirection, -((float)Math.PI) + fAngle + (xPrefab.fStartRot != 0.0f ? iBulletHellCounter / (float)(xPrefab.fStartRot) : 0.0f) * xPrefab.iRotationDirection, 0.0025f, 1.0f);
+                        FireOrbitBullet(xPrefab.iRotationDirection, -((float)Math.PI) + fAngle + (xPrefab.fStartRot != 0.0f ? iBulletHellCounter / xPrefab.fStartRot : 0.0f) * xPrefab.iRotationDirection, 0.0025f, 1.0f);
                     }
                 }
             }
@@ -582,7 +582,7 @@ namespace Bagmen
             // the same rocket.
             if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
             {
-                SendNetworkInstruction((byte)3, v2Pos.X, v2Pos.Y, v2Dir.X, v2Dir.Y, v2EndTarget.X, v2EndTarget.Y, fVelocity, xRocket.iID);
+                SendNetworkInstruction(3, v2Pos.X, v2Pos.Y, v2Dir.X, v2Dir.Y, v2EndTarget.X, v2EndTarget.Y, fVelocity, xRocket.iID);
             }
         }
 
@@ -674,7 +674,7 @@ namespace Bagmen
             // v2Source itself.
             Vector2 v2Pos = v2Source - new Vector2(0.0f, 10.0f);
 
-            SoG._EnemySpells_GenericOrbitBullet xBullet = (SoG._EnemySpells_GenericOrbitBullet)SoG.Program.GetTheGame()._EntityMaster_AddSpellInstance(SoG.SpellCodex.SpellTypes._EnemySpells_GenericOrbit, this, v2Pos, true, new float[] { (float)iRotDir, fRotStart, fRotVelocity, 0.0f, fDistanceVelocity, v2Pos.X, v2Pos.Y });
+            SoG._EnemySpells_GenericOrbitBullet xBullet = (SoG._EnemySpells_GenericOrbitBullet)SoG.Program.GetTheGame()._EntityMaster_AddSpellInstance(SoG.SpellCodex.SpellTypes._EnemySpells_GenericOrbit, this, v2Pos, true, new float[] { iRotDir, fRotStart, fRotVelocity, 0.0f, fDistanceVelocity, v2Pos.X, v2Pos.Y });
             
             xBullet.xSpellOwner = this;
             xBullet.fCurRot = fRotStart;

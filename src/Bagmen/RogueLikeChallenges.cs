@@ -513,7 +513,7 @@ namespace Bagmen
             if (lxDefeatOrder.Count > 1)
             {
                 x.xBaseStats.bUltimateGuard = true;
-                SortedAnimated xObj = Program.game._EffectMaster_AddEffect(new SortedAnimated(x.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ShieldEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xObj = Program.game._EffectMaster_AddEffect(new SortedAnimated(x.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ShieldEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xObj.xRenderComponent.fVirtualHeight += x.xRenderComponent.fVirtualHeight;
                 xObj.xRenderComponent.xTransform = x.xTransform;
                 xObj.xTransform = x.xTransform;

@@ -56,7 +56,7 @@ namespace Bagmen
       this.xFinalChest.colInteractCollider.ibitLayers = 2;
       this.xFinalChest.enMainDrop = SoG.ItemCodex.ItemTypes._Special_EssenceInFinalChest;
       // One essence for each equipped catalyst plus one, so 3 catalysts give 4.
-      this.xFinalChest.iAmount = (ushort) ((int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped + 1);
+      this.xFinalChest.iAmount = (ushort) (CAS.WorldRogueLikeData.byCatalystsEquipped + 1);
       this.lv2TorchPoses = new List<Vector2>();
       this.lv2TorchPoses.Add(new Vector2(422f, 457f));
       this.lv2TorchPoses.Add(new Vector2(483f, 457f));
@@ -76,18 +76,18 @@ namespace Bagmen
       // flags at 217 and 229 stop the same pair from being lit again every frame.
       SoG.Program.game.xGameSessionData.hsActiveStringFlags.Remove("tch1");
       SoG.Program.game.xGameSessionData.hsActiveStringFlags.Remove("tch2");
-      this.colFirstTorches = (Collider) new BoxCollider(439, 525, 27, 18);
-      this.colSecondTorches = (Collider) new BoxCollider(414, 487, 79, 20);
+      this.colFirstTorches = new BoxCollider(439, 525, 27, 18);
+      this.colSecondTorches = new BoxCollider(414, 487, 79, 20);
       this.colSecondTorches.ibitLayers = 2;
       // Version 0 is the finish-run gate, chosen when the score multiplier is below 1. Version 1
       // leads to the bishop arena (fewer than 3 catalysts) and version 2 to the Elmevo arena
       // (exactly 3). With more than 3 catalysts no branch matches, and the previous value is kept
       // (0 on a fresh object).
-      if ((double) SoG.CAS.RogueLikeSession.fScoreMultiplierInRun < 1.0)
+      if (CAS.RogueLikeSession.fScoreMultiplierInRun < 1.0)
         this.iPortalVersion = 0;
-      else if ((int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped < 3)
+      else if (CAS.WorldRogueLikeData.byCatalystsEquipped < 3)
         this.iPortalVersion = 1;
-      else if ((int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped == 3)
+      else if (CAS.WorldRogueLikeData.byCatalystsEquipped == 3)
         this.iPortalVersion = 2;
       if (this.iOverridePortalVersion >= 0)
         this.iPortalVersion = this.iOverridePortalVersion;
@@ -97,12 +97,12 @@ namespace Bagmen
         sPortalTexture = "ElmevoGateSpace";
         // The target arena is preloaded once a player reaches the first torch collider, so zoning
         // through the portal later is quicker.
-        SoG.Program.game.xLevelMaster.lxSceneTriggers.Add((ITrigger) new PreLoadZoneTrigger(Level.ZoneEnum.RogueLike_BishopBattleArena, Level.WorldRegion.Ascension, "", this.colFirstTorches));
+        SoG.Program.game.xLevelMaster.lxSceneTriggers.Add(new PreLoadZoneTrigger(Level.ZoneEnum.RogueLike_BishopBattleArena, Level.WorldRegion.Ascension, "", this.colFirstTorches));
       }
       else if (this.iPortalVersion == 2)
       {
         sPortalTexture = "ElmevoGateDarkBlue";
-        SoG.Program.game.xLevelMaster.lxSceneTriggers.Add((ITrigger) new PreLoadZoneTrigger(Level.ZoneEnum.RogueLike_ElmevoBattleArena, Level.WorldRegion.Ascension, "", this.colFirstTorches));
+        SoG.Program.game.xLevelMaster.lxSceneTriggers.Add(new PreLoadZoneTrigger(Level.ZoneEnum.RogueLike_ElmevoBattleArena, Level.WorldRegion.Ascension, "", this.colFirstTorches));
       }
       SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture);
       for (int index = 0; index < 3; ++index)
@@ -127,9 +127,9 @@ namespace Bagmen
         Dictionary<ushort, SoG.Animation> dictionary = new Dictionary<ushort, SoG.Animation>();
         // Animation 10 is the single idle frame of the marker. Animation 11 plays the 12-frame
         // placed sequence and clamps on its last frame.
-        dictionary.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sCatalystColor + "/Placed"), Vector2.Zero, 4, 1, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
-        dictionary.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sCatalystColor + "/Placed"), Vector2.Zero, 4, 12, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
-        SortedAnimated sortedAnimated = SoG.SortedAnimated.CreateChameleon(zero, (ushort) 10, dictionary);
+        dictionary.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sCatalystColor + "/Placed"), Vector2.Zero, 4, 1, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
+        dictionary.Add(11, new SoG.Animation(11, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Arcadia/Catalysts/" + sCatalystColor + "/Placed"), Vector2.Zero, 4, 12, 21, 25, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true));
+        SortedAnimated sortedAnimated = SoG.SortedAnimated.CreateChameleon(zero, 10, dictionary);
         sortedAnimated.bDestroyAtEnd = false;
         SoG.Program.game._EffectMaster_AddEffect(sortedAnimated);
         if (index == 0)
@@ -146,9 +146,9 @@ namespace Bagmen
       Dictionary<ushort, SoG.Animation> dictionary = new Dictionary<ushort, SoG.Animation>();
       // Animation 10 plays the ignition frames once, then 11 loops from frame 11 onward.
       // Instruction 11 jumps to frame 11 at start and replays itself at the end.
-      dictionary.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Torch/Blue"), new Vector2(9f, 15f), 4, 10, 18, 17, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
-      dictionary.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Torch/Blue"), new Vector2(9f, 15f), 5, 18, 18, 17, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 11f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
-      SortedAnimated sortedAnimated = SortedAnimated.CreateChameleon(v2, (ushort) 10, dictionary);
+      dictionary.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Torch/Blue"), new Vector2(9f, 15f), 4, 10, 18, 17, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+      dictionary.Add(11, new SoG.Animation(11, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Torch/Blue"), new Vector2(9f, 15f), 5, 18, 18, 17, 0, 0, 18, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 11f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+      SortedAnimated sortedAnimated = SortedAnimated.CreateChameleon(v2, 10, dictionary);
       sortedAnimated.bDestroyAtEnd = false;
       sortedAnimated.xRenderComponent.fVirtualHeight = fVirtualHeight;
       SoG.Program.game._EffectMaster_AddEffect(sortedAnimated);
@@ -208,21 +208,21 @@ namespace Bagmen
       {
         // Fall speed ramps up linearly to 1 px per frame over 40 frames. Starting from the -25
         // offset set at 378, landing takes roughly 45 frames.
-        float fFallSpeed = MathHelper.Min(1f, (float) this.iCutsceneCounter / 40f);
+        float fFallSpeed = MathHelper.Min(1f, iCutsceneCounter / 40f);
         List<SoG.PlayerView> infoSortedByNumber = SoG.Program.game._Players_GetPlayersSortedByNumber();
         bool bAllLanded = true;
         for (int index = 0; index < infoSortedByNumber.Count; ++index)
         {
           SoG.PlayerView infoView = infoSortedByNumber[index];
           infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y += fFallSpeed;
-          if ((double) infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y >= 0.0)
+          if (infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y >= 0.0)
           {
             infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y = 0.0f;
             // Only players still in the jump animation 2324 are switched to 2302 and lose their
             // shadow. dxxPlayerShadows must hold every player, which instruction 3 ensures.
             if (infoView.xEntity.xRenderComponent.iActiveAnimation == 2324)
             {
-              infoView.xEntity.xRenderComponent.SwitchAnimation((ushort) 2302, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+              infoView.xEntity.xRenderComponent.SwitchAnimation(2302, SoG.Animation.CancelOptions.IgnoreIfPlaying);
               this.dxxPlayerShadows[infoView].Unregister();
             }
           }
@@ -285,7 +285,7 @@ namespace Bagmen
         }
         if (this.iPortalCounter == 80)
         {
-          SoG.Program.game.xCollisionMaster.RegisterStaticCollider((Collider) new BoxCollider(379, 272, 144, 115));
+          SoG.Program.game.xCollisionMaster.RegisterStaticCollider(new BoxCollider(379, 272, 144, 115));
           // During replay playback no teleport field is created, so playback never zones or ends
           // the run by itself.
           if (!this.bInReplay)
@@ -304,7 +304,7 @@ namespace Bagmen
               teleportField.SetInfo(Level.ZoneEnum.RogueLike_BishopBattleArena, 0, new SoG.PlayerView());
             else
               teleportField.SetInfo(Level.ZoneEnum.RogueLike_ElmevoBattleArena, 0, new SoG.PlayerView());
-            teleportField.colInteractCollider = (Collider) new BoxCollider(interactRect);
+            teleportField.colInteractCollider = new BoxCollider(interactRect);
             teleportField.colInteractCollider.ibitLayers = 1;
             teleportField.xDistortedRC.fVirtualHeight = 0.0f;
             // Both renderers of the teleport field are removed; the portal effect drawn at
@@ -334,14 +334,14 @@ namespace Bagmen
 
     public override void OnInstruction(byte byInstructionID, params float[] afParams)
     {
-      if ((int) byInstructionID == 0)
+      if (byInstructionID == 0)
       {
         this.iPortalState = 1;
-        if ((double) SoG.CAS.RogueLikeSession.fScoreMultiplierInRun < 1.0)
+        if (CAS.RogueLikeSession.fScoreMultiplierInRun < 1.0)
           this.iPortalVersion = 0;
-        else if ((int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped < 3)
+        else if (CAS.WorldRogueLikeData.byCatalystsEquipped < 3)
           this.iPortalVersion = 1;
-        else if ((int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped == 3)
+        else if (CAS.WorldRogueLikeData.byCatalystsEquipped == 3)
           this.iPortalVersion = 2;
         if (this.iOverridePortalVersion >= 0)
           this.iPortalVersion = this.iOverridePortalVersion;
@@ -352,16 +352,16 @@ namespace Bagmen
           sPortalTexture = "ElmevoGateDarkBlue";
         Dictionary<ushort, SoG.Animation> dictionary1 = new Dictionary<ushort, SoG.Animation>();
         // The portal opens over 17 frames, then loops starting at frame 18 of animation 11.
-        dictionary1.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture), new Vector2(49f, 103f), 4, 17, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
-        dictionary1.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture), new Vector2(49f, 103f), 4, 35, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
-        SortedAnimated sortedAnimated1 = SortedAnimated.CreateChameleon(new Vector2(450f, 395f), (ushort) 10, dictionary1);
+        dictionary1.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture), new Vector2(49f, 103f), 4, 17, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+        dictionary1.Add(11, new SoG.Animation(11, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/" + sPortalTexture), new Vector2(49f, 103f), 4, 35, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+        SortedAnimated sortedAnimated1 = SortedAnimated.CreateChameleon(new Vector2(450f, 395f), 10, dictionary1);
         sortedAnimated1.bDestroyAtEnd = false;
         sortedAnimated1.xRenderComponent.fVirtualHeight = -10f;
         SoG.Program.game._EffectMaster_AddEffect(sortedAnimated1);
         Dictionary<ushort, SoG.Animation> dictionary2 = new Dictionary<ushort, SoG.Animation>();
-        dictionary2.Add((ushort) 10, new SoG.Animation((ushort) 10, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/Stencil"), new Vector2(49f, 103f), 4, 17, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
-        dictionary2.Add((ushort) 11, new SoG.Animation((ushort) 11, (byte) 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/Stencil"), new Vector2(49f, 103f), 4, 35, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
-        SortedAnimated sortedAnimated2 = SortedAnimated.CreateChameleon(new Vector2(450f, 395f), (ushort) 10, dictionary2);
+        dictionary2.Add(10, new SoG.Animation(10, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/Stencil"), new Vector2(49f, 103f), 4, 17, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+        dictionary2.Add(11, new SoG.Animation(11, 2, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/Stencil"), new Vector2(49f, 103f), 4, 35, 99, 108, 0, 0, 12, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true, new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18f)), new SoG.AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11f))));
+        SortedAnimated sortedAnimated2 = SortedAnimated.CreateChameleon(new Vector2(450f, 395f), 10, dictionary2);
         sortedAnimated2.bDestroyAtEnd = false;
         SoG.Program.game._EffectMaster_AddEffect(sortedAnimated2);
         // The stencil is kept alive but not drawn itself; it is handed to GoddessPortalRC below as
@@ -369,31 +369,31 @@ namespace Bagmen
         sortedAnimated2.xRenderComponent.Unregister();
         if (this.iPortalVersion == 0)
         {
-          SoG.CAS.RogueLikeSession.byRunFinishCode = (byte) 1;
+          SoG.CAS.RogueLikeSession.byRunFinishCode = 1;
           this.xPortalRC = new GoddessPortalRC(sortedAnimated2.xTransform.v2Pos, sortedAnimated2.xRenderComponent, SoG.CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/Chestfloor/Portal/ArcadiaBkg"), new Vector2(451f, 348f));
           // The portal render shares the gate effect's transform, so both stay aligned.
           this.xPortalRC.xTransform = sortedAnimated1.xTransform;
           this.xPortalRC.fTextureRotation = 0.0f;
-          SoG.Program.game.xRenderMaster.RegisterSortedRenderComponent((RenderComponent) this.xPortalRC);
+          SoG.Program.game.xRenderMaster.RegisterSortedRenderComponent(xPortalRC);
           // One unit above the gate effect in virtual height, so it sorts consistently against the
           // gate.
           this.xPortalRC.fVirtualHeight = sortedAnimated1.xRenderComponent.fVirtualHeight + 1f;
         }
         else if (this.iPortalVersion == 1)
         {
-          SoG.CAS.RogueLikeSession.byRunFinishCode = (byte) 2;
+          SoG.CAS.RogueLikeSession.byRunFinishCode = 2;
           this.xPortalRC = new GoddessPortalRC(sortedAnimated2.xTransform.v2Pos, sortedAnimated2.xRenderComponent, SoG.CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Tessen/Sky4"), new Vector2(458f, 440f));
           this.xPortalRC.xTransform = sortedAnimated1.xTransform;
-          SoG.Program.game.xRenderMaster.RegisterSortedRenderComponent((RenderComponent) this.xPortalRC);
+          SoG.Program.game.xRenderMaster.RegisterSortedRenderComponent(xPortalRC);
           this.xPortalRC.fTextureRotation = 5000f;
           this.xPortalRC.fVirtualHeight = sortedAnimated1.xRenderComponent.fVirtualHeight + 1f;
         }
         else if (this.iPortalVersion == 2)
-          SoG.CAS.RogueLikeSession.byRunFinishCode = (byte) 4;
+          SoG.CAS.RogueLikeSession.byRunFinishCode = 4;
         // Records instruction 6 with the chosen version, so playback reaches 404 and reproduces
         // this exact portal.
         if (SoG.CAS.RecordingReplay != null)
-          SoG.CAS.RecordingReplay.RecordRunInstructionOnBagman(this.byID, (byte) 6, (float) this.iPortalVersion);
+          SoG.CAS.RecordingReplay.RecordRunInstructionOnBagman(this.byID, 6, iPortalVersion);
         // Playback neither counts toward iTimesReachedChestIsland nor touches local stats.
         if (SoG.CAS.PlayingReplay != null)
           return;
@@ -406,33 +406,33 @@ namespace Bagmen
       }
       else
       {
-        if ((int) byInstructionID == 1)
+        if (byInstructionID == 1)
         {
           this.iTorchGoCounter = 1;
           SoG.CAS.SoundSystem.PlayInterfaceCue("GoddessChestOpen");
         }
-        else if ((int) byInstructionID == 2)
+        else if (byInstructionID == 2)
         {
           // afParams[0] selects the marker: 0 green, 1 blue, 2 red. A marker switches to its
           // placed animation only if at least index+1 catalysts are equipped; otherwise nothing
           // happens.
-          if ((double) afParams[0] == 0.0 && (int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped > 0)
+          if (afParams[0] == 0.0 && CAS.WorldRogueLikeData.byCatalystsEquipped > 0)
           {
-            this.xGreenCatalyst.xRenderComponent.AsAnimated().SwitchAnimation((ushort) 11);
+            this.xGreenCatalyst.xRenderComponent.AsAnimated().SwitchAnimation(11);
             return;
           }
-          if ((double) afParams[0] == 1.0 && (int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped > 1)
+          if (afParams[0] == 1.0 && CAS.WorldRogueLikeData.byCatalystsEquipped > 1)
           {
-            this.xBlueCatalyst.xRenderComponent.AsAnimated().SwitchAnimation((ushort) 11);
+            this.xBlueCatalyst.xRenderComponent.AsAnimated().SwitchAnimation(11);
             return;
           }
-          if ((double) afParams[0] == 2.0 && (int) SoG.CAS.WorldRogueLikeData.byCatalystsEquipped > 2)
+          if (afParams[0] == 2.0 && CAS.WorldRogueLikeData.byCatalystsEquipped > 2)
           {
-            this.xRedCatalyst.xRenderComponent.AsAnimated().SwitchAnimation((ushort) 11);
+            this.xRedCatalyst.xRenderComponent.AsAnimated().SwitchAnimation(11);
             return;
           }
         }
-        else if ((int) byInstructionID == 3)
+        else if (byInstructionID == 3)
         {
           this.iCutsceneState = 1;
           this.iCutsceneCounter = 0;
@@ -442,18 +442,18 @@ namespace Bagmen
             // offset back to 0.
             infoView.xEntity.xRenderComponent.v2OffsetRenderPos.Y = -25f;
             StaticRenderComponent renderComponent = new StaticRenderComponent(SoG.CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Temple/Marauder/Jump/Shadow"), infoView.xEntity.xTransform);
-            SoG.Program.game.xRenderMaster.RegisterShadowLayer((RenderComponent) renderComponent, (byte) 60);
+            SoG.Program.game.xRenderMaster.RegisterShadowLayer(renderComponent, 60);
             renderComponent.fAlpha = 0.52f;
             renderComponent.v2OffsetRenderPos.Y = -1f;
             renderComponent.v2Scale = new Vector2(0.7f, 0.85f);
             this.dxxPlayerShadows[infoView] = renderComponent;
           }
         }
-        else if ((int) byInstructionID == 4)
+        else if (byInstructionID == 4)
         {
           return;
         }
-        else if ((int) byInstructionID == 5)
+        else if (byInstructionID == 5)
         {
           // Aborts the cutscene: offsets are reset and every shadow is unregistered, whatever
           // state was reached.
@@ -465,7 +465,7 @@ namespace Bagmen
         }
         else
         {
-          if ((int) byInstructionID != 6)
+          if (byInstructionID != 6)
             return;
           this.xFinalChest.InteractedWith(SoG.CAS.LocalPlayer);
           // This is the replay path for the record made at 338. The override makes the same portal
@@ -473,7 +473,7 @@ namespace Bagmen
           // then rebuilds the portal. That call passes no params, and instruction 0 never reads
           // afParams.
           this.iOverridePortalVersion = (int) afParams[0];
-          this.OnInstruction((byte) 0);
+          this.OnInstruction(0);
         }
       }
     }

@@ -30,7 +30,7 @@ namespace Bagmen
 			public void CreateElmevoOverlayFingers()
 			{
 
-				SortedAnimated zEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevoEndHand.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Crush/FingersAbove"), new Vector2(54, 62), 4, 1, 104, 82, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false)));
+				SortedAnimated zEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevoEndHand.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Crush/FingersAbove"), new Vector2(54, 62), 4, 1, 104, 82, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false)));
 				zEffect.xRenderComponent.fVirtualHeight = 40;
 
 			}
@@ -39,7 +39,7 @@ namespace Bagmen
 			{
 
 
-				SortedAnimated zEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevoEndHand.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Crush/Effect"), new Vector2(126, 57), 4, 8, 249, 70, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false)));
+				SortedAnimated zEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevoEndHand.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Crush/Effect"), new Vector2(126, 57), 4, 8, 249, 70, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false)));
                 zEffect.xRenderComponent.fVirtualHeight = 10;
                 
                 // The zoom target is the hand's world position.
@@ -72,7 +72,7 @@ namespace Bagmen
 
 				dsxAnimations[0] = new Animation(0, 0, zTexture, new Vector2(), 4, 1, zTexture.Width, zTexture.Height, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, null);
 
-				_Effect_MovingAnimated xMovingAnimated = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, 0, dsxAnimations, v2DirSpeed, 10000, 0, new Vector2(fAcceleration), RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated xMovingAnimated = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, 0, dsxAnimations, v2DirSpeed, 10000, 0, new Vector2(fAcceleration), RenderMaster.SubRenderLayer.Unregistered));
 				xMovingAnimated.bDestroyAtEnd = false;
 
 				return xMovingAnimated;
@@ -209,7 +209,7 @@ namespace Bagmen
 
 					// The spot is picked by the entity's server number, while the sounds further
 					// down are picked by the byNumber parameter.
-					Vector2 v2Pos = lvPos[(int)xView.xEntity.byPlayerNumberOnServer] + v2BazaarOffset;
+					Vector2 v2Pos = lvPos[xView.xEntity.byPlayerNumberOnServer] + v2BazaarOffset;
 
 					// SetBoth is used so that the teleport does not look like movement from the
 					// old position.

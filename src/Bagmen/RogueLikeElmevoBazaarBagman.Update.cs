@@ -418,7 +418,7 @@ namespace Bagmen
                                                                                  (new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.AttackFrame, 25)));
                                     }
 
-                                    xElmevoSpawnBall = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center,
+                                    xElmevoSpawnBall = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Center,
                                         0, dixAnim));
                                     {
                                         Program.game.xCutsceneMaster.bBreak = false;
@@ -428,7 +428,7 @@ namespace Bagmen
                                 {
                                     // fPct is the share of pieces already absorbed. With 30 pieces
                                     // at the start and 20 left, it is 1 − 20/30 ≈ 0.33.
-                                    float fPct = 1 - ((float)lxElmevoPieces.Count / (float)iElmevoEndParticleStartNum);
+                                    float fPct = 1 - (lxElmevoPieces.Count / (float)iElmevoEndParticleStartNum);
 
                                     // The else-if allows at most one animation step per arrival.
                                     // The iActiveAnimation checks stop a stage from being
@@ -472,7 +472,7 @@ namespace Bagmen
 
                             xElmevoSpawnBall.bToBeDestroyed = true;
 
-                            SortedAnimated xShow = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevoSpawnBall.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/PlatformBreak/NovaTop"), new Vector2(43, 20),
+                            SortedAnimated xShow = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevoSpawnBall.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/PlatformBreak/NovaTop"), new Vector2(43, 20),
                                 4, 6, 43 * 2, 21 * 2, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
                             // The top half of the nova is moved above everything while the bottom
                             // half stays in the default layer.
@@ -549,7 +549,7 @@ namespace Bagmen
                                         4, 3, 33, 21, 0, 0, 3, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                                 }
 
-                                xElmevoBlastHole = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos,
+                                xElmevoBlastHole = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos,
                                     0, dixAnim));
                                 // The hole stays on its last frame until state 1004 ends and
                                 // destroys it.
@@ -581,14 +581,14 @@ namespace Bagmen
                                         { xEffect = SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RockMedium; }
                                         else if (CrackNum == 1)
                                         { xEffect = SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RockBig; }
-                                        _Effect_MovingAnimated xEnd = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RanPos, xEffect, new Vector2(0, 6), 300, 0, 1.01f, RenderMaster.SubRenderLayer.Background));
+                                        _Effect_MovingAnimated xEnd = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RanPos, xEffect, new Vector2(0, 6), 300, 0, 1.01f, RenderMaster.SubRenderLayer.Background));
                                         Program.game.xRenderMaster.MoveBeforeOther(Program.game.xRenderMaster.lxBackground, xEnd.xRenderComponent, xGBBM.rcBackground);
                                     }
                                 }
 
                                 // The blast is repeated lower down and mirrored vertically, 160 px
                                 // below the hole.
-                                SortedAnimated xEndBottom = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos + new Vector2(0, 222 - 62), SortedAnimated.SortedAnimatedEffects.ExplosionPetCatchBlastoff, RenderMaster.SubRenderLayer.Background, Level.WorldRegion.NotLoaded));
+                                SortedAnimated xEndBottom = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos + new Vector2(0, 222 - 62), SortedAnimated.SortedAnimatedEffects.ExplosionPetCatchBlastoff, RenderMaster.SubRenderLayer.Background, Level.WorldRegion.NotLoaded));
                                 xEndBottom.xRenderComponent.enSpriteEffect = SpriteEffects.FlipVertically;
                                 Program.game.xRenderMaster.MoveBeforeOther(Program.game.xRenderMaster.lxBackground, xEndBottom.xRenderComponent, xGBBM.rcBackground);
                             }
@@ -639,7 +639,7 @@ namespace Bagmen
                                 { xEffect = SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RockMedium; }
                                 else if (CrackNum == 1)
                                 { xEffect = SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RockBig; }
-                                _Effect_MovingAnimated xEnd = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RanPos, xEffect, new Vector2(0, 1), 300, 0, 1.01f, RenderMaster.SubRenderLayer.Background));
+                                _Effect_MovingAnimated xEnd = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RanPos, xEffect, new Vector2(0, 1), 300, 0, 1.01f, RenderMaster.SubRenderLayer.Background));
                                 ElmevoBattleBagman xGBBM = Program.game._EntityMaster_GetBagmanOfType<ElmevoBattleBagman>();
                                 Program.game.xRenderMaster.MoveBeforeOther(Program.game.xRenderMaster.lxBackground, xEnd.xRenderComponent, xGBBM.rcBackground);
                             }
@@ -668,7 +668,7 @@ namespace Bagmen
                                             dixCustomAnim[Index] = new Animation(NumFrames, ID, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/Cracks/CrackA"), v2FrameSize,
                                                 4, 17, 65, 98, ContinueXAtCertainIndex, ContinueYAtCertainIndex, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                            SortedAnimated xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(176, 217), Index, dixCustomAnim));
+                                            SortedAnimated xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(176, 217), Index, dixCustomAnim));
                                             // Crack sprites are kept after their animation ends
                                             // and are only removed at frame 230.
                                             xCurrentEffect.bDestroyAtEnd = false;
@@ -679,7 +679,7 @@ namespace Bagmen
                                             dixCustomAnim[Index] = new Animation(NumFrames, ID, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/Cracks/CrackB"), v2FrameSize,
                                                 4, 15, 115, 80, ContinueXAtCertainIndex, ContinueYAtCertainIndex, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                            SortedAnimated xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(353, 230), Index, dixCustomAnim));
+                                            SortedAnimated xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(353, 230), Index, dixCustomAnim));
                                             xCurrentEffect.bDestroyAtEnd = false;
                                             lxCracksAndPieces.Add(xCurrentEffect);
                                         }
@@ -688,7 +688,7 @@ namespace Bagmen
                                             dixCustomAnim[Index] = new Animation(NumFrames, ID, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/Cracks/CrackC"), v2FrameSize,
                                                 4, 19, 115, 86, ContinueXAtCertainIndex, ContinueYAtCertainIndex, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                            SortedAnimated xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(262, 178), Index, dixCustomAnim));
+                                            SortedAnimated xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(262, 178), Index, dixCustomAnim));
                                             xCurrentEffect.bDestroyAtEnd = false;
                                             lxCracksAndPieces.Add(xCurrentEffect);
                                         }
@@ -697,7 +697,7 @@ namespace Bagmen
                                             dixCustomAnim[Index] = new Animation(NumFrames, ID, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/Cracks/CrackD"), v2FrameSize,
                                                 4, 14, 90, 41, ContinueXAtCertainIndex, ContinueYAtCertainIndex, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                            SortedAnimated xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(179, 165), Index, dixCustomAnim));
+                                            SortedAnimated xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(179, 165), Index, dixCustomAnim));
                                             xCurrentEffect.bDestroyAtEnd = false;
                                             lxCracksAndPieces.Add(xCurrentEffect);
                                         }
@@ -706,7 +706,7 @@ namespace Bagmen
                                             dixCustomAnim[Index] = new Animation(NumFrames, ID, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/Cracks/CrackE"), v2FrameSize,
                                                 4, 11, 69, 74, ContinueXAtCertainIndex, ContinueYAtCertainIndex, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                            SortedAnimated xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(269, 113), Index, dixCustomAnim));
+                                            SortedAnimated xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(269, 113), Index, dixCustomAnim));
                                             xCurrentEffect.bDestroyAtEnd = false;
                                             lxCracksAndPieces.Add(xCurrentEffect);
                                         }
@@ -715,7 +715,7 @@ namespace Bagmen
                                             dixCustomAnim[Index] = new Animation(NumFrames, ID, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/Cracks/CrackF"), v2FrameSize,
                                                 4, 17, 92, 65, ContinueXAtCertainIndex, ContinueYAtCertainIndex, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                            SortedAnimated xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(375, 109), Index, dixCustomAnim));
+                                            SortedAnimated xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(375, 109), Index, dixCustomAnim));
                                             xCurrentEffect.bDestroyAtEnd = false;
                                             lxCracksAndPieces.Add(xCurrentEffect);
                                         }
@@ -745,21 +745,21 @@ namespace Bagmen
                                         4, 1, 73, 92, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                                 }
 
-                                SortedAnimated xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(165, 223), 0, dixAnim));
+                                SortedAnimated xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(165, 223), 0, dixAnim));
                                 xCurrentEffect.bDestroyAtEnd = false;
                                 lxCracksAndPieces.Add(xCurrentEffect);
 
                                 dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/PartB"), new Vector2(0, 0),
                                         4, 1, 118, 73, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(353, 242), 0, dixAnim));
+                                xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(353, 242), 0, dixAnim));
                                 xCurrentEffect.bDestroyAtEnd = false;
                                 lxCracksAndPieces.Add(xCurrentEffect);
 
                                 dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/PartC"), new Vector2(0, 0),
                                         4, 1, 200, 145, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(175, 170), 0, dixAnim));
+                                xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(175, 170), 0, dixAnim));
                                 xCurrentEffect.bDestroyAtEnd = false;
                                 lxCracksAndPieces.Add(xCurrentEffect);
                                 SortedAnimated xRealPlatform = xCurrentEffect;
@@ -767,28 +767,28 @@ namespace Bagmen
                                 dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/PartD"), new Vector2(0, 0),
                                         4, 1, 222, 185, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(268, 108), 0, dixAnim));
+                                xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(268, 108), 0, dixAnim));
                                 xCurrentEffect.bDestroyAtEnd = false;
                                 lxCracksAndPieces.Add(xCurrentEffect);
 
                                 dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/PartE"), new Vector2(0, 0),
                                         4, 1, 176, 126, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(158, 108), 0, dixAnim));
+                                xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(158, 108), 0, dixAnim));
                                 xCurrentEffect.bDestroyAtEnd = false;
                                 lxCracksAndPieces.Add(xCurrentEffect);
 
                                 dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/PartF"), new Vector2(0, 0),
                                         4, 1, 92, 89, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(379, 108), 0, dixAnim));
+                                xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(379, 108), 0, dixAnim));
                                 xCurrentEffect.bDestroyAtEnd = false;
                                 lxCracksAndPieces.Add(xCurrentEffect);
 
                                 dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/ElmevoPlatform/PartCBehind"), new Vector2(0, 0),
                                         4, 1, 200, 145, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
-                                xCurrentEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(175, 170), 0, dixAnim));
+                                xCurrentEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(175, 170), 0, dixAnim));
                                 xCurrentEffect.bDestroyAtEnd = false;
                                 // The behind layer shares PartC's transform, so it always moves
                                 // with PartC.
@@ -973,10 +973,10 @@ namespace Bagmen
 
                             for (int i = 0; i < xFakePos.Count; i++)
                             {
-                                SortedAnimated xS = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xFakePos[i], SortedAnimated.SortedAnimatedEffects.ExplosionMossSpore, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                SortedAnimated xS = Program.game._EffectMaster_AddEffect(new SortedAnimated(xFakePos[i], SortedAnimated.SortedAnimatedEffects.ExplosionMossSpore, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 xS.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1f;
 
-                                xS = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xFakePos[i] + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (5f + (float)CAS.RandomInVisual.NextDouble() * 10f), SortedAnimated.SortedAnimatedEffects.PoofEffectD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                xS = Program.game._EffectMaster_AddEffect(new SortedAnimated(xFakePos[i] + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (5f + (float)CAS.RandomInVisual.NextDouble() * 10f), SortedAnimated.SortedAnimatedEffects.PoofEffectD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 xS.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1f;
 
                                 SortedAnimated.SortedAnimatedEffects xEffect = SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RockSmall;
@@ -986,7 +986,7 @@ namespace Bagmen
                                 else if (CrackNum == 1)
                                 { xEffect = SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RockBig; }
 
-                                _Effect_MovingAnimated xEnd = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xFakePos[i], xEffect,
+                                _Effect_MovingAnimated xEnd = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xFakePos[i], xEffect,
                                                                                             Utility.RandomizeVector2Direction(CAS.RandomInVisual), 200, 1, 1f, RenderMaster.SubRenderLayer.Sorted));
                                 // The moving rocks use fall variant 4. The lifetime is 200 frames.
                                 xEnd.iSlowFallVersion = 4;
@@ -1029,7 +1029,7 @@ namespace Bagmen
                     else if (iElmevoCutsceneState == 1005)
                     {
                         foreach (PlayerView xPlayer in Program.game.dixPlayers.Values)
-                        { xPlayer.xEntity.xTransform.v2Pos.Y += (float)Math.Min(8, iElmevoCutsceneCounter / 10f); }
+                        { xPlayer.xEntity.xTransform.v2Pos.Y += Math.Min(8, iElmevoCutsceneCounter / 10f); }
 
                         // With the ElmevoLanding1 flag, the scene fades to black at frame 40 and
                         // moves to state 1999. Without it, the giant-hand scene is set up.
@@ -1080,7 +1080,7 @@ namespace Bagmen
                                         4, 1, 199, 136, 0, 0, 3, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                                 }
 
-                                xElmevoEndBody = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevo.xTransform.v2Pos,
+                                xElmevoEndBody = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xElmevo.xTransform.v2Pos,
                                     0, dixAnim));
                                 xElmevoEndBody.xRenderComponent.cColor = Color.White * 0.6f;
                                 xElmevoEndBody.bDestroyAtEnd = false;
@@ -1106,7 +1106,7 @@ namespace Bagmen
                                     { fMaxPos += xPlayer.xEntity.xTransform.v2Pos.X; }
                                     fMaxPos /= Program.game.dixPlayers.Count;
 
-                                    xElmevoEndHand = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(fMaxPos, xElmevo.xTransform.v2Pos.Y + 26),
+                                    xElmevoEndHand = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(fMaxPos, xElmevo.xTransform.v2Pos.Y + 26),
                                         0, dixAnim));
                                     xElmevoEndHand.bDestroyAtEnd = false;
                                     xElmevoEndHand.xRenderComponent.fVirtualHeight = -40;
@@ -1116,7 +1116,7 @@ namespace Bagmen
                                     dixAnim[0].enSpriteEffect = SpriteEffects.FlipHorizontally;
                                     dixAnim[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Catch/Catch"), new Vector2(54, 49), 4, 8, 92, 69, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                                     dixAnim[1].enSpriteEffect = SpriteEffects.FlipHorizontally;
-                                    SortedAnimated xNewHand = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(479, 805),
+                                    SortedAnimated xNewHand = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(479, 805),
                                         0, dixAnim));
                                     xNewHand.bDestroyAtEnd = false;
                                     xNewHand.xRenderComponent.fVirtualHeight = -18;
@@ -1127,7 +1127,7 @@ namespace Bagmen
                                     dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Hand"), new Vector2(30, 39), 4, 1, 65, 64, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                                     // The extra hands are placed statically. Their bobbing comes
                                     // from the shared loop at the end of Update.
-                                    SortedAnimated xExtraHand = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(140 - 29, 180 + 557) + new Vector2(-14, -21), 0, dixAnim));
+                                    SortedAnimated xExtraHand = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(140 - 29, 180 + 557) + new Vector2(-14, -21), 0, dixAnim));
                                     xExtraHand.bDestroyAtEnd = false;
                                     xExtraHand.xRenderComponent.fVirtualHeight = -18;
                                     lxExtraElmevoHands.Add(xExtraHand);
@@ -1135,14 +1135,14 @@ namespace Bagmen
                                     dixAnim = new Dictionary<ushort, Animation>();
                                     dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Hand"), new Vector2(35, 39), 4, 1, 65, 64, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                                     dixAnim[0].enSpriteEffect = SpriteEffects.FlipHorizontally;
-                                    xExtraHand = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(534, 180 + 557) + new Vector2(4, -24), 0, dixAnim));
+                                    xExtraHand = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(534, 180 + 557) + new Vector2(4, -24), 0, dixAnim));
                                     xExtraHand.bDestroyAtEnd = false;
                                     xExtraHand.xRenderComponent.fVirtualHeight = -18;
                                     lxExtraElmevoHands.Add(xExtraHand);
 
                                     dixAnim = new Dictionary<ushort, Animation>();
                                     dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Catch/Catch"), new Vector2(54, 49), 4, 1, 92, 69, 92 * 2, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
-                                    xExtraHand = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(89 * 2, 664) + new Vector2(-9, -25), 0, dixAnim));
+                                    xExtraHand = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(89 * 2, 664) + new Vector2(-9, -25), 0, dixAnim));
                                     xExtraHand.bDestroyAtEnd = false;
                                     xExtraHand.xRenderComponent.fRotation = MathHelper.PiOver2;
                                     xExtraHand.xRenderComponent.fVirtualHeight = -18;
@@ -1151,7 +1151,7 @@ namespace Bagmen
                                     dixAnim = new Dictionary<ushort, Animation>();
                                     dixAnim[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Giga/Hands/Catch/Catch"), new Vector2(54, 49), 4, 1, 92, 69, 92 * 2, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                                     dixAnim[0].enSpriteEffect = SpriteEffects.FlipHorizontally;
-                                    xExtraHand = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(231 * 2, 664) + new Vector2(3, -46), 0, dixAnim));
+                                    xExtraHand = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(231 * 2, 664) + new Vector2(3, -46), 0, dixAnim));
                                     xExtraHand.bDestroyAtEnd = false;
                                     xExtraHand.xRenderComponent.fRotation = -MathHelper.PiOver2;
                                     xExtraHand.xRenderComponent.fVirtualHeight = -18;
@@ -1231,7 +1231,7 @@ namespace Bagmen
 
                                         // Players still in animations 73 to 76 (set when the
                                         // platform broke) switch to 87 once they land on the hand.
-                                        if (Utility.IsWithinRange((int)xP.xEntity.xRenderComponent.iActiveAnimation,
+                                        if (Utility.IsWithinRange(xP.xEntity.xRenderComponent.iActiveAnimation,
                                             73, 76))
                                         { xP.xEntity.xRenderComponent.SwitchAnimation(87, Animation.CancelOptions.IgnoreIfPlaying); }
                                     }
@@ -1412,7 +1412,7 @@ namespace Bagmen
 
                             // The spark light is created off-screen at (−100, −100) and placed on
                             // the next frame of state 1021.
-                            xFallingSparkBackLight = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100),
+                            xFallingSparkBackLight = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100),
                                 new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Endgame/FinalScene/LostSoul/LightC"), new Vector2(11, 11),
                                     4, 8, 22, 22, 0, 0, 15, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false)));
                             xFallingSparkBackLight.xRenderComponent.fAlpha = 1;
@@ -1496,7 +1496,7 @@ namespace Bagmen
                             }
                             else if (iElmevoCutsceneCounter % 8 == 4)
                             {
-                                SortedAnimated xFade = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2P + 2f * Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble(),
+                                SortedAnimated xFade = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2P + 2f * Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble(),
                                                                 SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, RenderMaster.SubRenderLayer.AboveAll, Level.WorldRegion.NotLoaded));
 
                                 Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xFade.xRenderComponent, 20, 40, xFade, 1, 0), true);
@@ -1602,7 +1602,7 @@ namespace Bagmen
                                     }
 
                                     Vector2 v2Pos = new Vector2(320, 379);
-                                    xZhamlaBebe = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnim));
+                                    xZhamlaBebe = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnim));
                                     xZhamlaBebe.bDestroyAtEnd = false;
                                     xZhamlaBebe.xRenderComponent.fVirtualHeight = 20;
                                     // The baby is registered under its NPC type so other code can
@@ -1612,7 +1612,7 @@ namespace Bagmen
                                     Program.game.xRenderMaster.RegisterAboveAllRenderComponent(xZhamlaBebe.xRenderComponent);
                                     xZhamlaBebe.xRenderComponent.fAlpha = 0f;
 
-                                    xZhamlaBebeNoShadow = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 5, dixAnim));
+                                    xZhamlaBebeNoShadow = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 5, dixAnim));
                                     xZhamlaBebeNoShadow.bDestroyAtEnd = false;
                                     xZhamlaBebeNoShadow.xRenderComponent.fVirtualHeight = 20;
                                     xZhamlaBebeNoShadow.xRenderComponent.Unregister();
@@ -1692,7 +1692,7 @@ namespace Bagmen
                                     // xSizou is reused for each character. The named-entity table
                                     // keeps each instance, and the variable ends up holding the
                                     // last one.
-                                    xSizou = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(700, 379), 1, dixAnim));
+                                    xSizou = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(700, 379), 1, dixAnim));
                                     xSizou.bDestroyAtEnd = false;
                                     Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Sizou] = xSizou;
 
@@ -1714,7 +1714,7 @@ namespace Bagmen
                                     dixAnim[3] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Tai Ming/Zone 1/Mentor/Arcade Ending/Walk/Right"), new Vector2(11, 31),
                                     5, 8, 11 * 2, 35 * 1, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-                                    xSizou = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(700, 386), 1, dixAnim));
+                                    xSizou = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(700, 386), 1, dixAnim));
                                     xSizou.bDestroyAtEnd = false;
                                     Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Faita] = xSizou;
 
@@ -1729,7 +1729,7 @@ namespace Bagmen
                                         5, 8, 12 * 2, 39 * 1, 0, 0, 24, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                                     dixAnim[1].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-                                    xSizou = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(700, 346), 1, dixAnim));
+                                    xSizou = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(700, 346), 1, dixAnim));
                                     xSizou.bDestroyAtEnd = false;
                                     Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_CollectorCKrono] = xSizou;
                                 }
@@ -1850,7 +1850,7 @@ namespace Bagmen
                         iElmevoEndHandBobbing++;
                         int iMax = 120;
                         int iXCounter = iElmevoEndHandBobbing % iMax;
-                        xElmevoEndHand.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin(((float)iXCounter / (float)iMax) * Microsoft.Xna.Framework.MathHelper.TwoPi) * 4;
+                        xElmevoEndHand.xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin((iXCounter / (float)iMax) * Microsoft.Xna.Framework.MathHelper.TwoPi) * 4;
                     }
 
                     // The bobbing uses the global frame count. Each extra hand is 24 frames
@@ -1861,7 +1861,7 @@ namespace Bagmen
                         {
                             int iMax = 120;
                             int iXCounter = (int)((Program.game.xStateMaster.iInGameFrameUpdates + ((i) * 24)) % iMax);
-                            lxExtraElmevoHands[i].xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin(((float)iXCounter / (float)iMax) * Microsoft.Xna.Framework.MathHelper.TwoPi) * 4;
+                            lxExtraElmevoHands[i].xRenderComponent.v2OffsetRenderPos.Y = (float)Math.Sin((iXCounter / (float)iMax) * Microsoft.Xna.Framework.MathHelper.TwoPi) * 4;
                         }
                     }
 

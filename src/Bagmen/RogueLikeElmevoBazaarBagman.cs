@@ -117,7 +117,7 @@ namespace Bagmen
             // The run seed makes the bird spots and the chest reward come out the same for the
             // same run. Birds draw from rand before the chest does, so adding or reordering rand
             // calls changes which reward a given seed gives.
-            Random rand = new Random((int)CAS.RogueLikeSession.iRunSeed);
+            Random rand = new Random(CAS.RogueLikeSession.iRunSeed);
 
             //Preload clouds
             CAS.RegionContent.Load<Texture2D>("Effects/Ambient/Clouds/Close/TypeA");

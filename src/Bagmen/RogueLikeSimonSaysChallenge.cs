@@ -222,7 +222,7 @@ namespace Bagmen
             this.iCounter = 0;
 
             // Sends the new state so the other machines replay the same round in step.
-            this.SendNetworkInstruction(3, (float)this.iState);
+            this.SendNetworkInstruction(3, iState);
         }
 
         public override void Update()

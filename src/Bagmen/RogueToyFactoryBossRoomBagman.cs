@@ -68,7 +68,7 @@ namespace Bagmen
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    lxCandyBarsBot.Add((SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(302 + 11 * i, 345), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_Polka,
+                    lxCandyBarsBot.Add(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(302 + 11 * i, 345), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_Polka,
                         SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)));
                     lxCandyBarsBot[i].xRenderComponent.AsAnimated().SwitchAnimation(3);
                 }
@@ -85,9 +85,9 @@ namespace Bagmen
             SoG.Program.game.xRenderMaster.RegisterAboveSorted(xColorOverlayWhite);
 
             xLeftLamp = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(129, 90), SoG.SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp,
-                SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             xRightLamp = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(496, 89), SoG.SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp,
-                SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             
             xLeftLamp.xRenderComponent.fVirtualHeight = xRightLamp.xRenderComponent.fVirtualHeight = 30;
             // These trains are built and their renderers unregistered at once. They are never
@@ -250,7 +250,7 @@ namespace Bagmen
                 {
                     // The screen fades to white over 120 frames. At frame 60 the alpha is 0.5.
                     // State 2 then holds at full white until instruction 15 sets state 3.
-                    xColorOverlayWhite.fAlpha = (float)iBossDefeatCounter / 120f;
+                    xColorOverlayWhite.fAlpha = iBossDefeatCounter / 120f;
                     if (iBossDefeatCounter == 120)
                     {
                         iBossDefeatState = 2;
@@ -262,7 +262,7 @@ namespace Bagmen
                 {
                     // The screen fades back from white over 60 frames. Instruction 15 resets
                     // iBossDefeatCounter to 0 first, so the fade starts at alpha 1.
-                    xColorOverlayWhite.fAlpha = 1f - (float)iBossDefeatCounter / 60f;
+                    xColorOverlayWhite.fAlpha = 1f - iBossDefeatCounter / 60f;
                     if (iBossDefeatCounter == 60)
                     {
                         iBossDefeatState = 4;
@@ -314,7 +314,7 @@ namespace Bagmen
             iCounter++;
             iSpawnCounter++;
             // fPercentHP is the ratio 0..1 of HP to max HP. For example, 900 / 1000 gives 0.9.
-            float fPercentHP = (float)xBoss.xOwner.xBaseStats.iHP / (float)xBoss.xOwner.xBaseStats.iMaxHP;
+            float fPercentHP = xBoss.xOwner.xBaseStats.iHP / (float)xBoss.xOwner.xBaseStats.iMaxHP;
 
             if (bBombsActive)
             {
@@ -891,7 +891,7 @@ namespace Bagmen
                                 // A zero vector is swapped for (1, 0) before it is normalized.
                                 if (vel == Vector2.Zero)
                                 {
-                                    vel = new Vector2((float)1, 0);
+                                    vel = new Vector2(1, 0);
                                 }
                                 vel = vel.SafeNormalized();
                                 var key = SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_ToyMachineBrass;
@@ -909,7 +909,7 @@ namespace Bagmen
                                 // is 60 to 85 frames, and the animation rate varies from 0.7 to
                                 // 1.3 with the same random time.
                                 var sortedanim = (SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(baseposition, key,
-                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * (float)2, 60 + (int)((float)25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
+                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * 2, 60 + (int)(25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
                                 ((sortedanim.xRenderComponent as SoG.AnimatedRenderComponent)).fAnimationTimeWarp = 0.7f + time * 0.6f;
                             }
 
@@ -921,12 +921,12 @@ namespace Bagmen
                                 Vector2 vel = new Vector2((float)(-(double)1 + rnd.NextDouble() * 2), (float)(-(double)0.25 + rnd.NextDouble() * 2));
                                 if (vel == Vector2.Zero)
                                 {
-                                    vel = new Vector2((float)1, 0);
+                                    vel = new Vector2(1, 0);
                                 }
                                 vel = vel.SafeNormalized();
                                 var time = (float)(SoG.CAS.RandomInVisual.NextDouble());
                                 var sortedanim = (SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xTrain.xTransform.v2Pos, key,
-                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * (float)1, 60 + (int)((float)25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
+                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * 1, 60 + (int)(25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
                                 ((sortedanim.xRenderComponent as SoG.AnimatedRenderComponent)).fAnimationTimeWarp = 0.7f + time * 0.6f;
 
 
@@ -934,12 +934,12 @@ namespace Bagmen
                                 vel = new Vector2((float)(-(double)1 + rnd.NextDouble() * 2), (float)(-(double)0.25 + rnd.NextDouble() * 2));
                                 if (vel == Vector2.Zero)
                                 {
-                                    vel = new Vector2((float)1, 0);
+                                    vel = new Vector2(1, 0);
                                 }
                                 vel = vel.SafeNormalized();
                                 time = (float)(SoG.CAS.RandomInVisual.NextDouble());
-                                sortedanim = (SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xTrain.xTransform.v2Pos, key,
-                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * (float)1, 60 + (int)((float)25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
+                                sortedanim = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xTrain.xTransform.v2Pos, key,
+                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * 1, 60 + (int)(25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 ((sortedanim.xRenderComponent as SoG.AnimatedRenderComponent)).fAnimationTimeWarp = 0.7f + time * 0.6f;
 
 
@@ -947,12 +947,12 @@ namespace Bagmen
                                 vel = new Vector2((float)(-(double)1 + rnd.NextDouble() * 2), (float)(-(double)0.25 + rnd.NextDouble() * 2));
                                 if (vel == Vector2.Zero)
                                 {
-                                    vel = new Vector2((float)1, 0);
+                                    vel = new Vector2(1, 0);
                                 }
                                 vel = vel.SafeNormalized();
                                 time = (float)(SoG.CAS.RandomInVisual.NextDouble());
-                                sortedanim = (SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xTrain.xTransform.v2Pos, key,
-                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * (float)1, 60 + (int)((float)25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
+                                sortedanim = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xTrain.xTransform.v2Pos, key,
+                                                                                                                                    vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * 1, 60 + (int)(25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 ((sortedanim.xRenderComponent as SoG.AnimatedRenderComponent)).fAnimationTimeWarp = 0.7f + time * 0.6f;
                             }
                             else
@@ -966,12 +966,12 @@ namespace Bagmen
                                 Vector2 vel = new Vector2((float)(-(double)1 + rnd.NextDouble() * 2), (float)(-(double)0.25 + rnd.NextDouble() * 2));
                                 if (vel == Vector2.Zero)
                                 {
-                                    vel = new Vector2((float)1, 0);
+                                    vel = new Vector2(1, 0);
                                 }
                                 vel = vel.SafeNormalized();
                                 var time = (float)(SoG.CAS.RandomInVisual.NextDouble());
                                 var sortedanim = (SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xTrain.xTransform.v2Pos, key,
-                                                                                                                  vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * (float)1, 60 + (int)((float)25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
+                                                                                                                  vel * (0.5f + (float)(SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2)) * 1, 60 + (int)(25 * time), 25, (float)0.9, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
                                 ((sortedanim.xRenderComponent as SoG.AnimatedRenderComponent)).fAnimationTimeWarp = 0.7f + time * 0.6f;
                             }
 

@@ -186,7 +186,7 @@ namespace Bagmen
 
             // The integer HP values are cast to float first, since integer division would give 0
             // for anything below full health.
-            float fHPFrac = (float)xMasterCrystal.xBaseStats.iHP / (float)xMasterCrystal.xBaseStats.iMaxHP;
+            float fHPFrac = xMasterCrystal.xBaseStats.iHP / (float)xMasterCrystal.xBaseStats.iMaxHP;
             // Only one stage can advance per update, so a large hit moves through the stages over
             // several updates. Spawn state rises at 70%, 50% and 25% HP, which raises the enemy
             // cap and speeds up spawning.

@@ -44,7 +44,7 @@ namespace Bagmen
             (enRockInsect.xBehaviour as Behaviours.RedCrystalBeetleAI).xCrystal = xCrystal;
             enRockInsect.xBaseStats.iBaseMaxHP = 1000000;
             enRockInsect.xBaseStats.iHP = 1000000;
-            enRockInsect.xRenderComponent.SwitchAnimation((ushort)100);
+            enRockInsect.xRenderComponent.SwitchAnimation(100);
             enRockInsect.xBaseStats.iBaseATK = 10;
             lxSpinsects.Add(enRockInsect);
         }
@@ -184,7 +184,7 @@ namespace Bagmen
 
                 foreach (SoG.Enemy enExplode in lxSpinsects)
                 {
-                    SoG.Program.game._Enemy_TakeArbitraryDamage(enExplode, 1, (byte)4, new SoG.AttackPhase(this));
+                    SoG.Program.game._Enemy_TakeArbitraryDamage(enExplode, 1, 4, new SoG.AttackPhase(this));
                 }
 
                 xCrystal.bToBeDestroyed = true;
@@ -219,25 +219,25 @@ namespace Bagmen
             }
             if (byInstructionID == 3)
             {
-                SoG.SortedAnimated enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(322, 430), SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground)) as SoG.SortedAnimated;
+                SoG.SortedAnimated enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(322, 430), SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground));
                 enAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 SoG.BoxCollider xBox = new SoG.BoxCollider(35, 15, 0, Vector2.Zero, enAnim.xTransform, 10000f, enAnim);
                 xBox.ibitLayers = SoG.Utility.CreateIntMask(1, 31);
                 SoG.Program.game.xCollisionMaster.RegisterStaticCollider(xBox);
 
-                enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(217, 465), SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground)) as SoG.SortedAnimated;
+                enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(217, 465), SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground));
                 enAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 xBox = new SoG.BoxCollider(35, 15, 0, Vector2.Zero, enAnim.xTransform, 10000f, enAnim);
                 xBox.ibitLayers = SoG.Utility.CreateIntMask(1, 31);
                 SoG.Program.game.xCollisionMaster.RegisterStaticCollider(xBox);
 
-                enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(421, 465), SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground)) as SoG.SortedAnimated;
+                enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(421, 465), SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground));
                 enAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 xBox = new SoG.BoxCollider(35, 15, 0, Vector2.Zero, enAnim.xTransform, 10000f, enAnim);
                 xBox.ibitLayers = SoG.Utility.CreateIntMask(1, 31);
                 SoG.Program.game.xCollisionMaster.RegisterStaticCollider(xBox);
 
-                enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xCrystal.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_HugeBreakingRock)) as SoG.SortedAnimated;
+                enAnim = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xCrystal.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_HugeBreakingRock));
                 // Jumping the break effect far past its end shows the crystal spot as already
                 // broken.
                 enAnim.xRenderComponent.AsAnimated().fPassedTicks = 10000f;
@@ -282,10 +282,10 @@ namespace Bagmen
             public FallingHugeRock(Vector2 v2FallPosition)
             {
                 this.v2FallPosition = v2FallPosition;
-                xFallingEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2FallPosition, SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Falling)) as SoG.SortedAnimated;
+                xFallingEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2FallPosition, SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Falling));
                 xFallingEffect.xRenderComponent.v2OffsetRenderPos.Y = -240;
                 xFallingEffect.xRenderComponent.fAlpha = 0;
-                xGroundEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2FallPosition, SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground)) as SoG.SortedAnimated;
+                xGroundEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2FallPosition, SoG.SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingRock_Ground));
                 SoG.Program.game.xSoundSystem.PlayCue("FallingBlockingBoulder", v2FallPosition);
             }
 
@@ -342,7 +342,7 @@ namespace Bagmen
                         float fVariant = (float)SoG.CAS.RandomInVisual.NextDouble();
                         SoG.SortedAnimated enParticle = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos, eEffect, 
                             SoG.Utility.Normalize(v2Pos - xGroundEffect.xTransform.v2Pos) * new Vector2(1,0.7f) * (1 + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 3f), 35 + (int)(25f * fVariant), 25,
-                            0.9f)) as SoG.SortedAnimated;
+                            0.9f));
                         enParticle.xRenderComponent.fVirtualHeight += xGroundEffect.xRenderComponent.fVirtualHeight;
                         (enParticle.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fVariant * 0.6f;
                     }

@@ -101,20 +101,20 @@ namespace Bagmen
                     // animation at 90 - 16 = 74.
                     int iWindUpTime = 16;
                     int iPlayTime = 0;
-                    if (iGlockenLoop == 60 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((ushort)(int)SGrif.Selector.Alert); }
+                    if (iGlockenLoop == 60 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((int)SGrif.Selector.Alert); }
                     if (iGlockenLoop == 60 - iPlayTime) { xGlockenSpiel.ClockHit(1); }
-                    if (iGlockenLoop == 90 - iWindUpTime) { xNanana_Low.xRenderComponent.SwitchAnimation((ushort)(int)SGrif.Selector.Alert); }
+                    if (iGlockenLoop == 90 - iWindUpTime) { xNanana_Low.xRenderComponent.SwitchAnimation((int)SGrif.Selector.Alert); }
                     if (iGlockenLoop == 90 - iPlayTime) { xGlockenSpiel.ClockHit(0); }
-                    if (iGlockenLoop == 110 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((ushort)(int)SGrif.Selector.Alert); }
+                    if (iGlockenLoop == 110 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((int)SGrif.Selector.Alert); }
                     if (iGlockenLoop == 110 - iPlayTime) { xGlockenSpiel.ClockHit(1); }
-                    if (iGlockenLoop == 160 - iWindUpTime) { xLalala_High.xRenderComponent.SwitchAnimation((ushort)(int)SGrif.Selector.Alert); }
+                    if (iGlockenLoop == 160 - iWindUpTime) { xLalala_High.xRenderComponent.SwitchAnimation((int)SGrif.Selector.Alert); }
                     if (iGlockenLoop == 160 - iPlayTime) { xGlockenSpiel.ClockHit(2); }
-                    if (iGlockenLoop == 200 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((ushort)(int)SGrif.Selector.Alert); }
+                    if (iGlockenLoop == 200 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((int)SGrif.Selector.Alert); }
                     if (iGlockenLoop == 200 - iPlayTime) { xGlockenSpiel.ClockHit(1); }
                     // RestartIfPlaying is needed because Dadida_Mid's previous Alert began at tick
                     // 184 and may still be running at 224. A plain switch could leave it running
                     // instead of replaying for this note.
-                    if (iGlockenLoop == 240 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((ushort)(int)SGrif.Selector.Alert, SoG.Animation.CancelOptions.RestartIfPlaying); }
+                    if (iGlockenLoop == 240 - iWindUpTime) { xDadida_Mid.xRenderComponent.SwitchAnimation((int)SGrif.Selector.Alert, SoG.Animation.CancelOptions.RestartIfPlaying); }
                     if (iGlockenLoop == 240 - iPlayTime) { xGlockenSpiel.ClockHit(1); }
                     // Restarts the cycle at 600, so each loop has 360 silent ticks after the last
                     // note at 240. Resetting to 0 puts the counter below 41 again, so the next
@@ -136,7 +136,7 @@ namespace Bagmen
 						SoG.NPC xMesido = (SoG.Program.game.xLevelMaster.denxNamedEntities[SoG.NPCCodex.NPCTypes.Fae_Mesido] as SoG.NPC);
 						Vector2 v2Target = new Vector2(200, 991);
 						Vector2 v2Direction = SoG.Utility.Normalize(v2Target - xMesido.xTransform.v2Pos);
-						xMesido.xRenderComponent.SwitchAnimation((ushort)SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction));
+						xMesido.xRenderComponent.SwitchAnimation(SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction));
 						// A threshold of 1 matches the step length, so the final partial step
 						// snaps onto the target instead of overshooting and oscillating around it.
 						if (Vector2.Distance(xMesido.xTransform.v2Pos, v2Target) > 1)

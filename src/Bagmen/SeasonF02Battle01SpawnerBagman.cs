@@ -62,15 +62,15 @@ namespace Bagmen
                         // Every 5 ticks two parts go up, one for the top exit and one for the
                         // right exit. Integer math gives x = 300 + 4 * Count, so the top parts sit
                         // at 300, 308, 316 and so on.
-                        SortedAnimated saFence = (SortedAnimated)Program.game._EffectMaster_AddEffect
-                            (new SortedAnimated(new Vector2(300.0f + 8 * this.lxFenceParts.Count / 2, 208.0f), 
+                        SortedAnimated saFence = Program.game._EffectMaster_AddEffect
+                            (new SortedAnimated(new Vector2(300.0f + 8 * this.lxFenceParts.Count / 2, 208.0f),
                             SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         this.lxFenceParts.Add(saFence);
 
                         // This runs after the top part is added, so Count is odd here. 6 * Count /
                         // 2 gives y = 393, 399, 405 and so on.
-                        saFence = (SortedAnimated)Program.game._EffectMaster_AddEffect
+                        saFence = Program.game._EffectMaster_AddEffect
                             (new SortedAnimated(new Vector2(478.0f, 390.0f + 6 * this.lxFenceParts.Count / 2),
                             SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));

@@ -52,7 +52,7 @@ namespace Bagmen
                     {
                         // The bottom exit gets 6 parts at x = 298 + 8 * i on y 444. They are
                         // finished by tick 30.
-                        SortedAnimated saFence = (SortedAnimated)Program.game._EffectMaster_AddEffect
+                        SortedAnimated saFence = Program.game._EffectMaster_AddEffect
                             (new SortedAnimated(new Vector2(298.0f + 8 * this.lxFencePartsBot.Count, 444.0f),
                             SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
@@ -64,7 +64,7 @@ namespace Bagmen
                     if (this.lxFencePartsTop.Count < 10) // Top.
                     {
                         // The top exit parts are placed at x = 286 + 8 * i on y 212.
-                        SortedAnimated saFence = (SortedAnimated)Program.game._EffectMaster_AddEffect
+                        SortedAnimated saFence = Program.game._EffectMaster_AddEffect
                             (new SortedAnimated(new Vector2(286.0f + 8 * this.lxFencePartsTop.Count, 212.0f),
                             SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));

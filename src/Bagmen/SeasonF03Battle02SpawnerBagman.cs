@@ -143,19 +143,19 @@ namespace Bagmen
                         // Each offset uses the part count at that moment, with integer division.
                         // On the second step the counts are 4, 5, 6 and 7, giving offsets of 8, 7,
                         // 9 and 10.
-                        SoG.SortedAnimated xFence = (SoG.SortedAnimated)
+                        SoG.SortedAnimated xFence =
                         SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(294 + 8 * lxFenceParts.Count / 4, 463),
                             SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         lxFenceParts.Add(xFence);
-                        xFence = (SoG.SortedAnimated)
+                        xFence =
                         SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(149, 185 + 6 * lxFenceParts.Count / 4),
                             SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         lxFenceParts.Add(xFence);
-                        xFence = (SoG.SortedAnimated)
+                        xFence =
                         SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(149, 374 + 6 * lxFenceParts.Count / 4),
                             SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         lxFenceParts.Add(xFence);
-                        xFence = (SoG.SortedAnimated)
+                        xFence =
                         SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(477, 374 + 6 * lxFenceParts.Count / 4),
                             SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         lxFenceParts.Add(xFence);
@@ -259,7 +259,7 @@ namespace Bagmen
                 // settings, which stops new spawns.
                 int iToSpawn = 2 + SoG.CAS.DifficultyModifier - SoG.CAS.DifficultySetting;
                 if (SoG.CAS.DifficultySetting > 0) iToSpawn = iToSpawn + 1;
-                float fReinforcedBasedone = (float)this.iEnemiesSpawned / (float)this.lenSpawnList.Count;
+                float fReinforcedBasedone = iEnemiesSpawned / (float)this.lenSpawnList.Count;
                 // The cap grows with progress. With a base of 2 and half the list spawned, it
                 // becomes 2 + (int)(2 * 0.5) = 3. Near the end it approaches double.
                 iToSpawn = iToSpawn + (int)(iToSpawn * fReinforcedBasedone);

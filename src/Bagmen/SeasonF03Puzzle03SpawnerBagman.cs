@@ -35,11 +35,11 @@ namespace Bagmen
 		public SeasonF03Puzzle03SpawnerBagman()
 		{
 			spawns.Add(0, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-			spawns[(int)(0)].Add(new Vector2(319, 343), EnemyCodex.EnemyTypes.SeasonMage_Summer);
+			spawns[0].Add(new Vector2(319, 343), EnemyCodex.EnemyTypes.SeasonMage_Summer);
 
 			spawns.Add(60, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-			spawns[(int)(60)].Add(new Vector2(277, 302), EnemyCodex.EnemyTypes.SeasonKnight_Autumn);
-			spawns[(int)(60)].Add(new Vector2(364, 302), EnemyCodex.EnemyTypes.SeasonKnight_Autumn);
+			spawns[60].Add(new Vector2(277, 302), EnemyCodex.EnemyTypes.SeasonKnight_Autumn);
+			spawns[60].Add(new Vector2(364, 302), EnemyCodex.EnemyTypes.SeasonKnight_Autumn);
 
 		}
 
@@ -95,43 +95,43 @@ namespace Bagmen
 			if (iWave == 2)
 			{
 				spawns.Add(60, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(60)].Add(new Vector2(245, 292), enPrimaryMid);
-				spawns[(int)(60)].Add(new Vector2(384, 292), enSecondaryLate);
+				spawns[60].Add(new Vector2(245, 292), enPrimaryMid);
+				spawns[60].Add(new Vector2(384, 292), enSecondaryLate);
 
 				spawns.Add(100, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(100)].Add(new Vector2(277, 400), enPrimaryEarly);
+				spawns[100].Add(new Vector2(277, 400), enPrimaryEarly);
 
 				spawns.Add(120, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(120)].Add(new Vector2(361, 400), enSecondaryEarly);
+				spawns[120].Add(new Vector2(361, 400), enSecondaryEarly);
 			}
 			else if (iWave == 3)
 			{
 				spawns.Add(60, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(60)].Add(new Vector2(254, 326), enPrimaryLate);
-				spawns[(int)(60)].Add(new Vector2(307, 399), enSecondaryMid);
+				spawns[60].Add(new Vector2(254, 326), enPrimaryLate);
+				spawns[60].Add(new Vector2(307, 399), enSecondaryMid);
 
 				spawns.Add(100, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(100)].Add(new Vector2(248, 376), enPrimaryEarly);
+				spawns[100].Add(new Vector2(248, 376), enPrimaryEarly);
 
 				spawns.Add(120, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(120)].Add(new Vector2(275, 398), enSecondaryEarly);
+				spawns[120].Add(new Vector2(275, 398), enSecondaryEarly);
 			}
 			else if (iWave == 4)
 			{
 				spawns.Add(30, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(30)].Add(new Vector2(319, 263), enPrimaryEarly);
+				spawns[30].Add(new Vector2(319, 263), enPrimaryEarly);
 
 				spawns.Add(60, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(60)].Add(new Vector2(386, 319), enSecondaryMid);
+				spawns[60].Add(new Vector2(386, 319), enSecondaryMid);
 
 				spawns.Add(90, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(90)].Add(new Vector2(320, 403), enSecondaryEarly);
+				spawns[90].Add(new Vector2(320, 403), enSecondaryEarly);
 
 				spawns.Add(120, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(120)].Add(new Vector2(254, 331), enPrimaryEarly);
+				spawns[120].Add(new Vector2(254, 331), enPrimaryEarly);
 
 				spawns.Add(180, new System.Collections.Generic.Dictionary<Vector2,EnemyCodex.EnemyTypes> ());
-				spawns[(int)(180)].Add(new Vector2(322, 325), enPrimaryEarly);
+				spawns[180].Add(new Vector2(322, 325), enPrimaryEarly);
 			}
 		}
 		#endregion
@@ -147,9 +147,9 @@ namespace Bagmen
 				// 297, 301, 305, … so pairs sit 4 apart.
 				if (iFenceCounter % 5 == 0 && lxFenceParts.Count < 12)
 				{
-					SortedAnimated xFence = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(297 + 8 * lxFenceParts.Count / 2, 191), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered));
+					SortedAnimated xFence = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(297 + 8 * lxFenceParts.Count / 2, 191), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered));
 					lxFenceParts.Add(xFence);
-					xFence = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(297 + 8 * lxFenceParts.Count / 2, 419), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered));
+					xFence = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(297 + 8 * lxFenceParts.Count / 2, 419), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered));
 					lxFenceParts.Add(xFence);
 					
 
@@ -177,8 +177,8 @@ namespace Bagmen
 					}
 					else
 					{
-						lxFenceParts[iIndex].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
-						lxFenceParts[iIndex + 1].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+						lxFenceParts[iIndex].xRenderComponent.AsAnimated().SwitchAnimation(2);
+						lxFenceParts[iIndex + 1].xRenderComponent.AsAnimated().SwitchAnimation(2);
 					}
 				}
 			}
@@ -245,9 +245,9 @@ namespace Bagmen
 
 							// The bagman under key 0, if it is a SeasonChangeBagman, is told about
 							// each seasonal enemy. Pecko entries are not passed to it.
-							if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey((byte)(0)) &&
-							    Program.game.xEntityMaster.dbyxBagmen[(byte)(0)] is SeasonChangeBagman)
-								(Program.game.xEntityMaster.dbyxBagmen[(byte)(0)] as SeasonChangeBagman).AddAffectedEntity(xSpawnedEnemy);
+							if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey(0) &&
+							    Program.game.xEntityMaster.dbyxBagmen[0] is SeasonChangeBagman)
+								(Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman).AddAffectedEntity(xSpawnedEnemy);
 						}
 
 						lxSpawnedEnemies.Add(xSpawnedEnemy);

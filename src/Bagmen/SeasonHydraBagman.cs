@@ -424,7 +424,7 @@ namespace Bagmen
                     {
                         if (lxFencesLeft.Count < 6)
                         {
-                            SortedAnimated add1 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(89 + lxFencesLeft.Count * 8, 126), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
+                            SortedAnimated add1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(89 + lxFencesLeft.Count * 8, 126), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
                             add1.xRenderComponent.fVirtualHeight = 0;
                             lxFencesLeft.Add(add1);
                         }
@@ -433,14 +433,14 @@ namespace Bagmen
                         // the bottom row finishes.
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && lxFencesRight.Count<6)
                         {
-                            SortedAnimated add2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(510 + lxFencesRight.Count * 8, 210), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
+                            SortedAnimated add2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(510 + lxFencesRight.Count * 8, 210), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
                             add2.xRenderComponent.fVirtualHeight = 0;
                             lxFencesRight.Add(add2);
                         }
                     }
                     if (lxFencesBot.Count < 16)
                     {
-                        SortedAnimated add3 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(259 + lxFencesBot.Count * 8, 343), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
+                        SortedAnimated add3 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(259 + lxFencesBot.Count * 8, 343), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
                         add3.xRenderComponent.fVirtualHeight = 0;
                         lxFencesBot.Add(add3);
                         // The bottom row finishing marks the end of the build-up.
@@ -460,7 +460,7 @@ namespace Bagmen
                     // The battle state starts once the right row has 6 posts.
                     if (lxFencesRight.Count < 6)
                     {
-                        SortedAnimated add2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(510 + lxFencesRight.Count * 8, 210), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
+                        SortedAnimated add2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(510 + lxFencesRight.Count * 8, 210), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence));
                         add2.xRenderComponent.fVirtualHeight = 0;
                         lxFencesRight.Add(add2);
                     }

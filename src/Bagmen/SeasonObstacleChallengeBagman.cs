@@ -58,7 +58,7 @@ namespace Bagmen {
       // Runs while Count <= 32, so the host builds 33 top parts, 8 px apart from x = 191 (the last
       // at 191 + 8*32 = 447). Clients build theirs one at a time in Update once the fence closes.
       while (this.lxFencePartsTop.Count <= 32) {
-        SortedAnimated part = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(191 + 8 * this.lxFencePartsTop.Count), 933f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+        SortedAnimated part = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(191 + 8 * this.lxFencePartsTop.Count, 933f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
         part.xRenderComponent.fVirtualHeight = 0.0f;
         this.lxFencePartsTop.Add(part);
       }
@@ -80,12 +80,12 @@ namespace Bagmen {
           // Only clients still need top parts here; the host made them all in OnAdd. One part is
           // added every 3 ticks.
           if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client && this.lxFencePartsTop.Count <= 32) {
-            SortedAnimated efPart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(191 + 8 * this.lxFencePartsTop.Count), 933f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated efPart = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(191 + 8 * this.lxFencePartsTop.Count, 933f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             efPart.xRenderComponent.fVirtualHeight = 0.0f;
             this.lxFencePartsTop.Add(efPart);
           }
           if (this.lxFencePartsBot.Count <= 32) {
-            SortedAnimated efPart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(447 - 8 * this.lxFencePartsBot.Count), 1192f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated efPart = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(447 - 8 * this.lxFencePartsBot.Count, 1192f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             efPart.xRenderComponent.fVirtualHeight = 0.0f;
             this.lxFencePartsBot.Add(efPart);
             // The fence counts as closed at 32 bottom parts, even though the top row can reach 33.
@@ -101,7 +101,7 @@ namespace Bagmen {
         if (this.iFenceCounter % 3 == 1) {
           int i = this.iFenceCounter / 3;
           if (this.lxFencePartsTop.Count > i)
-            this.lxFencePartsTop[i].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+            this.lxFencePartsTop[i].xRenderComponent.AsAnimated().SwitchAnimation(2);
           else
             this.iFenceState = 0;
         }
@@ -115,19 +115,19 @@ namespace Bagmen {
         // Haze rises from 0 to 0.2 over 20 ticks, falls back to 0 by tick 60, and the distortion
         // control is then dropped.
         if (this.iCounter < 20)
-          Program.game.xRenderMaster.xDistortions.fDistortGrade = (float)this.iCounter / 20f * num;
+          Program.game.xRenderMaster.xDistortions.fDistortGrade = iCounter / 20f * num;
         else if (this.iCounter < 60)
-          Program.game.xRenderMaster.xDistortions.fDistortGrade = (1f - (float)(this.iCounter - 20) / 40f) * num;
+          Program.game.xRenderMaster.xDistortions.fDistortGrade = (1f - (this.iCounter - 20) / 40f) * num;
         else if (this.iCounter == 60)
-          Program.game.xRenderMaster.xDistortions = (RenderMaster.DistortionControl)null;
+          Program.game.xRenderMaster.xDistortions = null;
       }
       // For 120 ticks the two named NPCs slide 0.5 px per tick in opposite directions, 60 px each
       // in total. The camera shakes every 10 ticks.
-      if (this.iState == -2 && (double)this.iCounter <= 120.0) {
+      if (this.iState == -2 && iCounter <= 120.0) {
         Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01].xTransform.v2Pos.X += 0.5f;
         Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02].xTransform.v2Pos.X -= 0.5f;
-        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2((float)(137.0 + (double)this.iCounter * 0.5), 1644f) + new Vector2(0.0f, (float)CAS.RandomInVisual.Next(280)), SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, new Vector2(1f, 0.0f), 30, 20, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
-        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2((float)(502.0 - (double)this.iCounter * 0.5), 1644f) + new Vector2(0.0f, (float)CAS.RandomInVisual.Next(280)), SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, new Vector2(-1f, 0.0f), 30, 20, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
+        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2((float)(137.0 + iCounter * 0.5), 1644f) + new Vector2(0.0f, CAS.RandomInVisual.Next(280)), SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, new Vector2(1f, 0.0f), 30, 20, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
+        Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2((float)(502.0 - iCounter * 0.5), 1644f) + new Vector2(0.0f, CAS.RandomInVisual.Next(280)), SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, new Vector2(-1f, 0.0f), 30, 20, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
         if (this.iCounter % 10 == 0)
           Program.game.xCamera.SetShake(40);
       }
@@ -138,7 +138,7 @@ namespace Bagmen {
         if (this.iCounter == 240) {
           this.iWindState = 1;
           this.iWindCounter = 0;
-          this.SendNetworkInstruction((byte)11, (float)this.iWindState);
+          this.SendNetworkInstruction(11, iWindState);
           if (this.xAutumnWindLoopCue != null)
             this.xAutumnWindLoopCue.Stop();
           this.xAutumnWindLoopCue = Program.game.xSoundSystem.PlayTrackableInterfaceCue("WindLoop");
@@ -146,7 +146,7 @@ namespace Bagmen {
         if (this.iCounter == 540) {
           this.iWindState = 3;
           this.iWindCounter = 0;
-          this.SendNetworkInstruction((byte)11, (float)this.iWindState);
+          this.SendNetworkInstruction(11, iWindState);
           if (this.xAutumnWindLoopCue != null)
             this.xAutumnWindLoopCue.Stop();
           this.xAutumnWindLoopCue = Program.game.xSoundSystem.PlayTrackableInterfaceCue("WindLoop");
@@ -173,12 +173,12 @@ namespace Bagmen {
             if (this.iCounter == 240) {
               this.iWindState = 1;
               this.iWindCounter = 0;
-              this.SendNetworkInstruction((byte)11, (float)this.iWindState);
+              this.SendNetworkInstruction(11, iWindState);
             }
             if (this.iCounter == 600) {
               this.iWindState = 3;
               this.iWindCounter = 0;
-              this.SendNetworkInstruction((byte)11, (float)this.iWindState);
+              this.SendNetworkInstruction(11, iWindState);
             }
             if (this.iCounter == 720) {
               this.iCounter = 0;
@@ -191,7 +191,7 @@ namespace Bagmen {
           // Closing the fight goes through OnInstruction, so the host also sends instruction 1 on
           // to clients.
           if (this.iCounter == 60) {
-            this.OnInstruction((byte)1);
+            this.OnInstruction(1);
             break;
           }
           break;
@@ -218,8 +218,8 @@ namespace Bagmen {
               objEnemy = Program.game._EntityMaster_AddEnemy(kvpSpawn.Value, kvpSpawn.Key, 1, 0.0f, bFadein, Enemy.SpawnEffectType.Blink);
               // Enemies are registered with the season bagman in slot 0, but only if that slot
               // holds one.
-              if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey((byte)0) && Program.game.xEntityMaster.dbyxBagmen[(byte)0] is SeasonChangeBagman)
-                (Program.game.xEntityMaster.dbyxBagmen[(byte)0] as SeasonChangeBagman).AddAffectedEntity(objEnemy);
+              if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey(0) && Program.game.xEntityMaster.dbyxBagmen[0] is SeasonChangeBagman)
+                (Program.game.xEntityMaster.dbyxBagmen[0] as SeasonChangeBagman).AddAffectedEntity(objEnemy);
             }
             this.lxSpawnedEnemies.Add(objEnemy);
           }
@@ -236,13 +236,13 @@ namespace Bagmen {
         Vector2 v2_3;
         switch (this.iWindState) {
           case 1:
-            v2_3 = new Vector2(-20f, (float)CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
+            v2_3 = new Vector2(-20f, CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
             break;
           case 2:
             v2_3 = new Vector2((float)(Program.game.xCamera.v2TopLeft.X + CAS.RandomInVisual.Next(640)), Program.game.xCamera.v2TopLeft.Y - 20f);
             break;
           default:
-            v2_3 = new Vector2(660f, (float)CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
+            v2_3 = new Vector2(660f, CAS.RandomInVisual.Next(360) + Program.game.xCamera.v2TopLeft.Y);
             break;
         }
         // Leaf colours take turns, yellow, red, orange, one leaf per tick.
@@ -261,7 +261,7 @@ namespace Bagmen {
           this.iWindState = 0;
           if (this.xAutumnWindLoopCue != null) {
             this.xAutumnWindLoopCue.Stop();
-            this.xAutumnWindLoopCue = (SoundSystem.CueWrapper)null;
+            this.xAutumnWindLoopCue = null;
           }
         }
       }
@@ -324,7 +324,7 @@ namespace Bagmen {
       // back.
       if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Server)
         return;
-      this.SendNetworkInstruction((byte)2, v2EffectPos.X, v2EffectPos.Y);
+      this.SendNetworkInstruction(2, v2EffectPos.X, v2EffectPos.Y);
     }
 
     public void FirstSpawn() {
@@ -359,7 +359,7 @@ namespace Bagmen {
           // same ID and run the same steps, but do not send it on.
           if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Server)
             break;
-          this.SendNetworkInstruction((byte)0);
+          this.SendNetworkInstruction(0);
           break;
         case 1:
           Program.game.xCollisionMaster.UnregisterCollider(this.colTopOfCombatTrap);
@@ -380,7 +380,7 @@ namespace Bagmen {
           this.bLoadedSecondThorns = true;
           if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Server)
             break;
-          this.SendNetworkInstruction((byte)1);
+          this.SendNetworkInstruction(1);
           break;
         case 2:
           this.AddSpawnEffect(new Vector2(afParams[0], afParams[1]));

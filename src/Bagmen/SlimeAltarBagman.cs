@@ -45,7 +45,7 @@ namespace Bagmen
 
                 denxAnims.Add(0, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/" + sCode), new Vector2(10, 13), 4, 14, 23, 19, 0, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
                 denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/" + sCode), new Vector2(10, 13), 4, 1, 23, 19, 299, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(563, 327), 0, denxAnims));
+                sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(563, 327), 0, denxAnims));
                 xRedGoo = sa;
             }
             if (cCol == Color.Blue)
@@ -54,7 +54,7 @@ namespace Bagmen
 
                 denxAnims.Add(0, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/" + sCode), new Vector2(10, 13), 4, 14, 23, 19, 0, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
                 denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/" + sCode), new Vector2(10, 13), 4, 1, 23, 19, 299, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(544, 327), 0, denxAnims));
+                sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(544, 327), 0, denxAnims));
                 xBlueGoo = sa;
             }
             if (cCol == Color.Orange)
@@ -63,7 +63,7 @@ namespace Bagmen
 
                 denxAnims.Add(0, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/" + sCode), new Vector2(10, 13), 4, 14, 23, 19, 0, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
                 denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/" + sCode), new Vector2(10, 13), 4, 1, 23, 19, 299, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(576, 309), 0, denxAnims));
+                sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(576, 309), 0, denxAnims));
                 xOrangeGoo = sa;
             }
             if (cCol == Color.Green)
@@ -79,7 +79,7 @@ namespace Bagmen
 
 
                 denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/" + sCode), new Vector2(10, 13), 4, 1, 23, 19, 299, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(531, 309), 0, denxAnims));
+                sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(531, 309), 0, denxAnims));
                 xGreenGoo = sa;
 
             }
@@ -109,7 +109,7 @@ namespace Bagmen
             denxAnims.Add(0, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/SlimeStatue"), new Vector2(13, 36), 4, 1, 27, 44, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true));
             denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/SlimeStatue2"), new Vector2(13, 36), 4, 1, 27, 44, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true));
 
-            xStatue = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(555, 312), 0, denxAnims));
+            xStatue = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(555, 312), 0, denxAnims));
             xStatue.bDestroyAtEnd = false;
 
             if (CAS.Flags.Contains(FlagCodex.FlagID._Event_SlimeAltar_GoneToBloomIsland))
@@ -123,9 +123,9 @@ namespace Bagmen
                     denxAnims.Add(0, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/Spawn"), new Vector2(34, 56), 4, 66, 69, 83, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true));
                     // This is the same resting pose, restored on load when the altar was finished
                     // but the weapon not yet taken.
-                    denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/Spawn"), new Vector2(34, 56), 4, 66, 69, 83, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)66))}));
+                    denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/Spawn"), new Vector2(34, 56), 4, 66, 69, 83, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 66))}));
 
-                    xFinishEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xStatue.xTransform.v2Pos, 0, denxAnims)));
+                    xFinishEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xStatue.xTransform.v2Pos, 0, denxAnims));
                     xFinishEffect.bDestroyAtEnd = false;
                     xFinishEffect.xRenderComponent.fVirtualHeight = 1f;
                     MakeStaffTakeable();
@@ -363,9 +363,9 @@ namespace Bagmen
                     // Animation 1 jumps straight to frame 66, the last of the 66-frame strip. This
                     // gives the resting pose that MakeStaffTakeable switches to without replaying
                     // the burst.
-                    denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/Spawn"), new Vector2(34, 56), 4, 66, 69, 83, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)66))}));
+                    denxAnims.Add(1, new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Slime Altar/Slime/Spawn"), new Vector2(34, 56), 4, 66, 69, 83, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 66))}));
 
-                    xFinishEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xStatue.xTransform.v2Pos, 0, denxAnims)));
+                    xFinishEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xStatue.xTransform.v2Pos, 0, denxAnims));
                     xFinishEffect.bDestroyAtEnd = false;
                     xFinishEffect.xRenderComponent.fVirtualHeight = 1f;
                 }
@@ -438,7 +438,7 @@ namespace Bagmen
 
                 // Each particle lives for 110 to 149 frames, since Random.Next(40) returns 0 to
                 // 39.
-                _Effect_MovingAnimated ei = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EndPos, saeAis, v2Velocity, 110 + CAS.RandomInVisual.Next(40), 20, 0.93f));
+                _Effect_MovingAnimated ei = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EndPos, saeAis, v2Velocity, 110 + CAS.RandomInVisual.Next(40), 20, 0.93f));
                 ei.bDestroyAtEnd = false;
             }
         }

@@ -27,7 +27,7 @@ namespace Bagmen
             // state 2 means inactive, which is also the starting state.
             iState = -1;
             this.recHealZone = recHealZone;
-            xHealThingy = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Utility.PointToVector2(recHealZone.Center), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Blob));
+            xHealThingy = Program.game._EffectMaster_AddEffect(new SortedAnimated(Utility.PointToVector2(recHealZone.Center), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Blob));
             xHealThingy.xRenderComponent.fAlpha = 0.6f;
 
             rcPulseOverlay_Edges = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Eventrooms/Spa/screenedge"), new TransformComponent(Vector2.Zero));
@@ -81,7 +81,7 @@ namespace Bagmen
                 int iApproachCounter = 60;
                 // Over 60 frames the overlays rise to 0.2 and 0.1 alpha, the base values of the
                 // pulse.
-                float fPercent = ((float)iCounter / (float)iApproachCounter);
+                float fPercent = (iCounter / (float)iApproachCounter);
                 rcPulseOverlay_Edges.fAlpha = 0.2f * fPercent;
                 rcPulseOverlay_Full.fAlpha = 0.1f * fPercent;
                 if (iCounter == iApproachCounter)
@@ -93,7 +93,7 @@ namespace Bagmen
             else if (iState == 0)
             {
                 // The pulse loops every 240 frames and adds up to double the base alpha.
-                float fPercent = Utility.Percent_GetPendulum((float)(iCounter % iPulseMaxCounter) / (float)iPulseMaxCounter);
+                float fPercent = Utility.Percent_GetPendulum(iCounter % iPulseMaxCounter / (float)iPulseMaxCounter);
                 rcPulseOverlay_Edges.fAlpha = 0.2f + 0.2f * fPercent;
                 rcPulseOverlay_Full.fAlpha = 0.1f + 0.1f * fPercent;
 
@@ -102,7 +102,7 @@ namespace Bagmen
                     // Particles spawn within 1.5 half-widths of the centre, flattened vertically
                     // to 0.65.
                     Vector2 v2RanPos = Utility.PointToVector2(recHealZone.Center) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * ((float)(CAS.RandomInVisual.NextDouble() * recHealZone.Width / 2) * 1.5f) * new Vector2(1, 0.65f);
-                    _Effect_MovingAnimated part = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RanPos, SortedAnimated.SortedAnimatedEffects.Particle_ArbitraryPixel, new Vector2(0, -0.5f), 60, 8, 0.98f));
+                    _Effect_MovingAnimated part = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RanPos, SortedAnimated.SortedAnimatedEffects.Particle_ArbitraryPixel, new Vector2(0, -0.5f), 60, 8, 0.98f));
                     // Particles are green while the local player is hurt and red at full HP.
                     if (CAS.LocalPlayer.xEntity.xBaseStats.HPAsPercentage == 1.0f)
                         part.xRenderComponent.cColor = new Color(255, 16, 67);

@@ -138,7 +138,7 @@ namespace Bagmen
             xNC.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
             xNC.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Neutrals);
 
-            SendNetworkInstruction(0, (float)iID, v2TargetPos.X, v2TargetPos.Y, iTimeInAir);
+            SendNetworkInstruction(0, iID, v2TargetPos.X, v2TargetPos.Y, iTimeInAir);
         }
 
         public override void OnInstruction(byte byInstructionID, params float[] afParams)

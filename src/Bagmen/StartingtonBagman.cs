@@ -355,7 +355,7 @@ namespace Bagmen
                 //ensure animation completion
                 if (xCharlotte.xRenderComponent.GetCurrentAnimation().iRenderedFrame <= 0)
                 {
-                    xCharlotte.xRenderComponent.SwitchAnimation((ushort)210);
+                    xCharlotte.xRenderComponent.SwitchAnimation(210);
                     iGhostBranDiState = 0;
                 }
             }
@@ -378,18 +378,18 @@ namespace Bagmen
                             xCharlotte.xTransform.v2Pos.Y - 25 + SoG.CAS.RandomInVisual.Next(25));
                     for (int i = 0; i < 1; i++)
                     {
-                        SoG._Effect_MovingAnimated xx = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SoG._Effect_MovingAnimated xx = SoG.Program.game._EffectMaster_AddEffect(
                             new SoG._Effect_MovingAnimated(v2Offset,
                             SoG.SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter,
                             new Vector2(0.1f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f)
 
-                            ,SoG.RenderMaster.SubRenderLayer.Unregistered
+                            , SoG.RenderMaster.SubRenderLayer.Unregistered
                             ));
                         xx.bMoveOffsetNotPosition = true;
                         xx.xRenderComponent.fAlpha = 0.5f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.3f;
                         xx.xRenderComponent.fVirtualHeight = 200f;
 
-                        SoG.SortedAnimated xx2 = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SoG.SortedAnimated xx2 = SoG.Program.game._EffectMaster_AddEffect(
                             new SoG.SortedAnimated(v2Offset,
                             SoG.SortedAnimated.SortedAnimatedEffects.Particle_GhostDisappearTrail,
                             SoG.RenderMaster.SubRenderLayer.AboveSorted, SoG.Level.WorldRegion.NotLoaded));
@@ -399,7 +399,7 @@ namespace Bagmen
                         v2Offset = new Vector2(xCharlotte.xTransform.v2Pos.X - 10 + SoG.CAS.RandomInVisual.Next(20),
                             xCharlotte.xTransform.v2Pos.Y - 25 + SoG.CAS.RandomInVisual.Next(25));
 
-                        SoG._Effect_MovingAnimated xx = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SoG._Effect_MovingAnimated xx = SoG.Program.game._EffectMaster_AddEffect(
                             new SoG._Effect_MovingAnimated(v2Offset + new Vector2(0, -6),
                             SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall,
                             new Vector2(0f, -0.5f), 100, 0, 0.94f,
@@ -410,7 +410,7 @@ namespace Bagmen
                 }
 
 
-                float fMoveProgress = SoG.Utility.Percent_RealAndragrad((float)iGhostBranDiCounter / fFrames);
+                float fMoveProgress = SoG.Utility.Percent_RealAndragrad(iGhostBranDiCounter / fFrames);
                 float fBranGrade = iStage * 0.1f;
                 // Eases from the stage's starting grade (0.1 per stage) up to fVelocity. For stage
                 // 3 that is 0.3 rising to 0.6.
@@ -510,24 +510,24 @@ namespace Bagmen
                         v2Offset = new Vector2(xCharlotte.xTransform.v2Pos.X - 10 + SoG.CAS.RandomInVisual.Next(20),
                             fActualPosition);
 
-                        SoG._Effect_MovingAnimated xx = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SoG._Effect_MovingAnimated xx = SoG.Program.game._EffectMaster_AddEffect(
                             new SoG._Effect_MovingAnimated(v2Offset,
                             SoG.SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter,
                             new Vector2(0.1f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f)
 
-                            ,SoG.RenderMaster.SubRenderLayer.Unregistered
+                            , SoG.RenderMaster.SubRenderLayer.Unregistered
                             ));
                         xx.bMoveOffsetNotPosition = true;
                         xx.xRenderComponent.fAlpha = 0.5f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.3f;
                         xx.xRenderComponent.fVirtualHeight = 200f;
 
 
-                        SoG.SortedAnimated xx2 = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SoG.SortedAnimated xx2 = SoG.Program.game._EffectMaster_AddEffect(
                             new SoG.SortedAnimated(v2Offset,
                             SoG.SortedAnimated.SortedAnimatedEffects.Particle_GhostDisappearTrail,
                             SoG.RenderMaster.SubRenderLayer.AboveSorted, SoG.Level.WorldRegion.NotLoaded));
 
-                        SoG.SortedAnimated xx3 = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SoG.SortedAnimated xx3 = SoG.Program.game._EffectMaster_AddEffect(
                             new SoG.SortedAnimated(v2Offset + new Vector2(0, -6),
                             SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall,
                             SoG.RenderMaster.SubRenderLayer.AboveSorted, SoG.Level.WorldRegion.NotLoaded));
@@ -540,7 +540,7 @@ namespace Bagmen
                         Vector2 v2Offset = new Vector2(xCharlotte.xTransform.v2Pos.X - 10 + SoG.CAS.RandomInVisual.Next(20),
                             fActualPosition);
 
-                        SoG._Effect_MovingAnimated xx = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SoG._Effect_MovingAnimated xx = SoG.Program.game._EffectMaster_AddEffect(
                             new SoG._Effect_MovingAnimated(v2Offset + new Vector2(0, -6),
                             SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall,
                             new Vector2(0f, -0.5f), 100, 0, 0.94f,

@@ -70,7 +70,7 @@ namespace Bagmen
             }
 
 
-            xMimic = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2MimicPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeMiniMimic, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xMimic = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2MimicPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeMiniMimic, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             if (iStartSide == 0)
             {
@@ -84,7 +84,7 @@ namespace Bagmen
             }
             
 
-            xRedMimic = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2MimicPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_MimicA_EnragedOverlay, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xRedMimic = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2MimicPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_MimicA_EnragedOverlay, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
 
             xRedMimic.xRenderComponent.fAlpha = 0;

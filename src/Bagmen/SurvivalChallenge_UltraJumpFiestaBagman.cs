@@ -49,12 +49,12 @@ namespace Bagmen
             SoG.RogueLikeMode.Room xCurRoom = SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom;
             Vector2 v2Pos = new Vector2( 320, 150 );
 
-            xOwner = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated(
-                v2Pos, 
+            xOwner = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(
+                v2Pos,
                 SoG.SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Arcade_FakeMiniMimic_SuperJumpFiestaVersion,
                 SoG.RenderMaster.SubRenderLayer.Unregistered,
                 SoG.Level.WorldRegion.NotLoaded
-                ) );
+                ));
             xOwner.xForwardAnimationEventsTo = this;
             xOwner.xRenderComponent.AsAnimated().SwitchAnimation( 0 );
 

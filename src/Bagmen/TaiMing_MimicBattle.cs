@@ -55,7 +55,7 @@ namespace Bagmen
             Program.game.xRenderMaster.RegisterBelowSorted(xBurnedBkg.xRenderComponent);
             xBurnedBkg.xRenderComponent.fAlpha = 0f;
 
-            xPainting = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            xPainting = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(new Vector2(288, 10043),
                     SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SwordPainting,
                     RenderMaster.SubRenderLayer.Unregistered,
@@ -82,7 +82,7 @@ namespace Bagmen
         {
             Effect ef = Program.game.dsxEffects["ForceFieldRipple"].xEffect;
             Texture2D texture = rt2dSourceForRipple;
-            float progress = ((float)iRippleCounter) / ((float)iRippleTime);
+            float progress = iRippleCounter / ((float)iRippleTime);
             Vector2 uv = (v2RipplePosition - rcDelegate.xCamera.v2TopLeft) / new Vector2(640, 360);
 
             ef.Parameters["progress"].SetValue(progress);
@@ -134,7 +134,7 @@ namespace Bagmen
         {
             // The first byte names the one player this sync reply is for; every other peer drops
             // the message unread, so the byte order must match the writer under instruction 100.
-            byte byRecipient = (byte)msg.ReadByte();
+            byte byRecipient = msg.ReadByte();
             if (byRecipient != CAS.LocalPlayer.xEntity.byPlayerNumberOnServer)
                 return;
 
@@ -144,7 +144,7 @@ namespace Bagmen
 
             // 0 means out of battle, 1 to 3 name the stage; any nonzero value rebuilds the locked
             // arena before the stage-specific fields are read.
-            byte byWhichOne = (byte)msg.ReadByte();
+            byte byWhichOne = msg.ReadByte();
 
             if (byWhichOne != 0)
             {
@@ -168,7 +168,7 @@ namespace Bagmen
                             RenderMaster.SubRenderLayer.Unregistered,
                             WorldRegion.NotLoaded));
                     lxSpears.Add(
-                        (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(new Vector2(287 + 8 * i, 10322),
                             SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                             RenderMaster.SubRenderLayer.Unregistered,
@@ -444,7 +444,7 @@ namespace Bagmen
                                 // by tick 400: at tick 300 it is 0.02 * 0.5 = 0.01.
                                 if (iRiftCounter > 200)
                                 {
-                                    float fDistanceMod = ((float)(iRiftCounter - 200)) / 200.0f;
+                                    float fDistanceMod = (iRiftCounter - 200) / 200.0f;
                                     if (fDistanceMod > 1f)
                                         fDistanceMod = 1f;
                                     fExtraSoftenFactor *= (1f - fDistanceMod);
@@ -555,7 +555,7 @@ namespace Bagmen
                     return;
                 v2RipplePosition = Program.game.xLevelMaster.dsxNamedEntities["mimic2"].xTransform.v2Pos;
 
-                SortedAnimated saRippleSource = (SortedAnimated)
+                SortedAnimated saRippleSource =
                     Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(v2RipplePosition,
                         SortedAnimated.SortedAnimatedEffects._HitEffect_Pang2,
@@ -656,7 +656,7 @@ namespace Bagmen
                             RenderMaster.SubRenderLayer.Unregistered,
                             WorldRegion.NotLoaded));
                     lxSpears.Add(
-                        (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(new Vector2(287 + 8 * i, 10322),
                             SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                             RenderMaster.SubRenderLayer.Unregistered,

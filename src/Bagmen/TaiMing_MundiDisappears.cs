@@ -73,7 +73,7 @@ namespace Bagmen
             if (iGhostBranDiState == 2 &&
                 npcTaiMing.xRenderComponent.GetCurrentAnimation().iRenderedFrame <= 0)
             {
-                npcTaiMing.xRenderComponent.SwitchAnimation((ushort)210);
+                npcTaiMing.xRenderComponent.SwitchAnimation(210);
                 iGhostBranDiState = 0;
             }
 
@@ -106,7 +106,7 @@ namespace Bagmen
 								30, 20,
 								new Vector2(1.07f, 0.93f),
 								RenderMaster.SubRenderLayer.Unregistered)
-							) as _Effect_MovingAnimated;
+							);
 
                         xGlitterEffect.bMoveOffsetNotPosition = true;
                         xGlitterEffect.xRenderComponent.fAlpha = 0.5f + (float)CAS.RandomInVisual.NextDouble() * 0.3f;
@@ -130,7 +130,7 @@ namespace Bagmen
 							100,
 							0, 0.94f,
 							RenderMaster.SubRenderLayer.AboveSorted)
-						) as _Effect_MovingAnimated;
+						);
 
                     xParticle.xRenderComponent.fAlpha = 0.2f * npcTaiMing.xRenderComponent.fAlpha;
                 }
@@ -240,7 +240,7 @@ namespace Bagmen
 								20,
 								new Vector2(1.07f, 0.93f),
 								RenderMaster.SubRenderLayer.Unregistered)
-							) as _Effect_MovingAnimated;
+							);
 
                         xGlitterEffect.bMoveOffsetNotPosition = true;
                         xGlitterEffect.xRenderComponent.fAlpha = 0.5f + (float)CAS.RandomInVisual.NextDouble() * 0.3f;
@@ -258,7 +258,7 @@ namespace Bagmen
 								SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall,
 								RenderMaster.SubRenderLayer.AboveSorted,
 								Level.WorldRegion.NotLoaded)
-							) as SortedAnimated;
+							);
 
                         xParticle.xRenderComponent.fAlpha = 0.2f;
                     }
@@ -274,7 +274,7 @@ namespace Bagmen
 								100,
 								0, 0.94f,
 								RenderMaster.SubRenderLayer.AboveSorted)
-							) as _Effect_MovingAnimated;
+							);
 
                         xParticle.xRenderComponent.fAlpha = 0.2f * npcTaiMing.xRenderComponent.fAlpha;
                     }

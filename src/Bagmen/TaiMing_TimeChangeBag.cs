@@ -343,7 +343,7 @@ namespace Bagmen
                     int iTotalNumber = 80;
                     // One step of a full circle split 80 ways. For example, 2π / 80 ≈ 0.0785 rad,
                     // which is about 4.5°.
-                    float fStep = 6.28318548f / ((float)iTotalNumber);
+                    float fStep = 6.28318548f / iTotalNumber;
                     Random rRand = CAS.RandomInVisual;
                     for (int i = 0; i < iTotalNumber; i++)
                     {
@@ -373,7 +373,7 @@ namespace Bagmen
                 iTouchOrbCounter--;
                 // Frames elapsed in the fade-out. The counter first becomes -2 on the first Update
                 // after instruction 11, so iTimebomb starts at 2.
-                int iTimebomb = (int)-iTouchOrbCounter;
+                int iTimebomb = -iTouchOrbCounter;
 
                 // This whole fade and cleanup runs only while a distortion control exists. If none
                 // exists, the counter keeps going down and the teardown below never runs.
@@ -1212,7 +1212,7 @@ namespace Bagmen
 
                     //create effect for miki
                     SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(238, 353),
-                        SortedAnimated.SortedAnimatedEffects._Unique_Desert_FlashbackUltraBusterCannon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated.SortedAnimatedEffects._Unique_Desert_FlashbackUltraBusterCannon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     // The same effect is stored under two keys. "remove" is the key the fade and
                     // abort code use.
                     Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_BallgirlMiki] = xEffect;
@@ -1247,7 +1247,7 @@ namespace Bagmen
                 {
                     //create effect for Sizou laser
                     SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(235, 276),
-                        SortedAnimated.SortedAnimatedEffects._Unique_Desert_FlashbackUltraLaserSword, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated.SortedAnimatedEffects._Unique_Desert_FlashbackUltraLaserSword, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     Program.game.xLevelMaster.dsxNamedEntities["remove2"] = xEffect;
                     xEffect.xRenderComponent.fAlpha = 1.0f;
                     xEffect.xRenderComponent.SetEffect(Program.game.dsxEffects["SpecialGhostLol"], 1);
@@ -1339,7 +1339,7 @@ namespace Bagmen
                     dsTest[1] = new Animation(1, 1, conTest.Load<Texture2D>("Sprites/Monster/Bosses/Vilya/Young/Apple/Fall"), new Vector2(7, 35), 4, 25, 14, 38, 0, 0, 25, Animation.LoopSettings.HoldLastFrame, Animation.CancelOptions.RestartIfPlaying, true, true,
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.ByIndex, 4), new AnimInsEvent(AnimInsEvent.EventType.TrueClearSilent, 7)));
 
-                    SortedAnimated xSpin = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1143, 448), 0, dsTest)) as SortedAnimated;
+                    SortedAnimated xSpin = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1143, 448), 0, dsTest));
                     // bDestroyAtEnd is false so the apple stays after the held fall frame. The
                     // "remove" key lets the fade and abort code reach it.
                     xSpin.bDestroyAtEnd = false;

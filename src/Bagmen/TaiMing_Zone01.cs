@@ -135,7 +135,7 @@ namespace Bagmen
 				{
 					// Ground glow and light fade out over 20 frames, e.g. counter 10 gives alpha
 					// 0.5. Width shrinks over 80 frames plus up to 0.35 of jitter.
-					float fAlpha = (float)iCloseRiftCounter / 20f;
+					float fAlpha = iCloseRiftCounter / 20f;
 					fAlpha = 1f - fAlpha;
 					if (fAlpha < 0f)
 					{
@@ -143,7 +143,7 @@ namespace Bagmen
 					}
 					xExitRift.xGroundEffect.xRenderComponent.fAlpha = fAlpha;
 					xExitRift.xLightEffect.xRenderComponent.fAlpha = fAlpha;
-					float fWidth = (float)iCloseRiftCounter / 80f;
+					float fWidth = iCloseRiftCounter / 80f;
 					fWidth = 1f - fWidth;
 					if (fWidth < 0f)
 					{
@@ -174,7 +174,7 @@ namespace Bagmen
 							// Scaling Y by 0.2 flattens the burst so particles fly mostly sideways
 							// from the vertical rift strip.
 							v2Direction *= new Vector2(1f, 0.2f);
-							_Effect_MovingAnimated eEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, sortedAnimatedEffects, Utility.Normalize(v2Direction) * (0.4f + 2f * (float)CAS.RandomInVisual.NextDouble()), 80, 20, 0.95f));
+							_Effect_MovingAnimated eEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, sortedAnimatedEffects, Utility.Normalize(v2Direction) * (0.4f + 2f * (float)CAS.RandomInVisual.NextDouble()), 80, 20, 0.95f));
 						}
 						Program.game.xCamera.SetShake(30);
 						iCloseRiftCounter = 0;
@@ -191,13 +191,13 @@ namespace Bagmen
 					float fWidth = 1f;
 					if (iClosingFrame <= 30)
 					{
-						fWidth = (float)iClosingFrame / 30f;
+						fWidth = iClosingFrame / 30f;
 						fWidth = 1f - fWidth * 0.3f;
 					}
 					else
 					{
 						int iShrinkFrames = 120;
-						fWidth = (float)(iClosingFrame - 30) / (float)iShrinkFrames;
+						fWidth = (iClosingFrame - 30) / (float)iShrinkFrames;
 						fWidth = 0.7f - fWidth * 0.7f;
 						if (fWidth < 0.07f)
 						{
@@ -224,7 +224,7 @@ namespace Bagmen
 							{
 								sPriestessHomingProjectile = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig;
 							}
-							_Effect_MovingAnimated eEffect2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(r2, CAS.RandomInVisual), sPriestessHomingProjectile, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (1f + 2f * (float)CAS.RandomInVisual.NextDouble()), 50, 20, 0.92f));
+							_Effect_MovingAnimated eEffect2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(r2, CAS.RandomInVisual), sPriestessHomingProjectile, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (1f + 2f * (float)CAS.RandomInVisual.NextDouble()), 50, 20, 0.92f));
 						}
 						xExitRift.xRenderComponent.Unregister();
 						Program.game.xCutsceneMaster.bBreak = false;
@@ -240,12 +240,12 @@ namespace Bagmen
 				// made once, on the first frame this is active.
 				if (xGigaSlimeExplosion == null)
 				{
-					xGigaSlimeExplosion = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTempleGuardianStatue.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					xGigaSlimeExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTempleGuardianStatue.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xGigaSlimeExplosion.xRenderComponent.AsAnimated().SwitchAnimation(1);
 					float fAngle = 0f;
 					for (int k = 0; k < 160; k++)
 					{
-						fAngle = (float)Math.PI * 2f * ((float)k / 160f);
+						fAngle = (float)Math.PI * 2f * (k / 160f);
 						Vector2 v2Direction = Utility.RadiansToVector2(fAngle);
 						Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTempleGuardianStatue.xTransform.v2Pos, (CAS.RandomInVisual.Next(2) != 0) ? SortedAnimated.SortedAnimatedEffects._EnemyEffects_ToxicSewersMidgrindmother_PapaSlimeShrapnel02 : SortedAnimated.SortedAnimatedEffects._EnemyEffects_ToxicSewersMidgrindmother_PapaSlimeShrapnel01, v2Direction * 9f, 80));
 					}
@@ -267,7 +267,7 @@ namespace Bagmen
 					{
 						// Co-op HP scaling is 0.2 + 0.8 × players: 2 players give 1.8× HP and 3
 						// players give 2.6×. HP is refilled to the new maximum.
-						enemy.xBaseStats.iBaseMaxHP = (int)((float)enemy.xBaseStats.iBaseMaxHP * (0.2f + 0.8f * (float)CAS.NumberOfPlayers));
+						enemy.xBaseStats.iBaseMaxHP = (int)(enemy.xBaseStats.iBaseMaxHP * (0.2f + 0.8f * CAS.NumberOfPlayers));
 						enemy.xBaseStats.iHP = enemy.xBaseStats.iBaseMaxHP;
 					}
 				}
@@ -279,7 +279,7 @@ namespace Bagmen
 				// grows by 0.2 per frame like gravity.
 				if (iGrampaState == 0)
 				{
-					float fFallSpeed = -3f + (float)iGrampaCounter * 0.2f;
+					float fFallSpeed = -3f + iGrampaCounter * 0.2f;
 					xGrampaOnRoof.xTransform.v2Pos.Y += fFallSpeed;
 					// Virtual height is dropped to 0 a little before landing, so he draws at
 					// ground level during the last 30 units.
@@ -299,19 +299,19 @@ namespace Bagmen
 						{
 							// Angle is π×l plus a random value up to π. Since π×l alternates
 							// halves, the puffs spread on both sides.
-							float fAngle = (float)Math.PI * (float)l + (float)randomInVisual.NextDouble() * (float)Math.PI;
+							float fAngle = (float)Math.PI * l + (float)randomInVisual.NextDouble() * (float)Math.PI;
 							Vector2 v2Direction = Utility.RadiansToVector2(fAngle);
 							float fRandom = (float)randomInVisual.NextDouble();
-							_Effect_MovingAnimated xPuff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * fRandom), 10, 0.9f)) as _Effect_MovingAnimated;
+							_Effect_MovingAnimated xPuff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * fRandom), 10, 0.9f));
 							(xPuff.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 							xPuff.fRotationMod = (float)randomInVisual.NextDouble() * 0.5f - 0.25f;
 						}
 						for (int m = 0; m < 8; m++)
 						{
-							float fAngle = (float)Math.PI * (float)m + (float)randomInVisual.NextDouble() * (float)Math.PI;
+							float fAngle = (float)Math.PI * m + (float)randomInVisual.NextDouble() * (float)Math.PI;
 							Vector2 v2Direction = Utility.RadiansToVector2(fAngle);
 							float fRandom = (float)randomInVisual.NextDouble();
-							_Effect_MovingAnimated xPuff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * fRandom), 10, 0.9f)) as _Effect_MovingAnimated;
+							_Effect_MovingAnimated xPuff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xGrampaOnRoof.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1.75f), 20 + (int)(5f * fRandom), 10, 0.9f));
 							(xPuff.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 							xPuff.fRotationMod = (float)randomInVisual.NextDouble() * 0.5f - 0.25f;
 						}
@@ -364,7 +364,7 @@ namespace Bagmen
 				xFaitaSword.xTransform.v2Pos += v2Direction * 2f;
 				// The sword follows a short arc: upward offset starts at -3 and gains 0.2 per
 				// frame. It slides along (-54, -10) until it falls back to ground level.
-				float fFallSpeed = -3f + (float)iFaitaSwordCounter * 0.2f;
+				float fFallSpeed = -3f + iFaitaSwordCounter * 0.2f;
 				xFaitaSword.xRenderComponent.v2OffsetRenderPos.Y += fFallSpeed;
 				if (xFaitaSword.xRenderComponent.v2OffsetRenderPos.Y > 0f)
 				{
@@ -425,7 +425,7 @@ namespace Bagmen
 					float fMaxGrade = 0.02f;
 					if (iGuardianDeathDistortionCounter > 200)
 					{
-						float fFade = (float)(iGuardianDeathDistortionCounter - 200) / 200f;
+						float fFade = (iGuardianDeathDistortionCounter - 200) / 200f;
 						if (fFade > 1f)
 						{
 							fFade = 1f;
@@ -453,7 +453,7 @@ namespace Bagmen
 				iGuardianDeathParticleInsugCounter++;
 				// Particle scale rises to 0.7 over 140 frames. Every 6 frames counter/50 particles
 				// spawn, so none appear before frame 50.
-				float fScale = (float)iGuardianDeathParticleInsugCounter / 140f * 0.7f;
+				float fScale = iGuardianDeathParticleInsugCounter / 140f * 0.7f;
 				if (fScale > 0.7f)
 				{
 					fScale = 0.7f;
@@ -465,7 +465,7 @@ namespace Bagmen
 						Vector2 v2Offset = Utility.RandomizeVector2Direction(Program.game.randomInVisual);
 						// Particles start 30 units out along a random direction and move in that
 						// same direction, so they drift outward from the point.
-						_Effect_MovingAnimated om = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(373f, 1626f) - v2Offset * 30f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_RiftSpawnParticles, v2Offset * 0.6f, 40, 6, 1f));
+						_Effect_MovingAnimated om = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(373f, 1626f) - v2Offset * 30f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_RiftSpawnParticles, v2Offset * 0.6f, 40, 6, 1f));
 						om.fScaleMod = 0.975f;
 						om.xRenderComponent.fScale = fScale;
 					}
@@ -495,7 +495,7 @@ namespace Bagmen
 				Program.game.xCollisionMaster.RegisterStaticCollider(colTempleGuardianBot);
 				for (int i = 0; i < 8; i++)
 				{
-					lxTempleGuardian_FenceParts.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(333 + i * 10, 1773f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)) as SortedAnimated);
+					lxTempleGuardian_FenceParts.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(333 + i * 10, 1773f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small)));
 				}
 				return;
 			}
@@ -546,7 +546,7 @@ namespace Bagmen
 			{
 				// Needs Faita in the named-entity table. The sword appears 16 units to her right,
 				// 11 units up.
-				xFaitaSword = Program.game._EffectMaster_AddEffect(new SortedAnimated(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Faita].xTransform.v2Pos + new Vector2(16f, 0f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FaitaSword)) as SortedAnimated;
+				xFaitaSword = Program.game._EffectMaster_AddEffect(new SortedAnimated(Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_Faita].xTransform.v2Pos + new Vector2(16f, 0f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FaitaSword));
 				xFaitaSword.xRenderComponent.v2OffsetRenderPos.Y = -11f;
 				iFaitaSwordCounter = 1;
 				return;
@@ -571,7 +571,7 @@ namespace Bagmen
 				// double up with instruction 5.
 				if (xFaitaSword == null)
 				{
-					xFaitaSword = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(2313f, 10195f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FaitaSword)) as SortedAnimated;
+					xFaitaSword = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(2313f, 10195f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FaitaSword));
 					xFaitaSword.xRenderComponent.AsAnimated().SwitchAnimation(1);
 				}
 			}
@@ -740,7 +740,7 @@ namespace Bagmen
 						enemy.xBehaviour.bActive = false;
 						if (CAS.NumberOfPlayers > 1)
 						{
-							enemy.xBaseStats.iBaseMaxHP = (int)((float)enemy.xBaseStats.iBaseMaxHP * (0.2f + 0.8f * (float)CAS.NumberOfPlayers));
+							enemy.xBaseStats.iBaseMaxHP = (int)(enemy.xBaseStats.iBaseMaxHP * (0.2f + 0.8f * CAS.NumberOfPlayers));
 							enemy.xBaseStats.iHP = enemy.xBaseStats.iBaseMaxHP;
 						}
 					}
@@ -827,7 +827,7 @@ namespace Bagmen
 						Vector2 v2Pos2 = Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01].xTransform.v2Pos;
 						// The crown rises at 1.8 per frame, slowing by 2% a frame, from a virtual
 						// height of 1100, drawn as a faded ghost.
-						_Effect_MovingAnimated xCrown = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos2, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownDrop, new Vector2(0f, -0.9f) * 2f, 10000, 0, 0.98f));
+						_Effect_MovingAnimated xCrown = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos2, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaCrownDrop, new Vector2(0f, -0.9f) * 2f, 10000, 0, 0.98f));
 						xCrown.xRenderComponent.fVirtualHeight = 1100f;
 						xZhamlaFlashbackCrown = xCrown;
 						xCrown.xRenderComponent.fAlpha = 0.85f;
@@ -871,7 +871,7 @@ namespace Bagmen
 							{
 								Vector2 v2Direction = Utility.RandomizeVector2Direction(Program.game.randomInVisual);
 								SortedAnimated.SortedAnimatedEffects type = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_RiftSpawnParticles;
-								_Effect_MovingAnimated om3 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(372f, 1626f), type, v2Direction * (3f + (float)CAS.RandomInVisual.NextDouble() * 9f), 50, 15, 0.94f));
+								_Effect_MovingAnimated om3 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(372f, 1626f), type, v2Direction * (3f + (float)CAS.RandomInVisual.NextDouble() * 9f), 50, 15, 0.94f));
 								om3.xRenderComponent.fScale = 1f;
 							}
 							Program.game._EntityMaster_AddWatcher(new Watchers.ScreenWideFlashOverlay(Color.White, 0, 0, 28, 0.8f, RenderMaster.SubRenderLayer.AboveAll));
@@ -917,7 +917,7 @@ namespace Bagmen
 		/// </summary>
 		public void SetupStatue()
 		{
-			xTempleGuardianStatue = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(369f, 1650f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xTempleGuardianStatue = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(369f, 1650f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			FlagInteractionTrigger flagInteractionTrigger = Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.Special_FlagInteractionTrigger, Vector2.Zero) as FlagInteractionTrigger;
 			flagInteractionTrigger.SetInfo(new BoxCollider(new Rectangle(350, 1629, 39, 52)), 0, FlagCodex.FlagID._MainStory_TimeTemple_GuardianDefeated, 0);
 			Program.game._SpecialConditions_AddExamineIcon(new Vector2(379f, 1602f), new Rectangle(290, 1585, 148, 149), 1);

@@ -42,7 +42,7 @@ namespace Bagmen
         {
             for (int i = 0; i < 4; i++)
             {
-                SortedAnimated Fence = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated Fence = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(new Vector2(301 + 8 * lxFencePartsTop.Count, 139) + new Vector2(4000, 0),
                     SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
@@ -70,7 +70,7 @@ namespace Bagmen
                 // this row ends with 5 parts. The top row has 4.
                 if (iFenceCounter % 5 == 0 && lxFencePartsBot.Count <=4)
                 {
-                    SortedAnimated Fence = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated Fence = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(new Vector2(174 + 8 * lxFencePartsBot.Count, 140) + new Vector2(4000, 0),
                         SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));

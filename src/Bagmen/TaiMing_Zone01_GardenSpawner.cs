@@ -57,7 +57,7 @@ namespace Bagmen
                         var vPos = new Vector2(519 + 8 * lxFencePartsTop.Count, 1243);
                         var iAnim = SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small;
 
-                        var vFence = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(vPos, iAnim, RenderMaster.SubRenderLayer.Unregistered));
+                        var vFence = Program.game._EffectMaster_AddEffect(new SortedAnimated(vPos, iAnim, RenderMaster.SubRenderLayer.Unregistered));
                         vFence.xRenderComponent.fVirtualHeight = 0;
                         lxFencePartsTop.Add(vFence);
 
@@ -79,10 +79,10 @@ namespace Bagmen
                     int iPart = iFenceCounter / 5;
 
                     if (lxFencePartsBot.Count > iPart)
-                        lxFencePartsBot[iPart].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                        lxFencePartsBot[iPart].xRenderComponent.AsAnimated().SwitchAnimation(2);
 
                     if (lxFencePartsTop.Count > iPart)
-                        lxFencePartsTop[iPart].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                        lxFencePartsTop[iPart].xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
 
                 if (iFenceCounter == 180)
@@ -338,7 +338,7 @@ namespace Bagmen
 
         void AddSpawnEffect(Vector2 v2EffectPos)
         {
-            var vEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_TeleportSpawn, RenderMaster.SubRenderLayer.Unregistered));
+            var vEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_TeleportSpawn, RenderMaster.SubRenderLayer.Unregistered));
 
             // Only the server relays the effect to clients. Clients replay it through instruction
             // 2 and never resend it, which stops an echo loop.
@@ -355,7 +355,7 @@ namespace Bagmen
             lxFencePartsBot.Clear();
             for (int h = 0; h < 5; h++)
             {
-                var v = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(620 + 8 * lxFencePartsBot.Count, 933), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered));
+                var v = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(620 + 8 * lxFencePartsBot.Count, 933), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered));
                 v.xRenderComponent.fVirtualHeight = 0;
                 lxFencePartsBot.Add(v);
             }

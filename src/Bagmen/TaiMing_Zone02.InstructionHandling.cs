@@ -185,7 +185,7 @@ namespace Bagmen
 					// The trigger covers exactly the field's area, so stepping where the field was
 					// sets flag 403. The field is switched off so the trigger replaces it until
 					// instruction 15 turns it back on.
-					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02InWormFight, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
+					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02InWormFight, 0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
 					xTrigger.bCheckVsPlayers = true;
 					xTrigger.bGatherFriends = true;
 					xTrigger.bDisregardFlagOnClients = true;
@@ -301,7 +301,7 @@ namespace Bagmen
 				{
 					// Eight fence pieces are placed along y = 10534 at x = 934 + 11 * i. That
 					// gives x from 934 to 1011 in steps of 11.
-					lxWormBattleSpearFence.Add( SoG.Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated( new Microsoft.Xna.Framework.Vector2( (float)( 934 + 11 * iFence ), 10534f ), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded ) ) as SoG.SortedAnimated );
+					lxWormBattleSpearFence.Add( SoG.Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated( new Microsoft.Xna.Framework.Vector2(934 + 11 * iFence, 10534f ), SoG.SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded ) ) );
 				}
 				
 				return;
@@ -314,7 +314,7 @@ namespace Bagmen
 				// x 764 to 1178 and y 10527 to 10718.
 				SoG.Boss xWorm = (SoG.Boss)SoG.Program.game._EntityMaster_AddEnemy( iWormAEnemyID, SoG.EnemyCodex.EnemyTypes.TimeTemple_GiantWorm, new Microsoft.Xna.Framework.Vector2( 1094f, 10590f ), SoG.Utility.CreateIntMask( 2 ), 0f, SoG.Enemy.SpawnEffectType.Absorb, false, false );
 				xWorm.xBehaviour.recHomeRectangle = new Microsoft.Xna.Framework.Rectangle( 764, 10527, 414, 191 );
-				xWorm.xRenderComponent.SwitchAnimation( (ushort)100 );
+				xWorm.xRenderComponent.SwitchAnimation(100);
 				xWorm.xHPRenderComponent.v2OffsetRenderPos = new Microsoft.Xna.Framework.Vector2( 0f, 6f );
 				xWORM1 = xWorm;
 				SetupWormBattle(  );
@@ -350,7 +350,7 @@ namespace Bagmen
 				
 				SoG.Boss xWorm = (SoG.Boss)SoG.Program.game._EntityMaster_AddEnemy( iWormAEnemyID, SoG.EnemyCodex.EnemyTypes.TimeTemple_GiantWorm, new Microsoft.Xna.Framework.Vector2( 1094f, 10590f ), SoG.Utility.CreateIntMask( 2 ), 0f, SoG.Enemy.SpawnEffectType.Absorb, false, false );
 				xWorm.xBehaviour.recHomeRectangle = new Microsoft.Xna.Framework.Rectangle( 764, 10527, 414, 191 );
-				xWorm.xRenderComponent.SwitchAnimation( (ushort)3 );
+				xWorm.xRenderComponent.SwitchAnimation(3);
 				xWorm.xHPRenderComponent.v2OffsetRenderPos = new Microsoft.Xna.Framework.Vector2( 0f, 6f );
 				xWORM1 = xWorm;
 				SetupWormBattle(  );
@@ -364,7 +364,7 @@ namespace Bagmen
 			if ( byInstructionID == 20 )
 			{
 				// Stores the effect so that instructions 15 and 22 can later remove it.
-				xMegaUltraWorm = SoG.Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated( new Microsoft.Xna.Framework.Vector2( 972f, 10559f ), SoG.SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded ) ) as SoG.SortedAnimated;
+				xMegaUltraWorm = SoG.Program.game._EffectMaster_AddEffect( new SoG.SortedAnimated( new Microsoft.Xna.Framework.Vector2( 972f, 10559f ), SoG.SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded ) );
 				return;
 			}
 			
@@ -463,7 +463,7 @@ namespace Bagmen
 					// Same pattern as instruction 14, but this trigger sets flag 388 and runs on
 					// clients. Its hitbox is limited to layer mask 2, set after the trigger is
 					// added.
-					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfFaith, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
+					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02GotEmblemOfFaith, 0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
 					xTrigger.bCheckVsPlayers = true;
 					xTrigger.bGatherFriends = true;
 					xTrigger.bDisregardFlagOnClients = true;
@@ -514,17 +514,17 @@ namespace Bagmen
 				// Parameter 1 resets that counter to zero.
 				if ( afParams[ 0 ] == 0f && iBallGirlSadnessCounter == 0 )
 				{
-					xBallGirl.xRenderComponent.SwitchAnimation( (ushort)100, SoG.Animation.CancelOptions.RestartIfPlaying );
+					xBallGirl.xRenderComponent.SwitchAnimation(100, SoG.Animation.CancelOptions.RestartIfPlaying );
 				}
 				else if ( afParams[ 0 ] == 1f )
 				{
-					xBallGirl.xRenderComponent.SwitchAnimation( (ushort)101, SoG.Animation.CancelOptions.RestartIfPlaying );
+					xBallGirl.xRenderComponent.SwitchAnimation(101, SoG.Animation.CancelOptions.RestartIfPlaying );
 					iBallGirlSadnessState = 1;
 					iBallGirlSadnessCounter = 0;
 					SoG.Program.game.xGameSessionData.henActiveFlags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02MikiLostBall );
 					// Future Miki is looked up by the string key "futuremiki", not by NPC type.
 					SoG.NPC xFutureMiki = SoG.Program.game.xLevelMaster.dsxNamedEntities[ "futuremiki" ] as SoG.NPC;
-					xFutureMiki.xRenderComponent.SwitchAnimation( (ushort)104 );
+					xFutureMiki.xRenderComponent.SwitchAnimation(104);
 					xFutureMiki.xTransform.SetBoth( new Microsoft.Xna.Framework.Vector2( 667f, 840f ) );
 				}
 				else if ( afParams[ 0 ] == 2f )
@@ -539,7 +539,7 @@ namespace Bagmen
 					// given yet. Both paths set bMikiRewarded, so 11 after 10 gives nothing.
 					bMikiRewarded = true;
 					SoG.Program.game._Item_PickUp( SoG.ItemCodex.ItemTypes._Misc_TaiMing_MikiPlushie, SoG.CAS.LocalPlayer, true );
-					SoG.Program.game._Item_CreateItemGetWatcher( SoG.CAS.LocalPlayer, SoG.ItemCodex.ItemTypes._Misc_TaiMing_MikiPlushie, (ushort)120, (byte)0, false );
+					SoG.Program.game._Item_CreateItemGetWatcher( SoG.CAS.LocalPlayer, SoG.ItemCodex.ItemTypes._Misc_TaiMing_MikiPlushie, 120, 0, false );
 					SoG.Program.game.xLocalPlayer.xInventory.RemoveItem( SoG.ItemCodex.ItemTypes._KeyItem_MikiBall, 1 );
 				}
 				else if ( afParams[ 0 ] == 11f && !bMikiRewarded )
@@ -624,7 +624,7 @@ namespace Bagmen
 				
 				if ( xField != null )
 				{
-					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02ZhamlaLeftTown, (byte)0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
+					SoG.GroundFlagTrigger xTrigger = new SoG.GroundFlagTrigger( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02ZhamlaLeftTown, 0, new SoG.BoxCollider( xField.recAreaBounds ), null, true );
 					xTrigger.bCheckVsPlayers = true;
 					xTrigger.bGatherFriends = true;
 					xTrigger.bDisregardFlagOnClients = true;
@@ -683,7 +683,7 @@ namespace Bagmen
 				// collider. Any other value does nothing.
 				if ( afParams[ 0 ] == 0f )
 				{
-					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)1 );
+					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation(1);
 					SoG.CAS.LocalPlayer.xInventory.SetItemAmount( SoG.ItemCodex.ItemTypes._Special_EmblemOfValor, 0 );
 					return;
 				}
@@ -691,7 +691,7 @@ namespace Bagmen
 				
 				if ( afParams[ 0 ] == 1f )
 				{
-					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)1 );
+					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation(1);
 					SoG.CAS.LocalPlayer.xInventory.SetItemAmount( SoG.ItemCodex.ItemTypes._Special_EmblemOfLoyalty, 0 );
 					return;
 				}
@@ -699,33 +699,33 @@ namespace Bagmen
 				
 				if ( afParams[ 0 ] == 2f )
 				{
-					xInnerShrineGate_EmblemRed.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)1 );
-					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)1 );
-					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)1 );
+					xInnerShrineGate_EmblemRed.xRenderComponent.AsAnimated(  ).SwitchAnimation(1);
+					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation(1);
+					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation(1);
 					return;
 				}
 				
 				
 				if ( afParams[ 0 ] == 3f )
 				{
-					xInnerShrineGate_EmblemRed.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
-					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
-					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
-					xInnerShrineGate.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)1 );
+					xInnerShrineGate_EmblemRed.xRenderComponent.AsAnimated(  ).SwitchAnimation(0);
+					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation(0);
+					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation(0);
+					xInnerShrineGate.xRenderComponent.AsAnimated(  ).SwitchAnimation(1);
 					return;
 				}
 				
 				
 				if ( afParams[ 0 ] == 10f )
 				{
-					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)2 );
+					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation(2);
 					return;
 				}
 				
 				
 				if ( afParams[ 0 ] == 11f )
 				{
-					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)2 );
+					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation(2);
 					return;
 				}
 				
@@ -735,10 +735,10 @@ namespace Bagmen
 					SoG.CAS.LocalPlayer.xInventory.SetItemAmount( SoG.ItemCodex.ItemTypes._Special_EmblemOfValor, 0 );
 					SoG.CAS.LocalPlayer.xInventory.SetItemAmount( SoG.ItemCodex.ItemTypes._Special_EmblemOfFaith, 0 );
 					SoG.CAS.LocalPlayer.xInventory.SetItemAmount( SoG.ItemCodex.ItemTypes._Special_EmblemOfLoyalty, 0 );
-					xInnerShrineGate_EmblemRed.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
-					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
-					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)0 );
-					xInnerShrineGate.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)2 );
+					xInnerShrineGate_EmblemRed.xRenderComponent.AsAnimated(  ).SwitchAnimation(0);
+					xInnerShrineGate_EmblemBlue.xRenderComponent.AsAnimated(  ).SwitchAnimation(0);
+					xInnerShrineGate_EmblemGreen.xRenderComponent.AsAnimated(  ).SwitchAnimation(0);
+					xInnerShrineGate.xRenderComponent.AsAnimated(  ).SwitchAnimation(2);
 					SoG.CAS.Flags.Add( SoG.FlagCodex.FlagID._MainStory_TimeTemple_Zone02InnerShrineGateOpened );
 					// Sub-flag 2 changes what the door interaction trigger reports once the gate
 					// is open.
@@ -796,7 +796,7 @@ namespace Bagmen
 				if ( SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server )
 				{
 					// Relayed without parameters. Instruction 37 reads none.
-					SendNetworkInstruction( (byte)37 );
+					SendNetworkInstruction(37);
 				}
 				
 				return;
@@ -887,7 +887,7 @@ namespace Bagmen
 				}
 				
 				// Always switches to the drop animation, whichever path created the bottle.
-				xFloatingRumBottle.xRenderComponent.AsAnimated(  ).SwitchAnimation( (ushort)1 );
+				xFloatingRumBottle.xRenderComponent.AsAnimated(  ).SwitchAnimation(1);
 				return;
 			}
 			
@@ -952,7 +952,7 @@ namespace Bagmen
 				{
 					// Only the first two parameters are relayed, since those are all this
 					// instruction reads.
-					SendNetworkInstruction( (byte)55, new float[] { afParams[ 0 ],afParams[ 1 ] } );
+					SendNetworkInstruction(55, new float[] { afParams[ 0 ],afParams[ 1 ] } );
 				}
 				
 				return;

@@ -108,8 +108,8 @@ namespace Bagmen
                 this.iGhostBranDiCounter++;
                 int step = this.iGhostBranDiState - 10;
                 int interval = 30 - step * 3;
-                float duration = (float)(30 - step * 2);
-                float maxGrade = 0.3f + (float)step * 0.1f;
+                float duration = 30 - step * 2;
+                float maxGrade = 0.3f + step * 0.1f;
                 // The counter resets at duration, so sparkles spawn only when interval is at most
                 // duration: once at tick 30 in step 0, and once at tick 15 in step 5.
                 if (this.iGhostBranDiCounter % interval == 0)
@@ -118,22 +118,22 @@ namespace Bagmen
                     // This loop runs exactly once.
                     for (int i = 0; i < 1; i++)
                     {
-                        SoG._Effect_MovingAnimated glitter = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                        SoG._Effect_MovingAnimated glitter = SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                         glitter.bMoveOffsetNotPosition = true;
                         glitter.xRenderComponent.fAlpha = 0.5f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.3f;
                         glitter.xRenderComponent.fVirtualHeight = 200f;
                         SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Particle_GhostDisappearTrail, SoG.RenderMaster.SubRenderLayer.AboveSorted, SoG.Level.WorldRegion.NotLoaded));
                     }
                     v2Pos = new Vector2(this.xGhostBranDi.xTransform.v2Pos.X - 10f + SoG.CAS.RandomInVisual.Next(20), this.xGhostBranDi.xTransform.v2Pos.Y - 25f + SoG.CAS.RandomInVisual.Next(25));
-                    SoG._Effect_MovingAnimated orbParticle = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos + new Vector2(0f, -6f), SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, SoG.RenderMaster.SubRenderLayer.AboveSorted));
+                    SoG._Effect_MovingAnimated orbParticle = SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos + new Vector2(0f, -6f), SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, SoG.RenderMaster.SubRenderLayer.AboveSorted));
                     // The orb's alpha follows the ghost's current alpha, so orbs dim as the ghost
                     // fades.
                     orbParticle.xRenderComponent.fAlpha = 0.2f * this.xGhostBranDi.xRenderComponent.fAlpha;
                 }
-                float minGrade = (float)step * 0.1f;
+                float minGrade = step * 0.1f;
                 // The eased value from 0 to 1 maps into this step's [minGrade, maxGrade], so each
                 // step starts where the previous one left off, for example 0.2 to 0.5 in step 2.
-                float whiteGrade = SoG.Utility.Percent_RealAndragrad((float)this.iGhostBranDiCounter / duration) * (maxGrade - minGrade) + minGrade;
+                float whiteGrade = SoG.Utility.Percent_RealAndragrad(iGhostBranDiCounter / duration) * (maxGrade - minGrade) + minGrade;
                 this.xGhostBranDi.xRenderComponent.SetEffect(SoG.Program.game.dsxEffects["FlashWhite"], 2);
                 // SetEffect takes priority 2 and may leave another effect in place, so WhiteGrade
                 // is written only when FlashWhite is actually active.
@@ -141,7 +141,7 @@ namespace Bagmen
                 {
                     this.xGhostBranDi.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = whiteGrade;
                 }
-                if ((float)this.iGhostBranDiCounter >= duration)
+                if (iGhostBranDiCounter >= duration)
                 {
                     // After step 5 the code jumps to state 1. The state 1 block comes later in
                     // this method, so the fade starts in this same tick with the counter at 1.
@@ -163,14 +163,14 @@ namespace Bagmen
                 // tick 200.
                 float fadeDuration = 200f;
                 this.iGhostBranDiCounter++;
-                if ((float)this.iGhostBranDiCounter >= fadeDuration)
+                if (iGhostBranDiCounter >= fadeDuration)
                 {
                     this.iGhostBranDiState = 3;
                     this.iGhostBranDiCounter = 0;
                 }
                 else
                 {
-                    float progress = (float)this.iGhostBranDiCounter / fadeDuration;
+                    float progress = iGhostBranDiCounter / fadeDuration;
                     this.xGhostBranDi.xRenderComponent.SetEffect(SoG.Program.game.dsxEffects["FlashWhite"], 2);
                     if (this.xGhostBranDi.xRenderComponent.xEffectWrapper == SoG.Program.game.dsxEffects["FlashWhite"])
                     {
@@ -178,7 +178,7 @@ namespace Bagmen
                         int pulseTick = this.iGhostBranDiCounter % 20;
                         // Pulses WhiteGrade between 0.5 and 1 every 20 ticks. Min clamps the eased
                         // value so the grade never goes above 1.
-                        pulseGrade = Math.Min(1f, SoG.Utility.Percent_RealAndragrad((float)pulseTick / 20f)) * 0.5f + 0.5f;
+                        pulseGrade = Math.Min(1f, SoG.Utility.Percent_RealAndragrad(pulseTick / 20f)) * 0.5f + 0.5f;
                         this.xGhostBranDi.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = pulseGrade;
                     }
                     this.xGhostBranDi.xRenderComponent.fAlpha = 1f - progress;
@@ -188,36 +188,36 @@ namespace Bagmen
                     }
                     // Crops the sprite from the top as it fades. With a cell height of 60 at
                     // progress 0.5, 30 pixels stay visible.
-                    int visibleHeight = (int)((float)this.xGhostBranDi.xRenderComponent.GetCurrentAnimation().iCellHeight * (1f - progress));
+                    int visibleHeight = (int)(xGhostBranDi.xRenderComponent.GetCurrentAnimation().iCellHeight * (1f - progress));
                     // The render offset is moved up by the same amount that gets cropped, so the
                     // visible part stays anchored at the ghost's feet instead of sliding.
                     this.xGhostBranDi.xRenderComponent.GetCurrentAnimation().iOffsetYOverride = this.xGhostBranDi.xRenderComponent.GetCurrentAnimation().iCellRenderHeight - visibleHeight;
-                    this.xGhostBranDi.xRenderComponent.v2OffsetRenderPos.Y = (float)(45 - visibleHeight + 4);
+                    this.xGhostBranDi.xRenderComponent.v2OffsetRenderPos.Y = 45 - visibleHeight + 4;
                     // Below 10 visible pixels the dissolve line is too close to the base for
                     // particles, so they stop early.
                     if (visibleHeight > 10)
                     {
                         // Particles come from the current top edge of the cropped sprite, so they
                         // follow the dissolving line downward.
-                        float particleY = (this.xGhostBranDi.xTransform.v2Pos.Y - (float)visibleHeight + 11f);
+                        float particleY = (this.xGhostBranDi.xTransform.v2Pos.Y - visibleHeight + 11f);
                         if (this.iGhostBranDiCounter % 12 == 0)
                         {
                             // This random position is overwritten on the next line. Only its X
                             // pattern is reused, with the Y set to the dissolve line.
                             Vector2 v2Pos = new Vector2(this.xGhostBranDi.xTransform.v2Pos.X - 10f + SoG.CAS.RandomInVisual.Next(20), this.xGhostBranDi.xTransform.v2Pos.Y - 25f + SoG.CAS.RandomInVisual.Next(25));
                             v2Pos = new Vector2(this.xGhostBranDi.xTransform.v2Pos.X - 10f + SoG.CAS.RandomInVisual.Next(20), particleY);
-                            SoG._Effect_MovingAnimated glitter = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            SoG._Effect_MovingAnimated glitter = SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             glitter.bMoveOffsetNotPosition = true;
                             glitter.xRenderComponent.fAlpha = 0.5f + (float)SoG.CAS.RandomInVisual.NextDouble() * 0.3f;
                             glitter.xRenderComponent.fVirtualHeight = 200f;
                             SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Particle_GhostDisappearTrail, SoG.RenderMaster.SubRenderLayer.AboveSorted, SoG.Level.WorldRegion.NotLoaded));
-                            SoG.SortedAnimated orbHit = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Pos + new Vector2(0f, -6f), SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, SoG.RenderMaster.SubRenderLayer.AboveSorted, SoG.Level.WorldRegion.NotLoaded));
+                            SoG.SortedAnimated orbHit = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Pos + new Vector2(0f, -6f), SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, SoG.RenderMaster.SubRenderLayer.AboveSorted, SoG.Level.WorldRegion.NotLoaded));
                             orbHit.xRenderComponent.fAlpha = 0.2f;
                         }
                         for (int i = 0; i < 1; i++)
                         {
                             Vector2 v2Pos = new Vector2(this.xGhostBranDi.xTransform.v2Pos.X - 10f + SoG.CAS.RandomInVisual.Next(20), particleY);
-                            SoG._Effect_MovingAnimated orbParticle = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos + new Vector2(0f, -6f), SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, SoG.RenderMaster.SubRenderLayer.AboveSorted));
+                            SoG._Effect_MovingAnimated orbParticle = SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Pos + new Vector2(0f, -6f), SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, SoG.RenderMaster.SubRenderLayer.AboveSorted));
                             orbParticle.xRenderComponent.fAlpha = 0.2f * this.xGhostBranDi.xRenderComponent.fAlpha;
                         }
                     }

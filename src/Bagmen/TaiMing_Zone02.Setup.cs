@@ -99,7 +99,7 @@ namespace Bagmen
                         // lxWaterDetailsNearDam, so their height and alpha can be changed below
                         // according to the water state. They are never put in the low-water hide
                         // list.
-                        sEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(vPoint + new Vector2(0, 10000), enEffect, RenderMaster.SubRenderLayer.Sorted));
+                        sEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(vPoint + new Vector2(0, 10000), enEffect, RenderMaster.SubRenderLayer.Sorted));
                         lxWaterDetailsNearDam.Add(sEffect);
 
                     }
@@ -108,13 +108,13 @@ namespace Bagmen
                     {
                         // All other past details start Unregistered. They are hidden at low water
                         // unless they fall inside the keep-visible rectangle.
-                        sEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(vPoint + new Vector2(0, 10000), enEffect, RenderMaster.SubRenderLayer.Unregistered));
+                        sEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(vPoint + new Vector2(0, 10000), enEffect, RenderMaster.SubRenderLayer.Unregistered));
                         if (!rectColdWaterWithHideAtLowWater.Contains(Utility.Vector2ToPoint(vPoint)))
                             lrcHideWhenWaterIsLow.Add(sEffect.xRenderComponent);
                     }
 
                     // Present details
-                    sEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(vPoint, enEffect, RenderMaster.SubRenderLayer.Unregistered));
+                    sEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(vPoint, enEffect, RenderMaster.SubRenderLayer.Unregistered));
                     // Present copies follow the same keep-visible rule as the past ones. The check
                     // uses vPoint for both, so a point is either hidden in both times or in
                     // neither.
@@ -168,20 +168,20 @@ namespace Bagmen
                 bBranDiAwake = true;
 
             // Lil' ball effect for waterfall stuff
-            xBall = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Ball, RenderMaster.SubRenderLayer.Unregistered));
+            xBall = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Ball, RenderMaster.SubRenderLayer.Unregistered));
             // Left sprinkler
-            xSprinklerLeft = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(227, 10658), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Sprinkler));
+            xSprinklerLeft = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(227, 10658), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Sprinkler));
             // The same waterfall flag is checked separately for both sprinklers and the vines.
             // Animation 1 is the waterfall-running state. When the flag is missing, they keep
             // their default animation.
             if (Program.game.xGameSessionData.henActiveFlags.Contains(FID.TaiMing_WaterfallActivated))
                 xSprinklerLeft.xRenderComponent.AsAnimated().SwitchAnimation(1);
             // Right sprinkler
-            xSprinklerRight = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(313, 10658), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Sprinkler));
+            xSprinklerRight = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(313, 10658), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Sprinkler));
             if (Program.game.xGameSessionData.henActiveFlags.Contains(FID.TaiMing_WaterfallActivated))
                 xSprinklerRight.xRenderComponent.AsAnimated().SwitchAnimation(1);
             // Past grass thats on top of the puzzle house
-            xVinesPast = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(239, 10645), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_VinesInThePast));
+            xVinesPast = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(239, 10645), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_VinesInThePast));
             if (Program.game.xGameSessionData.henActiveFlags.Contains(FID.TaiMing_WaterfallActivated))
                 xVinesPast.xRenderComponent.AsAnimated().SwitchAnimation(1);
             // A small virtual height keeps the vines drawn above the puzzle house roof they rest
@@ -189,10 +189,10 @@ namespace Bagmen
             xVinesPast.xRenderComponent.fVirtualHeight = 10;
             
             // Quest update emotes
-            xDiaryPastQuestUpdate = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(4313, 10186), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
+            xDiaryPastQuestUpdate = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(4313, 10186), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
             // Both diary emotes start hidden and are turned on only by the quest checks below.
             xDiaryPastQuestUpdate.xRenderComponent.fAlpha = 0;
-            xDiaryPresentQuestUpdate = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(4313, 186), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
+            xDiaryPresentQuestUpdate = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(4313, 186), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
             xDiaryPresentQuestUpdate.xRenderComponent.fAlpha = 0;
             // May return null when the quest is not active, and the checks below test for that.
             // When it is not null, objectives 0, 1 and 2 are read by index.
@@ -208,7 +208,7 @@ namespace Bagmen
                     xDiaryPastQuestUpdate.xRenderComponent.fAlpha = 1;
             }
             // Boss quest emotes
-            xGraveQuestUpdate = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(204, 206), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
+            xGraveQuestUpdate = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(204, 206), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
             xGraveQuestUpdate.xRenderComponent.fAlpha = 0;
             xGraveQuestUpdate.xRenderComponent.fVirtualHeight = 20;
             // The grave emote shows after objective 0 and until objective 1 is done, regardless of
@@ -238,7 +238,7 @@ namespace Bagmen
 
             // Flask
             xFlaskInTavern = Program.game._LoadObject_LoadArbitraryStatic("Items/DropAppearance/Tai Ming/bottleA", new Vector2(8368, 127), new Vector2(5, 15), 0);
-            xFlaskQuestUpdate = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(8369, 112), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
+            xFlaskQuestUpdate = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(8369, 112), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
             xFlaskQuestUpdate.xRenderComponent.fAlpha = 0;
 
             // The flask emote shows only between talking to the past traveler and picking up the
@@ -290,7 +290,7 @@ namespace Bagmen
             Program.game.xCollisionMaster.RegisterStaticCollider(new BoxCollider(14424, 10180, 14, 21));
 
             // Reconnected lab switch
-            xLabSwitchPresent = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(14431, 186), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Lab_LeverPresent));
+            xLabSwitchPresent = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(14431, 186), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Lab_LeverPresent));
             // The lab switch flag decides between the reconnected lever animation and the two
             // skeletons. The skeleton fields are assigned only when the lab is not reconnected.
             if (Program.game.xGameSessionData.henActiveFlags.Contains(FID.TaiMing_LabReconnected))
@@ -302,14 +302,14 @@ namespace Bagmen
             }
 
             // Inner shrine gate
-            xDoorQuestUpdate = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(608, 429), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
+            xDoorQuestUpdate = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(608, 429), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_QuestUpdate));
             // The gate and its three emblems share one anchor, so they stay stacked on top of each
             // other.
-            xInnerShrineGate = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor));
+            xInnerShrineGate = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor));
             xInnerShrineGate.xRenderComponent.fVirtualHeight = -4;
-            xInnerShrineGate_EmblemRed = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor_RedEmblem_Faith));
-            xInnerShrineGate_EmblemGreen = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor_GreenEmblem_Loyalty));
-            xInnerShrineGate_EmblemBlue = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor_BlueEmblem_Valor));
+            xInnerShrineGate_EmblemRed = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor_RedEmblem_Faith));
+            xInnerShrineGate_EmblemGreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor_GreenEmblem_Loyalty));
+            xInnerShrineGate_EmblemBlue = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(578, 391), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PresentDoor_BlueEmblem_Valor));
             colInnerShrineGate = new BoxCollider(567, 413, 73, 45);
             colInnerShrineGate.ibitLayers = Utility.CreateIntMask(2, 9);
             // While the forest door is closed, the gate collider blocks the way and each emblem
@@ -346,32 +346,32 @@ namespace Bagmen
             colLeftWaterStairs_Present.ibitLayers = Utility.CreateIntMask(2, 9);
 
             // Past waterfall
-            lxWaterfallParts_Past.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 10857), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPiece)) as SortedAnimated);
-            lxWaterfallParts_Past.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 10878), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPiece)) as SortedAnimated);
-            lxWaterfallParts_Past.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 10899), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPieceShort)) as SortedAnimated);
+            lxWaterfallParts_Past.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 10857), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPiece)));
+            lxWaterfallParts_Past.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 10878), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPiece)));
+            lxWaterfallParts_Past.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 10899), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPieceShort)));
             
             // Present waterfall
-            lxWaterfallParts_Present.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 857), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPiece)) as SortedAnimated);
+            lxWaterfallParts_Present.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1268, 857), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallPiece)));
 
             // Vattenkanter top dam
             #region Vattenkanter
-            lxVattenkanter.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+            lxVattenkanter.Add(Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(new Vector2(1210, 10867), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Vattenkant_Dam)));
-            lxVattenkanter.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+            lxVattenkanter.Add(Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(new Vector2(1388, 10897), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Vattenkant_RightWall)));
             #endregion
             // The present vattenkanter
-            lxVattenkanter.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+            lxVattenkanter.Add(Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(new Vector2(1210, 867), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Vattenkant_Dam)));
-            lxVattenkanter.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+            lxVattenkanter.Add(Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(new Vector2(1388, 897), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Vattenkant_RightWall)));
 
             // The foam at the end of the waterfall
-            xWaterfallEndFoam = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1263, 10898), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallEndFoam));
-            xWaterfallRings = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1259, 10904), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallRings));
+            xWaterfallEndFoam = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1263, 10898), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallEndFoam));
+            xWaterfallRings = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1259, 10904), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallRings));
             xWaterfallEndFoam.xRenderComponent.fVirtualHeight = 30;
-            xWaterfallEndFoam_Present = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1263, 866), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallEndFoam));
-            xWaterfallRings_Present = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1259, 872), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallRings));
+            xWaterfallEndFoam_Present = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1263, 866), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallEndFoam));
+            xWaterfallRings_Present = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(1259, 872), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_WaterfallRings));
             xWaterfallEndFoam_Present.xRenderComponent.fVirtualHeight = 30;
 
             // Waterfall block

@@ -76,7 +76,7 @@ namespace Bagmen
                     // A left wall is added only when no other crate sits one push length to the
                     // left. This leaves adjacent crates open to each other, so a row of touching
                     // crates forms one walkable strip with no walls between them.
-                    if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2((float)-ePush.iPushLengthX, 0)) == false)
+                    if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2(-ePush.iPushLengthX, 0)) == false)
                     {
                         lcolGrannyBridge.Add(new BoxCollider((int)ePush.xTransform.v2Pos.X - 20, (int)ePush.xTransform.v2Pos.Y - 6 - 6, 6, 22));
                         // Every collider is added twice, once as is and once 10000 units higher.
@@ -95,7 +95,7 @@ namespace Bagmen
                 // crate here sets bC2 and gets no right wall.
                 if (Vector2.Distance(new Vector2(843, 11193), ePush.xTransform.v2Pos) > 10)
                 {
-                    if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2((float)ePush.iPushLengthX, 0)) == false)
+                    if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2(ePush.iPushLengthX, 0)) == false)
                     {
                         lcolGrannyBridge.Add(new BoxCollider((int)ePush.xTransform.v2Pos.X + 11, (int)ePush.xTransform.v2Pos.Y - 6 - 6, 6, 22));
                         lcolGrannyBridge.Add(new BoxCollider((int)ePush.xTransform.v2Pos.X + 11, (int)ePush.xTransform.v2Pos.Y - 6 - 6 - 10000, 6, 22));
@@ -109,13 +109,13 @@ namespace Bagmen
 
                 // Top and bottom edges have no landing exception. A wall is added on any side
                 // without a neighbouring crate one push length away.
-                if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2(0, (float)-ePush.iPushLengthY)) == false)
+                if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2(0, -ePush.iPushLengthY)) == false)
                 {
                     lcolGrannyBridge.Add(new BoxCollider((int)ePush.xTransform.v2Pos.X - 14, (int)ePush.xTransform.v2Pos.Y - 18, 25, 6));
                     lcolGrannyBridge.Add(new BoxCollider((int)ePush.xTransform.v2Pos.X - 14, (int)ePush.xTransform.v2Pos.Y - 18 - 10000, 25, 6));
                 }
 
-                if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2(0, (float)ePush.iPushLengthY)) == false)
+                if (CrateIsHere(ePush.xTransform.v2Pos + new Vector2(0, ePush.iPushLengthY)) == false)
                 {
                     lcolGrannyBridge.Add(new BoxCollider((int)ePush.xTransform.v2Pos.X - 14, (int)ePush.xTransform.v2Pos.Y + 11, 25, 6));
                     lcolGrannyBridge.Add(new BoxCollider((int)ePush.xTransform.v2Pos.X - 14, (int)ePush.xTransform.v2Pos.Y + 11 - 10000, 25, 6));
@@ -126,13 +126,13 @@ namespace Bagmen
             // X 845 is added in both Y bands.
             if (bC2 == false)
             {
-                lcolGrannyBridge.Add(new BoxCollider((int)845, (int)1171 + 10000, 9, 45));
-                lcolGrannyBridge.Add(new BoxCollider((int)845, (int)1171, 9, 45));
+                lcolGrannyBridge.Add(new BoxCollider(845, 1171 + 10000, 9, 45));
+                lcolGrannyBridge.Add(new BoxCollider(845, 1171, 9, 45));
             }
             if (bC1 == false)
             {
-                lcolGrannyBridge.Add(new BoxCollider((int)778, (int)1171 + 10000, 9, 45));
-                lcolGrannyBridge.Add(new BoxCollider((int)778, (int)1171, 9, 45));
+                lcolGrannyBridge.Add(new BoxCollider(778, 1171 + 10000, 9, 45));
+                lcolGrannyBridge.Add(new BoxCollider(778, 1171, 9, 45));
             }
 
              
@@ -185,10 +185,10 @@ namespace Bagmen
             }
             this.lcolGrannyBridge.Clear();
 
-            this.lcolGrannyBridge.Add(new BoxCollider((int)845, (int)1171 + 10000, 9, 45));
-            this.lcolGrannyBridge.Add(new BoxCollider((int)778, (int)1171 + 10000, 9, 45));
-            this.lcolGrannyBridge.Add(new BoxCollider((int)845, (int)1171, 9, 45));
-            this.lcolGrannyBridge.Add(new BoxCollider((int)778, (int)1171, 9, 45));
+            this.lcolGrannyBridge.Add(new BoxCollider(845, 1171 + 10000, 9, 45));
+            this.lcolGrannyBridge.Add(new BoxCollider(778, 1171 + 10000, 9, 45));
+            this.lcolGrannyBridge.Add(new BoxCollider(845, 1171, 9, 45));
+            this.lcolGrannyBridge.Add(new BoxCollider(778, 1171, 9, 45));
 
             for (int iPC = 0; iPC < this.lcolGrannyBridge.Count; iPC++)
             {

@@ -30,7 +30,7 @@ namespace Bagmen
                 {
                     // Ground and light fade over the first 20 frames: at counter 10 alpha is 1 -
                     // 10/20 = 0.5, and from 20 on it is clamped at 0.
-                    float fTarget = (float)this.iCloseRiftCounter / 20f;
+                    float fTarget = iCloseRiftCounter / 20f;
                     fTarget = 1f - fTarget;
                     if (fTarget < 0)
                         fTarget = 0;
@@ -40,7 +40,7 @@ namespace Bagmen
                     // The rift's horizontal scale shrinks over 80 frames and jitters up by as much
                     // as 0.35 each frame, so it flickers while closing. At counter 40 the base is
                     // 0.5, giving 0.5 to 0.85.
-                    fTarget = (float)this.iCloseRiftCounter / 80f;
+                    fTarget = iCloseRiftCounter / 80f;
                     fTarget = 1f - fTarget;
                     if (fTarget < 0)
                         fTarget = 0;
@@ -77,8 +77,8 @@ namespace Bagmen
                             Vector2 v2Pos = Utility.RandomizePositionInsideRectangle(zone, CAS.RandomInVisual);
                             Vector2 v2Dir = v2Pos - v2Top;
                             v2Dir *= new Vector2(1, 0.2f);
-                            _Effect_MovingAnimated xDashPart = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
-                            
+                            _Effect_MovingAnimated xDashPart = Program.game._EffectMaster_AddEffect(
+
                                 new _Effect_MovingAnimated(v2Pos, d, Utility.Normalize(v2Dir) * (0.4f + 2f * (float)CAS.RandomInVisual.NextDouble()),
                                     80, 20, 0.95f, RenderMaster.SubRenderLayer.Unregistered)
                             );
@@ -101,13 +101,13 @@ namespace Bagmen
 
                     if (iInner <= 30)
                     {
-                        fTarget = (float)iInner / 30f;
+                        fTarget = iInner / 30f;
                         fTarget = 1f - fTarget * 0.3f;
                     }
                     else
                     {
                         int iAdditionalTime = 120;
-                        fTarget = (float)(iInner - 30) / (float)iAdditionalTime;
+                        fTarget = (iInner - 30) / (float)iAdditionalTime;
                         fTarget = 0.7f - fTarget * (0.7f);
                         if (fTarget < 0.07f)
                             fTarget = 0.07f;
@@ -138,7 +138,7 @@ namespace Bagmen
                                 d = SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig;
                             }
 
-                            _Effect_MovingAnimated xDashPart = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                            _Effect_MovingAnimated xDashPart = Program.game._EffectMaster_AddEffect(
 
                                 new _Effect_MovingAnimated(Utility.RandomizePositionInsideRectangle(zone, CAS.RandomInVisual),
                                     d, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (1f + 2f * (float)CAS.RandomInVisual.NextDouble()),
@@ -220,7 +220,7 @@ namespace Bagmen
             {
                 // Once a second while BranDi is asleep and present, a Z effect spawns above the
                 // NPC at a random horizontal offset from -10 to +9.
-                SortedAnimated xGhostMist = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated xGhostMist = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(
                         Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_BranDi].xTransform.v2Pos + new Vector2(-10 + CAS.RandomInVisual.Next(20), -24),
                         SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_BranDiZ,
@@ -713,7 +713,7 @@ namespace Bagmen
                     }
                     if (this.iMegaWormSlice == 2 + iSlashAWaitTicks)
                     {
-                        this.xMegaUltraWormTopSlice = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        this.xMegaUltraWormTopSlice = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(this.xMegaUltraWorm.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, new Vector2(5, 0), 100000, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered)
                         );
 
@@ -735,7 +735,7 @@ namespace Bagmen
                     }
                     if (this.iMegaWormSlice == base5 + iSlashAWaitTicks)
                     {
-                        this.xMegaUltraWormMidSlice = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        this.xMegaUltraWormMidSlice = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(this.xMegaUltraWorm.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, new Vector2(-5, 0), 100000, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered)
                         );
                         this.xMegaUltraWormMidSlice.xRenderComponent.AsAnimated().SwitchAnimation(6);
@@ -819,7 +819,7 @@ namespace Bagmen
                         this.xMegaUltraWorm.xRenderComponent.AsAnimated().SwitchAnimation(2);
                         this.iWormShake = 8;
 
-                        SortedAnimated xC = (SortedAnimated)Program.game._EffectMaster_AddEffect (
+                        SortedAnimated xC = Program.game._EffectMaster_AddEffect(
                             new SortedAnimated(this.xMegaUltraWorm.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)
                         );
                         xC.xRenderComponent.AsAnimated().SwitchAnimation(5);
@@ -847,7 +847,7 @@ namespace Bagmen
 
                         this.iWormShake = 8;
 
-                        SortedAnimated xAigaea = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        SortedAnimated xAigaea = Program.game._EffectMaster_AddEffect(
                             new SortedAnimated(this.xMegaUltraWorm.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)
                         );
                         xAigaea.xRenderComponent.AsAnimated().SwitchAnimation(6);
@@ -880,7 +880,7 @@ namespace Bagmen
                         ((NPC)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_CollectorASaya]).xRenderComponent.SwitchAnimation(1);
                         ((NPC)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.TaiMing_CollectorBShin]).xRenderComponent.SwitchAnimation(1);
 
-                        SortedAnimated xZ = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        SortedAnimated xZ = Program.game._EffectMaster_AddEffect(
                             new SortedAnimated(this.xMegaUltraWorm.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)
                         );
                         xZ.xRenderComponent.AsAnimated().SwitchAnimation(4);
@@ -904,14 +904,14 @@ namespace Bagmen
                             Program.game.xCamera.SetShake(30);
                         }
 
-                        this.xMegaUltraWormTopSlice = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        this.xMegaUltraWormTopSlice = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(this.xMegaUltraWorm.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, new Vector2(5, 0), 100000, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered)
                         );
 
                         this.xMegaUltraWormTopSlice.xRenderComponent.AsAnimated().SwitchAnimation(5);
                         this.xMegaUltraWormTopSlice.xRenderComponent.fVirtualHeight += 5;
 
-                        this.xMegaUltraWormMidSlice = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        this.xMegaUltraWormMidSlice = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(this.xMegaUltraWorm.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MegaThornWorm, new Vector2(-5, 0), 100000, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered)
                         );
                         this.xMegaUltraWormMidSlice.xRenderComponent.AsAnimated().SwitchAnimation(6);
@@ -957,7 +957,7 @@ namespace Bagmen
                 Vector2 v2LeftTo = Utility.RandomizePositionInsideRectangle(rectSourceArea, CAS.RandomInVisual);
                 float fDist = Vector2.Distance(v2LeftTo, this.xSprinklerLeft.xTransform.v2Pos);
                 v2LeftTo = Utility.Normalize(v2LeftTo - this.xSprinklerLeft.xTransform.v2Pos);
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(
                     new _Effect_MovingAnimated(this.xSprinklerLeft.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SprinklerWater, v2LeftTo * (fDist / 24), 100)
                 );
 
@@ -968,7 +968,7 @@ namespace Bagmen
                 v2LeftTo = Utility.RandomizePositionInsideRectangle(rectSourceArea, CAS.RandomInVisual);
                 fDist = Vector2.Distance(v2LeftTo, this.xSprinklerRight.xTransform.v2Pos);
                 v2LeftTo = Utility.Normalize(v2LeftTo - this.xSprinklerRight.xTransform.v2Pos);
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                sa = Program.game._EffectMaster_AddEffect(
                     new _Effect_MovingAnimated(this.xSprinklerRight.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SprinklerWater, v2LeftTo * (fDist / 24), 100)
                 );
 

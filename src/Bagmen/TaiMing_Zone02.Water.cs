@@ -226,10 +226,10 @@ namespace Bagmen
                         // still drops spawn.
                         continue;
                     }
-                    _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         v2Pos + new Vector2(0, 2) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 1,
                         saeEffect,
-                        (v2Direction * 0.2f) + v2Move * (float)(iInWaterChange < 0 ? 1 : -1),
+                        (v2Direction * 0.2f) + v2Move * (iInWaterChange < 0 ? 1 : -1),
                         100,
                         0,
                         1f,
@@ -277,10 +277,10 @@ namespace Bagmen
                     {
                         continue;
                     }
-                    _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         v2Pos,
                         saeEffect,
-                        (v2Direction * 0.2f) + v2Move * (float)(iInWaterChange < 0 ? 1 : -1),
+                        (v2Direction * 0.2f) + v2Move * (iInWaterChange < 0 ? 1 : -1),
                         100,
                         0,
                         1f,
@@ -339,10 +339,10 @@ namespace Bagmen
                     {
                         continue;
                     }
-                    _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         v2Pos,
                         saeEffect,
-                        (v2Direction * 0.2f) + v2Move * (float)(iInWaterChange < 0 ? 1 : -1),
+                        (v2Direction * 0.2f) + v2Move * (iInWaterChange < 0 ? 1 : -1),
                         100,
                         0,
                         1f,
@@ -467,7 +467,7 @@ namespace Bagmen
             {
                 // Example: alpha = tick / 94 * 3, capped at 1. Tick 31 gives about 0.99, and from
                 // tick 32 on it is full.
-                float fAlphaLevel = (float)iInWaterChange / (float)iTicksPerWave;
+                float fAlphaLevel = iInWaterChange / (float)iTicksPerWave;
                 fAlphaLevel = fAlphaStepSize * fAlphaLevel;
                 fAlphaLevel *= 3;
                 if(fAlphaLevel > fAlphaStepSize)

@@ -97,7 +97,7 @@ namespace Bagmen
                     if (iSpearCounter % 10 == 0)
                     {
                         int i = (iSpearCounter / 10) - 1;
-                        lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(752 - 8), (float)(519 + 88 + (i * 10))), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(752 - 8, 519 + 88 + (i * 10)), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         if (i >= 11)
                         {
                             iSpearCounter = 0;
@@ -194,7 +194,7 @@ namespace Bagmen
             }
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
-                SendNetworkInstruction((byte)1);
+                SendNetworkInstruction(1);
             }
         }
         public void StartFight()

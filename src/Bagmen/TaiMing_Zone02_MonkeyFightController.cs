@@ -50,8 +50,8 @@ namespace Bagmen
             // normalising. If both come out 0, Normalize gets a zero vector.
             if (v2Pos.X < 8300f)
             {
-                v2Dir.X = (float)CAS.RandomInLogic.Next(10);
-                v2Dir.Y = (float)(-CAS.RandomInLogic.Next(5));
+                v2Dir.X = CAS.RandomInLogic.Next(10);
+                v2Dir.Y = -CAS.RandomInLogic.Next(5);
                 v2Dir = Utility.Normalize(v2Dir);
             }
             else
@@ -88,8 +88,8 @@ namespace Bagmen
                         int i = (iMonkeyBarrelSpearCounter / 6) - 1;
                         // Every 6 frames, one spear is added to each fence; i runs 0 to 6, so each
                         // fence gets 7 spears, then the counter stops.
-                        lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(297 + (7 * i) + 8000), 262f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
-                        lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(190 + (5 * i) + 8000), 136f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(297 + (7 * i) + 8000, 262f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(190 + (5 * i) + 8000, 136f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         if (i >= 6)
                         {
                             iMonkeyBarrelSpearCounter = 0;
@@ -176,7 +176,7 @@ namespace Bagmen
             }
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
-                SendNetworkInstruction((byte)1);
+                SendNetworkInstruction(1);
             }
         }
         public void StartMonkeyBarrelFight()

@@ -50,7 +50,7 @@ namespace Bagmen
             iOneMankiMaxHP = EnemyCodex.GetEnemyDescription(EnemyCodex.EnemyTypes.TimeTemple_Monkey).iMaxHealth;
 
             xDoor= Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(295, 162), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PuzzleCaveLockedDoor,
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // The flag name says locked, but in this code it is set once the door has opened. When
             // it is present the door shows its open animation and gets no collider; when absent,
             // the door blocks the way.
@@ -706,15 +706,15 @@ namespace Bagmen
                 // 3 + DifficultyModifier monkeys.
                 int iMaxNumber = 3 + CAS.DifficultyModifier;
                 int iMaxHP = iOneMankiMaxHP * iMaxNumber;
-                float fMod = (float)GetTotalHP()/ (float)iMaxHP;
+                float fMod = GetTotalHP() / (float)iMaxHP;
                 // Worked example with DifficultyModifier 1: the full wave is 4 monkeys of 4000 HP,
                 // so 16000 HP. If 2 monkeys are left with 6000 HP, the HP share is 0.375 and the
                 // headcount share is 0.5, which averages to 0.4375.
-                fMod = (fMod + ((float)lxMankis.Count / (float)iMaxNumber)) / 2f;
+                fMod = (fMod + (lxMankis.Count / (float)iMaxNumber)) / 2f;
                 // On difficulty setting 0 only the headcount counts, so damaging a monkey without
                 // killing it never triggers a spawn there.
                 if (CAS.DifficultySetting == 0)
-                    fMod = (float)lxMankis.Count / (float)iMaxNumber;
+                    fMod = lxMankis.Count / (float)iMaxNumber;
                 // Each monkey spawned so far adds 0.025 to the score. This gradually raises the
                 // bar for new spawns; after 6 spawns the score already starts at 0.15.
                 fMod += iMonkisSpawned * 0.025f;

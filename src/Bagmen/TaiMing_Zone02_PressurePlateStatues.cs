@@ -33,19 +33,19 @@ namespace Bagmen
             colDoor = new BoxCollider(302, 124, 35, 14);
             // The door starts on animation 2, a resting stage that Update treats as one plate
             // down. Update corrects it on the first frame if no plates are pressed.
-            xDoor = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 83), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PuzzleCaveDoorPresent, RenderMaster.SubRenderLayer.Unregistered));
-            xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+            xDoor = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 83), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PuzzleCaveDoorPresent, RenderMaster.SubRenderLayer.Unregistered));
+            xDoor.xRenderComponent.AsAnimated().SwitchAnimation(2);
 
             // The past door sits 10000 units below the present one, at the same X, and has its own
             // single plate.
-            xPastDoor = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 10083), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PuzzleCaveDoorPast, RenderMaster.SubRenderLayer.Unregistered));
-            xPastDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0);
+            xPastDoor = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 10083), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PuzzleCaveDoorPast, RenderMaster.SubRenderLayer.Unregistered));
+            xPastDoor.xRenderComponent.AsAnimated().SwitchAnimation(0);
 
             // With the puzzle already done, the door opens on stage 8 and gets no collider. Update
             // keeps the collider and the flag in step with stage 8 from then on.
             if (Program.game.xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID.TaiMingPalettePuzzleDone))
             {
-                xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)8);
+                xDoor.xRenderComponent.AsAnimated().SwitchAnimation(8);
             }
             else
             {
@@ -60,22 +60,22 @@ namespace Bagmen
         public void SetupStatuesForClear()
         {
             xStatueB.xOwner.xTransform.SetBoth(new Vector2(256, 180));
-            xStatueB.xOwner.xRenderComponent.SwitchAnimation((ushort)0);         
+            xStatueB.xOwner.xRenderComponent.SwitchAnimation(0);         
             xStatueB.Incapacitate();
             xPlateB.bPressed = true;
-            xPlateB.xRenderComponent.SwitchAnimation((ushort)2);
+            xPlateB.xRenderComponent.SwitchAnimation(2);
 
             xStatueC.xOwner.xTransform.SetBoth(new Vector2(385, 180));
-            xStatueC.xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+            xStatueC.xOwner.xRenderComponent.SwitchAnimation(1);
             xStatueC.Incapacitate();
             xPlateC.bPressed = true;
-            xPlateC.xRenderComponent.SwitchAnimation((ushort)2);
+            xPlateC.xRenderComponent.SwitchAnimation(2);
 
             xStatueD.xOwner.xTransform.SetBoth(new Vector2(437, 180));
-            xStatueD.xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+            xStatueD.xOwner.xRenderComponent.SwitchAnimation(1);
             xStatueD.Incapacitate();
             xPlateD.bPressed = true;
-            xPlateD.xRenderComponent.SwitchAnimation((ushort)2);
+            xPlateD.xRenderComponent.SwitchAnimation(2);
         }
 
         int PlatesDown()
@@ -163,12 +163,12 @@ namespace Bagmen
             if (iDoorAnimation == 0)
             {
                 if (xPastPlate.bPressed)
-                    xPastDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                    xPastDoor.xRenderComponent.AsAnimated().SwitchAnimation(1);
             }
             else if (iDoorAnimation == 2)
             {
                 if (!xPastPlate.bPressed)
-                    xPastDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12);
+                    xPastDoor.xRenderComponent.AsAnimated().SwitchAnimation(12);
             }
 
             iDoorAnimation = xDoor.xRenderComponent.AsAnimated().iActiveAnimation;
@@ -199,47 +199,47 @@ namespace Bagmen
             {
                 if (iPlatesDown >= 1)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
             }
             else if (iDoorAnimation == 2)
             {
                 if (iPlatesDown >= 2)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(3);
                 }
                 else if (iPlatesDown <= 0)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(12);
                 }
             }
             else if (iDoorAnimation == 4)
             {
                 if (iPlatesDown >= 3)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(5);
                 }
                 else if (iPlatesDown <= 1)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)11);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(11);
                 }
             }
             else if (iDoorAnimation == 6)
             {
                 if (iPlatesDown >= 4)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)7);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(7);
                 }
                 else if (iPlatesDown <= 2)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(10);
                 }
             }
             else if (iDoorAnimation == 8)
             {
                 if (iPlatesDown <= 3)
                 {
-                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9);
+                    xDoor.xRenderComponent.AsAnimated().SwitchAnimation(9);
                 }
             }
 

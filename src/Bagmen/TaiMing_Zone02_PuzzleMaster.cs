@@ -79,7 +79,7 @@ namespace Bagmen
 		/// </summary>
 		public override void OnAdd()
 		{
-			xDoor = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(116f, 39f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PuzzleCaveDoorPresent)) as SoG.SortedAnimated;
+			xDoor = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(116f, 39f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_PuzzleCaveDoorPresent));
 			colDoor = new SoG.BoxCollider(122, 85, 39, 9);
 			colDoor.ibitLayers = 2;
 			SoG.Program.game.xCollisionMaster.RegisterStaticCollider(colDoor);
@@ -118,7 +118,7 @@ namespace Bagmen
 			{
 				SoG.Program.game.xCollisionMaster.UnregisterCollider(colDoor);
 				// Animation 8 is the fully open door.
-				xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)8);
+				xDoor.xRenderComponent.AsAnimated().SwitchAnimation(8);
 				bCageDestroyed = true;
 				// The whole cage is parked far off-map instead of removed, so it can be put back
 				// if the hammer is lifted again.
@@ -199,7 +199,7 @@ namespace Bagmen
 			{
 				spawnedChest.bHasBeenOpened = true;
 				spawnedChest.enCategory = SoG.DynamicEnvironmentCodex.ObjectCategories.General;
-				spawnedChest.xRenderComponent.SwitchAnimation((ushort)2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+				spawnedChest.xRenderComponent.SwitchAnimation(2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 			}
 			xFallenBridgePartA = SoG.Program.game._LoadObject_LoadArbitraryStatic("Bkg/Zone016_TimeTemple/Zone02_PuzzleCave/FallStatues_Bridgemaker_Present_Blue", Vector2.Zero, new Vector2(13f, 39f), 0.0f);
 			xFallenBridgePartA.xCollisionComponent.AddMovementCollider(new SoG.BoxCollider(30, 21, 0f, Vector2.Zero, xFallenBridgePartA.xTransform, 0f, xFallenBridgePartA));
@@ -458,7 +458,7 @@ namespace Bagmen
 					xStatueAI.enCurrentAction = Behaviours.BasicStatueAI.Action.Sleeping_WaitingForProximity;
 					xStatueAI.xOwner.xRenderComponent.v2OffsetRenderPos.Y = 0f;
 					xStatueAI.xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.All, SoG.CollisionComponent.ColliderProperty.NonFlying);
-					xStatueAI.xOwner.xRenderComponent.SwitchAnimation((ushort)14);
+					xStatueAI.xOwner.xRenderComponent.SwitchAnimation(14);
 					xStatueAI.xOwner.xBaseStats.iHP = xStatueAI.xOwner.xBaseStats.iMaxHP;
 					xStatueAI.xOwner.xBaseStats.bDamageImmune_ForwardOnHit = false;
 					xStatueAI.xOwner.xBaseStats.bUntargetable = false;
@@ -560,34 +560,34 @@ namespace Bagmen
 			if (doorstate == 0)
 			{
 				if (PlatesDownCount >= 1)
-					xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+					xDoor.xRenderComponent.AsAnimated().SwitchAnimation(1);
 			}
 			else if (doorstate == 2)
 			{
 				if (PlatesDownCount >= 2)
-					xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3);
+					xDoor.xRenderComponent.AsAnimated().SwitchAnimation(3);
 				else if (PlatesDownCount <= 0)
-					xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12);
+					xDoor.xRenderComponent.AsAnimated().SwitchAnimation(12);
 			}
 			else if (doorstate == 4)
 			{
 				// Stage 4 opens on 3 plates and falls back on 1 or fewer. With exactly 2 plates it
 				// holds.
 				if (PlatesDownCount >= 3)
-					xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5);
+					xDoor.xRenderComponent.AsAnimated().SwitchAnimation(5);
 				else if (PlatesDownCount <= 1)
-					xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)11);
+					xDoor.xRenderComponent.AsAnimated().SwitchAnimation(11);
 			}
 			else if (doorstate == 6)
 			{
 				if (PlatesDownCount >= 3)
-					xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)7);
+					xDoor.xRenderComponent.AsAnimated().SwitchAnimation(7);
 				else if (PlatesDownCount <= 2)
-					xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+					xDoor.xRenderComponent.AsAnimated().SwitchAnimation(10);
 			}
 			else if (doorstate == 8 && PlatesDownCount <= 2)
 			{
-				xDoor.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9);
+				xDoor.xRenderComponent.AsAnimated().SwitchAnimation(9);
 			}
 			// Host HAS TO revive the Statue/Cage fight
 			if (SoG.CAS.NetworkRole != SoG.NetworkHelperInterface.NetworkRole.Client)

@@ -86,8 +86,8 @@ namespace Bagmen
                         // runs down from y 187 to 222 at x 57, and the bottom row runs across from
                         // x 423 to 472 at y 310.
                         int iSpearPairCount = (iSpearCounter / 6) - 1;
-                        lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(55 + 2, 187 + (5 * iSpearPairCount)), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)));
-                        lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(423 + 7 * iSpearPairCount, 310), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)));
+                        lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(55 + 2, 187 + (5 * iSpearPairCount)), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)));
+                        lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(423 + 7 * iSpearPairCount, 310), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered)));
                         // Setting the counter to zero stops the fill, because the block above only
                         // runs while the counter is positive.
                         if (iSpearPairCount >= 7) iSpearCounter = 0;

@@ -68,7 +68,7 @@ namespace Bagmen
                     // This phase runs from fStart up to fPeak. For example, iLocalCounter 5 gives
                     // iMyCounter 1 and grade 0.5, so alpha is 0.2 + 0.3 * 0.5 = 0.35 and the
                     // overlay is 0.25.
-                    float fGrade = ((float)iMyCounter / fFlat);
+                    float fGrade = (iMyCounter / fFlat);
                     xScreenEffect.xRenderComponent.fAlpha = fStart + (fPeak - fStart) * fGrade;
                     rcOverlayColor.fAlpha = (0.5f) * fGrade;
                 }
@@ -76,7 +76,7 @@ namespace Bagmen
                 {
                     int iMyCounter = iLocalCounter - (int)(fSwell + fFlat);
 
-                    float fGrade = ((float)iMyCounter / fDecay);
+                    float fGrade = (iMyCounter / fDecay);
                     xScreenEffect.xRenderComponent.fAlpha = fPeak - fPeak * fGrade;
                     // The colour overlay cuts to zero at the start of decay instead of fading out.
                     rcOverlayColor.fAlpha = 0;

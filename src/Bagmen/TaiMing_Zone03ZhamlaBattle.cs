@@ -255,7 +255,7 @@ namespace Bagmen
 			spriteBatch.End();
 
 			Effect RipplingBottom = Program.game.dsxEffects["SinuswaveBottom"].xEffect;
-			float fTime = (float)Program.game.xStateMaster.iInGameFrameUpdates / 60f;
+			float fTime = Program.game.xStateMaster.iInGameFrameUpdates / 60f;
 			float fScaleExtra = 1f;
 			// Once the fire has started, the wave is stretched: it grows with the sweep (frame 15
 			// gives 1.5) and stays at 2 after the sweep ends. Before the fire, a barrier hit
@@ -327,7 +327,7 @@ namespace Bagmen
 
 			// The shader's progress runs 1/60 per frame, reaching 1 when Update ends the ripple at
 			// frame 60.
-			float fTime = (float)iRippleCounter / 60f;
+			float fTime = iRippleCounter / 60f;
 			Vector2 v2True = v2RipplePosition + new Vector2(0f, 0f) - rcDelegate.xCamera.v2TopLeft;
 			// The shader wants the hit point in 0-1 screen coordinates: screen x 320 over width
 			// 640 gives 0.5.
@@ -429,7 +429,7 @@ namespace Bagmen
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						SortedAnimated xBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestFeit).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						SortedAnimated xBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestFeit).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						// A virtual height of -1 sorts the beam just behind the priest.
 						xBeam.xRenderComponent.fVirtualHeight = -1f;
 						xBeam.xRenderComponent.v2OffsetRenderPos.Y = -50 * i;
@@ -452,7 +452,7 @@ namespace Bagmen
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						SortedAnimated xBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestessPreia).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						SortedAnimated xBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestessPreia).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						xBeam.xRenderComponent.fVirtualHeight = -1f;
 						xBeam.xRenderComponent.v2OffsetRenderPos.Y = -50 * i;
 					}
@@ -474,7 +474,7 @@ namespace Bagmen
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						SortedAnimated xBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestMaster).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						SortedAnimated xBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestMaster).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						xBeam.xRenderComponent.fVirtualHeight = -1f;
 						xBeam.xRenderComponent.v2OffsetRenderPos.Y = -50 * i;
 					}
@@ -496,7 +496,7 @@ namespace Bagmen
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						SortedAnimated xBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PadawanAnkin).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						SortedAnimated xBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PadawanAnkin).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						xBeam.xRenderComponent.fVirtualHeight = -1f;
 						xBeam.xRenderComponent.v2OffsetRenderPos.Y = -50 * i;
 					}
@@ -518,7 +518,7 @@ namespace Bagmen
 				{
 					for (int i = 0; i < 10; i++)
 					{
-						SortedAnimated xBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestessTeal).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						SortedAnimated xBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_PriestessTeal).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_SealingBeam, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						xBeam.xRenderComponent.fVirtualHeight = -1f;
 						xBeam.xRenderComponent.v2OffsetRenderPos.Y = -50 * i;
 					}
@@ -556,7 +556,7 @@ namespace Bagmen
 				if (iZhamlaTransformEffectCounter % iLineInterval == 0)
 				{
 					float fRotation = MathHelper.PiOver4 * GetZhamlaLineEffectDirection();
-					SortedAnimated xLine = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center + new Vector2(0f, -5f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_Line, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xLine = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center + new Vector2(0f, -5f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_Line, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xLine.xRenderComponent.fRotation = fRotation;
 				}
 			}
@@ -583,7 +583,7 @@ namespace Bagmen
 					{
 						enLine = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_LineBig;
 					}
-					SortedAnimated xLine = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center + new Vector2(0f, -5f), enLine, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xLine = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center + new Vector2(0f, -5f), enLine, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xLine.xRenderComponent.fRotation = fRotation;
 				}
 				// Two dark afterimages per 180-frame cycle, at frames 60 and 80 of it. Each fades
@@ -591,7 +591,7 @@ namespace Bagmen
 				if (iZhamlaTransformEffectCounter % 180 == 60 || iZhamlaTransformEffectCounter % 180 == 80)
 				{
 					v2Center = CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_ZhamlaAdult).xTransform.v2Pos + new Vector2(-1f, -6f);
-					SortedAnimated xGhost = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_ZhamlaIdleBehind, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xGhost = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_ZhamlaIdleBehind, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xGhost.xRenderComponent.cColor = Color.Black;
 					Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xGhost.xRenderComponent, 10, xGhost, 0.2f, 0f), false);
 				}
@@ -606,7 +606,7 @@ namespace Bagmen
 				float fMaxShake = 28f;
 				if (iZhamlaTransformEffectCounter > iShakeStart)
 				{
-					Program.game.xCamera.iCameraShake = (int)(fMaxShake * ((float)(iZhamlaTransformEffectCounter - iShakeStart) / (float)iShakeLength));
+					Program.game.xCamera.iCameraShake = (int)(fMaxShake * ((iZhamlaTransformEffectCounter - iShakeStart) / (float)iShakeLength));
 				}
 				// The night tint rises over the first 80 frames of stage 3, up to 0.6 of the dark
 				// blue.
@@ -639,13 +639,13 @@ namespace Bagmen
 					{
 						enLine = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_LineBig;
 					}
-					SortedAnimated xLine = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center + new Vector2(0f, -5f), enLine, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xLine = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center + new Vector2(0f, -5f), enLine, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xLine.xRenderComponent.fRotation = fRotation;
 				}
 				if (iZhamlaTransformEffectCounter % 120 == 20 || iZhamlaTransformEffectCounter % 120 == 45)
 				{
 					v2Center = CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_ZhamlaAdult).xTransform.v2Pos + new Vector2(-1f, -6f);
-					SortedAnimated xGhost = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_ZhamlaIdleBehind, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xGhost = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Center, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_ZhamlaIdleBehind, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xGhost.xRenderComponent.cColor = Color.Black;
 					Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xGhost.xRenderComponent, 10, xGhost, 0.2f, 0f), false);
 				}
@@ -694,7 +694,7 @@ namespace Bagmen
 					v2Dir.Y = v2ToChest.Y;
 					v2Dir = Utility.Normalize(v2Dir);
 					float fSpeed = 1f;
-					_Effect_MovingAnimated xParticle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Start - v2Dir * 34f, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaSealingPreBeamParticle, v2Dir * fSpeed, 48, 0, 0.98f, RenderMaster.SubRenderLayer.AboveSorted));
+					_Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Start - v2Dir * 34f, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaSealingPreBeamParticle, v2Dir * fSpeed, 48, 0, 0.98f, RenderMaster.SubRenderLayer.AboveSorted));
 					xParticle.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.5f;
 				}
 			}
@@ -743,7 +743,7 @@ namespace Bagmen
 					iZhamlaPickupPlayerCounter = 0;
 					for (int i = 0; i < 10; i++)
 					{
-						SortedAnimated xBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(oZhamla.xTransform.v2Pos + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaSealingBeamTop, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						SortedAnimated xBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(oZhamla.xTransform.v2Pos + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaSealingBeamTop, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						xBeam.xRenderComponent.fVirtualHeight = 1f;
 						// Ten beam segments stacked upward 46 px apart from just below Zhamla. A
 						// virtual height of 1 sorts them in front.
@@ -769,7 +769,7 @@ namespace Bagmen
 					// are not tied to Zhamla's later position.
 					if (iZhamlaBlastCounter == iFirstItemAt + 4 * iItem)
 					{
-						_Effect_MovingAnimated xItem = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(oZhamla.xTransform.v2Pos + new Vector2(3f, -23f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaItemSilhouette, new Vector2(0f, -10f + 2f * iItem), 100000, 0, 0.91f, RenderMaster.SubRenderLayer.Unregistered));
+						_Effect_MovingAnimated xItem = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(oZhamla.xTransform.v2Pos + new Vector2(3f, -23f), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaItemSilhouette, new Vector2(0f, -10f + 2f * iItem), 100000, 0, 0.91f, RenderMaster.SubRenderLayer.Unregistered));
 						xItem.xRenderComponent.AsAnimated().SwitchAnimation((ushort)iItem);
 						xItem.xRenderComponent.fVirtualHeight = 1000f;
 						xItem.bMoveOffsetNotPosition = true;
@@ -864,7 +864,7 @@ namespace Bagmen
 						{
 							// The fire sprite alternates between two effect IDs by the parity of
 							// the live effect count.
-							SortedAnimated xFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(oZhamla.xTransform.v2Pos + new Vector2(-3f, 5f) + (float)CAS.RandomInVisual.NextDouble() * 10f * Utility.RandomizeVector2Direction(CAS.RandomInVisual), (SortedAnimated.SortedAnimatedEffects)(Program.game.lxEffects.Count % 2 == 0 ? 3363 : 3364), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+							SortedAnimated xFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(oZhamla.xTransform.v2Pos + new Vector2(-3f, 5f) + (float)CAS.RandomInVisual.NextDouble() * 10f * Utility.RandomizeVector2Direction(CAS.RandomInVisual), (SortedAnimated.SortedAnimatedEffects)(Program.game.lxEffects.Count % 2 == 0 ? 3363 : 3364), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 							xFire.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(20);
 							xFire.xRenderComponent.fScale = 0.7f + 0.6f * (float)CAS.RandomInVisual.NextDouble();
 							xFire.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.8f + 0.4f * (float)CAS.RandomInVisual.NextDouble();
@@ -1249,7 +1249,7 @@ namespace Bagmen
 					}
 					foreach (PlayerView pvOwner in Program.game.dixPlayers.Values)
 					{
-						pvOwner.xEntity.xTransform.SetBoth(lv2PlayerAppearPositions[(int)pvOwner.xEntity.byPlayerNumberOnServer]);
+						pvOwner.xEntity.xTransform.SetBoth(lv2PlayerAppearPositions[pvOwner.xEntity.byPlayerNumberOnServer]);
 					}
 					iPlayerAppearCounter = 0;
 				}
@@ -1307,7 +1307,7 @@ namespace Bagmen
 						// left and right.
 						foreach (float fSideAngle in new float[] { fAngle, -fAngle })
 						{
-							Vector2 v2MaskPos = v2FireOrigin + Utility.RadiansToVector2(fSideAngle - MathHelper.PiOver2) * (float)iStep * (float)iStepLength - v2MaskTopLeft;
+							Vector2 v2MaskPos = v2FireOrigin + Utility.RadiansToVector2(fSideAngle - MathHelper.PiOver2) * iStep * iStepLength - v2MaskTopLeft;
 							int iX = (int)v2MaskPos.X;
 							int iY = (int)v2MaskPos.Y;
 							// 564 is taken as the mask's row width. Points must map to a mask
@@ -1328,7 +1328,7 @@ namespace Bagmen
 									enFire = SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ZhamlaFireMedium;
 								}
 								Vector2 v2FirePos = v2MaskTopLeft + new Vector2(0f, 7f) + new Vector2(iX, iY) + new Vector2(-3 + ranFireStarter.Next(7), -3 + ranFireStarter.Next(7));
-								SortedAnimated xFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enFire, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+								SortedAnimated xFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enFire, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 								xFire.xRenderComponent.AsAnimated().fPassedTicks = ranFireStarter.Next(20);
 								xFire.xRenderComponent.AsAnimated().fPersistentTimeWarp = 0.8f + 0.4f * (float)ranFireStarter.NextDouble();
 								// Fires inside this box are the ones scaled out one per frame when
@@ -1447,14 +1447,14 @@ namespace Bagmen
 					v2RipplePosition = new Vector2(321, 10254);
 				}
 
-				SortedAnimated o = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2RipplePosition, SortedAnimated.SortedAnimatedEffects._HitEffect_Pang2, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+				SortedAnimated o = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2RipplePosition, SortedAnimated.SortedAnimatedEffects._HitEffect_Pang2, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 				o.xRenderComponent.fScale = 1f;
 				o.xRenderComponent.fAlpha = 0.8f;
 				o.xRenderComponent.cColor = Color.Azure;
 
 				for (int i = 0; i < 3; i++)
 				{
-					_Effect_MovingAnimated p = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RipplePosition, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (1f + (float)CAS.RandomInVisual.NextDouble()), 30, 5, 0.98f, RenderMaster.SubRenderLayer.AboveSorted));
+					_Effect_MovingAnimated p = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RipplePosition, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (1f + (float)CAS.RandomInVisual.NextDouble()), 30, 5, 0.98f, RenderMaster.SubRenderLayer.AboveSorted));
 				}
 
 				// Each hit makes a new delegate component and render target. PreRenderParty takes
@@ -1484,7 +1484,7 @@ namespace Bagmen
 				{
 					return;
 				}
-				SortedAnimated x = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2RipplePosition, enAnimation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				SortedAnimated x = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2RipplePosition, enAnimation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				// Virtual height is set so every crack sorts as if it stood at y 10267, whatever
 				// point it was placed at. A crack at 10251 gets 16.
 				x.xRenderComponent.fVirtualHeight = 10267f - x.xTransform.v2Pos.Y;
@@ -1952,7 +1952,7 @@ namespace Bagmen
 			}
 			else if (byInstructionID == 64)
 			{
-				xTessenSigns = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_TessenAdult).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_TessenSummonSigns, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xTessenSigns = Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_TessenAdult).xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_TessenSummonSigns, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				xTessenSigns.xRenderComponent.fVirtualHeight = 20f;
 			}
 			else if (byInstructionID == 65)
@@ -1975,7 +1975,7 @@ namespace Bagmen
 			}
 			else if (byInstructionID == 68)
 			{
-				xZhamlaSword = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_ZhamlaAdult).xTransform.v2Pos + new Vector2(-1f, -13f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_BurningSword, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xZhamlaSword = Program.game._EffectMaster_AddEffect(new SortedAnimated(CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_ZhamlaAdult).xTransform.v2Pos + new Vector2(-1f, -13f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_TransformEffect_BurningSword, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				xZhamlaSword.xRenderComponent.fVirtualHeight = 40f;
 			}
 			else if (byInstructionID == 69)
@@ -2025,7 +2025,7 @@ namespace Bagmen
 
 					Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 					float fVel = 1.5f + 4f * (float)CAS.RandomInVisual.NextDouble();
-					_Effect_MovingAnimated x = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointBelowTessen, enAnimated, v2Dir * fVel, 110 + CAS.RandomInVisual.Next(20), 20, 0.96f, RenderMaster.SubRenderLayer.AboveSorted));
+					_Effect_MovingAnimated x = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointBelowTessen, enAnimated, v2Dir * fVel, 110 + CAS.RandomInVisual.Next(20), 20, 0.96f, RenderMaster.SubRenderLayer.AboveSorted));
 					x.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.5f;
 				}
 			}
@@ -2062,7 +2062,7 @@ namespace Bagmen
 
 					Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 					float fVel = 1f + 3f * (float)CAS.RandomInVisual.NextDouble();
-					_Effect_MovingAnimated x = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointAtZhammysChest + v2Dir * (20 + 5 * fVel), enAnimated, v2Dir * fVel, 110 + CAS.RandomInVisual.Next(20), 20, 0.96f, RenderMaster.SubRenderLayer.AboveSorted));
+					_Effect_MovingAnimated x = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointAtZhammysChest + v2Dir * (20 + 5 * fVel), enAnimated, v2Dir * fVel, 110 + CAS.RandomInVisual.Next(20), 20, 0.96f, RenderMaster.SubRenderLayer.AboveSorted));
 				}
 			}
 			else if (byInstructionID == 76)
@@ -2080,14 +2080,14 @@ namespace Bagmen
 
 					// Each of the 32 puffs gets its own 1/32 slice of the circle plus random
 					// jitter inside it. This spaces them evenly instead of letting them clump.
-					float fSegment = MathHelper.TwoPi / (float)iBurstCount;
+					float fSegment = MathHelper.TwoPi / iBurstCount;
 					Vector2 v2Dir = Utility.RadiansToVector2(fSegment * i + (float)CAS.RandomInVisual.NextDouble() * fSegment);
 					float fVel = 1.5f + 1f * (float)CAS.RandomInVisual.NextDouble();
 
 					// Squashing Y to 0.56 flattens the ring into an ellipse, so it reads as lying
 					// on the ground.
 					v2Dir *= new Vector2(1, 0.56f);
-					_Effect_MovingAnimated x = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointAtZhammysChest + v2Dir * 10, enAnimated, v2Dir * fVel, 20 + CAS.RandomInVisual.Next(10), 10, 0.88f, RenderMaster.SubRenderLayer.Unregistered));
+					_Effect_MovingAnimated x = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointAtZhammysChest + v2Dir * 10, enAnimated, v2Dir * fVel, 20 + CAS.RandomInVisual.Next(10), 10, 0.88f, RenderMaster.SubRenderLayer.Unregistered));
 					x.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(100);
 					x.fRotationMod = -0.1f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
 				}
@@ -2115,7 +2115,7 @@ namespace Bagmen
 
 					Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 					float fVel = 1.5f + 4f * (float)CAS.RandomInVisual.NextDouble();
-					_Effect_MovingAnimated x = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointBelowTessen, enAnimated, v2Dir * fVel, 110 + CAS.RandomInVisual.Next(20), 20, 0.96f, RenderMaster.SubRenderLayer.AboveSorted));
+					_Effect_MovingAnimated x = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointBelowTessen, enAnimated, v2Dir * fVel, 110 + CAS.RandomInVisual.Next(20), 20, 0.96f, RenderMaster.SubRenderLayer.AboveSorted));
 					x.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.5f;
 				}
 			}

@@ -108,7 +108,7 @@ namespace Bagmen
             {
                 Program.game._Enemy_MakeElite(lxStatues[iWhich].xOwner, true);
                 // The elite promotion is sent as instruction 2 so that clients apply it too.
-                SendNetworkInstruction(2, (float)iWhich);   
+                SendNetworkInstruction(2, iWhich);   
             }
             lxStatues[iWhich].fAggroDistance = 1000;
             // A revived statue counts as a living wave member until it is defeated.
@@ -134,7 +134,7 @@ namespace Bagmen
                         Vector2 rndDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                         float fPos = ((float)i * 3);
 
-                        _Effect_MovingAnimated xDangerBounce = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OnTop + (rndDir * fPos), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, -rndDir * fPos / 30f, 30, 0, 1.0f, RenderMaster.SubRenderLayer.AboveSorted)));
+                        _Effect_MovingAnimated xDangerBounce = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OnTop + (rndDir * fPos), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, -rndDir * fPos / 30f, 30, 0, 1.0f, RenderMaster.SubRenderLayer.AboveSorted));
                         xDangerBounce.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.5f;
                     }
                 }
@@ -151,13 +151,13 @@ namespace Bagmen
 
                         int iColor = CAS.RandomInVisual.Next(3);
 
-                        _Effect_MovingAnimated xDangerBounce = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OnTop, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, rndDir * fPos / 16f, 30, 0, 0.9f, RenderMaster.SubRenderLayer.AboveSorted)));
+                        _Effect_MovingAnimated xDangerBounce = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OnTop, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, rndDir * fPos / 16f, 30, 0, 0.9f, RenderMaster.SubRenderLayer.AboveSorted));
                     }
 
-                    SortedAnimated xOrb = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2WorldCenter, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Sphere, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xOrb = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2WorldCenter, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Sphere, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     Watchers.FlashbackOrbEffect xOrbEffect = new Watchers.FlashbackOrbEffect(xOrb,
-                        (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2WorldCenter, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Blob, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)),
-                        (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2WorldCenter, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Highlight, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)),
+                        Program.game._EffectMaster_AddEffect(new SortedAnimated(v2WorldCenter, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Blob, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)),
+                        Program.game._EffectMaster_AddEffect(new SortedAnimated(v2WorldCenter, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Highlight, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)),
                         new StaticRenderComponent(Program.game.Content.Load<Texture2D>("Bkg/Zone016_TimeTemple/Flashbacks/Sphere/Shadow"), new TransformComponent(v2WorldCenter)));
 
                     Program.game._EntityMaster_AddWatcher(xOrbEffect, true);
@@ -193,8 +193,8 @@ namespace Bagmen
                         // 6, so 7 pairs are placed.
                         int iSpawnNum = (iMonkeyBarrelSpearCounter / 6) - 1;
 
-                        lxMonkeyBarrelSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(287 + 10 * iSpawnNum, 325), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
-                        lxMonkeyBarrelSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(559, 204 + 5 * iSpawnNum), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(287 + 10 * iSpawnNum, 325), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(559, 204 + 5 * iSpawnNum), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
                         if (iSpawnNum >= 6)
                             iMonkeyBarrelSpearCounter = 0;

@@ -175,8 +175,8 @@ namespace Bagmen
                     if (iMonkeyBarrelSpearCounter % 6 == 0)
                     {
                         int iWhich = (iMonkeyBarrelSpearCounter / 6) - 1;
-                        this.lxMonkeyBarrelSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(300f + (10f * iWhich), 325f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, WorldRegion.NotLoaded)));
-                        this.lxMonkeyBarrelSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(86f, 205f + (5f * iWhich)), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, WorldRegion.NotLoaded)));
+                        this.lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(300f + (10f * iWhich), 325f), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, WorldRegion.NotLoaded)));
+                        this.lxMonkeyBarrelSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(86f, 205f + (5f * iWhich)), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, WorldRegion.NotLoaded)));
                         if (iWhich >= 6)
                         {
                             iMonkeyBarrelSpearCounter = 0;

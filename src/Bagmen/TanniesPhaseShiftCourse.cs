@@ -50,15 +50,15 @@ namespace Bagmen
                 dicAnims[0] = new Animation(0, 0, RenderMaster.txNullTex, new Vector2(3f, 3f), 4, 9, 7, 7, 0, 0, 16, Animation.LoopSettings.Clamp);
                 dicAnims[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Pine/TannieScene/Trap"), new Vector2(8, 13), 4, 9, 15, 18, 0, 0, 16, Animation.LoopSettings.Clamp);
                 dicAnims[1].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                dicAnims[2] = new Animation((ushort)2, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Pine/TannieScene/SpitOut/Right"), new Vector2(20, 47), 4, 18, 39, 53, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)3)));
+                dicAnims[2] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Pine/TannieScene/SpitOut/Right"), new Vector2(20, 47), 4, 18, 39, 53, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)));
                 dicAnims[2].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                dicAnims[3] = new Animation((ushort)2, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Pine/TannieScene/SpitOut/Right"), new Vector2(20, 47), 4, 22, 39, 53, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)19)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)3)));
+                dicAnims[3] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Pine/TannieScene/SpitOut/Right"), new Vector2(20, 47), 4, 22, 39, 53, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 19)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3)));
                 dicAnims[3].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                 // At frame 37 this animation calls PineAppear, which places the rescued NPC beside
                 // the trap in sync with the spit-out.
-                dicAnims[4] = new Animation((ushort)2, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Pine/TannieScene/SpitOut/Right"), new Vector2(20, 47), 4, 37, 39, 53, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)23)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.GivenFrameStart, (float)37), new AnimInsEvent(new AnimInsEvent.DelegateFunction(PineAppear))));
+                dicAnims[4] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Pine/TannieScene/SpitOut/Right"), new Vector2(20, 47), 4, 37, 39, 53, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 23)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.GivenFrameStart, 37), new AnimInsEvent(new AnimInsEvent.DelegateFunction(PineAppear))));
                 dicAnims[4].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                xPineTrapBehind = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dicAnims)) as SortedAnimated;
+                xPineTrapBehind = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dicAnims));
                 xPineTrapBehind.bDestroyAtEnd = false;
                 xPineTrapBehind.xRenderComponent.fVirtualHeight = -5;
             }
@@ -75,7 +75,7 @@ namespace Bagmen
             dicAnims = new Dictionary<ushort, Animation>();
             dicAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/TimerScreenGreen"), Vector2.Zero, 4, 4, 51, 50, 0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
             dicAnims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/TimerScreenRed"), Vector2.Zero, 4, 4, 51, 50, 0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-            xTimerDisplay = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(600, 636), 0, dicAnims)) as SortedAnimated;
+            xTimerDisplay = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(600, 636), 0, dicAnims));
             xScreenNumbers = new GundamScreenNumbersRC(Program.game.xLevelMaster.contRegionContent, xTimerDisplay.xTransform);
             xScreenNumbers.iCountDown = 0;
             xScreenNumbers.iNumbersToRender = 4;
@@ -96,8 +96,8 @@ namespace Bagmen
             {
                 dicAnims = new Dictionary<ushort, Animation>();
                 dicAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/WarpPad"), Vector2.Zero, 4, 1, 30, 29, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                dicAnims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/WarpPad"), Vector2.Zero, 4, 6, 30, 29, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)2)));
-                dicAnims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/WarpPad"), Vector2.Zero, 4, 9, 30, 29, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)7)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)0)));
+                dicAnims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/WarpPad"), Vector2.Zero, 4, 6, 30, 29, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 2)));
+                dicAnims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/WarpPad"), Vector2.Zero, 4, 9, 30, 29, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 7)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 0)));
 
                 // Pad order matters: index 0, 1 and 2 are placed here and matched to hatches by
                 // index, and Update treats every pad the same.
@@ -110,7 +110,7 @@ namespace Bagmen
                 {
                     v2Warp = new Vector2(199, 660);
                 }
-                lxWarpPads.Add(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Warp, 0, dicAnims)) as SortedAnimated);
+                lxWarpPads.Add(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Warp, 0, dicAnims)));
                 lxWarpPads[i].bDestroyAtEnd = false;
             }
 
@@ -120,11 +120,11 @@ namespace Bagmen
                 dicAnims = new Dictionary<ushort, Animation>();
                 dicAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/ChestHatch/Hatch"), new Vector2(0, 0), 4, 1, 31, 33, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                 dicAnims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/ChestHatch/Hatch"), new Vector2(0, 0), 4, 22, 31, 33, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                dicAnims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/ChestHatch/Hatch"), new Vector2(0, 0), 4, 22, 31, 33, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)22)));
+                dicAnims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/TanniesCourse/ChestHatch/Hatch"), new Vector2(0, 0), 4, 22, 31, 33, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 22)));
 
                 // Hatches sit 43 pixels apart, so x is 204, 247 and 290 for indices 0, 1 and 2,
                 // one above each chest.
-                lxChestHatches.Add(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(204 + 43 * i, 584), 0, dicAnims)) as SortedAnimated);
+                lxChestHatches.Add(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(204 + 43 * i, 584), 0, dicAnims)));
                 lxChestHatches[i].bDestroyAtEnd = false;
             }
 
@@ -217,7 +217,7 @@ namespace Bagmen
         public void PineAppear()
         {
             xPine.xTransform.SetBoth(xPineTrapBehind.xTransform.v2Pos + new Vector2(2, 1));
-            xPine.xRenderComponent.SwitchAnimation((ushort)3);
+            xPine.xRenderComponent.SwitchAnimation(3);
             xPine.xRenderComponent.fPassedTicks = xTannie.xOwner.xRenderComponent.fPassedTicks;
             xPine.xRenderComponent.GetCurrentAnimation().Update(xPine.xRenderComponent.fPassedTicks);
         }
@@ -386,11 +386,11 @@ namespace Bagmen
                     bSucceededWithChallenge = false;
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                     {
-                        SendNetworkInstruction(6, (float)iTimerCounter);
+                        SendNetworkInstruction(6, iTimerCounter);
                     }
                     else
                     {
-                        OnInstruction(6, (float)iTimerCounter);
+                        OnInstruction(6, iTimerCounter);
                     }
                 }
             }
@@ -568,7 +568,7 @@ namespace Bagmen
             if (!CAS.LocalPlayer.dsfArbitraryPersistentCharacterValues.ContainsKey("tpsc") ||
                 iTimerCounter < CAS.LocalPlayer.dsfArbitraryPersistentCharacterValues["tpsc"])
             {
-                CAS.LocalPlayer.dsfArbitraryPersistentCharacterValues["tpsc"] = (float)iTimerCounter;
+                CAS.LocalPlayer.dsfArbitraryPersistentCharacterValues["tpsc"] = iTimerCounter;
             }
         }
 
@@ -878,7 +878,7 @@ namespace Bagmen
                     for (int i = 0; i < 1; i++)
                     {
                         _Effect_MovingAnimated xParticleMover = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Rand, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter,
-                                                                        new Vector2(.1f + (float)(CAS.RandomInVisual.NextDouble()) * .1f, -1), 30, 20, new Vector2(1.07f, .93f))) as _Effect_MovingAnimated;
+                                                                        new Vector2(.1f + (float)(CAS.RandomInVisual.NextDouble()) * .1f, -1), 30, 20, new Vector2(1.07f, .93f)));
                         xParticleMover.bMoveOffsetNotPosition = true;
                         xParticleMover.xRenderComponent.fAlpha = .5f + (float)(CAS.RandomInVisual.NextDouble()) * .3f;
                         xParticleMover.xRenderComponent.fVirtualHeight = 200f;
@@ -887,7 +887,7 @@ namespace Bagmen
 
                     Vector2 v2RandB = new Vector2(xTannieNPC.xTransform.v2Pos.X - 10 + CAS.RandomInVisual.Next(20), xTannieNPC.xTransform.v2Pos.Y - 25 + CAS.RandomInVisual.Next(25));
                     _Effect_MovingAnimated xParticleDot = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RandB + new Vector2(0, -6), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall,
-                                                                    new Vector2(0, -.5f), 100, 0, .94f, RenderMaster.SubRenderLayer.AboveSorted)) as _Effect_MovingAnimated;
+                                                                    new Vector2(0, -.5f), 100, 0, .94f, RenderMaster.SubRenderLayer.AboveSorted));
                     xParticleDot.xRenderComponent.fAlpha = .2f * xTannieNPC.xRenderComponent.fAlpha;
                 }
 
@@ -960,14 +960,14 @@ namespace Bagmen
                             Vector2 v2Rand = new Vector2(xTannieNPC.xTransform.v2Pos.X - 10 + CAS.RandomInVisual.Next(20), xTannieNPC.xTransform.v2Pos.Y - 25 + CAS.RandomInVisual.Next(25));
                             v2Rand = new Vector2(xTannieNPC.xTransform.v2Pos.X - 10 + CAS.RandomInVisual.Next(20), fPieceY);
                             _Effect_MovingAnimated xParticleMover = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Rand, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter,
-                                                                            new Vector2(.1f + (float)(CAS.RandomInVisual.NextDouble()) * .1f, -1), 30, 20, new Vector2(1.07f, .93f))) as _Effect_MovingAnimated;
+                                                                            new Vector2(.1f + (float)(CAS.RandomInVisual.NextDouble()) * .1f, -1), 30, 20, new Vector2(1.07f, .93f)));
                             xParticleMover.bMoveOffsetNotPosition = true;
                             xParticleMover.xRenderComponent.fAlpha = .5f + (float)(CAS.RandomInVisual.NextDouble()) * .3f;
                             xParticleMover.xRenderComponent.fVirtualHeight = 200f;
                             Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Rand, SortedAnimated.SortedAnimatedEffects.Particle_GhostDisappearTrail, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 
                             SortedAnimated xParticleDot = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Rand + new Vector2(0, -6), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall,
-                                                                            RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                                                                            RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
                             xParticleDot.xRenderComponent.fAlpha = .2f;
                         }
 
@@ -975,7 +975,7 @@ namespace Bagmen
                         {
                             Vector2 v2RandB = new Vector2(xTannieNPC.xTransform.v2Pos.X - 10 + CAS.RandomInVisual.Next(20), fPieceY);
                             _Effect_MovingAnimated xParticleDot = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RandB + new Vector2(0, -6), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall,
-                                                                            new Vector2(0, -.5f), 100, 0, .94f, RenderMaster.SubRenderLayer.AboveSorted)) as _Effect_MovingAnimated;
+                                                                            new Vector2(0, -.5f), 100, 0, .94f, RenderMaster.SubRenderLayer.AboveSorted));
                             xParticleDot.xRenderComponent.fAlpha = .2f * xTannieNPC.xRenderComponent.fAlpha;
                         }
                     }

@@ -21,7 +21,7 @@ namespace Bagmen
                 for (int i = 0; i < 4; i++)
                 {
                     // Four blocks 11 px apart at X 302, 313, 324 and 335 on row 345.
-                    lxCandyBarsBot.Add((SORT)Program.game._EffectMaster_AddEffect(new SORT(new Vector2(302 + 11 * i, 345), SORT.SortedAnimatedEffects._Blocks_Polka, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    lxCandyBarsBot.Add(Program.game._EffectMaster_AddEffect(new SORT(new Vector2(302 + 11 * i, 345), SORT.SortedAnimatedEffects._Blocks_Polka, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     lxCandyBarsBot[i].xRenderComponent.AsAnimated().SwitchAnimation(3);
                 }
                 Program.game.xCollisionMaster.RegisterStaticCollider(colBottomCollider);
@@ -36,8 +36,8 @@ namespace Bagmen
             xColorOverlayWhite = new OverlayRenderComponent(new Rectangle(0, 0, 640, 360), Color.White);
             xColorOverlayWhite.fAlpha = 0f;
             Program.game.xRenderMaster.RegisterAboveSorted(xColorOverlayWhite);
-            xLeftLamp = Program.game._EffectMaster_AddEffect(new SORT(new Vector2(129, 90), SORT.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SORT;
-            xRightLamp = Program.game._EffectMaster_AddEffect(new SORT(new Vector2(496, 89), SORT.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SORT;
+            xLeftLamp = Program.game._EffectMaster_AddEffect(new SORT(new Vector2(129, 90), SORT.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xRightLamp = Program.game._EffectMaster_AddEffect(new SORT(new Vector2(496, 89), SORT.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xLeftLamp.xRenderComponent.fVirtualHeight = xRightLamp.xRenderComponent.fVirtualHeight = 30f;
             //load these to save load times
             new ToyFactoryTrainStuffBagman.Train(Vector2.Zero, Vector2.Zero, 0f, ToyFactoryTrainStuffBagman.Train.GraphicType.Cart01).xRenderComponent.Unregister();
@@ -818,7 +818,7 @@ namespace Bagmen
                             // The speed factor is (0.5 to 2.5) times 2, i.e. 1 to 5 px per frame.
                             // Lifetime is 60 to 85 frames, and zRand also sets the animation speed
                             // to 0.7 to 1.3.
-                            SORT effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2MinionPos, iType, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f) * 2.0f, 60 + (int)(25 * zRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SORT;
+                            SORT effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2MinionPos, iType, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f) * 2.0f, 60 + (int)(25 * zRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             (effect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + zRand * 0.6f;
                         }
                         // bHitThisTime is false only for the first piece that arrives, which is
@@ -835,7 +835,7 @@ namespace Bagmen
                             }
                             v2Dir2 = v2Dir2.SafeNormalized();
                             float zRand2 = (float)CAS.RandomInVisual.NextDouble();
-                            SORT effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SORT;
+                            SORT effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             (effect2.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + zRand2 * 0.6f;
                             iTypeMoving = SORT.SortedAnimatedEffects._Unique_ToyFactory_TrainEngineDeath_Chimney;
                             v2Dir2 = new Vector2(-1.0f + (float)r.NextDouble() * 2.0f, -0.25f + (float)r.NextDouble() * 2.0f);
@@ -845,7 +845,7 @@ namespace Bagmen
                             }
                             v2Dir2 = v2Dir2.SafeNormalized();
                             zRand2 = (float)CAS.RandomInVisual.NextDouble();
-                            effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SORT;
+                            effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             (effect2.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + zRand2 * 0.6f;
                             iTypeMoving = SORT.SortedAnimatedEffects._Unique_ToyFactory_TrainEngineDeath_Wheel;
                             v2Dir2 = new Vector2(-1.0f + (float)r.NextDouble() * 2.0f, -0.25f + (float)r.NextDouble() * 2.0f);
@@ -855,7 +855,7 @@ namespace Bagmen
                             }
                             v2Dir2 = v2Dir2.SafeNormalized();
                             zRand2 = (float)CAS.RandomInVisual.NextDouble();
-                            effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SORT;
+                            effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             (effect2.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + zRand2 * 0.6f;
 
                         }
@@ -875,7 +875,7 @@ namespace Bagmen
                             }
                             v2Dir2 = v2Dir2.SafeNormalized();
                             float zRand2 = (float)CAS.RandomInVisual.NextDouble();
-                            SORT effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SORT;
+                            SORT effect2 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(train.xTransform.v2Pos, iTypeMoving, v2Dir2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * zRand2), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             (effect2.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + zRand2 * 0.6f;
                         }
                         // iTrainHits counts trains, not pieces. Only the first piece of each train
@@ -1376,7 +1376,7 @@ namespace Bagmen
         /// <summary>
         /// Blocks X 276-365 and Y 327-359 beneath the candy bars while the boss is undefeated.
         /// </summary>
-        Collider colBottomCollider = new BoxCollider(new Rectangle(276, 327, (int)90, (int)33));
+        Collider colBottomCollider = new BoxCollider(new Rectangle(276, 327, 90, 33));
         private SoundSystem.CueWrapper xIdleCue;
         private SoundSystem.CueWrapper xTrainAlarm;
 

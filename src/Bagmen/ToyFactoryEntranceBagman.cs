@@ -24,18 +24,18 @@ namespace Bagmen
             };
             // Animation 0 is drawn with the null texture, so the door is invisible until an
             // instruction switches it.
-            animatedRenderComponent.dixAnimations.Add(0, new Animation((ushort)0, 0, RenderMaster.txNullTex, Vector2.Zero, 4, 6, 21, 29, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]));
-            animatedRenderComponent.dixAnimations.Add(1, new Animation((ushort)1, 0, contentManagers.Load<Texture2D>("Bkg/Zone013_Winterland/Toy Factory/Door/Close"), Vector2.Zero, 4, 6, 51, 50, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]));
+            animatedRenderComponent.dixAnimations.Add(0, new Animation(0, 0, RenderMaster.txNullTex, Vector2.Zero, 4, 6, 21, 29, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]));
+            animatedRenderComponent.dixAnimations.Add(1, new Animation(1, 0, contentManagers.Load<Texture2D>("Bkg/Zone013_Winterland/Toy Factory/Door/Close"), Vector2.Zero, 4, 6, 51, 50, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]));
             // At the end of the open animation an echo message with value 0 is sent. Other script
             // steps may be waiting on this to continue after the door finishes opening.
-            animatedRenderComponent.dixAnimations.Add(2, new Animation((ushort)2, 0, contentManagers.Load<Texture2D>("Bkg/Zone013_Winterland/Toy Factory/Door/Open"), Vector2.Zero, 4, 7, 51, 50, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[]
+            animatedRenderComponent.dixAnimations.Add(2, new Animation(2, 0, contentManagers.Load<Texture2D>("Bkg/Zone013_Winterland/Toy Factory/Door/Open"), Vector2.Zero, 4, 7, 51, 50, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[]
             {
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), new AnimInsEvent(AnimInsEvent.EventType.ECHO_MESSAGE, new float[]
                 {
                     0f
                 }))
             }));
-            animatedRenderComponent.dixAnimations.Add(3, new Animation((ushort)3, 0, contentManagers.Load<Texture2D>("Bkg/Zone013_Winterland/Toy Factory/Door/Close"), Vector2.Zero, 4, 1, 51, 50, 255, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]));
+            animatedRenderComponent.dixAnimations.Add(3, new Animation(3, 0, contentManagers.Load<Texture2D>("Bkg/Zone013_Winterland/Toy Factory/Door/Close"), Vector2.Zero, 4, 1, 51, 50, 255, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]));
             return animatedRenderComponent;
         }
         public override void OnAdd()
@@ -105,37 +105,37 @@ namespace Bagmen
                 // Each value of the first parameter maps to one fixed damage amount on one named
                 // character. Values outside 0 to 5 do nothing, and an empty parameter array throws
                 // an index exception.
-                if ((double)afParams[0] == 0.0)
+                if (afParams[0] == 0.0)
                 {
                     Enemy enemy = (Enemy)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01];
                     Program.game._Enemy_TakeDamage(enemy, 1766, 0, new AttackPhase(this));
                     return;
                 }
-                if ((double)afParams[0] == 1.0)
+                if (afParams[0] == 1.0)
                 {
                     Enemy enemy2 = (Enemy)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01];
                     Program.game._Enemy_TakeDamage(enemy2, 2143, 0, new AttackPhase(this));
                     return;
                 }
-                if ((double)afParams[0] == 2.0)
+                if (afParams[0] == 2.0)
                 {
                     Enemy enemy3 = (Enemy)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01];
                     Program.game._Enemy_TakeDamage(enemy3, 2401, 0, new AttackPhase(this));
                     return;
                 }
-                if ((double)afParams[0] == 3.0)
+                if (afParams[0] == 3.0)
                 {
                     Enemy enemy4 = (Enemy)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02];
                     Program.game._Enemy_TakeDamage(enemy4, 1244, 0, new AttackPhase(this));
                     return;
                 }
-                if ((double)afParams[0] == 4.0)
+                if (afParams[0] == 4.0)
                 {
                     Enemy enemy5 = (Enemy)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign03];
                     Program.game._Enemy_TakeDamage(enemy5, 1281, 0, new AttackPhase(this));
                     return;
                 }
-                if ((double)afParams[0] == 5.0)
+                if (afParams[0] == 5.0)
                 {
                     Enemy enemy6 = (Enemy)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01];
                     Program.game._Enemy_TakeDamage(enemy6, 3788, 0, new AttackPhase(this));

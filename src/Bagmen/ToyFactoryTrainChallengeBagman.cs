@@ -55,12 +55,12 @@ namespace Bagmen
             lxSwitches.Add(new SwitchRail(new Vector2(265, 314), 2));
             lxSwitches.Add(new SwitchRail(new Vector2(170, 315), 3));
 
-            xLeftSaftBlander = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(176, 90), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xLeftSaftBlander = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(176, 90), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xLeftSaftBlander.xRenderComponent.fVirtualHeight = 50;
-            xRightSaftBlander = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(272, 90), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xRightSaftBlander = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(272, 90), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_WarningLamp, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xRightSaftBlander.xRenderComponent.fVirtualHeight = 50;
 
-            xCollapsedDoor = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(590, 310), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_FallingDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xCollapsedDoor = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(590, 310), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_FallingDoor, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // Other code can find the collapsed door under the GuestOrSign01 key.
             Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = xCollapsedDoor;
 
@@ -75,7 +75,7 @@ namespace Bagmen
             // start on animation 3, are set to 0 by instruction 0 and to 2 by instruction 7.
             for (int i = 0; i < 10; i++)
             {
-                SortedAnimated xPart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(385, 134 + 11 * i), SortedAnimated.SortedAnimatedEffects._Blocks_Polka, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xPart = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(385, 134 + 11 * i), SortedAnimated.SortedAnimatedEffects._Blocks_Polka, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xPart.xRenderComponent.AsAnimated().SwitchAnimation(3);
                 lxFenceParts.Add(xPart);
             }

@@ -96,7 +96,7 @@ namespace Bagmen {
                 lxTrains.Remove(xTrain);
                 xTrain.Destroy();
                 
-                SortedAnimated anim = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                SortedAnimated anim = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     xTrain.xTransform.v2Pos,
                     SortedAnimated.SortedAnimatedEffects.ExplosionMeteorLike,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded
@@ -123,7 +123,7 @@ namespace Bagmen {
                         xTrain.xTransform.v2Pos, enType,
                         v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f),
                         60 + (int)(25 * m1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered
-                    )) as SortedAnimated;
+                    ));
                     (xSortedAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + m1 * 0.6f;
 
                     enType = SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_TrainEngineDeath_Chimney;
@@ -137,7 +137,7 @@ namespace Bagmen {
                         xTrain.xTransform.v2Pos, enType,
                         v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f),
                         60 + (int)(25 * m1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered
-                    )) as SortedAnimated;
+                    ));
                     (xSortedAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + m1 * 0.6f;
 
                     enType = SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_TrainEngineDeath_Wheel;
@@ -151,7 +151,7 @@ namespace Bagmen {
                         xTrain.xTransform.v2Pos, enType,
                         v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f),
                         60 + (int)(25 * m1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered
-                    )) as SortedAnimated;
+                    ));
                     (xSortedAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + m1 * 0.6f;
 				} else {
 					SortedAnimated.SortedAnimatedEffects enType = SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_TrainCartDeath_BodyA;
@@ -171,7 +171,7 @@ namespace Bagmen {
                         xTrain.xTransform.v2Pos, enType,
                         v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f),
                         60 + (int)(25 * m1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered
-                    )) as SortedAnimated;
+                    ));
                     (xSortedAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + m1 * 0.6f;
                 }
             }

@@ -30,9 +30,9 @@ namespace Bagmen
             float fGigaSlimeHPPercent;
             // A fraction of max health, so 1 is full and 0 is dead; a zero iMaxHP would give NaN
             // or infinity here.
-            fGigaSlimeHPPercent = ((float)this.xGigaSlime.xBaseStats.iHP / (float)this.xGigaSlime.xBaseStats.iMaxHP);
+            fGigaSlimeHPPercent = (xGigaSlime.xBaseStats.iHP / (float)this.xGigaSlime.xBaseStats.iMaxHP);
             float fVilyaHPPercent;
-            fVilyaHPPercent = ((float)this.xVilya.xBaseStats.iHP / (float)this.xVilya.xBaseStats.iMaxHP);
+            fVilyaHPPercent = (xVilya.xBaseStats.iHP / (float)this.xVilya.xBaseStats.iMaxHP);
 
             int iNumberOfPlayers;
             iNumberOfPlayers = SoG.Program.game.xEntityMaster.lxActiveEnemies.Count;
@@ -82,9 +82,9 @@ namespace Bagmen
                             iSpawnY = random.Next(300) + 304; // 304 to 603
 
                             SoG.Enemy newE;
-                            newE = SoG.Program.game._EntityMaster_AddEnemy((SoG.EnemyCodex.EnemyTypes)SoG.EnemyCodex.EnemyTypes.Ghosty,
-                                new Microsoft.Xna.Framework.Vector2((float)iSpawnX, (float)iSpawnY),
-                                (byte)1, 0f, false, 0);
+                            newE = SoG.Program.game._EntityMaster_AddEnemy(SoG.EnemyCodex.EnemyTypes.Ghosty,
+                                new Microsoft.Xna.Framework.Vector2(iSpawnX, iSpawnY),
+                                1, 0f, false, 0);
                             // These ghosts take this flag, which the weeds below do not.
                             newE.xBaseStats.bUltimateGuard = true;
                             this.lxGhosts.Add(newE);
@@ -124,9 +124,9 @@ namespace Bagmen
                         iSpawnY = random.Next(300) + 304; // 304 to 603
 
                         SoG.Enemy newE;
-                        newE = SoG.Program.game._EntityMaster_AddEnemy((SoG.EnemyCodex.EnemyTypes)SoG.EnemyCodex.EnemyTypes.Halloweed,
-                            new Microsoft.Xna.Framework.Vector2((float)iSpawnX, (float)iSpawnY),
-                            (byte)1, 0f, false, 0);
+                        newE = SoG.Program.game._EntityMaster_AddEnemy(SoG.EnemyCodex.EnemyTypes.Halloweed,
+                            new Microsoft.Xna.Framework.Vector2(iSpawnX, iSpawnY),
+                            1, 0f, false, 0);
                         newE.xBaseStats.iLevel = 0;
                         newE.bDropsAnyLoot = false;
                         this.lxHalloweeds.Add(newE);
@@ -158,17 +158,17 @@ namespace Bagmen
         {
             // Instructions 0 and 2 both open the gate; 1 closes it. xGate must be set before any
             // of these arrive.
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 xGate.Open();
             }
 
-            if (byInstructionID == (byte)1)
+            if (byInstructionID == 1)
             {
                 xGate.Close();
             }
 
-            if (byInstructionID == (byte)2)
+            if (byInstructionID == 2)
             {
                 xGate.Open();
             }

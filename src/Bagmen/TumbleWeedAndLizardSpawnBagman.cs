@@ -180,7 +180,7 @@ namespace Bagmen
                         ambientLizard0.xRenderComponent.fVirtualHeight = xChosenSpawn.fVirtualHeight;
                         xChosenSpawn.xCurrentLizard = ambientLizard0;
 
-                        SendNetworkInstruction((byte)0, (ushort)oType, xChosenSpawn.v2SpawnPos.X, xChosenSpawn.v2SpawnPos.Y, v2Target.X, v2Target.Y, xChosenSpawn.ibitLayer, ambientLizard0.xRenderComponent.fVirtualHeight, ambientLizard0.iID);
+                        SendNetworkInstruction(0, (ushort)oType, xChosenSpawn.v2SpawnPos.X, xChosenSpawn.v2SpawnPos.Y, v2Target.X, v2Target.Y, xChosenSpawn.ibitLayer, ambientLizard0.xRenderComponent.fVirtualHeight, ambientLizard0.iID);
                     }
                 }
             }

@@ -95,7 +95,7 @@ namespace Bagmen
                 // Registering the statue as a named entity lets other code look it up by NPC type.
                 Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Halloween_BloodlustSpirit] = xNPC;
 
-                GroundFlagTrigger xFlagT = new GroundFlagTrigger(FlagCodex.FlagID._Event_BeatBloodlustPuzzle, (Byte)2, new BoxCollider(250, 248, 157, 76),
+                GroundFlagTrigger xFlagT = new GroundFlagTrigger(FlagCodex.FlagID._Event_BeatBloodlustPuzzle, 2, new BoxCollider(250, 248, 157, 76),
                     new List<Collider>(),
                     false);
                 xFlagT.bCheckVsPlayers = true;
@@ -112,7 +112,7 @@ namespace Bagmen
                 xBloodlustTrigger.colHitbox.ibitLayers = 0;
 
                 v2HealthOrbPos = new Vector2(325f, 298f);
-                xFlagT = new GroundFlagTrigger(FlagCodex.FlagID._Event_BeatBloodlustPuzzle, (Byte)0, new BoxCollider((Int32)v2HealthOrbPos.X - 5, (Int32)v2HealthOrbPos.Y - 5, 10, 10),
+                xFlagT = new GroundFlagTrigger(FlagCodex.FlagID._Event_BeatBloodlustPuzzle, 0, new BoxCollider((Int32)v2HealthOrbPos.X - 5, (Int32)v2HealthOrbPos.Y - 5, 10, 10),
                     new List<Collider>(),
                     false);
                 xFlagT.bCheckVsPlayers = true;
@@ -137,14 +137,14 @@ namespace Bagmen
                 Program.game.xLevelMaster.lxSceneTriggers.Add(xCamT);
 
                 Dictionary<UInt16, Animation> dixAnimations = new Dictionary<UInt16, Animation>();
-                dixAnimations.Add((UInt16)0,
-                    new Animation((UInt16)0, (Byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Halloween/Gnilaeh/Statue/Twilight"), new Vector2(26f, 43f),
+                dixAnimations.Add(0,
+                    new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Halloween/Gnilaeh/Statue/Twilight"), new Vector2(26f, 43f),
                         4, 12, 52, 48, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true,
                         new AnimationInstruction[0]));
 
                 // The twilight wings follow the statue's position. BloodlustAwaken hides them and
                 // state 15 fades them back in.
-                xBloodlustThingTwilightWings = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBloodlustThing.xTransform.v2Pos, 0, dixAnimations));
+                xBloodlustThingTwilightWings = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xBloodlustThing.xTransform.v2Pos, 0, dixAnimations));
                 xBloodlustThingTwilightWings.xRenderComponent.fVirtualHeight = 2f;
                 xBloodlustThingTwilightWings.xRenderComponent.AsAnimated().TurnToTwilightOnly();
             }
@@ -184,7 +184,7 @@ namespace Bagmen
                     Single fDistance = 10 + CAS.RandomInVisual.Next(10);
                     // Leaves start 10 to 19 px out and move inward at distance / 16 per frame,
                     // reaching the spirit at the end of their 16-frame life.
-                    _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xLeafcifer.xTransform.v2Pos + v2Direct * fDistance, enValue,
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xLeafcifer.xTransform.v2Pos + v2Direct * fDistance, enValue,
                         -v2Direct * fDistance / 16, 16, 4, 1f, RenderMaster.SubRenderLayer.AboveSorted));
                     xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                     xEffect.xRenderComponent.v2OffsetRenderPos = this.xLeafcifer.xRenderComponent.v2OffsetRenderPos + new Vector2(0f, -8f);
@@ -271,7 +271,7 @@ namespace Bagmen
                             // render offset so it first appears at its random spot in the crown
                             // and then falls. Three regions of 100 give 300 leaves.
                             Single fFallingHeight = 736 + CAS.RandomInVisual.Next(40);
-                            _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Position.X, fFallingHeight), enValue,
+                            _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Position.X, fFallingHeight), enValue,
                                 v2Direct * (1 + 1 * (Single)CAS.RandomInVisual.NextDouble()), 600 + CAS.RandomInVisual.Next(20), 10, 0.94f, RenderMaster.SubRenderLayer.Unregistered));
                             xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
 
@@ -323,7 +323,7 @@ namespace Bagmen
 
                         Vector2 v2Direct = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-                        _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xLeafcifer.xTransform.v2Pos, enValue,
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xLeafcifer.xTransform.v2Pos, enValue,
                             v2Direct * (1 + 1 * (Single)CAS.RandomInVisual.NextDouble()), 600 + CAS.RandomInVisual.Next(20), 10, 0.94f, RenderMaster.SubRenderLayer.Unregistered));
                         xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
 
@@ -392,7 +392,7 @@ namespace Bagmen
                             {
                                 if (rectBoundsA.Contains(Utility.Vector2ToPoint(xEnemy.xTransform.v2Pos)))
                                 {
-                                    Program.game._Enemy_TakeArbitraryDamage(xEnemy, 9999, (Byte)0, null);
+                                    Program.game._Enemy_TakeArbitraryDamage(xEnemy, 9999, 0, null);
                                 }
                             }
                         }
@@ -407,8 +407,8 @@ namespace Bagmen
 
                             Single fCoverLifespan = 30;
                             Dictionary<UInt16, Animation> dixLowerAnim = new Dictionary<UInt16, Animation>();
-                            dixLowerAnim.Add((UInt16)0,
-                                new Animation((UInt16)0, (Byte)0, CAS.GlobalContent.Load<Texture2D>("Sprites/NPC/Halloween/Gnilaeh/Idle/Orb"),
+                            dixLowerAnim.Add(0,
+                                new Animation(0, 0, CAS.GlobalContent.Load<Texture2D>("Sprites/NPC/Halloween/Gnilaeh/Idle/Orb"),
                                 new Vector2(5, 5),
                                 4, 6, 10, 10, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true,
                                 new AnimationInstruction[]
@@ -421,13 +421,13 @@ namespace Bagmen
                             // The velocity is distance / 30, so the particle reaches the statue in
                             // its 30-frame lifespan. For example, a player 90 px away gives 3 px
                             // per frame.
-                            _Effect_MovingAnimated xDrainEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(CAS.LocalPlayer.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5f * (Single)CAS.RandomInVisual.NextDouble(),
+                            _Effect_MovingAnimated xDrainEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(CAS.LocalPlayer.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5f * (Single)CAS.RandomInVisual.NextDouble(),
                                 dixLowerAnim[0], v2Direct * (fDistance / fCoverLifespan), (Int32)fCoverLifespan));
                             xDrainEffect.xRenderComponent.fVirtualHeight = CAS.LocalPlayer.xEntity.xRenderComponent.fVirtualHeight + 15;
                             xDrainEffect.xRenderComponent.v2OffsetRenderPos.Y = -15f;
 
                             Vector2 v2EffectTarget = CAS.LocalPlayer.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 8f * (Single)CAS.RandomInVisual.NextDouble();
-                            SortedAnimated xHaunting = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectTarget, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Ground01,
+                            SortedAnimated xHaunting = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectTarget, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Ground01,
                                 RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             xHaunting.xRenderComponent.cColor = Color.Black;
                             xHaunting.xRenderComponent.fScale = 1f + (Single)CAS.RandomInVisual.NextDouble();
@@ -633,7 +633,7 @@ namespace Bagmen
                                 Single fDistance = Vector2.Distance(xBloodlustThing.xTransform.v2Pos, xPlayer.xEntity.xTransform.v2Pos);
                                 Single fCoverLifespan = 30;
 
-                                _Effect_MovingAnimated xDrainEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                                _Effect_MovingAnimated xDrainEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                                     xPlayer.xEntity.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5f * (Single)CAS.RandomInVisual.NextDouble(),
                                     SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, v2Direct * (fDistance / fCoverLifespan), (Int32)fCoverLifespan));
                                 xDrainEffect.xRenderComponent.fVirtualHeight = 6;
@@ -821,7 +821,7 @@ namespace Bagmen
 
                 Vector2 v2Direct = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-                _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Center + v2Direct * 10f * (Single)CAS.RandomInVisual.NextDouble(), enValue,
+                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Center + v2Direct * 10f * (Single)CAS.RandomInVisual.NextDouble(), enValue,
                     v2Direct * (1f + 3.5f * (Single)CAS.RandomInVisual.NextDouble()), 60, 0, 0.92f, RenderMaster.SubRenderLayer.AboveSorted));
                 xEffect.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.8f + 0.4f * (Single)CAS.RandomInVisual.NextDouble();
             }
@@ -916,8 +916,8 @@ namespace Bagmen
             }
 
             Dictionary<UInt16, Animation> dixAnimations = new Dictionary<UInt16, Animation>();
-            dixAnimations.Add((UInt16)0,
-                new Animation((UInt16)0, (Byte)0, CAS.GlobalContent.Load<Texture2D>("Items/Orbs/Health/Spawn"), new Vector2(7, 19),
+            dixAnimations.Add(0,
+                new Animation(0, 0, CAS.GlobalContent.Load<Texture2D>("Items/Orbs/Health/Spawn"), new Vector2(7, 19),
                     4, 3, 14, 20, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true,
                     new AnimationInstruction[]
                     {
@@ -926,12 +926,12 @@ namespace Bagmen
 									    new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1f))
                     }));
 
-            dixAnimations.Add((UInt16)1,
-                new Animation((UInt16)1, (Byte)0, CAS.GlobalContent.Load<Texture2D>("Items/Orbs/Health/Idle"), new Vector2(7, 19),
+            dixAnimations.Add(1,
+                new Animation(1, 0, CAS.GlobalContent.Load<Texture2D>("Items/Orbs/Health/Idle"), new Vector2(7, 19),
                     4, 20, 14, 20, 0, 0, 20, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true,
                     new AnimationInstruction[0]));
 
-            this.xFakeHealthOrb = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnimations));
+            this.xFakeHealthOrb = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dixAnimations));
             this.xHealthOrbTrigger.colHitbox.ibitLayers = 1;
 
             if (bUseNetwork)
@@ -1022,13 +1022,13 @@ namespace Bagmen
             else if (byInstructionID == 10)
             {
                 Dictionary<UInt16, Animation> dixAnimations = new Dictionary<UInt16, Animation>();
-                dixAnimations.Add((UInt16)0,
-                    new Animation((UInt16)0, (Byte)0, CAS.GlobalContent.Load<Texture2D>("Sprites/NPC/Halloween/Gnilaeh/Disappear/Down"), new Vector2(23f, 37f),
+                dixAnimations.Add(0,
+                    new Animation(0, 0, CAS.GlobalContent.Load<Texture2D>("Sprites/NPC/Halloween/Gnilaeh/Disappear/Down"), new Vector2(23f, 37f),
                     4, 15, 47, 47, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true,
                     new AnimationInstruction[]
                     {
 									    new AnimationInstruction(
-										    new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, (Single)6),
+										    new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 6),
 										    new AnimInsEvent(AnimInsEvent.EventType.PlaySound, "Enemy_Poof"))
                     }));
 
@@ -1066,8 +1066,8 @@ namespace Bagmen
 
                 Program.game.xSoundSystem.PlayInterfaceCue("LeafSpiritSpawns");
                 Dictionary<UInt16, Animation> dixAnimations = new Dictionary<UInt16, Animation>();
-                dixAnimations.Add((UInt16)0,
-                    new Animation((UInt16)0, (Byte)0, CAS.GlobalContent.Load<Texture2D>("Sprites/NPC/Halloween/Leafcifer/Spawn/Spawn"),
+                dixAnimations.Add(0,
+                    new Animation(0, 0, CAS.GlobalContent.Load<Texture2D>("Sprites/NPC/Halloween/Leafcifer/Spawn/Spawn"),
                     new Vector2(0f, 0f),
                     4, 21, 73, 71, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true,
                     new AnimationInstruction[]
@@ -1077,7 +1077,7 @@ namespace Bagmen
 									    new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1f))
                     }));
 
-                this.xLeafciferTreeEffect_IntoSpawn = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1409, 696), dixAnimations[0]));
+                this.xLeafciferTreeEffect_IntoSpawn = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(1409, 696), dixAnimations[0]));
                 this.xLeafciferTreeEffect_IntoSpawn.xRenderComponent.fVirtualHeight = 64;
             }
             else if (byInstructionID == 23)

@@ -260,7 +260,7 @@ namespace Bagmen
 					for (int i = 0; i < 4; i++)
 					{
 						Vector2 v2Spawn = v2Origin + v2LineDir * ((-fDist) + (fWidth * (float)CAS.RandomInVisual.NextDouble()));
-						_Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer1, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+						_Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer1, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
 						xEffect.fRotationMod = -0.01f + 0.02f * (float)CAS.RandomInVisual.NextDouble();
 						xEffect.xRenderComponent.fAlpha = fEffectAlpha;
 						xEffect.xRenderComponent.fScale = 1.5f;
@@ -268,14 +268,14 @@ namespace Bagmen
 						if ((iCounter % 2) == 0)
 						{
 							v2Spawn = v2Origin + v2LineDir * ((-fDist) + (fWidth * (float)CAS.RandomInVisual.NextDouble()));
-							xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer2, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+							xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer2, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
 							xEffect.fRotationMod = -0.01f + 0.02f * (float)CAS.RandomInVisual.NextDouble();
 							xEffect.xRenderComponent.fAlpha = fEffectAlpha;
 							xEffect.xRenderComponent.fScale = 1.5f;
 							xEffect.xRenderComponent.fVirtualHeight = 0;
 						}
 						v2Spawn = v2Origin + v2LineDir * ((-fDist) + (fWidth * (float)CAS.RandomInVisual.NextDouble()));
-						xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer3, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+						xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer3, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
 						xEffect.fRotationMod = -0.01f + 0.02f * (float)CAS.RandomInVisual.NextDouble();
 						xEffect.xRenderComponent.fAlpha = fEffectAlpha;
 						xEffect.xRenderComponent.fScale = 1.5f;
@@ -290,13 +290,13 @@ namespace Bagmen
 						{
 							v2Spawn = v2Origin + v2LineDir * ((fDist) - (10 * (float)CAS.RandomInVisual.NextDouble()));
 						}
-						xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer4, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+						xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer4, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
 						xEffect.fRotationMod = -0.01f + 0.02f * (float)CAS.RandomInVisual.NextDouble();
 						xEffect.xRenderComponent.fAlpha = fEffectAlpha;
 						xEffect.xRenderComponent.fScale = 1.5f;
 						xEffect.xRenderComponent.fVirtualHeight = 120;
 						v2Spawn = v2Origin + v2LineDir * ((-(fDist * 1.1f)) + fDist * 1.1f * (float)CAS.RandomInVisual.NextDouble());
-						xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+						xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2ForwardDir * fSpeed, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
 						xEffect.fRotationMod = -0.01f + 0.02f * (float)CAS.RandomInVisual.NextDouble();
 						xEffect.xRenderComponent.fVirtualHeight = 200;
 					}
@@ -375,7 +375,7 @@ namespace Bagmen
 				{
 					foreach (PlayerView xView in Program.game.dixPlayers.Values)
 					{
-						SortedAnimated xStatusEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._StatusEffects_Freeze_Player, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+						SortedAnimated xStatusEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._StatusEffects_Freeze_Player, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						// The freeze effect shares the player's transform, so it follows the
 						// player.
 						xStatusEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -431,7 +431,7 @@ namespace Bagmen
 					int iCurrentVFXFrame = xWinterFae.xRenderComponent.GetCurrentAnimation().iRenderedFrame;
 					int iVFXStartFrame = 22;
 					int iVFXEndFrame = 73;
-					float fPartvis = (float)(iCurrentVFXFrame - iVFXStartFrame) / (float)(iVFXEndFrame - iVFXStartFrame);
+					float fPartvis = (iCurrentVFXFrame - iVFXStartFrame) / (float)(iVFXEndFrame - iVFXStartFrame);
 					if (fPartvis > 0 && fPartvis < 1)
 					{
 						int iOrbModifier = (int)(4 * fPartvis);
@@ -622,7 +622,7 @@ namespace Bagmen
 				iCounter = 0;
 				// The chirp bagman goes at key 50. Instructions 13 and 16 find it there to stop
 				// it.
-				Program.game._EntityMaster_AddBagman(new PlayCueOnIntervals("RandomBirdchirp", 160, 220), (byte)50);
+				Program.game._EntityMaster_AddBagman(new PlayCueOnIntervals("RandomBirdchirp", 160, 220), 50);
 				// Shuffling changes which position each bird gets. Index 0 is still skipped in
 				// stage -5.
 				Utility.ShuffleList<Vector2>(lv2BirdPositions);
@@ -636,9 +636,9 @@ namespace Bagmen
 					lxBirds[i].FlyAway();
 				}
 				lxBirds.Clear();
-				if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey((byte)50))
+				if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey(50))
 				{
-					Program.game.xEntityMaster.dbyxBagmen[(byte)50].OnInstruction(0);
+					Program.game.xEntityMaster.dbyxBagmen[50].OnInstruction(0);
 				}
 			}
 			else if (byInstructionID == 14) //Starts when Naniva cast and keeps shooting leaves
@@ -668,9 +668,9 @@ namespace Bagmen
 					lxBirds[i].v2TravelDirection = Utility.Normalize(lxBirds[i].xTransform.v2Pos - new Vector2(252, 218));
 					lxBirds[i].FlyAway();
 				}
-				if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey((byte)50))
+				if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey(50))
 				{
-					Program.game.xEntityMaster.dbyxBagmen[(byte)50].OnInstruction(0);
+					Program.game.xEntityMaster.dbyxBagmen[50].OnInstruction(0);
 				}
 				while (lxCutsceneIceSpikes.Count > 0)
 				{

@@ -24,7 +24,7 @@ namespace Bagmen
 			xGraveTrigger.bEnforceDirection = true;
 			xGraveTrigger.bClientForwardOnly = true;
 			this.xGraveTrigger = xGraveTrigger;
-			this.xGraveInspectIcon = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(767f, 83f), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Examine, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+			this.xGraveInspectIcon = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(767f, 83f), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Examine, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 			this.xGraveInspectIcon.xRenderComponent.AsAnimated().SwitchAnimation(1);
 		}
 
@@ -65,7 +65,7 @@ namespace Bagmen
 			{
 				for (int j = 0; j <= rec.Width; j += 30)
 				{
-					this.AddBlockingTreeLol(new Vector2((float)(rec.X + j - 15 + rand.Next(30)), (float)(rec.Y + i - 15 + rand.Next(30))));
+					this.AddBlockingTreeLol(new Vector2(rec.X + j - 15 + rand.Next(30), rec.Y + i - 15 + rand.Next(30)));
 				}
 			}
 			// Two extra trees fill the gap near the blockade's lower right edge.
@@ -82,7 +82,7 @@ namespace Bagmen
 		{
 			// Counts trees added; nothing here reads it.
 			this.iType++;
-			this.lxThemTrees.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_Winterland_WalkingTree01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+			this.lxThemTrees.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_Winterland_WalkingTree01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 		}
 
 		public override void Update()
@@ -174,8 +174,8 @@ namespace Bagmen
 				// to 0.3+0.1s. Step 5: every 15 frames, 20 frames long, 0.5 to 0.8.
 				int iStep = this.iGhostBranDiState - 10;
 				int iInterval = 30 - iStep * 3;
-				float fDuration = (float)(30 - iStep * 2);
-				float fMaxGrade = 0.3f + (float)iStep * 0.1f;
+				float fDuration = 30 - iStep * 2;
+				float fMaxGrade = 0.3f + iStep * 0.1f;
 				// Counter restarts each pulse, so with step 5 spawns happen only at frame 15 of
 				// each 20-frame pulse.
 				if (this.iGhostBranDiCounter % iInterval == 0)
@@ -183,17 +183,17 @@ namespace Bagmen
 					Vector2 v2Pos = new Vector2(npc.xTransform.v2Pos.X - 10f + CAS.RandomInVisual.Next(20), npc.xTransform.v2Pos.Y - 25f + CAS.RandomInVisual.Next(25));
 					for (int i = 0; i < 1; i++)
 					{
-						_Effect_MovingAnimated xGlitter = (SoG._Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), RenderMaster.SubRenderLayer.Unregistered));
+						_Effect_MovingAnimated xGlitter = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), RenderMaster.SubRenderLayer.Unregistered));
 						xGlitter.bMoveOffsetNotPosition = true;
 						xGlitter.xRenderComponent.fAlpha = 0.5f + (float)CAS.RandomInVisual.NextDouble() * 0.3f;
 						xGlitter.xRenderComponent.fVirtualHeight = 200f;
 						Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_GhostDisappearTrail, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 					}
 					v2Pos = new Vector2(npc.xTransform.v2Pos.X - 10f + CAS.RandomInVisual.Next(20), npc.xTransform.v2Pos.Y - 25f + CAS.RandomInVisual.Next(25));
-					SoG._Effect_MovingAnimated xOrbParticle = (SoG._Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos + new Vector2(0f, -6f), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
+					SoG._Effect_MovingAnimated xOrbParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos + new Vector2(0f, -6f), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
 					xOrbParticle.xRenderComponent.fAlpha = 0.2f * npc.xRenderComponent.fAlpha;
 				}
-				float fMinGrade = (float)iStep * 0.1f;
+				float fMinGrade = iStep * 0.1f;
 				float fWhiteGrade = Utility.Percent_RealAndragrad(this.iGhostBranDiCounter / fDuration) * (fMaxGrade - fMinGrade) + fMinGrade;
 				// Assign value only if the FlashWhite effect was actually applied; otherwise the
 				// parameter belongs to another effect.
@@ -202,7 +202,7 @@ namespace Bagmen
 				{
 					npc.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = fWhiteGrade;
 				}
-				if ((float)this.iGhostBranDiCounter >= fDuration)
+				if (iGhostBranDiCounter >= fDuration)
 				{
 					// Until instruction 51 sets bNowDisappear, the current step repeats forever;
 					// afterwards steps advance to 15, then to the fade.
@@ -228,20 +228,20 @@ namespace Bagmen
 				// from the top.
 				float fFadeDuration = 200f;
 				this.iGhostBranDiCounter++;
-				if ((float)this.iGhostBranDiCounter >= fFadeDuration)
+				if (iGhostBranDiCounter >= fFadeDuration)
 				{
 					this.iGhostBranDiState = 3;
 					this.iGhostBranDiCounter = 0;
 					return;
 				}
-				float fFadeProgress = (float)this.iGhostBranDiCounter / fFadeDuration;
+				float fFadeProgress = iGhostBranDiCounter / fFadeDuration;
 				npc.xRenderComponent.SetEffect(Program.game.dsxEffects["FlashWhite"], 2);
 				if (npc.xRenderComponent.xEffectWrapper == Program.game.dsxEffects["FlashWhite"])
 				{
 					float fPulseGrade = 1f;
 					int iPulseFrame = this.iGhostBranDiCounter % 20;
 					// White grade pulses between 0.5 and 1 every 20 frames.
-					fPulseGrade = Math.Min(1f, Utility.Percent_RealAndragrad((float)iPulseFrame / 20f)) * 0.5f + 0.5f;
+					fPulseGrade = Math.Min(1f, Utility.Percent_RealAndragrad(iPulseFrame / 20f)) * 0.5f + 0.5f;
 					npc.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = fPulseGrade;
 				}
 				npc.xRenderComponent.fAlpha = 1f - fFadeProgress;
@@ -252,29 +252,29 @@ namespace Bagmen
 				}
 				// Visible height shrinks with progress; the Y offset override and render offset
 				// keep the sprite's bottom fixed while its top is trimmed away.
-				int iCellHeight = (int)((float)npc.xRenderComponent.GetCurrentAnimation().iCellHeight * (1f - fFadeProgress));
+				int iCellHeight = (int)(npc.xRenderComponent.GetCurrentAnimation().iCellHeight * (1f - fFadeProgress));
 				npc.xRenderComponent.GetCurrentAnimation().iOffsetYOverride = npc.xRenderComponent.GetCurrentAnimation().iCellRenderHeight - iCellHeight;
-				npc.xRenderComponent.v2OffsetRenderPos.Y = (float)(48 - iCellHeight + 4);
+				npc.xRenderComponent.v2OffsetRenderPos.Y = 48 - iCellHeight + 4;
 				// Top-edge particles stop once fewer than 10 pixels remain.
 				if (iCellHeight > 10)
 				{
-					float fTopY = npc.xTransform.v2Pos.Y - (float)iCellHeight + 11f;
+					float fTopY = npc.xTransform.v2Pos.Y - iCellHeight + 11f;
 					if (this.iGhostBranDiCounter % 12 == 0)
 					{
 						Vector2 v2Pos = new Vector2(npc.xTransform.v2Pos.X - 10f + CAS.RandomInVisual.Next(20), npc.xTransform.v2Pos.Y - 25f + CAS.RandomInVisual.Next(25));
 						Vector2 v2TopPos = new Vector2(npc.xTransform.v2Pos.X - 10f + CAS.RandomInVisual.Next(20), fTopY);
-						SoG._Effect_MovingAnimated xGlitterTop = (SoG._Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2TopPos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), RenderMaster.SubRenderLayer.Unregistered));
+						SoG._Effect_MovingAnimated xGlitterTop = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2TopPos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter, new Vector2(0.1f + (float)CAS.RandomInVisual.NextDouble() * 0.1f, -1f), 30, 20, new Vector2(1.07f, 0.93f), RenderMaster.SubRenderLayer.Unregistered));
 						xGlitterTop.bMoveOffsetNotPosition = true;
 						xGlitterTop.xRenderComponent.fAlpha = 0.5f + (float)CAS.RandomInVisual.NextDouble() * 0.3f;
 						xGlitterTop.xRenderComponent.fVirtualHeight = 200f;
 						Program.game._EffectMaster_AddEffect(new SortedAnimated(v2TopPos, SortedAnimated.SortedAnimatedEffects.Particle_GhostDisappearTrail, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
-						SoG.SortedAnimated xOrbTop = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2TopPos + new Vector2(0f, -6f), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+						SoG.SortedAnimated xOrbTop = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2TopPos + new Vector2(0f, -6f), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 						xOrbTop.xRenderComponent.fAlpha = 0.2f;
 					}
 					for (int j = 0; j < 1; j++)
 					{
 						Vector2 v2ParticlePos = new Vector2(npc.xTransform.v2Pos.X - 10f + CAS.RandomInVisual.Next(20), fTopY);
-						SoG._Effect_MovingAnimated xTopParticle = (SoG._Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ParticlePos + new Vector2(0f, -6f), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
+						SoG._Effect_MovingAnimated xTopParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ParticlePos + new Vector2(0f, -6f), SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, new Vector2(0f, -0.5f), 100, 0, 0.94f, RenderMaster.SubRenderLayer.AboveSorted));
 						xTopParticle.xRenderComponent.fAlpha = 0.2f * npc.xRenderComponent.fAlpha;
 					}
 				}
@@ -333,7 +333,7 @@ namespace Bagmen
 				}
 				for (int j = 0; j < this.lxThemTrees.Count; j++)
 				{
-					this.lxThemTrees[j].xRenderComponent.xTransform.v2Pos.X -= (float)iDistance;
+					this.lxThemTrees[j].xRenderComponent.xTransform.v2Pos.X -= iDistance;
 					this.lxThemTrees[j].xRenderComponent.AsAnimated().SwitchAnimation(3);
 				}
 				return;

@@ -23,7 +23,7 @@ namespace Bagmen
 			};
 			for (int i = 0; i < lv2SpearPositions.Count; i++)
 			{
-				this.lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(lv2SpearPositions[i], SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+				this.lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(lv2SpearPositions[i], SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 			}
 		}
 
