@@ -142,7 +142,7 @@ namespace Behaviours
             bGonnaDie = true;
             xOwner.bAutoSwitchToHitAnimation = false;
 
-            SendClientInstruction((byte)4);
+            SendClientInstruction(4);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Behaviours
             // Function byte 1 mirrors SendAction.
             byte byFunctionByte = msg.ReadByte();
 
-            if(byFunctionByte == (byte)0)
+            if(byFunctionByte == 0)
             {
                 xPlayerLockedOnto = SoG.Program.game._EntityMaster_ReadActor(msg);
 
@@ -201,7 +201,7 @@ namespace Behaviours
                     iCounter = 0;
                 }
             }
-            else if(byFunctionByte == (byte)1)
+            else if(byFunctionByte == 1)
             {
                 Action enNew = (Action)msg.ReadInt32();
                 ChangeAction(enNew);
@@ -262,8 +262,8 @@ namespace Behaviours
             if (iComboBreakCounter <= 0)
                 iHPAtHit = xOwner.xBaseStats.iHP;
             iComboBreakCounter = 180;
-            float fHpRatioAtStart = (float)iHPAtHit / (float)xOwner.xBaseStats.iMaxHP;
-            float fCurRatio = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+            float fHpRatioAtStart = iHPAtHit / (float)xOwner.xBaseStats.iMaxHP;
+            float fCurRatio = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
 
             // Losing more than 10% of max HP within one combo triggers GoDash. For example,
             // starting at 0.80 of max HP and falling below 0.70 starts the dash.
@@ -383,7 +383,7 @@ namespace Behaviours
                             xTo.xAttackPhaseEnvironment.lxCurrentColliders[0].ibitLayers = SoG.Utility.CreateIntMask(30);
 
                             SoG.SortedAnimated xRed = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xTo.xTransform.v2Pos, 
-                                SoG.SortedAnimated.SortedAnimatedEffects.Targeting_Circle_Red, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                                SoG.SortedAnimated.SortedAnimatedEffects.Targeting_Circle_Red, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                             SoG.Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xRed.xRenderComponent, 12, 1f, false, 50));
                             SoG.Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xRed.xRenderComponent, 12, 50, xRed, 1, 0));
 
@@ -419,7 +419,7 @@ namespace Behaviours
         public void EnterBlow(int iDir)
         {
             xOwner.xRenderComponent.SwitchAnimation((ushort)(12 + iDir), SoG.Animation.CancelOptions.IgnoreIfPlaying);
-            base.SendClientInstruction((byte)1, (float)iDir);
+            base.SendClientInstruction(1, iDir);
             xOwner.bAutoSwitchToHitAnimation = false;
         }
 
@@ -434,7 +434,7 @@ namespace Behaviours
 			{
 				xOwner.xCollisionComponent.ActivateGroup(SoG.CollisionComponent.ColliderGroup.Combat);
 			}
-            base.SendClientInstruction((byte)2);
+            base.SendClientInstruction(2);
 
             sSubAction = "returning";
             bNextAttackIsWind = false;
@@ -461,23 +461,23 @@ namespace Behaviours
         {
             switch (byInstructionID)
             {
-                case (byte)0:
+                case 0:
                     Kill(new Vector2(afParams[0], afParams[1]));
                     return;
-                case (byte)1:
+                case 1:
                     EnterBlow((int)afParams[0]);
                     return;
-                case (byte)2:
+                case 2:
                     ExitBlow();
                     return;
 				// Instruction 3 parameters are the return X and Y, then the blow spot X and Y,
 				// matching the send in OnUpdate.
-				case (byte)3:
+				case 3:
 					ChangeAction(Action.BlowAttack);
 					v2ReturnSpot = new Vector2(afParams[0], afParams[1]);
 					v2BlowSpot = new Vector2(afParams[2], afParams[3]);
 					return;
-                case (byte)4:
+                case 4:
                     Bottle();
                     return;
             }
@@ -580,7 +580,7 @@ namespace Behaviours
 
                             Vector2 v2Dir = SoG.Utility.Normalize(v2Origin - xOwner.xTransform.v2Pos);
 
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2Dir));
+                            xOwner.xRenderComponent.SwitchAnimation(SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2Dir));
                         }
                         // An attack starts at least 300 frames after the last cast, and only once
                         // the spin has slowed. Two tornado attacks are followed by one blow
@@ -650,7 +650,7 @@ namespace Behaviours
 										iWindDirection = 1;
 									}
 
-									SendClientInstruction((byte)3, v2ReturnSpot.X, v2ReturnSpot.Y, v2BlowSpot.X, v2BlowSpot.Y);
+									SendClientInstruction(3, v2ReturnSpot.X, v2ReturnSpot.Y, v2BlowSpot.X, v2BlowSpot.Y);
 									iAttackNumber++;
 
 									if (bUntargetableInBlow)

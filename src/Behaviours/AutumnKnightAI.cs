@@ -78,7 +78,7 @@ namespace Behaviours
                     fK = 2;
                 v2FlyDir *= fK;
                 Kill(v2FlyDir);
-                SendClientInstruction((byte)0, v2FlyDir.X, v2FlyDir.Y);
+                SendClientInstruction(0, v2FlyDir.X, v2FlyDir.Y);
             }
         }
 
@@ -106,9 +106,9 @@ namespace Behaviours
             iNextHardUpdate = 20000;
 
             if (v2FlyDir.X < 0)
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10002, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10002, Animation.CancelOptions.IgnoreIfPlaying);
             else
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10003, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10003, Animation.CancelOptions.IgnoreIfPlaying);
 
             xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
@@ -134,7 +134,7 @@ namespace Behaviours
 
             v2Enable *= 0.5f + (float)CAS.RandomInVisual.NextDouble();
 
-            _Effect_MovingAnimatedWithCollision xEMAC = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+            _Effect_MovingAnimatedWithCollision xEMAC = Program.game._EffectMaster_AddEffect(
                 new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_AutumnKnight_DeathBody, v2Enable, 120, 0, 0.98f)
                 );
             xEMAC.xCollisionComponent.AddMovementCollider(new SphereCollider(3, Vector2.Zero, xEMAC.xRenderComponent.xTransform, 0, xEMAC));
@@ -150,7 +150,7 @@ namespace Behaviours
 
             v2Enable *= 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.5f;
 
-            xEMAC = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+            xEMAC = Program.game._EffectMaster_AddEffect(
                 new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_AutumnKnight_DeathHead, v2Enable, 120, 0, 0.98f)
                 );
             xEMAC.xCollisionComponent.AddMovementCollider(new SphereCollider(5, Vector2.Zero, xEMAC.xRenderComponent.xTransform, 0, xEMAC));
@@ -165,7 +165,7 @@ namespace Behaviours
 
             v2Enable *= 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.5f;
 
-            xEMAC = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+            xEMAC = Program.game._EffectMaster_AddEffect(
                 new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_AutumnKnight_DeathLeftPad, v2Enable, 120, 0, 0.98f)
                 );
             xEMAC.xCollisionComponent.AddMovementCollider(new SphereCollider(2, Vector2.Zero, xEMAC.xRenderComponent.xTransform, 0, xEMAC));
@@ -179,7 +179,7 @@ namespace Behaviours
 
             v2Enable *= 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.5f;
 
-            xEMAC = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+            xEMAC = Program.game._EffectMaster_AddEffect(
                 new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_AutumnKnight_DeathRightPad, v2Enable, 120, 0, 0.98f)
                 );
             xEMAC.xCollisionComponent.AddMovementCollider(new SphereCollider(2, Vector2.Zero, xEMAC.xRenderComponent.xTransform, 0, xEMAC));
@@ -195,7 +195,7 @@ namespace Behaviours
 
             v2Enable *= 0.3f + (float)CAS.RandomInVisual.NextDouble() * 1.2f;
 
-            xEMAC = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+            xEMAC = Program.game._EffectMaster_AddEffect(
                 new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_AutumnKnight_DeathShield, v2Enable, 120, 0, 0.96f)
                 );
             xEMAC.xCollisionComponent.AddMovementCollider(new SphereCollider(5, Vector2.Zero, xEMAC.xRenderComponent.xTransform, 0, xEMAC));
@@ -209,7 +209,7 @@ namespace Behaviours
 
             v2Enable *= 0.3f + (float)CAS.RandomInVisual.NextDouble() * 1.2f;
             
-            xEMAC = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+            xEMAC = Program.game._EffectMaster_AddEffect(
                 new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_AutumnKnight_DeathWeapon, v2Enable, 120, 0, 0.96f)
                 );
             xEMAC.xCollisionComponent.AddMovementCollider(new SphereCollider(5, Vector2.Zero, xEMAC.xRenderComponent.xTransform, 0, xEMAC));
@@ -254,7 +254,7 @@ namespace Behaviours
                         bDontRetargetSpin = true;
                         if (iSpinsLeft > 2)
                             iSpinsLeft = 2;
-                        SendClientInstruction((byte)4, iSpinsLeft);
+                        SendClientInstruction(4, iSpinsLeft);
                         if (xOwner.xAttackPhase != null)
                             xOwner.xAttackPhase.UnregisterCurrent();
                         ExitShieldMode();
@@ -293,7 +293,7 @@ namespace Behaviours
                         // The increment stacks on top of whatever modifier is current. Instruction
                         // 7 repeats it on clients, so both sides must apply it exactly once.
                         xOwner.xBaseStats.fCurrentMoveSpeedMod++;
-                        SendClientInstruction((byte)7);
+                        SendClientInstruction(7);
                     }
                 }
                 else
@@ -329,7 +329,7 @@ namespace Behaviours
         public void SetGameOverTip()
         {
             Program.game.xStateMaster.xGameOverControl.SetPreferredTips(new string[] { "GameOverHintBAutumnKnight01" });
-            SendClientInstruction((byte)8);
+            SendClientInstruction(8);
         }
 
         /// <summary>
@@ -419,14 +419,14 @@ namespace Behaviours
 
             // Only attacks with breaking power at or above the knockback resistance interrupt the
             // knight. A spin sets resistance to 4, and wind-up or spin end lowers it to -1.
-            if (((int)xAtPhase.xStats.iBreakingPower >= (int)xOwner.xBaseStats.iKnockbackResistance))
+            if ((xAtPhase.xStats.iBreakingPower >= xOwner.xBaseStats.iKnockbackResistance))
             {
                 if (cueSpinSound != null)
                 {
                     cueSpinSound.Stop();
                     cueSpinSound = null;
                 }
-                SendClientInstruction((byte)9);
+                SendClientInstruction(9);
                 if (!xAtColData.bShielded)
                 {
                     xOwner.xRenderComponent.SwitchAnimation((ushort)(12 + xOwner.byAnimationDirection));
@@ -560,7 +560,7 @@ namespace Behaviours
                 // reflected attack are cleaned up.
                 if (iSpinsLeft <= 0)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)45);
+                    xOwner.xRenderComponent.SwitchAnimation(45);
                     enCurrentAction = Action.Chillin;
                     sSubAction = "Wait";
                     iCounter = -45;
@@ -589,7 +589,7 @@ namespace Behaviours
                     if (!bSpinReflected)
                         Program.game._Enemy_EnterAttackAnimation(xOwner, 44);
                     else
-                        xOwner.xRenderComponent.SwitchAnimation((UInt16)44, Animation.CancelOptions.RestartIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(44, Animation.CancelOptions.RestartIfPlaying);
 
                     Game1 g = Program.game;
                     g._EffectMaster_AddEffect(new VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, Color.Beige, 0.02f, 0.6f, 0));
@@ -612,7 +612,7 @@ namespace Behaviours
             // Stores the HP fraction at this point; it is the baseline for the next quarter-HP
             // drop that re-raises the shield. Beware that an iMaxHP of 0 would give NaN or
             // infinity here.
-            fLastShieldAt = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+            fLastShieldAt = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
             bHasBeenHitOutsideOfShield = false;
             bInShieldMode = true;
             xOwner.xBaseStats.iInShield = xOwner.byAnimationDirection;
@@ -620,19 +620,19 @@ namespace Behaviours
             xOwner.xBaseStats.HealShieldDamage(xOwner.xBaseStats.iShieldMaxHP);
             if (bIsElite)
                 xOwner.xBaseStats.fCurrentMoveSpeedMod = 0.8f;
-            SendClientInstruction((byte)1);
+            SendClientInstruction(1);
         }
         public void ExitShieldMode()
         {
             bInShieldMode = false;
             xOwner.xBaseStats.iInShield = -1;
             xOwner.xBaseStats.fCurrentMoveSpeedMod = 1;
-            SendClientInstruction((byte)2);
+            SendClientInstruction(2);
         }
 
         public void Reflected()
         {
-            SendClientInstruction((byte)6);
+            SendClientInstruction(6);
             v2RandMoveDir *= -1;
         }
 
@@ -640,7 +640,7 @@ namespace Behaviours
         public void EnterTornadoMode()
         {
             xOwner.xBaseStats.fCurrentMoveSpeedMod = 2f;
-            SendClientInstruction((byte)3);
+            SendClientInstruction(3);
         }
         public void ExitTornadoMode()
         {
@@ -650,7 +650,7 @@ namespace Behaviours
                 xOccupiedTornado.xOwnerEnemy = null;
             }
             xOccupiedTornado = null;
-            SendClientInstruction((byte)5);
+            SendClientInstruction(5);
         }
 
         public override void OnClientUpdate()
@@ -796,7 +796,7 @@ namespace Behaviours
                             // A boarded tornado grants a fixed 14 spins. bNoInterestInTornado
                             // stops the search from running again during this spin.
                             iSpinsLeft = 14;
-                            SendClientInstruction((byte)4, iSpinsLeft);
+                            SendClientInstruction(4, iSpinsLeft);
                         }
                         return;
                     }
@@ -858,7 +858,7 @@ namespace Behaviours
 
                 if (sSubAction == "Attacking")
                 {
-                    if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, iAttack, iAttack + 3))
+                    if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, iAttack, iAttack + 3))
                     {
                         sSubAction = "Wait";
                         iCounter = -60;
@@ -888,7 +888,7 @@ namespace Behaviours
                 else if (iCounter%60 == 0)
                 {
                     if (bHasBeenHitOutsideOfShield)
-                        if (xOwner.xBaseStats.iHP < (int)((float)xOwner.xBaseStats.iMaxHP * (fLastShieldAt - 0.25f)))
+                        if (xOwner.xBaseStats.iHP < (int)(xOwner.xBaseStats.iMaxHP * (fLastShieldAt - 0.25f)))
                         {
                             if (xOwner.xBaseStats.iShieldHP > xOwner.xBaseStats.iShieldMaxHP / 2)
                             {
@@ -972,7 +972,7 @@ namespace Behaviours
                 if (fDist >= fAggroDistance * 1.6f)
                 {
                     ChangeAction(Action.Chillin);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     return;
                 }
 

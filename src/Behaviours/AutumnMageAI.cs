@@ -146,7 +146,7 @@ namespace Behaviours
                 float fRandom = (float)rand.NextDouble();
                 // Each particle gets speed 0.5 to 2.5 and life 35 to 60; fRandom also drives the
                 // animation speed below, so longer-lived particles animate faster.
-                SortedAnimated xEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointOfImpact,SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2ExtraVelocity * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2ExtraVelocity * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 ((AnimatedRenderComponent)xEffect.xRenderComponent).fAnimationTimeWarp = 0.7f + (fRandom * 0.6f);
             }
@@ -287,7 +287,7 @@ namespace Behaviours
 
 
             // The animation is switched last, after all spell settings are in place.
-            xProjectileSpell.xRenderComponent.SwitchAnimation((ushort)0);
+            xProjectileSpell.xRenderComponent.SwitchAnimation(0);
         }
 
         public override void OnDeathOverride(AttackPhase xKillingAP)
@@ -343,9 +343,9 @@ namespace Behaviours
                 }
 
                 Bagmen.SeasonChangeBagman xBagman = null;
-                if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey((byte)0))
+                if (Program.game.xEntityMaster.dbyxBagmen.ContainsKey(0))
                 {
-                    xBagman = Program.game.xEntityMaster.dbyxBagmen[(byte)0] as Bagmen.SeasonChangeBagman;
+                    xBagman = Program.game.xEntityMaster.dbyxBagmen[0] as Bagmen.SeasonChangeBagman;
                 }
 
                 // Spawns 2 tornadoes at difficulty 0, up to 4 at difficulty 2 or higher.
@@ -443,7 +443,7 @@ namespace Behaviours
                         xTornadoSpell.xAttackPhasePlayer.lenLayers.Add(Collider.ColliderLayers.Players);
                         xTornadoSpell.xAttackPhaseEnvironment.lxCurrentColliders[0].ibitLayers = Utility.CreateIntMask(30);
 
-                        SortedAnimated xUnderEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTornadoSpell.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_Circle_Red, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated xUnderEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTornadoSpell.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_Circle_Red, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         // The red circle under each tornado scales and fades out together over the
                         // same 12 frames.
                         Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xUnderEffect.xRenderComponent, 12, 1.0f, false, 50));
@@ -511,7 +511,7 @@ namespace Behaviours
             // Switches to animation 2 once, on the first update.
             if (!bInited)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.UseAnimationDefault);
+                xOwner.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.UseAnimationDefault);
                 bInited = true;
             }
 
@@ -693,7 +693,7 @@ namespace Behaviours
 
                         byte byNewDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2Dir);
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(byNewDir), Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(byNewDir, Animation.CancelOptions.UseAnimationDefault);
 
                         float fTargetX = (float)Math.Cos(fCurrentRotation);
                         float fTargetY = (float)Math.Sin(fCurrentRotation);
@@ -730,7 +730,7 @@ namespace Behaviours
 
                         byte byNewDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)byNewDir, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(byNewDir, Animation.CancelOptions.UseAnimationDefault);
                     }
                     else
                     {
@@ -744,7 +744,7 @@ namespace Behaviours
 
                             byte byNewDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
 
-                            xOwner.xRenderComponent.SwitchAnimation( (ushort)byNewDir, Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(byNewDir, Animation.CancelOptions.UseAnimationDefault);
                         }
                         else
                         {
@@ -753,7 +753,7 @@ namespace Behaviours
                                 iNextHardUpdate = 10;
                                 v2RandMoveDir = Vector2.Zero;
 
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
+                                xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
                             }
                         }
                     }

@@ -128,7 +128,7 @@ namespace Behaviours
 
                 float fZero2One = (float)rnd.NextDouble();
 
-                SortedAnimated xNewEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), (35 + (int)(25 * fZero2One)), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                SortedAnimated xNewEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), (35 + (int)(25 * fZero2One)), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                 xNewEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 
@@ -249,7 +249,7 @@ namespace Behaviours
                 v2SpellOffset = new Vector2(3, -4 + xOwner.xRenderComponent.v2OffsetRenderPos.Y);
             }
 
-            _EnemySpells_BallSparkSpark xNewSpell = (_EnemySpells_BallSparkSpark)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes.BallSparkFireball, xOwner, xOwner.xTransform.v2Pos + v2SpellOffset, true, new float[] { fSpeed, fMaxTargetdistance, (float)xOwner.byAnimationDirection, iRetargetDelay, iMaxRetargets });
+            _EnemySpells_BallSparkSpark xNewSpell = (_EnemySpells_BallSparkSpark)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes.BallSparkFireball, xOwner, xOwner.xTransform.v2Pos + v2SpellOffset, true, new float[] { fSpeed, fMaxTargetdistance, xOwner.byAnimationDirection, iRetargetDelay, iMaxRetargets });
             xNewSpell.xSpellOwner = xOwner;
             xNewSpell.fMaxVelocity = fSpeed;
             xNewSpell.fCurrentVelocity = fSpeed;
@@ -395,7 +395,7 @@ namespace Behaviours
 
                     for (int i = 0; i < 10; ++i)
                     {
-                        _Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2Dir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                        _Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2Dir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                         xEff.xRenderComponent.v2OffsetRenderPos = xOwner.xRenderComponent.v2OffsetRenderPos + new Vector2(0, -4) + v2Offset;
                         xEff.xRenderComponent.fScale = 0.6f;
                     }
@@ -575,7 +575,7 @@ namespace Behaviours
 
                             for (int i = 0; i < 10; ++i)
                             {
-                                _Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2Dir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2Dir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                                 xEff.xRenderComponent.v2OffsetRenderPos = xOwner.xRenderComponent.v2OffsetRenderPos + new Vector2(0, -4) + v2Offset;
                                 xEff.xRenderComponent.fScale = 0.6f;
                             }

@@ -111,7 +111,7 @@ namespace Behaviours
                 // Animation 14 set on spawn is kept; otherwise a random one of the first four
                 // animations is picked.
                 if (xOwner.xRenderComponent.iActiveAnimation != 14 && iCountDownThenAttack <= 0)
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(byte)SoG.Program.GetTheGame().randomInLogic.Next(4), SoG.Animation.CancelOptions.UseAnimationDefault);
+                    xOwner.xRenderComponent.SwitchAnimation((byte)SoG.Program.GetTheGame().randomInLogic.Next(4), SoG.Animation.CancelOptions.UseAnimationDefault);
 
                 bAggro = true;
                 bInited = true;
@@ -213,7 +213,7 @@ namespace Behaviours
                             v2RandMoveDir = v2PlayerPos - xOwner.xTransform.v2Pos;
                             v2RandMoveDir = v2RandMoveDir.SafeNormalized();
 
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                 }
@@ -371,7 +371,7 @@ namespace Behaviours
                 {
                     // Outside the level bounds the bee heads for the centre for 70 to 109 ticks.
                     iNextHardUpdate = 70 + random.Next(40);
-                    v2RandMoveDir = new Vector2((float)recBounds.Center.X, (float)recBounds.Center.Y) - xOwner.xTransform.v2Pos;
+                    v2RandMoveDir = new Vector2(recBounds.Center.X, recBounds.Center.Y) - xOwner.xTransform.v2Pos;
                     v2RandMoveDir.Normalize();
 
                     byte byNewAnim = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);

@@ -191,7 +191,7 @@ namespace Behaviours
 
                 this.iMainState = 30;
                 this.iCounter = 0;
-                SortedAnimated xBoom = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xPlayerLockedOnto.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_GroundSeal, RenderMaster.SubRenderLayer.BelowSorted, Level.WorldRegion.NotLoaded));
+                SortedAnimated xBoom = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xPlayerLockedOnto.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_GroundSeal, RenderMaster.SubRenderLayer.BelowSorted, Level.WorldRegion.NotLoaded));
                 // The seal shares the locked player's transform, so it follows that player rather
                 // than staying where it was placed.
                 xBoom.xRenderComponent.xTransform = this.xPlayerLockedOnto.xTransform;

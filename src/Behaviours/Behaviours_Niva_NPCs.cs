@@ -97,7 +97,7 @@ namespace Behaviours
                 if (CheckForBlock())
                 {
                     bBlockStopped = true;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(dir));
+                    xOwner.xRenderComponent.SwitchAnimation(dir);
                     return;
                 }
                 // Walking animations sit 4 above the standing animation of the same direction; the
@@ -121,7 +121,7 @@ namespace Behaviours
                         // fraction; e.g. factor 2 and a pause of 60 gives 0 to 119 ticks. A result
                         // of 0 makes the decrement branch go negative, so the stop index does not
                         // advance and walking resumes toward the same stop.
-                        iStopFor = (int)(CAS.RandomInLogic.NextDouble() * (float)fRandomizeStops * iStopThisTime);
+                        iStopFor = (int)(CAS.RandomInLogic.NextDouble() * fRandomizeStops * iStopThisTime);
                     }
                     else
                         iStopFor = iStopThisTime;

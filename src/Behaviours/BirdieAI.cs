@@ -85,14 +85,14 @@ namespace Behaviours
                 Vector2 v2RandomOffset = (v2MidPoint + Utility.RandomizeVector2Direction(rand) * 0.3f) / 2;
                 v2RandomOffset.Normalize();
                 fRand = (float)rand.NextDouble();
-                _Effect_MovingAnimated effx = (Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-                                       xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SandCloudSmall01, v2RandomOffset * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 4), 25 + (int)(10 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated);
+                _Effect_MovingAnimated effx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                                       xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SandCloudSmall01, v2RandomOffset * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 4), 25 + (int)(10 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 effx.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (effx.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                 effx.fRotationMod = (float)rand.NextDouble() * 0.5f - 0.25f;
 
-                effx = (Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-                                       xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SandCloudSmall02, v2RandomOffset * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 4), 25 + (int)(10 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated);
+                effx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                                       xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SandCloudSmall02, v2RandomOffset * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 4), 25 + (int)(10 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 effx.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (effx.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                 effx.fRotationMod = (float)rand.NextDouble() * 0.5f - 0.25f;
@@ -250,8 +250,8 @@ namespace Behaviours
                 float fRandom = (float)rand.NextDouble();
                 // Feathers last between 35 and 60 ticks. Their animation speed is tied to the same
                 // random value (0.7 to 1.3), so longer-lived feathers also flap faster.
-                SortedAnimated effx = (Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-                                       v2Origin, soef, v2RandomOffset * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                SortedAnimated effx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                                       v2Origin, soef, v2RandomOffset * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 effx.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (effx.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
             }
@@ -273,8 +273,8 @@ namespace Behaviours
                 soef = SortedAnimated.SortedAnimatedEffects._HitEffect_BrownFeatherParticle;
 
                 float fRandom = (float)rand.NextDouble();
-                SortedAnimated effx = (Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-                                        v2Origin, soef, v2RandomOffset * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                SortedAnimated effx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                                        v2Origin, soef, v2RandomOffset * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 effx.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (effx.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
             }
@@ -1080,7 +1080,7 @@ namespace Behaviours
             // Same sampling rule as the client path. The neck base follows the body animation's
             // per-frame offset plus the body's vertical render offset, which is non-zero while
             // flying, so the neck lifts with the body.
-            if (this.dilv2NeckOffsets.ContainsKey((ushort)xOwner.xRenderComponent.iActiveAnimation))
+            if (this.dilv2NeckOffsets.ContainsKey(xOwner.xRenderComponent.iActiveAnimation))
                 if (xOwner.xRenderComponent.fPassedTicks > 0)
                     v2CurrentSourceOffset = this.dilv2NeckOffsets[xOwner.xRenderComponent.iActiveAnimation][xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame] +
                                             xOwner.xRenderComponent.v2OffsetRenderPos;
@@ -1151,7 +1151,7 @@ namespace Behaviours
                         xOwner.byAnimationDirection == 3 && xOwner.xTransform.v2Pos.X > xPlayerLockedOnto.GetBelievedPosition(0.4f).X))
                     {
                         byte byLook = byGetLookAt(xPlayerLockedOnto.GetBelievedPosition(0.4f));
-                        SwitchHeadAnimation((ushort)byLook);
+                        SwitchHeadAnimation(byLook);
                     }
                 }
                 Vector2 v2Acc = Vector2.Zero;

@@ -266,7 +266,7 @@ namespace Behaviours
                 Vector2 v2ThrowDir = Utility.Normalize(v2Target - xElmevo.xOwner.xTransform.v2Pos);
                 for (int j = 0; j < 10; j++)
                 {
-                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xElmevo.xOwner.xTransform.v2Pos + v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDir * j * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xElmevo.xOwner.xTransform.v2Pos + v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDir * j * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                     xEffect.xRenderComponent.fScale = 0.4f;
                 }
             }
@@ -339,7 +339,7 @@ namespace Behaviours
             dxAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Bishop/Indicator"), new Vector2(7,0), 4, 1, 14, 26,
                 0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-            xTargetIndicator = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dxAnims)) as SortedAnimated;
+            xTargetIndicator = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dxAnims));
             xTargetIndicator.xRenderComponent.fAlpha = 0;
             xTargetIndicator.bDestroyAtEnd = false;
             xTargetIndicator.xRenderComponent.fVirtualHeight = 100;
@@ -503,7 +503,7 @@ namespace Behaviours
 
                 if (iTotal >= 3)
                 {
-                    float fPercent = ((float)iHit / (float)iTotal);
+                    float fPercent = (iHit / (float)iTotal);
 
                     if (fPercent >= 0.65f)
                     {
@@ -689,7 +689,7 @@ namespace Behaviours
 
                 for (int i = 0; i < 10; i++)
                 {
-                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDir * i * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDir * i * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                     xEffect.xRenderComponent.fScale = 0.4f;
                 }
@@ -719,7 +719,7 @@ namespace Behaviours
 
                 for (int i = 0; i < 10; i++)
                 {
-                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDir * i * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDir * i * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                     xEffect.xRenderComponent.fScale = 0.4f;
                     xEffect.xRenderComponent.cColor = Color.Black;
@@ -941,7 +941,7 @@ namespace Behaviours
                     aSwing.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                 }
 
-                xScytheEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, aSwing)) as SortedAnimated;
+                xScytheEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, aSwing));
                 
                 xScytheEffect.xRenderComponent.xTransform = xScytheEffect.xTransform = xOwner.xTransform;
             }
@@ -1098,7 +1098,7 @@ namespace Behaviours
 
                     for (int j = 0; j < 10; j++)
                     {
-                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2ThisOffSet, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDirR * j * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2ThisOffSet, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDirR * j * 1.4f, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                         xEffect.xRenderComponent.fScale = 0.4f;
                     }
@@ -1198,7 +1198,7 @@ namespace Behaviours
 
                 CAS.SoundSystem.PlayCue("Bishop_JavelinThrow", xOwner.xTransform.v2Pos);
 
-                Effect_ArrowTrail xTrail = Program.game._EffectMaster_AddEffect(new Effect_ArrowTrail(xJavelin.xTransform.v2Pos - v2Diry * 42, new Vector2(0, 1), 0, byDir, 2)) as Effect_ArrowTrail;
+                Effect_ArrowTrail xTrail = Program.game._EffectMaster_AddEffect(new Effect_ArrowTrail(xJavelin.xTransform.v2Pos - v2Diry * 42, new Vector2(0, 1), 0, byDir, 2));
 
                 xJavelin.xTrailEffect = xTrail;
 
@@ -1276,7 +1276,7 @@ namespace Behaviours
 
                     for (int j = 0; j < 10; j++)
                     {
-                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2ThisOffSet, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDirR * j, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2ThisOffSet, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2ThrowDirR * j, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                         xEffect.xRenderComponent.fScale = 0.4f;
                         xEffect.xRenderComponent.cColor = Color.Black;
@@ -1565,7 +1565,7 @@ namespace Behaviours
 
         public SortedAnimated CreateAppearEffect()
         {
-            SortedAnimated xSmoke = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated xSmoke = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Bishop_AppearSmokeA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xSmoke.xRenderComponent.fVirtualHeight = 5;
             CAS.SoundSystem.PlayCue("Bishop_Appear", xOwner.xTransform.v2Pos);
             return xSmoke;
@@ -2948,7 +2948,7 @@ namespace Behaviours
                 // In multiplayer the swing trigger range grows with the worst client delay, capped
                 // at 10 frames. For example, speed 3 and delay 10 give 30 + 30 = 60 px.
                 int iDelayInFrames = CAS.NumberOfPlayers == 1 ? 0 : CAS.FrameDelayOfWorstClient;
-                iDelayInFrames = (int)Math.Min(iDelayInFrames, 10);
+                iDelayInFrames = Math.Min(iDelayInFrames, 10);
                 float fCheckFor = 30 + iDelayInFrames * xOwner.xBaseStats.fMovementSpeed;
 
                 fDist = Vector2.Distance(xOwner.xTransform.v2Pos, v2BelievedPosOfEnemy);
@@ -2994,7 +2994,7 @@ namespace Behaviours
             {
                 // The ratio reaches 1 at iPreSwingTime. This state is entered only with a delay of
                 // at least one frame.
-                xOwner.xTransform.v2Pos = Vector2.Lerp(v2PreSwingDashOrigin, v2PreSwingDashTarget, (float)iCounter / (float)iPreSwingTime);
+                xOwner.xTransform.v2Pos = Vector2.Lerp(v2PreSwingDashOrigin, v2PreSwingDashTarget, iCounter / (float)iPreSwingTime);
 
                 if (iCounter >= iPreSwingTime)
                 {

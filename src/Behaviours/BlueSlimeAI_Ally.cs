@@ -47,7 +47,7 @@ namespace Behaviours
                 if (Utility.IsWithinRange(iRenderedFrame, 2, 6))
                 {
                     v2MoveDir = Utility.Normalize(v2MoveDir);
-                    base.xOwner.xTransform.v2Pos += (Vector2)(v2MoveDir * base.xOwner.xBaseStats.fMovementSpeed);
+                    base.xOwner.xTransform.v2Pos += v2MoveDir * base.xOwner.xBaseStats.fMovementSpeed;
                 }
             }
         }
@@ -116,7 +116,7 @@ namespace Behaviours
         public void SpawnDeathEffect()
         {
             SortedAnimated xDeathEffect = null;
-            xDeathEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeathBlue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xDeathEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeathBlue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             xDeathEffect.xRenderComponent.SetEffect(Program.game.dsxEffects["Desaturate"], 0xa);
             xDeathEffect.xRenderComponent.dsfFloatShaderParameters["Desaturation"] = 0.5f;
@@ -165,7 +165,7 @@ namespace Behaviours
                     // Each particle lives 35 to 60 frames, from 0x23 + 25·f4. The same f4 sets the
                     // animation speed between 0.7 and 1.3, so longer-lived particles also animate
                     // faster.
-                    SortedAnimated item = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, _HitEffect_SlimeParticle, v2Dir * (0.5f + (((float)Program.game.randomInVisual.NextDouble()) * 2f)), 0x23 + ((int)(25f * f4)), 0x19, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated item = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, _HitEffect_SlimeParticle, v2Dir * (0.5f + (((float)Program.game.randomInVisual.NextDouble()) * 2f)), 0x23 + ((int)(25f * f4)), 0x19, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                     item.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
                     (item.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (f4 * 0.6f);
@@ -204,7 +204,7 @@ namespace Behaviours
             {
                 if (xIns.xEvent.afAlterableValues[0] == 1f)
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                     this.iNextHardUpdate = -1;
                     if (this.bIsElite)
                     {
@@ -512,7 +512,7 @@ namespace Behaviours
                             if (!recCurrentBounds.Contains((int)this.xOwner.xTransform.v2Pos.X, (int)this.xOwner.xTransform.v2Pos.Y))
                             {
                                 this.iNextHardUpdate = 70 + randomInLogic.Next(40);
-                                this.v2RandMoveDir = new Vector2((float)recCurrentBounds.Center.X, (float)recCurrentBounds.Center.Y) - this.xOwner.xTransform.v2Pos;
+                                this.v2RandMoveDir = new Vector2(recCurrentBounds.Center.X, recCurrentBounds.Center.Y) - this.xOwner.xTransform.v2Pos;
                                 this.v2RandMoveDir.Normalize();
                             }
                             else if (randomInLogic.Next(20) == 1)

@@ -129,7 +129,7 @@ namespace Behaviours
             this.fFurthestAllowedDistance = Math.Max(this.fFurthestAllowedDistance, 500f);
             // Animations 28 to 31 are the ones in which being hit cancels the charge and drops its
             // hitboxes.
-            if (xChargeAP != null && Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 28, 31))
+            if (xChargeAP != null && Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 28, 31))
             {
                 this.xChargeAP.UnregisterCurrent();
                 this.xChargeAP = null;
@@ -185,7 +185,7 @@ namespace Behaviours
                 // This adds extra distance to make up for the frames the instruction spent in
                 // transit. It is 70% of movement speed times the client's frame delay, and
                 // OnClientUpdate pays it out 15% at a time.
-                fClientPingCompensate = this.xOwner.xBaseStats.fMovementSpeed * ((float)CAS.ClientDelayInFrames * 0.7f);
+                fClientPingCompensate = this.xOwner.xBaseStats.fMovementSpeed * (CAS.ClientDelayInFrames * 0.7f);
 
                 fDistanceToTargetAtStart = afParams[4];
                 iChargeResets = (int)afParams[5];
@@ -254,7 +254,7 @@ namespace Behaviours
             {
                 if (this.xPlayerLockedOnto == null)
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                     this.enCurrentAction = BoarAction.Chillin;
                     return;
                 }
@@ -276,7 +276,7 @@ namespace Behaviours
                             // Ping in milliseconds is turned into 60 fps frames and capped at
                             // iCap. For example, a 100 ms ping gives 100/1000/0.0166 ≈ 6 frames,
                             // and a 300 ms ping would give 18 frames but is capped at 10.
-                            int iAnswer = (int)Math.Min(iCap, ((float)pvPlayer.iReportedPing / 1000f / 0.016666668f));
+                            int iAnswer = (int)Math.Min(iCap, (pvPlayer.iReportedPing / 1000f / 0.016666668f));
                             // Each remote player's delay is stored by player number, so the
                             // charge-up wait can release that player's charge instruction at its
                             // own offset.
@@ -351,18 +351,18 @@ namespace Behaviours
             Enemy en = this.xOwner;
             // Animations 12 to 15 are the charge-up animations, and 2 ticks per frame makes them
             // run twice as fast as the default 4.
-            en.xRenderComponent.dixAnimations[(ushort)12].iTicksPerFrame = 2;
-            en.xRenderComponent.dixAnimations[(ushort)13].iTicksPerFrame = 2;
-            en.xRenderComponent.dixAnimations[(ushort)14].iTicksPerFrame = 2;
-            en.xRenderComponent.dixAnimations[(ushort)15].iTicksPerFrame = 2;
+            en.xRenderComponent.dixAnimations[12].iTicksPerFrame = 2;
+            en.xRenderComponent.dixAnimations[13].iTicksPerFrame = 2;
+            en.xRenderComponent.dixAnimations[14].iTicksPerFrame = 2;
+            en.xRenderComponent.dixAnimations[15].iTicksPerFrame = 2;
         }
         public void Derage()
         {
             Enemy en = this.xOwner;
-            en.xRenderComponent.dixAnimations[(ushort)12].iTicksPerFrame = 4;
-            en.xRenderComponent.dixAnimations[(ushort)13].iTicksPerFrame = 4;
-            en.xRenderComponent.dixAnimations[(ushort)14].iTicksPerFrame = 4;
-            en.xRenderComponent.dixAnimations[(ushort)15].iTicksPerFrame = 4;
+            en.xRenderComponent.dixAnimations[12].iTicksPerFrame = 4;
+            en.xRenderComponent.dixAnimations[13].iTicksPerFrame = 4;
+            en.xRenderComponent.dixAnimations[14].iTicksPerFrame = 4;
+            en.xRenderComponent.dixAnimations[15].iTicksPerFrame = 4;
         }
 
         public void CreateDust(int iDuration, int iAmount, ushort iStartID, float fVelocityModifier = 1f)
@@ -388,7 +388,7 @@ namespace Behaviours
         public void GoRage()
         {
             this.iRagesTriggered++;
-            SortedAnimated siaRage = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos, 
+            SortedAnimated siaRage = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos,
                 SortedAnimated.SortedAnimatedEffects._EnemyEffects_Rabby_Rage, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             siaRage.xRenderComponent.xTransform = this.xOwner.xTransform;
             siaRage.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 3f;
@@ -444,9 +444,9 @@ namespace Behaviours
                 if (iRageCounter % 3 == 0)
                 {
                     CAS.RandomInVisual.NextDouble();
-                    _Effect_MovingAnimated effect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated effect = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection) * 5f + new Vector2(0, -5),
-                        SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f * (float)CAS.RandomInVisual.NextDouble(), -.75f) * new Vector2(((CAS.RandomInVisual.Next(2) == 0) ?1 : -1), 1f),
+                        SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f * (float)CAS.RandomInVisual.NextDouble(), -.75f) * new Vector2(((CAS.RandomInVisual.Next(2) == 0) ? 1 : -1), 1f),
                         16, 4, new Vector2(.98f, 1f), RenderMaster.SubRenderLayer.Unregistered));
                     effect.xRenderComponent.fVirtualHeight += 60f;
                     effect.xRenderComponent.cColor = Color.DarkGray;
@@ -539,9 +539,9 @@ namespace Behaviours
                 if (iRageCounter % 3 == 0)
                 {
                     CAS.RandomInVisual.NextDouble();
-                    _Effect_MovingAnimated effect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated effect = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection) * 5f + new Vector2(0, -5),
-                        SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f * (float)CAS.RandomInVisual.NextDouble(), -.75f) * new Vector2(((CAS.RandomInVisual.Next(2) == 0) ?1 : -1), 1f), 
+                        SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f * (float)CAS.RandomInVisual.NextDouble(), -.75f) * new Vector2(((CAS.RandomInVisual.Next(2) == 0) ? 1 : -1), 1f),
                         16, 4, new Vector2(.98f, 1f), RenderMaster.SubRenderLayer.Unregistered));
                     effect.xRenderComponent.fVirtualHeight += 60f;
                     effect.xRenderComponent.cColor = Color.DarkGray;
@@ -633,7 +633,7 @@ namespace Behaviours
                         foreach (PlayerView pvPlayer in Program.game.dixPlayers.Values)
                             if (pvPlayer != CAS.LocalPlayer)
                             {
-                                int iAnswer = (int)Math.Min(iCap, ((float)pvPlayer.iReportedPing / 1000f / 0.016666668f));
+                                int iAnswer = (int)Math.Min(iCap, (pvPlayer.iReportedPing / 1000f / 0.016666668f));
                                 dbyiSavedClientDelays[pvPlayer.xEntity.byPlayerNumberOnServer] = iAnswer;
                                 iDelayOfSlowestClient = Math.Max(iAnswer, iDelayOfSlowestClient);
                             }
@@ -858,7 +858,7 @@ namespace Behaviours
             #endregion
 
             // No re-decision happens while a bite animation (24 to 27) is playing.
-            if (this.iNextHardUpdate <= 0 && !Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 24, 27))
+            if (this.iNextHardUpdate <= 0 && !Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 24, 27))
             {
                 bool bCheckForNextPlayerLockNow = false;
                 // A new target search runs only when the boar has no target or the target is more

@@ -115,7 +115,7 @@ namespace Behaviours
 
                     // Spaces the 5 dots evenly between the robot and the engage point at 1/6 ..
                     // 5/6, so none of them covers either end.
-                    float fLerp = ((float)i + 1f) / ((float)iTotalAmount + 1f);
+                    float fLerp = (i + 1f) / (iTotalAmount + 1f);
                     spriteBatch.Draw(RenderMaster.txCircleRad25, Utility.Vector2_ToInts(Vector2.Lerp(xOwner.xTransform.v2Pos, v2EngagePos, fLerp) - CAS.Camera.v2TopLeft), null, cLeColor * fAlpha, 0, new Vector2(25), 0.05f, SpriteEffects.None, 0);
                 }
             }
@@ -137,7 +137,7 @@ namespace Behaviours
             // Skips the network message when nothing has changed.
             if (byEngageDir == byNewDir) return;
             byEngageDir = byNewDir;
-            SendClientInstruction(5, (float)byNewDir);
+            SendClientInstruction(5, byNewDir);
         }
 
         public override void MakeAgressive()
@@ -283,7 +283,7 @@ namespace Behaviours
             if (iSuperSlowDownProgress > 0)
             {
                 iSuperSlowDownProgress--;
-                xOwner.xBaseStats.fMovementSpeed = 1.5f * ((float)iSuperSlowDownProgress / 24f);
+                xOwner.xBaseStats.fMovementSpeed = 1.5f * (iSuperSlowDownProgress / 24f);
                 if (iSuperSlowDownProgress == 0)
                 {
                     SetFastMode(false);
@@ -454,14 +454,14 @@ namespace Behaviours
                 // 3.0, or 4.0 for an elite.
                 xOwner.xBaseStats.fMovementSpeed = 2.5f + 0.25f * GameSessionData.iBaseDifficulty + (bIsElite ? 1.0f : 0);
 
-                SendClientInstruction((byte)0);
+                SendClientInstruction(0);
             }
             else
             {
                 // Walk speed at difficulty 2 is 1.6, or 1.8 for an elite.
                 xOwner.xBaseStats.fMovementSpeed = 1.2f + 0.2f * GameSessionData.iBaseDifficulty + (bIsElite ? 0.2f : 0);
 
-                SendClientInstruction((byte)1);
+                SendClientInstruction(1);
             }
         }
 
@@ -593,7 +593,7 @@ namespace Behaviours
                             float fDir = MathHelper.PiOver4 * i + (float)randy.NextDouble() * MathHelper.PiOver4;
                             Vector2 v2LocalMod = Utility.RadiansToVector2(fDir);
                             float fLifeLengthMod = (float)randy.NextDouble();
-                            _Effect_MovingAnimated xMove = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2LocalMod * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fLifeLengthMod), 10, 0.9f)) as _Effect_MovingAnimated;
+                            _Effect_MovingAnimated xMove = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2LocalMod * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fLifeLengthMod), 10, 0.9f));
                             xMove.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                             (xMove.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                             xMove.fRotationMod = (float)randy.NextDouble() * 0.5f - 0.25f;
@@ -604,7 +604,7 @@ namespace Behaviours
                             float fDir = MathHelper.PiOver4 * i + (float)randy.NextDouble() * MathHelper.PiOver4;
                             Vector2 v2LocalMod = Utility.RadiansToVector2(fDir);
                             float fLifeLengthMod = (float)randy.NextDouble();
-                            _Effect_MovingAnimated xMove = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2LocalMod * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fLifeLengthMod), 10, 0.9f)) as _Effect_MovingAnimated;
+                            _Effect_MovingAnimated xMove = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2LocalMod * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fLifeLengthMod), 10, 0.9f));
                             xMove.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                             (xMove.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                             xMove.fRotationMod = (float)randy.NextDouble() * 0.5f - 0.25f;
@@ -613,7 +613,7 @@ namespace Behaviours
                         // run this same landing code themselves.
                         if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
                         {
-                            SendClientInstruction((byte)3);
+                            SendClientInstruction(3);
                         }
                     }
                 }
@@ -666,7 +666,7 @@ namespace Behaviours
                     if (recDetectPlayers.Contains(Utility.Vector2ToPoint(e.xTransform.v2Pos)))
                     {
                         enCurrentAction = BrawlerBotAction.JumpDownRush;
-                        SendClientInstruction((byte)4);
+                        SendClientInstruction(4);
                         break;
                     }
                 }
@@ -705,7 +705,7 @@ namespace Behaviours
             if (iSuperSlowDownProgress > 0)
             {
                 iSuperSlowDownProgress--;
-                xOwner.xBaseStats.fMovementSpeed = 1.5f * ((float)iSuperSlowDownProgress / 24f);
+                xOwner.xBaseStats.fMovementSpeed = 1.5f * (iSuperSlowDownProgress / 24f);
                 if (iSuperSlowDownProgress == 0)
                 {
                     SetFastMode(false);
@@ -726,14 +726,14 @@ namespace Behaviours
 
             // While animations 40000..40003 play, decisions are held off. The move step and timers
             // above still run.
-            if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 40000, 40003))
+            if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 40000, 40003))
             {
                 return;
             }
 
             if (bInFastMode)
             {
-                if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 20, 23))
+                if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 20, 23))
                 {
                     SetFastMode(false);
                 }
@@ -743,7 +743,7 @@ namespace Behaviours
             {
                 // Once the strike animation (4..7) ends, the lock is dropped so that the next
                 // decision chooses a target again.
-                if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 4, 7))
+                if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 4, 7))
                 {
                     enCurrentAction = BrawlerBotAction.Chillin;
                     xPlayerLockedOnto = null;
@@ -771,13 +771,13 @@ namespace Behaviours
 
                         v2RandMoveDir = new Vector2(-1 + (float)randy.NextDouble() * 2, -1 + (float)randy.NextDouble() * 2);
                         v2RandMoveDir.Normalize();
-                        xOwner.xRenderComponent.SwitchAnimation((UInt16)Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir), Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir), Animation.CancelOptions.UseAnimationDefault);
                     }
                     else
                     {
                         iNextHardUpdate = 10;
                         v2RandMoveDir = Vector2.Zero;
-                        xOwner.xRenderComponent.SwitchAnimation((UInt16)(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection), Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
                     }
 
 
@@ -977,7 +977,7 @@ namespace Behaviours
 
                         if (enCurrentAction != BrawlerBotAction.Dashing)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((UInt16)byMoveDir, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(byMoveDir, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         else
                         {
@@ -986,7 +986,7 @@ namespace Behaviours
                             // and releases its target.
                             if (dist < 50 || dist > 400 || !bGoodSearch)
                             {
-                                if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 24, 27))
+                                if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 24, 27))
                                 {
                                     xOwner.xRenderComponent.SwitchAnimation((UInt16)(24 + xOwner.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                                     enCurrentAction = BrawlerBotAction.Chillin;
@@ -998,7 +998,7 @@ namespace Behaviours
                             }
 
 
-                            if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 16, 19))
+                            if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 16, 19))
                             {
                                 // The dash animation is turned to the new direction while keeping
                                 // its elapsed ticks, so the dash stays in step.
@@ -1009,7 +1009,7 @@ namespace Behaviours
                                     xOwner.xRenderComponent.fPassedTicks = f;
                                 }
                             }
-                            else if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 20, 23))
+                            else if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 20, 23))
                             {
                                 if (!bInFastMode)
                                 {

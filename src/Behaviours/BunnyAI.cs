@@ -360,7 +360,7 @@ namespace Behaviours
                         iNextHardUpdate = 10;
                         v2RandMoveDir = Vector2.Zero;
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection);
                     }
                 }
             }

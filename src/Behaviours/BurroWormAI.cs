@@ -101,7 +101,7 @@ namespace Behaviours
             xOwner.bSyncAnimationWithServer = false;
 
             xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == (int)Utility.AnimationDirection.Right ? 12 : 13));
-            var ghost = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+            var ghost = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                 xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_BurroWorm_LiftHole, RenderMaster.SubRenderLayer.Unregistered));
             if (xOwner.byAnimationDirection == (int)Utility.AnimationDirection.Left)
                 ghost.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -217,7 +217,7 @@ namespace Behaviours
                 v2FlyDir *= fImpact;
 
                 Kill(v2FlyDir);
-                SendClientInstruction((byte)0, v2FlyDir.X, v2FlyDir.Y);
+                SendClientInstruction(0, v2FlyDir.X, v2FlyDir.Y);
             }
         }
         public void Kill(Vector2 v2FlyDir)
@@ -272,7 +272,7 @@ namespace Behaviours
             {
                 if (Program.game.bEffectsOn)
                 {
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1));
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1));
                     xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     xEffect.xRenderComponent.xTransform = xBaseStats.xOwner.xTransform;
                     xEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -10f);
@@ -288,7 +288,7 @@ namespace Behaviours
                     // state through instruction 3.
                     v2RandMoveDir *= -1f;
                     iCounter = iBurrowFor - 20;
-                    SendClientInstruction((byte)3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y);
+                    SendClientInstruction(3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y);
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace Behaviours
         {
             base.OnHitByAttack(xAtColData, xAtPhase);
 
-            if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation,2,5)==true)
+            if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 2,5)==true)
             {
                 if (xAtPhase.xStats.iBreakingPower >= 0)
                 {
@@ -375,7 +375,7 @@ namespace Behaviours
                     xOwner.xRenderComponent.SwitchAnimation(11);
                 // Frames of lag to make up by running extra updates in OnClientUpdate, taken as
                 // 90% of the client delay and capped at 8.
-                iClientDelayToCover = (int)Math.Min((float)CAS.ClientDelayInFrames * 0.9f, 8);
+                iClientDelayToCover = (int)Math.Min(CAS.ClientDelayInFrames * 0.9f, 8);
             } // 1
 
 
@@ -461,16 +461,16 @@ namespace Behaviours
                     this.v2RandMoveDir = v2Dir;
                     this.enCurrentAction = BurroWormAI.Action.NormalAttack_Prepare;
                     if (v2Dir.X > 0)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)6);
+                        xOwner.xRenderComponent.SwitchAnimation(6);
                     else
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)7);
+                        xOwner.xRenderComponent.SwitchAnimation(7);
                 }
                 else
                 {
                     if (xOwner.byAnimationDirection == (int)Utility.AnimationDirection.Left)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)4);
+                        xOwner.xRenderComponent.SwitchAnimation(4);
                     else
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                        xOwner.xRenderComponent.SwitchAnimation(2);
                 }
             }
 
@@ -479,7 +479,7 @@ namespace Behaviours
                 if (cueDiggingNoise == null)                                                           
                     cueDiggingNoise = Program.game.xSoundSystem.PlayCue("ThornWorm_Idle", xOwner.xTransform);
 
-                var xGhostEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                var xGhostEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_BurroWorm_Hole));
                 if (xOwner.byAnimationDirection == (int)Utility.AnimationDirection.Left)
                     xGhostEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -527,7 +527,7 @@ namespace Behaviours
                 randIxvono = new Random(iRandUsed);
                 // The start point is sent before the 12-unit step, because the client applies that
                 // step itself in instruction 1.
-                SendClientInstruction((byte)1,
+                SendClientInstruction(1,
                     v2RealPosition.X, v2RealPosition.Y, v2ApproximateTarget.X, v2ApproximateTarget.Y, iRandUsed);
                 // The step is skipped when blocked, so the worm does not start inside a wall.
                 if (!bInterrupted)
@@ -561,7 +561,7 @@ namespace Behaviours
                 if (this.bHoleCreated || this.bGonnaDie)
                     return;
 
-                var xGhostEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                var xGhostEffect = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_BurroWorm_Hole));
                 if (xOwner.byAnimationDirection == (int)Utility.AnimationDirection.Left)
                     xGhostEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -583,7 +583,7 @@ namespace Behaviours
             {
                 this.bHoleCreated = true;
                 this.iStartSyncingAnimationsIn = 60;
-                var xHole = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                var xHole = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                    xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_BurroWorm_ThrowHole));
                 if (xOwner.byAnimationDirection == (int)Utility.AnimationDirection.Left)
                     xHole.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -674,7 +674,7 @@ namespace Behaviours
             {
                 float fDegAddedByIteration = (i * fAngleMultiplier) + ((fAngleMultiplier / 2f) * (float)CAS.RandomInVisual.NextDouble());
                 Vector2 v2 = Utility.RotateDirectionVector(new Vector2(0, -1f), fDegAddedByIteration);
-                var effect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                var effect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     v2LandingImpactPosition + v2 * (fRadius + CAS.RandomInVisual.Next(3)),
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailWhipSplash));
                 effect.xRenderComponent.v2Scale.Y = fScaleY;
@@ -756,7 +756,7 @@ namespace Behaviours
                         this.iCounter = 0;
                         xOwner.xRenderComponent.fAlpha = 1f;
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                            SendClientInstruction((byte)2,
+                            SendClientInstruction(2,
                                 xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
                         return;
                     }

@@ -291,7 +291,7 @@ namespace Behaviours
                 Animation xEff = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Cacute/Move/Effect"),
                             new Vector2(27, 24), 4, 7, 55, 41, 0, 0, 21, Animation.LoopSettings.Clamp);
 
-                SortedAnimated effIncarnation = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, xEff));
+                SortedAnimated effIncarnation = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, xEff));
                 effIncarnation.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight - 4f;
 
                 for (int i = 0; i < this.liNextIDs.Count; ++i)
@@ -312,7 +312,7 @@ namespace Behaviours
                     {
                         ++ecp.fVelocity;
                     }
-                    ecp.xRenderComponent.SwitchAnimation((ushort)direction);
+                    ecp.xRenderComponent.SwitchAnimation(direction);
                     ecp.xRenderComponent.v2OffsetRenderPos = new Vector2(0f, -6f);
 
                     // Projectiles share the owner's collider layer, so they only hit things on the
@@ -327,7 +327,7 @@ namespace Behaviours
                     xEff = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Cacute/Projectile/Launch"),
                         new Vector2(6, 6), 4, 5, 13, 13, 0, 0, 21, Animation.LoopSettings.Clamp);
                     
-                    effIncarnation = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(ecp.xTransform.v2Pos, xEff));
+                    effIncarnation = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(ecp.xTransform.v2Pos, xEff));
                     effIncarnation.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight;
                     effIncarnation.xRenderComponent.v2OffsetRenderPos = new Vector2(0f, -6f);
                 }

@@ -41,7 +41,7 @@ namespace Behaviours
                 }
 
 				// Visual
-				SoG.Animation xAtkEffect = new SoG.Animation(3, (byte)3,
+				SoG.Animation xAtkEffect = new SoG.Animation(3, 3,
 					SoG.CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Sword/Slash"),
 					new Vector2(50, 80), 4, 3, 106, 108, 0, 0, 8, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true);
 				// The UpRight direction reuses the sprite mirrored horizontally.
@@ -138,7 +138,7 @@ namespace Behaviours
 
 				// Animations 0 to 2 form a chain: the charge's end instruction continues to the
 				// next one.
-				xChannelEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Pos, 0, dixChargeAnims)) as SoG.SortedAnimated;
+				xChannelEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Pos, 0, dixChargeAnims));
 				xChannelEffect.xRenderComponent.fVirtualHeight = 3;
 				
 				// Replace looped charge
@@ -295,7 +295,7 @@ namespace Behaviours
 							ldatTargets.Add(xBalonAux);
 
 							// Send nonsense to client
-							SendClientInstruction((byte)12, (ushort)xBalonAux.iID, (ushort)xBalonAux.enType, v2TargetPosCatch.X, v2TargetPosCatch.Y);
+							SendClientInstruction(12, xBalonAux.iID, (ushort)xBalonAux.enType, v2TargetPosCatch.X, v2TargetPosCatch.Y);
 						}
 
 						// Maybe we do?
@@ -366,7 +366,7 @@ namespace Behaviours
 								// Send to client
 								if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
 								{
-									SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, bOutOfWater ? (byte)1 : (byte)0);
+									SendClientInstruction(1, datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, xPlayerBaby.byPlayerNumberOnServer, bOutOfWater ? (byte)1 : (byte)0);
 								}
 							}
 						}
@@ -450,9 +450,9 @@ namespace Behaviours
 								{
 									// Placement must reach the client before the poltergeist
 									// message that refers to the ball's id.
-									SendClientInstruction((byte)13, (ushort)xBalon.iID, xBalon.xTransform.v2Pos.X, xBalon.xTransform.v2Pos.Y, xBalon.iSpellIDStart);
+									SendClientInstruction(13, xBalon.iID, xBalon.xTransform.v2Pos.X, xBalon.xTransform.v2Pos.Y, xBalon.iSpellIDStart);
 
-                                    SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, 1);
+                                    SendClientInstruction(1, datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, xPlayerBaby.byPlayerNumberOnServer, 1);
                                 }
 							}
 						}
@@ -529,7 +529,7 @@ namespace Behaviours
 								// Send to client
 								if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
 								{
-									SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer);
+									SendClientInstruction(1, datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, xPlayerBaby.byPlayerNumberOnServer);
 								}
 							}
 						}
@@ -605,8 +605,8 @@ namespace Behaviours
 								{
 									// Placement is sent before the poltergeist message that refers
 									// to this shuriken's id.
-									SendClientInstruction((byte)14, (ushort)xShuriken.iID, xShuriken.xTransform.v2Pos.X, xShuriken.xTransform.v2Pos.Y, xShuriken.iSpellIDStart);
-									SendClientInstruction((byte)1, (ushort)datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, (byte)xPlayerBaby.byPlayerNumberOnServer, 1);
+									SendClientInstruction(14, xShuriken.iID, xShuriken.xTransform.v2Pos.X, xShuriken.xTransform.v2Pos.Y, xShuriken.iSpellIDStart);
+									SendClientInstruction(1, datSelected.iID, v2TargetPos.X, v2TargetPos.Y, v2TargetRnd.X, v2TargetRnd.Y, xPlayerBaby.byPlayerNumberOnServer, 1);
                                 }
 							}
 						}
@@ -636,7 +636,7 @@ namespace Behaviours
 					iGhostSummonHelpCountdown = 90;
 					// Clients get only the start id. Skull ids follow from it, so the reservation
 					// above must stay the same on both sides.
-					SendClientInstruction((byte)15, iGhostSkullSpellID);
+					SendClientInstruction(15, iGhostSkullSpellID);
 				}
 			}
 
@@ -718,7 +718,7 @@ namespace Behaviours
 				// Death light chain: the flash fades over frames 3 to 12, the middle card
 				// continues to the final card, and the final card sets the despawn flag at its
 				// end.
-				xDeathEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Pos, 0, dixChargeAnims)) as SoG.SortedAnimated;
+				xDeathEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Pos, 0, dixChargeAnims));
 				xDeathEffect.xRenderComponent.fVirtualHeight = 3;
 				// The effect is not destroyed at the end of its animation. The reference kept in
 				// xDeathEffect stays valid until despawn.

@@ -574,7 +574,7 @@ namespace Behaviours
                 // Extra move speed makes the approach cover the distance in about 28 ticks.
                 // Example: 140 units at base speed 2 gives an add of 3. The add is clamped so it
                 // is never negative.
-                xOwner.xBaseStats.fCurrentMoveSpeedFlatAdd = Vector2.Distance(v2TargetOst, xOwner.xTransform.v2Pos) / (float)28 - xOwner.xBaseStats.fBaseMoveSpeed;
+                xOwner.xBaseStats.fCurrentMoveSpeedFlatAdd = Vector2.Distance(v2TargetOst, xOwner.xTransform.v2Pos) / 28 - xOwner.xBaseStats.fBaseMoveSpeed;
                 if (xOwner.xBaseStats.fCurrentMoveSpeedFlatAdd < 0f)
                 {
                     xOwner.xBaseStats.fCurrentMoveSpeedFlatAdd = 0f;

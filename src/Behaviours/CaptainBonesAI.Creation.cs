@@ -48,10 +48,10 @@ namespace Behaviours
 
             // This is the target marker's only animation. It loops, so it can stay on screen for
             // as long as it is needed.
-            dictionary[(ushort)(0)] = new Animation((ushort)(0), 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Indicator"), new Vector2(7f, 0f), 4, 1, 14, 26, 0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            dictionary[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Indicator"), new Vector2(7f, 0f), 4, 1, 14, 26, 0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
             // The marker is added through the effect master, so the effect system owns its updates
             // and drawing.
-            xTargetIndicator = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dictionary));
+            xTargetIndicator = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dictionary));
             // The marker starts fully transparent. It stays hidden until something raises its
             // alpha.
             xTargetIndicator.xRenderComponent.fAlpha = 0f;
@@ -68,13 +68,13 @@ namespace Behaviours
             // the one already handed to the target marker.
             dictionary = new Dictionary<ushort, Animation>();
             //HEAD IDLE
-            dictionary[(ushort)(0)] = new Animation((ushort)(0), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Right"), new Vector2(17f, 26f), 4, 1, 34, 31, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            dictionary[0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Right"), new Vector2(17f, 26f), 4, 1, 34, 31, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
             // Odd ids mirror the even id just before them through a horizontal flip. The origin X
             // changes as well (17 to 19 here), so the flipped sprite lines up with the pivot.
-            dictionary[(ushort)(1)] = new Animation((ushort)(1), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Right"), new Vector2(19f, 26f), 4, 1, 34, 31, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-            dictionary[(ushort)(1)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[1] = new Animation(1, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Right"), new Vector2(19f, 26f), 4, 1, 34, 31, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            dictionary[1].enSpriteEffect = SpriteEffects.FlipHorizontally;
             //HEAD ATTACKING
-            dictionary[(ushort)(2)] = new Animation((ushort)(2), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 29, 46, 45, 0, 0, 8,
+            dictionary[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 29, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 // FRAME ONE: Freeze this animation for a moment
@@ -87,7 +87,7 @@ new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtE
                 );
             // Unlike id 2, the mirrored attack returns to animation 1 at its end, which is the
             // flipped idle.
-            dictionary[(ushort)(3)] = new Animation((ushort)(3), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 29, 46, 45, 0, 0, 8,
+            dictionary[3] = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 29, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 // FRAME ONE: Freeze this animation for a moment
@@ -99,62 +99,62 @@ new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtE
 
                        }
                 );
-            dictionary[(ushort)(3)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[3].enSpriteEffect = SpriteEffects.FlipHorizontally;
             //MELEE - ARM STUFF
-            dictionary[(ushort)(4)] = new Animation((ushort)(4), 1, RenderMaster.txNullTex, new Vector2(21, 30), 4, 40, 43, 40, 0, 0, 10,
+            dictionary[4] = new Animation(4, 1, RenderMaster.txNullTex, new Vector2(21, 30), 4, 40, 43, 40, 0, 0, 10,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 
                new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 0f) )
                        }
                 );
-            dictionary[(ushort)(5)] = new Animation((ushort)(5), 3, RenderMaster.txNullTex, new Vector2(22, 30), 4, 40, 43, 40, 0, 0, 10,
+            dictionary[5] = new Animation(5, 3, RenderMaster.txNullTex, new Vector2(22, 30), 4, 40, 43, 40, 0, 0, 10,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1f) ),
                        }
                 );
-            dictionary[(ushort)(5)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[5].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
             // At frame 16 this jumps back to frame 12, so the animation keeps cycling frames 12 to
             // 16 until another animation replaces it.
-            dictionary[(ushort)(6)] = new Animation((ushort)(6), 1, RenderMaster.txNullTex, new Vector2(21, 30), 4, 16, 43, 40, 0, 0, 10,
+            dictionary[6] = new Animation(6, 1, RenderMaster.txNullTex, new Vector2(21, 30), 4, 16, 43, 40, 0, 0, 10,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 16), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 12) ),
                        }
                 );
 
-            dictionary[(ushort)(7)] = new Animation((ushort)(7), 3, RenderMaster.txNullTex, new Vector2(22, 30), 4, 16, 43, 40, 0, 0, 10,
+            dictionary[7] = new Animation(7, 3, RenderMaster.txNullTex, new Vector2(22, 30), 4, 16, 43, 40, 0, 0, 10,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 16), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 12) ),
                        }
                 );
-            dictionary[(ushort)(7)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[7].enSpriteEffect = SpriteEffects.FlipHorizontally;
             
             // Starting at frame 20 skips the wind-up frames and plays only the later part of the
             // strip.
-            dictionary[(ushort)(8)] = new Animation((ushort)(8), 1, RenderMaster.txNullTex, new Vector2(21, 30), 4, 40, 43, 40, 0, 0, 10,
+            dictionary[8] = new Animation(8, 1, RenderMaster.txNullTex, new Vector2(21, 30), 4, 40, 43, 40, 0, 0, 10,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 20) ),
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 0f) )
                        }
                 );
-            dictionary[(ushort)(9)] = new Animation((ushort)(9), 3, RenderMaster.txNullTex, new Vector2(22, 30), 4, 40, 43, 40, 0, 0, 10,
+            dictionary[9] = new Animation(9, 3, RenderMaster.txNullTex, new Vector2(22, 30), 4, 40, 43, 40, 0, 0, 10,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 20) ),
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1f) ),
                        }
                 );
-            dictionary[(ushort)(9)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[9].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
 
             // The chain runs 12, then 16, which repeats itself. Id 16 starts at frame 9 and plays
             // 16 again at its end, so it holds a loop until it is switched out.
-            dictionary[(ushort)(12)] = new Animation((ushort)(12), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 8, 46, 45, 0, 0, 8,
+            dictionary[12] = new Animation(12, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 8, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 // FRAME ONE: Freeze this animation for a moment
@@ -163,7 +163,7 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
                        }
                 );
             // This is the mirrored chain: 13, then 17, which repeats itself in the same way.
-            dictionary[(ushort)(13)] = new Animation((ushort)(13), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 8, 46, 45, 0, 0, 8,
+            dictionary[13] = new Animation(13, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 8, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 // FRAME ONE: Freeze this animation for a moment
@@ -171,10 +171,10 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 17f) ),
                        }
                 );
-            dictionary[(ushort)(13)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[13].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
 
-            dictionary[(ushort)(16)] = new Animation((ushort)(16), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 14, 46, 45, 0, 0, 8,
+            dictionary[16] = new Animation(16, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 14, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 9) ),
@@ -182,19 +182,19 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
                        }
                 );
 
-            dictionary[(ushort)(17)] = new Animation((ushort)(17), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 14, 46, 45, 0, 0, 8,
+            dictionary[17] = new Animation(17, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 14, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 9) ),
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 17) )
                        }
                 );
-            dictionary[(ushort)(17)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[17].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
 
             // This plays only the tail from frame 15, then hands off to the leap head (id 18). Id
             // 15 does the same and hands off to 19.
-            dictionary[(ushort)(14)] = new Animation((ushort)(14), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 17, 46, 45, 0, 0, 8,
+            dictionary[14] = new Animation(14, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 17, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 15) ),
@@ -202,23 +202,23 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
                        }
                 );
 
-            dictionary[(ushort)(15)] = new Animation((ushort)(15), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 17, 46, 45, 0, 0, 8,
+            dictionary[15] = new Animation(15, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 17, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 15) ),
 new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 19) )
                        }
                 );
-            dictionary[(ushort)(15)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[15].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
 
             // The leap head has a single frame and clamps, so it holds still until it is replaced.
-            dictionary[(ushort)(18)] = new Animation((ushort)(18), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Leap/Head"), new Vector2(15f, 23f), 4, 1, 32, 31, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-            dictionary[(ushort)(19)] = new Animation((ushort)(19), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Leap/Head"), new Vector2(30f, 23f), 4, 1, 32, 31, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-            dictionary[(ushort)(19)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[18] = new Animation(18, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Leap/Head"), new Vector2(15f, 23f), 4, 1, 32, 31, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            dictionary[19] = new Animation(19, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Leap/Head"), new Vector2(30f, 23f), 4, 1, 32, 31, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            dictionary[19].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
             // This skips straight to frame 18 of the 29-frame attack strip.
-            dictionary[(ushort)(20)] = new Animation((ushort)(20), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 29, 46, 45, 0, 0, 8,
+            dictionary[20] = new Animation(20, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 29, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18) ),
@@ -226,7 +226,7 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
 
                        }
                 );
-            dictionary[(ushort)(21)] = new Animation((ushort)(21), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 29, 46, 45, 0, 0, 8,
+            dictionary[21] = new Animation(21, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(24, 28), 4, 29, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 18) ),
@@ -234,11 +234,11 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
 
                        }
                 );
-            dictionary[(ushort)(21)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[21].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
 
 
-            dictionary[(ushort)(30)] = new Animation((ushort)(30), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 12, 46, 45, 0, 0, 8,
+            dictionary[30] = new Animation(30, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Head"), new Vector2(10, 28), 4, 12, 46, 45, 0, 0, 8,
                        Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                        , true, true, new AnimationInstruction[] {
               
@@ -247,65 +247,65 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
 
 
             //DASH LEFT
-            dictionary[(ushort)(100)] = new Animation((ushort)(100), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Turn/Head"), new Vector2(21, 26), 4, 4, 34, 32, 0, 0, 21,
+            dictionary[100] = new Animation(100, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Turn/Head"), new Vector2(21, 26), 4, 4, 34, 32, 0, 0, 21,
                       Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                       , true, true, new AnimationInstruction[] {
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1) )
 
                       }
                );
-            dictionary[(ushort)(101)] = new Animation((ushort)(101), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Turn/Head"), new Vector2(19, 26), 4, 4, 34, 32, 0, 0, 21,
+            dictionary[101] = new Animation(101, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Turn/Head"), new Vector2(19, 26), 4, 4, 34, 32, 0, 0, 21,
                       Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
                       , true, true, new AnimationInstruction[] {
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 0f) )
 
                       }
                );
-            dictionary[(ushort)(101)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[101].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
             // Ids 200 and 201 use the null texture. While one of them is active, the head draws
             // nothing.
-            dictionary[(ushort)(200)] = new Animation((ushort)(200), 1, RenderMaster.txNullTex, new Vector2(17f, 26f), 4, 4, 34, 32, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-            dictionary[(ushort)(201)] = new Animation((ushort)(201), 3, RenderMaster.txNullTex, new Vector2(17f, 26f), 4, 4, 34, 32, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-            dictionary[(ushort)(201)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[200] = new Animation(200, 1, RenderMaster.txNullTex, new Vector2(17f, 26f), 4, 4, 34, 32, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            dictionary[201] = new Animation(201, 3, RenderMaster.txNullTex, new Vector2(17f, 26f), 4, 4, 34, 32, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            dictionary[201].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-            dictionary[(ushort)(202)] = new Animation((ushort)(202), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
+            dictionary[202] = new Animation(202, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 0f) )
             });
-            dictionary[(ushort)(203)] = new Animation((ushort)(203), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
+            dictionary[203] = new Animation(203, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 1f) )
             });
-            dictionary[(ushort)(203)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[203].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
             // Ids 204 to 209 cut the damage strip into pieces. They are 4, 10 and 14 frames long,
             // and 206 to 209 freeze at frame 5 or 11 when they start.
-            dictionary[(ushort)(204)] = new Animation((ushort)(204), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 4, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
+            dictionary[204] = new Animation(204, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 4, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 206f) )
             });
-            dictionary[(ushort)(205)] = new Animation((ushort)(205), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 4, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
+            dictionary[205] = new Animation(205, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 4, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 207f) )
             });
-            dictionary[(ushort)(205)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[205].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-            dictionary[(ushort)(206)] = new Animation((ushort)(206), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 10, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
+            dictionary[206] = new Animation(206, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 10, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 5f) ),
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 206f) )
             });
-            dictionary[(ushort)(207)] = new Animation((ushort)(207), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 10, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
+            dictionary[207] = new Animation(207, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 10, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 5f) ),
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 207f) )
             });
-            dictionary[(ushort)(207)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[207].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-            dictionary[(ushort)(208)] = new Animation((ushort)(208), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
+            dictionary[208] = new Animation(208, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(19f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 11f) ),
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 0f) )
             });
-            dictionary[(ushort)(209)] = new Animation((ushort)(209), 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
+            dictionary[209] = new Animation(209, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Damage/Head"), new Vector2(12f, 28f), 4, 14, 36, 35, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[2]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 11f) ),
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 1f) )
             });
-            dictionary[(ushort)(209)].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dictionary[209].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
 
             // Every body-state id listed here shares the same invisible placeholder animation, so
@@ -320,43 +320,43 @@ new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAt
 
             // Id 507 is sized differently from the others (54 by 92 frames with a low origin) and
             // still uses the null texture.
-            dictionary[(ushort)(507)] = new Animation((ushort)(507), 1, RenderMaster.txNullTex, new Vector2(29f, 81f), 4, 10, 54, 92, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
+            dictionary[507] = new Animation(507, 1, RenderMaster.txNullTex, new Vector2(29f, 81f), 4, 10, 54, 92, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{
                new AnimationInstruction( new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.None, 0f) )
             });
 
 
 
             //Neck spinning
-            dictionary[(ushort)(1337)] = new Animation((ushort)(1337), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(3, 28), 4, 12, 32, 36, 0, 0, 21,
+            dictionary[1337] = new Animation(1337, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(3, 28), 4, 12, 32, 36, 0, 0, 21,
                 Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying
                 , true, true, new AnimationInstruction[] { }
                 );
             // The ninth argument is the X offset into the sheet. With 32-pixel-wide frames, 96
             // starts at the fourth frame (3 × 32), and 288 on id 1341 starts at the tenth (9 ×
             // 32).
-            dictionary[(ushort)(1338)] = new Animation((ushort)(1338), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(20, 29), 4, 1, 32, 36, 96, 0, 21,
+            dictionary[1338] = new Animation(1338, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(20, 29), 4, 1, 32, 36, 96, 0, 21,
              Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
              , true, true, new AnimationInstruction[] { }
              );
-            dictionary[(ushort)(1339)] = new Animation((ushort)(1339), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(20, 30), 4, 4, 32, 36, 0, 0, 21,
+            dictionary[1339] = new Animation(1339, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(20, 30), 4, 4, 32, 36, 0, 0, 21,
              Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
              , true, true, new AnimationInstruction[] { }
              );
             // Reverse playback runs these four frames backwards, unwinding the spin.
-            dictionary[(ushort)(1339)].bReversePlayback = true;
-            dictionary[(ushort)(1340)] = new Animation((ushort)(1340), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(20, 30), 4, 2, 32, 36, 0, 0, 21,
+            dictionary[1339].bReversePlayback = true;
+            dictionary[1340] = new Animation(1340, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(20, 30), 4, 2, 32, 36, 0, 0, 21,
              Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
              , true, true, new AnimationInstruction[] { }
              );
-            dictionary[(ushort)(1341)] = new Animation((ushort)(1341), 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(16, 29), 4, 3, 32, 36, 288, 0, 21,
+            dictionary[1341] = new Animation(1341, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Head/Spin"), new Vector2(16, 29), 4, 3, 32, 36, 288, 0, 21,
              Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying
              , true, true, new AnimationInstruction[] { }
              );
-            dictionary[(ushort)(1341)].bReversePlayback = true;
+            dictionary[1341].bReversePlayback = true;
 
             // The head is a separate effect placed at the boss's position. It is driven through
             // this dictionary, not through the boss's own renderer.
-            xHead = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary));
+            xHead = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary));
             // The head spawns on animation 1, the flipped idle.
             xHead.xRenderComponent.AsAnimated().SwitchAnimation(1);
             // The head must survive its clamped animations ending, so it is not destroyed at the

@@ -248,10 +248,10 @@ namespace Behaviours
                 // period is 170, so the path slowly shifts instead of repeating exactly.
                 iSubtleMovementCounter += 1;
                 int frameMax = 180;
-                float fLerp = ((float)iSubtleMovementCounter / (float)frameMax);
+                float fLerp = (iSubtleMovementCounter / (float)frameMax);
                 float x = (float)Math.Sin(fLerp * (float)Math.PI * 2);
                 frameMax = 170;
-                fLerp = ((float)iSubtleMovementCounter / (float)frameMax);
+                fLerp = (iSubtleMovementCounter / (float)frameMax);
                 float y = (float)Math.Cos(fLerp * (float)Math.PI * 2);
 
                 xOwner.xTransform.v2Pos += new Vector2(x, y) * 0.15f;
@@ -287,12 +287,12 @@ namespace Behaviours
                     }
                 }
             }
-            else if(Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 4, 7))
+            else if(Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 4, 7))
             {
                 if (iCounter % 4 == 0 && xOwner.xRenderComponent.v2OffsetRenderPos.Y < 0f) { xOwner.xRenderComponent.v2OffsetRenderPos.Y += 1; }
                 xWeapon.v2OffsetRenderPos.Y = xWeaponHandle.v2OffsetRenderPos.Y = xOwner.xRenderComponent.v2OffsetRenderPos.Y;
             }
-            else if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 30, 32))
+            else if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 30, 32))
             {
                 if (iCounter % 4 == 0 && xOwner.xRenderComponent.v2OffsetRenderPos.Y < 0f)
                 {
@@ -404,7 +404,7 @@ namespace Behaviours
                 else
                 {
                     // Only entry points 0 and 2 have lines. Any other entry point shows no taunt.
-                    if(Program.game.xLevelMaster.xZoningHelper.iEntryPoint == (byte)0)
+                    if(Program.game.xLevelMaster.xZoningHelper.iEntryPoint == 0)
                     {
                         if (iTimeInBattle == 30)
                         {
@@ -425,7 +425,7 @@ namespace Behaviours
                             xActiveBubble = xTextBubble;
                         }
                     }
-                    else if(Program.game.xLevelMaster.xZoningHelper.iEntryPoint == (byte)2)
+                    else if(Program.game.xLevelMaster.xZoningHelper.iEntryPoint == 2)
                     {
                         if (iTimeInBattle == 30)
                         {
@@ -542,9 +542,9 @@ namespace Behaviours
                         }
                         FadeOutTargetIndicator();
 
-                        Animation xEffectAnim = new Animation((ushort)3, (byte)3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Sword/Slash"), new Vector2(50, 80), 4, 3, 106, 108, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                        Animation xEffectAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Attack/Sword/Slash"), new Vector2(50, 80), 4, 3, 106, 108, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                         if (xOwner.byAnimationDirection == 3) { xEffectAnim.enSpriteEffect = SpriteEffects.FlipHorizontally; }
-                        SortedAnimated xEA = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xEffectAnim));
+                        SortedAnimated xEA = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xEffectAnim));
                         xEA.xRenderComponent.xTransform = xOwner.xTransform;
 
                         SwitchAnimationInAll((ushort)(20 + (xOwner.byAnimationDirection == 3 ? 1 : 0)));
@@ -554,8 +554,8 @@ namespace Behaviours
                         // from its position, so it comes back fully inside.
                         if (!recHomeRectangle.Contains(Utility.Vector2ToPoint(xOwner.xTransform.v2Pos)))
                         {
-                            v2TargetOst = new Vector2(Math.Min(Math.Max(recHomeRectangle.X, xOwner.xTransform.v2Pos.X), (float)recHomeRectangle.Right),
-                                                      Math.Min(Math.Max(recHomeRectangle.Y, xOwner.xTransform.v2Pos.Y), (float)recHomeRectangle.Bottom));
+                            v2TargetOst = new Vector2(Math.Min(Math.Max(recHomeRectangle.X, xOwner.xTransform.v2Pos.X), recHomeRectangle.Right),
+                                                      Math.Min(Math.Max(recHomeRectangle.Y, xOwner.xTransform.v2Pos.Y), recHomeRectangle.Bottom));
                             v2TargetOst += Utility.Normalize(v2TargetOst - xOwner.xTransform.v2Pos) * 30f;
                         }
                     }
@@ -589,11 +589,11 @@ namespace Behaviours
                 {
                     if (xOwner.xRenderComponent.iActiveAnimation == 0 && xOwner.xRenderComponent.GetCurrentAnimation().iLogicFrame <= 2 && xPlayerLockedOnto.xTransform.v2Pos.X < xOwner.xTransform.v2Pos.X)
                     {
-                        xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)100);
+                        xHead.xRenderComponent.AsAnimated().SwitchAnimation(100);
                     }
                     else if (xOwner.xRenderComponent.iActiveAnimation == 1 && xOwner.xRenderComponent.GetCurrentAnimation().iLogicFrame <= 2 && xPlayerLockedOnto.xTransform.v2Pos.X > xOwner.xTransform.v2Pos.X)
                     {
-                        xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)101);
+                        xHead.xRenderComponent.AsAnimated().SwitchAnimation(101);
                     }
                     UpdateHeadAndSword();
                     return;
@@ -802,16 +802,16 @@ namespace Behaviours
                                 if (xOwner.byAnimationDirection == 1 && v2DashAttackStartTarget.X > xOwner.xTransform.v2Pos.X)
                                 {
                                     byTurnDirection = 1;
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)100);
-                                    xWeapon.AsAnimated().SwitchAnimation((ushort)100);
-                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)100); }
+                                    xOwner.xRenderComponent.SwitchAnimation(100);
+                                    xWeapon.AsAnimated().SwitchAnimation(100);
+                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation(100); }
                                 }
                                 else if (xOwner.byAnimationDirection == 3 && v2DashAttackStartTarget.X < xOwner.xTransform.v2Pos.X)
                                 {
                                     byTurnDirection = 3;
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)101);
-                                    xWeapon.AsAnimated().SwitchAnimation((ushort)101);
-                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)101); }
+                                    xOwner.xRenderComponent.SwitchAnimation(101);
+                                    xWeapon.AsAnimated().SwitchAnimation(101);
+                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation(101); }
                                 }
 
                                 int iCommand = 4;
@@ -828,18 +828,18 @@ namespace Behaviours
 
                                 if (xOwner.byAnimationDirection == 1)
                                 {
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)2);
-                                    xWeapon.AsAnimated().SwitchAnimation((ushort)2);
-                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2); }
+                                    xOwner.xRenderComponent.SwitchAnimation(2);
+                                    xWeapon.AsAnimated().SwitchAnimation(2);
+                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation(2); }
                                     // The boss lines up 40 pixels beside the player on the side it
                                     // faces.
                                     v2TargetOst = xPlayerLockedOnto.xTransform.v2Pos + new Vector2(-40, 0);
                                 }
                                 else
                                 {
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)3);
-                                    xWeapon.AsAnimated().SwitchAnimation((ushort)3);
-                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3); }
+                                    xOwner.xRenderComponent.SwitchAnimation(3);
+                                    xWeapon.AsAnimated().SwitchAnimation(3);
+                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation(3); }
                                     v2TargetOst = xPlayerLockedOnto.xTransform.v2Pos + new Vector2(40, 0);
                                 }
 
@@ -899,15 +899,15 @@ namespace Behaviours
 
                                 if (xOwner.byAnimationDirection == 1)
                                 {
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)4);
-                                    xWeapon.AsAnimated().SwitchAnimation((ushort)4);
-                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4); }
+                                    xOwner.xRenderComponent.SwitchAnimation(4);
+                                    xWeapon.AsAnimated().SwitchAnimation(4);
+                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation(4); }
                                 }
                                 else
                                 {
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)5);
-                                    xWeapon.AsAnimated().SwitchAnimation((ushort)5);
-                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5); }
+                                    xOwner.xRenderComponent.SwitchAnimation(5);
+                                    xWeapon.AsAnimated().SwitchAnimation(5);
+                                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation(5); }
                                 }
                             }
                         }
@@ -976,7 +976,7 @@ namespace Behaviours
                                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                                 {
                                     Program.game.xCutsceneMaster.LoadCutscene(CutsceneLibrary.CutsceneID._MainStory_GhostShip_CaptainBonesDefeated);
-                                    SendClientInstruction((byte)7);
+                                    SendClientInstruction(7);
                                 }
                             }
                         }
@@ -1001,7 +1001,7 @@ namespace Behaviours
                 if(iCounter > 60)
                 {
                     int iDifference = iCounter - 60;
-                    float fFade = 1f - (float)iDifference / 60f;
+                    float fFade = 1f - iDifference / 60f;
                     xOwner.xRenderComponent.fAlpha = fFade;
                     xWeapon.fAlpha = fFade;
                     xWeaponHandle.fAlpha = fFade;
@@ -1024,7 +1024,7 @@ namespace Behaviours
 
                 if(iCounter == 18)
                 {
-                    Animation xA = new Animation((ushort)3, (byte)3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/ChargeSkullwave/Right"), new Vector2(4, 114), 4, 18, 46, 116, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                    Animation xA = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/ChargeSkullwave/Right"), new Vector2(4, 114), 4, 18, 46, 116, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                     IEffect xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xA));
                     xEffect.xRenderComponent.xTransform = xOwner.xTransform;
                     xEffect.xRenderComponent.fVirtualHeight = 10;
@@ -1032,7 +1032,7 @@ namespace Behaviours
                 }
                 if (iCounter == 34)
                 {
-                    Animation xA = new Animation((ushort)3, (byte)3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/ChargeSkullwave/Right"), new Vector2(42, 114), 4, 18, 46, 116, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
+                    Animation xA = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/ChargeSkullwave/Right"), new Vector2(42, 114), 4, 18, 46, 116, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                     xA.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     IEffect xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xA));
                     xEffect.xRenderComponent.xTransform = xOwner.xTransform;
@@ -1042,7 +1042,7 @@ namespace Behaviours
                 }
                 if (iCounter == 50)
                 {
-                    Animation xA = new Animation((ushort)3, (byte)3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/ChargeSkullwave/Front"), new Vector2(8, 117), 4, 18, 16, 118, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtOrAfter, 9), new AnimInsEvent(AnimInsEvent.EventType.SetVirtualHeight, xOwner.xRenderComponent.fVirtualHeight+10)) });
+                    Animation xA = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/ChargeSkullwave/Front"), new Vector2(8, 117), 4, 18, 16, 118, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtOrAfter, 9), new AnimInsEvent(AnimInsEvent.EventType.SetVirtualHeight, xOwner.xRenderComponent.fVirtualHeight+10)) });
                     xA.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     IEffect xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xA));
                     xEffect.xRenderComponent.xTransform = xOwner.xTransform;
@@ -1059,9 +1059,9 @@ namespace Behaviours
                 {
                     enCurrentAction = Action.DuringMidAttack;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)7);
-                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)7); }
-                    xWeapon.SwitchAnimation((ushort)7);
+                    xOwner.xRenderComponent.SwitchAnimation(7);
+                    if (!bHeadSeparated) { xHead.xRenderComponent.AsAnimated().SwitchAnimation(7); }
+                    xWeapon.SwitchAnimation(7);
                     xOwner.xBaseStats.bUntargetable = true;
                     xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
                 }
@@ -1096,7 +1096,7 @@ namespace Behaviours
                         float fSpawnBoxAmount = 18f;
                         for (int i = 0; i < fSpawnBoxAmount; i++)
                         {
-                            lv2MidAttackPlannedSpawns.Add(new Vector2(recHorizontalSlider.X + (recHorizontalSlider.Width / fSpawnBoxAmount) * (float)i, recHorizontalSlider.Y + (float)randMidAttack.NextDouble() * recHorizontalSlider.Height));
+                            lv2MidAttackPlannedSpawns.Add(new Vector2(recHorizontalSlider.X + (recHorizontalSlider.Width / fSpawnBoxAmount) * i, recHorizontalSlider.Y + (float)randMidAttack.NextDouble() * recHorizontalSlider.Height));
                         }
 
                         //3 Get removed when the wave spawns, so we can make gaps randomly
@@ -1236,9 +1236,9 @@ namespace Behaviours
                 int iSkullOpenEyesCounter = 110;
                 if(iCounter == iSkullOpenEyesCounter)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)30);
-                    xWeapon.SwitchAnimation((ushort)30);
-                    xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)30);
+                    xOwner.xRenderComponent.SwitchAnimation(30);
+                    xWeapon.SwitchAnimation(30);
+                    xHead.xRenderComponent.AsAnimated().SwitchAnimation(30);
                 }
                 if(iCounter == iSkullOpenEyesCounter + 60)
                 {
@@ -1309,7 +1309,7 @@ namespace Behaviours
                 int iHoverPretime = 200;
                 int iHoverTime = iSkullBoiCounter % iHoverPretime;
                 // A bob of ±8 pixels on a 200-frame cycle around the core offset.
-                float fPercentHover = (float)Math.Sin(((float)iHoverTime / (float)iHoverPretime) * 2 * MathHelper.Pi)*8;
+                float fPercentHover = (float)Math.Sin((iHoverTime / (float)iHoverPretime) * 2 * MathHelper.Pi)*8;
                 xHead.xRenderComponent.v2OffsetRenderPos.Y = fSkullBoiCoreOffsetY + fPercentHover;
 
                 //Skull Left-Right

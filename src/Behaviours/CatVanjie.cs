@@ -232,22 +232,22 @@ namespace Behaviours
                 {
                     if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                        xOwner.xRenderComponent.SwitchAnimation(2);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                        xOwner.xRenderComponent.SwitchAnimation(3);
                     }
                 }
                 else
                 {
                     if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)16);
+                        xOwner.xRenderComponent.SwitchAnimation(16);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)17);
+                        xOwner.xRenderComponent.SwitchAnimation(17);
                     }
                 }
                 enCurrentAction = Action.GoForFish;
@@ -258,7 +258,7 @@ namespace Behaviours
                 if (!bHasShownHappyFace)
                 {
                     bHasShownHappyFace = true;
-                    SortedAnimated foundsomething = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated foundsomething = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     foundsomething.xRenderComponent.v2OffsetRenderPos = new Vector2(10, -21);
                     foundsomething.xRenderComponent.xTransform = xOwner.xTransform;
                 }
@@ -269,11 +269,11 @@ namespace Behaviours
                 // choice when it goes idle.
                 if (xOwner.byAnimationDirection == 1)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(18));
+                    xOwner.xRenderComponent.SwitchAnimation(18);
                 }
                 else
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(19));
+                    xOwner.xRenderComponent.SwitchAnimation(19);
                 }
                 enCurrentAction = Action.Chillin;
             }
@@ -290,22 +290,22 @@ namespace Behaviours
                 {
                     if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                        xOwner.xRenderComponent.SwitchAnimation(2);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                        xOwner.xRenderComponent.SwitchAnimation(3);
                     }
                 }
                 else
                 {
                     if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(10));
+                        xOwner.xRenderComponent.SwitchAnimation(10);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(11));
+                        xOwner.xRenderComponent.SwitchAnimation(11);
                     }
                 }
 
@@ -315,7 +315,7 @@ namespace Behaviours
                 if (!bHasShownHappyFace)
                 {
                     bHasShownHappyFace = true;
-                    SortedAnimated foundsomething = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated foundsomething = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     foundsomething.xRenderComponent.v2OffsetRenderPos = new Vector2(10, -21);
                     foundsomething.xRenderComponent.xTransform = xOwner.xTransform;
                 }
@@ -375,11 +375,11 @@ namespace Behaviours
 
             if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)16);
+                xOwner.xRenderComponent.SwitchAnimation(16);
             }
             else
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)17);
+                xOwner.xRenderComponent.SwitchAnimation(17);
             }
 
             NPC xNanta = (NPC)Program.game.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.PortTown_WomanPink];
@@ -394,7 +394,7 @@ namespace Behaviours
             // The NPC turns toward the cat. The vector points from the NPC to the cat and is
             // snapped to the closest animation direction.
             byte byNewDir = Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(xOwner.xTransform.v2Pos - xNanta.xTransform.v2Pos));
-            xNanta.xRenderComponent.SwitchAnimation((ushort)(byNewDir));
+            xNanta.xRenderComponent.SwitchAnimation(byNewDir);
             SendClientInstruction(2);
 
         }
@@ -582,11 +582,11 @@ namespace Behaviours
 
                 if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)16);
+                    xOwner.xRenderComponent.SwitchAnimation(16);
                 }
                 else
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)17);
+                    xOwner.xRenderComponent.SwitchAnimation(17);
                 }
             }
             else
@@ -640,7 +640,7 @@ namespace Behaviours
                         if (!bHasShownHappyFace)
                         {
                             bHasShownHappyFace = true;
-                            SortedAnimated foundsomething = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                            SortedAnimated foundsomething = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             foundsomething.xRenderComponent.v2OffsetRenderPos = new Vector2(10, -21);
                             foundsomething.xRenderComponent.xTransform = xOwner.xTransform;
                         }
@@ -650,22 +650,22 @@ namespace Behaviours
                         {
                             if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                                xOwner.xRenderComponent.SwitchAnimation(2);
                             }
                             else
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                                xOwner.xRenderComponent.SwitchAnimation(3);
                             }
                         }
                         else
                         {
                             if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(10));
+                                xOwner.xRenderComponent.SwitchAnimation(10);
                             }
                             else
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(11));
+                                xOwner.xRenderComponent.SwitchAnimation(11);
                             }
                         }
                     }
@@ -674,11 +674,11 @@ namespace Behaviours
                 {
                     if (xOwner.byAnimationDirection == 1)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(18));
+                        xOwner.xRenderComponent.SwitchAnimation(18);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(19));
+                        xOwner.xRenderComponent.SwitchAnimation(19);
                     }
                     SendClientInstruction(1); // The cat is "chillin"
                     enCurrentAction = Action.Chillin;
@@ -734,18 +734,18 @@ namespace Behaviours
                     if (!bHasShownHappyFace)
                     {
                         bHasShownHappyFace = true;
-                        SortedAnimated foundsomething = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated foundsomething = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         foundsomething.xRenderComponent.v2OffsetRenderPos = new Vector2(10, -21);
                         foundsomething.xRenderComponent.xTransform = xOwner.xTransform;
                     }
 
                     if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                        xOwner.xRenderComponent.SwitchAnimation(2);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                        xOwner.xRenderComponent.SwitchAnimation(3);
                     }
                 }
                 else
@@ -788,18 +788,18 @@ namespace Behaviours
                             if (!bHasShownHappyFace)
                             {
                                 bHasShownHappyFace = true;
-                                SortedAnimated foundsomething = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                SortedAnimated foundsomething = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Cute, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 foundsomething.xRenderComponent.v2OffsetRenderPos = new Vector2(10, -21);
                                 foundsomething.xRenderComponent.xTransform = xOwner.xTransform;
                             }
                             
                             if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                                xOwner.xRenderComponent.SwitchAnimation(2);
                             }
                             else
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                                xOwner.xRenderComponent.SwitchAnimation(3);
                             }
                         }
                     }
@@ -815,7 +815,7 @@ namespace Behaviours
             {
                 // Movement runs only while animation 10 or 11 is active. Under any other animation
                 // the cat stays where it is.
-                if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 10, 11)) return;
+                if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 10, 11)) return;
 
 
                 Vector2 v2DirectionVector = Utility.Normalize(v2TargetPos - xOwner.xTransform.v2Pos);
@@ -835,17 +835,17 @@ namespace Behaviours
                     // Faces the fish with 12 when the fish is to the right and 13 otherwise.
                     if (xOwner.xTransform.v2Pos.X < xFishToEat.xRenderComponent.xTransform.v2Pos.X)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)12);
+                        xOwner.xRenderComponent.SwitchAnimation(12);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)13);
+                        xOwner.xRenderComponent.SwitchAnimation(13);
                     }
                 }
             }
             else if (enCurrentAction == Action.GoForHatWielder)
             {
-                if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 10, 11)) return;
+                if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 10, 11)) return;
 
                 Vector2 v2DirectionVector = Utility.Normalize(v2TargetPos - xOwner.xTransform.v2Pos);
 
@@ -918,22 +918,22 @@ namespace Behaviours
 
                             if (v2TargetPos.X >= xOwner.xTransform.v2Pos.X)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)16);
+                                xOwner.xRenderComponent.SwitchAnimation(16);
                             }
                             else
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)17);
+                                xOwner.xRenderComponent.SwitchAnimation(17);
                             }
                         }
                         else
                         {
                             if (xOwner.byAnimationDirection == 1)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(18));
+                                xOwner.xRenderComponent.SwitchAnimation(18);
                             }
                             else
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(19));
+                                xOwner.xRenderComponent.SwitchAnimation(19);
                             }
                             SendClientInstruction(1); // The cat is "chillin"
                             enCurrentAction = Action.Chillin;
@@ -946,7 +946,7 @@ namespace Behaviours
             }
             else if (enCurrentAction == Action.GoToSandie)
             {
-                if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 10, 11)) return;
+                if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 10, 11)) return;
 
                 Vector2 v2DirectionVector = Utility.Normalize(v2TargetPos - xOwner.xTransform.v2Pos);
 
@@ -961,7 +961,7 @@ namespace Behaviours
                     enCurrentAction = Action.Done;
                     iCounter = 0;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)4);
+                    xOwner.xRenderComponent.SwitchAnimation(4);
 
                     // Only the host raises the story trigger so it fires once. Clients only play
                     // the arrival animation.

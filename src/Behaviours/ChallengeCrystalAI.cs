@@ -89,7 +89,7 @@ namespace Behaviours
                 SortedAnimated xEff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Center,
                     eff,
                     v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f),
-                    35 + (int)(25 * r), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    35 + (int)(25 * r), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 // Lifts the shards to the crystal's own height so they do not spawn at ground
                 // level.
                 xEff.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;

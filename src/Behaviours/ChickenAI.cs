@@ -103,7 +103,7 @@ namespace Behaviours
             {
                 xOwner.xAttackPhase.xStats.iBaseDamage = 15;
                 xOwner.xAttackPhase.xStats.fKnockBack = 15;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(byte)SoG.Program.GetTheGame().randomInLogic.Next(2), SoG.Animation.CancelOptions.RestartIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation((byte)SoG.Program.GetTheGame().randomInLogic.Next(2), SoG.Animation.CancelOptions.RestartIfPlaying);
                 bInited = true;
             }
 
@@ -303,7 +303,7 @@ namespace Behaviours
 
                 SoG.SortedAnimated xSndEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(
                     v2Pos, enEffect, v2Dir * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fBirdiness), 25,
-                    0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated;
+                    0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
 
                 // Feathers start at the chicken's current height so an airborne chicken sheds them
                 // in the air.

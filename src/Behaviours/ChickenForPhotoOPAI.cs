@@ -46,7 +46,7 @@ namespace Behaviours
                 // The counter goes back to 0 here, which keeps it in the range 0 to 112.
                 // RestartIfPlaying then forces the base animation back to its first frame.
                 iCounter = 0;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)a, Animation.CancelOptions.RestartIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(a, Animation.CancelOptions.RestartIfPlaying);
             }
         }
     }

@@ -74,7 +74,7 @@ namespace Behaviours
 
 				v2NormalizedDir *= fPowerFactor;
 				Kill();
-				SendClientInstruction((byte)0);
+				SendClientInstruction(0);
 			}
 		}
 
@@ -212,11 +212,11 @@ namespace Behaviours
 			// Hitting the locked target makes the counter jump to 100, which brings the 120-frame
 			// charge end closer. Clients get instruction 6 and apply the same jump plus half their
 			// delay, because they run behind.
-			if (xChargeAP != null && (object)xBaseStats.xOwner == (object)xPlayerLockedOnto)
+			if (xChargeAP != null && xBaseStats.xOwner == xPlayerLockedOnto)
 			{
 				if (iCounter < 100)
 					iCounter = 100;
-				SendClientInstruction((byte)6);
+				SendClientInstruction(6);
 			}
 		}
 
@@ -277,7 +277,7 @@ namespace Behaviours
 				enCurrentAction = Action.ChargeImpact_NoStun;
 				iCounter = 0;
 
-				SendClientInstruction((byte)2, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+				SendClientInstruction(2, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
 			}
 			else
 			{
@@ -285,7 +285,7 @@ namespace Behaviours
 				enCurrentAction = Action.Stunned;
 				iCounter = 0;
 
-				SendClientInstruction((byte)3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+				SendClientInstruction(3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
 
 				Program.game.xSoundSystem.PlayCue("Crabby_FlippedOver", xOwner.xTransform);
 
@@ -547,7 +547,7 @@ namespace Behaviours
 							if (bIsElite == true)
 								xOwner.xRenderComponent.fAnimationTimeWarp = 1.5f;
 
-							SendClientInstruction((byte)4, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, xOwner.xRenderComponent.iActiveAnimation);
+							SendClientInstruction(4, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, xOwner.xRenderComponent.iActiveAnimation);
 						}
 						else
 						{
@@ -617,7 +617,7 @@ namespace Behaviours
 				// This ramps from 0 to 1 over 30 frames. It lowers the sprite from -110 toward +10
 				// and fades in and grows the shadow. On frame 30 the offset snaps to 0 and the
 				// shadow is removed.
-				float shadowLerpController = (float)iCounter / (float)limit2;
+				float shadowLerpController = iCounter / (float)limit2;
 				if (shadowLerpController > 1)
 					shadowLerpController = 1;
 
@@ -667,9 +667,9 @@ namespace Behaviours
 				// step, but never less than 30. The time warp scales the animation to fit.
 				// Example: elite on difficulty 2 gives 100 - 40 - 20 = 40 frames at warp 2.5.
 				iMaxCounter = Math.Max(30, iMaxCounter);
-				xOwner.xRenderComponent.fAnimationTimeWarp = 100.0f / (float)iMaxCounter;
+				xOwner.xRenderComponent.fAnimationTimeWarp = 100.0f / iMaxCounter;
 				if (iCounter < iMaxCounter && xPlayerLockedOnto != null &&
-					Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 16, 19))
+					Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 16, 19))
 				{
 					float fPassedTicks = xOwner.xRenderComponent.fPassedTicks;
 					Vector2 v2Dir = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos);
@@ -701,7 +701,7 @@ namespace Behaviours
 					}
 					Program.game.xSoundSystem.PlayCue("Crabby_Run", xOwner.xTransform);
 
-					SendClientInstruction((byte)1, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y);
+					SendClientInstruction(1, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y);
 				}
 			}
 			else if (enCurrentAction == Action.ChargeRun)
@@ -775,7 +775,7 @@ namespace Behaviours
 			}
 			else if (enCurrentAction == Action.ChargeImpact_NoStun)
 			{
-				if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 24, 27) &&
+				if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 24, 27) &&
 					Utility.IsWithinRange(xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame, 0, 8))
 				{
 					xOwner.xTransform.v2Pos += v2RandMoveDir;
@@ -792,7 +792,7 @@ namespace Behaviours
 			}
 			else if (enCurrentAction == Action.Stunned)
 			{
-				if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 28, 31) &&
+				if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 28, 31) &&
 					Utility.IsWithinRange(xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame, 0, 5))
 				{
 					xOwner.xTransform.v2Pos += v2RandMoveDir;

@@ -105,7 +105,7 @@ namespace Behaviours
                 xShieldedEnemy = null;
             }
             if (xShieldEffect != null)
-                (xShieldEffect.xRenderComponent as SoG.AnimatedRenderComponent).SwitchAnimation((ushort)2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                (xShieldEffect.xRenderComponent as SoG.AnimatedRenderComponent).SwitchAnimation(2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             if (xSlowThingy != null)
                 xSlowThingy.Disable();
             if (xSparkMos != null)
@@ -145,7 +145,7 @@ namespace Behaviours
             bGonnaDie = true;
             InterruptAll();
             xOwner.xCollisionComponent.DeactivateGroup(SoG.CollisionComponent.ColliderGroup.Combat);
-            xOwner.xRenderComponent.SwitchAnimation((ushort)10002, SoG.Animation.CancelOptions.IgnoreIfPlaying);                
+            xOwner.xRenderComponent.SwitchAnimation(10002, SoG.Animation.CancelOptions.IgnoreIfPlaying);                
         }
 
         public override void OnAttackHit(SoG.AttackCollisionData xAtColData, SoG.BaseStats xBaseStats)
@@ -154,7 +154,7 @@ namespace Behaviours
             {
                 if (SoG.Program.GetTheGame().bEffectsOn)
                 {
-                    SoG.IEffect xEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(xAtColData.v2PointOfImpact, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                    SoG.IEffect xEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(xAtColData.v2PointOfImpact, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     xEffect.xRenderComponent.xTransform = xBaseStats.xOwner.xTransform;
                     xEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -10);
@@ -197,7 +197,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 1)
             {
-                xColorChangeEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ChangeColor, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                xColorChangeEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ChangeColor, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                 xColorChangeEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 xColorChangeEffect.xRenderComponent.xTransform = xOwner.xTransform;
             }
@@ -209,11 +209,11 @@ namespace Behaviours
                     xConnectedBeamCrystal = SoG.Program.GetTheGame().dixEnemyList[usBeamCrystalID].xBehaviour as CrystalAI;
                     enCurrentAction = CrystalAction.BeamFiring;
                     iNextHardUpdate = 400; 
-                    xSparkMos = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(-100, -100), SoG.SortedAnimated.SortedAnimatedEffects.FatSpark, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                    xSparkMos = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(-100, -100), SoG.SortedAnimated.SortedAnimatedEffects.FatSpark, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                     xSparkMos.xRenderComponent.fVirtualHeight += 20f;
                     
                     iBeamCounter = 0;
-                    xBeamEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_Beam(xOwner, xConnectedBeamCrystal.xOwner, xOwner.xRenderComponent.fVirtualHeight, -27, "Sprites/Monster/Temple/Crystal/Beam/")) as SoG.Effect_Beam;
+                    xBeamEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_Beam(xOwner, xConnectedBeamCrystal.xOwner, xOwner.xRenderComponent.fVirtualHeight, -27, "Sprites/Monster/Temple/Crystal/Beam/"));
                     StartBeamSound();
                     xConnectedBeamCrystal.StartBeamSound();
                 }
@@ -297,11 +297,11 @@ namespace Behaviours
                         xConnectedBeamCrystal = SoG.Program.GetTheGame().dixEnemyList[usltherID].xBehaviour as CrystalAI;
                         enCurrentAction = CrystalAction.BeamFiring;
                         iNextHardUpdate = 400;
-                        xSparkMos = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(-100, -100), SoG.SortedAnimated.SortedAnimatedEffects.FatSpark, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                        xSparkMos = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(-100, -100), SoG.SortedAnimated.SortedAnimatedEffects.FatSpark, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         xSparkMos.xRenderComponent.fVirtualHeight += 20f;
 
                         iBeamCounter = 0;
-                        xBeamEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_Beam(xOwner, xConnectedBeamCrystal.xOwner, xOwner.xRenderComponent.fVirtualHeight, -27, "Sprites/Monster/Temple/Crystal/Beam/")) as SoG.Effect_Beam;
+                        xBeamEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_Beam(xOwner, xConnectedBeamCrystal.xOwner, xOwner.xRenderComponent.fVirtualHeight, -27, "Sprites/Monster/Temple/Crystal/Beam/"));
                         SetFastMode(true);
                     }
                 }
@@ -310,7 +310,7 @@ namespace Behaviours
                     if (SoG.Program.GetTheGame().dixEnemyList.ContainsKey(usltherID))
                     {
                         xShieldedEnemy = SoG.Program.GetTheGame().dixEnemyList[usltherID];
-                        xShieldEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ShieldEffect, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                        xShieldEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ShieldEffect, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         xShieldEffect.xRenderComponent.fVirtualHeight += xShieldedEnemy.xRenderComponent.fVirtualHeight;
                         xShieldEffect.xRenderComponent.xTransform = xShieldedEnemy.xTransform;
                     }
@@ -362,14 +362,14 @@ namespace Behaviours
                 {
                     enCurrentAction = CrystalAction.BeamFiring;
                     iNextHardUpdate = 400;
-                    xSparkMos = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(-100, -100), SoG.SortedAnimated.SortedAnimatedEffects.FatSpark, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                    xSparkMos = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(new Vector2(-100, -100), SoG.SortedAnimated.SortedAnimatedEffects.FatSpark, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                     xSparkMos.xRenderComponent.fVirtualHeight += 20f;
 
                     iBeamCounter = 0;
 
                     // Clients create their own spark, beam and sounds from instruction 2 carrying
                     // the partner's ID.
-                    SendClientInstruction((byte)2, //do beam
+                    SendClientInstruction(2, //do beam
                                                   new float[] { 
                                                   xConnectedBeamCrystal.xOwner.iID 
                                                  });
@@ -378,7 +378,7 @@ namespace Behaviours
 
                     // Resets the timer that decides when the beam times out in OnUpdate.
                     iCounter = 0;
-                    xBeamEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_Beam(xOwner, xConnectedBeamCrystal.xOwner, xOwner.xRenderComponent.fVirtualHeight, -27, "Sprites/Monster/Temple/Crystal/Beam/")) as SoG.Effect_Beam;
+                    xBeamEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_Beam(xOwner, xConnectedBeamCrystal.xOwner, xOwner.xRenderComponent.fVirtualHeight, -27, "Sprites/Monster/Temple/Crystal/Beam/"));
                     SetFastMode(true);
                     StartBeamSound();
                     xConnectedBeamCrystal.StartBeamSound();
@@ -398,15 +398,15 @@ namespace Behaviours
             {
                 if (enCrystalColor == CrystalColor.Blue)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)100);
+                    xOwner.xRenderComponent.SwitchAnimation(100);
                 }
                 else if (enCrystalColor == CrystalColor.Green)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)0);
+                    xOwner.xRenderComponent.SwitchAnimation(0);
                 }
                 else if (enCrystalColor == CrystalColor.Purple)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)200);
+                    xOwner.xRenderComponent.SwitchAnimation(200);
                 }
             }
             else if (xIns.xEvent.afAlterableValues[0] == 3)
@@ -453,7 +453,7 @@ namespace Behaviours
             
             xSpell.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight + 40f;
 
-            xSpell.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xSpell.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
         }
         /// <summary>
@@ -481,7 +481,7 @@ namespace Behaviours
                 SetFastMode(false);
                 bIsTargetedByCrystal = false;
                 enCurrentAction = CrystalAction.Chillin;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 StopBeamSound();
 
             }
@@ -490,7 +490,7 @@ namespace Behaviours
         public void CreateSlow(Vector2 v2Position)
         {
             xSlowThingy = SoG.Program.GetTheGame()._EntityMaster_AddDynamicEnvironment((SoG.DynamicEnvironmentCodex.ObjectTypes)378, v2Position, xOwner.xRenderComponent.fVirtualHeight, xOwner.xCollisionComponent.ibitCurrentColliderLayer) as SoG.CrystalForceField;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)201, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(201, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
             enCurrentAction = CrystalAction.Slow_Startup;
             iSlowCounter = 0;
@@ -513,8 +513,8 @@ namespace Behaviours
             if (enCurrentAction != CrystalAction.BeamFiring)
                 xOtherCrystal.enCurrentAction = CrystalAction.ReceivingBeam;
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)1, SoG.Animation.CancelOptions.IgnoreIfPlaying);
-            xOtherCrystal.xOwner.xRenderComponent.SwitchAnimation((ushort)1, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(1, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOtherCrystal.xOwner.xRenderComponent.SwitchAnimation(1, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             xOtherCrystal.bIsTargetedByCrystal = true;
             xOtherCrystal.v2RandMoveDir = SoG.Utility.RandomizeVector2Direction(SoG.Program.GetTheGame().randomInLogic);
         }
@@ -539,9 +539,9 @@ namespace Behaviours
                 return;
             }
 
-            SendClientInstruction((byte)1);
+            SendClientInstruction(1);
 
-            xColorChangeEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ChangeColor, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+            xColorChangeEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ChangeColor, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             xColorChangeEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
             xColorChangeEffect.xRenderComponent.xTransform = xOwner.xTransform;
             xColorChangeEffect.xTransform = xOwner.xTransform;
@@ -567,7 +567,7 @@ namespace Behaviours
                 xShieldedEnemy = null;
             }
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)100, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(100, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             enCurrentAction = CrystalAction.ChooseColor;
             
         }
@@ -687,7 +687,7 @@ namespace Behaviours
                                 }
                                 xShieldedEnemy = xEnemy;
                                 enCurrentAction = CrystalAction.Shield_Startup;
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)101, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                                xOwner.xRenderComponent.SwitchAnimation(101, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                                 break;
                             }
                         }
@@ -792,11 +792,11 @@ namespace Behaviours
                 if (iNextHardUpdate == 8)
                 {
                     if (enCurrentAction == CrystalAction.ColorChange_Blue)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)100, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(100, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     else if (enCurrentAction == CrystalAction.ColorChange_Purple)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)200, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(200, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     else if (enCurrentAction == CrystalAction.ColorChange_Green)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (iNextHardUpdate <= 0)
                 {
@@ -817,7 +817,7 @@ namespace Behaviours
                 if (xSlowThingy == null)
                 {
                     enCurrentAction = CrystalAction.Chillin;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)200, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(200, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
@@ -838,7 +838,7 @@ namespace Behaviours
                 if (xSlowThingy != null && iSlowCounter >= 400)
                 {
                     enCurrentAction = CrystalAction.ChooseColor;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)203, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(203, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     iCounter = 0;
                     xSlowThingy.Disable();
                     xSlowThingy = null;
@@ -903,7 +903,7 @@ namespace Behaviours
                 {
                     enCurrentAction = CrystalAction.ChooseColor;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     SetFastMode(false);
                     if (xSparkMos != null)
                     {
@@ -922,7 +922,7 @@ namespace Behaviours
                 if (xConnectedBeamCrystal.xOwner.bToBeDestroyed)
                 {
                     enCurrentAction = CrystalAction.Chillin;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     xConnectedBeamCrystal = null;
                     SendClientInstruction(3); //end beam
                     SetFastMode(false);
@@ -963,7 +963,7 @@ namespace Behaviours
                 {
                     enCurrentAction = CrystalAction.ChooseColor;
                     iCounter = 0;                    
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
                     if (xConnectedBeamCrystal != null)
                     {
@@ -1047,10 +1047,10 @@ namespace Behaviours
 
         void CreateShieldEffect()
         {
-            xShieldEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ShieldEffect, (SoG.RenderMaster.SubRenderLayer)SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+            xShieldEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_ShieldEffect, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             // Positions the shield effect relative to the shielded enemy's approximate centre,
             // shifted by 19 units.
-            xShieldEffect.xRenderComponent.v2OffsetRenderPos.Y = (float)-(-xShieldedEnemy.xEnemyDescription.v2ApproximateOffsetToMid.Y - 19);
+            xShieldEffect.xRenderComponent.v2OffsetRenderPos.Y = -(-xShieldedEnemy.xEnemyDescription.v2ApproximateOffsetToMid.Y - 19);
             SoG.Program.game._EntityMaster_AddWatcher(new Watchers.TrackRenderOffsetWithEnemy(xShieldEffect.xRenderComponent, xShieldedEnemy), true);
             xShieldEffect.xRenderComponent.fVirtualHeight += xShieldedEnemy.xRenderComponent.fVirtualHeight;
             xShieldEffect.xRenderComponent.xTransform = xShieldedEnemy.xTransform;
@@ -1064,10 +1064,10 @@ namespace Behaviours
         {
             xShieldedEnemy.xBaseStats.bUltimateGuard = true;                
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)102, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(102, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             CreateShieldEffect();
             enCurrentAction = CrystalAction.Shield_Active;
-            SendClientInstruction((byte)0, 
+            SendClientInstruction(0, 
                                                   new float[] { 
                                                   xShieldedEnemy.iID 
                                                  });

@@ -103,7 +103,7 @@ namespace Behaviours
                 }
                 v2FlyDir *= fModProyectil;
                 Kill(v2FlyDir);
-                SendClientInstruction((byte)0, v2FlyDir.X, v2FlyDir.Y);
+                SendClientInstruction(0, v2FlyDir.X, v2FlyDir.Y);
             }
         }
         public void Kill(Vector2 v2FlyDir)
@@ -233,15 +233,15 @@ namespace Behaviours
                     // span. For example, at (200, 458) moving (0.6, -0.8), the distance is 100 /
                     // 0.8 = 125 and the landing x is 275, which lies in 250–284, so the beetle is
                     // re-aimed at (290, 358).
-                    float fVerticalDif = xOwner.xTransform.v2Pos.Y - (float)358;
+                    float fVerticalDif = xOwner.xTransform.v2Pos.Y - 358;
                     float distance = fVerticalDif / Math.Abs(v2RandMoveDir.Y);
                     float xLanding = v2RandMoveDir.X * distance + xOwner.xTransform.v2Pos.X;
                     float fSpace = 34;
-                    if (xLanding >= (float)284 - fSpace && xLanding <= (float)284)
+                    if (xLanding >= 284 - fSpace && xLanding <= 284)
                     {
                         v2RandMoveDir = Utility.Normalize(new Vector2(290, 358) - xOwner.xTransform.v2Pos);
                     }
-                    else if (xLanding >= (float)356 && xLanding <= (float)356 + fSpace)
+                    else if (xLanding >= 356 && xLanding <= 356 + fSpace)
                     {
                         v2RandMoveDir = Utility.Normalize(new Vector2(347, 358) - xOwner.xTransform.v2Pos);
                     }
@@ -263,7 +263,7 @@ namespace Behaviours
             if (SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Server)
             {
                 // The bounce index is sent as a float. This is exact for every ushort value.
-                SendClientInstruction((byte)4, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, (float)iNumberOfBounces);
+                SendClientInstruction(4, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, iNumberOfBounces);
             }
         }
         public override void OnAttackHit(SoG.AttackCollisionData xAtColData, SoG.BaseStats xBaseStats)
@@ -340,7 +340,7 @@ namespace Behaviours
                         v2RandMoveDir = Utility.RadiansToVector2(fReturnAngle);
                         // Sends the raw charge count, which is below 100, so the client plays the
                         // wall-bounce sound rather than the hit sound.
-                        SendClientInstruction((byte)3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, (float)iBounced);
+                        SendClientInstruction(3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, iBounced);
                     }
                 }
             }
@@ -405,7 +405,7 @@ namespace Behaviours
                     iNextHardUpdate = 60;
                     return;
                 }
-                else if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 16, 19))
+                else if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 16, 19))
                 {
                     // Any non-negative breaking power knocks the beetle away from the attacker and
                     // grants 4 super-bounce charges.
@@ -415,15 +415,15 @@ namespace Behaviours
                         v2RandMoveDir = Utility.Normalize(xOwner.xTransform.v2Pos - v2Origin);
                         if (xCrystal != null && v2RandMoveDir.Y < 0)
                         {
-                            float fVerticalDif = xOwner.xTransform.v2Pos.Y - (float)358;
+                            float fVerticalDif = xOwner.xTransform.v2Pos.Y - 358;
                             float distance = fVerticalDif / Math.Abs(v2RandMoveDir.Y);
                             float xLanding = v2RandMoveDir.X * distance + xOwner.xTransform.v2Pos.X;
                             float fSpace = 60;
-                            if (xLanding >= (float)284 - fSpace && xLanding <= (float)284)
+                            if (xLanding >= 284 - fSpace && xLanding <= 284)
                             {
                                 v2RandMoveDir = Utility.Normalize(new Vector2(290, 358) - xOwner.xTransform.v2Pos);
                             }
-                            else if (xLanding >= (float)356 && xLanding <= (float)356 + fSpace)
+                            else if (xLanding >= 356 && xLanding <= 356 + fSpace)
                             {
                                 v2RandMoveDir = Utility.Normalize(new Vector2(347, 358) - xOwner.xTransform.v2Pos);
                             }
@@ -443,7 +443,7 @@ namespace Behaviours
                         // Adding 100 marks the redirect as a crystal hit. For example, 4 charges
                         // are sent as 104, and the client decodes that to 4 charges plus the hit
                         // sound.
-                        SendClientInstruction((byte)3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, (float)iBounced + 100);
+                        SendClientInstruction(3, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, (float)iBounced + 100);
                     }
                     else
                     {
@@ -609,10 +609,10 @@ namespace Behaviours
                 {
                     // This gives a random angle within a half-turn, so dust goes to one side of
                     // the beetle only.
-                    float fAngle = (float)Math.PI * (float)q + (float)CAS.RandomInVisual.NextDouble() * (float)Math.PI;
+                    float fAngle = (float)Math.PI * q + (float)CAS.RandomInVisual.NextDouble() * (float)Math.PI;
                     Vector2 v2Dir = Utility.RadiansToVector2(fAngle);
                     float fRan1 = (float)CAS.RandomInVisual.NextDouble();
-                    SoG._Effect_MovingAnimated xChunk = Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2Dir * (1.2f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 1.25f)), 20 + (int)((float)5 * fRan1), 10, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG._Effect_MovingAnimated;
+                    SoG._Effect_MovingAnimated xChunk = Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2Dir * (1.2f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 1.25f)), 20 + (int)(5 * fRan1), 10, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                     xChunk.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight - 10f;
                     (xChunk.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                     xChunk.fRotationMod = (float)CAS.RandomInVisual.NextDouble() * 0.5f - 0.25f;
@@ -645,7 +645,7 @@ namespace Behaviours
             }
             // Sent on every spin end, including ones triggered on a client. Only host-sent
             // instructions reach clients.
-            SendClientInstruction((byte)2, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+            SendClientInstruction(2, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
         }
 
 		public void SetSpinColliders(bool bInSpin)
@@ -726,7 +726,7 @@ namespace Behaviours
                         // base 1.9 and a delay of 5 give 2 − 0.5 × 0.5 = 1.75.
                         fMaxMoveSpeedFlatAdd = 2f - Math.Min(10, CAS.FrameDelayOfWorstClient) / 10f * fSpeedAboveBase;
                     }
-                    SendClientInstruction((byte)1, new float[] { iSpinsLeft, v2RandMoveDir.X, v2RandMoveDir.Y, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, fMaxMoveSpeedFlatAdd });
+                    SendClientInstruction(1, new float[] { iSpinsLeft, v2RandMoveDir.X, v2RandMoveDir.Y, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, fMaxMoveSpeedFlatAdd });
                 }
                 #endregion
             }
@@ -780,31 +780,31 @@ namespace Behaviours
                 Vector2 v2Pos = xOwner.xTransform.v2Pos;
                 // Five shards fan out around the fling direction: one straight ahead at up to 3×
                 // speed, and four rotated ±0.2–0.6 and ±0.5–0.9 radians at up to 2× speed.
-                _Effect_MovingAnimatedWithCollision xSparks1 = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(0, -0), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, v2RandMoveDir * 3 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
+                _Effect_MovingAnimatedWithCollision xSparks1 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(0, -0), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, v2RandMoveDir * 3 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
                 xSparks1.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                 xSparks1.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, xSparks1.xTransform, 10f, xSparks1));
                 xSparks1.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
                 xSparks1.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
                 xSparks1.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + ((float)CAS.RandomInVisual.NextDouble() * 1.1f);
-                _Effect_MovingAnimatedWithCollision xSparks2 = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, 0.2f + 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
+                _Effect_MovingAnimatedWithCollision xSparks2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, 0.2f + 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
                 xSparks2.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                 xSparks2.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, xSparks2.xTransform, 10f, xSparks2));
                 xSparks2.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
                 xSparks2.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
                 xSparks2.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + ((float)CAS.RandomInVisual.NextDouble() * 1.1f);
-                _Effect_MovingAnimatedWithCollision xSparks3 = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, -0.2f - 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
+                _Effect_MovingAnimatedWithCollision xSparks3 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, -0.2f - 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
                 xSparks3.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                 xSparks3.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, xSparks3.xTransform, 10f, xSparks3));
                 xSparks3.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
                 xSparks3.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
                 xSparks3.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + ((float)CAS.RandomInVisual.NextDouble() * 1.1f);
-                _Effect_MovingAnimatedWithCollision xSparks4 = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, 0.5f + 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
+                _Effect_MovingAnimatedWithCollision xSparks4 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, 0.5f + 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
                 xSparks4.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                 xSparks4.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, xSparks4.xTransform, 10f, xSparks4));
                 xSparks4.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
                 xSparks4.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
                 xSparks4.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + ((float)CAS.RandomInVisual.NextDouble() * 1.1f);
-                _Effect_MovingAnimatedWithCollision xSparks5 = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, -0.5f - 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
+                _Effect_MovingAnimatedWithCollision xSparks5 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(v2Pos + new Vector2(4, -2), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal, (Utility.RotateDirectionVector(v2RandMoveDir, -0.5f - 0.4f * (float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + ((float)CAS.RandomInVisual.NextDouble() * 0.4f)), 200, 0, 1));
                 xSparks5.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                 xSparks5.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, xSparks5.xTransform, 10f, xSparks5));
                 xSparks5.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
@@ -837,7 +837,7 @@ namespace Behaviours
         public override void OnClientUpdate()
         {
             // The movement cue belongs only to the walking animations 4–7.
-            if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 4, 7) && cueMovementSound != null)
+            if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 4, 7) && cueMovementSound != null)
             {
                 //Just in case
                 cueMovementSound.Stop();
@@ -893,7 +893,7 @@ namespace Behaviours
         }
 		public override void OnUpdate()
 		{
-            if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 4, 7) && cueMovementSound != null)
+            if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 4, 7) && cueMovementSound != null)
             {
                 //Just in case
                 cueMovementSound.Stop();
@@ -992,7 +992,7 @@ namespace Behaviours
                             if (CAS.RandomInLogic.Next(5) <= 2)
                             {
                                 v2RandMoveDir = Vector2.Zero;
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                                xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                             }
                             else
                             {

@@ -49,13 +49,13 @@ namespace Behaviours
 				iSpellCastEffectCounter = 1;
 				Dictionary<ushort, Animation> dictionary = new Dictionary<ushort, Animation>();
 				dictionary[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Gauntlet/SpellcastEffect/Triangle"), new Vector2(29f, 54f), 4, 9, 58, 58, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
-				((SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary))).xRenderComponent.fVirtualHeight = 15f;
+                Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary)).xRenderComponent.fVirtualHeight = 15f;
 			}
 			else
 			{
 				Dictionary<ushort, Animation> dictionary2 = new Dictionary<ushort, Animation>();
 				dictionary2[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Gauntlet/SpellcastEffect/Circle"), new Vector2(29f, 54f), 4, 8, 58, 58, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false);
-				((SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary2))).xRenderComponent.fVirtualHeight = -7f;
+                Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dictionary2)).xRenderComponent.fVirtualHeight = -7f;
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace Behaviours
 						break;
 					}
 					Vector2 v2Pos = new Vector2(i, j) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 5f;
-					SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimation)) as SortedAnimated;
+					SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimation));
 					Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(sortedAnimated.xRenderComponent, 15, iDuration + CAS.RandomInVisual.Next(20), sortedAnimated), false);
 					sortedAnimated.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
 				}
@@ -170,7 +170,7 @@ namespace Behaviours
 			liLanes.Add(iLaneCount - 1);
 			// About 85% of the rows become lanes, with the two edge rows counted in that share;
 			// with 7 rows that is (int)(5.95) - 2 = 3 extra random rows.
-			int iLanesToAdd = (int)((float)iLaneCount * 0.85f);
+			int iLanesToAdd = (int)(iLaneCount * 0.85f);
 			iLanesToAdd -= 2;
 			List<int> liFreeLanes = new List<int>();
 			for (int i = 1; i < iLaneCount - 1; i++)
@@ -264,7 +264,7 @@ namespace Behaviours
 		{
 			for (int i = 0; i < 10; i++)
 			{
-				_Effect_MovingAnimated xHeart = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12));
+				_Effect_MovingAnimated xHeart = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12));
 				xHeart.xRenderComponent.fScale = 0.4f;
 			}
 			Program.game.xSoundSystem.PlayCue("DalbedexPlotting", xOwner.xTransform.v2Pos);
@@ -396,7 +396,7 @@ namespace Behaviours
 			float fTargetDistance = 30f;
 			// The extra retarget delay follows the worst client's lag at 80%, capped at 10 frames.
 			// For example, a 15-frame delay gives 10, and a 5-frame delay gives 4.
-			int iMaximumExtraDelay = (int)Math.Min(10f, (float)CAS.FrameDelayOfWorstClient * 0.8f);
+			int iMaximumExtraDelay = (int)Math.Min(10f, CAS.FrameDelayOfWorstClient * 0.8f);
 			// Retargets rise with difficulty from 2 and are capped at 4.
 			int iMaxRetargets = Math.Min(2 + CAS.DifficultySetting, 4);
 			_EnemySpells_BallSparkSpark xSpark = (_EnemySpells_BallSparkSpark)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_BallSpark, xOwner, xAmaletFlyW.RenderedPosition, true, new float[6] { fMaxVelocity, fTargetDistance, fDir, iMaximumExtraDelay, iMaxRetargets, 100f });
@@ -463,7 +463,7 @@ namespace Behaviours
 			xMeteor.xRenderComponent.fVirtualHeight = 0f;
 			xMeteor.xRenderComponent.bReSortHeight = true;
 			xMeteor.Setup();
-			xMeteor.iBurnDamage = (int)((float)iBaseDamage * 0.75f);
+			xMeteor.iBurnDamage = (int)(iBaseDamage * 0.75f);
 			// The dependency record is registered in lxActiveFires so ice placed later can put the
 			// fire out. FiresAdded runs through it when the fire appears.
 			xMeteor.xDependencyDeclaration = new _EnemySpells_ZhamlaMeteorInstance.Dependencies();

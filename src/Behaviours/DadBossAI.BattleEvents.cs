@@ -212,7 +212,7 @@ namespace Behaviours
             }
             if (this.iGetHitGruntCooldown <= 0)
             {
-                CAS.SoundSystem.PlayCue("Dad_Damaged", ((IEntity)this.xOwner).xTransform);
+                CAS.SoundSystem.PlayCue("Dad_Damaged", xOwner.xTransform);
                 // The next grunt waits a random 45 to 104 ticks, so grunts don't stack when hits
                 // come fast.
                 this.iGetHitGruntCooldown = 45 + CAS.RandomInVisual.Next(60);

@@ -90,7 +90,7 @@ namespace Behaviours
             // Artifacts are first placed at x + 10000, far from the play area; their watchers set
             // the real positions relative to the boss. The added vector is the position inside
             // that offset space.
-            xArtifact_Gauntlet = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(301, 209), 0, dAnimations));
+            xArtifact_Gauntlet = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(301, 209), 0, dAnimations));
             // Artifacts must outlive their clamped animations, so end-of-animation destruction is
             // turned off.
             xArtifact_Gauntlet.bDestroyAtEnd = false;
@@ -107,7 +107,7 @@ namespace Behaviours
             dAnimations[60] = new Animation(60, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Amalet/Fall"), new Vector2(9f, 41f), 4, 1, 19, 48, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
             dAnimations[61] = new Animation(61, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Amalet/Fall"), new Vector2(9f, 41f), 4, 15, 19, 48, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{ new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 2))});
 
-            xArtifact_Amulet = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(338f, 208f), 0, dAnimations));
+            xArtifact_Amulet = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(338f, 208f), 0, dAnimations));
             xArtifact_Amulet.bDestroyAtEnd = false;
             xArtifact_Amulet.xRenderComponent.fVirtualHeight = 20f;
 #endregion
@@ -132,7 +132,7 @@ namespace Behaviours
             dAnimations[60] = new Animation(60, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Crown/Fall"), new Vector2(9f, 45f), 4, 1, 26, 50, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
             dAnimations[61] = new Animation(61, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Crown/Fall"), new Vector2(9f, 45f), 4, 15, 26, 50, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[1]{ new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 2))});
 
-            xArtifact_Crown = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(320, 205), 0, dAnimations));
+            xArtifact_Crown = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(320, 205), 0, dAnimations));
             xArtifact_Crown.bDestroyAtEnd = false;
             xArtifact_Crown.xRenderComponent.fVirtualHeight = 10f;
 #endregion
@@ -145,7 +145,7 @@ namespace Behaviours
             // for the other artifacts, leaves it looking unchanged.
             dAnimations[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/RevealScene/Levitate/Artifacts/Braazlet/Idle"), new Vector2(4f, 4f), 4, 1, 8, 8, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-            xArtifact_Bracelet = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(0f, -2f), 0, dAnimations));
+            xArtifact_Bracelet = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(10000, 0f) + new Vector2(0f, -2f), 0, dAnimations));
             xArtifact_Bracelet.bDestroyAtEnd = false;
             // The Bracelet uses a render offset instead of fVirtualHeight to draw 30 units above
             // its transform.
@@ -245,7 +245,7 @@ namespace Behaviours
             }
 
             // The Sword is the only artifact placed at the boss's own position at creation time.
-            xArtifact_Sword = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + new Vector2(10, 0f), 0, dAnimations));
+            xArtifact_Sword = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + new Vector2(10, 0f), 0, dAnimations));
             xArtifact_Sword.bDestroyAtEnd = false;
             xArtifact_Sword.xRenderComponent.v2OffsetRenderPos = new Vector2(0f, -10f);
             xArtifact_Sword.xRenderComponent.AsAnimated().SwitchAnimation(1);

@@ -131,19 +131,19 @@ namespace Behaviours
 							this.xBrandFlyW.xArc.fAlpha = 1f;
 							if (iAxis == 0)
 							{
-								this.xBrandFlyW.xArc.SwitchAnimation((ushort)19);
+								this.xBrandFlyW.xArc.SwitchAnimation(19);
 							}
 							else if (iAxis == 1)
 							{
-								this.xBrandFlyW.xArc.SwitchAnimation((ushort)10);
+								this.xBrandFlyW.xArc.SwitchAnimation(10);
 							}
 							else if (iAxis == 2)
 							{
-								this.xBrandFlyW.xArc.SwitchAnimation((ushort)13);
+								this.xBrandFlyW.xArc.SwitchAnimation(13);
 							}
 							else if (iAxis == 3)
 							{
-								this.xBrandFlyW.xArc.SwitchAnimation((ushort)16);
+								this.xBrandFlyW.xArc.SwitchAnimation(16);
 							}
 							this.xOwner.xTransform.SetBoth(v2DadPos);
 							this.xCrownFlyW.xArc.fAlpha = 1f;
@@ -233,7 +233,7 @@ namespace Behaviours
 						}
 						this.xOwner.xTransform.SetBoth(v2DadPos);
 
-						this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+						this.xOwner.xRenderComponent.SwitchAnimation(20);
 
 						this.iMainState = 26;
 						this.iCounter = 0;
@@ -256,7 +256,7 @@ namespace Behaviours
 				if (this.iGauntletCounter == 25)
 				{
 					this.iGauntletState = 0;
-					this.xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12);
+					this.xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation(12);
 					this.xGaantletFlyW.fSpeedFactor = 0.05f;
 				}
 			}
@@ -276,8 +276,8 @@ namespace Behaviours
 					
 					if (_magT == "Meteor")
 					{
-						this.xOwner.xRenderComponent.SwitchAnimation((ushort)24);
-						this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation((ushort)24);
+						this.xOwner.xRenderComponent.SwitchAnimation(24);
+						this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation(24);
 						this.xGaantletFlyW.v2CurrentOffsetFromDad = new Vector2(this.xGaantletFlyW.v2DefaultOffset.X + 5, -10f);
 						this.xGaantletFlyW.bBobbing = false;
 
@@ -286,12 +286,12 @@ namespace Behaviours
 					}
                     else if (_magT == "VineSlam")
                     {
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)80);
-                        this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation((ushort)20);
+                        this.xOwner.xRenderComponent.SwitchAnimation(80);
+                        this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation(20);
                     }
 					else if (_magT != "IceSpikes")
 					{
-						this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation((ushort)20);
+						this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation(20);
 					}
 				}
 				// Charge particles start at tick 20 and spawn on even ticks only. The ground
@@ -340,7 +340,7 @@ namespace Behaviours
 						// Strikes land on the player at ticks 60, 80 and 100.
 						if (this.iGauntletCounter >= 60 && this.iGauntletCounter % 20 == 0)
 						{
-							SortedAnimated beer = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xPlayerLockedOnto.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)(CAS.RandomInVisual.NextDouble() * 10.0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_LightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+							SortedAnimated beer = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xPlayerLockedOnto.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)(CAS.RandomInVisual.NextDouble() * 10.0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_LightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 							beer.xRenderComponent.v2Scale.X = 0.25f;
 							beer.xRenderComponent.fAlpha = 0.7f;
 						}
@@ -367,7 +367,7 @@ namespace Behaviours
 					iGauntletStateLength = 110;
 					if (this.iGauntletCounter >= 25)
 					{
-						Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xPlayerLockedOnto.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)(2 + CAS.RandomInVisual.Next(6)), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_ElementalParticle_Air, new Vector2(0f, -1f), 12, 4, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
+						Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xPlayerLockedOnto.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (2 + CAS.RandomInVisual.Next(6)), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_ElementalParticle_Air, new Vector2(0f, -1f), 12, 4, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
                     }
 				}
 				else if (_magT == "Meteor")
@@ -380,7 +380,7 @@ namespace Behaviours
 					bAddExtraAnimationStep = false;
 					if (this.iGauntletCounter == iGauntletStateLength - 12)
 					{
-						this.xOwner.xRenderComponent.SwitchAnimation((ushort)81);
+						this.xOwner.xRenderComponent.SwitchAnimation(81);
 					}
 				}
 				else if (_magT == "IceSpikes")
@@ -401,7 +401,7 @@ namespace Behaviours
 					iGauntletStateLength = 100;
 					if (this.iGauntletCounter == 20)
 					{
-						this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+						this.xOwner.xRenderComponent.SwitchAnimation(20);
 					}
 					// IceSpikes starts its release animation 16 ticks before the end instead of
 					// 12.
@@ -471,7 +471,7 @@ namespace Behaviours
 							return;
 						}
 						Vector2 v2Dir = (Vector2)this.dsoVariables["IceSpikeDir"];
-						this.xGaantletFlyW.xArc.SwitchAnimation((ushort)20);
+						this.xGaantletFlyW.xArc.SwitchAnimation(20);
 						this.xGaantletFlyW.xArc.fAnimationTimeWarp = 2f;
 						this.xGaantletFlyW.xArc.fPassedTicks = 8;
 						this.iGauntletState = 80;
@@ -535,8 +535,8 @@ namespace Behaviours
 						}
 						else if (this.iGauntletState == 32)
 						{
-							this.xOwner.xRenderComponent.SwitchAnimation((ushort)26);
-							this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation((ushort)26);
+							this.xOwner.xRenderComponent.SwitchAnimation(26);
+							this.xGaantletFlyW.xArc.AsAnimated().SwitchAnimation(26);
 							this.xGaantletFlyW.v2CurrentOffsetFromDad = this.xGaantletFlyW.v2DefaultOffset;
 							this.xGaantletFlyW.bBobbing = true;
 							this.xGaantletFlyW.fSpeedFactor = 0.04f;
@@ -747,7 +747,7 @@ namespace Behaviours
 
 					Dictionary<ushort, Animation> anims = new Dictionary<ushort, Animation>();
 					anims[(ushort)CAS.AnimationFrames.General.Idle] = new Animation((ushort)CAS.AnimationFrames.General.Idle, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Gauntlet/LightningPrison"), new Vector2(110, 99), 4, 10, 212, 222, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0] { });
-					SortedAnimated xPrison = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(deathPos, (ushort)CAS.AnimationFrames.General.Idle, anims));
+					SortedAnimated xPrison = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(deathPos, (ushort)CAS.AnimationFrames.General.Idle, anims));
 					xPrison.xRenderComponent.fVirtualHeight = 15;
 					// Instruction 20 sends the spell's position as it stands after any
 					// LightningSpellPosMod move.

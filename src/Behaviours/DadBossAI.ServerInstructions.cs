@@ -191,14 +191,14 @@ namespace Behaviours {
 							// the logic stream that must stay in step with the host.
 							v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 							Vector2 v2ParticlePos = xOwner.xTransform.v2Pos + new Vector2(0f, -10 - 2 * i);
-							_Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ParticlePos + v2Dir * 4f, SortedAnimated.SortedAnimatedEffects._Unique_DragonCutscene_SwordParticle, v2Dir, 20, 4, 1f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+							_Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ParticlePos + v2Dir * 4f, SortedAnimated.SortedAnimatedEffects._Unique_DragonCutscene_SwordParticle, v2Dir, 20, 4, 1f, RenderMaster.SubRenderLayer.Unregistered));
 							// Ten particles shrink from scale 1 to 0.325 in steps of 0.075.
 							xParticle.xRenderComponent.fScale = 1f - i * 0.075f;
 						}
 						for (int j = 0; j < 10; j++) {
 							v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 							Vector2 v2ParticlePos2 = xOwner.xTransform.v2Pos + new Vector2(0f, -30 + 2 * j);
-							_Effect_MovingAnimated xParticle2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ParticlePos2 + v2Dir * 4f, SortedAnimated.SortedAnimatedEffects._Unique_DragonCutscene_SwordParticle, v2Dir, 20, 4, 1f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+							_Effect_MovingAnimated xParticle2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ParticlePos2 + v2Dir * 4f, SortedAnimated.SortedAnimatedEffects._Unique_DragonCutscene_SwordParticle, v2Dir, 20, 4, 1f, RenderMaster.SubRenderLayer.Unregistered));
 							xParticle2.xRenderComponent.fScale = 1f - j * 0.075f;
 						}
 						// Only advances the main state when the teleport arrives during state 10;
@@ -219,14 +219,14 @@ namespace Behaviours {
 							// Removes teleport directions that would land near the arena edge. X
 							// and Y are tested separately, so at most one horizontal and one
 							// vertical direction are dropped and at least two always remain.
-							if (xPlayerLockedOnto.xTransform.v2Pos.X < (float)(recHomeRectangle.Left + 60)) {
+							if (xPlayerLockedOnto.xTransform.v2Pos.X < recHomeRectangle.Left + 60) {
 								liDirections.Remove(3);
-							} else if (xPlayerLockedOnto.xTransform.v2Pos.X > (float)(recHomeRectangle.Right - 60)) {
+							} else if (xPlayerLockedOnto.xTransform.v2Pos.X > recHomeRectangle.Right - 60) {
 								liDirections.Remove(1);
 							}
-							if (xPlayerLockedOnto.xTransform.v2Pos.Y < (float)(recHomeRectangle.Top + 60)) {
+							if (xPlayerLockedOnto.xTransform.v2Pos.Y < recHomeRectangle.Top + 60) {
 								liDirections.Remove(0);
-							} else if (xPlayerLockedOnto.xTransform.v2Pos.Y > (float)(recHomeRectangle.Bottom - 60)) {
+							} else if (xPlayerLockedOnto.xTransform.v2Pos.Y > recHomeRectangle.Bottom - 60) {
 								liDirections.Remove(2);
 							}
 							// Draws from the logic random stream, so every client must reach this

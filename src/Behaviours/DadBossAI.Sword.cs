@@ -447,8 +447,8 @@ namespace Behaviours
                             Vector2 v2Circle = xArtifact_Sword.xRenderComponent.xTransform.v2Pos + xArtifact_Sword.xRenderComponent.v2OffsetRenderPos;
                             // Particles land at a random distance inside the current, enlarged
                             // collider radius, so the burst grows with the blade.
-                            Vector2 v2New = v2Circle + (float)CAS.RandomInVisual.Next((int)((xSwordAP.lxCurrentColliders[0] as SphereCollider)).fRadius) * Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                            SortedAnimated v2B = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2New, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Dad_SwordSwingExplosionTrail, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                            Vector2 v2New = v2Circle + CAS.RandomInVisual.Next((int)((xSwordAP.lxCurrentColliders[0] as SphereCollider)).fRadius) * Utility.RandomizeVector2Direction(CAS.RandomInVisual);
+                            SortedAnimated v2B = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2New, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Dad_SwordSwingExplosionTrail, RenderMaster.SubRenderLayer.Unregistered));
                             v2B.xRenderComponent.fVirtualHeight = -100;
                         }
 
@@ -464,7 +464,7 @@ namespace Behaviours
 
                             // The slash effect shares the owner's transform, so it follows the
                             // owner during the dash. Offsets and rotation are set per facing.
-                            SortedAnimated sSlash = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xSlash)) as SortedAnimated;
+                            SortedAnimated sSlash = Program.GetTheGame()._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xSlash));
                             sSlash.xRenderComponent.xTransform = xOwner.xTransform;
                             if (xOwner.byAnimationDirection == 0)
                             {
@@ -753,7 +753,7 @@ namespace Behaviours
                 int iTotalArcTime = 20;
                 // The ramp input is capped at 0.5 once the counter reaches 20, so the blade stops
                 // moving after that and hovers at the same point.
-                float fPercent = Utility.Percent_RealAndragrad(0.5f * Math.Min(1, (float)iSwordSpinCounter / (float)iTotalArcTime));
+                float fPercent = Utility.Percent_RealAndragrad(0.5f * Math.Min(1, iSwordSpinCounter / (float)iTotalArcTime));
                 xBrandFlyW.xArc.xTransform.v2Pos = Vector2.Lerp(v2Start, v2Dest, fPercent);
 
                 if (iSwordSpinCounter % 4 == 0)
@@ -995,7 +995,7 @@ namespace Behaviours
                 Vector2 v2Start = (Vector2)dsoVariables["BrandOrigin"];
                 Vector2 v2Dest = (Vector2)dsoVariables["BrandTarget"];
                 int iTotalArcTime = 20;
-                float fPercent = Utility.Percent_RealAndragrad(0.5f * Math.Min(1, (float)iSwordSpinCounter / (float)iTotalArcTime));
+                float fPercent = Utility.Percent_RealAndragrad(0.5f * Math.Min(1, iSwordSpinCounter / (float)iTotalArcTime));
                 xBrandFlyW.xArc.xTransform.v2Pos = Vector2.Lerp(v2Start, v2Dest, fPercent);
 
                 if (iSwordSpinCounter % 4 == 0)
@@ -1161,8 +1161,8 @@ namespace Behaviours
                 //Count down throws to do
                 int iThrowNumber = (int)dsoVariables["BrandThrowsDone"];
                 int iTotalThrows = (int)dsoVariables["BrandThrowsToDo"];
-                float fPercent = Utility.Percent_RealAndragrad(0.5f * Math.Min(1, (float)iSwordSpinCounter / (float)iTotalArcTime));
-                fPercent = Math.Min(1, (float)iSwordSpinCounter / (float)iTotalArcTime);
+                float fPercent = Utility.Percent_RealAndragrad(0.5f * Math.Min(1, iSwordSpinCounter / (float)iTotalArcTime));
+                fPercent = Math.Min(1, iSwordSpinCounter / (float)iTotalArcTime);
                 xBrandFlyW.xArc.xTransform.v2Pos = Vector2.Lerp(v2Start, v2Dest, fPercent);
 
                 if (iSwordSpinCounter % 4 == 0)

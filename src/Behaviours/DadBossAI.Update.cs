@@ -97,7 +97,7 @@ namespace Behaviours
                     WorldActor wa = this.FindTarget(DadBossAI.TargetSearchParameters.Closest, 500f, out float f2);
                     if (wa != null)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(wa.xTransform.v2Pos - xOwner.xTransform.v2Pos)));
+                        xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(wa.xTransform.v2Pos - xOwner.xTransform.v2Pos)));
                     }
                 }
 
@@ -137,7 +137,7 @@ namespace Behaviours
                         {
                             if (iSwordSpinCounter == 1)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)51);
+                                xOwner.xRenderComponent.SwitchAnimation(51);
                             }
                             end_angle -= MathHelper.PiOver2;
                         }
@@ -159,7 +159,7 @@ namespace Behaviours
                             reverse = true;
                             if (iSwordSpinCounter == 1)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)50);
+                                xOwner.xRenderComponent.SwitchAnimation(50);
                             }
                         }
                         else if (xOwner.byAnimationDirection == 3)
@@ -250,7 +250,7 @@ namespace Behaviours
                     {
                         Vector2 v2 = xArtifact_Sword.xRenderComponent.xTransform.v2Pos + xArtifact_Sword.xRenderComponent.v2OffsetRenderPos;
                         Vector2 v2_2 = v2 + CAS.RandomInVisual.Next(20) * Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                        SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2_2, SortedAnimated.SortedAnimatedEffects._Unique_DragonCutscene_FireImpact, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2_2, SortedAnimated.SortedAnimatedEffects._Unique_DragonCutscene_FireImpact, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         sa.xRenderComponent.fVirtualHeight = -100;
                     }
 
@@ -263,7 +263,7 @@ namespace Behaviours
                     if (iSwordSpinCounter == 1)
                     {
                         Animation a = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Sword/MegaSlashEffect"), new Vector2(94f, 162f), 4, 8, 188, 162, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, a)) as SortedAnimated;
+                        SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, a));
                         // Shares the boss transform so the slash effect follows the boss while it
                         // plays.
                         sa.xRenderComponent.xTransform = xOwner.xTransform;
@@ -451,10 +451,10 @@ namespace Behaviours
                 {
                     if (iCounter % 8 == 0)
                     {
-                        _Effect_MovingAnimated em = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        _Effect_MovingAnimated em = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(
-                                xOwner.xTransform.v2Pos 
-                                    + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 15f, 
+                                xOwner.xTransform.v2Pos
+                                    + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 15f,
                                 SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall,
                                 new Vector2(0, -2),
                                 20,
@@ -494,7 +494,7 @@ namespace Behaviours
                 if (iFireball == 0 && i == 28)
                 {
                     Animation a = new Animation(0, 0, CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/FireSwing/Charge"), new Vector2(11f, 11f), 4, 7, 23, 23, 0, 0, 7);
-                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, a)) as SortedAnimated;
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, a));
                     sa.xRenderComponent.xTransform = xOwner.xTransform;
                     sa.xRenderComponent.v2OffsetRenderPos = new Vector2(-4f, -20f);
                     sa.xRenderComponent.fVirtualHeight = 6f;
@@ -510,7 +510,7 @@ namespace Behaviours
                     {
                         a.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipVertically;
                     }
-                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, a)) as SortedAnimated;
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, a));
                     sa.xRenderComponent.xTransform = xOwner.xTransform;
                     sa.xRenderComponent.fVirtualHeight = -4f;
                     sa.xRenderComponent.v2OffsetRenderPos = new Vector2(-4f, -20f);
@@ -560,7 +560,7 @@ namespace Behaviours
                             WorldActor wa = this.FindTarget(DadBossAI.TargetSearchParameters.Closest, 500f, out float f);
                             if (wa != null)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(wa.xTransform.v2Pos - xOwner.xTransform.v2Pos)));
+                                xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(wa.xTransform.v2Pos - xOwner.xTransform.v2Pos)));
                             }
                         }
                         #endregion
@@ -731,7 +731,7 @@ namespace Behaviours
                             }
 
                             this.xPlayerLockedOnto = pv.xEntity;
-                            SendClientInstruction(8, new float[] { (float)pv.xEntity.byPlayerNumberOnServer });
+                            SendClientInstruction(8, new float[] { pv.xEntity.byPlayerNumberOnServer });
                             dsoVariables["LastChoice"] = iChosen;
 
                             // Newest choice goes first; the oldest is dropped beyond the memory
@@ -795,8 +795,8 @@ namespace Behaviours
 
                 if (iCounter == 10)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)10);
-                    xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                    xOwner.xRenderComponent.SwitchAnimation(10);
+                    xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation(10);
                     xGaantletFlyW.bAutoCreateTrails = false;
                     xGaantletFlyW.bBobbing = false;
                     xGaantletFlyW.fSpeedFactor = 0f;
@@ -891,7 +891,7 @@ namespace Behaviours
 
                     iGauntletState = 1;
                     iGauntletCounter = 0;
-                    dsoVariables["TeleType"] = (int)2;
+                    dsoVariables["TeleType"] = 2;
                     dsoVariables["TeleTarget"] = xPlayerLockedOnto;
                 }
             }
@@ -908,7 +908,7 @@ namespace Behaviours
 
                 // Swing start is delayed by the worst client network delay so clients see the
                 // windup; the crown phase and the second teleport swing each take off 10 frames.
-                int iForerunner = (int)(40 + this.iWorstNetworkDelay);
+                int iForerunner = 40 + this.iWorstNetworkDelay;
                 if (dsoVariables.ContainsKey("CrownVersion"))
                 {
                     iForerunner -= 10;
@@ -1007,7 +1007,7 @@ namespace Behaviours
             {
                 if (iCounter == 1)
                 {
-                    xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                    xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation(10);
                     xGaantletFlyW.bAutoCreateTrails = false;
                     xGaantletFlyW.bBobbing = false;
                     xGaantletFlyW.fSpeedFactor = 0f;
@@ -1065,8 +1065,8 @@ namespace Behaviours
             {
                 if (iCounter == 10)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)10);
-                    xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                    xOwner.xRenderComponent.SwitchAnimation(10);
+                    xArtifact_Gauntlet.xRenderComponent.AsAnimated().SwitchAnimation(10);
                 }
 
                 if (iCounter == 30)
@@ -1109,7 +1109,7 @@ namespace Behaviours
                     dsoVariables["MagicChoice"] = "IceNova";
                     iGauntletState = 40; // Start charging Ice Nova from this frame
                     iGauntletCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)21);
+                    xOwner.xRenderComponent.SwitchAnimation(21);
                     SetStickinessInAllFlyWatchers(false);
                 }
 
@@ -1230,8 +1230,8 @@ namespace Behaviours
 
                     CreateThrowIndicatorEffect(v2_brand_pos, v2_temp2);
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)21);
-                    xGaantletFlyW.xArc.SwitchAnimation((ushort)43);
+                    xOwner.xRenderComponent.SwitchAnimation(21);
+                    xGaantletFlyW.xArc.SwitchAnimation(43);
                     xGaantletFlyW.v2CurrentOffsetFromDad = new Vector2(-20f, 0);
                     xGaantletFlyW.fSpeedFactor = 0.1f;
                     xBrandFlyW.xArc.fAlpha = 1f;
@@ -1350,8 +1350,8 @@ namespace Behaviours
 
                     {
                         // Update Flash Freeze
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)21);
-                        xGaantletFlyW.xArc.SwitchAnimation((ushort)43);
+                        xOwner.xRenderComponent.SwitchAnimation(21);
+                        xGaantletFlyW.xArc.SwitchAnimation(43);
                         xGaantletFlyW.v2CurrentOffsetFromDad = new Vector2(-20f, 0);
                         xGaantletFlyW.fSpeedFactor = 0.1f;
                         xBrandFlyW.xArc.fAlpha = 1f;
@@ -1615,18 +1615,18 @@ namespace Behaviours
                     int it = 60;
                     // Crown spin speeds up from 1x to 3x over 60 frames, then eases back to 1x
                     // over 30 frames.
-                    xCrownFlyW.xArc.fAnimationTimeWarp = MathHelper.Lerp(1f, y, (float)ix / (float)it);
+                    xCrownFlyW.xArc.fAnimationTimeWarp = MathHelper.Lerp(1f, y, ix / (float)it);
                 }
                 else if (iCounter >= 240 && iCounter <= 270)
                 {
                     int ix = iCounter - 240;
                     int it = 30;
-                    xCrownFlyW.xArc.fAnimationTimeWarp = MathHelper.Lerp(y, 1f, (float)ix / (float)it);
+                    xCrownFlyW.xArc.fAnimationTimeWarp = MathHelper.Lerp(y, 1f, ix / (float)it);
                 }
 
                 if (iCounter >= 170 && iCounter <= 240)
                 {
-                    _Effect_MovingAnimated em = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated em = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(
                                 xOwner.xTransform.v2Pos
                                     + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 15f,
@@ -1758,7 +1758,7 @@ namespace Behaviours
 
                 if (iCounter >= 20 && iCounter % 20 == 0)
                 {
-                    SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                             xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) *
                                 (float)(CAS.RandomInVisual.NextDouble() * 10), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Dad_DeathLightning,
@@ -1806,7 +1806,7 @@ namespace Behaviours
 
                     iMainState = 1001;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1021);
+                    xOwner.xRenderComponent.SwitchAnimation(1021);
                     float f22 = 1.5f;
                     xAmaletFlyW.v2CurrentOffsetFromDad = xAmaletFlyW.v2DefaultOffset * f22;
                     xBrandFlyW.v2CurrentOffsetFromDad = xBrandFlyW.v2DefaultOffset * f22;
@@ -1854,7 +1854,7 @@ namespace Behaviours
 
                 if (iCounter % 8 == 0)
                 {
-                    VFX_GenericGhostImage vfx_ggi = (VFX_GenericGhostImage)Program.game._EffectMaster_AddEffect(
+                    VFX_GenericGhostImage vfx_ggi = Program.game._EffectMaster_AddEffect(
                         new VFX_GenericGhostImage(
                             xOwner.xTransform.v2Pos, xOwner.xRenderComponent, Color.Black, 0.03f, 0.7f
                             ));
@@ -1864,7 +1864,7 @@ namespace Behaviours
 
                 if (iCounter % 20 == 0)
                 {
-                    SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                             xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) *
                                 (float)(CAS.RandomInVisual.NextDouble() * 10), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Dad_DeathLightning,
@@ -1973,7 +1973,7 @@ namespace Behaviours
 
                 if (iCounter % 4 == 0)
                 {
-                    SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                             xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) *
                                 (float)(CAS.RandomInVisual.NextDouble() * 10), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Dad_DeathLightning,
@@ -1987,12 +1987,12 @@ namespace Behaviours
             {
                 if (iCounter == 30)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1023);
+                    xOwner.xRenderComponent.SwitchAnimation(1023);
                 }
                 if (iCounter == 70)
                 {
                     CAS.Camera.OverrideViewPort(new Vector2(320f, 307f), 0.5f);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1024);
+                    xOwner.xRenderComponent.SwitchAnimation(1024);
 
                     iMainState = 1004;
                     iCounter = 0;
@@ -2008,7 +2008,7 @@ namespace Behaviours
                     {
                         this.xDadFloatW.rcShadow.Unregister();
                         xOwner.xRenderComponent.v2OffsetRenderPos.Y = 0f;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)1026);
+                        xOwner.xRenderComponent.SwitchAnimation(1026);
                     }
                 }
 

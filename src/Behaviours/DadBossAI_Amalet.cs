@@ -55,7 +55,7 @@ namespace Behaviours
                     // The 12 at the end lines up with the 12-frame scale-in watcher below.
                     dicAnims[0] = new SoG.Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/Boss/Braazlet/Orb"), new Vector2(10, 10), 4, 8, 21, 21, 0, 0, 12); //A tiny bit shy of total animation time minus the 12, but very close
 
-                    var xChameleonEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xArtifact_Amulet.xTransform.v2Pos, 0, dicAnims));
+                    var xChameleonEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xArtifact_Amulet.xTransform.v2Pos, 0, dicAnims));
                     
                     //This effect must be slightly above, and not below the artifact's rendercomponent to not be underneath completely
                     xChameleonEffect.xTransform = xChameleonEffect.xRenderComponent.xTransform = xArtifact_Amulet.xTransform;

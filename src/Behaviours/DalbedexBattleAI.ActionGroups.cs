@@ -31,11 +31,11 @@ namespace Behaviours
         public void CreateThrowTargetIndicator(Vector2 v2Target)
         {
             int num = 30;
-            _Effect_MovingAnimated _Effect_MovingAnimated = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, SortedAnimated.SortedAnimatedEffects.Targeting_FireWarningA, Vector2.Zero, num * 2));
+            _Effect_MovingAnimated _Effect_MovingAnimated = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, SortedAnimated.SortedAnimatedEffects.Targeting_FireWarningA, Vector2.Zero, num * 2));
             _Effect_MovingAnimated.xRenderComponent.fAlpha = 0.7f;
             Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(_Effect_MovingAnimated.xRenderComponent, num, 1f, false, 0, _Effect_MovingAnimated), false);
             xThrowTargetIndicator2 = _Effect_MovingAnimated;
-            _Effect_MovingAnimated = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, SortedAnimated.SortedAnimatedEffects.Targeting_FireWarningA, Vector2.Zero, num * 2));
+            _Effect_MovingAnimated = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, SortedAnimated.SortedAnimatedEffects.Targeting_FireWarningA, Vector2.Zero, num * 2));
             _Effect_MovingAnimated.xRenderComponent.fAlpha = 0.7f;
             Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(_Effect_MovingAnimated.xRenderComponent, num * 2, 1f, false, 0, _Effect_MovingAnimated), false);
             xThrowTargetIndicator = _Effect_MovingAnimated;
@@ -45,7 +45,7 @@ namespace Behaviours
         {
             // Freeze immunity is only granted when there is more than one player. In solo play
             // this call does nothing and the timer stays unset.
-            if ((int)CAS.NumberOfPlayers <= 1)
+            if (CAS.NumberOfPlayers <= 1)
             {
                 return;
             }
@@ -61,7 +61,7 @@ namespace Behaviours
             if (iWorstNetworkDelay > 0 && v2ClientGhostMovement_SourceOffset != Vector2.Zero)
             {
                 Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, 0.03f, 0.4f, 0f));
-                xOwner.xRenderComponent.v2OffsetRenderPos = Vector2.Lerp(v2ClientGhostMovement_SourceOffset, Vector2.Zero, (float)iClientGhostMovement_Counter / (float)iWorstNetworkDelay);
+                xOwner.xRenderComponent.v2OffsetRenderPos = Vector2.Lerp(v2ClientGhostMovement_SourceOffset, Vector2.Zero, iClientGhostMovement_Counter / (float)iWorstNetworkDelay);
                 iClientGhostMovement_Counter++;
                 if (iClientGhostMovement_Counter == iWorstNetworkDelay)
                 {
@@ -289,11 +289,11 @@ namespace Behaviours
                 // The floor on HP is lifted after one berserk group below difficulty 3, and after
                 // two from difficulty 3 up. Until then the boss cannot be killed before it has
                 // shown its berserk sequence.
-                if ((iBerserksActionGroupsDone == 1 && (int)CAS.DifficultySetting < 3) || (iBerserksActionGroupsDone == 2 && (int)CAS.DifficultySetting >= 3))
+                if ((iBerserksActionGroupsDone == 1 && CAS.DifficultySetting < 3) || (iBerserksActionGroupsDone == 2 && CAS.DifficultySetting >= 3))
                 {
                     xOwner.xBaseStats.fHPCantGoBelow = -1f;
                 }
-                if ((int)CAS.DifficultySetting < 3)
+                if (CAS.DifficultySetting < 3)
                 {
                     // Berserk alternates between two fixed sequences on the parity of
                     // iBerserksActionGroupsDone. The count goes up after each pick, so the order

@@ -157,7 +157,7 @@ namespace Behaviours
 
                 v2RandMoveDir = Utility.Normalize(v2SpinTarget - xOwner.xTransform.v2Pos);
 
-                xSpinEffect = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2SpinPos, 0, dxAnimationDict));
+                xSpinEffect = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2SpinPos, 0, dxAnimationDict));
                 xSpinEffect.xRenderComponent.fVirtualHeight = 60f;
                 // Sharing the owner's transform makes the spin effect follow the boss instead of
                 // staying where it spawned.
@@ -271,7 +271,7 @@ namespace Behaviours
                         // direction, so they spread out in a line toward the target.
                         for (int i = 0; i < 10; i++)
                         {
-                            _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0f, -17f),
+                            _Effect_MovingAnimated xEffect = SoG.Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0f, -17f),
                                 SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Diff * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             xEffect.xRenderComponent.fScale = 0.4f;
                         }
@@ -495,7 +495,7 @@ namespace Behaviours
             {
                 // Reseeding from iRandSmashSeed makes each peer place the balls at the same
                 // angles.
-                randSmash = new Random((int)iRandSmashSeed);
+                randSmash = new Random(iRandSmashSeed);
 
                 // 8 + AngerLevel balls, each placed at a random angle inside its own equal slice.
                 // For example, 10 balls gives slices of 36°, so no two balls share a slice. They
@@ -532,7 +532,7 @@ namespace Behaviours
 
                 v2RandMoveDir = Utility.Normalize(v2SpinTarget - xOwner.xTransform.v2Pos);
 
-                xSpinEffect = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2SpinPos, 0, dxAnimationDict));
+                xSpinEffect = SoG.Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2SpinPos, 0, dxAnimationDict));
                 xSpinEffect.xRenderComponent.fVirtualHeight = 60f;
                 xSpinEffect.xRenderComponent.v2OffsetRenderPos.Y = -4f;
                 xSpinEffect.xRenderComponent.xTransform = xOwner.xTransform;
@@ -953,8 +953,8 @@ namespace Behaviours
                     new Vector2(23f, 25f), 2, 4, 46, 50, 0, 0, 20, Animation.LoopSettings.Looping,
                     Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 
-                xBerserkTossedAxe = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(
-                    SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + new Vector2(0f, 0f), (ushort)0, dx));
+                xBerserkTossedAxe = SoG.Program.game._EffectMaster_AddEffect(
+                    SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + new Vector2(0f, 0f), 0, dx));
                 // The tossed axe is kept alive after its looping animation so the arc watcher and
                 // the cutscene can still use it.
                 xBerserkTossedAxe.bDestroyAtEnd = false;
@@ -976,8 +976,8 @@ namespace Behaviours
                     new Vector2(23f, 25f), 2, 4, 46, 50, 0, 0, 20, Animation.LoopSettings.Looping,
                     Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 
-                xAxeInGround_DeathCutscene = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(
-                    SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + new Vector2(-38f, 4f), (ushort)0, dx));
+                xAxeInGround_DeathCutscene = SoG.Program.game._EffectMaster_AddEffect(
+                    SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + new Vector2(-38f, 4f), 0, dx));
                 xAxeInGround_DeathCutscene.bDestroyAtEnd = false;
                 xAxeInGround_DeathCutscene.xRenderComponent.fVirtualHeight = -10f;
             }

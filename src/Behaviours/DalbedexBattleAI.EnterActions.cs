@@ -543,7 +543,7 @@ namespace Behaviours
 				xOwner.xRenderComponent.SwitchAnimation(3);
 				// Seeding from iRandSmashSeed, which is shared with clients, makes host and
 				// clients produce the same ball sequence.
-				randSmash = new Random((int)iRandSmashSeed);
+				randSmash = new Random(iRandSmashSeed);
 				iActionState = 0;
 				iCounter = 0;
 			}
@@ -557,7 +557,7 @@ namespace Behaviours
 				{
 					xOwner.xRenderComponent.SwitchAnimation(3);
 				}
-				randSmash = new Random((int)iRandSmashSeed);
+				randSmash = new Random(iRandSmashSeed);
 				iActionState = 0;
 				iActionLoopCounter = 0;
 				iCounter = 0;

@@ -105,7 +105,7 @@ namespace Behaviours
                     xAnim = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Dalbedex/WoodDebris/Debris"), new Vector2(10f, 8f), 4, 1, 20, 15, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 
                 // The effect starts 3 units out along the random direction from v2Position.
-                xDebris = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Position + v2Dir * 3f, xAnim));
+                xDebris = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Position + v2Dir * 3f, xAnim));
                 // Turning off destroy-at-end keeps the looping effect alive until the fade watcher
                 // below removes it.
                 xDebris.bDestroyAtEnd = false;
@@ -147,7 +147,7 @@ namespace Behaviours
             }
             // The spinning effect moves along v2Dir, and its velocity factor of 0.98 per axis
             // slows it down. It is kept after its clamped animation ends, frozen on frame 14.
-            xDebris = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Start, xAnim, v2Dir, 180, 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+            xDebris = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Start, xAnim, v2Dir, 180, 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
             xDebris.bDestroyAtEnd = false;
         }
 
@@ -213,7 +213,7 @@ namespace Behaviours
                 else if (iRoll == 1)
                     enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_GhostShip_MaskGroundBurnC;
 
-                SortedAnimated xBurn = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Spot, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xBurn = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Spot, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // Starting at a random tick keeps neighbouring marks out of step.
                 xBurn.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(200);
                 // Scales out over 15 ticks once iExistTime has passed.

@@ -355,7 +355,7 @@ namespace Behaviours
 				bAddCooldownToCurrentAttack = false;
 				// Effect is drawn slightly below ground level through the negative virtual height
 				// set next.
-				SortedAnimated safLightning = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_GauntletLightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded ) );
+				SortedAnimated safLightning = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_GauntletLightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				safLightning.xRenderComponent.fVirtualHeight = -4;
 				Program.game.xSoundSystem.PlayCue( "Dalbedex_LightningStrike", xOwner.xTransform.v2Pos );
 			}
@@ -381,7 +381,7 @@ namespace Behaviours
 				bAddCooldownToCurrentAttack = true;
 				enCurrentAction = DalbedexBattleAI.Action.Overhead_SuperCharged;
 				iCounter = 0;
-				SortedAnimated safLightning = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_GauntletLightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded ) );
+				SortedAnimated safLightning = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_GauntletLightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				safLightning.xRenderComponent.fVirtualHeight = -4;
 				Program.game.xSoundSystem.PlayCue( "Dalbedex_LightningStrike", xOwner.xTransform.v2Pos );
 			}
@@ -494,7 +494,7 @@ namespace Behaviours
 
 				for ( int i = 0; i < 10; i++ )
 				{
-					_Effect_MovingAnimated safHeart = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated( xOwner.xTransform.v2Pos + new Vector2( 0, -17 ), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * (float)i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered ) );
+					_Effect_MovingAnimated safHeart = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, -17), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 					safHeart.xRenderComponent.fScale = 0.4f;
 				}
 
@@ -567,7 +567,7 @@ namespace Behaviours
 				}
 				// Cover delay is 90 percent of the client delay, capped at 10 frames; e.g. 8
 				// frames gives 7, 20 frames gives 10.
-				iClientDelayToCover = (int)Math.Min( 10, (float)CAS.ClientDelayInFrames * 0.9f );
+				iClientDelayToCover = (int)Math.Min( 10, CAS.ClientDelayInFrames * 0.9f );
 			}
 
 			// Berserker
@@ -612,7 +612,7 @@ namespace Behaviours
 				}
 
 				// Same capped delay as the throw: 0.9 times the client delay, at most 10 frames.
-				iClientDelayToCover = (int)Math.Min( 10f, (float)CAS.ClientDelayInFrames * 0.9f );
+				iClientDelayToCover = (int)Math.Min( 10f, CAS.ClientDelayInFrames * 0.9f );
 			}
 			// On clients, this is already set to destroy... just need to make sure Dalbedex can appear animation wise afterward
 			else if ( byInstructionID == 38 )
@@ -658,7 +658,7 @@ namespace Behaviours
 				{
 					// Client will always have some extra visibility so it's acceptable to add a little extra delay
 					// In other instructions, this is taken care of by "CreateTarget"
-					iClientDelayToCover = (int)Math.Min(10f, (float)CAS.ClientDelayInFrames * 0.9f);
+					iClientDelayToCover = (int)Math.Min(10f, CAS.ClientDelayInFrames * 0.9f);
 				}
 				FadeInTargetIndicator();
 			}

@@ -420,8 +420,8 @@ namespace Behaviours
                     Vector2 v2MoveDir = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos);
                     for (int i = 0; i < 10; i += 1)
                     {
-                        _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
-                            new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, -17), 
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(
+                            new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, -17),
                             SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2MoveDir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)
                             );
 
@@ -464,7 +464,7 @@ namespace Behaviours
                     v2RandMoveDir = Utility.Normalize(v2SpinTarget - xOwner.xTransform.v2Pos);
                     // The effect takes over the owner's transform below, so it follows the boss
                     // without being moved by hand.
-                    xSpinEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Current, 0, chameleons));
+                    xSpinEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Current, 0, chameleons));
                     xSpinEffect.xRenderComponent.fVirtualHeight = 60;
                     xSpinEffect.xRenderComponent.xTransform = xOwner.xTransform;
                     xSpinEffect.xRenderComponent.fScale = 0.6f;

@@ -122,7 +122,7 @@ namespace Behaviours
         public List<PatternAction> lxEndSpecialsOnCooldown = new List<PatternAction>();
         public List<PatternAction> lxFinishersOnCooldown = new List<PatternAction>();
 
-        public byte byAttackDirectionLock = (byte)4;
+        public byte byAttackDirectionLock = 4;
 
         public List<List<Action>> lenAvailableActionGroups = new List<List<Action>>();
         public List<List<Action>> lenActionGroupsOnCooldown = new List<List<Action>>();
@@ -148,14 +148,14 @@ namespace Behaviours
             FillActions(0);
             PrimeNewActionGroup();
 
-            lxBasic.Add(new PatternAction(Action.AttackA, (byte)3));
-            lxBasic.Add(new PatternAction(Action.AttackB, (byte)3));
-            lxSpecials.Add(new PatternAction(Action.Overhead, (byte)5));
-            lxSpecials.Add(new PatternAction(Action.SmashBall_Impromptu, (byte)5));
-            lxSpecials.Add(new PatternAction(Action.Whirlslash, (byte)5));
-            lxEndSpecials.Add(new PatternAction(Action.Overhead_RegularWithCooldown, (byte)3));
-            lxFinishersOnCooldown.Add(new PatternAction(Action.Overhead_SuperCharged, (byte)4));
-            lxFinishersOnCooldown.Add(new PatternAction(Action.SmashBall_SideFiesta, (byte)4));
+            lxBasic.Add(new PatternAction(Action.AttackA, 3));
+            lxBasic.Add(new PatternAction(Action.AttackB, 3));
+            lxSpecials.Add(new PatternAction(Action.Overhead, 5));
+            lxSpecials.Add(new PatternAction(Action.SmashBall_Impromptu, 5));
+            lxSpecials.Add(new PatternAction(Action.Whirlslash, 5));
+            lxEndSpecials.Add(new PatternAction(Action.Overhead_RegularWithCooldown, 3));
+            lxFinishersOnCooldown.Add(new PatternAction(Action.Overhead_SuperCharged, 4));
+            lxFinishersOnCooldown.Add(new PatternAction(Action.SmashBall_SideFiesta, 4));
 
             xOwner = xEnemy;
 
@@ -177,7 +177,7 @@ namespace Behaviours
                 
             });
 
-            xTargetIndicator = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixIndicatorAnimations)); //Set to Chameleon because serverside needs it
+            xTargetIndicator = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixIndicatorAnimations)); //Set to Chameleon because serverside needs it
             xTargetIndicator.xRenderComponent.fAlpha = 0f;
             xTargetIndicator.bDestroyAtEnd = false;
             xTargetIndicator.xRenderComponent.fVirtualHeight = 100f;

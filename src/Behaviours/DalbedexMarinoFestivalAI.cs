@@ -315,7 +315,7 @@ namespace Behaviours
                         // past the target and swing back and forth.
                         if ( Vector2.Distance( v2TruePosition, this.xOwner.xTransform.v2Pos ) < this.xOwner.xBaseStats.fMovementSpeed )
                         {
-                            this.xOwner.xRenderComponent.SwitchAnimation( (byte)0 );
+                            this.xOwner.xRenderComponent.SwitchAnimation(0);
                             this.iPhotoState = 0;
                             this.v2RandMoveDir = Vector2.Zero;
 
@@ -381,7 +381,7 @@ namespace Behaviours
                             // Snaps to the exact spot so the standing pose lines up, since arrival
                             // allows up to one step of error.
                             this.xOwner.xTransform.SetBoth( v2True );
-                            this.xOwner.xRenderComponent.SwitchAnimation( (byte)2 );
+                            this.xOwner.xRenderComponent.SwitchAnimation(2);
                             this.iPhotoState = 0;
                             this.v2RandMoveDir = Vector2.Zero;
 
@@ -437,7 +437,7 @@ namespace Behaviours
                         if ( Vector2.Distance( v2True, this.xOwner.xTransform.v2Pos ) < this.xOwner.xBaseStats.fMovementSpeed )
                         {
                             this.xOwner.xTransform.SetBoth( v2True );
-                            this.xOwner.xRenderComponent.SwitchAnimation( (byte)2 );
+                            this.xOwner.xRenderComponent.SwitchAnimation(2);
                             this.iPhotoState = 0;
                             this.v2RandMoveDir = Vector2.Zero;
 
@@ -651,7 +651,7 @@ namespace Behaviours
                     {
                         Vector2 v2TargetDir = Utility.Normalize( xPlayer.xTransform.v2Pos - xOwner.xTransform.v2Pos );
 
-                        xOwner.xRenderComponent.SwitchAnimation( (byte)Utility.ConvertV2DirectionToClosestAnimationDirection( v2TargetDir ) );
+                        xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2TargetDir));
                     }
                 }
             }

@@ -130,7 +130,7 @@ namespace Behaviours
             {
                 // Damage per EP point. The divisor is at least 1, and the value is replaced with
                 // "-" when no EP was lost. Example: 300 damage with 40 EP lost gives 7.5.
-                string sDPEP = "" + Math.Round((decimal)((float)iAccumulatedDamage / (float)Math.Max(iEPLoss, 1)), 1);
+                string sDPEP = "" + Math.Round((decimal)(iAccumulatedDamage / (float)Math.Max(iEPLoss, 1)), 1);
 
                 if(iEPLoss <= 0)
                 {
@@ -139,9 +139,9 @@ namespace Behaviours
 
                 // Duration is in 60-tick seconds. DPS uses at least 0.35 s, so a 6-tick combo of
                 // 70 damage shows 200 rather than 700.
-                string sReport = "Time: " + Math.Round((decimal)((float)iDurationInTicks / 60f), 2) + "s" + 
+                string sReport = "Time: " + Math.Round((decimal)(iDurationInTicks / 60f), 2) + "s" + 
                                     " \nDamage: " + iAccumulatedDamage +
-                                    "\nDPS: "+ (int)((float)iAccumulatedDamage / Math.Max(((float)iDurationInTicks / 60f), 0.35f)) +
+                                    "\nDPS: "+ (int)(iAccumulatedDamage / Math.Max((iDurationInTicks / 60f), 0.35f)) +
                                     "\nEP Loss: " + iEPLoss + "\nDPEP: " + sDPEP;
 
                 Program.game._EntityMaster_AddWatcher(new ArbitraryChatBubble(xOwner.xTransform.v2Pos + new Vector2(4,-15), sReport, true, 120, 180, true, true), true);

@@ -67,7 +67,7 @@ namespace Behaviours
                 float scalar = (float)CAS.RandomInVisual.NextDouble();
                 // Each feather lives 60 to 69 ticks, and its speed ranges from 0.5 to 2.5 times a
                 // random unit direction.
-                SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(base.xOwner.xTransform.v2Pos, _HitEffect_DesertBirdFeatherParticle, move * (0.5f + (((float)Program.GetTheGame().randomInVisual.NextDouble()) * 2f)), 60 + ((int)(10f * scalar)), 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(base.xOwner.xTransform.v2Pos, _HitEffect_DesertBirdFeatherParticle, move * (0.5f + (((float)Program.GetTheGame().randomInVisual.NextDouble()) * 2f)), 60 + ((int)(10f * scalar)), 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 sortedAnimated.xRenderComponent.fVirtualHeight += base.xOwner.xRenderComponent.fVirtualHeight;
                 (sortedAnimated.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (scalar * 0.6f);
                 sortedAnimated.xRenderComponent.v2OffsetRenderPos.Y = (base.xOwner.v2DamageNumberPosOffset.Y - 30f) + base.xOwner.v2AnimationSpecificDamageNumberPosOffset.Y;
@@ -108,8 +108,8 @@ namespace Behaviours
             this.enCurrentAction = Action.LayingEgg;
             // The payload order (ID, X, Y, variant) must match what case 1 of
             // InstructionsFromServer reads. A ushort ID fits exactly in a float.
-            float[] values = new float[] { (float)iDynamicID, base.xOwner.xTransform.v2Pos.X, base.xOwner.xTransform.v2Pos.Y, (float)iVariant };
-            this.SendClientInstruction((byte)1, values);
+            float[] values = new float[] { iDynamicID, base.xOwner.xTransform.v2Pos.X, base.xOwner.xTransform.v2Pos.Y, iVariant };
+            this.SendClientInstruction(1, values);
         }
 
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
@@ -153,7 +153,7 @@ namespace Behaviours
             {
                 // The bGonnaDie guard makes Kill run once, whether it is reached through death on
                 // the server or through instruction 0 on a client.
-                SortedAnimated animated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(base.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated animated = Program.game._EffectMaster_AddEffect(new SortedAnimated(base.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 animated.xRenderComponent.fVirtualHeight = base.xOwner.xRenderComponent.fVirtualHeight;
                 animated.xRenderComponent.v2OffsetRenderPos.Y = (base.xOwner.v2DamageNumberPosOffset.Y - 30f) + base.xOwner.v2AnimationSpecificDamageNumberPosOffset.Y;
                 this.CreateFeathers(5);
@@ -218,8 +218,8 @@ namespace Behaviours
                     // keeps the ID the server chose. It must be switched back on below on every
                     // path.
                     DynamicEnvironmentCodex.bClientCreationEnabled = false;
-                    DesertBirdEgg egg = (DesertBirdEgg)Program.game._EntityMaster_AddDynamicEnvironment((ushort)this.iNextEggDynamicID, DynamicEnvironmentCodex.ObjectTypes.DesertBirdEgg, base.xOwner.xTransform.v2Pos, base.xOwner.xRenderComponent.fVirtualHeight + 1f, base.xOwner.xCollisionComponent.ibitCurrentColliderLayer);
-                    SortedAnimated animated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(base.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_DesertBirdEggSpawnDust, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    DesertBirdEgg egg = (DesertBirdEgg)Program.game._EntityMaster_AddDynamicEnvironment(iNextEggDynamicID, DynamicEnvironmentCodex.ObjectTypes.DesertBirdEgg, base.xOwner.xTransform.v2Pos, base.xOwner.xRenderComponent.fVirtualHeight + 1f, base.xOwner.xCollisionComponent.ibitCurrentColliderLayer);
+                    SortedAnimated animated = Program.game._EffectMaster_AddEffect(new SortedAnimated(base.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_DesertBirdEggSpawnDust, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     animated.xRenderComponent.fVirtualHeight = base.xOwner.xRenderComponent.fVirtualHeight + 2f;
                     // Egg types above 10 mark an elite egg. Type 14 lays a variant 4 egg that
                     // needs 4 hits, and the offset is removed before the variant is stored.
@@ -246,7 +246,7 @@ namespace Behaviours
                     {
                         egg.iTimesToHitBeforeDestroy = 4;
                         // The elite aura shares the egg's transform so it follows the egg.
-                        egg.xEliteEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(base.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        egg.xEliteEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(base.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         egg.xEliteEffect.xRenderComponent.fVirtualHeight = base.xOwner.xRenderComponent.fVirtualHeight;
                         egg.xEliteEffect.xRenderComponent.xTransform = egg.xTransform;
                     }
@@ -278,7 +278,7 @@ namespace Behaviours
             {
                 if (Program.game.bEffectsOn)
                 {
-                    SortedAnimated animated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated animated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     animated.xRenderComponent.fVirtualHeight += base.xOwner.xRenderComponent.fVirtualHeight;
                     animated.xRenderComponent.xTransform = xBaseStats.xOwner.xTransform;
                     animated.xRenderComponent.v2OffsetRenderPos = new Vector2(0f, -10f);
@@ -312,7 +312,7 @@ namespace Behaviours
                 // knockdown animation. Instruction 3 mirrors this on clients and instruction 4
                 // restores it.
                 base.xOwner.bAutoSwitchToHitAnimation = false;
-                this.SendClientInstruction((byte)3, new float[0]);
+                this.SendClientInstruction(3, new float[0]);
             }
         }
 
@@ -344,7 +344,7 @@ namespace Behaviours
                 }
                 v2 *= fDamageModifier;
                 this.Kill();
-                this.SendClientInstruction((byte)0, new float[0]);
+                this.SendClientInstruction(0, new float[0]);
             }
         }
 
@@ -356,7 +356,7 @@ namespace Behaviours
             // Feathers scale with breaking power: power 6 gives 6 / 3 + 1 = 3, and even 0 gives 1.
             int amount = (xAtPhase.xStats.iBreakingPower / 3) + 1;
             this.CreateFeathers(amount);
-            this.SendClientInstruction((byte)5, new float[] { (float)amount });
+            this.SendClientInstruction(5, new float[] { amount });
             // Only a hit landing between swoop frames 12 and 18 with breaking power of at least 6
             // knocks the bird out of the air.
             if ((this.enCurrentAction == Action.Swooping) && Utility.IsWithinRange(base.xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame, 12, 0x12) && (xAtPhase.xStats.iBreakingPower >= 6))
@@ -371,7 +371,7 @@ namespace Behaviours
                 this.iDowned = 180 - (0x1e * GameSessionData.iBaseDifficulty);
                 this.enCurrentAction = Action.Downed;
                 base.xOwner.bAutoSwitchToHitAnimation = false;
-                this.SendClientInstruction((byte)3, new float[0]);
+                this.SendClientInstruction(3, new float[0]);
             }
         }
 
@@ -388,7 +388,7 @@ namespace Behaviours
                         // capped at twice movement speed. At 60 units away the step is 4 unless
                         // the cap is lower.
                         float fSwoopSpeed = Math.Min((float)(base.xOwner.xBaseStats.fMovementSpeed * 2f), (float)(Vector2.Distance(this.v2WantPos, base.xOwner.xTransform.v2Pos) / 15f));
-                        base.xOwner.xTransform.v2Pos += Utility.Normalize((Vector2)(this.v2WantPos - base.xOwner.xTransform.v2Pos)) * fSwoopSpeed;
+                        base.xOwner.xTransform.v2Pos += Utility.Normalize(this.v2WantPos - base.xOwner.xTransform.v2Pos) * fSwoopSpeed;
                         // The wind-up lasts exactly 24 ticks. The counter is zeroed when this
                         // state is entered, here and in instruction 2.
                         if (this.iCounter == 0x18)
@@ -444,7 +444,7 @@ namespace Behaviours
                             // target is expected to be, 25 to 54 units off in a random direction.
                             if (this.v2WantPos == Vector2.Zero)
                             {
-                                this.v2WantPos = base.xPlayerLockedOnto.GetBelievedPosition(0.4f) + ((Utility.RandomizeVector2Direction(CAS.RandomInLogic) * ((float)(CAS.RandomInVisual.Next(30) + 0x19))));
+                                this.v2WantPos = base.xPlayerLockedOnto.GetBelievedPosition(0.4f) + ((Utility.RandomizeVector2Direction(CAS.RandomInLogic) * (CAS.RandomInVisual.Next(30) + 0x19)));
                                 this.iCounter = 0;
                             }
                             else
@@ -452,7 +452,7 @@ namespace Behaviours
                                 // Walking eases in at a twenty-fifth of the remaining distance,
                                 // capped at movement speed. At 50 units away the step is 2.
                                 float fSpeed = Math.Min(base.xOwner.xBaseStats.fMovementSpeed, (float)(Vector2.Distance(this.v2WantPos, base.xOwner.xTransform.v2Pos) / 25f));
-                                base.xOwner.xTransform.v2Pos += Utility.Normalize((Vector2)(this.v2WantPos - base.xOwner.xTransform.v2Pos)) * fSpeed;
+                                base.xOwner.xTransform.v2Pos += Utility.Normalize(this.v2WantPos - base.xOwner.xTransform.v2Pos) * fSpeed;
                             }
                             // A new decision is made after 40 ticks or once the waypoint is within
                             // one step.
@@ -502,7 +502,7 @@ namespace Behaviours
                                             this.iMovesWithoutAttack = 0;
                                             this.enCurrentAction = Action.PreparingForSwoop;
                                             this.iCounter = 0;
-                                            this.SendClientInstruction((byte)2, new float[] { this.v2WantPos.X, this.v2WantPos.Y });
+                                            this.SendClientInstruction(2, new float[] { this.v2WantPos.X, this.v2WantPos.Y });
                                             return;
                                         }
                                     }
@@ -527,7 +527,7 @@ namespace Behaviours
                                 // Each egg or bird swarm in the world lowers the egg chance by
                                 // 0.075. Two of them leave 0.10, and four or more push it to zero
                                 // or below, so eggs come only from the swoop fallback.
-                                dEggChance -= ((float)iEggsAndSwarms) * 0.075f;
+                                dEggChance -= iEggsAndSwarms * 0.075f;
                                 if (swoopDown)
                                 {
                                     dEggChance += 0.25;
@@ -552,7 +552,7 @@ namespace Behaviours
                                 // The elapsed ticks are carried over so turning to face the target
                                 // does not restart the walk cycle.
                                 float fPassedTicks = base.xOwner.xRenderComponent.fPassedTicks;
-                                base.xOwner.xRenderComponent.SwitchAnimation((ushort)((byDirection == 1) ? ((ushort)0) : ((ushort)1)));
+                                base.xOwner.xRenderComponent.SwitchAnimation((byDirection == 1) ? ((ushort)0) : ((ushort)1));
                                 base.xOwner.xRenderComponent.fPassedTicks = fPassedTicks;
                                 base.xOwner.xRenderComponent.Update();
                             }
@@ -586,7 +586,7 @@ namespace Behaviours
                             if (this.iDowned == 0)
                             {
                                 base.xOwner.xRenderComponent.SwitchAnimation(iRiseAnimation, Animation.CancelOptions.UseAnimationDefault);
-                                this.SendClientInstruction((byte)4, new float[0]);
+                                this.SendClientInstruction(4, new float[0]);
                                 this.enCurrentAction = Action.Rising;
                             }
                         }

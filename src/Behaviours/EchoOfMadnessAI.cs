@@ -226,7 +226,7 @@ namespace Behaviours
             _Effect_MovingAnimatedWithCollision xFlyingSword;
 
             xFlyingSword = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xOwner.xTransform.v2Pos, 
-                SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoDeathSword, v2FlyDir, 300, 40, 0.98f) ) as _Effect_MovingAnimatedWithCollision;
+                SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoDeathSword, v2FlyDir, 300, 40, 0.98f) );
 
             xFlyingSword.xCollisionComponent.AddMovementCollider(
                 new SphereCollider(4, Vector2.Zero, xFlyingSword.xTransform, 10, xFlyingSword));
@@ -481,7 +481,7 @@ namespace Behaviours
 
                 this.xBlinkSlashTarget = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                             Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff,
-                            RenderMaster.SubRenderLayer.AboveSorted)) as SortedAnimated;
+                            RenderMaster.SubRenderLayer.AboveSorted));
                 this.xBlinkSlashTarget.xRenderComponent.v2OffsetRenderPos.Y = -27;
                 this.xBlinkSlashTarget.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
             }
@@ -583,7 +583,7 @@ namespace Behaviours
 
                 xBlinkSlashLeftShadow = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoFakeImage,
-                   RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                   RenderMaster.SubRenderLayer.Unregistered));
                 xBlinkSlashLeftShadow.xRenderComponent.xTransform = xOwner.xTransform;
                 xBlinkSlashLeftShadow.xRenderComponent.v2OffsetRenderPos.X -= 30;
 
@@ -592,7 +592,7 @@ namespace Behaviours
 
                 xBlinkSlashRightShadow = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoFakeImage,
-                   RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                   RenderMaster.SubRenderLayer.Unregistered));
                 xBlinkSlashRightShadow.xRenderComponent.xTransform = xOwner.xTransform;
                 xBlinkSlashRightShadow.xRenderComponent.v2OffsetRenderPos.X += 30;
                 xBlinkSlashRightShadow.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -627,7 +627,7 @@ namespace Behaviours
                 {
                     this.xBlinkSlashTarget = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff,
-                        RenderMaster.SubRenderLayer.AboveSorted)) as SortedAnimated;
+                        RenderMaster.SubRenderLayer.AboveSorted));
                     this.xBlinkSlashTarget.xRenderComponent.v2OffsetRenderPos.Y = -27;
                     this.xBlinkSlashTarget.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
                 }
@@ -724,7 +724,7 @@ namespace Behaviours
             {
                 xDeathEffect = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(this.xOwner.xTransform.v2Pos, 
-                        SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoDeathAnimation, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                        SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoDeathAnimation, RenderMaster.SubRenderLayer.Unregistered));
 
                 Program.game._Enemy_DropLoot(this.xOwner);
                 // Loot is dropped here once. The flag stops a second drop when the entity is
@@ -835,7 +835,7 @@ namespace Behaviours
 
                 // The spawn shimmer fades out over 50 frames, from about 0.91 at 50 to about 0.21
                 // at 1. At 0 it is switched off with a very long interval.
-                fDistort = (float)iSpawnEffectCounter / 70f + 0.2f;
+                fDistort = iSpawnEffectCounter / 70f + 0.2f;
 
                 if (iSpawnEffectCounter == 0)
                 {
@@ -878,7 +878,7 @@ namespace Behaviours
 
                         _Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(this.xOwner.xTransform.v2Pos, enEffect,
-                            v2RandOffset.SafeNormalized() * 0.6f, 60, 0, new Vector2(0.93f))) as _Effect_MovingAnimated;
+                            v2RandOffset.SafeNormalized() * 0.6f, 60, 0, new Vector2(0.93f)));
 
                         xEff.xRenderComponent.v2OffsetRenderPos = v2Base + v2RandOffset;
                         xEff.bMoveOffsetNotPosition = true;
@@ -919,7 +919,7 @@ namespace Behaviours
                     // it is 110 - 10 = 100 frames. At setting 1 it is 110 - 20 - 20 = 70. The same
                     // formula is used in the Chillin branch, so the two must change together.
                     int iOffsetNeötralModeBeforeFirstAttack =
-                        110 - ((int)CAS.DifficultySetting + 1) * 10;
+                        110 - (CAS.DifficultySetting + 1) * 10;
 
                     if (CAS.DifficultySetting > 0)
                         iOffsetNeötralModeBeforeFirstAttack -= 20;
@@ -1021,7 +1021,7 @@ namespace Behaviours
                 // This must match the spawn formula. The decision below runs only on the single
                 // frame where iCounter equals this value. The walk starts 20 frames later.
                 int iOffsetNeötralModeBeforeFirstAttack = 
-                    110 - ((int)CAS.DifficultySetting + 1) * 10;
+                    110 - (CAS.DifficultySetting + 1) * 10;
 
                 if (CAS.DifficultySetting > 0)
                     iOffsetNeötralModeBeforeFirstAttack -= 20;
@@ -1115,7 +1115,7 @@ namespace Behaviours
                             enCurrentAction = Action.Elite_BlinkSlashPrepare;
                             this.xBlinkSlashTarget = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                             Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff,
-                            RenderMaster.SubRenderLayer.AboveSorted)) as SortedAnimated;
+                            RenderMaster.SubRenderLayer.AboveSorted));
 
                             this.xBlinkSlashTarget.xRenderComponent.v2OffsetRenderPos.Y = -27;
                             this.xBlinkSlashTarget.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
@@ -1544,8 +1544,8 @@ namespace Behaviours
 
                 this.v2RandMoveDir *= 0.98f;
 
-                this.xOwner.xRenderComponent.fAlpha = 0.7f - (float)iCounter / (float)iPrepareTime;
-                this.xSwordARC.fAlpha = 1f - (float)iCounter / (float)iPrepareTime;
+                this.xOwner.xRenderComponent.fAlpha = 0.7f - iCounter / (float)iPrepareTime;
+                this.xSwordARC.fAlpha = 1f - iCounter / (float)iPrepareTime;
 
                 if (iCounter == iPrepareTime)
                 {
@@ -1618,7 +1618,7 @@ namespace Behaviours
 
                     xBlinkSlashLeftShadow = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoFakeImage,
-                       RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                       RenderMaster.SubRenderLayer.Unregistered));
                     xBlinkSlashLeftShadow.xRenderComponent.xTransform = xOwner.xTransform;
                     xBlinkSlashLeftShadow.xRenderComponent.v2OffsetRenderPos.X -= 30;
 
@@ -1627,7 +1627,7 @@ namespace Behaviours
 
                     xBlinkSlashRightShadow = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_EchoFakeImage,
-                       RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                       RenderMaster.SubRenderLayer.Unregistered));
                     xBlinkSlashRightShadow.xRenderComponent.xTransform = xOwner.xTransform;
                     xBlinkSlashRightShadow.xRenderComponent.v2OffsetRenderPos.X += 30;
                     xBlinkSlashRightShadow.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -1801,7 +1801,7 @@ namespace Behaviours
                             {
                                 this.xBlinkSlashTarget = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                                     Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff,
-                                    RenderMaster.SubRenderLayer.AboveSorted)) as SortedAnimated;
+                                    RenderMaster.SubRenderLayer.AboveSorted));
                                 this.xBlinkSlashTarget.xRenderComponent.v2OffsetRenderPos.Y = -27;
                                 this.xBlinkSlashTarget.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
                             }
@@ -1837,13 +1837,13 @@ namespace Behaviours
                 if (xOwner.xTransform.v2Pos.X < xPlayerLockedOnto.GetBelievedPosition(0.4f).X)
                 {
                     if (xOwner.xRenderComponent.iActiveAnimation == 1)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)0);
+                        xOwner.xRenderComponent.SwitchAnimation(0);
                     else if (xOwner.xRenderComponent.iActiveAnimation == 3)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                        xOwner.xRenderComponent.SwitchAnimation(2);
                     else if (xOwner.xRenderComponent.iActiveAnimation == 5)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)4);
+                        xOwner.xRenderComponent.SwitchAnimation(4);
                     else if (enCurrentAction == Action.MiniDash_Homing && xOwner.xRenderComponent.iActiveAnimation == 11)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)10);
+                        xOwner.xRenderComponent.SwitchAnimation(10);
 
                     // Passed ticks are restored after a facing flip so the mirrored animation
                     // continues from the same frame instead of restarting.
@@ -1853,13 +1853,13 @@ namespace Behaviours
                 else
                 {
                     if (xOwner.xRenderComponent.iActiveAnimation == 0)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                        xOwner.xRenderComponent.SwitchAnimation(1);
                     else if (xOwner.xRenderComponent.iActiveAnimation == 2)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                        xOwner.xRenderComponent.SwitchAnimation(3);
                     else if (xOwner.xRenderComponent.iActiveAnimation == 4)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)5);
+                        xOwner.xRenderComponent.SwitchAnimation(5);
                     else if (enCurrentAction == Action.MiniDash_Homing && xOwner.xRenderComponent.iActiveAnimation == 10)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)11);
+                        xOwner.xRenderComponent.SwitchAnimation(11);
 
                     xOwner.xRenderComponent.fPassedTicks = fPassedTicksBeforeSwitch - 1;
                     xOwner.xRenderComponent.Update();

@@ -35,19 +35,19 @@ namespace Behaviours
 
                 if (iDir == 0)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Up"), new Vector2(42, 64), 4, 4, 79, 71, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Up"), new Vector2(42, 64), 4, 4, 79, 71, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
                 }
                 else if (iDir == 1)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
                 }
                 else if (iDir == 2)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Down"), new Vector2(50, 39), 4, 4, 99, 83, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Down"), new Vector2(50, 39), 4, 4, 99, 83, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
                 }
@@ -55,7 +55,7 @@ namespace Behaviours
                 {
                     // Case 3 reuses the right-facing sheet and mirrors it to face left instead of
                     // loading a separate texture. Case 7 does the same with the offset strip.
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 0, 0, 19, Animation.LoopSettings.Clamp);
                     pxlVisual.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
@@ -64,38 +64,38 @@ namespace Behaviours
                 {
                     // Same sheet as case 0 but read from an x offset of 395. Cases 4 to 8 are
                     // later frame strips of the first three sheets, picked by that texture offset.
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Up"), new Vector2(42, 64), 4, 4, 79, 71, 395, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Up"), new Vector2(42, 64), 4, 4, 79, 71, 395, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
                 }
                 else if (iDir == 5)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 416, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 416, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
                 }
                 else if (iDir == 6)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Down"), new Vector2(50, 39), 4, 4, 99, 83, 594, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Down"), new Vector2(50, 39), 4, 4, 99, 83, 594, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
                 }
                 else if (iDir == 7)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 416, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Right"), new Vector2(48, 57), 4, 4, 104, 82, 416, 0, 19, Animation.LoopSettings.Clamp);
                     pxlVisual.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect); 
                 }
                 else if (iDir == 8)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Up"), new Vector2(42, 64), 4, 4, 79, 71, 1106, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Attack/Behind/Up"), new Vector2(42, 64), 4, 4, 79, 71, 1106, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect);
                 }
                 else if (iDir == 9)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Spear/WingEffect"), new Vector2(84, 115), 4, 7, 169, 116, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Spear/WingEffect"), new Vector2(84, 115), 4, 7, 169, 116, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect);
                     // The default render component is unregistered before it is replaced. Without
@@ -114,7 +114,7 @@ namespace Behaviours
                 }
                 else if (iDir == 10)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Spear/WingEffectBall"), new Vector2(41, 89), 4, 5, 84, 84, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Spear/WingEffectBall"), new Vector2(41, 89), 4, 5, 84, 84, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     Program.game._EffectMaster_AddEffect(xEffect);
                     xEffect.xRenderComponent.Unregister();
@@ -129,7 +129,7 @@ namespace Behaviours
                 }
                 else if (iDir == 12)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Swing"), new Vector2(38, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Swing"), new Vector2(38, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     // The swing shares the owner's render transform instead of copying a position,
                     // so it keeps following the boss while the boss moves during the swing.
@@ -147,7 +147,7 @@ namespace Behaviours
                 {
                     // The flipped variant anchors at 68 instead of 38. That is the same sheet
                     // width of 106 measured from the other edge.
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Swing"), new Vector2(68, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Swing"), new Vector2(68, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
                     pxlVisual.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     xEffect.xRenderComponent.xTransform = xOwner.xRenderComponent.xTransform;
@@ -158,7 +158,7 @@ namespace Behaviours
                 }
                 else if (iDir == 14)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Swing"), new Vector2(38, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Swing"), new Vector2(38, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     xEffect.xRenderComponent.xTransform = xOwner.xRenderComponent.xTransform;
                     xEffect.xRenderComponent.fVirtualHeight = -2.0f;
@@ -168,7 +168,7 @@ namespace Behaviours
                 }
                 else if (iDir == 15)
                 {
-                    pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Swing"), new Vector2(68, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Swing"), new Vector2(68, 65), 4, 3, 106, 65, 0, 0, 19, Animation.LoopSettings.Clamp);
                     pxlVisual.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                     SortedAnimated xEffect = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, pxlVisual);
                     xEffect.xRenderComponent.xTransform = xOwner.xRenderComponent.xTransform;
@@ -321,11 +321,11 @@ namespace Behaviours
 
                     if (iDir == 1)
                     {
-                        pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/WingSwipe/Swipe"), new Vector2(204, 132), 4, 6, 451, 282, 0, 0, 3, Animation.LoopSettings.Clamp);
+                        pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/WingSwipe/Swipe"), new Vector2(204, 132), 4, 6, 451, 282, 0, 0, 3, Animation.LoopSettings.Clamp);
                     }
                     else
                     {
-                        pxlVisual = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/WingSwipe/Swipe"), new Vector2(247, 132), 4, 6, 451, 282, 0, 0, 3, Animation.LoopSettings.Clamp);
+                        pxlVisual = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/WingSwipe/Swipe"), new Vector2(247, 132), 4, 6, 451, 282, 0, 0, 3, Animation.LoopSettings.Clamp);
                         pxlVisual.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
                     }
 
@@ -859,35 +859,35 @@ namespace Behaviours
                     Dictionary<ushort, Animation> Anims = new Dictionary<ushort, Animation>();
                     // Wing animation keys follow a rule: keys 0 to 4 face one way and key+10 is
                     // the mirrored copy. Codes 18 and 20 rely on this numbering.
-                    Anims[0] = new Animation(0, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(86, 63) + new Vector2(4, 65), 4, 3, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 1.0f)) });
-                    Anims[1] = new Animation(1, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(86, 63) + new Vector2(4, 65), 4, 11, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 4.0f)) });
-                    Anims[2] = new Animation(2, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(86, 63) + new Vector2(4, 65), 4, 13, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 1.0f)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 12.0f)) });
+                    Anims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(86, 63) + new Vector2(4, 65), 4, 3, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 1.0f)) });
+                    Anims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(86, 63) + new Vector2(4, 65), 4, 11, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 4.0f)) });
+                    Anims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(86, 63) + new Vector2(4, 65), 4, 13, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 1.0f)), new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 12.0f)) });
 
                     // Keys 3 and 13 are single-frame poses with no instructions.
-                    Anims[3] = new Animation((ushort)3, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(87, 63) + new Vector2(4, 65), 4, 1, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { });
+                    Anims[3] = new Animation(3, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(87, 63) + new Vector2(4, 65), 4, 1, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { });
 
                     // Reaching sequence 3 jumps to frame 8 of this wing animation.
-                    Anims[4] = new Animation(4, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(87, 63) + new Vector2(4, 65), 4, 12, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
+                    Anims[4] = new Animation(4, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(87, 63) + new Vector2(4, 65), 4, 12, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
                     {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 2.0f)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.SequenceOnly, 3.0f), new AnimInsEvent(AnimInsEvent.EventType.ChangeFrame, 8.0f))
                     });
 
-                    Anims[10] = new Animation(10, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(71, 63) + new Vector2(-4, 65), 4, 3, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 11.0f)) });
+                    Anims[10] = new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(71, 63) + new Vector2(-4, 65), 4, 3, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 11.0f)) });
                     Anims[10].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                    Anims[11] = new Animation(11, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(71, 63) + new Vector2(-4, 65), 4, 11, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 4.0f)) });
+                    Anims[11] = new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(71, 63) + new Vector2(-4, 65), 4, 11, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 4.0f)) });
                     Anims[11].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                    Anims[12] = new Animation(12, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(71, 63) + new Vector2(-4, 65), 4, 13, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[]
+                    Anims[12] = new Animation(12, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings"), new Vector2(71, 63) + new Vector2(-4, 65), 4, 13, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[]
                     {
                          new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 11.0f)),
                          new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 12.0f))
                     });
                     Anims[12].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
 
-                    Anims[13] = new Animation((ushort)13, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(63, 63) + new Vector2(-4, 65), 4, 1, 150, 89, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { });
+                    Anims[13] = new Animation(13, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(63, 63) + new Vector2(-4, 65), 4, 1, 150, 89, 0, 0, 7, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { });
                     Anims[13].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
 
-                    Anims[14] = new Animation(14, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(63, 63) + new Vector2(-4, 65), 4, 12, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[]
+                    Anims[14] = new Animation(14, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings"), new Vector2(63, 63) + new Vector2(-4, 65), 4, 12, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[]
                     {
                          new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 2.0f)),
                          new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.SequenceOnly, 3.0f), new AnimInsEvent(AnimInsEvent.EventType.ChangeFrame, 8.0f))
@@ -898,7 +898,7 @@ namespace Behaviours
                     Vector2 v2PosE = xOwner.xTransform.v2Pos;
                     // The wing starts on key 0 and has its render component swapped for a Goddess
                     // one, so it takes the boss's palette.
-                    SortedAnimated xAnimatedWing = (SortedAnimated)Program.game._EffectMaster_AddEffect((SortedAnimated.CreateChameleon(v2PosE,(ushort)0, Anims)));
+                    SortedAnimated xAnimatedWing = Program.game._EffectMaster_AddEffect((SortedAnimated.CreateChameleon(v2PosE, 0, Anims)));
                     xAnimatedWing.xRenderComponent.Unregister();
                     xAnimatedWing.xRenderComponent = new GoddessRenderComponent(xAnimatedWing.xRenderComponent.AsAnimated());
                     Program.game.xRenderMaster.RegisterSortedRenderComponent(xAnimatedWing.xRenderComponent);
@@ -964,27 +964,27 @@ namespace Behaviours
                     {
                         //create the burning sickel effect
                         Dictionary<ushort, Animation> v2Anims = new Dictionary<ushort, Animation>();
-                        v2Anims[0] = new Animation((ushort)0, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(0, 32), 4, 3, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 1.0f)) });
-                        v2Anims[1] = new Animation((ushort)1, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(0, 32), 4, 8, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
+                        v2Anims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(0, 32), 4, 3, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 1.0f)) });
+                        v2Anims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(0, 32), 4, 8, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
                         {
                              new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 4.0f)),
                              new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 1.0f))
                         });
-                        v2Anims[2] = new Animation((ushort)2, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(0, 32), 4, 12, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
+                        v2Anims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(0, 32), 4, 12, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
                         { 
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 9.0f)),
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.FrameOnly, 12.0f), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 10.0f))
                         });
-                        v2Anims[10] = new Animation((ushort)10, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(78, 32), 4, 3, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 11.0f)) });
+                        v2Anims[10] = new Animation(10, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(78, 32), 4, 3, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 11.0f)) });
                         v2Anims[10].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                        v2Anims[11] = new Animation((ushort)11, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(78, 32), 4, 8, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
+                        v2Anims[11] = new Animation(11, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(78, 32), 4, 8, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
                         {
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 4.0f)),
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.Callback, 11.0f))
                         });
                         
                         v2Anims[11].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                        v2Anims[12] = new Animation((ushort)12, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(78, 32), 4, 12, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
+                        v2Anims[12] = new Animation(12, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Fire/Fire"), new Vector2(78, 32), 4, 12, 78, 32, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] 
                         {
                              new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 9.0f)),
                              new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.FrameOnly, 12.0f), new AnimInsEvent(AnimInsEvent.EventType.PlaySFX, 10.0f))
@@ -993,7 +993,7 @@ namespace Behaviours
 
                         Vector2 v2PosE = xOwner.xTransform.v2Pos;
                        
-                        SortedAnimated xAnimatedWing = (SortedAnimated)Program.game._EffectMaster_AddEffect((SortedAnimated.CreateChameleon(v2PosE, (ushort)0, v2Anims)));
+                        SortedAnimated xAnimatedWing = Program.game._EffectMaster_AddEffect((SortedAnimated.CreateChameleon(v2PosE, 0, v2Anims)));
                         // Unlike the wings, the burning sickle is destroyed when its animation
                         // ends.
                         xAnimatedWing.bDestroyAtEnd = true;
@@ -1004,7 +1004,7 @@ namespace Behaviours
                         // instead of -56.
                         if (xOwner.byAnimationDirection == 3)
                         {
-                            xAnimatedWing.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                            xAnimatedWing.xRenderComponent.AsAnimated().SwitchAnimation(10);
                             xAnimatedWing.xRenderComponent.v2OffsetRenderPos.X = 56;
                         }
 
@@ -1022,11 +1022,11 @@ namespace Behaviours
                         // 12.
                         if (xOwner.byAnimationDirection == 1)
                         {
-                            xSickleFire.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                            xSickleFire.xRenderComponent.AsAnimated().SwitchAnimation(2);
                         }
                         else
                         {
-                            xSickleFire.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12);
+                            xSickleFire.xRenderComponent.AsAnimated().SwitchAnimation(12);
                         }
                     }
                 }
@@ -1086,7 +1086,7 @@ namespace Behaviours
                 else if(xIns.xEvent.afAlterableValues[0] == 25.0f)
                 {
                     //La spear
-                    Animation aniWings = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Spear/WingBehind"),new Vector2(66, 152), 4, 2, 164, 172, 0, 0, 19, Animation.LoopSettings.Clamp);
+                    Animation aniWings = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Spear/WingBehind"),new Vector2(66, 152), 4, 2, 164, 172, 0, 0, 19, Animation.LoopSettings.Clamp);
                     SortedAnimated pAnimation = SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, aniWings);
                     pAnimation.bDestroyAtEnd = false;
                     Program.game._EffectMaster_AddEffect(pAnimation);

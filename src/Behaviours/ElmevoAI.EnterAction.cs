@@ -25,7 +25,7 @@
                 // fall in this range.
                 if(SoG.CAS.NetworkRole == SoG.NetworkHelperInterface.NetworkRole.Client && ((int)enAction >= 132 && (int)enAction <= 221))   //Server-sided actions are not valid if sent by server. Client side, only meta actions will be valid.
                 {
-                    this.enCurrentMetaAction = (Action)enAction;
+                    this.enCurrentMetaAction = enAction;
                 }
                 // The flag is raised and then cleared around the check, so every call retargets on
                 // the server or in single player. Clients never retarget, and follow whatever
@@ -93,7 +93,7 @@
                     // while it rises.
                     enCurrentAction = Action.Giant_AppearingFromBelow;
                     iCounter = -30;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)2005);
+                    xOwner.xRenderComponent.SwitchAnimation(2005);
                     xOwner.xTransform.v2Pos = new Vector2(323, 390);
                     xOwner.xRenderComponent.v2OffsetRenderPos = Vector2.Zero;
                     xOwner.xRenderComponent.Unregister();
@@ -467,7 +467,7 @@
                     {
                         if(xHand.enCurrentAction == ElmevoHandAI.Action.PalmsOpen_Eye_Idle)
                         {
-                            xHand.xOwner.xRenderComponent.SwitchAnimation((ushort)3026);
+                            xHand.xOwner.xRenderComponent.SwitchAnimation(3026);
                             xHand.MoveTo(GetAdaptedRestingPositionOfHand(xHand), 50, true, ElmevoHandAI.Action.NULL);
                         }
                     }
@@ -475,7 +475,7 @@
                     {
                         if (xHand.enCurrentAction == ElmevoHandAI.Action.PalmsOpen_Eye_Idle)
                         {
-                            xHand.xOwner.xRenderComponent.SwitchAnimation((ushort)3027);
+                            xHand.xOwner.xRenderComponent.SwitchAnimation(3027);
                             xHand.MoveTo(GetAdaptedRestingPositionOfHand(xHand), 50, true, ElmevoHandAI.Action.NULL);
                         }
                     }
@@ -801,7 +801,7 @@
                 {
                     enCurrentAction = Action.Big_Flying_SkyHigh_PrepareTakeoff;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1001);
+                    xOwner.xRenderComponent.SwitchAnimation(1001);
                     xVariables.Remove("GoAirBlast");
                     xVariables.Remove("SpearList");
                     SendClientInstruction((byte)AIMessAction.UpdateAIState, new float[] { (int)enAction });
@@ -852,7 +852,7 @@
                 }
                 else if(enAction == Action.Meta_Big_SkyHigh_Recover)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1009);
+                    xOwner.xRenderComponent.SwitchAnimation(1009);
                     enCurrentAction = Action.Chillin;
                     iCounter = -60;
                     SendClientInstruction((byte)AIMessAction.UpdateAIState, new float[] { (int)enAction });
@@ -873,7 +873,7 @@
                         // not match between clients.
                         Vector2 v2Pos = xOwner.xEnemyDescription.RandomPositionOnSize(SoG.CAS.RandomInVisual);
                         Vector2 v2Direction = SoG.Utility.Normalize(v2Pos);
-                        SoG._Effect_MovingAnimated xFeather = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_ElmevoFeatherParticle, v2Direction * 3.0f, 60, 8, 0.97f, SoG.RenderMaster.SubRenderLayer.AboveSorted));
+                        SoG._Effect_MovingAnimated xFeather = SoG.Program.game._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_ElmevoFeatherParticle, v2Direction * 3.0f, 60, 8, 0.97f, SoG.RenderMaster.SubRenderLayer.AboveSorted));
                         xFeather.xRenderComponent.Unregister();
                         // Each feather is moved to the goddess render component so it takes the
                         // boss's current palette.
@@ -990,7 +990,7 @@
                         }
                         xVariables.Remove("TargetModifier");
                     }
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1120);
+                    xOwner.xRenderComponent.SwitchAnimation(1120);
                     iCounter = 0;
                     enCurrentAction = Action.Big_Whirlslash_Startup;
                     SendClientInstruction((byte)AIMessAction.UpdateAIState, new float[] { (int)enAction });
@@ -999,11 +999,11 @@
                 {
                     if(xOwner.xTransform.v2Pos.X >= recHomeRectangle.Center.X)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)1140);
+                        xOwner.xRenderComponent.SwitchAnimation(1140);
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)1145);
+                        xOwner.xRenderComponent.SwitchAnimation(1145);
                     }
                     enCurrentAction = Action.Big_ArmRaised_Laser;
                     iCounter = 0;
@@ -1014,7 +1014,7 @@
                 }
                 else if(enAction == Action.Meta_Big_RaisedHandLaser_BothHands)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1150);
+                    xOwner.xRenderComponent.SwitchAnimation(1150);
                     enCurrentAction = Action.Big_ArmRaised_LaserBothSides;
                     iCounter = 0;
                     xVariables["State"] = 1;
@@ -1023,7 +1023,7 @@
                 }
                 else if(enAction == Action.Meta_Big_TransformToSmall)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1160);
+                    xOwner.xRenderComponent.SwitchAnimation(1160);
                     enCurrentAction = Action.Big_TransformingToSmall;
                     iCounter = 0;
                     xVariables["State"] = 1;

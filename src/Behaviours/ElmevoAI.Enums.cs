@@ -23,7 +23,7 @@ namespace Behaviours {
                 };
                 // The effect master returns the effect it added, and the cast assumes a chameleon
                 // SortedAnimated comes back.
-                xSwordEffect = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2SpawnPosition, 0, dxAnimations) );
+                xSwordEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2SpawnPosition, 0, dxAnimations));
                 // Clearing this keeps the sword on screen once an animation clamps on its last
                 // frame, so the effect has to be removed some other way.
                 xSwordEffect.bDestroyAtEnd = false;

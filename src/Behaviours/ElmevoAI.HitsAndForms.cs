@@ -55,7 +55,7 @@ namespace Behaviours
                 }
 
                 // Get their direction.
-                byte byTheirFacingDirection = (byte)3;
+                byte byTheirFacingDirection = 3;
                 if (xWorldActor is PlayerEntity)
                 {
                     PlayerRenderComponent xPlayer = xWorldActor.GetRenderComponentIfAny() as PlayerRenderComponent;

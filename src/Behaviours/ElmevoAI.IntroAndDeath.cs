@@ -13,14 +13,14 @@ namespace Behaviours {
         /// </summary>
         public void InitIntroAnimations(int iVariant) {
             if (iVariant == 0) {
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4000, new Animation(4000, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4000, new Animation(4000, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Chilling"),
                     new Vector2(59, 49), 4, 1, 70, 51, 0, 0, 12, Animation.LoopSettings.Clamp,
                     Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 // Several animations share one sprite sheet. Each one starts partway through the
                 // sheet by jumping to a set frame when it starts. For example, 4001 jumps to frame
                 // 2 and 4002 jumps to frame 14.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4001, new Animation(4001, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4001, new Animation(4001, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Chilling"),
                     new Vector2(59, 49), 4, 13, 70, 51, 0, 0, 12,
                     Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -31,7 +31,7 @@ namespace Behaviours {
                 #region Apple Toss
                 // The throw and catch server messages fire at frames 16 and 21 of this range.
                 // Changing the frame range can stop them from firing.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4002, new Animation(4002, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4002, new Animation(4002, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Chilling"),
                     new Vector2(59, 49), 4, 23, 70, 51, 0, 0, 12,
                     Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -44,7 +44,7 @@ namespace Behaviours {
                             new AnimInsEvent(AnimInsEvent.EventType.SendServer_MessageAtFrame, "Elmevo_Intro_AppleCatch", 0)),
                     }));
                 // Anim for turning the head once
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4003, new Animation(4003, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4003, new Animation(4003, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Chilling"),
                     new Vector2(59, 49), 4, 27, 70, 51, 0, 0, 12,
                     Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -53,7 +53,7 @@ namespace Behaviours {
                             new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 24)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
                             new AnimInsEvent(AnimInsEvent.EventType.SendServer_MessageAtFrame, "Elmevo_Intro_HeadTurn", 0)) }));
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4004, new Animation(4004, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4004, new Animation(4004, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Chilling"),
                     new Vector2(59, 49), 4, 35, 70, 51, 0, 0, 12,
                     Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -61,7 +61,7 @@ namespace Behaviours {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
                             new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 28))
                     }));
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4005, new Animation(4005, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4005, new Animation(4005, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Chilling"),
                     new Vector2(59, 49), 4, 47, 70, 51, 0, 0, 12,
                     Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -71,7 +71,7 @@ namespace Behaviours {
                     }));
                 #endregion
                 // Anim for laughing once
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4009, new Animation(4009, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4009, new Animation(4009, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Laugh"),
                     new Vector2(22, 67), 6, 6, 42, 70, 0, 0, 12,
                     Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -85,13 +85,13 @@ namespace Behaviours {
                     }));
                 // This is a single-frame pose. The laugh ends here after repeating its frame-6 to
                 // frame-4 loop 5 times.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4010, new Animation(4010, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4010, new Animation(4010, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 1, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true));
                 // End for Laughing
                 #region SpearGrab
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4011, new Animation(4011, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4011, new Animation(4011, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 6, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -99,7 +99,7 @@ namespace Behaviours {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
                             new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 2)),
                     }));
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4012, new Animation(4012, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4012, new Animation(4012, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 17, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -109,7 +109,7 @@ namespace Behaviours {
                     }));
                 // This freezes at frame 22 and fires callback 100 at frame 24. When it ends,
                 // playback continues into the 4020 loop.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4013, new Animation(4013, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4013, new Animation(4013, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 30, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -125,7 +125,7 @@ namespace Behaviours {
                     }));
                 // This takes the same path as 4013, but from frame 12 onwards. It ends in the
                 // transform animation 4030 instead of the 4020 loop.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4014, new Animation(4014, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4014, new Animation(4014, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 30, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -141,7 +141,7 @@ namespace Behaviours {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
                             new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 4030))
                     }));
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4015, new Animation(4015, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4015, new Animation(4015, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 8, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -151,7 +151,7 @@ namespace Behaviours {
                     }));
                 // This freezes at frame 12 and then hands over to 4017. That animation fires
                 // callback 100 at its start and continues into 4020.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4016, new Animation(4016, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4016, new Animation(4016, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 14, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -163,7 +163,7 @@ namespace Behaviours {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
                             new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 4017))
                     }));
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4017, new Animation(4017, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4017, new Animation(4017, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 30, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -177,7 +177,7 @@ namespace Behaviours {
                     }));
                 // At its end this plays itself again, so it loops until another animation replaces
                 // it.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4020, new Animation(4020, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4020, new Animation(4020, 0,
                     CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/SpearGrab"),
                     new Vector2(20, 71), 4, 38, 43, 73, 0, 0, 19, Animation.LoopSettings.Clamp, 
                     Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -193,7 +193,7 @@ namespace Behaviours {
                 // At the end the position shifts by (2, -7) and animation 1000 plays. The shift
                 // must stay listed before the switch so the new animation starts from the
                 // corrected spot.
-                xOwner.xRenderComponent.dixAnimations.Add((ushort)4030, new Animation(4030, 0,
+                xOwner.xRenderComponent.dixAnimations.Add(4030, new Animation(4030, 0,
                                                 CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Small/Intro/Divan/Transform"),
                                                 new Vector2(25, 125), 4, 11, 56, 132, 0, 0, 16,
                                                 Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
@@ -259,7 +259,7 @@ namespace Behaviours {
             foreach (var ush in lastAnims)
                 this.xOwner.xRenderComponent.dixAnimations[ush].lxAnimationInstructions.Add(new AnimationInstruction(
                     new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 5),
-                    new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, (float)iDelay)));
+                    new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, iDelay)));
 
             if (CAS.DebugAssert(true))
                 CAS.AddChatMessage("Delay Compensation: " + iDelay);

@@ -260,7 +260,7 @@ namespace Behaviours
             if (xVariables.ContainsKey("LaserBallEffect"))
             {
                 var eff = (SortedAnimated)xVariables["LaserBallEffect"];
-                eff.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                eff.xRenderComponent.AsAnimated().SwitchAnimation(2);
             }
 
             for (int i = 0; i < 2; i++)
@@ -268,13 +268,13 @@ namespace Behaviours
                 if (xVariables.ContainsKey("LaserBallEffect" + i))
                 {
                     var eff = (SortedAnimated)xVariables["LaserBallEffect" + i];
-                    eff.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    eff.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
             }
             if (xVariables.ContainsKey("CentralLaser_BallEffect"))
             {
                 var eff = (SortedAnimated)xVariables["CentralLaser_BallEffect"];
-                eff.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                eff.xRenderComponent.AsAnimated().SwitchAnimation(2);
             }
             if (xVariables.ContainsKey("LaserOverlay"))
             {
@@ -521,7 +521,7 @@ namespace Behaviours
         public void AddHand(ElmevoHandAI xHand, bool bIsLeft)
         {
             xHand.iHandIndex = lxHandsALL.Count;
-            xHand.xElmevoAI = (ElmevoAI)this;
+            xHand.xElmevoAI = this;
             lxHandsALL.Add(xHand);
             if (bIsLeft)
             {
@@ -573,7 +573,7 @@ namespace Behaviours
 		public void SetUpCounterStrike()
 		{
 			this.ChangeAction(Action.Small_LaughingTaunt);
-			xOwner.xRenderComponent.SwitchAnimation((ushort)100);
+			xOwner.xRenderComponent.SwitchAnimation(100);
 			SendClientInstruction(3);
 		}
 
@@ -588,7 +588,7 @@ namespace Behaviours
 				var outmessage = CreateMessage(false);
 				outmessage.Write((byte)12);
 				Program.game._EntityMaster_WriteActor(outmessage, xTargetActor);
-				outmessage.Write((byte)byAttackDir);
+				outmessage.Write(byAttackDir);
 				SendMessage(outmessage);
 			}
 			this.ChangeAction(Action.Small_LaughingTaunt_CounterAttack);
@@ -638,7 +638,7 @@ namespace Behaviours
                     new Vector2(6, 32), 4, 15, 12, 35, 0, 0, 16, Animation.LoopSettings.Reset, Animation.CancelOptions.CantCancel, true, true,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 13),
                     new AnimInsEvent(AnimInsEvent.EventType.ParticleBurst, 0)));
-                xPiece = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2SpawnPos, xAnimation, v2Velocity));
+                xPiece = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2SpawnPos, xAnimation, v2Velocity));
                 xPiece.bDestroyAtEnd = false;
                 return;
             }
@@ -648,7 +648,7 @@ namespace Behaviours
                     new Vector2(4, 24), 4, 11, 9, 26, 0, 0, 16, Animation.LoopSettings.Reset, Animation.CancelOptions.CantCancel, true, true,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 9),
                     new AnimInsEvent(AnimInsEvent.EventType.ParticleBurst, 0)));
-                xPiece =(SortedAnimated) Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2SpawnPos, xAnimation, v2Velocity));
+                xPiece = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2SpawnPos, xAnimation, v2Velocity));
                 xPiece.bDestroyAtEnd = false;
                 return;
             }
@@ -657,7 +657,7 @@ namespace Behaviours
                     new Vector2(4, 17), 4, 11, 9, 20, 0, 0, 16, Animation.LoopSettings.Reset, Animation.CancelOptions.CantCancel, true, true,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 9),
                     new AnimInsEvent(AnimInsEvent.EventType.ParticleBurst, 0)));
-                xPiece = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2SpawnPos, xAnimation, v2Velocity));
+                xPiece = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2SpawnPos, xAnimation, v2Velocity));
                 xPiece.bDestroyAtEnd = false;
                 return;
             }

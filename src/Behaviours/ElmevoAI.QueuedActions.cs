@@ -114,11 +114,11 @@ namespace Behaviours
                 // The dash animation is picked by which side of x = 320 the boss is on.
                 if (xOwner.xTransform.v2Pos.X < 320)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)85);
+                    xOwner.xRenderComponent.SwitchAnimation(85);
                 }
                 else
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)87);
+                    xOwner.xRenderComponent.SwitchAnimation(87);
                 }
 
                 BoxCollider xDashCollider = new BoxCollider(new Rectangle(147, 164, 346, 70), 0);
@@ -132,11 +132,11 @@ namespace Behaviours
             }
             else if (enQueuedAction == Action.Small_CentralLaserBlastPreStartup)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)160);
+                xOwner.xRenderComponent.SwitchAnimation(160);
             }
             else if (enQueuedAction == Action.Small_SpiritSlash_Startup)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)224);
+                xOwner.xRenderComponent.SwitchAnimation(224);
             }
         }
 

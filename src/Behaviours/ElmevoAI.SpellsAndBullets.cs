@@ -59,7 +59,7 @@ namespace Behaviours
                 // attempted count may appear near walls.
                 if (this.recHomeRectangle.Contains(Utility.Vector2ToPoint(v2EffectPos)))
                 {
-                    SortedAnimated FireEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, enPick, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated FireEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, enPick, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                     Program.game._EntityMaster_AddWatcher(new Watchers.ScaleInRenderComponent(FireEffect.xRenderComponent, 8 + CAS.RandomInVisual.Next(6), 0f, 0, Watchers.ScaleInRenderComponent.DimensionToScale.Both, 1f), false);
                     // Each sprite fades over 15 frames, starting between iDuration-5 and
@@ -197,7 +197,7 @@ namespace Behaviours
 
                 // The spear is kept after its animation ends and drawn 360 units above the target,
                 // so the owner's code must move it and remove it itself.
-                xSpearEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2TargetPosition, 0, dicAnims)) as SortedAnimated;
+                xSpearEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2TargetPosition, 0, dicAnims));
                 xSpearEffect.bDestroyAtEnd = false;
                 xSpearEffect.xRenderComponent.v2OffsetRenderPos.Y = -360;
 
@@ -473,8 +473,8 @@ namespace Behaviours
             {
                 var msg = CreateMessage(false);
                 msg.Write((byte)2);
-                msg.Write((byte)xTarget.xEntity.byPlayerNumberOnServer);
-                msg.Write((ushort)iID);
+                msg.Write(xTarget.xEntity.byPlayerNumberOnServer);
+                msg.Write(iID);
                 msg.Write(v2Origin);
                 msg.Write(v2Dir);
                 msg.Write(fStartVelocity);

@@ -834,7 +834,7 @@ namespace Behaviours
                 if (iState == 1)
                 {
                     int iTravelTime = 34;
-                    float fProgWalk = (float)iCounter / (float)iTravelTime;
+                    float fProgWalk = iCounter / (float)iTravelTime;
                     float fOffsetY = -Utility.Percent_RealAndragrad(fProgWalk) * 60;
                     xOwner.xRenderComponent.v2OffsetRenderPos.Y = fOffsetY;
                     // The position is interpolated over 34 frames between the last landing spot
@@ -860,7 +860,7 @@ namespace Behaviours
                 else if (iState == 2)
                 {
                     int iPeriod = 8;
-                    float fAnimRatio = (float)Math.Sin((float)iCounter / (float)iPeriod * (float)Math.PI);
+                    float fAnimRatio = (float)Math.Sin(iCounter / (float)iPeriod * (float)Math.PI);
                     xOwner.xRenderComponent.v2Scale.Y = 1 - fAnimRatio * 0.2f;
 
                     if (iCounter >= iPeriod)
@@ -903,7 +903,7 @@ namespace Behaviours
                 if (iCounter == 9 && xOwner.byAnimationDirection == 1)
                     CAS.SoundSystem.PlayInterfaceCue("Elmevo_Hands_DoubleGather");
                 int iTravelTime = 30;
-                float fProgWalk = (float)iCounter / (float)iTravelTime;
+                float fProgWalk = iCounter / (float)iTravelTime;
                 xOwner.xTransform.v2Pos = Vector2.Lerp(v2Origin, v2TargetPos, fProgWalk);
 
                 if (iCounter == iTravelTime && xOwner.byAnimationDirection == 1)
@@ -1476,7 +1476,7 @@ namespace Behaviours
                             new Vector2(33, 33), 4, 11, 67, 67,
                             0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, false,
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySoundTillEnd, 6)));
-                        SortedAnimated xEye = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin, 0, dsxAnims));
+                        SortedAnimated xEye = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin, 0, dsxAnims));
                         xEye.xRenderComponent.fVirtualHeight = 0;
                         xEye.xRenderComponent.fScale = 0.25f;
                         dsxVars["LaserBallEffect"] = xEye;
@@ -1679,7 +1679,7 @@ namespace Behaviours
                             CAS.RegionContent.Load<Texture2D>("Bkg/Zone015_MountBloom/Card Room/EfeTest" + (CAS.RandomInVisual.Next(2) + 3)),
                             new Vector2(4, 2), 4, 1, 9, 100,
                             0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false);
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                         SortedAnimated.CreateChameleon(v2Origin + new Vector2(0, (xOwner.byAnimationDirection == 1) ? 0 : -3), 0, dsxAnims));
                     Program.game.xRenderMaster.RegisterGUIRenderComponent(xEffect.xRenderComponent);
                     xEffect.xRenderComponent.cColor = new Color(255, 236, 133);
@@ -1738,7 +1738,7 @@ namespace Behaviours
                     // The wind-down adds 6 px at first and shrinks to 0 over 14 frames: about 45
                     // px in all.
                     if (iCounter < iPrepLong)
-                        xOwner.xRenderComponent.v2OffsetRenderPos.Y += 6 * (1f - (float)(iCounter) / (float)iPrepLong);
+                        xOwner.xRenderComponent.v2OffsetRenderPos.Y += 6 * (1f - iCounter / (float)iPrepLong);
                     if (iCounter == iPrepLong)
                         Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, 0.03f, 0.7f, 0.05f));
                     if (iCounter == iPrepLong + 4)
@@ -1774,11 +1774,11 @@ namespace Behaviours
                 {
                     SortedAnimated xDice = (SortedAnimated)dsxVars["DiceEffect"];
                     if (iCounter < 12)
-                        xOwner.xRenderComponent.v2OffsetRenderPos.Y -= (1f - (float)(iCounter) / 12f) * 6;
+                        xOwner.xRenderComponent.v2OffsetRenderPos.Y -= (1f - iCounter / 12f) * 6;
                     // The die rises and falls along a curve over 80 frames, up to 120 px. It is
                     // removed once it drops back to the hand's height.
                     float iDenominator = 80;
-                    float fPercent = (float)iCounter / iDenominator;
+                    float fPercent = iCounter / iDenominator;
                     float fTrueR = Utility.Percent_RealAndragrad(fPercent);
                     xDice.xRenderComponent.v2OffsetRenderPos.Y = -fTrueR * 120;
                     if (xDice.xTransform.v2Pos.Y + xDice.xRenderComponent.v2OffsetRenderPos.Y >= xOwner.xTransform.v2Pos.Y + xOwner.xRenderComponent.v2OffsetRenderPos.Y)
@@ -1793,7 +1793,7 @@ namespace Behaviours
                 {
                     int iBounceLong = 30;
                     int iCounterMod = iCounter % iBounceLong;
-                    float fPercent = (float)iCounterMod / (float)iBounceLong;
+                    float fPercent = iCounterMod / (float)iBounceLong;
                     float bcRTrig = (float)Math.Sin(fPercent * MathHelper.TwoPi);
                     xOwner.xRenderComponent.v2OffsetRenderPos.Y += bcRTrig * 6;
                     IEffect xAfter = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, 0.03f, 0.25f, 0f));
@@ -1853,7 +1853,7 @@ namespace Behaviours
                 {
                     if (iCounter < 12)
                     {
-                        xOwner.xRenderComponent.v2OffsetRenderPos.Y -= (1f - (float)(iCounter) / 12f) * 6;
+                        xOwner.xRenderComponent.v2OffsetRenderPos.Y -= (1f - iCounter / 12f) * 6;
                     }
                     if (iCounter > 40)
                     {
@@ -1957,7 +1957,7 @@ namespace Behaviours
                 hsSlask.Remove("Arrive");
 
                 byte iInstruction = 2;
-                float[] afParams = new float[] { (float)v2TargetPos.X, (float)v2TargetPos.Y };
+                float[] afParams = new float[] { v2TargetPos.X, v2TargetPos.Y };
                 SendClientInstruction(iInstruction, afParams);
             }
             else
@@ -1974,7 +1974,7 @@ namespace Behaviours
                 hsSlask.Remove("MoveFaster");
 
                 byte iInstruction = 3;
-                float[] afParams = new float[] { (float)iShockwaveSpellIDStart };
+                float[] afParams = new float[] { iShockwaveSpellIDStart };
                 SendClientInstruction(iInstruction, afParams);
             }
         }
@@ -1994,7 +1994,7 @@ namespace Behaviours
             hsSlask.Remove("MoveFaster");
 
             byte iInstruction = 4;
-            float[] afParams = new float[] { (float)v2TargetPos.X, (float)v2TargetPos.Y, (float)iShockwaveSpellIDStart };
+            float[] afParams = new float[] { v2TargetPos.X, v2TargetPos.Y, iShockwaveSpellIDStart };
             SendClientInstruction(iInstruction, afParams);
         }
         public void EnterTripleSmash()
@@ -2055,7 +2055,7 @@ namespace Behaviours
             xOwner.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(2));
 
             byte iInstruction = 8;
-            float[] afParams = new float[] { (float)iShockwaveSpellIDStart };
+            float[] afParams = new float[] { iShockwaveSpellIDStart };
             SendClientInstruction(iInstruction, afParams);
         }
         public void GoFromSmashToIdle()

@@ -27,9 +27,9 @@ namespace Behaviours
         public Dictionary<ushort, List<Vector2>> dilv2FunnelOffsets = new Dictionary<ushort, List<Vector2>>();
 
 
-        int iCurrentSpeed = (int)0;
+        int iCurrentSpeed = 0;
         public List<EnemyCodex.EnemyTypes> lenSpawnNext = new List<EnemyCodex.EnemyTypes>();
-        public int iScatterBombBlast = (int)0;
+        public int iScatterBombBlast = 0;
 
         int iSpawnIn = 0;
         public int iBombShootCounter = 0;
@@ -49,7 +49,7 @@ namespace Behaviours
                 fAggroDistance = 1000f;
             }
 
-            xFunnel = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_ToyFactoryFunnel, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xFunnel = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_ToyFactoryFunnel, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             dilv2FunnelOffsets[0] = new List<Vector2>() 
             { 
@@ -252,7 +252,7 @@ namespace Behaviours
 
                 // Each fragment gets a speed from 0.5 to 2.5 and a lifetime from 60 to 84, and
                 // fRnd also sets its animation speed from 0.7 to 1.3.
-                SortedAnimated sgEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Orig, enEffect, v2Random * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * fRnd), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                SortedAnimated sgEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Orig, enEffect, v2Random * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 60 + (int)(25 * fRnd), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                 sgEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 
@@ -420,7 +420,7 @@ namespace Behaviours
                 // counts shots: 2 → 1, 4 → 2, up to 68 → 34.
                 if (iBombShootCounter % 2 == 0)
                 {
-                    int iNo = (int)(iBombShootCounter / 2);
+                    int iNo = iBombShootCounter / 2;
                     Vector2 v2Pos = xFunnel.xTransform.v2Pos + new Vector2(0, -28) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2f;
 
                     // The horizontal speed sweeps linearly across the volley: iNo 0 gives -1.5,

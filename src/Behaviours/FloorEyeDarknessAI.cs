@@ -227,7 +227,7 @@ namespace Behaviours
                     float fMaxAlpha = 0.4f;
                     // Alpha pulses between 0.3 and 0.4 at a period of 0x12 (18) frames. iCounter %
                     // 60 is not a multiple of 18, so the wave jumps once every 60 frames.
-                    float fWave = ((float)Math.Sin((double)((((float)(this.iCounter % 60)) / ((float)iPeriod)) * 6.28318548f))) * 0.5f + 0.5f;
+                    float fWave = ((float)Math.Sin((double)((this.iCounter % 60 / ((float)iPeriod)) * 6.28318548f))) * 0.5f + 0.5f;
                     float fAlpha = (fWave * (fMaxAlpha - fMinAlpha)) + fMinAlpha;
                     // Only the first BlindRenderComponent found is used. When the local player is
                     // inside its radius, alpha fades over a 30-unit band and is clamped at 0.
@@ -256,7 +256,7 @@ namespace Behaviours
                     if ((this.iCounter % 4) == 0)
                     {
                         Animation animation = new Animation(0, 1, SoG.CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/FloorEyes/DarknessParticle"), new Vector2(0f, 0f), 3, 12, 6, 6, 0, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[0]);
-                        _Effect_MovingAnimated animated = (_Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG._Effect_MovingAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos + (((Utility.RandomizeVector2Direction(SoG.CAS.RandomInVisual) * (6f + (((float)SoG.CAS.RandomInVisual.NextDouble()) * 6f))) * new Vector2(1f, 0.6f))), animation, new Vector2(0f, -0.8f), 100, 0, new Vector2(1f, 0.95f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                        _Effect_MovingAnimated animated = SoG.Program.game._EffectMaster_AddEffect(SoG._Effect_MovingAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos + (((Utility.RandomizeVector2Direction(SoG.CAS.RandomInVisual) * (6f + (((float)SoG.CAS.RandomInVisual.NextDouble()) * 6f))) * new Vector2(1f, 0.6f))), animation, new Vector2(0f, -0.8f), 100, 0, new Vector2(1f, 0.95f), SoG.RenderMaster.SubRenderLayer.Unregistered));
 
                         animated.bMoveOffsetNotPosition = true;
                     }

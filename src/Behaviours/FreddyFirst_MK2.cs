@@ -136,7 +136,7 @@ namespace Behaviours
 							this.iWannaCircleBaby = 0;
 							this.iNextHardUpdate = 10;
 							this.v2RandMoveDir = Microsoft.Xna.Framework.Vector2.Zero;
-							this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
+							this.xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
 						}
 						else
 						{
@@ -210,21 +210,21 @@ namespace Behaviours
 									// Steps 0.1 rad around the player each hard update. If the
 									// orbit point is over 20 units away, the step is undone so the
 									// foe closes in first.
-									this.fCurrentRotation += (float)this.fRotDir * 0.1f;
+									this.fCurrentRotation += fRotDir * 0.1f;
 									this.iNextHardUpdate = 5;
 									Microsoft.Xna.Framework.Vector2 a3 = (this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos);
 									a3.Normalize();
 									byte byOrbitDirection = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(a3);
 									this.xOwner.xRenderComponent.SwitchAnimation((ushort)(byOrbitDirection + 8), SoG.Animation.CancelOptions.UseAnimationDefault);
-									float fCos = (float)System.Math.Cos((double)this.fCurrentRotation);
-									float fSin = (float)System.Math.Sin((double)this.fCurrentRotation);
+									float fCos = (float)System.Math.Cos(fCurrentRotation);
+									float fSin = (float)System.Math.Sin(fCurrentRotation);
 									// Orbit point sits fTargetDistance from the believed player
 									// position. At 50 units and angle 0 it is (50, 0) from the
 									// player.
 									this.v2TargetPos = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) + new Microsoft.Xna.Framework.Vector2(fCos * this.fTargetDistance, fSin * this.fTargetDistance);
 									if (Microsoft.Xna.Framework.Vector2.Distance(this.v2TargetPos, this.xOwner.xTransform.v2Pos) > 20f)
 									{
-										this.fCurrentRotation -= (float)this.fRotDir * 0.1f;
+										this.fCurrentRotation -= fRotDir * 0.1f;
 									}
 									this.v2RandMoveDir = (this.v2TargetPos - this.xOwner.xTransform.v2Pos);
 									this.v2RandMoveDir.Normalize();
@@ -347,7 +347,7 @@ namespace Behaviours
 			{
 				// When its attack is shielded, the foe plays the reaction animation at facing plus
 				// 22.
-				this.xOwner.xRenderComponent.SwitchAnimation((ushort)((int)this.xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection + 22), SoG.Animation.CancelOptions.UseAnimationDefault);
+				this.xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection + 22), SoG.Animation.CancelOptions.UseAnimationDefault);
 			}
 		}
 	}

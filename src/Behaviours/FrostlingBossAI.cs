@@ -127,7 +127,7 @@ namespace Behaviours
                 
 
                 Kill(v2Fly);
-                SendClientInstruction((byte)2, new float[] { v2Fly.X, v2Fly.Y });
+                SendClientInstruction(2, new float[] { v2Fly.X, v2Fly.Y });
             }
         }
         public void Kill(Vector2 v2FlyDir)
@@ -141,9 +141,9 @@ namespace Behaviours
             iNextHardUpdate = 20000;
 
             if (v2FlyDir.X < 0)
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)10002, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                this.xOwner.xRenderComponent.SwitchAnimation(10002, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             else
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)10003, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                this.xOwner.xRenderComponent.SwitchAnimation(10003, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
             // Combat colliders are turned off so the corpse cannot be hit or hit anyone. Movement
             // becomes ghost so it slides through walls and actors while flying.
@@ -295,7 +295,7 @@ namespace Behaviours
                     // Example: with 1000 money, 50 + r1 + 5 competes with 50 + r2, so at most 69
                     // is taken. The amount never exceeds what the player holds, and 0 money steals
                     // nothing.
-                    int iMoneyToRemove = (int)Math.Min(((float)iStealFunds / 20f) + ((float)SoG.CAS.RandomInLogic.Next(20)) + 5f, (float)(SoG.CAS.RandomInLogic.Next(20)) + 50);
+                    int iMoneyToRemove = (int)Math.Min((iStealFunds / 20f) + SoG.CAS.RandomInLogic.Next(20) + 5f, (float)(SoG.CAS.RandomInLogic.Next(20)) + 50);
                     if (iMoneyToRemove > iStealFunds)
                         iMoneyToRemove = iStealFunds;
                     if (iMoneyToRemove > 0)
@@ -492,7 +492,7 @@ namespace Behaviours
                 xOwner.xCollisionComponent.DeactivateGroup(SoG.CollisionComponent.ColliderGroup.Movement);
 
                 // The server sends the exact target so clients interpolate the same path.
-                SendClientInstruction((byte)0, new float[] { v2DashTarget.X, v2DashTarget.Y });
+                SendClientInstruction(0, new float[] { v2DashTarget.X, v2DashTarget.Y });
             }
             else if (xIns.xEvent.afAlterableValues[0] == 1)
             {
@@ -505,7 +505,7 @@ namespace Behaviours
 
                 // v2JumpTarget was picked in OnUpdate when the jump prepare began. The event only
                 // launches it.
-                SendClientInstruction((byte)1, new float[] { v2JumpTarget.X, v2JumpTarget.Y });
+                SendClientInstruction(1, new float[] { v2JumpTarget.X, v2JumpTarget.Y });
             }
             else if (xIns.xEvent.afAlterableValues[0] == 2)
             {
@@ -687,7 +687,7 @@ namespace Behaviours
             xSpell.xAttackPhasePlayer.lenLayers.Add(SoG.Collider.ColliderLayers.Players);
             xSpell.xAttackPhasePlayer.lenLayers.Add(SoG.Collider.ColliderLayers.Neutrals);
             xSpell.xAttackPhasePlayer.xStats.fKnockBack = 10;
-            xSpell.xAttackPhasePlayer.xStats.iBaseDamage = (int)(xOwner.xBaseStats.iATK * 1);
+            xSpell.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK * 1;
             // The dojo variant deals a fixed 75 damage regardless of ATK.
             if (this.bDojoVersion)
                 xSpell.xAttackPhasePlayer.xStats.iBaseDamage = 75;
@@ -765,7 +765,7 @@ namespace Behaviours
             xSpell.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
             xSpell.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
-            var ToesAppear = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Target, SoG.SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_Blue01, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            var ToesAppear = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Target, SoG.SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_Blue01, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             // 72 / 80 = 0.9 sets the landing marker's animation speed from the flight time. Change
             // it together with maxSpeed.
             ToesAppear.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 72f / maxSpeed;
@@ -805,7 +805,7 @@ namespace Behaviours
                 int iTargetDelay = (8 - 2 * (byte)SoG.CAS.DifficultySetting) * 2 + 36;
 
                 iTargetDelay += 20;
-                var SpawnThis = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xPlayerLockedOnto.GetBelievedPosition(.2f), SoG.SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_RedBig, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                var SpawnThis = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xPlayerLockedOnto.GetBelievedPosition(.2f), SoG.SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_RedBig, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                 // The circle follows the player instead of staying where it spawned.
                 SpawnThis.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
                 SpawnThis.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 72f / iTargetDelay;
@@ -964,7 +964,7 @@ namespace Behaviours
                             int iStopExploding = SoG.CAS.RandomInLogic.Next(16);
                             Vector2 v2JumpTargetTemp = Vector2.Zero;
 
-                            bool bLoot = ((byte)SoG.CAS.GameMode == 0);
+                            bool bLoot = (SoG.CAS.GameMode == 0);
 
                             if (bLoot)
                             {

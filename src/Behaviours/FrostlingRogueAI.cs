@@ -349,7 +349,7 @@ namespace Behaviours
                 {
                     v2RandMoveDir = Vector2.Zero;
                     enCurrentAction = FrostlingRogueAction.Chillin;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                 }
                 Item itemTarget = null;
                 float fClosestTargetTotal = 10000f;

@@ -428,7 +428,7 @@ namespace Behaviours
             xSnowBall.xAttackPhaseEnvironment.lenLayers.Add(Collider.ColliderLayers.StaticEnvironment);
 
             xSnowBall.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
-            xSnowBall.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xSnowBall.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         public void ThrowBigSnowBall(Vector2 v2Target)
@@ -474,10 +474,10 @@ namespace Behaviours
             xSnowBall.xAttackPhaseEnvironment.lenLayers.Add(Collider.ColliderLayers.StaticEnvironment);
 
             xSnowBall.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
-            xSnowBall.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xSnowBall.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
 
-            SortedAnimated snowBallFX = ((SortedAnimated)Program.game._EffectMaster_AddEffect(
-                new SortedAnimated(v2Target, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_Blue01)));
+            SortedAnimated snowBallFX = Program.game._EffectMaster_AddEffect(
+                new SortedAnimated(v2Target, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_Blue01));
             // Scales the timing circle so its 72-frame animation finishes when the ball lands: 72
             // / 80 = 0.9.
             snowBallFX.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 72f / (float)iTransisionFrames;
@@ -500,7 +500,7 @@ namespace Behaviours
             {
                     // While the gathering animation (24 to 31) is playing, the rest of the AI is
                     // skipped; once another animation is active, the enemy returns to idle.
-                    if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 24, 31))
+                    if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 24, 31))
                     {
                         return;
                     }

@@ -94,7 +94,7 @@ namespace Behaviours
                 if (iFadeInLol == 0 || xPlayerOwner.xRenderComponent.fAlpha != 1f)
                     xOwner.xRenderComponent.fAlpha = xPlayerOwner.xRenderComponent.fAlpha;
                 else
-                    xOwner.xRenderComponent.fAlpha = ((float)iFadeInLol / 40f);
+                    xOwner.xRenderComponent.fAlpha = (iFadeInLol / 40f);
 
                 if (iFadeInLol == 40)
                     iFadeInLol = 0;
@@ -105,7 +105,7 @@ namespace Behaviours
                 if (iFadeInLol == 0 || xPlayerOwner.xRenderComponent.fAlpha != 1f)
                     xOwner.xRenderComponent.fAlpha = xPlayerOwner.xRenderComponent.fAlpha;
                 else
-                    xOwner.xRenderComponent.fAlpha = 1f - -((float)iFadeInLol / 40f);
+                    xOwner.xRenderComponent.fAlpha = 1f - -(iFadeInLol / 40f);
 
                 // Fade-out stops counting at -40 only while invisible, so the pet stays hidden. If
                 // made visible meanwhile, the counter returns to 0 and normal alpha rules resume.
@@ -276,7 +276,7 @@ namespace Behaviours
                     RageVertOffset = new Vector2(0f, -10f);
                 }
 
-                SortedAnimated xRageEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, RageAnimSelecta, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xRageEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, RageAnimSelecta, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xRageEffect.xRenderComponent.xTransform = xOwner.xTransform;
                 xRageEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 3f;
                 xRageEffect.xRenderComponent.v2OffsetRenderPos = RageVertOffset;

@@ -141,7 +141,7 @@ namespace Behaviours
                 fDeathSpeed = 0f;
                 // Dizzy stars are only created for the owner's local pet, and only once.
                 if (xDizzyStars == null && xPetOwner == SoG.CAS.LocalPlayer.xEntity) {
-                    xDizzyStars = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                    xDizzyStars = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                     xDizzyStars.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 2;
                     xDizzyStars.xRenderComponent.v2OffsetRenderPos.Y = -10;
                     xDizzyStars.xRenderComponent.xTransform = this.xOwner.xTransform;
@@ -155,7 +155,7 @@ namespace Behaviours
 
         public override void OnAttackHit(SoG.AttackCollisionData xAtColData, SoG.BaseStats xBaseStats) {
             // Knockback only starts when none is in progress and animations 12–15 are playing.
-            if (v2KnockBackDir == Vector2.Zero && SoG.Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 12, 15)) {
+            if (v2KnockBackDir == Vector2.Zero && SoG.Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 12, 15)) {
                 Vector2 v2Dir = SoG.Utility.Normalize(xAtColData.v2PointOfImpact - xOwner.xTransform.v2Pos);
                 // The direction is reversed so the pet is pushed away from the point of impact.
                 v2Dir = v2Dir * -1;
@@ -300,7 +300,7 @@ namespace Behaviours
             // The cutscene destination is indexed by the owner's player number. This assumes the
             // owner is a PlayerEntity and that the list has an entry for that player.
             if (SoG.Program.game.xCutsceneMaster.bInCutscene) {
-                v2CutsceneDest = SoG.Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[(int)(this.xPetOwner as SoG.PlayerEntity).byPlayerNumberOnServer];
+                v2CutsceneDest = SoG.Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[(xPetOwner as SoG.PlayerEntity).byPlayerNumberOnServer];
             }
             // During a cutscene walk, the client drives position and animation locally, so server
             // syncing is switched off.
@@ -324,7 +324,7 @@ namespace Behaviours
                     xOwner.xTransform.v2Pos += v2RandMoveDir;
                 } else {
                     if (v2RandMoveDir != Vector2.Zero) {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     }
                     v2RandMoveDir = Vector2.Zero;
 
@@ -358,7 +358,7 @@ namespace Behaviours
                         // The helper is dropped if they die, leave the idle and reviving
                         // animations, or move more than 20 units away. When they are still alive,
                         // they are sent to the stop-reviving animation.
-                        if (xResurrector.xViewStats.bIsDead || (!SoG.Utility.IsWithinRange((int)xResurrector.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange((int)xResurrector.xEntity.xRenderComponent.iActiveAnimation, 512, 515)
+                        if (xResurrector.xViewStats.bIsDead || (!SoG.Utility.IsWithinRange(xResurrector.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange(xResurrector.xEntity.xRenderComponent.iActiveAnimation, 512, 515)
                             || Vector2.Distance(xOwner.xTransform.v2Pos, xResurrector.xEntity.xTransform.v2Pos) > fMaxDist)) {
                             if (xResurrector.xViewStats.bIsDead == false) {
                                 xResurrector.xEntity.xRenderComponent.SwitchAnimation((ushort)(516 + xResurrector.xEntity.byAnimationDirection), SoG.Animation.CancelOptions.IgnoreIfPlaying);
@@ -377,7 +377,7 @@ namespace Behaviours
                             }
                             // A helper is only accepted while standing idle (0–3) or already in
                             // the revive animation (512–515).
-                            if (!SoG.Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) {
+                            if (!SoG.Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) {
                                 bValid = false;
                             }
                             if (Vector2.Distance(xOwner.xTransform.v2Pos, xOwnerView.xEntity.xTransform.v2Pos) > fMaxDist) {
@@ -395,7 +395,7 @@ namespace Behaviours
                     v2KnockBackDir = v2KnockBackDir * 0.95f;
                     // Dust is spawned only while an idle animation plays during the slide.
                     if (xOwner.xRenderComponent.iActiveAnimation < 4) {
-                        SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos + new Vector2((float)(-7 + SoG.CAS.RandomInVisual.Next(14)), (float)(-3 + SoG.CAS.RandomInVisual.Next(6))), SoG.SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                        SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-7 + SoG.CAS.RandomInVisual.Next(14), -3 + SoG.CAS.RandomInVisual.Next(6)), SoG.SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                     }
                     // Knockback loses 5% each frame. A push of 3 falls below 1 after about 22
                     // frames and is then cleared.
@@ -415,7 +415,7 @@ namespace Behaviours
                 return;
             }
             fDeathSpeed = 1f;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
             this.bGonnaDie = false;
             this.CommonReviveLogic();
             xOwner.xCollisionComponent.ActivateGroup(SoG.CollisionComponent.ColliderGroup.All);
@@ -464,7 +464,7 @@ namespace Behaviours
 
             Vector2 v2CutsceneDest = Vector2.Zero;
             if (SoG.Program.game.xCutsceneMaster.bInCutscene) {
-                v2CutsceneDest = SoG.Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[(int)(this.xPetOwner as SoG.PlayerEntity).byPlayerNumberOnServer];
+                v2CutsceneDest = SoG.Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[(xPetOwner as SoG.PlayerEntity).byPlayerNumberOnServer];
             }
             iCounter += 1;
 
@@ -503,7 +503,7 @@ namespace Behaviours
                     float fMaxDist = 20;
                     if (xResurrectAid.xCurrentResurrector != null) {
                         SoG.PlayerView xResurrector = xResurrectAid.xCurrentResurrector;
-                        if (xResurrector.xViewStats.bIsDead || (!SoG.Utility.IsWithinRange((int)xResurrector.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange((int)xResurrector.xEntity.xRenderComponent.iActiveAnimation, 512, 515)
+                        if (xResurrector.xViewStats.bIsDead || (!SoG.Utility.IsWithinRange(xResurrector.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange(xResurrector.xEntity.xRenderComponent.iActiveAnimation, 512, 515)
                             || Vector2.Distance(xOwner.xTransform.v2Pos, xResurrector.xEntity.xTransform.v2Pos) > fMaxDist)) {
                             if (xResurrector.xViewStats.bIsDead == false) {
                                 xResurrector.xEntity.xRenderComponent.SwitchAnimation((ushort)(516 + xResurrector.xEntity.byAnimationDirection), SoG.Animation.CancelOptions.IgnoreIfPlaying);
@@ -547,7 +547,7 @@ namespace Behaviours
                             if (xOwnerView.xViewStats.bIsDead) {
                                 bValid = false;
                             }
-                            if (!SoG.Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) {
+                            if (!SoG.Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !SoG.Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) {
                                 bValid = false;
                             }
                             if (Vector2.Distance(xOwner.xTransform.v2Pos, xOwnerView.xEntity.xTransform.v2Pos) > fMaxDist) {
@@ -646,7 +646,7 @@ namespace Behaviours
                 this.ChangeSpeed(1);
                 if (fDistToOwner < 500) {
                     if (this.xPlayerLockedOnto != null && this.xPlayerLockedOnto != this.xPetOwner) {
-                        SoG.SortedAnimated xEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+                        SoG.SortedAnimated xEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         xEffect.xRenderComponent.xTransform = this.xOwner.xTransform;
                         xEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(8, -13);
                         xEffect.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight;
@@ -720,7 +720,7 @@ namespace Behaviours
                     xOwner.xTransform.v2Pos += v2KnockBackDir;
                     v2KnockBackDir = v2KnockBackDir * 0.95f;
                     if (xOwner.xRenderComponent.iActiveAnimation < 4) {
-                        SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos + new Vector2((float)(-7 + SoG.CAS.RandomInVisual.Next(14)), (float)(-3 + SoG.CAS.RandomInVisual.Next(6))), SoG.SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                        SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-7 + SoG.CAS.RandomInVisual.Next(14), -3 + SoG.CAS.RandomInVisual.Next(6)), SoG.SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                     }
                     if (v2KnockBackDir.Length() < 1) {
                         v2KnockBackDir = Vector2.Zero;
@@ -745,7 +745,7 @@ namespace Behaviours
 
                 // Within 30 units, the pet stops, drops its lock and goes back to normal speed.
                 if (fDistToOwner < 30) {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     enCurrentAction = FrostyFriendAction.Chillin;
                     xPlayerLockedOnto = null;
                     ChangeSpeed(0);
@@ -771,7 +771,7 @@ namespace Behaviours
                         xOwner.xRenderComponent.SwitchAnimation((ushort)(4 + SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)));
                     } else {
                         if (v2RandMoveDir != Vector2.Zero) {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                         }
                         v2RandMoveDir = Vector2.Zero;
                     }
@@ -779,7 +779,7 @@ namespace Behaviours
                     v2RandMoveDir = Vector2.Zero;
                     this.xPlayerLockedOnto = null;
                     if (this.xOwner.xRenderComponent.iActiveAnimation > 3) {
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                        this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     }
                 }
             }
@@ -900,7 +900,7 @@ namespace Behaviours
                         // For the first 180 frames the pet faces its stored direction. After that,
                         // it picks a random facing every 264 frames.
                         if (iTimeChilling < 180) {
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection);
+                            this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                         } else {
                             if (iTimeChilling % 264 == 0) {
                                 this.xOwner.xRenderComponent.SwitchAnimation((ushort)SoG.CAS.RandomInLogic.Next(4));

@@ -91,7 +91,7 @@ namespace Behaviours
 
                 this.Kill(v2Dir);
 
-                this.SendClientInstruction((byte)4, v2Dir.X, v2Dir.Y);
+                this.SendClientInstruction(4, v2Dir.X, v2Dir.Y);
                 Program.game._Enemies_ReportWorldActorRemoval(xOwner);
             }
         }
@@ -180,7 +180,7 @@ namespace Behaviours
                 // companion's transform, so they follow it.
                 if (this.xDizzyStars == null && xPetOwner == CAS.LocalPlayer.xEntity)
                 {
-                    this.xDizzyStars = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    this.xDizzyStars = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     this.xDizzyStars.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2;
                     this.xDizzyStars.xRenderComponent.v2OffsetRenderPos.Y = -15;
                     if (this.xOwner.byAnimationDirection == 1)// left
@@ -408,7 +408,7 @@ namespace Behaviours
                         v2Pos = new Vector2(-18, 1);
                     }
 
-                    SortedAnimated yAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + v2Pos, SortedAnimated.SortedAnimatedEffects.FrostyFriendAttackEffectA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated yAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + v2Pos, SortedAnimated.SortedAnimatedEffects.FrostyFriendAttackEffectA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                     yAddedEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 }
@@ -424,7 +424,7 @@ namespace Behaviours
                         v2Pos = new Vector2(-9, 9);
                     }
 
-                    SortedAnimated yAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + v2Pos, SortedAnimated.SortedAnimatedEffects.FrostyFriendAttackEffectA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated yAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + v2Pos, SortedAnimated.SortedAnimatedEffects.FrostyFriendAttackEffectA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     yAddedEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 }
                 else if (xIns.xEvent.afAlterableValues[1] == 2.0f)
@@ -438,7 +438,7 @@ namespace Behaviours
                     {
                         v2Pos = new Vector2(-21, -4);
                     }
-                    SortedAnimated yAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + v2Pos, SortedAnimated.SortedAnimatedEffects.FrostyFriendAttackEffectB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated yAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + v2Pos, SortedAnimated.SortedAnimatedEffects.FrostyFriendAttackEffectB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     yAddedEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 }
             }
@@ -535,7 +535,7 @@ namespace Behaviours
                 {
                     if (v2RandMoveDir != Vector2.Zero)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     }
 
                     v2RandMoveDir = Vector2.Zero;
@@ -578,7 +578,7 @@ namespace Behaviours
                         // The helper stays eligible only while alive, in a plain facing animation
                         // (0 to 3) or the revive animation (512 to 515), and within 45 units.
                         // Otherwise the helper's revive animation is ended.
-                        if (xVictim.xViewStats.bIsDead || ((!Utility.IsWithinRange((int)xVictim.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange((int)xVictim.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) || Vector2.Distance(this.xOwner.xTransform.v2Pos, xVictim.xEntity.xTransform.v2Pos) > maxReviveDist))
+                        if (xVictim.xViewStats.bIsDead || ((!Utility.IsWithinRange(xVictim.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange(xVictim.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) || Vector2.Distance(this.xOwner.xTransform.v2Pos, xVictim.xEntity.xTransform.v2Pos) > maxReviveDist))
                         {
                             if (!xVictim.xViewStats.bIsDead)
                             {
@@ -600,7 +600,7 @@ namespace Behaviours
                         {
                             seesPlayer = false;
                         }
-                        if (!Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 512, 515))
+                        if (!Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 512, 515))
                         {
                             seesPlayer = false;
                         }
@@ -654,7 +654,7 @@ namespace Behaviours
                 return;
             }
             this.fDeathSpeed = 1.0f;
-            this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection);
+            this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
             this.bGonnaDie = false;
 
             this.CommonReviveLogic();
@@ -679,7 +679,7 @@ namespace Behaviours
                 this.xDizzyStars = null;
             }
 
-            this.SendClientInstruction((byte)(1));
+            this.SendClientInstruction(1);
         }
 
         /// <summary>
@@ -794,7 +794,7 @@ namespace Behaviours
                     {
                         PlayerView xVictim = this.xResurrectAid.xCurrentResurrector;
 
-                        if (xVictim.xViewStats.bIsDead || ((!Utility.IsWithinRange((int)xVictim.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange((int)xVictim.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) || Vector2.Distance(this.xOwner.xTransform.v2Pos, xVictim.xEntity.xTransform.v2Pos) > maxReviveDist))
+                        if (xVictim.xViewStats.bIsDead || ((!Utility.IsWithinRange(xVictim.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange(xVictim.xEntity.xRenderComponent.iActiveAnimation, 512, 515)) || Vector2.Distance(this.xOwner.xTransform.v2Pos, xVictim.xEntity.xTransform.v2Pos) > maxReviveDist))
                         {
                             if (!xVictim.xViewStats.bIsDead)
                             {
@@ -843,7 +843,7 @@ namespace Behaviours
                         {
                             seesPlayer = false;
                         }
-                        else if (!Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 512, 515))
+                        else if (!Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0, 3) && !Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 512, 515))
                         {
                             seesPlayer = false;
                         }
@@ -863,7 +863,7 @@ namespace Behaviours
                         // While downed, the current HP is sent to clients every 10 frames. Clients
                         // handle instruction 5 with an argument by setting HP outright, so they do
                         // not drift from the server.
-                        this.SendClientInstruction((byte)5, this.xOwner.xBaseStats.iHP);
+                        this.SendClientInstruction(5, this.xOwner.xBaseStats.iHP);
                     }
 
                     // Reaching full HP revives the companion automatically, whether or not anyone
@@ -944,7 +944,7 @@ namespace Behaviours
                 // The full HP value is sent every 10 frames, overwriting the client copy.
                 // Instruction 5 without an argument would instead add 1 on the client, up to
                 // MaxHP.
-                this.SendClientInstruction((byte)5, this.xOwner.xBaseStats.iHP);
+                this.SendClientInstruction(5, this.xOwner.xBaseStats.iHP);
             }
 
             // The defensive stance holds the companion in place.
@@ -984,7 +984,7 @@ namespace Behaviours
                     // Switching from an enemy back to the owner shows an exclamation emote.
                     if (this.xPlayerLockedOnto != null && this.xPlayerLockedOnto != xPetOwner)
                     {
-                        SortedAnimated xAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated xAddedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xAddedEffect.xRenderComponent.xTransform = this.xOwner.xTransform;
                         xAddedEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(8, -13);
                         xAddedEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
@@ -1114,7 +1114,7 @@ namespace Behaviours
                     if (xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame == 1 ||
                        xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame == 7)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                         this.enCurrentAction = FrostyFriendAction.Chillin;
                         this.xPlayerLockedOnto = null;
                         this.ChangeSpeed(0);
@@ -1150,7 +1150,7 @@ namespace Behaviours
                     {
                         if (v2RandMoveDir != Vector2.Zero)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                         }
 
                         v2RandMoveDir = Vector2.Zero;
@@ -1364,7 +1364,7 @@ namespace Behaviours
                 // frames.
                 if (iTimeChilling < 3 * 60)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                 }
                 else if (iTimeChilling % (4.4 * 60) == 0)
                 {

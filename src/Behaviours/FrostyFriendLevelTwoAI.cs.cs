@@ -191,7 +191,7 @@ namespace Behaviours
                 fDeathSpeed = 0.0f;
                 if (xDizzyStars == null && xPetOwner == CAS.LocalPlayer.xEntity)
                 {
-                    xDizzyStars = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    xDizzyStars = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xDizzyStars.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2.0f;
                     xDizzyStars.xRenderComponent.v2OffsetRenderPos.Y = -10.0f;
                     if (xOwner.byAnimationDirection == 1)
@@ -397,7 +397,7 @@ namespace Behaviours
                     xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
 
                     v2RandMoveDir = Utility.Normalize(v2InCutscene - xOwner.xTransform.v2Pos);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)((byte)DirectionalWalkIndexes.North + (byte)Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)));
+                    xOwner.xRenderComponent.SwitchAnimation((ushort)((byte)DirectionalWalkIndexes.North + Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)));
                     // Clients move the pet themselves during cutscenes, since position sync is
                     // off.
                     xOwner.xTransform.v2Pos += v2RandMoveDir * xOwner.xBaseStats.fMovementSpeed;
@@ -406,7 +406,7 @@ namespace Behaviours
                 {
                     if (v2RandMoveDir != Vector2.Zero)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     }
                     v2RandMoveDir = Vector2.Zero;
 
@@ -505,7 +505,7 @@ namespace Behaviours
             { return; }
 
             fDeathSpeed = 1.0f;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
             bGonnaDie = false;
             CommonReviveLogic();
             xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
@@ -825,7 +825,7 @@ namespace Behaviours
                 {
                     if (xPlayerLockedOnto != null && xPlayerLockedOnto != xPetOwner)
                     {
-                        SortedAnimated xEmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated xEmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xEmote.xRenderComponent.xTransform = xOwner.xTransform;
                         xEmote.xRenderComponent.v2OffsetRenderPos = new Vector2(8, -13.0f);
                         xEmote.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
@@ -923,7 +923,7 @@ namespace Behaviours
                     // course changes don't flip the walk animation.
                     Vector2 v2Easing = Vector2.Lerp(v2RandMoveDir, v2RoughToLookingPos, 0.20f);
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)((byte)DirectionalWalkIndexes.North + (byte)Utility.ConvertV2DirectionToClosestAnimationDirection(v2Easing)), Animation.CancelOptions.IgnoreIfPlaying, fAnimMod);
+                    xOwner.xRenderComponent.SwitchAnimation((ushort)((byte)DirectionalWalkIndexes.North + Utility.ConvertV2DirectionToClosestAnimationDirection(v2Easing)), Animation.CancelOptions.IgnoreIfPlaying, fAnimMod);
                     iPursuitAnimationCooldown = 15;
                 }
             }
@@ -956,7 +956,7 @@ namespace Behaviours
                 // Within 30 units of the owner, the pet stops and goes to idle at slow speed.
                 if (fDistOwner < 30)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     enCurrentAction = FrostyFriendAction.Chillin;
                     xPlayerLockedOnto = null;
                     ChangeSpeed(0);
@@ -991,13 +991,13 @@ namespace Behaviours
                         xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
 
                         v2RandMoveDir = Utility.Normalize(v2InCutscene - xOwner.xTransform.v2Pos);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)((byte)DirectionalWalkIndexes.North + (byte)Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)));
+                        xOwner.xRenderComponent.SwitchAnimation((ushort)((byte)DirectionalWalkIndexes.North + Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)));
                     }
                     else
                     {
                         if (v2RandMoveDir != Vector2.Zero)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                         }
                         v2RandMoveDir = Vector2.Zero;
                     }
@@ -1197,7 +1197,7 @@ namespace Behaviours
                     // that, it plays a random one of animations 0 to 3 every 264 frames.
                     if (iTimeChilling < 180)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection); 
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection); 
                     }
                     else if (iTimeChilling % 264 == 0)
                     {

@@ -213,11 +213,11 @@ namespace Behaviours
             {
                 // The cast expects _EffectMaster_AddEffect to give back the same SortedAnimated
                 // that was passed in, so it can be kept and switched to animation 2 later.
-                lxWaterEffectAbove.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+                lxWaterEffectAbove.Add(Program.game._EffectMaster_AddEffect(
               new SortedAnimated(lv2Places[i], SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundWaterAbove_Small,
               RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                lxWaterEffectBelow.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(
+                lxWaterEffectBelow.Add(Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(lv2Places[i], SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundWaterBelow_Small,
             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
             }
@@ -356,7 +356,7 @@ namespace Behaviours
 
                 // The position is sent as well as the push, so the client snaps to where the host
                 // was hit before drifting the same way.
-                SendClientInstruction((byte)1, 
+                SendClientInstruction(1, 
                     new float[] {xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2MoveTo.X, v2MoveTo.Y});
 
                 if (iMumbleDelay <= 0)
@@ -418,11 +418,11 @@ namespace Behaviours
                 // still have some that the host's position already cleared.
                 foreach (SortedAnimated xSA in lxWaterEffectAbove)
                 {
-                    xSA.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    xSA.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
                 foreach (SortedAnimated xSA in lxWaterEffectBelow)
                 {
-                    xSA.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    xSA.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
 
                 iState = 1;
@@ -510,8 +510,8 @@ namespace Behaviours
                     if (Vector2.Distance(xOwner.xTransform.v2Pos + new Vector2(0, 4),
                         lxWaterEffectAbove[i].xTransform.v2Pos + new Vector2(-5, 0)) < 15)
                     {
-                        lxWaterEffectAbove[i].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
-                        lxWaterEffectBelow[i].xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                        lxWaterEffectAbove[i].xRenderComponent.AsAnimated().SwitchAnimation(2);
+                        lxWaterEffectBelow[i].xRenderComponent.AsAnimated().SwitchAnimation(2);
 
                         // The Above and Below lists are filled in pairs in SetupWater, so index i
                         // names the same puddle in both; removing from one without the other would

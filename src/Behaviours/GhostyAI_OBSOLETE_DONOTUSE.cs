@@ -132,7 +132,7 @@ namespace Behaviours
                 float fRand = (float)rand.NextDouble();
 
                 SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Center, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle,
-                    v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                 xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 
@@ -585,7 +585,7 @@ namespace Behaviours
                     if (!bShouldAttack)
                     {
                         // circle the player
-                        fCurrentRotation += (float)fRotDir * 0.15f;
+                        fCurrentRotation += fRotDir * 0.15f;
 
                         iNextHardUpdate = 5;
 

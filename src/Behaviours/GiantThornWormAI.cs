@@ -147,12 +147,12 @@ namespace Behaviours
 
             if (xActiveTailSpell != null)
             {
-                lxReturn.Add(xActiveTailSpell.xRenderComponent as RenderComponent);
+                lxReturn.Add(xActiveTailSpell.xRenderComponent);
             }
 
             for (int i = 0; i < lxActiveOstkroks.Count; i++)
             {
-                lxReturn.Add(lxActiveOstkroks[i].xRenderComponent as RenderComponent);
+                lxReturn.Add(lxActiveOstkroks[i].xRenderComponent);
             }
 
             return lxReturn;
@@ -321,7 +321,7 @@ namespace Behaviours
 
                 _EnemySpells_GiantWormOstkrok xClosestOstkrok = null;
                 _EnemySpells_GiantWormTail xClosestTail = null;
-                byte byDirection = (byte)1;
+                byte byDirection = 1;
 
                 foreach (_EnemySpells_GiantWormOstkrok item in lxActiveOstkroks)
                 {
@@ -391,11 +391,11 @@ namespace Behaviours
             {
                 if (bCrit)
                 {
-                    Program.game._EffectMaster_AddEffect(new DamageNumbers(xOwner.xTransform.v2Pos + new Vector2((float)(-6 + CAS.RandomInVisual.Next(12)), -12f), iDamage, false, NoticeNumbers.NumberTileset.OldCritNumbers, false));
+                    Program.game._EffectMaster_AddEffect(new DamageNumbers(xOwner.xTransform.v2Pos + new Vector2(-6 + CAS.RandomInVisual.Next(12), -12f), iDamage, false, NoticeNumbers.NumberTileset.OldCritNumbers, false));
                 }
                 else
                 {
-                    Program.game._EffectMaster_AddEffect(new DamageNumbers(xOwner.xTransform.v2Pos + new Vector2((float)(-6 + CAS.RandomInVisual.Next(12)), -12f), iDamage, false, NoticeNumbers.NumberTileset.OldGrayNumbers, false));
+                    Program.game._EffectMaster_AddEffect(new DamageNumbers(xOwner.xTransform.v2Pos + new Vector2(-6 + CAS.RandomInVisual.Next(12), -12f), iDamage, false, NoticeNumbers.NumberTileset.OldGrayNumbers, false));
                 }
             }
             // The client also reaches this when it replays instruction 1.
@@ -513,7 +513,7 @@ namespace Behaviours
             {
                 // The IDs are taken in order from the reserved start value, which moves forward as
                 // each worm spawns.
-                Enemy xSpawned = Program.game._EntityMaster_AddEnemy((ushort)iMinionIDStart++, EnemyCodex.EnemyTypes.TimeTemple_Worm, xOwner.xTransform.v2Pos + new Vector2(0f, 1f), xOwner.xCollisionComponent.ibitCurrentColliderLayer, 0f, Enemy.SpawnEffectType.Emerge, false);
+                Enemy xSpawned = Program.game._EntityMaster_AddEnemy(iMinionIDStart++, EnemyCodex.EnemyTypes.TimeTemple_Worm, xOwner.xTransform.v2Pos + new Vector2(0f, 1f), xOwner.xCollisionComponent.ibitCurrentColliderLayer, 0f, Enemy.SpawnEffectType.Emerge, false);
                 BurroWormAI xWorm = xSpawned.xBehaviour as Behaviours.BurroWormAI;
                 // The same seeded random drives both the height here and the spit itself, so the
                 // order of spawning has to match on every machine.
@@ -556,7 +556,7 @@ namespace Behaviours
             {
                 if (bSuccess) break;
 
-                WorldActor xTarget = xPossibleTargets[i] as WorldActor;
+                WorldActor xTarget = xPossibleTargets[i];
                 Vector2 v2T = xTarget.xTransform.v2Pos;
 
                 // The four facing directions are tried in random order. The first direction whose
@@ -735,11 +735,11 @@ namespace Behaviours
                 iCounter = 0;
                 if (xOwner.byAnimationDirection == 1)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                    xOwner.xRenderComponent.SwitchAnimation(20);
                 }
                 else
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(21));
+                    xOwner.xRenderComponent.SwitchAnimation(21);
                 }
 
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -762,11 +762,11 @@ namespace Behaviours
                 iCounter = 0;
                 if (xOwner.byAnimationDirection == 1)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(22));
+                    xOwner.xRenderComponent.SwitchAnimation(22);
                 }
                 else
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(23));
+                    xOwner.xRenderComponent.SwitchAnimation(23);
                 }
 
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -807,18 +807,18 @@ namespace Behaviours
                 xOwner.xBaseStats.bCanStasisDespiteUntargetable = true;
                 // The movement collider sits in front of the worm, shifted 19 units in the
                 // direction it faces. Its large weight is meant to make it hard to push.
-                colOstkrokMovementCollider = new BoxCollider(80, 21, 0f, new Vector2((float)iX, -5f), xOwner.xTransform, 1e4f, xOwner);
+                colOstkrokMovementCollider = new BoxCollider(80, 21, 0f, new Vector2(iX, -5f), xOwner.xTransform, 1e4f, xOwner);
                 colOstkrokMovementCollider.ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                 Program.game.xCollisionMaster.RegisterStaticCollider(colOstkrokMovementCollider);
 
                 xOwner.xCollisionComponent.lxHitboxColliders[0].bIsActive = false;
-                colOstkrokHitbox = new BoxCollider(80, 21, 0f, new Vector2((float)iX, -5f), xOwner.xTransform, 0f, xOwner);
+                colOstkrokHitbox = new BoxCollider(80, 21, 0f, new Vector2(iX, -5f), xOwner.xTransform, 0f, xOwner);
                 colOstkrokHitbox.ibitLayers = xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                 xOwner.xCollisionComponent.AddHitboxCollider(colOstkrokHitbox, Collider.ColliderLayers.Enemies);
 
                 xAttackPhaseOstkrok = new AttackPhase(this.xOwner);
                 // The damage box is 2 units larger than the hitbox on each axis.
-                BoxCollider xColAp = new BoxCollider(82, 23, 0f, new Vector2((float)iX, -5f), xOwner.xTransform, 0f, xOwner);
+                BoxCollider xColAp = new BoxCollider(82, 23, 0f, new Vector2(iX, -5f), xOwner.xTransform, 0f, xOwner);
                 xColAp.xAttackPhase = xAttackPhaseOstkrok;
                 xColAp.ibitLayers = Utility.AddIntFlag(xOwner.xCollisionComponent.ibitCurrentColliderLayer, 19);
                 xAttackPhaseOstkrok.xStats.fKnockBack = 40f;
@@ -851,7 +851,7 @@ namespace Behaviours
                     Vector2 v2Part = xOwner.xTransform.v2Pos + (v2 * 20f) + new Vector2(40f, 0f) * (xOwner.byAnimationDirection == 1 ? 1 : -1);
                     float fTimeWarp = (float)CAS.RandomInVisual.NextDouble();
 
-                    SortedAnimated xDustP = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+                    SortedAnimated xDustP = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 
                     xDustP.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     (xDustP.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (0.6f * fTimeWarp);
@@ -875,11 +875,11 @@ namespace Behaviours
                         iCounter = 0;
                         if (xOwner.byAnimationDirection == 1)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(22));
+                            xOwner.xRenderComponent.SwitchAnimation(22);
                         }
                         else
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(23));
+                            xOwner.xRenderComponent.SwitchAnimation(23);
                         }
 
                         xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -925,7 +925,7 @@ namespace Behaviours
                         Vector2 v2Part = xOwner.xTransform.v2Pos + (v2 * 20f);
                         float fTimeWarp = (float)CAS.RandomInVisual.NextDouble();
 
-                        SortedAnimated xDustP = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+                        SortedAnimated xDustP = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 
                         xDustP.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                         (xDustP.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (0.6f * fTimeWarp);
@@ -985,7 +985,7 @@ namespace Behaviours
                         Vector2 v2Part = xOwner.xTransform.v2Pos + (v2 * 20f);
                         float fTimeWarp = (float)CAS.RandomInVisual.NextDouble();
 
-                        SortedAnimated xDustP = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+                        SortedAnimated xDustP = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 
                         xDustP.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                         (xDustP.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (0.6f * fTimeWarp);
@@ -994,15 +994,15 @@ namespace Behaviours
                 }
                 (xOwner as Boss).EnterBattle();
                 // On host or offline, the worm with ID 11 signals the first bagman.
-                if (xOwner.iID == ((ushort)0xB) && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
+                if (xOwner.iID == 0xB && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
                     Program.game.xEntityMaster.dbyxBagmen[(0x0)].OnInstruction(0x25);
                 }
             }
             else if (xIns.xEvent.afAlterableValues[0] == 6f) //6: Teleport hole spawn effect.
             {
-                SortedAnimated xOp = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TeleportHole));
-                if (xOwner.byAnimationDirection == 3) xOp.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                SortedAnimated xOp = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TeleportHole));
+                if (xOwner.byAnimationDirection == 3) xOp.xRenderComponent.AsAnimated().SwitchAnimation(1);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 7f)
             {
@@ -1055,7 +1055,7 @@ namespace Behaviours
 
             // Digging dust appears during animations 0, 1, 4 and 5: every third frame before frame
             // 7, then every other frame before frame 11.
-            if (xOwner.xRenderComponent.iActiveAnimation < (ushort)2 || Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 4, 5))
+            if (xOwner.xRenderComponent.iActiveAnimation < 2 || Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 4, 5))
             {
                 if (xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame < 7)
                 {
@@ -1073,7 +1073,7 @@ namespace Behaviours
                         Vector2 v2Part = xOwner.xTransform.v2Pos + new Vector2(0f, 5f) + (v2 * 15f);
                         float fTimeWarp = (float)CAS.RandomInVisual.NextDouble();
 
-                        SortedAnimated xDustP = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+                        SortedAnimated xDustP = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 
                         xDustP.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                         (xDustP.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (0.6f * fTimeWarp);
@@ -1095,14 +1095,14 @@ namespace Behaviours
                         Vector2 v2Part = xOwner.xTransform.v2Pos + new Vector2(0f, 5f) + (v2 * 22f);
                         float fTimeWarp = (float)CAS.RandomInVisual.NextDouble();
 
-                        SortedAnimated xDustP = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+                        SortedAnimated xDustP = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 
                         xDustP.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                         (xDustP.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (0.6f * fTimeWarp);
                     }
                 }
             }
-            else if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 10, 11))
+            else if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 10, 11))
             {
                 /* Teleporty */
                 SortedAnimated.SortedAnimatedEffects enDust = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Fade;
@@ -1120,7 +1120,7 @@ namespace Behaviours
                     Vector2 v2Part = xOwner.xTransform.v2Pos + (v2 * 20f);
                     float fTimeWarp = (float)CAS.RandomInVisual.NextDouble();
 
-                    SortedAnimated xDustP = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+                    SortedAnimated xDustP = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 
                     xDustP.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     (xDustP.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (0.6f * fTimeWarp);
@@ -1135,7 +1135,7 @@ namespace Behaviours
                     Vector2 v2Part = xOwner.xTransform.v2Pos + (v2 * 20f) + new Vector2((40f * iDir), 0f);
                     float fTimeWarp = (float)CAS.RandomInVisual.NextDouble();
 
-                    SortedAnimated xDustP = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+                    SortedAnimated xDustP = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Part, enDust, v2 * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1f), 35 + (int)(25 * fTimeWarp), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 
                     xDustP.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     (xDustP.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (0.6f * fTimeWarp);
@@ -1196,7 +1196,7 @@ namespace Behaviours
                     Bagmen.TaiMing_Zone02 xGuy = Program.game._EntityMaster_GetBagmanOfType<Bagmen.TaiMing_Zone02>();
                     if (xGuy != null)
                     {
-                        xGuy.OnInstruction((byte)0x37, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+                        xGuy.OnInstruction(0x37, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
                     }
                 }
 
@@ -1287,11 +1287,11 @@ namespace Behaviours
                         iCounter = 0;
                         if (xOwner.byAnimationDirection == 1)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                            xOwner.xRenderComponent.SwitchAnimation(20);
                         }
                         else
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(21));
+                            xOwner.xRenderComponent.SwitchAnimation(21);
                         }
 
                         xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -1442,7 +1442,7 @@ namespace Behaviours
                             // into while it is still in the go-down animation. It uses the same
                             // size and offset as the ostkrok movement collider that replaces it in
                             // the callback.
-                            colProvisoryCollider = new BoxCollider(80, 21, 0f, new Vector2((float)iOfX, -5f), xOwner.xTransform, 1e4f, xOwner);
+                            colProvisoryCollider = new BoxCollider(80, 21, 0f, new Vector2(iOfX, -5f), xOwner.xTransform, 1e4f, xOwner);
                             colProvisoryCollider.ibitLayers = Utility.CreateIntMask(14);
                             Program.game.xCollisionMaster.RegisterStaticCollider(colProvisoryCollider);
                         }
@@ -1470,7 +1470,7 @@ namespace Behaviours
 
                 // The teleport timer only runs during animations 14 and 15, so the 60-frame wait
                 // starts once that part of the teleport animation is playing.
-                if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 14, 15))
+                if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 14, 15))
                 {
                     iTeleportCounter++;
                     if (iTeleportCounter == 60)
@@ -1490,13 +1490,13 @@ namespace Behaviours
 
                         if (CAS.RandomInLogic.Next(2) == 0)
                         {
-                            byDir = (byte)1;
-                            byDirOpp = (byte)3;
+                            byDir = 1;
+                            byDirOpp = 3;
                         }
                         else
                         {
-                            byDir = (byte)3;
-                            byDirOpp = (byte)1;
+                            byDir = 3;
+                            byDirOpp = 1;
                         }
 
                         // The worm faces away from any obstacle 50 units ahead. The opposite side
@@ -1656,7 +1656,7 @@ namespace Behaviours
                 }
                 else if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client &&
                     lxActiveOstkroks.Count <= 2 &&
-                    !Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 6, 13))
+                    !Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 6, 13))
                 {
                     //Teleport out.
                     Vector2 v2Target = Utility.RandomizePositionInsideRectangle(recHomeRectangle, CAS.RandomInLogic);
@@ -1673,13 +1673,13 @@ namespace Behaviours
 
                     if (CAS.RandomInLogic.Next(2) == 0)
                     {
-                        byDir = (byte)1;
-                        byDirOpp = (byte)3;
+                        byDir = 1;
+                        byDirOpp = 3;
                     }
                     else
                     {
-                        byDir = (byte)3;
-                        byDirOpp = (byte)1;
+                        byDir = 3;
+                        byDirOpp = 1;
                     }
 
                     if (Program.game._CollisionMaster_CheckVsStatic(v2Target + Utility.AnimationDirectionToVector2(byDir) * 50f, 10f, Utility.AddIntFlag(xOwner.xCollisionComponent.ibitCurrentColliderLayer, 14)))
@@ -1708,7 +1708,7 @@ namespace Behaviours
 
                     // Once the burrow duration has run out, the worm switches to the surfacing
                     // animation, 12 or 13.
-                    if (xOwner.xRenderComponent.iActiveAnimation <= (ushort)11 && (iCounter >= iOstkroksDuration))
+                    if (xOwner.xRenderComponent.iActiveAnimation <= 11 && (iCounter >= iOstkroksDuration))
                     {
                         xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 12 : 13));
 

@@ -100,7 +100,7 @@ namespace Behaviours
                 iSpecialSpawnTimer = (int)fTimerInMemory;
                 v2SpecialSpawnMoveDir = v2MoveDirInMemory;
                 bySpecialSpawnStartDir = byStartDir;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)bySpecialSpawnStartDir);
+                xOwner.xRenderComponent.SwitchAnimation(bySpecialSpawnStartDir);
 
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
             }
@@ -116,7 +116,7 @@ namespace Behaviours
                 iSpecialSpawnTimer = (int)fTimerInMemory;
                 v2SpecialSpawnMoveDir = v2MoveDirInMemory;
                 bySpecialSpawnStartDir = byStartDir;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)bySpecialSpawnStartDir);
+                xOwner.xRenderComponent.SwitchAnimation(bySpecialSpawnStartDir);
 
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
                 // Mode 1 jumps three times as high and scales the sprite in over 20 ticks.
@@ -171,7 +171,7 @@ namespace Behaviours
 
 				float fRand0To1 = (float)(r.NextDouble());
 
-				SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Source, enParticleType, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRand0To1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+				SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Source, enParticleType, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRand0To1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				xParticle.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 				((xParticle.xRenderComponent as AnimatedRenderComponent)).fAnimationTimeWarp = 0.7f + (float)(fRand0To1 * 0.6f);
 				xParticle.xRenderComponent.v2OffsetRenderPos.Y = -5f;
@@ -196,7 +196,7 @@ namespace Behaviours
 				v2Dir *= fDamageMod;
 				Kill(v2Dir);
 
-				SendClientInstruction((byte)2, v2Dir.X, v2Dir.Y);
+				SendClientInstruction(2, v2Dir.X, v2Dir.Y);
 			}
 		}
 
@@ -234,7 +234,7 @@ namespace Behaviours
 
 				float fRand0To1 = (float)(r.NextDouble());
 
-				SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enParticleType, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 5f), 35 + (int)(25f * fRand0To1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+				SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enParticleType, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 5f), 35 + (int)(25f * fRand0To1), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				xParticle.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 				((xParticle.xRenderComponent as AnimatedRenderComponent)).fAnimationTimeWarp = 0.7f + (float)(fRand0To1 * 0.6f);
 				xParticle.xRenderComponent.v2OffsetRenderPos.Y = -10f;
@@ -253,7 +253,7 @@ namespace Behaviours
 			xOwner.bSyncAnimationWithServer = false;
 			xOwner.bSyncNetworkPosition = false;
 
-			Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.GiftBoxMeleeDeath, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.AsAnimated().SwitchAnimation((ushort)xOwner.byAnimationDirection);
+			Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.GiftBoxMeleeDeath, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.AsAnimated().SwitchAnimation(xOwner.byAnimationDirection);
 			Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.GiftBoxMeleeDeath_Lid, v2FlyDir / 2f, 300, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
 
 			xOwner.bToBeDestroyed = true;
@@ -298,7 +298,7 @@ namespace Behaviours
 			{
 				// Animation event value 1 restarts animation 1 and forces a fresh decision on the
 				// next update.
-				xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+				xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
 				iNextHardUpdate = -1;
 			}
 		}
@@ -337,7 +337,7 @@ namespace Behaviours
 
                     // Horizontal drift slows as the jump goes on: i = 0 gives full speed, i = 150
                     // gives half, and from i = 270 it stays at the 0.1 floor.
-                    float fSpeedMod = 1 - (float)i / 300f;
+                    float fSpeedMod = 1 - i / 300f;
                     if (fSpeedMod < 0.1f)
                     {
                         fSpeedMod = 0.1f;
@@ -356,7 +356,7 @@ namespace Behaviours
                         i -= 15;
                         // The fall speeds up by a quarter pixel per tick each tick, so landing
                         // takes longer the higher the peak was.
-                        xOwner.xRenderComponent.v2OffsetRenderPos.Y += 1.0f * ((float)i / 4f);
+                        xOwner.xRenderComponent.v2OffsetRenderPos.Y += 1.0f * (i / 4f);
                         // Landing clamps the offset to 0, plays landing animation 104 or 105 and
                         // turns the colliders back on. The colliders were switched off at spawn so
                         // the box can't be hit or block anything mid-air.
@@ -401,7 +401,7 @@ namespace Behaviours
                 {
                     int i = this.iCounter - this.iSpecialSpawnTimer;
 
-                    float fSpeedMod = 1 - (float)i / 300f;
+                    float fSpeedMod = 1 - i / 300f;
                     if (fSpeedMod < 0.1f)
                     {
                         fSpeedMod = 0.1f;
@@ -548,7 +548,7 @@ namespace Behaviours
 									fPassedTicks = 0;
 								}
 
-								xOwner.xRenderComponent.SwitchAnimation((ushort)byAnimDir, Animation.CancelOptions.UseAnimationDefault);
+								xOwner.xRenderComponent.SwitchAnimation(byAnimDir, Animation.CancelOptions.UseAnimationDefault);
 								xOwner.xRenderComponent.fPassedTicks = fPassedTicks;
 							}
 						}

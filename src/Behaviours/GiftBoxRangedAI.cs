@@ -188,7 +188,7 @@ namespace Behaviours
                 SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                        new _Effect_MovingAnimated(v2RealPos, enType,
                                                                   v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2f),
-                                                                  35 + (int)(25f * frand), 25, 0.9f)) as SortedAnimated;
+                                                                  35 + (int)(25f * frand), 25, 0.9f));
                 xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + frand * 0.6f;
                 xEffect.xRenderComponent.v2OffsetRenderPos.Y = -5f;
@@ -210,7 +210,7 @@ namespace Behaviours
                     modifier = 1.5f;
                 v2FlyDir *= modifier;
                 Kill(v2FlyDir);
-                SendClientInstruction((byte)2, new float[] { v2FlyDir.X, v2FlyDir.Y });
+                SendClientInstruction(2, new float[] { v2FlyDir.X, v2FlyDir.Y });
 
                 // Death bombs: 3 on difficulty 1 and above, plus 8 for elites, so 11 at most and
                 // none on the lowest difficulty for a normal box.
@@ -284,7 +284,7 @@ namespace Behaviours
                 SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                        new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enType,
                                                                   v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 5f),
-                                                                  35 + (int)(25f * frand), 25, 0.9f)) as SortedAnimated;
+                                                                  35 + (int)(25f * frand), 25, 0.9f));
                 xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + frand * 0.6f;
                 xEffect.xRenderComponent.v2OffsetRenderPos.Y = -10f;
@@ -438,7 +438,7 @@ new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
                     int ibitCounter = iCounter - iSpecialSpawnTimer;
                     // Forward speed falls off linearly: after 150 ticks it is at 0.5, and it never
                     // drops below 0.1.
-                    float speedModifier = 1f - (float)ibitCounter / 300f;
+                    float speedModifier = 1f - ibitCounter / 300f;
                     if (speedModifier < 0.1f)
                         speedModifier = 0.1f;
 
@@ -448,14 +448,14 @@ new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
                     {
                         // Rise over 30 ticks, slowing linearly. At fJumpPower 1 this adds about 31
                         // units of height on top of the start height.
-                        xOwner.xRenderComponent.v2OffsetRenderPos.Y -= 2f * ((30f - (float)ibitCounter) / 30f) * fJumpPower;
+                        xOwner.xRenderComponent.v2OffsetRenderPos.Y -= 2f * ((30f - ibitCounter) / 30f) * fJumpPower;
                     }
                     else
                     {
                         ibitCounter -= 30;
                         // Falls with an ever larger step until the offset reaches 0 (ground); then
                         // the landing animation plays and colliders turn back on.
-                        xOwner.xRenderComponent.v2OffsetRenderPos.Y += 1f * ((float)ibitCounter / 8f);
+                        xOwner.xRenderComponent.v2OffsetRenderPos.Y += 1f * (ibitCounter / 8f);
 
 
 
@@ -497,7 +497,7 @@ new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
                 if (xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame < 1)
                 {
                     int ibitCounter = iCounter - iSpecialSpawnTimer;
-                    float speedModifier = 1f - (float)ibitCounter / 300f;
+                    float speedModifier = 1f - ibitCounter / 300f;
                     if (speedModifier < 0.1f)
                         speedModifier = 0.1f;
 
@@ -728,7 +728,7 @@ new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
                     {
                         iNextHardUpdate = 10;
                         v2RandMoveDir = Vector2.Zero;
-                        xOwner.xRenderComponent.SwitchAnimation((byte)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection,
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection,
                             Animation.CancelOptions.UseAnimationDefault);
                     }
                 }

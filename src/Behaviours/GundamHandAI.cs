@@ -100,14 +100,14 @@ namespace Behaviours
                     this.enCurrentAction = GundamHandAction.PerfectGuarded;
 
                     // Inform client
-                    SendClientInstruction((byte)3);
+                    SendClientInstruction(3);
                 }
             }
         }
 
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 // A nonzero value switches PreparingHit from following the target player to
                 // sliding toward this host-reported X. Zero means "no report" and keeps the local
@@ -117,11 +117,11 @@ namespace Behaviours
                 // delay. With a delay of 10 frames, that is 8 doubled updates.
                 this.iDelayToCover = (int)(.8f * SoG.CAS.ClientDelayInFrames);
             }
-            else if (byInstructionID == (byte)1)
+            else if (byInstructionID == 1)
             {
                 OkLetsGoClient();
             }
-            else if (byInstructionID == (byte)2)
+            else if (byInstructionID == 2)
             {
                 this.enCurrentAction = GundamHandAction.Smash_Slam;
                 this.iCounter = 0;
@@ -134,7 +134,7 @@ namespace Behaviours
                     this.xHead.BashDown();
                 }
             }
-            else if (byInstructionID == (byte)3)
+            else if (byInstructionID == 3)
             {
                 this.EndPunch();
                 this.enCurrentAction = GundamHandAI.GundamHandAction.PerfectGuarded;
@@ -178,19 +178,19 @@ namespace Behaviours
                 // Only a leading byte of 0 (prepare punch) is handled. The server writes 0, 1 or
                 // 10 as the second byte, and type 10 (target lost mid-search) is ignored here.
                 byte byPurposeOrData = msg.ReadByte();
-                if (byPurposeOrData == (byte)0)
+                if (byPurposeOrData == 0)
                 {
                     // PreparePunch
 
                     byte type = msg.ReadByte();
-                    if (type == (byte)0)
+                    if (type == 0)
                     {
                         // No target
                         this.xPlayerLockedOnto = null;
                         this.iNextHardUpdate = 100;
                         this.enCurrentAction = GundamHandAction.Chillin;
                     }
-                    else if (type == (byte)1)
+                    else if (type == 1)
                     {
                         // If the actor cannot be resolved, the hand stays in its current action
                         // instead of starting a punch.
@@ -279,11 +279,11 @@ namespace Behaviours
                     this.xHead.SmashIsDown();
                     // xThisPlate is created on the first update. An animation event arriving
                     // before that first update would hit a null plate.
-                    xThisPlate.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                    xThisPlate.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
-                    xThisPlate.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                    xThisPlate.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 
             }
@@ -350,7 +350,7 @@ namespace Behaviours
 
         public void DisablePhasePlate()
         {
-            this.xThisPlate.xRenderComponent.SwitchAnimation((ushort)(4), Animation.CancelOptions.IgnoreIfPlaying);
+            this.xThisPlate.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         public void EndPunch()
@@ -402,12 +402,12 @@ namespace Behaviours
                         // own animation to 7 and enters Smash_Prepare.
                         this.xHead.xLeftHand.OkLetsGo();
 
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                        this.xOwner.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
 
                         ((xOwner as Boss).xHPRenderComponent as MiniBossHPRenderComponent).bForceClose = true;
                         // Instruction 1 makes the client run OkLetsGoClient, which does the same
                         // setup without re-checking readiness.
-                        SendClientInstruction((byte)1);
+                        SendClientInstruction(1);
                     }
                     else
                     {
@@ -416,7 +416,7 @@ namespace Behaviours
                 }
                 else
                 {
-                    this.xHead.xLeftHand.xOwner.xRenderComponent.SwitchAnimation((ushort)(7), Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xHead.xLeftHand.xOwner.xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 this.enCurrentAction = GundamHandAction.Smash_Prepare;
@@ -436,13 +436,13 @@ namespace Behaviours
 
                 this.xHead.xLeftHand.OkLetsGoClient();
 
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                this.xOwner.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
 
                 ((xOwner as Boss).xHPRenderComponent as MiniBossHPRenderComponent).bForceClose = true;
             }
             else
             {
-                this.xHead.xLeftHand.xOwner.xRenderComponent.SwitchAnimation((ushort)(7), Animation.CancelOptions.IgnoreIfPlaying);
+                this.xHead.xLeftHand.xOwner.xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
             }
 
             this.enCurrentAction = GundamHandAction.Smash_Prepare;
@@ -466,7 +466,7 @@ namespace Behaviours
             this.enCurrentAction = GundamHandAction.Smash_Lift;
             this.iCounter = 0;
 
-            SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos + new Vector2(-53, -17), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamSmash_FadingHole, SoG.RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos + new Vector2(-53, -17), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamSmash_FadingHole, SoG.RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             if (this.bIsRightHand)
             {
                 xEffect.xRenderComponent.AsAnimated().SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
@@ -659,7 +659,7 @@ namespace Behaviours
 
             float fRand = (float)Program.game.randomInVisual.NextDouble();
            
-            SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Out, enEffect, v2Dir * (3.5f + (float)Program.game.randomInVisual.NextDouble() * 1f), 100 + SoG.CAS.RandomInVisual.Next(20), 25, .9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+            SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Out, enEffect, v2Dir * (3.5f + (float)Program.game.randomInVisual.NextDouble() * 1f), 100 + SoG.CAS.RandomInVisual.Next(20), 25, .9f, RenderMaster.SubRenderLayer.Unregistered));
             xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
             (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = .7f + fRand * .6f;
         }
@@ -701,13 +701,13 @@ namespace Behaviours
 
                     this.xThisPlate = Program.game._EntityMaster_AddDynamicEnvironment(this.iPhasePlateReservedDynamicID, DynamicEnvironmentCodex.ObjectTypes._PhaseShiftPlate_GundamHand, this.bIsMirrorVersion ? this.v2PhaseShiftPlatePos : new Vector2(391, 294)) as PhaseShiftPlate;
                     this.xThisPlate.xRenderComponent.fAlpha = 0;
-                    this.xThisPlate.xRenderComponent.SwitchAnimation((ushort)(4), Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xThisPlate.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
                     this.xThisPlate = Program.game._EntityMaster_AddDynamicEnvironment(this.iPhasePlateReservedDynamicID, DynamicEnvironmentCodex.ObjectTypes._PhaseShiftPlate_GundamHand, this.bIsMirrorVersion ? this.v2PhaseShiftPlatePos : new Vector2(250, 295)) as PhaseShiftPlate;
                     this.xThisPlate.xRenderComponent.fAlpha = 0;
-                    this.xThisPlate.xRenderComponent.SwitchAnimation((ushort)(4), Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xThisPlate.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
             }
@@ -741,8 +741,8 @@ namespace Behaviours
             // and so on, after each counter reset.
             if (this.bIsRightHand && this.enCurrentAction == GundamHandAction.Chillin && this.xHead.xLeftHand.enCurrentAction == GundamHandAction.Chillin && this.iCounter % 200 == 180)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)(28), Animation.CancelOptions.RestartIfPlaying);
-                this.xHead.xLeftHand.xOwner.xRenderComponent.SwitchAnimation((ushort)(29), Animation.CancelOptions.RestartIfPlaying);
+                this.xOwner.xRenderComponent.SwitchAnimation(28, Animation.CancelOptions.RestartIfPlaying);
+                this.xHead.xLeftHand.xOwner.xRenderComponent.SwitchAnimation(29, Animation.CancelOptions.RestartIfPlaying);
             }
 
             // BEHAVIOUR STATE MACHINE
@@ -794,10 +794,10 @@ namespace Behaviours
                             if (this.bIsRightHand  || this.xOwner.xTransform.v2Pos.X < 250) this.xOwner.xTransform.v2Pos.X += this.fLocalMoveSpeed;
                         }
                     }
-                    else if (SoG.CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && this.iCounter == (int)MathHelper.Max(60 - SoG.Program.game._Enemy_GetDifficultyModifier() * 10, 30))
+                    else if (SoG.CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && this.iCounter == MathHelper.Max(60 - SoG.Program.game._Enemy_GetDifficultyModifier() * 10, 30))
                     {
                         // Inform client of my turtle
-                        SendClientInstruction((byte)0, this.xOwner.xTransform.v2Pos.X);
+                        SendClientInstruction(0, this.xOwner.xTransform.v2Pos.X);
                     }
                    
                 }
@@ -859,15 +859,13 @@ namespace Behaviours
                     if (this.iCounter % 2 == 0)
                     {
                         Vector2 v2 = new Vector2(this.xOwner.xTransform.v2Pos.X - 125 + Program.game.randomInVisual.Next(250), 100 + Program.game.randomInVisual.Next(75));
-                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered))
-                            as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered));
                         xE.SetFadeIn(15);
                     }
                     if (this.iCounter % 12 == 0)
                     {
                         Vector2 v2 = new Vector2(this.xOwner.xTransform.v2Pos.X - 125 + Program.game.randomInVisual.Next(250), 100 + Program.game.randomInVisual.Next(75));
-                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered))
-                            as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered));
                         xE.SetFadeIn(20);
                     }
                 }
@@ -949,14 +947,14 @@ namespace Behaviours
                             this.xHead.BashDown();
                         }
 
-                        this.SendClientInstruction((byte)2);
+                        this.SendClientInstruction(2);
                     }
                 }
                 else
                 {
                     // The hand rises 5 px per frame and slows by about 0.13 each frame, with a
                     // floor of 0.1, until Y is 200 or less.
-                    float fInDifference = 5 - (((float)this.iCounter) / 15.5f * (2));
+                    float fInDifference = 5 - (iCounter / 15.5f * (2));
                     if (fInDifference < 0.1f) fInDifference = 0.1f;
                     this.xOwner.xTransform.v2Pos.Y -= fInDifference;
                 }
@@ -987,15 +985,13 @@ namespace Behaviours
                     if (this.iCounter % 2 == 0)
                     {
                         Vector2 v2 = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered))
-                            as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockMini, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered));
                         xE.SetFadeIn(15);
                     }
                     if (this.iCounter % 12 == 0)
                     {
                         Vector2 v2 = new Vector2(140 + Program.game.randomInVisual.Next(360), 100 + Program.game.randomInVisual.Next(75));
-                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered))
-                            as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xE = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_RoofRockSmall, new Vector2(0, 3 + (float)SoG.CAS.RandomInVisual.NextDouble() * 1), 55, 15, 1, RenderMaster.SubRenderLayer.Unregistered));
                         xE.SetFadeIn(20);
                     }
                 }
@@ -1032,7 +1028,7 @@ namespace Behaviours
             }
             else if (this.enCurrentAction == GundamHandAction.Smash_Lift)
             {
-                if ( this.xOwner.xRenderComponent.iActiveAnimation == (ushort)(12) || this.xOwner.xRenderComponent.iActiveAnimation == (ushort)(13))
+                if ( this.xOwner.xRenderComponent.iActiveAnimation == 12 || this.xOwner.xRenderComponent.iActiveAnimation == 13)
                 {
                     // The hand holds still for the first three rendered frames of the lift
                     // animation. The check uses the raw IDs 12 and 13, without HandAnimAdd.
@@ -1042,10 +1038,10 @@ namespace Behaviours
                 // The lift speed starts at 5 and falls by 2 every 15 frames, with a 0.1 floor.
                 // With the head dead, it falls more slowly, from 4, and the hand ends 150 px
                 // higher.
-                float fInDifference = 5 - (((float)this.iCounter) / 15f * (2));
+                float fInDifference = 5 - (iCounter / 15f * (2));
                 if (xHead.xOwner.xBaseStats.iHP <= 0)
                 {
-                    fInDifference = 4 - (((float)this.iCounter) / 18f);
+                    fInDifference = 4 - (iCounter / 18f);
                 }
                 if (fInDifference < 0.1f) fInDifference = 0.1f;
 

@@ -115,7 +115,7 @@ namespace Behaviours
             get
             {
                 // The ternary binds before "+ 1", so the result is 2 or 3, never 1.
-                return (5f * (1f - ((float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP)) * GameSessionData.iBaseDifficulty > 0f ? 2 : 1) + 1;
+                return (5f * (1f - (xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP)) * GameSessionData.iBaseDifficulty > 0f ? 2 : 1) + 1;
             }
         }
         #endregion
@@ -195,19 +195,19 @@ namespace Behaviours
                 enCurrentAction = GundamAction.SmashDown;
                 iCounter = 0;
 
-                xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                xBody.xRenderComponent.AsAnimated().SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
             }
             else
             {
                 enCurrentAction = GundamAction.PreparingForOverheat;
                 iCounter = 0;
-                xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                xBody.xRenderComponent.AsAnimated().SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 // Phase 1 flicker timings in OnUpdate are counted from this iCounter reset.
                 iOverHeatPhase = 1;
 
-                xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
-                xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
-                xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
+                xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
+                xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
 
                 Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_Overheat_D");
             }
@@ -276,9 +276,9 @@ namespace Behaviours
                 xMidWall = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Gundam/Walls/Front"));
             }
 
-            xMidScreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(247f, 90f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossFrontScreen, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            xLeftScreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(95f, 103f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossSideScreenLeft, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            xRightScreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(436f, 103f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossSideScreenRight, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xMidScreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(247f, 90f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossFrontScreen, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xLeftScreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(95f, 103f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossSideScreenLeft, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xRightScreen = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(436f, 103f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossSideScreenRight, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
             // The screens must already exist here, since the walls borrow their transforms.
             if (CAS.GameMode == StateMaster.GameModes.RogueLike)
@@ -296,29 +296,29 @@ namespace Behaviours
                 Program.game.xRenderMaster.RegisterBackground(xSecondWall);
             }
 
-            xLeftRocketC = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(236f, 166f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherC, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            xRightRocketC = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 166f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherF, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xLeftRocketC = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(236f, 166f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherC, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xRightRocketC = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 166f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherF, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
-            xLeftRocketB = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(247f, 167f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherB, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            xRightRocketB = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(394f, 167f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherE, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xLeftRocketB = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(247f, 167f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherB, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xRightRocketB = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(394f, 167f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherE, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
-            xLeftRocketA = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(266f, 168f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherA, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            xRightRocketA = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(375f, 168f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherD, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xLeftRocketA = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(266f, 168f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherA, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xRightRocketA = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(375f, 168f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketLauncherD, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
 
             xOwner.xRenderComponent.fAlpha = 0f;
-            xBody = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(236f, 166f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamBody, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xBody = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(236f, 166f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamBody, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             // Body shares the owner's transform, so moving the owner moves the body.
             xBody.xTransform = this.xOwner.xTransform;
             xBody.xRenderComponent.xTransform = xOwner.xTransform;
             xBody.xRenderComponent.AsAnimated().xOwnerObject = xOwner;
-            xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12, Animation.CancelOptions.IgnoreIfPlaying);
+            xBody.xRenderComponent.AsAnimated().SwitchAnimation(12, Animation.CancelOptions.IgnoreIfPlaying);
 
-            xVentilLeft = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(259f, 230f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamVentilLeft, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            xVentilRight = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(342f, 230f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamVentilRight, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xVentilLeft = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(259f, 230f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamVentilLeft, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xVentilRight = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(342f, 230f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamVentilRight, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             xVentilLeft.xRenderComponent.fAlpha = 0f;
             xVentilRight.xRenderComponent.fAlpha = 0f;
-            xStomach = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 206f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamStomach, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xStomach = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 206f), SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamStomach, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
             xStomach.xRenderComponent.fAlpha = 0f;
 
             xScreenCountDown = new GundamScreenNumbersRC(Program.game.xLevelMaster.contRegionContent, xRightScreen.xTransform);
@@ -334,7 +334,7 @@ namespace Behaviours
             (xRightRocketC.xRenderComponent as AnimatedRenderComponent).xOwnerObject = xOwner;
 
 
-            xMissileTargetTracker = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketTrackingTarget, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xMissileTargetTracker = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketTrackingTarget, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
             // One cooldown slot per launcher, indexed by GetRocketAsInt (0-5). FireMissile and
             // OnUpdate index this list, so it must hold exactly six entries before the first
@@ -436,7 +436,7 @@ namespace Behaviours
             byte byMarker = msg.ReadByte();
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
-                if (byMarker == (byte)0)
+                if (byMarker == 0)
                 {
                     this.bActive = msg.ReadBoolean();
                     xOwner.xBaseStats.iBaseMaxHP = msg.ReadInt32();
@@ -465,7 +465,7 @@ namespace Behaviours
             }
             else // me SERVER
             {
-                if (byMarker == (byte)0)
+                if (byMarker == 0)
                 {
                     OutMessage msgSent = CreateMessage();
                     msgSent.Write((byte)0);
@@ -493,29 +493,29 @@ namespace Behaviours
         /// </summary>
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)0)  // missile cycle
+            if (byInstructionID == 0)  // missile cycle
             {
                 iMissileCycle = 1;
                 this.iFireMissileCooldown = 0;
             }
-            else if (byInstructionID == (byte)1)
+            else if (byInstructionID == 1)
             {
                 iMissileCycle = 2;
                 this.iFireMissileCooldown = 0;
             }
-            else if (byInstructionID == (byte)2)
+            else if (byInstructionID == 2)
             {
                 // Index 0-5 as produced by GetRocketAsInt on the host.
                 int iPos = (int)afParams[0];
-                this.GetIntAsRocket(iPos).xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                this.GetIntAsRocket(iPos).xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
             }
-            else if (byInstructionID == (byte)3)
+            else if (byInstructionID == 3)
             {
                 // Params are position, direction, end target and velocity, in the order FireRocket
                 // sends them.
                 this.FireRocket(new Vector2(afParams[0], afParams[1]), new Vector2(afParams[2], afParams[3]), new Vector2(afParams[4], afParams[5]), afParams[6]);
             }
-            else if (byInstructionID == (byte)4)
+            else if (byInstructionID == 4)
             {
                 // Resetting counter and phaser too makes UpdateLaser start a fresh charge on the
                 // next call.
@@ -523,14 +523,14 @@ namespace Behaviours
                 iLaserCounter = 0;
                 iLaserPhaser = 0;
             }
-            else if (byInstructionID == (byte)5)
+            else if (byInstructionID == 5)
             {
                 this.xRightHand.StartEndOfSmash();
                 this.xLeftHand.StartEndOfSmash();
                 this.enCurrentAction = GundamAction.EndOfSmashLightningTime;
                 this.iCounter = 0;
             }
-            else if (byInstructionID == (byte)6)
+            else if (byInstructionID == 6)
             {
                 Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_BulletHellStartup");
                 this.iBulletHellPhase = (int)afParams[0];
@@ -540,7 +540,7 @@ namespace Behaviours
                 {
                     if (iBulletHellsPassed == 0)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     iBulletHellsPassed++;
                 }
@@ -548,45 +548,45 @@ namespace Behaviours
                 this.enCurrentAction = GundamAction.BULLETSSSSS;
                 bTurnHead = false;
             }
-            else if (byInstructionID == (byte)7)
+            else if (byInstructionID == 7)
             {
                 this.enCurrentAction = GundamAction.PreparingForOverheat;
                 iCounter = 0;
                 iOverHeatPhase = 1;
             }
-            else if (byInstructionID == (byte)8)
+            else if (byInstructionID == 8)
             {
                 this.enCurrentAction = GundamAction.Chillin;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
                 iCounter = 0;
             }
-            else if (byInstructionID == (byte)9)
+            else if (byInstructionID == 9)
             {
                 if (xOwner.xRenderComponent.iActiveAnimation <= 20 && xOwner.xRenderComponent.iActiveAnimation >= 18)
                 {
                     if (iPrevDMGAnim != 18)
                     {
                         iPrevDMGAnim = 18;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)18, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(18, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else
                     {
                         iPrevDMGAnim = 19;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)19, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(19, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
             }
-            else if (byInstructionID == (byte)10)
+            else if (byInstructionID == 10)
             {
                 // Clients run the hop sequence themselves from these two values; see
                 // OnClientUpdate.
                 iMissileLock_PlayerNumberTargetedNow = (int)afParams[0];
                 iMissileLock_NumberOfSwitches = (int)afParams[1];
-                this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 xMissileTargetTracker.xRenderComponent.xTransform = Program.game._Player_GetPlayerViewByNumber((byte)iMissileLock_PlayerNumberTargetedNow, true).xEntity.xTransform;
                 Program.game.xSoundSystem.PlayInterfaceCue("Menu_Move");
                 iMissileLock_Counter = 0;
-                xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10, Animation.CancelOptions.IgnoreIfPlaying);
+                xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(10, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
         #endregion
@@ -649,8 +649,8 @@ namespace Behaviours
                     Program.game.xSoundSystem.PlayInterfaceCue("Menu_Move");
                     if (iMissileLock_NumberOfSwitches == 0)
                     {
-                        this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
-                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12, Animation.CancelOptions.IgnoreIfPlaying);
+                        this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
+                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(12, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
             }
@@ -662,18 +662,18 @@ namespace Behaviours
                 if (iFireMissileCooldown == 10)
                 {
                     Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_MissilePipesAppear");
-                    (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                    (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (iFireMissileCooldown == 30)
                 {
-                    (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                    (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (iFireMissileCooldown == 50)
                 {
-                    (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                    (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     this.iMissileCycle = 0;
                 }
             }
@@ -686,20 +686,20 @@ namespace Behaviours
                     Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_MissilePipesAppear");
                     if (xRightScreen.xRenderComponent.AsAnimated().iActiveAnimation == 12)
                     {
-                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)13, Animation.CancelOptions.IgnoreIfPlaying);
+                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(13, Animation.CancelOptions.IgnoreIfPlaying);
                     }
-                    (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
-                    (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (iFireMissileCooldown == 30)
                 {
-                    (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
-                    (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (iFireMissileCooldown == 50)
                 {
-                    (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
-                    (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                     this.iMissileCycle = 0;
                 }
             }
@@ -733,7 +733,7 @@ namespace Behaviours
             if (CAS.RandomInVisual.Next(2) == 0)
                 enStone = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamSmash_StoneA;
             float fWarpRand = (float)Program.game.randomInVisual.NextDouble();
-            SortedAnimated xStone = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Placement, enStone, v2Dir * (3.5f + (float)Program.game.randomInVisual.NextDouble() * 1f), 100 + CAS.RandomInVisual.Next(20), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+            SortedAnimated xStone = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Placement, enStone, v2Dir * (3.5f + (float)Program.game.randomInVisual.NextDouble() * 1f), 100 + CAS.RandomInVisual.Next(20), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
             xStone.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
             (xStone.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fWarpRand * 0.6f;
         }
@@ -782,10 +782,10 @@ namespace Behaviours
                 this.CreateSmashStone(new Vector2(320f, 305f), new Vector2(344f, 320f));
                 if (CAS.GameMode == StateMaster.GameModes.Story)
                 {
-                    Program.game.xEntityMaster.dbyxBagmen[(byte)0].OnInstruction(201, new float[0]);
+                    Program.game.xEntityMaster.dbyxBagmen[0].OnInstruction(201, new float[0]);
                 }
                 // Very long lifetime, so the amulet stays until something else removes it.
-                xEndAmulet = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(295f, 360f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossAmuletBounce, new Vector2(0.2f, 0.05f), 10000000)) as SortedAnimated;
+                xEndAmulet = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(295f, 360f), SoG.SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BossAmuletBounce, new Vector2(0.2f, 0.05f), 10000000));
             }
         }
 
@@ -827,9 +827,9 @@ namespace Behaviours
         {
             xOwner.xBaseStats.bUntargetable = false;
             this.bTurnHead = false;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)14, Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(14, Animation.CancelOptions.IgnoreIfPlaying);
             if (this.xBulletHellSymbol != null && !this.xBulletHellSymbol.bToBeDestroyed)
-                this.xBulletHellSymbol.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                this.xBulletHellSymbol.xRenderComponent.AsAnimated().SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
         }
         /// <summary>
         /// Called when the head is knocked down. With HP left it makes the head hittable and
@@ -958,13 +958,13 @@ namespace Behaviours
                     // the gaps shrink from 25 to 3 ticks.
                     int iLess = 20;
                     if (iCounter == 5 + iLess || iCounter == 30 + iLess || iCounter == 50 + iLess || iCounter == 65 + iLess || iCounter == 71 + iLess || iCounter == 77 + iLess || iCounter == 82 + iLess || iCounter == 86 + iLess || iCounter == 89 + iLess)
-                        xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBody.xRenderComponent.AsAnimated().SwitchAnimation(9, Animation.CancelOptions.IgnoreIfPlaying);
 
                     if (iCounter == 8 + iLess || iCounter == 34 + iLess || iCounter == 55 + iLess || iCounter == 68 + iLess || iCounter == 74 + iLess || iCounter == 80 + iLess || iCounter == 84 + iLess || iCounter == 88 + iLess)
-                        xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBody.xRenderComponent.AsAnimated().SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
 
                     if (iCounter == 20)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)10, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(10, Animation.CancelOptions.IgnoreIfPlaying);
 
                     if (iCounter == 40)
                         xOwner.xRenderComponent.fAnimationTimeWarp = 1.5f;
@@ -978,10 +978,10 @@ namespace Behaviours
                     // At 110 the countdown appears and phase 2 begins.
                     if (iCounter == 110)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)11, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(11, Animation.CancelOptions.IgnoreIfPlaying);
                         iOverHeatPhase = 2;
                         iCounter = 0;
-                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)8, Animation.CancelOptions.IgnoreIfPlaying);
+                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(8, Animation.CancelOptions.IgnoreIfPlaying);
 
                         Program.game.xRenderMaster.RegisterAboveSorted(xScreenCountDown);
                     }
@@ -1028,14 +1028,14 @@ namespace Behaviours
                         if (iCounter % iDelay == 0)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(284f, 154f), new Vector2(284f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(284f, 154f), new Vector2(284f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
                         if (iCounter % (iDelay * 2) == 2)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(284f, 154f), new Vector2(284f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(284f, 154f), new Vector2(284f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
@@ -1043,14 +1043,14 @@ namespace Behaviours
                         if (iCounter % iDelay == 1)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(353f, 151f), new Vector2(353f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(353f, 151f), new Vector2(353f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
                         if (iCounter % (iDelay * 2) == 4)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(353f, 151f), new Vector2(353f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(353f, 151f), new Vector2(353f, 170f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
@@ -1065,28 +1065,28 @@ namespace Behaviours
                             if (iCounter % iDelay == 0)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
                             if (iCounter % (iDelay * 2) == 2)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
                             if (iCounter % iDelay == 1)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
                             if (iCounter % (iDelay * 2) == 4)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
@@ -1109,14 +1109,14 @@ namespace Behaviours
                             if (iCounter % 2 == 0)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
                             if (iCounter % 4 == 0)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
@@ -1124,14 +1124,14 @@ namespace Behaviours
                             if (iCounter % 2 == 1)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
                             if (iCounter % 4 == 3)
                             {
                                 float fPos = (float)CAS.RandomInVisual.NextDouble();
-                                _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                                _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xEff2.xRenderComponent.fVirtualHeight += 60f;
                                 xEff2.xRenderComponent.cColor = cOverheatSmoke;
                             }
@@ -1139,14 +1139,14 @@ namespace Behaviours
                         if (iCounter % 4 == 0)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
                         if (iCounter % 8 == 2)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(290f, 242f), new Vector2(262f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
@@ -1154,14 +1154,14 @@ namespace Behaviours
                         if (iCounter % 4 == 1)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
                         if (iCounter % 8 == 4)
                         {
                             float fPos = (float)CAS.RandomInVisual.NextDouble();
-                            _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                            _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(345f, 242f), new Vector2(375f, 242f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                             xEff2.xRenderComponent.fVirtualHeight += 60f;
                             xEff2.xRenderComponent.cColor = cOverheatSmoke;
                         }
@@ -1179,8 +1179,8 @@ namespace Behaviours
                     }
                     if (iCounter == 100)
                     {
-                        xLeftHand.xOwner.xRenderComponent.SwitchAnimation((ushort)31, Animation.CancelOptions.IgnoreIfPlaying);
-                        xRightHand.xOwner.xRenderComponent.SwitchAnimation((ushort)30, Animation.CancelOptions.IgnoreIfPlaying);
+                        xLeftHand.xOwner.xRenderComponent.SwitchAnimation(31, Animation.CancelOptions.IgnoreIfPlaying);
+                        xRightHand.xOwner.xRenderComponent.SwitchAnimation(30, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
                     // Holds the sequence at 178-179 while the game over screen shows, so the final
@@ -1192,11 +1192,11 @@ namespace Behaviours
                     // countdown is removed.
                     if (iCounter == 180)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)17, Animation.CancelOptions.IgnoreIfPlaying);
-                        xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)11, Animation.CancelOptions.IgnoreIfPlaying);
-                        xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9, Animation.CancelOptions.IgnoreIfPlaying);
-                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9, Animation.CancelOptions.IgnoreIfPlaying);
-                        xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)9, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(17, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBody.xRenderComponent.AsAnimated().SwitchAnimation(11, Animation.CancelOptions.IgnoreIfPlaying);
+                        xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation(9, Animation.CancelOptions.IgnoreIfPlaying);
+                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(9, Animation.CancelOptions.IgnoreIfPlaying);
+                        xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation(9, Animation.CancelOptions.IgnoreIfPlaying);
                         Program.game.xRenderMaster.UnregisterRenderComponenent(xScreenCountDown);
                     }
                     #endregion
@@ -1214,33 +1214,33 @@ namespace Behaviours
                 float fSpeedNeg = 0.3f;
                 if (iCounter == 1)
                 {
-                    xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
-                    xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
-                    xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 }
                 if (iCounter % 6 == 0)
                 {
                     float fPos = (float)CAS.RandomInVisual.NextDouble();
-                    _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                     xEff2.xRenderComponent.fVirtualHeight += 60f;
                 }
                 if (iCounter % 10 == 0)
                 {
                     float fPos = (float)CAS.RandomInVisual.NextDouble();
-                    _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                     xEff2.xRenderComponent.fVirtualHeight += 60f;
                 }
 
                 if (iCounter % 6 == 4)
                 {
                     float fPos = (float)CAS.RandomInVisual.NextDouble();
-                    _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                     xEff2.xRenderComponent.fVirtualHeight += 60f;
                 }
                 if (iCounter % 10 == 3)
                 {
                     float fPos = (float)CAS.RandomInVisual.NextDouble();
-                    _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                     xEff2.xRenderComponent.fVirtualHeight += 60f;
                 }
 
@@ -1272,47 +1272,47 @@ namespace Behaviours
                     if (iCounter % 8 == 0)
                     {
                         float fPos = (float)CAS.RandomInVisual.NextDouble();
-                        _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                        _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                         xEff2.xRenderComponent.fVirtualHeight += 60f;
                     }
                     if (iCounter % 16 == 0)
                     {
                         float fPos = (float)CAS.RandomInVisual.NextDouble();
-                        _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                        _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(292f, 168f), new Vector2(289f, 188f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                         xEff2.xRenderComponent.fVirtualHeight += 60f;
                     }
 
                     if (iCounter % 8 == 4)
                     {
                         float fPos = (float)CAS.RandomInVisual.NextDouble();
-                        _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                        _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(1.5f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                         xEff2.xRenderComponent.fVirtualHeight += 60f;
                     }
                     if (iCounter % 16 == 3)
                     {
                         float fPos = (float)CAS.RandomInVisual.NextDouble();
-                        _Effect_MovingAnimated xEff2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                        _Effect_MovingAnimated xEff2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(Vector2.Lerp(new Vector2(361f, 183f), new Vector2(358f, 197f), fPos), SoG.SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(2.1f * fRand, -1.4f) * fSpeedNeg, 50, 20, new Vector2(0.98f, 1f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                         xEff2.xRenderComponent.fVirtualHeight += 60f;
                     }
                 }
                 if (iCounter == 30)
                 {
-                    xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    xBody.xRenderComponent.AsAnimated().SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 if (iCounter == 80)
                 {
                     Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_ElectricityStartup");
-                    xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xBody.xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                     // Phase plates are disabled here while the charge builds.
                     xLeftHand.DisablePhasePlate();
                     xRightHand.DisablePhasePlate();
                 }
                 if (iCounter == 120)
-                    xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                    xBody.xRenderComponent.AsAnimated().SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 if (iCounter == 150)
-                    xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5, Animation.CancelOptions.IgnoreIfPlaying);
+                    xBody.xRenderComponent.AsAnimated().SwitchAnimation(5, Animation.CancelOptions.IgnoreIfPlaying);
                 if (iCounter == 194)
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)21, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(21, Animation.CancelOptions.IgnoreIfPlaying);
                 if (iCounter == 200)
                 {
                     xOwner.xBaseStats.bUntargetable = true;
@@ -1341,9 +1341,9 @@ namespace Behaviours
                 }
                 if (iCounter == 224)
                 {
-                    xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5, Animation.CancelOptions.IgnoreIfPlaying);
-                    xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5, Animation.CancelOptions.IgnoreIfPlaying);
-                    xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5, Animation.CancelOptions.IgnoreIfPlaying);
+                    xLeftScreen.xRenderComponent.AsAnimated().SwitchAnimation(5, Animation.CancelOptions.IgnoreIfPlaying);
+                    xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(5, Animation.CancelOptions.IgnoreIfPlaying);
+                    xMidScreen.xRenderComponent.AsAnimated().SwitchAnimation(5, Animation.CancelOptions.IgnoreIfPlaying);
                     // The head stops taking hits from here on and its HP bar is closed.
                     xOwner.xRenderComponent.SwitchAnimation(16, Animation.CancelOptions.IgnoreIfPlaying);
                     xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -1369,7 +1369,7 @@ namespace Behaviours
                             }
                             (xWa as PlayerEntity).xJumpDown = xLeftJumpDown;
                             (xWa as PlayerEntity).iJumpOrClimbProgress = 7;
-                            (xWa as PlayerEntity).xRenderComponent.SwitchAnimation((ushort)75, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xWa as PlayerEntity).xRenderComponent.SwitchAnimation(75, Animation.CancelOptions.IgnoreIfPlaying);
                             (xWa as PlayerEntity).enHitEffectType = Enemy.HitEffectType.Electro;
                             
 
@@ -1385,7 +1385,7 @@ namespace Behaviours
                             }
                             (xWa as PlayerEntity).xJumpDown = xRightJumpDown;
                             (xWa as PlayerEntity).iJumpOrClimbProgress = 7;
-                            (xWa as PlayerEntity).xRenderComponent.SwitchAnimation((ushort)75, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xWa as PlayerEntity).xRenderComponent.SwitchAnimation(75, Animation.CancelOptions.IgnoreIfPlaying);
                             (xWa as PlayerEntity).enHitEffectType = Enemy.HitEffectType.Electro;
 
 
@@ -1404,7 +1404,7 @@ namespace Behaviours
                 }
                 if (iCounter == 336)
                 {
-                    xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)7, Animation.CancelOptions.IgnoreIfPlaying);
+                    xBody.xRenderComponent.AsAnimated().SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
                     this.xLeftHand.EndSmash();
                     this.xRightHand.EndSmash();
                     // Hands are revived only while the head still has HP.
@@ -1413,7 +1413,7 @@ namespace Behaviours
                 }
                 if (iCounter == 342 && xOwner.xBaseStats.iHP > 0)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 // After 342 the host waits for the body to return to animation 0, then picks the
@@ -1464,9 +1464,9 @@ namespace Behaviours
                     {
                         Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_BulletHellStartup");
                         if(xOwner.xBaseStats.iHP>0)
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)7, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
                         else
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)12, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(12, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
 
@@ -1488,7 +1488,7 @@ namespace Behaviours
                                     efName = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamBulletHell_ChargeBall;
                                 }
 
-                                _Effect_MovingAnimated xChargeBulletEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(318f, 188f) - v2Dir * 20f, efName, v2Dir * 0.5f, 40, 6, 1f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                                _Effect_MovingAnimated xChargeBulletEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(318f, 188f) - v2Dir * 20f, efName, v2Dir * 0.5f, 40, 6, 1f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xChargeBulletEffect.fScaleMod = 0.975f;
                                 xChargeBulletEffect.xRenderComponent.fScale = fScale;
                             }
@@ -1501,9 +1501,9 @@ namespace Behaviours
                         Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_BulletHellUnderlyingphase_Start");
                         this.xBulletHellBaseSoundWrapper = Program.game.xSoundSystem.PlayCue("Gund4m_BulletHellUnderlyingphase_Mid", xOwner, true);
 
-                        this.xBulletHellSymbol = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 188f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanPurpleShotExplodeB, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                        this.xBulletHellSymbol = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 188f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanPurpleShotExplodeC, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                        this.xBulletHellSymbol = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 188f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamBulletHell_FarmahmeraIcon, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        this.xBulletHellSymbol = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 188f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanPurpleShotExplodeB, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                        this.xBulletHellSymbol = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 188f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanPurpleShotExplodeC, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                        this.xBulletHellSymbol = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(319f, 188f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamBulletHell_FarmahmeraIcon, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         // This is an assignment of +10, not an addition.
                         this.xBulletHellSymbol.xRenderComponent.fVirtualHeight = +10f;
                         Program.game.xCamera.SetShake(40);
@@ -1550,7 +1550,7 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 200 < 100 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
 
@@ -1567,7 +1567,7 @@ namespace Behaviours
                     if (iBulletHellCounter % 120 == 0)
                     {
                         FireMegaBullet(Vector2.UnitY, 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 100 == 0)
                     {
@@ -1575,7 +1575,7 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 200 < 100 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                     if (iBulletHellCounter >= 400)
@@ -1599,17 +1599,17 @@ namespace Behaviours
                     if (iBulletHellCounter % 120 == 0)
                     {
                         FireMegaBullet(new Vector2(-0.7f, 0.3f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 120 == 0)
                     {
                         FireMegaBullet(new Vector2(0.7f, 0.3f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 150 == 0)
                     {
                         FireMegaBullet(new Vector2(0f, 1f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
 
@@ -1621,18 +1621,18 @@ namespace Behaviours
                         // 4 per anger stage plus 4: 12 at stage 2, 16 at stage 3.
                         this.iMissilesToFire = 4 + this.iAngerStage * 4;
                         this.iMissileCycle = 10;
-                        (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                        (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else if (iBulletHellCounter == 260)
                     {
-                        (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                        (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else if (iBulletHellCounter == 280)
                     {
-                        (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                        (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
 
@@ -1655,7 +1655,7 @@ namespace Behaviours
                         FireMegaBullet(new Vector2(0.7f, 0.3f), 2f, 0.97f, 120);
                         FireMegaBullet(new Vector2(-0.7f, 0.3f), 2f, 0.97f, 120);
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 100 == 0)
                     {
@@ -1663,7 +1663,7 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 200 < 100 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                     // The laser is started on both sides as the phase turns to 13.
@@ -1682,7 +1682,7 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 120 < 60 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
 
@@ -1714,17 +1714,17 @@ namespace Behaviours
                     if (iBulletHellCounter % 120 == 0)
                     {
                         FireMegaBullet(new Vector2(-0.7f, 0.3f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 120 == 0)
                     {
                         FireMegaBullet(new Vector2(0.7f, 0.3f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 150 == 0)
                     {
                         FireMegaBullet(new Vector2(0f, 1f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter >= 300)
                     {
@@ -1738,7 +1738,7 @@ namespace Behaviours
                         FireMegaBullet(new Vector2(0.7f, 0.3f), 2f, 0.97f, 120);
                         FireMegaBullet(new Vector2(-0.7f, 0.3f), 2f, 0.97f, 120);
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 100 == 0)
                     {
@@ -1746,7 +1746,7 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 200 < 100 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                     if (iBulletHellCounter >= 300)
@@ -1764,7 +1764,7 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 120 < 60 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
 
@@ -1825,17 +1825,17 @@ namespace Behaviours
                     if (iBulletHellCounter % 120 == 0)
                     {
                         FireMegaBullet(new Vector2(-0.7f, 0.3f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 120 == 0)
                     {
                         FireMegaBullet(new Vector2(0.7f, 0.3f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 150 == 0)
                     {
                         FireMegaBullet(new Vector2(0f, 1f), 2f, 0.97f, 120);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     if (iBulletHellCounter % 100 == 0)
                     {
@@ -1843,25 +1843,25 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 200 < 100 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                     if (iBulletHellCounter == 240)
                     {
                         this.iMissilesToFire = 4 + this.iAngerStage * 4;
                         this.iMissileCycle = 10;
-                        (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                        (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else if (iBulletHellCounter == 260)
                     {
-                        (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                        (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else if (iBulletHellCounter == 280)
                     {
-                        (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                        (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                        (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
                     if (iBulletHellCounter >= 300)
@@ -1915,7 +1915,7 @@ namespace Behaviours
                             // Spin alternates every 50 ticks here, twice as often as earlier
                             // phases.
                             this.FireOrbitBullet(iBulletHellCounter % 100 < 50 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
 
@@ -1935,7 +1935,7 @@ namespace Behaviours
                         {
                             float fRot = ((i / 32f) * MathHelper.TwoPi);
                             this.FireOrbitBullet(iBulletHellCounter % 100 < 50 ? 1 : -1, -MathHelper.Pi + fRot, 0.0025f, 1f);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
 
@@ -1944,7 +1944,7 @@ namespace Behaviours
                         FireMegaBullet(new Vector2(0.7f, 0.3f), 2f, 0.97f, 120);
                         FireMegaBullet(new Vector2(-0.7f, 0.3f), 2f, 0.97f, 120);
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
                     // Homing volleys repeat every 100 ticks in this phase instead of 200.
@@ -2004,7 +2004,7 @@ namespace Behaviours
                     if (iBulletHellCounter == 40)
                     {
                         if (this.xBulletHellSymbol != null)
-                            this.xBulletHellSymbol.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            this.xBulletHellSymbol.xRenderComponent.AsAnimated().SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                         if (this.xBulletHellBaseSoundWrapper != null)
                         {
                             this.xBulletHellBaseSoundWrapper.Stop();
@@ -2014,7 +2014,7 @@ namespace Behaviours
 
                     if (iBulletHellCounter == 60)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)9, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(9, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
                     if (iBulletHellCounter == 85)
@@ -2034,7 +2034,7 @@ namespace Behaviours
                     if (iBulletHellCounter == 40)
                     {
                         if (this.xBulletHellSymbol != null)
-                            this.xBulletHellSymbol.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            this.xBulletHellSymbol.xRenderComponent.AsAnimated().SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                         if (this.xBulletHellBaseSoundWrapper != null)
                         {
                             this.xBulletHellBaseSoundWrapper.Stop();
@@ -2053,7 +2053,7 @@ namespace Behaviours
                             {
                                 Vector2 v2Dir = Utility.RandomizeVector2Direction(Program.game.randomInVisual);
 
-                                _Effect_MovingAnimated xChargeBulletEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(318f, 188f) - v2Dir * 20f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamBulletHell_ChargeBall, v2Dir * 0.5f, 40, 6, 1f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                                _Effect_MovingAnimated xChargeBulletEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(318f, 188f) - v2Dir * 20f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamBulletHell_ChargeBall, v2Dir * 0.5f, 40, 6, 1f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                                 xChargeBulletEffect.fScaleMod = 0.975f;
                                 xChargeBulletEffect.xRenderComponent.fScale = fScale;
                             }
@@ -2066,8 +2066,8 @@ namespace Behaviours
                         iCounter = 0;
                         this.iMissileCycle = 0;
                         this.iMissilesToFire = 0;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)5, Animation.CancelOptions.IgnoreIfPlaying);
-                        xBody.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(5, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBody.xRenderComponent.AsAnimated().SwitchAnimation(10, Animation.CancelOptions.IgnoreIfPlaying);
 
                         Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-35f,0f), SoG.SortedAnimated.SortedAnimatedEffects.ExplosionRed, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
@@ -2092,8 +2092,8 @@ namespace Behaviours
                         // Vents puff every 300 ticks while idle.
                         if (iCounter % 300 == 0)
                         {
-                            xVentilLeft.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0, Animation.CancelOptions.RestartIfPlaying);
-                            xVentilRight.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0, Animation.CancelOptions.RestartIfPlaying);
+                            xVentilLeft.xRenderComponent.AsAnimated().SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
+                            xVentilRight.xRenderComponent.AsAnimated().SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
                         }
                     }
                     #endregion
@@ -2128,16 +2128,16 @@ namespace Behaviours
                                     Program.game.xSoundSystem.PlayInterfaceCue("Menu_Move");
                                     if (iMissileLock_NumberOfSwitches == 0)
                                     {
-                                        this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                                        this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                                         this.xBonusMissileTarget = xView.xEntity;
-                                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12, Animation.CancelOptions.IgnoreIfPlaying);
+                                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(12, Animation.CancelOptions.IgnoreIfPlaying);
                                     }
                                 }
                                 else
                                 {
                                     xBonusMissileTarget = null;
-                                    xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
-                                    xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)13, Animation.CancelOptions.IgnoreIfPlaying);
+                                    xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
+                                    xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(13, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
                             }
                         }
@@ -2146,20 +2146,20 @@ namespace Behaviours
                         // passes -10010 (B), -10030 (C) and -10050 (A), then rests at 800.
                         if (iFireMissileCooldown == -10000 - 50)
                         {
-                            (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
-                            (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                             iMissileCycle = 0;
                             iFireMissileCooldown = 800;
                         }
                         else if (iFireMissileCooldown == -10000 - 30)
                         {
-                            (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
-                            (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         else if (iFireMissileCooldown == -10000 - 10)
                         {
-                            (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
-                            (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                             Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_MissilePipesAppear");
                             this.SendClientInstruction(1, new float[] { });
                         }
@@ -2178,15 +2178,15 @@ namespace Behaviours
                         {
                             this.iMissilesToFire = 4 + this.iAngerStage * 4;
                             this.iMissileCycle = 10;
-                            (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                            (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xRightRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xLeftRocketA.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_MissilePipesAppear");
 
                             // A lock-on runs only with more than one effective player. Start is a
                             // random living player with 6-8 hops, so a lock lasts 120-160 ticks.
                             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && Program.game._Enemy_GetEffectivePlayerNumber() > 1)
                             {
-                                xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10, Animation.CancelOptions.IgnoreIfPlaying);
+                                xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(10, Animation.CancelOptions.IgnoreIfPlaying);
                                 List<int> liNumbers = new List<int>();
                                 foreach (PlayerView xView in Program.game.dixPlayers.Values)
                                 {
@@ -2197,7 +2197,7 @@ namespace Behaviours
                                 // index 0 would be out of range.
                                 this.iMissileLock_PlayerNumberTargetedNow = liNumbers[CAS.RandomInLogic.Next(liNumbers.Count)];
                                 this.iMissileLock_NumberOfSwitches = CAS.RandomInLogic.Next(3) + 6;
-                                this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                                this.xMissileTargetTracker.xRenderComponent.AsAnimated().SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                                 xMissileTargetTracker.xRenderComponent.xTransform = Program.game._Player_GetPlayerViewByNumber((byte)iMissileLock_PlayerNumberTargetedNow, false).xEntity.xTransform;
                                 Program.game.xSoundSystem.PlayInterfaceCue("Menu_Move");
                                 this.SendClientInstruction(10, new float[] { iMissileLock_PlayerNumberTargetedNow, iMissileLock_NumberOfSwitches });
@@ -2212,13 +2212,13 @@ namespace Behaviours
                         }
                         else if (iFireMissileCooldown == 30)
                         {
-                            (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                            (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xRightRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xLeftRocketC.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         else if (iFireMissileCooldown == 10)
                         {
-                            (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-                            (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xRightRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+                            (xLeftRocketB.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         else if (iFireMissileCooldown == -30)
                         {
@@ -2258,7 +2258,7 @@ namespace Behaviours
                                     this.iFireMissileCooldown = -10000;
                                     if (xBonusMissileTarget != null)
                                     {
-                                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation((ushort)13, Animation.CancelOptions.IgnoreIfPlaying);
+                                        xRightScreen.xRenderComponent.AsAnimated().SwitchAnimation(13, Animation.CancelOptions.IgnoreIfPlaying);
                                     }
 
                                 }
@@ -2287,9 +2287,9 @@ namespace Behaviours
             {
                 this.iLaserPhaser = 1;
                 if(xOwner.xBaseStats.iHP > 0)
-                    xStomach.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                    xStomach.xRenderComponent.AsAnimated().SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 else
-                    xStomach.xRenderComponent.AsAnimated().SwitchAnimation((ushort)5, Animation.CancelOptions.IgnoreIfPlaying);
+                    xStomach.xRenderComponent.AsAnimated().SwitchAnimation(5, Animation.CancelOptions.IgnoreIfPlaying);
 
                 Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_LaserAttack_StartA");
             }
@@ -2304,9 +2304,9 @@ namespace Behaviours
                     {
                         this.iLaserPhaser = 2;
                         this.iLaserCounter = 0;
-                        xStomachBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(318, 256f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamStomach_Laser, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        xStomachBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(318, 256f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamStomach_Laser, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                         if (xOwner.xBaseStats.iHP <= 0)
-                            xStomachBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                            xStomachBeam.xRenderComponent.AsAnimated().SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
                 else if (iLaserPhaser == 2)
@@ -2359,9 +2359,9 @@ namespace Behaviours
                             xLaserSoundWrapper = null;
                         }
                         if (xOwner.xBaseStats.iHP > 0)
-                            xStomachBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xStomachBeam.xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                         else
-                            xStomachBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)7, Animation.CancelOptions.IgnoreIfPlaying);
+                            xStomachBeam.xRenderComponent.AsAnimated().SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
                         if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                         {
                             if (xLaserAP != null)
@@ -2379,9 +2379,9 @@ namespace Behaviours
                         Program.game.xSoundSystem.PlayInterfaceCue("Gund4m_LaserAttack_End");
                         xStomachBeam = null;
                         if (xOwner.xBaseStats.iHP > 0)
-                            xStomach.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xStomach.xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                         else
-                            xStomach.xRenderComponent.AsAnimated().SwitchAnimation((ushort)7, Animation.CancelOptions.IgnoreIfPlaying);
+                            xStomach.xRenderComponent.AsAnimated().SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
 
                         this.iLaserCounter = 0;
                         this.iLaserPhaser = 0;
@@ -2421,7 +2421,7 @@ namespace Behaviours
 
             if (xRocket != null)
             {
-                xRocket.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                xRocket.xRenderComponent.AsAnimated().SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 liRocketCooldowns[this.GetRocketAsInt(xRocket)] = iDelay;
                 this.SendClientInstruction(2, new float[] { GetRocketAsInt(xRocket) });
                 return true;
@@ -2513,7 +2513,7 @@ namespace Behaviours
                 float fRot = ((i / (24f - (iMod * 4))) * MathHelper.TwoPi);
                 Vector2 v2Mov = Utility.RadiansToVector2(fRot + 0.1f);
                 this.FireDelayedHomingBullet(fMaxVelocity, fAfterAimVelocity, v2Mov, xTarget.xEntity.xTransform);
-                xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
         /// <summary>
@@ -2528,7 +2528,7 @@ namespace Behaviours
                 float fRot = ((i / (24f - (iMod * 4))) * MathHelper.TwoPi);
                 Vector2 v2Mov = Utility.RadiansToVector2(fRot + 0.1f);
                 this.FireDelayedHomingBullet(fMaxVelocity, fAfterAimVelocity, v2Mov, xTarget.xEntity.xTransform);
-                xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
 
@@ -2561,7 +2561,7 @@ namespace Behaviours
             if (CAS.GameMode == StateMaster.GameModes.RogueLike)
                 xBullet.xAttackPhaseEnvironment.UnregisterCurrent();
             xBullet.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
-            xBullet.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         /// <summary>
@@ -2595,7 +2595,7 @@ namespace Behaviours
             if (CAS.GameMode == StateMaster.GameModes.RogueLike)
                 xBullet.xAttackPhaseEnvironment.UnregisterCurrent();
             xBullet.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
-            xBullet.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         /// <summary>
@@ -2627,7 +2627,7 @@ namespace Behaviours
             xBullet.recOnlyActivateWithin = new Rectangle(135, 272, 373, 172);
 
             xBullet.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
-            xBullet.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
         #endregion
         #endregion

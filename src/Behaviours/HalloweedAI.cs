@@ -116,7 +116,7 @@ namespace Behaviours
 					a.Normalize();
 					Microsoft.Xna.Framework.Vector2 position = this.xOwner.xTransform.v2Pos + a * 8f;
 					float fRandom = (float)randomInVisual.NextDouble();
-					SoG.SortedAnimated sortedAnimated = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(position, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Halloweed_UnburrowParticle, a * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom), 10, 0.92f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated;
+					SoG.SortedAnimated sortedAnimated = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(position, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Halloweed_UnburrowParticle, a * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom), 10, 0.92f, SoG.RenderMaster.SubRenderLayer.Unregistered));
 					sortedAnimated.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
 					(sortedAnimated.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
 				}
@@ -166,11 +166,11 @@ namespace Behaviours
 		{
 			float fVelocity = 3.5f;
 			SoG._EnemySpells_HalloweedRoot halloweedRoot = SoG.Program.GetTheGame()._EntityMaster_AddSpellInstance(SoG.SpellCodex.SpellTypes._EnemySpells_HalloweedRoot, this.xOwner, this.xOwner.xTransform.v2Pos + v2Offset, true, new float[]
-			{
-				fVelocity,
-				(float)this.xOwner.byAnimationDirection
-			}) as SoG._EnemySpells_HalloweedRoot;
-			halloweedRoot.xSpellOwner = (this.xOwner as SoG.IEntity);
+            {
+                fVelocity,
+                xOwner.byAnimationDirection
+            }) as SoG._EnemySpells_HalloweedRoot;
+			halloweedRoot.xSpellOwner = xOwner;
 			halloweedRoot.fVelocity = fVelocity;
 			halloweedRoot.v2Direction = v2Dir;
 			(halloweedRoot.xAttackPhasePlayer.lxCurrentColliders[0] as SoG.SphereCollider).fRadius = 10f;
@@ -477,7 +477,7 @@ namespace Behaviours
 			// root outright. Any other hit only asks the root to cancel.
 			if (xAtPhase.xStats.enAttackElement == SoG.AttackStats.Element.Fire && this.xOwner.xRenderComponent.iActiveAnimation >= 6 && this.xOwner.xRenderComponent.iActiveAnimation <= 7)
 			{
-				this.xOwner.xRenderComponent.SwitchAnimation(this.xOwner.aiHitAnimation[(int)this.xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection], SoG.Animation.CancelOptions.RestartIfPlaying);
+				this.xOwner.xRenderComponent.SwitchAnimation(this.xOwner.aiHitAnimation[xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection], SoG.Animation.CancelOptions.RestartIfPlaying);
 				if (this.xRootProjectile != null)
 				{
 					this.xRootProjectile.Free();

@@ -58,7 +58,7 @@ namespace Behaviours
         {
             // Registered with twilight control so it stays visible to players in twilight. A local
             // player already in twilight sees it fully opaque.
-            Program.game.xEntityMaster.xTwilightControl.lxAffectedThings.Add((IEntity)xOwner);
+            Program.game.xEntityMaster.xTwilightControl.lxAffectedThings.Add(xOwner);
             Program.game.xEntityMaster.xTwilightControl.AddRenderComponent(xOwner.xRenderComponent);
             if (CAS.LocalPlayer.xEntity.bInTwilightMode)
             {
@@ -107,13 +107,13 @@ namespace Behaviours
                 // swapped for a forced-render null texture.
                 anims[0].txTexture = anims[1].txTexture = RenderMaster.txNullTex_ForceRender;
 
-                xSpawnCircle = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, anims));
+                xSpawnCircle = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, anims));
                 xSpawnCircle.bDestroyAtEnd = false;
                 xSpawnCircle.xRenderComponent.v2OffsetRenderPos.Y = 0;
                 xSpawnCircle.xRenderComponent.fVirtualHeight = -20;
                 
                 xOwner.bSyncAnimationWithServer = false;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)205);
+                xOwner.xRenderComponent.SwitchAnimation(205);
             }
         }
         public override void MakeAgressive()
@@ -195,7 +195,7 @@ namespace Behaviours
                 }
                 v2Direction.Normalize();
                 float fRand = (float)rng.NextDouble();
-                SortedAnimated efLinger = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated efLinger = Program.game._EffectMaster_AddEffect(
                     new _Effect_MovingAnimated(v2CenterPos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle,
                         v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2),
                         35 + (int)(25 * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
@@ -463,7 +463,7 @@ namespace Behaviours
 
                 if (iExistCounter == 60 + 24)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)200);
+                    xOwner.xRenderComponent.SwitchAnimation(200);
                 }
 
                 return;
@@ -485,7 +485,7 @@ namespace Behaviours
                 xOwner.bSyncAnimationWithServer = true;
             }
 
-            if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 8, 11))
+            if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11))
             {
                 iTimeInAttack++;
 
@@ -545,13 +545,13 @@ namespace Behaviours
 
             // Higher difficulty shortens how long the ghost stays visible, floored at 30 frames.
             // For example, difficulty 4 gives max(100 - 80, 30) = 30.
-            int iMinimumCounterToFade = (int)MathHelper.Max(100 - CAS.DifficultySetting * 20, 30);
+            int iMinimumCounterToFade = MathHelper.Max(100 - CAS.DifficultySetting * 20, 30);
 
             if (xOwner.enType == EnemyCodex.EnemyTypes.Ghosty)
             {
                 // Ghosty variant: difficulty 2 elite gives max(140 - 30 - 45, 45) = 65. Non-elite
                 // gives 110.
-                iMinimumCounterToFade = (int)MathHelper.Max(140 - CAS.DifficultySetting * 15 - (bIsElite == true ? 45 : 0), 45);
+                iMinimumCounterToFade = MathHelper.Max(140 - CAS.DifficultySetting * 15 - (bIsElite == true ? 45 : 0), 45);
             }
 
             // Fades out only when fully visible and not already fading, once more than
@@ -573,7 +573,7 @@ namespace Behaviours
                 // The server and client paths both count iExistCounter for this.
                 if (iExistCounter == 60 + 24)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)200);
+                    xOwner.xRenderComponent.SwitchAnimation(200);
                 }
 
                 return;
@@ -615,7 +615,7 @@ namespace Behaviours
                 // Elites drop slime constantly, every 12 frames. Others drop it every 6 frames,
                 // and only while attacking. Only the server spawns slime, and it sends the id,
                 // offset and lifetime so clients can mirror it.
-                if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 8, 11) || bIsElite) //8-11 are attacks
+                if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11) || bIsElite) //8-11 are attacks
                 {
                     int iWhen = bIsElite == true ? 12 : 6;
                     if (iExistCounter % iWhen == 0 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
@@ -639,7 +639,7 @@ namespace Behaviours
                 }
             }
 
-            if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 8, 11))
+            if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11))
             {
                 iTimeInAttack++;
 
@@ -734,7 +734,7 @@ namespace Behaviours
 
                     byte byDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.UseAnimationDefault);
+                    xOwner.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.UseAnimationDefault);
 
                     // Passive ghosts alternate between fading in and out at each decision, every
                     // 70 to 109 frames.
@@ -825,7 +825,7 @@ namespace Behaviours
                         vPlayerPositionRelative.Normalize();
                         byte byDir = Utility.ConvertV2DirectionToClosestAnimationDirection(vPlayerPositionRelative);
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.UseAnimationDefault);
 
                         float myX = (float)Math.Cos(fCurrentRotation);
                         float myY = (float)Math.Sin(fCurrentRotation);
@@ -847,7 +847,7 @@ namespace Behaviours
 
                     byte byDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.UseAnimationDefault);
+                    xOwner.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.UseAnimationDefault);
                 }
                 else if (rand.Next(20) == 1)
                 {
@@ -857,14 +857,14 @@ namespace Behaviours
 
                     byte byDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.UseAnimationDefault);
+                    xOwner.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.UseAnimationDefault);
                 }
                 else if (rand.Next(10) != 1)
                 {
                     iNextHardUpdate = 10;
                     v2RandMoveDir = Vector2.Zero;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
                 }
             }
             #endregion

@@ -41,7 +41,7 @@ namespace Behaviours
 			{
 				if(SoG.Program.GetTheGame().bEffectsOn)
 				{
-					SoG.SortedAnimated xPang = (SoG.SortedAnimated)SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(xAtColData.v2PointOfImpact , SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+					SoG.SortedAnimated xPang = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.SortedAnimated(xAtColData.v2PointOfImpact, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 					xPang.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
 					// The effect shares the attacker's transform, so it follows the attacker
 					// rather than staying at the impact point.
@@ -67,7 +67,7 @@ namespace Behaviours
 				float fVariance = (float)rRand.NextDouble();
 				// Particle lifetime ranges from 35 to 60. The same variance value also scales the
 				// animation speed from 0.7 to 1.3.
-				SoG.SortedAnimated xPiece = (SoG.SortedAnimated)SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Origin, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle , v2Dir * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble()*2), 35 + (int)(25*fVariance), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered ));
+				SoG.SortedAnimated xPiece = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Origin, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fVariance), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
 				xPiece.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
 				((SoG.AnimatedRenderComponent)xPiece.xRenderComponent).fAnimationTimeWarp = 0.7f + fVariance*0.6f;
 			} 
@@ -128,7 +128,7 @@ namespace Behaviours
 			xProj.xAttackPhaseEnvironment.lenLayers.Add(SoG.Collider.ColliderLayers.DynamicEnvironment);
 
 			xProj.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight;
-			xProj.xRenderComponent.SwitchAnimation( (ushort)0 , SoG.Animation.CancelOptions.IgnoreIfPlaying);
+			xProj.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 		} 
 
 		public override void OnDeathOverride(SoG.AttackPhase xKillingAP)
@@ -138,7 +138,7 @@ namespace Behaviours
 			if(SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole != SoG.NetworkHelperInterface.NetworkRole.Client)
 			{ 
 				this.Kill();
-				this.SendClientInstruction((byte)2, new float[0]); 
+				this.SendClientInstruction(2, new float[0]); 
 			} 
 		} 
 
@@ -147,8 +147,8 @@ namespace Behaviours
 			// Kill runs at most once, because both the death path and the server instruction can
 			// reach it.
 			if(bGonnaDie) { return; } 
-			SoG.Program.GetTheGame().xSoundSystem.PlayCue("Jacko_Death",(SoG.IEntity)this.xOwner,true,false);
-			this.xOwner.xRenderComponent.SwitchAnimation( (ushort)(10002) , SoG.Animation.CancelOptions.IgnoreIfPlaying);
+			SoG.Program.GetTheGame().xSoundSystem.PlayCue("Jacko_Death", xOwner, true,false);
+			this.xOwner.xRenderComponent.SwitchAnimation(10002, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 			this.xOwner.xCollisionComponent.DeactivateGroup(SoG.CollisionComponent.ColliderGroup.Combat);
 			this.xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement,SoG.CollisionComponent.ColliderProperty.Ghost);
 			this.xOwner.xAttackPhase.CancelPhase();
@@ -377,14 +377,14 @@ namespace Behaviours
 						{
 							if(this.xOwner.xTransform.v2Pos.X < this.xPlayerLockedOnto.GetBelievedPosition(0.4f).X)
 							{
-								this.xOwner.xRenderComponent.SwitchAnimation((ushort)5 , SoG.Animation.CancelOptions.IgnoreIfPlaying);
+								this.xOwner.xRenderComponent.SwitchAnimation(5, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 								this.iLastOffensiveAction = this.iCounter;
 								
 								this.iHoldYourHorses = 4;
 							}
 							else
 							{
-								this.xOwner.xRenderComponent.SwitchAnimation((ushort)7 , SoG.Animation.CancelOptions.IgnoreIfPlaying);
+								this.xOwner.xRenderComponent.SwitchAnimation(7, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 								this.iLastOffensiveAction = this.iCounter;
 								this.iHoldYourHorses = 4;
 
@@ -395,13 +395,13 @@ namespace Behaviours
 						{
 							if(this.xOwner.xTransform.v2Pos.Y < this.xPlayerLockedOnto.GetBelievedPosition(0.4f).Y)
 							{
-								this.xOwner.xRenderComponent.SwitchAnimation((ushort)6 , SoG.Animation.CancelOptions.IgnoreIfPlaying);
+								this.xOwner.xRenderComponent.SwitchAnimation(6, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 								this.iLastOffensiveAction = this.iCounter;
 								this.iHoldYourHorses = 4;
 							}
 							else
 							{
-								this.xOwner.xRenderComponent.SwitchAnimation((ushort)4 , SoG.Animation.CancelOptions.IgnoreIfPlaying);
+								this.xOwner.xRenderComponent.SwitchAnimation(4, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 								this.iLastOffensiveAction = this.iCounter;
 								this.iHoldYourHorses = 4;
 							} 
@@ -424,7 +424,7 @@ namespace Behaviours
 						Microsoft.Xna.Framework.Vector2 v2Dir = this.xPlayerLockedOnto.GetBelievedPosition(0.4f) - this.xOwner.xTransform.v2Pos;
 						v2Dir.Normalize();
 						byte byClosestAnimDir = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2Dir);
-						this.xOwner.xRenderComponent.SwitchAnimation( (ushort)byClosestAnimDir , SoG.Animation.CancelOptions.UseAnimationDefault);
+						this.xOwner.xRenderComponent.SwitchAnimation(byClosestAnimDir, SoG.Animation.CancelOptions.UseAnimationDefault);
 						
 						float cosRot = (float)Math.Cos(this.fCurrentRotation);
 						float sinRot = (float)Math.Sin(this.fCurrentRotation);
@@ -453,7 +453,7 @@ namespace Behaviours
 					this.v2RandMoveDir = new Microsoft.Xna.Framework.Vector2(recBounds.Center.X,recBounds.Center.Y) - this.xOwner.xTransform.v2Pos;
 					v2RandMoveDir.Normalize();
 					byte byClosestAnimDir = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-					this.xOwner.xRenderComponent.SwitchAnimation( (ushort)byClosestAnimDir , SoG.Animation.CancelOptions.UseAnimationDefault);
+					this.xOwner.xRenderComponent.SwitchAnimation(byClosestAnimDir, SoG.Animation.CancelOptions.UseAnimationDefault);
 					
 				}
 				else if(rRandom.Next(20) == 1)
@@ -462,14 +462,14 @@ namespace Behaviours
 					this.v2RandMoveDir = new Microsoft.Xna.Framework.Vector2(-1 + (float)rRandom.NextDouble()*2, -1 + (float)rRandom.NextDouble()*2);
 					v2RandMoveDir.Normalize();
 					byte byClosestAnimDir = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-					this.xOwner.xRenderComponent.SwitchAnimation( (ushort)byClosestAnimDir , SoG.Animation.CancelOptions.UseAnimationDefault);
+					this.xOwner.xRenderComponent.SwitchAnimation(byClosestAnimDir, SoG.Animation.CancelOptions.UseAnimationDefault);
 					
 				} 
 				else if(rRandom.Next(10) != 1)
 				{
 					this.iNextHardUpdate = 10;
 					this.v2RandMoveDir = Microsoft.Xna.Framework.Vector2.Zero;
-					this.xOwner.xRenderComponent.SwitchAnimation( (ushort)(this.xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection) , SoG.Animation.CancelOptions.UseAnimationDefault);
+					this.xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
 					
 				}
 			} 

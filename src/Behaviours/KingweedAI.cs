@@ -87,7 +87,7 @@ namespace Behaviours {
                 // iAppearAtTarget counts down. For example, with iDiveTime 16 and 4 ticks gone, t
                 // = 12/16 = 0.75, so the dig mark sits a quarter of the way toward the target. The
                 // boss itself does not move until the count reaches zero.
-                Vector2 v2Dig = Vector2.Lerp(v2TargetToAppearAt, xOwner.xTransform.v2Pos, (float)iAppearAtTarget / (float)iDiveTime);
+                Vector2 v2Dig = Vector2.Lerp(v2TargetToAppearAt, xOwner.xTransform.v2Pos, iAppearAtTarget / (float)iDiveTime);
                 AddDigEffect(v2Dig);
                 if (iAppearAtTarget <= 0) {
                     Appear();
@@ -152,7 +152,7 @@ namespace Behaviours {
                 ushort iSpellIDStart = msg.ReadUInt16();
                 ushort iAmount = msg.ReadUInt16();
                 List<Vector2> lv2Positions = new List<Vector2>();
-                for (int i = 0; i < (int)iAmount; i++) {
+                for (int i = 0; i < iAmount; i++) {
                     lv2Positions.Add(msg.ReadCompressedVector2());
                 }
                 CreateExplosions(lv2Positions, iSpellIDStart);
@@ -162,9 +162,9 @@ namespace Behaviours {
         public override void Recall() {
             // Spawn radius depends on the ID pool: 10 + 15 × (pool % 4), giving 10, 25, 40 or 55
             // units. The position is re-rolled while it overlaps static collision.
-            Vector2 v2Random = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInLogic) * (float)(10 + 15 * (Enemy.iIDPool % 4));
+            Vector2 v2Random = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInLogic) * (10 + 15 * (Enemy.iIDPool % 4));
             while (Program.GetTheGame()._CollisionMaster_CheckVsStatic(v2Random, 5f, xOwner.xCollisionComponent.ibitCurrentColliderLayer)) {
-                v2Random = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInLogic) * (float)(10 + 15 * (Enemy.iIDPool % 4));
+                v2Random = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInLogic) * (10 + 15 * (Enemy.iIDPool % 4));
             }
             // The ID is drawn from the pool on the host and sent along, so the pumpkin has the
             // same ID on every machine.
@@ -175,7 +175,7 @@ namespace Behaviours {
             {
                 v2Random.X,
                 v2Random.Y,
-                (float)iID
+                iID
             });
         }
 
@@ -207,7 +207,7 @@ namespace Behaviours {
                     v2Rand.Normalize();
                     Vector2 v2Pos = xOwner.xTransform.v2Pos + v2Rand * 8f;
                     float fTWRand = (float)rand.NextDouble();
-                    SortedAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Halloweed_UnburrowParticle, v2Rand * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fTWRand), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Halloweed_UnburrowParticle, v2Rand * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fTWRand), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
                     xParticle.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     (xParticle.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTWRand * 0.6f;
                 }
@@ -229,7 +229,7 @@ namespace Behaviours {
             }
             if (xIns.xEvent.afAlterableValues[0] == 2f) {
                 // The hitbox is pushed 18 units toward the side the boss faces.
-                xOwner.xCollisionComponent.lxHitboxColliders[0].xLocalTransform.v2Pos.X = (float)(18 * ((int)xOwner.byAnimationDirection == 1 ? 1 : -1));
+                xOwner.xCollisionComponent.lxHitboxColliders[0].xLocalTransform.v2Pos.X = 18 * (xOwner.byAnimationDirection == 1 ? 1 : -1);
                 return;
             }
             if (xIns.xEvent.afAlterableValues[0] == 4f) {
@@ -252,7 +252,7 @@ namespace Behaviours {
                 {
                     v2TargetToAppearAt.X,
                     v2TargetToAppearAt.Y,
-                    (float)iDiveTime
+                    iDiveTime
                 });
             }
         }
@@ -262,7 +262,7 @@ namespace Behaviours {
             _EnemySpells_HalloweedRoot xRoot = (_EnemySpells_HalloweedRoot)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes.EnemySpells_HalloweedRoot, xOwner, xOwner.xTransform.v2Pos + v2Offset, true, new float[]
                 {
                     fSpeed,
-                    (float)xOwner.byAnimationDirection
+                    xOwner.byAnimationDirection
                 });
             xRoot.xSpellOwner = xOwner;
             xRoot.fVelocity = fSpeed;
@@ -304,14 +304,14 @@ namespace Behaviours {
             _EnemySpells_MimicFireSpit xSpell = (_EnemySpells_MimicFireSpit)Program.game._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes.EnemySpells_MimicFireSpit, xOwner, xOwner.xTransform.v2Pos, false, new float[0]);
             xSpell.v2Target = v2Target;
             xSpell.v2Origin = v2Origin;
-            xSpell.iBurnDamage = (int)((float)xOwner.xBaseStats.iATK * 0.7f);
+            xSpell.iBurnDamage = (int)(xOwner.xBaseStats.iATK * 0.7f);
             // Travel time is derived from the spell ID, so host and clients agree without sending
             // it. It is 40 + (id % 5) × 8, giving 40 to 72 ticks, which staggers neighbouring
             // explosions.
-            xSpell.iTravelTime = 40 + (int)iSpellID % 5 * 8;
+            xSpell.iTravelTime = 40 + iSpellID % 5 * 8;
             xSpell.xAttackPhasePlayer.xStats.iBaseDamage = xOwner.xBaseStats.iATK;
             xSpell.xAttackPhasePlayer.xStats.fKnockBack = 20f;
-            xSpell.fMaxHeight = (float)(50 + CAS.RandomInVisual.Next(30));
+            xSpell.fMaxHeight = 50 + CAS.RandomInVisual.Next(30);
             if (xOwner.byAnimationDirection != 0) {
                 xSpell.xRenderComponent.fVirtualHeight = 40f;
             }
@@ -352,7 +352,7 @@ namespace Behaviours {
         public override void ScaleForMultiplayer(int iNumberOfPlayers) {
             // Max HP scales by 0.25 + 0.75 per player: 1 player gives 1.0×, 2 give 1.75× and 4
             // give 3.25×. Current HP is then refilled to the new maximum.
-            xOwner.xBaseStats.iBaseMaxHP = (int)((float)xOwner.xBaseStats.iMaxHP * (0.25f + 0.75f * (float)iNumberOfPlayers));
+            xOwner.xBaseStats.iBaseMaxHP = (int)(xOwner.xBaseStats.iMaxHP * (0.25f + 0.75f * iNumberOfPlayers));
             xOwner.xBaseStats.iHP = xOwner.xBaseStats.iMaxHP;
         }
 
@@ -416,7 +416,7 @@ namespace Behaviours {
                     // This mirrors the client dive in OnClientUpdate. Both sides start from the
                     // same target and iDiveTime sent in instruction 2, so their trails and arrival
                     // tick match.
-                    Vector2 v2Dig = Vector2.Lerp(v2TargetToAppearAt, xOwner.xTransform.v2Pos, (float)iAppearAtTarget / (float)iDiveTime);
+                    Vector2 v2Dig = Vector2.Lerp(v2TargetToAppearAt, xOwner.xTransform.v2Pos, iAppearAtTarget / (float)iDiveTime);
                     AddDigEffect(v2Dig);
                     if (iAppearAtTarget <= 0) {
                         Appear();
@@ -448,10 +448,10 @@ namespace Behaviours {
                                     // The offset spans x from -150 to 149 and y from -100 to 99.
                                     // In RogueLike the whole room rectangle is used instead of
                                     // this area.
-                                    v2Target = v2Area + new Vector2((float)(-150 + CAS.RandomInLogic.Next(300)), (float)(-100 + CAS.RandomInLogic.Next(200)));
+                                    v2Target = v2Area + new Vector2(-150 + CAS.RandomInLogic.Next(300), -100 + CAS.RandomInLogic.Next(200));
                                     if (CAS.GameMode == StateMaster.GameModes.RogueLike) {
                                         Rectangle recBounds = Program.game.xGameSessionData.xRogueLikeSession.xCurrentRoom.recBounds;
-                                        v2Target = new Vector2((float)(recBounds.Left + CAS.RandomInLogic.Next(recBounds.Width)), (float)(recBounds.Top + CAS.RandomInLogic.Next(recBounds.Height)));
+                                        v2Target = new Vector2(recBounds.Left + CAS.RandomInLogic.Next(recBounds.Width), recBounds.Top + CAS.RandomInLogic.Next(recBounds.Height));
                                     }
                                     if (!Program.game._CollisionMaster_CheckVsStatic(v2Target, 8f, 1)) {
                                         bSuccess = true;
@@ -492,7 +492,7 @@ namespace Behaviours {
                                         current.SendNetworkInstruction(new float[]
                                         {
                                             9999f,
-                                            (float)100
+                                            100
                                         });
                                     }
                                 }
@@ -521,7 +521,7 @@ namespace Behaviours {
                                     {
                                         v2Pos.X,
                                         v2Pos.Y,
-                                        (float)iSpellID
+                                        iSpellID
                                     });
                                 } else {
                                     // No live thorns remain, so the blow-up round is over and the
@@ -645,11 +645,11 @@ namespace Behaviours {
                                     // animation 6 or 7, the boss plays its turn animation first
                                     // and skips the attack choice this tick.
                                     if (xLastPlayerLookat.xTransform.v2Pos.X < xOwner.xTransform.v2Pos.X && xOwner.xRenderComponent.iActiveAnimation == 6) {
-                                        xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                                        xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                                         return;
                                     }
                                     if (xLastPlayerLookat.xTransform.v2Pos.X > xOwner.xTransform.v2Pos.X && xOwner.xRenderComponent.iActiveAnimation == 7) {
-                                        xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                                        xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                                         return;
                                     }
                                 }
@@ -715,7 +715,7 @@ namespace Behaviours {
             // A fire hit during animation 6 or 7 interrupts the boss and removes its root
             // outright. Any other hit only advances the root's cancel count.
             if (xAtPhase.xStats.enAttackElement == AttackStats.Element.Fire && xOwner.xRenderComponent.iActiveAnimation >= 6 && xOwner.xRenderComponent.iActiveAnimation <= 7) {
-                xOwner.xRenderComponent.SwitchAnimation(xOwner.aiHitAnimation[(int)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection], Animation.CancelOptions.RestartIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(xOwner.aiHitAnimation[xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection], Animation.CancelOptions.RestartIfPlaying);
                 if (xRootInstance != null) {
                     xRootInstance.Free();
                 }

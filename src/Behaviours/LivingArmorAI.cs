@@ -91,7 +91,7 @@ namespace Behaviours
                 OutMessage msg = CreateMessage();
                 msg.Write((byte)1);
                 msg.Write((Int32)this.enCurrentAction);
-                msg.Write((String)this.sSubAction);
+                msg.Write(sSubAction);
                 msg.Write(bResetCounter);
                 this.SendMessage(msg);
             }

@@ -314,7 +314,7 @@ namespace Behaviours
 
                 // With a trip time of 200 and a counter of 250, alpha is 50/200 = 0.25, a quarter
                 // of the way round. A trip time of zero would divide by zero.
-                float fAlpha = (float)(iTravelCounter % iTravelTripTime) / (float)iTravelTripTime;
+                float fAlpha = iTravelCounter % iTravelTripTime / (float)iTravelTripTime;
 
                 if (bCircleVersion == true)
                     xOwner.xTransform.v2Pos = v2CircleMidPoint + Utility.RadiansToVector2(fAlpha * MathHelper.TwoPi) * fCircleDistance;

@@ -363,7 +363,7 @@ namespace Behaviours
 
                     if (xBag != null)
                     {
-                        xBag.OnInstruction((byte)2);
+                        xBag.OnInstruction(2);
                     }
 
                     xOwner.xRenderComponent.SwitchAnimation(7);
@@ -446,7 +446,7 @@ namespace Behaviours
                     for (int i = 0; i < 7; i++)
                     {
 
-                        _Effect_SnowFlakeAnimated sfa = (_Effect_SnowFlakeAnimated)Program.game._EffectMaster_AddEffect(
+                        _Effect_SnowFlakeAnimated sfa = Program.game._EffectMaster_AddEffect(
                             new _Effect_SnowFlakeAnimated(xOwner.xTransform.v2Pos + new Vector2(-16 + CAS.RandomInVisual.Next(32), -3 + CAS.RandomInVisual.Next(6)),
                             SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, -1, 0.25f,
                             85 + CAS.RandomInVisual.Next(40), 0.2f, 30));
@@ -494,7 +494,7 @@ namespace Behaviours
                     xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
                     if (xBag != null)
                     {
-                        xBag.OnInstruction((byte)0);
+                        xBag.OnInstruction(0);
                     }
 
                     xOwner.xRenderComponent.SwitchAnimation(4);
@@ -549,7 +549,7 @@ namespace Behaviours
                     // xBag is assigned. It fires once and then resets to false.
                     if (bCrushTableOnJump)
                     {
-                        xBag.OnInstruction((byte)4);
+                        xBag.OnInstruction(4);
                         bCrushTableOnJump = false;
                     }
                     else
@@ -559,7 +559,7 @@ namespace Behaviours
                         {
                             Vector2 v2SmokePos = xOwner.xTransform.v2Pos + new Vector2(-16 + CAS.RandomInVisual.Next(32), -3 + CAS.RandomInVisual.Next(6));
 
-                            _Effect_SnowFlakeAnimated sfa = (_Effect_SnowFlakeAnimated)Program.game._EffectMaster_AddEffect(
+                            _Effect_SnowFlakeAnimated sfa = Program.game._EffectMaster_AddEffect(
                                 new _Effect_SnowFlakeAnimated(v2SmokePos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, -1, 0.25f, 85 + CAS.RandomInVisual.Next(40), 0.2f, 30));
                             sfa.fRiseAtSpawn = 1 + (float)(CAS.RandomInVisual.NextDouble() * 1);
                             sfa.iFadeBeforeEnd = 12;
@@ -594,12 +594,12 @@ namespace Behaviours
 
                 IEntity frost1 = Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(v2Target, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundFrostAbove_Medium, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))
-                    .xRenderComponent.AsAnimated(), (ushort)2, iDurationOnGround), true);
+                    .xRenderComponent.AsAnimated(), 2, iDurationOnGround), true);
 
 
                 IEntity frost2 = Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(v2Target, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundFrostBelow_Medium, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))
-                    .xRenderComponent.AsAnimated(), (ushort)2, iDurationOnGround), true);
+                    .xRenderComponent.AsAnimated(), 2, iDurationOnGround), true);
 
 
                 // Frost switches are handed to the bagman so it can manage them later.
@@ -812,7 +812,7 @@ namespace Behaviours
                 {
                     if (xBag != null)
                     {
-                        xBag.OnInstruction((byte)1);
+                        xBag.OnInstruction(1);
                     }
                     enCurrentAction = Action.JumpAttack;
                     Program.game._Enemy_EnterAttackAnimation(xOwner, 5);
@@ -851,7 +851,7 @@ namespace Behaviours
                 {
                     if (xBag != null)
                     {
-                        xBag.OnInstruction((byte)3);
+                        xBag.OnInstruction(3);
                     }
                     enCurrentAction = Action.SuperJumpAttack;
                     Program.game._Enemy_EnterAttackAnimation(xOwner, 8);

@@ -81,14 +81,14 @@ namespace Behaviours
             // Instruction 6 makes clients do the same.
             if (bDojoVersion)
             {
-                SendClientInstruction((byte)6);
+                SendClientInstruction(6);
                 Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionBombA, RenderMaster.SubRenderLayer.Unregistered,
                     Level.WorldRegion.NotLoaded));
                 xOwner.bToBeDestroyed = true;
                 return;
             }
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)(9));
+            xOwner.xRenderComponent.SwitchAnimation(9);
             bIncapacitated = true;
             xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             // A heavy movement collider gives the pushable block its weight when players push it.
@@ -110,14 +110,14 @@ namespace Behaviours
             // Clients run Kill through instruction 0, so only the server sends it on. Sending
             // again from a client would loop.
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                SendClientInstruction((byte)0);
+                SendClientInstruction(0);
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 xOwner.xBaseStats.fMovementSpeed = 1f;
         }
 
         public void InstaKill()
         {
-            xOwner.xRenderComponent.SwitchAnimation((ushort)(99));      // Destroyed with no animation
+            xOwner.xRenderComponent.SwitchAnimation(99);      // Destroyed with no animation
             bIncapacitated = true;
             xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             xOwner.xCollisionComponent.xMovementCollider.fWeight = 30;
@@ -199,10 +199,10 @@ namespace Behaviours
             {
                 enCurrentAction = Action.SuperJumpPrepare;
                 iCounter = 0;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(6));
+                xOwner.xRenderComponent.SwitchAnimation(6);
             }
             else if (byInstructionID == 2)
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(10));
+                xOwner.xRenderComponent.SwitchAnimation(10);
             else if (byInstructionID == 3)
             {
                 enCurrentAction = Action.JumpTraveling;
@@ -227,7 +227,7 @@ namespace Behaviours
                 enCurrentAction = Action.SuperJumpTraveling;
                 iCounter = 0;
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(7));
+                xOwner.xRenderComponent.SwitchAnimation(7);
                 v2JumpOrigin = xOwner.xTransform.v2Pos;
                 v2JumpTarget = new Vector2(afParams[0], afParams[1]);
                 iShockwaveSpellID = (ushort)afParams[2];
@@ -306,7 +306,7 @@ namespace Behaviours
                     enCurrentAction = Action.SuperJumpTraveling;
                     iCounter = 0;
                     xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(7));
+                    xOwner.xRenderComponent.SwitchAnimation(7);
                     v2JumpOrigin = xOwner.xTransform.v2Pos;
 
                     if (bDojoVersion)
@@ -334,10 +334,10 @@ namespace Behaviours
                     // Ten spell IDs are reserved from the shared pool, and up to 8 shockwaves use
                     // iSpellIDStart + i. The start ID is sent to clients, so both sides create
                     // shockwaves with matching IDs.
-                    iShockwaveSpellID = (ushort)ISpellInstance.iIDPool;
+                    iShockwaveSpellID = ISpellInstance.iIDPool;
                     ISpellInstance.iIDPool += 10;
 
-                    SendClientInstruction((byte)5, v2JumpTarget.X, v2JumpTarget.Y, iShockwaveSpellID);
+                    SendClientInstruction(5, v2JumpTarget.X, v2JumpTarget.Y, iShockwaveSpellID);
                 }
                 else if (xIns.xEvent.afAlterableValues[1] == 1)      // Jump end
                 {
@@ -408,7 +408,7 @@ namespace Behaviours
                         }
                     }
 
-                    SendClientInstruction((byte)3, v2JumpTarget.X, v2JumpTarget.Y);
+                    SendClientInstruction(3, v2JumpTarget.X, v2JumpTarget.Y);
                 }
                 else if (xIns.xEvent.afAlterableValues[1] == 1)      // Jump end
                 {
@@ -545,8 +545,8 @@ namespace Behaviours
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && v2FallDownAt != Vector2.Zero && xOwner.xRenderComponent.iActiveAnimation < 10
                     && Vector2.Distance(xOwner.xTransform.v2Pos, v2FallDownAt) < 8)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)10);
-                    SendClientInstruction((byte)2);
+                    xOwner.xRenderComponent.SwitchAnimation(10);
+                    SendClientInstruction(2);
                     Program.game._Trigger_HandleTriggerEvent(FlagCodex.FlagID._Puzzle_008_WinterlandLivingBlockDefeated);
                 }
                 return;
@@ -583,7 +583,7 @@ namespace Behaviours
                 // frames.
                 if (iCounter == 60)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                    xOwner.xRenderComponent.SwitchAnimation(1);
                 }
                 else if (iCounter == 120)
                 {
@@ -625,15 +625,15 @@ namespace Behaviours
                     // jumps.
                     if (iLastSuperJumpAt < iExistCounter - iAllowNewSuperJump || bDojoVersion)
                     {
-                        SendClientInstruction((byte)1);
+                        SendClientInstruction(1);
                         enCurrentAction = Action.SuperJumpPrepare;
                         iCounter = 0;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(6));
+                        xOwner.xRenderComponent.SwitchAnimation(6);
                         iLastSuperJumpAt = iExistCounter;
                     }
                     else
                     {
-                        SendClientInstruction((byte)4);
+                        SendClientInstruction(4);
                         enCurrentAction = Action.JumpPrepare;
                         iCounter = 0;
                         xOwner.xRenderComponent.SwitchAnimation((ushort)(Action.JumpPrepare));

@@ -130,7 +130,7 @@ namespace Behaviours
                         xOwner.xTransform.v2Pos,
                         2, //REASON : Creating a chameleon effect in which the in-between animations are clamped graphically BUT have the purposes of frame instructions and animcallback so I can hide graphically this unexpected detail
                         dixFakeDict //REASON : passing the dictionary in which the in-between animation is clamped graphically BUT has purposes of frame instruction and animcallback
-                        )) as SortedAnimated;
+                        ));
                 // The circle is kept after its animation ends so it can be faded out by
                 // ScaleOutRenderComponent later, which also clears this reference.
                 xSpawnCircle.bDestroyAtEnd = false;          //REASON : No need to destroy this chameleon at end
@@ -143,7 +143,7 @@ namespace Behaviours
             }
             else if (afValues[0] == 1)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)12);
+                xOwner.xRenderComponent.SwitchAnimation(12);
             }
         }
 
@@ -991,7 +991,7 @@ namespace Behaviours
                 // slowly.
                 if (iCounter >= 4 && iCounter <= iExtraCounter + 4)
                 {
-                    float fCounterMod = (float)(iCounter - 4) / (float)iExtraCounter;
+                    float fCounterMod = (iCounter - 4) / (float)iExtraCounter;
 
 
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
@@ -1033,7 +1033,7 @@ namespace Behaviours
                 // This fallback is reached only if the spawn is still running 100 frames in.
                 if (iCounter == 100)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)200);
+                    xOwner.xRenderComponent.SwitchAnimation(200);
                 }
  
             }

@@ -115,13 +115,13 @@ namespace Behaviours
                     {
                         // Each angle is i * pi plus a random part of pi, so for i from 0 to 3 the
                         // clouds cover two full turns.
-                        float fRad = (float)Math.PI * (float)i + (float)(xRand.NextDouble() * Math.PI);
+                        float fRad = (float)Math.PI * i + (float)(xRand.NextDouble() * Math.PI);
                         Vector2 v2Dir = Utility.RadiansToVector2(fRad);
 
                         float fRand = (float)xRand.NextDouble();
                         _Effect_MovingAnimated sorAni = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                             xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
-                            v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble()*1), 20 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble()*1), 20 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                         // Adding the owner's virtual height makes the dust start at the creature's
                         // height and not at ground level.
@@ -132,13 +132,13 @@ namespace Behaviours
 
                     for (int i = 0; i < 4; i++)
                     {
-                        float fRad = (float)Math.PI * (float)i + (float)(xRand.NextDouble() * Math.PI);
+                        float fRad = (float)Math.PI * i + (float)(xRand.NextDouble() * Math.PI);
                         Vector2 v2Dir = Utility.RadiansToVector2(fRad);
 
                         float fRand = (float)xRand.NextDouble();
                         _Effect_MovingAnimated sorAni = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                             xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02,
-                            v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), 20 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), 20 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                         sorAni.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                         (sorAni.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
@@ -213,7 +213,7 @@ namespace Behaviours
                 {
                     Vector2 v2Dir = Utility.RadiansToVector2(Utility.RandomizeRadianFromPartOfCircle(iRingAmt, i, CAS.RandomInVisual));
 
-                    _Effect_MovingAnimated sorAni = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                    _Effect_MovingAnimated sorAni = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         v2Pos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Autumn,
                         v2Dir * (2 + 1 * (float)CAS.RandomInVisual.NextDouble()), 70, 22, 0.915f, RenderMaster.SubRenderLayer.Sorted));
 
@@ -224,7 +224,7 @@ namespace Behaviours
                 {
                     Vector2 v2Dir = Utility.RadiansToVector2(Utility.RandomizeRadianFromPartOfCircle(iRingAmt, i, CAS.RandomInVisual));
 
-                    _Effect_MovingAnimated sorAni = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                    _Effect_MovingAnimated sorAni = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         v2Pos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter,
                         v2Dir * (1 + 2 * (float)CAS.RandomInVisual.NextDouble()), 70, 22, 0.945f, RenderMaster.SubRenderLayer.Sorted));
 
@@ -261,7 +261,7 @@ namespace Behaviours
 
                 float fRand = (float)random.NextDouble();
                 SortedAnimated sorAni = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-                    v2Pos, enWaterDrop, v2RunningDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    v2Pos, enWaterDrop, v2RunningDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                 sorAni.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 

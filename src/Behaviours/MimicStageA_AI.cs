@@ -104,7 +104,7 @@ namespace Behaviours
         public override void OnCreation()
         {
             xEnragedOverlay = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_MimicA_EnragedOverlay, RenderMaster.SubRenderLayer.Unregistered, 
-                Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                Level.WorldRegion.NotLoaded));
             xEnragedOverlay.xRenderComponent.xTransform = xOwner.xTransform;
             
             // Draws the rage overlay one unit above the boss so it sits on top of its sprite.
@@ -246,7 +246,7 @@ namespace Behaviours
                     this.enCurrentAction = MimicStageA_AI.Action.Chillin;
                     this.iCounter = -90;
                     this.xOwner.xRenderComponent.SwitchAnimation((ushort)(8 + xOwner.byAnimationDirection));
-                    SendClientInstruction((byte)2, (float)xOwner.byAnimationDirection);
+                    SendClientInstruction(2, xOwner.byAnimationDirection);
                 }
             }
         }
@@ -288,7 +288,7 @@ namespace Behaviours
                         {
                             this.xOwner.xRenderComponent.SwitchAnimation((ushort)(8 + xOwner.byAnimationDirection));
                             xPlayerLockedOnto = null;
-                            SendClientInstruction((byte)6, (float)xOwner.xTransform.v2Pos.X, (float)xOwner.xTransform.v2Pos.Y, (float)iCounter);
+                            SendClientInstruction(6, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, iCounter);
 						if (cueBiteSound != null && cueBiteSound.IsPlaying)
 						{
 							cueBiteSound.Stop();
@@ -497,11 +497,11 @@ namespace Behaviours
                     // Send the new target off to the clients
                     if (this.xPlayerLockedOnto is PlayerEntity)
                     {
-                        SendClientInstruction((byte)7, ((PlayerEntity)this.xPlayerLockedOnto).byPlayerNumberOnServer);
+                        SendClientInstruction(7, ((PlayerEntity)this.xPlayerLockedOnto).byPlayerNumberOnServer);
                     }
                     else if (this.xPlayerLockedOnto is NPC)
                     {
-                        SendClientInstruction((byte)8, ((NPC)this.xPlayerLockedOnto).iID);
+                        SendClientInstruction(8, ((NPC)this.xPlayerLockedOnto).iID);
                     }
                     iJumpsSinceTargetChange = 0;
                 }
@@ -578,8 +578,8 @@ namespace Behaviours
                     v2Offset = new Vector2(-10, -4);
 
                 SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + v2Offset, xType,
-                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-                xEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                xEffect.xRenderComponent.AsAnimated().SwitchAnimation(xOwner.byAnimationDirection);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 5)
             {
@@ -608,7 +608,7 @@ namespace Behaviours
 
             xOwner.bAutoSwitchToHitAnimation = false;
 
-            this.xOwner.xRenderComponent.SwitchAnimation((ushort)32);
+            this.xOwner.xRenderComponent.SwitchAnimation(32);
             enCurrentAction = Action.GettingEnraged;
 
             xOwner.xBaseStats.bAllowKnockback = false;
@@ -623,7 +623,7 @@ namespace Behaviours
             xOwner.xBaseStats.fBaseDEFMultiplier = 4;
             xOwner.xBaseStats.fCurrentMoveSpeedFlatAdd = 2.5f;
 
-            SendClientInstruction((byte)1);
+            SendClientInstruction(1);
         }
 
         public void CalculateJump()
@@ -830,12 +830,12 @@ namespace Behaviours
                 {
                     // Two spells are created per loop pass, so the finale consumes 120 consecutive
                     // IDs starting at iSpellIDStart.
-                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance((ushort)(iSpellIDStart++),
+                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iSpellIDStart++,
                         SpellCodex.SpellTypes.LinearShockwave, xOwner, xOwner.xTransform.v2Pos, false, fSpeed, v2Direction.X, v2Direction.Y);
                 }
                 else
                 {
-                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance((ushort)(iSpellIDStart++),
+                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iSpellIDStart++,
                         SpellCodex.SpellTypes.LinearShockwave, xOwner, xOwner.xTransform.v2Pos, false, fSpeed, v2Direction.X, v2Direction.Y);
                 }
 
@@ -863,12 +863,12 @@ namespace Behaviours
                 // 180 ticks, doubling the hitbox without doubling visuals.
                 if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
-                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance((ushort)(iSpellIDStart++),
+                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iSpellIDStart++,
                         SpellCodex.SpellTypes.LinearShockwave, xOwner, xOwner.xTransform.v2Pos, false, fSpeed, v2Direction.X, v2Direction.Y);
                 }
                 else
                 {
-                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance((ushort)(iSpellIDStart++),
+                    xSpell = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance(iSpellIDStart++,
                         SpellCodex.SpellTypes.LinearShockwave, xOwner, xOwner.xTransform.v2Pos, false, fSpeed, v2Direction.X, v2Direction.Y);
                 }
 
@@ -890,7 +890,7 @@ namespace Behaviours
         {
             var xType = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeTargetFade;
             SortedAnimated effPersText = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, xType,
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             effPersText.xRenderComponent.cColor = Color.Yellow;
 
             Watchers.ScaleOutRenderComponent xWatcherToCut = new Watchers.ScaleOutRenderComponent(effPersText.xRenderComponent, iTiming, 1.0f, false);
@@ -1010,11 +1010,11 @@ namespace Behaviours
                         // Send the new target off to the clients
                         if (this.xPlayerLockedOnto is PlayerEntity)
                         {
-                            SendClientInstruction((byte)7, ((PlayerEntity)this.xPlayerLockedOnto).byPlayerNumberOnServer);
+                            SendClientInstruction(7, ((PlayerEntity)this.xPlayerLockedOnto).byPlayerNumberOnServer);
                         }
                         else if(this.xPlayerLockedOnto is NPC)
                         {
-                            SendClientInstruction((byte)8, ((NPC)this.xPlayerLockedOnto).iID);
+                            SendClientInstruction(8, ((NPC)this.xPlayerLockedOnto).iID);
                         }
                         iJumpsSinceTargetChange = 0;
                     }
@@ -1040,7 +1040,7 @@ namespace Behaviours
                 int iJumpTime = 20;
                 if (iCounter <= iJumpTime)
                 {
-                    float fPerc = ((float)iCounter / (float)iJumpTime);
+                    float fPerc = (iCounter / (float)iJumpTime);
 
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
@@ -1102,7 +1102,7 @@ namespace Behaviours
 
                 if (iCounter <= iJumpTime)
                 {
-                    float fPerc = ((float)iCounter / (float)iJumpTime);
+                    float fPerc = (iCounter / (float)iJumpTime);
 
                     xOwner.xTransform.v2Pos = Vector2.Lerp(v2ThisSuperJumpOrigin, lv2SuperJumpTargets[0], fPerc);
                 }

@@ -435,7 +435,7 @@ namespace Behaviours
             bSpitOutAngelThirstIfPossible = false;
             // Uses fixed ID 60999 and a fixed spot, so every machine creates the same item.
             Item xAngelsThirst = Program.game._EntityMaster_AddItem(
-                (ushort)60999,
+                60999,
                 ItemCodex.ItemTypes._Special_AngelsThirstPickup,
                 new Vector2(321, 10102),
                 0, 1, new Vector2(4, 1));
@@ -460,7 +460,7 @@ namespace Behaviours
             if (enCurrentAction == Action.Sleeping)
             {
                 SendClientInstruction(2);
-                xOwner.xRenderComponent.SwitchAnimation((ushort)101);
+                xOwner.xRenderComponent.SwitchAnimation(101);
                 enCurrentAction = Action.WakeUp;
                 iCounter = 0;
                 bActive = true;
@@ -491,7 +491,7 @@ namespace Behaviours
         {
             if (!xAtColData.bShielded && Program.game.bEffectsOn)
             {
-                SortedAnimated xHitEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated xHitEffect = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(xAtColData.v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1));
                 xHitEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 xHitEffect.xRenderComponent.xTransform = xBaseStats.xOwner.xTransform;
@@ -511,7 +511,7 @@ namespace Behaviours
                 if (iTotalSleepingBreakingPower >= 4)
                 {
                     SendClientInstruction(2);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)101);
+                    xOwner.xRenderComponent.SwitchAnimation(101);
                     enCurrentAction = Action.WakeUp;
                     iCounter = 0;
                     bActive = true;
@@ -574,7 +574,7 @@ namespace Behaviours
                 }
 
                 enCurrentAction = Action.PlatinumShower_Prepare;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 iCounter = 0;
                 // Starts the catch-up so the client's shower timing matches the server despite the
                 // delay.
@@ -590,7 +590,7 @@ namespace Behaviours
                 }
 
                 enCurrentAction = Action.SmallSpit_Prepare;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10);
+                xOwner.xRenderComponent.SwitchAnimation(10);
                 iCounter = 0;
                 iClientDelayToCover = CAS.ClientDelayInFrames;
             }
@@ -608,7 +608,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 2)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)101);
+                xOwner.xRenderComponent.SwitchAnimation(101);
                 enCurrentAction = Action.WakeUp;
                 iCounter = 0;
                 bActive = true;
@@ -624,7 +624,7 @@ namespace Behaviours
                 FillSpitList_Major();
 
                 enCurrentAction = Action.PlatinumShower_Prepare;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 iCounter = 0;
                 iClientDelayToCover = CAS.ClientDelayInFrames;
             }
@@ -636,7 +636,7 @@ namespace Behaviours
                 FillSpitList_Major();
 
                 enCurrentAction = Action.PlatinumShower_Prepare;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 iCounter = 0;
                 iClientDelayToCover = CAS.ClientDelayInFrames;
             }
@@ -675,7 +675,7 @@ namespace Behaviours
                     if (CAS.RandomInVisual.Next(2) == 1)
                         enHighlightEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_MimicB_SpewParticleASmall;
                     int iParticleSpeed = 16 * (1 + CAS.RandomInVisual.Next(2));
-                    _Effect_MovingAnimated xNewCircleEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated xNewCircleEffect = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(
                             v2PlacementEffect,
                             enHighlightEffect,
@@ -702,7 +702,7 @@ namespace Behaviours
                     Vector2 v2Direction = Utility.RotateDirectionVector(v2DirectionalVector, -fMaxRadians + (float)CAS.RandomInVisual.NextDouble() * fMaxRadians * 2);
                     v2Direction = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-                    _Effect_MovingAnimated xNewCircleEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated xNewCircleEffect = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(
                             v2PlacementEffect,
                             enHighlightEffect,
@@ -778,7 +778,7 @@ namespace Behaviours
 
                 if (xNewEnemy.enType == EnemyCodex.EnemyTypes.TimeTemple_Echo)
                 {
-                    xNewEnemy.xRenderComponent.SwitchAnimation((ushort)0);
+                    xNewEnemy.xRenderComponent.SwitchAnimation(0);
                     EchoOfMadnessAI xEchoAI = xNewEnemy.xBehaviour as EchoOfMadnessAI;
                     xEchoAI.MakeReadyForSpitSpawn();
                     EnemyFlyingInArcWatcher xEnemyFlyingWatcher = new EnemyFlyingInArcWatcher(xNewEnemy, v2FireFrom, v2LandingSpot, fTravelHeightRND, iTravelTimeRND, 65535, 1, true);
@@ -788,7 +788,7 @@ namespace Behaviours
                 }
                 else if (xNewEnemy.enType == EnemyCodex.EnemyTypes.TimeTemple_Moss)
                 {
-                    xNewEnemy.xRenderComponent.SwitchAnimation((ushort)5);
+                    xNewEnemy.xRenderComponent.SwitchAnimation(5);
                     xNewEnemy.xBaseStats.bUltimateGuard = false;
                     (xNewEnemy.xBehaviour as MossClumpAI).enCurrentAction = MossClumpAI.Action.Chillin;
                     EnemyFlyingInArcWatcher xEnemyFlyingWatcher = new EnemyFlyingInArcWatcher(xNewEnemy, v2FireFrom, v2LandingSpot, fTravelHeightRND, iTravelTimeRND, 0, 1, true);
@@ -797,7 +797,7 @@ namespace Behaviours
                 }
                 else if (xNewEnemy.enType == EnemyCodex.EnemyTypes.Chicken)
                 {
-                    xNewEnemy.xRenderComponent.SwitchAnimation((ushort)2);
+                    xNewEnemy.xRenderComponent.SwitchAnimation(2);
                     EnemyFlyingInArcWatcher xEnemyFlyingWatcher = new EnemyFlyingInArcWatcher(xNewEnemy, v2FireFrom, v2LandingSpot, fTravelHeightRND, iTravelTimeRND, 0, 1, true);
                     xEnemyFlyingWatcher.fVirtualHeightOnEnd = 0;
                     Program.game._EntityMaster_AddWatcher(xEnemyFlyingWatcher);
@@ -806,7 +806,7 @@ namespace Behaviours
                 else if (xNewEnemy.enType == EnemyCodex.EnemyTypes.RedPapaSlime)
                 {
                     xNewEnemy.xBehaviour.bActive = true;
-                    xNewEnemy.xBaseStats.iBaseMaxHP = (int)8000;
+                    xNewEnemy.xBaseStats.iBaseMaxHP = 8000;
                     // Health grows with party size: 1 player gives 1.0, 4 players give 2.8 of the
                     // base 8000.
                     xNewEnemy.xBaseStats.fMaxHPMultiplier = .4f + .6f * CAS.NumberOfPlayers;
@@ -832,7 +832,7 @@ namespace Behaviours
                 else if (xNewEnemy.enType == EnemyCodex.EnemyTypes.PapaSlime)
                 {
                     xNewEnemy.xBehaviour.bActive = true;
-                    xNewEnemy.xBaseStats.iBaseMaxHP = (int)8000;
+                    xNewEnemy.xBaseStats.iBaseMaxHP = 8000;
                     xNewEnemy.xBaseStats.fMaxHPMultiplier = .4f + .6f * CAS.NumberOfPlayers;
                     xNewEnemy.xBaseStats.iHP = xNewEnemy.xBaseStats.iMaxHP;
                     xNewEnemy.rcRegularHPRenderComponent = new RegularEnemyHPRenderComponent(xNewEnemy);
@@ -1707,7 +1707,7 @@ namespace Behaviours
                 {
                     float fOffsetRandY = -31 + CAS.RandomInVisual.Next(68);
                     float fRandHeight = -76 + CAS.RandomInVisual.Next(9);
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                             xOwner.xTransform.v2Pos + new Vector2(fOffsetRandY, fRandHeight),
                             SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_BranDiZ));
@@ -1809,7 +1809,7 @@ namespace Behaviours
                         {
                             FillSpitList_Major();
                             enCurrentAction = Action.PlatinumShower_Prepare;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                            xOwner.xRenderComponent.SwitchAnimation(20);
                             iCounter = 0;
                             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                             {
@@ -1839,7 +1839,7 @@ namespace Behaviours
                         {
                             FillSpitList_Minor();
                             enCurrentAction = Action.SmallSpit_Prepare;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)10);
+                            xOwner.xRenderComponent.SwitchAnimation(10);
                             iCounter = 0;
                             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                             {
@@ -1893,11 +1893,11 @@ namespace Behaviours
             {
                 if (iCounter == 40)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)22);
+                    xOwner.xRenderComponent.SwitchAnimation(22);
                 }
                 if (iCounter == 80)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)24);
+                    xOwner.xRenderComponent.SwitchAnimation(24);
                     enCurrentAction = Action.PlatinumShower_Spitting;
                     // Starts at -1 so the first spitting frame is counter 0, which matches shower
                     // timing key 0.
@@ -1927,7 +1927,7 @@ namespace Behaviours
                     if (CAS.RandomInVisual.Next(2) == 1)
                         enHighlightEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_MimicB_SpewParticleASmall;
                     int iParticleSpeed = 16 * (1 + CAS.RandomInVisual.Next(2));
-                    _Effect_MovingAnimated xNewCircleEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated xNewCircleEffect = Program.game._EffectMaster_AddEffect(
                         new SoG._Effect_MovingAnimated(
                             v2PlacementEffect,
                             enHighlightEffect,
@@ -1969,20 +1969,20 @@ namespace Behaviours
                     {
                         if (iMajorSpitsPerformed == 5)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)26);
+                            xOwner.xRenderComponent.SwitchAnimation(26);
                             enCurrentAction = Action.Chillin;
                             iCounter = 0;
                         }
                         else if (iMajorSpitsPerformed == 6)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)26);
+                            xOwner.xRenderComponent.SwitchAnimation(26);
                             enCurrentAction = Action.TrueDeath;
                             iCounter = 0;
                         }
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)26);
+                        xOwner.xRenderComponent.SwitchAnimation(26);
                         enCurrentAction = Action.Chillin;
                         // After an ordinary shower, -120 gives two extra seconds before the
                         // minor-spit timer reaches its threshold.
@@ -2115,38 +2115,38 @@ namespace Behaviours
                 if (iCounter == iFlicker1)
                 {
                     xOwner.bUpdateInCutscene = true;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)220);
+                    xOwner.xRenderComponent.SwitchAnimation(220);
                 }
                 if (iCounter == iFlicker1 + 8)
                     cueDeath = Program.game.xSoundSystem.PlayCue("MimicBig_DeathSequence", xOwner.xTransform.v2Pos);
                 if (iCounter == iFlicker2)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)222);
+                    xOwner.xRenderComponent.SwitchAnimation(222);
                 }
                 if (iCounter == iFlicker3)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)224);
+                    xOwner.xRenderComponent.SwitchAnimation(224);
                 }
                 if (iCounter == iGrow)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)226);
+                    xOwner.xRenderComponent.SwitchAnimation(226);
                 }
                 if (iCounter == iGrowFinish)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)227);
+                    xOwner.xRenderComponent.SwitchAnimation(227);
                 }
                 if (iCounter == iBeamAppear)
                 {
-                    xDeathBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    xDeathBeam = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                             xOwner.xTransform.v2Pos + new Vector2(0, -109),
                             SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_MimicDeathBeam,
                             RenderMaster.SubRenderLayer.AboveSorted));
-                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)200);
+                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation(200);
                     // Puts the beam's animation one tick behind, so it lines up with the owner's
                     // animation switched in the same frame.
                     xDeathBeam.xRenderComponent.AsAnimated().fPassedTicks = -1;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)200);
+                    xOwner.xRenderComponent.SwitchAnimation(200);
                     Program.game.xSoundSystem.StopSong(60);
 
                     if (SoG.Program.game.xStateMaster.enPlayingState != SoG.StateMaster.GameplayStates.GameOverScreen)
@@ -2198,36 +2198,36 @@ namespace Behaviours
 
                 if (iCounter == iBeam1Start || iCounter == iBeam1Repeat)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)202);
-                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)202);
+                    xOwner.xRenderComponent.SwitchAnimation(202);
+                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation(202);
                     xDeathBeam.xRenderComponent.AsAnimated().fPassedTicks -= 1;
                 }
 
                 if (iCounter == iBeam1End)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)203);
-                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)203);
+                    xOwner.xRenderComponent.SwitchAnimation(203);
+                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation(203);
                     xDeathBeam.xRenderComponent.AsAnimated().fPassedTicks -= 1;
                 }
 
                 if (iCounter == iBeam2Start || iCounter == iBeam2Repeat)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)206);
-                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)206);
+                    xOwner.xRenderComponent.SwitchAnimation(206);
+                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation(206);
                     xDeathBeam.xRenderComponent.AsAnimated().fPassedTicks -= 1;
                 }
 
                 if (iCounter == iBeam2End)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)207);
-                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)207);
+                    xOwner.xRenderComponent.SwitchAnimation(207);
+                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation(207);
                     xDeathBeam.xRenderComponent.AsAnimated().fPassedTicks -= 1;
                 }
 
                 if (iCounter == iCrownRelease - 8)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)211);
-                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation((ushort)211);
+                    xOwner.xRenderComponent.SwitchAnimation(211);
+                    xDeathBeam.xRenderComponent.AsAnimated().SwitchAnimation(211);
                     xDeathBeam.xRenderComponent.AsAnimated().fPassedTicks -= 1;
                 }
 
@@ -2295,7 +2295,7 @@ namespace Behaviours
                     {
                         // The denominator is always 4. Spread narrows from 72 to 30 over the last
                         // four frames before beam-one end, then stays at 30.
-                        float fLerpNumber = (float)(iCounter - (iBeam1End - iAddOffset3)) / (float)(iBeam1End - (iBeam1End - iAddOffset3));
+                        float fLerpNumber = (iCounter - (iBeam1End - iAddOffset3)) / (float)(iBeam1End - (iBeam1End - iAddOffset3));
                         iOffset3 = (int)MathHelper.Lerp(iOffset3, 30, Math.Min(fLerpNumber, 1.0f));
                     }
 
@@ -2311,7 +2311,7 @@ namespace Behaviours
                         {
                             enItemTrueBorn = lenCommonSpewItems[randFinalSpawn.Next(lenCommonSpewItems.Count)];
                         }
-                        NoticeImage xNewItemNotice = (NoticeImage)Program.game._EffectMaster_AddEffect(
+                        NoticeImage xNewItemNotice = Program.game._EffectMaster_AddEffect(
                             new NoticeImage(v2TrueBornPos, enItemTrueBorn, NoticeImage.ItemNoticeType.Immediate));
                         xNewItemNotice.fMoveSpeed = -6.0f;
                         xNewItemNotice.iStopFrame = 100;
@@ -2361,7 +2361,7 @@ namespace Behaviours
                     {
                         // Over the last four frames before beam-two end, spread narrows from 30 to
                         // 2. Below 30, items switch to the small list.
-                        float fLerpNumber = (float)(iCounter - (iBeam2End - iAddOffset3)) / (float)(iBeam2End - (iBeam2End - iAddOffset3));
+                        float fLerpNumber = (iCounter - (iBeam2End - iAddOffset3)) / (float)(iBeam2End - (iBeam2End - iAddOffset3));
                         iOffset3 = (int)MathHelper.Lerp(iOffset3, 2, Math.Min(fLerpNumber, 1.0f));
                     }
 
@@ -2373,7 +2373,7 @@ namespace Behaviours
                         {
                             enItemTrueBorn = lenSmallSpewItems[randFinalSpawn.Next(lenSmallSpewItems.Count)];
                         }
-                        NoticeImage xNewItemNotice = (NoticeImage)Program.game._EffectMaster_AddEffect(
+                        NoticeImage xNewItemNotice = Program.game._EffectMaster_AddEffect(
                             new NoticeImage(v2TrueBornPos, enItemTrueBorn, NoticeImage.ItemNoticeType.Immediate));
                         xNewItemNotice.fMoveSpeed = -6.0f;
                         xNewItemNotice.iStopFrame = 100;
@@ -2396,7 +2396,7 @@ namespace Behaviours
                     {
                         Vector2 v2TrueBornPos = xOwner.xTransform.v2Pos + new Vector2(2, -iOffset2);
                         ItemCodex.ItemTypes enItemTrueBorn = lenSmallSpewItems[randFinalSpawn.Next(lenSmallSpewItems.Count)];
-                        NoticeImage xNewItemNotice = (NoticeImage)Program.game._EffectMaster_AddEffect(
+                        NoticeImage xNewItemNotice = Program.game._EffectMaster_AddEffect(
                             new NoticeImage(v2TrueBornPos, enItemTrueBorn, NoticeImage.ItemNoticeType.Immediate));
                         xNewItemNotice.fMoveSpeed = -6.0f;
                         xNewItemNotice.iStopFrame = 100;
@@ -2436,7 +2436,7 @@ namespace Behaviours
                         // Runs from 0 to 1 between crown appear and crown rise. It drives shake
                         // (above 0.4), overlay alpha up to 0.8, and the crown fading from black to
                         // white.
-                        float fVanishMod = (float)(iCounter - iBegin) / (float)(iCrownRise - iBegin);
+                        float fVanishMod = (iCounter - iBegin) / (float)(iCrownRise - iBegin);
                         rcCrown.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * fVanishMod * 2;
 
                         if (iCounter < iCrownRise - 4)
@@ -2449,7 +2449,7 @@ namespace Behaviours
                 }
                 else if (iCounter >= iCrownRise && iCounter < iCrownRelease)
                 {
-                    VFX_GenericGhostImage xNewGeneric = (VFX_GenericGhostImage)Program.game._EffectMaster_AddEffect(
+                    VFX_GenericGhostImage xNewGeneric = Program.game._EffectMaster_AddEffect(
                         new VFX_GenericGhostImage(rcCrown.xTransform.v2Pos, rcCrown, .07f, .7f, 0));
                     xNewGeneric.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterAboveSorted(xNewGeneric.xRenderComponent);
@@ -2464,7 +2464,7 @@ namespace Behaviours
                     {
                         if (i % 3 > 1)
                         {
-                            _Effect_MovingAnimated xNewSilhouetteEffect = (_Effect_MovingAnimated)
+                            _Effect_MovingAnimated xNewSilhouetteEffect =
                                 Program.game._EffectMaster_AddEffect(
                                     new SoG._Effect_MovingAnimated(
                                         rcCrown.xTransform.v2Pos + new Vector2(-3 + CAS.RandomInVisual.Next(8), -i + 12),
@@ -2487,7 +2487,7 @@ namespace Behaviours
                         xOwner.bDefeated = false;
                     }
 
-                    VFX_GenericGhostImage xNewGeneric = (VFX_GenericGhostImage)Program.game._EffectMaster_AddEffect(
+                    VFX_GenericGhostImage xNewGeneric = Program.game._EffectMaster_AddEffect(
                         new VFX_GenericGhostImage(rcCrown.xTransform.v2Pos, rcCrown, .07f, .7f, 0));
                     xNewGeneric.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterAboveSorted(xNewGeneric.xRenderComponent);
@@ -2547,7 +2547,7 @@ namespace Behaviours
                 if (iCounter >= 60)
                 {
                     enCurrentAction = Action.SmallSpit_Spit;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)12);
+                    xOwner.xRenderComponent.SwitchAnimation(12);
                     iCounter = 0;
                 }
             }

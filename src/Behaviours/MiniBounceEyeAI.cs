@@ -94,7 +94,7 @@ namespace Behaviours
             {
                 if(afValues[0] == 1) // Elete => change color
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((UInt16)12);
+                    xOwner.xRenderComponent.SwitchAnimation(12);
                 }
             }
         }
@@ -112,7 +112,7 @@ namespace Behaviours
                     fAttackForce = 1.5f;
                 v2Force *= fAttackForce;
                 Kill();
-                SendClientInstruction((byte)0, iShockwaveSpellID);
+                SendClientInstruction(0, iShockwaveSpellID);
             }
         }
         public void Kill()
@@ -243,29 +243,29 @@ namespace Behaviours
         }
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 if (afParams.Length > 0)
                     iShockwaveSpellID = (UInt16)afParams[0];
                 Kill();
             }
-            else if (byInstructionID == (byte)1)
+            else if (byInstructionID == 1)
             {
                 xOwner.xTransform.SetBoth(new Vector2(afParams[0], afParams[1]));
                 xOwner.xRenderComponent.SwitchAnimation((UInt16)afParams[2]);
                 enCurrentAction = Action.Chillin;
                 iCounter = -120; // Some confusion after landing
             }
-            else if (byInstructionID == (byte)2) // attack hit - bounce
+            else if (byInstructionID == 2) // attack hit - bounce
             {
                 enCurrentAction = Action.Chillin;
                 iCounter = -90; // Some confusion after landing
                 xOwner.xRenderComponent.SwitchAnimation((UInt16)(8 + xOwner.byAnimationDirection));
             }
-            else if (byInstructionID == (byte)3)
+            else if (byInstructionID == 3)
             {
             }
-            else if (byInstructionID == (byte)4) // jump toward
+            else if (byInstructionID == 4) // jump toward
             {
                 BeQuick();
                 v2JumpOrigin = new Vector2(afParams[0], afParams[1]);
@@ -296,7 +296,7 @@ namespace Behaviours
                 enCurrentAction = Action.Walkin;
                 v2SupposedToBe = Vector2.Zero;
             }
-            else if (byInstructionID == (byte)5)
+            else if (byInstructionID == 5)
             {
                 xPlayerLockedOnto = null;
                 BeSlow();
@@ -828,7 +828,7 @@ namespace Behaviours
                 // length of 20, frame 14 gives (14-4)/20 = 0.5.
                 if (iCounter >= 4 && iCounter <= iTickLength + 4) // A bit glitchy when 25
                 {
-                    float fLerker = (float)(iCounter - 4) / (float)iTickLength;
+                    float fLerker = (iCounter - 4) / (float)iTickLength;
 
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {

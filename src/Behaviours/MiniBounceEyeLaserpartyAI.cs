@@ -159,7 +159,7 @@ namespace Behaviours
                 {
                     Vector2 v2Pos = lv2Points[CAS.RandomInVisual.Next(lv2Points.Count)];
                     v2Pos += Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 8;
-                    var fx = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RadiansToVector2(fLookDir) * 0.5f, 20, 6, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
+                    var fx = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RadiansToVector2(fLookDir) * 0.5f, 20, 6, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
                     fx.xRenderComponent.fScale = 0.6f;
                     
                     fx.xRenderComponent.cColor = Color.Red;
@@ -243,14 +243,14 @@ namespace Behaviours
                     {
                         // Fades in over the first 60 pixels from the end point. At index 30 the
                         // alpha is 0.5, and from index 60 on it is full.
-                        fFadeOut = Math.Min(1, (float)l / 60f);
+                        fFadeOut = Math.Min(1, l / 60f);
                         // A red pass one pixel wider is drawn under the white core, which leaves a
                         // red rim.
                         spriteBatch.Draw(RenderMaster.txNoTex, lv2Points[l] - Program.game.xCamera.v2TopLeft, null, Color.Red * fOverallAlpha * fFadeOut * 0.7f, 0f, Vector2.One / 2, iThickness + 1, SpriteEffects.None, 0f);
                     }
                     for (int l = 0; l < lv2Points.Count; l++)
                     {
-                        fFadeOut = Math.Min(1, (float)l / 60f);
+                        fFadeOut = Math.Min(1, l / 60f);
                         spriteBatch.Draw(RenderMaster.txNoTex, lv2Points[l] - Program.game.xCamera.v2TopLeft, null, Color.White * fOverallAlpha * fFadeOut * 0.9f, 0f, Vector2.One / 2, iThickness, SpriteEffects.None, 0f);
                     }
                 }
@@ -390,7 +390,7 @@ namespace Behaviours
                 SortedAnimated boomEffect;
                 if (Program.game.bEffectsOn)
                 {
-                    boomEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact,
+                    boomEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact,
                         SortedAnimated.SortedAnimatedEffects._HitEffect_Pang1, RenderMaster.SubRenderLayer.Unregistered));
                     boomEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     boomEffect.xRenderComponent.xTransform = xBaseStats.xOwner.xTransform;
@@ -514,7 +514,7 @@ namespace Behaviours
             if (this.enCurrentAction == Action.Walkin)
             {
                 this.rcShadow.fAlpha = 1f;
-                float fPercentage = ((float)this.iCounter) / ((float)iJumpCounter);
+                float fPercentage = iCounter / ((float)iJumpCounter);
 
                 // The hop arc peaks 15 px up, and the eye is shifted only through its render
                 // offset, so its ground position follows the straight lerp.

@@ -317,7 +317,7 @@ namespace Behaviours
                 int iShockDur = 60;
                 if (bExtraExplosionDelay) { iShockDur = 180; }
 
-                xOwner.xRenderComponent.cColor = Color.Lerp(Color.Red, Color.White, 1f - ((float)iPostDeathTimer / (float)iShockDur));
+                xOwner.xRenderComponent.cColor = Color.Lerp(Color.Red, Color.White, 1f - (iPostDeathTimer / (float)iShockDur));
 
                 if (iPostDeathTimer > (iShockDur / 2)) { xOwner.xRenderComponent.fScale = 0.9f + 0.2f * (float)CAS.RandomInVisual.NextDouble(); }
 
@@ -422,8 +422,8 @@ namespace Behaviours
 
                             Vector2 v2 = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fGasRadius;
 
-                            SortedAnimated saFX = (Program.game._EffectMaster_AddEffect(new SortedAnimated(v2, fx,
-                            RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                            SortedAnimated saFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2, fx,
+                            RenderMaster.SubRenderLayer.Unregistered));
                             Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(saFX.xRenderComponent, 15,
                                 iGasDestDur + CAS.RandomInVisual.Next(20), saFX, 1, 0), true);
                             saFX.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
@@ -443,7 +443,7 @@ namespace Behaviours
             if (enCurrentAction == Action.Walkin)
             {
                 rcShadow.fAlpha = 1f;
-                float fPercent = ((float)iCounter / (float)iWalkInTime);
+                float fPercent = (iCounter / (float)iWalkInTime);
                 float fHeightPercent = Utility.Percent_RealAndragrad(fPercent);
 
                 // Lifts the sprite up to 15 pixels along the jump arc while the position moves in

@@ -487,7 +487,7 @@ namespace Behaviours
                 dAnimationList[1].bReversePlayback = true;
 
                 SortedAnimated xEff = Program.game._EffectMaster_AddEffect(
-                    SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dAnimationList)) as SortedAnimated;
+                    SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dAnimationList));
 
                 xEff.xRenderComponent.fVirtualHeight = -100;
 
@@ -561,7 +561,7 @@ namespace Behaviours
 
                 // Size the explosion grows to, a little larger above the lowest difficulty.
                 float fGrowInTicks = 62 + ((CAS.DifficultySetting > 0) ? 4 : 0);
-                xOwner.xRenderComponent.cColor = Color.Lerp(Color.White, Color.Red, ((float)iCountDownToBlow / (float)iBlowAt));
+                xOwner.xRenderComponent.cColor = Color.Lerp(Color.White, Color.Red, (iCountDownToBlow / (float)iBlowAt));
                 
                 Vector2 v2ScaleSpecial = new Vector2(1f, 0.86f);
 
@@ -587,9 +587,9 @@ namespace Behaviours
 
                         if (iCountDownToBlow % 2 == 0)
                         {
-                            SortedAnimated xEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(
+                            SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                 new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-11 + CAS.RandomInVisual.Next(22), -17 + CAS.RandomInVisual.Next(22)),
-                                SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                                SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                             xEffect.xRenderComponent.fAlpha = 0.2f;
                             xEffect.xRenderComponent.fScale = 1.4f;

@@ -316,9 +316,9 @@ namespace Behaviours
             iNextHardUpdate = 20000;
 
             if (v2FlyDir.X < 0)
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10001, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10001, Animation.CancelOptions.IgnoreIfPlaying);
             else
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10003, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10003, Animation.CancelOptions.IgnoreIfPlaying);
 
             xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
@@ -591,7 +591,7 @@ namespace Behaviours
 
                     // The upset emote here matches the one the server adds when fleeing after a
                     // failed attack.
-                    SortedAnimated ToAdd = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
+                    SortedAnimated ToAdd = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
                     ToAdd.xRenderComponent.xTransform = xOwner.xTransform;
                     ToAdd.xRenderComponent.v2OffsetRenderPos = new Vector2(18, -23);
                 
@@ -828,9 +828,9 @@ namespace Behaviours
                     {
                         Vector2 v2Delta = xThisGuyWannaThrowAKeyToMe.xOwner.xTransform.v2Pos - xOwner.xTransform.v2Pos;
                         if (v2Delta.X >= 0)
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)111);
+                            xOwner.xRenderComponent.SwitchAnimation(111);
                         else
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)113);
+                            xOwner.xRenderComponent.SwitchAnimation(113);
                     }
                     enCurrentAction = Action.WaitingForKeyThrow;
                     iCounter = 0;
@@ -932,7 +932,7 @@ namespace Behaviours
                                 // This hit was a result of a failed attack. special case. This hit's origin was outside of agro range.
                                 PlotAndStartJump(v2FleeHere, 55f, 3, Action.Walkin);
 
-                                SortedAnimated ToAdd = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
+                                SortedAnimated ToAdd = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
                                 ToAdd.xRenderComponent.xTransform = xOwner.xTransform;
                                 ToAdd.xRenderComponent.v2OffsetRenderPos = new Vector2(18, -23);
 
@@ -1622,9 +1622,9 @@ namespace Behaviours
                         Vector2 v2Delta = xThisGuyWannaThrowAKeyToMe.xOwner.xTransform.v2Pos - xOwner.xTransform.v2Pos;
 
                         if (v2Delta.X >= 0)
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)111);
+                            xOwner.xRenderComponent.SwitchAnimation(111);
                         else
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)113);
+                            xOwner.xRenderComponent.SwitchAnimation(113);
 
                         if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                             SendClientInstruction(17, new float[3]
@@ -2155,7 +2155,7 @@ namespace Behaviours
                             while (liDistances.Count > 0)
                             {
                                 int iDist = liDistances[0];
-                                Vector2 v2Candidate = xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(byThrowDir) * (float)iDist;
+                                Vector2 v2Candidate = xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(byThrowDir) * iDist;
                                 if (recArea.Contains(Utility.Vector2ToPoint(v2Candidate)) && !Program.game._CollisionMaster_CheckVsStatic(v2Candidate, 5, xOwner.xCollisionComponent.ibitCurrentColliderLayer))
                                     v2ThrowTarget = v2Candidate;
                                 liDistances.RemoveAt(0);

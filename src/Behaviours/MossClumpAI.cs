@@ -204,7 +204,7 @@ namespace Behaviours
                 int iRandPlant = CAS.RandomInVisual.Next(2);
                 SortedAnimated.SortedAnimatedEffects enShroomType = (SortedAnimated.SortedAnimatedEffects)(11078 + iRandPlant);
 
-                _Effect_MovingAnimatedWithCollision xLeft = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+                _Effect_MovingAnimatedWithCollision xLeft = Program.game._EffectMaster_AddEffect(
                     new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos,
                     enShroomType,
                     Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.5f), 1000, 0, 0.94f));
@@ -480,7 +480,7 @@ namespace Behaviours
                 v2DirVector *= 1 + 3 * (float)CAS.RandomInVisual.NextDouble();
                 float fFade = 0.93f + 0.05f * (float)CAS.RandomInVisual.NextDouble();
 
-               _Effect_MovingAnimated xEft = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, 0), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Tai Ming/Moss/Attack/Particle/" + sColor), new Vector2(2, 2), v2DirVector, 60, 10, new Vector2(fFade), RenderMaster.SubRenderLayer.Sorted));
+               _Effect_MovingAnimated xEft = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, 0), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Tai Ming/Moss/Attack/Particle/" + sColor), new Vector2(2, 2), v2DirVector, 60, 10, new Vector2(fFade), RenderMaster.SubRenderLayer.Sorted));
                xEft.bMoveOffsetNotPosition = true;
                xEft.xRenderComponent.v2OffsetRenderPos += v2DirVector * 3;
             }

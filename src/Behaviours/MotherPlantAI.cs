@@ -73,7 +73,7 @@ namespace Behaviours
                 v2Dir *= fKillStrength;
                 
                 Kill();
-                SendClientInstruction((byte)0);
+                SendClientInstruction(0);
             }
         }
         public void Kill()
@@ -93,7 +93,7 @@ namespace Behaviours
             xOwner.bSyncNetworkPosition = false;
             bGonnaDie = true;
             Program.game.xSoundSystem.PlayCue("BushBossDeath", xOwner.xTransform);
-            xOwner.xRenderComponent.SwitchAnimation((ushort)40);
+            xOwner.xRenderComponent.SwitchAnimation(40);
             iCounter = 0;
         }
         
@@ -194,7 +194,7 @@ namespace Behaviours
         public void Appear(Vector2 v2NewPos)
         {
             xOwner.xTransform.SetBoth(v2NewPos);
-            xOwner.xRenderComponent.SwitchAnimation((ushort)0);
+            xOwner.xRenderComponent.SwitchAnimation(0);
             enCurrentAction = Action.Appear;
             iCounter = 0;
             xOwner.xRenderComponent.fAlpha = 1.0f;
@@ -250,7 +250,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 2)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)31);
+                xOwner.xRenderComponent.SwitchAnimation(31);
                 // Skip at most 12 frames so the client's attack animation catches up with the
                 // server.
                 xOwner.xRenderComponent.iClientSkipFrames = Math.Min(12, CAS.ClientDelayInFrames);
@@ -258,7 +258,7 @@ namespace Behaviours
             else if (byInstructionID == 3)
             {
                 enCurrentAction = Action.Hiding;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 iCounter = 0;
             }
             else if (byInstructionID == 4)
@@ -489,7 +489,7 @@ namespace Behaviours
             enSpell.v2DirSpeed *= Vector2.Distance(enSpell.v2TargetPlace, enSpell.xTransform.v2Pos) / iTime;
             // Floats carry the IDs and time to clients. They stay exact for values up to
             // 16,777,216, which covers the ushort IDs.
-            SendClientInstruction((byte)5, new float[] { v2.X, v2.Y, iID,enSpell.iDynamicID, iTime });
+            SendClientInstruction(5, new float[] { v2.X, v2.Y, iID,enSpell.iDynamicID, iTime });
         }
 
         public void SpawnLeafParticleEffect_Big(int iAmount)
@@ -503,7 +503,7 @@ namespace Behaviours
                 {
                     sLeleoLight = "B";
                 }
-                Animation xNew = new Animation((ushort)0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Mama Plant/Death/Particles/Leaf" + sLeleoLight), new Vector2(12, 22), 4, 21, 23, 25, 0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying,
+                Animation xNew = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Mama Plant/Death/Particles/Leaf" + sLeleoLight), new Vector2(12, 22), 4, 21, 23, 25, 0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying,
                     true, true);
                 if (CAS.RandomInVisual.Next(2) == 0)
                 {
@@ -512,7 +512,7 @@ namespace Behaviours
                 xNew.fInnateTimeWarp = 0.85f + 0.3f * (float)CAS.RandomInVisual.NextDouble();
 
                 Vector2 v2Dir = Utility.Normalize(v2 - xOwner.xTransform.v2Pos);
-                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2, xNew, v2Dir * (1 + 2 * (float)CAS.RandomInVisual.NextDouble()), 100, 0, new Vector2(0.935f))) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2, xNew, v2Dir * (1 + 2 * (float)CAS.RandomInVisual.NextDouble()), 100, 0, new Vector2(0.935f)));
                 xEffect.bMoveOffsetNotPosition = true;
                 xEffect.xRenderComponent.v2OffsetRenderPos.Y = fHeight;
                 xEffect.xRenderComponent.fVirtualHeight = 4;
@@ -529,7 +529,7 @@ namespace Behaviours
                 {
                     enEffect = SortedAnimated.SortedAnimatedEffects.FallingLeaf_Green;
                 }
-                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, enEffect, new Vector2(Utility.Normalize(v2 - xOwner.xTransform.v2Pos).X, 0.5f * (float)CAS.RandomInVisual.NextDouble()) * 1.5f * (float)CAS.RandomInVisual.NextDouble() , 140, 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, enEffect, new Vector2(Utility.Normalize(v2 - xOwner.xTransform.v2Pos).X, 0.5f * (float)CAS.RandomInVisual.NextDouble()) * 1.5f * (float)CAS.RandomInVisual.NextDouble() , 140, 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered));
                 (xEffect.xRenderComponent as AnimatedRenderComponent).GetCurrentAnimation().bIsMoveCancellable = true;
                 xEffect.xRenderComponent.fVirtualHeight = 2;
                 xEffect.bMoveOffsetNotPosition = true;
@@ -559,7 +559,7 @@ namespace Behaviours
             Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
             Vector2 v2 = xOwner.xTransform.v2Pos + v2Dir * 20 * (float)CAS.RandomInVisual.NextDouble() * new Vector2(1,0.6f);
             float time = (float)CAS.RandomInVisual.NextDouble();
-            SortedAnimated thing = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, enEffect, v2Dir  * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), 35 + (int)(25 * time), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+            SortedAnimated thing = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2, enEffect, v2Dir  * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), 35 + (int)(25 * time), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
             thing.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
             (thing.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + time * 0.6f;
         }
@@ -640,12 +640,12 @@ namespace Behaviours
                     // Reserve 200 dynamic IDs for the thorn line before any other entity can take
                     // them.
                     DynamicEnvironment.iIDPool += 200;
-                    SendClientInstruction((byte)10, iRand,iThornAttackIDStart);
+                    SendClientInstruction(10, iRand,iThornAttackIDStart);
                 }
                 if (iCounter == 60 && enAppearAttack != Action.Chillin)
                 {
                     SendClientInstruction(2);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)31);
+                    xOwner.xRenderComponent.SwitchAnimation(31);
                     if (enAppearAttack == Action.GreenThornAttack)
                     {
                         Program.game.xSoundSystem.PlayCue("BushBossAttack_Spores", xOwner.xTransform);
@@ -674,7 +674,7 @@ namespace Behaviours
                 {
                     SendClientInstruction(3);
                     enCurrentAction = Action.Hiding;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                    xOwner.xRenderComponent.SwitchAnimation(20);
                     iCounter = 0;
                 }
                 #endregion
@@ -696,7 +696,7 @@ namespace Behaviours
                 {
                     iCounter = 0;
                     enCurrentAction = Action.Chillin;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                    xOwner.xRenderComponent.SwitchAnimation(2);
                 }
             }
             else if (enCurrentAction == Action.Hiding)
@@ -747,7 +747,7 @@ namespace Behaviours
                         DynamicEnvironment.iIDPool += 200;
                         int iRand = CAS.RandomInLogic.Next(1000);
                         randThornAttackRand = new Random(iRand);
-                        SendClientInstruction((byte)10, iRand, iThornAttackIDStart);
+                        SendClientInstruction(10, iRand, iThornAttackIDStart);
                     }
                     // Sent after the pick so clients know which attack animation event 12 should
                     // run. For the thorn line, instruction 10 has already set this.

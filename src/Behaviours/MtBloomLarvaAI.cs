@@ -58,7 +58,7 @@ namespace Behaviours
                 // Instruction 0 carries the knockback vector and a flag that is 1 when the killing
                 // animation was 102 or 103, so the client can rebuild the anger state before it
                 // calls Kill.
-                this.SendClientInstruction( (byte)0, v2Dir.X, v2Dir.Y, (float)iInt );
+                this.SendClientInstruction(0, v2Dir.X, v2Dir.Y, iInt);
             }
         }
 
@@ -80,20 +80,20 @@ namespace Behaviours
             // play when it is still in the first nine frames of the 16-19 animation started by
             // OnHitByAttack.
             if ( this.iAngerState != 1 || 
-                ( Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 16, 19) && this.xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame < 9 )
+                ( Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 16, 19) && this.xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame < 9 )
                 )
             {
                 if( v2FlyDir.X < 0f )
-                    this.xOwner.xRenderComponent.SwitchAnimation( (ushort)100, Animation.CancelOptions.IgnoreIfPlaying );
+                    this.xOwner.xRenderComponent.SwitchAnimation(100, Animation.CancelOptions.IgnoreIfPlaying );
                 else
-                    this.xOwner.xRenderComponent.SwitchAnimation( (ushort)101, Animation.CancelOptions.IgnoreIfPlaying );
+                    this.xOwner.xRenderComponent.SwitchAnimation(101, Animation.CancelOptions.IgnoreIfPlaying );
             }
             else
             {
                 if( v2FlyDir.X < 0f )
-                    this.xOwner.xRenderComponent.SwitchAnimation( (ushort)102, Animation.CancelOptions.IgnoreIfPlaying );
+                    this.xOwner.xRenderComponent.SwitchAnimation(102, Animation.CancelOptions.IgnoreIfPlaying );
                 else
-                    this.xOwner.xRenderComponent.SwitchAnimation( (ushort)103, Animation.CancelOptions.IgnoreIfPlaying );
+                    this.xOwner.xRenderComponent.SwitchAnimation(103, Animation.CancelOptions.IgnoreIfPlaying );
             }
 
                 this.xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -170,7 +170,7 @@ namespace Behaviours
         public override void OnAdvancedNetworkMessage(InMessage msg)
         {
             byte byVal = msg.ReadByte();
-            if ( byVal == (byte)0 )
+            if ( byVal == 0)
             {
                 // Message 0 carries the locked-on target; when the target is null, the larva goes
                 // back to Chillin and restarts its counter.
@@ -182,7 +182,7 @@ namespace Behaviours
                     return;
                 }
             }
-            else if ( byVal == (byte)1 )
+            else if ( byVal == 1)
             {
                 var enNew = (Action)msg.ReadInt32();
                 ChangeAction(enNew);
@@ -207,7 +207,7 @@ namespace Behaviours
 
             // Anger only starts from the calm state, and not while animations 12 to 15 are
             // playing.
-            if ( iAngerState == 0 && !Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 12, 15 ))
+            if ( iAngerState == 0 && !Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 12, 15 ))
             {
                 iAngerState = 1;
                 iAngerCounter = 0;
@@ -248,13 +248,13 @@ namespace Behaviours
                 // + 300 = 850.
                 int iLifetime = 550 + CAS.DifficultySetting * 150;
                 if ( CAS.GameMode == StateMaster.GameModes.RogueLike )
-                    iLifetime = (int)( (float)iLifetime * SpellVariable.Get( SpellVariable.Handle.Enemy_Larva_ArcadeModeAcidDurationMultiplier ) );
+                    iLifetime = (int)(iLifetime * SpellVariable.Get( SpellVariable.Handle.Enemy_Larva_ArcadeModeAcidDurationMultiplier ) );
 
                 // The random offset uses the visual RNG, while the direction uses the logic RNG so
                 // that logic randomness stays in step across machines.
                 this.v2CreatedAcidAt = xOwner.xTransform.v2Pos + ( Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 7f * (float)CAS.RandomInVisual.NextDouble() );
                 var ga = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance( (SpellCodex.SpellTypes)(ushort)40040, xOwner,
-                    this.v2CreatedAcidAt, true, (float)iLifetime );
+                    this.v2CreatedAcidAt, true, iLifetime);
                 ga.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = this.xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                 ga.bSendNetworkUpdates = false;
                 ga.fVelocity = 0f;
@@ -270,7 +270,7 @@ namespace Behaviours
                 {
                     this.v2CreatedAcidAt = xOwner.xTransform.v2Pos + ( Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 7f * (float)CAS.RandomInVisual.NextDouble() );
                     ga = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance( (SpellCodex.SpellTypes)(ushort)40040, xOwner,
-                        this.v2CreatedAcidAt, true, (float)iLifetime );
+                        this.v2CreatedAcidAt, true, iLifetime);
                     ga.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = this.xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                     ga.bSendNetworkUpdates = false;
                     ga.fVelocity = 0f;
@@ -296,11 +296,11 @@ namespace Behaviours
 
                 int iLifetime = 550 + CAS.DifficultySetting * 150;
                 if ( CAS.GameMode == StateMaster.GameModes.RogueLike )
-                    iLifetime = (int)( (float)iLifetime * SpellVariable.Get( SpellVariable.Handle.Enemy_Larva_ArcadeModeAcidDurationMultiplier ) );
+                    iLifetime = (int)(iLifetime * SpellVariable.Get( SpellVariable.Handle.Enemy_Larva_ArcadeModeAcidDurationMultiplier ) );
 
                 this.v2CreatedAcidAt = xOwner.xTransform.v2Pos + ( Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 7f * (float)CAS.RandomInVisual.NextDouble() );
                 var ga = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance( (SpellCodex.SpellTypes)(ushort)40040, xOwner,
-                    this.v2CreatedAcidAt, true, (float)iLifetime );
+                    this.v2CreatedAcidAt, true, iLifetime);
                 ga.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = this.xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                 ga.bSendNetworkUpdates = false;
                 ga.fVelocity = 0f;
@@ -315,7 +315,7 @@ namespace Behaviours
                 {
                     this.v2CreatedAcidAt = xOwner.xTransform.v2Pos + ( Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 30f * (float)CAS.RandomInVisual.NextDouble() );
                     ga = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance( (SpellCodex.SpellTypes)(ushort)40040, xOwner,
-                        this.v2CreatedAcidAt, true, (float)iLifetime );
+                        this.v2CreatedAcidAt, true, iLifetime);
                     ga.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = this.xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                     ga.bSendNetworkUpdates = false;
                     ga.fVelocity = 0f;
@@ -411,7 +411,7 @@ namespace Behaviours
             {
                 // The anger timer is paused while the hit reaction (16-19) plays. State 1 lasts
                 // 300 counted frames, then state 2 lasts 200 before the larva goes back to calm.
-                if( !Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 16, 19) )
+                if( !Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 16, 19) )
                     ++this.iAngerCounter;
 
                 if( this.iAngerState == 1 && this.iAngerCounter >= 300 )
@@ -447,13 +447,13 @@ namespace Behaviours
                         int iLifetime = 550 + CAS.DifficultySetting * 150;
                         if ( CAS.GameMode == StateMaster.GameModes.RogueLike )
                         {
-                            iLifetime = (int)( (float)iLifetime * SpellVariable.Get( SpellVariable.Handle.Enemy_Larva_ArcadeModeAcidDurationMultiplier ) );
+                            iLifetime = (int)(iLifetime * SpellVariable.Get( SpellVariable.Handle.Enemy_Larva_ArcadeModeAcidDurationMultiplier ) );
                             // Elite larvae in RogueLike mode leave trails that last 2.5 times
                             // longer.
-                            if( bIsElite ) iLifetime = (int)( (float)iLifetime * 2.5f );
+                            if( bIsElite ) iLifetime = (int)(iLifetime * 2.5f );
                         }
                         var ga = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance( (SpellCodex.SpellTypes)(ushort)40040, xOwner,
-                            v2CreatedAcidAt, true, (float)iLifetime );
+                            v2CreatedAcidAt, true, iLifetime);
                         ga.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = this.xOwner.xCollisionComponent.ibitCurrentColliderLayer;
                         ga.bSendNetworkUpdates = false;
                         ga.fVelocity = 0f;

@@ -208,12 +208,12 @@ namespace Behaviours
             if (xIns.xEvent.afAlterableValues[0] == 0)
             {
                 //DO ATTACK
-                Rectangle r = new Rectangle((int)-7, -34, 14, 34);
+                Rectangle r = new Rectangle(-7, -34, 14, 34);
                 for (int i = 0; i < (xIns.xEvent.afAlterableValues.Length > 1 ? xIns.xEvent.afAlterableValues[1] : 12); i++)
                 {
                     Vector2 v2Rand = Utility.RandomizePositionInsideRectangle(r, CAS.RandomInVisual);
                     Vector2 v2Dir = Utility.Normalize(v2Rand);
-                    var xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    var xEffect = Program.game._EffectMaster_AddEffect(
                          new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Rand,
                                                     SortedAnimated.SortedAnimatedEffects._HitEffect_ElmevoFeatherParticle,
                                                     v2Dir * 3, 60, 8, 0.97f, RenderMaster.SubRenderLayer.AboveSorted)
@@ -235,72 +235,72 @@ namespace Behaviours
                 // same set flipped. Commands 18 and 20 depend on this "id % 10" and "+10" pairing.
                 var dicAnims = new Dictionary<ushort, Animation>();
 
-                dicAnims[(ushort)0] = new Animation((ushort)0
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
+                dicAnims[0] = new Animation(0
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
                     , new Vector2(86, 63) + new Vector2(4, 65), 4, 3, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)));
 
-                dicAnims[(ushort)1] = new Animation((ushort)1
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
+                dicAnims[1] = new Animation(1
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
                     , new Vector2(86, 63) + new Vector2(4, 65), 4, 11, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 4)));
 
-                dicAnims[(ushort)2] = new Animation((ushort)2
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
+                dicAnims[2] = new Animation(2
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
                     , new Vector2(86, 63) + new Vector2(4, 65), 4, 13, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)),
                                                                       new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 12)));
 
-                dicAnims[(ushort)3] = new Animation((ushort)3
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
+                dicAnims[3] = new Animation(3
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
                     , new Vector2(87, 63) + new Vector2(4, 65), 4, 1, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-                dicAnims[(ushort)4] = new Animation((ushort)4
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
+                dicAnims[4] = new Animation(4
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
                     , new Vector2(87, 63) + new Vector2(4, 65), 4, 12, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 2)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 8)));
 
                 // The flipped set uses its own origin offset, so the mirrored wings still line up
                 // with the body.
-                dicAnims[(ushort)10] = new Animation((ushort)10
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
+                dicAnims[10] = new Animation(10
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
                     , new Vector2(71, 63) + new Vector2(-4, 65), 4, 3, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11)));
-                dicAnims[(ushort)10].enSpriteEffect = SpriteEffects.FlipHorizontally;
+                dicAnims[10].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-                dicAnims[(ushort)11] = new Animation((ushort)11
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
+                dicAnims[11] = new Animation(11
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
                     , new Vector2(71, 63) + new Vector2(-4, 65), 4, 11, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 4)));
-                dicAnims[(ushort)11].enSpriteEffect = SpriteEffects.FlipHorizontally;
+                dicAnims[11].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-                dicAnims[(ushort)12] = new Animation((ushort)12
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
+                dicAnims[12] = new Animation(12
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Fly/Wings")
                     , new Vector2(71, 63) + new Vector2(-4, 65), 4, 13, 157, 124, 0, 0, 7, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 11)),
                                                                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 12)));
-                dicAnims[(ushort)12].enSpriteEffect = SpriteEffects.FlipHorizontally;
+                dicAnims[12].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-                dicAnims[(ushort)13] = new Animation((ushort)13
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
+                dicAnims[13] = new Animation(13
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
                     , new Vector2(63, 63) + new Vector2(-4, 65), 4, 1, 150, 89, 0, 0, 7, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                dicAnims[(ushort)13].enSpriteEffect = SpriteEffects.FlipHorizontally;
+                dicAnims[13].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-                dicAnims[(ushort)14] = new Animation((ushort)14
-                    , (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
+                dicAnims[14] = new Animation(14
+                    , 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/Big/Sickle/Wings")
                     , new Vector2(63, 63) + new Vector2(-4, 65), 4, 12, 150, 89, 0, 0, 6, Animation.LoopSettings.Clamp
                     , Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 2)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 3), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 8)));
-                dicAnims[(ushort)14].enSpriteEffect = SpriteEffects.FlipHorizontally;
+                dicAnims[14].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
                 var xAnchor = xOwner.xTransform.v2Pos;
 
                 // The wing sprite is tied to the owner's render component and shares its
                 // transform, so it moves with the boss.
-                var xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xAnchor, 0, dicAnims));
+                var xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xAnchor, 0, dicAnims));
                 xEffect.xRenderComponent.Unregister();
                 xEffect.xRenderComponent = new GoddessRenderComponent(xEffect.xRenderComponent.AsAnimated());
                 Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xEffect.xRenderComponent, xOwner.xRenderComponent, 0);
@@ -395,12 +395,12 @@ namespace Behaviours
             xVariables["InstaFlyDir"] = iDir;
 
             //DO ATTACK
-            Rectangle r = new Rectangle((int)-7, -34, 14, 34);
+            Rectangle r = new Rectangle(-7, -34, 14, 34);
             for (int i = 0;i < 12;i++)
             {
                 Vector2 v2Rand = Utility.RandomizePositionInsideRectangle(r, CAS.RandomInVisual);
                 Vector2 v2Dir = Utility.Normalize(v2Rand);
-                var xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                var xEffect = Program.game._EffectMaster_AddEffect(
                      new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Rand,
                                                 SortedAnimated.SortedAnimatedEffects._HitEffect_ElmevoFeatherParticle,
                                                 v2Dir * 3, 60, 8, 0.97f, RenderMaster.SubRenderLayer.AboveSorted)
@@ -524,7 +524,7 @@ namespace Behaviours
                 {
                     //Swap
                     var xEffect = (SortedAnimated)xVariables["WingEffect"];
-                    xEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                    xEffect.xRenderComponent.AsAnimated().SwitchAnimation(2);
                 }
             }
         }

@@ -207,49 +207,49 @@ namespace Behaviours
             {
                 v2MoveOffset=new Vector2(6,3);
                 SortedAnimated xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(14,-7);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight;
                 xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(14,-7);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight;
                 xAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
             } else if (byDir==2) {
                 v2MoveOffset=new Vector2(0,4);
                 SortedAnimated xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(-3,2);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight;
                 // The cast effect art faces right, so it is rotated a quarter turn per direction:
                 // +Pi/2 for 2, Pi for 3 and -Pi/2 for the default.
                 xAnim.xRenderComponent.fRotation+=MathHelper.PiOver2;
                 xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(-3,2);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight;
                 xAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
             } else if (byDir==3) {
                 v2MoveOffset=new Vector2(-6,3);
                 SortedAnimated xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(-15,-9);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight;
                 xAnim.xRenderComponent.fRotation+=MathHelper.Pi;
                 xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(-15,-9);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight;
                 xAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
             } else {
                 SortedAnimated xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastRight, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(4,-13);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight;
                 xAnim.xRenderComponent.fVirtualHeight-=2;
                 xAnim.xRenderComponent.fRotation-=MathHelper.PiOver2;
                 xAnim=Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballCastLaunch, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xAnim.xRenderComponent.v2OffsetRenderPos=new Vector2(4,-13);
                 xAnim.xRenderComponent.fVirtualHeight+=xOwner.xRenderComponent.fVirtualHeight-2;
                 xAnim.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -265,7 +265,7 @@ namespace Behaviours
             } else if (CAS.NetworkRole!=NetworkHelperInterface.NetworkRole.Client){
                 xSI=Program.GetTheGame()._EntityMaster_AddSpellInstance(
                 SpellCodex.SpellTypes._Magic_Fire_Fireball, xFollowView.xEntity, v2Pos+v2MoveOffset, true,
-                new float[]{fFireSpeed, xOwner.xRenderComponent.fVirtualHeight, (float) 1, byClientID, xFollowView.xEntity.byPlayerNumberOnServer});
+                new float[]{fFireSpeed, xOwner.xRenderComponent.fVirtualHeight, 1, byClientID, xFollowView.xEntity.byPlayerNumberOnServer});
             } else {
                 // This early return keeps xSI from being used unassigned below.
                 return;
@@ -302,7 +302,7 @@ namespace Behaviours
             xFireball.xAttackPhaseEnvironment.lenLayers.Add(Collider.ColliderLayers.StaticEnvironment);
             xFireball.xRenderComponent.fVirtualHeight=xOwner.xRenderComponent.fVirtualHeight;
             xFireball.xRenderComponent.bReSortHeight=true;
-            xFireball.xRenderComponent.SwitchAnimation((ushort) byDir,
+            xFireball.xRenderComponent.SwitchAnimation(byDir,
                 Animation.CancelOptions.IgnoreIfPlaying);
         }
 
@@ -315,11 +315,11 @@ namespace Behaviours
                 // cooldown, or 90 frames by default.
                 if (bServer_EnemiesActiveLastFrame && Program.game.xEntityMaster.lxActiveEnemies.Count==0) {
                     bServer_EnemiesActiveLastFrame=false;
-                    SendClientInstruction( (byte) 1 , 0);
+                    SendClientInstruction(1, 0);
                     iSpellFireCooldownLeft=-1;
                 } else if (!bServer_EnemiesActiveLastFrame && Program.game.xEntityMaster.lxActiveEnemies.Count>0) {
                     bServer_EnemiesActiveLastFrame=true;
-                    SendClientInstruction( (byte) 1 , 1);
+                    SendClientInstruction(1, 1);
                     iSpellFireCooldownLeft=iSpellFireCooldownToSet/2;
                 }
             }
@@ -359,7 +359,7 @@ namespace Behaviours
                         _Effect_MovingAnimated xEffect=Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                             xOwner.xTransform.v2Pos, 
                             SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, 
-                            -v2ParticleDir, 10, 2, 0.98f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            -v2ParticleDir, 10, 2, 0.98f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                         xEffect.bMoveOffsetNotPosition=true;
                         xEffect.xRenderComponent.v2OffsetRenderPos=new Vector2(0,-14);
                         xEffect.xRenderComponent.fVirtualHeight=4f;
@@ -427,7 +427,7 @@ namespace Behaviours
             if (xOwner.xRenderComponent.GetCurrentAnimation().bIsMoveCancellable) {
                 iExistTimer++;
                 if (!bOverrideDirection) {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort) xFollowView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(xFollowView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             // The server position is set to the local one so the unsynced transform never gets

@@ -81,7 +81,7 @@ namespace Behaviours
                 {
                     iState = -1;
                     iCounter = 0;
-                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(((RenderComponent)xOwner.xRenderComponent), 20, 1f, 0), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xOwner.xRenderComponent, 20, 1f, 0), true);
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent((xExtraRCYo), 20, 1f, 0), true);
 
                     if (xCue != null)
@@ -97,7 +97,7 @@ namespace Behaviours
                 {
                     iState = -1;
                     iCounter = 0;
-                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(((RenderComponent)xOwner.xRenderComponent), 20, 1f, 0), true);
+                    Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xOwner.xRenderComponent, 20, 1f, 0), true);
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent((xExtraRCYo), 20, 1f, 0), true);
 
                     if (xCue != null)

@@ -34,7 +34,7 @@ namespace Behaviours
         public void SetupBoy(NPC_Desert_BallBoyGirl xGirl)
         {
             Animation xAni = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/BallBoy/Ball/Down"), new Vector2(8, 14), 4, 8, 17, 17, 0, 0, 14, Animation.LoopSettings.Looping);
-            this.xBall = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, xAni));
+            this.xBall = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, xAni));
             xBall.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
             this.rcShadow = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Tai Ming/Statue/Jump/Shadow"), xOwner.xTransform);
             Program.game.xRenderMaster.RegisterBelowSorted(rcShadow);
@@ -74,7 +74,7 @@ namespace Behaviours
                 {
                     int iMax = 60;
 
-                    float fAD = ((float)iCounter / (float)iMax);
+                    float fAD = (iCounter / (float)iMax);
 
 
 

@@ -40,7 +40,7 @@ namespace Behaviours
                 {
                     iNextHardUpdate = 130;
                     // IgnoreIfPlaying stops the animation restarting if it is already running.
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)5, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(5, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace Behaviours
                 xArrowInstance.xAttackPhaseEnvironment.xStats.sAttackHandle = "Arrow";
 
 
-                xArrowInstance.xEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_ArrowTrail(xArrowInstance, (byte)0,0)) as SoG.Effect_ArrowTrail;
+                xArrowInstance.xEffect = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG.Effect_ArrowTrail(xArrowInstance, 0, 0));
             }
 
             SoG.Program.game.xSoundSystem.PlayCue("Bow", xOwner.xTransform);

@@ -316,7 +316,7 @@ namespace Behaviours
         {
             // Instruction 0 widens the movement collider to 40. The same change is made in
             // OnGenericOutsideInstruction for outside instruction 0.
-            if (byInstructionID == (Byte)0)
+            if (byInstructionID == 0)
             {
                 (xOwner.xCollisionComponent.xMovementCollider as BoxCollider).iWidth = 40;
             }

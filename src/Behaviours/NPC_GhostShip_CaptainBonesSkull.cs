@@ -671,7 +671,7 @@ namespace Behaviours
 			}
 			#region movecalculations
 			Vector2 v2WantDirection;
-			Single iFPS = (Single)Program.GetTheGame().iFPS;
+			Single iFPS = Program.GetTheGame().iFPS;
 			float fDistance = Vector2.Distance(xOwner.xTransform.v2Pos, xTeleportToWhat.xTransform.v2Pos);
 			// Normalizing a zero vector gives NaN, so a fixed direction is used when both
 			// positions are the same.
@@ -782,16 +782,16 @@ namespace Behaviours
 			dix = new Dictionary<ushort, Animation>();
 
 			Vector2 v2ChargeOffset = new Vector2(0f, 0f);
-			dix[((ushort)0)] = new Animation
-			((ushort)0, ((byte)RenderComponent.RenderLayers.WorldSpace), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/Effect/HeadCharge_Red"),
+			dix[0] = new Animation
+			(0, ((byte)RenderComponent.RenderLayers.WorldSpace), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/Effect/HeadCharge_Red"),
 			new Vector2(17, 24), 4, 3, 37, 35, 0, 0, 11
 			, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
-			dix[((ushort)1)] = new Animation
-			((ushort)1, ((byte)RenderComponent.RenderLayers.WorldSpace), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/Effect/FinishRed"),
+			dix[1] = new Animation
+			(1, ((byte)RenderComponent.RenderLayers.WorldSpace), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/Effect/FinishRed"),
 			new Vector2(58, 104), 4, 3, 85, 94, 0, 0, 11,
 			Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
-			dix[((ushort)2)] = new Animation
-			((ushort)2, ((byte)RenderComponent.RenderLayers.WorldSpace), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/Effect/Blast"),
+			dix[2] = new Animation
+			(2, ((byte)RenderComponent.RenderLayers.WorldSpace), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Magic/Effect/Blast"),
 			new Vector2(60, 104), 4, 5, 122, 29, 0, 0, 9,
 			Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
 
@@ -803,8 +803,8 @@ namespace Behaviours
 			{
 				xChargeSpellEffect.bToBeDestroyed = true;
 			}
-			xChargeSpellEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect
-				(SortedAnimated.CreateChameleon(v2CenterPointForCharge, 0, dix));
+			xChargeSpellEffect = Program.game._EffectMaster_AddEffect
+                (SortedAnimated.CreateChameleon(v2CenterPointForCharge, 0, dix));
 			xChargeSpellEffect.xRenderComponent.fVirtualHeight = -100;
 			xChargeSpellEffect.xRenderComponent.xTransform = xOwner.xTransform;
 			Program.game._EntityMaster_AddWatcher(new Watchers.MatchRenderOffsetWatcher(xOwner.xRenderComponent,

@@ -81,7 +81,7 @@ namespace Behaviours
         {
             // The emote follows the NPC by sharing its transform, drawn at a fixed offset above
             // its head.
-            SortedAnimated xClientSideEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated xClientSideEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xClientSideEffect.xRenderComponent.xTransform = this.xOwner.xTransform;
             xClientSideEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(5f, -29f);
             xClientSideEffect.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight;

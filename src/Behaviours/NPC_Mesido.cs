@@ -92,7 +92,7 @@ namespace Behaviours
         public bool AcceptedOverridePosition(Vector2 v2Pos)
         {
             int iRightEdge = Program.game.xLevelMaster.xCurrentLevel.recCurrentBounds.Right;
-            if (v2Pos.X > (float)(iRightEdge - 300))
+            if (v2Pos.X > iRightEdge - 300)
                 return false;
             if (v2Pos.X > this.xOwner.xTransform.v2Pos.X)
                 return false;
@@ -310,7 +310,7 @@ namespace Behaviours
             // The drift turns 3% of the way toward the wanted direction each frame, which gives
             // smooth curves instead of snapping.
             this.v2AmbientTravelDirection = Vector2.Lerp(this.v2AmbientTravelDirection, this.v2AmbientWantDirection, 0.03f);
-            bool flag25 = (double)fDistance > (double)this.fDistanceAtMove;
+            bool flag25 = (double)fDistance > fDistanceAtMove;
             if (flag25)
             {
                 // Speed grows with distance beyond fDistanceAtMove. With the defaults 15 and 120:
@@ -339,7 +339,7 @@ namespace Behaviours
                 bool flag28 = !this.bDontChangeAnimation;
                 if (flag28)
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2AnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2AnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             // The server position is kept equal to the local one, so no network correction pulls

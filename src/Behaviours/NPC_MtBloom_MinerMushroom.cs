@@ -63,14 +63,14 @@ namespace Behaviours
         /// </summary>
         public void Flee()
         {
-            SendClientInstruction((byte)0);
+            SendClientInstruction(0);
             xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Movement);
             (xOwner as NPC).bIsInteractable = false;
         }
 
         public void Stand()
         {
-            SendClientInstruction((byte)1);
+            SendClientInstruction(1);
             xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Movement);
             (xOwner as NPC).bIsInteractable = true;
         }
@@ -110,7 +110,7 @@ namespace Behaviours
                                     // The progression is sent as a float and cast back to int on
                                     // the receiving side to rebuild the same snippet ID. Small
                                     // whole numbers like these survive the round trip exactly.
-                                    SendClientInstruction((byte)2, new float[]{(float)iChatBubbleProgression});
+                                    SendClientInstruction(2, new float[]{ iChatBubbleProgression });
                                     iChatBubbleProgression++;
                                 }
                             }
@@ -138,7 +138,7 @@ namespace Behaviours
                                 {
                                     string sStringID = "MtBloomMinerMushroom0" + iChatBubbleProgression;
                                     SetBubble(sStringID);
-                                    SendClientInstruction((byte)2, new float[]{(float)iChatBubbleProgression});
+                                    SendClientInstruction(2, new float[]{ iChatBubbleProgression });
                                     iChatBubbleProgression++;
                                 }
                             }
@@ -191,7 +191,7 @@ namespace Behaviours
                             // while mushrooms stay within 180.
                             string sStringID = "MtBloomMinerMushroom0"+iChatBubbleProgression;
                             SetBubble(sStringID);
-                            SendClientInstruction((byte)2, new float[]{(float)iChatBubbleProgression});
+                            SendClientInstruction(2, new float[]{ iChatBubbleProgression });
                             if (iChatBubbleProgression < 4)
                                 iChatBubbleProgression++;
                         }
@@ -217,7 +217,7 @@ namespace Behaviours
 
                         string sStringID = "MtBloomMinerMushroom05";
                         SetBubble(sStringID);
-                        SendClientInstruction((byte)2, new float[]{5});
+                        SendClientInstruction(2, new float[]{5});
                     }
 
                 }
@@ -236,7 +236,7 @@ namespace Behaviours
 
                             string sStringID = "MtBloomMinerMushroom06";
                             SetBubble(sStringID);
-                            SendClientInstruction((byte)2, new float[]{6});
+                            SendClientInstruction(2, new float[]{6});
                         }
                     }
                 }
@@ -260,7 +260,7 @@ namespace Behaviours
 
                         string sStringID = "MtBloomMinerMushroom07";
                         SetBubble(sStringID);
-                        SendClientInstruction((byte)2, new float[]{7});
+                        SendClientInstruction(2, new float[]{7});
                     }
                 }
                else if (iState == 3)

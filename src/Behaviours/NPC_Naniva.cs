@@ -1145,7 +1145,7 @@ namespace Behaviours
                 if (xOverrideLookat != null)
                     v2Direction = Utility.Normalize(xOverrideLookat.v2Pos - xOwner.xTransform.v2Pos);
                 xOwner.xRenderComponent.SwitchAnimation(
-					(ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction),
+                    Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction),
                     Animation.CancelOptions.IgnoreIfPlaying
 				);
 			}

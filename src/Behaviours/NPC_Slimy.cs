@@ -74,7 +74,7 @@ namespace Behaviours
                     if (v2RandMoveDir == Vector2.Zero) v2RandMoveDir = new Vector2(1, 0);
                     v2RandMoveDir.Normalize();
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1, SoG.Animation.CancelOptions.RestartIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(1, SoG.Animation.CancelOptions.RestartIfPlaying);
                 }
                 else
                 {
@@ -82,7 +82,7 @@ namespace Behaviours
                     iNextHardUpdate = (rGenInVisual.Next(4) * 40) + 120;
                     v2RandMoveDir = Vector2.Zero;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
 

@@ -116,7 +116,7 @@ namespace Behaviours
           {
             iNextHardUpdate = 10;
             v2MoveDir = Vector2.Zero;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
           }
         }
       }
@@ -128,22 +128,22 @@ namespace Behaviours
         // can end up slightly outside recMoveWithin.
         if (iMoveDir == 0 && xOwner.xTransform.v2Pos.Y < recMoveWithin.Top)
         {
-          xOwner.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.UseAnimationDefault);
+          xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.UseAnimationDefault);
           v2MoveDir = Vector2.Zero;
         }
         else if (iMoveDir == 1 && xOwner.xTransform.v2Pos.X > recMoveWithin.Right)
         {
-          xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.UseAnimationDefault);
+          xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.UseAnimationDefault);
           v2MoveDir = Vector2.Zero;
         }
         else if (iMoveDir == 2 && xOwner.xTransform.v2Pos.Y > recMoveWithin.Bottom)
         {
-          xOwner.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.UseAnimationDefault);
+          xOwner.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.UseAnimationDefault);
           v2MoveDir = Vector2.Zero;
         }
         else if (iMoveDir == 3 && xOwner.xTransform.v2Pos.X < recMoveWithin.Left)
         {
-          xOwner.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.UseAnimationDefault);
+          xOwner.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.UseAnimationDefault);
           v2MoveDir = Vector2.Zero;
         }
         else

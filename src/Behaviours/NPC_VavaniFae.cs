@@ -326,7 +326,7 @@ namespace Behaviours
                 this.iExistTimer++;
 
                 Vector2 vNormalizedDir = v2Dir;
-                this.xOwner.xRenderComponent.SwitchAnimation( (ushort)Utility.ConvertV2DirectionToClosestAnimationDirection( vNormalizedDir ), Animation.CancelOptions.IgnoreIfPlaying );
+                this.xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(vNormalizedDir), Animation.CancelOptions.IgnoreIfPlaying );
             }
 
             this.xOwner.xTransform.v2ServerPos = this.xOwner.xTransform.v2Pos;

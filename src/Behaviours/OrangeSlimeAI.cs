@@ -101,7 +101,7 @@ namespace Behaviours
                 Kill();
 
                 // Instruction 0 makes each client run Kill.
-                SendClientInstruction((byte)0);
+                SendClientInstruction(0);
             }
         }
         public AttackPhase xAP;
@@ -231,12 +231,12 @@ namespace Behaviours
             // 80-tick think threshold, and instruction 2 mirrors this on clients.
             if (xBaseStats.PerfectGuardDeflectionActive)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)12);
+                xOwner.xRenderComponent.SwitchAnimation(12);
 
                 iCounter = -40;// Give it a bit of respite
                 enCurrentAction = Action.Chillin;
 
-                SendClientInstruction(((byte)2));
+                SendClientInstruction(2);
 
                 return;
             }
@@ -258,7 +258,7 @@ namespace Behaviours
             {
                 enCurrentAction = Action.Chillin;
                 iCounter = 0;
-                SendClientInstruction(((byte)3));
+                SendClientInstruction(3);
 
                 if (xAP != null)
                 {
@@ -273,7 +273,7 @@ namespace Behaviours
         {
             // Tells clients to play the same burn. The clients run this method with the same
             // parameters.
-            SendClientInstruction(((byte)4), v2Pos.X, v2Pos.Y, iExistTime);
+            SendClientInstruction(4, v2Pos.X, v2Pos.Y, iExistTime);
 
             float fDispersal = 10;
             for (int x = 0; x < 10; x++)
@@ -292,7 +292,7 @@ namespace Behaviours
                     enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_MimicB_MeteorGroundBurnC;
                 }
                 Vector2 v2FirePos = v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fDispersal;
-                SortedAnimated xSecondFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enEffect)) as SortedAnimated;
+                SortedAnimated xSecondFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enEffect));
                 Program.game._EntityMaster_AddWatcher(new Watchers.ScaleInRenderComponent(xSecondFire.xRenderComponent, 8, 0, 0, Watchers.ScaleInRenderComponent.DimensionToScale.Both, 1));
                 // Each flame fades over 15 ticks and starts roughly iExistTime-5 to iExistTime+14
                 // ticks in, so the flames fade out at staggered times.
@@ -340,14 +340,14 @@ namespace Behaviours
                 // spin at the same pace.
                 xOwner.xBaseStats.fBaseMoveSpeed = afParams[0];
                 xOwner.bSyncAnimationWithServer = false;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10);
+                xOwner.xRenderComponent.SwitchAnimation(10);
                 enCurrentAction = OrangeSlimeAI.Action.NormalAttack;
                 iCounter = 0;
             }
             else if (byInstructionID == 2)
             {
                 xOwner.bSyncAnimationWithServer = true;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)12);
+                xOwner.xRenderComponent.SwitchAnimation(12);
                 enCurrentAction = Action.Chillin;
             }
             else if (byInstructionID == 3)
@@ -367,7 +367,7 @@ namespace Behaviours
             if (xIns.xEvent.afAlterableValues[0] == 0)//Start Attack
             {
                 iCounter = 0;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)11);
+                xOwner.xRenderComponent.SwitchAnimation(11);
 
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 {
@@ -414,7 +414,7 @@ namespace Behaviours
             {
                 enCurrentAction = OrangeSlimeAI.Action.Chillin;
                 iCounter = 50;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)0);
+                xOwner.xRenderComponent.SwitchAnimation(0);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 3)//Start SawLoop
             {
@@ -497,11 +497,11 @@ namespace Behaviours
                 {
                     enCurrentAction = Action.Walkin;
                     v2RandMoveDir = Utility.Normalize((xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos));
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                    xOwner.xRenderComponent.SwitchAnimation(1);
                 }
                 if (fDistance < 100)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)10);
+                    xOwner.xRenderComponent.SwitchAnimation(10);
                     enCurrentAction = Action.NormalAttack;
                     // Attack speed drops with the number of slimes already attacking, cycling
                     // every three: 0 gives 1.6, 1 gives 1.4, 2 gives 1.2, 3 gives 1.6 again. This
@@ -516,7 +516,7 @@ namespace Behaviours
                         }
                     }
                     xOwner.xBaseStats.fBaseMoveSpeed = 1.6f - (iAttackingCount % 3) * 0.2f;
-                    SendClientInstruction(((byte)1), xOwner.xBaseStats.fBaseMoveSpeed);
+                    SendClientInstruction(1, xOwner.xBaseStats.fBaseMoveSpeed);
                 }
                 if (xPlayerLockedOnto == null)
                 {
@@ -527,7 +527,7 @@ namespace Behaviours
                         v2RandMoveDir = Utility.RandomizeVector2Direction(CAS.RandomInLogic);
                         enCurrentAction = Action.Walkin;
                         iCounter = 0;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                        xOwner.xRenderComponent.SwitchAnimation(1);
                     }
                     else
                     {
@@ -571,8 +571,8 @@ namespace Behaviours
                 {
                     enCurrentAction = Action.Chillin;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)12);
-                    SendClientInstruction(((byte)2));
+                    xOwner.xRenderComponent.SwitchAnimation(12);
+                    SendClientInstruction(2);
                     return;
                 }
                 if (xOwner.xRenderComponent.iActiveAnimation == 11)
@@ -616,8 +616,8 @@ namespace Behaviours
                         xAP.UnregisterCurrent();
                         enCurrentAction = Action.Chillin;
                         iCounter = 0;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)12);
-                        SendClientInstruction(((byte)2));
+                        xOwner.xRenderComponent.SwitchAnimation(12);
+                        SendClientInstruction(2);
                     }
                 }
             }

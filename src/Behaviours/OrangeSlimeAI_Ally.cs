@@ -115,7 +115,7 @@ namespace Behaviours
         {
             SortedAnimated xDeathAnim = null;
 
-            xDeathAnim = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeathOrange, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+            xDeathAnim = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeathOrange, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
             xDeathAnim.xRenderComponent.SetEffect(Program.game.dsxEffects["Desaturate"], 10);
             xDeathAnim.xRenderComponent.dsfFloatShaderParameters["Desaturation"] = 0.5f;

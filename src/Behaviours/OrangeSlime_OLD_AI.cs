@@ -108,7 +108,7 @@ namespace Behaviours {
                 // Particle speed ranges from 0.5 to 2.5. Lifetime ranges from 35 to 60 frames and
                 // uses the same fRand as the animation speed below, so longer-lived particles also
                 // animate faster.
-                SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, v2Dir * (0.5f + (float)Program.game.randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 xParticle.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 
                 (xParticle.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fRand * 0.6f;
@@ -128,7 +128,7 @@ namespace Behaviours {
                 // the client resumes at about the same moment as the server. For example, 12
                 // frames with a delay of 5 gives 12 - 3 = 9. The result is never below 1, because
                 // a 0 would never be decremented and animation movement would stay disabled.
-                iTimeUntilMoreMove = System.Math.Max(1, iTimeUntilMoreMove - (int)((float)CAS.ClientDelayInFrames * 0.6f));
+                iTimeUntilMoreMove = System.Math.Max(1, iTimeUntilMoreMove - (int)(CAS.ClientDelayInFrames * 0.6f));
 
                 Vector2 v2Pos = new Vector2(afParams[1], afParams[2]);
                 Vector2 v2SmoothPush = new Vector2(afParams[3], afParams[4]);
@@ -164,7 +164,7 @@ namespace Behaviours {
             }
             else if (!xBaseStats.PerfectGuardDeflectionActive) {
                 this.iTimeUntilMoreMove = 12;
-                SendClientInstruction((byte)1, (float)iTimeUntilMoreMove, 
+                SendClientInstruction(1, iTimeUntilMoreMove, 
                     this.xOwner.xTransform.v2Pos.X, this.xOwner.xTransform.v2Pos.Y, 
                     this.xOwner.xTransform.v2SmoothPush.X, this.xOwner.xTransform.v2SmoothPush.Y);
             }
@@ -199,7 +199,7 @@ namespace Behaviours {
         public void CreateFireEffect(Vector2 v2Pos, int iExistTime) {
             // This forwards the fire effect to clients before drawing it locally. On a client the
             // same call runs again when handling instruction 2.
-            this.SendClientInstruction((byte)2, v2Pos.X, v2Pos.Y, iExistTime);
+            this.SendClientInstruction(2, v2Pos.X, v2Pos.Y, iExistTime);
 
             float fMaxDist = 10;
 
@@ -212,7 +212,7 @@ namespace Behaviours {
 
                 Vector2 v2NewEffectPos = v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fMaxDist;
 
-                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2NewEffectPos, enEffect, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2NewEffectPos, enEffect, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
                 // Each flame fades out over 15 frames, starting between iExistTime - 5 and
                 // iExistTime + 14, so the flames do not all disappear at once.
@@ -250,7 +250,7 @@ namespace Behaviours {
             // frames 11 to 17, while movement is not frozen, and only every sixth tick. Clients
             // never spawn the cloud; the server sends the fire visuals to them through instruction
             // 2.
-            if (this.bIsElite && Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 4, 7) && Utility.IsWithinRange(this.xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame, 11, 17) && !this.xOwner.xRenderComponent.GetCurrentAnimation().bDisableAnimationMovement && this.iCounter % 6 == 1 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) {
+            if (this.bIsElite && Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 4, 7) && Utility.IsWithinRange(this.xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame, 11, 17) && !this.xOwner.xRenderComponent.GetCurrentAnimation().bDisableAnimationMovement && this.iCounter % 6 == 1 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) {
                 float fSpeed = 0, fSpeedMultiplier = 0;
                 // The cloud's lifetime grows with difficulty. For example, difficulty 2 gives 400
                 // + 120 = 520 frames.

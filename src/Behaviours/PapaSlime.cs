@@ -205,7 +205,7 @@ namespace Behaviours
                     ((SoG.SlimeBoss)xOwner).xSpinnerAttackPhase.xStats.v2AttackDirectionOverride = v2RandMoveDir;
 
                     if (bReUpdate)
-                        SendClientInstruction((byte)7, ((SoG.PlayerEntity)xPlayerLockedOnto).byPlayerNumberOnServer, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, iSpinCounter, iHitWithSpin);
+                        SendClientInstruction(7, ((SoG.PlayerEntity)xPlayerLockedOnto).byPlayerNumberOnServer, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, iSpinCounter, iHitWithSpin);
 
                 }
                 UpdateSpinAnimation();
@@ -289,7 +289,7 @@ namespace Behaviours
                             // mimic, or red in rogue-like mode, it drops to 0.25. A spin also
                             // needs 1400 frames since the last one. Because iCounterAtLastSaw
                             // starts at -900, the first spin can come after frame 500.
-                            if (!bHammerOnly && ((float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP) < fNextSpin && iCounterAtLastSaw + 1400 < iCounter)
+                            if (!bHammerOnly && (xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP) < fNextSpin && iCounterAtLastSaw + 1400 < iCounter)
                             {
                                 iCounterAtLastSaw = iCounter;
                                 fNextSpin = fNextSpin - 0.25f;
@@ -338,7 +338,7 @@ namespace Behaviours
                                     if(!bHammerOnly && iCounterAtLastSlimeSpawn - fTargetDistance < iCounter - (700 - liePlayers.Count * 100))
                                     {
                                         iCounterAtLastSlimeSpawn = iCounter;
-                                        xOwner.xRenderComponent.SwitchAnimation((ushort)11, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                                        xOwner.xRenderComponent.SwitchAnimation(11, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                                         iNextHardUpdate = 100;
                                         SendClientInstruction(9);
                                         return;
@@ -541,7 +541,7 @@ namespace Behaviours
             if (SoG.CAS.NetworkRole != SoG.NetworkHelperInterface.NetworkRole.Client)
                 SoG.DynamicEnvironment.iIDPool++;
             if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == SoG.NetworkHelperInterface.NetworkRole.Server)
-                SendClientInstruction((byte)6, v2Pos.X, v2Pos.Y, iID);
+                SendClientInstruction(6, v2Pos.X, v2Pos.Y, iID);
             
         }
 
@@ -573,7 +573,7 @@ namespace Behaviours
                 {
                     // Clients only switch the animation. The server enters the real attack.
                     if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == SoG.NetworkHelperInterface.NetworkRole.Client)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)3, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(3, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     else
                         SoG.Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 3);
 
@@ -582,7 +582,7 @@ namespace Behaviours
             xOwner.xRenderComponent.v2OffsetRenderPos.Y += -fCurrentVerticalSpeed;
             if (iTimeSinceJump <= iFramesInTheAir)
             {
-                float fJumpedProgress = (float)iTimeSinceJump / (float)iFramesInTheAir;
+                float fJumpedProgress = iTimeSinceJump / (float)iFramesInTheAir;
                 // Ground position moves linearly from origin to target. Height comes only from the
                 // render offset.
                 xOwner.xTransform.v2Pos = Vector2.Lerp(v2JumpOrigin, v2JumpTarget, fJumpedProgress);
@@ -624,7 +624,7 @@ namespace Behaviours
         /// </summary>
         public void SetJumpArc(Vector2 v2Target, float fVerticalSpeedFactor, int iFramesInAir)
         {
-            if ((int)enSlimeColor == 0 && !bSpawnedByMimic)
+            if (enSlimeColor == 0 && !bSpawnedByMimic)
             {
                 SoG.Program.game.xStateMaster.xGameOverControl.lsPreferredTips.Clear();
                 SoG.Program.game.xStateMaster.xGameOverControl.lsPreferredTips.Add("GameOverHintBGigaSlime01");
@@ -644,7 +644,7 @@ namespace Behaviours
 
             fCurrentVerticalSpeed = 3;
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
             xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.All, SoG.CollisionComponent.ColliderProperty.Flying);
 
@@ -655,7 +655,7 @@ namespace Behaviours
             {
                 // Parameter order must match instruction 0: factor, frames, origin X/Y, target
                 // X/Y, landing ID.
-                SendClientInstruction((byte)0, fVerticalSpeedFactor, iFramesInAir, v2JumpOrigin.X, v2JumpOrigin.Y, v2JumpTarget.X, v2JumpTarget.Y, iJumpLandDynamicID);
+                SendClientInstruction(0, fVerticalSpeedFactor, iFramesInAir, v2JumpOrigin.X, v2JumpOrigin.Y, v2JumpTarget.X, v2JumpTarget.Y, iJumpLandDynamicID);
             }
 
         }
@@ -666,7 +666,7 @@ namespace Behaviours
         /// </summary>
         public void BeginSpin()
         {
-            if ((int)enSlimeColor == 0 && !bSpawnedByMimic)
+            if (enSlimeColor == 0 && !bSpawnedByMimic)
             {
                 SoG.Program.game.xStateMaster.xGameOverControl.lsPreferredTips.Clear();
                 SoG.Program.game.xStateMaster.xGameOverControl.lsPreferredTips.Add("GameOverHintBGigaSlime04");
@@ -743,10 +743,10 @@ namespace Behaviours
                         xOwner.xRenderComponent.fAnimationTimeWarp = (iTargetFrames - iSpinCounter) / 120F * fTimeModulus + 0.5f;
                         // After a hit, speed is capped at 2 - iHitWithSpin/120 * 1.8. Right after
                         // a hit (120) that is 0.2, and at 60 it is 1.1.
-                        if (iHitWithSpin > 0 && (2 - ((float)iHitWithSpin / (float)120F) * 1.8f) < ((float)(iTargetFrames - iSpinCounter) / 120F * 2))
-                            xOwner.xBaseStats.fMovementSpeed = 2 - ((float)iHitWithSpin / (float)120F) * 1.8f;
+                        if (iHitWithSpin > 0 && (2 - (iHitWithSpin / (float)120F) * 1.8f) < ((iTargetFrames - iSpinCounter) / 120F * 2))
+                            xOwner.xBaseStats.fMovementSpeed = 2 - (iHitWithSpin / (float)120F) * 1.8f;
                         else
-                            xOwner.xBaseStats.fMovementSpeed = (float)(iTargetFrames - iSpinCounter) / 120F * 2;
+                            xOwner.xBaseStats.fMovementSpeed = (iTargetFrames - iSpinCounter) / 120F * 2;
                     }
                     else
                     {
@@ -775,11 +775,11 @@ namespace Behaviours
                 {
                     // Speed ramps from 0 at frame 30 to 2 at frame 160, unless the hit cap is
                     // lower. Once capped, the penalty eases by 1 each frame.
-                    if (iSpinCounter < 160 && ((float)(iSpinCounter - 30) / 130F * 2) < 2 - ((float)iHitWithSpin / (float)120F) * 1.8f)
-                        xOwner.xBaseStats.fMovementSpeed = (float)(iSpinCounter - 30) / 130F * 2;
+                    if (iSpinCounter < 160 && ((iSpinCounter - 30) / 130F * 2) < 2 - (iHitWithSpin / (float)120F) * 1.8f)
+                        xOwner.xBaseStats.fMovementSpeed = (iSpinCounter - 30) / 130F * 2;
                     else
                     {
-                        xOwner.xBaseStats.fMovementSpeed = 2 - ((float)iHitWithSpin / (float)120F) * 1.8f;
+                        xOwner.xBaseStats.fMovementSpeed = 2 - (iHitWithSpin / (float)120F) * 1.8f;
 
                         if (iHitWithSpin > 0)
                             iHitWithSpin--;
@@ -799,7 +799,7 @@ namespace Behaviours
 
             if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == SoG.NetworkHelperInterface.NetworkRole.Server)
             {
-                SendClientInstruction((byte)4, v2Loc.X, v2Loc.Y);
+                SendClientInstruction(4, v2Loc.X, v2Loc.Y);
             }
         }
 
@@ -966,7 +966,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 9)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)11, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(11, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 iNextHardUpdate = 100;
             }
         }
@@ -1164,7 +1164,7 @@ namespace Behaviours
             if (enSlimeColor == Color.Red)
                 enToUse = SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle;
 
-            SoG.SortedAnimated xVFX = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2BlatPos, enToUse, dir * (1 + (float)knark.NextDouble()), 35 + (int)(25 * fRan), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated;
+            SoG.SortedAnimated xVFX = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2BlatPos, enToUse, dir * (1 + (float)knark.NextDouble()), 35 + (int)(25 * fRan), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
             xVFX.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
             ((SoG.AnimatedRenderComponent)xVFX.xRenderComponent).fAnimationTimeWarp = 0.7f + (fRan * 0.6f);
         }
@@ -1204,7 +1204,7 @@ namespace Behaviours
             // Otherwise the full death animation plays.
             if (bSpawnedByMimic || bHammerOnly)
             {
-                SoG.Program.game._EffectMaster_AddEffect(new SoG.VFX_GenericGhostImage(xOwner.xTransform.v2Pos, (SoG.RenderComponent)xOwner.xRenderComponent, 0.01f, 1, 0));
+                SoG.Program.game._EffectMaster_AddEffect(new SoG.VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, 0.01f, 1, 0));
 
                 xOwner.bToBeDestroyed = true;
 
@@ -1270,7 +1270,7 @@ namespace Behaviours
                 if (enSlimeColor == Color.Red)
                     enToUse = SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle;
 
-                SoG.SortedAnimated xVFX = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Loc, enToUse, dir * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRan), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated;
+                SoG.SortedAnimated xVFX = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Loc, enToUse, dir * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fRan), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
                 xVFX.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 ((SoG.AnimatedRenderComponent)xVFX.xRenderComponent).fAnimationTimeWarp = 0.7f + (fRan * 0.6f);
             }

@@ -93,7 +93,7 @@ namespace Behaviours
             // Otherwise the bunny will behave aggressively for couple of ms
             iNextHardUpdate = 0;
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)xPlayerOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(xPlayerOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
             #endregion
 
@@ -291,7 +291,7 @@ namespace Behaviours
                                 float fCache = xOwner.xRenderComponent.fPassedTicks;
                                 if (xOwner.xRenderComponent.iActiveAnimation < 4) // If idle, choose beginning of a run
                                     fCache = 0;
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(byNewAnimDir), SoG.Animation.CancelOptions.UseAnimationDefault);
+                                xOwner.xRenderComponent.SwitchAnimation(byNewAnimDir, SoG.Animation.CancelOptions.UseAnimationDefault);
                                 xOwner.xRenderComponent.fPassedTicks = fCache;
                             }
 
@@ -300,7 +300,7 @@ namespace Behaviours
                         else
                         {
                             v2RandMoveDir = Vector2.Zero;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
                             bFollow = false;
 
                             iStuckCounter = 0;
@@ -343,7 +343,7 @@ namespace Behaviours
 
                         // Handle animations
                         byte byNewAnimDir = (byte)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir) + 0x04);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(byNewAnimDir), SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(byNewAnimDir, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
                         bFollow = true;
                     }
@@ -352,7 +352,7 @@ namespace Behaviours
                         iNextHardUpdate = (xRand.Next(4) * 40 + 40);
 
                         v2RandMoveDir = Vector2.Zero;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                         bFollow = false;
 
                         iStuckCounter = 0;
@@ -382,7 +382,7 @@ namespace Behaviours
                 moveDir *= fMultiplier;
 
                 Kill(moveDir);
-                this.SendClientInstruction((byte)2, moveDir.X, moveDir.Y);
+                this.SendClientInstruction(2, moveDir.X, moveDir.Y);
             }
         }
 
@@ -401,9 +401,9 @@ namespace Behaviours
 
             // Handle animations - dying
             if (v2FlyDir.X < 0)
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10002, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10002, Animation.CancelOptions.IgnoreIfPlaying);
             else
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10003, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10003, Animation.CancelOptions.IgnoreIfPlaying);
 
             xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement,
@@ -428,7 +428,7 @@ namespace Behaviours
             // The instruction is sent only the first time aggro is raised, so repeated hits do not
             // resend it.
             if (bSpeedBoost == false)
-                SendClientInstruction((byte)1);
+                SendClientInstruction(1);
 
             bSpeedBoost = true;
             xOwner.xBaseStats.fMovementSpeed = 1.8f;

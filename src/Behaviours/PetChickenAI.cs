@@ -267,7 +267,7 @@ namespace Behaviours
                                 // When coming from an idle animation (below 2), the walk starts
                                 // from tick 0 instead of carrying over the idle timing.
                                 if (xOwner.xRenderComponent.iActiveAnimation < 2) { fPrevTicks = 0; }
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)byDirection, Animation.CancelOptions.UseAnimationDefault);
+                                xOwner.xRenderComponent.SwitchAnimation(byDirection, Animation.CancelOptions.UseAnimationDefault);
                                 xOwner.xRenderComponent.fPassedTicks = fPrevTicks;
                             }
                             this.bFollow = true;
@@ -279,7 +279,7 @@ namespace Behaviours
                         {
                             // If the pet is still on a walk animation, it finishes the stride
                             // first and its random idle choice is skipped.
-                            if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 2, 3))
+                            if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 2, 3))
                             {
                                 this.bPrepareStop = true;
                             }
@@ -295,7 +295,7 @@ namespace Behaviours
                                     this.iNextHardUpdate = 36;
                                     byte eg = 4;
                                     if (xLogicRandom.Next(2) == 1) { eg = 5; }
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)eg, Animation.CancelOptions.UseAnimationDefault);
+                                    xOwner.xRenderComponent.SwitchAnimation(eg, Animation.CancelOptions.UseAnimationDefault);
                                 }
                             }
                             
@@ -329,7 +329,7 @@ namespace Behaviours
                         v2RandMoveDir = v2RandMoveDir.SafeNormalized();
                         byte byAni = 2;
                         if (v2RandMoveDir.X < 0) { byAni = 3; }
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)byAni, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(byAni, Animation.CancelOptions.UseAnimationDefault);
                     }
 
                     else if (xLogicRandom.Next(16) == 1)
@@ -337,7 +337,7 @@ namespace Behaviours
                         this.iNextHardUpdate = 36;
                         byte eg = 4;
                         if (xLogicRandom.Next(2) == 1) { eg = 5; }
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)eg, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(eg, Animation.CancelOptions.UseAnimationDefault);
                     }
                     else
                     {
@@ -346,7 +346,7 @@ namespace Behaviours
                         byte eg = 0;
 
                         if (xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection == 3) { eg = 1; }
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)eg, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(eg, Animation.CancelOptions.UseAnimationDefault);
                     }
                 }
             }
@@ -368,7 +368,7 @@ namespace Behaviours
                 if (fPower > 1.5f) { fPower = 1.5f; }
                 v2Dir *= fPower;
                 this.Kill(v2Dir);
-                SendClientInstruction((byte)2, v2Dir.X, v2Dir.Y);
+                SendClientInstruction(2, v2Dir.X, v2Dir.Y);
             }
             
         }
@@ -382,11 +382,11 @@ namespace Behaviours
             this.iNextHardUpdate = 20000;
             if (v2FlyDir.X < 0)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10002,Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10002, Animation.CancelOptions.IgnoreIfPlaying);
             }
             else
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)10003, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(10003, Animation.CancelOptions.IgnoreIfPlaying);
             }
             this.xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             this.xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);

@@ -127,7 +127,7 @@ namespace Behaviours
             xOwner.xCollisionComponent.ChangeColliderLayer(xPlayerOwner.xCollisionComponent.ibitCurrentColliderLayer);
 
             iNextHardUpdate = 0;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)xPlayerOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(xPlayerOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
 
             // Instruction 0 makes clients run this same teleport. InstructionsFromServer calls
             // TeleportToOwner, so a client running it sends instruction 0 again.

@@ -95,7 +95,7 @@ namespace Behaviours
             this.xOwner.xRenderComponent.fVirtualHeight = this.xPlayerOwner.xRenderComponent.fVirtualHeight;
             this.xOwner.xCollisionComponent.ChangeColliderLayer(this.xPlayerOwner.xCollisionComponent.ibitCurrentColliderLayer);
             this.iNextHardUpdate = 0;
-            this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xPlayerOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            this.xOwner.xRenderComponent.SwitchAnimation(xPlayerOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
             this.v2RandMoveDir = Vector2.Zero;
             // Instruction 0 makes each client run the same teleport through
             // InstructionsFromServer.
@@ -187,7 +187,7 @@ namespace Behaviours
                             }
                             this.v2RandMoveDir.Normalize();
                             byte xDirection = Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2RandMoveDir);
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)xDirection, Animation.CancelOptions.RestartIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(xDirection, Animation.CancelOptions.RestartIfPlaying);
                             this.bFollow = true;
                         }
                         else
@@ -197,7 +197,7 @@ namespace Behaviours
                             // counted as stuck.
                             this.iNextHardUpdate = 33;
                             this.v2RandMoveDir = Vector2.Zero;
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
                             this.bFollow = false;
                             this.iStuckCounter = 0;
                         }
@@ -224,7 +224,7 @@ namespace Behaviours
                     }
                     this.v2RandMoveDir.Normalize();
                     byte xDirection2 = Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2RandMoveDir);
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)xDirection2, Animation.CancelOptions.RestartIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(xDirection2, Animation.CancelOptions.RestartIfPlaying);
                     this.bFollow = true;
                 }
                 else

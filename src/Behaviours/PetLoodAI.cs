@@ -106,7 +106,7 @@ namespace Behaviours
             // finishing a stale timer.
             iNextHardUpdate = 0;
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)xPlayerOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(xPlayerOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
             SendClientInstruction(0);
         }
         
@@ -127,9 +127,9 @@ namespace Behaviours
             {
                 xOwner.xTransform.v2Pos += xOwner.xBaseStats.fMovementSpeed * v2RandMoveDir;
                 byte byDir = 1;
-                if (v2RandMoveDir.X > 0) byDir = (byte)1;
-                else byDir = (byte)3;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying);
+                if (v2RandMoveDir.X > 0) byDir = 1;
+                else byDir = 3;
+                xOwner.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.IgnoreIfPlaying);
             }
 
             // Zero marks an unset last position; without seeding it, the first stuck check would
@@ -142,7 +142,7 @@ namespace Behaviours
             if (bEquipped)
             {
                 #region Follow Godmode
-                IEntity xTarget = (IEntity)xPlayerOwner;
+                IEntity xTarget = xPlayerOwner;
                 float fDistance = Vector2.Distance(xOwner.xTransform.v2Pos, xTarget.xTransform.v2Pos);
                 // Stuck and distance checks run every 5th update only, so 15 stuck checks span
                 // about 75 updates.
@@ -247,7 +247,7 @@ namespace Behaviours
                 if (xOwner.xRenderComponent.GetCurrentAnimation().bIsMoveCancellable)
                 {
                     Vector2 v2DirectionToFace = v2ExpectedDirection;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2DirectionToFace), Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2DirectionToFace), Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 xOwner.xTransform.v2ServerPos = xOwner.xTransform.v2Pos;
@@ -283,9 +283,9 @@ namespace Behaviours
                     if (v2RandMoveDir == Vector2.Zero) v2RandMoveDir = new Vector2(1, 0);
                     v2RandMoveDir.Normalize();
                     byte byDir = 0;
-                    if (v2RandMoveDir.X > 0) byDir = (byte)1;
-                    else byDir = (byte)3;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying);
+                    if (v2RandMoveDir.X > 0) byDir = 1;
+                    else byDir = 3;
+                    xOwner.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.IgnoreIfPlaying);
                     bFollow = true;
                 }
 
@@ -293,7 +293,7 @@ namespace Behaviours
                 {
                     iNextHardUpdate = rand.Next(4) * 40 + 40;
                     v2RandMoveDir = Vector2.Zero;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                     bFollow = false;
                     iStuckCounter = 0;
                 }

@@ -87,7 +87,7 @@ namespace Behaviours
             // Zero forces a new decision on the next update instead of carrying on with the old
             // hop direction.
             iNextHardUpdate = 0;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
             SendClientInstruction(0);
         }
 
@@ -187,7 +187,7 @@ namespace Behaviours
                                 v2RandMoveDir = new Vector2(1, 0);
                             }
                             v2RandMoveDir.Normalize();
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                             bFollow = true;
                         }
                         else
@@ -195,7 +195,7 @@ namespace Behaviours
                             // Close enough: stand idle and clear the stuck count so idling is
                             // never taken for being stuck.
                             v2RandMoveDir = Vector2.Zero;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.UseAnimationDefault);
                             bFollow = false;
                             iStuckCounter = 0;
                         }
@@ -225,14 +225,14 @@ namespace Behaviours
                             v2RandMoveDir = new Vector2(1, 0);
                         }
                         v2RandMoveDir.Normalize();
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                         bFollow = true;
                     }
                     else
                     {
                         iNextHardUpdate = (r.Next(4) * 40 + 40);
                         v2RandMoveDir = Vector2.Zero;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                         bFollow = false;
                         iStuckCounter = 0;
                     }

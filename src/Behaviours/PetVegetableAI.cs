@@ -91,7 +91,7 @@ namespace Behaviours
             xOwner.xCollisionComponent.ChangeColliderLayer(xPlayerOwner.xCollisionComponent.ibitCurrentColliderLayer);
             this.iNextHardUpdate = 0;
 
-            this.xOwner.xRenderComponent.SwitchAnimation((ushort)(xPlayerOwner.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying);
+            this.xOwner.xRenderComponent.SwitchAnimation(xPlayerOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
             this.v2RandMoveDir = Vector2.Zero;
             this.SendClientInstruction(0);
         }
@@ -183,14 +183,14 @@ namespace Behaviours
                             if (v2RandMoveDir == Vector2.Zero) { v2RandMoveDir = new Vector2(1f, 0f); }
                             v2RandMoveDir.Normalize();
                             byte eg = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)eg, Animation.CancelOptions.RestartIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(eg, Animation.CancelOptions.RestartIfPlaying);
                             this.bFollow = true;
                         }
                         else
                         {
                             this.iNextHardUpdate = 33;
                             this.v2RandMoveDir = Vector2.Zero;
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
                             bFollow = false;
                             this.iStuckCounter = 0;
                         }
@@ -223,7 +223,7 @@ namespace Behaviours
                         if (v2RandMoveDir == Vector2.Zero) { v2RandMoveDir = new Vector2(1f, 0f); }
                         v2RandMoveDir.Normalize();
                         byte eg = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)eg, Animation.CancelOptions.RestartIfPlaying);
+                        this.xOwner.xRenderComponent.SwitchAnimation(eg, Animation.CancelOptions.RestartIfPlaying);
                         this.bFollow = true;
                     }
                     else
@@ -270,7 +270,7 @@ namespace Behaviours
                 v2Dir *= fPower;
                 // Unlike the chicken pet, the server only sends the knockback here and runs no
                 // local death handling.
-                this.SendClientInstruction((byte)2, v2Dir.X, v2Dir.Y);
+                this.SendClientInstruction(2, v2Dir.X, v2Dir.Y);
             }
             
         }

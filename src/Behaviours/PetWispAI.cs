@@ -165,7 +165,7 @@ namespace Behaviours
             {
                 // Linear progress from 0 to 1. For example, frame 5 of a 10-frame move puts the
                 // wisp at the halfway point. A move time of 0 would divide by zero.
-                float iPercentage = ((float)this.iCounter / (float)this.iMovetime);
+                float iPercentage = (iCounter / (float)this.iMovetime);
 
                 this.xOwner.xTransform.v2Pos = Microsoft.Xna.Framework.Vector2.Lerp(this.v2MoveOrigin, this.v2MoveTarget, iPercentage);
                 this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = Microsoft.Xna.Framework.MathHelper.Lerp(fYOffset_Origin, fYOffset_Target, iPercentage);

@@ -120,13 +120,13 @@ namespace Behaviours
             if (this.xOwner.byAnimationDirection != 3)
             {
                 this.xOwner.xRenderComponent.SwitchAnimation(
-                    (ushort)100, 
+                    100, 
                     Animation.CancelOptions.IgnoreIfPlaying);
             }
             else
             {
                 this.xOwner.xRenderComponent.SwitchAnimation(
-                    (ushort)101, 
+                    101, 
                     Animation.CancelOptions.IgnoreIfPlaying);
             }
             // Quick death fades out over 60 frames in OnUpdate's ExplodingDeath branch.
@@ -170,7 +170,7 @@ namespace Behaviours
         /// </summary>
         public override void ScaleForMultiplayer(int iNumberOfPlayers)
         {
-            this.xOwner.xBaseStats.iBaseMaxHP = (int)((float)this.xOwner.xBaseStats.iMaxHP * (0.4f + 0.6f * iNumberOfPlayers));
+            this.xOwner.xBaseStats.iBaseMaxHP = (int)(xOwner.xBaseStats.iMaxHP * (0.4f + 0.6f * iNumberOfPlayers));
             this.xOwner.xBaseStats.iHP = this.xOwner.xBaseStats.iMaxHP;
         }
 
@@ -240,8 +240,8 @@ namespace Behaviours
             {
                 this.SendClientInstruction(
                     1, 
-                    this.bActive ? 1f : 0f, 
-                    (float)this.xOwner.xBaseStats.iHP, 
+                    this.bActive ? 1f : 0f,
+                    xOwner.xBaseStats.iHP, 
                     this.xOwner.xTransform.v2Pos.X, 
                     this.xOwner.xTransform.v2Pos.Y);
             }
@@ -260,9 +260,9 @@ namespace Behaviours
             if (xAtPhase.xStats.sAttackHandle == "SupahPhase")
             {
                 this.enCurrentAction = PhasemanAI.PhasemanAction.Stunned;
-                this.iNextHardUpdate = (int)(440 - Program.GetTheGame()._Enemy_GetDifficultyModifier() * 20);
+                this.iNextHardUpdate = 440 - Program.GetTheGame()._Enemy_GetDifficultyModifier() * 20;
                 this.xOwner.xRenderComponent.SwitchAnimation(
-                    (ushort)((int)(20 + this.xOwner.byAnimationDirection)), 
+                    (ushort)(20 + this.xOwner.byAnimationDirection), 
                     Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
@@ -321,8 +321,7 @@ namespace Behaviours
                                     this.xOwner.xTransform.v2Pos + new Vector2(3f, 8f), 
                                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanGreenShotCharge, 
                                     RenderMaster.SubRenderLayer.Unregistered, 
-                                    Level.WorldRegion.NotLoaded)) as
-                            SortedAnimated;
+                                    Level.WorldRegion.NotLoaded));
                         return;
                     }
                     if (xIns.xEvent.afAlterableValues[1] == 1f)
@@ -406,7 +405,7 @@ namespace Behaviours
             // division would. Segments -4 to -2 draw nothing. Segment -1 runs from the boss to the
             // first point. The last segment (Count - 1) runs from the final point back to the
             // boss.
-            int iSegment = (int)Math.Floor((float)(this.iCounter - effectTime * 4) / (float)effectTime);
+            int iSegment = (int)Math.Floor((this.iCounter - effectTime * 4) / (float)effectTime);
             if (iSegment >= -1 && iSegment < this.llv2ZapTargets[this.iZapTargetTemplate].Count)
             {
                 Vector2 v2From;
@@ -485,7 +484,7 @@ namespace Behaviours
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
                         this.xOwner.xRenderComponent.SwitchAnimation(
-                            (ushort)54, 
+                            54, 
                             Animation.CancelOptions.IgnoreIfPlaying);
                         this.v2PhaseTarget = this.llv2ZapTargets[this.iZapTargetTemplate][0];
                         // The dash moves along v2RandMoveDir in OnUpdate. The first leg heads to
@@ -516,7 +515,7 @@ namespace Behaviours
                 if (this.xOwner.xRenderComponent.iActiveAnimation >= 30)
                 {
                     this.xOwner.xRenderComponent.SwitchAnimation(
-                        (ushort)((int)(40 + this.xOwner.byAnimationDirection)), 
+                        (ushort)(40 + this.xOwner.byAnimationDirection), 
                         Animation.CancelOptions.IgnoreIfPlaying);
                     return;
                 }
@@ -530,7 +529,7 @@ namespace Behaviours
                         Utility.AnimationDirectionToVector2(this.xOwner.byAnimationDirection);
                     float fDegree = Utility.Vector2ToRadians(v2MyDirection);
                     this.xOwner.xRenderComponent.SwitchAnimation(
-                        (ushort)((int)(36 + this.xOwner.byAnimationDirection)), 
+                        (ushort)(36 + this.xOwner.byAnimationDirection), 
                         Animation.CancelOptions.IgnoreIfPlaying);
                     // The sweep covers half a circle, from behind the facing to the facing. Frames
                     // 0–59 of each 120 sweep one way and frames 60–119 the other way. Frames
@@ -598,7 +597,7 @@ namespace Behaviours
                             0.98f, 
                             120);
                         this.xOwner.xRenderComponent.SwitchAnimation(
-                            (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                            (ushort)(44 + this.xOwner.byAnimationDirection), 
                             Animation.CancelOptions.RestartIfPlaying);
                     }
                     if (this.iCounter == 50)
@@ -610,7 +609,7 @@ namespace Behaviours
                             0.98f, 
                             120);
                         this.xOwner.xRenderComponent.SwitchAnimation(
-                            (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                            (ushort)(44 + this.xOwner.byAnimationDirection), 
                             Animation.CancelOptions.RestartIfPlaying);
                     }
                     if (this.iCounter == 80)
@@ -622,7 +621,7 @@ namespace Behaviours
                             0.98f, 
                             120);
                         this.xOwner.xRenderComponent.SwitchAnimation(
-                            (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                            (ushort)(44 + this.xOwner.byAnimationDirection), 
                             Animation.CancelOptions.RestartIfPlaying);
                     }
                     if (this.iCounter == 110)
@@ -634,7 +633,7 @@ namespace Behaviours
                             0.98f, 
                             120);
                         this.xOwner.xRenderComponent.SwitchAnimation(
-                            (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                            (ushort)(44 + this.xOwner.byAnimationDirection), 
                             Animation.CancelOptions.RestartIfPlaying);
                     }
                     if (GameSessionData.iBaseDifficulty > 0)
@@ -648,7 +647,7 @@ namespace Behaviours
                                 0.98f, 
                                 120);
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                                (ushort)(44 + this.xOwner.byAnimationDirection), 
                                 Animation.CancelOptions.RestartIfPlaying);
                         }
                         if (this.iCounter == 65)
@@ -660,7 +659,7 @@ namespace Behaviours
                                 0.98f, 
                                 120);
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                                (ushort)(44 + this.xOwner.byAnimationDirection), 
                                 Animation.CancelOptions.RestartIfPlaying);
                         }
                         if (this.iCounter == 95)
@@ -672,7 +671,7 @@ namespace Behaviours
                                 0.98f, 
                                 120);
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                                (ushort)(44 + this.xOwner.byAnimationDirection), 
                                 Animation.CancelOptions.RestartIfPlaying);
                         }
                         if (this.iCounter == 125)
@@ -684,7 +683,7 @@ namespace Behaviours
                                 0.98f, 
                                 120);
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)((int)(44 + this.xOwner.byAnimationDirection)), 
+                                (ushort)(44 + this.xOwner.byAnimationDirection), 
                                 Animation.CancelOptions.RestartIfPlaying);
                         }
                     }
@@ -692,7 +691,7 @@ namespace Behaviours
                     if (this.iCounter == 150)
                     {
                         this.xOwner.xRenderComponent.SwitchAnimation(
-                            (ushort)((int)(40 + this.xOwner.byAnimationDirection)), 
+                            (ushort)(40 + this.xOwner.byAnimationDirection), 
                             Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
@@ -811,7 +810,7 @@ namespace Behaviours
                         {
                             this.enCurrentAction = PhasemanAI.PhasemanAction.Phasing;
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)4, 
+                                4, 
                                 Animation.CancelOptions.UseAnimationDefault);
                             this.v2PhaseTarget = new Vector2(1014f, 248f);
                             if (CAS.CurrentZone == Level.ZoneEnum.EvergrindArena01)
@@ -824,7 +823,7 @@ namespace Behaviours
                         {
                             this.enCurrentAction = PhasemanAI.PhasemanAction.Phasing;
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)7, 
+                                7, 
                                 Animation.CancelOptions.UseAnimationDefault);
                             this.v2PhaseTarget = new Vector2(833f, 354f);
                             if (CAS.CurrentZone == Level.ZoneEnum.EvergrindArena01)
@@ -837,7 +836,7 @@ namespace Behaviours
                         {
                             this.enCurrentAction = PhasemanAI.PhasemanAction.Phasing;
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)5, 
+                                5, 
                                 Animation.CancelOptions.UseAnimationDefault);
                             this.v2PhaseTarget = new Vector2(1212f, 354f);
                             if (CAS.CurrentZone == Level.ZoneEnum.EvergrindArena01)
@@ -850,7 +849,7 @@ namespace Behaviours
                         {
                             this.enCurrentAction = PhasemanAI.PhasemanAction.Phasing;
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)7, 
+                                7, 
                                 Animation.CancelOptions.UseAnimationDefault);
                             this.v2PhaseTarget = new Vector2(1014f, 351f);
                             if (CAS.CurrentZone == Level.ZoneEnum.EvergrindArena01)
@@ -872,7 +871,7 @@ namespace Behaviours
                         {
                             this.enCurrentAction = PhasemanAI.PhasemanAction.FiringStunBullet;
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)18, 
+                                18, 
                                 Animation.CancelOptions.IgnoreIfPlaying);
                             this.bReadyToFire = false;
                             this.bSpecialShotBlocked = false;
@@ -882,14 +881,14 @@ namespace Behaviours
                             this.enCurrentAction = PhasemanAI.PhasemanAction.PreparingZapZapZaaam;
                             this.bReadyToFire = false;
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)50, 
+                                50, 
                                 Animation.CancelOptions.IgnoreIfPlaying);
                             this.iCounter = 0;
                             this.iZapTargetProgress = 0;
                             // The host picks the template and sends its index, so clients preview
                             // the same route.
                             this.iZapTargetTemplate = Program.game.randomInLogic.Next(this.llv2ZapTargets.Count);
-                            this.SendClientInstruction((byte)0, (float)this.iZapTargetTemplate);
+                            this.SendClientInstruction(0, iZapTargetTemplate);
                         }
                         else
                         {
@@ -909,7 +908,7 @@ namespace Behaviours
                                 this.enCurrentAction = PhasemanAI.PhasemanAction.FiringNormalBullets;
                             }
                             this.xOwner.xRenderComponent.SwitchAnimation(
-                                (ushort)((int)(32 + byDirection)), 
+                                (ushort)(32 + byDirection), 
                                 Animation.CancelOptions.IgnoreIfPlaying);
                             this.iCounter = 0;
                             // The pattern alternates between attacks. It starts as Badoom, so the
@@ -918,7 +917,7 @@ namespace Behaviours
                             if (this.enPattern == PhasemanAI.BulletMosOfDos.Badoom)
                             {
                                 this.enPattern = PhasemanAI.BulletMosOfDos.Wave;
-                                this.SendClientInstruction((byte)2, (float)this.iWavePatternIDStart);
+                                this.SendClientInstruction(2, iWavePatternIDStart);
                             }
                             else
                             {
@@ -936,7 +935,7 @@ namespace Behaviours
                 // While a phase-travel animation (8–11) plays, the boss leaves ghost images every
                 // 3 frames. It also sprays random bullets every 2 frames: one at a time, or four
                 // on harder difficulty.
-                if (Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 8, 11))
+                if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11))
                 {
                     if (this.iCounter % 3 == 0)
                     {
@@ -966,11 +965,11 @@ namespace Behaviours
                     // landing animation.
                     byte angle = (byte)((this.xOwner.byAnimationDirection + 2) % 4);
                     this.xOwner.xRenderComponent.SwitchAnimation(
-                        (ushort)((int)(12 + angle)), 
+                        (ushort)(12 + angle), 
                         Animation.CancelOptions.UseAnimationDefault);
                     // Pause before attacking: 160 frames minus 20 per base difficulty. For
                     // example, difficulty 2 gives 120.
-                    this.iNextHardUpdate = (int)(160 - GameSessionData.iBaseDifficulty * 20);
+                    this.iNextHardUpdate = 160 - GameSessionData.iBaseDifficulty * 20;
                     this.enCurrentAction = PhasemanAI.PhasemanAction.Chillin;
                     this.bHasFiredThisRound = false;
                 }
@@ -984,7 +983,7 @@ namespace Behaviours
                 }
                 // The stun attack ends once the idle animations (0–3) are back. The pause is 220
                 // frames, or 100 if the shot was blocked.
-                if (Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 0, 3))
+                if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 0, 3))
                 {
                     this.enCurrentAction = PhasemanAI.PhasemanAction.Chillin;
                     this.iNextHardUpdate = 220;
@@ -1002,7 +1001,7 @@ namespace Behaviours
             {
                 bool bPhaseFinished2 =
                     Vector2.Distance(this.xOwner.xTransform.v2Pos, this.v2PhaseTarget) < 10f;
-                if (Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 8, 11))
+                if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11))
                 {
                     if (this.iCounter % 3 == 0)
                     {
@@ -1047,9 +1046,9 @@ namespace Behaviours
                     if (this.iZapTargetProgress > this.llv2ZapTargets[this.iZapTargetTemplate].Count)
                     {
                         this.xOwner.xRenderComponent.SwitchAnimation(
-                            (ushort)14, 
+                            14, 
                             Animation.CancelOptions.UseAnimationDefault);
-                        this.iNextHardUpdate = (int)(160 - GameSessionData.iBaseDifficulty * 20);
+                        this.iNextHardUpdate = 160 - GameSessionData.iBaseDifficulty * 20;
                         this.enCurrentAction = PhasemanAI.PhasemanAction.Chillin;
                         // Marked as fired, so the next Chillin timeout phases from the centre to
                         // the top.
@@ -1070,7 +1069,7 @@ namespace Behaviours
             {
                 this.iNextHardUpdate = 60;
                 this.xOwner.xRenderComponent.SwitchAnimation(
-                    (ushort)((int)(28 + this.xOwner.byAnimationDirection)), 
+                    (ushort)(28 + this.xOwner.byAnimationDirection), 
                     Animation.CancelOptions.UseAnimationDefault);
                 this.enCurrentAction = PhasemanAI.PhasemanAction.Chillin;
             }
@@ -1101,8 +1100,8 @@ namespace Behaviours
                     this.xOwner, 
                     this.xOwner.xTransform.v2Pos + new Vector2(5f, 14f), 
                     true, 
-                    fVelocity, 
-                    (float)iSurviveTime, 
+                    fVelocity,
+                    iSurviveTime, 
                     v2Direction.X, 
                     v2Direction.Y);
             newMessage.bSendNetworkUpdates = false;
@@ -1123,7 +1122,7 @@ namespace Behaviours
             newMessage.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
             newMessage.iDestroyAt = iSurviveTime;
             newMessage.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
-            newMessage.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            newMessage.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         /// <summary>
@@ -1175,8 +1174,8 @@ namespace Behaviours
                             fVelocity, 
                             fAcceleration, 
                             v2Direction.X, 
-                            v2Direction.Y, 
-                            (float)iSurviveTime, 
+                            v2Direction.Y,
+                            iSurviveTime, 
                             1f);
             }
             else
@@ -1229,7 +1228,7 @@ namespace Behaviours
             newMessage.fAcceleration = fAcceleration;
             newMessage.recOnlyActivateWithin = this.recActivateBulletsInside;
             newMessage.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
-            newMessage.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            newMessage.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         /// <summary>
@@ -1271,8 +1270,8 @@ namespace Behaviours
                         this.xOwner.xTransform.v2Pos + v2Summon, 
                         true, 
                         fVelocity, 
-                        fAcceleration, 
-                        (float)iSurviveTime, 
+                        fAcceleration,
+                        iSurviveTime, 
                         1f, 
                         v2Direction.X, 
                         v2Direction.Y);
@@ -1296,7 +1295,7 @@ namespace Behaviours
             newMessage.fAcceleration = fAcceleration;
             newMessage.recOnlyActivateWithin = this.recActivateBulletsInside;
             newMessage.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
-            newMessage.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            newMessage.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         public float fAggroDistance = 250f;

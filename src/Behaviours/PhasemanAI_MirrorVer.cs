@@ -337,7 +337,7 @@ namespace Behaviours
 			if ( enCurrentAction == Action.Phasing_Prepare ) {
 				// Animations 8 to 11 follow the prepare animation; once one plays the boss becomes
 				// intangible and starts moving.
-				if ( Utility.IsWithinRange( (int)this.xOwner.xRenderComponent.iActiveAnimation, 8, 11 ) ) {
+				if ( Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11 ) ) {
 					enCurrentAction = Action.Phasing_Going;
 					this.xOwner.xCollisionComponent.DeactivateGroup( CollisionComponent.ColliderGroup.All );
 				}
@@ -376,7 +376,7 @@ namespace Behaviours
 			}else if ( enCurrentAction == Action.GenericBulletBlast_Shooting ) {
 				int iWaitTime = 18;
 				int iDelay = 5;
-				float fSlice = (float)Math.PI / (float)iWaitTime;
+				float fSlice = (float)Math.PI / iWaitTime;
 				if ( iCounter >= iDelay ) {
 					this.xOwner.xRenderComponent.SwitchAnimation( (ushort)( 36 + this.xOwner.byAnimationDirection ) );
 					int iBulletAngle = this.iBulletsFired % iWaitTime;
@@ -594,9 +594,9 @@ namespace Behaviours
 					for ( int i = 0; i < iSpeed; i += 5 ) {
 						Vector2 v2AnimationPos = this.xOwner.xTransform.v2Pos + new Vector2( i, 0 );
 						if ( this.recHomeRectangle.Contains( Utility.Vector2ToPoint( v2AnimationPos ) ) ) {
-							_Effect_MovingAnimated xAnim = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2AnimationPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_LivingPuzzleBlock_ShockwaveBlast, new Vector2( 0, -1 ) * 5, 100, 0, 0.92f, RenderMaster.SubRenderLayer.Unregistered ) );
+							_Effect_MovingAnimated xAnim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2AnimationPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_LivingPuzzleBlock_ShockwaveBlast, new Vector2(0, -1) * 5, 100, 0, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
 							xAnim.xRenderComponent.fScale = fSize;
-							xAnim = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2AnimationPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_LivingPuzzleBlock_ShockwaveBlast, new Vector2( 0, 1 ) * 5, 100, 0, 0.92f, RenderMaster.SubRenderLayer.Unregistered ) );
+							xAnim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2AnimationPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_LivingPuzzleBlock_ShockwaveBlast, new Vector2(0, 1) * 5, 100, 0, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
 							xAnim.xRenderComponent.fScale = fSize;
 						}
 					}
@@ -660,7 +660,7 @@ namespace Behaviours
 						v2Add.X *= -1;
 					Vector2 v2WorldPos = xOwner.xTransform.v2Pos + v2Add;
 					Vector2 v2AwayDir = Utility.RandomizeVector2Direction( CAS.RandomInVisual );
-					float fD = (float)( 20 + CAS.RandomInVisual.Next( 20 ) );
+					float fD = 20 + CAS.RandomInVisual.Next(20);
 					if ( iCounter % 4 == 0 )
 						Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2WorldPos - v2AwayDir * fD, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleMedium, v2AwayDir * (fD / 20f), 50 ) );
 				}
@@ -676,7 +676,7 @@ namespace Behaviours
 						v2Add.X *= -1;
 					Vector2 v2WorldPos = xOwner.xTransform.v2Pos + v2Add;
 					Vector2 v2AwayDir = Utility.RandomizeVector2Direction( CAS.RandomInVisual );
-					float fD = (float)( 20 + CAS.RandomInVisual.Next( 20 ) );
+					float fD = 20 + CAS.RandomInVisual.Next(20);
 					if ( iCounter % 4 == 2 )
 						Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2WorldPos - v2AwayDir * fD, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, v2AwayDir * (fD / 20f), 50 ) );
 				}
@@ -711,7 +711,7 @@ namespace Behaviours
 			if ( !bInstaBall ) {
 				this.xOwner.xRenderComponent.SwitchAnimation( (ushort)( 64 + xOwner.byAnimationDirection ) );
 			} else {
-				this.xOwner.xRenderComponent.SwitchAnimation( (ushort)70 );
+				this.xOwner.xRenderComponent.SwitchAnimation(70);
 			}
 			this.xOwner.xCollisionComponent.DeactivateGroup( CollisionComponent.ColliderGroup.All );
 			this.enCurrentAction = Action.SuperPhasing_Going;
@@ -744,7 +744,7 @@ namespace Behaviours
 		public void StartFinalSuperCharge() {
 			this.enCurrentAction = Action.FinalBlastPrepare;
 			iCounter = 0;
-			this.xOwner.xRenderComponent.SwitchAnimation( (ushort)34 );
+			this.xOwner.xRenderComponent.SwitchAnimation(34);
 			this.SendClientInstruction( 6 );
 		}
 
@@ -914,7 +914,7 @@ namespace Behaviours
 			xBullet.fAcceleration = fAcceleration;
 			xBullet.recOnlyActivateWithin = this.recHomeRectangle;
 			xBullet.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
-			xBullet.xRenderComponent.SwitchAnimation( (ushort)0, Animation.CancelOptions.IgnoreIfPlaying );
+			xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying );
 		}
 
 		public void FireMegaBullet( Vector2 v2Direction, float fVelocity, float fAcceleration, int iSurviveTime, bool bAddClientDelay = false ) {
@@ -948,7 +948,7 @@ namespace Behaviours
 			if ( bAddClientDelay )
 				xBullet.iDelayToCover = CAS.ClientDelayInFrames;
 			xBullet.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
-			xBullet.xRenderComponent.SwitchAnimation( (ushort)0, Animation.CancelOptions.IgnoreIfPlaying );
+			xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying );
 		}
 
 		public void SetWorstClientDelay( int iDelay ) {
@@ -1021,7 +1021,7 @@ namespace Behaviours
 			xBullet.xAttackPhasePlayer.xStats.enAttackElement = AttackStats.Element.Neutral;
 			xBullet.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
 			xBullet.recOnlyActivateWithin = this.recHomeRectangle;
-			xBullet.xRenderComponent.SwitchAnimation( (ushort)0, Animation.CancelOptions.IgnoreIfPlaying );
+			xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying );
 		}
 
 		public enum Action

@@ -194,10 +194,10 @@ namespace Behaviours
         {
             if (xOwner.enType == EnemyCodex.EnemyTypes.MtBloom_PoisonFlower_Huge)
             {
-                xBobbingHead = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_BouncingHead)) as SortedAnimated;
+                xBobbingHead = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_BouncingHead));
                 xBobbingHead.xRenderComponent.fVirtualHeight = 1;
                 xBobbingHead.xRenderComponent.fAlpha = 0;
-                var xTrash = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_Face)) as SortedAnimated;
+                var xTrash = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_Face));
                 xTrash.bToBeDestroyed = true;
             }
 
@@ -536,7 +536,7 @@ namespace Behaviours
                     !bJustSpit)
                     xOwner.xRenderComponent.SwitchAnimation(7);
 
-            SendClientInstruction((byte)6, fGrowProgress);
+            SendClientInstruction(6, fGrowProgress);
         }
 
 
@@ -600,13 +600,13 @@ namespace Behaviours
                 // same length and in the same order.
                 for (int i = 0; i < iSeedBeams; i++)
                 {
-                    var xEndEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_WinterFrostBreath_BeamFloorEffect)) as SortedAnimated;
+                    var xEndEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_WinterFrostBreath_BeamFloorEffect));
                     lxLaserBeamEndpoints.Add(xEndEffect);
 
-                    var xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Beam(xOwner, null, xOwner.xRenderComponent.fVirtualHeight + 24, -12, "Sprites/Monster/Mt Bloom/Superflower/Laser/", true)) as Effect_Beam;
+                    var xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Beam(xOwner, null, xOwner.xRenderComponent.fVirtualHeight + 24, -12, "Sprites/Monster/Mt Bloom/Superflower/Laser/", true));
                     lxLaserBeams.Add(xEffect);
 
-                    var xFrozenFace = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_Face)) as SortedAnimated;
+                    var xFrozenFace = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_Face));
                     xFrozenFace.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 21;
                     xFrozenFace.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0;
                     lxLaserFaces.Add(xFrozenFace);
@@ -673,7 +673,7 @@ namespace Behaviours
             else if (xIns.xEvent.afAlterableValues[0] == 5)
             {
 
-                xBossDeathBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-1, -4), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_DeathLaser)) as SortedAnimated;
+                xBossDeathBeam = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-1, -4), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_DeathLaser));
                 xBossDeathBeam.xRenderComponent.fVirtualHeight = 500;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 6)
@@ -755,7 +755,7 @@ namespace Behaviours
         public void EnterBlessingState()
         {
             iBlessingEffect = 1;
-            var xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_Blessing_Nova)) as SortedAnimated;
+            var xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_Blessing_Nova));
             xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 40;
 
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
@@ -799,9 +799,9 @@ namespace Behaviours
             {
                 SendClientInstruction(1);
 
-                xBuffShield = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_MinionShield)) as SortedAnimated;
+                xBuffShield = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_MinionShield));
                 xBuffShield.xRenderComponent.v2OffsetRenderPos = new Vector2(1, -5);
-                xBuffAura = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff)) as SortedAnimated;
+                xBuffAura = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff));
                 xBuffAura.xRenderComponent.xTransform = xOwner.xTransform;
 
                 xOwner.xBaseStats.bUltimateGuard = true;
@@ -1331,7 +1331,7 @@ namespace Behaviours
                     if (CAS.RandomInVisual.Next(2) == 0)
                         enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_SolarCharge_LaserEndpoint2;
 
-                    var xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(item.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.5f, 60, 0, 0.95f)) as _Effect_MovingAnimated;
+                    var xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(item.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.5f, 60, 0, 0.95f));
                     xEffect.xRenderComponent.v2OffsetRenderPos.Y = -12;
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xEffect.xRenderComponent, 60, 0, xEffect, 1, 0), false);
                     Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xEffect.xRenderComponent, 60, 1, false), false);
@@ -1461,7 +1461,7 @@ namespace Behaviours
                                 else if (iRand == 2)
                                     enType = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_BossFlower_SolarCharge_ParticleC;
 
-                                var xTrashLol = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos - new Vector2(0, 18) - v2Rand * (36), enType, v2Rand * 0.8f, 40, 6)) as _Effect_MovingAnimated;
+                                var xTrashLol = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos - new Vector2(0, 18) - v2Rand * (36), enType, v2Rand * 0.8f, 40, 6));
                                 xTrashLol.fScaleMod = 0.98f;
                                 xTrashLol.xRenderComponent.fScale = fSubBy;
                             }

@@ -55,7 +55,7 @@ namespace Behaviours
         {
             // A spawn value of 1 starts animation 12, during which OnUpdate does nothing.
             if (afValues.Length >= 1 && afValues[0] == 1.0f)
-                xOwner.xRenderComponent.SwitchAnimation((UInt16)12);
+                xOwner.xRenderComponent.SwitchAnimation(12);
         }
         #endregion
 
@@ -97,7 +97,7 @@ namespace Behaviours
             // The salad falls apart (200); a pumpkin goes at once, leaving its death effect
             // (PhotoTakenWatcher finds those right after the pumpkins' defeat).
             if (xOwner.enType == EnemyCodex.EnemyTypes.Special_SuperSalad)
-                xOwner.xRenderComponent.SwitchAnimation((UInt16)200);
+                xOwner.xRenderComponent.SwitchAnimation(200);
             else
                 xOwner.bToBeDestroyed = true;
         }
@@ -507,7 +507,7 @@ namespace Behaviours
                     Animation.CancelOptions.UseAnimationDefault, true, false,
                     new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
                         new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 6.0f)) });
-                SortedAnimated xChameleon = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xIdleChameleon));
+                SortedAnimated xChameleon = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xIdleChameleon));
                 xChameleon.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2.0f;
                 xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
             }
@@ -751,7 +751,7 @@ namespace Behaviours
                 // between origin and target.
                 if (iCounter >= 4 && iCounter <= iDuration + 4)
                 {
-                    float fCurrent = (float)(iCounter - 4) / (float)iDuration;
+                    float fCurrent = (iCounter - 4) / (float)iDuration;
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
                         xOwner.xTransform.v2Pos = Vector2.Lerp(v2JumpOrigin, v2TargetJumpSpot, fCurrent);

@@ -216,7 +216,7 @@ namespace Behaviours
                         35 + (int)(25f * fRandomTimeWarp),
                         25,
                         0.9f,
-                        RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                        RenderMaster.SubRenderLayer.Unregistered));
 
                 xEffect.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
                 ((xEffect.xRenderComponent as AnimatedRenderComponent)).fAnimationTimeWarp = (0.7f + fRandomTimeWarp * (1.3f - 0.7f));
@@ -411,7 +411,7 @@ namespace Behaviours
                             Byte DDD = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
 
 
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)DDD, Animation.CancelOptions.RestartIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(DDD, Animation.CancelOptions.RestartIfPlaying);
                         }
                     }
                 }
@@ -490,7 +490,7 @@ namespace Behaviours
                                 this.iSubMeri = 1 + random.Next(4);
                                 this.iNextHardUpdate = 40;
                                 Byte bDir2 = Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2RandMoveDir);
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)bDir2, Animation.CancelOptions.IgnoreIfPlaying);
+                                xOwner.xRenderComponent.SwitchAnimation(bDir2, Animation.CancelOptions.IgnoreIfPlaying);
                             }
                             else
                             {
@@ -511,7 +511,7 @@ namespace Behaviours
                             // When the wander steps run out, the enemy goes back to looking for a
                             // target on its next decision.
                             this.iMeriGoRound = 0;
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2RandMoveDir), Animation.CancelOptions.IgnoreIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2RandMoveDir), Animation.CancelOptions.IgnoreIfPlaying);
                             this.v2RandMoveDir = Vector2.Zero;
                         }
                     }
@@ -557,11 +557,11 @@ namespace Behaviours
                             v2MoveDir.Normalize();
                             this.iNextHardUpdate = 32;
                             this.iCurrentAggroJumps++;
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2MoveDir), Animation.CancelOptions.RestartIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2MoveDir), Animation.CancelOptions.RestartIfPlaying);
                         }
                         else
                         {
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
                         }
 
                         if (iSubMeri <= 0)

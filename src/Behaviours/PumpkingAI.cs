@@ -59,7 +59,7 @@ namespace Behaviours
         }
         public void Move(Vector2 v2MoveDir)
         {
-            if (Utility.IsWithinRange((int)xOwner.xRenderComponent.GetCurrentAnimation().iID, 4, 7) == false)
+            if (Utility.IsWithinRange(xOwner.xRenderComponent.GetCurrentAnimation().iID, 4, 7) == false)
                 return;
             int iFrame = xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame;
             if (Utility.IsWithinRange(iFrame, 3, 7) == true)
@@ -176,8 +176,8 @@ namespace Behaviours
                     v2Owner.X,
                     v2Owner.Y,
                     fStartRotation,
-                    (float)iSeed,
-                    (float)iStartup
+                    iSeed,
+                    iStartup
                 }) as _EnemySpells_CrowSwarm;
 
                 Program.game.xSoundSystem.PlayCue("Pumpking_SummonBats", xCrows, true, false);
@@ -327,7 +327,7 @@ namespace Behaviours
                 iMeriGoRound = 0;
                 iSubMeri = 0;
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(2), Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
             }
             iCounter++;
             iNextHardUpdate--;
@@ -367,13 +367,13 @@ namespace Behaviours
                 if (iCounter % iSpawnIsReverseOSkip == 0)
                 {
                     float fDistance = (float)CAS.RandomInVisual.NextDouble() * 20f + 20f;
-                    float fAngle = (float)CAS.RandomInVisual.Next(1000) / 1000f;
+                    float fAngle = CAS.RandomInVisual.Next(1000) / 1000f;
                     fAngle *= 6.28318548f;
                     Vector2 v2 = Utility.RadiansToVector2(fAngle);
                     Vector2 v2Pos = xOwner.xTransform.v2Pos + v2 * fDistance;
                     // The particle speed is its distance divided by 24, so it reaches the boss
                     // center in about 24 frames.
-                    Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_SlowEffectAppearParticle, -v2 * (fDistance / (float)24), 30));
+                    Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Crystal_SlowEffectAppearParticle, -v2 * (fDistance / 24), 30));
                 }
             }
             
@@ -506,14 +506,14 @@ namespace Behaviours
                         {
                             iMeriGoRound = 0;
                             iNextHardUpdate = 0;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir), Animation.CancelOptions.RestartIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir), Animation.CancelOptions.RestartIfPlaying);
                             return;
                         }
                         // The fraction of health left is compared to the thresholds for the
                         // difficulty: one at difficulty 0, two at 1, three at higher. Passing the
                         // next unused threshold plays the summon animation (direction plus 16) and
                         // re-opens minion spawning.
-                        float healthMarks = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+                        float healthMarks = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
 
 
 
@@ -589,7 +589,7 @@ namespace Behaviours
                     {
                         if (iSubMeri == 0)
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(2), Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             iSubMeri++;
                             iNextHardUpdate = 10;
                         }
@@ -600,14 +600,14 @@ namespace Behaviours
 
                             if (iSubMeri % 2 == 0)
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(3), Animation.CancelOptions.IgnoreIfPlaying);
+                                xOwner.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                                 iNextHardUpdate = 11;
                                 if (iSubMeri > 6)
                                     iSubMeri = 1;
                             }
                             else
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(15), Animation.CancelOptions.IgnoreIfPlaying);
+                                xOwner.xRenderComponent.SwitchAnimation(15, Animation.CancelOptions.IgnoreIfPlaying);
                             }
                         }
                     }

@@ -78,7 +78,7 @@ namespace Behaviours
              // off. OnUpdate's start-up check leaves animation 14 in place.
              if (afValues.Length > 0 && afValues[0] == 1f)
              {
-                 xOwner.xRenderComponent.SwitchAnimation((ushort)14, Animation.CancelOptions.IgnoreIfPlaying);
+                 xOwner.xRenderComponent.SwitchAnimation(14, Animation.CancelOptions.IgnoreIfPlaying);
                  xOwner.bSyncAnimationWithServer = false;
                  xOwner.bDropsAnyLoot = false;
              }
@@ -104,9 +104,9 @@ namespace Behaviours
              else
              {
                  if(xOwner.xTransform.v2Pos.X < xPlayerLockedOnto.GetBelievedPosition(0.3f).X)
-                     xOwner.xRenderComponent.SwitchAnimation((ushort)25);
+                     xOwner.xRenderComponent.SwitchAnimation(25);
                  else
-                     xOwner.xRenderComponent.SwitchAnimation((ushort)26);
+                     xOwner.xRenderComponent.SwitchAnimation(26);
              }
 
              SendClientInstruction(2, iSpellIDToUse, iAttacks, xOwner.xRenderComponent.iActiveAnimation);
@@ -269,7 +269,7 @@ namespace Behaviours
                  {
                      // On the first update she picks a random animation from 0 to 3 unless she
                      // spawned in animation 14.
-                     xOwner.xRenderComponent.SwitchAnimation((ushort)(byte)Program.GetTheGame().randomInLogic.Next(4));
+                     xOwner.xRenderComponent.SwitchAnimation((byte)Program.GetTheGame().randomInLogic.Next(4));
                  }
 
                  bAggro = true;
@@ -352,11 +352,11 @@ namespace Behaviours
                              xCatchMode.EnterMiniGame();
                              if (boom.xTransform.v2Pos.X < xOwner.xTransform.v2Pos.X)
                              {
-                                 xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                                 xOwner.xRenderComponent.SwitchAnimation(3);
                              }
                              else
                              {
-                                 xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                                 xOwner.xRenderComponent.SwitchAnimation(1);
                              }
                              v2RandMoveDir = Vector2.Zero;
                          }
@@ -367,7 +367,7 @@ namespace Behaviours
                              v2RandMoveDir = (v2Target - xOwner.xTransform.v2Pos);
                              v2RandMoveDir = v2RandMoveDir.SafeNormalized();
 
-                             xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                             xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                          }
                      }
                  }
@@ -463,8 +463,8 @@ namespace Behaviours
                      // Animations 15 to 20 and 25 to 30 cover the honey spew and the stinger
                      // attacks. While any of them plays, she only drifts toward a point 23 units
                      // to the side of the target she faces, then stops deciding.
-                     if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 15, 20) || // Honey Spew
-                        Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 25, 30))
+                     if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 15, 20) || // Honey Spew
+                        Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 25, 30))
                      {
                          if (iCounter - iHoneySpewCooldown > iCounterAtLastHoneySpew)
                          {
@@ -496,11 +496,11 @@ namespace Behaviours
                          }
                          if (byNewAnimationDir == 1)
                          {
-                             xOwner.xRenderComponent.SwitchAnimation((ushort)21);
+                             xOwner.xRenderComponent.SwitchAnimation(21);
                          }
                          else
                          {
-                             xOwner.xRenderComponent.SwitchAnimation((ushort)22);
+                             xOwner.xRenderComponent.SwitchAnimation(22);
                          }
 
                          iCounterAtLastHoneySpew = iCounter;
@@ -541,7 +541,7 @@ namespace Behaviours
                          if (bFreeSpawn || iCounter - iBeeRespawnCooldown > iCounterAtLastBeeRespawn)
                          {
                              var animChoice = xOwner.byAnimationDirection == 1 ? (ushort)23 : (ushort)24;
-                             xOwner.xRenderComponent.SwitchAnimation((ushort)animChoice, Animation.CancelOptions.IgnoreIfPlaying);
+                             xOwner.xRenderComponent.SwitchAnimation(animChoice, Animation.CancelOptions.IgnoreIfPlaying);
 
                              // A free spawn leaves the timer and the escalation counter untouched.
                              if (!bFreeSpawn)
@@ -587,7 +587,7 @@ namespace Behaviours
                                  int iCDMachineGunCheck = 450;
                                  // The check cooldown is 450 × (1 − chance / 2). A chance of 1
                                  // gives 225 ticks and a chance of 0 gives 450.
-                                 iCDMachineGunCheck = (int)((float)iCDMachineGunCheck * (1f - (fChanceMachineGunAttack / 2f))); // MUAHAHAHAHAHAHAH
+                                 iCDMachineGunCheck = (int)(iCDMachineGunCheck * (1f - (fChanceMachineGunAttack / 2f))); // MUAHAHAHAHAHAHAH
 
                                  if (iCounter - iCDMachineGunCheck > iLastMachineGunAttackAt)
                                  {
@@ -622,7 +622,7 @@ namespace Behaviours
                              Vector2 v2Norm = xPlayerLockedOnto.GetBelievedPosition(0.3f) - xOwner.xTransform.v2Pos;
                              v2Norm.Normalize();
                              byte byAnimationDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2Norm);
-                             xOwner.xRenderComponent.SwitchAnimation((ushort)byAnimationDir);
+                             xOwner.xRenderComponent.SwitchAnimation(byAnimationDir);
 
                              // Determine TargetPos
                              float fX = (float)System.Math.Cos(fCurrentRotation);
@@ -646,7 +646,7 @@ namespace Behaviours
                          v2RandMoveDir = new Vector2(recBounds.Center.X, recBounds.Center.Y) - xOwner.xTransform.v2Pos;
                          v2RandMoveDir.Normalize();
                          byte byAnimationDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-                         xOwner.xRenderComponent.SwitchAnimation((ushort)byAnimationDir);
+                         xOwner.xRenderComponent.SwitchAnimation(byAnimationDir);
                      }
                      else if (randomInLogic.Next(20) == 1)
                      {
@@ -656,13 +656,13 @@ namespace Behaviours
                          v2RandMoveDir.Normalize();
 
                          byte byAnimationDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-                         xOwner.xRenderComponent.SwitchAnimation((ushort)byAnimationDir);
+                         xOwner.xRenderComponent.SwitchAnimation(byAnimationDir);
                      }
                      else if (randomInLogic.Next(10) != 1)
                      {
                          iNextHardUpdate = 10;
                          v2RandMoveDir = Vector2.Zero;
-                         xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection);
+                         xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection);
                      }
                  }
              }
@@ -741,32 +741,32 @@ namespace Behaviours
                      }
                      if (byResponseDir == 1)
                      {
-                         xOwner.xRenderComponent.SwitchAnimation((ushort)17, Animation.CancelOptions.RestartIfPlaying);
+                         xOwner.xRenderComponent.SwitchAnimation(17, Animation.CancelOptions.RestartIfPlaying);
                      }
                      else
                      {
-                         xOwner.xRenderComponent.SwitchAnimation((ushort)18, Animation.CancelOptions.RestartIfPlaying);
+                         xOwner.xRenderComponent.SwitchAnimation(18, Animation.CancelOptions.RestartIfPlaying);
                      }
                  }
                  else if (xOwner.byAnimationDirection == 1)
                  {
-                     xOwner.xRenderComponent.SwitchAnimation((ushort)19, Animation.CancelOptions.RestartIfPlaying);
+                     xOwner.xRenderComponent.SwitchAnimation(19, Animation.CancelOptions.RestartIfPlaying);
                  }
                  else
                  {
-                     xOwner.xRenderComponent.SwitchAnimation((ushort)20, Animation.CancelOptions.RestartIfPlaying);
+                     xOwner.xRenderComponent.SwitchAnimation(20, Animation.CancelOptions.RestartIfPlaying);
                  }
 
                  SendClientInstruction(5, xOwner.xRenderComponent.iActiveAnimation);
              }
              else if (xIns.xEvent.afAlterableValues[0] == 5f) // HONEY PUKE
              {
-                 SortedAnimated puke = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_QueenBee_HoneyPuke, RenderMaster.SubRenderLayer.Unregistered));
+                 SortedAnimated puke = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_QueenBee_HoneyPuke, RenderMaster.SubRenderLayer.Unregistered));
                  puke.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 5f;
 
                  if (xOwner.byAnimationDirection != 1)
                  {
-                     puke.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                     puke.xRenderComponent.AsAnimated().SwitchAnimation(1);
                  }
 
                  // Only the server starts the honey spew. Clients get the point through
@@ -897,7 +897,7 @@ namespace Behaviours
                 // records her HP fraction. That fraction sets the damage threshold above.
                 iShieldKnockLol = 10;
                 iDowned = 600;
-                fDamagePctAtKnockdown = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+                fDamagePctAtKnockdown = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
 
                 if (xBaseStats.PerfectGuardDeflectionActive)
                 {

@@ -331,7 +331,7 @@ namespace Behaviours
 						
 						ResetBounceCount();
 						SendClientInstruction((byte)Instructions.SetMovementNoCounterReset,
-							xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, (int)iBounced);
+							xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, v2RandMoveDir.X, v2RandMoveDir.Y, iBounced);
 					}
 				}
 				else {
@@ -571,17 +571,17 @@ namespace Behaviours
             {
                 for (int i = 0; i < 1; i++)
                 {
-                    float f = MathHelper.Pi * (float)i + (float)CAS.RandomInVisual.NextDouble() * MathHelper.Pi;
+                    float f = MathHelper.Pi * i + (float)CAS.RandomInVisual.NextDouble() * MathHelper.Pi;
                     Vector2 v2 = Utility.RadiansToVector2(f);
 
                     float fRand1 = (float)CAS.RandomInVisual.NextDouble();
 
-                    _Effect_MovingAnimated vfx = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
-                        SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, 
-                        v2 * (1.2f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 1.25f)), 
-                        20 + (int)(5 * fRand1), 
+                    _Effect_MovingAnimated vfx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos,
+                        SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
+                        v2 * (1.2f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 1.25f)),
+                        20 + (int)(5 * fRand1),
                         10,
-                        0.9f, 
+                        0.9f,
                         RenderMaster.SubRenderLayer.Unregistered));
                     vfx.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight - 10;
 
@@ -713,7 +713,7 @@ namespace Behaviours
                     // radians at up to 2× speed.
                     Vector2 v2ShellPos = xOwner.xTransform.v2Pos;
 
-                    _Effect_MovingAnimatedWithCollision shell = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+                    _Effect_MovingAnimatedWithCollision shell = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(0, 0), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED,
                         v2RandMoveDir * 3 * (0.6f + 0.4f * ((float)CAS.RandomInVisual.NextDouble())), 200, 0, 1.0f));
                     shell.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
@@ -723,7 +723,7 @@ namespace Behaviours
                     shell.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);//Set whole-body collider to ghost in regar
                     shell.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 1.1f * ((float)CAS.RandomInVisual.NextDouble());
 
-                    shell = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
+                    shell = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(4, -2), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED,
                         Utility.RotateDirectionVector(v2RandMoveDir, 0.2f + 0.4f * ((float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + 0.4f * ((float)CAS.RandomInVisual.NextDouble())), 200, 0, 1.0f));
                     shell.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
@@ -733,8 +733,8 @@ namespace Behaviours
                     shell.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);//Set whole-body collider to ghost in regar
                     shell.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 1.1f * ((float)CAS.RandomInVisual.NextDouble());
 
-                    shell = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
-                        new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(4, -2), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED, 
+                    shell = Program.game._EffectMaster_AddEffect(
+                        new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(4, -2), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED,
                         Utility.RotateDirectionVector(v2RandMoveDir, -0.2f - 0.4f * ((float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + 0.4f * ((float)CAS.RandomInVisual.NextDouble())), 200, 0, 1.0f));
                     shell.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
 
@@ -743,8 +743,8 @@ namespace Behaviours
                     shell.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);//Set whole-body collider to ghost in regar
                     shell.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 1.1f * ((float)CAS.RandomInVisual.NextDouble());
 
-                    shell = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
-                        new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(4, -2), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED, 
+                    shell = Program.game._EffectMaster_AddEffect(
+                        new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(4, -2), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED,
                         Utility.RotateDirectionVector(v2RandMoveDir, 0.5f + 0.4f * ((float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + 0.4f * ((float)CAS.RandomInVisual.NextDouble())), 200, 0, 1.0f));
                     shell.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
 
@@ -753,8 +753,8 @@ namespace Behaviours
                     shell.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);//Set whole-body collider to ghost in regar
                     shell.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 1.1f * ((float)CAS.RandomInVisual.NextDouble());
 
-                    shell = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(
-                        new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(4, -2), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED, 
+                    shell = Program.game._EffectMaster_AddEffect(
+                        new _Effect_MovingAnimatedWithCollision(v2ShellPos + new Vector2(4, -2), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Spinsect_DeathCrystal_RED,
                         Utility.RotateDirectionVector(v2RandMoveDir, -0.5f - 0.4f * ((float)CAS.RandomInVisual.NextDouble())) * 2 * (0.6f + 0.4f * ((float)CAS.RandomInVisual.NextDouble())), 200, 0, 1.0f));
                     shell.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
 
@@ -856,7 +856,7 @@ namespace Behaviours
                         float fRand = (float)CAS.RandomInVisual.NextDouble();
                         SortedAnimated vfx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
                         enEmittanceVFX, Utility.Normalize(v2Pos - xOwner.xTransform.v2Pos) * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2)), 35 + (int)(25 * fRand), 25,
-                        0.88f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                        0.88f, RenderMaster.SubRenderLayer.Unregistered));
                         vfx.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                         ((AnimatedRenderComponent)vfx.xRenderComponent).fAnimationTimeWarp = 0.7f + fRand * (0.3f * 2);
                     }
@@ -892,7 +892,7 @@ namespace Behaviours
                 {
                     iCounterAtLastSpin = iCounter;
                     ChangeAction(Action.SpecialAttack);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(201));
+                    xOwner.xRenderComponent.SwitchAnimation(201);
                     v2RandMoveDir = Vector2.Zero;
                     xOwner.xBaseStats.iKnockbackResistance = 10;
                 }
@@ -921,7 +921,7 @@ namespace Behaviours
                     if (CAS.RandomInLogic.Next(5) <= 2)
                     {
                         v2RandMoveDir = Vector2.Zero;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection));
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                     }
                     else
                     {

@@ -72,7 +72,7 @@ namespace Behaviours
             {
                 bInited = true;
                 bInCombat = true;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.RestartIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(0, SoG.Animation.CancelOptions.RestartIfPlaying);
                 (xOwner as SoG.Boss).EnterBattle();
             }
 
@@ -203,7 +203,7 @@ namespace Behaviours
                     iNextHardUpdate = 30;
                     iSubMeri--;
                     // Each step of the jump chain uses up one iSubMeri.
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)1, SoG.Animation.CancelOptions.RestartIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(1, SoG.Animation.CancelOptions.RestartIfPlaying);
                 }
                 else if(iMeriGoRoundLogic==1)
                 {
@@ -243,7 +243,7 @@ namespace Behaviours
                         // Spin thresholds step down by 0.25 of max HP: 0.75, 0.5, 0.25. In
                         // RogueLike the start is 0.5 and each step is 0.5, so only one spin can
                         // trigger there.
-                        if ((float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP < fNextSpin)                        
+                        if (xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP < fNextSpin)                        
                         {
                             fNextSpin -= 0.25f;
                             if(SoG.CAS.GameMode== SoG.StateMaster.GameModes.RogueLike)
@@ -302,7 +302,7 @@ namespace Behaviours
                             if (iCounterAtLastSlimeSpawn - fRelDist < iCounter - (700 - lxPlayers.Count * 100))
                             {                                
                                 iCounterAtLastSlimeSpawn = iCounter;
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)11, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                                xOwner.xRenderComponent.SwitchAnimation(11, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                                 // Long pause so the spawn animation can fire its event, which
                                 // starts the slime rain.
                                 iNextHardUpdate = 100;
@@ -310,7 +310,7 @@ namespace Behaviours
                             }
                             else if (lxPlayers.Count >= 2 && iCounterAtLastSuperjump-fRelDist<iCounter-(800-lxPlayers.Count*30))
                             {
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)12, SoG.Animation.CancelOptions.RestartIfPlaying);
+                                xOwner.xRenderComponent.SwitchAnimation(12, SoG.Animation.CancelOptions.RestartIfPlaying);
                                 iMeriGoRoundLogic = 5;
                                 iTimeSinceJump = 0;
                                 fCurrentVerticalSpeed = 0;
@@ -496,7 +496,7 @@ namespace Behaviours
                     // Clients only show the landing animation. The server enters the attack
                     // animation that deals the hit.
                     if (SoG.Program.GetTheGame().xNetworkInfo.enCurrentRole == SoG.NetworkHelperInterface.NetworkRole.Client)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)3, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(3, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     else
                         SoG.Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 3);
                 }
@@ -543,7 +543,7 @@ namespace Behaviours
             iNextHardUpdate = iFramesInAir;
             iTimeSinceJump = 0;
             fCurrentVerticalSpeed = 3;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(2, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
             xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.All, SoG.CollisionComponent.ColliderProperty.Flying);
 
@@ -561,7 +561,7 @@ namespace Behaviours
             iMeriGoRoundLogic = 4;
             iSpinCounter = 0;
             iNextHardUpdate = 10000;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)8, SoG.Animation.CancelOptions.RestartIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(8, SoG.Animation.CancelOptions.RestartIfPlaying);
             xOwner.xBaseStats.fMovementSpeed = 0;
             xOwner.bSyncAnimationWithServer = false;
 
@@ -628,9 +628,9 @@ namespace Behaviours
                         // After a spin hit, speed is capped at 2 - 1.8 * iHitWithSpin / 120. That
                         // is 0.2 right after a hit and 2 once recovered.
                         if (iHitWithSpin > 0 &&
-                            2f - (float)iHitWithSpin / 120f * 1.8f < ((iSpinTime - iSpinCounter) / 120f) * 2f)
+                            2f - iHitWithSpin / 120f * 1.8f < ((iSpinTime - iSpinCounter) / 120f) * 2f)
                         {
-                            xOwner.xBaseStats.fMovementSpeed = 2f - (float)iHitWithSpin / 120f * 1.8f;
+                            xOwner.xBaseStats.fMovementSpeed = 2f - iHitWithSpin / 120f * 1.8f;
                         }
                         else
                             xOwner.xBaseStats.fMovementSpeed = ((iSpinTime - iSpinCounter) / 120f) * 2;
@@ -647,7 +647,7 @@ namespace Behaviours
                             iMeriGoRoundLogic = 0;
                             iNextHardUpdate = 70;
                             iSubMeri = 3;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)10, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(10, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                             xOwner.xBaseStats.fMovementSpeed = 2;
                             xOwner.bSyncAnimationWithServer = true;
                             v2RandMoveDir = Vector2.Zero;
@@ -659,13 +659,13 @@ namespace Behaviours
                 {
                     // Speed ramps from 0 at frame 30 to 2 at frame 160, unless the hit cap is
                     // lower. Once capped, iHitWithSpin recovers by one per frame.
-                    if (iSpinCounter < 160 && (iSpinCounter - 30) / 130f * 2f < 2f - (float)iHitWithSpin / 120f * 1.8f)
+                    if (iSpinCounter < 160 && (iSpinCounter - 30) / 130f * 2f < 2f - iHitWithSpin / 120f * 1.8f)
                     {
                         xOwner.xBaseStats.fMovementSpeed = (iSpinCounter - 30) / 130f * 2;
                     }
                     else
                     {
-                        xOwner.xBaseStats.fMovementSpeed = 2f - (float)iHitWithSpin / 120f * 1.8f;
+                        xOwner.xBaseStats.fMovementSpeed = 2f - iHitWithSpin / 120f * 1.8f;
 
                         if (iHitWithSpin > 0)
                             iHitWithSpin--;
@@ -778,7 +778,7 @@ namespace Behaviours
                 iMeriGoRoundLogic = 5;
                 iTimeSinceJump = 0;
                 fCurrentVerticalSpeed = 0;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)12, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(12, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 xOwner.bSyncAnimationWithServer = false;
                 
             }
@@ -852,7 +852,7 @@ namespace Behaviours
                 {
                     xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.All, SoG.CollisionComponent.ColliderProperty.NonFlying);
                     xOwner.xRenderComponent.v2OffsetRenderPos.Y = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)14, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(14, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     // -1 holds the landing for 30 frames before the client hands animation back to
                     // the server.
                     iMeriGoRoundLogic = -1;
@@ -1019,7 +1019,7 @@ namespace Behaviours
             float fPercentAway = (float)knark.NextDouble();
 
             SoG.SortedAnimated xEffectLiquid = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Distance, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle,
-           v2Drag * (1f + (float)knark.NextDouble()), 35 + (int)(25f * fPercentAway), 25, 0.9f)) as SoG.SortedAnimated;
+           v2Drag * (1f + (float)knark.NextDouble()), 35 + (int)(25f * fPercentAway), 25, 0.9f));
             xEffectLiquid.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
             (xEffectLiquid.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fPercentAway * 0.6f;
 
@@ -1080,7 +1080,7 @@ namespace Behaviours
             xOwner.xCollisionComponent.DeactivateGroup(SoG.CollisionComponent.ColliderGroup.Combat);
             bActive = false;            
             xOwner.xAttackPhase.CancelPhase();
-            xOwner.xRenderComponent.SwitchAnimation((ushort)15, SoG.Animation.CancelOptions.RestartIfPlaying);//Death
+            xOwner.xRenderComponent.SwitchAnimation(15, SoG.Animation.CancelOptions.RestartIfPlaying);//Death
         }
 
         public void AddHitEffect(Vector2 v2MidPoint)
@@ -1103,7 +1103,7 @@ namespace Behaviours
                     // Six particles burst in random directions at speed 0.5 to 2.5 and live 35 to
                     // 60 frames.
                     SoG.SortedAnimated xSpark = SoG.Program.GetTheGame()._EffectMaster_AddEffect(new SoG._Effect_MovingAnimated(v2Point, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle,
-                   v2Drag * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25f * fPercentAway), 25, 0.9f)) as SoG.SortedAnimated;
+                   v2Drag * (0.5f + (float)SoG.Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25f * fPercentAway), 25, 0.9f));
                     xSpark.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                     (xSpark.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fPercentAway * 0.6f;
                 }

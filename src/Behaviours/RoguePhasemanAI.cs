@@ -317,8 +317,8 @@ namespace Behaviours
 
                 if (xIns.xEvent.afAlterableValues[1] == 0)
                 {
-                    this.xChargeEffect = (Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(3, 8),
-                        SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanGreenShotCharge, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    this.xChargeEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(3, 8),
+                        SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanGreenShotCharge, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 }
                 else if (xIns.xEvent.afAlterableValues[1] == 1)
                 {
@@ -389,7 +389,7 @@ namespace Behaviours
             // Segment index, with four segment lengths of lead-in. At rate 15, iCounter 45..59
             // gives -1 (boss to first point), 60..74 gives 0, and so on. Math.Floor keeps values
             // below 45 negative.
-            int iTravelFromTo = (int)Math.Floor(((float)(iCounter - (iFrameRate * 4)) / (float)iFrameRate));
+            int iTravelFromTo = (int)Math.Floor(((iCounter - (iFrameRate * 4)) / (float)iFrameRate));
             if (iTravelFromTo < llv2ZapTargets[this.iZapTargetTemplate].Count && iTravelFromTo >= -1)
             {
                 Vector2 v2From;
@@ -407,13 +407,13 @@ namespace Behaviours
                     v2To = xOwner.xTransform.v2Pos;
 
                 int iBasicCounter = iCounter % iFrameRate;
-                float fLerpFactor = (float)iBasicCounter / (float)iFrameRate;
+                float fLerpFactor = iBasicCounter / (float)iFrameRate;
                 Vector2 v2CurPos = Vector2.Lerp(v2From, v2To, fLerpFactor);
 
                 // Interpolation for the previous frame. The tracer fills the gap between the two
                 // positions so fast segments still draw a continuous line.
                 iBasicCounter = (iCounter - 1) % iFrameRate;
-                fLerpFactor = (float)iBasicCounter / (float)iFrameRate;
+                fLerpFactor = iBasicCounter / (float)iFrameRate;
                 Vector2 v2PreviousPos = Vector2.Lerp(v2From, v2To, fLerpFactor);
 
                 // At a segment boundary the previous frame belongs to the old segment, so its
@@ -427,7 +427,7 @@ namespace Behaviours
                 int iSegmentationDetail = (int)((fDistFromLastToCur) / 1.5f);
                 for (int j = 0; j <= iSegmentationDetail; j++)
                 {
-                    RenderComponent xTempTracer = new StaticRenderComponent(RenderMaster.txCircleRad25, new TransformComponent(Vector2.Lerp(v2CurPos, v2PreviousPos, (float)j / (float)(iSegmentationDetail))));
+                    RenderComponent xTempTracer = new StaticRenderComponent(RenderMaster.txCircleRad25, new TransformComponent(Vector2.Lerp(v2CurPos, v2PreviousPos, j / (float)(iSegmentationDetail))));
                     xTempTracer.fScale = 0.05f;
                     xTempTracer.fAlpha = 0.75f;
                     xTempTracer.cColor = Color.LightYellow;
@@ -454,7 +454,7 @@ namespace Behaviours
                     // positions.
                     if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(54), Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(54, Animation.CancelOptions.IgnoreIfPlaying);
 
                         v2PhaseTarget = llv2ZapTargets[this.iZapTargetTemplate][0];
                         v2RandMoveDir = Vector2.Normalize(v2PhaseTarget - xOwner.xTransform.v2Pos);
@@ -506,11 +506,11 @@ namespace Behaviours
                 {
                     // These bullets are not sent over the network, because each client fires the
                     // same wave itself with matching IDs.
-                    FireGenericBullet(Utility.RadiansToVector2(fBaseRot - MathHelper.Pi + (MathHelper.Pi) * ((float)iCounterFromStart / 60f)), 4, 1, 200, false);
+                    FireGenericBullet(Utility.RadiansToVector2(fBaseRot - MathHelper.Pi + (MathHelper.Pi) * (iCounterFromStart / 60f)), 4, 1, 200, false);
                 }
                 else
                 {
-                    FireGenericBullet(Utility.RadiansToVector2(fBaseRot - (MathHelper.Pi) * ((float)iCounterFromStart / 60f)), 4, 1, 200, false);
+                    FireGenericBullet(Utility.RadiansToVector2(fBaseRot - (MathHelper.Pi) * (iCounterFromStart / 60f)), 4, 1, 200, false);
                 }
 
                 // The hard stream sweeps the opposite way with a pi/120 offset, so the two streams
@@ -520,12 +520,12 @@ namespace Behaviours
                     if (iCounterWrap < 60)
                     {
                         FireGenericBullet(Utility.RadiansToVector2(fBaseRot - 
-                            (MathHelper.Pi) * ((float)iCounterFromStart / 60f) - (MathHelper.PiOver4 / 30)), 4, 1, 200, false);
+                            (MathHelper.Pi) * (iCounterFromStart / 60f) - (MathHelper.PiOver4 / 30)), 4, 1, 200, false);
                     }
                     else
                     {
                         FireGenericBullet(Utility.RadiansToVector2(fBaseRot - MathHelper.Pi + 
-                            (MathHelper.Pi) * ((float)iCounterFromStart / 60f) + (MathHelper.PiOver4 / 30)), 4, 1, 200, false);                   
+                            (MathHelper.Pi) * (iCounterFromStart / 60f) + (MathHelper.PiOver4 / 30)), 4, 1, 200, false);                   
                     }
                 }
 
@@ -678,28 +678,28 @@ namespace Behaviours
                         if (this.v2TacticalPosition == Vector2.Zero)
                         {
                             enCurrentAction = PhasemanAction.Phasing;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.UseAnimationDefault);
                             v2PhaseTarget = new Vector2(1014, 248) - v2Dif;
                             this.v2TacticalPosition = this.v2RandMoveDir = new Vector2(0, -1);
                         }
                         else if (v2TacticalPosition == new Vector2(0, -1))
                         {
                             enCurrentAction = PhasemanAction.Phasing;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)7, Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.UseAnimationDefault);
                             v2PhaseTarget = new Vector2(833, 354) - v2Dif;
                             this.v2TacticalPosition = new Vector2(-1, 0);
                         }
                         else if (v2TacticalPosition == new Vector2(-1, 0))
                         {
                             enCurrentAction = PhasemanAction.Phasing;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)5, Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(5, Animation.CancelOptions.UseAnimationDefault);
                             v2PhaseTarget = new Vector2(1206, 354) - v2Dif;
                             this.v2TacticalPosition = new Vector2(1, 0);
                         }
                         else if (v2TacticalPosition == new Vector2(1, 0))
                         {
                             enCurrentAction = PhasemanAction.Phasing;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)7, Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.UseAnimationDefault);
                             v2PhaseTarget = new Vector2(1014, 351) - v2Dif;
                             this.v2TacticalPosition = Vector2.Zero;
                         }
@@ -716,7 +716,7 @@ namespace Behaviours
                         if (v2TacticalPosition == new Vector2(0, -1))
                         {
                             enCurrentAction = PhasemanAction.FiringStunBullet;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)18, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(18, Animation.CancelOptions.IgnoreIfPlaying);
                             bReadyToFire = false;
                             bSpecialShotBlocked = false;
                         }
@@ -725,7 +725,7 @@ namespace Behaviours
                         {
                             enCurrentAction = PhasemanAction.PreparingZapZapZaaam;
                             bReadyToFire = false;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)50, Animation.CancelOptions.IgnoreIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(50, Animation.CancelOptions.IgnoreIfPlaying);
                             iCounter = 0;
                             iZapTargetProgress = 0;
                             // The template is chosen from logic randomness and sent to clients, so
@@ -762,7 +762,7 @@ namespace Behaviours
                             if (enPattern == BulletMosOfDos.Badoom)
                             {
                                 enPattern = BulletMosOfDos.Wave;
-                                SendClientInstruction(2, (float)iWavePatternIDStart);
+                                SendClientInstruction(2, iWavePatternIDStart);
                             }
                             else
                                 enPattern = BulletMosOfDos.Badoom;

@@ -278,7 +278,7 @@ namespace Behaviours
                     // below 75%, 50% and 25% HP. A single big hit that crosses two thresholds
                     // still gives only one spin this cycle; the next one comes on a later pass
                     // through logic 3.
-                    if ((float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP < fNextSpin)
+                    if (xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP < fNextSpin)
                     {
                         fNextSpin -= 0.25f;
 
@@ -718,7 +718,7 @@ namespace Behaviours
                     xOwner.xBaseStats.fMovementSpeed = 0;
                     // Ramp-up: the animation speed goes from 0.5 to 2.5 over 60 frames, for
                     // example 1.5 at frame 30. The damage phase registers at frame 30.
-                    xOwner.xRenderComponent.fAnimationTimeWarp = ((float)iSpinCounter / 60.0f) * fSpeed + 0.5f;
+                    xOwner.xRenderComponent.fAnimationTimeWarp = (iSpinCounter / 60.0f) * fSpeed + 0.5f;
 
                     if (iSpinCounter == 30 && Program.game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
                     {
@@ -744,13 +744,13 @@ namespace Behaviours
                         // After the spin lands a hit, movement drops to 2 - 1.8 *
                         // iHitWithSpin/120, which is 0.2 just after a hit. It recovers as
                         // iHitWithSpin counts down.
-                        if (iHitWithSpin <= 0 || !(2.0f - (((float)iHitWithSpin / 120.0f) * 1.80f) <  ((float)(iSpinTime - iSpinCounter) / 120.0f) * 2.0f))
+                        if (iHitWithSpin <= 0 || !(2.0f - ((iHitWithSpin / 120.0f) * 1.80f) <  ((iSpinTime - iSpinCounter) / 120.0f) * 2.0f))
                         {
-                            xOwner.xBaseStats.fMovementSpeed = ((float)(iSpinTime - iSpinCounter) / 120.0f) * 2.0f;
+                            xOwner.xBaseStats.fMovementSpeed = ((iSpinTime - iSpinCounter) / 120.0f) * 2.0f;
                         }
                         else
                         {
-                            xOwner.xBaseStats.fMovementSpeed = 2.0f - (((float)iHitWithSpin / 120.0f) * 1.80f);
+                            xOwner.xBaseStats.fMovementSpeed = 2.0f - ((iHitWithSpin / 120.0f) * 1.80f);
                         }
                     }
                     else
@@ -783,15 +783,15 @@ namespace Behaviours
                     {
                         // Acceleration phase: movement ramps from frame 30 toward 2.0 at frame
                         // 160, unless the hit slowdown is lower.
-                        if (((float)(iSpinCounter - 30) / 130.0f) * 2.0f < 2.0f - (((float)iHitWithSpin / 120.0f) * 1.80f))
+                        if (((iSpinCounter - 30) / 130.0f) * 2.0f < 2.0f - ((iHitWithSpin / 120.0f) * 1.80f))
                         {
-                            xOwner.xBaseStats.fMovementSpeed = ((float)(iSpinCounter - 30) / 130.0f) * 2.0f;
+                            xOwner.xBaseStats.fMovementSpeed = ((iSpinCounter - 30) / 130.0f) * 2.0f;
 
                             return;
                         } 
                     }
 
-                    xOwner.xBaseStats.fMovementSpeed = 2.0f - (((float)iHitWithSpin / 120.0f) * 1.80f);
+                    xOwner.xBaseStats.fMovementSpeed = 2.0f - ((iHitWithSpin / 120.0f) * 1.80f);
 
                     if (iHitWithSpin > 0)
                     {
@@ -1174,7 +1174,7 @@ namespace Behaviours
 
             SortedAnimated _Effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Par,
                     SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle, v2Vel * (1 + (float)knark.NextDouble()), 35 + (int)(25.0f * r)
-                      , 25, 0.9f)) as SortedAnimated;
+                      , 25, 0.9f));
 
             _Effect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 
@@ -1197,7 +1197,7 @@ namespace Behaviours
         {
             // HP scales as 0.25 + 0.75 per player: 1 player keeps full HP, 2 get 1.75x. Current HP
             // is reset to the max afterwards.
-            xOwner.xBaseStats.iBaseMaxHP = (int)((float)xOwner.xBaseStats.iMaxHP * (0.25f + 0.75f * (float)iNumberOfPlayers));
+            xOwner.xBaseStats.iBaseMaxHP = (int)(xOwner.xBaseStats.iMaxHP * (0.25f + 0.75f * iNumberOfPlayers));
             xOwner.xBaseStats.iHP = xOwner.xBaseStats.iMaxHP;
         }
 
@@ -1274,7 +1274,7 @@ namespace Behaviours
 
                 SortedAnimated _Effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2MidPoint,
                     SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle, v2Move * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f), 35 + (int)(25.0f*r)
-                      , 25, 0.9f)) as SortedAnimated;
+                      , 25, 0.9f));
 
                 _Effect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 

@@ -55,7 +55,7 @@ namespace Behaviours
             {
                 // Movement is applied only during jump animations 4 to 7, and only on rendered
                 // frames 3 to 7, so position changes follow the airborne part of the hop.
-                if (!Utility.IsWithinRange((int)this.xOwner.xRenderComponent.GetCurrentAnimation().iID, 4, 7)) { return; }
+                if (!Utility.IsWithinRange(xOwner.xRenderComponent.GetCurrentAnimation().iID, 4, 7)) { return; }
                 int iFrame = this.xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame; 
                 if (Utility.IsWithinRange(iFrame, 3, 7))
                 {
@@ -126,7 +126,7 @@ namespace Behaviours
                     if (this.xPlayerLockedOnto == null) {
 
                         this.v2RandMoveDir = Vector2.Zero;
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection); 
+                        this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection); 
                     }
                 }
             }
@@ -140,7 +140,7 @@ namespace Behaviours
                     iSubMeri = 0;
                     // IgnoreIfPlaying leaves animation 2 running if it is already playing, instead
                     // of restarting it.
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 iCounter++;
@@ -197,7 +197,7 @@ namespace Behaviours
                         {
                             this.iMeriGoRound = 0;
                             this.iNextHardUpdate = 0;
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2RandMoveDir),Animation.CancelOptions.RestartIfPlaying); 
+                            this.xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2RandMoveDir), Animation.CancelOptions.RestartIfPlaying); 
                         return;
                         }
 
@@ -239,7 +239,7 @@ namespace Behaviours
                             {
                                 iMeriGoRound = 2;
                                 iSubMeri = 0;
-                                byte sbyDir = (byte)(Utility.ConvertV2DirectionToClosestAnimationDirection(Vector2.Normalize(this.xPlayerLockedOnto.GetBelievedPosition(.4f) - this.xOwner.xTransform.v2Pos)));
+                                byte sbyDir = Utility.ConvertV2DirectionToClosestAnimationDirection(Vector2.Normalize(this.xPlayerLockedOnto.GetBelievedPosition(.4f) - this.xOwner.xTransform.v2Pos));
                                 
                                 // Attack animations sit 8 above the direction index. Jump
                                 // animations sit 4 above it, and the idle ones are the bare
@@ -288,7 +288,7 @@ namespace Behaviours
                     {
                         if (this.iSubMeri == 0)
                         {
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             this.iSubMeri++; this.iNextHardUpdate = 10;
                         }
                         else
@@ -301,13 +301,13 @@ namespace Behaviours
                             // so the cycle repeats.
                             if (this.iSubMeri % 2 == 0)
                             {
-                                this.xOwner.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                                this.xOwner.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                                 this.iNextHardUpdate = 11;
                                 if (this.iSubMeri > 6) { this.iSubMeri = 1; }
                             }
                             else
                             {
-                                this.xOwner.xRenderComponent.SwitchAnimation((ushort)15, Animation.CancelOptions.IgnoreIfPlaying);
+                                this.xOwner.xRenderComponent.SwitchAnimation(15, Animation.CancelOptions.IgnoreIfPlaying);
                             }
                         }
                     }

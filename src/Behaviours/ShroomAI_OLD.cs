@@ -159,7 +159,7 @@ namespace Behaviours
                 }
                 v2Dir.Normalize();
                 float fRand = (float)rgen.NextDouble();
-                SortedAnimated xEff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Start, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f), 35 + (int)(25 * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                SortedAnimated xEff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Start, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f), 35 + (int)(25 * fRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 xEff.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (xEff.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (fRand * 0.6f);
             }
@@ -382,7 +382,7 @@ namespace Behaviours
                                         v2RandMoveDir *= fDistance / 36f;
                                     }
                                     byte iDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)(iDir), Animation.CancelOptions.RestartIfPlaying);
+                                    xOwner.xRenderComponent.SwitchAnimation(iDir, Animation.CancelOptions.RestartIfPlaying);
                                 }
                             }
                         }
@@ -455,7 +455,7 @@ namespace Behaviours
                                 iMeriGoRound = 1;
                                 iSubMeri = 1 + rgen.Next(4);
                                 iNextHardUpdate = 40;
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)),
+                                xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir),
                                         Animation.CancelOptions.IgnoreIfPlaying);
                             }
                             else
@@ -474,7 +474,7 @@ namespace Behaviours
                         if (iSubMeri <= 0)
                         {
                             iMeriGoRound = 0;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)),
+                            xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir),
                                         Animation.CancelOptions.IgnoreIfPlaying);
                             v2RandMoveDir = Vector2.Zero;
                         }
@@ -510,11 +510,11 @@ namespace Behaviours
                             v2Dir.Normalize();
                             iNextHardUpdate = 32;
                             iCurrentAggroJumps++;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(Utility.ConvertV2DirectionToClosestAnimationDirection(v2Dir)), Animation.CancelOptions.RestartIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2Dir), Animation.CancelOptions.RestartIfPlaying);
                         }
                         else
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection), Animation.CancelOptions.RestartIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
                         }
                         if (iSubMeri <= 0)
                         {

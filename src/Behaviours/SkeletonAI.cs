@@ -335,7 +335,7 @@ namespace Behaviours
                 // null texture is drawn, so the circle shows only in the alternate mode.
                 dilxAnims[0].txTexture = dilxAnims[1].txTexture = RenderMaster.txNullTex_ForceRender;
 
-                xSpawnCircle = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dilxAnims));
+                xSpawnCircle = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dilxAnims));
                 xSpawnCircle.bDestroyAtEnd = false;
 				xSpawnCircle.xRenderComponent.v2OffsetRenderPos.Y = 3;
 				xSpawnCircle.xRenderComponent.fVirtualHeight = -20;
@@ -397,7 +397,7 @@ namespace Behaviours
             // empty falldown
             dilxHeadAnims[1234] = new Animation(1234, 3, RenderMaster.txNullTex, new Vector2(13, 20), 4, 1, 26, 26, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
-            xHead = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dilxHeadAnims));
+            xHead = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dilxHeadAnims));
             xHead.bDestroyAtEnd = false;
 
             xHead.xRenderComponent.AsAnimated().TurnToTwilightOnly();
@@ -414,7 +414,7 @@ namespace Behaviours
             dilxHatAnims[1234] = new Animation(1234, 3, RenderMaster.txNullTex, new Vector2(13, 20), 4, 1, 26, 26, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
 
 
-            xHat = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dilxHatAnims));
+            xHat = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dilxHatAnims));
             xHat.bDestroyAtEnd = false;
 
             Program.game.xEntityMaster.xTwilightControl.AddRenderComponent(xHat.xRenderComponent);
@@ -614,7 +614,7 @@ namespace Behaviours
 
             // The head's flight path is seeded from the byte that instruction 5 syncs, so host and
             // clients compute the same direction and distance without sending the path itself.
-            Random ranFlyDir = new Random((int)this.byRanSeedForHead);
+            Random ranFlyDir = new Random(byRanSeedForHead);
 
             Vector2 headFlyRand = Utility.RandomizeVector2Direction(ranFlyDir);
             Vector2 headFlyDir = this.xOwner.xTransform.v2Pos + headFlyRand * (50 + ((float)ranFlyDir.NextDouble() * 30));
@@ -968,7 +968,7 @@ namespace Behaviours
 
 
                 Animation xAnimation = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Attack/Sword/Slash"), new Vector2(31, 25), 4, 4, 63, 51, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                SortedAnimated xSlash = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation));
+                SortedAnimated xSlash = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation));
 
                 xSlash.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2;
 
@@ -1003,7 +1003,7 @@ namespace Behaviours
                 xOwner.bToBeDestroyed = true;
 
                 Animation xAnimation = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Death/Down"), new Vector2(25, 68), 4, 20, 49, 69, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 4)));
-                SortedAnimated xParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation));
+                SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation));
 
                 xParticle.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
 
@@ -1015,7 +1015,7 @@ namespace Behaviours
                 {
                     xAnimation = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/Death/Bone"), new Vector2(9, 44), 4, 20, 18, 48, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 18), new AnimInsEvent(AnimInsEvent.EventType.BecomeInvisible)));
                     // Each bone gets a random direction with a speed from 0.25 to 0.45.
-                    _Effect_MovingAnimated xBone = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + ((float)CAS.RandomInVisual.NextDouble() * .2f))));
+                    _Effect_MovingAnimated xBone = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + ((float)CAS.RandomInVisual.NextDouble() * .2f))));
                 }
             }
             else if (xIns.xEvent.afAlterableValues[0] == 2)
@@ -1044,7 +1044,7 @@ namespace Behaviours
             else if(xIns.xEvent.afAlterableValues[0] == 4)
             {
                 Animation xAnimation = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton/DropHead/Down"), new Vector2(43, 59), 4, 18, 73, 60, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 16)));
-                SortedAnimated xParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation));
+                SortedAnimated xParticle = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnimation));
 
                 xParticle.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
 
@@ -1218,7 +1218,7 @@ namespace Behaviours
                     }
                 }
 
-                xWeaponTurn = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xTurnAnim));
+                xWeaponTurn = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xTurnAnim));
                 
                 xWeaponTurn.xRenderComponent.xTransform = xOwner.xTransform;
                 xWeaponTurn.xRenderComponent.v2OffsetRenderPos.Y = xOwner.xRenderComponent.v2OffsetRenderPos.Y;
@@ -1452,7 +1452,7 @@ namespace Behaviours
                     {
                         // Elites recover faster. The multiply truncates toward zero, so for
                         // example -100 becomes -70.
-                        iAutoFollowFor = (int)((float)iAutoFollowFor * 0.7f);
+                        iAutoFollowFor = (int)(iAutoFollowFor * 0.7f);
                     }
                     return;
                 }
@@ -1609,7 +1609,7 @@ namespace Behaviours
                 xHead.xRenderComponent.v2OffsetRenderPos = -xOwner.xRenderComponent.GetCurrentAnimation().v2PositionOffset;
                 xHead.xRenderComponent.v2OffsetRenderPos += offsetHead + new Vector2(5, 2);
                 xHead.xRenderComponent.v2OffsetRenderPos.Y += xOwner.xRenderComponent.v2OffsetRenderPos.Y;
-                xHead.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)xOwner.byAnimationDirection);
+                xHead.xRenderComponent.AsAnimated().SwitchAnimation(xOwner.byAnimationDirection);
             }
 
             // switch to hat anims
@@ -1623,7 +1623,7 @@ namespace Behaviours
                 xHat.xRenderComponent.v2OffsetRenderPos = -xOwner.xRenderComponent.GetCurrentAnimation().v2PositionOffset;
                 xHat.xRenderComponent.v2OffsetRenderPos += offsetHat + new Vector2(5, 2);
                 xHat.xRenderComponent.v2OffsetRenderPos.Y += xOwner.xRenderComponent.v2OffsetRenderPos.Y;
-                xHat.xRenderComponent.AsAnimated().SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                xHat.xRenderComponent.AsAnimated().SwitchAnimation(xOwner.byAnimationDirection);
             }
 
 

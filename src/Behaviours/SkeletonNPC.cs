@@ -293,7 +293,7 @@ namespace Behaviours
 			{
 				Dictionary<ushort, Animation> z = new Dictionary<ushort, Animation>();
 				z[100] = new Animation(100, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/HeadlessSkeleton/HeadAdded"), new Vector2(31, 32),4,10,26,41, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] { });
-				xHead = Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 100, z)) as SortedAnimated;
+				xHead = Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 100, z));
 				xHead.xRenderComponent.AsAnimated().TurnToTwilightOnly();
 				xHead.xRenderComponent.fVirtualHeight = 8;
 				bAttachBruleHeadAtNextOpportunity = false;
@@ -319,7 +319,7 @@ namespace Behaviours
 				xHead.xRenderComponent.v2OffsetRenderPos.Y += xOwner.xRenderComponent.v2OffsetRenderPos.Y;
 				// The head's animation ids follow the owner's facing direction, so the head faces
 				// the same way as the body.
-				xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)xOwner.byAnimationDirection);
+				xHead.xRenderComponent.AsAnimated().SwitchAnimation(xOwner.byAnimationDirection);
 				xHead.xRenderComponent.fAlpha = xOwner.xRenderComponent.fAlpha;
 			}
 

@@ -131,7 +131,7 @@ namespace Behaviours
                 // sets the animation warp to 0.7 to 1.3, so longer-lived particles animate faster.
                 SortedAnimated x = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
                     e,
-                    v2Dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * (float)2),35+ (int)(25 *f),25,0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    v2Dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * 2),35+ (int)(25 *f),25,0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 x.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 (x.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + f * 0.6f;
             }
@@ -234,11 +234,11 @@ namespace Behaviours
             // Only the green and red slime-staff pets are covered; any other type leaves x1 null.
             if ((xOwner as NPC).enType == NPCCodex.NPCTypes.CombatPet_SlimeStaff_Green)
             {
-                x1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeath, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                x1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeath, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             }
             else if ((xOwner as NPC).enType == NPCCodex.NPCTypes.CombatPet_SlimeStaff_Red)
             {
-                x1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeathRed, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                x1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.SlimeDeathRed, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             }
             x1.xRenderComponent.SetEffect(Program.game.dsxEffects["Desaturate"]);
             x1.xRenderComponent.dsfFloatShaderParameters["Desaturation"] = 0.5f;
@@ -318,7 +318,7 @@ namespace Behaviours
                         v2MoveDir = v2MoveDir.SafeNormalized();
                         
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                        xOwner.xRenderComponent.SwitchAnimation(1);
                         // Three bands measured from fAttackDistance (30): beyond 66 the pet heads
                         // straight in; between 37.5 and 66 it blends the direct heading with the
                         // nearest axis line; at 37.5 or closer it slides onto that axis to line up
@@ -326,7 +326,7 @@ namespace Behaviours
                         if (fDist > fAttackDistance * 2.2f)
                         {
                             TryMove(v2MoveDir);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                            xOwner.xRenderComponent.SwitchAnimation(1);
                         }
                                 
                         else if (fDist > fAttackDistance * 1.25f)
@@ -339,7 +339,7 @@ namespace Behaviours
                             v2MoveDir += v2Perpendicular;
                             v2MoveDir = v2MoveDir.SafeNormalized();
                             TryMove(v2MoveDir);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                            xOwner.xRenderComponent.SwitchAnimation(1);
                         }
 
                         else
@@ -387,14 +387,14 @@ namespace Behaviours
                             {
                                 if (xOwner.xTransform.v2Pos.Y < xPlayerLockedOnto.GetBelievedPosition(0.4f).Y)
                                 {
-                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)6);
+                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 6);
                                     bTotallyMad = false;
                                     v2RandMoveDir = Vector2.Zero;
                                     iNextHardUpdate = 1;
                                 }
                                 else
                                 {
-                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)4);
+                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 4);
                                     bTotallyMad = false;
                                     v2RandMoveDir = Vector2.Zero;
                                     iNextHardUpdate = 1;
@@ -404,14 +404,14 @@ namespace Behaviours
                             {
                                 if (xOwner.xTransform.v2Pos.X < xPlayerLockedOnto.GetBelievedPosition(0.4f).X)
                                 {
-                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)5);
+                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 5);
                                     bTotallyMad = false;
                                     v2RandMoveDir = Vector2.Zero;
                                     iNextHardUpdate = 1;
                                 }
                                 else
                                 {
-                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)7);
+                                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 7);
                                     bTotallyMad = false;
                                     v2RandMoveDir = Vector2.Zero;
                                     iNextHardUpdate = 1;
@@ -441,7 +441,7 @@ namespace Behaviours
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.UseAnimationDefault);
                     }
 
                     if (iNextHardUpdate <= 0)
@@ -462,7 +462,7 @@ namespace Behaviours
                                 v2RandMoveDir = lv2PathFindingPositions[0] - xOwner.xTransform.v2Pos;
                                 v2RandMoveDir = v2RandMoveDir.SafeNormalized();
 
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                                xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                                 return;
                             }
                         }
@@ -535,11 +535,11 @@ namespace Behaviours
                                         v2RandMoveDir = new Vector2((float)((random.NextDouble() / 2f) + 0.5f) * v2MoveDir.X, (float)((random.NextDouble() / 2f) + 0.5f) * v2MoveDir.Y);
                                         v2RandMoveDir = v2RandMoveDir.SafeNormalized();
 
-                                        xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                                        xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                                     }
                                     else
                                     {
-                                        xOwner.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                                        xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                                         v2RandMoveDir = Vector2.Zero;
                                     }
                             }

@@ -327,7 +327,7 @@ namespace Behaviours
                 }
 
                 Vector2 v2 = v2Pos + (Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fDelayMod);
-                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2, enType)) as SortedAnimated;
+                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2, enType));
 
                 Program.game._EntityMaster_AddWatcher(new Watchers.ScaleInRenderComponent(xEffect.xRenderComponent, 8, 0, 0, Watchers.ScaleInRenderComponent.DimensionToScale.Both));
                 // Each flame fades over 15 ticks, starting at iExistTime - 5 plus 0 to 19 ticks,
@@ -389,7 +389,7 @@ namespace Behaviours
                 {
                     // Elite goo debuff: 0.15 minus 0.02 per difficulty step from the base, floored
                     // at 0.07. For example, difficulty 0 gives 0.13 and difficulty 3 gives 0.07.
-                    xSlime.fMoveSpeedDebuff = (float)Math.Max(0.15f - (CAS.DifficultySetting + 1) * 0.02f, 0.07f);
+                    xSlime.fMoveSpeedDebuff = Math.Max(0.15f - (CAS.DifficultySetting + 1) * 0.02f, 0.07f);
                 }
 
                 xSlime.iDeath = iX;
@@ -450,7 +450,7 @@ namespace Behaviours
 
                         if (bIsElite)
                         {
-                            xSlime.fMoveSpeedDebuff = (float)Math.Max(0.15f - (CAS.DifficultySetting + 1) * 0.02f, 0.07f);
+                            xSlime.fMoveSpeedDebuff = Math.Max(0.15f - (CAS.DifficultySetting + 1) * 0.02f, 0.07f);
                         }
 
                         xSlime.iDeath = iID;

@@ -419,7 +419,7 @@ namespace Behaviours
                         iScale = 2;
                     for (int iPoints = 0; iPoints < lLinePoints.Count; iPoints++)
                     {
-                        fTrans = Math.Min(1f, (float)iPoints / 60f);
+                        fTrans = Math.Min(1f, iPoints / 60f);
                         Microsoft.Xna.Framework.Color colResult = Microsoft.Xna.Framework.Color.Red;
                         // Off-center beams stay red even when the main beam has been cancelled.
                         if (iLaserTicksFiredThisRound < 0 && !bOffCenterLaser)
@@ -429,7 +429,7 @@ namespace Behaviours
                     }
                     for (int iPoints = 0; iPoints < lLinePoints.Count; iPoints++)
                     {
-                        fTrans = Math.Min(1f, (float)iPoints / 60f);
+                        fTrans = Math.Min(1f, iPoints / 60f);
                         Microsoft.Xna.Framework.Color colResult = Microsoft.Xna.Framework.Color.White;
 
                         spriteBatch.Draw(SoG.RenderMaster.txNoTex, lLinePoints[iPoints] - Program.game.xCamera.v2TopLeft, null, colResult * fTransparency * fTrans * 0.9f, 0f, Microsoft.Xna.Framework.Vector2.One / 1f, iScale, SpriteEffects.None, 0f);
@@ -456,12 +456,12 @@ namespace Behaviours
                         iScale = 3;
                     for (int iPoints = 0; iPoints < lLinePoints.Count; iPoints++)
                     {
-                        fTrans = Math.Min(1f, (float)iPoints / 60f);
+                        fTrans = Math.Min(1f, iPoints / 60f);
                         spriteBatch.Draw(SoG.RenderMaster.txNoTex, lLinePoints[iPoints] - Program.game.xCamera.v2TopLeft, null, Microsoft.Xna.Framework.Color.Red * fTransparency * fTrans * 0.7f, 0f, Microsoft.Xna.Framework.Vector2.One / 2f, iScale + 1, SpriteEffects.None, 0f);
                     }
                     for (int iPoints = 0; iPoints < lLinePoints.Count; iPoints++)
                     {
-                        fTrans = Math.Min(1f, (float)iPoints / 60f);
+                        fTrans = Math.Min(1f, iPoints / 60f);
                         spriteBatch.Draw(SoG.RenderMaster.txNoTex, lLinePoints[iPoints] - Program.game.xCamera.v2TopLeft, null, Microsoft.Xna.Framework.Color.White * fTransparency * fTrans * 0.9f, 0f, Microsoft.Xna.Framework.Vector2.One / 2f, iScale, SpriteEffects.None, 0f);
                     }
                 }
@@ -567,7 +567,7 @@ namespace Behaviours
                 // exact tick that switches to the 42/43 closing animation.
                 iCounter = LaserBlastTime - 12 - 1;
                 Microsoft.Xna.Framework.Vector2 v2Offset = GetCurrentEyeOffset();
-                SortedAnimated sa = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionBombA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated sa = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionBombA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sa.GetARC().v2OffsetRenderPos = v2Offset;
                 sa.xRenderComponent.fVirtualHeight = 5f;
 
@@ -770,7 +770,7 @@ namespace Behaviours
                 xOwner.xTransform.v2SmoothPush = new Microsoft.Xna.Framework.Vector2(afParams[0], afParams[1]);
                 iCounter = LaserBlastTime - 12 - 1;
                 Microsoft.Xna.Framework.Vector2 v2Offset = GetCurrentEyeOffset();
-                SortedAnimated sa = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionBombA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated sa = SoG.Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionBombA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sa.GetARC().v2OffsetRenderPos = v2Offset;
                 sa.xRenderComponent.fVirtualHeight = 5f;
 
@@ -829,7 +829,7 @@ namespace Behaviours
                 Animation anim = new Animation(0, 1,
                 CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Grab/SandEffectAppear"),
                 new Microsoft.Xna.Framework.Vector2(48, 60), 4, 16, 99, 80, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault);
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2f;
 
                 xOwner.xBaseStats.fCurrentMoveSpeedFlatAdd = 0;
@@ -872,7 +872,7 @@ namespace Behaviours
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     animDigger.v2PositionOffset.X = 59;
                 }
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2f;
 
                 // The dig hitbox is made only once and reused across chained dives. It uses the
@@ -1043,7 +1043,7 @@ namespace Behaviours
                 {
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                 }
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2f;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 11f)
@@ -1055,7 +1055,7 @@ namespace Behaviours
                 {
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                 }
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2f;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 12f)
@@ -1068,7 +1068,7 @@ namespace Behaviours
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     animDigger.v2PositionOffset.X -= 1;
                 }
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 4f;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 13f)
@@ -1081,7 +1081,7 @@ namespace Behaviours
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     animDigger.v2PositionOffset.X -= 1;
                 }
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 4f;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 14f)
@@ -1094,7 +1094,7 @@ namespace Behaviours
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     animDigger.v2PositionOffset.X = 56;
                 }
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 4f;
 
                 List<Microsoft.Xna.Framework.Vector2> lv2WhereToShowImpact = new List<Microsoft.Xna.Framework.Vector2>();
@@ -1115,7 +1115,7 @@ namespace Behaviours
                     animDigger = new Animation(0, 1,
                 CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Attack/Impact"),
                 new Microsoft.Xna.Framework.Vector2(22, 52), 4, 4, 45, 53, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault);
-                    sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + v2, animDigger));
+                    sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + v2, animDigger));
                     sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1f;
                 }
             }
@@ -1129,7 +1129,7 @@ namespace Behaviours
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     animDigger.v2PositionOffset.X -= 1;
                 }
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight - 4f;
                 animDigger = new Animation(0, 1,
                 CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Appear/SmokeOver"),
@@ -1139,12 +1139,12 @@ namespace Behaviours
                     animDigger.enSpriteEffect = SpriteEffects.FlipHorizontally;
                     animDigger.v2PositionOffset.X -= 1;
                 }
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
+                sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, animDigger));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2f;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 16f)
             {
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Desert_Solem_DeathEnd, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Desert_Solem_DeathEnd, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 if (xOwner.byAnimationDirection == 3)
                 {
                     sa.xRenderComponent.AsAnimated().SwitchAnimation(1);
@@ -1184,7 +1184,7 @@ namespace Behaviours
                 Animation anim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/SolemRuby/Intro/Laser"),
     new Microsoft.Xna.Framework.Vector2(40, 76), 4, 20, 171, 76, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false,
     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 1), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, 1)));
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 4f;
                 sa.xRenderComponent.v2OffsetRenderPos = new Microsoft.Xna.Framework.Vector2(89, -91);
             }
@@ -1215,7 +1215,7 @@ namespace Behaviours
             Animation poof = new Animation(0, 1, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Desert/Solem/Laser/Impact"),
                                                       new Microsoft.Xna.Framework.Vector2(11f, 39f), 4, 4, 23, 40, 0, 0, 20, Animation.LoopSettings.Clamp);
             poof.fInnateTimeWarp = 1.05f - (float)(CAS.RandomInVisual.NextDouble() * 0.4000000059604645);
-            SortedAnimated poofy = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, poof));
+            SortedAnimated poofy = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, poof));
             if (xPlayerLockedOnto != null && xPlayerLockedOnto.GetRenderComponentIfAny() != null)
             {
                 poofy.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2;
@@ -1401,7 +1401,7 @@ namespace Behaviours
                 {
                     Animation anim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Dig/Trail"),
                     new Microsoft.Xna.Framework.Vector2(14, 14), 3, 14, 28, 17, 0, 0, 14, Animation.LoopSettings.Clamp);
-                    SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim));
+                    SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim));
                 }
                 // Modulo 1 is always zero, so a sand particle spawns every tick while digging.
                 if (iCounter % 1 == 0)
@@ -1412,7 +1412,7 @@ namespace Behaviours
                         en = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Desert_SandParticle_Big;
                     }
                     Microsoft.Xna.Framework.Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                    _Effect_MovingAnimated poof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Dir * (float)CAS.RandomInVisual.Next(10), en, v2Dir, 30));
+                    _Effect_MovingAnimated poof = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Dir * CAS.RandomInVisual.Next(10), en, v2Dir, 30));
                     poof.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                 }
             }
@@ -1483,7 +1483,7 @@ new Microsoft.Xna.Framework.Vector2(2, 2), 4, 7, 5, 5, 0, 0);
 new Microsoft.Xna.Framework.Vector2(3, 3), 4, 7, 7, 7, 0, 0);
                     }
                     Microsoft.Xna.Framework.Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                    _Effect_MovingAnimated poof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim, (-v2Dir) * 0.75f, 28, 0,
+                    _Effect_MovingAnimated poof = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim, (-v2Dir) * 0.75f, 28, 0,
                         new Microsoft.Xna.Framework.Vector2(1, 1), RenderMaster.SubRenderLayer.Unregistered));
                     poof.bMoveOffsetNotPosition = true;
                     poof.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2f;
@@ -1633,7 +1633,7 @@ new Microsoft.Xna.Framework.Vector2(3, 3), 4, 7, 7, 7, 0, 0);
                                 en = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Desert_SandParticle_Big;
                             }
                             Microsoft.Xna.Framework.Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                            _Effect_MovingAnimated poof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NextLaserTarget + v2Dir * (float)CAS.RandomInVisual.Next(10), en, v2Dir, 30));
+                            _Effect_MovingAnimated poof = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NextLaserTarget + v2Dir * CAS.RandomInVisual.Next(10), en, v2Dir, 30));
                             poof.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                         }
                     }
@@ -1808,7 +1808,7 @@ new Microsoft.Xna.Framework.Vector2(3, 3), 4, 7, 7, 7, 0, 0);
                         }
                         Microsoft.Xna.Framework.Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                         float iSpeed = 1.5f;
-                        _Effect_MovingAnimated poof = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim, (-v2Dir) * iSpeed, 28, 0,
+                        _Effect_MovingAnimated poof = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xOwner.xTransform.v2Pos, anim, (-v2Dir) * iSpeed, 28, 0,
                             new Microsoft.Xna.Framework.Vector2(1, 1), RenderMaster.SubRenderLayer.Unregistered));
                         poof.bMoveOffsetNotPosition = true;
                         poof.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2f;
@@ -2251,7 +2251,7 @@ new Microsoft.Xna.Framework.Vector2(3, 3), 4, 7, 7, 7, 0, 0);
                             for (int i = 0; i < iLasers; i++)
                             {
                                 if (bTrackOffCenterLasers)
-                                    lv2OffCenterLasers.Add(v2NextLaserTarget + Utility.RadiansToVector2(fAngleStart + i * ((MathHelper.TwoPi) / (float)iLasers)) * 60);
+                                    lv2OffCenterLasers.Add(v2NextLaserTarget + Utility.RadiansToVector2(fAngleStart + i * ((MathHelper.TwoPi) / iLasers)) * 60);
                                 else if (recHomeRectangle != Microsoft.Xna.Framework.Rectangle.Empty)
                                 {
                                     List<Microsoft.Xna.Framework.Rectangle> lrec = new List<Microsoft.Xna.Framework.Rectangle>();
@@ -2387,7 +2387,7 @@ new Microsoft.Xna.Framework.Vector2(3, 3), 4, 7, 7, 7, 0, 0);
                         enSorted = SortedAnimated.SortedAnimatedEffects.Particle_SandSmokeC;
                     }
                     v2Target += v2RandMoveDir * 4;
-                    SortedAnimated poof = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Target, enSorted, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated poof = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Target, enSorted, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     poof.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 7f;
                     if (bNoOffset)
                     {

@@ -212,7 +212,7 @@ namespace Behaviours
                 }
                 v2FlyDir *= fKillingDamage;
                 this.Kill(v2FlyDir);
-                this.SendClientInstruction((byte)0, v2FlyDir.X, v2FlyDir.Y);
+                this.SendClientInstruction(0, v2FlyDir.X, v2FlyDir.Y);
             }
         }
 
@@ -525,7 +525,7 @@ namespace Behaviours
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath,
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_Impact01,
                     5.0f
-                )) as _Effect_TargetedAnimated;
+                ));
 
             xEffect.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 8;
 
@@ -541,7 +541,7 @@ namespace Behaviours
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath,
                     SortedAnimated.SortedAnimatedEffects.None,
                     5.0f
-                )) as _Effect_TargetedAnimated;
+                ));
 
                 xEffect.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 8;
 
@@ -550,10 +550,10 @@ namespace Behaviours
             // Smoke puffs are added only on even ticks.
             if (iCounter % 2 == 0)
             {
-                _Effect_MovingAnimated xParticle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                _Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                     v2Source,
                     SortedAnimated.SortedAnimatedEffects.Particle_SoftSmokeWhite,
-                    v2Diff*2,
+                    v2Diff * 2,
                     30,
                     5,
                     new Vector2(0.98f, 1.0f),
@@ -585,7 +585,7 @@ namespace Behaviours
                     0,
                     0.99f,
                     RenderMaster.SubRenderLayer.Unregistered
-                )) as _Effect_MovingAnimated;
+                ));
 
             xEffect.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 8;
 
@@ -748,7 +748,7 @@ namespace Behaviours
                     25,
                     0.975f,
                     RenderMaster.SubRenderLayer.Unregistered
-                )) as _Effect_MovingAnimated;
+                ));
                 ((AnimatedRenderComponent)xChuckEffect.xRenderComponent).fAnimationTimeWarp = 1.3f;
 
                 xChuckEffect.fRotationMod = (float)r.NextDouble() * 0.5f - 0.25f;
@@ -977,13 +977,13 @@ namespace Behaviours
             {
                 // Ball 0 is skipped and stays where it was placed at the root. Ball i sits at i /
                 // Count of the way from root to head; with 5 balls, ball 2 sits at 40%.
-                float fFactor = (float)i / (float)lxBalls.Count;
+                float fFactor = i / (float)lxBalls.Count;
                 lxBalls[i].xRC.xTransform.v2Pos = Vector2.Lerp(v2RootPosition, v2SpriteSretch, fFactor);
             }
 
             for (int i = 0; i < lxBalls.Count; i++)
             {
-                float fNowAngle = (float)i / (float)lxBalls.Count;
+                float fNowAngle = i / (float)lxBalls.Count;
                 fNowAngle *= MathHelper.TwoPi;
                 // The idle sway follows a 90-tick cycle. It is phase-shifted by the root's X so
                 // that hydras at different roots do not sway in lockstep. Each ball adds i / Count
@@ -1004,7 +1004,7 @@ namespace Behaviours
                     int iDoneTicksMax = c_iOnTicks;
                     if (iNeckPostHeadbuttWobbleCycle >= iStartAt && iNeckPostHeadbuttWobbleCycle <= iStartAt + iDoneTicksMax)
                     {
-                        float fFlang = (float)(iNeckPostHeadbuttWobbleCycle - iStartAt)
+                        float fFlang = (iNeckPostHeadbuttWobbleCycle - iStartAt)
                             / (float)iDoneTicksMax;
                         fFlang = Utility.Float_PauseInMiddleFrang(fFlang);
 
@@ -1436,7 +1436,7 @@ namespace Behaviours
                 // The head pulls back up to 30 px away from the predicted player position over 60
                 // ticks, then holds for 30 more. The attack starts on tick 90. fWiggleGrade falls
                 // to 0 during the pullback.
-                float fRecoilFactor = (float)iCounter / (float)iPrepareTime;
+                float fRecoilFactor = iCounter / (float)iPrepareTime;
 
                 if (fRecoilFactor > 1.0f)
                 {
@@ -1583,7 +1583,7 @@ namespace Behaviours
                     // The head eases back along -v2AttackDirection during ticks 0..29. The sum of
                     // (1 - t/30) over those ticks is 15.5, so with a unit direction it moves about
                     // 5 * 15.5 = 77.5 px.
-                    float fGroundApprochValue = 1 - ((float)iCounter / 30f);
+                    float fGroundApprochValue = 1 - (iCounter / 30f);
                     xOwner.xTransform.v2Pos += fGroundForgivenessFactor * -v2AttackDirection * fGroundApprochValue;
                 }
 
@@ -1638,7 +1638,7 @@ namespace Behaviours
                 {
                     // The idle sway fades back in over 30 ticks, and the head then goes back to
                     // Chillin.
-                    fWiggleGrade = (float)iCounter / 30f;
+                    fWiggleGrade = iCounter / 30f;
 
                     if (iCounter > 30)
                     {
@@ -1676,7 +1676,7 @@ namespace Behaviours
                 {
                     int iPrepareTime = 20;
                     float fPrepDistMax = 10;
-                    float fRecoilFactor = (float)iCounter / (float)iPrepareTime;
+                    float fRecoilFactor = iCounter / (float)iPrepareTime;
 
                     if (fRecoilFactor > 1.0f)
                     {
@@ -1801,7 +1801,7 @@ namespace Behaviours
                 {
                     int iPrepareTime = 20;
                     float fPrepDistMax = 10;
-                    float fRecoilFactor = (float)iCounter / (float)iPrepareTime;
+                    float fRecoilFactor = iCounter / (float)iPrepareTime;
 
                     if (fRecoilFactor > 1.0f)
                     {
@@ -1867,10 +1867,10 @@ namespace Behaviours
                         // AbortBreath.
                         if (this.xBeamEffect == null)
                         {
-                            this.xBeamEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Beam(this.xOwner, null, this.xOwner.xRenderComponent.fVirtualHeight, 6, "Sprites/Monster/Bosses/Season Hydra/Winter/Beam/", false)) as Effect_Beam;
+                            this.xBeamEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Beam(this.xOwner, null, this.xOwner.xRenderComponent.fVirtualHeight, 6, "Sprites/Monster/Bosses/Season Hydra/Winter/Beam/", false));
                             this.xBeamEffect.v2OverrideTarget = this.v2IceBreathTarget;
 
-                            this.xBeamGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_WinterFrostBreath_BeamFloorEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                            this.xBeamGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_WinterFrostBreath_BeamFloorEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             this.xBeamGroundEffect.xTransform.v2Pos = v2IceBreathTarget + new Vector2(0, 4);
                         }
 
@@ -1880,7 +1880,7 @@ namespace Behaviours
                         this.xBeamGroundEffect.xTransform.v2Pos = v2Target + new Vector2(0, 4);
 
                         Vector2 v2RandomClear = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                        _Effect_MovingAnimated xIceCube = (_Effect_MovingAnimated) Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                        _Effect_MovingAnimated xIceCube = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                             v2Target,
                             SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA,
                             v2RandomClear * 0.5f,
@@ -1978,7 +1978,7 @@ namespace Behaviours
                 {
                     int iPrepareTime = 20;
                     float fPrepDistMax = 10;
-                    float fRecoilFactor = (float)iCounter / (float)iPrepareTime;
+                    float fRecoilFactor = iCounter / (float)iPrepareTime;
 
                     if (fRecoilFactor > 1.0f)
                     {
@@ -2080,7 +2080,7 @@ namespace Behaviours
             {
                 if (sSubAction == "Done")
                 {
-                    fWiggleGrade = (float)iCounter / 30f;
+                    fWiggleGrade = iCounter / 30f;
 
                     // After 30 ticks of sway fading in, the head plays animation 31 and stays in
                     // Walkin for 90 ticks before going idle.

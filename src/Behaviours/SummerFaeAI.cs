@@ -314,8 +314,8 @@ namespace Behaviours
             // Each hit keeps the combo open for another 180 updates.
             iComboBreakCounter = 180;
 
-            float fLifePercent = (float)iHPAtHit / (float)xOwner.xBaseStats.iMaxHP;
-            float fCurrentLifePercent = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+            float fLifePercent = iHPAtHit / (float)xOwner.xBaseStats.iMaxHP;
+            float fCurrentLifePercent = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
 
             // The fae dashes when one combo takes more than 10 percent of max HP. For example,
             // with max 1000 and a combo starting at 800 (0.80), dropping to 690 (0.69) gives 0.79
@@ -418,7 +418,7 @@ namespace Behaviours
             {
                 if (xIns.xEvent.afAlterableValues[0] == 10)
                 {
-                        SortedAnimated xDebris = (SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(
+                        SortedAnimated xDebris = SoG.Program.game._EffectMaster_AddEffect(
                             SortedAnimated.CreateChameleon(
                             this.xOwner.xTransform.v2Pos,
                             new SoG.Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elder Faes/Summer/Bottle/Break"), new Vector2(20, 21), 4, 32, 44, 25, 0, 0, 32, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false,
@@ -621,7 +621,7 @@ namespace Behaviours
 
                     Vector2 v2Direction = SoG.Utility.Normalize(v2Origin - xOwner.xTransform.v2Pos);
                     // The fae always faces the centre of the arena while circling.
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction));
+                    xOwner.xRenderComponent.SwitchAnimation(SoG.Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction));
                 }
 
                 // Attacks come at most about every 400 updates, and only while the fae is circling

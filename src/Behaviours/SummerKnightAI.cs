@@ -102,7 +102,7 @@ namespace Behaviours
             float fRot = -0.2f + (float)CAS.RandomInVisual.NextDouble() * 0.4f;
             v2PartMove = Utility.RotateDirectionVector(v2PartMove, fRot);
             v2PartMove *= 0.5f + (float)CAS.RandomInVisual.NextDouble();
-            _Effect_MovingAnimatedWithCollision xGoreParticle = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathBody, v2PartMove, 120, 0, 0.98f));
+            _Effect_MovingAnimatedWithCollision xGoreParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathBody, v2PartMove, 120, 0, 0.98f));
             xGoreParticle.xCollisionComponent.AddMovementCollider(new SphereCollider(3f, Vector2.Zero, xGoreParticle.xRenderComponent.xTransform, 0f, xGoreParticle));
             xGoreParticle.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             // Debris is put on the knight's collider layer so it bounces off the same walls the
@@ -113,7 +113,7 @@ namespace Behaviours
             fRot = -0.5f + (float)CAS.RandomInVisual.NextDouble() * 1f;
             v2PartMove = Utility.RotateDirectionVector(v2PartMove, fRot);
             v2PartMove *= 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.5f;
-            xGoreParticle = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathHead, v2PartMove, 120, 0, 0.98f));
+            xGoreParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathHead, v2PartMove, 120, 0, 0.98f));
             xGoreParticle.xCollisionComponent.AddMovementCollider(new SphereCollider(5f, Vector2.Zero, xGoreParticle.xRenderComponent.xTransform, 0f, xGoreParticle));
             xGoreParticle.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             xGoreParticle.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
@@ -122,7 +122,7 @@ namespace Behaviours
             fRot = -0.5f + (float)CAS.RandomInVisual.NextDouble() * 1f;
             v2PartMove = Utility.RotateDirectionVector(v2PartMove, fRot);
             v2PartMove *= 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.5f;
-            xGoreParticle = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathLeftPad, v2PartMove, 120, 0, 0.98f));
+            xGoreParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathLeftPad, v2PartMove, 120, 0, 0.98f));
             xGoreParticle.xCollisionComponent.AddMovementCollider(new SphereCollider(2f, Vector2.Zero, xGoreParticle.xRenderComponent.xTransform, 0f, xGoreParticle));
             xGoreParticle.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             xGoreParticle.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
@@ -131,7 +131,7 @@ namespace Behaviours
             fRot = -0.5f + (float)CAS.RandomInVisual.NextDouble() * 1f;
             v2PartMove = Utility.RotateDirectionVector(v2PartMove, fRot);
             v2PartMove *= 0.5f + (float)CAS.RandomInVisual.NextDouble() * 1.5f;
-            xGoreParticle = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathRightPad, v2PartMove, 120, 0, 0.98f));
+            xGoreParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathRightPad, v2PartMove, 120, 0, 0.98f));
             xGoreParticle.xCollisionComponent.AddMovementCollider(new SphereCollider(2f, Vector2.Zero, xGoreParticle.xRenderComponent.xTransform, 0f, xGoreParticle));
             xGoreParticle.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             xGoreParticle.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
@@ -140,7 +140,7 @@ namespace Behaviours
             fRot = -1f + (float)CAS.RandomInVisual.NextDouble() * 2f;
             v2PartMove = Utility.RotateDirectionVector(v2PartMove, fRot);
             v2PartMove *= 0.3f + (float)CAS.RandomInVisual.NextDouble() * 1.2f;
-            xGoreParticle = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathShield, v2PartMove, 120, 0, 0.96f));
+            xGoreParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathShield, v2PartMove, 120, 0, 0.96f));
             xGoreParticle.xCollisionComponent.AddMovementCollider(new SphereCollider(5f, Vector2.Zero, xGoreParticle.xRenderComponent.xTransform, 0f, xGoreParticle));
             xGoreParticle.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             xGoreParticle.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
@@ -149,7 +149,7 @@ namespace Behaviours
             fRot = -1f + (float)CAS.RandomInVisual.NextDouble() * 2f;
             v2PartMove = Utility.RotateDirectionVector(v2PartMove, fRot);
             v2PartMove *= 0.3f + (float)CAS.RandomInVisual.NextDouble() * 1.2f;
-            xGoreParticle = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathWeapon, v2PartMove, 120, 0, 0.96f));
+            xGoreParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_SummerKnight_DeathWeapon, v2PartMove, 120, 0, 0.96f));
             xGoreParticle.xCollisionComponent.AddMovementCollider(new SphereCollider(5f, Vector2.Zero, xGoreParticle.xRenderComponent.xTransform, 0f, xGoreParticle));
             xGoreParticle.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             xGoreParticle.xCollisionComponent.ChangeColliderLayer(xOwner.xCollisionComponent.ibitCurrentColliderLayer);
@@ -203,7 +203,7 @@ namespace Behaviours
             // fresh counter.
             if (byMessageID == 0)
             {
-                xPlayerLockedOnto = (WorldActor)Program.game._EntityMaster_ReadActor(msg);
+                xPlayerLockedOnto = Program.game._EntityMaster_ReadActor(msg);
                 if (xPlayerLockedOnto == null)
                 {
                     ChangeAction(Action.Chillin);
@@ -341,7 +341,7 @@ namespace Behaviours
         {
             // Records the HP fraction at which the shield went up; the next shield needs HP a
             // further 0.25 below it.
-            fLastShieldAt = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+            fLastShieldAt = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
             bHasBeenHitOutsideOfShield = false;
             bInShieldMode = true;
             xOwner.xBaseStats.iInShield = xOwner.byAnimationDirection;
@@ -429,7 +429,7 @@ namespace Behaviours
                             // The attack sub-state lasts while one of the four attack animations
                             // (start, start+3) plays; when another animation takes over, the
                             // attack is over and the knight rests a second.
-                            if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, iAttackAnimationStart_Normal, iAttackAnimationStart_Normal + iAngles_Normal - 1))
+                            if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, iAttackAnimationStart_Normal, iAttackAnimationStart_Normal + iAngles_Normal - 1))
                             {
                                 sSubAction = "Wait";
                                 iCounter = -60;
@@ -518,7 +518,7 @@ namespace Behaviours
                             else
                             {
                                 ChangeAction(Action.Chillin);
-                                xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                                xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                             }
                         }
                     }
@@ -552,7 +552,7 @@ namespace Behaviours
                     {
                         if (sSubAction == "Attacking")
                         {
-                            if (!Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, iAttackAnimationStart_Shield, iAttackAnimationStart_Shield + 3))
+                            if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, iAttackAnimationStart_Shield, iAttackAnimationStart_Shield + 3))
                             {
                                 sSubAction = "Wait";
                                 iCounter = -60;
@@ -627,7 +627,7 @@ namespace Behaviours
                                     // opposite facings. The shielded knight will not step
                                     // backwards: it stands still and turns one step per closing
                                     // tick instead.
-                                    int iAnimationDirectionDiff = (int)Math.Abs(byMoveDir - byAnDir);
+                                    int iAnimationDirectionDiff = Math.Abs(byMoveDir - byAnDir);
 
                                     if (iAnimationDirectionDiff != 2)
                                         xOwner.xTransform.v2Pos += v2RandMoveDir * xOwner.xBaseStats.fMovementSpeed;
@@ -641,7 +641,7 @@ namespace Behaviours
                                             byAnDir = byMoveDir;
                                         // Stepping past direction 3 wraps back to 0.
                                         byAnDir %= 4;
-                                        iAnimationDirectionDiff = (int)Math.Abs(byMoveDir - byAnDir);
+                                        iAnimationDirectionDiff = Math.Abs(byMoveDir - byAnDir);
                                         if (iAnimationDirectionDiff != 2)
                                             xOwner.xRenderComponent.SwitchAnimation((ushort)(iClosingAnimationStart_Shield + byAnDir));
                                         else
@@ -655,7 +655,7 @@ namespace Behaviours
                                 else
                                 {
                                     ChangeAction(Action.Chillin);
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection);
+                                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                                 }
                             }
                         }

@@ -93,7 +93,7 @@ namespace Behaviours
 			} else {
 				// Shielded hits play the blocked animation, which sits 12 above the facing
 				// direction.
-				this.xOwner.xRenderComponent.SwitchAnimation ((ushort)((byte)(this.xOwner.byAnimationDirection + 12)), SoG.Animation.CancelOptions.IgnoreIfPlaying);
+				this.xOwner.xRenderComponent.SwitchAnimation ((byte)(this.xOwner.byAnimationDirection + 12), SoG.Animation.CancelOptions.IgnoreIfPlaying);
 			}
 		}
 
@@ -113,7 +113,7 @@ namespace Behaviours
 				}
 				vector2.Normalize ();
 				float fT = (float)randomInVisual.NextDouble ();
-				SoG.SortedAnimated sortedAnimated = (SoG.Program.GetTheGame ()._EffectMaster_AddEffect (new SoG._Effect_MovingAnimated (vector, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, vector2 * (0.5f + (float)SoG.Program.GetTheGame ().randomInVisual.NextDouble () * 2f), 35 + (int)(25f * fT), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SoG.SortedAnimated);
+				SoG.SortedAnimated sortedAnimated = SoG.Program.GetTheGame ()._EffectMaster_AddEffect (new SoG._Effect_MovingAnimated (vector, SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, vector2 * (0.5f + (float)SoG.Program.GetTheGame ().randomInVisual.NextDouble () * 2f), 35 + (int)(25f * fT), 25, 0.9f, SoG.RenderMaster.SubRenderLayer.Unregistered));
 				sortedAnimated.xRenderComponent.fVirtualHeight += this.xOwner.xRenderComponent.fVirtualHeight;
 				(sortedAnimated.xRenderComponent as SoG.AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fT * 0.6f;
 			}
@@ -149,7 +149,7 @@ namespace Behaviours
 		public void FireProjectile (Vector2 v2Dir, Vector2 v2Offset)
 		{
 			// Projectile speed: difficulty 0 gives 3.2, each level adds 0.2.
-			float fSpeed = 3f + (float)(SoG.CAS.DifficultySetting + 1) * 0.2f;
+			float fSpeed = 3f + (SoG.CAS.DifficultySetting + 1) * 0.2f;
 			Vector2 vector = new Vector2 (0f, -8f);
 			if (this.xOwner.byAnimationDirection == 1) {
 				vector = new Vector2 (6f, 0f);
@@ -238,7 +238,7 @@ namespace Behaviours
 				for (int i = 0; i < 24; i++) {
 					// Twenty-four points 15 degrees apart (0.2617994 rad) make a full circle of
 					// radius 50 around where the target is expected to be in 0.4 seconds.
-					Vector2 v2Pos = this.xPlayerLockedOnto.GetBelievedPosition (0.4f) + SoG.Utility.RadiansToVector2 (0.2617994f * (float)i) * 50f;
+					Vector2 v2Pos = this.xPlayerLockedOnto.GetBelievedPosition (0.4f) + SoG.Utility.RadiansToVector2 (0.2617994f * i) * 50f;
 					// Crates are spawned only where no static collision lies within radius 8 on
 					// the target's layer, so a ring near walls has gaps.
 					if (!SoG.Program.game._CollisionMaster_CheckVsStatic (v2Pos, 8f, this.xPlayerLockedOnto.xCollisionComponent.ibitCurrentColliderLayer)) {
@@ -351,7 +351,7 @@ namespace Behaviours
 						vector.Normalize ();
 						// Angle measured from straight up (Atan2 of X against -Y), which seeds the
 						// orbit position around the target.
-						this.fCurrentRotation = (float)Math.Atan2 ((double)vector.X, (double)(-(double)vector.Y));
+						this.fCurrentRotation = (float)Math.Atan2 (vector.X, (double)(-(double)vector.Y));
 					}
 					bool bAttacked = false;
 					// Attack cooldown in frames: difficulty 0 gives 275, each level shortens it by
@@ -403,14 +403,14 @@ namespace Behaviours
 						this.iNextHardUpdate = 0;
 					}
 					if (!bAttacked) {
-						this.fCurrentRotation += (float)this.fRotDir * 0.15f;
+						this.fCurrentRotation += fRotDir * 0.15f;
 						this.iNextHardUpdate = 5;
 						Vector2 vector2 = this.xPlayerLockedOnto.GetBelievedPosition (0.4f) - this.xOwner.xTransform.v2Pos;
 						vector2.Normalize ();
 						byte byFacingDir = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection (vector2);
-						this.xOwner.xRenderComponent.SwitchAnimation ((ushort)byFacingDir, SoG.Animation.CancelOptions.UseAnimationDefault);
-						float fCos = (float)Math.Cos ((double)this.fCurrentRotation);
-						float fSin = (float)Math.Sin ((double)this.fCurrentRotation);
+						this.xOwner.xRenderComponent.SwitchAnimation (byFacingDir, SoG.Animation.CancelOptions.UseAnimationDefault);
+						float fCos = (float)Math.Cos (fCurrentRotation);
+						float fSin = (float)Math.Sin (fCurrentRotation);
 						this.v2TargetPos = this.xPlayerLockedOnto.GetBelievedPosition (0.4f) + new Vector2 (fCos * this.fTargetDistance, fSin * this.fTargetDistance);
 						// Inside flee distance the mage backs straight away and resets its orbit
 						// angle to that direction, otherwise it steers toward the next point on a
@@ -428,10 +428,10 @@ namespace Behaviours
 					// frames.
 					if (!recCurrentBounds.Contains ((int)this.xOwner.xTransform.v2Pos.X, (int)this.xOwner.xTransform.v2Pos.Y)) {
 						this.iNextHardUpdate = 70 + randomInLogic.Next (40);
-						this.v2RandMoveDir = new Vector2 ((float)recCurrentBounds.Center.X, (float)recCurrentBounds.Center.Y) - this.xOwner.xTransform.v2Pos;
+						this.v2RandMoveDir = new Vector2 (recCurrentBounds.Center.X, recCurrentBounds.Center.Y) - this.xOwner.xTransform.v2Pos;
 						this.v2RandMoveDir.Normalize ();
 						byte byReturnDir = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection (this.v2RandMoveDir);
-						this.xOwner.xRenderComponent.SwitchAnimation ((ushort)byReturnDir, SoG.Animation.CancelOptions.UseAnimationDefault);
+						this.xOwner.xRenderComponent.SwitchAnimation (byReturnDir, SoG.Animation.CancelOptions.UseAnimationDefault);
 					} else {
 						// Idle wander: 1 in 20 picks a random direction for 45 frames; otherwise 9
 						// in 10 of the rest stand still for 10 frames, and the remaining case
@@ -441,12 +441,12 @@ namespace Behaviours
 							this.v2RandMoveDir = new Vector2 (-1f + (float)randomInLogic.NextDouble () * 2f, -1f + (float)randomInLogic.NextDouble () * 2f);
 							this.v2RandMoveDir.Normalize ();
 							byte byWanderDir = SoG.Utility.ConvertV2DirectionToClosestAnimationDirection (this.v2RandMoveDir);
-							this.xOwner.xRenderComponent.SwitchAnimation ((ushort)byWanderDir, SoG.Animation.CancelOptions.UseAnimationDefault);
+							this.xOwner.xRenderComponent.SwitchAnimation (byWanderDir, SoG.Animation.CancelOptions.UseAnimationDefault);
 						} else {
 							if (randomInLogic.Next (10) != 1) {
 								this.iNextHardUpdate = 10;
 								this.v2RandMoveDir = Vector2.Zero;
-								this.xOwner.xRenderComponent.SwitchAnimation ((ushort)this.xOwner.xRenderComponent.GetCurrentAnimation ().byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
+								this.xOwner.xRenderComponent.SwitchAnimation (xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
 							}
 						}
 					}

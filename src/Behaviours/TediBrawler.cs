@@ -204,7 +204,7 @@ namespace Behaviours
                         iNextHardUpdate = 10;
                         v2RandMoveDir = Vector2.Zero;
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection,Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
                     }
                     else
                     {

@@ -84,7 +84,7 @@ namespace Behaviours
             xShadowRC.fAlpha = 0.0f;
             SoG.Program.game.xRenderMaster.RegisterShadowLayer(xShadowRC, 60);
 
-            xSuperSpinIndicator = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SuperSpinIndicator)) as SoG.SortedAnimated;
+            xSuperSpinIndicator = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SuperSpinIndicator));
             xSuperSpinIndicator.xRenderComponent.xTransform = xOwner.xTransform;
             xSuperSpinIndicator.xRenderComponent.fAlpha = 0.0f;
         }
@@ -319,7 +319,7 @@ namespace Behaviours
 
         public void DoSmokeBomb()
         {
-            xOwner.xRenderComponent.SwitchAnimation((ushort)60);
+            xOwner.xRenderComponent.SwitchAnimation(60);
             enAction = Action.PrepareForSmoke;
             v2RandMoveDir = Vector2.Zero;
             SlowDown();
@@ -331,7 +331,7 @@ namespace Behaviours
 		    enAction = Action.SuperSpinIndicator;
 		    iCounter = 0;
 
-            this.xSuperSpinIndicator.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0, SoG.Animation.CancelOptions.RestartIfPlaying);
+            this.xSuperSpinIndicator.xRenderComponent.AsAnimated().SwitchAnimation(0, SoG.Animation.CancelOptions.RestartIfPlaying);
 
 		    SoG.Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xSuperSpinIndicator.xRenderComponent, iFadeTime, 1.0f, 0.0f), true);
 
@@ -362,7 +362,7 @@ namespace Behaviours
         {
             enAction = Action.Reviving;
             iCounter = 0;
-            xOwner.xRenderComponent.SwitchAnimation((ushort)32);
+            xOwner.xRenderComponent.SwitchAnimation(32);
             // Revive brings the boss back at half its max HP, rounded down, and sends instruction
             // 100 so clients play the same revive.
             xOwner.xBaseStats.iHP = (int)(xOwner.xBaseStats.iMaxHP * 0.5f);
@@ -436,7 +436,7 @@ namespace Behaviours
                 iCounter++;
                 if (iCounter == 100)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)29);
+                    xOwner.xRenderComponent.SwitchAnimation(29);
                     xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.NonGhost);
                     xOwner.xCollisionComponent.ActivateGroup(SoG.CollisionComponent.ColliderGroup.Combat);
                     xOwner.xBaseStats.bUntargetable = false;
@@ -799,7 +799,7 @@ namespace Behaviours
                                 fCurrentRotation = (float)Math.Atan2(v2Dir.X, -v2Dir.Y);
                             }
                             {
-                                float fDist = Vector2.Distance(((SoG.WorldActor)(xPlayerLockedOnto)).GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
+                                float fDist = Vector2.Distance(xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
 
                                 // Between 50 and 80 the speed is left as it is, so it doesn't
                                 // switch back and forth at one distance.
@@ -815,7 +815,7 @@ namespace Behaviours
 
                             bool bDidAttack = false;
                             {
-                                float fDist = Vector2.Distance(((SoG.WorldActor)(xPlayerLockedOnto)).GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
+                                float fDist = Vector2.Distance(xPlayerLockedOnto.GetBelievedPosition(0.4f), this.xOwner.xTransform.v2Pos);
                                 // The boss attacks only when 5 to 35 away and lined up within 10
                                 // units on one axis. Left or right is checked first, then up or
                                 // down.
@@ -873,7 +873,7 @@ namespace Behaviours
                                     {
                                         int iRand = rRand.Next(2);
                                         v2Dir = Vector2.Normalize(xPlayerLockedOnto.GetBelievedPosition(0.4f) - xOwner.xTransform.v2Pos);
-                                        byte byOtherBotTarget = this.OtherBrawlerBotAttackDirection((SoG.WorldActor)(xPlayerLockedOnto));
+                                        byte byOtherBotTarget = this.OtherBrawlerBotAttackDirection(xPlayerLockedOnto);
                                         // When another brawler on the same player holds a
                                         // horizontal side, this one takes a vertical side, and the
                                         // other way round. With no partner, the axis is picked at
@@ -965,7 +965,7 @@ namespace Behaviours
 
                             v2RandMoveDir = Vector2.Zero;
 
-                            xOwner.xRenderComponent.SwitchAnimation(((ushort)(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection)), SoG.Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, SoG.Animation.CancelOptions.UseAnimationDefault);
                             #endregion
                         }
                     }
@@ -1028,7 +1028,7 @@ namespace Behaviours
             }
             else if (xIns.xEvent.afAlterableValues[0] == 12)
             {
-                xBagman.lxSmokeBombs.Add(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid)) as SoG.SortedAnimated);
+                xBagman.lxSmokeBombs.Add(SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid)));
                 enAction = Action.InSmoke;
             }
         }

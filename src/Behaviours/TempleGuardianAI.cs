@@ -506,7 +506,7 @@ namespace Behaviours
                 // OnAdvancedNetworkMessage reads them in this order.
                 msg.Write((byte)1);
                 msg.Write((int)enCurrentAction);
-                msg.Write((string)sSubAction);
+                msg.Write(sSubAction);
                 msg.Write(bResetCounter);
                 SendMessage(msg);
             }
@@ -642,7 +642,7 @@ namespace Behaviours
                 // to clients with instruction 13.
                 xOwner.xBaseStats.TakeShieldDamage(xAtColData.iActualDamage);
                 xOwner.xBaseStats.iDamageForReapersBlade = xAtColData.iActualDamage;
-                SendClientInstruction(13, (float)xAtColData.iActualDamage);
+                SendClientInstruction(13, xAtColData.iActualDamage);
             }
             base.OnHitByAttack(xAtColData, xAtPhase);
             fAggroDistance = Math.Max(fAggroDistance, 500f);
@@ -663,7 +663,7 @@ namespace Behaviours
                         xSignsEffect.bToBeDestroyed = true;
                         xSignsEffect = null;
                     }
-                    xSignsEffect = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Signs, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
+                    xSignsEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Signs, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
                     xSignsEffect.xRenderComponent.xTransform = xOwner.xTransform;
                     xSignsEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -40);
                     xSignsEffect.xRenderComponent.fVirtualHeight = 200;//so its drawn above the statue
@@ -705,7 +705,7 @@ namespace Behaviours
                     {
                         float iRot = ((MathHelper.Pi * 2) / (iMax)) * i;
                         // 30 fans are spread 12 degrees apart on a 100 px ring, starting at -Pi.
-                        CreateSpecialOrbitFan(1, -MathHelper.Pi + iRot, 0.03f, 1f, 100, (ushort)(iSpecialAttackIDPoolStart++));
+                        CreateSpecialOrbitFan(1, -MathHelper.Pi + iRot, 0.03f, 1f, 100, iSpecialAttackIDPoolStart++);
                     }
                 }
                 else if (sSubAction == "variant2")//double circle
@@ -716,7 +716,7 @@ namespace Behaviours
                     for (int i = 0; i < iMax; i++)
                     {
                         float iRot = ((MathHelper.Pi * 2) / (iMax)) * i;
-                        _EnemySpells_OrbitFans x = CreateSpecialOrbitFan(1, -MathHelper.Pi + iRot, 0.03f, 1f, 80, (ushort)(iSpecialAttackIDPoolStart++));
+                        _EnemySpells_OrbitFans x = CreateSpecialOrbitFan(1, -MathHelper.Pi + iRot, 0.03f, 1f, 80, iSpecialAttackIDPoolStart++);
                         x.xAttackPhasePlayer.xStats.fKnockBack = 45f;
                     }
                     xOwner.xBaseStats.fCurrentMoveSpeedFlatAdd = 1f;
@@ -1172,7 +1172,7 @@ namespace Behaviours
             iCounter = 0;
             iSideSpawnFiestaFrequency = iSpawnFrequency;
             xOwner.xRenderComponent.SwitchAnimation(iAnimation);
-            SendClientInstruction(7, (float)iRandSeed, iSideSpawnFiestaIDPoolStart, iVariant, iSpawnFrequency);
+            SendClientInstruction(7, iRandSeed, iSideSpawnFiestaIDPoolStart, iVariant, iSpawnFrequency);
         }
         public void EnterPendulumAttack(int iRandSeed = -1, int iVariant = 0, int iSubVariant = 0)
         {
@@ -1208,7 +1208,7 @@ namespace Behaviours
             // Right, 13 for Left and 16 for Double. Those are the same animations
             // EnterSideSpawnFiesta uses for its variants.
             xOwner.xRenderComponent.SwitchAnimation(iSpawnIDCap);
-            SendClientInstruction(8, (float)iRandSeed, iSideSpawnFiestaIDPoolStart, iVariant, iSubVariant);
+            SendClientInstruction(8, iRandSeed, iSideSpawnFiestaIDPoolStart, iVariant, iSubVariant);
         }
         public void ThrowTrailFans(int iRandSeed = -1, int iVariant = 0)
         {
@@ -1230,7 +1230,7 @@ namespace Behaviours
             iCounter = 0;
             iSubState = iVariant;
             xOwner.xRenderComponent.SwitchAnimation(iAnimation);
-            SendClientInstruction(9, (float)iRandSeed, iSideSpawnFiestaIDPoolStart, iVariant);
+            SendClientInstruction(9, iRandSeed, iSideSpawnFiestaIDPoolStart, iVariant);
         }
         public void HomingFansHomeIn(Vector2 v2Pos,int iStartIndex=0,int iEndIndex=4)
         {
@@ -1927,7 +1927,7 @@ namespace Behaviours
             xOwner.xBaseStats.HealShieldDamage(10000000);
             ((xOwner as SoG.Boss).xHPRenderComponent as SoG.MiniBossHPRenderComponent).iFlash = 10;
             ((xOwner as SoG.Boss).xHPRenderComponent as SoG.MiniBossHPRenderComponent).iShaker = 20;
-            xShieldCopy = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_ShieldCopy, global::SoG.RenderMaster.SubRenderLayer.Unregistered, global::SoG.Level.WorldRegion.NotLoaded));
+            xShieldCopy = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(Vector2.Zero, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_ShieldCopy, global::SoG.RenderMaster.SubRenderLayer.Unregistered, global::SoG.Level.WorldRegion.NotLoaded));
             xShieldCopy.xRenderComponent.xTransform = xOwner.xTransform;
             SoG.Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xShieldCopy.xRenderComponent, 60, 1f, 0f), true);
         }
@@ -1936,7 +1936,7 @@ namespace Behaviours
             xOwner.xBaseStats.bDisplayDamageAsShield = false;
             xOwner.xBaseStats.bDamageIneffective = false;
             xOwner.xBaseStats.bDontExecuteWithReapersBlade = false;
-            SoG.SortedAnimated xEff = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_ShieldBreak, global::SoG.RenderMaster.SubRenderLayer.Unregistered, global::SoG.Level.WorldRegion.NotLoaded));
+            SoG.SortedAnimated xEff = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_ShieldBreak, global::SoG.RenderMaster.SubRenderLayer.Unregistered, global::SoG.Level.WorldRegion.NotLoaded));
             xEff.xRenderComponent.fVirtualHeight = 5;
             SoG.Program.game.xSoundSystem.PlayCue("crystal_sentry_glass_break", xOwner.xTransform.v2Pos);
             // The large damage empties whatever shield HP is left, so no partial shield remains.
@@ -2081,7 +2081,7 @@ namespace Behaviours
                         var lol = SoG.CAS.LocalPlayer.xEntity;
                         if (l.Count > 0)
                             lol = (PlayerEntity)l[SoG.CAS.RandomInLogic.Next(l.Count)];
-                        PingPlayerForHoming((lol as SoG.PlayerEntity).Owner);
+                        PingPlayerForHoming(lol.Owner);
                     }
                     if (iHomingSideFansCounter == 100)
                     {
@@ -2305,7 +2305,7 @@ namespace Behaviours
                                             // Shorter cycles make the new ring grow outward
                                             // faster, so it reaches radius 125 before the next
                                             // lock.
-                                            _EnemySpells_OrbitFans x = CreateSpecialOrbitFan(1, -MathHelper.Pi + fRot, 0.03f, 1f/fTimingChange, 125, (ushort)(iSpecialAttackIDPoolStart++));
+                                            _EnemySpells_OrbitFans x = CreateSpecialOrbitFan(1, -MathHelper.Pi + fRot, 0.03f, 1f/fTimingChange, 125, iSpecialAttackIDPoolStart++);
                                             x.iTrailSpawnInterval = 50000;
                                         }
                                     }
@@ -2557,7 +2557,7 @@ namespace Behaviours
                                     {
                                         _OrbitFansAutoAddOverride = lxSpecialVariant4Extras;
                                         float fRand = (float)(randSpecialAttack.NextDouble() * MathHelper.Pi * 2);
-                                        var lol = CreateOrbitFan(1, -MathHelper.Pi + fRand, 0, fShootOutSpeed, 150, (ushort)(iSpecialAttackIDPoolStart++));
+                                        var lol = CreateOrbitFan(1, -MathHelper.Pi + fRand, 0, fShootOutSpeed, 150, iSpecialAttackIDPoolStart++);
                                         lol.fCurDistance = 125;
                                         lol.iRegisterAttackPhaseAt = 10;
                                         lol.iSpecialAttack4State = 1;

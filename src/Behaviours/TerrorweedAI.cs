@@ -102,7 +102,7 @@ namespace Behaviours
                 // Interpolates from the target back toward the current position: at the start the
                 // ratio is 1 and the dig mark sits on the enemy; as iAppearAtTarget counts down to
                 // 0 it reaches the target. With iDiveTime 14, after 7 ticks the mark is halfway.
-                Vector2 v2Interpolated = Vector2.Lerp(v2TargetToAppearAt, this.xOwner.xTransform.v2Pos, (float)this.iAppearAtTarget / (float)this.iDiveTime);
+                Vector2 v2Interpolated = Vector2.Lerp(v2TargetToAppearAt, this.xOwner.xTransform.v2Pos, iAppearAtTarget / (float)this.iDiveTime);
                 this.AddDigEffect(v2Interpolated);
                 
                 if (this.iAppearAtTarget <= 0)
@@ -184,10 +184,10 @@ namespace Behaviours
                     SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Start,
                                                                                                                      SortedAnimated.SortedAnimatedEffects._EnemyEffects_Halloweed_UnburrowParticle,
                                                                                                                      v2Velocity,
-                                                                                                                     35 + (int)((float)25 * fRandomExtraLife),
+                                                                                                                     35 + (int)(25 * fRandomExtraLife),
                                                                                                                      10,
                                                                                                                      0.92f,
-                                                                                                                     RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                                                                                                                     RenderMaster.SubRenderLayer.Unregistered));
                     // Raises the particles to the enemy's own height so they appear from its body
                     // rather than from the floor.
                     xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
@@ -250,7 +250,7 @@ namespace Behaviours
 
                 // Clients get the target and the dive length so they can run the same countdown in
                 // OnClientUpdate and emerge at the same spot.
-                this.SendClientInstruction(2, v2TargetToAppearAt.X, v2TargetToAppearAt.Y, (float)iDiveTime);
+                this.SendClientInstruction(2, v2TargetToAppearAt.X, v2TargetToAppearAt.Y, iDiveTime);
             }
         }
 
@@ -278,7 +278,7 @@ namespace Behaviours
             xWhoot.xAttackPhaseEnvironment.lenLayers.Add(Collider.ColliderLayers.StaticEnvironment);
             xWhoot.xAttackPhaseEnvironment.lxCurrentColliders[0].ibitLayers = xOwner.xCollisionComponent.xMovementCollider.ibitLayers;
             xWhoot.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
-            xWhoot.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xWhoot.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
             if (xOwner.byAnimationDirection == 1)
             {
                 xWhoot.v2Offset1 = new Vector2(-8f,  3f);
@@ -332,7 +332,7 @@ namespace Behaviours
         {
             // Scales from the current iMaxHP: one player keeps 100%, two get 175%, four get 325%.
             // HP is then refilled to the new maximum so the enemy spawns at full health.
-            this.xOwner.xBaseStats.iBaseMaxHP = (int)((float)this.xOwner.xBaseStats.iMaxHP * (0.25f + 0.75f * iNumberOfPlayers));
+            this.xOwner.xBaseStats.iBaseMaxHP = (int)(xOwner.xBaseStats.iMaxHP * (0.25f + 0.75f * iNumberOfPlayers));
             this.xOwner.xBaseStats.iHP = this.xOwner.xBaseStats.iMaxHP;
         }
 
@@ -360,11 +360,11 @@ namespace Behaviours
                 // Add quick randomness to animation
                 if (rand.Next(2) == 0)
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             // Stays frozen while a root is alive. Once the root is flagged for destruction, one of
@@ -376,11 +376,11 @@ namespace Behaviours
                 {
                     if (this.xOwner.byAnimationDirection == 1)
                     {
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)(30), Animation.CancelOptions.IgnoreIfPlaying);
+                        this.xOwner.xRenderComponent.SwitchAnimation(30, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else
                     {
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)(31), Animation.CancelOptions.IgnoreIfPlaying);
+                        this.xOwner.xRenderComponent.SwitchAnimation(31, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     xRootInstance = null;
                 }
@@ -399,7 +399,7 @@ namespace Behaviours
 
                 // Same interpolation as on the client. iDiveTime is set to at least 12 on the host
                 // before this state is entered, so the division never divides by zero here.
-                Vector2 v2Interpolated = Vector2.Lerp(v2TargetToAppearAt, this.xOwner.xTransform.v2Pos, (float)this.iAppearAtTarget / (float)this.iDiveTime);
+                Vector2 v2Interpolated = Vector2.Lerp(v2TargetToAppearAt, this.xOwner.xTransform.v2Pos, iAppearAtTarget / (float)this.iDiveTime);
                 this.AddDigEffect(v2Interpolated);
                 
                 if (this.iAppearAtTarget <= 0)
@@ -529,7 +529,7 @@ namespace Behaviours
                     if (xPlayerLockedOnto == null)
                     {
                         // Lost player.
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)11, Animation.CancelOptions.IgnoreIfPlaying); // immediately move out of the ground.
+                        this.xOwner.xRenderComponent.SwitchAnimation(11, Animation.CancelOptions.IgnoreIfPlaying); // immediately move out of the ground.
                         this.iMeriGoRoundLogic = 2;
                     }
                     else if (fClosestDist < fUnburrowDistance || iCounter > (iCounterAtBury + 300 + lxTargetList.Count * 60))
@@ -577,12 +577,12 @@ namespace Behaviours
                         // ends.
                         if (xLastPlayerLookat.xTransform.v2Pos.X < xOwner.xTransform.v2Pos.X && this.xOwner.xRenderComponent.iActiveAnimation == 6)
                         {
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)22, Animation.CancelOptions.IgnoreIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(22, Animation.CancelOptions.IgnoreIfPlaying);
                             return;
                         }
                         if (xLastPlayerLookat.xTransform.v2Pos.X > xOwner.xTransform.v2Pos.X && this.xOwner.xRenderComponent.iActiveAnimation == 7)
                         {
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)23, Animation.CancelOptions.IgnoreIfPlaying);
+                            this.xOwner.xRenderComponent.SwitchAnimation(23, Animation.CancelOptions.IgnoreIfPlaying);
                             return;
                         }
                     }
@@ -627,11 +627,11 @@ namespace Behaviours
                                 this.iCounterAtBury = this.iCounter;
                                 if (this.xOwner.byAnimationDirection == 1)
                                 {
-                                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)26, Animation.CancelOptions.IgnoreIfPlaying);
+                                    this.xOwner.xRenderComponent.SwitchAnimation(26, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
                                 else
                                 {
-                                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)27, Animation.CancelOptions.IgnoreIfPlaying);
+                                    this.xOwner.xRenderComponent.SwitchAnimation(27, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
                             }
                             else
@@ -639,11 +639,11 @@ namespace Behaviours
                                 // Spawn a second thing.
                                 if (this.xOwner.byAnimationDirection == 1)
                                 {
-                                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)28, Animation.CancelOptions.IgnoreIfPlaying);
+                                    this.xOwner.xRenderComponent.SwitchAnimation(28, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
                                 else
                                 {
-                                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)29, Animation.CancelOptions.IgnoreIfPlaying);
+                                    this.xOwner.xRenderComponent.SwitchAnimation(29, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
                                 this.iNextHardUpdate = 120;
                             }
@@ -658,12 +658,12 @@ namespace Behaviours
                     if (this.iSubMeri == 0)
                     {
                         this.iSubMeri++;
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)7, Animation.CancelOptions.IgnoreIfPlaying);
+                        this.xOwner.xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else
                     {
                         this.iSubMeri = 0;
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)29, Animation.CancelOptions.IgnoreIfPlaying);
+                        this.xOwner.xRenderComponent.SwitchAnimation(29, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
             }

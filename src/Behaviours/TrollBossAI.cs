@@ -835,17 +835,17 @@ namespace Behaviours
                     // Once the boss is already walking, a 0.07 dead zone stops it flipping
                     // direction while moving almost vertically. From other animations any sign
                     // picks a side.
-                    if (!Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 2, 3))
+                    if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 2, 3))
                     {
                         fTurnThreshold = 0f;
                     }
                     if (this.v2RandMoveDir.X >= fTurnThreshold)
                     {
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                        this.xOwner.xRenderComponent.SwitchAnimation(2);
                     }
                     else if (this.v2RandMoveDir.X <= -fTurnThreshold)
                     {
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)3);
+                        this.xOwner.xRenderComponent.SwitchAnimation(3);
                     }
                     Vector2 v2ToTarget = this.xOwner.xTransform.v2Pos - this.xPlayerLockedOnto.xTransform.v2Pos;
                     // Vertical distance is weighted at 0.75, so the melee reach is slightly longer
@@ -1344,7 +1344,7 @@ namespace Behaviours
                 // The flight shadow follows the boss's transform. It is kept until landing, which
                 // destroys it.
                 Animation aniShadow = new Animation(0,1,CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Troll/Fly/Shadow"), new Vector2(19f,7f), 4, 3, 39, 14, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault);
-                this.xShadow = (Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, aniShadow)) as SortedAnimated);
+                this.xShadow = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, aniShadow));
                 this.xShadow.bDestroyAtEnd = false;
                 this.xShadow.xRenderComponent.xTransform = this.xOwner.xTransform;
 
@@ -1435,7 +1435,7 @@ namespace Behaviours
                 foreach (Vector2 v2Off in points)
                 {
                     Animation aniImpact = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Attack/Impact"), new Vector2(22f, 52f), 4, 4, 45, 53, 0, 0, 21);
-                    SortedAnimated sortedAnimatedImpact = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos + v2Off, aniImpact)) as SortedAnimated;
+                    SortedAnimated sortedAnimatedImpact = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos + v2Off, aniImpact));
                     sortedAnimatedImpact.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 1;
                     if (bShockwaveImpact)
                         sortedAnimatedImpact.xRenderComponent.fScale = 1.35f;
@@ -1445,7 +1445,7 @@ namespace Behaviours
             else if (xIns.xEvent.afAlterableValues[0] == 2)
             {
                 Animation aniSmoke = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Troll/Fly/Smoke"), new Vector2(44f, 32f), 4, 16, 89, 50, 0, 0, 21);
-                SortedAnimated sortedAnimatedSmoke = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, aniSmoke)) as SortedAnimated;
+                SortedAnimated sortedAnimatedSmoke = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, aniSmoke));
                 sortedAnimatedSmoke.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 1;
 
                 if (!bLandInAttack)
@@ -1603,7 +1603,7 @@ namespace Behaviours
                 Animation aniStatic = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Troll/Debris/DebrisStatic"), new Vector2(5f, 4f), 4, 1, 10, 8, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
                 Vector2 v2Push =  Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                 Vector2 v2Pos = v2Position + v2Push * 3;
-                SortedAnimated sortedAnimatedDeathEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, aniStatic)) as SortedAnimated;
+                SortedAnimated sortedAnimatedDeathEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, aniStatic));
                 sortedAnimatedDeathEffect.bDestroyAtEnd = false;
                 Watchers.WhateverFlyingInArcWatcher xWatcher = Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(sortedAnimatedDeathEffect, sortedAnimatedDeathEffect.xTransform.v2Pos, v2Position + v2Push * (8 + (float)CAS.RandomInVisual.NextDouble() * 12), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), 0xFFFF,.5f, 0f)) as Watchers.WhateverFlyingInArcWatcher;
                 xWatcher.fSecondLoopFraction = .5f;
@@ -1622,14 +1622,14 @@ namespace Behaviours
                 if (iVariant == 2)
                 {
                     Animation aniStatic = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Troll/Debris/DebrisB"), new Vector2(8f, 28f), 4, 16, 16, 31, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, new float[] { 14 }), new AnimInsEvent(AnimInsEvent.EventType.SoftDeleteRenderComponent)));
-                    SortedAnimated sortedAnimatedDeathEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, aniStatic, v2Push, 180, 12, new Vector2(.98f, .98f),RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated sortedAnimatedDeathEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, aniStatic, v2Push, 180, 12, new Vector2(.98f, .98f),RenderMaster.SubRenderLayer.Unregistered));
                     sortedAnimatedDeathEffect.bDestroyAtEnd = false;
                 }
                 else
                 {
                     
                     Animation aniStatic = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Troll/Debris/DebrisA"), new Vector2(6f, 28f), 4, 16, 12, 31, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, new float[] { 14 }), new AnimInsEvent(AnimInsEvent.EventType.SoftDeleteRenderComponent)));
-                    SortedAnimated sortedAnimatedDeathEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, aniStatic, v2Push, 180, 12, new Vector2(.98f, .98f), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated sortedAnimatedDeathEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, aniStatic, v2Push, 180, 12, new Vector2(.98f, .98f), RenderMaster.SubRenderLayer.Unregistered));
                     sortedAnimatedDeathEffect.bDestroyAtEnd = false;
                 }
             }

@@ -213,7 +213,7 @@ namespace Behaviours
             {
                 if (xPlayerLockedOnto == null)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                     enCurrentAction = BoarAction.Chillin;
                     return;
                 }
@@ -398,7 +398,7 @@ namespace Behaviours
 
             if (iCounter % 20 == 0)
             {
-                SortedAnimated xSA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-8 + CAS.RandomInVisual.Next(16), -1 * CAS.RandomInVisual.Next(20)), SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_ParticleA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSA = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(-8 + CAS.RandomInVisual.Next(16), -1 * CAS.RandomInVisual.Next(20)), SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_ParticleA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The effect is shown at alpha 0.8 when the local player is not in twilight mode.
                 if (!CAS.LocalPlayer.xEntity.bInTwilightMode)
                 {

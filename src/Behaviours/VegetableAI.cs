@@ -49,7 +49,7 @@ namespace Behaviours
         {
             // Animation 100 is the burrowed state. Its callbacks drive the rest of the life cycle,
             // and colliders stay off until the appear callback fires.
-            xOwner.xRenderComponent.SwitchAnimation((ushort)100); //start coppering
+            xOwner.xRenderComponent.SwitchAnimation(100); //start coppering
 
             enCurrentAction = Action.SpecialAttack;
 
@@ -98,7 +98,7 @@ namespace Behaviours
             xOwner.bSyncNetworkPosition = false;
             bGonnaDie = true;
 
-            xOwner.xRenderComponent.SwitchAnimation((ushort)200);
+            xOwner.xRenderComponent.SwitchAnimation(200);
         }
 
         void ChangeAction(Action enChangeTo)
@@ -197,14 +197,14 @@ namespace Behaviours
 
                 Animation xCopDrop = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Vegetables/Carrot/Appear/Down"), new Vector2(26, 36), 4, 16, 55, 43, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false,
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] { 8 })));
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xCopDrop));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xCopDrop));
                 // The effect is given two units more virtual height than the owner so it draws
                 // over the enemy sprite.
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2;
 
                 xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)101);
+                xOwner.xRenderComponent.SwitchAnimation(101);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 1) //start chilling
             {
@@ -250,7 +250,7 @@ namespace Behaviours
                         if (fDist > 10)
                         {
                             v2RandMoveDir = Utility.Normalize(v2Go - xOwner.xTransform.v2Pos);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir), Animation.CancelOptions.RestartIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir), Animation.CancelOptions.RestartIfPlaying);
                             float fCap = xOwner.xBaseStats.fMovementSpeed * 4 * 5;
                             if (fDist < fCap)
                             {
@@ -264,7 +264,7 @@ namespace Behaviours
                         }
                         else
                         {
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+                            xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
                             xCatchMode.EnterMiniGame();
                             v2RandMoveDir = Vector2.Zero;
                             return;
@@ -272,7 +272,7 @@ namespace Behaviours
                     }
                     else
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
                     }
 
                     return;
@@ -305,7 +305,7 @@ namespace Behaviours
                     byRand = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
                 }
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)byRand, Animation.CancelOptions.RestartIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(byRand, Animation.CancelOptions.RestartIfPlaying);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 2) //disappear
             {
@@ -341,7 +341,7 @@ namespace Behaviours
                             new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, new float[] { 15 }), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrame, new float[] { 20 })));
                 }
 
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
                 sa.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 2;
 
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);

@@ -413,7 +413,7 @@ namespace Behaviours
                 {
                     iNextHardUpdate = 60 * 1 + 10;
                     iMeriGoRoundLogic = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)38, Animation.CancelOptions.RestartIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(38, Animation.CancelOptions.RestartIfPlaying);
                     StarsEnd();
                     // The shake cue plays only if the dizzy loop was still playing when the dizzy
                     // state ended.
@@ -513,7 +513,7 @@ namespace Behaviours
         {
             // The instruction is sent first so that clients show the same effect.
             SendClientInstruction(2);
-            xDizzyStars = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xDizzyStars = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // Shares the boss transform so the stars follow the boss.
             xDizzyStars.xRenderComponent.xTransform = xOwner.xTransform;
             xDizzyStars.xParentRC = xOwner.xRenderComponent;

@@ -77,7 +77,7 @@ namespace Behaviours
         public VilyaTheSecond(Enemy xEnemy)
         {
             xOwner = xEnemy;
-            xSuperSpinIndicator = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Vilya_SuperSpinIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xSuperSpinIndicator = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Vilya_SuperSpinIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xSuperSpinIndicator.xRenderComponent.xTransform = xOwner.xTransform;
             xSuperSpinIndicator.xRenderComponent.fAlpha = 0f;
         }
@@ -221,7 +221,7 @@ namespace Behaviours
                     fOriginalMoveSpeed = xOwner.xBaseStats.fBaseMoveSpeed;
                     bInited = true;
                     bInCombat = true;
-                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)(4 + (ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection));
+                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)(4 + xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection));
                     (xOwner as Boss).EnterBattle();
                 }
                 else
@@ -397,7 +397,7 @@ namespace Behaviours
                         if (iAdjacentCount >= 2 && iCounterAtLastNormal + (180 - (20 * xTargets.Count)) < iCounter)
                         {
                             byte byDir = Utility.ConvertV2DirectionToClosestAnimationDirection(Vector2.Normalize(xClosestTargetActor.xTransform.v2Pos - xOwner.xTransform.v2Pos));
-                            Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)(42));
+                            Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, 42);
                             v2RandMoveDir = Vector2.Zero;
                             iCounterAtLastNormal = iCounter;
                             iNextHardUpdate = 130;
@@ -633,7 +633,7 @@ namespace Behaviours
                 // Only a missed leap dazes the boss; OnAttackHit sets bAttackHasHit.
                 if (bNextAttackFromJump && !bAttackHasHit)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(28 + (ushort)(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection)), Animation.CancelOptions.RestartIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation((ushort)(28 + xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection), Animation.CancelOptions.RestartIfPlaying);
 
                     iMeriGoRoundLogic = 4;
                     iNextHardUpdate = 20;
@@ -644,7 +644,7 @@ namespace Behaviours
             {
                 if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
                 {
-                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)(24 + (ushort)(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection)));
+                    Program.GetTheGame()._Enemy_EnterAttackAnimation(xOwner, (ushort)(24 + xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection));
                 }
             }
             else if (xIns.xEvent.afAlterableValues[0] == 1f)
@@ -669,7 +669,7 @@ namespace Behaviours
             }
             else if (xIns.xEvent.afAlterableValues[0] == 3f)
             {
-                cueDizzy = Program.GetTheGame().xSoundSystem.PlayCue("Vilya_Dizzy", xOwner as IEntity, true);
+                cueDizzy = Program.GetTheGame().xSoundSystem.PlayCue("Vilya_Dizzy", xOwner, true);
                 Program.GetTheGame().xSoundSystem.RegisterAsPausable(cueDizzy);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 4f)
@@ -678,7 +678,7 @@ namespace Behaviours
             }
             else if (xIns.xEvent.afAlterableValues[0] == 5f)
             {
-                xOrderBubble = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, enBubbleType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                xOrderBubble = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, enBubbleType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xOrderBubble.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 5f;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 10f)
@@ -699,7 +699,7 @@ namespace Behaviours
             {
                 // Smoke bombs are recorded on the bagman, which owns them. xBagman must be set
                 // before this event fires.
-                xBagman.lxSmokeBombs.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBagman.lxSmokeBombs.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TeddyFreddy_SmokeBombMid, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 enAction = Action.InSmoke;
             }
             // This is cleared after every callback, so only the first strike event after a leap
@@ -774,7 +774,7 @@ namespace Behaviours
             // Clients are told first, so every machine shows the stars.
             SendClientInstruction(2);
 
-            xDizzyStars = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xDizzyStars = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Vilya_Stars, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xDizzyStars.xRenderComponent.xTransform = xOwner.xTransform;
             xDizzyStars.xParentRC = xOwner.xRenderComponent;
             Program.GetTheGame()._EntityMaster_AddWatcher(new FadeInRenderComponent(xDizzyStars.xRenderComponent, 20, 1f, 0), true);
@@ -787,7 +787,7 @@ namespace Behaviours
 
             if (xDizzyStars != null && !xDizzyStars.bToBeDestroyed)
             {
-                Program.GetTheGame()._EntityMaster_AddWatcher(new FadeOutRenderComponent(xDizzyStars.xRenderComponent, 20, xDizzyStars as IEntity, 1f, 0), true);
+                Program.GetTheGame()._EntityMaster_AddWatcher(new FadeOutRenderComponent(xDizzyStars.xRenderComponent, 20, xDizzyStars, 1f, 0), true);
             }
         }
 

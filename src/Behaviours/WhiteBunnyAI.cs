@@ -90,7 +90,7 @@ namespace Behaviours
                     CAS.RandomInVisual.NextDouble();
 
 
-                    _Effect_MovingAnimated effMad = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection) * 5f + new Vector2(0f, -5f), SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f*(float)CAS.RandomInVisual.NextDouble(), -1f + 0.25f)*new Vector2((float)(CAS.RandomInVisual.Next(2) == 0 ? 1 : -1), 1f),16, 4, new Microsoft.Xna.Framework.Vector2(0.98f, 1.0f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated effMad = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection) * 5f + new Vector2(0f, -5f), SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f * (float)CAS.RandomInVisual.NextDouble(), -1f + 0.25f) * new Vector2(CAS.RandomInVisual.Next(2) == 0 ? 1 : -1, 1f), 16, 4, new Microsoft.Xna.Framework.Vector2(0.98f, 1.0f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                     effMad.xRenderComponent.fVirtualHeight += 60f;
                     effMad.xRenderComponent.cColor = Color.DarkGray;
                 }
@@ -181,7 +181,7 @@ namespace Behaviours
             }
 
             // Health as a fraction of maximum health; it drives the two rage thresholds.
-            float fHP = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+            float fHP = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
 
             // Each check needs the matching rage count, so one big hit that crosses both
             // thresholds triggers only the first rage this frame and the second on the next.
@@ -200,7 +200,7 @@ namespace Behaviours
                 {
                     CAS.RandomInVisual.NextDouble();
 
-                    _Effect_MovingAnimated effMad = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection) * 5f + new Vector2(0f, -5f), SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f * (float)CAS.RandomInVisual.NextDouble(), -1f + 0.25f) * new Vector2((float)(CAS.RandomInVisual.Next(2) == 0 ? 1 : -1), 1f), 16, 4, new Microsoft.Xna.Framework.Vector2(0.98f, 1.0f), SoG.RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated effMad = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection) * 5f + new Vector2(0f, -5f), SortedAnimated.SortedAnimatedEffects.Particle_SoftSplitSmokeWhite, new Vector2(-1f * (float)CAS.RandomInVisual.NextDouble(), -1f + 0.25f) * new Vector2(CAS.RandomInVisual.Next(2) == 0 ? 1 : -1, 1f), 16, 4, new Microsoft.Xna.Framework.Vector2(0.98f, 1.0f), SoG.RenderMaster.SubRenderLayer.Unregistered));
                     effMad.xRenderComponent.fVirtualHeight += 60f;
                     effMad.xRenderComponent.cColor = Color.DarkGray;
                 }
@@ -256,9 +256,9 @@ namespace Behaviours
                             {
                                 xCatchMode.EnterMiniGame();
                                 if (weCatchMe.xTransform.v2Pos.X >= xOwner.xTransform.v2Pos.X)
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)(byte)NPCStandardAnimations.Crouch_Right);
+                                    xOwner.xRenderComponent.SwitchAnimation((byte)NPCStandardAnimations.Crouch_Right);
                                 else
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)(byte)NPCStandardAnimations.Crouch_Left);
+                                    xOwner.xRenderComponent.SwitchAnimation((byte)NPCStandardAnimations.Crouch_Left);
                                 v2RandMoveDir = Vector2.Zero;
                             }
                             else
@@ -285,7 +285,7 @@ namespace Behaviours
                                     if (xOwner.xRenderComponent.iActiveAnimation < 4)
                                         fTime = 0f;
 
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)byNewAnim);
+                                    xOwner.xRenderComponent.SwitchAnimation(byNewAnim);
                                     xOwner.xRenderComponent.fPassedTicks = fTime;
                                 }
                             }
@@ -335,7 +335,7 @@ namespace Behaviours
 
                 if (weWhoISee != null)
                 {
-                    xPlayerLockedOnto = weWhoISee as WorldActor;
+                    xPlayerLockedOnto = weWhoISee;
                     bool bUsed = false;
 
                     // The target's predicted position 0.3 ahead is used; the rabbit bites at up to
@@ -377,7 +377,7 @@ namespace Behaviours
                         if (byNewAnim != xOwner.xRenderComponent.iActiveAnimation)
                         {
                             float fTime = xOwner.xRenderComponent.fPassedTicks;
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)byNewAnim);
+                            xOwner.xRenderComponent.SwitchAnimation(byNewAnim);
                             xOwner.xRenderComponent.fPassedTicks = fTime;
                         }
                     }
@@ -390,7 +390,7 @@ namespace Behaviours
                     // frames.
                     iNextHardUpdate = 70 + rand.Next(40);
 
-                    v2RandMoveDir = new Vector2((float)recArea.Center.X, (float)recArea.Center.Y) - xOwner.xTransform.v2Pos;
+                    v2RandMoveDir = new Vector2(recArea.Center.X, recArea.Center.Y) - xOwner.xTransform.v2Pos;
                     v2RandMoveDir.Normalize();
                 }
                 else if (rand.Next(10) == 1)
@@ -403,14 +403,14 @@ namespace Behaviours
 
                     byte byNewAnim = (byte)((Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir)) + 4);
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)byNewAnim);
+                    xOwner.xRenderComponent.SwitchAnimation(byNewAnim);
                 }
                 else if (rand.Next(20) != 1)
                 {
                     iNextHardUpdate = 10;
 
                     v2RandMoveDir = Vector2.Zero;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection);
+                    xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection);
                 }
             }
             xOwner.xTransform.v2ServerPos = xOwner.xTransform.v2Pos;
@@ -514,7 +514,7 @@ namespace Behaviours
         {
             bIsMadMax = true;
 
-            SortedAnimated anim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Rabby_Rage, SoG.RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+            SortedAnimated anim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Rabby_Rage, SoG.RenderMaster.SubRenderLayer.Unregistered));
 
             anim.xRenderComponent.xTransform = this.xOwner.xTransform;
             anim.xRenderComponent.fVirtualHeight = this.xOwner.xRenderComponent.fVirtualHeight + 3f;
@@ -541,7 +541,7 @@ namespace Behaviours
             if (!xAtColData.bShielded && Program.GetTheGame().bEffectsOn)
             {
                 IEffect ie;
-                ie = (IEffect)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_Bite3, RenderMaster.SubRenderLayer.Unregistered));
+                ie = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xAtColData.v2PointOfImpact, SortedAnimated.SortedAnimatedEffects._HitEffect_Bite3, RenderMaster.SubRenderLayer.Unregistered));
                 ie.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 
                 ie.xRenderComponent.xTransform = xBaseStats.xOwner.xTransform;

@@ -148,7 +148,7 @@ namespace Behaviours
 			{
 				// Adds 75% of the base HP for every extra player. Example: with 2 players, 1000
 				// becomes 1750; with 3, 2500.
-				xOwner.xBaseStats.iBaseMaxHP = xOwner.xBaseStats.iMaxHP + (int)((float)xOwner.xBaseStats.iMaxHP * (0.75f * (CAS.NumberOfPlayers - 1)));
+				xOwner.xBaseStats.iBaseMaxHP = xOwner.xBaseStats.iMaxHP + (int)(xOwner.xBaseStats.iMaxHP * (0.75f * (CAS.NumberOfPlayers - 1)));
 				// Sets current HP from iMaxHP after the base was raised, so the fight starts at
 				// full health.
 				xOwner.xBaseStats.iHP = xOwner.xBaseStats.iMaxHP;
@@ -1481,7 +1481,7 @@ namespace Behaviours
 					// handling.
 					if (xAtPhase.xStats.denxSpecialEffects.ContainsKey(AttackStats.SpecialEffect.EffectType.BugCatch) == true)
 						bSpooked = true;
-					else if (xAtPhase.xOwner != null && xAtPhase.xOwner is PlayerEntity && (xAtPhase.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect._Unique_BugNet_BugCatcher) == true && (int)xAtPhase.xStats.enAttackType == (int)AttackStats.Type.Physical)
+					else if (xAtPhase.xOwner != null && xAtPhase.xOwner is PlayerEntity && (xAtPhase.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect._Unique_BugNet_BugCatcher) == true && xAtPhase.xStats.enAttackType == (int)AttackStats.Type.Physical)
 						bSpooked = true;
 				}
 				if (bSpooked)
@@ -1536,7 +1536,7 @@ namespace Behaviours
 			{
 				// Starts at -PiOver2 so index 0 lies straight above the boss. The gap offsets then
 				// count from there.
-				float fRotationRadians = MathHelper.TwoPi * ((float)i / (float)iTileCount) - MathHelper.PiOver2;
+				float fRotationRadians = MathHelper.TwoPi * (i / (float)iTileCount) - MathHelper.PiOver2;
 				Vector2 v2RotationVector = Utility.RadiansToVector2(fRotationRadians);
 				Vector2 v2OriginPoint = xOwner.xTransform.v2Pos;
 				Vector2 v2ResultPosition = v2OriginPoint + v2RotationVector * fRadius * v2Squeeze;
@@ -1600,7 +1600,7 @@ namespace Behaviours
 				}
 				else
 				{
-					SortedAnimated xTiming = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_Blue01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xTiming = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_Blue01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xTiming.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 0.72f;
 					lxCircleTargetIndicators.Add(xTiming);
 				}
@@ -1646,7 +1646,7 @@ namespace Behaviours
 				float fRot = MathHelper.Pi * i + (float)rand.NextDouble() * MathHelper.Pi;
 				Vector2 v2Dir = Utility.RadiansToVector2(fRot);
 				float fExtraSpeed = (float)rand.NextDouble();
-				_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enEffect, v2Dir * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedModifier, 60 + (int)(5f * fExtraSpeed), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enEffect, v2Dir * (1f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedModifier, 60 + (int)(5f * fExtraSpeed), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered));
 				xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 				(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 				xEffect.xRenderComponent.v2OffsetRenderPos.Y = -25;
@@ -1657,7 +1657,7 @@ namespace Behaviours
 				float fRot = MathHelper.Pi * i + (float)rand.NextDouble() * MathHelper.Pi;
 				Vector2 v2Dir = Utility.RadiansToVector2(fRot);
 				float fExtraSpeed = (float)rand.NextDouble();
-				_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enEffect, v2Dir * (.75f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedModifier, 60 + (int)(5f * fExtraSpeed), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enEffect, v2Dir * (.75f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedModifier, 60 + (int)(5f * fExtraSpeed), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered));
 				xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 				(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 				xEffect.xRenderComponent.v2OffsetRenderPos.Y = -25;
@@ -1668,7 +1668,7 @@ namespace Behaviours
 				float fRot = MathHelper.Pi * i + (float)rand.NextDouble() * MathHelper.Pi;
 				Vector2 v2Dir = Utility.RadiansToVector2(fRot);
 				float fExtraSpeed = (float)rand.NextDouble();
-				_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enEffect, v2Dir * (.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * .1f) * fSpeedModifier, 60 + (int)(5f * fExtraSpeed), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enEffect, v2Dir * (.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * .1f) * fSpeedModifier, 60 + (int)(5f * fExtraSpeed), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered));
 				xEffect.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
 				(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 				xEffect.xRenderComponent.v2OffsetRenderPos.Y = -25;
@@ -2008,7 +2008,7 @@ namespace Behaviours
                 return;
             // HP fraction to phase: above 85% is 1, above 65% is 2, above 40% is 3, otherwise 4.
             // Example: 600 of 1000 HP is 0.6, phase 3.
-            float fPercent = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+            float fPercent = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
             if (fPercent > .85f)
                 iPhase = 1;
             else if (fPercent > .65f)

@@ -71,7 +71,7 @@ namespace Behaviours
                     fMod = 2;
                 v2FlyDir *= fMod;
                 Kill(v2FlyDir);
-                SendClientInstruction((byte)0, v2FlyDir.X, v2FlyDir.Y);
+                SendClientInstruction(0, v2FlyDir.X, v2FlyDir.Y);
             }
         }   
 
@@ -90,9 +90,9 @@ namespace Behaviours
             // A flight direction pointing left picks the left-facing death animation. Zero or
             // right picks the other one.
             if (v2FlyDir.X < 0)
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)10002, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                this.xOwner.xRenderComponent.SwitchAnimation(10002, SoG.Animation.CancelOptions.IgnoreIfPlaying);
             else
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)10003, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                this.xOwner.xRenderComponent.SwitchAnimation(10003, SoG.Animation.CancelOptions.IgnoreIfPlaying);
 
             // Combat colliders go off so the corpse can no longer hit or be hit. Movement becomes
             // ghost so it does not block.
@@ -115,7 +115,7 @@ namespace Behaviours
             float theta = (-.2f + (float)SoG.CAS.RandomInVisual.NextDouble() * (.4f));
             v2SendDir = SoG.Utility.RotateDirectionVector(v2SendDir, theta);
             v2SendDir *= 0.5f + (float)SoG.CAS.RandomInVisual.NextDouble();
-            SoG._Effect_MovingAnimatedWithCollision _effect = (SoG._Effect_MovingAnimatedWithCollision)SoG.Program.game._EffectMaster_AddEffect(
+            SoG._Effect_MovingAnimatedWithCollision _effect = SoG.Program.game._EffectMaster_AddEffect(
                  new SoG._Effect_MovingAnimatedWithCollision(this.xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_WinterKnight_DeathBody, v2SendDir, 120, 0, .98f));
             _effect.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(3, Vector2.Zero, _effect.xRenderComponent.xTransform, 0, _effect));
             _effect.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
@@ -127,7 +127,7 @@ namespace Behaviours
             theta = (-.5f + (float)SoG.CAS.RandomInVisual.NextDouble() * (1f));
             v2SendDir = SoG.Utility.RotateDirectionVector(v2SendDir, theta);
             v2SendDir *= 0.5f + ((float)SoG.CAS.RandomInVisual.NextDouble() * 1.5f);
-            _effect = (SoG._Effect_MovingAnimatedWithCollision)SoG.Program.game._EffectMaster_AddEffect(
+            _effect = SoG.Program.game._EffectMaster_AddEffect(
                 new SoG._Effect_MovingAnimatedWithCollision(this.xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_WinterKnight_DeathHead, v2SendDir, 120, 0, .98f));
             _effect.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, _effect.xRenderComponent.xTransform, 0, _effect));
             _effect.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
@@ -137,7 +137,7 @@ namespace Behaviours
             theta = (-.5f + (float)SoG.CAS.RandomInVisual.NextDouble() * (1f));
             v2SendDir = SoG.Utility.RotateDirectionVector(v2SendDir, theta);
             v2SendDir *= 0.5f + ((float)SoG.CAS.RandomInVisual.NextDouble() * 1.5f);
-            _effect = (SoG._Effect_MovingAnimatedWithCollision)SoG.Program.game._EffectMaster_AddEffect(
+            _effect = SoG.Program.game._EffectMaster_AddEffect(
                 new SoG._Effect_MovingAnimatedWithCollision(this.xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_WinterKnight_DeathLeftPad, v2SendDir, 120, 0, .98f));
             _effect.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(2, Vector2.Zero, _effect.xRenderComponent.xTransform, 0, _effect));
             _effect.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
@@ -147,7 +147,7 @@ namespace Behaviours
             theta = (-.5f + (float)SoG.CAS.RandomInVisual.NextDouble() * (1f));
             v2SendDir = SoG.Utility.RotateDirectionVector(v2SendDir, theta);
             v2SendDir *= 0.5f + ((float)SoG.CAS.RandomInVisual.NextDouble() * 1.5f);
-            _effect = (SoG._Effect_MovingAnimatedWithCollision)SoG.Program.game._EffectMaster_AddEffect(
+            _effect = SoG.Program.game._EffectMaster_AddEffect(
                 new SoG._Effect_MovingAnimatedWithCollision(this.xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_WinterKnight_DeathRightPad, v2SendDir, 120, 0, .98f));
             _effect.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(2, Vector2.Zero, _effect.xRenderComponent.xTransform, 0, _effect));
             _effect.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
@@ -158,7 +158,7 @@ namespace Behaviours
             theta = (-1f + (float)SoG.CAS.RandomInVisual.NextDouble() * (2f));
             v2SendDir = SoG.Utility.RotateDirectionVector(v2SendDir, theta);
             v2SendDir *= 0.3f + ((float)SoG.CAS.RandomInVisual.NextDouble() * 1.2f);
-            _effect = (SoG._Effect_MovingAnimatedWithCollision)SoG.Program.game._EffectMaster_AddEffect(
+            _effect = SoG.Program.game._EffectMaster_AddEffect(
                 new SoG._Effect_MovingAnimatedWithCollision(this.xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_WinterKnight_DeathShield, v2SendDir, 120, 0, .96f));
             _effect.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, _effect.xRenderComponent.xTransform, 0, _effect));
             _effect.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
@@ -169,7 +169,7 @@ namespace Behaviours
             theta = (-1f + (float)SoG.CAS.RandomInVisual.NextDouble() * (2f));
             v2SendDir = SoG.Utility.RotateDirectionVector(v2SendDir, theta);
             v2SendDir *= 0.3f + ((float)SoG.CAS.RandomInVisual.NextDouble() * 1.2f);
-            _effect = (SoG._Effect_MovingAnimatedWithCollision)SoG.Program.game._EffectMaster_AddEffect(
+            _effect = SoG.Program.game._EffectMaster_AddEffect(
                 new SoG._Effect_MovingAnimatedWithCollision(this.xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_WinterKnight_DeathWeapon, v2SendDir, 120, 0, .96f));
             _effect.xCollisionComponent.AddMovementCollider(new SoG.SphereCollider(5, Vector2.Zero, _effect.xRenderComponent.xTransform, 0, _effect));
             _effect.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
@@ -238,9 +238,9 @@ namespace Behaviours
                 Bagmen.SeasonChangeBagman xBagman = null;
                 // Frost entities are handed to the season bagman under key 0 when it exists. With
                 // no bagman they are still created, just not registered.
-                if (SoG.Program.game.xEntityMaster.dbyxBagmen.ContainsKey((byte)0))
+                if (SoG.Program.game.xEntityMaster.dbyxBagmen.ContainsKey(0))
                 {
-                    xBagman = SoG.Program.game.xEntityMaster.dbyxBagmen[(byte)0] as Bagmen.SeasonChangeBagman;
+                    xBagman = SoG.Program.game.xEntityMaster.dbyxBagmen[0] as Bagmen.SeasonChangeBagman;
                 }
 
                 // Mirrors the host's frost batch, but the client uses its own random offsets, so
@@ -408,7 +408,7 @@ namespace Behaviours
                     this.xOwner.xRenderComponent.SwitchAnimation((ushort)(16 + this.xOwner.byAnimationDirection));
                 else
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)(this.xOwner.byAnimationDirection));
+                    this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                 }
             }
         }
@@ -456,7 +456,7 @@ namespace Behaviours
             // Records HP as a fraction of max HP. The re-shield rule compares against this minus
             // 0.25, so each shield needs a further quarter of max HP lost. Example: shielding at
             // 60/100 stores 0.6, so the next shield needs HP below 35.
-            fLastShieldAt = (float)xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
+            fLastShieldAt = xOwner.xBaseStats.iHP / (float)xOwner.xBaseStats.iMaxHP;
 
             this.bHasBeenHitOutsideOfShield = false;
             this.bInShieldMode = true;
@@ -466,7 +466,7 @@ namespace Behaviours
             // resets the speed to full.
             if (SoG.RenderMaster.enPlayfieldPassOne == SoG.RenderMaster.PlayfieldRenderPass.Season_Summer)
                 this.xOwner.xBaseStats.fCurrentMoveSpeedMod = .8f;
-            SendClientInstruction((byte)1);
+            SendClientInstruction(1);
         }
 
         public void ExitShieldMode()
@@ -475,7 +475,7 @@ namespace Behaviours
             // -1 means no side is shielded.
             this.xOwner.xBaseStats.iInShield = -1;
             this.xOwner.xBaseStats.fCurrentMoveSpeedMod = 1f;
-            SendClientInstruction((byte)2);
+            SendClientInstruction(2);
         }
 
         public override void OnClientUpdate()
@@ -534,9 +534,9 @@ namespace Behaviours
                         Vector2 v2Offset = SoG.Utility.AnimationDirectionToVector2(xOwner.byAnimationDirection) * 6f;
                         Vector2 v2SecondPos = xOwner.xTransform.v2Pos + v2Offset;
                         Bagmen.SeasonChangeBagman xBagman = null;
-                        if (SoG.Program.game.xEntityMaster.dbyxBagmen.ContainsKey((byte)0))
+                        if (SoG.Program.game.xEntityMaster.dbyxBagmen.ContainsKey(0))
                         {
-                            xBagman = SoG.Program.game.xEntityMaster.dbyxBagmen[(byte)0] as Bagmen.SeasonChangeBagman;
+                            xBagman = SoG.Program.game.xEntityMaster.dbyxBagmen[0] as Bagmen.SeasonChangeBagman;
                         }
 
                         // Each spot lands within 18 units of a point 6 units ahead of the knight
@@ -568,7 +568,7 @@ namespace Behaviours
                             // Sent once per spot, so clients get 4 instructions per batch, all
                             // with the same centre. Each client then scatters its own random
                             // spots.
-                            SendClientInstruction((byte)3, v2SecondPos.X, v2SecondPos.Y);
+                            SendClientInstruction(3, v2SecondPos.X, v2SecondPos.Y);
                         }
 
                         // Only the host creates the slippery surface. It is shared through
@@ -624,7 +624,7 @@ namespace Behaviours
                     {
                         // Once the attack animation (base to base+3) ends, the knight waits 60
                         // ticks.
-                        if (!SoG.Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, (int)iAttackBaseAnimation, (int)iAttackBaseAnimation + 3))
+                        if (!SoG.Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, iAttackBaseAnimation, iAttackBaseAnimation + 3))
                         {
                             this.sSubAction = "Wait";
                             this.iCounter = -60;
@@ -688,7 +688,7 @@ namespace Behaviours
                     Vector2 v2TargPos = this.xPlayerLockedOnto.GetBelievedPosition(.4f) + SoG.Utility.AnimationDirectionToVector2(this.byEngageDir) * (fAttackDistance - 1f);
                     float fPlayerDistancee = Vector2.Distance(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.GetBelievedPosition(.4f));
                     if (fPlayerDistancee > fAttackDistance + 10)
-                        v2TargPos = this.xPlayerLockedOnto.GetBelievedPosition(.4f) + SoG.Utility.AnimationDirectionToVector2(this.byEngageDir) * (float)(20);
+                        v2TargPos = this.xPlayerLockedOnto.GetBelievedPosition(.4f) + SoG.Utility.AnimationDirectionToVector2(this.byEngageDir) * 20;
                     
                     // An elite within 180 units steers toward the nearest straight line (axis)
                     // through the target, to line up its long attack.
@@ -721,7 +721,7 @@ namespace Behaviours
                     if (fPlayerDistancee >= this.fAggroDistance * (1 + .6f))
                     {
                         this.ChangeAction(Action.Chillin);
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection);
+                        this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                         return;
                     }
 
@@ -765,7 +765,7 @@ namespace Behaviours
 
                     if (this.sSubAction == "Attacking")
                     {
-                        if (!SoG.Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, (int)iNormAttack, iNormAttack + 3))
+                        if (!SoG.Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, iNormAttack, iNormAttack + 3))
                         {
                             this.sSubAction = "Wait";
                             this.iCounter = -60;
@@ -817,11 +817,11 @@ namespace Behaviours
 
                     // Shielded approach aims 20 units from the target on the flank side, or 15
                     // when within 30.
-                    Vector2 v2TargPos = this.xPlayerLockedOnto.GetBelievedPosition(.4f) + SoG.Utility.AnimationDirectionToVector2(this.byEngageDir) * (float)20;
+                    Vector2 v2TargPos = this.xPlayerLockedOnto.GetBelievedPosition(.4f) + SoG.Utility.AnimationDirectionToVector2(this.byEngageDir) * 20;
                     float fPlayerDistancee = Vector2.Distance(this.xOwner.xTransform.v2Pos, this.xPlayerLockedOnto.GetBelievedPosition(.4f));
                     if (fPlayerDistancee < 30)
                     {
-                        v2TargPos = this.xPlayerLockedOnto.GetBelievedPosition(.4f) + SoG.Utility.AnimationDirectionToVector2(this.byEngageDir) * (float)15;
+                        v2TargPos = this.xPlayerLockedOnto.GetBelievedPosition(.4f) + SoG.Utility.AnimationDirectionToVector2(this.byEngageDir) * 15;
                     }
                     this.v2RandMoveDir = SoG.Utility.Normalize(v2TargPos - this.xOwner.xTransform.v2Pos);
 
@@ -837,7 +837,7 @@ namespace Behaviours
                     if (fPlayerDistancee >= this.fAggroDistance * (1 + .6f))
                     {
                         this.ChangeAction(Action.Chillin);
-                        this.xOwner.xRenderComponent.SwitchAnimation((ushort)this.xOwner.byAnimationDirection);
+                        this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                         return;
                     }
 

@@ -124,7 +124,7 @@ namespace Behaviours
                 }
                 v2Dir.Normalize();
                 float fRandom = (float)randomInVisual.NextDouble();
-                var sortedAnimated = (SortedAnimated)(Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                var sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f * fRandom), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
                 sortedAnimated.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
                 ((AnimatedRenderComponent)sortedAnimated.xRenderComponent).fAnimationTimeWarp = 0.7f + fRandom * 0.6f;
             }
@@ -210,7 +210,7 @@ namespace Behaviours
             {
                 // Five shields are spaced 2π / 5 radians, that is 72 degrees, apart around the
                 // ally.
-                float orbitOffset = 6.28318548f / (float)iShieldCount * (float)i;
+                float orbitOffset = 6.28318548f / iShieldCount * i;
                 float orbitSpeed = 0.1f;
                 float distance = 20f;
                 _EnemySpells_SpinningShieldThings spinningShield = (_EnemySpells_SpinningShieldThings)(Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_SpinningShieldThing, xAllyToShield, Vector2.Zero, true, new float[]
@@ -241,7 +241,7 @@ namespace Behaviours
         public void FireProjectile(Vector2 v2Dir, Vector2 v2Offset)
         {
             // Speed rises by 0.2 per difficulty step. For example, difficulty 0 gives 3.2.
-            float fVelocity = 3f + (float)(CAS.DifficultySetting + 1) * 0.2f;
+            float fVelocity = 3f + (CAS.DifficultySetting + 1) * 0.2f;
             // The spawn point is moved toward the hand for each facing. Facing 0 uses the default
             // of 8 units up.
             Vector2 v2DirectionOffset = new Vector2(0f, -8f);
@@ -310,7 +310,7 @@ namespace Behaviours
             }
             xOwner.ComboEnd(20);
             Program.GetTheGame().xSoundSystem.PlayCue("Wizard_Death", xOwner, true, false);
-            xOwner.xRenderComponent.SwitchAnimation((ushort)16, Animation.CancelOptions.IgnoreIfPlaying);
+            xOwner.xRenderComponent.SwitchAnimation(16, Animation.CancelOptions.IgnoreIfPlaying);
             xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
             xOwner.xAttackPhase.CancelPhase();
@@ -387,7 +387,7 @@ namespace Behaviours
             }
             if (!bInited)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.UseAnimationDefault);
+                xOwner.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.UseAnimationDefault);
                 bInited = true;
             }
             var randomInLogic = Program.GetTheGame().randomInLogic;
@@ -530,7 +530,7 @@ namespace Behaviours
                         Vector2 v2ToTarget = xPlayerLockedOnto.GetBelievedPosition(0.4f) - xOwner.xTransform.v2Pos;
                         v2ToTarget.Normalize();
                         byte byFacing = Utility.ConvertV2DirectionToClosestAnimationDirection(v2ToTarget);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)byFacing, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(byFacing, Animation.CancelOptions.UseAnimationDefault);
                         float fCos = (float)Math.Cos(fCurrentRotation);
                         float fSin = (float)Math.Sin(fCurrentRotation);
                         // The orbit point is fTargetDistance, 110 units, from the target at the
@@ -558,10 +558,10 @@ namespace Behaviours
                     if (!recCurrentBounds.Contains((int)xOwner.xTransform.v2Pos.X, (int)xOwner.xTransform.v2Pos.Y))
                     {
                         iNextHardUpdate = 70 + randomInLogic.Next(40);
-                        v2RandMoveDir = new Vector2((float)recCurrentBounds.Center.X, (float)recCurrentBounds.Center.Y) - xOwner.xTransform.v2Pos;
+                        v2RandMoveDir = new Vector2(recCurrentBounds.Center.X, recCurrentBounds.Center.Y) - xOwner.xTransform.v2Pos;
                         v2RandMoveDir.Normalize();
                         byte byReturnDirection = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)byReturnDirection, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(byReturnDirection, Animation.CancelOptions.UseAnimationDefault);
                     }
                     else if (randomInLogic.Next(20) == 1)
                     {
@@ -569,13 +569,13 @@ namespace Behaviours
                         v2RandMoveDir = new Vector2(-1f + (float)randomInLogic.NextDouble() * 2f, -1f + (float)randomInLogic.NextDouble() * 2f);
                         v2RandMoveDir.Normalize();
                         byte byWanderDirection = Utility.ConvertV2DirectionToClosestAnimationDirection(v2RandMoveDir);
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)byWanderDirection, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(byWanderDirection, Animation.CancelOptions.UseAnimationDefault);
                     }
                     else if (randomInLogic.Next(10) != 1)
                     {
                         iNextHardUpdate = 10;
                         v2RandMoveDir = Vector2.Zero;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.UseAnimationDefault);
                     }
                 }
             }

@@ -203,7 +203,7 @@ public class WizardAI : EnemyBehaviour
             dix[0].txTwilightTexture = dix[0].txTexture;
             dix[1].txTwilightTexture = dix[1].txTexture;
             dix[0].txTexture = dix[1].txTexture = RenderMaster.txNullTex_ForceRender;
-            xSpawnCircle = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dix));
+            xSpawnCircle = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dix));
             xSpawnCircle.bDestroyAtEnd = false;
             xSpawnCircle.xRenderComponent.v2OffsetRenderPos.Y = 3;
             xSpawnCircle.xRenderComponent.fVirtualHeight = -20;
@@ -245,7 +245,7 @@ public class WizardAI : EnemyBehaviour
                     enSpriteEffect = SpriteEffects.FlipHorizontally
                 } },
         };
-        xHead = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dixHeadAnimations));
+        xHead = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dixHeadAnimations));
         xHead.bDestroyAtEnd = false;
         xHead.xRenderComponent.AsAnimated().SwitchAnimation(2);
         xHead.xRenderComponent.fAlpha = 0f;
@@ -421,7 +421,7 @@ public class WizardAI : EnemyBehaviour
                 {
                     // How far the cast has come, from 0 to 1. As it rises, more points in the
                     // tether are drawn larger.
-                    float percent = (float)xBuff.iCounter / (float)xBuff.iCastAt;
+                    float percent = xBuff.iCounter / (float)xBuff.iCastAt;
                     if (CAS.RandomInVisual.NextDouble() < percent)
                     {
                         v2PointScale *= 2;
@@ -541,7 +541,7 @@ public class WizardAI : EnemyBehaviour
         }
 
 
-        xChannelEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dixAnimations));
+        xChannelEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dixAnimations));
         xChannelEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight - 1;
         xChannelEffect.xRenderComponent.xTransform = xOwner.xTransform;
 
@@ -742,7 +742,7 @@ public class WizardAI : EnemyBehaviour
                         // Each difficulty step up to 7 shortens the cast by 10%. For example, 120
                         // frames at difficulty 3 becomes 84, and at difficulty 7 or more it
                         // becomes 36. Elites then halve the result.
-                        iFinishCastAt = (int)((float)iFinishCastAt * (1f - (float)Math.Min(7, CAS.DifficultySetting) * 0.1f));
+                        iFinishCastAt = (int)(iFinishCastAt * (1f - Math.Min(7, CAS.DifficultySetting) * 0.1f));
                     }
                     if (bIsElite)
                     {
@@ -780,7 +780,7 @@ public class WizardAI : EnemyBehaviour
                     {
                         // This uses the same scaling as the other casts. For example, 180 frames
                         // at difficulty 2 becomes 144, or 72 for an elite.
-                        iFinishCastAt = (int)((float)iFinishCastAt * (1f - (float)Math.Min(7, CAS.DifficultySetting) * 0.1f));
+                        iFinishCastAt = (int)(iFinishCastAt * (1f - Math.Min(7, CAS.DifficultySetting) * 0.1f));
                     }
                     if (bIsElite)
                     {
@@ -799,7 +799,7 @@ public class WizardAI : EnemyBehaviour
                     CreateChannelEffect(2);
                     if (CAS.DifficultySetting > 0)
                     {
-                        iFinishCastAt = (int)((float)iFinishCastAt * (1f - (float)Math.Min(7, CAS.DifficultySetting) * 0.1f));
+                        iFinishCastAt = (int)(iFinishCastAt * (1f - Math.Min(7, CAS.DifficultySetting) * 0.1f));
                     }
                     if (bIsElite)
                     {
@@ -871,7 +871,7 @@ public class WizardAI : EnemyBehaviour
             }
 
             Animation xAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Explode/" + suffix), new Vector2(47, 63), 4, 6, 92, 91, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-            SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
+            SortedAnimated xEff = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
             xEff.xRenderComponent.fVirtualHeight = -3;
 
             if (iCurrentSpell == 0)
@@ -906,7 +906,7 @@ public class WizardAI : EnemyBehaviour
                     // enough difficulty the value is zero or negative, which means no cooldown.
                     iEliteMakingCooldown = 800 - (CAS.DifficultySetting * 120) - (bIsElite ? 200 : 0);
                     FireEliteProjectile(xTargetOfSpell as Enemy);
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                         SortedAnimated.CreateChameleon(
                             xOwner.xTransform.v2Pos,
                             new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Effect/DeathMark"), new Vector2(27, 56), 4, 6, 54, 56, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true)));
@@ -1003,7 +1003,7 @@ public class WizardAI : EnemyBehaviour
                  new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1)) ) },
             { 1, new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Idle/Effect/"+suffix), new Vector2(24, 45), 4, 18, 48, 41, 0, 0, 9, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true) },
             };
-            xIdleHandEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dixAnimations));
+            xIdleHandEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 2, dixAnimations));
             xIdleHandEffect.xRenderComponent.xTransform = xOwner.xTransform;
             xIdleHandEffect.xRenderComponent.fVirtualHeight = -1;
         }
@@ -1023,7 +1023,7 @@ public class WizardAI : EnemyBehaviour
         {
             string suffix = "Teal";
             Animation xAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Explode/" + suffix), new Vector2(45, 80), 4, 6, 92, 91, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-            SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
+            SortedAnimated xEff = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
             xEff.xRenderComponent.xTransform = xOwner.xTransform;
             xEff.xRenderComponent.fVirtualHeight = 3;
             xEff.xRenderComponent.cColor = Color.Black;
@@ -1235,7 +1235,7 @@ public class WizardAI : EnemyBehaviour
                     CreateChannelEffect(iFireSpell);
                     if (CAS.DifficultySetting > 0)
                     {
-                        iFinishCastAt = (int)((float)iFinishCastAt * (1f - (float)Math.Min(7, CAS.DifficultySetting) * 0.1f));
+                        iFinishCastAt = (int)(iFinishCastAt * (1f - Math.Min(7, CAS.DifficultySetting) * 0.1f));
                     }
                     if (bIsElite)
                     {
@@ -1262,7 +1262,7 @@ public class WizardAI : EnemyBehaviour
                     iFinishCastAt = 180;
                     if (CAS.DifficultySetting > 0)
                     {
-                        iFinishCastAt = (int)((float)iFinishCastAt * (1f - (float)Math.Min(7, CAS.DifficultySetting) * 0.1f));
+                        iFinishCastAt = (int)(iFinishCastAt * (1f - Math.Min(7, CAS.DifficultySetting) * 0.1f));
                     }
                     if (bIsElite)
                     {
@@ -1290,7 +1290,7 @@ public class WizardAI : EnemyBehaviour
                     iFinishCastAt = 120;
                     if (CAS.DifficultySetting > 0)
                     {
-                        iFinishCastAt = (int)((float)iFinishCastAt * (1f - (float)Math.Min(7, CAS.DifficultySetting) * 0.1f));
+                        iFinishCastAt = (int)(iFinishCastAt * (1f - Math.Min(7, CAS.DifficultySetting) * 0.1f));
                     }
                     if (bIsElite)
                     {
@@ -1364,7 +1364,7 @@ public class WizardAI : EnemyBehaviour
                             {
                                 { 0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Skullwave/SkullsSide"), new Vector2(28, 49), 4, 16, 70, 43, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true) },
                             };
-                            xExtraSkullSummonEffectSide = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dix));
+                            xExtraSkullSummonEffectSide = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dix));
                             xExtraSkullSummonEffectSide.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                             xExtraSkullSummonEffectSide.xRenderComponent.xTransform = xOwner.xTransform;
                             xExtraSkullSummonEffectSide.xRenderComponent.v2OffsetRenderPos = new Vector2(-7, -4);
@@ -1376,7 +1376,7 @@ public class WizardAI : EnemyBehaviour
                                 { 0, new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Skullwave/SkullsFront"), new Vector2(28, 49), 4, 16, 70, 43, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 6), new AnimInsEvent(AnimInsEvent.EventType.SetVirtualHeight, 1)))},
                             };
-                            xExtraSkullSummonEffectFront = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dix));
+                            xExtraSkullSummonEffectFront = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, 0, dix));
                             xExtraSkullSummonEffectFront.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight - 1;
                             xExtraSkullSummonEffectFront.xRenderComponent.xTransform = xOwner.xTransform;
                             xExtraSkullSummonEffectFront.xRenderComponent.v2OffsetRenderPos = new Vector2(-7, 2);
@@ -1427,10 +1427,10 @@ public class WizardAI : EnemyBehaviour
 
         // Hat offsets exist only for animations 2, 4, 5 and 6. They are indexed by the rendered
         // frame, so each list needs at least as many entries as that animation has frames.
-        if (xHead != null && dilv2HatOffsets.ContainsKey((ushort)xOwner.xRenderComponent.iActiveAnimation))
+        if (xHead != null && dilv2HatOffsets.ContainsKey(xOwner.xRenderComponent.iActiveAnimation))
         {
             // HEAD
-            Vector2 v2Offset = dilv2HatOffsets[(ushort)xOwner.xRenderComponent.iActiveAnimation][xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame];
+            Vector2 v2Offset = dilv2HatOffsets[xOwner.xRenderComponent.iActiveAnimation][xOwner.xRenderComponent.GetCurrentAnimation().iRenderedFrame];
             xHead.xTransform.v2Pos = xOwner.xTransform.v2Pos;
             xHead.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
             // The body's position offset is cancelled, so the head lines up with the hat point of
@@ -1438,7 +1438,7 @@ public class WizardAI : EnemyBehaviour
             xHead.xRenderComponent.v2OffsetRenderPos = -xOwner.xRenderComponent.GetCurrentAnimation().v2PositionOffset;
             xHead.xRenderComponent.v2OffsetRenderPos += v2Offset + new Vector2(5, 2);
             xHead.xRenderComponent.v2OffsetRenderPos.Y += xOwner.xRenderComponent.v2OffsetRenderPos.Y;
-            xHead.xRenderComponent.AsAnimated().SwitchAnimation((ushort)xOwner.byAnimationDirection);
+            xHead.xRenderComponent.AsAnimated().SwitchAnimation(xOwner.byAnimationDirection);
         }
     }
 }

@@ -159,8 +159,8 @@ namespace Behaviours
             }
             // Index 0 is the small near sphere and index 1 is the larger far one. The growth code
             // in OnUpdate depends on this order.
-            SphereCollider xColA = new SphereCollider(6, v2Displ, this.xOwner.xTransform, 10000, (IEntity)this.xOwner);
-            SphereCollider xColB = new SphereCollider(9, v2Displ1, this.xOwner.xTransform, 10000, (IEntity)this.xOwner);
+            SphereCollider xColA = new SphereCollider(6, v2Displ, this.xOwner.xTransform, 10000, xOwner);
+            SphereCollider xColB = new SphereCollider(9, v2Displ1, this.xOwner.xTransform, 10000, xOwner);
             this.xBreathAttackPhase.lxCurrentColliders.Add(xColA);
             this.xBreathAttackPhase.lxCurrentColliders.Add(xColB);
             xColA.xAttackPhase = this.xBreathAttackPhase;
@@ -222,7 +222,7 @@ namespace Behaviours
                     {
                         Program.game._Player_TakeDamage(player.Owner, 3 + (1 + CAS.DifficultySetting), 1);
                     }
-                    else if (!Utility.IsWithinRange((int)player.xRenderComponent.iActiveAnimation, 2600, 2603))
+                    else if (!Utility.IsWithinRange(player.xRenderComponent.iActiveAnimation, 2600, 2603))
                     {
                         FrozenPlayer xPlayerEffect = (Program.game._EntityMaster_AddDynamicEnvironment(
                             DynamicEnvironmentCodex.ObjectTypes.FrozenPlayer,
@@ -500,7 +500,7 @@ namespace Behaviours
                             enSnowflakeChange = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeB;
                         }
 
-                        _Effect_MovingAnimated xNew = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        _Effect_MovingAnimated xNew = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(v2Pos, enSnowflakeChange, v2Dir * fMod, 60, 12, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
                         xNew.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 15;
                         xNew.fRotationMod = 0.1f * (float)CAS.RandomInVisual.NextDouble();
@@ -567,7 +567,7 @@ namespace Behaviours
                     // Animations 8 to 11 are the four directional swipe animations entered below
                     // with direction + 8. Once the active animation leaves that range, the swipe
                     // is over and a 60-tick pause begins.
-                    if (!Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 8, 11))
+                    if (!Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 8, 11))
                     {
                         sSubAction = "Wait";
                         iCounter = -60;
@@ -610,7 +610,7 @@ namespace Behaviours
                 else if (fDistance >= this.fAggroDistance * 1.6f)
                 {
                     this.ChangeAction(Action.Chillin);
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)(this.xOwner.byAnimationDirection));
+                    this.xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection);
                 }
                 else
                 {
@@ -765,7 +765,7 @@ namespace Behaviours
                             enSnowflakeChange = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeB;
                         }
 
-                        _Effect_MovingAnimated xNew = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        _Effect_MovingAnimated xNew = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(v2Pos, enSnowflakeChange, v2Dir * fMod, 60, 12, 0.98f, RenderMaster.SubRenderLayer.Unregistered));
                         xNew.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 15;
                         xNew.fRotationMod = 0.1f * (float)CAS.RandomInVisual.NextDouble();

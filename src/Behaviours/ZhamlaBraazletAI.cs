@@ -468,7 +468,7 @@ namespace Behaviours
                 int iStopAnimating = iMoveBack - 60;
 
                 // Magic numbers allowed! :D
-                float fDarkener = 0.10f + ((float)iCounter / ((float)iStopAnimating));
+                float fDarkener = 0.10f + (iCounter / ((float)iStopAnimating));
                 fDarkener = Math.Min(.7f, fDarkener);
 
                 this.rcDarkOverlay.fAlpha = MathHelper.Lerp(rcDarkOverlay.fAlpha, fDarkener, 0.07f);
@@ -507,7 +507,7 @@ namespace Behaviours
 
                         var v2Pos = this.xOwner.xTransform.v2Pos + new Vector2(-6.0f, -10.0f) + (SoG.Utility.RandomizeVector2Direction(SoG.CAS.RandomInVisual) * (6.0f + 20.0f * (float)(SoG.CAS.RandomInVisual.NextDouble())));
 
-                        SoG.SortedAnimated xOrb = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated
+                        SoG.SortedAnimated xOrb = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated
                             (
                                 v2Pos,
                                 enEffectType,
@@ -535,7 +535,7 @@ namespace Behaviours
                             enEffectType = SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_SummerOrbParticleMedium;
                         }
 
-                        var _ = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect
+                        var _ = SoG.Program.game._EffectMaster_AddEffect
                         (
                             new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos - (v2Dir * 20.0f), enEffectType, v2Dir, 30, 4, 0.98f, SoG.RenderMaster.SubRenderLayer.AboveSorted)
                         );
@@ -554,7 +554,7 @@ namespace Behaviours
                             enEffectType = SoG.SortedAnimated.SortedAnimatedEffects._HitEffect_SummerOrbParticleMedium;
                         }
 
-                        var _ = (SoG._Effect_MovingAnimated)SoG.Program.game._EffectMaster_AddEffect
+                        var _ = SoG.Program.game._EffectMaster_AddEffect
                         (
                             new SoG._Effect_MovingAnimated(xOwner.xTransform.v2Pos - (v2Dir * 30.0f), enEffectType, v2Dir * 1.5f, 30, 4, 0.98f, SoG.RenderMaster.SubRenderLayer.AboveSorted)
                         );                       

@@ -42,7 +42,7 @@ namespace Behaviours
 		{
 			xTargetIndicator.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
 			Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(xTargetIndicator.xRenderComponent, 4, 1f), false);
-			Program.game._EntityMaster_AddWatcher(new ScaleInRenderComponent(xTargetIndicator.xRenderComponent, 4, 1.4f, (byte)0, ScaleInRenderComponent.DimensionToScale.Both, 1f), false);
+			Program.game._EntityMaster_AddWatcher(new ScaleInRenderComponent(xTargetIndicator.xRenderComponent, 4, 1.4f, 0, ScaleInRenderComponent.DimensionToScale.Both, 1f), false);
 		}
 
 		public void FadeOutTargetIndicator()
@@ -263,7 +263,7 @@ namespace Behaviours
 			{
 				// Nine ghost images with rising fade rates move ever faster, from 1x to 6.2x the
 				// fly direction, spreading into a trail.
-				VFX_GenericGhostImage xGhost = (VFX_GenericGhostImage)Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, Color.White, 0.02f + 0.005f * i, 0.7f));
+				VFX_GenericGhostImage xGhost = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, Color.White, 0.02f + 0.005f * i, 0.7f));
 				Program.game._EffectMaster_AddEffect(new _Effect_GenericMoving(xGhost.xRenderComponent, v2FlyDir * (1f + i * 0.65f)));
 			}
 

@@ -40,9 +40,9 @@ namespace Behaviours
                     // A direction of 1 lands on the left edge of the home rectangle and anything
                     // else lands on the right edge. The height is always the target's current Y.
                     if (byDirectionTowardsJumpTarget == 1) // Towards left
-                        v2FinalJumpTarget = new Vector2((float)recHomeRectangle.X, xTargetForJump.xTransform.v2Pos.Y);
+                        v2FinalJumpTarget = new Vector2(recHomeRectangle.X, xTargetForJump.xTransform.v2Pos.Y);
                     else
-                        v2FinalJumpTarget = new Vector2((float)recHomeRectangle.Right, xTargetForJump.xTransform.v2Pos.Y);
+                        v2FinalJumpTarget = new Vector2(recHomeRectangle.Right, xTargetForJump.xTransform.v2Pos.Y);
 
                     // The chosen point is sent to clients so they all land in the same spot as the
                     // host.
@@ -150,7 +150,7 @@ namespace Behaviours
                         // each thorn. The array has 2 more slots than it needs, and those stay
                         // zero.
                         float[] arr = new float[lv2ThornsGonnaSpawn.Count * 3 + 2];
-                        arr[0] = (float)iThornSpawnStartID;
+                        arr[0] = iThornSpawnStartID;
 
                         for (int i = 0; i < lv2ThornsGonnaSpawn.Count; i++)
                         {
@@ -365,7 +365,7 @@ namespace Behaviours
                     Vector2 v2SpikeStart = xOwner.xTransform.v2Pos - new Vector2(0, 8);
 
                     // This stores the value 80 under RegisterMoveColliderIn in dsoVariables.
-                    dsoVariables["RegisterMoveColliderIn"] = (int)80;
+                    dsoVariables["RegisterMoveColliderIn"] = 80;
 
                     for (int i = 0; i < liDirs.Count; i++)
                     {
@@ -449,36 +449,36 @@ namespace Behaviours
                     enCurrentAction = Action.Magic_Cast;
                     iCounter = 0;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)30);
+                    xOwner.xRenderComponent.SwitchAnimation(30);
                 }
                 else if (sSubAction == "thorns") // Thorns
                 {
                     enCurrentAction = Action.Magic_Cast;
                     iCounter = 0;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)40);
+                    xOwner.xRenderComponent.SwitchAnimation(40);
                 }
                 else if (sSubAction == "summonPlant") // Summons plant
                 {
                     enCurrentAction = Action.Magic_Cast;
                     iCounter = 0;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)40);
+                    xOwner.xRenderComponent.SwitchAnimation(40);
                 }
                 else if (sSubAction == "lightning" || sSubAction == "helixLightning" || sSubAction == "lightningStorm") // Lightning, lightning storm, helix lightning
                 {
                     enCurrentAction = Action.Magic_Cast;
                     iCounter = 0;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)35);
+                    xOwner.xRenderComponent.SwitchAnimation(35);
                 }
                 else if (sSubAction == "ice") // Ice magic
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)25);
+                    xOwner.xRenderComponent.SwitchAnimation(25);
                 }
                 else if (sSubAction == "fireWind")
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)25);
+                    xOwner.xRenderComponent.SwitchAnimation(25);
                 }
             }
 
@@ -624,7 +624,7 @@ namespace Behaviours
                     Random randFire = new Random(iSeed);
                     dsoVariables["FireBloomRand"] = randFire;
 
-                    SendClientInstruction((byte)WatcherDefinitions.FireBloomDirSeed, v2ToPlayer.X, v2ToPlayer.Y, (float)iSeed);
+                    SendClientInstruction((byte)WatcherDefinitions.FireBloomDirSeed, v2ToPlayer.X, v2ToPlayer.Y, iSeed);
                 }
             }
             else if (xIns.xEvent.afAlterableValues[0] == 16) // Slam for animating direction
@@ -741,20 +741,20 @@ namespace Behaviours
                 Dictionary<ushort, SoG.Animation> dicBackAura = new Dictionary<ushort, SoG.Animation>
                 {
                     { 0, new SoG.Animation(0, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/Spin/SpinEffect5"), new Vector2(72, 59), 4, 3, 164, 91, 0, 0, 9, SoG.Animation.LoopSettings.Loop, SoG.Animation.CancelOptions.CancelIfAlreadyPlayingThis, true, true,
-                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.SwitchAnimation, (float)1)))},
+                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.SwitchAnimation, 1)))},
 
                     { 1, new SoG.Animation(1, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/Spin/SpinEffect5"), new Vector2(72, 59), 4, 5, 164, 91, 0, 0, 9, SoG.Animation.LoopSettings.Loop, SoG.Animation.CancelOptions.CancelIfAlreadyPlayingThis, true, true,
-                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.FlashRemoteOnce, (float)4)),
-                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.SwitchAnimation, (float)1))
+                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.FlashRemoteOnce, 4)),
+                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtEnd), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.SwitchAnimation, 1))
                     )},
 
                     { 2, new SoG.Animation(2, 2, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/Spin/SpinEffect5"), new Vector2(72, 59), 4, 8, 164, 91, 0, 0, 9, SoG.Animation.LoopSettings.Loop, SoG.Animation.CancelOptions.CancelIfAlreadyPlayingThis, true, true,
-                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.FlashRemoteOnce, (float)6))
+                        new SoG.AnimationInstruction(new SoG.AnimInsCriteria(SoG.AnimInsCriteria.Criteria.TriggerAtStart), new SoG.AnimInsEvent(SoG.AnimInsEvent.EventType.FlashRemoteOnce, 6))
                     )},                
                 };
 
                 Vector2 v2Pos = xOwner.xTransform.v2Pos;
-                xSpinEffect = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Pos, 0, dicBackAura));
+                xSpinEffect = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(v2Pos, 0, dicBackAura));
                 xSpinEffect.xRenderComponent.fVirtualHeight = 60;
                 // The aura shares the boss's transform, so it follows the boss without being moved
                 // each frame.
@@ -808,7 +808,7 @@ namespace Behaviours
             else if (xIns.xEvent.afAlterableValues[0] == 24) // Make explosion effect
             {
                 SoG.Animation xAnim = new SoG.Animation(0, 0, SoG.CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/Monster/Bosses/Zhamla/PotionBreak/Effect"), new Vector2(46, 25), 4, 13, 89, 58, 0, 0, 13, SoG.Animation.LoopSettings.Clamp, SoG.Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                SoG.SortedAnimated xAnimated = (SoG.SortedAnimated)SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
+                SoG.SortedAnimated xAnimated = SoG.Program.game._EffectMaster_AddEffect(SoG.SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
                 xAnimated.xRenderComponent.fVirtualHeight = 2;
             }
 

@@ -28,7 +28,7 @@ namespace Behaviours
             }
             if (ScreenAttachments)
             {
-                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_LightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_LightningStrike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sa.xRenderComponent.v2Scale.X = 0.4f;
             }
             if (FireEffect)
@@ -39,35 +39,35 @@ namespace Behaviours
                 // 300/301/302/311 and their like get the A sprite.
                 if (this.xOwner.xRenderComponent.iActiveAnimation == 304 || this.xOwner.xRenderComponent.iActiveAnimation == 310)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/UpB"), new Vector2(-19f, 25f), 4, 7, 44, 25, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/UpB"), new Vector2(-19f, 25f), 4, 7, 44, 25, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 else if (this.xOwner.xRenderComponent.iActiveAnimation == 300 || this.xOwner.xRenderComponent.iActiveAnimation == 301 || this.xOwner.xRenderComponent.iActiveAnimation == 302 || this.xOwner.xRenderComponent.iActiveAnimation == 311)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/UpA"), new Vector2(61f, 22f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/UpA"), new Vector2(61f, 22f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 if (this.xOwner.xRenderComponent.iActiveAnimation == 404 || this.xOwner.xRenderComponent.iActiveAnimation == 410)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/RightB"), new Vector2(18f, 43f), 4, 7, 25, 11, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/RightB"), new Vector2(18f, 43f), 4, 7, 25, 11, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 else if (this.xOwner.xRenderComponent.iActiveAnimation == 400 || this.xOwner.xRenderComponent.iActiveAnimation == 401 || this.xOwner.xRenderComponent.iActiveAnimation == 402 || this.xOwner.xRenderComponent.iActiveAnimation == 411)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/RightA"), new Vector2(61f, 20f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/RightA"), new Vector2(61f, 20f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 if (this.xOwner.xRenderComponent.iActiveAnimation == 504 || this.xOwner.xRenderComponent.iActiveAnimation == 510)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/DownB"), new Vector2(0f, 54f), 4, 7, 23, 18, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/DownB"), new Vector2(0f, 54f), 4, 7, 23, 18, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 else if (this.xOwner.xRenderComponent.iActiveAnimation == 500 || this.xOwner.xRenderComponent.iActiveAnimation == 501 || this.xOwner.xRenderComponent.iActiveAnimation == 502 || this.xOwner.xRenderComponent.iActiveAnimation == 511)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/DownA"), new Vector2(-22f, 41f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/DownA"), new Vector2(-22f, 41f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 if (this.xOwner.xRenderComponent.iActiveAnimation == 604 || this.xOwner.xRenderComponent.iActiveAnimation == 610)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/LeftB"), new Vector2(7f, 43f), 4, 7, 25, 11, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/LeftB"), new Vector2(7f, 43f), 4, 7, 25, 11, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 else if (this.xOwner.xRenderComponent.iActiveAnimation == 600 || this.xOwner.xRenderComponent.iActiveAnimation == 601 || this.xOwner.xRenderComponent.iActiveAnimation == 602 || this.xOwner.xRenderComponent.iActiveAnimation == 611)
                 {
-                    synchFire = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/LeftA"), new Vector2(-16f, 20f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
+                    synchFire = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/PreEffect/LeftA"), new Vector2(-16f, 20f), 4, 7, 45, 19, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[0])));
                 }
                 // synchFire stays null when the active animation matches none of the listed IDs,
                 // so no fire effect is made.
@@ -187,7 +187,7 @@ namespace Behaviours
             {
                 // Ring radius is i * fRingDist: 36, 72, … up to 540, or 32 … 480 once the
                 // difficulty setting is above 0.
-                float fCurRadius = (float)i * fRingDist + fInitialRingRadius;
+                float fCurRadius = i * fRingDist + fInitialRingRadius;
                 float fArcLength = 32f;
                 Utility.Vector2ToRadiansReverse(v2Dir);
                 // Bolt count gives about 32 units of circumference per bolt. Ring 1 at radius 36
@@ -198,7 +198,7 @@ namespace Behaviours
                 {
                     if (!lSlots.Contains(j))
                     {
-                        float fCurAngle = (float)j * (6.2831855f / (float)iAmt);
+                        float fCurAngle = j * (6.2831855f / iAmt);
                         Vector2 v2Final = v2Point + Utility.RadiansToVector2(fCurAngle) * fCurRadius;
                         // A bolt is placed only if its point is inside the home rectangle and a
                         // radius-5 check against static collision on layer 1 finds nothing, so the
@@ -233,13 +233,13 @@ namespace Behaviours
             Vector2 v2ShockwaveBase = this.xOwner.xTransform.v2Pos;
             // The directions are spread evenly around the full circle; the default of 8 gives 45°
             // between shockwaves.
-            float fRadsForEachDir = 6.2831855f / (float)iMaxShockwaves;
+            float fRadsForEachDir = 6.2831855f / iMaxShockwaves;
             for (int i = 0; i < iMaxShockwaves; i++)
             {
                 float fShockwaveSpeed = 3f;
-                float fRotation = fRadsForEachDir * (float)i;
+                float fRotation = fRadsForEachDir * i;
                 Vector2 v2Dir = Utility.RadiansToVector2(fRotation);
-                _EnemySpells_LinearShockwave sw = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance((ushort)((int)iSpellShockwaveStartID + i), SpellCodex.SpellTypes._EnemySkill_PrimordialIkar_ExpandingShockwave, this.xOwner, v2ShockwaveBase, false, new float[]
+                _EnemySpells_LinearShockwave sw = (_EnemySpells_LinearShockwave)Program.game._EntityMaster_AddSpellInstance((ushort)(iSpellShockwaveStartID + i), SpellCodex.SpellTypes._EnemySkill_PrimordialIkar_ExpandingShockwave, this.xOwner, v2ShockwaveBase, false, new float[]
                 {
                     fShockwaveSpeed,
                     v2Dir.X,
@@ -291,7 +291,7 @@ namespace Behaviours
 						9f
 					}), new AnimInsEvent(AnimInsEvent.EventType.EnableLayering, new float[1]))
 				});
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Mid, a, offsetDir, 165 + CAS.RandomInVisual.Next(30), 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+                sa = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Mid, a, offsetDir, 165 + CAS.RandomInVisual.Next(30), 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                 // Playback speed varies randomly from 0.9 to 1.1 so that stones spawned together
                 // do not animate in step.
                 sa.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
@@ -307,7 +307,7 @@ namespace Behaviours
 						10f
 					}), new AnimInsEvent(AnimInsEvent.EventType.EnableLayering, new float[1]))
 				});
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Mid, a, offsetDir, 165 + CAS.RandomInVisual.Next(30), 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+                sa = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Mid, a, offsetDir, 165 + CAS.RandomInVisual.Next(30), 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                 sa.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
                 sa.bDestroyAtEnd = false;
             }
@@ -320,7 +320,7 @@ namespace Behaviours
 						11f
 					}), new AnimInsEvent(AnimInsEvent.EventType.EnableLayering, new float[1]))
 				});
-                sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Mid, a, offsetDir, 165 + CAS.RandomInVisual.Next(30), 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+                sa = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Mid, a, offsetDir, 165 + CAS.RandomInVisual.Next(30), 12, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                 sa.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.9f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
                 sa.bDestroyAtEnd = false;
             }
@@ -344,7 +344,7 @@ namespace Behaviours
             initialrange += 0.7853982f * -iDir;
             for (int i = 0; i < amtbullets; i++)
             {
-                float curRadians = (float)i / (float)amtbullets * 6.2831855f;
+                float curRadians = i / (float)amtbullets * 6.2831855f;
                 // Bullets are left out only where they fall inside the gap [initialrange,
                 // initialrange + arclength).
                 if (curRadians < initialrange || curRadians >= initialrange + arclength)

@@ -226,7 +226,7 @@ namespace Behaviours
                 // the teleport animation.
                 if (!IsAmaletAction(enMetaAction))
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)80);
+                    xOwner.xRenderComponent.SwitchAnimation(80);
                 }
 
                 enCurrentAction = Action.Meta_TeleportRandomly;
@@ -256,7 +256,7 @@ namespace Behaviours
             else if (enAction == Action.Meta_Heal)
             {
                 // Begin healing animation
-                xOwner.xRenderComponent.SwitchAnimation((ushort)50);
+                xOwner.xRenderComponent.SwitchAnimation(50);
                 enCurrentAction = Action.Meta_Heal;
                 iCounter = 0;
                 sSubAction = "";
@@ -274,7 +274,7 @@ namespace Behaviours
             #region Meta: TransitionToSummonPhase
             else if (enAction == Action.Meta_TransitionToSummonPhase)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)710);
+                xOwner.xRenderComponent.SwitchAnimation(710);
                 enCurrentAction = Action.Meta_TransitionToSummonPhase;
                 iCounter = 0;
                 sSubAction = "";
@@ -306,7 +306,7 @@ namespace Behaviours
             #region Meta: GigaEarthSpike
             else if (enAction == Action.Meta_GigaEarthSpike)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
                 sSubAction = "gigaThorn";
@@ -323,7 +323,7 @@ namespace Behaviours
             #region Meta: HelixLightning
             else if (enAction == Action.Meta_HelixLightning)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
                 sSubAction = "helixLightning";
@@ -333,7 +333,7 @@ namespace Behaviours
             #region Meta: LightningStorm(&End)
             else if (enAction == Action.Meta_LightningStorm)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
                 sSubAction = "lightningStorm";
@@ -354,7 +354,7 @@ namespace Behaviours
             #region Meta: FireWind
             else if (enAction == Action.Meta_FireWind)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
                 sSubAction = "fireWind";
@@ -373,7 +373,7 @@ namespace Behaviours
             #region Meta: SummonPlant
             else if (enAction == Action.Meta_SummonPlant)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
                 sSubAction = "summonPlant";
@@ -395,7 +395,7 @@ namespace Behaviours
                 }
                 while (Vector2.Distance(v2TargetTeleportLocation, xOwner.xTransform.v2Pos) < 80);
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)80);
+                xOwner.xRenderComponent.SwitchAnimation(80);
                 enCurrentAction = Action.Meta_TeleportRandomly;
                 iCounter = 0;
 
@@ -417,7 +417,7 @@ namespace Behaviours
                 {
                     v2TargetTeleportLocation = v2Mid;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)80);
+                    xOwner.xRenderComponent.SwitchAnimation(80);
 
                     enCurrentAction = Action.Meta_TeleportRandomly;
                     iCounter = 0;
@@ -443,7 +443,7 @@ namespace Behaviours
 
                 v2TargetTeleportLocation = v2TopMid;
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)80);
+                xOwner.xRenderComponent.SwitchAnimation(80);
 
                 enCurrentAction = Action.Meta_TeleportRandomly;
                 iCounter = 0;
@@ -457,7 +457,7 @@ namespace Behaviours
             #region Magic casting
             else if (enAction >= Action.Magic_Cast_Meteor && enAction <= Action.Magic_Cast_Ice)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                xOwner.xRenderComponent.SwitchAnimation(20);
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
 
@@ -495,7 +495,7 @@ namespace Behaviours
                     // Teleport to the center of the arena, then do the ice spell there...
                     // (on both sides)
                     v2TargetTeleportLocation = Utility.PointToVector2(recHomeRectangle.Center);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                    xOwner.xRenderComponent.SwitchAnimation(20);
                     enCurrentAction = Action.Meta_TeleportRandomly;
                     iCounter = 0;
                     sSubAction = "preicenova";
@@ -546,11 +546,11 @@ namespace Behaviours
                 // Start the sword throw "animation", depending on which half of the map we're on
                 if (xOwner.xTransform.v2Pos.X < recHomeRectangle.Center.X)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)70);
+                    xOwner.xRenderComponent.SwitchAnimation(70);
                 }
                 else
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)75);
+                    xOwner.xRenderComponent.SwitchAnimation(75);
                 }
 
                 enCurrentAction = Action.SwordThrow_Prepare;
@@ -567,7 +567,7 @@ namespace Behaviours
                         Vector2.Zero, // Position will follow the entity
                         SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff,
                         RenderMaster.SubRenderLayer.AboveSorted,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        Level.WorldRegion.NotLoaded));
                 // Use a higher offset
                 xMarkForSwordThrow.xRenderComponent.v2OffsetRenderPos.Y = -27;
                 // The mark shares the target's transform object, so it follows the player without
@@ -623,12 +623,12 @@ namespace Behaviours
                 }
                 else
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)90);
+                    xOwner.xRenderComponent.SwitchAnimation(90);
                 }
 
-                SortedAnimated chameleon = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated chameleon = Program.game._EffectMaster_AddEffect(
                     SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, new Animation(0, 0,
-                        CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/JumpSlam/Effect"), new Vector2(29 * 2, 51), 4, 8, 
+                        CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/JumpSlam/Effect"), new Vector2(29 * 2, 51), 4, 8,
                         118, 105, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)
                         )
                     );
@@ -682,7 +682,7 @@ namespace Behaviours
                     enCurrentAction = Action.StealBarrier_Prepare;
                     iCounter = 0;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)25, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(25, Animation.CancelOptions.IgnoreIfPlaying);
                     
                     // Send the player number to the client
                     SendClientInstruction((byte)ENetworkInstructions.Meta_StealBarrier, xBarrierToSteal.xPlayer.xEntity.byPlayerNumberOnServer);
@@ -714,7 +714,7 @@ namespace Behaviours
 
                 // Animations 160 to 169 are the amalet poses. Dashing out of one uses the 351 plus
                 // 100 times direction set.
-                if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 160, 169))
+                if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 160, 169))
                 {
                     byte byDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2HorzDir);
                     xOwner.xRenderComponent.SwitchAnimation((ushort)(351 + byDir * 100));
@@ -784,7 +784,7 @@ namespace Behaviours
                 // This isn't the graph point, just the helper function so the graph knows what it reads
                 ForceLockon();
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)250);
+                xOwner.xRenderComponent.SwitchAnimation(250);
 
                 // Get delay so he can attack back
                 int delay = 2;
@@ -859,7 +859,7 @@ namespace Behaviours
                     {
                         CreateSwordDisappearEffect();
                     }
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)720);
+                    xOwner.xRenderComponent.SwitchAnimation(720);
                 }
 
                 int eggSeed = CAS.RandomInLogic.Next(10000);
@@ -899,7 +899,7 @@ namespace Behaviours
                 enCurrentAction = Action.IceWind_Prepare;
                 iCounter = 0;
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)150);
+                xOwner.xRenderComponent.SwitchAnimation(150);
 
                 // Decide which direction will spiral, clockwise or counterclockwise
                 int iSpiralClockWise = CAS.RandomInLogic.Next(2);
@@ -921,7 +921,7 @@ namespace Behaviours
                 enCurrentAction = Action.SummonCloud_Prepare;
                 iCounter = 0;
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)150);
+                xOwner.xRenderComponent.SwitchAnimation(150);
 
                 ushort uintCloudSpelLID = ISpellInstance.iIDPool++;
                 dsoVariables["CloudSpellID"] = uintCloudSpelLID;
@@ -937,7 +937,7 @@ namespace Behaviours
                 enCurrentAction = Action.SummonFrostyFAKE_Prepare;
                 iCounter = 0;
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)150);
+                xOwner.xRenderComponent.SwitchAnimation(150);
 
                 SendClientInstruction((byte)ENetworkInstructions.Meta_SummonFrostyFAKE);
             }
@@ -951,7 +951,7 @@ namespace Behaviours
 
                 if (!IsAmaletAction(enMetaAction))
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)160);
+                    xOwner.xRenderComponent.SwitchAnimation(160);
                 }
                 else
                 {
@@ -993,7 +993,7 @@ namespace Behaviours
                 {
                     // The quick variant plays the same windup at 1.25 speed and does not restart
                     // it if it is already playing.
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)160, Animation.CancelOptions.IgnoreIfPlaying, 1.25f);
+                    xOwner.xRenderComponent.SwitchAnimation(160, Animation.CancelOptions.IgnoreIfPlaying, 1.25f);
                 }
                 else
                 {
@@ -1035,7 +1035,7 @@ namespace Behaviours
 
                     dsoVariables["SpinTarget"] = v2Mid;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)86); // start spinstrike animation
+                    xOwner.xRenderComponent.SwitchAnimation(86); // start spinstrike animation
 
                     SendClientInstruction((byte)ENetworkInstructions.Meta_MoveToMiddleIfNecessary, v2Mid.X,
                         v2Mid.Y);
@@ -1062,7 +1062,7 @@ namespace Behaviours
                 if (enMetaAction == Action.Meta_SpaceJump || enMetaAction == Action.Meta_SpaceJump_PostBraazlet)
                 {
                     iCounter = -100;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)84); // rolling done
+                    xOwner.xRenderComponent.SwitchAnimation(84); // rolling done
 
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                     {
@@ -1071,7 +1071,7 @@ namespace Behaviours
                         iClientDelayToCover = Math.Min(12, CAS.ClientDelayInFrames);
                     }
                 }
-                else if (Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 300, 699))
+                else if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 300, 699))
                 {
                     byte byDir = xOwner.byAnimationDirection;
                     int hDir = byDir * 100;
@@ -1091,7 +1091,7 @@ namespace Behaviours
                     }
                     else if (xOwner.byAnimationDirection == 3)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)612);
+                        xOwner.xRenderComponent.SwitchAnimation(612);
                         iCounter = -32; // working on anim 612
                     }
                     else
@@ -1110,27 +1110,27 @@ namespace Behaviours
                 else if (enMetaAction == Action.Meta_SideAirDash)
                 {
                     iCounter = -100;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)84); // rolling done
+                    xOwner.xRenderComponent.SwitchAnimation(84); // rolling done
                 }
                 else if (enMetaAction == Action.Meta_ThrowFireBloom)
                 {
                     if (xOwner.byAnimationDirection == 1)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)409);
+                        xOwner.xRenderComponent.SwitchAnimation(409);
                     else if (xOwner.byAnimationDirection == 3)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)609);
+                        xOwner.xRenderComponent.SwitchAnimation(609);
                 }
                 else if (enMetaAction == Action.Meta_FireWind)
                 {
                     if (xOwner.xRenderComponent.iActiveAnimation != 0)
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)28);
+                        xOwner.xRenderComponent.SwitchAnimation(28);
                         iCounter = -40;
                     }
                 }
                 // Medium and quick amalets
                 else if ((byte)enMetaAction >= (byte)Action.Meta_MediumAmalet_Random && (byte)enMetaAction <= (byte)Action.Meta_QuickAmalet_Random)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)167); // go to teleport pose
+                    xOwner.xRenderComponent.SwitchAnimation(167); // go to teleport pose
                     iCounter = -44;
                 }
                 // Remove backslash animation as well

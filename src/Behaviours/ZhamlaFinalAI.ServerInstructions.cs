@@ -84,7 +84,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 10)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)50);
+                this.xOwner.xRenderComponent.SwitchAnimation(50);
                 this.enCurrentAction = Action.Meta_Heal;
                 this.sSubAction = ""; this.iCounter = 0;
 
@@ -99,11 +99,11 @@ namespace Behaviours
                 // relative to the center of its home rectangle.
                 if (this.xOwner.xTransform.v2Pos.X < this.recHomeRectangle.Center.X)
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)70);
+                    this.xOwner.xRenderComponent.SwitchAnimation(70);
                 }
                 else
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)75);
+                    this.xOwner.xRenderComponent.SwitchAnimation(75);
                 }
                 this.enCurrentAction = Action.SwordThrow_Prepare;
                 this.sSubAction = ""; this.iCounter = 0;
@@ -115,7 +115,7 @@ namespace Behaviours
                 }
                 this.xMarkForSwordThrow = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff,
-                        RenderMaster.SubRenderLayer.AboveSorted)) as SortedAnimated;
+                        RenderMaster.SubRenderLayer.AboveSorted));
                 this.xMarkForSwordThrow.xRenderComponent.v2OffsetRenderPos.Y = -27;
                 // The mark shares the locked player's transform object instead of copying it, so
                 // it follows that player with no per-frame update.
@@ -126,7 +126,7 @@ namespace Behaviours
             else if (byInstructionID == 12)
             {
                 this.v2SwordThrowPos = new Vector2(afParams[0], afParams[1]);
-                var sTargetingCircle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2SwordThrowPos,
+                var sTargetingCircle = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2SwordThrowPos,
                     SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered));
                 // Time warp speeds up the timing circle so that it finishes in step with the
                 // throw.
@@ -138,11 +138,11 @@ namespace Behaviours
 
                 if (this.xOwner.xTransform.v2Pos.X < this.recHomeRectangle.Center.X)
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)72);
+                    this.xOwner.xRenderComponent.SwitchAnimation(72);
                 }
                 else
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)77);
+                    this.xOwner.xRenderComponent.SwitchAnimation(77);
                 }
                 this.enCurrentAction = Action.Meta_SwordThrow_Throw;
 
@@ -184,7 +184,7 @@ namespace Behaviours
                 // Direction 2, for example, gives animation 500.
                 this.xOwner.xRenderComponent.SwitchAnimation((ushort)(300 + this.xOwner.byAnimationDirection * 100));
 
-                var sprDecal = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos,
+                var sprDecal = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos,
                     new Animation(0, 0,
                         CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/JumpSlam/Effect"),
                         new Vector2(58f, 51f), 4, 8, 118, 105, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
@@ -207,9 +207,9 @@ namespace Behaviours
                 this.enCurrentAction = Action.SpaceJump_Go;
 
                 this.iCounter = 0;
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)90);
+                this.xOwner.xRenderComponent.SwitchAnimation(90);
 
-                var sprDecal = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos,
+                var sprDecal = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xOwner.xTransform.v2Pos,
                     new Animation(0, 0,
                         CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/JumpSlam/Effect"),
                         new Vector2(58f, 51f), 4, 8, 118, 105, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
@@ -222,7 +222,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 17)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "helixLightning";
@@ -230,7 +230,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 18)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "fireWind";
@@ -243,7 +243,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 19)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "gigaThorn";
@@ -253,7 +253,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 20)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "meteor";
@@ -262,7 +262,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 21)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "thorns";
@@ -273,7 +273,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 22)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "lightning";
@@ -293,7 +293,7 @@ namespace Behaviours
                 // was sent.
                 this.v2TargetTeleportLocation = Utility.PointToVector2(this.recHomeRectangle.Center);
 
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Meta_TeleportRandomly;
                 this.iCounter = 0;
                 this.sSubAction = "preicenova";
@@ -349,7 +349,7 @@ namespace Behaviours
             else if (byInstructionID == 25)
             {
                 // clone vanishing animation
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)710);
+                this.xOwner.xRenderComponent.SwitchAnimation(710);
                 this.enCurrentAction = Action.Meta_TransitionToSummonPhase;
                 this.iCounter = 0;
                 this.sSubAction = "";
@@ -381,7 +381,7 @@ namespace Behaviours
             {
                 this.enCurrentAction = Action.EliteEchoAttack_Prepare;
                 this.iCounter = 0;
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)250);
+                this.xOwner.xRenderComponent.SwitchAnimation(250);
 
                 // data
                 int iCount = (int)afParams[0];
@@ -420,7 +420,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 30)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)80);
+                this.xOwner.xRenderComponent.SwitchAnimation(80);
                 this.enCurrentAction = Action.Meta_TeleportRandomly;
                 this.iCounter = 0;
                 this.sSubAction = "";
@@ -430,7 +430,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 31)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)80);
+                this.xOwner.xRenderComponent.SwitchAnimation(80);
                 this.enCurrentAction = Action.Meta_TeleportRandomly;
                 this.iCounter = 0;
                 this.sSubAction = "prebullet";
@@ -448,7 +448,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 33)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "lightningStorm";
@@ -529,7 +529,7 @@ namespace Behaviours
                 var v2DashTarget = new Vector2(afParams[0], afParams[1]);
                 this.dsoVariables["AirDashSource"] = this.xOwner.xTransform.v2Pos;
                 this.dsoVariables["AirDashTarget"] = v2DashTarget;
-                var sTargetingCircle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2DashTarget,
+                var sTargetingCircle = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2DashTarget,
                     SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered));
                 sTargetingCircle.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 3.6f;
 
@@ -546,7 +546,7 @@ namespace Behaviours
                 {
                     this.iCounter = -76;
                 }
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)62);
+                this.xOwner.xRenderComponent.SwitchAnimation(62);
 
                 // Any height left over from the air dash is cleared, so the boss is drawn on the
                 // ground.
@@ -560,7 +560,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 42)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)150);
+                this.xOwner.xRenderComponent.SwitchAnimation(150);
 
                 this.enMetaAction = Action.Meta_IceWind;
                 this.dsoVariables["IceWindSlot"] = (int)afParams[0];
@@ -575,7 +575,7 @@ namespace Behaviours
                 this.enCurrentAction = Action.SummonCloud_Prepare;
                 this.iCounter = 0;
 
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)150);
+                this.xOwner.xRenderComponent.SwitchAnimation(150);
 
                 this.enMetaAction = Action.Meta_SummonCloud;
             }
@@ -607,7 +607,7 @@ namespace Behaviours
                 // action. When chaining, a flag makes the next amalet skip its windup.
                 if (!this.IsAmaletAction(this.enMetaAction))
                 {
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)160);
+                    this.xOwner.xRenderComponent.SwitchAnimation(160);
                 }
                 else 
                 {
@@ -631,7 +631,7 @@ namespace Behaviours
                 {
                     // This is the same as order 45, except the animation is not restarted if it is
                     // already playing, and it runs at 1.25 times the speed.
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)160, Animation.CancelOptions.IgnoreIfPlaying, 1.25f);
+                    this.xOwner.xRenderComponent.SwitchAnimation(160, Animation.CancelOptions.IgnoreIfPlaying, 1.25f);
                 }
                 else
                 {
@@ -653,7 +653,7 @@ namespace Behaviours
                 this.dsoVariables["SpinTarget"] = v2SpinTarget;
                 this.enCurrentAction = Action.SpinMoveTo_Prepare;
                 this.iCounter = 0;
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)86);
+                this.xOwner.xRenderComponent.SwitchAnimation(86);
             }
             else if (byInstructionID == 48)
             {
@@ -742,13 +742,13 @@ namespace Behaviours
             }
             else if (byInstructionID == 55)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)150);
+                this.xOwner.xRenderComponent.SwitchAnimation(150);
 
                 this.enMetaAction = Action.Meta_IceWind;
             }
             else if (byInstructionID == 56)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)20);
+                this.xOwner.xRenderComponent.SwitchAnimation(20);
                 this.enCurrentAction = Action.Magic_Prepare;
                 this.iCounter = 0;
                 this.sSubAction = "summonPlant";
@@ -788,7 +788,7 @@ namespace Behaviours
                         // it is the first throw - add effect for when the wedding ring on her dow appears
                         this.CreateSwordDisappearEffect();
                     }
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)720);
+                    this.xOwner.xRenderComponent.SwitchAnimation(720);
                 }
 
                 int iRandSeed = (int)afParams[0];
@@ -816,7 +816,7 @@ namespace Behaviours
                     iIceWindDurationIncrease = 0;
                 }
                 iIceWindDurationIncrease++;
-                this.dsoVariables["IceWindDurationIncrease"] = (int)iIceWindDurationIncrease;
+                this.dsoVariables["IceWindDurationIncrease"] = iIceWindDurationIncrease;
             }
             else if (byInstructionID == 68)
             {
@@ -827,7 +827,7 @@ namespace Behaviours
                 this.iCounter = 0;
                 var pvTarget = Program.game._Player_GetPlayerViewByNumber((byte)afParams[0], true);
                 this.dsoVariables["PotionStealTarget"] = pvTarget;
-                this.dsoVariables["PotionStealRefreshCheck"] = (int)41;
+                this.dsoVariables["PotionStealRefreshCheck"] = 41;
             }
             else if (byInstructionID == 69)
             {
@@ -853,7 +853,7 @@ namespace Behaviours
                     this.dsoVariables["TargetBarrier"] = sBarrier;
                     this.enCurrentAction = Action.StealBarrier_Prepare;
                     this.iCounter = 0;
-                    this.xOwner.xRenderComponent.SwitchAnimation((ushort)25, Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xOwner.xRenderComponent.SwitchAnimation(25, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             else if (byInstructionID == 71)
@@ -874,7 +874,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 74)
             {
-                this.xOwner.xRenderComponent.SwitchAnimation((ushort)28);
+                this.xOwner.xRenderComponent.SwitchAnimation(28);
                 this.enCurrentAction = Action.Chillin;
                 this.iCounter = 0;
             }

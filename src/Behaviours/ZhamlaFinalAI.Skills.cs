@@ -59,7 +59,7 @@ namespace Behaviours
             xOwner.cColOnHit = Color.Azure;
             ((xOwner as Boss).xHPRenderComponent as MiniBossHPRenderComponent).iFlash = 10;
             ((xOwner as Boss).xHPRenderComponent as MiniBossHPRenderComponent).iShaker = 20;
-            xShieldCopy = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_ShieldCopy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xShieldCopy = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_ShieldCopy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xShieldCopy.xRenderComponent.xTransform = xOwner.xTransform;
             xShieldCopy.xRenderComponent.v2OffsetRenderPos.Y = 13;
             xShieldCopy.xRenderComponent.Unregister();
@@ -72,7 +72,7 @@ namespace Behaviours
             xOwner.xBaseStats.bDontExecuteWithReapersBlade = false;
             xOwner.bDisplayDamageNumbers = true;
             xOwner.cColOnHit = Color.Red;
-            SortedAnimated shatterShield = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_ShieldBreak, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated shatterShield = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_ShieldBreak, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             shatterShield.xRenderComponent.fVirtualHeight = 5f;
             Program.game.xSoundSystem.PlayCue("crystal_sentry_glass_break", xOwner.xTransform.v2Pos);
             // Deals enough shield damage to empty it; clients are told with instruction 71.
@@ -80,7 +80,7 @@ namespace Behaviours
             // Assumes ShieldUp ran first; otherwise xShieldCopy is null here.
             xShieldCopy.bToBeDestroyed = true;
             xShieldCopy = null;
-            SendClientInstruction((byte)71);
+            SendClientInstruction(71);
         }
 
         public void ForceLockon()
@@ -121,9 +121,9 @@ namespace Behaviours
                 // Reserves 16 spell IDs and sends the start to clients so shockwave IDs match on
                 // every machine. Clients skip this and wait for the instruction.
                 ushort iIDStart = ISpellInstance.iIDPool;
-                ISpellInstance.iIDPool += ((ushort)16);
+                ISpellInstance.iIDPool += 16;
                 dsoVariables["ShockwaveSpellIDStart"] = iIDStart;
-                SendClientInstruction((byte)26, iIDStart);
+                SendClientInstruction(26, iIDStart);
                 enCurrentAction = Action.Meta_TransitionFromSummonPhase;
                 iCounter = 0;
             }
@@ -181,7 +181,7 @@ namespace Behaviours
         {
             for (int i = 0; i < 10; ++i)
             {
-                var moving = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12, .9f, RenderMaster.SubRenderLayer.Unregistered));
+                var moving = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12, .9f, RenderMaster.SubRenderLayer.Unregistered));
 
                 moving.xRenderComponent.fScale = .4f;
             }
@@ -750,7 +750,7 @@ namespace Behaviours
 
         void CreateSwordDisappearEffect()
         {
-            SortedAnimated createEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Fireborb/Sword"), new Vector2(53, 79), 4, 7, 106, 105, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
+            SortedAnimated createEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Fireborb/Sword"), new Vector2(53, 79), 4, 7, 106, 105, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
             createEffect.xRenderComponent.fVirtualHeight = 2;
         }
 

@@ -34,7 +34,7 @@ namespace Behaviours {
 			// Makes the target indicator bob with a 40-frame period. The phase is the global frame
 			// count mod 40, divided by 40, which gives 0 to just under 1 and is scaled to at most
 			// 10 pixels.
-			xTargetIndicator.xRenderComponent.v2OffsetRenderPos.Y = Utility.Percent_RealAndragrad((float)(Program.game.xStateMaster.iInGameFrameUpdates % iStartHoverPeriod) / (float)iStartHoverPeriod)*10f;
+			xTargetIndicator.xRenderComponent.v2OffsetRenderPos.Y = Utility.Percent_RealAndragrad(Program.game.xStateMaster.iInGameFrameUpdates % iStartHoverPeriod / (float)iStartHoverPeriod)*10f;
 			xTargetIndicator.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
 
 			// iCounter goes up before any branch reads it, so a value set to 0 during this frame
@@ -78,9 +78,9 @@ namespace Behaviours {
 							addString = "C";
 						}
 						SortedAnimated saBlink;
-						saBlink = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
-								xOwner.xTransform.v2Pos+new Vector2(-10+CAS.RandomInVisual.Next(20), -50+CAS.RandomInVisual.Next(45)),
-								new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffect" + addString), new Vector2(43+21, 38+5), 4, 9, 43+43+43, 38+43+6)));
+						saBlink = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
+                                xOwner.xTransform.v2Pos + new Vector2(-10 + CAS.RandomInVisual.Next(20), -50 + CAS.RandomInVisual.Next(45)),
+                                new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffect" + addString), new Vector2(43 + 21, 38 + 5), 4, 9, 43 + 43 + 43, 38 + 43 + 6)));
 						saBlink.xRenderComponent.fVirtualHeight = 100;
 						saBlink.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.8f + (float)CAS.RandomInVisual.NextDouble() * 0.4f;
 					}
@@ -190,7 +190,7 @@ namespace Behaviours {
 					// Shake ramps linearly to 36 over the first 20 frames, holds 36 until frame
 					// 30, then stays at 26.
 					if (iCounter <= 30) {
-						CAS.Camera.SetShake((int)(36f * Math.Min(1f, (float)iCounter / 20f)));
+						CAS.Camera.SetShake((int)(36f * Math.Min(1f, iCounter / 20f)));
 					} else {
 						CAS.Camera.SetShake(26);
 					}
@@ -199,7 +199,7 @@ namespace Behaviours {
 
 					// The upward float only applies while fAccelFac is positive. It moves 2px at
 					// frame 0, with the step shrinking linearly to 0 at frame 30.
-					float fAccelFac = 1f - (float)iCounter/30f;
+					float fAccelFac = 1f - iCounter / 30f;
 					if (fAccelFac > 0) { 
 						xOwner.xRenderComponent.v2OffsetRenderPos.Y -= fAccelFac * 2f;
 					}
@@ -207,7 +207,7 @@ namespace Behaviours {
 					if (CAS.CurrentZone != Level.ZoneEnum.ArenaBossRefightBaseLevel) {
 						// The HUD fades out over 90 frames. Past frame 90 the alpha goes negative;
 						// it is never clamped here.
-						Program.game.fHUDRenderAlpha = 1f - Math.Max(0, (float)iCounter / 90f);
+						Program.game.fHUDRenderAlpha = 1f - Math.Max(0, iCounter / 90f);
 					}
 					if (iCounter > 80) {
 						// Particle attempts grow by one every 12 frames after frame 80, and each
@@ -241,7 +241,7 @@ namespace Behaviours {
 						Vector2 v2Pull = new Vector2(325, 370);
 						float RBM_fStartDist = Vector2.Distance(v2Pull, xOwner.xTransform.v2Pos);
 						float fMoveDist = Math.Max(0.35f, RBM_fStartDist / 100f);
-						fMoveDist = Math.Min(fMoveDist, (float)iCounter/24f);
+						fMoveDist = Math.Min(fMoveDist, iCounter / 24f);
 						Vector2 RBM_v2MoveDir = Utility.Normalize(v2Pull - xOwner.xTransform.v2Pos);
 						if (RBM_fStartDist > fMoveDist) {
 							xOwner.xTransform.v2Pos += RBM_v2MoveDir * fMoveDist;
@@ -297,15 +297,15 @@ namespace Behaviours {
 						// 20-delay "B" variant.
 						if (!bRivalFight) {
 							SortedAnimated saBlink;
-							saBlink = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
-									v2Eye,
-									new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffectX2"), new Vector2(64, 43)*2f, 4, 9, 43*6, 38*6)));
+							saBlink = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
+                                    v2Eye,
+                                    new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffectX2"), new Vector2(64, 43) * 2f, 4, 9, 43 * 6, 38 * 6)));
 							saBlink.xRenderComponent.fVirtualHeight = 100;
 						} else { //if it is the Rival version
 							SortedAnimated saBlink;
-							saBlink = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
-									v2Eye,
-									new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffectX2B"), new Vector2(64, 43) * 2f, 4, 20, 43 * 6, 38 * 6)));
+							saBlink = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
+                                    v2Eye,
+                                    new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffectX2B"), new Vector2(64, 43) * 2f, 4, 20, 43 * 6, 38 * 6)));
 							saBlink.xRenderComponent.fVirtualHeight = 100;
 						}
 
@@ -459,8 +459,8 @@ namespace Behaviours {
 
 					if (iIndex % 12 == 1) {
 						Vector2 v2PosTemp = xOwner.xTransform.v2Pos + new Vector2(-15 + CAS.RandomInVisual.Next(30), -25 + CAS.RandomInVisual.Next(25));
-						SortedAnimated saTemp = (SortedAnimated)
-						Program.game._EffectMaster_AddEffect(new SortedAnimated(v2PosTemp, SortedAnimated.SortedAnimatedEffects.BurningParticle_Green, RenderMaster.SubRenderLayer.AboveSorted));
+						SortedAnimated saTemp =
+                        Program.game._EffectMaster_AddEffect(new SortedAnimated(v2PosTemp, SortedAnimated.SortedAnimatedEffects.BurningParticle_Green, RenderMaster.SubRenderLayer.AboveSorted));
 						saTemp.xRenderComponent.fAlpha *= 0.65f;
 					}
 
@@ -547,8 +547,8 @@ namespace Behaviours {
 			if (iHealEffectCounter > 0) {
 				iHealEffectCounter++;
 				if (iHealEffectCounter % 6 == 2) {
-					SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
-						xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_HealEffect, RenderMaster.SubRenderLayer.Unregistered));
+					SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                        xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_HealEffect, RenderMaster.SubRenderLayer.Unregistered));
 
 					sa.xRenderComponent.v2OffsetRenderPos = new Vector2(-12, 0) + new Vector2(CAS.RandomInVisual.Next(24), -CAS.RandomInVisual.Next(22));
 					sa.xRenderComponent.fVirtualHeight = 5;
@@ -704,14 +704,14 @@ namespace Behaviours {
 				// slowdown, then steps shrinking linearly. The increment is scaled by 1 + (w/T)/2
 				// so the sum lands near 1. For example, with T=30 and w=7 the step is about
 				// 0.0372.
-				float Increment = 1f/(float)iJumpTime;
+				float Increment = 1f/ iJumpTime;
 
 				Increment *= 1f + ((float)iSlowdownWarmup/iJumpTime)/2;
 				for (int i = 0; i < iCounter; i++) {
 					if (i < iJumpTime - iSlowdownWarmup) {
 						fLambda += Increment;
 					} else {
-						fLambda += Increment * (1f - ((float)(i-(iJumpTime-iSlowdownWarmup))/(float)iSlowdownWarmup));
+						fLambda += Increment * (1f - ((i - (iJumpTime - iSlowdownWarmup)) / (float)iSlowdownWarmup));
 					}
 				}				
 
@@ -815,12 +815,12 @@ namespace Behaviours {
 
 					Vector2 v2Source = xOwner.xTransform.v2Pos;
 					// Lerp fraction (iCounter-4)/6 runs from 0 at frame 4 to 1 at frame 10.
-					xOwner.xTransform.v2Pos = Vector2.Lerp(v2FinalJumpTarget, v2DashTarget, ((float)(iCounter-4)/6f));
+					xOwner.xTransform.v2Pos = Vector2.Lerp(v2FinalJumpTarget, v2DashTarget, ((iCounter - 4) / 6f));
 
 					Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xOwner.xTransform.v2Pos, xOwner.xRenderComponent, Color.White, 0.03f, 0.4f));
 
 					for (int i = 0; i < 10; i++) {
-						Vector2 v2Temp = Vector2.Lerp(v2Source, xOwner.xTransform.v2Pos, (float)i/10f);
+						Vector2 v2Temp = Vector2.Lerp(v2Source, xOwner.xTransform.v2Pos, i / 10f);
 						Program.game._EffectMaster_AddEffect(new SortedAnimated(
 							v2Temp + new Vector2(0, 3) + Utility.RandomizeVector2Direction(CAS.RandomInVisual)*(float)CAS.RandomInVisual.NextDouble()*6f,
 							SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered)).xRenderComponent.fVirtualHeight = -20;
@@ -986,7 +986,7 @@ namespace Behaviours {
 					int iGlowEnd = 30;
 					// Glow intensity ramps to full over 30 frames after 90. Min goes to 0.2 and
 					// max to 0.5.
-					float fCurrentGlowIntensity = Math.Min(1f, (float)(iCounter - (iRemoveOldScreamEffect)) / (float)iGlowEnd);
+					float fCurrentGlowIntensity = Math.Min(1f, (iCounter - (iRemoveOldScreamEffect)) / (float)iGlowEnd);
 					Watchers.ArbitraryGlowWatcher agw = (Watchers.ArbitraryGlowWatcher)dsoVariables["Glowglow"];
 					agw.fMinIntensity = 4f * 0.05f * fCurrentGlowIntensity;
 					agw.fMaxIntensity = 10f * 0.05f * fCurrentGlowIntensity;
@@ -1006,9 +1006,9 @@ namespace Behaviours {
 					if (iCounter%2 == 0) {
 						Vector2 v2RandomDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 						float fSpeed = 1f + (float)CAS.RandomInVisual.NextDouble() * 4f; 
-						SortedAnimated saSmallParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-							v2ScreamEffectPos - (v2RandomDir*fSpeed*18f)+v2RandomDir*10,
-							SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig, v2RandomDir, 30, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
+						SortedAnimated saSmallParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                            v2ScreamEffectPos - (v2RandomDir * fSpeed * 18f) + v2RandomDir * 10,
+                            SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig, v2RandomDir, 30, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
 						saSmallParticle.xRenderComponent.fScale = 1.1f;
 						saSmallParticle.xRenderComponent.fVirtualHeight = 400;
 					}
@@ -1017,18 +1017,18 @@ namespace Behaviours {
 					if (iCounter%2 == 0) {
 						Vector2 v2RandomDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 						float fSpeed = 1f + (float)CAS.RandomInVisual.NextDouble() * 3f;
-						SortedAnimated saSmallParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-							v2ScreamEffectPos - (v2RandomDir * fSpeed * 18f) + v2RandomDir * 10,
-							SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, v2RandomDir, 30, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
+						SortedAnimated saSmallParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                            v2ScreamEffectPos - (v2RandomDir * fSpeed * 18f) + v2RandomDir * 10,
+                            SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, v2RandomDir, 30, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
 						saSmallParticle.xRenderComponent.fVirtualHeight = 400;
 					}
 				} else if (iCounter >= iScreamStartPause - iScreamStartPause) {
 					if (iCounter%3 == 0) {
 						Vector2 v2RandomDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 						float fSpeed = 1f + (float)CAS.RandomInVisual.NextDouble() * 2f;
-						SortedAnimated saSmallParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-							v2ScreamEffectPos - (v2RandomDir*fSpeed*18f)+v2RandomDir*10,
-							SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, v2RandomDir, 30, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
+						SortedAnimated saSmallParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                            v2ScreamEffectPos - (v2RandomDir * fSpeed * 18f) + v2RandomDir * 10,
+                            SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleSmall, v2RandomDir, 30, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
 						saSmallParticle.xRenderComponent.fScale = 0.6f;
 						saSmallParticle.xRenderComponent.fVirtualHeight = 400;
 					}					
@@ -1266,7 +1266,7 @@ namespace Behaviours {
 							ISpellInstance.iIDPool += (ushort)iShockwaveAmount;
 
 							xLatestGigaEarthSpike = (_EnemySpells_GigaEarthSpike)Program.game._EntityMaster_AddSpellInstance(SoG.SpellCodex.SpellTypes._EnemySpell_GigaEarthSpike, xOwner, xPlayerLockedOnto.xTransform.v2Pos, true,
-									(float)iRandSeed, iRocksToSpawn, 0f, (xPlayerLockedOnto as PlayerEntity).byPlayerNumberOnServer, iTimeInEarth, iShockwaveStartID, iShockwaveAmount);
+                                    iRandSeed, iRocksToSpawn, 0f, (xPlayerLockedOnto as PlayerEntity).byPlayerNumberOnServer, iTimeInEarth, iShockwaveStartID, iShockwaveAmount);
 							xLatestGigaEarthSpike.iShockwaveIDStart = iShockwaveStartID;
 							xLatestGigaEarthSpike.iShockwaveAmount = iShockwaveAmount;
 							xLatestGigaEarthSpike.xTarget = xPlayerLockedOnto;
@@ -1308,7 +1308,7 @@ namespace Behaviours {
 								ISpellInstance.iIDPool += (ushort)iShockwaveAmount;
 								xLatestGigaEarthSpike = (_EnemySpells_GigaEarthSpike)Program.game._EntityMaster_AddSpellInstance(
 									SoG.SpellCodex.SpellTypes._EnemySpell_GigaEarthSpike, xOwner, v2Pos, true,
-									(float)iRandSeed, iRocksToSpawn, 1f, iDelay, iTimeInEarth, iShockwaveStartID, iShockwaveAmount);
+                                    iRandSeed, iRocksToSpawn, 1f, iDelay, iTimeInEarth, iShockwaveStartID, iShockwaveAmount);
 								xLatestGigaEarthSpike.xTarget = null;
 								xLatestGigaEarthSpike.iShockwaveIDStart = iShockwaveStartID;
 								xLatestGigaEarthSpike.iShockwaveAmount = iShockwaveAmount;
@@ -1336,7 +1336,7 @@ namespace Behaviours {
 						Vector2 v2StartPos = xOwner.xTransform.v2Pos - new Vector2(0, 8);
 
 						int iNumberOfSpikes = 8;
-						float fIncrement = (2f * (float)Math.PI) / (float)iNumberOfSpikes;
+						float fIncrement = (2f * (float)Math.PI) / iNumberOfSpikes;
 						// Assumes "IceSpikeDir" was stored before this cast. The 8 directions are
 						// 45° apart.
 						Vector2 v2SpikeDir = (Vector2)dsoVariables["IceSpikeDir"];
@@ -1644,7 +1644,7 @@ namespace Behaviours {
 						bltwTarget.bToBeDestroyed = true;
 
 						//entity handling
-						SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Barrier/Player"), new Vector2(54+14, 56+9), 4, 14, 54*2, 45+50)));
+						SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Barrier/Player"), new Vector2(54 + 14, 56 + 9), 4, 14, 54 * 2, 45 + 50)));
 						// Shares the bubble transform so the effect follows it until frame 16 of
 						// the Go phase.
 						sa.xTransform = sa.xRenderComponent.xTransform = bltwTarget.xBubble.xRenderComponent.xTransform;
@@ -1674,8 +1674,8 @@ namespace Behaviours {
 					sa.xRenderComponent.xTransform = sa.xTransform = new TransformComponent(sa.xTransform.v2Pos);
 				}
 				if (iCounter == 0 + iZeroTime) {
-					SortedAnimated sa2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos,
-						new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Barrier/Zhamla"), new Vector2(48, 68), 4, 18, 48 * 2, 47 * 2, 0, 0, 9)));
+					SortedAnimated sa2 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos,
+                        new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Barrier/Zhamla"), new Vector2(48, 68), 4, 18, 48 * 2, 47 * 2, 0, 0, 9)));
 					sa2.xRenderComponent.fVirtualHeight = 2;
 				}
 				if (iCounter == 0 + iGoAfter - 8) {
@@ -1711,7 +1711,7 @@ namespace Behaviours {
 				}
 
 				if (iCounter == 30 + 10) {
-					SortedAnimated saStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/PotionBreak/Down"), new Vector2(43 - 9, 48 + 31), 4, 2, 63 / 1, 31 + 57)));
+					SortedAnimated saStart = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/PotionBreak/Down"), new Vector2(43 - 9, 48 + 31), 4, 2, 63 / 1, 31 + 57)));
 					saStart.xRenderComponent.fVirtualHeight = 10;
 					dsoVariables["PotionStealStartEffect"] = saStart;
 					enCurrentAction = Action.StealHealthPot_Go;
@@ -1744,7 +1744,7 @@ namespace Behaviours {
 						}
 
 						pvTarget.xEntity.xRenderComponent.SwitchAnimation(5021, Animation.CancelOptions.IgnoreIfPlaying);
-						SortedAnimated emote = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.AboveSorted));
+						SortedAnimated emote = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.AboveSorted));
 						emote.xRenderComponent.xTransform = pvTarget.xEntity.xTransform;
 						emote.xRenderComponent.v2OffsetRenderPos = new Vector2(18, -34);
 					}
@@ -1845,7 +1845,7 @@ namespace Behaviours {
 					if (CAS.DifficultySetting > 0) {
 						// Ceiling(28/32/2) = Ceiling(0.4375) = 1, so this fires at counter%(2P) ==
 						// P+2.
-						if (iCounter % (iPerStage*2) == iPerStage*System.Math.Ceiling((double)28/(double)32/2)+2) {
+						if (iCounter % (iPerStage*2) == iPerStage*System.Math.Ceiling(28 / (double)32/2)+2) {
 							CreateCircleWithHole(iBulletHellSpellID, iCounter % (iPerStage * 2) == iPerStage ? -1 : 1, out iSpawnedBullets);
 							iBulletHellSpellID += iSpawnedBullets;
 						}
@@ -1873,7 +1873,7 @@ namespace Behaviours {
 						}
 					}
 					if (CAS.DifficultySetting > 0) {
-						if (iCounter % (iLayerTime * 2) == iLayerTime * System.Math.Ceiling((double)28 / (double)32 / 2) + 2) {
+						if (iCounter % (iLayerTime * 2) == iLayerTime * System.Math.Ceiling(28 / (double)32 / 2) + 2) {
 							// -iCounter % x is never positive, so iDir is always 1 here.
 							int iDir = -iCounter % (iLayerTime * 2) == iLayerTime ? -1 : 1;
 							CreateCircleWithHole(iBulletHellSpellID, iDir, out ushort iSpawnedBullets);
@@ -1915,7 +1915,7 @@ namespace Behaviours {
 						}
 					}
 					if (CAS.DifficultySetting > 0) {
-						if (iCounter % (iLayerTime * 2) == iLayerTime * System.Math.Ceiling((double)28 / (double)32 / 2) + 2) {
+						if (iCounter % (iLayerTime * 2) == iLayerTime * System.Math.Ceiling(28 / (double)32 / 2) + 2) {
 							int iDir = -iCounter % (iLayerTime * 2) == iLayerTime ? -1 : 1;
 							CreateCircleWithHole(iBulletHellSpellID, iDir, out ushort iSpawnedBullets);
 							iBulletHellSpellID += iSpawnedBullets;
@@ -1973,7 +1973,7 @@ namespace Behaviours {
 					v2SwordThrowPos = xMarkForSwordThrow.xTransform.v2Pos;
 
 
-					SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SwordThrowPos, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered));
+					SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SwordThrowPos, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered));
 					// Scales the marker animation so its timing ends at the throw.
 					sa.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 1.2f * 30f / iTransitionTime;
 
@@ -2117,13 +2117,13 @@ namespace Behaviours {
 					}
 				}
 
-				float fPercentAppearance = Microsoft.Xna.Framework.MathHelper.Min(1f, (float)iCounter/(float)iWarmup);
+				float fPercentAppearance = Microsoft.Xna.Framework.MathHelper.Min(1f, iCounter / (float)iWarmup);
 				StaticRenderComponent sr = (StaticRenderComponent)dsoVariables["Shadow"];
 				sr.fScale = fPercentAppearance;
 				sr.fAlpha = fPercentAppearance;
 
 				// Extra time before the drop is 20 plus the network delay, clamped to 20–30.
-				int iExtraDelay = (int)MathHelper.Clamp(20 + iWorstNetworkDelay, 20, 30);
+				int iExtraDelay = MathHelper.Clamp(20 + iWorstNetworkDelay, 20, 30);
 
 				if (iCounter == iWarmup) {
 
@@ -2425,7 +2425,7 @@ namespace Behaviours {
 				if (iCounter == 1 &&
 					dsoVariables.ContainsKey("OpeningWaitEffects")) {
 					Animation ganGround = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Attack/Finish/Effect"), new Vector2(43 * 3, 36 * 3), 4, 10, 43 * 6, 38 * 6);
-					SortedAnimated saGround = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, ganGround));
+					SortedAnimated saGround = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, ganGround));
 					saGround.xRenderComponent.xTransform = xOwner.xTransform;
 					saGround.xRenderComponent.fVirtualHeight = 20;
 
@@ -2462,7 +2462,7 @@ namespace Behaviours {
 						Vector2 v2Source = (Vector2)dsoVariables["DashOrigin"];
 						Vector2 v2Dest = (Vector2)dsoVariables["DashTarget"];
 
-						float fLambda = (float)iCounter / (float)(iAccelDuration + iInflight);
+						float fLambda = iCounter / (float)(iAccelDuration + iInflight);
 						// Eases the lerp by passing half the progress through
 						// Percent_RealAndragrad.
 						fLambda = Utility.Percent_RealAndragrad(fLambda * 0.5f);
@@ -2536,7 +2536,7 @@ namespace Behaviours {
 					}
 
 					Animation an3 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Spells/Blink/Effect"), new Vector2(23 + 11, 27 + 26), 4, 10, 70, 71, 0, 0, 10);
-					SortedAnimated saBlinkEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + v2Pos, an3));
+					SortedAnimated saBlinkEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + v2Pos, an3));
 
 					xOwner.xRenderComponent.fAlpha = 0f;
 				}
@@ -2570,7 +2570,7 @@ namespace Behaviours {
 						Vector2 v2LockonDir = Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos);
 						byte v2Direction = Utility.ConvertV2DirectionToClosestAnimationDirection(v2LockonDir);
 						if (xOwner.byAnimationDirection != v2Direction ||
-							Utility.IsWithinRange((int)xOwner.xRenderComponent.iActiveAnimation, 300, 699) == false) {
+							Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 300, 699) == false) {
 							float fPassedTicks = xOwner.xRenderComponent.fPassedTicks;
 							// Keeps the playing frame when switching to the new direction.
 							xOwner.xRenderComponent.SwitchAnimation((ushort)(300 + (xOwner.xRenderComponent.iActiveAnimation%100) + v2Direction*100));
@@ -2721,7 +2721,7 @@ namespace Behaviours {
 							dixZhamlaCloneAnimations[10] = new Animation(10, 0, RenderMaster.txNullTex, 
 								new Vector2(62, 63), 4, 3, 133, 92, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
 						}
-						SortedAnimated saZhamlaClone = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
+						SortedAnimated saZhamlaClone = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
 						saZhamlaClone.xRenderComponent.AsAnimated().xOwnerObject = xOwner;
 						saZhamlaClone.xRenderComponent.fVirtualHeight = -23;
 						saZhamlaClone.bDestroyAtEnd = false;
@@ -2767,7 +2767,7 @@ namespace Behaviours {
 							dixZhamlaCloneAnimations[10] = new Animation(10, 3, RenderMaster.txNullTex,
 								new Vector2(62, 63), 4, 3, 133, 92, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
 						}
-						SortedAnimated saZhamlaClone = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
+						SortedAnimated saZhamlaClone = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
 						saZhamlaClone.xRenderComponent.AsAnimated().xOwnerObject = xOwner;
 						saZhamlaClone.bDestroyAtEnd = false;
 						saZhamlaClone.xTransform = saZhamlaClone.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
@@ -2812,7 +2812,7 @@ namespace Behaviours {
 							dixZhamlaCloneAnimations[10] = new Animation(10, 2, RenderMaster.txNullTex,
 								new Vector2(62, 63), 4, 3, 133, 92, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
 						}
-						SortedAnimated saZhamlaClone = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
+						SortedAnimated saZhamlaClone = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
 						saZhamlaClone.xRenderComponent.AsAnimated().xOwnerObject = xOwner;
 						saZhamlaClone.bDestroyAtEnd = false;
 						saZhamlaClone.xTransform = saZhamlaClone.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
@@ -2862,7 +2862,7 @@ namespace Behaviours {
 								new Vector2(62, 63), 4, 3, 133, 92, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying);
 
 						}
-						SortedAnimated saZhamlaClone = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
+						SortedAnimated saZhamlaClone = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 10, dixZhamlaCloneAnimations));
 						saZhamlaClone.xRenderComponent.AsAnimated().xOwnerObject = xOwner;
 						saZhamlaClone.bDestroyAtEnd = false;
 						saZhamlaClone.xTransform = saZhamlaClone.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
@@ -3086,7 +3086,7 @@ namespace Behaviours {
 			} else if (enCurrentAction == Action.SideAirDash_GoingUp) {
 				int iSlowUpUntilAfter = 85;
 				int iStayUpinTheAirFor = 30;
-				float fMove = (float)Math.Min(1f, (float)iCounter / (float)iStayUpinTheAirFor);
+				float fMove = (float)Math.Min(1f, iCounter / (float)iStayUpinTheAirFor);
 				float newF = Utility.Percent_RealAndragrad(fMove*0.5f);
 				xOwner.xRenderComponent.v2OffsetRenderPos.Y = newF * -iSlowUpUntilAfter;
 
@@ -3110,8 +3110,8 @@ namespace Behaviours {
 
 						SortedAnimated saMarker;
 						{
-							saMarker = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xPlayerLockedOnto.xTransform.v2Pos, 
-								SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered));
+							saMarker = Program.game._EffectMaster_AddEffect(new SortedAnimated(xPlayerLockedOnto.xTransform.v2Pos,
+                                SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered));
 							saMarker.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 1.2f*30f/42f;
 						}
 						CreateThrowIndicatorEffect(xPlayerLockedOnto.xTransform.v2Pos, Utility.Normalize(xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos));
@@ -3145,7 +3145,7 @@ namespace Behaviours {
 				}
 
 				// A 12-frame lerp; the height goes from -85 to 0.
-				float fLambda = (float)iCounter/(float)iTimeToTarget;
+				float fLambda = iCounter / (float)iTimeToTarget;
 				xOwner.xTransform.v2Pos = Vector2.Lerp(v2Source, v2Target, fLambda);
 
 				xOwner.xRenderComponent.v2OffsetRenderPos.Y = MathHelper.Lerp(-fJumpHeight, 0, fLambda);
@@ -3583,7 +3583,7 @@ namespace Behaviours {
 						ushort spellID = (ushort)dsoVariables["SpellIDStart"];
 						int orbitVariation = iCounter/orbitNextAt %2 == 0 ? 1 : -1;
 						for (int i = 0; i < howManyToSpawn; i++) {
-							float offsetRad = (float)i/(float)howManyToSpawn*(float)Math.PI*2f;
+							float offsetRad = i / (float)howManyToSpawn*(float)Math.PI*2f;
 							_EnemySpells_GenericOrbitBullet bb = 
 							FireOrbitBullet(spellID++,orbitVariation, (float)(offsetRad + (3*Math.PI/2) - (0*Math.PI/4)), 
 								fRotVelocity: 0.004f, fDistanceVelocity: 1.2f);
@@ -3626,10 +3626,10 @@ namespace Behaviours {
 					int iBulletsNeeded = iPieces*iHowMany;
 
 					iBulletsNeeded += 2;
-					float fPieceSize = (float)(Math.PI*2)/(float)iPieces;
+					float fPieceSize = (float)(Math.PI*2)/ iPieces;
 
 					//find the distance between the outermost ones, then start at a little lower to balance it out
-					fPieceSize = fPieceSize - (fPieceSize/(float)iHowMany);
+					fPieceSize = fPieceSize - (fPieceSize/ iHowMany);
 
 					int iFreqOfBurstMultiple = 5;
 					if (iCounter%iFreqOfBurstMultiple == 1) {
@@ -3670,9 +3670,9 @@ namespace Behaviours {
 					int iPieces = 13;
 					int iBulletsNeeded = iPieces*iHowMany;
 					iBulletsNeeded += 2;
-					float fPieceSize = (float)(Math.PI*2)/(float)iPieces;
+					float fPieceSize = (float)(Math.PI*2)/ iPieces;
 
-					fPieceSize = fPieceSize - (fPieceSize/(float)iHowMany);
+					fPieceSize = fPieceSize - (fPieceSize/ iHowMany);
 
 					int iFreqOfBurstMultiple = 5;
 					if (iCounter%iFreqOfBurstMultiple == 1) {
@@ -3713,9 +3713,9 @@ namespace Behaviours {
 					int iPieces = 13;
 					int iBulletsNeeded = iPieces*iHowMany;
 					iBulletsNeeded += 2;
-					float fPieceSize = (float)(Math.PI*2)/(float)iPieces;
+					float fPieceSize = (float)(Math.PI*2)/ iPieces;
 
-					fPieceSize = fPieceSize - (fPieceSize/(float)iHowMany);
+					fPieceSize = fPieceSize - (fPieceSize/ iHowMany);
 
 					int iFreqOfBurstMultiple = 5;
 					if (iCounter%iFreqOfBurstMultiple == 1) {
@@ -3792,7 +3792,7 @@ namespace Behaviours {
 						ushort spellID = (ushort)dsoVariables["SpellIDStart"];
 						int orbitVariation = iCounter/iFrequency %2 == 0 ? 1 : -1;
 						for (int i = 0; i < howManyToSpawn; i++) {
-							float offsetRad = (float)i/(float)howManyToSpawn*(float)Math.PI*2f;
+							float offsetRad = i / (float)howManyToSpawn*(float)Math.PI*2f;
 							_EnemySpells_GenericOrbitBullet bb = 
 							FireOrbitBullet(spellID++,orbitVariation, (float)(offsetRad + (3*Math.PI/2) - (0*Math.PI/4)), 
 								fRotVelocity: 0.004f, fDistanceVelocity: 1.2f);
@@ -3812,10 +3812,10 @@ namespace Behaviours {
 					int iBulletsNeeded = iPieces*iHowMany;
 
 					iBulletsNeeded += 2;
-					float fPieceSize = (float)(Math.PI*2)/(float)iPieces;
+					float fPieceSize = (float)(Math.PI*2)/ iPieces;
 
 					//find the distance between the outermost ones, then start at a little lower to balance it out
-					fPieceSize = fPieceSize - (fPieceSize/(float)iHowMany);
+					fPieceSize = fPieceSize - (fPieceSize/ iHowMany);
 
 					int iFreqOfBurstMultiple = 5;
 					if (iCounter%iFreqOfBurstMultiple == 1) {

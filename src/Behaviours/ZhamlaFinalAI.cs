@@ -378,8 +378,8 @@ namespace Behaviours
             Dictionary<ushort, Animation> dicAnimations = new Dictionary<ushort, Animation>();
             // The indicator gets a single looping animation under key 0, and the effect is created
             // from that dictionary.
-            dicAnimations[(ushort)0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Indicator"), new Vector2(7f, 0f), 4, 1, 15, 34, 0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-            this.xTargetIndicator = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dicAnimations));
+            dicAnimations[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/Indicator"), new Vector2(7f, 0f), 4, 1, 15, 34, 0, 0, 11, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
+            this.xTargetIndicator = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dicAnimations));
             // The indicator starts fully transparent, so nothing shows until its alpha is raised.
             this.xTargetIndicator.xRenderComponent.fAlpha = 0f;
             // Without this the effect would be removed when its animation ends. The same indicator

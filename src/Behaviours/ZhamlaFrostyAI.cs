@@ -575,7 +575,7 @@ namespace Behaviours
                 }
                 
                 Animation xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/FrostyFriend/Assist/Impact"), new Vector2(66, 82), 4, 11, 113, 107, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpAttackSource, xAnim)) as SortedAnimated;
+                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpAttackSource, xAnim));
                 xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 xEffect.bDestroyAtEnd = false;
                 Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xEffect.xRenderComponent, 40, 100, xEffect));
@@ -617,7 +617,7 @@ namespace Behaviours
 
                 xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
 
-                if (!Utility.IsWithinRange((int)xOwner.byAnimationDirection, 72, 73))
+                if (!Utility.IsWithinRange(xOwner.byAnimationDirection, 72, 73))
                     xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 65 : 66));
                 else
                     xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 90 : 91));
@@ -659,7 +659,7 @@ namespace Behaviours
 
                 for (int i = 0; i < 10; i++)
                 {
-                    var xEff = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, -25), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2RandMoveDir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)));
+                    var xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, -25), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2RandMoveDir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                     xEff.xRenderComponent.fScale = 0.4f;
                 }
 
@@ -745,7 +745,7 @@ namespace Behaviours
                 foreach (Vector2 v2Offset in v2Offsets)
                 {
                     Animation xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Attack/Impact"), new Vector2(22, 52), 4, 4, 45, 53, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + v2Offset, xAnim)) as SortedAnimated;
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos + v2Offset, xAnim));
                     xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 }
             }
@@ -776,14 +776,14 @@ namespace Behaviours
                     v2Offset.X *= -1;
 
                 Animation xInhale = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/FrostyFriend/Idle/Breath"), new Vector2(3, 6), 4, 9, 14, 12, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                SortedAnimated xInhaleEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xInhale)) as SortedAnimated;
+                SortedAnimated xInhaleEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xInhale));
                 xInhaleEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 xInhaleEffect.xRenderComponent.v2OffsetRenderPos = v2Offset;
             }
             else if (xIns.xEvent.afAlterableValues[0] == 4)
             {
                 Animation xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/FrostyFriend/Death/Explode"), new Vector2(36, 36), 4, 10, 73, 73, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim)) as SortedAnimated;
+                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
                 xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 4;
                 xEffect.xRenderComponent.v2OffsetRenderPos.Y -= 20;
 
@@ -929,7 +929,7 @@ namespace Behaviours
                 // Reserves the ids so host and clients spawn the same snowball spells under the
                 // same ids.
                 ISpellInstance.iIDPool += (ushort)iSnowTossAmount;
-                SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.IntroToBossFight, (float)iSnowTossIDStart, (float)iSnowTossAmount, rand, v2SnowTossTarget.X, v2SnowTossTarget.Y);
+                SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.IntroToBossFight, iSnowTossIDStart, iSnowTossAmount, rand, v2SnowTossTarget.X, v2SnowTossTarget.Y);
             }
         }
 
@@ -942,11 +942,11 @@ namespace Behaviours
 
             this.enCurrentAction = Action.SnowBallRoll_Startup;
             this.iCounter = 0;
-            this.xOwner.xRenderComponent.SwitchAnimation((ushort)65);
+            this.xOwner.xRenderComponent.SwitchAnimation(65);
 
             CAS.SoundSystem.PlayCue("ZhamlaFrosty_StartRollFromStanding", xOwner.xTransform.v2Pos);
 
-            SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.GoInRolling, (float)(xOwner.byAnimationDirection), xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+            SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.GoInRolling, xOwner.byAnimationDirection, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
         }
 
         public void GoIntoMegaJump(bool bIntroVersion = false)
@@ -958,7 +958,7 @@ namespace Behaviours
             {
                 CAS.SoundSystem.PlayCue("ZhamlaFrosty_CanonballJump", xOwner.xTransform.v2Pos);
 
-                if (!Utility.IsWithinRange((int)xOwner.byAnimationDirection, 72, 73))
+                if (!Utility.IsWithinRange(xOwner.byAnimationDirection, 72, 73))
                     this.xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 65 : 66));
                 else
                     this.xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 90 : 91));
@@ -991,7 +991,7 @@ namespace Behaviours
             xOwner.xBaseStats.bDamageIneffective = true;
 
             if (!bIntroVersion)
-            SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.PrepareMegaJump, (float)iFrozenFloorID, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+            SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.PrepareMegaJump, iFrozenFloorID, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
         }
 
         public void SpawnIceSpikes()
@@ -1132,7 +1132,7 @@ namespace Behaviours
                 // outside the home rectangle are dropped, so fewer seeds than asked for may be
                 // spawned.
                 if (i > 0)
-                    v2Target += Utility.RandomizeVector2Direction(rand) * fDeviationPerShot * (float)i;
+                    v2Target += Utility.RandomizeVector2Direction(rand) * fDeviationPerShot * i;
 
                 if (recHomeRectangle.Contains(Utility.Vector2ToPoint(v2Target)))
                 {
@@ -1174,7 +1174,7 @@ namespace Behaviours
 
             xPlayerLockedOnto = xTarget.xEntity;
 
-            this.SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.ChangeTarget, (float)xTarget.xEntity.byPlayerNumberOnServer);
+            this.SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.ChangeTarget, xTarget.xEntity.byPlayerNumberOnServer);
         }
 
         /// <summary>
@@ -1247,7 +1247,7 @@ namespace Behaviours
                 int iCountWhenCreateSmoke = (int)Program.game.xStateMaster.iInGameFrameUpdates;
                 if (iCountWhenCreateSmoke % 3 == 0)
                 {
-                    var xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                    var xEff = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated
                         (
                         xOwner.xTransform.v2Pos + new Vector2(-5 + CAS.RandomInVisual.Next(10), -18) +
@@ -1400,7 +1400,7 @@ namespace Behaviours
                         xOwner.xRenderComponent.SwitchAnimation((ushort)(this.xOwner.byAnimationDirection == 1 ? 32 : 33));
                         this.fChargeAnimationSpeedMultiplier = 1f;
 
-                        SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.ChargeToTarget_Prepare, (float)xOwner.byAnimationDirection, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+                        SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.ChargeToTarget_Prepare, xOwner.byAnimationDirection, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
                         return;
                     }
                     else if (i == 1)
@@ -1417,7 +1417,7 @@ namespace Behaviours
                         this.xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 67 : 68));
                         iEnragedActions--;
 
-                        SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.SpecialAttack_GO, (float)xOwner.byAnimationDirection, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+                        SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.SpecialAttack_GO, xOwner.byAnimationDirection, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
                         return;
                     }
                     else
@@ -1526,7 +1526,7 @@ namespace Behaviours
                             else
                                 xOwner.xRenderComponent.SwitchAnimation((ushort)(bEnraged ? 12 + byCurJump : 112 + byCurJump));
 
-                            SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.NormalAttack, (float)xOwner.xRenderComponent.iActiveAnimation, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, iComboAttacks);
+                            SendClientInstruction((byte)ZhamlaActionHandler.InstructToClient.NormalAttack, xOwner.xRenderComponent.iActiveAnimation, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y, iComboAttacks);
 
                             this.enCurrentAction = Action.NormalAttack;
                         }
@@ -1625,7 +1625,7 @@ namespace Behaviours
                     SpawnIceSpikes();
 
                     var xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/FrostyFriend/Assist/Impact"), new Vector2(66, 82), 4, 11, 113, 107, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim)) as SortedAnimated;
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, xAnim));
                     xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                     xEffect.bDestroyAtEnd = false;
                     Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xEffect.xRenderComponent, 40, 100, xEffect));
@@ -1634,7 +1634,7 @@ namespace Behaviours
                     {
                         const int iAmount = 4;
                         SpawnMultipleHandSeeds(ISpellInstance.iIDPool, iAmount, xPlayerLockedOnto.xTransform.v2Pos, 20, 50, 70, CAS.RandomInLogic);
-                        ISpellInstance.iIDPool += (ushort)iAmount;
+                        ISpellInstance.iIDPool += iAmount;
                     }
 
                     // Animation 94 plays while buried. The collision group stays off until the
@@ -1687,7 +1687,7 @@ namespace Behaviours
                     this.v2JumpAttackSource = v2JumpAttackTarget - v2ReverseR * iDistFromTarget;
 
                     Animation xFake = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/FrostyFriend/Cannonball/DigAppear"), new Vector2(29, 14), 4, 9, 56, 22, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new[]{new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.AtFrame, 9, 2), new AnimInsEvent(AnimInsEvent.EventType.InsertTypeB, 7))});
-                    xDigAppearEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpAttackSource, xFake));
+                    xDigAppearEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpAttackSource, xFake));
                     xDigAppearEffect.bDestroyAtEnd = false;
                     xDigAppearEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                 }
@@ -1744,7 +1744,7 @@ namespace Behaviours
                         }
                         
                         Animation xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/FrostyFriend/Assist/Impact"), new Vector2(66, 82), 4, 11, 113, 107, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpAttackSource, xAnim)) as SortedAnimated;
+                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2JumpAttackSource, xAnim));
                         xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 1;
                         xEffect.bDestroyAtEnd = false;
                         Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(xEffect.xRenderComponent, 40, 100, xEffect));
@@ -1823,7 +1823,7 @@ namespace Behaviours
 
                     xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.Movement, SoG.CollisionComponent.ColliderProperty.Ghost);
 
-                    if (!Utility.IsWithinRange((int)xOwner.byAnimationDirection, 72, 73))
+                    if (!Utility.IsWithinRange(xOwner.byAnimationDirection, 72, 73))
                         this.xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 65 : 66));
                     else
                         this.xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 90 : 91));
@@ -1857,14 +1857,14 @@ namespace Behaviours
             {
                 // Ground travel uses a quarter of the eased curve (input scaled by 0.5). The
                 // height uses the full curve for the arc.
-                float fPercentDelta = (float)iCounter / (float)iJumpAttackTime;
+                float fPercentDelta = iCounter / (float)iJumpAttackTime;
                 float fHeightPercent = Utility.Percent_RealAndragrad(fPercentDelta);
                 fPercentDelta = Utility.Percent_RealAndragrad(fPercentDelta * 0.5f);
                 this.xOwner.xTransform.v2Pos = Vector2.Lerp(v2JumpAttackSource, v2JumpAttackTarget, fPercentDelta);
 
                 rcShadow.fScale = 0.7f - fHeightPercent * 0.3f;
 
-                if (Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 70, 73))
+                if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 70, 73))
                 {
                     this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = -50 * fHeightPercent;
                 }
@@ -1876,7 +1876,7 @@ namespace Behaviours
                 
                 // The smash animation starts 11 frames before landing. The IsWithinRange check
                 // keeps it from restarting every frame.
-                if (this.iCounter >= iJumpAttackTime - 11 && !Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 72, 73))
+                if (this.iCounter >= iJumpAttackTime - 11 && !Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 72, 73))
                 {
                     this.xOwner.xRenderComponent.SwitchAnimation((ushort)(this.xOwner.byAnimationDirection == 1 ? 72 : 73));
                     this.xOwner.xRenderComponent.ClearEffect();
@@ -1927,7 +1927,7 @@ namespace Behaviours
 
                 this.xOwner.xRenderComponent.fAnimationTimeWarp = 0.7f + Math.Min(1f, iCounter / 30f) * 1f;
                
-                this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = -Utility.Percent_RealAndragrad((float)iCounter / (float)iLifeTime) * 30;
+                this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = -Utility.Percent_RealAndragrad(iCounter / (float)iLifeTime) * 30;
 
                 if (iCounter == iLifeTime)
                 {
@@ -1972,7 +1972,7 @@ namespace Behaviours
                     SortedAnimated.SortedAnimatedEffects eff = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_FinalZhamla_FrostySlide_SmokeBig;
                     if (CAS.RandomInVisual.Next(2) == 0)
                         eff = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_FinalZhamla_FrostySlide_SmokeSmall;
-                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, eff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, eff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
 
                     xEffect.xRenderComponent.fVirtualHeight = -1; //safety
@@ -1989,7 +1989,7 @@ namespace Behaviours
                         SortedAnimated.SortedAnimatedEffects eff = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_FinalZhamla_FrostySlide_SmokeBig;
                         if (CAS.RandomInVisual.Next(2) == 0)
                             eff = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_FinalZhamla_FrostySlide_SmokeSmall;
-                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos - v2RandMoveDir * 4, eff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos - v2RandMoveDir * 4, eff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                         // Kept under the boss.
                         xEffect.xRenderComponent.fVirtualHeight = -1; //safety
@@ -2015,7 +2015,7 @@ namespace Behaviours
           
                 this.xOwner.xRenderComponent.fAnimationTimeWarp = 0.7f + Math.Max(0.3f, 1 - iCounter / 30f) * 1f;
 
-                this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = -Utility.Percent_RealAndragrad((float)iCounter / (float)iLifeTime) * 30;
+                this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = -Utility.Percent_RealAndragrad(iCounter / (float)iLifeTime) * 30;
 
                 if (iCounter == iLifeTime)
                 {
@@ -2056,7 +2056,7 @@ namespace Behaviours
 
                 // Keeps facing the player until the aim locks. When it turns, the animation keeps
                 // its frame progress so there is no visible jump.
-                if (iCounter < iActLateFormerSituationCounter && xPlayerLockedOnto != null && Utility.IsWithinRange((int)this.xOwner.xRenderComponent.iActiveAnimation, 34, 35))
+                if (iCounter < iActLateFormerSituationCounter && xPlayerLockedOnto != null && Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation, 34, 35))
                 {
                     float fOldAnimCount = this.xOwner.xRenderComponent.fPassedTicks;
 
@@ -2080,7 +2080,7 @@ namespace Behaviours
                     { 
                         for (int i = 0; i < 10; i++)
                         {
-                            var xEff = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, -25), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2RandMoveDir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered)));
+                            var xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + new Vector2(0, -25), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2RandMoveDir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             xEff.xRenderComponent.fScale = 0.4f;
                         }
 

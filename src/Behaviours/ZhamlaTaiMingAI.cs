@@ -102,7 +102,7 @@ namespace Behaviours
                 v2KnockBackDir *= fPercentageModifier;
 
                 Kill();
-                SendClientInstruction((byte)(0));
+                SendClientInstruction(0);
             }
         }
 
@@ -236,7 +236,7 @@ namespace Behaviours
             else if (byInstructionID == 10)
             {
                 //Heal
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(50));
+                xOwner.xRenderComponent.SwitchAnimation(50);
                 enCurrentAction = Action.Heal;
                 sSubAction = "";
                 iCounter = 0;
@@ -250,9 +250,9 @@ namespace Behaviours
                 xPlayerLockedOnto = Program.game._Player_GetPlayerViewByNumber(byViewNumber, true).xEntity;
 
                 if (xOwner.xTransform.v2Pos.X < recHomeRectangle.Center.X)
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(70));
+                    xOwner.xRenderComponent.SwitchAnimation(70);
                 else
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(75));
+                    xOwner.xRenderComponent.SwitchAnimation(75);
 
                 enCurrentAction = Action.SwordThrow_Prepare;
                 sSubAction = "";
@@ -261,14 +261,14 @@ namespace Behaviours
                 // Any previous throw mark is discarded so only one mark follows a player.
                 if (xMarkForSwordThrow != null) xMarkForSwordThrow.bToBeDestroyed = true;
                 xMarkForSwordThrow = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff, RenderMaster.SubRenderLayer.AboveSorted,
-                    Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    Level.WorldRegion.NotLoaded));
                 xMarkForSwordThrow.xRenderComponent.v2OffsetRenderPos.Y = -27f;
                 xMarkForSwordThrow.xTransform = xMarkForSwordThrow.xRenderComponent.xTransform = xPlayerLockedOnto.xTransform;
             }
             else if (byInstructionID == 12)
             {
                 v2SwordThrowPos = new Vector2(afParams[0], afParams[1]);
-                SortedAnimated saSA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SwordThrowPos,
+                SortedAnimated saSA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SwordThrowPos,
                     SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The client's circle runs at 9× speed, against 3.6× on the server, so it finishes
                 // at about the same moment despite arriving late.
@@ -279,9 +279,9 @@ namespace Behaviours
                 //Throw sword
                 iClientDelayToCover = Math.Min(CAS.ClientDelayInFrames, 8);
                 if (xOwner.xTransform.v2Pos.X < recHomeRectangle.Center.X)
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(72));
+                    xOwner.xRenderComponent.SwitchAnimation(72);
                 else
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(77));
+                    xOwner.xRenderComponent.SwitchAnimation(77);
 
                 enCurrentAction = Action.SwordThrow_Throw;
                 iCounter = 0;
@@ -302,7 +302,7 @@ namespace Behaviours
             else if (byInstructionID == 20)
             {
                 //Magic meteors
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                xOwner.xRenderComponent.SwitchAnimation(20);
 
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
@@ -311,7 +311,7 @@ namespace Behaviours
             else if (byInstructionID == 21)
             {
                 //Earth thorns
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                xOwner.xRenderComponent.SwitchAnimation(20);
 
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
@@ -320,7 +320,7 @@ namespace Behaviours
             }
             else if (byInstructionID == 22)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                xOwner.xRenderComponent.SwitchAnimation(20);
 
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
@@ -335,7 +335,7 @@ namespace Behaviours
             {
                 v2TargetTeleportLocation = Utility.PointToVector2(recHomeRectangle.Center);
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                xOwner.xRenderComponent.SwitchAnimation(20);
 
                 enCurrentAction = Action.Teleport;
                 iCounter = 0;
@@ -375,7 +375,7 @@ namespace Behaviours
             else if (byInstructionID == 30)
             {
                 //Immediate teleport
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(80));
+                xOwner.xRenderComponent.SwitchAnimation(80);
 
                 enCurrentAction = Action.Teleport;
                 iCounter = 0;
@@ -386,7 +386,7 @@ namespace Behaviours
             else if (byInstructionID == 31)
             {
                 //Immediate teleport to bullethell
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(80));
+                xOwner.xRenderComponent.SwitchAnimation(80);
 
                 enCurrentAction = Action.Teleport;
                 iCounter = 0;
@@ -409,7 +409,7 @@ namespace Behaviours
                 this.iCounter = -90;
                 if (CAS.DifficultySetting > 0)
                     this.iCounter = -45;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)62);
+                xOwner.xRenderComponent.SwitchAnimation(62);
                 xOwner.xRenderComponent.fVirtualHeight = 0f;
             }
             else if (byInstructionID == 50)
@@ -640,23 +640,23 @@ namespace Behaviours
                 {
                     enCurrentAction = Action.Magic_Cast;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(30));
+                    xOwner.xRenderComponent.SwitchAnimation(30);
                 }
                 else if (sSubAction == "thorns")
                 {
                     enCurrentAction = Action.Magic_Cast;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(40));
+                    xOwner.xRenderComponent.SwitchAnimation(40);
                 }
                 else if (sSubAction == "lightning")
                 {
                     enCurrentAction = Action.Magic_Cast;
                     iCounter = 0;
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(35));
+                    xOwner.xRenderComponent.SwitchAnimation(35);
                 }
                 else if (sSubAction == "ice")
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(25));
+                    xOwner.xRenderComponent.SwitchAnimation(25);
                 }
             }
         }
@@ -867,7 +867,7 @@ namespace Behaviours
             {
                 iBulletHellStage = 1;
                 v2TargetTeleportLocation = new Vector2(recHomeRectangle.X + recHomeRectangle.Width / 2, recHomeRectangle.Y + 13);
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(80));
+                xOwner.xRenderComponent.SwitchAnimation(80);
 
                 enCurrentAction = Action.Teleport;
                 iCounter = 0;
@@ -887,7 +887,7 @@ namespace Behaviours
             {
                 iFasterSealingFrames = 180;
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(50));
+                xOwner.xRenderComponent.SwitchAnimation(50);
                 enCurrentAction = Action.Heal;
                 iCounter = 0;
                 sSubAction = "";
@@ -902,7 +902,7 @@ namespace Behaviours
                 do { v2TargetTeleportLocation = Utility.RandomizePositionInsideRectangle(recTeleSpace, CAS.RandomInLogic); }
                 while (Vector2.Distance(v2TargetTeleportLocation, xOwner.xTransform.v2Pos) < 80); //Don't teleport next to where I'm currently standing
 
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(80));
+                xOwner.xRenderComponent.SwitchAnimation(80);
 
                 enCurrentAction = Action.Teleport;
                 iCounter = 0;
@@ -911,7 +911,7 @@ namespace Behaviours
             }
             else if (enAction >= Action.Magic_Cast_Meteor && enAction <= Action.Magic_Cast_Lightning)
             {
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                xOwner.xRenderComponent.SwitchAnimation(20);
 
                 enCurrentAction = Action.Magic_Prepare;
                 iCounter = 0;
@@ -940,7 +940,7 @@ namespace Behaviours
                 else if (enAction == Action.Magic_Cast_Ice)
                 {
                     v2TargetTeleportLocation = Utility.PointToVector2(recHomeRectangle.Center);
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                    xOwner.xRenderComponent.SwitchAnimation(20);
 
                     enCurrentAction = Action.Teleport;
                     iCounter = 0;
@@ -968,9 +968,9 @@ namespace Behaviours
 
                 xTargetForJump = lxViews[CAS.RandomInLogic.Next(lxViews.Count)].xEntity;
                 if (xOwner.xTransform.v2Pos.X < recHomeRectangle.Center.X)
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(70));
+                    xOwner.xRenderComponent.SwitchAnimation(70);
                 else
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)(75));
+                    xOwner.xRenderComponent.SwitchAnimation(75);
 
                 enCurrentAction = Action.SwordThrow_Prepare;
                 iCounter = 0;
@@ -978,7 +978,7 @@ namespace Behaviours
 
                 if (xMarkForSwordThrow != null) xMarkForSwordThrow.bToBeDestroyed = true;
                 xMarkForSwordThrow = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff, RenderMaster.SubRenderLayer.AboveSorted,
-                    Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    Level.WorldRegion.NotLoaded));
                 xMarkForSwordThrow.xRenderComponent.v2OffsetRenderPos.Y = -27f;
                 xMarkForSwordThrow.xTransform = xMarkForSwordThrow.xRenderComponent.xTransform = xTargetForJump.xTransform;
 
@@ -1010,7 +1010,7 @@ namespace Behaviours
 
             float fNum = (float)r.NextDouble();
             SortedAnimated.SortedAnimatedEffects enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Mid;
-            SortedAnimated sA = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, v2Random * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * 2f) * fTravelSpeedMod, 35 + (int)(25f * fNum), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
+            SortedAnimated sA = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, v2Random * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * 2f) * fTravelSpeedMod, 35 + (int)(25f * fNum), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
             (sA.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fNum * 0.6f;
         }
         private void PrepareDeath()
@@ -1044,7 +1044,7 @@ namespace Behaviours
                 xV.xEntity.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             }
 
-            Program.game.xEntityMaster.dbyxBagmen[1].OnInstruction((byte)52);
+            Program.game.xEntityMaster.dbyxBagmen[1].OnInstruction(52);
         }
         private void BulletPangEffect()
         {
@@ -1141,7 +1141,7 @@ namespace Behaviours
                 iHealEffectCounter++;
                 if (iHealEffectCounter % 6 == 2)
                 {
-                    SortedAnimated xSortedA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos,
+                    SortedAnimated xSortedA = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos,
                         SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_HealEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xSortedA.xRenderComponent.v2OffsetRenderPos = new Vector2(-12, 0) + new Vector2(CAS.RandomInVisual.Next(24), -CAS.RandomInVisual.Next(22));
                     xSortedA.xRenderComponent.fVirtualHeight = 5;
@@ -1346,7 +1346,7 @@ namespace Behaviours
                 // about 0.0372 per frame, and 23 fast frames plus the tapering 7 add up to roughly
                 // 1.
                 float fPartWithSlowdown = 1f / iJumpFrames;
-                fPartWithSlowdown *= 1 + ((float)iSlowdown / (float)iJumpFrames) / 2;
+                fPartWithSlowdown *= 1 + (iSlowdown / (float)iJumpFrames) / 2;
                 // Progress is rebuilt from frame 0 on every update, so it depends only on
                 // iCounter. This keeps a client that runs extra catch-up updates on the same path
                 // as the server.
@@ -1481,7 +1481,7 @@ namespace Behaviours
                     {
                         sSubAction = "heal";
                         iCounter = 0;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(51));
+                        xOwner.xRenderComponent.SwitchAnimation(51);
                     }
                 }
                 else if (sSubAction == "heal")
@@ -1491,7 +1491,7 @@ namespace Behaviours
                         sSubAction = "";
                         enCurrentAction = Action.Chillin;
                         iCounter = 0;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(52));
+                        xOwner.xRenderComponent.SwitchAnimation(52);
                     }
                 }
             }
@@ -1511,7 +1511,7 @@ namespace Behaviours
                     if (sSubAction == "prebullet")
                     {
                         enCurrentAction = Action.BulletHell;
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(60)); //Winding up
+                        xOwner.xRenderComponent.SwitchAnimation(60); //Winding up
                         iCounter = 0;
                         iBulletHellStage = 1;
                         sSubAction = "";
@@ -1578,7 +1578,7 @@ namespace Behaviours
                             else if (sSubAction == "meteor")
                                 enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_ElementalParticle_Fire;
 
-                            _Effect_MovingAnimated sA = (_Effect_MovingAnimated)
+                            _Effect_MovingAnimated sA =
                                 Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
                                     enEffect, v2Dir, 32, 4, 1, RenderMaster.SubRenderLayer.AboveSorted));
                         }
@@ -1591,14 +1591,14 @@ namespace Behaviours
                 {
                     if (sSubAction == "ice")
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)27);
+                        xOwner.xRenderComponent.SwitchAnimation(27);
                         enCurrentAction = Action.Magic_Cast;
                         iCounter = 0;
                     }
                 }
                 else if (iCounter == 90)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)22);
+                    xOwner.xRenderComponent.SwitchAnimation(22);
                 }
 
             }
@@ -1609,13 +1609,13 @@ namespace Behaviours
                 if (iCounter >= 120 || (iCounter >= 80 && sSubAction == "lightning"))
                 {
                     if (sSubAction == "meteor")
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)31);
+                        xOwner.xRenderComponent.SwitchAnimation(31);
                     else if (sSubAction == "thorns")
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)41);
+                        xOwner.xRenderComponent.SwitchAnimation(41);
                     else if (sSubAction == "lightning")
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)36);
+                        xOwner.xRenderComponent.SwitchAnimation(36);
                     else if (sSubAction == "ice")
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)28);
+                        xOwner.xRenderComponent.SwitchAnimation(28);
                     iCounter = -20;
                     if (CAS.DifficultySetting > 0)
                         iCounter = -5;
@@ -1746,7 +1746,7 @@ namespace Behaviours
                         // The throw point is fixed at the marked player's position at this moment;
                         // later movement by that player does not change it.
                         v2SwordThrowPos = xMarkForSwordThrow.xTransform.v2Pos;
-                        SortedAnimated saSA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SwordThrowPos,
+                        SortedAnimated saSA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SwordThrowPos,
                             SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         saSA.xRenderComponent.AsAnimated().GetCurrentAnimation().fInnateTimeWarp = 3.6f;
 
@@ -1757,9 +1757,9 @@ namespace Behaviours
                 if (iCounter >= iModulo2 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                 {
                     if (xOwner.xTransform.v2Pos.X < recHomeRectangle.Center.X)
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(72));
+                        xOwner.xRenderComponent.SwitchAnimation(72);
                     else
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(77));
+                        xOwner.xRenderComponent.SwitchAnimation(77);
 
                     enCurrentAction = Action.SwordThrow_Throw;
                     iCounter = 0;
@@ -1805,7 +1805,7 @@ namespace Behaviours
             else if (enCurrentAction == Action.SwordThrow_RecoverSword)
             {
                 if (iCounter <= 1)
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)100);
+                    xOwner.xRenderComponent.SwitchAnimation(100);
 
                 int iModulo = 40 - CAS.DifficultySetting * 5;
                 if (iModulo < 5)
@@ -1826,7 +1826,7 @@ namespace Behaviours
                 // steps, which is 144 units at velocity 12.
                 if (iCounter >= iModulo && Vector2.Distance(xThrownSword.xTransform.v2Pos, xOwner.xTransform.v2Pos) < xThrownSword.fVelocity * 4 * 3)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)79, Animation.CancelOptions.IgnoreIfPlaying);
+                    xOwner.xRenderComponent.SwitchAnimation(79, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 // The fight returns to Chillin only after the sword spell is gone.
@@ -1849,9 +1849,9 @@ namespace Behaviours
                 }
                 if (iCounter == 30)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)110);
+                    xOwner.xRenderComponent.SwitchAnimation(110);
 
-                    SortedAnimated saGroundSeal = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos,
+                    SortedAnimated saGroundSeal = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos,
                         SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_GroundSeal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     saGroundSeal.xRenderComponent.xTransform = xOwner.xTransform;
 
@@ -1879,7 +1879,7 @@ namespace Behaviours
             {
                 // The server and clients must create the same Random seed (666, or 667 above
                 // difficulty 0) so that gaps line up between them.
-                float fAngle = (float)i / (float)iBullets * MathHelper.TwoPi;
+                float fAngle = i / (float)iBullets * MathHelper.TwoPi;
                 if (fAngle >= fHoleStart && fAngle < fHoleStart + fHoleWidth)
                     continue;
                 // Only angles from 0 to π, which is half of the 60 spawn slots, are used, so each
@@ -1921,7 +1921,7 @@ namespace Behaviours
             xBullet.xAttackPhaseEnvironment.UnregisterCurrent();
 
             xBullet.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
-            xBullet.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
 
             return xBullet;
         }
@@ -1955,7 +1955,7 @@ namespace Behaviours
             xBullet.recOnlyActivateWithin = recHomeRectangle;
 
             xBullet.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
-            xBullet.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         public void FireMegaBullet_SpawnsHoming(Vector2 v2Direction, float fVelocity, float fAcceleration, int iSurviveTime)
@@ -1989,7 +1989,7 @@ namespace Behaviours
             xBullet.recOnlyActivateWithin = recHomeRectangle;
 
             xBullet.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight;
-            xBullet.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
         }
         #endregion
     }
