@@ -267,7 +267,7 @@ namespace Watchers
         public override void OnRemove()
         {
             // Releases input if the watcher is removed without going through the fade-out.
-            if (Program.game.xStolenInput == (ICanHazInput)this)
+            if (Program.game.xStolenInput == this)
                 Program.game.xStolenInput = null;
         }
     }

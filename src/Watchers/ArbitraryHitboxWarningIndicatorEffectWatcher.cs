@@ -92,7 +92,7 @@ namespace Watchers {
             // With the defaults, alpha rises over updates 1 to 3. Pulsing covers updates 4 to 35,
             // and the watcher is destroyed at update 44.
             if( iCounter < fFadeInTime ) {
-                rc.fAlpha = (float)iCounter / fFadeInTime * fHighAlpha;
+                rc.fAlpha = iCounter / fFadeInTime * fHighAlpha;
                 return;
             }
 
@@ -104,9 +104,9 @@ namespace Watchers {
 
                 if( iOnPulse < fHNow )
                 {
-                    rc.fAlpha = MathHelper.Lerp( fHighAlpha, fPulseLowAlpha, (float)iOnPulse / fHNow );
+                    rc.fAlpha = MathHelper.Lerp( fHighAlpha, fPulseLowAlpha, iOnPulse / fHNow );
                 } else {
-                    rc.fAlpha = MathHelper.Lerp( fPulseLowAlpha, fHighAlpha, (float)iOnPulse / fHNow - 1.0f );
+                    rc.fAlpha = MathHelper.Lerp( fPulseLowAlpha, fHighAlpha, iOnPulse / fHNow - 1.0f );
                 }
                 return;
             }
@@ -115,7 +115,7 @@ namespace Watchers {
                 // The fade-out counts from the end of the last pulse, reaching zero alpha after
                 // fFadeOutTime updates.
                 int iCounterSinceFadeOut = iCounter - (int)( fFadeInTime + fPulseTime * iPulses );
-                rc.fAlpha = MathHelper.Lerp( fHighAlpha, 0.0f, (float)iCounterSinceFadeOut / fFadeOutTime );
+                rc.fAlpha = MathHelper.Lerp( fHighAlpha, 0.0f, iCounterSinceFadeOut / fFadeOutTime );
 
                 if( iCounterSinceFadeOut >= fFadeOutTime ) {
                     bToBeDestroyed = true;

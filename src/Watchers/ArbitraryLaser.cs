@@ -159,7 +159,7 @@ namespace Watchers
 							// beam width: with width 8, the last 7 points scale 7/8 down to 1/8.
 							// fWidthScale keeps its last value, so once tapering starts it
 							// persists for later points.
-							fWidthScale = Math.Max( 1, iDistanceFromTarget / fBreakpoint ) / (float)xUsedStyle.iTotalWidth;
+							fWidthScale = Math.Max( 1, iDistanceFromTarget / fBreakpoint ) / xUsedStyle.iTotalWidth;
 						}
 					}
 
@@ -222,7 +222,7 @@ namespace Watchers
 					{
 						if ( iDistanceFromTarget / fBreakpoint < xUsedStyle.iCenterWidth )
 						{
-							fWidthScale = Math.Max( 1, iDistanceFromTarget / fBreakpoint ) / (float)xUsedStyle.iCenterWidth;
+							fWidthScale = Math.Max( 1, iDistanceFromTarget / fBreakpoint ) / xUsedStyle.iCenterWidth;
 						}
 					}
 
@@ -364,10 +364,10 @@ namespace Watchers
 							* ((float)CAS.RandomInVisual.NextDouble() ) * xFiringLaserStyle.iCenterWidth * 0.94f;
 
 
-						_Effect_MovingAnimated addEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-							v2Pos, enSpreadEffectBeforeLaserFire,
-							Utility.Normalize( v2Target - v2Origin ) * 0.5f, 20, 6, 0.98f,
-							RenderMaster.SubRenderLayer.Unregistered ) );
+						_Effect_MovingAnimated addEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                            v2Pos, enSpreadEffectBeforeLaserFire,
+                            Utility.Normalize(v2Target - v2Origin) * 0.5f, 20, 6, 0.98f,
+                            RenderMaster.SubRenderLayer.Unregistered));
 						addEffect.xRenderComponent.fScale = 1.25f;
 					}
 				}
@@ -385,8 +385,8 @@ namespace Watchers
 					float fStartDistance = (float)(  CAS.RandomInVisual.NextDouble() 
 						* ( fStartupEffects_MaxDistance - fStartupEffects_MinDistance ) + fStartupEffects_MinDistance );
 					v2UsedPos -= v2StartDirection * fStartDistance;
-					_Effect_MovingAnimated effNew = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
-						v2UsedPos, enUsedEffect, v2StartDirection * ( fStartDistance / iFastenDuration ), iFastenDuration, 2, 0.99f ) );
+					_Effect_MovingAnimated effNew = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                        v2UsedPos, enUsedEffect, v2StartDirection * (fStartDistance / iFastenDuration), iFastenDuration, 2, 0.99f));
 					if ( bAboveSorted )
 					{
 						effNew.xRenderComponent.fVirtualHeight = 100f;
@@ -413,8 +413,8 @@ namespace Watchers
 
 					if (!bEndEffectIsOneShot)
 					{
-						xEndEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( v2Target, enEffectAtLaserEnd,
-							RenderMaster.SubRenderLayer.AboveSorted ) );
+						xEndEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Target, enEffectAtLaserEnd,
+                            RenderMaster.SubRenderLayer.AboveSorted));
 					}
 
 					if ( sPlaySoundOnFire != "" )

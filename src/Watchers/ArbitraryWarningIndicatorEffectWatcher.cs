@@ -78,7 +78,7 @@ namespace Watchers
             // With the defaults (4 fade-in, 8 pulse, 4 pulses, 8 fade-out), alpha rises over
             // updates 1 to 3. Pulsing covers updates 4 to 35, and the watcher ends at update 44.
             if( iCounter < fFadeInTime ) {
-                rc.fAlpha = (float)iCounter / fFadeInTime * fHighAlpha;
+                rc.fAlpha = iCounter / fFadeInTime * fHighAlpha;
                 return;
             }
                 
@@ -92,16 +92,16 @@ namespace Watchers
                 // brightens back. With fPulseTime 8, phase 0 to 3 dims and phase 4 to 7 brightens.
                 if( iOnPulse < fHNow )
                 {
-                    rc.fAlpha = MathHelper.Lerp( fHighAlpha, fPulseLowAlpha, (float)iOnPulse / fHNow );
+                    rc.fAlpha = MathHelper.Lerp( fHighAlpha, fPulseLowAlpha, iOnPulse / fHNow );
                 } else {
-                    rc.fAlpha = MathHelper.Lerp( fPulseLowAlpha, fHighAlpha, (float)iOnPulse / fHNow - 1.0f );
+                    rc.fAlpha = MathHelper.Lerp( fPulseLowAlpha, fHighAlpha, iOnPulse / fHNow - 1.0f );
                 }
                 return;
             }
 
             {
                 int iCounterSinceFadeOut = iCounter - (int)( fFadeInTime + fPulseTime * iPulses );
-                rc.fAlpha = MathHelper.Lerp( fHighAlpha, 0.0f, (float)iCounterSinceFadeOut / fFadeOutTime );
+                rc.fAlpha = MathHelper.Lerp( fHighAlpha, 0.0f, iCounterSinceFadeOut / fFadeOutTime );
 
                 // The alpha reaches zero on the same update the watcher is flagged for
                 // destruction.

@@ -67,7 +67,7 @@ namespace Watchers {
                 v2Offset = new Vector2((int)(txDisplay.Width * 0.5f), (txDisplay.Height * 0.8f));
             }
 
-            xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
+            xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(
                 this.v2SpawnPosition, new Animation(0, 0, txDisplay, v2Offset)));
             xEffect.bDestroyAtEnd = false;
             // Starts invisible; Update fades the alpha in over the first 20 visible frames.
@@ -100,7 +100,7 @@ namespace Watchers {
 
             //Lazily Create Ground effect.
             if (xGroundEffect == null) {
-                xGroundEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2SpawnPosition,
+                xGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2SpawnPosition,
                     SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_TeleportSpawn,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded
                     ));
@@ -127,7 +127,7 @@ namespace Watchers {
             if (iCounter >= iFadeEndScaleStart && iCounter <= iFadeOutEnd) {
                 int iCounterEnd = iCounter - iFadeEndScaleStart;
                 // At frame 50 this gives 1 - 10/20 = 0.5 horizontal scale.
-                xEffect.xRenderComponent.v2Scale.X = 1 - (float)iCounterEnd / (float)(iFadeOutEnd - iFadeEndScaleStart);
+                xEffect.xRenderComponent.v2Scale.X = 1 - iCounterEnd / (float)(iFadeOutEnd - iFadeEndScaleStart);
             }
 
             //When do we die.

@@ -93,15 +93,15 @@ namespace Watchers
             int iTimeToDiminish = 4;
             int iStayTime = 180;
             int iFadeTime = 30;
-            float fScale = 1f + (1f - ((float)(iCounter) / (float)(iTimeBeforeDiminish))) * 0.1f;
-            float fWhiteShader = 1f - ((float)(iCounter - iTimeBeforeDiminish) / (float)(iTimeToDiminish));
+            float fScale = 1f + (1f - (iCounter / (float)(iTimeBeforeDiminish))) * 0.1f;
+            float fWhiteShader = 1f - ((iCounter - iTimeBeforeDiminish) / (float)(iTimeToDiminish));
             if (fWhiteShader > 1f) fWhiteShader = 1f;
 
             // These two lines override the values computed just above. The scale stays at 1, and
             // the white flash fades linearly over the first 8 frames: at iCounter 4, fWhiteShader
             // is 0.5. From frame 8 on it is at or below 0 and the flash pass is skipped.
             fScale = 1f;
-            fWhiteShader = 1f - ((float)(iCounter) / (float)(iTimeBeforeDiminish));
+            fWhiteShader = 1f - (iCounter / (float)(iTimeBeforeDiminish));
 
             Vector2 v2DepictingPos = new Vector2(212, 291);
             Vector2 v2TextureCenter = v2DepictingPos + Utility.PointToVector2(RogueLikeUniqueResources.txRogueLike_NewFish);
@@ -110,11 +110,11 @@ namespace Watchers
                 float fFade = 1f;
                 // Full opacity until iStayTime, then a linear fade over iFadeTime frames. For
                 // example, at iCounter 195, fFade is 1 - 15/30 = 0.5.
-                if (iCounter >= iStayTime) fFade = 1f - (float)(iCounter - iStayTime) / (float)(iFadeTime);
+                if (iCounter >= iStayTime) fFade = 1f - (iCounter - iStayTime) / (float)(iFadeTime);
 
                 spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_NewFish, v2TextureCenter, null, Color.White * fFade, 0f, Utility.PointToVector2(RogueLikeUniqueResources.txRogueLike_NewFish), 1f, SpriteEffects.None, 0f);
 
-                spriteBatch.Draw((DerivedTexture)RenderMaster.xLocalizedTextures.txArcadeMode_NewFish, v2DepictingPos + new Vector2(127, 15), null, Color.White*fFade, 0f, Utility.PointToVector2((DerivedTexture)RenderMaster.xLocalizedTextures.txArcadeMode_NewFish), 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(RenderMaster.xLocalizedTextures.txArcadeMode_NewFish, v2DepictingPos + new Vector2(127, 15), null, Color.White*fFade, 0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txArcadeMode_NewFish), 1f, SpriteEffects.None, 0f);
                 SpriteFont sfFont = CAS.GetAppropriateFont("Items",xItemDesc.sNameLibraryHandle, FontManager.FontType.Bold8Spacing1);
 
                 #region Draw Strings
@@ -206,8 +206,8 @@ namespace Watchers
                             // int layer. The reading side must use the same order and sizes.
                             xMessage.Write((byte)NetworkMessageType.EntityColliderLayerChange);
                             xMessage.Write((byte)iType);
-                            xMessage.Write((ushort)iID);
-                            xMessage.Write((int)ibitLayer);
+                            xMessage.Write(iID);
+                            xMessage.Write(ibitLayer);
                             // ReliableOrdered on channel 11 makes layer changes arrive, and arrive
                             // in the order they were sent.
                             Program.game._Network_SendMessage(xMessage, 11, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
@@ -321,7 +321,7 @@ namespace Watchers
 
             // fPercent reaches exactly 1 on frame iTravelTime. Landing is detected by equality
             // below, so iTravelTime must be at least 1.
-            float fPercent = (float)iCounter / (float)iTravelTime;
+            float fPercent = iCounter / (float)iTravelTime;
             float fCurveCounter = Utility.Percent_RealAndragrad(fPercent);
             xEn.xTransform.v2Pos = Vector2.Lerp(v2Origin, v2Target, fPercent);
             xEn.xRenderComponent.v2OffsetRenderPos.Y = -fCurveCounter * fMaxHeight;
@@ -525,7 +525,7 @@ namespace Watchers
             // and the flight starts from the ground.
             for (int iCounter = 0; iCounter < iTravelTime; iCounter++)
             {
-                float fPercent = (float)iCounter / (float)iTravelTime;
+                float fPercent = iCounter / (float)iTravelTime;
                 float fCurveCounter = Utility.Percent_RealAndragrad(fPercent);
                 if (fCurveCounter * fMaxHeight >= fStartHeight)
                 {
@@ -559,7 +559,7 @@ namespace Watchers
 
             if (delUpdateDelegate != null) delUpdateDelegate();
 
-            float fPercent = (float)iCounter / (float)iTravelTime;
+            float fPercent = iCounter / (float)iTravelTime;
             // Progress is remapped to run from fStartHeightInProgress to 1, so the sprite lands at
             // height 0 when iCounter reaches iTravelTime.
             float fCurveCounter = Utility.Percent_RealAndragrad(fStartHeightInProgress + (1f-fStartHeightInProgress) * fPercent);
@@ -678,7 +678,7 @@ namespace Watchers
             if (bUpdateRenderComponent) xEn.xRenderComponent.Update();
             if (delUpdateDelegate != null) delUpdateDelegate();
 
-            float fPercent = (float)iCounter / (float)iTravelTime;
+            float fPercent = iCounter / (float)iTravelTime;
             float fCurveCounter = Utility.Percent_RealAndragrad(fPercent);
             xEn.xTransform.v2Pos = Vector2.Lerp(v2Origin, v2Target, fPercent);
             xEn.xRenderComponent.v2OffsetRenderPos.Y = -fCurveCounter * fMaxHeight;

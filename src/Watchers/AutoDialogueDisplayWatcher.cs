@@ -83,7 +83,7 @@ namespace Watchers
             // destroyed at 8.
             if(iClosing > 0)
             {
-                fAlphaCap = 1f - ((float)iClosing / 8f);
+                fAlphaCap = 1f - (iClosing / 8f);
             }
 
             Vector2 v2DefaultLocation = Vector2.Zero;

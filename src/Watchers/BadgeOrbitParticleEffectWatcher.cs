@@ -205,10 +205,10 @@ namespace Watchers
 			// The burst has four particles plus one per reached state.
 			for (int i = 0; i < iCurrentState+4; i++)
 			{
-				Animation xAnimation = new Animation(0, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Particle"), new Vector2(5, 5), 4, 7, 10, 10,  0, 0, 22, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {});
+				Animation xAnimation = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Particle"), new Vector2(5, 5), 4, 7, 10, 10,  0, 0, 22, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {});
 				Vector2 v2Direction = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 				// Each particle gets a random direction with a speed between 1 and 2.
-				_Effect_MovingAnimated xThing = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xEffect.xTransform.v2Pos, xAnimation, v2Direction * (1 + (float)CAS.RandomInVisual.NextDouble()*1f), 40+CAS.RandomInVisual.Next(15), 18, new Vector2(0.93f), RenderMaster.SubRenderLayer.BelowSorted));
+				_Effect_MovingAnimated xThing = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xEffect.xTransform.v2Pos, xAnimation, v2Direction * (1 + (float)CAS.RandomInVisual.NextDouble() * 1f), 40 + CAS.RandomInVisual.Next(15), 18, new Vector2(0.93f), RenderMaster.SubRenderLayer.BelowSorted));
 				xThing.xRenderComponent.v2OffsetRenderPos = this.xEffect.xRenderComponent.v2OffsetRenderPos + v2Direction * 4;
 				xThing.bMoveOffsetNotPosition = true;
 				xThing.xRenderComponent.fScale = fMaxScale;
@@ -216,8 +216,8 @@ namespace Watchers
 					xThing.xRenderComponent.AsAnimated().av4ColorReplace = this.av4Palette;
 			}
 			
-			Animation xAnimation1 = new Animation(0, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Explosion"), new Vector2(19, 21), 4, 6, 39, 43,  0, 0, 22, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {});
-			SortedAnimated xThing1 = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, xAnimation1));
+			Animation xAnimation1 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Explosion"), new Vector2(19, 21), 4, 6, 39, 43,  0, 0, 22, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {});
+			SortedAnimated xThing1 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xEffect.xTransform.v2Pos, xAnimation1));
 			xThing1.xRenderComponent.v2OffsetRenderPos = this.xEffect.xRenderComponent.v2OffsetRenderPos;
 			xThing1.xRenderComponent.AsAnimated().av4ColorReplace = this.av4Palette;
 			xThing1.xRenderComponent.fScale = fMaxScale;
@@ -490,37 +490,37 @@ namespace Watchers
 			
 			if(sShape == "Sphere")
 			{
-				dsxAnimations[0] = new Animation(0, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4, 5, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
-				dsxAnimations[1] = new Animation(1, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4, 11, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {6})),}); 
-				dsxAnimations[2] = new Animation(2, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4, 17, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {12})),});
-				dsxAnimations[3] = new Animation(3, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4,22, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+				dsxAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4, 5, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
+				dsxAnimations[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4, 11, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {6})),}); 
+				dsxAnimations[2] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4, 17, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {12})),});
+				dsxAnimations[3] = new Animation(3, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4,22, 23, 23,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
 					new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {18})),
 					new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] {4})),
 				});
 				
-				dsxAnimations[4] = new Animation(4, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4,32, 23, 23,  0, 0, 40, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+				dsxAnimations[4] = new Animation(4, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Sphere"), new Vector2(9, 9), 4,32, 23, 23,  0, 0, 40, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
 							new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {23})),
 							new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] {4})),
 						});
 			}else if(sShape == "Cube")
 			{
-				dsxAnimations[0] = new Animation(0, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Tiny"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
-				dsxAnimations[1] = new Animation(1, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Small"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
-				dsxAnimations[2] = new Animation(2, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Mid"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
-				dsxAnimations[3] = new Animation(3, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Big"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
+				dsxAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Tiny"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
+				dsxAnimations[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Small"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
+				dsxAnimations[2] = new Animation(2, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Mid"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
+				dsxAnimations[3] = new Animation(3, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Cube/Big"), new Vector2(10, 10), 4, 6, 20, 21,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
 			}else if(sShape == "CubeSmall")
 			{
-				dsxAnimations[0] = new Animation(0, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/CubeSmall"), new Vector2(11, 12), 4, 6, 22, 23,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
+				dsxAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/CubeSmall"), new Vector2(11, 12), 4, 6, 22, 23,  0, 0, 6, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
 			}else if(sShape == "Crystal")
 			{
-				dsxAnimations[0] = new Animation(0, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 4, 15, 22,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
-				dsxAnimations[1] = new Animation(1, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 8, 15, 22,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {4 + 1})),}); 
-				dsxAnimations[2] = new Animation(3, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 13, 15, 22,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+				dsxAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 4, 15, 22,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {});
+				dsxAnimations[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 8, 15, 22,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {4 + 1})),}); 
+				dsxAnimations[2] = new Animation(3, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 13, 15, 22,  0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
 						new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {8 + 1})),
 						new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] {3})),
 					}); 
 				
-				dsxAnimations[3] = new Animation(4, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 20, 15, 22,  0, 0, 40, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+				dsxAnimations[3] = new Animation(4, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Crystal/Crystal"), new Vector2(7, 16), 4, 20, 15, 22,  0, 0, 40, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
 							new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] {13 + 1})),
 							new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[] {}), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] {3})),
 						});
@@ -545,7 +545,7 @@ namespace Watchers
 					usMaxState = 3;
 				this.iCurrentState = iBaseState;
 				
-				this.xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xView.xEntity.xTransform.v2Pos, usMaxState, dsxAnimations));
+				this.xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xView.xEntity.xTransform.v2Pos, usMaxState, dsxAnimations));
 				// The orb must stay alive after a clamped animation ends. It is only removed
 				// through Detonate.
 				this.xEffect.bDestroyAtEnd = false;
@@ -760,11 +760,11 @@ namespace Watchers
 						// in frames.
 						if(iCounter % iCounterMinThreshold == 0)
 						{
-							Animation xAnimation = new Animation(0, 0, (Texture2D)CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Particle"), new Vector2(5, 5), 4, 7, 10, 10,  0, 0, 22, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {});
+							Animation xAnimation = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Pins/Charges/Particle"), new Vector2(5, 5), 4, 7, 10, 10,  0, 0, 22, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {});
 						
 							Vector2 v2Facing = new Vector2(0, -1);
 							Vector2 dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-							_Effect_MovingAnimated xThing = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xEffect.xTransform.v2Pos + dir * (float)CAS.RandomInVisual.NextDouble() * 5f, xAnimation, v2Facing * (1 + (float)CAS.RandomInVisual.NextDouble()*1f), 40+CAS.RandomInVisual.Next(15), 18, new Vector2(0.93f), RenderMaster.SubRenderLayer.BelowSorted));
+							_Effect_MovingAnimated xThing = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(xEffect.xTransform.v2Pos + dir * (float)CAS.RandomInVisual.NextDouble() * 5f, xAnimation, v2Facing * (1 + (float)CAS.RandomInVisual.NextDouble() * 1f), 40 + CAS.RandomInVisual.Next(15), 18, new Vector2(0.93f), RenderMaster.SubRenderLayer.BelowSorted));
 							xThing.xRenderComponent.v2OffsetRenderPos = this.xEffect.xRenderComponent.v2OffsetRenderPos + dir * 4f;
 							xThing.bMoveOffsetNotPosition = true;
 							if(this.av4Palette != null)

@@ -243,11 +243,11 @@ namespace Watchers
                 }
                 // The scale runs from 1.2 at spawn down to 0.2 at zero, e.g. 50 of 100 frames left
                 // gives 0.7.
-                this.xIndicatorInner.xRenderComponent.fScale = (float)this.iThingyCounter / (float)this.iCircleCloseTime + 0.2f;
+                this.xIndicatorInner.xRenderComponent.fScale = iThingyCounter / (float)this.iCircleCloseTime + 0.2f;
                 if (this.iThingyCounter % 10 == 0)
                 {
                     Vector2 v2Dir2 = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                    SortedAnimated sortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir2 * (float)CAS.RandomInVisual.NextDouble() * fCatchRadius, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir2 * (float)CAS.RandomInVisual.NextDouble() * fCatchRadius, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     sortedAnimated.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.6f + (float)CAS.RandomInVisual.NextDouble() * 0.6f;
                 }
                 // A circle resolves when time runs out, or when it is caught with 8 or fewer
@@ -258,7 +258,7 @@ namespace Watchers
                     for (int i = 0; i < 30; i++)
                     {
                         Vector2 v2Dir3 = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                        SortedAnimated sortedAnimated2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir3 * (float)CAS.RandomInVisual.NextDouble() * fCatchRadius, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated sortedAnimated2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.v2CurrentPos + v2Dir3 * (float)CAS.RandomInVisual.NextDouble() * fCatchRadius, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         sortedAnimated2.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.6f + (float)CAS.RandomInVisual.NextDouble() * 0.6f;
                     }
                     IEntity entity = Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(this.xIndicatorOuter.xRenderComponent, 4, 0, this.xIndicatorOuter, 1f, 0f), false);
@@ -267,7 +267,7 @@ namespace Watchers
                     {
                         BadgeSpawnCirclesThatBuff.OnSuccess(CAS.LocalPlayer, this.enBadgeType);
                         Animation xAnimation = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Targeting/PinCircle/Success"), new Vector2(21f, 21f), 4, 6, 43, 43, 0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        SortedAnimated sortedAnimated3 = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xIndicatorInner.xTransform.v2Pos, xAnimation));
+                        SortedAnimated sortedAnimated3 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xIndicatorInner.xTransform.v2Pos, xAnimation));
                         sortedAnimated3.xRenderComponent.fVirtualHeight = -20f;
                         sortedAnimated3.xRenderComponent.AsAnimated().av4ColorReplace = this.av4Palette;
                         sortedAnimated3.bDestroyAtEnd = false;
@@ -280,7 +280,7 @@ namespace Watchers
                     {
                         BadgeSpawnCirclesThatBuff.OnFailure(CAS.LocalPlayer, this.enBadgeType);
                         Animation xAnimation2 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Effects/Targeting/PinCircle/Fail"), new Vector2(21f, 21f), 4, 7, 43, 43, 0, 0, 30, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        SortedAnimated sortedAnimated4 = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xIndicatorInner.xTransform.v2Pos, xAnimation2));
+                        SortedAnimated sortedAnimated4 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xIndicatorInner.xTransform.v2Pos, xAnimation2));
                         sortedAnimated4.xRenderComponent.fVirtualHeight = -20f;
                         sortedAnimated4.xRenderComponent.AsAnimated().av4ColorReplace = this.av4Palette;
                         sortedAnimated4.bDestroyAtEnd = false;
@@ -301,9 +301,9 @@ namespace Watchers
             this.v2CurrentPos = v2Pos;
             this.iCaughtForceCount = 0;
             Animation xAnimation = new Animation(0, 0, this.txCircleTexture, new Vector2(20f, 20f), 4, 3, 39, 39, 0, 0, 30, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-            this.xIndicatorInner = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, Vector2.Zero, iCountDownTime, 0, new Vector2(1f), RenderMaster.SubRenderLayer.BelowSorted));
+            this.xIndicatorInner = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, Vector2.Zero, iCountDownTime, 0, new Vector2(1f), RenderMaster.SubRenderLayer.BelowSorted));
             this.xIndicatorInner.xRenderComponent.AsAnimated().av4ColorReplace = this.av4Palette;
-            this.xIndicatorOuter = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, Vector2.Zero, iCountDownTime, 0, new Vector2(1f), RenderMaster.SubRenderLayer.BelowSorted));
+            this.xIndicatorOuter = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, Vector2.Zero, iCountDownTime, 0, new Vector2(1f), RenderMaster.SubRenderLayer.BelowSorted));
             this.xIndicatorOuter.xRenderComponent.AsAnimated().av4ColorReplace = this.av4Palette;
         }
     }

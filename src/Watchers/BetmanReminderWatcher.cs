@@ -25,7 +25,7 @@ namespace Watchers
 
             // A room bet takes priority over a floor bet, so the floor bet is only shown when the
             // room has no bet.
-            if ((ushort)SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enActiveBet != (ushort)SoG.RogueLikeMode.RoomBaseBets.Nothing)
+            if (SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enActiveBet != (ushort)SoG.RogueLikeMode.RoomBaseBets.Nothing)
             {
                 switch (SoG.Program.game.xGameSessionData.xRogueLikeSession.xCurrentFloor.enActiveBet)
                 {

@@ -94,7 +94,7 @@ namespace Watchers
             }
             
             // calculate how "far" we've travelled
-            float fDistanceThisFrame = (float)iCounter / (float)iTimeToComplete 
+            float fDistanceThisFrame = iCounter / (float)iTimeToComplete 
                 * Vector2.Distance(v2Target, v2Origin);
 
             // check if any effects missed
@@ -108,7 +108,7 @@ namespace Watchers
                 }
 
                 // spawn new effect at prev coords
-                SortedAnimated xNewEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PreviousEffect, xAnimationToCreate)));
+                SortedAnimated xNewEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PreviousEffect, xAnimationToCreate));
 
                 // The end cap sits one spacing ahead when moving right and at the last spawn point
                 // otherwise, likely matching how its sprite is anchored.

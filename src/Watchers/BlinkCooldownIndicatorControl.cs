@@ -47,11 +47,11 @@ namespace Watchers
             {
                 if (this.iCurrentEffect == 1)
                 {
-                    this.xEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BlinkCostIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    this.xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BlinkCostIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 }
                 else
                 {
-                    this.xEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BlinkCostIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    this.xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BlinkCostIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     // Two or more casts start on the second animation, matching what Update sets
                     // for stage 2.
                     this.xEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);

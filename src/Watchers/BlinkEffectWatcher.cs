@@ -42,7 +42,7 @@ namespace Watchers
             float fStepSize = 10;
             // Each frame covers one segment; for a 200-unit blink over 4 frames a segment is 50
             // units, giving 5 particle steps 10 units apart.
-            float fSegmentSize = (v2Target - v2Origin).Length() / ((float)iDuration);
+            float fSegmentSize = (v2Target - v2Origin).Length() / iDuration;
             // Segments shorter than the step size give zero steps, so short blinks leave no trail.
             int iStepsPerSegment = (int)(fSegmentSize / fStepSize);
 
@@ -51,7 +51,7 @@ namespace Watchers
             for (int i = 0; i < iStepsPerSegment; i++)
             {
                 Vector2 v2BasePos = v2Origin + v2Normalized * fSegmentSize * (iCounter - 1);
-                Vector2 v2CurrentPos = v2BasePos + v2Normalized * (float)i * fStepSize;
+                Vector2 v2CurrentPos = v2BasePos + v2Normalized * i * fStepSize;
 
                 // One in five trail particles uses the medium sprite, the rest the small one.
                 if (CAS.RandomInVisual.Next(5) == 0)
@@ -85,7 +85,7 @@ namespace Watchers
                     {
                         iTier = 2;
                     }
-                    int iInflictedDamage = (int)(xView.xEntity.xBaseStats.iHybridATK50 * iBlinkCasts);
+                    int iInflictedDamage = xView.xEntity.xBaseStats.iHybridATK50 * iBlinkCasts;
 
                     _Spells_IceNovaInstance.CreateArbitraryFrostNova(xView.xEntity, xView.xEntity.xTransform.v2Pos, iInflictedDamage, xView.xEntity.xCollisionComponent.ibitCurrentColliderLayer, ISpellInstance.iIDPool++, iTier, 1f);
                 }

@@ -96,7 +96,7 @@ namespace Watchers
 
             // This runs from 0 to 0.9, because Update resets the counter when it reaches the
             // duration.
-            float fProgress = (float)iPageTransitionCounter / (float)iPageTransitionDuration;
+            float fProgress = iPageTransitionCounter / (float)iPageTransitionDuration;
 
             if (iPageTransitionState == 1)
             {

@@ -66,7 +66,7 @@ namespace Watchers
                     new AnimationInstruction[] {
                 });
 
-                SortedAnimated xArrow = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xView.xEntity.xTransform.v2Pos, xAnimationArrow));
+                SortedAnimated xArrow = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xView.xEntity.xTransform.v2Pos, xAnimationArrow));
                 // Shares the player's transform, so the arrow follows the player while it plays.
                 xArrow.xRenderComponent.xTransform = xView.xEntity.xTransform;
                 xArrow.xRenderComponent.AsAnimated().av4ColorReplace = av4Palette;

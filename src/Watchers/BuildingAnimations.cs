@@ -42,7 +42,7 @@ namespace Watchers
             {
                 // iCounter is already incremented, so the first tick is one step past cStart and
                 // tick iLerpTime lands exactly on cEnd.
-                rc.cColor = Color.Lerp(cStart, cEnd, (float)iCounter / (float)iLerpTime);
+                rc.cColor = Color.Lerp(cStart, cEnd, iCounter / (float)iLerpTime);
 
                 // Equality is checked, so iLerpTime must be at least 1 or this state never ends.
                 if (iCounter == this.iLerpTime)
@@ -64,7 +64,7 @@ namespace Watchers
             {
                 // Alpha climbs from 1/iFadeOutAfter up to 1.0 in this phase; with iFadeOutAfter 4
                 // it reads 0.25, 0.5, 0.75, 1.0.
-                rc.fAlpha = (float)iCounter / (float)iFadeOutAfter;
+                rc.fAlpha = iCounter / (float)iFadeOutAfter;
                 if (iCounter == iFadeOutAfter)
                 {
                     bToBeDestroyed = true;
@@ -121,7 +121,7 @@ namespace Watchers
                     // Starting the main loop at 1 lets Update slide the new total into place and
                     // count toward expiry.
                     iDamageNumberMainLoop = 1;
-                    this.xCurrentDamageNumber = Program.game._EffectMaster_AddEffect(new NoticeNumbers(this.v2DamageNumberPos + new Vector2(0.0f, 20.0f), iDamage, false, NoticeNumbers.NumberTileset.OldGrayNumbers, false)) as NoticeNumbers;
+                    this.xCurrentDamageNumber = Program.game._EffectMaster_AddEffect(new NoticeNumbers(this.v2DamageNumberPos + new Vector2(0.0f, 20.0f), iDamage, false, NoticeNumbers.NumberTileset.OldGrayNumbers, false));
                     this.xCurrentDamageNumber.bDontMove = true;
                     this.iCurrentComboNumber = 1;
                 }
@@ -129,7 +129,7 @@ namespace Watchers
                 {
                     DamageNumbers xNumber = Program.game._EffectMaster_AddEffect(new DamageNumbers(
                         this.xTransform.v2Pos + v2RegularDamageNumberOffset, iDamage, false,
-                        NoticeNumbers.NumberTileset.GrayNumbersMini, true)) as DamageNumbers;
+                        NoticeNumbers.NumberTileset.GrayNumbersMini, true));
                     xNumber.xRenderComponent.fAlpha = 0.72f;
                     // A later hit caps the loop at 20. The total then lives at least 40 more
                     // ticks, keeping the combo open while hits keep coming.
@@ -148,7 +148,7 @@ namespace Watchers
                 if (this.xCurrentDamageNumber == null)
                 {
                     iDamageNumberMainLoop = 1;
-                    this.xCurrentDamageNumber = Program.game._EffectMaster_AddEffect(new NoticeNumbers(this.v2DamageNumberPos + new Vector2(0.0f, 20.0f), iDamage, false, NoticeNumbers.NumberTileset.OldGrayNumbers, false)) as NoticeNumbers;
+                    this.xCurrentDamageNumber = Program.game._EffectMaster_AddEffect(new NoticeNumbers(this.v2DamageNumberPos + new Vector2(0.0f, 20.0f), iDamage, false, NoticeNumbers.NumberTileset.OldGrayNumbers, false));
                     this.xCurrentDamageNumber.SetFlash(6);
                     this.xCurrentDamageNumber.SetShake(12);
                     this.xCurrentDamageNumber.bDontMove = true;
@@ -158,7 +158,7 @@ namespace Watchers
                 {
                     DamageNumbers xNumber = Program.game._EffectMaster_AddEffect(new DamageNumbers(
                         this.xTransform.v2Pos + v2RegularDamageNumberOffset, iDamage, false,
-                        NoticeNumbers.NumberTileset.GrayNumbersMini, true)) as DamageNumbers;
+                        NoticeNumbers.NumberTileset.GrayNumbersMini, true));
                     
                     if (iDamageNumberMainLoop > 20)
                     {
@@ -224,7 +224,7 @@ namespace Watchers
                 this.iDamageNumberMainLoop++;
                 // The slide lasts 10 ticks; from an offset of 28 below the anchor it eases to 8,
                 // and at loop 5 it sits 18 below.
-                float fLerpPower = ((float)this.iDamageNumberMainLoop / 10.0f);
+                float fLerpPower = (iDamageNumberMainLoop / 10.0f);
                 if (fLerpPower > 1.0f)
                 {
                     fLerpPower = 1.0f;
@@ -481,7 +481,7 @@ namespace Watchers
             {
                 bChanged = true;
                 // With iFadeTime 4 a fade-in writes 0.25, 0.5, 0.75, 1.0, then goes idle.
-                fAlpha = (float)this.iFadeCounter / (float)this.iFadeTime;
+                fAlpha = iFadeCounter / (float)this.iFadeTime;
                 this.iFadeCounter++;
                 if (this.iFadeCounter > this.iFadeTime)
                 {
@@ -493,7 +493,7 @@ namespace Watchers
                 bChanged = true;
                 // A fade-out writes 0.75, 0.5, 0.25, 0.0 for the same time. A reversal mid-fade
                 // restarts from the end of the range, so alpha can jump.
-                fAlpha = (float)(-this.iFadeCounter) / (float)this.iFadeTime;
+                fAlpha = -this.iFadeCounter / (float)this.iFadeTime;
                 fAlpha = 1.0f - fAlpha;
                 this.iFadeCounter--;
                 if (this.iFadeCounter < -this.iFadeTime)
@@ -622,7 +622,7 @@ namespace Watchers
             iCounter++;
             if (iCounter < iFadeInTime)
             {
-                xRC.fAlpha = (float)(iCounter) / (float)iFadeInTime;
+                xRC.fAlpha = iCounter / (float)iFadeInTime;
             }
             else if (iCounter < iFadeInTime + iFullOpacityTime)
             {
@@ -635,7 +635,7 @@ namespace Watchers
                     int iAdvancedCounter = iCounter - (iFadeInTime+iFullOpacityTime);
                     // With a fade-in of 2, a hold of 3 and a fade-out of 4, ticks 5 to 8 give 1.0,
                     // 0.75, 0.5, 0.25, and tick 9 removes the overlay.
-                    xRC.fAlpha = (1.0f-(float)iAdvancedCounter/(float)iFadeOutTime);
+                    xRC.fAlpha = (1.0f- iAdvancedCounter / (float)iFadeOutTime);
                 }
                 else
                 {

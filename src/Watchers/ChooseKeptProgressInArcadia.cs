@@ -54,13 +54,13 @@ public class ChooseKeptProgressInArcadia : Watcher, ICanHazInput
         // gives 2 px.
         if (this.iAppearCounter > 0)
         {
-            v2Zero.Y = (int)(1f / (float)this.iAppearCounter * 20f);
+            v2Zero.Y = (int)(1f / iAppearCounter * 20f);
         }
         if (this.iClosingCounter > 0)
         {
             // During the fade-out this equals the counter itself, so the box sinks 1 to 10 px as
             // it fades.
-            v2Zero.Y = (int)((float)this.iClosingCounter / 10f * 10f);
+            v2Zero.Y = (int)(iClosingCounter / 10f * 10f);
         }
         GUI.RenderBoxTypeC(spriteBatch, this.delRender.fAlpha, new Rectangle(168, 94, 335, 203));
         for (int i = 0; i < this.lenChoicesAsList.Count; i++)
@@ -95,19 +95,19 @@ public class ChooseKeptProgressInArcadia : Watcher, ICanHazInput
             Texture2D texture = this.denbChoices[options] ? RogueLikeUniqueResources.txRogueLike_Build_InterfaceConfirm : RogueLikeUniqueResources.txRogueLike_Build_InterfaceDecline;
             // Rows sit 28 px apart from y 113; the icon is drawn centred at this point and the
             // label 29 px to its right.
-            Vector2 position = new Vector2(196f, (float)(113 + i * 28)) + v2Zero;
+            Vector2 position = new Vector2(196f, 113 + i * 28) + v2Zero;
             spriteBatch.Draw(texture, position, null, color * this.delRender.fAlpha, 0f, Utility.PointToVector2(texture), 1f, SpriteEffects.None, 0f);
             SpriteFont appropriateFont = CAS.GetAppropriateFont("Menus", text, FontManager.FontType.Bold8Spacing1);
             string libraryText = CAS.GetLibraryText("Menus", text);
-            Program.game._RenderMaster_RenderTextWithOutline(appropriateFont, libraryText, position + new Vector2(29f, 0f), new Vector2(0f, (float)((int)(appropriateFont.MeasureString(libraryText).Y / 2f))), 1f, color * this.delRender.fAlpha, Color.Black * 0.35f * this.delRender.fAlpha, false);
+            Program.game._RenderMaster_RenderTextWithOutline(appropriateFont, libraryText, position + new Vector2(29f, 0f), new Vector2(0f, (int)(appropriateFont.MeasureString(libraryText).Y / 2f)), 1f, color * this.delRender.fAlpha, Color.Black * 0.35f * this.delRender.fAlpha, false);
         }
         Color color2 = (this.iSelection == this.lenChoicesAsList.Count) ? Color.White : Color.Gray;
         SpriteFont appropriateFont2 = CAS.GetAppropriateFont("Menus", "InGameMenu_HelpBar_Apply", FontManager.FontType.Bold8Spacing1);
         string libraryText2 = CAS.GetLibraryText("Menus", "InGameMenu_HelpBar_Apply");
         // Apply takes the row slot after the last option: with six options, y = 113 + 6 * 28 =
         // 281.
-        Vector2 position2 = new Vector2(225f, (float)(113 + this.lenChoicesAsList.Count * 28)) + v2Zero;
-        Program.game._RenderMaster_RenderTextWithOutline(appropriateFont2, libraryText2, position2, new Vector2(0f, (float)((int)(appropriateFont2.MeasureString(libraryText2).Y / 2f))), 1f, color2 * this.delRender.fAlpha, Color.Black * 0.35f * this.delRender.fAlpha, false);
+        Vector2 position2 = new Vector2(225f, 113 + this.lenChoicesAsList.Count * 28) + v2Zero;
+        Program.game._RenderMaster_RenderTextWithOutline(appropriateFont2, libraryText2, position2, new Vector2(0f, (int)(appropriateFont2.MeasureString(libraryText2).Y / 2f)), 1f, color2 * this.delRender.fAlpha, Color.Black * 0.35f * this.delRender.fAlpha, false);
     }
     public override void OnAdd()
     {
@@ -259,8 +259,8 @@ public class ChooseKeptProgressInArcadia : Watcher, ICanHazInput
         {
             this.iClosingCounter++;
             // Alpha falls 0.1 per frame; at counter 10 it reaches 0 and the overlay is destroyed.
-            this.delRender.fAlpha = 1f - (float)this.iClosingCounter / 10f;
-            if ((float)this.iClosingCounter >= 10f)
+            this.delRender.fAlpha = 1f - iClosingCounter / 10f;
+            if (iClosingCounter >= 10f)
             {
                 this.bToBeDestroyed = true;
                 this.delRender.Unregister();
@@ -275,7 +275,7 @@ public class ChooseKeptProgressInArcadia : Watcher, ICanHazInput
         if (this.iAppearCounter > 0)
         {
             this.iAppearCounter++;
-            this.delRender.fAlpha = (float)this.iAppearCounter / 10f;
+            this.delRender.fAlpha = iAppearCounter / 10f;
             if (this.iAppearCounter >= 10)
             {
                 // Fade-in done. A negative counter marks the open state, and it keeps decreasing

@@ -116,16 +116,16 @@ namespace Watchers
                 ///Effects
                 if (iChargeLevel < 3)
                 {
-                    SortedAnimated xHalo = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top));
+                    SortedAnimated xHalo = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top));
                     xHalo.xRenderComponent.fVirtualHeight += xEntity.xRenderComponent.fVirtualHeight;
-                    xHalo = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot));
+                    xHalo = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot));
                     xHalo.xRenderComponent.fVirtualHeight += xEntity.xRenderComponent.fVirtualHeight;
                 }
                 else if (iChargeLevel == 3)
                 {
-                    SortedAnimated xHalo = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top));
+                    SortedAnimated xHalo = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top));
                     xHalo.xRenderComponent.fVirtualHeight += xEntity.xRenderComponent.fVirtualHeight;
-                    xHalo = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot));
+                    xHalo = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xIce.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot));
                     xHalo.xRenderComponent.fVirtualHeight += xEntity.xRenderComponent.fVirtualHeight;
                     (xIce.xAttackPhaseEnemy.lxCurrentColliders[0] as SphereCollider).fRadius *= 2;
                     xIce.xAttackPhaseEnemy.xStats.fKnockBack = 35;

@@ -70,7 +70,7 @@ namespace Watchers
                 // within fMaxRandomOffset of the facing offset.
                 v2FireOffset += Utility.RandomizeVector2Direction(CAS.RandomInLogic) * (float)CAS.RandomInLogic.NextDouble() * fMaxRandomOffset;
 
-                _Spells_ArrowInstance xArrow = (_Spells_ArrowInstance)(Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._BaseArrow, xOwner.xEntity, v2Origin + v2FireOffset, true, fArrowVel, (float)byFireDirection, 0f));
+                _Spells_ArrowInstance xArrow = (_Spells_ArrowInstance)(Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._BaseArrow, xOwner.xEntity, v2Origin + v2FireOffset, true, fArrowVel, byFireDirection, 0f));
                 xArrow.xSpellOwner = xOwner.xEntity;
                 xArrow.fVelocity = fArrowVel;
                 // Travel direction comes from byFireDirection, so it matches the sprite and
@@ -159,9 +159,9 @@ namespace Watchers
                 }
 
                 xArrow.xRenderComponent.fVirtualHeight = xOwner.xEntity.xRenderComponent.fVirtualHeight;
-                xArrow.xRenderComponent.SwitchAnimation((ushort)byFireDirection);
+                xArrow.xRenderComponent.SwitchAnimation(byFireDirection);
                 xArrow.xRenderComponent.fScale = 0.7f;
-                xArrow.xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_ArrowTrail(xArrow, byFireDirection, iCharge)) as Effect_ArrowTrail;
+                xArrow.xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_ArrowTrail(xArrow, byFireDirection, iCharge));
             }
             else
             {

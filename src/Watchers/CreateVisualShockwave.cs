@@ -68,7 +68,7 @@ namespace Watchers
             Effect xEffect = Program.game.dsxEffects["ForceFieldRipple"].xEffect;
             Texture2D image = rt2dSourceForRipple;
 
-            float progress = (float)iRippleCounter / (float)iRippleTime;
+            float progress = iRippleCounter / (float)iRippleTime;
 
             // Converts the world position to 0-1 screen UV: a point 320 right and 180 down from
             // the camera's top-left gives (0.5, 0.5).

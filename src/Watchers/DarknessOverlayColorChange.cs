@@ -31,7 +31,7 @@ namespace Watchers
             iCounter++;
 
             // Progress reaches exactly 1 on the last step, for example 30 / 30.
-            float fProgress = ((float)iCounter) / ((float)this.iEndTime);
+            float fProgress = iCounter / ((float)this.iEndTime);
 
             Color cNow = Color.Lerp(this.cFromCol, this.cToCol, fProgress);
             // The final frame sets the target colour exactly instead of trusting the float lerp.

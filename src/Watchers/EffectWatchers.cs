@@ -29,11 +29,11 @@ namespace Watchers
         {
             bFatEffect = false;
 
-            SortedAnimated xMuscles = (SortedAnimated)(Program.game._EffectMaster_AddEffect(
+            SortedAnimated xMuscles = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(Vector2.Zero,
                                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffSPD_HasteCast,
                                    RenderMaster.SubRenderLayer.Unregistered,
-                                   Level.WorldRegion.NotLoaded)));
+                                   Level.WorldRegion.NotLoaded));
             // The effect is parented to the player's render component and shares its transform, so
             // it follows the player. Its height is the player's plus its own base.
             xMuscles.xRenderComponent.fVirtualHeight += xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight;
@@ -106,10 +106,10 @@ namespace Watchers
                 txIcon = HudRenderComponent.txBuffStartArrow;
 
                 // Add the timer notice.
-                NoticeImage xTimerNoticeImage = (NoticeImage)(Program.game._EffectMaster_AddEffect(
+                NoticeImage xTimerNoticeImage = Program.game._EffectMaster_AddEffect(
                     new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                                                         txIcon,
-                                                        NoticeImage.ItemNoticeType.TreasureChest)));
+                                                        NoticeImage.ItemNoticeType.TreasureChest));
 
                 xTimerNoticeImage.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
 
@@ -130,10 +130,10 @@ namespace Watchers
                 xTimerNoticeImage.iFinishFrame += frameDelay;
 
                 // Add the timer notice.
-                xTimerNoticeImage = (NoticeImage)(Program.game._EffectMaster_AddEffect(
+                xTimerNoticeImage = Program.game._EffectMaster_AddEffect(
                     new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                                             txFrame,
-                                            NoticeImage.ItemNoticeType.TreasureChest)));
+                                            NoticeImage.ItemNoticeType.TreasureChest));
 
                 xTimerNoticeImage.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
 
@@ -152,10 +152,10 @@ namespace Watchers
 
 
                 // Add the timer notice.
-                xTimerNoticeImage = (NoticeImage)(Program.game._EffectMaster_AddEffect(
+                xTimerNoticeImage = Program.game._EffectMaster_AddEffect(
                     new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                                             txSymbol,
-                                            NoticeImage.ItemNoticeType.TreasureChest)));
+                                            NoticeImage.ItemNoticeType.TreasureChest));
 
                 xTimerNoticeImage.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
 
@@ -209,30 +209,30 @@ namespace Watchers
         {
             bFatEffect = false;
 
-            xDudeOverlay = (SortedAnimated)(Program.game._EffectMaster_AddEffect(
+            xDudeOverlay = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(xPlayer.xEntity.xTransform.v2Pos,
                                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_TauntEffectPlayer,
                                    RenderMaster.SubRenderLayer.Unregistered,
-                                   Level.WorldRegion.NotLoaded)));
+                                   Level.WorldRegion.NotLoaded));
             // One unit below the player, so the overlay draws just behind the player sprite. The
             // shout sits 40 above so it draws in front.
             xDudeOverlay.xRenderComponent.fVirtualHeight = xPlayer.xEntity.xRenderComponent.fVirtualHeight - 1;
 
-            xDudeShout = (SortedAnimated)(Program.game._EffectMaster_AddEffect(
+            xDudeShout = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(xPlayer.xEntity.xTransform.v2Pos,
                                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_TauntEffectShout,
                                    RenderMaster.SubRenderLayer.Unregistered,
-                                   Level.WorldRegion.NotLoaded)));
+                                   Level.WorldRegion.NotLoaded));
             xDudeShout.xRenderComponent.fVirtualHeight = xPlayer.xEntity.xRenderComponent.fVirtualHeight + 40;
             // The shout's animation index is the direction itself, so byDir must be a valid
             // animation index (0 to 3 here).
-            xDudeShout.xRenderComponent.AsAnimated().SwitchAnimation((ushort)byDir);
+            xDudeShout.xRenderComponent.AsAnimated().SwitchAnimation(byDir);
 
-            xBubble = (SortedAnimated)(Program.game._EffectMaster_AddEffect(
+            xBubble = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(Vector2.Zero,
                                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_TauntBubble,
                                    RenderMaster.SubRenderLayer.Unregistered,
-                                   Level.WorldRegion.NotLoaded)));
+                                   Level.WorldRegion.NotLoaded));
             // The bubble shares the player's transform and follows the player. The overlay and
             // shout were given a copy of the position at creation, so they stay where the taunt
             // started.
@@ -259,7 +259,7 @@ namespace Watchers
             else if (byDir == 3)
             {
                 xBubble.xRenderComponent.v2OffsetRenderPos = new Vector2(-17, -31);
-                xBubble.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10);
+                xBubble.xRenderComponent.AsAnimated().SwitchAnimation(10);
                 xDudeShout.xRenderComponent.v2OffsetRenderPos = new Vector2(-16, -13);
             }
         }
@@ -272,7 +272,7 @@ namespace Watchers
             // Animations 920 to 923 are checked here. Once the player leaves that range, or passes
             // rendered frame 12, the bubble switches to its follow-on animation. This runs every
             // frame after that condition holds, not only once.
-            if (!Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 920, 923)
+            if (!Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 920, 923)
                 || xPlayer.xEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame > 12 )
             {
                 if (bFatEffect)
@@ -287,11 +287,11 @@ namespace Watchers
                 // OnAdd). So its follow-on is 12 rather than 2.
                 if (byDir != 3)
                 {
-                    xBubble.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2); 
+                    xBubble.xRenderComponent.AsAnimated().SwitchAnimation(2); 
                 }
                 else
                 {
-                    xBubble.xRenderComponent.AsAnimated().SwitchAnimation((ushort)12);
+                    xBubble.xRenderComponent.AsAnimated().SwitchAnimation(12);
                 }
             }
 
@@ -327,7 +327,7 @@ namespace Watchers
             float angle = (iCounter % (fEvery * 2)) / fEvery * MathHelper.TwoPi;
             // The lift rises 0.5 per frame (30 over 60 frames) and is capped at 27, which it
             // reaches at frame 54.
-            float fBack = ((float)iCounter) / fTime * 30;
+            float fBack = iCounter / fTime * 30;
 
             if ( fBack > 27 )
             {
@@ -349,11 +349,11 @@ namespace Watchers
                             * new Vector2(1, 0.56f);
 
             SortedAnimated xPlus
-                = (SortedAnimated)(Program.game._EffectMaster_AddEffect(
+                = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(xPlayer.xEntity.xTransform.v2Pos + v2Off,
                                        SortedAnimated.SortedAnimatedEffects.Glitter_Small_Naniva_AutoFade,
                                        RenderMaster.SubRenderLayer.Unregistered,
-                                       Level.WorldRegion.NotLoaded)));
+                                       Level.WorldRegion.NotLoaded));
 
             xPlus.xRenderComponent.xTransform = xPlayer.xEntity.xTransform;
 
@@ -399,11 +399,11 @@ namespace Watchers
 
             for (int i = 0; i < iStars; i++ )
             {
-                lxStars.Add((SortedAnimated)(Program.game._EffectMaster_AddEffect(
+                lxStars.Add(Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(Vector2.Zero,
                                        SortedAnimated.SortedAnimatedEffects.StunParticle,
                                        RenderMaster.SubRenderLayer.Unregistered,
-                                       Level.WorldRegion.NotLoaded))));
+                                       Level.WorldRegion.NotLoaded)));
                 lxStars[i].xRenderComponent.fAlpha = 0;
             }
             SetStarPositions();
@@ -749,10 +749,10 @@ namespace Watchers
             if ( txPutIntoNotice.bFinalRendered )
             {
                 // Add the timer notice.
-                NoticeImage xTimerNoticeImage = (NoticeImage)(Program.game._EffectMaster_AddEffect(
+                NoticeImage xTimerNoticeImage = Program.game._EffectMaster_AddEffect(
                     new NoticeImage(CAS.LocalPlayer.xEntity.xTransform.v2Pos,
                                                         txPutIntoNotice,
-                                                        NoticeImage.ItemNoticeType.Immediate)));
+                                                        NoticeImage.ItemNoticeType.Immediate));
 
                 xTimerNoticeImage.xRenderComponent.xTransform = xAttachTo;
                 xTimerNoticeImage.xRenderComponent.v2OffsetRenderPos = v2StartOffset;
@@ -867,7 +867,7 @@ namespace Watchers
             // 3 copies per frame.
             while (fDistanceTraveled > fNextEffect)
             {
-                var xNewCopy = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                var xNewCopy = Program.game._EffectMaster_AddEffect(
                     SortedAnimated.CreateChameleon(v2PreviousEffect, xAnimationToCreate));
 
                 // The end marker is placed on the copy just created, so it sits at the front of

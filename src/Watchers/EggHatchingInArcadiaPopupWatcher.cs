@@ -98,7 +98,7 @@ namespace Watchers
 				{
 					// Break frame advances every four ticks and holds at 13, the last cell, e.g.
 					// tick 30 gives frame 7.
-					iFrame = (int)MathHelper.Min(13, iCounter / 4);
+					iFrame = MathHelper.Min(13, iCounter / 4);
 					spriteBatch.Draw(txEggBreakBack, v2Center, new Rectangle(iFrame * iBreakWidth, 0, iBreakWidth, iBreakHeight), Color.White * delRender.fAlpha, 0f, new Vector2(28, 27), 1f, SpriteEffects.None, 0f);
 					xCurrentNPCAnimation.Render(spriteBatch);
 					spriteBatch.Draw(txEggBreak, v2Center, new Rectangle(iFrame * iBreakWidth, 0, iBreakWidth, iBreakHeight), Color.White * delRender.fAlpha, 0f, new Vector2(28, 27), 1f, SpriteEffects.None, 0f);

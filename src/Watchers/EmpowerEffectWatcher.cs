@@ -42,7 +42,7 @@ namespace Watchers
                 xBuffedPlayer.xEntity.xRenderComponent.cOverlayColor = Color.Black;
                 // The effect follows the player by sharing its transform, and its virtual height
                 // is added to the player's so it sorts above it.
-                SortedAnimated xMuscles = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffATK_EmpowerCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xMuscles = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffATK_EmpowerCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xMuscles.xRenderComponent.fVirtualHeight += xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight;
                 xMuscles.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xMuscles.xParentRC = xBuffedPlayer.xEntity.xRenderComponent;
@@ -73,7 +73,7 @@ namespace Watchers
 
                 NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                         txNotice_BuffExpired,
-                        NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                        NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 // The arrow sits to the right of centre, the frame and icon to the left, using the
@@ -89,7 +89,7 @@ namespace Watchers
                 //Frame
                 xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                         txNoticeFrame,
-                        NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                        NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNotice.xRenderComponent.v2OffsetRenderPos.X = (-txBuffImage.Width / 2) + 3;
@@ -102,7 +102,7 @@ namespace Watchers
 
                 xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                         txBuffImage,
-                        NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                        NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNotice.xRenderComponent.v2OffsetRenderPos.X = (-txBuffImage.Width / 2) + 3;

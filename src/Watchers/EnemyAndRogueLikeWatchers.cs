@@ -126,7 +126,7 @@ namespace Watchers
                             // Dust spawns at the enemy's ground position and inherits its virtual
                             // height, so the cloud appears where the body lands, not at the drawn
                             // offset.
-                            _Effect_MovingAnimated x1 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2Vel * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            _Effect_MovingAnimated x1 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2Vel * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             x1.xRenderComponent.fVirtualHeight += xEn.xRenderComponent.fVirtualHeight;
                             (x1.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                             x1.fRotationMod = (float)randomb.NextDouble() * 0.5f - 0.25f;
@@ -139,7 +139,7 @@ namespace Watchers
                             Vector2 v2Vel = Utility.RadiansToVector2(fDir);
                             float fRand = (float)randomb.NextDouble();
 
-                            _Effect_MovingAnimated x1 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2Vel * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            _Effect_MovingAnimated x1 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02, v2Vel * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.75f), 30 + (int)(5 * fRand), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             x1.xRenderComponent.fVirtualHeight += xEn.xRenderComponent.fVirtualHeight;
                             (x1.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                             x1.fRotationMod = (float)randomb.NextDouble() * 0.5f - 0.25f;
@@ -147,9 +147,9 @@ namespace Watchers
                     }
                     // Only the host switches out of the hurt range 40000 to 40003; clients skip
                     // this, so the landing animation is not changed locally by each peer.
-                    if (bClient == false && Utility.IsWithinRange((int)xEn.xRenderComponent.iActiveAnimation, 40000, 40003)) // Hurt animation 
+                    if (bClient == false && Utility.IsWithinRange(xEn.xRenderComponent.iActiveAnimation, 40000, 40003)) // Hurt animation 
                     {
-                        xEn.xRenderComponent.SwitchAnimation(xEn.aiHitAnimation[(int)xEn.byAnimationDirection], Animation.CancelOptions.IgnoreIfPlaying);
+                        xEn.xRenderComponent.SwitchAnimation(xEn.aiHitAnimation[xEn.byAnimationDirection], Animation.CancelOptions.IgnoreIfPlaying);
                         xEn.xRenderComponent.fAnimationTimeWarp = 2.0f;
                     }
                 }
@@ -351,7 +351,7 @@ namespace Watchers
                 float fPercent = 0.0f; 
                 // Win chance is the local player's HP ratio. Above 80% the treasure is certain; at
                 // 50% HP it comes with a 0.5 chance.
-                fPercent = (float)CAS.LocalPlayer.xEntity.xBaseStats.iHP / (float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP;
+                fPercent = CAS.LocalPlayer.xEntity.xBaseStats.iHP / (float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP;
 
                 bool bSpawnTreasure = fPercent > 0.8f || (CAS.RandomInLogic.NextDouble() < fPercent);
 
@@ -422,7 +422,7 @@ namespace Watchers
                     int iOldHP = xEn.xBaseStats.iHP;
                     Program.game._Enemy_MakeElite(xEn, false);
 
-                    SortedAnimated x = Program.game._EffectMaster_AddEffect(new SortedAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    SortedAnimated x = Program.game._EffectMaster_AddEffect(new SortedAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     x.xRenderComponent.xTransform = xEn.xRenderComponent.xTransform;
                     Program.game._EntityMaster_AddWatcher(new EnemyAttachedEffectWatcher(xEn, x), true);
 

@@ -134,7 +134,7 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                    
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/" + sColor + sBigGfx),
@@ -143,9 +143,9 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), 
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)3)),                   
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)),                   
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/" + sColor + sBigGfx),
@@ -153,7 +153,7 @@ namespace Watchers
                   4, 10, 61, 51, 0, 0, 5,
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)5))
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 5))
                 });
             }
             else
@@ -164,7 +164,7 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                    
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Side/Laser/" + sColor + sBigGfx),
@@ -173,9 +173,9 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), 
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)3)),                   
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)),                   
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Side/Laser/" + sColor + sBigGfx),
@@ -183,11 +183,11 @@ namespace Watchers
                   4, 10, 46, 46, 0, 0, 10,
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)5))
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 5))
                 });
             }
 
-            xMainEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin, 0, xAnims5));
+            xMainEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin, 0, xAnims5));
             // Virtual heights order the layers: bottom bar 100 (140 sideways), main 130, impact
             // 150, ball 1100 on top.
             xMainEffect.xRenderComponent.fVirtualHeight = 130;
@@ -216,7 +216,7 @@ namespace Watchers
                 Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                
                new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                        new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                        new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/" + sColor + "Bot"),
@@ -225,9 +225,9 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), 
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)3)),                   
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)),                   
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/" + sColor + "Bot"),
@@ -235,7 +235,7 @@ namespace Watchers
                   4, 10, 61, 1, 0, 0, 10,
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)5))
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 5))
                 });
             }
             else
@@ -246,7 +246,7 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                    
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Side/Laser/" + sColor + "Bot"),
@@ -255,9 +255,9 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), 
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)3)),                   
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 3)),                   
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 });
 
                 xAnims5[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Side/Laser/" + sColor + "Bot"),
@@ -265,7 +265,7 @@ namespace Watchers
                   4, 10, 46, 1, 0, 0, 10,
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)5))
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 5))
                 });
             }
 
@@ -279,7 +279,7 @@ namespace Watchers
             // the downward sheet, 46 px for the side sheets, which matches their frame heights.
             Vector2 v2Offset = v2Origin + Utility.AnimationDirectionToVector2(iDirection) * ((iDirection == 2) ? 51 : 46);
 
-            xBotEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Offset, 0, xAnims5));
+            xBotEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Offset, 0, xAnims5));
             xBotEffect.xRenderComponent.fVirtualHeight = 100;
             // The bottom sheet is 1 px tall, so the Y scale is the bar's length in pixels: 143
             // down, 312 sideways. Rotation on the sides turns this length into a horizontal span.
@@ -313,7 +313,7 @@ namespace Watchers
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                                new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                                new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                     });
 
                 xAnims5[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/ImpactBig"),
@@ -322,9 +322,9 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), 
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)4)),                      
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 4)),                      
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                     });
 
                 xAnims5[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/ImpactBig"),
@@ -333,7 +333,7 @@ namespace Watchers
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                                  new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)6))
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 6))
                     });
             }
             else
@@ -344,7 +344,7 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                                new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                                new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                     });
 
                 xAnims5[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/Impact" + sColor),
@@ -353,9 +353,9 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), 
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)4)),                      
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 4)),                      
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                     });
 
                 xAnims5[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/Impact" + sColor),
@@ -364,7 +364,7 @@ namespace Watchers
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                                  new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)6))
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 6))
                     });
             }
 
@@ -385,7 +385,7 @@ namespace Watchers
                 v2OffsetEnd = v2Offset + new Vector2(-(fImpactBarScale - 10), 0);
             }
 
-            xImpactEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2OffsetEnd, 0, xAnims5));
+            xImpactEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2OffsetEnd, 0, xAnims5));
             xImpactEffect.xRenderComponent.fVirtualHeight = 150;
 
             if (sBigGfx != "")
@@ -414,7 +414,7 @@ namespace Watchers
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                        new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                                new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                                new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                     });
 
                 xAnims5[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/" + sBall),
@@ -423,9 +423,9 @@ namespace Watchers
                    Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                     new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), 
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)4)),                      
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 4)),                      
                    new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd),
-                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)1))
+                                            new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                     });
 
                 xAnims5[2] = new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/SmallEyes/Laser/" + sBall),
@@ -434,11 +434,11 @@ namespace Watchers
                   Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] {
 
                                  new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
-                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, (float)6))
+                                            new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 6))
                     });
 
                 // The ball sits 7 px below the origin and draws above everything else.
-                xBallEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + new Vector2(0, 7), 0, xAnims5));
+                xBallEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Origin + new Vector2(0, 7), 0, xAnims5));
                 xBallEffect.xRenderComponent.fVirtualHeight = 1100;
             }
         }

@@ -199,7 +199,7 @@ namespace Watchers
                         v2Pos,
                         SortedAnimated.SortedAnimatedEffects.Particle_ArbitraryPixel,
                         v2MovementDirection * fStartSpeed * (0.5f + 0.5f * (float)CAS.RandomInVisual.NextDouble()),
-                        iFadeOutAt + iFadeOutTime, iFadeOutTime, fSpeedMod, RenderMaster.SubRenderLayer.Sorted)) as _Effect_MovingAnimated;
+                        iFadeOutAt + iFadeOutTime, iFadeOutTime, fSpeedMod, RenderMaster.SubRenderLayer.Sorted));
                     xEffect.xRenderComponent.v2OffsetRenderPos = v2OffsetPos;
                     xEffect.xRenderComponent.cColor = cCurrentColor;
                     xEffect.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
@@ -218,7 +218,7 @@ namespace Watchers
                         v2Pos,
                         enEffect,
                         v2MovementDirection * fStartSpeed * (0.5f + 0.5f * (float)CAS.RandomInVisual.NextDouble()),
-                        iFadeOutAt + iFadeOutTime, iFadeOutTime, fSpeedMod, RenderMaster.SubRenderLayer.Sorted)) as _Effect_MovingAnimated;
+                        iFadeOutAt + iFadeOutTime, iFadeOutTime, fSpeedMod, RenderMaster.SubRenderLayer.Sorted));
                     xEffect.xRenderComponent.v2OffsetRenderPos = v2OffsetPos;
                     xEffect.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
                 }
@@ -289,7 +289,7 @@ namespace Watchers
                     v2Pos,
                     SortedAnimated.SortedAnimatedEffects.Particle_ArbitraryPixel,
                     v2MovementDirection * fStartSpeed * (0.5f + 0.5f * (float)CAS.RandomInVisual.NextDouble()),
-                    iFadeOutAt + iFadeOutTime, iFadeOutTime, fSpeedMod, RenderMaster.SubRenderLayer.Sorted)) as _Effect_MovingAnimated;
+                    iFadeOutAt + iFadeOutTime, iFadeOutTime, fSpeedMod, RenderMaster.SubRenderLayer.Sorted));
                 xEffect.xRenderComponent.v2OffsetRenderPos = v2OffsetPos;
                 xEffect.xRenderComponent.cColor = cCurrentColor;
                 xEffect.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;

@@ -109,7 +109,7 @@ namespace Watchers
                     SortedAnimated.SortedAnimatedEffects.Particle_ArbitraryPixel,
                     new Vector2(0.2f, -0.2f - 1.0f * (float)CAS.RandomInVisual.NextDouble()),
                     30, 10,
-                    new Vector2(1.1f, 1.0f), RenderMaster.SubRenderLayer.DoNotRegister)) as _Effect_MovingAnimated;
+                    new Vector2(1.1f, 1.0f), RenderMaster.SubRenderLayer.DoNotRegister));
 
                 xEffect2.xRenderComponent.v2OffsetRenderPos = v2OffsetPos;
                 xEffect2.xRenderComponent.cColor = cCurrentColor;

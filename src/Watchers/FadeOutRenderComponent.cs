@@ -88,7 +88,7 @@ namespace Watchers
             // The counter is read before the increment, so the first tick shows the start alpha.
             // With 1.0 to 0.0 over 4 ticks the alpha goes 1.0, 0.75, 0.5, 0.25, then the end
             // branch writes 0.0.
-            float fCurrentPercent = 1.0f - ((float)iCounter / (float)iFadeOutEnd);
+            float fCurrentPercent = 1.0f - (iCounter / (float)iFadeOutEnd);
             rc.fAlpha = fTargetAlpha + (fStartAlpha-fTargetAlpha) * fCurrentPercent;
             iCounter++;
             if (iCounter >= iFadeOutEnd)

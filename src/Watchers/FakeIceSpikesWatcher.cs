@@ -86,10 +86,10 @@ namespace Watchers
             // The offset is up to 6 units, because NextDouble is in [0, 1).
             Vector2 startTo = SoG.Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-            _Effect_MovingAnimated e_Effect = (_Effect_MovingAnimated)(Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+            _Effect_MovingAnimated e_Effect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         this.v2Position + startTo * 6f * (float)(CAS.RandomInVisual.NextDouble()),
                         SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, startTo,
-                        70, 8, 1f, RenderMaster.SubRenderLayer.Unregistered)));
+                        70, 8, 1f, RenderMaster.SubRenderLayer.Unregistered));
 
             string shadowPath = "Effects/Freeze/Particles/ShardCShadow";
             // The starting value is -1 - [0, 1), which lies in (-2, -1], so shadows do not all
@@ -105,10 +105,10 @@ namespace Watchers
             {
                 startTo = SoG.Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-                e_Effect = (_Effect_MovingAnimated)(Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                e_Effect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         this.v2Position + startTo * 6f * (float)(CAS.RandomInVisual.NextDouble()),
                         SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle_Small, startTo,
-                        70, 8, 1f, RenderMaster.SubRenderLayer.Unregistered)));
+                        70, 8, 1f, RenderMaster.SubRenderLayer.Unregistered));
 
                 shadowPath = "Effects/Freeze/Particles/ShardCShadow";
                 shadow_effect = new ArbitraryRenderComponentKnockup(e_Effect.xRenderComponent, -1f - (float)(CAS.RandomInVisual.NextDouble()) * 1f,
@@ -247,9 +247,9 @@ namespace Watchers
 
             // The spike itself is jittered by up to 3 units, half the shard spread, so it stays
             // inside the cloud of shards.
-            return (SortedAnimated)(Program.game._EffectMaster_AddEffect(
+            return Program.game._EffectMaster_AddEffect(
                 SortedAnimated.CreateChameleon(this.v2Position + SoG.Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f * (float)(CAS.RandomInVisual.NextDouble()),
-                1, dAnimations)));
+                1, dAnimations));
         }
     }
 }

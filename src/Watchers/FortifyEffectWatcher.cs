@@ -32,7 +32,7 @@ namespace Watchers
             // Black overlay for frame 1, white at frame 2, cleared at frame 4, giving a brief
             // flicker.
             xBuffedPlayer.xEntity.xRenderComponent.cOverlayColor = Color.Black;
-            SortedAnimated xMuscles = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffDEF_FortifyCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated xMuscles = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffDEF_FortifyCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xMuscles.xRenderComponent.fVirtualHeight += xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight;
             xMuscles.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
             xMuscles.xParentRC = xBuffedPlayer.xEntity.xRenderComponent;
@@ -71,7 +71,7 @@ namespace Watchers
 
                 NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                         txNotice_BuffExpired,
-                        NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                        NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNotice.xRenderComponent.v2OffsetRenderPos.X = (txNotice_BuffExpired.Width / 2) + 3;
@@ -84,7 +84,7 @@ namespace Watchers
                 //Frame
                 xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                         txNoticeFrame,
-                        NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                        NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 // Frame and icon both use the buff icon's width so they line up with each other.
@@ -98,7 +98,7 @@ namespace Watchers
 
                 xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos,
                         txBuffImage,
-                        NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                        NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNotice.xRenderComponent.v2OffsetRenderPos.X = (-txBuffImage.Width / 2) + 3;

@@ -58,19 +58,19 @@ namespace Watchers
             xAnims.Add(10, new Animation(0, 0,
                 CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/Diver/Diving/Idle"),
                 new Vector2(24, 29), 4, 12, 49, 46, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false, null));
-            xAnims[(ushort)10].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            xAnims[10].enSpriteEffect = SpriteEffects.FlipHorizontally;
             xAnims.Add(11, new Animation(1, 0,
                 CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/Diver/Diving/Dive"),
                 new Vector2(51, 29), 4, 26, 62, 46, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 2)) }));
-            xAnims[(ushort)11].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            xAnims[11].enSpriteEffect = SpriteEffects.FlipHorizontally;
             xAnims.Add(13, new Animation(3, 0,
                 CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Port Town/Diver/Diving/Appear"),
                 new Vector2(24, 29), 4, 17, 49, 46, 0, 0, 17, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 10)) }));
-            xAnims[(ushort)13].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            xAnims[13].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
             // The diver starts at the first spot, so lv2PossibleSpots must hold at least one
             // entry. It must also hold two distinct spots, or the loop in Update never ends.
-            xDiver = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(lv2PossibleSpots[0], 0, xAnims)) as SortedAnimated;
+            xDiver = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(lv2PossibleSpots[0], 0, xAnims));
         }
 
         public override void OnAdd()
@@ -148,7 +148,7 @@ namespace Watchers
                     if (iCounter < -100 && -iCounter % 140 == 10)
                     {
                         xDiver.xTransform.v2Pos = Vector2.Lerp(v2DivedFrom, v2NextSpot, 1.0f - (-iCounter / (float)iDiveTargetTime));
-                        xDiver.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4);
+                        xDiver.xRenderComponent.AsAnimated().SwitchAnimation(4);
                     }
                 }
 

@@ -38,7 +38,7 @@ using Microsoft.Xna.Framework;
             // only visuals run.
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                this.xSpell = Program.game._Spells_CreateArbitraryCircularExplosion(v2Position, (float)this.iCounter / (float)this.iExplosionTime * this.fMaxRadius, iDamage, 30, this);
+                this.xSpell = Program.game._Spells_CreateArbitraryCircularExplosion(v2Position, iCounter / (float)this.iExplosionTime * this.fMaxRadius, iDamage, 30, this);
 
              ((SphereCollider)this.xSpell.xAttackPhasePlayer.lxCurrentColliders[0]).v2Warp = v2SquishFactor;
 
@@ -54,7 +54,7 @@ using Microsoft.Xna.Framework;
         {
             this.iCounter++;
 
-            float fCircleRadius = (float)this.iCounter / (float)this.iExplosionTime * this.fMaxRadius;
+            float fCircleRadius = iCounter / (float)this.iExplosionTime * this.fMaxRadius;
             // The hit collider tracks the visual radius every frame.
             if (this.xSpell != null)
             {
@@ -71,12 +71,12 @@ using Microsoft.Xna.Framework;
                 float fStart = (float)(CAS.RandomInVisual.NextDouble() * Math.PI);
                 for (int i = 0; i < iIterations; i++)
                 {
-                    float fAngle = fStart + ((2 * MathHelper.Pi) * ((float)i / (float)iIterations));
+                    float fAngle = fStart + ((2 * MathHelper.Pi) * (i / (float)iIterations));
                     Vector2 v2Adding = this.xTransform.v2Pos + Utility.RadiansToVector2(fAngle) * v2SquishFactor * fCircleRadius;
                     // An empty rectangle means no limit; otherwise effects outside it are skipped.
                     if (this.recAppearHere == Rectangle.Empty || this.recAppearHere.Contains(Utility.Vector2ToPoint(v2Adding)))
                     {
-                        SortedAnimated f = ((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Adding, this.enExplosionEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        SortedAnimated f = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Adding, this.enExplosionEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         if (bOnlyTwilight)
                         {
                             f.xRenderComponent.AsAnimated().TurnToTwilightOnly();

@@ -42,7 +42,7 @@ namespace Watchers
                     {
                         this.xView.xEntity.byPlayerNumberOnServer,
                         fDistance,
-                        (float)iSpinDirection
+                        iSpinDirection
                     });
                     xFan.fDistanceFromPlayer = fDistance;
                     xFan.xOwningPlayer = this.xView;
@@ -76,7 +76,7 @@ namespace Watchers
                     {
                         this.xView.xEntity.byPlayerNumberOnServer,
                         fDistance,
-                        (float)iSpinDirection
+                        iSpinDirection
                     });
                     xFan.fDistanceFromPlayer = fDistance;
                     xFan.xOwningPlayer = this.xView;

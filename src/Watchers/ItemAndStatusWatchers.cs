@@ -147,7 +147,7 @@ namespace Watchers
 
                     xView.xEntity.xTransform.SetBoth(v2GoTo);
 
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
@@ -167,7 +167,7 @@ namespace Watchers
 
                 if (iCounter == 0)
                 {
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)83, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(83, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 if (iCounter == 11)
                 {
@@ -214,7 +214,7 @@ namespace Watchers
                 if (iCounter == 60)
                 {
 
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)84, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(84, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 // 100 frames after the count reached 0, grow the sprout and release the hero.
                 // Input, collision and the destroy flag are reset for every network role.
@@ -298,7 +298,7 @@ namespace Watchers
 
                     xView.xEntity.xTransform.SetBoth(v2GoTo);
 
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
@@ -380,7 +380,7 @@ namespace Watchers
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))
                 );
 
-            var xInstance = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dsx));
+            var xInstance = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, 0, dsx));
             xInstance.xRenderComponent.fVirtualHeight = xOwner.xEntity.xRenderComponent.fVirtualHeight;
 
             // Non-graphics
@@ -581,7 +581,7 @@ namespace Watchers
 
                     if (iRunAnimationAtEnd < ushort.MaxValue)
                     {
-                        xView.xEntity.xRenderComponent.SwitchAnimation((ushort)iRunAnimationAtEnd, Animation.CancelOptions.IgnoreIfPlaying);
+                        xView.xEntity.xRenderComponent.SwitchAnimation(iRunAnimationAtEnd, Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
                     // A delay of 0 runs delFunc on the arrival frame. Otherwise state 1 counts up
@@ -710,7 +710,7 @@ namespace Watchers
                 -(iWidth / 2) + CAS.RandomInVisual.Next(iWidth)
                 , -(iHeight / 2) + CAS.RandomInVisual.Next(iHeight));
 
-                var xInstance = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2,
+                var xInstance = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2,
                     new Animation(0, 2, RenderMaster.txNoTex, new Vector2(0, 0), 4, 1, 1, 1, 0, 0, 9, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true)));
 
 
@@ -735,8 +735,8 @@ namespace Watchers
                 if (lxRainDrops[i].xRenderComponent.v2OffsetRenderPos.Y >= iRainHitGroundAt)
                 {
                     // Create the water drop effect at the exact position
-                    var xCircle = (SortedAnimated)Program.game._EffectMaster_AddEffect((
-                        new SortedAnimated(lxRainDrops[i].xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.WaterLeafRings, 
+                    var xCircle = Program.game._EffectMaster_AddEffect((
+                        new SortedAnimated(lxRainDrops[i].xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.WaterLeafRings,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     xCircle.xRenderComponent.v2OffsetRenderPos = lxRainDrops[i].xRenderComponent.v2OffsetRenderPos;
                     xCircle.xRenderComponent.fVirtualHeight = lxRainDrops[i].xRenderComponent.fVirtualHeight - 2;

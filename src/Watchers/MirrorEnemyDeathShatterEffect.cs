@@ -81,7 +81,7 @@ namespace Watchers
                                                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] { 12 })),
                                                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, new float[] { 1.0f })));
 
-                xShatteredEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixShatter)) as SortedAnimated;
+                xShatteredEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixShatter));
                 // Kept alive past the end of animation 0 so the switch to 10 can still happen;
                 // Cancel sets this back to true.
                 xShatteredEffect.bDestroyAtEnd = false;
@@ -105,7 +105,7 @@ namespace Watchers
                                                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] { 12 })),
                                                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, new float[] { 1.0f })));
 
-                xShatteredEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixShatter)) as SortedAnimated;
+                xShatteredEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixShatter));
                 xShatteredEffect.bDestroyAtEnd = false;
                 xShatteredEffect.xRenderComponent.fVirtualHeight = rcFreeze.fVirtualHeight + 2;
                 xShatteredEffect.xRenderComponent.xTransform = rcSource.xTransform;
@@ -298,7 +298,7 @@ namespace Watchers
             {
                 // Spawned on the floor line at the spawn X; the height comes from the render
                 // offset below.
-                _Effect_MovingAnimated xShard = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Pos.X, rcFreeze.xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Dir * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100)) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated xShard = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Pos.X, rcFreeze.xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Dir * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
                 xShard.xRenderComponent.fVirtualHeight = rcFreeze.fVirtualHeight + 1;
                 if (v2Dir.X < 0)
                     xShard.xRenderComponent.enSpriteEffect = SpriteEffects.FlipHorizontally;
@@ -345,7 +345,7 @@ namespace Watchers
                 dixShards[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>("Effects/Freeze/Particles/ShardA"), new Vector2(12, 3), 4, 5, 23, 16, 115, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false,
                                                          new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, new float[] { 1.0f })));
 
-                _Effect_MovingAnimated xShard = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(v2Pos.X, rcFreeze.xTransform.v2Pos.Y), 0, dixShards, v2Dir * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100)) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated xShard = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(v2Pos.X, rcFreeze.xTransform.v2Pos.Y), 0, dixShards, v2Dir * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
                 // Kept alive after animation 0 so the landing animation can replace it.
                 xShard.bDestroyAtEnd = false;
                 xShard.xRenderComponent.fVirtualHeight = rcFreeze.fVirtualHeight + 1;
@@ -386,7 +386,7 @@ namespace Watchers
             Vector2 v2Dir = Utility.Normalize(v2Pos - v2Origin);
 
             Effect_MirrorDefeatEffect mdg = Program.game._EffectMaster_AddEffect(new Effect_MirrorDefeatEffect(v2Pos, v2Dir, 1.0f + (float)CAS.RandomInVisual.NextDouble() * 1.5f,
-                                                                                                               RenderMaster.SubRenderLayer.Sorted)) as Effect_MirrorDefeatEffect;
+                                                                                                               RenderMaster.SubRenderLayer.Sorted));
             // Farther points fly faster: 50 px from the centre gives 0.8 + 0.5 = 1.3 times the
             // base.
             mdg.fBaseVelocity *= 0.8f + Vector2.Distance(v2Pos, v2Origin) / 100f;

@@ -37,7 +37,7 @@ namespace Watchers
         public override void Update()
         {
             this.iCounter++;
-            float v2NewTransition = (float)this.iCounter / (float)this.iTimeToMove;
+            float v2NewTransition = iCounter / (float)this.iTimeToMove;
             // The last frame snaps to the exact target, and earlier frames ease in and out with
             // SmoothStep.
             if (this.iCounter >= this.iTimeToMove)

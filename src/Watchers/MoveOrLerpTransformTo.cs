@@ -31,7 +31,7 @@ namespace Watchers
             this.iCounter++;
             // Reaches the target exactly when the counter equals iMoveTime; a time of 0 or less
             // never equals it, so the watcher would never be destroyed.
-            this.xTransform.SetBoth(Vector2.Lerp(v2StartPos, v2EndPos, (float)this.iCounter / (float)this.iMoveTime));
+            this.xTransform.SetBoth(Vector2.Lerp(v2StartPos, v2EndPos, iCounter / (float)this.iMoveTime));
 
             if (iCounter == iMoveTime)
             {

@@ -111,8 +111,8 @@ namespace Watchers
 					v2UsedPosition = v2SpawnCenter + Utility.RandomizeVector2Direction( CAS.RandomInVisual )
 						* (float)(fSpawnRadius * CAS.RandomInVisual.NextDouble());
 				}
-				SortedAnimated addedEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( v2UsedPosition,
-					enUsedEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded ) );
+				SortedAnimated addedEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2UsedPosition,
+                    enUsedEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				addedEffect.xRenderComponent.fVirtualHeight = fVirtualHeight;
 
 				if ( fMinAnimationSpeed != 1f || fMaxAnimationSpeed != 1f )

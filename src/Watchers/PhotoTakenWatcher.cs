@@ -117,7 +117,7 @@ namespace Watchers
                             // The crop is 256x144, centred 28 pixels above the slime.
                             this.recOverrideSource = new Rectangle((int)mon.xTransform.v2Pos.X - iVisibleWidth / 2, (int)mon.xTransform.v2Pos.Y - iVisibleHeight / 2 - 28, iVisibleWidth, iVisibleHeight);
 
-                            if (Utility.IsWithinRange((int)mon.xRenderComponent.iActiveAnimation, 4, 7))
+                            if (Utility.IsWithinRange(mon.xRenderComponent.iActiveAnimation, 4, 7))
                             {
                                 resultGrade = SuccessGrade.NearSuccess;
 
@@ -145,7 +145,7 @@ namespace Watchers
                     bool bVisibleTarget = false;
                     // Only these two player animation ranges count as the camera being pointed.
                     // The crop is then shifted 35 units opposite to the player's facing direction.
-                    if (Utility.IsWithinRange((int)(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation), 112, 119) || Utility.IsWithinRange((int)(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation), 156, 163))
+                    if (Utility.IsWithinRange(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 112, 119) || Utility.IsWithinRange(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 156, 163))
                     {
                         this.v2CameraOffset = -Utility.AnimationDirectionToVector2(CAS.LocalPlayer.xEntity.byAnimationDirection) * 35f;
                         bVisibleTarget = true;
@@ -169,7 +169,7 @@ namespace Watchers
                         {
                             if (effect is SortedAnimated && (effect as SortedAnimated).enEffectType == SortedAnimated.SortedAnimatedEffects.PumpkinDeath)
                             {
-                                lxDirections.Add((int)Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(effect.xRenderComponent.xTransform.v2Pos - CAS.LocalPlayer.xEntity.xTransform.v2Pos)));
+                                lxDirections.Add(Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(effect.xRenderComponent.xTransform.v2Pos - CAS.LocalPlayer.xEntity.xTransform.v2Pos)));
                                 if (effect.xRenderComponent.AsAnimated().GetCurrentAnimation().iRenderedFrame < 5)
                                     bFinal = true;
                             }
@@ -193,7 +193,7 @@ namespace Watchers
                     }
 
                     bool bPerspectiveFromGI = false;
-                    if (Utility.IsWithinRange((int)(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation), 208, 211) || Utility.IsWithinRange((int)(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation), 280, 283) || Utility.IsWithinRange((int)(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation), 284, 287))
+                    if (Utility.IsWithinRange(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 208, 211) || Utility.IsWithinRange(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 280, 283) || Utility.IsWithinRange(CAS.LocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 284, 287))
                     {
                         bPerspectiveFromGI = true;
                         resultGrade = SuccessGrade.Fail;
@@ -214,7 +214,7 @@ namespace Watchers
                         {
                             if (effect is SortedAnimated && (effect as SortedAnimated).enEffectType == SortedAnimated.SortedAnimatedEffects.PumpkinDeath)
                             {
-                                lxDirections.Add((int)Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(effect.xRenderComponent.xTransform.v2Pos - CAS.LocalPlayer.xEntity.xTransform.v2Pos)));
+                                lxDirections.Add(Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(effect.xRenderComponent.xTransform.v2Pos - CAS.LocalPlayer.xEntity.xTransform.v2Pos)));
                                 if (effect.xRenderComponent.AsAnimated().GetCurrentAnimation().iRenderedFrame < 5)
                                     bFinal = true;
                             }
@@ -225,7 +225,7 @@ namespace Watchers
                         {
                             if (en.enType == EnemyCodex.EnemyTypes.Pumpkin && en.xBaseStats.iHP <= 0 && en.bDefeated == false)
                             {
-                                lxDirections.Add((int)Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(en.xRenderComponent.xTransform.v2Pos - CAS.LocalPlayer.xEntity.xTransform.v2Pos)));
+                                lxDirections.Add(Utility.ConvertV2DirectionToClosestAnimationDirection(Utility.Normalize(en.xRenderComponent.xTransform.v2Pos - CAS.LocalPlayer.xEntity.xTransform.v2Pos)));
                             }
                         }
 
@@ -370,7 +370,7 @@ namespace Watchers
                                         // top-left.
                                         this.recOverrideSource = new Rectangle((int)(mon.xTransform.v2Pos.X - CAS.Camera.v2TopLeft.X) - iVisibleWidth / 2, (int)(mon.xTransform.v2Pos.Y - CAS.Camera.v2TopLeft.Y) - iVisibleHeight / 2 - 12, iVisibleWidth, iVisibleHeight);
 
-                                        if (Utility.IsWithinRange((int)mon.xRenderComponent.iActiveAnimation, 28, 31))
+                                        if (Utility.IsWithinRange(mon.xRenderComponent.iActiveAnimation, 28, 31))
                                         {
                                             resultGrade = SuccessGrade.NearSuccess;
 
@@ -635,7 +635,7 @@ namespace Watchers
                                         // Converts the screen-space crop back into world
                                         // coordinates, so it can be compared with bee world
                                         // positions.
-                                        Rectangle recBeeSwarmCenter = new Rectangle((int)recOverrideSource.X + (int)CAS.Camera.v2TopLeft.X, (int)recOverrideSource.Y + (int)CAS.Camera.v2TopLeft.Y, recOverrideSource.Width, recOverrideSource.Height);
+                                        Rectangle recBeeSwarmCenter = new Rectangle(recOverrideSource.X + (int)CAS.Camera.v2TopLeft.X, recOverrideSource.Y + (int)CAS.Camera.v2TopLeft.Y, recOverrideSource.Width, recOverrideSource.Height);
 
 
                                         foreach (Enemy monA in Program.game.dixEnemyList.Values)

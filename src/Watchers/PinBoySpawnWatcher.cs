@@ -95,7 +95,7 @@ namespace Watchers
                 if (iFadeAnimType == 0) // Fade out
                 {
                     int iEndCounter = 40;
-                    float fFraction = (float)xFade.iCounter / (float)iEndCounter;
+                    float fFraction = xFade.iCounter / (float)iEndCounter;
                     xFade.xWatcher.xRenderComponent.fAlpha = 1f - fFraction;
                     xFade.xWatcher.xShadowRC.fAlpha = 0.4f - (fFraction * 0.4f);
 
@@ -110,7 +110,7 @@ namespace Watchers
                         };
                         SortedAnimated.SortedAnimatedEffects xNewEffect = lxPossibleEffects[CAS.RandomInVisual.Next(lxPossibleEffects.Count)];
 
-                        _Effect_MovingAnimated xParticle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xFade.xWatcher.xRenderComponent.xTransform.v2Pos, xNewEffect, new Vector2(0f, -1.1f), 40, 8, .97f, RenderMaster.SubRenderLayer.Unregistered));
+                        _Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xFade.xWatcher.xRenderComponent.xTransform.v2Pos, xNewEffect, new Vector2(0f, -1.1f), 40, 8, .97f, RenderMaster.SubRenderLayer.Unregistered));
                         xParticle.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 5f * new Vector2(1f, .6f);
                         xParticle.xRenderComponent.fVirtualHeight = 2f;
 
@@ -146,7 +146,7 @@ namespace Watchers
                             CAS.Camera.SetShake(12);
 
                             Animation xAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Roguelike/Pinmaster/Spawn/Pins/Launch"), new Vector2(21f, 45f), 4, 16, 42, 64, 0, 0, 16, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                            SortedAnimated xSB = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xFade.xWatcher.xRenderComponent.xTransform.v2Pos, xAnim));
+                            SortedAnimated xSB = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xFade.xWatcher.xRenderComponent.xTransform.v2Pos, xAnim));
                             xSB.xRenderComponent.fVirtualHeight = 2f;
                         }
 
@@ -408,7 +408,7 @@ namespace Watchers
                                 // 0.02 * (1 - 0.2) = 0.016.
                                 if (iCounter > 100)
                                 {
-                                    float fFade = (float)(iCounter - 100) / 200f;
+                                    float fFade = (iCounter - 100) / 200f;
                                     if (fFade > 1f) { fFade = 1f; }
                                     fMaxDistort *= 1f - fFade;
                                 }
@@ -450,7 +450,7 @@ namespace Watchers
                 if (iCounter == iTriggerOpenRift)
                 {
                     Animation xAnimRift = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Roguelike/Pinmaster/Spawn/Rift"), new Vector2(22f, 34f), 4, 26, 44, 68, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    SortedAnimated xSB2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PinMasterCenter + new Vector2(0f, -7f), xAnimRift));
+                    SortedAnimated xSB2 = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PinMasterCenter + new Vector2(0f, -7f), xAnimRift));
                     // The effect is moved to the GUI layer so it draws above the world and the
                     // distortion.
                     xSB2.xRenderComponent.Unregister();
@@ -460,7 +460,7 @@ namespace Watchers
                 if (iCounter == iTriggerOpenRift + 36)
                 {
                     Animation xAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Roguelike/Pinmaster/Spawn/Light"), new Vector2(144f, 148f), 4, 8, 289, 297, 0, 0, 4, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                    SortedAnimated xSB = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PinMasterCenter + new Vector2(0f, -7f), xAnim));
+                    SortedAnimated xSB = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PinMasterCenter + new Vector2(0f, -7f), xAnim));
                     xSB.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterGUIRenderComponent(xSB.xRenderComponent, true);
                 }
@@ -469,7 +469,7 @@ namespace Watchers
                     // The effect starts 30 frames of travel to the left of the center at twice the
                     // velocity, so with a 30 frame lifetime it ends at the center.
                     Vector2 v2StartPosition = v2PinMasterCenter + new Vector2(-1f, 0f) * 30f * fNPCVelocity * 2f;
-                    _Effect_MovingAnimated xHappy = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2StartPosition, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_Egg_TreasureLood, new Vector2(1f, 0f) * fNPCVelocity * 2f, 30));
+                    _Effect_MovingAnimated xHappy = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2StartPosition, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_Egg_TreasureLood, new Vector2(1f, 0f) * fNPCVelocity * 2f, 30));
                     xHappy.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                     xHappy.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterGUIRenderComponent(xHappy.xRenderComponent);
@@ -549,7 +549,7 @@ namespace Watchers
                         }
                         Vector2 v2PinPosition = new Vector2(xPinMasterBac.Left + iX * (xPinMasterBac.Width / 5) + xRand.Next(xPinMasterBac.Width / 6), xPinMasterBac.Top + iY * (xPinMasterBac.Height / 5) + xRand.Next(xPinMasterBac.Height / 6));
 
-                        SortedAnimated xDropped = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PinPosition, xPinAnim));
+                        SortedAnimated xDropped = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2PinPosition, xPinAnim));
                         // Pins and their arc watchers are kept after landing. The state 1 code
                         // later picks out ended pins and hands them to PinFader for removal.
                         xDropped.bDestroyAtEnd = false;

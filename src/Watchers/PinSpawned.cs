@@ -164,7 +164,7 @@ namespace Watchers
                 for (int i = 0; i < 2; i++)
                 {
                     Vector2 source = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                    _Effect_MovingAnimated eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + source * 10, effect, source, 20, 4, 0.96f, RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + source * 10, effect, source, 20, 4, 0.96f, RenderMaster.SubRenderLayer.Unregistered));
                     // Copies the pin's current height so the particles start at the pin in the
                     // air, not at its shadow.
                     eff.xRenderComponent.v2OffsetRenderPos = this.delRender.v2OffsetRenderPos;
@@ -189,7 +189,7 @@ namespace Watchers
             else if (this.iState == 1)
             {
                 // Bobs between 3 and 7 pixels up on a 100-frame sine cycle.
-                this.delRender.v2OffsetRenderPos.Y = -(float)System.Math.Sin((double)((float)this.iCounter / 50f * 3.14159274f)) * 2f - 5f;
+                this.delRender.v2OffsetRenderPos.Y = -(float)System.Math.Sin((double)(iCounter / 50f * 3.14159274f)) * 2f - 5f;
                 // For the first 30 ground frames the pin can neither gleam nor be picked up.
                 if (this.iCounter < 30)
                 {
@@ -230,7 +230,7 @@ namespace Watchers
                 Program.game._Input_StopAllMovement();
                 Program.game.xLocalPlayer.xInputHelper.RecheckAll();
                 CAS.LocalPlayer.xEntity.xInput.Reset();
-                CAS.LocalPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)CAS.LocalPlayer.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                CAS.LocalPlayer.xEntity.xRenderComponent.SwitchAnimation(CAS.LocalPlayer.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
         #endregion

@@ -720,8 +720,8 @@ namespace Watchers
 								SortedAnimated.SortedAnimatedEffects.Glitter_Small_Winter,
 								SortedAnimated.SortedAnimatedEffects.Glitter_Small_Summer});
 
-							_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BadgeAt + v2MoveDir * (5 + 25 * (float)CAS.RandomInVisual.NextDouble()), enEffect, v2MoveDir * (1 + ((float)CAS.RandomInVisual.NextDouble()) * 2), 34, 4, 0.92f,
-								RenderMaster.SubRenderLayer.GUI));
+							_Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BadgeAt + v2MoveDir * (5 + 25 * (float)CAS.RandomInVisual.NextDouble()), enEffect, v2MoveDir * (1 + ((float)CAS.RandomInVisual.NextDouble()) * 2), 34, 4, 0.92f,
+                                RenderMaster.SubRenderLayer.GUI));
 
 							// A fresh Camera keeps the particles in screen space with the GUI
 							// rather than following the world camera.

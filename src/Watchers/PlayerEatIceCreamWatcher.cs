@@ -54,7 +54,7 @@ namespace Watchers
 				c = new Color(145, 230, 125);
 
 				// Five percent of base max HP, truncated: 230 base HP gives +11.
-				int iBoostAmount = (int)((float)xView.xEntity.xBaseStats.iBaseMaxHP * 0.05f);
+				int iBoostAmount = (int)(xView.xEntity.xBaseStats.iBaseMaxHP * 0.05f);
 
 				SoG.EquipmentInfo.StatEnum et = SoG.EquipmentInfo.StatEnum.MaxHP;
 				if (xView == SoG.CAS.LocalPlayer)
@@ -288,7 +288,7 @@ namespace Watchers
 					// Eats from the top of the stack. The ball list and the flavor list are
 					// trimmed at the same index so they stay paired.
 					int idx = lxIceCreamBalls.Count - 1;
-					lxIceCreamBalls[idx].xRenderComponent.AsAnimated().SwitchAnimation((ushort)0 + 1);
+					lxIceCreamBalls[idx].xRenderComponent.AsAnimated().SwitchAnimation(0 + 1);
 					lxIceCreamBalls.RemoveAt(idx);
 
 					string sEffect = lsFlavors[idx];

@@ -198,7 +198,7 @@ namespace Watchers
             spriteBatch.Draw(HudRenderComponent.txBuffGUIArrow_Up, v2ScreenPos, null, cCol * fAlpha, 0, new Vector2(13, 24) + eiOffset, fScale, SpriteEffects.None, 0f); 
             // The origin comes from the size of the player's current rendered frame. The frame is
             // drawn with that point on the ring position.
-            spriteBatch.Draw((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
+            spriteBatch.Draw(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
 
             // Exact comparison with 1. Details show only when the slot has no active choice fade.
             if (fRealEnemyHealthAA == 1f)
@@ -353,7 +353,7 @@ namespace Watchers
                 cCol = xPlayer.xEntity.iBarrierCastCooldown > 0 ? Color.Gray : Color.White;
                 cCol *= fRealEnemyHealthAA;
                 spriteBatch.Draw(HudRenderComponent.txBuffGUIArrow_Down, v2ScreenPos, null, cCol * fAlpha, 0, new Vector2(13, 13) + eiOffset, fScale, SpriteEffects.None, 0f);
-                spriteBatch.Draw((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
+                spriteBatch.Draw(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
 
                 if (fRealEnemyHealthAA == 1f)
                 {
@@ -479,7 +479,7 @@ namespace Watchers
                 cCol = xPlayer.xEntity.iBarrierCastCooldown > 0 ? Color.Gray : Color.White;
                 cCol *= fRealEnemyHealthAA;
                 spriteBatch.Draw(HudRenderComponent.txBuffGUIArrow_Right, v2ScreenPos, null, cCol * fAlpha, 0f, new Vector2(10, 15) + eiOffset, fScale, SpriteEffects.None, 0f);
-                spriteBatch.Draw((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
+                spriteBatch.Draw(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
 
                 if (fRealEnemyHealthAA == 1f)
                 {
@@ -603,7 +603,7 @@ namespace Watchers
                 cCol = xPlayer.xEntity.iBarrierCastCooldown > 0 ? Color.Gray : Color.White;
                 cCol *= fRealEnemyHealthAA;
                 spriteBatch.Draw(HudRenderComponent.txBuffGUIArrow_Left, v2ScreenPos, null, cCol * fAlpha, 0f, new Vector2(21, 15) + eiOffset, fScale, SpriteEffects.None, 0f);
-                spriteBatch.Draw((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2((Texture2D)xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
+                spriteBatch.Draw(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal, v2ScreenPos, null, cCol * fAlpha, 0f, Utility.PointToVector2(xPlayer.xEntity.xRenderComponent.rt2dCurrentFrameFinal) + eiOffset, fScale, SpriteEffects.None, 0f);
 
                 if (fRealEnemyHealthAA == 1f)
                 {

@@ -643,7 +643,7 @@ namespace Watchers
                         Vector2 v2SourcePos = Utility.RandomizePositionInsideRectangle(rec, CAS.RandomInVisual);
                         // Each piece moves away from the box center, which gives an outward burst.
                         Vector2 v2Movedir = Utility.Normalize(v2SourcePos - v2Target);
-                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2SourcePos, SortedAnimated.SortedAnimatedEffects.Confetti01, v2Movedir * (5 + 1.5f * (float)CAS.RandomInVisual.NextDouble()), 70, 22, 0.895f, RenderMaster.SubRenderLayer.AboveAll)) as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2SourcePos, SortedAnimated.SortedAnimatedEffects.Confetti01, v2Movedir * (5 + 1.5f * (float)CAS.RandomInVisual.NextDouble()), 70, 22, 0.895f, RenderMaster.SubRenderLayer.AboveAll));
                         xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                         xEffect.xRenderComponent.Unregister();
                         Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xEffect.xRenderComponent, true);
@@ -654,7 +654,7 @@ namespace Watchers
                     {
                         Vector2 v2SourcePos = Utility.RandomizePositionInsideRectangle(rec, CAS.RandomInVisual);
                         Vector2 v2Movedir = Utility.Normalize(v2SourcePos - v2Target);                        
-                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2SourcePos, SortedAnimated.SortedAnimatedEffects.Confetti01, v2Movedir * (4 + 1f * (float)CAS.RandomInVisual.NextDouble()), 70, 22, 0.945f, RenderMaster.SubRenderLayer.AboveAll)) as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(CAS.Camera.v2TopLeft + v2SourcePos, SortedAnimated.SortedAnimatedEffects.Confetti01, v2Movedir * (4 + 1f * (float)CAS.RandomInVisual.NextDouble()), 70, 22, 0.945f, RenderMaster.SubRenderLayer.AboveAll));
                         xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation().bIsMoveCancellable = true;
                     }
                     #endregion
@@ -690,7 +690,7 @@ namespace Watchers
             {
                 // Sinks by counter/10*10, which equals the counter in pixels: 1 px at 1, 10 px at
                 // 10.
-                addPosAppear.Y = (int)((float)iClosingCounter / 10f * 10);
+                addPosAppear.Y = (int)(iClosingCounter / 10f * 10);
             }
 
             Vector2 addPosFinalBlink = new Vector2(0, 15);

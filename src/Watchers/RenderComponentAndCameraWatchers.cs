@@ -235,7 +235,7 @@ namespace Watchers
 
             // First counted frame already gives 1/iDuration, so the start height itself is never
             // produced by Update; e.g. duration 4 gives weights 0.25, 0.5, 0.75, 1.
-            float fWeightOfEnd = ((float)iCounter) / ((float)iDuration);
+            float fWeightOfEnd = iCounter / ((float)iDuration);
 
             rc.fVirtualHeight = MathHelper.Lerp(fStartHeight, fEndHeight, fWeightOfEnd);
 
@@ -371,7 +371,7 @@ namespace Watchers
 
                 // Overwrites the X offset outright, so other writers of this component's X offset
                 // are overridden while shaking.
-                xToShake.v2OffsetRenderPos.X = (int)iValue * iDir;
+                xToShake.v2OffsetRenderPos.X = iValue * iDir;
                 if (iShakeCounter == 0)
                 {
                     // Leaves X at exactly zero when the shake ends.
@@ -422,7 +422,7 @@ namespace Watchers
 
             if (liAnimationFramesToTrigger.Contains((ushort)iLastSeenFrame))
             {
-                rcTarget.SwitchAnimation((ushort)iAnimationToPlay, Animation.CancelOptions.RestartIfPlaying);
+                rcTarget.SwitchAnimation(iAnimationToPlay, Animation.CancelOptions.RestartIfPlaying);
             }
         }
     }
@@ -451,7 +451,7 @@ namespace Watchers
                 // watcher then ends, since the effect no longer needs it.
                 if (xEffect.xRenderComponent.enType == RenderComponent.ComponentType.AnimatedRenderComponent)
                 {
-                    ((AnimatedRenderComponent)xEffect.xRenderComponent).SwitchAnimation((ushort)1000, Animation.CancelOptions.IgnoreIfPlaying);
+                    ((AnimatedRenderComponent)xEffect.xRenderComponent).SwitchAnimation(1000, Animation.CancelOptions.IgnoreIfPlaying);
                     bToBeDestroyed = true;
                 }
                 else
@@ -510,7 +510,7 @@ namespace Watchers
             // so the first Update sees its own value.
             v2LastCameraPosition = Utility.Vector2_ToInts(Program.game.xCamera.v2TopLeft + (new Vector2(Program.game.xCamera.iScreenWidth, Program.game.xCamera.iScreenHeight) / 2f));
 
-            Program.game.xCamera.OverrideViewPort((Vector2)v2LastCameraPosition);
+            Program.game.xCamera.OverrideViewPort(v2LastCameraPosition);
         }
 
         public override void Update()
@@ -535,11 +535,11 @@ namespace Watchers
                 // Rounds each step to integers; the comparison above relies on the camera holding
                 // exactly this rounded value.
                 v2LastCameraPosition = Utility.Vector2_ToInts(v2LastCameraPosition + (v2Dir * fSpeed));
-                Program.game.xCamera.OverrideViewPort((Vector2)v2LastCameraPosition);
+                Program.game.xCamera.OverrideViewPort(v2LastCameraPosition);
             }
             else
             {
-                Program.game.xCamera.OverrideViewPort((Vector2)v2Target);
+                Program.game.xCamera.OverrideViewPort(v2Target);
                 bToBeDestroyed = true;
             }
         }
@@ -692,7 +692,7 @@ namespace Watchers
             // 4, 6, 8, then 10.
             if (iFullSpeedAt > 0 && iFullSpeedAt > iCounter)
             {
-                fSpeedThisFrame *= ((float)iCounter) / ((float)iFullSpeedAt);
+                fSpeedThisFrame *= iCounter / ((float)iFullSpeedAt);
             }
 
             // Within one step of the target the pan finishes and the camera returns to its normal
@@ -816,7 +816,7 @@ namespace Watchers
             float fSpeedThisFrame = fSpeed;
             if (iFullSpeedAt > 0 && iFullSpeedAt > iCounter)
             {
-                fSpeedThisFrame *= ((float)iCounter) / ((float)iFullSpeedAt);
+                fSpeedThisFrame *= iCounter / ((float)iFullSpeedAt);
             }
 
             if (v2Offset.Length() > fSpeedThisFrame)
@@ -912,7 +912,7 @@ namespace Watchers
             iCounter++;
 
             // Grade reaches 0 on the last frame; e.g. end 4 gives 0.75, 0.5, 0.25, 0.
-            float fDelta = ((float)iCounter) / ((float)iFadeInEnd);
+            float fDelta = iCounter / ((float)iFadeInEnd);
 
             rc.dsfFloatShaderParameters["WhiteGrade"] = 1f - fDelta;
 
@@ -948,7 +948,7 @@ namespace Watchers
         {
             iCounter++;
 
-            float fDelta = ((float)iCounter) / ((float)iFadeInEnd);
+            float fDelta = iCounter / ((float)iFadeInEnd);
             rc.v2Scale.X = fDelta;
 
             if (iCounter >= this.iFadeInEnd)
@@ -1015,7 +1015,7 @@ namespace Watchers
 
             iCounter++;
 
-            float fDelta = ((float)iCounter) / ((float)iFadeInEnd);
+            float fDelta = iCounter / ((float)iFadeInEnd);
 
             if (enToScale == DimensionToScale.Both)
             {
@@ -1101,7 +1101,7 @@ namespace Watchers
 
             iCounter++;
 
-            float fAlpha = ((float)iCounter) / ((float)iFadeInEnd);
+            float fAlpha = iCounter / ((float)iFadeInEnd);
 
             rc.fAlpha = fStartOpacity + (fAlpha * (fTargetOpacity - fStartOpacity));
 
@@ -1155,7 +1155,7 @@ namespace Watchers
 
             iCounter++;
 
-            float fAlpha = ((float)iCounter) / ((float)iFadeTime);
+            float fAlpha = iCounter / ((float)iFadeTime);
 
             // With start 0, end 1 and fade time 4, alpha goes 0.25, 0.5, 0.75, 1.
             rc.fAlpha = fStartAlpha + ((fEndAlpha - fStartAlpha) * fAlpha);

@@ -90,7 +90,7 @@ namespace Watchers
 			if (enRole == NetworkHelperInterface.NetworkRole.Server)
 			{
 				// The host always records itself as player 0.
-				CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Add((byte)0);
+				CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Add(0);
 				// With 3 saved players, 2 votes give 0.67 and the replay ends; with 2 players, 1
 				// vote gives exactly 0.5 and is not enough.
 				float fPropWannaExit = CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Count / (float)(program.xNetworkInfo.dixReplayOverride_SavedPlayers.Count);
@@ -207,7 +207,7 @@ namespace Watchers
 					NetworkHelperInterface.NetworkRole enRole = program.xNetworkInfo.enReplayOverride_TrueRole;
 					if (enRole == NetworkHelperInterface.NetworkRole.Server)
 					{
-						CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Add((byte)0);
+						CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Add(0);
 						float fPropWannaExit = CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Count / (float)(program.xNetworkInfo.dixReplayOverride_SavedPlayers.Count);
 						if (fPropWannaExit > 0.5f)
 						{

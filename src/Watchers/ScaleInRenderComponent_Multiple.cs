@@ -46,7 +46,7 @@ namespace Watchers
             iCounter += 1;
             // Progress runs from 0 to 1 over iFadeInEnd frames after the delay; a zero end time
             // would divide by zero.
-            float fGlobalScale = (float)iCounter / (float)iFadeInEnd;
+            float fGlobalScale = iCounter / (float)iFadeInEnd;
             foreach (RenderComponent rc in lrc)
             {
                 if (this.enToScale == DimensionToScale.Both)

@@ -62,7 +62,7 @@ namespace Watchers
             // The increment comes first, so the first scaled tick is already below the start. With
             // a start of 2.0 over 4 ticks the scale goes 1.5, 1.0, 0.5, 0.
             iCounter++;
-            float fCurrentScale = 1.0f - ((float)iCounter / (float)iFadeOutEnd);
+            float fCurrentScale = 1.0f - (iCounter / (float)iFadeOutEnd);
             fCurrentScale *= fStartScale;
             if (!bHorizontalOnly)
             {

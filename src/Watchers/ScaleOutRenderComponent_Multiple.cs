@@ -48,7 +48,7 @@ namespace Watchers
             iCounter += 1;
             // The scale falls linearly from fStartScale to 0; for example, with 20 frames and a
             // start of 2, frame 5 gives (1 - 5/20) * 2 = 1.5.
-            float fFinal = 1 - (float)iCounter / (float)iFadeOutEnd;
+            float fFinal = 1 - iCounter / (float)iFadeOutEnd;
             fFinal *= fStartScale;
             foreach (RenderComponent rc in lrc)
             {

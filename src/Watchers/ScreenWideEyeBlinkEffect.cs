@@ -45,7 +45,7 @@ namespace Watchers
             {
                 // Each bar covers half the screen at full progress: at frame 5 of 10 each bar is
                 // 90 pixels tall.
-                rcBot.recRenderAt.Height = rcTop.recRenderAt.Height = (int)((float)iCounter / (float)iFirstBlinkDuration * 360) / 2;
+                rcBot.recRenderAt.Height = rcTop.recRenderAt.Height = (int)(iCounter / (float)iFirstBlinkDuration * 360) / 2;
                 // The bottom bar grows upward from the bottom edge of the 360-pixel screen.
                 rcBot.recRenderAt.Y = 360 - rcBot.recRenderAt.Height;
             }
@@ -59,7 +59,7 @@ namespace Watchers
                 int iRenderingAtNow = iCounter - iFirstBlinkDuration - iBlackDuration;
 
                 // Mirrors the closing phase; the bars shrink from 180 back to 0 pixels.
-                rcBot.recRenderAt.Height = rcTop.recRenderAt.Height = (int)((1 - ((float)iRenderingAtNow / (float)iEndDuration)) * 360) / 2;
+                rcBot.recRenderAt.Height = rcTop.recRenderAt.Height = (int)((1 - (iRenderingAtNow / (float)iEndDuration)) * 360) / 2;
                 rcBot.recRenderAt.Y = 360 - rcBot.recRenderAt.Height;
             }
             else

@@ -199,7 +199,7 @@ namespace Watchers
 
         public override void OnRemove()
         {
-            if (Program.game.xStolenInput == (ICanHazInput)this)
+            if (Program.game.xStolenInput == this)
                 Program.game.xStolenInput = null;
         }
     }

@@ -33,7 +33,7 @@ public class ShowEquipPreviewOnProximityWatcher : Watcher
     {
         // The counter runs 0..10, so this gives a 0..1 fade: 5 frames inside the collider gives
         // 0.5.
-        float position = (float)this.iAppearCounter / 10f;
+        float position = iAppearCounter / 10f;
         // Nothing is drawn while fully faded out, so leaving the area costs no preview work.
         if (position == 0f)
         {

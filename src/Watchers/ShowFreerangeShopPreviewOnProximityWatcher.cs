@@ -65,7 +65,7 @@ namespace Watchers
         {
             // iAppearCounter stays in 0..10, so alpha moves in steps of 0.1. At 0 nothing is drawn
             // and the comparison preview pair is not refilled.
-            float l_fAlpha = (float)iAppearCounter / 10f;
+            float l_fAlpha = iAppearCounter / 10f;
             if (l_fAlpha == 0f) return;
             ItemDescription l_xItemToCompareWith;
             if (enEquipmentToCompareWith != ItemCodex.ItemTypes.Null) l_xItemToCompareWith = ItemCodex.GetItemDescription(enEquipmentToCompareWith);

@@ -26,7 +26,7 @@ namespace Watchers
 
         public override void OnAdd()
         {
-            SortedAnimated s = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_Circle_Red)) as SortedAnimated;
+            SortedAnimated s = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_Circle_Red));
             // The indicator shrinks over one frame more than the delay, so it is still showing on
             // the frame the shockwaves spawn.
             Program.game._EntityMaster_AddWatcher(new ScaleOutRenderComponent(s.xRenderComponent, iIndicatorTime + 1, 1f), true);

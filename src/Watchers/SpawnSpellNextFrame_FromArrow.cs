@@ -102,12 +102,12 @@ namespace Watchers
                 // Charge level 1 always passes, so both frost nova layers are drawn.
                 if (iChargeLevel < 3)
                 {
-                    SortedAnimated sa = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(sIN.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(sIN.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     // Effects and the nova inherit the player's virtual height so they sort at the
                     // arrow's level.
                     sa.xRenderComponent.fVirtualHeight += this.xPlayer.xEntity.xRenderComponent.fVirtualHeight;
 
-                    sa = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(sIN.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(sIN.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     sa.xRenderComponent.fVirtualHeight += this.xPlayer.xEntity.xRenderComponent.fVirtualHeight;
                 }
 

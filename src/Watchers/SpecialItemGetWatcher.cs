@@ -55,7 +55,7 @@ namespace Watchers
             // release it.
             this.xView.xEntity.EnterLockedState();
 
-            NoticeImage xNI = Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage(this.xView.xEntity.xRenderComponent, enType, NoticeImage.ItemNoticeType.Immediate)) as NoticeImage;
+            NoticeImage xNI = Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage(this.xView.xEntity.xRenderComponent, enType, NoticeImage.ItemNoticeType.Immediate));
             xNI.xRenderComponent.fVirtualHeight = this.xView.xEntity.xRenderComponent.fVirtualHeight;
             // The notice starts fully transparent.
             xNI.xRenderComponent.fAlpha = 0f;

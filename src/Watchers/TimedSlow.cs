@@ -65,7 +65,7 @@ namespace Watchers
 
                 int Counter =  iCounter - iDontChangeUntil;
                 // Fraction of the easing phase elapsed, measured from the end of the hold period.
-                float fPer = ((float)Counter) / ((float)(iDuration - iDontChangeUntil)); //Percentage
+                float fPer = Counter / ((float)(iDuration - iDontChangeUntil)); //Percentage
                 if (!bDecreasingSlow) fPer = 1 - fPer;
 
                 //lerp it

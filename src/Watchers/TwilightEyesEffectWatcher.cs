@@ -19,7 +19,7 @@ namespace Watchers
 
         public void AddEye (SortedAnimated.SortedAnimatedEffects enType, Vector2 v2Pos )
         {
-            SortedAnimated xEye = (SortedAnimated) (Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enType)));
+            SortedAnimated xEye = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enType));
 
             lxEyes.Add(xEye);
         }

@@ -41,20 +41,20 @@ namespace Watchers
             // other modes the arcade costs, and levels 4 and up always use the normal cost.
             if (level == 1)
             {
-                 number = (byte)CAS.GameMode == 0 ? SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel2)
+                 number = CAS.GameMode == 0 ? SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel2)
                    : SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadeMode_BowUpgradeCost01);
 
                 item = ItemCodex.ItemTypes._Bow_Level2;
             }
             else if (level == 2)
             {
-                number = (byte)CAS.GameMode == 0 ? SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel3)
+                number = CAS.GameMode == 0 ? SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel3)
                     : SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadeMode_BowUpgradeCost02);
                 item = ItemCodex.ItemTypes._Bow_Level3;
             }
             else if (level == 3)
             {
-                number = (byte)CAS.GameMode == 0 ? SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel4)
+                number = CAS.GameMode == 0 ? SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel4)
                     : SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadeMode_BowUpgradeCost03);
                 item = ItemCodex.ItemTypes._Bow_Level4;
             }
@@ -81,7 +81,7 @@ namespace Watchers
             if (this.iCounter >= 90)
             {
                 CAS.LocalPlayer.xEntity.ExitLockedState();
-                if ((byte)CAS.GameMode == 0)
+                if (CAS.GameMode == 0)
                 {
                     // Levels 1 to 3 lead to a different closing line than the last upgrades.
                     if (level <= 3)

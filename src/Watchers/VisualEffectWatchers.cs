@@ -81,8 +81,8 @@ namespace Watchers
             float ToChallengeToDeath = iEndText + 40;
             if (iCounter < OpenMin) //open
             {
-                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(new Vector2(v2Pos.X, -100), v2Pos, ((float)iCounter / OpenMin))), rec1, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(new Vector2(v2Pos2.X, 400), v2Pos2, ((float)iCounter / OpenMin))), rec2, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(new Vector2(v2Pos.X, -100), v2Pos, (iCounter / OpenMin))), rec1, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(new Vector2(v2Pos2.X, 400), v2Pos2, (iCounter / OpenMin))), rec2, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
             }
             else if (iCounter < FadeMax) //stay
             {
@@ -91,13 +91,13 @@ namespace Watchers
             }
             else if (iCounter < ToChallengeToDeath) // close
             {
-                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(v2Pos, new Vector2(v2Pos.X - 500, v2Pos.Y), ((float)iCounter - FadeMax) / (ToChallengeToDeath - FadeMax))), rec1, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
-                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(v2Pos2, new Vector2(v2Pos2.X + 500, v2Pos2.Y), ((float)iCounter - FadeMax) / (ToChallengeToDeath - FadeMax))), rec2, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(v2Pos, new Vector2(v2Pos.X - 500, v2Pos.Y), (iCounter - FadeMax) / (ToChallengeToDeath - FadeMax))), rec1, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ChallengeStart, Utility.Vector2_ToInts(Vector2.Lerp(v2Pos2, new Vector2(v2Pos2.X + 500, v2Pos2.Y), (iCounter - FadeMax) / (ToChallengeToDeath - FadeMax))), rec2, xRC.cColor * xRC.fAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
             }
             // The flash runs from frame 15 to frame 35 and its alpha falls from 1 to 0, so at
             // frame 25 it is 0.5. It overlaps the end of the opening and the start of the stay
             // phase.
-            if (((float)iCounter) >= OpenMin && ((float)iCounter) < CloseMax)
+            if (iCounter >= OpenMin && iCounter < CloseMax)
             {
                 float fAlpha = 1f - ((float)(iCounter - OpenMin) / (float)(CloseMax - OpenMin));
                 // The batch is ended and restarted with the ShieldFlash effect because an effect
@@ -119,18 +119,18 @@ namespace Watchers
                 spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);
                 
             }
-            if (((float)iCounter) > StartFade && ((float)iCounter) < ToChallengeToDeath) //deco
+            if (iCounter > StartFade && iCounter < ToChallengeToDeath) //deco
             {
                 float ftextAlpha = 1f;
                 // The reveal edge moves 15 px per frame after frame 18. At frame 20 it is at 250,
                 // so the subtitle line, which starts at x 238, shows 12 px.
-                int iRecX = 220 + (int)((((float)iCounter) - StartFade) * 15);
+                int iRecX = 220 + (int)((iCounter - StartFade) * 15);
 
-                if (((float)iCounter) > FadeMax)
+                if (iCounter > FadeMax)
                 {
                     // The text alpha falls from 1 at FadeMax to 0 at ToChallenge, which is 20
                     // frames later.
-                    ftextAlpha = 1f - (((float)iCounter) - FadeMax) / (ToChallenge - FadeMax);
+                    ftextAlpha = 1f - (iCounter - FadeMax) / (ToChallenge - FadeMax);
                 }
 
                 if (iRecX > 238)
@@ -154,14 +154,14 @@ namespace Watchers
                 spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, Program.game.dsxEffects["HorizontalGradient"].xEffect);
                 // The text is drawn centred on x 320, so its left edge is at 320 minus half its
                 // width. The reveal starts only once iRecX passes that edge.
-                if (iRecX > 320 - ((Texture2D)xTextTexture.rt2dText).Width / 2)
+                if (iRecX > 320 - xTextTexture.rt2dText.Width / 2)
                 {
-                    Rectangle line = new Rectangle(0, 0, iRecX - (320 - ((Texture2D)xTextTexture.rt2dText).Width / 2), ((Texture2D)xTextTexture.rt2dText).Height);
-                    if( line.Width > ((Texture2D)xTextTexture.rt2dText).Width)
+                    Rectangle line = new Rectangle(0, 0, iRecX - (320 - xTextTexture.rt2dText.Width / 2), xTextTexture.rt2dText.Height);
+                    if( line.Width > xTextTexture.rt2dText.Width)
                     {
-                        line.Width = ((Texture2D)xTextTexture.rt2dText).Width;
+                        line.Width = xTextTexture.rt2dText.Width;
                     }
-                    spriteBatch.Draw((Texture2D)xTextTexture.rt2dText, Utility.Vector2_ToInts(new Vector2(320, 140)), line, xRC.cColor * xRC.fAlpha * ftextAlpha, 0, Utility.PointToVector2(((Texture2D)xTextTexture.rt2dText).Bounds.Center), 1f, SpriteEffects.None, 0);
+                    spriteBatch.Draw(xTextTexture.rt2dText, Utility.Vector2_ToInts(new Vector2(320, 140)), line, xRC.cColor * xRC.fAlpha * ftextAlpha, 0, Utility.PointToVector2(xTextTexture.rt2dText.Bounds.Center), 1f, SpriteEffects.None, 0);
 
                 }
                 spriteBatch.End();
@@ -246,7 +246,7 @@ namespace Watchers
             Program.game.xRenderMaster.xDistortions.lxAreasOfHaze.Add(xPlayerLight);
 
             // The skull starts invisible and follows the player's transform; Update fades it in.
-            xSkullEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(((Vector2)Vector2.Zero), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Hallucination_DebuffEffect, SoG.RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xSkullEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Hallucination_DebuffEffect, SoG.RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xSkullEffect.xRenderComponent.fAlpha = 0f;
             xSkullEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -33);
             xSkullEffect.xRenderComponent.xTransform = xEn.xEntity.xTransform;
@@ -418,7 +418,7 @@ namespace Watchers
             // The skull fades in over the first 30 frames: at frame 15 its alpha is 0.5.
             if (iCounter <= 30)
             {
-                xSkullEffect.xRenderComponent.fAlpha = (float)iCounter / 30f;
+                xSkullEffect.xRenderComponent.fAlpha = iCounter / 30f;
             }
 
             // Minor hallucinations come every 75 frames before frame 450, then every 40. A major
@@ -446,7 +446,7 @@ namespace Watchers
             // 591, and the watcher ends at frame 651.
             if (iCounter > iDuration - 60)
             {
-                xSkullEffect.xRenderComponent.fAlpha = 1f - (float)((float)(iCounter - (iDuration - 60)) / 60f);
+                xSkullEffect.xRenderComponent.fAlpha = 1f - (float)((iCounter - (iDuration - 60)) / 60f);
             }
 
             if (iCounter > iDuration)
@@ -506,7 +506,7 @@ namespace Watchers
                         {
                             // During fade-out the current intensity is mapped back onto the
                             // fade-in range, so the new watcher resumes from the same alpha.
-                            float fIntensity = 1f - ((float)(iCounter - (iDuration - iFadeOutLengthReal)) / (float)iFadeOutLengthReal);
+                            float fIntensity = 1f - ((iCounter - (iDuration - iFadeOutLengthReal)) / (float)iFadeOutLengthReal);
                             ((PlayerBlinded)xWatcherToAdd).iCounter = (int)(iFadeInLength * fIntensity);
                         }
                         else
@@ -553,13 +553,13 @@ namespace Watchers
             // frame.
             if (iCounter <= iFadeInLength)
             {
-                xRenderComponent.fAlpha = (float)iCounter / (float)iFadeInLength;
+                xRenderComponent.fAlpha = iCounter / (float)iFadeInLength;
             }
             else
             {
                 if (iCounter > (iDuration - iFadeOutLength))
                 {
-                    xRenderComponent.fAlpha = 1f - ((float)(iCounter - (iDuration - iFadeOutLength)) / (float)iFadeOutLength);
+                    xRenderComponent.fAlpha = 1f - ((iCounter - (iDuration - iFadeOutLength)) / (float)iFadeOutLength);
                 }
             }
         }
@@ -586,13 +586,13 @@ namespace Watchers
             // iFadeOutLength frames before iDuration.
             if (iCounter <= iFadeInLength)
             {
-                xRenderComponent.fAlpha = (float)iCounter / (float)iFadeInLength;
+                xRenderComponent.fAlpha = iCounter / (float)iFadeInLength;
             }
             else
             {
                 if (iCounter > (iDuration - iFadeOutLength))
                 {
-                    xRenderComponent.fAlpha = 1f - ((float)(iCounter - (iDuration - iFadeOutLength)) / (float)iFadeOutLength);
+                    xRenderComponent.fAlpha = 1f - ((iCounter - (iDuration - iFadeOutLength)) / (float)iFadeOutLength);
                 }
             }
 

@@ -781,7 +781,7 @@ namespace Watchers
             {
                 Vector2 v2SpawnPos = SoG.Utility.RandomizePositionInsideRectangle(recSpawnWaterRings, CAS.RandomInVisual);
 
-                SortedAnimated sortAnim = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnPos, SortedAnimated.SortedAnimatedEffects.WaterLeafRings, RenderMaster.SubRenderLayer.Unregistered));
+                SortedAnimated sortAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnPos, SortedAnimated.SortedAnimatedEffects.WaterLeafRings, RenderMaster.SubRenderLayer.Unregistered));
                 // The ripple's animation plays sped up, and the ripple is squashed vertically to
                 // read as a flat water surface.
                 sortAnim.xRenderComponent.AsAnimated().fPersistentTimeWarp = 3;
@@ -867,7 +867,7 @@ namespace Watchers
                 {
                     Vector2 v2SpawnHere = v2OriginPos + lv2EffectSpawnAt[iSpawnNumber];
 
-                    SortedAnimated animHeart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnHere, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, RenderMaster.SubRenderLayer.AboveSorted));
+                    SortedAnimated animHeart = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnHere, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, RenderMaster.SubRenderLayer.AboveSorted));
                     Program.game._EntityMaster_AddWatcher(new FadeOutRenderComponent(animHeart.xRenderComponent, 8, 12, animHeart, 1, 0));
                 }
                 else

@@ -83,7 +83,7 @@ namespace Watchers
                 // Marks the item while the orb is in flight; state 0 later prepares the attack.
                 xItem.iState = -1;
 
-                this.xFirstProjectile = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnPos, enBigOrbEffect)));
+                this.xFirstProjectile = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnPos, enBigOrbEffect));
             }
             else
             {
@@ -101,7 +101,7 @@ namespace Watchers
 
                 for (int i = 0; i < 12; i++)
                 {
-                    lxParticles.Add((SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(xItem.xTransform.v2Pos, enSmallOrbEffect, RenderMaster.SubRenderLayer.Sorted))));
+                    lxParticles.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(xItem.xTransform.v2Pos, enSmallOrbEffect, RenderMaster.SubRenderLayer.Sorted)));
                 }
             }
         }
@@ -193,7 +193,7 @@ namespace Watchers
                     // The twelve small orbs spawn at the projectile and spread out in state 1.
                     for (int i = 0; i < 12; i++)
                     {
-                        lxParticles.Add((SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(xFirstProjectile.xTransform.v2Pos, enSmallOrbEffect, RenderMaster.SubRenderLayer.Sorted))));
+                        lxParticles.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(xFirstProjectile.xTransform.v2Pos, enSmallOrbEffect, RenderMaster.SubRenderLayer.Sorted)));
                     }
 
                     iState = 1;
@@ -212,7 +212,7 @@ namespace Watchers
                 if (iCounter <= 12)
                 {
                     // The radius grows from 0 to its full size over frames 0 to 12, then holds.
-                    fCurrentDistanceFromCenter = MathHelper.Lerp(0, fDistanceFromCenterOfThing, (float)iCounter / 12f);
+                    fCurrentDistanceFromCenter = MathHelper.Lerp(0, fDistanceFromCenterOfThing, iCounter / 12f);
                 }
                 
                 fCurrentRotation += 0.2f;
@@ -221,13 +221,13 @@ namespace Watchers
                 Vector2 v2OrbSquish = new Vector2(1, 0.56f);
 
                 // Spaces orbs evenly; with 12 orbs each sits 30 degrees apart.
-                float fAngleSpacing = (MathHelper.Pi * 2) / (float)(lxParticles.Count);
+                float fAngleSpacing = (MathHelper.Pi * 2) / lxParticles.Count;
 
                 Vector2 v2ExtraOffset = new Vector2(0, -4);
 
                 for (int i = 0; i < lxParticles.Count; i++)
                 {
-                    float fAngleToThisOrb = (float)i * fAngleSpacing + fCurrentRotation;
+                    float fAngleToThisOrb = i * fAngleSpacing + fCurrentRotation;
                     
                     lxParticles[i].xTransform.v2Pos = xItem.xTransform.v2Pos + (fCurrentDistanceFromCenter * Utility.RadiansToVector2(fAngleToThisOrb) * v2OrbSquish);
 
@@ -242,13 +242,13 @@ namespace Watchers
 
                 Vector2 v2OrbSquish = new Vector2(1, 0.56f);
 
-                float fAngleSpacing = (MathHelper.Pi * 2) / (float)(lxParticles.Count);
+                float fAngleSpacing = (MathHelper.Pi * 2) / lxParticles.Count;
 
                 Vector2 v2ExtraOffset = new Vector2(0, -4);
 
                 for (int i = 0; i < lxParticles.Count; i++)
                 {
-                    float fAngleToThisOrb = (float)i * fAngleSpacing + fCurrentRotation;
+                    float fAngleToThisOrb = i * fAngleSpacing + fCurrentRotation;
 
                     lxParticles[i].xTransform.v2Pos = xItem.xTransform.v2Pos + (fCurrentDistanceFromCenter * Utility.RadiansToVector2(fAngleToThisOrb) * v2OrbSquish);
 

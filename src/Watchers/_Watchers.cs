@@ -211,7 +211,7 @@ namespace Watchers
             // 82 ends.
             if (xView.xEntity.xRenderComponent.iActiveAnimation == 81)
             {
-                xView.xEntity.xRenderComponent.SwitchAnimation((ushort)(82), SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                xView.xEntity.xRenderComponent.SwitchAnimation(82, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                 return;
             }
 
@@ -283,7 +283,7 @@ namespace Watchers
                     if (SoG.RenderMaster.enPlayfieldPassOne == SoG.RenderMaster.PlayfieldRenderPass.Season_Summer)
                     {
                         xFlowers.xRenderComponent.fAlpha = 1f;
-                        (xFlowers.xRenderComponent as SoG.AnimatedRenderComponent).SwitchAnimation((ushort)(0), SoG.Animation.CancelOptions.RestartIfPlaying);
+                        (xFlowers.xRenderComponent as SoG.AnimatedRenderComponent).SwitchAnimation(0, SoG.Animation.CancelOptions.RestartIfPlaying);
                     }
                 }
             }
@@ -634,7 +634,7 @@ namespace Watchers
 
         public override void OnAdd()
         {
-            xSealEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Spot, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_GroundSeal, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SoG.SortedAnimated;
+            xSealEffect = SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(v2Spot, SoG.SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_GroundSeal, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
         }
 
         public override void Update()
@@ -642,7 +642,7 @@ namespace Watchers
             iCounter++;
             if (iCounter == iDestroyAt)
             {
-                xSealEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                xSealEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 SoG.Program.game.xSoundSystem.PlayCue("Priestess_GroundSigilDisappear", xSealEffect.xTransform);
             }
             if (iCounter >= iDestroyAt)
