@@ -133,7 +133,7 @@ namespace LevelLoading
 			float[] afHeights = new float[aiHeights.Length];
 			// The float array carries the same values as the int array, so the two stay the same
 			// length and order.
-			for (int i = 0; i < aiHeights.Length; ++i) { afHeights[i] = (float)aiHeights[i]; }
+			for (int i = 0; i < aiHeights.Length; ++i) { afHeights[i] = aiHeights[i]; }
 			afCurrentHeightLayers = afHeights;
 			//Set the default collider layers of the spawn points
 			ZoneData.aiSpawnColliderLayer = new int[]{1, 1, 1, 1, 1, 1};
@@ -206,7 +206,7 @@ namespace LevelLoading
 			//Set the heights for each height layer on this level
 			int[] aiHeights = new int[]{0, 45}; ZoneData.aiLayerDefaultHeight = aiHeights;
 			float[] afHeights = new float[aiHeights.Length];
-			for (int i = 0; i < aiHeights.Length; ++i) { afHeights[i] = (float)aiHeights[i]; }
+			for (int i = 0; i < aiHeights.Length; ++i) { afHeights[i] = aiHeights[i]; }
 			afCurrentHeightLayers = afHeights;
 			//Set the default collider layers of the spawn points
 			ZoneData.aiSpawnColliderLayer = new int[]{1, 1, 1, 1, 1, 1};
@@ -284,7 +284,7 @@ namespace LevelLoading
 			//Set the heights for each height layer on this level
 			int[] aiHeights = new int[]{0, 45}; ZoneData.aiLayerDefaultHeight = aiHeights;
 			float[] afHeights = new float[aiHeights.Length];
-			for (int i = 0; i < aiHeights.Length; ++i) { afHeights[i] = (float)aiHeights[i]; }
+			for (int i = 0; i < aiHeights.Length; ++i) { afHeights[i] = aiHeights[i]; }
 			afCurrentHeightLayers = afHeights;
 			//Set the default collider layers of the spawn points
 			ZoneData.aiSpawnColliderLayer = new int[]{1, 1, 1, 1, 1, 1};

@@ -110,7 +110,7 @@ namespace LevelLoading
             // These floats are published to afCurrentHeightLayers only after every collider has
             // loaded. The loads above therefore ran while the value was still null.
             float[] layerHeights = new float[defaultLayerHeights.Length];
-            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = (float)defaultLayerHeights[i];
+            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = defaultLayerHeights[i];
             afCurrentHeightLayers = layerHeights;
 
             retLevelBlueprint.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };
@@ -177,7 +177,7 @@ namespace LevelLoading
             retLevelBlueprint.aiLayerDefaultHeight = defaultLayerHeights;
 
             float[] layerHeights = new float[defaultLayerHeights.Length];
-            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = (float)defaultLayerHeights[i];
+            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = defaultLayerHeights[i];
             afCurrentHeightLayers = layerHeights;
 
             retLevelBlueprint.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };

@@ -133,7 +133,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = aiLayerDefaultHeight[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             // There are six entries though only five spawn points exist; every spawn starts on
@@ -203,7 +203,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = aiLayerDefaultHeight[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             level.aiSpawnColliderLayer = new int[6];
@@ -256,7 +256,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = aiLayerDefaultHeight[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             level.aiSpawnColliderLayer = new int[6];
@@ -306,7 +306,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                afLayerHeights[i] = (float)aiLayerDefaultHeight[i];
+                afLayerHeights[i] = aiLayerDefaultHeight[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             level.aiSpawnColliderLayer = new int[6];

@@ -204,7 +204,7 @@ public static LevelBlueprint GetZone_MemoryRoom_Gund4m()
 	newBlueprint.aiLayerDefaultHeight = aiTemp;
 	float[] afNewTempLayerHeights = new float[aiTemp.Length];
 	for( int iHgt=0; iHgt<aiTemp.Length; iHgt++ )
-		afNewTempLayerHeights[iHgt] = (float)(aiTemp[iHgt]);
+		afNewTempLayerHeights[iHgt] = aiTemp[iHgt];
     // Height layers are published only after LoadCollidersFromFile has run, so colliders in
     // bossrum.col are loaded while afCurrentHeightLayers is still null. Moving this assignment
     // above the load would change what that file is read against.

@@ -244,7 +244,7 @@ namespace LevelLoading
             afCurrentHeightLayers = new float[aiCiH.Length];
             for (int i = 0; i < aiCiH.Length; ++i)
             {
-                afCurrentHeightLayers[i] = (float)aiCiH[i];
+                afCurrentHeightLayers[i] = aiCiH[i];
             }
             // All mansion spawns use layer 1, which matches every phasing target in the mansion.
             lbReturn.aiSpawnColliderLayer = new int[lbReturn.av2SpawnPoint.Length];

@@ -133,7 +133,7 @@ namespace LevelLoading
             lbpLevel.aiSpawnColliderLayer = new int[] { 1, 1, 1 };
 
             // Default: 0.
-            lbpLevel.aiLayerDefaultHeight = new int[] { (int)0, (int)(0 + 40) };
+            lbpLevel.aiLayerDefaultHeight = new int[] { 0, 0 + 40 };
             // Copies the integer default heights into floats. Index i is the layer number, so
             // layer 0 sits at height 0 and layer 1 at height 40. Adding a layer means adding an
             // entry to aiLayerDefaultHeight; the loop picks it up by length.

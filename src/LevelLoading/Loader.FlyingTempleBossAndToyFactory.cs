@@ -70,7 +70,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
             {
-                afLayerHeights[i] = (float)aiDefaultLayerHeights[i];
+                afLayerHeights[i] = aiDefaultLayerHeights[i];
             }
             afCurrentHeightLayers = afLayerHeights;
 
@@ -160,7 +160,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
             {
-                afLayerHeights[i] = (float)aiDefaultLayerHeights[i];
+                afLayerHeights[i] = aiDefaultLayerHeights[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             
@@ -234,7 +234,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
             {
-                afLayerHeights[i] = (float)aiDefaultLayerHeights[i];
+                afLayerHeights[i] = aiDefaultLayerHeights[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             
@@ -307,7 +307,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
             {
-                afLayerHeights[i] = (float)aiDefaultLayerHeights[i];
+                afLayerHeights[i] = aiDefaultLayerHeights[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             
@@ -381,7 +381,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
             {
-                afLayerHeights[i] = (float)aiDefaultLayerHeights[i];
+                afLayerHeights[i] = aiDefaultLayerHeights[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             
@@ -450,7 +450,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
             {
-                afLayerHeights[i] = (float)aiDefaultLayerHeights[i];
+                afLayerHeights[i] = aiDefaultLayerHeights[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             
@@ -561,7 +561,7 @@ namespace LevelLoading
             float[] afLayerHeights = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
             {
-                afLayerHeights[i] = (float)aiDefaultLayerHeights[i];
+                afLayerHeights[i] = aiDefaultLayerHeights[i];
             }
             afCurrentHeightLayers = afLayerHeights;
             

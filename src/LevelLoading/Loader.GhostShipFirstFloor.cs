@@ -59,7 +59,7 @@ namespace LevelLoading
             retLevelBlueprint.aiLayerDefaultHeight = defaultLayerHeights;
 
             float[] layerHeights = new float[defaultLayerHeights.Length];
-            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = (float)defaultLayerHeights[i];
+            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = defaultLayerHeights[i];
             afCurrentHeightLayers = layerHeights;
 
             retLevelBlueprint.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };
@@ -127,7 +127,7 @@ namespace LevelLoading
             retLevelBlueprint.aiLayerDefaultHeight = defaultLayerHeights;
 
             float[] layerHeights = new float[defaultLayerHeights.Length];
-            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = (float)defaultLayerHeights[i];
+            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = defaultLayerHeights[i];
             afCurrentHeightLayers = layerHeights;
 
             retLevelBlueprint.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };
@@ -194,7 +194,7 @@ namespace LevelLoading
             retLevelBlueprint.aiLayerDefaultHeight = defaultLayerHeights;
 
             float[] layerHeights = new float[defaultLayerHeights.Length];
-            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = (float)defaultLayerHeights[i];
+            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = defaultLayerHeights[i];
             afCurrentHeightLayers = layerHeights;
 
             retLevelBlueprint.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };
@@ -253,7 +253,7 @@ namespace LevelLoading
             retLevelBlueprint.aiLayerDefaultHeight = defaultLayerHeights;
 
             float[] layerHeights = new float[defaultLayerHeights.Length];
-            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = (float)defaultLayerHeights[i];
+            for (int i = 0; i < defaultLayerHeights.Length; ++i) layerHeights[i] = defaultLayerHeights[i];
             afCurrentHeightLayers = layerHeights;
 
             retLevelBlueprint.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };

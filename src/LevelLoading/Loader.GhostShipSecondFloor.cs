@@ -68,7 +68,7 @@ namespace LevelLoading
             blueprint.aiLayerDefaultHeight = aiDefaultHeight;
             afCurrentHeightLayers = new float[aiDefaultHeight.Length];            
             for (int i = 0; i < aiDefaultHeight.Length; i++) 
-                afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+                afCurrentHeightLayers[i] = aiDefaultHeight[i];
     
             // Each spawn point starts on collider layer 1. This array has six entries while
             // av2SpawnPoint has five.
@@ -123,7 +123,7 @@ namespace LevelLoading
             blueprint.aiLayerDefaultHeight = aiDefaultHeight;
             afCurrentHeightLayers = new float[aiDefaultHeight.Length];            
             for (int i = 0; i < aiDefaultHeight.Length; i++) 
-                afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+                afCurrentHeightLayers[i] = aiDefaultHeight[i];
     
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lxSLODefault;
@@ -183,7 +183,7 @@ namespace LevelLoading
             blueprint.aiLayerDefaultHeight = aiDefaultHeight;
             afCurrentHeightLayers = new float[aiDefaultHeight.Length];            
             for (int i = 0; i < aiDefaultHeight.Length; i++) 
-                afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+                afCurrentHeightLayers[i] = aiDefaultHeight[i];
     
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lxSLODefault;
@@ -236,7 +236,7 @@ namespace LevelLoading
             blueprint.aiLayerDefaultHeight = aiDefaultHeight;
             afCurrentHeightLayers = new float[aiDefaultHeight.Length];            
             for (int i = 0; i < aiDefaultHeight.Length; i++) 
-                afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+                afCurrentHeightLayers[i] = aiDefaultHeight[i];
     
             blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
             blueprint.lxStaticLevelObjects = lxSLODefault;
@@ -285,7 +285,7 @@ namespace LevelLoading
             blueprint.aiLayerDefaultHeight = aiDefaultHeight;
             afCurrentHeightLayers = new float[aiDefaultHeight.Length];            
             for (int i = 0; i < aiDefaultHeight.Length; i++) 
-                afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+                afCurrentHeightLayers[i] = aiDefaultHeight[i];
     
             // Spawn 1, the arrival from the kitchen, is placed on collider layer 2 while the other
             // spawns use layer 1.
@@ -343,7 +343,7 @@ namespace LevelLoading
 			blueprint.aiLayerDefaultHeight = aiDefaultHeight;
 			afCurrentHeightLayers = new float[aiDefaultHeight.Length];
 			for (int i = 0; i < aiDefaultHeight.Length; i++)
-				afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+				afCurrentHeightLayers[i] = aiDefaultHeight[i];
 			blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
 			blueprint.lxStaticLevelObjects = lxSLODefault;
 
@@ -394,7 +394,7 @@ namespace LevelLoading
 			blueprint.aiLayerDefaultHeight = aiDefaultHeight;
 			afCurrentHeightLayers = new float[aiDefaultHeight.Length];
 			for (int i = 0; i < aiDefaultHeight.Length; i++)
-				afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+				afCurrentHeightLayers[i] = aiDefaultHeight[i];
 			blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
 			blueprint.lxStaticLevelObjects = lxSLODefault;
 
@@ -445,7 +445,7 @@ namespace LevelLoading
 			blueprint.aiLayerDefaultHeight = aiDefaultHeight;
 			afCurrentHeightLayers = new float[aiDefaultHeight.Length];
 			for (int i = 0; i < aiDefaultHeight.Length; i++)
-				afCurrentHeightLayers[i] = (float)aiDefaultHeight[i];
+				afCurrentHeightLayers[i] = aiDefaultHeight[i];
 			blueprint.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };
 			blueprint.lxStaticLevelObjects = lxSLODefault;
 

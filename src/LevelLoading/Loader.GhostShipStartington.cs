@@ -165,7 +165,7 @@ namespace LevelLoading
             // the LoadCollidersFromFile calls below.
             float[] adummy = new float[bp.aiLayerDefaultHeight.Length];
             for (int i = 0;i<bp.aiLayerDefaultHeight.Length; i++)
-		            adummy[i] = (float)(bp.aiLayerDefaultHeight[i]);
+		            adummy[i] = bp.aiLayerDefaultHeight[i];
             afCurrentHeightLayers =  adummy;
 
             //Collision Data
@@ -252,7 +252,7 @@ namespace LevelLoading
             bp.aiLayerDefaultHeight = new int[2] { 0, 400 };
             float[] adummy = new float[bp.aiLayerDefaultHeight.Length];
             for (int i = 0; i < bp.aiLayerDefaultHeight.Length; i++)
-                adummy[i] = (float)(bp.aiLayerDefaultHeight[i]);
+                adummy[i] = bp.aiLayerDefaultHeight[i];
             afCurrentHeightLayers = adummy;
 
             //spawnpoints for the whole level(indeeeed)
@@ -322,7 +322,7 @@ namespace LevelLoading
             bp.aiLayerDefaultHeight = new int[2] { 0, 400 };
             float[] adummy = new float[bp.aiLayerDefaultHeight.Length];
             for (int i = 0; i < bp.aiLayerDefaultHeight.Length; i++)
-                adummy[i] = (float)(bp.aiLayerDefaultHeight[i]);
+                adummy[i] = bp.aiLayerDefaultHeight[i];
             afCurrentHeightLayers = adummy;
 
             //spawnpoints for the whole level(indeeeed)
@@ -390,7 +390,7 @@ namespace LevelLoading
             bp.aiLayerDefaultHeight = new int[2] { 0, 400 };
             float[] adummy = new float[bp.aiLayerDefaultHeight.Length];
             for (int i = 0; i < bp.aiLayerDefaultHeight.Length; i++)
-                adummy[i] = (float)(bp.aiLayerDefaultHeight[i]);
+                adummy[i] = bp.aiLayerDefaultHeight[i];
             afCurrentHeightLayers = adummy;
 
             //spawnpoints for the whole level(indeeeed)
@@ -459,7 +459,7 @@ namespace LevelLoading
             bp.aiLayerDefaultHeight = new int[2] { 0, 400 };
             float[] adummy = new float[bp.aiLayerDefaultHeight.Length];
             for (int i = 0; i < bp.aiLayerDefaultHeight.Length; i++)
-                adummy[i] = (float)(bp.aiLayerDefaultHeight[i]);
+                adummy[i] = bp.aiLayerDefaultHeight[i];
             afCurrentHeightLayers = adummy;
 
             //spawnpoints for the whole level(indeeeed)

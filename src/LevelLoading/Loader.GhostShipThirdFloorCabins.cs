@@ -78,14 +78,14 @@ namespace LevelLoading
 
             // Height layers are set only after the collision file has been read. Keep this after
             // the load so the load still runs with the null value set at the top of the method.
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
             // These default heights mirror the two height layers, 0 and 400. The two arrays are
             // kept the same length.
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             // There is one collider layer per spawn slot. Here every spawn starts on layer 1.
@@ -169,12 +169,12 @@ namespace LevelLoading
 
             LoadCollidersFromFile(@"Bkg/Zone018_GhostShip/Floor02_Room08Exit.col", lbReturn.lxInvisibleWalls);
 
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             lbReturn.aiSpawnColliderLayer = new int[6]{ 
@@ -272,12 +272,12 @@ namespace LevelLoading
 
             LoadCollidersFromFile(@"Bkg/Zone018_GhostShip/Floor03_Hub01.col", lbReturn.lxInvisibleWalls);
 
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             lbReturn.aiSpawnColliderLayer = new int[6]{ 
@@ -378,12 +378,12 @@ namespace LevelLoading
 
             LoadCollidersFromFile(@"Bkg/Zone018_GhostShip/Floor03_Room02Corridor.col", lbReturn.lxInvisibleWalls);
 
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             // This array has seven entries, one for each of the seven spawn slots in this room.
@@ -458,12 +458,12 @@ namespace LevelLoading
 
             LoadCollidersFromFile(@"Bkg/Zone018_GhostShip/Floor03_Hytt01.col", lbReturn.lxInvisibleWalls);
 
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             lbReturn.aiSpawnColliderLayer = new int[6]{ 
@@ -568,12 +568,12 @@ namespace LevelLoading
             // relies on the reset at the top of its method.
             LoadCollidersFromFile(@"Bkg/Zone018_GhostShip/Floor03_GhostShop.col", lbReturn.lxInvisibleWalls, new Vector2(1000, 0));
 
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             lbReturn.aiSpawnColliderLayer = new int[6]{ 
@@ -647,12 +647,12 @@ namespace LevelLoading
 
             LoadCollidersFromFile(@"Bkg/Zone018_GhostShip/Floor03_Room02Hytt03.col", lbReturn.lxInvisibleWalls);
 
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             // Only spawn 0, beside the boss-room door, starts on collider layer 2. Every other
@@ -728,12 +728,12 @@ namespace LevelLoading
 
             LoadCollidersFromFile(@"Bkg/Zone018_GhostShip/Floor03_Room02Hytt04.col", lbReturn.lxInvisibleWalls);
 
-            afCurrentHeightLayers = new float[2] { 
-                (float)0, (float)400
+            afCurrentHeightLayers = new float[2] {
+                0, 400
             };
 
-            lbReturn.aiLayerDefaultHeight = new int[2] { 
-                (int)0, (int)400
+            lbReturn.aiLayerDefaultHeight = new int[2] {
+                0, 400
             };
 
             lbReturn.aiSpawnColliderLayer = new int[6]{ 

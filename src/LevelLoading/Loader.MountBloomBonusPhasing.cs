@@ -82,7 +82,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             // This is published only after the collider file has been read, so that load still saw
@@ -162,7 +162,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             afCurrentHeightLayers = afDefaultHeights;
@@ -241,7 +241,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             afCurrentHeightLayers = afDefaultHeights;
@@ -312,7 +312,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             afCurrentHeightLayers = afDefaultHeights;
@@ -385,7 +385,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             afCurrentHeightLayers = afDefaultHeights;
@@ -461,7 +461,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             afCurrentHeightLayers = afDefaultHeights;
@@ -564,7 +564,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             afCurrentHeightLayers = afDefaultHeights;
@@ -636,7 +636,7 @@ namespace LevelLoading
 
             for (int i = 0; i < aiDefaultHeights.Length; i++)
             {
-                afDefaultHeights[i] = (float)(aiDefaultHeights[i]);
+                afDefaultHeights[i] = aiDefaultHeights[i];
             }
 
             afCurrentHeightLayers = afDefaultHeights;

@@ -66,7 +66,7 @@ namespace LevelLoading
             // order.
             float[] afHeightLayerValues = new float[aiHeightLayers.Length];
             for( int i = 0; i < aiHeightLayers.Length; i++) {
-                afHeightLayerValues[i] = (float)aiHeightLayers[i];
+                afHeightLayerValues[i] = aiHeightLayers[i];
             }
             afCurrentHeightLayers = afHeightLayerValues;
 
@@ -302,7 +302,7 @@ namespace LevelLoading
 
             float[] afHeightLayerValues = new float[aiHeightLayers.Length];
             for( int i = 0; i < aiHeightLayers.Length; i++) {
-                afHeightLayerValues[i] = (float)aiHeightLayers[i];
+                afHeightLayerValues[i] = aiHeightLayers[i];
             }
             afCurrentHeightLayers = afHeightLayerValues;
 

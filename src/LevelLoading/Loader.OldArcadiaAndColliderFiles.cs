@@ -188,7 +188,7 @@ namespace LevelLoading
                 float[] af = new float[aiLayers.Length];
                 for (int i = 0; i < aiLayers.Length; i++)
                 {
-                    af[i] = (float)aiLayers[i];
+                    af[i] = aiLayers[i];
                 }
                 afCurrentHeightLayers = af;
             }

@@ -119,7 +119,7 @@ namespace LevelLoading
             float[] af = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; i++)
             {
-                af[i] = (float)aiLayerDefaultHeight[i];
+                af[i] = aiLayerDefaultHeight[i];
             }
             // The height layers are set before any collider is added, since the collider helpers
             // run after this point with this state in place.

@@ -109,7 +109,7 @@ namespace LevelLoading
             afLayerDefaultHeight = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; ++i)
             {
-                afLayerDefaultHeight[i] = (float)aiLayerDefaultHeight[i];
+                afLayerDefaultHeight[i] = aiLayerDefaultHeight[i];
             }
             // The cache must be set again here because it was nulled at the top of the method.
             afCurrentHeightLayers = afLayerDefaultHeight;
@@ -301,7 +301,7 @@ namespace LevelLoading
             afLayerDefaultHeight = new float[aiLayerDefaultHeight.Length];
             for (int i = 0; i < aiLayerDefaultHeight.Length; ++i)
             {
-                afLayerDefaultHeight[i] = (float)aiLayerDefaultHeight[i];
+                afLayerDefaultHeight[i] = aiLayerDefaultHeight[i];
             }
             afCurrentHeightLayers = afLayerDefaultHeight;
 

@@ -107,7 +107,7 @@ namespace LevelLoading
 			LoadingScreenData.aiLayerDefaultHeight = aiLayerHeight;
 
 			float[] h = new float[aiLayerHeight.Length];
-			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = (float)aiLayerHeight[i]; }
+			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = aiLayerHeight[i]; }
 			afCurrentHeightLayers = h;
 
 			// Entries line up with av2SpawnPoint by index and give the floor layer each spawn
@@ -193,7 +193,7 @@ namespace LevelLoading
 			LoadingScreenData.aiLayerDefaultHeight = aiLayerHeight;
 
 			float[] h = new float[aiLayerHeight.Length];
-			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = (float)aiLayerHeight[i]; }
+			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = aiLayerHeight[i]; }
 			afCurrentHeightLayers = h;
 
 			LoadingScreenData.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 2, 2 };
@@ -263,7 +263,7 @@ namespace LevelLoading
 			LoadingScreenData.aiLayerDefaultHeight = aiLayerHeight;
 
 			float[] h = new float[aiLayerHeight.Length];
-			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = (float)aiLayerHeight[i]; }
+			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = aiLayerHeight[i]; }
 			afCurrentHeightLayers = h;
 
 			LoadingScreenData.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };
@@ -348,7 +348,7 @@ namespace LevelLoading
 			LoadingScreenData.aiLayerDefaultHeight = aiLayerHeight;
 
 			float[] h = new float[aiLayerHeight.Length];
-			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = (float)aiLayerHeight[i]; }
+			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = aiLayerHeight[i]; }
 			afCurrentHeightLayers = h;
 
 			LoadingScreenData.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };
@@ -422,7 +422,7 @@ namespace LevelLoading
 			LoadingScreenData.aiLayerDefaultHeight = aiLayerHeight;
 
 			float[] h = new float[aiLayerHeight.Length];
-			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = (float)aiLayerHeight[i]; }
+			for (int i = 0; i < aiLayerHeight.Length; i++) { h[i] = aiLayerHeight[i]; }
 			afCurrentHeightLayers = h;
 
 			LoadingScreenData.aiSpawnColliderLayer = new int[6] { 1, 1, 1, 1, 1, 1 };

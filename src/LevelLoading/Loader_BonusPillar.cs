@@ -100,7 +100,7 @@ namespace LevelLoading
             float[] afLayerHeight = new float[iLayerHeight.Length];
             for (int i = 0; i < iLayerHeight.Length; ++i)
             {
-                afLayerHeight[i] = (float)iLayerHeight[i];
+                afLayerHeight[i] = iLayerHeight[i];
             }
             // The float copy of the layer heights stays in the static field after this method
             // returns.
@@ -164,7 +164,7 @@ namespace LevelLoading
             float[] afLayerHeight = new float[iLayerHeight.Length];
             for (int i = 0; i < iLayerHeight.Length; ++i)
             {
-                afLayerHeight[i] = (float)iLayerHeight[i];
+                afLayerHeight[i] = iLayerHeight[i];
             }
             afCurrentHeightLayers = afLayerHeight;
             bp.aiSpawnColliderLayer = new int[] { 1, 1, 1, 1, 1, 1 };

@@ -107,7 +107,7 @@ namespace LevelLoading
             // at index n. For example, layer 2 maps to 120.
             afHeightLayers = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
-                afHeightLayers[i] = (float)aiDefaultLayerHeights[i];
+                afHeightLayers[i] = aiDefaultLayerHeights[i];
 
             // Special height layer data.
             afCurrentHeightLayers = afHeightLayers;
@@ -237,7 +237,7 @@ namespace LevelLoading
             // Unlike Entrance, the float layers are built before aiLayerDefaultHeight is assigned.
             // The order is harmless because both refer to the same source array.
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
-                afHeightLayers[i] = (float)aiDefaultLayerHeights[i];
+                afHeightLayers[i] = aiDefaultLayerHeights[i];
             afCurrentHeightLayers = afHeightLayers;
             lbbReturn.aiLayerDefaultHeight = aiDefaultLayerHeights;
 
@@ -332,7 +332,7 @@ namespace LevelLoading
             // raised, to 60 rather than 120.
             afHeightLayers = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
-                afHeightLayers[i] = (float)aiDefaultLayerHeights[i];
+                afHeightLayers[i] = aiDefaultLayerHeights[i];
 
             // Special height layer data.
             afCurrentHeightLayers = afHeightLayers;                
@@ -424,7 +424,7 @@ namespace LevelLoading
             // There is one float per default layer height. Layer 2 maps to 120.
             afHeightLayers = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
-                afHeightLayers[i] = (float)aiDefaultLayerHeights[i];
+                afHeightLayers[i] = aiDefaultLayerHeights[i];
 
             // Special height layer data.
             afCurrentHeightLayers = afHeightLayers;                
@@ -509,7 +509,7 @@ namespace LevelLoading
             // The float layer heights mirror the int defaults one to one.
             afHeightLayers = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
-                afHeightLayers[i] = (float)aiDefaultLayerHeights[i];
+                afHeightLayers[i] = aiDefaultLayerHeights[i];
 
             // Special height layer data.
             afCurrentHeightLayers = afHeightLayers;                
@@ -593,7 +593,7 @@ namespace LevelLoading
             // One float per layer. Layer 1 maps to 60 and layer 2 maps to 120.
             afHeightLayers = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
-                afHeightLayers[i] = (float)aiDefaultLayerHeights[i];
+                afHeightLayers[i] = aiDefaultLayerHeights[i];
 
             // Special height layer data.
             afCurrentHeightLayers = afHeightLayers;                
@@ -677,7 +677,7 @@ namespace LevelLoading
             // The float layer heights mirror the int defaults.
             afHeightLayers = new float[aiDefaultLayerHeights.Length];
             for (int i = 0; i < aiDefaultLayerHeights.Length; ++i)
-                afHeightLayers[i] = (float)aiDefaultLayerHeights[i];
+                afHeightLayers[i] = aiDefaultLayerHeights[i];
 
             // Special height layer data.
             afCurrentHeightLayers = afHeightLayers;                

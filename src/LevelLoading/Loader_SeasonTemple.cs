@@ -74,7 +74,7 @@ namespace LevelLoading
             // 120 } becomes { 0f, 45f, 120f }.
             float[] afTempHeightLayers = new float[aiTempHeightLayers.Length];
             for (int i = 0; i < aiTempHeightLayers.Length; ++i)
-                afTempHeightLayers[i] = (float)aiTempHeightLayers[i];
+                afTempHeightLayers[i] = aiTempHeightLayers[i];
             afCurrentHeightLayers = afTempHeightLayers;
             // There is one entry per spawn index. Spawn 1 at (95, 149) starts on layer 2, the
             // upper ledge by the northern doors, while spawn 0 at the southern entrance starts on
@@ -128,7 +128,7 @@ namespace LevelLoading
             lb.aiLayerDefaultHeight = aiTempHeightLayers;
             float[] afTempHeightLayers = new float[aiTempHeightLayers.Length];
             for (int i = 0; i < aiTempHeightLayers.Length; ++i)
-                afTempHeightLayers[i] = (float)aiTempHeightLayers[i];
+                afTempHeightLayers[i] = aiTempHeightLayers[i];
             afCurrentHeightLayers = afTempHeightLayers;
             // Spawns 0 and 2, at the outer doors, start on layer 2 and the middle spawn starts on
             // layer 1. Entries 3 to 5 are paired with unset spawn slots.
@@ -178,7 +178,7 @@ namespace LevelLoading
             lb.aiLayerDefaultHeight = aiTempHeightLayers;
             float[] afTempHeightLayers = new float[aiTempHeightLayers.Length];
             for (int i = 0; i < aiTempHeightLayers.Length; ++i)
-                afTempHeightLayers[i] = (float)aiTempHeightLayers[i];
+                afTempHeightLayers[i] = aiTempHeightLayers[i];
             afCurrentHeightLayers = afTempHeightLayers;
             lb.aiSpawnColliderLayer = new int[6] { 1, 1, 2, 2, 1, 1 };
             lb.lxStaticLevelObjects = lxStaticLevelObjects;
@@ -230,7 +230,7 @@ namespace LevelLoading
             lb.aiLayerDefaultHeight = aiTempHeightLayers;
             float[] afTempHeightLayers = new float[aiTempHeightLayers.Length];
             for (int i = 0; i < aiTempHeightLayers.Length; ++i)
-                afTempHeightLayers[i] = (float)aiTempHeightLayers[i];
+                afTempHeightLayers[i] = aiTempHeightLayers[i];
             afCurrentHeightLayers = afTempHeightLayers;
             lb.aiSpawnColliderLayer = new int[6] { 1, 1, 2, 2, 1, 1 };
             lb.lxStaticLevelObjects = lxStaticLevelObjects;
@@ -287,7 +287,7 @@ namespace LevelLoading
             lb.aiLayerDefaultHeight = aiTempHeightLayers;
             float[] afTempHeightLayers = new float[aiTempHeightLayers.Length];
             for (int i = 0; i < aiTempHeightLayers.Length; ++i)
-                afTempHeightLayers[i] = (float)aiTempHeightLayers[i];
+                afTempHeightLayers[i] = aiTempHeightLayers[i];
             afCurrentHeightLayers = afTempHeightLayers;
             // Spawns 1 and 2, at the outer southern doors, start on layer 2. The middle door and
             // the northern doors start on layer 1.
@@ -335,7 +335,7 @@ namespace LevelLoading
             lb.aiLayerDefaultHeight = aiTempHeightLayers;
             float[] afTempHeightLayers = new float[aiTempHeightLayers.Length];
             for (int i = 0; i < aiTempHeightLayers.Length; ++i)
-                afTempHeightLayers[i] = (float)aiTempHeightLayers[i];
+                afTempHeightLayers[i] = aiTempHeightLayers[i];
             afCurrentHeightLayers = afTempHeightLayers;
             lb.aiSpawnColliderLayer = new int[6] { 1, 1, 2, 2, 1, 1 };
             lb.lxStaticLevelObjects = lxStaticLevelObjects;
@@ -387,7 +387,7 @@ namespace LevelLoading
             lb.aiLayerDefaultHeight = aiTempHeightLayers;
             float[] afTempHeightLayers = new float[aiTempHeightLayers.Length];
             for (int i = 0; i < aiTempHeightLayers.Length; ++i)
-                afTempHeightLayers[i] = (float)aiTempHeightLayers[i];
+                afTempHeightLayers[i] = aiTempHeightLayers[i];
             afCurrentHeightLayers = afTempHeightLayers;
             // Spawn 0, at the west side door, and spawn 3, at the northeast exit, start on layer
             // 2. The rest start on layer 1.
