@@ -39,11 +39,11 @@ namespace SoG
 
             if (v2Dir.X >= 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.RestartIfPlaying);
             }
             else
             {
-                xRenderComponent.SwitchAnimation((ushort)7, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.RestartIfPlaying);
             }
         }
 
@@ -57,11 +57,11 @@ namespace SoG
             iFlownAway++;
             if (v2TravelDirection.X >= 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.RestartIfPlaying);
             }
             else
             {
-                xRenderComponent.SwitchAnimation((ushort)5, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(5, Animation.CancelOptions.RestartIfPlaying);
             }
         }
 
@@ -137,11 +137,11 @@ namespace SoG
                         xRenderComponent.fVirtualHeight = 0;
                         if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 1)
                         {
-                            xRenderComponent.SwitchAnimation((ushort)8, Animation.CancelOptions.IgnoreIfPlaying);
+                            xRenderComponent.SwitchAnimation(8, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         else
                         {
-                            xRenderComponent.SwitchAnimation((ushort)9, Animation.CancelOptions.IgnoreIfPlaying);
+                            xRenderComponent.SwitchAnimation(9, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
 
@@ -170,11 +170,11 @@ namespace SoG
                             {
                                 if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 1)
                                 {
-                                    xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                                    xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
                                 else
                                 {
-                                    xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                                    xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                                 }
                             }
 

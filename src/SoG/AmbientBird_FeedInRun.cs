@@ -61,11 +61,11 @@ namespace SoG
             iFlownAway++;
             if (v2TravelDirection.X >= 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.RestartIfPlaying);
             }
             else
             {
-                xRenderComponent.SwitchAnimation((ushort)5, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(5, Animation.CancelOptions.RestartIfPlaying);
             }
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
@@ -109,11 +109,11 @@ namespace SoG
 
                     if (v2TransferPosition.X >= v2OriginalPosition.X)
                     {
-                        xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
+                        xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else
                     {
-                        xRenderComponent.SwitchAnimation((ushort)7, Animation.CancelOptions.IgnoreIfPlaying);
+                        xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     xTransform.v2Pos = Vector2.Lerp(v2OriginalPosition, v2TransferPosition, fFlyState);
                     float fHeight = Utility.Percent_RealAndragrad(fFlyState);
@@ -131,11 +131,11 @@ namespace SoG
 
                         if (v2TransferPosition.X >= v2OriginalPosition.X)
                         {
-                            xRenderComponent.SwitchAnimation((ushort)8, Animation.CancelOptions.IgnoreIfPlaying);
+                            xRenderComponent.SwitchAnimation(8, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         else
                         {
-                            xRenderComponent.SwitchAnimation((ushort)9, Animation.CancelOptions.IgnoreIfPlaying);
+                            xRenderComponent.SwitchAnimation(9, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         iTransferCounter = 0;
                     }
@@ -159,11 +159,11 @@ namespace SoG
                         {
                             if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 1)
                             {
-                                xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                                xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             }
                             else
                             {
-                                xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                                xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             }
                         }
 

@@ -28,7 +28,7 @@ namespace SoG
             if (!bSwimRight)
             {
                 v2TravelDirection.X = -1;
-                xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
 
@@ -100,7 +100,7 @@ namespace SoG
                         {
                             iTurnMoll = 1;
                             fTurning += 1;
-                            xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                            xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                             SetNewSpontTurn();
                         }
                     }
@@ -110,7 +110,7 @@ namespace SoG
                         {
                             iTurnMoll = -1;
                             fTurning += 1;
-                            xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                            xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                             SetNewSpontTurn();
                         }
                     }

@@ -23,7 +23,7 @@ namespace SoG
             if (bSwimRight)
             {
                 v2TravelDirection.X = 1;
-                xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
             }
 
             // A random head start of up to half the path length spreads out fish that share the
@@ -52,11 +52,11 @@ namespace SoG
                 iCounter = 0;
                 if (v2TravelDirection.X == -1)
                 {
-                    xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else
                 {
-                    xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
         }

@@ -99,7 +99,7 @@ namespace SoG
                 v2SpawnSpot = Utility.PointToVector2(pTryNewCell) * xOwnerItem.xOwnerHouse.v2CellSize + xOwnerItem.xOwnerHouse.v2CellSize / 2f + xOwnerItem.xOwnerHouse.v2HousingGridOffset;
 
 
-                SortedAnimated xGhost = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnSpot, SortedAnimated.SortedAnimatedEffects._Unique_Housing_MikiGhost, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                SortedAnimated xGhost = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnSpot, SortedAnimated.SortedAnimatedEffects._Unique_Housing_MikiGhost, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // Starts invisible. The proximity watcher fades it in as the local player comes
                 // near.
                 xGhost.xRenderComponent.fAlpha = 0f;
@@ -124,10 +124,10 @@ namespace SoG
                 colTwilight.ibitLayers = Utility.CreateIntMask( new int[] { 11 } );
                 Program.game.xCollisionMaster.RegisterStaticCollider( colTwilight );
 
-                Animation xAnimTwilight = new Animation( ( ushort )0, ( byte )0, RenderMaster.txNullTex_ForceRender, new Vector2( 0x11, 0x20 ), 4, 6, 0x24, 0x24,
+                Animation xAnimTwilight = new Animation(0, 0, RenderMaster.txNullTex_ForceRender, new Vector2( 0x11, 0x20 ), 4, 6, 0x24, 0x24,
                     0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction[ 0 ] );
                 xAnimTwilight.txTwilightTexture = CAS.RegionContent.Load<Texture2D>( "Sprites/NPC/Tai Ming/Zone 2/BounceChild/Ghost/Down" );
-                xMikiAsGhost = ( SortedAnimated )( Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon( xMiki.xTransform.v2Pos, xAnimTwilight ) ) );
+                xMikiAsGhost = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xMiki.xTransform.v2Pos, xAnimTwilight));
             }
         }
 
@@ -162,7 +162,7 @@ namespace SoG
                 // animation from 10 to 41 moves to the next odd one.
                 if ( iCounter % 250 == 10 || iCounter % 250 == 60 || iCounter % 250 == 150)
                 {
-                    if ( Utility.IsWithinRange( ( int )xRenderComponent.iActiveAnimation, 10, 41 ) && xRenderComponent.iActiveAnimation % 2 == 0)
+                    if ( Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 10, 41 ) && xRenderComponent.iActiveAnimation % 2 == 0)
                     {
                         xRenderComponent.SwitchAnimation((ushort)(xRenderComponent.iActiveAnimation + 1));
                     }

@@ -110,7 +110,7 @@ namespace SoG
 
             Watchers.ArbitraryChatBubble xBubble;
             int iMaxDuration = 300;
-            int iMinDuration = (int)(100);
+            int iMinDuration = 100;
             bool bUseDialogueString = true;
             ChatbubbleRendercomponent.ChatTileSet enChatTileSet = ChatbubbleRendercomponent.ChatTileSet.FlyingFortressSign;
             xBubble = new Watchers.ArbitraryChatBubble(Vector2.Zero, sString, true, iMaxDuration, iMinDuration, false, bUseDialogueString, enChatTileSet, "DialogueSnippets" );

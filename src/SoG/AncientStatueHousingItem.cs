@@ -30,7 +30,7 @@ namespace SoG
 			// Animation 0 is the default, so only a non-zero saved index needs a switch.
 			if (this.byAnimation != 0)
 			{
-				(this.xEntity as Housing_AncientStatue).xRenderComponent.SwitchAnimation((ushort)this.byAnimation);
+				(this.xEntity as Housing_AncientStatue).xRenderComponent.SwitchAnimation(byAnimation);
 			}
 		}
 

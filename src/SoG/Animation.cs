@@ -356,7 +356,7 @@ namespace SoG
              if (!bReversePlayback)
              {
                  recCurrentFrame = new Rectangle(iOffsetXOverride + (iRenderedFrame % iFramesPerRow) * iCellWidth,
-                        iOffsetYOverride + ((int)iRenderedFrame / iFramesPerRow) * iCellHeight, iCellRenderWidth, iCellRenderHeight);
+                        iOffsetYOverride + (iRenderedFrame / iFramesPerRow) * iCellHeight, iCellRenderWidth, iCellRenderHeight);
 
              }
              else
@@ -364,7 +364,7 @@ namespace SoG
                  // Reverse playback maps frame 0 to the last cell, so iEndFrame - 1 - frame.
                  int iF = iEndFrame - 1 - iRenderedFrame;
                   recCurrentFrame = new Rectangle(iOffsetXOverride + (iF % iFramesPerRow) * iCellWidth,
-                        iOffsetYOverride + ((int)(iF / iFramesPerRow)) * iCellHeight, iCellRenderWidth, iCellRenderHeight);
+                        iOffsetYOverride + iF / iFramesPerRow * iCellHeight, iCellRenderWidth, iCellRenderHeight);
              }
         }
 

@@ -28,7 +28,7 @@ public partial class Aquarium : DynamicEnvironment
             int i = 0;
             if (xIns.xEvent.afAlterableValues[i] == (int)AnimSeqCodex.AnimationEvents.ReachFishTarget) //Reset mobility
             {
-				int iSizeX = xRenderComponent.dixAnimations[(ushort)0].iCellWidth / 2;
+				int iSizeX = xRenderComponent.dixAnimations[0].iCellWidth / 2;
 				if (v2Direction.X > 0)
 				{
 					// Looks ahead by four times the distance one pass of animation 0 would cover,

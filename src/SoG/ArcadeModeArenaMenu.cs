@@ -264,7 +264,7 @@ namespace SoG
                     Color cToUse = j == iSelectedCharacter ? Color.White : cTintUnselected;
                     spriteBatch.Draw(txCharacterSelect, v2Pos, null, cToUse * delRender.fAlpha, 0f, Vector2.Zero, delRender.fScale, SpriteEffects.None, 0f);
 
-                    spriteBatch.Draw((Texture2D)lxCharacterDisplays[j].rt2dPreRender, v2Pos + new Vector2(30f, 48f), null, cToUse * delRender.fAlpha,
+                    spriteBatch.Draw(lxCharacterDisplays[j].rt2dPreRender, v2Pos + new Vector2(30f, 48f), null, cToUse * delRender.fAlpha,
                         0f, new Vector2(75f, 75f), delRender.fScale, SpriteEffects.None, 0f);
 
                     // lxSnapShots and lxCharacterDisplays must stay the same length and in the
@@ -320,7 +320,7 @@ namespace SoG
                     // The box is centered on (320,163) with 15 px padding on each side
                     // horizontally and 10 px vertically. The text shadow is drawn 1 px down and to
                     // the right.
-                    Rectangle rtBox = new Rectangle((int)320 - (int)(v2OutsideDimensions.X / 2f) - 15, (int)(163 - v2OutsideDimensions.Y / 2f) - 10, (int)v2OutsideDimensions.X + 30, (int)v2OutsideDimensions.Y + 20);
+                    Rectangle rtBox = new Rectangle(320 - (int)(v2OutsideDimensions.X / 2f) - 15, (int)(163 - v2OutsideDimensions.Y / 2f) - 10, (int)v2OutsideDimensions.X + 30, (int)v2OutsideDimensions.Y + 20);
                     GUI.RenderBoxTypeD(spriteBatch, 1f, rtBox);
                     spriteBatch.DrawString(fnFont, sString, new Vector2(rtBox.X + 15 + 1, rtBox.Y + 12 + 1), Color.Black * 0.3f * 1f);
                     spriteBatch.DrawString(fnFont, sString, new Vector2(rtBox.X + 15, rtBox.Y + 12), Color.White * 1f);
@@ -423,7 +423,7 @@ namespace SoG
                     SpriteFont fnFont = CAS.GetAppropriateFont("Menus", "ArcadeMode_Arena_ClientsCantChoose", FontManager.FontType.Reg7);
                     sString = Utility.String_CutToSize(sString, 180, fnFont);
                     Vector2 v2OutsideDimensions = fnFont.MeasureString(sString);
-                    Rectangle rtBox = new Rectangle((int)320 - (int)(v2OutsideDimensions.X / 2f) - 15, (int)(163 - v2OutsideDimensions.Y / 2f), (int)v2OutsideDimensions.X + 30, (int)v2OutsideDimensions.Y + 20);
+                    Rectangle rtBox = new Rectangle(320 - (int)(v2OutsideDimensions.X / 2f) - 15, (int)(163 - v2OutsideDimensions.Y / 2f), (int)v2OutsideDimensions.X + 30, (int)v2OutsideDimensions.Y + 20);
                     GUI.RenderBoxTypeD(spriteBatch, 1f, rtBox);
                     spriteBatch.Draw(GUI.txWarningNotice, new Vector2(rtBox.X + rtBox.Width / 2, rtBox.Top - 4), null, Color.White * 1f, 0f, Utility.PointToVector2(GUI.txWarningNotice), 1f, SpriteEffects.None, 0);
                     spriteBatch.DrawString(fnFont, sString, new Vector2(rtBox.X + 15 + 1, rtBox.Y + 12 + 1), Color.Black * 0.3f * 1f);
@@ -436,7 +436,7 @@ namespace SoG
                     SpriteFont fnFont = CAS.GetAppropriateFont("Menus", "ArcadeMode_Arena_GatherFriends", FontManager.FontType.Reg7);
                     sString = Utility.String_CutToSize(sString, 180, fnFont);
                     Vector2 v2OutsideDimensions = fnFont.MeasureString(sString);
-                    Rectangle rtBox = new Rectangle((int)320 - (int)(v2OutsideDimensions.X / 2f) - 15, (int)(163 - v2OutsideDimensions.Y / 2f), (int)v2OutsideDimensions.X + 30, (int)v2OutsideDimensions.Y + 20);
+                    Rectangle rtBox = new Rectangle(320 - (int)(v2OutsideDimensions.X / 2f) - 15, (int)(163 - v2OutsideDimensions.Y / 2f), (int)v2OutsideDimensions.X + 30, (int)v2OutsideDimensions.Y + 20);
                     GUI.RenderBoxTypeD(spriteBatch, 1f, rtBox);
                     spriteBatch.Draw(GUI.txWarningNotice, new Vector2(rtBox.X + rtBox.Width / 2, rtBox.Top - 4), null, Color.White * 1f, 0f, Utility.PointToVector2(GUI.txWarningNotice), 1f, SpriteEffects.None, 0);
                     spriteBatch.DrawString(fnFont, sString, new Vector2(rtBox.X + 15 + 1, rtBox.Y + 12 + 1), Color.Black * 0.3f * 1f);
@@ -653,7 +653,7 @@ namespace SoG
                             xMessage.Write((byte)dbyxChosenCharacters.Count);
                             foreach (var v in dbyxChosenCharacters)
                             {
-                                xMessage.Write((byte)v.Key);
+                                xMessage.Write(v.Key);
                                 GameSessionData.RogueLikeSession.ArcadeModeRunSnapshot.FloorSnapshot.WritePlayerSnapshot(v.Value, xMessage);
                             }
                             Program.game._Network_SendMessage(xMessage, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);

@@ -181,7 +181,7 @@ namespace SoG
                                     {
                                         fHealFraction += 0.3f;
                                     }
-                                    int iHealAmount = (int)((float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP * fHealFraction);
+                                    int iHealAmount = (int)(CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP * fHealFraction);
                                     // Only a non-client heals directly. A client sends message 51
                                     // with the amount instead.
                                     bool flag22 = CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client;
@@ -292,7 +292,7 @@ namespace SoG
                                                     bool flag32 = this.iMoneys == 0;
                                                     if (flag32)
                                                     {
-                                                        game1._Item_PickUp(this.enMainDrop, game1.xLocalPlayer, (ushort)this.iAmount);
+                                                        game1._Item_PickUp(this.enMainDrop, game1.xLocalPlayer, iAmount);
                                                     }
                                                     else
                                                     {
@@ -320,7 +320,7 @@ namespace SoG
                                     bool flag35 = this.iMoneys == 0;
                                     if (flag35)
                                     {
-                                        game1._Item_PickUp(this.enMainDrop, CAS.LocalPlayer, (ushort)this.iAmount);
+                                        game1._Item_PickUp(this.enMainDrop, CAS.LocalPlayer, iAmount);
                                     }
                                     else
                                     {
@@ -335,7 +335,7 @@ namespace SoG
                                         bool flag37 = this.iMoneys == 0;
                                         if (flag37)
                                         {
-                                            game1._Item_PickUp(this.enMainDrop, this.xViewToReward, (ushort)this.iAmount);
+                                            game1._Item_PickUp(this.enMainDrop, this.xViewToReward, iAmount);
                                         }
                                         else
                                         {
@@ -349,7 +349,7 @@ namespace SoG
                                             bool flag38 = this.iMoneys == 0;
                                             if (flag38)
                                             {
-                                                game1._Item_PickUp(this.enMainDrop, current3, (ushort)this.iAmount);
+                                                game1._Item_PickUp(this.enMainDrop, current3, iAmount);
                                             }
                                             else
                                             {
@@ -373,7 +373,7 @@ namespace SoG
                         // byte: the default sub 254 plus player number 2 becomes 0.
                         b = this.xViewToReward.xEntity.byPlayerNumberOnServer;
                     }
-                    Program.GetTheGame()._Trigger_HandleTriggerEvent(this.enFlagID, (byte)((int)this.byFlagSub + (int)b));
+                    Program.GetTheGame()._Trigger_HandleTriggerEvent(this.enFlagID, (byte)(byFlagSub + b));
                     // Adding the flag lets CheckAgainstFlag show this chest as already opened
                     // later.
                     game1.xGameSessionData.henActiveFlags.Add(this.enFlagID);

@@ -168,9 +168,9 @@ namespace SoG
                     PlayerRenderComponent prc = (PlayerRenderComponent)xRC;
                     Collider xNewCollider;
                     if (enType == Collider.ColliderType.Sphere)
-                        xNewCollider = new SphereCollider(0, Vector2.Zero, prc.xOwnerObject.xTransform, 0f, (IEntity)prc.xOwnerObject);
+                        xNewCollider = new SphereCollider(0, Vector2.Zero, prc.xOwnerObject.xTransform, 0f, prc.xOwnerObject);
                     else
-                        xNewCollider = new BoxCollider(0, 0, 0, Vector2.Zero, prc.xOwnerObject.xTransform, 0f, (IEntity)prc.xOwnerObject);
+                        xNewCollider = new BoxCollider(0, 0, 0, Vector2.Zero, prc.xOwnerObject.xTransform, 0f, prc.xOwnerObject);
                     xNewCollider.ibitLayers = ((PlayerEntity)xOwner).xCollisionComponent.xMovementCollider.ibitLayers;
                     lxCurrentColliders.Add(xNewCollider);
                 }

@@ -32,7 +32,7 @@ namespace SoG
             temp = new AttackPhaseLoader();
             // The loader is registered before it is filled. The dictionary holds the reference, so
             // the changes made afterwards still show up through the key.
-            ret.Add((ushort)24, temp);
+            ret.Add(24, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             // Collider centres are written in sprite pixel coordinates and made relative by
@@ -54,7 +54,7 @@ namespace SoG
             AddStandardEnemyTargets(temp);
             
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)25, temp);
+            ret.Add(25, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(1, 0);
@@ -70,7 +70,7 @@ namespace SoG
             AddStandardEnemyTargets(temp);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)26, temp);
+            ret.Add(26, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(0, 1);
@@ -86,7 +86,7 @@ namespace SoG
             AddStandardEnemyTargets(temp);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)27, temp);
+            ret.Add(27, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             vPosReference = new Vector2(29, 36);
@@ -99,7 +99,7 @@ namespace SoG
             AddStandardEnemyTargets(temp);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)42, temp);
+            ret.Add(42, temp);
             // The template object is assigned directly here instead of copied, so this loader and
             // tempAttackStats are the same instance. No direction override is set, so no direction
             // is forced for this attack.
@@ -134,7 +134,7 @@ namespace SoG
             tempAttackStats.fKnockBack = 30;
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)4, temp);
+            ret.Add(4, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(0, -1);
@@ -149,7 +149,7 @@ namespace SoG
             temp.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)5, temp);
+            ret.Add(5, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(1, 0);
@@ -160,7 +160,7 @@ namespace SoG
             temp.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)6, temp);
+            ret.Add(6, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(0, 1);
@@ -171,7 +171,7 @@ namespace SoG
             temp.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)7, temp);
+            ret.Add(7, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
 
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(-1, 0);
@@ -197,7 +197,7 @@ namespace SoG
             tempAttackStats.fKnockBack = 17f;
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)8, temp);
+            ret.Add(8, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(0, -1);
             temp.FillEmptyList(15, 1);
@@ -211,7 +211,7 @@ namespace SoG
             AddStandardEnemyTargets(temp);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)9, temp);
+            ret.Add(9, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(1, 0f);
             temp.FillEmptyList(15, 1);
@@ -223,7 +223,7 @@ namespace SoG
             AddStandardEnemyTargets(temp);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)10, temp);
+            ret.Add(10, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(0, 1);
             temp.FillEmptyList(15, 1);
@@ -235,7 +235,7 @@ namespace SoG
             AddStandardEnemyTargets(temp);
 
             temp = new AttackPhaseLoader();
-            ret.Add((ushort)11, temp);
+            ret.Add(11, temp);
             temp.xAttackStats.CopyStats(tempAttackStats);
             temp.xAttackStats.v2AttackDirectionOverride = new Vector2(-1, 0);
             temp.FillEmptyList(15, 1);
@@ -262,7 +262,7 @@ namespace SoG
             attackStats.fStrengthVersusShields = 0.25f;
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)4, temp0);
+            temp.Add(4, temp0);
             // The stats object is assigned, not copied, so this loader owns attackStats from here
             // on.
             temp0.xAttackStats = attackStats;
@@ -285,7 +285,7 @@ namespace SoG
             attackStats.fStrengthVersusShields = 0.25f;
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)5, temp0);
+            temp.Add(5, temp0);
             temp0.xAttackStats = attackStats;
             temp0.FillEmptyList(27, 1);
             temp0.llxAllColliders[14][0] = (SphereCollider.CreateShell(new Vector2(-4, -5), 6f));
@@ -311,7 +311,7 @@ namespace SoG
             attackStats.fKnockBack = 17f;
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)4, temp0);
+            temp.Add(4, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(0, -1);
             Vector2 vPivot = new Vector2(13, 28);
@@ -321,7 +321,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)5, temp0);
+            temp.Add(5, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(1, 0);
             vPivot = new Vector2(13, 30);
@@ -331,7 +331,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)6, temp0);
+            temp.Add(6, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(0, 1);
             vPivot = new Vector2(13, 28);
@@ -341,7 +341,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)7, temp0);
+            temp.Add(7, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(-1, 0);
             vPivot = new Vector2(14, 30);
@@ -371,7 +371,7 @@ namespace SoG
             attackStats.bKnockBackOwner = false;
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)4, temp0);
+            temp.Add(4, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(1, 0);
             // The attack has 17 frames with 2 slots each. Frames 7 to 9 hold two overlapping
@@ -387,7 +387,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)5, temp0);
+            temp.Add(5, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(-1, 0);
             temp0.FillEmptyList(17, 2);
@@ -403,7 +403,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)8, temp0);
+            temp.Add(8, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(1, 0);
             temp0.FillEmptyList(17, 2);
@@ -417,7 +417,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)9, temp0);
+            temp.Add(9, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(-1, 0);
             temp0.FillEmptyList(17, 2);
@@ -431,7 +431,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)110, temp0);
+            temp.Add(110, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(1, 0);
             temp0.FillEmptyList(17, 2);
@@ -445,7 +445,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)111, temp0);
+            temp.Add(111, temp0);
             temp0.xAttackStats.CopyStats(attackStats);
             temp0.xAttackStats.v2AttackDirectionOverride = new Vector2(-1, 0);
             temp0.FillEmptyList(17, 2);
@@ -473,7 +473,7 @@ namespace SoG
             attackStats.fKnockBack = 15;
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)4, temp0);
+            temp.Add(4, temp0);
             // All four loaders are assigned the same attackStats instance, so a change to one
             // loader's stats applies to all four.
             temp0.xAttackStats = attackStats;
@@ -493,7 +493,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)5, temp0);
+            temp.Add(5, temp0);
             temp0.xAttackStats = attackStats;
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             temp0.FillEmptyList(23, 1);
@@ -506,7 +506,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)6, temp0);
+            temp.Add(6, temp0);
             temp0.xAttackStats = attackStats;
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             temp0.FillEmptyList(23, 1);
@@ -519,7 +519,7 @@ namespace SoG
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
 
             temp0 = new AttackPhaseLoader();
-            temp.Add((ushort)7, temp0);
+            temp.Add(7, temp0);
             temp0.xAttackStats = attackStats;
             temp0.lenLayers.Add(Collider.ColliderLayers.DynamicEnvironment);
             temp0.FillEmptyList(23, 1);

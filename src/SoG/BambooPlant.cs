@@ -73,7 +73,7 @@ namespace SoG
                 this.iPieceFallingCounter++;
 
                 //Mostly follow the building animation but instead of a fade, slowly shift the last piece so that it looks like the last piece is coming off.
-                float fTimeProgress = (float)this.iPieceFallingCounter / (float)iPieceFallingTime;
+                float fTimeProgress = iPieceFallingCounter / (float)iPieceFallingTime;
 
 
                 // The eased progress sets the top piece's lift from 0 to 7 pixels, so it slides by
@@ -289,8 +289,8 @@ namespace SoG
                 // direction ignores the hit.
                 v2FlyDir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 2.0f;
 
-                _Effect_MovingAnimated eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
-                    new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BambooPiece, v2FlyDir, 300, 30, new Vector2(0.95f), 
+                _Effect_MovingAnimated eff = Program.game._EffectMaster_AddEffect(
+                    new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BambooPiece, v2FlyDir, 300, 30, new Vector2(0.95f),
                     RenderMaster.SubRenderLayer.Unregistered));
 
                 Twig xTakeOver = null;

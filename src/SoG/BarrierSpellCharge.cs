@@ -258,7 +258,7 @@ namespace SoG
                                         
                                         NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(
                                             Program.game.xLocalPlayer.xEntity.xTransform.v2Pos,
-                                            RenderMaster.xLocalizedTextures.txNotice_EPTooLow, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                                            RenderMaster.xLocalizedTextures.txNotice_EPTooLow, NoticeImage.ItemNoticeType.TreasureChest));
 
                                         xNotice.xRenderComponent.xTransform = Program.game.xLocalPlayer.xEntity.xTransform;
                                         xNotice.xRenderComponent.v2OffsetRenderPos.Y = -24;
@@ -388,7 +388,7 @@ namespace SoG
                     SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, 
                     RenderMaster.SubRenderLayer.Unregistered,
                     Level.WorldRegion.NotLoaded)
-                ) as SortedAnimated;
+                );
 
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -410,7 +410,7 @@ namespace SoG
                 CastBuff();
 
             if (Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 520, 523))
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying); 
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation(xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying); 
 
             SendServerRequest((byte)SpellInstructionsFromClient.NotCasted, SequenceChannel.Input_2);
 
@@ -442,7 +442,7 @@ namespace SoG
             // Display no barrier notification if target is still on cooldown.
             if (CAS.NumberOfPlayers == 1 && xTarget.xEntity.iBarrierCastCooldown > 0)
             {
-                SortedAnimated xSA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BarrierBubble, RenderMaster.SubRenderLayer.Unregistered,
+                SortedAnimated xSA = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BarrierBubble, RenderMaster.SubRenderLayer.Unregistered,
                     Level.WorldRegion.NotLoaded));
                 xSA.xRenderComponent.xTransform = xSA.xTransform = xTarget.xEntity.xTransform;
                 xSA.xParentRC = xTarget.xEntity.xRenderComponent;
@@ -459,7 +459,7 @@ namespace SoG
 
                         NoticeImage xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(
                             xOwnerView.xEntity.xTransform.v2Pos,
-                            RenderMaster.xLocalizedTextures.txNotice_Recharging, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                            RenderMaster.xLocalizedTextures.txNotice_Recharging, NoticeImage.ItemNoticeType.TreasureChest));
 
                         xNotice.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                         xNotice.xRenderComponent.v2OffsetRenderPos.Y = -24;

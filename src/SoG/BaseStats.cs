@@ -75,7 +75,7 @@ namespace SoG
         /// Rounded, not truncated. For example, 105 × 1.1 = 115.5 becomes 116.
         /// </summary>
         public int iMaxHP { get { return (int)Math.Round(iBaseMaxHP * fMaxHPMultiplier); } }
-        public float HPAsPercentage { get { return (float)iHP / (float)iMaxHP; } }
+        public float HPAsPercentage { get { return iHP / (float)iMaxHP; } }
         public float fMaxHPMultiplier = 1;
 		public Dictionary<IEntity, float> dxfModifiedResistanceVsTarget = new Dictionary<IEntity, float>();
 		/// <summary>
@@ -974,7 +974,7 @@ namespace SoG
                         xPlayer.xCurrentSpellActivation.AnimationActivationCallback("");
                 }
                 else
-                    xSpellCast.fPercentageComplete = (float)xSpellCast.iProgress / (float)xSpellCast.iFinish;
+                    xSpellCast.fPercentageComplete = xSpellCast.iProgress / (float)xSpellCast.iFinish;
             }
 		}
         #region BuffStuff
@@ -1353,7 +1353,7 @@ namespace SoG
 					bool bWasFullHealth = this.iMaxHP == this.iHP;
 
 					// Save current % HP (before the boost!)
-					float fCurrentHPPercent = (float)this.iHP / (float)this.iMaxHP;
+					float fCurrentHPPercent = iHP / (float)this.iMaxHP;
 
 					// Do the actual adding of Max HP
 					this.iBaseMaxHP += xPair.Value;
@@ -1451,7 +1451,7 @@ namespace SoG
 				if ( xPair.Key == EquipmentInfo.StatEnum.MaxHP )
 				{
 					// Save current % HP (before the change!)
-					float fPercentNow = (float)this.iHP / (float)this.iMaxHP;
+					float fPercentNow = iHP / (float)this.iMaxHP;
 
 					// Do the actual removing of Max HP
 					this.iBaseMaxHP -= xPair.Value;

@@ -203,8 +203,8 @@ namespace Behaviours
             }
             public void Incapacitate()
             {
-                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)16);
-                else xOwner.xRenderComponent.SwitchAnimation((ushort)17);
+                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(16);
+                else xOwner.xRenderComponent.SwitchAnimation(17);
 
                 enCurrentAction = Action.Incapacitated;
                 // Incapacitated statues stay on the ground and ignore chill. Hits are forwarded
@@ -290,8 +290,8 @@ namespace Behaviours
             }
             public void WakeUp()
             {
-                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)0);
-                else xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(0);
+                else xOwner.xRenderComponent.SwitchAnimation(1);
 
                 // Only combat colliders are enabled here. Full collision and targetability come
                 // with the wake-up animation callback.
@@ -304,12 +304,12 @@ namespace Behaviours
                     xOwner.xBaseStats.iHP = xOwner.xBaseStats.iMaxHP;
                 }
 
-                SendClientInstruction((byte)12);
+                SendClientInstruction(12);
             }
             public void WakeupRevive()
             {
-                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)0);
-                else xOwner.xRenderComponent.SwitchAnimation((ushort)1);
+                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(0);
+                else xOwner.xRenderComponent.SwitchAnimation(1);
 
                 xOwner.xBaseStats.bUltimateGuard = true;
 
@@ -351,15 +351,15 @@ namespace Behaviours
                 iTimesHitSinceDeath = 0;
                 xOwner.xBaseStats.bDamageImmune_ForwardOnHit = false;
                 xOwner.bDefeated = false;
-                SendClientInstruction((byte)9);
+                SendClientInstruction(9);
             }
             public void Break(bool bWithDrops = true)
             {
                 // A sleeping statue is broken without telling clients.
-                if(enCurrentAction != Action.Sleeping) SendClientInstruction((byte)8);
+                if(enCurrentAction != Action.Sleeping) SendClientInstruction(8);
 
-                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)100);
-                else xOwner.xRenderComponent.SwitchAnimation((ushort)101);
+                if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(100);
+                else xOwner.xRenderComponent.SwitchAnimation(101);
                 if (!Program.game.xLevelMaster.xZoningHelper.IsZoning) Program.game.xSoundSystem.PlayCue("AncientStatue_Death", xOwner.xTransform);
                 xOwner.xBaseStats.ClearEffects();
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
@@ -448,7 +448,7 @@ namespace Behaviours
                     }
                     else
                     {
-                        SendClientInstruction((byte)7);
+                        SendClientInstruction(7);
                         iAfterDeathShakeCounter = 8;
                     }
                 }
@@ -559,7 +559,7 @@ namespace Behaviours
                 }
                 else if (byInstructionID == 2)
                 {
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)10);
+                    xOwner.xRenderComponent.SwitchAnimation(10);
                 }
                 else if (byInstructionID == 3)
                 {
@@ -570,8 +570,8 @@ namespace Behaviours
                     xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.All, CollisionComponent.ColliderProperty.Flying);
                     xShadow.fAlpha = 1;
 
-                    if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)4);
-                    else xOwner.xRenderComponent.SwitchAnimation((ushort)5);
+                    if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(4);
+                    else xOwner.xRenderComponent.SwitchAnimation(5);
 
                     v2JumpOrigin = xOwner.xTransform.v2Pos;
                     v2JumpTarget = new Vector2(afParams[0], afParams[1]);
@@ -592,7 +592,7 @@ namespace Behaviours
                     xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.All, CollisionComponent.ColliderProperty.Flying);
                     xShadow.fAlpha = 1;
 
-                    xOwner.xRenderComponent.SwitchAnimation((ushort)7);
+                    xOwner.xRenderComponent.SwitchAnimation(7);
 
                     v2JumpOrigin = xOwner.xTransform.v2Pos;
                     v2JumpTarget = new Vector2(afParams[0], afParams[1]);
@@ -653,8 +653,8 @@ namespace Behaviours
                     // The dojo version stays guarded after waking.
                     if(!this.bDojoVersion) xOwner.xBaseStats.bUltimateGuard = false;
 
-                    if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)10);
-                    else xOwner.xRenderComponent.SwitchAnimation((ushort)11);
+                    if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(10);
+                    else xOwner.xRenderComponent.SwitchAnimation(11);
                 }
                 else if (xIns.xEvent.afAlterableValues[0] == 1)
                 {
@@ -662,11 +662,11 @@ namespace Behaviours
                     // 3 are the two horizontal facings used here.
                     if(v2RandMoveDir.X < 0)
                     {
-                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)12);
+                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(12);
                     }
                     else
                     {
-                        if (xOwner.byAnimationDirection == 3) xOwner.xRenderComponent.SwitchAnimation((ushort)13);
+                        if (xOwner.byAnimationDirection == 3) xOwner.xRenderComponent.SwitchAnimation(13);
                     }
                 }
 
@@ -683,8 +683,8 @@ namespace Behaviours
                         iCounter = 0;
                         xOwner.xCollisionComponent.SetPropertyInGroup(SoG.CollisionComponent.ColliderGroup.All, SoG.CollisionComponent.ColliderProperty.Flying);
 
-                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)4);
-                        else xOwner.xRenderComponent.SwitchAnimation((ushort)5);
+                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(4);
+                        else xOwner.xRenderComponent.SwitchAnimation(5);
 
                         xShadow.fAlpha = 1;
 
@@ -709,7 +709,7 @@ namespace Behaviours
                         }
                         v2RandMoveDir = Utility.Normalize(v2JumpTarget - xOwner.xTransform.v2Pos);
 
-                        SendClientInstruction((byte)3, v2JumpTarget.X, v2JumpTarget.Y);
+                        SendClientInstruction(3, v2JumpTarget.X, v2JumpTarget.Y);
                     }
                     else if(xIns.xEvent.afAlterableValues[1] == 2)
                     {//landing
@@ -735,7 +735,7 @@ namespace Behaviours
                                 Vector2 v2Angle = Utility.RadiansToVector2(fAngle);
                                 // The ID advances per crack, consuming the block reserved at jump
                                 // start.
-                                _EnemySpells_CrackAndExplode xCrack = (_EnemySpells_CrackAndExplode)Program.game._EntityMaster_AddSpellInstance((ushort)(iCrackSpellID++),
+                                _EnemySpells_CrackAndExplode xCrack = (_EnemySpells_CrackAndExplode)Program.game._EntityMaster_AddSpellInstance(iCrackSpellID++,
                                     SpellCodex.SpellTypes._EnemySpells_CrackAndExplode, xOwner, xOwner.xTransform.v2Pos + v2Angle*10, false);
 
                                 xCrack.v2OriginPos = xCrack.xTransform.v2Pos;
@@ -803,7 +803,7 @@ namespace Behaviours
                         // the statue mid-air.
                         xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.All);
 
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)7);
+                        xOwner.xRenderComponent.SwitchAnimation(7);
 
                         v2JumpOrigin = xOwner.xTransform.v2Pos;
                         if (xPlayerLockedOnto == null) v2JumpTarget = xOwner.xTransform.v2Pos + new Vector2(25, 25) * Utility.RandomizeVector2Direction(CAS.RandomInLogic);
@@ -821,7 +821,7 @@ namespace Behaviours
                             }
                         }
 
-                        SendClientInstruction((byte)5, v2JumpTarget.X, v2JumpTarget.Y);
+                        SendClientInstruction(5, v2JumpTarget.X, v2JumpTarget.Y);
                     }
                     else if (xIns.xEvent.afAlterableValues[1] == 1)
                     {//landing preparation
@@ -839,14 +839,14 @@ namespace Behaviours
                         xOwner.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.All);
 
                         CreateShockwaves(ISpellInstance.iIDPool, 8);
-                        this.SendClientInstruction(1, (float)ISpellInstance.iIDPool, 8);
+                        this.SendClientInstruction(1, ISpellInstance.iIDPool, 8);
                         if (CAS.DifficultySetting == 0)
                         {
-                            ISpellInstance.iIDPool += (ushort)8;
+                            ISpellInstance.iIDPool += 8;
                         }
                         else
                         {
-                            ISpellInstance.iIDPool += (ushort)10;
+                            ISpellInstance.iIDPool += 10;
                         }
                         xPlayerLockedOnto = FindTarget(TargetSearchParameters.Closest, 300, out float fAng);
 
@@ -898,8 +898,8 @@ namespace Behaviours
                     {
                         xOwner.xRenderComponent.v2OffsetRenderPos.X = 0;
                         enCurrentAction = Action.Reviving_GO;
-                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)104);
-                        else xOwner.xRenderComponent.SwitchAnimation((ushort)105);
+                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(104);
+                        else xOwner.xRenderComponent.SwitchAnimation(105);
                     }
 
                     return;
@@ -1011,12 +1011,12 @@ namespace Behaviours
                             this.iShockWaveSpellIDStart = ISpellInstance.iIDPool;
                             ISpellInstance.iIDPool += (ushort)iAmountOfShockWavesOnLanding;
 
-                            SendClientInstruction((byte)10, new float[] { this.iShockWaveSpellIDStart, this.iAmountOfShockWavesOnLanding });
+                            SendClientInstruction(10, new float[] { this.iShockWaveSpellIDStart, this.iAmountOfShockWavesOnLanding });
                         }
 
                         enCurrentAction = Action.JumpPrepare;
                         xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.byAnimationDirection == 1 ? 2 : 3));
-                        SendClientInstruction((byte)6);
+                        SendClientInstruction(6);
                         iCounter = 0;
 
                         // Cracks need up to 9 IDs, so 10 are reserved. The seed goes out with
@@ -1027,7 +1027,7 @@ namespace Behaviours
                             ISpellInstance.iIDPool += 10;
                             iCrackRandom = CAS.RandomInLogic.Next(100000);
 
-                            SendClientInstruction((byte)11, iCrackSpellID, iCrackRandom);
+                            SendClientInstruction(11, iCrackSpellID, iCrackRandom);
                         }
                     }
                 }
@@ -1081,8 +1081,8 @@ namespace Behaviours
                         xOwner.bSyncNetworkPosition = true;
                         enCurrentAction = Action.JumpAttack;
                        
-                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation((ushort)6);
-                        else xOwner.xRenderComponent.SwitchAnimation((ushort)7);
+                        if (xOwner.byAnimationDirection == 1) xOwner.xRenderComponent.SwitchAnimation(6);
+                        else xOwner.xRenderComponent.SwitchAnimation(7);
                         iCounter = 0;
                     }
                 }

@@ -81,7 +81,7 @@ namespace Behaviours
 
                 for (int i = 0; i < lxBalls.Count; i++)
                 {
-                    lxBalls[i].xRC.xTransform = new TransformComponent(v2RootPosition + (new Vector2(0, -14) * (float)i));
+                    lxBalls[i].xRC.xTransform = new TransformComponent(v2RootPosition + (new Vector2(0, -14) * i));
                     Program.game.xRenderMaster.RegisterSortedRenderComponent(lxBalls[i].xRC);
                 }
                 // The head sits 14 pixels above the top ball, the same spacing as between the
@@ -92,7 +92,7 @@ namespace Behaviours
                 if ((xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Winter && RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Season_Winter) ||
                     (xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Autumn && RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Season_Fall) ||
                     (xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Summer && RenderMaster.enCurrentPass != RenderMaster.PlayfieldRenderPass.Season_Summer))
-                { xOwner.xRenderComponent.SwitchAnimation((ushort)100); }
+                { xOwner.xRenderComponent.SwitchAnimation(100); }
             }
             public override List<RenderComponent> GetAttachedRendercomponents()
             {
@@ -190,7 +190,7 @@ namespace Behaviours
                     // clients snap to the same landing point.
                     if (xBaseStats.iPerfectGuardBonus > 0)
                     {
-                        SendClientInstruction((byte)1, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
+                        SendClientInstruction(1, xOwner.xTransform.v2Pos.X, xOwner.xTransform.v2Pos.Y);
                         HeadbuttCollide();
                     }
                 }
@@ -349,7 +349,7 @@ namespace Behaviours
 
                 v2Target += Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 10 * (float)CAS.RandomInVisual.NextDouble();
                 Vector2 v2Dir = Utility.Normalize(v2Target - v2Source);
-                _Effect_TargetedAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_TargetedAnimated(v2Source, v2Target, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_Impact01,5.0f)) as _Effect_TargetedAnimated;
+                _Effect_TargetedAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_TargetedAnimated(v2Source, v2Target, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_Impact01,5.0f));
                 xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 8;
 
                 for (int i = 0; i < 2; i++ )
@@ -357,13 +357,13 @@ namespace Behaviours
                     v2Source += Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 8 * (float)CAS.RandomInVisual.NextDouble();
                     v2Target += Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 10 * (float)CAS.RandomInVisual.NextDouble();
                     v2Dir = Utility.Normalize(v2Target - v2Source);
-                    xEffect = Program.game._EffectMaster_AddEffect(new _Effect_TargetedAnimated(v2Source, v2Target, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath, SortedAnimated.SortedAnimatedEffects.None, 5.0f)) as _Effect_TargetedAnimated;
+                    xEffect = Program.game._EffectMaster_AddEffect(new _Effect_TargetedAnimated(v2Source, v2Target, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath, SortedAnimated.SortedAnimatedEffects.None, 5.0f));
                     xEffect.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 8;
                 }
 
                 if (iCounter % 2 == 0)
                 {
-                    _Effect_MovingAnimated xEffect2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Source, SortedAnimated.SortedAnimatedEffects.Particle_SoftSmokeWhite, v2Dir * 2, 30, 5, new Vector2(0.98f, 1f), RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated xEffect2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Source, SortedAnimated.SortedAnimatedEffects.Particle_SoftSmokeWhite, v2Dir * 2, 30, 5, new Vector2(0.98f, 1f), RenderMaster.SubRenderLayer.Unregistered));
                     xEffect2.xRenderComponent.fVirtualHeight += xOwner.xRenderComponent.fVirtualHeight + 60;
                     xEffect2.xRenderComponent.fAlpha = 0.7f;
                     xEffect2.xRenderComponent.cColor = Color.DarkSlateGray;
@@ -377,7 +377,7 @@ namespace Behaviours
                 Vector2 v2Dir = v2Direction;
                 v2Dir = Utility.RotateDirectionVector(v2Dir, -(MathHelper.Pi * 0.02f) + (MathHelper.Pi * 0.03f * fRand2));
 
-                _Effect_MovingAnimated xEffect2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Source, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath, v2Dir * fRand2 * 3, 60, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated xEffect2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Source, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath, v2Dir * fRand2 * 3, 60, 0, 0.99f, RenderMaster.SubRenderLayer.Unregistered));
                 xEffect2.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight + 8;
             }
             public void AbortBreath()
@@ -471,7 +471,7 @@ namespace Behaviours
 
                     Vector2 v2Dir = Utility.RadiansToVector2(fRad);
                     float fSigga = (float)x2.NextDouble();
-                    _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enLeafType, v2Dir * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f), 40 + (int)(5.0f * fSigga), 25, 0.975f, RenderMaster.SubRenderLayer.Unregistered));
+                    _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enLeafType, v2Dir * (1.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f), 40 + (int)(5.0f * fSigga), 25, 0.975f, RenderMaster.SubRenderLayer.Unregistered));
                     (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                     xEffect.fRotationMod = ((float)x2.NextDouble() * 0.5f) - 0.25f;
                 }
@@ -545,7 +545,7 @@ namespace Behaviours
 
                         if (iGodDammit == 1 && !bNotInRightSeason) //When in the visible season, spawn an awesomesoft beam of glory.
                         {
-                            SortedAnimated xTotallyCreateAFixingThisWillBeGlorious = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_EvolveEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                            SortedAnimated xTotallyCreateAFixingThisWillBeGlorious = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_EvolveEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             xTotallyCreateAFixingThisWillBeGlorious.xRenderComponent.xTransform = xOwner.xTransform;
                             iTimeInSeason = 0;
                             iBreathsDone = 0;
@@ -579,7 +579,7 @@ namespace Behaviours
                     // Orbs are lit at most once every 900 frames, and only after 1200 frames in
                     // season, while the head is idle and not evolving. These checks run only on
                     // the server or in single player.
-                    if (iTimeInSeason >= 1200 && iTimeInSeason >= (iLastOrbLightAt + 900) && iEvolveCounter == 0 && (int)enCurrentAction == (int)Action.Chillin)
+                    if (iTimeInSeason >= 1200 && iTimeInSeason >= (iLastOrbLightAt + 900) && iEvolveCounter == 0 && enCurrentAction == (int)Action.Chillin)
                     {
                         if (xHydraBagman != null) { xHydraBagman.LightOrbs(); }
                         iLastOrbLightAt = iTimeInSeason;
@@ -635,14 +635,14 @@ namespace Behaviours
                             // Balls 1..Count-1 lie on the straight line from the root to the head.
                             // For example, with 6 balls, ball 3 sits half way along it. Ball 0
                             // keeps the position set in InitBallzAndStuff.
-                            float fPerc = (float)i / (float)lxBalls.Count;
+                            float fPerc = i / (float)lxBalls.Count;
                             lxBalls[i].xRC.xTransform.v2Pos = Vector2.Lerp(v2RootPosition, v2StartHeadPos, fPerc);
                         }
                     }
                     {//Create a sinusoidal wiggle in the finger of the hydra.
                         for (int i = 0; i < lxBalls.Count; i++)
                         {
-                            float fRad = (((float)i) / (float)lxBalls.Count);
+                            float fRad = (i / (float)lxBalls.Count);
                             fRad *= MathHelper.TwoPi;
                             // Adding the root X staggers the phase so that heads at different
                             // positions do not sway in unison. Each ball's phase is offset by
@@ -662,7 +662,7 @@ namespace Behaviours
                                 iLength = 160;
                                 if (iNeckPostHeadbuttWobbleCycle >= iStartPoint && iNeckPostHeadbuttWobbleCycle <= iStartPoint + iLength)
                                 {
-                                    float fProgress = (float)(iNeckPostHeadbuttWobbleCycle - iStartPoint) / (float)iLength;
+                                    float fProgress = (iNeckPostHeadbuttWobbleCycle - iStartPoint) / (float)iLength;
                                     fProgress = Utility.Float_PauseInMiddleFrang(fProgress);
                                     fProgress = (float)Math.Sin(fProgress * MathHelper.Pi); //Arch the cosinus to come down to 0, then include the initial sinusoidal wiggle with evenly spaced things.
                                     float fSigma = ((i * 6) + 3); //Distance from the head
@@ -696,7 +696,7 @@ namespace Behaviours
                             }
                         }
                         {//During the prepare action, make the ends of the neck blink; to let the player know when he's going to attack
-                            if (enCurrentAction != Action.NormalAttack && Utility.IsWithinRange((int)lxBalls[lxBalls.Count - 1].xRC.iActiveAnimation, 4, 7))
+                            if (enCurrentAction != Action.NormalAttack && Utility.IsWithinRange(lxBalls[lxBalls.Count - 1].xRC.iActiveAnimation, 4, 7))
                             {
                                 byte byNewAttackState;
                                 if (v2AttackDirection.X > 0.2f) { byNewAttackState = 0; }
@@ -787,7 +787,7 @@ namespace Behaviours
                             {
                                 enCurrentAction = Action.Chillin; iCounter = 0;
                             }
-                            if ((int)enCurrentAction == 0 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xPlayerLockedOnto != null)
+                            if (enCurrentAction == 0 && CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client && xPlayerLockedOnto != null)
                             {
                                 int iTimeBetweenWaitings = 0;
                                 if (xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Autumn) { iTimeBetweenWaitings = 20; }
@@ -941,7 +941,7 @@ namespace Behaviours
                                         else if (xOwner.enType == EnemyCodex.EnemyTypes.SeasonHydra_Winter)
                                         {
                                             ChangeAction(Action.BreathAttack_Prepare);
-                                            xOwner.xRenderComponent.SwitchAnimation((ushort)12);
+                                            xOwner.xRenderComponent.SwitchAnimation(12);
                                             if (iBreathsDone % 2 == 0) { v2IceBreathTarget = new Vector2(508, 220); }
                                             else { v2IceBreathTarget = new Vector2(555, 220); }
                                             v2IceBreathDirection = new Vector2(0, 1);
@@ -961,7 +961,7 @@ namespace Behaviours
                                     // The head is pulled back away from the player over 60 frames,
                                     // by up to 30 pixels, while the sway fades out. It then holds
                                     // still for 30 more frames before the lunge.
-                                    float fPrepProg = (float)iCounter / (float)iPrepareCounter;
+                                    float fPrepProg = iCounter / (float)iPrepareCounter;
                                     if (fPrepProg > 1.0f) { fPrepProg = 1.0f; }
                                     else
                                     {
@@ -1120,7 +1120,7 @@ namespace Behaviours
                             {
                                 int iPrepareCounter = 20;
                                 float fMovementSpeed = 10; //Overshoot the end. Gives a sinusoid.
-                                float fPrepProg = (float)iCounter / (float)iPrepareCounter;
+                                float fPrepProg = iCounter / (float)iPrepareCounter;
                                 if (fPrepProg > 1.0f) { fPrepProg = 1.0f; }
                                 else { fWiggleGrade = 1.0f - fPrepProg; }
 
@@ -1219,7 +1219,7 @@ namespace Behaviours
                             {
                                 int iPrepareCounter = 20;
                                 float fMovementSpeed = 10; //Overshoot the end. Gives a sinusoid.
-                                float fPrepProg = (float)iCounter / (float)iPrepareCounter;
+                                float fPrepProg = iCounter / (float)iPrepareCounter;
                                 if (fPrepProg > 1.0f) { fPrepProg = 1.0f; }
                                 else { fWiggleGrade = 1.0f - fPrepProg; }
 
@@ -1268,17 +1268,17 @@ namespace Behaviours
 
                                     if (xBeamEffect == null)
                                     {
-                                        xBeamEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Beam(xOwner, null, xOwner.xRenderComponent.fVirtualHeight, 6, "Sprites/Monster/Bosses/Season Hydra/Winter/Beam/", false)) as Effect_Beam;
+                                        xBeamEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Beam(xOwner, null, xOwner.xRenderComponent.fVirtualHeight, 6, "Sprites/Monster/Bosses/Season Hydra/Winter/Beam/", false));
                                         xBeamEffect.v2OverrideTarget = v2IceBreathTarget;
 
-                                        xBeamGroundEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_WinterFrostBreath_BeamFloorEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                        xBeamGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_WinterFrostBreath_BeamFloorEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                         xBeamGroundEffect.xTransform.v2Pos = v2IceBreathTarget + new Vector2(0, 4);
                                     }
                                     xBeamEffect.v2OverrideSource = xOwner.xTransform.v2Pos;
                                     xBeamEffect.v2OverrideTarget = v2Targetking;
                                     xBeamGroundEffect.xTransform.v2Pos = v2Targetking + new Vector2(0, 4);
                                     Vector2 v2Offset = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                                    _Effect_MovingAnimated xSnowflake = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Targetking, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Offset * 0.5f, 30, 15, new Vector2(0.99f, 0.99f), RenderMaster.SubRenderLayer.Unregistered));
+                                    _Effect_MovingAnimated xSnowflake = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Targetking, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Offset * 0.5f, 30, 15, new Vector2(0.99f, 0.99f), RenderMaster.SubRenderLayer.Unregistered));
                                     xSnowflake.xRenderComponent.fAlpha = 1;
                                     xSnowflake.xRenderComponent.fVirtualHeight = -20;
                                     if (v2FrangDir.X >= 0.35f)
@@ -1411,7 +1411,7 @@ namespace Behaviours
                             {
                                 int iPrepareCounter = 20;
                                 float fMovementSpeed = 10; //Overshoot the end. Gives a sinusoid.
-                                float fPrepProg = (float)iCounter / (float)iPrepareCounter;
+                                float fPrepProg = iCounter / (float)iPrepareCounter;
                                 if (fPrepProg > 1.0f) { fPrepProg = 1.0f; }
                                 else { fWiggleGrade = 1.0f - fPrepProg; }
 

@@ -85,7 +85,7 @@ namespace SoG
 
 
 
-                IEffect ef = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                IEffect ef = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 ef.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 ef.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
                 lxAttachedEffects.Add(ef);
@@ -251,7 +251,7 @@ namespace SoG
             // 1.2.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(650 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f-fChargeSpeedModifier));
 
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -302,7 +302,7 @@ namespace SoG
                 xOwnerView.xEntity.SetWhateverFlash(10, 5);
                 xOwnerView.xEntity.xRenderComponent.cColor = Color.White;
 
-                (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Weapons, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as IEffect).xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
+                Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Weapons, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             }
 
 
@@ -320,7 +320,7 @@ namespace SoG
             ie.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             ie.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
 
-            (ie as SortedAnimated).xRenderComponent.AsAnimated().SwitchAnimation((ushort)(xOwnerView.xEntity.byAnimationDirection));
+            (ie as SortedAnimated).xRenderComponent.AsAnimated().SwitchAnimation(xOwnerView.xEntity.byAnimationDirection);
             ie.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -10);
         }
 

@@ -266,7 +266,7 @@ namespace SoG
                 iJustHit++;
                 // The hit boost starts near +2 and fades to 0 over 30 frames. For example, at
                 // frame 15 the speed is 0.15 + 2 × 0.5 = 1.15.
-                float fPrgrs = (float)iJustHit / (float)iJustHitPhaseDuration;
+                float fPrgrs = iJustHit / (float)iJustHitPhaseDuration;
                 fSpeedNow += 2 * (1 - fPrgrs);
                 if (iJustHit >= iJustHitPhaseDuration)
                 {

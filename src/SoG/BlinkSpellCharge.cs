@@ -119,7 +119,7 @@ namespace SoG
             {
                 if (xTargetEffect.xRenderComponent.AsAnimated().iActiveAnimation > 1)
                 {
-                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)10, Animation.CancelOptions.IgnoreIfPlaying);
+                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(10, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
 
@@ -247,7 +247,7 @@ namespace SoG
             bool bLocal = Program.GetTheGame().xLocalPlayer == xOwnerView;
 
             // The target effect must exist before base.Enter runs.
-            this.xTargetEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_Blink, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xTargetEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_Blink, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             base.Enter(xOwnerView);
 
@@ -255,16 +255,16 @@ namespace SoG
             // then none.
             if (xOwnerView.xEntity.iSubsequentBlinkCasts > 1)
             {
-                xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)4);
+                xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(4);
             }
             else if (xOwnerView.xEntity.iSubsequentBlinkCasts > 0)
             {
-                xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+                xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(2);
             }
 
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
 
-            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -393,15 +393,15 @@ namespace SoG
 
                 if (xOwnerView.xEntity.iSubsequentBlinkCasts == 0)
                 {
-                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)20);
+                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(20);
                 }
                 else if (xOwnerView.xEntity.iSubsequentBlinkCasts == 1)
                 {
-                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)21);
+                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(21);
                 }
                 else
                 {
-                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)22);
+                    xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(22);
                 }
             }
 

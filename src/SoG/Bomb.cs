@@ -49,7 +49,7 @@ namespace SoG
             else
             {
                 // Unknown instruction codes are ignored.
-                if ((double)p_af[0] != 2.0)
+                if (p_af[0] != 2.0)
                     return;
                 this.v2ArcFall_EndPos = new Vector2(p_af[1], p_af[2]);
             }
@@ -67,7 +67,7 @@ namespace SoG
             for (int index = 0; index < 16; ++index)
             {
                 // The 16 puffs are spaced 2π/16 apart, so one full turn.
-                float f = 6.2831855f * ((float)index / 16f);
+                float f = 6.2831855f * (index / 16f);
                 Vector2 direction = Utility.RadiansToVector2(f);
                 float fSpeedFactor = 2f;
                 float fVariation = 0.2f;
@@ -109,7 +109,7 @@ namespace SoG
             // except on a client.
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                _EnemySpells_ArbitraryCircularExplosion instanceSpell = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, (IEntity)this, this.xTransform.v2Pos, false, new float[0]);
+                _EnemySpells_ArbitraryCircularExplosion instanceSpell = (_EnemySpells_ArbitraryCircularExplosion)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_ArbitraryCircularDamage, this, this.xTransform.v2Pos, false, new float[0]);
                 instanceSpell.xAttackPhasePlayer.xStats.sAttackHandle = "Bomb";
                 instanceSpell.xAttackPhasePlayer.xStats.iBreakingPower = 10;
                 // Example: 35 base, plus 30 when DifficultySetting is above 0, plus iExtraDamage,
@@ -146,7 +146,7 @@ namespace SoG
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Server)
                 return;
             OutMessage instanceMessage = Program.game._Network_CreateMessage();
-            instanceMessage.Write((byte)byte.MaxValue);
+            instanceMessage.Write(byte.MaxValue);
             instanceMessage.Write((byte)14);
             instanceMessage.Write((byte)0);
             instanceMessage.Write(this.iID);
@@ -157,7 +157,7 @@ namespace SoG
             instanceMessage.Write(this.xRenderComponent.fVirtualHeight);
             instanceMessage.Write(this.xCollisionComponent.ibitCurrentColliderLayer);
             instanceMessage.Write(this.iExplodeAt);
-            Program.game._Network_SendMessage(instanceMessage, (byte)13, NetDeliveryMethod.ReliableOrdered);
+            Program.game._Network_SendMessage(instanceMessage, 13, NetDeliveryMethod.ReliableOrdered);
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace SoG
             this.xShadowRC = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Temple/Marauder/Jump/Shadow"), this.xTransform);
             this.xShadowRC.fAlpha = 0.0f;
             this.xShadowRC.fScale = 0.0f;
-            Program.game.xRenderMaster.RegisterBelowSorted((RenderComponent)this.xShadowRC);
+            Program.game.xRenderMaster.RegisterBelowSorted(xShadowRC);
             this.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.All, CollisionComponent.ColliderProperty.Ghost);
             this.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             this.xRenderComponent.v2OffsetRenderPos.Y -= 100f;
@@ -180,13 +180,13 @@ namespace SoG
             // Animations 2 and 3 count as "active" (above 1), so the explode timer runs while
             // falling.
             if (CAS.RandomInVisual.Next(2) == 0)
-                this.xRenderComponent.SwitchAnimation((ushort)2);
+                this.xRenderComponent.SwitchAnimation(2);
             else
-                this.xRenderComponent.SwitchAnimation((ushort)3);
+                this.xRenderComponent.SwitchAnimation(3);
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Server)
                 return;
             OutMessage instanceMessage = Program.game._Network_CreateMessage();
-            instanceMessage.Write((byte)byte.MaxValue);
+            instanceMessage.Write(byte.MaxValue);
             instanceMessage.Write((byte)14);
             instanceMessage.Write((byte)1);
             instanceMessage.Write(this.iID);
@@ -195,7 +195,7 @@ namespace SoG
             instanceMessage.Write(this.xRenderComponent.fVirtualHeight);
             instanceMessage.Write(this.xCollisionComponent.ibitCurrentColliderLayer);
             instanceMessage.Write(this.iExplodeAt);
-            Program.game._Network_SendMessage(instanceMessage, (byte)13, NetDeliveryMethod.ReliableOrdered);
+            Program.game._Network_SendMessage(instanceMessage, 13, NetDeliveryMethod.ReliableOrdered);
         }
 
         /// <summary>
@@ -214,17 +214,17 @@ namespace SoG
             this.xShadowRC = new StaticRenderComponent(CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Temple/Marauder/Jump/Shadow"), this.xTransform);
             this.xShadowRC.fAlpha = 0.0f;
             this.xShadowRC.fScale = 0.0f;
-            Program.game.xRenderMaster.RegisterBelowSorted((RenderComponent)this.xShadowRC);
+            Program.game.xRenderMaster.RegisterBelowSorted(xShadowRC);
             this.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.All, CollisionComponent.ColliderProperty.Ghost);
             this.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
             double dShortenBy = 29.2000007629395;
             // Speed per update, for example 100 units over 50 updates gives 2.
-            float fSpeed = Vector2.Distance(this.v2ArcFall_StartPos, this.v2ArcFall_EndPos) / (float)this.iArcFall_TravelTime;
+            float fSpeed = Vector2.Distance(this.v2ArcFall_StartPos, this.v2ArcFall_EndPos) / iArcFall_TravelTime;
             this.v2StartMoveDir = Utility.Normalize(this.v2ArcFall_EndPos - this.v2ArcFall_StartPos) * fSpeed;
             if (Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2StartMoveDir) < 2)
-                this.xRenderComponent.SwitchAnimation((ushort)6);
+                this.xRenderComponent.SwitchAnimation(6);
             else
-                this.xRenderComponent.SwitchAnimation((ushort)7);
+                this.xRenderComponent.SwitchAnimation(7);
             // Pulls the endpoint back toward the start by about 29 updates' worth of travel and
             // shortens the flight by 29 updates. The bomb then slides the rest after landing.
             this.v2ArcFall_EndPos += Utility.Normalize(this.v2ArcFall_StartPos - this.v2ArcFall_EndPos) * fSpeed * (float)dShortenBy;
@@ -243,13 +243,13 @@ namespace SoG
                 // bShareArcFallPos is set.
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server && this.iArcFall_Counter == this.iArcFall_TravelTime / 2 && this.bShareArcFallPos)
                     this.SendNetworkInstruction(2f, this.v2ArcFall_EndPos.X, this.v2ArcFall_EndPos.Y);
-                float fProgress = (float)this.iArcFall_Counter / (float)this.iArcFall_TravelTime;
+                float fProgress = iArcFall_Counter / (float)this.iArcFall_TravelTime;
                 // Height follows the arc curve scaled by fArcFall_MaxHeight. Drawing is offset
                 // upward while the transform moves along the ground line.
                 float percentRealAndragrad = Utility.Percent_RealAndragrad(fProgress) * this.fArcFall_MaxHeight;
                 this.xTransform.v2Pos = Vector2.Lerp(this.v2ArcFall_StartPos, this.v2ArcFall_EndPos, fProgress);
                 this.xRenderComponent.v2OffsetRenderPos.Y = -percentRealAndragrad;
-                if ((double)this.xRenderComponent.fVirtualHeight > 0.0)
+                if (xRenderComponent.fVirtualHeight > 0.0)
                     --this.xRenderComponent.fVirtualHeight;
                 this.xShadowRC.fAlpha = 0.4f;
                 // The shadow shrinks with height: 1 at the ground, 0.5 at 65 units, and never
@@ -263,14 +263,14 @@ namespace SoG
                 this.xRenderComponent.fVirtualHeight = 0.0f;
                 Program.game.xSoundSystem.PlayCue("MimicMedium_BombLand", this.xTransform);
                 if (Utility.ConvertV2DirectionToClosestAnimationDirection(this.v2StartMoveDir) < 2)
-                    this.xRenderComponent.SwitchAnimation((ushort)0);
+                    this.xRenderComponent.SwitchAnimation(0);
                 else
-                    this.xRenderComponent.SwitchAnimation((ushort)1);
+                    this.xRenderComponent.SwitchAnimation(1);
                 this.xRenderComponent.v2OffsetRenderPos.Y = 0.0f;
                 this.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.All, CollisionComponent.ColliderProperty.NonGhost);
                 this.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
                 this.xShadowRC.Unregister();
-                this.xShadowRC = (StaticRenderComponent)null;
+                this.xShadowRC = null;
                 // On landing the bomb resumes sliding at its flight speed. iPreCounter then slows
                 // it, since animations 0 and 1 count as pre-active.
                 this.v2MoveDir = this.v2StartMoveDir;
@@ -281,33 +281,33 @@ namespace SoG
                 {
                     // The visible fall begins only once the shadow alpha passes 0.6, which is 6/7
                     // of the way through iFallAppearDelay.
-                    if (this.xShadowRC == null || (double)this.xShadowRC.fAlpha > 0.600000023841858)
+                    if (this.xShadowRC == null || xShadowRC.fAlpha > 0.600000023841858)
                     {
-                        if ((double)this.xRenderComponent.v2OffsetRenderPos.Y < 0.0)
+                        if (xRenderComponent.v2OffsetRenderPos.Y < 0.0)
                         {
                             // At 4 units per update, a 100-unit drop lands in 25 updates.
                             this.xRenderComponent.v2OffsetRenderPos.Y += 4f;
-                            if ((double)this.xRenderComponent.v2OffsetRenderPos.Y >= 0.0)
+                            if (xRenderComponent.v2OffsetRenderPos.Y >= 0.0)
                             {
                                 this.xRenderComponent.v2OffsetRenderPos.Y = 0.0f;
                                 this.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.All, CollisionComponent.ColliderProperty.NonGhost);
                                 this.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Movement);
                                 this.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
                                 this.xShadowRC.Unregister();
-                                this.xShadowRC = (StaticRenderComponent)null;
+                                this.xShadowRC = null;
                                 this.bFall = false;
                             }
                         }
-                        if ((double)this.xRenderComponent.fAlpha < 1.0)
+                        if (xRenderComponent.fAlpha < 1.0)
                         {
                             this.xRenderComponent.fAlpha += 0.04f;
-                            if ((double)this.xRenderComponent.fAlpha > 1.0)
+                            if (xRenderComponent.fAlpha > 1.0)
                                 this.xRenderComponent.fAlpha = 1f;
                         }
                     }
                     if (this.xShadowRC != null)
                     {
-                        float fAppear = (float)this.iCounter / (float)this.iFallAppearDelay;
+                        float fAppear = iCounter / (float)this.iFallAppearDelay;
                         if ((double)fAppear > 1.0)
                             fAppear = 1f;
                         if ((double)fAppear < 0.0)
@@ -318,7 +318,7 @@ namespace SoG
                 }
                 // Animations above 1 run the explode timer. Slide animations 0 and 1 first
                 // decelerate in steps every 8 updates and stop at 52.
-                if ((int)this.xRenderComponent.iActiveAnimation > 1)
+                if (xRenderComponent.iActiveAnimation > 1)
                 {
                     ++this.iCounter;
                 }
@@ -345,13 +345,13 @@ namespace SoG
                 // update 52. The direction index plus 4 gives the flash variant.
                 if (this.iCounter >= this.iExplodeAt - 90 && this.iCounter >= 52)
                 {
-                    this.xRenderComponent.SwitchAnimation((ushort)((uint)this.xRenderComponent.GetCurrentAnimation().byAnimationDirection + 4U), Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xRenderComponent.SwitchAnimation((ushort)(xRenderComponent.GetCurrentAnimation().byAnimationDirection + 4U), Animation.CancelOptions.IgnoreIfPlaying);
                     if (this.iCounter <= 52)
                     {
                         int iWarpDivisor = 93;
                         // The flash speeds up early: at iCounter 52 the time warp is 1 + 52/93,
                         // about 1.56.
-                        this.xRenderComponent.fAnimationTimeWarp = 1f + (float)this.iCounter / (float)iWarpDivisor;
+                        this.xRenderComponent.fAnimationTimeWarp = 1f + iCounter / (float)iWarpDivisor;
                     }
                 }
                 if (this.iCounter != this.iExplodeAt)

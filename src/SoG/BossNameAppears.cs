@@ -673,7 +673,7 @@ namespace SoG
                         // The banner's top and bottom halves slide in from above and below and
                         // meet at y = 117 when i reaches 10, since fWidePart * 2 is then 1.
                         spriteBatch.Draw(txFight, new Vector2(189, -iHeightPart + (int)((iHeightPart + 117) * fWidePart * 2)), new Rectangle(0, 0, txFight.Width, iHeightPart), Color.White);
-                        spriteBatch.Draw(txFight, new Vector2(189, (360) - (int)((360 - 117 - iHeightPart) * fWidePart * 2)), new Rectangle(0, (int)iHeightPart, txFight.Width, iHeightPart), Color.White);
+                        spriteBatch.Draw(txFight, new Vector2(189, (360) - (int)((360 - 117 - iHeightPart) * fWidePart * 2)), new Rectangle(0, iHeightPart, txFight.Width, iHeightPart), Color.White);
                     }
                     else if (i < 40)
                     {
@@ -706,7 +706,7 @@ namespace SoG
                         // frames. Nothing is drawn from i = 80 on.
                         float f = (i - 60) / 20f;
                         spriteBatch.Draw(txFight, new Vector2(189 + 500f * f, 117), new Rectangle(0, 0, txFight.Width, iHeightPart), Color.White);
-                        spriteBatch.Draw(txFight, new Vector2(189 - 500f * f, 117 + iHeightPart), new Rectangle(0, (int)iHeightPart, txFight.Width, iHeightPart), Color.White);
+                        spriteBatch.Draw(txFight, new Vector2(189 - 500f * f, 117 + iHeightPart), new Rectangle(0, iHeightPart, txFight.Width, iHeightPart), Color.White);
                     }
                     // Desaturation fades back from 1 to 0 as the portrait and plate slide out, so
                     // fDesaturatePostProcess returns from 0 to full colour, 1.

@@ -110,7 +110,7 @@ namespace SoG
             this.enColliderType = Collider.ColliderType.Box;
             this.iWidth = p_rec.Width;
             this.iHeight = p_rec.Height;
-            this.xLocalTransform = new TransformComponent(new Vector2((float)p_rec.Center.X, (float)p_rec.Center.Y));
+            this.xLocalTransform = new TransformComponent(new Vector2(p_rec.Center.X, p_rec.Center.Y));
             this.fRotation = p_fRotation;
         }
 
@@ -122,7 +122,7 @@ namespace SoG
             this.enColliderType = Collider.ColliderType.Box;
             this.iWidth = p_rec.Width;
             this.iHeight = p_rec.Height;
-            this.xLocalTransform = new TransformComponent(new Vector2((float)p_rec.Center.X, (float)p_rec.Center.Y));
+            this.xLocalTransform = new TransformComponent(new Vector2(p_rec.Center.X, p_rec.Center.Y));
         }
 
         /// <summary>
@@ -143,7 +143,7 @@ namespace SoG
         {
             this.iWidth = p_rec.Width;
             this.iHeight = p_rec.Height;
-            this.xLocalTransform = new TransformComponent(new Vector2((float)p_rec.Center.X, (float)p_rec.Center.Y));
+            this.xLocalTransform = new TransformComponent(new Vector2(p_rec.Center.X, p_rec.Center.Y));
         }
 
         #region Functions

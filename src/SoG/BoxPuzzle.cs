@@ -111,7 +111,7 @@ namespace SoG
                 if (xCurrentBraidy == null)
                 {
                     //Get speed of braiding
-                    float fSpeedIncrease = ((float)iMovesInARow) * 0.25f;
+                    float fSpeedIncrease = iMovesInARow * 0.25f;
                     if( fSpeedIncrease > 2.5f )
                         fSpeedIncrease = 5f;
 
@@ -178,7 +178,7 @@ namespace SoG
                     // renders through the twilight mask and not the normal layers.
                     if (lxBoxes[i].sTag == "twil")
                     {
-                        SortedAnimated xVfx = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        SortedAnimated xVfx = Program.game._EffectMaster_AddEffect(
                             new SortedAnimated(lxBoxes[i].xTransform.v2Pos + new Vector2(-10 + CAS.RandomInVisual.Next(20), -6 + CAS.RandomInVisual.Next(9)),
                             SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 

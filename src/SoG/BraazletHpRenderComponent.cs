@@ -120,7 +120,7 @@ namespace SoG
             { 
             spriteBatch.Draw(txNameLeft, v2Pos, null, Color.White * fAlpha, 0f, new Vector2(17f, 2f), 1f, SpriteEffects.None, 0f);
             spriteBatch.Draw(txNameMid, v2Pos, new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(0, 0, iStretch, 15)), Color.White * fAlpha);
-            spriteBatch.Draw(txNameRight, v2Pos + new Microsoft.Xna.Framework.Vector2((float)iStretch, 0f), null, Color.White * fAlpha, 0f, new Vector2(6f, 2f), 1f, SpriteEffects.None, 0f);
+            spriteBatch.Draw(txNameRight, v2Pos + new Microsoft.Xna.Framework.Vector2(iStretch, 0f), null, Color.White * fAlpha, 0f, new Vector2(6f, 2f), 1f, SpriteEffects.None, 0f);
 
             spriteBatch.DrawString(font,
        text,
@@ -165,15 +165,15 @@ namespace SoG
             v2RenderPos += v2OffsetRenderPos;
 
             iCounter++;
-            float fHealth = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
-            int iLength_Red = (int)((int)iBarLength * fHealth);
+            float fHealth = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+            int iLength_Red = (int)(iBarLength * fHealth);
             if (iLength_Red < 0)
             {
                 iLength_Red = 0;
             }
 
-            float fShield = (float)xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
-            int iLength_Shield = (int)((int)iBarLength * fShield);
+            float fShield = xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
+            int iLength_Shield = (int)(iBarLength * fShield);
             if (iLength_Shield < 0)
             {
                 iLength_Shield = 0;
@@ -204,7 +204,7 @@ namespace SoG
                 float fHeight = 1f;
                 if (iFlash <= 10)
                 {
-                    fHeight = (float)iFlash / 10f;
+                    fHeight = iFlash / 10f;
                 }
                 Program.GetTheGame().dsxEffects["FlashWhite"].xEffect.Parameters["WhiteGrade"].SetValue(fHeight);
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, Program.GetTheGame().dsxEffects["FlashWhite"].xEffect);
@@ -217,7 +217,7 @@ namespace SoG
                 iByeByeCounter++;
                 if (iByeByeCounter < 60)
                 {
-                    fAlpha = 1f- ((float)iByeByeCounter / 60f);
+                    fAlpha = 1f- (iByeByeCounter / 60f);
                 }
                 else
                 {
@@ -233,13 +233,13 @@ namespace SoG
                 iFadedHealthCounter = iCounter;
 
                 fPreviousStop = fHealth;
-                iLength_Red = (int)(iLength_Red * ((float)iCounter / 60f));
+                iLength_Red = (int)(iLength_Red * (iCounter / 60f));
 
 
                 //Fade in
                 if (iCounter < 60)
                 {
-                    fAlpha = ((float)iCounter / 60f);
+                    fAlpha = (iCounter / 60f);
                 }
             }
             else if (fHealth < fPreviousStop)
@@ -259,7 +259,7 @@ namespace SoG
                 }
                 else
                 {
-                    int iFadedLength = (int)((int)iBarLength * fPreviousStop);
+                    int iFadedLength = (int)(iBarLength * fPreviousStop);
 
                     spriteBatch.Draw(txHP1px, v2RenderPos + new Microsoft.Xna.Framework.Vector2(23, 9), new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(0, 0, iFadedLength, 7)), Color.White * 0.5f * fAlpha);
                 }

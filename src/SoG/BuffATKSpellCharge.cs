@@ -183,7 +183,7 @@ namespace SoG {
                                         RenderMaster.xLocalizedTextures.txNotice_EPTooLow,
                                         NoticeImage.ItemNoticeType.TreasureChest
                                     )
-                                ) as NoticeImage;
+                                );
                                 xNotice.xRenderComponent.xTransform = Program.game.xLocalPlayer.xEntity.xTransform;
                                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -24f;
                                 xNotice.xRenderComponent.fVirtualHeight = Program.game.xLocalPlayer.xEntity.xRenderComponent.fVirtualHeight + 100f;
@@ -290,7 +290,7 @@ namespace SoG {
             xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                 Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded
             )
-            ) as SortedAnimated;
+            );
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
             this.lxAttachedEffects.Add( xefPowerBalls );
@@ -314,7 +314,7 @@ namespace SoG {
             //reset animation
             if (Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 520, 523)) {
                 xOwnerView.xEntity.xRenderComponent.SwitchAnimation(
-                    (ushort)xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying
+                    xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying
                 );
             }
             SendServerRequest(101, SequenceChannel.Input_2);
@@ -380,8 +380,8 @@ namespace SoG {
                     }
                     _Spells_BuffATKInstance xInst  = Program.game._EntityMaster_AddSpellInstance(
                         SpellCodex.SpellTypes._Magic_Support_BuffATK, xOwnerView.xEntity, xTarget.xEntity.xTransform.v2Pos, true,
-                        (float)xOwnerView.xEntity.byPlayerNumberOnServer,
-                        (float)xTarget.xEntity.byPlayerNumberOnServer,
+                        xOwnerView.xEntity.byPlayerNumberOnServer,
+                        xTarget.xEntity.byPlayerNumberOnServer,
                         fBuffPower, iDuration
                     ) as _Spells_BuffATKInstance;
                     xInst.xBuffedPlayer = xTarget;

@@ -230,7 +230,7 @@ namespace SoG
                                 NoticeImage xNoticeIns =
                                     Program.game._EffectMaster_AddEffect(new NoticeImage(Program.game.xLocalPlayer.xEntity.xTransform.v2Pos,
                                         RenderMaster.xLocalizedTextures.txNotice_EPTooLow,
-                                        NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                                        NoticeImage.ItemNoticeType.TreasureChest));
                                 xNoticeIns.xRenderComponent.xTransform = Program.game.xLocalPlayer.xEntity.xTransform;
                                 xNoticeIns.xRenderComponent.v2OffsetRenderPos.Y = -24;
                                 xNoticeIns.xRenderComponent.fVirtualHeight = Program.game.xLocalPlayer.xEntity.xRenderComponent.fVirtualHeight + 100;
@@ -248,7 +248,7 @@ namespace SoG
                         xTarget = Program.game._Player_GetPlayerViewByNumber(byChosenPlayerID, true);
                         // The client casts locally for feedback and asks the server to apply the
                         // buff to the same player.
-                        SendServerRequest(100, SequenceChannel.Input_2, new float[] { (float)xTarget.xEntity.byPlayerNumberOnServer });
+                        SendServerRequest(100, SequenceChannel.Input_2, new float[] { xTarget.xEntity.byPlayerNumberOnServer });
                         CastBuff();
                     }
                     if (bFinished)
@@ -341,7 +341,7 @@ namespace SoG
                 1 + (1 - fChargeSpeedModifier));
             xefPowerBalls =  Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                 Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air,
-                RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -363,7 +363,7 @@ namespace SoG
 
 			if (Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 520, 523))
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation(xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
             }
             SendServerRequest(101, SequenceChannel.Input_2, new float[] { });
             ExecuteSpellCallback();

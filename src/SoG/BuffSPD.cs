@@ -212,7 +212,7 @@ namespace SoG
                                     if (Program.game.xLocalPlayer.xGUIStuff.iLowEPDisplay >= 60)
                                     {
                                         Program.game.xLocalPlayer.xGUIStuff.iLowEPDisplay = 0;
-                                        NoticeImage xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(Program.game.xLocalPlayer.xEntity.xTransform.v2Pos, RenderMaster.xLocalizedTextures.txNotice_EPTooLow, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                                        NoticeImage xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(Program.game.xLocalPlayer.xEntity.xTransform.v2Pos, RenderMaster.xLocalizedTextures.txNotice_EPTooLow, NoticeImage.ItemNoticeType.TreasureChest));
                                         xNewNotice.xRenderComponent.xTransform = Program.game.xLocalPlayer.xEntity.xTransform;
                                         xNewNotice.xRenderComponent.v2OffsetRenderPos.Y = -24;
                                         xNewNotice.xRenderComponent.fVirtualHeight = Program.game.xLocalPlayer.xEntity.xRenderComponent.fVirtualHeight + 100f;
@@ -330,8 +330,7 @@ namespace SoG
             // 1.2.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - this.fChargeSpeedModifier));
             this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(
-                new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))
-                as SortedAnimated;
+                new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             this.xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
 
@@ -355,7 +354,7 @@ namespace SoG
             
             if (Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 520, 523))
             {
-                xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                xOwnerView.xEntity.xRenderComponent.SwitchAnimation(xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
             }
 
             this.SendServerRequest(GenericSpellInstruction.REQUEST_RELEASE, SequenceChannel.Input_2);
@@ -685,7 +684,7 @@ namespace SoG
 
                 // All three images linger 5 frames longer before fading and finishing.
                 int iMoveUpTime = 5;
-                NoticeImage xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txImage, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                NoticeImage xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txImage, NoticeImage.ItemNoticeType.TreasureChest));
                 xNewNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNewNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNewNotice.xRenderComponent.v2OffsetRenderPos.X = (txImage.Width / 2) + 2;
@@ -697,7 +696,7 @@ namespace SoG
 
                 // Three images are stacked: end arrow, timer frame and buff icon, with the frame
                 // and icon sharing one offset.
-                xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuffTimer, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuffTimer, NoticeImage.ItemNoticeType.TreasureChest));
                 xNewNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNewNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNewNotice.xRenderComponent.v2OffsetRenderPos.X = -(txBuff.Width / 2) + 2;
@@ -707,7 +706,7 @@ namespace SoG
                 xNewNotice.iFadeFrame += iMoveUpTime;
                 xNewNotice.iFinishFrame += iMoveUpTime;
 
-                xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuff, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                xNewNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuff, NoticeImage.ItemNoticeType.TreasureChest));
                 xNewNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNewNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNewNotice.xRenderComponent.v2OffsetRenderPos.X = -(txBuff.Width / 2) + 2;

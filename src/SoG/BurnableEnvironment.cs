@@ -79,7 +79,7 @@ namespace SoG
 
          public void FinishBurn()
         {
-            xRenderComponent.SwitchAnimation((ushort)1);
+            xRenderComponent.SwitchAnimation(1);
            
         }
         public override void Update()
@@ -100,7 +100,7 @@ namespace SoG
                             continue; 
                         }
                         
-                        SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeDarkSmallOneshot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeDarkSmallOneshot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xEff.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight +20;
                         xEff.xRenderComponent.v2OffsetRenderPos = lxFlames[i].xRenderComponent.v2OffsetRenderPos;
                         xEff.xRenderComponent.v2OffsetRenderPos += new Vector2(0, -15);
@@ -133,8 +133,8 @@ namespace SoG
                         int iT = iBurnCounter - iDelayBeforeBurnStart;
                         // The flame front radius grows linearly from 0 to iHeight over iBurnTime
                         // frames.
-                        float fProg = (float)iT / (float)(iBurnTime);
-                        float fRad = (float)iHeight * fProg;
+                        float fProg = iT / (float)(iBurnTime);
+                        float fRad = iHeight * fProg;
                         int iRads = (int)(fRad);
 
                         // A ring is spawned only when the whole-pixel radius grows, so each radius
@@ -159,7 +159,7 @@ namespace SoG
                                     // while the flame is placed relative to the object.
                                     if (CanBurn((int)v2Pos.X, (int)v2Pos.Y))
                                     {
-                                        SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                        SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                         xEff.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 1;
                                         xEff.xRenderComponent.v2OffsetRenderPos = v2Dir * fRad;
                                         lxFlames.Add(xEff);

@@ -177,13 +177,13 @@ public partial class CAS
             {
                 // Reference comparison skips the local player, whose own ping would count as a
                 // remote client.
-                if ((object)view == (object)LocalPlayer)
+                if (view == LocalPlayer)
                 {
                     continue;
                 }
                 // Ping in milliseconds turned into frames at 60 per second, truncated: 50 ms gives
                 // 3 frames, 10 ms gives 0.
-                int iRemote = (int)(((float)view.iReportedPing) / 1000f / (1f / 60f));
+                int iRemote = (int)(view.iReportedPing / 1000f / (1f / 60f));
                 if (iRemote > iMax)
                 {
                     iMax = iRemote;

@@ -50,7 +50,7 @@ namespace SoG
         {
             get
             {
-                return new Vector2((float)this.recViewRec.Left, (float)this.recViewRec.Top);
+                return new Vector2(recViewRec.Left, recViewRec.Top);
             }
         }
         public void SetNewMount(TransformComponent p_xMountTransform)
@@ -301,24 +301,24 @@ namespace SoG
                         {
                             this.v2ViewPort = Utility.PointToVector2(this.recViewRec.Center);
                         }
-                        if ((float)this.recViewRec.Left > this.xMountTransform.v2Pos.X - (float)this.iEdgeMode)
+                        if (recViewRec.Left > this.xMountTransform.v2Pos.X - iEdgeMode)
                         {
-                            this.v2ViewPort.X = this.v2ViewPort.X + (this.xMountTransform.v2Pos.X - (float)(this.recViewRec.Left + this.iEdgeMode));
+                            this.v2ViewPort.X = this.v2ViewPort.X + (this.xMountTransform.v2Pos.X - (this.recViewRec.Left + this.iEdgeMode));
                             this.bEdgeHasBeenReached = true;
                         }
-                        if ((float)this.recViewRec.Right < this.xMountTransform.v2Pos.X + (float)this.iEdgeMode)
+                        if (recViewRec.Right < this.xMountTransform.v2Pos.X + iEdgeMode)
                         {
-                            this.v2ViewPort.X = this.v2ViewPort.X + (this.xMountTransform.v2Pos.X - (float)(this.recViewRec.Right - this.iEdgeMode));
+                            this.v2ViewPort.X = this.v2ViewPort.X + (this.xMountTransform.v2Pos.X - (this.recViewRec.Right - this.iEdgeMode));
                             this.bEdgeHasBeenReached = true;
                         }
-                        if ((float)this.recViewRec.Top > this.xMountTransform.v2Pos.Y - (float)this.iEdgeMode)
+                        if (recViewRec.Top > this.xMountTransform.v2Pos.Y - iEdgeMode)
                         {
-                            this.v2ViewPort.Y = this.v2ViewPort.Y + (this.xMountTransform.v2Pos.Y - (float)(this.recViewRec.Top + this.iEdgeMode));
+                            this.v2ViewPort.Y = this.v2ViewPort.Y + (this.xMountTransform.v2Pos.Y - (this.recViewRec.Top + this.iEdgeMode));
                             this.bEdgeHasBeenReached = true;
                         }
-                        if ((float)this.recViewRec.Bottom < this.xMountTransform.v2Pos.Y + (float)this.iEdgeMode)
+                        if (recViewRec.Bottom < this.xMountTransform.v2Pos.Y + iEdgeMode)
                         {
-                            this.v2ViewPort.Y = this.v2ViewPort.Y + (this.xMountTransform.v2Pos.Y - (float)(this.recViewRec.Bottom - this.iEdgeMode));
+                            this.v2ViewPort.Y = this.v2ViewPort.Y + (this.xMountTransform.v2Pos.Y - (this.recViewRec.Bottom - this.iEdgeMode));
                             this.bEdgeHasBeenReached = true;
                         }
                     }

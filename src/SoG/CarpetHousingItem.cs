@@ -24,7 +24,7 @@ namespace SoG
 		public override void Create(bool bInHouse)
 		{
 			Vector2 vector = this.xOwnerHouse.v2CellSize;
-			this.xRenderComponent.xTransform.v2Pos = this.xOwnerHouse.v2HousingGridOffset + (this.bPlacementOffset ? (vector / 2f) : Vector2.Zero) + vector * new Vector2((float)this.pOwnerCell.X, (float)this.pOwnerCell.Y);
+			this.xRenderComponent.xTransform.v2Pos = this.xOwnerHouse.v2HousingGridOffset + (this.bPlacementOffset ? (vector / 2f) : Vector2.Zero) + vector * new Vector2(pOwnerCell.X, pOwnerCell.Y);
 			// This very low virtual height keeps the carpet sorted below other objects.
 			this.xRenderComponent.fVirtualHeight = -100000f;
 			// Inside the house the carpet is drawn on shadow layer 1; elsewhere it joins the
@@ -51,8 +51,8 @@ namespace SoG
 
 		protected override void ReadExtraData(BinaryReader data)
 		{
-			this.iItemWidth = (int)data.ReadByte();
-			this.iItemHeight = (int)data.ReadByte();
+			this.iItemWidth = data.ReadByte();
+			this.iItemHeight = data.ReadByte();
 			// Sends the loaded size on to the carpet renderer, not only to the item fields.
 			this.ChangeSize(this.iItemWidth, this.iItemHeight);
 		}

@@ -78,7 +78,7 @@ namespace SoG
             // Animations 2100 to 2299 are the feeding set, and 83 is also accepted. If anything
             // else starts playing, the attempt is aborted. bCatchAnimationOverride suspends this
             // check until EnterMiniGame clears it.
-            if (!Utility.IsWithinRange((int)xView.xEntity.xRenderComponent.iActiveAnimation, 2100, 2299) &&
+            if (!Utility.IsWithinRange(xView.xEntity.xRenderComponent.iActiveAnimation, 2100, 2299) &&
                 xView.xEntity.xRenderComponent.iActiveAnimation != 83 && !bCatchAnimationOverride)
             {
                 EndCatch();
@@ -160,7 +160,7 @@ namespace SoG
                 if (iTimeSinceWinOrLose >= 30)
                 {
                     EndCatch();
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)xView.xEntity.byAnimationDirection,
+                    xView.xEntity.xRenderComponent.SwitchAnimation(xView.xEntity.byAnimationDirection,
                                       Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
@@ -329,10 +329,10 @@ namespace SoG
 
             // The player faces the enemy: 2100 when the enemy is to the right, 2101 otherwise.
             if (xBehaviour.xOwner.xTransform.v2Pos.X > xView.xEntity.xTransform.v2Pos.X)
-                xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2100,
+                xView.xEntity.xRenderComponent.SwitchAnimation(2100,
                         Animation.CancelOptions.IgnoreIfPlaying);
             else
-                xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2101,
+                xView.xEntity.xRenderComponent.SwitchAnimation(2101,
                         Animation.CancelOptions.IgnoreIfPlaying);
 
             
@@ -395,16 +395,16 @@ namespace SoG
 
             // Leaving a feeding animation plays 2104 or 2105 for right or left. Other directions
             // go back to the plain direction animation.
-            if (Utility.IsWithinRange((int)xView.xEntity.xRenderComponent.iActiveAnimation, 2100, 2299))
+            if (Utility.IsWithinRange(xView.xEntity.xRenderComponent.iActiveAnimation, 2100, 2299))
             {
                 if (xView.xEntity.byAnimationDirection == 1)//Right
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2104,
+                    xView.xEntity.xRenderComponent.SwitchAnimation(2104,
                         Animation.CancelOptions.IgnoreIfPlaying);
                 else if (xView.xEntity.byAnimationDirection == 3)//Left
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2105,
+                    xView.xEntity.xRenderComponent.SwitchAnimation(2105,
                         Animation.CancelOptions.IgnoreIfPlaying);
                 else
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)xView.xEntity.byAnimationDirection,
+                    xView.xEntity.xRenderComponent.SwitchAnimation(xView.xEntity.byAnimationDirection,
                         Animation.CancelOptions.IgnoreIfPlaying);
             }
 
@@ -473,7 +473,7 @@ namespace SoG
         {
             // Always sent reliable and ordered, so steps such as wait, minigame and end arrive in
             // the order they were sent.
-            Program.game._Network_SendMessage(om, (byte)6,
+            Program.game._Network_SendMessage(om, 6,
                 Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
         }
 

@@ -96,7 +96,7 @@ namespace SoG
 
                 // The buff effect shares the owner's transform and is added to lxAttachedEffects
                 // along with the ball effect.
-                IEffect xefRedBuff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                IEffect xefRedBuff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xefRedBuff.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xefRedBuff.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
 
@@ -273,7 +273,7 @@ namespace SoG
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
             // The ball effect follows the owner by sharing its transform, and is drawn one unit
             // above it. It is tracked in lxAttachedEffects along with the other attached effects.
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
 
@@ -320,7 +320,7 @@ namespace SoG
 
             if (iChargeLevel == 4)
             {
-                SortedAnimated xBackEffect = (SortedAnimated)
+                SortedAnimated xBackEffect =
                 Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + new Vector2(0, 1), SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast_Level4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                 xBackEffect.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
@@ -361,7 +361,7 @@ namespace SoG
             // Directions 1 to 3 are drawn 3 units higher, and any other direction 2 lower.
             if (xOwnerView.xEntity.byAnimationDirection == 1)
             {
-                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xBackEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(3, -7);
 
                 xBackEffect.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
@@ -370,7 +370,7 @@ namespace SoG
             }
             else if (xOwnerView.xEntity.byAnimationDirection == 2)
             {
-                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xBackEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(-7, -8);
 
                 xBackEffect.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
@@ -379,7 +379,7 @@ namespace SoG
             }
             else if (xOwnerView.xEntity.byAnimationDirection == 3)
             {
-                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xBackEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(-3, -7);
 
                 xBackEffect.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
@@ -388,7 +388,7 @@ namespace SoG
             }
             else
             {
-                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xBackEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xBackEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -11);
                 xBackEffect.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
                 xBackEffect.xRenderComponent.fVirtualHeight -= 2;

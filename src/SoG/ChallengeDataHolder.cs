@@ -109,7 +109,7 @@ namespace SoG
                 // Damage thresholds scale with the base maximum HP for the main character's level.
                 // Example: at a base of 500, S allows up to 200 damage, A up to 400 and B up to
                 // 600.
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel(Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if(iDamageReceived <= iBase * 0.4f)
                     enGrade1 = Grade.S;
                 else if(iDamageReceived <= iBase * 0.8f)
@@ -177,7 +177,7 @@ namespace SoG
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel(Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if (iDamageReceived <= iBase * 0.4f)
                     enGrade1 = Grade.S;
                 else if (iDamageReceived <= iBase * 0.8f)
@@ -210,7 +210,7 @@ namespace SoG
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel(Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if (iDamageReceived <= iBase * 0.2f)
                     enGrade1 = Grade.S;
                 else if (iDamageReceived <= iBase * 0.45f)
@@ -243,7 +243,7 @@ namespace SoG
                     enGrade0 = Grade.B;
 
                 Grade enGrade1 = Grade.C;
-                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel((int)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
+                int iBase = Program.game._Player_CalculateBaseMaxHPOfLevel(Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel);
                 if (iDamageReceived <= iBase * 0.4f)
                     enGrade1 = Grade.S;
                 else if (iDamageReceived <= iBase * 0.8f)

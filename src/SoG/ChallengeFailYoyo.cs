@@ -85,7 +85,7 @@ namespace SoG
 
 				// The drop accelerates, covering n(n+1)/10 in total after n frames. About 68
 				// frames carry it from 140 to past 600.
-				xTransform.v2Pos.Y += ( (float)( iCounter ) ) / 5.0f;
+				xTransform.v2Pos.Y += iCounter / 5.0f;
 			}
 		
 		

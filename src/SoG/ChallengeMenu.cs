@@ -679,8 +679,8 @@ namespace SoG
                     // The encounter and scaling are stored as floats in the local entity's
                     // temporary values for the arena level to read. The enum is cast to int first
                     // so the float holds its numeric value.
-                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] = (float)(int)enSelectedEncounter;
-                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"] = (float)iSelectedScaling;
+                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] = (int)enSelectedEncounter;
+                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"] = iSelectedScaling;
 
                     // Tell the clients which encounter to set up
                     if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)

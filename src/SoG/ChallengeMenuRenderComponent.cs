@@ -19,7 +19,7 @@ namespace SoG
 			// counter ever goes beyond ±10, alpha falls outside the 0–1 range.
 			if (this.xMenu.iAppearCounter > 0)
 			{
-				this.fAlpha = (float)this.xMenu.iAppearCounter / 10f;
+				this.fAlpha = xMenu.iAppearCounter / 10f;
 				this.fScale = 0.8f + 0.2f * this.fAlpha;
 			}
 			else if (this.xMenu.iAppearCounter < 0)
@@ -44,7 +44,7 @@ namespace SoG
 				}
 				else if (this.xMenu.iScoreMosAppear > 0)
 				{
-					fScoreAlpha = (float)this.xMenu.iScoreMosAppear / 10f;
+					fScoreAlpha = xMenu.iScoreMosAppear / 10f;
 				}
 				// The score panel images are always drawn at scale 1 and do not shrink with
 				// fScale, but the numbers drawn over them do scale.
@@ -177,7 +177,7 @@ namespace SoG
 						{
 							this.cColor = Color.Gray;
 						}
-						spriteBatch.Draw(ChallengeMenu.txListEntryBox, new Vector2(317f, (float)(126 + 25 * i)), null, this.cColor * this.fAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txListEntryBox), this.fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(ChallengeMenu.txListEntryBox, new Vector2(317f, 126 + 25 * i), null, this.cColor * this.fAlpha, 0f, Utility.PointToVector2(ChallengeMenu.txListEntryBox), this.fScale, SpriteEffects.None, 0f);
 						Texture2D texture2D = ChallengeMenu.denxChallengeDescriptions[enChallengeType].txIcon;
 						// Challenges that are not available hide both their icon and their name,
 						// so nothing about them shows until they are unlocked.
@@ -185,7 +185,7 @@ namespace SoG
 						{
 							texture2D = ChallengeMenu.txIconUknown;
 						}
-						spriteBatch.Draw(texture2D, new Vector2(247f, (float)(126 + 25 * i)), null, this.cColor * this.fAlpha, 0f, Utility.PointToVector2(texture2D), this.fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(texture2D, new Vector2(247f, 126 + 25 * i), null, this.cColor * this.fAlpha, 0f, Utility.PointToVector2(texture2D), this.fScale, SpriteEffects.None, 0f);
 						Color cName = this.cLightName;
 						// Any row that is not selected has its name drawn in gray instead of the
 						// light name color.
@@ -200,7 +200,7 @@ namespace SoG
 						{
 							libraryText = "? ? ?";
 						}
-						this.xMenu.master._RenderMaster_RenderTextWithOutline(appropriateFont4, libraryText, new Vector2(319f, (float)(126 + 25 * i)), Utility.Vector2_ToInts(appropriateFont4.MeasureString(libraryText) / 2f), this.fScale, cName * this.fAlpha, Color.Black * 0.3f * this.fAlpha, false);
+						this.xMenu.master._RenderMaster_RenderTextWithOutline(appropriateFont4, libraryText, new Vector2(319f, 126 + 25 * i), Utility.Vector2_ToInts(appropriateFont4.MeasureString(libraryText) / 2f), this.fScale, cName * this.fAlpha, Color.Black * 0.3f * this.fAlpha, false);
 						Texture2D texture2D2 = ChallengeMenu.txNoScore;
 						// A challenge with no stored record shows the no-score image, and only
 						// recorded challenges show a grade.
@@ -208,7 +208,7 @@ namespace SoG
 						{
 							texture2D2 = this.GetSmallGradeTexture(this.xMenu.master.xLocalPlayer.xJournalInfo.denxChallengeRecords[enChallengeType].enTotalGrade);
 						}
-						spriteBatch.Draw(texture2D2, new Vector2(388f, (float)(126 + 25 * i)), null, this.cColor * this.fAlpha, 0f, Utility.PointToVector2(texture2D2), this.fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(texture2D2, new Vector2(388f, 126 + 25 * i), null, this.cColor * this.fAlpha, 0f, Utility.PointToVector2(texture2D2), this.fScale, SpriteEffects.None, 0f);
 					}
 					return;
 				}
@@ -229,7 +229,7 @@ namespace SoG
 						// pixels apart vertically, with rows counted from the scroll offset. For
 						// example, with iScrollOffset 1 and index 5, the cell is at column 2 and
 						// row 0, so it is drawn at (344, 119).
-						Vector2 v2CellPos = new Vector2((float)(230 + iEntry % 3 * 57), (float)(119 + (iEntry / 3 - this.xMenu.iScrollOffset) * 47));
+						Vector2 v2CellPos = new Vector2(230 + iEntry % 3 * 57, 119 + (iEntry / 3 - this.xMenu.iScrollOffset) * 47);
 						Color cCell = (iEntry == this.xMenu.iListSelection) ? Color.White : Color.Gray;
 						spriteBatch.Draw(texture2D3, v2CellPos, null, cCell * this.fAlpha, 0f, Vector2.Zero, this.fScale, SpriteEffects.None, 0f);
 						EnemyCodex.EnemyTypes enemyType = ChallengeMenu.lenBossEncountersFullList[iEntry];
@@ -302,7 +302,7 @@ namespace SoG
 						libraryText2 = CAS.GetLibraryText("Menus", "Arena_Scaling_Overpowered");
 					}
 					SpriteFont appropriateFont7 = CAS.GetAppropriateFont("Menus", "Arena_Scaling_Original", FontManager.FontType.Bold8Spacing1);
-					Program.game._RenderMaster_RenderTextWithOutline(appropriateFont7, libraryText2, new Vector2(329f, (float)(157 + 22 * j)), Utility.Vector2_ToInts(appropriateFont7.MeasureString(libraryText2) / 2f), 1f, Color.White * this.fAlpha, Color.Black * this.fAlpha * 0.35f, false);
+					Program.game._RenderMaster_RenderTextWithOutline(appropriateFont7, libraryText2, new Vector2(329f, 157 + 22 * j), Utility.Vector2_ToInts(appropriateFont7.MeasureString(libraryText2) / 2f), 1f, Color.White * this.fAlpha, Color.Black * this.fAlpha * 0.35f, false);
 					if (j != this.xMenu.iSelectedScaling)
 					{
 						spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(250, 146 + 22 * j, 140, 20), Color.Black * 0.6f);

@@ -53,9 +53,9 @@ namespace SoG
             {
                 ChallengeDataHolder.GradeType enGradeType = (ChallengeDataHolder.GradeType)msg.ReadByte();
                 if (enGradeType == ChallengeDataHolder.GradeType.Time_LowerIsBetter)
-                    lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte(), (int)msg.ReadInt32()));
+                    lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte(), msg.ReadInt32()));
                 else if (enGradeType == ChallengeDataHolder.GradeType.DamageTaken)
-                    lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte(), (int)msg.ReadInt32()));
+                    lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte(), msg.ReadInt32()));
                 else
                     lxEntries.Add(new ChallengeRecordEntry(enGradeType, (ChallengeDataHolder.Grade)msg.ReadByte()));
             }
@@ -72,9 +72,9 @@ namespace SoG
                 bw.Write((byte)lxSubGrades[i].enGradeType);
                 bw.Write((byte)lxSubGrades[i].enGradeValue);
                 if (lxSubGrades[i].enGradeType == ChallengeDataHolder.GradeType.Time_LowerIsBetter)
-                    bw.Write((int)lxSubGrades[i].iValue);
+                    bw.Write(lxSubGrades[i].iValue);
                 else if (lxSubGrades[i].enGradeType == ChallengeDataHolder.GradeType.DamageTaken)
-                    bw.Write((int)lxSubGrades[i].iValue);
+                    bw.Write(lxSubGrades[i].iValue);
             }
         }
 
@@ -87,9 +87,9 @@ namespace SoG
                 om.Write((byte)lxSubGrades[i].enGradeType);
                 om.Write((byte)lxSubGrades[i].enGradeValue);
                 if (lxSubGrades[i].enGradeType == ChallengeDataHolder.GradeType.Time_LowerIsBetter)
-                    om.Write((int)lxSubGrades[i].iValue);
+                    om.Write(lxSubGrades[i].iValue);
                 else if (lxSubGrades[i].enGradeType == ChallengeDataHolder.GradeType.DamageTaken)
-                    om.Write((int)lxSubGrades[i].iValue);
+                    om.Write(lxSubGrades[i].iValue);
             }
         }
     }

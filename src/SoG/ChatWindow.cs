@@ -346,16 +346,16 @@ namespace SoG
 			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(iLeft, iBottom - 25 - (int)(fBoxHeight - this.font.MeasureString("I").Y), 250, (int)fBoxHeight), Color.Black * fAlpha * 0.5f);
 			int iLine = 0;
 			float fLineOffset = 0f;
-			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), Color.White);
+			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2(iLeft - fInputShift, iBottom - 25), Color.White);
 			// The cursor blinks with a 40-frame period and is shown only on frames 21–39 of each
 			// cycle.
 			if (xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive && Program.GetTheGame().xStateMaster.iInGameFrameUpdates % 40u > 20u)
 			{
-				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), this.font);
+				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2(iLeft - fInputShift, iBottom - 25), this.font);
 			}
 			string sMessage = Utility.String_CutToSize(chatMessage.sMessage, 250, this.font, false);
 			fLineOffset += this.font.MeasureString(sMessage).Y;
-			spriteBatch.DrawString(this.font, sMessage, new Vector2((float)iLeft, (float)(iBottom - 25) - fLineOffset), chatMessage.cColor * fAlpha);
+			spriteBatch.DrawString(this.font, sMessage, new Vector2(iLeft, iBottom - 25 - fLineOffset), chatMessage.cColor * fAlpha);
 			iLine++;
 		}
 
@@ -392,10 +392,10 @@ namespace SoG
 			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(iLeft, iBottom - 25 - (int)(fBoxHeight - this.font.MeasureString("I").Y), 250, (int)fBoxHeight), Color.Black * fAlpha * 0.5f);
 			int iLine = 0;
 			float fLineOffset = 0f;
-			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), Color.White);
+			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2(iLeft - fInputShift, iBottom - 25), Color.White);
 			if (xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive && Program.GetTheGame().xStateMaster.iInGameFrameUpdates % 40u > 20u)
 			{
-				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), this.font);
+				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2(iLeft - fInputShift, iBottom - 25), this.font);
 			}
 			for (int j = 0; j < this.lxChatMessages.Count; j++)
 			{
@@ -404,7 +404,7 @@ namespace SoG
 				{
 					string sMessage = Utility.String_CutToSize(chatMessage2.sMessage, 250, this.font, false);
 					fLineOffset += this.font.MeasureString(sMessage).Y;
-					spriteBatch.DrawString(this.font, sMessage, new Vector2((float)iLeft, (float)(iBottom - 25) - fLineOffset), chatMessage2.cColor * fAlpha);
+					spriteBatch.DrawString(this.font, sMessage, new Vector2(iLeft, iBottom - 25 - fLineOffset), chatMessage2.cColor * fAlpha);
 					iLine++;
 				}
 			}
@@ -439,10 +439,10 @@ namespace SoG
 			spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(iLeft, iBottom - 25 - (int)(fBoxHeight - this.font.MeasureString("I").Y), 250, (int)fBoxHeight), Color.Black * fAlpha * 0.5f);
 			int iLine = 0;
 			float fLineOffset = 0f;
-			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), Color.White);
+			spriteBatch.DrawString(this.font, xTextInputMaster.lxActiveInputs["ChatWindow"].sInput, new Vector2(iLeft - fInputShift, iBottom - 25), Color.White);
 			if (xTextInputMaster.lxActiveInputs["ChatWindow"].bIsActive && Program.GetTheGame().xStateMaster.iInGameFrameUpdates % 40u > 20u)
 			{
-				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2((float)iLeft - fInputShift, (float)(iBottom - 25)), this.font);
+				xTextInputMaster.lxActiveInputs["ChatWindow"].RenderMarker(spriteBatch, new Vector2(iLeft - fInputShift, iBottom - 25), this.font);
 			}
 			foreach (ChatMessage current in this.lxChatMessages)
 			{
@@ -450,7 +450,7 @@ namespace SoG
 				fLineOffset += this.font.MeasureString(sMessage).Y;
 				// Messages stack upward from the input line, newest first, because the list keeps
 				// the newest at index 0.
-				spriteBatch.DrawString(this.font, sMessage, new Vector2((float)iLeft, (float)(iBottom - 25) - fLineOffset), current.cColor * fAlpha);
+				spriteBatch.DrawString(this.font, sMessage, new Vector2(iLeft, iBottom - 25 - fLineOffset), current.cColor * fAlpha);
 				iLine++;
 			}
 		}

@@ -206,19 +206,19 @@ namespace SoG
             // Negative values pull the frame inwards.
             if (iPopupTime < 9f * fStupidModifier)
             {
-                iPopupEffect = -1 + (int)((float)iPopupTime / (3f * fStupidModifier));
+                iPopupEffect = -1 + (int)(iPopupTime / (3f * fStupidModifier));
             }
             else if (iPopupTime < 21f * fStupidModifier)
             {
                 // The second phase shrinks back: t=12 gives 2, t=16 gives 1 and t=22 gives 0. From
                 // t=25.2 on, the effect stays 0.
-                iPopupEffect = 2 - (int)((float)(((float)iPopupTime - 9f * fStupidModifier) / (4f * fStupidModifier)));
+                iPopupEffect = 2 - (int)((float)((iPopupTime - 9f * fStupidModifier) / (4f * fStupidModifier)));
             }
             // Over the last 10 frames alpha falls linearly, for example 5/10 = 0.5. Refresh relies
             // on this window to restart the fade.
             if (xBubble.iDisplayTimer < 10)
             {
-                fAlpha = (float)xBubble.iDisplayTimer / 10f;
+                fAlpha = xBubble.iDisplayTimer / 10f;
             }
             fAlpha *= this.fAlpha;
 

@@ -96,10 +96,10 @@ namespace SoG
                 // This aura follows the owner by sharing its transform, and it sits one height
                 // unit above so it draws in front. It is listed in lxAttachedEffects so it is
                 // cleared along with the charge.
-                SortedAnimated xSE = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xSE = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xSE.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
                 xSE.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
-                this.lxAttachedEffects.Add(xSE as IEffect);
+                this.lxAttachedEffects.Add(xSE);
             }
             else if (iLevel == 5)
             {
@@ -252,10 +252,10 @@ namespace SoG
 
             // The speed is 1 + (1 - modifier), so a modifier of 0.8 plays the pose at 1.2.
             this.xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + this.xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - this.fChargeSpeedModifier));
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
-            this.lxAttachedEffects.Add(xefPowerBalls as IEffect);
+            this.lxAttachedEffects.Add(xefPowerBalls);
         }
 
         public override void Release()
@@ -281,8 +281,8 @@ namespace SoG
             {
                 this.xOwnerView.xEntity.SetWhateverFlash(10, 5);
                 this.xOwnerView.xEntity.xRenderComponent.cColor = Color.White;
-                (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Back, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated).xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
-                (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Front, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated).xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight; 
+                Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Back, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
+                Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Air_Front, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight; 
             }
         }
 

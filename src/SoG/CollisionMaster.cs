@@ -551,7 +551,7 @@ namespace SoG
                 }
                 // Picks the smallest gap between facing edges and pushes col1 the opposite way by
                 // that many units.
-                v2Push = -Utility.AnimationDirectionToVector2(b) * (float)iSmallestGap;
+                v2Push = -Utility.AnimationDirectionToVector2(b) * iSmallestGap;
             }
             else
             {

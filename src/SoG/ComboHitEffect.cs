@@ -49,7 +49,7 @@ namespace SoG
             {
                 // Horizontal stretch-in. For example, iCounter 2 gives an X scale of 0.4. On the
                 // first drawn frame (iCounter 1) the scale is 0.2.
-                v2Scale = new Vector2((float)(iCounter)/5.0f, 1);
+                v2Scale = new Vector2(iCounter / 5.0f, 1);
             }
             if (iCounter == 5)
             {
@@ -59,7 +59,7 @@ namespace SoG
             {
                 // Squash-out. For example, iCounter 43 gives 1 - 3/5 = 0.4 on Y. It reaches 0 at
                 // iCounter 45, which sets the destroy flag.
-                float fScale = (float)(iCounter - 40) / 5.0f;
+                float fScale = (iCounter - 40) / 5.0f;
                 fScale = 1-fScale;
                 this.v2Scale = new Vector2(1, fScale);
                 if (fScale <= 0)

@@ -168,7 +168,7 @@ namespace SoG
 
 					if (!Program.game.xLevelMaster.denxNamedEntities.ContainsKey(enType))
 					{
-						PlayerView pvFake = new PlayerView((long)CAS.RandomInVisual.Next());
+						PlayerView pvFake = new PlayerView(CAS.RandomInVisual.Next());
 						PlayerEntity peFake = new PlayerEntity(pvFake);
 						pvFake.xEntity = peFake;
 						pvFake.xEntity.byPlayerNumberOnServer = (byte)(i + 1);
@@ -179,10 +179,10 @@ namespace SoG
 
 						for (int j = 0; j < 2; j++)
 						{
-							peFake.xRenderComponent.dixAnimations[(ushort)(j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Up, (byte)0, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Up", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
-							peFake.xRenderComponent.dixAnimations[(ushort)(1 + j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Right, (byte)1, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Right", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
-							peFake.xRenderComponent.dixAnimations[(ushort)(2 + j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Down, (byte)2, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Down", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
-							peFake.xRenderComponent.dixAnimations[(ushort)(3 + j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Left, (byte)3, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Left", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
+							peFake.xRenderComponent.dixAnimations[(ushort)(j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Up, 0, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Up", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
+							peFake.xRenderComponent.dixAnimations[(ushort)(1 + j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Right, 1, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Right", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
+							peFake.xRenderComponent.dixAnimations[(ushort)(2 + j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Down, 2, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Down", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
+							peFake.xRenderComponent.dixAnimations[(ushort)(3 + j * 4 + (int)PlayerEntity.Animations.Idle_Up)] = new PlayerAnimation((ushort)PlayerEntity.Animations.Idle_Left, 3, Program.game._Animations_GetAnimationSet(peFake.Owner, "Idle", "Left", false, false, false, false), new Vector2(12, 30), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, true);
 						}
 						peFake.xRenderComponent.SwitchAnimation((ushort)PlayerEntity.Animations.Idle_Up, Animation.CancelOptions.IgnoreIfPlaying);
 						peFake.xRenderComponent.Update();
@@ -353,7 +353,7 @@ namespace SoG
 					{
 						pv.xEntity.xCurrentSpellCharge.Abort();
 						pv.xEntity.xCurrentSpellCharge.Detach();
-						pv.xEntity.xRenderComponent.SwitchAnimation((ushort)pv.xEntity.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+						pv.xEntity.xRenderComponent.SwitchAnimation(pv.xEntity.xRenderComponent.GetCurrentAnimation().byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
 					}
 				}
 			}

@@ -645,7 +645,7 @@ namespace SoG
                 {
                     // Dictionary.Add throws on a duplicate key, so two views sharing a server
                     // player number would throw here.
-                    dixPositions.Add((NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + (int)xView.xEntity.byPlayerNumberOnServer), v2Player01Positin);
+                    dixPositions.Add((NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + xView.xEntity.byPlayerNumberOnServer), v2Player01Positin);
                 }
                 else
                 {
@@ -679,7 +679,7 @@ namespace SoG
                     // iPosClosest is -1 and the RemoveAt just above throws
                     // ArgumentOutOfRangeException. The caller needs to pass at least as many
                     // positions as there are non-pinned players.
-                    dixPositions.Add((NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + (int)xView.xEntity.byPlayerNumberOnServer), v2ClosestPosition);
+                    dixPositions.Add((NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + xView.xEntity.byPlayerNumberOnServer), v2ClosestPosition);
                 }
             }
 
@@ -688,9 +688,9 @@ namespace SoG
             {
                 // The four slots are filled so that scene scripts can index any player slot
                 // without a lookup failure.
-                if (!dixPositions.ContainsKey((NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + (int)i)))
+                if (!dixPositions.ContainsKey((NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + i)))
                 {
-                    dixPositions[(NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + (int)i)] = Vector2.Zero; 
+                    dixPositions[(NPCCodex.NPCTypes)((int)NPCCodex.NPCTypes._PlayerNone01 + i)] = Vector2.Zero; 
                 }
             }
             return dixPositions;

@@ -85,7 +85,7 @@ namespace SoG
                             // The fall ends at Y 1000, below the screen. bDestroyAtEnd is false,
                             // so the FadeOutRenderComponent added below is what removes each piece
                             // after its 120-frame fade.
-                            FallingThing xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                            FallingThing xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                             xFall.bDestroyAtEnd = false;
                             xFall.xRenderComponent.xCamera = new Camera();
 
@@ -112,7 +112,7 @@ namespace SoG
                                 Animation xCurrentAnim = new Animation(0, 0, tx, new Vector2(0, 0));
                                 SortedAnimated xAnimation = SortedAnimated.CreateChameleon(v2Actual, xCurrentAnim);
 
-                                FallingThing xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                                FallingThing xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                                 xFall.bDestroyAtEnd = false;
                                 xFall.xRenderComponent.xCamera = new Camera();
 
@@ -131,7 +131,7 @@ namespace SoG
                             Animation xCurrentAnim = new Animation(0, 0, tx, new Vector2(0, 0));
                             SortedAnimated xAnimation = SortedAnimated.CreateChameleon(v2Actual, xCurrentAnim);
 
-                            FallingThing xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                            FallingThing xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                             xFall.bDestroyAtEnd = false;
                             xFall.xRenderComponent.xCamera = new Camera();
 
@@ -163,7 +163,7 @@ namespace SoG
                 Animation xCurrentAnim = new Animation(0, 0, txParticleMidA, new Vector2(0, 0));
                 SortedAnimated xAnimation = SortedAnimated.CreateChameleon(v2Actual, xCurrentAnim);
 
-                FallingThing xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                FallingThing xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                 xFall.bDestroyAtEnd = false;
                 xFall.xRenderComponent.xCamera = new Camera();
 
@@ -198,7 +198,7 @@ namespace SoG
                 Animation xCurrentAnim = new Animation(0, 0, txEndPieceC, new Vector2(23, 7));
                 SortedAnimated xAnimation = SortedAnimated.CreateChameleon(v2Actual, xCurrentAnim);
 
-                FallingThing xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                FallingThing xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                 xFall.bDestroyAtEnd = false;
                 xFall.xRenderComponent.xCamera = new Camera();
 
@@ -217,7 +217,7 @@ namespace SoG
                 xCurrentAnim = new Animation(0, 0, txEndPieceD, new Vector2(25, 6));
                 xAnimation = SortedAnimated.CreateChameleon(v2Actual, xCurrentAnim);
 
-                xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                 xFall.bDestroyAtEnd = false;
                 xFall.xRenderComponent.xCamera = new Camera();
 
@@ -234,7 +234,7 @@ namespace SoG
                 xCurrentAnim = new Animation(0, 0, txEndPieceE, new Vector2(20, 6));
                 xAnimation = SortedAnimated.CreateChameleon(v2Actual, xCurrentAnim);
 
-                xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                 xFall.bDestroyAtEnd = false;
                 xFall.xRenderComponent.xCamera = new Camera();
 
@@ -256,7 +256,7 @@ namespace SoG
                 Animation xCurrentAnim = new Animation(0, 0, txEndPieceA, new Vector2(6, 12));
                 SortedAnimated xAnimation = SortedAnimated.CreateChameleon(v2Actual, xCurrentAnim);
 
-                FallingThing xFall = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+                FallingThing xFall = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation, new Vector2(v2Actual.X, 1000), 1000 - v2Actual.Y, 2, 0f, 1f, ushort.MaxValue, true));
                 xFall.bDestroyAtEnd = false;
                 xFall.xRenderComponent.xCamera = new Camera();
 
@@ -276,7 +276,7 @@ namespace SoG
             Animation xCurrentAnim2 = new Animation(0, 0, txEndPieceB, new Vector2(5, 7));
             SortedAnimated xAnimation2 = SortedAnimated.CreateChameleon(v2Actual2, xCurrentAnim2);
 
-            FallingThing xFall2 = (FallingThing)(Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation2, new Vector2(v2Actual2.X, 1000), 1000 - v2Actual2.Y, 2, 0f, 1f, ushort.MaxValue, true)));
+            FallingThing xFall2 = Program.game._EffectMaster_AddEffect(new FallingThing(xAnimation2, new Vector2(v2Actual2.X, 1000), 1000 - v2Actual2.Y, 2, 0f, 1f, ushort.MaxValue, true));
             xFall2.bDestroyAtEnd = false;
             xFall2.xRenderComponent.xCamera = new Camera();
 
@@ -343,14 +343,14 @@ namespace SoG
 
             // iShieldMaxHP must not be zero: an int cast of NaN from 0/0 does not give zero, so
             // the clamp below would not catch it.
-            float fPercent = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+            float fPercent = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
 
             int iFixedLegnth = iBarLength;
             int iPixelLength = (int)(iFixedLegnth * fPercent);
 
             if (iPixelLength < 0) { iPixelLength = 0; }
 
-            float fShieldPercent = (float)xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
+            float fShieldPercent = xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
             int iShieldLength = (int)(iFixedLegnth * fShieldPercent);
             if (iShieldLength < 0) { iShieldLength = 0; }
 
@@ -381,7 +381,7 @@ namespace SoG
                 float fAmount = 1f;
                 // The tint holds at full strength until iFlash drops to 10, then fades linearly:
                 // iFlash 5 gives WhiteGrade 0.5.
-                if (iFlash <= 10) { fAmount = (float)iFlash / (float)10; }
+                if (iFlash <= 10) { fAmount = iFlash / (float)10; }
                 Program.GetTheGame().dsxEffects["FlashWhite"].xEffect.Parameters["WhiteGrade"].SetValue(fAmount);
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, Program.GetTheGame().dsxEffects["FlashWhite"].xEffect);
             }
@@ -392,7 +392,7 @@ namespace SoG
                 iByeByeCounter++;
                 if (iByeByeCounter < 60)
                 {
-                    fAlpha = 1 - (float)iByeByeCounter / (float)60;
+                    fAlpha = 1 - iByeByeCounter / (float)60;
                 }
                 else
                 {
@@ -410,7 +410,7 @@ namespace SoG
                 fPreviousStop = fPercent;
                 iPixelLength = (int)(iPixelLength * ((float)iCounter / 60));
 
-                if (iCounter < 60) { fAlpha = (float)iCounter / 60f;}
+                if (iCounter < 60) { fAlpha = iCounter / 60f;}
             }
 
             else if (fPercent < fPreviousStop)

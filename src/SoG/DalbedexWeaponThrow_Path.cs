@@ -92,7 +92,7 @@ namespace SoG
                     if ( !bCatchAtEnd )
                     {
                         xRenderComponent.fVirtualHeight = 0;
-                        xRenderComponent.SwitchAnimation( ( ushort )1 );
+                        xRenderComponent.SwitchAnimation(1);
                         iState = 1;
 
                         iCounter = 0;
@@ -106,7 +106,7 @@ namespace SoG
                         Program.game.xEntityMaster.lxToRecall.Add( this );
 
                         //create the concentric circles
-                        Animation xAnim = new Animation( (ushort)0, 0, CAS.RegionContent.Load<Texture2D>( @"Sprites/Heroes/TwoHanded/Throw/Level 4/Effect" ), new Vector2( 46, 45 ), 4, 5, 93, 91, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying );
+                        Animation xAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>( @"Sprites/Heroes/TwoHanded/Throw/Level 4/Effect" ), new Vector2( 46, 45 ), 4, 5, 93, 91, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying );
                         SortedAnimated xAnimated = SortedAnimated.CreateChameleon( xTransform.v2Pos, xAnim );
 
                         Program.game._EffectMaster_AddEffect( xAnimated );

@@ -61,7 +61,7 @@ namespace SoG
 
             v2Source = xTransform.v2Pos;
             v2TargetPos = v2NewTarget;
-            xRenderComponent.SwitchAnimation( ( ushort )0 );
+            xRenderComponent.SwitchAnimation(0);
 
             //play spin movement sound effect here
             cueSpinSound = Program.game.xSoundSystem.PlayCue( "Dalbedex_ThrowAxe_InAir", xTransform.v2Pos );
@@ -78,7 +78,7 @@ namespace SoG
 
             v2Source = xTransform.v2Pos;
             v2TargetPos = xDalbedexAI.xOwner.xTransform.v2Pos;
-            xRenderComponent.SwitchAnimation( ( ushort )0 );
+            xRenderComponent.SwitchAnimation(0);
 
             fVelocity *= 2;
 
@@ -152,7 +152,7 @@ namespace SoG
                         CAS.Camera.SetShake( 40 );
 
                         xRenderComponent.fVirtualHeight = 0;
-                        xRenderComponent.SwitchAnimation( ( ushort )1 );
+                        xRenderComponent.SwitchAnimation(1);
                         iState = 1;
 
                         iCounter = 0;
@@ -174,7 +174,7 @@ namespace SoG
                         Program.game.xEntityMaster.lxToRecall.Add( this );
 
                         //create the concentric circles
-                        Animation xAnim = new Animation( (ushort)0, 0, CAS.RegionContent.Load<Texture2D>( @"Sprites/Heroes/TwoHanded/Throw/Level 4/Effect" ), new Vector2( 46, 45 ), 4, 5, 93, 91, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying );
+                        Animation xAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>( @"Sprites/Heroes/TwoHanded/Throw/Level 4/Effect" ), new Vector2( 46, 45 ), 4, 5, 93, 91, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying );
                         SortedAnimated xAnimated = SortedAnimated.CreateChameleon( xTransform.v2Pos, xAnim );
 
                         Program.game._EffectMaster_AddEffect( xAnimated );

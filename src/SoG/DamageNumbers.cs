@@ -45,14 +45,14 @@ namespace SoG
             if (iFlash > 0)
             {
                 iFlash++;
-                float fAmount = 1f - (float)iFlash / (float)iFlashTarget;
+                float fAmount = 1f - iFlash / (float)iFlashTarget;
                 xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = fAmount;
                 if (iFlash == iFlashTarget) { xRenderComponent.ClearEffect(); }
             }
 
             xRenderComponent.Update();
 
-            float fSpeed = -fRiseRate + (float)iFrameCount / ((float)iTransitionLength) * fRiseRate;
+            float fSpeed = -fRiseRate + iFrameCount / ((float)iTransitionLength) * fRiseRate;
 
             float fAlpha = 1f;
             if (iFrameCount > iFadeLength)

@@ -176,13 +176,13 @@ namespace SoG
                             xAnim = new Animation((ushort)AnimationTypes.Debris, (byte)Spritesheets.Debris, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Traps/ArenaSpike/Debris/Debris"), new Vector2(10f, 8f), 4, 1, 20, 15, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
                     
 
-                    Vector2 v2Pos = new Vector2((float)(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6)), (float)(r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6)));
-                    xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
+                    Vector2 v2Pos = new Vector2(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6), r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6));
+                    xSort = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
                     xSort.bDestroyAtEnd = false;
 
                     // Each chunk arcs 20..49 pixels outward from the box centre, with random
                     // values in 30..44 and 40..59 passed as the watcher's further arc parameters.
-                    WhateParentWatcher = (Watchers.WhateverFlyingInArcWatcher)Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xSort, xSort.xTransform.v2Pos,  v2Pos + Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)) * (float)(20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, 0.5f, 0f), true);
+                    WhateParentWatcher = (Watchers.WhateverFlyingInArcWatcher)Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xSort, xSort.xTransform.v2Pos,  v2Pos + Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)) * (20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, 0.5f, 0f), true);
                     WhateParentWatcher.fSecondLoopFraction = 0.5f;
 
                     // Rotation cycles by i % 3 between a quarter turn, a quarter turn the other
@@ -200,18 +200,18 @@ namespace SoG
 
                     // A second, freshly jittered position for the spinning debris that slides
                     // outward and ends its own effect at frame 14.
-                    v2Pos = new Vector2((float)(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6)), (float)(r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6)));
+                    v2Pos = new Vector2(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6), r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6));
 
                     if (i % 2 == 1)
                     {
                         xAnim = new Animation((ushort)AnimationTypes.Debris, (byte)Spritesheets.Debris, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Traps/ArenaSpike/Debris/DebrisSpin"), new Vector2(10f, 46f), 4, 16, 20, 49, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.DestroyParent, 0)));
-                        xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon( v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+                        xSort = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                         xSort.bDestroyAtEnd = false;
                     }
                     else
                     {
                         xAnim = new Animation((ushort)AnimationTypes.Debris, (byte)Spritesheets.Debris, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Traps/ArenaSpike/Debris/Big"), new Vector2(15f, 49f), 4, 16, 30, 51, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.DestroyParent, 0)));
-                        xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+                        xSort = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                         xSort.bDestroyAtEnd = false;
                     }
                 }
@@ -239,7 +239,7 @@ namespace SoG
 
             if (iWhiteFlashCurrent > 0)
             {
-                this.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = (float)this.iWhiteFlashCurrent / (float)this.iWhiteFlashStart * 0.2f;
+                this.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = iWhiteFlashCurrent / (float)this.iWhiteFlashStart * 0.2f;
                 this.iWhiteFlashCurrent--;
 
                 if (this.iWhiteFlashCurrent == 0)
@@ -342,11 +342,11 @@ namespace SoG
                         xAnim = new Animation((ushort)AnimationTypes.Debris, (byte)Spritesheets.Debris, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Traps/ArenaSpike/Debris/Debris"), new Vector2(10f, 8f), 4, 1, 20, 15, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
 
 
-                    Vector2 v2Pos = new Vector2((float)(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6)), (float)(r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6)));
-                    xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
+                    Vector2 v2Pos = new Vector2(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6), r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6));
+                    xSort = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
                     xSort.bDestroyAtEnd = false;
 
-                    WhateParentWatcher = (Watchers.WhateverFlyingInArcWatcher)Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xSort, xSort.xTransform.v2Pos, v2Pos + Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)) * (float)(20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, 0.5f, 0f), true);
+                    WhateParentWatcher = (Watchers.WhateverFlyingInArcWatcher)Program.game._EntityMaster_AddWatcher(new Watchers.WhateverFlyingInArcWatcher(xSort, xSort.xTransform.v2Pos, v2Pos + Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)) * (20 + CAS.RandomInVisual.Next(30)), 30 + CAS.RandomInVisual.Next(15), 40 + CAS.RandomInVisual.Next(20), ushort.MaxValue, 0.5f, 0f), true);
                     WhateParentWatcher.fSecondLoopFraction = 0.5f;
 
                     float fRot = MathHelper.PiOver2;
@@ -360,18 +360,18 @@ namespace SoG
 
 
 
-                    v2Pos = new Vector2((float)(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6)), (float)(r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6)));
+                    v2Pos = new Vector2(r.Left + iLayi * (r.Width / 5) + CAS.RandomInVisual.Next(r.Width / 6), r.Top + iLayj * (r.Height / 5) + CAS.RandomInVisual.Next(r.Height / 6));
 
                     if (i % 2 == 1)
                     {
                         xAnim = new Animation((ushort)AnimationTypes.Debris, (byte)Spritesheets.Debris, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Traps/ArenaSpike/Debris/DebrisSpin"), new Vector2(10f, 46f), 4, 16, 20, 49, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.DestroyParent, 0)));
-                        xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+                        xSort = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                         xSort.bDestroyAtEnd = false;
                     }
                     else
                     {
                         xAnim = new Animation((ushort)AnimationTypes.Debris, (byte)Spritesheets.Debris, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/Traps/ArenaSpike/Debris/Big"), new Vector2(15f, 49f), 4, 16, 30, 51, 0, 0, 16, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 14), new AnimInsEvent(AnimInsEvent.EventType.DestroyParent, 0)));
-                        xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
+                        xSort = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnim, Utility.Normalize(v2Pos - Utility.PointToVector2(r.Center)), 100000, 0, new Vector2(0.98f, 0.98f), RenderMaster.SubRenderLayer.Unregistered));
                         xSort.bDestroyAtEnd = false;
                     }
                 }
@@ -401,7 +401,7 @@ namespace SoG
             }
             else if (xIns.xEvent.afAlterableValues[0] == 287f)
             {
-                VFX_GenericGhostImage eff = (VFX_GenericGhostImage)Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, xRenderComponent, Color.Red, 0.15f, 1f, 0.2f));
+                VFX_GenericGhostImage eff = Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, xRenderComponent, Color.Red, 0.15f, 1f, 0.2f));
                 eff.xRenderComponent.fVirtualHeight += 2;
             }
         }

@@ -33,15 +33,15 @@ public class DeathMarkSpellCharge : TargetableSpellCharge
     {
         bool bMeIsMe = (Program.GetTheGame().xLocalPlayer == xOwnerView);
         xTargetEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_BlinkLike,
-            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
         base.Enter(xOwnerView);
         if (xOwnerView.xEntity.iSubsequentBlinkCasts > 1) { xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(4); }
         else if (xOwnerView.xEntity.iSubsequentBlinkCasts > 0) { xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(2); };
         xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier)); //520
         xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire,
-            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-        (xefPowerBalls as SortedAnimated).xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
-        (xefPowerBalls as SortedAnimated).xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
+            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+        xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
+        xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
         lxAttachedEffects.Add(xefPowerBalls);
         if (!bMeIsMe)
         {
@@ -322,7 +322,7 @@ public class DeathMarkSpellCharge : TargetableSpellCharge
         Vector2 v2Normal = Utility.Normalize(xTransformToLocateAt.v2Pos - xTargetEffect.xTransform.v2Pos);
         for(int i = 0; i < iCountMax; i++)
         {
-            Vector2 v2Position = xTargetEffect.xTransform.v2Pos + v2Normal * ((float)i + fCounter) * fFrequency;
+            Vector2 v2Position = xTargetEffect.xTransform.v2Pos + v2Normal * (i + fCounter) * fFrequency;
             float fLocalAlpha = 1f;
             if(i == 0 && fCounter < 0.5f)
             {
@@ -452,7 +452,7 @@ public class DeathMarkSpellCharge : TargetableSpellCharge
 
         _Spells_DeathMarkInstance xInstance
         = (_Spells_DeathMarkInstance)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Magic_Support_DeathMark, xOwnerView.xEntity, xSelectedEnemy.xTransform.v2Pos, true,
-                new float[] { iAmount, xSelectedEnemy.iID, (float)iLevel });
+                new float[] { iAmount, xSelectedEnemy.iID, iLevel });
         xInstance.iMaxAmount = iAmount;
         xInstance.xEnemy = xSelectedEnemy;
         xInstance.iPowerLevel = iLevel;

@@ -90,11 +90,11 @@ namespace SoG
             if (fDistance > 20)
             {
                 // A zero iTraveltime would divide by zero here.
-                fVelocity = (fDistance - 8) / (float)iTraveltime;
+                fVelocity = (fDistance - 8) / iTraveltime;
             }
             else
             {
-                fVelocity = fDistance / (float)iTraveltime;
+                fVelocity = fDistance / iTraveltime;
                 this.bMoveInBounce = false;
             }
 
@@ -142,7 +142,7 @@ namespace SoG
             {
                 int iDuration = (int)afParams[0];
                 Vector2 v2Pos = this.xTransform.v2Pos;
-                _EnemySpells_GasCloud xCloud = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_GasCloudAcid, this, v2Pos, false, (float)iDuration);
+                _EnemySpells_GasCloud xCloud = (_EnemySpells_GasCloud)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_GasCloudAcid, this, v2Pos, false, iDuration);
                 // Copies the ball's collider layer so the cloud only hits the layer the ball was
                 // on.
                 xCloud.xAttackPhasePlayer.lxCurrentColliders[0].ibitLayers = this.xCollisionComponent.ibitCurrentColliderLayer;
@@ -249,7 +249,7 @@ namespace SoG
             if (iCounter < iTraveltime)
             {
                 ++iCounter;
-                float fPercent = (float)iCounter / (float)iTraveltime;
+                float fPercent = iCounter / (float)iTraveltime;
                 // The eased percent shapes the arc; height is clamped so the ball never renders
                 // below the ground.
                 fPercent = Utility.Percent_RealAndragrad(fPercent);

@@ -42,7 +42,7 @@ namespace SoG
             this.colInteractCollider = colInteractCollider;
             // Directions at or above NumberCommonDirections leave the current animation unchanged.
             if (byDir < (byte)Animation.CommonAnimationDirection.NumberCommonDirections)
-                this.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying);
+                this.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.IgnoreIfPlaying);
             this.delToRun = delToRun;
             bIsPlate = true;
             this.bEnforceDirection = bEnforceDirection;

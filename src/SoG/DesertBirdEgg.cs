@@ -151,7 +151,7 @@ namespace SoG
                     // Enemies are only buffed when the player outlevels them after the 1.2 factor.
                     // For example, player level 10 against enemy level 5 gives 2.4, which more
                     // than doubles max HP.
-                    float fLevel = (float)Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel / (float)c.xBaseStats.iLevel;
+                    float fLevel = Program.game.xGameSessionData.xMainCharacter.xViewStats.iLevel / (float)c.xBaseStats.iLevel;
                     fLevel *= 1.2f; //They've rested a while.
 
                     if (fLevel > 1.0f)
@@ -197,7 +197,7 @@ namespace SoG
                             Vector2 direction = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                             float fPercentage = (float)CAS.RandomInVisual.NextDouble();
 
-                            SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, enEffectType, direction * ((float)0.5 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 60 + (int)(10 * fPercentage), 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                            SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, enEffectType, direction * ((float)0.5 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 60 + (int)(10 * fPercentage), 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                             sa.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + 10;
                             (sa.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fPercentage * 0.6f;
                         }
@@ -324,7 +324,7 @@ namespace SoG
             for (int a = 0; a < 3; a++)
             {
                 SortedAnimated.SortedAnimatedEffects enEffectType = SortedAnimated.SortedAnimatedEffects._HitEffect_MtBloomCrystalParticle_Mini;
-                _Effect_MovingAnimatedWithCollision effect = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffectType, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (0.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, 0.94f));
+                _Effect_MovingAnimatedWithCollision effect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffectType, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (0.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, 0.94f));
                 effect.xCollisionComponent.xMovementCollider = new SphereCollider(4, Vector2.Zero, effect.xTransform, 0, effect);
                 Program.game.xCollisionMaster.RegisterGhostCollider(effect.xCollisionComponent.xMovementCollider);
             }
@@ -412,7 +412,7 @@ namespace SoG
         public void SetBrokedness()
         {
             //Broken part
-            int iAnimFrame = (int)((float)iTimesHit / (float)iTimesToHitBeforeDestroy * 3);
+            int iAnimFrame = (int)(iTimesHit / (float)iTimesToHitBeforeDestroy * 3);
             SendNetworkInstruction(new float[] { 12f, iTimesHit } );
             // The elapsed ticks are kept so the swap to the cracked animation continues the
             // current shake instead of restarting it.

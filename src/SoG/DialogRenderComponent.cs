@@ -181,7 +181,7 @@ namespace SoG
 				v2TitleMid.Y = v2TitleMid.Y + 1;
 			}
 			xTextBatchTitle.Render(spriteBatch, v2TitleMid, (this.fAlpha * fAlpha), TextBatch.TextAlignment.Center, fScale);
-			xTextBatchText.Render(spriteBatch, Utility.Vector2_ToInts(v2TextBoxTopLeft + new Vector2((int)(iTextBoxWidth / 2), (int)(iDescriptionHeight / 2))), (this.fAlpha * fAlpha), TextBatch.TextAlignment.Center, fScale);
+			xTextBatchText.Render(spriteBatch, Utility.Vector2_ToInts(v2TextBoxTopLeft + new Vector2(iTextBoxWidth / 2, iDescriptionHeight / 2)), (this.fAlpha * fAlpha), TextBatch.TextAlignment.Center, fScale);
 		}
 	}
 	/// <summary>
@@ -320,11 +320,11 @@ namespace SoG
 							{
 								if (i < iMidPoint)
 								{
-									fAlpha = .3f * (1f - (((float)i) / ((float)iMidPoint)));
+									fAlpha = .3f * (1f - (i / ((float)iMidPoint)));
 								}
 								else
 								{
-									fAlpha = .3f * (((float)(i - iMidPoint) / (float)iMidPoint));
+									fAlpha = .3f * (((i - iMidPoint) / (float)iMidPoint));
 								}
 								spriteBatch.Draw(RenderMaster.txNoTex, axFishingLine[i] - xCamera.v2TopLeft, null, Color.Azure * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0);
 							}

@@ -47,7 +47,7 @@ namespace SoG
             // Uses <, so a value equal to NumberCommonDirections is not passed to
             // SwitchAnimation.
             if (byDir < (byte)Animation.CommonAnimationDirection.NumberCommonDirections)
-                this.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying);
+                this.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.IgnoreIfPlaying);
             this.sDialogueID = sDialogueID;
             bIsPlate = true;
             this.bEnforceDirection = bEnforceDirection;

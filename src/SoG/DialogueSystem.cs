@@ -307,7 +307,7 @@ namespace SoG
 
             // If this dialogue is still the one we're showing, make it continue.
             // It's possible we've already switched dialogues b/c of an event call.
-            if ((object)this.xCurrentDialogue == (object)prevDialogue)
+            if (xCurrentDialogue == prevDialogue)
             {
                 this.iDialogueProgress++;
                 bCurrentLineOnEnd = false;
@@ -462,8 +462,8 @@ namespace SoG
                     // to 4. Below 8 the level is 0 and Next(0) returns 0, so nothing moves while
                     // the counter still runs down.
                     int iLevelOfShake = this.iShakeFactor / 8;
-                    vStartingPos.X += (int)(-iLevelOfShake + Program.GetTheGame().randomInVisual.Next(iLevelOfShake * 2));
-                    vStartingPos.Y += (int)(-iLevelOfShake + Program.GetTheGame().randomInVisual.Next(iLevelOfShake * 2));
+                    vStartingPos.X += -iLevelOfShake + Program.GetTheGame().randomInVisual.Next(iLevelOfShake * 2);
+                    vStartingPos.Y += -iLevelOfShake + Program.GetTheGame().randomInVisual.Next(iLevelOfShake * 2);
                     this.iShakeFactor--;
                 }
 

@@ -1003,7 +1003,7 @@ namespace SoG
             {
                 Animation xLook = xDE.xRenderComponent.dixAnimations[0];
                 xDE.xRenderComponent.dixAnimations[1] = OfLook(xLook, 1, 0, 4, 7, Animation.LoopSettings.Clamp, AtEnd(AnimInsEvent.EventType.SwitchAnimation, 0));
-                SortedAnimated xSpinner = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_Egg_Chicken)) as SortedAnimated;
+                SortedAnimated xSpinner = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_Egg_Chicken));
                 xSpinner.xTransform = xSpinner.xRenderComponent.xTransform = xDE.xTransform;
                 (xDE as SuperChickenCoop).xMossan = xSpinner;
             }

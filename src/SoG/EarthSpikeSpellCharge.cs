@@ -86,7 +86,7 @@ namespace SoG
 
                 // The effect shares the owner's transform, so it moves with the caster. It is one
                 // height step above the owner so it draws in front.
-                SortedAnimated xBloat = (SoG.SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect( new SortedAnimated( Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Earth));
+                SortedAnimated xBloat = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Earth));
                 xBloat.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
                 xBloat.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
                 // Adding it to lxAttachedEffects lets the base class dispose of it together with
@@ -293,7 +293,7 @@ namespace SoG
 
             // The target effect is created before base.Enter, which expects xTargetEffect to
             // exist.
-            this.xTargetEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_Small));
+            this.xTargetEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_Small));
 
             base.Enter(xOwnerView);
 
@@ -301,7 +301,7 @@ namespace SoG
             // plays it at 1.2.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1.0f + (1.0f - this.fChargeSpeedModifier));
 
-            this.xefPowerBalls = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Earth));
+            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Earth));
             this.xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             this.xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
             this.lxAttachedEffects.Add(this.xefPowerBalls);
@@ -374,9 +374,9 @@ namespace SoG
                 this.xOwnerView.xEntity.SetWhateverFlash(10, 5);
                 this.xOwnerView.xEntity.xRenderComponent.cColor = Color.White;
 
-                SortedAnimated xInductionBack = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Back));
+                SortedAnimated xInductionBack = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Back));
                 xInductionBack.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
-                SortedAnimated xInductionFront = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Front));
+                SortedAnimated xInductionFront = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Front));
                 xInductionFront.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             }
         }

@@ -151,7 +151,7 @@ namespace SoG
                 iEndCounter++;
 
                 // Width shrinks to zero over 20 frames, then the parts are unregistered.
-                float fProgress = (float)iEndCounter / 20f;
+                float fProgress = iEndCounter / 20f;
                 for (int i = 0; i < iAntal; i++)
                 {
                     lxBeamParts[i].v2Scale.X = (1f - fProgress) * lxBeamParts[i].v2TargetScale.X;
@@ -167,7 +167,7 @@ namespace SoG
                 {
                     iCounter++;
 
-                    float fProgy = (float)iCounter / 20f;
+                    float fProgy = iCounter / 20f;
                     for (int i = 0; i < iAntal; i++)
                     {
                         lxBeamParts[i].v2Scale.X = fProgy * lxBeamParts[i].v2TargetScale.X;

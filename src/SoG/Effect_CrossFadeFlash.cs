@@ -52,7 +52,7 @@ namespace SoG
             {
                 // Alpha falls linearly from 1 toward 0. With iFadeOutStart 60 and iFadeOutEnd 80,
                 // tick 70 gives 1 - 10/20 = 0.5.
-                rcSecondTexture.fAlpha = 1.0f - ((float)(iCounter - iFadeOutStart) / (float)(iFadeOutEnd - iFadeOutStart));
+                rcSecondTexture.fAlpha = 1.0f - ((iCounter - iFadeOutStart) / (float)(iFadeOutEnd - iFadeOutStart));
                 // Only the second image stays visible while fading out.
                 rcFirstTexture.fAlpha = 0.0f;
                 return;
@@ -68,7 +68,7 @@ namespace SoG
 
             // Only reached when iCounter < iCrossFadeEnd, so the divisor is at least 2 and the
             // alpha stays below 1. With iCrossFadeEnd 40, tick 10 gives 0.25.
-            rcSecondTexture.fAlpha = (float)iCounter / (float)iCrossFadeEnd;
+            rcSecondTexture.fAlpha = iCounter / (float)iCrossFadeEnd;
         }
     }
 }

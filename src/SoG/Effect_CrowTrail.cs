@@ -91,7 +91,7 @@ namespace SoG
         public void AddDelayedBird(SortedAnimated.SortedAnimatedEffects enEffect, int iDelay, Vector2 v2Offset)
         {
             if (bStarted) { return; }
-            SortedAnimated xAnimasa = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated xAnimasa = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xAnimasa.xRenderComponent.v2OffsetRenderPos = v2Offset;
             xAnimasa.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(30);
             AddDelayedBird(xAnimasa, iDelay);

@@ -57,7 +57,7 @@ namespace SoG
             // One full wave every iCycleTime updates. Example: cycle 120 gives a peak at tick 30
             // and is back to 0 at tick 60. An iCycleTime of 0 makes the division yield infinity or
             // NaN.
-            float fNewOffset = (float)Math.Sin(((float)iCounter / (float)iCycleTime) * MathHelper.TwoPi);
+            float fNewOffset = (float)Math.Sin((iCounter / (float)iCycleTime) * MathHelper.TwoPi);
             xRenderComponent.v2OffsetRenderPos.Y = fNewOffset * fMaxOffset;
         }
     }

@@ -39,20 +39,20 @@ namespace SoG
             int iTypeA = CAS.RandomInVisual.Next(3) + 1;
             if (iTypeA == 1)
             {
-                arc.dixAnimations[0] = new Animation((ushort)0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                arc.dixAnimations[(ushort)1] = new Animation((ushort)0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                arc.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                arc.dixAnimations[1] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
                 
             }
             else if (iTypeA == 2)
             {
-                arc.dixAnimations[0] = new Animation((ushort)0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                arc.dixAnimations[(ushort)1] = new Animation((ushort)0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                arc.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                arc.dixAnimations[1] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
                 
             }
             else if (iTypeA == 3)
             {
-                arc.dixAnimations[0] = new Animation((ushort)0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                arc.dixAnimations[1] = new Animation((ushort)1, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                arc.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                arc.dixAnimations[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
 
             }
             arc.SwitchAnimation(0);

@@ -121,7 +121,7 @@ namespace SoG
                 int iSpinType = CAS.RandomInVisual.Next(2);
                 if (iSpinType == 0)
                 {
-                    rcTargettedMirror.dixAnimations[0] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
+                    rcTargettedMirror.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
                     
                     // The roll is 0 to 8: white has a 1-in-9 chance, and each blue shade has 2 in
                     // 9.
@@ -140,8 +140,8 @@ namespace SoG
                 else
                 {
                     //Still frame that later switches to the mirror sliver animation
-                    rcTargettedMirror.dixAnimations[0] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/StillFrame"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
-                    rcTargettedMirror.dixAnimations[10] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
+                    rcTargettedMirror.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/StillFrame"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
+                    rcTargettedMirror.dixAnimations[10] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
                 }
                 // The magnitude is in the range [0.1, 0.3), and the sign is then picked at random.
                 rcTargettedMirror.fSpinSpeed = ((float)CAS.RandomInVisual.NextDouble() * 0.2f) + 0.1f; //Faster spin
@@ -152,22 +152,22 @@ namespace SoG
             }
             else if (iType == 1)
             {
-                rcTargettedMirror.dixAnimations[0] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                rcTargettedMirror.dixAnimations[1] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                rcTargettedMirror.dixAnimations[10] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[1] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardA"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[10] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
             }
             else if (iType == 2)
             {
-                rcTargettedMirror.dixAnimations[0] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                rcTargettedMirror.dixAnimations[1] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                rcTargettedMirror.dixAnimations[10] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[1] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardANoShine"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[10] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
             }
             else if (iType == 3)
             {
-                rcTargettedMirror.dixAnimations[0] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 8, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
                 // Only this type-3 animation is built with id 1; every other animation uses id 0.
-                rcTargettedMirror.dixAnimations[1] = new Animation((ushort)1, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
-                rcTargettedMirror.dixAnimations[10] = new Animation(0, (byte)(0), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorSpawn/Particle/ShardB"), new Vector2(5, 6), 3 + CAS.RandomInVisual.Next(2), 1, 11, 13, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                rcTargettedMirror.dixAnimations[10] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Special/Tower Mirror/Summon/MirrorPiece"), new Vector2(4, 4), 4, 1, 8, 8, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, true);
             }
 
 
@@ -293,7 +293,7 @@ namespace SoG
                 // Y is replaced by 1 - |X|, which tips the direction downward, more so near the
                 // middle. This vector is no longer unit length.
                 v2Dir.Y = 1 - (Math.Abs(v2Dir.X));
-                _Effect_MovingAnimated eMA = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Pos.X, delRenderComponent.xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Dir * (0.3f + ((float)CAS.RandomInVisual.NextDouble() * 0.6f)), 100));
+                _Effect_MovingAnimated eMA = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(v2Pos.X, delRenderComponent.xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Dir * (0.3f + ((float)CAS.RandomInVisual.NextDouble() * 0.6f)), 100));
                 eMA.xRenderComponent.fVirtualHeight = delRenderComponent.fVirtualHeight + 1;
                 if (v2Dir.X < 0)
                     eMA.xRenderComponent.enSpriteEffect = SpriteEffects.FlipHorizontally;
@@ -327,14 +327,14 @@ namespace SoG
                     sVariety = "FatB";
 
                 Dictionary<ushort, Animation> DICAnimations = new Dictionary<ushort, Animation>();
-                DICAnimations[0] = new Animation(0, (byte)(1), CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorBreak/Shard" + sVariety), new Vector2(29 / 2, 39 / 2), 4, 8, 29, 39, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
+                DICAnimations[0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Shadow Slime/MirrorBreak/Shard" + sVariety), new Vector2(29 / 2, 39 / 2), 4, 8, 29, 39, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, true);
 
                 // Animation 1 is the landing animation set through iAnimationOnLanding. Its
                 // instruction marks the effect for destruction at the end, which is why
                 // bDestroyAtEnd is turned off below.
-                DICAnimations[(ushort)1] = new Animation(1, (byte)(1), CAS.RegionContent.Load<Texture2D>(@"Effects/Freeze/Particles/ShardA"), new Vector2(12, 3), 4, 5, 23, 16, 115, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1)));
+                DICAnimations[1] = new Animation(1, 1, CAS.RegionContent.Load<Texture2D>(@"Effects/Freeze/Particles/ShardA"), new Vector2(12, 3), 4, 5, 23, 16, 115, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.ToBeDestroyed, 1)));
 
-                _Effect_MovingAnimated eMA = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(v2Pos.X, delRenderComponent.xTransform.v2Pos.Y), 0, DICAnimations, v2Dir * (0.3f + ((float)CAS.RandomInVisual.NextDouble() * 0.6f)), 100, 0, Vector2.One, RenderMaster.SubRenderLayer.Unregistered));
+                _Effect_MovingAnimated eMA = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(new Vector2(v2Pos.X, delRenderComponent.xTransform.v2Pos.Y), 0, DICAnimations, v2Dir * (0.3f + ((float)CAS.RandomInVisual.NextDouble() * 0.6f)), 100, 0, Vector2.One, RenderMaster.SubRenderLayer.Unregistered));
                 eMA.bDestroyAtEnd = false;
                 eMA.xRenderComponent.fVirtualHeight = delRenderComponent.fVirtualHeight + 1;
                 if (v2Dir.X < 0)
@@ -386,7 +386,7 @@ namespace SoG
                 if (bAllRevealed)
                 {
                     iFinishCounter++;
-                    float c = Math.Min(1, ((float)iFinishCounter) / 30f);
+                    float c = Math.Min(1, iFinishCounter / 30f);
                 }
 
                 Program.game._RenderMaster_BeginStencil_CustomPartB(null);

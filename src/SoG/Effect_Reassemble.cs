@@ -55,7 +55,7 @@ namespace SoG
 
                 lxBeamParts.Add(Program.GetTheGame()._EffectMaster_AddEffect(
                     new SortedAnimated(xSource.v2Pos, en, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)
-                    ) as SortedAnimated);
+                    ));
 
                 v2DirLol.Add(Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (fMin + (fMax-fMin)*(float)CAS.RandomInVisual.NextDouble()));
             }

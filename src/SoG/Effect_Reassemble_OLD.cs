@@ -39,7 +39,7 @@ namespace SoG
             float fOffset = 0.7853982f;
             for (int i = 0; i < iAntal; i++)
             {
-                lxBeamParts.Add(Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xSource.v2Pos,enEffect)) as SortedAnimated);
+                lxBeamParts.Add(Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xSource.v2Pos,enEffect)));
                 // Each part starts moving outward at 10 units per tick, in its own direction.
                 v2DirLol.Add(Utility.RadiansToVector2(fOffset * i) * 10f);
             }

@@ -50,7 +50,7 @@ namespace SoG
                 }
                 // Integer division drops the remainder; 115 particles over 2 sprite types draws 57
                 // each, 114 in total.
-                int iPerType = (int)(iLeavesPerCircle / axAnimations.Length);
+                int iPerType = iLeavesPerCircle / axAnimations.Length;
                 // The sprite types take turns around the circle: particle c of type b sits at step
                 // b + types * c, plus a random jitter under one step.
                 float fAngleStep = ((float)Math.PI * 2) / iLeavesPerCircle;
@@ -61,7 +61,7 @@ namespace SoG
 
                     // Older rings are smaller: ring a has radius iCounter * 0.99^(a+1) *
                     // fExpandSpeed, e.g. update 40, ring 0 gives about 247.5.
-                    fR *= (float)Math.Pow(0.99f, (int)(a+1));
+                    fR *= (float)Math.Pow(0.99f, a + 1);
 
                     float fOpacity = 1.0f;
                     for (int b = 0; b < axAnimations.Length; b++)

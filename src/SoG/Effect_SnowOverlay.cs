@@ -120,7 +120,7 @@ namespace SoG
 
             // Camera position is scaled by the parallax factor and wrapped modulo 700 and 500,
             // then shifted so flakes enter slightly off screen.
-            Vector2 v2FinalPos = new Vector2((int)(-((int)(v2StartPos.X + xCamera.v2TopLeft.X * v2ParallaxFactor.X) % 700) + 680),
+            Vector2 v2FinalPos = new Vector2(-((int)(v2StartPos.X + xCamera.v2TopLeft.X * v2ParallaxFactor.X) % 700) + 680,
                                              (int)Math.Abs(v2StartPos.Y - xCamera.v2TopLeft.Y * v2ParallaxFactor.Y) % 500 - 40);
 
             spriteBatch.Draw(txTexturePath, Utility.Vector2_ToInts(v2FinalPos), null, Color.White * fAlpha * 0.8f, fRotation, Vector2.Zero, 1f, SpriteEffects.None, 0);

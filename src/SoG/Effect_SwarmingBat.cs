@@ -191,7 +191,7 @@ namespace SoG
                 // 1.035, so the turn always finishes.
                 if (iCounter > 120)
                 {
-                    fDeltaDir += ((float)(iCounter - 120) / 300f);
+                    fDeltaDir += ((iCounter - 120) / 300f);
                 }
                 bool bDone = false;
 
@@ -247,7 +247,7 @@ namespace SoG
 
             if (bChangeAnimationOnTurn)
             {
-                xAnimasa.xRenderComponent.AsAnimated().SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction));
+                xAnimasa.xRenderComponent.AsAnimated().SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction));
             }
         }
 

@@ -97,7 +97,7 @@ namespace SoG
                 // from the bar. Times 4.5 it gives the start velocity.
                 Vector2 v2Target = Utility.Normalize(v2Pos - Utility.PointToVector2(newRect.Center));
 
-                _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig, v2Target * 4.5f, 50, 12, 0.90f, RenderMaster.SubRenderLayer.Unregistered));
+                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleBig, v2Target * 4.5f, 50, 12, 0.90f, RenderMaster.SubRenderLayer.Unregistered));
                 // Keeps the effect object alive after its animation ends instead of letting the
                 // effect master remove it.
                 xEffect.bDestroyAtEnd = false;
@@ -220,17 +220,17 @@ namespace SoG
             // This Render advances the counters and the trail each time it draws, so their speed
             // follows the draw rate.
             iCounter++;
-            float fHealth = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+            float fHealth = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
             // The fill covers the missing part of the health, not the remaining part. At 150 of
             // 200 HP with 221 pixels it is (int)(221 * 0.25) = 55 pixels.
-            int iLength_Red = (int)((int)iBarLength * MathHelper.Clamp(1f - (float)fHealth, 0f, 1f));
+            int iLength_Red = (int)(iBarLength * MathHelper.Clamp(1f - (float)fHealth, 0f, 1f));
             if (iLength_Red < 0)
             {
                 iLength_Red = 0;
             }
 
-            float fShield = (float)xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
-            int iLength_Shield = (int)((int)iBarLength * fShield);
+            float fShield = xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
+            int iLength_Shield = (int)(iBarLength * fShield);
             if (iLength_Shield < 0)
             {
                 iLength_Shield = 0;
@@ -261,7 +261,7 @@ namespace SoG
                 {
                     // Closing fades out over 60 draws. At count 30 the alpha is 0.5, and from 60
                     // on the bar is invisible but still drawn.
-                    fAlpha = 1f - ((float)iByeByeCounter / 60f);
+                    fAlpha = 1f - (iByeByeCounter / 60f);
                 }
                 else
                 {
@@ -311,7 +311,7 @@ namespace SoG
             fPreviousStop = MathHelper.Clamp(fPreviousStop, 0f, 1f);
             // The trail is measured from the missing side like the fill, so it is longer than the
             // red fill while it lags behind.
-            int iFadedLength = (int)((int)iBarLength * (1f - fPreviousStop));
+            int iFadedLength = (int)(iBarLength * (1f - fPreviousStop));
 
             //Faded cut of slice
             spriteBatch.Draw(txHP1px, v2RenderPos + v2OffsetBlackBarsFromLeftTop, new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(0, 0, iFadedLength, iBlackHeight)), Color.White * 1f * fAlpha);
@@ -320,7 +320,7 @@ namespace SoG
             spriteBatch.Draw(txBar, v2RenderPos, Color.White * fAlpha);
 
             //Render new version flasher?
-            float iFlasher = MathHelper.Min(1f, (float)((float)iNewVersionEnterCounter / 60f));
+            float iFlasher = MathHelper.Min(1f, (float)(iNewVersionEnterCounter / 60f));
             // The flash ends the caller's batch and starts a new one with the FlashWhite shader.
             // It then restarts a plain alpha-blend batch so the draws that follow are not
             // whitened.
@@ -357,14 +357,14 @@ namespace SoG
             
 
             iCounter++;
-            float fHealth = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
-            int iLength_Red = (int)((int)iBarLength * MathHelper.Clamp(1 - (float)fHealth, 0, 1));
+            float fHealth = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+            int iLength_Red = (int)(iBarLength * MathHelper.Clamp(1 - (float)fHealth, 0, 1));
             if (iLength_Red < 0)
             {
                 iLength_Red = 0;
             }
-            float fShield = (float)xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
-            int iLength_Shield = (int)((int)iBarLength * fShield);
+            float fShield = xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
+            int iLength_Shield = (int)(iBarLength * fShield);
             if (iLength_Shield < 0)
             {
                 iLength_Shield = 0;
@@ -389,7 +389,7 @@ namespace SoG
                 iByeByeCounter++;
                 if (iByeByeCounter < 60)
                 {
-                    fAlpha = 1f - ((float)iByeByeCounter / 60f);
+                    fAlpha = 1f - (iByeByeCounter / 60f);
                 }
                 else
                 {
@@ -429,7 +429,7 @@ namespace SoG
             }
 
             fPreviousStop = MathHelper.Clamp(fPreviousStop, 0, 1);
-            int iFadedLength = (int)((int)iBarLength * (1 - fPreviousStop));
+            int iFadedLength = (int)(iBarLength * (1 - fPreviousStop));
             
 
             //Cut of slice

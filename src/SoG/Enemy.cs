@@ -368,7 +368,7 @@ namespace SoG
                 // on airborne enemies too.
                 if (iFrameUpdates % 20 == 0)
                 {
-                    _Effect_SnowFlakeAnimated xBubble = (_Effect_SnowFlakeAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(xTransform.v2Pos + xEnemyDescription.RandomPositionOnSize(CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._StatusEffects_Chilled_SnowFlake, -20, 0.25f, (int)75, 0.2f));
+                    _Effect_SnowFlakeAnimated xBubble = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(xTransform.v2Pos + xEnemyDescription.RandomPositionOnSize(CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._StatusEffects_Chilled_SnowFlake, -20, 0.25f, 75, 0.2f));
                     xBubble.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     xBubble.iFadeBeforeEnd = 25;
                 }
@@ -675,7 +675,7 @@ namespace SoG
                             }
                             if (bExecute)
                             {
-                                int iRestoreAmount = (int)SpellVariable.GetInt(SpellVariable.Handle.Equipment_MagicBattery_EPRegBoost);
+                                int iRestoreAmount = SpellVariable.GetInt(SpellVariable.Handle.Equipment_MagicBattery_EPRegBoost);
                                 // The duration is converted from seconds to frames at 60 per
                                 // second, then scaled for semi and full damage-over-time attacks.
                                 int iDurationInFrames = (int)(SpellVariable.Get(SpellVariable.Handle.Equipment_MagicBattery_EPRegDurationInSeconds) * 60);

@@ -50,7 +50,7 @@ namespace SoG
             xAnims[1] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Bkg/ZoneX_RogueLike/Eventrooms/Fortune/Effects/OrbChange"), new Vector2(17, 35), 4, 3, 35, 35, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false);
 
 
-            SortedAnimated xOrb = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            SortedAnimated xOrb = Program.game._EffectMaster_AddEffect(
                 SortedAnimated.CreateChameleon(xTransform.v2Pos + new Vector2(0, -8), 0, xAnims));
             xOrb.xRenderComponent.fVirtualHeight = 11;
             xOrb.xRenderComponent.fAlpha = 0.4f;

@@ -478,7 +478,7 @@ namespace SoG
                     int iInterval = (int)(iLocalMaxEnemies * 0.25f);
                     // Fill share rises from 35% toward a 75% limit as cycles pass. Because
                     // iCyclesPassed stops at 14 it tops out near 66%.
-                    float fPercentageToFill = Math.Min(0.35f + (0.4f * ((float)iCyclesPassed / 18f)), 0.75f);
+                    float fPercentageToFill = Math.Min(0.35f + (0.4f * (iCyclesPassed / 18f)), 0.75f);
                     int iHighestWish = (int)(iLocalMaxEnemies * fPercentageToFill);
                     int iRange = iHighestWish - iInterval;
 

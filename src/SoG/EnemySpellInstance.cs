@@ -69,7 +69,7 @@ namespace SoG
         {
             if (iExistTimer >= iDontSpawnEffectsFor)
             {
-            SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, enEffectToSpawn, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, enEffectToSpawn, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             if (bRandomizeEffectStartFrame)
             {
                 Animation xAnim = xEffect.xRenderComponent.AsAnimated().GetCurrentAnimation();
@@ -127,7 +127,7 @@ namespace SoG
                 // it grows from 1 to 1.2, as long as bScaleOut is set.
                 if (iExistTimer >= iDestroyAt - 10)
                 {
-                    float fScale = 1f - ((float)(iExistTimer - ( iDestroyAt - 10)) / 10f);
+                    float fScale = 1f - ((iExistTimer - (iDestroyAt - 10)) / 10f);
                     if (bScaleOut)
                     {
                         xRenderComponent.fScale = (1.2f * fScale);
@@ -135,7 +135,7 @@ namespace SoG
                 }
                 else if (iExistTimer >= iDestroyAt - 30 )//this will apply to the point where we disable the attack phase
                 {
-                    float fScale = ((float)(iExistTimer - (iDestroyAt - 30)) / 20f);
+                    float fScale = ((iExistTimer - (iDestroyAt - 30)) / 20f);
                     if (bScaleOut)
                     {
                         xRenderComponent.fScale = 1f + (fScale * 0.2f);
@@ -145,7 +145,7 @@ namespace SoG
                 {
                     if (bScaleIn)
                     {
-                        xRenderComponent.fScale = (((float)iExistTimer / 14f) * (1f - 0.5f) + 0.5f);
+                        xRenderComponent.fScale = ((iExistTimer / 14f) * (1f - 0.5f) + 0.5f);
                     }
                     if (bFadeIn)
                     {
@@ -238,7 +238,7 @@ namespace SoG
                 {
                     if ((xBaseStats.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.WispShield))
                     {
-                        xAttackPhasePlayer.xStats.iBaseDamage = (int)((float)xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
+                        xAttackPhasePlayer.xStats.iBaseDamage = (int)(xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
                     }
                 }
                 v2Direction = v2NewDir;

@@ -34,8 +34,8 @@ namespace SoG
         {
             Conduit xConduit = new Conduit(xTransform.v2Pos, v2Target);
 
-            SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-                new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Sphere, 
+            SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
+                new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Sphere,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xConduit.xEffect = xEffect;
 
@@ -284,7 +284,7 @@ namespace SoG
                 }
 
                 xAP.lenLayers.Add(Collider.ColliderLayers.Players);
-                xAP.xStats.iBaseDamage = (short)150;
+                xAP.xStats.iBaseDamage = 150;
                 xAP.xStats.fKnockBack = 40;
                 xAP.xStats.bIgnoreShield = true;
 

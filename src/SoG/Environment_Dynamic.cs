@@ -322,7 +322,7 @@ namespace SoG
             if (bTravel)
             {
                 // The step uses iPushLength here, so host and client targets agree.
-                v2TargetPos = xTransform.v2Pos + (v2TravelDir * (float)iPushLength);
+                v2TargetPos = xTransform.v2Pos + (v2TravelDir * iPushLength);
 
                 //Safety check - don't allow pushing anything through the previous block,
                 // since this cannot be reversed without devastating consequences.

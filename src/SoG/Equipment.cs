@@ -208,7 +208,7 @@ namespace SoG
             // must be set before this is called; only xWeaponStyle may be null here.
             if (Program.GetTheGame().xWeaponAssetLibrary.IsNullOrLoaded(
                 xBufferWeapon.enItemType, xWeapon.enItemType,
-                xWeaponStyle != null ? (ItemCodex.ItemTypes)xWeaponStyle.enItemType : ItemCodex.ItemTypes.Null,
+                xWeaponStyle != null ? xWeaponStyle.enItemType : ItemCodex.ItemTypes.Null,
                 xQuickSlot1.GetItemTypeIfAny(),
                 xQuickSlot2.GetItemTypeIfAny(),
                 xQuickSlot3.GetItemTypeIfAny(),

@@ -294,7 +294,7 @@ namespace Behaviours
                         Vector2 v2PointRand = lv2Dots[CAS.RandomInVisual.Next(lv2Dots.Count)];
                         
                         v2PointRand += (Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 8f );
-                        _Effect_MovingAnimated effMove = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointRand, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RadiansToVector2(fLaserPuzzleLookDir) * 0.5f, 20, 6,0.98f));
+                        _Effect_MovingAnimated effMove = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PointRand, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, Utility.RadiansToVector2(fLaserPuzzleLookDir) * 0.5f, 20, 6, 0.98f));
                         effMove.xRenderComponent.fScale = 0.6f;
                         effMove.xRenderComponent.cColor = Color.Red;
                     }
@@ -374,14 +374,14 @@ namespace Behaviours
                             fLaserWidth = Math.Min(1f, (float)i / 60);
                             
                             Color col = Color.Red;
-                            spriteBatch.Draw(RenderMaster.txNoTex, lv2Dots[i] - Program.game.xCamera.v2TopLeft, null, col * fAlphaMod * fLaserWidth * 0.7f, 0f, Vector2.One / 2f, (float)(iLaserWidthChange+1), SpriteEffects.None, 0);
+                            spriteBatch.Draw(RenderMaster.txNoTex, lv2Dots[i] - Program.game.xCamera.v2TopLeft, null, col * fAlphaMod * fLaserWidth * 0.7f, 0f, Vector2.One / 2f, iLaserWidthChange + 1, SpriteEffects.None, 0);
                         }
                         for (int i = 0; i < lv2Dots.Count; i++)
                         {
                             fLaserWidth = Math.Min(1f, (float)i / 60);
 
                             Color col = Color.White;
-                            spriteBatch.Draw(RenderMaster.txNoTex, lv2Dots[i] - Program.game.xCamera.v2TopLeft, null, col * fAlphaMod * fLaserWidth * 0.9f, 0f, Vector2.One / 2f, (float)(iLaserWidthChange), SpriteEffects.None, 0);
+                            spriteBatch.Draw(RenderMaster.txNoTex, lv2Dots[i] - Program.game.xCamera.v2TopLeft, null, col * fAlphaMod * fLaserWidth * 0.9f, 0f, Vector2.One / 2f, iLaserWidthChange, SpriteEffects.None, 0);
                         }
 
                     }
@@ -550,7 +550,7 @@ namespace Behaviours
                         {
                             int iSplash = 2;
                             // Base shockwave speed is 3, raised to 4 above the lowest difficulty.
-                            float fShockWaveBaseVelocity = 3 + ((int)CAS.DifficultySetting > 0 ? 1 : 0);
+                            float fShockWaveBaseVelocity = 3 + (CAS.DifficultySetting > 0 ? 1 : 0);
                             
                             if (true)
                             {
@@ -561,10 +561,10 @@ namespace Behaviours
                             // With iSplash = 2 the spread step is pi/4. Together with the centre
                             // wave this gives five shockwaves, at 0, +-45 and +-90 degrees from
                             // the normal.
-                            float fAngleSpread = (float)(Math.PI / 2d) / (float)iSplash;
+                            float fAngleSpread = (float)(Math.PI / 2d) / iSplash;
                             for (int i = 1; i <= iSplash; i++)
                             {
-                                float fAngle = fAngleSpread * (float)i;
+                                float fAngle = fAngleSpread * i;
                                 Vector2 v2Left = Utility.RotateDirectionVector(xCollisionData.v2CollisionNormal, fAngle);
                                 ushort iNextSpellID = ISpellInstance.iIDPool++;
                                 CreateShockwave(iNextSpellID, v2Left, fShockWaveBaseVelocity);
@@ -656,7 +656,7 @@ namespace Behaviours
                     // machine sees the warning before the beam hits.
                     iExtraDelay = (int)Math.Min(16, CAS.FrameDelayOfWorstClient * 1f);
                 }
-                SendClientInstruction(3, v2Target.X, v2Target.Y, xLaserShotTarget.v2Pos.X, xLaserShotTarget.v2Pos.Y, (float)iExtraDelay);
+                SendClientInstruction(3, v2Target.X, v2Target.Y, xLaserShotTarget.v2Pos.X, xLaserShotTarget.v2Pos.Y, iExtraDelay);
 
                 xLaserShotWatcher = new ArbitraryLaser();
                 xLaserShotWatcher.xOwner = xOwner;
@@ -707,7 +707,7 @@ namespace Behaviours
                 {
                     iExtraDelay = (int)Math.Min(16, CAS.FrameDelayOfWorstClient * 1f);
                 }
-                SendClientInstruction(4, v2Origin.X, v2Origin.Y, v2Target.X, v2Target.Y, (float)iExtraDelay);
+                SendClientInstruction(4, v2Origin.X, v2Origin.Y, v2Target.X, v2Target.Y, iExtraDelay);
 
                 int iWidth = 13;
 
@@ -764,16 +764,16 @@ namespace Behaviours
                 {
                     if (xLaserWatcher1.v2Origin.X > 320f)
                     {
-                        effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
+                        effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
                     }
                     else
                     {
-                        effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
+                        effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
                     }
                 }
                 else
                 {
-                    effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
+                    effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
                 }
                 xLaserWatcher1.xThingThatIsFiring = effBallStart;
                 xLaserWatcher1.iAnimationForPrepareFire = 1;
@@ -792,7 +792,7 @@ namespace Behaviours
                 {
                     iExtraDelay = (int)Math.Min(16, CAS.FrameDelayOfWorstClient * 1f);
                 }
-                SendClientInstruction(5, v2Origin.X, v2Origin.Y, v2Target.X, v2Target.Y, (float)iBitSite, (float)iExtraDelay);
+                SendClientInstruction(5, v2Origin.X, v2Origin.Y, v2Target.X, v2Target.Y, iBitSite, iExtraDelay);
 
                 int iWidth = 9;
 
@@ -850,16 +850,16 @@ namespace Behaviours
                 {
                     if (xLaserWatcher1.v2Origin.X > 320f)
                     {
-                        effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
+                        effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
                     }
                     else
                     {
-                        effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
+                        effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
                     }
                 }
                 else
                 {
-                    effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
+                    effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
                 }
                 xLaserWatcher1.xThingThatIsFiring = effBallStart;
                 xLaserWatcher1.iAnimationForPrepareFire = 1;
@@ -881,7 +881,7 @@ namespace Behaviours
                 }
 
                 Program.game.xSoundSystem.PlayCue("EvilEye_LaserCharge_Jumping", xOwner.xTransform);
-                SendClientInstruction(11, bEnoughAbove ?1 :0, v2EyeLook.X, v2EyeLook.Y, v2Origin.X , v2Origin.Y, v2Target.X , v2Target.Y, v2Dir.X , v2Dir.Y, (float)iExtraDelay);
+                SendClientInstruction(11, bEnoughAbove ?1 :0, v2EyeLook.X, v2EyeLook.Y, v2Origin.X , v2Origin.Y, v2Target.X , v2Target.Y, v2Dir.X , v2Dir.Y, iExtraDelay);
 
                 rcEye.xToFollow = new TransformComponent(v2EyeLook);
                 rcEye.fMaxRotationSpeed = 0.05f;
@@ -1155,12 +1155,12 @@ namespace Behaviours
                         }
 
                         Dictionary<ushort, Animation> dixAnis = new Dictionary<ushort, Animation>();
-                        dixAnis[(ushort)AnimationsKey.Idle_Closed] = new Animation((ushort)AnimationsKey.Idle_Closed, (byte)1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/Split/" + sColor), new Vector2(10f, 10f), 4, 2, 19, 19, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[0]);
-                        dixAnis[(ushort)AnimationsKey.Idle_Open] = new Animation((ushort)AnimationsKey.Idle_Open, (byte)1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/Split/" + sColor), new Vector2(10f, 10f), 4, 2, 19, 19, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false,
+                        dixAnis[(ushort)AnimationsKey.Idle_Closed] = new Animation((ushort)AnimationsKey.Idle_Closed, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/Split/" + sColor), new Vector2(10f, 10f), 4, 2, 19, 19, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[0]);
+                        dixAnis[(ushort)AnimationsKey.Idle_Open] = new Animation((ushort)AnimationsKey.Idle_Open, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/Split/" + sColor), new Vector2(10f, 10f), 4, 2, 19, 19, 0, 0, 10, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false,
                             new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd, new float[0]), 
                                 new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, new float[] { (float)AnimationsKey.Idle_Open })) });
 
-                        lxSplitPupils.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Offset, (ushort)AnimationsKey.Idle_Closed, dixAnis)));
+                        lxSplitPupils.Add(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Offset, (ushort)AnimationsKey.Idle_Closed, dixAnis)));
                         lxSplitPupils[i].bDestroyAtEnd = false;
                         lxSplitPupils[i].xRenderComponent.Unregister();
                         xOwner.xRenderComponent.lxChainRender.Add(lxSplitPupils[i].xRenderComponent);
@@ -1306,11 +1306,11 @@ namespace Behaviours
                 else if (xIns.xEvent.afAlterableValues[0] == (float)ExternalAnimationCallbacks.DisplayEndCutsceneJumpAnimation)
                 {
                     Dictionary<ushort, Animation> dixAnis = new Dictionary<ushort, Animation>();
-                    dixAnis[(ushort)AnimationsKey.Idle_Closed] = new Animation((ushort)AnimationsKey.Idle_Closed, (byte)1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/JumpOut/Start"), new Vector2(73f, 79f), 4, 20, 146, 88, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false,
+                    dixAnis[(ushort)AnimationsKey.Idle_Closed] = new Animation((ushort)AnimationsKey.Idle_Closed, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/EvilEye/JumpOut/Start"), new Vector2(73f, 79f), 4, 20, 146, 88, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false,
                         new AnimationInstruction[] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart, new float[0]), 
                             new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, new float[] { 18f })) });
 
-                    SortedAnimated effJump = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, (ushort)AnimationsKey.Idle_Closed, dixAnis));
+                    SortedAnimated effJump = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xOwner.xTransform.v2Pos, (ushort)AnimationsKey.Idle_Closed, dixAnis));
                     effJump.bDestroyAtEnd = false;
                     effJump.xRenderComponent.fVirtualHeight = -120f;
 
@@ -1380,7 +1380,7 @@ namespace Behaviours
                 else if (xIns.xEvent.afAlterableValues[0] == (float)ExternalAnimationCallbacks.EyeBlinkTowardsCloseThenOpen)
                 {
                     rcEye.fAlpha = 1f;
-                    ((AnimatedRenderComponent)xOwner.xRenderComponent).SwitchAnimation((ushort)AnimationsKey.Idle_Closed);
+                xOwner.xRenderComponent.SwitchAnimation((ushort)AnimationsKey.Idle_Closed);
                 }
             }
 
@@ -1457,7 +1457,7 @@ namespace Behaviours
                 }
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
-                    SendClientInstruction(7, (float)iBounces, bWithShockwaves?1:0, v2TargetForWallBounceLook.X, v2TargetForWallBounceLook.Y);
+                    SendClientInstruction(7, iBounces, bWithShockwaves?1:0, v2TargetForWallBounceLook.X, v2TargetForWallBounceLook.Y);
                 }
 
             }
@@ -1586,8 +1586,8 @@ namespace Behaviours
                 {
                     // -1 means use the difficulty defaults: fire every 4th jump on the lowest
                     // difficulty, every 3rd otherwise.
-                    this.iChillLaserModValue = 4 - ((int)CAS.DifficultySetting > 0 ? 1 : 0);
-                    this.iChillLaserChargeAt = 2 - ((int)CAS.DifficultySetting > 0 ? 1 : 0);
+                    this.iChillLaserModValue = 4 - (CAS.DifficultySetting > 0 ? 1 : 0);
+                    this.iChillLaserChargeAt = 2 - (CAS.DifficultySetting > 0 ? 1 : 0);
                 }
 
                 this.enCurrentAction = Action.JumpJumpWithLaser;
@@ -2008,14 +2008,14 @@ namespace Behaviours
                                             List<KeyValuePair<Vector2, Vector2>> lrecMiniEyeTopBottoms = new List<KeyValuePair<Vector2, Vector2>>();
 
                                             int iXLeft = 121 + CAS.RandomInLogic.Next(130);
-                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2((float)iXLeft, 150f), new Vector2((float)iXLeft, 308f)));
+                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2(iXLeft, 150f), new Vector2(iXLeft, 308f)));
                                             iXLeft = 342 + CAS.RandomInLogic.Next(130);
-                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2((float)iXLeft, 150f), new Vector2((float)iXLeft, 308f)));
+                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2(iXLeft, 150f), new Vector2(iXLeft, 308f)));
 
                                             int iYLeft = 174 + CAS.RandomInLogic.Next(56);
-                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2(469f, (float)iYLeft), new Vector2(117f, (float)iYLeft)));
+                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2(469f, iYLeft), new Vector2(117f, iYLeft)));
                                             iYLeft = 230 + CAS.RandomInLogic.Next(76);
-                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2(129f, (float)iYLeft), new Vector2(481f, (float)iYLeft)));
+                                            lrecMiniEyeTopBottoms.Add(new KeyValuePair<Vector2, Vector2>(new Vector2(129f, iYLeft), new Vector2(481f, iYLeft)));
 
                                             List<Vector2> lv2AlreadyCreated = new List<Vector2>();
 
@@ -2174,14 +2174,14 @@ namespace Behaviours
                                     if (iLaserShotLoop >= 20 && iLaserShotLoop < (20 + 70) && (iLaserShotLoop % 3) == 0)
                                     {
                                         Vector2 v2RandomVariant = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
-                                        _Effect_MovingAnimated eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(rcEye.v2LastRenderPosition + v2RandomVariant*30f, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, -v2RandomVariant*2f, 16, 3, 0.98f, RenderMaster.SubRenderLayer.AboveSorted));
+                                        _Effect_MovingAnimated eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(rcEye.v2LastRenderPosition + v2RandomVariant * 30f, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, -v2RandomVariant * 2f, 16, 3, 0.98f, RenderMaster.SubRenderLayer.AboveSorted));
                                         eff.xRenderComponent.fScale = Math.Min(1f, (iLaserShotLoop - 20) / 40f);
 
                                         Rectangle recBlast = new Rectangle(256, 139, 86, 168);
                                         for (int i = 0; i < 9; i++)
                                         {
                                             Vector2 v2RPiB = Utility.RandomizePositionInsideRectangle(recBlast, CAS.RandomInVisual);
-                                            eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(  v2RPiB, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart ,new Vector2(0f, 1f) * 0.5f, 20, 6, 0.98f));
+                                            eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RPiB, SortedAnimated.SortedAnimatedEffects.Particle_PhaseGlitterB_Heart, new Vector2(0f, 1f) * 0.5f, 20, 6, 0.98f));
                     
                                             eff.xRenderComponent.fScale = 1f;
                                         }
@@ -2286,8 +2286,8 @@ namespace Behaviours
                                                     continue;
                                                 }
 
-                                                Vector2 v2Origin = new Vector2((float)i, 150f);
-                                                Vector2 v2Target = new Vector2((float)i, 308f);
+                                                Vector2 v2Origin = new Vector2(i, 150f);
+                                                Vector2 v2Target = new Vector2(i, 308f);
 
                                                 ArbitraryLaser xLaserWatcher1 = new ArbitraryLaser();
                                                 xLaserWatcher1.xOwner = base.xOwner;
@@ -2305,7 +2305,7 @@ namespace Behaviours
                                                 xLaserWatcher1.enSpreadEffectBeforeLaserFire = SortedAnimated.SortedAnimatedEffects.None;
                                                 xLaserWatcher1.xFiringLaserStyle = new ArbitraryLaser.LaserStyle(18, 16, GreenLaserColor, Color.White);
                                                 xLaserWatcher1.xBuildUpLaserStyle = new ArbitraryLaser.LaserStyle(17, 15, Color.Red * 0.05f, Color.White * 0.15f);
-                                                xLaserWatcher1.iBuildupEndAt = 60 - ((int)CAS.DifficultySetting > 0 ? 10 : 0);
+                                                xLaserWatcher1.iBuildupEndAt = 60 - (CAS.DifficultySetting > 0 ? 10 : 0);
                                                 xLaserWatcher1.iDisappearCompleteAt = 10;
                                                 xLaserWatcher1.iLaserFiringTime = 60;
                                                 xLaserWatcher1.bAboveSorted = (xLaserWatcher1.v2Origin.Y < 164f);
@@ -2334,16 +2334,16 @@ namespace Behaviours
                                                 {
                                                     if (xLaserWatcher1.v2Origin.X > 320f)
                                                     {
-                                                        effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
+                                                        effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
                                                     }
                                                     else
                                                     {
-                                                        effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
+                                                        effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
+                                                    effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
                                                 }
                                                 xLaserWatcher1.xThingThatIsFiring = effBallStart;
                                                 xLaserWatcher1.iAnimationForPrepareFire = 1;
@@ -2368,8 +2368,8 @@ namespace Behaviours
                                             // neighbouring beams fire in opposite directions.
                                             // iPosition counts only rows that are placed, not
                                             // skipped ones.
-                                            Vector2 v2Origin = new Vector2((float)((iPosition % 2 == 0) ? 481 : 117), (float)i);
-                                            Vector2 v2Target = new Vector2((float)((iPosition % 2 == 1) ? 481 : 117), (float)i);
+                                            Vector2 v2Origin = new Vector2((iPosition % 2 == 0) ? 481 : 117, i);
+                                            Vector2 v2Target = new Vector2((iPosition % 2 == 1) ? 481 : 117, i);
 
                                             ArbitraryLaser xLaserWatcher1 = new ArbitraryLaser();
                                             xLaserWatcher1.xOwner = base.xOwner;
@@ -2387,7 +2387,7 @@ namespace Behaviours
                                             xLaserWatcher1.enSpreadEffectBeforeLaserFire = SortedAnimated.SortedAnimatedEffects.None;
                                             xLaserWatcher1.xFiringLaserStyle = new ArbitraryLaser.LaserStyle(18, 16, GreenLaserColor, Color.White);
                                             xLaserWatcher1.xBuildUpLaserStyle = new ArbitraryLaser.LaserStyle(17, 15, Color.Red * 0.05f, Color.White * 0.15f);
-                                            xLaserWatcher1.iBuildupEndAt = 60 - ((int)CAS.DifficultySetting > 0 ? 10 : 0);
+                                            xLaserWatcher1.iBuildupEndAt = 60 - (CAS.DifficultySetting > 0 ? 10 : 0);
                                             xLaserWatcher1.iDisappearCompleteAt = 10;
                                             xLaserWatcher1.iLaserFiringTime = 60;
                                             xLaserWatcher1.bAboveSorted = (xLaserWatcher1.v2Origin.Y < 164f);
@@ -2416,16 +2416,16 @@ namespace Behaviours
                                             {
                                                 if (xLaserWatcher1.v2Origin.X > 320f)
                                                 {
-                                                    effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
+                                                    effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(12f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_RightSide));
                                                 }
                                                 else
                                                 {
-                                                    effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
+                                                    effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin - new Vector2(14f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_SideLaserEye_LeftSide));
                                                 }
                                             }
                                             else
                                             {
-                                                effBallStart = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
+                                                effBallStart = Program.game._EffectMaster_AddEffect(new SortedAnimated(xLaserWatcher1.v2Origin + new Vector2(0f, 0f), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_TopLaserEye));
                                             }
                                             xLaserWatcher1.xThingThatIsFiring = effBallStart;
                                             xLaserWatcher1.iAnimationForPrepareFire = 1;
@@ -2677,7 +2677,7 @@ namespace Behaviours
                             {
                                 float fJumpDuration = 32;
 
-                                float fSlideValue = (float)iCounter / fJumpDuration;
+                                float fSlideValue = iCounter / fJumpDuration;
                                 if (fSlideValue > 1f)
                                 {
                                     fSlideValue = 1f;
@@ -2904,7 +2904,7 @@ namespace Behaviours
                                             float fJumpLength = 40f;
                                             if (enCurrentAction == Action.JumpJumpWithLaser)
                                             {
-                                                fJumpLength = 20 + ((int)CAS.DifficultySetting > 0 ? 10 : 0);
+                                                fJumpLength = 20 + (CAS.DifficultySetting > 0 ? 10 : 0);
                                                 // The boss stays in place on the charge jump and the
                                                 // jump after it, so the beam fires from a steady
                                                 // spot.
@@ -2987,10 +2987,10 @@ namespace Behaviours
                                 }
                                 else
                                 {
-                                    float fSpinAmount = (1f - (float)(iCounter - iBlastCounter) / (float)(iTotalCounter - iBlastCounter)) * 1f;
+                                    float fSpinAmount = (1f - (iCounter - iBlastCounter) / (float)(iTotalCounter - iBlastCounter)) * 1f;
                                     this.rcEye.xToFollow = null;
                                     this.rcEye.v2CurrentLookDir = Utility.RotateDirectionVector(rcEye.v2CurrentLookDir, fSpinAmount);
-                                    this.xOwner.xRenderComponent.v2OffsetRenderPos.Y =-10f+ (10f * Math.Min(1f, ((float)(iCounter - iBlastCounter) / (float)(iTotalCounter - iBlastCounter))));
+                                    this.xOwner.xRenderComponent.v2OffsetRenderPos.Y =-10f+ (10f * Math.Min(1f, ((iCounter - iBlastCounter) / (float)(iTotalCounter - iBlastCounter))));
                                 }
 
                                 int iJumpOutLookAtCounter = 100;
@@ -2999,7 +2999,7 @@ namespace Behaviours
                                 {
                                     if (iCounter > 80)
                                     {
-                                        this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = -10f * Math.Min(1f, ((float)(iCounter - iJumpOutLookAtCounter) / (float)iJumpOutLookAtCounterValue));
+                                        this.xOwner.xRenderComponent.v2OffsetRenderPos.Y = -10f * Math.Min(1f, ((iCounter - iJumpOutLookAtCounter) / (float)iJumpOutLookAtCounterValue));
                                     }
                                 }
 
@@ -3191,7 +3191,7 @@ namespace Behaviours
                                         {
                                             enSmoke = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_Slide_SmokeSmall;
                                         }
-                                        _Effect_MovingAnimated eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enSmoke, v2RandMoveDir * 2f, 1000, 0, 0.97f));
+                                        _Effect_MovingAnimated eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xOwner.xTransform.v2Pos, enSmoke, v2RandMoveDir * 2f, 1000, 0, 0.97f));
                                         eff.xRenderComponent.fVirtualHeight = -1f;
                                         eff.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 30f * new Vector2(1f, 0.6f) + new Vector2(0f, 3f);
                                     }
@@ -3304,7 +3304,7 @@ namespace Behaviours
                                     // frames. If it reaches no wall before frame 160 the speed
                                     // turns negative and the boss moves backwards. With shockwaves
                                     // on it moves at 3 px per frame.
-                                    fMoveMod = 16 - 10 * (float)((float)iCounter / 30f);
+                                    fMoveMod = 16 - 10 * (float)(iCounter / 30f);
                                 }
                                 if (bSpawnShockwavesOnBounce)
                                 {
@@ -3382,7 +3382,7 @@ namespace Behaviours
                                     {
                                         enSmoke = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_Slide_SmokeSmall;
                                     }
-                                    SortedAnimated eff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, enSmoke));
+                                    SortedAnimated eff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos, enSmoke));
                                     eff.xRenderComponent.fVirtualHeight = -1f;
                                     eff.xRenderComponent.xTransform = xOwner.xTransform;
                                     eff.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 20f * new Vector2(1f, 0.6f) + new Vector2(0f, 3f);
@@ -3399,7 +3399,7 @@ namespace Behaviours
                                         {
                                             enSmoke = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_Slide_SmokeSmall;
                                         }
-                                        SortedAnimated eff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos - v2RandMoveDir * 4f, enSmoke));
+                                        SortedAnimated eff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos - v2RandMoveDir * 4f, enSmoke));
                                         eff.xRenderComponent.fVirtualHeight = -1f;
                                         eff.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 20f * new Vector2(1f, 0.6f) + new Vector2(0f, 3f);
                                         eff.xRenderComponent.AsAnimated().fPassedTicks = 12f;
@@ -3436,7 +3436,7 @@ namespace Behaviours
                                         // The arc starts at frame 20. The position is not clamped,
                                         // so it keeps going past the target after 52 frames unless
                                         // the animation has reached its strike frame by then.
-                                        float fSlideValue = (float)(iCounter - 20) / (float)iJumpDuration;
+                                        float fSlideValue = (iCounter - 20) / (float)iJumpDuration;
 
                                         float fAdjust = Utility.Percent_RealAndragrad(fSlideValue);
 

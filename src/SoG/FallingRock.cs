@@ -59,7 +59,7 @@ namespace SoG
          public override void Update()
          {
              iCounter++;
-             float fPerc = (float)iCounter / (float)iTotalTime;
+             float fPerc = iCounter / (float)iTotalTime;
 
              // Visible fall happens only during the last iFallTime frames of iTotalTime.
              if (iCounter > iTotalTime - iFallTime)
@@ -76,7 +76,7 @@ namespace SoG
 
              // Shadow opacity caps at 0.7, reached two thirds through the total time, while its
              // scale grows from 0.3 to 1.
-             xShadowRC.fAlpha = (float)Math.Min(0.7f, fPerc * 1.5f);
+             xShadowRC.fAlpha = Math.Min(0.7f, fPerc * 1.5f);
              xShadowRC.fScale = 0.3f + 0.7f * fPerc;
 
              // Equality, not >=, so HitGround runs only once even if Update is called again before
@@ -115,7 +115,7 @@ namespace SoG
 
          void CreateEffect()
          {
-             SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.RockBreak2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+             SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.RockBreak2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
          }
     }
 }

@@ -77,7 +77,7 @@ namespace SoG
         {
             base.Enter(xOwnerView);
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -147,7 +147,7 @@ namespace SoG
             xFireball.xAttackPhaseEnvironment.lenLayers.Add(Collider.ColliderLayers.StaticEnvironment);
             xFireball.xRenderComponent.fVirtualHeight = xCaster.xRenderComponent.fVirtualHeight;
             xFireball.xRenderComponent.bReSortHeight = true;
-            xFireball.xRenderComponent.SwitchAnimation((ushort)xCaster.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            xFireball.xRenderComponent.SwitchAnimation(xCaster.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
             xCaster.xBaseStats.RemoveEP(liSPCosts[iChargeLevel - 1]);
             bCasted = true;
         }

@@ -135,7 +135,7 @@ namespace SoG
             this.byDirToLook = byDirToLook;
             xGUIComp = new FishingRenderCompontent(this);
 
-            xEmote = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Fish, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xEmote = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Fish, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             (xEmote.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
             xEmote.xRenderComponent.xTransform = Program.GetTheGame().xLocalPlayer.xEntity.xTransform;
 
@@ -406,7 +406,7 @@ namespace SoG
                         // their pose from the echoed messages.
                         if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server && iCounter % 300 == 0)
                         {
-                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2028 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2028 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 
                         }
                     }
@@ -426,7 +426,7 @@ namespace SoG
                         iCounter++;
                         if (iCounter == 120)
                         {
-                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)82, Animation.CancelOptions.IgnoreIfPlaying);
+                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation(82, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                 }
@@ -450,7 +450,7 @@ namespace SoG
                 WatcherUpdate();
                 if (xEmoteR.iActiveAnimation == 1)
                 {
-                    (xEmote.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    (xEmote.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 return;
             }
@@ -604,7 +604,7 @@ namespace SoG
                     if (iCounter > 50 && iCounter < iNappAt - 50 && Program.GetTheGame().randomInVisual.Next(100) == 0 && (xFloatEffect.xRenderComponent as AnimatedRenderComponent).iActiveAnimation == 1)
                     {
                         (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
-                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2032 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2032 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     // The bite frame iNappAt is picked in EnterGame: 160 to 559 frames normally,
                     // 30 in rogue-like mode, 30 to 59 in the festival.
@@ -612,8 +612,8 @@ namespace SoG
                     {
                         iCounter = 0;
                         iPhase = 4;
-                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
-                        (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 
                         // Weighted pick using the plate's own Random, which is seeded from the
                         // room in rogue-like mode so the fish is reproducible there. Example:
@@ -638,7 +638,7 @@ namespace SoG
                         {
                             xFestivalFishingBagman.LocalBite();
                         }
-                        SortedAnimated bitten = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated bitten = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         bitten.xRenderComponent.xTransform = Program.GetTheGame().xLocalPlayer.xEntity.xTransform;
                         bitten.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -30);
                         xReactionEmote = bitten;
@@ -698,7 +698,7 @@ namespace SoG
                         {
                             xReactionEmote.bToBeDestroyed = true;
                         }
-                        SortedAnimated angry = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated angry = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         angry.xRenderComponent.xTransform = Program.GetTheGame().xLocalPlayer.xEntity.xTransform;
                         angry.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -30);
 
@@ -788,7 +788,7 @@ namespace SoG
                         xFloatEffect.bToBeDestroyed = true;
                         if (enGameType != FishingType.Festival)
                         {
-                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2036 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2036 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         // In the festival the bagman records the catch and the game ends at once,
                         // so phase 7 and the item award are skipped.
@@ -816,7 +816,7 @@ namespace SoG
                             {
                                 xReactionEmote.bToBeDestroyed = true;
                             }
-                            SortedAnimated angry = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                            SortedAnimated angry = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             angry.xRenderComponent.xTransform = Program.GetTheGame().xLocalPlayer.xEntity.xTransform;
                             angry.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -30);
 
@@ -838,7 +838,7 @@ namespace SoG
                         }
                         if (iCounter % 300 == 0)
                         {
-                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2028 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                            xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2028 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                 }
@@ -880,7 +880,7 @@ namespace SoG
                         Program.GetTheGame()._Trophies_CheckTrophy(Trophies.TrophyTypes.Fishing_Winter);
                         Program.GetTheGame()._Trophies_CheckTrophy(Trophies.TrophyTypes.Fishing_MtBloom);
                         Program.GetTheGame()._Trophies_CheckTrophy(Trophies.TrophyTypes.Fishing_Desert);
-                        NoticeImage xItemNotice = (NoticeImage)Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage(xFishingPlayer.xEntity.xRenderComponent, enCurrentFish_DisplayIcon, NoticeImage.ItemNoticeType.Immediate));
+                        NoticeImage xItemNotice = Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage(xFishingPlayer.xEntity.xRenderComponent, enCurrentFish_DisplayIcon, NoticeImage.ItemNoticeType.Immediate));
                         xItemNotice.xRenderComponent.fVirtualHeight = xFishingPlayer.xEntity.xRenderComponent.fVirtualHeight;
                         xItemNotice.xRenderComponent.fAlpha = 0;
                         xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation(81, Animation.CancelOptions.IgnoreIfPlaying);
@@ -906,7 +906,7 @@ namespace SoG
                     iCounter++;
                     if (iCounter == 120)
                     {
-                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)82, Animation.CancelOptions.IgnoreIfPlaying);
+                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation(82, Animation.CancelOptions.IgnoreIfPlaying);
                         xFishingPlayer.xEntity.xRenderComponent.byWantedNextDirection = byDirToLook;
                         EndFishing(false);
                         iPhase = 0;
@@ -930,7 +930,7 @@ namespace SoG
             // cannot be left this way.
             if (enGameType != FishingType.Festival && xMenuInput.MenuBack.bPressed && !xMenuInput.Action.bPressed)
             {
-                xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 EndFishing(false);
             }
             // Pressing Action before the bite reels in empty and ends the game.
@@ -962,7 +962,7 @@ namespace SoG
                     {
                         iPhase = 5;
                         iCounter = 0;
-                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                         ResetGame();
                         if (xFestivalFishingBagman != null)
                         {
@@ -996,7 +996,7 @@ namespace SoG
                 {
                     iPhase = 5;
                     iCounter = 0;
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     xReelInCue = Program.game.xSoundSystem.PlayTrackableInterfaceCue("Fishing_ReelIn");
                     if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
@@ -1036,7 +1036,7 @@ namespace SoG
                     iPhase = 7;
                     iCounter = 0;
                     xFloatEffect.bToBeDestroyed = true;
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
         }
@@ -1107,7 +1107,7 @@ namespace SoG
             xFishingPlayer.xEntity.EnterLockedState();
             if (enGameType != FishingType.Festival)
             {
-                xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2000 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2000 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
             }
             xFishingPlayer.xEntity.bShieldUp = false;
             // Only the local fisher takes input; if someone else starts fishing here, the local
@@ -1130,8 +1130,8 @@ namespace SoG
             }
             hostGame.xRenderMaster.RegisterGUIRenderComponent(xGUIComp);
 
-            xFloatEffect = (SortedAnimated)hostGame._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects.FishingFloat, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-            (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+            xFloatEffect = hostGame._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-1000, -1000), SortedAnimated.SortedAnimatedEffects.FishingFloat, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
             // The float follows xFloatTransform, which the phase code moves each frame.
             xFloatEffect.xRenderComponent.xTransform = xFloatTransform;
 
@@ -1152,7 +1152,7 @@ namespace SoG
         {
             if (bWithAnimation)
             {
-                xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
             }
             if (xReelInCue != null)
             {
@@ -1232,8 +1232,8 @@ namespace SoG
                 }
                 if (byType == 1)
                 {
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
-                    (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                     iCounter = 0;
                     iPhase = 4;
                 }
@@ -1241,7 +1241,7 @@ namespace SoG
                 {
                     iPhase = 5;
                     iCounter = 0;
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     // The fish id must be read before SetDifficulty so the watcher runs with the
                     // same zone width and drop time as the fisher.
                     enCurrentFish = (ItemCodex.ItemTypes)msg.ReadInt32();
@@ -1252,7 +1252,7 @@ namespace SoG
                 {
                     iPhase = 7;
                     iCounter = 0;
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2036 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2036 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     xFloatEffect.bToBeDestroyed = true;
                 }
                 else if (byType == 4)
@@ -1260,7 +1260,7 @@ namespace SoG
                     Game1 hostGame = Program.GetTheGame();
                     ItemCodex.ItemTypes enFish = (ItemCodex.ItemTypes)msg.ReadInt32();
                     xOut.Write((int)enFish);
-                    NoticeImage xItemNotice = (NoticeImage)hostGame._EffectMaster_AddEffect(new NoticeImage(xFishingPlayer.xEntity.xRenderComponent, enFish, NoticeImage.ItemNoticeType.Immediate));
+                    NoticeImage xItemNotice = hostGame._EffectMaster_AddEffect(new NoticeImage(xFishingPlayer.xEntity.xRenderComponent, enFish, NoticeImage.ItemNoticeType.Immediate));
                     xItemNotice.xRenderComponent.fVirtualHeight = xFishingPlayer.xEntity.xRenderComponent.fVirtualHeight;
                     xItemNotice.xRenderComponent.fAlpha = 0;
 
@@ -1297,20 +1297,20 @@ namespace SoG
                     // for the current direction.
                     if (xFishingPlayer.xEntity.xRenderComponent.iActiveAnimation == 81)
                     {
-                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)82, Animation.CancelOptions.IgnoreIfPlaying);
+                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation(82, Animation.CancelOptions.IgnoreIfPlaying);
                         xFishingPlayer.xEntity.xRenderComponent.byWantedNextDirection = byDirToLook;
                     }
                     else if (xFishingPlayer.xEntity.xRenderComponent.iActiveAnimation <= 82)
                     {
                         xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation(xFishingPlayer.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                     }
-                    else if (Utility.IsWithinRange((int)xFishingPlayer.xEntity.xRenderComponent.iActiveAnimation, 2024, 2031))
+                    else if (Utility.IsWithinRange(xFishingPlayer.xEntity.xRenderComponent.iActiveAnimation, 2024, 2031))
                     {
-                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     else
                     {
-                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                        xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2008 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     }
                     ExitGame();
                 }
@@ -1348,8 +1348,8 @@ namespace SoG
                     {
                         return;
                     }
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
-                    (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2012 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    (xFloatEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                     iCounter = 0;
                     iPhase = 4;
                 }
@@ -1363,7 +1363,7 @@ namespace SoG
                     SetDifficulty();
                     iPhase = 5;
                     iCounter = 0;
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2020 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (byType == 3)
                 {
@@ -1373,7 +1373,7 @@ namespace SoG
                     }
                     iPhase = 7;
                     iCounter = 0;
-                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2036 + (int)xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+                    xFishingPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(2036 + xFishingPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     xFloatEffect.bToBeDestroyed = true;
                 }
                 else if (byType == 4)
@@ -1383,7 +1383,7 @@ namespace SoG
                         return;
                     }
                     ItemCodex.ItemTypes enFish = (ItemCodex.ItemTypes)msg.ReadInt32();
-                    NoticeImage xItemNotice = (NoticeImage)Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage(xFishingPlayer.xEntity.xRenderComponent, enFish, NoticeImage.ItemNoticeType.Immediate));
+                    NoticeImage xItemNotice = Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage(xFishingPlayer.xEntity.xRenderComponent, enFish, NoticeImage.ItemNoticeType.Immediate));
                     xItemNotice.xRenderComponent.fVirtualHeight = xFishingPlayer.xEntity.xRenderComponent.fVirtualHeight;
                     xItemNotice.xRenderComponent.fAlpha = 0;
                 }

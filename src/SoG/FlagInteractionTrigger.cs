@@ -80,7 +80,7 @@ namespace SoG
             // Uses <, so a value equal to NumberCommonDirections is not passed to
             // SwitchAnimation.
             if (byDir < (byte)Animation.CommonAnimationDirection.NumberCommonDirections)
-                this.xRenderComponent.SwitchAnimation((ushort)byDir, Animation.CancelOptions.IgnoreIfPlaying); 
+                this.xRenderComponent.SwitchAnimation(byDir, Animation.CancelOptions.IgnoreIfPlaying); 
             this.enFlagID = enFlagID;
             this.bySubFlag = bySubFlag;
             if (this.xTransform.v2Pos == Vector2.Zero)

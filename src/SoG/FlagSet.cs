@@ -74,7 +74,7 @@ namespace SoG
                     this.UpdateScrollOffset();
                 }
 
-                if (Program.GetTheGame().xStolenInput == (ICanHazInput)this)
+                if (Program.GetTheGame().xStolenInput == this)
                     Program.GetTheGame().xStolenInput = null;
             } // End of MenuButton check
 

@@ -57,7 +57,7 @@ namespace SoG
 				// The elapsed ticks are saved and put back so the power-ball animation keeps its
 				// phase when it switches to the next level's animation.
 				float f = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
 				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = f;
 			}
 			else if (iLevel == 3)
@@ -67,7 +67,7 @@ namespace SoG
 					xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(528 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 				}
 				float f = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
 				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = f;
 
 				//Glow
@@ -91,7 +91,7 @@ namespace SoG
 				xOwnerView.xEntity.AddSmallGlow(xGlowPartial);
 
 				float f = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 				(xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = f;
 
 				// This effect follows the owner by sharing its transform. It is added to
@@ -100,7 +100,7 @@ namespace SoG
 				IEffect xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
 																																									 SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Fire,
 																																									 RenderMaster.SubRenderLayer.Unregistered,
-																																									 Level.WorldRegion.NotLoaded)) as SortedAnimated;
+																																									 Level.WorldRegion.NotLoaded));
 				xEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
 				xEffect.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
 				lxAttachedEffects.Add(xEffect);
@@ -260,7 +260,7 @@ namespace SoG
 			xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(new Vector2(0, 0),
 																																									 SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire,
 																																									 RenderMaster.SubRenderLayer.Unregistered,
-																																								 Level.WorldRegion.NotLoaded)) as SortedAnimated;
+																																								 Level.WorldRegion.NotLoaded));
 			xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
 			xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
 			lxAttachedEffects.Add(xefPowerBalls);
@@ -322,15 +322,15 @@ namespace SoG
 				// Spawn offset per facing direction; 0 and any other value use the default (0,
 				// -16).
 				Vector2 v2Offset = new Vector2(0, -16);
-				if (xOwnerView.xEntity.byAnimationDirection == (byte)1)
+				if (xOwnerView.xEntity.byAnimationDirection == 1)
 				{
 					v2Offset = new Vector2(16, -3);
 				}
-				else if (xOwnerView.xEntity.byAnimationDirection == (byte)2)
+				else if (xOwnerView.xEntity.byAnimationDirection == 2)
 				{
 					v2Offset = new Vector2(0, 12);
 				}
-				else if (xOwnerView.xEntity.byAnimationDirection == (byte)3)
+				else if (xOwnerView.xEntity.byAnimationDirection == 3)
 				{
 					v2Offset = new Vector2(-16, -3);
 				}
@@ -431,7 +431,7 @@ namespace SoG
 				xInstance.xAttackPhaseEnemy.lxCurrentColliders[0].xLocalTransform.v2Pos += xInstance.v2Direction * 10;
 				xInstance.xAttackPhaseEnemy.lxCurrentColliders[1].xLocalTransform.v2Pos += xInstance.v2Direction * 15;
 
-				if (xOwnerView.xEntity.byAnimationDirection == (byte)2)
+				if (xOwnerView.xEntity.byAnimationDirection == 2)
 				{
 					xInstance.xAttackPhaseEnemy.lxCurrentColliders[0].xLocalTransform.v2Pos -= xInstance.v2Direction * 4;
 				}

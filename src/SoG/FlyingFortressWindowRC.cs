@@ -48,17 +48,17 @@ namespace SoG
 			// Each cloud repeats over its own width (200, 180, 150) and moves at a half, third or
 			// quarter of the frame rate, so the layers drift at different speeds; the window's X
 			// is added so windows in different places do not show the same clouds.
-			int iBigCloudX = 200 - txBigCloud.Width - (int)((float)(uliXMovement / 2) + v2RealPos.X) % 200;
+			int iBigCloudX = 200 - txBigCloud.Width - (int)(uliXMovement / 2 + v2RealPos.X) % 200;
 
 			// Vertical position depends only on the window's Y, wrapping over the sky height plus
 			// the cloud's height.
 			int iBigCloudY = (int)(40000 - v2RealPos.Y) % (27 + txBigCloud.Height);
 
-			int iMediumCloudX = 180 - txMediumCloud.Width - (int)((float)(uliXMovement / 3) + v2RealPos.X) % 180;
+			int iMediumCloudX = 180 - txMediumCloud.Width - (int)(uliXMovement / 3 + v2RealPos.X) % 180;
 
 			int iMediumCloudY = (int)(40000 - v2RealPos.Y + 5) % (27 + txMediumCloud.Height);
 
-			int iSmallCloudX = 150 - txSmallCloud.Width - (int)((float)(uliXMovement / 4) + v2RealPos.X) % 150;
+			int iSmallCloudX = 150 - txSmallCloud.Width - (int)(uliXMovement / 4 + v2RealPos.X) % 150;
 
 			int iSmallCloudY = (int)(40000 - v2RealPos.Y + 12) % (27 + txSmallCloud.Height);
 

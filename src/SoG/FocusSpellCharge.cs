@@ -71,19 +71,19 @@ namespace SoG
 
         if (fFullGrade > 0.33f && xFullFocusSigil.xRenderComponent.AsAnimated().iActiveAnimation == 0)
         {
-          xFullFocusSigil.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+          xFullFocusSigil.xRenderComponent.AsAnimated().SwitchAnimation(1);
           if (xOwnerView == CAS.LocalPlayer)
             Program.game.xSoundSystem.PlayCue("FocusMeterFillB", xOwnerView.xEntity.xTransform);
         }
         else if (fFullGrade > 0.66f && xFullFocusSigil.xRenderComponent.AsAnimated().iActiveAnimation == 1)
         {
-          xFullFocusSigil.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2);
+          xFullFocusSigil.xRenderComponent.AsAnimated().SwitchAnimation(2);
           if (xOwnerView == CAS.LocalPlayer)
             Program.game.xSoundSystem.PlayCue("FocusMeterFillC", xOwnerView.xEntity.xTransform);
         }
         else if (fFullGrade >= 1f && xFullFocusSigil.xRenderComponent.AsAnimated().iActiveAnimation == 2)
         {
-          xFullFocusSigil.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3);
+          xFullFocusSigil.xRenderComponent.AsAnimated().SwitchAnimation(3);
           if (xOwnerView == CAS.LocalPlayer)
             Program.game.xSoundSystem.PlayCue("FocusMeterFillD", xOwnerView.xEntity.xTransform);
         }
@@ -158,12 +158,12 @@ namespace SoG
 
       switch (byInstructionID)
       {
-        case (byte)1:
+        case 1:
           // Only remote copies release on instruction 1, which Release itself sends.
           if (bLocalOrServer == false)
             Release();
           break;
-        case (byte)2: //enter new level
+        case 2: //enter new level
           if (bLocalOrServer == false)
             EnterNewLevel((int)afParams[0], false);
           break;
@@ -209,7 +209,7 @@ namespace SoG
       // The sigil shares the entity's transform so it follows the caster. It starts hidden when a
       // ground effect already exists.
       xFullFocusSigil = Program.game._EffectMaster_AddEffect(new SortedAnimated(Microsoft.Xna.Framework.Vector2.Zero,
-        SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_FocusGroundEffect, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+        SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_FocusGroundEffect, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
       xFullFocusSigil.xTransform = xFullFocusSigil.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
       if (xOwnerView.xEntity.xFullFocusGroundEffect != null)
         xFullFocusSigil.xRenderComponent.fAlpha = 0;
@@ -220,8 +220,8 @@ namespace SoG
 
       // Animations from 700 hold the channel pose for each direction. A lower charge speed
       // modifier makes playback faster, so 0.8 gives speed 1.2.
-      xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(700 + (int)xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
-      this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Microsoft.Xna.Framework.Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded)) as SortedAnimated;
+      xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(700 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
+      this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Microsoft.Xna.Framework.Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
 
       this.xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
 
@@ -240,7 +240,7 @@ namespace SoG
 
       SendClientInstruction(1);
       // Animations from 708 are the release pose for each direction.
-      xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(708 + (int)xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+      xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(708 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
       xOwnerView.xEntity.bAttackCancelable = true;
       xOwnerView.xEntity.bSpellCancelable = true;
       this.Abort();

@@ -94,7 +94,7 @@ namespace SoG
 
                 // The buff effect shares the owner's transform so it follows them, and is drawn
                 // one unit above them.
-                SortedAnimated xBuffEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xBuffEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xBuffEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xBuffEffect.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
                 lxAttachedEffects.Add(xBuffEffect);
@@ -236,7 +236,7 @@ namespace SoG
             // modifier of 0.8 the speed is 1.2.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
 
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -284,7 +284,7 @@ namespace SoG
                 if (xSpell.enType == SpellCodex.SpellTypes._Magic_Ice_FrostyFriend)
                 {
                     _Spells_FrostyFriendInstance xExisting = xSpell as _Spells_FrostyFriendInstance;
-                    if ((object)xExisting.xSpellOwner == (object)xOwnerView.xEntity) return;
+                    if (xExisting.xSpellOwner == xOwnerView.xEntity) return;
                 }
             }
 

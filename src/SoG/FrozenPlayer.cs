@@ -20,7 +20,7 @@ namespace SoG {
 		public void SetPlayer(PlayerEntity xEntity) {
 			// A player already showing a rooted animation is not frozen again; this object removes
 			// itself instead.
-			if (Utility.IsWithinRange((int)xEntity.xRenderComponent.iActiveAnimation, (int)(PlayerEntity.AzothAnimations.RootedEnd), (int)(PlayerEntity.AzothAnimations.RootedWalkUp))) {
+			if (Utility.IsWithinRange(xEntity.xRenderComponent.iActiveAnimation, (int)(PlayerEntity.AzothAnimations.RootedEnd), (int)(PlayerEntity.AzothAnimations.RootedWalkUp))) {
 				bToBeDestroyed				= true;
 				return;
 			}
@@ -44,10 +44,10 @@ namespace SoG {
 			if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server) {
 				OutMessage omsg				= Program.game._Network_CreateMessage();
 				omsg.Write((byte)PacketType.Entity_TakeOverInput);
-				omsg.Write((ushort)iID);
+				omsg.Write(iID);
 				// The owner's connection ID lets each client decide whether its own input is taken
 				// over.
-				omsg.Write((long)xEntity.Owner.iConnectionIdentifier);
+				omsg.Write(xEntity.Owner.iConnectionIdentifier);
 
 				Program.game._Network_SendMessage(omsg, (int)PacketType.PlayerMask_ReceivedPackets, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
 			}
@@ -138,7 +138,7 @@ namespace SoG {
 					v2Dir.Normalize();
 					float fTime = (float)rng.NextDouble();
 					SortedAnimated xEffect	= Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xRenderComponent.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, 
-						v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+						v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 					xEffect.xRenderComponent.fVirtualHeight	+= xRenderComponent.fVirtualHeight;
 					(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f+fTime*0.6f;
 				}
@@ -175,7 +175,7 @@ namespace SoG {
 				bToBeDestroyed				= true;
 
 				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client) {
-					xStuckPlayer.xRenderComponent.SwitchAnimation((ushort)xStuckPlayer.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+					xStuckPlayer.xRenderComponent.SwitchAnimation(xStuckPlayer.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
 					// The host's own player needs no message; remote owners are told to return to
 					// standing.
 					if (game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server && xStuckPlayer != game.xLocalPlayer.xEntity) {
@@ -235,7 +235,7 @@ namespace SoG {
 				v2Dir.Normalize();
 				float fTime = (float)rng.NextDouble();
 				SortedAnimated xEffect	= Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, 
-					v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+					v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				xEffect.xRenderComponent.fVirtualHeight	+= xRenderComponent.fVirtualHeight;
 				(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f+fTime*0.6f;
 			}

@@ -93,20 +93,20 @@ namespace SoG
             // Colour times alpha scales all four channels. Under XNA's default premultiplied
             // blending, that fades the box evenly toward transparent, with 0 invisible and 1 fully
             // opaque.
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 9, 9), cCol * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)rec.Left, (float)(rec.Bottom - 9)), new Rectangle(0, 10, 9, 9), cCol * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)(rec.Right - 9), (float)rec.Top), new Rectangle(10, 0, 9, 9), cCol * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)(rec.Right - 9), (float)(rec.Bottom - 9)), new Rectangle(10, 10, 9, 9), cCol * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 9, 9), cCol * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Left, rec.Bottom - 9), new Rectangle(0, 10, 9, 9), cCol * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Right - 9, rec.Top), new Rectangle(10, 0, 9, 9), cCol * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Right - 9, rec.Bottom - 9), new Rectangle(10, 10, 9, 9), cCol * fAlpha);
             // The side strips start just under the top corner and cover exactly the height left
             // between the two corners. This keeps the pieces from overlapping, so the draw order
             // among them does not change the result.
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)rec.Left, (float)(rec.Top + 9)), new Rectangle(0, 9, 9, 1), cCol * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 18)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)(rec.Right - 9), (float)(rec.Top + 9)), new Rectangle(10, 9, 9, 1), cCol * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 18)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)(rec.Left + 9), (float)rec.Top), new Rectangle(9, 0, 1, 9), cCol * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 18), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)(rec.Left + 9), (float)(rec.Bottom - 9)), new Rectangle(9, 10, 1, 9), cCol * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 18), 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Left, rec.Top + 9), new Rectangle(0, 9, 9, 1), cCol * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 18), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Right - 9, rec.Top + 9), new Rectangle(10, 9, 9, 1), cCol * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 18), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Left + 9, rec.Top), new Rectangle(9, 0, 1, 9), cCol * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 18, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Left + 9, rec.Bottom - 9), new Rectangle(9, 10, 1, 9), cCol * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 18, 1f), SpriteEffects.None, 0f);
             // The centre is a single texel stretched over the whole interior, so the interior
             // shows one flat colour taken from that texel.
-            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2((float)(rec.Left + 9), (float)(rec.Top + 9)), new Rectangle(9, 9, 1, 1), cCol * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 18), (float)(rec.Height - 18)), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeA, new Vector2(rec.Left + 9, rec.Top + 9), new Rectangle(9, 9, 1, 1), cCol * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 18, rec.Height - 18), SpriteEffects.None, 0f);
         }
         /// <summary>
         /// Light variant with 10 px corners. The stretch amounts are the size minus 20, so a 100x60
@@ -115,15 +115,15 @@ namespace SoG
         /// </summary>
         public static void RenderBoxTypeALight(SpriteBatch spriteBatch, float fAlpha, Rectangle rec)
         {
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 10, 10), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)rec.Left, (float)(rec.Bottom - 10)), new Rectangle(0, 10, 10, 10), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)(rec.Right - 10), (float)rec.Top), new Rectangle(10, 0, 10, 10), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)(rec.Right - 10), (float)(rec.Bottom - 10)), new Rectangle(10, 10, 10, 10), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)rec.Left, (float)(rec.Top + 10)), new Rectangle(0, 10, 10, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 20)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)(rec.Right - 10), (float)(rec.Top + 10)), new Rectangle(10, 10, 10, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 20)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)(rec.Left + 10), (float)rec.Top), new Rectangle(10, 0, 1, 10), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 20), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)(rec.Left + 10), (float)(rec.Bottom - 10)), new Rectangle(10, 10, 1, 10), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 20), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2((float)(rec.Left + 10), (float)(rec.Top + 10)), new Rectangle(10, 10, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 20), (float)(rec.Height - 20)), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 10, 10), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Left, rec.Bottom - 10), new Rectangle(0, 10, 10, 10), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Right - 10, rec.Top), new Rectangle(10, 0, 10, 10), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Right - 10, rec.Bottom - 10), new Rectangle(10, 10, 10, 10), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Left, rec.Top + 10), new Rectangle(0, 10, 10, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 20), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Right - 10, rec.Top + 10), new Rectangle(10, 10, 10, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 20), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Left + 10, rec.Top), new Rectangle(10, 0, 1, 10), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 20, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Left + 10, rec.Bottom - 10), new Rectangle(10, 10, 1, 10), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 20, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeALight, new Vector2(rec.Left + 10, rec.Top + 10), new Rectangle(10, 10, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 20, rec.Height - 20), SpriteEffects.None, 0f);
         }
         /// <summary>
         /// Small frame with 4 px corners. Sizes below 8 in either direction give a non-positive
@@ -131,15 +131,15 @@ namespace SoG
         /// </summary>
         public static void RenderBoxTypeB(SpriteBatch spriteBatch, float fAlpha, Rectangle rec)
         {
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 4, 4), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)rec.Left, (float)(rec.Bottom - 4)), new Rectangle(0, 5, 4, 4), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)(rec.Right - 4), (float)rec.Top), new Rectangle(5, 0, 4, 4), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)(rec.Right - 4), (float)(rec.Bottom - 4)), new Rectangle(5, 5, 4, 4), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)rec.Left, (float)(rec.Top + 4)), new Rectangle(0, 4, 4, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 8)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)(rec.Right - 4), (float)(rec.Top + 4)), new Rectangle(5, 4, 4, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 8)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)(rec.Left + 4), (float)rec.Top), new Rectangle(4, 0, 1, 4), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 8), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)(rec.Left + 4), (float)(rec.Bottom - 4)), new Rectangle(4, 5, 1, 4), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 8), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2((float)(rec.Left + 4), (float)(rec.Top + 4)), new Rectangle(4, 4, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 8), (float)(rec.Height - 8)), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 4, 4), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Left, rec.Bottom - 4), new Rectangle(0, 5, 4, 4), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Right - 4, rec.Top), new Rectangle(5, 0, 4, 4), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Right - 4, rec.Bottom - 4), new Rectangle(5, 5, 4, 4), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Left, rec.Top + 4), new Rectangle(0, 4, 4, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 8), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Right - 4, rec.Top + 4), new Rectangle(5, 4, 4, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 8), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Left + 4, rec.Top), new Rectangle(4, 0, 1, 4), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 8, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Left + 4, rec.Bottom - 4), new Rectangle(4, 5, 1, 4), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 8, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeB, new Vector2(rec.Left + 4, rec.Top + 4), new Rectangle(4, 4, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 8, rec.Height - 8), SpriteEffects.None, 0f);
         }
         /// <summary>
         /// The corners are uneven here. The top corners are 5 px tall and the bottom ones 6 px
@@ -149,15 +149,15 @@ namespace SoG
         /// </summary>
         public static void RenderBoxTypeC(SpriteBatch spriteBatch, float fAlpha, Rectangle rec)
         {
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 6, 5), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)rec.Left, (float)(rec.Bottom - 6)), new Rectangle(0, 6, 6, 6), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)(rec.Right - 6), (float)rec.Top), new Rectangle(7, 0, 6, 5), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)(rec.Right - 6), (float)(rec.Bottom - 6)), new Rectangle(7, 6, 6, 6), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)rec.Left, (float)(rec.Top + 5)), new Rectangle(0, 5, 6, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 11)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)(rec.Right - 6), (float)(rec.Top + 5)), new Rectangle(7, 5, 6, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 11)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)(rec.Left + 6), (float)rec.Top), new Rectangle(6, 0, 1, 5), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 12), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)(rec.Left + 6), (float)(rec.Bottom - 6)), new Rectangle(6, 6, 1, 6), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 12), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2((float)(rec.Left + 6), (float)(rec.Top + 5)), new Rectangle(6, 5, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 12), (float)(rec.Height - 11)), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 6, 5), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Left, rec.Bottom - 6), new Rectangle(0, 6, 6, 6), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Right - 6, rec.Top), new Rectangle(7, 0, 6, 5), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Right - 6, rec.Bottom - 6), new Rectangle(7, 6, 6, 6), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Left, rec.Top + 5), new Rectangle(0, 5, 6, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 11), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Right - 6, rec.Top + 5), new Rectangle(7, 5, 6, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 11), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Left + 6, rec.Top), new Rectangle(6, 0, 1, 5), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 12, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Left + 6, rec.Bottom - 6), new Rectangle(6, 6, 1, 6), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 12, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeC, new Vector2(rec.Left + 6, rec.Top + 5), new Rectangle(6, 5, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 12, rec.Height - 11), SpriteEffects.None, 0f);
         }
 
         /// <summary>
@@ -166,15 +166,15 @@ namespace SoG
         /// </summary>
         public static void RenderBoxTypeD(SpriteBatch spriteBatch, float fAlpha, Rectangle rec)
         {
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 14, 14), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)rec.Left, (float)(rec.Bottom - 14)), new Rectangle(0, 15, 14, 14), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)(rec.Right - 14), (float)rec.Top), new Rectangle(15, 0, 14, 14), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)(rec.Right - 14), (float)(rec.Bottom - 14)), new Rectangle(15, 15, 14, 14), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)rec.Left, (float)(rec.Top + 14)), new Rectangle(0, 14, 14, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 28)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)(rec.Right - 14), (float)(rec.Top + 14)), new Rectangle(15, 14, 14, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 28)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)(rec.Left + 14), (float)rec.Top), new Rectangle(14, 0, 1, 14), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 28), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)(rec.Left + 14), (float)(rec.Bottom - 14)), new Rectangle(14, 15, 1, 14), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 28), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2((float)(rec.Left + 14), (float)(rec.Top + 14)), new Rectangle(14, 14, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 28), (float)(rec.Height - 28)), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 14, 14), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Left, rec.Bottom - 14), new Rectangle(0, 15, 14, 14), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Right - 14, rec.Top), new Rectangle(15, 0, 14, 14), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Right - 14, rec.Bottom - 14), new Rectangle(15, 15, 14, 14), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Left, rec.Top + 14), new Rectangle(0, 14, 14, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 28), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Right - 14, rec.Top + 14), new Rectangle(15, 14, 14, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 28), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Left + 14, rec.Top), new Rectangle(14, 0, 1, 14), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 28, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Left + 14, rec.Bottom - 14), new Rectangle(14, 15, 1, 14), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 28, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeD, new Vector2(rec.Left + 14, rec.Top + 14), new Rectangle(14, 14, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 28, rec.Height - 28), SpriteEffects.None, 0f);
         }
         /// <summary>
         /// Frame with a thin 2 px top and a 12 px bottom edge, both 3 px wide at the sides. The
@@ -183,15 +183,15 @@ namespace SoG
         /// </summary>
         public static void RenderBoxTypeE(SpriteBatch spriteBatch, float fAlpha, Rectangle rec)
         {
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 3, 2), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)rec.Left, (float)(rec.Bottom - 12)), new Rectangle(0, 3, 3, 12), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)(rec.Right - 3), (float)rec.Top), new Rectangle(4, 0, 3, 2), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)(rec.Right - 3), (float)(rec.Bottom - 12)), new Rectangle(4, 3, 3, 12), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)rec.Left, (float)(rec.Top + 2)), new Rectangle(0, 2, 3, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 14)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)(rec.Right - 3), (float)(rec.Top + 2)), new Rectangle(4, 2, 3, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 14)), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)(rec.Left + 3), (float)rec.Top), new Rectangle(3, 0, 1, 2), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 6), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)(rec.Left + 3), (float)(rec.Bottom - 12)), new Rectangle(3, 3, 1, 12), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 6), 1f), SpriteEffects.None, 0f);
-            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2((float)(rec.Left + 3), (float)(rec.Top + 2)), new Rectangle(3, 2, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 6), (float)(rec.Height - 14)), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 3, 2), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Left, rec.Bottom - 12), new Rectangle(0, 3, 3, 12), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Right - 3, rec.Top), new Rectangle(4, 0, 3, 2), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Right - 3, rec.Bottom - 12), new Rectangle(4, 3, 3, 12), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Left, rec.Top + 2), new Rectangle(0, 2, 3, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 14), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Right - 3, rec.Top + 2), new Rectangle(4, 2, 3, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 14), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Left + 3, rec.Top), new Rectangle(3, 0, 1, 2), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 6, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Left + 3, rec.Bottom - 12), new Rectangle(3, 3, 1, 12), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 6, 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeE, new Vector2(rec.Left + 3, rec.Top + 2), new Rectangle(3, 2, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 6, rec.Height - 14), SpriteEffects.None, 0f);
         }
 
 
@@ -211,18 +211,18 @@ namespace SoG
                 // Large branch. The horizontal stretch is Width-132 and the vertical stretch is
                 // Height-118. A 200x150 box gives a 68 px wide top strip and 32 px tall side
                 // strips starting at Top+55.
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 66, 55), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 66, 55), Color.White * fAlpha);
                 // The bottom corners are 63 px tall, taller than the 55 px top corners. They are
                 // anchored to Bottom so the lower edge of the art always lines up with the box
                 // bottom.
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)rec.Left, (float)(rec.Bottom - 63)), new Rectangle(0, 56, 66, 63), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)(rec.Right - 66), (float)rec.Top), new Rectangle(67, 0, 66, 55), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)(rec.Right - 66), (float)(rec.Bottom - 63)), new Rectangle(67, 56, 66, 63), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)rec.Left, (float)(rec.Top + 55)), new Rectangle(0, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 118)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)(rec.Right - 66), (float)(rec.Top + 55)), new Rectangle(67, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 118)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)(rec.Left + 66), (float)rec.Top), new Rectangle(66, 0, 1, 55), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 132), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)(rec.Left + 66), (float)(rec.Bottom - 63)), new Rectangle(66, 56, 1, 63), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 132), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2((float)(rec.Left + 66), (float)(rec.Top + 55)), new Rectangle(66, 55, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 132), (float)(rec.Height - 118)), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Left, rec.Bottom - 63), new Rectangle(0, 56, 66, 63), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Right - 66, rec.Top), new Rectangle(67, 0, 66, 55), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Right - 66, rec.Bottom - 63), new Rectangle(67, 56, 66, 63), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Left, rec.Top + 55), new Rectangle(0, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 118), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Right - 66, rec.Top + 55), new Rectangle(67, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 118), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Left + 66, rec.Top), new Rectangle(66, 0, 1, 55), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 132, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Left + 66, rec.Bottom - 63), new Rectangle(66, 56, 1, 63), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 132, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF, new Vector2(rec.Left + 66, rec.Top + 55), new Rectangle(66, 55, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 132, rec.Height - 118), SpriteEffects.None, 0f);
             }
             else
             {
@@ -230,15 +230,15 @@ namespace SoG
                 // a 100x80 box gives 50 px wide top and bottom strips and 30 px tall sides. Boxes
                 // under 50 in either direction fall in this branch too and get a non-positive
                 // stretch.
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)rec.Left, (float)(rec.Bottom - 25)), new Rectangle(0, 26, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)(rec.Right - 25), (float)rec.Top), new Rectangle(26, 0, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)(rec.Right - 25), (float)(rec.Bottom - 25)), new Rectangle(26, 26, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)rec.Left, (float)(rec.Top + 25)), new Rectangle(0, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 50)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)(rec.Right - 25), (float)(rec.Top + 25)), new Rectangle(26, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 50)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)(rec.Left + 25), (float)rec.Top), new Rectangle(26, 0, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 50), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)(rec.Left + 25), (float)(rec.Bottom - 25)), new Rectangle(26, 26, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 50), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2((float)(rec.Left + 25), (float)(rec.Top + 25)), new Rectangle(25, 25, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 50), (float)(rec.Height - 50)), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Left, rec.Bottom - 25), new Rectangle(0, 26, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Right - 25, rec.Top), new Rectangle(26, 0, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Right - 25, rec.Bottom - 25), new Rectangle(26, 26, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Left, rec.Top + 25), new Rectangle(0, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 50), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Right - 25, rec.Top + 25), new Rectangle(26, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 50), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Left + 25, rec.Top), new Rectangle(26, 0, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 50, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Left + 25, rec.Bottom - 25), new Rectangle(26, 26, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 50, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeF2, new Vector2(rec.Left + 25, rec.Top + 25), new Rectangle(25, 25, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 50, rec.Height - 50), SpriteEffects.None, 0f);
             }
         }
 
@@ -253,29 +253,29 @@ namespace SoG
             // one.
             if (rec.Width >= 133 && rec.Height >= 119)
             {
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 66, 55), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)rec.Left, (float)(rec.Bottom - 63)), new Rectangle(0, 56, 66, 63), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)(rec.Right - 66), (float)rec.Top), new Rectangle(67, 0, 66, 55), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)(rec.Right - 66), (float)(rec.Bottom - 63)), new Rectangle(67, 56, 66, 63), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)rec.Left, (float)(rec.Top + 55)), new Rectangle(0, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 118)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)(rec.Right - 66), (float)(rec.Top + 55)), new Rectangle(67, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 118)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)(rec.Left + 66), (float)rec.Top), new Rectangle(66, 0, 1, 55), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 132), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)(rec.Left + 66), (float)(rec.Bottom - 63)), new Rectangle(66, 56, 1, 63), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 132), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2((float)(rec.Left + 66), (float)(rec.Top + 55)), new Rectangle(66, 55, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 132), (float)(rec.Height - 118)), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 66, 55), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Left, rec.Bottom - 63), new Rectangle(0, 56, 66, 63), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Right - 66, rec.Top), new Rectangle(67, 0, 66, 55), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Right - 66, rec.Bottom - 63), new Rectangle(67, 56, 66, 63), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Left, rec.Top + 55), new Rectangle(0, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 118), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Right - 66, rec.Top + 55), new Rectangle(67, 55, 66, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 118), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Left + 66, rec.Top), new Rectangle(66, 0, 1, 55), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 132, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Left + 66, rec.Bottom - 63), new Rectangle(66, 56, 1, 63), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 132, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap, new Vector2(rec.Left + 66, rec.Top + 55), new Rectangle(66, 55, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 132, rec.Height - 118), SpriteEffects.None, 0f);
             }
             else
             {
                 // The small map branch mirrors the small paper branch piece for piece, with 25 px
                 // corners and stretch equal to the size minus 50.
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)rec.Left, (float)rec.Top), new Rectangle(0, 0, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)rec.Left, (float)(rec.Bottom - 25)), new Rectangle(0, 26, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)(rec.Right - 25), (float)rec.Top), new Rectangle(26, 0, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)(rec.Right - 25), (float)(rec.Bottom - 25)), new Rectangle(26, 26, 25, 25), Color.White * fAlpha);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)rec.Left, (float)(rec.Top + 25)), new Rectangle(0, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 50)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)(rec.Right - 25), (float)(rec.Top + 25)), new Rectangle(26, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, (float)(rec.Height - 50)), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)(rec.Left + 25), (float)rec.Top), new Rectangle(26, 0, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 50), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)(rec.Left + 25), (float)(rec.Bottom - 25)), new Rectangle(26, 26, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 50), 1f), SpriteEffects.None, 0f);
-                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2((float)(rec.Left + 25), (float)(rec.Top + 25)), new Rectangle(25, 25, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(rec.Width - 50), (float)(rec.Height - 50)), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Left, rec.Top), new Rectangle(0, 0, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Left, rec.Bottom - 25), new Rectangle(0, 26, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Right - 25, rec.Top), new Rectangle(26, 0, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Right - 25, rec.Bottom - 25), new Rectangle(26, 26, 25, 25), Color.White * fAlpha);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Left, rec.Top + 25), new Rectangle(0, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 50), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Right - 25, rec.Top + 25), new Rectangle(26, 26, 25, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(1f, rec.Height - 50), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Left + 25, rec.Top), new Rectangle(26, 0, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 50, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Left + 25, rec.Bottom - 25), new Rectangle(26, 26, 1, 25), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 50, 1f), SpriteEffects.None, 0f);
+                spriteBatch.Draw(GUI.txBoxTypeFMap2, new Vector2(rec.Left + 25, rec.Top + 25), new Rectangle(25, 25, 1, 1), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(rec.Width - 50, rec.Height - 50), SpriteEffects.None, 0f);
             }
         }
 
@@ -299,8 +299,8 @@ namespace SoG
             spriteBatch.Draw(GUI.txBoxTypeHorizontalA, v2TopLeft + new Vector2(0f, 0f), new Rectangle(0, 0, 10, 24), Color.White * fAlpha);
             // Texture column 10 is the stretch column, so the right cap is read from 11 onward.
             // That makes the source texture 21 px wide.
-            spriteBatch.Draw(GUI.txBoxTypeHorizontalA, v2TopLeft + new Vector2((float)(iWidth - 10), 0f), new Rectangle(11, 0, 10, 24), Color.White * fAlpha);
-            spriteBatch.Draw(GUI.txBoxTypeHorizontalA, v2TopLeft + new Vector2(10f, 0f), new Rectangle(10, 0, 1, 24), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2((float)(iWidth - 20), 1f), SpriteEffects.None, 0f);
+            spriteBatch.Draw(GUI.txBoxTypeHorizontalA, v2TopLeft + new Vector2(iWidth - 10, 0f), new Rectangle(11, 0, 10, 24), Color.White * fAlpha);
+            spriteBatch.Draw(GUI.txBoxTypeHorizontalA, v2TopLeft + new Vector2(10f, 0f), new Rectangle(10, 0, 1, 24), Color.White * fAlpha, 0f, Vector2.Zero, new Vector2(iWidth - 20, 1f), SpriteEffects.None, 0f);
         }
 
 

@@ -116,7 +116,7 @@ namespace SoG
                 // Registered with 10 here and in the red slime branch, while most other branches
                 // pass 1 or 2. The second argument is the same kind of value passed for the other
                 // bags.
-                _EntityMaster_AddBagman(xRogueLikeBag, (byte)10);
+                _EntityMaster_AddBagman(xRogueLikeBag, 10);
                 // 2600, the same value used by the red slime and crystal rooms.
                 xRogueLikeBag.iParTime = 2600;
                 xLevelMaster.xZoningHelper.bDisallowZoning = true;
@@ -134,7 +134,7 @@ namespace SoG
                 Bagmen.RogueLikePapaSlimeBag xPapaSlimeRogueBag = new Bagmen.RogueLikePapaSlimeBag(ENEMIE as Boss);
                 _EntityMaster_AddBagman(xPapaSlimeRogueBag, 0);
                 // Sets RogueLike_BossDeathTrigger once this slime is dead.
-                xLevelMaster.lxSceneTriggers.Add(new EnemyDeadFlagTrigger(false, FlagCodex.FlagID.RogueLike_BossDeathTrigger, (byte)0, ENEMIE));
+                xLevelMaster.lxSceneTriggers.Add(new EnemyDeadFlagTrigger(false, FlagCodex.FlagID.RogueLike_BossDeathTrigger, 0, ENEMIE));
                 xRogueLikeBag.AttachEnemy(ENEMIE);
             }
             else if (enArenaEncounter == EnemyCodex.EnemyTypes.RedPapaSlime)
@@ -168,7 +168,7 @@ namespace SoG
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign03, _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights)));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign04, _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion)));
 
-                _EntityMaster_AddBagman(xRogueLikeBag, (byte)10);
+                _EntityMaster_AddBagman(xRogueLikeBag, 10);
                 xRogueLikeBag.iParTime = 2600;
                 xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
@@ -184,7 +184,7 @@ namespace SoG
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign01, ENEMIE);
                 Bagmen.RogueLikePapaSlimeBag xPapaSlimeRogueBag = new Bagmen.RogueLikePapaSlimeBag(ENEMIE as Boss);
                 _EntityMaster_AddBagman(xPapaSlimeRogueBag, 0);
-                xLevelMaster.lxSceneTriggers.Add(new EnemyDeadFlagTrigger(false, FlagCodex.FlagID.RogueLike_BossDeathTrigger, (byte)0, ENEMIE));
+                xLevelMaster.lxSceneTriggers.Add(new EnemyDeadFlagTrigger(false, FlagCodex.FlagID.RogueLike_BossDeathTrigger, 0, ENEMIE));
                 xRogueLikeBag.AttachEnemy(ENEMIE);
             }
             else if (enArenaEncounter == EnemyCodex.EnemyTypes.PhaseMan)
@@ -593,7 +593,7 @@ namespace SoG
 
                 // The window effect is named GuestOrSign01 and the machine GuestOrSign02 for the
                 // toy bag's scripts.
-                SortedAnimated xSide = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(377, 100), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow)) as SortedAnimated;
+                SortedAnimated xSide = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(377, 100), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow));
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = xSide;
                 xSide.xRenderComponent.fVirtualHeight = 19;
 
@@ -603,7 +603,7 @@ namespace SoG
                 xToyMachine.bUpdateInCutscene = true;
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = xToyMachine;
                 // Registered with 99.
-                Bagmen.RogueToyFactoryBossRoomBagman xToyBag = _EntityMaster_AddBagman(new Bagmen.RogueToyFactoryBossRoomBagman(), (byte)99) as Bagmen.RogueToyFactoryBossRoomBagman;
+                Bagmen.RogueToyFactoryBossRoomBagman xToyBag = _EntityMaster_AddBagman(new Bagmen.RogueToyFactoryBossRoomBagman(), 99) as Bagmen.RogueToyFactoryBossRoomBagman;
                 xToyBag.xBoss = xToyMachine.xBehaviour as Behaviours.EnragedToyMachineAI;
                 // Max and current HP are set together: players × 60000, plus 40000 per player when
                 // DifficultySetting > 1. Two players on difficulty 2 give 2 × 100000 = 200000.
@@ -998,7 +998,7 @@ namespace SoG
                 xBoss.xBehaviour = new Behaviours.StaticBehaviour();
                 xBoss.bInstantiateInNetwork = false;
 
-                xBoss.xRenderComponent.SwitchAnimation((ushort)4);
+                xBoss.xRenderComponent.SwitchAnimation(4);
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Winter] = xBoss;
                 Bagmen.WinterElderBattleBagman xWinteBattleBag = new Bagmen.WinterElderBattleBagman(xBoss);
                 xWinteBattleBag.OnInstruction(0);
@@ -1100,7 +1100,7 @@ namespace SoG
                 xRogueLikeBag.iParTime = 18000;
 
                 // This fight ends with the item-display pose.
-                enPlayerEndAnimationBossDefeat = (ushort)Animation.AnimationIndexInstructions.Item1DisplayDefeat;
+                enPlayerEndAnimationBossDefeat = Animation.AnimationIndexInstructions.Item1DisplayDefeat;
 
 
                 // Zoning is not blocked in this room.
@@ -1115,8 +1115,8 @@ namespace SoG
                 List<MultiDestructi> lxtot = new List<MultiDestructi>();
 
                 //door
-                SortedAnimated flipmap = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(387, 130), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindHQ_MasterDoor)) as SortedAnimated; xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign09] = flipmap; flipmap.xRenderComponent.AsAnimated().SwitchAnimation(9);
-                SortedAnimated skibidi = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(387, 130), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindHQ_MasterDoor_Left)) as SortedAnimated; xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign08] = skibidi; skibidi.xRenderComponent.AsAnimated().SwitchAnimation(3);
+                SortedAnimated flipmap = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(387, 130), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindHQ_MasterDoor)); xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign09] = flipmap; flipmap.xRenderComponent.AsAnimated().SwitchAnimation(9);
+                SortedAnimated skibidi = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(387, 130), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindHQ_MasterDoor_Left)); xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign08] = skibidi; skibidi.xRenderComponent.AsAnimated().SwitchAnimation(3);
 
                 //8 multis
                 MultiDestructi xMulit;
@@ -1207,7 +1207,7 @@ namespace SoG
                 xFLoro.Activate(); xFLoro.iActivateState = 2; xFLoro.iActivatingCounter = 79; (xFLoro.xBossAI.xOwner as Boss).EnterBattle();
 
                 //blockade
-                xRogueLikeBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 375), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingVinesGate)) as SortedAnimated);
+                xRogueLikeBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 375), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingVinesGate)));
                 Vector2 v2LeftPos = new Vector2(293, 630);
                 for (int i = 0; i < 5; i++)
                 {
@@ -1215,7 +1215,7 @@ namespace SoG
                     // Each of the five stones is big or small at random. Each is placed 14 px
                     // apart with 0–4 px of y jitter minus 2, so -2 to +2.
                     if (CAS.RandomInVisual.Next(2) == 0) { enEffect = SortedAnimated.SortedAnimatedEffects._Blocks_MtBloom_StoneBig; }
-                    xRogueLikeBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2LeftPos + new Vector2(i * 14, -2 + CAS.RandomInVisual.Next(5)), enEffect)) as SortedAnimated);
+                    xRogueLikeBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2LeftPos + new Vector2(i * 14, -2 + CAS.RandomInVisual.Next(5)), enEffect)));
                 }
                 //darkness blobs
                 StaticEnvironment xst = _LoadObject_LoadArbitraryStatic("Bkg/Zone015_MountBloom/Walls/FlowerChallenge_darklol", new Vector2(082, 539), new Vector2(000, 000), 1000);
@@ -1480,7 +1480,7 @@ namespace SoG
                         if (!xSoundSystem.AreTheseMixCuesPlaying("BossBattle01_Mix", "BossBattle01_MusicBox"))
                         {
                             Program.game.xSoundSystem.PlayMixCues("BossBattle01_Mix", "BossBattle01_MusicBox");
-                            Program.game.xSoundSystem.fMixTrackCrossfade = 0f; Program.game.xSoundSystem.iMixTrackFadeDirection = (sbyte)0;
+                            Program.game.xSoundSystem.fMixTrackCrossfade = 0f; Program.game.xSoundSystem.iMixTrackFadeDirection = 0;
                         }
                     }
                     Enemy xMimic1 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_MimicStage1, new Vector2(320, 136), 1, 0);
@@ -1491,7 +1491,7 @@ namespace SoG
                     // 0.3 + 0.7 × players: solo gives 1.0 and 2 players give 1.7.
                     xMimic1.xBaseStats.fMaxHPMultiplier = 0.3f + 0.7f * CAS.NumberOfPlayers;
                     xMimic1.xBaseStats.iHP = xMimic1.xBaseStats.iMaxHP;
-                    xMimic1.xRenderComponent.SwitchAnimation((ushort)2);
+                    xMimic1.xRenderComponent.SwitchAnimation(2);
                     (xMimic1 as Boss).EnterBattle();
                     (xMimic1.xBehaviour as Behaviours.MimicStageA_AI).iCounter = -60;
                     Bagmen.BossRefightBagman.ScaleEnemy(xMimic1);
@@ -1507,7 +1507,7 @@ namespace SoG
                     xMimic2.xBehaviour.bActive = false;
                     xMimic2.xBaseStats.bDamageIneffective = true;
                     xMimic2.xBaseStats.bFreezeImmunity = true;
-                    xMimic2.xRenderComponent.SwitchAnimation((ushort)100);
+                    xMimic2.xRenderComponent.SwitchAnimation(100);
                     xMimic2.xBaseStats.fMaxHPMultiplier = 0.3f + 0.7f * CAS.NumberOfPlayers;
                     xMimic2.xBaseStats.fHPCantGoBelow = 0.1f;
                     xMimic2.xBaseStats.iHP = xMimic2.xBaseStats.iMaxHP;
@@ -1526,7 +1526,7 @@ namespace SoG
                     xMimic3.xBehaviour.bActive = false;
                     xMimic3.xBaseStats.bDamageIneffective = true;
                     xMimic3.xBaseStats.bFreezeImmunity = true;
-                    xMimic3.xRenderComponent.SwitchAnimation((ushort)100);
+                    xMimic3.xRenderComponent.SwitchAnimation(100);
                     (xMimic3.xBehaviour as Behaviours.MimicStageC_AI).enCurrentAction = Behaviours.MimicStageC_AI.Action.Sleeping;
                     // Stage 3 has no 0.3 base: solo gives 0.7 and 2 players give 1.4. Only stage 3
                     // is attached, so the refight ends on its death.
@@ -1628,7 +1628,7 @@ namespace SoG
                         // Effect IDs are consecutive by list: footprints use 3341, the checker
                         // 3342, rocks 3343 and plants 3344.
                         SortedAnimated.SortedAnimatedEffects enEffect = (SortedAnimated.SortedAnimatedEffects)(3341 + i);
-                        SortedAnimated _efek = Program.game._EffectMaster_AddEffect(new SortedAnimated(lol, enEffect, RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated _efek = Program.game._EffectMaster_AddEffect(new SortedAnimated(lol, enEffect, RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
                     }
                 }
 
@@ -1744,7 +1744,7 @@ namespace SoG
                 _EntityMaster_AddBagman(xRogueLikeBag, 2);
                 xRogueLikeBag.iParTime = 18000;
                 xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
-                enPlayerEndAnimationBossDefeat = (ushort)Animation.AnimationIndexInstructions.TheTrollDiedInBossFight;
+                enPlayerEndAnimationBossDefeat = Animation.AnimationIndexInstructions.TheTrollDiedInBossFight;
 
                 Program.game._LoadObject_LoadArbitraryStatic("Bkg/Zone005_City/Husis/alchemist_botblock", new Vector2(22_000 + 288, 00000 + 274), new Vector2(05, 14), 0);
 
@@ -1841,16 +1841,16 @@ namespace SoG
                 }
 
                 //twilight castle
-                StaticRenderComponent xCom = (StaticRenderComponent)_LoadObject_LoadArbitraryStatic("Bkg/Zone018_GhostShip/Floor01_Room02BossRoomDarkness", new Vector2(000, 000), new Vector2(000, 000), 000).xRenderComponent;
+                StaticRenderComponent xCom = _LoadObject_LoadArbitraryStatic("Bkg/Zone018_GhostShip/Floor01_Room02BossRoomDarkness", new Vector2(000, 000), new Vector2(000, 000), 000).xRenderComponent;
                 xCom.Unregister(); xRenderMaster.RegisterBelowSorted(xCom);
                 // The darkness texture becomes the twilight render and the normal texture a
                 // forced-render null, so it draws only in twilight.
                 xCom.txTwilightRender = xCom.txTexture; xCom.txTexture = RenderMaster.txNullTex_ForceRender;
-                SortedAnimated xa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(177, 355), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Water/Floor1/Bossroom"), Vector2.Zero, 006, 010, 288, 013, 000, 000, 2, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault)));
+                SortedAnimated xa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(177, 355), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Water/Floor1/Bossroom"), Vector2.Zero, 006, 010, 288, 013, 000, 000, 2, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault)));
                 // Two copies of the water: the first hides in twilight, and the second draws only
                 // in twilight, tinted grey.
                 xa.xRenderComponent.Unregister(); xa.xRenderComponent.AsAnimated().dixAnimations[0].txTwilightTexture = RenderMaster.txNullTex; xRenderMaster.RegisterBelowSorted(xa.xRenderComponent);
-                xa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(177, 355), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Water/Floor1/Bossroom"), Vector2.Zero, 006, 010, 288, 013, 000, 000, 2, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault)));
+                xa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(177, 355), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Water/Floor1/Bossroom"), Vector2.Zero, 006, 010, 288, 013, 000, 000, 2, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault)));
                 xa.xRenderComponent.Unregister(); xa.xRenderComponent.AsAnimated().dixAnimations[0].txTwilightTexture = xa.xRenderComponent.AsAnimated().dixAnimations[0].txTexture; xa.xRenderComponent.AsAnimated().dixAnimations[0].txTexture = RenderMaster.txNullTex_ForceRender; xa.xRenderComponent.cColor = Color.Gray; xRenderMaster.RegisterBelowSorted(xa.xRenderComponent);
                 _EffectMaster_AddEffect(new SortedAnimated(new Vector2(447, 438), SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Snake01));
                 xLevelMaster.xCurrentLevel.xSurfaceMap.AddSurfaceMap(CAS.RegionContent.Load<Texture2D>("Bkg/Zone018_GhostShip/Floormasks/Floor01_Room02BossRoom"), new Point(128, 209));

@@ -20,7 +20,7 @@ namespace SoG
             SoG.GlobalData.MainMenu.CharacterDisplay xPlayerDisplay = xGlobalData.xMainMenuData.xCreationDisplay;
             // The origin of (75, 75) centers the pre-rendered character on (321, 66). Moving the
             // origin means moving the draw position by the same amount.
-            spriteBatch.Draw((Microsoft.Xna.Framework.Graphics.Texture2D)xPlayerDisplay.rt2dPreRender, new Microsoft.Xna.Framework.Vector2(321, 66), null, Microsoft.Xna.Framework.Color.White * fLevelAlpha, 0.0f, new Microsoft.Xna.Framework.Vector2(75.0f, 75.0f), 1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
+            spriteBatch.Draw(xPlayerDisplay.rt2dPreRender, new Microsoft.Xna.Framework.Vector2(321, 66), null, Microsoft.Xna.Framework.Color.White * fLevelAlpha, 0.0f, new Microsoft.Xna.Framework.Vector2(75.0f, 75.0f), 1.0f, Microsoft.Xna.Framework.Graphics.SpriteEffects.None, 0f);
             // Only one gender icon is drawn. Each icon is centered on its texture's bounds, and
             // the two positions differ slightly by design.
             if (xPlayerDisplay.bIsMale == true)

@@ -28,7 +28,7 @@ namespace SoG
             // and width it was written, and each version check must match the version that added
             // the field, or every later read is misaligned.
             FileStream xStream = new FileStream(@sAppData + "Characters/" + iFileSlot + ".cha", FileMode.Open, FileAccess.Read);
-            BinaryReader xReader = new BinaryReader((Stream)xStream);
+            BinaryReader xReader = new BinaryReader(xStream);
             int i, j;
             ItemCodex.ItemTypes enItemType;
             Int32 iBuffer;
@@ -59,7 +59,7 @@ namespace SoG
                 xLocalPlayer.xEquipment.xBufferWeapon = null;
                 _Item_Equipped((ItemCodex.ItemTypes)xReader.ReadInt32(), xLocalPlayer, false);
                 xLocalPlayer.xEquipment.xShield = null;
-                _Item_Equipped((ItemCodex.ItemTypes)(enEquipShield = (ItemCodex.ItemTypes)xReader.ReadInt32()), xLocalPlayer, false);
+                _Item_Equipped(enEquipShield = (ItemCodex.ItemTypes)xReader.ReadInt32(), xLocalPlayer, false);
 
                 if (iSaveFileVersion >= 20)
                 {

@@ -66,7 +66,7 @@ namespace SoG
 					txSlot = this.xGlobalData.xMainMenuData.txCharslot_Delete;
 				spriteBatch.Draw(txSlot, Vector2.Zero, null, cColor * fAlpha, 0, Vector2.Zero, 1.0f, SpriteEffects.None, 0);
 				GlobalData.MainMenu.CharacterDisplay lxD = this.xGlobalData.xMainMenuData.lxCharacterDisplay[x];
-				spriteBatch.Draw((Texture2D)lxD.rt2dPreRender, new Vector2(32f, 50f), null, cColor * fAlpha, 0, new Vector2(75, 75), 1.0f, SpriteEffects.None, 0);
+				spriteBatch.Draw(lxD.rt2dPreRender, new Vector2(32f, 50f), null, cColor * fAlpha, 0, new Vector2(75, 75), 1.0f, SpriteEffects.None, 0);
 
 
 
@@ -392,28 +392,28 @@ namespace SoG
 				// it layers beneath or above the hairdo.
 				if (lxDisplay.xFacegear != null && !lxDisplay.xFacegear.abOverHair[2])
 				{
-					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[(ushort)2].av2Offsets[0]) - new Vector2(12, 30);
+					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[2].av2Offsets[0]) - new Vector2(12, 30);
 					spriteBatch.Draw(lxDisplay.xFacegear.atxTextures[2], Utility.Vector2_ToInts(v2Position), null, Color.White, 0,
 						lxDisplay.xFacegear.av2RenderOffsets[2], 1f, SpriteEffects.None, 0);
 				}
 
 				if (lxDisplay.xHairdo != null)
 				{
-					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[(ushort)2].av2Offsets[0]) - new Vector2(12, 30);
+					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[2].av2Offsets[0]) - new Vector2(12, 30);
 					spriteBatch.Draw(lxDisplay.xHairdo.atxTextures[2], Utility.Vector2_ToInts(v2Position), null, Color.White, 0,
 						lxDisplay.xHairdo.av2RenderOffsets[2], 1f, SpriteEffects.None, 0);
 				}
 
 				if (lxDisplay.xFacegear != null && lxDisplay.xFacegear.abOverHair[2])
 				{
-					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[(ushort)2].av2Offsets[0]) - new Vector2(12, 30);
+					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[2].av2Offsets[0]) - new Vector2(12, 30);
 					spriteBatch.Draw(lxDisplay.xFacegear.atxTextures[2], Utility.Vector2_ToInts(v2Position), null, Color.White, 0,
 						lxDisplay.xFacegear.av2RenderOffsets[2], 1f, SpriteEffects.None, 0);
 				}
 
 				if (lxDisplay.xHat != null)
 				{
-					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[(ushort)2].av2Offsets[0]) - new Vector2(12, 30);
+					Vector2 v2Position = new Vector2(88, 105 + 50 * i) + (HatAnimation.dixLibrary[2].av2Offsets[0]) - new Vector2(12, 30);
 					// The hat's texture set depends on the hairdo type, so this reads xHairdo
 					// whenever a hat is present.
 					spriteBatch.Draw(lxDisplay.xHat.GetCurrentSet(lxDisplay.xHairdo.enItemType).atxTextures[2], Utility.Vector2_ToInts(v2Position), null, Color.White, 0,

@@ -211,14 +211,14 @@ namespace SoG
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 {
                     OutMessage outmsg = _Network_CreateMessage();
-                    outmsg.Write((byte)NetworkMessage.MessageTypes.PlayerUsesEmote);
+                    outmsg.Write(NetworkMessage.MessageTypes.PlayerUsesEmote);
                     outmsg.Write((byte)enEmote);
                     _Network_SendMessage(outmsg, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
                 }
                 else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage outmsg = _Network_CreateMessage();
-                    outmsg.Write((byte)NetworkMessage.MessageTypes.PlayerUsesEmote);
+                    outmsg.Write(NetworkMessage.MessageTypes.PlayerUsesEmote);
                     outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                     outmsg.Write((byte)enEmote);
                     _Network_SendMessage(outmsg, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
@@ -323,7 +323,7 @@ namespace SoG
                     if (xView != xLocalPlayer && xView.iConnectionIdentifier != iConnection)
                     {
                         OutMessage msg = _Network_CreateMessage();
-                        msg.Write((byte)NetworkMessage.MessageTypes._TextMessage);
+                        msg.Write(NetworkMessage.MessageTypes._TextMessage);
                         msg.Write(sMessage);
                         // Field order is message type, text, then author id; the reader must take
                         // them in the same order.
@@ -339,7 +339,7 @@ namespace SoG
                 // A client forwards only its own messages. Messages relayed by the host are shown
                 // but not sent back, which stops a loop.
                 OutMessage msg = _Network_CreateMessage();
-                msg.Write((byte)NetworkMessage.MessageTypes._TextMessage);
+                msg.Write(NetworkMessage.MessageTypes._TextMessage);
                 msg.Write(sMessage);
                 msg.Write(iConnection);
                 _Network_SendMessage(msg, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
@@ -387,7 +387,7 @@ namespace SoG
                     if (xView != xLocalPlayer)
                     {
                         OutMessage msg = _Network_CreateMessage();
-                        msg.Write((byte)NetworkMessage.MessageTypes.ChatSystemMessage);
+                        msg.Write(NetworkMessage.MessageTypes.ChatSystemMessage);
                         msg.Write(byCol);
                         msg.Write(sMessage);
                         _Network_SendMessage(msg, xView, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);

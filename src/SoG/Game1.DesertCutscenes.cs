@@ -2213,7 +2213,7 @@ namespace SoG
                 csReturn.bUnskippable = true;
 
                 // Role 0 gets the single-player line, any other role gets the multiplayer line.
-                if ((int)CAS.NetworkRole == 0)
+                if (CAS.NetworkRole == 0)
                     csReturn.AddEvent(new CutsceneEvents.DialogueEvent("PennWryte_FinalInspiration01"));
                 else
                     csReturn.AddEvent(new CutsceneEvents.DialogueEvent("PennWryte_FinalInspiration01Multiplayer"));

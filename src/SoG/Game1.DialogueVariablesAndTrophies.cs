@@ -42,7 +42,7 @@ namespace SoG
             str = str.Replace("[FERTILIZER]", this.xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._KeyItem_Fertilizer).ToString());
             if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindFields_South)
             {
-                System.String sBowScore = (this.xEntityMaster.dbyxBagmen[(System.Byte)0] as Bagmen.ArcherGameBagman).iCurrentScore.ToString();
+                System.String sBowScore = (this.xEntityMaster.dbyxBagmen[0] as Bagmen.ArcherGameBagman).iCurrentScore.ToString();
                 str = str.Replace("[BOWSCORE]", sBowScore);
                 str = str.Replace("[BOW1]", SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel2).ToString());
                 str = str.Replace("[BOW2]", SpellVariable.GetInt(SpellVariable.Handle.Equipment_Bow_UpgradeCostLevel3).ToString());
@@ -59,7 +59,7 @@ namespace SoG
                 SoG.NPC npc = (this.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Rival] as SoG.NPC);
                 SoG.NPC polarn = (this.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Polarn] as SoG.NPC);
                 SoG.PlayerView playerView = null;
-                Bagmen.FestivalInEvergrindBagman festivalInEvergrindBagman = (this.xEntityMaster.dbyxBagmen[(System.Byte)0] as Bagmen.FestivalInEvergrindBagman);
+                Bagmen.FestivalInEvergrindBagman festivalInEvergrindBagman = (this.xEntityMaster.dbyxBagmen[0] as Bagmen.FestivalInEvergrindBagman);
                 str = str.Replace("[AGCOUNT]", (this.xGameSessionData.dsfArbitraryPersistentValues.ContainsKey("AGCOUNT") ? (System.Int32)this.xGameSessionData.dsfArbitraryPersistentValues["AGCOUNT"] : 12).ToString());
                 if (festivalInEvergrindBagman.xRunningBag.iState == 2)
                 {
@@ -75,25 +75,25 @@ namespace SoG
                 System.String sValue;
                 // A player slot that returns no view leaves its [FISH_Pn] tag in the text as
                 // written.
-                if ((playerView = this._Player_GetPlayerViewByNumber((System.Byte)0, true)) != null)
+                if ((playerView = this._Player_GetPlayerViewByNumber(0, true)) != null)
                 {
                     System.Int32 iFishCount = festivalInEvergrindBagman.xFishingBag.TryGetFishCount(playerView.xEntity);
                     sValue = iFishCount.ToString();
                     str = str.Replace("[FISH_P1]", sValue);
                 }
-                if ((playerView = this._Player_GetPlayerViewByNumber((System.Byte)1, true)) != null)
+                if ((playerView = this._Player_GetPlayerViewByNumber(1, true)) != null)
                 {
                     System.Int32 iFishCount = festivalInEvergrindBagman.xFishingBag.TryGetFishCount(playerView.xEntity);
                     sValue = iFishCount.ToString();
                     str = str.Replace("[FISH_P2]", sValue);
                 }
-                if ((playerView = this._Player_GetPlayerViewByNumber((System.Byte)2, true)) != null)
+                if ((playerView = this._Player_GetPlayerViewByNumber(2, true)) != null)
                 {
                     System.Int32 iFishCount = festivalInEvergrindBagman.xFishingBag.TryGetFishCount(playerView.xEntity);
                     sValue = iFishCount.ToString();
                     str = str.Replace("[FISH_P3]", sValue);
                 }
-                if ((playerView = this._Player_GetPlayerViewByNumber((System.Byte)3, true)) != null)
+                if ((playerView = this._Player_GetPlayerViewByNumber(3, true)) != null)
                 {
                     System.Int32 iFishCount = festivalInEvergrindBagman.xFishingBag.TryGetFishCount(playerView.xEntity);
                     sValue = iFishCount.ToString();
@@ -147,11 +147,11 @@ namespace SoG
                 // assumed to appear only together with it.
                 if (str.Contains("[F1]"))
                 {
-                    str = str.Replace("[F1]", (this.xEntityMaster.dbyxBagmen[(System.Byte)0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(0));
-                    str = str.Replace("[F2]", (this.xEntityMaster.dbyxBagmen[(System.Byte)0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(1));
-                    str = str.Replace("[F3]", (this.xEntityMaster.dbyxBagmen[(System.Byte)0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(2));
-                    str = str.Replace("[F4]", (this.xEntityMaster.dbyxBagmen[(System.Byte)0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(3));
-                    str = str.Replace("[F5]", (this.xEntityMaster.dbyxBagmen[(System.Byte)0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(4));
+                    str = str.Replace("[F1]", (this.xEntityMaster.dbyxBagmen[0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(0));
+                    str = str.Replace("[F2]", (this.xEntityMaster.dbyxBagmen[0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(1));
+                    str = str.Replace("[F3]", (this.xEntityMaster.dbyxBagmen[0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(2));
+                    str = str.Replace("[F4]", (this.xEntityMaster.dbyxBagmen[0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(3));
+                    str = str.Replace("[F5]", (this.xEntityMaster.dbyxBagmen[0] as Bagmen.DesertPortTownBagman).GetNameOfIceCream(4));
                 }
             }
             else if (this.xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.RogueLike_NewArcadia)
@@ -166,7 +166,7 @@ namespace SoG
                 // The cost grows in a straight line from pet size level 1. With base 100, step 50
                 // and level 3, the cost is 100 + 50 * 2 = 200. At level 1 it is just the base
                 // cost.
-                str = str.Replace("[INCREASECOST]", (SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadiaPetMaxIncrease_BaseCost) + SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadiaPetMaxIncrease_CostIncreasePerStep) * ((System.Int32)CAS.LocalRogueLikeData.byPetSizeLevel - 1)).ToString());
+                str = str.Replace("[INCREASECOST]", (SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadiaPetMaxIncrease_BaseCost) + SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadiaPetMaxIncrease_CostIncreasePerStep) * (CAS.LocalRogueLikeData.byPetSizeLevel - 1)).ToString());
                 str = str.Replace("[MaxR]", SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadeMode_CinemaRecentSaved).ToString());
                 str = str.Replace("[MaxB]", SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadeMode_CinemaHiScoreSaved).ToString());
                 str = str.Replace("[INSG]", SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadiaBank_KeptGoldPerUpgradeLevelInPCT).ToString());
@@ -206,7 +206,7 @@ namespace SoG
                 Bagmen.ShadierMerchantInRoguelikeBagman smirb = this._EntityMaster_GetBagmanOfType<Bagmen.ShadierMerchantInRoguelikeBagman>();
                 // The price shown is the one at the merchant's current index.
                 if (smirb != null)
-                    str = str.Replace("[HPPRICE]", smirb.liItemCosts[(System.Int32)smirb.byCurrentIndex].ToString());
+                    str = str.Replace("[HPPRICE]", smirb.liItemCosts[smirb.byCurrentIndex].ToString());
             }
             // This check is separate from the chain above, so it runs whatever branch was taken
             // there.
@@ -388,7 +388,7 @@ namespace SoG
         {
             bool male = false;
             bool female = false;
-            foreach (PlayerView pbc in (Dictionary<System.Int64, SoG.PlayerView>.ValueCollection)this.dixPlayers.Values)
+            foreach (PlayerView pbc in dixPlayers.Values)
             {
                 if (pbc.xViewStats.bIsMale)
                     male = true;

@@ -104,7 +104,7 @@ namespace SoG
                 // The animation ID is cast to ushort here. Other AnimationEvent calls in this file
                 // pass the NPC first and the ID second, so keep the argument order of the overload
                 // you call.
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)5200, NPCCodex.NPCTypes.Main_Rival));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(5200, NPCCodex.NPCTypes.Main_Rival));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(12));
                 cutscene.AddEvent(new CutsceneEvents.AttachedEffectEvent(SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation, NPCCodex.NPCTypes.Player02, new Vector2(4f, -29f), 1f));
 
@@ -133,7 +133,7 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_MarinoAfterGhostShip04"));
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
 
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)5201, NPCCodex.NPCTypes.Main_Rival));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(5201, NPCCodex.NPCTypes.Main_Rival));
 
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(60));
                 // The four LookAtOtherEntity calls run in the same frame. The last one listed
@@ -416,11 +416,11 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.PlaySound("HalloweenWarpSound", false));
                 // The same step 2 is sent with 1, 2, then 3 as its parameter, 20 frames apart.
                 // Step 2 with 3 is sent again further down.
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { (float)1f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { 1f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(20));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { (float)2f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { 2f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(20));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { (float)3f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { 3f }));
                 cutscene.AddEvent(new CutsceneEvents.MoveEvent(NPCCodex.NPCTypes.Main_Collector_Quintus, new Vector2(1f, 0f), 0.5f, 7, 3, 40));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(80));
 
@@ -435,7 +435,7 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.AnimationEvent(120, NPCCodex.NPCTypes.MrBag));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(60));
 
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { (float)3f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 2, new float[] { 3f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(60));
                 cutscene.AddEvent(new CutsceneEvents.AnimationEvent(121, NPCCodex.NPCTypes.MrBag));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(40));
@@ -589,12 +589,12 @@ namespace SoG
 
                 // Two instruction calls run in the same frame with parameters 0 and 1, and later
                 // two more with 2 and 3.
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { (float)0f }));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { (float)1f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { 0f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { 1f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(30));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(60));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { (float)2f }));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { (float)3f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { 2f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(1, 13, new float[] { 3f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(60));
 
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_DadReveal16"));
@@ -607,9 +607,9 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.WaitIndefinitelyEvent());
                 cutscene.AddEvent(new CutsceneEvents.MoveCameraEvent(new Vector2(10000f, 0f) + new Vector2(320f, 306f), 0.5f, false, false, false));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(40));
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)240, NPCCodex.NPCTypes.Main_Collector_MasterIvy));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(240, NPCCodex.NPCTypes.Main_Collector_MasterIvy));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(70));
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)245, NPCCodex.NPCTypes.Main_Collector_MasterIvy));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(245, NPCCodex.NPCTypes.Main_Collector_MasterIvy));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(80));
 
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_DadReveal17"));
@@ -671,7 +671,7 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_DadReveal21"));
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)250, NPCCodex.NPCTypes.Main_Collector_MasterIvy));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(250, NPCCodex.NPCTypes.Main_Collector_MasterIvy));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(60));
 
                 cutscene.AddEvent(new CutsceneEvents.MoveEvent(NPCCodex.NPCTypes.Main_Collector_Quintus, new Vector2(-1f, 0f), 0.5f, 7, 3, 40));
@@ -760,13 +760,13 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(90));
                 // Step 8 is sent with parameters 0 to 3, 4 frames apart. The skip list repeats the
                 // same four calls, plus steps 6 and 7, so a skip leaves the same state.
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)0f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 0f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(4));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)1f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 1f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(4));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)2f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 2f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(4));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)3f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 3f }));
 
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(40));
                 cutscene.AddEvent(new CutsceneEvents.AttachedEffectEvent(SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Question, NPCCodex.NPCTypes.Player01, new Vector2(4f, -29f), 1f));
@@ -816,9 +816,9 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Bishop_BattleIntro02b"));
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
 
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { (float)0f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { 0f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(12));
-                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { (float)1f }));
+                cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { 1f }));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(48));
 
                 // The boss name flash is waited on before release. The release then chains
@@ -828,12 +828,12 @@ namespace SoG
 
                 // Skip thingamajig
                 cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 6));
-                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { (float)0f }));
-                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { (float)1f }));
-                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)0f }));
-                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)1f }));
-                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)2f }));
-                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { (float)3f }));
+                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { 0f }));
+                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 7, new float[] { 1f }));
+                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 0f }));
+                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 1f }));
+                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 2f }));
+                cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 8, new float[] { 3f }));
 
                 // Chains into the portrait scene on release, whether the scene was played or
                 // skipped.
@@ -980,7 +980,7 @@ namespace SoG
 
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(76));
 
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(NPCCodex.NPCTypes.Halloween_Bishop, (ushort)133));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(NPCCodex.NPCTypes.Halloween_Bishop, 133));
 
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(32));
 
@@ -1436,7 +1436,7 @@ namespace SoG
 
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Farma_RemediIngredient_BackWithIceCream02"));
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)82, NPCCodex.NPCTypes.Player01));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(82, NPCCodex.NPCTypes.Player01));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(30));
 
                 cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(1, 5));
@@ -1690,7 +1690,7 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Cutscene_RemediDefeated06"));
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
 
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(NPCCodex.NPCTypes.TaiMing_AccessoryJin, (ushort)71));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(NPCCodex.NPCTypes.TaiMing_AccessoryJin, 71));
 
                 movePott = cutscene.AddEvent(new CutsceneEvents.AdvancedMoveEvent(NPCCodex.NPCTypes.Evergrind_PotionBoy_Pott, positionToPotionGiverTalkTo, 0.5f, 4, 3, true, true));
                 cutscene.AddEvent(new CutsceneEvents.WaitUntilEventsFinished(movePott));
@@ -1706,7 +1706,7 @@ namespace SoG
                 // item-get pose with the flasks.
                 for (int i = 0; i < 4; i++)
                 {
-                    NPCCodex.NPCTypes enTarget = (NPCCodex.NPCTypes)(NPCCodex.NPCTypes.Player01 + (ushort)i);
+                    NPCCodex.NPCTypes enTarget = NPCCodex.NPCTypes.Player01 + (ushort)i;
                     cutscene.AddEvent(new CutsceneEvents.AnimationEvent(81, enTarget));
                     cutscene.AddEvent(new CutsceneEvents.ItemGetAnimationEvent(ItemCodex.ItemTypes._KeyItem_GildedFlasks, enTarget, 0, 81));
                 }
@@ -1717,7 +1717,7 @@ namespace SoG
 
                 for (int i = 0; i < 4; i++)
                 {
-                    NPCCodex.NPCTypes enTarget = (NPCCodex.NPCTypes)(NPCCodex.NPCTypes.Player01 + (ushort)i);
+                    NPCCodex.NPCTypes enTarget = NPCCodex.NPCTypes.Player01 + (ushort)i;
                     cutscene.AddEvent(new CutsceneEvents.AnimationEvent(82, enTarget));
                 }
 
@@ -1922,7 +1922,7 @@ namespace SoG
 
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("SpenglerGhostTrapGive02"));
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)82, NPCCodex.NPCTypes.Player01));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(82, NPCCodex.NPCTypes.Player01));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(30));
 
                 cutscene.AddReleaseEvent(new CutsceneEvents.ToggleFlagEvent(FlagCodex.FlagID._SideQuest_PineTannie_GotGhostTrap, true));
@@ -1996,7 +1996,7 @@ namespace SoG
 
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Pine_GetTrapped02"));
                 cutscene.AddEvent(new CutsceneEvents.WaitForDialogueEvent());
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)82, NPCCodex.NPCTypes.Player01));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(82, NPCCodex.NPCTypes.Player01));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(30));
 
                 cutscene.lxEventsOnSkip.Add(new CutsceneEvents.BagmanInstructionEvent(0, 34));
@@ -2160,9 +2160,9 @@ namespace SoG
                 // The letter is only shown here, with no GiveItemEvent.
                 cutscene.AddEvent(new CutsceneEvents.ItemGetAnimationEvent(ItemCodex.ItemTypes._KeyItem_CharlottesLetter, NPCCodex.NPCTypes.Player01, 0, 81));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(120));
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)82, NPCCodex.NPCTypes.Player01));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(82, NPCCodex.NPCTypes.Player01));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(20));
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)1, NPCCodex.NPCTypes.Player01));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(1, NPCCodex.NPCTypes.Player01));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(20));
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("OldMan_GiveCharlotteLetter02"));
 
@@ -2258,7 +2258,7 @@ namespace SoG
                 cutscene.AddEvent(new CutsceneEvents.BagmanInstructionEvent(0, 9));
                 cutscene.AddEvent(new CutsceneEvents.WaitIndefinitelyEvent());
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(8));
-                cutscene.AddEvent(new CutsceneEvents.AnimationEvent((ushort)82, NPCCodex.NPCTypes.Player01));
+                cutscene.AddEvent(new CutsceneEvents.AnimationEvent(82, NPCCodex.NPCTypes.Player01));
                 cutscene.AddEvent(new CutsceneEvents.WaitEvent(50));
 
                 cutscene.AddEvent(new CutsceneEvents.DialogueEvent("Bag_ReadingCharlotteLetter03"));

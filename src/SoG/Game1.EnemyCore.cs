@@ -158,7 +158,7 @@ namespace SoG
                 NoticeNumbers.NumberTileset enTileset = byDamageType == (byte)BaseStats.DamageType.Crit ? NoticeNumbers.NumberTileset.CritNumbers : NoticeNumbers.NumberTileset.OldGrayNumbers;
                 if (xEnemy.xCurrentDamageNumber == null)
                 {
-                    xEnemy.xCurrentDamageNumber = (NoticeNumbers)_EffectMaster_AddEffect(new NoticeNumbers(xEnemy.v2DamageNumberPos, iDamage, false, enTileset));
+                    xEnemy.xCurrentDamageNumber = _EffectMaster_AddEffect(new NoticeNumbers(xEnemy.v2DamageNumberPos, iDamage, false, enTileset));
                 }
                 else
                 {
@@ -232,7 +232,7 @@ namespace SoG
             }
             if (xKillingAP == null)
             {
-                xKillingAP = new AttackPhase(xEnemy.xKilledByPlayer != null ? (IEntity)xEnemy.xKilledByPlayer : xEnemy);
+                xKillingAP = new AttackPhase(xEnemy.xKilledByPlayer != null ? xEnemy.xKilledByPlayer : xEnemy);
             }
             if (!xEnemy.bExpAwarded && xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client)
             {
@@ -384,7 +384,7 @@ namespace SoG
             }
             else if (bCreateEffect)
             {
-                SortedAnimated xEffect = _EffectMaster_AddEffect(new SortedAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xEffect = _EffectMaster_AddEffect(new SortedAnimated(xEn.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xEffect.xRenderComponent.xTransform = xEn.xRenderComponent.xTransform;
                 xEn.xEliteEffect = xEffect;
                 _EntityMaster_AddWatcher(new Watchers.EnemyAttachedEffectWatcher(xEn, xEffect), true);
@@ -783,7 +783,7 @@ namespace SoG
                 return v2Source;
             Vector2 v2ReturnContent = v2Source;
             Vector2 v2Increment = Vector2.Normalize(v2Target - v2Source);
-            for (int iSteps = (int)(Vector2.Distance(v2Source, v2Target) / (float)iIntervals), i = 1; i < iSteps; i++)
+            for (int iSteps = (int)(Vector2.Distance(v2Source, v2Target) / iIntervals), i = 1; i < iSteps; i++)
             {
                 if (_CollisionMaster_CheckVsStatic(v2Source, fRadius, ibitColliderLayer))
                 {

@@ -158,7 +158,7 @@ namespace SoG
             }
             if (bCreateEffect)
             {
-                animated = this._EffectMaster_AddEffect(new SortedAnimated(xThis.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                animated = this._EffectMaster_AddEffect(new SortedAnimated(xThis.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // Sharing the enemy's transform makes the effect follow the enemy's position.
                 animated.xRenderComponent.xTransform = xThis.xRenderComponent.xTransform;
                 xThis.xEliteEffect = animated;

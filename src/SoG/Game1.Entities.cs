@@ -105,7 +105,7 @@ namespace SoG
             }
             else if (enItemType == ItemCodex.ItemTypes._Coin_SmallSilver || enItemType == ItemCodex.ItemTypes._Coin_SmallGold)
             {
-                SortedAnimated xEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(dixItemToKill[iItemID].xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_SmallCoinPickup, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xEffect = _EffectMaster_AddEffect(new SortedAnimated(dixItemToKill[iItemID].xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_SmallCoinPickup, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The item's render offset is copied so the coin effect appears where the coin was
                 // drawn, not at its ground position.
                 xEffect.xRenderComponent.v2OffsetRenderPos = dixItemToKill[iItemID].xRenderComponent.v2OffsetRenderPos;
@@ -113,7 +113,7 @@ namespace SoG
             }
             else
             {
-                SortedAnimated xEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(dixItemToKill[iItemID].xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_BigCoinPickup, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xEffect = _EffectMaster_AddEffect(new SortedAnimated(dixItemToKill[iItemID].xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_BigCoinPickup, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xEffect.xRenderComponent.v2OffsetRenderPos = dixItemToKill[iItemID].xRenderComponent.v2OffsetRenderPos;
                 xSoundSystem.PlayCue("coinpickup01", dixItemToKill[iItemID].xTransform.v2Pos);
             }

@@ -32,14 +32,14 @@ namespace SoG
 			}
 			// Every sprite is drawn centred on its texture's middle and scaled by fScale, so the
 			// listed positions are panel centres, not top-left corners.
-			spriteBatch.Draw(InGameMenu.txWindow_MainContent, new Vector2(413f, 203f), default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txWindow_MainContent.Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txWindow_MainContent, new Vector2(413f, 203f), default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txWindow_MainContent.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			// Any equip override brightens the item information window even when the page itself
 			// is greyed out, because the information panel is still in use.
 			if (this.xInGameMenu.xEquipmentView.enEquipOverride != InGameMenu.EquipmentView.EquipOverride.None)
 			{
 				color2 = Color.White;
 			}
-			spriteBatch.Draw(InGameMenu.txWindow_ItemInformation, new Vector2(413f, 306f), default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txWindow_ItemInformation.Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txWindow_ItemInformation, new Vector2(413f, 306f), default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txWindow_ItemInformation.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			Vector2 vector = new Vector2(0f, 0f);
 			if ((this.xInGameMenu.xEquipmentView.iSelectedGroup == 0) && (this.xInGameMenu.enCurrentView != InGameMenu.BaseView.Main))
 			{
@@ -49,19 +49,19 @@ namespace SoG
 			{
 				color2 = color;
 			}
-			spriteBatch.Draw(InGameMenu.txEquipment_GearBox, new Vector2(363f, 133f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_GearBox.Bounds.Center), fScale, SpriteEffects.None, 0f);
-			spriteBatch.Draw(InGameMenu.txEquipment_StyleBox, new Vector2(519f, 133f), default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_StyleBox.Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txEquipment_GearBox, new Vector2(363f, 133f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_GearBox.Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txEquipment_StyleBox, new Vector2(519f, 133f), default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_StyleBox.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			// Half the width of the localized "Gear" title texture. The side decorations are
 			// placed at this half-width plus a small gap, so they move with the width of the title
 			// in each language.
 			int num = RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Gear.GetRenderTexture().Width / 2;
-			spriteBatch.Draw(InGameMenu.txEquipment_GearBox_LeftDecor, new Vector2((363 - num) - 10, 85f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_GearBox_LeftDecor), fScale, SpriteEffects.None, 0f);
-			spriteBatch.Draw(InGameMenu.txEquipment_GearBox_RightDecor, new Vector2((363 + num) + 9, 85f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_GearBox_RightDecor), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txEquipment_GearBox_LeftDecor, new Vector2((363 - num) - 10, 85f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_GearBox_LeftDecor), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txEquipment_GearBox_RightDecor, new Vector2((363 + num) + 9, 85f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_GearBox_RightDecor), fScale, SpriteEffects.None, 0f);
 			int num2 = RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Style.GetRenderTexture().Width / 2;
-			spriteBatch.Draw(InGameMenu.txEquipment_StyleBox_LeftDecor, new Vector2((519 - num2) - 10, 85f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_StyleBox_LeftDecor), fScale, SpriteEffects.None, 0f);
-			spriteBatch.Draw(InGameMenu.txEquipment_StyleBox_RightDecor, new Vector2((519 + num2) + 8, 86f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_StyleBox_RightDecor), fScale, SpriteEffects.None, 0f);
-			spriteBatch.Draw((Texture2D)(DerivedTexture)RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Gear, new Vector2(363f, 85f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Gear.GetRenderTexture().Bounds.Center), fScale, SpriteEffects.None, 0f);
-			spriteBatch.Draw((Texture2D)(DerivedTexture)RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Style, new Vector2(519f, 85f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Style.GetRenderTexture().Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txEquipment_StyleBox_LeftDecor, new Vector2((519 - num2) - 10, 85f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_StyleBox_LeftDecor), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txEquipment_StyleBox_RightDecor, new Vector2((519 + num2) + 8, 86f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_StyleBox_RightDecor), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Gear, new Vector2(363f, 85f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Gear.GetRenderTexture().Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Style, new Vector2(519f, 85f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Style.GetRenderTexture().Bounds.Center), fScale, SpriteEffects.None, 0f);
 			SpriteFont fFont = FontManager.GetFont(FontManager.FontType.Reg7);
 			string s = "";
 			// If a "SmallTitle" category font is registered, the slot captions fall back to the
@@ -99,43 +99,43 @@ namespace SoG
 			{
 				if (num7 == i)
 				{
-					spriteBatch.Draw(InGameMenu.txItemFrame_Selected, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+					spriteBatch.Draw(InGameMenu.txItemFrame_Selected, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 				}
 				else
 				{
-					spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+					spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 				}
 				if (i == 0)
 				{
 					if (this.xLocalPlayer.xEquipment.xBufferWeapon != null)
 					{
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Weapon, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Weapon.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Weapon, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Weapon.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 				else if (i == 1)
 				{
 					if (this.xLocalPlayer.xEquipment.xShield != null)
 					{
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Shield, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Shield.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Shield, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Shield.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 				else if (i == 2)
 				{
 					if (this.xLocalPlayer.xEquipment.xArmor != null)
 					{
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xArmor.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Armor, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Armor.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Armor, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Armor.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 				else if (i == 3)
@@ -149,22 +149,22 @@ namespace SoG
 						{
 							num9 = 0.5f;
 						}
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num9)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), ((color2 * fAlpha) * num9), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xHat.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Headgear, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Headgear.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Headgear, new Vector2(num3 + (num4 * i), num5) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Headgear.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 			}
 			Vector2 vector2 = new Vector2(497f, 120f);
 			if (num7 == 4)
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			if (this.xLocalPlayer.xEquipment.xWeaponStyle != null)
 			{
@@ -176,28 +176,28 @@ namespace SoG
 				{
 					num10 = 0.5f;
 				}
-				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num10)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), ((color2 * fAlpha) * num10), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xWeaponStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Weapon, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Weapon.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Weapon, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Weapon.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			vector2 = new Vector2(542f, 120f);
 			if (num7 == 5)
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			if (this.xLocalPlayer.xEquipment.xShieldStyle != null)
 			{
-				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShieldStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Shield, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Shield.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Shield, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Shield.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			float num11 = 283f;
 			float num12 = 52f;
@@ -207,43 +207,43 @@ namespace SoG
 			{
 				if (num7 == j)
 				{
-					spriteBatch.Draw(InGameMenu.txItemFrame_Selected, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+					spriteBatch.Draw(InGameMenu.txItemFrame_Selected, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 				}
 				else
 				{
-					spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+					spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 				}
 				if (j == 6)
 				{
 					if (this.xLocalPlayer.xEquipment.xAccessoryA != null)
 					{
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xAccessoryA.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Accessory, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Accessory.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Accessory, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Accessory.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 				else if (j == 7)
 				{
 					if (this.xLocalPlayer.xEquipment.xAccessoryB != null)
 					{
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xAccessoryB.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Accessory, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Accessory.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Accessory, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Accessory.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 				else if (j == 8)
 				{
 					if (this.xLocalPlayer.xEquipment.xShoes != null)
 					{
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShoes.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Shoes, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Shoes.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Shoes, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Shoes.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 				else if (j == 9)
@@ -264,22 +264,22 @@ namespace SoG
 						{
 							num8 = 0.5f;
 						}
-						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num8)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(this.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), ((color2 * fAlpha) * num8), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xFacegear.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Facegear, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Facegear.Bounds.Center), fScale, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Facegear, new Vector2(num11 + (num12 * (j - 6)), num13) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Facegear.Bounds.Center), fScale, SpriteEffects.None, 0f);
 					}
 				}
 			}
 			vector2 = new Vector2(497f, 163f);
 			if (num7 == 10)
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			if (this.xLocalPlayer.xEquipment.xHatStyle != null)
 			{
@@ -288,20 +288,20 @@ namespace SoG
 				{
 					num14 = 0.5f;
 				}
-				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num14)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), ((color2 * fAlpha) * num14), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xHatStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Headgear, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Headgear.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Headgear, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Headgear.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			vector2 = new Vector2(542f, 163f);
 			if (num7 == 11)
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_Selected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_Selected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txItemFrame_NotSelected, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txItemFrame_NotSelected.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			if (this.xLocalPlayer.xEquipment.xFacegearStyle != null)
 			{
@@ -310,11 +310,11 @@ namespace SoG
 				{
 					num14 = 0.5f;
 				}
-				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), (Color) (((color2 * fAlpha) * num14)), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(this.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage, vector2 - vector, default(Rectangle?), ((color2 * fAlpha) * num14), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xFacegearStyle.xItemDescription.txDisplayImage.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			else
 			{
-				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Facegear, vector2 - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Facegear.Bounds.Center), fScale, SpriteEffects.None, 0f);
+				spriteBatch.Draw(InGameMenu.txEquipment_Silhouette_Facegear, vector2 - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_Silhouette_Facegear.Bounds.Center), fScale, SpriteEffects.None, 0f);
 			}
 			// Below this point, color2 tracks whether the quick slot group (group 1) is focused,
 			// separately from the gear group above.
@@ -327,8 +327,8 @@ namespace SoG
 				color2 = color;
 			}
 
-			spriteBatch.Draw(InGameMenu.txEquipment_QuickslotBox, new Vector2(416f, 231f), default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(InGameMenu.txEquipment_QuickslotBox.Bounds.Center), fScale, SpriteEffects.None, 0f);
-			spriteBatch.Draw((Texture2D)(DerivedTexture)RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Quickslots, new Vector2(416f, 191f) - vector, default(Rectangle?), (Color) (color2 * fAlpha), 0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Quickslots.GetRenderTexture().Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(InGameMenu.txEquipment_QuickslotBox, new Vector2(416f, 231f), default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txEquipment_QuickslotBox.Bounds.Center), fScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Quickslots, new Vector2(416f, 191f) - vector, default(Rectangle?), color2 * fAlpha, 0f, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txInGameMenu_Equipment_Quickslots.GetRenderTexture().Bounds.Center), fScale, SpriteEffects.None, 0f);
 			// The quick slot layout depends on the control mode. Mouse and keyboard use a 5×2 grid
 			// labelled with the bound keys. The 360 gamepad uses three clusters of four, laid out
 			// like the face buttons. Any other mode draws no slots.
@@ -401,7 +401,7 @@ namespace SoG
 					int num16 = k / 5;
 					// Cell k is placed at column k%5 and row k/5, with a step of 48 (0x30) across
 					// and 34 (0x22) down. For example, k=7 goes to (306+96, 234).
-					Vector2 vector3 = new Vector2((float) (306 + (0x30 * num15)), (float) (200 + (0x22 * num16)));
+					Vector2 vector3 = new Vector2(306 + (0x30 * num15), 200 + (0x22 * num16));
 					if (num7 != k)
 					{
 						spriteBatch.Draw(InGameMenu.txSkillFrame_NotSelected, vector3, default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
@@ -416,7 +416,7 @@ namespace SoG
 					// it is inactive.
 					if ((this.xInGameMenu.xEquipmentView.iGhostCursorPosition >= 0) && (this.xInGameMenu.xEquipmentView.iGhostCursorPosition == k))
 					{
-						spriteBatch.Draw(InGameMenu.txSkillFrame_Selected, vector3, default(Rectangle?), (Color) (color2 * 0.5f), 0f, new Vector2(1f, 1f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txSkillFrame_Selected, vector3, default(Rectangle?), color2 * 0.5f, 0f, new Vector2(1f, 1f), 1f, SpriteEffects.None, 0f);
 					}
 					if (dictionary.ContainsKey(k))
 					{
@@ -440,13 +440,13 @@ namespace SoG
 					int x = ((int) HudRenderComponent.fontHPMP.MeasureString(sKeyText).X) + 8;
 					// The keycap is centred under the slot and snapped to whole pixels, so the
 					// 11-pixel-high strips don't blur.
-					Vector2 position = Utility.Vector2_ToInts(vector4 + new Vector2((float) (-x / 2), -6f));
+					Vector2 position = Utility.Vector2_ToInts(vector4 + new Vector2(-x / 2, -6f));
 					spriteBatch.Draw(HudRenderComponent.txKeybindLeft, position, default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 					if (x > 8)
 					{
 						spriteBatch.Draw(HudRenderComponent.txKeybindMid, position + new Vector2(4f, 0f), new Rectangle?(new Rectangle(0, 0, x - 8, 11)), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 					}
-					spriteBatch.Draw(HudRenderComponent.txKeybindRight, position + new Vector2((float) (x - 4), 0f), default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw(HudRenderComponent.txKeybindRight, position + new Vector2(x - 4, 0f), default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 					Program.GetTheGame()._RenderMaster_RenderTextWithOutline(HudRenderComponent.fontHPMP, sKeyText, vector4, Utility.Vector2_ToInts(HudRenderComponent.fontHPMP.MeasureString(sKeyText) / 2f), 1f, color2, Color.Black * 0.5f, false);
 				}
 			}
@@ -615,7 +615,7 @@ namespace SoG
 					}
 					if ((this.xInGameMenu.xEquipmentView.iGhostCursorPosition >= 0) && (this.xInGameMenu.xEquipmentView.iGhostCursorPosition == m))
 					{
-						spriteBatch.Draw(InGameMenu.txSkillFrame_Selected, zero, default(Rectangle?), (Color) (color2 * 0.5f), 0f, new Vector2(1f, 1f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.Draw(InGameMenu.txSkillFrame_Selected, zero, default(Rectangle?), color2 * 0.5f, 0f, new Vector2(1f, 1f), 1f, SpriteEffects.None, 0f);
 					}
 				}
 				// The second pass draws slot contents. Keeping it after all frames means the icons
@@ -659,7 +659,7 @@ namespace SoG
 						float scale = !flag2 ? 0.5f : 1f;
 						if (this.xLocalPlayer.xEquipment.xBufferWeapon != null)
 						{
-							spriteBatch.Draw(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), (Color) (color2 * scale), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
+							spriteBatch.Draw(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), color2 * scale, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xBufferWeapon.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
 						}
 					}
 					else if (n == num18)
@@ -667,7 +667,7 @@ namespace SoG
 						float num31 = !flag2 ? 0.5f : 1f;
 						if (this.xLocalPlayer.xEquipment.xShield != null)
 						{
-							spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), (Color) (color2 * num31), 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
+							spriteBatch.Draw(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage, vector6 + new Vector2(15f, 15f), default(Rectangle?), color2 * num31, 0f, Utility.PointToVector2(this.xLocalPlayer.xEquipment.xShield.xItemDescription.txDisplayImage), 1f, SpriteEffects.None, 0f);
 						}
 					}
 					else if (dictionary2.ContainsKey(n))
@@ -681,13 +681,13 @@ namespace SoG
 					string sKeyText = list2[n];
 					Vector2 vector8 = vector6 + new Vector2(5f, 26f);
 					int num33 = ((int) HudRenderComponent.fontHPMP.MeasureString(sKeyText).X) + 8;
-					Vector2 vector9 = Utility.Vector2_ToInts(vector8 + new Vector2((float) (-num33 / 2), -6f));
+					Vector2 vector9 = Utility.Vector2_ToInts(vector8 + new Vector2(-num33 / 2, -6f));
 					spriteBatch.Draw(HudRenderComponent.txKeybindLeft, vector9, default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 					if (num33 > 8)
 					{
 						spriteBatch.Draw(HudRenderComponent.txKeybindMid, vector9 + new Vector2(4f, 0f), new Rectangle?(new Rectangle(0, 0, num33 - 8, 11)), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 					}
-					spriteBatch.Draw(HudRenderComponent.txKeybindRight, vector9 + new Vector2((float) (num33 - 4), 0f), default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw(HudRenderComponent.txKeybindRight, vector9 + new Vector2(num33 - 4, 0f), default(Rectangle?), color2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 					Program.GetTheGame()._RenderMaster_RenderTextWithOutline(HudRenderComponent.fontHPMP, sKeyText, vector8, Utility.Vector2_ToInts(HudRenderComponent.fontHPMP.MeasureString(sKeyText) / 2f), 1f, color2, Color.Black * 0.5f, false);
 				}
 				// The third pass draws layer 1 of every filled slot after all keycaps, so the
@@ -962,7 +962,7 @@ namespace SoG
 						// The mouse-mode anchor sits 93 pixels right of a top-row cell (399 =
 						// 306+93), using the 48-pixel column step. Cells 4 and 9 are the rightmost
 						// column, so their popup is pulled left to x=434, keeping it on screen.
-						vector11 = new Vector2((float) (399 + (0x30 * this.xInGameMenu.xEquipmentView.iCursorPosition)), 218f);
+						vector11 = new Vector2(399 + (0x30 * this.xInGameMenu.xEquipmentView.iCursorPosition), 218f);
 					}
 					else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 4)
 					{
@@ -975,7 +975,7 @@ namespace SoG
 					else
 					{
 						// Bottom-row cells 5-8 map back to columns 0-3 by subtracting 5.
-						vector11 = new Vector2((float) (399 + (0x30 * (this.xInGameMenu.xEquipmentView.iCursorPosition - 5))), 252f);
+						vector11 = new Vector2(399 + (0x30 * (this.xInGameMenu.xEquipmentView.iCursorPosition - 5)), 252f);
 					}
 				}
 				else
@@ -1004,7 +1004,7 @@ namespace SoG
 				Vector2 vector12 = Vector2.Zero;
 				if (this.xInGameMenu.xEquipmentView.iCursorPosition < 4)
 				{
-					vector12 = new Vector2((float) (399 + (0x30 * this.xInGameMenu.xEquipmentView.iCursorPosition)), 218f);
+					vector12 = new Vector2(399 + (0x30 * this.xInGameMenu.xEquipmentView.iCursorPosition), 218f);
 				}
 				else if (this.xInGameMenu.xEquipmentView.iCursorPosition == 4)
 				{
@@ -1016,7 +1016,7 @@ namespace SoG
 				}
 				else
 				{
-					vector12 = new Vector2((float) (399 + (0x30 * (this.xInGameMenu.xEquipmentView.iCursorPosition - 5))), 252f);
+					vector12 = new Vector2(399 + (0x30 * (this.xInGameMenu.xEquipmentView.iCursorPosition - 5)), 252f);
 				}
 				// Variant 3 is the key rebind prompt. It always uses the mouse-mode grid
 				// positions.

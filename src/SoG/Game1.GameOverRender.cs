@@ -27,7 +27,7 @@ namespace SoG
                 {
                     // Tick 60 gives 1 and tick 120 gives 0. Ticks above 120 give negative values,
                     // which the clamp below raises to 0.
-                    fOpacityFactor = 1.0f - ((float)xStateMaster.xGameOverControl.iGameOverCounter - 60f) / 60f;
+                    fOpacityFactor = 1.0f - (xStateMaster.xGameOverControl.iGameOverCounter - 60f) / 60f;
                 }
                 else
                 {
@@ -72,7 +72,7 @@ namespace SoG
                 {
                     // Tick 120 gives 0 and tick 150 gives 1. The guard above keeps this between 0
                     // and 1.
-                    fFadeInAlpha = ((float)xStateMaster.xGameOverControl.iGameOverCounter - 120f) / 30f;
+                    fFadeInAlpha = (xStateMaster.xGameOverControl.iGameOverCounter - 120f) / 30f;
                 }
 
                 //render game over
@@ -225,7 +225,7 @@ namespace SoG
                     if (xStateMaster.xGameOverControl.iGameOverCounter < 180)
                     {
                         // The tip header fades in from tick 150 to tick 180.
-                        fFadeInAlpha = ((float)xStateMaster.xGameOverControl.iGameOverCounter -
+                        fFadeInAlpha = (xStateMaster.xGameOverControl.iGameOverCounter -
                             150f) / 30f;
                     }
 
@@ -236,7 +236,7 @@ namespace SoG
                                     null,
                                     Color.White * fFadeInAlpha,
                                     0f,
-                                    new Vector2(0, (float)InGameMenu.txGameOver_GoodQuestion.Height),
+                                    new Vector2(0, InGameMenu.txGameOver_GoodQuestion.Height),
                                     1f,
                                     SpriteEffects.None,
                                     0f);
@@ -246,7 +246,7 @@ namespace SoG
                         // The shake amplitude starts at 3 pixels and shrinks to 0 by counter 40.
                         // At counter 20 it is 1.5 pixels. It is clamped so it never reverses
                         // direction.
-                        float fTipControlOpacity = 1.0f - (float)xStateMaster.xGameOverControl.iSpecialTipCounter / 40f;
+                        float fTipControlOpacity = 1.0f - xStateMaster.xGameOverControl.iSpecialTipCounter / 40f;
                         if (fTipControlOpacity < 0f)
                             fTipControlOpacity = 0f;
 
@@ -354,7 +354,7 @@ namespace SoG
                     float fWindowFadeInAlpha = 1f;
                     if (xStateMaster.xGameOverControl.iGameOverCounter < 210)
                     {
-                        fWindowFadeInAlpha = ((float)xStateMaster.xGameOverControl.iGameOverCounter - 180f) / 30f;
+                        fWindowFadeInAlpha = (xStateMaster.xGameOverControl.iGameOverCounter - 180f) / 30f;
                     }
 
                     //render window
@@ -529,7 +529,7 @@ namespace SoG
 
                     if (xStateMaster.xGameOverControl.iGameOverCounter < 170)
                     {
-                        fOpacityFinal = ((float)xStateMaster.xGameOverControl.iGameOverCounter - 140f) / 30f;
+                        fOpacityFinal = (xStateMaster.xGameOverControl.iGameOverCounter - 140f) / 30f;
                     }
 
                     spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_Gameover_Scorebox,
@@ -819,12 +819,12 @@ namespace SoG
                     //If best score, display "New Best!"
                     if (xStateMaster.xGameOverControl.bBeatHighScoreThisRun)
                     {
-                        spriteBatch.Draw((DerivedTexture)RenderMaster.xLocalizedTextures.txArcadeMode_NewBest,
+                        spriteBatch.Draw(RenderMaster.xLocalizedTextures.txArcadeMode_NewBest,
                                                             new Vector2(390, 127),
                                                         null,
                                                         Color.White * fOpacityFinal,
                                             0f,
-                                            Utility.PointToVector2((DerivedTexture)RenderMaster.xLocalizedTextures.txArcadeMode_NewBest),
+                                            Utility.PointToVector2(RenderMaster.xLocalizedTextures.txArcadeMode_NewBest),
                                                         1f,
                                                         SpriteEffects.None,
                                                         0f);
@@ -844,7 +844,7 @@ namespace SoG
                         if (xStateMaster.xGameOverControl.iGameOverCounter < 190)
                         {
                             // Tick 160 gives 0 and tick 190 gives 1. Tick 175 gives 0.5.
-                            fSubmitPanelOpacity = ((float)xStateMaster.xGameOverControl.iGameOverCounter - 160f) / 30f;
+                            fSubmitPanelOpacity = (xStateMaster.xGameOverControl.iGameOverCounter - 160f) / 30f;
                         }
                         else
                         {
@@ -963,7 +963,7 @@ namespace SoG
                         // in identically.
                         if (xStateMaster.xGameOverControl.iGameOverCounter < 190)
                         {
-                            fSubmitPanelOpacity = ((float)xStateMaster.xGameOverControl.iGameOverCounter - 160f) / 30f;
+                            fSubmitPanelOpacity = (xStateMaster.xGameOverControl.iGameOverCounter - 160f) / 30f;
                         }
                         else
                         {

@@ -136,7 +136,7 @@ namespace SoG
                     if (Player != xLocalPlayer)
                     {
                         OutMessage outmsg = _Network_CreateMessage();
-                        outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
+                        outmsg.Write(NetworkMessage.MessageTypes.GameOverControl);
                         outmsg.Write((byte)1); // RESPAWN
                         outmsg.Write((int)Level.ZoneEnum.RogueLike_NewArcadia);
                         outmsg.Write((byte)0);
@@ -170,11 +170,11 @@ namespace SoG
                     if (Player != xLocalPlayer)
                     {
                         OutMessage outmsg = _Network_CreateMessage();
-                        outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
+                        outmsg.Write(NetworkMessage.MessageTypes.GameOverControl);
                         outmsg.Write((byte)1); // RESPAWN
                         outmsg.Write((int)enZone);
-                        outmsg.Write((byte)bySpawnPoint);
-                        outmsg.Write((byte)bySpecial);
+                        outmsg.Write(bySpawnPoint);
+                        outmsg.Write(bySpecial);
                         _Network_SendMessage(outmsg, Player, 4, NetDeliveryMethod.ReliableOrdered);
                     }
                 }
@@ -191,7 +191,7 @@ namespace SoG
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 OutMessage outmsg = _Network_CreateMessage();
-                outmsg.Write((byte)NetworkMessage.MessageTypes.GameOverControl);
+                outmsg.Write(NetworkMessage.MessageTypes.GameOverControl);
                 outmsg.Write((byte)1); // NEW SELECTION
                 outmsg.Write((byte)xStateMaster.xGameOverControl.iSelection);
                 _Network_SendMessage(outmsg, 4, NetDeliveryMethod.ReliableOrdered);
@@ -199,7 +199,7 @@ namespace SoG
             else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
                 OutMessage outmsg = _Network_CreateMessage();
-                outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
+                outmsg.Write(NetworkMessage.MessageTypes.GameOverControl);
                 outmsg.Write((byte)4); // SEND NEW SELECTIONS
                 outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                 outmsg.Write((byte)xStateMaster.xGameOverControl.iSelection);
@@ -601,7 +601,7 @@ namespace SoG
                                 // The client removes its id locally, then sends subcommand 2 so
                                 // the host can withdraw its acceptance.
                                 xStateMaster.xGameOverControl.liPlayersHasPressed.Remove(xLocalPlayer.iConnectionIdentifier);
-                                Byte packetHeader = (Byte)NetworkMessage.MessageTypes.GameOverControl;
+                                Byte packetHeader = NetworkMessage.MessageTypes.GameOverControl;
                                 OutMessage newOutMSg = _Network_CreateMessage();
                                 newOutMSg.Write(packetHeader);
                                 newOutMSg.Write((byte)2); // HAS NOT ACCEPTED - CANCEL
@@ -621,7 +621,7 @@ namespace SoG
                                 if (Player != xLocalPlayer && !bAllAccept)
                                 {
                                     OutMessage outmsg = _Network_CreateMessage();
-                                    outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
+                                    outmsg.Write(NetworkMessage.MessageTypes.GameOverControl);
                                     outmsg.Write((byte)5); // HAS _NOT ACCEPTED THE DECISION
                                     outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                                     _Network_SendMessage(outmsg, Player, 4, NetDeliveryMethod.ReliableOrdered);
@@ -654,7 +654,7 @@ namespace SoG
                             if (!xStateMaster.xGameOverControl.bHasPressed)
                             {
                                 xStateMaster.xGameOverControl.liPlayersHasPressed.Add(xLocalPlayer.iConnectionIdentifier);
-                                Byte packetHeader = (Byte)NetworkMessage.MessageTypes.GameOverControl;
+                                Byte packetHeader = NetworkMessage.MessageTypes.GameOverControl;
                                 OutMessage newOutMSg = _Network_CreateMessage();
                                 newOutMSg.Write(packetHeader);
                                 newOutMSg.Write((byte)0); // HAS ACCEPTED - RESPAWN
@@ -673,7 +673,7 @@ namespace SoG
                                 if (Player != xLocalPlayer && !bAllAccept)
                                 {
                                     OutMessage outmsg = _Network_CreateMessage();
-                                    outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
+                                    outmsg.Write(NetworkMessage.MessageTypes.GameOverControl);
                                     outmsg.Write((byte)2); // ACCEPTS THE DECISION
                                     outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                                     _Network_SendMessage(outmsg, Player, 4, NetDeliveryMethod.ReliableOrdered);
@@ -717,7 +717,7 @@ namespace SoG
                         if (!xStateMaster.xGameOverControl.bHasPressed)
                         {
                             xStateMaster.xGameOverControl.liPlayersHasPressed.Add(xLocalPlayer.iConnectionIdentifier);
-                            Byte packetHeader = (Byte)NetworkMessage.MessageTypes.GameOverControl;
+                            Byte packetHeader = NetworkMessage.MessageTypes.GameOverControl;
                             OutMessage newOutMSg = _Network_CreateMessage();
                             newOutMSg.Write(packetHeader);
                             newOutMSg.Write((byte)0); // HAS ACCEPTED - RESPAWN
@@ -733,7 +733,7 @@ namespace SoG
                             if (Player != xLocalPlayer && !bAllAccept)
                             {
                                 OutMessage outmsg = _Network_CreateMessage();
-                                outmsg.Write((Byte)NetworkMessage.MessageTypes.GameOverControl);
+                                outmsg.Write(NetworkMessage.MessageTypes.GameOverControl);
                                 outmsg.Write((byte)2); // ACCEPTS THE DECISION
                                 outmsg.Write(xLocalPlayer.iConnectionIdentifier);
                                 _Network_SendMessage(outmsg, Player, 4, NetDeliveryMethod.ReliableOrdered);

@@ -49,7 +49,7 @@ namespace SoG
 
             // The iteration number comes first so the loader can decide which later blocks exist
             // before reading anything else.
-            bw.Write((int)iSaveFileIteration);
+            bw.Write(iSaveFileIteration);
             // Counts are written as UInt16, so a list longer than 65535 entries would wrap and
             // make every later field misaligned on load.
             bw.Write((UInt16)xGlobalData.lxCharacterSaves.Count);
@@ -353,7 +353,7 @@ namespace SoG
             FileStream fs = new FileStream(sAppData + sFileName + ".temp", FileMode.Create, FileAccess.Write);
             BinaryWriter bw = new BinaryWriter(fs);
 
-            bw.Write((int)iSaveFileIteration);
+            bw.Write(iSaveFileIteration);
             bw.Write(sVersionNumberOnly);
             bw.Write(xGlobalData.xLocalRoguelikeData.iEssence);
             bw.Write(xGlobalData.xLocalRoguelikeData.iSavedGold);
@@ -388,7 +388,7 @@ namespace SoG
             if (xGlobalData.xLocalRoguelikeData._enActiveQuest != Quests.QuestCodex.QuestID.None)
             {
                 bw.Write((UInt16)xQuest.enQuestID);
-                bw.Write((byte)xQuest.byCurrentObjectiveGroup);
+                bw.Write(xQuest.byCurrentObjectiveGroup);
                 {
                     // Objective and value counts are not written. The reader must know them from
                     // the quest definition, so changing a quest's objectives changes how older
@@ -464,7 +464,7 @@ namespace SoG
             // A presence flag comes before the optional display block, so the reader knows whether
             // to read it.
             if (xGlobalData.xLocalRoguelikeData.xSavedDisplay == null)
-                bw.Write((bool)false);
+                bw.Write(false);
             else
             {
                 bw.Write(true);
@@ -602,7 +602,7 @@ namespace SoG
             // A missing "lmb" value is written as 0, so the field is always present and the layout
             // stays fixed.
             if (!xLocalPlayer.dsfArbitraryPersistentCharacterValues.ContainsKey("lmb"))
-                bw.Write((int)0);
+                bw.Write(0);
             else
                 bw.Write((int)xLocalPlayer.dsfArbitraryPersistentCharacterValues["lmb"]);
 

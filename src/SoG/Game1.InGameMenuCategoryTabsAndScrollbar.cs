@@ -67,25 +67,25 @@ namespace SoG
                 new Rectangle?(new Rectangle(0, 0, 9, 9)), cColor * fAlpha, 0f, new Vector2(0f, 0f), fScale, SpriteEffects.None, 0f);
             spriteBatch.Draw(InGameMenu.txMainContentScroll_Background, v2TopLeft + new Vector2(0f, 9f),
                 new Rectangle?(new Rectangle(0, 9, 9, 1)), cColor * fAlpha, 0f, new Vector2(0f, 0f),
-                Utility.Vector2_ToInts(fScale * new Vector2(1f, (float)(iScrollBarTotalSize - 18))), SpriteEffects.None, 0f);
-            spriteBatch.Draw(InGameMenu.txMainContentScroll_Background, v2TopLeft + new Vector2(0f, (float)(iScrollBarTotalSize - 9)),
+                Utility.Vector2_ToInts(fScale * new Vector2(1f, iScrollBarTotalSize - 18)), SpriteEffects.None, 0f);
+            spriteBatch.Draw(InGameMenu.txMainContentScroll_Background, v2TopLeft + new Vector2(0f, iScrollBarTotalSize - 9),
                 new Rectangle?(new Rectangle(0, 183, 9, 9)), cColor * fAlpha, 0f, new Vector2(0f, 0f), fScale, SpriteEffects.None, 0f);
             int iBarArea = iScrollBarTotalSize - 16;
-            float fScrollUnits = (float)iBarArea / (float)iTotalRows;
-            int iBarSize = (int)(((float)iBarArea / (float)iTotalRows) * iRowsVisibleAtOnce);
+            float fScrollUnits = iBarArea / (float)iTotalRows;
+            int iBarSize = (int)((iBarArea / (float)iTotalRows) * iRowsVisibleAtOnce);
             if (iTotalRows == 0)
                 iBarSize = iBarArea;
             if (iBarSize > iBarArea)
                 iBarSize = iBarArea;
-            int overallOffsetPixels = (int)((float)iScrollOffset * fScrollUnits);
+            int overallOffsetPixels = (int)(iScrollOffset * fScrollUnits);
             if ((iScrollOffset + iRowsVisibleAtOnce) >= iTotalRows)
                 overallOffsetPixels = iBarArea - iBarSize;
-            Vector2 v2KnobTopLeft = v2TopLeft + new Vector2(0f, (float)(8 + overallOffsetPixels));
+            Vector2 v2KnobTopLeft = v2TopLeft + new Vector2(0f, 8 + overallOffsetPixels);
             spriteBatch.Draw(InGameMenu.txMainContentScroll_Top, v2KnobTopLeft,
                 new Rectangle?(new Rectangle(0, 0, 9, 2)), cColor * fAlpha, 0f, new Vector2(0f, 0f), fScale, SpriteEffects.None, 0f);
             spriteBatch.Draw(InGameMenu.txMainContentScroll_Mid, v2KnobTopLeft + new Vector2(0f, 2f),
                 new Rectangle?(new Rectangle(0, 0, 9, iBarSize - 4)), cColor * fAlpha, 0f, new Vector2(0f, 0f), fScale, SpriteEffects.None, 0f);
-            spriteBatch.Draw(InGameMenu.txMainContentScroll_Bottom, v2KnobTopLeft + new Vector2(0f, (float)(iBarSize - 2)),
+            spriteBatch.Draw(InGameMenu.txMainContentScroll_Bottom, v2KnobTopLeft + new Vector2(0f, iBarSize - 2),
                 new Rectangle?(new Rectangle(0, 0, 9, 2)), cColor * fAlpha, 0f, new Vector2(0f, 0f), fScale, SpriteEffects.None, 0f);
         }
     }

@@ -334,7 +334,7 @@ namespace SoG
                     _Player_KillPlayer(xPlayer);
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
                 {
-                    OutMessage xOut = _Network_CreateMessage((byte)255);
+                    OutMessage xOut = _Network_CreateMessage(255);
                     xOut.Write((byte)42);
                     _Network_SendMessage(xOut, SequenceChannel.StateStuff_4);
                 }

@@ -28,7 +28,7 @@ namespace SoG
             Vector2 v2Pos = v2BoxPos + new Vector2(-94, -(iHeight / 2));
             this.spriteBatch.Draw(InGameMenu.txOptions_Box_Top, v2Pos, null, cThisCol * fAlpha, 0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);
             this.spriteBatch.Draw(InGameMenu.txOptions_Box_Mid, v2Pos + new Vector2(0f, 5f), new Rectangle?(new Rectangle(0, 0, 188, iHeight - 10)), cThisCol * fAlpha, 0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);
-            this.spriteBatch.Draw(InGameMenu.txOptions_Box_Bot, v2Pos + new Vector2(0f, (float)(iHeight - 5)), null, cThisCol * fAlpha, 0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);
+            this.spriteBatch.Draw(InGameMenu.txOptions_Box_Bot, v2Pos + new Vector2(0f, iHeight - 5), null, cThisCol * fAlpha, 0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);
         }
         public void _InGameMenu_RenderPins(float fScale, float fAlpha)
         {
@@ -49,7 +49,7 @@ namespace SoG
             this.spriteBatch.Draw(InGameMenu.txWindow_MainContent, new Vector2(413f, 203f), null, xActiveColor * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txWindow_MainContent.Bounds.Center), fScale, SpriteEffects.None, 0f);
             this.spriteBatch.Draw(InGameMenu.txWindow_ItemInformation, new Vector2(413f, 306f), null, xActiveColor * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txWindow_ItemInformation.Bounds.Center), fScale, SpriteEffects.None, 0f);
             this.spriteBatch.Draw(InGameMenu.txPins_BKG, new Vector2(413f, 175f), null, xActiveColor * fAlpha, 0f, Utility.PointToVector2(InGameMenu.txPins_BKG.Bounds.Center), fScale, SpriteEffects.None, 0f);
-            this.spriteBatch.Draw((Texture2D)(DerivedTexture)RenderMaster.xLocalizedTextures.txInGameMenu_Pins_Title, new Vector2(413f, 131f), null, xActiveColor * fAlpha, 0f, Utility.PointToVector2((Texture2D)(DerivedTexture)RenderMaster.xLocalizedTextures.txInGameMenu_Pins_Title), 1f, SpriteEffects.None, 0f);
+            this.spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txInGameMenu_Pins_Title, new Vector2(413f, 131f), null, xActiveColor * fAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txInGameMenu_Pins_Title), 1f, SpriteEffects.None, 0f);
             this.spriteBatch.End();
             // Immediate sort mode is needed because each badge sets its own palette on the shared
             // ColorReplace effect before drawing. In Deferred mode every badge would render with
@@ -73,7 +73,7 @@ namespace SoG
                     // Badges are spaced 61 pixels apart from x=294, so slot 0 is at 294 and slot 3
                     // is at 477. The slot index fixes the position even when earlier slots are
                     // skipped.
-                    Vector2 v2BadgePosition = new Vector2((float)(294 + 61 * i), 150f);
+                    Vector2 v2BadgePosition = new Vector2(294 + 61 * i, 150f);
                     this.spriteBatch.Draw(xRender.txBadgeBigShape, v2BadgePosition, null, cActualDrawingColorr * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
                     this.spriteBatch.Draw(xRender.txBadgeBigSymbol, v2BadgePosition, null, cActualDrawingColorr * fAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
                     if (xRender.txBadgeBigShape_Cracked != null)
@@ -317,8 +317,8 @@ namespace SoG
                 {
                     cOffsetCol *= 0.5f;
                 }
-                this.spriteBatch.DrawString(fntUse1, sAmount, new Vector2((float)(303 + iOffset), 302f) + v2RenderOffset, Color.Black * fAlpha * 0.5f, 0f, new Vector2(0f, fntUse1.MeasureString(sName).Y), fScale, SpriteEffects.None, 0f);
-                this.spriteBatch.DrawString(fntUse1, sAmount, new Vector2((float)(302 + iOffset), 301f) + v2RenderOffset, cOffsetCol * fAlpha, 0f, new Vector2(0f, fntUse1.MeasureString(sName).Y), fScale, SpriteEffects.None, 0f);
+                this.spriteBatch.DrawString(fntUse1, sAmount, new Vector2(303 + iOffset, 302f) + v2RenderOffset, Color.Black * fAlpha * 0.5f, 0f, new Vector2(0f, fntUse1.MeasureString(sName).Y), fScale, SpriteEffects.None, 0f);
+                this.spriteBatch.DrawString(fntUse1, sAmount, new Vector2(302 + iOffset, 301f) + v2RenderOffset, cOffsetCol * fAlpha, 0f, new Vector2(0f, fntUse1.MeasureString(sName).Y), fScale, SpriteEffects.None, 0f);
             }
             // The description font follows whichever text is actually shown: the item's own text,
             // or the unknown-item text.

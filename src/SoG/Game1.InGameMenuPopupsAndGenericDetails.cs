@@ -81,14 +81,14 @@ namespace SoG
 					// Opening fade over six steps: a counter of 6 gives full alpha and scale, 3
 					// gives half alpha and 0.9 scale. Counters beyond ±6 push alpha outside 0..1
 					// and are not clamped.
-					float fThisCount = (float)iFadeCounter / 6f;
+					float fThisCount = iFadeCounter / 6f;
 					fAlpha *= fThisCount;
 					fScale *= (0.8f + (0.2f * fThisCount));
 				}else if (iFadeCounter < 0)
 				{
 					// Closing fade: the counter runs negative, so its magnitude is used. At -6
 					// alpha reaches 0 and scale 0.8; at -3 alpha is 0.5 and scale 0.9.
-					float fThisCount = (float)(-iFadeCounter) / 6f;
+					float fThisCount = -iFadeCounter / 6f;
 					fAlpha *= 1f - fThisCount;
 					fScale *= (1f - (0.2f * fThisCount));
 				}
@@ -188,12 +188,12 @@ namespace SoG
 			{
 				if (iFadeCounter > 0)
 				{
-					float fThisCount = (float)iFadeCounter / 6f;
+					float fThisCount = iFadeCounter / 6f;
 					fAlpha *= fThisCount;
 					fScale *= (0.8f + (0.2f * fThisCount));
 				}else if (iFadeCounter < 0)
 				{
-					float fThisCount = (float)(-iFadeCounter) / 6f;
+					float fThisCount = -iFadeCounter / 6f;
 					fAlpha *= 1f - fThisCount;
 					fScale *= (1f - (0.2f * fThisCount));
 				}
@@ -280,12 +280,12 @@ namespace SoG
 			{
 				if (iFadeCounter > 0)
 				{
-					float fThisCount = (float)iFadeCounter / 6f;
+					float fThisCount = iFadeCounter / 6f;
 					fAlpha *= fThisCount;
 					fScale *= (0.8f + (0.2f * fThisCount));
 				}else if (iFadeCounter < 0)
 				{
-					float fThisCount = (float)(-iFadeCounter) / 6f;
+					float fThisCount = -iFadeCounter / 6f;
 					fAlpha *= 1f - fThisCount;
 					fScale *= (1f - (0.2f * fThisCount));
 				}

@@ -612,7 +612,7 @@ namespace SoG
                 // Triangle wave over 60 updates: rises from 0 to 1 by frame 30, then falls back.
                 // It is mapped to 0.8 to 1.0, so frame 45 gives 0.5 and then alpha 0.9.
                 int iFrame = iTrueFrameUpdates % 60;
-                float fAlphaPulse = (float)iFrame / 30.0f;
+                float fAlphaPulse = iFrame / 30.0f;
                 if (fAlphaPulse > 1.0f)
                 {
                     fAlphaPulse = 1.0f - (fAlphaPulse - 1.0f);

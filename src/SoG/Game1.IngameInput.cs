@@ -270,7 +270,7 @@ namespace SoG
                     // The local player can quickly turn a raised shield (animations 16 to 19) to a
                     // new direction, but only inside the cancel window and only if the direction
                     // actually changes.
-                    if (xBully.byAnimationDirection != Animation.DIRECTION_UP && Utility.IsWithinRange((int)xBully.xRenderComponent.iActiveAnimation,
+                    if (xBully.byAnimationDirection != Animation.DIRECTION_UP && Utility.IsWithinRange(xBully.xRenderComponent.iActiveAnimation,
                         16, 19) && xBully.xRenderComponent.fPassedTicks < iShieldCancelWindowToApply)
                     {
                         _Input_ShieldDirChange(Animation.DIRECTION_UP, xBully);
@@ -301,7 +301,7 @@ namespace SoG
 
                 if (xPlayer == xLocalPlayer)
                 {
-                    if (xBully.byAnimationDirection != Animation.DIRECTION_RIGHT && Utility.IsWithinRange((int)xBully.xRenderComponent.iActiveAnimation,
+                    if (xBully.byAnimationDirection != Animation.DIRECTION_RIGHT && Utility.IsWithinRange(xBully.xRenderComponent.iActiveAnimation,
                         16, 19) && xBully.xRenderComponent.fPassedTicks < iShieldCancelWindowToApply)
                     {
                         _Input_ShieldDirChange(Animation.DIRECTION_RIGHT, xBully);
@@ -331,7 +331,7 @@ namespace SoG
 
                 if (xPlayer == xLocalPlayer)
                 {
-                    if (xBully.byAnimationDirection != Animation.DIRECTION_DOWN && Utility.IsWithinRange((int)xBully.xRenderComponent.iActiveAnimation,
+                    if (xBully.byAnimationDirection != Animation.DIRECTION_DOWN && Utility.IsWithinRange(xBully.xRenderComponent.iActiveAnimation,
                         16, 19) && xBully.xRenderComponent.fPassedTicks < iShieldCancelWindowToApply)
                     {
                         _Input_ShieldDirChange(Animation.DIRECTION_DOWN, xBully);
@@ -361,7 +361,7 @@ namespace SoG
 
                 if (xPlayer == xLocalPlayer)
                 {
-                    if (xBully.byAnimationDirection != Animation.DIRECTION_LEFT && Utility.IsWithinRange((int)xBully.xRenderComponent.iActiveAnimation,
+                    if (xBully.byAnimationDirection != Animation.DIRECTION_LEFT && Utility.IsWithinRange(xBully.xRenderComponent.iActiveAnimation,
                         16, 19) && xBully.xRenderComponent.fPassedTicks < iShieldCancelWindowToApply)
                     {
                         _Input_ShieldDirChange(Animation.DIRECTION_LEFT, xBully);
@@ -607,22 +607,22 @@ namespace SoG
 
                     if (xInput.Attack.bPressed)
                     {
-                        xBully.xRenderComponent.SwitchAnimation((ushort)1900, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBully.xRenderComponent.SwitchAnimation(1900, Animation.CancelOptions.IgnoreIfPlaying);
                         _Input_SendInput(100);
                     }
                     else if (xInput.Spell01.bPressed)
                     {
-                        xBully.xRenderComponent.SwitchAnimation((ushort)1902, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBully.xRenderComponent.SwitchAnimation(1902, Animation.CancelOptions.IgnoreIfPlaying);
                         _Input_SendInput(102);
                     }
                     else if (xInput.Spell02.bPressed)
                     {
-                        xBully.xRenderComponent.SwitchAnimation((ushort)1903, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBully.xRenderComponent.SwitchAnimation(1903, Animation.CancelOptions.IgnoreIfPlaying);
                         _Input_SendInput(103);
                     }
                     else if (xInput.Shield.bPressed)
                     {
-                        xBully.xRenderComponent.SwitchAnimation((ushort)1901, Animation.CancelOptions.IgnoreIfPlaying);
+                        xBully.xRenderComponent.SwitchAnimation(1901, Animation.CancelOptions.IgnoreIfPlaying);
                         _Input_SendInput(101);
                     }
                 }
@@ -1011,7 +1011,7 @@ namespace SoG
                                         
                                         //we want to allow shield direction canceling during lunges and the
                                         //initial stab animation
-                                        && Utility.IsWithinRange((int)xBully.xRenderComponent.iActiveAnimation, 24, 27);
+                                        && Utility.IsWithinRange(xBully.xRenderComponent.iActiveAnimation, 24, 27);
 
                                     if (xInput.Shield.bPressed)
                                     {
@@ -1022,9 +1022,9 @@ namespace SoG
                                             // direction sync below. The host needs this because
                                             // the client changes its own facing locally.
                                             OutMessage writer = _Network_CreateMessage();
-                                            ((System.IO.BinaryWriter)writer).Write((byte)252);
-                                            ((System.IO.BinaryWriter)writer).Write((byte)5);
-                                            ((System.IO.BinaryWriter)writer).Write(xBully.xInput.byLastDirectionPressed);
+                                            writer.Write((byte)252);
+                                            writer.Write((byte)5);
+                                            writer.Write(xBully.xInput.byLastDirectionPressed);
                                             _Network_SendMessage(writer, 7, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                                         }
                                     }
@@ -1069,9 +1069,9 @@ namespace SoG
                                             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                                             {
                                                 OutMessage writer = _Network_CreateMessage();
-                                                ((System.IO.BinaryWriter)writer).Write((byte)252);
-                                                ((System.IO.BinaryWriter)writer).Write((byte)5);
-                                                ((System.IO.BinaryWriter)writer).Write(xBully.xInput.byLastDirectionPressed);
+                                                writer.Write((byte)252);
+                                                writer.Write((byte)5);
+                                                writer.Write(xBully.xInput.byLastDirectionPressed);
                                                 _Network_SendMessage(writer, 7, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                                             }
                                         }
@@ -1081,7 +1081,7 @@ namespace SoG
                                     // animations 4 to 7. The push is twice the movement speed
                                     // along the facing direction, so a speed of 1.5 gives a push
                                     // of length 3.
-                                    if (CAS.IsDebugFlagSet_Release("shieldslide") && Utility.IsWithinRange((int)xBully.xRenderComponent.iActiveAnimation, 4, 7))
+                                    if (CAS.IsDebugFlagSet_Release("shieldslide") && Utility.IsWithinRange(xBully.xRenderComponent.iActiveAnimation, 4, 7))
                                     {
                                         xBully.xTransform.v2SmoothPush = (Utility.AnimationDirectionToVector2(xBully.byAnimationDirection) * xBully.xBaseStats.fMovementSpeed) * 2f;
                                     }
@@ -1094,11 +1094,11 @@ namespace SoG
                     else
                     {
                         //player tried using shield when it is already broken
-                        if (xInput.Shield.bDown && xPlayer.xEntity.xBaseStats.bShieldBreak && xBully.Owner == xLocalPlayer && Utility.IsWithinRange((int)xBully.xRenderComponent.iActiveAnimation, 0, 8) && xLocalPlayer.xGUIStuff.iNoShieldDelay >= 80)
+                        if (xInput.Shield.bDown && xPlayer.xEntity.xBaseStats.bShieldBreak && xBully.Owner == xLocalPlayer && Utility.IsWithinRange(xBully.xRenderComponent.iActiveAnimation, 0, 8) && xLocalPlayer.xGUIStuff.iNoShieldDelay >= 80)
                         {
                             xLocalPlayer.xGUIStuff.iNoShieldDelay = 0;
 
-                            NoticeImage xN = _EffectMaster_AddEffect(new NoticeImage(xLocalPlayer.xEntity.xTransform.v2Pos, (Texture2D)(DerivedTexture)RenderMaster.xLocalizedTextures.txNotice_NoShield, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                            NoticeImage xN = _EffectMaster_AddEffect(new NoticeImage(xLocalPlayer.xEntity.xTransform.v2Pos, (Texture2D)RenderMaster.xLocalizedTextures.txNotice_NoShield, NoticeImage.ItemNoticeType.TreasureChest));
                             xN.xRenderComponent.xTransform = xLocalPlayer.xEntity.xTransform;
                             xN.xRenderComponent.v2OffsetRenderPos.Y = -24;
                             xN.xRenderComponent.fVirtualHeight = xLocalPlayer.xEntity.xRenderComponent.fVirtualHeight + 100;

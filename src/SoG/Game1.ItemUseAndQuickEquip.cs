@@ -107,7 +107,7 @@ namespace SoG
 
                 // Only the animation starts here. The healing and removal happen later in the
                 // server-side block, or through the forwarded use on a client.
-                xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2319, Animation.CancelOptions.IgnoreIfPlaying, 1f);
+                xView.xEntity.xRenderComponent.SwitchAnimation(2319, Animation.CancelOptions.IgnoreIfPlaying, 1f);
             }
             else if (xItem.enType == ItemCodex.ItemTypes._Usable_PhaseReSequencer)
             {
@@ -232,16 +232,16 @@ namespace SoG
                             }
                         }
 
-                        xView.xEntity.xRenderComponent.SwitchAnimation((ushort)5018, Animation.CancelOptions.IgnoreIfPlaying);
+                        xView.xEntity.xRenderComponent.SwitchAnimation(5018, Animation.CancelOptions.IgnoreIfPlaying);
 
                         // Only the authority spawns the seed effect. It then sends the effect to
                         // clients so they don't create their own copy.
                         if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
                         {
-                            SortedAnimated xBirdSeed = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(xView.xEntity.xTransform.v2Pos,
+                            SortedAnimated xBirdSeed = _EffectMaster_AddEffect(new SortedAnimated(xView.xEntity.xTransform.v2Pos,
                                                                            SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_SeedsThrownByPlayer,
                                                                            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                            xBirdSeed.xRenderComponent.AsAnimated().SwitchAnimation((ushort)100);
+                            xBirdSeed.xRenderComponent.AsAnimated().SwitchAnimation(100);
                             xBirdSeed.xRenderComponent.fVirtualHeight = 1;
                             _EffectMaster_SendSortedAnimatedEffectToClient(xBirdSeed);
                         }
@@ -511,7 +511,7 @@ namespace SoG
                         // This default only matters if the roll were to pass every entry, which
                         // cannot happen while the weights sum to iTotalWeight.
                         ItemCodex.ItemTypes enItemDropped = ItemCodex.ItemTypes._Misc_GiftBox_Consumable;
-                        ushort strAnimId = (ushort)42; // Medallion
+                        ushort strAnimId = 42; // Medallion
 
                         // The random source here is the logic stream, not the visual one, so the
                         // roll stays consistent between machines.
@@ -602,7 +602,7 @@ namespace SoG
                                 xOut2.Write((byte)255);
                                 xOut2.Write((byte)10);
                                 xOut2.Write((byte)0);
-                                xOut2.Write((byte)xView.xEntity.byAnimationDirection);
+                                xOut2.Write(xView.xEntity.byAnimationDirection);
 
                                 _Network_SendMessage(xOut2, 3, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
                             }
@@ -668,7 +668,7 @@ namespace SoG
                         }
 
                         ItemCodex.ItemTypes enItemDropped = ItemCodex.ItemTypes._Misc_GiftBox_Consumable;
-                        ushort strAnimId = (ushort)42; // Medallion
+                        ushort strAnimId = 42; // Medallion
 
                         int iRoll = CAS.RandomInLogic.Next(iTotalWeight);
                         int iRunningTotal = 0;

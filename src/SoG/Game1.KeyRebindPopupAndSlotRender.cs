@@ -31,7 +31,7 @@ namespace SoG
                     // Positive counter means appearing. At a counter of 3 the lerp is 0.5, so
                     // alpha is halved and scale is 0.8 + 0.1 = 0.9. At 6 the popup is at full
                     // alpha and full scale.
-                    float fLerp = (float)iFadeCounter / 6.0f;
+                    float fLerp = iFadeCounter / 6.0f;
                     fAlpha *= fLerp;
                     fScale *= 0.8f + 0.2f * fLerp;
                 }
@@ -39,7 +39,7 @@ namespace SoG
                 {
                     // The negative counter runs the same curve in reverse. At -3 alpha is 0.5 and
                     // scale 0.9. At -6 alpha reaches 0 and scale 0.8.
-                    float fLerp = (float)(-iFadeCounter) / 6.0f;
+                    float fLerp = -iFadeCounter / 6.0f;
                     fAlpha *= (1.0f - fLerp);
                     fScale *= (1.0f - 0.2f * fLerp);
                 }
@@ -207,13 +207,13 @@ namespace SoG
             {
                 if (iFadeCounter > 0)
                 {
-                    float fLerp = (float)iFadeCounter / 6.0f;
+                    float fLerp = iFadeCounter / 6.0f;
                     fAlpha *= fLerp;
                     fScale *= 0.8f + 0.2f * fLerp;
                 }
                 else if (iFadeCounter < 0) // Disappearing
                 {
-                    float fLerp = (float)(-iFadeCounter) / 6.0f;
+                    float fLerp = -iFadeCounter / 6.0f;
                     fAlpha *= (1.0f - fLerp);
                     fScale *= (1.0f - 0.2f * fLerp);
                 }

@@ -449,7 +449,7 @@ namespace SoG
                     if (flag44)
                     {
                         xGlobalData.xMainMenuData.xTranslationMenu.iTranslationDownloadState = 3;
-                        xGlobalData.xMainMenuData.xTranslationMenu.iTranslationDownloadProgress = (int)((float)num8 / (float)num9 * 100f);
+                        xGlobalData.xMainMenuData.xTranslationMenu.iTranslationDownloadProgress = (int)(num8 / (float)num9 * 100f);
                     }
                     else
                     {

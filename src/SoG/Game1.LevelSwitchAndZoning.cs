@@ -193,7 +193,7 @@ namespace SoG
                         if (enSendZone == Level.ZoneEnum.None)
                             enSendZone = xLevelMaster.xLevelToLoad.enZone;
 
-                        xMessageSelf.Write((byte)NetworkMessage.MessageTypes.General_SwitchingLevel);
+                        xMessageSelf.Write(NetworkMessage.MessageTypes.General_SwitchingLevel);
                         xMessageSelf.Write((int)enSendZone);
                         xMessageSelf.Write((byte)iEntryPoint);
                         xMessageSelf.Write(bySpecial);
@@ -236,7 +236,7 @@ namespace SoG
             {
                 if (xNetworkInfo.xClientHelper.AllSynched())    //Everyone's done loading
                 {
-                    byte byNextStep = (byte)NetworkMessage.MessageTypes.PlayerConnect;
+                    byte byNextStep = NetworkMessage.MessageTypes.PlayerConnect;
                     OutMessage xZoningProgress = _Network_CreateMessage();
                     xZoningProgress.Write(byNextStep);
                     _Network_SendMessage(xZoningProgress);
@@ -268,7 +268,7 @@ namespace SoG
                             {
                                 if (xPlayerLoop != xLocalPlayer)
                                 {
-                                    byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
+                                    byte byNextStepMessage = NetworkMessage.MessageTypes.TransitionState;
                                     OutMessage xZoningProgress = _Network_CreateMessage();
                                     xZoningProgress.Write(byNextStepMessage);
                                     xZoningProgress.Write((byte)0);
@@ -296,7 +296,7 @@ namespace SoG
                             xLevelMaster.xZoningHelper.iZoningStateProgress = 4;
                             xLocalPlayer.bInitializedToServer = true;
 
-                            byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
+                            byte byNextStepMessage = NetworkMessage.MessageTypes.TransitionState;
                             OutMessage xZoningProgress = _Network_CreateMessage();
                             xZoningProgress.Write(byNextStepMessage);
                             // This writes an int 0, not a byte, unlike the server's (byte)0
@@ -340,7 +340,7 @@ namespace SoG
                         {
                             if (xPlayerLoop != xLocalPlayer)
                             {
-                                byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
+                                byte byNextStepMessage = NetworkMessage.MessageTypes.TransitionState;
                                 OutMessage xZoningProgress = _Network_CreateMessage();
                                 xZoningProgress.Write(byNextStepMessage);
                                 xZoningProgress.Write((byte)1);
@@ -361,7 +361,7 @@ namespace SoG
                 xLevelMaster.xZoningHelper.ReportLoadInPlayer(xLocalPlayer.iConnectionIdentifier, xLevelMaster.xZoningHelper.iReportedLoadProgress);
                 if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client)
                 {
-                    byte byProgress = (byte)NetworkMessage.MessageTypes.TransitionState;
+                    byte byProgress = NetworkMessage.MessageTypes.TransitionState;
                     OutMessage xMessageLoadProgress = _Network_CreateMessage();
                     xMessageLoadProgress.Write(byProgress);
                     xMessageLoadProgress.Write((byte)1);
@@ -374,7 +374,7 @@ namespace SoG
                     {
                         if (xPlayerLoop != xLocalPlayer)
                         {
-                            byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
+                            byte byNextStepMessage = NetworkMessage.MessageTypes.TransitionState;
                             OutMessage xMessageLoadProgress = _Network_CreateMessage();
                             xMessageLoadProgress.Write(byNextStepMessage);
                             xMessageLoadProgress.Write((byte)0);
@@ -413,7 +413,7 @@ namespace SoG
                     xNetworkInfo.lxMessageBuffer.RemoveAt(i--);
                 }
                 
-                byte byNextStepMessage = (byte)NetworkMessage.MessageTypes.TransitionState;
+                byte byNextStepMessage = NetworkMessage.MessageTypes.TransitionState;
                 OutMessage xZoningProgress = _Network_CreateMessage();
                 xZoningProgress.Write(byNextStepMessage);
                 // Sub-step 2 is written as an int here as well.
@@ -428,7 +428,7 @@ namespace SoG
 
             foreach (PlayerView who in dixPlayers.Values)
             {
-                who.xEntity.xRenderComponent.SwitchAnimation((ushort)who.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                who.xEntity.xRenderComponent.SwitchAnimation(who.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                 who.xInputHelper.Shield.Released();
                 who.xEntity.enCurrentSurface = PlayerEntity.EnvironmentSurface.Normal;
             }

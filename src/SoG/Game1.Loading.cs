@@ -723,13 +723,13 @@ namespace SoG
         public void _Cutscene_ClientReportEnd()
         {
             OutMessage oMessage = this._Network_CreateMessage();
-            oMessage.Write((Byte)NetworkMessage.MessageTypes.CutsceneResponse);
+            oMessage.Write(NetworkMessage.MessageTypes.CutsceneResponse);
             // The ID is always written as Int32, so the message layout is the same whether or not
             // a cutscene is active.
             if (xCutsceneMaster.xActiveCutscene != null)
                 oMessage.Write((Int32)xCutsceneMaster.xActiveCutscene.enID);
             else
-                oMessage.Write((Int32)0);
+                oMessage.Write(0);
             this._Network_SendMessage(oMessage, 4, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
         }
         public void _Cutscene_ServerSendEndQuery()

@@ -17,7 +17,7 @@ namespace SoG
 
                 _Menu_RenderContentBox(spriteBatch, fUIAlpha, new Rectangle(235, 189, 173, 138));
 
-                Vector2 vMenuPosition = new Vector2(250f, 209f + 28f * ((float)xGlobalData.xMainMenuData.iTopMenuSelection));
+                Vector2 vMenuPosition = new Vector2(250f, 209f + 28f * xGlobalData.xMainMenuData.iTopMenuSelection);
 
                 Color c = Color.Gray * 0.8f;
 
@@ -104,7 +104,7 @@ namespace SoG
                 float fUIAlpha = xGlobalData.xMainMenuData.fCurrentMenuAlpha;
 
                 // Pseudo Variables for Current and Last Menu Rendering Positions
-                Vector2 vNewMenuPosition = new Vector2(250f, 209f + 28f * ((float)xGlobalData.xMainMenuData.iTopMenuSelection));
+                Vector2 vNewMenuPosition = new Vector2(250f, 209f + 28f * xGlobalData.xMainMenuData.iTopMenuSelection);
 
                 // Render Notice, Title
                 spriteBatch.Draw(RenderMaster.xLocalizedTextures.txMainMenu_PatchNotesDoubleSize, new Vector2(328, 34), null, Color.White * fUIAlpha, 0, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txMainMenu_PatchNotesDoubleSize), 1, SpriteEffects.None, 0);
@@ -387,7 +387,7 @@ namespace SoG
                 int iMenus = 2;
 
                 // Pseudo Variables for Current and Last Menu Rendering Positions
-                Vector2 vNewMenuPosition = new Vector2(250f, 209f + 28f * ((float)xGlobalData.xMainMenuData.iTopMenuSelection));
+                Vector2 vNewMenuPosition = new Vector2(250f, 209f + 28f * xGlobalData.xMainMenuData.iTopMenuSelection);
 
                 // Render Notice, Title
                 spriteBatch.Draw(RenderMaster.xLocalizedTextures.txMainMenu_UpdateSettingsDoubleSize, new Vector2(328, 34), null, Color.White * fUIAlpha, 0, Utility.PointToVector2(RenderMaster.xLocalizedTextures.txMainMenu_UpdateSettingsDoubleSize), 1, SpriteEffects.None, 0);

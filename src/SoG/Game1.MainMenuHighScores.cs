@@ -94,7 +94,7 @@ namespace SoG
                                 // The origin (12, 30) centres the small unknown-player sprite on
                                 // the same point where the 150-pixel pre-rendered portrait is
                                 // centred with its (75, 75) origin.
-                                spriteBatch.Draw(xGlobalData.xMainMenuData.txHighScores_UnknownPlayer, v2TopLeft + new Vector2(33.0f, (float)(49 + (i * 64))), null, Color.White * fAlpha, 0f, new Vector2(12.0f, 30.0f), 1f, SpriteEffects.None, 0f);
+                                spriteBatch.Draw(xGlobalData.xMainMenuData.txHighScores_UnknownPlayer, v2TopLeft + new Vector2(33.0f, 49 + (i * 64)), null, Color.White * fAlpha, 0f, new Vector2(12.0f, 30.0f), 1f, SpriteEffects.None, 0f);
                             }
                             else
                             {
@@ -102,7 +102,7 @@ namespace SoG
                                 // name, floor and score are still drawn.
                                 if (xPage.lxEntries[i].xDisplay != null)
                                 {
-                                    spriteBatch.Draw(xPage.lxEntries[i].xDisplay.rt2dPreRender, v2TopLeft + new Vector2(33.0f, (float)(49 + (i * 64))), null, Color.White * fAlpha, 0f, new Vector2(75.0f, 75.0f), 1f, SpriteEffects.None, 0f);
+                                    spriteBatch.Draw(xPage.lxEntries[i].xDisplay.rt2dPreRender, v2TopLeft + new Vector2(33.0f, 49 + (i * 64)), null, Color.White * fAlpha, 0f, new Vector2(75.0f, 75.0f), 1f, SpriteEffects.None, 0f);
                                 }
                             }
 
@@ -125,11 +125,11 @@ namespace SoG
                             // The origin comes from the texture's size through
                             // Utility.PointToVector2, so each text texture is anchored by that
                             // point and not by its top-left corner.
-                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txName, v2TopLeft + new Vector2(125.0f, (float)(24 + (i * 64))), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txName), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txName, v2TopLeft + new Vector2(125.0f, 24 + (i * 64)), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txName), 1f, SpriteEffects.None, 0f);
                             // In this layout, floor and score are always drawn white. Only the
                             // name carries the debug tint.
-                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txFloor, v2TopLeft + new Vector2(175.0f, (float)(45 + (i * 64))), null, Color.White * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txFloor), 1f, SpriteEffects.None, 0f);
-                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txScore, v2TopLeft + new Vector2(109.0f, (float)(45 + (i * 64))), null, Color.White * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txScore), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txFloor, v2TopLeft + new Vector2(175.0f, 45 + (i * 64)), null, Color.White * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txFloor), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txScore, v2TopLeft + new Vector2(109.0f, 45 + (i * 64)), null, Color.White * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txScore), 1f, SpriteEffects.None, 0f);
 
                             if (xGlobalData.xMainMenuData.enLeaderboardType == GlobalData.MainMenu.LeaderboardType.FriendsOnly)
                             {
@@ -186,13 +186,13 @@ namespace SoG
                             }
                             if (xPage.lxEntries[i].byFriendOrLocal == 100)
                             {
-                                spriteBatch.Draw(xGlobalData.xMainMenuData.txHighScores_UnknownPlayer, v2TopLeft + v2ShiftDown + new Vector2(33.0f, (float)(49 + (i * 64))), null, Color.White * fAlpha, 0f, new Vector2(12.0f, 30.0f), 1f, SpriteEffects.None, 0f);
+                                spriteBatch.Draw(xGlobalData.xMainMenuData.txHighScores_UnknownPlayer, v2TopLeft + v2ShiftDown + new Vector2(33.0f, 49 + (i * 64)), null, Color.White * fAlpha, 0f, new Vector2(12.0f, 30.0f), 1f, SpriteEffects.None, 0f);
                             }
                             else
                             {
                                 if (xPage.lxEntries[i].xDisplay != null)
                                 {
-                                    spriteBatch.Draw(xPage.lxEntries[i].xDisplay.rt2dPreRender, v2TopLeft + v2ShiftDown + new Vector2(33.0f, (float)(49 + (i * 64))), null, Color.White * fAlpha, 0f, new Vector2(75.0f, 75.0f), 1f, SpriteEffects.None, 0f);
+                                    spriteBatch.Draw(xPage.lxEntries[i].xDisplay.rt2dPreRender, v2TopLeft + v2ShiftDown + new Vector2(33.0f, 49 + (i * 64)), null, Color.White * fAlpha, 0f, new Vector2(75.0f, 75.0f), 1f, SpriteEffects.None, 0f);
                                 }
                             }
 
@@ -213,9 +213,9 @@ namespace SoG
                                 xCol = colGen;
                             }
 
-                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txName, v2TopLeft + v2ShiftDown + new Vector2(125.0f, (float)(24 + (i * 64))), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txName), 1f, SpriteEffects.None, 0f);
-                            spriteBatch.Draw(xPage.lxEntries[i].txFloor, v2TopLeft + v2ShiftDown + new Vector2(175.0f, (float)(45 + (i * 64))), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txFloor), 1f, SpriteEffects.None, 0f);
-                            spriteBatch.Draw(xPage.lxEntries[i].txScore, v2TopLeft + v2ShiftDown + new Vector2(109.0f, (float)(45 + (i * 64))), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txScore), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw((Texture2D)xPage.lxEntries[i].txName, v2TopLeft + v2ShiftDown + new Vector2(125.0f, 24 + (i * 64)), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txName), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw(xPage.lxEntries[i].txFloor, v2TopLeft + v2ShiftDown + new Vector2(175.0f, 45 + (i * 64)), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txFloor), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw(xPage.lxEntries[i].txScore, v2TopLeft + v2ShiftDown + new Vector2(109.0f, 45 + (i * 64)), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txScore), 1f, SpriteEffects.None, 0f);
                         }
                         return;
                     }
@@ -251,13 +251,13 @@ namespace SoG
                             }
                             if (xPage.lxEntries[i].byFriendOrLocal == 100)
                             {
-                                spriteBatch.Draw(xGlobalData.xMainMenuData.txHighScores_UnknownPlayer, v2TopLeft + v2ShiftDown + new Vector2(33.0f, (float)(49 + (i * 64))), null, Color.White * fAlpha, 0f, new Vector2(12.0f, 30.0f), 1f, SpriteEffects.None, 0f);
+                                spriteBatch.Draw(xGlobalData.xMainMenuData.txHighScores_UnknownPlayer, v2TopLeft + v2ShiftDown + new Vector2(33.0f, 49 + (i * 64)), null, Color.White * fAlpha, 0f, new Vector2(12.0f, 30.0f), 1f, SpriteEffects.None, 0f);
                             }
                             else
                             {
                                 if (xPage.lxEntries[i].xDisplay != null)
                                 {
-                                    spriteBatch.Draw(xPage.lxEntries[i].xDisplay.rt2dPreRender, v2TopLeft + v2ShiftDown + new Vector2(33.0f, (float)(49 + (i * 64))), null, Color.White * fAlpha, 0f, new Vector2(75.0f, 75.0f), 1f, SpriteEffects.None, 0f);
+                                    spriteBatch.Draw(xPage.lxEntries[i].xDisplay.rt2dPreRender, v2TopLeft + v2ShiftDown + new Vector2(33.0f, 49 + (i * 64)), null, Color.White * fAlpha, 0f, new Vector2(75.0f, 75.0f), 1f, SpriteEffects.None, 0f);
                                 }
                             }
 
@@ -271,9 +271,9 @@ namespace SoG
                                 xCol = colGen;
                             }
 
-                            spriteBatch.Draw(xPage.lxEntries[i].txName, v2TopLeft + v2ShiftDown + new Vector2(125.0f, (float)(24 + (i * 64))), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txName), 1f, SpriteEffects.None, 0f);
-                            spriteBatch.Draw(xPage.lxEntries[i].txFloor, v2TopLeft + v2ShiftDown + new Vector2(175.0f, (float)(45 + (i * 64))), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txFloor), 1f, SpriteEffects.None, 0f);
-                            spriteBatch.Draw(xPage.lxEntries[i].txScore, v2TopLeft + v2ShiftDown + new Vector2(109.0f, (float)(45 + (i * 64))), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txScore), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw(xPage.lxEntries[i].txName, v2TopLeft + v2ShiftDown + new Vector2(125.0f, 24 + (i * 64)), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txName), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw(xPage.lxEntries[i].txFloor, v2TopLeft + v2ShiftDown + new Vector2(175.0f, 45 + (i * 64)), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txFloor), 1f, SpriteEffects.None, 0f);
+                            spriteBatch.Draw(xPage.lxEntries[i].txScore, v2TopLeft + v2ShiftDown + new Vector2(109.0f, 45 + (i * 64)), null, xCol * fAlpha, 0f, Utility.PointToVector2(xPage.lxEntries[i].txScore), 1f, SpriteEffects.None, 0f);
                         }
 
                         return;

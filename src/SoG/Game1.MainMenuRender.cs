@@ -99,17 +99,17 @@ public partial class Game1 : Microsoft.Xna.Framework.Game {
                 int iPushStartFadeInFrameEnd = 0;
                 int iPushStartFlashStopAt = 0;
                 if (xGlobalData.xMainMenuData.iPreMenuCounter < iPushStartFadeInFrameStart) {
-                    float fPushStartFadeFactor = 1.0f - ((float)(xGlobalData.xMainMenuData.iPreMenuCounter)) / ((float)iPushStartFadeInFrameStart);
+                    float fPushStartFadeFactor = 1.0f - xGlobalData.xMainMenuData.iPreMenuCounter / ((float)iPushStartFadeInFrameStart);
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(0, 0, 640, 360), Color.Black * fPushStartFadeFactor);
                 } else if (xGlobalData.xMainMenuData.iPreMenuCounter > iPushStartFlashStopAt) {
-                    float fPushStartFadeFactor = ((float)(xGlobalData.xMainMenuData.iPreMenuCounter - iPushStartFlashStopAt)) / (float)(iPushStartFadeInFrameEnd - iPushStartFlashStopAt);
+                    float fPushStartFadeFactor = (xGlobalData.xMainMenuData.iPreMenuCounter - iPushStartFlashStopAt) / (float)(iPushStartFadeInFrameEnd - iPushStartFlashStopAt);
                     if (xGlobalData.xMainMenuData.iPreMenuCounter > iPushStartFadeInFrameEnd) {
                         // Once the fade-in is done, the prompt pulses on a 120-frame cycle: alpha
                         // falls from 1 to 0 over 60 frames and rises back over the next 60. E.g.
                         // 30 frames in gives 0.5, 60 gives 0, 90 gives 0.5.
                         int iAnimFramesUnder = (xGlobalData.xMainMenuData.iPreMenuCounter - iPushStartFadeInFrameEnd) % 120;
                         fPushStartFadeFactor = 1.0f;
-                        const int iHalfAnimTime = 60; if (iAnimFramesUnder <= iHalfAnimTime) fPushStartFadeFactor = 1.0f - (((float)(iAnimFramesUnder)) / ((float)(iHalfAnimTime))) * 1.0f; else fPushStartFadeFactor = 0.0f + (((float)(iAnimFramesUnder - iHalfAnimTime)) / ((float)iHalfAnimTime)) * 1.0f;
+                        const int iHalfAnimTime = 60; if (iAnimFramesUnder <= iHalfAnimTime) fPushStartFadeFactor = 1.0f - (iAnimFramesUnder / ((float)(iHalfAnimTime))) * 1.0f; else fPushStartFadeFactor = 0.0f + ((iAnimFramesUnder - iHalfAnimTime) / ((float)iHalfAnimTime)) * 1.0f;
                     }
                     spriteBatch.Draw(xGlobalData.xMainMenuData.txPressAnyKey, new Vector2(241, 219), null, Color.White * fPushStartFadeFactor);
                 }
@@ -117,7 +117,7 @@ public partial class Game1 : Microsoft.Xna.Framework.Game {
                 // The top menu stays hidden for the first 30 frames, then fades in over the next
                 // 30; a counter of 45 gives alpha 0.5.
                 if (xGlobalData.xMainMenuData.iPreMenuCounter >= 30) {
-                    float fFadeInToMenu = (((float)(xGlobalData.xMainMenuData.iPreMenuCounter - 30)) / 30.0f);
+                    float fFadeInToMenu = ((xGlobalData.xMainMenuData.iPreMenuCounter - 30) / 30.0f);
                     _Menu_Render_TopMenu(spriteBatch, fFadeInToMenu);
                 }
             } else if (xGlobalData.xMainMenuData.enMenuLevel == GlobalData.MainMenu.MenuLevel.PatchNotes) {
@@ -147,7 +147,7 @@ public partial class Game1 : Microsoft.Xna.Framework.Game {
                 spriteBatch.Draw(xGlobalData.xMainMenuData.txBetaText, new Vector2(482, 165), null, Color.White * xGlobalData.xMainMenuData.fCurrentMenuAlpha, 0.0f, Utility.PointToVector2(xGlobalData.xMainMenuData.txDemoText), 1.0f, SpriteEffects.None, 0.0f);
             }
             else if (xGlobalData.xMainMenuData.enMenuLevel == GlobalData.MainMenu.MenuLevel.PreMenu) {
-                float fCurrentMenuAlpha = (float)((xGlobalData.xMainMenuData.iPreMenuCounter - iPreMenuFadeToBlackStart)) / (float)(iPreMenuFadeToBlackEnd - iPreMenuFadeToBlackStart);
+                float fCurrentMenuAlpha = (xGlobalData.xMainMenuData.iPreMenuCounter - iPreMenuFadeToBlackStart) / (float)(iPreMenuFadeToBlackEnd - iPreMenuFadeToBlackStart);
                 fCurrentMenuAlpha = 1f;
                 spriteBatch.Draw(xGlobalData.xMainMenuData.txSecretsOfElmevoLogo, new Vector2(122, 101), null, Color.White * fCurrentMenuAlpha);
                 spriteBatch.Draw(xGlobalData.xMainMenuData.txBetaText, new Vector2(482, 165), null, Color.White * fCurrentMenuAlpha, 0.0f, Utility.PointToVector2(xGlobalData.xMainMenuData.txDemoText), 1.0f, SpriteEffects.None, 0.0f);

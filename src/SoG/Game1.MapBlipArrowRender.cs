@@ -26,7 +26,7 @@ namespace SoG
             float fpc = (float)iPhase / 30;
             if (iOffset < 30) { iOffset = (int)((-fpc) * 5); } else { iOffset = (int)((-5) + fpc * 5); }
             spriteBatch.Draw(InGameMenu.txMap_Mark_Arrow,
-                                    v2BlipPosition + new Vector2((int)(iOffset - 8), 0),
+                                    v2BlipPosition + new Vector2(iOffset - 8, 0),
                                     null,
                                     Color.White * fAlpha,
                                     0,

@@ -162,12 +162,12 @@ namespace SoG
                 {
                     // These effects are registered under named keys with Vector2.Zero as their
                     // position, so the scene that uses them must place them.
-                    SortedAnimated xMossFade = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade));
+                    SortedAnimated xMossFade = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade));
                     xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign02, xMossFade);
 
-                    SortedAnimated xLightning = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights));
+                    SortedAnimated xLightning = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights));
                     xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign03, xLightning);
-                    SortedAnimated xExplosion = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion));
+                    SortedAnimated xExplosion = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion));
                     xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign04, xExplosion);
 
                     Enemy xRedSlime = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.RedPapaSlime, new Vector2(323, 242) + v);

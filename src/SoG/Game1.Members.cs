@@ -794,7 +794,7 @@ namespace SoG
             xView.xEntity.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.NonGhost);
             xView.xEntity.xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Combat);
             _Player_RefreshView(xView);
-            xView.xEntity.xRenderComponent.SwitchAnimation((ushort)xView.xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+            xView.xEntity.xRenderComponent.SwitchAnimation(xView.xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
         }
 
         /// <summary>
@@ -1008,7 +1008,7 @@ namespace SoG
                 for (int i = 0; i < 5; i++)
                 {
                     Vector2 v2Rock = recDoor.Width > recDoor.Height ? new Vector2(recDoor.X + recDoor.Width * (i * 2 + 1) / 10, recDoor.Center.Y) : new Vector2(recDoor.Center.X, recDoor.Y + recDoor.Height * (i * 2 + 1) / 10);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2Rock, RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2Rock, RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
             }
             xLevelMaster.xZoningHelper.bDisallowZoning = true;
@@ -1100,7 +1100,7 @@ namespace SoG
             GameSessionData.RogueLikeSession xSession = xGameSessionData.xRogueLikeSession;
             Equipment xEquipment = xLocalPlayer.xEquipment;
             xRun.enStartingControlMode = xInput_Game.enControlMode;
-            xRun.iBaseSeed = (ushort)xSession.iRunSeed;
+            xRun.iBaseSeed = xSession.iRunSeed;
             xRun.lenActivePerks.AddRange(new RogueLikeMode.Perks[] { xLocalPlayer.xViewStats.enPerk01, xLocalPlayer.xViewStats.enPerk02, xLocalPlayer.xViewStats.enPerk03 });
             xRun.lenCursesTreats.AddRange(new RogueLikeMode.TreatsCurses[] { CAS.WorldRogueLikeData.enCurseTreatSlot01, CAS.WorldRogueLikeData.enCurseTreatSlot02, CAS.WorldRogueLikeData.enCurseTreatSlot03 });
             xRun.enBishopChallenge = xSession.enBishopChallengeActive;

@@ -91,7 +91,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xFacegear != null)
@@ -100,7 +100,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xBufferWeapon != null)
@@ -109,7 +109,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xShield != null)
@@ -118,7 +118,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xArmor != null)
@@ -127,7 +127,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xShoes != null)
@@ -136,7 +136,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xAccessoryA != null)
@@ -145,7 +145,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xAccessoryB != null)
@@ -154,7 +154,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xHatStyle != null)
@@ -163,7 +163,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
 
@@ -173,7 +173,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xWeaponStyle != null)
@@ -182,7 +182,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             if (xLocalPlayer.xEquipment.xShieldStyle != null)
@@ -191,7 +191,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             xOutMessage.Write(xLocalPlayer.xEquipment.bHideHat);
@@ -234,7 +234,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)-1);
+                xOutMessage.Write(-1);
             }
 
             xOutMessage.Write(xLocalPlayer.xEquipment.bHidePet);
@@ -265,7 +265,7 @@ namespace SoG
             }
             else
             {
-                xOutMessage.Write((int)0);
+                xOutMessage.Write(0);
             }
 
             // This block is written only in roguelike mode, and nothing in the message marks

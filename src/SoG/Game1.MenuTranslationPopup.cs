@@ -93,7 +93,7 @@ namespace SoG
             {
                 SpriteFont font = FontManager.GetFont(FontManager.FontType.Bold10);
                 // The message is centred in the space the choices would take, raised by 10 px.
-                v2ChoicesUpperLeft.Y = v2ChoicesUpperLeft.Y + (int)(iChoiceHeight / 2) - 10;
+                v2ChoicesUpperLeft.Y = v2ChoicesUpperLeft.Y + iChoiceHeight / 2 - 10;
                 _RenderMaster_RenderTextWithOutline(font, sChoiseOverrideText, v2ChoicesUpperLeft, Utility.Vector2_ToInts(font.MeasureString(sChoiseOverrideText) / 2f), 1f, Color.White * fAlpha,
                             (chosenColor == normalColor) ? outlineColorChosen : outlineColorNormal, false);
             }
@@ -179,7 +179,7 @@ namespace SoG
                 SpriteFont font = FontManager.GetFont(FontManager.FontType.Bold10);
                 // An empty choice list gives iChoiceHeight 0, so the message sits 10 px above the
                 // choice start.
-                v2ChoicesUpperLeft.Y = v2ChoicesUpperLeft.Y + (int)(iChoiceHeight / 2) - 10;
+                v2ChoicesUpperLeft.Y = v2ChoicesUpperLeft.Y + iChoiceHeight / 2 - 10;
                 _RenderMaster_RenderTextWithOutline(font, sChoiseOverrideText, v2ChoicesUpperLeft,
                     Utility.Vector2_ToInts(font.MeasureString(sChoiseOverrideText) / 2f), 1f,
                     Color.White * fAlpha, (chosenColor == normalColor) ? outlineColorChosen : outlineColorNormal, false);

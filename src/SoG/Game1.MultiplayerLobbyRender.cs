@@ -438,7 +438,7 @@ namespace SoG
                 }
                 else if (xGlobalData.xMainMenuData.iInviteScreenAppearOrDisappear < 0)
                 {
-                    fOffset = -230 * (((float)-xGlobalData.xMainMenuData.iInviteScreenAppearOrDisappear) / 15f);
+                    fOffset = -230 * (-xGlobalData.xMainMenuData.iInviteScreenAppearOrDisappear / 15f);
                 }
 
                 Vector2 vInvitesTopLeft = new Vector2(181, 29 + fOffset);

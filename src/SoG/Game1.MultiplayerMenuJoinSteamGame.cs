@@ -99,9 +99,9 @@ namespace SoG
 
                     // The thumb length is the visible share of the list. For 8 entries: (int)(4 /
                     // 8 * 171) = 85.
-                    fMiniBarHeight = (int)(((float)4 / (float)lxGames.Count) * fMaxBarSize);
+                    fMiniBarHeight = (int)((4 / (float)lxGames.Count) * fMaxBarSize);
                     // The step is the track length per entry. For 8 entries: (int)(171 / 8) = 21.
-                    fMiniBarOffset = (int)(fMaxBarSize / (float)lxGames.Count);
+                    fMiniBarOffset = (int)(fMaxBarSize / lxGames.Count);
 
                     // The step is scaled by how many entries are scrolled past. At offset 2 with 8
                     // entries, the thumb starts 42 lower. Truncating to int keeps the sprites on
@@ -284,7 +284,7 @@ namespace SoG
                         sPresence = sFinalPlaying;
                     }
                     
-                    EPersonaState eFriendState = (EPersonaState)SteamFriends.GetFriendPersonaState(csThisPlayer);
+                    EPersonaState eFriendState = SteamFriends.GetFriendPersonaState(csThisPlayer);
 
                     // By default the friend shows as Online with green colours. The branches below
                     // override this in priority order: different version, then playing, then away,

@@ -63,7 +63,7 @@ namespace SoG
 						// An empty string measures zero high, so without this the marker would sit
 						// at the text centre. Moving it up by half the height of "I" keeps it
 						// level with where typed text will appear.
-						v2Marker.Y -= (float)((int)(fontBase.MeasureString("I").Y / 2f));
+						v2Marker.Y -= (int)(fontBase.MeasureString("I").Y / 2f);
 					}
 					spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_PasswordBox, new Vector2(250f, 243f), null, Color.White * fCurrentMenuAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 					spriteBatch.DrawString(fontBase, sInput, v2InputCenter, Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f), 1f, SpriteEffects.None, 0f);
@@ -85,7 +85,7 @@ namespace SoG
 						// The notice is centred vertically on y = 248, beside the password box.
 						// For example, a 12 px tall text gives a box from y = 242 to 257.
 						_Menu_RenderNotice(spriteBatch, 1f, new Rectangle(424, 248 - (int)v2NoticeSize.Y / 2, (int)v2NoticeSize.X + 10, (int)v2NoticeSize.Y + 3), true);
-						_RenderMaster_RenderTextWithOutline(spriteFont, sPressEnter, new Vector2(429f, (float)(251 - (int)v2NoticeSize.Y / 2)), Vector2.Zero, 1f, Color.White * fCurrentMenuAlpha, GlobalData.MainMenu.MainMenuOutlineBlue * 0.8f, false);
+						_RenderMaster_RenderTextWithOutline(spriteFont, sPressEnter, new Vector2(429f, 251 - (int)v2NoticeSize.Y / 2), Vector2.Zero, 1f, Color.White * fCurrentMenuAlpha, GlobalData.MainMenu.MainMenuOutlineBlue * 0.8f, false);
 					}
 				}
 				else
@@ -108,7 +108,7 @@ namespace SoG
 				{
 					cButton = cUnselected;
 				}
-				_Menu_RenderButton(spriteBatch, new Vector2((float)(320 - iStartWidth / 2 - 4), 288f), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start);
+				_Menu_RenderButton(spriteBatch, new Vector2(320 - iStartWidth / 2 - 4, 288f), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start);
 				if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 2)
 				{
 					cButton = Color.White;
@@ -117,7 +117,7 @@ namespace SoG
 				{
 					cButton = cUnselected;
 				}
-				_Menu_RenderButton(spriteBatch, new Vector2((float)(320 + iBackWidth / 2 + 4), 288f), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
+				_Menu_RenderButton(spriteBatch, new Vector2(320 + iBackWidth / 2 + 4, 288f), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
 			}
 		}
 
@@ -140,7 +140,7 @@ namespace SoG
 			_Menu_RenderContentBox(spriteBatch, fCurrentMenuAlpha, recBox);
 			// The anchor is measured from the box bottom, so the field and buttons keep their
 			// place. The server list grows upward through the negative offsets below.
-			Vector2 v2Origin = new Vector2((float)(recBox.Left + 10), (float)(recBox.Bottom - 157));
+			Vector2 v2Origin = new Vector2(recBox.Left + 10, recBox.Bottom - 157);
 			Color cUnselected = Color.Gray * 0.8f;
 			if (xGlobalData.xMainMenuData.enClientJoinLevel == GlobalData.MainMenu.ClientJoinLevel.EnterIP)
 			{
@@ -156,7 +156,7 @@ namespace SoG
 				{
 					// The header rises 15 px for each saved server so that it stays just above the
 					// topmost entry.
-					spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_PreviousServers, v2Origin + new Vector2(2f, (float)(10 - 15 * xGlobalData.lxSavedIPs.Count)) + new Vector2(74f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_PreviousServers), 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_PreviousServers, v2Origin + new Vector2(2f, 10 - 15 * xGlobalData.lxSavedIPs.Count) + new Vector2(74f, 7f), null, Color.White * fCurrentMenuAlpha, 0f, Utility.PointToVector2((Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Multiplayer_PreviousServers), 1f, SpriteEffects.None, 0f);
 				}
 				SpriteFont fontItemSorting = InGameMenu.fontItemSorting;
 				for (int i = 0; i < xGlobalData.lxSavedIPs.Count; i++)
@@ -167,13 +167,13 @@ namespace SoG
 					{
 						// A shadow copy is drawn first at 35% alpha, one pixel right and down, and
 						// the crisp text is drawn over it.
-						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(81f, (float)(-15 * i + 25 + 1)), Color.White * fCurrentMenuAlpha * 0.35f, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
-						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(80f, (float)(-15 * i + 25)), Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(81f, -15 * i + 25 + 1), Color.White * fCurrentMenuAlpha * 0.35f, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(80f, -15 * i + 25), Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
 					}
 					else
 					{
-						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(81f, (float)(-15 * i + 25 + 1)), cUnselected * fCurrentMenuAlpha * 0.35f, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
-						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(80f, (float)(-15 * i + 25)), cUnselected * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(81f, -15 * i + 25 + 1), cUnselected * fCurrentMenuAlpha * 0.35f, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
+						spriteBatch.DrawString(fontItemSorting, xGlobalData.lxSavedIPs[i].sAdress, v2Origin + new Vector2(80f, -15 * i + 25), cUnselected * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontItemSorting.MeasureString(xGlobalData.lxSavedIPs[i].sAdress) / 2f), 1f, SpriteEffects.None, 0f);
 					}
 				}
 			}
@@ -186,7 +186,7 @@ namespace SoG
 				Vector2 v2Marker = v2InputCenter - Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f);
 				if (sInput == "")
 				{
-					v2Marker.Y -= (float)((int)(fontBase.MeasureString("I").Y / 2f));
+					v2Marker.Y -= (int)(fontBase.MeasureString("I").Y / 2f);
 				}
 				spriteBatch.Draw(xGlobalData.xMainMenuData.txMP_PasswordBox, v2InputBoxPos, null, Color.White * fCurrentMenuAlpha, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 				spriteBatch.DrawString(fontBase, sInput, v2InputCenter, Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(sInput) / 2f), 1f, SpriteEffects.None, 0f);
@@ -204,10 +204,10 @@ namespace SoG
 			int iStartWidth = texture2D2.Width + 16;
 			// With no saved list, the buttons sit at y = 208. With a list, they keep the same
 			// distance from the box bottom, which is 39 px below them.
-			float fButtonY = (float)(74 + iBoxHeight);
+			float fButtonY = 74 + iBoxHeight;
 			if (enNetworkType == NetworkType.Lidgren && xGlobalData.lxSavedIPs.Count > 0)
 			{
-				fButtonY = (float)(recBox.Bottom - 39);
+				fButtonY = recBox.Bottom - 39;
 			}
 			if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 1)
 			{
@@ -217,7 +217,7 @@ namespace SoG
 			{
 				cButton = cUnselected;
 			}
-			_Menu_RenderButton(spriteBatch, new Vector2((float)(322 - iStartWidth / 2 - 4), fButtonY), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start);
+			_Menu_RenderButton(spriteBatch, new Vector2(322 - iStartWidth / 2 - 4, fButtonY), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Start);
 			if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 2)
 			{
 				cButton = Color.White;
@@ -226,7 +226,7 @@ namespace SoG
 			{
 				cButton = cUnselected;
 			}
-			_Menu_RenderButton(spriteBatch, new Vector2((float)(322 + iBackWidth / 2 + 4), fButtonY), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
+			_Menu_RenderButton(spriteBatch, new Vector2(322 + iBackWidth / 2 + 4, fButtonY), cButton * fCurrentMenuAlpha, (Texture2D)RenderMaster.xLocalizedTextures.txMainMenu_Back);
 			// An empty message draws no notice at all.
 			if (xGlobalData.xMainMenuData.sClientConnectMessage != "")
 			{
@@ -252,7 +252,7 @@ namespace SoG
 						sPressEnter = Utility.String_CutToSize(sPressEnter, 200, spriteFont);
 						Vector2 v2NoticeSize = spriteFont.MeasureString(sPressEnter);
 						_Menu_RenderNotice(spriteBatch, 1f, new Rectangle(424, (int)v2MessagePos.Y - (int)v2NoticeSize.Y / 2, (int)v2NoticeSize.X + 10, (int)v2NoticeSize.Y + 3), true);
-						_RenderMaster_RenderTextWithOutline(spriteFont, sPressEnter, new Vector2(429f, (float)((int)v2MessagePos.Y + 3 - (int)v2NoticeSize.Y / 2)), Vector2.Zero, 1f, Color.White * fCurrentMenuAlpha, GlobalData.MainMenu.MainMenuOutlineBlue * 0.8f, false);
+						_RenderMaster_RenderTextWithOutline(spriteFont, sPressEnter, new Vector2(429f, (int)v2MessagePos.Y + 3 - (int)v2NoticeSize.Y / 2), Vector2.Zero, 1f, Color.White * fCurrentMenuAlpha, GlobalData.MainMenu.MainMenuOutlineBlue * 0.8f, false);
 						return;
 					}
 					_Menu_RenderNotice(spriteBatch, fCurrentMenuAlpha, new Rectangle((int)v2MessagePos.X, (int)v2MessagePos.Y - iMessageHeight / 2, iMessageWidth, iMessageHeight), true);
@@ -266,7 +266,7 @@ namespace SoG
 					_Menu_RenderNotice(spriteBatch, fCurrentMenuAlpha, new Rectangle((int)v2MessagePos.X, (int)v2MessagePos.Y - iLoadingHeight / 2, iLoadingWidth, iLoadingHeight), true);
 					// The spinner makes one full turn every 60 update ticks. For example, tick 75
 					// gives 15/60 of a turn, which is π/2. It pivots at (20, 20).
-					spriteBatch.Draw(xGlobalData.xMainMenuData.txLoadingCircle, v2MessagePos + new Vector2(53f, -8f), null, cUnselected * fCurrentMenuAlpha, (float)(StateMaster.iGlobalUpdateTicks % 60U) / 60f * 2f * 3.14159274f, new Vector2(20f, 20f), 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw(xGlobalData.xMainMenuData.txLoadingCircle, v2MessagePos + new Vector2(53f, -8f), null, cUnselected * fCurrentMenuAlpha, StateMaster.iGlobalUpdateTicks % 60U / 60f * 2f * 3.14159274f, new Vector2(20f, 20f), 1f, SpriteEffects.None, 0f);
 					spriteBatch.DrawString(fontBase, xGlobalData.xMainMenuData.sClientConnectMessage, v2MessagePos + new Vector2(53f, 16f), Color.White * fCurrentMenuAlpha, 0f, Utility.Vector2_ToInts(fontBase.MeasureString(xGlobalData.xMainMenuData.sClientConnectMessage) / 2f), 1f, SpriteEffects.None, 0f);
 				}
 			}

@@ -27,7 +27,7 @@ namespace SoG
 
             // Casts to float so the division is not integer division; an iMaxHP of zero gives
             // infinity or NaN here.
-            float HPFraction = (float)xLocalPlayer.xEntity.xBaseStats.iHP / (float)xLocalPlayer.xEntity.xBaseStats.iMaxHP;
+            float HPFraction = xLocalPlayer.xEntity.xBaseStats.iHP / (float)xLocalPlayer.xEntity.xBaseStats.iMaxHP;
 
             // Next(3) yields 0, 1 or 2, mapped to variants A, B, C.
             int RandomDialogue = CAS.RandomInVisual.Next(3);

@@ -181,7 +181,7 @@ namespace SoG
                     enNamed = NPCCodex.NPCTypes.Player04;
                 xLevelMaster.denxNamedEntities[enNamed] = pv.xEntity;
 
-                pv.xEquipment.xWeapon = pv.xEquipment.xBufferWeapon = (WeaponInfo)null;
+                pv.xEquipment.xWeapon = pv.xEquipment.xBufferWeapon = null;
                 ItemCodex.ItemTypes enWeapon = (ItemCodex.ItemTypes)msg.ReadInt32();
                 ItemCodex.ItemTypes enShield = (ItemCodex.ItemTypes)msg.ReadInt32();
                 if (enWeapon != ItemCodex.ItemTypes.Null)

@@ -39,7 +39,7 @@ namespace SoG
                     PlayerView xGuy = dixPlayers[iID];
 
                     SortedAnimated xAnim = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
-                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront, RenderMaster.SubRenderLayer.Unregistered));
                     // The effect is parented to the player's render component and shares the
                     // player's transform object, so it follows the player without extra updates.
                     xAnim.xParentRC = xGuy.xEntity.xRenderComponent;
@@ -107,7 +107,7 @@ namespace SoG
                     PlayerView xGuy = dixPlayers[iID];
 
                     SortedAnimated xAnim = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
-                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffDEF_FortifyCast,RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffDEF_FortifyCast,RenderMaster.SubRenderLayer.Unregistered));
                     xAnim.xParentRC = xGuy.xEntity.xRenderComponent;
                     xAnim.xRenderComponent.xTransform = xGuy.xEntity.xTransform;
 
@@ -178,7 +178,7 @@ namespace SoG
                         if (!dixPlayers.ContainsKey(iID)) { continue; }
                         PlayerView xPlayerView = dixPlayers[iID];
                         SortedAnimated xAnim = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
-                            SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffSPD_HasteCast, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                            SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffSPD_HasteCast, RenderMaster.SubRenderLayer.Unregistered));
                         xAnim.xParentRC = xPlayerView.xEntity.xRenderComponent;
                         xAnim.xRenderComponent.xTransform = xPlayerView.xEntity.xTransform;
 
@@ -270,8 +270,8 @@ namespace SoG
 
                 if (wat == 1)
                 {
-                    SortedAnimated fx1 = (_EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
-                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    SortedAnimated fx1 = _EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
+                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     // Each of the values 1 to 4 uses its own render offset and animation index for
                     // the same cast effect. Value 1 uses offset (3,-7) and animation 1.
                     fx1.xRenderComponent.v2OffsetRenderPos = new Vector2(3, -7f);
@@ -286,8 +286,8 @@ namespace SoG
                 }
                 if (wat == 2)
                 {
-                    SortedAnimated fx1 = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
-                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    SortedAnimated fx1 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
+                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     fx1.xRenderComponent.v2OffsetRenderPos = new Vector2(-7, -8f);
                     fx1.xRenderComponent.fVirtualHeight += xPlayerView.xEntity.xRenderComponent.fVirtualHeight;
                     (fx1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
@@ -297,8 +297,8 @@ namespace SoG
                 }
                 if (wat == 3)
                 {
-                    SortedAnimated fx1 = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
-                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    SortedAnimated fx1 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
+                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     fx1.xRenderComponent.v2OffsetRenderPos = new Vector2(-3, -7f);
                     fx1.xRenderComponent.fVirtualHeight += xPlayerView.xEntity.xRenderComponent.fVirtualHeight;
                     (fx1.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
@@ -308,8 +308,8 @@ namespace SoG
                 }
                 ///4
                 {
-                    SortedAnimated fx1 = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
-                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    SortedAnimated fx1 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xPlayerView.xEntity.xTransform.v2Pos,
+                        SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ChainLightningCast, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     fx1.xRenderComponent.v2OffsetRenderPos = new Vector2(4, -11f);
                     fx1.xRenderComponent.fVirtualHeight += xPlayerView.xEntity.xRenderComponent.fVirtualHeight;
                     fx1.xRenderComponent.fVirtualHeight -= 2;
@@ -551,7 +551,7 @@ namespace SoG
 
                     // Bagman id 100 goes with the server player's house. A client's house uses 100
                     // plus that client's number.
-                    Bagmen.HousingBagman hous = this._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>((byte)100);
+                    Bagmen.HousingBagman hous = this._EntityMaster_GetBagmanOfIDAndType<Bagmen.HousingBagman>(100);
                     if (hous != null) { hous.RefreshColliders(); }
                 }
                 else if (byOpcode == 1)
@@ -560,7 +560,7 @@ namespace SoG
                     PlayerView pv = _Player_GetPlayerViewByNumber(bCliVal, true);
                     // The announcement of the local client's own purchase is ignored, and the key
                     // was not added here for it.
-                    if ((object)pv == (object)xLocalPlayer) { return; }
+                    if (pv == xLocalPlayer) { return; }
 
                     if (pv != null)
                     {
@@ -967,7 +967,7 @@ namespace SoG
                         if (!CAS.RogueLikeSession.dxdPetsInTown.ContainsKey(xPlare))
                         { CAS.RogueLikeSession.dxdPetsInTown[xPlare] = new Dictionary<NPCCodex.NPCTypes, ushort>(); }
 
-                        CAS.RogueLikeSession.dxdPetsInTown[xPlare][npc] = (ushort)amount;
+                        CAS.RogueLikeSession.dxdPetsInTown[xPlare][npc] = amount;
                     }
 
 

@@ -74,7 +74,7 @@ namespace SoG
 
                     int loopCount = 5;
 
-                    NoticeImage nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, endArrow, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    NoticeImage nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, endArrow, NoticeImage.ItemNoticeType.TreasureChest));
                     nImage.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     // The arrow, frame and icon share a vertical offset and follow the entity's
                     // transform, so they move with the player.
@@ -86,7 +86,7 @@ namespace SoG
                     nImage.iFadeFrame += loopCount;
                     nImage.iFinishFrame += loopCount;
 
-                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, frame, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, frame, NoticeImage.ItemNoticeType.TreasureChest));
                     nImage.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     nImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     nImage.xRenderComponent.v2OffsetRenderPos.X = -type.Width / 2 + 3;
@@ -96,7 +96,7 @@ namespace SoG
                     nImage.iFadeFrame += loopCount;
                     nImage.iFinishFrame += loopCount;
 
-                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, type, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, type, NoticeImage.ItemNoticeType.TreasureChest));
                     nImage.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     nImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     nImage.xRenderComponent.v2OffsetRenderPos.X = -type.Width / 2 + 3;
@@ -152,7 +152,7 @@ namespace SoG
                     // The ghost image is shown only for the local player's own entity.
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
                     {
-                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f)) as VFX_PlayerGhostImage_Grow;
+                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f));
                         ghost.fVirtualHeightMod = 1.0f;
                         ghost.xRenderComponent.cColor = Color.Violet;
                         ghost.xRenderComponent.fVirtualHeight = pView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -174,7 +174,7 @@ namespace SoG
                     }
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
                     {
-                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f)) as VFX_PlayerGhostImage_Grow;
+                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f));
                         ghost.fVirtualHeightMod = 1.0f;
                         ghost.xRenderComponent.cColor = Color.Violet;
                         ghost.xRenderComponent.fVirtualHeight = pView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -194,7 +194,7 @@ namespace SoG
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
                     {
-                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f)) as VFX_PlayerGhostImage_Grow;
+                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f));
                         ghost.fVirtualHeightMod = 1.0f;
                         ghost.xRenderComponent.cColor = Color.Violet;
                         ghost.xRenderComponent.fVirtualHeight = pView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -214,7 +214,7 @@ namespace SoG
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
                     {
-                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f)) as VFX_PlayerGhostImage_Grow;
+                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f));
                         ghost.fVirtualHeightMod = 1.0f;
                         ghost.xRenderComponent.cColor = Color.Violet;
                         ghost.xRenderComponent.fVirtualHeight = pView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -234,7 +234,7 @@ namespace SoG
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
                     {
-                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f)) as VFX_PlayerGhostImage_Grow;
+                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f));
                         ghost.fVirtualHeightMod = 1.0f;
                         ghost.xRenderComponent.cColor = Color.Violet;
                         ghost.xRenderComponent.fVirtualHeight = pView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -254,7 +254,7 @@ namespace SoG
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
                     {
-                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f)) as VFX_PlayerGhostImage_Grow;
+                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f));
                         ghost.fVirtualHeightMod = 1.0f;
                         ghost.xRenderComponent.cColor = Color.Violet;
                         ghost.xRenderComponent.fVirtualHeight = pView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -274,7 +274,7 @@ namespace SoG
 
                     if (pView.xEntity == CAS.LocalPlayer.xEntity)
                     {
-                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f)) as VFX_PlayerGhostImage_Grow;
+                        VFX_PlayerGhostImage_Grow ghost = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(pView.xEntity.Owner, 0.015f));
                         ghost.fVirtualHeightMod = 1.0f;
                         ghost.xRenderComponent.cColor = Color.Violet;
                         ghost.xRenderComponent.fVirtualHeight = pView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -298,7 +298,7 @@ namespace SoG
 
                     int loopCount = 5;
 
-                    NoticeImage nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(pView.xEntity.xTransform.v2Pos, arrow, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    NoticeImage nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(pView.xEntity.xTransform.v2Pos, arrow, NoticeImage.ItemNoticeType.TreasureChest));
                     nImage.xRenderComponent.xTransform = pView.xEntity.xTransform;
                     nImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     nImage.xRenderComponent.v2OffsetRenderPos.X = arrow.Width / 2 + 3;
@@ -312,7 +312,7 @@ namespace SoG
                     nImage.iFadeFrame += loopCount;
                     nImage.iFinishFrame += loopCount;
 
-                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(pView.xEntity.xTransform.v2Pos, frame, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(pView.xEntity.xTransform.v2Pos, frame, NoticeImage.ItemNoticeType.TreasureChest));
                     nImage.xRenderComponent.xTransform = pView.xEntity.xTransform;
                     nImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     nImage.xRenderComponent.v2OffsetRenderPos.X = -type.Width / 2 + 3;
@@ -322,7 +322,7 @@ namespace SoG
                     nImage.iFadeFrame += loopCount;
                     nImage.iFinishFrame += loopCount;
 
-                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(pView.xEntity.xTransform.v2Pos, type, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(pView.xEntity.xTransform.v2Pos, type, NoticeImage.ItemNoticeType.TreasureChest));
                     nImage.xRenderComponent.xTransform = pView.xEntity.xTransform;
                     nImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     nImage.xRenderComponent.v2OffsetRenderPos.X = -type.Width / 2 + 3;
@@ -364,7 +364,7 @@ namespace SoG
                         arrow = HudRenderComponent.txBuffEndArrow;
                     }
 
-                    NoticeImage nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, arrow, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    NoticeImage nImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, arrow, NoticeImage.ItemNoticeType.TreasureChest));
                     nImage.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     nImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     nImage.xRenderComponent.v2OffsetRenderPos.X = arrow.Width / 2 + 3;
@@ -375,7 +375,7 @@ namespace SoG
                     nImage.iFinishFrame += loopCount;
                 }
 
-                NoticeImage fImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, frame, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                NoticeImage fImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, frame, NoticeImage.ItemNoticeType.TreasureChest));
                 fImage.xRenderComponent.xTransform = xView.xEntity.xTransform;
                 fImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 // The frame is offset by the icon's width so that it stays centred on the icon.
@@ -386,7 +386,7 @@ namespace SoG
                 fImage.iFadeFrame += loopCount;
                 fImage.iFinishFrame += loopCount;
 
-                fImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, txIcon, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                fImage = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, txIcon, NoticeImage.ItemNoticeType.TreasureChest));
                 fImage.xRenderComponent.xTransform = xView.xEntity.xTransform;
                 fImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 fImage.xRenderComponent.v2OffsetRenderPos.X = -txIcon.Width / 2 + 3;

@@ -59,7 +59,7 @@ namespace SoG
          OutMessage xOutMessage;
          // The server does not compute remote players' experience. It forwards the enemy level and
          // category to that player's client, which calls this method itself.
-         if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server && ((Object)xView != (Object)xLocalPlayer))  //Server Game 
+         if (xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server && (xView != xLocalPlayer))  //Server Game 
          {
             byMessageType = NetworkMessage.MessageTypes.GainEXP;
             xOutMessage = this._Network_CreateMessage();
@@ -77,7 +77,7 @@ namespace SoG
 
          // Experience depends only on the enemy's level minus the player's level. A difference of
          // 5 or more is capped at 2500, and a difference below -12 gives 0.
-         int iLvlDiff = (int)iLevelOfEnemy - (int)xView.xViewStats.iLevel;
+         int iLvlDiff = iLevelOfEnemy - xView.xViewStats.iLevel;
          if (iLvlDiff >= 5)
             iGainEXP = 2500;
          else if (iLvlDiff == 4)
@@ -163,7 +163,7 @@ namespace SoG
             // The next threshold is set to 10000 before it is subtracted, so the amount taken off
             // is always 10000, not the threshold that was just reached.
             xView.xViewStats.iEXPForNext = 10000;
-            xView.xViewStats.iEXP -= (uint)xView.xViewStats.iEXPForNext;
+            xView.xViewStats.iEXP -= xView.xViewStats.iEXPForNext;
             // Leftover experience past a level-up is halved, so an overflow of 3000 carries over
             // as 1500. iEXP is unsigned, so the subtraction above only stays meaningful while iEXP
             // is at least 10000.
@@ -223,7 +223,7 @@ namespace SoG
                }
             }
 
-            SortedAnimated gueEffect = (SortedAnimated)this._EffectMaster_AddEffect(
+            SortedAnimated gueEffect = this._EffectMaster_AddEffect(
                 new SortedAnimated(Vector2.Zero,
                     SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupExplosion,
                     RenderMaster.SubRenderLayer.Unregistered,
@@ -235,7 +235,7 @@ namespace SoG
             // pixels above the entity. All of them follow the entity's transform.
             for (int i = 0; i < 60; i++)
             {
-               gueEffect = (SortedAnimated)this._EffectMaster_AddEffect(
+               gueEffect = this._EffectMaster_AddEffect(
                    new SortedAnimated(Vector2.Zero,
                        SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupBeam,
                        RenderMaster.SubRenderLayer.Unregistered,
@@ -456,12 +456,12 @@ namespace SoG
 
          // Animations 320 through 339 count as bow states. The bow is cancelled back to the
          // directional animation, and a client tells the server to do the same.
-         if (Utility.IsWithinRange((int)this.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation,
+         if (Utility.IsWithinRange(xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation,
              320, 339))
          {
             this.xLocalPlayer.xEntity.bBowReady = false;
             this.xLocalPlayer.xEntity.xRenderComponent.SwitchAnimation(
-                (ushort)this.xLocalPlayer.xEntity.byAnimationDirection,
+                xLocalPlayer.xEntity.byAnimationDirection,
                 Animation.CancelOptions.IgnoreIfPlaying);
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
@@ -528,61 +528,61 @@ namespace SoG
              if (enType == ItemCodex.ItemTypes._PotionType_Health)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2310, Animation.CancelOptions.IgnoreIfPlaying,
+                     2310, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Spirit)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2313, Animation.CancelOptions.IgnoreIfPlaying,
+                     2313, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Arrow)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2311, Animation.CancelOptions.IgnoreIfPlaying,
+                     2311, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Damage)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2312, Animation.CancelOptions.IgnoreIfPlaying,
+                     2312, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Wealth)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2314, Animation.CancelOptions.IgnoreIfPlaying,
+                     2314, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Loot)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2315, Animation.CancelOptions.IgnoreIfPlaying,
+                     2315, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Chicken)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2316, Animation.CancelOptions.IgnoreIfPlaying,
+                     2316, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Speed)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2317, Animation.CancelOptions.IgnoreIfPlaying,
+                     2317, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Crit)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2318, Animation.CancelOptions.IgnoreIfPlaying,
+                     2318, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
              else if (enType == ItemCodex.ItemTypes._PotionType_Lightning)
              {
                  xView.xEntity.xRenderComponent.SwitchAnimation(
-                     (ushort)2309, Animation.CancelOptions.IgnoreIfPlaying,
+                     2309, Animation.CancelOptions.IgnoreIfPlaying,
                      fSpeedMultiplier);
              }
 

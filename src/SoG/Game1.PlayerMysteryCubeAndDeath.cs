@@ -139,7 +139,7 @@ namespace SoG
                     {
                         xView.xEntity.xRenderComponent.SwitchAnimation(2620, Animation.CancelOptions.RestartIfPlaying);
                     }
-                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PotionEffect_Chicken, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PotionEffect_Chicken, RenderMaster.SubRenderLayer.Unregistered));
                     // Sharing the player's transform makes the chicken overlay follow the player
                     // instead of staying where it spawned.
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -159,7 +159,7 @@ namespace SoG
                         float fRandSpinny = (float)rand.NextDouble();
                         // The speed is 1.5 to 3.5, and the lifetime is 35 to 60 frames, linked to
                         // the same spin roll that sets the animation warp of 0.7 to 1.3.
-                        SortedAnimated sa = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos, enFEffect, v2Dir * (1.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f)), 35 + (int)(25f * fRandSpinny), 25, 0.9f));
+                        SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos, enFEffect, v2Dir * (1.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f)), 35 + (int)(25f * fRandSpinny), 25, 0.9f));
                         sa.xRenderComponent.fVirtualHeight += xView.xEntity.xRenderComponent.fVirtualHeight;
                         (sa.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + (fRandSpinny * 0.6f);
                     }
@@ -216,7 +216,7 @@ namespace SoG
                     _EffectMaster_AddEffect(new SortedAnimated(xEnemy.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_GauntletLightningStrike, RenderMaster.SubRenderLayer.Unregistered));
                     // The fixed 999 damage can kill the enemy, so callers must expect xEnemy to be
                     // dead after this method returns.
-                    _Enemy_TakeArbitraryDamage(xEnemy, 999, (byte)0, null);
+                    _Enemy_TakeArbitraryDamage(xEnemy, 999, 0, null);
                     // Only the local player's camera shakes.
                     if (xView == xLocalPlayer)
                     {
@@ -335,7 +335,7 @@ namespace SoG
                     int iFrames = (45);
                     float fMod = 0f;
                     Texture2D xTexture = CAS.GlobalContent.Load<Texture2D>("Items/DropAppearance/mysterycube");
-                    NoticeImage xInd = _EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, xTexture, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                    NoticeImage xInd = _EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, xTexture, NoticeImage.ItemNoticeType.TreasureChest));
                     xInd.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xInd.xRenderComponent.v2OffsetRenderPos.Y = -23 + fMod;
                     xInd.xRenderComponent.v2OffsetRenderPos.X = 0;
@@ -465,7 +465,7 @@ namespace SoG
                 // do not overlap.
                 xUser.xEntity.iBuffNoticeMos += 40;
                 int iFrameDelay = (45);
-                NoticeImage xInd = _EffectMaster_AddEffect(new NoticeImage(xUser.xEntity.xTransform.v2Pos, texture, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                NoticeImage xInd = _EffectMaster_AddEffect(new NoticeImage(xUser.xEntity.xTransform.v2Pos, texture, NoticeImage.ItemNoticeType.TreasureChest));
                 xInd.xRenderComponent.xTransform = xUser.xEntity.xTransform;
                 xInd.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xInd.xRenderComponent.v2OffsetRenderPos.X = 0;

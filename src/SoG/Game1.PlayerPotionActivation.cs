@@ -130,7 +130,7 @@ namespace SoG
                 // right after.
                 if (xView.xEntity == CAS.LocalPlayer.xEntity)
                 {
-                    var xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    var xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Health,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -164,7 +164,7 @@ namespace SoG
                     // Only the drinker's machine removes the consumed potion from the inventory.
                     xView.xInventory.RemoveItem(ItemCodex.ItemTypes._Consumable_HealthPotion, 1);
 
-                    var xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    var xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Health,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -190,20 +190,20 @@ namespace SoG
                 if (xView.xEntity == CAS.LocalPlayer.xEntity)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Spirit,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xEffect.xParentRC = xView.xEntity.xRenderComponent;
 
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_SpiritGlimmer,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xEffect.xParentRC = xView.xEntity.xRenderComponent;
 
                     VFX_PlayerGhostImage_Grow xEffect2;
-                    xEffect2 = (VFX_PlayerGhostImage_Grow)Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
+                    xEffect2 = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
                         xView.xEntity.Owner, 0.015f));
                     xEffect2.fVirtualHeightMod = 1f;
                     xEffect2.xRenderComponent.cColor = Color.Violet;
@@ -249,21 +249,21 @@ namespace SoG
                 if (xView.xEntity == CAS.LocalPlayer.xEntity)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Gale,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xEffect.xParentRC = xView.xEntity.xRenderComponent;
                     xEffect.xRenderComponent.fAlpha = 0.85f;
 
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_GaleGlimmer,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xEffect.xParentRC = xView.xEntity.xRenderComponent;
 
                     VFX_PlayerGhostImage_Grow xEffect2;
-                    xEffect2 = (VFX_PlayerGhostImage_Grow)Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
+                    xEffect2 = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
                         xView.xEntity.Owner, 0.015f));
                     xEffect2.fVirtualHeightMod = 1f;
                     xEffect2.xRenderComponent.cColor = Color.Violet;
@@ -306,20 +306,20 @@ namespace SoG
                 if (xView.xEntity == CAS.LocalPlayer.xEntity)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Attack,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xEffect.xParentRC = xView.xEntity.xRenderComponent;
 
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_AttackGlimmer,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xEffect.xParentRC = xView.xEntity.xRenderComponent;
 
                     VFX_PlayerGhostImage_Grow xEffect2;
-                    xEffect2 = (VFX_PlayerGhostImage_Grow)Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
+                    xEffect2 = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
                         xView.xEntity.Owner, 0.015f));
                     xEffect2.fVirtualHeightMod = 1f;
                     xEffect2.xRenderComponent.cColor = Color.Violet;
@@ -348,7 +348,7 @@ namespace SoG
                 if (xLocalPlayer == xView)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Lightning,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -384,7 +384,7 @@ namespace SoG
                 if (xLocalPlayer == xView)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Arrow,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -423,7 +423,7 @@ namespace SoG
                 if (xView.xEntity == CAS.LocalPlayer.xEntity)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Precision,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -431,7 +431,7 @@ namespace SoG
                     xEffect.xRenderComponent.fAlpha = 0.85f;
 
                     VFX_PlayerGhostImage_Grow xEffect2;
-                    xEffect2 = (VFX_PlayerGhostImage_Grow)Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
+                    xEffect2 = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
                         xView.xEntity.Owner, 0.015f));
                     xEffect2.fVirtualHeightMod = 1f;
                     xEffect2.xRenderComponent.cColor = Color.Violet;
@@ -479,7 +479,7 @@ namespace SoG
                 if (xView.xEntity == CAS.LocalPlayer.xEntity)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Wealth,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -511,7 +511,7 @@ namespace SoG
                 if (xView.xEntity == CAS.LocalPlayer.xEntity)
                 {
                     SortedAnimated xEffect;
-                    xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
+                    xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                         SortedAnimated.SortedAnimatedEffects.PotionEffect_Loot,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -521,7 +521,7 @@ namespace SoG
                     _EntityMaster_AddWatcher(new Watchers.LootPotionEffectWatcher(xView));
 
                     VFX_PlayerGhostImage_Grow xEffect2;
-                    xEffect2 = (VFX_PlayerGhostImage_Grow)Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
+                    xEffect2 = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(
                         xView.xEntity.Owner, 0.015f));
                     xEffect2.fVirtualHeightMod = 1f;
                     xEffect2.xRenderComponent.cColor = Color.Violet;
@@ -566,7 +566,7 @@ namespace SoG
                 }
 
                 SortedAnimated xEffect;
-                xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xView.xEntity.xTransform.v2Pos,
+                xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xView.xEntity.xTransform.v2Pos,
                     SortedAnimated.SortedAnimatedEffects.PotionEffect_Chicken,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xEffect.xRenderComponent.xTransform = xView.xEntity.xTransform;
@@ -588,7 +588,7 @@ namespace SoG
                     // feathers that live longer also animate faster. The lifetime is 35 to 60
                     // frames and the time warp is 0.7 to 1.3.
                     float fCasterVelRand = (float)xRand.NextDouble();
-                    SortedAnimated xEffect3 = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                    SortedAnimated xEffect3 = Program.GetTheGame()._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(v2Spawn2, enEffect,
                             dir * (1.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f)),
                             35 + (int)(25.0f * fCasterVelRand), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
@@ -657,7 +657,7 @@ namespace SoG
                     // and the potion icon. Each rises at -2 per frame over 30 frames, and its fade
                     // and finish are pushed back by 5 stay frames.
                     NoticeImage xNotice;
-                    xNotice = (NoticeImage)Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, txStartArrow, NoticeImage.ItemNoticeType.TreasureChest));
+                    xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, txStartArrow, NoticeImage.ItemNoticeType.TreasureChest));
                     xNotice.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     xNotice.xRenderComponent.v2OffsetRenderPos.X = (txStartArrow.Width / 2) + 3;
@@ -666,7 +666,7 @@ namespace SoG
                     xNotice.iFrameCount = 30;
                     xNotice.iFadeFrame += iStayFrames;
                     xNotice.iFinishFrame += iStayFrames;
-                    xNotice = (NoticeImage)Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, frameimg, NoticeImage.ItemNoticeType.TreasureChest));
+                    xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, frameimg, NoticeImage.ItemNoticeType.TreasureChest));
                     xNotice.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     xNotice.xRenderComponent.v2OffsetRenderPos.X = -txAssociatedPotionIcon.Width / 2 + 3;
@@ -675,7 +675,7 @@ namespace SoG
                     xNotice.iFrameCount = 30;
                     xNotice.iFadeFrame += iStayFrames;
                     xNotice.iFinishFrame += iStayFrames;
-                    xNotice = (NoticeImage)Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, txAssociatedPotionIcon, NoticeImage.ItemNoticeType.TreasureChest));
+                    xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xView.xEntity.xTransform.v2Pos, txAssociatedPotionIcon, NoticeImage.ItemNoticeType.TreasureChest));
                     xNotice.xRenderComponent.xTransform = xView.xEntity.xTransform;
                     xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                     xNotice.xRenderComponent.v2OffsetRenderPos.X = -txAssociatedPotionIcon.Width / 2 + 3;

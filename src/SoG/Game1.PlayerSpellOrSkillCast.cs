@@ -84,7 +84,7 @@ namespace SoG
 				        v2Offset = new Vector2( -6f, 0f );
 
 				    // The arg array carries speed, direction and charge for the instance.
-				    _Spells_ArrowInstance xInstance = (_Spells_ArrowInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance( SpellCodex.SpellTypes._Magic_Air_Arrow, xView.xEntity, xView.xEntity.xTransform.v2Pos + v2Offset, true, new float[] { fSpeed, (float)xView.xEntity.byAnimationDirection, (float)iCharge } );
+				    _Spells_ArrowInstance xInstance = (_Spells_ArrowInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance( SpellCodex.SpellTypes._Magic_Air_Arrow, xView.xEntity, xView.xEntity.xTransform.v2Pos + v2Offset, true, new float[] { fSpeed, xView.xEntity.byAnimationDirection, iCharge } );
 
 				    xInstance.xSpellOwner = xView.xEntity;
 				    xInstance.fVelocity = fSpeed;
@@ -185,9 +185,9 @@ namespace SoG
 				        xInstance.xAttackPhaseEnvironment.lxCurrentColliders[ 1 ].xLocalTransform.v2Pos += new Vector2( 6f, 0f ); //Offset the secondary collider
 
                     xInstance.xRenderComponent.fVirtualHeight = xView.xEntity.xRenderComponent.fVirtualHeight; //If the caster is on a cliff this will adjust for it
-				    xInstance.xRenderComponent.SwitchAnimation( (ushort)xView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying );
+				    xInstance.xRenderComponent.SwitchAnimation(xView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying );
 				    xInstance.xRenderComponent.fScale = 0.7f;
-                    xInstance.xEffect = Program.GetTheGame()._EffectMaster_AddEffect( new Effect_ArrowTrail( xInstance, xView.xEntity.byAnimationDirection, iCharge ) ) as Effect_ArrowTrail;
+                    xInstance.xEffect = Program.GetTheGame()._EffectMaster_AddEffect( new Effect_ArrowTrail( xInstance, xView.xEntity.byAnimationDirection, iCharge ) );
                 }
 
                 // CastingSpellDoublesNextBasicAttackDamage

@@ -337,31 +337,31 @@ namespace SoG
 
             if (xDisplay.bIsMale)
             {
-                spriteBatch.Draw(xDisplay.txBaseMaleTextures[(int)xDisplay.byCharCreationFacing], new Vector2(75, 75), null, Color.White, 0, new Vector2(12, 30), 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(xDisplay.txBaseMaleTextures[xDisplay.byCharCreationFacing], new Vector2(75, 75), null, Color.White, 0, new Vector2(12, 30), 1f, SpriteEffects.None, 0);
             }
             else
             {
-                spriteBatch.Draw(xDisplay.txBaseFemaleTextures[(int)xDisplay.byCharCreationFacing], new Vector2(75, 75), null, Color.White, 0, new Vector2(12, 30), 1f, SpriteEffects.None, 0);
+                spriteBatch.Draw(xDisplay.txBaseFemaleTextures[xDisplay.byCharCreationFacing], new Vector2(75, 75), null, Color.White, 0, new Vector2(12, 30), 1f, SpriteEffects.None, 0);
             }
 
             spriteBatch.End();
 
             // Render hat over char.
             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);
-            if (xDisplay.xFacegear != null && !xDisplay.xFacegear.abOverHair[(int)xDisplay.byCharCreationFacing])
+            if (xDisplay.xFacegear != null && !xDisplay.xFacegear.abOverHair[xDisplay.byCharCreationFacing])
             {
                 // Every worn layer takes its anchor from the first hat-animation frame for this
                 // facing, moved from the body's (75, 75) by the body origin (12, 30), so hat, hair
                 // and facegear stay aligned.
-                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
-                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
+                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
+                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
             }
             // Reads xDisplay.xHairdo.enItemType before the hair null check further down, so a
             // display with a hat needs a hairdo set.
-            if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[(int)xDisplay.byCharCreationFacing])
+            if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[xDisplay.byCharCreationFacing])
             {
-                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
-                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
+                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
+                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
             }
             if (xDisplay.xHairdo != null && xDisplay.av4ShaderHairColorFeed != null)
             {
@@ -372,20 +372,20 @@ namespace SoG
                     // the palette swapped and a new batch begun. With Deferred sorting, sprites
                     // queued earlier draw at End with the parameters current then, so the swap
                     // must come after the End.
-                    Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
+                    Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
                     spriteBatch.End();
                     Program.GetTheGame().dsxEffects["ColorReplace"].xEffect.Parameters["ReplacementPalette"].SetValue(xDisplay.av4ShaderHairColorFeed);
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, Program.GetTheGame().dsxEffects["ColorReplace"].xEffect);
                     // With a hat that covers the top, the obstructed hair alternate for this
                     // facing is used, falling back to the full hairdo texture when the alternate
                     // is null.
-                    if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).bObstructsTop && xDisplay.xHairdo.atxObstructedAlternatesTopSides[(int)xDisplay.byCharCreationFacing] != null)
+                    if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).bObstructsTop && xDisplay.xHairdo.atxObstructedAlternatesTopSides[xDisplay.byCharCreationFacing] != null)
                     {
-                        spriteBatch.Draw(xDisplay.xHairdo.atxObstructedAlternatesTopSides[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(xDisplay.xHairdo.atxObstructedAlternatesTopSides[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
                     }
                     else
                     {
-                        spriteBatch.Draw(xDisplay.xHairdo.atxTextures[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
+                        spriteBatch.Draw(xDisplay.xHairdo.atxTextures[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
                     }
                     // Restarts the plain batch without the effect so the remaining facegear and
                     // hat layers draw in their own colors and the final End has a batch to close.
@@ -393,15 +393,15 @@ namespace SoG
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);
                 }
             }
-            if (xDisplay.xFacegear != null && xDisplay.xFacegear.abOverHair[(int)xDisplay.byCharCreationFacing])
+            if (xDisplay.xFacegear != null && xDisplay.xFacegear.abOverHair[xDisplay.byCharCreationFacing])
             {
-                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
-                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
+                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
+                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
             }
-            if (xDisplay.xHat != null && !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[(int)xDisplay.byCharCreationFacing])
+            if (xDisplay.xHat != null && !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[xDisplay.byCharCreationFacing])
             {
-                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
-                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
+                Vector2 v2Pos = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] - new Vector2(12, 30);
+                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Pos), null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0);
             }
 
             spriteBatch.End();

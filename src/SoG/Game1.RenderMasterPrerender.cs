@@ -101,12 +101,12 @@ namespace SoG
                             {
                                 // The body is drawn at (75,75) with origin (12,30), so its
                                 // top-left corner lands at (63,45) in the preview target.
-                                spriteBatch.Draw(xDisplay.txBaseMaleTextures[(int)xDisplay.byCharCreationFacing], new Vector2(75, 75),
+                                spriteBatch.Draw(xDisplay.txBaseMaleTextures[xDisplay.byCharCreationFacing], new Vector2(75, 75),
                                     null, Color.White, 0f, new Vector2(12, 30), 1f, SpriteEffects.None, 0f);
                             }
                             else
                             {
-                                spriteBatch.Draw(xDisplay.txBaseFemaleTextures[(int)xDisplay.byCharCreationFacing], new Vector2(75, 75),
+                                spriteBatch.Draw(xDisplay.txBaseFemaleTextures[xDisplay.byCharCreationFacing], new Vector2(75, 75),
                                     null, Color.White, 0f, new Vector2(12, 30), 1f, SpriteEffects.None, 0f);
                             }
 
@@ -116,27 +116,27 @@ namespace SoG
                             spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);
 
                             //Draw the back facegear
-                            if (xDisplay.xFacegear != null && !xDisplay.xFacegear.abOverHair[(int)xDisplay.byCharCreationFacing])
+                            if (xDisplay.xFacegear != null && !xDisplay.xFacegear.abOverHair[xDisplay.byCharCreationFacing])
                             {
                                 // This is (63,45) plus the head offset of the first frame for this
                                 // facing. For example, an offset of (0,-2) gives (63,43). The
                                 // result is rounded to whole pixels so point sampling does not
                                 // blur.
-                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                                     new Vector2(12, 30);
-                                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[(int)xDisplay.byCharCreationFacing],
+                                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[xDisplay.byCharCreationFacing],
                                     Utility.Vector2_ToInts(v2Final),
-                                    null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                    null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                             }
 
                             //Draw the hat, if it's under the hair
-                            if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[(int)xDisplay.byCharCreationFacing])
+                            if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[xDisplay.byCharCreationFacing])
                             {
-                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                                     new Vector2(12, 30);
-                                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[(int)xDisplay.byCharCreationFacing],
+                                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[xDisplay.byCharCreationFacing],
                                     Utility.Vector2_ToInts(v2Final),
-                                    null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                    null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                             }
 
                             //Draw the hair, if it's not double-layered
@@ -146,7 +146,7 @@ namespace SoG
                                 // is not drawn at all.
                                 if (xDisplay.xHat == null || !xDisplay.xHat.bDoubleSlot)
                                 {
-                                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                                         new Vector2(12, 30);
 
                                     // The batch has to end before the palette changes. With
@@ -159,17 +159,17 @@ namespace SoG
                                     // The trimmed hair variant is used only when the hat covers
                                     // the top and this facing actually has an alternate texture.
                                     // Otherwise the full hairdo is drawn.
-                                    if(xDisplay.xHat == null || !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).bObstructsTop || xDisplay.xHairdo.atxObstructedAlternatesTopSides[(int)xDisplay.byCharCreationFacing] == null)
+                                    if(xDisplay.xHat == null || !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).bObstructsTop || xDisplay.xHairdo.atxObstructedAlternatesTopSides[xDisplay.byCharCreationFacing] == null)
                                     {
-                                        spriteBatch.Draw(xDisplay.xHairdo.atxTextures[(int)xDisplay.byCharCreationFacing],
+                                        spriteBatch.Draw(xDisplay.xHairdo.atxTextures[xDisplay.byCharCreationFacing],
                                             Utility.Vector2_ToInts(v2Final),
-                                            null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                            null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                                     }
                                     else
                                     {
-                                        spriteBatch.Draw(xDisplay.xHairdo.atxObstructedAlternatesTopSides[(int)xDisplay.byCharCreationFacing],
+                                        spriteBatch.Draw(xDisplay.xHairdo.atxObstructedAlternatesTopSides[xDisplay.byCharCreationFacing],
                                             Utility.Vector2_ToInts(v2Final),
-                                            null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                            null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                                     }
 
                                     spriteBatch.End();
@@ -180,22 +180,22 @@ namespace SoG
                             }
 
                             //Draw the facegear, if it's over the hair
-                            if (xDisplay.xFacegear != null && xDisplay.xFacegear.abOverHair[(int)xDisplay.byCharCreationFacing])
+                            if (xDisplay.xFacegear != null && xDisplay.xFacegear.abOverHair[xDisplay.byCharCreationFacing])
                             {
-                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                                     new Vector2(12, 30);
-                                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Final),
-                                    null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                spriteBatch.Draw(xDisplay.xFacegear.atxTextures[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Final),
+                                    null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                             }
 
                             //Draw the hat, if it's over the hair
-                            if (xDisplay.xHat != null && !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[(int)xDisplay.byCharCreationFacing])
+                            if (xDisplay.xHat != null && !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[xDisplay.byCharCreationFacing])
                             {
-                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                                Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                                     new Vector2(12, 30);
-                                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[(int)xDisplay.byCharCreationFacing],
+                                spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[xDisplay.byCharCreationFacing],
                                     Utility.Vector2_ToInts(v2Final),
-                                    null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                    null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                             }
 
                             spriteBatch.End();
@@ -285,12 +285,12 @@ namespace SoG
 
                 if (xDisplay.bIsMale)
                 {
-                    spriteBatch.Draw(xDisplay.txBaseMaleTextures[(int)xDisplay.byCharCreationFacing], new Vector2(75, 75),
+                    spriteBatch.Draw(xDisplay.txBaseMaleTextures[xDisplay.byCharCreationFacing], new Vector2(75, 75),
                         null, Color.White, 0f, new Vector2(12, 30), 1f, SpriteEffects.None, 0f);
                 }
                 else
                 {
-                    spriteBatch.Draw(xDisplay.txBaseFemaleTextures[(int)xDisplay.byCharCreationFacing], new Vector2(75, 75),
+                    spriteBatch.Draw(xDisplay.txBaseFemaleTextures[xDisplay.byCharCreationFacing], new Vector2(75, 75),
                         null, Color.White, 0f, new Vector2(12, 30), 1f, SpriteEffects.None, 0f);
                 }
 
@@ -298,23 +298,23 @@ namespace SoG
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);
 
                 //Draw the back facegear
-                if (xDisplay.xFacegear != null && !xDisplay.xFacegear.abOverHair[(int)xDisplay.byCharCreationFacing])
+                if (xDisplay.xFacegear != null && !xDisplay.xFacegear.abOverHair[xDisplay.byCharCreationFacing])
                 {
-                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                         new Vector2(12, 30);
-                    spriteBatch.Draw(xDisplay.xFacegear.atxTextures[(int)xDisplay.byCharCreationFacing],
+                    spriteBatch.Draw(xDisplay.xFacegear.atxTextures[xDisplay.byCharCreationFacing],
                         Utility.Vector2_ToInts(v2Final),
-                        null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                        null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                 }
 
                 //Draw the hat, if it's under the hair
-                if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[(int)xDisplay.byCharCreationFacing])
+                if (xDisplay.xHat != null && xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[xDisplay.byCharCreationFacing])
                 {
-                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                         new Vector2(12, 30);
-                    spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[(int)xDisplay.byCharCreationFacing],
+                    spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[xDisplay.byCharCreationFacing],
                         Utility.Vector2_ToInts(v2Final),
-                        null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                        null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                 }
 
                 //Draw the hair, if it's not double-layered
@@ -322,24 +322,24 @@ namespace SoG
                 {
                     if (xDisplay.xHat == null || !xDisplay.xHat.bDoubleSlot)
                     {
-                        Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                        Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                             new Vector2(12, 30);
 
                         spriteBatch.End();
                         Program.GetTheGame().dsxEffects["ColorReplace"].xEffect.Parameters["ReplacementPalette"].SetValue(xDisplay.av4ShaderHairColorFeed);
                         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, Program.GetTheGame().dsxEffects["ColorReplace"].xEffect);
 
-                        if (xDisplay.xHat == null || !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).bObstructsTop || xDisplay.xHairdo.atxObstructedAlternatesTopSides[(int)xDisplay.byCharCreationFacing] == null)
+                        if (xDisplay.xHat == null || !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).bObstructsTop || xDisplay.xHairdo.atxObstructedAlternatesTopSides[xDisplay.byCharCreationFacing] == null)
                         {
-                            spriteBatch.Draw(xDisplay.xHairdo.atxTextures[(int)xDisplay.byCharCreationFacing],
+                            spriteBatch.Draw(xDisplay.xHairdo.atxTextures[xDisplay.byCharCreationFacing],
                                 Utility.Vector2_ToInts(v2Final),
-                                null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                         }
                         else
                         {
-                            spriteBatch.Draw(xDisplay.xHairdo.atxObstructedAlternatesTopSides[(int)xDisplay.byCharCreationFacing],
+                            spriteBatch.Draw(xDisplay.xHairdo.atxObstructedAlternatesTopSides[xDisplay.byCharCreationFacing],
                                 Utility.Vector2_ToInts(v2Final),
-                                null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                                null, Color.White, 0f, xDisplay.xHairdo.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                         }
 
                         spriteBatch.End();
@@ -348,22 +348,22 @@ namespace SoG
                 }
 
                 //Draw the facegear, if it's over the hair
-                if (xDisplay.xFacegear != null && xDisplay.xFacegear.abOverHair[(int)xDisplay.byCharCreationFacing])
+                if (xDisplay.xFacegear != null && xDisplay.xFacegear.abOverHair[xDisplay.byCharCreationFacing])
                 {
-                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                         new Vector2(12, 30);
-                    spriteBatch.Draw(xDisplay.xFacegear.atxTextures[(int)xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Final),
-                        null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(xDisplay.xFacegear.atxTextures[xDisplay.byCharCreationFacing], Utility.Vector2_ToInts(v2Final),
+                        null, Color.White, 0f, xDisplay.xFacegear.av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                 }
 
                 //Draw the hat, if it's over the hair
-                if (xDisplay.xHat != null && !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[(int)xDisplay.byCharCreationFacing])
+                if (xDisplay.xHat != null && !xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).abUnderHair[xDisplay.byCharCreationFacing])
                 {
-                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[(ushort)xDisplay.byCharCreationFacing].av2Offsets[0] -
+                    Vector2 v2Final = new Vector2(75, 75) + HatAnimation.dixLibrary[xDisplay.byCharCreationFacing].av2Offsets[0] -
                         new Vector2(12, 30);
-                    spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[(int)xDisplay.byCharCreationFacing],
+                    spriteBatch.Draw(xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).atxTextures[xDisplay.byCharCreationFacing],
                         Utility.Vector2_ToInts(v2Final),
-                        null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[(int)xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
+                        null, Color.White, 0f, xDisplay.xHat.GetCurrentSet(xDisplay.xHairdo.enItemType).av2RenderOffsets[xDisplay.byCharCreationFacing], 1f, SpriteEffects.None, 0f);
                 }
 
                 spriteBatch.End();

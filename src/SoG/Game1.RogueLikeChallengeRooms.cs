@@ -2166,7 +2166,7 @@ namespace SoG
                         xEnemy.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(new int[] { i + 2 }));
 
                         // Other players' enemies are drawn at 0.1 alpha on this machine.
-                        if((object)lxPlayers[i] != xLocalPlayer)
+                        if(lxPlayers[i] != xLocalPlayer)
                             xEnemy.xRenderComponent.fAlpha = 0.1f;
 
                         // Pairs each enemy with its player before attaching it to the challenge.
@@ -2210,7 +2210,7 @@ namespace SoG
                         lxPlayers[i].xEntity.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(new int[] { 1, i + 2 }));
                         xEnemy.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(new int[] { i + 2 }));
 
-                        if ((object)lxPlayers[i] != xLocalPlayer)
+                        if (lxPlayers[i] != xLocalPlayer)
                             xEnemy.xRenderComponent.fAlpha = 0.1f;
 
                         xBagman.RegisterEnemyToPlayer(lxPlayers[i], xEnemy);
@@ -2251,7 +2251,7 @@ namespace SoG
                         lxPlayers[i].xEntity.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(new int[] { 1, i + 2 }));
                         xEnemy.xCollisionComponent.ChangeColliderLayer(Utility.CreateIntMask(new int[] { i + 2 }));
 
-                        if ((object)lxPlayers[i] != xLocalPlayer)
+                        if (lxPlayers[i] != xLocalPlayer)
                             xEnemy.xRenderComponent.fAlpha = 0.1f;
 
                         xBagman.RegisterEnemyToPlayer(lxPlayers[i], xEnemy);
@@ -2544,7 +2544,7 @@ namespace SoG
                         xBagman.GenerateSequence(RogueLikeMode.randLevelLoadStuff, 7);
 
                         // On this machine, other players' avatars and glockenspiels are hidden.
-                        if ((object)xView != xLocalPlayer)
+                        if (xView != xLocalPlayer)
                         {
                             xView.xEntity.xRenderComponent.Unregister();
                             xBagman.HideGlockenSpiels();
@@ -2621,7 +2621,7 @@ namespace SoG
 
                         xBagman.AddTarget(xBowgameTarget);
 
-                        if ((object)xView != xLocalPlayer)
+                        if (xView != xLocalPlayer)
                         {
                             xView.xEntity.xRenderComponent.Unregister();
 

@@ -119,10 +119,10 @@ namespace SoG
                 // The effect returned by _EffectMaster_AddEffect is cast with "as" before the bag
                 // gets it. If the returned object were not a SortedAnimated, the bag would be
                 // handed null.
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(5, 7),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(15, 10),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(25, 10),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(35, 7),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(5, 7),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(15, 10),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(25, 10),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(35, 7),      RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
             }
             else if (iDir == 1)
             {
@@ -131,10 +131,10 @@ namespace SoG
                 // 38.
                 xBagToUse.AddCollider(new BoxCollider(new Rectangle((int)v2DoorPos.X - 54, (int)v2DoorPos.Y - 15, 55, 73)));
 
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-45, 5),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-48, 16),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-48, 27),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-45, 38),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-45, 5),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-48, 16),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-48, 27),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(-45, 38),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
             }
             else if (iDir == 2)
             {
@@ -142,11 +142,11 @@ namespace SoG
                 // effects, one more than the other sides, span x offsets 3 to 59.
                 xBagToUse.AddCollider(new BoxCollider(new Rectangle((int)v2DoorPos.X - 20, (int)v2DoorPos.Y - 29, 97, 70)));
 
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(3, -21),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(16, -23), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(31, -24), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(46, -23), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(59, -21), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(3, -21),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(16, -23), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(31, -24), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(46, -23), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(59, -21), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
             }
             else if (iDir == 3)
             {
@@ -154,10 +154,10 @@ namespace SoG
                 // door. Its effects use x offsets 46 and 49 against 45 and 48 for iDir 1.
                 xBagToUse.AddCollider(new BoxCollider(new Rectangle((int)v2DoorPos.X + 13, (int)v2DoorPos.Y - 20, 42, 73)));
 
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(46, 5),   RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(49, 16),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(49, 27),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
-                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(46, 38),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated);
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(46, 5),   RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(49, 16),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(49, 27),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
+                xBagToUse.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(v2DoorPos + new Vector2(46, 38),  RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered)));
             }
         }
 

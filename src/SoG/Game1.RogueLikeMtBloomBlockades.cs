@@ -63,9 +63,9 @@ namespace SoG
 					// Each effect is registered with the effect master first, and the returned
 					// instance is cast back and stored in the helper. The cast uses "as", so if
 					// the effect master returned a different type, a null would be stored.
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xEast != null)
@@ -78,14 +78,14 @@ namespace SoG
 					// The first and last sprites in each vertical column sit 2 px further out than
 					// the middle six. The same pattern is repeated for every east and west column
 					// in this method.
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xSouth != null)
@@ -95,14 +95,14 @@ namespace SoG
 					// six between them.
 					xBag.AddCollider(new BoxCollider(new Rectangle(275, 322, 108, 34)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xWest != null)
@@ -112,14 +112,14 @@ namespace SoG
 					// The west column mirrors the east one. The outer sprites are at x 90 and the
 					// middle six at x 92, so the outer pair sits 2 px further out, here to the
 					// left.
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				return;
@@ -132,51 +132,51 @@ namespace SoG
 					// meets the sprite row at 107, as in the first layout.
 					xBag.AddCollider(new BoxCollider(new Rectangle(306, 89, 38, 18)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xEast != null)
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(445, 173, 40, 91)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 178f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 178f + 14f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 178f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448f, 178f + 14f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 178f + 14f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xSouth != null)
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(275, 314, 108, 34)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 320f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 320f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 320f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 318f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 320f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xWest != null)
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(149, 168, 39, 109)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(179f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(179f, 177f + 15f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(179f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(181f, 177f + 15f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(179f, 177f + 15f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				return;
@@ -187,23 +187,23 @@ namespace SoG
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(306, 119, 38, 18)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xEast != null)
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(542, 203, 40, 91)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 6f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 12f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 18f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 24f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 30f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 36f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f + 42f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 6f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 12f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 18f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 24f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 30f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(545f, 178f + 14f + 36f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(547f, 178f + 14f + 42f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xSouth != null)
@@ -212,28 +212,28 @@ namespace SoG
 					// sprites move by the same amount: 328 to 291 and 326 to 289.
 					xBag.AddCollider(new BoxCollider(new Rectangle(275, 285, 108, 34)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 291f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 291f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 291f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 289f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 291f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xWest != null)
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(60, 198, 39, 109)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 6f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 12f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 18f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 24f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 30f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 36f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f + 42f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 6f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 12f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 18f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 24f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 30f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92f, 177f + 15f + 36f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(90f, 177f + 15f + 42f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 
@@ -245,9 +245,9 @@ namespace SoG
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(300, 62, 38, 24)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f - 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f - 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f - 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(312f, 121f - 14f - 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(320f, 121f - 14f - 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(328f, 121f - 14f - 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 
 				}
 
@@ -255,14 +255,14 @@ namespace SoG
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(402, 173, 40, 91)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(407f, 178f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(407f, 178f + 14f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(407f, 178f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(405f, 178f + 14f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(407f, 178f + 14f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 
@@ -270,28 +270,28 @@ namespace SoG
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(275, 322, 108, 34)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(302f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(330f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(337f, 326f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(344f, 328f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xWest != null)
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(184, 168, 39, 109)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(214f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(214f, 177f + 15f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(214f, 177f + 15f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(216f, 177f + 15f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(214f, 177f + 15f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				return;
@@ -302,9 +302,9 @@ namespace SoG
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(294, 86, 38, 24)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(306f, 116f - 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(314f, 116f - 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(322f, 116f - 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(306f, 116f - 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(314f, 116f - 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(322f, 116f - 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xEast != null)
@@ -313,28 +313,28 @@ namespace SoG
 
 					// 183 + 30 puts the first sprite at y 213. The collider starts at y 194, so
 					// the sprites begin 19 px below its top edge.
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478f, 183f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 6f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 12f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 18f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 24f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 30f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 36f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478f, 183f + 42f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478f, 183f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 6f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 12f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 18f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 24f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 30f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(476f, 183f + 36f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478f, 183f + 42f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xSouth != null)
 				{
 					xBag.AddCollider(new BoxCollider(new Rectangle(276, 306, 108, 34)));
 
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(296f, 312f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(317f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(331f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(338f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(345f, 312f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(296f, 312f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(317f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(324f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(331f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(338f, 310f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(345f, 312f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xWest != null)
@@ -344,14 +344,14 @@ namespace SoG
 					// The west sprites start at y 212, which is 24 px below the collider's top at
 					// 188. The east column in this layout starts 19 px below its collider, so the
 					// two offsets differ.
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(155f, 212f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(155f, 212f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(155f, 212f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 6f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 12f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 18f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 24f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 30f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(157f, 212f + 36f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(155f, 212f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 
@@ -365,13 +365,13 @@ namespace SoG
 
 					// This column has seven sprites, spaced 7 px apart, starting 28 px below the
 					// collider's top at 561. The y values therefore run from 589 to 631.
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f + 2, 561 + 28f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 7f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 28f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 35f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(452f, 561 + 28f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f + 2, 561 + 28f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 7f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 14f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 21f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 28f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450f, 561 + 28f + 35f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(452f, 561 + 28f + 42f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				if (xCurrentRoom.xSouth != null)
@@ -382,7 +382,7 @@ namespace SoG
 					// 715. The collider spans x 266 to 369.
 					for (int i = 0; i < 8; ++i)
 					{
-						xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(291 + 10f * i, 715f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+						xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(291 + 10f * i, 715f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 					}
 				}
 
@@ -392,13 +392,13 @@ namespace SoG
 
 					// This column also has seven sprites spaced 7 px apart, starting at 591, which
 					// is 33 px below the collider's top at 558.
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(178f, 586f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 7f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 14f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 21f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 28f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 35f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
-					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(178f, 586f + 42f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))) as SortedAnimated);
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(178f, 586f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 7f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 14f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 21f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 28f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(180f, 586f + 35f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
+					xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(178f, 586f + 42f + 5f), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion))));
 				}
 
 				return;

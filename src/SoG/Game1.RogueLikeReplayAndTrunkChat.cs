@@ -323,25 +323,25 @@ namespace SoG
             // being emptied when stepping down from the slot above.
             if (byNew == 3)
             {
-                arste.xCatalystThree.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                arste.xCatalystThree.xRenderComponent.AsAnimated().SwitchAnimation(1);
             }
             else if (byNew == 2)
             {
                 if (byOld == 3)
-                { arste.xCatalystThree.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3); }
+                { arste.xCatalystThree.xRenderComponent.AsAnimated().SwitchAnimation(3); }
                 else
-                { arste.xCatalystTwo.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1); }
+                { arste.xCatalystTwo.xRenderComponent.AsAnimated().SwitchAnimation(1); }
             }
             else if (byNew == 1)
             {
                 if (byOld == 2)
-                { arste.xCatalystTwo.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3); }
+                { arste.xCatalystTwo.xRenderComponent.AsAnimated().SwitchAnimation(3); }
                 else
-                { arste.xCatalystOne.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1); }
+                { arste.xCatalystOne.xRenderComponent.AsAnimated().SwitchAnimation(1); }
             }
             else
             {
-                arste.xCatalystOne.xRenderComponent.AsAnimated().SwitchAnimation((ushort)3);
+                arste.xCatalystOne.xRenderComponent.AsAnimated().SwitchAnimation(3);
             }
             CAS.WorldRogueLikeData.byCatalystsEquipped = byNew;
             // Catalyst count maps to base difficulty: 0 gives 0, 3 gives 3, and 1 or 2 give 1.

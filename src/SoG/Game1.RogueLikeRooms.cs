@@ -72,7 +72,7 @@ namespace SoG
             // A cleared room the nurse came to (OpenGatesAtEnemyClear.SpawnNurse made it a Nurse room) has her again, on
             // the spot she appeared on.
             else if (xRoom.enRoomType == RogueLikeMode.Room.RoomTypes.Nurse)
-                _EntityMaster_AddNPC((ushort)50001, NPCCodex.NPCTypes.RogueLike_Nurse, xSession.enCurrentRegion == Level.WorldRegion.FlyingFortress && xRoom.iRandSeed % 8 == 0
+                _EntityMaster_AddNPC(50001, NPCCodex.NPCTypes.RogueLike_Nurse, xSession.enCurrentRegion == Level.WorldRegion.FlyingFortress && xRoom.iRandSeed % 8 == 0
                     && !xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceA) ? new Vector2(451, 138) : new Vector2(640, 360) / 2);
         }
 

@@ -51,11 +51,11 @@ namespace SoG
 
                     // The five east spears form a shallow curve: the two end spears (y = 190 and
                     // 218) sit two pixels further right than the three middle ones.
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(559, 190), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(557, 197), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(557, 204), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(557, 211), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(559, 218), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(559, 190), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(557, 197), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(557, 204), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(557, 211), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(559, 218), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 #endregion
             }
@@ -80,7 +80,7 @@ namespace SoG
                         {
                             // The north spears share one row at y = 117, at x = 299, 306, ... 341
                             // (seven spears, seven pixels apart).
-                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 117), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 117), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         }
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -89,11 +89,11 @@ namespace SoG
                         // 225). The top and bottom spears are pushed two pixels toward the room's
                         // outer edge, so the row bows outward.
                         xBag.AddCollider(new BoxCollider(new Rectangle(448, 168, 135, 69)));
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(448, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(450, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                     {
@@ -103,7 +103,7 @@ namespace SoG
                             // The spears run from x = 299 to 341 in steps of 7. The five inner
                             // spears (i = 1..5) sit one pixel higher at y = 320 and the two ends
                             // stay at 321, giving a slight arch.
-                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 321 - ((i >= 1 && i <= 5) ? 1 : 0)), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 321 - ((i >= 1 && i <= 5) ? 1 : 0)), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         }
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -111,11 +111,11 @@ namespace SoG
                         // The west collider reaches from x = 92 to 193, and the spears sit at its
                         // inner edge, near x = 190.
                         xBag.AddCollider(new BoxCollider(new Rectangle(92, 179, 101, 52)));
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(190, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(192, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(192, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(192, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(190, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(190, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(192, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(192, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(192, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(190, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 else if (iVariant == 1)
@@ -129,17 +129,17 @@ namespace SoG
                         {
                             // The north spears in variants 1 and 2 sit ten pixels lower than in
                             // variant 0 (y = 127 instead of 117).
-                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 127), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 127), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         }
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
                     {
                         xBag.AddCollider(new BoxCollider(new Rectangle(478, 181, 125, 51)));
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(480, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(480, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(480, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(478, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(480, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                     {
@@ -148,17 +148,17 @@ namespace SoG
                         {
                             // The south spear row is identical in all three variants; only the
                             // collider width changes with the layout.
-                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 321 - ((i >= 1 && i <= 5) ? 1 : 0)), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 321 - ((i >= 1 && i <= 5) ? 1 : 0)), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         }
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
                     {
                         xBag.AddCollider(new BoxCollider(new Rectangle(30, 179, 133, 54)));
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(159, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(161, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(161, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(161, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(159, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(159, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(161, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(161, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(161, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(159, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 else if (iVariant == 2)
@@ -168,24 +168,24 @@ namespace SoG
                         xBag.AddCollider(new BoxCollider(new Rectangle(284, 78, 73, 51)));
                         for (int i = 0; i <= 6; ++i)
                         {
-                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 127), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 127), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         }
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
                     {
                         xBag.AddCollider(new BoxCollider(new Rectangle(563, 182, 77, 53)));
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(565, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(563, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(563, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(563, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(565, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(565, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(563, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(563, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(563, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(565, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                     {
                         xBag.AddCollider(new BoxCollider(new Rectangle(257, 317, 124, 43)));
                         for (int i = 0; i <= 6; ++i)
                         {
-                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 321 - ((i >= 1 && i <= 5) ? 1 : 0)), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + (i * 7), 321 - ((i >= 1 && i <= 5) ? 1 : 0)), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                         }
                     }
                     if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -193,11 +193,11 @@ namespace SoG
                         // The variant 2 west collider starts at the room's left edge (x = 0) and
                         // is 79 wide.
                         xBag.AddCollider(new BoxCollider(new Rectangle(0, 180, 79, 52)));
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(75, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(77, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(77, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(77, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(75, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(75, 225), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(77, 217), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(77, 209), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(77, 201), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(75, 193), RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                     else
                     {

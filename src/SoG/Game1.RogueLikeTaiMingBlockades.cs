@@ -76,7 +76,7 @@ namespace SoG
                             {
                                 xBag.AddBlockadeEffect(
                                     _EffectMaster_AddEffect(new SortedAnimated(
-                                        new Vector2((303 + i * 7), 136), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                        new Vector2((303 + i * 7), 136), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                             }
                         }
                         else
@@ -91,7 +91,7 @@ namespace SoG
                                     _EffectMaster_AddEffect(new SortedAnimated(new Vector2(311 + i * 6, 118),
                                         SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small,
                                         RenderMaster.SubRenderLayer.Unregistered,
-                                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                        Level.WorldRegion.NotLoaded)));
                             }
                         }
                     }
@@ -107,7 +107,7 @@ namespace SoG
                                 _EffectMaster_AddEffect(new SortedAnimated(
                                     new Vector2((172 + i * 6), 132), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                     RenderMaster.SubRenderLayer.Unregistered,
-                                    Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                    Level.WorldRegion.NotLoaded)));
                         }
                     }
                 }
@@ -127,27 +127,27 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(537, 184), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(535, 190), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(535, 196), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(535, 202), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(537, 208), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                     else if (bHorizontal)
                     {
@@ -158,27 +158,27 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(537, 184), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(535, 190), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(535, 196), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(535, 202), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(537, 208), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                     else
                     {
@@ -191,32 +191,32 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(550, 220), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(549, 214), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(549, 208), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(549, 202), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(549, 196), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(550, 190), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                 }
                 // RoomVarianceG is the offset south exit. It reads xSouth without a null check,
@@ -236,32 +236,32 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(303, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(309, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(315, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(321, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(327, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(333, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                     else
                     {
@@ -273,32 +273,32 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(166, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(172, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(178, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(184, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(190, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(196, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                 }
                 // RoomVarianceH is the offset west exit. It reads xWest without a null check, and
@@ -316,27 +316,27 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(93, 186), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(95, 192), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(95, 198), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(95, 204), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(93, 210), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                     else
                     {
@@ -346,27 +346,27 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(93, 186), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(95, 192), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(95, 198), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(95, 204), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                         xBag.AddBlockadeEffect(
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(93, 210), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                 }
                 // Straight exits get blockades only when the matching variance flag is clear. This
@@ -385,7 +385,7 @@ namespace SoG
                                 _EffectMaster_AddEffect(new SortedAnimated(
                                     new Vector2((307 + i * 6), 129), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                     RenderMaster.SubRenderLayer.Unregistered,
-                                    Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                    Level.WorldRegion.NotLoaded)));
                         }
                     }
                     else
@@ -400,7 +400,7 @@ namespace SoG
                                 _EffectMaster_AddEffect(new SortedAnimated(
                                     new Vector2((289 + i * 6), 127), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                     RenderMaster.SubRenderLayer.Unregistered,
-                                    Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                    Level.WorldRegion.NotLoaded)));
                         }
                     }
                 }
@@ -414,32 +414,32 @@ namespace SoG
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(547, 173), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(545, 180), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(545, 187), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(545, 194), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(545, 201), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(547, 208), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                 }
                 if (xRoom.xSouth != null && !xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceG))
                 {
@@ -452,7 +452,7 @@ namespace SoG
                             _EffectMaster_AddEffect(new SortedAnimated(
                                 new Vector2(295 + i * 6, 308), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                                 RenderMaster.SubRenderLayer.Unregistered,
-                                Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                                Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xRoom.xWest != null && !xRoom.enPropertyFlags.HasFlag(RogueLikeMode.Room.RoomProperties.RoomVarianceH))
@@ -465,32 +465,32 @@ namespace SoG
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(91, 173), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(93, 180), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(93, 187), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(93, 194), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(93, 201), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
                             new Vector2(91, 208), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion),
                             RenderMaster.SubRenderLayer.Unregistered,
-                            Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            Level.WorldRegion.NotLoaded)));
                 }
                 // Returning here keeps non-RoomVarianceL rooms from also getting the RoomVarianceL
                 // layout below.
@@ -511,7 +511,7 @@ namespace SoG
                 {
                     xBag.AddBlockadeEffect(
                         _EffectMaster_AddEffect(new SortedAnimated(
-                            new Vector2(308 + i * 6, 112), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                            new Vector2(308 + i * 6, 112), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 // The south wall is 89 by 37 at (277, 289). It is placed even though xSouth is not
@@ -523,39 +523,39 @@ namespace SoG
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(297, 293) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(303, 292) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(309, 291) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(315, 291) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(321, 291) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(327, 291) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(333, 291) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(339, 292) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(345, 293) + new Vector2(-2, 0), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 return;
             }
             // With no north neighbour, the left and right sides are blocked as a mirrored pair
@@ -570,35 +570,35 @@ namespace SoG
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(175, 184), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 189), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 194), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 199), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 204), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 209), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 214), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(175, 219), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 // The right wall covers x 475 to 505, the mirror of 135 to 165: 135 + 505 = 640.
                 xBag.AddCollider(new BoxCollider(new Rectangle(475, 143, 30, 83)));
                 // The posts mirror the left ones: x 465 at the ends and 464 inside, at the same y
@@ -606,35 +606,35 @@ namespace SoG
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(465, 184), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 189), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 194), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 199), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 204), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 209), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 214), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(465, 219), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
             }
             else
             {
@@ -646,35 +646,35 @@ namespace SoG
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(175, 184) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 189) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 194) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 199) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 204) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 209) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(176, 214) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(175, 219) + new Vector2(-17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 // The right wall covers x 475 to 489, which mirrors 151 to 165: 151 + 489 = 640.
                 xBag.AddCollider(new BoxCollider(new Rectangle(475, 159, 14, 60)));
                 // The right posts shift by (+17, -14), which keeps the mirror. For example, (465,
@@ -682,35 +682,35 @@ namespace SoG
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(465, 184) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 189) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 194) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 199) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 204) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 209) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(464, 214) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
                 xBag.AddBlockadeEffect(
                     _EffectMaster_AddEffect(new SortedAnimated(
                         new Vector2(465, 219) + new Vector2(17, -14), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered,
-                        Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        Level.WorldRegion.NotLoaded)));
             }
         }
     }

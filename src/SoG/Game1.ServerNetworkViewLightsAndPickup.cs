@@ -96,7 +96,7 @@ namespace SoG
 						case NetIncomingMessageType.DiscoveryRequest:
 							{
 								NetOutgoingMessage nom2 = xNetworkInfo.server.CreateMessage();
-								nom2.Write((byte)0);
+								nom2.Write(0);
 								xNetworkInfo.server.SendDiscoveryResponse(nom2, nim2.SenderEndPoint);
 								xNetworkInfo.sMessage = "Client Discovered!";
 								break;
@@ -107,17 +107,17 @@ namespace SoG
 								if (status == NetConnectionStatus.Connected)
 								{
 									NetOutgoingMessage nomVerification = xNetworkInfo.server.CreateMessage();
-									nomVerification.Write((byte)19);
+									nomVerification.Write(19);
 									// After a Lidgren connect, the host sends a message telling
 									// the client whether a password is needed. Tag 4 means no
 									// password is set and 3 means one is required.
 									if (xNetworkInfo.xServerHelper.sServerPassword == "")
 									{
-										nomVerification.Write((byte)4);
+										nomVerification.Write(4);
 									}
 									else
 									{
-										nomVerification.Write((byte)3);
+										nomVerification.Write(3);
 									}
 									xNetworkInfo.server.SendMessage(nomVerification, nim2.SenderConnection, NetDeliveryMethod.ReliableUnordered);
 								}
@@ -454,7 +454,7 @@ namespace SoG
 			float fFinishTimeDuration = 1f;
 			if (xView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_FineTaste) > 0)
 			{
-				float fBonusTime = (float)xView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_FineTaste) * SpellVariable.Get(SpellVariable.Handle.Talent_FineTaste_BonusEffect) / 100f;
+				float fBonusTime = xView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_FineTaste) * SpellVariable.Get(SpellVariable.Handle.Talent_FineTaste_BonusEffect) / 100f;
 				fFinishTimeDuration += fBonusTime;
 			}
 			if (xView == xLocalPlayer)
@@ -503,8 +503,8 @@ namespace SoG
 			{
 				// Damage food adds 15% of the current base ATK and MATK, cut down to a whole
 				// number. For example, ATK 47 gives 7.
-				xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.PetDamageATK, new BaseStats.EBuffFloat(iDuration, (int)((float)xView.xEntity.xBaseStats.iATK * 0.15f), EquipmentInfo.StatEnum.ATK, false), true);
-				xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.PetDamageMATK, new BaseStats.EBuffFloat(iDuration, (int)((float)xView.xEntity.xBaseStats.iMATK * 0.15f), EquipmentInfo.StatEnum.MATK, false), true);
+				xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.PetDamageATK, new BaseStats.EBuffFloat(iDuration, (int)(xView.xEntity.xBaseStats.iATK * 0.15f), EquipmentInfo.StatEnum.ATK, false), true);
+				xView.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.PetDamageMATK, new BaseStats.EBuffFloat(iDuration, (int)(xView.xEntity.xBaseStats.iMATK * 0.15f), EquipmentInfo.StatEnum.MATK, false), true);
 			}
 		}
 
@@ -543,7 +543,7 @@ namespace SoG
 			Vector2 v2LightPos = Utility.PointToVector2(recArea.Center);
 			// The scale is the area size divided by 200, so the 200-pixel square texture covers
 			// the area. For example, a 400×100 area gives a scale of (2, 0.5).
-			Vector2 v2Scale = new Vector2((float)recArea.Width / 200f, (float)recArea.Height / 200f);
+			Vector2 v2Scale = new Vector2(recArea.Width / 200f, recArea.Height / 200f);
 			PulsatingLight xDYL = new PulsatingLight(0.1f, 90, 10, 90, 10);
 			xDYL.xRenderComponent.xTransform = new TransformComponent(v2LightPos);
 			xDYL.xRenderComponent.dixAnimations.Add(0, new Animation(0, 0, txLightTexture, v2SourceSize, 4, 1, 200, 200, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]));
@@ -621,7 +621,7 @@ namespace SoG
 					}
 				}
 			}
-			return _Item_PickUp(enItem, xPlayer, (ushort)1, true);
+			return _Item_PickUp(enItem, xPlayer, 1, true);
 		}
 
 		public bool _Item_PickUp(ItemCodex.ItemTypes enItem, PlayerView xPlayer, ushort iAmount)

@@ -82,7 +82,7 @@ namespace SoG
                         v2NewPos = new Vector2(msg.ReadInt16(), msg.ReadInt16());
                     else
                     {
-                        v2NewPos = new Vector2((UInt16)msg.ReadUInt16(), (UInt16)msg.ReadUInt16());
+                        v2NewPos = new Vector2(msg.ReadUInt16(), msg.ReadUInt16());
                     }
 
                     PlayerView xPlayerView = dixPlayers[msg.iConnectionIdentifier];
@@ -90,7 +90,7 @@ namespace SoG
                     if (xPlayerView.xEntity.InLightShift || xPlayerView.xEntity.iServerIgnoreInput > 0)
                         return true;
 
-                    byte subMsg = (byte)msg.ReadByte();
+                    byte subMsg = msg.ReadByte();
 
                     if (xPlayerView.xEntity.iPhasing <= 0 && xPlayerView.xEntity.byLightShiftDir == 4 && subMsg % 2 == 0)
                     {
@@ -243,7 +243,7 @@ namespace SoG
 
                             byte byAnim = msg.ReadByte();
 
-                            xPlayerView.xEntity.xRenderComponent.SwitchAnimation((ushort)subMsg, Animation.CancelOptions.RestartIfPlaying);
+                            xPlayerView.xEntity.xRenderComponent.SwitchAnimation(subMsg, Animation.CancelOptions.RestartIfPlaying);
                             xPlayerView.xEntity.xRenderComponent.fPassedTicks = byAnim;
                             xPlayerView.xEntity.bShieldUp = true;
 
@@ -423,8 +423,8 @@ namespace SoG
 
                     foreach (KeyValuePair<long, PlayerView> entry in dixPlayers)
                     {
-                        if (!lbyUsedNumbers.Contains(((PlayerView)entry.Value).xEntity.byPlayerNumberOnServer))
-                            lbyUsedNumbers.Add(((PlayerView)entry.Value).xEntity.byPlayerNumberOnServer);
+                        if (!lbyUsedNumbers.Contains(entry.Value.xEntity.byPlayerNumberOnServer))
+                            lbyUsedNumbers.Add(entry.Value.xEntity.byPlayerNumberOnServer);
                     }
 
                     bool bPlayerNumberSuccess = !lbyUsedNumbers.Contains(byNum);
@@ -500,9 +500,9 @@ namespace SoG
                     ItemCodex.ItemTypes enBracelet2 = (ItemCodex.ItemTypes)msg.ReadInt32();
 
                     if (enBracelet1 != ItemCodex.ItemTypes.Null)
-                        _Item_Equipped((ItemCodex.ItemTypes)enBracelet1, Equipment.EquipSlot.Bracelet1, xNewView, false);
+                        _Item_Equipped(enBracelet1, Equipment.EquipSlot.Bracelet1, xNewView, false);
                     if (enBracelet2 != ItemCodex.ItemTypes.Null)
-                        _Item_Equipped((ItemCodex.ItemTypes)enBracelet2, Equipment.EquipSlot.Bracelet2, xNewView, false);
+                        _Item_Equipped(enBracelet2, Equipment.EquipSlot.Bracelet2, xNewView, false);
 
                     xNewView.xEquipment.bHideHat = msg.ReadBoolean();
                     xNewView.xEquipment.bHideFacegear = msg.ReadBoolean();
@@ -687,8 +687,8 @@ namespace SoG
                         om.Write((byte)GameSessionData.iBaseDifficulty);
                         if (enNetworkType == NetworkType.Steam)
                         {
-                            om.Write((long)msg.iConnectionIdentifier);						//New peers connection id
-                            om.Write((long)xLocalPlayer.iConnectionIdentifier);				//Servers con ID
+                            om.Write(msg.iConnectionIdentifier);						//New peers connection id
+                            om.Write(xLocalPlayer.iConnectionIdentifier);				//Servers con ID
                         }
                         om.Write(xNewView.xEntity.byPlayerNumberOnServer);
 
@@ -714,8 +714,8 @@ namespace SoG
                             om.Write((ushort)xGlobalData.xLocalRoguelikeData.enActiveQuest);
                             om.Write((byte)xGlobalData.xLocalRoguelikeData.iHighestFloor);
 
-                            om.Write((int)xGlobalData.xLocalRoguelikeData.xStats.iRoundsPlayed);
-                            om.Write((int)xGlobalData.xLocalRoguelikeData.xStats.iFloorsCleared);
+                            om.Write(xGlobalData.xLocalRoguelikeData.xStats.iRoundsPlayed);
+                            om.Write(xGlobalData.xLocalRoguelikeData.xStats.iFloorsCleared);
                             om.Write((byte)xGlobalData.xLocalRoguelikeData.denlxBossPlayerSnapshots.Count);
                             foreach (KeyValuePair<RogueLikeMode.Room.BossEncounters, List<PlayerView>> v in xGlobalData.xLocalRoguelikeData.denlxBossPlayerSnapshots)
                             {
@@ -729,7 +729,7 @@ namespace SoG
 
                             om.Write((ushort)xGameSessionData.xRogueLikeSession.liFloorSeeds.Count);
                             for (int iS = 0; iS < xGameSessionData.xRogueLikeSession.liFloorSeeds.Count; iS++)
-                                om.Write((int)xGameSessionData.xRogueLikeSession.liFloorSeeds[iS]);
+                                om.Write(xGameSessionData.xRogueLikeSession.liFloorSeeds[iS]);
 
                             om.Write((ushort)xGlobalData.xLocalRoguelikeData.enCurseTreatSlot01);
                             om.Write((ushort)xGlobalData.xLocalRoguelikeData.enCurseTreatSlot02);
@@ -738,20 +738,20 @@ namespace SoG
                             om.Write((byte)CAS.RogueLikeSession.lxCurrentlyHatchingEggs.Count);
                             for (int iP = 0; iP < CAS.RogueLikeSession.lxCurrentlyHatchingEggs.Count; iP++)
                             {
-                                om.Write((byte)CAS.RogueLikeSession.lxCurrentlyHatchingEggs[iP].byPlayerOwner);
-                                om.Write((byte)CAS.RogueLikeSession.lxCurrentlyHatchingEggs[iP].byCurrentSpot);
+                                om.Write(CAS.RogueLikeSession.lxCurrentlyHatchingEggs[iP].byPlayerOwner);
+                                om.Write(CAS.RogueLikeSession.lxCurrentlyHatchingEggs[iP].byCurrentSpot);
                                 CAS.RogueLikeSession.lxCurrentlyHatchingEggs[iP].Write(om);
                             }
                             om.Write((byte)CAS.RogueLikeSession.dibyPetAmountLevel.Count);
                             foreach (KeyValuePair<long, byte> kvpPet in CAS.RogueLikeSession.dibyPetAmountLevel)
                             {
-                                om.Write((long)kvpPet.Key);
-                                om.Write((byte)kvpPet.Value);
+                                om.Write(kvpPet.Key);
+                                om.Write(kvpPet.Value);
                             }
                             om.Write((byte)CAS.RogueLikeSession.dxdPetsInTown.Count);
                             foreach (KeyValuePair<PlayerView, Dictionary<NPCCodex.NPCTypes, ushort>> diuView in CAS.RogueLikeSession.dxdPetsInTown)
                             {
-                                om.Write((long)diuView.Key.iConnectionIdentifier);
+                                om.Write(diuView.Key.iConnectionIdentifier);
                                 om.Write((byte)diuView.Value.Count);
                                 foreach (KeyValuePair<NPCCodex.NPCTypes, ushort> itemet in diuView.Value)
                                 {
@@ -763,23 +763,23 @@ namespace SoG
                             foreach (KeyValuePair<FlagCodex.FlagID, ushort> vp in xGlobalData.xLocalRoguelikeData.denbyFlagRoomCountdown)
                             {
                                 om.Write((ushort)vp.Key);
-                                om.Write((ushort)vp.Value);
+                                om.Write(vp.Value);
                             }
 
-                            om.Write((byte)xGlobalData.xLocalRoguelikeData.byCatalystsEquipped);
+                            om.Write(xGlobalData.xLocalRoguelikeData.byCatalystsEquipped);
                         }
 
                         if (xStateMaster.enGameState == StateMaster.GameStates.InGame)
                             om.Write((int)xLevelMaster.xCurrentLevel.enZone);
                         else
                         {
-                            om.Write((int)-2);
+                            om.Write(-2);
                             om.Write((byte)xGlobalData.xMainMenuData.iMentorshipSelection);
                             om.Write((byte)xGlobalData.xMainMenuData.iItemShareSelection);
                         }
 
-                        om.Write((float)xNewView.xEntity.xTransform.v2Pos.X);
-                        om.Write((float)xNewView.xEntity.xTransform.v2Pos.Y);
+                        om.Write(xNewView.xEntity.xTransform.v2Pos.X);
+                        om.Write(xNewView.xEntity.xTransform.v2Pos.Y);
                         om.Write(xNewView.xEntity.xCollisionComponent.xMovementCollider.ibitLayers);
                         om.Write(xNewView.xEntity.xRenderComponent.fVirtualHeight);
 
@@ -797,8 +797,8 @@ namespace SoG
                             xNewView.xEntity.xBaseStats.iHP = xOldPlayer.xEntity.xBaseStats.iHP;
                             xNewView.xEntity.xBaseStats.iEP = xOldPlayer.xEntity.xBaseStats.iEP;
                             om.Write(bSaveExists);
-                            om.Write((int)xNewView.xEntity.xBaseStats.iHP);
-                            om.Write((int)xNewView.xEntity.xBaseStats.iEP);
+                            om.Write(xNewView.xEntity.xBaseStats.iHP);
+                            om.Write(xNewView.xEntity.xBaseStats.iEP);
                             if (xNewView.xEntity.xBaseStats.iHP <= 0)
                             {
                                 _Player_KillPlayer(xNewView, false, false);
@@ -821,8 +821,8 @@ namespace SoG
                             om.Write((byte)xPlayerView.xEquipment.xClothingSet.enPantColor);
                             om.Write((xPlayerView.xViewStats.bIsMale));
 
-                            om.Write((float)xPlayerView.xEntity.xTransform.v2Pos.X);
-                            om.Write((float)xPlayerView.xEntity.xTransform.v2Pos.Y);
+                            om.Write(xPlayerView.xEntity.xTransform.v2Pos.X);
+                            om.Write(xPlayerView.xEntity.xTransform.v2Pos.Y);
                             om.Write(xPlayerView.xEntity.byAnimationDirection);
                             om.Write(xPlayerView.xEntity.xRenderComponent.iActiveAnimation);
                             om.Write(xPlayerView.xEntity.byPlayerNumberOnServer);
@@ -835,29 +835,29 @@ namespace SoG
 
                             if (xPlayerView.xEquipment.xHat != null)
                                 om.Write((int)xPlayerView.xEquipment.xHat.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
                             if (xPlayerView.xEquipment.xFacegear != null)
                                 om.Write((int)xPlayerView.xEquipment.xFacegear.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
                             if (xPlayerView.xEquipment.xBufferWeapon != null)
                                 om.Write((int)xPlayerView.xEquipment.xBufferWeapon.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
                             if (xPlayerView.xEquipment.xShield != null)
                                 om.Write((int)xPlayerView.xEquipment.xShield.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
 
                             if (xPlayerView.xEquipment.xHatStyle != null)
                                 om.Write((int)xPlayerView.xEquipment.xHatStyle.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
                             if (xPlayerView.xEquipment.xFacegearStyle != null)
                                 om.Write((int)xPlayerView.xEquipment.xFacegearStyle.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
                             if (xPlayerView.xEquipment.xWeaponStyle != null)
                                 om.Write((int)xPlayerView.xEquipment.xWeaponStyle.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
                             if (xPlayerView.xEquipment.xShieldStyle != null)
                                 om.Write((int)xPlayerView.xEquipment.xShieldStyle.enItemType);
-                            else om.Write((int)-1);
+                            else om.Write(-1);
 
                             om.Write(xPlayerView.xEquipment.bHideHat);
                             om.Write(xPlayerView.xEquipment.bHideFacegear);
@@ -873,13 +873,13 @@ namespace SoG
 													__Network_WriteQuickslot(om, xPlayerView.xEquipment.xQuickSlot8);
 													__Network_WriteQuickslot(om, xPlayerView.xEquipment.xQuickSlot9);
 													__Network_WriteQuickslot(om, xPlayerView.xEquipment.xQuickSlot10);
-                            om.Write((int)xPlayerView.xEntity.xBaseStats.iHP);
+                            om.Write(xPlayerView.xEntity.xBaseStats.iHP);
                             om.Write(xPlayerView.sNetworkNickname);
 
                             if (!bSpotFree)
                                 om.Write(xPlayerView.xEntity.xCollisionComponent.xMovementCollider.ibitLayers);
                             else
-                                om.Write((int)0);
+                                om.Write(0);
 
                             om.Write(xPlayerView.xEntity.xRenderComponent.fVirtualHeight);
 
@@ -910,7 +910,7 @@ namespace SoG
                                 om.Write(ms.GetBuffer(), 0, (int)ms.Length);
                             }
                             else
-                                om.Write((int)0);
+                                om.Write(0);
 
                             if (xPlayerView != xLocalPlayer)
                             {
@@ -921,8 +921,8 @@ namespace SoG
                                 om2.Write(type);
                                 om2.Write(msg.iConnectionIdentifier);
                                 om2.Write(xNewView.xViewStats.iLevel);
-                                om2.Write((float)xNewView.xEntity.xTransform.v2Pos.X);
-                                om2.Write((float)xNewView.xEntity.xTransform.v2Pos.Y);
+                                om2.Write(xNewView.xEntity.xTransform.v2Pos.X);
+                                om2.Write(xNewView.xEntity.xTransform.v2Pos.Y);
                                 om2.Write(xNewView.xEntity.byPlayerNumberOnServer);
 
                                 om2.Write((int)xNewView.xEquipment.xHairdo.enItemType);
@@ -939,29 +939,29 @@ namespace SoG
 
                                 if (xNewView.xEquipment.xHat != null)
                                     om2.Write((int)xNewView.xEquipment.xHat.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
                                 if (xNewView.xEquipment.xFacegear != null)
                                     om2.Write((int)xNewView.xEquipment.xFacegear.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
                                 if (xNewView.xEquipment.xBufferWeapon != null)
                                     om2.Write((int)xNewView.xEquipment.xBufferWeapon.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
                                 if (xNewView.xEquipment.xShield != null)
                                     om2.Write((int)xNewView.xEquipment.xShield.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
 
                                 if (xNewView.xEquipment.xHatStyle != null)
                                     om2.Write((int)xNewView.xEquipment.xHatStyle.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
                                 if (xNewView.xEquipment.xFacegearStyle != null)
                                     om2.Write((int)xNewView.xEquipment.xFacegearStyle.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
                                 if (xNewView.xEquipment.xWeaponStyle != null)
                                     om2.Write((int)xNewView.xEquipment.xWeaponStyle.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
                                 if (xNewView.xEquipment.xShieldStyle != null)
                                     om2.Write((int)xNewView.xEquipment.xShieldStyle.enItemType);
-                                else om2.Write((int)-1);
+                                else om2.Write(-1);
 
                                 om2.Write(xNewView.xEquipment.bHideHat);
                                 om2.Write(xNewView.xEquipment.bHideFacegear);
@@ -977,7 +977,7 @@ namespace SoG
 														__Network_WriteQuickslot(om2, xNewView.xEquipment.xQuickSlot8);
 														__Network_WriteQuickslot(om2, xNewView.xEquipment.xQuickSlot9);
 														__Network_WriteQuickslot(om2, xNewView.xEquipment.xQuickSlot10);
-                                om2.Write((int)xNewView.xEntity.xBaseStats.iHP);
+                                om2.Write(xNewView.xEntity.xBaseStats.iHP);
                                 om2.Write(xNewView.sNetworkNickname);
                                 om2.Write(xNewView.xEntity.xCollisionComponent.xMovementCollider.ibitLayers);
                                 om2.Write(xNewView.xEntity.xRenderComponent.fVirtualHeight);
@@ -1007,7 +1007,7 @@ namespace SoG
                                     om2.Write(ms2.GetBuffer(), 0, (int)ms2.Length);
                                 }
                                 else
-                                    om2.Write((int)0);
+                                    om2.Write(0);
 
                                 _Network_SendMessage(om2, xPlayerView, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
 
@@ -1039,7 +1039,7 @@ namespace SoG
 
                         foreach (var entry in dixEnemyList)
                         {
-                            if (!((Enemy)entry.Value).bInstantiateInNetwork)
+                            if (!entry.Value.bInstantiateInNetwork)
                             {
                                 om.Write((ushort)65535);
                                 continue;
@@ -1048,18 +1048,18 @@ namespace SoG
                             om.Write(entry.Value.iID);
                             om.Write((int)entry.Value.enType);
 
-                            om.Write((float)entry.Value.xTransform.v2Pos.X);
-                            om.Write((float)entry.Value.xTransform.v2Pos.Y);
+                            om.Write(entry.Value.xTransform.v2Pos.X);
+                            om.Write(entry.Value.xTransform.v2Pos.Y);
 
-                            om.Write(((Enemy)entry.Value).bToBeDestroyed);
-                            om.Write(((Enemy)entry.Value).xBehaviour.bIsElite);
+                            om.Write(entry.Value.bToBeDestroyed);
+                            om.Write(entry.Value.xBehaviour.bIsElite);
 
                             if (entry.Value.xCollisionComponent.xMovementCollider != null)
-                                om.Write((int)entry.Value.xCollisionComponent.xMovementCollider.ibitLayers);
+                                om.Write(entry.Value.xCollisionComponent.xMovementCollider.ibitLayers);
                             else
-                                om.Write((int)1);
+                                om.Write(1);
 
-                            om.Write((float)entry.Value.xRenderComponent.fVirtualHeight);
+                            om.Write(entry.Value.xRenderComponent.fVirtualHeight);
 
 
                             entry.Value.xBehaviour.WriteNetworkInstanceInfo(om);
@@ -1087,15 +1087,15 @@ namespace SoG
                             om.Write(entry.Value.iID);
                             om.Write((int)entry.Value.enType);
 
-                            om.Write((float)entry.Value.xTransform.v2Pos.X);
-                            om.Write((float)entry.Value.xTransform.v2Pos.Y);
+                            om.Write(entry.Value.xTransform.v2Pos.X);
+                            om.Write(entry.Value.xTransform.v2Pos.Y);
 
-                            om.Write((float)entry.Value.v2TravelDir.X);
-                            om.Write((float)entry.Value.v2TravelDir.Y);
+                            om.Write(entry.Value.v2TravelDir.X);
+                            om.Write(entry.Value.v2TravelDir.Y);
 
-                            om.Write((int)entry.Value.iFrameCount);
+                            om.Write(entry.Value.iFrameCount);
 
-                            om.Write((float)entry.Value.xRenderComponent.fVirtualHeight);
+                            om.Write(entry.Value.xRenderComponent.fVirtualHeight);
 
                             om.Write((uint)entry.Value.xCollisionComponent.ibitCurrentColliderLayer);
                         }
@@ -1110,8 +1110,8 @@ namespace SoG
                         {
                             om.Write(entry.Value.iID);
 
-                            om.Write((float)entry.Value.xTransform.v2Pos.X);
-                            om.Write((float)entry.Value.xTransform.v2Pos.Y);
+                            om.Write(entry.Value.xTransform.v2Pos.X);
+                            om.Write(entry.Value.xTransform.v2Pos.Y);
 
                             om.Write((int)(ushort)entry.Value.enType);
 
@@ -1127,7 +1127,7 @@ namespace SoG
                             if (entry.Value.xSpellOwner != null && entry.Value.xSpellOwner.enEntityType == IEntity.EntityType.Player)
                             {
                                 if (entry.Value.enSubType == ISpellInstance.SubType.Summon || entry.Value.bSendOwnerID)
-                                    om.Write((long)((PlayerEntity)entry.Value.xSpellOwner).Owner.iConnectionIdentifier);
+                                    om.Write(((PlayerEntity)entry.Value.xSpellOwner).Owner.iConnectionIdentifier);
                             }
                             if (entry.Value.xSpellOwner != null && entry.Value.bSendOwnerAsWorldActor)
                             {
@@ -1162,7 +1162,7 @@ namespace SoG
                         #region Insert Dynamic...
                         for (int k = 0; k < lxs.Count; k++)
                         {
-                            if (!((DynamicEnvironment)lxs[k]).bInstantiateInNetwork)
+                            if (!lxs[k].bInstantiateInNetwork)
                             {
                                 om.Write((ushort)65535);
                                 continue;
@@ -1171,14 +1171,14 @@ namespace SoG
                             om.Write(lxs[k].iID);
                             om.Write((ushort)lxs[k].enType);
 
-                            om.Write((float)lxs[k].xTransform.v2ServerPos.X);
-                            om.Write((float)lxs[k].xTransform.v2ServerPos.Y);
+                            om.Write(lxs[k].xTransform.v2ServerPos.X);
+                            om.Write(lxs[k].xTransform.v2ServerPos.Y);
 
-                            om.Write((float)lxs[k].xRenderComponent.fVirtualHeight);
+                            om.Write(lxs[k].xRenderComponent.fVirtualHeight);
                             if (lxs[k].xCollisionComponent.xMovementCollider != null)
                                 om.Write(lxs[k].xCollisionComponent.xMovementCollider.ibitLayers);
                             else
-                                om.Write((int)0);
+                                om.Write(0);
 
                             om.Write(lxs[k].xRenderComponent.iActiveAnimation);
 
@@ -1192,8 +1192,8 @@ namespace SoG
                         {
                             om.Write(lxs2[k].iID);
 
-                            om.Write((float)lxs2[k].xTransform.v2ServerPos.X);
-                            om.Write((float)lxs2[k].xTransform.v2ServerPos.Y);
+                            om.Write(lxs2[k].xTransform.v2ServerPos.X);
+                            om.Write(lxs2[k].xTransform.v2ServerPos.Y);
                             om.Write(lxs2[k].xRenderComponent.iActiveAnimation);
                         }
 
@@ -1202,7 +1202,7 @@ namespace SoG
 
                         foreach (var entry in dixNPCList)
                         {
-                            if (!((NPC)entry.Value).bInstantiateInNetwork)
+                            if (!entry.Value.bInstantiateInNetwork)
                             {
                                 om.Write((ushort)65535);
                                 continue;
@@ -1211,8 +1211,8 @@ namespace SoG
                             om.Write(entry.Value.iID);
                             om.Write((int)entry.Value.enType);
 
-                            om.Write((float)entry.Value.xTransform.v2Pos.X);
-                            om.Write((float)entry.Value.xTransform.v2Pos.Y);
+                            om.Write(entry.Value.xTransform.v2Pos.X);
+                            om.Write(entry.Value.xTransform.v2Pos.Y);
 
                             entry.Value.xBehaviour.WriteNetworkInstanceInfo(om);
 
@@ -1277,7 +1277,7 @@ namespace SoG
                         foreach (KeyValuePair<Level.WorldRegion, byte> kvp in xLocalPlayer.xJournalInfo.denbyKeys)
                         {
                             om.Write((int)kvp.Key);
-                            om.Write((byte)kvp.Value);
+                            om.Write(kvp.Value);
                         }
 
                         om.Write((byte)xGameSessionData.dSeasons.Count);
@@ -1290,7 +1290,7 @@ namespace SoG
                         om.Write((byte)xGameSessionData.dsfArbitraryPersistentValues.Count);
                         foreach (KeyValuePair<string, float> kvp in xGameSessionData.dsfArbitraryPersistentValues)
                         {
-                            om.Write((string)kvp.Key);
+                            om.Write(kvp.Key);
                             om.Write((float)kvp.Value);
                         }
 
@@ -1412,7 +1412,7 @@ namespace SoG
                             om.Write(byMessageS);
                             om.Write(iItem);
                             om.Write(byByteEquipSlot);
-                            om.Write((long)msg.iConnectionIdentifier);
+                            om.Write(msg.iConnectionIdentifier);
                             _Network_SendMessage(om, xPlayer,SequenceChannel.EquipmentChangesOrItemUse_3, NetDeliveryMethod.ReliableOrdered);
                         }
                     }
@@ -1496,10 +1496,10 @@ namespace SoG
                         }
                     }
 
-                    SortedAnimated v = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupShine));
+                    SortedAnimated v = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupShine));
                     v.xRenderComponent.xTransform = xPlayerView.xEntity.xTransform;
 
-                    v = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupText));
+                    v = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupText));
                     v.xRenderComponent.xTransform = xPlayerView.xEntity.xTransform;
                     v.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -22);
 
@@ -1519,7 +1519,7 @@ namespace SoG
                         {
                             OutMessage outMsg = _Network_CreateMessage();
                             outMsg.Write(NetworkMessage.MessageTypes.PlayerLevelUp);
-                            outMsg.Write((long)xPlayerView.iConnectionIdentifier);
+                            outMsg.Write(xPlayerView.iConnectionIdentifier);
 
                             _Network_SendMessage(outMsg, xPlayer, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableOrdered);
                         }
@@ -1718,7 +1718,7 @@ namespace SoG
                             om.Write(byMessageS);
                             om.Write(usSpell);
                             om.Write(byByteEquipSlot);
-                            om.Write((long)msg.iConnectionIdentifier);
+                            om.Write(msg.iConnectionIdentifier);
                             _Network_SendMessage(om, xPlayer, SequenceChannel.EquipmentChangesOrItemUse_3, NetDeliveryMethod.ReliableOrdered);
                         }
                     }
@@ -2043,7 +2043,7 @@ namespace SoG
                                 om.Write(NetworkMessage.MessageTypes.PlayerChangesHair);
                                 om.Write((byte)0);
                                 om.Write((int)enHairdoType);
-                                om.Write((long)xRequester.iConnectionIdentifier);
+                                om.Write(xRequester.iConnectionIdentifier);
 
                                 _Network_SendMessage(om, xView, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableUnordered);
                             }
@@ -2075,12 +2075,12 @@ namespace SoG
                                 om = _Network_CreateMessage();
                                 om.Write(NetworkMessage.MessageTypes.PlayerChangesHair);
                                 om.Write((byte)1);
-                                om.Write((byte)byHairColor);
-                                om.Write((byte)bySkinColor);
-                                om.Write((byte)byPonchoColor);
-                                om.Write((byte)byShirtColor);
-                                om.Write((byte)byPantColor);
-                                om.Write((long)xRequester.iConnectionIdentifier);
+                                om.Write(byHairColor);
+                                om.Write(bySkinColor);
+                                om.Write(byPonchoColor);
+                                om.Write(byShirtColor);
+                                om.Write(byPantColor);
+                                om.Write(xRequester.iConnectionIdentifier);
 
                                 _Network_SendMessage(om, xView, SequenceChannel.PlayerStuff_7, NetDeliveryMethod.ReliableUnordered);
                             }
@@ -2710,7 +2710,7 @@ namespace SoG
                         {
                             xEntity.bBowReady = false;
                             if (Utility.IsWithinRange(xEntity.xRenderComponent.iActiveAnimation, 320, 339))
-                                xEntity.xRenderComponent.SwitchAnimation((ushort)xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                                xEntity.xRenderComponent.SwitchAnimation(xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                         }
                         else if (bySubType == 1)
                         {
@@ -2747,7 +2747,7 @@ namespace SoG
 
                         byte byOwnerNumber = dixPlayers[lPlayerID].xEntity.byPlayerNumberOnServer;
 
-                        om = Program.game._Network_CreateMessage((byte)252, true);
+                        om = Program.game._Network_CreateMessage(252, true);
                         om.Write((byte)11);
                         om.Write(byOwnerNumber);
                         Program.game._Network_SendMessage(om, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
@@ -2775,7 +2775,7 @@ namespace SoG
 
                         byte byOwnerNumber = dixPlayers[lPlayerID].xEntity.byPlayerNumberOnServer;
 
-                        om = Program.game._Network_CreateMessage((byte)252, true);
+                        om = Program.game._Network_CreateMessage(252, true);
                         om.Write((byte)13);
                         om.Write(byOwnerNumber);
                         Program.game._Network_SendMessage(om, SequenceChannel.RandomAndUncommon_12, NetDeliveryMethod.ReliableOrdered);
@@ -2815,7 +2815,7 @@ namespace SoG
                         PlayerView xView = dixPlayers[lPlayerID];
                         if (byShieldState == 0 && xView.xEntity.bShieldUp)
                         {
-                            xView.xEntity.xRenderComponent.SwitchAnimation((ushort)xView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+                            xView.xEntity.xRenderComponent.SwitchAnimation(xView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
                             xView.xEntity.bShieldUp = false;
                             xView.xInputHelper.Shield.bDown = false;
                         }
@@ -3130,8 +3130,8 @@ namespace SoG
                             OutMessage xMsg = _Network_CreateMessage(NetworkMessage.MessageTypes.CoopCode, true);
                             xMsg.Write(NetworkMessage.AltCoopCode.GetPetRequest);
                             xMsg.Write((byte)4);
-                            xMsg.Write((byte)xSendingView.xEntity.byPlayerNumberOnServer);
-                            xMsg.Write((byte)byDebt);
+                            xMsg.Write(xSendingView.xEntity.byPlayerNumberOnServer);
+                            xMsg.Write(byDebt);
                             _Network_SendMessage(xMsg, SequenceChannel.StateStuff_4, NetDeliveryMethod.ReliableOrdered);
                         }
                         else if (byType == 5)
@@ -3203,7 +3203,7 @@ namespace SoG
                         {
                             CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Add(byPlayer);
 
-                            float fPercentage = (float)CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Count / (float)xNetworkInfo.dixReplayOverride_SavedPlayers.Count;
+                            float fPercentage = CAS.RogueLikeSession.hbyPlayersWannaQuitReplay.Count / (float)xNetworkInfo.dixReplayOverride_SavedPlayers.Count;
                             if (fPercentage > 0.50f)
                             {
                                 Program.game._RogueLike_ExitReplay();

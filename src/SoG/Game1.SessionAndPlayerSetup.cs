@@ -107,7 +107,7 @@ namespace SoG
             xEntity.xRenderComponent.xTransform = xEntity.xTransform;
             xEntity.xRenderComponent.RefreshColorShader(xView.xEquipment.xClothingSet);
             _Animations_InitPlayerRendercomponent(xView, xEntity.xRenderComponent);
-            xEntity.xRenderComponent.SwitchAnimation((ushort)xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+            xEntity.xRenderComponent.SwitchAnimation(xEntity.byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
             if (!xRenderMaster.CheckForRendercomponent(xEntity.xRenderComponent, RenderMaster.SubRenderLayer.Sorted))
                 xRenderMaster.RegisterSortedRenderComponent(xEntity.xRenderComponent);
         }

@@ -271,11 +271,11 @@ namespace SoG
                 // Four ingredients give 210, and two give 146.
                 int iBackgroundHeight = 210 - 32 * (4 - iNumIngredients);
                 int iOverallHeight = InGameMenu.txCrafting_ConfirmBox_Top.Height + InGameMenu.txCrafting_ConfirmBox_Bot.Height;
-                spriteBatch.Draw(InGameMenu.txCrafting_ConfirmBox_Bot, new Vector2(271, iNumBoxYOffset + iBackgroundHeight - InGameMenu.txCrafting_ConfirmBox_Bot.Height), null, clrSelectedColor * fAlpha * xShopMenu.xCraftingView.fPopupAlpha, 0.0f, Vector2.Zero, (float)fUniversalScale, SpriteEffects.None, 0.0f);
+                spriteBatch.Draw(InGameMenu.txCrafting_ConfirmBox_Bot, new Vector2(271, iNumBoxYOffset + iBackgroundHeight - InGameMenu.txCrafting_ConfirmBox_Bot.Height), null, clrSelectedColor * fAlpha * xShopMenu.xCraftingView.fPopupAlpha, 0.0f, Vector2.Zero, fUniversalScale, SpriteEffects.None, 0.0f);
                 // The middle strip fills the height between the top and bottom caps. The bottom is
                 // drawn before the middle and the top, so the caps overlap the strip at the joins.
-                spriteBatch.Draw(InGameMenu.txCrafting_ConfirmBox_Mid, new Vector2(271, iNumBoxYOffset + InGameMenu.txCrafting_ConfirmBox_Top.Height), new Rectangle(0, 0, InGameMenu.txCrafting_ConfirmBox_Mid.Width, iBackgroundHeight - iOverallHeight), clrSelectedColor * fAlpha * xShopMenu.xCraftingView.fPopupAlpha, 0.0f, Vector2.Zero, (float)fUniversalScale, SpriteEffects.None, 0.0f);
-                spriteBatch.Draw(InGameMenu.txCrafting_ConfirmBox_Top, new Vector2(271, iNumBoxYOffset), null, clrSelectedColor * fAlpha * xShopMenu.xCraftingView.fPopupAlpha, 0.0f, Vector2.Zero, (float)fUniversalScale, SpriteEffects.None, 0.0f);
+                spriteBatch.Draw(InGameMenu.txCrafting_ConfirmBox_Mid, new Vector2(271, iNumBoxYOffset + InGameMenu.txCrafting_ConfirmBox_Top.Height), new Rectangle(0, 0, InGameMenu.txCrafting_ConfirmBox_Mid.Width, iBackgroundHeight - iOverallHeight), clrSelectedColor * fAlpha * xShopMenu.xCraftingView.fPopupAlpha, 0.0f, Vector2.Zero, fUniversalScale, SpriteEffects.None, 0.0f);
+                spriteBatch.Draw(InGameMenu.txCrafting_ConfirmBox_Top, new Vector2(271, iNumBoxYOffset), null, clrSelectedColor * fAlpha * xShopMenu.xCraftingView.fPopupAlpha, 0.0f, Vector2.Zero, fUniversalScale, SpriteEffects.None, 0.0f);
 
                 Vector2 vec2ItemPosition = new Vector2(300.0f, iNumBoxYOffset + 51);
                 for (int index = 0; index < xDisplayRecipe.lxIngredientsAsList.Count; index++)

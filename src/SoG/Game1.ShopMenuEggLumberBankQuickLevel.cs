@@ -198,7 +198,7 @@ namespace SoG
                 spriteBatch.Draw(txNamePlate, v2DialogueOrigin + new Vector2(17, 65), null, Color.White * fAlpha2,
                               0, Vector2.Zero, 1f, SpriteEffects.None, 0f);
 
-                Vector2 v2PlateOffset = Utility.Vector2_ToInts(new Vector2((float)txNamePlate.Width, (float)txNamePlate.Height) / 2f);
+                Vector2 v2PlateOffset = Utility.Vector2_ToInts(new Vector2(txNamePlate.Width, txNamePlate.Height) / 2f);
 
                 // The name is centred on the plate: plate position plus half its size, minus half
                 // the text size.
@@ -440,7 +440,7 @@ namespace SoG
             // The animation advances one frame every 4 updates and cycles through 22 frames. Each
             // frame is 14x20, so the strip is 308 pixels wide. For example, update 100 gives frame
             // 25 % 22 = 3, which is x = 42.
-            int iCurrentArrowFrame = (Program.game.iTrueFrameUpdates / (int)(4)) % 22;
+            int iCurrentArrowFrame = (Program.game.iTrueFrameUpdates / 4) % 22;
             int iFrameWidth = 14;
             int iFrameHeight = 20;
             Rectangle rectFrame = new Rectangle(iFrameWidth * iCurrentArrowFrame, 0, iFrameWidth, iFrameHeight);

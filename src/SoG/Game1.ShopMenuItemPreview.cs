@@ -309,7 +309,7 @@ namespace SoG
                     {
                         // Health is kept as a fraction of max HP, so 30 of 120 HP is stored as
                         // 0.25.
-                        float fHealthPercent = (float)xIceFriend.xPet.xBaseStats.iHP / (float)xIceFriend.xPet.xBaseStats.iMaxHP;
+                        float fHealthPercent = xIceFriend.xPet.xBaseStats.iHP / (float)xIceFriend.xPet.xBaseStats.iMaxHP;
                         ISummonInstance.RegisterSummonHP( xOwnerView, SpellCodex.SpellTypes._Magic_Ice_FrostyFriend, fHealthPercent, true );
 
                         // The SP block is freed only when Desummon reports success, so the

@@ -51,7 +51,7 @@ namespace SoG
 
             // Track height given to each entry, rounded down. With 10 entries, 127 / 10 gives 12
             // pixels each, so the thumb covers 60 pixels and moves 12 per scroll step.
-            int iFullPerkHeight = (int)Math.Floor((float)iScrollMax / (float)xShopMenu.xPerkMenu.lxAvailableMoldings.Count);
+            int iFullPerkHeight = (int)Math.Floor(iScrollMax / (float)xShopMenu.xPerkMenu.lxAvailableMoldings.Count);
             
             int iScrollHeight = (int)(iScrollMax*fScrollCount);
             // This overwrites the proportional height, so the thumb is five whole entry heights
@@ -252,7 +252,7 @@ namespace SoG
             // Fill width in pixels for current HP on a 123-pixel bar; at 30 of 120 HP this gives
             // 30 pixels. If iMaxHP is 0 the float division gives NaN, and casting NaN to int gives
             // an undefined width.
-            int iHPSize = (int)(((float)CAS.LocalPlayer.xEntity.xBaseStats.iHP / (float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP) * 123.0f);
+            int iHPSize = (int)((CAS.LocalPlayer.xEntity.xBaseStats.iHP / (float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP) * 123.0f);
             spriteBatch.Draw(HudRenderComponent.txHP1px,
             vHPOffset,
             new Rectangle(0, 0, iHPSize, 7),
@@ -260,7 +260,7 @@ namespace SoG
 
             // The lighter segment previews the HP being bought. Selecting 60 of 120 HP with 30
             // current gives (30 / 120) * 123 = 30 pixels.
-            int iRemainder = (int)(((float)(xShopMenu.xNurseMenu.iSelectedHP - CAS.LocalPlayer.xEntity.xBaseStats.iHP) / (float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP) * 123.0f);
+            int iRemainder = (int)(((xShopMenu.xNurseMenu.iSelectedHP - CAS.LocalPlayer.xEntity.xBaseStats.iHP) / (float)CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP) * 123.0f);
 
             // At full selection the preview fills whatever is left of 123 pixels, so truncation in
             // the two casts cannot leave a gap at the end of the bar.
@@ -317,7 +317,7 @@ namespace SoG
                     Vector2.Zero, fScale,
                     new Color(255, 240, 224) * fAlpha, new Color(20, 10, 1) * 1.0f * fAlpha, false);
 
-            FontManager.Bold10.Spacing = (float)FontManager.GetOriginalSpacing(FontManager.Bold10);
+            FontManager.Bold10.Spacing = FontManager.GetOriginalSpacing(FontManager.Bold10);
 
             _RenderMaster_RenderTextWithOutline(FontManager.Bold8Spacing1,
                     CAS.LocalPlayer.xInventory.GetMoney().ToString(),
@@ -333,7 +333,7 @@ namespace SoG
                 fBonusDialoguebox = 1.0f;
             }
 
-            Vector2 vDialogueBase = new Vector2((float)Program.GetTheGame().xCamera.iScreenWidth * 0.5f, (float)Program.GetTheGame().xCamera.iScreenHeight - 50.0f);
+            Vector2 vDialogueBase = new Vector2(Program.GetTheGame().xCamera.iScreenWidth * 0.5f, Program.GetTheGame().xCamera.iScreenHeight - 50.0f);
             // Top-left corner of the dialogue box, rounded to whole pixels; the portrait, text and
             // name plate are placed relative to it.
             Vector2 vDialogueReal = vDialogueBase - (new Vector2(DialogueSystem.txBorderBottom.Width, DialogueSystem.txBorderBottom.Height) / 2.0f);

@@ -23,10 +23,10 @@ namespace SoG
                 xTrophies = Trophies.lxSortedTrophies_ArcadeMode;
             // The visible window is four rows, so the thumb covers 4 / Count of the bar; with 12
             // trophies it fills a third of the track.
-            float fScrollbarLength = ((float)4 / (float)xTrophies.Count);
+            float fScrollbarLength = (4 / (float)xTrophies.Count);
             // Each scrolled row moves the thumb by 1 / Count of the track; offset 3 of 12 puts it
             // a quarter of the way down.
-            float fScrollIncrement = ((float)xShopMenu.xBulletinBoard.iScrollOffset) / ((float)xTrophies.Count);
+            float fScrollIncrement = xShopMenu.xBulletinBoard.iScrollOffset / ((float)xTrophies.Count);
             _Menus_RenderGenericScrollbar(spriteBatch, new Vector2(464, 86), new Vector2(0, 8),
                 RogueLikeUniqueResources.txRogueLike_BulletinBoard_ScrollBar, RogueLikeUniqueResources.txRogueLike_BulletinBoard_ScrollBoxTop, RogueLikeUniqueResources.txRogueLike_BulletinBoard_ScrollBoxMid, RogueLikeUniqueResources.txRogueLike_BulletinBoard_ScrollBoxBot,
                 150,
@@ -195,10 +195,10 @@ namespace SoG
             // With four or fewer pets the thumb fills the whole bar and does not move.
             if (xShopMenu.xPetMenu.lenPetsAsList.Count > 4)
             {
-                fScrollbarLength = (float)4 / (float)xShopMenu.xPetMenu.lenPetsAsList.Count;
+                fScrollbarLength = 4 / (float)xShopMenu.xPetMenu.lenPetsAsList.Count;
                 // Each scrolled entry moves the thumb by 1 / Count; offset 2 of 8 pets puts it a
                 // quarter of the way down.
-                fScrollIncrement = (1f / (float)xShopMenu.xPetMenu.lenPetsAsList.Count) * (float)xShopMenu.xPetMenu.iScrollOffset;
+                fScrollIncrement = (1f / xShopMenu.xPetMenu.lenPetsAsList.Count) * xShopMenu.xPetMenu.iScrollOffset;
             }
             _Menus_RenderGenericScrollbar(spriteBatch, new Vector2(465, 112), new Vector2(0, 0), //offsets
                 RenderMaster.txNullTex, InGameMenu.txMainContentScroll_Top, InGameMenu.txMainContentScroll_Mid, InGameMenu.txMainContentScroll_Bottom,

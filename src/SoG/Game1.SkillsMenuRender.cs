@@ -450,7 +450,7 @@ namespace SoG
                 // iLolHeight. With a height of 450, fHow is 0.5, so the thumb is about 127 pixels
                 // tall and moves half as far as the content scrolls. A zero height would make this
                 // divide by zero.
-                float fHow = (float)225 / (float)iLolspot;
+                float fHow = 225 / (float)iLolspot;
                 float fPix = fHow * 255;
                 float fCom = fHow * xInGameMenu.xSkillView.iScrollOffsetDetailContent;
 

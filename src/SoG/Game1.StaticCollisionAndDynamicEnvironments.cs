@@ -110,7 +110,7 @@ namespace SoG
             // The loop starts at 1 and stops before iSteps, so it makes at most iSteps-1 checks,
             // the first at v2Source itself and never one at v2Target. Example: distance 10 with
             // iIntervals 3 gives iSteps 3 and checks at 0 and 3 only.
-            for (int iSteps = (int)(Vector2.Distance(v2Source, v2Target) / (float)iIntervals), i = 1; i < iSteps; i++)
+            for (int iSteps = (int)(Vector2.Distance(v2Source, v2Target) / iIntervals), i = 1; i < iSteps; i++)
             {
                 if (_CollisionMaster_CheckVsStatic(v2Source, fRadius, ibitColliderLayer))
                     return true;
@@ -127,7 +127,7 @@ namespace SoG
             // Same stepping as RayCastVsStatic: at most iSteps-1 checks, starting at v2Source,
             // never reaching v2Target. If even the first check collides, v2Source is returned
             // unchanged.
-            for (int iSteps = (int)(Vector2.Distance(v2Source, v2Target) / (float)iIntervals), i = 1; i < iSteps; i++)
+            for (int iSteps = (int)(Vector2.Distance(v2Source, v2Target) / iIntervals), i = 1; i < iSteps; i++)
             {
                 if (_CollisionMaster_CheckVsStatic(v2Source, fRadius, ibitColliderLayer))
                     return v2ReturnContent;

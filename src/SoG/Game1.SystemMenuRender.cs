@@ -351,7 +351,7 @@ namespace SoG
 
                     // Casts the halved width to int before it is stored in a float, so the arrow
                     // offset stays a whole pixel.
-                    float fWidthDiv2 = (int)(txWidestTexture.Width / 2);
+                    float fWidthDiv2 = txWidestTexture.Width / 2;
                     if (fWidthDiv2 + 4 > iArrowXPosition)
                         iArrowXPosition = (int)fWidthDiv2 + 4;
                 }

@@ -435,7 +435,7 @@ namespace SoG
 					// 1010.
 					if(xTransItemReward.enItemType == ItemCodex.ItemTypes._KeyItem_RoguelikeEssence)
 					{
-						Program.game.xGlobalData.xLocalRoguelikeData.iEssence += (ushort) xTransItemReward.iAmount;
+						Program.game.xGlobalData.xLocalRoguelikeData.iEssence += xTransItemReward.iAmount;
 						if(Program.game.xGlobalData.xLocalRoguelikeData.iEssence > 999)
 							Program.game.xGlobalData.xLocalRoguelikeData.iEssence = 999;
 					}

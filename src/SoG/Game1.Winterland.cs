@@ -46,19 +46,19 @@ namespace SoG
                 // The phase-shift plates use animations 1 to 4, each with its own interact layer.
                 // The fourth plate starts fully transparent, at alpha 0.
                 PhaseShiftPlate plePhase = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._Special_PhaseShiftPlate, new Vector2(1469, 393)) as PhaseShiftPlate;
-                plePhase.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                plePhase.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 plePhase.colInteractCollider.ibitLayers = Utility.CreateIntMask(2);
 
                 plePhase = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._Special_PhaseShiftPlate, new Vector2(1346, 393)) as PhaseShiftPlate;
-                plePhase.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                plePhase.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 plePhase.colInteractCollider.ibitLayers = Utility.CreateIntMask(2);
 
                 plePhase = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._Special_PhaseShiftPlate, new Vector2(1055, 255)) as PhaseShiftPlate;
-                plePhase.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                plePhase.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 plePhase.colInteractCollider.ibitLayers = Utility.CreateIntMask(3);
 
                 plePhase = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._Special_PhaseShiftPlate, new Vector2(1055, 456)) as PhaseShiftPlate;
-                plePhase.xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying);
+                plePhase.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying);
                 plePhase.colInteractCollider.ibitLayers = Utility.CreateIntMask(3);
                 plePhase.xRenderComponent.fAlpha = 0.0f;
 
@@ -72,13 +72,13 @@ namespace SoG
                 if (xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._GotEvergrindSamOutOfTree) && !CAS.Flags.Contains(FlagCodex.FlagID._Event_CompletedJourneyQuest))
                 {
                     NPC npcEvergrindSchool = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Evergrind_SchoolBoy_Nicodemus, new Vector2(4180, 194));
-                    npcEvergrindSchool.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.RestartIfPlaying);
+                    npcEvergrindSchool.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
                     npcEvergrindSchool = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Evergrind_SchoolGirl_Pernilla, new Vector2(4245, 194));
-                    npcEvergrindSchool.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.RestartIfPlaying);
+                    npcEvergrindSchool.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.RestartIfPlaying);
                 }
 
                 NPC npcBeggar = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Winterland_Fattigbruden, new Vector2(4292, 150));
-                npcBeggar.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.RestartIfPlaying);
+                npcBeggar.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying);
 
                 NPC npcSanta = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Winterland_Santa, new Vector2(320, 691));
                 npcSanta.xRenderComponent.fVirtualHeight = 60;
@@ -123,9 +123,9 @@ namespace SoG
                 // Csatrimbi flag means that Santa has been found; found ones gather by the sled on
                 // layer 2 at height 60.
                 Quest qstSplitTheBill = xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_SplitTheBill);
-                if (qstSplitTheBill != null && qstSplitTheBill.byCurrentObjectiveGroup >= (byte)2)
+                if (qstSplitTheBill != null && qstSplitTheBill.byCurrentObjectiveGroup >= 2)
                 {
-                    npcLeaf.xRenderComponent.SwitchAnimation((ushort)3);
+                    npcLeaf.xRenderComponent.SwitchAnimation(3);
 
                     if (xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._SpecialNPCEvent_Csatrimbi1))
                     {
@@ -298,7 +298,7 @@ namespace SoG
                 _LoadObject_LoadArbitraryStatic("Bkg/Zone013_Winterland/Fattighus/rabby", new Vector2(4000, 0) + new Vector2(203, 241), new Vector2(14, 11), 0);
                 _SpecialConditions_AddArbitraryIndicatorIcon(new Vector2(209, 158) + new Vector2(4000, 0), new Rectangle(4178, 151, 73, 76), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_BookV2, 1, new Rectangle(4229, 264, 59, 40));
 
-                DynamicEnvironment dynTemp = _EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.FlagTriggerPlate, Vector2.Zero, 0, (byte)1);
+                DynamicEnvironment dynTemp = _EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.FlagTriggerPlate, Vector2.Zero, 0, 1);
                 FlagInteractionTrigger ftrBookPageConfirmation = (FlagInteractionTrigger)dynTemp;
                 // This plate sits 4000 to the right, inside the interior area, at X 4188.
                 ftrBookPageConfirmation.SetInfo(new BoxCollider(4000 + 188, 138, 38, 73), 0, FlagCodex.FlagID._ReadBook_PennWryte_SummoningBook03);
@@ -416,7 +416,7 @@ namespace SoG
                 // In this zone only the Santas that have not been found yet are placed. The found
                 // ones appear by the sled in WinterLand_Right instead.
                 Quest qstSplitTheBill = xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_SplitTheBill);
-                if (qstSplitTheBill != null && qstSplitTheBill.byCurrentObjectiveGroup >= (byte)2)
+                if (qstSplitTheBill != null && qstSplitTheBill.byCurrentObjectiveGroup >= 2)
                 {
                     if (!xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._SpecialNPCEvent_Csatrimbi2))
                     {
@@ -493,7 +493,7 @@ namespace SoG
                 if (!xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._RemovedSnowFlake))
                 {
                     jmp.bActive = false;
-                    sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(209, 745), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_SnowOverJumpDown));
+                    sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(209, 745), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_SnowOverJumpDown));
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign06] = sanEffect;
                 }
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign05] = jmp;
@@ -514,7 +514,7 @@ namespace SoG
                 {
                     bscConsumableChest.bHasBeenOpened = true;
                     bscConsumableChest.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
-                    bscConsumableChest.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    bscConsumableChest.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 StaticRenderComponent srcEnvSanta = new StaticRenderComponent(
@@ -529,7 +529,7 @@ namespace SoG
                     });
 
                 NPC npcSanta = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Winterland_MrsClaus, new Vector2(4281, 178));
-                npcSanta.xRenderComponent.SwitchAnimation((ushort)2);
+                npcSanta.xRenderComponent.SwitchAnimation(2);
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Winterland_MrsClaus] = npcSanta;
 
                 NPC npcFisherGirl = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Winterland_FisherGirl, new Vector2(1653, 799));
@@ -565,21 +565,21 @@ namespace SoG
                 _LoadObject_LoadArbitraryStatic("Bkg/Zone013_Winterland/Julhus/bedmos", new Vector2(4000, 0) + new Vector2(307, 213), new Vector2(19, 30), 0);
                 _LoadObject_LoadArbitraryStatic("Bkg/Zone013_Winterland/Julhus/tree", new Vector2(4000, 0) + new Vector2(221, 173), new Vector2(24, 69), 0);
 
-                sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(38, 314), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls01));
+                sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(38, 314), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls01));
                 sanEffect.xRenderComponent.fVirtualHeight = 500;
-                sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(108, 333), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls02));
+                sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(108, 333), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls02));
                 sanEffect.xRenderComponent.fVirtualHeight = 500;
-                sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(194, 333), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls03));
+                sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(194, 333), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls03));
                 sanEffect.xRenderComponent.fVirtualHeight = 500;
-                sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(258, 314), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls04));
+                sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(258, 314), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryBalls04));
                 sanEffect.xRenderComponent.fVirtualHeight = 500;
 
-                sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316, 379), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryWheel));
+                sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(316, 379), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryWheel));
                 sanEffect.xRenderComponent.fVirtualHeight = 120;
-                sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(92, 287), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryChimneyMedium));
+                sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(92, 287), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryChimneyMedium));
                 sanEffect.xRenderComponent.fVirtualHeight = 500;
 
-                sanEffect = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(287, 294), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryChimneySmall));
+                sanEffect = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(287, 294), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_FactoryChimneySmall));
                 sanEffect.xRenderComponent.fVirtualHeight = 500;
                 // The tick offset puts the small chimney out of phase with the medium one.
                 sanEffect.xRenderComponent.AsAnimated().fPassedTicks = 20;
@@ -718,7 +718,7 @@ namespace SoG
                     npcElf.xRenderComponent.fVirtualHeight = 60;
                     // Layer 11 keeps this NPC out of the normal 1 to 3 layers.
                     npcElf.ChangeColliderLayer(Utility.CreateIntMask(11));
-                    npcElf.xRenderComponent.SwitchAnimation((ushort)101);
+                    npcElf.xRenderComponent.SwitchAnimation(101);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Winterland_Dabi] = npcElf;
                 }
 
@@ -748,7 +748,7 @@ namespace SoG
                 // to (331, 489).
                 if (xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Special_Custom_TimeTemple0Start) &&
                     (qstTimeTempleAnnouncement = xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._MainQuest_SeasonTemple_MainArc)) != null &&
-                    qstTimeTempleAnnouncement.byCurrentObjectiveGroup == (byte)0)
+                    qstTimeTempleAnnouncement.byCurrentObjectiveGroup == 0)
                 {
                     GroundFlagTrigger flgToSeasonsTown = new GroundFlagTrigger(FlagCodex.FlagID._Special_Custom_TimeTemple0Complete, new BoxCollider(new Rectangle(0, 307, 331, 182)), new List<Collider>(), true);
                     flgToSeasonsTown.bCheckVsPlayers = true;
@@ -763,7 +763,7 @@ namespace SoG
                 }
 
                 Quest qstSplitTheBill = xLocalPlayer.xJournalInfo.xQuestLog.FindActiveQuestByEnum(QuestCodex.QuestID._SideQuest_SplitTheBill);
-                if (qstSplitTheBill != null && qstSplitTheBill.byCurrentObjectiveGroup >= (byte)2)
+                if (qstSplitTheBill != null && qstSplitTheBill.byCurrentObjectiveGroup >= 2)
                 {
                     if (!xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._SpecialNPCEvent_Csatrimbi4))
                     {
@@ -914,9 +914,9 @@ namespace SoG
 
                 foreach (Vector2 v2Pos in liCandleSpots)
                 {
-                    SortedAnimated spl = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, new Animation((ushort)0, (byte)1, xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone017_Desert/Stuff/MathPuzzle/Magic Numbers/MiniGoblet"), new Vector2(7, 23), 4, 5, 14, 29, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[0])));
+                    SortedAnimated spl = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, new Animation(0, 1, xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone017_Desert/Stuff/MathPuzzle/Magic Numbers/MiniGoblet"), new Vector2(7, 23), 4, 5, 14, 29, 0, 0, 8, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, true, false, new AnimationInstruction[0])));
                     // A random tick offset from 0 to 99 keeps the candle goblets out of sync.
-                    spl.xRenderComponent.AsAnimated().fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    spl.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(100);
                 }
 
                 #endregion
@@ -943,7 +943,7 @@ namespace SoG
                 {
                     bscYellow.bHasBeenOpened = true;
                     bscYellow.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
-                    bscYellow.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    bscYellow.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 BasicChest bscPurple = _EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._Special_BasicChest, new Vector2(4000, 0) + new Vector2(358, 189)) as BasicChest;
@@ -953,7 +953,7 @@ namespace SoG
                 {
                     bscPurple.bHasBeenOpened = true;
                     bscPurple.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
-                    bscPurple.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    bscPurple.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 _LoadObject_LoadArbitraryStatic("Bkg/Zone013_Winterland/puzzlecave_walls_bot", new Vector2(84, 197), Vector2.Zero, 1000);
@@ -988,62 +988,62 @@ namespace SoG
 
                     Enemy ene1 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.AutumnFae, new Vector2(279, 734), 1, 0f, false, Enemy.SpawnEffectType.None);
                     ene1.xBehaviour = new Behaviours.StaticBehaviour();
-                    ene1.xRenderComponent.SwitchAnimation((ushort)1);
+                    ene1.xRenderComponent.SwitchAnimation(1);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Autumn] = ene1;
                     Enemy ene2 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.SummerFae, new Vector2(468, 742), 1, 0f, false, Enemy.SpawnEffectType.None);
                     ene2.xBehaviour = new Behaviours.StaticBehaviour();
-                    ene2.xRenderComponent.SwitchAnimation((ushort)3);
+                    ene2.xRenderComponent.SwitchAnimation(3);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Summer] = ene2;
                     Enemy ene3 = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.WinterFae, new Vector2(360, 679), 1, 0f, false, Enemy.SpawnEffectType.None);
                     ene3.xBehaviour = new Behaviours.StaticBehaviour();
-                    ene3.xRenderComponent.SwitchAnimation((ushort)3);
+                    ene3.xRenderComponent.SwitchAnimation(3);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Winter] = ene3;
 
                     NPC npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Autumn_FrozenGuy_Vavani, new Vector2(340, 680));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)1);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(1);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Autumn_FrozenGuy_Vavani] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Winter_Spectator, new Vector2(249, 726));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)1);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(1);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Summer_Spectator, new Vector2(299, 662));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)1);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(1);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Spring_Spectator, new Vector2(408, 672));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)3);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(3);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign03] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Autumn_Spectator, new Vector2(484, 728));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)3);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(3);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign04] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Dadida, new Vector2(412, 773));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)0);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(0);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign05] = npcTemp;
                     npcTemp.bLookAtPlayerAtInteraction = true;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Nanana, new Vector2(376, 781));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)0);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(0);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign06] = npcTemp;
                     npcTemp.bLookAtPlayerAtInteraction = true;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Winato, new Vector2(346, 782));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)0);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(0);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign07] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Mesido, new Vector2(311, 773));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)0);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(0);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign08] = npcTemp;
                 }
 
@@ -1058,17 +1058,17 @@ namespace SoG
                 }
                 else
                 {
-                    tpaTimeTrials.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    tpaTimeTrials.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
                 if (xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Event_MetMusicFae))
                 {
                     NPC npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Autumn, new Vector2(417, 827));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)1);
+                    npcTemp.xRenderComponent.SwitchAnimation(1);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Autumn] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Summer, new Vector2(473, 827));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)3);
+                    npcTemp.xRenderComponent.SwitchAnimation(3);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Summer] = npcTemp;
 
                     if (xGameSessionData.henActiveFlags.Contains(FlagCodex.FlagID._Event_SeasonalBeats_MartialArtsFaderEngaged))
@@ -1078,7 +1078,7 @@ namespace SoG
                         if (!xLevelMaster.denxNamedEntities.ContainsKey(NPCCodex.NPCTypes.Fae_Naniva))
                         {
                             npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Naniva, new Vector2(454, 848));
-                            npcTemp.xRenderComponent.SwitchAnimation((ushort)0);
+                            npcTemp.xRenderComponent.SwitchAnimation(0);
                             xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Naniva] = npcTemp;
                         }
 
@@ -1112,34 +1112,34 @@ namespace SoG
 
                     NPC npcKids = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Nanana, new Vector2(548, 1040));
                     bagSanta.xNanana_Low = npcKids;
-                    npcKids.xRenderComponent.SwitchAnimation((ushort)4);
+                    npcKids.xRenderComponent.SwitchAnimation(4);
                     // Each child plays at a random speed between 0.8 and 1.2.
                     npcKids.xRenderComponent.fAnimationTimeWarp = 0.4f * (float)CAS.RandomInVisual.NextDouble() + 0.8f;
 
                     npcKids = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Dadida, new Vector2(569, 1039));
                     bagSanta.xDadida_Mid = npcKids;
-                    npcKids.xRenderComponent.SwitchAnimation((ushort)4);
+                    npcKids.xRenderComponent.SwitchAnimation(4);
                     npcKids.xRenderComponent.fAnimationTimeWarp = 0.4f * (float)CAS.RandomInVisual.NextDouble() + 0.8f;
 
                     npcKids = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Lalala, new Vector2(588, 1041));
                     bagSanta.xLalala_High = npcKids;
                     npcKids.xRenderComponent.fAnimationTimeWarp = 0.4f * (float)CAS.RandomInVisual.NextDouble() + 0.8f;
-                    npcKids.xRenderComponent.SwitchAnimation((ushort)4);
+                    npcKids.xRenderComponent.SwitchAnimation(4);
 
                     NPC npcBird = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Winato, new Vector2(161, 989));
-                    npcBird.xRenderComponent.SwitchAnimation((ushort)2);
+                    npcBird.xRenderComponent.SwitchAnimation(2);
 
                     if (xLocalPlayer.xJournalInfo.xQuestLog.FindCompletedQuestByEnum(QuestCodex.QuestID._SideQuest_FaerlyBrave) != null)
                     {
                         npcBird = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Mesido, new Vector2(200, 991));
-                        npcBird.xRenderComponent.SwitchAnimation((ushort)2);
+                        npcBird.xRenderComponent.SwitchAnimation(2);
                     }
 
                     #region Spectators
 
                     NPC npcTempSpect = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Autumn_FrozenGuy_Vavani, new Vector2(305, 660));
-                    npcTempSpect.xRenderComponent.SwitchAnimation((ushort)101);
-                    npcTempSpect.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTempSpect.xRenderComponent.SwitchAnimation(101);
+                    npcTempSpect.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Autumn_FrozenGuy_Vavani] = npcTempSpect;
                     ((SphereCollider)npcTempSpect.colInteractCollider).fRadius = 15;
                     npcTempSpect.colInteractCollider.xLocalTransform.v2Pos = new Vector2(-6, 0);
@@ -1148,23 +1148,23 @@ namespace SoG
                     npcTempSpect.xRenderComponent.fVirtualHeight = 4f;
 
                     npcTempSpect = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Winter_Spectator, new Vector2(249, 726));
-                    npcTempSpect.xRenderComponent.SwitchAnimation((ushort)1);
-                    npcTempSpect.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTempSpect.xRenderComponent.SwitchAnimation(1);
+                    npcTempSpect.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = npcTempSpect;
 
                     npcTempSpect = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Summer_Spectator, new Vector2(282, 919));
-                    npcTempSpect.xRenderComponent.SwitchAnimation((ushort)2);
-                    npcTempSpect.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTempSpect.xRenderComponent.SwitchAnimation(2);
+                    npcTempSpect.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = npcTempSpect;
 
                     npcTempSpect = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Spring_Spectator, new Vector2(440, 720));
-                    npcTempSpect.xRenderComponent.SwitchAnimation((ushort)2);
-                    npcTempSpect.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTempSpect.xRenderComponent.SwitchAnimation(2);
+                    npcTempSpect.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign03] = npcTempSpect;
 
                     npcTempSpect = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Autumn_Spectator, new Vector2(637, 909));
-                    npcTempSpect.xRenderComponent.SwitchAnimation((ushort)3);
-                    npcTempSpect.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTempSpect.xRenderComponent.SwitchAnimation(3);
+                    npcTempSpect.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign04] = npcTempSpect;
 
                     #endregion
@@ -1173,45 +1173,45 @@ namespace SoG
                 else if (!bDanceFightPending)
                 {
                     NPC npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Autumn_FrozenGuy_Vavani, new Vector2(340, 680));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)101);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(101);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Fae_Autumn_FrozenGuy_Vavani] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Winter_Spectator, new Vector2(249, 726));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)1);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(1);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Summer_Spectator, new Vector2(282, 919));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)2);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(2);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Spring_Spectator, new Vector2(440, 720));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)2);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(2);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign03] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Autumn_Spectator, new Vector2(637, 909));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)3);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(3);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign04] = npcTemp;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Dadida, new Vector2(483, 972));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)2);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(2);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign05] = npcTemp;
                     npcTemp.bLookAtPlayerAtInteraction = true;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Nanana, new Vector2(389, 899));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)3);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(3);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign06] = npcTemp;
                     npcTemp.bLookAtPlayerAtInteraction = true;
 
                     npcTemp = this._EntityMaster_AddNPC(NPCCodex.NPCTypes.Fae_Winato, new Vector2(162, 989));
-                    npcTemp.xRenderComponent.SwitchAnimation((ushort)2);
-                    npcTemp.xRenderComponent.fPassedTicks = (float)CAS.RandomInVisual.Next(100);
+                    npcTemp.xRenderComponent.SwitchAnimation(2);
+                    npcTemp.xRenderComponent.fPassedTicks = CAS.RandomInVisual.Next(100);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign07] = npcTemp;
                 }
 
@@ -1239,9 +1239,9 @@ namespace SoG
                     Vector2 v2OrbPos = new Vector2(365, 883);
 
                     this._EntityMaster_AddWatcher(new Watchers.FlashbackOrbEffect(
-                        (SortedAnimated)this._EffectMaster_AddEffect(new SortedAnimated(v2OrbPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Sphere)),
-                        (SortedAnimated)this._EffectMaster_AddEffect(new SortedAnimated(v2OrbPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Blob)),
-                        (SortedAnimated)this._EffectMaster_AddEffect(new SortedAnimated(v2OrbPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Highlight)),
+                        this._EffectMaster_AddEffect(new SortedAnimated(v2OrbPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Sphere)),
+                        this._EffectMaster_AddEffect(new SortedAnimated(v2OrbPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Blob)),
+                        this._EffectMaster_AddEffect(new SortedAnimated(v2OrbPos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_FlashbackOrb_Highlight)),
                         new StaticRenderComponent(
                             this.Content.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Bkg/Zone016_TimeTemple/Flashbacks/Sphere/Shadow"),
                             new TransformComponent(v2OrbPos)), 0f), true
@@ -1309,7 +1309,7 @@ namespace SoG
             {
                 this._EntityMaster_AddBagman(new Bagmen.ToyFactoryEntranceBagman(), 0);
 
-                SortedAnimated sanButton = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(382, 156), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_EntranceButton)) as SortedAnimated;
+                SortedAnimated sanButton = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(382, 156), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_EntranceButton));
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign08] = sanButton;
 
                 // This return leaves the whole method early, so nothing placed below it in this
@@ -1329,13 +1329,13 @@ namespace SoG
                     xGameSessionData.henActiveFlags.Add(FlagCodex.FlagID._726EventNotFinished);
 
                     NPC npcMan = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Main_Polarn, new Vector2(304, 322));
-                    npcMan.xRenderComponent.SwitchAnimation((ushort)1);
+                    npcMan.xRenderComponent.SwitchAnimation(1);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Polarn] = npcMan;
 
                     Enemy eneFrostling;
 
                     eneFrostling = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingRogue, new Vector2(328, 224), 1, 0, false, Enemy.SpawnEffectType.None);
-                    eneFrostling.xRenderComponent.SwitchAnimation((ushort)3);
+                    eneFrostling.xRenderComponent.SwitchAnimation(3);
                     eneFrostling.xBehaviour = new Behaviours.StaticBehaviour();
                     eneFrostling.bDropsAnyLoot = false;
                     eneFrostling.xBaseStats.iKnockbackResistance = 10;
@@ -1345,7 +1345,7 @@ namespace SoG
                     eneFrostling.rcRegularHPRenderComponent.Unregister();
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = eneFrostling;
                     eneFrostling = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingScoundrel, new Vector2(378, 220), 1, 0, false, Enemy.SpawnEffectType.None);
-                    eneFrostling.xRenderComponent.SwitchAnimation((ushort)3);
+                    eneFrostling.xRenderComponent.SwitchAnimation(3);
                     eneFrostling.xBehaviour = new Behaviours.StaticBehaviour();
                     eneFrostling.bDropsAnyLoot = false;
                     eneFrostling.xBaseStats.iKnockbackResistance = 10;
@@ -1353,7 +1353,7 @@ namespace SoG
                     eneFrostling.rcRegularHPRenderComponent.Unregister();
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign02] = eneFrostling;
                     eneFrostling = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingRogue, new Vector2(405, 232), 1, 0, false, Enemy.SpawnEffectType.None);
-                    eneFrostling.xRenderComponent.SwitchAnimation((ushort)3);
+                    eneFrostling.xRenderComponent.SwitchAnimation(3);
                     eneFrostling.xBehaviour = new Behaviours.StaticBehaviour();
                     eneFrostling.bDropsAnyLoot = false;
                     eneFrostling.xBaseStats.iKnockbackResistance = 10;
@@ -1361,31 +1361,31 @@ namespace SoG
                     eneFrostling.rcRegularHPRenderComponent.Unregister();
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign03] = eneFrostling;
                     eneFrostling = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingRogue, new Vector2(303, 163), 1, 0, false, Enemy.SpawnEffectType.None);
-                    eneFrostling.xRenderComponent.SwitchAnimation((ushort)2);
+                    eneFrostling.xRenderComponent.SwitchAnimation(2);
                     eneFrostling.xBehaviour = new Behaviours.StaticBehaviour();
                     eneFrostling.bDropsAnyLoot = false;
                     eneFrostling.rcRegularHPRenderComponent.Unregister();
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign04] = eneFrostling;
                     eneFrostling = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingScoundrel, new Vector2(334, 163), 1, 0, false, Enemy.SpawnEffectType.None);
-                    eneFrostling.xRenderComponent.SwitchAnimation((ushort)18);
+                    eneFrostling.xRenderComponent.SwitchAnimation(18);
                     eneFrostling.xBehaviour = new Behaviours.StaticBehaviour();
                     eneFrostling.bDropsAnyLoot = false;
                     eneFrostling.rcRegularHPRenderComponent.Unregister();
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign05] = eneFrostling;
                     eneFrostling = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingScoundrel, new Vector2(320, 173), 1, 0, false, Enemy.SpawnEffectType.None);
-                    eneFrostling.xRenderComponent.SwitchAnimation((ushort)22);
+                    eneFrostling.xRenderComponent.SwitchAnimation(22);
                     eneFrostling.xBehaviour = new Behaviours.StaticBehaviour();
                     eneFrostling.bDropsAnyLoot = false;
                     eneFrostling.rcRegularHPRenderComponent.Unregister();
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign06] = eneFrostling;
 
-                    SortedAnimated sanFakeJar = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(403, 171), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_FakeJar)) as SortedAnimated;
+                    SortedAnimated sanFakeJar = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(403, 171), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_FakeJar));
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign07] = sanFakeJar;
                 }
                 else
                 {
                     NPC npcMan = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Main_Polarn, new Vector2(402, 171));
-                    npcMan.xRenderComponent.SwitchAnimation((ushort)2);
+                    npcMan.xRenderComponent.SwitchAnimation(2);
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.Main_Polarn] = npcMan;
                 }
             }
@@ -1510,7 +1510,7 @@ namespace SoG
                 _LoadObject_LoadArbitraryStatic("Bkg/Zone013_Winterland/Toy Factory/Machine Room Window/Floor", new Vector2(384, 56), Vector2.Zero, -100);
                 StaticEnvironment skNoclipAbove = _LoadObject_LoadArbitraryStatic("Bkg/Zone013_Winterland/Toy Factory/Machine Room Window/WindowSolid", new Vector2(377, 100), new Vector2(0, 52), 20);
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign06] = skNoclipAbove;
-                SortedAnimated spMachoZoomWindow = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(377, 100), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow));
+                SortedAnimated spMachoZoomWindow = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(377, 100), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow));
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = spMachoZoomWindow;
                 spMachoZoomWindow.xRenderComponent.fVirtualHeight = 19f;
 
@@ -1524,13 +1524,13 @@ namespace SoG
                 {
                     xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._MainStory_Winterland_ToyMachineFightBegin);
 
-                    SortedAnimated sanLeversZoomWindow = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(395, 92), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow_FrostlingLevers));
+                    SortedAnimated sanLeversZoomWindow = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(395, 92), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow_FrostlingLevers));
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign03] = sanLeversZoomWindow;
                     // Objects placed at (5000, 5000) are kept out of view until the cutscene moves
                     // them in.
-                    SortedAnimated sanKnightZoomWindow = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 5000), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow_FightCloud));
+                    SortedAnimated sanKnightZoomWindow = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 5000), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow_FightCloud));
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign04] = sanKnightZoomWindow;
-                    SortedAnimated sanFlyZoomWindow = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(431, 90), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow_FrostlingFly));
+                    SortedAnimated sanFlyZoomWindow = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(431, 90), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow_FrostlingFly));
                     xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign05] = sanFlyZoomWindow;
                     sanFlyZoomWindow.xRenderComponent.fVirtualHeight = 8;
 
@@ -1542,15 +1542,15 @@ namespace SoG
                     // so the fight starts at full health.
                     bagToyBossMan.iTrainDamage = CAS.NumberOfPlayers * 2000;
                     eneBoss.xBaseStats.iBaseMaxHP = eneBoss.xBaseStats.iHP = CAS.NumberOfPlayers * (30000 + (CAS.DifficultySetting > 0 ? 10000 : 0));
-                    eneBoss.xRenderComponent.SwitchAnimation((ushort)6);
+                    eneBoss.xRenderComponent.SwitchAnimation(6);
 
                     if (!bStaticOnly)
                     {
                         Enemy eneTemp;
                         eneTemp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingRogue, new Vector2(236, 210), 1, 0, false, Enemy.SpawnEffectType.None);
-                        eneTemp.xRenderComponent.SwitchAnimation((ushort)2);
+                        eneTemp.xRenderComponent.SwitchAnimation(2);
                         eneTemp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.FrostlingRogue, new Vector2(393, 213), 1, 0, false, Enemy.SpawnEffectType.None);
-                        eneTemp.xRenderComponent.SwitchAnimation((ushort)2);
+                        eneTemp.xRenderComponent.SwitchAnimation(2);
                     }
 
                     NPC npcTemp = _EntityMaster_AddNPC(NPCCodex.NPCTypes.Main_Polarn, new Vector2(5000, 5000));
@@ -1564,8 +1564,8 @@ namespace SoG
                     // A defeated boss loses its combat colliders, keeps 0 HP and shows animation
                     // 4. The window also switches to animation 1.
                     eneBoss.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
-                    spMachoZoomWindow.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
-                    eneBoss.xRenderComponent.SwitchAnimation((ushort)4);
+                    spMachoZoomWindow.xRenderComponent.AsAnimated().SwitchAnimation(1);
+                    eneBoss.xRenderComponent.SwitchAnimation(4);
                     eneBoss.bDefeated = true;
                     eneBoss.xBaseStats.iHP = 0;
                 }

@@ -397,7 +397,7 @@ namespace SoG
 
                 SortedAnimated.SortedAnimatedEffects enType2 = (SortedAnimated.SortedAnimatedEffects)Enum.Parse(typeof(SortedAnimated.SortedAnimatedEffects), sLol);
 
-                SortedAnimated o = this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enType2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated o = this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enType2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 IEntity xEntity = this.xLevelMaster.denxNamedEntities[enType];
                 o.xRenderComponent.xTransform = xEntity.xTransform;
                 // The effect follows the entity's transform and is drawn 30 units above its
@@ -425,7 +425,7 @@ namespace SoG
 
                 SortedAnimated.SortedAnimatedEffects enType2 = (SortedAnimated.SortedAnimatedEffects)Enum.Parse(typeof(SortedAnimated.SortedAnimatedEffects), s2);
 
-                SortedAnimated o = this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enType2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated o = this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enType2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 IEntity xEntity = this.xLevelMaster.denxNamedEntities[enType];
                 o.xRenderComponent.xTransform = xEntity.xTransform;
                 o.xRenderComponent.v2OffsetRenderPos = new Vector2(f, f2);
@@ -500,9 +500,9 @@ namespace SoG
             }
             else if (sCommandToCall == "ExitItemGet")
             {
-                if (this.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == (ushort)81)
+                if (this.xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation == 81)
                 {
-                    this.xLocalPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)82, Animation.CancelOptions.IgnoreIfPlaying);
+                    this.xLocalPlayer.xEntity.xRenderComponent.SwitchAnimation(82, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
             else if (sCommandToCall == "StartNewDialogue")

@@ -52,7 +52,7 @@ namespace SoG
 							// The template is fetched by enCurrentRegion rather than the floor's
 							// enRegion that the switch reads.
 							SortedAnimated.SortedAnimatedEffects xTemplate = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * i), (float)(xRoomSize.iTop - 10 + this.randomInVisual.Next(10))), xTemplate, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iMidX - 45 + 15 * i, xRoomSize.iTop - 10 + this.randomInVisual.Next(10)), xTemplate, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
@@ -60,7 +60,7 @@ namespace SoG
 						for (int j = 0; j < 6; j++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate2 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * j), (float)(xRoomSize.iBottom + 17 + this.randomInVisual.Next(10))), xTemplate2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iMidX - 45 + 15 * j, xRoomSize.iBottom + 17 + this.randomInVisual.Next(10)), xTemplate2, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -70,7 +70,7 @@ namespace SoG
 						for (int k = 0; k < 5; k++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate3 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iRight + 5 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * k)), xTemplate3, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iRight + 5 + this.randomInVisual.Next(10), xRoomSize.iMidY - 20 + 10 * k), xTemplate3, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -80,7 +80,7 @@ namespace SoG
 							SortedAnimated.SortedAnimatedEffects xTemplate4 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
 							// The west row starts at iLeft-15, so with jitter x falls between
 							// iLeft-15 and iLeft-6. The east row starts at iRight+5.
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * l)), xTemplate4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10), xRoomSize.iMidY - 20 + 10 * l), xTemplate4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					// Set after the blockades are built, so the player cannot leave through an
@@ -99,7 +99,7 @@ namespace SoG
 						for (int m = 0; m < 6; m++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate5 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * m), (float)(xRoomSize.iTop - 10 + this.randomInVisual.Next(10))), xTemplate5, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iMidX - 45 + 15 * m, xRoomSize.iTop - 10 + this.randomInVisual.Next(10)), xTemplate5, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
@@ -107,7 +107,7 @@ namespace SoG
 						for (int n = 0; n < 6; n++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate6 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * n), (float)(xRoomSize.iBottom + 17 + this.randomInVisual.Next(10))), xTemplate6, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iMidX - 45 + 15 * n, xRoomSize.iBottom + 17 + this.randomInVisual.Next(10)), xTemplate6, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -115,7 +115,7 @@ namespace SoG
 						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate7 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iRight + 5 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate7, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iRight + 5 + this.randomInVisual.Next(10), xRoomSize.iMidY - 20 + 10 * iBlockade), xTemplate7, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -123,7 +123,7 @@ namespace SoG
 						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate8 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate8, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10), xRoomSize.iMidY - 20 + 10 * iBlockade), xTemplate8, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
@@ -139,7 +139,7 @@ namespace SoG
 						for (int iBlockade = 0; iBlockade < 6; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate9 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * iBlockade), (float)(xRoomSize.iTop - 10 + this.randomInVisual.Next(10))), xTemplate9, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iMidX - 45 + 15 * iBlockade, xRoomSize.iTop - 10 + this.randomInVisual.Next(10)), xTemplate9, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
@@ -150,7 +150,7 @@ namespace SoG
 							// Winterland places the south row 7 pixels below the bottom edge
 							// rather than 17, so its south effects sit 10 pixels higher than in
 							// the other two regions.
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iMidX - 45 + 15 * iBlockade), (float)(xRoomSize.iBottom + 7 + this.randomInVisual.Next(10))), xTemplate10, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iMidX - 45 + 15 * iBlockade, xRoomSize.iBottom + 7 + this.randomInVisual.Next(10)), xTemplate10, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -158,7 +158,7 @@ namespace SoG
 						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate11 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iRight + 5 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate11, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iRight + 5 + this.randomInVisual.Next(10), xRoomSize.iMidY - 20 + 10 * iBlockade), xTemplate11, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					if (this.xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -166,7 +166,7 @@ namespace SoG
 						for (int iBlockade = 0; iBlockade < 5; iBlockade++)
 						{
 							SortedAnimated.SortedAnimatedEffects xTemplate12 = RogueLikeMode.GetBlockadeEffect(this.xGameSessionData.xRogueLikeSession.enCurrentRegion);
-							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2((float)(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10)), (float)(xRoomSize.iMidY - 20 + 10 * iBlockade)), xTemplate12, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+							xBag.AddBlockadeEffect(this._EffectMaster_AddEffect(new SortedAnimated(new Vector2(xRoomSize.iLeft - 15 + this.randomInVisual.Next(10), xRoomSize.iMidY - 20 + 10 * iBlockade), xTemplate12, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 						}
 					}
 					this.xLevelMaster.xZoningHelper.bDisallowZoning = true;

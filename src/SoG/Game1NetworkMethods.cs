@@ -203,7 +203,7 @@ namespace SoG
                         // started while 216–239 is playing. When the switch is skipped, the
                         // trailing tick count is not read. Nothing follows it in this message, so
                         // alignment holds.
-                        if (!Utility.IsWithinRange((int)pvAffected.xEntity.xRenderComponent.iActiveAnimation, 216, 239) && !Utility.IsWithinRange((int)iAnimation, 2012, 2039) && !Utility.IsWithinRange((int)iAnimation, 216, 239))
+                        if (!Utility.IsWithinRange(pvAffected.xEntity.xRenderComponent.iActiveAnimation, 216, 239) && !Utility.IsWithinRange(iAnimation, 2012, 2039) && !Utility.IsWithinRange(iAnimation, 216, 239))
                         {
                             pvAffected.xEntity.xRenderComponent.SwitchAnimation(iAnimation, Animation.CancelOptions.UseAnimationDefault);
                             pvAffected.xEntity.xRenderComponent.fPassedTicks = msg.ReadUInt16();
@@ -273,7 +273,7 @@ namespace SoG
                     xLevelMaster.denxNamedEntities[type] = pv.xEntity;
                     // Weapon slots are cleared before equipping. The weapon arrives later through
                     // separate equip or update messages.
-                    pv.xEquipment.xWeapon = pv.xEquipment.xBufferWeapon = (WeaponInfo)null;
+                    pv.xEquipment.xWeapon = pv.xEquipment.xBufferWeapon = null;
                     _Item_Equipped((ItemCodex.ItemTypes)msg.ReadInt32(), Equipment.EquipSlot.ChestGear, pv, false);
                     _Item_Equipped((ItemCodex.ItemTypes)msg.ReadInt32(), Equipment.EquipSlot.Soulstones, pv, false);
                     pv.xEquipment.xHatStyle = HatCodex.GetHatInfo((ItemCodex.ItemTypes)msg.ReadInt32());
@@ -282,7 +282,7 @@ namespace SoG
                     // A double-slot hat style also covers the face, so the face style is skipped.
                     // The value is still read to keep the stream aligned.
                     if (pv.xEquipment.xHatStyle == null || !pv.xEquipment.xHatStyle.bDoubleSlot)
-                        pv.xEquipment.xFacegearStyle = FacegearCodex.GetHatInfo((ItemCodex.ItemTypes)tempFacegear);
+                        pv.xEquipment.xFacegearStyle = FacegearCodex.GetHatInfo(tempFacegear);
 
                     ItemCodex.ItemTypes tempRing1 = (ItemCodex.ItemTypes)msg.ReadInt32();
                     ItemCodex.ItemTypes tempRing2 = (ItemCodex.ItemTypes)msg.ReadInt32();
@@ -420,7 +420,7 @@ namespace SoG
                     // parses it once the player load is ready. False tells the caller the message
                     // is taken over.
                     xGlobalData.xMainMenuData.msg4 = msg;
-                    xGlobalData.xMainMenuData.pWaitForPlayerLoad = (GlobalData.MainMenu.Bananen)__Menu_PWMultiplayerClientJoin;
+                    xGlobalData.xMainMenuData.pWaitForPlayerLoad = __Menu_PWMultiplayerClientJoin;
                     return false;
                 }
                 else if(b == 7)
@@ -1085,7 +1085,7 @@ namespace SoG
                                     // Once every part of the initial sync is done, the client
                                     // tells the host with message 5. This happens once, after the
                                     // last part arrives.
-                                    byte byTrans = (byte)5;
+                                    byte byTrans = 5;
                                     OutMessage om = this._Network_CreateMessage();
                                     om.Write(byTrans);
                                     this._Network_SendMessage(om);
@@ -1103,7 +1103,7 @@ namespace SoG
                     xNetworkInfo.xClientHelper.P26Synched = true;
                     if (xNetworkInfo.xClientHelper.AllSynched())
                     {
-                        byte byTrans = (byte)5;
+                        byte byTrans = 5;
                         OutMessage om = this._Network_CreateMessage();
                         om.Write(byTrans);
                         this._Network_SendMessage(om);
@@ -1336,10 +1336,10 @@ namespace SoG
                         return true;
                     }
                     PlayerView pv = dixPlayers[iViewID];
-                    SortedAnimated shine = (SortedAnimated)this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupShine,
+                    SortedAnimated shine = this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupShine,
                                                                                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     shine.xRenderComponent.xTransform = pv.xEntity.xTransform;
-                    shine = (SortedAnimated)this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupText,
+                    shine = this._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupText,
                                                                                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     shine.xRenderComponent.xTransform = pv.xEntity.xTransform;
                     shine.xRenderComponent.v2OffsetRenderPos = new Vector2(0, -22);
@@ -1465,7 +1465,7 @@ namespace SoG
                     xLocalPlayer.xEntity.bShieldUp = false;
                     xLocalPlayer.xEntity.bIsPushing = false;
                     // Animation 72 is applied only if the local player is already in 70–72.
-                    if(hm == 72 && !Utility.IsWithinRange((int)xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 70, 72))
+                    if(hm == 72 && !Utility.IsWithinRange(xLocalPlayer.xEntity.xRenderComponent.iActiveAnimation, 70, 72))
                     {
                         return true;
                     }
@@ -1936,8 +1936,8 @@ namespace SoG
                             msg.ReadByte();
                             continue;
                         }
-                        ushort itemHMID = (ushort)msg.ReadByte();
-                        ushort itemHMID2 = (ushort)msg.ReadByte();
+                        ushort itemHMID = msg.ReadByte();
+                        ushort itemHMID2 = msg.ReadByte();
                         // Nudges are sent as bytes offset by 120 in units of 1/30. A byte of 150
                         // moves the item +1, and 90 moves it -1.
                         float itemHM = (float)(itemHMID - 120) / 30;
@@ -2373,9 +2373,9 @@ namespace SoG
                 {
                     SortedAnimated.SortedAnimatedEffects entAnimation = (SortedAnimated.SortedAnimatedEffects)msg.ReadInt16();
                     float ftVirtualHeight = msg.ReadInt16();
-                    Vector2 v2_0 = new Vector2((float)msg.ReadUInt16(), (float)msg.ReadUInt16());
+                    Vector2 v2_0 = new Vector2(msg.ReadUInt16(), msg.ReadUInt16());
                     UInt16 ushAnimationFrame = msg.ReadUInt16();
-                    SortedAnimated s0 = (SortedAnimated)this._EffectMaster_AddEffect(new SortedAnimated(v2_0, entAnimation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated s0 = this._EffectMaster_AddEffect(new SortedAnimated(v2_0, entAnimation, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     s0.xRenderComponent.fVirtualHeight = ftVirtualHeight;
                     s0.xRenderComponent.AsAnimated().SwitchAnimation(ushAnimationFrame);
                 }
@@ -2533,9 +2533,9 @@ namespace SoG
                     if (dixEnemyList.ContainsKey(iFrom))
                     {
                         Enemy ev = dixEnemyList[iFrom];
-                        int tarFrame = ((int)duration);
+                        int tarFrame = duration;
                         SortedAnimated sh = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingMarkedDebuff,
-                            RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                            RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
                         sh.xRenderComponent.xTransform = ev.xTransform;
                         sh.xRenderComponent.v2OffsetRenderPos.Y = -(ev.xEnemyDescription.v2ApproximateSize.Y/2f + ev.xEnemyDescription.v2ApproximateOffsetToMid.Y);
                         sh.xRenderComponent.v2OffsetRenderPos.Y -= 10;
@@ -2557,11 +2557,11 @@ namespace SoG
                         if (i % 2 == 0)
                             sae = SortedAnimated.SortedAnimatedEffects._HitEffect_SmashStarParticleB;
                         SortedAnimated sa = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Local, sae, 
-                            v2Rand * 2f)) as SortedAnimated;
+                            v2Rand * 2f));
                     }
                     if (countR == 4)
                     {
-                        SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Local, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitTrailL4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Local, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitTrailL4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         float degRot = msg.ReadSingle();
                         byte byPNr = msg.ReadByte();
                         PlayerView pv = _Player_GetPlayerViewByNumber(byPNr, true);
@@ -2972,8 +2972,8 @@ namespace SoG
                 }
                 else if(b == 131)
                 {
-                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] = (float)msg.ReadInt32();
-                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"] = (float)msg.ReadByte();
+                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] = msg.ReadInt32();
+                    CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaScaling"] = msg.ReadByte();
                 }
                 else if(b == 132)
                 {
@@ -3086,7 +3086,7 @@ namespace SoG
                             break;
                         case 18:
                             byte byWS = msg.ReadByte();
-                            xGameSessionData.dsfArbitraryPersistentValues["fanSign"] = (float)byWS;
+                            xGameSessionData.dsfArbitraryPersistentValues["fanSign"] = byWS;
                             xGameSessionData.hsActiveStringFlags.Add("FannyMakingSign");
                             break;
                         case 19:
@@ -3108,7 +3108,7 @@ namespace SoG
                                 playerMysteryCubed.xEntity.iBuffNoticeMos += 40;
                                 int iFadeFrame = 45;
                                 float mosmodMod = 0f;
-                                NoticeImage not = _EffectMaster_AddEffect(new NoticeImage(playerMysteryCubed.xEntity.xTransform.v2Pos, textureNotice, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                                NoticeImage not = _EffectMaster_AddEffect(new NoticeImage(playerMysteryCubed.xEntity.xTransform.v2Pos, textureNotice, NoticeImage.ItemNoticeType.TreasureChest));
                                 not.xRenderComponent.xTransform = playerMysteryCubed.xEntity.xTransform;
                                 not.xRenderComponent.v2OffsetRenderPos.Y = -23 + mosmodMod;
                                 not.xRenderComponent.v2OffsetRenderPos.X = 0;

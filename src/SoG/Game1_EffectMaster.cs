@@ -81,7 +81,7 @@ namespace SoG
             if (xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Server)
                 return;
 
-            OutMessage om = _Network_CreateMessage((byte)101);
+            OutMessage om = _Network_CreateMessage(101);
             om.Write((short)xEffect.enEffectType);
             om.Write((short)xEffect.xRenderComponent.fVirtualHeight);
             om.Write((ushort)xEffect.xTransform.v2Pos.X);

@@ -313,7 +313,7 @@ namespace SoG
 
                     xView.xEntity.xInput.bMoveDown = false;
 
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (xPhasingField.byDirectionOverride == (byte)Entity.Direction.Left)
                 {
@@ -322,7 +322,7 @@ namespace SoG
 
                     xView.xEntity.xInput.bMoveLeft = false;
 
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (xPhasingField.byDirectionOverride == (byte)Entity.Direction.Up)
                 {
@@ -331,7 +331,7 @@ namespace SoG
 
                     xView.xEntity.xInput.bMoveUp = false;
 
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
                 else if (xPhasingField.byDirectionOverride == (byte)Entity.Direction.Right)
                 {
@@ -340,7 +340,7 @@ namespace SoG
 
                     xView.xEntity.xInput.bMoveRight = false;
 
-                    xView.xEntity.xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xView.xEntity.xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
         }

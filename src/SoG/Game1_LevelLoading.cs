@@ -510,7 +510,7 @@ namespace SoG
                     // Next(4) gives 0 to 3 and picks one of four pumpkin spots. The two raised
                     // spots get a higher virtual height so the pumpkin draws on the stand.
                     int iIndirectCandyOptions = xRandomArcadiaContent.Next(4);
-                    SortedAnimated xCandy = (SortedAnimated)_EffectMaster_AddEffect(
+                    SortedAnimated xCandy = _EffectMaster_AddEffect(
                     new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_CandyFamiliarPumpkin,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     Vector2 v2CandyPos;
@@ -889,7 +889,7 @@ namespace SoG
 
 
                         // The bagman keeps this clock so it can drive it later.
-                        xArcadiaBagman.xClockTowerClock = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(1180, 190), SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_ClockTowerClock,
+                        xArcadiaBagman.xClockTowerClock = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(1180, 190), SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_ClockTowerClock,
                             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xArcadiaBagman.xClockTowerClock.xRenderComponent.fVirtualHeight = 100;
 
@@ -946,7 +946,7 @@ namespace SoG
                         List<Vector2> lv2Tiki = new List<Vector2>() { new Vector2(1359, 353), new Vector2(1359, 378) };
                         for (int i = 0; i < lv2Tiki.Count; i++)
                         {
-                            SortedAnimated xTiki = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(
+                            SortedAnimated xTiki = _EffectMaster_AddEffect(new SortedAnimated(
                                 lv2Tiki[i],
                                 SortedAnimated.SortedAnimatedEffects._Unique_Festival_Torch,
                                 RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
@@ -962,7 +962,7 @@ namespace SoG
                         lv2Tiki = new List<Vector2>() { new Vector2(1417, 378), new Vector2(1417, 353) };
                         for (int i = 0; i < lv2Tiki.Count; i++)
                         {
-                            SortedAnimated xTiki = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(
+                            SortedAnimated xTiki = _EffectMaster_AddEffect(new SortedAnimated(
                                 lv2Tiki[i],
                                 SortedAnimated.SortedAnimatedEffects._Unique_Festival_Torch,
                                 RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
@@ -1149,7 +1149,7 @@ namespace SoG
                                 new Vector2(78, 205),
                                 0);
 
-                        xArcadiaBagman.xFarmGate = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(656, 630), SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_FarmGate,
+                        xArcadiaBagman.xFarmGate = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(656, 630), SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_FarmGate,
                             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xArcadiaBagman.xFarmGate.xRenderComponent.fVirtualHeight = 2;
 
@@ -2062,7 +2062,7 @@ namespace SoG
                 _EntityMaster_AddWatcher(new Watchers.GatherFriendsPopupWatcher(new Vector2(320, 198) + v2FurnitureMult, new SphereCollider(300, new Vector2(320, 198) + v2FurnitureMult, 0, new EntityShell()),
                     new SphereCollider(50, new Vector2(320, 198) + v2FurnitureMult, 0, new EntityShell())), true);
 
-                xArcadiaBagman.xClockTowerView = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(297, 63) + v2FurnitureMult, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_ClockTowerTimeChange,
+                xArcadiaBagman.xClockTowerView = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(297, 63) + v2FurnitureMult, SortedAnimated.SortedAnimatedEffects._Unique_ArcadeMode_ClockTowerTimeChange,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
 
@@ -2232,7 +2232,7 @@ namespace SoG
                         new Vector2(363, 515) + v2FurnitureMult };
                 for (int i = 0; i < lv2FenceTorches.Count; i++)
                 {
-                    SortedAnimated xTorch = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(
+                    SortedAnimated xTorch = _EffectMaster_AddEffect(new SortedAnimated(
                         lv2FenceTorches[i],
                         SortedAnimated.SortedAnimatedEffects._Unique_Festival_Torch,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));

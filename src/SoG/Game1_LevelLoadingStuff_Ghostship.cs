@@ -17,7 +17,7 @@ namespace SoG
         {
             // The bagman is created first because every object below adds itself to its lists. The
             // byte 5 is passed through as given to _EntityMaster_AddBagman.
-            Bagmen.Ghostship_FX_RunThroughHouseControlBagman xCoolSpookingtonPlayerHomeBagman = (Bagmen.Ghostship_FX_RunThroughHouseControlBagman)_EntityMaster_AddBagman(new Bagmen.Ghostship_FX_RunThroughHouseControlBagman(), (byte)5);
+            Bagmen.Ghostship_FX_RunThroughHouseControlBagman xCoolSpookingtonPlayerHomeBagman = (Bagmen.Ghostship_FX_RunThroughHouseControlBagman)_EntityMaster_AddBagman(new Bagmen.Ghostship_FX_RunThroughHouseControlBagman(), 5);
 
 
             // xNolo is reused for every static object. Each one is handed on to a list or to the

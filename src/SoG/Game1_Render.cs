@@ -240,7 +240,7 @@ namespace SoG
                 else if (this.xInput_Game.enControlMode == LocalInputHelper.ControlMode.Gamepad360)
                 {
                     Texture2D textureFromGamepadButton = Utility.GetTextureFromGamepadButton(this.xInGameMenu.axEntriesBot[k].xButton.Button);
-                    float fButtonWidth = (float) textureFromGamepadButton.Width;
+                    float fButtonWidth = textureFromGamepadButton.Width;
                     this.spriteBatch.Draw(textureFromGamepadButton, this_vector1 + new Vector2(0f, 2f), null, Color.White * fAlpha, 0f, Vector2.Zero, fScale, SpriteEffects.None, 0f);
                     font = FontManager.GetFont(FontManager.FontType.Bold8Spacing1);
                     if (this.xInGameMenu.axEntriesBot[k].bIsTranslated)

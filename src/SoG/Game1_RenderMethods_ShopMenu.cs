@@ -317,8 +317,8 @@ namespace SoG
                 // The cost is charged on the absolute difference from the player's current talent
                 // points, so moving in either direction costs the same. For example, 7 displayed
                 // against 4 owned costs 3 times the per-point price.
-                int iOrbDifference = (int)Math.Abs((int)xShopMenu.xTransmuteMenu.iDisplayTalentOrbs - (int)CAS.LocalPlayer.xViewStats.iTalentPoints);
-                iCost = iOrbDifference * ((int)SpellVariable.GetInt(SpellVariable.Handle.Misc_TransmuteCostPerPoint));
+                int iOrbDifference = Math.Abs(xShopMenu.xTransmuteMenu.iDisplayTalentOrbs - CAS.LocalPlayer.xViewStats.iTalentPoints);
+                iCost = iOrbDifference * SpellVariable.GetInt(SpellVariable.Handle.Misc_TransmuteCostPerPoint);
             }
 
             string sCost = iCost.ToString();

@@ -1121,7 +1121,7 @@ namespace SoG
                             int rand = RogueLikeMode.randLevelLoadStuff.Next(5);
                             if (rand < 3)
                             {
-                                _EffectMaster_AddEffect(new SortedAnimated(lvecSlate[jj], (SortedAnimated.SortedAnimatedEffects)((int)(rand + 3048)), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                _EffectMaster_AddEffect(new SortedAnimated(lvecSlate[jj], (SortedAnimated.SortedAnimatedEffects)(rand + 3048), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                             }
                         }
                     }
@@ -1264,7 +1264,7 @@ namespace SoG
                         int rand = RogueLikeMode.randLevelLoadStuff.Next(5);
                         if (rand < 3)
                         {
-                            _EffectMaster_AddEffect(new SortedAnimated(lvecSlate[jj], (SortedAnimated.SortedAnimatedEffects)((int)(rand + 3048)), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                            _EffectMaster_AddEffect(new SortedAnimated(lvecSlate[jj], (SortedAnimated.SortedAnimatedEffects)(rand + 3048), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         }
                     }
                 }

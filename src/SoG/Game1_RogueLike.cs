@@ -24,7 +24,7 @@ namespace SoG
             x.xBaseStats.iBaseATK = -100;
             x.bDropsAnyLoot = false;
             x.bExpAwarded = true;
-            (xEntityMaster.dbyxBagmen[(byte)0] as Bagmen.OpenGatesAtRoomClear).lxEnemies.Add(x);
+            (xEntityMaster.dbyxBagmen[0] as Bagmen.OpenGatesAtRoomClear).lxEnemies.Add(x);
             return x;
         }
 

@@ -270,7 +270,7 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 // The south, east and west sprites appear only when a neighbouring room exists on
                 // that side, but the colliders above are always added.
@@ -279,7 +279,7 @@ namespace SoG
                     for (int i = 0; i < 6; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom +17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom +17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -289,7 +289,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -297,7 +297,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 
@@ -314,7 +314,7 @@ namespace SoG
                 _consider2.lxLootTable.Add(new DropChance(100000, xGameSessionData.xRogueLikeSession.GetRandomNiceTreasure(), 1));
                 // The elite aura effect shares the Rabby's transform so it follows the Rabby. The
                 // watcher removes it together with the enemy.
-                SortedAnimated _consider3 = _EffectMaster_AddEffect(new SortedAnimated(_consider2.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated _consider3 = _EffectMaster_AddEffect(new SortedAnimated(_consider2.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BuffEffectEliteEnemy, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 _consider3.xRenderComponent.xTransform = _consider2.xRenderComponent.xTransform;
                 _EntityMaster_AddWatcher(new Watchers.EnemyAttachedEffectWatcher(_consider2, _consider3), true);
                 _consider2.iBonusMoney = 100;
@@ -420,14 +420,14 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                 {
                     for (int i = 0; i < 6; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -435,7 +435,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -443,14 +443,14 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
                 this.xLevelMaster.xZoningHelper.xCutsceneOnLoad = CutsceneLibrary.GetCutscene(CutsceneLibrary.CutsceneID._RogueLike_FightBegin);
 
-                Enemy eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2((float)iMidX, (float)(iMidY-30)), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
+                Enemy eVilala = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Vilya, new Vector2(iMidX, iMidY - 30), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 eVilala.xBehaviour.bActive = true;
                 eVilala.bDropsAnyLoot = true;
                 eVilala.xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
@@ -466,7 +466,7 @@ namespace SoG
 
 
                 // The red buff charge effect is locked to Vilya's transform so it moves with her.
-                SortedAnimated _consider2 = _EffectMaster_AddEffect(new SortedAnimated(eVilala.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated _consider2 = _EffectMaster_AddEffect(new SortedAnimated(eVilala.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 _consider2.xRenderComponent.xTransform = eVilala.xRenderComponent.xTransform;
 
                 // Health is set flat from the player count instead of scaled: 1650 + 600 per
@@ -516,13 +516,13 @@ namespace SoG
                 // The three death-scene effects are registered under fixed named-entity slots,
                 // where the slime boss scripts look them up. Add throws if a slot is already
                 // taken.
-                SortedAnimated _consider2 = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated _consider2 = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign02, _consider2);
 
-                _consider2 = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                _consider2 = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign03, _consider2);
 
-                _consider2 = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                _consider2 = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign04, _consider2);
 
                 // This gate bagman is added with 10 as its second argument; most rooms use 0.
@@ -547,14 +547,14 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                 {
                     for (int i = 0; i < 6; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -562,7 +562,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)),(iMidY-20 + 10*i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)),(iMidY-20 + 10*i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -570,7 +570,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 
@@ -639,14 +639,14 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                 {
                     for (int i = 0; i < 6; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -654,7 +654,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -662,7 +662,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 
@@ -674,7 +674,7 @@ namespace SoG
                 eWeed.lxLootTable.Add(new DropChance(20000, ItemCodex.ItemTypes._KeyItem_RoguelikeEssence, 1));
                 // Adds 30% plus 20% per player to the base maximum HP. With 2 players and a base
                 // of 1000 that is +700, for 1700. Current HP is then set to match.
-                eWeed.xBaseStats.iBaseMaxHP += (int)((float)eWeed.xBaseStats.iBaseMaxHP * (0.30f + 0.20f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                eWeed.xBaseStats.iBaseMaxHP += (int)(eWeed.xBaseStats.iBaseMaxHP * (0.30f + 0.20f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                 eWeed.xBaseStats.iHP = eWeed.xBaseStats.iBaseMaxHP;
 
                 eWeed.iBonusMoney = 500;
@@ -741,14 +741,14 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                 {
                     for (int i = 0; i < 6; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -756,7 +756,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -764,7 +764,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 
@@ -777,14 +777,14 @@ namespace SoG
                 // Player scaling comes first, then difficulty on top. For example, base 1000 with
                 // 2 players gives 1700, which Normal (setting 0) raises to 2176 and Cursed (1) to
                 // 1955. Higher settings add nothing here.
-                eWeed.xBaseStats.iBaseMaxHP += (int)((float)eWeed.xBaseStats.iBaseMaxHP * (0.3f + 0.2f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                eWeed.xBaseStats.iBaseMaxHP += (int)(eWeed.xBaseStats.iBaseMaxHP * (0.3f + 0.2f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                 if (CAS.DifficultySetting == 0)
                 {
-                    eWeed.xBaseStats.iBaseMaxHP = (int)((float)eWeed.xBaseStats.iBaseMaxHP * 1.28f); // Normal
+                    eWeed.xBaseStats.iBaseMaxHP = (int)(eWeed.xBaseStats.iBaseMaxHP * 1.28f); // Normal
                 }
                 else if (CAS.DifficultySetting == 1)
                 {
-                    eWeed.xBaseStats.iBaseMaxHP = (int)((float)eWeed.xBaseStats.iBaseMaxHP * 1.15f); // Cursed
+                    eWeed.xBaseStats.iBaseMaxHP = (int)(eWeed.xBaseStats.iBaseMaxHP * 1.15f); // Cursed
                 }
                 // HP is only filled after both multipliers, so the boss starts at full health.
                 eWeed.xBaseStats.iHP = eWeed.xBaseStats.iBaseMaxHP;
@@ -879,7 +879,7 @@ namespace SoG
 
                 // The glow trail effect is stored in GuestOrSign01 by indexer, so it replaces
                 // rather than throws. Its reverse counter is then forced to 130.
-                xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = (IEntity)_EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/glowtrailmap2"), new Vector2(155f, 86f), new Color(52, 254, 230), 0.16f, 1, 200));
+                xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = _EffectMaster_AddEffect(new _Effect_GlowTrailAfterglow(xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/glowtrailmap2"), new Vector2(155f, 86f), new Color(52, 254, 230), 0.16f, 1, 200));
                 ((this.xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] as _Effect_GlowTrailAfterglow).xRenderComponent as GlowTrailConPostRenderComponent).iReverseCounterOverride = 130;
 
                 this.xLevelMaster.xZoningHelper.bDisallowZoning = true;
@@ -950,8 +950,8 @@ namespace SoG
                 // The tree props and the boss are written into named slots by indexer.
                 // GuestOrSign01 ends up holding the Phaseman, where the phase-two bagman can find
                 // him.
-                xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign05] = (IEntity)_LoadObject_LoadArbitraryStatic("Sprites/Environment/Ancient Temple/Trees/01b", new Vector2(570f, 162f), new Vector2(48f, 92f), 0f);
-                xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign06] = (IEntity)_LoadObject_LoadArbitraryStatic("Sprites/Environment/Ancient Temple/Trees/03a", new Vector2(107f, 293f), new Vector2(44f, 78f), 0f);
+                xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign05] = _LoadObject_LoadArbitraryStatic("Sprites/Environment/Ancient Temple/Trees/01b", new Vector2(570f, 162f), new Vector2(48f, 92f), 0f);
+                xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign06] = _LoadObject_LoadArbitraryStatic("Sprites/Environment/Ancient Temple/Trees/03a", new Vector2(107f, 293f), new Vector2(44f, 78f), 0f);
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = eWeed;
 
                 Bagmen.RoguelikePhasemanBattleBagman xPhase2Bagman = new Bagmen.RoguelikePhasemanBattleBagman(eWeed);
@@ -1136,14 +1136,14 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                 {
                     for (int i = 0; i < 6; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -1151,7 +1151,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -1159,7 +1159,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 
@@ -1172,7 +1172,7 @@ namespace SoG
                 eGorp = _EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Marino, new Vector2(iMidX, iTop + 70), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // Scales from the current iMaxHP by 1.35 into the base, for example 1000 to 1350,
                 // then fills HP.
-                eGorp.xBaseStats.iBaseMaxHP = (int)((float)eGorp.xBaseStats.iMaxHP * 1.35f);
+                eGorp.xBaseStats.iBaseMaxHP = (int)(eGorp.xBaseStats.iMaxHP * 1.35f);
                 eGorp.xBaseStats.iHP = eGorp.xBaseStats.iMaxHP;
                 eGorp.xBehaviour.bActive = true;
                 eGorp.bDropsAnyLoot = true;
@@ -1226,14 +1226,14 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                 {
                     for (int i = 0; i < 6; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + 17 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -1241,7 +1241,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -1249,7 +1249,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 
@@ -1364,7 +1364,7 @@ namespace SoG
 
                 xCollisionMaster.RegisterStaticCollider(new BoxCollider(new Rectangle(278, 352, 82, 30)));
 
-                SortedAnimated _consider = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(377, 100), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated _consider = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(377, 100), SortedAnimated.SortedAnimatedEffects._Unique_ToyFactory_BossRoomWindow, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities[NPCCodex.NPCTypes.GuestOrSign01] = _consider;
                 _consider.xRenderComponent.fVirtualHeight = 19f;
 
@@ -1446,7 +1446,7 @@ namespace SoG
 
                 // Summer's HP scales by 1.4 + 0.3 per difficulty step, and Autumn copies the
                 // result. For example, a base of 1000 on difficulty 0 gives both 1400.
-                xSummer.xBaseStats.iBaseMaxHP = (int)((float)xSummer.xBaseStats.iBaseMaxHP * (1.40f + CAS.DifficultySetting * 0.3f));
+                xSummer.xBaseStats.iBaseMaxHP = (int)(xSummer.xBaseStats.iBaseMaxHP * (1.40f + CAS.DifficultySetting * 0.3f));
                 xSummer.xBaseStats.iBaseMaxHP = xSummer.xBaseStats.iHP = xSummer.xBaseStats.iBaseMaxHP;
 
                 xAutumn.xBaseStats.iBaseMaxHP = xAutumn.xBaseStats.iHP = xSummer.xBaseStats.iBaseMaxHP;
@@ -1462,7 +1462,7 @@ namespace SoG
                 // 1400 becomes 2590 for each fae.
                 if (CAS.NumberOfPlayers > 1)
                 {
-                    int _consider = (int)((float)xSummer.xBaseStats.iBaseMaxHP * (0.15f + 0.85f * (float)CAS.NumberOfPlayers));
+                    int _consider = (int)(xSummer.xBaseStats.iBaseMaxHP * (0.15f + 0.85f * CAS.NumberOfPlayers));
 
                     xSummer.xBaseStats.iBaseMaxHP = xSummer.xBaseStats.iHP = _consider;
                     xAutumn.xBaseStats.iBaseMaxHP = xAutumn.xBaseStats.iHP = _consider;
@@ -1517,7 +1517,7 @@ namespace SoG
                     // right by half of it, and the neighbouring bars are pushed 50 past that half.
                     int numWidth = (int)FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Reg7).MeasureString(CAS.GetLibraryText("Enemies", eSummerHydra.xEnemyDescription.sNameLibraryHandle)).X + compromiseFor; // Scrambled text will likely never be longer
 
-                    (((eSummerHydra as Boss).xHPRenderComponent as MiniBossHPRenderComponent)).v2OffsetRenderPos = new Vector2((float)(numWidth / 2), 0f);
+                    (((eSummerHydra as Boss).xHPRenderComponent as MiniBossHPRenderComponent)).v2OffsetRenderPos = new Vector2(numWidth / 2, 0f);
                     (((eSummerHydra as Boss).xHPRenderComponent as MiniBossHPRenderComponent)).iBarLength = 100;
 
                     leftPush = -(numWidth / 2) - 50;
@@ -1561,7 +1561,7 @@ namespace SoG
 
                     int numWidth = (int)FontManager.GetFontByCategory("SmallTitle", FontManager.FontType.Reg7).MeasureString(CAS.GetLibraryText("Enemies", eWinterHydra.xEnemyDescription.sNameLibraryHandle)).X + compromiseFor; // Scrambled text will likely never be longer
 
-                    (((eWinterHydra as Boss).xHPRenderComponent as MiniBossHPRenderComponent)).v2OffsetRenderPos = new Vector2((float)(rightPush + 50f + 30f + (float)numWidth), 0f);
+                    (((eWinterHydra as Boss).xHPRenderComponent as MiniBossHPRenderComponent)).v2OffsetRenderPos = new Vector2((float)(rightPush + 50f + 30f + numWidth), 0f);
                     (((eWinterHydra as Boss).xHPRenderComponent as MiniBossHPRenderComponent)).iBarLength = 100;
                 }
                 eWinterHydra.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
@@ -1569,11 +1569,11 @@ namespace SoG
 
                 // Each hydra's HP scales by 1.15 + 0.3 per difficulty step, for example 1000 to
                 // 1450 on difficulty 1. Each current HP is then set to match.
-                eSummerHydra.xBaseStats.iBaseMaxHP = (int)((float)eSummerHydra.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
+                eSummerHydra.xBaseStats.iBaseMaxHP = (int)(eSummerHydra.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
                 eSummerHydra.xBaseStats.iHP = eSummerHydra.xBaseStats.iBaseMaxHP;
-                eAutumnHydra.xBaseStats.iBaseMaxHP = (int)((float)eAutumnHydra.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
+                eAutumnHydra.xBaseStats.iBaseMaxHP = (int)(eAutumnHydra.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
                 eAutumnHydra.xBaseStats.iHP = eAutumnHydra.xBaseStats.iBaseMaxHP;
-                eWinterHydra.xBaseStats.iBaseMaxHP = (int)((float)eWinterHydra.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
+                eWinterHydra.xBaseStats.iBaseMaxHP = (int)(eWinterHydra.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
                 eWinterHydra.xBaseStats.iHP = eWinterHydra.xBaseStats.iBaseMaxHP;
 
 
@@ -1658,13 +1658,13 @@ namespace SoG
 
                 // The same three death effects as the slime rooms, added to slots that must still
                 // be empty.
-                SortedAnimated blackFade = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated blackFade = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign02, blackFade);
 
-                blackFade = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323, 197), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                blackFade = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(323, 197), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign03, blackFade);
 
-                blackFade = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(new Vector2(323, 185), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                blackFade = _EffectMaster_AddEffect(new SortedAnimated(new Vector2(323, 185), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign04, blackFade);
 
                 xBag.AttachEnemy(eWinterFae);
@@ -1674,7 +1674,7 @@ namespace SoG
                 // Seven blockers, seven pixels apart from x 299 to 341, across the single exit.
                 for (int i = 0; i <= 6; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + i*7, 143), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(299 + i*7, 143), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
             }
@@ -1765,12 +1765,12 @@ namespace SoG
                 // south gap.
                 for (int i = 0; i <= 8; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(362 + i * 7, 129), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(362 + i * 7, 129), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 for (int i = 0; i <= 6; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(366 + i * 7, 242), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(366 + i * 7, 242), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
             }
             else if (xGameSessionData.xRogueLikeSession.xCurrentRoom.enBossEncounter == RogueLikeMode.Room.BossEncounters.PowerFlower)
@@ -1818,7 +1818,7 @@ namespace SoG
 
                 
 
-                xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 375), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingVinesGate, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 375), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingVinesGate, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
 
                 Vector2 _pos  = new Vector2(293, 630);
@@ -1833,7 +1833,7 @@ namespace SoG
                         _consider = SortedAnimated.SortedAnimatedEffects._Blocks_MtBloom_StoneBig;
                     }
 
-                    xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(_pos + new Vector2(i*14, -2+CAS.RandomInVisual.Next(5)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(_pos + new Vector2(i*14, -2+CAS.RandomInVisual.Next(5)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
 
@@ -1860,7 +1860,7 @@ namespace SoG
                 // Attack is 35 + 10 per difficulty step. HP scales by 1.35 + 0.3 per step, so 1000
                 // on difficulty 1 gives 1650.
                 eQB.xBaseStats.iBaseATK = 35 + CAS.DifficultySetting * 10;
-                eQB.xBaseStats.iBaseMaxHP = (int)((float)eQB.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
+                eQB.xBaseStats.iBaseMaxHP = (int)(eQB.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
                 eQB.xBaseStats.iHP = eQB.xBaseStats.iBaseMaxHP;
 
                 if (CAS.DifficultySetting > 1)
@@ -1906,7 +1906,7 @@ namespace SoG
 
 
 
-                xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 375), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingVinesGate, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(294, 375), SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_BlockingVinesGate, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
 
                 Vector2 _pos = new Vector2(293, 630);
@@ -1919,7 +1919,7 @@ namespace SoG
                         _consider = SortedAnimated.SortedAnimatedEffects._Blocks_MtBloom_StoneBig;
                     }
 
-                    xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(_pos + new Vector2(i * 14, -2 + CAS.RandomInVisual.Next(5)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(Program.game._EffectMaster_AddEffect(new SortedAnimated(_pos + new Vector2(i * 14, -2 + CAS.RandomInVisual.Next(5)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
 
@@ -1940,7 +1940,7 @@ namespace SoG
                 Enemy eTemple = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.TimeTemple_TempleGuardianBoss, new Vector2(318f, 143f), 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
                 // HP scales by 1.35 + 0.3 per difficulty step. With more than one run player it is
                 // scaled again by 0.3 + 0.7 per player, so 2 players add 1.7x.
-                eTemple.xBaseStats.iBaseMaxHP = (int)((float)eTemple.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
+                eTemple.xBaseStats.iBaseMaxHP = (int)(eTemple.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
                 eTemple.xBaseStats.iHP = eTemple.xBaseStats.iBaseMaxHP;
                 eTemple.xBehaviour.bActive = true;
                 (eTemple as Boss).EnterBattle();
@@ -1948,7 +1948,7 @@ namespace SoG
 
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 1)
                 {
-                    eTemple.xBaseStats.iBaseMaxHP = (int)((float)eTemple.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * (float)xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                    eTemple.xBaseStats.iBaseMaxHP = (int)(eTemple.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                     eTemple.xBaseStats.iHP = eTemple.xBaseStats.iBaseMaxHP;
                 }
 
@@ -1956,7 +1956,7 @@ namespace SoG
 
                 for (int i = 0; i < 4; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 // With variance G, the south neighbour's seed picks a centre gate (even seed) or a
@@ -1969,34 +1969,34 @@ namespace SoG
                     {
                         xBag.AddCollider(new BoxCollider(new Rectangle(300, 305, 35, 15)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(315, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(315, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(327, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(327, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(333, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(333, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                     else
                     {
                         xBag.AddCollider(new BoxCollider(new Rectangle(163, 305, 35, 13)));
 
                         // left
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(166, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(166, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(172, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(172, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(178, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(178, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(184, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(184, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(190, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(190, 303), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(196, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(196, 305), RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion), RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 else
@@ -2005,7 +2005,7 @@ namespace SoG
 
                     for (int i = 0; i < 8; i++)
                     {
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(294 + 7 * i, 310), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(294 + 7 * i, 310), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 
@@ -2041,7 +2041,7 @@ namespace SoG
                 _consiMOAR.bInWormBattle = true;
 
                 // HP scales by 1.15 + 0.3 per difficulty step.
-                bossWorm.xBaseStats.iBaseMaxHP = (int)((float)bossWorm.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
+                bossWorm.xBaseStats.iBaseMaxHP = (int)(bossWorm.xBaseStats.iBaseMaxHP * (1.15f + CAS.DifficultySetting * 0.3f));
                 bossWorm.xBaseStats.iHP = bossWorm.xBaseStats.iMaxHP;
                 bossWorm.xBehaviour.bActive = true;
                 bossWorm.EnterBattle();
@@ -2053,7 +2053,7 @@ namespace SoG
 
                 for (int i = 0; i < 12; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(281 + 7 * i, 137), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(281 + 7 * i, 137), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
                 // CD castle cut off:
@@ -2061,7 +2061,7 @@ namespace SoG
 
                 for (int i = 0; i < 8; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295 + 7 * i, 327), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(295 + 7 * i, 327), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
 
@@ -2142,11 +2142,11 @@ namespace SoG
 
                 if (CAS.DifficultySetting <= 1)
                 {
-                    eMimic2.xBaseStats.iBaseMaxHP = (int)((float)eMimic2.xBaseStats.iBaseMaxHP * 0.65f);
+                    eMimic2.xBaseStats.iBaseMaxHP = (int)(eMimic2.xBaseStats.iBaseMaxHP * 0.65f);
                 }
                 else
                 {
-                    eMimic2.xBaseStats.iBaseMaxHP = (int)((float)eMimic2.xBaseStats.iBaseMaxHP * 0.75f);
+                    eMimic2.xBaseStats.iBaseMaxHP = (int)(eMimic2.xBaseStats.iBaseMaxHP * 0.75f);
                 }
 
                 eMimic2.xBaseStats.iHP = eMimic2.xBaseStats.iMaxHP;
@@ -2175,11 +2175,11 @@ namespace SoG
                 _consider27.xBaseStats.fMaxHPMultiplier = 0.0f + 0.7f * CAS.NumberOfPlayers;
                 if (CAS.DifficultySetting <= 1)
                 {
-                    _consider27.xBaseStats.iBaseMaxHP = (int)((float)_consider27.xBaseStats.iBaseMaxHP * 0.65f);
+                    _consider27.xBaseStats.iBaseMaxHP = (int)(_consider27.xBaseStats.iBaseMaxHP * 0.65f);
                 }
                 else
                 {
-                    _consider27.xBaseStats.iBaseMaxHP = (int)((float)_consider27.xBaseStats.iBaseMaxHP * 0.75f);
+                    _consider27.xBaseStats.iBaseMaxHP = (int)(_consider27.xBaseStats.iBaseMaxHP * 0.75f);
                 }
                 _consider27.xBaseStats.iHP = _consider27.xBaseStats.iMaxHP;
                 // Only stage 3 is attached, so the gates open when the final stage falls.
@@ -2277,7 +2277,7 @@ namespace SoG
 
                 // HP scales by 0.8 + 0.3 per difficulty step. With more than one run player it is
                 // scaled again by 0.3 + 0.7 per player.
-                eMarino1.xBaseStats.iBaseMaxHP = (int)((float)eMarino1.xBaseStats.iBaseMaxHP * (0.8f + CAS.DifficultySetting * 0.3f));
+                eMarino1.xBaseStats.iBaseMaxHP = (int)(eMarino1.xBaseStats.iBaseMaxHP * (0.8f + CAS.DifficultySetting * 0.3f));
                 eMarino1.xBaseStats.iHP = eMarino1.xBaseStats.iBaseMaxHP;
                 eMarino1.xBehaviour.bActive = true;
                 (eMarino1 as Boss).EnterBattle();
@@ -2315,7 +2315,7 @@ namespace SoG
 
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 1)
                 {
-                    eMarino1.xBaseStats.iBaseMaxHP = (int)((float)eMarino1.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * (float)xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                    eMarino1.xBaseStats.iBaseMaxHP = (int)(eMarino1.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                     eMarino1.xBaseStats.iHP = eMarino1.xBaseStats.iBaseMaxHP;
                 }
 
@@ -2326,7 +2326,7 @@ namespace SoG
 
                 for (int i = 0; i < 4; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110) + v2ShadowWorldOffset, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110) + v2ShadowWorldOffset, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
 
@@ -2350,7 +2350,7 @@ namespace SoG
 
                 Enemy eSolgem = this._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Desert_SolemBossSolgem, new Vector2(320f, 167f) + __temppointy, 1, 0f, false, Enemy.SpawnEffectType.Normal, new float[0]);
 
-                eSolgem.xBaseStats.iBaseMaxHP = (int)((float)eSolgem.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
+                eSolgem.xBaseStats.iBaseMaxHP = (int)(eSolgem.xBaseStats.iBaseMaxHP * (1.35f + CAS.DifficultySetting * 0.3f));
                 eSolgem.xBaseStats.iHP = eSolgem.xBaseStats.iBaseMaxHP;
                 eSolgem.xBehaviour.bActive = true;
                 (eSolgem as Boss).EnterBattle();
@@ -2378,7 +2378,7 @@ namespace SoG
                 // give 1.5x.
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 1)
                 {
-                    eSolgem.xBaseStats.iBaseMaxHP = (int)((float)eSolgem.xBaseStats.iBaseMaxHP * (0.5f + 0.5f * (float)xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                    eSolgem.xBaseStats.iBaseMaxHP = (int)(eSolgem.xBaseStats.iBaseMaxHP * (0.5f + 0.5f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                     eSolgem.xBaseStats.iHP = eSolgem.xBaseStats.iBaseMaxHP;
                 }
 
@@ -2389,7 +2389,7 @@ namespace SoG
 
                 for (int i = 0; i < 4; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
 
@@ -2415,7 +2415,7 @@ namespace SoG
 
                 // HP scales by 1.2 + 0.2 per difficulty step, and again by 0.3 + 0.7 per player
                 // for co-op.
-                eRM.xBaseStats.iBaseMaxHP = (int)((float)eRM.xBaseStats.iBaseMaxHP * (1.20f + CAS.DifficultySetting * 0.20f));
+                eRM.xBaseStats.iBaseMaxHP = (int)(eRM.xBaseStats.iBaseMaxHP * (1.20f + CAS.DifficultySetting * 0.20f));
                 eRM.xBaseStats.iHP = eRM.xBaseStats.iBaseMaxHP;
                 eRM.xBehaviour.recHomeRectangle = new Rectangle(190, 135, 261, 149);
                 eRM.xBehaviour.bActive = true;
@@ -2425,7 +2425,7 @@ namespace SoG
 
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 1)
                 {
-                    eRM.xBaseStats.iBaseMaxHP = (int)((float)eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * (float)xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                    eRM.xBaseStats.iBaseMaxHP = (int)(eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                     eRM.xBaseStats.iHP = eRM.xBaseStats.iBaseMaxHP;
                 }
 
@@ -2436,7 +2436,7 @@ namespace SoG
 
                 for (int i = 0; i < 4; i++)
                 {
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(310 + 5 * i, 110) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
 
 
@@ -2461,7 +2461,7 @@ namespace SoG
 
 
                 // Same scaling as the troll: 1.2 + 0.2 per difficulty step, then co-op.
-                eRM.xBaseStats.iBaseMaxHP = (int)((float)eRM.xBaseStats.iBaseMaxHP * (1.20f + CAS.DifficultySetting * 0.20f));
+                eRM.xBaseStats.iBaseMaxHP = (int)(eRM.xBaseStats.iBaseMaxHP * (1.20f + CAS.DifficultySetting * 0.20f));
                 eRM.xBaseStats.iHP = eRM.xBaseStats.iBaseMaxHP;
                 eRM.xBehaviour.recHomeRectangle = new Rectangle(190, 135, 261, 149);
 
@@ -2497,7 +2497,7 @@ namespace SoG
 
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 1)
                 {
-                    eRM.xBaseStats.iBaseMaxHP = (int)((float)eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * (float)xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                    eRM.xBaseStats.iBaseMaxHP = (int)(eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                     eRM.xBaseStats.iHP = eRM.xBaseStats.iBaseMaxHP;
                 }
 
@@ -2506,17 +2506,17 @@ namespace SoG
                 xBag.AddCollider(new BoxCollider(new Rectangle(43, 185, 129, 209)));
                 xBag.AddCollider(new BoxCollider(new Rectangle(275, 155, 84, 54)));
 
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316, 208) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 208) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(326, 208) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(316, 208) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 208) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(326, 208) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(169, 302) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 312) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 317) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 322) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 327) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(169, 332) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(169, 302) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 312) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 317) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 322) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(170, 327) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(169, 332) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
 
             }
@@ -2561,7 +2561,7 @@ namespace SoG
 
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 1)
                 {
-                    eRM.xBaseStats.iBaseMaxHP = (int)((float)eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * (float)xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                    eRM.xBaseStats.iBaseMaxHP = (int)(eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                     eRM.xBaseStats.iHP = eRM.xBaseStats.iBaseMaxHP;
                 }
 
@@ -2570,15 +2570,15 @@ namespace SoG
                 xBag.AddCollider(new BoxCollider(new Rectangle(352, 93, 101, 73)));
                 xBag.AddCollider(new BoxCollider(new Rectangle(231, 306, 145, 54)));
 
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(273, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(279, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(285, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(291, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(297, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(315, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(273, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(279, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(285, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(291, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(297, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(315, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
 
             }
@@ -2630,7 +2630,7 @@ namespace SoG
 
                 if (xGameSessionData.xRogueLikeSession.iPlayersInRun > 1)
                 {
-                    eRM.xBaseStats.iBaseMaxHP = (int)((float)eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * (float)xGameSessionData.xRogueLikeSession.iPlayersInRun));
+                    eRM.xBaseStats.iBaseMaxHP = (int)(eRM.xBaseStats.iBaseMaxHP * (0.3f + 0.7f * xGameSessionData.xRogueLikeSession.iPlayersInRun));
                     eRM.xBaseStats.iHP = eRM.xBaseStats.iBaseMaxHP;
                 }
 
@@ -2639,33 +2639,33 @@ namespace SoG
                 xBag.AddCollider(new BoxCollider(new Rectangle(352, 93, 101, 73)));
                 xBag.AddCollider(new BoxCollider(new Rectangle(231, 306, 145, 54)));
 
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(402, 166) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(408, 167) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(414, 166) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(402, 166) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(408, 167) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(414, 166) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
 
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(273, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(279, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(285, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(291, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(297, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(315, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(273, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(279, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(285, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(291, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(297, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(303, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 306) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(315, 307) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(321, 308) + __temppointy, SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
             }
             else
             {
                 // Default branch: the classic slime boss fight, with the red slime when the old
                 // man's quest is active. It uses the trials name-pause cutscene.
-                SortedAnimated blackFade = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated blackFade = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.MagicBlackFade, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign02, blackFade);
 
-                blackFade = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                blackFade = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathEffectLights, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign03, blackFade);
 
-                blackFade = (SortedAnimated)_EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                blackFade = _EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PapaSlimeDeathExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xLevelMaster.denxNamedEntities.Add(NPCCodex.NPCTypes.GuestOrSign04, blackFade);
 
                 Bagmen.OpenGatesAtEnemyClear xBag = new OpenGatesAtEnemyClear();
@@ -2683,7 +2683,7 @@ namespace SoG
                 for (int i = 0; i < 6; i++)
                 {
                     SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                    xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iTop - 10 + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xSouth != null)
                 {
@@ -2692,7 +2692,7 @@ namespace SoG
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
                         // These south sprites use no +17 offset, unlike the other rooms, so they
                         // sit right on the bottom edge.
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2(iMidX - 45 + 15 * i, iBottom + CAS.RandomInVisual.Next(10)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xEast != null)
@@ -2700,7 +2700,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iRight + 5 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
                 if (xGameSessionData.xRogueLikeSession.xCurrentRoom.xWest != null)
@@ -2708,7 +2708,7 @@ namespace SoG
                     for (int i = 0; i < 5; i++)
                     {
                         SortedAnimated.SortedAnimatedEffects _consider = RogueLikeMode.GetBlockadeEffect(xGameSessionData.xRogueLikeSession.enCurrentRegion);
-                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                        xBag.AddBlockadeEffect(_EffectMaster_AddEffect(new SortedAnimated(new Vector2((iLeft - 15 + CAS.RandomInVisual.Next(10)), (iMidY - 20 + 10 * i)), _consider, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
                     }
                 }
 

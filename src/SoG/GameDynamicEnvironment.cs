@@ -46,10 +46,10 @@ namespace SoG
                 //send dat info
                 OutMessage xMessage = Program.game._Network_CreateMessage();
                 xMessage.Write((byte)NetworkMessageType.CreateWithParent);
-                xMessage.Write((ushort)iID);
+                xMessage.Write(iID);
                 // Clients use this connection ID to find the trapped player in
                 // OnAdvancedNetworkMessage.
-                xMessage.Write((long)xEntity.Owner.iConnectionIdentifier);
+                xMessage.Write(xEntity.Owner.iConnectionIdentifier);
                 xMessage.Write((ushort)enType);
 
                 //Send the instanciation in a backwards compatible way!!
@@ -250,7 +250,7 @@ namespace SoG
                     }
                     dir.Normalize();
                     float nextdouble = (float)ran.NextDouble();
-                    SortedAnimated xEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(spawnpos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2f)), 35 + (int)(25 * nextdouble), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                    SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(spawnpos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2f)), 35 + (int)(25 * nextdouble), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                     xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     ((AnimatedRenderComponent)xEffect.xRenderComponent).fAnimationTimeWarp = 0.7f + (nextdouble * 0.6f);
                 }
@@ -318,8 +318,8 @@ namespace SoG
                 //send dat info
                 OutMessage xMessage = Program.game._Network_CreateMessage();
                 xMessage.Write((byte)NetworkMessageType.CreateWithParent);
-                xMessage.Write((ushort)iID);
-                xMessage.Write((long)xEntity.Owner.iConnectionIdentifier);
+                xMessage.Write(iID);
+                xMessage.Write(xEntity.Owner.iConnectionIdentifier);
                 xMessage.Write((ushort)enType);
 
                 //Send the instanciation in a backwards compatible way!!
@@ -501,7 +501,7 @@ namespace SoG
                     }
                     dir.Normalize();
                     float nextdouble = (float)ran.NextDouble();
-                    SortedAnimated xEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated(spawnpos, SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle, dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2f)), 35 + (int)(25 * nextdouble), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                    SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(spawnpos, SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle, dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2f)), 35 + (int)(25 * nextdouble), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                     xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     ((AnimatedRenderComponent)xEffect.xRenderComponent).fAnimationTimeWarp = 0.7f + (nextdouble * 0.6f);
                 }

@@ -951,7 +951,7 @@ namespace SoG
                         xView.xEquipment.lenActiveEquipmentEffects.Clear();
                         // Starting at 1 applies one bonus per level gained; for level 5 the loop
                         // runs 4 times.
-                        for (int i = 1; i < (int)xSnapShot.xViewStats.iLevel; i++)
+                        for (int i = 1; i < xSnapShot.xViewStats.iLevel; i++)
                             Program.game._Player_ApplyLvUpBonus(xView);
 
                         // Slots are cleared before equipping so leftover gear from the current
@@ -1235,9 +1235,9 @@ namespace SoG
                         bw.Write(xSource.xEntity.xBaseStats.iHP);
 
                         // Points are stored as ushort, so values above 65535 wrap.
-                        bw.Write((ushort)xSource.xViewStats.iSkillPointsSilver);
-                        bw.Write((ushort)xSource.xViewStats.iSkillPointsGold);
-                        bw.Write((ushort)xSource.xViewStats.iTalentPoints);
+                        bw.Write(xSource.xViewStats.iSkillPointsSilver);
+                        bw.Write(xSource.xViewStats.iSkillPointsGold);
+                        bw.Write(xSource.xViewStats.iTalentPoints);
                         bw.Write(xSource.xViewStats.iEXP);
                         bw.Write(xSource.xViewStats.iEXPForNext);
                         bw.Write(xSource.xViewStats.iEXPForPrevious);
@@ -1255,7 +1255,7 @@ namespace SoG
                         foreach (KeyValuePair<ItemCodex.ItemTypes, Inventory.DisplayItem> kvPair in xSource.xInventory.denxInventory)
                         {
                             bw.Write((int)kvPair.Key);
-                            bw.Write((int)kvPair.Value.iAmount);
+                            bw.Write(kvPair.Value.iAmount);
                         }
 
                         //Equipment stuff
@@ -1358,9 +1358,9 @@ namespace SoG
                         // overwrite it.
                         int iHP = br.ReadInt32();
 
-                        xSnapShot.xViewStats.iSkillPointsSilver = (ushort)br.ReadUInt16();
-                        xSnapShot.xViewStats.iSkillPointsGold = (ushort)br.ReadUInt16();
-                        xSnapShot.xViewStats.iTalentPoints = (ushort)br.ReadUInt16();
+                        xSnapShot.xViewStats.iSkillPointsSilver = br.ReadUInt16();
+                        xSnapShot.xViewStats.iSkillPointsGold = br.ReadUInt16();
+                        xSnapShot.xViewStats.iTalentPoints = br.ReadUInt16();
                         xSnapShot.xViewStats.iEXP = br.ReadUInt32();
                         xSnapShot.xViewStats.iEXPForNext = br.ReadUInt32();
                         xSnapShot.xViewStats.iEXPForPrevious = br.ReadUInt32();

@@ -33,7 +33,7 @@ namespace SoG
             else
             {
                 xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Movement);
-                xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 SendNetworkInstruction(1);
             }
         }
@@ -49,7 +49,7 @@ namespace SoG
             }
             else
             {
-                xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 // Instruction 0 mirrors the opening. The early return on an open gate keeps the
                 // receiving side from sending it back.
                 SendNetworkInstruction(0);

@@ -58,10 +58,10 @@ namespace SoG
 
             // Scale only shrinks to 0.9 at iDisplay 0 and reaches 1.0 at 6, e.g. iDisplay 3 gives
             // 0.95, so the prompt pops slightly as it fades.
-            fAlpha = 0.9f + 0.1f * (((float)iDisplay) / 6f);
+            fAlpha = 0.9f + 0.1f * (iDisplay / 6f);
             // Text and arrow opacity run 0 to 1 over the same six steps; at 0 everything is still
             // drawn, just fully transparent.
-            fAlphaText = ((float)iDisplay) / 6f;
+            fAlphaText = iDisplay / 6f;
 
             //Now render
             if (xTransform.v2Pos.X > xCamera.xCurLevel.recCurrentBounds.Right - 40)

@@ -74,7 +74,7 @@ namespace SoG
             // The slow factor drops 0.05 per difficulty step, with a floor of 0.3. Difficulty 0
             // gives 0.45, difficulty 3 gives 0.3, and difficulty 4 would give 0.25 but is clamped
             // to 0.3.
-            float fSlowStrength = 0.5f - (float)(CAS.DifficultySetting + 1) * 0.05f;
+            float fSlowStrength = 0.5f - (CAS.DifficultySetting + 1) * 0.05f;
 
             if (fSlowStrength < 0.3f)
             {
@@ -82,10 +82,10 @@ namespace SoG
             }
 
             var fx = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_QueenBee_GroundHoneySmallAbove, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx.xRenderComponent.AsAnimated(),(ushort)2,iLifeTime,new ushort[]{}), true);
+            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx.xRenderComponent.AsAnimated(), 2, iLifeTime,new ushort[]{}), true);
 
             var fx2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_QueenBee_GroundHoneySmallBelow, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx2.xRenderComponent.AsAnimated(),(ushort)2,iLifeTime,new ushort[]{}), true);
+            Program.game._EntityMaster_AddWatcher(new PeriodicalAnimationSwitch(fx2.xRenderComponent.AsAnimated(), 2, iLifeTime,new ushort[]{}), true);
 
             GenericSlowingThing genericSlowingThing = (GenericSlowingThing)Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.CloudEffect_QueenBee_HoneySlow, v2Pos, 0f, 1);
 
@@ -155,7 +155,7 @@ namespace SoG
             // iDeath, before any player is touched that frame.
             if (this.iCounter > this.iDeath - 60)
             {
-                this.xRenderComponent.fAlpha = 1f - ((float)(this.iCounter - (this.iDeath - 60)) / 60f);
+                this.xRenderComponent.fAlpha = 1f - ((this.iCounter - (this.iDeath - 60)) / 60f);
                 if (this.iCounter >= this.iDeath)
                 {
                     this.bToBeDestroyed = true;
@@ -273,7 +273,7 @@ namespace SoG
             {
                 if (this.bSpawnTwilightIndicatorsOnPush)
                 {
-                    SortedAnimated sortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated((base.xTransform.v2Pos + playerEntity.xTransform.v2Pos) / 2f + new Vector2((float)(-5 + CAS.RandomInVisual.Next(10)), (float)(-5 + CAS.RandomInVisual.Next(10))), SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated((base.xTransform.v2Pos + playerEntity.xTransform.v2Pos) / 2f + new Vector2(-5 + CAS.RandomInVisual.Next(10), -5 + CAS.RandomInVisual.Next(10)), SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     sortedAnimated.xRenderComponent.fAlpha = 0.2f;
                     sortedAnimated.xRenderComponent.fScale = 1f;
                     sortedAnimated.xRenderComponent.Unregister();
@@ -333,11 +333,11 @@ namespace SoG
             {
                 if (this.v2TravelDir.Y == 0f)
                 {
-                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * (float)this.iPushLengthX;
+                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * iPushLengthX;
                 }
                 else
                 {
-                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * (float)this.iPushLengthY;
+                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * iPushLengthY;
                 }
                 bool bBlocked = false;
                 Vector2 v2Pos = this.xCollisionComponent.xMovementCollider.xLocalTransform.v2Pos;
@@ -682,11 +682,11 @@ namespace SoG
                 }
                 if (this.v2TravelDir.X != 0f)
                 {
-                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * (float)this.iPushLengthX;
+                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * iPushLengthX;
                 }
                 else
                 {
-                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * (float)this.iPushLengthY;
+                    this.v2TargetPos = this.xTransform.v2Pos + this.v2TravelDir * iPushLengthY;
                 }
                 // Clients start the slide without the collision test, because the server already
                 // decided the move is allowed.

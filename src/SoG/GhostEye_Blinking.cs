@@ -88,7 +88,7 @@ namespace SoG
 			}
 			if (bResetState)
 			{
-				SortedAnimated sortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + new Vector2((float)(-14 + CAS.RandomInVisual.Next(33)), (float)(-6 + CAS.RandomInVisual.Next(9))), SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + new Vector2(-14 + CAS.RandomInVisual.Next(33), -6 + CAS.RandomInVisual.Next(9)), SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				sortedAnimated.xRenderComponent.fAlpha = 0.2f;
 				sortedAnimated.xRenderComponent.fScale = 1.4f;
 				sortedAnimated.xRenderComponent.Unregister();

@@ -65,7 +65,7 @@ namespace SoG
 
             // Effects are created at the eye's position once and not moved later, so the eye is
             // assumed not to move after Setup.
-            xPupilEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos, (ushort)PupilAnim.Opening, dixAnims)));
+            xPupilEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos, (ushort)PupilAnim.Opening, dixAnims));
             // Kept alive after clamped clips end, so they can be switched back to in later states.
             this.xPupilEffect.bDestroyAtEnd = false;
             // Virtual heights 1 for the pupil and 2 for the lid stack the lid above the pupil,
@@ -85,7 +85,7 @@ namespace SoG
             dixAnims[(ushort)EyeBallAnim.OpeningAll] = new Animation((ushort)EyeBallAnim.OpeningAll, 1, cRegion.Load<Texture2D>("Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyeball"), new Vector2(16, 10), 4, 2, 32, 22, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
             dixAnims[(ushort)EyeBallAnim.OpeningAll].bReversePlayback = true;
 
-            this.xEyeBallEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos, (ushort)EyeBallAnim.Opening, dixAnims)));
+            this.xEyeBallEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos, (ushort)EyeBallAnim.Opening, dixAnims));
             this.xEyeBallEffect.bDestroyAtEnd = false;
             this.xEyeBallEffect.xRenderComponent.fAlpha = 0f;
 
@@ -105,7 +105,7 @@ namespace SoG
             dixAnims[(ushort)EyeLidAnim.OpeningAll] = new Animation((ushort)EyeLidAnim.OpeningAll, 1, cRegion.Load<Texture2D>("Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyelid"), new Vector2(16, 10), 4, 3, 32, 22, 0, 0, 19, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, (float)EyeLidAnim.Closed)));
             dixAnims[(ushort)EyeLidAnim.OpeningAll].bReversePlayback = true;
 
-            xEyeLidEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos, (ushort)EyeLidAnim.Opening, dixAnims)));
+            xEyeLidEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos, (ushort)EyeLidAnim.Opening, dixAnims));
             this.xEyeLidEffect.bDestroyAtEnd = false;
             this.xEyeLidEffect.xRenderComponent.fVirtualHeight = 2f;
             // Starts shut even though the effect was created on Opening; the lid stays visible
@@ -162,8 +162,8 @@ namespace SoG
             if (bPlayerIsLookingInMyDirection)
             {
                 // Offsets are random in x -14..18 and y -6..2 around the eye.
-                SortedAnimated eff = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + new Vector2((float)(-14 + CAS.RandomInVisual.Next(33)), (float)(-6 + CAS.RandomInVisual.Next(9))),
-                      SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                SortedAnimated eff = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + new Vector2(-14 + CAS.RandomInVisual.Next(33), -6 + CAS.RandomInVisual.Next(9)),
+                      SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 eff.xRenderComponent.fAlpha = 0.2f;
                 eff.xRenderComponent.fScale = 1.4f;
                 // Taken out of normal rendering and handed to the twilight mask list, so it only
@@ -174,7 +174,7 @@ namespace SoG
 
             // Phase in 0..1 mapped onto one sine period; e.g. with iCycleLength 10 and iCounter
             // 25, phase 0.5 gives sin(pi) = 0. The result is not used further below.
-            float fProgress = (float)(iCounter % iCycleLength) / (float)iCycleLength;
+            float fProgress = iCounter % iCycleLength / (float)iCycleLength;
             fProgress = (float)Math.Sin(fProgress * 2f * Math.PI);
 
             if (this.iVisualState == 0)

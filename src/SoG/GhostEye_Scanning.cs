@@ -72,8 +72,8 @@ namespace SoG
 				xLight.xRenderComponent.xTransform	= xTransform;
 				
 				xLight.xRenderComponent.dixAnimations.Add(
-					(ushort)0,
-					new Animation(	(ushort)0, (byte)0,
+                    0,
+					new Animation(0, 0,
 									CAS.RegionContent.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/eyeconeC" ),
 									new Vector2( 37, -6 ), 4, 1,
 									74, 147,
@@ -97,7 +97,7 @@ namespace SoG
 				#region pupil
 				Dictionary<ushort, Animation>	dixTwilightStatePupils		= new Dictionary<ushort,Animation>();
 					dixTwilightStatePupils.Add(
-						(ushort)0, new Animation(	(ushort)0, (byte)1,
+                        0, new Animation(0, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Open/Iris" ),
 												new Vector2( 6, 7 ), 4, 2,
 												12, 13,
@@ -110,7 +110,7 @@ namespace SoG
 														new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ),
 														new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 1.0f ) ) } ) );
 					dixTwilightStatePupils.Add(
-						(ushort)1, new Animation(	(ushort)1, (byte)1,
+                        1, new Animation(1, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Idle/Iris" ),
 												new Vector2( 6, 6 ), 4, 1,
 												12, 11,
@@ -120,7 +120,7 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 					dixTwilightStatePupils.Add(
-						(ushort)2, new Animation(	(ushort)2, (byte)1,
+                        2, new Animation(2, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/LockOn/Iris" ),
 												new Vector2( 7, 7 ), 4, 1,
 												14, 12,
@@ -133,7 +133,7 @@ namespace SoG
 														new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ),
 														new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 3.0f ) ) } ) );
 					dixTwilightStatePupils.Add(
-						(ushort)3, new Animation(	(ushort)3, (byte)1,
+                        3, new Animation(3, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/LockOn/Iris" ),
 												new Vector2( 7, 7 ), 4, 2,
 												14, 12, 14, 0,
@@ -142,8 +142,8 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 	
-					xPupilEffect					= (SortedAnimated)Program.game._EffectMaster_AddEffect(
-															SortedAnimated.CreateChameleon( xTransform.v2Pos, (ushort)0, dixTwilightStatePupils ) );
+					xPupilEffect					= Program.game._EffectMaster_AddEffect(
+                                                            SortedAnimated.CreateChameleon(xTransform.v2Pos, 0, dixTwilightStatePupils));
 						xPupilEffect.bDestroyAtEnd			= false;
 						xPupilEffect.xRenderComponent.fVirtualHeight	= 1.0f;
 						xPupilEffect.xRenderComponent.fAlpha			= 0.0f;
@@ -153,7 +153,7 @@ namespace SoG
 				#region eyeball
 				Dictionary<ushort, Animation>	dixTwilightStateEyeBall			= new Dictionary<ushort,Animation>();
 					dixTwilightStateEyeBall.Add(
-						(ushort)0, new Animation(	(ushort)0, (byte)1,
+                        0, new Animation(0, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyeball" ),
 												new Vector2( 16, 10 ), 4, 2,
 												32, 22,
@@ -166,7 +166,7 @@ namespace SoG
 														new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ),
 														new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 1.0f ) ) } ) );
 					dixTwilightStateEyeBall.Add(
-						(ushort)1, new Animation(	(ushort)1, (byte)1,
+                        1, new Animation(1, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Idle/Eyeball" ),
 												new Vector2( 15, 9 ), 4, 1,
 												30, 20,
@@ -176,7 +176,7 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 					dixTwilightStateEyeBall.Add(
-						(ushort)2, new Animation(	(ushort)2, (byte)1,
+                        2, new Animation(2, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/LockOn/Eyeball" ),
 												new Vector2( 15, 10 ), 4, 1,
 												30, 22,
@@ -189,7 +189,7 @@ namespace SoG
 														new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ),
 														new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 3.0f ) ) } ) );
 					dixTwilightStateEyeBall.Add(
-						(ushort)3, new Animation(	(ushort)3, (byte)1,
+                        3, new Animation(3, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/LockOn/Eyeball" ),
 												new Vector2( 15, 10 ), 4, 2,
 												30, 22, 30, 0,
@@ -198,7 +198,7 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 					dixTwilightStateEyeBall.Add(
-						(ushort)20, new Animation(	(ushort)20, (byte)1,
+                        20, new Animation(20, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyeball" ),
 												new Vector2( 16, 10 ), 4, 2,
 												32, 22,
@@ -207,10 +207,10 @@ namespace SoG
 												Animation.LoopSettings.Clamp,
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
-					dixTwilightStateEyeBall[(ushort)20].bReversePlayback			= true;
+					dixTwilightStateEyeBall[20].bReversePlayback			= true;
 	
-					xEyeBallEffect					= (SortedAnimated)Program.game._EffectMaster_AddEffect(
-															SortedAnimated.CreateChameleon( xTransform.v2Pos, (ushort)0, dixTwilightStateEyeBall ) );
+					xEyeBallEffect					= Program.game._EffectMaster_AddEffect(
+                                                            SortedAnimated.CreateChameleon(xTransform.v2Pos, 0, dixTwilightStateEyeBall));
 						xEyeBallEffect.bDestroyAtEnd		= false;
 						xEyeBallEffect.xRenderComponent.fAlpha			= 0.0f;
 						xEyeBallEffect.xRenderComponent.AsAnimated().TurnToTwilightOnly();
@@ -219,7 +219,7 @@ namespace SoG
 				#region eyelid
 				Dictionary<ushort, Animation>	dixTwilightStateEyeLid			= new Dictionary<ushort,Animation>();
 					dixTwilightStateEyeLid.Add(
-						(ushort)0, new Animation(	(ushort)0, (byte)1,
+                        0, new Animation(0, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyelid" ),
 												new Vector2( 16, 10 ), 4, 5,
 												32, 22,
@@ -232,7 +232,7 @@ namespace SoG
 														new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ),
 														new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 1.0f ) ) } ) );
 					dixTwilightStateEyeLid.Add(
-						(ushort)1, new Animation(	(ushort)1, (byte)1,
+                        1, new Animation(1, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Idle/Eyelid" ),
 												new Vector2( 15, 9 ), 4, 1,
 												30, 20,
@@ -242,7 +242,7 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 					dixTwilightStateEyeLid.Add(
-						(ushort)2, new Animation(	(ushort)2, (byte)1,
+                        2, new Animation(2, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/LockOn/Eyelid" ),
 												new Vector2( 15, 10 ), 4, 1,
 												30, 22,
@@ -255,7 +255,7 @@ namespace SoG
 														new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ),
 														new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 3.0f ) ) } ) );
 					dixTwilightStateEyeLid.Add(
-						(ushort)3, new Animation(	(ushort)3, (byte)1,
+                        3, new Animation(3, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/LockOn/Eyelid" ),
 												new Vector2( 15, 10 ), 4, 2,
 												30, 22, 30, 0,
@@ -264,7 +264,7 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 					dixTwilightStateEyeLid.Add(
-						(ushort)10, new Animation(	(ushort)10, (byte)1,
+                        10, new Animation(10, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyelid" ),
 												new Vector2( 16, 10 ), 4, 1,
 												32, 22,
@@ -274,7 +274,7 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 					dixTwilightStateEyeLid.Add(
-						(ushort)11, new Animation(	(ushort)11, (byte)1,
+                        11, new Animation(11, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyelid" ),
 												new Vector2( 16, 10 ), 4, 2,
 												32, 22, 0,0,
@@ -283,7 +283,7 @@ namespace SoG
 												Animation.CancelOptions.IgnoreIfPlaying,
 												true, true ) );
 					dixTwilightStateEyeLid.Add(
-						(ushort)20, new Animation(	(ushort)20, (byte)1,
+                        20, new Animation(20, 1,
 												cm.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/Open/Eyelid" ),
 												new Vector2( 16, 10 ), 4, 3,
 												32, 22,
@@ -295,10 +295,10 @@ namespace SoG
 													new AnimationInstruction(
 														new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ),
 														new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 10.0f ) ) } ) );
-					dixTwilightStateEyeLid[(ushort)20].bReversePlayback			= true;
+					dixTwilightStateEyeLid[20].bReversePlayback			= true;
 	
-					xEyeLidEffect					= (SortedAnimated)Program.game._EffectMaster_AddEffect(
-															SortedAnimated.CreateChameleon( xTransform.v2Pos, (ushort)0, dixTwilightStateEyeLid ) );
+					xEyeLidEffect					= Program.game._EffectMaster_AddEffect(
+                                                            SortedAnimated.CreateChameleon(xTransform.v2Pos, 0, dixTwilightStateEyeLid));
 						xEyeLidEffect.bDestroyAtEnd				= false;
 						xEyeLidEffect.xRenderComponent.fVirtualHeight	= 2.0f;
 						
@@ -334,8 +334,8 @@ namespace SoG
 				xOnEyeLight.xRenderComponent.xTransform		= xTransform;
 				
 				xOnEyeLight.xRenderComponent.dixAnimations.Add(
-					(ushort)0,
-					new Animation(	(ushort)0, (byte)0,
+                    0,
+					new Animation(0, 0,
 									CAS.RegionContent.Load<Texture2D>( "Bkg/Zone018_GhostShip/Stuff/Eye/LockOn/Eyeball" ),
 									new Vector2( 15, 10 ), 4, 2,
 									30, 22,
@@ -363,9 +363,9 @@ namespace SoG
 			iVisualCounter	= 0;
 			iOpenEyeIn		= 1000000;
 
-			xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)20 );
-			xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)20 );
-			xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)1 );
+			xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation(20);
+			xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation(20);
+			xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
 			
 			xEyeBallEffect.xRenderComponent.fAlpha			= 0.0f;
 			xPupilEffect.xRenderComponent.fAlpha			= 0.0f;
@@ -584,9 +584,9 @@ namespace SoG
 							
 							iVisualState		= 4; iVisualCounter		= 0;
 							
-							xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)20 );
-							xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)20 );
-							xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)1 );
+							xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation(20);
+							xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation(20);
+							xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
 							
 							xEyeBallEffect.xRenderComponent.fAlpha			= 0.0f;
 							xPupilEffect.xRenderComponent.fAlpha			= 0.0f;	
@@ -676,9 +676,9 @@ namespace SoG
 						CurrentSeeingEye										= null;
 						fOverrideLookDir										= -10000.0f;
 						UndimOtherEyes();
-						xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)20 );
-						xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)20 );
-						xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)1 );
+						xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation(20);
+						xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation(20);
+						xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);
 	
 						xEyeBallEffect.xRenderComponent.fAlpha			= 0.0f;
 						xPupilEffect.xRenderComponent.fAlpha			= 0.0f;					
@@ -723,12 +723,12 @@ namespace SoG
 
 			if( bLightIncreaseAlpha == true )
 			{
-				SortedAnimated xNewParticle	= (SortedAnimated)
-												Program.game._EffectMaster_AddEffect(
-													new SortedAnimated( xTransform.v2Pos +
-												new Vector2(  -14 + CAS.RandomInVisual.Next( 33 ), -6 + CAS.RandomInVisual.Next( 9 ) ),
-												SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig,
-												RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded ) );
+				SortedAnimated xNewParticle	=
+                                                Program.game._EffectMaster_AddEffect(
+                                                    new SortedAnimated(xTransform.v2Pos +
+                                                new Vector2(-14 + CAS.RandomInVisual.Next(33), -6 + CAS.RandomInVisual.Next(9)),
+                                                SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig,
+                                                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				
 				xNewParticle.xRenderComponent.fAlpha	= 0.2f;
 				xNewParticle.xRenderComponent.fScale	= 1.4f;
@@ -743,7 +743,7 @@ namespace SoG
 			// The sweep is a sine over one cycle: with iCycleLength 10 and iCounter 15, phase is
 			// 5/10 = 0.5, sin(pi) = 0, so the cone points at fPendulumStart; at phase 0.25 it
 			// reaches fPendulumStart + fPendulumLength / 2.
-			float fAlpha		= (float)( iCounter % iCycleLength ) / (float)iCycleLength;
+			float fAlpha		= iCounter % iCycleLength / (float)iCycleLength;
 			
 			fAlpha				= (float)Math.Sin( fAlpha * Math.PI * 2.0f );
 			
@@ -798,14 +798,14 @@ namespace SoG
 				// (11), and at zero it plays the opening animation (0).
 				if( iOpenEyeIn == 30 )
 				{
-					xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)11 );
+					xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation(11);
 				}
 				
 				// ShutEye sets 1000000, which keeps the eye shut for practical purposes until
 				// something resets iOpenEyeIn.
 				if( --iOpenEyeIn == 0 )
 				{
-					xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)0 );
+					xEyeLidEffect.xRenderComponent.AsAnimated().SwitchAnimation(0);
 					
 					iVisualState	= 1; iVisualCounter	= 0;
 				}
@@ -817,9 +817,9 @@ namespace SoG
 				if( iVisualCounter == 11 )
 				{
 					iBlinkProgress		= 4;
-					xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)0, Animation.CancelOptions.RestartIfPlaying );
+					xEyeBallEffect.xRenderComponent.AsAnimated().SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying );
 					xEyeBallEffect.xRenderComponent.fAlpha			= 1.0f;
-					xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation( (ushort)0, Animation.CancelOptions.RestartIfPlaying );
+					xPupilEffect.xRenderComponent.AsAnimated().SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying );
 					xPupilEffect.xRenderComponent.fAlpha			= 1.0f;
 				
 					iVisualState = 2; iVisualCounter = 0;

@@ -69,7 +69,7 @@ namespace SoG
 
         public void Close()
         {
-            xRenderComponent.SwitchAnimation( (ushort)3 );
+            xRenderComponent.SwitchAnimation(3);
             SendNetworkInstruction( 1f );
         }
 
@@ -123,7 +123,7 @@ namespace SoG
                     iNumberSubBullets = (int)afParams[5];
                 // Must match the count in FireCardinalExtraShotBullet. Example: 160/2/20 = 4, and
                 // with 4 directions that gives 16 sub-shot IDs.
-                int iMain = (int)( ( (float)160 / fSpeed / (float)( fInitDelay ) ) ) * iNumberSubBullets;
+                int iMain = (int)( (160 / fSpeed / fInitDelay) ) * iNumberSubBullets;
 
 
                 // The extra 2×N on top of the sub-shot count is a margin in the reserved block.
@@ -146,11 +146,11 @@ namespace SoG
                     float fAngleStart = ( fAngleMid - fFullAngle / 2f );
                     // Dividing by N+1 keeps the end angles empty. Example: 3 bullets over 2.4
                     // radians gives steps of 0.6, firing at middle-0.6, middle and middle+0.6.
-                    float iRowIncrement = fFullAngle / (float)( iNumber + 1 );
+                    float iRowIncrement = fFullAngle / (iNumber + 1);
 
                     for( int i = 0; i < iNumber; ++i )
                     {
-                        float fDirection = (float)( i + 1 ) * iRowIncrement + fAngleStart;
+                        float fDirection = (i + 1) * iRowIncrement + fAngleStart;
                         FireGenericBullet( Utility.RadiansToVector2( fDirection ), fSpeed, 1f );
                     }
                 }
@@ -214,7 +214,7 @@ namespace SoG
 
             xBullet.fAcceleration = fAcceleration;
 
-            xBullet.xRenderComponent.SwitchAnimation( (ushort)0, Animation.CancelOptions.IgnoreIfPlaying );
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying );
         }
 
         public void FireCardinalExtraShotBullet( Vector2 v2Direction, float fVelocity,
@@ -248,12 +248,12 @@ namespace SoG
 
             // The truncated frame count is multiplied by the direction count; this block of IDs is
             // handed to the bullet and skipped here, so the next bullet does not reuse them.
-            int iNum = (int)( ( (float)160 / fVelocity / (float)( iShootExtraBulletsEvery ) ) ) * lfDirections.Count;
+            int iNum = (int)( (160 / fVelocity / iShootExtraBulletsEvery) ) * lfDirections.Count;
 
             xBullet.SetInfo( iSpellIDStart++, iNum, iShootExtraBulletsEvery, iStartDelay, fNewShotVelocity, lfDirections );
             iSpellIDStart += (ushort)iNum;
 
-            xBullet.xRenderComponent.SwitchAnimation( (ushort)0, Animation.CancelOptions.IgnoreIfPlaying );
+            xBullet.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying );
         }
 
         public override void OnNetworkInstruction( params float[] p_af )
@@ -261,7 +261,7 @@ namespace SoG
             if( p_af[0] == 0f ) // start
             {
                 iSpellIDStart = (ushort)p_af[1];
-                xRenderComponent.SwitchAnimation( (ushort)1 );
+                xRenderComponent.SwitchAnimation(1);
                 // Clients wait at least 8 frames, or the client delay in frames if that is longer.
                 iClientDelayLol = Math.Max( CAS.ClientDelayInFrames, 8 );
 
@@ -269,7 +269,7 @@ namespace SoG
             }
             if( p_af[0] == 1f ) // close
             {
-                xRenderComponent.SwitchAnimation( (ushort)3 );
+                xRenderComponent.SwitchAnimation(3);
                 return;
             }
         }

@@ -41,7 +41,7 @@ namespace SoG
             this.xFakePlate = (PhaseShiftPlate)(Program.game._EntityMaster_AddNonReferentialDynamicEnvironment(
                 DynamicEnvironmentCodex.ObjectTypes.PhaseShiftPlate, v2PositionToTeleportTo, 150f, ibitColliderLayerToTeleportTo));
             this.xFakePlate.xRenderComponent.fAlpha = 0f;
-            this.xFakePlate.xRenderComponent.SwitchAnimation((ushort)2);
+            this.xFakePlate.xRenderComponent.SwitchAnimation(2);
 
             this.xOnEyeLight = new DynamicLight();
             // Shares the mask's transform, so the light follows the mask without being moved here.
@@ -107,7 +107,7 @@ namespace SoG
                 {
                     this.iCounter = 0;
                     this.iState = 1;
-                    this.xRenderComponent.SwitchAnimation((ushort)2);
+                    this.xRenderComponent.SwitchAnimation(2);
                 }
             }
             else if (this.iState == 1)
@@ -131,7 +131,7 @@ namespace SoG
                     && (CAS.LocalPlayer.xEntity.xCollisionComponent.ibitCurrentColliderLayer & this.ibitOnlyGetAngryWhenPlayerIsOnThisLayer) != 0)
                 {
                     this.iState = 0;
-                    this.xRenderComponent.SwitchAnimation((ushort)0);
+                    this.xRenderComponent.SwitchAnimation(0);
                 }
                 else
                 {
@@ -302,8 +302,8 @@ namespace SoG
                         }
 
                         #region EFFECTS / INTENSIVE
-                        SortedAnimated svEffect = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + new Vector2((float)(-14 + CAS.RandomInVisual.Next(33)), (float)(-6 + CAS.RandomInVisual.Next(9))),
-                                  SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        SortedAnimated svEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + new Vector2(-14 + CAS.RandomInVisual.Next(33), -6 + CAS.RandomInVisual.Next(9)),
+                                  SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         svEffect.xRenderComponent.fAlpha = 0.2f;
                         svEffect.xRenderComponent.fScale = 1.4f;
                         svEffect.xRenderComponent.Unregister();

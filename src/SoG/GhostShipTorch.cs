@@ -41,7 +41,7 @@ namespace SoG
                 iCreateSpawnCircleAt = iWithSpawnCircle;
                 iSpawnState = 1;
                 iSpawnCounter = 0;
-                xRenderComponent.SwitchAnimation( (ushort)100 );
+                xRenderComponent.SwitchAnimation(100);
             }
 
             // Overrides the field default of -38, so the mask distance checks are measured 5
@@ -65,7 +65,7 @@ namespace SoG
 
             // The bowl effect shares this object's transform, so it follows the object; it starts
             // fully transparent until callback value 0 reveals it.
-            xTorch = (SortedAnimated)Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon( xTransform.v2Pos, 0, dixTorchAnim ) );
+            xTorch = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, 0, dixTorchAnim));
 
             xTorch.xRenderComponent.fVirtualHeight = 3.0f;
             xTorch.xRenderComponent.xTransform = xTransform;
@@ -104,7 +104,7 @@ namespace SoG
                     new AnimationInstruction( new AnimInsCriteria( AnimInsCriteria.Criteria.TriggerAtEnd ), new AnimInsEvent( AnimInsEvent.EventType.PlayAnimation, 1 ) ),
                 } );
 
-            xSpawnCircle = (SortedAnimated)Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon( xTransform.v2Pos, 2, dixSpawnCircleAnim ) );
+            xSpawnCircle = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, 2, dixSpawnCircleAnim));
             // Kept alive after its animations end, because OnAnimationCallback scales it out and
             // releases it.
             xSpawnCircle.bDestroyAtEnd = false;
@@ -205,9 +205,9 @@ namespace SoG
                 {
                     xTorch.xRenderComponent.AsAnimated().SwitchAnimation( 0 );
                     CAS.SoundSystem.PlayCue( "CannonFuseGoesOut", xTransform );
-                    SortedAnimated xCandle = (SortedAnimated)Program.game._EffectMaster_AddEffect( SortedAnimated.CreateChameleon( xTorch.xRenderComponent.xTransform.v2Pos, new Animation( 0, 0,
-                        CAS.RegionContent.Load<Texture2D>( "Sprites/NPC/Ghost Ship/Torch/Bowl/GoOut" )
-                        , new Vector2( 6f, 19f ), 3, 11, 13, 20, 52, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false ) ) );
+                    SortedAnimated xCandle = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTorch.xRenderComponent.xTransform.v2Pos, new Animation(0, 0,
+                        CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Ghost Ship/Torch/Bowl/GoOut")
+                        , new Vector2(6f, 19f), 3, 11, 13, 20, 52, 0, 15, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
 
                     xCandle.xRenderComponent.v2OffsetRenderPos = new Vector2( 0f, -9f );
                     xCandle.xRenderComponent.fVirtualHeight = 11f;

@@ -33,12 +33,12 @@ namespace Bagmen
             {
                 // Two rows of spear fences, 7 spaced 7 px apart along X and 5 spaced 5 px
                 // apart along Y.
-                lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(295 + 7 * i, 569), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
+                lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(295 + 7 * i, 569), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                 RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
             }
             for (int i = 0; i < 5; i++)
             {
-                lxSpears.Add((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(165, 302 + 5 * i), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
+                lxSpears.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(165, 302 + 5 * i), SortedAnimated.SortedAnimatedEffects._Blocks_SpearFence,
                 RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
             }
 
@@ -312,19 +312,19 @@ namespace Bagmen
                 // Next(30) gives 0–29 and Next(48) gives 0–47, so each drop lands within that
                 // horizontal spread of its base X.
                 v2Pos = new Vector2(590 - 537 + CAS.RandomInVisual.Next(30), 547 - 274);
-                xA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                xA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xA.xRenderComponent.AsAnimated().TurnToTwilightOnly();
 
                 v2Pos = new Vector2(349 - 37 + CAS.RandomInVisual.Next(48), 652 - 292);
-                xA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                xA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xA.xRenderComponent.AsAnimated().TurnToTwilightOnly();
 
                 v2Pos = new Vector2(562 - 37 + CAS.RandomInVisual.Next(48), 601 - 257);
-                xA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                xA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xA.xRenderComponent.AsAnimated().TurnToTwilightOnly();
 
                 v2Pos = new Vector2(626 - 37 + CAS.RandomInVisual.Next(48), 497 - 281);
-                xA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                xA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_GhostShip_TwilightEffects_Drop01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xA.xRenderComponent.AsAnimated().TurnToTwilightOnly();
             }
 

@@ -185,7 +185,7 @@ namespace SoG
                         xAtPhase.xOwner.xTransform.v2SmoothPush = Utility.Normalize(xAtPhase.xOwner.xTransform.v2Pos - this.xTransform.v2Pos) * 27;
                         // Instruction 2 carries the player number so only that player's own
                         // machine applies the push.
-                        SendNetworkInstruction((float)2, (xAtPhase.xOwner as PlayerEntity).byPlayerNumberOnServer);
+                        SendNetworkInstruction(2, (xAtPhase.xOwner as PlayerEntity).byPlayerNumberOnServer);
                     }
                 }
             }
@@ -200,7 +200,7 @@ namespace SoG
                 {
                     // Animation 1 is the recoil played by non-shaking cacti; RestartIfPlaying lets
                     // rapid hits restart it.
-                    xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                    xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 }
                 Game1 theGame = Program.GetTheGame();
                 theGame._DynamicEnvironment_SendOnHit(iID);
@@ -281,8 +281,8 @@ namespace SoG
             // The particle area is the current frame with its first 20% cut from left and top: a
             // 50x34 frame gives X=10, Y=6, width 40, height 28.
             Rectangle recFrame = xRenderComponent.GetCurrentAnimation().recCurrentFrame;
-            recFrame.X = (int)(((float)recFrame.Width) * 0.2f);
-            recFrame.Y = (int)(((float)recFrame.Height) * 0.2f);
+            recFrame.X = (int)(recFrame.Width * 0.2f);
+            recFrame.Y = (int)(recFrame.Height * 0.2f);
             recFrame.Width = recFrame.Width - recFrame.X;
             recFrame.Height = recFrame.Height - recFrame.Y;
             // Subtracting the animation offset turns the frame-space point into a position
@@ -302,7 +302,7 @@ namespace SoG
 
             // Spawned at the cactus ground Y with only X offset; the height within the sprite is
             // applied through the render offset instead.
-            _Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xTransform.v2Pos.X + v2Pos.X, xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Delta * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
+            _Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xTransform.v2Pos.X + v2Pos.X, xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Delta * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
             xEff.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 1;
             if (v2Delta.X < 0)
             {
@@ -326,8 +326,8 @@ namespace SoG
         public void CreateSmallParticle()
         {
             Rectangle recFrame = xRenderComponent.GetCurrentAnimation().recCurrentFrame;
-            recFrame.X = (int)(((float)recFrame.Width) * 0.2f);
-            recFrame.Y = (int)(((float)recFrame.Height) * 0.2f);
+            recFrame.X = (int)(recFrame.Width * 0.2f);
+            recFrame.Y = (int)(recFrame.Height * 0.2f);
             recFrame.Width = recFrame.Width - recFrame.X;
             recFrame.Height = recFrame.Height - recFrame.Y;
             CreateSmallParticle(-xRenderComponent.GetCurrentAnimation().v2PositionOffset + Utility.RandomizePositionInsideRectangle(recFrame, CAS.RandomInVisual), recFrame);
@@ -344,7 +344,7 @@ namespace SoG
             {
                 v2Delta.Y *= -1;
             }
-            _Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xTransform.v2Pos.X + v2Pos.X, xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle_Small, v2Delta * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
+            _Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xTransform.v2Pos.X + v2Pos.X, xTransform.v2Pos.Y), SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle_Small, v2Delta * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
             xEff.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 1;
             if (v2Delta.X < 0)
             {

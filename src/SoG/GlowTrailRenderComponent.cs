@@ -51,7 +51,7 @@ namespace SoG
 
             // Progress within the loop from 0 up to just below 1, e.g. counter 425 gives 85/340 =
             // 0.25.
-            float fSetter = (float)(iMyCounter % iLoopLength) / (float)iLoopLength;
+            float fSetter = iMyCounter % iLoopLength / (float)iLoopLength;
 
             // The shader can only be set at Begin, so the current batch is ended and a plain batch
             // restarted afterwards; this drops any settings the caller's batch had.

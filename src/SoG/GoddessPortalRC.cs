@@ -47,11 +47,11 @@ namespace SoG
                 // 60-frame half and falls back over the next. The grade below then sweeps between
                 // 0.05 and 0.15.
                 int iCounter = iInGameFrameUpdates % 60;
-                float fStep = (float)iCounter / 60f;
+                float fStep = iCounter / 60f;
                 if ((iInGameFrameUpdates % 120) >= 60)
                 {
                     // We're going up.
-                    fStep = 1f - ((float)iCounter / 60f);
+                    fStep = 1f - (iCounter / 60f);
                 }
                 // Overwrites any fDistortGrade set from outside while distortion is on.
                 fDistortGrade = (fStep * 0.1f) + 0.05f;

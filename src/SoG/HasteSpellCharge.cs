@@ -94,7 +94,7 @@ namespace SoG
                     RenderMaster.SubRenderLayer.Unregistered,
                     Level.WorldRegion.NotLoaded
                 )
-                ) as SortedAnimated;
+                );
                 xNewEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xNewEffect.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1.0f;
                 lxAttachedEffects.Add(xNewEffect);
@@ -242,7 +242,7 @@ namespace SoG
                     RenderMaster.SubRenderLayer.Unregistered,
                     Level.WorldRegion.NotLoaded
                 )
-            ) as SortedAnimated;
+            );
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1.0f;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -340,7 +340,7 @@ namespace SoG
                             RenderMaster.SubRenderLayer.Unregistered,
                             Level.WorldRegion.NotLoaded
                         )
-                    ) as SortedAnimated;
+                    );
                 xAnim.xParentRC = xView.xEntity.xRenderComponent;
                 xAnim.xRenderComponent.xTransform = xView.xEntity.xTransform;
 

@@ -48,7 +48,7 @@ namespace SoG
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fTicks;
 
                 // Add glow
-                GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, (byte)1,
+                GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, 1,
                             new float[3] { 1f, 0.5f, 0.25f });
                 // Each higher level gives a stronger glow: level 3 uses 10/0.10/130, level 4 uses
                 // 20/0.2/105, and level 5 uses 30/0.30/80.
@@ -60,7 +60,7 @@ namespace SoG
             else if (iLevel == 4)
             {
                 // Change Glow
-                GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, (byte)2,
+                GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, 2,
                             new float[3] { 1f, 0.5f, 0.25f });
                 gpParams.SetExtraInfo(1.0f, 30, 20, 0.2f, 0.5f, 105);
 
@@ -75,7 +75,7 @@ namespace SoG
             else if (iLevel == 5)
             {
                 // Change Glow
-                GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, (byte)3,
+                GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, 3,
                             new float[3] { 1f, 0.5f, 0.25f });
                 gpParams.SetExtraInfo(1.0f, 30, 30, 0.30f, 0.6f, 80);
 
@@ -85,7 +85,7 @@ namespace SoG
                 // Add red ball effect
                 SortedAnimated sef = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                     SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff, 
-                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The effect shares the caster's transform so it moves with them. It sits one unit
                 // of virtual height above the caster so it draws in front.
                 sef.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -237,7 +237,7 @@ namespace SoG
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying
                 , 1.0f + (1.0f - fChargeSpeedModifier));
             xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls,
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -277,12 +277,12 @@ namespace SoG
             // Handle pillar effect
             // Add to caster
             SortedAnimated saf = xGame._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront,
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             saf.xParentRC = xOwnerView.xEntity.xRenderComponent;
             saf.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
 
             SortedAnimated saf2 = xGame._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarBack,
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             saf2.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             saf2.xParentRC = xOwnerView.xEntity.xRenderComponent;
             
@@ -311,12 +311,12 @@ namespace SoG
 
                     // Handle pillar effect
                     saf = xGame._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront,
-                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     saf.xParentRC = pViewPlayer.xEntity.xRenderComponent;
                     saf.xRenderComponent.xTransform = pViewPlayer.xEntity.xTransform;
 
                     saf2 = xGame._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarBack,
-                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     saf2.xRenderComponent.xTransform = pViewPlayer.xEntity.xTransform;
                     saf2.xParentRC = pViewPlayer.xEntity.xRenderComponent;
                 }
@@ -344,12 +344,12 @@ namespace SoG
                 foreach (PlayerView pViewPlayer in lPlayersAffected)
                 {
                     SortedAnimated saf3x = xGame._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealRegenGlimmer,
-                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     saf3x.xRenderComponent.xTransform = pViewPlayer.xEntity.xTransform;
                     saf3x.xParentRC = pViewPlayer.xEntity.xRenderComponent;
 
                     // Glow
-                    GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, (byte)2,
+                    GlowParameters gpParams = new GlowParameters(Color.White, new Vector2(0.006666667f, 0.006666667f), 0, 2,
                         new float[3] { 1f, 0.5f, 0.25f });
                     gpParams.SetExtraInfo(1.0f, 30, 30, 0.5f, 1.0f, 60);
 

@@ -19,7 +19,7 @@ namespace SoG
 
         private void AddCandle(SortedAnimated.SortedAnimatedEffects enEffect, Microsoft.Xna.Framework.Vector2 v2Offset)
         {
-            SortedAnimated xFire1 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(((BasicDynamicHousingItem)xEntity).xTransform.v2Pos, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated xFire1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(((BasicDynamicHousingItem)xEntity).xTransform.v2Pos, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // Shares the item's transform object rather than copying the position, so moving the
             // item moves every flame with it.
             xFire1.xTransform = this.xEntity.xTransform;

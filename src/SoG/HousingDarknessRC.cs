@@ -58,7 +58,7 @@ namespace SoG
                     iY = (int)(xParentHouse.lxDoorPlacementsRight[iGap].byPosition * xParentHouse.v2CellSize.Y) - 65;
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)(xTransform.v2Pos.X - xCamera.v2TopLeft.X + xParentHouse.byHouseWidth * xParentHouse.v2CellSize.X), (int)(xTransform.v2Pos.Y - xCamera.v2TopLeft.Y + iLastY), iWidthR, iY - iLastY), cDarkColor);
                     //Space for the passageway graphics
-                    spriteBatch.Draw(House.txSideDoorTransitOverlay, xTransform.v2Pos + new Vector2(xParentHouse.byHouseWidth * xParentHouse.v2CellSize.X, (float)iY) - Utility.Vector2_ToInts(xCamera.v2TopLeft) + new Vector2(16, 0.0f), new Rectangle(0, 0, House.txSideDoorTransitOverlay.Width - 14, House.txSideDoorTransitOverlay.Height), cDarkColor, 0.0f, new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
+                    spriteBatch.Draw(House.txSideDoorTransitOverlay, xTransform.v2Pos + new Vector2(xParentHouse.byHouseWidth * xParentHouse.v2CellSize.X, iY) - Utility.Vector2_ToInts(xCamera.v2TopLeft) + new Vector2(16, 0.0f), new Rectangle(0, 0, House.txSideDoorTransitOverlay.Width - 14, House.txSideDoorTransitOverlay.Height), cDarkColor, 0.0f, new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
                     // The next strip segment starts below the side door graphic, so the door
                     // opening itself stays uncovered.
                     iLastY = iY + xParentHouse.txSideDoorTexture.Height;
@@ -86,7 +86,7 @@ namespace SoG
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)(xTransform.v2Pos.X - xCamera.v2TopLeft.X - iWidthL), (int)(xTransform.v2Pos.Y - xCamera.v2TopLeft.Y + iLastY), iWidthL, iY - iLastY), cDarkColor);
                     // The source skips the first 14 columns of the overlay, the opposite cut from
                     // the right side.
-                    spriteBatch.Draw(House.txSideDoorTransitOverlay, xTransform.v2Pos + new Vector2(-13, (float)iY) - Utility.Vector2_ToInts(xCamera.v2TopLeft) + new Vector2(-17, 0.0f), new Rectangle(14, 0, House.txSideDoorTransitOverlay.Width - 14, House.txSideDoorTransitOverlay.Height), cDarkColor, 0.0f, new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
+                    spriteBatch.Draw(House.txSideDoorTransitOverlay, xTransform.v2Pos + new Vector2(-13, iY) - Utility.Vector2_ToInts(xCamera.v2TopLeft) + new Vector2(-17, 0.0f), new Rectangle(14, 0, House.txSideDoorTransitOverlay.Width - 14, House.txSideDoorTransitOverlay.Height), cDarkColor, 0.0f, new Vector2(0.0f, 0.0f), 1.0f, SpriteEffects.None, 0.0f);
                     iLastY = iY + xParentHouse.txSideDoorTexture.Height;
                 }
                 //Last connection down
@@ -126,7 +126,7 @@ namespace SoG
                         // Sub-rooms fill the rest of the 30 pixel band below the opening, two
                         // cells plus 4 pixels wide.
                         spriteBatch.Draw(RenderMaster.txNoTex, xTransform.v2Pos + new Vector2((int)xParentHouse.v2CellSize.X * iI - 2, xParentHouse.byHouseHeight * xParentHouse.v2CellSize.Y + House.txBotSubEntranceDarkness.Height) - Utility.Vector2_ToInts(xCamera.v2TopLeft), 
-                            new Rectangle(0, 0, (int)xParentHouse.v2CellSize.X * 2 + 4, (int)(30 - House.txBotSubEntranceDarkness.Height)), cDarkColor);
+                            new Rectangle(0, 0, (int)xParentHouse.v2CellSize.X * 2 + 4, 30 - House.txBotSubEntranceDarkness.Height), cDarkColor);
                     }
                 }
                 else if (xParentHouse.GetDoorwayAtPosition(xParentHouse.lxDoorPlacementsDown, (byte)(iI - 1)) == null)
@@ -235,12 +235,12 @@ namespace SoG
             // The width and height are recomputed as the plain room size for the bottom corners;
             // the first values above are not used again.
             iFullHeight = xParentHouse.byHouseHeight * (int)xParentHouse.v2CellSize.Y;
-            float fNonZeroY = (float)xParentHouse.lbyWallPushUp[0] * xParentHouse.v2CellSize.Y;
+            float fNonZeroY = xParentHouse.lbyWallPushUp[0] * xParentHouse.v2CellSize.Y;
             spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(0, iFullHeight - fNonZeroY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, cDarkColor,
                         0.0f, new Vector2(0.0f, House.txTopLeftDarkness.Height), 1.0f, SpriteEffects.FlipVertically, 0.0f);
             // The right corner uses the push-up of the last column; this needs byHouseWidth of at
             // least 1.
-            fNonZeroY = (float)xParentHouse.lbyWallPushUp[xParentHouse.byHouseWidth - 1] * xParentHouse.v2CellSize.Y;
+            fNonZeroY = xParentHouse.lbyWallPushUp[xParentHouse.byHouseWidth - 1] * xParentHouse.v2CellSize.Y;
             spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iFullWidth, iFullHeight - fNonZeroY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null, 
                 cDarkColor, (float)(Math.PI), Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
 

@@ -121,7 +121,7 @@ namespace SoG
                 // pattern runs on unbroken across columns of any push-down.
                 for (int i = 0; i < xParentHouse.byHouseWidth; i++)
                 {
-                    float fDown = (float)xParentHouse.lbyWallPushDown[i] * xParentHouse.v2CellSize.Y;
+                    float fDown = xParentHouse.lbyWallPushDown[i] * xParentHouse.v2CellSize.Y;
                     // When less than a cell of border is left, the column is filled with the rest
                     // of the texture and then its start, and the next read goes on from vLeft.
                     if (LastX + cellSize < border.Width)

@@ -179,7 +179,7 @@ namespace SoG
             //Size                       4   bytes          1   byte           1    byte           1   byte
             ItemCodex.ItemTypes enType = (ItemCodex.ItemTypes)data.ReadInt32();
             HousingItem xNewItem = HousingItemCodex.GetBasicInstance(enType);
-            xNewItem.pOwnerCell = new Point((int)data.ReadByte(), (int)data.ReadByte());
+            xNewItem.pOwnerCell = new Point(data.ReadByte(), data.ReadByte());
             if (xNewItem.enItemCategory != Category.WallDecoration && xNewItem.enItemCategory != Category.Carpet)
                 xNewItem.byRotation = data.ReadByte();
 

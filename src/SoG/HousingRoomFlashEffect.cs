@@ -161,7 +161,7 @@ namespace SoG
 
             // Alpha falls linearly from 1-1/iFlashEnd to 0; for example, with iFlashEnd 20 it is
             // 0.95 on the first update. iFlashEnd must be above 0.
-            float fAlpha = 1f - ((float)iCounter / (float)iFlashEnd);
+            float fAlpha = 1f - (iCounter / (float)iFlashEnd);
 
             rcCasted.fAlpha = fAlpha;
 

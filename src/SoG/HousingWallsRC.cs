@@ -113,7 +113,7 @@ namespace SoG
                 // it is filled in.
                 bool bReservedForDoor = xParentHouse.lbyWallPushDown[x] > 0;
                 int iStartingX = s;
-                float fWallY = ((float)xParentHouse.lbyWallPushDown[x]) * xParentHouse.v2CellSize.Y;
+                float fWallY = xParentHouse.lbyWallPushDown[x] * xParentHouse.v2CellSize.Y;
                 int i = (int)xParentHouse.v2CellSize.X;
 
                 // Wraps the wall texture across columns: s is the x offset into the texture and
@@ -124,19 +124,19 @@ namespace SoG
                 // becomes 0.
                 if (s + i < xCurrentBorder.Width)
                 {
-                    spriteBatch.Draw(xCurrentBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i, fWallY)), new Rectangle((int)(s), 0, (int)(i), (int)(xCurrentBorder.Height)), cColor * fAlpha, fRotation,
+                    spriteBatch.Draw(xCurrentBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i, fWallY)), new Rectangle(s, 0, i, xCurrentBorder.Height), cColor * fAlpha, fRotation,
                     new Vector2(0f, xCurrentBorder.Height), v2Scale, enSpriteEffect, 0f);
-                    s += (int)(i);
+                    s += i;
                 }
                 else
                 {
                     // Width left before the texture edge; the rest of the cell is drawn from the
                     // texture start, so the pattern stays continuous between columns.
                     int iFromX = xCurrentBorder.Width - s;
-                    spriteBatch.Draw(xCurrentBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i, fWallY)), new Rectangle((int)(s), 0, (int)(iFromX), (int)(xCurrentBorder.Height)), cColor * fAlpha, fRotation,
+                    spriteBatch.Draw(xCurrentBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i, fWallY)), new Rectangle(s, 0, iFromX, xCurrentBorder.Height), cColor * fAlpha, fRotation,
                         new Vector2(0f, xCurrentBorder.Height), v2Scale, enSpriteEffect, 0f);
                     int iRemainingX = i - iFromX;
-                    spriteBatch.Draw(xCurrentBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i + iFromX, fWallY)), new Rectangle((int)(0), 0, (int)(iRemainingX), (int)(xCurrentBorder.Height)), cColor * fAlpha, fRotation,
+                    spriteBatch.Draw(xCurrentBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i + iFromX, fWallY)), new Rectangle(0, 0, iRemainingX, xCurrentBorder.Height), cColor * fAlpha, fRotation,
                     new Vector2(0f, xCurrentBorder.Height), v2Scale, enSpriteEffect, 0f);
                     s = iRemainingX;
                 }
@@ -148,8 +148,8 @@ namespace SoG
                     Vector2 v2Position = (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i, fWallY - xCurrentBorder.Height));
                     
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)(v2Position.X), (int)(v2Position.Y
-                        - (((float)xParentHouse.lbyWallPushDown[x]) * xParentHouse.v2CellSize.Y)),(int)xParentHouse.v2CellSize.X,
-                        (int)(((float)xParentHouse.lbyWallPushDown[x]) * xParentHouse.v2CellSize.Y)), colDarkness * fAlpha * 1f);
+                        - (xParentHouse.lbyWallPushDown[x] * xParentHouse.v2CellSize.Y)),(int)xParentHouse.v2CellSize.X,
+                        (int)(xParentHouse.lbyWallPushDown[x] * xParentHouse.v2CellSize.Y)), colDarkness * fAlpha * 1f);
 
 
                     #region Draw side lines 
@@ -170,11 +170,11 @@ namespace SoG
                     // to the left, and the corner darkness is drawn at this column's depth.
                     if (xParentHouse.lbyWallPushDown[x - 1] > xParentHouse.lbyWallPushDown[x])
                     {
-                        float fStupidY = ((float)xParentHouse.lbyWallPushDown[x - 1]) * xParentHouse.v2CellSize.Y;
+                        float fStupidY = xParentHouse.lbyWallPushDown[x - 1] * xParentHouse.v2CellSize.Y;
                         spriteBatch.Draw(txSideLine, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + new Vector2((x) * i - 1, fStupidY)), null, cColor * fAlpha, fRotation,
                         new Vector2(0f, txSideLine.Height), v2Scale, enSpriteEffect, 0f);
 
-                        float fTrueY = ((float)xParentHouse.lbyWallPushDown[x]) * xParentHouse.v2CellSize.Y;
+                        float fTrueY = xParentHouse.lbyWallPushDown[x] * xParentHouse.v2CellSize.Y;
 
                         // Uses the camera offset without parallax, unlike the wall draws, so it
                         // lines up only while v2ParallaxFactor is one.
@@ -199,7 +199,7 @@ namespace SoG
                 {
                     if (xParentHouse.lbyWallPushDown[x + 1] > xParentHouse.lbyWallPushDown[x])
                     {
-                        float fTrueY = ((float)xParentHouse.lbyWallPushDown[x]) * xParentHouse.v2CellSize.Y;
+                        float fTrueY = xParentHouse.lbyWallPushDown[x] * xParentHouse.v2CellSize.Y;
 
                           spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(((x + 1) * i), -xCurrentBorder.Height + fTrueY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null,
                         colDarkness, 0f, new Vector2(House.txTopLeftDarkness.Width, 0f), 1f, SpriteEffects.FlipHorizontally, 0f);
@@ -313,22 +313,22 @@ namespace SoG
 
                     for (int x = 0; x < xParentHouse.byHouseWidth; x++)
                     {
-                        float fWallY = ((float)xParentHouse.lbyWallPushDown[x]) * xParentHouse.v2CellSize.Y;
+                        float fWallY = xParentHouse.lbyWallPushDown[x] * xParentHouse.v2CellSize.Y;
                         int i = (int)xParentHouse.v2CellSize.X;
                         // The same wrap as the wall tiling, applied to the border texture.
                         if (s + i < txCurrentBotBorder.Width)
                         {
-                            spriteBatch.Draw(txCurrentBotBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + v2BotBorderOffset + new Vector2((x) * i, fWallY)), new Rectangle((int)(s), 0, (int)(i), (int)(iLineYOffset)), cColor * fAlpha, fRotation,
+                            spriteBatch.Draw(txCurrentBotBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + v2BotBorderOffset + new Vector2((x) * i, fWallY)), new Rectangle(s, 0, i, iLineYOffset), cColor * fAlpha, fRotation,
                             Vector2.Zero, v2Scale, enSpriteEffect, 0f);
-                            s += (int)(i);
+                            s += i;
                         }
                         else
                         {
                             int iFromX = txCurrentBotBorder.Width - s;
-                            spriteBatch.Draw(txCurrentBotBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + v2BotBorderOffset + new Vector2((x) * i, fWallY)), new Rectangle((int)(s), 0, (int)(iFromX), (int)(iLineYOffset)), cColor * fAlpha, fRotation,
+                            spriteBatch.Draw(txCurrentBotBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + v2BotBorderOffset + new Vector2((x) * i, fWallY)), new Rectangle(s, 0, iFromX, iLineYOffset), cColor * fAlpha, fRotation,
                                 Vector2.Zero, v2Scale, enSpriteEffect, 0f);
                             int iRemainingX = i - iFromX;
-                            spriteBatch.Draw(txCurrentBotBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + v2BotBorderOffset + new Vector2((x) * i + iFromX, fWallY)), new Rectangle((int)(0), 0, (int)(iRemainingX), (int)(iLineYOffset)), cColor * fAlpha, fRotation,
+                            spriteBatch.Draw(txCurrentBotBorder, (Utility.Vector2_ToInts(xTransform.v2Pos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor) + v2BotBorderOffset + new Vector2((x) * i + iFromX, fWallY)), new Rectangle(0, 0, iRemainingX, iLineYOffset), cColor * fAlpha, fRotation,
                             Vector2.Zero, v2Scale, enSpriteEffect, 0f);
                             s = iRemainingX;
                         }
@@ -337,7 +337,7 @@ namespace SoG
 
                 // A 7 pixel darkness strip across the whole width, placed right above the wall
                 // top.
-                spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)(xTransform.v2Pos.X - xCamera.v2TopLeft.X - 0), (int)(xTransform.v2Pos.Y - xCamera.v2TopLeft.Y - xCurrentBorder.Height - 7), (int)(xParentHouse.byHouseWidth * xParentHouse.v2CellSize.X), (int)(7)), null,
+                spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle((int)(xTransform.v2Pos.X - xCamera.v2TopLeft.X - 0), (int)(xTransform.v2Pos.Y - xCamera.v2TopLeft.Y - xCurrentBorder.Height - 7), (int)(xParentHouse.byHouseWidth * xParentHouse.v2CellSize.X), 7), null,
                         colDarkness);
 
           
@@ -345,12 +345,12 @@ namespace SoG
                     // Outer corners: the left one follows column 0's depth, and the right one,
                     // flipped, follows the last column's depth. Both index the push-down list, so
                     // the house needs at least one column.
-                    float fTrueY = ((float)xParentHouse.lbyWallPushDown[0]) * xParentHouse.v2CellSize.Y;
+                    float fTrueY = xParentHouse.lbyWallPushDown[0] * xParentHouse.v2CellSize.Y;
 
                     spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(0, -xCurrentBorder.Height + fTrueY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null,
                     colDarkness);
 
-                    fTrueY = ((float)xParentHouse.lbyWallPushDown[xParentHouse.byHouseWidth - 1]) * xParentHouse.v2CellSize.Y;
+                    fTrueY = xParentHouse.lbyWallPushDown[xParentHouse.byHouseWidth - 1] * xParentHouse.v2CellSize.Y;
 
                     spriteBatch.Draw(House.txTopLeftDarkness, xTransform.v2Pos + new Vector2(iFullWidth, -xCurrentBorder.Height + fTrueY) - Utility.Vector2_ToInts(xCamera.v2TopLeft), null,
                     colDarkness, 0f, new Vector2(House.txTopLeftDarkness.Width, 0f), 1f, SpriteEffects.FlipHorizontally, 0f);

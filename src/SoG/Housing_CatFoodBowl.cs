@@ -268,7 +268,7 @@ namespace SoG
             dixAnimations[103].enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
 
             // The "cat" tag is how SpawnCat finds existing cats when checking for occupied spots.
-            SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Position, iAnimation, dixAnimations));
+            SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Position, iAnimation, dixAnimations));
             xEffect.sTag = "cat";
             xCatEffect = xEffect;
             Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xCatEffect.xRenderComponent, 20, 1, 0, 0), true);
@@ -314,7 +314,7 @@ namespace SoG
             {
                 // Instruction 0 carries position, colour, animation and offset, matching the
                 // arguments unpacked in OnNetworkInstruction.
-                SendNetworkInstruction(0, (float)v2Position.X, (float)v2Position.Y, (float)iColor, (float)iAnimation, fYOffset);
+                SendNetworkInstruction(0, v2Position.X, v2Position.Y, iColor, iAnimation, fYOffset);
             }
         }
 
@@ -342,7 +342,7 @@ namespace SoG
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server || CAS.LocalPlayer == xOwnerItem.xOwnerHouse.xOwningPlayer)
             {
-                SendNetworkInstruction((float)1);
+                SendNetworkInstruction(1);
             }
         }
 

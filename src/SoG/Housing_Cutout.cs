@@ -54,7 +54,7 @@ namespace SoG
                             xView.xEntity.xTransform.v2Pos += Utility.Normalize(v2Cut - xView.xEntity.xTransform.v2Pos) * 1.0f;
                         }
                         else xView.xEntity.xTransform.v2Pos = v2Cut;
-                        xView.xEntity.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                        xView.xEntity.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                     }
                 }
         }

@@ -206,11 +206,11 @@ namespace SoG
             // Message 0 carries the grown time in sub and sets the sprout look; message 2 turns
             // the pot into the full plant. Other codes change nothing here but are still relayed
             // below.
-            if (main == (byte)0)
+            if (main == 0)
             {
                 UpdateGrowingAppearance(sub);
             }
-            else if (main == (byte)2)
+            else if (main == 2)
             {
                 ReplaceWithFullPlant();
             }
@@ -254,26 +254,26 @@ namespace SoG
                 Dictionary<ushort, Animation> dicAnims = new Dictionary<ushort, Animation>();
                     // Animation 0 plays once and then chains into 1. Stages 2 to 4 jump straight
                     // to their own frames, and 2 chains into 3 when it ends.
-                    dicAnims[(ushort)0] = new Animation((ushort)0, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 5, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+                    dicAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 5, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 1))});
 
-                    dicAnims[(ushort)1] = new Animation((ushort)1, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 6, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+                    dicAnims[1] = new Animation(1, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 6, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 6))});
 
-                    dicAnims[(ushort)2] = new Animation((ushort)2, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 10, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+                    dicAnims[2] = new Animation(2, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 10, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 7)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.PlayAnimation, 3))});
 
-                    dicAnims[(ushort)3] = new Animation((ushort)3, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 18, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+                    dicAnims[3] = new Animation(3, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 18, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 12))});
 
                     // Both instructions go to frame 27, so the last stage holds there instead of
                     // ending.
-                    dicAnims[(ushort)4] = new Animation((ushort)4, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 29, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
+                    dicAnims[4] = new Animation(4, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Mt Bloom/Superflower/Growing/Down"), new Vector2(44, 46), 4, 29, 87, 69, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 27)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtEnd), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 27))});
 
-                xSprout = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, (ushort)0, dicAnims));
+                xSprout = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dicAnims));
                 xSprout.bDestroyAtEnd = false;
                 xSprout.xRenderComponent.fVirtualHeight = 10;
                 xSprout.xRenderComponent.v2OffsetRenderPos += new Vector2(75-36,50-7-17);
@@ -370,9 +370,9 @@ namespace SoG
             if (iSproutType == 1)
             {
                 Dictionary<ushort, Animation> dicAnims = new Dictionary<ushort, Animation>();
-                dicAnims[(ushort)0] = new Animation((ushort)0, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/PlayerHome/BigStuff/PotSprout"), new Vector2(6, 6), 4, 11, 13, 10, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[1] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 1), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 40, 100)) });
+                dicAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/PlayerHome/BigStuff/PotSprout"), new Vector2(6, 6), 4, 11, 13, 10, 0, 0, 11, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[1] { new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 1), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 40, 100)) });
 
-                xSprout = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, (ushort)0, dicAnims));
+                xSprout = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dicAnims));
                 Program.game._EntityMaster_AddWatcher(new Watchers.ScaleInRenderComponent(xSprout.xRenderComponent, 20, 0.0f), true);
                 
                 xSprout.bDestroyAtEnd = false;
@@ -400,14 +400,14 @@ namespace SoG
                 Dictionary<ushort, Animation> dicAnims = new Dictionary<ushort, Animation>();
                 if (iCloudType == 1)
                 {
-                    dicAnims[(ushort)0] = new Animation((ushort)0, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/PlayerHome/BigStuff/PotCloud"), new Vector2(10, 12), 4, 12, 20, 14, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+                    dicAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/PlayerHome/BigStuff/PotCloud"), new Vector2(10, 12), 4, 12, 20, 14, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                 }
                 else
                 {
-                    dicAnims[(ushort)0] = new Animation((ushort)0, (byte)2, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/PlayerHome/BigStuff/PotCloudBig"), new Vector2(16, 18), 4, 12, 32, 20, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
+                    dicAnims[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/PlayerHome/BigStuff/PotCloudBig"), new Vector2(16, 18), 4, 12, 32, 20, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
                 }
 
-                xCloud = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, (ushort)0, dicAnims));
+                xCloud = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dicAnims));
                 xCloud.bDestroyAtEnd = false;
                 xCloud.xRenderComponent.v2OffsetRenderPos = v2CloudOffset;
                 // Shares the pot transform like the sprout, so the cloud offset stays relative to
@@ -524,7 +524,7 @@ namespace SoG
                 // bySendDataToNetworkIn counts down once per Update and sends the appearance
                 // snapshot on the update where it reaches zero. After OnHousingGUIExited that is
                 // 60 updates later. While it is 0 nothing is sent.
-                if ((bySendDataToNetworkIn = (byte)(bySendDataToNetworkIn-(byte)1)) == 0)
+                if ((bySendDataToNetworkIn = (byte)(bySendDataToNetworkIn- 1)) == 0)
                 {
                     CreateAndSendMessage(0, iTimeGrownSnapshot);
                 }

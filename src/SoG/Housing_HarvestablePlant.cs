@@ -95,7 +95,7 @@ namespace SoG
                 if (xOwnerItem.enType == ItemCodex.ItemTypes._Furniture_SmallStuff_CompletedPlant_OneHandWeaponPlant)
                 {
                     animAnimations[0] = new Animation(0, 2, CAS.RegionContent.Load<Texture2D>("Sprites/Environment/PlayerHome/SmallStuff/PlantBlade"), new Vector2(9, 21), 4, 10, 18, 22, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[0]);
-                    sortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, animAnimations));
+                    sortedAnimated = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, animAnimations));
                     sortedAnimated.bDestroyAtEnd = false;
                     sortedAnimated.xRenderComponent.v2OffsetRenderPos += new Vector2(10, -1);
                     // The sprite shares this object's transform, so it follows the pot instead of

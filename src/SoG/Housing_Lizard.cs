@@ -52,7 +52,7 @@ namespace SoG
                 xLizardEffect.xRenderComponent.v2OffsetRenderPos = new Vector2(10, 9);
                 xLizardEffect.xRenderComponent.fVirtualHeight = 9;
 
-                xLizardEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)0);
+                xLizardEffect.xRenderComponent.AsAnimated().SwitchAnimation(0);
 
                 // -1 matches neither branch in Update, so the lizard neither moves nor flees until
                 // the editor is closed.
@@ -68,28 +68,28 @@ namespace SoG
 
             // Even animation ids face right and odd ids are the flipped copies; Update and RunTo
             // rely on this parity to keep the facing direction.
-            dixAnims[(ushort)0] = new Animation((ushort)0, (byte)1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Idle/Right"),
+            dixAnims[0] = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Idle/Right"),
                 new Vector2(14f, 9f), 4, 14, 29, 15, 0, 0, 19, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 1), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 12, 20)),
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 4), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 16, 24)),
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 8), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 12, 20)),
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 11), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 16, 24)));
-            dixAnims[(ushort)1] = new Animation((ushort)1, (byte)3, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Idle/Right"),
+            dixAnims[1] = new Animation(1, 3, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Idle/Right"),
                 new Vector2(14f, 9f), 4, 14, 29, 15, 0, 0, 19, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true,
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 1), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 12, 20)),
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 4), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 16, 24)),
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 8), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 12, 20)),
                 new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtFrameX, 11), new AnimInsEvent(AnimInsEvent.EventType.FreezeFrameRandomly, 16, 24)));
-            dixAnims[(ushort)1].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dixAnims[1].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
             // 2 and 3 are the running animations, right and left.
-            dixAnims.Add((ushort)2, new Animation((ushort)2, (byte)1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Move/Right"),
+            dixAnims.Add(2, new Animation(2, 1, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Move/Right"),
                 new Vector2(14f, 9f), 4, 5, 26, 14, 0, 0, 19, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
-            dixAnims.Add((ushort)3, new Animation((ushort)3, (byte)3, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Move/Right"),
+            dixAnims.Add(3, new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/Desert/Lizard_NeutralShadow/Move/Right"),
                 new Vector2(14f, 9f), 4, 5, 26, 14, 0, 0, 19, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, true, true));
-            dixAnims[(ushort)3].enSpriteEffect = SpriteEffects.FlipHorizontally;
+            dixAnims[3].enSpriteEffect = SpriteEffects.FlipHorizontally;
 
-            xLizardEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, (ushort)0, dixAnims));
+            xLizardEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(Vector2.Zero, 0, dixAnims));
             // The effect is kept alive after its animation ends; OnDestroy is what removes it.
             xLizardEffect.bDestroyAtEnd = false;
             xLizardEffect.xRenderComponent.xTransform = xTransform;
@@ -97,7 +97,7 @@ namespace SoG
             xLizardEffect.xRenderComponent.fVirtualHeight = 6f;
 
             // Random start offset so that several lizards do not animate in step.
-            xLizardEffect.xRenderComponent.AsAnimated().fPassedTicks = (float)CAS.RandomInVisual.Next((int)(4 * CAS.RandomInVisual.Next(dixAnims[0].iEndFrame)));
+            xLizardEffect.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(4 * CAS.RandomInVisual.Next(dixAnims[0].iEndFrame));
         }       
 
         public override void Update()
@@ -168,7 +168,7 @@ namespace SoG
                                 RunTo(v2BestPoint);
 
                                 // Message 0 carries the run target as two floats.
-                                CreateAndSendMessage((byte)0, (float)v2RunTo.X, (float)v2RunTo.Y);
+                                CreateAndSendMessage(0, v2RunTo.X, v2RunTo.Y);
                             }
                         }
                     }
@@ -216,7 +216,7 @@ namespace SoG
 
                 // The server passes the target on to the other clients.
                 if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
-                    CreateAndSendMessage(byMain, (float)v2Location.X, (float)v2Location.Y);
+                    CreateAndSendMessage(byMain, v2Location.X, v2Location.Y);
             }
         }
 

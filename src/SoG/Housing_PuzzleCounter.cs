@@ -40,7 +40,7 @@ namespace SoG
 
             for (int i = 0; i < strCat.Length; i++)
             {
-                Animation xNumber = new Animation((ushort)0, (byte)0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone017_Desert/Stuff/MathPuzzle/Magic Numbers/Endless/" + strCat[i]),
+                Animation xNumber = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone017_Desert/Stuff/MathPuzzle/Magic Numbers/Endless/" + strCat[i]),
                     new Vector2(7f, 21f), 5, 5, 14, 24, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying, false, false);
 
                 SortedAnimated xCat = SortedAnimated.CreateChameleon(Vector2.Zero, xNumber);
@@ -56,7 +56,7 @@ namespace SoG
 
             // The server or the house owner passes the number on; other players only receive it.
             if ((CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server) ||  CAS.LocalPlayer == xOwnerItem.xOwnerHouse.xOwningPlayer)
-                SendNetworkInstruction((byte)0, (float)iNumber);
+                SendNetworkInstruction(0, iNumber);
         }
 
         public override void OnNetworkInstruction(params float[] p_af)

@@ -33,7 +33,7 @@ namespace SoG
                 if (xView.xEntity.xBaseStats.xSpellCast != null)
                 {
                     // Cast bar display
-                    int iSpellBarLength = (int)((float)34 * xView.xEntity.xBaseStats.xSpellCast.fPercentageComplete);
+                    int iSpellBarLength = (int)(34 * xView.xEntity.xBaseStats.xSpellCast.fPercentageComplete);
                     float fAlpha = 1f;
                     // Fades in over the first 5% of the cast, so 0.025 complete gives alpha 0.5.
                     if (xView.xEntity.xBaseStats.xSpellCast.fPercentageComplete < 0.05f)
@@ -50,11 +50,11 @@ namespace SoG
                 else if (xView.xEntity.xResurrectAid.xCurrentResurrector != null)
                 {
                     // Cast bar display
-                    int iSpellBarLength = (int)((float)34 * ((float)xView.xEntity.xResurrectAid.iCounter / (float)xView.xEntity.xResurrectAid.iResurrectTick));
+                    int iSpellBarLength = (int)(34 * (xView.xEntity.xResurrectAid.iCounter / (float)xView.xEntity.xResurrectAid.iResurrectTick));
                     float fAlpha = 1f;
                     // Fades in over the first 10 counter ticks.
                     if (xView.xEntity.xResurrectAid.iCounter < 10)
-                        fAlpha = (float)xView.xEntity.xResurrectAid.iCounter / 10f;
+                        fAlpha = xView.xEntity.xResurrectAid.iCounter / 10f;
 
                     if (iSpellBarLength > 34)
                         iSpellBarLength = 34;
@@ -123,14 +123,14 @@ namespace SoG
                                 iBarAppearCounter -= 2;
                         }
 
-                        fLocalAlpha = (float)iBarAppearCounter / 10f;
+                        fLocalAlpha = iBarAppearCounter / 10f;
                     }
 
                     if (bShowShield)
                     {
                         Vector2 v2BarPos = Utility.Vector2_ToInts(xView.xEntity.xTransform.v2Pos - xCamera.v2TopLeft) - new Vector2(10, iRenderFrom);
                         // The bar is 15 pixels wide at full shield.
-                        int iProgress = (int)(15f * ((float)xView.xEntity.xBaseStats.iShieldHP / (float)xView.xEntity.xBaseStats.iShieldMaxHP));
+                        int iProgress = (int)(15f * (xView.xEntity.xBaseStats.iShieldHP / (float)xView.xEntity.xBaseStats.iShieldMaxHP));
 
                         spriteBatch.Draw(txShieldBar, v2BarPos + v2Shake, null, Color.White * fLocalAlpha);
                         spriteBatch.Draw(RenderMaster.txNoTex, v2BarPos + v2Shake + new Vector2(1, 5), new Rectangle(0, 0, 17, 1), Color.Black * fLocalAlpha);
@@ -149,7 +149,7 @@ namespace SoG
                         // the poison fraction as the bar's fill.
                         if (xView.xEntity.iTwilightModeJuice < xView.xEntity.iTwilightModeJuiceMax)
                         {
-                            iProgress = (int)(15f * ((float)xView.xEntity.iTwilightModeJuice / (float)xView.xEntity.iTwilightModeJuiceMax));
+                            iProgress = (int)(15f * (xView.xEntity.iTwilightModeJuice / (float)xView.xEntity.iTwilightModeJuiceMax));
                         }
 
                         spriteBatch.Draw(txShieldBar, v2BarPos + v2Shake, null, Color.White * fAlpha);
@@ -167,7 +167,7 @@ namespace SoG
                         if (xView.xEntity.iShowHealthCounter > 0)
                         {
                             if (xView.xEntity.iShowHealthCounter < 10)
-                                fAlpha = (float)xView.xEntity.iShowHealthCounter / 10f;
+                                fAlpha = xView.xEntity.iShowHealthCounter / 10f;
                             else if (xView.xEntity.iShowHealthCounter > xView.xEntity.iShowHealthDisplayTime - 10)
                             {
                                 fAlpha = (xView.xEntity.iShowHealthCounter - (xView.xEntity.iShowHealthDisplayTime - 10)) / 10f;
@@ -211,7 +211,7 @@ namespace SoG
                         }
                         float fAlpha = 1f;
                         Vector2 v2BarPos = Utility.Vector2_ToInts(npc.xTransform.v2Pos - xCamera.v2TopLeft) - new Vector2(10 - fOffX, 21 - fOffset);
-                        int iProgress = (int)(15f * ((float)npc.xBaseStats.iHP / (float)npc.xBaseStats.iMaxHP));
+                        int iProgress = (int)(15f * (npc.xBaseStats.iHP / (float)npc.xBaseStats.iMaxHP));
 
                         spriteBatch.Draw(txShieldBar, v2BarPos + v2Shake, null, Color.White * fAlpha);
                         spriteBatch.Draw(RenderMaster.txNoTex, v2BarPos + v2Shake + new Vector2(1, 5), new Rectangle(0, 0, 17, 1), Color.Black * fAlpha);
@@ -267,9 +267,9 @@ namespace SoG
                     // White grade fades in over counters 1 to 5 (3 gives 0.5), holds at 1 up to
                     // 10, then fades out: 12 gives 1 - 2/4 = 0.5, 13 gives 0.25.
                     if (xSpellslot.iSpellReadyCounter < 6)
-                        fWhiteGrade = (float)xSpellslot.iSpellReadyCounter / 6f;
+                        fWhiteGrade = xSpellslot.iSpellReadyCounter / 6f;
                     else if (xSpellslot.iSpellReadyCounter > 10)
-                        fWhiteGrade = 1f - (float)(xSpellslot.iSpellReadyCounter - 10) / 4f;
+                        fWhiteGrade = 1f - (xSpellslot.iSpellReadyCounter - 10) / 4f;
                     whiteEffect.xEffect.Parameters["WhiteGrade"].SetValue(fWhiteGrade);
 
                     spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, whiteEffect.xEffect);
@@ -279,7 +279,7 @@ namespace SoG
                 // The icon is drawn with its origin at half its size, so v2Pos is the icon centre;
                 // the offset is rounded to whole pixels so odd sizes do not blur under point
                 // sampling.
-                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2((float)iconTexture.Width, (float)iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2(iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
 
                 if (xSpellslot.iSpellReadyCounter > 0)
                 {
@@ -303,7 +303,7 @@ namespace SoG
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, desaturateEffect.xEffect);
 
                 Texture2D iconTexture = spell.txSmallIcon;
-                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2((float)iconTexture.Width, (float)iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2(iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
 
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);
@@ -318,7 +318,7 @@ namespace SoG
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, desaturateEffect.xEffect);
 
                 Texture2D iconTexture = spell.txSmallIcon;
-                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2((float)iconTexture.Width, (float)iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2(iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
 
                 string cooldownText = "";
 
@@ -327,11 +327,11 @@ namespace SoG
                     // Barrier keeps its cooldown in its own field on the entity; every other spell
                     // is looked up in deniSpellsOnCooldown by spell type. Frames are divided by 60
                     // to get seconds, rounded to one decimal.
-                    cooldownText = Math.Round((float)((float)xView.xEntity.iBarrierCastCooldown / 60f), 1).ToString();
+                    cooldownText = Math.Round((float)(xView.xEntity.iBarrierCastCooldown / 60f), 1).ToString();
                 }
                 else
                 {
-                    cooldownText = Math.Round((float)((float)xView.xEntity.deniSpellsOnCooldown[spell.enSpellType].value / 60f), 1).ToString();
+                    cooldownText = Math.Round((float)(xView.xEntity.deniSpellsOnCooldown[spell.enSpellType].value / 60f), 1).ToString();
                 }
 
                 // A whole number such as "3" has no decimal part, so ".0" is added to give "3.0s".
@@ -352,7 +352,7 @@ namespace SoG
                 Texture2D iconTexture = spell.txSmallIcon;
                 // Hand-requirement states draw inside the current batch: a dimmed icon with the
                 // marker shifted 2 pixels off centre.
-                spriteBatch.Draw(iconTexture, v2OffsetPos, null, Color.White * 0.6f, 0f, Utility.Vector2_ToInts(new Vector2((float)iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(iconTexture, v2OffsetPos, null, Color.White * 0.6f, 0f, Utility.Vector2_ToInts(new Vector2(iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
 
                 Texture2D texture = tx2HPreReq;
                 spriteBatch.Draw(texture, v2OffsetPos, null, Color.White * 1f, 0f, Utility.Vector2_ToInts(new Vector2(texture.Width - 4, texture.Height) / 2f), 1f, SpriteEffects.None, 0f);
@@ -360,7 +360,7 @@ namespace SoG
             else if (xResult == ISpellActivation.PrereqConditionsMet.NotEligible_NeedOneHand)
             {
                 Texture2D iconTexture = spell.txSmallIcon;
-                spriteBatch.Draw(iconTexture, v2OffsetPos, null, Color.White * 0.6f, 0f, Utility.Vector2_ToInts(new Vector2((float)iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(iconTexture, v2OffsetPos, null, Color.White * 0.6f, 0f, Utility.Vector2_ToInts(new Vector2(iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
 
                 Texture2D texture = tx1HPreReq;
                 spriteBatch.Draw(texture, v2OffsetPos, null, Color.White * 1f, 0f, Utility.Vector2_ToInts(new Vector2(texture.Width - 4, texture.Height) / 2f), 1f, SpriteEffects.None, 0f);
@@ -377,10 +377,10 @@ namespace SoG
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, desaturateEffect.xEffect);
 
                 Texture2D iconTexture = spell.txSmallIcon;
-                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2((float)iconTexture.Width, (float)iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
+                spriteBatch.Draw(iconTexture, v2OffsetPos * 1f, null, Color.White, 0f, Utility.Vector2_ToInts(new Vector2(iconTexture.Width, iconTexture.Height) / 2f), 1f, SpriteEffects.None, 0f);
 
                 string cooldownText = "";
-                cooldownText = Math.Round((float)((float)xView.xEntity.iBarrierCastCooldown / 60f), 1).ToString();
+                cooldownText = Math.Round((float)(xView.xEntity.iBarrierCastCooldown / 60f), 1).ToString();
                 if (cooldownText.Length <= 2)
                 {
                     cooldownText += ".0";

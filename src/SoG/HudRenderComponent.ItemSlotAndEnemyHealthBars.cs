@@ -125,7 +125,7 @@ namespace SoG
             // the older percentage.
             if (this.xEnemy != xEnemy)
             {
-                fHPPercent = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+                fHPPercent = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
             }
 
             sName = p_sName;
@@ -169,7 +169,7 @@ namespace SoG
             if (xOwner.iOverrideDamageNumberWidth != 0)
                 iShowWidth = xOwner.iOverrideDamageNumberWidth;
 
-            Vector2 v2PutPos = xOwner.v2DamageNumberPos + new Vector2(-(int)(iShowWidth / 2), 5) - Program.game.xCamera.v2TopLeft;
+            Vector2 v2PutPos = xOwner.v2DamageNumberPos + new Vector2(-(iShowWidth / 2), 5) - Program.game.xCamera.v2TopLeft;
 
 
             // For example, 40% of a 20-pixel bar gives 8 pixels. Any HP above zero keeps at least
@@ -404,7 +404,7 @@ namespace SoG
                 iHP += Math.Max(xEnem.xBaseStats.iHP, 0);
             }
 
-            float fPercentage = (float)iHP / (float)iMaxHP;
+            float fPercentage = iHP / (float)iMaxHP;
             int iBarWidth = 221;
             // For example, 300 of 600 HP on a 221-pixel bar gives 110 pixels.
             int iShowHP = (int)(iBarWidth * fPercentage);
@@ -435,7 +435,7 @@ namespace SoG
 
                 if (iByeByeCounter < 60)
                 {
-                    fAlpha = 1f - ((float)iByeByeCounter / (float)60);
+                    fAlpha = 1f - (iByeByeCounter / (float)60);
                 }
                 else
                 {
@@ -451,11 +451,11 @@ namespace SoG
 
                 fPreviousStop = fPercentage;
 
-                iShowHP = (int)(((float)iShowHP) * ((float)iCounter / 60));
+                iShowHP = (int)(iShowHP * ((float)iCounter / 60));
 
                 if (iCounter < 60)
                 {
-                    fAlpha = (float)iCounter / (float)60;
+                    fAlpha = iCounter / (float)60;
                 }
             }
             else if (fPercentage < fPreviousStop)
@@ -475,7 +475,7 @@ namespace SoG
                 }
                 else
                 {
-                    int iPixelCountPrevious = (int)((float)iBarWidth * (float)fPreviousStop);
+                    int iPixelCountPrevious = (int)(iBarWidth * fPreviousStop);
 
                     spriteBatch.Draw(txHP1px, v2DrawPos + new Vector2(9, 8),
                        new Rectangle(0, 0, iPixelCountPrevious, 7),

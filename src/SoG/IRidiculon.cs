@@ -97,7 +97,7 @@ namespace SoG {
             this.xNPC.xRenderComponent.SwitchAnimation(byButterflyType);
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server) {
-                SendClientInstruction((byte)1, xNPC.iID, v2Pos.X, v2Pos.Y);
+                SendClientInstruction(1, xNPC.iID, v2Pos.X, v2Pos.Y);
             }
         }
 
@@ -162,7 +162,7 @@ namespace SoG {
                 xNPC.xRenderComponent.SwitchAnimation(byType);
             }
 
-            SendClientInstruction((byte)2, byType);
+            SendClientInstruction(2, byType);
             this.byButterflyType = byType;
         }
 
@@ -174,12 +174,12 @@ namespace SoG {
         }
 
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams) {
-            if (byInstructionID == (byte)0) {
+            if (byInstructionID == 0) {
                 bToBeDestroyed = true;
                 DestroyNPC();
 
             }
-            else if (byInstructionID == (byte)1) {
+            else if (byInstructionID == 1) {
                 if (afParams.Length == 3) {
                     ushort iID = (ushort)afParams[0];
                     // The NPC is spawned only when there is none or the id is unknown locally.
@@ -190,7 +190,7 @@ namespace SoG {
                     }
                 }
             }
-            else if (byInstructionID == (byte)2) {
+            else if (byInstructionID == 2) {
                 ChangeType((byte)afParams[0]);
             }
         }
@@ -222,7 +222,7 @@ namespace SoG {
                     // The spawn instruction is resent every 60 frames as a keep-alive and resync
                     // for clients.
                     if (iExistTimer % 60 == 0) {
-                        SendClientInstruction((byte)1, xNPC.iID, xNPC.xTransform.v2Pos.X, xNPC.xTransform.v2Pos.Y);
+                        SendClientInstruction(1, xNPC.iID, xNPC.xTransform.v2Pos.X, xNPC.xTransform.v2Pos.Y);
 
                         if (NPC.iIDPool < xNPC.iID + 1) {
                             NPC.iIDPool = (ushort)(xNPC.iID + 1);
@@ -233,7 +233,7 @@ namespace SoG {
                 // The butterfly goes away when its owner's connection leaves the player list.
                 if (!Program.game.dixPlayers.ContainsKey((xSpellOwner as PlayerEntity).Owner.iConnectionIdentifier)) {
                     bToBeDestroyed = true;
-                    SendClientInstruction((byte)0);
+                    SendClientInstruction(0);
                 }
             }
         }
@@ -249,7 +249,7 @@ namespace SoG {
         public override void OnDestroy() {
             DestroyNPC();
 
-            SendClientInstruction((byte)0);
+            SendClientInstruction(0);
 
             base.OnDestroy();
         }

@@ -85,7 +85,7 @@ namespace SoG
 
                 // The buff effect shares the owner's transform so it follows the entity, drawn one
                 // height unit above it, and is tracked in lxAttachedEffects with the orbs.
-                IEffect xBuff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                IEffect xBuff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xBuff.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
                 xBuff.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1.0f;
                 this.lxAttachedEffects.Add(xBuff);
@@ -235,7 +235,7 @@ namespace SoG
             // wind-up at 1.2.
             this.xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + this.xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1.0f + (1 - this.fChargeSpeedModifier));
 
-            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             this.xefPowerBalls.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
             this.xefPowerBalls.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1.0f;
             this.lxAttachedEffects.Add(this.xefPowerBalls);
@@ -300,13 +300,13 @@ namespace SoG
 
             // Damage multiplier by level: 1.5 at level 1, about 2.175 at 2, 3.1 at 3, 2.0 at 4;
             // e.g. MATK 100 at level 3 gives 310.
-            int iMatk = (int)((int)this.xOwnerView.xEntity.xBaseStats.iMATK * 1.5f);
+            int iMatk = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 1.5f);
             if (this.iChargeLevel == 2)
-                iMatk = (int)((int)this.xOwnerView.xEntity.xBaseStats.iMATK * 1.5f * 1.45f);
+                iMatk = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 1.5f * 1.45f);
             else if (this.iChargeLevel == 3)
-                iMatk = (int)((int)this.xOwnerView.xEntity.xBaseStats.iMATK * 3.1f);
+                iMatk = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 3.1f);
             else if (this.iChargeLevel == 4)
-                iMatk = (int)((int)this.xOwnerView.xEntity.xBaseStats.iMATK * 2.0f);
+                iMatk = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 2.0f);
 
             // Spell level adds 2% and a flat 2 per level, e.g. 310 at spell level 5 becomes
             // (int)(310 * 1.1) + 10 = 351.
@@ -390,18 +390,18 @@ namespace SoG
 
             if (iChargeLevel < 3)
             {
-                SortedAnimated xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xNovaTopAnim.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
-                xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xNovaTopAnim.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             }
             else if (iChargeLevel == 3)
             {
-                SortedAnimated xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xNovaTopAnim.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
-                xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xNovaTopAnim.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
                 (xNovaSpellInstance.xAttackPhaseEnemy.lxCurrentColliders[0] as SphereCollider).fRadius *= 2;
@@ -409,10 +409,10 @@ namespace SoG
             }
             else if (iChargeLevel == 4)
             {
-                SortedAnimated xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xNovaTopAnim.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
-                xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                xNovaTopAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xNovaSpellInstance.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xNovaTopAnim.xRenderComponent.fVirtualHeight += this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
                 (xNovaSpellInstance.xAttackPhaseEnemy.lxCurrentColliders[0] as SphereCollider).fRadius *= 3;

@@ -85,7 +85,7 @@ namespace SoG
                 ((AnimatedRenderComponent)xefPowerBalls.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 ((AnimatedRenderComponent)xefPowerBalls.xRenderComponent).fPassedTicks = fStoreAnimationProgress;
 
-                SortedAnimated saBurst = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated saBurst = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 saBurst.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 saBurst.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
                 // Adding it to lxAttachedEffects lets the base class remove the burst along with
@@ -245,7 +245,7 @@ namespace SoG
                 1 + (1 - fChargeSpeedModifier));
 
             //Burst effect that signals spell ready, it follows the owner.
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Ice, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // The effect shares the owner's transform, so it moves with the player without needing
             // per-frame updates.
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -559,7 +559,7 @@ namespace SoG
             {
                 SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                     xOwnerView.xEntity.xTransform.v2Pos + v2PositionOffset + new Vector2(0, -2),
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA));
                 ((AnimatedRenderComponent)sa.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                     xOwnerView.xEntity.xTransform.v2Pos + v2PositionOffset + new Vector2(0, -4),
@@ -571,7 +571,7 @@ namespace SoG
             {
                 SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                     xOwnerView.xEntity.xTransform.v2Pos + v2PositionOffset + new Vector2(2, -3),
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA));
                 ((AnimatedRenderComponent)sa.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                     xOwnerView.xEntity.xTransform.v2Pos + v2PositionOffset + new Vector2(2, -3),
@@ -583,7 +583,7 @@ namespace SoG
             {
                 SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                     xOwnerView.xEntity.xTransform.v2Pos + v2PositionOffset + new Vector2(0, +2),
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA));
                 ((AnimatedRenderComponent)sa.xRenderComponent).SwitchAnimation(3, 
                     Animation.CancelOptions.RestartIfPlaying);
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
@@ -596,7 +596,7 @@ namespace SoG
             {
                 SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
                     xOwnerView.xEntity.xTransform.v2Pos + v2PositionOffset + new Vector2(-2, -3),
-                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA)) as SortedAnimated;
+                    SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeA));
                 ((AnimatedRenderComponent)sa.xRenderComponent).SwitchAnimation(3,
                     Animation.CancelOptions.RestartIfPlaying);
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(
@@ -623,7 +623,7 @@ namespace SoG
 
 
             //Switch to skill animation: the instance follows the player's animation direction
-            xinstance.xRenderComponent.SwitchAnimation((ushort)xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            xinstance.xRenderComponent.SwitchAnimation(xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
 
             // The cost is charged at index iChargeLevel - 1, because level n is reached by paying
             // liSPCosts[n - 1] in Update. Clients skip this, and the server deducts instead.

@@ -1175,7 +1175,7 @@ namespace SoG
             xGame._InGameMenu_SortEnemiesAndShit();
             // Sound cues are paused only when the role value is 0. TrueExit resumes them under the
             // same check, so the two checks must stay alike or cues stay paused.
-            if ((int)xGame.xNetworkInfo.enCurrentRole == 0)
+            if (xGame.xNetworkInfo.enCurrentRole == 0)
             {
                 xGame.xSoundSystem.PauseCues();
             }
@@ -1235,9 +1235,9 @@ namespace SoG
                 }
                 // Animation id 2 is registered here and switched to below, so both ids must match.
                 // The female idle set is picked by the suffix.
-                xPlayerPreview.dixAnimations.Add((ushort)2, new PlayerAnimation((ushort)2, (byte)2, xGame._Animations_GetAnimationSet(xPlayerPreview.xOwnerObject.Owner, "Idle" + sGenderSuffix, "Down", false, false, false, false), new Vector2(12f, 30f), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, false, true));
+                xPlayerPreview.dixAnimations.Add(2, new PlayerAnimation(2, 2, xGame._Animations_GetAnimationSet(xPlayerPreview.xOwnerObject.Owner, "Idle" + sGenderSuffix, "Down", false, false, false, false), new Vector2(12f, 30f), 4, 1, 24, 32, 0, 0, 1, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, false, true));
                 xPlayerPreview.xTransform = new TransformComponent(new Vector2(132f, 173f));
-                xPlayerPreview.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying, 1f);
+                xPlayerPreview.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying, 1f);
                 // The frame rectangle is forced to 24 by 32, the frame size given to the animation
                 // above, so the first drawn frame is valid before any update advances it.
                 xPlayerPreview.GetCurrentAnimation().recCurrentFrame = new Rectangle(0, 0, 24, 32);
@@ -1322,7 +1322,7 @@ namespace SoG
                 for (int i = 0; i < xGame.xLocalPlayer.xEquipment.lenEquippedPins.Count; i++)
                 {
                     xPinView.lxEquippedBadges.Add(new Watchers.PlaceBadgeWatcher.BadgeRender(CAS.LocalPlayer.xEquipment.lenEquippedPins[i]));
-                    if ((ushort)xGame.xLocalPlayer.xEquipment.lenEquippedPins[i] != 0 && !bFoundEquippedPin)
+                    if (xGame.xLocalPlayer.xEquipment.lenEquippedPins[i] != 0 && !bFoundEquippedPin)
                     {
                         bFoundEquippedPin = true;
                         xPinView.iCursorPosition = i;
@@ -1380,7 +1380,7 @@ namespace SoG
             xSkillView.iChargeUnlocked = 0;
             xInventoryView.enMenuLevel = InventoryView.MenuLevel.Top;
             enCurrentView = BaseView.Main;
-            if ((int)Program.GetTheGame().xNetworkInfo.enCurrentRole == 0)
+            if (Program.GetTheGame().xNetworkInfo.enCurrentRole == 0)
             {
                 Program.GetTheGame().xSoundSystem.ResumeCues();
             }

@@ -80,7 +80,7 @@ namespace SoG
                     float fOldPassedTicksL4 = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
                     (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                     (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fOldPassedTicksL4;
-                    IEffect xCharge = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    IEffect xCharge = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     // The charge effect shares the owner's transform so it follows the owner, and
                     // it is drawn one height unit above the owner.
                     xCharge.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -233,7 +233,7 @@ namespace SoG
             // 0.8 plays it at 1.2, matching the faster charge threshold in Update.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1.0f + (1.0f - fChargeSpeedModifier));
 
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1.0f;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -309,18 +309,18 @@ namespace SoG
             Vector2 v2Offset = Utility.AnimationDirectionToVector2(xOwnerView.xEntity.byAnimationDirection) * 12f;
             _Spells_InsectSwarmInstance xSpell =
                 Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Magic_Earth_InsectSwarm,
-                xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos + v2Offset, true, new float[] { xOwnerView.xEntity.xRenderComponent.fVirtualHeight, iChargeLevel, fVelocity, (float)iSpellLevel }) as _Spells_InsectSwarmInstance;
+                xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos + v2Offset, true, new float[] { xOwnerView.xEntity.xRenderComponent.fVirtualHeight, iChargeLevel, fVelocity, iSpellLevel }) as _Spells_InsectSwarmInstance;
 
             // The spell level adds 10% of MATK per level, since 0.025 * 4 = 0.1. For example, MATK
             // 200 at spell level 3 gives 200 + 60 = 260.
-            xSpell.iOwnerMATK = xOwnerView.xEntity.xBaseStats.iMATK + (int)((float)xOwnerView.xEntity.xBaseStats.iMATK * (float)iSpellLevel * 0.025f * 4);
+            xSpell.iOwnerMATK = xOwnerView.xEntity.xBaseStats.iMATK + (int)(xOwnerView.xEntity.xBaseStats.iMATK * (float)iSpellLevel * 0.025f * 4);
             xSpell.iSpellLvl = this.iSpellLevel;
             xSpell.iPowerLevel = this.iChargeLevel;
 
             // Level 4 applies a further 1.5 multiplier after the spell-level bonus, so the 260
             // from above becomes 390.
             if (this.iChargeLevel == 4)
-                xSpell.iOwnerMATK = (int)((float)xSpell.iOwnerMATK * 1.5f);
+                xSpell.iOwnerMATK = (int)(xSpell.iOwnerMATK * 1.5f);
 
             xSpell.xSpellOwner = xOwnerView.xEntity;
             xSpell.fVelocity = fVelocity;

@@ -27,7 +27,7 @@ namespace SoG
 			{
 				if (CAS.GameMode == StateMaster.GameModes.RogueLike)
 				{
-					return (int)((float)this._iValue * this.fArcadeModeCostModifier);
+					return (int)(_iValue * this.fArcadeModeCostModifier);
 				}
 				return this._iValue;
 			}

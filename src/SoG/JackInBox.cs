@@ -77,8 +77,8 @@ namespace SoG
             { return; }
 
             bGotHit = true;
-            SendNetworkInstruction((float)1);
-            xRenderComponent.SwitchAnimation((ushort)3);
+            SendNetworkInstruction(1);
+            xRenderComponent.SwitchAnimation(3);
         }
 
         public void Disappear()
@@ -89,8 +89,8 @@ namespace SoG
             { return; }
             bGotHit = false;
             bAppeared = false;
-            SendNetworkInstruction((float)2);
-            xRenderComponent.SwitchAnimation((ushort)4);
+            SendNetworkInstruction(2);
+            xRenderComponent.SwitchAnimation(4);
         }
 
         public void Appear()
@@ -100,8 +100,8 @@ namespace SoG
             { return; }
             bGotHit = false;
             bAppeared = true;
-            SendNetworkInstruction((float)0);
-            xRenderComponent.SwitchAnimation((ushort)1);
+            SendNetworkInstruction(0);
+            xRenderComponent.SwitchAnimation(1);
         }
 
         /// <summary>

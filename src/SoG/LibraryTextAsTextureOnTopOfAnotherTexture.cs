@@ -101,7 +101,7 @@ namespace SoG
             }
             // SpriteFont spacing is shared by every user of the font, so the override is set only
             // around the measurement and restored on line 108.
-            if (iOverrideFontSpacing > -100) { usedFont.Spacing = (float)iOverrideFontSpacing; }
+            if (iOverrideFontSpacing > -100) { usedFont.Spacing = iOverrideFontSpacing; }
             // Size is the scaled text plus the baked offset, clamped below by the base texture.
             // For example, text measuring 40x12 at scale 2 with offset (4,3) gives 84x27; on a
             // 100x30 base the target is 100x30.
@@ -114,7 +114,7 @@ namespace SoG
                 v2A.Y = txBaseTexture.Height;
 
             // Restores the spacing before anything else draws with this font.
-            if (iOverrideFontSpacing > -100) { usedFont.Spacing = (float)FontManager.GetOriginalSpacing(usedFont); }
+            if (iOverrideFontSpacing > -100) { usedFont.Spacing = FontManager.GetOriginalSpacing(usedFont); }
 
             // Cleared because the new final target below starts empty until PreRender fills it.
             bFinalRendered = false;
@@ -227,7 +227,7 @@ namespace SoG
 
                 // Same temporary spacing override as in Setup, so drawing matches the measured
                 // size.
-                if (iOverrideFontSpacing > -100) { font.Spacing = (float)iOverrideFontSpacing; }
+                if (iOverrideFontSpacing > -100) { font.Spacing = iOverrideFontSpacing; }
                 Program.game.dsxEffects["FrackingAA"].xEffect.Parameters["alphaThreshold"].SetValue(fAAThreshold);
                 Program.game.dsxEffects["FrackingAA"].xEffect.Parameters["discardAlpha"].SetValue(fAADiscardThreshold);
 
@@ -242,7 +242,7 @@ namespace SoG
                 spriteBatch.DrawString(font, sSourceString, new Vector2(0, 0) + this.v2TextOffset, cColor, 0f, Vector2.Zero, fTextScale, 0, 0);
                 spriteBatch.End();
 
-                if (iOverrideFontSpacing > -100) { font.Spacing = (float)FontManager.GetOriginalSpacing(font); }
+                if (iOverrideFontSpacing > -100) { font.Spacing = FontManager.GetOriginalSpacing(font); }
             }
 
             {

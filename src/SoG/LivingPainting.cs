@@ -113,7 +113,7 @@ namespace SoG
                 // One bob cycle lasts 120 frames, swinging 3 pixels around the resting offset of
                 // -17, from -20 to -14.
                 int iS = iFlyCounter % 120;
-                float fValue = (float)System.Math.Sin((float)iS / 120f * 2 * MathHelper.Pi);
+                float fValue = (float)System.Math.Sin(iS / 120f * 2 * MathHelper.Pi);
 
                 xRenderComponent.v2OffsetRenderPos.Y = -17f + fValue * 3f;
             }
@@ -196,7 +196,7 @@ namespace SoG
 
                     int _iCounter = iCounter - iDelay;
 
-                    float fProgress = (float)_iCounter / (float)iMaxDuration;
+                    float fProgress = _iCounter / (float)iMaxDuration;
                     // Spread widens from 15 degrees (0.26 rad) to 87 degrees (0.26 + 1.26) over
                     // the 120 frames.
                     float fSpreadRad = 0.2617993877991494f + 1.256637061435916f * fProgress;
@@ -243,7 +243,7 @@ namespace SoG
                 {
                     int _iCounter = iCounter - iDelay;
 
-                    float fProgress = (float)_iCounter / (float)iMaxDuration;
+                    float fProgress = _iCounter / (float)iMaxDuration;
                     float fSpreadRad = 0.2617993877991494f;
 
                     float fMinAngle = 0.2f;
@@ -289,7 +289,7 @@ namespace SoG
                 {
                     int _iCounter = iCounter - iDelay;
 
-                    float fProgress = (float)_iCounter / (float)iMaxDuration;
+                    float fProgress = _iCounter / (float)iMaxDuration;
                     float fSpreadRad = 0.34906587f;
                     float fMinAngle = 0.2f;
                     // Two streams mirror each other: this one sweeps from Pi - 0.2 down to 0.2,
@@ -361,7 +361,7 @@ namespace SoG
 
                 // Wait shrinks 30 frames per difficulty step, capped at 140: difficulty 0 waits
                 // 240, difficulty 2 waits 180, and it never goes below 100.
-                int iWaitX = 240 - (int)Microsoft.Xna.Framework.MathHelper.Min(CAS.DifficultySetting * 30, 140);
+                int iWaitX = 240 - Microsoft.Xna.Framework.MathHelper.Min(CAS.DifficultySetting * 30, 140);
                 // Shakes and spawns particles from 90 frames before the attack until 8 frames
                 // before it; with iWaitX 240 that is frames 150 to 231.
                 if (iCounter >= iWaitX - (4 + 2) * 15 && iCounter < iWaitX - (4 * 2))
@@ -430,13 +430,13 @@ namespace SoG
             {
                 int iDeathTimer = 80;
 
-                xRenderComponent.cColor = Color.Lerp(Color.White, Color.Black, (float)iCounter / (float)iDeathTimer);
+                xRenderComponent.cColor = Color.Lerp(Color.White, Color.Black, iCounter / (float)iDeathTimer);
 
                 // Particle gap narrows as the death goes on: every 4 frames, then 3 from 30, 2
                 // from 60.
                 if ((iCounter) % (4 - (iCounter / 30)) == 0)
                 {
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Green, RenderMaster.SubRenderLayer.AboveSorted));
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Green, RenderMaster.SubRenderLayer.AboveSorted));
                     // Particles are placed in a 32 by 37 box over the body, moving with the
                     // current shake and bob.
                     xEffect.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;

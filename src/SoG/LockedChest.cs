@@ -18,7 +18,7 @@ namespace SoG
                 // The offset flips between -1 and 1 every 4 frames. The shake ends when the
                 // counter reaches 32, about 31 frames in all.
                 this.iCantOpenShakeCounter++;
-                this.xRenderComponent.v2OffsetRenderPos.X = (float)((this.iCantOpenShakeCounter / 4 % 2 != 0) ? 1 : -1);
+                this.xRenderComponent.v2OffsetRenderPos.X = (this.iCantOpenShakeCounter / 4 % 2 != 0) ? 1 : -1;
                 bool flag2 = this.iCantOpenShakeCounter / 4 == 8;
                 if (flag2)
                 {

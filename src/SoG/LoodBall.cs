@@ -85,7 +85,7 @@ namespace SoG
             }
             // This runs for every type. An unknown type keeps whatever enMainDrop it already had.
             bHatched = true;
-            xRenderComponent.SwitchAnimation((ushort)110);
+            xRenderComponent.SwitchAnimation(110);
             // After hatching the object gets movement collision like a normal chest.
             xCollisionComponent.ActivateGroup(CollisionComponent.ColliderGroup.Movement);
             return enMainDrop;

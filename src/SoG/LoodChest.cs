@@ -193,7 +193,7 @@ namespace SoG
         {
             if (Program.GetTheGame().xGameSessionData.henActiveFlags.Contains(enFlag))
             {
-                this.xRenderComponent.SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                this.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 this.bHasBeenOpened = true;
             }
         }
@@ -237,7 +237,7 @@ namespace SoG
                 Game1 game = Program.GetTheGame();
                 this.xViewToReward = xThisView;
                 this.iOpenDelayLol++;
-                xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 this.enCategory = DynamicEnvironmentCodex.ObjectCategories.General;
 
                 if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.LocalOnly)

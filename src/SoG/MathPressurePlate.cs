@@ -222,7 +222,7 @@ namespace SoG
             // The effect is added to the effect master and then cast to SortedAnimated. Press and
             // Depress later reach it through xNumberEffect, so it must not be null by the time
             // either of them runs.
-            xNumberEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos + new Vector2(13f,5f), 0, dixAnimation));
+            xNumberEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos + new Vector2(13f, 5f), 0, dixAnimation));
             // A negative virtual height gives the effect a fixed sorting depth. Keep this value in
             // step with the enemy overload so that both kinds of plate sort the same way.
             xNumberEffect.xRenderComponent.fVirtualHeight = -100f;
@@ -308,7 +308,7 @@ namespace SoG
 
             // The enemy symbol uses the same (13, 5) offset as the number symbols. Its sprite has
             // its own origin and frame size.
-            xNumberEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos + new Vector2(13f, 5f), 0, dixAnimation));
+            xNumberEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xTransform.v2Pos + new Vector2(13f, 5f), 0, dixAnimation));
             xNumberEffect.xRenderComponent.fVirtualHeight = -100f;
             // As in the other overload, the effect is kept alive after its animation ends so that
             // it can still be switched later.

@@ -24,7 +24,7 @@ namespace SoG
             v2RenderPos = v2RenderPos + v2OffsetRenderPos;
             iCounter++;
 
-            float fGreaseLength = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+            float fGreaseLength = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
             // The fill length is fixed at 221 pixels, matching the fixed frame texture, not
             // iBarLength.
             int iBarLengthFinal = 211 + 10;

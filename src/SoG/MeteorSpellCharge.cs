@@ -81,7 +81,7 @@ namespace SoG
                 this.xGlowPartial = new GlowPartial(5, Color.Red, xGlowParameters);
                 this.xOwnerView.xEntity.AddSmallGlow(xGlowPartial);
 
-                (xTargetEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                (xTargetEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 xTargetEffect.xRenderComponent.fAlpha = 1.0f;
             }
             else if (iLevel == 4)
@@ -95,7 +95,7 @@ namespace SoG
                 this.xOwnerView.xEntity.AddSmallGlow(xGlowPartial);
 
                 float fCopyTick = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fCopyTick;
                 // The red buff follows the caster by sharing its transform. It sits one height
                 // unit above the caster so it draws in front, and it is kept in lxAttachedEffects
@@ -487,7 +487,7 @@ namespace SoG
             xRef.xAttackPhaseEnemy.xStats.enAttackCategory = AttackStats.Category.Spell;
             // Breaking power rises with charge level, one more than the level.
             xRef.xAttackPhaseEnemy.xStats.iBreakingPower = iChargeLevel + 1;
-            Program.game._Player_AdjustAttackStatsOfSpellOrSkill(xOwnerView, (int)iChargeLevel, xRef.xAttackPhaseEnemy.xStats, enBaseSpell);
+            Program.game._Player_AdjustAttackStatsOfSpellOrSkill(xOwnerView, iChargeLevel, xRef.xAttackPhaseEnemy.xStats, enBaseSpell);
             switch (iChargeLevel)
             {
                 case 2: xRef.xAttackPhaseEnemy.xStats.fArmorPenetration += SpellVariable.Get(SpellVariable.Handle.Spells_StandardArPen_Level2); break;
@@ -511,7 +511,7 @@ namespace SoG
                 {
                     xRef.xAttackPhaseEpicenter.xStats.enAttackCategory = AttackStats.Category.Spell;
                     xRef.xAttackPhaseEpicenter.xStats.enAttackType = AttackStats.Type.Magical;
-                    xRef.xAttackPhaseEpicenter.xStats.denxSpecialEffects[AttackStats.SpecialEffect.EffectType.Burn] = new AttackStats.SpecialEffect(AttackStats.SpecialEffect.EffectType.Burn, 1,300, (int)(iFireDamage/20));
+                    xRef.xAttackPhaseEpicenter.xStats.denxSpecialEffects[AttackStats.SpecialEffect.EffectType.Burn] = new AttackStats.SpecialEffect(AttackStats.SpecialEffect.EffectType.Burn, 1,300, iFireDamage / 20);
                     xRef.xAttackPhaseEpicenter.lenLayers.Add(Collider.ColliderLayers.Enemies);
                     if (Program.GetTheGame().xGameSessionData.bPvPEnabled)
                     {

@@ -48,7 +48,7 @@ namespace SoG
                 // The power-ball animation keeps its elapsed ticks across the switch, so the new
                 // level's balls carry on in phase instead of restarting.
                 float fTempTimeStart = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fTempTimeStart;
             }
             else if (iLevel == 3)
@@ -62,7 +62,7 @@ namespace SoG
                 }
 
                 float fTempTimeStart = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fTempTimeStart;
 
                 // Each higher level adds a stronger, faster-pulsing glow through its intensity,
@@ -88,10 +88,10 @@ namespace SoG
                 xOwnerView.xEntity.AddSmallGlow(xGlowPartial);
 
                 float fTempTimeStart = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fTempTimeStart;
 
-                IEffect BuffEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                IEffect BuffEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The buff effect shares the hero's transform, so it moves with the hero.
                 BuffEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 BuffEffect.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
@@ -260,7 +260,7 @@ namespace SoG
                 // an animation speed of 1.2.
                 xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(550 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - this.fChargeSpeedModifier));
 
-                xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The effect shares the hero's transform, so it follows the hero while drawing
                 // just above.
                 xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -281,7 +281,7 @@ namespace SoG
                 // with its attack speed. Clients then create the stab under the same ID. A ushort
                 // survives the float round trip exactly, because every integer up to 65535 fits in
                 // a float.
-                this.SendClientInstruction(5, (float)(this.iReservedID = ISpellInstance.iIDPool++), xOwnerView.xEntity.xBaseStats.fAttackSPDFactor);
+                this.SendClientInstruction(5, this.iReservedID = ISpellInstance.iIDPool++, xOwnerView.xEntity.xBaseStats.fAttackSPDFactor);
             }
         }
 
@@ -342,7 +342,7 @@ namespace SoG
 
             // Higher attack speed shortens the stab and speeds up its animation. For example, with
             // factor 1.25 a 30-tick stab becomes 24 ticks and a 0.95 warp becomes 1.1875.
-            iStabDuration = (int)((float)iStabDuration / fASPD);
+            iStabDuration = (int)(iStabDuration / fASPD);
             fAnimationTimeWarp *= fASPD;
 
             _Skills_StabInstance xStab;
@@ -435,7 +435,7 @@ namespace SoG
                 fAnimationTimeWarp = 1.4f;
             }
 
-            iStabDuration = (int)((float)iStabDuration / fASPD);
+            iStabDuration = (int)(iStabDuration / fASPD);
             fAnimationTimeWarp *= fASPD;
 
             _Skills_StabInstance xStab = (_Skills_StabInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(iReservedID, SpellCodex.SpellTypes._Skill_OneHanded_MillionStabs, xOwnerView.xEntity, Vector2.Zero, false);
@@ -475,9 +475,9 @@ namespace SoG
             }
             // With a weapon multiplier of 100 and spell level 3, the modifier is 1.0 × 0.95 × 1.04
             // = 0.988. Charge level 4 then multiplies it by 1.75, giving about 1.73.
-            xStats.fDamageModifier = ((float)xOwnerView.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier) / 100f;
+            xStats.fDamageModifier = xOwnerView.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier / 100f;
             xStats.fDamageModifier *= 0.95f;
-            xStats.fDamageModifier *= 1f + 0.02f * (float)(iSpellLevel - 1);
+            xStats.fDamageModifier *= 1f + 0.02f * (iSpellLevel - 1);
             xStats.enAttackCategory = AttackStats.Category.Skill;
 
             xStats.iBonusCritFlat = 0;
@@ -485,7 +485,7 @@ namespace SoG
             // is reset to 0 first, so an earlier cast's bonus does not carry over.
             if (xOwnerView.xEntity.iComboStarterActive > 0)
             {
-                int iExtra = (int)(SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * (float)xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Melee_ComboStarter));
+                int iExtra = (int)(SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Melee_ComboStarter));
                 xStats.iBonusCritFlat = iExtra;
             }
 
@@ -519,7 +519,7 @@ namespace SoG
                 // Only the host spends the energy, so clients never subtract it twice. The index
                 // is iChargeLevel - 1, so a level-1 cast costs liSPCosts[0] and a level-4 cast
                 // costs liSPCosts[3].
-                xOwnerView.xEntity.xBaseStats.RemoveEP(this.liSPCosts[(int)(base.iChargeLevel - 1)]);
+                xOwnerView.xEntity.xBaseStats.RemoveEP(this.liSPCosts[base.iChargeLevel - 1]);
             }
 
             bCasted = true;

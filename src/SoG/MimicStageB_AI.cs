@@ -133,7 +133,7 @@ namespace Behaviours
                     v2Force = v2Force * fKBMod;
 
                     Kill();
-                    SendClientInstruction((byte)0);
+                    SendClientInstruction(0);
                 }
             }
 
@@ -783,7 +783,7 @@ namespace Behaviours
                     SortedAnimated.SortedAnimatedEffects enLookRandom = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01;
                     Vector2 v2CurPart = v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fRadius;
 
-                    SortedAnimated xAn = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2CurPart, enLookRandom, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAn = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2CurPart, enLookRandom, RenderMaster.SubRenderLayer.Unregistered));
                     xAn.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(200);
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xAn.xRenderComponent, 15, iExistTime, xAn), false);
                 }
@@ -886,7 +886,7 @@ namespace Behaviours
 
                     float fRScale = (float)rand.NextDouble();
 
-                    _Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2DirDiff, 20 + (int)(5 * fRScale), 10, 0.97f));
+                    _Effect_MovingAnimated xEff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Offset, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2DirDiff, 20 + (int)(5 * fRScale), 10, 0.97f));
                     ((AnimatedRenderComponent)xEff.xRenderComponent).fAnimationTimeWarp = 1.3f;
                     xEff.fRotationMod = (float)rand.NextDouble() * 0.5f - 0.25f;
                     xEff.xRenderComponent.fScale = 1.5f;
@@ -1068,7 +1068,7 @@ namespace Behaviours
                     this.xOwner.xTransform.SetBoth(new Vector2(afParams[0], afParams[1]));
                     SetCoinPositionsForFinalShower();
 
-                    this.iClientDelayToCover = (int)(CAS.ClientDelayInFrames);
+                    this.iClientDelayToCover = CAS.ClientDelayInFrames;
                     iMiniCoinSpewItemStartID = (ushort)afParams[2];
                     iSpawnedDynamicIDStart = (ushort)afParams[3];
                     iSpawnedSpellIDStart = (ushort)afParams[4];
@@ -1191,7 +1191,7 @@ namespace Behaviours
                     {
                         if (this.xOwner.byAnimationDirection == 2)
                         {
-                            this.xOwner.xRenderComponent.SwitchAnimation((ushort)2);
+                            this.xOwner.xRenderComponent.SwitchAnimation(2);
                         }
                         else
                         {
@@ -1863,7 +1863,7 @@ namespace Behaviours
                             }
 
                             // 28 frames per jump. Example: at iCounter 14 the boss is halfway.
-                            float fDiv = (float)iCounter / (float)iTotalJump;
+                            float fDiv = iCounter / (float)iTotalJump;
                             // The server and clients without a prediction move straight toward the
                             // real target. Once a client has both targets, the blend shifts from
                             // the predicted target to the server target as the jump goes on, so a
@@ -1952,7 +1952,7 @@ namespace Behaviours
 
                                 int iDur = 16 * (1 + CAS.RandomInVisual.Next(2));
 
-                                _Effect_MovingAnimated xParticle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, Utility.Normalize(v2Pos - this.xOwner.xTransform.v2Pos) * (1 + (float)CAS.RandomInVisual.NextDouble() * 2), iDur, 0, 0.96f));
+                                _Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, Utility.Normalize(v2Pos - this.xOwner.xTransform.v2Pos) * (1 + (float)CAS.RandomInVisual.NextDouble() * 2), iDur, 0, 0.96f));
                                 xParticle.xRenderComponent.fVirtualHeight = 300;
                             }
 
@@ -2027,7 +2027,7 @@ namespace Behaviours
 
                                 int iDur = 16 * (1 + CAS.RandomInVisual.Next(2));
 
-                                _Effect_MovingAnimated xParticle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, Utility.Normalize(v2Pos - this.xOwner.xTransform.v2Pos) * (1 + (float)CAS.RandomInVisual.NextDouble() * 2), iDur, 0, 0.96f));
+                                _Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enEffect, Utility.Normalize(v2Pos - this.xOwner.xTransform.v2Pos) * (1 + (float)CAS.RandomInVisual.NextDouble() * 2), iDur, 0, 0.96f));
 
                                 xParticle.xRenderComponent.fVirtualHeight = 300;
                             }

@@ -79,9 +79,9 @@ namespace SoG
             Vector2 v2RenderPos = new Vector2(320 - iBarLength / 2, 320f) + v2OffsetRenderPos;
             iCounter++;
 
-            float fHealth = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+            float fHealth = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
             int iLength = System.Math.Max((int)(iBarLength * fHealth), 0);
-            int iShieldLength = System.Math.Max((int)(iBarLength * ((float)xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP)), 0);
+            int iShieldLength = System.Math.Max((int)(iBarLength * (xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP)), 0);
 
             fAlpha = 1f;
             if (iShaker > 0)

@@ -59,7 +59,7 @@ namespace SoG {
                     this.xTransform.v2Pos += this.v2CurrentDir * this.fBaseVelocity;
                     // Alpha goes from 0.25 to 0 over 20 updates; from count 21 to 30 it is
                     // negative until unregistered at count 30.
-                    this.fAlpha = 0.25f - 0.25f * ((float)this.iCounter / (float)iRepulseTime);
+                    this.fAlpha = 0.25f - 0.25f * (iCounter / (float)iRepulseTime);
                     
                     if (this.iCounter == 30)
                     {

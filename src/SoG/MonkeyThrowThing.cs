@@ -81,7 +81,7 @@ namespace SoG
 			// Scales the unit direction so flight time × per-frame step equals the distance to the
 			// target; e.g. 120 units over 40 frames gives 3 units per frame. If the target equals
 			// the current position, the normalized direction is multiplied by a zero distance.
-			v2FlyDir = v2FlyDir * Vector2.Distance(this.v2ThrowTarget, this.xTransform.v2Pos) / (float)iFlightTime;
+			v2FlyDir = v2FlyDir * Vector2.Distance(this.v2ThrowTarget, this.xTransform.v2Pos) / iFlightTime;
 			this.iCounter = 0;
 			xThrowShadowRC.fAlpha = 1f;
         }

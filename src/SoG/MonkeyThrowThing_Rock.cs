@@ -102,7 +102,7 @@ namespace SoG
         public void Break()
         {
             bToBeDestroyed = true;
-            SortedAnimated xSr = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            SortedAnimated xSr = Program.game._EffectMaster_AddEffect(
                                 new SortedAnimated(xTransform.v2Pos, enBreakEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xSr.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
             if (xThrowShadowRC != null) xThrowShadowRC.Unregister();

@@ -85,7 +85,7 @@ namespace SoG
                 }
 
                 // The speed factor falls in [0.25, 1.25) times a random unit direction.
-                _Effect_MovingAnimatedWithCollision xEffect = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
+                _Effect_MovingAnimatedWithCollision xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
                 xEffect.xCollisionComponent.xMovementCollider = new SphereCollider(4, Vector2.Zero, xEffect.xTransform, 0, xEffect);
                 Program.game.xCollisionMaster.RegisterGhostCollider(xEffect.xCollisionComponent.xMovementCollider);
                 // The animation index iColor sets the shard colour.
@@ -115,7 +115,7 @@ namespace SoG
             {
                 SortedAnimated.SortedAnimatedEffects enEffect = SortedAnimated.SortedAnimatedEffects._HitEffect_MtBloomCrystalParticle_Mini;
 
-                _Effect_MovingAnimatedWithCollision xEffect = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f+(float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
+                _Effect_MovingAnimatedWithCollision xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
                 
                 xEffect.xCollisionComponent.xMovementCollider = new SphereCollider(4, Vector2.Zero, xEffect.xTransform, 0, xEffect);
                 Program.game.xCollisionMaster.RegisterGhostCollider(xEffect.xCollisionComponent.xMovementCollider);
@@ -155,7 +155,7 @@ namespace SoG
             {
                 // The hit animation at index 1 plays first, but the crack stage set below replaces
                 // it within the same call.
-                this.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 Program.GetTheGame()._DynamicEnvironment_SendOnHit(this.iID);
 
                 if (this.sOnHitSound != "")
@@ -172,7 +172,7 @@ namespace SoG
                 // The crack stage is the hit fraction times 3, truncated. It stays below 3 here
                 // because the crystal is destroyed once the fraction reaches 1. For example 2 of 5
                 // hits gives 1.2, so stage 1.
-                ushort iAnim = (ushort)( ((float)iTimesHit/(float)iTimesToHitBeforeDestroy) * 3);
+                ushort iAnim = (ushort)( (iTimesHit / (float)iTimesToHitBeforeDestroy) * 3);
                 this.xRenderComponent.SwitchAnimation(iAnim);
 
                 // Instruction 2 carries the stage as a float. The receiver casts it back to
@@ -217,7 +217,7 @@ namespace SoG
                         enEffect = SortedAnimated.SortedAnimatedEffects._HitEffect_MtBloomCrystalParticle_Mini;
                     }
 
-                    _Effect_MovingAnimatedWithCollision xEffect = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
+                    _Effect_MovingAnimatedWithCollision xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
                     xEffect.xCollisionComponent.xMovementCollider = new SphereCollider(4, Vector2.Zero, xEffect.xTransform, 0, xEffect);
                     Program.game.xCollisionMaster.RegisterGhostCollider(xEffect.xCollisionComponent.xMovementCollider);
                     xEffect.xRenderComponent.AsAnimated().SwitchAnimation(iColor);

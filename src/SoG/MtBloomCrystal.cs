@@ -91,7 +91,7 @@ namespace SoG
                 }
 
                 // The speed factor falls in [0.25, 1.25) times a random unit direction.
-                _Effect_MovingAnimatedWithCollision xEffect = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
+                _Effect_MovingAnimatedWithCollision xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
                 // Each shard gets a radius-4 ghost collider, which lets it collide while moving.
                 xEffect.xCollisionComponent.xMovementCollider = new SphereCollider(4, Vector2.Zero, xEffect.xTransform, 0, xEffect);
                 Program.game.xCollisionMaster.RegisterGhostCollider(xEffect.xCollisionComponent.xMovementCollider);
@@ -122,7 +122,7 @@ namespace SoG
             {
                 SortedAnimated.SortedAnimatedEffects enEffect = SortedAnimated.SortedAnimatedEffects._HitEffect_MtBloomCrystalParticle_Mini;
 
-                _Effect_MovingAnimatedWithCollision xEffect = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f+(float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
+                _Effect_MovingAnimatedWithCollision xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
                 
                 xEffect.xCollisionComponent.xMovementCollider = new SphereCollider(4, Vector2.Zero, xEffect.xTransform, 0, xEffect);
                 Program.game.xCollisionMaster.RegisterGhostCollider(xEffect.xCollisionComponent.xMovementCollider);
@@ -166,7 +166,7 @@ namespace SoG
             else
             {
                 // The hit animation is index 1. RestartIfPlaying replays it on every hit.
-                this.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 // Remote peers receive this hit and run instruction 1.
                 Program.GetTheGame()._DynamicEnvironment_SendOnHit(this.iID);
 
@@ -217,7 +217,7 @@ namespace SoG
                         enEffect = SortedAnimated.SortedAnimatedEffects._HitEffect_MtBloomCrystalParticle_Mini;
                     }
 
-                    _Effect_MovingAnimatedWithCollision xEffect = (_Effect_MovingAnimatedWithCollision)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
+                    _Effect_MovingAnimatedWithCollision xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimatedWithCollision(this.xTransform.v2Pos, enEffect, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (.25f + (float)CAS.RandomInVisual.NextDouble()), 1000, 0, .94f));
                     xEffect.xCollisionComponent.xMovementCollider = new SphereCollider(4, Vector2.Zero, xEffect.xTransform, 0, xEffect);
                     Program.game.xCollisionMaster.RegisterGhostCollider(xEffect.xCollisionComponent.xMovementCollider);
                     xEffect.xRenderComponent.AsAnimated().SwitchAnimation(iColor);

@@ -29,7 +29,7 @@ namespace SoG
                 // batch restart below runs.
                 iGleamTimer = 200;
             }
-            if ((float)iGleamTimer <= fGleamDuration)
+            if (iGleamTimer <= fGleamDuration)
             {
                 // The batch has to end before a different effect can be bound. The matching
                 // restart at the bottom uses the same condition, so Begin and End stay paired.
@@ -38,7 +38,7 @@ namespace SoG
                 float fGleamWidth = 0.08f;
                 // The shine band goes from -0.16 at timer 0 to 1.0 at timer 30, so it starts and
                 // ends fully off the mark.
-                float fGleamPosition = -fGleamWidth * 2f + (float)iGleamTimer / fGleamDuration * (1f + fGleamWidth * 2f);
+                float fGleamPosition = -fGleamWidth * 2f + iGleamTimer / fGleamDuration * (1f + fGleamWidth * 2f);
                 Program.GetTheGame().dsxEffects["ShaderGleam"].xEffect.Parameters["foo"].SetValue(fGleamPosition);
                 Program.GetTheGame().dsxEffects["ShaderGleam"].xEffect.Parameters["gleamWidth"].SetValue(fGleamWidth);
             }
@@ -63,7 +63,7 @@ namespace SoG
                         // This is one frame per 5 ticks. Timer 0..44 gives frames 0..8 and 45..89
                         // gives 9..17, shifted down to 1..9. From 90 on the value is 10 or more,
                         // so it is held at frame 0 until the loop wraps.
-                        int iLoopFrame = (int)((float)iLoopTimer / 50f * 10f);
+                        int iLoopFrame = (int)(iLoopTimer / 50f * 10f);
                         if (iLoopFrame > 8)
                         {
                             iLoopFrame -= 8;
@@ -87,7 +87,7 @@ namespace SoG
                     {
                         Texture2D txGet = HudRenderComponent.txQuestIndicator_Get;
                         int iLoopTimer = (this.iCountMount + 56) % 190;
-                        int iLoopFrame = (int)((float)iLoopTimer / 50f * 10f);
+                        int iLoopFrame = (int)(iLoopTimer / 50f * 10f);
                         if (iLoopFrame > 8)
                         {
                             iLoopFrame -= 8;
@@ -101,7 +101,7 @@ namespace SoG
                 }
             }
             // Restores the plain batch, with no effect, that the caller expects.
-            if ((float)iGleamTimer <= fGleamDuration)
+            if (iGleamTimer <= fGleamDuration)
             {
                 spriteBatch.End();
                 spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);

@@ -109,7 +109,7 @@ namespace SoG
                 if (CAS.NetworkType == 0)
                     return (int)(client.ServerConnection.AverageRoundtripTime / (1 / 60f));
                 else                
-                    return (int)((float)(Program.game.xLocalPlayer.iReportedPing) / 1000.0f / (1 / 60.0f));
+                    return (int)(Program.game.xLocalPlayer.iReportedPing / 1000.0f / (1 / 60.0f));
             }
         }
 

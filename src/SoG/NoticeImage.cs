@@ -318,7 +318,7 @@ namespace SoG
                // Goes negative before iFadeInFrame. For example, frame 30 with a 40-50 window
                // gives -1. When both fade-in fields are 0 the branch is never taken, because 0 < 0
                // is false.
-               this.xRenderComponent.fAlpha = (float) (this.iFrameCount - this.iFadeInFrame) / (float) (this.iFadeInFinishFrame - this.iFadeInFrame);
+               this.xRenderComponent.fAlpha = (this.iFrameCount - this.iFadeInFrame) / (float) (this.iFadeInFinishFrame - this.iFadeInFrame);
            }
            else
                this.xRenderComponent.fAlpha = 1;
@@ -328,7 +328,7 @@ namespace SoG
                 // Fade-out overrides the fade-in result. For example, with a 70-80 window, frame
                 // 75 gives 0.5. At exactly iFinishFrame alpha is 0, and the image is destroyed on
                 // the next frame.
-                this.xRenderComponent.fAlpha = 1 - ((float)(this.iFrameCount - this.iFadeFrame) / (float)(this.iFinishFrame - this.iFadeFrame));
+                this.xRenderComponent.fAlpha = 1 - ((this.iFrameCount - this.iFadeFrame) / (float)(this.iFinishFrame - this.iFadeFrame));
                 if(bScaleAndFade)
                     this.xRenderComponent.fScale = this.xRenderComponent.fAlpha;
             }

@@ -311,7 +311,7 @@ namespace SoG
                 // iFlash is incremented before the grade is computed, so the first Update after
                 // SetFlash already uses 2. With a target of 10 the grade goes 0.8, 0.7, ... down
                 // to 0 at frame 10.
-                float fGrade = 1f - ((float)this.iFlash/(float)this.iFlashTarget);
+                float fGrade = 1f - (iFlash / (float)this.iFlashTarget);
 
                 this.xRenderComponent.dsfFloatShaderParameters["WhiteGrade"] = fGrade;
                 // The shader effect is cleared only when iFlash lands exactly on iFlashTarget.
@@ -347,7 +347,7 @@ namespace SoG
                 // Alpha falls linearly from frame 40 to frame 65 and the effect is flagged for
                 // removal on the first frame after 65. For example, at frame 50 the alpha is 1 -
                 // (50 - 40) / 25 = 0.6, and at frame 65 it is 0.
-                this.xRenderComponent.fAlpha = 1f - ((float)(this.iFrameCount - iFadeDelay) / (float)(iEnd - iFadeDelay));
+                this.xRenderComponent.fAlpha = 1f - ((this.iFrameCount - iFadeDelay) / (float)(iEnd - iFadeDelay));
             }
             else if (this.iFrameCount > iEnd)
             {

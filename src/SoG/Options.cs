@@ -145,12 +145,12 @@ namespace SoG
 			writer.WriteLine("Message Delay");
 			// The three bar settings follow with no labels of their own; the load side reads them
 			// the same way.
-			writer.WriteLine((int)this.iMessageDelay);
-			writer.WriteLine((int)this.byPlayerBars);
-			writer.WriteLine((int)this.byEnemyBars);
-			writer.WriteLine((int)this.byAllyBars);
+			writer.WriteLine(iMessageDelay);
+			writer.WriteLine(byPlayerBars);
+			writer.WriteLine(byEnemyBars);
+			writer.WriteLine(byAllyBars);
 			writer.WriteLine("Damage Numbers");
-			writer.WriteLine((int)this.byDamageNumbers);
+			writer.WriteLine(byDamageNumbers);
 			writer.WriteLine("Show Buff Icons");
 			writer.WriteLine(this.iShowBuffIcons);
 			writer.WriteLine("Default Port");

@@ -97,7 +97,7 @@ namespace SoG
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fPassedTicks3;
                 // The level 4 buff effect shares the owner's transform and draws one unit above
                 // it. It is kept in lxAttachedEffects with the power balls.
-                IEffect iEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                IEffect iEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 iEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 iEffect.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
                 lxAttachedEffects.Add(iEffect);
@@ -248,7 +248,7 @@ namespace SoG
             // The start-up animation speed is 1 + (1 - modifier). A modifier of 0.8 plays it at
             // 1.2, matching the shorter charge interval.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(650 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
-            xefPowerBalls = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // The power balls follow the owner's transform and draw one unit above the owner.
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
@@ -398,7 +398,7 @@ namespace SoG
                 // The level 4 sphere hit has its own stats: 0.75 × ATK, truncated. It is
                 // non-fatal, does not break ice, and is separate from the owner's main attack
                 // phase stats below.
-                _Spells_OverheadInstance.xAtPhase.xStats.iBaseDamage = (int)((float)xOwnerView.xEntity.xBaseStats.iATK * 0.75f);
+                _Spells_OverheadInstance.xAtPhase.xStats.iBaseDamage = (int)(xOwnerView.xEntity.xBaseStats.iATK * 0.75f);
                 _Spells_OverheadInstance.xAtPhase.RegisterCurrent();
                 xOwnerView.xEntity.xAttackPhase.enEffectEvent = HitEffectMap.HitEffectEvent.TwoHandedLeft;
                 if (xOwnerView.xEntity.byAnimationDirection == 3)
@@ -418,7 +418,7 @@ namespace SoG
             // A weapon iDamageMultiplier of 100 gives 1.0. With that, the modifier ends at 2.1 for
             // level 1, 2.1 × 1.4 = 2.94 for level 2, 1.85 for level 3, and 1.85 × 1.15 = 2.1275
             // for levels 4 and 5.
-            attackStats.fDamageModifier = (float)xOwnerView.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier / 100f;
+            attackStats.fDamageModifier = xOwnerView.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier / 100f;
             if (iChargeLevel < 3)
             {
                 attackStats.fDamageModifier *= 2.1f;
@@ -449,7 +449,7 @@ namespace SoG
                 // The extra crit is the talent value times the ComboStarter skill level, truncated
                 // to an int. It is reset to 0 above first, so an inactive combo starter leaves no
                 // bonus behind.
-                int iBonusCrit = (int)(SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * (float)xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Melee_ComboStarter));
+                int iBonusCrit = (int)(SpellVariable.Get(SpellVariable.Handle.Talent_ComboStarter_ExtraCritChance) * xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Melee_ComboStarter));
                 attackStats.iBonusCritFlat = iBonusCrit;
             }
             // This only ever raises breaking power to the minimum and never lowers a higher value.
@@ -459,7 +459,7 @@ namespace SoG
             }
             // Each spell level past 1 adds 2% to the modifier and 3 flat base damage. Spell level
             // 5 gives × 1.08 and + 15.
-            attackStats.fDamageModifier *= 1f + 0.02f * (float)(this.iSpellLevel - 1);
+            attackStats.fDamageModifier *= 1f + 0.02f * (this.iSpellLevel - 1);
             attackStats.iBaseDamage += this.iSpellLevel * 3;
             attackStats.enAttackCategory = AttackStats.Category.Skill;
             // The shared adjustment sees the stats only after every charge and spell-level change

@@ -36,7 +36,7 @@ namespace SoG {
 			v2TravelDir						= Vector2.Normalize(v2Pos-xTransform.v2Pos);
 			// Speed covers the whole distance in exactly iTravelFrames steps, for example 180
 			// units over 90 frames gives 2 per frame.
-			fSpeed							= Vector2.Distance(v2Pos, xTransform.v2Pos) / (float)iTravelFrames;
+			fSpeed							= Vector2.Distance(v2Pos, xTransform.v2Pos) / iTravelFrames;
 		}
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace SoG {
 			iCounter++;
 			// The offset runs from -fHeightMod at the start up to +fHeightMod at the end, so the
 			// summed offset rises and then falls back, drawing an arc.
-			float fYAdjustment				= -fHeightMod+fHeightMod*2*((float)iCounter/(float)iTravelFrames);
+			float fYAdjustment				= -fHeightMod+fHeightMod*2*(iCounter / (float)iTravelFrames);
 
 			xRenderComponent.v2OffsetRenderPos.Y						+= fYAdjustment;
 			xTransform.v2Pos				+= v2TravelDir*fSpeed;
@@ -75,10 +75,10 @@ namespace SoG {
 					SortedAnimated xEffect;
 					if (enType == DynamicEnvironmentCodex.ObjectTypes.MonsterSpawn_PapaSlimePrisonRain_Red)
 						xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle, 
-							v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+							v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 					else
 						xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle, 
-							v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+							v2Dir*(0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble()*2f),	35+(int)(25*fTime), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 					// Particles start at the drop's current drawn height instead of on the ground.
 					xEffect.xRenderComponent.fVirtualHeight	+= xRenderComponent.fVirtualHeight;
 					(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f+fTime*0.6f;
@@ -123,7 +123,7 @@ namespace SoG {
 				// Catches living players within a small radius who are not already entering a
 				// spawn hole, which also keeps one player from being caught twice.
 				if (xPinfo.xViewStats.bIsDead == false && Utility.CheckCircularCollisionAgainstPosition(xTransform.v2Pos, xPinfo.xEntity.xTransform.v2Pos, 8, 5)
-					&& !Utility.IsWithinRange((int)xPinfo.xEntity.xRenderComponent.iActiveAnimation, (int)(PlayerEntity.AzothAnimations.EnterSpawnHole), (int)(PlayerEntity.AzothAnimations.EnterSpawnHoleWalk))) {
+					&& !Utility.IsWithinRange(xPinfo.xEntity.xRenderComponent.iActiveAnimation, (int)(PlayerEntity.AzothAnimations.EnterSpawnHole), (int)(PlayerEntity.AzothAnimations.EnterSpawnHoleWalk))) {
 
 					DynamicEnvironmentCodex.ObjectTypes enPrison	= DynamicEnvironmentCodex.ObjectTypes.PapaSlime_GreenSlimePrison;
 					if (enType == DynamicEnvironmentCodex.ObjectTypes.MonsterSpawn_PapaSlimePrisonRain_Red)

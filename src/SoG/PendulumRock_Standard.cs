@@ -24,7 +24,7 @@ namespace SoG
             this.fActiveWithin = fActiveWithin;
             Program.game.xCollisionMaster.RegisterStaticCollider(this.colDownCollider);
             colDownCollider.bIsActive = false;
-            this.xPendulumEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2PendulumPos, SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_PendulumRock, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            this.xPendulumEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2PendulumPos, SortedAnimated.SortedAnimatedEffects._Unique_MtBloom_PendulumRock, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // A large virtual height so the pendulum draws above nearby objects.
             xPendulumEffect.xRenderComponent.fVirtualHeight = 1000;
         }

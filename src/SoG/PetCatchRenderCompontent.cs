@@ -115,8 +115,8 @@ namespace SoG
             // keeps whatever value it last held.
             if (xCatchMode.xGame.iCounter < 10)
             {
-                fAlpha = ((float)xCatchMode.xGame.iCounter / 10f);
-                fScale = 1f + (1f - ((float)xCatchMode.xGame.iCounter / 10f)) * 0.3f;
+                fAlpha = (xCatchMode.xGame.iCounter / 10f);
+                fScale = 1f + (1f - (xCatchMode.xGame.iCounter / 10f)) * 0.3f;
             }
             else
             {
@@ -130,11 +130,11 @@ namespace SoG
             {
                 if (xCatchMode.iTimeSinceWinOrLose < 10)
                 {
-                    fVictoryAlpha = ((float)xCatchMode.iTimeSinceWinOrLose / 10f);
+                    fVictoryAlpha = (xCatchMode.iTimeSinceWinOrLose / 10f);
                 }
                 else
                 {
-                    fVictoryAlpha = 1f - (float)((float)(xCatchMode.iTimeSinceWinOrLose - 10) / 30f);
+                    fVictoryAlpha = 1f - (float)((xCatchMode.iTimeSinceWinOrLose - 10) / 30f);
                     bDrawUntouched = false;
                 }
             }
@@ -150,8 +150,8 @@ namespace SoG
                     {
                         // On opening, the menu grows from 0.8 to 1.0 scale and fades in over 10
                         // ticks.
-                        fScale = 0.8f + 0.2f * ((float)xCatchMode.iTimeSinceWinOrLose / 10f);
-                        fAlpha = ((float)xCatchMode.iTimeSinceWinOrLose / 10f);
+                        fScale = 0.8f + 0.2f * (xCatchMode.iTimeSinceWinOrLose / 10f);
+                        fAlpha = (xCatchMode.iTimeSinceWinOrLose / 10f);
                     }
                     else
                     {
@@ -165,8 +165,8 @@ namespace SoG
                     {
                         // On closing, the menu shrinks toward 0.7 scale and fades out over 10
                         // ticks. After tick 10 the last values stay in place.
-                        fScale = 1f - 0.3f * ((float)xCatchMode.iTimeSinceWinOrLose / 10f);
-                        fAlpha = 1f - ((float)xCatchMode.iTimeSinceWinOrLose / 10f);
+                        fScale = 1f - 0.3f * (xCatchMode.iTimeSinceWinOrLose / 10f);
+                        fAlpha = 1f - (xCatchMode.iTimeSinceWinOrLose / 10f);
                     }
                 }
 
@@ -220,9 +220,9 @@ namespace SoG
                 // On a loss the strip turns red, fades out over 30 ticks and shakes by up to 2
                 // pixels each frame. randomInVisual is used here so gameplay randomness is left
                 // alone.
-                fAlpha = 1f - (float)((float)xCatchMode.iTimeSinceWinOrLose / 30f);
+                fAlpha = 1f - (float)(xCatchMode.iTimeSinceWinOrLose / 30f);
                 cColor = Color.Red;
-                v2_position = v2_position + new Vector2((float)-2 + (float)Program.GetTheGame().randomInVisual.Next(5), (float)-2 + (float)Program.GetTheGame().randomInVisual.Next(5));
+                v2_position = v2_position + new Vector2(-2 + (float)Program.GetTheGame().randomInVisual.Next(5), -2 + (float)Program.GetTheGame().randomInVisual.Next(5));
             }
 
             if (bDrawUntouched)
@@ -270,7 +270,7 @@ namespace SoG
                     // Arrows slide along the strip through the draw origin. At progress 0 they sit
                     // 78 pixels right of the centre and move left one pixel per unit, so at
                     // progress 78 they reach the centre. Progress is truncated to whole pixels.
-                    spriteBatch.Draw(txArrow, v2_position, null, (cColor * fAlpha) * fOpacity, fRotation, Utility.PointToVector2(txArrow) + new Vector2((float)(-78 + (int)xArrow.fProgress), 0f), fScale, SpriteEffects.None, 0);
+                    spriteBatch.Draw(txArrow, v2_position, null, (cColor * fAlpha) * fOpacity, fRotation, Utility.PointToVector2(txArrow) + new Vector2(-78 + (int)xArrow.fProgress, 0f), fScale, SpriteEffects.None, 0);
                 }
 
                 for (int i = 0; i < xCatchMode.xGame.lxOldArrows.Count; i++)
@@ -358,10 +358,10 @@ namespace SoG
                             txArrow = txArrow_Shield_Red;
                         }
 
-                        v2_offset = new Vector2((float)(-1 + Program.GetTheGame().randomInVisual.Next(3)), (float)(-1 + Program.GetTheGame().randomInVisual.Next(3)));
+                        v2_offset = new Vector2(-1 + Program.GetTheGame().randomInVisual.Next(3), -1 + Program.GetTheGame().randomInVisual.Next(3));
                     }
 
-                    spriteBatch.Draw(txArrow, v2_position + v2_offset, null, (cColor * fAlpha) * fArrowAlpha, fRotation, Utility.PointToVector2(txArrow) + new Vector2((float)(-78 + (int)xArrow.fProgress), 0f), fScale, SpriteEffects.None, 0);
+                    spriteBatch.Draw(txArrow, v2_position + v2_offset, null, (cColor * fAlpha) * fArrowAlpha, fRotation, Utility.PointToVector2(txArrow) + new Vector2(-78 + (int)xArrow.fProgress, 0f), fScale, SpriteEffects.None, 0);
                     // Grade texts are hidden once the victory flash starts, so they do not overlap
                     // it.
                     if (fVictoryAlpha == 0f)
@@ -371,9 +371,9 @@ namespace SoG
                         {
                             // Grade text fades between ticks 40 and 60 and rises half a pixel per
                             // tick. Math.Abs keeps a negative miss counter rising as well.
-                            fTextAlpha = 1f - (float)((float)(xArrow.iCleared - 40) / 20f);
+                            fTextAlpha = 1f - (float)((xArrow.iCleared - 40) / 20f);
                         }
-                        spriteBatch.Draw(txText, v2_position + v2_offset, null, (cColor * fAlpha) * fTextAlpha, fRotation, Utility.PointToVector2(txText) + new Vector2(25f, (float)(15 + Math.Abs(xArrow.iCleared) / 2)), fScale, SpriteEffects.None, 0);
+                        spriteBatch.Draw(txText, v2_position + v2_offset, null, (cColor * fAlpha) * fTextAlpha, fRotation, Utility.PointToVector2(txText) + new Vector2(25f, 15 + Math.Abs(xArrow.iCleared) / 2), fScale, SpriteEffects.None, 0);
                     }
 
                     // For the first 9 ticks after a hit, the arrow and its text are drawn again
@@ -381,21 +381,21 @@ namespace SoG
                     // batch because the effect can only be set at Begin.
                     if (xArrow.iCleared > 0 && xArrow.iCleared < 10)
                     {
-                        float fArrowFlash = 1f - ((float)xArrow.iCleared / 10f);
+                        float fArrowFlash = 1f - (xArrow.iCleared / 10f);
 
                         spriteBatch.End();
                         spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null, Program.GetTheGame().dsxEffects["ShieldFlash"].xEffect);
 
-                        spriteBatch.Draw(txArrow, v2_position + v2_offset, null, (cColor * fAlpha) * fArrowFlash, fRotation, Utility.PointToVector2(txArrow) + new Vector2((float)(-78 + (int)xArrow.fProgress), 0f), fScale, SpriteEffects.None, 0);
+                        spriteBatch.Draw(txArrow, v2_position + v2_offset, null, (cColor * fAlpha) * fArrowFlash, fRotation, Utility.PointToVector2(txArrow) + new Vector2(-78 + (int)xArrow.fProgress, 0f), fScale, SpriteEffects.None, 0);
 
                         if (fVictoryAlpha == 0f)
                         {
                             float fTextAlpha = 1f;
                             if (xArrow.iCleared > 40)
                             {
-                                fTextAlpha = 1f - (float)((float)(xArrow.iCleared - 40) / 20f);
+                                fTextAlpha = 1f - (float)((xArrow.iCleared - 40) / 20f);
                             }
-                            spriteBatch.Draw(txText, v2_position + v2_offset, null, (cColor * fAlpha) * fTextAlpha, fRotation, Utility.PointToVector2(txText) + new Vector2(25f, (float)(15 + xArrow.iCleared / 2)), fScale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(txText, v2_position + v2_offset, null, (cColor * fAlpha) * fTextAlpha, fRotation, Utility.PointToVector2(txText) + new Vector2(25f, 15 + xArrow.iCleared / 2), fScale, SpriteEffects.None, 0);
                         }
 
                         spriteBatch.End();
@@ -409,7 +409,7 @@ namespace SoG
                 // The survival bar fills up to 61 pixels in proportion to iCounter over
                 // iTimeToSurvive. For example, 150 of 300 gives 30 pixels. It is capped once the
                 // counter passes the target.
-                int iDrawnPixels = (int)(61f * ((float)xCatchMode.xGame.iCounter / (float)xCatchMode.xGame.iTimeToSurvive));
+                int iDrawnPixels = (int)(61f * (xCatchMode.xGame.iCounter / (float)xCatchMode.xGame.iTimeToSurvive));
                 if (iDrawnPixels > 61)
                 {
                     iDrawnPixels = 61;
@@ -429,15 +429,15 @@ namespace SoG
                     fFailScale = 1f;
                     if (xCatchMode.xGame.iFails == i + 1 && xCatchMode.xGame.iJustFailed > 0)
                     {
-                        fFailScale = 1f + 0.3f * ((float)xCatchMode.xGame.iJustFailed / 10f);
+                        fFailScale = 1f + 0.3f * (xCatchMode.xGame.iJustFailed / 10f);
                     }
                     if (xCatchMode.xGame.iFails > i)
                     {
-                        spriteBatch.Draw(txFail, v2_position + new Vector2(14f + 15f * (float)i, 21f), null, (cColor * fAlpha), fRotation, Utility.PointToVector2(txFail), fScale * fFailScale, SpriteEffects.None, 0);
+                        spriteBatch.Draw(txFail, v2_position + new Vector2(14f + 15f * i, 21f), null, (cColor * fAlpha), fRotation, Utility.PointToVector2(txFail), fScale * fFailScale, SpriteEffects.None, 0);
                     }
                     else
                     {
-                        spriteBatch.Draw(txFail, v2_position + new Vector2(14f + 15f * (float)i, 21f), null, (cColor * fAlpha) * 0.4f, fRotation, Utility.PointToVector2(txFail), fScale * fFailScale, SpriteEffects.None, 0);
+                        spriteBatch.Draw(txFail, v2_position + new Vector2(14f + 15f * i, 21f), null, (cColor * fAlpha) * 0.4f, fRotation, Utility.PointToVector2(txFail), fScale * fFailScale, SpriteEffects.None, 0);
                     }
                 }
             }

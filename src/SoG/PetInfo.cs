@@ -129,7 +129,7 @@ namespace SoG
         {
             this.enNPCType = (NPCCodex.NPCTypes)br.ReadInt32();
             this.sName = br.ReadString();
-            this.iLevel = (int)br.ReadByte();
+            this.iLevel = br.ReadByte();
             this.bySkin = br.ReadByte();
             this.deniStatLevels[PetBonus.HP] = br.ReadUInt16();
             this.deniStatLevels[PetBonus.SP] = br.ReadUInt16();
@@ -153,7 +153,7 @@ namespace SoG
         public void ReadFrom(InMessage br)
         {
             this.sName = br.ReadString();
-            this.iLevel = (int)br.ReadByte();
+            this.iLevel = br.ReadByte();
             this.bySkin = br.ReadByte();
             this.deniStatLevels[PetBonus.HP] = br.ReadUInt16();
             this.deniStatLevels[PetBonus.SP] = br.ReadUInt16();

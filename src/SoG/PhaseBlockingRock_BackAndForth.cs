@@ -64,7 +64,7 @@ namespace SoG {
                 xBarrelInfo = new BarrelInfo();
             }
             xBarrelInfo.byFireDir = iDir;
-            xRenderComponent.SwitchAnimation( (UInt16) iDir );
+            xRenderComponent.SwitchAnimation(iDir);
             if( xBarrelInfo.bPretendThereIsLocalPlayerInBarrel || ( CAS.LocalPlayer.xEntity.xLastMirror == this && xBarrelInfo.bLocalPlayerInBarrel ) ){
                 xRenderComponent.SwitchAnimation( (UInt16) ( iDir + 20 ) );
             }
@@ -94,7 +94,7 @@ namespace SoG {
                 // iCounter runs from 1 to iTravelTime, so the fraction reaches exactly 1 on the
                 // last frame and the rock lands on the end point. An iTravelTime of 0 makes this
                 // divide by zero in floating point.
-                float fLerpPercentage = ((float)iCounter) / ((float)iTravelTime);
+                float fLerpPercentage = iCounter / ((float)iTravelTime);
                 xTransform.v2Pos = Vector2.Lerp( v2PointA, v2PointB, fLerpPercentage );
                 if( bUpdateMovementEffect ){
                     // The effect is placed 10 units behind the rock, against its direction of
@@ -111,7 +111,7 @@ namespace SoG {
                 }
             }else if( iState == 1 ){
                 iCounter++;
-                float fLerpPercentage = ((float)iCounter) / ((float)iTravelTime);
+                float fLerpPercentage = iCounter / ((float)iTravelTime);
                 xTransform.v2Pos = Vector2.Lerp( v2PointB, v2PointA, fLerpPercentage );
                 if( bUpdateMovementEffect ){
                     CreateMovementEffect( xTransform.v2Pos + Utility.Normalize( v2PointB - v2PointA ) * 10f );
@@ -140,13 +140,13 @@ namespace SoG {
         private void LocalPlayerInBarrel(){
 			if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server ){
 				OutMessage msg = Program.game._Network_CreateMessage();
-				msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+				msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                 msg.Write( (byte) 4 );
                 msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                 Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
             }else if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client ){
 				OutMessage msg = Program.game._Network_CreateMessage();
-				msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+				msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                 msg.Write( (byte) 4 );
                 Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
             }
@@ -244,7 +244,7 @@ namespace SoG {
                     iOffset = (uint)iOverrideBobbingOffset;
                 }
                 uint iFrameNumber = ( Program.game.xStateMaster.iInGameFrameUpdates + iOffset ) % 60;
-                float fAngleInCircle = ( ( (float) iFrameNumber ) / 60f ) * MathHelper.TwoPi;
+                float fAngleInCircle = (iFrameNumber / 60f ) * MathHelper.TwoPi;
                 float fOffset = (float) ( Math.Cos( fAngleInCircle ) );
                 // The bob is a cosine over 60 frames with an amplitude of 2 pixels. Later spark
                 // shaking overwrites this offset on barrels.
@@ -324,17 +324,17 @@ namespace SoG {
                         xBarrelInfo.bLocalPlayerInBarrel = false;
                         Program.game.xStolenInput = null;
                         CAS.LocalPlayer.xEntity.xRenderComponent.fAlpha = 1f;
-                        xRenderComponent.SwitchAnimation( (UInt16) (xRenderComponent.GetCurrentAnimation().byAnimationDirection) );
+                        xRenderComponent.SwitchAnimation(xRenderComponent.GetCurrentAnimation().byAnimationDirection);
                         CAS.LocalPlayer.xEntity.PhaseShiftCrash();
 				        if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server ){
 				            OutMessage msg = Program.game._Network_CreateMessage();
-				            msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+				            msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             msg.Write( (byte) 5 );
                             msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                             Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                         }else if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client ){
 				            OutMessage msg = Program.game._Network_CreateMessage();
-				            msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+				            msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             msg.Write( (byte) 5 );
                             Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                         }
@@ -342,7 +342,7 @@ namespace SoG {
                         // through CAS. Both send on Input_2, right after the type-5 message.
                         if( Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server ){
 					        OutMessage msg = Program.game._Network_CreateMessage();
-					        msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions );
+					        msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             msg.Write( (byte) 2 );
                             msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                             msg.Write( xTransform.v2Pos.X );
@@ -350,7 +350,7 @@ namespace SoG {
 					        Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                         }else if( Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Client ){
 					        OutMessage msg = Program.game._Network_CreateMessage();
-					        msg.Write((byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions );
+					        msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                             msg.Write( (byte) 2 );
                             msg.Write( xTransform.v2Pos.X );
                             msg.Write( xTransform.v2Pos.Y );
@@ -625,7 +625,7 @@ namespace SoG {
 				float angle = MathHelper.Pi * i + ( (float) rInVisual.NextDouble() * MathHelper.Pi );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( this.xTransform.v2Pos, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( this.xTransform.v2Pos, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -637,7 +637,7 @@ namespace SoG {
 				float angle = MathHelper.Pi * i + ( (float) rInVisual.NextDouble() * MathHelper.Pi );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( this.xTransform.v2Pos, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( this.xTransform.v2Pos, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -671,7 +671,7 @@ namespace SoG {
 				float angle = v2RD - fMin + ( (float) rInVisual.NextDouble() * fR );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -683,7 +683,7 @@ namespace SoG {
 				float angle = v2RD - fMin + ( (float) rInVisual.NextDouble() * fR );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -699,7 +699,7 @@ namespace SoG {
 				float angle = v2RD - fMin + ( (float) rInVisual.NextDouble() * fR );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (.8f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.2f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.98f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (.8f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.2f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.98f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -711,7 +711,7 @@ namespace SoG {
 				float angle = v2RD - fMin + ( (float) rInVisual.NextDouble() * fR );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (.8f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.2f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.98f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FrickingSpawnSchiet, xAltEffect, v2Dir * (.8f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.2f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.98f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -774,7 +774,7 @@ namespace SoG {
 				float angle = v2RD2 - fMin2 + ( (float) rInVisual.NextDouble() * fR2 );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -783,7 +783,7 @@ namespace SoG {
 				float angle = v2RD2 - fMin2 + ( (float) rInVisual.NextDouble() * fR2 );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -792,7 +792,7 @@ namespace SoG {
 				float angle = v2RD2 - fMin2 + ( (float) rInVisual.NextDouble() * fR2 );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.1f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.1f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -805,7 +805,7 @@ namespace SoG {
 				float angle = v2RD2 - fMin2 + ( (float) rInVisual.NextDouble() * fR2 );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (1f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -814,7 +814,7 @@ namespace SoG {
 				float angle = v2RD2 - fMin2 + ( (float) rInVisual.NextDouble() * fR2 );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.75f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -823,7 +823,7 @@ namespace SoG {
 				float angle = v2RD2 - fMin2 + ( (float) rInVisual.NextDouble() * fR2 );
 				Vector2 v2Dir = Utility.RadiansToVector2( angle );
                 float fExtraRandom = (float)rInVisual.NextDouble();
-				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.1f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) ) as _Effect_MovingAnimated;
+				_Effect_MovingAnimated xParticle = Program.GetTheGame()._EffectMaster_AddEffect( new _Effect_MovingAnimated( v2FakePos, xAltEffect, v2Dir * (0.5f+(float)Program.GetTheGame().randomInVisual.NextDouble() * 0.1f) * fSpeedMultiplier, 60 + (int) ( 5f * fExtraRandom ), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered ) );
                 xParticle.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight + fOffsetByDir;
                 ( xParticle.xRenderComponent as AnimatedRenderComponent ).fAnimationTimeWarp = 1.3f;
 			}
@@ -858,17 +858,17 @@ namespace SoG {
                 xBarrelInfo.bLocalPlayerInBarrel = false;
                 Program.game.xStolenInput = null;
                 CAS.LocalPlayer.xEntity.xRenderComponent.fAlpha = 1f;
-                xRenderComponent.SwitchAnimation( (UInt16) (xRenderComponent.GetCurrentAnimation().byAnimationDirection) );
+                xRenderComponent.SwitchAnimation(xRenderComponent.GetCurrentAnimation().byAnimationDirection);
                 BarrelFire( xBarrelInfo.byFireDir, CAS.LocalPlayer.xEntity.byPlayerNumberOnServer );
 				if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server ){
 				    OutMessage msg = Program.game._Network_CreateMessage();
-				    msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+				    msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     msg.Write( (byte) 5 );
                     msg.Write( CAS.LocalPlayer.iConnectionIdentifier );
                     Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                 }else if( CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client ){
 				    OutMessage msg = Program.game._Network_CreateMessage();
-				    msg.Write( (byte) NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+				    msg.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     msg.Write( (byte) 5 );
                     Program.game._Network_SendMessage( msg, SequenceChannel.Input_2 );
                 }

@@ -15,7 +15,7 @@ namespace SoG
 			{
 				// Half the footprint in pixels, as in RegisteredDynamicHousingItem, added so the
 				// plate sits at the item centre.
-				Vector2 a = new Vector2((float)this.iItemWidth, (float)this.iItemHeight) * this.xOwnerHouse.v2CellSize / 2f;
+				Vector2 a = new Vector2(iItemWidth, iItemHeight) * this.xOwnerHouse.v2CellSize / 2f;
 				this.xThePlate.xTransform.v2Pos = this.xEntity.xTransform.v2Pos + a;
 			}
 		}

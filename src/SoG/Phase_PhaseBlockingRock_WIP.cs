@@ -26,7 +26,7 @@ namespace SoG
                 iCounter++;
                 // iCounter runs 1..iTravelTime, so fAmount runs from above 0 up to 1; with
                 // iTravelTime 60, tick 30 puts the rock halfway from A to B.
-                float fAmount = (float)iCounter / (float)iTravelTime;
+                float fAmount = iCounter / (float)iTravelTime;
                 xTransform.v2Pos = Vector2.Lerp(v2PointA, v2PointB, fAmount);
                 // The effect sits 10 units behind the rock, on the side facing back toward
                 // v2PointA.

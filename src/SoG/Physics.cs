@@ -152,7 +152,7 @@ namespace SoG
         {
             BoxArea = int.MaxValue,
             ICS_PLAYER = 1 << 2,
-            Thrown = 1 << (int)ColliderLayer.BlockAll,
+            Thrown = 1 << ColliderLayer.BlockAll,
         }
 
         public enum SpecialLayer : ushort

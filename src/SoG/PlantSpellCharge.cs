@@ -107,7 +107,7 @@ namespace SoG
                 // This aura follows the caster because it shares the owner's transform. It sits
                 // one height unit above the caster and is cleaned up along with the other attached
                 // effects.
-                SortedAnimated xSA2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xSA2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xSA2.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xSA2.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
                 lxAttachedEffects.Add(xSA2);
@@ -292,7 +292,7 @@ namespace SoG
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
 
             // On-screen effect.
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Earth, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // The power balls share the owner's transform so they follow the caster, and they sit
             // one height unit above the caster.
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -326,9 +326,9 @@ namespace SoG
                 xOwnerView.xEntity.SetWhateverFlash(10, 5);
                 xOwnerView.xEntity.xRenderComponent.cColor = Color.White;
 
-                SortedAnimated xSA1 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Back, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xSA1 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Back, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xSA1.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
-                SortedAnimated xSA2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Front, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated; 
+                SortedAnimated xSA2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Earth_Front, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)); 
                 xSA2.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             }
         }

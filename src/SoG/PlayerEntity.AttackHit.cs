@@ -73,7 +73,7 @@ namespace SoG
 							// The duration is converted from seconds to ticks at 60 per second.
 							// The DEF bonus is a percent per talent level: 5 per level at level 2
 							// gives a multiplier bonus of 0.1.
-							xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Talent_Brawler, new BaseStats.EBuffFloat((int)(SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_EffectDurationInSeconds) * 60f), SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_DEFIncrease) * (float)Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) / 100f, EquipmentInfo.StatEnum.DEFMultiplier, false));
+							xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Talent_Brawler, new BaseStats.EBuffFloat((int)(SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_EffectDurationInSeconds) * 60f), SpellVariable.Get(SpellVariable.Handle.Talent_Brawler_DEFIncrease) * Owner.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_Brawler) / 100f, EquipmentInfo.StatEnum.DEFMultiplier, false));
 						}
 						if (xAttackPhase.xStats.sAttackHandle == "1HBasic" || xAttackPhase.xStats.sAttackHandle == "2HBasic" || xAttackPhase.xStats.sAttackHandle == "ShadowCloneX")
 						{
@@ -97,7 +97,7 @@ namespace SoG
 									spiritSlashHits += 1f;
 									// On reaching the threshold the key is removed, so the next
 									// hit starts again from zero and creates a new watcher.
-									if (spiritSlashHits >= (float)SpellVariable.GetInt(SpellVariable.Handle.Pin_CastSpiritSlashAfterXBasicAttacks_AttacksNeeded))
+									if (spiritSlashHits >= SpellVariable.GetInt(SpellVariable.Handle.Pin_CastSpiritSlashAfterXBasicAttacks_AttacksNeeded))
 									{
 										Owner.xEntity.dsfArbitraryTemporaryValues.Remove("SpiritSlashEveryXBasicAttacks");
 										Watchers.BadgeOrbitParticleEffectWatcher.Detonate(Owner, PinCodex.PinType.BasicAttacksCreateSpiritSlashesEveryXHits);
@@ -105,7 +105,7 @@ namespace SoG
 										int iRange = 55;
 										// The slash damage is 60% of ATK, truncated. ATK 25 gives
 										// 15.
-										int iBaseDamage = (int)((float)xBaseStats.iATK * 0.6f);
+										int iBaseDamage = (int)(xBaseStats.iATK * 0.6f);
 										// The slash is launched from the player's current position
 										// and facing, not from the point of impact.
 										_Skills_SpiritSlashInstance spiritSlashInstance = (_Skills_SpiritSlashInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skills_SpiritSlash, this, Vector2.Zero, true);

@@ -388,7 +388,7 @@ namespace SoG
                             {
                                 hitpoint = xOwnerAsEnemy.xCollisionComponent.lxHitboxColliders[0].GetClosestPoint(xTransform.v2Pos);
                             }
-                            CreateHitEffect(HitEffectMap.HitEffectEvent.OneHandedRight, HitEffectMap.Modifier.Default, hitpoint, xOwnerAsEnemy as IEntity);
+                            CreateHitEffect(HitEffectMap.HitEffectEvent.OneHandedRight, HitEffectMap.Modifier.Default, hitpoint, xOwnerAsEnemy);
                         }
 
                         if (Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect._DC17_CameraLens))
@@ -509,7 +509,7 @@ namespace SoG
         {
             var ent = HitEffectMap.GetEntry(enEvent, enModifier);
             SortedAnimated.SortedAnimatedEffects effect = ent.enEffect;
-            var fx = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2PointOfImpact, effect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            var fx = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2PointOfImpact, effect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             if ((ent.enSpecialFlags & HitEffectMap.Entry.SpecialFlags.Follow) == HitEffectMap.Entry.SpecialFlags.Follow)
             {
                 fx.xRenderComponent.xTransform = xThingHit.xTransform;

@@ -194,7 +194,7 @@ namespace SoG
                             iBuffNoticeMos += 40;
                             int iPotionBuffOffsetMod = 5;
 
-                            NoticeImage xItemNoticeImage = (Program.game._EffectMaster_AddEffect(new NoticeImage(this.xTransform.v2Pos, tx_Icon, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage);
+                            NoticeImage xItemNoticeImage = Program.game._EffectMaster_AddEffect(new NoticeImage(this.xTransform.v2Pos, tx_Icon, NoticeImage.ItemNoticeType.TreasureChest));
                             xItemNoticeImage.xRenderComponent.xTransform = this.xTransform;
                             xItemNoticeImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                             xItemNoticeImage.xRenderComponent.v2OffsetRenderPos.X = (tx_Icon.Width / 2) + 3;
@@ -206,7 +206,7 @@ namespace SoG
 
 
 
-                            xItemNoticeImage = (Program.game._EffectMaster_AddEffect(new NoticeImage(this.xTransform.v2Pos, tx_BuffIconBg, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage);
+                            xItemNoticeImage = Program.game._EffectMaster_AddEffect(new NoticeImage(this.xTransform.v2Pos, tx_BuffIconBg, NoticeImage.ItemNoticeType.TreasureChest));
                             xItemNoticeImage.xRenderComponent.xTransform = this.xTransform;
                             xItemNoticeImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                             // This uses the potion image's width but is negated, so the frame sits
@@ -220,7 +220,7 @@ namespace SoG
 
                             // The potion image is added last and keeps no X offset, so it sits
                             // centred between the other two.
-                            xItemNoticeImage = (Program.game._EffectMaster_AddEffect(new NoticeImage(this.xTransform.v2Pos, tx_Backdrop_Icon, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage);
+                            xItemNoticeImage = Program.game._EffectMaster_AddEffect(new NoticeImage(this.xTransform.v2Pos, tx_Backdrop_Icon, NoticeImage.ItemNoticeType.TreasureChest));
                             xItemNoticeImage.xRenderComponent.xTransform = this.xTransform;
                             xItemNoticeImage.xRenderComponent.v2OffsetRenderPos.Y = -23;
                             xItemNoticeImage.xRenderComponent.fVirtualHeight = (this.xRenderComponent.fVirtualHeight) + 100 + (iBuffNoticeMos / 10f);

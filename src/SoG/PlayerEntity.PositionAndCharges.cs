@@ -81,7 +81,7 @@ namespace SoG
             if (iChickenTransformCounter > 0)
             {
                 //Feather fly animation
-                if (iChickenFleeCounter > 0 && Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 2628, 2629))
+                if (iChickenFleeCounter > 0 && Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 2628, 2629))
                 {
                     // During the flee animation the chicken ignores input and runs along its
                     // stored flee direction.
@@ -318,7 +318,7 @@ namespace SoG
                 if (iChickenTransformCounter > 0)
                 {
                     // Unlike the local path, flight is also skipped while jumping or climbing.
-                    if (iChickenFleeCounter > 0 && Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 2628, 2629) //Feather fly animation
+                    if (iChickenFleeCounter > 0 && Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 2628, 2629) //Feather fly animation
                         && this.iJumpOrClimbProgress == 0)
                     {
                         v2Dir = v2ChickenFleeDirection * SpellVariable.Get(SpellVariable.Handle.Misc_PotionChicken_FleeingMovementSpeedBonusMultiplier);

@@ -89,7 +89,7 @@ namespace SoG
 
             if (iChickenTransformCounter > 0 && --iChickenTransformCounter == 0 && !Owner.xViewStats.bIsDead)
             {
-                xRenderComponent.SwitchAnimation((ushort)byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
             }
             if (iTryWandProjectileSpawnIn > 0 && --iTryWandProjectileSpawnIn == 0)
             {
@@ -244,7 +244,7 @@ namespace SoG
             ExitLockedState();
             if (!Owner.xViewStats.bIsDead)
             {
-                xRenderComponent.SwitchAnimation((ushort)byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
+                xRenderComponent.SwitchAnimation(byAnimationDirection, Animation.CancelOptions.RestartIfPlaying);
             }
         }
     }

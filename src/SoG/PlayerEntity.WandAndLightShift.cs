@@ -172,7 +172,7 @@ namespace SoG
                 xProj.colMovementCol.AddSpecialLayer(Collider.SpecialLayer.StaticOutlineCollider);
 
 
-                xProj.xRenderComponent.SwitchAnimation((ushort)byAnimDir, Animation.CancelOptions.RestartIfPlaying);
+                xProj.xRenderComponent.SwitchAnimation(byAnimDir, Animation.CancelOptions.RestartIfPlaying);
 
                 xProj.iPowerLevel = 1;
                 xProj.xSpellOwner = this;
@@ -280,7 +280,7 @@ namespace SoG
                 if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     // The server includes the connection identifier so each client knows which
                     // player pivoted. Clients leave it out, since the server knows the sender.
                     xMessage.Write((byte)1);    // tell them to change lightshift dir. if we used the exit/enter methods it would count as 2x budget
@@ -297,7 +297,7 @@ namespace SoG
                 {
 
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     xMessage.Write((byte)1);    // tell them to change lightshift dir. if we used the exit methods it would count as 2x budget
                     xMessage.Write(xTransform.v2Pos.X);
                     xMessage.Write(xTransform.v2Pos.Y);
@@ -342,7 +342,7 @@ namespace SoG
             if (xPetInstance != null)
                 ((Behaviours.PetAI)xPetInstance.xBehaviour).TurnInvisible(false);
 
-            xRenderComponent.SwitchAnimation((ushort)5001, Animation.CancelOptions.IgnoreIfPlaying);    // done here so retoggling of lightshift doesn't roll anim back to 0, it will remain like so until the next dir change instead
+            xRenderComponent.SwitchAnimation(5001, Animation.CancelOptions.IgnoreIfPlaying);    // done here so retoggling of lightshift doesn't roll anim back to 0, it will remain like so until the next dir change instead
 
             // Must stay matched with the -7 in ExitLightShift. Otherwise the virtual height drifts
             // with each shift.
@@ -369,7 +369,7 @@ namespace SoG
                 if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     // enter
                     xMessage.Write((byte)0);
                     xMessage.Write(Owner.iConnectionIdentifier);
@@ -382,7 +382,7 @@ namespace SoG
                 {
 
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     // enter
                     xMessage.Write((byte)0);
                     xMessage.Write(xShiftPlate.iID);
@@ -464,7 +464,7 @@ namespace SoG
                 if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     xMessage.Write((byte)3);
                     xMessage.Write(Owner.iConnectionIdentifier);
                     // Sends the exit position, so other peers place the player where this side
@@ -476,7 +476,7 @@ namespace SoG
                 else if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
                 {
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     xMessage.Write((byte)3);
                     xMessage.Write(xTransform.v2Pos.X);
                     xMessage.Write(xTransform.v2Pos.Y);
@@ -509,7 +509,7 @@ namespace SoG
             // tell clients to lock this guy
             if (xGame.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
             {
-                byte msg = (byte)NetworkMessage.MessageTypes.LockingState;
+                byte msg = NetworkMessage.MessageTypes.LockingState;
                 foreach (var p in xGame.dixPlayers.Values)
                 {
                     // Skips the host's own player and clients not yet initialized to the server.
@@ -544,7 +544,7 @@ namespace SoG
             // tell clients to unlock this guy
             if (xGame.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
             {
-                byte msg = (byte)NetworkMessage.MessageTypes.LockingState;
+                byte msg = NetworkMessage.MessageTypes.LockingState;
                 foreach (var p in xGame.dixPlayers.Values)
                 {
                     if (p == xGame.xLocalPlayer || !p.bInitializedToServer)
@@ -579,7 +579,7 @@ namespace SoG
                 if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
                 {
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     xMessage.Write((byte)6);
                     xMessage.Write(Owner.iConnectionIdentifier);
                     // The plate is sent by ID, so receivers find the same plate instead of using a
@@ -591,7 +591,7 @@ namespace SoG
                 {
 
                     OutMessage xMessage = Program.game._Network_CreateMessage();
-                    xMessage.Write((byte)NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
+                    xMessage.Write(NetworkMessage.MessageTypes.PlayerPhaseshiftActions);
                     xMessage.Write((byte)6);
                     xMessage.Write(xNewPlate.iID);
                     Program.game._Network_SendMessage(xMessage, SequenceChannel.Input_2, NetDeliveryMethod.ReliableOrdered);

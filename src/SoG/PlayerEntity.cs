@@ -358,7 +358,7 @@ namespace SoG {
             // The guard keeps a second ground effect from being spawned while one is already
             // tracked.
             if(xFullFocusGroundEffect == null) {
-                SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_FocusGroundEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_FocusGroundEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The effect shares this player's transform object instead of copying it, so it
                 // follows the player without any per-frame updates.
                 xEffect.xTransform = xEffect.xRenderComponent.xTransform = this.xTransform;
@@ -530,7 +530,7 @@ namespace SoG {
         {
             // Any existing emote is closed first, so only one book emote is tracked at a time.
             CloseBookEmote();
-            xInMenuEmote = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Book, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xInMenuEmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Book, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xInMenuEmote.xRenderComponent.xTransform = this.xTransform;
             xInMenuEmote.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 10;
             xInMenuEmote.xRenderComponent.v2OffsetRenderPos.X += 2;
@@ -560,7 +560,7 @@ namespace SoG {
             }
 
             Program.game.xSoundSystem.PlayCue("PhaseShift_Break", this.xTransform.v2Pos);
-            VFX_PlayerGhostImage xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(Owner, 0.05f)) as VFX_PlayerGhostImage;
+            VFX_PlayerGhostImage xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new VFX_PlayerGhostImage_Grow(Owner, 0.05f));
             // Direction 6 keeps bInTeleportMode true while the reassemble effect runs.
             byLightShiftDir = 6;
             xEffect.fAlphaChange = 0.07f;
@@ -577,13 +577,13 @@ namespace SoG {
                 float fAngle = fSlice * i + (float)xRandom.NextDouble() * fSlice;
                 Vector2 vDir = Utility.RadiansToVector2(fAngle);
                 float fLifeRoll = (float)xRandom.NextDouble();
-                _Effect_MovingAnimated xMovingParticleEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + new Vector2(0, -4), (SortedAnimated.SortedAnimatedEffects._PhaseShiftEffect_Fly_Blue + byCurrentPhaseShiftShape), vDir * (2 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), 40 + (int)(5f * fLifeRoll), 15, 0.97f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                _Effect_MovingAnimated xMovingParticleEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + new Vector2(0, -4), (SortedAnimated.SortedAnimatedEffects._PhaseShiftEffect_Fly_Blue + byCurrentPhaseShiftShape), vDir * (2 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), 40 + (int)(5f * fLifeRoll), 15, 0.97f, RenderMaster.SubRenderLayer.Unregistered));
                 xMovingParticleEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                 (xMovingParticleEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f;
             }
 
             List<SortedAnimated.SortedAnimatedEffects> lenListReassembly = new List<SortedAnimated.SortedAnimatedEffects>() { SortedAnimated.SortedAnimatedEffects._PhaseShiftEffect_Reassemble_Top_Blue + byCurrentPhaseShiftShape, SortedAnimated.SortedAnimatedEffects._PhaseShiftEffect_Reassemble_Left_Blue + byCurrentPhaseShiftShape };
-            xLightShiftReassembleEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Reassemble(new TransformComponent(this.xTransform.v2Pos), xLightPlate.xTransform, this.xRenderComponent.fVirtualHeight, lenListReassembly)) as Effect_Reassemble;
+            xLightShiftReassembleEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_Reassemble(new TransformComponent(this.xTransform.v2Pos), xLightPlate.xTransform, this.xRenderComponent.fVirtualHeight, lenListReassembly));
 
             // The player is hidden and its movement colliders are turned off until the reassembly
             // finishes. Anything that ends the crash has to turn both back on.

@@ -1492,7 +1492,7 @@ namespace SoG
                                     // of 0.7 to 1.3 comes from the same random value.
                                     SortedAnimated xEff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Extra, enUse, randPush * (0.5f +
                                         (float)(Program.GetTheGame().randomInVisual.NextDouble() * 0.5f)),
-                                        35 + (int)(25 * rand2), 25, 0.9f)) as SortedAnimated;
+                                        35 + (int)(25 * rand2), 25, 0.9f));
 
                                     xEff.xRenderComponent.fVirtualHeight += fVirtualHeight;
                                     (xEff.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + rand2 * 0.6f;
@@ -1513,7 +1513,7 @@ namespace SoG
                                     float rand2 = (float)rand.NextDouble();
                                     SortedAnimated xEff = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Extra, enUse, randPush * (0.5f +
                                         (float)(Program.GetTheGame().randomInVisual.NextDouble() * 0.5f)),
-                                        35 + (int)(25 * rand2), 25, 0.9f)) as SortedAnimated;
+                                        35 + (int)(25 * rand2), 25, 0.9f));
 
                                     xEff.xRenderComponent.fVirtualHeight += fVirtualHeight;
                                     (xEff.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + rand2 * 0.6f;
@@ -1604,7 +1604,7 @@ namespace SoG
                                         v2Extra += new Vector2(0, -1);
                                 }
 
-                                SortedAnimated xAdd = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Extra, SortedAnimated.SortedAnimatedEffects.WaterStep));
+                                SortedAnimated xAdd = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Extra, SortedAnimated.SortedAnimatedEffects.WaterStep));
                                 xAdd.xRenderComponent.fVirtualHeight = fVirtualHeight;
                             }
                             else if (xOwnerObject.enCurrentSurface == PlayerEntity.EnvironmentSurface.Wet)
@@ -1640,7 +1640,7 @@ namespace SoG
                                         v2Extra += new Vector2(0, -1);
                                 }
 
-                                SortedAnimated xAdd = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Extra, SortedAnimated.SortedAnimatedEffects.WaterLeafRings));
+                                SortedAnimated xAdd = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Extra, SortedAnimated.SortedAnimatedEffects.WaterLeafRings));
                                 (xAdd.xRenderComponent as AnimatedRenderComponent).fPersistentTimeWarp = 3;
                                 xAdd.xRenderComponent.v2Scale = new Vector2(1, 0.6f);
                             }
@@ -1692,19 +1692,19 @@ namespace SoG
                     SortedAnimated xBoomBoom = null;
                     if (xOwnerObject.byAnimationDirection == 0)
                     {
-                        xBoomBoom = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(0, -7), SortedAnimated.SortedAnimatedEffects.RunStopUp));
+                        xBoomBoom = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(0, -7), SortedAnimated.SortedAnimatedEffects.RunStopUp));
                     }
                     else if (xOwnerObject.byAnimationDirection == 1)
                     {
-                        xBoomBoom = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(5, 1), SortedAnimated.SortedAnimatedEffects.RunStopRight));
+                        xBoomBoom = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(5, 1), SortedAnimated.SortedAnimatedEffects.RunStopRight));
                     }
                     else if (xOwnerObject.byAnimationDirection == 2)
                     {
-                        xBoomBoom = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(0, 7), SortedAnimated.SortedAnimatedEffects.RunStopRight));
+                        xBoomBoom = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(0, 7), SortedAnimated.SortedAnimatedEffects.RunStopRight));
                     }
                     else if (xOwnerObject.byAnimationDirection == 3)
                     {
-                        xBoomBoom = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(-3, 1), SortedAnimated.SortedAnimatedEffects.RunStopRight));
+                        xBoomBoom = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerObject.xTransform.v2Pos + new Vector2(-3, 1), SortedAnimated.SortedAnimatedEffects.RunStopRight));
                     }
 
                     if (xBoomBoom != null)

@@ -88,7 +88,7 @@ namespace SoG
 
                 SortedAnimated xSA = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, 
                     SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff, 
-                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // Sharing the owner's transform makes the effect follow the player. The virtual
                 // height of +1 draws it just above the owner.
                 xSA.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
@@ -248,7 +248,7 @@ namespace SoG
             // A smaller fChargeSpeedModifier makes the hold animation play faster. For example,
             // 0.8 gives a speed of 1.2.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
@@ -342,7 +342,7 @@ namespace SoG
             {
                 xSA = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                     SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BuffDEF_FortifyCast, RenderMaster.SubRenderLayer.Unregistered,
-                    Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    Level.WorldRegion.NotLoaded));
 
                 xSA.xParentRC = xView.xEntity.xRenderComponent;
                 xSA.xRenderComponent.xTransform = xView.xEntity.xTransform;

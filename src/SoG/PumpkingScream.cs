@@ -107,7 +107,7 @@ namespace SoG
                 float iRotation = fAngle * i + (float)r.NextDouble() * fAngle;
                 Vector2 v2Rot = Utility.RadiansToVector2(iRotation);
                 float f = (float)r.NextDouble();
-                _Effect_MovingAnimated xFx = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2Rot * (float)(fRadius + r.Next(10)), SortedAnimated.SortedAnimatedEffects.HalloweenBat, v2Rot*fGrowRate*f, 60 - (int)(20f*(1f-f)), 10, fGrowRateSlowDown, RenderMaster.SubRenderLayer.Unregistered));
+                _Effect_MovingAnimated xFx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2Rot * (float)(fRadius + r.Next(10)), SortedAnimated.SortedAnimatedEffects.HalloweenBat, v2Rot * fGrowRate * f, 60 - (int)(20f * (1f - f)), 10, fGrowRateSlowDown, RenderMaster.SubRenderLayer.Unregistered));
                 // Bats keep full speed until the same frame the ring begins slowing, so they stay
                 // level with the hit radius.
                 xFx.iDoNotModifyUntil = iSlowDownGrowAt;
@@ -122,7 +122,7 @@ namespace SoG
                 float iRotation = fAngle * i + (float)r.NextDouble() * fAngle;
                 Vector2 v2Rot = Utility.RadiansToVector2(iRotation);
                 float f = (float)r.NextDouble();
-                _Effect_MovingAnimated xFx = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2Rot * (float)(fRadius + r.Next(10)), SortedAnimated.SortedAnimatedEffects.HalloweenBat, v2Rot * fGrowRate, 55, 10, fGrowRateSlowDown, RenderMaster.SubRenderLayer.Unregistered));
+                _Effect_MovingAnimated xFx = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2Rot * (float)(fRadius + r.Next(10)), SortedAnimated.SortedAnimatedEffects.HalloweenBat, v2Rot * fGrowRate, 55, 10, fGrowRateSlowDown, RenderMaster.SubRenderLayer.Unregistered));
                 xFx.iDoNotModifyUntil = iSlowDownGrowAt;
                 xFx.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                 xFx.xRenderComponent.AsAnimated().fPassedTicks = r.Next(30);

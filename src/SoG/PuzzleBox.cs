@@ -575,7 +575,7 @@ namespace SoG
             if (byMirrorDirection != 4)
             {
                 if (xPlayer.InLightShift && Vector2.Distance(this.xTransform.v2Pos, xPlayer.xTransform.v2Pos) <= 6f + fAdditionalMirrorHitbox &&
-                xPlayer.xLastMirror != (object)this)
+                xPlayer.xLastMirror != this)
                 {
                     // The overlay goes above or below the block depending on which side the beam
                     // comes from, so it is drawn in front of or behind the player.
@@ -648,7 +648,7 @@ namespace SoG
                     }
 
                     // Message byte 0 carries the up-sort state; it is sent in any networked game.
-                    if ((int)CAS.NetworkRole != (int)NetworkHelperInterface.NetworkRole.LocalOnly)
+                    if (CAS.NetworkRole != (int)NetworkHelperInterface.NetworkRole.LocalOnly)
                     {
                         OutMessage om = this.CreateMessage();
                         om.Write((byte)0);
@@ -704,7 +704,7 @@ namespace SoG
                     new Vector2(9, -1), 4, 22, 19, 51, 0, 0, 22,
                     Animation.LoopSettings.Clamp,
                     Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                SortedAnimated a = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated a = Program.game._EffectMaster_AddEffect(
                     SortedAnimated.CreateChameleon(this.xTransform.v2Pos, xAnimation));
                 a.xRenderComponent.xTransform = this.xTransform;
                 a.xRenderComponent.fVirtualHeight = 200f;

@@ -29,7 +29,7 @@ namespace SoG
 
 		public void GrowUp()
 		{
-			this.xRenderComponent.SwitchAnimation((ushort)1);
+			this.xRenderComponent.SwitchAnimation(1);
 			if (this.xExamineIcon != null)
 			{
 				this.xExamineIcon.colHitbox.ibitLayers = 0;
@@ -66,7 +66,7 @@ namespace SoG
 		{
 			// Goes straight to the grown animation without the hit sequence, e.g. when the zone
 			// flag is already set.
-			this.xRenderComponent.SwitchAnimation((ushort)2);
+			this.xRenderComponent.SwitchAnimation(2);
 			CreateTrollCollider();
 			this.bActive = true;
 		}
@@ -77,7 +77,7 @@ namespace SoG
 			// the speed varies from 0.85 to 1.15.
 			if (this.xRenderComponent.iActiveAnimation == 0)
 			{
-				this.xRenderComponent.SwitchAnimation((ushort)10, Animation.CancelOptions.RestartIfPlaying, 0.85f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.3f);
+				this.xRenderComponent.SwitchAnimation(10, Animation.CancelOptions.RestartIfPlaying, 0.85f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.3f);
 
 				Program.GetTheGame()._DynamicEnvironment_SendOnHit(this.iID);
 			}

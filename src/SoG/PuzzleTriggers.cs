@@ -97,7 +97,7 @@ namespace SoG
                         {
                             // The animation speeds up with the counter: 0.75 at 50 or below,
                             // rising to 0.75 + 70/60, about 1.92, at the cap of 120.
-                            gStandSpeed = 0.75f + ((float)(iStandCounter - 50) / 60.0f);
+                            gStandSpeed = 0.75f + ((iStandCounter - 50) / 60.0f);
                         }
                         
                         if (gStandSpeed < 0.75)

@@ -131,9 +131,9 @@ namespace SoG
             xShadow.v2Offset = new Vector2(4, 33);
             Program.GetTheGame().xRenderMaster.RegisterBelowSorted(xShadow);
 
-            xLeftClock = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + new Vector2(13, -23), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_Bell)) as SortedAnimated;
-            xMidClock = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + new Vector2(33, -23), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_Bell)) as SortedAnimated;
-            xRightClock = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + new Vector2(53, -23), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_Bell)) as SortedAnimated;
+            xLeftClock = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + new Vector2(13, -23), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_Bell));
+            xMidClock = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + new Vector2(33, -23), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_Bell));
+            xRightClock = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + new Vector2(53, -23), SortedAnimated.SortedAnimatedEffects._Unique_Winterland_Bell));
             // The bells sit 23 units above the base, so they render over it.
             xLeftClock.xRenderComponent.fVirtualHeight = xMidClock.xRenderComponent.fVirtualHeight = xRightClock.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 23;
         }
@@ -256,7 +256,7 @@ namespace SoG
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
                 float[] args = new float[1];
-                args[0] = (float)iWhich;
+                args[0] = iWhich;
                 SendNetworkInstruction(args);
             }
         }

@@ -74,7 +74,7 @@ namespace SoG
                             // Both positions are rounded to whole pixels before subtracting, so
                             // the beam stays on the pixel grid when the camera moves. The origin x
                             // of 3 centres the 7-pixel-wide strip on its start point.
-                            spriteBatch.Draw(txTexturePath, Utility.Vector2_ToInts(v2StartPos) - Utility.Vector2_ToInts(xCamera.v2TopLeft) + v2OffsetRenderPos, new Rectangle(0, 0, 7,  (int)iLength + 1), Color.White * fAlpha, fRotation, new Vector2(3f, 0f), v2Scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(txTexturePath, Utility.Vector2_ToInts(v2StartPos) - Utility.Vector2_ToInts(xCamera.v2TopLeft) + v2OffsetRenderPos, new Rectangle(0, 0, 7, iLength + 1), Color.White * fAlpha, fRotation, new Vector2(3f, 0f), v2Scale, SpriteEffects.None, 0);
            
             spriteBatch.End();
             spriteBatch.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend, SamplerState.PointClamp, DepthStencilState.Default, null);

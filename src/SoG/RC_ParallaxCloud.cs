@@ -87,9 +87,9 @@ namespace SoG
                 // pixels below the area top; if the texture is taller than the range, they spawn
                 // at the top.
                 int iRange = iSafeRegionForCloud - txCloud.Height;
-                int iHeight = (int)recSpawnArea.Top;
+                int iHeight = recSpawnArea.Top;
                 if (iRange > 0)
-                    iHeight = (int)recSpawnArea.Top + random.Next(iRange);
+                    iHeight = recSpawnArea.Top + random.Next(iRange);
 
                 // Direction stays -1 here, so without an override, spawned clouds always enter
                 // from the right moving left.
@@ -109,12 +109,12 @@ namespace SoG
                 {
                     iX = -txCloud.Width;
                     // Speed is one of 0.25, 0.5, 0.75 or 1.0 pixels per frame.
-                    v2TravelDirection = new Vector2(.25f + (float)random.Next(4) * .25f, 0);
+                    v2TravelDirection = new Vector2(.25f + random.Next(4) * .25f, 0);
                 }
                 else
                 {
                     iX = recSpawnArea.Right;
-                    v2TravelDirection = new Vector2(-.25f - (float)random.Next(4) * .25f, 0);
+                    v2TravelDirection = new Vector2(-.25f - random.Next(4) * .25f, 0);
                 }
 
                 this.lxClouds.Add(new Cloud(new Vector2(iX, iHeight), txCloud, v2TravelDirection));
@@ -161,9 +161,9 @@ namespace SoG
                 ltxUnusedTextures.Remove(txCloud);
 
                 int iRange = iSafeRegionForCloud - txCloud.Height;
-                int iHeight = (int)recSpawnArea.Top;
+                int iHeight = recSpawnArea.Top;
                 if (iRange > 0)
-                    iHeight = (int)recSpawnArea.Top + random.Next(iRange);
+                    iHeight = recSpawnArea.Top + random.Next(iRange);
 
                 int iX, iDirection = -1;
 
@@ -177,7 +177,7 @@ namespace SoG
                     v2TravelDirection = v2OverrideTravelDirection;
 
                     if (v2TravelDirection.X > 0) //its positive, so its moving to the right so put its x at the left
-                        iX = -(int)txCloud.Width;
+                        iX = -txCloud.Width;
                     else
                         iX = recSpawnArea.Right;
 
@@ -185,17 +185,17 @@ namespace SoG
                 else if (iDirection == 1)
                 {
                     iX = -txCloud.Width;
-                    v2TravelDirection = new Vector2(.25f + (float)random.Next(4) * .25f, 0);
+                    v2TravelDirection = new Vector2(.25f + random.Next(4) * .25f, 0);
                 }
                 else
                 {
                     iX = recSpawnArea.Right;
-                    v2TravelDirection = new Vector2(-.25f - (float)random.Next(4) * .25f, 0);
+                    v2TravelDirection = new Vector2(-.25f - random.Next(4) * .25f, 0);
                 }
 
                 // The X chosen above is ignored; starting clouds are scattered across the area
                 // instead of entering from an edge.
-                this.lxClouds.Add(new Cloud(new Vector2(random.Next((int)(recSpawnArea.Right)), iHeight), txCloud, v2TravelDirection));
+                this.lxClouds.Add(new Cloud(new Vector2(random.Next(recSpawnArea.Right), iHeight), txCloud, v2TravelDirection));
             }
 
             // Sets the first spawn countdown once the initial clouds are placed.

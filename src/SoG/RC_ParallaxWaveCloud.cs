@@ -33,10 +33,10 @@ namespace SoG
 
             // First half of the cycle pushes left, second half right, each step at most 0.4
             // squared (0.16) pixels.
-            if ((float)iCurWavePosition < fOneWaveWidth)
-                v2OffsetRenderPos.X -= (float)Math.Pow((Utility.Percent_GetPendulum((float)iSubWavePos / (float)fOneWaveWidth) * fHorizontalWaveStrength), 2);
+            if (iCurWavePosition < fOneWaveWidth)
+                v2OffsetRenderPos.X -= (float)Math.Pow((Utility.Percent_GetPendulum(iSubWavePos / (float)fOneWaveWidth) * fHorizontalWaveStrength), 2);
             else
-                v2OffsetRenderPos.X += (float)Math.Pow((Utility.Percent_GetPendulum((float)iSubWavePos / (float)fOneWaveWidth) * fHorizontalWaveStrength), 2);
+                v2OffsetRenderPos.X += (float)Math.Pow((Utility.Percent_GetPendulum(iSubWavePos / (float)fOneWaveWidth) * fHorizontalWaveStrength), 2);
 
             spriteBatch.Draw(this.txTexture, Utility.Vector2_ToInts(v2TopLeftPosition + v2OffsetRenderPos) - Utility.Vector2_ToInts(xCamera.v2TopLeft * v2ParallaxFactor), null, Color.White, 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
         }

@@ -43,16 +43,16 @@ namespace SoG
             {
                 // enRenderSides is fixed to All here, so this branch runs only if that value
                 // changes.
-                if (((RenderSide)this.enRenderSides).HasFlag(RenderSide.Top)) {
+                if (enRenderSides.HasFlag(RenderSide.Top)) {
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(recRender.Left, recRender.Top, recRender.Width, this.iLineWidth), this.cColor * this.fAlpha); //--Up
                 }
-                if (((RenderSide)this.enRenderSides).HasFlag(RenderSide.Bottom)) {
+                if (enRenderSides.HasFlag(RenderSide.Bottom)) {
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(recRender.Left, recRender.Bottom - this.iLineWidth, recRender.Width, this.iLineWidth), this.cColor * this.fAlpha); //--Down
                 }
-                if (((RenderSide)this.enRenderSides).HasFlag(RenderSide.Left)) {
+                if (enRenderSides.HasFlag(RenderSide.Left)) {
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(recRender.Left, recRender.Top + this.iLineWidth, this.iLineWidth, recRender.Height - this.iLineWidth * 2), this.cColor * this.fAlpha); //--Left
                 }
-                if (((RenderSide)this.enRenderSides).HasFlag(RenderSide.Right)) {
+                if (enRenderSides.HasFlag(RenderSide.Right)) {
                     spriteBatch.Draw(RenderMaster.txNoTex, new Rectangle(recRender.Right - this.iLineWidth, recRender.Top + this.iLineWidth, this.iLineWidth, recRender.Height - this.iLineWidth * 2), this.cColor * this.fAlpha); //--Right
                 }
             }

@@ -56,7 +56,7 @@ namespace SoG
                     dir.Normalize();
                     float nextdouble = (float)ran.NextDouble();
 
-                    SortedAnimated xEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(spawnpos, SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle, dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 2f)), 35 + (int)(25 * nextdouble), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                     xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     ((AnimatedRenderComponent)xEffect.xRenderComponent).fAnimationTimeWarp = 0.7f + (nextdouble * 0.6f);

@@ -41,7 +41,7 @@ namespace SoG
 				// Half the item's footprint in pixels, used to move colliders and visuals from the
 				// cell corner to the item centre. Example: a 2x1 item with 16x16 cells gives (16,
 				// 8).
-				Vector2 vector = new Vector2((float)this.iItemWidth, (float)this.iItemHeight) * this.xOwnerHouse.v2CellSize / 2f;
+				Vector2 vector = new Vector2(iItemWidth, iItemHeight) * this.xOwnerHouse.v2CellSize / 2f;
 				DynamicEnvironment dynamicEnvironment = this.xEntity as DynamicEnvironment;
 				// Movement colliders are off by default so furniture does not block walking; only
 				// the wisp and cutout branches turn them back on.
@@ -301,7 +301,7 @@ namespace SoG
 					// World position of the item centre: grid offset plus cell origin plus half
 					// the footprint. Example: cell (3, 2), 16x16 cells, 1x1 item, zero grid offset
 					// gives (56, 40).
-					Vector2 positionOffset = this.xOwnerHouse.v2HousingGridOffset + Utility.PointToVector2(this.pOwnerCell) * this.xOwnerHouse.v2CellSize + new Vector2((float)this.iItemWidth, (float)this.iItemHeight) * this.xOwnerHouse.v2CellSize / 2f;
+					Vector2 positionOffset = this.xOwnerHouse.v2HousingGridOffset + Utility.PointToVector2(this.pOwnerCell) * this.xOwnerHouse.v2CellSize + new Vector2(iItemWidth, iItemHeight) * this.xOwnerHouse.v2CellSize / 2f;
 					// The harvest trigger reaches one cell past the item on every side; a 1x1 item
 					// with 16-pixel cells gets a 48x48 box.
 					BoxCollider collider7 = new BoxCollider((this.iItemWidth + 2) * (int)this.xOwnerHouse.v2CellSize.X, (this.iItemHeight + 2) * (int)this.xOwnerHouse.v2CellSize.Y, 0f, Vector2.Zero, new TransformComponent(positionOffset), 0f, delegateInteractionTrigger6)

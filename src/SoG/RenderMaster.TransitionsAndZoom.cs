@@ -175,7 +175,7 @@ namespace SoG
                 {
                     // Replaces the two-phase curve with one linear fade over the whole duration.
                     // It reaches 1 only on the final frame.
-                    fFade = (float)iCounter / (float)(iFirstPart + iSecondPart);
+                    fFade = iCounter / (float)(iFirstPart + iSecondPart);
                 }
 
                 float fPixel = 1f;
@@ -722,7 +722,7 @@ namespace SoG
                         // For example, with fTarget=2 and iZoomingTime=30, progress 15 gives a
                         // scale of 1.5. Progress stops at iZoomingTime, so the scale holds at
                         // fTarget.
-                        fScale = 1.0f + (fTarget - 1) * ((float)(iZoomProgress) / (float)(iZoomingTime));
+                        fScale = 1.0f + (fTarget - 1) * (iZoomProgress / (float)(iZoomingTime));
                         if (iZoomProgress < iZoomingTime)
                         {
                             iZoomProgress++;
@@ -733,7 +733,7 @@ namespace SoG
                         // Progress runs from -1 to -iZoomingTime and reaches a scale of 1 at the
                         // end. One Update later it goes back to 0, which is idle. fTarget is kept
                         // from EnterZoom.
-                        fScale = 1.0f + (fTarget - 1) * (1.0f - ((float)(-iZoomProgress) / (float)(iZoomingTime)));
+                        fScale = 1.0f + (fTarget - 1) * (1.0f - (-iZoomProgress / (float)(iZoomingTime)));
                         if (iZoomProgress > -iZoomingTime)
                         {
                             iZoomProgress--;

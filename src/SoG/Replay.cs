@@ -265,9 +265,9 @@ namespace SoG
             xArcadeRunData.xClothingSet.Write(bwTo);
             bwTo.Write((int)xArcadeRunData.enEndOfRecord_VisibleHat);
             bwTo.Write((int)xArcadeRunData.enEndOfRecord_VisibleFacegear);
-            bwTo.Write((int)xArcadeRunData.iEndOfRecord_Score);
+            bwTo.Write(xArcadeRunData.iEndOfRecord_Score);
 
-            bwTo.Write((byte)xArcadeRunData.byEndOfRecord_Floor);
+            bwTo.Write(xArcadeRunData.byEndOfRecord_Floor);
             bwTo.Write((UInt16)xArcadeRunData.enEndOfRecord_MainSpell);
             bwTo.Write((UInt16)xArcadeRunData.enEndOfRecord_SecondarySpell);
 
@@ -651,8 +651,8 @@ namespace SoG
             xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 6);
             xCurrentFrameRecording.Writer.Write((byte)5);
             xCurrentFrameRecording.Writer.Write((int)enTo);
-            xCurrentFrameRecording.Writer.Write((byte)byEntryPoint);
-            xCurrentFrameRecording.Writer.Write((byte)bySpecial);
+            xCurrentFrameRecording.Writer.Write(byEntryPoint);
+            xCurrentFrameRecording.Writer.Write(bySpecial);
         }
 
         public void RecordEnemyDeath(UInt16 iID)
@@ -810,7 +810,7 @@ namespace SoG
             xTimeRecording.byInputC = Utility.AddByteToMask(xTimeRecording.byInputC, 6);
             xTimeRecording.Writer.Write((byte)18);
             xTimeRecording.Writer.Write((UInt16)iTime);
-            xTimeRecording.Writer.Write((bool)bSuccess);
+            xTimeRecording.Writer.Write(bSuccess);
             xTimeRecording.iTimeSinceLastChange = 0;
             lxRecording.Add(xTimeRecording);
             xTimeRecording.CloseStream();
@@ -847,7 +847,7 @@ namespace SoG
             }
             xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 6);
             xCurrentFrameRecording.Writer.Write((byte)21);
-            xCurrentFrameRecording.Writer.Write((byte)byItemIndex);
+            xCurrentFrameRecording.Writer.Write(byItemIndex);
         }
 
         /// <summary>
@@ -863,8 +863,8 @@ namespace SoG
             xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 6);
             xCurrentFrameRecording.Writer.Write((byte)22);
             xCurrentFrameRecording.Writer.Write((int)enItem);
-            xCurrentFrameRecording.Writer.Write((Int16)iAmount);
-            xCurrentFrameRecording.Writer.Write((int)iGoldChange);
+            xCurrentFrameRecording.Writer.Write(iAmount);
+            xCurrentFrameRecording.Writer.Write(iGoldChange);
         }
 
         public void RecordSellMisc()
@@ -885,7 +885,7 @@ namespace SoG
             }
             xCurrentFrameRecording.byInputC = Utility.AddByteToMask(xCurrentFrameRecording.byInputC, 6);
             xCurrentFrameRecording.Writer.Write((byte)24);
-            xCurrentFrameRecording.Writer.Write((int)iGoldChange);
+            xCurrentFrameRecording.Writer.Write(iGoldChange);
         }
 
         public void RecordActionButtonPressed()
@@ -998,7 +998,7 @@ namespace SoG
             {
                 Level.ZoneEnum enTo = (Level.ZoneEnum)xReader.ReadInt32();
                 byte bEntryPoint = xReader.ReadByte();
-                byte bySpecial = (byte)xReader.ReadByte();
+                byte bySpecial = xReader.ReadByte();
                 PlaybackZone(enTo, bEntryPoint, bySpecial);
             }
             else if (bArbType == 6)

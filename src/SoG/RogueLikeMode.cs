@@ -3269,7 +3269,7 @@ namespace SoG
                     s += " Lv" + iSpellLevel;
                 }
 
-                NoticeImage xImage = (NoticeImage)Program.game._EffectMaster_AddEffect(new NoticeImage(CAS.LocalPlayer.xEntity.xTransform.v2Pos, txSpellSymbol, NoticeImage.ItemNoticeType.Immediate));
+                NoticeImage xImage = Program.game._EffectMaster_AddEffect(new NoticeImage(CAS.LocalPlayer.xEntity.xTransform.v2Pos, txSpellSymbol, NoticeImage.ItemNoticeType.Immediate));
                 xImage.xRenderComponent.xTransform = CAS.LocalPlayer.xEntity.xTransform;
                 xImage.xRenderComponent.v2OffsetRenderPos.Y = -53f;
                 xImage.iFadeFrame += 20;

@@ -22,7 +22,7 @@ namespace SoG {
 		}
 
 		public void SetPlayer(PlayerEntity xEntity) {
-			if (Utility.IsWithinRange((int)xEntity.xRenderComponent.iActiveAnimation, (int)(iAnimStart), iAnimStart+12)) {
+			if (Utility.IsWithinRange(xEntity.xRenderComponent.iActiveAnimation, iAnimStart, iAnimStart+12)) {
 				bToBeDestroyed				= true;
 				return;
 			}
@@ -47,8 +47,8 @@ namespace SoG {
 				// This packet type carries enType as well, so the client recreates the correct
 				// root variant.
 				omsg.Write((byte)PacketType.Entity_TakeOverInput_Type);
-				omsg.Write((ushort)iID);
-				omsg.Write((long)xEntity.Owner.iConnectionIdentifier);
+				omsg.Write(iID);
+				omsg.Write(xEntity.Owner.iConnectionIdentifier);
 				omsg.Write((ushort)enType);
 
 				Program.game._Network_SendMessage(omsg, (int)PacketType.PlayerMask_ReceivedPackets, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
@@ -165,7 +165,7 @@ namespace SoG {
 			}
 
 			// Any outside animation change, such as a death or a forced pose, frees the player.
-			if (!Utility.IsWithinRange((int)xStuckPlayer.xRenderComponent.iActiveAnimation, (int)(iAnimStart), iAnimStart+12)) {
+			if (!Utility.IsWithinRange(xStuckPlayer.xRenderComponent.iActiveAnimation, iAnimStart, iAnimStart+12)) {
 				bToBeDestroyed			= true;
 				return;
 			}
@@ -176,7 +176,7 @@ namespace SoG {
 				bToBeDestroyed				= true;
 
 				if (game.xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client) {
-					xStuckPlayer.xRenderComponent.SwitchAnimation((ushort)xStuckPlayer.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+					xStuckPlayer.xRenderComponent.SwitchAnimation(xStuckPlayer.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
 					if (game.xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server && xStuckPlayer != game.xLocalPlayer.xEntity) {
 						OutMessage omsg			= game._Network_CreateMessage();
 						omsg.Write((byte)PacketType.Entity_ChangeAnimationTo);

@@ -54,7 +54,7 @@ namespace SoG
                 // Saving and restoring fPassedTicks keeps the orb animation at the same point in
                 // its loop when it switches to the next level's variant, instead of restarting.
                 float fOldTick = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fOldTick;
             }
             else if (iLevel == 3)
@@ -66,7 +66,7 @@ namespace SoG
                 }
 
                 float fOldTick = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fOldTick;
 
                 // Each higher level replaces xGlowPartial with a stronger glow: the fourth
@@ -90,12 +90,12 @@ namespace SoG
                 xOwnerView.xEntity.AddSmallGlow(xGlowPartial);
 
                 float fOldTick = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fOldTick;
 
                 // The red aura follows the caster by sharing its transform and sits one unit above
                 // it in height; it is kept in lxAttachedEffects with the orbs.
-                IEffect xNewEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                IEffect xNewEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xNewEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xNewEffect.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
                 lxAttachedEffects.Add(xNewEffect);
@@ -244,7 +244,7 @@ namespace SoG
             // 1.2.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
 
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
             lxAttachedEffects.Add(xefPowerBalls);

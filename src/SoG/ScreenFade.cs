@@ -89,7 +89,7 @@ namespace SoG
                 else if (iStateProgress > 1)
                 {
                     // Example: with iFadeCompleted 30, progress 15 gives alpha 0.5.
-                    fAlpha = 1f - ((float)iStateProgress / (float)iFadeCompleted);
+                    fAlpha = 1f - (iStateProgress / (float)iFadeCompleted);
                 }
             }
             else if (enState == FadeState.FadingOut)
@@ -112,7 +112,7 @@ namespace SoG
                 }
                 else
                 {
-                    fAlpha = (float)iStateProgress / (float)iFadeCompleted;
+                    fAlpha = iStateProgress / (float)iFadeCompleted;
                 }
             }
             else if (enState == FadeState.BlackPause)

@@ -129,7 +129,7 @@ public class SeasonChangeOrb : DynamicEnvironment
             Vector2 v2Direction = Utility.RadiansToVector2(fRotation);
             float fExtraTime = (float)rand.NextDouble();
             _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + v2EffectOffset, enEffect, v2Direction * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMult,
-                60 + (int)(5 * fExtraTime), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                60 + (int)(5 * fExtraTime), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered));
             xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
             (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
         }
@@ -148,7 +148,7 @@ public class SeasonChangeOrb : DynamicEnvironment
             Vector2 v2Direction = Utility.RadiansToVector2(fRotation);
             float fExtraTime = (float)rand.NextDouble();
             _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + v2EffectOffset, enEffect, v2Direction * (0.75f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f) * fSpeedMult,
-                60 + (int)(5 * fExtraTime), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                60 + (int)(5 * fExtraTime), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered));
             xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
             (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
         }
@@ -167,7 +167,7 @@ public class SeasonChangeOrb : DynamicEnvironment
             Vector2 v2Direction = Utility.RadiansToVector2(fRotation);
             float fExtraTime = (float)rand.NextDouble();
             _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + v2EffectOffset, enEffect, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.1f) * fSpeedMult,
-                60 + (int)(5 * fExtraTime), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                60 + (int)(5 * fExtraTime), 10, 0.95f, RenderMaster.SubRenderLayer.Unregistered));
             xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
             (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
         }

@@ -94,7 +94,7 @@ namespace SoG
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fOldTicks;
 
-                SortedAnimated xSecondBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                SortedAnimated xSecondBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered));
                 xSecondBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xSecondBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
                 lxAttachedEffects.Add(xSecondBalls);
@@ -243,7 +243,7 @@ namespace SoG
             // The speed argument is 2 - fChargeSpeedModifier, so a modifier of 0.8 plays the
             // wind-up at 1.2x.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((UInt16)(550 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, (1 + (1 - fChargeSpeedModifier)));
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
             lxAttachedEffects.Add(xefPowerBalls);

@@ -62,7 +62,7 @@ namespace SoG
                     v2Vel.Normalize();
                     float fMod = (float)random.NextDouble();
 
-                    SortedAnimated xHitAnim = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
+                    SortedAnimated xHitAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
                          SortedAnimated.SortedAnimatedEffects._HitEffect_ShadowSlimeParticle, v2Vel * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2),
                     35 + (int)(25f * fMod), 25, 0.9f));
 

@@ -367,7 +367,7 @@ namespace SoG
                             this.iHowMany += 10;
                             // Raising the quantity is limited by several caps in turn. The first
                             // is how many the player can afford.
-                            this.iHowMany = (int)MathHelper.Min((float)this.iHowMany, (float)this.GetAffordedAmount(this.xSelectedItem.xItemDescription));
+                            this.iHowMany = (int)MathHelper.Min(iHowMany, (float)this.GetAffordedAmount(this.xSelectedItem.xItemDescription));
                             // In the buy-back shop, the quantity is also limited to how many of
                             // the item were sold earlier.
                             if (this.bBuyBackShop)
@@ -380,7 +380,7 @@ namespace SoG
                             {
                                 // Health potions are capped so the inventory holds at most 10.
                                 // Example: with 7 held, at most 3 can be bought.
-                                this.iHowMany = (int)MathHelper.Min((float)this.iHowMany, (float)(10 - Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Consumable_HealthPotion)));
+                                this.iHowMany = (int)MathHelper.Min(iHowMany, (float)(10 - Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Consumable_HealthPotion)));
                             }
                             else if (this.xSelectedItem.xItemDescription.lenCategory.Contains(ItemCodex.ItemCategories.UniqueInShop))
                             {
@@ -399,7 +399,7 @@ namespace SoG
                         if (xInputMenu.Right.bPressed)
                         {
                             this.iHowMany++;
-                            this.iHowMany = (int)MathHelper.Min((float)this.iHowMany, (float)this.GetAffordedAmount(this.xSelectedItem.xItemDescription));
+                            this.iHowMany = (int)MathHelper.Min(iHowMany, (float)this.GetAffordedAmount(this.xSelectedItem.xItemDescription));
                             if (this.bBuyBackShop)
                             {
                                 int sold = CAS.LocalPlayer.xInventory.deniSoldItems[xSelectedItem.xItemDescription.enType];
@@ -408,7 +408,7 @@ namespace SoG
                             }
                             if (this.xSelectedItem.xItemDescription.enType == ItemCodex.ItemTypes._Consumable_HealthPotion)
                             {
-                                this.iHowMany = (int)MathHelper.Min((float)this.iHowMany, (float)(10 - Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Consumable_HealthPotion)));
+                                this.iHowMany = (int)MathHelper.Min(iHowMany, (float)(10 - Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(ItemCodex.ItemTypes._Consumable_HealthPotion)));
                             }
                             else if (this.xSelectedItem.xItemDescription.lenCategory.Contains(ItemCodex.ItemCategories.UniqueInShop))
                             {
@@ -867,7 +867,7 @@ namespace SoG
                 {
                     this.iHowMany += 10;
                     // The sell quantity can never be more than the number held.
-                    this.iHowMany = (int)MathHelper.Min((float)this.iHowMany, (float)Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(this.xSelectedItem.xItemDescription.enType));
+                    this.iHowMany = (int)MathHelper.Min(iHowMany, (float)Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(this.xSelectedItem.xItemDescription.enType));
                 }
                 if (xInputMenu.Left.bPressed)
                 {
@@ -880,7 +880,7 @@ namespace SoG
                 if (xInputMenu.Right.bPressed)
                 {
                     this.iHowMany++;
-                    this.iHowMany = (int)MathHelper.Min((float)this.iHowMany, (float)Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(this.xSelectedItem.xItemDescription.enType));
+                    this.iHowMany = (int)MathHelper.Min(iHowMany, (float)Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(this.xSelectedItem.xItemDescription.enType));
                 }
                 if (iOldHowMany != this.iHowMany)
                 {

@@ -49,7 +49,7 @@ namespace SoG
                 // Value is truncated toward zero, and every item is worth at least 1 gold. With
                 // fSellPenalty 0.25, an iValue of 7 gives 1.75, which truncates to 1. An iValue of
                 // 3 gives 0.75, which truncates to 0 and is then raised to 1.
-                int iSingleItemValue = (int)(((float)entriesToSell[i].xItemDescription.iValue) * fSellPenalty);
+                int iSingleItemValue = (int)(entriesToSell[i].xItemDescription.iValue * fSellPenalty);
                 if (iSingleItemValue <= 0)
                     iSingleItemValue = 1;
                 iMiscAmount += entriesToSell[i].iAmount;
@@ -510,7 +510,7 @@ namespace SoG
                 int iTotalOwnedAmount = CAS.LocalRogueLikeData.deniPetsOwned[enPetType];
                 int iTotalPetsInArcadiaRightNow = 0;
                 foreach (ushort u in xArcadiaPetIncreaseDecreaseMenu.deniNumberOfPetsOnEnter.Values)
-                    iTotalPetsInArcadiaRightNow += (int)u; // Summing it all!
+                    iTotalPetsInArcadiaRightNow += u; // Summing it all!
                 // The town limit is the pet size level times the allowed pets per level. Every
                 // type counts toward it.
                 int iPetAmountPermitted = CAS.LocalRogueLikeData.byPetSizeLevel * SpellVariable.GetInt(SpellVariable.Handle.Misc_ArcadiaPetMaxIncrease_AllowedPetsPerLevel);

@@ -411,7 +411,7 @@ namespace SoG
                 }
 
                 //ratio is how many percent of the current ingredients we have available
-                ratio = ((float)hasAmount) / ((float)needed);
+                ratio = hasAmount / ((float)needed);
                 
                 //only add recipes with at least one known ingredient or ingredients the player has art least a millionth of a percent of... just to be safe
                 if (anyIngredientKnown || ratio > 0.0f)

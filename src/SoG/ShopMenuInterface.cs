@@ -284,7 +284,7 @@ namespace SoG
                         {
                             // The style cursor starts on the pet's current skin byte, which must
                             // be a valid index in the style list.
-                            this.xPetMenu.iMenuSelection = (int)this.xPetMenu.xPetInfo.bySkin;
+                            this.xPetMenu.iMenuSelection = xPetMenu.xPetInfo.bySkin;
                             this.TransitionTo(ShopType.PetStyle);
                             Program.game.xSoundSystem.PlayInterfaceCue("Menu_Changed");
                             return;

@@ -78,14 +78,14 @@ namespace SoG
                 // it by 0.005 per frame until it is at least 1.1, which takes about 80 frames.
                 xOwnerView.xEntity.xRenderComponent.fAnimationTimeWarp = 0.7f;
                 float f1 = (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = f1;
             }
             else if (iLevel == 3)
             {
                 if (bLocalOrServer && xOwnerView.xEntity.bMoveCancelable) { xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(558 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying); }
                 float f1 = (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = f1;
                 GlowParameters xPs = new GlowParameters(Color.White, new Vector2(1f / 150f, 1f / 150f), 0f, 1, new float[] { 1f, 0.5f, 0.25f });
                 xPs.SetExtraInfo(1f, 30, 10, 0.1f, 0.5f, 130);
@@ -101,12 +101,12 @@ namespace SoG
                 xOwnerView.xEntity.AddSmallGlow(xGlowPartial);
 
                 float f1 = (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
-                (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = f1;
 
                 // The red buff effect follows the owner's transform. It is added to
                 // lxAttachedEffects so it is cleaned up with the charge.
-                IEffect xCharge = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                IEffect xCharge = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xCharge.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xCharge.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
                 this.lxAttachedEffects.Add(xCharge);
@@ -146,7 +146,7 @@ namespace SoG
                         this.colHitboxCheckMaster.bIsActive = false;
                         // Instruction 4 tells clients the counter check has ended, so they know no
                         // counter is coming.
-                        this.SendClientInstruction((byte)4);
+                        this.SendClientInstruction(4);
                     }
                     this.fDashSpeed *= 0.95f;
 
@@ -302,7 +302,7 @@ namespace SoG
                     SortedAnimated sa1 = Program.game._EffectMaster_AddEffect(
                                 new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos,
                                     SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingPerfectDodgeOnPlayer,
-                                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     sa1.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
                     sa1.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
@@ -404,7 +404,7 @@ namespace SoG
                 SortedAnimated sa1 = Program.game._EffectMaster_AddEffect(
                             new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos,
                                 SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingPerfectDodgeOnPlayer,
-                                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sa1.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
                 sa1.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 
@@ -457,7 +457,7 @@ namespace SoG
 
             // The ghost image marks the spot the hop started from. A counter removes it and plays
             // the shadow effect there.
-            xImage = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage(xOwnerView)) as VFX_PlayerGhostImage;
+            xImage = Program.game._EffectMaster_AddEffect(new VFX_PlayerGhostImage(xOwnerView));
             xImage.fAlphaChange = 0.05f;
             xImage.xRenderComponent.fAlpha = 1f;
 
@@ -482,12 +482,12 @@ namespace SoG
 
             
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation(
-                (ushort)((ushort)582 + xOwnerView.xEntity.byAnimationDirection), 
+                (ushort)(582 + xOwnerView.xEntity.byAnimationDirection), 
                 Animation.CancelOptions.IgnoreIfPlaying, 1f);
-            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-            (this.xefPowerBalls as SortedAnimated).xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
-            (this.xefPowerBalls as SortedAnimated).xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
-            this.lxAttachedEffects.Add(this.xefPowerBalls as SortedAnimated);
+            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
+            xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
+            this.lxAttachedEffects.Add(xefPowerBalls);
 
 
             // Records this skill as the last one cast, with the same type as enBaseSpell.
@@ -508,9 +508,9 @@ namespace SoG
                 Program.game.xCollisionMaster.UnregisterCollider(colHitboxCheckMaster);
             }
 
-            this.SendClientInstruction((byte)1);
+            this.SendClientInstruction(1);
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation(
-                (ushort)((ushort)566 + xOwnerView.xEntity.byAnimationDirection), 
+                (ushort)(566 + xOwnerView.xEntity.byAnimationDirection), 
                 Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f-this.fChargeSpeedModifier));
             this.Abort();
         }
@@ -532,10 +532,10 @@ namespace SoG
                 Animation.CancelOptions.RestartIfPlaying, 1f);
             SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
                 SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShortSwingTrail1, RenderMaster.SubRenderLayer.Unregistered,
-                Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                Level.WorldRegion.NotLoaded));
             xAnim.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             xAnim.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
-            xAnim.xRenderComponent.AsAnimated().SwitchAnimation((ushort)xOwnerView.xEntity.byAnimationDirection);
+            xAnim.xRenderComponent.AsAnimated().SwitchAnimation(xOwnerView.xEntity.byAnimationDirection);
 
             if (this.bWasCounter)
             {

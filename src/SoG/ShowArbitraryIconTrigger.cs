@@ -19,7 +19,7 @@ namespace SoG {
             this.v2Position = v2Position;
             this.bRunOnClients = true;
             this.bLocalOnly = true;
-            this.xTheIcon = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xTheIcon = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
         }
 
         public void AddSuperTriggerCollider(Collider col) {

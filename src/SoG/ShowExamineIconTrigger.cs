@@ -23,7 +23,7 @@ namespace SoG {
             this.v2Position = v2Position;
             this.bRunOnClients = true;
             this.bLocalOnly = true;
-            this.xTheIcon = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xTheIcon = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Position, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
         }
 
         /// <summary>

@@ -88,7 +88,7 @@ namespace Behaviours
             {
                 this.bGonnaDie = true;
 
-                Program.GetTheGame().xSoundSystem.PlayCue("Shroom_Death", this.xOwner as IEntity, true);
+                Program.GetTheGame().xSoundSystem.PlayCue("Shroom_Death", xOwner, true);
 
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
                 xOwner.xCollisionComponent.SetPropertyInGroup(CollisionComponent.ColliderGroup.Movement, CollisionComponent.ColliderProperty.Ghost);
@@ -479,7 +479,7 @@ namespace Behaviours
 
                                     Vector2 v2Pos = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fRadius;
 
-                                    SortedAnimated xAnimFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimFX, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                                    SortedAnimated xAnimFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimFX, RenderMaster.SubRenderLayer.Unregistered));
                                     // Each burn patch fades in over 15 frames and lasts about the
                                     // cloud's 300 frames plus up to 19 more, so the patches do not
                                     // all vanish together.
@@ -657,7 +657,7 @@ namespace Behaviours
 
                             Vector2 v2Pos = xOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fRadius;
 
-                            SortedAnimated xAnimFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimFX, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                            SortedAnimated xAnimFX = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, enAnimFX, RenderMaster.SubRenderLayer.Unregistered));
                             Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xAnimFX.xRenderComponent, 15, iSmokeCloudLife + CAS.RandomInVisual.Next(20), xAnimFX, 1f, 0f), false);
                             xAnimFX.xRenderComponent.fVirtualHeight = xOwner.xRenderComponent.fVirtualHeight;
                         }

@@ -85,14 +85,14 @@ namespace SoG
                 // The server mirrors the spawn with message header 255, 25; the field order must
                 // match what clients read.
                 OutMessage xMessage = Program.game._Network_CreateMessage();
-                ((BinaryWriter)xMessage).Write((byte)255);
-                ((BinaryWriter)xMessage).Write((byte)25);
+                xMessage.Write((byte)255);
+                xMessage.Write((byte)25);
 
-                ((BinaryWriter)xMessage).Write(iID);
+                xMessage.Write(iID);
                 xMessage.Write(v2Position);
-                ((BinaryWriter)xMessage).Write(ibitColliderLayers);
-                ((BinaryWriter)xMessage).Write(fVirtualHeight);
-                ((BinaryWriter)xMessage).Write(byOwnerPlayer);
+                xMessage.Write(ibitColliderLayers);
+                xMessage.Write(fVirtualHeight);
+                xMessage.Write(byOwnerPlayer);
 
                 Program.game._Network_SendMessage(xMessage, SequenceChannel.DynamicAdvanced_13, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             }
@@ -116,14 +116,14 @@ namespace SoG
             this.colMoveCollider.ibitLayers = ibitNewColliderLayer;
             this.xRenderComponent.fVirtualHeight = fNewVirtualHeight;
 
-            this.SendNetworkInstruction((float)4, v2NewPosition.X, v2NewPosition.Y, ibitNewColliderLayer, fNewVirtualHeight);
+            this.SendNetworkInstruction(4, v2NewPosition.X, v2NewPosition.Y, ibitNewColliderLayer, fNewVirtualHeight);
         }
 
         public void Reset()
         {
             iHitNumber = 0;
             this.xRenderComponent.cColor = Color.White;
-            this.xRenderComponent.SwitchAnimation((ushort)0);
+            this.xRenderComponent.SwitchAnimation(0);
         }
 
         /// <summary>
@@ -491,7 +491,7 @@ namespace SoG
                 }
 
 
-                this.SendNetworkInstruction((float)0, xTransform.v2Pos.X, xTransform.v2Pos.Y, v2Dir.X, v2Dir.Y, fSpeed, iSmashLevel, bySmashingPlayer);
+                this.SendNetworkInstruction(0, xTransform.v2Pos.X, xTransform.v2Pos.Y, v2Dir.X, v2Dir.Y, fSpeed, iSmashLevel, bySmashingPlayer);
             }
 
             // A level 4 first launch skips a modifier: iHitNumber jumps from 0 to 2, so that ball
@@ -504,9 +504,9 @@ namespace SoG
             // Animation 12 marks the first launch and 13 any later one; Reset returns to animation
             // 0.
             if (iHitNumber == 1)
-                xRenderComponent.SwitchAnimation((ushort)12);
+                xRenderComponent.SwitchAnimation(12);
             else
-                xRenderComponent.SwitchAnimation((ushort)13);
+                xRenderComponent.SwitchAnimation(13);
         }
 
         public override void Recall()
@@ -562,13 +562,13 @@ namespace SoG
             {
                 int iBreakingPower = xAtPhase.xStats.iBreakingPower;
 
-                float fNewSpeed = 3.0f + (float)iBreakingPower;
+                float fNewSpeed = 3.0f + iBreakingPower;
                 if (fNewSpeed > fSpeed && !bCanDamage && !bInSmash)
                 {
                     //Go flying using the dagger or spin attack
                     fSpeed = fNewSpeed;
                     v2TravelDir = Utility.Normalize(this.xTransform.v2Pos - xAtPhase.xOwner.xTransform.v2Pos);
-                    this.SendNetworkInstruction((float)1, xTransform.v2Pos.X, xTransform.v2Pos.Y,
+                    this.SendNetworkInstruction(1, xTransform.v2Pos.X, xTransform.v2Pos.Y,
                         v2TravelDir.X, v2TravelDir.Y, fSpeed);
                 }
             }
@@ -601,7 +601,7 @@ namespace SoG
                     if (fNewSpeed > fSpeed && !bCanDamage && !bInSmash)
                     {
                         fSpeed = fNewSpeed;
-                        this.SendNetworkInstruction((float)1, xTransform.v2Pos.X, xTransform.v2Pos.Y,
+                        this.SendNetworkInstruction(1, xTransform.v2Pos.X, xTransform.v2Pos.Y,
                             v2TravelDir.X, v2TravelDir.Y, fSpeed);
                     }
                 }
@@ -647,7 +647,7 @@ namespace SoG
 
                             v2TravelDir = Utility.DirectionBetweenVectors(xBaseStats.xOwner.xTransform.v2Pos, xTransform.v2Pos);
                             fSpeed *= 0.75f; //Lose a little bit of speed to make our destruction less acceleratory
-                            this.SendNetworkInstruction((float)3, xTransform.v2Pos.X, xTransform.v2Pos.Y,
+                            this.SendNetworkInstruction(3, xTransform.v2Pos.X, xTransform.v2Pos.Y,
                                 v2TravelDir.X, v2TravelDir.Y, fSpeed);
                             Program.game.xSoundSystem.PlayCue("Spinsect_Wallbounce", this);
                         }
@@ -690,8 +690,8 @@ namespace SoG
                         _Spells_SmashTravelInstance xNewBall = (_Spells_SmashTravelInstance)
                             Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_TwoHanded_Smash_TravelInstance,
                             this.xSmashingPlayer.xEntity, this.xTransform.v2Pos, true,
-                            (float)xSmashingPlayer.xEntity.byPlayerNumberOnServer,
-                            0f, xEnemy.iID, v2Dir.X, v2Dir.Y, (float)iSlowDownAfter, fSpeed,
+                            xSmashingPlayer.xEntity.byPlayerNumberOnServer,
+                            0f, xEnemy.iID, v2Dir.X, v2Dir.Y, iSlowDownAfter, fSpeed,
                             xEnemy.xTransform.v2Pos.X, xEnemy.xTransform.v2Pos.Y);
 
                         xEnemy.iHitEffect = 0;
@@ -739,8 +739,8 @@ namespace SoG
                         xNewBall.iSlowDownAfter = iSlowDownAfter;
                     }
 
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
-                        xBaseStats.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01, 
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                        xBaseStats.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01,
                         RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent(xSmashingPlayer, xEffect.xRenderComponent.AsAnimated());
                 }
@@ -781,14 +781,14 @@ namespace SoG
         /// </summary>
         public override void OnNetworkInstruction(params float[] p_af)
         {
-            if (p_af[0] == (float)0)
+            if (p_af[0] == 0)
             {
                 xTransform.SetBoth(new Vector2(p_af[1], p_af[2]));
                 this.Launch(new Vector2(p_af[3], p_af[4]), p_af[5], (int)p_af[6], (byte)p_af[7], 0);
                 return;
             }
 
-            if (p_af[0] == (float)1)
+            if (p_af[0] == 1)
             {
                 xTransform.SetBoth(new Vector2(p_af[1], p_af[2]));
 
@@ -798,13 +798,13 @@ namespace SoG
                 return;
             }
 
-            if (p_af[0] == (float)2)
+            if (p_af[0] == 2)
             {
                 this.Destroy();
                 return;
             }
 
-            if (p_af[0] == (float)3)
+            if (p_af[0] == 3)
             {
                 xTransform.SetBoth(new Vector2(p_af[1], p_af[2]));
 
@@ -818,14 +818,14 @@ namespace SoG
 
             // Code 4 does not return, so it falls through to the code 5 check, which cannot match
             // since p_af[0] is 4.
-            if (p_af[0] == (float)4)
+            if (p_af[0] == 4)
             {
                 this.Relocate(new Vector2(p_af[1], p_af[2]), (int)p_af[3], p_af[4]);
             }
 
             // Only a drift of more than one unit is corrected; Update then steps toward
             // v2ReportedChillPos one unit per frame instead of snapping.
-            if (p_af[0] == (float)5)
+            if (p_af[0] == 5)
             {
                 Vector2 v2Pos = new Vector2(p_af[1], p_af[2]);
 

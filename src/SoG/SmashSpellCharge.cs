@@ -91,7 +91,7 @@ namespace SoG
                                     // covered destDist (30 / 4 gives 8 steps, 32 units). On the
                                     // first static hit it backs off one step and stops, so the
                                     // ball never sits inside a wall.
-                                    for (int i = 0; (float)i < destDist / moveStep; i++)
+                                    for (int i = 0; i < destDist / moveStep; i++)
                                     {
                                         if (Program.game._CollisionMaster_CheckVsStatic(scCheckerOuter))
                                         {
@@ -261,7 +261,7 @@ namespace SoG
                 (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3);
                 (this.xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = passedTicks;
 
-                SortedAnimated c = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Microsoft.Xna.Framework.Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated c = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Microsoft.Xna.Framework.Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // Sharing the owner's transform makes the effect follow the player. Being listed
                 // in lxAttachedEffects ties its life to this charge.
                 c.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
@@ -435,7 +435,7 @@ namespace SoG
             // 1.2.
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(650 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
 
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Microsoft.Xna.Framework.Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Microsoft.Xna.Framework.Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
 
@@ -537,12 +537,12 @@ namespace SoG
             }
             if (this.iChargeLevel == 3)
             {
-                SortedAnimated sa2 = (Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FlyoffPos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashChargeL3, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                SortedAnimated sa2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FlyoffPos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashChargeL3, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent(this.xOwnerView, sa2.xRenderComponent.AsAnimated());
             }
             else if (this.iChargeLevel == 4)
             {
-                SortedAnimated sa2 = (Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FlyoffPos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashChargeL4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+                SortedAnimated sa2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FlyoffPos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashChargeL4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent(this.xOwnerView, sa2.xRenderComponent.AsAnimated());
             }
         }

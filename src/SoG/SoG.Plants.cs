@@ -192,7 +192,7 @@ namespace SoG {
                         int iActualEstimatedTime = this.iTimeBeforePlant - iCounter;
                         // Speed needed to reach the ground in time. For example, an offset of -30
                         // with 60 ticks left needs 0.5 per tick.
-                        float fSpeedRequired = (float)(-this.xRenderComponent.v2OffsetRenderPos.Y) / (float)iActualEstimatedTime;
+                        float fSpeedRequired = (float)(-this.xRenderComponent.v2OffsetRenderPos.Y) / iActualEstimatedTime;
                         if (this.fYSpeed < fSpeedRequired) {
                             // The speed eases 10% toward the target each tick, and when it reaches
                             // the target it locks there.

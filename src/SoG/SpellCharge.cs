@@ -234,8 +234,8 @@ namespace SoG
                 // The charge is only valid while the owner plays an animation in 520–999 or
                 // 240–243, and while it is still the owner's current charge. Any other animation
                 // cancels it on the side that owns the charge.
-                if ((!Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 520, 999) &&
-                        !Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 240, 243)) || xOwnerView.xEntity.xCurrentSpellCharge != this)
+                if ((!Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 520, 999) &&
+                        !Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 240, 243)) || xOwnerView.xEntity.xCurrentSpellCharge != this)
                 {
                     if (bLocalOrServer)
                     {
@@ -252,7 +252,7 @@ namespace SoG
                             // Instruction 255 tells clients to tear down their copy (see
                             // InstructionsFromServer). It must be sent after CleanUp, while
                             // xOwnerView is still set.
-                            SendClientInstruction((byte)255);
+                            SendClientInstruction(255);
 
                             bDetached = true;
                         }
@@ -311,7 +311,7 @@ namespace SoG
                     // The first cost, the uncharged level, drops to 70% and is truncated: 15
                     // becomes 10. Because this writes into liSPCosts, it must run only once per
                     // charge. Enter calls it before GetCostMod.
-                    liSPCosts[0] = (int)((float)liSPCosts[0] * 0.7f);
+                    liSPCosts[0] = (int)(liSPCosts[0] * 0.7f);
                 }
             }
         }
@@ -354,7 +354,7 @@ namespace SoG
                 {
                     // The reduction is level × percent / 100, so level 2 at 10% multiplies the
                     // cost by 0.8. At high enough values the factor reaches zero or goes negative.
-                    fCostModifier *= (1.0f - (((float)xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_ArcaneCollar)) * SpellVariable.Get(SpellVariable.Handle.Talent_ArcaneCollar_EPCostReduction) / 100.0f));
+                    fCostModifier *= (1.0f - (xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_ArcaneCollar) * SpellVariable.Get(SpellVariable.Handle.Talent_ArcaneCollar_EPCostReduction) / 100.0f));
                 }
 
                 if (xOwnerView.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.ClonesOrSummonsCostLessEP))
@@ -504,7 +504,7 @@ namespace SoG
                     int iDefReq = SpellVariable.GetInt(SpellVariable.Handle.Talent_SteadyDefense_BaseDefRequirement) - (SpellVariable.GetInt(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * 
                         xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_General_SteadyDefense));
 
-                    int iExtra = (int)(xOwnerView.xEntity.xBaseStats.iDefense / iDefReq);
+                    int iExtra = xOwnerView.xEntity.xBaseStats.iDefense / iDefReq;
 
                     xOwnerView.xEntity.xBaseStats.iSkillChargeGuardCounter += iExtra * 2;
                 }
@@ -601,7 +601,7 @@ namespace SoG
         {
             if (bSend)
             {
-                SendClientInstruction((byte)2, new float[] { iLevel });
+                SendClientInstruction(2, new float[] { iLevel });
             }
 
             bStartupOver = true;

@@ -39,7 +39,7 @@ namespace SoG
         public override void SuccessfulActivation()
         {
             // The charge always starts at tier 1. The skill level only raises the total points.
-            byte shTiers = ((byte)1);
+            byte shTiers = 1;
             int iLevel = xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Earth_EarthSpike);
             // Level bands map to total points: below 5 gives 2, 5 to 9 gives 3, 10 to 14 gives 4,
             // and 15 or more gives 5. Checking from the highest threshold down is what makes each
@@ -100,7 +100,7 @@ namespace SoG
 
         public override void SuccessfulActivation()
         {
-            byte shTiers = ((byte)1);
+            byte shTiers = 1;
             int iLevel = xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Fire_Meteor);
             // Meteor uses the same skill-level bands as Earth Spike: 2, 3, 4 or 5 points at levels
             // below 5, 5 and up, 10 and up, and 15 and up.

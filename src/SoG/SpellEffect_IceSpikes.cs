@@ -155,7 +155,7 @@ namespace SoG
 
                         if (iNumberOfSpikes >= 1)
                         {
-                            if (byDir == (byte)AnimationDirection.Up)
+                            if (byDir == AnimationDirection.Up)
                             {
                                 int ay = rand.Next(3);
 
@@ -202,7 +202,7 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0),typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                 }
@@ -229,14 +229,14 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                 }
                                 else if (ay == 2)
                                 {
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                 }
@@ -256,7 +256,7 @@ namespace SoG
                                     Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(2, -8), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 }
                             }
-                            if (byDir == (byte)AnimationDirection.Right)
+                            if (byDir == AnimationDirection.Right)
                             {
                                 if (bIsBar == false)
                                 {
@@ -270,22 +270,22 @@ namespace SoG
                                         if (ay == 0)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(1), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 1)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeE, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(1), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeE, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 2)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeG, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(1), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeG, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                     }
@@ -316,8 +316,8 @@ namespace SoG
                                             }
 
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3),typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(1), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 1)
@@ -343,15 +343,15 @@ namespace SoG
                                             }
 
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3),typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(1), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 2)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(1), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                     }
@@ -369,7 +369,7 @@ namespace SoG
                                     Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-8, 6), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 }
                             }
-                            if (byDir == (byte)AnimationDirection.Down)
+                            if (byDir == AnimationDirection.Down)
                             {
                                 int ay = rand.Next(3);
 
@@ -402,7 +402,7 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                 }
@@ -429,14 +429,14 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                 }
                                 else if (ay == 2)
                                 {
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-2 + iSpikeLolThingy * 2, 0), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                 }
@@ -451,7 +451,7 @@ namespace SoG
                                     Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(2, 8), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathB, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                 }
                             }
-                            if (byDir == (byte)AnimationDirection.Left)
+                            if (byDir == AnimationDirection.Left)
                             {
                                 if (bIsBar == false)
                                 {
@@ -462,22 +462,22 @@ namespace SoG
                                         if (ay == 0)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(3), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeC, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 1)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeE, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(3), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeE, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 2)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeG, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(3), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(3, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeG, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                     }
@@ -508,8 +508,8 @@ namespace SoG
                                             }
 
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(3), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 1)
@@ -535,15 +535,15 @@ namespace SoG
                                             }
 
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3),typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(3), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), typeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                         else if (ay == 2)
                                         {
                                             //AddSpike
-                                            SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(3), Animation.CancelOptions.RestartIfPlaying);
+                                            SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, iSpikeLolThingy * 3), SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeD, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                            ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
                                             lol.xRenderComponent.fVirtualHeight = fHeightLol;
                                         }
                                     }
@@ -565,7 +565,7 @@ namespace SoG
                             // without it.
                             if (bSpawnEndSpike)
                             {
-                                if (byDir == (byte)AnimationDirection.Up)
+                                if (byDir == AnimationDirection.Up)
                                 {
                                     ushort swag = 1;
                                     if (iCreatedSpikes % 2 == 0)
@@ -583,12 +583,12 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 0), TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 0), TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
 
                                 }
-                                if (byDir == (byte)AnimationDirection.Right)
+                                if (byDir == AnimationDirection.Right)
                                 {
                                     SortedAnimated.SortedAnimatedEffects TypeLol = SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeF;
 
@@ -609,12 +609,12 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 2),TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                    ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(1), Animation.CancelOptions.RestartIfPlaying);
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 2), TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
 
                                 }
-                                if (byDir == (byte)AnimationDirection.Down)
+                                if (byDir == AnimationDirection.Down)
                                 {
                                     ushort swag = 1;
                                     if (iCreatedSpikes % 2 == 0)
@@ -630,12 +630,12 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 0), TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 0), TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                                     ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(swag, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
 
                                 }
-                                if (byDir == (byte)AnimationDirection.Left)
+                                if (byDir == AnimationDirection.Left)
                                 {
                                     SortedAnimated.SortedAnimatedEffects TypeLol = SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_IceSpikeF;
 
@@ -650,8 +650,8 @@ namespace SoG
                                     }
 
                                     //AddSpike
-                                    SortedAnimated lol = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 2),TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                                    ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation((ushort)(3), Animation.CancelOptions.RestartIfPlaying);
+                                    SortedAnimated lol = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(0, 2), TypeLol, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                    ((AnimatedRenderComponent)lol.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.RestartIfPlaying);
                                     lol.xRenderComponent.fVirtualHeight = fHeightLol;
 
                                 }
@@ -687,7 +687,7 @@ namespace SoG
                 ar = SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostPathA;
             }
 
-            if (byDir == (byte)AnimationDirection.Up)
+            if (byDir == AnimationDirection.Up)
             {
                 // The trail sits 8 px from the strike along the travel axis, and the sign of that
                 // offset flips between the Up and Down strikes and between the Left and Right
@@ -698,19 +698,19 @@ namespace SoG
                 // placed per call.
                 return;
             }
-            if (byDir == (byte)AnimationDirection.Right)
+            if (byDir == AnimationDirection.Right)
             {
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-8, (iSpikeLolThingy * 2 + Kaktus.Next(3))),
                 ar, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 return;
             }
-            if (byDir == (byte)AnimationDirection.Down)
+            if (byDir == AnimationDirection.Down)
             {
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(-3 + iSpikeLolThingy * 2 + Kaktus.Next(3), -8),
                 ar, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 return;
             }
-            if (byDir == (byte)AnimationDirection.Left)
+            if (byDir == AnimationDirection.Left)
             {
                 Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(8, (iSpikeLolThingy * 2 + Kaktus.Next(3))),
                 ar, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));

@@ -89,7 +89,7 @@ namespace SoG
             if (iExistTimer % iHitDelay == 0)
             {
                 Program.game.xSoundSystem.PlayCue("Hit_Slash", xTargetActor.xTransform.v2Pos);
-                SortedAnimated a = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTargetActor.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_Sword01_Left));
+                SortedAnimated a = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTargetActor.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_Sword01_Left));
                 a.xRenderComponent.fRotation = (float)(CAS.RandomInVisual.NextDouble()) * 2 * (float)Math.PI;
             }
             
@@ -352,7 +352,7 @@ namespace SoG
                     SortedAnimated.SortedAnimatedEffects _a = SortedAnimated.SortedAnimatedEffects.Targeting_Lightning;
                     if (iDalbedexVersion > 0)
                     {
-                        SortedAnimated anim = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_Slide_SmokeSmall)));
+                        SortedAnimated anim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_EvilEye_Slide_SmokeSmall));
                         anim.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
                         _a = SortedAnimated.SortedAnimatedEffects.Targeting_DalbedexSmashShockwaveV2;
                         if (xAttackPhasePlayer != null)
@@ -365,7 +365,7 @@ namespace SoG
                     }
                     Vector2 v2Pos = xTransform.v2Pos;
                     { //slam phase
-                        SortedAnimated anim = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, _a)));
+                        SortedAnimated anim = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, _a));
                         anim.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
                         Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(anim.xRenderComponent, 12, 1f, false,
                             iDelayBeforeGo, anim));
@@ -373,7 +373,7 @@ namespace SoG
                             anim.xRenderComponent.fAlpha = 1;
                         // Stretches the marker animation to fill the wait; for a wait of 58
                         // frames, the warp is 2. A wait of 0 gives an infinite warp.
-                        float animSpeed = (116f) / (float)iDelayBeforeGo;
+                        float animSpeed = (116f) / iDelayBeforeGo;
                         anim.xRenderComponent.AsAnimated().fAnimationTimeWarp = animSpeed;
                         xTarget = anim;
 
@@ -410,7 +410,7 @@ namespace SoG
             {
                 if (iDalbedexVersion == 0)
                 {
-                    SortedAnimated anim = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_LightningStrike)));
+                    SortedAnimated anim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_LightningStrike));
                     anim.xRenderComponent.v2Scale = new Vector2(0.65f, 1f);
                     if (CAS.RandomInVisual.Next(2) == 1)
                     {

@@ -108,7 +108,7 @@ namespace SoG
                 var OldTicks = ((AnimatedRenderComponent)this.xefPowerBalls.xRenderComponent).fPassedTicks;
                 ((AnimatedRenderComponent)this.xefPowerBalls.xRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
                 ((AnimatedRenderComponent)this.xefPowerBalls.xRenderComponent).fPassedTicks = OldTicks; 
-                SortedAnimated aRedChargedBuff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated aRedChargedBuff = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 aRedChargedBuff.xRenderComponent.xTransform = this.xOwnerView.xEntity.xTransform;
                 aRedChargedBuff.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
                 this.lxAttachedEffects.Add(aRedChargedBuff);
@@ -160,7 +160,7 @@ namespace SoG
             // A level is gained only when the counter passes 15 frames scaled by the charge speed,
             // the cap is not reached, this side is local or server, and the current EP covers the
             // next entry. With a modifier of 0.8 a step needs more than 12 frames.
-            if ((float)this.iCounter > 15f * this.fChargeSpeedModifier && this.iChargeLevel < this.iMaxChargeLevel && this.bLocalOrServer && this.xOwnerView.xEntity.xBaseStats.iEP >= this.liSPCosts[this.iChargeLevel])
+            if (iCounter > 15f * this.fChargeSpeedModifier && this.iChargeLevel < this.iMaxChargeLevel && this.bLocalOrServer && this.xOwnerView.xEntity.xBaseStats.iEP >= this.liSPCosts[this.iChargeLevel])
             {
                 this.iChargeLevel++;
                 // The counter restarts so each level waits its own full interval.
@@ -298,7 +298,7 @@ namespace SoG
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(650 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - this.fChargeSpeedModifier));
 
             //PARTICLE EFFECT
-            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             this.xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             // The effect sits one unit above the owner so it draws in front of it.
             this.xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
@@ -335,7 +335,7 @@ namespace SoG
 
             base.Release();
             // The charge level is sent before the cast so remote copies release at the same stage.
-            this.SendClientInstruction(1, (float)this.iChargeLevel);
+            this.SendClientInstruction(1, iChargeLevel);
 
             // Release the charged cast.
             this.ExecuteSpellCallback();
@@ -389,7 +389,7 @@ namespace SoG
                 this.xOwnerView.xEntity.SetWhateverFlash(10, 5);
                 this.xOwnerView.xEntity.xRenderComponent.cColor = Microsoft.Xna.Framework.Color.White;
 
-                SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Weapons, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Weapons, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xAnim.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             }
         }
@@ -511,7 +511,7 @@ namespace SoG
             // Each spell level past 1 adds 2% to the modifier and 2 base damage. With weapon
             // multiplier 150, level 4 and spell level 5: 1.5 * 0.65 * 1.08 ≈ 1.053, and base
             // damage is ATK + 10.
-            xAttack.fDamageModifier *= 1f + 0.02f * ((float)this.iSpellLevel - 1f);
+            xAttack.fDamageModifier *= 1f + 0.02f * (iSpellLevel - 1f);
             xAttack.iBaseDamage += this.iSpellLevel * 2;
 
             // After a perfect guard the breaking power is raised to the minimum, never lowered.

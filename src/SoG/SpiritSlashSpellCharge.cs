@@ -74,7 +74,7 @@ namespace SoG
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3);
                 (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fpTIcks;
 
-                SortedAnimated xInstance = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon)) as SortedAnimated;
+                SortedAnimated xInstance = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Weapon));
                 xInstance.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 xInstance.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
                 lxAttachedEffects.Add(xInstance);
@@ -229,14 +229,14 @@ namespace SoG
             // The range indicator is shown only to the player who is charging.
             if (xOwnerView == Program.game.xLocalPlayer)
             {
-                xRangeIndicator = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_SpiritSlash_AOE_Lv1)) as SortedAnimated);
+                xRangeIndicator = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_SpiritSlash_AOE_Lv1));
                 xRangeIndicator.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             }
 
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(550 + xOwnerView.xEntity.byAnimationDirection)
                 , Animation.CancelOptions.IgnoreIfPlaying, 1 + (1 - fChargeSpeedModifier));
 
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon));
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
             lxAttachedEffects.Add(xefPowerBalls);
@@ -248,7 +248,7 @@ namespace SoG
             {
                 if (xRangeIndicator.xRenderComponent.AsAnimated().iActiveAnimation < 2)
                 {
-                    xRangeIndicator.xRenderComponent.AsAnimated().SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                    xRangeIndicator.xRenderComponent.AsAnimated().SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 }
             }
         }
@@ -283,7 +283,7 @@ namespace SoG
             {
                 xOwnerView.xEntity.SetWhateverFlash(10, 5);
                 xOwnerView.xEntity.xRenderComponent.cColor = Color.White;
-                SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Weapons)) as SortedAnimated;
+                SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_ChargeCast_Weapons));
                 xEffect.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             }
         }

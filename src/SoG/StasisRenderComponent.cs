@@ -28,8 +28,8 @@ public class StasisRenderComponent : RenderComponent, IPreRenderable
         fScale = xRC.fScale;
 
         rt2d = new RenderTarget2D(Program.game.GraphicsDevice,
-        (Int32)xRC.txTexture.Width,
-        (Int32)xRC.txTexture.Height,
+        xRC.txTexture.Width,
+        xRC.txTexture.Height,
         false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
 
         Program.game.xRenderMaster.AddToPrerenderQueue(this);
@@ -47,8 +47,8 @@ public class StasisRenderComponent : RenderComponent, IPreRenderable
         this.xARC = xARC;
 
         rt2d = new RenderTarget2D(Program.game.GraphicsDevice,
-        (Int32)xAnim.iCellWidth,
-        (Int32)xAnim.iCellHeight,
+        xAnim.iCellWidth,
+        xAnim.iCellHeight,
         false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
 
         Program.game.xRenderMaster.AddToPrerenderQueue(this);
@@ -71,7 +71,7 @@ public class StasisRenderComponent : RenderComponent, IPreRenderable
             if (rt2d.Width != xAnim.iCellWidth || rt2d.Height != xAnim.iCellHeight)
             {
                 rt2d.Dispose();
-                rt2d = new RenderTarget2D(Program.game.GraphicsDevice, (Int32)xAnim.iCellWidth, (Int32)xAnim.iCellHeight,
+                rt2d = new RenderTarget2D(Program.game.GraphicsDevice, xAnim.iCellWidth, xAnim.iCellHeight,
                     false, SurfaceFormat.Color, DepthFormat.Depth24Stencil8);
             }
         }

@@ -34,7 +34,7 @@ namespace SoG
 			this.enBaseSpell = SpellCodex.SpellTypes._Magic_Support_Stasis;
 			// Range comes from the DeathMark handle, not a Stasis one; changing that variable
 			// changes both spells.
-			this.fMaxRange = (float)SpellVariable.GetInt(SpellVariable.Handle.Spells_Utility_DeathMarkMaxRange);
+			this.fMaxRange = SpellVariable.GetInt(SpellVariable.Handle.Spells_Utility_DeathMarkMaxRange);
 			this.iMaxChargeLevel = iMaxChargeLevel;
 			this.bIsMagicSpell = true;
 			this.OnConstructed();
@@ -42,7 +42,7 @@ namespace SoG
 		public override void Enter(PlayerView xOwnerView)
 		{
 			bool bIsLocalPlayer = Program.GetTheGame().xLocalPlayer == xOwnerView;
-			this.xTargetEffect = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_BlinkLike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+			this.xTargetEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_BlinkLike, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			base.Enter(xOwnerView);
 			// Two or more subsequent blink casts pick animation 4, exactly one picks 2; Update
 			// switches back to 10 once the count drops to zero.
@@ -55,9 +55,9 @@ namespace SoG
 				this.xTargetEffect.xRenderComponent.AsAnimated().SwitchAnimation(2);
 			}
 			xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - this.fChargeSpeedModifier));
-			this.xefPowerBalls = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+			this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Fire, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			this.xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
-			this.xefPowerBalls.xRenderComponent.fVirtualHeight = (float)(xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1);
+			this.xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1;
 			this.lxAttachedEffects.Add(this.xefPowerBalls);
 			// Only the local player sees the marker; remote charges keep it unrendered but still
 			// move it and run selection.
@@ -331,13 +331,13 @@ namespace SoG
 			// The phase cycles over 5 frames, so dots creep toward the target. The first dot grows
 			// in and the last shrinks out so the line does not pop.
 			int iFrame = (int)Program.game.xStateMaster.iInGameFrameUpdates % 5;
-			float fPhase = (float)iFrame / 5f;
+			float fPhase = iFrame / 5f;
 			// A distance of 50 with spacing 8 gives 6 dots; under 8 units, no dots are drawn.
 			int iDots = (int)(Vector2.Distance(this.xTargetEffect.xTransform.v2Pos, transformComponent.v2Pos) / fSpacing);
 			Vector2 v2Direction = Utility.Normalize(transformComponent.v2Pos - this.xTargetEffect.xTransform.v2Pos);
 			for (int i = 0; i < iDots; i++)
 			{
-				Vector2 v2Dot = this.xTargetEffect.xTransform.v2Pos + v2Direction * ((float)i + fPhase) * fSpacing;
+				Vector2 v2Dot = this.xTargetEffect.xTransform.v2Pos + v2Direction * (i + fPhase) * fSpacing;
 				float fScale = 1f;
 				if (i == 0 && fPhase < 0.5f)
 				{
@@ -415,8 +415,8 @@ namespace SoG
 				// server casts it back to ushort.
 				this.SendServerRequest(100, SequenceChannel.Input_2, new float[]
 				{
-					(float)this.xSelectedEnemy.iID
-				});
+                    xSelectedEnemy.iID
+                });
 				if (this.v2OverrideIndicatorPosition == Vector2.Zero)
 				{
 					Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(this.xSelectedEnemy.xTransform.v2Pos.X, this.xSelectedEnemy.v2DamageNumberPos.Y - 3f), SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_StasisSelection, RenderMaster.SubRenderLayer.GUI, Level.WorldRegion.NotLoaded));
@@ -428,7 +428,7 @@ namespace SoG
 			}
 			else
 			{
-				this.xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)this.xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying, 1f);
+				this.xOwnerView.xEntity.xRenderComponent.SwitchAnimation(xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying, 1f);
 				this.SendServerRequest(101, SequenceChannel.Input_2, new float[0]);
 			}
 			// Release always ends the charge, freeing its colliders and render components.
@@ -491,9 +491,9 @@ namespace SoG
 			int skillLevel2 = this.xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Support_Stasis);
 			_Spells_StasisInstance xStasis = (_Spells_StasisInstance)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes.SPECIAL_GENIE_STASIS, this.xOwnerView.xEntity, this.xSelectedEnemy.xTransform.v2Pos, false, new float[]
 			{
-				(float)this.xSelectedEnemy.iID,
-				(float)skillLevel2
-			});
+                xSelectedEnemy.iID,
+                skillLevel2
+            });
 			xStasis.xEnemy = this.xSelectedEnemy;
 			xStasis.iPowerLevel = this.iSpellLevel;
 			xStasis.Spawn();

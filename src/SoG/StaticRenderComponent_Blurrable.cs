@@ -80,7 +80,7 @@ namespace SoG
             float fAlphaBefore = fAlpha;
             // With iBlurSteps zero, this divides by zero and fAlpha becomes infinite or NaN. The
             // loop then never runs, and fAlpha is restored afterwards.
-            fAlpha /= (float)iBlurSteps;
+            fAlpha /= iBlurSteps;
 
             // Step 0 sits at the original position, so that spot is drawn again, twice when
             // bidirectional, on top of the full-alpha draw.

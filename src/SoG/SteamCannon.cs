@@ -43,7 +43,7 @@ namespace SoG
                         60,
                         20, 
                         fAccelBase, 
-                        RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                        RenderMaster.SubRenderLayer.Unregistered));
                     particle.xRenderComponent.fAlpha = 0.8f;
 
                     // Only non-clients spawn the damaging shot. Its network sync is turned off, so
@@ -89,7 +89,7 @@ namespace SoG
         {
             iCounter = 0;
             iState = 1;
-            xRenderComponent.SwitchAnimation((ushort)1);
+            xRenderComponent.SwitchAnimation(1);
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {
@@ -104,7 +104,7 @@ namespace SoG
         {
             iCounter = 0;
             iState = 0;
-            xRenderComponent.SwitchAnimation((ushort)2);
+            xRenderComponent.SwitchAnimation(2);
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server)
             {

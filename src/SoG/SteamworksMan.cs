@@ -67,8 +67,8 @@ namespace SoG
 
                     xSteamData.bLoaded = true;
 
-                    bTooBigError |= !SteamApps.BIsSubscribedApp(new AppId_t((uint)SOG_APPID));
-                    GlobalData.bOwnsPreOrderHatDLC = SteamApps.BIsSubscribedApp(new AppId_t((uint)292050));//292050
+                    bTooBigError |= !SteamApps.BIsSubscribedApp(new AppId_t(SOG_APPID));
+                    GlobalData.bOwnsPreOrderHatDLC = SteamApps.BIsSubscribedApp(new AppId_t(292050));//292050
 
                     ulong xID = SteamUser.GetSteamID().m_SteamID;
                     if (xID == 76561197960306161 || xID == 76561197990069472 || xID == 76561199029586451)

@@ -18,7 +18,7 @@ namespace SoG
     {
         public static bool bUsingSteam = false;
         public static bool bIsConfirmedCheater = false;
-        public const int SOG_APPID = (int)269770;
+        public const int SOG_APPID = 269770;
         public static bool bTooBigError = false;
         public static bool bLookForStartupError = true;
         public class CSteamData

@@ -303,7 +303,7 @@ namespace SoG
                                     }
                                     iInsert++;
                                 }
-                                liPings.Insert(iInsert, (int)pvPing.liTenLastPings[i]);
+                                liPings.Insert(iInsert, pvPing.liTenLastPings[i]);
                             }
                             fMedianPingTemp = liPings[4];
                         }
@@ -368,7 +368,7 @@ namespace SoG
 
                         OutMessage message = Program.game._Network_CreateMessage();
                         message.Write(((byte)7));	//Ping response
-                        message.Write((ushort)pvPing.iReportedPing);
+                        message.Write(pvPing.iReportedPing);
                         Program.game._Network_SteamDirectSend(message, msg.SteamID);
                     }
                 }

@@ -124,14 +124,14 @@ namespace SoG
                 xefPowerBalls.xRenderComponent ).fPassedTicks = fTime;
 
           SortedAnimated sa =
-            (SortedAnimated)
+
             Program.GetTheGame()._EffectMaster_AddEffect(
               new SortedAnimated(
                   Vector2.Zero,
                   SortedAnimated.SortedAnimatedEffects.
                   ChargeEffect_RedBuff_Weapon,
                   RenderMaster.SubRenderLayer.Unregistered,
-                  Level.WorldRegion.NotLoaded ) );
+                  Level.WorldRegion.NotLoaded));
           sa.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
 
           sa.xRenderComponent.fVirtualHeight =
@@ -316,13 +316,13 @@ namespace SoG
         Animation.CancelOptions.IgnoreIfPlaying, 1f+( 1f-fChargeSpeedModifier ) );
 
       xefPowerBalls =
-        ( SortedAnimated )
+
         Program.GetTheGame()._EffectMaster_AddEffect(
           new SortedAnimated(
             Vector2.Zero,
             SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon,
             RenderMaster.SubRenderLayer.Unregistered,
-            Level.WorldRegion.NotLoaded ) );
+            Level.WorldRegion.NotLoaded));
       xefPowerBalls.xRenderComponent.xTransform =
         xOwnerView.xEntity.xTransform;
 
@@ -375,7 +375,7 @@ namespace SoG
       base.Release();
       // Instruction 1 tells remote clients the final charge level; they set it and call Release
       // themselves.
-      SendClientInstruction( 1, (float)iChargeLevel );
+      SendClientInstruction( 1, iChargeLevel);
       xOwnerView.xEntity.xRenderComponent.SwitchAnimation(
         (ushort)( 566 + xOwnerView.xEntity.byAnimationDirection ),
         Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier) );

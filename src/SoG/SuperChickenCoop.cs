@@ -158,7 +158,7 @@ namespace SoG
 
                     SortedAnimated slash = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Orig,
                         enEffectToUse,
-                        d2MDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * r), 25, 0.9f)) as SortedAnimated;
+                        d2MDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * r), 25, 0.9f));
                     slash.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
 
                     (slash.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + r * (0.6f);

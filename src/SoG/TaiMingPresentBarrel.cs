@@ -30,7 +30,7 @@ namespace SoG
             this.xGrassRC.fVirtualHeight = this.xRenderComponent.fVirtualHeight + 4f;
             if (!this.bSpawnGrass)
                 return;
-            Program.game.xRenderMaster.RegisterSortedRenderComponent((RenderComponent)this.xGrassRC);
+            Program.game.xRenderMaster.RegisterSortedRenderComponent(xGrassRC);
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace SoG
             }
             else
             {
-                this.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 // A non-breaking hit is reported so peers can shake their copy, matching code 1
                 // below.
                 Program.GetTheGame()._DynamicEnvironment_SendOnHit(this.iID);
@@ -101,7 +101,7 @@ namespace SoG
         /// </summary>
         public override void OnNetworkInstruction(params float[] p_af)
         {
-            if ((double)p_af[0] == 0.0)
+            if (p_af[0] == 0.0)
             {
                 Game1 game = Program.GetTheGame();
                 if (this.enHitEffect != SortedAnimated.SortedAnimatedEffects.None)
@@ -116,7 +116,7 @@ namespace SoG
             }
             else
             {
-                if ((double)p_af[0] != 1.0)
+                if (p_af[0] != 1.0)
                     return;
                 this.Shake();
             }

@@ -29,7 +29,7 @@ namespace SoG
             this.xGrassRC.fVirtualHeight = this.xRenderComponent.fVirtualHeight + 4f;
             if (!this.bSpawnGrass)
                 return;
-            Program.game.xRenderMaster.RegisterSortedRenderComponent((RenderComponent)this.xGrassRC);
+            Program.game.xRenderMaster.RegisterSortedRenderComponent(xGrassRC);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace SoG
             }
             else
             {
-                this.xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                this.xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 // Peers are told about the hit so they can shake their copy via code 1.
                 Program.GetTheGame()._DynamicEnvironment_SendOnHit(this.iID);
                 if (this.sOnHitSound != "")
@@ -103,7 +103,7 @@ namespace SoG
         /// </summary>
         public override void OnNetworkInstruction(params float[] p_af)
         {
-            if ((double)p_af[0] == 0.0)
+            if (p_af[0] == 0.0)
             {
                 Game1 game = Program.GetTheGame();
                 if (this.enHitEffect != SortedAnimated.SortedAnimatedEffects.None)
@@ -118,7 +118,7 @@ namespace SoG
             }
             else
             {
-                if ((double)p_af[0] != 1.0)
+                if (p_af[0] != 1.0)
                     return;
                 this.Shake();
             }

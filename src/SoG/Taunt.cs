@@ -60,11 +60,11 @@ namespace SoG
 			// share the enemy's transform so the emote follows it.
 			if (xEnemy.xBaseStats.bAnnoyInsteadOfTaunt)
 			{
-				xAngryAmote = (Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Annoyed_NoAutoFade, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded) as SoG.SortedAnimated) as SoG.SortedAnimated);
+				xAngryAmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Annoyed_NoAutoFade, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 				xAngryAmote.xRenderComponent.xTransform = xAngryAmote.xTransform = xEnemy.xTransform;
 				xAngryAmote.xRenderComponent.v2OffsetRenderPos = xEnemy.v2DamageNumberPos - xEnemy.xTransform.v2Pos;
 			} else {
-				xAngryAmote = (Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry_NoAutoFade, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded) as SoG.SortedAnimated) as SoG.SortedAnimated);
+				xAngryAmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Angry_NoAutoFade, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 				xAngryAmote.xRenderComponent.xTransform = xAngryAmote.xTransform = xEnemy.xTransform;
 				xAngryAmote.xRenderComponent.v2OffsetRenderPos = xEnemy.v2DamageNumberPos - xEnemy.xTransform.v2Pos;
 			}
@@ -114,7 +114,7 @@ namespace SoG
 			{
 				int iLocalFrameCount = (iExistTimer % iBubbleCycle);
 				int Max = (iLocalFrameCount % (iBubbleCycle / 2));
-				float fTemp = ((float)Max / (float)(iBubbleCycle / 2));
+				float fTemp = (Max / (float)(iBubbleCycle / 2));
 				if (iLocalFrameCount > iBubbleCycle / 2)
 				{
 					fTemp = 1 - fTemp;

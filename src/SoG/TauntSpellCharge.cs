@@ -42,7 +42,7 @@ namespace SoG
                 // Layout of afParams is count followed by enemy IDs; the count is clamped to the
                 // entries actually present so a short array cannot index past its end.
                 byte byEnemyCount = afParams.Length > 0 ? (byte)afParams[0] : (byte)0;
-                int iEnemyCount = Math.Min((int)byEnemyCount, Math.Max(afParams.Length - 1, 0));
+                int iEnemyCount = Math.Min(byEnemyCount, Math.Max(afParams.Length - 1, 0));
                 for (int i = 0; i < iEnemyCount; i++)
 			    {
                     ushort iEnemyID = (ushort)afParams[i + 1];
@@ -202,7 +202,7 @@ namespace SoG
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
 
             this.xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air,
-                                                                                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                                                                                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             this.xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             this.xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
 
@@ -301,8 +301,8 @@ namespace SoG
 						{
 							//Boss ani
 							SortedAnimated saBossReaction =
-							 (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots,
-																												 RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+                             Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Dots,
+                                                                                                                 RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 							saBossReaction.xRenderComponent.xTransform = saBossReaction.xTransform = lxTargets[i].xTransform;
 							saBossReaction.xRenderComponent.v2OffsetRenderPos = lxTargets[i].v2DamageNumberPos - lxTargets[i].xTransform.v2Pos;
 						}
@@ -310,8 +310,8 @@ namespace SoG
 						{
 							//Boss ani
 							SortedAnimated saBossReaction =
-							 (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Question,
-																												 RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+                             Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Question,
+                                                                                                                 RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 							saBossReaction.xRenderComponent.xTransform = saBossReaction.xTransform = lxTargets[i].xTransform;
 							saBossReaction.xRenderComponent.v2OffsetRenderPos = lxTargets[i].v2DamageNumberPos - lxTargets[i].xTransform.v2Pos;
 						}

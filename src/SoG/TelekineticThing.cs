@@ -251,7 +251,7 @@ namespace SoG
 			// the object will fly.
 			for (int i = 0; i < 10; i++)
 			{
-				_Effect_MovingAnimated effect_MovingAnimated = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2Dir * (float)i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated effect_MovingAnimated = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2Dir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				effect_MovingAnimated.xRenderComponent.v2OffsetRenderPos = this.xRenderComponent.v2OffsetRenderPos + new Vector2(0f, -4f);
 				effect_MovingAnimated.xRenderComponent.fScale = 0.6f;
 			}
@@ -369,7 +369,7 @@ namespace SoG
 				}
 				// The lift slows over time, 1 pixel per frame at first and 0.5 by frame 10, never
 				// below 0.1; the sailor hat rises 1.5 times faster.
-				float fRise = 1f - (float)this.iCounter / 10f * 0.5f;
+				float fRise = 1f - iCounter / 10f * 0.5f;
 				if (fRise < 0.1f)
 				{
 					fRise = 0.1f;
@@ -396,7 +396,7 @@ namespace SoG
 			{
 				// A jitter of up to one pixel around height -16 while the object drifts backward,
 				// away from its flight direction.
-				this.xRenderComponent.v2OffsetRenderPos = new Vector2((float)(-1 + CAS.RandomInVisual.Next(3)), (float)(-16 + CAS.RandomInVisual.Next(3)));
+				this.xRenderComponent.v2OffsetRenderPos = new Vector2(-1 + CAS.RandomInVisual.Next(3), -16 + CAS.RandomInVisual.Next(3));
 				int iLaunchFrame = 40;
 				int iImplodeFrames = 4;
 				if (this.enType == DynamicEnvironmentCodex.ObjectTypes.GhostShip_TelekineticThing_SailorHat)
@@ -450,7 +450,7 @@ namespace SoG
 				this.xTransform.v2Pos -= this.v2Direction * 0.25f;
 				// The wind-up is shortened on clients by 0.75 of the client delay in frames, to
 				// keep them in step with the server.
-				if ((float)this.iCounter >= 20f - (float)CAS.ClientDelayInFrames * 0.75f)
+				if (iCounter >= 20f - CAS.ClientDelayInFrames * 0.75f)
 				{
 					this.iState = 3;
 					this.iCounter = 0;
@@ -605,11 +605,11 @@ namespace SoG
 				{
 					iBullets = 32;
 				}
-				float fAngleStep = 6.2831855f / (float)iBullets;
+				float fAngleStep = 6.2831855f / iBullets;
 				float fBulletSpeed = 2f;
 				for (int i = 0; i < iBullets; i++)
 				{
-					float radians = fAngleStep * (float)i;
+					float radians = fAngleStep * i;
 					Vector2 v2BulletDir = Utility.RadiansToVector2(radians);
 					// Bullet IDs run from iSpellIDStart up by i, so the block of IDs after it must
 					// stay free on every peer.
@@ -632,7 +632,7 @@ namespace SoG
 					_EnemySpells_GenericStraightBullet.fAcceleration = 1f;
 					if (this.xAtPhase != null)
 					{
-						_EnemySpells_GenericStraightBullet.xAttackPhasePlayer.xStats.iBaseDamage = (int)((float)this.xAtPhase.xStats.iBaseDamage * 0.8f);
+						_EnemySpells_GenericStraightBullet.xAttackPhasePlayer.xStats.iBaseDamage = (int)(xAtPhase.xStats.iBaseDamage * 0.8f);
 						// If the bubble was reflected, its bullets hit enemies too.
 						if (!this.xAtPhase.lenLayers.Contains(Collider.ColliderLayers.Players))
 						{
@@ -650,7 +650,7 @@ namespace SoG
 			}
 			if (xIns.xEvent.afAlterableValues[0] == 2f)
 			{
-				Vector2 v2Pos = this.xTransform.v2Pos + new Vector2((float)(-10 + CAS.RandomInVisual.Next(20)), 0f + this.xRenderComponent.v2OffsetRenderPos.Y + (float)CAS.RandomInVisual.Next(4));
+				Vector2 v2Pos = this.xTransform.v2Pos + new Vector2(-10 + CAS.RandomInVisual.Next(20), 0f + this.xRenderComponent.v2OffsetRenderPos.Y + CAS.RandomInVisual.Next(4));
 				Animation animation2 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Waterball/Drop"), new Vector2(5f, 1f), 4, 14, 10, 24, 0, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
 				animation2.txTwilightTexture = CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Waterball/Twilight/Drop");
 				SortedAnimated sortedAnimated2 = SortedAnimated.CreateChameleon(v2Pos, animation2);
@@ -660,7 +660,7 @@ namespace SoG
 			}
 			if (xIns.xEvent.afAlterableValues[0] == 3f)
 			{
-				Vector2 v2Pos2 = this.xTransform.v2Pos + new Vector2((float)(-8 + CAS.RandomInVisual.Next(16)), 0f + this.xRenderComponent.v2OffsetRenderPos.Y + (float)CAS.RandomInVisual.Next(4));
+				Vector2 v2Pos2 = this.xTransform.v2Pos + new Vector2(-8 + CAS.RandomInVisual.Next(16), 0f + this.xRenderComponent.v2OffsetRenderPos.Y + CAS.RandomInVisual.Next(4));
 				Animation animation3 = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Waterball/Drop"), new Vector2(5f, 1f), 4, 14, 10, 24, 0, 0, 14, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction[0]);
 				animation3.txTwilightTexture = CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Captain Bones/Waterball/Twilight/Drop");
 				SortedAnimated sortedAnimated3 = SortedAnimated.CreateChameleon(v2Pos2, animation3);

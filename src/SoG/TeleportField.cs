@@ -106,7 +106,7 @@ namespace SoG
 
             // The interaction radius grows with party size: 4 + 2 per player. For example, 1
             // player gives 6 and 4 players give 12.
-            colInteractCollider = new SphereCollider((float)(4 + CAS.NumberOfPlayers * 2), this.xTransform.v2Pos, 0.0f, this);
+            colInteractCollider = new SphereCollider(4 + CAS.NumberOfPlayers * 2, this.xTransform.v2Pos, 0.0f, this);
             // Uses the owner's collider layer, so only entities on the same layer can trigger the
             // portal.
             colInteractCollider.ibitLayers = xOwner.xEntity.xCollisionComponent.ibitCurrentColliderLayer;
@@ -277,14 +277,14 @@ namespace SoG
 
             // Triangle wave with a 120-frame period. b rises from 0 to 1 over 60 frames and falls
             // back over the next 60, so the distortion grade swings between 0.05 and 0.15.
-            float b = (float)(this.iCounter % 60) / 60f;
+            float b = this.iCounter % 60 / 60f;
             if (this.iCounter % 120 >= 60)
-                b = 1.0f - ((float)(this.iCounter % 60) / 60f);
+                b = 1.0f - (this.iCounter % 60 / 60f);
 
             this.xDistortedRC.fDistortGrade = (b * 0.1f) + 0.05f;
 
             // One full rotation of the distortion offset every 300 frames, with magnitude 0.2.
-            b = (float)(this.iCounter % 300) / 300f;
+            b = this.iCounter % 300 / 300f;
 
             Vector2 v2 = new Vector2(0f, -1f);
 

@@ -194,7 +194,7 @@ namespace SoG
             // traffic while moving the marker.
             if (iNetworkCounter % 4 == 0)
             {
-                SendServerRequest((byte)100, new float[] { xTargetEffect.xTransform.v2Pos.X, xTargetEffect.xTransform.v2Pos.Y });
+                SendServerRequest(100, new float[] { xTargetEffect.xTransform.v2Pos.X, xTargetEffect.xTransform.v2Pos.Y });
             }
 
             // This fade runs only below level 3, so it does not fight the level 3+ pulse below; any
@@ -359,7 +359,7 @@ namespace SoG
         {
             bool bLocalPlayerIsOwnerThing = Program.GetTheGame().xLocalPlayer == xOwnerView;
 
-            xTargetEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xTargetEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeTarget_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             Program.GetTheGame().xWeaponAssetLibrary.SetPRCWeapon(xOwnerView.xEntity.xRenderComponent, xOwnerView.xEquipment.DisplayWeapon.enItemType);
             xOwnerView.xEquipment.xWeapon = xOwnerView.xEquipment.xBufferWeapon;
@@ -374,7 +374,7 @@ namespace SoG
             xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(650 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - this.fChargeSpeedModifier));
 
 
-            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Weapon, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
@@ -506,7 +506,7 @@ namespace SoG
             // under the same temporary ID, to be matched with the server's.
             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client)
             {
-                xPhysP = (_Spells_ThrowInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_TwoHanded_Throw, xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos + v2OffsetModifier, true, fVelocity, this.byClientIDForTemporarySpell,(int)iChargeLevel, v2Target.X, v2Target.Y, (int)xOwnerView.xEquipment.DisplayWeapon.enItemType, xOwnerView.xEntity.byPlayerNumberOnServer);
+                xPhysP = (_Spells_ThrowInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_TwoHanded_Throw, xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos + v2OffsetModifier, true, fVelocity, this.byClientIDForTemporarySpell, iChargeLevel, v2Target.X, v2Target.Y, (int)xOwnerView.xEquipment.DisplayWeapon.enItemType, xOwnerView.xEntity.byPlayerNumberOnServer);
             }
             else
             {

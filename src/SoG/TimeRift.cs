@@ -96,14 +96,14 @@ namespace SoG
                 xLayer = RenderMaster.SubRenderLayer.Sorted;
             }
 
-            xGroundEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+            xGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
                 SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Ice, xLayer, Level.WorldRegion.NotLoaded));
             // Sharing the rift's transform makes both effects follow the rift if it moves, rather
             // than staying at the spawn position.
             xGroundEffect.xRenderComponent.xTransform = xTransform;
             xGroundEffect.xRenderComponent.fVirtualHeight = fVirtualHeight;
 
-            xLightEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+            xLightEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
                 SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_TimeRiftLight, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xLightEffect.xRenderComponent.xTransform = xTransform;
             xLightEffect.xRenderComponent.fAlpha = 0.6f;
@@ -205,7 +205,7 @@ namespace SoG
             if (iCounter % 16 == 0 && xGroundEffect.xRenderComponent.fAlpha > 0)
             {
                 Vector2 v2Offset = Utility.RandomizePositionInsideRectangle(new Rectangle(0, 0, 25, 12), CAS.RandomInVisual);
-                SortedAnimated xSparkle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + v2Offset + new Vector2(-12,-6),
+                SortedAnimated xSparkle = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + v2Offset + new Vector2(-12, -6),
                     (CAS.RandomInVisual.Next(2) == 0) ? SortedAnimated.SortedAnimatedEffects.ChargeEffect_Blue_Small : SortedAnimated.SortedAnimatedEffects.ChargeEffect_Brown_Small, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xSparkle.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
             }
@@ -232,7 +232,7 @@ namespace SoG
                         Vector2 v2Base = Utility.RandomizeVector2Direction(Program.game.randomInVisual);
                         SortedAnimated.SortedAnimatedEffects xEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_RiftSpawnParticles;
                         _Effect_MovingAnimated xFX = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ShineOrigin - v2Base * 35, xEffect,
-                            v2Base * 0.8f, 40, 6, 1, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            v2Base * 0.8f, 40, 6, 1, RenderMaster.SubRenderLayer.Unregistered));
                         xFX.fScaleMod = 0.975f;
                         xFX.xRenderComponent.fScale = fAlpha;
                     }
@@ -505,7 +505,7 @@ namespace SoG
                     }
                 }
             }
-            Bagmen.TaiMing_TimeChangeBag xBag = (Bagmen.TaiMing_TimeChangeBag)Program.game._EntityMaster_GetBagmanOfType<Bagmen.TaiMing_TimeChangeBag>();
+            Bagmen.TaiMing_TimeChangeBag xBag = Program.game._EntityMaster_GetBagmanOfType<Bagmen.TaiMing_TimeChangeBag>();
             if (xBag != null)
             {
                 xBag.ChangeColliders(bPastMode);

@@ -52,7 +52,7 @@ namespace SoG
             xDistortedRC.fAlpha = 0;
             xDistortedRC.v2Offset = new Vector2(50, 70);
 
-            xLightEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+            xLightEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
                 SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_TimeRiftLight, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xLightEffect.xRenderComponent.xTransform = xTransform;
             xLightEffect.xRenderComponent.v2OffsetRenderPos.Y += 26;
@@ -151,7 +151,7 @@ namespace SoG
                         Vector2 v2Base = Utility.RandomizeVector2Direction(Program.game.randomInVisual);
                         SortedAnimated.SortedAnimatedEffects xEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_RiftSpawnParticles;
                         _Effect_MovingAnimated xFX = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ShineOrigin - v2Base * 35, xEffect,
-                            v2Base * 0.8f, 40, 6, 1, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            v2Base * 0.8f, 40, 6, 1, RenderMaster.SubRenderLayer.Unregistered));
                         xFX.fScaleMod = 0.975f;
                         xFX.xRenderComponent.fScale = fAlpha;
                     }
@@ -246,7 +246,7 @@ namespace SoG
                 }
             }
 
-            Bagmen.TaiMing_TimeChangeBag xBag = (Bagmen.TaiMing_TimeChangeBag)Program.game._EntityMaster_GetBagmanOfType<Bagmen.TaiMing_TimeChangeBag>();
+            Bagmen.TaiMing_TimeChangeBag xBag = Program.game._EntityMaster_GetBagmanOfType<Bagmen.TaiMing_TimeChangeBag>();
             if (xBag != null)
             {
                 // Unlike TimeRift, only colliders are switched. TimeChanged is not called on the

@@ -19,7 +19,7 @@ namespace SoG {
 
 		public void SetPlayer(PlayerEntity xEntity, ISpellInstance xTornado) {
 			// Players already rooted, frozen or spinning are not caught again.
-			if (Utility.IsWithinRange((int)xEntity.xRenderComponent.iActiveAnimation, (int)(PlayerEntity.AzothAnimations.RootedEnd), (int)(PlayerEntity.AzothAnimations.RootedWalkUp))) {
+			if (Utility.IsWithinRange(xEntity.xRenderComponent.iActiveAnimation, (int)(PlayerEntity.AzothAnimations.RootedEnd), (int)(PlayerEntity.AzothAnimations.RootedWalkUp))) {
 				bToBeDestroyed				= true;
 				return;
 			}
@@ -45,9 +45,9 @@ namespace SoG {
 				OutMessage omsg				= Program.game._Network_CreateMessage();
 				omsg.Write((byte)PacketType.World);
 				omsg.Write((byte)PacketType.World_TornadoThrow);
-				omsg.Write((ushort)iID);
-				omsg.Write((long)xEntity.Owner.iConnectionIdentifier);
-				omsg.Write((ushort)xTornado.iID);
+				omsg.Write(iID);
+				omsg.Write(xEntity.Owner.iConnectionIdentifier);
+				omsg.Write(xTornado.iID);
 				omsg.Write(v2ShootDir.X);
 				omsg.Write(v2ShootDir.Y);
 

@@ -50,7 +50,7 @@ namespace SoG
             // Position in a 100-frame cycle mapped onto one sine period, so the bob repeats every
             // 100 in-game frames. At frame 25 the value is 1, giving a Y offset of -13; at frame
             // 75 it is -1, giving -17.
-            float fShakeRateMod = (float)Math.Sin(MathHelper.TwoPi * (Program.game.xStateMaster.iInGameFrameUpdates % iAmplitude) / (float)iAmplitude);
+            float fShakeRateMod = (float)Math.Sin(MathHelper.TwoPi * (Program.game.xStateMaster.iInGameFrameUpdates % iAmplitude) / iAmplitude);
             xRenderComponent.v2OffsetRenderPos.Y = -15 + fShakeRateMod * 2;
 
             // The shadow breathes in step with the bob, between a scale of 0.35 and 0.45; this
@@ -175,7 +175,7 @@ namespace SoG
             {
                 if (xRenderComponent.iActiveAnimation < 10)
                 {
-                    xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.RestartIfPlaying);
+                    xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.RestartIfPlaying);
                 }
                 
                 if (sOnHitSound != "")
@@ -293,7 +293,7 @@ namespace SoG
             }
             v2Vel.Y *= 2;
 
-            _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Vel * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 600));
+            _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2Vel * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 600));
             xEffect.iSlowFallVersion = 106 + CAS.RandomInVisual.Next(4);
             if (v2Vel.X < 0)
             {
@@ -576,7 +576,7 @@ namespace SoG
                     v2Vel.Normalize();
                     float fMod = (float)random.NextDouble();
 
-                    SortedAnimated xHitAnim = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
+                    SortedAnimated xHitAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos,
                          SortedAnimated.SortedAnimatedEffects._HitEffect_RedSlimeParticle, v2Vel * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2),
                     35 + (int)(25f * fMod), 25, 0.9f));
 
@@ -592,7 +592,7 @@ namespace SoG
         public override void OnDestroy()
         {          
             // Compared as objects, since xStolenInput is held through the input interface.
-            if ((object)Program.game.xStolenInput == (object)this)
+            if (Program.game.xStolenInput == this)
             {
                 Program.game.xStolenInput = null;
             }

@@ -89,16 +89,16 @@ namespace SoG
 
             Program.game.xSoundSystem.PlayCue("TrainSwitch", xTransform);
             xSwitch.Switch();
-            SendNetworkInstruction((float)1);
+            SendNetworkInstruction(1);
             // Animation 0 moves to 1, any other to 3; OnHitByAttack refuses hits while 1 or 3
             // plays.
             if (xRenderComponent.iActiveAnimation == 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)1);
+                xRenderComponent.SwitchAnimation(1);
             }
             else
             {
-                xRenderComponent.SwitchAnimation((ushort)3);
+                xRenderComponent.SwitchAnimation(3);
             }
         }
 
@@ -110,27 +110,27 @@ namespace SoG
             xSwitch.Switch();
             if (xRenderComponent.iActiveAnimation == 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)1);
+                xRenderComponent.SwitchAnimation(1);
             }
             else if (xRenderComponent.iActiveAnimation == 2)
             {
-                xRenderComponent.SwitchAnimation((ushort)3);
+                xRenderComponent.SwitchAnimation(3);
             }
             else if (xRenderComponent.iActiveAnimation == 8)
             {
-                xRenderComponent.SwitchAnimation((ushort)9);
+                xRenderComponent.SwitchAnimation(9);
             }
             else if (xRenderComponent.iActiveAnimation == 9)
             {
-                xRenderComponent.SwitchAnimation((ushort)8);
+                xRenderComponent.SwitchAnimation(8);
             }
             else if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 1)
             {
-                 xRenderComponent.SwitchAnimation((ushort)8);
+                 xRenderComponent.SwitchAnimation(8);
             }
             else
             {
-                xRenderComponent.SwitchAnimation((ushort)9);
+                xRenderComponent.SwitchAnimation(9);
             }
         }
         

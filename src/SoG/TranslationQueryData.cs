@@ -121,14 +121,14 @@ namespace SoG
                 {
                     sDialoguesFinishedCount = lsParts[i];
                     int.TryParse(sDialoguesFinishedCount, out iDialoguesTranslated);
-                    float fPct = ((float)iDialoguesTranslated) / ((float)TotalSourceDialogues) * 100f;
+                    float fPct = iDialoguesTranslated / ((float)TotalSourceDialogues) * 100f;
                     sDialoguesFinishedPct = ((int)(Math.Round((double)fPct))).ToString() + " %";
                 }
                 else if (i == 5)
                 {
                     sMiscTextFinishedCount = lsParts[i];
                     int.TryParse(sMiscTextFinishedCount, out iMiscTextsTranslated);
-                    float fPct = ((float)iMiscTextsTranslated) / ((float)TotalSourceTexts) * 100f;
+                    float fPct = iMiscTextsTranslated / ((float)TotalSourceTexts) * 100f;
                     sMiscTextFinishedPct = ((int)(Math.Round((double)fPct))).ToString() + " %";
                 }
                 else if (i == 6)

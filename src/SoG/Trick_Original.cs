@@ -89,7 +89,7 @@ namespace Behaviours
                     {
                         // Picks one of the first four animations at random, so the two don't start
                         // in the same pose.
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)(SoG.Program.GetTheGame().randomInLogic.Next((int)(byte)4)));
+                        xOwner.xRenderComponent.SwitchAnimation((ushort)(SoG.Program.GetTheGame().randomInLogic.Next(4)));
                         bAggro = true;
                         bInited = true;
                         iNumberOfPlayers = Program.GetTheGame().dixPlayers.Count;
@@ -106,7 +106,7 @@ namespace Behaviours
                             // push of 30 upward starts from there.
                             xSwallowedPlayer.xEntity.xTransform.SetBoth(xBullet.xEffect.xTransform.v2Pos);
                             Program.GetTheGame()._CollisionMaster_ApplyAndSendPlayerPushback(xSwallowedPlayer.xEntity, new Vector2(0, -30));
-                            xSwallowedPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)14, Animation.CancelOptions.IgnoreIfPlaying);
+                            xSwallowedPlayer.xEntity.xRenderComponent.SwitchAnimation(14, Animation.CancelOptions.IgnoreIfPlaying);
                             Program.GetTheGame()._Player_TakeDamage(xSwallowedPlayer, 20, 0);
                             // Restores the collisions that Swallow turned off. Without this the
                             // released player could neither hit nor be hit.
@@ -144,7 +144,7 @@ namespace Behaviours
                     }
                     else if (Utility.IsWithinRange(xOwner.xRenderComponent.iActiveAnimation,4,7))
                     {
-                        xOwner.xRenderComponent.SwitchAnimation((ushort)xOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                        xOwner.xRenderComponent.SwitchAnimation(xOwner.byAnimationDirection, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                     }
 
                     // Counts down, then switches to animation 12, or 13 when facing direction 3,
@@ -242,7 +242,7 @@ namespace Behaviours
                         {
                             // Only the render copy is animated away. The real player entity stays
                             // where it was, with collisions off, until the balloon bursts.
-                            if (xSwallowedPlayer != null) xSwallowedPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(41000), SoG.Animation.CancelOptions.IgnoreIfPlaying);
+                            if (xSwallowedPlayer != null) xSwallowedPlayer.xEntity.xRenderComponent.SwitchAnimation(41000, SoG.Animation.CancelOptions.IgnoreIfPlaying);
                             xSwallowPlayerRC.v2Offset.Y -= 15;
                             xSwallowPlayerRC.xTransform.v2Pos.Y -= 15f;
                         }
@@ -275,7 +275,7 @@ namespace Behaviours
                             Vector2 v2 = xPlayerLockedOnto.xTransform.v2Pos - xOwner.xTransform.v2Pos;
                             v2.Normalize();
                             byte b = Utility.ConvertV2DirectionToClosestAnimationDirection(v2);
-                            xOwner.xRenderComponent.SwitchAnimation((ushort)b, Animation.CancelOptions.UseAnimationDefault);
+                            xOwner.xRenderComponent.SwitchAnimation(b, Animation.CancelOptions.UseAnimationDefault);
                         }
 
                         // Target choice and movement planning run only every few updates, usually
@@ -526,7 +526,7 @@ namespace Behaviours
                                     // facing and check again in 10 updates.
                                     iNextHardUpdate = 10;
                                     v2RandMoveDir = Vector2.Zero;
-                                    xOwner.xRenderComponent.SwitchAnimation((ushort)(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection));
+                                    xOwner.xRenderComponent.SwitchAnimation(xOwner.xRenderComponent.GetCurrentAnimation().byAnimationDirection);
                                 }
                         }
                     }
@@ -681,7 +681,7 @@ namespace Behaviours
             {
                 enCurrentAction = CurrentAction.Sucking;
                 iCounter = 0;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(12), Animation.CancelOptions.IgnoreIfPlaying);
+                xOwner.xRenderComponent.SwitchAnimation(12, Animation.CancelOptions.IgnoreIfPlaying);
                 v2RandMoveDir = Vector2.Zero;
             }
 
@@ -713,7 +713,7 @@ namespace Behaviours
                         iCounter = -60;
                         // The balloon spawns 5 units below the owner and falls at 5 units per
                         // update.
-                        xBullet = new Bullet( Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(0, 5), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindCity_BalloonSingle_Red)) as SortedAnimated, new Vector2(0, 5));
+                        xBullet = new Bullet( Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwner.xTransform.v2Pos + new Vector2(0, 5), SortedAnimated.SortedAnimatedEffects._Unique_EvergrindCity_BalloonSingle_Red)), new Vector2(0, 5));
                         v2RandMoveDir = Vector2.Zero;
                     }
                 }
@@ -747,7 +747,7 @@ namespace Behaviours
                 Program.GetTheGame().xCollisionMaster.RegisterGhostCollider(xOwner.xCollisionComponent.xMovementCollider);
                 xOwner.xCollisionComponent.DeactivateGroup(CollisionComponent.ColliderGroup.Combat);
                 bActive = false;
-                xOwner.xRenderComponent.SwitchAnimation((ushort)(20));
+                xOwner.xRenderComponent.SwitchAnimation(20);
             }
 
             /// <summary>

@@ -51,7 +51,7 @@ namespace SoG
                     saeFalling = SortedAnimated.SortedAnimatedEffects.FallingLeaf_TumbleWeedDark;
                 }
 
-                _Effect_SnowFlakeAnimated effLeaf = (_Effect_SnowFlakeAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                _Effect_SnowFlakeAnimated effLeaf = Program.GetTheGame()._EffectMaster_AddEffect(
                 new _Effect_SnowFlakeAnimated(
                 this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 3,
                 saeFalling,

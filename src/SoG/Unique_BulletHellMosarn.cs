@@ -21,7 +21,7 @@ namespace SoG
             //turn off glow
             for (int i = 0; i < 5; i++)
                 (lxFiringCrystal[i].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(
-                    (ushort)DynEnvUAni._Unique_FlyingTemple_BulletHellFirecrystal.Glow, Animation.CancelOptions.IgnoreIfPlaying
+                    DynEnvUAni._Unique_FlyingTemple_BulletHellFirecrystal.Glow, Animation.CancelOptions.IgnoreIfPlaying
                 );
         }
 
@@ -50,7 +50,7 @@ namespace SoG
                 {
                     (lxFiringCrystal[(int)p_af[i]].xRenderComponent as AnimatedRenderComponent).
                         SwitchAnimation(
-                            (ushort) DynEnvUAni._Unique_FlyingTemple_BulletHellFirecrystal.GlowFire, 
+                             DynEnvUAni._Unique_FlyingTemple_BulletHellFirecrystal.GlowFire, 
                             Animation.CancelOptions.IgnoreIfPlaying
                         );
                 }
@@ -70,7 +70,7 @@ namespace SoG
                     new SortedAnimated(
                         new Vector2(290 + (i * 17), 141),
                         SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_BulletHellFirecrystal,
-                        RenderMaster.SubRenderLayer.Unregistered) as SortedAnimated
+                        RenderMaster.SubRenderLayer.Unregistered)
                     
                     ));
             }
@@ -108,7 +108,7 @@ namespace SoG
 
                     lPillarsFiring.Add(i);
                     (lxFiringCrystal[i].xRenderComponent as AnimatedRenderComponent).SwitchAnimation(
-                        (ushort) DynEnvUAni._Unique_FlyingTemple_BulletHellFirecrystal.GlowFire, 
+                         DynEnvUAni._Unique_FlyingTemple_BulletHellFirecrystal.GlowFire, 
                         Animation.CancelOptions.IgnoreIfPlaying);
                 }
 
@@ -145,7 +145,7 @@ namespace SoG
                     Vector2 v2D = new Vector2(0, 1);
                     // Speed grows by 0.25 per difficulty step. For example, difficulty 2 gives 1.6
                     // + 0.5 = 2.1.
-                    float fVelocity = 1.6f + ((int)GameSessionData.iBaseDifficulty * 0.25f);
+                    float fVelocity = 1.6f + (GameSessionData.iBaseDifficulty * 0.25f);
                     _EnemySpells_GenericStraightBullet p;
                     p = (_EnemySpells_GenericStraightBullet)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySpells_RedSquare,
                         this, xTransform.v2Pos + new Vector2(-41 + (i * 17), 4), true,
@@ -172,7 +172,7 @@ namespace SoG
                     p.xAttackPhasePlayer.xStats.enAttackType = AttackStats.Type.Physical;
                     // Lifetime shrinks by 43 per difficulty step, so faster bullets still cover
                     // about the same distance. For example, difficulty 2 gives 300 - 86 = 214.
-                    p.iDestroyAt = 300 - (int)GameSessionData.iBaseDifficulty * 43;
+                    p.iDestroyAt = 300 - GameSessionData.iBaseDifficulty * 43;
                     p.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
 
                     p.xRenderComponent.SwitchAnimation(
@@ -183,7 +183,7 @@ namespace SoG
                 // uses it. On difficulty 0 the pick is limited to 0..3 except in the volley at
                 // iCounter % 240 == 180. This keeps iSkip + 1 a real pillar in the rounds where a
                 // second pillar rests.
-                if ((int)GameSessionData.iBaseDifficulty > 0 || iCounter % 240 == 180)
+                if (GameSessionData.iBaseDifficulty > 0 || iCounter % 240 == 180)
                     iSkip = Program.GetTheGame().randomInLogic.Next(5);
                 else iSkip = Program.GetTheGame().randomInLogic.Next(4); 
             }          

@@ -77,7 +77,7 @@ namespace SoG
 
                 // the +=(plus equals) is only here to scand Z offset
                 xProjectile.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
-                xProjectile.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                xProjectile.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
             }
             else if (xIns.xEvent.afAlterableValues[0] == 1)
             {
@@ -94,9 +94,9 @@ namespace SoG
         {
             Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Sprites/Puzzles/Misc/PerfectGuardCrystal/lighttrail_floor");
 
-            xGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(103, 2), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_PowerLine)) as SortedAnimated;
+            xGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(103, 2), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_PowerLine));
             
-            xButtonEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(115, 3), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_Button)) as SortedAnimated;
+            xButtonEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos - new Vector2(115, 3), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_Button));
 
             // The plate area is a 25 by 24 pixel rectangle placed 128 left and 14 up from the
             // device position.
@@ -106,12 +106,12 @@ namespace SoG
 
             // The six indicator screens are 20 pixels apart in a row. Their order in the list is
             // the order in which they light, both at startup and per guarded shot.
-            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(266,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)) as SortedAnimated);
-            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(286,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)) as SortedAnimated);
-            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(306,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)) as SortedAnimated);
-            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(326,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)) as SortedAnimated);
-            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(346,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)) as SortedAnimated);
-            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(366,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)) as SortedAnimated);
+            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(266,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)));
+            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(286,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)));
+            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(306,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)));
+            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(326,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)));
+            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(346,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)));
+            lxScreens.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(366,118), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen)));
             
         }
 
@@ -139,8 +139,8 @@ namespace SoG
                 0.15f
             ));
 
-            xRenderComponent.SwitchAnimation((ushort)6, Animation.CancelOptions.IgnoreIfPlaying);
-            (xGroundEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+            xRenderComponent.SwitchAnimation(6, Animation.CancelOptions.IgnoreIfPlaying);
+            (xGroundEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
             // Clearing this stops the client from requesting state once the device has been
             // completed directly.
             bDoClientSynch = false;
@@ -149,20 +149,20 @@ namespace SoG
         public void Enable()
         {
             bEnabled = true;
-            xRenderComponent.SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
-            (xGroundEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+            xRenderComponent.SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
+            (xGroundEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         public void Disable()
         {
             bEnabled = false;
-            xRenderComponent.SwitchAnimation((ushort)7, Animation.CancelOptions.IgnoreIfPlaying);
-            (xGroundEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+            xRenderComponent.SwitchAnimation(7, Animation.CancelOptions.IgnoreIfPlaying);
+            (xGroundEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         public void Finish()
         {
-            xRenderComponent.SwitchAnimation((ushort)5, Animation.CancelOptions.IgnoreIfPlaying);
+            xRenderComponent.SwitchAnimation(5, Animation.CancelOptions.IgnoreIfPlaying);
             bEnabled = false;
             iPhase = 1;
         }
@@ -258,7 +258,7 @@ namespace SoG
             bFailed = true;
             // Only the device animation changes. The shot counters and screens are left as they
             // are.
-            xRenderComponent.SwitchAnimation((ushort)7); //all the deactivation, but do not reset the shots or play the reset shots.
+            xRenderComponent.SwitchAnimation(7); //all the deactivation, but do not reset the shots or play the reset shots.
         }
 
         public override void Update()
@@ -394,7 +394,7 @@ namespace SoG
                 if (!bFailed && iNextShot <= 0 && iShotsFired < iNumberOfShots)
                 {
                     iShotsFired += 1;
-                    xRenderComponent.SwitchAnimation((ushort)3, Animation.CancelOptions.IgnoreIfPlaying);
+                    xRenderComponent.SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
 
                     // The next cooldown is chosen with equal odds from 30, 45 or 60 frames, using
                     // the logic RNG.
@@ -425,7 +425,7 @@ namespace SoG
         {
             if ((xButtonEffect.xRenderComponent as AnimatedRenderComponent).iActiveAnimation != 1)
             {
-                (xButtonEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)1, Animation.CancelOptions.IgnoreIfPlaying);
+                (xButtonEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(1, Animation.CancelOptions.IgnoreIfPlaying);
                 SendNetworkInstruction(new float[] { 6 });
                 iStartupCounter = 1;
             }
@@ -437,7 +437,7 @@ namespace SoG
         {
             if ((xButtonEffect.xRenderComponent as AnimatedRenderComponent).iActiveAnimation == 1)
             {
-                (xButtonEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation((ushort)2, Animation.CancelOptions.IgnoreIfPlaying);
+                (xButtonEffect.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying);
                 SendNetworkInstruction(new float[] { 7 } );
             }
 

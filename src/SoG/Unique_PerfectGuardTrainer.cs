@@ -173,21 +173,21 @@ namespace SoG
 
             xGroundEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5516, 282),
                 SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_PowerLine,
-            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xButtonEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5504, 283),
                 SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_Button,
-            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             Program.game.xRenderMaster.RegisterSortedRenderComponent(xRenderComponent);
 
             axScreens[0] = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5486, 187),
-                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             axScreens[1] = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5512, 187), 
-                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             axScreens[2] = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5542, 187), 
-                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             axScreens[3] = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5570, 187), 
-                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_PerfectGuardChallenge_ClearScreen, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             // Screens are lit only for players present, up to 4. The check on animation 0 leaves a
             // screen alone if it is already past idle.
@@ -200,33 +200,33 @@ namespace SoG
             #region Big
             // Light positions are offsets from (5000, 0). StartEffect lights the big lights from
             // the end of the list back to the start, so the list order sets the sweep direction.
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(504, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(504, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(530, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(530, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(555, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(555, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(580, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(580, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(504, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(504, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(530, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(530, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(555, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(555, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(580, 247), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxBigLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(580, 324), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
 
             // Small lights are lit in index pairs 0-1 through 14-15 by Update. Adding or
             // reordering entries changes that sequence.
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(485, 250), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(485, 322), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(474, 256), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(474, 316), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 267), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 305), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(459, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(459, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(448, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(448, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(437, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(437, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(426, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
-            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(426, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(485, 250), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(485, 322), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(474, 256), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(474, 316), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 267), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 305), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(470, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(459, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(459, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(448, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(448, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(437, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(437, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(426, 277), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            lxSmallLights.Add(Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(5000, 0) + new Vector2(426, 292), SortedAnimated.SortedAnimatedEffects._Unique_FlyingTemple_MiniMiniCrystal, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
             #endregion
         }
 
@@ -327,7 +327,7 @@ namespace SoG
             _Effect_GlowTrail xTrail2 =
                    Program.game._EffectMaster_AddEffect(
                        new _Effect_GlowTrail(Program.game.xLevelMaster.contRegionContent.Load<Texture2D>("Bkg/Zone009_FlyingTemple/Inside/Unique/lighttrails_rightperfectgiard"),
-                    new Vector2(5114, 75), new Color(191, 255, 241), 0.09f, 3, 450)) as _Effect_GlowTrail;
+                    new Vector2(5114, 75), new Color(191, 255, 241), 0.09f, 3, 450));
 
             ((xTrail2.xRenderComponent as GlowTrailRenderComponent)).iCounter = -300;
         }

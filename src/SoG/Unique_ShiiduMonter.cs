@@ -30,7 +30,7 @@ namespace SoG
         {
             // The effect and overlay start off-screen at (-100, -100). Setup moves them onto this
             // object's transform.
-            xCrackEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ShiiduMonterGlassCracks, RenderMaster.SubRenderLayer.Unregistered));
+            xCrackEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ShiiduMonterGlassCracks, RenderMaster.SubRenderLayer.Unregistered));
             rcGlassOverlay = new StaticRenderComponent(CAS.RegionContent.Load<Microsoft.Xna.Framework.Graphics.Texture2D>("Sprites/NPC/Tai Ming/Zone 3/Shield/Overlay"), new TransformComponent(new Vector2(-100f, -100f)));
             rcGlassOverlay.v2Offset = new Vector2(36, 42);
         }
@@ -83,7 +83,7 @@ namespace SoG
                 Bagmen.TaiMing_Zone03_SecondFightController xBagman = Program.game._EntityMaster_GetBagmanOfType<Bagmen.TaiMing_Zone03_SecondFightController>();
                 if (xBagman != null)
                 {
-                    xBagman.xShiidu = (SortedAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                    xBagman.xShiidu = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Shiidu, new Vector2(0, 0),
                         10000000, 0, 0.88f, RenderMaster.SubRenderLayer.Unregistered
                         ));
@@ -201,7 +201,7 @@ namespace SoG
                 Program.game.xLevelMaster.lxSceneTriggers.Add(xBagman.xStepOnShiiduTrigger);
             }
 
-            SortedAnimated xGlassBreakEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+            SortedAnimated xGlassBreakEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
                 SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_ShiiduMonterGlassBreak,
                 RenderMaster.SubRenderLayer.Unregistered));
             xGlassBreakEffect.xRenderComponent.fVirtualHeight = 4;
@@ -244,7 +244,7 @@ namespace SoG
                 Program.game.xLevelMaster.lxSceneTriggers.Add(xBagman.xStepOnShiiduTrigger);
 
 
-                xBagman.xShiidu = (SortedAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
+                xBagman.xShiidu = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(
                         xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_Shiidu, new Vector2(0, 0),
                         10000000, 0, 0.88f, RenderMaster.SubRenderLayer.Unregistered
                         ));
@@ -319,7 +319,7 @@ namespace SoG
                     // Phases advance only while an intact animation, from 10 up to
                     // IntactPhase2_AwakeSleep, is playing. Hits during a transition or lift are
                     // ignored.
-                    if (bEnabled && Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 10,
+                    if (bEnabled && Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 10,
                         DynEnvUAni._Unique_TaiMing_Zone03_ShiiduMonter.IntactPhase2_AwakeSleep))
                     {
                         iPhase++;
@@ -374,7 +374,7 @@ namespace SoG
         {
             if (bEnabled)
             {
-                if (Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 10,
+                if (Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 10,
                      DynEnvUAni._Unique_TaiMing_Zone03_ShiiduMonter.IntactPhase2_AwakeSleep))
                     RefreshLook(false);
 
@@ -397,7 +397,7 @@ namespace SoG
                     // its odd variant at offsets 10, 60 and 150.
                     if (iCounter % 250 == 10 || iCounter % 250 == 60 || iCounter % 250 == 150)
                     {
-                        if (Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 10,
+                        if (Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 10,
                          DynEnvUAni._Unique_TaiMing_Zone03_ShiiduMonter.IntactPhase2_AwakeSleep) &&
                          xRenderComponent.iActiveAnimation % 2 == 0)
                         {

@@ -217,7 +217,7 @@ namespace SoG
 
             // The intact-animation range of the monter class is reused, so this ornament's
             // animations must use the same IDs.
-            if (Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 10,
+            if (Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 10,
                              DynEnvUAni._Unique_TaiMing_Zone03_ShiiduMonter.IntactPhase2_AwakeSleep))
                 RefreshLook(false);
 
@@ -245,7 +245,7 @@ namespace SoG
             {
                 if (iCounter % 250 == 10 || iCounter % 250 == 60 || iCounter % 250 == 150)
                 {
-                    if (Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 10,
+                    if (Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 10,
                      DynEnvUAni._Unique_TaiMing_Zone03_ShiiduMonter.IntactPhase2_AwakeSleep) &&
                      xRenderComponent.iActiveAnimation % 2 == 0)
                     {

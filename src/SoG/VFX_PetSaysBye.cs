@@ -52,7 +52,7 @@ namespace SoG
             float fCountersToGo = 16;
             float fScaleMaxDistInPixels = 12;
 
-            float fScaleProportion = ((float)iCounter/ fCountersToGo);
+            float fScaleProportion = (iCounter / fCountersToGo);
             if (fScaleProportion > 1) { fScaleProportion = 1; }
             // Target scale that makes the copy 8 by 18 pixels whatever the render target size;
             // e.g. a 32 by 36 target gives 0.25 by 0.5.
@@ -64,7 +64,7 @@ namespace SoG
             // units higher so it appears over the pet.
             if (iCounter == fCountersToGo)
             {
-                var ex1 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xExtraSnatch.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionPetCatchBlastoff));
+                var ex1 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xExtraSnatch.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionPetCatchBlastoff));
                 ex1.xRenderComponent.fVirtualHeight += 4;
             }
 

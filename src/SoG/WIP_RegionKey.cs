@@ -21,7 +21,7 @@ namespace SoG
             this.enRegion = enRegion;
             this.enFlagToTrigger = enFlagToTrigger;
             // A 10 by 10 box centred on the key, so position the key before calling SetInfo.
-            recTriggerRec = new Rectangle((int)xTransform.v2Pos.X - (int)5, (int)xTransform.v2Pos.Y - (int)5, 10, 10);
+            recTriggerRec = new Rectangle((int)xTransform.v2Pos.X - 5, (int)xTransform.v2Pos.Y - 5, 10, 10);
         }
 
         public override void OnAdvancedNetworkMessage(InMessage msg)
@@ -90,7 +90,7 @@ namespace SoG
                                 Program.GetTheGame().xLocalPlayer.xJournalInfo.denbyKeys[enRegion] =
                                     (byte)(Program.GetTheGame().xLocalPlayer.xJournalInfo.denbyKeys[enRegion] + 1);
                             else
-                                Program.GetTheGame().xLocalPlayer.xJournalInfo.denbyKeys[enRegion] = (byte)1;
+                                Program.GetTheGame().xLocalPlayer.xJournalInfo.denbyKeys[enRegion] = 1;
 
                             this.bToBeDestroyed = true;
                             Program.GetTheGame().xGameSessionData.henActiveFlags.Add(enFlagToTrigger);
@@ -121,7 +121,7 @@ namespace SoG
         public void SetInfo(FlagCodex.FlagID enFlagToTrigger, byte bySubTrigger = 0)
         {
             this.enFlagToTrigger = enFlagToTrigger;
-            recTriggerRec = new Rectangle((int)xTransform.v2Pos.X - (int)5, (int)xTransform.v2Pos.Y - (int)5, 10, 10);
+            recTriggerRec = new Rectangle((int)xTransform.v2Pos.X - 5, (int)xTransform.v2Pos.Y - 5, 10, 10);
 
             this.bySubTrigger = bySubTrigger;
         }
@@ -168,7 +168,7 @@ namespace SoG
                         {
                             Claim(xView);
 
-                            this.xRenderComponent.SwitchAnimation((ushort)100, Animation.CancelOptions.IgnoreIfPlaying);
+                            this.xRenderComponent.SwitchAnimation(100, Animation.CancelOptions.IgnoreIfPlaying);
 
                             // The flag fires on the host only; clients only mark the object for
                             // removal.

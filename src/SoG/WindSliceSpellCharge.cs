@@ -69,7 +69,7 @@ public class WindSliceSpellCharge : SpellCharge
             // can be entered again through a server instruction.
             if (xSecondSlice == null && xOwnerView == Program.game.xLocalPlayer)
             {
-                xSecondSlice = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_TargetArrow)) as SortedAnimated;
+                xSecondSlice = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_TargetArrow));
                 xSecondSlice.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
                 // Starts the second marker a quarter turn from the first. After that, Update
                 // drives it through GetSecondaryRotation.
@@ -97,7 +97,7 @@ public class WindSliceSpellCharge : SpellCharge
             float fPassedTicks3 = (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks;
             (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(3, Animation.CancelOptions.IgnoreIfPlaying);
             (xefPowerBalls.xRenderComponent as AnimatedRenderComponent).fPassedTicks = fPassedTicks3;
-            SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air)) as SortedAnimated;
+            SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_RedBuff_Air));
             sortedAnimated.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             sortedAnimated.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
             // This effect goes into lxAttachedEffects, so it is presumably cleaned up with the
@@ -159,7 +159,7 @@ public class WindSliceSpellCharge : SpellCharge
         // A level is gained after 25 * fChargeSpeedModifier ticks, only on the local side or
         // server, and only when the player has the EP for the next level. EP is only checked here
         // and is spent at the cast.
-        if ((float)iCounter > 25f * fChargeSpeedModifier && iChargeLevel < iMaxChargeLevel && bLocalOrServer && (int)xOwnerView.xEntity.xBaseStats.iEP >= (int)liSPCosts[iChargeLevel])
+        if (iCounter > 25f * fChargeSpeedModifier && iChargeLevel < iMaxChargeLevel && bLocalOrServer && xOwnerView.xEntity.xBaseStats.iEP >= liSPCosts[iChargeLevel])
         {
             iChargeLevel++;
             iCounter = 0;
@@ -264,14 +264,14 @@ public class WindSliceSpellCharge : SpellCharge
         base.Enter(xOwnerView);
         if (xFirstSlice == null && xOwnerView == Program.game.xLocalPlayer)
         {
-            xFirstSlice = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_TargetArrow)) as SortedAnimated;
+            xFirstSlice = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_TargetArrow));
             xFirstSlice.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             Program.game._EntityMaster_AddWatcher(new FadeInRenderComponent(xFirstSlice.xRenderComponent, 10, 1f, 0f, 0), true);
         }
         // A lower fChargeSpeedModifier plays the start animation faster. For example, 0.8 gives a
         // speed of 1.2.
         xOwnerView.xEntity.xRenderComponent.SwitchAnimation((ushort)(520 + xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying, 1f + (1f - fChargeSpeedModifier));
-        xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air)) as SortedAnimated;
+        xefPowerBalls = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.ChargeEffect_Balls_Air));
         xefPowerBalls.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
         xefPowerBalls.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 1f;
         lxAttachedEffects.Add(xefPowerBalls);
@@ -307,22 +307,22 @@ public class WindSliceSpellCharge : SpellCharge
     {
         Vector2 v2Dir = Utility.RadiansToVector2(fRotation);
         Vector2 v2Offset = new Vector2(0f, -7f);
-        SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1)) as SortedAnimated;
+        SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1));
         sortedAnimated.xRenderComponent.fRotation = fRotation + (float)Math.PI;
         sortedAnimated.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 20f;
         // The second slice of the pair sits mirrored on the other side of the caster.
         v2Dir *= -1f;
-        sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1)) as SortedAnimated;
+        sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1));
         sortedAnimated.xRenderComponent.fRotation = fRotation;
         sortedAnimated.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 20f;
         if (iChargeLevel >= 3)
         {
             v2Dir = Utility.RadiansToVector2(GetSecondaryRotation());
-            sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1)) as SortedAnimated;
+            sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1));
             sortedAnimated.xRenderComponent.fRotation = GetSecondaryRotation() + (float)Math.PI;
             sortedAnimated.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 20f;
             v2Dir = Utility.RadiansToVector2(GetSecondaryRotation() + (float)Math.PI);
-            sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1)) as SortedAnimated;
+            sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos + v2Dir * 15f + v2Offset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SlashCastLv1));
             sortedAnimated.xRenderComponent.fRotation = GetSecondaryRotation();
             sortedAnimated.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 20f;
         }
@@ -360,20 +360,20 @@ public class WindSliceSpellCharge : SpellCharge
         // The damage factor by level is 1.2, then 1.45, 2, and 1.0. Level 5 falls back to 1.2.
         // Spell level then adds 2% and a flat 2 per level; for example MATK 100 at level 3 with
         // spell level 5 gives 200 * 1.1 + 10 = 230.
-        int iDamage = (int)((float)xOwnerView.xEntity.xBaseStats.iMATK * 1.2f);
+        int iDamage = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 1.2f);
         if (iChargeLevel == 2)
         {
-            iDamage = (int)((float)xOwnerView.xEntity.xBaseStats.iMATK * 1.45f);
+            iDamage = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 1.45f);
         }
         else if (iChargeLevel == 3)
         {
-            iDamage = (int)((float)xOwnerView.xEntity.xBaseStats.iMATK * 2f);
+            iDamage = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 2f);
         }
         else if (iChargeLevel == 4)
         {
-            iDamage = (int)((float)xOwnerView.xEntity.xBaseStats.iMATK * 1f);
+            iDamage = (int)(xOwnerView.xEntity.xBaseStats.iMATK * 1f);
         }
-        iDamage = (int)((float)iDamage * (1f + 0.02f * (float)iSpellLevel)) + iSpellLevel * 2;
+        iDamage = (int)(iDamage * (1f + 0.02f * iSpellLevel)) + iSpellLevel * 2;
         Vector2 v2Direction = Utility.RadiansToVector2(fRotation);
         // The instance is spawned 10 units ahead of the caster, raised 7 units to match the slice
         // visuals.
@@ -398,7 +398,7 @@ public class WindSliceSpellCharge : SpellCharge
         xInstance.iPowerLevel = iChargeLevel;
         if (iChargeLevel <= 3)
         {
-            SortedAnimated sortedAnimated = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_WindSlashCastEffect));
+            SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xOwnerView.xEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_WindSlashCastEffect));
             sortedAnimated.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight + 15f;
         }
         xInstance.xRenderComponent.fVirtualHeight += xOwnerView.xEntity.xRenderComponent.fVirtualHeight;

@@ -74,7 +74,7 @@ namespace SoG
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 4)),
                         new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.SoundThatMustBePlayedOftenForGame, "Zhamla_EarthPillarTipLand")));
 
-                SortedAnimated xSpike = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, 0, axAnims));
+                SortedAnimated xSpike = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, 0, axAnims));
                 // The shard stays alive past its animation. The fade watcher removes it after the
                 // flight.
                 xSpike.bDestroyAtEnd = false;

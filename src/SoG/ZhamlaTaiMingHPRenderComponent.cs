@@ -209,7 +209,7 @@ namespace SoG
                     v2RealPos = v2RealPos + v2FinalRenderPos;
                     if (bOk)
                     {
-                        SortedAnimated xNewBit = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2RealPos, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, RenderMaster.SubRenderLayer.GUI, Level.WorldRegion.NotLoaded));
+                        SortedAnimated xNewBit = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2RealPos, SortedAnimated.SortedAnimatedEffects._HitEffect_WinterOrbParticleMedium, RenderMaster.SubRenderLayer.GUI, Level.WorldRegion.NotLoaded));
                         // The sparkle is placed in screen space under the GUI layer, so its offset
                         // is cleared and it gets its own default camera rather than following the
                         // world view.
@@ -320,7 +320,7 @@ namespace SoG
             iCounter++;
 
             // Health fraction; iMaxHP must not be zero or this gives NaN or infinity.
-            float fGreaseLength = (float)xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
+            float fGreaseLength = xEnemy.xBaseStats.iHP / (float)xEnemy.xBaseStats.iMaxHP;
             int iBarLengthFinal = iBarLength;
 
 
@@ -332,7 +332,7 @@ namespace SoG
 
             //--------------------------------------------------------------------
             // also shield
-            float fGreaseLength2 = (float)xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
+            float fGreaseLength2 = xEnemy.xBaseStats.iShieldHP / (float)xEnemy.xBaseStats.iShieldMaxHP;
             int iBarLengthFinal2 = iBarLength;
 
 

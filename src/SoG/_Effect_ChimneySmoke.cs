@@ -37,7 +37,7 @@ namespace SoG
             {
                 // The factor falls from about 1 to 0. At frame 45 of 90 the step is halfway
                 // between v2ThisDir and the travel speed.
-                float fThisFactor = (float)(iTimeUntilTakeover - iThisCounter) / (float)iTimeUntilTakeover;
+                float fThisFactor = (iTimeUntilTakeover - iThisCounter) / (float)iTimeUntilTakeover;
 
                 Vector2 delta = Vector2.Lerp(v2TravelDirSpeed, v2ThisDir, fThisFactor) * v2TravelDirSpeedFactor;
 
@@ -60,7 +60,7 @@ namespace SoG
                 // so the last frame is not drawn at negative alpha.
                 if (iThisCounter >= iTimeUntilFadeout)
                 {
-                    float fTot = (float)(iThisCounter - iTimeUntilFadeout) / (float)iTimeAfterFadeoutToDie;
+                    float fTot = (iThisCounter - iTimeUntilFadeout) / (float)iTimeAfterFadeoutToDie;
                     if (iThisCounter >= iTimeUntilFadeout + iTimeAfterFadeoutToDie)
                     {
                         bToBeDestroyed = true;

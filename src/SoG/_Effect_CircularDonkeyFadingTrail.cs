@@ -52,7 +52,7 @@ namespace SoG
 					// About one segment per unit of circumference, so each step moves roughly one
 					// pixel; radius 10 gives 62 segments.
 					int iSegments = (int)(kvpRock.Value.fRadius * 2f * (float)Math.PI);
-					float fPerSeg = (float)(Math.PI * 2f) / (float)iSegments;
+					float fPerSeg = (float)(Math.PI * 2f) / iSegments;
 					float fEnd = kvpRock.Value.fRotation;
 					float fBegin;
 					// A rock's first frame starts at its current rotation, so it draws nothing

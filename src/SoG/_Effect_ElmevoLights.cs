@@ -140,7 +140,7 @@ namespace SoG
                 iTime = (int)(Program.game.xStateMaster.iInGameFrameUpdates);
                 iTime %= iTimeMax;
 
-                float fAnimatedPercent = (float)iTime / (float)iTimeMax;
+                float fAnimatedPercent = iTime / (float)iTimeMax;
                 fRotPercent = fAnimatedPercent;
                 effect.Parameters["width"].SetValue((float)(0.1f * Math.PI));
                 effect.Parameters["aspectRatio"].SetValue(aspectRatio);
@@ -189,7 +189,7 @@ namespace SoG
                 // turns the opposite way from the first set and out of step with it.
                 iTime = (int)(Program.game.xStateMaster.iInGameFrameUpdates);
                 iTime %= iTimeMax;
-                fAnimatedPercent = (float)iTime / (float)iTimeMax;
+                fAnimatedPercent = iTime / (float)iTimeMax;
 
                 effect.Parameters["width"].SetValue(
                      (float)(0.1375f * Math.PI));

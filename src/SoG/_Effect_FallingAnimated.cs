@@ -91,7 +91,7 @@ namespace SoG
             if (this.iCounter >= this.iSurviveTime - this.iFadeBeforeEnd)
             {
                 int iTime = this.iSurviveTime - this.iCounter;
-                this.xRenderComponent.fAlpha = (float)iTime / (float)this.iFadeBeforeEnd;
+                this.xRenderComponent.fAlpha = iTime / (float)this.iFadeBeforeEnd;
             }
             base.Update();
         }

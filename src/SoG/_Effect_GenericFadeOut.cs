@@ -49,7 +49,7 @@ namespace SoG
             // The fade-in overrides the start alpha during its first iFadeIn frames.
             if (iFadeIn > 0 && iCounter <= iFadeIn)
             {
-                xRenderComponent.fAlpha = ((float)iCounter / (float)iFadeIn);
+                xRenderComponent.fAlpha = (iCounter / (float)iFadeIn);
             }
 
             if (iCounter >= iFadeOutAt)

@@ -85,7 +85,7 @@ namespace SoG
 
                     // Linear fade to zero over iFadeOutTime frames; an iFadeOutTime of 0 makes
                     // the effect vanish at once.
-                    float fAlpha = iFadeOutTime > 0 ? (1.0f - (float)iTimeCounter / (float)iFadeOutTime) * fFadeOutStartAlpha : 0.0f;
+                    float fAlpha = iFadeOutTime > 0 ? (1.0f - iTimeCounter / (float)iFadeOutTime) * fFadeOutStartAlpha : 0.0f;
 
                     xRenderComponent.fAlpha = fAlpha;
                     // Without bDestroyAfterFadeout the alpha keeps dropping below zero and the

@@ -186,7 +186,7 @@ namespace SoG
             // With iFadeIn 10, alpha goes 0, 0.1, ... 1.0 over the first eleven frames.
             if (iFadeIn > 0 && iCounter <= iFadeIn)
             {
-                xRenderComponent.fAlpha = (float)iCounter / (float)iFadeIn;
+                xRenderComponent.fAlpha = iCounter / (float)iFadeIn;
             }
 
             iCounter++;
@@ -208,7 +208,7 @@ namespace SoG
             {
                 if (iCounter >= 20)
                 {
-                    xRenderComponent.v2OffsetRenderPos.Y -= (float)iCounter / 20f;
+                    xRenderComponent.v2OffsetRenderPos.Y -= iCounter / 20f;
                 }
             }
             else if (iSlowFallVersion == 3)
@@ -222,7 +222,7 @@ namespace SoG
                     float fMax = 1f;
                     // The sink speed grows by 0.1 per iTimeMod frames and is capped at 1 per
                     // frame.
-                    float fMod = Math.Min((float)iCounter / (float)iTimeMod * 0.1f, fMax);
+                    float fMod = Math.Min(iCounter / (float)iTimeMod * 0.1f, fMax);
                     xRenderComponent.v2OffsetRenderPos.Y += fMod;
 
                     // Once the offset drops back to ground level (Y >= 0), a 12-frame fade-out
@@ -260,10 +260,10 @@ namespace SoG
             if (iCounter >= iSurviveTime - iFadeBeforeEnd)
             {
                 int iPassedTime = iSurviveTime - iCounter;
-                float n = (float)iPassedTime / (float)iFadeBeforeEnd;
+                float n = iPassedTime / (float)iFadeBeforeEnd;
 
                 if (xRenderComponent.fAlpha > n)
-                    xRenderComponent.fAlpha = (float)iPassedTime / (float)iFadeBeforeEnd;
+                    xRenderComponent.fAlpha = iPassedTime / (float)iFadeBeforeEnd;
             }
 
             base.Update();

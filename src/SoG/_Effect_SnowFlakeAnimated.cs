@@ -83,18 +83,18 @@ namespace SoG
 
             if (iCounter <= 15)
             {
-                xRenderComponent.fAlpha = (float)iCounter / 15f;
+                xRenderComponent.fAlpha = iCounter / 15f;
             }
             if (iZigMod < iCycleTime)
             {
-                xRenderComponent.v2OffsetRenderPos.X += fZigZagGrade * ((float)iZigMod / (float)iCycleTime);
-                xRenderComponent.v2OffsetRenderPos.X -= fZigZagGrade * (1f - ((float)iZigMod / (float)iCycleTime));
+                xRenderComponent.v2OffsetRenderPos.X += fZigZagGrade * (iZigMod / (float)iCycleTime);
+                xRenderComponent.v2OffsetRenderPos.X -= fZigZagGrade * (1f - (iZigMod / (float)iCycleTime));
             }
             else
             {
                 iZigMod = iZigCounter % iCycleTime;
-                xRenderComponent.v2OffsetRenderPos.X -= fZigZagGrade * ((float)iZigMod / (float)iCycleTime);
-                xRenderComponent.v2OffsetRenderPos.X += fZigZagGrade * (1f - ((float)iZigMod / (float)iCycleTime));
+                xRenderComponent.v2OffsetRenderPos.X -= fZigZagGrade * (iZigMod / (float)iCycleTime);
+                xRenderComponent.v2OffsetRenderPos.X += fZigZagGrade * (1f - (iZigMod / (float)iCycleTime));
             }
 
             iZigCounter++;
@@ -112,7 +112,7 @@ namespace SoG
             if (iCounter >= iSurviveTime - iFadeBeforeEnd)
             {
                 int iPassedTime = iCounter - (iSurviveTime - iFadeBeforeEnd);
-                xRenderComponent.fAlpha = 1f - (float)iPassedTime / (float)iFadeBeforeEnd;
+                xRenderComponent.fAlpha = 1f - iPassedTime / (float)iFadeBeforeEnd;
             }
 
             base.Update();

@@ -56,7 +56,7 @@ namespace SoG
 
             if (iFadeIn > 0 && iCounter <= iFadeIn)
             {
-                xRenderComponent.fAlpha = (float)iCounter / (float)iFadeIn;
+                xRenderComponent.fAlpha = iCounter / (float)iFadeIn;
             }
 
             iCounter++;
@@ -72,7 +72,7 @@ namespace SoG
                 if (iCounter < iSurviveTime / 2)
                 {
                     int fMaxSurviveTime = iSurviveTime / 2;
-                    float t = (float)iCounter / (float)fMaxSurviveTime;
+                    float t = iCounter / (float)fMaxSurviveTime;
                     float fTModTime = (1f - (float)Math.Pow(t - 1, 2f));
                     float fDiff = fLobPeakHeight - fLobStartHeight;
                     float n = fLobStartHeight + fDiff * fTModTime;
@@ -81,7 +81,7 @@ namespace SoG
                 else
                 {
                     int timeMod = iSurviveTime / 2;
-                    float t = (float)(iCounter - timeMod) / (float)timeMod;
+                    float t = (iCounter - timeMod) / (float)timeMod;
                     float fTModTime = (1f - (float)Math.Pow(t, 2f));
                     float fTot = fLobPeakHeight - fLobEndHeight;
                     float x = (fTot * fTModTime) + fLobEndHeight;

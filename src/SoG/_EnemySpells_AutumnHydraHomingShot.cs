@@ -73,10 +73,10 @@ namespace SoG
         /// </summary>
         public void AddSpore(SortedAnimated.SortedAnimatedEffects enEfe, Vector2 v2Offset)
         {
-            Spore spore = new Spore((SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enEfe, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))), v2Offset);
+            Spore spore = new Spore(Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, enEfe, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)), v2Offset);
             // A random start tick up to 30 desynchronises the spore animations.
             spore.xEfe.xRenderComponent.AsAnimated().fPassedTicks =
-                CAS.RandomInVisual.Next((int)30);
+                CAS.RandomInVisual.Next(30);
             spore.xEfe.xRenderComponent.xTransform = spore.xEfe.xTransform = this.xTransform;
             spore.xEfe.xRenderComponent.v2OffsetRenderPos = v2Offset * fOffsetGrade;
             // Spores start high and sink 2 units per tick in Update, so they take 90 ticks to
@@ -150,12 +150,12 @@ namespace SoG
             {
                 int iRandSpore = CAS.RandomInVisual.Next(lxSpores.Count);
                 SortedAnimated efe =
-                    (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                    Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         lxSpores[iRandSpore].xEfe.xTransform.v2Pos,
                         lxSpores[iRandSpore].xEfe.enEffectType,
-                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 efe.xRenderComponent.v2OffsetRenderPos = lxSpores[iRandSpore].xEfe.xRenderComponent.v2OffsetRenderPos;
-                efe.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                efe.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 efe.xRenderComponent.fVirtualHeight = lxSpores[iRandSpore].xEfe.xRenderComponent.fVirtualHeight - 30f;
             }
 
@@ -274,7 +274,7 @@ namespace SoG
                     SortedAnimated xEfe = new _Effect_MovingAnimated(xTransform.v2Pos + lxSpores[i].v2Offset, lxSpores[i].xEfe.enEffectType,
                         lxSpores[i].v2Offset / 3f * (0.5f * (float)CAS.RandomInVisual.NextDouble() + 0.5f), 60, 10, 0.94f, RenderMaster.SubRenderLayer.Unregistered);
                     Program.game._EffectMaster_AddEffect(xEfe);
-                    xEfe.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                    xEfe.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
 
                 Program.game.xSoundSystem.PlayCue("Hydra_SporeCloudExplodes", xTransform.v2Pos);

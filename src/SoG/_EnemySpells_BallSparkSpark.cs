@@ -66,7 +66,7 @@ namespace SoG
 			// drawn as a short line toward the target.
 			for (int i = 0; i < 10; i++)
 			{
-				_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2ChosenNextDir * (float)i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis, v2ChosenNextDir * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				xEffect.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos + new Vector2(0f, 0f);
 				xEffect.xRenderComponent.fScale = 0.6f;
 			}
@@ -196,7 +196,7 @@ namespace SoG
 				fTargetDistance = afParams[4];
 				DoTargetEffect(v2ChosenNextDir);
 				iState = 1;
-				iCounter = (int)((float)CAS.ClientDelayInFrames * 0.8f);
+				iCounter = (int)(CAS.ClientDelayInFrames * 0.8f);
 			}
 			else if (byInstructionID == 1)
 			{
@@ -273,7 +273,7 @@ namespace SoG
 				bReflected = true;
 				if (xBaseStats.xOwner.enEntityType == IEntity.EntityType.Player && (xBaseStats.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.WispShield))
 				{
-					xAttackPhasePlayer.xStats.iBaseDamage = (int)((float)xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
+					xAttackPhasePlayer.xStats.iBaseDamage = (int)(xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
 				}
 				v2Direction *= -1f;
 				Enemy owner = xSpellOwner as Enemy;

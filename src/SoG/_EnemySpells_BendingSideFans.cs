@@ -47,7 +47,7 @@ namespace SoG
 
 			int iLifeTime = 10;
 
-			_Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iLifeTime, iLifeTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered));
+			_Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iLifeTime, iLifeTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered));
 			xEff.xRenderComponent.fVirtualHeight -= 20;
 			xEff.xRenderComponent.AsAnimated().fPassedTicks = this.xRenderComponent.fPassedTicks - 1;
 			xEff.xRenderComponent.AsAnimated().Update();
@@ -104,7 +104,7 @@ namespace SoG
 					{
 						// Vertical drift per frame is the Y gap spread over iReAdjustTime frames,
 						// divided by speed because the move is later multiplied by fCurrentSpeed.
-						v2MoveDir.Y = (fTargetY - xTransform.v2Pos.Y) / (float)iReAdjustTime / fCurrentSpeed;
+						v2MoveDir.Y = (fTargetY - xTransform.v2Pos.Y) / iReAdjustTime / fCurrentSpeed;
 						iState = 1;
 						iCounter = 0;
 					}
@@ -115,7 +115,7 @@ namespace SoG
 
 					if (xTransform.v2Pos.X < fTurnAtX)
 					{
-						v2MoveDir.Y = (fTargetY - xTransform.v2Pos.Y) / (float)iReAdjustTime / fCurrentSpeed;
+						v2MoveDir.Y = (fTargetY - xTransform.v2Pos.Y) / iReAdjustTime / fCurrentSpeed;
 						iState = 1;
 						iCounter = 0;
 					}
@@ -133,7 +133,7 @@ namespace SoG
 
 				// X runs from +1 to -1 (or the reverse) over iReAdjustTime frames, so the fan
 				// slows, stops and heads back.
-				v2MoveDir.X = MathHelper.Lerp(fEnd1, fEnd2, (float)iCounter / (float)iReAdjustTime);
+				v2MoveDir.X = MathHelper.Lerp(fEnd1, fEnd2, iCounter / (float)iReAdjustTime);
 				if (iCounter >= iReAdjustTime)
 				{
 					iState = 2;
@@ -170,13 +170,13 @@ namespace SoG
 
 				if (iDestroyCounter % 2 == 0)
 				{
-					SortedAnimated xSmokeParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xSmokeParticle = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xSmokeParticle.xRenderComponent.xTransform = this.xTransform;
 
 					xSmokeParticle.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 15f;
 				}
 
-				this.xRenderComponent.fScale = 0.3f + 0.7f * (1f - ((float)this.iDestroyCounter / 20f));
+				this.xRenderComponent.fScale = 0.3f + 0.7f * (1f - (iDestroyCounter / 20f));
 				if (iDestroyCounter >= 20)
 				{
 					bToBeDestroyed = true;

@@ -407,7 +407,7 @@ namespace SoG
 
             Vector2 v2EffectPos = xAtColData.v2PointOfImpact + Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-            SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects._HitEffect_BatChew, RenderMaster.SubRenderLayer.Unregistered));
+            SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects._HitEffect_BatChew, RenderMaster.SubRenderLayer.Unregistered));
 
             Program.game._EffectMaster_SendSortedAnimatedEffectToClient(sa);
         }

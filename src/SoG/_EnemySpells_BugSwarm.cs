@@ -497,11 +497,11 @@ namespace SoG
         /// </summary>
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 SetToDie(afParams[0] == 1.0f);
             }
-            else if (byInstructionID == (byte)1)
+            else if (byInstructionID == 1)
             {
                 // The reported tick only ever moves forward, so late or reordered reports cannot
                 // pull the client back.
@@ -511,7 +511,7 @@ namespace SoG
                     iServerReportedTimer = iNewCounter;
                 }
             }
-            else if (byInstructionID == (byte)2)
+            else if (byInstructionID == 2)
             {
                 v2Target = new Vector2(afParams[0], afParams[1]);
 			}
@@ -555,8 +555,8 @@ namespace SoG
 			}
             Vector2 v2Location = xAtColData.v2PointOfImpact + Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-            SortedAnimated x = (SortedAnimated)(Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Location, SortedAnimated.SortedAnimatedEffects._HitEffect_BatChew,
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)));
+            SortedAnimated x = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Location, SortedAnimated.SortedAnimatedEffects._HitEffect_BatChew,
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             Program.game._EffectMaster_SendSortedAnimatedEffectToClient(x);
 

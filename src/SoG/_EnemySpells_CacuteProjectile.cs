@@ -57,9 +57,9 @@ namespace SoG
         {
             // Trail particles spawn at the sprite's drawn position plus up to one unit of random
             // jitter and drift slowly along the flight direction.
-            _Effect_MovingAnimated _xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos + Utility.RandomizeVector2Direction(CAS.RandomInVisual), enSmallParticleTrail, v2Direction * 0.2f, 100));
+            _Effect_MovingAnimated _xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos + Utility.RandomizeVector2Direction(CAS.RandomInVisual), enSmallParticleTrail, v2Direction * 0.2f, 100));
 
-            SortedAnimated xSorted = (SortedAnimated)_xEffect;
+            SortedAnimated xSorted = _xEffect;
             xSorted.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos + new Vector2(0, 5);
             xSorted.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
             xSorted.xRenderComponent.fScale = 0.5f;
@@ -346,7 +346,7 @@ namespace SoG
             if (!Program.game.xLevelMaster.xZoningHelper.IsZoning)
             {
                 Animation xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Cacute/Projectile/Impact"), new Vector2(13, 13), 4, 6, 27, 27, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
-                SortedAnimated xAnimEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xAnim));
+                SortedAnimated xAnimEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xAnim));
                 xAnimEffect.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
                 xAnimEffect.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
             }

@@ -114,7 +114,7 @@ namespace SoG
 
             lv2QueuedLocations.Add(v2LeadTrailPos);
 
-            SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2LeadTrailPos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Autumn, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2LeadTrailPos, SortedAnimated.SortedAnimatedEffects.Glitter_Small_Autumn, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             sa.xRenderComponent.cColor = Color.Red;
         

@@ -404,7 +404,7 @@ namespace SoG
 			// exactly on top of each other.
 			Vector2 v2Pos = xAtColData.v2PointOfImpact + Utility.RandomizeVector2Direction(CAS.RandomInVisual);
 
-			SortedAnimated xHitAnimation = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_BatChew, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			SortedAnimated xHitAnimation = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_BatChew, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
 			Program.game._EffectMaster_SendSortedAnimatedEffectToClient(xHitAnimation);
 		}

@@ -291,7 +291,7 @@ namespace SoG
             if (iExistTimer % 30 == 0)
             {
                 // Reports elapsed ticks every 30 ticks so clients can pace their catch-up.
-                SendClientInstruction(1, (float)iExistTimer);
+                SendClientInstruction(1, iExistTimer);
             }
 
             xTransform.v2Pos += v2Direction * fVelocity;
@@ -352,7 +352,7 @@ namespace SoG
                                     new Vector2(0, 8),
                                     new TransformComponent(Vector2.Zero),
                                     0f,
-                                    (IEntity)this);
+                                    this);
                     xCol.xAttackPhase = xPhase;
                     xCol.bIsLarge = false; 
                     xPhase.lxCurrentColliders.Add(xCol);
@@ -570,7 +570,7 @@ namespace SoG
             xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(4, .4f));
 
             Vector2 v2Sum = (xAtColData.v2PointOfImpact + Utility.RandomizeVector2Direction(CAS.RandomInVisual));
-            SortedAnimated xAnim = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+            SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                 v2Sum,
                 SortedAnimated.SortedAnimatedEffects._HitEffect_BatChew));
             Program.game._EffectMaster_SendSortedAnimatedEffectToClient(xAnim);

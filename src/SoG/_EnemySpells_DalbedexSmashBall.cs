@@ -191,7 +191,7 @@ namespace SoG
                     enAnimation = SortedAnimated.SortedAnimatedEffects._EnemyEffects_GhostShip_MaskGroundBurnC;
                 }
 
-                SortedAnimated xSortedAnimated = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2V2Target, enAnimation ) ) as SortedAnimated;
+                SortedAnimated xSortedAnimated = Program.game._EffectMaster_AddEffect( new SortedAnimated( v2V2Target, enAnimation ) );
                 // A random starting tick keeps neighbouring flames out of sync.
                 xSortedAnimated.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next( 200 );
                 Program.game._EntityMaster_AddWatcher( new Watchers.ScaleOutRenderComponent( xSortedAnimated.xRenderComponent, 15, 1, false, iExistTime, xSortedAnimated ), false );
@@ -273,7 +273,7 @@ namespace SoG
 
                 // Clients are told the position and new direction so their copy turns at the same
                 // spot.
-                SendClientInstruction( (byte)0, xTransform.v2Pos.X, xTransform.v2Pos.Y, v2NewDir.X, v2NewDir.Y );
+                SendClientInstruction(0, xTransform.v2Pos.X, xTransform.v2Pos.Y, v2NewDir.X, v2NewDir.Y );
                 PerfectGuardReflect( v2NewDir );
 
                 //set layers to both players and enemies
@@ -284,7 +284,7 @@ namespace SoG
 
                 // A reflected ball deals four times its base damage. Every further reflect
                 // multiplies it again.
-                xAttackPhaseEnemy.xStats.iBaseDamage = (int)( xAttackPhaseEnemy.xStats.iBaseDamage * 4 );
+                xAttackPhaseEnemy.xStats.iBaseDamage = xAttackPhaseEnemy.xStats.iBaseDamage * 4;
 
                 //Newly instituted patch fix here: if caster is player and victim is player and the caster is wielding wisp shield
                 //logically, wisp shield would then make the damage from this reflect damage lower, but to maintain balance we increase the damage by that factor
@@ -344,7 +344,7 @@ namespace SoG
                 {
                     for ( int i = 0; i < 10; i++ )
                     {
-                        _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated( xTransform.v2Pos + new Vector2( 0, -10 ), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Direction * i, 24, 12, 0.9f ) );
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + new Vector2(0, -10), SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v2Direction * i, 24, 12, 0.9f));
                         xEffect.xRenderComponent.fScale = 0.4f;
                     }
                 }
@@ -352,7 +352,7 @@ namespace SoG
                 if ( bBurning && iCounter % 4 == 0 )
                 {
                     Vector2 v2Position = new Vector2( CAS.RandomInVisual.Next( 30 ) - 15, CAS.RandomInVisual.Next( 30 ) - 15 );
-                    SortedAnimated xSortedAnimated = (SortedAnimated)Program.game._EffectMaster_AddEffect( new SortedAnimated( Vector2.Zero, SortedAnimated.SortedAnimatedEffects.BurningParticle ) );
+                    SortedAnimated xSortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.BurningParticle));
                     xSortedAnimated.xRenderComponent.xTransform = xTransform;
                     xSortedAnimated.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight + 5;
                     xSortedAnimated.xRenderComponent.v2OffsetRenderPos = v2Position;

@@ -124,7 +124,7 @@ namespace SoG
 
                         Animation xA = new Animation(3, 3, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Mask/Idle/AngryCharge"), new Vector2(19, 28), 4, 9, 40, 47, 0, 0, 9,
                             Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                        SortedAnimated xAnger = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xA));
+                        SortedAnimated xAnger = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xA));
                         // The effect shares the mask's transform so it follows it. It is moved to
                         // the above-sorted layer just behind the mask.
                         xAnger.xRenderComponent.xTransform = xTransform;
@@ -327,7 +327,7 @@ namespace SoG
                     enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_GhostShip_MaskGroundBurnB;
                 else if (iRandom == 1)
                     enEffect = SortedAnimated.SortedAnimatedEffects._EnemyEffects_GhostShip_MaskGroundBurnC;
-                SortedAnimated xOut = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2ForThisOne, enEffect)) as SortedAnimated;
+                SortedAnimated xOut = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2ForThisOne, enEffect));
                 // Random starting ticks stop the patches from animating in sync.
                 xOut.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(200);
 
@@ -372,7 +372,7 @@ namespace SoG
         {
             for (int i = 0; i < 10; i++)
             {
-                _Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis,
+                _Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Telekinesis,
                     v2ChosenDashDir * i, 12 * 2, 6 * 2, 0.9f));
 
                 xEff.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos + new Vector2(0f, -4f);

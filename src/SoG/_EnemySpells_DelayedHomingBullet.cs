@@ -106,7 +106,7 @@ namespace SoG
             {
                 // Speed rises linearly from 0. For example, with iFirstTravelTime 60 at tick 30,
                 // the speed is half of fVelocityAtStart.
-                fCurVelocity = ((float)iExistTimer / (float)iFirstTravelTime) * fVelocityAtStart;
+                fCurVelocity = (iExistTimer / (float)iFirstTravelTime) * fVelocityAtStart;
             }
 
             // Sit still and aim.
@@ -148,12 +148,12 @@ namespace SoG
             // Byebye
             if (iExistTimer >= iDestroyAt - 10)
             {
-                float fMod = (float)(1f - ((float)(iExistTimer - (iDestroyAt - 10)) / 10f));
+                float fMod = (float)(1f - ((iExistTimer - (iDestroyAt - 10)) / 10f));
                 xRenderComponent.fScale = 1.2f * fMod;
             }
             else if (iExistTimer >= iDestroyAt - 30)
             {
-                float fMod = (float)((float)(iExistTimer - (iDestroyAt - 30)) / 20f);
+                float fMod = (float)((iExistTimer - (iDestroyAt - 30)) / 20f);
                 xRenderComponent.fScale = 1 + fMod * 0.2f;
             }
             else if (iExistTimer < 14)

@@ -54,13 +54,13 @@ namespace SoG
             // near-dead enemy from landing on 0.
             e.xBaseStats.iHP = (int)Math.Max(1, (e.xBaseStats.iMaxHP * fPercentageHP));
 
-            SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTargetActor.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTargetActor.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // Sharing the target's transform makes the cloud follow the enemy instead of staying
             // at the spawn point.
             sa.xRenderComponent.xTransform = xTargetActor.xTransform;
             sa.xRenderComponent.fVirtualHeight = e.xRenderComponent.fVirtualHeight + 1;
 
-            sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTargetActor.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupText, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTargetActor.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_LevelupText, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             sa.xRenderComponent.xTransform = xTargetActor.xTransform;
             sa.xRenderComponent.fVirtualHeight = e.xRenderComponent.fVirtualHeight + 2;
             sa.xRenderComponent.v2OffsetRenderPos.Y = e.v2DamageNumberPosOffset.Y - 20;
@@ -132,7 +132,7 @@ namespace SoG
             }
 
             // fTrackSpeedFactor is computed but never read.
-            float fTrackSpeedFactor = 0.05f * ((float)GameSessionData.iBaseDifficulty);
+            float fTrackSpeedFactor = 0.05f * GameSessionData.iBaseDifficulty;
             // Turn rate grows with age; before frame 60 the factor is negative, so the lerp steers
             // away from the target.
             float fAngleToTurn = 0.2f * ((float)(iExistTimer - 60) / 60) + 0.05f;

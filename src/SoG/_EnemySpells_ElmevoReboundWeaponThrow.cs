@@ -98,7 +98,7 @@ namespace SoG
 
                 SortedAnimated xSa = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                     v2MarkerPos, en,
-                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                    RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
                 ScaleInRenderComponent xScale = new ScaleInRenderComponent(xSa.xRenderComponent, 8,
                     0, 0, ScaleInRenderComponent.DimensionToScale.Both);

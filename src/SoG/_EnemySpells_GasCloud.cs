@@ -67,16 +67,16 @@ namespace SoG
                 {
                     if (!(CAS.CurrentZone == Level.ZoneEnum.ArenaBossRefightBaseLevel && (int)CAS.LocalPlayer.xEntity.dsfArbitraryTemporaryValues["ArenaEncounter"] == 134))
                     {
-                        SortedAnimated xEff = (SortedAnimated) Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01));
+                        SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01));
                         (Program.game._EntityMaster_AddWatcher(new Watchers.SpellAttachedEffectWatcher(this, xEff), true) as Watchers.SpellAttachedEffectWatcher).bFollowAlpha = false;
 
-                        xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01));
+                        xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01));
                         // The second and third flames sit 3 and 5 units away and start 8 and 16
                         // ticks in, so the three animations do not run in step.
                         xEff.xRenderComponent.AsAnimated().fPassedTicks = 8;
                         (Program.game._EntityMaster_AddWatcher(new Watchers.SpellAttachedEffectWatcher(this, xEff), true) as Watchers.SpellAttachedEffectWatcher).bFollowAlpha = false;
 
-                        xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01));
+                        xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5f, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_SeasonHydra_SummerFlameBreath_FloorFire01));
                         xEff.xRenderComponent.AsAnimated().fPassedTicks = 16;
                         (Program.game._EntityMaster_AddWatcher(new Watchers.SpellAttachedEffectWatcher(this, xEff), true) as Watchers.SpellAttachedEffectWatcher).bFollowAlpha = false;
                     }
@@ -92,8 +92,8 @@ namespace SoG
 
                 Vector2 v2EffPos = this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 3f * (float)CAS.RandomInVisual.NextDouble();
 
-                SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Larva_GroundAcidSmallAbove));
-                SortedAnimated xEff2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Larva_GroundAcidSmallBelow));
+                SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Larva_GroundAcidSmallAbove));
+                SortedAnimated xEff2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Larva_GroundAcidSmallBelow));
                 lxAnimationSwitchesOnDestroy.Add(Program.game._EntityMaster_AddWatcher(new Watchers.PeriodicalAnimationSwitch(xEff.xRenderComponent.AsAnimated(), 2, iDestroyAt), true) as Watchers.PeriodicalAnimationSwitch);
                 lxAnimationSwitchesOnDestroy.Add(Program.game._EntityMaster_AddWatcher(new Watchers.PeriodicalAnimationSwitch(xEff2.xRenderComponent.AsAnimated(), 2, iDestroyAt), true) as Watchers.PeriodicalAnimationSwitch);
                 if (CAS.CurrentRegion == Level.WorldRegion.SeasonTemple)
@@ -137,7 +137,7 @@ namespace SoG
             {
                 // Example: iDestroyAt 300 and timer 270 gives 0.5. Alpha is only ever lowered
                 // here, never raised.
-                float fNormalAlpha = 1f - (float)((float)(iExistTimer - (iDestroyAt - ISub)) / (float)ISub);
+                float fNormalAlpha = 1f - (float)((iExistTimer - (iDestroyAt - ISub)) / (float)ISub);
                 if (xRenderComponent.fAlpha > fNormalAlpha)
                     xRenderComponent.fAlpha = fNormalAlpha;
 
@@ -146,7 +146,7 @@ namespace SoG
             else if (iExistTimer < 20)
             {
                 // Scale grows from 0 to 1 over the first 20 ticks.
-                xRenderComponent.fScale = ((float)iExistTimer / 20f);
+                xRenderComponent.fScale = (iExistTimer / 20f);
             }
 
             if (iExistTimer >= iDestroyAt)
@@ -192,7 +192,7 @@ namespace SoG
 
             if (iExistTimer >= (iDestroyAt - ISub))
             {
-                float fNormalAlpha = 1f - (float)((float)(iExistTimer - (iDestroyAt - ISub)) / (float)ISub);
+                float fNormalAlpha = 1f - (float)((iExistTimer - (iDestroyAt - ISub)) / (float)ISub);
                 if (xRenderComponent.fAlpha > fNormalAlpha)
                     xRenderComponent.fAlpha = fNormalAlpha;
 
@@ -200,7 +200,7 @@ namespace SoG
             }
             else if (iExistTimer < 20)
             {
-                xRenderComponent.fScale = ((float)iExistTimer / 20f);
+                xRenderComponent.fScale = (iExistTimer / 20f);
             }
 
             if (iExistTimer >= iDestroyAt) 
@@ -292,7 +292,7 @@ namespace SoG
                     if (xPlayer.Owner.xJournalInfo.henCardAlbum.Contains(EnemyCodex.EnemyTypes.MtBloom_PoisonFlower))
                     {
                         // The card value is a percentage. For example, 20 turns 240 into 192.
-                        iParamA = (ushort)((float)iParamA * (1f - SpellVariable.Get(SpellVariable.Handle.Card_ToxicTulip_DebuffDurationReduction) / 100f));
+                        iParamA = (ushort)(iParamA * (1f - SpellVariable.Get(SpellVariable.Handle.Card_ToxicTulip_DebuffDurationReduction) / 100f));
                     }
 
                     if (xPlayer.Owner == CAS.LocalPlayer)
@@ -364,7 +364,7 @@ namespace SoG
                         _Spells_AcidInstance xAcid = (_Spells_AcidInstance)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_AcidControlInstance, xSpellOwner, xTransform.v2Pos);
                         // Acid and burn instances are created locally with networking disabled.
                         xAcid.DisableNetwork();
-                        xAcid.iExistTimer = (int)iPassedTimer;
+                        xAcid.iExistTimer = iPassedTimer;
                         xAcid.iDamage = iDmg;
                         xAcid.iDestroyAt = (int)fDura;
                         xAcid.xAcidingActor = xPlayer;
@@ -411,7 +411,7 @@ namespace SoG
                     {
                         _Spells_BurnInstance xBurnInstance = (_Spells_BurnInstance)Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Magic_Fire_BurnControlInstance, xSpellOwner, xTransform.v2Pos);
                         xBurnInstance.DisableNetwork();
-                        xBurnInstance.iExistTimer = (int)iPassedTimer;
+                        xBurnInstance.iExistTimer = iPassedTimer;
                         xBurnInstance.iDamage = iDmg;
                         xBurnInstance.iDestroyAt = (int)fDura;
                         xBurnInstance.xBurningActor = xPlayer;

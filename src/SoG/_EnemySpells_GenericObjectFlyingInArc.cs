@@ -54,10 +54,10 @@ namespace SoG
             // arc starts from the ground.
             for (int iI = 0; iI < iFlyTime; iI++)
             {
-                float fGrade = Utility.Percent_RealAndragrad(((float)iI) / ((float)iFlyTime));
+                float fGrade = Utility.Percent_RealAndragrad(iI / ((float)iFlyTime));
                 if (fGrade * fMaxHeight >= fHeight)
                 {
-                    fStartGradeForYOffset = ((float)iI) / ((float)iFlyTime);
+                    fStartGradeForYOffset = iI / ((float)iFlyTime);
                     return;
                 }
             }
@@ -81,7 +81,7 @@ namespace SoG
                 return;
             }
             iCounter++;
-            float fPercent = (float)iCounter / (float)iFlyTime;
+            float fPercent = iCounter / (float)iFlyTime;
             xTransform.v2Pos = Vector2.Lerp(v2Origin, v2Target, fPercent);
 
             // The arc starts at fStartGradeForYOffset and compresses the remaining curve into the

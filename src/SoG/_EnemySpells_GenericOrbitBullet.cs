@@ -151,7 +151,7 @@ namespace SoG
             }
             else if (iExistTimer < 14)
             {
-                xRenderComponent.fScale = (float)iExistTimer / 14f * 0.5f + 0.5f;
+                xRenderComponent.fScale = iExistTimer / 14f * 0.5f + 0.5f;
             }
 
             if (iExistTimer >= iDestroyAt)
@@ -188,7 +188,7 @@ namespace SoG
                 this.bToBeDestroyed = true;
                 // Instruction 0 tells clients to remove their copy, because they never destroy it
                 // on their own.
-                SendClientInstruction((byte)0);
+                SendClientInstruction(0);
             }
         }
 

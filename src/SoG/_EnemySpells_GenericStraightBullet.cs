@@ -306,7 +306,7 @@ namespace SoG
 
             if (enDisappearEffect != SortedAnimated.SortedAnimatedEffects.None)
             {
-                SortedAnimated sfx = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, enDisappearEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated sfx = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, enDisappearEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sfx.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
                 sfx.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
             }

@@ -181,7 +181,7 @@ namespace SoG
 
                 if (enCrackEffect != SortedAnimated.SortedAnimatedEffects.None)
                 {
-                    SortedAnimated xCrack = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + v2LookOffset * v2ScaleMod, enCrackEffect, RenderMaster.SubRenderLayer.Unregistered));
+                    SortedAnimated xCrack = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + v2LookOffset * v2ScaleMod, enCrackEffect, RenderMaster.SubRenderLayer.Unregistered));
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xCrack.xRenderComponent, 30, 80, xCrack, 1.0f, 0.0f), true);
                 }
 
@@ -204,7 +204,7 @@ namespace SoG
                         Vector2 v2SplashPos = v2Dist * v2ScaleMod - v2Offset * v2ScaleMod + xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5;
                         Vector2 v2SplashDir = Utility.Normalize(v2SplashPos - v2Center);
 
-                        _Effect_MovingAnimated xDustBelow = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                        _Effect_MovingAnimated xDustBelow = Program.game._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(v2SplashPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Mid,
                                 v2SplashDir * 2.4f, 35 + (int)(25 * (float)CAS.RandomInVisual.NextDouble()), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                     }
@@ -227,7 +227,7 @@ namespace SoG
                 // own.
                 bToBeDestroyed = true;
 
-                SortedAnimated xHole = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos,
+                SortedAnimated xHole = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos,
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Dad_VineSlamHole, RenderMaster.SubRenderLayer.Unregistered));
 
                 // The hole sprite has a mirrored second animation that is used only for Right.
@@ -291,8 +291,8 @@ namespace SoG
                     Vector2 v2Mod = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Spawn = this.xTransform.v2Pos + v2Mod * 15.0f;
                     float fMod = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = (Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, enEffect, v2Mod * (1.0f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * 3.0f),
-                        35 + (int)(25 * fMod), 10, 0.93f, RenderMaster.SubRenderLayer.BelowSorted)) as SortedAnimated);
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, enEffect, v2Mod * (1.0f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * 3.0f),
+                        35 + (int)(25 * fMod), 10, 0.93f, RenderMaster.SubRenderLayer.BelowSorted));
                     // Adds the vine's virtual height so the particles are drawn at the same
                     // elevation.
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
@@ -404,7 +404,7 @@ namespace SoG
             {
                 // Records catch-up frames at 85% of the network delay, capped at 10; a delay of 8
                 // frames gives 6.
-                iClientDelay = Math.Min(10, (int)((float)CAS.ClientDelayInFrames * 0.85f));
+                iClientDelay = Math.Min(10, (int)(CAS.ClientDelayInFrames * 0.85f));
             }
 
             if (byInstructionID <= 3)
@@ -484,7 +484,7 @@ namespace SoG
                             {
                                 Vector2 v2Pos = v2Dist - v2Offset + xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5;
                                 Vector2 v2Dir = Utility.Normalize(v2Pos - v2Center);
-                                _Effect_MovingAnimated xDust = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
+                                _Effect_MovingAnimated xDust = Program.game._EffectMaster_AddEffect(
                                     new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailWhipSmoke,
                                         v2Dir * 2.0f, 25, 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                                 xDust.fRotationMod = 0.1f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
@@ -496,7 +496,7 @@ namespace SoG
                                 iOffsetInc = 2;
                             v2SplashPos += v2SplashDir * iOffsetInc;
 
-                            SortedAnimated xSplash = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                            SortedAnimated xSplash = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                                     v2SplashPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailWhipSplash,
                                         RenderMaster.SubRenderLayer.Unregistered));
                             if (byDir == AnimationDirection.Left || byDir == AnimationDirection.Right)
@@ -527,8 +527,8 @@ namespace SoG
                 Vector2 v2Mod = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                 Vector2 v2Spawn = this.xTransform.v2Pos + new Vector2(0.0f, 5.0f) + v2Mod * 15.0f;
                 float fMod = (float)CAS.RandomInVisual.NextDouble();
-                SortedAnimated xAnim = (Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, enEffect, v2Mod * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * 1.0f),
-                    35 + (int)(25 * fMod), 10, 0.93f, RenderMaster.SubRenderLayer.BelowSorted)) as SortedAnimated);
+                SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Spawn, enEffect, v2Mod * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble()) * 1.0f),
+                    35 + (int)(25 * fMod), 10, 0.93f, RenderMaster.SubRenderLayer.BelowSorted));
                 xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                 (xAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fMod * 0.6f;
             }

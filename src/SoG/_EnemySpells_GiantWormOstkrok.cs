@@ -57,7 +57,7 @@ namespace SoG
                 iMove = -1*19;
                 // Direction 3 mirrors the body, so every collider offset is flipped from +19 to
                 // -19 and animation 1 is used in place of 0.
-                xRenderComponent.SwitchAnimation((ushort)1);
+                xRenderComponent.SwitchAnimation(1);
             }
             // Hitbox that the players' attacks strike. It is added to the parent worm, so damage
             // goes to the worm, and it stays off until animation event 2.
@@ -183,7 +183,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + v2Dir * 20f;
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 3), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
                     // Particles are raised to the worm's own virtual height so they appear to
                     // start from it and not from the ground.
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
@@ -326,7 +326,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + new Vector2(0, 5) + v2Dir * 15;
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     (xAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeRnd * 0.6f;
                 }
@@ -349,7 +349,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + v2Dir * 20;
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     (xAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeRnd * 0.6f;
                 }
@@ -371,7 +371,7 @@ namespace SoG
                     Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble();
                     Vector2 v2Pos = this.xTransform.v2Pos + v2Dir * 20 + new Vector2(40*fSide, 0);
                     float fTimeRnd = (float)CAS.RandomInVisual.NextDouble();
-                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, xEffect, v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 1), (int)(35 + 25 * fTimeRnd), 10, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
                     xAnim.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                     (xAnim.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeRnd * 0.6f;
                 }
@@ -411,7 +411,7 @@ namespace SoG
                 {
                     // The hit flash fades from red back to the chill colour. The white grade is
                     // kept between the base of 0.35 and 0.75.
-                    float fHitEffectPower = (float)xParentWorm.iHitEffect / Enemy.kfHitEffectTimer;
+                    float fHitEffectPower = xParentWorm.iHitEffect / Enemy.kfHitEffectTimer;
                     xRenderComponent.cColor = Color.Lerp(xRecolor, Color.Red, fHitEffectPower);
                     if (fHitEffectPower > 0.75f)
                     { fHitEffectPower = 0.75f; }
@@ -439,7 +439,7 @@ namespace SoG
                     // The box is 80 by 45 above the worm. It starts 20 units left of the position,
                     // or 80 units left when facing the other way.
                     Rectangle xPartialHurtBox = new Rectangle((int)(xTransform.v2Pos.X - 20 - (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 1 ? 0 : 60)), (int)xTransform.v2Pos.Y - 45, 80, 45);
-                    _Effect_SnowFlakeAnimated xAnim = (_Effect_SnowFlakeAnimated)
+                    _Effect_SnowFlakeAnimated xAnim =
                             Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(xTransform.v2Pos + Utility.RandomizePositionInsideRectangle(xPartialHurtBox, CAS.RandomInVisual),
                                                                                                 SortedAnimated.SortedAnimatedEffects._StatusEffects_Chilled_SnowFlake,
                                                                                                 -20, 0.25f, 75, 0.2f, 30));
@@ -461,7 +461,7 @@ namespace SoG
 
                     // Example: with iHitEffect equal to kfHitEffectTimer the value is just below
                     // 1, so it is capped at 0.75 and fades as the timer counts down.
-                    float fWhiteGrade = (float)xParentWorm.iHitEffect / (float)(Enemy.kfHitEffectTimer + 2);
+                    float fWhiteGrade = xParentWorm.iHitEffect / (float)(Enemy.kfHitEffectTimer + 2);
                     if (fWhiteGrade > 0.75f)
                     { fWhiteGrade = 0.75f; }
 

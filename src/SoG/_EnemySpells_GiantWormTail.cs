@@ -224,7 +224,7 @@ namespace SoG
                 if (!this.bArcadeModeTrapVersion)
                 {
                     //Flat ground animation
-                    SortedAnimated xEffectA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + v2EffectOffsets,
+                    SortedAnimated xEffectA = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos + v2EffectOffsets,
                         SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailWhipGroundcrack));
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xEffectA.xRenderComponent, 30, 80, xEffectA, 1.0f, 0f));
                 }
@@ -249,7 +249,7 @@ namespace SoG
                         Vector2 v2EffectPos = (smokeOffset - v2Treshold + this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5f);
                         Vector2 v2Mod2 = Utility.Normalize(v2EffectPos - v2ColliderPosiiton);
 
-                        _Effect_MovingAnimated testEffect3 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos,
+                        _Effect_MovingAnimated testEffect3 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos,
                             SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_DirtParticle_Mid, v2Mod2 * 2.4f, 35 + (int)(25 * CAS.RandomInVisual.NextDouble()), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                     }
                 }
@@ -274,12 +274,12 @@ namespace SoG
                 // Marks the tail for removal; OnDestroy then unregisters all colliders.
                 bToBeDestroyed = true;
                 //Hole opening effect
-                SortedAnimated xEffectC = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos,
+                SortedAnimated xEffectC = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos,
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailHole));
                 // The hole effect has a mirrored animation at index 1 for the left-facing tail.
                 if (this.xRenderComponent.GetCurrentAnimation().byAnimationDirection == (byte)FacingDirection.Left)
                 {
-                    xEffectC.xRenderComponent.AsAnimated().SwitchAnimation((ushort)1);
+                    xEffectC.xRenderComponent.AsAnimated().SwitchAnimation(1);
                 }
             }
             else if (xIns.xEvent.afAlterableValues[0] == 3.0f)
@@ -355,7 +355,7 @@ namespace SoG
                     Vector2 v2ShovelPos = this.xTransform.v2Pos + (v2Dir * 15);
                     float rndD = (float)CAS.RandomInVisual.NextDouble();
 
-                    SortedAnimated xEffectD = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ShovelPos,
+                    SortedAnimated xEffectD = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ShovelPos,
                         particleEffect, v2Dir * (1f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 3f)),
                         35 + (int)(25f * rndD), 10, 0.93f, RenderMaster.SubRenderLayer.BelowSorted));
                     xEffectD.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
@@ -640,7 +640,7 @@ namespace SoG
                                 Vector2 v2EP = (v2SmokeIndexOffset - v2Treshold + this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5f);
                                 Vector2 v2Mod = Utility.Normalize(v2EP - v2ColliderPosiiton);
                                 
-                                _Effect_MovingAnimated smokeEffect1 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EP, 
+                                _Effect_MovingAnimated smokeEffect1 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EP,
                                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailWhipSmoke, v2Mod * 2f, 25, 15, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                                 smokeEffect1.fRotationMod = 0.1f + 0.2f * (float)CAS.RandomInVisual.NextDouble();
                             }
@@ -658,7 +658,7 @@ namespace SoG
                             // and 2 upward.
                             v2EffectPos = v2EffectPos + v2Mod2 * iVerticalPush;
                             
-                            SortedAnimated secondEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, 
+                            SortedAnimated secondEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos,
                                 SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GiantThornWorm_TailWhipSplash));
 
                             if (byDir == (byte)FacingDirection.Left || byDir == (byte)FacingDirection.Right)
@@ -677,7 +677,7 @@ namespace SoG
             }
 
             //Effect Spawn, Direct Owner action frame update
-            if (this.xRenderComponent.iActiveAnimation == (ushort)0 && this.iCounter % 3 == 0)
+            if (this.xRenderComponent.iActiveAnimation == 0 && this.iCounter % 3 == 0)
             {
                 if (this.xRenderComponent.GetCurrentAnimation().iRenderedFrame < 7) //To end of hole digging animation
                 {
@@ -700,7 +700,7 @@ namespace SoG
                     Vector2 v2ShovelPos = this.xTransform.v2Pos + new Vector2(0, 5) + (v2Dir * 15);
                     float rndD = (float)CAS.RandomInVisual.NextDouble();
 
-                    SortedAnimated xEffectE = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ShovelPos,
+                    SortedAnimated xEffectE = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2ShovelPos,
                         particleEffect, v2Dir * (0.5f + ((float)Program.GetTheGame().randomInVisual.NextDouble() * 1f)),
                         35 + (int)(25f * rndD), 10, 0.93f, RenderMaster.SubRenderLayer.BelowSorted));
                     xEffectE.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
@@ -778,7 +778,7 @@ namespace SoG
                 if (this.xParentWorm.iFrameUpdates % 20 == 0)
                 {
                     Rectangle r1 = new Rectangle((int)(this.xTransform.v2Pos.X - 20), (int)this.xTransform.v2Pos.Y - 45, 40, 45);
-                    _Effect_SnowFlakeAnimated snowflakeEffect = (_Effect_SnowFlakeAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(this.xTransform.v2Pos + Utility.RandomizePositionInsideRectangle(r1, CAS.RandomInVisual),
+                    _Effect_SnowFlakeAnimated snowflakeEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_SnowFlakeAnimated(this.xTransform.v2Pos + Utility.RandomizePositionInsideRectangle(r1, CAS.RandomInVisual),
                         SortedAnimated.SortedAnimatedEffects._StatusEffects_Chilled_SnowFlake, -20f, 0.25f, 75, 0.2f, 30));
                     snowflakeEffect.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                     snowflakeEffect.iFadeBeforeEnd = 25;

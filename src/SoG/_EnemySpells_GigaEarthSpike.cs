@@ -258,16 +258,16 @@ namespace SoG
                     {
                         (this.xZhamla.xBehaviour as Behaviours.ZhamlaFinalAI).GigaEarthSpikeCast();
                     }
-                    xRenderComponent.SwitchAnimation((UInt16)1);
+                    xRenderComponent.SwitchAnimation(1);
                 }
 
                 //Release some dust
                 if (iCounter%2 == 0)
                 {
                     SortedAnimated s = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 
-                        ((float)CAS.RandomInVisual.NextDouble()) * 15 * new Vector2(1,0.8f), SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke)) as SortedAnimated;
+                        ((float)CAS.RandomInVisual.NextDouble()) * 15 * new Vector2(1,0.8f), SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke));
                     // Dust grows from 1.5 to 2.25 as the charge approaches iGoTime.
-                    s.xRenderComponent.fScale = 1.5f + (0.75f * ((float)iCounter / (float)iGoTime));
+                    s.xRenderComponent.fScale = 1.5f + (0.75f * (iCounter / (float)iGoTime));
                     s.xRenderComponent.cColor = Color.SandyBrown;
                 }
 

@@ -146,7 +146,7 @@ namespace SoG
             }
             else if (iExistTimer < 20)
             {
-                xRenderComponent.fScale = (float)iExistTimer / 20f;
+                xRenderComponent.fScale = iExistTimer / 20f;
             }
 
             if (iExistTimer >= iDestroyAt)
@@ -289,7 +289,7 @@ namespace SoG
                     newbie.xAttackPhaseEnvironment.lxCurrentColliders.Clear();
                 }
                 newbie.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
-                newbie.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                newbie.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
 
@@ -363,7 +363,7 @@ namespace SoG
                     newbie.xAttackPhaseEnvironment.lenLayers.Remove(Collider.ColliderLayers.DynamicEnvironment);
                 }
                 newbie.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
-                newbie.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.IgnoreIfPlaying);
+                newbie.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.IgnoreIfPlaying);
             }
         }
 

@@ -78,7 +78,7 @@ namespace SoG
 
             // The client skips ahead by 85% of the network delay in frames. For example, a delay
             // of 20 frames gives 17 frames of catch-up.
-            iDelayToCover = (int)((float)CAS.ClientDelayInFrames * 0.85f);
+            iDelayToCover = (int)(CAS.ClientDelayInFrames * 0.85f);
         }
 
         public override void ClientUpdate()
@@ -160,19 +160,19 @@ namespace SoG
             {
                 // Over the last 10 frames the scale falls from 1.2 to 0. With iDestroyAt 100,
                 // frame 95 gives 0.6.
-                float p = 1f - (float)(iExistTimer - (iDestroyAt - 10)) / 10f;
+                float p = 1f - (iExistTimer - (iDestroyAt - 10)) / 10f;
                 xRenderComponent.fScale = 1.2f * p;
             }
             else if (iExistTimer >= iDestroyAt - 30)
             {
                 // Between 30 and 10 frames before the end, the scale grows from 1 to 1.2.
-                float p = (float)(iExistTimer - (iDestroyAt - 30)) / 20f;
+                float p = (iExistTimer - (iDestroyAt - 30)) / 20f;
                 xRenderComponent.fScale = 1f + p * 0.2f;
             }
             else
             {
                 if (iExistTimer < 20)
-                    xRenderComponent.fScale = ((float)iExistTimer / 20f);
+                    xRenderComponent.fScale = (iExistTimer / 20f);
             }
 
             if (iExistTimer >= iDestroyAt)
@@ -346,7 +346,7 @@ namespace SoG
             float fVelo = 2f;
             // Host and clients must use the same starting id, so the pool value is sent before it
             // is advanced by the bullet count.
-            SendClientInstruction((byte)0, new float[] {xTransform.v2Pos.X, xTransform.v2Pos.Y, fVelo, fAmount, iIDPool, xPlayerToTarget.xEntity.byPlayerNumberOnServer });
+            SendClientInstruction(0, new float[] {xTransform.v2Pos.X, xTransform.v2Pos.Y, fVelo, fAmount, iIDPool, xPlayerToTarget.xEntity.byPlayerNumberOnServer });
             ExplodeLol(xPlayerToTarget, fAmount, fVelo, iIDPool);
             iIDPool += (ushort)fAmount;
         }

@@ -63,7 +63,7 @@ namespace SoG
 
             // The first puddle hits the owner's hitbox layers; the multiplier is floored at 0.07.
             // Example: elite on difficulty 2 gives 0.8-0.15-0.1=0.55.
-            slime.fMoveSpeedDebuff = (float)Math.Max(0.8f - (xOwnerHauntie.xBehaviour.bIsElite ? 0.15f : 0) - (0.05f * CAS.DifficultySetting), 0.07f);
+            slime.fMoveSpeedDebuff = Math.Max(0.8f - (xOwnerHauntie.xBehaviour.bIsElite ? 0.15f : 0) - (0.05f * CAS.DifficultySetting), 0.07f);
             slime.colDebuffCollider.ibitLayers = slime.xCollisionComponent.ibitCurrentColliderLayer;
             slime.xRenderComponent.Unregister();
             slime.iDeath = iSlimeSurviveTime;
@@ -71,14 +71,14 @@ namespace SoG
             // The second puddle uses layer 11 with a stronger slow floored at 0.05.
             slime = p._EntityMaster_AddDynamicEnvironment(iDynamicID,
                     DynamicEnvironmentCodex.ObjectTypes.DYNAMIC__SLOW_PUDDLE, v2Pos, 0, Utility.CreateIntMask(11)) as SlowSlime;
-            slime.fMoveSpeedDebuff = (float)Math.Max(0.3f - (xOwnerHauntie.xBehaviour.bIsElite ? 0.1f : 0) - (0.05f * CAS.DifficultySetting), 0.05f);
+            slime.fMoveSpeedDebuff = Math.Max(0.3f - (xOwnerHauntie.xBehaviour.bIsElite ? 0.1f : 0) - (0.05f * CAS.DifficultySetting), 0.05f);
             slime.colDebuffCollider.ibitLayers = slime.xCollisionComponent.ibitCurrentColliderLayer;
             slime.xRenderComponent.Unregister();
             slime.iDeath = iSlimeSurviveTime;
             
             SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, 
                 SortedAnimated.SortedAnimatedEffects._EnemyEffects_Hauntie_EctoplasmAbove, 
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             sa.xRenderComponent.fTwilight_TargetFadeOutAlpha = 0.3f;
             Program.game.xEntityMaster.xTwilightControl.AddRenderComponent(sa.xRenderComponent);
 
@@ -88,7 +88,7 @@ namespace SoG
 
             sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos,
                 SortedAnimated.SortedAnimatedEffects._EnemyEffects_Hauntie_EctoplasmBelow,
-                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             sa.xRenderComponent.fTwilight_TargetFadeOutAlpha = 0.3f;
             Program.game.xEntityMaster.xTwilightControl.AddRenderComponent(sa.xRenderComponent);
 

@@ -53,7 +53,7 @@ namespace SoG
 			this.iReachTargetIn = iReachTargetIn;
 
 			// Clients start 90% of the network delay behind, which ClientUpdate then catches up.
-			this.iDelayToCover = (int)((float)CAS.ClientDelayInFrames * 0.9f);
+			this.iDelayToCover = (int)(CAS.ClientDelayInFrames * 0.9f);
 		}
 
 		public override void Init(InMessage msg, params float[] p_afInitFloats)
@@ -81,7 +81,7 @@ namespace SoG
 					return;
 
 			int iLifeTime = 10;
-			_Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iLifeTime, iLifeTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered));
+			_Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iLifeTime, iLifeTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered));
 			xEff.xRenderComponent.fVirtualHeight -= 20;
 			xEff.xRenderComponent.AsAnimated().fPassedTicks = this.xRenderComponent.fPassedTicks - 1;
 			xEff.xRenderComponent.AsAnimated().Update();
@@ -111,7 +111,7 @@ namespace SoG
 			{
 				v2MoveDir = Utility.Normalize(v2WannaGoHere - xTransform.v2Pos);
 				// Speed is distance over frames, e.g. 120 units in 30 frames is 4 units a frame.
-				fSpeedWhenHoming = Vector2.Distance(v2WannaGoHere, xTransform.v2Pos) / (float)iReachTargetIn;
+				fSpeedWhenHoming = Vector2.Distance(v2WannaGoHere, xTransform.v2Pos) / iReachTargetIn;
 			}
 
 			float fVeryDesiredSpeed = this.fSpeedWhenHoming;
@@ -161,14 +161,14 @@ namespace SoG
 
 				if (iDestroyCounter % 2 == 0)
 				{
-					SortedAnimated xSmokeParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xSmokeParticle = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xSmokeParticle.xRenderComponent.xTransform = this.xTransform;
 
 					xSmokeParticle.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 15f;
 				}
 
 				// Scale goes from 1 down to 0.3 as iDestroyCounter runs from 0 to 20.
-				this.xRenderComponent.fScale = 0.3f + 0.7f * (1f - ((float)this.iDestroyCounter / 20f));
+				this.xRenderComponent.fScale = 0.3f + 0.7f * (1f - (iDestroyCounter / 20f));
 				if (iDestroyCounter >= 20)
 				{
 					bToBeDestroyed = true;

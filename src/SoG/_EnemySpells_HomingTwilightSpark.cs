@@ -137,7 +137,7 @@ namespace SoG
             // overwritten on the first mood change.
             this.fVelocity = 2.5f * this.fVelocityIncreaseWhileAngry;
             bAngry = true;
-            this.xRenderComponent.SwitchAnimation((ushort)1);
+            this.xRenderComponent.SwitchAnimation(1);
 
             Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(this.xTransform.v2Pos, this.xRenderComponent, 0.03f, 0.7f, 0.1f));
         }
@@ -150,7 +150,7 @@ namespace SoG
             this.v2Direction = Utility.Normalize(this.v2Direction);
             this.fVelocity = 2.5f;
             bAngry = false;
-            this.xRenderComponent.SwitchAnimation((ushort)0);
+            this.xRenderComponent.SwitchAnimation(0);
         }
 
         public override void Update()

@@ -26,7 +26,7 @@ namespace SoG
         {
             // Catch-up frames spent on the first updates so the projectile reaches where it would
             // be after the client delay, e.g. a delay of 8 frames gives 6.
-            iDelayToCover = (int)((float)CAS.ClientDelayInFrames * 0.75f);
+            iDelayToCover = (int)(CAS.ClientDelayInFrames * 0.75f);
             fVelocity = p_afInitFloats[0];
             v2Direction = Utility.RadiansToVector2(p_afInitFloats[1]);
             bSendNetworkUpdates = false;
@@ -71,7 +71,7 @@ namespace SoG
             if (iExistTimer >= 80)
             {
                 // Alpha falls linearly over frames 80 to 100, e.g. frame 90 gives 0.5.
-                float fAlpha = (1f - (float)(iExistTimer - 80) / 20f);
+                float fAlpha = (1f - (iExistTimer - 80) / 20f);
                 xRenderComponent.fAlpha = fAlpha;
 
             }
@@ -105,7 +105,7 @@ namespace SoG
         {
             // Instruction 0 carries a reflect as position X, Y then direction X, Y; shorter
             // parameter lists are ignored.
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 if (afParams.Length >= 4)
                 {
@@ -113,12 +113,12 @@ namespace SoG
                     Reflect(new Vector2(afParams[2], afParams[3]));
                 }
             }
-            else if (byInstructionID == (byte)1)
+            else if (byInstructionID == 1)
             {
                 // Restarts the lifetime: the next Update increments it to 0.
                 iExistTimer = -1;
             }
-            else if (byInstructionID == (byte)2)
+            else if (byInstructionID == 2)
             {
                 bToBeDestroyed = true;
             }
@@ -172,13 +172,13 @@ namespace SoG
                 bReflected = true;
 
                 // Clients get the position too so their copy turns around from the same point.
-                SendClientInstruction((byte)0, new float[] { xTransform.v2Pos.X, xTransform.v2Pos.Y, v2Direction.X, v2Direction.Y });
+                SendClientInstruction(0, new float[] { xTransform.v2Pos.X, xTransform.v2Pos.Y, v2Direction.X, v2Direction.Y });
 
                 if (xBaseStats.xOwner.enEntityType == IEntity.EntityType.Player && (xBaseStats.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.B_WispShield))
                 {
                     // Applied after the x5 multiplier, so the Wisp Shield modifier scales the
                     // already raised damage.
-                    xAttackPhasePlayer.xStats.iBaseDamage = (int)((float)xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
+                    xAttackPhasePlayer.xStats.iBaseDamage = (int)(xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
                 }
             }
             else

@@ -118,7 +118,7 @@ namespace SoG
                     // dash.
                     for (int i = 0; i < 10; i++)
                     {
-                        var eff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v * 5f, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v * (float)i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                        var eff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v * 5f, SortedAnimated.SortedAnimatedEffects.Particle_PhaseBreakA_Heart, v * i, 24, 12, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                         eff.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos + new Vector2(0, -4f);
                         eff.xRenderComponent.fScale = 0.6f;
                     }

@@ -67,7 +67,7 @@ namespace SoG
 					return;
 
 			int iLifeTime = 10;
-			_Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iLifeTime, iLifeTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered));
+			_Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iLifeTime, iLifeTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered));
 			xEff.xRenderComponent.fVirtualHeight -= 20;
 			// Starting the trail one tick behind the fan and updating it once puts it on the fan's
 			// current frame.
@@ -113,10 +113,10 @@ namespace SoG
 						Vector2 v2TrailPosition = xTransform.v2Pos;
 						// Goes from 0 to 1 over iShowTrailFor frames, e.g. counter 45 with
 						// threshold 30 puts the marker halfway to the node.
-						float fTrailPercent = (float)iCounterVersus / (float)iShowTrailFor;
+						float fTrailPercent = iCounterVersus / (float)iShowTrailFor;
 						v2TrailPosition = Vector2.Lerp(v2TrailPosition, lv2TargetPos[iState], fTrailPercent);
 
-						SortedAnimated xWarning = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2TrailPosition + new Vector2(0, 4), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_SmallGroundIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+						SortedAnimated xWarning = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2TrailPosition + new Vector2(0, 4), SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_SmallGroundIndicator, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 						xWarning.xRenderComponent.fRotation = Utility.Vector2ToRadiansReverse(Utility.Normalize(lv2TargetPos[iState] - xTransform.v2Pos));
 						xWarning.xRenderComponent.fRotation += MathHelper.PiOver2;
 
@@ -151,7 +151,7 @@ namespace SoG
 			if (iState < lv2TargetPos.Count)
 			{
 				if (v2MoveDir == Vector2.Zero)
-					v2MoveDir = Utility.Normalize(lv2TargetPos[iState] - xTransform.v2Pos) * (Vector2.Distance(lv2TargetPos[iState], xTransform.v2Pos) / (float)iTravelTime);
+					v2MoveDir = Utility.Normalize(lv2TargetPos[iState] - xTransform.v2Pos) * (Vector2.Distance(lv2TargetPos[iState], xTransform.v2Pos) / iTravelTime);
 
 				if (iCounter == iTravelTime)
 				{
@@ -186,14 +186,14 @@ namespace SoG
 
 				if (iDestroyCounter % 2 == 0)
 				{
-					SortedAnimated xSmokeParticle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated xSmokeParticle = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					xSmokeParticle.xRenderComponent.xTransform = this.xTransform;
 
 					xSmokeParticle.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 15f;
 				}
 
 				// Scale goes from 1 down to 0.3 as iDestroyCounter runs from 0 to 20.
-				this.xRenderComponent.fScale = 0.3f + 0.7f * (1f - ((float)this.iDestroyCounter / 20f));
+				this.xRenderComponent.fScale = 0.3f + 0.7f * (1f - (iDestroyCounter / 20f));
 
 				if (iDestroyCounter >= 20)
 				{

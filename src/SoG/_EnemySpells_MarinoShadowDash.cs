@@ -45,7 +45,7 @@ namespace SoG
             // Update counts the delay down.
             if (iAppearDelay == 0)
             {
-                SortedAnimated xAnimation = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xAnimation = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // Places the cloud one height unit below the clone.
                 xAnimation.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight-1;
             }
@@ -100,7 +100,7 @@ namespace SoG
                 iAppearDelay--;
                 if (iAppearDelay == 0)
                 {
-                    SortedAnimated xAnimation = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv1, RenderMaster.SubRenderLayer.Unregistered,Level.WorldRegion.NotLoaded));
+                    SortedAnimated xAnimation = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv1, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xAnimation.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight-1;
 
                     xRenderComponent.fAlpha = 1;
@@ -166,7 +166,7 @@ namespace SoG
                     }
                     else
                     {
-                        SortedAnimated xAnimation = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv3, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated xAnimation = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv3, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xAnimation.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight-1;
                         bToBeDestroyed = true;
                     }

@@ -100,7 +100,7 @@ namespace SoG
 				// fast.
 				if (iCounter < 20)
 					iCounter++;
-				float fLerpValue = (float)iCounter / (float)this.iTravelTime;
+				float fLerpValue = iCounter / (float)this.iTravelTime;
 				float fSin = Utility.Percent_RealAndragrad(fLerpValue);
 				float fHeight = fSin * fMaxHeight;
 
@@ -116,7 +116,7 @@ namespace SoG
 				{
 					this.iState = 0;
 					//Hit the ground
-					this.xRenderComponent.SwitchAnimation((ushort)(((int)(this.xRenderComponent.iActiveAnimation / 10)) * 10 + 2));
+					this.xRenderComponent.SwitchAnimation((ushort)(this.xRenderComponent.iActiveAnimation / 10 * 10 + 2));
 					this.xRenderComponent.v2OffsetRenderPos.Y = 0;
 					if (this.enCoinType == CoinType.Regular)
 						this.xRenderComponent.fVirtualHeight = -10;
@@ -139,22 +139,22 @@ namespace SoG
 							for (int i = 0; i < 2; i++)
 							{
 								// One dust puff in each half circle, so the two puffs fly apart.
-								float fAngle = (float)Math.PI * (float)i + (float)(rand.NextDouble() * Math.PI);
+								float fAngle = (float)Math.PI * i + (float)(rand.NextDouble() * Math.PI);
 								Microsoft.Xna.Framework.Vector2 v2DirPart = Utility.RadiansToVector2(fAngle);
 								float fAlphaExistTime = (float)rand.NextDouble();
-								_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2DirPart * 4, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
-									v2DirPart * (0.5f + ((float)(Program.GetTheGame().randomInVisual.NextDouble()) * 0.75f)), 20 + ((int)(5 * fAlphaExistTime)), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+								_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2DirPart * 4, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
+                                    v2DirPart * (0.5f + ((float)(Program.GetTheGame().randomInVisual.NextDouble()) * 0.75f)), 20 + ((int)(5 * fAlphaExistTime)), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 								xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
 								(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
 								xEffect.fRotationMod = (((float)(rand.NextDouble()) * 0.5f) - 0.25f);
 							}
 							for (int i = 0; i < 2; i++)
 							{
-								float fAngle = (float)Math.PI * (float)i + (float)(rand.NextDouble() * Math.PI);
+								float fAngle = (float)Math.PI * i + (float)(rand.NextDouble() * Math.PI);
 								Microsoft.Xna.Framework.Vector2 v2DirPart = Utility.RadiansToVector2(fAngle);
 								float fAlphaExistTime = (float)rand.NextDouble();
-								_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2DirPart * 4, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02,
-									v2DirPart * (0.5f + ((float)(Program.GetTheGame().randomInVisual.NextDouble()) * 0.75f)), 20 + ((int)(5 * fAlphaExistTime)), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+								_Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + v2DirPart * 4, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall02,
+                                    v2DirPart * (0.5f + ((float)(Program.GetTheGame().randomInVisual.NextDouble()) * 0.75f)), 20 + ((int)(5 * fAlphaExistTime)), 10, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 								
 								xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
 								(xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
@@ -169,7 +169,7 @@ namespace SoG
 				iCounter++;
 				// With a factor of 0.62 the bounce reaches only part of its curve by
 				// iTimeUntilEat, so the coin is still rising, at most 37 units, when it is eaten.
-				float fSin = Utility.Percent_RealAndragrad(((float)iCounter / (float)this.iTimeUntilEat) * 0.62f);
+				float fSin = Utility.Percent_RealAndragrad((iCounter / (float)this.iTimeUntilEat) * 0.62f);
 				this.xRenderComponent.v2OffsetRenderPos.Y = -fSin * 37;
 				if (this.xRenderComponent.fAnimationTimeWarp > 0.2f)
 					this.xRenderComponent.fAnimationTimeWarp -= 0.02f;
@@ -201,7 +201,7 @@ namespace SoG
 			this.iState = 2;
 			this.iCounter = 0;
 			this.xRenderComponent.v2OffsetRenderPos.Y = 0;
-			this.xRenderComponent.SwitchAnimation((ushort)(((int)(this.xRenderComponent.iActiveAnimation / 10)) * 10 + 1));
+			this.xRenderComponent.SwitchAnimation((ushort)(this.xRenderComponent.iActiveAnimation / 10 * 10 + 1));
 			this.xRenderComponent.fAnimationTimeWarp = 1.3f;
 			// A coin straight in one direction from the mimic is drawn behind it, others in front.
 			byte byViewDir = Utility.ConvertV2DirectionToClosestAnimationDirection(this.xTransform.v2Pos - this.xMimic.xOwner.xTransform.v2Pos);

@@ -170,7 +170,7 @@ namespace SoG
                     }
 
 
-                    SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enAnim)) as SortedAnimated;
+                    SortedAnimated xAnim = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePos, enAnim));
                     xAnim.xRenderComponent.AsAnimated().fPassedTicks = CAS.RandomInVisual.Next(200);
                     // Flames farther from the centre start scaling in later, up to 14 frames at
                     // the edge, so the fire spreads outward.
@@ -274,7 +274,7 @@ namespace SoG
                     {
                         enEffect = SortedAnimated.SortedAnimatedEffects.ExplosionMossSpore_Bishop;
                     }
-                    SortedAnimated xTrail = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, enEffect));
+                    SortedAnimated xTrail = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, enEffect));
                     xTrail.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
                     xTrail.xRenderComponent.fRotation = (float)CAS.RandomInVisual.NextDouble() * MathHelper.TwoPi;
                     xTrail.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
@@ -302,12 +302,12 @@ namespace SoG
             }
             // Both indicators live for twice the travel time. The first scales out by landing and
             // the second over its whole life.
-            _Effect_MovingAnimated xTarget = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, enEffect, Vector2.Zero, iTravelTime * 2));
+            _Effect_MovingAnimated xTarget = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, enEffect, Vector2.Zero, iTravelTime * 2));
             xTarget.xRenderComponent.fAlpha = 0.7f;
             Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xTarget.xRenderComponent, iTravelTime, 1.0f), false);
             xTargetIndicator2 = xTarget;
 
-            xTarget = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, enEffect, Vector2.Zero, iTravelTime * 2));
+            xTarget = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Target, enEffect, Vector2.Zero, iTravelTime * 2));
             xTarget.xRenderComponent.fAlpha = 0.7f;
             Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(xTarget.xRenderComponent, iTravelTime * 2, 1.0f), false);
             xTargetIndicator = xTarget;

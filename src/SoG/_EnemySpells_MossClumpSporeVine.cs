@@ -62,7 +62,7 @@ namespace SoG {
             }
             else if (xIns.xEvent.afAlterableValues[0] == 10)
             {
-                SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated xEff = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionMossSpore,
                     RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
                 bToBeDestroyed = true;
@@ -99,7 +99,7 @@ namespace SoG {
             if (byInstructionID == 0)
             {
                 bToBeDestroyed = true;
-                SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated xEff = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectA,
                     RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
                 this.SendClientInstruction(0);
@@ -315,7 +315,7 @@ namespace SoG {
                         {
                             this.bToBeDestroyed = true;
                             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) Program.game.xEntityMaster.lxToRecall.Add(this);
-                            SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                            SortedAnimated xEff = Program.game._EffectMaster_AddEffect(
                                 new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionRed,
                                 RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
                             xEff.xRenderComponent.fScale = 1.5f;
@@ -382,7 +382,7 @@ namespace SoG {
                                 {
                                     this.bToBeDestroyed = true;
                                     Program.game.xEntityMaster.lxToRecall.Add(this);
-                                    SortedAnimated xEffe = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                                    SortedAnimated xEffe = Program.game._EffectMaster_AddEffect(
                                         new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionRed,
                                         RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
                                     xEffe.xRenderComponent.fScale = 1.5f;
@@ -402,7 +402,7 @@ namespace SoG {
                         {
                             this.bToBeDestroyed = true;
                             if (CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) Program.game.xEntityMaster.lxToRecall.Add(this);
-                            SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                            SortedAnimated xEff = Program.game._EffectMaster_AddEffect(
                                 new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.ExplosionRed,
                                 RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
                             xEff.xRenderComponent.fScale = 1.5f;
@@ -420,7 +420,7 @@ namespace SoG {
         public override void OnHitByAttack(AttackCollisionData xAtColData, AttackPhase xAtPhase)
         {
             this.bToBeDestroyed = true;
-            SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            SortedAnimated xEff = Program.game._EffectMaster_AddEffect(
                 new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectA,
                 RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
             this.SendClientInstruction(0);

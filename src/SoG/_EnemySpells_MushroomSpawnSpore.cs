@@ -100,7 +100,7 @@ namespace SoG
             if (byInstructionID == 0)
             {
                 bToBeDestroyed = true;
-                SortedAnimated saTemp = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectA, RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
+                SortedAnimated saTemp = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectA, RenderMaster.SubRenderLayer.Sorted, Level.WorldRegion.NotLoaded));
                 SendClientInstruction(0);
             }
             else if(byInstructionID == 1)
@@ -116,7 +116,7 @@ namespace SoG
             ServerHelper.SendEnemyInstantiation = false;
             // −18477 is the sentinel meaning no override, falling back to the render component's
             // virtual height.
-            Enemy xNewEnemy = Program.game._EntityMaster_AddEnemy((ushort)iEnemyID, enEnemyToSpawn, xTransform.v2Pos, iBitLayers, fVirtualHeightOverride == -18477 ? xRenderComponent.fVirtualHeight : fVirtualHeightOverride, Enemy.SpawnEffectType.NoEffect, false, false);
+            Enemy xNewEnemy = Program.game._EntityMaster_AddEnemy(iEnemyID, enEnemyToSpawn, xTransform.v2Pos, iBitLayers, fVirtualHeightOverride == -18477 ? xRenderComponent.fVirtualHeight : fVirtualHeightOverride, Enemy.SpawnEffectType.NoEffect, false, false);
             ServerHelper.SendEnemyInstantiation = true;
             Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.PoofEffectA, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
 
@@ -148,7 +148,7 @@ namespace SoG
 
         private void Explode()
         {
-            xRenderComponent.SwitchAnimation((ushort)104);
+            xRenderComponent.SwitchAnimation(104);
         }
 
         public override void Update()
@@ -202,7 +202,7 @@ namespace SoG
                         // Once iCounter reaches iTimeBeforePlant the remaining time is zero or
                         // negative, giving an infinite or negative target.
                         int iRemTime = iTimeBeforePlant - iCounter;
-                        float fReqSpeed = -xRenderComponent.v2OffsetRenderPos.Y / (float)iRemTime;
+                        float fReqSpeed = -xRenderComponent.v2OffsetRenderPos.Y / iRemTime;
                         if (fYSpeed < fReqSpeed)
                         {
                             fYSpeed = MathHelper.Lerp(fYSpeed, fReqSpeed, 0.1f);
@@ -226,7 +226,7 @@ namespace SoG
                         xRenderComponent.v2OffsetRenderPos.Y = 0;
                         enState = State.Landed;
                         iCounter = 0;
-                        xRenderComponent.SwitchAnimation((ushort)101);
+                        xRenderComponent.SwitchAnimation(101);
                     }
                 }
             }
@@ -235,7 +235,7 @@ namespace SoG
                 // Landed: animation 103 at frame 4, then explode is called every frame from 14 on.
                 if (iCounter == 4)
                 {
-                    xRenderComponent.SwitchAnimation((ushort)103);
+                    xRenderComponent.SwitchAnimation(103);
                 }
 
                 if (iCounter >= 14)

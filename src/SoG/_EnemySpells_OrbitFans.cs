@@ -65,7 +65,7 @@ namespace SoG
             this.fCurDistance = p_afInitFloats[3];
             this.fDistanceSpeed = p_afInitFloats[4];
             this.xOrbitTransform = new TransformComponent(new Vector2(p_afInitFloats[5], p_afInitFloats[6]));
-            this.iDelayToCover = (int)((float)CAS.ClientDelayInFrames * 0.85f);
+            this.iDelayToCover = (int)(CAS.ClientDelayInFrames * 0.85f);
         }
 
         public int iDelayToCover;
@@ -94,7 +94,7 @@ namespace SoG
                 iAnimationTime = 30;
 
             _Effect_MovingAnimated xTrailEffect =
-                ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iAnimationTime, iAnimationTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered)));
+                Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_TempleGuardian_Statue_FanTrail, Vector2.Zero, iAnimationTime, iAnimationTime, Vector2.Zero, RenderMaster.SubRenderLayer.Unregistered));
             xTrailEffect.xRenderComponent.fVirtualHeight -= 20f;
             xTrailEffect.xRenderComponent.AsAnimated().fPassedTicks = this.xRenderComponent.fPassedTicks - 1f;
             xTrailEffect.xRenderComponent.AsAnimated().Update();
@@ -218,7 +218,7 @@ namespace SoG
 
                 if ((iDestroyCounter % 2) == 0)
                 {
-                    SortedAnimated xShatterEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xShatterEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle_Blue, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xShatterEffect.xRenderComponent.xTransform = this.xTransform;
                     xShatterEffect.xRenderComponent.v2OffsetRenderPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 15f;
                 }
@@ -237,9 +237,9 @@ namespace SoG
             }
 
             if (iExistTimer >= (iDestroyAt - 10))
-                xRenderComponent.fScale = 1.2f * (1f - (((float)iExistTimer - (float)(iDestroyAt - 10)) / 10f));
+                xRenderComponent.fScale = 1.2f * (1f - ((iExistTimer - (float)(iDestroyAt - 10)) / 10f));
             else if (iExistTimer >= (iDestroyAt - 30))
-                xRenderComponent.fScale = 1f + ((((float)iExistTimer - (float)(iDestroyAt - 30)) / 20f) * 0.2f);
+                xRenderComponent.fScale = 1f + (((iExistTimer - (float)(iDestroyAt - 30)) / 20f) * 0.2f);
             else if (iExistTimer <= 14)
                 xRenderComponent.fScale = iExistTimer / 14f * 0.5f + 0.5f;
 

@@ -27,7 +27,7 @@ namespace SoG
             this.v2Direction = Utility.Normalize(v2);
             // Clients start late by the network delay; 85% of that delay in frames is caught up by
             // running extra updates.
-            this.iDelayToCover = (int)((float)CAS.ClientDelayInFrames * 0.85f);
+            this.iDelayToCover = (int)(CAS.ClientDelayInFrames * 0.85f);
         }
 
         public int iDelayToCover;
@@ -73,11 +73,11 @@ namespace SoG
             // Scale curve with iDestroyAt 100: grows 0 to 1 over frames 0-19, holds, grows 1 to
             // 1.2 over frames 70-89, then shrinks 1.2 to 0 over frames 90-99.
             if (iExistTimer >= (iDestroyAt - 10))
-                xRenderComponent.fScale = 1.2f * (1f - (((float)iExistTimer - (float)(iDestroyAt - 10)) / 10f));
+                xRenderComponent.fScale = 1.2f * (1f - ((iExistTimer - (float)(iDestroyAt - 10)) / 10f));
             else if (iExistTimer >= (iDestroyAt - 30))
-                xRenderComponent.fScale = 1f + ((((float)iExistTimer - (float)(iDestroyAt - 30)) / 20f) * 0.2f);
+                xRenderComponent.fScale = 1f + (((iExistTimer - (float)(iDestroyAt - 30)) / 20f) * 0.2f);
             else if (iExistTimer < 20)
-                xRenderComponent.fScale = (float)iExistTimer / 20f;
+                xRenderComponent.fScale = iExistTimer / 20f;
 
             // Only reflected shots (speed doubled from the default 3 to 6) leave ghost images,
             // every second frame.
@@ -141,7 +141,7 @@ namespace SoG
                 v2Direction *= -1f;
 
                 xSpellOwner = xBaseStats.xOwner;
-                SendClientInstruction((byte)0, new float[] { xTransform.v2Pos.X, xTransform.v2Pos.Y, v2Direction.X, v2Direction.Y });
+                SendClientInstruction(0, new float[] { xTransform.v2Pos.X, xTransform.v2Pos.Y, v2Direction.X, v2Direction.Y });
             }
             else
                 bToBeDestroyed = true;
@@ -150,7 +150,7 @@ namespace SoG
         public override void OnDestroy()
         {
             // Tells clients to remove their copy before the host removes its own.
-            SendClientInstruction((byte)1);
+            SendClientInstruction(1);
             xAttackPhasePlayer.UnregisterCurrent();
 
             Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_PhasemanGreenShotImpact, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));

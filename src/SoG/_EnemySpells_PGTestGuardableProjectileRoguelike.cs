@@ -41,11 +41,11 @@ namespace SoG
                 xAttackPhasePlayer.UnregisterCurrent();
 
             if (iExistTimer >= (iDestroyAt - 10))
-                xRenderComponent.fScale = 1.2f * (1f - (((float)iExistTimer - (float)(iDestroyAt - 10)) / 10f));
+                xRenderComponent.fScale = 1.2f * (1f - ((iExistTimer - (float)(iDestroyAt - 10)) / 10f));
             else if (iExistTimer >= (iDestroyAt - 30))
-                xRenderComponent.fScale = 1f + ((((float)iExistTimer - (float)(iDestroyAt - 30)) / 20f) * 0.2f);
+                xRenderComponent.fScale = 1f + (((iExistTimer - (float)(iDestroyAt - 30)) / 20f) * 0.2f);
             else if (iExistTimer < 20)
-                xRenderComponent.fScale = (float)iExistTimer / 20f;
+                xRenderComponent.fScale = iExistTimer / 20f;
 
             if (iExistTimer >= iDestroyAt)
                 bToBeDestroyed = true;

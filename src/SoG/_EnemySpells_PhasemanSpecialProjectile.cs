@@ -204,7 +204,7 @@ namespace SoG
             float fAngleFilled = (MathHelper.TwoPi / fAmount);
             // Clients reuse the server's starting ID so each bullet matches its server copy. IDs
             // increment per bullet.
-            UInt16 iCurrentIDs = (UInt16)iStartAt;
+            UInt16 iCurrentIDs = iStartAt;
             for (int i = 0; i < fAmount; i++)
             {
                 Vector2 v2Dir = Utility.RadiansToVector2(fAngleFilled * i);

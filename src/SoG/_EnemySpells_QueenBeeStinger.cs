@@ -35,7 +35,7 @@ namespace SoG
             iCounter++;
             // t runs 1/iTravelTime up to exactly 1. With iTravelTime 10, the fifth frame is
             // halfway.
-            float t = (float)iCounter / (float)iTravelTime;
+            float t = iCounter / (float)iTravelTime;
 
             Vector2 v2MidResult = Vector2.Lerp(v2Origin, v2Target, t);
 
@@ -80,7 +80,7 @@ namespace SoG
         public override void OnDestroy()
         {
             SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
-                SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // The smoke copies the stinger's height offset, so it appears where the sprite was
             // drawn rather than on the ground row.
             xEffect.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;

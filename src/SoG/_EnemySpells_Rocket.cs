@@ -58,13 +58,13 @@ namespace SoG
             {
                 xTargetMos = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(v2EndTarget, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_GundamRocketTarget,
-                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             }
             this.xTransform.v2Pos += this.v2Direction * this.fVelocity;
 
             _Effect_MovingAnimated mosTrail = Program.game._EffectMaster_AddEffect(
                 new _Effect_MovingAnimated(this.xTransform.v2Pos
-                + -this.v2Direction * 23 + Utility.RandomizeVector2Direction(Program.game.randomInVisual) * 2f, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, Vector2.Zero, 20, 20, 0f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                + -this.v2Direction * 23 + Utility.RandomizeVector2Direction(Program.game.randomInVisual) * 2f, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, Vector2.Zero, 20, 20, 0f, RenderMaster.SubRenderLayer.Unregistered));
             // Set high so the trail draws above ground-level sprites.
             mosTrail.xRenderComponent.fVirtualHeight = 500f;
 
@@ -107,7 +107,7 @@ namespace SoG
                 // gives 0.9.
                 for (int i = 0; i < 16; ++i)
                 {
-                    float fRad = MathHelper.TwoPi * ((float)i / 16f);
+                    float fRad = MathHelper.TwoPi * (i / 16f);
                     Vector2 v2Dir = Utility.RadiansToVector2(fRad);
                     float fDistModifier = 1f;
 
@@ -134,7 +134,7 @@ namespace SoG
                     random.NextDouble();
                     _Effect_MovingAnimated mos = Program.GetTheGame()._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
-                            v2Dir * 1.6f * fDistModifier, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) as _Effect_MovingAnimated;
+                            v2Dir * 1.6f * fDistModifier, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
                     mos.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                     (mos.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                     mos.fRotationMod = (float)random.NextDouble() * 0.5f - 0.25f;

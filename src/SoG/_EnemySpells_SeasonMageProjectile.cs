@@ -97,11 +97,11 @@ namespace SoG
                 {
                     if (bScaleIn)
                     {
-                        xRenderComponent.fScale = (float)iExistTimer / 14f * 0.5f + 0.5f;
+                        xRenderComponent.fScale = iExistTimer / 14f * 0.5f + 0.5f;
                     }
                     if (bFadeIn)
                     {
-                        xRenderComponent.fAlpha = ((float)iExistTimer / 14f * 1.0f) + 0f;
+                        xRenderComponent.fAlpha = (iExistTimer / 14f * 1.0f) + 0f;
                     }
                 }
             }
@@ -112,7 +112,7 @@ namespace SoG
 
                 if (iTemp < 20)
                 {
-                    float fInter = (float)iTemp / 20f;
+                    float fInter = iTemp / 20f;
 
                     if (bScaleOut)
                     {
@@ -123,7 +123,7 @@ namespace SoG
                 {
                     // Frames 20 to 30 of the scale-out shrink the shot from 1.2 to 0, which
                     // matches the host's final 10 frames.
-                    float fInter = 1 - ((float)(iTemp - 20) / 10f);
+                    float fInter = 1 - ((iTemp - 20) / 10f);
 
                     if (bScaleOut)
                     {
@@ -170,7 +170,7 @@ namespace SoG
             // Clients are told to scale out 30 frames before the end, in step with the host's own
             // fade.
             if (iExistTimer == iDestroyAt - 30)
-                SendClientInstruction((byte)1);
+                SendClientInstruction(1);
 
             if (iExistTimer == iDestroyAt - 10)
             { // Unregister the attack at last 10 frames
@@ -179,7 +179,7 @@ namespace SoG
 
             if (iExistTimer >= iDestroyAt - 10)
             {
-                float p = 1f - (float)(iExistTimer - (iDestroyAt - 10)) / 10f;
+                float p = 1f - (iExistTimer - (iDestroyAt - 10)) / 10f;
                 if (bScaleOut)
                 {
                     xRenderComponent.fScale = 1.2f * p;
@@ -187,7 +187,7 @@ namespace SoG
             }
             else if (iExistTimer >= iDestroyAt - 30)
             {
-                float p = (float)(iExistTimer - (iDestroyAt - 30)) / 20f;
+                float p = (iExistTimer - (iDestroyAt - 30)) / 20f;
                 if (bScaleOut)
                 {
                     xRenderComponent.fScale = 1f + p * 0.2f;
@@ -197,8 +197,8 @@ namespace SoG
             {
                 if (iExistTimer < 14)
                 {
-                    if (bScaleIn) xRenderComponent.fScale = ((float)iExistTimer / 14f) * 0.5f + 0.5f;
-                    if (bFadeIn) xRenderComponent.fAlpha = (((float)iExistTimer / 14f) * 1.0f) + 0f;
+                    if (bScaleIn) xRenderComponent.fScale = (iExistTimer / 14f) * 0.5f + 0.5f;
+                    if (bFadeIn) xRenderComponent.fAlpha = ((iExistTimer / 14f) * 1.0f) + 0f;
                 }
             }
 
@@ -288,7 +288,7 @@ namespace SoG
                 // fVelocity.
                 v2NewDir.Normalize();
 
-                SendClientInstruction((byte)0, new float[] { v2NewDir.X, v2NewDir.Y });
+                SendClientInstruction(0, new float[] { v2NewDir.X, v2NewDir.Y });
 
                 xAttackPhasePlayer.lenLayers.Remove(Collider.ColliderLayers.Players);
                 xAttackPhasePlayer.lenLayers.Remove(Collider.ColliderLayers.Neutrals);
@@ -334,7 +334,7 @@ namespace SoG
             // Clients are told to destroy their copy unless networking is switched off for this
             // projectile.
             if (!bDisableAllNetworking)
-                SendClientInstruction((byte)2);
+                SendClientInstruction(2);
 
             xAttackPhasePlayer.UnregisterCurrent();
             xAttackPhaseEnvironment.UnregisterCurrent();

@@ -28,7 +28,7 @@ namespace SoG
             this.v2Direction = new Vector2(p_afInitFloats[1], p_afInitFloats[2]);
             // The snowball is advanced by the client delay so server and client copies start at
             // the same position.
-            this.xTransform.v2Pos += this.v2Direction * this.fVelocity * (float)CAS.ClientDelayInFrames; //synchronize server and client position
+            this.xTransform.v2Pos += this.v2Direction * this.fVelocity * CAS.ClientDelayInFrames; //synchronize server and client position
 
             this.bSendNetworkUpdates = false;
             this.bAutoDestructInNetwork = true; //autodestruct on deltadistance, expected by original sending owner client when its done on its world

@@ -103,7 +103,7 @@ namespace SoG
             // During the first 30 frames the radius grows from zero to full, e.g. half radius at
             // frame 15.
             if (iCounter < 30)
-                v2Pos *= fDistanceFromCenter * ((float)iCounter / 30f);
+                v2Pos *= fDistanceFromCenter * (iCounter / 30f);
             else v2Pos *= fDistanceFromCenter;
 
             xTransform.v2Pos = xOrbitAroundThis.xTransform.v2Pos + v2Pos;
@@ -160,7 +160,7 @@ namespace SoG
             if (xCollisionComponent != null)
                 xCollisionComponent.UnregisterAll();
 
-            SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_MediumWaterfallTwinkle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._Unique_SeasonChange_MediumWaterfallTwinkle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xEff.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
             xEff.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
 

@@ -44,13 +44,13 @@ namespace SoG
             float fVMult = 0;
             // The cloud lasts 6000 ticks and does not drift, since its velocity is 0.
             int iDur = 6000;
-            _EnemySpells_GasCloud xCloud = (_EnemySpells_GasCloud) Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_GasCloud_Burn, xSpellOwner, xTransform.v2Pos, true, (float)iDur);
+            _EnemySpells_GasCloud xCloud = (_EnemySpells_GasCloud) Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_GasCloud_Burn, xSpellOwner, xTransform.v2Pos, true, iDur);
             xCloud.DisableNetwork();
             xCloud.fVelocity = fInitV;
             xCloud.fVelocityMultiplier = fVMult;
             xCloud.iDestroyAt = iDur;
             // Burn damage is a quarter of the attack's base damage, over a 120-tick duration.
-            xCloud.afCloudParameters = new float[] {(int) xAttackPhase.xStats.iBaseDamage/4 , 120};
+            xCloud.afCloudParameters = new float[] { xAttackPhase.xStats.iBaseDamage / 4 , 120};
             xCloud.v2Direction = Utility.RandomizeVector2Direction(CAS.RandomInLogic);
             xCloud.Setup();
 

@@ -56,7 +56,7 @@ namespace SoG
                 }
             }
 
-            SortedAnimated RedTargeter = (SortedAnimated)Program.game._EffectMaster_AddEffect
+            SortedAnimated RedTargeter = Program.game._EffectMaster_AddEffect
                 (new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_Circle_Red, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             Program.game._EntityMaster_AddWatcher(new Watchers.ScaleOutRenderComponent(RedTargeter.xRenderComponent, 12, 1f, false, 50), true);
             Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(RedTargeter.xRenderComponent, 12, 50, RedTargeter, 1f, 0), true);
@@ -89,7 +89,7 @@ namespace SoG
             {
                 // Fades alpha and scale linearly from 1 to 0 over the last 60 ticks. For example,
                 // with iDestroyAt 300 and iExistTimer 270, the value is 0.5.
-                float fScale = 1f - ((float)(iExistTimer - (iDestroyAt - 60)) / 60f);
+                float fScale = 1f - ((iExistTimer - (iDestroyAt - 60)) / 60f);
                 xRenderComponent.fAlpha = fScale;
                 xRenderComponent.fScale = fScale;
             }
@@ -99,7 +99,7 @@ namespace SoG
             {
                 // Grows from 0 to full scale over the first 60 ticks. This overrides the fade-out
                 // if the lifetime is under 120.
-                xRenderComponent.fScale = ((float)iExistTimer / (float)iConst);
+                xRenderComponent.fScale = (iExistTimer / (float)iConst);
                 xRenderComponent.fAlpha = 0.5f;
             }
             else if (iExistTimer == iConst || (xOwnerEnemy != null && iExistTimer == iConst + 1))

@@ -96,7 +96,7 @@ using Microsoft.Xna.Framework.Graphics;
                 }
                 if (((this.iCounter % 3) 
                             == 0)) {
-                    Animation xAnimation = new Animation(0, ((byte)(0)), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Skullwave/ProjectileTrail"), 
+                    Animation xAnimation = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Skullwave/ProjectileTrail"), 
                             new Vector2(4f, 4f), 4, 6, 9, 9, 0, 0, 10, Animation.LoopSettings.Clamp, 
                             Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
                             });
@@ -140,7 +140,7 @@ using Microsoft.Xna.Framework.Graphics;
                     }
                     if (((this.iCounter % 3) 
                                 == 0)) {
-                        Animation xAnimation = new Animation(0, ((byte)(0)), CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Skullwave/ProjectileTrail"), 
+                        Animation xAnimation = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Ghost Ship/Skeleton Wizard/Attack/Skullwave/ProjectileTrail"), 
                                 new Vector2(4f, 4f), 4, 6, 9, 9, 0, 0, 10, Animation.LoopSettings.Clamp, 
                                 Animation.CancelOptions.IgnoreIfPlaying, true, true, new AnimationInstruction[] {
                                 });

@@ -61,7 +61,7 @@ namespace SoG
                 xRenderComponent.fAlpha = 0f;
                 return;
             }
-            SortedAnimated xTargetEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            SortedAnimated xTargetEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Targeting_TimingCircle_BlueBig, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             (xTargetEffect.xRenderComponent.AsAnimated().GetCurrentAnimation()).fInnateTimeWarp = 72f / iDelay;
 
             float fOriginisTargetDistance = Vector2.Distance(v2EffectOrigin,xTransform.v2Pos);
@@ -69,7 +69,7 @@ namespace SoG
             // example, 300 units over 60 frames gives 5 units per frame.
             float fVelocity = fOriginisTargetDistance/this.iDelay;
 
-            _Effect_TargetedAnimated xSpikeGrowing = (_Effect_TargetedAnimated)Program.game._EffectMaster_AddEffect(new _Effect_TargetedAnimated(v2EffectOrigin, xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceSpikeSpawnBall, SortedAnimated.SortedAnimatedEffects.None, fVelocity));
+            _Effect_TargetedAnimated xSpikeGrowing = Program.game._EffectMaster_AddEffect(new _Effect_TargetedAnimated(v2EffectOrigin, xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceSpikeSpawnBall, SortedAnimated.SortedAnimatedEffects.None, fVelocity));
             xSpikeGrowing.fLobPeakHeight = 150f;
             xSpikeGrowing.fLobStartHeight = fStartHeight;
         }

@@ -56,7 +56,7 @@ namespace SoG
         public void ForceDestroy()
         {
             bToBeDestroyed = true;
-            SendClientInstruction((byte)0);
+            SendClientInstruction(0);
         }
 
         public void Render(SpriteBatch spriteBatch)
@@ -75,11 +75,11 @@ namespace SoG
             // mod 15 gives 0.045 again.
             if (iCounterMod < iHalfPeriod)
             {
-                fTransparency = ((float)iCounterMod / (float)iHalfPeriod) * fMaxValue;
+                fTransparency = (iCounterMod / (float)iHalfPeriod) * fMaxValue;
             }
             else if (iCounterMod > iHalfPeriod)
             {
-                fTransparency = fMaxValue - (((float)(iCounterMod - iHalfPeriod)) / (float)iHalfPeriod) * fMaxValue;
+                fTransparency = fMaxValue - ((iCounterMod - iHalfPeriod) / (float)iHalfPeriod) * fMaxValue;
             }
             else
                 fTransparency = fMaxValue;
@@ -160,7 +160,7 @@ namespace SoG
                 {
                     // Gust speed ramps with progress: with a startup of 60, frame 30 gives 15 *
                     // 0.5 * 1.15 = 8.6.
-                    fLongSpeedMod *= (float)iCounter / (float)iStartup;
+                    fLongSpeedMod *= iCounter / (float)iStartup;
                     fLongSpeedMod *= 1.15f;
 
                     // Spawn points spread across the lane width: the offset runs from -width/2 to
@@ -192,7 +192,7 @@ namespace SoG
                     {
                         Vector2 v2SpawnPoint = -v2Direction * 10f + v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod) + fWidth * ((float)CAS.RandomInVisual.NextDouble())));
 
-                        _Effect_MovingAnimated xSnowFlake = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                        _Effect_MovingAnimated xSnowFlake = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                         xSnowFlake.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                         xSnowFlake.xRenderComponent.fVirtualHeight = 200;
                     }
@@ -201,7 +201,7 @@ namespace SoG
                     {
                         Vector2 v2SpawnPoint = v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod * 1.05f) + fWidth * 1.05f * ((float)CAS.RandomInVisual.NextDouble())));
 
-                        _Effect_MovingAnimated xSnowFlake = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                        _Effect_MovingAnimated xSnowFlake = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                         xSnowFlake.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                         xSnowFlake.xRenderComponent.fVirtualHeight = 200;
                     }
@@ -210,7 +210,7 @@ namespace SoG
                     {
                         Vector2 v2SpawnPoint = v2Direction * 10f + v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod * 1.1f) + fWidth * 1.1f * ((float)CAS.RandomInVisual.NextDouble())));
 
-                        _Effect_MovingAnimated xSnowFlake = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                        _Effect_MovingAnimated xSnowFlake = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2SpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                         xSnowFlake.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                         xSnowFlake.xRenderComponent.fVirtualHeight = 200;
                     }
@@ -218,7 +218,7 @@ namespace SoG
                 Vector2 v2NewSpawnPoint;
 
                 v2NewSpawnPoint = v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod) + fWidth * ((float)CAS.RandomInVisual.NextDouble())));
-                _Effect_MovingAnimated xAnim1 = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer1, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                _Effect_MovingAnimated xAnim1 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer1, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                 xAnim1.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                 xAnim1.xRenderComponent.fAlpha = 0.7f;
                 xAnim1.xRenderComponent.fScale = 1.5f;
@@ -227,14 +227,14 @@ namespace SoG
                 if (iCounter % 2 == 0)
                 {
                     v2NewSpawnPoint = v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod) + fWidth * ((float)CAS.RandomInVisual.NextDouble())));
-                    _Effect_MovingAnimated xAnim2 = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer2, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                    _Effect_MovingAnimated xAnim2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer2, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                     xAnim2.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                     xAnim2.xRenderComponent.fAlpha = 0.7f;
                     xAnim2.xRenderComponent.fScale = 1.5f;
                     xAnim2.xRenderComponent.fVirtualHeight = 0f;
                 }
                 v2NewSpawnPoint = v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod) + fWidth * ((float)CAS.RandomInVisual.NextDouble())));
-                _Effect_MovingAnimated xAnim3 = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer3, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                _Effect_MovingAnimated xAnim3 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer3, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                 xAnim3.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                 xAnim3.xRenderComponent.fAlpha = 0.7f;
                 xAnim3.xRenderComponent.fScale = 1.5f;
@@ -246,14 +246,14 @@ namespace SoG
                     v2NewSpawnPoint = v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod) + 10f * ((float)CAS.RandomInVisual.NextDouble())));
                 else
                     v2NewSpawnPoint = v2OriginPoint + (v2ShortDir * ((fShortSpeedMod) - 10f * ((float)CAS.RandomInVisual.NextDouble())));
-                _Effect_MovingAnimated xAnim5 = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer4, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                _Effect_MovingAnimated xAnim5 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_WinterElder_IceWindEffect_Layer4, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                 xAnim5.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                 xAnim5.xRenderComponent.fAlpha = 0.7f;
                 xAnim5.xRenderComponent.fScale = 1.5f;
                 xAnim5.xRenderComponent.fVirtualHeight = 120f;
 
                 v2NewSpawnPoint = v2OriginPoint + (v2ShortDir * ((-fShortSpeedMod * 1.1f) + fWidth * 1.1f * ((float)CAS.RandomInVisual.NextDouble())));
-                _Effect_MovingAnimated xSnowFlakeNew = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered)));
+                _Effect_MovingAnimated xSnowFlakeNew = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2NewSpawnPoint, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_SnowFlakeA, v2Direction * fLongSpeedMod, 60, 10, 1.0f, RenderMaster.SubRenderLayer.Unregistered));
                 xSnowFlakeNew.fRotationMod = -0.01f + (0.02f) * (float)CAS.RandomInVisual.NextDouble();
                 xSnowFlakeNew.xRenderComponent.fVirtualHeight = 200;
 
@@ -265,7 +265,7 @@ namespace SoG
 
                     // The collider is 1000 long, centred 500 ahead of the origin, so it covers the
                     // lane only in the forward direction.
-                    Vector2 v2ColliderCenter = v2OriginPoint + (v2Direction * ((float)iColliderLength / 2.0f));
+                    Vector2 v2ColliderCenter = v2OriginPoint + (v2Direction * (iColliderLength / 2.0f));
 
                     // The force angle points from the centre back toward the origin.
                     float fForce = Utility.Vector2ToRadiansReverse(Utility.Normalize(v2OriginPoint - v2ColliderCenter));

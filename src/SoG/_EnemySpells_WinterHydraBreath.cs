@@ -132,7 +132,7 @@ namespace SoG
                 PlayerEntity xPlayer = xBaseStats.xOwner as PlayerEntity;
                 // A frozen-player object is added only when the player is not already in a frozen
                 // animation, so frozen shells don't stack.
-                if (!Utility.IsWithinRange((int)xPlayer.xRenderComponent.iActiveAnimation, 2600, 2603))
+                if (!Utility.IsWithinRange(xPlayer.xRenderComponent.iActiveAnimation, 2600, 2603))
                 {
                     FrozenPlayer xFrozenc = (FrozenPlayer)Program.game._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes._FrozenPlayer, xPlayer.xTransform.v2Pos);
                     xFrozenc.SetPlayer(xPlayer);

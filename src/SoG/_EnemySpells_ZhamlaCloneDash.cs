@@ -56,7 +56,7 @@ namespace SoG
             xZhamlaAdult = (Enemy)CAS.GetNamedEntity(NPCCodex.NPCTypes.TaiMing_ZhamlaAdult);
 
             SortedAnimated xShadowPuff;
-            xShadowPuff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+            xShadowPuff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_CloudLv4, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             xShadowPuff.xRenderComponent.fVirtualHeight = 1f;
 
             this.xRenderComponent.SwitchAnimation((ushort)ZhamlaSprites.DashRight);
@@ -174,7 +174,7 @@ namespace SoG
                     for (int k = 0; k < 10; k++)
                     {
                         v2ClientIn = Vector2.Lerp(v2ClientOldPos, this.xTransform.v2Pos, k / 10f);
-                        ((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2ClientIn + new Vector2(0f, 3f) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 6f, SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded))).xRenderComponent.fVirtualHeight = -20;
+                        Program.game._EffectMaster_AddEffect(new SortedAnimated(v2ClientIn + new Vector2(0f, 3f) + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 6f, SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)).xRenderComponent.fVirtualHeight = -20;
                     }
 
                 }

@@ -42,7 +42,7 @@ namespace SoG
                 // positioned from the next frame on.
                 if (iCounter == 20 * 2)
                 {
-                    SortedAnimated s = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Zhamla/PotionBreak/Down"), new Vector2(34, 79), 4, 2, 63, 88, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault))) as SortedAnimated;
+                    SortedAnimated s = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(-100, -100), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Zhamla/PotionBreak/Down"), new Vector2(34, 79), 4, 2, 63, 88, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault)));
                     s.xRenderComponent.fVirtualHeight = 10;
                     xPotionStealStartEffect = s;
                     iState = 1;
@@ -184,7 +184,7 @@ namespace SoG
             if (xIns.xEvent.afAlterableValues[0] == 24)
             {
                 Animation xAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Zhamla/PotionBreak/Effect"), new Vector2(46, 25), 4, 13, 89, 58, 0, 0, 13, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, true, true);
-                SortedAnimated s = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xAnim)) as SortedAnimated;
+                SortedAnimated s = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xAnim));
                 s.xRenderComponent.fVirtualHeight = 2;
             }
         }

@@ -106,7 +106,7 @@ namespace SoG
                     // The beam attack phase is registered once per wander cycle and unregistered
                     // when state 1 begins on the server.
                     xAttackPhase_ContinuousBeam.RegisterCurrent();
-                    xBeamEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Zhamla/Cloudy/Attack/Beam"), new Vector2(15, 35), 4, 10, 30, 36, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false))) as SortedAnimated;
+                    xBeamEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Zhamla/Cloudy/Attack/Beam"), new Vector2(15, 35), 4, 10, 30, 36, 0, 0, 10, Animation.LoopSettings.Looping, Animation.CancelOptions.UseAnimationDefault, false, false)));
                     // The beam shares the cloud's transform object, so it follows the cloud
                     // without per-frame copying.
                     xBeamEffect.xRenderComponent.xTransform = xBeamEffect.xTransform = xTransform;
@@ -301,7 +301,7 @@ namespace SoG
                         int iRays = 12;
                         int iSegments = 12;
                         iRays += 1;
-                        float fIncrement = MathHelper.Pi * 1.75f / (float)iSegments;
+                        float fIncrement = MathHelper.Pi * 1.75f / iSegments;
                         for (int i = 0; i < iRays; i++)
                         {
                             float fMidRad = fIncrement * i;
@@ -443,7 +443,7 @@ namespace SoG
             else
                 if (xIns.xEvent.afAlterableValues[0] == 1)
                 {
-                    SortedAnimated s = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Zhamla/Cloudy/Spawn/Right"), new Vector2(78, 69), 4, 24, 156, 104, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 21))))) as SortedAnimated;
+                    SortedAnimated s = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, new Animation(0, 0, CAS.RegionContent.Load<Texture2D>(@"Sprites/Monster/Bosses/Zhamla/Cloudy/Spawn/Right"), new Vector2(78, 69), 4, 24, 156, 104, 0, 0, 6, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.GoToFrame, 21)))));
                     s.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
                     iState = -1;
                     iCounter = 0;
@@ -492,12 +492,12 @@ namespace SoG
             for (int i = 0; i < iPreBonus; i++)
             {
                 // Each tile shares the cloud's transform and is drawn one layer below it.
-                SortedAnimated s = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A)) as SortedAnimated;
+                SortedAnimated s = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A));
                 s.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + iStackBonus * i;
                 s.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1;
                 s.xRenderComponent.xTransform = xRenderComponent.xTransform;
             }
-            SortedAnimated su = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A)) as SortedAnimated;
+            SortedAnimated su = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A));
             su.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + iStackBonus * iPreBonus;
             su.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1;
             su.xRenderComponent.xTransform = xRenderComponent.xTransform;
@@ -513,11 +513,11 @@ namespace SoG
             if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 3)
                 usAnim = 7;
             xRenderComponent.SwitchAnimation(usAnim, Animation.CancelOptions.IgnoreIfPlaying);
-            SortedAnimated ss = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall)) as SortedAnimated;
+            SortedAnimated ss = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall));
             ss.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 5;
             ss.xRenderComponent.xTransform = xRenderComponent.xTransform;
 
-            SortedAnimated sss = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole)) as SortedAnimated;
+            SortedAnimated sss = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole));
 
             SpellAssets.SpellAssetLibrary.OverrideContentManager = null;
         }

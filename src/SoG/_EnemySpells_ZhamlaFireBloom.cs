@@ -84,7 +84,7 @@ namespace SoG
             {
                 iFireCooldown = 10;
 
-                SortedAnimated xFireGib = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xFireGib = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xFireGib.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 3;
                 // Sparks scatter within 10 pixels horizontally and are shifted 5 pixels lower on
                 // average, drawn 3 units above the orb.

@@ -55,7 +55,7 @@ namespace SoG
 					{
 						Vector2 v2BaseEffectPos = Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 5 * (float)CAS.RandomInVisual.NextDouble()
 						//I guess I feel like the effects shouldn't be in a perfect grid .
-						+ new Vector2((int)(rec.X + (i * 10)), (int)(rec.Y + (j * 10)));
+						+ new Vector2(rec.X + (i * 10), rec.Y + (j * 10));
 
 						SortedAnimated xAnim = new SortedAnimated(v2BaseEffectPos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Winter_GroundFrostAbove_Medium
 							, RenderMaster.SubRenderLayer.ShadowLayer, Level.WorldRegion.NotLoaded);
@@ -114,7 +114,7 @@ namespace SoG
 			float fRadialSpeed = 6f;
 			Vector2 v2SpawnPos = xTransform.v2Pos - new Vector2(0, 8);
 
-			float fIncrementRad = MathHelper.TwoPi / (float)iIceSpikeAmount;
+			float fIncrementRad = MathHelper.TwoPi / iIceSpikeAmount;
 			for (int i = 0; i < iIceSpikeAmount; i++)
 			{
 				Vector2 v2Dir = Utility.RadiansToVector2(fIncrementRad * i);
@@ -155,7 +155,7 @@ namespace SoG
 			//and now for the extra fake spike projection attacks .
 			Animation xIceProj = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Zhamla/FrostyFriend/Assist/Impact"), new
 				Vector2(66, 77), 4, 10, 113, 130, 0, 0, 10, Animation.LoopSettings.Clamp);
-			SortedAnimated xPrettyFx = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xIceProj));
+			SortedAnimated xPrettyFx = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xIceProj));
 			xPrettyFx.xRenderComponent.fVirtualHeight = 1; //is rendered on top of anything below it (including player)
 			xPrettyFx.bDestroyAtEnd = false;
 			Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xPrettyFx.xRenderComponent, 40, 100, xPrettyFx));
@@ -178,7 +178,7 @@ namespace SoG
 			}
 			else if (xIns.xEvent.afAlterableValues[0] == 1)
 			{
-				float fIncrementRad = (MathHelper.TwoPi / (float)iIceSpikeAmount);
+				float fIncrementRad = (MathHelper.TwoPi / iIceSpikeAmount);
 				for (int i = 0; i < iIceSpikeAmount; i++)
 				{
 					Vector2 v2Dir = Utility.RadiansToVector2(fIncrementRad * i);
@@ -232,8 +232,8 @@ namespace SoG
 			//_Effect_ExpandingEffect would require to make the sphere corner align themselves.
 			for (int i = 0; i < iWidthDiameter; i++)
 			{
-				_Effect_MovingAnimated xHeart = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.
-					Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12, .9f, RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated xHeart = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Origin, SortedAnimated.SortedAnimatedEffects.
+                    Particle_PhaseBreakA_Heart, v2Dir * i, 24, 12, .9f, RenderMaster.SubRenderLayer.Unregistered));
 
 				xHeart.xRenderComponent.fScale = .4f;
 			}

@@ -91,8 +91,8 @@ namespace SoG
 
 			Vector2 v2Pos = xTransform.v2Pos;
 
-			SortedAnimated indicator = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-				new SortedAnimated(v2Pos, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			SortedAnimated indicator = Program.game._EffectMaster_AddEffect(
+                new SortedAnimated(v2Pos, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			// The target marker fades over the start delay plus 30 frames, the fall time, so it is
 			// gone at impact.
 			indicator.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
@@ -161,8 +161,8 @@ namespace SoG
 				// a random direction.
 				Vector2 v2Pos = xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fRadius;
 
-				SortedAnimated burn = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-					new SortedAnimated(v2Pos, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				SortedAnimated burn = Program.game._EffectMaster_AddEffect(
+                    new SortedAnimated(v2Pos, enEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
 
 				Program.game._EntityMaster_AddWatcher(
@@ -210,7 +210,7 @@ namespace SoG
 			Vector2 v2UpStart = new Vector2(400, 400);
 
 			int iMoves = 30;
-			Vector2 v2UpdateTargetUp = v2UpStart / (float)iMoves;
+			Vector2 v2UpdateTargetUp = v2UpStart / iMoves;
 
 			// The first moving frame makes the meteor sprite and picks a side; the sprite is
 			// flipped for a left start.
@@ -226,8 +226,8 @@ namespace SoG
 					iDirection = 1;
 				}
 
-				xMeteor = (SortedAnimated)Program.game._EffectMaster_AddEffect(
-					new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLarge, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xMeteor = Program.game._EffectMaster_AddEffect(
+                    new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLarge, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
 				xMeteor.xRenderComponent.fAlpha = 0;
 				xMeteor.xRenderComponent.v2OffsetRenderPos = -new Vector2(v2UpStart.X * iDirection, v2UpStart.Y);
@@ -254,9 +254,9 @@ namespace SoG
 				int iMax = 1;
 				for (int i = 0; i < iMax; i++)
 				{
-					_Effect_MovingAnimated firey = (_Effect_MovingAnimated)Program.GetTheGame().
-						_EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f,
-							RenderMaster.SubRenderLayer.Unregistered));
+					_Effect_MovingAnimated firey = Program.GetTheGame().
+                        _EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f,
+                            RenderMaster.SubRenderLayer.Unregistered));
 					firey.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight - 10;
 					firey.fScaleMod = 0.98f;
 
@@ -275,9 +275,9 @@ namespace SoG
 
 				for (int i = 0; i < iMax; i++)
 				{
-					_Effect_MovingAnimated smoke = (_Effect_MovingAnimated)Program.GetTheGame().
-						_EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f,
-							RenderMaster.SubRenderLayer.Unregistered));
+					_Effect_MovingAnimated smoke = Program.GetTheGame().
+                        _EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f,
+                            RenderMaster.SubRenderLayer.Unregistered));
 					smoke.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight - 10;
 					smoke.fScaleMod = 0.98f;
 					smoke.xRenderComponent.cColor = Color.OrangeRed;
@@ -314,9 +314,9 @@ namespace SoG
                 	xAttackPhasePlayer.RegisterCurrent();
                 }
 
-                SortedAnimated effect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
-                    SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeExplosion,  RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-                SortedAnimated effect2 = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+                SortedAnimated effect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+                    SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated effect2 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
                     SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeImpact, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 effect.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
                 effect2.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
@@ -338,7 +338,7 @@ namespace SoG
 
                     float fSpeedMul = (float)rand.NextDouble();
 
-                    _Effect_MovingAnimated ueber = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated ueber = Program.GetTheGame()._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01,
                             v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fSpeedMul), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
                     ueber.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
@@ -377,7 +377,7 @@ namespace SoG
 
                     float fAdjustLife = (float)rand.NextDouble();
 
-                    _Effect_MovingAnimated dust = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                    _Effect_MovingAnimated dust = Program.GetTheGame()._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
                             v2Dir * 1.6f * fSpeedMod, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
                     dust.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
@@ -420,11 +420,11 @@ namespace SoG
 				if (xMeteor != null && !xMeteor.bToBeDestroyed && iExistTimer > 25)
 				{
 					SortedAnimated effect =
-							(SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
-								SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                            Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+                                SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					SortedAnimated effect2 =
-								(SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
-									SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeImpact, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                                Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos,
+                                    SortedAnimated.SortedAnimatedEffects._EnemyEffects_Boss_Zhamla_MeteorLargeImpact, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					effect.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
 					effect2.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
 
@@ -443,9 +443,9 @@ namespace SoG
 
 						float fSpeedMul = (float)rand.NextDouble();
 
-						_Effect_MovingAnimated ueber = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
-							new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01,
-								v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fSpeedMul), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
+						_Effect_MovingAnimated ueber = Program.GetTheGame()._EffectMaster_AddEffect(
+                            new _Effect_MovingAnimated(v2Position, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01,
+                                v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fSpeedMul), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
 						ueber.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
 						((AnimatedRenderComponent)ueber.xRenderComponent).fAnimationTimeWarp = 0.7f + fSpeedMul * 0.6f;
 					}
@@ -480,9 +480,9 @@ namespace SoG
 
 						float fAdjustLife = (float)rand.NextDouble();
 
-						_Effect_MovingAnimated dust = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
-							new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
-								v2Dir * 1.6f * fSpeedMod, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
+						_Effect_MovingAnimated dust = Program.GetTheGame()._EffectMaster_AddEffect(
+                            new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
+                                v2Dir * 1.6f * fSpeedMod, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
 						dust.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
 						((AnimatedRenderComponent)dust.xRenderComponent).fAnimationTimeWarp = 1.3f;
 						dust.fRotationMod = (float)(rand.NextDouble() * 0.5f - 0.25f);

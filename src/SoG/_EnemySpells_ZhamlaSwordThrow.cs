@@ -86,7 +86,7 @@ namespace SoG
                             float fR = (float)random.NextDouble();
                             SortedAnimated xSort = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2RandomPos, 
                                 SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01, v2BackDir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2f), 35 + (int)(25f* fR)
-                                , 10, 0.92f,  RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                                , 10, 0.92f,  RenderMaster.SubRenderLayer.Unregistered));
                             xSort.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                             (xSort.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fR * 0.6f;
 
@@ -97,7 +97,7 @@ namespace SoG
                         for (int i = 0; i < iParticles; i++)
                         {
                             // Sixteen dust puffs are spaced 22.5 degrees apart around the impact.
-                            float fAngle = (float)MathHelper.TwoPi * (i / (float)iParticles);
+                            float fAngle = MathHelper.TwoPi * (i / (float)iParticles);
 
                             Vector2 v2Dir = Utility.RadiansToVector2(fAngle);
                             
@@ -126,8 +126,7 @@ namespace SoG
                             random.NextDouble();
                             _Effect_MovingAnimated xSort = Program.GetTheGame()._EffectMaster_AddEffect(
                                 new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01
-                                , v2Dir * 1.6f *fMod, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered)) 
-                                as _Effect_MovingAnimated;
+                                , v2Dir * 1.6f *fMod, 40, 20, 0.93f, RenderMaster.SubRenderLayer.Unregistered));
                             xSort.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                             (xSort.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                             xSort.fRotationMod = (float)random.NextDouble() * 0.5f - 0.25f;
@@ -135,7 +134,7 @@ namespace SoG
                         }
                         Program.game.xSoundSystem.PlayCue("ZhamlaBattle_ThrowHitsGround", xTransform);
                         SortedAnimated xSort3 = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowExplosion,
-               RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+               RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xSort3.xRenderComponent.fVirtualHeight = this.xSwordEffect.xRenderComponent.fVirtualHeight + 1f;
 
                         // The sword stays in state 1 at the target until CallBackSword moves it to

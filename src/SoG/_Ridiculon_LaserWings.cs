@@ -201,7 +201,7 @@ namespace SoG
                 int iAnimationFrame = this.xPlayer.xRenderComponent.GetCurrentAnimation().iRenderedFrame;
                 // For player animations 236 to 239 the wings drift down 2 pixels every third
                 // update instead of following hat frames.
-                if (Utility.IsWithinRange((int)byPlayerAnimation, 236, 239))
+                if (Utility.IsWithinRange(byPlayerAnimation, 236, 239))
                 {
                     if (iCounter % 3 == 0)
                         this.v2PreviousHatPos.Y += 2;
@@ -256,7 +256,7 @@ namespace SoG
             int iCycleLength = 120;
             // A 120-update sine wave of amplitude 2, truncated to whole pixels, so the offset is
             // -1, 0 or 1 in between peaks.
-            this.xWingEffect.xRenderComponent.v2OffsetRenderPos.Y += (int)((double)2 * System.Math.Sin((this.iGuppCounter % iCycleLength / (float)iCycleLength) * 2 * (float)Math.PI));
+            this.xWingEffect.xRenderComponent.v2OffsetRenderPos.Y += (int)(2 * System.Math.Sin((this.iGuppCounter % iCycleLength / (float)iCycleLength) * 2 * (float)Math.PI));
             this.v2WantPosLastFrame = this.v2WantPos;
         }
 

@@ -140,11 +140,11 @@ namespace SoG {
                 if (iClampedTimer < 30) {
                     // Example: at frame 15 the alpha is 15/30*0.3+0.2 = 0.35, rising to a 0.5 peak
                     // at 30 and back to 0.2 at 60.
-                    fShadowCloneAlpha = (float)iClampedTimer / 30f;
+                    fShadowCloneAlpha = iClampedTimer / 30f;
                     fShadowCloneAlpha = fShadowCloneAlpha * 0.3f + 0.2f;
                 }
                 else {
-                    fShadowCloneAlpha = 1f - (float)(iClampedTimer - 30) / 30f;
+                    fShadowCloneAlpha = 1f - (iClampedTimer - 30) / 30f;
                     fShadowCloneAlpha = fShadowCloneAlpha * 0.3f + 0.2f;
                 }
 
@@ -157,7 +157,7 @@ namespace SoG {
 
                     int t = iCancelCounter;
 
-                    fShadowCloneAlpha = 1f - (float)t / 30f;
+                    fShadowCloneAlpha = 1f - t / 30f;
                     fSpriteAlpha = fShadowCloneAlpha;
                     fShadowCloneAlpha *= 0.2f;
 
@@ -179,11 +179,11 @@ namespace SoG {
                     if (xPlayer.xEntity.xAttackPhase != null) {
                         ushort iLastAnim = xPlayer.xEntity.xRenderComponent.iActiveAnimation;
                         // Only animations in 100–107 or 200–207 are echoed.
-                        if (Utility.IsWithinRange((int)iLastAnim, 100, 107) || Utility.IsWithinRange((int)iLastAnim, 200, 207)) {
+                        if (Utility.IsWithinRange(iLastAnim, 100, 107) || Utility.IsWithinRange(iLastAnim, 200, 207)) {
                             if (xPlayer.xEntity.xAttackPhase.bInAttackPhase) {
                                 // Damage is truncated toward zero. For example, a 25 base gives
                                 // (int)(25*0.4) = 10 on track A and (int)(25*0.2) = 5 on track B.
-                                DelayedPhase xDPA = new DelayedPhase(6, iLastAnim, xPlayer.xEntity.xAttackPhase.CloneCurrent(), (int)((float)xPlayer.xEntity.xAttackPhase.xStats.iBaseDamage * fClone01Penalty), 0);
+                                DelayedPhase xDPA = new DelayedPhase(6, iLastAnim, xPlayer.xEntity.xAttackPhase.CloneCurrent(), (int)(xPlayer.xEntity.xAttackPhase.xStats.iBaseDamage * fClone01Penalty), 0);
                                 // A proc carries the owner's special effects and the
                                 // "ShadowCloneX" handle. Otherwise the copy does only plain
                                 // damage.
@@ -198,7 +198,7 @@ namespace SoG {
                                 lxDelayedPhases.Add(xDPA);
 
                                 if (iLevel >= 3) {
-                                    DelayedPhase xDPB = new DelayedPhase(13, iLastAnim, xPlayer.xEntity.xAttackPhase.CloneCurrent(), (int)((float)xPlayer.xEntity.xAttackPhase.xStats.iBaseDamage * fClone02Penalty), 1);
+                                    DelayedPhase xDPB = new DelayedPhase(13, iLastAnim, xPlayer.xEntity.xAttackPhase.CloneCurrent(), (int)(xPlayer.xEntity.xAttackPhase.xStats.iBaseDamage * fClone02Penalty), 1);
                                     if (CAS.RandomInLogic.NextDouble() <= fProcChance) {
                                         xDPB.xPhase.xStats.CopySpecialEffects(xPlayer.xEntity.xAttackPhase.xStats);
                                         xDPB.xPhase.xStats.sAttackHandle = "ShadowCloneX";

@@ -197,9 +197,9 @@ namespace SoG
             {
                 SortedAnimated.SortedAnimatedEffects sae = (SortedAnimated.SortedAnimatedEffects)((CAS.RandomInVisual.Next(2)) == 0 ? 7029 : 7030);
 
-                SortedAnimated anim = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xPlayer.xEntity.xTransform.v2Pos, sae, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated anim = Program.game._EffectMaster_AddEffect(new SortedAnimated(xPlayer.xEntity.xTransform.v2Pos, sae, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 anim.xParentRC = xPlayer.xEntity.xRenderComponent;
-                anim.xRenderComponent.v2OffsetRenderPos = new Vector2((float)(-8 + CAS.RandomInVisual.Next(16)), -(float)(CAS.RandomInVisual.Next(20)));
+                anim.xRenderComponent.v2OffsetRenderPos = new Vector2(-8 + CAS.RandomInVisual.Next(16), -(float)(CAS.RandomInVisual.Next(20)));
                 if (sae == SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_BerserkParticleBack)
                 {
                     anim.xRenderComponent.v2OffsetRenderPos.Y -= 6;
@@ -232,7 +232,7 @@ namespace SoG
                     // halves during the first second after a proc or while charging a spell, and
                     // stops entirely during a perfect guard bonus.
                     float fDec = (float)SpellVariable.Get(SpellVariable.Handle.Spells_BerserkMode_EPDepletionPerSecond) / 60f;
-                    fDec /= ((float)(xPlayer.xEntity.xBaseStats.GetStatByEnum(EquipmentInfo.StatEnum.EPRegen) + 100) / 100f);
+                    fDec /= ((xPlayer.xEntity.xBaseStats.GetStatByEnum(EquipmentInfo.StatEnum.EPRegen) + 100) / 100f);
 
                     if (iBuffTimer > iBuffTimerSet - 60 || xPlayer.xEntity.xCurrentSpellCharge != null)
                     {

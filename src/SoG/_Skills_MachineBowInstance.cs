@@ -58,7 +58,7 @@ namespace SoG
                 }
                 // Any animation outside 308..315 means the stance broke; later arrows are then
                 // never queued.
-                if (!Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 308, 315))
+                if (!Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 308, 315))
                 {
                     this.bToBeDestroyed = true;
                 }
@@ -118,7 +118,7 @@ namespace SoG
             xArrowInstance.xAttackPhaseEnemy.xStats.fKnockBack = 10;
             // Damage is ATK scaled by the weapon multiplier as a percentage, truncated: ATK 40
             // with multiplier 150 gives 60.
-            xArrowInstance.xAttackPhaseEnemy.xStats.iBaseDamage = (int)((float)xPlayer.xEntity.xBaseStats.iATK * ((float)xPlayer.xEquipment.xWeapon.iDamageMultiplier / 100.0f));
+            xArrowInstance.xAttackPhaseEnemy.xStats.iBaseDamage = (int)(xPlayer.xEntity.xBaseStats.iATK * (xPlayer.xEquipment.xWeapon.iDamageMultiplier / 100.0f));
             xArrowInstance.xAttackPhaseEnemy.xStats.v2KnockbackDirectionOverride = xArrowInstance.v2Direction;
             xArrowInstance.xAttackPhaseEnemy.xStats.enAttackElement = AttackStats.Element.Neutral;
             xArrowInstance.xAttackPhaseEnemy.xStats.enAttackType = AttackStats.Type.Physical;

@@ -120,7 +120,7 @@ namespace SoG
                         en = SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_ParticleC;
                     }
 
-                    SortedAnimated xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                    SortedAnimated xSort = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         xPlayer.xEntity.xTransform.v2Pos - new Vector2(CAS.RandomInVisual.Next(6), 0),
                         en));
                     // This lifts the particle above the player's own virtual height plus 3, so it
@@ -143,7 +143,7 @@ namespace SoG
                         en = SortedAnimated.SortedAnimatedEffects._SkillEffects_OneHand_ShadowClone_ParticleC;
                     }
 
-                    SortedAnimated xSort = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                    SortedAnimated xSort = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         xPlayer.xEntity.xTransform.v2Pos + new Vector2(CAS.RandomInVisual.Next(6), 0),
                         en));
                     xSort.xRenderComponent.fVirtualHeight += xPlayer.xEntity.xRenderComponent.fVirtualHeight + 3;

@@ -468,7 +468,7 @@ namespace SoG
                 }
                 HitEffectMap.Entry hiteffectinformation = HitEffectMap.GetEntry(neutralOneHandedSlashEffect, HitEffectMap.Modifier.Default);
                 SortedAnimated.SortedAnimatedEffects effectToMake = hiteffectinformation.enEffect;
-                SortedAnimated hiteffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2CreateSlashAt, effectToMake, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated hiteffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2CreateSlashAt, effectToMake, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 hiteffect.xRenderComponent.fRotation = Utility.Vector2ToRadians(v2SlashDir);
             }
         }

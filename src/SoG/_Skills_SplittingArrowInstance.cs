@@ -111,8 +111,8 @@ namespace SoG
                     v2Dir = new Vector2(1f, (float)(-0.5f + Program.GetTheGame().randomInVisual.NextDouble()));
                 }
                 v2Dir.Normalize();
-                _Effect_MovingAnimated v1 = 
-                    (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                _Effect_MovingAnimated v1 =
+                    Program.GetTheGame()._EffectMaster_AddEffect(
                     new _Effect_MovingAnimated(xTransform.v2Pos + new Vector2(0, -10),
                     SortedAnimated.SortedAnimatedEffects._SkillEffects_Bow_ArrowBreak, v2Dir * 3f, 10));
                 v1.iFadeBeforeEnd = 10;

@@ -48,11 +48,11 @@ namespace SoG
             {
                 // Animation ids are a base plus the facing direction, so each range spans four
                 // ids, one per direction.
-                if (Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x7c, 0x7f))
+                if (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x7c, 0x7f))
                 {
                     this.xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort) (0x80 + this.xPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
-                if (Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x88, 0x8b) || Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x90, 0x93))
+                if (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x88, 0x8b) || Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x90, 0x93))
                 {
                     this.xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort) (0x80 + this.xPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                 }
@@ -200,7 +200,7 @@ namespace SoG
                             }
                             // Modifier = weapon multiplier / 100 × (1 + 0.02 per spell level above
                             // 1) × 2.7; e.g. 120, level 6: 1.2 × 1.1 × 2.7 = 3.564.
-                            xStats.fDamageModifier = ((float) this.xPlayer.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier) / 100f;
+                            xStats.fDamageModifier = xPlayer.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier / 100f;
                             xStats.fDamageModifier *= 1f + (0.02f * (this.iSpellLevel - 1));
                             xStats.fDamageModifier *= 2.7f;
                         }
@@ -219,7 +219,7 @@ namespace SoG
                             {
                                 stats2.iBaseDamage = 1;
                             }
-                            stats2.fDamageModifier = ((float) this.xPlayer.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier) / 100f;
+                            stats2.fDamageModifier = xPlayer.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier / 100f;
                             stats2.fDamageModifier *= 1f + (0.02f * (this.iSpellLevel - 1));
                             // Level 4 uses 1.85 and keeps the result in fAtkmod for the
                             // post-damage phase built in Recall.
@@ -243,7 +243,7 @@ namespace SoG
                     // can arrive before the check below ends the instance.
                     if ((CAS.NetworkRole != NetworkHelperInterface.NetworkRole.Client) || ((this.xSpellOwner == CAS.LocalPlayer.xEntity) || (this.iExistTimer >= 10)))
                     {
-                        if (!Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x7c, 0x7f) && (!Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x88, 0x8b) && !Utility.IsWithinRange((int) this.xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x90, 0x93)))
+                        if (!Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x7c, 0x7f) && (!Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x88, 0x8b) && !Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 0x90, 0x93)))
                         {
                             this.bToBeDestroyed = true;
                         }

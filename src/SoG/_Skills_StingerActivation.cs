@@ -18,7 +18,7 @@ namespace SoG
             // modifier from this view.
             SpellCharge stingerCostChaser = new StingerSpellCharge(0, 0, 0f, enSwitchToWeapon, enTrueWeapon);
             stingerCostChaser.AdjustBaseCosts(xView);
-            iSPCost = (int)((float)stingerCostChaser.liSPCosts[0] * stingerCostChaser.GetCostMod(xView));
+            iSPCost = (int)(stingerCostChaser.liSPCosts[0] * stingerCostChaser.GetCostMod(xView));
 
             if (xView.xEquipment.xBufferWeapon == null || xView.xEquipment.xBufferWeapon.enWeaponCategory != WeaponInfo.WeaponCategory.OneHanded)
             {
@@ -39,7 +39,7 @@ namespace SoG
             }
             // Blocks activation while animations 112-115 or 156-159 are playing. 112-115 are the
             // same ones this skill switches to below.
-            if (Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 112, 115) || Utility.IsWithinRange((int)xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 156, 159))
+            if (Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 112, 115) || Utility.IsWithinRange(xOwnerView.xEntity.xRenderComponent.iActiveAnimation, 156, 159))
             {
                 return ISpellActivation.PrereqConditionsMet.InvalidState;
             }
@@ -90,7 +90,7 @@ namespace SoG
             xStats.iBaseDamage = xOwnerView.xEntity.xBaseStats.iATK;
             // iDamageMultiplier is a percentage. A value of 120 gives 1.2, and the 1.5 Stinger
             // bonus raises that to 1.8.
-            xStats.fDamageModifier = (float)(int)xOwnerView.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier / 100f;
+            xStats.fDamageModifier = xOwnerView.xEntity.Owner.xEquipment.xWeapon.iDamageMultiplier / 100f;
             xStats.fDamageModifier *= 1.5f;
             if (enSwitchToWeapon != ItemCodex.ItemTypes.Null)
             {

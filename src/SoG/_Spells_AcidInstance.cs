@@ -33,7 +33,7 @@ namespace SoG
         {
             // A first value of 0 means the victim is an enemy whose id is the second value; any
             // other value leaves xAcidingActor unset here.
-            if (p_afInitFloats[0] == (float)0)
+            if (p_afInitFloats[0] == 0)
             {
                 ushort uiPlayerIdentifier = (ushort)p_afInitFloats[1];
 
@@ -84,7 +84,7 @@ namespace SoG
                         if (CAS.RandomInVisual.Next(2) == 0)
                             enBub = SortedAnimated.SortedAnimatedEffects._EnemyEffects_DebuffEffect_AcidBubble_Mid;
 
-                        _Effect_MovingAnimated xAnim = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enBub, new Vector2(0, -1), 1000));
+                        _Effect_MovingAnimated xAnim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, enBub, new Vector2(0, -1), 1000));
                         xAnim.xRenderComponent.xTransform = xEnemy.xTransform;
                         xAnim.xRenderComponent.fVirtualHeight += xEnemy.xRenderComponent.fVirtualHeight + 5;
 
@@ -99,13 +99,13 @@ namespace SoG
 
                         // Player bubbles use a fixed box, X from -8 to 7 and Y from -25 to 4,
                         // around the player.
-                        Vector2 v2Pos = new Vector2((float)(CAS.RandomInVisual.Next(16) - 8), (float)(CAS.RandomInVisual.Next(30) - 25));
+                        Vector2 v2Pos = new Vector2(CAS.RandomInVisual.Next(16) - 8, CAS.RandomInVisual.Next(30) - 25);
 
                         SortedAnimated.SortedAnimatedEffects enBub = SortedAnimated.SortedAnimatedEffects._EnemyEffects_DebuffEffect_AcidBubble_Big;
                         if (CAS.RandomInVisual.Next(2) == 0)
                             enBub = SortedAnimated.SortedAnimatedEffects._EnemyEffects_DebuffEffect_AcidBubble_Mid;
 
-                        _Effect_MovingAnimated xAnim = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xPlayer.xTransform.v2Pos, enBub, new Vector2(0, -0.5f), 1000));
+                        _Effect_MovingAnimated xAnim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xPlayer.xTransform.v2Pos, enBub, new Vector2(0, -0.5f), 1000));
                         xAnim.bMoveOffsetNotPosition = true;
                         xAnim.xRenderComponent.xTransform = xPlayer.xTransform;
                         xAnim.xRenderComponent.fVirtualHeight += xPlayer.xRenderComponent.fVirtualHeight + 5;

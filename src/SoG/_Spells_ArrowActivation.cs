@@ -35,7 +35,7 @@ namespace SoG
 		{
 			// iCastSPD is a percentage, so 100 plays the animation at normal speed and 150 plays
 			// it at 1.5x.
-			float fAnimationScale = (float)this.xOwnerView.xEntity.xBaseStats.iCastSPD / 100f;
+			float fAnimationScale = xOwnerView.xEntity.xBaseStats.iCastSPD / 100f;
 
 			// Shooting animations are numbered 500 plus the facing direction, so facing 2 plays
 			// animation 502.
@@ -214,8 +214,8 @@ namespace SoG
 			}
 
 			lxArrow.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
-			lxArrow.xRenderComponent.SwitchAnimation((ushort)xOwnerView.xEntity.byAnimationDirection, CancelOptions.IgnoreIfPlaying);
-			lxArrow.xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_ArrowTrail(lxArrow, this.xOwnerView.xEntity.byAnimationDirection, iCharge) ) as Effect_ArrowTrail;
+			lxArrow.xRenderComponent.SwitchAnimation(xOwnerView.xEntity.byAnimationDirection, CancelOptions.IgnoreIfPlaying);
+			lxArrow.xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_ArrowTrail(lxArrow, this.xOwnerView.xEntity.byAnimationDirection, iCharge) );
 		}
 
 		#endregion Methods 

@@ -39,7 +39,7 @@ namespace SoG {
             } else {
                 this.iCharge = 1;
             }
-            this.xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_ArrowTrail(this, (byte)p_afInitFloats[1], this.iCharge)) as Effect_ArrowTrail;
+            this.xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new Effect_ArrowTrail(this, (byte)p_afInitFloats[1], this.iCharge));
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace SoG {
             if (this.v2Direction.X != 0f) {
                 position += new Vector2(0f, -11f);
             }
-            position += this.v2Direction * (float)CAS.RandomInVisual.Next(10);
+            position += this.v2Direction * CAS.RandomInVisual.Next(10);
             Program.game._EffectMaster_AddEffect(new SortedAnimated(position, type, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
         }
 
@@ -97,7 +97,7 @@ namespace SoG {
             // afterimage.
             this.fDistanceToNextShadow -= this.fVelocity;
             if (this.fDistanceToNextShadow <= 0f) {
-                Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_GenericFadeOut((RenderComponent)new SnatchRenderComponent(this.xRenderComponent, new TransformComponent(this.xTransform.v2Pos + this.xRenderComponent.v2OffsetRenderPos)), 0, 0.05f, 0.8f));
+                Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_GenericFadeOut(new SnatchRenderComponent(this.xRenderComponent, new TransformComponent(this.xTransform.v2Pos + this.xRenderComponent.v2OffsetRenderPos)), 0, 0.05f, 0.8f));
                 this.fDistanceToNextShadow = 40f;
             }
             // Server position follows the local one so clients that read it converge on it.
@@ -173,7 +173,7 @@ namespace SoG {
                     vector = new Vector2(1f, -0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble());
                 }
                 vector.Normalize();
-                _Effect_MovingAnimated xBreakEffect = (_Effect_MovingAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + new Vector2(0f, -10f), SortedAnimated.SortedAnimatedEffects._SkillEffects_Bow_ArrowBreak, vector * 3f, 10));
+                _Effect_MovingAnimated xBreakEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos + new Vector2(0f, -10f), SortedAnimated.SortedAnimatedEffects._SkillEffects_Bow_ArrowBreak, vector * 3f, 10));
                 xBreakEffect.iFadeBeforeEnd = 10;
                 // On the host, a miss in that stretch of the zone ends the archery game's combo.
                 if (Program.GetTheGame().xNetworkInfo.enCurrentRole != NetworkHelperInterface.NetworkRole.Client && Program.GetTheGame().xLevelMaster.xCurrentLevel.enZone == Level.ZoneEnum.EvergrindFields_South && this.xTransform.v2Pos.X > 3000f && this.xTransform.v2Pos.X < 4000f) {

@@ -132,7 +132,7 @@ namespace SoG
 			{
 				num = 3;
 			}
-			xRenderComponent.SwitchAnimation((ushort)((int)num + (int)iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
+			xRenderComponent.SwitchAnimation((ushort)(num + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
 			xAttackPhaseEnemy.UnregisterCurrent();
 		}
 		public override void Update()
@@ -169,7 +169,7 @@ namespace SoG
 			}
 			// In a cutscene that gives this player a cloud position, the cloud flies there
 			// instead, and the 400-unit leash is skipped.
-			bool flag = Program.game.xCutsceneMaster.bInCutscene && Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[(int)xOwner.byPlayerNumberOnServer] != Vector2.Zero;
+			bool flag = Program.game.xCutsceneMaster.bInCutscene && Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[xOwner.byPlayerNumberOnServer] != Vector2.Zero;
 			if (xOwner.iPhasing == -1 || (Vector2.Distance(xTransform.v2Pos, xOwner.xTransform.v2Pos) > 400f && !flag))
 			{
 				TeleportToOwner();
@@ -193,7 +193,7 @@ namespace SoG
 			// Cast speed shortens the cooldown, and only the shown percentage of that gain counts.
 			// Example: cooldown 35 and factor 1.25 give a gain of 7; at 50 percent, 3.5 is taken
 			// off, truncated to 3, so the cooldown is 32.
-			float num3 = (float)num2 - (float)num2 / (xSpellOwner as PlayerEntity).xBaseStats.fCastSPDFactor;
+			float num3 = num2 - num2 / (xSpellOwner as PlayerEntity).xBaseStats.fCastSPDFactor;
 			num3 *= SpellVariable.Get(SpellVariable.Handle.Spells_CloudStrike_CSPDConvertedToASPDInPCT) / 100f;
 			num2 -= (int)num3;
 			Vector2 b;
@@ -208,7 +208,7 @@ namespace SoG
 			}
 			// The cloud stays passive in cutscenes, when the owner can't be targeted, when the
 			// owner has been idle for over 3000 frames, or when the owner is dead.
-			bool flag2 = this.bPassive || Program.game.xCutsceneMaster.bInCutscene || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (int)(xSpellOwner as PlayerEntity).enTargetable != 0) || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (xSpellOwner as PlayerEntity).iFramesWithoutInput > 3000) || xOwner.xBaseStats.iHP <= 0;
+			bool flag2 = this.bPassive || Program.game.xCutsceneMaster.bInCutscene || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (xSpellOwner as PlayerEntity).enTargetable != 0) || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (xSpellOwner as PlayerEntity).iFramesWithoutInput > 3000) || xOwner.xBaseStats.iHP <= 0;
 			if (xOverrideTarget != null)
 			{
 				if (num > fMaxVelocityAtDistance || xOverrideTarget.bToBeDestroyed || (xOverrideTarget as WorldActor).xBaseStats.bUntargetable || ((xOverrideTarget as WorldActor).xBaseStats.bUntargetableForNonTwilight && !(xSpellOwner as PlayerEntity).bInTwilightMode) || this.bPassive || flag2)
@@ -289,7 +289,7 @@ namespace SoG
 							iSpellLvl = 1;
 							// Example: 100 hybrid attack at spell level 1 gives 100 * 1.02 * 0.4 =
 							// 40.8, truncated to 40, plus 2 = 42 damage.
-							num5 = (int)((float)num5 * (1f + 0.02f * (float)iSpellLvl) * 0.4f) + iSpellLvl * 2;
+							num5 = (int)(num5 * (1f + 0.02f * iSpellLvl) * 0.4f) + iSpellLvl * 2;
 							xAttackPhaseEnemy.xStats.iBaseDamage = num5;
 							iRemoveAPCountDown = 10;
 							xOverrideTarget = null;
@@ -315,7 +315,7 @@ namespace SoG
 			Vector2 vTo;
 			if (flag)
 			{
-				vTo = Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[(int)xOwner.byPlayerNumberOnServer];
+				vTo = Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[xOwner.byPlayerNumberOnServer];
 				num = Vector2.Distance(vTo, xTransform.v2Pos);
 				b = Utility.Normalize(vTo - xTransform.v2Pos);
 			}
@@ -417,7 +417,7 @@ namespace SoG
 			else
 			{
 				iExistTimer++;
-				fHeightPendulum += 0.03f * (float)iHeightPendulumDirection;
+				fHeightPendulum += 0.03f * iHeightPendulumDirection;
 				if (iHeightPendulumDirection == 1 && fHeightPendulum > 1f)
 				{
 					fHeightPendulum = 1f;
@@ -432,7 +432,7 @@ namespace SoG
 					}
 				}
 				xRenderComponent.v2OffsetRenderPos.Y -= fHeightPendulum * 0.1f;
-				xRenderComponent.SwitchAnimation((ushort)((int)num7 + (int)iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
+				xRenderComponent.SwitchAnimation((ushort)(num7 + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
 			}
 			// On the server the cloud's own position is authoritative; clients move toward
 			// v2ServerPos in UpdatePosition.
@@ -482,7 +482,7 @@ namespace SoG
 			// remaining length. Example: 60 units gives 24, 24 and 12.
 			while (num > 0f)
 			{
-				SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + vector * num3, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+				SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + vector * num3, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 				sortedAnimated.xRenderComponent.fRotation = num2;
 				if (num < 24f)
 				{
@@ -584,7 +584,7 @@ namespace SoG
 							{
 								num5 += SpellVariable.Get(SpellVariable.Handle.Card_Echo_ArPen);
 							}
-							num4 = (int)((float)num4 * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, xFinalTarget.xBaseStats));
+							num4 = (int)(num4 * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, xFinalTarget.xBaseStats));
 							num4 = AttackStats.ApplyWindBonusDamage((xSpellOwner as PlayerEntity).Owner, xFinalTarget.xBaseStats, num4);
 							num4 = AttackStats.ApplyMagicalBonusDamage((xSpellOwner as PlayerEntity).Owner, xFinalTarget.xBaseStats, num4);
 							// The attack handle is set only for the chain damage call and cleared
@@ -612,7 +612,7 @@ namespace SoG
 			// The bolt is stacked from 16-pixel sprites down to the cloud's render height; the
 			// last one is stretched to cover the rest. Example: height 40 gives two sprites and a
 			// last one scaled to 0.5; height 36 gives one sprite and a last one scaled to 1.25.
-			int num = (int)(-((float)xRenderComponent.v2OffsetRenderPos.Y));
+			int num = (int)(-xRenderComponent.v2OffsetRenderPos.Y);
 			int num2 = 16;
 			int num3 = num % 16;
 			int num4 = num / num2;
@@ -622,33 +622,33 @@ namespace SoG
 			}
 			for (int i = 0; i < num4; i++)
 			{
-				SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
-				sortedAnimated.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + (float)num2 * (float)i;
+				SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				sortedAnimated.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + num2 * (float)i;
 				sortedAnimated.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1f;
 				sortedAnimated.xRenderComponent.xTransform = xRenderComponent.xTransform;
 			}
-			SortedAnimated sortedAnimated2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+			SortedAnimated sortedAnimated2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			sortedAnimated2.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + (float)num2 * num4;
 			sortedAnimated2.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1f;
 			sortedAnimated2.xRenderComponent.xTransform = xRenderComponent.xTransform;
 			if (num3 < 8)
 			{
-				sortedAnimated2.xRenderComponent.v2Scale = new Vector2(1f, 1f + (float)num3 / (float)num2);
+				sortedAnimated2.xRenderComponent.v2Scale = new Vector2(1f, 1f + num3 / (float)num2);
 			}
 			else
 			{
-				sortedAnimated2.xRenderComponent.v2Scale = new Vector2(1f, (float)num3 / (float)num2);
+				sortedAnimated2.xRenderComponent.v2Scale = new Vector2(1f, num3 / (float)num2);
 			}
 			ushort num5 = 6;
 			if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 3)
 			{
 				num5 = 7;
 			}
-			xRenderComponent.SwitchAnimation((ushort)((int)num5 + (int)iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
-			sortedAnimated2 = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+			xRenderComponent.SwitchAnimation((ushort)(num5 + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
+			sortedAnimated2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			sortedAnimated2.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 5f;
 			sortedAnimated2.xRenderComponent.xTransform = xRenderComponent.xTransform;
-			sortedAnimated2 = (Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated);
+			sortedAnimated2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			Program.GetTheGame().xSoundSystem.PlayCue("Cloud_attack", this.xTransform.v2Pos);
 			if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
 			{

@@ -66,7 +66,7 @@ namespace SoG
 
                 // Reapplying under the same source replaces the previous amount instead of
                 // stacking effects; the long duration keeps it until removed.
-                xOwningPlayer.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Badge_CritDMGAfterBasicAttack, new BaseStats.EBuffFloat(1000000, (float)iCurrentBuff * fBuffPer, EquipmentInfo.StatEnum.CritDMG, false), true);
+                xOwningPlayer.xEntity.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Badge_CritDMGAfterBasicAttack, new BaseStats.EBuffFloat(1000000, iCurrentBuff * fBuffPer, EquipmentInfo.StatEnum.CritDMG, false), true);
                 // Clients receive the absolute stack count, so a lost update is corrected by the
                 // next one.
                 SendClientInstruction(0, new float[] { iCurrentBuff });

@@ -113,7 +113,7 @@ namespace SoG
 				// Random direction times a random fraction of the radius, so each flame lands
 				// anywhere within fRadius of the center.
 				Vector2 v2FirePlacement = v2PosCenter + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fRadius;
-				SortedAnimated fireThingy = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePlacement, enFireType)) as SortedAnimated;
+				SortedAnimated fireThingy = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2FirePlacement, enFireType));
 
 				Animation an = fireThingy.xRenderComponent.AsAnimated().dixAnimations[0];
 				an.lxAnimationInstructions.Clear();

@@ -99,19 +99,19 @@ namespace SoG
             if (byPositionSpot == 0)
                 fOnPlayerRadianOffset = 0;
             else if (byPositionSpot == 1)
-                fOnPlayerRadianOffset = (float)(MathHelper.Pi * 0.5f);
+                fOnPlayerRadianOffset = MathHelper.Pi * 0.5f;
             else if (byPositionSpot == 2)
-                fOnPlayerRadianOffset = (float)(MathHelper.Pi * 1f);
+                fOnPlayerRadianOffset = MathHelper.Pi * 1f;
             else if (byPositionSpot == 3)
-                fOnPlayerRadianOffset = (float)(MathHelper.Pi * 1.5f);
+                fOnPlayerRadianOffset = MathHelper.Pi * 1.5f;
             else if (byPositionSpot == 4)
-                fOnPlayerRadianOffset = (float)(MathHelper.Pi * 0.25f);
+                fOnPlayerRadianOffset = MathHelper.Pi * 0.25f;
             else if (byPositionSpot == 5)
-                fOnPlayerRadianOffset = (float)(MathHelper.Pi * 0.75f);
+                fOnPlayerRadianOffset = MathHelper.Pi * 0.75f;
             else if (byPositionSpot == 6)
-                fOnPlayerRadianOffset = (float)(MathHelper.Pi * 1.25f);
+                fOnPlayerRadianOffset = MathHelper.Pi * 1.25f;
             else if (byPositionSpot == 7)
-                fOnPlayerRadianOffset = (float)(MathHelper.Pi * 1.75f);
+                fOnPlayerRadianOffset = MathHelper.Pi * 1.75f;
         }
 
         public override void ClientUpdate()
@@ -140,7 +140,7 @@ namespace SoG
             xTransform.v2Pos = xOwningPlayer.xEntity.xTransform.v2Pos + v2CircleDir * new Vector2(1f, 0.56f) * fVirtualWidth;
             // Plays the scale-in only on the very first update.
             if (iCounter == 0)
-                Program.game._EntityMaster_AddWatcher(new ScaleInRenderComponent(xRenderComponent, (short)8, 0f, 0, ScaleInRenderComponent.DimensionToScale.Both), true);
+                Program.game._EntityMaster_AddWatcher(new ScaleInRenderComponent(xRenderComponent, 8, 0f, 0, ScaleInRenderComponent.DimensionToScale.Both), true);
 
 
             iCounter++;
@@ -214,7 +214,7 @@ namespace SoG
                 // No impact animation is spawned during zoning, which avoids effects being left on
                 // the next area.
                 Animation xA = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Cacute/Projectile/Impact"), new Vector2(13, 13), 4, 6, 27, 27, 0, 0, 21);
-                SortedAnimated xKikirikiEffectToBeUnregisteredRigthBack = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xA));
+                SortedAnimated xKikirikiEffectToBeUnregisteredRigthBack = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xA));
                 xKikirikiEffectToBeUnregisteredRigthBack.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
                 xKikirikiEffectToBeUnregisteredRigthBack.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
             }

@@ -130,10 +130,10 @@ namespace SoG
             }
             // Two layers are drawn: the top half at virtual height -10 and the bottom half at 5,
             // so the ring sorts in front of and behind objects.
-            SortedAnimated xHighEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xTopAnimation));
+            SortedAnimated xHighEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xTopAnimation));
             xHighEffect.xRenderComponent.fVirtualHeight = -10f;
             xHighEffect.xRenderComponent.v2OffsetRenderPos.Y = -7f;
-            SortedAnimated xLowEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xBotAnimation));
+            SortedAnimated xLowEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xBotAnimation));
             xLowEffect.xRenderComponent.fVirtualHeight = 5f;
             xLowEffect.xRenderComponent.v2OffsetRenderPos.Y = -7f;
         }
@@ -216,7 +216,7 @@ namespace SoG
 
             if (Program.GetTheGame().bEffectsOn)
             {
-                SortedAnimated newEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, sortedEffect)) as SortedAnimated;
+                SortedAnimated newEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2EffectPos, sortedEffect));
 
                 // The hit effect follows the struck entity by sharing its transform. The offset
                 // keeps the effect at the point of impact.

@@ -56,7 +56,7 @@ namespace SoG {
                 if (iDesummonIn == 0) {
                     bToBeDestroyed = true;
 
-                    SendClientInstruction_ThroughCutscene((byte)2);
+                    SendClientInstruction_ThroughCutscene(2);
                 }
             }
 
@@ -71,8 +71,8 @@ namespace SoG {
             int iSpinCycleFrame = 30;
             int iCycleLength = (int)(fDistanceFromPlayer * 2f) + 20;
 
-            float fSpinModuloRatio = (float)(iCounter % iCycleLength) / (float)iCycleLength;
-            float fAngleInRadians = (fSpinModuloRatio * (float)MathHelper.Pi * 2f + fDistanceFromPlayer) * iSpinDirection;
+            float fSpinModuloRatio = iCounter % iCycleLength / (float)iCycleLength;
+            float fAngleInRadians = (fSpinModuloRatio * MathHelper.Pi * 2f + fDistanceFromPlayer) * iSpinDirection;
 
             Vector2 v2Direction = Utility.RadiansToVector2(fAngleInRadians);
 
@@ -80,7 +80,7 @@ namespace SoG {
 
             if (iLastReportedServerCounter >= 0) {
                 int iUpdateEvery = 5;
-                if (MathHelper.Distance((float)iCounter, (float)iLastReportedServerCounter) >= 10f) {
+                if (MathHelper.Distance(iCounter, iLastReportedServerCounter) >= 10f) {
                     iUpdateEvery = 2;
                 }
                 // The client catches up by jumping whole orbits, then nudges one frame toward the
@@ -111,7 +111,7 @@ namespace SoG {
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server) {
                 if (iCounter % 10 == 0) {
-                    SendClientInstruction((byte)0, iCounter);
+                    SendClientInstruction(0, iCounter);
                 }
             }
 
@@ -138,7 +138,7 @@ namespace SoG {
                 iLastReportedServerCounter = (int)afParams[0];
                 // The server counter is pushed ahead by 80% of the client delay to make up for
                 // transit time.
-                iLastReportedServerCounter += (int)((float)CAS.ClientDelayInFrames * 0.8f);
+                iLastReportedServerCounter += (int)(CAS.ClientDelayInFrames * 0.8f);
             }
             else if (byInstructionID == 2) {
                 bToBeDestroyed = true;
@@ -146,7 +146,7 @@ namespace SoG {
         }
 
         public void Kill() {
-            SendClientInstruction_ThroughCutscene((byte)2);
+            SendClientInstruction_ThroughCutscene(2);
             bToBeDestroyed = true;
         }
 

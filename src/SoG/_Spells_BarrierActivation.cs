@@ -32,7 +32,7 @@ namespace SoG
 
 		public override void SuccessfulActivation()
 		{
-			byte byPowerLevel = (byte)1;
+			byte byPowerLevel = 1;
 			byte byBonusSmallMana = xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Support_Barrier);
 
 			byte byMovementAnimation = 1;

@@ -64,7 +64,7 @@ namespace SoG
 
         public void Spawn()
         {
-            xBubble = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BarrierBubble));
+            xBubble = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BarrierBubble));
             xBubble.xTransform = xBubble.xRenderComponent.xTransform = xPlayer.xEntity.xTransform;
             xBubble.xParentRC = xPlayer.xEntity.xRenderComponent;
             xBubble.fVirtualHeightMod = 2f;
@@ -90,7 +90,7 @@ namespace SoG
             iExistTimer = 60;
             if(xBubble == null)
             {
-                xBubble = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BarrierBubble));
+                xBubble = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_BarrierBubble));
                 xBubble.xTransform = xBubble.xRenderComponent.xTransform = xPlayer.xEntity.xTransform;
                 xBubble.xParentRC = xPlayer.xEntity.xRenderComponent;
                 xBubble.fVirtualHeightMod = 2f;
@@ -168,7 +168,7 @@ namespace SoG
                 {
                     if (iExistTimer < 90)
                     {
-                        xBubble.xRenderComponent.fAlpha = 1f - (1f - transparentAlpha) * ((float)(iExistTimer - 60) / 30f);
+                        xBubble.xRenderComponent.fAlpha = 1f - (1f - transparentAlpha) * ((iExistTimer - 60) / 30f);
                         iHitMos = 0;
                     }
                     else
@@ -180,7 +180,7 @@ namespace SoG
                             // The hit pulse sets iHitMos to 10. With the divisor of 20 the alpha
                             // eases from 0.65 + 0.35 * 9/20 back toward 0.65, not down to 0.35,
                             // until the pulse runs out.
-                            xBubble.xRenderComponent.fAlpha = 1f - transparentAlpha + transparentAlpha * ((float)iHitMos / 20f);
+                            xBubble.xRenderComponent.fAlpha = 1f - transparentAlpha + transparentAlpha * (iHitMos / 20f);
                         }
                     }
                 }

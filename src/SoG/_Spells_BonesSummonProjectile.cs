@@ -77,7 +77,7 @@ namespace SoG
             // 4 guard avoids modulo by zero.
             if (iTimeToFly >= 4 && iCounter % (iTimeToFly / 4) == 0)
             {
-                Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, (RenderComponent)xRenderComponent));
+                Program.game._EffectMaster_AddEffect(new VFX_GenericGhostImage(xTransform.v2Pos, xRenderComponent));
             }
             if (iCounter >= iTimeToFly)
             {
@@ -89,10 +89,10 @@ namespace SoG
                     // Three small particles spray within about ±1 radian of the flight direction.
                     for (int i = 0; i < 3; i++)
                     {
-                        _Effect_MovingAnimated xeff = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos,
+                        _Effect_MovingAnimated xeff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos,
                            SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall,
                            Utility.RotateDirectionVector(v2Direction,
-                                  -1+(float)(CAS.RandomInVisual.NextDouble() * 2)),20,4,0.97f)));
+                                  -1 + (float)(CAS.RandomInVisual.NextDouble() * 2)), 20, 4, 0.97f));
                         xeff.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 10;
                     }
                     // Damage is applied only off-client, so it is not dealt twice.
@@ -146,7 +146,7 @@ namespace SoG
                                                new Vector2(13, 13),
                                                4, 6, 27, 27, 0, 0, 21, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true);
                 SortedAnimated xeffImpact =
-                    (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xBase));
+                    Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xBase));
                 xeffImpact.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
                 xeffImpact.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
 

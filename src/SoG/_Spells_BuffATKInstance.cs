@@ -181,7 +181,7 @@ namespace SoG
 				// Three notices are drawn at the same height: the down arrow to the right of the
 				// player, then the frame and the icon to the left. The frame is centred using the
 				// icon's width, so the two line up.
-				NoticeImage xNotice = Program.game._EffectMaster_AddEffect( new NoticeImage( xBuffedPlayer.xEntity.xTransform.v2Pos, txToUse,NoticeImage.ItemNoticeType.TreasureChest ) ) as NoticeImage;
+				NoticeImage xNotice = Program.game._EffectMaster_AddEffect( new NoticeImage( xBuffedPlayer.xEntity.xTransform.v2Pos, txToUse,NoticeImage.ItemNoticeType.TreasureChest ) );
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNotice.xRenderComponent.v2OffsetRenderPos.X = (txToUse.Width / 2) + 2;
@@ -191,7 +191,7 @@ namespace SoG
                 xNotice.iFadeFrame += iFrameAdjust;
                 xNotice.iFinishFrame += iFrameAdjust;
 
-                xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuffFrame, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuffFrame, NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNotice.xRenderComponent.v2OffsetRenderPos.X = (-txBuffIcon.Width / 2) + 2;
@@ -201,7 +201,7 @@ namespace SoG
                 xNotice.iFadeFrame += iFrameAdjust;
                 xNotice.iFinishFrame += iFrameAdjust;
 
-                xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuffIcon, NoticeImage.ItemNoticeType.TreasureChest)) as NoticeImage;
+                xNotice = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txBuffIcon, NoticeImage.ItemNoticeType.TreasureChest));
                 xNotice.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
                 xNotice.xRenderComponent.v2OffsetRenderPos.Y = -23;
                 xNotice.xRenderComponent.v2OffsetRenderPos.X = (-txBuffIcon.Width / 2) + 2;
@@ -234,8 +234,8 @@ namespace SoG
             }
 
             _Spells_BuffATKInstance xAttackBuff = Program.game._EntityMaster_AddSpellInstance( SpellCodex.SpellTypes._Utility_BuffATKsBuff,
-                xView.xEntity, xView.xEntity.xTransform.v2Pos, true, ( (float)xView.xEntity.byPlayerNumberOnServer ),
-                ( (float)xView.xEntity.byPlayerNumberOnServer ), fStrength, (float)iDuration ) as _Spells_BuffATKInstance;
+                xView.xEntity, xView.xEntity.xTransform.v2Pos, true, xView.xEntity.byPlayerNumberOnServer,
+                xView.xEntity.byPlayerNumberOnServer, fStrength, iDuration) as _Spells_BuffATKInstance;
             // These fields are set directly after creation because the player is both caster and
             // target. Spawn is called again here to apply the effects.
             xAttackBuff.xBuffedPlayer = xView;

@@ -178,40 +178,40 @@ namespace SoG
                     // All three images start 5 frames later than their default fade and finish.
                     int iFrameOffset = 5;
                     NoticeImage xWatchOver = null;
-                    xWatchOver = (NoticeImage)Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txIcon, NoticeImage.ItemNoticeType.TreasureChest));
-                    (xWatchOver as NoticeImage).xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
-                    (xWatchOver as NoticeImage).xRenderComponent.v2OffsetRenderPos.Y = -23;
-                    (xWatchOver as NoticeImage).xRenderComponent.v2OffsetRenderPos.X = txIcon.Width / 2 + 2;
-                    (xWatchOver as NoticeImage).xRenderComponent.fVirtualHeight = xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight + 100 + (float)xBuffedPlayer.xEntity.iBuffNoticeMos / 10f;
-                    (xWatchOver as NoticeImage).fMoveSpeed = -2;
-                    (xWatchOver as NoticeImage).iFrameCount = 30;
+                    xWatchOver = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txIcon, NoticeImage.ItemNoticeType.TreasureChest));
+                    xWatchOver.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
+                    xWatchOver.xRenderComponent.v2OffsetRenderPos.Y = -23;
+                    xWatchOver.xRenderComponent.v2OffsetRenderPos.X = txIcon.Width / 2 + 2;
+                    xWatchOver.xRenderComponent.fVirtualHeight = xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight + 100 + xBuffedPlayer.xEntity.iBuffNoticeMos / 10f;
+                    xWatchOver.fMoveSpeed = -2;
+                    xWatchOver.iFrameCount = 30;
                     
                     
-                    (xWatchOver as NoticeImage).iFadeFrame += iFrameOffset;
-                    (xWatchOver as NoticeImage).iFinishFrame += iFrameOffset;
+                    xWatchOver.iFadeFrame += iFrameOffset;
+                    xWatchOver.iFinishFrame += iFrameOffset;
 
-                    xWatchOver = (NoticeImage)Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txTrim, NoticeImage.ItemNoticeType.TreasureChest));
-                    (xWatchOver as NoticeImage).xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
-                    (xWatchOver as NoticeImage).xRenderComponent.v2OffsetRenderPos.Y = -23;
-                    (xWatchOver as NoticeImage).xRenderComponent.v2OffsetRenderPos.X = -txHaste.Width / 2 + 2;
-                    (xWatchOver as NoticeImage).xRenderComponent.fVirtualHeight = xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight + 100 + (float)xBuffedPlayer.xEntity.iBuffNoticeMos / 10f;
-                    (xWatchOver as NoticeImage).fMoveSpeed = -2;
-                    (xWatchOver as NoticeImage).iFrameCount = 30;
+                    xWatchOver = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txTrim, NoticeImage.ItemNoticeType.TreasureChest));
+                    xWatchOver.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
+                    xWatchOver.xRenderComponent.v2OffsetRenderPos.Y = -23;
+                    xWatchOver.xRenderComponent.v2OffsetRenderPos.X = -txHaste.Width / 2 + 2;
+                    xWatchOver.xRenderComponent.fVirtualHeight = xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight + 100 + xBuffedPlayer.xEntity.iBuffNoticeMos / 10f;
+                    xWatchOver.fMoveSpeed = -2;
+                    xWatchOver.iFrameCount = 30;
 
                     
-                    (xWatchOver as NoticeImage).iFadeFrame += iFrameOffset;
-                    (xWatchOver as NoticeImage).iFinishFrame += iFrameOffset;
-                    xWatchOver = (NoticeImage)Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txHaste, NoticeImage.ItemNoticeType.TreasureChest));
-                    (xWatchOver as NoticeImage).xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
-                    (xWatchOver as NoticeImage).xRenderComponent.v2OffsetRenderPos.Y = -23;
-                    (xWatchOver as NoticeImage).xRenderComponent.v2OffsetRenderPos.X = -txHaste.Width / 2 + 2;
-                    (xWatchOver as NoticeImage).xRenderComponent.fVirtualHeight = xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight + 100 + (float)xBuffedPlayer.xEntity.iBuffNoticeMos / 10f;
-                    (xWatchOver as NoticeImage).fMoveSpeed = -2;
-                    (xWatchOver as NoticeImage).iFrameCount = 30;
+                    xWatchOver.iFadeFrame += iFrameOffset;
+                    xWatchOver.iFinishFrame += iFrameOffset;
+                    xWatchOver = Program.game._EffectMaster_AddEffect(new NoticeImage(xBuffedPlayer.xEntity.xTransform.v2Pos, txHaste, NoticeImage.ItemNoticeType.TreasureChest));
+                    xWatchOver.xRenderComponent.xTransform = xBuffedPlayer.xEntity.xTransform;
+                    xWatchOver.xRenderComponent.v2OffsetRenderPos.Y = -23;
+                    xWatchOver.xRenderComponent.v2OffsetRenderPos.X = -txHaste.Width / 2 + 2;
+                    xWatchOver.xRenderComponent.fVirtualHeight = xBuffedPlayer.xEntity.xRenderComponent.fVirtualHeight + 100 + xBuffedPlayer.xEntity.iBuffNoticeMos / 10f;
+                    xWatchOver.fMoveSpeed = -2;
+                    xWatchOver.iFrameCount = 30;
 
 
-                    (xWatchOver as NoticeImage).iFadeFrame += iFrameOffset;
-                    (xWatchOver as NoticeImage).iFinishFrame += iFrameOffset;
+                    xWatchOver.iFadeFrame += iFrameOffset;
+                    xWatchOver.iFinishFrame += iFrameOffset;
                 }
 
         }

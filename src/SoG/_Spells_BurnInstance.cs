@@ -77,7 +77,7 @@ namespace SoG
 
                         v2Pos += xEnemy.xRenderComponent.v2OffsetRenderPos;
 
-                        SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.BurningParticle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xEffect.xRenderComponent.xTransform = xEnemy.xTransform;
                         xEffect.xRenderComponent.fVirtualHeight += xEnemy.xRenderComponent.fVirtualHeight + 5f;
                         xEffect.xRenderComponent.v2OffsetRenderPos = v2Pos;
@@ -88,10 +88,10 @@ namespace SoG
                     PlayerEntity xPlayerEnt = xBurningActor as PlayerEntity;
                     if (xPlayerEnt.xRenderComponent.fAlpha > 0f && xPlayerEnt.xRenderComponent.GetCurrentAnimation().txTexture != RenderMaster.txNullTex)
                     {
-                        Vector2 v2Pos = new Vector2((float)(CAS.RandomInVisual.Next(16) - 8), (float)(CAS.RandomInVisual.Next(30) - 25));
+                        Vector2 v2Pos = new Vector2(CAS.RandomInVisual.Next(16) - 8, CAS.RandomInVisual.Next(30) - 25);
 
 
-                        SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.BurningParticle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects.BurningParticle, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xEffect.xRenderComponent.xTransform = xPlayerEnt.xTransform;
                         xEffect.xRenderComponent.fVirtualHeight += xPlayerEnt.xRenderComponent.fVirtualHeight + 5f;
                         xEffect.xRenderComponent.v2OffsetRenderPos = v2Pos;
@@ -116,7 +116,7 @@ namespace SoG
                 }
                 else if (xBurningActor.enEntityType == IEntity.EntityType.Player)
                 {
-                    Program.game._Player_TakeDamage((xBurningActor as PlayerEntity).Owner, iDamage, (ushort)5);
+                    Program.game._Player_TakeDamage((xBurningActor as PlayerEntity).Owner, iDamage, 5);
                 }
 
                 xBurningActor.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Burning, 40);

@@ -44,7 +44,7 @@ namespace SoG
 			}
 			float fChargeSpeedModifier = 1f;
 			Program.GetTheGame();
-			this.xOwnerView.xEntity.xCurrentSpellCharge = new ChainLightningSpellCharge((int)byStartLevel, (int)byMaxChargeLevel, fChargeSpeedModifier);
+			this.xOwnerView.xEntity.xCurrentSpellCharge = new ChainLightningSpellCharge(byStartLevel, byMaxChargeLevel, fChargeSpeedModifier);
 			this.xOwnerView.xEntity.xCurrentSpellCharge.Enter(this.xOwnerView);
 		}
 

@@ -548,7 +548,7 @@ namespace SoG
                     if (iHits == 0 && !bSilent)
                     {
                         Program.game.xSoundSystem.PlayCue("Chain_Lightning_NoTarget", xTransform.v2Pos);
-                        SendClientInstruction((byte)0x03);
+                        SendClientInstruction(0x03);
                     }
 
                     // With no target, the bolt jumps back to its caster once, flashing them with
@@ -594,11 +594,11 @@ namespace SoG
                 {
                     enType = SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent_Fat;
                 }
-                SortedAnimated x = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2Diff * fCounter, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated x = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2Diff * fCounter, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 x.xRenderComponent.fRotation = fRotation;
                 if (fDistance < 24)
                 {
-                    ((AnimatedRenderComponent)x.xRenderComponent).dixAnimations[(ushort)0].iCellRenderWidth = (int)fDistance;
+                    ((AnimatedRenderComponent)x.xRenderComponent).dixAnimations[0].iCellRenderWidth = (int)fDistance;
                 }
                 fDistance -= 24;
                 fCounter += 24;
@@ -644,13 +644,13 @@ namespace SoG
             List<SortedAnimated> lxSegments = new List<SortedAnimated>();
             while (fDistance > 0)
             {
-                SortedAnimated x = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2Diff * fCounter, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated x = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2Diff * fCounter, enType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 lxSegments.Add(x);
                 x.xRenderComponent.fRotation = fRotation;
                 x.xRenderComponent.fVirtualHeight = fVirtualHeight;
                 if (fDistance < 24)
                 {
-                    ((AnimatedRenderComponent)x.xRenderComponent).dixAnimations[(ushort)0].iCellRenderWidth = (int)fDistance;
+                    ((AnimatedRenderComponent)x.xRenderComponent).dixAnimations[0].iCellRenderWidth = (int)fDistance;
                 }
                 fDistance -= 24;
                 fCounter += 24;

@@ -11,7 +11,7 @@ namespace SoG
             Game1 game = Program.GetTheGame();
             SpellCharge xCharge = new CloudSpellCharge(0, 0, 0.0f);
             xCharge.AdjustBaseCosts(xView);
-            iSPCost = (int)((float)xCharge.liSPCosts[0] * xCharge.GetCostMod(xView));
+            iSPCost = (int)(xCharge.liSPCosts[0] * xCharge.GetCostMod(xView));
 
             if (xView.xEntity.xBaseStats.iEP < iSPCost)
             {
@@ -43,18 +43,18 @@ namespace SoG
             Program.GetTheGame()._Trigger_HandleTriggerEvent(FlagCodex.FlagID.CloudAbilitySwitchOn);
             byte iStartLevel = 1;
             int skillLevel = xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Wind_SummonCloud);
-            byte maxChargeLevel = (byte)2;
+            byte maxChargeLevel = 2;
             if (skillLevel >= 15)
             {
-                maxChargeLevel = (byte)5;
+                maxChargeLevel = 5;
             }
             else if (skillLevel >= 10)
             {
-                maxChargeLevel = (byte)4;
+                maxChargeLevel = 4;
             }
             else if (skillLevel >= 5)
             {
-                maxChargeLevel = (byte)3;
+                maxChargeLevel = 3;
             }
 
 

@@ -132,7 +132,7 @@ namespace SoG
         {
             // The animation event value 0 marks the end of the death animation. Clients are told
             // to destroy the cloud even during cutscenes.
-            if ((float)xIns.xEvent.afAlterableValues[0] == 0f)
+            if (xIns.xEvent.afAlterableValues[0] == 0f)
             {
                 this.bToBeDestroyed = true;
                 this.SendClientInstruction_ThroughCutscene(3);
@@ -573,12 +573,12 @@ namespace SoG
             float fStep = 0;
             while (lDist > 0)
             {
-                SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2Dir * fStep, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated sa = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2Dir * fStep, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sa.xRenderComponent.fRotation = fAlongRotation;
 
                 if (lDist < 24)
                 {
-                    ((sa.xRenderComponent as AnimatedRenderComponent).dixAnimations[0] as Animation).iCellRenderWidth = (int)lDist;
+                    (sa.xRenderComponent as AnimatedRenderComponent).dixAnimations[0].iCellRenderWidth = (int)lDist;
                 }
 
                 lDist -= 24;
@@ -684,7 +684,7 @@ namespace SoG
                             Program.game._Enemy_TakeArbitraryDamage(xClosest as Enemy,
                                 Program.game._AttackStats_CalculateDefenseReduction(iDam, xClosest.xBaseStats,
                                     this.xAttackPhaseEnemy.xStats.fArmorPenetration + fArPenRat, this.xAttackPhaseEnemy.xStats.bFlatArmorPenetration, false),
-                                (byte)0, this.xAttackPhaseEnemy);
+                                0, this.xAttackPhaseEnemy);
                             this.xAttackPhaseEnemy.xStats.sAttackHandle = "";
 
                             if (xClosest.enEntityType == IEntity.EntityType.Enemy)
@@ -724,31 +724,31 @@ namespace SoG
 
             for (int i = 0; i < i16s; i++)
             {
-                SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated sa = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 sa.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + i16 * i;
                 sa.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1;
                 sa.xRenderComponent.xTransform = xRenderComponent.xTransform;
             }
 
-            SortedAnimated sa2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated sa2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             sa2.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + i16 * i16s;
             sa2.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1;
             sa2.xRenderComponent.xTransform = xRenderComponent.xTransform;
             if (iDiff16 < 8)
-                sa2.xRenderComponent.v2Scale = new Vector2(1, 1f + (float)iDiff16 / (float)i16);
+                sa2.xRenderComponent.v2Scale = new Vector2(1, 1f + iDiff16 / (float)i16);
             else
-                sa2.xRenderComponent.v2Scale = new Vector2(1, (float)iDiff16 / (float)i16);
+                sa2.xRenderComponent.v2Scale = new Vector2(1, iDiff16 / (float)i16);
 
             ushort usDir = 6;
             if (this.xRenderComponent.GetCurrentAnimation().byAnimationDirection == 3)
                 usDir = 7;
             this.xRenderComponent.SwitchAnimation((ushort)(usDir + this.iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
 
-            sa2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            sa2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             sa2.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 5;
             sa2.xRenderComponent.xTransform = xRenderComponent.xTransform;
 
-            sa2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            sa2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
             Program.GetTheGame().xSoundSystem.PlayCue("Cloud_attack", xTransform.v2Pos);
 

@@ -101,7 +101,7 @@ public class _Spells_DeathMarkInstance : ISpellInstance
         iPreCounter = (int)(SpellVariable.Get(SpellVariable.Handle.Spells_Utility_DeathMarkMaxTimeBeforeCountStartsInSeconds) * 60);
         iEnemyShieldHPLastFrame = xEnemy.xBaseStats.iShieldHP;
         iEnemyHPLastFrame = GetEnemyHP();
-        xBlade = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+        xBlade = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
         xBlade.xRenderComponent.xTransform = xBlade.xTransform = xEnemy.xTransform;
         fAddYOffset = -10;
         xBlade.xRenderComponent.v2OffsetRenderPos.Y = xEnemy.v2DamageNumberPos.Y + fAddYOffset - xEnemy.xTransform.v2Pos.Y;
@@ -116,13 +116,13 @@ public class _Spells_DeathMarkInstance : ISpellInstance
                 fMoveUpMultiplier = 1;
             }
         }
-        xPreBlade = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+        xPreBlade = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
         // This assigns the enemy transform to xBlade.xTransform, not to xPreBlade.xTransform.
         // Update re-syncs xPreBlade every frame.
         xPreBlade.xRenderComponent.xTransform = xBlade.xTransform = xEnemy.xTransform;
         xPreBlade.xRenderComponent.v2OffsetRenderPos.Y = xEnemy.v2DamageNumberPos.Y + fAddYOffset - xEnemy.xTransform.v2Pos.Y;
         xPreBlade.xRenderComponent.AsAnimated().SwitchAnimation(10);
-        xMeter = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+        xMeter = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(-100, -100), SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
         xMeter.xRenderComponent.v2OffsetRenderPos.Y = xBlade.xRenderComponent.v2OffsetRenderPos.Y;
         xMeter.xRenderComponent.AsAnimated().SwitchAnimation(2);
         RefreshMeter();
@@ -422,7 +422,7 @@ public class _Spells_DeathMarkInstance : ISpellInstance
             iFlameAppearCounter += 1;
             if (iFlameAppearCounter == 5 && bInEnd == false)
             {
-                xFlames = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
+                xFlames = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_DeathMarkAnimations, RenderMaster.SubRenderLayer.AboveSorted, Level.WorldRegion.NotLoaded));
                 xFlames.xRenderComponent.AsAnimated().SwitchAnimation(9);
                 Program.game.xRenderMaster.MoveAboveSortedBehind(xFlames.xRenderComponent, xBlade.xRenderComponent);
             }
@@ -477,7 +477,7 @@ public class _Spells_DeathMarkInstance : ISpellInstance
                     // Only the host or single player applies the damage; clients run the same
                     // countdown for visuals and receive the amount through instruction 0, so
                     // damage is never applied twice.
-                    Program.game._Enemy_TakeArbitraryDamage(xEnemy, (int)fAccumulatedDamage, (byte)0, new AttackPhase(this));
+                    Program.game._Enemy_TakeArbitraryDamage(xEnemy, (int)fAccumulatedDamage, 0, new AttackPhase(this));
                 }
                 // Impact particles scale with how full the mark was. Example: 50 stored of a 100
                 // cap gives 0.5*5+4 = 6 particles, or 10 when the hit will kill.
@@ -512,7 +512,7 @@ public class _Spells_DeathMarkInstance : ISpellInstance
             iPreCounter -= 1;
             if (iPreCounter < 10 && bInEnd == false)
             {
-                float fA = ((float)iPreCounter / (float)10);
+                float fA = (iPreCounter / (float)10);
                 xPreBlade.xRenderComponent.fAlpha = fA;
             }
         }

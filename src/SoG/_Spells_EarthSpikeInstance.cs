@@ -35,14 +35,14 @@ namespace SoG
             this.iChargeLevel = (int)p_afInitFloats[1];
             this.fCSPDFactor = p_afInitFloats[2];
 
-            this.xRenderComponent.SwitchAnimation((ushort)0, Animation.CancelOptions.RestartIfPlaying,this.fCSPDFactor);
+            this.xRenderComponent.SwitchAnimation(0, Animation.CancelOptions.RestartIfPlaying,this.fCSPDFactor);
             if (this.iChargeLevel == 3)
             {
-                this.xRenderComponent.SwitchAnimation((ushort)2,Animation.CancelOptions.IgnoreIfPlaying, this.fCSPDFactor);
+                this.xRenderComponent.SwitchAnimation(2, Animation.CancelOptions.IgnoreIfPlaying, this.fCSPDFactor);
             }
             if (this.iChargeLevel == 4)
             {
-                this.xRenderComponent.SwitchAnimation((ushort)4, Animation.CancelOptions.IgnoreIfPlaying, this.fCSPDFactor);
+                this.xRenderComponent.SwitchAnimation(4, Animation.CancelOptions.IgnoreIfPlaying, this.fCSPDFactor);
             }
 
         }
@@ -71,7 +71,7 @@ namespace SoG
 
                     SortedAnimated effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Place,
                         SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01,
-                        v2Dir*(0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() *2.0f), 35+(int)(25.0f*fZ), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                        v2Dir*(0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() *2.0f), 35+(int)(25.0f*fZ), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
                     // Particles start at the spell's height and animate at a random speed from 0.7
                     // to 1.3.
                     effect.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
@@ -114,7 +114,7 @@ namespace SoG
 						
 						SortedAnimated effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Place,
 							SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01,
-							v2Dir*(0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() *2.0f), 35+(int)(25.0f*fZ), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+							v2Dir*(0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() *2.0f), 35+(int)(25.0f*fZ), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
 						effect.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
 						(effect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fZ*(1.3f-0.7f);
 					}
@@ -159,7 +159,7 @@ namespace SoG
 
                         SortedAnimated effect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Place,
                             SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01,
-                            v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f), 35 + (int)(25.0f * fZ), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered)) as SortedAnimated;
+                            v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2.0f), 35 + (int)(25.0f * fZ), 10, 0.92f, RenderMaster.SubRenderLayer.Unregistered));
                         effect.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                         (effect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fZ * (1.3f - 0.7f);
                     }

@@ -16,7 +16,7 @@ namespace SoG
             SpellCharge spellCharge = new FireballSpellCharge(0, 0, 0f);
             spellCharge.AdjustBaseCosts(xView);
             // The scaled cost is truncated toward zero, and it is also stored for use elsewhere.
-            this.iSPCost = (int)((float)spellCharge.liSPCosts[0] * spellCharge.GetCostMod(xView));
+            this.iSPCost = (int)(spellCharge.liSPCosts[0] * spellCharge.GetCostMod(xView));
             // The cost is checked against iEP. With exactly enough, the spell is still eligible.
             if (xView.xEntity.xBaseStats.iEP < this.iSPCost)
             {
@@ -80,7 +80,7 @@ namespace SoG
             Program.GetTheGame().xSoundSystem.PlayCue("Fireball", xFireball, false, false);
             xFireball.xSpellOwner = this.xOwnerView.xEntity;
             xFireball.fVelocity = fVelocity;
-            xFireball.v2Direction = Utility.AnimationDirectionToVector2((int)this.xOwnerView.xEntity.byAnimationDirection);
+            xFireball.v2Direction = Utility.AnimationDirectionToVector2(xOwnerView.xEntity.byAnimationDirection);
             // Both attack colliders take the caster's movement layers, so the fireball only hits
             // things on the caster's level.
             xFireball.xAttackPhaseEnemy.lxCurrentColliders[0].ibitLayers = (xFireball.xAttackPhaseEnvironment.lxCurrentColliders[0].ibitLayers = this.xOwnerView.xEntity.xCollisionComponent.xMovementCollider.ibitLayers);
@@ -102,7 +102,7 @@ namespace SoG
             // Matching the caster's height keeps the sprite sorted correctly at launch.
             xFireball.xRenderComponent.fVirtualHeight = this.xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
             xFireball.xRenderComponent.bReSortHeight = true;
-            xFireball.xRenderComponent.SwitchAnimation((ushort)this.xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
+            xFireball.xRenderComponent.SwitchAnimation(xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
         }
     }
 }

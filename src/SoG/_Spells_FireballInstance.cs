@@ -82,7 +82,7 @@ namespace SoG
 			// and loses 2% speed per tick.
 			if (this.iExistTimer >= 44)
 			{
-				if (Utility.IsWithinRange((int)base.xRenderComponent.iActiveAnimation, 0, 11))
+				if (Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 0, 11))
 				{
 					ushort animIndex = (ushort)(base.xRenderComponent.iActiveAnimation + 20);
 					base.xRenderComponent.SwitchAnimation(animIndex, Animation.CancelOptions.IgnoreIfPlaying);
@@ -115,7 +115,7 @@ namespace SoG
 				{
 					v2PosOfEffect.Y -= 2f;
 				}
-				_Effect_MovingAnimated afterTrail = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PosOfEffect, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballTrail, -this.v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated afterTrail = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PosOfEffect, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballTrail, -this.v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				afterTrail.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(CAS.RandomInVisual.Next(2) + 1));
 			}
 			// Only the owning client checks its own colliders; a hit sets the impact flag so
@@ -161,7 +161,7 @@ namespace SoG
 				{
 					v2PosOfEffect.Y -= 2f;
 				}
-				_Effect_MovingAnimated afterTrail = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PosOfEffect, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballTrail, -v2Dir, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated afterTrail = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2PosOfEffect, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballTrail, -v2Dir, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				afterTrail.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(CAS.RandomInVisual.Next(2) + 1));
 			}
 		}
@@ -231,7 +231,7 @@ namespace SoG
 				for (int i = 0; i < 3; i++)
 				{
 					Vector2 v2Pos = bangEffect.xRenderComponent.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 10f * (float)CAS.RandomInVisual.NextDouble();
-					SortedAnimated particleEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballParticleA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+					SortedAnimated particleEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballParticleA, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 					particleEffect.xRenderComponent.AsAnimated().SwitchAnimation((ushort)CAS.RandomInVisual.Next(2));
 					particleEffect.xRenderComponent.fVirtualHeight = base.xRenderComponent.fVirtualHeight;
 				}
@@ -241,7 +241,7 @@ namespace SoG
 					Vector2 v2RandomDir = Utility.RotateDirectionVector(this.v2Direction, -0.3926991f + 0.7853982f * (float)CAS.RandomInVisual.NextDouble());
 					Vector2 v2Pos2 = bangEffect.xRenderComponent.xTransform.v2Pos;
 					v2Pos2 += v2RandomDir * this.fVelocity;
-					_Effect_MovingAnimated particleEffect2 = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos2, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballParticleA, v2RandomDir * this.fVelocity * 0.9f * (0.9f * (float)CAS.RandomInVisual.NextDouble()), 50, 5, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+					_Effect_MovingAnimated particleEffect2 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos2, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_FireballParticleA, v2RandomDir * this.fVelocity * 0.9f * (0.9f * (float)CAS.RandomInVisual.NextDouble()), 50, 5, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 					particleEffect2.xRenderComponent.AsAnimated().SwitchAnimation((ushort)CAS.RandomInVisual.Next(2));
 					particleEffect2.xRenderComponent.fVirtualHeight = base.xRenderComponent.fVirtualHeight;
 				}

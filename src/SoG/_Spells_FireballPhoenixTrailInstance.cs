@@ -61,7 +61,7 @@ namespace SoG
         // The alpha check keeps a second fade-in from stacking when the burst branch below has
         // already started one.
         if (xRenderComponent.fAlpha == 0)
-          Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, (byte)0), false);
+          Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, 0), false);
       }
 
       // When the parent ball dies, the timer jumps so that the burst threshold of 44 is reached
@@ -70,7 +70,7 @@ namespace SoG
       {
         // The jump skips the activation frame, so a trail not yet activated starts its fade-in here.
         if (iExistTimer < iActivateAt && xRenderComponent.fAlpha == 0)
-          Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, (byte)0), false);
+          Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, 0), false);
         iExistTimer = System.Math.Max(iExistTimer, 44 - iActivateAt);
         SendClientInstruction(2);
 
@@ -89,7 +89,7 @@ namespace SoG
       {
         // Animations 0 to 11 are flight animations. Adding 20 switches to the matching burst
         // animation.
-        if(Utility.IsWithinRange((int)xRenderComponent.iActiveAnimation, 0, 11))
+        if(Utility.IsWithinRange(xRenderComponent.iActiveAnimation, 0, 11))
         {
           xRenderComponent.SwitchAnimation((ushort)(xRenderComponent.iActiveAnimation + 20), Animation.CancelOptions.IgnoreIfPlaying);
         }
@@ -129,7 +129,7 @@ namespace SoG
 
       if (iExistTimer == iActivateAt)
       {
-        Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, (byte)0), false);
+        Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, 0), false);
       }
 
       if (iExistTimer % 3 == 0 && iExistTimer < 48)
@@ -187,7 +187,7 @@ namespace SoG
             // Mirrors the server's timer jump when the parent ball dies.
             iExistTimer = System.Math.Max(iExistTimer, 44 - iActivateAt);
             if (xRenderComponent.fAlpha == 0)
-              Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, (byte)0), false);
+              Program.game._EntityMaster_AddWatcher(new Watchers.FadeInRenderComponent(xRenderComponent, 10, 1f, 0f, 0), false);
             break;
           }
         default:

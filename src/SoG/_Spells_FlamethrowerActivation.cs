@@ -126,8 +126,8 @@ namespace SoG
 			
 			xIncantation.xRenderComponent.fVirtualHeight = xOwnerView.xEntity.xRenderComponent.fVirtualHeight;
 			xIncantation.xRenderComponent.bReSortHeight = true;
-			xIncantation.xRenderComponent.SwitchAnimation((ushort)(
-				xOwnerView.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
+			xIncantation.xRenderComponent.SwitchAnimation(
+                xOwnerView.xEntity.byAnimationDirection, Animation.CancelOptions.IgnoreIfPlaying);
         }
 
         #endregion

@@ -233,10 +233,10 @@ namespace SoG
 				// The channel only lives while the caster plays 1000–1007 or 1012–1019. Any other
 				// animation ends it.
 				if (Utility.IsWithinRange(
-					(int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1000, 1007) == false &&
-				   Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation
+                    xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1000, 1007) == false &&
+				   Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation
 
-										, 1012, 1019) == false)
+                                        , 1012, 1019) == false)
 				{
 					bToBeDestroyed = true;
 					return;
@@ -279,15 +279,15 @@ namespace SoG
 			}
 			
 			if (Utility.IsWithinRange(
-					(int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1004, 1007) == true ||
-				   Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation
+                    xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1004, 1007) == true ||
+				   Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation
 
-										, 1016, 1019) == true)
+                                        , 1016, 1019) == true)
 			{
 				CreateEffect();
 			}
 			else if (Utility.IsWithinRange(
-					(int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1012, 1015) == true &&
+                    xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1012, 1015) == true &&
 					xPlayer.xEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame > 4)
 			{
 				CreateEffect();
@@ -440,9 +440,9 @@ namespace SoG
 				}
 			}
 			
-			_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
-				new _Effect_MovingAnimated(v2Offset + xPlayer.xEntity.xTransform.v2Pos, efType, 
-										   v2Vel * fVelocity, 60, 0, bClear == true ? new Vector2(0.98f * fModuli, 0.95f) : new Vector2(0.95f, 0.98f * fModuli)));
+			_Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(
+                new _Effect_MovingAnimated(v2Offset + xPlayer.xEntity.xTransform.v2Pos, efType,
+                                           v2Vel * fVelocity, 60, 0, bClear == true ? new Vector2(0.98f * fModuli, 0.95f) : new Vector2(0.95f, 0.98f * fModuli)));
 			
 			// Drawn 8 units above the caster so the flames sort in front.
 			xEffect.xRenderComponent.fVirtualHeight = xPlayer.xEntity.xRenderComponent.fVirtualHeight + 8f;
@@ -502,12 +502,12 @@ namespace SoG
 				xPlayer.xEntity.xBaseStats.iArbitraryPoise = 0;
 				
 				if (Utility.IsWithinRange(
-					(int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1000, 1007) == true)
+                    xPlayer.xEntity.xRenderComponent.iActiveAnimation, 1000, 1007) == true)
 				{
 					xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(1008 + xPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 				}
-				else if (Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation
-					, 1012, 1019) == true)
+				else if (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation
+                    , 1012, 1019) == true)
 				{
 					xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(1020 + xPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
 				}

@@ -220,7 +220,7 @@ namespace SoG
                 v2Speed = new Vector2(v2Offset.X / (xEnemy.xEnemyDescription.v2ApproximateSize.X / 2), 0);
                 v2Speed *= (0.5f + 1f * (float)CAS.RandomInVisual.NextDouble());
 
-                _Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xEnemy.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._StatusEffects_Freeze_StartSmoke, v2Speed, 100, 0, 0.94f, RenderMaster.SubRenderLayer.Unregistered));
+                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xEnemy.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._StatusEffects_Freeze_StartSmoke, v2Speed, 100, 0, 0.94f, RenderMaster.SubRenderLayer.Unregistered));
                 xEffect.xRenderComponent.v2OffsetRenderPos = v2Offset;
                 xEffect.xRenderComponent.fVirtualHeight = xEnemy.xRenderComponent.fVirtualHeight + 2;
                 xEffect.bMoveOffsetNotPosition = true;
@@ -504,7 +504,7 @@ namespace SoG
             // Makes the shard fly upward more the nearer it is to the middle horizontally; e.g. X
             // of 0.6 gives Y of 0.4.
             v2NormPos.Y = 1 - Math.Abs(v2NormPos.X);
-            _Effect_MovingAnimated eChunk = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xEnemy.xTransform.v2Pos.X + v2Pos.X, xEnemy.xTransform.v2Pos.Y),
+            _Effect_MovingAnimated eChunk = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xEnemy.xTransform.v2Pos.X + v2Pos.X, xEnemy.xTransform.v2Pos.Y),
                     SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle, v2NormPos * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
             // Uses this instance's own render component height, not the enemy's, for the shard's
             // draw order.
@@ -545,7 +545,7 @@ namespace SoG
                 v2NormPos.Y *= -1;
 
 
-            _Effect_MovingAnimated eChunk = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xEnemy.xTransform.v2Pos.X + v2Pos.X, xEnemy.xTransform.v2Pos.Y),
+            _Effect_MovingAnimated eChunk = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(new Vector2(xEnemy.xTransform.v2Pos.X + v2Pos.X, xEnemy.xTransform.v2Pos.Y),
                     SortedAnimated.SortedAnimatedEffects._HitEffect_IceParticle_Small, v2NormPos * (0.3f + 0.6f * (float)CAS.RandomInVisual.NextDouble()), 100));
             eChunk.xRenderComponent.fVirtualHeight = (xRenderComponent.fVirtualHeight + 1);
             if (v2NormPos.X < 0)
@@ -628,8 +628,8 @@ namespace SoG
 
                 v2Pos += xEnemy.xRenderComponent.v2OffsetRenderPos + xEnemy.xTransform.v2Pos + xEnemy.v2AnimationSpecificDamageNumberPosOffset;
 
-				_Effect_MovingAnimated seffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(
-					new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Glitter_Frozen, new Vector2(0, 0), 20, 4, 1, RenderMaster.SubRenderLayer.Unregistered));
+				_Effect_MovingAnimated seffect = Program.game._EffectMaster_AddEffect(
+                    new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Glitter_Frozen, new Vector2(0, 0), 20, 4, 1, RenderMaster.SubRenderLayer.Unregistered));
                 seffect.bMoveOffsetNotPosition = true;
                 // Lower glitter positions draw higher, so it sorts against the enemy by screen
                 // depth.

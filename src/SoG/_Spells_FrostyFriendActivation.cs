@@ -72,9 +72,9 @@ namespace SoG
                         {
                             // The pet's remaining health fraction is saved so the next summon can
                             // restore it. For example, 30 of 120 HP gives 0.25.
-                            float fMaxHealthIndex = (float)xInst.xPet.xBaseStats.iHP / (float)xInst.xPet.xBaseStats.iMaxHP;
+                            float fMaxHealthIndex = xInst.xPet.xBaseStats.iHP / (float)xInst.xPet.xBaseStats.iMaxHP;
                             ISummonInstance.RegisterSummonHP(xOwnerView, SpellCodex.SpellTypes._Magic_Ice_FrostyFriend, fMaxHealthIndex, true);
-                            if ((xInst as _Spells_FrostyFriendInstance).Desummon())
+                            if (xInst.Desummon())
                             {
                                 // The energy block is lifted only when the pet is actually
                                 // dismissed.

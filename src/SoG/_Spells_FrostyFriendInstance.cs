@@ -54,7 +54,7 @@ namespace SoG
             if (xPet != null)
             {
                 //carry over health percentage
-                fHPPercentage = (float)xPet.xBaseStats.iHP / (float)xPet.xBaseStats.iMaxHP;
+                fHPPercentage = xPet.xBaseStats.iHP / (float)xPet.xBaseStats.iMaxHP;
             }
 
             if (!bDying)
@@ -140,7 +140,7 @@ namespace SoG
             if (iPowerLevel < 3)
             {
                 xPet = g._EntityMaster_AddNPC((ushort)(11000 + ((PlayerEntity)xSpellOwner).byPlayerNumberOnServer), NPCCodex.NPCTypes.CombatPet_IceGolemLv1, xTransform.v2Pos);
-                xPet.xRenderComponent.SwitchAnimation((ushort)100);
+                xPet.xRenderComponent.SwitchAnimation(100);
                 xPet.xRenderComponent.fVirtualHeight = ((PlayerEntity)xSpellOwner).xRenderComponent.fVirtualHeight;
                 xPet.xCollisionComponent.ChangeColliderLayer(((WorldActor)xSpellOwner).xCollisionComponent.ibitCurrentColliderLayer);
 
@@ -168,7 +168,7 @@ namespace SoG
             else if (iPowerLevel == 3)
             {
                 xPet = g._EntityMaster_AddNPC((ushort)(11000 + ((PlayerEntity)xSpellOwner).byPlayerNumberOnServer), NPCCodex.NPCTypes.CombatPet_IceGolemLv2, xTransform.v2Pos);
-                xPet.xRenderComponent.SwitchAnimation((ushort)100);
+                xPet.xRenderComponent.SwitchAnimation(100);
                 xPet.xRenderComponent.fVirtualHeight = ((PlayerEntity)xSpellOwner).xRenderComponent.fVirtualHeight;
                 xPet.xCollisionComponent.ChangeColliderLayer(((WorldActor)xSpellOwner).xCollisionComponent.ibitCurrentColliderLayer);
 
@@ -190,7 +190,7 @@ namespace SoG
             else if (iPowerLevel == 4)
             {
                 xPet = g._EntityMaster_AddNPC((ushort)(11000 + ((PlayerEntity)xSpellOwner).byPlayerNumberOnServer), NPCCodex.NPCTypes.CombatPet_IceGolemLv3, xTransform.v2Pos);
-                xPet.xRenderComponent.SwitchAnimation((ushort)100);
+                xPet.xRenderComponent.SwitchAnimation(100);
                 xPet.xRenderComponent.fVirtualHeight = ((PlayerEntity)xSpellOwner).xRenderComponent.fVirtualHeight;
                 xPet.xCollisionComponent.ChangeColliderLayer(((WorldActor)xSpellOwner).xCollisionComponent.ibitCurrentColliderLayer);
 
@@ -258,7 +258,7 @@ namespace SoG
             // GUI link.
             if (byInstructionID == 0)
             {
-                xPet.xRenderComponent.SwitchAnimation((ushort)(90));
+                xPet.xRenderComponent.SwitchAnimation(90);
                 if (Program.game.dixNPCList.ContainsKey(xPet.iID))
                 {
                     Program.game._EntityMaster_DestroyNPC(xPet.iID);
@@ -332,7 +332,7 @@ namespace SoG
                 PlayerView pv = (((PlayerEntity)xSpellOwner)).Owner;
                 // This local hides the field of the same name, so the field keeps its earlier
                 // value.
-                float fHPPercentage = (float)xPet.xBaseStats.iHP / (float)xPet.xBaseStats.iMaxHP;
+                float fHPPercentage = xPet.xBaseStats.iHP / (float)xPet.xBaseStats.iMaxHP;
                 RegisterSummonHP(pv, SpellCodex.SpellTypes._Magic_Ice_FrostyFriend, fHPPercentage, true);
 
                 Desummon();

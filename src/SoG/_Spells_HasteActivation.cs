@@ -29,7 +29,7 @@ namespace SoG
             dummyCharge.AdjustBaseCosts(xView);
             // Base cost times the modifier, truncated toward zero. For example, a base of 20 with
             // a modifier of 0.85 costs 17.
-            this.iSPCost = (int)((float)dummyCharge.liSPCosts[0] * dummyCharge.GetCostMod(xView));
+            this.iSPCost = (int)(dummyCharge.liSPCosts[0] * dummyCharge.GetCostMod(xView));
 
             // Having exactly iSPCost in iEP is enough to cast.
             if (xView.xEntity.xBaseStats.iEP < this.iSPCost)
@@ -77,11 +77,11 @@ namespace SoG
             ushort byRestoreAmount = 12;
             Game1 game = Program.GetTheGame();
             game.xSoundSystem.PlayCue("Spells_Heal", xOwnerView.xEntity.xTransform);
-            SortedAnimated seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // Both pillars share the caster's transform, so they move with the caster.
             seEffect.xParentRC = xOwnerView.xEntity.xRenderComponent;
             seEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
-            seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarBack, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarBack, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             seEffect.xRenderComponent.xTransform = xOwnerView.xEntity.xTransform;
             seEffect.xParentRC = xOwnerView.xEntity.xRenderComponent;
             List<PlayerView> lxNearbyPlayers = new List<PlayerView>();
@@ -102,10 +102,10 @@ namespace SoG
                         game._Player_Heal(xPlayerIterator, byRestoreAmount);
 
                         // Spawn the cool effect!
-                        seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarFront, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         seEffect.xParentRC = xPlayerIterator.xEntity.xRenderComponent;
                         seEffect.xRenderComponent.xTransform = xPlayerIterator.xEntity.xTransform;
-                        seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarBack, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                        seEffect = game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects._SpellEffects_Light_HealPillarBack, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         seEffect.xRenderComponent.xTransform = xPlayerIterator.xEntity.xTransform;
                         seEffect.xParentRC = xPlayerIterator.xEntity.xRenderComponent;
                     }
@@ -123,15 +123,15 @@ namespace SoG
                     if (xPlayerIterator != game.xLocalPlayer)
                     {
                         OutMessage xMessage = Program.game._Network_CreateMessage();
-                        ((BinaryWriter)xMessage).Write((byte)255);
-                        ((BinaryWriter)xMessage).Write((byte)0);
-                        ((BinaryWriter)xMessage).Write((byte)lxNearbyPlayers.Count);
+                        xMessage.Write((byte)255);
+                        xMessage.Write((byte)0);
+                        xMessage.Write((byte)lxNearbyPlayers.Count);
                         foreach (PlayerView xTargetInRange in lxNearbyPlayers)
                         {
-                            ((BinaryWriter)xMessage).Write(xTargetInRange.iConnectionIdentifier);
+                            xMessage.Write(xTargetInRange.iConnectionIdentifier);
                         }
                         // Sent on channel 18 with reliable ordered delivery.
-                        Program.game._Network_SendMessage(xMessage, xPlayerIterator, (byte)18, NetDeliveryMethod.ReliableOrdered);
+                        Program.game._Network_SendMessage(xMessage, xPlayerIterator, 18, NetDeliveryMethod.ReliableOrdered);
                     }
                 }
             }

@@ -23,7 +23,7 @@ namespace SoG
         {            
             // Special ID 1 marks a special charge, which is passed to IceNovaSpellCharge.
             byte SpecialID = 1; // Special charge
-            int skillLevel = (int)xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Ice_IceNova);
+            int skillLevel = xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Ice_IceNova);
 
             // Charge level comes from skill level: below 5 gives 2, 5 to 9 gives 3, 10 to 14 gives
             // 4, 15 and up gives 5.

@@ -71,13 +71,13 @@ namespace SoG
                 Program.game._EntityMaster_RemoveTemporarySpellInstance(xLocalGhost);
                 // The maximum int value as the latest update stamp is kept as is; its meaning lies
                 // outside this file.
-                xIceNovaIn.iLatestUpdate = (uint)int.MaxValue;
+                xIceNovaIn.iLatestUpdate = int.MaxValue;
             }
             else
             #endregion
             {
                 #region SpecialEffects
-                PlayerView xView = (PlayerView)Program.game._Player_GetPlayerViewByNumber(byOwnerNumber, true);
+                PlayerView xView = Program.game._Player_GetPlayerViewByNumber(byOwnerNumber, true);
                 if (xView != null)
                 {
                     this.xRenderComponent.fVirtualHeight = xView.xEntity.xRenderComponent.fVirtualHeight;
@@ -90,33 +90,33 @@ namespace SoG
 
                 if (iChargeLevel == 3)
                 {
-                    SortedAnimated xSparkTop = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xSparkTop = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xSparkTop.xRenderComponent.fVirtualHeight += p_afInitFloats[0];
                 }
                 else if (iChargeLevel >= 4)
                 {
-                    SortedAnimated xSparkTop = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xSparkTop = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xSparkTop.xRenderComponent.fVirtualHeight += p_afInitFloats[0];
                 }
                 else
                 {
-                    SortedAnimated xSparkTop = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xSparkTop = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xSparkTop.xRenderComponent.fVirtualHeight += p_afInitFloats[0];
                 }
 
                 if (iChargeLevel < 3)
                 {
-                    SortedAnimated xSparkBot = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xSparkBot = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xSparkBot.xRenderComponent.fVirtualHeight += p_afInitFloats[0];
                 }
                 else if (iChargeLevel == 3)
                 {
-                    SortedAnimated xSparkBot = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xSparkBot = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xSparkBot.xRenderComponent.fVirtualHeight += p_afInitFloats[0];
                 }
                 else
                 {
-                    SortedAnimated xSparkBot = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated xSparkBot = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     xSparkBot.xRenderComponent.fVirtualHeight += p_afInitFloats[0];
                 }
                 #endregion SpecialEffects
@@ -172,7 +172,7 @@ namespace SoG
 
             float fDefCastSPDFactor = fCastSPDFactor;
 
-            _Spells_IceNovaInstance xFrost = (_Spells_IceNovaInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._Magic_Ice_IceNova, xOwner, v2Position + new Vector2(0, 3), true, 0f, (float)iChargeLevel, fCastSPDFactor, 255f); //3 offset
+            _Spells_IceNovaInstance xFrost = (_Spells_IceNovaInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(iSpellID, SpellCodex.SpellTypes._Magic_Ice_IceNova, xOwner, v2Position + new Vector2(0, 3), true, 0f, iChargeLevel, fCastSPDFactor, 255f); //3 offset
             xFrost.xSpellOwner = xOwner;
             xFrost.fCSPDFactor = fDefCastSPDFactor; 
 
@@ -226,23 +226,23 @@ namespace SoG
             #region VisualEffects
             if (iChargeLevel < 3)
             {
-                SortedAnimated xSparkTop = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSparkTop = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
-                SortedAnimated xSparkBot = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSparkBot = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNova_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             }
             else if (iChargeLevel == 3)
             {
-                SortedAnimated xSparkTop = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSparkTop = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
-                SortedAnimated xSparkBot = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSparkBot = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl3_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 ((xFrost.xAttackPhaseEnemy.lxCurrentColliders[0] as SphereCollider)).fRadius *= 2;
                 xFrost.xAttackPhaseEnemy.xStats.fKnockBack = 35;
             }
             else if (iChargeLevel == 4)
             {
-                SortedAnimated xSparkTop = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSparkTop = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Top, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 
-                SortedAnimated xSparkBot = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSparkBot = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xFrost.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_FrostNovaLvl4_Bot, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 ((xFrost.xAttackPhaseEnemy.lxCurrentColliders[0] as SphereCollider)).fRadius *= 3;
                 xFrost.xAttackPhaseEnemy.xStats.fKnockBack = 10;
                 xFrost.xAttackPhaseEnemy.xStats.iBreakingPower = 5;
@@ -464,7 +464,7 @@ namespace SoG
                 if (iGFX == 2)
                     e_GFXID = SortedAnimated.SortedAnimatedEffects._SpellEffects_Ice_NoveIceSpikeC;
 
-                SortedAnimated psaGiganticIceSpike = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, e_GFXID,RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated psaGiganticIceSpike = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Pos, e_GFXID,RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 (psaGiganticIceSpike.xRenderComponent as AnimatedRenderComponent).SwitchAnimation(d_LookPath, Animation.CancelOptions.RestartIfPlaying);
                 psaGiganticIceSpike.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
 
@@ -485,7 +485,7 @@ namespace SoG
             Vector2 v2HitPos = xAtColData.v2PointOfImpact;
             if (Program.GetTheGame().bEffectsOn)
             {
-                SortedAnimated psaHit = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2HitPos, eGFXID, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                SortedAnimated psaHit = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2HitPos, eGFXID, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 // The hit effect uses the struck entity's transform, offset by the impact point,
                 // so it follows the target as it moves.
                 psaHit.xRenderComponent.xTransform = xBaseStats.xOwner.xTransform;

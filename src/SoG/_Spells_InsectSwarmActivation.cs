@@ -15,7 +15,7 @@ namespace SoG
         {
             SpellCharge xCharge = new InsectSwarmSpellCharge(0, 0, 0.0f);
             xCharge.AdjustBaseCosts(xView);
-            iSPCost = (int)((float)xCharge.liSPCosts[0] * xCharge.GetCostMod(xView));
+            iSPCost = (int)(xCharge.liSPCosts[0] * xCharge.GetCostMod(xView));
 
             if (xView.xEntity.xBaseStats.iEP < iSPCost)
             {
@@ -37,18 +37,18 @@ namespace SoG
             int skillLevel = xOwnerView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Magic_Earth_InsectSwarm);
             // The max charge level goes by skill level: below 5 it is 2, from 5 it is 3, from 10
             // it is 4 and from 15 it is 5.
-            byte maxChargeLevel = (byte)2;
+            byte maxChargeLevel = 2;
             if (skillLevel >= 15)
             {
-                maxChargeLevel = (byte)5;
+                maxChargeLevel = 5;
             }
             else if (skillLevel >= 10)
             {
-                maxChargeLevel = (byte)4;
+                maxChargeLevel = 4;
             }
             else if (skillLevel >= 5)
             {
-                maxChargeLevel = (byte)3;
+                maxChargeLevel = 3;
             }
 
 

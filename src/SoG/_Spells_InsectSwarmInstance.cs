@@ -261,7 +261,7 @@ namespace SoG {
                 foreach (AmbientFollowInsect p_xInsect in lxInsectSwarm) {
                     if (p_xInsect.xRenderComponent.iActiveAnimation >= 4)
                         continue;
-                    p_xInsect.xRenderComponent.SwitchAnimation((ushort)byDir);
+                    p_xInsect.xRenderComponent.SwitchAnimation(byDir);
                 }
                 bClientLook = false;
             }
@@ -332,13 +332,13 @@ namespace SoG {
                     _Effect_MovingAnimated xEffect;
                     if (iPowerLevel < 3)
                         xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xInsect.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_InsectDeathLvl1,
-                            new Vector2(0, 0.9f), 120)) as _Effect_MovingAnimated;
+                            new Vector2(0, 0.9f), 120));
                     else if (iPowerLevel == 3)
                         xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xInsect.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_InsectDeathLvl3,
-                            new Vector2(0, 0.9f), 120)) as _Effect_MovingAnimated;
+                            new Vector2(0, 0.9f), 120));
                     else
                         xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xInsect.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_InsectDeathLvl4,
-                            new Vector2(0, 0.9f), 120)) as _Effect_MovingAnimated;
+                            new Vector2(0, 0.9f), 120));
                     xEffect.xRenderComponent.fVirtualHeight = xInsect.xRenderComponent.fVirtualHeight;
                     xEffect.xRenderComponent.v2OffsetRenderPos = xInsect.xRenderComponent.v2OffsetRenderPos;
                     iLostInsects++;
@@ -360,7 +360,7 @@ namespace SoG {
                         else
                             xInsect.xRenderComponent.SwitchAnimation(5);
 
-                        SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xInsect.xTransform.v2Pos+xInsect.xRenderComponent.v2OffsetRenderPos, SortedAnimated.SortedAnimatedEffects.WaterLeafRings,
+                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(new SortedAnimated(xInsect.xTransform.v2Pos + xInsect.xRenderComponent.v2OffsetRenderPos, SortedAnimated.SortedAnimatedEffects.WaterLeafRings,
                             RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xEffect.xRenderComponent.AsAnimated().fAnimationTimeWarp = 2;
                         xEffect.xRenderComponent.fVirtualHeight = xInsect.xRenderComponent.fVirtualHeight + 10;
@@ -479,7 +479,7 @@ namespace SoG {
                             // For Titan enemies the distance is measured to the nearest hitbox
                             // point and divided by 4, so the swarm can bite large bodies from up
                             // to about 20 units away.
-                            if (xOverrideTarget is Enemy && ((WorldActor)xOverrideTarget as Enemy).xBaseStats.enSize == BaseStats.BodySize.Titan) {
+                            if (xOverrideTarget is Enemy && (xOverrideTarget as Enemy).xBaseStats.enSize == BaseStats.BodySize.Titan) {
                                 fDist = Vector2.Distance(xOverrideTarget.xCollisionComponent.GetClosestPositionToHitbox(xTransform.v2Pos), xTransform.v2Pos);
                                 fDist /= 4f;
                             }
@@ -536,7 +536,7 @@ namespace SoG {
                                         // Crit vulnerability is read from xClosestEnemy. That is
                                         // the same object as xOverrideTarget here, because a
                                         // mismatch returned earlier.
-                                        BaseStats xTargetStats = (xClosestEnemy as Enemy).xBaseStats;
+                                        BaseStats xTargetStats = xClosestEnemy.xBaseStats;
 
                                         if (xCasterStats != null)
                                             iCritChance = xCasterStats.iCritChanceBonus;
@@ -685,7 +685,7 @@ namespace SoG {
                         byte byDir = Utility.ConvertV2DirectionToClosestAnimationDirection(v2Direction);
                         foreach (AmbientFollowInsect p_xInsect in lxInsectSwarm) {
                             if (p_xInsect.xRenderComponent.iActiveAnimation < 4)
-                                p_xInsect.xRenderComponent.SwitchAnimation((ushort)byDir);
+                                p_xInsect.xRenderComponent.SwitchAnimation(byDir);
                             if (bAttacked)
                                 p_xInsect.bStayPut = true;
                             else

@@ -102,7 +102,7 @@ namespace SoG
                 // Picks a random direction and a uniform distance up to fRadius, so the fires
                 // cluster more densely near the center.
                 Vector2 v2SpawnPos = this.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * fRadius;
-                SortedAnimated saMeteorFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnPos, enFire)) as SortedAnimated;
+                SortedAnimated saMeteorFire = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2SpawnPos, enFire));
                 // Each fire fades in over 15 frames and is gone when the molten ground ends.
                 Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(saMeteorFire.xRenderComponent, 15, (int)(SpellVariable.Get(SpellVariable.Handle.Spells_Meteor_MoltenGroundDurationL4) * 60f), saMeteorFire));
 
@@ -148,11 +148,11 @@ namespace SoG
 
                 // Create the meteor
                 if(iChargeLevel <= 2)
-                    xMeteor = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmall)) as SortedAnimated;
+                    xMeteor = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmall));
                 else if(iChargeLevel == 3)
-                    xMeteor = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorMedium)) as SortedAnimated;
+                    xMeteor = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorMedium));
                 else
-                    xMeteor = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLarge)) as SortedAnimated;
+                    xMeteor = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLarge));
 
                 xMeteor.xRenderComponent.fAlpha = 0f;
 
@@ -183,7 +183,7 @@ namespace SoG
                 // Meteor smoke and dust
                 for(int i = 0; i < 1; i++)
                 {
-                    _Effect_MovingAnimated xSpell01 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f)) as _Effect_MovingAnimated;
+                    _Effect_MovingAnimated xSpell01 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f));
                     xSpell01.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight - 10f;
                     xSpell01.fScaleMod = 0.98f;
                     xSpell01.xRenderComponent.cColor = Color.OrangeRed;
@@ -195,7 +195,7 @@ namespace SoG
                 }
                 for(int i = 0; i < 1; i++)
                 {
-                    _Effect_MovingAnimated xSpell01 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f)) as _Effect_MovingAnimated;
+                    _Effect_MovingAnimated xSpell01 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_SmokeBig01, Vector2.Zero, 35, 35, 0.93f));
                     xSpell01.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight - 10f;
                     xSpell01.fScaleMod = 0.98f;
                     xSpell01.xRenderComponent.cColor = Color.OrangeRed;
@@ -237,18 +237,18 @@ namespace SoG
                 // Particle effect spawn
                 SortedAnimated xExplosion;
                 if(iChargeLevel <= 2)
-                    xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallExplosion)) as SortedAnimated;
+                    xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallExplosion));
                 else if(iChargeLevel == 3)
-                    xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorMediumExplosion)) as SortedAnimated;
+                    xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorMediumExplosion));
                 else
-                    xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeExplosion)) as SortedAnimated;
+                    xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeExplosion));
 
 
                 SortedAnimated xImpact;
                 if(iChargeLevel <= 3)
-                    xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallImpact)) as SortedAnimated;
+                    xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallImpact));
                 else
-                    xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeImpact)) as SortedAnimated;
+                    xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeImpact));
 
                 xExplosion.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
                 xImpact.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
@@ -270,7 +270,7 @@ namespace SoG
                     float fTimeWarp = (float)rand.NextDouble();
                     // Chunks live between 35 and 60 frames. Their animation speed (0.7 to 1.3) is
                     // tied to the same random value, so longer-lived chunks also animate faster.
-                    SortedAnimated xSpell03 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OffsetPosition, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fTimeWarp), 10, 0.92f)) as SortedAnimated;
+                    SortedAnimated xSpell03 = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OffsetPosition, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fTimeWarp), 10, 0.92f));
                     xSpell03.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                     (xSpell03.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeWarp * 0.6f;
 
@@ -282,7 +282,7 @@ namespace SoG
                 for(int i = 0; i < iDustBubbles; i++)
                 {
                     // Sixteen puffs evenly spaced at 22.5 degrees form the ring.
-                    float fNormalizedRadianAngle = MathHelper.TwoPi * ((float)i / (float)iDustBubbles);
+                    float fNormalizedRadianAngle = MathHelper.TwoPi * (i / (float)iDustBubbles);
                     Vector2 v2SpawnDirection = Utility.RadiansToVector2(fNormalizedRadianAngle);
 
                     float fTimeWarp = 1;
@@ -303,7 +303,7 @@ namespace SoG
                         fTimeWarp = fInverseFlatness + fFlatness * ((float)(i - ((iDustBubbles / 4) * 3)) / (iDustBubbles / 4));
 
                     float fNoise = (float)rand.NextDouble();
-                    _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2SpawnDirection * 1.6f * fTimeWarp, 40, 20, 0.93f)) as _Effect_MovingAnimated;
+                    _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2SpawnDirection * 1.6f * fTimeWarp, 40, 20, 0.93f));
                     xEffect.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                     (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                     xEffect.fRotationMod = (float)rand.NextDouble() * 0.5f - 0.25f;
@@ -382,18 +382,18 @@ namespace SoG
                     // Particle effect spawn
                     SortedAnimated xExplosion;
                     if(iChargeLevel <= 2)
-                        xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallExplosion)) as SortedAnimated;
+                        xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallExplosion));
                     else if(iChargeLevel == 3)
-                        xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorMediumExplosion)) as SortedAnimated;
+                        xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorMediumExplosion));
                     else
-                        xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeExplosion)) as SortedAnimated;
+                        xExplosion = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeExplosion));
 
 
                     SortedAnimated xImpact;
                     if(iChargeLevel <= 3)
-                        xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallImpact)) as SortedAnimated;
+                        xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorSmallImpact));
                     else
-                        xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeImpact)) as SortedAnimated;
+                        xImpact = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Fire_MeteorLargeImpact));
 
                     xExplosion.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
                     xImpact.xRenderComponent.fVirtualHeight = this.xRenderComponent.fVirtualHeight;
@@ -411,7 +411,7 @@ namespace SoG
                         Vector2 v2OffsetPosition = this.xTransform.v2Pos + v2Direction * 8f;
 
                         float fTimeWarp = (float)rand.NextDouble();
-                        SortedAnimated xSpell03 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OffsetPosition, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fTimeWarp), 10, 0.92f)) as SortedAnimated;
+                        SortedAnimated xSpell03 = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2OffsetPosition, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01, v2Direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fTimeWarp), 10, 0.92f));
                         xSpell03.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                         (xSpell03.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fTimeWarp * 0.6f;
 
@@ -422,7 +422,7 @@ namespace SoG
 
                     for(int i = 0; i < iDustBubbles; i++)
                     {
-                        float fNormalizedRadianAngle = MathHelper.TwoPi * ((float)i / (float)iDustBubbles);
+                        float fNormalizedRadianAngle = MathHelper.TwoPi * (i / (float)iDustBubbles);
                         Vector2 v2SpawnDirection = Utility.RadiansToVector2(fNormalizedRadianAngle);
 
                         float fTimeWarp = 1;
@@ -443,7 +443,7 @@ namespace SoG
                             fTimeWarp = fInverseFlatness + fFlatness * ((float)(i - ((iDustBubbles / 4) * 3)) / (iDustBubbles / 4));
 
                         float fNoise = (float)rand.NextDouble();
-                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2SpawnDirection * 1.6f * fTimeWarp, 40, 20, 0.93f)) as _Effect_MovingAnimated;
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01, v2SpawnDirection * 1.6f * fTimeWarp, 40, 20, 0.93f));
                         xEffect.xRenderComponent.fVirtualHeight += this.xRenderComponent.fVirtualHeight;
                         (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 1.3f;
                         xEffect.fRotationMod = (float)rand.NextDouble() * 0.5f - 0.25f;

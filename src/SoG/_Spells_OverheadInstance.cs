@@ -140,7 +140,7 @@ namespace SoG
                 // do eruption only if active and animation is of type
                 // and if it is within lifetime
                 if (xPlayer != null && !xPlayer.xViewStats.bIsDead &&
-                    (Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 216, 219)))
+                    (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 216, 219)))
                 {
                     // First spin is different from all others.
                     if (iSpinsCompleted == 0)
@@ -177,13 +177,13 @@ namespace SoG
                 // do eruption only if active and animation is of type
                 // and if it is within lifetime
                 if (xPlayer != null && !xPlayer.xViewStats.bIsDead &&
-                    (Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 224, 239)))
+                    (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 224, 239)))
                 {
                     // Charge 4 has a spin section (232 to 235) followed by an end section (236 to
                     // 239). Spins are keyed to rendered frames.
                     int iRF = xPlayer.xEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame;
 
-                    if ((Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 232, 235)))
+                    if ((Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 232, 235)))
                     {
                         // Do a spin only every 2 frames
                         if (iRF < 5 && iSpinsCompleted == (iRF + 1) / 2)
@@ -227,7 +227,7 @@ namespace SoG
                             iRecheckDeaths = 9;
                         }
                     }
-                    else if ((Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 236, 239)))
+                    else if ((Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 236, 239)))
                     {
                         // Do a spin only every 2 frames
                         if (iSpinsCompleted == (iRF + 1) / 2)

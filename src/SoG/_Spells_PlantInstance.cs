@@ -290,7 +290,7 @@ namespace SoG
         {
             if (byInterruptType == StateMaster.StateInterruptReason.SaveAndQuit)
             {
-                SortedAnimated xSmoke = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_PlantDeath, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated xSmoke = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_PlantDeath, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xSmoke.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(this.iChargeLevel - 1));
             }
         }
@@ -540,7 +540,7 @@ namespace SoG
             {
                 // The slow lasts 120 frames. A factor of 0.75 minus 0.075 per power level gives
                 // 0.6 at level 2.
-                xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(120, 0.75f - (float)iPowerLevel * 0.075f), false);
+                xBaseStats.AddPercentageMoveSpeedDeBuff(new BaseStats.BuffFloat(120, 0.75f - iPowerLevel * 0.075f), false);
             }
         }
 

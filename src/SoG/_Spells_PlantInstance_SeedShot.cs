@@ -92,7 +92,7 @@ namespace SoG
                 int iDestroyTimer = iExistTimer * -1;
                 if (iDestroyTimer < 20)
                 {
-                    float fPercent = ((float)iDestroyTimer) / 20.0f;
+                    float fPercent = iDestroyTimer / 20.0f;
                     if (bScaleOut)
                     {
                         xRenderComponent.fScale = 1 + fPercent * 0.2f;
@@ -100,7 +100,7 @@ namespace SoG
                 }
                 else
                 {
-                    float fPercent = 1.0f-(((float)(iDestroyTimer-20))/10.0f);
+                    float fPercent = 1.0f-((iDestroyTimer - 20) /10.0f);
                     if (bScaleOut)
                     {
                         xRenderComponent.fScale = 1.2f * fPercent;
@@ -198,7 +198,7 @@ namespace SoG
             {
                 if (bScaleIn)
                 {
-                    xRenderComponent.fScale = ((float)iExistTimer/5.0f)*0.5f + 0.5f;
+                    xRenderComponent.fScale = (iExistTimer / 5.0f)*0.5f + 0.5f;
                 }
                 if (bFadeIn)
                 {
@@ -290,7 +290,7 @@ namespace SoG
                 xAttackPhasePlayer.xStats.iBaseDamage *= 5;
                 if (xBaseStats.xOwner.enEntityType == IEntity.EntityType.Player && (xBaseStats.xOwner as PlayerEntity).Owner.xEquipment.lenActiveEquipmentEffects.Contains(EquipmentInfo.SpecialEffect.Shield1))
                 {
-                    xAttackPhasePlayer.xStats.iBaseDamage = (int)((float)xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
+                    xAttackPhasePlayer.xStats.iBaseDamage = (int)(xAttackPhasePlayer.xStats.iBaseDamage * SpellVariable.Get(SpellVariable.Handle.Equipment_WispShield_ProjectileReflectDamageModifier));
                 }
                 v2Direction = v2NewDir;
                 // Ownership passes to the guarding entity, so the reflected seed now damages the

@@ -58,36 +58,36 @@ namespace SoG
             // animation.
             if(v2Direction.X == 1)
             {
-                xRenderComponent.SwitchAnimation((ushort)2);
+                xRenderComponent.SwitchAnimation(2);
             }
             else if (v2Direction.X == -1)
             {
-                xRenderComponent.SwitchAnimation((ushort)6);
+                xRenderComponent.SwitchAnimation(6);
             }
             else if (v2Direction.Y == 1)
             {
-                xRenderComponent.SwitchAnimation((ushort)4);
+                xRenderComponent.SwitchAnimation(4);
             }
             else if (v2Direction.X > 0 && v2Direction.Y < 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)1);
+                xRenderComponent.SwitchAnimation(1);
             }
             else if (v2Direction.X > 0 && v2Direction.Y > 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)3);
+                xRenderComponent.SwitchAnimation(3);
             }
             else if (v2Direction.X < 0 && v2Direction.Y < 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)7);
+                xRenderComponent.SwitchAnimation(7);
             }
             else if (v2Direction.X < 0 && v2Direction.Y > 0)
             {
-                xRenderComponent.SwitchAnimation((ushort)5);
+                xRenderComponent.SwitchAnimation(5);
             }     
         }
         private void CreateSmallEffect()
         {
-            SortedAnimated fx = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            SortedAnimated fx = Program.game._EffectMaster_AddEffect(
                         new _Effect_MovingAnimated(xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos + Utility.RandomizeVector2Direction(CAS.RandomInVisual),
                         enSmallParticleTrail, v2Direction * 0.2f, 100));
                     fx.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos + new Vector2(0, 5);
@@ -152,7 +152,7 @@ namespace SoG
                 if (iTimeLeft < 20)
                 {
                     //Fade out duration
-                    float fPercentage = (float)iTimeLeft / 20f;
+                    float fPercentage = iTimeLeft / 20f;
                     if (bScaleOut)
                     {
                         xRenderComponent.fScale = 1f + (fPercentage) * 0.2f;
@@ -160,7 +160,7 @@ namespace SoG
                 }
                 else
                 {
-                    float fPercentageUp = 1f - ((float)(iTimeLeft - 20) / (float)10f);
+                    float fPercentageUp = 1f - ((iTimeLeft - 20) / (float)10f);
                     if (bScaleOut)
                     {
                         xRenderComponent.fScale = 1.2f * fPercentageUp;
@@ -235,7 +235,7 @@ namespace SoG
             if (iExistTimer >= iDestroyAt - 10)
             {
                 // Scale drops from 1.2 to 0 over the last 10 frames.
-                float fPercentageUp = 1f - ((float)(iExistTimer - (iDestroyAt - 10)) / (float)10f);
+                float fPercentageUp = 1f - ((iExistTimer - (iDestroyAt - 10)) / (float)10f);
                 if (bScaleOut)
                 {
                     xRenderComponent.fScale = 1.2f * fPercentageUp;
@@ -244,7 +244,7 @@ namespace SoG
             else if (iExistTimer >= iDestroyAt - 30)
             {
                 //Fade out duration
-                float fPercentage = (float)(iExistTimer - (iDestroyAt - 30)) / 20f;
+                float fPercentage = (iExistTimer - (iDestroyAt - 30)) / 20f;
                 if (bScaleOut)
                 {
                     xRenderComponent.fScale = 1f + (fPercentage) * 0.2f;
@@ -326,10 +326,10 @@ namespace SoG
             // No impact effect while the level is zoning.
             if (!Program.game.xLevelMaster.xZoningHelper.IsZoning)
             { 
-                Animation xImpactAnimation = new Animation((ushort)0, (byte)1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Cacute/Projectile/Impact"), new Vector2(13f, 13f),
+                Animation xImpactAnimation = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Cacute/Projectile/Impact"), new Vector2(13f, 13f),
                     4, 6, 27, 27, 0, 0, 27 - 6, Animation.LoopSettings.Clamp,
                         Animation.CancelOptions.UseAnimationDefault, true);
-                SortedAnimated xFx = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xImpactAnimation));
+                SortedAnimated xFx = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(xTransform.v2Pos, xImpactAnimation));
                 xFx.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight;
                 xFx.xRenderComponent.v2OffsetRenderPos = xRenderComponent.v2OffsetRenderPos;
             }

@@ -76,7 +76,7 @@ public override void Update()
             if (xPlayer != null)
             {
 
-                if (Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 152, 155))
+                if (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 152, 155))
                 {
                     if (fTargetDistance > 0)
                     {

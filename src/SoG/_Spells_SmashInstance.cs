@@ -42,7 +42,7 @@ namespace SoG
             iExistTimer++;
 
             // Animations 260 to 279 are the smash; leaving them, or dying, ends the instance.
-            if (xPlayer != null && !xPlayer.xViewStats.bIsDead && Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 260, 279))
+            if (xPlayer != null && !xPlayer.xViewStats.bIsDead && Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 260, 279))
             {
                 if (xPlayer.xEntity.xRenderComponent.GetCurrentAnimation().iRenderedFrame == 5)
                 {
@@ -119,11 +119,11 @@ namespace SoG
                 {
                     saaeType = SortedAnimated.SortedAnimatedEffects._HitEffect_SmashStarParticleB;
                 }
-                _Effect_MovingAnimated xBonusEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, saaeType, v2Vel * 2f, 120, 0, 0.95f));
+                _Effect_MovingAnimated xBonusEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Pos, saaeType, v2Vel * 2f, 120, 0, 0.95f));
             }
             if (iChargeLevel == 4)
             {
-                SortedAnimated xSA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitTrailL4));
+                SortedAnimated xSA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitTrailL4));
                 Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent(xPlayer, xSA.xRenderComponent.AsAnimated());
                 xSA.xRenderComponent.fRotation = fRotation;
             }
@@ -243,14 +243,14 @@ namespace SoG
                             CreateBonusEffect(xAtColData.v2PointOfImpact, Utility.Vector2ToRadiansReverse(v2KnockbackDir));
                         }
 
-                        _Spells_SmashTravelInstance xInstance = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Spells_SmashTravel, xSpellOwner, xTransform.v2Pos, true, xPlayer.xEntity.byPlayerNumberOnServer, 0, (float)xEnemy.iID, v2KnockbackDir.X, v2KnockbackDir.Y, iTimeToSlowDown, fSpeed, xEnemy.xTransform.v2Pos.X, xEnemy.xTransform.v2Pos.Y) as _Spells_SmashTravelInstance;
+                        _Spells_SmashTravelInstance xInstance = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Spells_SmashTravel, xSpellOwner, xTransform.v2Pos, true, xPlayer.xEntity.byPlayerNumberOnServer, 0, xEnemy.iID, v2KnockbackDir.X, v2KnockbackDir.Y, iTimeToSlowDown, fSpeed, xEnemy.xTransform.v2Pos.X, xEnemy.xTransform.v2Pos.Y) as _Spells_SmashTravelInstance;
 
                         xEnemy.iHitEffect = 0;
                         // 40000 plus facing selects the knocked-back animation for the enemy's
                         // direction.
                         xEnemy.xRenderComponent.SwitchAnimation((ushort)(40000 + xEnemy.byAnimationDirection));
                         
-                        xInstance.iDamageAtCollide = (int)((float)xAttackPhaseEnemy.xStats.iBaseDamage * xAttackPhaseEnemy.xStats.fDamageModifier);
+                        xInstance.iDamageAtCollide = (int)(xAttackPhaseEnemy.xStats.iBaseDamage * xAttackPhaseEnemy.xStats.fDamageModifier);
                         xInstance.iChargeLevel = iChargeLevel;
                         xInstance.xTravelingEntity = xEnemy;
                         xInstance.xPlayer = xPlayer;
@@ -261,7 +261,7 @@ namespace SoG
                         xInstance.xAttackPhaseEnemy.lxHitEntities.Add(xEnemy);
                         // Collision damage on the way is three times the smash base damage, scaled
                         // by the modifier.
-                        xInstance.xAttackPhaseEnemy.xStats.iBaseDamage = (int)((float)(xAttackPhaseEnemy.xStats.iBaseDamage * 3) * xAttackPhaseEnemy.xStats.fDamageModifier);
+                        xInstance.xAttackPhaseEnemy.xStats.iBaseDamage = (int)(xAttackPhaseEnemy.xStats.iBaseDamage * 3 * xAttackPhaseEnemy.xStats.fDamageModifier);
                         xInstance.xAttackPhaseEnemy.lxCurrentColliders[0].ibitLayers = xInstance.xAttackPhaseEnvironment.lxCurrentColliders[0].ibitLayers = xAttackPhaseEnemy.lxCurrentColliders[0].ibitLayers;
                         xInstance.xAttackPhaseEnemy.lxCurrentColliders[0].xMountTransform = xInstance.xTravelingEntity.xTransform;
                         // At level 4 the traveling hit cannot kill.
@@ -339,7 +339,7 @@ namespace SoG
 
                     float fModifier = 1.25f;//to counter the increased pvp damage
                     // Balls get launch speed, level, owner number and damage scaled by 1.25.
-                    xBall.Launch(v2Dir, fSpeed, iChargeLevel, (xSpellOwner as PlayerEntity).byPlayerNumberOnServer, (int)((float)xAttackPhaseEnemy.xStats.iBaseDamage * xAttackPhaseEnemy.xStats.fDamageModifier * fModifier));
+                    xBall.Launch(v2Dir, fSpeed, iChargeLevel, (xSpellOwner as PlayerEntity).byPlayerNumberOnServer, (int)(xAttackPhaseEnemy.xStats.iBaseDamage * xAttackPhaseEnemy.xStats.fDamageModifier * fModifier));
                 }
             }
         }

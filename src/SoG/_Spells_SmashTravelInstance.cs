@@ -167,7 +167,7 @@ namespace SoG
 
                 for (int i = 0; i < 3; i++)
                 {
-                    Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTravelingEntity.xTransform.v2Pos - (this.v2TravelDir * 10f) + new Vector2((float)-3 + (float)Program.GetTheGame().randomInVisual.Next(7), (float)-3 + (float)Program.GetTheGame().randomInVisual.Next(7) + 5f), SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(xTravelingEntity.xTransform.v2Pos - (this.v2TravelDir * 10f) + new Vector2(-3 + (float)Program.GetTheGame().randomInVisual.Next(7), -3 + (float)Program.GetTheGame().randomInVisual.Next(7) + 5f), SortedAnimated.SortedAnimatedEffects.ShieldBreakGroundsmoke, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 }
             }
 
@@ -232,7 +232,7 @@ namespace SoG
                     }
 
 
-                    SortedAnimated am = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTravelingEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated am = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTravelingEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent(xPlayer, am.xRenderComponent.AsAnimated());
                 }
 
@@ -252,7 +252,7 @@ namespace SoG
                 Enemy en = xTravelingEntity as Enemy;
 
                 int dmg = iDamageAtCollide;
-                dmg = (int)((float)dmg * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, en.xBaseStats));
+                dmg = (int)(dmg * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, en.xBaseStats));
 
                 // Wall impact deals double the base collide damage, before defence reduction.
                 Program.game._Enemy_TakeArbitraryDamage(en, Program.game._AttackStats_CalculateDefenseReduction(dmg * 2, en.xBaseStats, 0f, false, false), 0, xAttackPhaseEnemy);
@@ -262,7 +262,7 @@ namespace SoG
                     Program.game.xCamera.SetShake(5 + ((int)en.xBaseStats.enSize * 15));
                 }
 
-                SortedAnimated am = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xTravelingEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                SortedAnimated am = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTravelingEntity.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent(xPlayer, am.xRenderComponent.AsAnimated());
 
                 bToBeDestroyed = true;
@@ -315,7 +315,7 @@ namespace SoG
                     Enemy en = xTravelingEntity as Enemy;
 
                     int dmg = iDamageAtCollide;
-                    dmg = (int)((float)dmg * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, en.xBaseStats));
+                    dmg = (int)(dmg * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, en.xBaseStats));
 
                     Program.game._Enemy_TakeArbitraryDamage(en, Program.game._AttackStats_CalculateDefenseReduction(dmg, en.xBaseStats, 0f, false, false), 0, xAttackPhaseEnemy);
 
@@ -355,7 +355,7 @@ namespace SoG
                     int iTimer = 0;
 
                     // The minimum caps speed at 9 for any charge level of zero or more.
-                    float fSpeed = System.Math.Min(9f + (float)this.iChargeLevel, 9f);
+                    float fSpeed = System.Math.Min(9f + iChargeLevel, 9f);
                     // Frames before slowdown are charge × 2, adjusted by body size: +1 Small, −2
                     // Large, −4 Huge. For example, charge 4 on a Huge enemy gives 8 − 4 = 4.
                     iTimer = iChargeLevel * 2;
@@ -374,7 +374,7 @@ namespace SoG
                         iTimer -= 4;
                     }
 
-                    _Spells_SmashTravelInstance xTravel = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_TwoHanded_Smash_TravelInstance, xSpellOwner, xTransform.v2Pos, true, (float)xPlayer.xEntity.byPlayerNumberOnServer, 0f, en.iID, v2Dir.X, v2Dir.Y, iTimer, fSpeed, en.xTransform.v2Pos.X, en.xTransform.v2Pos.Y) as _Spells_SmashTravelInstance;
+                    _Spells_SmashTravelInstance xTravel = Program.game._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._Skill_TwoHanded_Smash_TravelInstance, xSpellOwner, xTransform.v2Pos, true, xPlayer.xEntity.byPlayerNumberOnServer, 0f, en.iID, v2Dir.X, v2Dir.Y, iTimer, fSpeed, en.xTransform.v2Pos.X, en.xTransform.v2Pos.Y) as _Spells_SmashTravelInstance;
                     en.iHitEffect = 0;
 
                     en.xRenderComponent.SwitchAnimation((ushort)(40000 + en.byAnimationDirection));
@@ -429,7 +429,7 @@ namespace SoG
                 }
 
                 {
-                    SortedAnimated am = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xBaseStats.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+                    SortedAnimated am = Program.game._EffectMaster_AddEffect(new SortedAnimated(xBaseStats.xOwner.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._HitEffect_SmashOnHitWall01, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                     Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent(xPlayer, am.xRenderComponent.AsAnimated());
                 }
 

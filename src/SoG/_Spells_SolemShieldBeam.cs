@@ -103,7 +103,7 @@ namespace SoG
             {
                 for (int j = 0; j < 10; j++)
                 {
-                    _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.2f, 12)));
+                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.2f, 12));
 
                     // Rendering
                     if (xSpellOwner != null)
@@ -155,7 +155,7 @@ namespace SoG
             // end.
             if (iCounter % 1 == 0 && iCounter < iLaserBlastTime - 8)
             {
-                _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.2f, 12)));
+                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2BeamOrigin, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, Utility.RandomizeVector2Direction(CAS.RandomInVisual) * 0.2f, 12));
 
                 // Rendering
                 if (xSpellOwner != null)
@@ -184,7 +184,7 @@ namespace SoG
         {
             Animation xAnim = new Animation(0, 1, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Desert/Solem/Laser/Impact"), new Vector2(11, 39), 4, 4, 23, 40, 0, 0, 20, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, true, false);
             xAnim.fInnateTimeWarp = 1.05f - (float)(CAS.RandomInVisual.NextDouble() * 0.4f);
-            SortedAnimated xAnimEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
+            SortedAnimated xAnimEffect = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xAnim));
             xAnimEffect.xRenderComponent.fVirtualHeight = delRender.fVirtualHeight;
 
             // Camera shake depends only on distance to the local player: under 75 units gives

@@ -42,7 +42,7 @@ namespace SoG
 				// Durations are in frames at 60 per second. For example, a base of 2 s plus 1 s
 				// per level gives 120 + 3 * 60 = 300 frames at level 3, before the boss or elite
 				// factor and the per-enemy modifier.
-				float fResult = (SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisBaseDurationInSeconds) * 60) + ((float)iPowerLevel * SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisPerLevelDurationInSeconds) * 60);
+				float fResult = (SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisBaseDurationInSeconds) * 60) + (iPowerLevel * SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisPerLevelDurationInSeconds) * 60);
 				if (xEnemy.xEnemyDescription.enCategory != EnemyDescription.Category.Normal)
 				{
 					fResult *= SpellVariable.Get(SpellVariable.Handle.Spells_Utility_StasisDurationModifier_VersusBosses);
@@ -126,7 +126,7 @@ namespace SoG
 		public void Spawn()
 		{
 			Game1 xGame = Program.game;
-			SortedAnimated xTarget = (SortedAnimated)xGame._EffectMaster_AddEffect(new SortedAnimated(Utility.PointToVector2(xEnemy.xRenderComponent.GetBounds().Center), SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_StasisEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			SortedAnimated xTarget = xGame._EffectMaster_AddEffect(new SortedAnimated(Utility.PointToVector2(xEnemy.xRenderComponent.GetBounds().Center), SortedAnimated.SortedAnimatedEffects._SpellEffects_Support_StasisEffect, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			// The virtual height is corrected by the Y difference, so the effect sorts 5 units
 			// below the enemy.
 			xTarget.xRenderComponent.fVirtualHeight = xEnemy.xRenderComponent.fVirtualHeight - 5 + (xEnemy.xRenderComponent.xTransform.v2Pos.Y - xTarget.xRenderComponent.xTransform.v2Pos.Y);
@@ -382,7 +382,7 @@ namespace SoG
 					v2Temp.X += CAS.RandomInVisual.Next((int)xEnemy.xEnemyDescription.v2ApproximateSize.X);
 					v2Temp.Y += CAS.RandomInVisual.Next((int)xEnemy.xEnemyDescription.v2ApproximateSize.Y);
 					v2Temp += xEnemy.xRenderComponent.v2OffsetRenderPos + xEnemy.xTransform.v2Pos + xEnemy.v2AnimationSpecificDamageNumberPosOffset;
-					_Effect_MovingAnimated xSparkle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Temp, SortedAnimated.SortedAnimatedEffects.Glitter_Small, new Vector2(0, -0.25f), 20, 4));
+					_Effect_MovingAnimated xSparkle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2Temp, SortedAnimated.SortedAnimatedEffects.Glitter_Small, new Vector2(0, -0.25f), 20, 4));
 					xSparkle.bMoveOffsetNotPosition = true;
 					xSparkle.xRenderComponent.fVirtualHeight = xEnemy.xRenderComponent.fVirtualHeight + 3 + (xEnemy.xTransform.v2Pos.Y - v2Temp.Y);
 				}

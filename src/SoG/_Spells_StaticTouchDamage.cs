@@ -44,7 +44,7 @@ namespace SoG
             Program.game.xSoundSystem.PlayCue( "StaticTouch_Damage", v2EndTarget );
 
             SortedAnimated xBlast = Program.game._EffectMaster_AddEffect( new SortedAnimated
-                ( this.v2EndTarget, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded ) ) as SortedAnimated;
+                ( this.v2EndTarget, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded ) );
             xBlast.xRenderComponent.v2OffsetRenderPos = this.xCubeEffect.xRenderComponent.v2OffsetRenderPos;
             xBlast.xRenderComponent.cColor = this.xCubeEffect.xRenderComponent.cColor;
             xBlast.xRenderComponent.fVirtualHeight = xCubeEffect.xRenderComponent.fVirtualHeight;
@@ -60,7 +60,7 @@ namespace SoG
                     (this.xTargetActor as Enemy).enHitEffectType = Enemy.HitEffectType.Normal;
                     // Scales the base damage by the target's defensive modifier before any crit is
                     // rolled.
-                    this.iDamage = (int)( (float)this.iDamage * Program.game._AttackStats_GetDamageModifier( this.xDummyPhase, this.xTargetActor.xBaseStats ) );
+                    this.iDamage = (int)(iDamage * Program.game._AttackStats_GetDamageModifier( this.xDummyPhase, this.xTargetActor.xBaseStats ) );
                     bool bCrit = false;
                     int iRelevantChance = 0;
                     BaseStats xAUERBAKS_stats = (this.xSpellOwner as WorldActor).xBaseStats;
@@ -71,7 +71,7 @@ namespace SoG
                     // The attacker's crit bonus is scaled by the target's vulnerability, then flat
                     // bonuses are added. For example, 10 × 1.5 + 5 + 0 gives 20, which is about a
                     // 20% chance if the phase multiplier is 0.
-                    iRelevantChance = (int)( ( (float)iRelevantChance ) * xMottagare_stats.fCritVulnerabilityMultiplier );
+                    iRelevantChance = (int)(iRelevantChance * xMottagare_stats.fCritVulnerabilityMultiplier );
                     iRelevantChance += xMottagare_stats.iCritVulnerabilityFlat + this.xDummyPhase.xStats.iBonusCritFlat;
 
                     if ( ( CAS.RandomInLogic.Next( 100 ) ) < ( iRelevantChance * ( 1f + this.xDummyPhase.xStats.fBonusCritMultiplier ) ) )
@@ -92,8 +92,8 @@ namespace SoG
                     if ( bCrit )
                     {
                         // CritDMG is a percentage. For example, 50 makes the multiplier 1.5.
-                        float fMultiplier = 1f + ( (BaseStats)xAUERBAKS_stats ).GetStatByEnum( EquipmentInfo.StatEnum.CritDMG ) / 100f;
-                        iDamage = (int)((float)iDamage * fMultiplier);
+                        float fMultiplier = 1f + xAUERBAKS_stats.GetStatByEnum( EquipmentInfo.StatEnum.CritDMG ) / 100f;
+                        iDamage = (int)(iDamage * fMultiplier);
                     }
 
                     Program.game._Enemy_TakeArbitraryDamage( xTargetActor as Enemy, this.iDamage, bCrit ? (byte)5 : (byte)0, xDummyPhase );
@@ -122,7 +122,7 @@ namespace SoG
                         {
                             // Each Crippling Blast level raises the chance proportionally. For
                             // example, 0.2 × (1 + 2 × 25/100) gives 0.3.
-                            fChance *= 1f + ( (float)xCaster.xViewStats.GetSkillLevel( SpellCodex.SpellTypes._Talent_CripplingBlast ) )
+                            fChance *= 1f + xCaster.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_CripplingBlast)
                                              * SpellVariable.Get( SpellVariable.Handle.Talent_CripplingBlast_DebuffChanceIncrease ) / 100f;
                         }
                         
@@ -203,8 +203,8 @@ namespace SoG
                     xTransform.v2Pos += advance * fSpeed;
 
                     _Effect_MovingAnimated testEffect;
-                    testEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated
-                                ( xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos + Utility.RandomizeVector2Direction(CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbTrail, advance * 0.2f, 100 ) );
+                    testEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated
+                                (xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos + Utility.RandomizeVector2Direction(CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbTrail, advance * 0.2f, 100));
 
                     testEffect.xRenderComponent.v2OffsetRenderPos = this.xCubeEffect.xRenderComponent.v2OffsetRenderPos;
                     testEffect.xRenderComponent.cColor = this.xCubeEffect.xRenderComponent.cColor;
@@ -231,8 +231,8 @@ namespace SoG
                     xTransform.v2Pos += advance * fSpeed;
 
                     _Effect_MovingAnimated testEffect;
-                    testEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect( new _Effect_MovingAnimated
-                                ( xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos + Utility.RandomizeVector2Direction( CAS.RandomInVisual ), SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbTrail, advance * 0.2f, 100 ) );
+                    testEffect = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated
+                                (xTransform.v2Pos + xRenderComponent.v2OffsetRenderPos + Utility.RandomizeVector2Direction(CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbTrail, advance * 0.2f, 100));
 
                     testEffect.xRenderComponent.v2OffsetRenderPos = this.xCubeEffect.xRenderComponent.v2OffsetRenderPos;
                     testEffect.xRenderComponent.cColor = this.xCubeEffect.xRenderComponent.cColor;

@@ -28,7 +28,7 @@ namespace SoG
             bToBeDestroyed = true;
             xCubeEffect.bToBeDestroyed = true;
             Program.game.xSoundSystem.PlayCue("Wisp_ProjectileHit", v2EndTarget);
-            SortedAnimated e = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EndTarget, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+            SortedAnimated e = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2EndTarget, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbExplosion, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             e.xRenderComponent.v2OffsetRenderPos = xCubeEffect.xRenderComponent.v2OffsetRenderPos;
             e.xRenderComponent.cColor = xCubeEffect.xRenderComponent.cColor;
             e.xRenderComponent.fVirtualHeight = xCubeEffect.xRenderComponent.fVirtualHeight;
@@ -76,7 +76,7 @@ namespace SoG
                     Vector2 v2Direction = Utility.Normalize(v2EndTarget - xTransform.v2Pos);
                     xTransform.v2Pos += v2Direction * fMovePerFrame;
 
-                    _Effect_MovingAnimated moveanim = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbTrail, v2Direction * 0.2f, 100));
+                    _Effect_MovingAnimated moveanim = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual), SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbTrail, v2Direction * 0.2f, 100));
                     moveanim.xRenderComponent.v2OffsetRenderPos = xCubeEffect.xRenderComponent.v2OffsetRenderPos;
                     moveanim.xRenderComponent.cColor = xCubeEffect.xRenderComponent.cColor;
                     moveanim.xRenderComponent.AsAnimated().SwitchAnimation((ushort)(xCubeEffect.xRenderComponent.AsAnimated().iActiveAnimation / 10));

@@ -86,7 +86,7 @@ namespace SoG
         public float GetMATK()
         {
             //We do a clerp based on our maximum charge up level
-            return fAddMATK_Base + (fAddMATK_Max - fAddMATK_Base) * ((float)iOrbPower / (float)iMaxOrbPower);
+            return fAddMATK_Base + (fAddMATK_Max - fAddMATK_Base) * (iOrbPower / (float)iMaxOrbPower);
         }
         /// <summary>
         /// Returns our detonation cooldown based on our orb power and our owner's CSPD
@@ -94,7 +94,7 @@ namespace SoG
         public float GetDetonationCooldown()
         {
             //We also do a clerp for this. Take the int as the cooldown is an int and not a float
-            return (int)(iDetonationCooldown_Base + (iDetonationCooldown_Min - iDetonationCooldown_Base) * ((float)iOrbPower / (float)iMaxOrbPower)) / ((xSpellOwner as WorldActor).xBaseStats.fCastSPDFactor);
+            return (int)(iDetonationCooldown_Base + (iDetonationCooldown_Min - iDetonationCooldown_Base) * (iOrbPower / (float)iMaxOrbPower)) / ((xSpellOwner as WorldActor).xBaseStats.fCastSPDFactor);
         }
         /// <summary>
         /// Refills our orbs according to the level specified with a bool to send or not
@@ -178,7 +178,7 @@ namespace SoG
             {
                 // Each orb rotates around the owner's render component, so the owner must be a
                 // PlayerEntity.
-                lxOrbs.Add(new Orb((SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
+                lxOrbs.Add(new Orb(Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
                     ._SpellEffects_Wind_StaticTouchOrb, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)), (xSpellOwner as PlayerEntity).xRenderComponent));
                 // The orb is lifted 10 pixels so it floats above the ground position.
                 lxOrbs[lxOrbs.Count - 1].xEffect.xRenderComponent.v2OffsetRenderPos.Y = -10.0f;
@@ -199,7 +199,7 @@ namespace SoG
             // do not sit at Vector2.Zero.
             RotateEffects();                                                          //Call this soon after so the positions are immediately set, so the costumes can't detect distance and see if they're in range to render an orb above her back
             if(bSend)
-                SendClientInstruction_ThroughCutscene((byte)2, new float[] { iOrbs });                    //Tell the client we added our desired orbs
+                SendClientInstruction_ThroughCutscene(2, new float[] { iOrbs });                    //Tell the client we added our desired orbs
         }
         /// <summary>
         /// Instantly detonates (rids) the first orb
@@ -213,7 +213,7 @@ namespace SoG
             // The effect is flagged for destruction, not faded out, so it disappears at once.
             lxOrbs[0].xEffect.bToBeDestroyed = true;                                               //We don't play the normal effect, just the instant one
             lxOrbs.RemoveAt(0);                                                                    //Remove it from the list we have
-            SendClientInstruction_ThroughCutscene((byte)7);                                        //Tell our client we've instanta-removed it, so they also do this and play the effect accordingly
+            SendClientInstruction_ThroughCutscene(7);                                        //Tell our client we've instanta-removed it, so they also do this and play the effect accordingly
         }
         /// <summary>
         /// Delays a detonation for a couple of frames at the end of the instance
@@ -318,7 +318,7 @@ namespace SoG
             //Send up here!
             ushort iDetonationID = ISpellInstance.iIDPool++;
             //Tell our clients to also detonate this orb using their own selected orb
-            SendClientInstruction_ThroughCutscene((byte)4, new float[] { iDetonationID, v2OrbCalculationTarget.X, v2OrbCalculationTarget.Y });
+            SendClientInstruction_ThroughCutscene(4, new float[] { iDetonationID, v2OrbCalculationTarget.X, v2OrbCalculationTarget.Y });
 
             // Same selection as DetonateOrb_Client, so both sides agree on which orb position
             // flies.
@@ -470,7 +470,7 @@ namespace SoG
                         orb.xEffect.xRenderComponent.AsAnimated().SwitchAnimation(1);         //Switch the animation over, we're using a normal one to indicate the upgrade, so we're essentially matching our orbs to it
                         #region Sparkle Yellow
 
-                        SortedAnimated xStopSparkle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
+                        SortedAnimated xStopSparkle = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
                         ._SpellEffects_Wind_StaticTouchOrb, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         // The sparkle shares the orb's transform object, so it follows the orb
                         // while it fades.
@@ -498,7 +498,7 @@ namespace SoG
                         orb.xEffect.xRenderComponent.AsAnimated().SwitchAnimation(11);                          //Go to the transition we use for visuals
                         #region Sparkle Red
 
-                        SortedAnimated xStopSparkle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
+                        SortedAnimated xStopSparkle = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
                         ._SpellEffects_Wind_StaticTouchOrb, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xStopSparkle.xRenderComponent.xTransform = orb.xEffect.xRenderComponent.xTransform;
                         xStopSparkle.xRenderComponent.AsAnimated().SwitchAnimation(2 * 10 + 1);
@@ -526,7 +526,7 @@ namespace SoG
                         orb.xEffect.xRenderComponent.AsAnimated().SwitchAnimation(21);                          //Go to the transition we use for visuals
                         #region Sparkle Purple
 
-                        SortedAnimated xStopSparkle = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
+                        SortedAnimated xStopSparkle = Program.game._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero, SortedAnimated.SortedAnimatedEffects
                         ._SpellEffects_Wind_StaticTouchOrb, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                         xStopSparkle.xRenderComponent.xTransform = orb.xEffect.xRenderComponent.xTransform;
                         xStopSparkle.xRenderComponent.AsAnimated().SwitchAnimation(3 * 10 + 1);
@@ -569,7 +569,7 @@ namespace SoG
             {
                 iOrbPower--;
                 OrbPowerChange(false);
-                SendClientInstruction_ThroughCutscene((byte)6);
+                SendClientInstruction_ThroughCutscene(6);
             }
         }
         /// <summary>
@@ -583,7 +583,7 @@ namespace SoG
             {
                 iOrbPower++;
                 OrbPowerChange(true);
-                SendClientInstruction_ThroughCutscene((byte)5);
+                SendClientInstruction_ThroughCutscene(5);
             }
         }
         /// <summary>
@@ -599,7 +599,7 @@ namespace SoG
             if (!Program.game.dixPlayers.ContainsKey((xSpellOwner as PlayerEntity).Owner.iConnectionIdentifier))      //This should never happen, but this is a last resort check
             {
                 bToBeDestroyed = true;
-                SendClientInstruction_ThroughCutscene((byte)1);
+                SendClientInstruction_ThroughCutscene(1);
                 return;
             }
 
@@ -611,7 +611,7 @@ namespace SoG
             if ((xSpellOwner as PlayerEntity).Owner.xViewStats.bIsDead)                //This is another check to makesure our player didn't log off or somehow softlock, as in rare cases the spell will remain on the server when respawning. It doesn't occur nowadays, but who knows
             {
                 bToBeDestroyed = true;
-                SendClientInstruction_ThroughCutscene((byte)1);
+                SendClientInstruction_ThroughCutscene(1);
                 return;
             }
 
@@ -628,7 +628,7 @@ namespace SoG
                 if (iTimeWithoutOrbs >= 5 * 60)                                        //After 5 seconds (Hitting this should be important and rare)
                 {
                     bToBeDestroyed = true;                                             //Destroy us
-                    SendClientInstruction_ThroughCutscene((byte)1);
+                    SendClientInstruction_ThroughCutscene(1);
                 }
             }
             else
@@ -649,7 +649,7 @@ namespace SoG
                     enSparkToUse = SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbSparkA;       //Choice
                 else                                                               //The other side of the flip
                     enSparkToUse = SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_StaticTouchOrbSparkB;       //Second choice
-                SortedAnimated xOrbSpark = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xSparkOrb.xEffect.xTransform.v2Pos, enSparkToUse,
+                SortedAnimated xOrbSpark = Program.game._EffectMaster_AddEffect(new SortedAnimated(xSparkOrb.xEffect.xTransform.v2Pos, enSparkToUse,
                     RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
                 xOrbSpark.xRenderComponent.v2OffsetRenderPos.Y = xSparkOrb.xEffect.xRenderComponent.v2OffsetRenderPos.Y;
                 xOrbSpark.xRenderComponent.xTransform = xSparkOrb.xEffect.xTransform;
@@ -696,7 +696,7 @@ namespace SoG
             UpdateDetails();
             RefillOrbsBasedOnLevel(iPowerLevel, false);
             // Instruction 3 makes the client repeat this same Upgrade, which does its own refill.
-            SendClientInstruction_ThroughCutscene((byte)3, new float[] { iNewLevel });
+            SendClientInstruction_ThroughCutscene(3, new float[] { iNewLevel });
         }
         /// <summary>
         /// Used client-side to rotate orbs and stuff
@@ -740,7 +740,7 @@ namespace SoG
             if (byInstructionID == 0)
             {
                 //New player points at the end in case he spawns in the middle of something
-                SendClientInstruction_ThroughCutscene((byte)8, new float[] { lxOrbs.Count, iOrbPower, iPowerLevel });
+                SendClientInstruction_ThroughCutscene(8, new float[] { lxOrbs.Count, iOrbPower, iPowerLevel });
 
                 if (CAS.DebugAssert(true))
                     CAS.AddChatMessage("Client instruction sent!");

@@ -69,7 +69,7 @@ namespace SoG
         /// </summary>
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == (byte)0)
+            if (byInstructionID == 0)
             {
                 SetTargetPosition(new Vector2 (afParams[0], afParams[1]));
             }
@@ -116,7 +116,7 @@ namespace SoG
         public void SetTargetPosition(Vector2 v2Pos)
         {
             v2Level4TargetPosition = v2Pos;
-            SendClientInstruction((byte)0, v2Pos.X, v2Pos.Y);
+            SendClientInstruction(0, v2Pos.X, v2Pos.Y);
 
         }
 
@@ -134,10 +134,10 @@ namespace SoG
             {
                 // The dash continues only while one of these animation ranges plays; any other
                 // animation ends it.
-                if (Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 112, 115) ||
-                    Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 566, 569) ||
-                    Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 156, 159) ||
-                    Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 566, 569))
+                if (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 112, 115) ||
+                    Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 566, 569) ||
+                    Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 156, 159) ||
+                    Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 566, 569))
                 {
                     //calc move
                     xPlayer.xEntity.xTransform.SetBoth(xPlayer.xEntity.xTransform.v2Pos + xPlayer.xEntity.xBaseStats.fMovementSpeed * v2Dir);
@@ -217,7 +217,7 @@ namespace SoG
                 // plus direction after 112 to 115, otherwise 160 plus direction.
                 if (iExistTimer >= iTravelTime)
                 {
-                    if (Utility.IsWithinRange((int)xPlayer.xEntity.xRenderComponent.iActiveAnimation, 112, 115))
+                    if (Utility.IsWithinRange(xPlayer.xEntity.xRenderComponent.iActiveAnimation, 112, 115))
                     {
                         xPlayer.xEntity.xRenderComponent.SwitchAnimation((ushort)(116 + xPlayer.xEntity.byAnimationDirection), Animation.CancelOptions.IgnoreIfPlaying);
                     }
@@ -252,14 +252,14 @@ namespace SoG
                 {
                     ushort iID = (xBaseStats.xOwner as Enemy).iID;
                     _Spells_StingerPostDamage xStPost =
-                        (_Spells_StingerPostDamage)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)(ushort)SpellCodex.SpellTypes._Spells_StingerPostDamage, xSpellOwner, Vector2.Zero, true, new float[4] { 0, (float)(iID), (float)iHits, (float)iDelay});
+                        (_Spells_StingerPostDamage)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)(ushort)SpellCodex.SpellTypes._Spells_StingerPostDamage, xSpellOwner, Vector2.Zero, true, new float[4] { 0, iID, iHits, iDelay });
                     xStPost.xDummyPhase.xOwner = xSpellOwner;
                     xStPost.xDummyPhase.xStats.iBreakingPower = xAttackPhaseLevel4.xStats.iBreakingPower;
                     xStPost.xDummyPhase.xStats.fArmorPenetration = SpellVariable.Get(SpellVariable.Handle.Spells_StandardArPen_Level4);
                     xStPost.xTargetActor = xBaseStats.xOwner as WorldActor;
                     // Total follow-up damage is 6 times base ATK spread over the hits; e.g. ATK 50
                     // with 5 hits gives 60 per hit.
-                    xStPost.iDamage = (int)(((float)xPlayer.xEntity.xBaseStats.iBaseATK) * 6f / (float)iHits);
+                    xStPost.iDamage = (int)(xPlayer.xEntity.xBaseStats.iBaseATK * 6f / iHits);
                     xStPost.SetDelay(iDelay);
                     xStPost.iNumberOfHits = iHits;
                     xStPost.xSpellOwner = xPlayer.xEntity;
@@ -270,12 +270,12 @@ namespace SoG
                     byte byTargetID = (xBaseStats.xOwner as PlayerEntity).byPlayerNumberOnServer;
                     _Spells_StingerPostDamage xStPost =
                        (_Spells_StingerPostDamage)Program.game._EntityMaster_AddSpellInstance((SpellCodex.SpellTypes)(ushort)SpellCodex.SpellTypes._Spells_StingerPostDamage,
-                       xSpellOwner, Vector2.Zero, true, new float[4] { 1, (float)(byTargetID), (float)iHits, (float)iDelay});
+                       xSpellOwner, Vector2.Zero, true, new float[4] { 1, byTargetID, iHits, iDelay });
                     xStPost.xDummyPhase.xOwner = xSpellOwner;
                     xStPost.xDummyPhase.xStats.iBreakingPower = xAttackPhaseLevel4.xStats.iBreakingPower;
                     xStPost.xDummyPhase.xStats.fArmorPenetration = SpellVariable.Get(SpellVariable.Handle.Spells_StandardArPen_Level4);
                     xStPost.xTargetActor = xBaseStats.xOwner as WorldActor;
-                    xStPost.iDamage = (int)(((float)xPlayer.xEntity.xBaseStats.iBaseATK) * 6f / (float)iHits);
+                    xStPost.iDamage = (int)(xPlayer.xEntity.xBaseStats.iBaseATK * 6f / iHits);
                     xStPost.SetDelay(iDelay);
                     xStPost.iNumberOfHits = iHits;
                     xStPost.xSpellOwner = xPlayer.xEntity;

@@ -68,11 +68,11 @@ namespace SoG {
 
         public void OnPerfectGuard() {
             this.iPerfectGuardBonus = (int)(60f * SpellVariable.Get(SpellVariable.Handle.Equipment_ShieldOfDawn_RemainDurationSecondsAfterPerfectGuard));
-            SendClientInstruction_ThroughCutscene((byte)4);
+            SendClientInstruction_ThroughCutscene(4);
         }
         public void OnNormalGuard() {
             this.iRegularGuardBonus = (int)(60f * SpellVariable.Get(SpellVariable.Handle.Equipment_ShieldOfDawn_RemainDurationSecondsAfterRegularGuard));
-            SendClientInstruction_ThroughCutscene((byte)3);
+            SendClientInstruction_ThroughCutscene(3);
         }
 
         public void Hide() {
@@ -80,7 +80,7 @@ namespace SoG {
             Watchers.FadeOutRenderComponent watcher = new Watchers.FadeOutRenderComponent(xRenderComponent, 12, xOwningPlayer == CAS.LocalPlayer ? 1f : fAlphaForNonOwners, 0f);
             Program.game._EntityMaster_AddWatcher(watcher);
 
-            SendClientInstruction_ThroughCutscene((byte)2);
+            SendClientInstruction_ThroughCutscene(2);
 
             // xAttackPhase must be assigned before Appear or Hide runs, because these dereference
             // it.
@@ -92,7 +92,7 @@ namespace SoG {
             Watchers.FadeInRenderComponent watcher = new Watchers.FadeInRenderComponent(xRenderComponent, 12, xOwningPlayer == CAS.LocalPlayer ? 1f : fAlphaForNonOwners, 0f, 0);
             Program.game._EntityMaster_AddWatcher(watcher);
 
-            SendClientInstruction_ThroughCutscene((byte)1);
+            SendClientInstruction_ThroughCutscene(1);
 
             xAttackPhase.RegisterCurrent(); 
         }
@@ -100,7 +100,7 @@ namespace SoG {
         public void Cancel() {
             bToBeDestroyed = true;
 
-            SendClientInstruction_ThroughCutscene((byte)5);
+            SendClientInstruction_ThroughCutscene(5);
         }
 
         public override void ClientUpdate() {
@@ -146,7 +146,7 @@ namespace SoG {
                 if (iDesummonIn == 0) {
                     bToBeDestroyed = true;
 
-                    SendClientInstruction_ThroughCutscene((byte)2);
+                    SendClientInstruction_ThroughCutscene(2);
                 }
             }
 
@@ -161,17 +161,17 @@ namespace SoG {
                 // The strike interval is shortened by the same factor as the spin speeds up. For
                 // example, a multiplier of 2 gives one strike every 15 frames. The interval never
                 // drops below 1.
-                iSpinCycleFrame = Math.Max(1, (int)((float)iSpinCycleFrame / SpellVariable.Get(SpellVariable.Handle.Equipment_ShieldOfDawn_SpinSpeedMutliplierAfterPerfectGuard)));
+                iSpinCycleFrame = Math.Max(1, (int)(iSpinCycleFrame / SpellVariable.Get(SpellVariable.Handle.Equipment_ShieldOfDawn_SpinSpeedMutliplierAfterPerfectGuard)));
             }
             else if (iRegularGuardBonus > 0) {
                 fSpinSpeedMutliplier *= SpellVariable.Get(SpellVariable.Handle.Equipment_ShieldOfDawn_SpinSpeedMutliplierAfterRegularGuard);
-                iSpinCycleFrame = Math.Max(1, (int)((float)iSpinCycleFrame / SpellVariable.Get(SpellVariable.Handle.Equipment_ShieldOfDawn_SpinSpeedMutliplierAfterRegularGuard)));
+                iSpinCycleFrame = Math.Max(1, (int)(iSpinCycleFrame / SpellVariable.Get(SpellVariable.Handle.Equipment_ShieldOfDawn_SpinSpeedMutliplierAfterRegularGuard)));
             }
             fSpinCounter += fSpinSpeedMutliplier;
-            float fSpinModuloRatio = (float)(fSpinCounter % iCycleLength) / (float)iCycleLength;
+            float fSpinModuloRatio = (float)(fSpinCounter % iCycleLength) / iCycleLength;
             // Adding the radius acts as a phase offset, so orbs with different radii do not line
             // up.
-            float fAngleInRadians = (fSpinModuloRatio * (float)MathHelper.Pi * 2f + fDistanceFromPlayer) * iSpinDirection;
+            float fAngleInRadians = (fSpinModuloRatio * MathHelper.Pi * 2f + fDistanceFromPlayer) * iSpinDirection;
 
             Vector2 v2Direction = Utility.RadiansToVector2(fAngleInRadians);
 
@@ -183,7 +183,7 @@ namespace SoG {
 
             if (iLastReportedServerCounter >= 0) {
                 int iUpdateEvery = 5;
-                if (MathHelper.Distance((float)iCounter, (float)iLastReportedServerCounter) >= 10f) {
+                if (MathHelper.Distance(iCounter, iLastReportedServerCounter) >= 10f) {
                     iUpdateEvery = 2;
                 }
                 // The client jumps whole orbit lengths to catch up, which keeps the angle
@@ -218,7 +218,7 @@ namespace SoG {
 
             if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Server) {
                 if (iCounter % 10 == 0) {
-                    SendClientInstruction((byte)0, iCounter);
+                    SendClientInstruction(0, iCounter);
                 }
             }
 
@@ -245,7 +245,7 @@ namespace SoG {
                 iLastReportedServerCounter = (int)afParams[0];
                 // The server counter is pushed ahead by 80% of the client delay to make up for
                 // travel time.
-                iLastReportedServerCounter += (int)((float)CAS.ClientDelayInFrames * 0.8f);
+                iLastReportedServerCounter += (int)(CAS.ClientDelayInFrames * 0.8f);
             }
             else if (byInstructionID == 1) {
                 Appear();
@@ -265,7 +265,7 @@ namespace SoG {
         }
 
         public void Kill() {
-            SendClientInstruction_ThroughCutscene((byte)2);
+            SendClientInstruction_ThroughCutscene(2);
             bToBeDestroyed = true;
         }
 

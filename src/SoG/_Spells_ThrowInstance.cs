@@ -250,7 +250,7 @@ namespace SoG
 
                     xThrowAtEnd.bToBeDestroyed = true;
 
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                                                     xThrowAtEnd.xTransform.v2Pos,
                                                     SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowPickup));
@@ -454,7 +454,7 @@ namespace SoG
 
             if (xThrowAtEnd != null)
             {
-                SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                     new SortedAnimated(
                                                                 xThrowAtEnd.xTransform.v2Pos,
                                                                 SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowCallbackEffectWeapon));
@@ -511,7 +511,7 @@ namespace SoG
 
             xThrowAtEnd.bToBeDestroyed = true;
 
-            SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+            SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                 new SortedAnimated(
                                                             xThrowAtEnd.xTransform.v2Pos,
                                                             SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowPickup));
@@ -526,14 +526,14 @@ namespace SoG
             // character.
             if (xSpellOwner == CAS.LocalPlayer.xEntity)
             {
-                xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                xEffect = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(
                                                                 xThrowAtEnd.xTransform.v2Pos,
                                                                 SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowCallbackEffectWeapon));
                 xEffect.xRenderComponent.fVirtualHeight = xThrowAtEnd.xRenderComponent.fVirtualHeight;
                 Program.game._RenderMaster_CopyPlayerPaletteColorsIntoRenderComponent((xSpellOwner as PlayerEntity).Owner, xEffect.xRenderComponent.AsAnimated());
 
-                xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                xEffect = Program.game._EffectMaster_AddEffect(
                     new SortedAnimated(xSpellOwner.xTransform.v2Pos,
                                                                 SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowCallbackEffectFinishedCharacter));
                 xEffect.xRenderComponent.fVirtualHeight = (xSpellOwner as PlayerEntity).xRenderComponent.fVirtualHeight + 2f;
@@ -608,7 +608,7 @@ namespace SoG
                 // directions of the charge pose. If any other animation takes over, the charge is
                 // dropped without its own exit animation. The counter is forced to 12 first so
                 // ExitReturnCharge does not just set the abort flag and return.
-                if (!Utility.IsWithinRange((int)(xSpellOwner as PlayerEntity).xRenderComponent.iActiveAnimation, 244, 247))
+                if (!Utility.IsWithinRange((xSpellOwner as PlayerEntity).xRenderComponent.iActiveAnimation, 244, 247))
                 {
                     this.iReturnChargeCounter = 12;
                     this.ExitReturnCharge(false);
@@ -651,7 +651,7 @@ namespace SoG
 
                 if (this.iReturnChargeCounter % 6 == 2)
                 {
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                     new SortedAnimated(
                                                                 xSpellOwner.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)(CAS.RandomInVisual.NextDouble()) * 10f,
                                     Utility.RandomizeAnEnumFromSelected<SortedAnimated.SortedAnimatedEffects>(CAS.RandomInVisual,
@@ -703,11 +703,11 @@ namespace SoG
                 {
                     if (iChargeLevel <= 2)
                     {
-                        xThrowMidAir = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_SpinningThrow)) as SortedAnimated;
+                        xThrowMidAir = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_SpinningThrow));
                     }
                     else
                     {
-                        xThrowMidAir = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_SpinningThrow)) as SortedAnimated;
+                        xThrowMidAir = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_SpinningThrow));
                     }
                 }
 
@@ -761,7 +761,7 @@ namespace SoG
                 }
                 else
                 {
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                         new SortedAnimated(
                                                                     xSpellOwner.xTransform.v2Pos,
                                                                     SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowCallbackEffectCharacter));
@@ -819,7 +819,7 @@ namespace SoG
 
                     xThrowAtEnd.bToBeDestroyed = true;
 
-                    SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                    SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                         new SortedAnimated(
                                                                 xThrowAtEnd.xTransform.v2Pos,
                                                                 SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowPickup));
@@ -877,7 +877,7 @@ namespace SoG
                         Program.game.xCamera.SetShake(20);
                     }
 
-                    xThrowAtEnd = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrownLantern)) as SortedAnimated;
+                    xThrowAtEnd = Program.game._EffectMaster_AddEffect(new SortedAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrownLantern));
                     // This reads from xThrowMidAir before it is set to null below, so the order
                     // matters.
                     xThrowAtEnd.xRenderComponent.fVirtualHeight = xThrowMidAir.xRenderComponent.fVirtualHeight;
@@ -941,7 +941,7 @@ namespace SoG
                         SortedAnimated xEffects = Program.GetTheGame()._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2P,
                             SortedAnimated.SortedAnimatedEffects._SpellEffects_Earth_EarthParticle01,
                                                               v2PS * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2),
-                                                              35 + (int)(25f * fR), (ushort)10, 0.92f)) as SortedAnimated;
+                                                              35 + (int)(25f * fR), 10, 0.92f));
                         xEffects.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
 
                         (xEffects.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = 0.7f + fR * 0.6f;
@@ -980,7 +980,7 @@ namespace SoG
                         _Effect_MovingAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(
                             new _Effect_MovingAnimated(xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_DustCloudSmall01,
                             v2Sp * 1.6f * fReplace * 1f, 40,
-                            20, 0.93f  )) as _Effect_MovingAnimated;
+                            20, 0.93f  ));
                         xEffect.xRenderComponent.fVirtualHeight += xRenderComponent.fVirtualHeight;
                         (xEffect.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = (1.3f);
                         xEffect.fRotationMod = (float)(rando.NextDouble()) * 0.5f - 0.25f;
@@ -989,7 +989,7 @@ namespace SoG
 
                     if (iChargeLevel >= 3)
                     {
-                        SortedAnimated xEffect = (SortedAnimated)Program.game._EffectMaster_AddEffect(
+                        SortedAnimated xEffect = Program.game._EffectMaster_AddEffect(
                                             new SortedAnimated(
                                                                         xTransform.v2Pos,
                                                                         SortedAnimated.SortedAnimatedEffects._SkillEffects_TwoHand_ThrowExplosion));
@@ -1136,7 +1136,7 @@ namespace SoG
                 float f1or0 = (float)(ran.NextDouble());
 
                 _Effect_MovingAnimated xEffay = Program.GetTheGame()._EffectMaster_AddEffect(
-                    new _Effect_MovingAnimated(v2Origin, xType, direction * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f)*fMult, 60 + (int)(5f * f1or0), (ushort)10, 0.95f)) as _Effect_MovingAnimated;
+                    new _Effect_MovingAnimated(v2Origin, xType, direction * (1 + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f)*fMult, 60 + (int)(5f * f1or0), 10, 0.95f));
                 xEffay.xRenderComponent.fVirtualHeight += fVirtualHeight;
                 (xEffay.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = (1.3f);
             }
@@ -1151,7 +1151,7 @@ namespace SoG
                 float f1or0 = (float)(ran.NextDouble());
 
                 _Effect_MovingAnimated xEffay = Program.GetTheGame()._EffectMaster_AddEffect(
-                    new _Effect_MovingAnimated(v2Origin, xType, direction * (0.75f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f)*fMult, 60 + (int)(5f * f1or0), (ushort)10, 0.95f)) as _Effect_MovingAnimated;
+                    new _Effect_MovingAnimated(v2Origin, xType, direction * (0.75f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.25f)*fMult, 60 + (int)(5f * f1or0), 10, 0.95f));
                 xEffay.xRenderComponent.fVirtualHeight += fVirtualHeight;
                 (xEffay.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = (1.3f);
 
@@ -1167,7 +1167,7 @@ namespace SoG
                 float f1or0 = (float)(ran.NextDouble());
 
                 _Effect_MovingAnimated xEffay = Program.GetTheGame()._EffectMaster_AddEffect(
-                    new _Effect_MovingAnimated(v2Origin, xType, direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.1f)*fMult, 60 + (int)(5f * f1or0), (ushort)10, 0.95f)) as _Effect_MovingAnimated;
+                    new _Effect_MovingAnimated(v2Origin, xType, direction * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 0.1f)*fMult, 60 + (int)(5f * f1or0), 10, 0.95f));
                 xEffay.xRenderComponent.fVirtualHeight += fVirtualHeight;
                 (xEffay.xRenderComponent as AnimatedRenderComponent).fAnimationTimeWarp = (1.3f);
             }
@@ -1196,7 +1196,7 @@ namespace SoG
             {
                 (xSpellOwner as PlayerEntity).bTwoHandDisabled = false;
 
-                if (Utility.IsWithinRange((int)(xSpellOwner as PlayerEntity).xRenderComponent.iActiveAnimation, 244, 247))
+                if (Utility.IsWithinRange((xSpellOwner as PlayerEntity).xRenderComponent.iActiveAnimation, 244, 247))
                 {
                     this.ExitReturnCharge(true);
 

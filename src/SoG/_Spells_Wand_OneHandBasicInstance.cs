@@ -137,7 +137,7 @@ namespace SoG
                 {
                     v2EffectPos.Y -= 2;
                 }
-                _Effect_MovingAnimated xParticle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic, -v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
+                _Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic, -v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
                 // The owner's clothing colours are copied element by element into a new array, so
                 // every particle gets its own array.
                 Vector4[] av4ColorReplace = ((PlayerEntity)xSpellOwner).xRenderComponent.av4ClothingColors;
@@ -200,7 +200,7 @@ namespace SoG
                     {
                         v2EffectPos.Y -= 2;
                     }
-                    _Effect_MovingAnimated xParticle = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic, 
+                    _Effect_MovingAnimated xParticle = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2EffectPos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic,
                         -v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 
                     Vector4[] av4ColorReplace = ((PlayerEntity)xSpellOwner).xRenderComponent.av4ClothingColors;

@@ -72,7 +72,7 @@ namespace SoG
 				Program.game._EntityMaster_RemoveTemporarySpellInstance(xExistingTemporaryInstance);
 				// Setting the latest update to int.MaxValue as uint marks the merged copy as up to
 				// date, so older network updates are not applied over it.
-				xInsta.iLatestUpdate = (uint)int.MaxValue;
+				xInsta.iLatestUpdate = int.MaxValue;
 			}
 			else
 			{
@@ -125,9 +125,9 @@ namespace SoG
 				if (v2Direction.Y == 0)
 					v2Pos.Y -= 2;
 
-				_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)(Program.game._EffectMaster_AddEffect(
-					new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic,
-					-v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered)));
+				_Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(
+                    new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic,
+                    -v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 				Microsoft.Xna.Framework.Vector4[] av4ColorReplace = ((PlayerEntity)(xSpellOwner)).xRenderComponent.av4ClothingColors;
 				// The clothing colours are copied into a new array so later palette changes on the
 				// owner do not alter sparks already spawned.
@@ -166,9 +166,9 @@ namespace SoG
 					if (v2Direction.Y == 0)
 						v2Pos.Y -= 2;
 
-					_Effect_MovingAnimated xEffect = (_Effect_MovingAnimated)(Program.game._EffectMaster_AddEffect(
-						new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic,
-						-v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered)));
+					_Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(
+                        new _Effect_MovingAnimated(v2Pos, SortedAnimated.SortedAnimatedEffects.Particle_Wand_OneHandedBasic,
+                        -v2Direction, 100, 0, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
 					Microsoft.Xna.Framework.Vector4[] av4ColorReplace = ((PlayerEntity)(xSpellOwner)).xRenderComponent.av4ClothingColors;
 					xEffect.xRenderComponent.AsAnimated().av4ColorReplace = new Microsoft.Xna.Framework.Vector4[av4ColorReplace.Length];
 					for (int i = 0; i < av4ColorReplace.Length; i++)

@@ -71,7 +71,7 @@ namespace Bagmen
                         // The origin sits at the texture's bottom-left, so v2Pos marks the cloud's
                         // lower edge.
                         xAnimation = new Animation(0, 0, xCloudTexture, new Vector2(0.0f, xCloudTexture.Height));
-                        xMovingAnimatedEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, new Vector2(-fSpeed, 0.0f), 2000, 0, new Vector2(1.0f, 1.0f), RenderMaster.SubRenderLayer.BelowSorted));
+                        xMovingAnimatedEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, new Vector2(-fSpeed, 0.0f), 2000, 0, new Vector2(1.0f, 1.0f), RenderMaster.SubRenderLayer.BelowSorted));
                         // Unregistered from the render master right after creation. The effect
                         // still updates and stays reachable only through lxDadClouds.
                         xMovingAnimatedEffect.xRenderComponent.Unregister();
@@ -94,7 +94,7 @@ namespace Bagmen
                     float fSpeed = 0.35f;
                     
                     Animation xAnimation = new Animation(0, 0, xCloudTexture, new Vector2(0.0f, xCloudTexture.Height));
-                    _Effect_MovingAnimated xMovingAnimatedEffect = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, new Vector2(-fSpeed, 0.0f), 2000, 0, new Vector2(1.0f, 1.0f), RenderMaster.SubRenderLayer.BelowSorted));
+                    _Effect_MovingAnimated xMovingAnimatedEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2Pos, xAnimation, new Vector2(-fSpeed, 0.0f), 2000, 0, new Vector2(1.0f, 1.0f), RenderMaster.SubRenderLayer.BelowSorted));
                     xMovingAnimatedEffect.xRenderComponent.Unregister();
                     xMovingAnimatedEffect.bDestroyAtEnd = false;
                     this.lxDadClouds.Add(xMovingAnimatedEffect);
@@ -247,7 +247,7 @@ namespace Bagmen
 
                     float gup_increase = 2.0f;
                     int gup_time = 140;
-                    float var = (float)Math.Sin(((float)this.iSarkofagGupp / (float)gup_time) * (MathHelper.Pi * 2.0f));
+                    float var = (float)Math.Sin((iSarkofagGupp / (float)gup_time) * (MathHelper.Pi * 2.0f));
                     float add_gup = (float)(var * gup_increase);
 
                     xSarkofag.xRenderComponent.v2OffsetRenderPos.Y = -1.0f + add_gup;
@@ -483,7 +483,7 @@ namespace Bagmen
                             Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                             float fLength =  (10.0f + (float)CAS.RandomInVisual.NextDouble()*30.0f);
 
-                            SortedAnimated xSA = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Above + v2Dir * fLength, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleBig));
+                            SortedAnimated xSA = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Above + v2Dir * fLength, SortedAnimated.SortedAnimatedEffects._Unique_TaiMing_RiftGroundParticleBig));
                             // During a halt the particle moves to the absolute GUI layer so it
                             // still draws.
                             if (Program.game.xEntityMaster.bHaltRegularUpdates)
@@ -720,7 +720,7 @@ namespace Bagmen
                             true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
                                 new AnimInsEvent(AnimInsEvent.EventType.PlaySingleSound, 4))
                             );
-                        _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos + new Vector2(-4 + CAS.RandomInVisual.Next(9), 40 + iFactorFrames * 4 + CAS.RandomInVisual.Next(5)), xAnim, new Vector2(0, -10 - iFactorFrames), 8, 2)));
+                        _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos + new Vector2(-4 + CAS.RandomInVisual.Next(9), 40 + iFactorFrames * 4 + CAS.RandomInVisual.Next(5)), xAnim, new Vector2(0, -10 - iFactorFrames), 8, 2));
                         // Kept after the animation clamps so the clone's last frame stays visible.
                         xEffect.bDestroyAtEnd = false;
 
@@ -736,8 +736,8 @@ namespace Bagmen
                             true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
                                 new AnimInsEvent(AnimInsEvent.EventType.PlaySingleSound, 4))
                             );
-                            _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos + 
-                                new Vector2(-40 - iFactorFrames * 4 + CAS.RandomInVisual.Next(5), -4 + CAS.RandomInVisual.Next(9)), xAnim, new Vector2(10 + iFactorFrames, 0), 8, 2)));
+                            _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos +
+                                new Vector2(-40 - iFactorFrames * 4 + CAS.RandomInVisual.Next(5), -4 + CAS.RandomInVisual.Next(9)), xAnim, new Vector2(10 + iFactorFrames, 0), 8, 2));
                             xEffect.bDestroyAtEnd = false;
                         }
                         else
@@ -751,8 +751,8 @@ namespace Bagmen
                                 true, true, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart),
                                     new AnimInsEvent(AnimInsEvent.EventType.PlaySingleSound, 4))
                                 );
-                                _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos + 
-                                    new Vector2(-4 + CAS.RandomInVisual.Next(9), -40 - iFactorFrames * 4 - CAS.RandomInVisual.Next(5)), xAnim, new Vector2(0, 10 + iFactorFrames), 8, 2)));
+                                _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos +
+                                    new Vector2(-4 + CAS.RandomInVisual.Next(9), -40 - iFactorFrames * 4 - CAS.RandomInVisual.Next(5)), xAnim, new Vector2(0, 10 + iFactorFrames), 8, 2));
                                 xEffect.bDestroyAtEnd = false;
                             }
                             else
@@ -767,8 +767,8 @@ namespace Bagmen
                                         new AnimInsEvent(AnimInsEvent.EventType.PlaySingleSound, 4))
                                     );
                                     xAnim.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                                    _Effect_MovingAnimated xEffect = ((_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos + 
-                                        new Vector2(40 + iFactorFrames * 4 + CAS.RandomInVisual.Next(5), -4 + CAS.RandomInVisual.Next(9)), xAnim, new Vector2(-10 - iFactorFrames, 0), 8, 2)));
+                                    _Effect_MovingAnimated xEffect = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(this.xDad.xTransform.v2Pos +
+                                        new Vector2(40 + iFactorFrames * 4 + CAS.RandomInVisual.Next(5), -4 + CAS.RandomInVisual.Next(9)), xAnim, new Vector2(-10 - iFactorFrames, 0), 8, 2));
                                     xEffect.bDestroyAtEnd = false;
                                 }
                             }
@@ -805,7 +805,7 @@ namespace Bagmen
                                 enHitEffect = SortedAnimated.SortedAnimatedEffects._HitEffect_MillionStab_Left;
                             }
                         }
-                        SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xDad.xTransform.v2Pos, enHitEffect, RenderMaster.SubRenderLayer.AboveSorted));
+                        SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xDad.xTransform.v2Pos, enHitEffect, RenderMaster.SubRenderLayer.AboveSorted));
                         if (CAS.RandomInVisual.Next(2) == 0)
                         {
                             xEff.xRenderComponent.cColor = Color.LightGray;
@@ -1114,7 +1114,7 @@ namespace Bagmen
 
                 if(this.iCounter == iAfterFly)
                 {
-                    SortedAnimated xSAExcl = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(
+                    SortedAnimated xSAExcl = Program.game._EffectMaster_AddEffect(new SortedAnimated(
                         xBrand.xTransform.v2Pos + new Vector2(3, -11), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation));
                     xSAExcl.xRenderComponent.fVirtualHeight = 30;
 
@@ -1175,10 +1175,10 @@ namespace Bagmen
                             // or 78-frame hold.
                             if (iForeignHeroCounter < 2)
                             {
-                                SortedAnimated xEmote = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xReplacePlayer.xTransform.v2Pos + new Vector2(2, -33), lEmotes[iForeignHeroCounter]));
+                                SortedAnimated xEmote = Program.game._EffectMaster_AddEffect(new SortedAnimated(xReplacePlayer.xTransform.v2Pos + new Vector2(2, -33), lEmotes[iForeignHeroCounter]));
                                 Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xEmote.xRenderComponent, 8, 74 + 4 * iForeignHeroCounter, xEmote, 1.0f, 0.0f));
                             }
-                            xReplacePlayer.xRenderComponent.SwitchAnimation((ushort)Utility.ConvertV2DirectionToClosestAnimationDirection(xBrand.xTransform.v2Pos - xReplacePlayer.xTransform.v2Pos), Animation.CancelOptions.IgnoreIfPlaying);
+                            xReplacePlayer.xRenderComponent.SwitchAnimation(Utility.ConvertV2DirectionToClosestAnimationDirection(xBrand.xTransform.v2Pos - xReplacePlayer.xTransform.v2Pos), Animation.CancelOptions.IgnoreIfPlaying);
                         }
                     }
                 }
@@ -1213,7 +1213,7 @@ namespace Bagmen
                 if(this.iCounter == iBrandSuddenlyFlys + 48)
                 {
                     this.xDad.xRenderComponent.SwitchAnimation(1036);
-                    this.xDadQuickExclamationBubble = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xDad.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation));
+                    this.xDadQuickExclamationBubble = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xDad.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation));
                     this.xDadQuickExclamationBubble.xRenderComponent.v2OffsetRenderPos = new Vector2(-2, -29);
                     this.xDadQuickExclamationBubble.xRenderComponent.AsAnimated().fAnimationTimeWarp = 1.25f;
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(this.xDadQuickExclamationBubble.xRenderComponent, 8, 56, this.xDadQuickExclamationBubble, 1.0f, 0.0f));
@@ -1300,7 +1300,7 @@ namespace Bagmen
                         this.iState = 34;
                         
                         this.xDad.xRenderComponent.SwitchAnimation(1041, Animation.CancelOptions.IgnoreIfPlaying);
-                        SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 - 455, 342), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/LineStart"), new Vector2(0, 0), 4, 4, 271, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
+                        SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 - 455, 342), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/LineStart"), new Vector2(0, 0), 4, 4, 271, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
                         // Forced updates keep the line and Dad animating while regular updates are
                         // halted.
                         Program.game.xEntityMaster.lxForcedUpdateList.Add(sa);
@@ -1613,7 +1613,7 @@ namespace Bagmen
                                 this.iState = 34;
                                 this.iCounter = 0;
                                 this.xDad.xRenderComponent.SwitchAnimation(1041, Animation.CancelOptions.IgnoreIfPlaying);
-                                SortedAnimated sa = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 - 455, 336), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/LineStart"), new Vector2(0, 0), 4, 4, 271, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
+                                SortedAnimated sa = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 - 455, 336), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/LineStart"), new Vector2(0, 0), 4, 4, 271, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
                                 Program.game.xEntityMaster.lxForcedUpdateList.Add(sa);
                                 Program.game.xEntityMaster.lxForcedUpdateList.Add(this.xDad);
                                 Program.game.xLevelMaster.dsxNamedEntities["LineS"] = sa;
@@ -1763,9 +1763,9 @@ namespace Bagmen
                     {
                         // Six strips, 134 px apart starting at x = -13, flipped.
                         Vector2 v2Pos = new Vector2(134 * iCounta - 13, 317);
-                        Animation xBackAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/Effect"), new Vector2(0, 0), 4, 20, 147, 45, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.JustBeforeOrAt, (float)11), new AnimInsEvent(AnimInsEvent.EventType.PlaySound, (float)iStateMod)));
+                        Animation xBackAnim = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/Effect"), new Vector2(0, 0), 4, 20, 147, 45, 0, 0, 5, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.JustBeforeOrAt, 11), new AnimInsEvent(AnimInsEvent.EventType.PlaySound, iStateMod)));
                         xBackAnim.enSpriteEffect = Microsoft.Xna.Framework.Graphics.SpriteEffects.FlipHorizontally;
-                        SortedAnimated xBack = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xBackAnim));
+                        SortedAnimated xBack = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(v2Pos, xBackAnim));
                         xBack.xRenderComponent.Unregister();
                         Program.game.xRenderMaster.RegisterAboveSorted(xBack.xRenderComponent);
                     }
@@ -1819,7 +1819,7 @@ namespace Bagmen
                 if(this.iCounter == iStab)
                 {
 
-                    SortedAnimated xBlood = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 - 367, 339), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/LineEnd"), new Vector2(0, 0), 4, 3, 65, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
+                    SortedAnimated xBlood = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 - 367, 339), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/BadEnding/LineEnd"), new Vector2(0, 0), 4, 3, 65, 1, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
                     xBlood.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterAboveSorted(xBlood.xRenderComponent);
                     this.xDad.xRenderComponent.Unregister();
@@ -1846,7 +1846,7 @@ namespace Bagmen
             {
                 if (this.iCounter == 1)
                 {
-                    SortedAnimated xBeam = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(261, 360), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/ElmevoAppear/Beam"), new Vector2(17, 360), 4, 5, 35, 330, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
+                    SortedAnimated xBeam = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(261, 360), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/ElmevoAppear/Beam"), new Vector2(17, 360), 4, 5, 35, 330, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
                     xBeam.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xBeam.xRenderComponent, false);
 
@@ -1872,7 +1872,7 @@ namespace Bagmen
                     ((Behaviours.DadBossAI)this.xDad.xBehaviour).xBrandFlyW.xArc.Unregister();
                     Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(((Behaviours.DadBossAI)this.xDad.xBehaviour).xBrandFlyW.xArc, true);
 
-                    SortedAnimated xCracks = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(261, 360), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/ElmevoAppear/Cracks"), new Vector2(40, 12), 4, 7, 72, 34, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
+                    SortedAnimated xCracks = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(261, 360), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/ElmevoAppear/Cracks"), new Vector2(40, 12), 4, 7, 72, 34, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
                     xCracks.bDestroyAtEnd = false;
                     Program.game.xLevelMaster.dsxNamedEntities["GCracks"] = xCracks;
                     Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(xCracks.xRenderComponent, 30, 300, xCracks, 1.0f, 0.0f));
@@ -2124,7 +2124,7 @@ namespace Bagmen
                             }
                         }
                     }
-                    SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(xBishop.xTransform.v2Pos + new Vector2(0, -9), SortedAnimated.SortedAnimatedEffects._Random_ArbitraryCharge01_Red, RenderMaster.SubRenderLayer.Sorted));
+                    SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(xBishop.xTransform.v2Pos + new Vector2(0, -9), SortedAnimated.SortedAnimatedEffects._Random_ArbitraryCharge01_Red, RenderMaster.SubRenderLayer.Sorted));
                     xEff.xRenderComponent.fScale = 0.25f;
                     // The ball is named "Bishop{letter}BKBall" so the pull state and the slam
                     // state can find it.
@@ -2211,7 +2211,7 @@ namespace Bagmen
                 int iAnchorACounter = iAncholACharge + 80;
                 if (this.iCounter == iAncholACharge + 4)
                 {
-                    SortedAnimated xEff = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xBishopD.xTransform.v2Pos + new Vector2(0, -9), SortedAnimated.SortedAnimatedEffects._Random_ArbitraryCharge01_Red, RenderMaster.SubRenderLayer.Sorted));
+                    SortedAnimated xEff = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xBishopD.xTransform.v2Pos + new Vector2(0, -9), SortedAnimated.SortedAnimatedEffects._Random_ArbitraryCharge01_Red, RenderMaster.SubRenderLayer.Sorted));
                     xEff.xRenderComponent.fScale = 0.25f;
                     Program.game.xLevelMaster.dsxNamedEntities["BishopDBKBall"] = xEff;
                     Program.game.xEntityMaster.lxForcedUpdateList.Add(xEff);
@@ -2237,7 +2237,7 @@ namespace Bagmen
             }
             else if (this.iState == 98)
             {
-                SortedAnimated xArt = (SortedAnimated)((Behaviours.DadBossAI)this.xDad.xBehaviour).xArtifact_Sword;
+                SortedAnimated xArt = ((Behaviours.DadBossAI)xDad.xBehaviour).xArtifact_Sword;
                 Vector2 v2Pos = ((SortedAnimated)Program.game.xLevelMaster.dsxNamedEntities["BishopDBKBall"]).xTransform.v2Pos;
                 xArt.xTransform.v2Pos = Vector2.Lerp(xArt.xTransform.v2Pos, v2Pos, 0.05f);
                 if (Vector2.Distance(xArt.xTransform.v2Pos, v2Pos) < 1)
@@ -2293,7 +2293,7 @@ namespace Bagmen
                 }
                 if (this.iCounter == 10)
                 {
-                    SortedAnimated xArt = (SortedAnimated)((Behaviours.DadBossAI)this.xDad.xBehaviour).xArtifact_Sword;
+                    SortedAnimated xArt = ((Behaviours.DadBossAI)xDad.xBehaviour).xArtifact_Sword;
                     xArt.xRenderComponent.Unregister();
                     Program.game.xRenderMaster.RegisterAboveSorted(xArt.xRenderComponent);
                     
@@ -2396,7 +2396,7 @@ namespace Bagmen
                                                                 float fSpeed = 0.75f + 1.2f * (float)CAS.RandomInVisual.NextDouble();
                                                                 Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                                                                 int iLife = 24;
-                                                                _Effect_MovingAnimated x = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2From - v2Dir*fSpeed*1.15f*iLife, sae, v2Dir * fSpeed, iLife, iLife-2, 0.965f));
+                                                                _Effect_MovingAnimated x = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2From - v2Dir * fSpeed * 1.15f * iLife, sae, v2Dir * fSpeed, iLife, iLife - 2, 0.965f));
                                                                 x.xRenderComponent.Unregister();
                                                                 x.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.7f;
                                                                 x.xRenderComponent.cColor = new Color(82, 240, 238);
@@ -2436,7 +2436,7 @@ namespace Bagmen
                                                                         float fSpeed = 1.0f + 2f * (float)CAS.RandomInVisual.NextDouble();
                                                                         Vector2 v2Dir = Utility.RandomizeVector2Direction(CAS.RandomInVisual);
                                                                         int iLife = 24;
-                                                                        _Effect_MovingAnimated x = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2From - v2Dir * fSpeed * 1.15f * iLife, sae, v2Dir * fSpeed, iLife, iLife - 2, 0.965f));
+                                                                        _Effect_MovingAnimated x = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2From - v2Dir * fSpeed * 1.15f * iLife, sae, v2Dir * fSpeed, iLife, iLife - 2, 0.965f));
                                                                         x.xRenderComponent.Unregister();
                                                                         x.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.7f;
                                                                         x.xRenderComponent.cColor = new Color(82, 240, 238);
@@ -2516,7 +2516,7 @@ namespace Bagmen
             {
                 if(this.iCounter == 10)
                 {
-                    SortedAnimated xBishopEBall = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 146), SortedAnimated.SortedAnimatedEffects._Random_ArbitraryCharge01_Red, RenderMaster.SubRenderLayer.Sorted));
+                    SortedAnimated xBishopEBall = Program.game._EffectMaster_AddEffect(new SortedAnimated(new Vector2(309, 146), SortedAnimated.SortedAnimatedEffects._Random_ArbitraryCharge01_Red, RenderMaster.SubRenderLayer.Sorted));
                     xBishopEBall.xRenderComponent.fScale = 0.25f;
                     Program.game.xLevelMaster.dsxNamedEntities["BishopEBKBall"] = xBishopEBall;
                     Program.game.xEntityMaster.lxForcedUpdateList.Add(xBishopEBall);
@@ -2544,7 +2544,7 @@ namespace Bagmen
                     {
                         this.xMarino.xRenderComponent.SwitchAnimation(5082);
 
-                        SortedAnimated Exclamation = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xMarino.xTransform.v2Pos + new Vector2(4, -27), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation));
+                        SortedAnimated Exclamation = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xMarino.xTransform.v2Pos + new Vector2(4, -27), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Exclamation));
                         Exclamation.xRenderComponent.Unregister();
                         Program.game._EntityMaster_AddWatcher(new Watchers.FadeOutRenderComponent(Exclamation.xRenderComponent, 20, 60, Exclamation));
 
@@ -2563,7 +2563,7 @@ namespace Bagmen
                                 Program.game._EntityMaster_AddWatcher(new Watchers.MoveCameraToPositionV2(new Vector2(340, CAS.Camera.v2ViewPort.Y), 0.25f));
                                 this.xChildGirl.xRenderComponent.SwitchAnimation(3);
 
-                                SortedAnimated Bubble = (SortedAnimated)Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xChildGirl.xTransform.v2Pos + new Vector2(4, -20), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
+                                SortedAnimated Bubble = Program.game._EffectMaster_AddEffect(new SortedAnimated(this.xChildGirl.xTransform.v2Pos + new Vector2(4, -20), SortedAnimated.SortedAnimatedEffects._GUIEffects_Emote_Upset));
                                 Bubble.xRenderComponent.Unregister();
                                 Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(Bubble.xRenderComponent, false);
                             }
@@ -2639,7 +2639,7 @@ namespace Bagmen
 
                     if (this.iCounter % iResTime == 0)
                     {
-                        _Effect_MovingAnimated xEff = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2MarPos, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, v2Dir * fSpeed, 100));
+                        _Effect_MovingAnimated xEff = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(v2MarPos, SortedAnimated.SortedAnimatedEffects._HitEffect_AutumnOrbParticleSmall, v2Dir * fSpeed, 100));
                         xEff.xRenderComponent.Unregister();
                         xEff.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.7f;
                         Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(xEff.xRenderComponent, false);
@@ -2706,7 +2706,7 @@ namespace Bagmen
                         {
                             float height = 1 + 3 * (float)CAS.RandomInVisual.NextDouble();
                             Vector2 v2Dir1 = Utility.RotateDirectionVector(v2Dir, -1 + 2 * (float)CAS.RandomInVisual.NextDouble());
-                            _Effect_MovingAnimated xEf = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraaz.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 4, SortedAnimated.SortedAnimatedEffects._HitEffect_GenericOrbParticleSmall_White, v2Dir1 * height, 100, 0, 0.94f));
+                            _Effect_MovingAnimated xEf = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraaz.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 4, SortedAnimated.SortedAnimatedEffects._HitEffect_GenericOrbParticleSmall_White, v2Dir1 * height, 100, 0, 0.94f));
                             xEf.xRenderComponent.Unregister();
                             xEf.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.7f;
                             xEf.xRenderComponent.cColor = new Color(82, 240, 238);
@@ -2719,7 +2719,7 @@ namespace Bagmen
                         {
                             float height = 1 + 3 * (float)CAS.RandomInVisual.NextDouble();
                             Vector2 v2Dir1 = Utility.RotateDirectionVector(v2Dir, -1 + 2 * (float)CAS.RandomInVisual.NextDouble());
-                            _Effect_MovingAnimated xEf = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraaz.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 4, SortedAnimated.SortedAnimatedEffects._HitEffect_GenericOrbParticleMedium_White, v2Dir1 * height, 100, 0, 0.94f));
+                            _Effect_MovingAnimated xEf = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraaz.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 4, SortedAnimated.SortedAnimatedEffects._HitEffect_GenericOrbParticleMedium_White, v2Dir1 * height, 100, 0, 0.94f));
                             xEf.xRenderComponent.Unregister();
                             xEf.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.7f;
                             xEf.xRenderComponent.cColor = new Color(82, 240, 238);
@@ -2732,7 +2732,7 @@ namespace Bagmen
                         {
                             float height = 1 + 3 * (float)CAS.RandomInVisual.NextDouble();
                             Vector2 v2Dir1 = Utility.RotateDirectionVector(v2Dir, -1 + 2 * (float)CAS.RandomInVisual.NextDouble());
-                            _Effect_MovingAnimated xEf = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraaz.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 4, SortedAnimated.SortedAnimatedEffects._HitEffect_GenericOrbParticleBig_White, v2Dir1 * height, 100, 0, 0.94f));
+                            _Effect_MovingAnimated xEf = Program.game._EffectMaster_AddEffect(new _Effect_MovingAnimated(xBraaz.xTransform.v2Pos + Utility.RandomizeVector2Direction(CAS.RandomInVisual) * (float)CAS.RandomInVisual.NextDouble() * 4, SortedAnimated.SortedAnimatedEffects._HitEffect_GenericOrbParticleBig_White, v2Dir1 * height, 100, 0, 0.94f));
                             xEf.xRenderComponent.Unregister();
                             xEf.xRenderComponent.AsAnimated().fAnimationTimeWarp = 0.7f;
                             xEf.xRenderComponent.cColor = new Color(82, 240, 238);
@@ -2900,7 +2900,7 @@ namespace Bagmen
                         Dictionary<ushort, Animation> dict = new Dictionary<ushort, Animation>();
                         dict[0] = new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/Resurrection/SarkofagOrb"), new Vector2(24, 73), 4, 3, 49, 73, 0, 0, 12, Animation.LoopSettings.Looping, Animation.CancelOptions.IgnoreIfPlaying);
                         dict[1] = new Animation(1, 0, CAS.RegionContent.Load<Texture2D>("Sprites/NPC/StartingTon/Papa New/FinalBattle/Resurrection/SarkofagOrb"), new Vector2(24, 73), 4, 8, 49, 73, 0, 0, 12, Animation.LoopSettings.Clamp, Animation.CancelOptions.IgnoreIfPlaying, false, false, new AnimationInstruction(new AnimInsCriteria(AnimInsCriteria.Criteria.TriggerAtStart), new AnimInsEvent(AnimInsEvent.EventType.PlaySingleSound, 4)));
-                        this.xSarkofagSummonCharge = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xSarkofag.xTransform.v2Pos, 0, dict));
+                        this.xSarkofagSummonCharge = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(this.xSarkofag.xTransform.v2Pos, 0, dict));
                         this.xSarkofagSummonCharge.xRenderComponent.fAlpha = 0.5f;
                         this.xSarkofagSummonCharge.xRenderComponent.fVirtualHeight = -1;
 
@@ -3264,7 +3264,7 @@ namespace Bagmen
                             {
                                 if(this.iCounter == iCracksSoundCounter)
                                 {
-                                    SortedAnimated portal = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 / 2, 220), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffect"), new Vector2(32 * 2, 86 / 2), 4, 9, 129, 87, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault)));
+                                    SortedAnimated portal = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2(640 / 2, 220), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Bkg/Zone019_Endgame/Tower/Zhamla/SarkofagEffect"), new Vector2(32 * 2, 86 / 2), 4, 9, 129, 87, 0, 0, 9, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault)));
                                     portal.xRenderComponent.fVirtualHeight = 100;
                                 }
                                 else
@@ -3325,7 +3325,7 @@ namespace Bagmen
                         this.iState = 115;
                         this.iCounter = 0;
                         CAS.Camera.OverrideViewPort(new Vector2(320, 250), 2f);
-                        SortedAnimated magic = (SortedAnimated)Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2((640 / 2) + 3, 292), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/ElmevoAppear/Beam"), new Vector2(17, 360), 4, 5, 35, 330, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
+                        SortedAnimated magic = Program.game._EffectMaster_AddEffect(SortedAnimated.CreateChameleon(new Vector2((640 / 2) + 3, 292), new Animation(0, 0, CAS.RegionContent.Load<Texture2D>("Sprites/Monster/Bosses/Elmevo/EndingScene/SummonElmevo/ElmevoAppear/Beam"), new Vector2(17, 360), 4, 5, 35, 330, 0, 0, 8, Animation.LoopSettings.Clamp, Animation.CancelOptions.UseAnimationDefault, false, false)));
                         magic.xRenderComponent.Unregister();
                         Program.game.xRenderMaster.RegisterAbsoluteGUIRenderComponent(magic.xRenderComponent, false);
                     }
@@ -3391,7 +3391,7 @@ namespace Bagmen
                 if(this.iCounter <= iFadeAwayDelay)
                 {
                     // The overlay goes from white to black over 6 frames.
-                    this.rcRecZhamlaTransitionOverlay.cColor = Color.Lerp(Color.White, Color.Black, ((float)this.iCounter) / ((float)iFadeAwayDelay));
+                    this.rcRecZhamlaTransitionOverlay.cColor = Color.Lerp(Color.White, Color.Black, iCounter / ((float)iFadeAwayDelay));
                 }
 
                 if (this.iCounter >= iStartFlyThrow)
@@ -3413,7 +3413,7 @@ namespace Bagmen
                     lTaskIDsPositions.Add(new Vector2(351, 97));
                     lTaskIDsPositions.Add(new Vector2(448, 97));
                     int iPiece;
-                    for (iPiece = 0; iPiece < (int)(lTaskIDsPositions.Count); iPiece++)
+                    for (iPiece = 0; iPiece < lTaskIDsPositions.Count; iPiece++)
                     {
                         // Pieces are loaded by letter, for numbers 1 to 6.
                         string sLetter = Utility.NumberToLetter(iPiece + 1);
@@ -3422,7 +3422,7 @@ namespace Bagmen
 
                         // Each piece drifts down at 0.25 px per frame for 180 frames, with a small
                         // random spin.
-                        _Effect_MovingAnimated xFly = (_Effect_MovingAnimated)Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2PiecePos, new Animation(0, 0, xPiece, Utility.PointToVector2(xPiece)), new Vector2(0.0f, 0.25f), 2*90, 0));
+                        _Effect_MovingAnimated xFly = Program.game._EffectMaster_AddEffect(_Effect_MovingAnimated.CreateChameleon(v2PiecePos, new Animation(0, 0, xPiece, Utility.PointToVector2(xPiece)), new Vector2(0.0f, 0.25f), 2 * 90, 0));
                         xFly.xRenderComponent.Unregister();
                         xFly.iSlowFallVersion = 10 / 2;
                         
@@ -3437,7 +3437,7 @@ namespace Bagmen
                     CAS.Camera.SetShake(17 * 2);
                     // From frame 40 the overlay alpha falls from 1 to 0 over 60 frames. Frame 100
                     // cleans up and returns control.
-                    this.rcRecZhamlaTransitionOverlay.fAlpha = 1 - ((float)(this.iCounter - iCrackStart) / (float)iCrackEnd);
+                    this.rcRecZhamlaTransitionOverlay.fAlpha = 1 - ((this.iCounter - iCrackStart) / (float)iCrackEnd);
                 }
                 if(this.iCounter == iCrackStart + iCrackEnd)
                 {

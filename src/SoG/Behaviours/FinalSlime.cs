@@ -979,7 +979,7 @@ namespace Behaviours
             // the middle, the direction is NaN.
             Vector2 v2Blarg = Vector2.Normalize((v2Mod - v2TruMid));
             float fActe = (float)knark.NextDouble();
-            SortedAnimated xEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+            SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(
                     new _Effect_MovingAnimated(xOwner.xTransform.v2Pos + v2Oak,
                     SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle,
                     v2Blarg * (1 + (float)knark.NextDouble()), 35 + (int)(25 * fActe), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
@@ -1059,7 +1059,7 @@ namespace Behaviours
                 }
                 v2Dir.Normalize();
                 float fActe = (float)knark.NextDouble();
-                SortedAnimated xEffect = (SortedAnimated)Program.GetTheGame()._EffectMaster_AddEffect(
+                SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(
                     new _Effect_MovingAnimated(new Vector2(v2SlimeBlood.X, v2SlimeBlood.Y),
                     SortedAnimated.SortedAnimatedEffects._HitEffect_SlimeParticle,
                     v2Dir * (0.5f + (float)Program.GetTheGame().randomInVisual.NextDouble() * 2), 35 + (int)(25 * fActe), 25, 0.9f, RenderMaster.SubRenderLayer.Unregistered));
