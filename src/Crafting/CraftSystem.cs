@@ -307,7 +307,7 @@ namespace Crafting
 
             // A recipe with no ingredients gives 0/0 here, which is NaN in float division and
             // fails the > 0 test below.
-            fFinishedPercentage = (float)iProgressCount / (float)iTotalMatCount;
+            fFinishedPercentage = iProgressCount / (float)iTotalMatCount;
 
             // Any held or known ingredient makes the recipe visible, even at 0 progress.
             if (bShowDisplayRecipe || fFinishedPercentage > 0)

@@ -443,7 +443,7 @@ namespace CutsceneEvents
                 v2Position = v2Position + CAS.GetNamedEntity(enRelativeTo).xTransform.v2Pos;
             }
             SortedAnimated s = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(v2Position,
-                enEffectType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                enEffectType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // The extra height is added on top of the effect type's own default virtual height
             // rather than replacing it.
             s.xRenderComponent.fVirtualHeight = s.xRenderComponent.fVirtualHeight + fVirtualHeight; 
@@ -635,7 +635,7 @@ namespace CutsceneEvents
                 return;
             }
             SortedAnimated s = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(Vector2.Zero,
-                enEffectType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded)) as SortedAnimated;
+                enEffectType, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
             // The effect shares the entity's transform object rather than copying its position, so
             // it moves with the entity. v2RelativePosition is applied as a render offset.
             s.xRenderComponent.xTransform = xEntity.xTransform;
@@ -692,7 +692,7 @@ namespace CutsceneEvents
                 // For a player, the notice is built from the render component and follows it. For
                 // other entities it is placed once at the current position plus the offset.
                 n = Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage((xEntity as PlayerEntity).xRenderComponent,
-                    enItemType, NoticeImage.ItemNoticeType.Immediate)) as NoticeImage;
+                    enItemType, NoticeImage.ItemNoticeType.Immediate));
                 n.xRenderComponent.fVirtualHeight = (xEntity as PlayerEntity).xRenderComponent.fVirtualHeight;
                 n.xRenderComponent.fAlpha = 0;
                 n.xRenderComponent.v2OffsetRenderPos = n.xRenderComponent.v2OffsetRenderPos + v2Offset;
@@ -701,7 +701,7 @@ namespace CutsceneEvents
             else
             {
                 n = Program.GetTheGame()._EffectMaster_AddEffect(new NoticeImage(xEntity.xTransform.v2Pos + v2Offset,
-                    enItemType, NoticeImage.ItemNoticeType.Immediate)) as NoticeImage;
+                    enItemType, NoticeImage.ItemNoticeType.Immediate));
                 n.xRenderComponent.fAlpha = 0;
 
                 if (xEntity.enEntityType == IEntity.EntityType.NPC ||

@@ -34,7 +34,7 @@ namespace Quests
 			Texture2D txRogueLike_GoldIcon = RogueLikeUniqueResources.txRogueLike_Village_GoldIcon;
 			// For example, with 150 gold the string has 3 characters, giving 3 * 10 / 2 = 15 px.
 			// This is added to half the icon width and 2 px of gap.
-			spriteBatch.Draw(txRogueLike_GoldIcon, p_v2TopLeft + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(Utility.PointToVector2(txRogueLike_GoldIcon.Bounds.Center) + p_v2Offset + new Vector2((float)(this.iGoldReward.ToString().Length * 10) / 2f + txRogueLike_GoldIcon.Width / 2 + 2f, 0f)), p_fScale * fUniversalScale, SpriteEffects.None, 0f);
+			spriteBatch.Draw(txRogueLike_GoldIcon, p_v2TopLeft + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(Utility.PointToVector2(txRogueLike_GoldIcon.Bounds.Center) + p_v2Offset + new Vector2(this.iGoldReward.ToString().Length * 10 / 2f + txRogueLike_GoldIcon.Width / 2 + 2f, 0f)), p_fScale * fUniversalScale, SpriteEffects.None, 0f);
             // Each character of the amount's decimal string is drawn as one sprite from the orange
             // digit set, with 10 px between digits.
             for (int i = 0; i < this.iGoldReward.ToString().Length; i++)
@@ -44,45 +44,45 @@ namespace Quests
                     // The origin is offset by half the total string width and by 6 px vertically,
                     // so the digit row is centred on the anchor. For example, 150 gives an origin
                     // x of 15, so the digits start 15 px left of the anchor.
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[0], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[0], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '1')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[1], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[1], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '2')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[2], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[2], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '3')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[3], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[3], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '4')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[4], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[4], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '5')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[5], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[5], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '6')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[6], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[6], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '7')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[7], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[7], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else if (this.iGoldReward.ToString()[i] == '8')
                 {
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[8], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[8], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
                 else
                 {
                     // Reached for '9' and for any character not matched above, all of which draw
                     // the sprite at index 9.
-                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[9], p_v2TopLeft + new Vector2((float)(10 * i), 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2((float)(10 * this.iGoldReward.ToString().Length) / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
+                    spriteBatch.Draw(RogueLikeUniqueResources.txRogueLike_ScoreMini_OrangeScore[9], p_v2TopLeft + new Vector2(10 * i, 0f) + new Vector2(80f, 22f), null, cThisCol * fAlpha, 0f, Utility.Vector2_ToInts(p_v2Offset + new Vector2(10 * this.iGoldReward.ToString().Length / 2f, 12f / 2f)), 1f, SpriteEffects.None, 0f);
                 }
             }
 		}

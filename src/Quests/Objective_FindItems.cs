@@ -35,7 +35,7 @@ namespace Quests
             // The item description is always looked up, because "(2)" is always replaced with its
             // name.
             this.xItemDescription = ItemCodex.GetItemDescription(p_enTypeToGet);
-            this.liAlterableValues.Add((ushort)0);
+            this.liAlterableValues.Add(0);
             this.liAlterableValues.Add(p_iAmountToGet);
             this.enTypeToGet = p_enTypeToGet;
             if (p_sDescriptionTemplate != "")
@@ -78,7 +78,7 @@ namespace Quests
                 return 1.0f;
 
             // Example: 2 of 5 items gives 0.4. A target of 0 gives NaN.
-            return (float)this.liAlterableValues[0] / (float)this.liAlterableValues[1];
+            return this.liAlterableValues[0] / (float)this.liAlterableValues[1];
         }
 
         public override void ServerRequestUpdate(byte byEventID, params float[] afParams)

@@ -19,7 +19,7 @@ namespace Quests
             Game1 xGame = Program.GetTheGame();
 
             this.enObjectiveType = ObjectiveTypes.GenericCounting;
-            this.liAlterableValues.Add((ushort)0);
+            this.liAlterableValues.Add(0);
             this.liAlterableValues.Add(p_iAmountToGet);
             // The byte id is widened to ushort and stored after the count and target, so indexes 0
             // and 1 keep the same meaning as in the other counters.
@@ -58,7 +58,7 @@ namespace Quests
                 return 1.0f;
 
             // Example: 4 of 8 gives 0.5. A target of 0 gives NaN.
-            return (float)this.liAlterableValues[0] / (float)this.liAlterableValues[1];
+            return this.liAlterableValues[0] / (float)this.liAlterableValues[1];
         }
 
         public override void ServerRequestUpdate(byte byEventID, params float[] afParams)

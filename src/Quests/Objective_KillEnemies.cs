@@ -27,7 +27,7 @@ namespace Quests
             {
                 this.xEnemyDescription = EnemyCodex.GetEnemyDescription(p_enTypeToKill);
             }
-			this.liAlterableValues.Add((ushort)0);
+			this.liAlterableValues.Add(0);
             this.liAlterableValues.Add(p_iAmountToKill);
             this.enTypeToKill = p_enTypeToKill;
             if (p_sDescriptionTemplate != "")
@@ -75,7 +75,7 @@ namespace Quests
 
             // If the target is 0 this divides 0 by 0 and gives NaN. Example: 3 of 10 kills gives
             // 0.3.
-            return (float)this.liAlterableValues[0] / (float)this.liAlterableValues[1];
+            return this.liAlterableValues[0] / (float)this.liAlterableValues[1];
         }
 
         public override void ServerRequestUpdate(byte byEventID, params float[] afParams)

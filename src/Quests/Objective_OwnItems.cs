@@ -31,7 +31,7 @@ namespace Quests
 
             this.enObjectiveType = ObjectiveTypes.OwnItems;
             this.xItemDescription = ItemCodex.GetItemDescription(p_enTypeToGet);
-            this.liAlterableValues.Add((ushort)0);
+            this.liAlterableValues.Add(0);
             this.liAlterableValues.Add(p_iAmountToGet);
             int iCurrentAmount = Program.GetTheGame().xLocalPlayer.xInventory.GetAmount(p_enTypeToGet);
             // The shown count is capped at the target. Example: holding 7 of a needed 5 shows 5/5
@@ -91,7 +91,7 @@ namespace Quests
             if (bFinished)
                 return 1.0f;
 
-            return (float)this.liAlterableValues[0] / (float)this.liAlterableValues[1];
+            return this.liAlterableValues[0] / (float)this.liAlterableValues[1];
         }
 
         public override void ServerRequestUpdate(byte byEventID, params float[] afParams)

@@ -23,7 +23,7 @@ namespace Quests
 
             // The type is the same as a plain counter; there is no separate timer type.
             this.enObjectiveType = ObjectiveTypes.GenericCounting;
-            this.liAlterableValues.Add((ushort)0);
+            this.liAlterableValues.Add(0);
             // The limit is a ushort of frames, so it can be at most 65535 frames.
             this.liAlterableValues.Add(p_iTimeToFail);
             this.sObjectiveDescriptionTemplateReference = p_sDescriptionTemplate;

@@ -47,7 +47,7 @@ namespace Quests
 
                 // Sent reliable and ordered on channel 12, so clients get each upgrade once and in
                 // sequence.
-                SoG.Program.game._Network_SendMessage(outMsg, (byte)12, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
+                SoG.Program.game._Network_SendMessage(outMsg, 12, Lidgren.Network.NetDeliveryMethod.ReliableOrdered);
             }
         }
 

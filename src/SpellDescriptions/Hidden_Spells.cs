@@ -28,16 +28,16 @@ namespace SpellDescriptions
             string str = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Requirement");
             // Requirement at the current level: base minus per-level reduction times iLevel.
             // Example with base 20 and reduction 2 at level 1: 18.
-            string str2 = (SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)iLevel).ToString();
+            string str2 = (SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * iLevel).ToString();
             if (iLevel == 0)
             {
                 // Level 0 has no current requirement, so it prints "--" followed by the level 1
                 // value.
-                return str + "\n  -- > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel+1)));
+                return str + "\n  -- > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (iLevel + 1)));
             }
-            else if (iLevel < (int)this.abyTierSpans[0])
+            else if (iLevel < this.abyTierSpans[0])
             {
-                return str + "\n  " + str2 + " > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel + 1))).ToString();
+                return str + "\n  " + str2 + " > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (iLevel + 1))).ToString();
             }
             else
             {
@@ -69,14 +69,14 @@ namespace SpellDescriptions
             string str = CAS.GetLibraryText("Menus", "InGameMenu_Stats_Requirement");
             // Current requirement, computed before the level branches; the level 0 branch does not
             // use it.
-            string str2 = (SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)iLevel).ToString();
+            string str2 = (SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * iLevel).ToString();
             if (iLevel == 0)
             {
-                return str + "\n  -- > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel + 1)));
+                return str + "\n  -- > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (iLevel + 1)));
             }
-            else if (iLevel < (int)this.abyTierSpans[0])
+            else if (iLevel < this.abyTierSpans[0])
             {
-                return str + "\n  " + str2 + " > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel + 1))).ToString();
+                return str + "\n  " + str2 + " > " + ((SpellVariable.Get(enVHandle) - SpellVariable.Get(SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (iLevel + 1))).ToString();
             }
             else
             {

@@ -54,7 +54,7 @@ namespace SpellDescriptions
 			}
 			// Below level 5, each block shows current and next. At 5 per level, level 2 shows "10
 			// % > 15 %" twice.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

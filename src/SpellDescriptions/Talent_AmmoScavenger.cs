@@ -44,9 +44,9 @@ namespace SpellDescriptions
                 {
                     text,
                     "\n  ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                    (float)SoG.SpellVariable.Get(sh) * iLevel,
                     " % > ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)(iLevel + 1),
+                    (float)SoG.SpellVariable.Get(sh) * (iLevel + 1),
                     " %"
                 });
             }
@@ -55,7 +55,7 @@ namespace SpellDescriptions
             {
                 text,
                 "\n  ",
-                (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                (float)SoG.SpellVariable.Get(sh) * iLevel,
                 " %"
             });
         }

@@ -28,7 +28,7 @@ namespace SpellDescriptions{
 			sNameLibraryHandle = "Talent_ArcaneCharge_Name";
 			sFlavorLibraryHandle = "Talent_ArcaneCharge_Flavor";
 			// A span of 3 caps the talent at level 3, so the middle branch covers levels 1 and 2.
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 
 		/// <summary>
@@ -40,7 +40,7 @@ namespace SpellDescriptions{
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_ArcaneCharge_ATKIncreasePerCharge;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_DMG");
 			string sBonusLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Unlearned, it shows 0 moving to one step.
 				s = sStatLabel+" "+sBonusLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";

@@ -60,9 +60,9 @@ namespace SpellDescriptions
                     " ",
                     sBonus,
                     "\n  ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                    (float)SoG.SpellVariable.Get(sh) * iLevel,
                     " % > ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)(iLevel + 1),
+                    (float)SoG.SpellVariable.Get(sh) * (iLevel + 1),
                     " %"
                 });
             }
@@ -73,7 +73,7 @@ namespace SpellDescriptions
                 " ",
                 sBonus,
                 "\n  ",
-                (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                (float)SoG.SpellVariable.Get(sh) * iLevel,
                 " %"
             });
         }

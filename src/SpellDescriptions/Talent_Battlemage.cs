@@ -27,7 +27,7 @@ namespace SpellDescriptions{
 			sNameLibraryHandle = "Talent_Battlemage_Name";
 			sFlavorLibraryHandle = "Talent_Battlemage_Flavor";
 			// A span of 5 is the cap, so the middle branch handles levels 1 to 4.
-			abyTierSpans = new byte[]{(byte)5};
+			abyTierSpans = new byte[]{ 5 };
 		}
 		
 		/// <summary>
@@ -38,7 +38,7 @@ namespace SpellDescriptions{
 			string s;
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Battlemage_EPCostReduction;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_CostReduction");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Unlearned, the current value is written out as 0.
 				s = sStatLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";

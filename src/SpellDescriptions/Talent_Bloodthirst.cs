@@ -29,7 +29,7 @@ namespace SpellDescriptions{
 			bEquippable = false;
 			bImplemented = true;
 			// A span of 3 caps the talent at level 3.
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 
 		public override string GetSkillupPreview(PlayerView xPlayer, int iLevel)
@@ -42,7 +42,7 @@ namespace SpellDescriptions{
 			// adds the raw step and keeps its fraction. For example, a step of 2.5 at level 1
 			// gives "2 > 4.5".
 			int iChange = (int)(SpellVariable.Get(indexOfMessage)*iLevel);
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// At level 0, iChange is 0, so this shows "0 > step".
 				s = sStatLabel+" "+sBonusLabel+"\n  "+iChange+" > "+(iChange+SpellVariable.Get(indexOfMessage));

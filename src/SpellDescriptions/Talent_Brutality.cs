@@ -51,7 +51,7 @@ namespace SpellDescriptions
 				});
 			}
 			// Below level 3 this preview is identical to the level 0 one.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -27,7 +27,7 @@ namespace SpellDescriptions{
 			bEquippable = false;
 			bImplemented = true;
 			// A span of 3 is the cap that GetSkillupPreview compares against.
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 
 		public override string GetSkillupPreview(PlayerView xPlayer, int iLevel)
@@ -41,7 +41,7 @@ namespace SpellDescriptions{
 			// The current bonus is truncated to int, while the next level adds the raw step. For
 			// example, a step of 1.5 at level 2 gives "3 > 4.5".
 			int iChange = (int)(SpellVariable.Get(indexOfMessage)*iLevel);
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				s = sStatLabel+"\n  "+iChange+" > "+(iChange+SpellVariable.Get(indexOfMessage))+" ";
 			}

@@ -28,7 +28,7 @@ namespace SpellDescriptions{
 			sNameLibraryHandle = "Talent_CripplingBlast_Name";
 			sFlavorLibraryHandle = "Talent_CripplingBlast_Flavor";
 			// A span of 5 levels is the cap.
-			abyTierSpans = new byte[]{(byte)5};
+			abyTierSpans = new byte[]{ 5 };
 		}
 
 		/// <summary>
@@ -39,7 +39,7 @@ namespace SpellDescriptions{
 			string s;
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_CripplingBlast_DebuffChanceIncrease;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Level 0 shows "0 % > step %".
 				s = sStatLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";

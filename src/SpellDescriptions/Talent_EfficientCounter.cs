@@ -46,9 +46,9 @@ namespace SpellDescriptions
                 {
                     text,
                     "\n  ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                    (float)SoG.SpellVariable.Get(sh) * iLevel,
                     " % > ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)(iLevel + 1),
+                    (float)SoG.SpellVariable.Get(sh) * (iLevel + 1),
                     " %"
                 });
             }
@@ -56,7 +56,7 @@ namespace SpellDescriptions
             {
                 text,
                 "\n  ",
-                (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                (float)SoG.SpellVariable.Get(sh) * iLevel,
                 " %"
             });
         }

@@ -48,7 +48,7 @@ namespace SpellDescriptions
 			}
 			// Below the cap the text matches the level 0 form, since iLevel is not used in the
 			// values.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -47,7 +47,7 @@ namespace SpellDescriptions
 			}
 			// Levels 1 and 2 show current and next, and level 3 or more shows only the current
 			// value.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -39,7 +39,7 @@ namespace SpellDescriptions
 				return libraryText + "\n  0 > " + SpellVariable.Get(handle);
 			}
 			// Level 5 and above show only the current total.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

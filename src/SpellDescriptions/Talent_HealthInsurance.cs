@@ -45,7 +45,7 @@ namespace SpellDescriptions
 				});
 			}
 			// Once iLevel reaches 3, only the current bonus is shown.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

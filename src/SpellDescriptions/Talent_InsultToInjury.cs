@@ -30,7 +30,7 @@ namespace SpellDescriptions{
 			sFlavorLibraryHandle = "Talent_InsultToInjury_Flavor";
 			// A single span of 3 is the level cap. GetSkillupPreview compares the level against
 			// this first entry, so the array must never be empty.
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 
 
@@ -46,7 +46,7 @@ namespace SpellDescriptions{
 			string sBonusLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
 			// At level 0 the current bonus is written out as 0, and the next level shows one step.
 			// For example, a step of 4 gives "0 > 4 %".
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				s = sStatLabel+" "+sBonusLabel+"\n  0"+" > "+SpellVariable.Get(indexOfMessage)+" %";
 			}

@@ -29,7 +29,7 @@ namespace SpellDescriptions{
 			sNameLibraryHandle = "Talent_Intelligence_Name";
 			sFlavorLibraryHandle = "Talent_Intelligence_Flavor";
 			// A span of 5 is the cap. GetSkillupPreview reads only the first entry.
-			abyTierSpans = new byte[]{(byte)5};
+			abyTierSpans = new byte[]{ 5 };
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace SpellDescriptions{
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Intelligence_MATKIncrease;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_MATK");
 			string sBonusLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Level 0 shows "0 % > step %" without multiplying.
 				s = sStatLabel+" "+sBonusLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";

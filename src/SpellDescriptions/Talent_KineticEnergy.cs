@@ -42,13 +42,13 @@ namespace SpellDescriptions
                 {
                     text,
                     "\n  ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                    (float)SoG.SpellVariable.Get(sh) * iLevel,
                     " > ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)(iLevel + 1)
+                    (float)SoG.SpellVariable.Get(sh) * (iLevel + 1)
                 });
             }
             // At the cap of 3 there is no next level, so only the current total is shown.
-            return text + "\n  " + (float)SoG.SpellVariable.Get(sh) * (float)iLevel;
+            return text + "\n  " + (float)SoG.SpellVariable.Get(sh) * iLevel;
         }
     }
 }

@@ -28,7 +28,7 @@ namespace SpellDescriptions{
 			bEquippable = false;
 			bImplemented = true;
 			// A span of 5 levels is the cap.
-			abyTierSpans = new byte[]{(byte)5};
+			abyTierSpans = new byte[]{ 5 };
 		}
 
 		public override string GetSkillupPreview(PlayerView xPlayer, int iLevel)
@@ -42,7 +42,7 @@ namespace SpellDescriptions{
 			// The current value is truncated to int, while the next value keeps the step's
 			// fraction. For example, a step of 10 at level 2 gives "20 % > 30 %".
 			int iChange = (int)(SpellVariable.Get(indexOfMessage)*iLevel);
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				s = sStatLabel+"\n  "+iChange+" % > "+(iChange+SpellVariable.Get(indexOfMessage))+" %";
 			}

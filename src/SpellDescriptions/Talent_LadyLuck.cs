@@ -43,7 +43,7 @@ namespace SpellDescriptions
 				});
 			}
 			// Level 5 and above drop the arrow and next value.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -27,7 +27,7 @@ namespace SpellDescriptions{
 			sNameLibraryHandle = "Talent_LastSpark_Name";
 			sFlavorLibraryHandle = "Talent_LastSpark_Flavor";
 			// A span of 3 is the cap, so levels 1 and 2 show a next value.
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 		
 		/// <summary>
@@ -39,7 +39,7 @@ namespace SpellDescriptions{
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_LastSpark_MATKIncrease;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_MATK");
 			string sBonusLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// At level 0 it shows 0 followed by the value for one level.
 				s = sStatLabel+" "+sBonusLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";

@@ -47,7 +47,7 @@ namespace SpellDescriptions
 				});
 			}
 			// Level 3 or more falls through to the current-value-only form.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -37,7 +37,7 @@ namespace SpellDescriptions
                 // iLevel never enters the numbers.
                 return sCSPD + "\n  " + iCSPD + " > " + (iCSPD + SpellVariable.Get(enVHandle));
             }
-            else if (iLevel < (int)this.abyTierSpans[0])
+            else if (iLevel < this.abyTierSpans[0])
             {
                 return sCSPD + "\n  " + iCSPD + " > " + (iCSPD + SpellVariable.Get(enVHandle));
             }
@@ -76,14 +76,14 @@ namespace SpellDescriptions
             string sBonus = num + " " + str;
             // The per-level value is multiplied and then truncated to int, so a fractional step is
             // rounded toward zero. Example with a step of 1.5 at level 3: 4.5 becomes 4.
-            int iBase = (int)(SpellVariable.Get(enVHandle) * (float)iLevel);
+            int iBase = (int)(SpellVariable.Get(enVHandle) * iLevel);
             if (iLevel == 0)
             {
                 // The next value adds the untruncated step to the truncated total, so it can show
                 // a fraction. Example with a step of 1.5: 4 > 5.5.
                 return sBonus + "\n  " + iBase + " > " + (iBase + SpellVariable.Get(enVHandle));
             }
-            else if (iLevel < (int)this.abyTierSpans[0])
+            else if (iLevel < this.abyTierSpans[0])
             {
                 return sBonus + "\n  " + iBase + " > " + (iBase + SpellVariable.Get(enVHandle));
             }
@@ -121,7 +121,7 @@ namespace SpellDescriptions
             {
                 return str2 + "\n  " + iCSPD + " > " + (iCSPD + SpellVariable.Get(enVHandle));
             }
-            else if (iLevel < (int)this.abyTierSpans[0])
+            else if (iLevel < this.abyTierSpans[0])
             {
                 return str2 + "\n  " + iCSPD + " > " + (iCSPD + SpellVariable.Get(enVHandle));
             }
@@ -153,12 +153,12 @@ namespace SpellDescriptions
             string sBonus = num + " " + str;
             // Kept as a float without truncation, so fractional percentages print as they are.
             // Example with a step of 2.5 at level 2: "5 % > 7.5 %".
-            float iCur = SpellVariable.Get(enVHandle) * (float)iLevel;
+            float iCur = SpellVariable.Get(enVHandle) * iLevel;
             if (iLevel == 0)
             {
                 return sBonus + "\n  " + iCur + " % > " + (iCur + SpellVariable.Get(enVHandle)) + " %";
             }
-            else if (iLevel < (int)this.abyTierSpans[0])
+            else if (iLevel < this.abyTierSpans[0])
             {
                 return sBonus + "\n  " + iCur + " % > " + (iCur + SpellVariable.Get(enVHandle)) + " %";
             }
@@ -190,12 +190,12 @@ namespace SpellDescriptions
             string sBonus = num + " " + str;
             // Truncated to a whole number before it is widened back to float; the next value adds
             // the raw float step on top.
-            float iCur = (float)((int)(SpellVariable.Get(enVHandle) * (float)iLevel));
+            float iCur = (int)(SpellVariable.Get(enVHandle) * iLevel);
             if (iLevel == 0)
             {
                 return sBonus + "\n  " + iCur + " % > " + (iCur + SpellVariable.Get(enVHandle)) + " %";
             }
-            else if (iLevel < (int)this.abyTierSpans[0])
+            else if (iLevel < this.abyTierSpans[0])
             {
                 return sBonus + "\n  " + iCur + " % > " + (iCur + SpellVariable.Get(enVHandle)) + " %";
             }

@@ -28,7 +28,7 @@ namespace SpellDescriptions{
 			sFlavorLibraryHandle = "Talent_Manaburn_Flavor";
 			// A span of 3 caps the level, and GetSkillupPreview relies on the first entry
 			// existing.
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 		
 		/// <summary>
@@ -40,7 +40,7 @@ namespace SpellDescriptions{
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Manaburn_MATKIncrease;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_MATK");
 			string sBonusLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Unlearned, it shows 0 moving to one step.
 				s = sStatLabel+" "+sBonusLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";

@@ -45,7 +45,7 @@ namespace SpellDescriptions
 				});
 			}
 			// The text is the same at every level below 5.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -47,7 +47,7 @@ namespace SpellDescriptions
 				});
 			}
 			// The next-level arrow appears only below 5. At level 5 the preview stops growing.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

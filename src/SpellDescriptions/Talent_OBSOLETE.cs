@@ -30,7 +30,7 @@ namespace SpellDescriptions{
 			sFlavorLibraryHandle = "LockedSkillFlavor";
 			// A span of 5 is the level cap. The preview's middle branch only runs for levels 1 to
 			// 4.
-			abyTierSpans = new byte[]{(byte)5};
+			abyTierSpans = new byte[]{ 5 };
 		}
 
 		/// <summary>
@@ -42,7 +42,7 @@ namespace SpellDescriptions{
 			string s;
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Concentration_Increase;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_EP");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Level 0 shows 0 followed by the step for one level.
 				s = sStatLabel+"\n  0"+" > "+SpellVariable.Get(indexOfMessage)+" ";

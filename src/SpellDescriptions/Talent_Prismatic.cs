@@ -27,7 +27,7 @@ namespace SpellDescriptions{
 			sNameLibraryHandle = "Talent_Prismatic_Name";
 			sFlavorLibraryHandle = "Talent_Prismatic_Flavor";
 			// A span of 5 levels is the cap.
-			abyTierSpans = new byte[]{(byte)5};
+			abyTierSpans = new byte[]{ 5 };
 		}
 
 		/// <summary>
@@ -38,7 +38,7 @@ namespace SpellDescriptions{
 			string s;
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Prismatic_EPCostReduction;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_CostReduction");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Level 0 shows "0 % > step %".
 				s = sStatLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";

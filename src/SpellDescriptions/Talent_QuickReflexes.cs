@@ -47,7 +47,7 @@ namespace SpellDescriptions
 			}
 			// Below the cap the next level is previewed. At the cap (level 3 or more) only the
 			// current value is shown.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

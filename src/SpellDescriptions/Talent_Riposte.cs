@@ -27,7 +27,7 @@ namespace SpellDescriptions{
 			sDescription = Program.game.MiscTextLibrary_GetText("Spells", sFlavorLibraryHandle);
 			bEquippable = false;
 			bImplemented = true;
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 
 		public override string GetSkillupPreview(PlayerView xPlayer, int iLevel)
@@ -40,7 +40,7 @@ namespace SpellDescriptions{
 			sStatLabel += " %";
 			// The current value is truncated to int, but the next value keeps the step's fraction.
 			int iChange = (int)(SpellVariable.Get(indexOfMessage)*iLevel);
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Level 0 yields "0 > step", the same shape as the middle branch.
 				s = sStatLabel+"\n  "+iChange+" > "+(iChange+SpellVariable.Get(indexOfMessage));

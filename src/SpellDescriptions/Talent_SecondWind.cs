@@ -61,9 +61,9 @@ namespace SpellDescriptions
                     " ",
                     sBonus,
                     "\n  ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                    (float)SoG.SpellVariable.Get(sh) * iLevel,
                     "  > ",
-                    (float)SoG.SpellVariable.Get(sh) * (float)(iLevel + 1),
+                    (float)SoG.SpellVariable.Get(sh) * (iLevel + 1),
                     " "
                 });
             }
@@ -74,7 +74,7 @@ namespace SpellDescriptions
                 " ",
                 sBonus,
                 "\n  ",
-                (float)SoG.SpellVariable.Get(sh) * (float)iLevel,
+                (float)SoG.SpellVariable.Get(sh) * iLevel,
                 " "
             });
         }

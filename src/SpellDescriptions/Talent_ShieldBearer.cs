@@ -47,7 +47,7 @@ namespace SpellDescriptions
 			}
 			// Levels 1 and 2 show current and next: at 10 per level, level 2 shows "20 % > 30 %".
 			// Level 3 and above show only the total.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -33,12 +33,12 @@ namespace SpellDescriptions
                 return sBonus + "\n  0 % > " + SpellVariable.Get(enVHandle) + " %";
             }
             // The cap is abyTierSpans[0], so 3 here; at level 3 no further step is shown.
-            if (iLevel < (int)this.abyTierSpans[0])
+            if (iLevel < this.abyTierSpans[0])
             {
                 // Example with a per-level value of 5: level 2 shows "10 % > 15 %".
-                return sBonus + (string)"\n  " + (SpellVariable.Get(enVHandle) * (float)iLevel).ToString() + " % > " + (SpellVariable.Get(enVHandle) * (float)(iLevel + 1)).ToString() + " %";
+                return sBonus + "\n  " + (SpellVariable.Get(enVHandle) * iLevel).ToString() + " % > " + (SpellVariable.Get(enVHandle) * (iLevel + 1)).ToString() + " %";
             }
-            return sBonus + (string)"\n  " + (SpellVariable.Get(enVHandle) * (float)iLevel).ToString() + " %";
+            return sBonus + "\n  " + (SpellVariable.Get(enVHandle) * iLevel).ToString() + " %";
         }
     }
 }

@@ -29,7 +29,7 @@ namespace SpellDescriptions
             string sRequirement = SoG.CAS.GetLibraryText("Menus", "InGameMenu_Stats_Requirement");
             // The current requirement is the base minus the per-level reduction times the level.
             // With a base of 50, a reduction of 5 and iLevel 2, this gives 40.
-            string sCurrentRequirement = ((float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)iLevel).ToString();
+            string sCurrentRequirement = ((float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * iLevel).ToString();
             // At level 0 the talent imposes no requirement yet, so "--" is shown in place of the
             // base value.
             if (iLevel == 0)
@@ -38,7 +38,7 @@ namespace SpellDescriptions
                 {
                     sRequirement,
                     "\n  -- > ",
-                    (float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel + 1)
+                    (float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (iLevel + 1)
                 });
             }
             // The next value subtracts one more level. With the numbers above, this prints "40 >
@@ -51,7 +51,7 @@ namespace SpellDescriptions
                     "\n  ",
                     sCurrentRequirement,
                     " > ",
-                    (float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (float)(iLevel + 1)
+                    (float)SoG.SpellVariable.Get(sh) - (float)SoG.SpellVariable.Get(SoG.SpellVariable.Handle.Talent_SteadyDefense_LowerDefRequirementPerLevel) * (iLevel + 1)
                 });
             }
             // At the cap only the current requirement is shown.

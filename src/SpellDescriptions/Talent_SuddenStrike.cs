@@ -28,7 +28,7 @@ namespace SpellDescriptions{
 			bEquippable = false;
 			bImplemented = true;
 			// A span of 3 is the level cap.
-			abyTierSpans = new byte[]{(byte)3};
+			abyTierSpans = new byte[]{ 3 };
 		}
 
 		public override string GetSkillupPreview(PlayerView xPlayer, int iLevel)
@@ -44,7 +44,7 @@ namespace SpellDescriptions{
 			// The current value is truncated to int, while the next value adds the untruncated
 			// step. For example, a step of 5 at level 1 gives "5 % > 10 %".
 			int iChange = (int)(SpellVariable.Get(indexOfMessage)*iLevel);
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				s = sStat1Label+"\n  "+iChange+" % > "+(iChange+SpellVariable.Get(indexOfMessage))+" %";
 			}

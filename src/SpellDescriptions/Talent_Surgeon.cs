@@ -47,7 +47,7 @@ namespace SpellDescriptions
 				});
 			}
 			// Once iLevel reaches the span of 5, no next value is shown.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

@@ -48,7 +48,7 @@ namespace SpellDescriptions
 			}
 			// The cap comes from the single tier span, so changing the span moves the point where
 			// the arrow disappears.
-			if (iLevel < (int)this.abyTierSpans[0])
+			if (iLevel < this.abyTierSpans[0])
 			{
 				return string.Concat(new object[]
 				{

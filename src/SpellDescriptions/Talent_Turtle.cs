@@ -28,7 +28,7 @@ namespace SpellDescriptions{
 			sNameLibraryHandle = "Talent_Turtle_Name";
 			sFlavorLibraryHandle = "Talent_Turtle_Flavor";
 			// A span of 5 levels is the cap.
-			abyTierSpans = new byte[]{(byte)5};
+			abyTierSpans = new byte[]{ 5 };
 		}
 
 		/// <summary>
@@ -41,7 +41,7 @@ namespace SpellDescriptions{
 			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Battlemage_EPCostReduction;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_DEF");
 			string sBonusLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
-			if(iLevel==(byte)0)
+			if(iLevel== 0)
 			{
 				// Level 0 shows "0 % > step %".
 				s = sStatLabel+" "+sBonusLabel+"\n  0 % > "+SpellVariable.Get(indexOfMessage)+" %";
