@@ -198,17 +198,17 @@ namespace SoG
 
                     // IndexOf gives -1 if the current category is missing from the list. Down then
                     // lands on the first category and Up on the last.
-                    int num = sections.IndexOf(this.enSelectedCategory);
-                    num++;
+                    int iCategoryIndex = sections.IndexOf(this.enSelectedCategory);
+                    iCategoryIndex++;
 
-                    if (num >= sections.Count)
+                    if (iCategoryIndex >= sections.Count)
                     {
-                        num = 0;
+                        iCategoryIndex = 0;
                     }
                     
                     // Changing category re-sorts the display and resets the cursor and scroll to
                     // the top.
-                    this.enSelectedCategory = sections[num];
+                    this.enSelectedCategory = sections[iCategoryIndex];
 
                     if (this.enCurrentMenu != ShopMenu.ShopType.FurnitureDuplicator)
                         this.SortBuyView();
@@ -221,13 +221,13 @@ namespace SoG
                 {
                     theCore.PlayInterfaceCue("Menu_Move");
 
-                    int num2 = sections.IndexOf(this.enSelectedCategory);
-                    num2--;
-                    if (num2 < 0)
+                    int iCategoryIndex = sections.IndexOf(this.enSelectedCategory);
+                    iCategoryIndex--;
+                    if (iCategoryIndex < 0)
                     {
-                        num2 = sections.Count - 1;
+                        iCategoryIndex = sections.Count - 1;
                     }
-                    this.enSelectedCategory = sections[num2];
+                    this.enSelectedCategory = sections[iCategoryIndex];
 
                     if (this.enCurrentMenu != ShopMenu.ShopType.FurnitureDuplicator)
                         this.SortBuyView();
@@ -722,13 +722,13 @@ namespace SoG
                 if (xInputMenu.Down.bPressed)
                 {
                     theCore.PlayInterfaceCue("Menu_Move");
-                    int num = this.lenSellCategories.IndexOf(this.enSelectedCategory);
-                    num++;
-                    if (num >= this.lenSellCategories.Count)
+                    int iCategoryIndex = this.lenSellCategories.IndexOf(this.enSelectedCategory);
+                    iCategoryIndex++;
+                    if (iCategoryIndex >= this.lenSellCategories.Count)
                     {
-                        num = 0;
+                        iCategoryIndex = 0;
                     }
-                    this.enSelectedCategory = this.lenSellCategories[num];
+                    this.enSelectedCategory = this.lenSellCategories[iCategoryIndex];
                     this.SortSellView();
                     this.iShopPosition = 0;
                     this.iScrollOffset = 0;
@@ -736,13 +736,13 @@ namespace SoG
                 else if (xInputMenu.Up.bPressed)
                 {
                     theCore.PlayInterfaceCue("Menu_Move");
-                    int num2 = this.lenSellCategories.IndexOf(this.enSelectedCategory);
-                    num2--;
-                    if (num2 < 0)
+                    int iCategoryIndex = this.lenSellCategories.IndexOf(this.enSelectedCategory);
+                    iCategoryIndex--;
+                    if (iCategoryIndex < 0)
                     {
-                        num2 = this.lenSellCategories.Count - 1;
+                        iCategoryIndex = this.lenSellCategories.Count - 1;
                     }
-                    this.enSelectedCategory = this.lenSellCategories[num2];
+                    this.enSelectedCategory = this.lenSellCategories[iCategoryIndex];
                     this.SortSellView();
                     this.iShopPosition = 0;
                     this.iScrollOffset = 0;
