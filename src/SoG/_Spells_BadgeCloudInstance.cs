@@ -125,14 +125,14 @@ namespace SoG
 		public void Kill()
 		{
 			bDying = true;
-			ushort num = 2;
+			ushort iDeathAnimation = 2;
 			// Direction 3 is the left-facing pose, so 3 is the left death animation and 2 the
 			// right one.
 			if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 3)
 			{
-				num = 3;
+				iDeathAnimation = 3;
 			}
-			xRenderComponent.SwitchAnimation((ushort)(num + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
+			xRenderComponent.SwitchAnimation((ushort)(iDeathAnimation + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
 			xAttackPhaseEnemy.UnregisterCurrent();
 		}
 		public override void Update()
@@ -169,8 +169,8 @@ namespace SoG
 			}
 			// In a cutscene that gives this player a cloud position, the cloud flies there
 			// instead, and the 400-unit leash is skipped.
-			bool flag = Program.game.xCutsceneMaster.bInCutscene && Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[xOwner.byPlayerNumberOnServer] != Vector2.Zero;
-			if (xOwner.iPhasing == -1 || (Vector2.Distance(xTransform.v2Pos, xOwner.xTransform.v2Pos) > 400f && !flag))
+			bool bFlyToCutscenePosition = Program.game.xCutsceneMaster.bInCutscene && Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[xOwner.byPlayerNumberOnServer] != Vector2.Zero;
+			if (xOwner.iPhasing == -1 || (Vector2.Distance(xTransform.v2Pos, xOwner.xTransform.v2Pos) > 400f && !bFlyToCutscenePosition))
 			{
 				TeleportToOwner();
 			}
@@ -188,30 +188,30 @@ namespace SoG
 					xAttackPhaseEnemy.lxHitEntities.Clear();
 				}
 			}
-			float num = Vector2.Distance(xTransform.v2Pos, xSpellOwner.xTransform.v2Pos);
-			int num2 = iCooldown;
+			float fDistanceToOwner = Vector2.Distance(xTransform.v2Pos, xSpellOwner.xTransform.v2Pos);
+			int iCurrentCooldown = iCooldown;
 			// Cast speed shortens the cooldown, and only the shown percentage of that gain counts.
 			// Example: cooldown 35 and factor 1.25 give a gain of 7; at 50 percent, 3.5 is taken
 			// off, truncated to 3, so the cooldown is 32.
-			float num3 = num2 - num2 / (xSpellOwner as PlayerEntity).xBaseStats.fCastSPDFactor;
-			num3 *= SpellVariable.Get(SpellVariable.Handle.Spells_CloudStrike_CSPDConvertedToASPDInPCT) / 100f;
-			num2 -= (int)num3;
-			Vector2 b;
+			float fCooldownGain = iCurrentCooldown - iCurrentCooldown / (xSpellOwner as PlayerEntity).xBaseStats.fCastSPDFactor;
+			fCooldownGain *= SpellVariable.Get(SpellVariable.Handle.Spells_CloudStrike_CSPDConvertedToASPDInPCT) / 100f;
+			iCurrentCooldown -= (int)fCooldownGain;
+			Vector2 v2Heading;
 			// The fallback direction avoids normalizing a zero vector, which would give NaN.
 			if (xTransform.v2Pos != xSpellOwner.xTransform.v2Pos)
 			{
-				b = Vector2.Normalize(xSpellOwner.xTransform.v2Pos - xTransform.v2Pos);
+				v2Heading = Vector2.Normalize(xSpellOwner.xTransform.v2Pos - xTransform.v2Pos);
 			}
 			else
 			{
-				b = new Vector2(1f, 0f);
+				v2Heading = new Vector2(1f, 0f);
 			}
 			// The cloud stays passive in cutscenes, when the owner can't be targeted, when the
 			// owner has been idle for over 3000 frames, or when the owner is dead.
-			bool flag2 = this.bPassive || Program.game.xCutsceneMaster.bInCutscene || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (xSpellOwner as PlayerEntity).enTargetable != 0) || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (xSpellOwner as PlayerEntity).iFramesWithoutInput > 3000) || xOwner.xBaseStats.iHP <= 0;
+			bool bStayPassive = this.bPassive || Program.game.xCutsceneMaster.bInCutscene || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (xSpellOwner as PlayerEntity).enTargetable != 0) || (xSpellOwner.enEntityType == IEntity.EntityType.Player && (xSpellOwner as PlayerEntity).iFramesWithoutInput > 3000) || xOwner.xBaseStats.iHP <= 0;
 			if (xOverrideTarget != null)
 			{
-				if (num > fMaxVelocityAtDistance || xOverrideTarget.bToBeDestroyed || (xOverrideTarget as WorldActor).xBaseStats.bUntargetable || ((xOverrideTarget as WorldActor).xBaseStats.bUntargetableForNonTwilight && !(xSpellOwner as PlayerEntity).bInTwilightMode) || this.bPassive || flag2)
+				if (fDistanceToOwner > fMaxVelocityAtDistance || xOverrideTarget.bToBeDestroyed || (xOverrideTarget as WorldActor).xBaseStats.bUntargetable || ((xOverrideTarget as WorldActor).xBaseStats.bUntargetableForNonTwilight && !(xSpellOwner as PlayerEntity).bInTwilightMode) || this.bPassive || bStayPassive)
 				{
 					xOverrideTarget = null;
 				}
@@ -219,7 +219,7 @@ namespace SoG
 				{
 					if (xOverrideTarget.xTransform.v2Pos != xTransform.v2Pos)
 					{
-						b = Vector2.Normalize(xOverrideTarget.xTransform.v2Pos - xTransform.v2Pos);
+						v2Heading = Vector2.Normalize(xOverrideTarget.xTransform.v2Pos - xTransform.v2Pos);
 					}
 					// A strike is only tried every 10 frames, and only when the current animation
 					// can be cancelled or a barrage or no-chain state is running.
@@ -239,58 +239,58 @@ namespace SoG
 						{
 							v2OtherItemPosition = (xOverrideTarget as PlayerEntity).xCollisionComponent.GetClosestPositionToHitbox(xTransform.v2Pos);
 						}
-						float num4 = Vector2.Distance(v2OtherItemPosition, xTransform.v2Pos);
+						float fDistanceToTarget = Vector2.Distance(v2OtherItemPosition, xTransform.v2Pos);
 						// A strike happens once the cloud is within 5 units of the target's
 						// nearest hitbox point.
-						if (num4 < 5f)
+						if (fDistanceToTarget < 5f)
 						{
-							bool flag3 = iBarrageFiesta > 0;
+							bool bBarrageStrike = iBarrageFiesta > 0;
 							if (iChargeLevel == 4)
 							{
 								// At charge 4 each non-barrage strike makes the next barrage more
 								// likely: Next(10 + n) > 7 fires 2 times in 10 at n = 0 and 4
 								// times in 12 at n = 2. A barrage gives three quick strikes with
 								// chaining turned off.
-								if (!flag3 && CAS.RandomInLogic.Next(10 + iAttacksThatWereNotBarrage) > 7)
+								if (!bBarrageStrike && CAS.RandomInLogic.Next(10 + iAttacksThatWereNotBarrage) > 7)
 								{
-									flag3 = true;
+									bBarrageStrike = true;
 									iBarrageFiesta = 3;
 									iAttacksThatWereNotBarrage = 0;
 								}
 								else
 								{
-									if (!flag3)
+									if (!bBarrageStrike)
 									{
 										iAttacksThatWereNotBarrage++;
 									}
 								}
 							}
-							if (flag3)
+							if (bBarrageStrike)
 							{
 								iBarrageFiesta--;
 								this.bNoChain = true;
 								if (iBarrageFiesta == 0)
 								{
-									flag3 = false;
+									bBarrageStrike = false;
 									this.bNoChain = false;
 								}
 							}
 							// Only ordinary strikes record the recoil direction and reset the
 							// cooldown, so barrage hits follow each other without the cooldown
 							// wait.
-							if (!flag3)
+							if (!bBarrageStrike)
 							{
-								v2KnaskDirection = b;
+								v2KnaskDirection = v2Heading;
 								iCounterAtLastAttack = iExistTimer;
 							}
 							CreateLightningAt();
 							xAttackPhaseEnemy.RegisterCurrent();
-							int num5 = xOwner.xBaseStats.iHybridATK50;
+							int iDamage = xOwner.xBaseStats.iHybridATK50;
 							iSpellLvl = 1;
 							// Example: 100 hybrid attack at spell level 1 gives 100 * 1.02 * 0.4 =
 							// 40.8, truncated to 40, plus 2 = 42 damage.
-							num5 = (int)(num5 * (1f + 0.02f * iSpellLvl) * 0.4f) + iSpellLvl * 2;
-							xAttackPhaseEnemy.xStats.iBaseDamage = num5;
+							iDamage = (int)(iDamage * (1f + 0.02f * iSpellLvl) * 0.4f) + iSpellLvl * 2;
+							xAttackPhaseEnemy.xStats.iBaseDamage = iDamage;
 							iRemoveAPCountDown = 10;
 							xOverrideTarget = null;
 							return;
@@ -302,10 +302,10 @@ namespace SoG
 			{
 				// A new target is sought only near the owner, at most 5 times fDistanceAtMove (75
 				// units away), and only after the cooldown has passed; chickens are never picked.
-				if (!flag2 && !this.bPassive && num < fDistanceAtMove * 5f && iCounterAtLastAttack + num2 < iExistTimer)
+				if (!bStayPassive && !this.bPassive && fDistanceToOwner < fDistanceAtMove * 5f && iCounterAtLastAttack + iCurrentCooldown < iExistTimer)
 				{
-					float num6 = 100f;
-					Enemy xClosestEnemyByDistanceToHitbox = Program.GetTheGame()._Enemies_GetClosestEnemyByDistanceToHitbox(xSpellOwner.xTransform.v2Pos, num6, xAttackPhaseEnemy.lxCurrentColliders[0], null);
+					float fSearchRange = 100f;
+					Enemy xClosestEnemyByDistanceToHitbox = Program.GetTheGame()._Enemies_GetClosestEnemyByDistanceToHitbox(xSpellOwner.xTransform.v2Pos, fSearchRange, xAttackPhaseEnemy.lxCurrentColliders[0], null);
 					if (xClosestEnemyByDistanceToHitbox != null && xClosestEnemyByDistanceToHitbox.enType != EnemyCodex.EnemyTypes.Chicken && CheckColliderPrereqs(xClosestEnemyByDistanceToHitbox))
 					{
 						xOverrideTarget = xClosestEnemyByDistanceToHitbox;
@@ -313,18 +313,18 @@ namespace SoG
 				}
 			}
 			Vector2 vTo;
-			if (flag)
+			if (bFlyToCutscenePosition)
 			{
 				vTo = Program.game.xCutsceneMaster.xActiveCutscene.lv2CloudPositions[xOwner.byPlayerNumberOnServer];
-				num = Vector2.Distance(vTo, xTransform.v2Pos);
-				b = Utility.Normalize(vTo - xTransform.v2Pos);
+				fDistanceToOwner = Vector2.Distance(vTo, xTransform.v2Pos);
+				v2Heading = Utility.Normalize(vTo - xTransform.v2Pos);
 			}
 			// The idle drift direction is re-rolled every 120 frames, biased toward the heading,
 			// and eased in with a lerp so the cloud sways instead of jerking.
 			if (iExistTimer % 120 == 1)
 			{
 				System.Random randomInLogic = Program.GetTheGame().randomInLogic;
-				v2AmbientWantDirection = new Vector2((float)randomInLogic.NextDouble() * 2f - 1f, (float)randomInLogic.NextDouble() * 2f - 1f) + b / 2f;
+				v2AmbientWantDirection = new Vector2((float)randomInLogic.NextDouble() * 2f - 1f, (float)randomInLogic.NextDouble() * 2f - 1f) + v2Heading / 2f;
 				v2AmbientWantDirection.Normalize();
 			}
 			xTransform.v2Pos += v2AmbientTravelDirection * 0.2f;
@@ -333,67 +333,67 @@ namespace SoG
 				v2AmbientTravelDirection = v2AmbientWantDirection / 2f;
 			}
 			v2AmbientTravelDirection = Vector2.Lerp(v2AmbientTravelDirection, v2AmbientWantDirection, 0.03f);
-			ushort num7 = 4;
-			if (b.X < 0f)
+			ushort iMoveAnimation = 4;
+			if (v2Heading.X < 0f)
 			{
-				num7 = 5;
+				iMoveAnimation = 5;
 			}
-			if (flag)
+			if (bFlyToCutscenePosition)
 			{
-				num7 = 4;
+				iMoveAnimation = 4;
 				if (xTransform.v2Pos.X > xSpellOwner.xTransform.v2Pos.X)
 				{
-					num7 = 5;
+					iMoveAnimation = 5;
 				}
 			}
 			if (xOverrideTarget != null)
 			{
-				float num8 = Vector2.Distance(xOverrideTarget.xTransform.v2Pos, xTransform.v2Pos);
-				float num9 = 1.5f;
-				float num10 = 1f;
+				float fDistanceToTarget = Vector2.Distance(xOverrideTarget.xTransform.v2Pos, xTransform.v2Pos);
+				float fMaxSpeed = 1.5f;
+				float fMinSpeed = 1f;
 				if (iChargeLevel == 4)
 				{
-					num9 = 2.5f;
-					num10 = 1.5f;
+					fMaxSpeed = 2.5f;
+					fMinSpeed = 1.5f;
 				}
 				else
 				{
 					if (iChargeLevel == 3)
 					{
-						num9 = 2f;
-						num10 = 1.25f;
+						fMaxSpeed = 2f;
+						fMinSpeed = 1.25f;
 					}
 				}
-				num9 += 1f;
+				fMaxSpeed += 1f;
 				// Chase speed rises with the distance to the target and is held between the
 				// per-charge minimum and maximum; the +1 lifts every maximum, so charge 4 tops out
 				// at 3.5.
-				float num11 = (num8 - fDistanceAtMove) / (fMaxVelocityAtDistance / 2f - fDistanceAtMove) * num9;
-				if (num11 > num9)
+				float fChaseSpeed = (fDistanceToTarget - fDistanceAtMove) / (fMaxVelocityAtDistance / 2f - fDistanceAtMove) * fMaxSpeed;
+				if (fChaseSpeed > fMaxSpeed)
 				{
-					num11 = num9;
+					fChaseSpeed = fMaxSpeed;
 				}
-				if (num11 < num10)
+				if (fChaseSpeed < fMinSpeed)
 				{
-					num11 = num10;
+					fChaseSpeed = fMinSpeed;
 				}
-				xTransform.v2Pos += b * num11;
+				xTransform.v2Pos += v2Heading * fChaseSpeed;
 			}
 			else
 			{
-				if (num > fDistanceAtMove)
+				if (fDistanceToOwner > fDistanceAtMove)
 				{
 					// Follow speed grows with distance past 15 units and caps at 2.5, or at 1 in
 					// cutscenes. For 20 frames after a strike the cloud recoils along the strike
 					// direction instead.
-					float num12 = (num - fDistanceAtMove) / (fMaxVelocityAtDistance - fDistanceAtMove) * 2f;
-					if (num12 > 2.5f)
+					float fFollowSpeed = (fDistanceToOwner - fDistanceAtMove) / (fMaxVelocityAtDistance - fDistanceAtMove) * 2f;
+					if (fFollowSpeed > 2.5f)
 					{
-						num12 = 2.5f;
+						fFollowSpeed = 2.5f;
 					}
-					if (flag && num12 > 1f)
+					if (bFlyToCutscenePosition && fFollowSpeed > 1f)
 					{
-						num12 = 1f;
+						fFollowSpeed = 1f;
 					}
 					if (iCounterAtLastAttack + 20 > iExistTimer)
 					{
@@ -401,7 +401,7 @@ namespace SoG
 					}
 					else
 					{
-						xTransform.v2Pos += b * num12;
+						xTransform.v2Pos += v2Heading * fFollowSpeed;
 					}
 				}
 			}
@@ -432,7 +432,7 @@ namespace SoG
 					}
 				}
 				xRenderComponent.v2OffsetRenderPos.Y -= fHeightPendulum * 0.1f;
-				xRenderComponent.SwitchAnimation((ushort)(num7 + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
+				xRenderComponent.SwitchAnimation((ushort)(iMoveAnimation + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
 			}
 			// On the server the cloud's own position is authoritative; clients move toward
 			// v2ServerPos in UpdatePosition.
@@ -443,22 +443,22 @@ namespace SoG
 			v2Direction = Vector2.Normalize(xTransform.v2ServerPos - xTransform.v2Pos);
 			if (xTransform.v2ServerPos != xTransform.v2Pos && xTransform.v2SmoothPush == Vector2.Zero)
 			{
-				float num = Vector2.Distance(xTransform.v2ServerPos, xTransform.v2Pos);
+				float fDistanceToServerPos = Vector2.Distance(xTransform.v2ServerPos, xTransform.v2Pos);
 				// Small gaps snap, medium gaps are closed at normal or 1.25 times speed, and gaps
 				// over 400 snap at once.
-				if (num <= fVelocity * 1.05f)
+				if (fDistanceToServerPos <= fVelocity * 1.05f)
 				{
 					xTransform.v2Pos = xTransform.v2ServerPos;
 				}
 				else
 				{
-					if (num < fMaximumAllowedLocalDistance)
+					if (fDistanceToServerPos < fMaximumAllowedLocalDistance)
 					{
 						xTransform.v2Pos += v2Direction * fVelocity;
 					}
 					else
 					{
-						if (num > 400f)
+						if (fDistanceToServerPos > 400f)
 						{
 							xTransform.v2Pos = xTransform.v2ServerPos;
 						}
@@ -473,35 +473,35 @@ namespace SoG
 		}
 		public void CreateEffect(Vector2 v2Origin, Vector2 v2Target)
 		{
-			float num = Vector2.Distance(v2Origin, v2Target);
-			Vector2 vector = Vector2.Normalize(v2Target - v2Origin);
+			float fRemainingLength = Vector2.Distance(v2Origin, v2Target);
+			Vector2 v2BoltDirection = Vector2.Normalize(v2Target - v2Origin);
 			Program.GetTheGame().xSoundSystem.PlayCue("chain_lighting_zap", v2Target);
-			float num2 = Utility.Vector2ToRadiansReverse(vector);
-			float num3 = 0f;
+			float fBoltRotation = Utility.Vector2ToRadiansReverse(v2BoltDirection);
+			float fSegmentOffset = 0f;
 			// Lays 24-unit bolt segments from the origin to the target; the last one is cut to the
 			// remaining length. Example: 60 units gives 24, 24 and 12.
-			while (num > 0f)
+			while (fRemainingLength > 0f)
 			{
-				SortedAnimated sortedAnimated = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + vector * num3, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-				sortedAnimated.xRenderComponent.fRotation = num2;
-				if (num < 24f)
+				SortedAnimated xSegment = Program.game._EffectMaster_AddEffect(new SortedAnimated(v2Origin + v2BoltDirection * fSegmentOffset, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xSegment.xRenderComponent.fRotation = fBoltRotation;
+				if (fRemainingLength < 24f)
 				{
-					(sortedAnimated.xRenderComponent as AnimatedRenderComponent).dixAnimations[0].iCellRenderWidth = (int)num;
+					(xSegment.xRenderComponent as AnimatedRenderComponent).dixAnimations[0].iCellRenderWidth = (int)fRemainingLength;
 				}
-				num -= 24f;
-				num3 += 24f;
+				fRemainingLength -= 24f;
+				fSegmentOffset += 24f;
 			}
 			for (int i = 0; i < 10; i++)
 			{
-				IEffect effect = new _Effect_MovingAnimated(v2Target, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, Utility.RandomizeVector2Direction(Program.game.randomInVisual) * (1f + 0.5f * (float)Program.game.randomInVisual.NextDouble()), 60, 20, 1f, RenderMaster.SubRenderLayer.Unregistered);
-				effect.xRenderComponent.fScale = 0.45f;
-				float num4 = 0.1f + 0.1f * (float)Program.game.randomInVisual.NextDouble();
+				IEffect xSpark = new _Effect_MovingAnimated(v2Target, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricCurrent, Utility.RandomizeVector2Direction(Program.game.randomInVisual) * (1f + 0.5f * (float)Program.game.randomInVisual.NextDouble()), 60, 20, 1f, RenderMaster.SubRenderLayer.Unregistered);
+				xSpark.xRenderComponent.fScale = 0.45f;
+				float fSpin = 0.1f + 0.1f * (float)Program.game.randomInVisual.NextDouble();
 				if (Program.game.randomInVisual.Next(2) == 0)
 				{
-					num4 *= -1f;
+					fSpin *= -1f;
 				}
-				(effect as _Effect_MovingAnimated).fRotationMod = num4;
-				Program.game._EffectMaster_AddEffect(effect);
+				(xSpark as _Effect_MovingAnimated).fRotationMod = fSpin;
+				Program.game._EffectMaster_AddEffect(xSpark);
 			}
 			// Only the server sends the effect, so a client replaying instruction 2 does not echo
 			// it back.
@@ -538,11 +538,11 @@ namespace SoG
 			}
 			if (xBaseStats.xOwner is Enemy)
 			{
-				Enemy enemy = xBaseStats.xOwner as Enemy;
-				float num = 125f;
-				enemy.enHitEffectType = Enemy.HitEffectType.Electro;
-				enemy.iHitEffect = 12;
-				enemy.bOverrideHitEffect = true;
+				Enemy xHitEnemy = xBaseStats.xOwner as Enemy;
+				float fChainRange = 125f;
+				xHitEnemy.enHitEffectType = Enemy.HitEffectType.Electro;
+				xHitEnemy.iHitEffect = 12;
+				xHitEnemy.bOverrideHitEffect = true;
 				// At charge 4, one chain per strike window jumps to the nearest other live,
 				// targetable enemy within 125 units of the cloud, dealing half the base damage
 				// after modifiers and defense.
@@ -550,23 +550,23 @@ namespace SoG
 				{
 					bChainOnCooldown = true;
 					WorldActor xFinalTarget = null;
-					float num2 = 100000f;
-					foreach (Enemy current in Program.game.dixEnemyList.Values)
+					float fClosestDistance = 100000f;
+					foreach (Enemy xEnemy in Program.game.dixEnemyList.Values)
 					{
-						if (current != enemy && !current.bToBeDestroyed && current.xBaseStats.iHP > 0 && !current.bDefeated)
+						if (xEnemy != xHitEnemy && !xEnemy.bToBeDestroyed && xEnemy.xBaseStats.iHP > 0 && !xEnemy.bDefeated)
 						{
 							// Enemies with no hitboxes are still valid chain targets.
-							if (current.xCollisionComponent.lxHitboxColliders.Count <= 0 || (current.xCollisionComponent.IsGroupActive(CollisionComponent.ColliderGroup.Combat) && CheckColliderPrereqs(current)))
+							if (xEnemy.xCollisionComponent.lxHitboxColliders.Count <= 0 || (xEnemy.xCollisionComponent.IsGroupActive(CollisionComponent.ColliderGroup.Combat) && CheckColliderPrereqs(xEnemy)))
 							{
-								if (!current.xBaseStats.bUntargetable)
+								if (!xEnemy.xBaseStats.bUntargetable)
 								{
-									if (!current.xBaseStats.bUntargetableForNonTwilight || (xSpellOwner as PlayerEntity).bInTwilightMode)
+									if (!xEnemy.xBaseStats.bUntargetableForNonTwilight || (xSpellOwner as PlayerEntity).bInTwilightMode)
 									{
-										float num3 = Vector2.Distance(current.xTransform.v2Pos, xTransform.v2Pos);
-										if (num3 < num && num3 < num2)
+										float fDistance = Vector2.Distance(xEnemy.xTransform.v2Pos, xTransform.v2Pos);
+										if (fDistance < fChainRange && fDistance < fClosestDistance)
 										{
-											xFinalTarget = current;
-											num2 = num3;
+											xFinalTarget = xEnemy;
+											fClosestDistance = fDistance;
 										}
 									}
 								}
@@ -575,22 +575,22 @@ namespace SoG
 					}
 					if (xFinalTarget != null)
 					{
-						CreateEffect(enemy.xTransform.v2Pos, xFinalTarget.xTransform.v2Pos);
+						CreateEffect(xHitEnemy.xTransform.v2Pos, xFinalTarget.xTransform.v2Pos);
 						if (xFinalTarget.enEntityType == IEntity.EntityType.Enemy)
 						{
-							int num4 = xAttackPhaseEnemy.xStats.iBaseDamage / 2;
-							float num5 = 0f;
+							int iChainDamage = xAttackPhaseEnemy.xStats.iBaseDamage / 2;
+							float fExtraArmorPen = 0f;
 							if ((xSpellOwner as PlayerEntity).Owner.xJournalInfo.henCardAlbum.Contains(EnemyCodex.EnemyTypes.TimeTemple_Echo))
 							{
-								num5 += SpellVariable.Get(SpellVariable.Handle.Card_Echo_ArPen);
+								fExtraArmorPen += SpellVariable.Get(SpellVariable.Handle.Card_Echo_ArPen);
 							}
-							num4 = (int)(num4 * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, xFinalTarget.xBaseStats));
-							num4 = AttackStats.ApplyWindBonusDamage((xSpellOwner as PlayerEntity).Owner, xFinalTarget.xBaseStats, num4);
-							num4 = AttackStats.ApplyMagicalBonusDamage((xSpellOwner as PlayerEntity).Owner, xFinalTarget.xBaseStats, num4);
+							iChainDamage = (int)(iChainDamage * Program.game._AttackStats_GetDamageModifier(xAttackPhaseEnemy, xFinalTarget.xBaseStats));
+							iChainDamage = AttackStats.ApplyWindBonusDamage((xSpellOwner as PlayerEntity).Owner, xFinalTarget.xBaseStats, iChainDamage);
+							iChainDamage = AttackStats.ApplyMagicalBonusDamage((xSpellOwner as PlayerEntity).Owner, xFinalTarget.xBaseStats, iChainDamage);
 							// The attack handle is set only for the chain damage call and cleared
 							// right after, so later hits are not tagged as chain hits.
 							xAttackPhaseEnemy.xStats.sAttackHandle = "CloudCL";
-							Program.game._Enemy_TakeArbitraryDamage(xFinalTarget as Enemy, Program.game._AttackStats_CalculateDefenseReduction(num4, xFinalTarget.xBaseStats, xAttackPhaseEnemy.xStats.fArmorPenetration + num5, xAttackPhaseEnemy.xStats.bFlatArmorPenetration, false), 0, xAttackPhaseEnemy);
+							Program.game._Enemy_TakeArbitraryDamage(xFinalTarget as Enemy, Program.game._AttackStats_CalculateDefenseReduction(iChainDamage, xFinalTarget.xBaseStats, xAttackPhaseEnemy.xStats.fArmorPenetration + fExtraArmorPen, xAttackPhaseEnemy.xStats.bFlatArmorPenetration, false), 0, xAttackPhaseEnemy);
 							xAttackPhaseEnemy.xStats.sAttackHandle = "";
 							if (xFinalTarget.enEntityType == IEntity.EntityType.Enemy)
 							{
@@ -612,43 +612,43 @@ namespace SoG
 			// The bolt is stacked from 16-pixel sprites down to the cloud's render height; the
 			// last one is stretched to cover the rest. Example: height 40 gives two sprites and a
 			// last one scaled to 0.5; height 36 gives one sprite and a last one scaled to 1.25.
-			int num = (int)(-xRenderComponent.v2OffsetRenderPos.Y);
-			int num2 = 16;
-			int num3 = num % 16;
-			int num4 = num / num2;
-			if (num3 < 8)
+			int iBoltHeight = (int)(-xRenderComponent.v2OffsetRenderPos.Y);
+			int iSpriteHeight = 16;
+			int iRemainder = iBoltHeight % 16;
+			int iFullSprites = iBoltHeight / iSpriteHeight;
+			if (iRemainder < 8)
 			{
-				num4--;
+				iFullSprites--;
 			}
-			for (int i = 0; i < num4; i++)
+			for (int i = 0; i < iFullSprites; i++)
 			{
-				SortedAnimated sortedAnimated = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-				sortedAnimated.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + num2 * (float)i;
-				sortedAnimated.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1f;
-				sortedAnimated.xRenderComponent.xTransform = xRenderComponent.xTransform;
+				SortedAnimated xBoltPiece = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+				xBoltPiece.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + iSpriteHeight * (float)i;
+				xBoltPiece.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1f;
+				xBoltPiece.xRenderComponent.xTransform = xRenderComponent.xTransform;
 			}
-			SortedAnimated sortedAnimated2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-			sortedAnimated2.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + (float)num2 * num4;
-			sortedAnimated2.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1f;
-			sortedAnimated2.xRenderComponent.xTransform = xRenderComponent.xTransform;
-			if (num3 < 8)
+			SortedAnimated xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_Electric16A, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xEffect.xRenderComponent.v2OffsetRenderPos.Y = xRenderComponent.v2OffsetRenderPos.Y + (float)iSpriteHeight * iFullSprites;
+			xEffect.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight - 1f;
+			xEffect.xRenderComponent.xTransform = xRenderComponent.xTransform;
+			if (iRemainder < 8)
 			{
-				sortedAnimated2.xRenderComponent.v2Scale = new Vector2(1f, 1f + num3 / (float)num2);
+				xEffect.xRenderComponent.v2Scale = new Vector2(1f, 1f + iRemainder / (float)iSpriteHeight);
 			}
 			else
 			{
-				sortedAnimated2.xRenderComponent.v2Scale = new Vector2(1f, num3 / (float)num2);
+				xEffect.xRenderComponent.v2Scale = new Vector2(1f, iRemainder / (float)iSpriteHeight);
 			}
-			ushort num5 = 6;
+			ushort iAttackAnimation = 6;
 			if (xRenderComponent.GetCurrentAnimation().byAnimationDirection == 3)
 			{
-				num5 = 7;
+				iAttackAnimation = 7;
 			}
-			xRenderComponent.SwitchAnimation((ushort)(num5 + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
-			sortedAnimated2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
-			sortedAnimated2.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 5f;
-			sortedAnimated2.xRenderComponent.xTransform = xRenderComponent.xTransform;
-			sortedAnimated2 = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xRenderComponent.SwitchAnimation((ushort)(iAttackAnimation + iAnimPlus), Animation.CancelOptions.IgnoreIfPlaying);
+			xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_ElectricImpactSmall, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
+			xEffect.xRenderComponent.fVirtualHeight = xRenderComponent.fVirtualHeight + 5f;
+			xEffect.xRenderComponent.xTransform = xRenderComponent.xTransform;
+			xEffect = Program.GetTheGame()._EffectMaster_AddEffect(new SortedAnimated(this.xTransform.v2Pos, SortedAnimated.SortedAnimatedEffects._SpellEffects_Wind_SmallHole, RenderMaster.SubRenderLayer.Unregistered, Level.WorldRegion.NotLoaded));
 			Program.GetTheGame().xSoundSystem.PlayCue("Cloud_attack", this.xTransform.v2Pos);
 			if (Program.GetTheGame().xNetworkInfo.enCurrentRole == NetworkHelperInterface.NetworkRole.Server)
 			{
