@@ -166,10 +166,10 @@ namespace Bagmen
                 iComboRefresh = 0;
                 lxActiveTargets.Clear();
                 bGameActive = false;
+                Program.GetTheGame().xLocalPlayer.xInventory.SetItemAmount(SoG.ItemCodex.ItemTypes._Bow_Arrows, iTrueLocalArrowAmount);
 
                 if (new Rectangle(iGoodScore, 0, 640, 360).Contains(SoG.Utility.Vector2ToPoint(SoG.CAS.LocalPlayer.xEntity.xTransform.v2Pos)))
                 {
-                    Program.GetTheGame().xLocalPlayer.xInventory.SetItemAmount(SoG.ItemCodex.ItemTypes._Bow_Arrows, iTrueLocalArrowAmount);
                     if (iCurrentScore < iGoodScore)
                         Program.GetTheGame()._Dialogue_EnterWorldDialogue("Robin_BadScore", false, "");
                     else if (iCurrentScore < iBetterScore)
