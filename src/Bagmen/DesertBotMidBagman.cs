@@ -458,12 +458,16 @@ namespace Bagmen
 
                         // This only runs on the frame a defeat brings the list down to exactly
                         // one. The locket is added once per such drop, and it is never added if
-                        // the list starts with a single enemy or if the last two fall on the same
-                        // frame.
+                        // the list starts with a single enemy. If the last two fall on the same
+                        // frame, the remaining one has already dropped its loot, so the locket is
+                        // dropped where it fell instead.
                         if (this.lxEliteEnemies.Count == 1)
                         {
-                            // Add Cat Locket to final remaining enemy
-                            this.lxEliteEnemies[0].lxLootTable.Add(new DropChance(100000, ItemCodex.ItemTypes._KeyItem_CatLocket, 1));
+                            if (this.lxEliteEnemies[0].bDefeated)
+                                Program.game._EntityMaster_AddItem(ItemCodex.ItemTypes._KeyItem_CatLocket, this.lxEliteEnemies[0].xTransform.v2Pos, 0, this.lxEliteEnemies[0].xCollisionComponent.xMovementCollider.ibitLayers, Vector2.Zero);
+                            else
+                                // Add Cat Locket to final remaining enemy
+                                this.lxEliteEnemies[0].lxLootTable.Add(new DropChance(100000, ItemCodex.ItemTypes._KeyItem_CatLocket, 1));
                         }
                     }
                 }
