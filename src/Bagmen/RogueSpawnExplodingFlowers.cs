@@ -36,8 +36,8 @@ namespace Bagmen
                 return;
             }
 
-            // In this mode clients spawn nothing; the host's flowers stand.
-            if (CAS.GameMode == StateMaster.GameModes.Story && CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
+            // Clients spawn nothing; the host's flowers stand.
+            if (CAS.NetworkRole == NetworkHelperInterface.NetworkRole.Client)
             {
                 return;
             }
