@@ -441,14 +441,12 @@ namespace Bagmen
                     }
                     if (iPhaseCounter % iSpawnCD == 0)
                     {
-                        bBombsActive = true;
-
                         List<SoG.WorldActor> lxPlayers = SoG.Program.game._Enemy_GetTargetList(xBoss, true);
                         if (lxPlayers.Count > 0)
                         {
                             // The barrage row follows the first target returned for the boss. If
-                            // the list is empty, the flag is set but the row and counter keep
-                            // their old values.
+                            // the list is empty, no barrage starts.
+                            bBombsActive = true;
                             iBombFallY = (int) lxPlayers[0].xTransform.v2Pos.Y;
                             iBombFallDirection = xBoss.iBombShootDirection;
                             iBombCycleCounter = 0;

@@ -378,12 +378,11 @@ namespace Bagmen
                         }
                         if (iPhaseCounter % iBombPeriod == 0)
                         {
-                            bBombsActive = true;
                             List<WorldActor> xLeadTargets = Program.game._Enemy_GetTargetList(xBoss, true);
-                            // Bombs still start with no target; they keep the previous row and
-                            // direction in that case.
+                            // With no target, no bombs start.
                             if (xLeadTargets.Count > 0)
                             {
+                                bBombsActive = true;
                                 iBombFallY = (int)xLeadTargets[0].xTransform.v2Pos.Y;
                                 iBombFallDirection = xBoss.iBombShootDirection;
                                 iBombCycleCounter = 0;
