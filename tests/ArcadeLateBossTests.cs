@@ -93,6 +93,32 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The toy machine (its health put below 95% as set-up, as its trains would) moves on to its second phase and drops
+        /// a bomb row at the player; with the player then untargetable (as set-up, as the pin master's sequence makes every
+        /// player), its next row is not started rather than falling without end.
+        /// </summary>
+        [Fact]
+        public void TheToyMachineStartsNoBombRowWithoutATarget()
+        {
+            try
+            {
+                IntoTheBossRoomOf("Bombs", 5, RogueLikeMode.Room.BossEncounters.ToyMachine, RogueLikeMode.Room.BossEncounters.FrostlingYeti, RogueLikeMode.Room.BossEncounters.Marino);
+                Bagmen.RogueToyFactoryBossRoomBagman xBag = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.RogueToyFactoryBossRoomBagman>());
+                host.Run(g => xBag.xBoss.xOwner.xBaseStats.iHP = xBag.xBoss.xOwner.xBaseStats.iMaxHP * 93 / 100);
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || xBag.bBombsActive, 1500));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !xBag.bBombsActive, 120));
+                host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.bUntargetable = true);
+                host.Frames(400);
+                Assert.False(host.Run(g => xBag.bBombsActive));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
         /// Marino's room (floor 9, reached as set-up, the floor's other two bosses counted as met): Marino, come by the
         /// room's own spawn, swipes at the player set in his reach (one of his swipes, 16 to 19, takes its HP) and sends his
         /// shadow dash; at 1 HP a sword swing fells him.
