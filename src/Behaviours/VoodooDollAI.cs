@@ -205,12 +205,12 @@ namespace Behaviours
 
         public override void InstructionsFromServer(byte byInstructionID, params float[] afParams)
         {
-            if (byInstructionID == 0)
+            if (byInstructionID == 1)
             {
                 this.iHitShake = 20;
                 return;
             }
-            if (byInstructionID == 1)
+            if (byInstructionID == 0)
             {
                 this.xOwner.bToBeDestroyed = true;
                 SoG.Program.game._EffectMaster_AddEffect(new SoG.SortedAnimated(this.xOwner.xTransform.v2Pos, SoG.SortedAnimated.SortedAnimatedEffects.ExplosionMossSpore, SoG.RenderMaster.SubRenderLayer.Unregistered, SoG.Level.WorldRegion.NotLoaded));
