@@ -100,5 +100,42 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        /// <summary>
+        /// A season mage of each kind beside the player in a story game circles it, then shoots (an attack animation, 4 to 11),
+        /// and after its cooldown shoots again: each decision sets the mage's frame countdown to the next one, which its update
+        /// counts down.
+        /// </summary>
+        [Fact]
+        public void EachSeasonMageShootsAtThePlayerAgainAndAgain()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000);
+                Enemy[] axMages = host.Run(g => new[] { EnemyCodex.EnemyTypes.SeasonMage_Autumn, EnemyCodex.EnemyTypes.SeasonMage_Summer, EnemyCodex.EnemyTypes.SeasonMage_Winter }
+                    .Select((en, i) => g._EntityMaster_AddEnemy(en, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-100 + 100 * i, 90))).ToArray());
+                // Per mage: attacks begun (an attack animation after a frame of another one).
+                int[] aiAttacks = new int[3];
+                bool[] abWasAttacking = new bool[3];
+                Assert.True(host.FramesUntil(g =>
+                {
+                    for (int i = 0; i < 3; i++)
+                    {
+                        bool bAttacking = axMages[i].xRenderComponent.iActiveAnimation >= 4 && axMages[i].xRenderComponent.iActiveAnimation <= 11;
+                        if (bAttacking && !abWasAttacking[i])
+                            aiAttacks[i]++;
+                        abWasAttacking[i] = bAttacking;
+                    }
+                    return GameHost.Fatal(g) != null || aiAttacks.All(n => n >= 2);
+                }, 2000), "attacks: " + string.Join(", ", aiAttacks));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }
