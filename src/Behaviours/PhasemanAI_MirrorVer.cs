@@ -585,8 +585,8 @@ namespace Behaviours
 							// Each mega bullet gets a fresh ID from the shared pool so host and
 							// client create it under the same ID.
 							iBulletIDStart = ISpellInstance.iIDPool++;
-							this.FireMegaBullet( v2Dir2, fVel2, fAccel2, iSurvival2 );
 							this.SendClientInstruction( 7, this.iBulletIDStart, v2Dir2.X, v2Dir2.Y, fVel2, fAccel2, iSurvival2 );
+							this.FireMegaBullet( v2Dir2, fVel2, fAccel2, iSurvival2 );
 						}
 					}
 
