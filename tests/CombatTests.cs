@@ -58,6 +58,30 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Insult to Injury at level 1 adds its 10% to a melee skill's hit on a chilled (slowed) slime and
+        /// nothing on a slime that is not. Called directly: in a hit the bonus hides inside the 0-10% random
+        /// extra and the crit roll.
+        /// </summary>
+        [Fact]
+        public void InsultToInjuryAddsItsBonusAgainstAChilledSlime()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                Enemy xSlime = host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.GreenSlime, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(80, 0)));
+                host.Run(g => { g.xLocalPlayer.xViewStats.SetSkillLevel(SpellCodex.SpellTypes._Talent_InsultToInjury, 1); return 0; });
+                Assert.Equal(100, host.Run(g => AttackStats.ApplyPhysicalBonusDamage(g.xLocalPlayer, xSlime.xBaseStats, 100)));
+                host.Run(g => { xSlime.xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Chilled, 600); return 0; });
+                Assert.Equal(110, host.Run(g => AttackStats.ApplyPhysicalBonusDamage(g.xLocalPlayer, xSlime.xBaseStats, 100)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
+        /// <summary>
         /// A slime within its strike distance of the player but 14 off its line does not strike
         /// the air: it comes onto the line and its strike takes the player's HP.
         /// </summary>

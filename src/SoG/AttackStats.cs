@@ -359,7 +359,7 @@ namespace SoG
             if (xView.xViewStats.GetSkillLevel(SpellCodex.SpellTypes._Talent_InsultToInjury) > 0)
             {
                 bool bFoeImmobilized = false;
-                if (xTargetStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Quickness)
+                if (xTargetStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Chilled) //Slowed
                 || (xTargetStats.xOwner is Enemy && (xTargetStats.xOwner as Enemy).bFrozen) //Frozen
                 || xTargetStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Tied) //Tied
                 || xTargetStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Entrapped) //Entrapped
