@@ -307,7 +307,8 @@ namespace Game.Tests
 
         /// <summary>
         /// The blessing shrine event room loads with its shrine chest, the blessing it grants chosen; walking up to it
-        /// opens it (the room made it under a type the chest did not know as a blessing chest).
+        /// opens it (the room made it under a type the chest did not know as a blessing chest); its heal blessing
+        /// heals with its catalyst bonus (the bonus was added after the amount was fixed).
         /// </summary>
         [Fact]
         public void TheBlessingShrineRoomLoadsWithItsChestThatOpensWhenWalkedUpTo()
@@ -331,10 +332,15 @@ namespace Game.Tests
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
                 ElmevoStatueChest xChest = host.Run(g => g.xEntityMaster.dixDynamicEnvironment.Values.OfType<ElmevoStatueChest>().FirstOrDefault(d => d.enType == DynamicEnvironmentCodex.ObjectTypes._Chestholder));
                 Assert.True(xChest != null && xChest.enMainDrop != ItemCodex.ItemTypes.Null);
+                // Set-up: its blessing is the heal, the player at 1 of 1000 HP with no catalyst worn.
+                host.Run(g => { xChest.enMainDrop = ItemCodex.ItemTypes._ArcadiaBlessings_Heal; g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = 1000; g.xLocalPlayer.xEntity.xBaseStats.iHP = 1; return CAS.WorldRogueLikeData.byCatalystsEquipped = 0; });
 
                 // Walked up to by keys, the shrine opens by itself and grants its blessing once: the run keeps it as opened.
                 Assert.True(WalkUpTo(host, xChest.xTransform.v2Pos + new Vector2(0, 40), g => xChest.bHasBeenOpened, 300));
+                int iHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP), iMaxHP = host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iMaxHP);
                 Assert.True(host.FramesUntil(g => xChest.iOpenDelayLol > 96, 300));
+                // The heal is 40% of max HP and 30% more for fewer than two catalysts worn.
+                Assert.InRange(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.iHP) - iHP, (int)(iMaxHP * 0.69f), (int)(iMaxHP * 0.71f));
                 Assert.Contains(xChest.v3FloorAndPosition, host.Run(g => g.xGameSessionData.xRogueLikeSession.lv3OpenedChests));
                 Assert.Null(host.Run(g => GameHost.Fatal(g)));
             }

@@ -107,16 +107,16 @@ namespace SoG
 							}
 							else if (this.enMainDrop == ItemCodex.ItemTypes._ArcadiaBlessings_Heal)
 							{
-								// Heals 40% of max HP, e.g. 100 max HP gives 40; num is computed
-								// before the bonuses, so they do not change the amount healed.
+								// Heals 40% of max HP, e.g. 100 max HP gives 40, and 30% more for
+								// each bonus below.
 								float healFraction = 0.40f;
-								int num = (int)(CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP * healFraction);
 
 								if (CAS.WorldRogueLikeData.IsTreatCurseEquipped(RogueLikeMode.TreatsCurses.Treat_BetterHealing))
 									healFraction += 0.30f;
 
 								if (CAS.WorldRogueLikeData.byCatalystsEquipped < 2)
 									healFraction += 0.30f;
+								int num = (int)(CAS.LocalPlayer.xEntity.xBaseStats.iMaxHP * healFraction);
 
 								// A client cannot heal itself and asks the host with a type 51
 								// message.
