@@ -36,7 +36,7 @@ namespace SoG
             PetInfo xPetInfo = xLocalPlayer.xJournalInfo.denxOwnedPets[xShopMenu.xPetMenu.enNPCType];
 
             SpriteFont xUseFont = FontManager.GetFont(FontManager.FontType.Bold10);
-            _RenderMaster_RenderTextWithOutline(xUseFont, xTextInputMaster.lxActiveInputs["EnterName"].sInput, vec0, new Vector2(0, vec1.Y + 10) + Utility.Vector2_ToInts(xUseFont.MeasureString(xTextInputMaster.lxActiveInputs["EnterName"].sInput) / 2), fScale, InGameMenu.cCoffeeColorBase * fAlpha, InGameMenu.cCoffeeColorOutline * fAlpha * 0.7f);
+            _RenderMaster_RenderTextWithOutline(xUseFont, xPetInfo.sName, vec0, new Vector2(0, vec1.Y + 10) + Utility.Vector2_ToInts(xUseFont.MeasureString(xPetInfo.sName) / 2), fScale, InGameMenu.cCoffeeColorBase * fAlpha, InGameMenu.cCoffeeColorOutline * fAlpha * 0.7f);
 
             spriteBatch.Draw(ShopMenu.txPetLevel, vec0, null, Color.White * fAlpha, 0, new Vector2(-56, vec1.Y + 13) + Utility.PointToVector2(ShopMenu.txPetLevel), fScale, SpriteEffects.None, 0);
             _RenderMaster_RenderTextWithOutline(InGameMenu.fontLabel, xPetInfo.iLevel.ToString(), vec0, new Vector2(-58, vec1.Y + 13) + Utility.Vector2_ToInts(InGameMenu.fontLabel.MeasureString(xPetInfo.iLevel.ToString()) / 2), fScale, Color.White * fAlpha, Color.Black * fAlpha * 0.75f);
