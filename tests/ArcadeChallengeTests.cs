@@ -60,5 +60,49 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+
+        /// <summary>
+        /// Mt. Bloom's electric barrel room with no room to its west (set-up: a room beside floor 1's first room made that
+        /// room, in that region, its west neighbour taken away): the player, set at its west door's arrival point, walks
+        /// left and stops at the barricade across the doorway (x 52 to 99), not past it.
+        /// </summary>
+        [Fact]
+        public void TheBarrelRoomsBarricadedWestDoorStopsThePlayer()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Walled"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                RogueLikeMode.Room xChallenge = host.Run(g =>
+                {
+                    RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                    RogueLikeMode.Room xRoom = new[] { xStart.xNorth, xStart.xEast, xStart.xSouth, xStart.xWest }.First(r => r != null);
+                    Level.ZoneEnum enZone = xStart.xNorth == xRoom ? Level.ZoneEnum.RogueLike_ZoneNorth : xStart.xEast == xRoom ? Level.ZoneEnum.RogueLike_ZoneEast
+                        : xStart.xSouth == xRoom ? Level.ZoneEnum.RogueLike_ZoneSouth : Level.ZoneEnum.RogueLike_ZoneWest;
+                    xRoom.enRoomType = RogueLikeMode.Room.RoomTypes.Challenge;
+                    xRoom.enChallengeEncounter = RogueLikeMode.Room.ChallengeRooms.MtBloomSurvival02_SurviveInTheElectricBarrel;
+                    xRoom.xWest = null;
+                    g.xGameSessionData.xRogueLikeSession.enCurrentRegion = Level.WorldRegion.MtBloom;
+                    g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(enZone), enZone == Level.ZoneEnum.RogueLike_ZoneNorth ? 3 : enZone == Level.ZoneEnum.RogueLike_ZoneEast ? 4 : enZone == Level.ZoneEnum.RogueLike_ZoneSouth ? 1 : 2, 0, -1, enZone);
+                    return xRoom;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xChallenge && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    g.xLocalPlayer.xEntity.xTransform.v2Pos = new Vector2(200, 611);
+                    return 0;
+                });
+                host.Hold(Microsoft.Xna.Framework.Input.Keys.Left, 150);
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                float fX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
+                Assert.True(fX > 99 && fX < 150, "player at x " + fX);
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

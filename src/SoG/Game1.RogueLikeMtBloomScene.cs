@@ -64,7 +64,7 @@ namespace SoG {
                 }
                 else //Barricaded Room
                 {
-                    xCollisionMaster.RegisterStaticCollider(new BoxCollider(52, 184, 47, 94));
+                    xCollisionMaster.RegisterStaticCollider(new BoxCollider(52, 558, 47, 94));
                     _LoadObject_LoadArbitraryStatic(szDecorationDir + "AntiDoorLeft", new Vector2(84, 547), new Vector2(0, 0), 300f);
                 }
             }
