@@ -210,13 +210,12 @@ namespace SoG
                 spriteBatch.Draw(rt2dElmevoCompositeP1, Vector2.Zero, null,
                    Color.White * fGlobalAlpha, 0, Vector2.Zero, 1f, SpriteEffects.None, 0);
 
+                // Closed inside the branch, where the stencil and the batch were begun; with the
+                // beams off nothing is open to end.
+                Program.game._RenderMaster_EndStencil();
+
+                spriteBatch.End();
             }
-            // Runs even when the beams are off, so the stencil state is always closed;
-            // spriteBatch.End below is reached only when Begin ran inside the branch.
-            Program.game._RenderMaster_EndStencil();
-
-            spriteBatch.End();
-
 
 
         }
