@@ -101,8 +101,8 @@ namespace SoG {
 		public override void Recall() {
 			Game1 game						= Program.GetTheGame();
 
-			// Creation is disabled while the floor is added, so this local call goes through even
-			// on a client that would otherwise wait for the host.
+			// The host's creation message is switched off while the floor is added, since host and
+			// clients each lay the floor themselves under the same ID.
 			DynamicEnvironmentCodex.bClientCreationEnabled		= false;
 			if (enType != DynamicEnvironmentCodex.ObjectTypes.MonsterSpawn_PapaSlimePrisonRain_Red)
 				game._EntityMaster_AddDynamicEnvironment(iFloorSlimeID, DynamicEnvironmentCodex.ObjectTypes.PapaSlime_GreenSlimePrisonFloor, 
