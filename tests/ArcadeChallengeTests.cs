@@ -17,6 +17,30 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// Enters the arcade as a new character of that name and goes, through floor 1's first room, into a room beside it
+        /// made that challenge room (set-up, with the further set-up given, before the room loads), and waits until it has loaded.
+        /// </summary>
+        private void IntoAChallengeRoomBesideTheStart(string sName, RogueLikeMode.Room.ChallengeRooms enChallenge, System.Action<Game1, RogueLikeMode.Room> delSetUp)
+        {
+            Assert.True(host.EnterArcadia(sName));
+            Assert.True(host.WalkIntoArcadiasGate());
+            host.Frames(30);
+            RogueLikeMode.Room xChallenge = host.Run(g =>
+            {
+                RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
+                RogueLikeMode.Room xRoom = new[] { xStart.xNorth, xStart.xEast, xStart.xSouth, xStart.xWest }.First(r => r != null);
+                xRoom.enRoomType = RogueLikeMode.Room.RoomTypes.Challenge;
+                xRoom.enChallengeEncounter = enChallenge;
+                Level.ZoneEnum enZone = xStart.xNorth == xRoom ? Level.ZoneEnum.RogueLike_ZoneNorth : xStart.xEast == xRoom ? Level.ZoneEnum.RogueLike_ZoneEast
+                    : xStart.xSouth == xRoom ? Level.ZoneEnum.RogueLike_ZoneSouth : Level.ZoneEnum.RogueLike_ZoneWest;
+                delSetUp(g, xRoom);
+                g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(enZone), enZone == Level.ZoneEnum.RogueLike_ZoneNorth ? 3 : enZone == Level.ZoneEnum.RogueLike_ZoneEast ? 4 : enZone == Level.ZoneEnum.RogueLike_ZoneSouth ? 1 : 2, 0, -1, enZone);
+                return xRoom;
+            });
+            Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xChallenge && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+        }
+
+        /// <summary>
         /// A no-damage challenge (the boar dodging room; set-up: a room beside the first room of floor 1 is made that
         /// challenge room) fails when its boars hit the player, and the room opens: it wins only if nothing hits the player
         /// until twice its par time, which the failure comes before.
@@ -26,21 +50,7 @@ namespace Game.Tests
         {
             try
             {
-                Assert.True(host.EnterArcadia("Dodger"));
-                Assert.True(host.WalkIntoArcadiasGate());
-                host.Frames(30);
-                RogueLikeMode.Room xChallenge = host.Run(g =>
-                {
-                    RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
-                    RogueLikeMode.Room xRoom = new[] { xStart.xNorth, xStart.xEast, xStart.xSouth, xStart.xWest }.First(r => r != null);
-                    xRoom.enRoomType = RogueLikeMode.Room.RoomTypes.Challenge;
-                    xRoom.enChallengeEncounter = RogueLikeMode.Room.ChallengeRooms.BoarDodging02;
-                    Level.ZoneEnum enZone = xStart.xNorth == xRoom ? Level.ZoneEnum.RogueLike_ZoneNorth : xStart.xEast == xRoom ? Level.ZoneEnum.RogueLike_ZoneEast
-                        : xStart.xSouth == xRoom ? Level.ZoneEnum.RogueLike_ZoneSouth : Level.ZoneEnum.RogueLike_ZoneWest;
-                    g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(enZone), enZone == Level.ZoneEnum.RogueLike_ZoneNorth ? 3 : enZone == Level.ZoneEnum.RogueLike_ZoneEast ? 4 : enZone == Level.ZoneEnum.RogueLike_ZoneSouth ? 1 : 2, 0, -1, enZone);
-                    return xRoom;
-                });
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xChallenge && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
+                IntoAChallengeRoomBesideTheStart("Dodger", RogueLikeMode.Room.ChallengeRooms.BoarDodging02, (g, xRoom) => { });
                 Bagmen.RogueLikeNoDamageChallange_OBSOLETE xBag = host.Run(g =>
                 {
                     g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
@@ -71,23 +81,11 @@ namespace Game.Tests
         {
             try
             {
-                Assert.True(host.EnterArcadia("Walled"));
-                Assert.True(host.WalkIntoArcadiasGate());
-                host.Frames(30);
-                RogueLikeMode.Room xChallenge = host.Run(g =>
+                IntoAChallengeRoomBesideTheStart("Walled", RogueLikeMode.Room.ChallengeRooms.MtBloomSurvival02_SurviveInTheElectricBarrel, (g, xRoom) =>
                 {
-                    RogueLikeMode.Room xStart = g.xGameSessionData.xRogueLikeSession.xCurrentRoom;
-                    RogueLikeMode.Room xRoom = new[] { xStart.xNorth, xStart.xEast, xStart.xSouth, xStart.xWest }.First(r => r != null);
-                    Level.ZoneEnum enZone = xStart.xNorth == xRoom ? Level.ZoneEnum.RogueLike_ZoneNorth : xStart.xEast == xRoom ? Level.ZoneEnum.RogueLike_ZoneEast
-                        : xStart.xSouth == xRoom ? Level.ZoneEnum.RogueLike_ZoneSouth : Level.ZoneEnum.RogueLike_ZoneWest;
-                    xRoom.enRoomType = RogueLikeMode.Room.RoomTypes.Challenge;
-                    xRoom.enChallengeEncounter = RogueLikeMode.Room.ChallengeRooms.MtBloomSurvival02_SurviveInTheElectricBarrel;
                     xRoom.xWest = null;
                     g.xGameSessionData.xRogueLikeSession.enCurrentRegion = Level.WorldRegion.MtBloom;
-                    g._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(enZone), enZone == Level.ZoneEnum.RogueLike_ZoneNorth ? 3 : enZone == Level.ZoneEnum.RogueLike_ZoneEast ? 4 : enZone == Level.ZoneEnum.RogueLike_ZoneSouth ? 1 : 2, 0, -1, enZone);
-                    return xRoom;
                 });
-                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || g.xGameSessionData.xRogueLikeSession.xCurrentRoom == xChallenge && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0, 3000));
                 host.Run(g =>
                 {
                     g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
