@@ -145,5 +145,33 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A Yeti's ice breath that reaches the player leaves it chilled, not burning.
+        /// </summary>
+        [Fact]
+        public void AYetisIceBreathChillsThePlayerWithoutBurningIt()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g.xLocalPlayer.xEntity.xBaseStats.iBaseMaxHP = g.xLocalPlayer.xEntity.xBaseStats.iHP = 100000;
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
+                    return 0;
+                });
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                host.Run(g => g._EntityMaster_AddEnemy(EnemyCodex.EnemyTypes.Yeti, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(-50, 0)));
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null
+                    || g.xLocalPlayer.xEntity.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Chilled), 3000));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+                Assert.False(host.Run(g => g.xLocalPlayer.xEntity.xBaseStats.deniStatusChangeDuration.ContainsKey(BaseStats.StatusEffectSource.Burning)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -241,7 +241,7 @@ namespace Behaviours
                     }
 
                     xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Chilled, (int)fTimeToSet);
-                    xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.Burning, (int)fTimeToSet);
+                    xBaseStats.AddStatusEffect(BaseStats.StatusEffectSource.StatusEffect_Slow, (int)fTimeToSet);
                     // The slow is skipped for slow-immune targets, but the status effects above
                     // still apply.
                     if (!xBaseStats.bSlowImmunity)
