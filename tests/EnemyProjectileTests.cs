@@ -129,5 +129,33 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary>
+        /// A light speed fan whose trail wait grows by 5 each leg, sent over three nodes above the player: it warns of each
+        /// leg, crosses the nodes and goes.
+        /// </summary>
+        [Fact]
+        public void ALightSpeedFanWithAGrowingTrailWaitCrossesItsNodesAndGoes()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                _EnemySpells_LightSpeedFans xFan = host.Run(g =>
+                {
+                    Vector2 v2Player = g.xLocalPlayer.xEntity.xTransform.v2Pos;
+                    _EnemySpells_LightSpeedFans x = (_EnemySpells_LightSpeedFans)g._EntityMaster_AddSpellInstance(SpellCodex.SpellTypes._EnemySkill_TempleGuardian_LightspeedFan,
+                        g.xLocalPlayer.xEntity, v2Player + new Vector2(0, -100), false);
+                    x.lv2TargetPos = new List<Vector2> { v2Player + new Vector2(100, -100), v2Player + new Vector2(100, -200), v2Player + new Vector2(0, -200) };
+                    x.iTrailWaitChange = 5;
+                    return x;
+                });
+                Assert.True(host.FramesUntil(g => GameHost.Fatal(g) != null || !g.xEntityMaster.dixActiveSpellInstances.ContainsValue(xFan), 900));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

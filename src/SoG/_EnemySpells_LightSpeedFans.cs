@@ -103,10 +103,6 @@ namespace SoG
 
 					if (iWaitCounter > iWaitBeforeTrailAppears)
 					{
-						// Adding iTrailWaitChange here, while the counter is already past the
-						// threshold, also moves the start of the trail sweep and its end check.
-						iWaitBeforeTrailAppears += iTrailWaitChange;
-
 						int iShowTrailFor = 30;
 						int iCounterVersus = iWaitCounter - iWaitBeforeTrailAppears;
 
@@ -124,6 +120,8 @@ namespace SoG
 						{
 							this.iWaitCounter = 0;
 							this.iWaitState = 2;
+							// The trail wait changes once per leg, for the next node's warning.
+							iWaitBeforeTrailAppears += iTrailWaitChange;
 						}
 					}
 
