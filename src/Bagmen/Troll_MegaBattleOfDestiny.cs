@@ -35,9 +35,8 @@ namespace Bagmen
             fVilyaHPPercent = (xVilya.xBaseStats.iHP / (float)this.xVilya.xBaseStats.iMaxHP);
 
             int iNumberOfPlayers;
-            iNumberOfPlayers = SoG.Program.game.xEntityMaster.lxActiveEnemies.Count;
-            // The count comes from the active enemy list, not from players, so defence is three
-            // per active enemy; ten enemies give a defence of 30.
+            iNumberOfPlayers = SoG.Program.game.dixPlayers.Count;
+            // Defence is three per player in the session; four players give a defence of 12.
             this.xGigaSlime.xBaseStats.iBaseDEF = iNumberOfPlayers*3;
 
             if (fGigaSlimeHPPercent < 0.75f)
