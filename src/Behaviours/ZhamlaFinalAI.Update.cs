@@ -3814,8 +3814,10 @@ namespace Behaviours {
 					iBulletsNeeded += 2;
 					float fPieceSize = (float)(Math.PI*2)/ iPieces;
 
-					//find the distance between the outermost ones, then start at a little lower to balance it out
-					fPieceSize = fPieceSize - (fPieceSize/ iHowMany);
+					//find the distance between the outermost ones, then start at a little lower to balance it out; a single layer keeps whole pieces
+					if (iHowMany > 1) {
+						fPieceSize = fPieceSize - (fPieceSize/ iHowMany);
+					}
 
 					int iFreqOfBurstMultiple = 5;
 					if (iCounter%iFreqOfBurstMultiple == 1) {
