@@ -58,6 +58,25 @@ namespace Game.Tests
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
 
+        /// <summary> A zone change made after a delay (ZoneInXFrames) loads the zone with the special value it was given. </summary>
+        [Fact]
+        public void AZoneChangeAfterADelayKeepsItsSpecialValue()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Frames(30);
+                host.Run(g => g._EntityMaster_AddWatcher(new Watchers.ZoneInXFrames(Level.ZoneEnum.FirstVillage_Cave, 0, 0, 10)));
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.FirstVillage_Cave, 3000));
+                Assert.Equal(0, host.Run(g => g.xLevelMaster.xCurrentLevel.byUsedSpecial));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
+
         [Fact]
         public void AfterAZoneChangeAnEnemysAttackStillReachesThePlayer()
         {

@@ -27,9 +27,7 @@ namespace Watchers
             this.iZoneDelay--;
             if (this.iZoneDelay <= 0)
             {
-                // bySpecial is stored but not passed; only the zone and entry point reach the
-                // switch.
-                Program.game._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(this.enZone), this.byEntryPoint, 1, -1, Level.ZoneEnum.None, false);
+                Program.game._Level_PrepareSwitch(LevelBlueprint.GetBlueprint(this.enZone), this.byEntryPoint, this.bySpecial, -1, Level.ZoneEnum.None, false);
                 bToBeDestroyed = true;
             }
         }
