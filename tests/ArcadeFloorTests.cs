@@ -485,5 +485,28 @@ namespace Game.Tests
                 host.QuitToMainMenu();
             }
         }
+
+        /// <summary> The buff's name that a buff shrine shows fades out, and its text is then gone: no watcher, nothing drawn. </summary>
+        [Fact]
+        public void TheBuffShrinesFloatingTextGoesOnceFadedOut()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Faded"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                Assert.True(IntoANeighbourAs(RogueLikeMode.Room.RoomTypes.EventRoom, RogueLikeMode.Room.EventTypes.BuffShrine));
+                Vector2 v2Shrine = host.Run(g => Utility.PointToVector2(g.xGameSessionData.xRogueLikeSession.xCurrentRoom.recSpawnRectangle.Center));
+                Assert.True(WalkUpTo(host, v2Shrine + new Vector2(0, 20), g => g.xEntityMaster.lxWatchers.Any(w => w is Watchers.ShowFloatingTextWatcher), 300));
+                Watchers.ShowFloatingTextWatcher xText = host.Run(g => g.xEntityMaster.lxWatchers.OfType<Watchers.ShowFloatingTextWatcher>().Last());
+                // It fades in after 32 frames' delay, holds until 300 and is faded out 20 frames later.
+                Assert.True(host.FramesUntil(g => !g.xEntityMaster.lxWatchers.Contains(xText) && !g.xRenderMaster.lxGUIRenderComponents.Contains(xText.delRender), 400));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
     }
 }

@@ -719,10 +719,14 @@ namespace Watchers
 
         public override void Update()
         {
-            // Nothing here removes the watcher or unregisters delRender, so the render component
-            // stays registered after the fade.
+            // Once the fade-out is over, the render component is unregistered and the watcher
+            // removed.
             iCounter++;
-            
+            if (iCounter >= iDisappearAt + 20)
+            {
+                delRender.Unregister();
+                bToBeDestroyed = true;
+            }
         }
     }
 
