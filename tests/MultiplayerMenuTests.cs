@@ -107,6 +107,43 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// Join page: an address with a port, connected from the connect button (Down, z), is tried at that address on
+        /// that port, as Enter tries it.
+        /// </summary>
+        [Fact]
+        public void TheConnectButtonTriesTheAddressOnItsPort()
+        {
+            try
+            {
+                host.OpenTopMenu();
+                host.PressDownUntil(() => Menu.iTopMenuSelection, 0);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.SelectMultiOrSingle);
+                host.PressDownUntil(() => Menu.iMultiOrSingleplayerSelection, 1);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.Multiplayer);
+                host.PressDownUntil(() => Menu.iMultiplayerRootSelection, 1);
+                host.Press(Keys.Z);
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.ClientEnterIP);
+                host.Type("127.0.0.1:6001");
+                host.Frames(1);
+                host.Press(Keys.Down);
+                host.Press(Keys.Z);
+                Assert.Equal("Connecting to 127.0.0.1:6001", host.Run(g => g.xNetworkInfo.sMessage));
+            }
+            finally
+            {
+                host.Run(g => g.xOptions.iOverridePort = -1);
+                for (int i = 0; i < 6 && host.Run(g => Menu.enMenuLevel != GlobalData.MainMenu.MenuLevel.TopMenu || Menu.enTargetMenuLevel != GlobalData.MainMenu.MenuLevel.Null); i++)
+                {
+                    host.Press(host.Run(g => Menu.enMenuLevel) == GlobalData.MainMenu.MenuLevel.ClientEnterIP ? Keys.Escape : Keys.X);
+                    host.Frames(20);
+                }
+                host.WaitForMenu(GlobalData.MainMenu.MenuLevel.TopMenu);
+            }
+        }
+
         /// <summary> Runs xdotool (key presses in a game's window, on the display the tests run in). </summary>
         internal static void Xdotool(params string[] asArgs)
         {

@@ -245,10 +245,19 @@ namespace SoG
                     {
                         if (xGlobalData.xMainMenuData.iMultiplayerSetPasswordSelection == 1)
                         {
-                            // Connecting from the button uses the raw field text: no localhost
-                            // default and no port split, unlike the Enter path.
+                            // Connecting from the button reads the field as the Enter path does:
+                            // empty is "localhost", and a port after ':' sets the override port.
+                            if (xTextInputMaster.lxActiveInputs["ClientInput"].sInput == "")
+                                xTextInputMaster.lxActiveInputs["ClientInput"].sInput = "localhost";
                             this.sNetworkAdressOverride = xTextInputMaster.lxActiveInputs["ClientInput"].sInput;
                             xGlobalData.xMainMenuData.sIPEntered = xTextInputMaster.lxActiveInputs["ClientInput"].sInput;
+                            int iColonIndex = this.sNetworkAdressOverride.IndexOf(":");
+                            int iPort;
+                            if (iColonIndex >= 0 && Int32.TryParse(this.sNetworkAdressOverride.Substring(iColonIndex + 1), out iPort))
+                            {
+                                xOptions.iOverridePort = iPort;
+                                this.sNetworkAdressOverride = this.sNetworkAdressOverride.Remove(iColonIndex);
+                            }
 
                             xTextInputMaster.lxActiveInputs["ClientInput"].bIsActive = false;
 
