@@ -65,6 +65,40 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// A slime drop started by the host's network instruction (speed, direction), as a client's drop is, lays its floor
+        /// slime where it lands under the drop's ID plus one, the ID the host's own drop gives it.
+        /// </summary>
+        [Fact]
+        public void ASlimeDropStartedByTheHostsInstructionLaysItsFloorUnderTheNextID()
+        {
+            Assert.True(host.StartStoryGame());
+            try
+            {
+                host.Run(g =>
+                {
+                    g._Level_PrepareSwitchAuto(LevelBlueprint.GetBlueprint(Level.ZoneEnum.EvergrindArena01), 0);
+                    return 0;
+                });
+                Assert.True(host.ArrivedIn(Level.ZoneEnum.EvergrindArena01, 3000));
+                ushort iID = host.Run(g =>
+                {
+                    DynamicEnvironment xDrop = g._EntityMaster_AddDynamicEnvironment(DynamicEnvironmentCodex.ObjectTypes.PapaSlimeGoesRain, g.xLocalPlayer.xEntity.xTransform.v2Pos + new Vector2(0, 80));
+                    xDrop.OnNetworkInstruction(0.5f, 1f, 0f);
+                    return xDrop.iID;
+                });
+                // The drop travels 90 frames.
+                host.Frames(100);
+                Assert.Equal(DynamicEnvironmentCodex.ObjectTypes.PapaSlime_GreenSlimePrisonFloor,
+                    host.Run(g => g.xEntityMaster.dixDynamicEnvironment.TryGetValue((ushort)(iID + 1), out DynamicEnvironment xFloor) ? xFloor.enType : DynamicEnvironmentCodex.ObjectTypes.Null));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
+        /// <summary>
         /// A ghost ship hauntie placed beside the player in the arena attacks; its ectoplasm drops lay slowing puddles where they
         /// fall and end, the player walking into a puddle is slowed, and the puddle goes after its lifetime (no fatal error).
         /// </summary>

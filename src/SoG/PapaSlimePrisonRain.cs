@@ -91,7 +91,9 @@ namespace SoG {
 		}
 
 		public override void OnNetworkInstruction(params float[] p_af) {
-			// Layout of the instruction: speed, then the travel direction's X and Y.
+			// Layout of the instruction: speed, then the travel direction's X and Y. The floor
+			// slime takes the next ID, as SetTarget gives it on the host.
+			iFloorSlimeID					= (ushort)(iID+1);
 			fSpeed							= p_af[0];
 			v2TravelDir						= new Vector2(p_af[1], p_af[2]);
 			iCounter						= 0;
