@@ -1009,9 +1009,8 @@ namespace LevelLoading
               lb.av2SpawnPoint[3] = new Vector2(319, 273);
               lb.av2SpawnPoint[4] = new Vector2(151, 190);
 
-              // Only remainder 4 is below 5 in this group, so it loads Long01. Remainder 5 matches
-              // no branch and loads no colliders.
-              if (lxRoom.iRandSeed % 12 < 5)
+              // Remainders 4 and 5 load Long01.
+              if (lxRoom.iRandSeed % 12 < 6)
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/GhostShip/Long01.col", lxInvisibleWallsL);
               else if (lxRoom.iRandSeed % 12 == 6)
                 LoadCollidersFromFile("Bkg/ZoneX_RogueLike/GhostShip/Long03.col", lxInvisibleWallsL);
