@@ -462,6 +462,45 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// Standing at a shadier merchant's accessory while wearing two, the second preview box compares it with the
+        /// second accessory worn.
+        /// </summary>
+        [Fact]
+        public void TheShadierMerchantsAccessoryPreviewComparesWithTheSecondAccessoryToo()
+        {
+            try
+            {
+                Assert.True(host.EnterArcadia("Twoaccs"));
+                Assert.True(host.WalkIntoArcadiasGate());
+                host.Frames(30);
+                Assert.True(IntoANeighbourAs(RogueLikeMode.Room.RoomTypes.EventRoom, RogueLikeMode.Room.EventTypes.ShadierMerchant));
+                Bagmen.ShadierMerchantInRoguelikeBagman xShop = host.Run(g => g._EntityMaster_GetBagmanOfType<Bagmen.ShadierMerchantInRoguelikeBagman>());
+                // Set-up: two accessories are worn, and the first item on sale is a third one.
+                host.Run(g =>
+                {
+                    g._Item_Equipped(ItemCodex.ItemTypes._Accessory_Scarf, Equipment.EquipSlot.AccessoryA, g.xLocalPlayer, false);
+                    g._Item_Equipped(ItemCodex.ItemTypes._Accessory_RabbitsFoot, Equipment.EquipSlot.AccessoryB, g.xLocalPlayer, false);
+                    xShop.lxWatchers[0].enEquipmentToCompareWith = ItemCodex.ItemTypes._Accessory_PlasmaBracelet;
+                    return 0;
+                });
+                Vector2 v2Item = host.Run(g => xShop.lxFlagTriggers[0].xTransform.v2Pos);
+
+                // From below the row of items, so that no other item's offer stops the walk.
+                float fX = host.Run(g => g.xLocalPlayer.xEntity.xTransform.v2Pos.X);
+                foreach (Vector2 v2 in new[] { new Vector2(fX, v2Item.Y + 60), v2Item + new Vector2(0, 60) })
+                    Assert.True(WalkUpTo(host, v2, g => Vector2.Distance(g.xLocalPlayer.xEntity.xTransform.v2Pos, v2) <= 5, 300));
+                Assert.True(WalkUpTo(host, v2Item + new Vector2(0, 12), g => xShop.lxWatchers[0].iAppearCounter > 0, 300));
+                host.Frames(2);
+                Assert.Equal(ItemCodex.ItemTypes._Accessory_RabbitsFoot, host.Run(g => g.xInGameMenu.xPreviewPair.xEquippedItem.enType));
+                Assert.Null(host.Run(g => GameHost.Fatal(g)));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+        }
+
         /// <summary> Walking into a buff shrine gives its buff, for the shrines' time. </summary>
         [Fact]
         public void WalkingIntoABuffShrineGivesItsBuff()

@@ -62,9 +62,9 @@ public class ShowEquipPreviewOnProximityWatcher : Watcher
         Program.game.xHUD.Render_Preview(spriteBatch, Program.game.xInGameMenu.xPreviewPair, 1f, position, v2PreviewBoxPlacement - CAS.Camera.v2TopLeft, true, "", false, true);
         if (flag)
         {
-            // Rebuilds xPreviewPair against the accessory slot, overwriting the pair drawn just
-            // above.
-            Program.game._InGameMenu_Inventory_NewItemToPreview(itemDescription, Equipment.EquipSlot.Accessories);
+            // Rebuilds xPreviewPair against the second accessory slot, overwriting the pair drawn
+            // just above.
+            Program.game._InGameMenu_Inventory_NewItemToPreview(itemDescription, Equipment.EquipSlot.AccessoryB);
             Program.game.xHUD.Render_Preview(spriteBatch, Program.game.xInGameMenu.xPreviewPair, 1f, position, v2PreviewBoxPlacement - CAS.Camera.v2TopLeft - new Vector2(100f, 0f), true, "", false, true);
         }
     }
