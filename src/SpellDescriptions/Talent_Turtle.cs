@@ -38,7 +38,7 @@ namespace SpellDescriptions{
 		public override string GetSkillupPreview(PlayerView xPlayer, int iLevel)
 		{
 			string s;
-			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Battlemage_EPCostReduction;
+			SpellVariable.Handle indexOfMessage = SpellVariable.Handle.Talent_Turtle_DEFIncrease;
 			string sStatLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_DEF");
 			string sBonusLabel = CAS.GetLibraryText("Menus","InGameMenu_Stats_BONUS");
 			if(iLevel== 0)
