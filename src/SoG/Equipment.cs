@@ -830,7 +830,7 @@ namespace SoG
             XBox5 = AccessoryA,
             XBox6 = AccessoryB,
             Accessories = AccessoryA,
-            DestAccessory = AccessoryA,
+            DestAccessory = AccessoryB,
             Quickslot01 = QuickSlot1,
             Quickslot02 = QuickSlot2,
         }

@@ -64,7 +64,7 @@ public class ShowEquipPreviewOnProximityWatcher : Watcher
         {
             // Rebuilds xPreviewPair against the second accessory slot, overwriting the pair drawn
             // just above.
-            Program.game._InGameMenu_Inventory_NewItemToPreview(itemDescription, Equipment.EquipSlot.AccessoryB);
+            Program.game._InGameMenu_Inventory_NewItemToPreview(itemDescription, Equipment.EquipSlot.DestAccessory);
             Program.game.xHUD.Render_Preview(spriteBatch, Program.game.xInGameMenu.xPreviewPair, 1f, position, v2PreviewBoxPlacement - CAS.Camera.v2TopLeft - new Vector2(100f, 0f), true, "", false, true);
         }
     }
