@@ -49,5 +49,30 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+        /// <summary>
+        /// The flamethrower activation's animation callback (nothing sets the activation that plays
+        /// it, so it is called as the bow's release calls its own) launches its projectile.
+        /// </summary>
+        [Fact]
+        public void TheFlamethrowerActivationsCallbackLaunchesItsProjectile()
+        {
+            try
+            {
+                Assert.True(host.StartStoryGame());
+                host.Run(g =>
+                {
+                    ISpellActivation xActivation = SpellCodex.GetSpellDescription(SpellCodex.SpellTypes._Magic_Fire_Flamethrower).GetActivation();
+                    xActivation.xOwnerView = g.xLocalPlayer;
+                    xActivation.AnimationActivationCallback("");
+                    return 0;
+                });
+                Assert.Single(host.Run(g => g.xEntityMaster.dixActiveSpellInstances.Values.OfType<_Spells_FireballInstance>().ToList()));
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }

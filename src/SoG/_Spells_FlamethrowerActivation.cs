@@ -90,7 +90,7 @@ namespace SoG
 			}
 			
 			_Spells_FireballInstance xIncantation = (_Spells_FireballInstance)Program.GetTheGame()._EntityMaster_AddSpellInstance(
-					SpellCodex.SpellTypes._Magic_Fire_Flamethrower,
+					SpellCodex.SpellTypes._Magic_Fire_Fireball,
 					xOwnerView.xEntity, xOwnerView.xEntity.xTransform.v2Pos + v2StartingOffset, true,
 	                fFireballVelocity);
 			
@@ -100,8 +100,7 @@ namespace SoG
 			xIncantation.fVelocity = fFireballVelocity;
 			xIncantation.v2Direction = Utility.AnimationDirectionToVector2(xOwnerView.xEntity.byAnimationDirection);
 
-			// Only collider 0 gets layers here, and the instance fills in collider 1 when the
-			// caster moves.
+			// Collider 0 of both phases takes the caster's movement layers.
 			xIncantation.xAttackPhaseEnemy.lxCurrentColliders[0].ibitLayers = xIncantation.xAttackPhaseEnvironment.lxCurrentColliders[0].ibitLayers =
 							xOwnerView.xEntity.xCollisionComponent.xMovementCollider.ibitLayers;
 
