@@ -240,5 +240,47 @@ namespace Game.Tests
             }
             Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
         }
+        /// <summary>
+        /// The host's flamethrower (learnt, on quick slot 1, C held and let go) reaches a joined second game, whose
+        /// copy of it finds its caster from the message: the second game plays on without an error logged.
+        /// </summary>
+        [Fact]
+        public void TheHostsFlamethrowerRunsOnAJoinedSecondGame()
+        {
+            Assert.True(host.HostStoryGame("Flamer"));
+            try
+            {
+                using (SecondGame xSecond = new SecondGame(host))
+                {
+                    xSecond.TakeCharacterOf(host);
+                    xSecond.Start();
+                    Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.dixPlayers.Count > 1, 300));
+                    host.RunUntil(g => false, 5);
+                    host.Press(Keys.Z);
+                    Assert.True(host.RunUntil(g => xSecond.Process.HasExited || g.xStateMaster.enGameState == StateMaster.GameStates.InGame
+                        && g.xLevelMaster.xZoningHelper.iZoningStateProgress == 0 && g.dixPlayers.Values.All(x => x.bInitializedToServer), 180));
+                    Assert.False(xSecond.Process.HasExited);
+                    host.RunUntil(g => false, 3);
+                    host.Run(g =>
+                    {
+                        g.xLocalPlayer.xViewStats.SetSkillLevel(SpellCodex.SpellTypes._Magic_Fire_Flamethrower, 1);
+                        g._Spell_Equipped(SpellCodex.SpellTypes._Magic_Fire_Flamethrower, Equipment.EquipSlot.QuickSlot1, g.xLocalPlayer);
+                        return 0;
+                    });
+                    host.Run(() => GameHost.lenKeysDown.Add(Keys.C));
+                    host.Frames(40);
+                    host.Run(() => GameHost.lenKeysDown.Remove(Keys.C));
+                    Assert.True(host.FramesUntil(g => g.xEntityMaster.dixActiveSpellInstances.Values.Any(x => x is _Spells_FlamethrowerInstance), 60));
+                    host.RunUntil(g => false, 3);
+                    Assert.False(File.Exists(Path.Combine(xSecond.AppData, "ErrorLog.txt")));
+                }
+            }
+            finally
+            {
+                host.QuitToMainMenu();
+                host.Frames(55);
+            }
+            Assert.Equal(StateMaster.GameStates.MainMenu, host.Run(g => g.xStateMaster.enGameState));
+        }
     }
 }

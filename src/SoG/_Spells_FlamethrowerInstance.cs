@@ -39,6 +39,12 @@ namespace SoG
 		
 		#endregion
 		
+		public _Spells_FlamethrowerInstance()
+		{
+			// Init on a client reads the caster's connection ID first, so the host sends it.
+			bSendOwnerID = true;
+		}
+		
 		#region Init
 		
 		/// <summary>
