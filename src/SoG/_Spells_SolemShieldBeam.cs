@@ -34,6 +34,12 @@ namespace SoG
 
         public SoundSystem.CueWrapper cueBlastSound;
 
+        public _Spells_SolemShieldBeam()
+        {
+            // Init on a client reads the owner's connection ID, so the host sends it.
+            bSendOwnerID = true;
+        }
+
         public override void Init(InMessage msg, params float[] p_afInitFloats)
         {
             delRender = new DelegateRenderComponent(RenderLine);
