@@ -237,7 +237,8 @@ namespace SoG
                 xView.xEntity, xView.xEntity.xTransform.v2Pos, true, xView.xEntity.byPlayerNumberOnServer,
                 xView.xEntity.byPlayerNumberOnServer, fStrength, iDuration) as _Spells_BuffATKInstance;
             // These fields are set directly after creation because the player is both caster and
-            // target. Spawn is called again here to apply the effects.
+            // target. Creation here runs no Init (only a client's copy does), so Spawn is called
+            // here to apply the effects.
             xAttackBuff.xBuffedPlayer = xView;
             xAttackBuff.xPlayerWhoCastTheBuff = xView;
             xAttackBuff.iPowerLevel = iLevel;
